@@ -1,0 +1,9 @@
+/// <summary>
+/// This has no members, so creating it does nothing but allocate.
+/// </summary>
+internal class Placeholder
+{
+    internal Placeholder()
+    {
+    }
+}

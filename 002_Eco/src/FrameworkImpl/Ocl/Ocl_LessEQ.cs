@@ -1,0 +1,36 @@
+namespace Eco.FrameworkImpl.Ocl
+{
+  using Eco.Ocl.Support;
+  using Eco.ObjectRepresentation;
+  using Eco.UmlRt;
+
+  /// <summary>
+  /// '&lt;=': operation
+  /// Returns if an operand is less than or equal to the other
+  /// Requires two operands
+  /// </summary>
+  public class Ocl_LessEQ : OclOperationBase
+  {
+    protected override void Init()
+    {
+      this.InternalInit("<=", new IOclType[2], Support.BooleanType);
+      IsInfix = true;
+    }
+
+    /// <summary>
+    /// A null on either side gives false even when both are null, so unlike '=' this is not
+    /// reflexive on null.
+    /// </summary>
+    public override void Evaluate(IOclOperationParameters __Params)
+    {
+      if (__Params.Values[0].Element != null && __Params.Values[1].Element != null)
+      {
+        Support.MakeNewBoolean(__Params.Result, SymbolImplementationUtils.CompareNodes(__Params, Support) <= 0); //GompareNodes always looks at the OclValue (i.e. __Params.Values[0] and __Params.Values[1]
+      } 
+      else
+      {
+        Support.MakeNewBoolean(__Params.Result, false);
+      }
+    }
+  }
+}

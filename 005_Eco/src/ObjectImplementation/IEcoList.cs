@@ -1,0 +1,17 @@
+namespace Eco.ObjectImplementation
+{
+	using System.Collections.Generic;
+	using Eco.ObjectRepresentation;
+
+	/// <summary>
+	/// A typed list of model objects that can still be seen as the untyped IObjectList it wraps.
+	/// </summary>
+	public interface IEcoList<T> : IList<T> where T : class, IEcoObject
+	{
+		IEcoServiceProvider ServiceProvider
+		{ get; }
+
+        IObjectList AsIObjectList
+        { get; }
+    }
+}

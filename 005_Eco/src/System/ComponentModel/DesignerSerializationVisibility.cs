@@ -1,0 +1,9 @@
+namespace System.ComponentModel
+{
+    public enum DesignerSerializationVisibility
+    {
+        Hidden,
+        Visible,
+        Content
+    }
+}

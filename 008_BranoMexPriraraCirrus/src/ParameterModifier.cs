@@ -1,0 +1,4 @@
+namespace BranoMex.Prirara.Cirrus
+{
+    public enum ParameterModifier { In, Out, Ref, Params }
+}

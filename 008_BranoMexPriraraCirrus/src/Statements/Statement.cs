@@ -1,0 +1,63 @@
+namespace BranoMex.Prirara.Cirrus.Statements
+{
+    using System;
+    using System.Text;
+    using BranoMex.Prirara.Cirrus.Values;
+
+    /// <summary>
+    /// Serializable, so statement trees can be passed by value between application domains.
+    /// </summary>
+    [Serializable]
+    public abstract class Statement
+    {
+        private Boolean p_OverflowCheck;
+
+        /// <summary>
+        /// Writes the statement as source text; anIndent is the count of leading spaces.
+        /// </summary>
+        public abstract void BuildStatement(Int32 anIndent, StringBuilder sb);
+
+        #region Internal Implementation
+
+        public abstract StatementKind Kind { get; }
+
+        /// <summary>
+        /// Only this node is set here; container statements override this to pass the value down to
+        /// their children.
+        /// </summary>
+        public virtual void SetOverflowCheckRecursive(Boolean value)
+        {
+            p_OverflowCheck = value;
+        }
+
+        /// <summary>
+        /// Builds a Value expression that rebuilds this statement through the services, so the tree
+        /// can be emitted as code.
+        /// </summary>
+        public abstract Value ToValue(Value aServicesParameter, IServices aServices);
+
+        internal static String Spaces(Int32 i)
+        {
+            return new String(' ', i);
+        }
+
+        public override String ToString()
+        {
+            StringBuilder sb = new StringBuilder();
+            BuildStatement(0, sb);
+            return sb.ToString();
+        }
+
+        #endregion
+
+        #region Public Implementation
+
+        public Boolean OverflowCheck
+        {
+            get { return p_OverflowCheck; }
+            set { p_OverflowCheck = value; }
+        }
+
+        #endregion
+    }
+}

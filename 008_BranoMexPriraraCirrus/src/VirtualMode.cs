@@ -1,0 +1,4 @@
+namespace BranoMex.Prirara.Cirrus
+{
+    public enum VirtualMode { None, Virtual, Abstract, Override }
+}

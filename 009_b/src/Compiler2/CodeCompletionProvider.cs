@@ -1,0 +1,943 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+
+using Microsoft.Win32;
+
+namespace Compiler2
+{
+	public partial class CodeCompletionProvider : Symbols.CompletionProviderBase
+	{
+		/// <summary>
+		/// Builds the chain of syntax nodes from the cursor up to the root and records the
+		/// enclosing type, routine and scope. Runs under the provider lock; the lock is released in
+		/// the finally even when an exception is thrown.
+		/// </summary>
+		public SymbolContext GetContext(Metadata.CodeDocument document, Metadata.SyntaxNode node, bool ignoreInvalid, [DefaultParameterValue(true)] bool skipToParent)
+		{
+			SymbolContext context = new SymbolContext();
+			Lock();
+			SymbolContext result;
+			try
+			{
+				context.Document = document;
+				if (context.Document == null)
+				{
+					throw new Metadata.InvalidContextException("Invalid context");
+				}
+				context.OriginalNode = node;
+				// Unless ignoreInvalid is set, a cursor inside a string or char literal (or a
+				// Value117 node) yields no completion at all.
+				if (!ignoreInvalid && node.NodeType == Metadata.MessageCode.Value117)
+				{
+					throw new Metadata.CompletionUnavailableException("");
+				}
+				if (!ignoreInvalid && node.NodeType == Metadata.MessageCode.StringLiteral)
+				{
+					throw new Metadata.CompletionUnavailableException("");
+				}
+				if (!ignoreInvalid && node.NodeType == Metadata.MessageCode.CharLiteral)
+				{
+					throw new Metadata.CompletionUnavailableException("");
+				}
+				// A lone child is folded into its parent, except for parentheses, identifiers,
+				// argument separators and qualified names, which keep their own node so call and
+				// name lookups still see them.
+				if (node.Parent != null && node.Parent.ChildCount == 1 && skipToParent)
+				{
+					Metadata.MessageCode kind = node.NodeType;
+					if (!(kind == Metadata.MessageCode.OpenParenthesis || kind == Metadata.MessageCode.Identifier || kind == Metadata.MessageCode.ArgumentSeparator || kind == Metadata.MessageCode.QualifiedName))
+					{
+						node = node.Parent;
+					}
+				}
+				if (node != null && node.NodeType == Metadata.MessageCode.MemberAccess)
+				{
+					// Value9 tokens make the walk climb past the member access, and a keyword
+					// container above it as well. Any other token just moves to the parent.
+					if (node.Token.Kind == Tokens.TokenKind.Value9)
+					{
+						node = SkipNode(node);
+						if (node.IsKeywordContainer)
+						{
+							node = SkipNode(node);
+						}
+					}
+					else
+					{
+						node = node.Parent;
+					}
+					// Nested Value129 nodes are collapsed by one level so the chain starts at the
+					// outer one.
+					if (node.NodeType == Metadata.MessageCode.Value129 && node.Parent.NodeType == Metadata.MessageCode.Value129)
+					{
+						node = SkipNode(node);
+					}
+				}
+				else if (node.NodeType == Metadata.MessageCode.QualifiedName && skipToParent)
+				{
+					node = SkipNode(node);
+				}
+				else if (node.NodeType == Metadata.MessageCode.Value137
+					|| node.NodeType == Metadata.MessageCode.GenericName
+					|| (node.NodeType == Metadata.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.Value41)
+					|| node.NodeType == Metadata.MessageCode.Value157)
+				{
+					node = SkipNode(node);
+					if (node != null && node.IsKeywordContainer)
+					{
+						node = SkipNode(node);
+					}
+				}
+				else if (!node.IsCodeNode)
+				{
+					node = SkipNode(node);
+				}
+				context.ContextNode = node;
+				ChainLink previous = null;
+				Metadata.NamedSymbol namedSymbol = null;
+				Metadata.RoutineDeclaration routine = null;
+				// Links are built from the innermost node outward, so FirstLink is the node at the
+				// cursor and LastLink is the root.
+				while (node != null)
+				{
+					switch (node.NodeType)
+					{
+						// The innermost declaration of each kind does not win here. Later matches
+						// overwrite earlier ones, so namedSymbol and routine end up holding the
+						// outermost match.
+						case Metadata.MessageCode.Value165:
+						{
+							context.Declaration = (Metadata.IndexerDeclaration)node;
+							break;
+						}
+						case Metadata.MessageCode.Value166:
+						case Metadata.MessageCode.Value168:
+						case Metadata.MessageCode.Value112:
+						case Metadata.MessageCode.ClassDeclaration:
+						case Metadata.MessageCode.RecordDeclaration:
+						case Metadata.MessageCode.InterfaceDeclaration:
+						case Metadata.MessageCode.EnumDeclaration:
+						case Metadata.MessageCode.DelegateDeclaration:
+						case Metadata.MessageCode.ModuleDeclaration:
+						{
+							namedSymbol = node as Metadata.NamedSymbol;
+							break;
+						}
+						case Metadata.MessageCode.Value145:
+						{
+							context.InImplementation = false;
+							break;
+						}
+						case Metadata.MessageCode.Value138:
+						{
+							context.InImplementation = true;
+							break;
+						}
+						case Metadata.MessageCode.Value158:
+						{
+							routine = (Metadata.MethodDeclaration)node;
+							break;
+						}
+						case Metadata.MessageCode.ConstructorDeclaration:
+						{
+							routine = (Metadata.ConstructorDeclaration)node;
+							break;
+						}
+					}
+					ChainLink link = new ChainLink(node, previous, null);
+					if (context.FirstLink == null)
+					{
+						context.FirstLink = link;
+					}
+					if (previous != null)
+					{
+						previous.Next = link;
+					}
+					previous = link;
+					node = node.Parent;
+				}
+				context.LastLink = previous;
+				// The scope is the unit whose Declarations contain the enclosing named symbol. If
+				// no unit in the document contains it, Scope stays null.
+				if (namedSymbol != null)
+				{
+					for (int i = 0; i < context.Document.Items.Count; i++)
+					{
+						UnitType unit = context.Document.Items[i] as UnitType;
+						if (unit != null && unit.Declarations.Contains(namedSymbol))
+						{
+							context.Scope = unit;
+							break;
+						}
+					}
+				}
+				if (routine != null)
+				{
+					// For a routine outside any type declaration, the scope comes from the class
+					// name in its header. A prefixed name is looked up by its full name; an
+					// unprefixed one only when the method kind is Value1 or Value2.
+					if (namedSymbol == null && routine is Metadata.MethodDeclaration)
+					{
+						Metadata.TypeNameNode className = routine.Header.ClassName;
+						string prefix = className != null ? className.Prefix : null;
+						int prefixLength = prefix != null ? prefix.Length : 0;
+						if (prefixLength != 0)
+						{
+							Metadata.TypeNameNode typeName = (routine as Metadata.MethodDeclaration).Header.ClassName;
+							string fullName = typeName != null ? typeName.GetFullName() : null;
+							if (fullName != null)
+							{
+								context.Scope = FindType((Symbols.Member)null, (Symbols.TypeSymbol)null, context.Document, Symbols.SymbolHelper.ToKey(fullName)) as UnitType;
+							}
+						}
+						else
+						{
+							Metadata.MethodKind kind = routine.Header.Kind;
+							if (kind == Metadata.MethodKind.Value1 || kind == Metadata.MethodKind.Value2)
+							{
+								context.Scope = FindType((Symbols.Member)null, (Symbols.TypeSymbol)null, context.Document, Symbols.SymbolHelper.ToKey((routine as Metadata.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+							}
+						}
+					}
+					if (context.Scope is UnitType)
+					{
+						context.Member = (context.Scope as UnitType).FindMember(routine, true) as ICodeElement;
+					}
+					// If the routine was not found as a member of the scope but names a class, a
+					// stand-alone ImplementationMember is created. It is owned by the scope, or by
+					// the unit of the document file when there is no scope.
+					if (context.Member == null && routine.Header.ClassName != null)
+					{
+						Symbols.TypeSymbol owner;
+						if (context.Scope != null)
+						{
+							owner = context.Scope;
+						}
+						else
+						{
+							owner = GetOrAddUnit(context.Document.FileName, true);
+						}
+						context.Member = new ImplementationMember(routine as Metadata.RoutineImplementation, owner, context.Document, this);
+						if (context.Scope == null)
+						{
+							context.Scope = GetOrAddUnit(context.Document.FileName, true);
+						}
+					}
+				}
+				// The outermost node must be Value115. A chain that ends anywhere else, or is
+				// empty, is rejected even after all the work above.
+				if (previous == null || previous.Node.NodeType != Metadata.MessageCode.Value115)
+				{
+					throw new Metadata.InvalidContextException("Invalid context");
+				}
+				result = context;
+			}
+			finally
+			{
+				Unlock();
+			}
+			return result;
+		}
+		/// <summary>
+		/// Returns the overload hints for the call or attribute around the position. The nested
+		/// GetContext also takes the lock, so the lock must allow re-entry.
+		/// </summary>
+		public Metadata.CustomAttributeCollection GetParameterHints(Metadata.CodeDocument document, Metadata.SourcePosition position)
+		{
+			Lock();
+			Metadata.CustomAttributeCollection result;
+			try
+			{
+				SymbolContext context = GetContext(document, position, true, true);
+				ChainLink callLink;
+				FindCallLink(context, out callLink);
+				context.CurrentLink = context.FirstLink;
+				Metadata.MessageCode kind = context.CurrentLink.NodeType;
+				// When the cursor is on "(" or ",", the walk starts from the enclosing call,
+				// new-expression or inherited call instead.
+				if (kind == Metadata.MessageCode.OpenParenthesis || kind == Metadata.MessageCode.ArgumentSeparator)
+				{
+					kind = context.CurrentLink.Next.NodeType;
+					if (kind == Metadata.MessageCode.MethodCall || kind == Metadata.MessageCode.NewExpression || kind == Metadata.MessageCode.InheritedCall)
+					{
+						context.CurrentLink = context.CurrentLink.Next;
+					}
+				}
+				// Climbs until just below attribute arguments, or until a Value129 node, which
+				// bounds the expression being hinted.
+				while (context.CurrentLink != null && context.CurrentLink.Next != null)
+				{
+					if (context.CurrentLink.Next.NodeType == Metadata.MessageCode.AttributeArguments)
+					{
+						break;
+					}
+					if (context.CurrentLink.NodeType == Metadata.MessageCode.Value129)
+					{
+						break;
+					}
+					context.CurrentLink = context.CurrentLink.Next;
+				}
+				context.ParameterHints = new Metadata.CustomAttributeCollection();
+				ResolveContext(context);
+				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == Metadata.MessageCode.AttributeArguments)
+				{
+					// The attribute type is looked up first by its written name and then with
+					// ATTRIBUTE appended, which lets a short attribute name resolve. The return
+					// inside the try still runs Unlock through the finally.
+					Metadata.AttributeNode attribute = context.CurrentLink.Next.Next.Node as Metadata.AttributeNode;
+					context.ParameterHints = new Metadata.CustomAttributeCollection();
+					if (attribute != null)
+					{
+						Symbols.TypeSymbol attributeType = FindType((Symbols.Member)context.Member, context.Scope, context.Document, Symbols.SymbolHelper.ToKey(attribute.Name.GetString(false)));
+						if (attributeType == null)
+						{
+							attributeType = FindType((Symbols.Member)context.Member, context.Scope, context.Document, Symbols.SymbolHelper.ToKey(attribute.Name.GetString(false)) + "ATTRIBUTE");
+						}
+						if (attributeType != null)
+						{
+							Symbols.MemberList constructors = new Symbols.MemberList();
+							attributeType.GetConstructors(SymbolContext.GetAccessLevel(context.Scope, context.Document, attributeType), constructors);
+							AddOverloadHints(attributeType, context, null, null, context.CurrentLink.Next.Node, constructors, false);
+							return context.ParameterHints;
+						}
+					}
+				}
+				else
+				{
+					bool isCall;
+					if (context.CurrentLink.Next != null)
+					{
+						kind = context.CurrentLink.Next.NodeType;
+						isCall = kind == Metadata.MessageCode.MethodCall || kind == Metadata.MessageCode.NewExpression || kind == Metadata.MessageCode.InheritedCall;
+					}
+					else
+					{
+						isCall = false;
+					}
+					if (isCall)
+					{
+						context.CurrentLink = context.CurrentLink.Next;
+						while (context.CurrentLink != null && context.CurrentLink.Next != null)
+						{
+							if (context.CurrentLink.NodeType == Metadata.MessageCode.Value129)
+							{
+								break;
+							}
+							context.CurrentLink = context.CurrentLink.Next;
+						}
+					}
+				}
+				// callLink is filled by FindCallLink and assumed non-null here.
+				EvaluateNode(context, callLink.Node as Metadata.ParseNode);
+				result = context.ParameterHints;
+			}
+			finally
+			{
+				Unlock();
+			}
+			return result;
+		}
+		/// <summary>
+		/// Makes target the node that receives hints only if the original cursor node starts at or
+		/// after the start node (or the target, when no start node is given). An empty target whose
+		/// end the cursor has reached or passed is rejected. On success it clears the previous
+		/// hints.
+		/// </summary>
+		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] Metadata.SyntaxNode startNode, [DefaultParameterValue(null)] IList<Symbols.TypeSymbol> types, Metadata.SyntaxNode target)
+		{
+			bool result = false;
+			if (context.ParameterHints == null) return result;
+			if (target == null) return result;
+			bool isEmpty = target.Children.Count == 0;
+			if (startNode != null)
+			{
+				if (context.OriginalNode.GetEndPoint(true) < startNode.GetStartPoint()) return result;
+				if (context.OriginalNode.GetStartPoint() < startNode.GetStartPoint()) return result;
+				if (context.OriginalNode.GetEndPoint(true) >= target.GetEndPoint(true) && isEmpty) return result;
+			}
+			else
+			{
+				if (context.OriginalNode.GetEndPoint(true) < target.GetStartPoint()) return result;
+				if (context.OriginalNode.GetStartPoint() < target.GetStartPoint()) return result;
+				if (isEmpty && context.OriginalNode.GetEndPoint(true) >= target.GetEndPoint(true)) return result;
+			}
+			context.ParameterHints.TargetNode = target;
+			context.ParameterHints.Clear();
+			if (target != null) context.ParameterHints.StartPoint = target.GetStartPoint(); else context.ParameterHints.StartPoint = context.ContextNode.GetStartPoint();
+			return true;
+		}
+		public string GetDelegateSignature(SymbolContext context, Symbols.TypeSymbol delegateType)
+		{
+			Symbols.MemberList methods = new Symbols.MemberList();
+			// A delegate's signature is taken from its first INVOKE method. With no INVOKE method
+			// the result is null.
+			delegateType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, delegateType), "INVOKE", methods);
+			if (methods.Count == 0) return null;
+			return FormatSignature(context, delegateType, methods.GetMember(0), false);
+		}
+		/// <summary>
+		/// Keeps, per scope string, up to 10 recently chosen names with the most recent first.
+		/// Keywords, snippets and templates are not recorded.
+		/// </summary>
+		public void RecordSelection(BranoMex.Prirara.CodeModel.IDEListItemCollection items, Metadata.CompletionItem item)
+		{
+			if (items.ScopeString == (string)null || item == null) return;
+			RecentItems recent;
+			Metadata.Operator kind = item.Kind;
+			if (kind == Metadata.Operator.Keyword || kind == Metadata.Operator.Snippet || kind == Metadata.Operator.Template) return;
+			Dictionary<string, RecentItems> dictionary = 㿩;
+			System.Threading.Monitor.Enter(dictionary);
+			try
+			{
+				if (!㿩.TryGetValue(items.ScopeString, out recent))
+				{
+					recent = new RecentItems();
+					㿩.Add(items.ScopeString, recent);
+				}
+				int index = recent.IndexOf(item.Name);
+				recent.LastUsed = DateTime.Now;
+				// A new name goes to the front and the list is trimmed to 10. A known name moves
+				// to the front, so it is never duplicated.
+				if (index == -1)
+				{
+					recent.Insert(0, item.Name);
+					while (recent.Count > 10)
+					{
+						recent.RemoveAt(10);
+					}
+				}
+				else if (index != 0)
+				{
+					recent.RemoveAt(index);
+					recent.Insert(0, item.Name);
+				}
+				// At most once every 15 minutes, scopes unused for more than 15 minutes are
+				// dropped. The first call only starts the timer.
+				if (㿪 == default(DateTime)) 㿪 = DateTime.Now; else
+				{
+					if ((DateTime.Now - 㿪).TotalMinutes > 15)
+					{
+						List<string> expired = new List<string>();
+						foreach (KeyValuePair<string, RecentItems> entry in 㿩)
+						{
+							if ((DateTime.Now - entry.Value.LastUsed).TotalMinutes > 15)
+							{
+								expired.Add(entry.Key);
+							}
+						}
+						for (int i = expired.Count - 1; i >= 0; i--)
+						{
+							㿩.Remove(expired[i]);
+						}
+						㿪 = DateTime.Now;
+					}
+				}
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(dictionary);
+			}
+		}
+		/// <summary>
+		/// Returns the most recent name in the scope that starts with prefix, ignoring case, or
+		/// null when none does.
+		/// </summary>
+		public string GetRecentSelection(BranoMex.Prirara.CodeModel.IDEListItemCollection items, string prefix)
+		{
+			string result = null;
+			if (items.ScopeString == (string)null) return result;
+			RecentItems recent;
+			Dictionary<string, RecentItems> dictionary = 㿩;
+			System.Threading.Monitor.Enter(dictionary);
+			try
+			{
+				if (㿩.TryGetValue(items.ScopeString, out recent))
+				{
+					for (int i = 0; i < recent.Count; i++)
+					{
+						if (recent[i].StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+						{
+							result = recent[i];
+							break;
+						}
+					}
+				}
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(dictionary);
+			}
+			return result;
+		}
+		/// <summary>
+		/// Falls back to the directory of the running runtime's core library. Any registry failure
+		/// is swallowed and that fallback is kept.
+		/// </summary>
+		public static string GetMonoFrameworkDirectory()
+		{
+			string r;
+			string text = Path.GetDirectoryName(typeof(string).Assembly.Location);
+			try
+			{
+				RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Novell\\Mono", false);
+				try
+				{
+					if (registryKey != null)
+					{
+						r = (string)registryKey.GetValue("DefaultCLR");
+						if (!string.IsNullOrEmpty(r))
+						{
+							RegistryKey registryKey2 = registryKey.OpenSubKey(r);
+							try
+							{
+								r = (string)registryKey2.GetValue("FrameworkAssemblyDirectory");
+								if (!string.IsNullOrEmpty(r))
+								{
+									// For example, an install directory of C:\M gives
+									// C:\M\mono\2.0.
+									text = Path.Combine(Path.Combine(r, "mono"), "2.0");
+								}
+							}
+							finally
+							{
+								if (registryKey2 != null) ((IDisposable)registryKey2).Dispose();
+							}
+						}
+					}
+				}
+				finally
+				{
+					if (registryKey != null) ((IDisposable)registryKey).Dispose();
+				}
+			}
+			catch
+			{
+			}
+			return text;
+		}
+		/// <summary>
+		/// Returns an empty string when the registry holds no usable Mono entry or when reading it
+		/// fails.
+		/// </summary>
+		public static string GetMonoRootDirectory()
+		{
+			string r;
+			string text = "";
+			try
+			{
+				RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Novell\\Mono", false);
+				try
+				{
+					if (registryKey != null)
+					{
+						r = (string)registryKey.GetValue("DefaultCLR");
+						if (!string.IsNullOrEmpty(r))
+						{
+							RegistryKey registryKey2 = registryKey.OpenSubKey(r);
+							try
+							{
+								r = (string)registryKey2.GetValue("FrameworkAssemblyDirectory");
+								if (!string.IsNullOrEmpty(r))
+								{
+									text = Path.Combine(r, "mono");
+								}
+							}
+							finally
+							{
+								if (registryKey2 != null) ((IDisposable)registryKey2).Dispose();
+							}
+						}
+					}
+				}
+				finally
+				{
+					if (registryKey != null) ((IDisposable)registryKey).Dispose();
+				}
+			}
+			catch
+			{
+			}
+			return text;
+		}
+		public void RefreshFromEvent(object sender, Metadata.ParseEventArgs e) => RefreshDocument((Metadata.CodeDocument)sender, e.Tree, true);
+		public Symbols.Symbol GetSymbolAt(Metadata.CodeDocument document, Metadata.SyntaxNode node)
+		{
+			Symbols.Symbol result = null;
+			Lock();
+			try
+			{
+				SymbolContext context = GetContext(document, node, false, false);
+				node = context.ContextNode;
+				Metadata.SyntaxNode current;
+				Metadata.MessageCode kind;
+				bool inReference;
+				// A code node under a Value137, new-expression or Value180 node whose grandparent
+				// (skipping a new-expression) is Value173 resolves directly to that type
+				// reference.
+				if (node.IsCodeNode)
+				{
+					kind = node.Parent.NodeType;
+					inReference = kind == Metadata.MessageCode.Value137 || kind == Metadata.MessageCode.NewExpression || kind == Metadata.MessageCode.Value180;
+				}
+				else inReference = false;
+				if (inReference)
+				{
+					Metadata.SyntaxNode parent = node.Parent;
+					if (parent.NodeType == Metadata.MessageCode.NewExpression)
+					{
+						parent = parent.Parent;
+					}
+					if (parent.Parent.NodeType == Metadata.MessageCode.Value173)
+					{
+						return FindType((Symbols.Member)context.Member, context.Scope, context.Document, (Metadata.IReturnReference)parent.Parent);
+					}
+				}
+				if (node is Metadata.IReturnReference)
+				{
+					return FindType((Symbols.Member)context.Member, context.Scope, context.Document, (Metadata.IReturnReference)node);
+				}
+				ResolveContext(context);
+				context.CurrentLink = context.FirstLink;
+				current = context.CurrentLink.Node;
+				// Looks for the nearest enclosing Value173 or Value129 node. Reaching Value169,
+				// Value145, Value138 or Value112 first means the position is in a declaration
+				// area, so the method returns null.
+				while (current != null)
+				{
+					kind = current.NodeType;
+					if (kind == Metadata.MessageCode.Value173 || kind == Metadata.MessageCode.Value129)
+					{
+						break;
+					}
+					if (kind == Metadata.MessageCode.Value169 || kind == Metadata.MessageCode.Value145 || kind == Metadata.MessageCode.Value138 || kind == Metadata.MessageCode.Value112)
+					{
+						return result;
+					}
+					current = current.Parent;
+				}
+				if (current == null)
+				{
+					return result;
+				}
+				bool climbing = true;
+				// Climbs through enclosing expression nodes so the whole expression is evaluated,
+				// not just its innermost part.
+				while (climbing && current.Parent != null)
+				{
+					switch (current.Parent.NodeType)
+					{
+						case Metadata.MessageCode.Value104:
+						case Metadata.MessageCode.Value105:
+						case Metadata.MessageCode.Value106:
+						case Metadata.MessageCode.Value108:
+						case Metadata.MessageCode.Value183:
+						case Metadata.MessageCode.Value184:
+						case Metadata.MessageCode.Value186:
+						case Metadata.MessageCode.Value187:
+						case Metadata.MessageCode.Value188:
+						case Metadata.MessageCode.Value189:
+						case Metadata.MessageCode.Value190:
+						case Metadata.MessageCode.Value191:
+						case Metadata.MessageCode.ArrayAccess:
+						case Metadata.MessageCode.TypeCast:
+						case Metadata.MessageCode.ParenthesizedExpression:
+						case Metadata.MessageCode.Value129:
+						case Metadata.MessageCode.UnaryExpression:
+						case Metadata.MessageCode.BinaryExpression:
+						case Metadata.MessageCode.ConditionalExpression:
+						case Metadata.MessageCode.Value180:
+						{
+							current = current.Parent;
+							break;
+						}
+						default:
+						{
+							climbing = false;
+							break;
+						}
+					}
+				}
+				if (!(current is Metadata.ParseNode))
+				{
+					return result;
+				}
+				EvaluateNode(context, current as Metadata.ParseNode);
+				result = context.ResolvedSymbol;
+			}
+			finally
+			{
+				Unlock();
+			}
+			return result;
+		}
+		public string BuildSignatureKey(Symbols.Signature signature)
+		{
+			Lock();
+			try
+			{
+				StringBuilder key = new StringBuilder();
+				for (int i = 0; i < signature.ParameterCount; i++)
+				{
+					Symbols.Parameter parameter = signature.GetParameter(i);
+					Symbols.ParameterModifier modifier = parameter.Modifier;
+					if (modifier == Symbols.ParameterModifier.Out)
+					{
+						key.Append('@');
+					}
+					else
+					{
+						if (modifier == Symbols.ParameterModifier.Var)
+						{
+							key.Append('#');
+						}
+					}
+					Symbols.TypeSymbol parameterType = parameter.Type;
+					string typeName;
+					if (parameterType != null)
+					{
+						typeName = parameterType.Name;
+					}
+					else
+					{
+						typeName = null;
+					}
+					key.Append(typeName);
+					key.Append('|');
+				}
+				key.Append('$');
+				Symbols.TypeSymbol resultType = signature.Result.Type;
+				string resultName;
+				if (resultType != null)
+				{
+					resultName = resultType.Name;
+				}
+				else
+				{
+					resultName = null;
+				}
+				key.Append(resultName);
+				return key.ToString();
+			}
+			finally
+			{
+				Unlock();
+			}
+		}
+		/// <summary>
+		/// Checks an explicit interface mapping first, then same-named methods with a matching
+		/// signature and the same static-ness, then the base types.
+		/// </summary>
+		public bool IsImplemented(Symbols.TypeSymbol context, Symbols.TypeSymbol type, Symbols.TypeSymbol interfaceType, Symbols.Member member, Symbols.AccessLevel access, bool searchAll)
+		{
+			Lock();
+			try
+			{
+				if (type == null) return false;
+				string key = member.Key;
+				Symbols.Member implementation = type.GetInterfaceImpl(interfaceType, type, member);
+				if (implementation != null)
+				{
+					// A mapped member that is not hidden counts only when interfaceType is really
+					// an interface.
+					if (!implementation.IsHidden && !interfaceType.IsInterface) return false;
+					return true;
+				}
+				Symbols.MemberList methods = new Symbols.MemberList();
+				type.GetMethods(access, key, methods);
+				for (int i = methods.Count - 1; i >= 0; i--)
+				{
+					implementation = methods.GetMember(i);
+					if (Symbols.SymbolHelper.SignaturesMatch(this, context, implementation, member, true, false) && implementation.IsStatic == member.IsStatic)
+					{
+						if (!implementation.IsHidden && type.IsExternal) return false;
+						return true;
+					}
+				}
+				if (type.ParentType != null)
+				{
+					Symbols.AccessLevel parentAccess = access;
+					// With searchAll, base types are searched at default access instead of the
+					// caller's access level.
+					if (searchAll)
+						parentAccess = Symbols.AccessLevel.Default;
+					return IsImplemented(context, type.ParentType, interfaceType, member, parentAccess, searchAll);
+				}
+				return false;
+			}
+			finally
+			{
+				Unlock();
+			}
+		}
+		public bool IsImplemented(Symbols.TypeSymbol type, Symbols.TypeSymbol interfaceType, Symbols.Member member)
+		{
+			// The context is a collection of the interface and the type, used when comparing
+			// signatures.
+			Symbols.TypeSymbol context = new Symbols.SymbolCollection(this, new Symbols.TypeSymbol[] { interfaceType, type });
+			return IsImplemented(context, type, interfaceType, member, Symbols.AccessLevel.All, true);
+		}
+		public string GetQualifiedNameAt(Metadata.CodeDocument document, Metadata.SyntaxNode node)
+		{
+			Lock();
+			string result;
+			try
+			{
+				result = null;
+				Symbols.Symbol symbol = GetSymbolAt(document, node);
+				Symbols.TypeSymbol type = null;
+				string name = null;
+				if (symbol is Symbols.TypeMember)
+				{
+					type = ((Symbols.TypeMember)symbol).DeclaringType;
+					name = symbol.Name;
+				}
+				else if (symbol is Symbols.TypeSymbol)
+				{
+					type = symbol as Symbols.TypeSymbol;
+				}
+				if (type != null)
+				{
+					if (string.IsNullOrEmpty(name))
+					{
+						result = type.FullName;
+					}
+					else
+					{
+						// A member yields "Type.Member"; a type alone yields its full name. Any
+						// other symbol yields null.
+						result = string.Format("{0}.{1}", type.FullName, name);
+					}
+				}
+			}
+			finally
+			{
+				Unlock();
+			}
+			return result;
+		}
+		/// <summary>
+		/// Formats the INVOKE parameters as "(a: T; b: U)". A non-delegate, or a delegate with no
+		/// INVOKE method, gives an empty string.
+		/// </summary>
+		public string GetDelegateParameters(Symbols.TypeSymbol type)
+		{
+			Symbols.MemberList methods = new Symbols.MemberList();
+			Lock();
+			Symbols.Member invoke;
+			Symbols.Parameter parameter;
+			Symbols.TypeSymbol parameterType;
+			string result;
+			try
+			{
+				if (!type.IsDelegate)
+				{
+					result = "";
+					return result;
+				}
+				result = "";
+				type.GetMethods(Symbols.AccessLevel.Default, "INVOKE", methods);
+				if (methods.Count > 0)
+				{
+					invoke = methods.GetMember(0);
+					StringBuilder builder = new StringBuilder();
+					builder.Append('(');
+					for (int i = 0; i < ((Symbols.Signature)invoke).ParameterCount; i++)
+					{
+						if (i > 0)
+						{
+							builder.Append("; ");
+						}
+						parameter = ((Symbols.Signature)invoke).GetParameter(i);
+						builder.Append(parameter.Name);
+						builder.Append(": ");
+						parameterType = parameter.Type;
+						if (parameterType == null)
+						{
+							builder.Append(BranoMex.Prirara.Compiler.Properties.Resources.__nd39823bf60b65bdfc6774063);
+						}
+						else
+						{
+							builder.Append(Symbols.SymbolHelper.FormatTypeName(base.GetTypeName(type, parameterType)));
+						}
+					}
+					builder.Append(')');
+					result = builder.ToString();
+				}
+			}
+			finally
+			{
+				Unlock();
+			}
+			return result;
+		}
+		public void UpdateOverloads(SymbolContext context, Metadata.SyntaxNode node, bool compareStart)
+		{
+			if (context.Overloads == null) return;
+			if (node == null) return;
+			bool before;
+			// Overloads are refilled from the candidates only when node lies before the original
+			// cursor node, judged by end points or, with compareStart, by start points.
+			if (!compareStart)
+			{
+				before = node.GetEndPoint(true) < context.OriginalNode.GetEndPoint(true);
+			}
+			else
+			{
+				before = node.GetStartPoint() < context.OriginalNode.GetStartPoint();
+			}
+			if (before)
+			{
+				context.Overloads.Clear();
+				for (int i = 0; i < context.Candidates.Count; i++)
+				{
+					OverloadCandidate candidate = context.Candidates[i] as OverloadCandidate;
+					if (candidate != null) context.Overloads.Add((Symbols.TypeMember)candidate);
+				}
+			}
+		}
+		/// <summary>
+		/// Returns the names of methods on typeName whose signature key equals the delegate's
+		/// INVOKE key. An unknown delegate type gives an empty array.
+		/// </summary>
+		public string[] GetCompatibleMethods(string typeName, string delegateUnit, string delegateTypeName)
+		{
+			Lock();
+			string[] result;
+			try
+			{
+				result = new string[0];
+				Symbols.TypeSymbol delegateType = LookupType(delegateUnit, delegateTypeName);
+				if (delegateType != null)
+				{
+					Symbols.TypeSymbol type = FindType(Symbols.SymbolHelper.ToKey(typeName));
+					Symbols.MemberList methods = new Symbols.MemberList();
+					delegateType.GetMethods(Symbols.AccessLevel.Default, "INVOKE", methods);
+					if (methods.Count > 0)
+					{
+						string signature = BuildSignatureKey(methods.GetMember(0));
+						List<string> names = new List<string>();
+						methods.Clear();
+						type.GetMethods(Symbols.AccessLevel.All, "", methods);
+						for (int i = 0; i < methods.Count; i++)
+						{
+							string candidate = BuildSignatureKey(methods.GetMember(i));
+							if (candidate == signature)
+							{
+								names.Add(methods.GetMember(i).Name);
+							}
+						}
+						result = names.ToArray();
+					}
+				}
+			}
+			finally
+			{
+				Unlock();
+			}
+			return result;
+		}
+	}
+}

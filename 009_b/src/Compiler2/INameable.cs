@@ -1,0 +1,74 @@
+namespace Compiler2 {
+    using BranoMex.Prirara.Compiler;
+
+/// <summary>
+/// Value result that stands for a type reference rather than an instance value.
+/// </summary>
+public class TypeValue : ValueBase {
+    private IType type;
+    public TypeValue(IType type)
+    {
+        this.type = type;
+    }
+
+    public IType Type
+    {
+        get
+        {
+            return this.type;
+        }
+        set
+        {
+            this.type = value;
+        }
+    }
+
+    public override ItemKind ValueKind
+    {
+        get
+        {
+            return ItemKind.TypeReference;
+        }
+    }
+} // endclass TypeValue
+
+/// <summary>
+/// Value result marking an expression that could not be evaluated.
+/// </summary>
+public class ErrorValue : ValueBase {
+    private string message;
+    public ErrorValue(Metadata.SyntaxNode node)
+    {
+        string text;
+        // With a null node the message ends in an empty string after the prefix, since
+        // concatenating null adds nothing.
+        if (node != null) text = node.GetString(false); else
+        {
+            text = null;
+        }
+        this.message = "Error in expression: " + text;
+    }
+
+    public ErrorValue(string message)
+    {
+        this.message = message;
+    }
+
+    public override ItemKind ValueKind
+    {
+        get
+        {
+            return ItemKind.Error;
+        }
+    }
+
+    public string Message
+    {
+        get
+        {
+            return this.message;
+        }
+    }
+} // endclass ErrorValue
+
+}

@@ -1,0 +1,275 @@
+namespace Compiler2 {
+    using BranoMex.Prirara.Compiler;
+    using Metadata;
+using System;
+using System.ComponentModel;
+
+/// <summary>
+/// Code-completion element for one name of a parameter declaration. Type and default value are
+/// resolved on first use and cached.
+/// </summary>
+public class ParameterElement : IInvalidatable, IParameter, ICodeNode {
+    private CodeCompletionProvider provider;
+    private ParameterDeclaration declaration;
+    private IType parameterType;
+    private IConstant constantValue;
+    private int index;
+    private ICodeElement owner;
+    private IType declaringType;
+    private CodeDocument document;
+    private object tag;
+
+    bool IInvalidatable.CheckInvalid()
+    {
+        bool result = false;
+        // Validity follows the declaring type; parameters of non-source types are never invalid.
+        if (declaringType is SourceType) result = ((SourceType)declaringType).IsInvalid;
+        return result;
+    }
+
+    public IConstant ConstantValue
+    {
+        get
+        {
+            // A resolved constant is cached, so later edits to the initializer are not
+            // re-evaluated through this instance.
+            if (constantValue != null) return constantValue;
+            // A missing initializer returns null and is not cached, so the check repeats on each
+            // call.
+            if (declaration.Initializer == null) return null;
+            SymbolContext context = new SymbolContext();
+            context.Scope = declaringType;
+            context.Uses = declaration.Root.Uses;
+            constantValue = provider.EvaluateConstant(context, document, declaringType, declaration.Initializer);
+            return constantValue;
+        }
+    }
+
+    public ParameterKind Kind
+    {
+        get
+        {
+            ParameterKind result = ParameterKind.None;
+            if (declaration.Modifier != null)
+            {
+                if (declaration.Modifier.Token.Kind == Token.DescriptionType.VarKeyword) result = ParameterKind.Var;
+                else if (declaration.Modifier.Token.Kind == Token.DescriptionType.OutKeyword) result = ParameterKind.Out;
+            }
+            return result;
+        }
+    }
+
+    public IType ParameterType
+    {
+        get
+        {
+            // A cached type from a now-invalid source type is dropped and resolved again below.
+            if (parameterType is SourceType && ((SourceType)parameterType).IsInvalid) parameterType = null;
+            // The owner must be a Member, or the cast throws; owner is null from the four-argument
+            // constructor.
+            if (parameterType == null) parameterType = provider.ResolveType((Member)owner, declaringType, document, declaration.TypeSpec);
+            return parameterType;
+        }
+    }
+
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, int index, ICodeElement owner, IType declaringType, CodeCompletionProvider provider)
+    {
+        this.declaration = declaration;
+        this.provider = provider;
+        this.owner = owner;
+        // A declaration may list several names; index selects which one this element represents.
+        this.index = index;
+        this.declaringType = declaringType;
+        this.document = document;
+    }
+
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, ICodeElement owner, IType declaringType, CodeCompletionProvider provider)
+    {
+        this.declaration = declaration;
+        this.owner = owner;
+        this.provider = provider;
+        this.index = 0;
+        this.declaringType = declaringType;
+        this.document = document;
+    }
+
+    /// <summary>
+    /// This constructor sets no owner, so ParameterType, which casts the owner, must not be used on
+    /// such elements.
+    /// </summary>
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, IType declaringType, CodeCompletionProvider provider)
+    {
+        this.declaration = declaration;
+        this.provider = provider;
+        this.index = 0;
+        this.declaringType = declaringType;
+        this.document = document;
+    }
+
+    public IAttribute GetAttributeAt(int position)
+    {
+        return default(IAttribute);
+    }
+
+    public bool IsParamArray
+    {
+        get
+        {
+            // The paramarray attribute or the params modifier each mark a parameter array.
+            if (declaration.Attributes.Find("paramarray") != null) return true;
+            return declaration.Modifier != null && declaration.Modifier.Token.Kind == Token.DescriptionType.ParamsKeyword;
+        }
+    }
+
+    public object Tag
+    {
+        get
+        {
+            return tag;
+        }
+        set
+        {
+            tag = value;
+        }
+    }
+
+    public IType Definition
+    {
+        get
+        {
+            return ParameterType;
+        }
+    }
+
+    public string FullName
+    {
+        get
+        {
+            // Resolves the type on demand and throws if it resolves to null.
+            return Definition.FullName;
+        }
+    }
+
+    public EditorBrowsableState Visibility
+    {
+        get
+        {
+            return EditorBrowsableState.Always;
+        }
+    }
+
+    public ICodeNode Owner
+    {
+        get
+        {
+            return owner;
+        }
+    }
+
+    public SyntaxNode Node
+    {
+        get
+        {
+            return declaration;
+        }
+    }
+
+    public bool IsInvalid
+    {
+        get
+        {
+            return ((IInvalidatable)this).CheckInvalid();
+        }
+    }
+
+    public string Documentation
+    {
+        get
+        {
+            return "";
+        }
+    }
+
+    public string RawName
+    {
+        get
+        {
+            // Index must be in range of the declaration's names; the constructors without it use
+            // 0.
+            return declaration.Names[index].GetString(false);
+        }
+    }
+
+    public string Name
+    {
+        get
+        {
+            return Identifiers.Unescape(RawName);
+        }
+    }
+
+    public int NameKey
+    {
+        get
+        {
+            return Identifiers.GetHashKey(Name);
+        }
+    }
+
+    public IType DeclaringType
+    {
+        get
+        {
+            return declaringType;
+        }
+    }
+
+    public ElementOrigin Origin
+    {
+        get
+        {
+            return ElementOrigin.Parameter;
+        }
+    }
+
+    public ObsoleteAttribute Obsolete
+    {
+        get
+        {
+            return null;
+        }
+    }
+
+    public bool IsReadOnly
+    {
+        get
+        {
+            return false;
+        }
+    }
+
+    public Category Access
+    {
+        get
+        {
+            return Category.Parameter;
+        }
+    }
+
+    public int Ordinal
+    {
+        get
+        {
+            return 0;
+        }
+    }
+
+    public bool IsVisible
+    {
+        get
+        {
+            return true;
+        }
+    }
+}
+}

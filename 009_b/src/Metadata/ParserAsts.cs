@@ -1,0 +1,359 @@
+namespace Metadata {
+    using BranoMex.Prirara.Compiler;
+    using Compiler2;
+
+/// <summary>
+/// Parse node for a keyword-led construction: the leading keyword, a type identifier, then an
+/// optional argument list.
+/// </summary>
+public sealed class Rule_NewExpression : ParseNode {
+    private IdentifierNode identifier;
+    private ArgumentList arguments;
+
+    protected override void DoParse()
+    {
+        // The leading keyword is consumed unchecked, so the caller must have already seen it as
+        // the current token.
+        AddChild(new KeywordNode(Parser, Parser.NextToken));
+        // The parser enters this node only after the keyword is added, so the keyword belongs to
+        // the node before scoping begins.
+        Parser.Enter(this);
+        identifier = new IdentifierNode(Parser);
+        AddChild(identifier);
+        // The argument list is optional; Arguments stays null when no left parenthesis follows the
+        // identifier.
+        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        {
+            arguments = new ArgumentList(Parser);
+            AddChild(arguments);
+        }
+    }
+
+    public Rule_NewExpression(CodeParser parser): base(parser) { }
+
+    public override bool IsKeywordContainer
+    {
+        get
+        {
+            return true;
+        }
+    }
+
+    public IdentifierNode Identifier
+    {
+        get
+        {
+            return identifier;
+        }
+    }
+
+    public ArgumentList Arguments
+    {
+        get
+        {
+            return arguments;
+        }
+    }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.NewExpression;
+        }
+    }
+}
+
+/// <summary>
+/// Parses an identifier followed by a parenthesised expression; Element holds the expression
+/// between the parentheses.
+/// </summary>
+public class Rule_IndexedElement : ParseNode {
+    private ParseNode element;
+    private IdentifierNode index;
+
+    public Rule_IndexedElement(CodeParser parser): base(parser) { }
+
+    protected override void DoParse()
+    {
+        // The index identifier is parsed but never added as a child, so it reaches callers only
+        // through Index.
+        index = new IdentifierNode(Parser);
+        if (Parser.CurrentToken() != Token.DescriptionType.LParen)
+        {
+            // On a missing parenthesis the method returns early, leaving Element null.
+            RaiseParserException(Token.DescriptionType.LParen, ParserMessagesResources.Value1);
+            return;
+        }
+        AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+        element = ParseNode.ParseExpression(Parser);
+        if (Parser.CurrentToken() != Token.DescriptionType.RParen)
+        {
+            // Element is already set when the closing parenthesis is missing, so callers can see a
+            // partial node.
+            RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+            return;
+        }
+        AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+    }
+
+    public IdentifierNode Index
+    {
+        get
+        {
+            return index;
+        }
+    }
+
+    public ParseNode Element
+    {
+        get
+        {
+            return element;
+        }
+    }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.IndexedElement;
+        }
+    }
+}
+
+/// <summary>
+/// Keyword-led array form: keyword, optional bracket node, a required "of" keyword, a type
+/// identifier and optional arguments.
+/// </summary>
+public sealed class Rule_NewArrayExpression : ParseNode {
+    private IdentifierNode identifier;
+    private ArgumentList arguments;
+    private BracketNode brackets;
+
+    protected override void DoParse()
+    {
+        AddChild(new KeywordNode(Parser, Parser.NextToken));
+        Parser.Enter(this);
+        // Brackets stays null when no left bracket follows the keyword.
+        if (Parser.CurrentToken() == Token.DescriptionType.LBracket)
+        {
+            brackets = new BracketNode(Parser);
+            AddNodes(brackets);
+        }
+        if (Parser.CurrentToken() == Token.DescriptionType.OfKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        {
+            // Without "of" parsing stops here, so Identifier and Arguments stay null.
+            RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
+            return;
+        }
+        identifier = new IdentifierNode(Parser);
+        AddChild(identifier);
+        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        {
+            arguments = new ArgumentList(Parser);
+            AddChild(arguments);
+        }
+    }
+
+    public Rule_NewArrayExpression(CodeParser parser): base(parser) { }
+
+    public override bool IsKeywordContainer
+    {
+        get
+        {
+            return true;
+        }
+    }
+
+    public BracketNode Brackets
+    {
+        get
+        {
+            return brackets;
+        }
+    }
+
+    public IdentifierNode Identifier
+    {
+        get
+        {
+            return identifier;
+        }
+    }
+
+    public ArgumentList Arguments
+    {
+        get
+        {
+            return arguments;
+        }
+    }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.NewArrayExpression;
+        }
+    }
+}
+
+/// <summary>
+/// Parses a static or partial class prefix, or any other single keyword, followed by "of", an
+/// identifier and optional arguments.
+/// </summary>
+public sealed class Rule_ModifierExpression : ParseNode {
+    private ModifierKind modifier;
+    private ArgumentList arguments;
+    private IdentifierNode identifier;
+
+    protected override void DoParse()
+    {
+        // Modifier is set only on the static and partial paths; the generic keyword path leaves it
+        // at the enum default.
+        if (Parser.CurrentToken() == Token.DescriptionType.StaticKeyword)
+        {
+            AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            modifier = ModifierKind.Static;
+            // After "static" the class keyword is required; after "partial" it is optional.
+            if (Parser.CurrentToken() == Token.DescriptionType.ClassKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+            {
+                RaiseParserException(Token.DescriptionType.ClassKeyword, ParserMessagesResources.Value1);
+                return;
+            }
+        }
+        else if (Parser.CurrentToken() == Token.DescriptionType.PartialKeyword)
+        {
+            AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            modifier = ModifierKind.Partial;
+            if (Parser.CurrentToken() == Token.DescriptionType.ClassKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken));
+        }
+        else
+        {
+            // Only this path calls Parser.Enter, so static and partial forms are not entered as
+            // scopes.
+            AddChild(new KeywordNode(Parser, Parser.NextToken));
+            Parser.Enter(this);
+        }
+        if (Parser.CurrentToken() == Token.DescriptionType.OfKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        {
+            RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
+            return;
+        }
+        identifier = new IdentifierNode(Parser);
+        AddChild(identifier);
+        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        {
+            arguments = new ArgumentList(Parser);
+            AddChild(arguments);
+        }
+    }
+
+    public Rule_ModifierExpression(CodeParser parser): base(parser) { }
+
+    public override bool IsKeywordContainer
+    {
+        get
+        {
+            return true;
+        }
+    }
+
+    public IdentifierNode Identifier
+    {
+        get
+        {
+            return identifier;
+        }
+    }
+
+    public ArgumentList Arguments
+    {
+        get
+        {
+            return arguments;
+        }
+    }
+
+    public ModifierKind Modifier
+    {
+        get
+        {
+            return modifier;
+        }
+    }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.ModifierExpression;
+        }
+    }
+}
+
+/// <summary>
+/// Member access built around an already parsed target, which is handed in through the constructor
+/// and becomes the first child.
+/// </summary>
+public class Rule_MemberAccess : ParseNode {
+    private ParseNode target;
+    private SyntaxNode operatorNode;
+    private ParseNode member;
+
+    public Rule_MemberAccess(CodeParser parser, ParseNode target): base(parser)
+    {
+        this.target = target;
+    }
+
+    protected override void DoParse()
+    {
+        AddChild(target);
+        // For a bracket the member is an index node and no operator token is consumed, so Operator
+        // stays null.
+        if (Parser.CurrentToken() == Token.DescriptionType.LBracket) member = new IndexNode(Parser); else
+        {
+            // Colon counts as member access only when the NoColonAccess option bit is clear;
+            // otherwise it falls to the generic operator branch.
+            if (Parser.CurrentToken() == Token.DescriptionType.Colon && (Parser.Options & ParserOptions.NoColonAccess) == 0) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
+            else if (Parser.CurrentToken() == Token.DescriptionType.Period) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
+            else operatorNode = AddNodes(new OperatorNode(Parser, Parser.NextToken));
+            member = new Designator(Parser);
+        }
+        AddChild(member);
+    }
+
+    public ParseNode Target
+    {
+        get
+        {
+            return target;
+        }
+    }
+
+    public SyntaxNode Operator
+    {
+        get
+        {
+            return operatorNode;
+        }
+    }
+
+    public ParseNode Member
+    {
+        get
+        {
+            return member;
+        }
+    }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.MemberAccess;
+        }
+    }
+}
+}

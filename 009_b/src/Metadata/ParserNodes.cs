@@ -1,0 +1,262 @@
+namespace Metadata {
+    using BranoMex.Prirara.Compiler;
+    using Compiler2;
+/// <summary>
+/// Parenthesised expression; the two parenthesis delimiters are linked to each other as children.
+/// </summary>
+public sealed class Rule_ParenthesizedExpression : ParseNode {
+    private ParseNode inner;
+
+    protected override void DoParse()
+    {
+
+        // Consumes the opening token unchecked, so the caller must already be positioned on it.
+        DelimiterNode star = new DelimiterNode(Parser, Parser.NextToken);
+
+        AddChild(star);
+
+        Parser.Enter(this);
+
+        inner = ParseNode.ParseExpression(Parser);
+
+        AddChild(inner);
+
+        if (Parser.CurrentToken() == Token.DescriptionType.RParen) 
+        { 
+            DelimiterNode rightParen = new DelimiterNode(Parser, Parser.NextToken);
+
+            AddNodes(rightParen);
+
+            // Each parenthesis lists the other as a child so a matching brace can be found from
+            // either side.
+            star.Children.Add(rightParen);
+            rightParen.Children.Add(star);
+        }
+        else RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+        
+    }
+
+    public override string ToString()
+    {
+        // Inner is null if ParseExpression returned null, which makes this throw.
+        return "(" + inner.ToString() + ")";
+    }
+
+    public Rule_ParenthesizedExpression(CodeParser parser): base(parser) { }
+
+    public ParseNode Expression
+    {
+        get
+        {
+            return inner;
+        }
+    }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.ParenthesizedExpression;
+        }
+    }
+}
+
+/// <summary>
+/// Parses a keyword-led form with an optional "not" prefix and optional "nil", then a statement, an
+/// identifier, or a parenthesised expression.
+/// </summary>
+public sealed class Rule_NilCoalescingOp : ParseNode {
+    private ParseNode firstExpression;
+    private IdentifierNode identifier;
+    private bool firstIsNot;
+
+    private static bool IsStatementKeyword(Token.DescriptionType kind)
+    {
+        switch (kind)
+        {
+            case Token.DescriptionType.BeginKeyword:
+            case Token.DescriptionType.BreakKeyword:
+            case Token.DescriptionType.CaseKeyword:
+            case Token.DescriptionType.ContinueKeyword:
+            case Token.DescriptionType.ExitKeyword:
+            case Token.DescriptionType.ForKeyword:
+            case Token.DescriptionType.IfKeyword:
+            case Token.DescriptionType.InheritedKeyword:
+            case Token.DescriptionType.LockingKeyword:
+            case Token.DescriptionType.LoopKeyword:
+            case Token.DescriptionType.RaiseKeyword:
+            case Token.DescriptionType.RepeatKeyword:
+            case Token.DescriptionType.TryKeyword:
+            case Token.DescriptionType.UsingKeyword:
+            case Token.DescriptionType.WhileKeyword:
+            case Token.DescriptionType.WithKeyword:
+            case Token.DescriptionType.YieldKeyword:
+                return true;
+            default:
+                return false;
+        }
+    }
+
+    protected override void DoParse()
+    {
+        // The prefix flag must be read before the keyword is consumed, since consuming moves to
+        // the next token.
+        firstIsNot = Parser.CurrentToken() == Token.DescriptionType.NotKeyword;
+
+        AddChild(new KeywordNode(Parser, Parser.NextToken));
+
+        Parser.Enter(this);
+
+        // A statement keyword right after the first keyword is parsed as a statement wrapper, and
+        // the rule ends there.
+        if (IsStatementKeyword(Parser.CurrentToken()))
+        {
+            firstExpression = new Rule_DereferenceOp(Parser);
+
+            AddChild(firstExpression);
+
+            return;
+        }
+
+        // After "not", a "nil" keyword is consumed; otherwise the rest is a plain expression and
+        // parsing ends.
+        if (firstIsNot)
+        {
+            if (Parser.CurrentToken() == Token.DescriptionType.NilKeyword)
+            {
+                AddChild(new KeywordNode(Parser, Parser.NextToken));
+
+                Parser.Enter(this);
+            }
+            else
+            {
+                firstExpression = ParseNode.ParseExpression(Parser);
+
+                AddChild(firstExpression);
+
+                return;
+            }
+        }
+
+        // A statement keyword may also follow "not nil", so it is checked again here.
+        if (IsStatementKeyword(Parser.CurrentToken()))
+        {
+            firstExpression = new Rule_DereferenceOp(Parser);
+
+            AddChild(firstExpression);
+        }
+        else
+        {
+            if (Parser.CurrentToken() != Token.DescriptionType.LParen)
+            {
+                identifier = new IdentifierNode(Parser);
+
+                AddChild(identifier);
+            }
+
+            // With the prefix, a parenthesised expression is required; otherwise it is parsed only
+            // if present.
+            if (Parser.CurrentToken() == Token.DescriptionType.LParen || firstIsNot)
+            {
+                if (Parser.CurrentToken() != Token.DescriptionType.LParen) {RaiseParserException(Token.DescriptionType.LParen, ParserMessagesResources.Value1);
+
+                    return;}
+
+                AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+
+                firstExpression = ParseNode.ParseExpression(Parser);
+
+                AddChild(firstExpression);
+
+                if (Parser.CurrentToken() != Token.DescriptionType.RParen) {RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+
+                    return;}
+
+                AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+            }
+        }
+    }
+
+    public Rule_NilCoalescingOp(CodeParser parser): base(parser) { }
+
+    public override bool IsKeywordContainer
+    {
+        get
+        {
+            return true;
+        }
+    }
+
+    public IdentifierNode Identifier
+    {
+        get
+        {
+            return identifier;
+        }
+    }
+
+
+    public bool IsPrefix
+    {
+        get
+        {
+            return firstIsNot;
+        }
+    }
+
+
+    public ParseNode FirstExpression
+    {
+        get
+        {
+            return firstExpression;
+        }
+    }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.NilCoalescingOp;
+        }
+    }
+} // endclass Rule_NilCoalescingOp
+
+/// <summary>
+/// Wraps a single statement; SecondOperand is never set during parsing and is filled only through
+/// its setter.
+/// </summary>
+public sealed class Rule_DereferenceOp : ParseNode {
+    private Statement statement;
+    private Statement secondOperand;
+
+    protected override void DoParse()
+    {
+        statement = new Statement(Parser);
+
+        AddChild(statement);
+    }
+
+    public Rule_DereferenceOp(CodeParser parser): base(parser) { }
+
+    public override MessageCode NodeType
+    {
+        get
+        {
+            return MessageCode.DereferenceOp;
+        }
+    }
+
+    public Statement SecondOperand
+    {
+        get
+        {
+            return secondOperand;
+        }
+        set
+        {
+            secondOperand = value;
+        }
+    }
+}
+}

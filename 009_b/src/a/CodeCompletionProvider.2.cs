@@ -1,0 +1,701 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
+using ڄ;
+
+namespace a
+{
+  public partial class CodeCompletionProvider : CompletionProviderBase
+  {
+    /// <summary>
+    /// All registry access is serialised on docCache, and each Enter must be paired with ExitLock
+    /// in a finally block.
+    /// </summary>
+    internal void EnterLock() => System.Threading.Monitor.Enter((object) docCache);
+
+    internal void ExitLock() => System.Threading.Monitor.Exit((object) docCache);
+
+    internal void RemoveType(string key)
+    {
+      this.EnterLock();
+      try
+      {
+        // A null key is ignored rather than passed on to Remove.
+        if (key == null)
+          return;
+        this.ᐟ.Remove(key);
+      }
+      finally
+      {
+        this.ExitLock();
+      }
+    }
+
+    internal void RemoveType(ڎ type)
+    {
+      string key;
+      if (type != null)
+        key = type.__n0f13580e8ceb19f112cc8606;
+      else
+        key = null;
+      this.RemoveType(key);
+    }
+
+    internal void AddType(ڎ type)
+    {
+      this.EnterLock();
+      try
+      {
+        string key = type.__n0f13580e8ceb19f112cc8606;
+        // Adding a key that already exists replaces the entry, so the last registered type wins.
+        if (this.ᐟ.ContainsKey(key))
+          this.ᐟ[key] = type;
+        else
+          this.ᐟ.Add(key, type);
+      }
+      finally
+      {
+        this.ExitLock();
+      }
+    }
+
+    internal string GetReferenceBefore(SymbolContext context, b.SyntaxNode node)
+    {
+      string text = "";
+      // When the node is the container kind itself, the walk starts from its last child so the
+      // reference is read backwards from its end.
+      if (node != null && node.NodeType == b.MessageCode.Value137 && node.ا > 0)
+        node = node[node.ا - 1];
+      for (; node != null; node = node.PrevSibling(true))
+      {
+        // Siblings that start after the cursor position are skipped, so only text typed before the
+        // caret is collected.
+        while (node.GetStartPoint() > context.䊸.GetStartPoint())
+        {
+          node = node.PrevSibling(true);
+          if (node == null)
+            break;
+        }
+        if (node == null)
+          break;
+        switch (node.NodeType)
+        {
+          case b.MessageCode.㽵:
+            // Pieces are prepended because the walk runs backwards. Dots and identifier tokens
+            // rebuild the dotted reference, and the first other code node ends it.
+            text = "." + text;
+            break;
+          case b.MessageCode.ᄭ:
+            text = node.Token.ޚ + text;
+            break;
+          default:
+            if (node.IsCodeNode)
+              return text;
+            break;
+        }
+      }
+      return text;
+    }
+
+    internal string GetQualifiedName(SymbolContext context, b.SyntaxNode node, bool searchUp = true)
+    {
+      b.SyntaxNode start = node;
+      if (searchUp)
+      {
+        // Climbs to the nearest enclosing declaration-like node, and returns "" if there is none.
+        for (; node != null; node = node.ᅭ)
+        {
+          if (node.NodeType == b.MessageCode.Value173 || node.NodeType == b.MessageCode.ᄲ || node.NodeType == b.MessageCode.㽼 || node.NodeType == b.MessageCode.㽽)
+            break;
+        }
+      }
+      if (node == null)
+        return "";
+      string text = "";
+      for (int i = 0; i < node.ا; ++i)
+      {
+        b.SyntaxNode child = node[i];
+        switch (child.NodeType)
+        {
+          case b.MessageCode.Value137:
+            for (int k = 0; k < child.ا; ++k)
+            {
+              switch (child[k].NodeType)
+              {
+                case b.MessageCode.ᄭ:
+                  text += child[k].Token.ޚ;
+                  break;
+                case b.MessageCode.㽵:
+                  text = text + ".";
+                  break;
+              }
+              // Stops as soon as the starting node is reached, so the result is the qualified name
+              // only up to that point.
+              if (start == child[k])
+                return text;
+            }
+            break;
+          case b.MessageCode.ᄭ:
+            text += ((b.ᄭ) child).Token.ޚ;
+            break;
+          case b.MessageCode.㽵:
+            text = text + ".";
+            break;
+          case b.MessageCode.㽽:
+            // A generic parameter list adds a backtick arity suffix. Two units give "`2". The
+            // invariant format keeps the digits culture-independent.
+            int count = ((b.㽽) child).Units.Count;
+            text = text + "`" + count.ToString(NumberFormatInfo.InvariantInfo);
+            break;
+          case b.MessageCode.ᄝ:
+            break;
+          default:
+            if (child.IsCodeNode)
+              return text;
+            break;
+        }
+        if (start == child)
+          break;
+      }
+      return text;
+    }
+
+    internal bool IsKnownNamespace(string name)
+    {
+      // The three upper-case literals are accepted even when neither the loader nor the local list
+      // knows them.
+      if (this.assemblyLoader.ធ(name) || this.㿬.Contains(name))
+        return true;
+      return (name == "BRANOMEX" || name == "BRANOMEX.PRIRARA" || name == "BRANOMEX.PRIRARA.SYSTEM");
+    }
+
+    internal void AddNamespaceCompletions(string prefix, BranoMex.Prirara.CodeModel.IDEListItemCollection result)
+    {
+      List<string> names = new List<string>();
+      if (prefix.EndsWith(".", StringComparison.Ordinal))
+        prefix = prefix.Substring(0, prefix.Length - 1);
+      this.assemblyLoader.Ր(prefix, 0, names);
+      int length = prefix.Length;
+      if (prefix.Length == 0)
+      {
+        // The list is walked backwards so that RemoveAt does not shift entries that have not been
+        // visited yet.
+        for (int i = names.Count - 1; i >= 0; --i)
+        {
+          // With an empty prefix only top-level names (no dot) are kept, and each is passed
+          // through the loader's mapping before display.
+          if (names[i].IndexOf('.') >= 0)
+            names.RemoveAt(i);
+          else
+            names[i] = this.assemblyLoader.វ(names[i]);
+        }
+        if (!names.Contains("BranoMex"))
+          names.Add("BranoMex");
+      }
+      else
+      {
+        for (int i = names.Count - 1; i >= 0; --i)
+        {
+          // Drops anything nested deeper than one segment below the prefix, and the prefix itself.
+          // With prefix "A.B" (length 3), "A.B.C" is kept and trimmed to "C", while "A.B.C.D"
+          // (last dot at 5) and "A.B" are removed.
+          if (names[i].LastIndexOf('.') > length || names[i].Length <= length)
+            names.RemoveAt(i);
+          else
+            names[i] = this.assemblyLoader.វ(names[i]).Substring(prefix.Length + 1);
+        }
+        // The comparison is ordinal and the two literals differ in case, so each branch fires only
+        // for that exact spelling of the prefix.
+        if (prefix == "BRANOMEX" && !names.Contains("Prirara"))
+          names.Add("Prirara");
+        else if (prefix == "BranoMex.Prirara" && !names.Contains("System"))
+          names.Add("System");
+      }
+      // A trailing dot is put back so StartsWith matches whole segments only. A null prefix marks
+      // the top-level case for the loop below.
+      if (prefix.Length > 0)
+        prefix += ".";
+      else
+        prefix = null;
+      // 㿬 and 㿭 are read at the same index, so the two lists must stay parallel and equal in
+      // length. The match is made on the 㿬 entry but the 㿭 entry is the one shown.
+      for (int i = 0; i < this.㿬.Count; ++i)
+      {
+        string name = this.㿬[i];
+        if (prefix == null)
+        {
+          if (name.IndexOf('.') < 0)
+          {
+            name = this.㿭[i];
+            if (!names.Contains(name))
+              names.Add(name);
+          }
+        }
+        else if (name.StartsWith(prefix, StringComparison.Ordinal) && name.LastIndexOf('.') <= length && name.Length > length)
+        {
+          name = this.㿭[i];
+          // The 㿭 entry is cut by the length of the 㿬 prefix, which assumes the two spellings have
+          // equal length.
+          name = name.Substring(prefix.Length);
+          if (!names.Contains(name))
+            names.Add(name);
+        }
+      }
+      // Names already present are skipped above, so each namespace is added once, even when the
+      // loader and the local list both supply it.
+      for (int i = 0; i < names.Count; ++i)
+        result.Add(new b.CompletionItem2(b.Operator.Value90, names[i], this.䀒(names[i])), false);
+    }
+
+    internal bool CollectCompletions(SymbolContext context, string referenceSoFar, BranoMex.Prirara.CodeModel.IDEListItemCollection result)
+    {
+      䎠 attributeMode = default(䎠);
+      CompletionBuilder builder = new CompletionBuilder();
+      builder.aReferenceSoFar = referenceSoFar;
+      builder.aContext = context;
+      builder.aResult = result;
+      builder.owner = this;
+      // Inside the attribute-related construct, only types from the same ݩ are offered, and
+      // assembly types and keywords are skipped further down.
+      if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(b.MessageCode.ᄲ))
+        attributeMode = 䎠.䎡;
+      builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == b.MessageCode.Value109;
+      builder.aReferenceSoFar = ڄ.ڇ.ڣ(builder.aReferenceSoFar);
+      builder.lDot = builder.aReferenceSoFar.Length;
+      string parentName = null;
+      // With nothing typed and a current namespace set, the children of the current namespace are
+      // offered first.
+      if (builder.aReferenceSoFar.Length == 0 && (builder.aContext.ݩ.䃣 ?? "").Length > 0)
+      {
+        this.AddNamespaceCompletions(builder.aContext.ݩ.䃣, builder.aResult);
+      }
+      else
+      {
+        if (builder.aReferenceSoFar.IndexOf('.') == -1)
+          parentName = builder.aReferenceSoFar;
+        else
+          parentName = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.LastIndexOf('.'));
+        // When the typed prefix names a namespace under the current one, the reference is
+        // rewritten as fully qualified so the registry keys below match it.
+        if (this.IsKnownNamespace(builder.aContext.ݩ.䃣 + "." + parentName))
+        {
+          builder.aReferenceSoFar = builder.aContext.ݩ.䃣 + "." + builder.aReferenceSoFar;
+          builder.lDot = builder.aReferenceSoFar.Length;
+        }
+      }
+      if (builder.aReferenceSoFar.Length > 0)
+        builder.aResult.ScopeString = "Namespace:" + builder.aReferenceSoFar;
+      this.AddNamespaceCompletions(builder.aReferenceSoFar, builder.aResult);
+      string text;
+      ڎ type;
+      b.CompletionItem item;
+      if (this.ᐟ != null)
+      {
+        foreach (KeyValuePair<string, ڎ> keyValuePair in this.ᐟ)
+        {
+          text = keyValuePair.Key;
+          string qualifier = null;
+          type = keyValuePair.Value;
+          if (type.IsExternal)
+            continue;
+          if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Ԏ) != 0)
+            continue;
+          if (attributeMode == 䎠.䎡 && type.ݩ != builder.aContext.ݩ)
+            continue;
+          if (builder.aReferenceSoFar.Length == 0)
+          {
+            // An unqualified entry that the namespace does not bring into scope is offered with
+            // its namespace shown in brackets only when allowUnqualified is set. Otherwise it is
+            // skipped.
+            if (text.LastIndexOf('.') != -1 && !builder.aContext.ݩ.䄈(!builder.aContext.䁛, text))
+            {
+              if (this.allowUnqualified)
+                qualifier = "";
+              else
+                continue;
+            }
+          }
+          else if (!text.StartsWith(builder.aReferenceSoFar, StringComparison.InvariantCulture) || text.LastIndexOf('.') > builder.lDot)
+            continue;
+          if (!SymbolContext.䋛(builder.aContext.Scope, builder.aContext.ݩ, type))
+            continue;
+          text = type.ᆷ;
+          if (builder.aReferenceSoFar.Length == 0)
+          {
+            int dot = text.LastIndexOf('.');
+            if (dot != -1)
+            {
+              // The qualifier is only filled in when it was set to "" above, and that marks the
+              // out-of-scope case.
+              if (qualifier != null)
+                qualifier = text.Substring(0, dot);
+              text = text.Substring(dot + 1);
+            }
+          }
+          else
+            text = text.Substring(builder.aReferenceSoFar.Length);
+          // Backtick arity is replaced by the generic parameter names. For example, "List`1" with
+          // one parameter named T becomes "List<T>".
+          if (text.IndexOf('`') >= 0)
+          {
+            text = text.Substring(0, text.IndexOf('`')) + "<";
+            for (int i = 0; i < type.ᆸ; ++i)
+            {
+              if (i != 0)
+                text += ",";
+              text += ((ڎ) type.ᆹ(i)).ᆷ;
+            }
+            text += ">";
+          }
+          else if (builder.lStripAttribute && text.EndsWith("Attribute", StringComparison.OrdinalIgnoreCase) && text.Length > 9 && type.IsAttribute)
+            text = text.Substring(0, text.Length - 9);
+          ᄫ candidate = type as ᄫ;
+          if (candidate != null && candidate.䉝())
+            continue;
+          if (type.IsEnum)
+            item = new b.䎢(b.Operator.Value18, text, this, type);
+          else if (type.IsValueType)
+            item = new b.䎢(b.Operator.Value108, text, this, type);
+          else if (type.IsInterface)
+            item = new b.䎢(b.Operator.Value48, text, this, type);
+          else
+            item = new b.䎢(b.Operator.Value0, text, this, type);
+          // The expected type becomes the default item at most once, and it is cleared so that it
+          // is not added again after the loop.
+          if (builder.aContext.䊽 != null && type == builder.aContext.䊽)
+          {
+            if (builder.aResult.DefaultItem == null)
+              builder.aResult.DefaultItem = item;
+            builder.aContext.䊽 = null;
+          }
+          if (qualifier != null)
+          {
+            item.ᆶ = qualifier + "." + item.Name;
+            item.Name = item.Name + " (" + qualifier + ")";
+          }
+          builder.aResult.Add(item, false);
+          item.ᆭ = type;
+          item.ᆮ = type.ᆷ;
+        }
+      }
+      if (attributeMode == default(䎠))
+      {
+        this.assemblyLoader.ឝ(new ڄ.ឞ(builder.AddCompletionItem), null);
+        // The type keywords are offered only when nothing has been typed and the call is not in
+        // attribute mode.
+        if ((builder.aReferenceSoFar ?? "").Length == 0)
+        {
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "array of", BranoMex.Prirara.Compiler.Properties.Resources.__n0914e813ce02d1bdd74b69e2), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "array[", BranoMex.Prirara.Compiler.Properties.Resources.ᧉ), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "sequence", BranoMex.Prirara.Compiler.Properties.Resources.__n81b4e79f44288b0cdecc9b91), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "parallel", BranoMex.Prirara.Compiler.Properties.Resources.__ndf38b468a83e4ac67206bb8e), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "queryable", BranoMex.Prirara.Compiler.Properties.Resources.__n7fa1233f4f84f10caebaa277), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "nullable", BranoMex.Prirara.Compiler.Properties.Resources.__nbe954ed05e3c139dffdfd868), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "future", BranoMex.Prirara.Compiler.Properties.Resources.ᧈ), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__n81b4e79f44288b0cdecc9b91), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "parallel sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__ndf38b468a83e4ac67206bb8e), false);
+          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "queryable sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__n7fa1233f4f84f10caebaa277), false);
+        }
+      }
+      // Here the expected type was not met in the registry loop, so it is added explicitly and
+      // made the default if no default has been set yet.
+      if (builder.aContext.䊽 != null)
+      {
+        type = builder.aContext.䊽;
+        text = this.FormatContextTypeName(builder.aContext, type);
+        if (type.IsEnum)
+          item = new b.䎢(b.Operator.Value18, text, this, type);
+        else if (type.IsValueType)
+          item = new b.䎢(b.Operator.Value108, text, this, type);
+        else if (type.IsInterface)
+          item = new b.䎢(b.Operator.Value48, text, this, type);
+        else
+          item = new b.䎢(b.Operator.Value0, text, this, type);
+        builder.aResult.Add(item, false);
+        item.ᆭ = type;
+        if (builder.aResult.DefaultItem == null)
+          builder.aResult.DefaultItem = item;
+      }
+      ڎ current = null;
+      if (builder.aReferenceSoFar.Length == 0)
+      {
+        current = builder.aContext.Scope;
+        // With nothing typed, the generic parameters of the enclosing type and of the member are
+        // offered. If no member generics exist, the method header's generic arguments are used.
+        if (builder.aContext.Scope != null && builder.aContext.Scope.ᆸ > 0)
+        {
+          for (int i = 0; i < builder.aContext.Scope.ᆸ; ++i)
+          {
+            type = builder.aContext.Scope.ᆹ(i);
+            builder.aResult.Add(new b.䎢(b.Operator.ᵾ, type.ᆷ, this, type), false);
+          }
+        }
+        if (builder.aContext.Member != null && builder.aContext.Member.ᆸ > 0)
+        {
+          for (int i = 0; i < builder.aContext.Member.ᆸ; ++i)
+          {
+            type = builder.aContext.Member.ᆹ(i);
+            builder.aResult.Add(new b.䎢(b.Operator.ᵾ, type.ᆷ, this, type), false);
+          }
+        }
+        else
+        {
+          b.MethodNode method = builder.aContext.䊷.ᅲ(b.MessageCode.Value154) as b.MethodNode;
+          b.MethodHeaderNode header = method == null ? null : method.ᅹ;
+          b.㾍 genericArgs = header == null ? null : header.GenericArgs;
+          if (genericArgs != null)
+          {
+            for (int i = 0; i < genericArgs.ሄ.Count; ++i)
+              builder.aResult.Add(new b.CompletionItem2(b.Operator.ᵾ, genericArgs.ሄ[i], ""), false);
+          }
+        }
+      }
+      else
+      {
+        if (builder.aReferenceSoFar.EndsWith(".", StringComparison.Ordinal))
+          builder.aReferenceSoFar = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.Length - 1);
+        current = this.ᆊ((ڄ.Member) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
+      }
+      // Nested types are gathered from the base chain (ParentType) of each outer type, moving
+      // outwards through NestedIn.
+      ڎ outer = current;
+      while (outer != null)
+      {
+        current = outer;
+        while (current != null)
+        {
+          ڎ[] nestedTypes = current.GetNestedClasses();
+          if (nestedTypes != null)
+          {
+            foreach (ڎ nested in nestedTypes)
+            {
+              if (ڄ.ڇ.Ꮗ(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
+              {
+                text = nested.ᆷ;
+                if (text.IndexOf('`') >= 0)
+                {
+                  text = text.Substring(0, text.IndexOf('`')) + "<";
+                  // A nested type also carries its outer type's generic parameters, so only the
+                  // ones past the outer count are listed. Three on the nested type and one on the
+                  // outer type give two names.
+                  for (int i = 0; i < nested.ᆸ - current.ᆸ; ++i)
+                  {
+                    if (i != 0)
+                      text += ",";
+                    text += ((ڎ) nested.ᆹ(current.ᆸ + i)).ᆷ;
+                  }
+                  text += ">";
+                }
+                if (nested.IsEnum)
+                  builder.aResult.Add(new b.䎢(b.Operator.Value18, text, this, nested), false);
+                else if (nested.IsValueType)
+                  builder.aResult.Add(new b.䎢(b.Operator.Value108, text, this, nested), false);
+                else if (nested.IsInterface)
+                  builder.aResult.Add(new b.䎢(b.Operator.Value48, text, this, nested), false);
+                else
+                  builder.aResult.Add(new b.䎢(b.Operator.Value0, text, this, nested), false);
+              }
+            }
+          }
+          current = current.ParentType;
+        }
+        outer = outer.NestedIn;
+      }
+      return builder.aResult.Count != 0;
+    }
+
+    internal bool IsInsideSpecialStatement(b.SyntaxNode node)
+    {
+      while (node != null)
+      {
+        switch (node.NodeType)
+        {
+          case b.MessageCode.Value169:
+            // Four statement kinds count as special. Reaching either of the two boundary node
+            // kinds stops the upward search with false.
+            switch (((b.Statement) node).ᅮ)
+            {
+              case ځ.ڂ.Value50:
+              case ځ.ڂ.Value70:
+              case ځ.ڂ.Value59:
+              case ځ.ڂ.Value93:
+                return true;
+              default:
+                break;
+            }
+            break;
+          case b.MessageCode.Value151:
+          case b.MessageCode.Value158:
+            return false;
+        }
+        node = node.ᅭ;
+      }
+      return false;
+    }
+
+    public string[] GetNamespaceChildren(string prefix)
+    {
+      List<string> names = new List<string>();
+      this.EnterLock();
+      try
+      {
+        if (prefix.EndsWith(".", StringComparison.Ordinal))
+          prefix = prefix.Substring(0, prefix.Length - 1);
+        this.assemblyLoader.Ր(prefix, 0, names);
+        int length = prefix.Length;
+        if (length == 0)
+        {
+          for (int i = names.Count - 1; i >= 0; --i)
+          {
+            if (names[i].IndexOf('.') >= 0)
+              names.RemoveAt(i);
+            else
+              names[i] = this.assemblyLoader.វ(names[i]);
+          }
+        }
+        else
+        {
+          for (int i = names.Count - 1; i >= 0; --i)
+          {
+            if (names[i].LastIndexOf('.') > length || names[i].Length <= length)
+              names.RemoveAt(i);
+            else
+              names[i] = this.assemblyLoader.វ(names[i]).Substring(prefix.Length + 1);
+          }
+        }
+        if (prefix.Length > 0)
+          prefix += ".";
+        else
+          prefix = null;
+        for (int i = 0; i < this.㿬.Count; ++i)
+        {
+          string name = this.㿬[i];
+          if (prefix == null)
+          {
+            if (name.IndexOf('.') < 0)
+            {
+              name = this.㿭[i];
+              if (!names.Contains(name))
+                names.Add(name);
+            }
+          }
+          else if (name.StartsWith(prefix, StringComparison.InvariantCulture) && name.LastIndexOf('.') <= length && name.Length > length)
+          {
+            name = this.㿭[i];
+            name = name.Substring(prefix.Length);
+            if (!names.Contains(name))
+              names.Add(name);
+          }
+        }
+        return names.ToArray();
+      }
+      finally
+      {
+        this.ExitLock();
+      }
+    }
+
+    public List<ڎ> GetTypesInNamespace(string namespaceName)
+    {
+      List<ڎ> types;
+      string text = ڄ.ڇ.ڣ(namespaceName);
+      types = new List<ڎ>();
+      // This enumeration takes no lock, so callers must hold it while the registry may change.
+      if (this.ᐟ != null)
+      {
+        foreach (KeyValuePair<string, ڎ> keyValuePair in this.ᐟ)
+        {
+          ڎ type = keyValuePair.Value;
+          if (text == type.NamespaceUp)
+            types.Add(type);
+        }
+      }
+      return types;
+    }
+
+    public string FormatMemberSignature(SymbolContext context, ڎ type, ڄ.Member member, bool includeName = false)
+    {
+      StringBuilder builder = new StringBuilder();
+      string text;
+      if (includeName && member.ᇪ != ڄ.MemberKind._variable)
+      {
+        text = ((ڄ.ᄓ) member).__n0f13580e8ceb19f112cc8606;
+        // A name that matches a keyword, compared in normalised form, is escaped with "&" so the
+        // signature stays parseable.
+        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text)))
+          text = "&" + text;
+        builder.Append(text);
+      }
+      if (((ڄ.ᄢ) member).ᇠ > 0)
+      {
+        builder.Append('(');
+        for (int i = 0; i < ((ڄ.ᄢ) member).ᇠ; ++i)
+        {
+          if (i != 0)
+            builder.Append("; ");
+          ڄ.ᄠ parameter = ((ڄ.ᄢ) member).ᇡ(i);
+          text = ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+          if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text)))
+            text = "&" + text;
+          // Neighbouring parameters with the same type, mode and params flag are merged into one
+          // group, for example "a, b: Integer".
+          while (i + 1 < ((ڄ.ᄢ) member).ᇠ && CompletionProviderBase.ذ(((ڄ.ᄢ) member).ᇡ(i + 1).ৼ, parameter.ৼ, true) && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇣ == parameter.ᇣ && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇢ == parameter.ᇢ)
+          {
+            parameter = ((ڄ.ᄢ) member).ᇡ(++i);
+            if (b.KeywordRegistry.ᆽ.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))
+              text += ", &" + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+            else
+              text = text + ", " + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+          }
+          switch (parameter.ᇣ)
+          {
+            case ڄ.ᄣ._var:
+              builder.Append("var ");
+              break;
+            case ڄ.ᄣ._out:
+              builder.Append("out ");
+              break;
+            default:
+              if (parameter.ᇢ)
+                builder.Append("params ");
+              break;
+          }
+          builder.Append(text);
+          if (parameter.ৼ != null)
+          {
+            builder.Append(": ");
+            string text1 = this.FormatContextTypeName(context, base.ᇤ(type, parameter.ৼ));
+            string text2;
+            // Only the first segment of a dotted type name is tested against the keywords, but the
+            // "&" is put before the whole name.
+            if (text1.IndexOf('.') >= 0)
+              text2 = text1.Substring(0, text1.IndexOf('.'));
+            else
+              text2 = text1;
+            if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text2)))
+              text1 = "&" + text1;
+            builder.Append(text1);
+          }
+        }
+        builder.Append(')');
+      }
+      // A return type is appended after the parameter list, even when there are no parameters.
+      if (((ڄ.ᄢ) member).ᇥ.ৼ != null)
+      {
+        builder.Append(": ");
+        string text1 = this.FormatContextTypeName(context, base.ᇤ(type, ((ڄ.ᄢ) member).ᇥ.ৼ));
+        string text2;
+        if (text1.IndexOf('.') >= 0)
+          text2 = text1.Substring(0, text1.IndexOf('.'));
+        else
+          text2 = text1;
+        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text2)))
+          text1 = "&" + text1;
+        builder.Append(text1);
+      }
+      return builder.ToString();
+    }
+  }
+}

@@ -1,0 +1,361 @@
+using BranoMex.Prirara.CodeModel;
+using BranoMex.Prirara.CodeModel.Queries;
+using System.Collections.Generic;
+using System;
+
+namespace a
+{
+    public partial class CodeCompletionProvider : CompletionProviderBase
+    {
+		/// <summary>
+		/// Walks the chain from FirstLink along Next and adds every parameter, local, constant,
+		/// loop variable and nested method declared before the cursor limit. A null limit means no
+		/// cut-off.
+		/// </summary>
+		internal void CollectLocalItems(SymbolContext context, ChainLink limit)
+		{
+			b.SourcePosition end = default(b.SourcePosition);
+			ChainLink link = context.FirstLink;
+			// Setting only Line to the maximum is enough for end to compare greater than any real
+			// position.
+			if (limit == null) end.Line = Int32.MaxValue;
+			else end = limit.Node.GetEndPoint();
+			while (link != null)
+			{
+				b.MessageCode kind = link.NodeKind;
+				int i, last, nameIndex, nameLast;
+				b.VariableDeclaration declaration;
+				b.LocalVarStatement statement;
+				switch (kind)
+				{
+					case b.MessageCode.Value165:
+						if ((link.Node as b.IndexerDeclaration).HasParameters)
+						{
+							for (i = 0, last = (link.Node as b.IndexerDeclaration).ParameterCount - 1; i <= last; i++)
+							{
+								declaration = (link.Node as b.IndexerDeclaration).GetParameter(i);
+								context.Items.Add(new ParameterItem(declaration, context.Document, i, context.Member, context.Scope, this));
+							}
+						}
+						break;
+					case b.MessageCode.VariableStatement:
+						if ((link.Node as b.VariableStatement).Variables != null)
+						{
+							for (i = 0, last = (link.Node as b.VariableStatement).Variables.GetCount() - 1; i <= last; i++)
+							{
+								declaration = (link.Node as b.VariableStatement).Variables.GetItem(i);
+								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
+									context.Items.Add(new ParameterItem(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
+								// DeclaredType is overwritten for every declaration, so after the
+								// loop it holds the type from the last one processed.
+								context.DeclaredType = ResolveType((Member)context.Member, context.Scope, context.Document, (link.Node as b.VariableStatement).TypeSpec);
+							}
+						}
+						break;
+					case b.MessageCode.Value158:
+						if ((link.Node as b.MethodDeclaration).Signature.Parameters != null)
+						{
+							for (i = 0, last = (link.Node as b.MethodDeclaration).Signature.Parameters.GetCount() - 1; i <= last; i++)
+							{
+								declaration = (link.Node as b.MethodDeclaration).Signature.Parameters.GetItem(i);
+								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
+									context.Items.Add(new ParameterItem(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
+							}
+						}
+						if ((link.Node as b.MethodDeclaration).VarSections != null)
+						{
+							foreach (b.VarSection section in (link.Node as b.MethodDeclaration).VarSections)
+							{
+								for (i = 0, last = section.Count - 1; i <= last; i++)
+								{
+									b.LocalDeclaration local = section[i] as b.LocalDeclaration;
+									if (local == null) continue;
+									// Declarations are in source order, so the first one ending
+									// after the cursor ends this section; later ones cannot be
+									// visible yet.
+									if (local.GetEndPoint(true) > end) break;
+									for (nameIndex = 0, nameLast = local.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
+										context.Items.Add(new LocalVariableItem(this, context, local, nameIndex));
+								}
+							}
+						}
+						if ((link.Node as b.MethodDeclaration).ConstSections != null)
+						{
+							foreach (b.Clause clause in (link.Node as b.MethodDeclaration).ConstSections)
+							{
+								if (clause.Constants == null) continue;
+								foreach (b.ConstDeclaration constant in clause.Constants)
+								{
+									if (constant.GetEndPoint(true) > end) break;
+									context.Items.Add(new ConstantItem(constant, null, this, context, context.Document));
+								}
+							}
+						}
+						// Nested methods are added only when there is a scope to resolve them
+						// against.
+						if (context.Scope != null && (link.Node as b.MethodDeclaration).NestedMethods != null)
+						{
+							foreach (b.MethodDeclaration method in (link.Node as b.MethodDeclaration).NestedMethods)
+							{
+								if (method.GetStartPoint() > end) break;
+								context.Items.Add(new MethodItem(method, context.Scope, context.Document, this));
+							}
+						}
+						break;
+					case b.MessageCode.Value151:
+						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
+						{
+							statement = link.Node[i] as b.LocalVarStatement;
+							if (statement == null) continue;
+							if (statement.GetEndPoint(true) > end) break;
+							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
+								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+						}
+						break;
+					case b.MessageCode.Block: case b.MessageCode.TryBlock: case b.MessageCode.ExceptBlock:
+						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
+						{
+							statement = link.Node[i] as b.LocalVarStatement;
+							if (statement == null) continue;
+							if (statement.GetEndPoint(true) > end) break;
+							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
+								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+						}
+						break;
+					case b.MessageCode.ExceptionHandler:
+						if ((link.Node as b.ExceptionHandler).Identifier != null)
+							context.Items.Add(new VariableItem(this, context, new b.LoopVariable { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
+						break;
+					case b.MessageCode.Value169:
+						// A limit of Int32.MaxValue means no cursor node was given; loop variables
+						// are only collected when a cursor limit exists, and the whole walk stops
+						// here.
+						if (end.Line == Int32.MaxValue) return;
+						if ((link.Node as b.Statement).HasLoopVariables)
+						{
+							if ((link.Node as b.Statement).LoopVariables != null)
+							{
+								foreach (b.LoopVariable variable in (link.Node as b.Statement).LoopVariables)
+								{
+									if (variable.IndexName != null && variable.IndexName.GetEndPoint(true) > end) break;
+									if (variable.DeclaredType != null && variable.DeclaredType.GetEndPoint(true) > end) break;
+									if ((link.Node as b.Statement).Kind == LoopKind.ForEach && variable.DeclaredType == null)
+									{
+										// With two loop variables, the second is typed as Int32
+										// whenever no type is declared.
+										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = Int32Type });
+										else
+										{
+											TypeSymbol elementType = GetExpressionType(context, (link.Node as b.Statement).Expression, null);
+											if (elementType != null)
+											{
+												// The element type comes from the generic enumerable
+												// interface that the expression's type implements,
+												// taking its single type argument; if none is found,
+												// Object is used.
+												elementType = FindGenericImplementation(GenericEnumerableType, elementType);
+												if (elementType is GenericTypeSymbol) elementType = (elementType as GenericTypeSymbol).TypeArguments[0];
+												else elementType = null;
+											}
+											context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = elementType ?? ObjectType });
+										}
+									}
+									else context.Items.Add(new VariableItem(this, context, variable));
+								}
+							}
+						}
+						else if ((link.Node as b.Statement).Kind == LoopKind.ForEach && (link.Node as b.Statement).Expression != null)
+						{
+							// Without explicit loop variables, a foreach over a query whose range
+							// is not named exposes that range identifier as a variable of the
+							// query's result type.
+							var query = EvaluateExpression(context, (link.Node as b.Statement).Expression) as QueryValue;
+							if (query != null && !query.Range.IsNamed)
+								context.Items.Add(new VariableItem(this, context, query.Range.Identifier, query.ResultType));
+						}
+						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
+						{
+							statement = link.Node[i] as b.LocalVarStatement;
+							if (statement == null) continue;
+							if (statement.GetEndPoint(true) > end) break;
+							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
+								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+						}
+						break;
+				}
+				link = link.Next;
+			}
+		}
+
+		/// <summary>
+		/// Builds a query expression by chaining calls to the matching query methods, clause by
+		/// clause, starting from the source range. Returns null if the source does not evaluate,
+		/// and returns ErrorValue for an unknown clause kind.
+		/// </summary>
+		internal ExpressionValue EvaluateQuery(SymbolContext context, b.QueryExpression query)
+		{
+			if (query == null) return null;
+			var range = new QueryRange();
+			range.Identifier = query.Modifiers.Text;
+			range.Name = NameUtils.Normalize(range.Identifier);
+			range.Value = EvaluateExpression(context, query.Expression);
+			if (range.Value == null) return null;
+			var lastNode = (b.SyntaxNode)null;
+			TypeSymbol resultType, castType;
+			if (query.Name != null)
+			{
+				castType = ResolveType((Member)context.Member, context.Scope, context.Document, query.Name);
+				if (castType != null)
+				{
+					TypeSymbol[] typeArguments = new TypeSymbol[1] { castType };
+					// A typed range variable becomes a Cast call with the range type as its one
+					// generic argument, applied before any clause.
+					range.Value = CallQueryMethod(context, range.Value, "CAST", "Cast", typeArguments, new ExpressionValue[0]);
+					if (range.Value == null)
+						return null;
+				}
+			}
+
+			for (var clause = query.FirstClause; clause != null; clause = clause.Next)
+			{
+				switch (((b.ParseNode)clause).NodeType)
+				{
+					case b.MessageCode.Value193:
+						var source = EvaluateExpression(context, (clause as b.JoinClause).Expression);
+						if (source == null || source.ValueKind == ItemKind.Unresolved) { return source; }
+						var joined = new QueryRange();
+						joined.Value = source;
+						joined.Identifier = (clause as b.JoinClause).Modifiers.Text;
+						joined.Name = NameUtils.Normalize(joined.Identifier);
+						// A join with an into name maps to GroupJoin, otherwise to Join. Both take
+						// the inner source, the outer and inner key selectors, and a result
+						// selector that names the joined range.
+						if ((clause as b.JoinClause).IntoName != null)
+							range.Value = CallQueryMethod(context, range.Value, "GROUPJOIN", "GroupJoin", null, new ExpressionValue[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
+						else
+							range.Value = CallQueryMethod(context, range.Value, "JOIN", "Join", null, new ExpressionValue[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
+						// After a join the range carries a composite named value, so a foreach
+						// over it adds no plain range variable.
+						range.IsNamed = true;
+						break;
+					case b.MessageCode.Value194:
+						range.Value = CallQueryMethod(context, range.Value, "SELECTMANY", "SelectMany", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.FromClause).Expression) });
+						// From starts a new unnamed range under the clause's own identifier.
+						range.IsNamed = false;
+						range.Identifier = (clause as b.FromClause).Modifiers.Text;
+						range.Name = NameUtils.Normalize(range.Identifier);
+						lastNode = (clause as b.FromClause).Expression;
+						break;
+					case b.MessageCode.Value195:
+						lastNode = (clause as b.WhereClause).InterfaceType;
+						range.Value = CallQueryMethod(context, range.Value, "WHERE", "Where", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.WhereClause).InterfaceType) });
+						break;
+					case b.MessageCode.Value196:
+						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.LetClause).Expression) { TypeName = (clause as b.LetClause).Modifiers.Text } });
+						range.IsNamed = true;
+						lastNode = (clause as b.LetClause).Expression;
+						break;
+					case b.MessageCode.Value197:
+						int index, lastIndex;
+						for (index = 0, lastIndex = (clause as b.OrderByClause).Parameters.Count - 1; index <= lastIndex; index++)
+						{
+							// Each ordering key adds another OrderBy or OrderByDescending call, so
+							// three keys produce three chained calls.
+							range.Value = CallQueryMethod(context, range.Value, (clause as b.OrderByClause).Parameters[index].Descending ? "ORDERBYDESCENDING" : "ORDERBY", (clause as b.OrderByClause).Parameters[index].Descending ? "OrderByDescending" : "OrderBy", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.OrderByClause).Parameters[index].Expression) });
+							var valueKind = range.Value?.ValueKind;
+							if (valueKind == ItemKind.Unresolved) lastNode = (clause as b.OrderByClause).Parameters[index].Expression;
+						}
+						break;
+					case b.MessageCode.Value198:
+						lastNode = (clause as b.SelectClause).ValueType;
+						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.SelectClause).ValueType) });
+						if ((clause as b.SelectClause).IntoName != null)
+						{
+							range.Identifier = (clause as b.SelectClause).IntoName.GetString(false);
+							range.Name = NameUtils.Normalize(range.Identifier);
+						}
+						break;
+					case b.MessageCode.Value199:
+						// When the group element has items, or there is none, only the key
+						// selector is passed; an empty element list passes an element selector as
+						// well.
+						if ((clause as b.GroupByClause).GroupElement == null || (clause as b.GroupByClause).GroupElement.Items.Count > 0)
+							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.GroupByClause).Expression) });
+						else
+							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.GroupByClause).Expression), new LambdaValue(range, (clause as b.GroupByClause).GroupElement) });
+						range.IsNamed = false;
+						lastNode = (clause as b.GroupByClause).Expression;
+						if ((clause as b.GroupByClause).IntoName != null)
+						{
+							range.Identifier = (clause as b.GroupByClause).IntoName.Text;
+							range.Name = NameUtils.Normalize(range.Identifier);
+						}
+						break;
+					case b.MessageCode.Value200:
+						lastNode = (clause as b.SkipClause).ValueExpr;
+						// IsConstant picks the predicate form, SkipWhile, over the count form,
+						// Skip; the take clause follows the same rule.
+						if ((clause as b.SkipClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "SKIPWHILE", "SkipWhile", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.SkipClause).ValueExpr) });
+						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new ExpressionValue[] { EvaluateExpression(context, (clause as b.SkipClause).ValueExpr) });
+						break;
+					case b.MessageCode.Value201:
+						lastNode = (clause as b.TakeClause).TypeName;
+						if ((clause as b.TakeClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "TAKEWHILE", "TakeWhile", null, new ExpressionValue[] { new LambdaValue(range, (clause as b.TakeClause).TypeName) });
+						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new ExpressionValue[] { EvaluateExpression(context, (clause as b.TakeClause).TypeName) });
+						break;
+					case b.MessageCode.Value202:
+						range.Value = CallQueryMethod(context, range.Value, "REVERSE", "Reverse", null, null);
+						break;
+					case b.MessageCode.Value203:
+						range.Value = CallQueryMethod(context, range.Value, "DISTINCT", "Distinct", null, null);
+						break;
+					default:
+						return new ErrorValue((b.SyntaxNode)clause);
+				}
+				// Once a clause fails, the rest of the query is not evaluated and the null or
+				// error value is what the query returns.
+				if (range.Value == null || range.Value is ErrorValue) break;
+			}
+			// Step back one sibling from the last clause operand, so the cursor check below
+			// compares the current link against the node just before that operand.
+			lastNode = lastNode?.PrevSibling(true);
+			// If the chain is unresolved and the cursor sits at the node recorded for the last
+			// clause, return null so completion does not show an unfinished query type.
+			if (range.Value != null && range.Value.ValueKind == ItemKind.Unresolved && lastNode != null && (object)context.CurrentLink.Node == (object)lastNode) return null;
+			else
+			{
+				resultType = GetValueType(null, range.Value);
+				// If the final type cannot be determined, the raw value is returned unwrapped
+				// rather than as a QueryValue.
+				if (resultType == null) return range.Value;
+				else return new QueryValue(resultType) { Range = range };
+			}
+		}
+
+		/// <summary>
+		/// Resolves a query method on the source type by name and returns a TypeValue for its
+		/// return type with generic arguments substituted. Returns null when the source type is
+		/// unknown, and ErrorValue when no overload matches.
+		/// </summary>
+		internal ExpressionValue CallQueryMethod(SymbolContext context, ExpressionValue source, string methodName, string displayName, TypeSymbol[] genericArguments, ExpressionValue[] arguments)
+		{
+			var sourceType = GetValueType(null, source); if (sourceType == null) return null;
+			var methods = new MemberList();
+			var argumentSet = new ArgumentSet();
+			// A null argument array counts as zero arguments; last becomes -1 and the loop does
+			// not run.
+			for (int index = 0, last = (arguments == null ? 0 : arguments.Length) - 1; index <= last; index++) argumentSet.AddArgument().Value = arguments[index];
+			if ((genericArguments == null ? 0 : genericArguments.Length) > 0) argumentSet.GenericArguments = new List<TypeSymbol>(genericArguments);
+			sourceType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, sourceType), methodName, methods);
+			resolutionContext.Tag = context;
+			// Extension methods are searched only when the type itself has no method of that name.
+			// The source is then inserted as the first argument, to act as the extension receiver.
+			if (methods.Count == 0 && context.Document?.GetSymbolTable(true) != null) { argumentSet.InsertArgument(0).Value = source; context.Document.GetSymbolTable(true).FindExtensionMethods(methodName, methods); }
+			FindBestMatch(null, displayName, resolutionContext, sourceType, methods, argumentSet);
+			if (methods.Count == 0) return new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.ErrQueryMethodNotFound(displayName));
+			// The first remaining candidate after FindBestMatch is the one whose return type is
+			// used.
+			return new TypeValue(SubstituteGenericType(sourceType, argumentSet.GenericArguments, (methods.GetItem(0) as MethodMember).Signature.ReturnType));
+		}
+	}
+}

@@ -1,0 +1,652 @@
+namespace a
+{
+	using System;
+	using System.Collections.Generic;
+	using b;
+	using Symbols;
+
+	public partial class CodeCompletionProvider : CompletionProviderBase
+	{
+		/// <summary>
+		/// Resolves one member access "target.name" at the current syntax node: tries instance
+		/// members, then nested types, constructors and static members, in that order. On Found,
+		/// result holds the member's type and node has been advanced past the name and any consumed
+		/// argument lists; on Failed, result holds an ErrorValue; NotFound leaves result untouched
+		/// so the caller can try other lookups.
+		/// </summary>
+		internal LookupOutcome DetectType(SymbolContext context, ref ResolvedValue result, bool staticOnly, TypeSymbol target, string name, ref SyntaxNode node, ArgumentListNode arguments)
+		{
+			if (target == null) return LookupOutcome.NotFound;
+			// Unwrap wrapper types before lookup so members are searched on the element or first
+			// generic argument rather than on the wrapper. A generic parameter with no
+			// instantiation arguments becomes null and yields NotFound.
+			if (target is UnspecifiedType && target.SubType != null) target = target.SubType;
+			if (target is ArrayTypeWrapper) target = ((GenericTypeSymbol)(target as ArrayTypeWrapper)).TypeArguments[0];
+			if (target is GenericParameterType) if (target.GenInstParamCount == 0) target = null; else target = target.GetGenInstParam(0);
+			if (target == null) return LookupOutcome.NotFound;
+
+			bool hasParameters = false;
+			SyntaxNode startNode = node;
+			AccessLevel access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, target);
+			// A "new" keyword or a bare "." both map to the internal constructor name, which only
+			// the constructor branch below tests for, so ordinary member lookups for that name
+			// fall through to it.
+			if (node != null && node.NodeType == MessageCode.Keyword && node.Token.Kind == Lexer.TokenKind.New) name = ".CTOR\0"; else if (name == ".") name = ".CTOR\0";
+			// Without a caret position, instance members are searched even when staticOnly was
+			// requested.
+			if (context.Caret == null) staticOnly = false;
+
+			// Instance members are tried before nested types and statics, so an instance field,
+			// property, event or method shadows a static member or nested type of the same name.
+			if (!staticOnly)
+			{
+				if (target.HasVar(access, name))
+				{
+					FieldSymbol field = target.GetVar(access, name);
+					// Hover information is recorded only when this lookup started at the node
+					// under the hover target.
+					if (context.HoverTarget.Node == startNode)
+					{
+						context.FoundSymbol = field;
+						context.FoundSymbolOwner = target;
+					}
+					// The result is set before the null-type check, but that check replaces it
+					// with an error, so a typeless field never reports Found.
+					result = new TypeValue(InstantiateType(target, ((TypedSymbol)field).Type));
+					node = node.NextSibling(true);
+					if (((TypedSymbol)field).Type == null)
+					{
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(CompletionProviderBase.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
+						return LookupOutcome.Failed;
+					}
+					return LookupOutcome.Found;
+				}
+
+				if (target.HasProperty(access, name, ref hasParameters))
+				{
+					// When the current node is a keyword, the indexer arguments are looked for one
+					// node further on.
+					SyntaxNode nextNode = node;
+					if (nextNode.NodeType == MessageCode.Keyword) nextNode = node.NextSibling(true);
+					ArgumentSet args = new ArgumentSet();
+					MemberList members = new MemberList();
+					target.GetProperties(access, name, false, members);
+					if (context.HoverTarget.Node == startNode && members.Count > 0)
+					{
+						context.FoundSymbol = members.MemberAt(0);
+						context.FoundSymbolOwner = target;
+					}
+					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
+					// Indexer arguments are consumed only for properties with parameters; any
+					// argument that fails to evaluate stops the lookup as Failed with result
+					// holding that error.
+					if (hasParameters && nextNode is IndexerArgumentsNode)
+					{
+						node = nextNode;
+						IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
+						for (int i = 0; i < indexer.Items.Count; i++)
+						{
+							result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+							if (result == null) result = new ErrorValue(indexer.Items[i]);
+							if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+							args.AddArgument().Value = result;
+						}
+					}
+					bestMatchContext.State = context;
+					// FindBestMatch narrows members in place to the overloads that fit args; an
+					// empty list afterwards means no overload matched. Hover data is set again
+					// here so it points at the chosen overload, not the first candidate.
+					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					if (members.Count == 0)
+					{
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
+						return LookupOutcome.Failed;
+					}
+					if (context.HoverTarget.Node == startNode)
+					{
+						context.FoundSymbol = members.MemberAt(0);
+						context.FoundSymbolOwner = target;
+						// The matched member is an accessor method; if it maps back to a property,
+						// hover shows the property instead.
+						PropertySymbol property = target.GetPropertyForMethod(members.MemberAt(0));
+						if (property != null) context.FoundSymbol = property;
+					}
+					// The property type is taken from the accessor's result and instantiated
+					// against target so generic owners yield concrete types.
+					target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					result = new TypeValue(target);
+					node = node.NextSibling(true);
+					return LookupOutcome.Found;
+				}
+
+				if (target.HasEvent(access, name))
+				{
+					SyntaxNode nextNode = node.NextSibling(true);
+					MemberList members = new MemberList();
+					// An event followed by an argument list is a raise: its raise procedures are
+					// matched against the arguments and the result is the raise method's return
+					// type.
+					if (nextNode != null && nextNode.NodeType == MessageCode.ArgumentList)
+					{
+						node = node.NextSibling(true);
+						target.GetEventProcs(access, name, EventProcKind.Raise, members);
+						if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
+						ArgumentSet args = new ArgumentSet();
+						ArgumentListNode argumentList = node as ArgumentListNode;
+						for (int i = 0; i < argumentList.Labels.Count; i++)
+						{
+							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							{
+								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
+								return LookupOutcome.Failed;
+							}
+							args.AddArgument().Value = result;
+						}
+						node = node.NextSibling(true);
+						bestMatchContext.State = context;
+						FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+						if (members.Count == 0)
+						{
+							result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
+							return LookupOutcome.Failed;
+						}
+						if (context.HoverTarget.Node == startNode)
+						{
+							context.FoundSymbol = members.MemberAt(0);
+							context.FoundSymbolOwner = target;
+						}
+						target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+						result = new TypeValue(target);
+						return LookupOutcome.Found;
+					}
+					// Otherwise the event is used as a value; its type is the first parameter of
+					// the add procedure, i.e. the handler type. No overload matching is done here,
+					// so the first add procedure is used.
+					target.GetEventProcs(access, name, EventProcKind.Add, members);
+					bestMatchContext.State = context;
+					if (members.Count == 0)
+					{
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
+						return LookupOutcome.Failed;
+					}
+					if (context.HoverTarget.Node == startNode)
+					{
+						context.FoundSymbol = members.MemberAt(0);
+						context.FoundSymbolOwner = target;
+						EventSymbol eventSymbol = target.GetEventForMethod(members.MemberAt(0));
+						if (eventSymbol != null) context.FoundSymbol = eventSymbol;
+					}
+					target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
+					result = new TypeValue(target);
+					node = node.NextSibling(true);
+					return LookupOutcome.Found;
+				}
+
+				if (target.HasMethod(access, name))
+				{
+					node = node.NextSibling(true);
+					ArgumentSet args = new ArgumentSet();
+					MemberList members = new MemberList();
+					target.GetMethods(access, name, members);
+					if (context.HoverTarget.Node == startNode && members.Count > 0)
+					{
+						context.FoundSymbol = members.MemberAt(0);
+						context.FoundSymbolOwner = target;
+					}
+					// Explicit generic arguments are all resolved before failing, so typeError
+					// holds the last unresolved one; parameter info then looks at the argument
+					// list that follows them.
+					if (node is GenericArgumentsNode)
+					{
+						List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+						ResolvedValue typeError = null;
+						GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
+						for (int i = 0; i < genericArgs.Units.Count; i++)
+						{
+							typeArgs.Add(ResolveType((Member)context.Member, context.Scope, context.Unit, genericArgs.Units[i].TypeNode));
+							if (typeArgs[i] == null) typeError = new ErrorValue((SyntaxNode)genericArgs.Units[i].TypeNode);
+						}
+						if (typeError != null)
+						{
+							result = typeError;
+							return LookupOutcome.Failed;
+						}
+						if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as ArgumentListNode, members, false);
+						args.GenericArguments = typeArgs;
+						node = node.NextSibling(true);
+					}
+					else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
+					// A method without an argument list is still matched, with an empty argument
+					// set, so parameterless overloads resolve.
+					if (node is ArgumentListNode)
+					{
+						ArgumentListNode argumentList = node as ArgumentListNode;
+						for (int i = 0; i < argumentList.Labels.Count; i++)
+						{
+							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							{
+								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
+								return LookupOutcome.Failed;
+							}
+							args.AddArgument().Value = result;
+						}
+						node = node.NextSibling(true);
+					}
+					bestMatchContext.State = context;
+					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					if (members.Count == 0)
+					{
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
+						return LookupOutcome.Failed;
+					}
+					if (context.HoverTarget.Node == startNode)
+					{
+						context.FoundSymbol = members.MemberAt(0);
+						context.FoundSymbolOwner = target;
+					}
+					// The return type is instantiated with both the owner's and the explicit
+					// method generic arguments.
+					target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					result = new TypeValue(target);
+					return LookupOutcome.Found;
+				}
+			}
+
+			// Nested types are looked up regardless of staticOnly, since a type reference needs no
+			// instance.
+			if (target.GetNestedClass(access, name) != null || target.GetGenericNestedClass(access, name) != null)
+			{
+				node = node.NextSibling(true);
+				TypeSymbol nestedType;
+				if (node is GenericArgumentsNode)
+				{
+					List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+					GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
+					for (int i = 0; i < genericArgs.Units.Count; i++)
+					{
+						typeArgs.Add(ResolveType((Member)context.Member, context.Scope, context.Unit, genericArgs.Units[i].TypeNode));
+						if (typeArgs[i] == null)
+						{
+							result = new ErrorValue((SyntaxNode)genericArgs.Units[i].TypeNode);
+							return LookupOutcome.Failed;
+						}
+					}
+					node = node.NextSibling(true);
+					// The owner's type arguments (or its own generic parameters when not
+					// instantiated) are prepended, so the nested candidate must declare owner plus
+					// explicit parameters. Example: Outer<T>.Inner<U> needs a candidate with 2
+					// generic parameters for typeArgs [T, U].
+					if (target is GenericTypeSymbol)
+					{
+						GenericTypeSymbol genericOwner = target as GenericTypeSymbol;
+						for (int i = 0; i < genericOwner.TypeArguments.Count; i++)
+							typeArgs.Insert(i, genericOwner.TypeArguments[i]);
+					}
+					else
+					{
+						for (int i = 0; i < target.GenericParamCount; i++)
+							typeArgs.Insert(i, (TypeSymbol)target.GetGenericParam(i));
+					}
+					TypeSymbol[] candidates = target.GetGenericNestedClass(access, name);
+					nestedType = null;
+					int candidateCount = candidates != null ? candidates.Length : 0;
+					for (int i = 0; i < candidateCount; i++)
+					{
+						if (candidates[i].GenericParamCount == typeArgs.Count)
+						{
+							nestedType = candidates[i];
+							break;
+						}
+					}
+					if (nestedType == null)
+					{
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.UnknownNestedType(string.Concat(TypeFormatter.GetTypeName(target), ".", startNode.GetString(false))));
+						return LookupOutcome.Failed;
+					}
+					target = MakeGenericType(nestedType, (IList<TypeSymbol>)typeArgs);
+					if (context.HoverTarget.Node == startNode)
+					{
+						context.FoundSymbol = target;
+						context.FoundSymbolOwner = target;
+					}
+					result = new TypeReferenceValue((ValueSource)null, target);
+					return LookupOutcome.Found;
+				}
+				nestedType = target.GetNestedClass(access, name);
+				if (nestedType == null)
+				{
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.UnknownNestedType(string.Concat(TypeFormatter.GetTypeName(target), ".", startNode.GetString(false))));
+					return LookupOutcome.Failed;
+				}
+				// A non-generic nested type inside a generic owner still inherits the owner's
+				// parameters, so it is built with those arguments alone.
+				if (target.GenericParamCount != 0 || target is GenericTypeSymbol)
+				{
+					List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+					if (target is GenericTypeSymbol)
+					{
+						GenericTypeSymbol genericOwner = target as GenericTypeSymbol;
+						for (int i = 0; i < genericOwner.TypeArguments.Count; i++)
+							typeArgs.Add(genericOwner.TypeArguments[i]);
+					}
+					else
+					{
+						for (int i = 0; i < target.GenericParamCount; i++)
+							typeArgs.Add((TypeSymbol)target.GetGenericParam(i));
+					}
+					nestedType = MakeGenericType(nestedType, (IList<TypeSymbol>)typeArgs);
+				}
+				if (context.HoverTarget.Node == startNode)
+				{
+					context.FoundSymbol = nestedType;
+					context.FoundSymbolOwner = target;
+				}
+				result = new TypeReferenceValue((ValueSource)null, nestedType);
+				return LookupOutcome.Found;
+			}
+
+			if (name == ".CTOR\0" && target.HasConstructor(access))
+			{
+				// Skip the "new" keyword so node points at the constructor argument list.
+				if (node is KeywordNode) node = node.NextSibling(true);
+				ArgumentSet args = new ArgumentSet();
+				bool completionHandled = false;
+				MemberList members = new MemberList();
+				target.GetConstructors(access, members);
+				if (context.HoverTarget.Node == startNode && members.Count > 0)
+				{
+					context.FoundSymbol = members.MemberAt(0);
+					context.FoundSymbolOwner = target;
+				}
+				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
+				if (node is ArgumentListNode)
+				{
+					bool hasError = false;
+					ArgumentListNode argumentList = node as ArgumentListNode;
+					for (int i = 0; i < argumentList.Labels.Count; i++)
+					{
+						// A label with a Value is a named argument: its name part must be a
+						// designator starting with a keyword, otherwise it is flagged as an error.
+						// Named argument values are evaluated but not added to args.
+						if (argumentList.Labels[i].Value != null)
+						{
+							SyntaxNode nameNode = argumentList.Labels[i].Expression[0];
+							if (nameNode == null || nameNode.NodeType != MessageCode.Value180 || (nameNode as Designator).Count == 0 || (nameNode as Designator)[0].NodeType != MessageCode.Keyword)
+							{
+								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
+								hasError = true;
+							}
+							if (argumentList.Labels[i].Contains(context.Caret.Node.GetStartPoint())) completionHandled = true;
+							result = EvaluateExpression(context, argumentList.Labels[i].Value);
+						}
+						else
+						{
+							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							{
+								if (result == null) result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
+								// When an argument fails to evaluate and the caret is inside the
+								// list of an object creation or attribute, constructor completions
+								// are offered once; completionHandled prevents adding them twice.
+								if (!completionHandled && node.Contains(context.Caret.Node.GetStartPoint()) && context.CompletionList != null && (context.StartNode.NodeType == MessageCode.ObjectCreation || context.StartNode.NodeType == MessageCode.AttributeUsage))
+								{
+									AddConstructorCompletions(context, target, access, context.CompletionList);
+									completionHandled = true;
+								}
+								// Outside attribute usages and base calls, an argument error
+								// suppresses the later completion fallback.
+								if (context.StartNode.NodeType != MessageCode.AttributeUsage && context.StartNode.NodeType != MessageCode.BaseCall) completionHandled = true;
+								hasError = true;
+							}
+							args.AddArgument().Value = result;
+						}
+					}
+					// If no argument triggered completions but the caret is inside the list,
+					// constructor completions are still offered.
+					if (!completionHandled && node.Contains(context.Caret.Node.GetStartPoint()) && context.CompletionList != null) AddConstructorCompletions(context, target, access, context.CompletionList);
+					// Errors are reported only after completions have been gathered, so the editor
+					// still gets suggestions for incomplete argument lists.
+					if (hasError) return LookupOutcome.Failed;
+					node = node.NextSibling(true);
+				}
+				bestMatchContext.State = context;
+				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				if (members.Count == 0)
+				{
+					// startNode may be null here when the constructor was reached through a "."
+					// name with no node.
+					string text = startNode != null ? startNode.GetString(false) : null;
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(text));
+					return LookupOutcome.Failed;
+				}
+				if (context.HoverTarget.Node == startNode)
+				{
+					// Hover on a constructor call shows the type being constructed, not the
+					// constructor.
+					context.FoundSymbol = target;
+					context.FoundSymbolOwner = target;
+				}
+				result = new TypeValue(target);
+				return LookupOutcome.Found;
+			}
+
+			if (target.HasStaticVar(access, name))
+			{
+				FieldSymbol field = target.GetStaticVar(access, name);
+				if (context.HoverTarget.Node == startNode)
+				{
+					context.FoundSymbol = field;
+					context.FoundSymbolOwner = target;
+				}
+				// Same rule as instance fields: a typeless static field ends as Failed despite the
+				// result set just before.
+				result = new TypeValue(InstantiateType(target, ((TypedSymbol)field).Type));
+				node = node.NextSibling(true);
+				if (((TypedSymbol)field).Type == null)
+				{
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(CompletionProviderBase.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
+					return LookupOutcome.Failed;
+				}
+				return LookupOutcome.Found;
+			}
+
+			if (target.HasConst(access, name))
+			{
+				ConstantSymbol constant = target.GetConst(access, name);
+				if (((TypedSymbol)constant).Type == null)
+				{
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(CompletionProviderBase.GetTypeName(target), ".", ((NamedSymbol)constant).Name)));
+					return LookupOutcome.Failed;
+				}
+				if (context.HoverTarget.Node == startNode)
+				{
+					context.FoundSymbol = constant;
+					context.FoundSymbolOwner = target;
+				}
+				// With constant evaluation on, the constant's value is returned; otherwise only
+				// its declared type.
+				if (context.EvaluateConstants)
+				{
+					result = new ConstantValue();
+					(result as ConstantValue).Value = constant.Value;
+				}
+				else result = new TypeValue(((TypedSymbol)constant).Type);
+				node = node.NextSibling(true);
+				return LookupOutcome.Found;
+			}
+
+			if (target.HasStaticProperty(access, name, ref hasParameters))
+			{
+				SyntaxNode nextNode = node.NextSibling(true);
+				ArgumentSet args = new ArgumentSet();
+				MemberList members = new MemberList();
+				target.GetStaticProperties(access, name, false, members);
+				if (context.HoverTarget.Node == startNode && members.Count > 0)
+				{
+					context.FoundSymbol = members.MemberAt(0);
+					context.FoundSymbolOwner = target;
+				}
+				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
+				if (hasParameters && nextNode is IndexerArgumentsNode)
+				{
+					node = nextNode;
+					IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
+					for (int i = 0; i < indexer.Items.Count; i++)
+					{
+						result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+						if (result == null) result = new ErrorValue(indexer.Items[i]);
+						if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+						args.AddArgument().Value = result;
+					}
+				}
+				bestMatchContext.State = context;
+				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				if (members.Count == 0)
+				{
+					// Unlike the other branches, the error text comes from node, which at this
+					// point may still be the name node or already the indexer node.
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(node.GetString(false)));
+					return LookupOutcome.Failed;
+				}
+				if (context.HoverTarget.Node == startNode)
+				{
+					context.FoundSymbol = members.MemberAt(0);
+					context.FoundSymbolOwner = target;
+					PropertySymbol property = target.GetPropertyForMethod(members.MemberAt(0));
+					if (property != null) context.FoundSymbol = property;
+				}
+				target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+				result = new TypeValue(target);
+				node = node.NextSibling(true);
+				return LookupOutcome.Found;
+			}
+
+			if (target.HasStaticEvent(access, name))
+			{
+				SyntaxNode nextNode = node.NextSibling(true);
+				MemberList members = new MemberList();
+				if (nextNode != null && nextNode.NodeType == MessageCode.ArgumentList)
+				{
+					node = node.NextSibling(true);
+					target.GetStaticEventProcs(access, name, EventProcKind.Raise, members);
+					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
+					ArgumentSet args = new ArgumentSet();
+					ArgumentListNode argumentList = node as ArgumentListNode;
+					for (int i = 0; i < argumentList.Labels.Count; i++)
+					{
+						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						{
+							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
+							return LookupOutcome.Failed;
+						}
+						args.AddArgument().Value = result;
+					}
+					node = node.NextSibling(true);
+					bestMatchContext.State = context;
+					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					if (members.Count == 0)
+					{
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
+						return LookupOutcome.Failed;
+					}
+					if (context.HoverTarget.Node == startNode)
+					{
+						context.FoundSymbol = members.MemberAt(0);
+						context.FoundSymbolOwner = target;
+					}
+					target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					result = new TypeValue(target);
+					return LookupOutcome.Found;
+				}
+				target.GetStaticEventProcs(access, name, EventProcKind.Add, members);
+				bestMatchContext.State = context;
+				if (members.Count == 0)
+				{
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
+					return LookupOutcome.Failed;
+				}
+				if (context.HoverTarget.Node == startNode)
+				{
+					context.FoundSymbol = members.MemberAt(0);
+					context.FoundSymbolOwner = target;
+					EventSymbol eventSymbol = target.GetEventForMethod(members.MemberAt(0));
+					if (eventSymbol != null) context.FoundSymbol = eventSymbol;
+				}
+				// Static event used as a value: typed by the handler parameter of its add
+				// procedure.
+				target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
+				result = new TypeValue(target);
+				node = node.NextSibling(true);
+				return LookupOutcome.Found;
+			}
+
+			if (target.HasStaticMethod(access, name))
+			{
+				node = node.NextSibling(true);
+				ArgumentSet args = new ArgumentSet();
+				MemberList members = new MemberList();
+				target.GetStaticMethods(access, name, members);
+				if (context.HoverTarget.Node == startNode && members.Count > 0)
+				{
+					context.FoundSymbol = members.MemberAt(0);
+					context.FoundSymbolOwner = target;
+				}
+				if (node is GenericArgumentsNode)
+				{
+					List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+					ResolvedValue typeError = null;
+					GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
+					for (int i = 0; i < genericArgs.Units.Count; i++)
+					{
+						typeArgs.Add(ResolveType((Member)context.Member, context.Scope, context.Unit, genericArgs.Units[i].TypeNode));
+						if (typeArgs[i] == null) typeError = new ErrorValue((SyntaxNode)genericArgs.Units[i].TypeNode);
+					}
+					if (typeError != null)
+					{
+						result = typeError;
+						return LookupOutcome.Failed;
+					}
+					if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as ArgumentListNode, members, false);
+					args.GenericArguments = typeArgs;
+					node = node.NextSibling(true);
+				}
+				else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
+				if (node is ArgumentListNode)
+				{
+					ArgumentListNode argumentList = node as ArgumentListNode;
+					for (int i = 0; i < argumentList.Labels.Count; i++)
+					{
+						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						{
+							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
+							return LookupOutcome.Failed;
+						}
+						args.AddArgument().Value = result;
+					}
+					node = node.NextSibling(true);
+				}
+				bestMatchContext.State = context;
+				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				if (members.Count == 0)
+				{
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
+					return LookupOutcome.Failed;
+				}
+				if (context.HoverTarget.Node == startNode)
+				{
+					context.FoundSymbol = members.MemberAt(0);
+					context.FoundSymbolOwner = target;
+				}
+				target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+				result = new TypeValue(target);
+				return LookupOutcome.Found;
+			}
+
+			return LookupOutcome.NotFound;
+		}
+	}
+}

@@ -1,0 +1,634 @@
+namespace a
+{
+    using BranoMex.Prirara.CodeModel;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.Runtime.InteropServices;
+    using System.Text;
+    using ڄ;
+    using b;
+    using BranoMex.Prirara.Compiler.Properties;
+
+    public partial class CodeCompletionProvider : ڄ.CompletionProviderBase
+    {
+        /// <summary>
+        /// Computes the result type of a binary operator for completion. Built-in rules are tried
+        /// first; if none applies, user-defined operators on the left operand and then the right
+        /// operand are searched. When no type is found, an error item naming both operands and the
+        /// operator is returned instead of null.
+        /// </summary>
+        internal ڄ.ᄿ GetBinaryOperatorResult(SymbolContext context, ڄ.ᄿ left, ڄ.ᄿ right, ڄ.ڃ op)
+        {
+            ڄ.ᄿ result;
+            ڄ.ڎ leftType = base.ᒏ(null, left);
+            ڄ.ڎ rightType = base.ᒏ(null, right);
+            ڄ.ڎ resultType = null;
+            bool nullable = false;
+            // Nullable operands are unwrapped to their underlying type so the built-in rules see
+            // the plain type. The nullable flag makes the result nullable again at the end.
+            if ((leftType != null) && leftType.IsNullable)
+            {
+                nullable = true;
+                leftType = leftType.GetGenInstParam(0);
+            }
+            if ((rightType != null) && rightType.IsNullable)
+            {
+                nullable = true;
+                rightType = rightType.GetGenInstParam(0);
+            }
+            // Modifier applications can be nested, so the wrapping is peeled off until the actual
+            // type is reached.
+            while ((leftType != null) && (leftType.Kind == ڄ.ᄙ.ntModifierApplication))
+            {
+                leftType = leftType.ModActualType;
+            }
+            while ((rightType != null) && (rightType.Kind == ڄ.ᄙ.ntModifierApplication))
+            {
+                rightType = rightType.ModActualType;
+            }
+            // A null literal takes the type of the other operand, so an expression like "x = nil"
+            // is compared as two values of one type. Only one side is adopted; if both sides are
+            // null literals, both types stay null.
+            if (((rightType == null) && (right != null)) && (right.ValueKind == ڄ.ItemKind.tyNull))
+            {
+                rightType = leftType;
+            }
+            else if (((leftType == null) && (left != null)) && (left.ValueKind == ڄ.ItemKind.tyNull))
+            {
+                leftType = rightType;
+            }
+            // Normally both types must be known. Is, IsNot and As are the exception and may
+            // proceed without a right type, so every case below that reads rightType must be one
+            // that both types reach.
+            if (((leftType != null) && (rightType != null)) || (((leftType != null) && (rightType == null)) && (((op == ڄ.ڃ.IsNot) || (op == ڄ.ڃ.Is)) || (op == ڄ.ڃ.As))))
+            {
+                switch (op)
+                {
+                    case ڄ.ڃ.Add:
+                        // Adding an integer to an unmanaged pointer, or to a type of kind 203,
+                        // keeps the left type. Pointer arithmetic does not widen to an integer.
+                        if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) || ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል)))
+                        {
+                            resultType = leftType;
+                        }
+                        else if (((leftType.ል == 203) && (rightType.ል == 203)) && ڄ.CompletionProviderBase.ذ(leftType, rightType, false))
+                        {
+                            resultType = leftType;
+                        }
+                        else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            // Two integer operands get the common type chosen by the base class,
+                            // rather than the left type.
+                            resultType = base.ᑰ(leftType, rightType);
+                        }
+                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        {
+                            // For two floating operands, the left type wins when the ڥ check holds
+                            // on it; otherwise the right type is used.
+                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            {
+                                resultType = leftType;
+                                break;
+                            }
+                            resultType = rightType;
+                        }
+                        else if ((leftType.ል == 13) || (leftType.ል == 2))
+                        {
+                            if ((rightType.ል == 13) || (rightType.ል == 2))
+                            {
+                                resultType = this.Ꮲ;
+                            }
+                        }
+                        break;
+
+                    case ڄ.ڃ.Subtract:
+                        if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            resultType = leftType;
+                        }
+                        else if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) && (op == ڄ.ڃ.Subtract))
+                        {
+                            resultType = leftType;
+                        }
+                        else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            resultType = base.ᑰ(leftType, rightType);
+                        }
+                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        {
+                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            {
+                                resultType = leftType;
+                            }
+                            else
+                            {
+                                resultType = rightType;
+                            }
+                        }
+                        break;
+
+                    case ڄ.ڃ.Multiply:
+                    case ڄ.ڃ.Divide:
+                    case ڄ.ڃ.Modulus:
+                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            resultType = base.ᑰ(leftType, rightType);
+                        }
+                        // This is a separate if, not else-if. When both integer and floating tests
+                        // hold, the floating result overwrites the integer one.
+                        if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        {
+                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            {
+                                resultType = leftType;
+                                break;
+                            }
+                            resultType = rightType;
+                        }
+                        break;
+
+                    case ڄ.ڃ.IntegerDivide:
+                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            resultType = base.ᑰ(leftType, rightType);
+                        }
+                        break;
+
+                    // A shift keeps the type of the value being shifted; the width of the shift
+                    // count does not affect the result.
+                    case ڄ.ڃ.ShiftLeft:
+                    case ڄ.ڃ.ShiftRight:
+                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            resultType = leftType;
+                        }
+                        break;
+
+                    case ڄ.ڃ.And:
+                    case ڄ.ڃ.Or:
+                    case ڄ.ڃ.Xor:
+                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            resultType = base.ᑰ(leftType, rightType);
+                        }
+                        else if ((leftType == rightType) && (leftType.ል == 203))
+                        {
+                            resultType = leftType;
+                        }
+                        else if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            resultType = leftType;
+                        }
+                        else if ((rightType.ል == 203) && ڄ.ڇ.ڤ(leftType.ል))
+                        {
+                            resultType = rightType;
+                        }
+                        else if ((leftType == this.Ꮶ) && (rightType == this.Ꮶ))
+                        {
+                            resultType = leftType;
+                        }
+                        break;
+
+                    case ڄ.ڃ.Less:
+                    case ڄ.ڃ.Greater:
+                    case ڄ.ڃ.LessOrEqual:
+                    case ڄ.ڃ.GreaterOrEqual:
+                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        {
+                            // Ordering between integers is accepted when the two Ꮍ values match or
+                            // the two Ꮎ values differ.
+                            if ((ڄ.ڇ.Ꮍ(leftType.ል) == ڄ.ڇ.Ꮍ(rightType.ል)) || (ڄ.ڇ.Ꮎ(leftType.ል) != ڄ.ڇ.Ꮎ(rightType.ል)))
+                            {
+                                resultType = this.Ꮶ;
+                            }
+                        }
+                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        {
+                            resultType = this.Ꮶ;
+                        }
+                        else if ((leftType.ል == 203) && (rightType.ል == 203))
+                        {
+                            if (ڄ.CompletionProviderBase.ذ(leftType, rightType, false))
+                            {
+                                resultType = this.Ꮶ;
+                            }
+                        }
+                        else if ((leftType.ል == 13) || (leftType.ል == 2))
+                        {
+                            if ((rightType.ል == 13) || (rightType.ል == 2))
+                            {
+                                resultType = this.Ꮶ;
+                            }
+                        }
+                        break;
+
+                    case ڄ.ڃ.Equal:
+                    case ڄ.ڃ.NotEqual:
+                        // Equality needs either side to be assignable to the other. It is refused
+                        // when either side is a CompilerDirective, and for two value types whose ል
+                        // is -1.
+                        if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.ል == -1))))
+                        {
+                            resultType = this.Ꮶ;
+                        }
+                        break;
+
+                    case ڄ.ڃ.Is:
+                    case ڄ.ڃ.IsNot:
+                        return new 䋺(this.Ꮶ);
+
+                    case ڄ.ڃ.As:
+                        // An As with no right operand gives an error item instead of a type.
+                        if (right == null)
+                        {
+                            return new 䋻(Resources.ᯢ(right));
+                        }
+                        // When the right operand is an error item, the type carried inside it is
+                        // used so completion can continue.
+                        if (right.ValueKind == ڄ.ItemKind.tyError)
+                        {
+                            return new 䋺((right as ڄ.__n34bedc56cb42c70739a6d09e).ԛ);
+                        }
+                        return new 䋺(rightType);
+
+                    case ڄ.ڃ.In:
+                        return new 䋺(this.Ꮶ);
+
+                    // Coalesce gives back the left operand unchanged, including any nullable
+                    // wrapper that was removed earlier.
+                    case ڄ.ڃ.Coalesce:
+                        return left;
+                }
+            }
+            if (resultType == null)
+            {
+                // Fallback to operator overloads. Both arguments are passed either as plain type
+                // items (when nullable) or as the original operand items.
+                ڄ.ArgumentSet arguments = new ڄ.ArgumentSet();
+                if (nullable)
+                {
+                    arguments.ݯ().ո = new 䋺(leftType);
+                }
+                else
+                {
+                    arguments.ݯ().ո = left;
+                }
+                if (nullable)
+                {
+                    arguments.ݯ().ո = new 䋺(rightType);
+                }
+                else
+                {
+                    arguments.ݯ().ո = right;
+                }
+                ڄ.ᄖ operators = new ڄ.ᄖ();
+                if ((leftType != null) && (rightType != null))
+                {
+                    // The left operand's operators are searched first; the right operand's are
+                    // searched only when no left overload survives matching.
+                    leftType.GetBinOperators(op, operators);
+                    㿰.ݩ = context;
+                    base.FindBestMatch(null, null, 㿰, leftType, operators, arguments);
+                    if (operators.Count > 0)
+                    {
+                        resultType = base.ᇤ(leftType, arguments.ᗩ, operators.ᇑ(0).ᇥ.ৼ);
+                    }
+                    else
+                    {
+                        rightType.GetBinOperators(op, operators);
+                        㿰.ݩ = context;
+                        base.FindBestMatch(null, null, 㿰, rightType, operators, arguments);
+                        if (operators.Count > 0)
+                        {
+                            resultType = base.ᇤ(rightType, arguments.ᗩ, operators.ᇑ(0).ᇥ.ৼ);
+                        }
+                    }
+                }
+            }
+            if (resultType != null)
+            {
+                if (nullable)
+                {
+                    // A nullable result is rebuilt by wrapping the result type with ᏻ, the same
+                    // way the operands were unwrapped.
+                    result = new 䋺(new ڄ.ArrayTypeWrapper(this, base.ᏻ, resultType));
+                    return result;
+                }
+                result = new 䋺(resultType);
+                return result;
+            }
+            result = new 䋻(Resources.ᰁ(base.գ(null, left) + " " + ڄ.چ.__nb3f89edde108fa1399c19cb8(op) + " " + base.գ(null, right)));
+            return result;
+        }
+
+        /// <summary>
+        /// Resolves a node's type. An anonymous method is resolved against the expected delegate in
+        /// context.䊽, and a result stored in context.䊻 takes priority. Outside a parameter list,
+        /// only meta-type results are kept; any other result becomes null.
+        /// </summary>
+        internal ڄ.ᄿ ResolveExpressionType(SymbolContext context, b.ParseNode node)
+        {
+            ڄ.ᄿ result = 䀹(context, node);
+            if (((result != null) && (result.ValueKind == ڄ.ItemKind.tyAnonymousMethod)) && (context.䊽 != null))
+            {
+                ResolveAnonymousMethod(context, context.䊽, null, result as 䌻, null);
+                if (context.䊻 != null) return context.䊻;
+            }
+            if (context.䊻 != null)
+            {
+                result = context.䊻;
+            }
+            else if ((context.䊷 == null) || (context.䊷.NodeType != b.MessageCode.ntParameters))
+            {
+                if ((result != null) && (result.ValueKind != ڄ.ItemKind.tyMetaType))
+                {
+                    result = null;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Adds one signature hint for each overload in members, skipping overloads that look the
+        /// same as earlier ones. When typeArgs is given, only members with that many generic
+        /// parameters are considered.
+        /// </summary>
+        internal void AddMethodHints(ڄ.ڎ type, SymbolContext context, [DefaultParameterValue(null)] b.㽽 typeArgs, [DefaultParameterValue(null)] IList<ڄ.ڎ> genericArgs, b.SyntaxNode node, ڄ.ᄖ members, [DefaultParameterValue(false)] bool isExtension)
+        {
+            if (!䀤(context, typeArgs, genericArgs, node))
+            {
+                return;
+            }
+            StringBuilder sb = new StringBuilder();
+            IList<ڄ.ڎ> originalArgs = genericArgs;
+            for (int i = 0; i < members.Count; i++)
+            {
+                ڄ.Member member = members.ᇑ(i);
+                if ((typeArgs != null) && (member.ᆸ != typeArgs.Units.Count))
+                {
+                    continue;
+                }
+                ڄ.ڎ owner = base.ᑷ(type, (ڄ.ᄐ)member);
+                // An earlier member counts as a duplicate when its parameter count, generic count,
+                // result type, and each parameter's modifier and type all match once instantiated
+                // on the owner. The later one is then dropped, so the first occurrence is the one
+                // kept.
+                for (int k = 0; k < i; k++)
+                {
+                    ڄ.Member other = members.ᇑ(k);
+                    ڄ.ڎ otherOwner = base.ᑷ(type, (ڄ.ᄐ)other);
+                    if (other.ᇠ != member.ᇠ)
+                    {
+                        continue;
+                    }
+                    if ((typeArgs != null) && (other.ᆸ != typeArgs.Units.Count))
+                    {
+                        continue;
+                    }
+                    if (!ڄ.CompletionProviderBase.ذ(base.ᇤ(owner, null, member.ᇥ.ৼ), base.ᇤ(otherOwner, null, other.ᇥ.ৼ), true))
+                    {
+                        continue;
+                    }
+                    for (int p = 0; p < member.ᇠ; p++)
+                    {
+                        if ((member.ᇡ(p).ᇣ != other.ᇡ(p).ᇣ) || !ڄ.CompletionProviderBase.ذ(base.ᇤ(owner, null, member.ᇡ(p).ৼ), base.ᇤ(otherOwner, null, other.ᇡ(p).ৼ), true))
+                        {
+                            other = null;
+                            break;
+                        }
+                    }
+                    if (other != null)
+                    {
+                        member = null;
+                        break;
+                    }
+                }
+                if (member == null)
+                {
+                    continue;
+                }
+                // genericArgs is reset for each member because the extension branch below replaces
+                // it with a fresh list.
+                genericArgs = originalArgs;
+                // For an extension method with no explicit generic arguments, they are inferred by
+                // matching the first parameter against the receiver type. Members that do not
+                // match are skipped.
+                if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ᇠ > 0))
+                {
+                    genericArgs = new List<ڄ.ڎ>();
+                    for (int k = 0; k < member.ᆸ; k++)
+                    {
+                        genericArgs.Add(null);
+                    }
+                    if (!base.س(member.ᇡ(0).ৼ, type, genericArgs))
+                    {
+                        continue;
+                    }
+                }
+                // The extension receiver is hidden from the hint, so parameters are shifted by
+                // one. For example, a three-parameter extension shows two.
+                b.ᄃ[] parameters = new b.ᄃ[member.ᇠ - (isExtension ? 1 : 0)];
+                for (int j = 0; j < parameters.Length; j++)
+                {
+                    ڄ.ᄠ parameter = member.ᇡ(j + (isExtension ? 1 : 0));
+                    sb.Length = 0;
+                    if (parameter.ᇢ)
+                    {
+                        sb.Append("params ");
+                    }
+                    else
+                    {
+                        switch (parameter.ᇣ)
+                        {
+                            case ڄ.ᄣ.ty_Variant:
+                                {
+                                    sb.Append("var ");
+                                    break;
+                                }
+
+                            case ڄ.ᄣ.ty_Out:
+                                {
+                                    sb.Append("out ");
+                                    break;
+                                }
+                        }
+                    }
+                    sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
+                    sb.Append(": ");
+                    sb.Append(FormatContextTypeName(context, base.ᇤ(type, genericArgs, parameter.ৼ)));
+                    ڄ.چ initializer = parameter.ሎ;
+                    if (initializer != null)
+                    {
+                        sb.Append(" := ");
+                        sb.Append(this.䀃(initializer));
+                    }
+                    parameters[j] = new b.ᄃ(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
+                }
+                string caption = "";
+                if (member.ᇪ == ڄ.MemberKind.Constructor)
+                {
+                    caption = ڄ.ڇ.գ(type);
+                }
+                else if (node.NodeType == b.MessageCode.ntMethodImpl)
+                {
+                    context.䊿.ᇂ = true;
+                    // In a method implementation, the first four characters of the member name are
+                    // dropped from the caption.
+                    caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606.Substring(4) });
+                }
+                else
+                {
+                    caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
+                }
+                b.ᄁ item = new b.ᄁ(caption, ((member.ᇥ.ৼ != null) ? (" : " + FormatContextTypeName(context, base.ᇤ(type, genericArgs, member.ᇥ.ৼ))) : ""), this.䀒(member), parameters);
+                if (member.ᆸ > 0)
+                {
+                    item.䋧 = new List<b.䋬>();
+                    for (int k = 0; k < member.ᆸ; k++)
+                    {
+                        item.䋧.Add(new b.䋬(member.ᆹ(k).ᆷ, this.䀒(member.ᆹ(k))));
+                    }
+                }
+                context.䊿.ݯ(item);
+            }
+        }
+
+        /// <summary>
+        /// Gives the type of a field or of a one-parameter property with this name. The name is
+        /// normalised first, and a field is preferred over a property. Returns null when the type
+        /// is null or nothing matches; when several properties remain, the first one is used.
+        /// </summary>
+        internal ڄ.ڎ FindNamedMemberType(SymbolContext context, ڄ.ڎ type, ڄ.ᄔ visibility, string name)
+        {
+            ڄ.ڎ result = default(ڄ.ڎ);
+            if (type == null) return result;
+            name = ڄ.ڇ.ڣ(name);
+            if (type.HasVar(visibility, name)) return ((ڄ.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
+            ڄ.ᄖ values = new ڄ.ᄖ();
+            type.GetProperties(visibility, name, true, values);
+            for (int i = values.Count - 1; i >= 0; i--)
+            {
+                if (values.ᇑ(i).ᇠ != 1) values.ᓬ(i);
+            }
+            if (values.Count == 0) return null;
+            return values.ᇑ(0).ᇡ(0).ৼ;
+        }
+
+        /// <summary>
+        /// Offers "Name := " items for visible properties, only inside a member-access or
+        /// get-message node.
+        /// </summary>
+        internal void AddPropertyAssignments(SymbolContext context, ڄ.ڎ type, ڄ.ᄔ visibility, IDEListItemCollection items)
+        {
+            if (context.ᅶ == null)
+            {
+                return;
+            }
+            if ((context.䊸.NodeType != b.MessageCode.ntMemberAccess) && (context.䊸.NodeType != b.MessageCode.ntGetMessage))
+            {
+                return;
+            }
+            if (type == null)
+            {
+                return;
+            }
+            ڄ.ᄎ[] members = null;
+            type.GetMembers(ref members);
+            int count = (members != null) ? members.Length : 0;
+            for (int i = 0; i < count; i++)
+            {
+                if (!ڄ.ڇ.Ꮗ(members[i].ሌ, visibility))
+                {
+                    continue;
+                }
+                string name = members[i].__n0f13580e8ceb19f112cc8606;
+                // A property name that is a keyword is prefixed with "&" so the inserted text
+                // still parses as an identifier.
+                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(name)))
+                {
+                    name = "&" + name;
+                }
+                name = name + " := ";
+                if ((members[i].__n5c170a7018a7fcda34b16d5b == ڄ.ᄏ.Property) || (members[i].__n5c170a7018a7fcda34b16d5b == ڄ.ᄏ.Static_Property))
+                {
+                    items.Add(new b.ᄍ(type, members[i], type, this, false)
+                    {
+                        ᆶ = name
+                    }, false);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Infers an anonymous method's result from the delegate it is assigned to. A generic type
+        /// compatible with ᐃ is first unwrapped to its first argument. The method fails when the
+        /// delegate is not a delegate type, the context is null, or the parameter count differs
+        /// from Invoke.
+        /// </summary>
+        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.ڎ delegateType, ڄ.ڎ owner, 䌻 method, IList<ڄ.ڎ> genericArgs)
+        {
+            if (((this.ᐃ != null) && this.ᐃ.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericTypeSymbol))
+            {
+                delegateType = (delegateType as ڄ.GenericTypeSymbol).ᔍ[0];
+            }
+            if (!delegateType.IsDelegate)
+            {
+                return false;
+            }
+            if (context == null)
+            {
+                return false;
+            }
+            ڄ.Member invoke = ڄ.CompletionProviderBase.ᒛ(base.ᇤ(owner, genericArgs, delegateType));
+            if ((invoke == null) || (invoke.ᇠ != method.䌦.ᆗ.Count))
+            {
+                return false;
+            }
+            ڄ.ڎ resolvedDelegate = base.ᇤ(owner, genericArgs, delegateType);
+            䎥[] locals = new 䎥[method.䌦.ᆗ.Count];
+            // Parameters are typed from Invoke and added as temporary locals. Every exit after
+            // this point removes them in reverse order, so later lookups do not see them.
+            for (int i = 0; i < method.䌦.ᆗ.Count; i++)
+            {
+                locals[i] = new 䎥(this, context, method.䌦.ᆗ[i].sb, base.ᇤ(resolvedDelegate, invoke.ᇡ(i).ৼ));
+                context.䊺.Add(locals[i]);
+            }
+            b.SyntaxNode node = null;
+            if (method.䌦.ᆗ.Count > 0)
+            {
+                node = method.䌦.ᆗ[method.䌦.ᆗ.Count - 1];
+            }
+            else
+            {
+                node = method.䌦.FindDescendantOfKind(b.MessageCode.ntExpression);
+            }
+            this.䀬(context, node, true);
+            ڄ.ᄿ bodyResult = this.䀹(context, method.䌦.ᅳ);
+            if ((bodyResult == null) || (bodyResult.ValueKind == ڄ.ItemKind.tyMetaType))
+            {
+                this.䀬(context, method.䌦.ᅳ, false);
+                for (int j = locals.Length - 1; j >= 0; j--)
+                {
+                    context.䊺.Remove(locals[j]);
+                }
+                return false;
+            }
+            ڄ.ڎ targetType = base.ᇤ(owner, genericArgs, delegateType);
+            ڄ.ڎ genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
+            if (invoke.ᇥ.ৼ != null)
+            {
+                // Unifying the declared return type with the body result fills genericArgs in
+                // place, and the caller reads it from there.
+                base.س(base.ᇤ(targetType, null, invoke.ᇥ.ৼ), genericResult, genericArgs);
+            }
+            method.䌼 = genericResult;
+            bool flag = true;
+            this.䀬(context, method.䌦.ᅳ, false);
+            for (int k = locals.Length - 1; k >= 0; k--)
+            {
+                context.䊺.Remove(locals[k]);
+            }
+            return flag;
+        }
+    }
+}

@@ -1,0 +1,508 @@
+namespace a {
+  using b;
+  using System.Collections.Generic;
+  using System.Globalization;
+  using System.IO;
+  using System.Text;
+
+  [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+  public partial class CodeCompletionProvider : ڄ.CompletionProviderBase {
+    #region Fields
+    private Dictionary<string, 䂸> FleCacheH;
+    private System.DateTime LastFleCacheHScanDate;
+    private ᅗ.ᅖ ProjFilesCache;
+    private bool MustScanInTodayCacheMode;
+    private ڄ.ᅑ assemblyLoader;
+    private List<string> PriraraCacheAssemblyFileList;
+    private List<string> PriraraCacheFileList;
+    private string currentUnitName;
+    private string currentFileName;
+    private bool IgnoreDefaultPath;
+    private List<ڄ.ڎ> IgnoreDefaultPath_n;
+    private System.Collections.Hashtable FileNameContexts;
+    private List<ڄ.ڎ> _ScannedFileNames;
+    private bool allowUnqualified;
+    private Ӕ.㴒 AddFileHooks;
+    private bool RefreshingDocumentHierarchy;
+    private System.Collections.Specialized.StringCollection ChildFilesToAdd;
+    private string currentPath;
+    private string RCO;
+    private ScopeDictionary childScopes;
+    private bool stateFlag1;
+    private string outputName;
+    private bool ignoreCase;
+    private bool allowNested;
+    private bool stateFlag2;
+    public const ڄ.ItemKind CustomItemKind1 = (ڄ.ItemKind)65536;
+    public const ڄ.ItemKind CustomItemKind2 = (ڄ.ItemKind)65537;
+    public const ڄ.ItemKind CustomItemKind3 = (ڄ.ItemKind)65538;
+    public const ڄ.ItemKind CustomItemKind4 = (ڄ.ItemKind)65539;
+    public const ڄ.ItemKind CustomItemKind5 = (ڄ.ItemKind)65540;
+    public const ڄ.ItemKind CustomItemKind6 = (ڄ.ItemKind)65541;
+    #endregion
+    /// <summary> Fixes relative include paths. Takes the pth and processes any directive
+    ///   to go up in the folder tree (like : C:\test\..\myApp turns to C:\myApp
+    /// </summary>
+    /// <param name="pth">The pth.</param>
+    private static string Fix(string pth) {
+      if (pth == null) return null;
+      if (pth.IndexOf("..") == -1) return null;
+      List<string> lst = new List<string>(pth.Split(Path.DirectorySeparatorChar));
+      int i = 1;
+      while (i < lst.Count) {
+        if (lst[i] == "..") {
+          lst.RemoveAt(i);
+          lst.RemoveAt(i - 1);
+          i -= 2;
+        }
+        i++;
+        if (i == 0) break;
+      }
+      return string.Join(new string(Path.DirectorySeparatorChar, 1), lst.ToArray());
+    }
+    private bool IsKindOfTrivia(string ms) {
+      if (ms.StartsWith("#", System.StringComparison.Ordinal)) {
+        ms = ms.Substring(1);
+        if (ms.IndexOfAny(new char[] {'\'', '#'}) == -1)
+          return true;
+        return false;
+      }
+      else if (ms.StartsWith("'", System.StringComparison.Ordinal)) {
+        if (ms == "''''") return true;
+        return ms.Length == 3;
+      }
+      return false;
+    }
+    private void addGetter(b.IndexerDeclaration p, BranoMex.Prirara.CodeModel.IDEListItemCollection UL2) {
+      bool hasField = false,
+        hasIndexed = false;
+      StringBuilder sb = new StringBuilder();
+      string fieldName, valueName, funcName, funcNameWoIs;
+      b.CompletionItem fld, m = null, m2;
+      NamedSymbol p1;
+      string sF, intfT = "", cl = "";
+      fieldName = p.Name.GetString(false);
+      valueName = "f" + fieldName;
+      funcName = "get_" + fieldName;
+      funcNameWoIs = "Get" + fieldName;
+      string tpe = p.ৼ.ᇭ().Trim();
+      string compFieldName = ڄ.ڇ.ᅰ(valueName);
+      string compFuncName = ڄ.ڇ.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      UL2.DefaultItem = null;
+      for (int i = 0; i < UL2.Count; i++) {
+        if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
+          hasField = true;
+          if (UL2.DefaultItem == null) UL2.DefaultItem = UL2[i];
+        }
+        if (!hasIndexed && UL2[i].Name.ToLowerInvariant() == compFuncName) {
+          hasIndexed = true;
+          UL2.DefaultItem = UL2[i];
+        }
+        if (!hasIndexed && UL2[i].Name.ToLowerInvariant() == compFuncNameWoIs) {
+          hasIndexed = true;
+          UL2.DefaultItem = UL2[i];
+        }
+      }
+
+      p1 = p.ᅲ(b.MessageCode.㾝, b.MessageCode.إ);
+      if (p1 is b.Scope && (p1 as b.Scope).ᆒ == null)
+        return;
+      if (p1 is b.㾝 && (p1 as b.㾝).ᆒ == null)
+        return;
+      if (p1 != null) if (p1.NodeType == b.MessageCode.إ)
+          cl = ((b.Scope)p1).ᆌ;
+        else
+          cl = p1.ᇸ;
+      if (!hasField && !p.ᇂ) {
+        fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
+        if (p.ፁ)
+          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
+        else
+          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
+        (fld as b.CompletionItem).ᆭ = p1;
+        UL2.Add(fld, false);
+        if (UL2.DefaultItem == null) UL2.DefaultItem = fld;
+      }
+      if (!hasIndexed) {
+        m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
+        (m as b.CompletionItem).ᆭ = p1;
+        m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
+        (m2 as b.CompletionItem).ᆭ = p1;
+        if (p.ፁ)
+          intfT = "class ";
+        if (p.ᇂ) {
+          sb.Append('(');
+          for (int i = 0; i < p.䈟; i++) {
+            if (i > 0) sb.Append("; ");
+            sb.Append(p.䈫(i).ᇭ().Trim());
+          }
+          sb.Append(')');
+          sF = sb.ToString();
+          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcName, sF, tpe, cl);
+          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, tpe, cl);
+        }
+        else {
+          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
+          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
+        }
+        UL2.Add(m, false);
+        UL2.Add(m2, false);
+      }
+      if (UL2.DefaultItem == null) UL2.DefaultItem = m;
+    }
+    private void addSetter(b.IndexerDeclaration p, BranoMex.Prirara.CodeModel.IDEListItemCollection UL2) {
+      bool hasField = false,
+        HandleDefault = false;
+      StringBuilder sb = new StringBuilder();
+      string fieldName, valueName, funcName, funcNameWoIs;
+      b.CompletionItem fld = null, m = null, m2;
+      NamedSymbol p1;
+      string sF, intfT = "", cl = "";
+      fieldName = p.Name.GetString(false);
+      valueName = "f" + fieldName;
+      funcName = "set_" + fieldName;
+      funcNameWoIs = "Set" + fieldName;
+      string tpe = p.ৼ.ᇭ().Trim();
+      string compFieldName = ڄ.ڇ.ᅰ(valueName);
+      string compFuncName = ڄ.ڇ.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      UL2.DefaultItem = null;
+      for (int i = 0; i < UL2.Count; i++) {
+        if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
+          hasField = true;
+          if (UL2.DefaultItem == null) UL2.DefaultItem = UL2[i];
+        }
+        if (!HandleDefault && UL2[i].Name.ToLowerInvariant() == compFuncName) {
+          HandleDefault = true;
+          UL2.DefaultItem = UL2[i];
+        }
+        if (!HandleDefault && UL2[i].Name.ToLowerInvariant() == compFuncNameWoIs) {
+          HandleDefault = true;
+          UL2.DefaultItem = UL2[i];
+        }
+      }
+      
+      p1 = p.ᅲ(b.MessageCode.㾝, b.MessageCode.إ);
+      if (p1 is b.Scope && (p1 as b.Scope).ᆒ == null)
+        return;
+      if (p1 is b.㾝 && (p1 as b.㾝).ᆒ == null)
+        return;
+      if (p1 != null) if (p1.NodeType == b.MessageCode.إ)
+          cl = ((b.Scope)p1).ᆌ;
+        else
+          cl = p1.ᇸ;
+
+      if (!hasField && !p.ᇂ) {
+        fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
+        if (p.ፁ)
+          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
+        else
+          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
+        (fld as b.CompletionItem).ᆭ = p1;
+        UL2.Add(fld, false);
+      }
+      if (!HandleDefault) {
+        m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
+        (m as b.CompletionItem).ᆭ = p1;
+        m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
+        (m2 as b.CompletionItem).ᆭ = p1;
+        if (p.ፁ)
+          intfT = "class ";
+        if (p.ᇂ) {
+          sb.Append('(');
+          for (int i = 0; i < p.䈟; i++) {
+            if (i > 0) sb.Append("; ");
+            sb.Append(p.䈫(i).ᇭ().Trim());
+          }
+          sb.AppendFormat("; value: {0})", tpe);
+          sF = sb.ToString();
+          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcName, sF, cl);
+          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, cl);
+        }
+        else {
+          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
+          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
+        }
+        UL2.Add(m, false);
+        UL2.Add(m2, false);
+      }
+      if (UL2.DefaultItem == null) UL2.DefaultItem = m ?? fld;
+    }
+    private void TriggerAddFileHooks(bool mayBeUI) {
+      IgnoreDefaultPath = mayBeUI;
+      if (!mayBeUI && MustScanInTodayCacheMode)
+        RebuildAssemblies();
+    }
+    private static string RelativePathToValue(ڄ.چ s) {
+      string Result;
+      switch (s.ڎ) {
+      case 1:
+        Result = s.ڏ ? "true" : "false";
+        break;
+      case 2:
+        char charValue = s.ڑ;
+
+        // the character must always represent a valid Prirara character constant
+        // in order to handle #-tags this is what we need, just this
+        if (charValue >= '(' & charValue <= 127 | charValue >= ' ' & charValue <= '&')
+        // exclude the ASCII control tags and ' itself
+          Result = "'" + new string(s.ڑ, 1) + "'";
+        else Result = "#" + ((int)s.ڑ).ToString();
+        break;
+      case 3:
+        Result = s.ږ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 4:
+        Result = s.ڐ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 5:
+        Result = s.ړ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 6:
+        Result = s.ڙ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 7:
+        Result = s.ڔ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 8:
+        Result = s.ښ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 9:
+        Result = s.ڕ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 10:
+        Result = s.ڛ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 11:
+        Result = s.ڗ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 12:
+        Result = s.ڒ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      case 13: // String
+        StringBuilder sb = new StringBuilder();
+        bool fQuote = false;
+        string v = s.ژ;
+        if (v == null) return "nil";
+        if (v.Length == 0) return "''";
+        for (int i = 0; i < v.Length; i++) {
+          if (v[i] != '\'' && ((v[i] >= ' ' && v[i] <= '&') ||
+            (v[i] >= '(' && v[i] <= 127)))
+          {
+            // see condition for single chars above
+            if (!fQuote) sb.Append('\'');
+            fQuote = true;
+            sb.Append(v[i]);
+          }
+          else if (v[i] == '\'') {
+            if (fQuote) sb.Append("''");
+            else sb.Append("#39");
+          }
+          else // control char, requires #-tag
+          {
+            if (fQuote) sb.Append('\'');
+            fQuote = false;
+            sb.Append('#');
+            sb.Append((int)v[i]);
+          }
+        }
+        if (fQuote) sb.Append('\'');
+        Result = sb.ToString();
+        break;
+      case 18: // nil
+        Result = "nil";
+        break;
+      case 201: // external
+        Result = s.ژ;
+        break;
+      case 203:
+        Result = s.ڕ.ToString(NumberFormatInfo.InvariantInfo);
+        break;
+      default:
+        Result = "{ unknown }";
+        break;
+      }
+      return Result;
+    }
+    protected void LoadSystemTypes() {
+      string prefix = ڄ.ڇ.__n98487298a64a135521f82915 + ".";
+      string cirrusPrefix = "BranoMex.Prirara.System.";
+      enterILLock();
+      try {
+        try {
+          base.FByteTypeDef = Settings.ទ("SYSTEM.BYTE");
+          RegBaseAspect(base.FByteTypeDef);
+          base.FBooleanTypeDef = Settings.ទ("SYSTEM.BOOLEAN");
+          RegBaseAspect(base.FBooleanTypeDef);
+          base.FCharTypeDef = Settings.ទ("SYSTEM.CHAR");
+          RegBaseAspect(base.FCharTypeDef);
+          base.FStringTypeDef = Settings.ទ("SYSTEM.STRING");
+          RegBaseAspect(base.FStringTypeDef);
+          base.FSByteTypeDef = Settings.ទ("SYSTEM.SBYTE");
+          RegBaseAspect(base.FSByteTypeDef);
+          base.FInt16TypeDef = Settings.ទ("SYSTEM.INT16");
+          RegBaseAspect(base.FInt16TypeDef);
+          base.FUInt16TypeDef = Settings.ទ("SYSTEM.UINT16");
+          RegBaseAspect(base.FUInt16TypeDef);
+          base.FInt32TypeDef = Settings.ទ("SYSTEM.INT32");
+          RegBaseAspect(base.FInt32TypeDef);
+          base.FUInt32TypeDef = Settings.ទ("SYSTEM.UINT32");
+          RegBaseAspect(base.FUInt32TypeDef);
+          base.FInt64TypeDef = Settings.ទ("SYSTEM.INT64");
+          RegBaseAspect(base.FInt64TypeDef);
+          base.FUInt64TypeDef = Settings.ទ("SYSTEM.UINT64");
+          RegBaseAspect(base.FUInt64TypeDef);
+          base.FSingleTypeDef = Settings.ទ("SYSTEM.SINGLE");
+          RegBaseAspect(base.FSingleTypeDef);
+          base.FDoubleTypeDef = Settings.ទ("SYSTEM.DOUBLE");
+          RegBaseAspect(base.FDoubleTypeDef);
+          base.FIntPtrTypeDef = Settings.ទ("SYSTEM.INTPTR");
+          RegBaseAspect(base.FIntPtrTypeDef);
+          base.FUIntPtrTypeDef = Settings.ទ("");
+          RegBaseAspect(base.FUIntPtrTypeDef);
+          base.FObjectTypeDef = Settings.ទ("SYSTEM.OBJECT");
+          RegBaseAspect(base.FObjectTypeDef);
+          base.FNullableTypeDef = Settings.ទ("SYSTEM.NULLABLE`1");
+          if (base.FNullableTypeDef != null) RegBaseAspect(base.FNullableTypeDef);
+          base.FActivatorTypeDef = Settings.ទ("SYSTEM.ACTIVATOR");
+          RegBaseAspect(base.FActivatorTypeDef);
+          base.FTArrayTypeDef = Settings.ទ("SYSTEM.ARRAY");
+          RegBaseAspect(base.FTArrayTypeDef);
+          base.FFlagsAttributeTypeDef = Settings.ទ("SYSTEM.FLAGSATTRIBUTE");
+          RegBaseAspect(base.FFlagsAttributeTypeDef);
+          base.FDefaultMemberTypeDef = Settings.ទ("SYSTEM.REFLECTION.DEFAULTMEMBERATTRIBUTE");
+          RegBaseAspect(base.FDefaultMemberTypeDef);
+          base.FObsoleteTypeDef = Settings.ទ("SYSTEM.OBSOLETEATTRIBUTE");
+          RegBaseAspect(base.FObsoleteTypeDef);
+          base.FConditionalTypeDef = Settings.ទ("SYSTEM.DIAGNOSTICS.CONDITIONALATTRIBUTE");
+          RegBaseAspect(base.FConditionalTypeDef);
+          base.FAttributeTypeDef = Settings.ទ("SYSTEM.ATTRIBUTE");
+          RegBaseAspect(base.FAttributeTypeDef);
+          base.FSecurityAttributeTypeDef = Settings.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYATTRIBUTE");
+          if (base.FSecurityAttributeTypeDef != null) RegBaseAspect(base.FSecurityAttributeTypeDef);
+          base.FDebuggableAttributeTypeDef = Settings.ទ("SYSTEM.DIAGNOSTICS.DEBUGGABLEATTRIBUTE");
+          base.FSecurityActionTypeDef = Settings.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYACTION");
+          if (base.FSecurityActionTypeDef != null) RegBaseAspect(base.FSecurityActionTypeDef);
+          base.FAttributeUsageAttributeTypeDef = Settings.ទ("SYSTEM.ATTRIBUTEUSAGEATTRIBUTE");
+          RegBaseAspect(base.FAttributeUsageAttributeTypeDef);
+          base.FValueTypeDef = Settings.ទ("SYSTEM.VALUETYPE");
+          RegBaseAspect(base.FValueTypeDef);
+          base.FTypeTypeDef = Settings.ទ("SYSTEM.TYPE");
+          RegBaseAspect(base.FTypeTypeDef);
+          base.FVoidType = Settings.ទ("SYSTEM.VOID");
+          RegBaseAspect(base.FVoidType);
+          base.FIEnumerableTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.IENUMERABLE");
+          RegBaseAspect(base.FIEnumerableTypeDef);
+          base.FIEnumerableOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERABLE`1");
+          if (base.FIEnumerableOfTypeDef != null) RegBaseAspect(base.FIEnumerableOfTypeDef);
+          base.FIListOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.ILIST`1");
+          if (base.FIListOfTypeDef != null) RegBaseAspect(base.FIListOfTypeDef);
+          base.FICollectionOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.ICOLLECTION`1");
+          if (base.FICollectionOfTypeDef != null) RegBaseAspect(base.FICollectionOfTypeDef);
+          base.FIEnumeratorTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.IENUMERATOR");
+          RegBaseAspect(base.FIEnumeratorTypeDef);
+          base.FIEnumeratorOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERATOR`1");
+          if (base.FIEnumeratorOfTypeDef != null) RegBaseAspect(base.FIEnumeratorOfTypeDef);
+          base.FNotImplementedException = Settings.ទ("SYSTEM.NOTIMPLEMENTEDEXCEPTION");
+          if (base.FNotImplementedException != null) RegBaseAspect(base.FNotImplementedException);
+          base.FExceptionTypeDef = Settings.ទ("SYSTEM.EXCEPTION");
+          base.FIDisposableTypeDef = Settings.ទ("SYSTEM.IDISPOSABLE");
+          RegBaseAspect(base.FIDisposableTypeDef);
+          base.FExtensionAttributeDef = Settings.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.EXTENSIONATTRIBUTE");
+          if (base.FExtensionAttributeDef != null) RegBaseAspect(base.FExtensionAttributeDef);
+          base.FCompilerGeneratedAttributeDef = Settings.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.COMPILERGENERATEDATTRIBUTE");
+          if (base.FCompilerGeneratedAttributeDef != null) RegBaseAspect(base.FCompilerGeneratedAttributeDef);
+          base.FStringBuilderTypeDef = Settings.ទ("SYSTEM.TEXT.STRINGBUILDER");
+          RegBaseAspect(base.FStringBuilderTypeDef);
+          base.FMethodInfoTypeDef = Settings.ទ("SYSTEM.REFLECTION.METHODINFO");
+          RegBaseAspect(base.FMethodInfoTypeDef);
+          base.FExpressionTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.EXPRESSION");
+          if (base.FExpressionTypeDef == null) base.FExpressionTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION");
+          if (base.FExpressionTypeDef != null) RegBaseAspect(base.FExpressionTypeDef);
+          base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.EXPRESSION`1");
+          if (base.FExpressionOfTypeDef == null) base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1");
+          if (base.FExpressionOfTypeDef != null) base.RegOpenTypeAspect(base.FExpressionOfTypeDef);
+          base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION");
+          if (base.FParameterExpressionTypeDef == null) base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION");
+          if (base.FParameterExpressionTypeDef != null) RegBaseAspect(base.FParameterExpressionTypeDef);
+          base.FFieldInfoTypeDef = Settings.ទ("SYSTEM.REFLECTION.FIELDINFO");
+          RegBaseAspect(base.FFieldInfoTypeDef);
+          base.FConstructorInfoTypeDef = Settings.ទ("SYSTEM.REFLECTION.CONSTRUCTORINFO");
+          RegBaseAspect(base.FConstructorInfoTypeDef);
+          base.FParamArrayAttributeTypeDef = Settings.ទ("SYSTEM.PARAMARRAYATTRIBUTE");
+          RegBaseAspect(base.FParamArrayAttributeTypeDef);
+          base.FMarshalByRefObjTypeDef = Settings.ទ("SYSTEM.MARSHALBYREFOBJECT");
+          if (base.FMarshalByRefObjTypeDef != null) RegBaseAspect(base.FMarshalByRefObjTypeDef);
+          base.FMulticastDelegateTypeDef = Settings.ទ("SYSTEM.MULTICASTDELEGATE");
+          RegBaseAspect(base.FMulticastDelegateTypeDef);
+          base.FDelegateTypeDef = Settings.ទ("SYSTEM.DELEGATE");
+          RegBaseAspect(base.FDelegateTypeDef);
+          base.FFuncGenDelegateTypeDef = Settings.ទ("SYSTEM.FUNC`1");
+          if (base.FFuncGenDelegateTypeDef != null) RegBaseAspect(base.FFuncGenDelegateTypeDef);
+          base.FActionDelegateTypeDef = Settings.ទ("SYSTEM.ACTION");
+          if (base.FActionDelegateTypeDef != null) RegBaseAspect(base.FActionDelegateTypeDef);
+          base.IParallelEnumerable = Settings.ទ("SYSTEM.LINQ.IPARALLELENUMERABLE`1");
+          if (base.IParallelEnumerable != null) RegBaseAspect(base.IParallelEnumerable);
+          base.IQueryable = Settings.ទ("SYSTEM.LINQ.IQUERYABLE`1");
+          if (base.IQueryable != null) RegBaseAspect(base.IQueryable);
+          base.FLinqQueryableClass = Settings.ទ("SYSTEM.LINQ.QUERYABLE");
+          if (base.FLinqQueryableClass != null) RegBaseAspect(base.FLinqQueryableClass);
+          base.FLinqEnumerableClass = Settings.ទ("SYSTEM.LINQ.ENUMERABLE");
+          if (base.FLinqEnumerableClass != null) RegBaseAspect(base.FLinqEnumerableClass);
+          base.FLinqParallelEnumerableClass = Settings.ទ("SYSTEM.LINQ.PARALLELENUMERABLE");
+          if (base.FLinqParallelEnumerableClass != null) RegBaseAspect(base.FLinqParallelEnumerableClass);
+          base.FBaseAspectType = Settings.ទ("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT");
+          RegEquivalences(cirrusPrefix + "WideChar", prefix + "WIDECHAR", base.FCharTypeDef);
+          RegEquivalences(cirrusPrefix + "WideString", prefix + "WIDESTRING", base.FStringTypeDef);
+          RegEquivalences(cirrusPrefix + "ShortInt", prefix + "SHORTINT", base.FSByteTypeDef);
+          RegEquivalences(cirrusPrefix + "Word", prefix + "WORD", base.FUInt16TypeDef);
+          RegEquivalences(cirrusPrefix + "SmallInt", prefix + "SMALLINT", base.FInt16TypeDef);
+          RegEquivalences(cirrusPrefix + "LongInt", prefix + "LONGINT", base.FInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "Integer", prefix + "INTEGER", base.FInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "Cardinal", prefix + "CARDINAL", base.FUInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "LongWord", prefix + "LONGWORD", base.FUInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "NativeInt", prefix + "NATIVEINT", base.FIntPtrTypeDef);
+          RegEquivalences(cirrusPrefix + "NativeUInt", prefix + "NATIVEUINT", base.FUIntPtrTypeDef);
+          RegEquivalences(cirrusPrefix + "Extended", prefix + "EXTENDED", base.FDoubleTypeDef);
+          RegEquivalences(cirrusPrefix + "Real", prefix + "REAL", base.FDoubleTypeDef);
+          if (base.FVoidType != null) RegEquivalences(cirrusPrefix + "Pointer", prefix + "POINTER", base.FVoidType.GetAsUnmanagedPointer());
+        }
+        finally {
+          leaveILLock();
+        }
+      }
+      catch {
+        throw new EBaseAspectLoadFailed(BranoMex.Prirara.Compiler.Properties.Resources.ErrBaseAspectsNotLoaded);
+      }
+    }
+    protected NamedSymbol CheckCalledCtor(SymbolContext c) {
+      NamedSymbol Result = default(NamedSymbol);
+      if (c.ݩ == null || !(c.Scope is ᄬ)) return Result;
+      for (int i = 0; i < (c.Scope as ᄬ).ᇱ.Count; i++) {
+        Result = (c.Scope as ᄬ).ᇱ[i];
+        if (Result == null) continue;
+        if (Result.Root == c.䊷.Root) return Result;
+      }
+      return null;
+    }
+    internal static b.SyntaxNode GoToFirstNonCommentChild(b.SyntaxNode Node) {
+      b.SyntaxNode child;
+      do {
+        child = Node.PrevSibling(true);
+        if (child == null) Node = Node.ᅭ;
+        else {
+          while (child.ا != 0) {
+            Node = child[child.ا - 1];
+            if (!Node.IsCodeNode) Node = Node.PrevSibling(true);
+            if (Node == null) break;
+            child = Node;
+          }
+          break;
+        }
+        if (Node != null && Node.NodeType == b.MessageCode.Unit) break;
+      } while (Node != null);
+      return child;
+    }
+  }
+}

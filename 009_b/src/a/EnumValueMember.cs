@@ -1,0 +1,183 @@
+namespace a {
+  using System;
+  using System.ComponentModel;
+  using System.Text;
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// An enum value exposed as a static constant whose type is the enum itself.
+  /// </summary>
+  public class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant {
+    private int hash;
+    private string upperName;
+    private CodeClass declaringType;
+    private b.EnumValueNode node;
+    private object tag;
+    private ڄ.AttributeCollection cache;
+
+    public int Index {
+      get {
+        return this.hash;
+      }
+    }
+
+    bool ISourceElement.IsExternal() {
+      return this.declaringType.External;
+    }
+
+    /// <summary>
+    /// The attribute collection is created on first access and kept for later calls.
+    /// </summary>
+    private ڄ.AttributeCollection GetCache() {
+      if (this.cache != null) {
+        return this.cache;
+      }
+      this.cache = new ڄ.AttributeCollection();
+      return this.cache;
+    }
+
+    public EnumValueMember(b.EnumValueNode valueNode, CodeClass ownerType) {
+      this.node = valueNode;
+      this.declaringType = ownerType;
+      this.upperName = ڄ.NameUtils.NormalizeName(this.RawName);
+      this.hash = ڄ.NameUtils.HashName(this.upperName);
+    }
+
+    public ڄ.SlotInfo GetMemberSlot(int slot) {
+      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+      return result;
+    }
+
+    public object Tag {
+      get {
+        return this.tag;
+      }
+      set {
+        this.tag = value;
+      }
+    }
+
+    public ObsoleteAttribute ObsoleteInfo {
+      get {
+        return null;
+      }
+    }
+
+    public ڄ.AttributeCollection Cache {
+      get {
+        return this.GetCache();
+      }
+    }
+
+    public ڄ.CodeType ResolvedType {
+      get {
+        return this.declaringType;
+      }
+    }
+
+    public bool IsStatic {
+      get {
+        return true;
+      }
+    }
+
+    /// <summary>
+    /// Enum values report both static and abstract as true, and are always hidden.
+    /// </summary>
+    public bool IsAbstract {
+      get {
+        return true;
+      }
+    }
+
+    public ڄ.Visibility Visibility {
+      get {
+        return ڄ.Visibility.Public;
+      }
+    }
+
+    public EditorBrowsableState BrowsableState {
+      get {
+        return EditorBrowsableState.Always;
+      }
+    }
+
+    public b.AttributeList Attributes {
+      get {
+        return null;
+      }
+    }
+
+    public string RawName {
+      get {
+        return this.node.Identifier.GetString(false);
+      }
+    }
+
+    public string UpperName {
+      get {
+        return this.upperName;
+      }
+    }
+
+    public ڄ.Category MemberKind {
+      get {
+        return ڄ.Category.EnumValue;
+      }
+    }
+
+    public ڄ.CodeType DeclaringType {
+      get {
+        return this.declaringType;
+      }
+    }
+
+    public ڄ.CodeType ResolvedTypeAlias {
+      get {
+        return this.ResolvedType;
+      }
+    }
+
+    public bool IsHidden {
+      get {
+        return true;
+      }
+    }
+
+    public b.SyntaxNode Node {
+      get {
+        return this.node;
+      }
+    }
+
+    public bool External {
+      get {
+        return ((ISourceElement)this).IsExternal();
+      }
+    }
+
+    public string SourceText {
+      get {
+        return this.node.GetText();
+      }
+    }
+
+    public bool IsVirtual {
+      get {
+        return false;
+      }
+    }
+
+    public int Index5 {
+      get {
+        return 0;
+      }
+    }
+
+    public bool IsMember {
+      get {
+        return true;
+      }
+    }
+  }
+}

@@ -1,0 +1,56 @@
+namespace a {
+    public interface ICodeElement : INodeElement, Member {
+        bool CanRename();
+        bool CanDelete();
+        bool CanMove();
+        bool CanRenameTo(string name);
+        bool CanExtract();
+        b.ClassNode Owner { get; }
+        int Index { get; }
+        b.ScopeNode Scope { get; }
+    }
+
+    public interface INodeElement {
+        bool IsValid();
+        b.SyntaxNode Node { get; }
+        string Text { get; }
+    }
+
+    public interface IFieldElement : FieldMember {
+        int Index { get; }
+        b.ClassNode Owner { get; }
+    }
+
+    public interface IEventElement : EventMember {
+        int Index { get; }
+        bool IsReadOnly { get; }
+    }
+
+    public enum ActivationState : int {
+        Inactive = 0, Active = 1
+    }
+
+    /// <summary>
+    /// Flags enum, so values can be combined. None has to stay zero.
+    /// </summary>
+    [System.Flags]
+    public enum LookupOptions : int {
+        None = 0, IncludeHidden = 1
+    }
+
+    public enum MatchMode : int {
+        Exact = 0, Prefix = 1
+    }
+
+    /// <summary>
+    /// The explicit values fix the order field, property, event, method, so any code that relies on
+    /// the numbers keeps working.
+    /// </summary>
+    public enum CodeElementKind : int {
+        Field = 0, Property = 1, Event = 2, Method = 3
+    }
+
+    internal enum LoggingMode : int {
+        Off = 0, On = 1
+    }
+}

@@ -1,0 +1,195 @@
+namespace a {
+  using System;
+  using System.ComponentModel;
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// A single name in a field declaration; a node with several names yields one FieldMember per
+  /// name, selected by nameIndex.
+  /// </summary>
+  public class FieldMember : ISourceElement, IIndexedElement, ڄ.IVariable {
+    private int hash;
+    private string upperName;
+    private CodeCompletionProvider provider;
+    private CodeClass declaringType;
+    private int nameIndex;
+    private b.FieldNode node;
+    private object tag;
+
+    public int Index {
+      get {
+        return this.hash;
+      }
+    }
+
+    public EditorBrowsableState BrowsableState {
+      get {
+        EditorBrowsableState state = EditorBrowsableState.Always;
+        // Reads the first argument of EditorBrowsable only when it is a qualified name; text that
+        // does not parse to a state falls back to Always.
+        b.AttributeNode attribute = (this.node.Attributes.FindAttribute("System.ComponentModel.EditorBrowsable") as b.AttributeNode);
+        if (attribute != null && attribute.Arguments.Items.Count > 0) {
+          b.ParseNode argument = attribute.Arguments.Items[0].Value;
+          if (argument.Count > 0 && argument[0] is b.QualifiedName) {
+            string text = argument[0].GetString(false).Trim();
+            try {
+              state = (EditorBrowsableState)Enum.Parse(typeof(EditorBrowsableState), text);
+            }
+            catch {
+            }
+          }
+        }
+        return state;
+      }
+    }
+
+    bool ISourceElement.IsExternal() {
+      return this.declaringType.External;
+    }
+
+    public FieldMember(b.FieldNode fieldNode, int index, CodeClass ownerType, CodeCompletionProvider completionProvider) {
+      this.provider = completionProvider;
+      this.node = fieldNode;
+      this.nameIndex = index;
+      this.declaringType = ownerType;
+      // Hash and normalized name are fixed at construction; renaming the node later does not
+      // update them.
+      this.upperName = ڄ.NameUtils.NormalizeName(this.RawName);
+      this.hash = ڄ.NameUtils.HashName(this.upperName);
+    }
+
+    public ڄ.SlotInfo GetMemberSlot(int slot) {
+      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+      return result;
+    }
+
+    public object Tag {
+      get {
+        return this.tag;
+      }
+      set {
+        this.tag = value;
+      }
+    }
+
+    public ObsoleteAttribute ObsoleteInfo {
+      get {
+        return null;
+      }
+    }
+
+    public b.AttributeList Document {
+      get {
+        return this.node.Attributes;
+      }
+    }
+
+    public ڄ.CodeType ResolvedType {
+      get {
+        // Resolved without a member context, against the declaring type's document, on every
+        // access.
+        return this.provider.ResolveTypeReference((ڄ.Member)null, (ڄ.CodeType)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
+      }
+    }
+
+    public bool IsStatic {
+      get {
+        return this.node.IsStatic;
+      }
+    }
+
+    public bool IsAbstract {
+      get {
+        return this.node.HasModifier(Lexer.TokenKind.Abstract);
+      }
+    }
+
+    public ڄ.Visibility Visibility {
+      get {
+        return b.KeywordRegistry.ToVisibility(this.node.VisibilityToken);
+      }
+    }
+
+    public string RawName {
+      get {
+        return this.node[this.nameIndex].GetString(false);
+      }
+    }
+
+    public string UpperName {
+      get {
+        return this.upperName;
+      }
+    }
+
+    public ڄ.CodeType DeclaringType {
+      get {
+        return this.declaringType;
+      }
+    }
+
+    public ڄ.CodeType ResolvedTypeAlias {
+      get {
+        return this.ResolvedType;
+      }
+    }
+
+    /// <summary>
+    /// Static fields are hidden.
+    /// </summary>
+    public bool IsHidden {
+      get {
+        return this.IsStatic;
+      }
+    }
+
+    public b.FieldNode Source {
+      get {
+        return this.node;
+      }
+    }
+
+    public b.SyntaxNode Node {
+      get {
+        // Always points at the first name, even for later names in the same declaration.
+        return ((this.node.NameCount <= 0) ? null : this.node[0]);
+      }
+    }
+
+    public bool External {
+      get {
+        return ((ISourceElement)this).IsExternal();
+      }
+    }
+
+    public string SourceText {
+      get {
+        return this.node.GetText();
+      }
+    }
+
+    public ڄ.Category MemberKind {
+      get {
+        return ڄ.Category.Field;
+      }
+    }
+
+    public bool IsVirtual {
+      get {
+        return false;
+      }
+    }
+
+    public int Index2 {
+      get {
+        return 0;
+      }
+    }
+
+    public bool IsMember {
+      get {
+        return true;
+      }
+    }
+  }
+}

@@ -1,0 +1,333 @@
+namespace a {
+  using System;
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// Wraps a method of a generic type so that its parameter and return types are instantiated for
+  /// declaringType; every other query is passed through to the wrapped member.
+  /// </summary>
+  class InstantiatedMember : ICodeElement, ISourceElement, ڄ.Member {
+    private ڄ.CodeType declaringType;
+    private ڄ.Member member;
+    private string overrideName;
+    private InstantiatedParameter[] parameters;
+    private InstantiatedParameter returnParameter;
+    private bool processed;
+    private object tag;
+
+    public bool IsOperator() {
+      return this.Kind == ڄ.MemberKind.Operator;
+    }
+
+    public bool IsDestructor() {
+      return this.Kind == ڄ.MemberKind.Destructor;
+    }
+
+    public bool IsConstructor() {
+      return this.Kind == ڄ.MemberKind.Constructor;
+    }
+
+    public bool IsSymbolDefined(string name) {
+      bool result = default(bool);
+      if (this.member is ICodeElement) {
+        result = (this.member as ICodeElement).IsSymbolDefined(name);
+      }
+      return result;
+    }
+
+    public bool IsExternal() {
+      return false;
+    }
+
+    /// <summary>
+    /// baseMember must implement IMethod; the casts throw otherwise. Parameters are wrapped once
+    /// here, in the same order.
+    /// </summary>
+    public InstantiatedMember(ڄ.CodeType ownerType, ڄ.Member baseMember) {
+      this.declaringType = ownerType;
+      this.member = baseMember;
+      this.returnParameter = new InstantiatedParameter(this.declaringType, ((ڄ.IMethod)this.member).ReturnParameter);
+      this.parameters = new InstantiatedParameter[((ڄ.IMethod)this.member).ParameterCount];
+      int i;
+      int last = this.parameters.Length - 1;
+      i = 0;
+      if (i <= last) {
+        last++;
+        do  {
+          this.parameters[i] = new InstantiatedParameter(this.declaringType, ((ڄ.IMethod)this.member).GetParameter(i));
+          i++;
+        } while (i != last);
+      }
+      return;
+    }
+
+    /// <summary>
+    /// Returns the wrapper, not the original parameter; an out-of-range index throws.
+    /// </summary>
+    public ڄ.IParameter GetParameter(int index) {
+      return this.parameters[index];
+    }
+
+    /// <summary>
+    /// When OverrideName is set it replaces the wrapped member's name, normalized here the same way
+    /// other upper names are.
+    /// </summary>
+    public string ResolveName() {
+      if (this.overrideName != null) {
+        return ڄ.NameUtils.NormalizeName(this.overrideName);
+      }
+      return ((ڄ.INamed)this.member).UpperName;
+    }
+
+    public string ResolveDisplayName() {
+      if (this.overrideName != null) {
+        return this.overrideName;
+      }
+      return ((ڄ.INamed)this.member).Name;
+    }
+
+    public ڄ.CompilerDirective GetDirective(int index) {
+      return this.member.GetDirective(index);
+    }
+
+    /// <summary>
+    /// Always reports no overloads.
+    /// </summary>
+    public bool HasOverloads() {
+      bool result = default(bool);
+      return result;
+    }
+
+    public ڄ.SlotInfo GetMemberSlot(int slot) {
+      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+      return result;
+    }
+
+    public bool Processed {
+      get {
+        return this.processed;
+      }
+      set {
+        this.processed = value;
+      }
+    }
+
+    public int Index {
+      get {
+        return 0;
+      }
+    }
+
+    public bool HasBody {
+      get {
+        return this.member.HasBody;
+      }
+    }
+
+    public string OverrideName {
+      get {
+        return this.overrideName;
+      }
+      set {
+        this.overrideName = value;
+      }
+    }
+
+    /// <summary>
+    /// Source-related properties return null when the wrapped member is not a source or code
+    /// element.
+    /// </summary>
+    public b.SyntaxNode Node {
+      get {
+        return ((!(this.member is ISourceElement)) ? null : ((this.member as ISourceElement).Node));
+      }
+    }
+
+    public string SourceText {
+      get {
+        return ((!(this.member is ISourceElement)) ? null : ((this.member as ISourceElement).SourceText));
+      }
+    }
+
+    public b.CodeDocument Document {
+      get {
+        return ((!(this.member is ICodeElement)) ? null : ((this.member as ICodeElement).Document));
+      }
+    }
+
+    public b.ScopeNode Scope {
+      get {
+        return ((!(this.member is ICodeElement)) ? null : ((this.member as ICodeElement).Scope));
+      }
+    }
+
+    public System.ObsoleteAttribute ObsoleteInfo {
+      get {
+        return ((ڄ.ISymbol)this.member).ObsoleteInfo;
+      }
+    }
+
+    public string Signature {
+      get {
+        return this.member.Signature;
+      }
+    }
+
+    public object Tag {
+      get {
+        return this.tag;
+      }
+      set {
+        this.tag = value;
+      }
+    }
+
+    public ڄ.IParameter ReturnParameter {
+      get {
+        return this.returnParameter;
+      }
+    }
+
+    public int ParameterCount {
+      get {
+        return ((ڄ.IMethod)this.member).ParameterCount;
+      }
+    }
+
+    public ڄ.MemberKind Kind {
+      get {
+        return this.member.Kind;
+      }
+    }
+
+    public bool IsReadOnly {
+      get {
+        return this.member.IsReadOnly;
+      }
+    }
+
+    public bool IsWritable {
+      get {
+        return this.member.IsWritable;
+      }
+    }
+
+    public bool IsStatic {
+      get {
+        return ((ڄ.ISymbol)this.member).IsStatic;
+      }
+    }
+
+    public bool IsPrivate {
+      get {
+        return this.member.IsPrivate;
+      }
+    }
+
+    public bool IsPublic {
+      get {
+        return this.member.IsPublic;
+      }
+    }
+
+    public bool IsSealed {
+      get {
+        return this.member.IsSealed;
+      }
+    }
+
+    public ڄ.CodeType DeclaringType {
+      get {
+        return this.declaringType;
+      }
+    }
+
+    public ڄ.Visibility Visibility {
+      get {
+        return ((ڄ.ISymbol)this.member).Visibility;
+      }
+    }
+
+    public int DirectiveCount {
+      get {
+        return this.member.DirectiveCount;
+      }
+    }
+
+    public System.ComponentModel.EditorBrowsableState BrowsableState {
+      get {
+        return ((ڄ.ISymbol)this.member).BrowsableState;
+      }
+    }
+
+    public int Length {
+      get {
+        return this.member.Length;
+      }
+    }
+
+    /// <summary>
+    /// Reported as not abstract whatever the wrapped member says.
+    /// </summary>
+    public bool IsAbstract {
+      get {
+        return false;
+      }
+    }
+
+    public b.AttributeList Attributes {
+      get {
+        return null;
+      }
+    }
+
+    public string FullNameValue {
+      get {
+        return this.ResolveDisplayName();
+      }
+    }
+
+    public string UpperName {
+      get {
+        return this.ResolveName();
+      }
+    }
+
+    public ڄ.Category MemberKind {
+      get {
+        return ڄ.Category.Method;
+      }
+    }
+
+    /// <summary>
+    /// Mirrors IsStatic, so static members are hidden.
+    /// </summary>
+    public bool IsHidden {
+      get {
+        return ((ڄ.ISymbol)this.member).IsStatic;
+      }
+    }
+
+    /// <summary>
+    /// The return type comes from the instantiated return parameter, not from the wrapped member
+    /// directly.
+    /// </summary>
+    public ڄ.CodeType ResolvedType {
+      get {
+        return this.ReturnParameter.ResolvedType;
+      }
+    }
+
+    public int Index4 {
+      get {
+        return 0;
+      }
+    }
+
+    public bool IsMember {
+      get {
+        return true;
+      }
+    }
+  }
+}

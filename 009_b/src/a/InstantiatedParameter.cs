@@ -1,0 +1,111 @@
+namespace a {
+  using System;
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// Wraps a parameter so that its type is instantiated against the declaring generic type.
+  /// </summary>
+  class InstantiatedParameter : ڄ.IParameter {
+    private ڄ.CodeType declaringType;
+    private ڄ.IParameter parameter;
+    private object tag;
+
+    public InstantiatedParameter(ڄ.CodeType ownerType, ڄ.IParameter baseParameter) {
+      this.declaringType = ownerType;
+      this.parameter = baseParameter;
+    }
+
+    public ڄ.SlotInfo GetMemberSlot(int slot) {
+      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+      return result;
+    }
+
+    public ڄ.ISymbol Symbol {
+      get {
+        return this.parameter.Owner;
+      }
+    }
+
+    public object Tag {
+      get {
+        return this.tag;
+      }
+      set {
+        this.tag = value;
+      }
+    }
+
+    public bool HasDefault {
+      get {
+        return this.parameter.HasDefault;
+      }
+    }
+
+    /// <summary>
+    /// Instantiated on every access through the owner; e.g. a parameter of type T on a
+    /// List&lt;Integer&gt; would resolve to Integer.
+    /// </summary>
+    public ڄ.CodeType ResolvedType {
+      get {
+        return this.declaringType.Owner.InstantiateType(this.declaringType, this.parameter.ResolvedType);
+      }
+    }
+
+    public string FullName {
+      get {
+        return ڄ.NameUtils.TypeToString(this.ResolvedType);
+      }
+    }
+
+    public ڄ.ParameterModifier Modifier {
+      get {
+        return this.parameter.Modifier;
+      }
+    }
+
+    public ڄ.AttributeCollection Attributes {
+      get {
+        return this.parameter.Attributes;
+      }
+    }
+
+    public ڄ.Category MemberKind {
+      get {
+        return ڄ.Category.Parameter;
+      }
+    }
+
+    /// <summary>
+    /// Returns the parameter's name, not documentation text.
+    /// </summary>
+    public string Documentation {
+      get {
+        return ((ڄ.INamed)this.parameter).Name;
+      }
+    }
+
+    public bool IsHidden {
+      get {
+        return false;
+      }
+    }
+
+    public string UpperName {
+      get {
+        return ((ڄ.INamed)this.parameter).UpperName;
+      }
+    }
+
+    public int NameHash {
+      get {
+        return ((ڄ.INamed)this.parameter).NameHash;
+      }
+    }
+
+    public int Index {
+      get {
+        return 0;
+      }
+    }
+  }
+}

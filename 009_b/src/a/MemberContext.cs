@@ -1,0 +1,46 @@
+namespace a {
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// Mutable holder for the element, declaring type and member that make up a lookup context; every
+  /// field can be replaced after construction.
+  /// </summary>
+  class MemberContext {
+    private ICodeElement element;
+    private ڄ.CodeType declaringType;
+    private ڄ.Member member;
+
+    public MemberContext(ICodeElement codeElement, ڄ.CodeType ownerType, ڄ.Member contextMember) {
+      this.element = codeElement;
+      this.declaringType = ownerType;
+      this.member = contextMember;
+    }
+
+    public ICodeElement Element {
+      get {
+        return this.element;
+      }
+      set {
+        this.element = value;
+      }
+    }
+
+    public ڄ.CodeType DeclaringType {
+      get {
+        return this.declaringType;
+      }
+      set {
+        this.declaringType = value;
+      }
+    }
+
+    public ڄ.Member Member {
+      get {
+        return this.member;
+      }
+      set {
+        this.member = value;
+      }
+    }
+  }
+}

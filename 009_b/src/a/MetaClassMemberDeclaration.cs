@@ -1,0 +1,159 @@
+namespace a {
+  using b;
+  using CompilerModel;
+  using System;
+  using System.ComponentModel;
+
+  /// <summary>
+  /// Synthetic "GetMetaClass" member whose result type is the metaclass of the type it was built
+  /// for.
+  /// </summary>
+  public class MetaClassMemberDeclaration : ICodeElement, ICachedElement {
+    private int index;
+    private CodeCompletionProvider provider;
+    private TypeDeclaration dummyMetaClass;
+    private object tag;
+
+    public IParameter Result {
+      // A new parameter object is built on each read, so results are not cached or compared by
+      // identity.
+      get { return new SimpleParameter(this, "Result", dummyMetaClass.MetaClass); }
+    }
+    public MetaClassMemberDeclaration(TypeDeclaration dummyMetaClass, CodeCompletionProvider provider) {
+      this.dummyMetaClass = dummyMetaClass;
+      this.provider = provider;
+      // Every instance hashes the same ID "GETMETACLASS", so all share one Index.
+      index = Helper.GetHash(MemberID);
+    }
+    public bool CheckOutdated() {
+      return false;
+    }
+    public IParameter GetParameter(int parameterIndex) {
+      return null;
+    }
+    public bool HasParamArray() {
+      return false;
+    }
+    public CompilerDirective GetGenericType(int genericIndex) {
+      return null;
+    }
+    public bool IsIterator() {
+      return false;
+    }
+    public bool IsVirtual() {
+      return false;
+    }
+    public bool HasAttribute(string name) {
+      return false;
+    }
+    public bool IsExtension() {
+      return false;
+    }
+    public AttributeInfo GetAttribute(int attributeIndex) {
+      return null;
+    }
+    public AttributeList Attributes {
+      get { return null; }
+    }
+    public CodeDocument Document {
+      get { return dummyMetaClass.Document as CodeDocument; }
+    }
+    public object Tag {
+      get { return tag; }
+      set { tag = value; }
+    }
+    public ObsoleteAttribute ObsoleteInfo {
+      get { return null; }
+    }
+    public string Signature {
+      get { return null; }
+    }
+    public int ParameterCount {
+      get { return 0; }
+    }
+    public MemberKind DeclarationKind {
+      get { return CompilerModel.MemberKind.None; }
+    }
+    public bool IsReadOnly {
+      get { return true; }
+    }
+    public bool IsWritable {
+      get { return false; }
+    }
+    public bool IsStatic {
+      get { return false; }
+    }
+    public bool IsPrivate {
+      get { return false; }
+    }
+    public bool IsPublic {
+      // Reports not public even though Visibility is Public; IsPublic and Visibility are separate
+      // inputs.
+      get { return false; }
+    }
+    public bool IsOverride {
+      get { return false; }
+    }
+    public TypeDeclaration DeclaringType {
+      get { return dummyMetaClass; }
+    }
+    public Accessors Visibility {
+      get { return Accessors.Public; }
+    }
+    public int GenericArity {
+      get { return 0; }
+    }
+    public int Length {
+      get { return 0; }
+    }
+    public EditorBrowsableState BrowsableState {
+      get { return EditorBrowsableState.Always; }
+    }
+    public bool IsAbstract {
+      get { return false; }
+    }
+    public CodeScope Scope {
+      get { return null; }
+    }
+    public int Index {
+      get { return index; }
+    }
+    public string Name {
+      get { return "GetMetaClass"; }
+    }
+    public string MemberID {
+      get { return "GETMETACLASS"; }
+    }
+    public bool IsHidden {
+      get { return false; }
+    }
+    public Category MemberKind {
+      get { return Category.Method; }
+    }
+    public bool HasBody {
+      get { return false; }
+    }
+    public TypeDeclaration ExprType {
+      // Resolves through Result, which reads dummyMetaClass.MetaClass each time.
+      get {
+        return Result.ParameterType;
+      }
+    }
+    public SyntaxNode DeclarationNode {
+      get { return null; }
+    }
+    public bool IsOutdated {
+      get { return false; }
+    }
+    public string DocID {
+      get { return ""; }
+    }
+
+    public int Line {
+      get { return 0; }
+    }
+    public bool IsMember {
+      get { return true; }
+    }
+  }
+}

@@ -1,0 +1,754 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Text;
+using System.Runtime.InteropServices;
+
+namespace a
+{
+  [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
+  public partial class MethodElement : ICodeElement, IStaleAware
+  {
+    /// <summary>
+    /// Only stores the node, declaring type, provider and document and computes the name key;
+    /// parameters, generic parameters, return type, attributes and implementation are built lazily
+    /// on first use.
+    /// </summary>
+    public MethodElement(b.RoutineNode node, ڄ.CodeType declaringType, b.CodeDocument document, CodeCompletionProvider provider)
+    {
+      this.node = node;
+      this.declaringType = declaringType;
+      this.provider = provider;
+      this.document = document;
+      // The key is fixed at construction, so a later rename of the source node does not change
+      // NormalizedName or Index.
+      this.nameKey = ڄ.NameHelper.Normalize(this.Name);
+      if ((nameKey == null))
+      {
+        // A method without a name (no header name and not a constructor or finalizer) still gets a
+        // non-null key, so Index and NormalizedName never see null.
+        this.nameKey = "\0";
+      }
+      index = ڄ.NameHelper.GetHashKey(nameKey);
+    }
+    
+    private GenericParameterElement[] genericParameters;
+    private int index;
+    private CodeCompletionProvider provider;
+    private ڄ.CodeType declaringType;
+    private b.RoutineNode node;
+    private object tag;
+    private string nameKey;
+    private ParameterElement[] parameters;
+    private TypeReferenceElement returnType;
+    private b.CodeDocument document;
+    private b.MethodImplementationNode implementation;
+    
+    public ڄ.MemberVisibility Visibility
+    {
+      get
+      {
+        if ((SourceNode is b.MethodNode))
+        {
+          return b.KeywordRegistry.ToVisibility(((b.MethodNode)(SourceNode)).Visibility);
+        }
+        else
+        {
+          return ڄ.MemberVisibility.Public;
+        }
+      }
+    }
+    
+    public EditorBrowsableState BrowsableState
+    {
+      get
+      {
+        EditorBrowsableState result = System.ComponentModel.EditorBrowsableState.Always;
+        // Looked up by its fully qualified name; a method without the attribute reports Always.
+        b.AttributeNode browsable = ((b.DisplayNodeBase)(node)).Attributes.FindByName("System.ComponentModel.EditorBrowsable");
+        if (((browsable != null) 
+              && (browsable.Arguments.Items.Count >= 1)))
+        {
+          b.ParseNode value = browsable.Arguments.Items[0].Value;
+          // Only a plain identifier argument is parsed; any other argument form leaves the result
+          // at Always.
+          if (((value.Count > 0) 
+                && (value[0].NodeType == b.MessageCode.Value137)))
+          {
+            string valueText = value[0].GetString(false).Trim();
+            try
+            {
+              // An identifier that is not a member of EditorBrowsableState throws here and is
+              // swallowed, so the result stays Always.
+              result = ((EditorBrowsableState)(System.Enum.Parse(typeof(EditorBrowsableState), valueText)));
+            }
+            catch
+            {
+            }
+          }
+        }
+        return result;
+      }
+    }
+    
+    public string ConditionalSymbols
+    {
+      get
+      {
+        string result = default(string);
+        // Only a MethodNode carries attributes here; any other routine node yields null.
+        b.AttributeList attributes = (SourceNode as b.MethodNode)?.Attributes;
+        b.AttributeNode[] conditionals = attributes?.FindAllByName("conditional");
+        if ((conditionals == null))
+        {
+          return ((string)(null));
+        }
+        System.Text.StringBuilder symbols = new StringBuilder();
+        foreach (b.AttributeNode conditional in conditionals)
+        {
+          if ((conditional.Arguments.Items.Count > 0))
+          {
+            b.AttributeArgument symbol = conditional.Arguments.Items[0];
+            // Each symbol is followed by a bar, e.g. two attributes with DEBUG and TRACE give
+            // "DEBUG|TRACE|", trailing bar included.
+            symbols.AppendFormat("{0}|", b.KeywordRegistry.Unescape(symbol.Value.GetString(false)));
+          }
+        }
+        // Null rather than an empty string when no conditional attribute has an argument.
+        if ((symbols.Length > 0))
+        {
+          result = symbols.ToString();
+        }
+        return result;
+      }
+    }
+    
+    public int ParameterCount
+    {
+      get
+      {
+        EnsureParameters();
+        if ((parameters == null))
+        {
+          return 0;
+        }
+        else
+        {
+          return parameters.Length;
+        }
+      }
+    }
+    
+    public ڄ.MemberKind Kind
+    {
+      get
+      {
+        switch (node.Header.Kind)
+        {
+          case b.RoutineKind.Value1:
+            {
+              return ڄ.MemberKind.Constructor;
+            }
+          case b.RoutineKind.Value2:
+            {
+              return ڄ.MemberKind.Finalizer;
+            }
+          case b.RoutineKind.Value6:
+            {
+              return ڄ.MemberKind.Operator;
+            }
+          default:
+            {
+              return ڄ.MemberKind.Method;
+            }
+        }
+      }
+    }
+    
+    public string Name
+    {
+      get
+      {
+        string result = default(string);
+        if (IsConstructor())
+        {
+          result = ".ctor";
+        }
+        else
+        {
+          if (IsFinalizer())
+          {
+            result = ".finalizer";
+          }
+          else
+          {
+            if ((node.Header.Name != null))
+            {
+              result = node.Header.Name.GetText(false);
+            }
+          }
+        }
+        return result;
+      }
+    }
+    
+    public int GenericParameterCount
+    {
+      get
+      {
+        int result = 0;
+        if ((node.Header.GenericArgs != null))
+        {
+          result = node.Header.GenericArgs.Items.Count;
+        }
+        return result;
+      }
+    }
+    
+    public int OptionalCount
+    {
+      get
+      {
+        int result = 0;
+        // Counts parameter groups marked optional, not individual names, so one group declaring
+        // "a, b" counts once.
+        if ((node.Header.GenericParams != null))
+        {
+          int i;
+          int last = (node.Header.GenericParams.GetCount() - 1);
+          for (i = 0; (i <= last); i++)
+          {
+            if (node.Header.GenericParams.GetItem(i).IsOptional)
+            {
+              result++;
+            }
+          }
+        }
+        return result;
+      }
+    }
+    
+    public ڄ.ITypedElement ReturnType
+    {
+      get
+      {
+        // A stale cached return type is dropped and rebuilt from the current header.
+        if (((returnType != null) 
+              && (returnType.IsStale == true)))
+        {
+          returnType = null;
+        }
+        if ((returnType == null))
+        {
+          returnType = new TypeReferenceElement(node.Header.ReturnType, this.Document, this, declaringType, provider);
+        }
+        return returnType;
+      }
+    }
+    
+    public b.AttributeList CustomAttributes
+    {
+      get
+      {
+        b.AttributeList result = default(b.AttributeList);
+        if ((node is b.MethodNode))
+        {
+          result = ((b.MethodNode)(node)).Attributes;
+        }
+        return result;
+      }
+    }
+    
+    public bool HasMarkers
+    {
+      get
+      {
+        // Both modifiers must be present; either one alone reports false.
+        return (SourceNode.HasModifier(ځ.Modifier.Async) && SourceNode.HasModifier(ځ.Modifier.External));
+      }
+    }
+
+    private void EnsureAttributesResolved()
+    {
+      // Resolution runs once; the cached set is never cleared, even when the method becomes stale.
+      if ((resolvedAttributes != null))
+      {
+        return;
+      }
+      if (((node is b.MethodNode) 
+            && (((b.MethodNode)(node)).Attributes != null)))
+      {
+        resolvedAttributes = new ڄ.AttributeSet();
+        provider.ResolveAttributes(document, ((b.MethodNode)(node)).Attributes, resolvedAttributes);
+      }
+    }
+    
+    private string GetDocSummary()
+    {
+      string result = node.GetDocComment();
+      // The implementation's comment is used only when the declaration has none or an empty one.
+      if (string.IsNullOrEmpty(result))
+      {
+        b.MethodImplementationNode found = FindImplementation();
+        if ((found != null))
+        {
+          result = found.GetDocComment();
+        }
+      }
+      return result;
+    }
+    
+    private b.MethodImplementationNode FindImplementation()
+    {
+      b.MethodImplementationNode result = default(b.MethodImplementationNode);
+      // Methods without a body, in interfaces, or marked external never have an implementation, so
+      // the search is skipped.
+      if ((HasNoBody || declaringType.IsInterface))
+      {
+        return result;
+      }
+      if (((node is b.MethodNode) 
+           && (((b.MethodNode)(node)).HasModifier(ځ.Modifier.External) == true)))
+      {
+        return result;
+      }
+      // Also returns a value assigned through Scope, which is not cleared when the method becomes
+      // stale.
+      if ((implementation != null))
+      {
+        return implementation;
+      }
+      // When the node is itself an implementation it is its own implementation.
+      result = node as b.MethodImplementationNode;
+      if (((result == null) 
+            && (node is b.MethodNode)))
+      {
+        if ((declaringType is SourceTypeElement))
+        {
+          result = ((SourceTypeElement)(declaringType)).FindImplementation((b.MethodNode)(node), true);
+        }
+      }
+      // A null result is cached too, but the null check above means the search runs again next
+      // time.
+      implementation = result;
+      return result;
+    }
+    
+    bool IStaleAware.CheckStale()
+    {
+      // Staleness follows the declaring source type only; any other declaring type is never stale.
+      if ((declaringType is SourceTypeElement))
+      {
+        return ((SourceTypeElement)(declaringType)).IsStale;
+      }
+      return false;
+    }
+    
+    /// <summary>
+    /// The whole array is rebuilt if any single parameter is stale.
+    /// </summary>
+    private void EnsureParameters()
+    {
+      int i;
+      if ((parameters != null))
+      {
+        int last = (parameters.Length - 1);
+        for (i = 0; (i <= last); i++)
+        {
+          if (parameters[i].IsStale)
+          {
+            parameters = null;
+            break;
+          }
+        }
+      }
+      if ((parameters == null))
+      {
+        System.Collections.Generic.List<ParameterElement> list = new System.Collections.Generic.List<ParameterElement>(4);
+        if ((node.Header.GenericParams != null))
+        {
+          int lastGroup = (node.Header.GenericParams.GetCount() - 1);
+          for (i = 0; (i <= lastGroup); i++)
+          {
+            int nameIndex;
+            // One element per name, so a group "a, b: Integer" yields two parameters sharing the
+            // group and differing by nameIndex.
+            int lastName = (node.Header.GenericParams.GetItem(i).Names.Count - 1);
+            for (nameIndex = 0; (nameIndex <= lastName); nameIndex++)
+            {
+              list.Add(new ParameterElement(node.Header.GenericParams.GetItem(i), this.Document, nameIndex, this, declaringType, provider));
+            }
+          }
+        }
+        // With no parameters the field stays null, so every call rebuilds an empty list; callers
+        // see a count of 0.
+        if ((list.Count > 0))
+        {
+          parameters = list.ToArray();
+        }
+      }
+    }
+    
+    private void EnsureGenericParameters()
+    {
+      bool created;
+      int i;
+      int last;
+      if ((genericParameters != null))
+      {
+        last = (genericParameters.Length - 1);
+        for (i = 0; (i <= last); i++)
+        {
+          if ((genericParameters[i].IsStale == true))
+          {
+            genericParameters = null;
+            break;
+          }
+        }
+      }
+      // Constraints are applied only to freshly created parameters, so a cached array is not
+      // constrained twice.
+      created = false;
+      if ((genericParameters == null))
+      {
+        created = true;
+        System.Collections.Generic.List<GenericParameterElement> list = new System.Collections.Generic.List<GenericParameterElement>();
+        last = (GenericParameterCount - 1);
+        for (i = 0; (i <= last); i++)
+        {
+          GenericParameterElement parameter = new GenericParameterElement(this, declaringType.Module, i);
+          // Relies on GenericArgs being non-null whenever GenericParameterCount is above zero.
+          string parameterName = node.Header.GenericArgs.Items[i];
+          ((ڄ.CodeType)(parameter)).SetName(parameterName, ((string)(null)));
+          list.Add(parameter);
+        }
+        if ((list.Count > 0))
+        {
+          genericParameters = list.ToArray();
+        }
+      }
+      if (((created 
+              && (node.Header.WhereClause != null)) 
+              && (genericParameters != null)))
+      {
+        System.Collections.Generic.List<b.ConstraintNode> constraints = node.Header.WhereClause.Constraints;
+        foreach (GenericParameterElement parameter in genericParameters)
+        {
+          if ((constraints != null))
+          {
+            foreach (b.ConstraintNode constraint in constraints)
+            {
+              // Parameter names match ignoring case, e.g. a constraint on "t" applies to parameter
+              // "T".
+              if (((constraint.IsTypeConstraint == true) 
+                    && ((constraint.Type != null) 
+                    && (string.Compare(constraint.ParameterName, ((ڄ.CodeType)(parameter)).Name, System.StringComparison.InvariantCultureIgnoreCase) == 0))))
+              {
+                ڄ.CodeType resolved = provider.ResolveType(this, declaringType, declaringType.Document as b.CodeDocument, constraint.Type);
+                // A constraint that resolves back to the parameter itself is not added, avoiding a
+                // self-reference.
+                if (!object.ReferenceEquals(resolved, parameter))
+                {
+                  parameter.AddConstraint(resolved);
+                }
+              }
+            }
+          }
+          // Called for every new parameter, constrained or not, once its constraints are added.
+          parameter.EndUpdate();
+        }
+      }
+    }
+    
+    public ڄ.ITypedElement GetParameter(int parameterIndex)
+    {
+      EnsureParameters();
+      ڄ.ITypedElement result = default(ڄ.ITypedElement);
+      if ((parameters != null))
+      {
+        // No bounds check: an index outside 0..ParameterCount-1 throws, but with no parameters
+        // null is returned.
+        result = parameters[parameterIndex];
+      }
+      return result;
+    }
+    
+    public ڄ.CompilerDirective GetGenericParameter(int parameterIndex)
+    {
+      EnsureGenericParameters();
+      ڄ.CompilerDirective result = null;
+      if ((genericParameters != null))
+      {
+        result = genericParameters[parameterIndex];
+      }
+      return result;
+    }
+    
+    public ڄ.CompilerDirective GetGenericParameter(string name)
+    {
+      ڄ.CompilerDirective result = default(ڄ.CompilerDirective);
+      // The name is looked up before building, so an unknown name returns null without creating
+      // parameters.
+      int found = node.Header.GenericArgs.IndexOf(name);
+      if ((found != -1))
+      {
+        EnsureGenericParameters();
+        result = genericParameters[found];
+      }
+      return result;
+    }
+    
+    public bool HasAttributeValue()
+    {
+      bool result = default(bool);
+      // Without a target attribute on the provider, attributes are never resolved.
+      if ((provider.TargetAttribute == null))
+      {
+        return result;
+      }
+      EnsureAttributesResolved();
+      if ((resolvedAttributes != null))
+      {
+        result = ((resolvedAttributes.Find(provider.TargetAttribute) != null));
+      }
+      return result;
+    }
+    
+    public bool IsConstructor()
+    {
+      return (node.Header.Kind == b.RoutineKind.Value1);
+    }
+    
+    public bool IsOperator()
+    {
+      return (node.Header.Kind == b.RoutineKind.Value6);
+    }
+    
+    public bool IsIterator()
+    {
+      return SourceNode.HasModifier(ځ.Modifier.Iterator);
+    }
+    
+    public bool HasAttribute(string name)
+    {
+      b.AttributeList attributes = (SourceNode as b.MethodNode)?.Attributes;
+      b.AttributeNode attribute = attributes?.FindByName(name);
+      return (attribute != null);
+    }
+    
+    public bool IsFinalizer()
+    {
+      return (node.Header.Kind == b.RoutineKind.Value2);
+    }
+    
+    public bool IsMissingImplementation()
+    {
+      // Checks the same exclusions as FindImplementation, so it is true only for a body-bearing,
+      // non-external method whose implementation was not found.
+      if ((FindImplementation() != null))
+      {
+        return false;
+      }
+      if ((HasNoBody || declaringType.IsInterface))
+      {
+        return false;
+      }
+      if (((node is b.MethodNode) 
+           && (((b.MethodNode)(node)).HasModifier(ځ.Modifier.External) == true)))
+      {
+        return false;
+      }
+      return true;
+    }
+    
+    public ڄ.SignatureInfo GetSignatureInfo(int signatureIndex)
+    {
+      ڄ.SignatureInfo result = default(ڄ.SignatureInfo);
+      return result;
+    }
+    
+    private b.RoutineNode SourceNode
+    {
+      get { return node; }
+    }
+    
+    internal b.RoutineNode Origin
+    {
+      get { return node; }
+    }
+    
+    internal b.CodeDocument Document
+    {
+      get { return this.document; }
+    }
+    
+    public System.ObsoleteAttribute ObsoleteInfo
+    {
+      get { return null; }
+    }
+    
+    public object Tag
+    {
+      get { return tag; }
+      set { tag = value; }
+    }
+    
+    public bool IsHidden
+    {
+      get
+      {
+        if (((SourceNode.HasModifier(ځ.Modifier.Override) || SourceNode.HasModifier(ځ.Modifier.Virtual)) 
+              || (SourceNode.HasModifier(ځ.Modifier.Empty) || declaringType.IsInterface)))
+        {
+          return true;
+        }
+        return false;
+      }
+    }
+    
+    public bool IsVirtualSlot
+    {
+      get { return SourceNode.HasModifier(ځ.Modifier.Virtual); }
+    }
+    
+    public bool IsExternal
+    {
+      get
+      {
+        bool result;
+        if ((SourceNode is b.MethodNode))
+        {
+          // A LocalMethodNode is never external; any other non-method routine node is treated as
+          // external.
+          result = ((b.MethodNode)(SourceNode)).IsExternal;
+        }
+        else if ((SourceNode is b.LocalMethodNode))
+        {
+          result = false;
+        }
+        else
+        {
+          result = true;
+        }
+        return result;
+      }
+    }
+    
+    public bool IsSpecialName
+    {
+      get
+      {
+        // Matches Name, which returns ".ctor" or ".finalizer" for exactly these two kinds.
+        if ((IsConstructor() || IsFinalizer()))
+        {
+          return true;
+        }
+        else
+        {
+          return false;
+        }
+      }
+    }
+    
+    public bool IsAbstractMember
+    {
+      get { return SourceNode.HasModifier(ځ.Modifier.Abstract); }
+    }
+    
+    public bool HasNoBody
+    {
+      get
+      {
+        if ((SourceNode.HasModifier(ځ.Modifier.Empty) || declaringType.IsInterface))
+        {
+          return true;
+        }
+        else
+        {
+          return false;
+        }
+      }
+    }
+    
+    public ڄ.CodeType DeclaringType
+    {
+      get { return declaringType; }
+    }
+    
+    public bool IsPlaceholder
+    {
+      get { return false; }
+    }
+    
+    public int Index
+    {
+      get { return index; }
+    }
+    
+    public string NormalizedName
+    {
+      get { return nameKey; }
+    }
+    
+    public ڄ.CodeType Target
+    {
+      get { return ReturnType.ResolvedType; }
+    }
+    
+    public bool IsExternalReference
+    {
+      get { return IsExternal; }
+    }
+    
+    public b.SyntaxNode DeclarationNode
+    {
+      get
+      {
+        // With a null node the header is null and the access to header.Name throws.
+        b.MethodHeaderNode header = ((node != null) 
+                    ? node.Header : default(b.MethodHeaderNode));
+        if ((header.Name != null))
+        {
+          return header.Name;
+        }
+        else
+        {
+          return header;
+        }
+      }
+    }
+    
+    public bool IsStale
+    {
+      get { return ((IStaleAware)(this)).CheckStale(); }
+    }
+    
+    public string DocSummary
+    {
+      get { return GetDocSummary(); }
+    }
+    
+    public ڄ.Category Category
+    {
+      get { return ڄ.Category.Method; }
+    }
+    
+    public int Arity
+    {
+      get { return 0; }
+    }
+    
+    public b.MethodImplementationNode Scope
+    {
+      get { return FindImplementation(); }
+      // Setting this fills the cache FindImplementation returns, but only for methods that pass
+      // its body, interface and external checks.
+      set { implementation = value; }
+    }
+    
+    public bool IsVisible
+    {
+      get { return true; }
+    }
+  }
+}

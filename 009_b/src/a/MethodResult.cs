@@ -1,0 +1,81 @@
+namespace a {
+  using b;
+  using CompilerModel;
+  using System.ComponentModel;
+  using System.Globalization;
+
+  /// <summary>
+  /// Result slot of a method for completion, carrying only a type; it has no name and never becomes
+  /// outdated.
+  /// </summary>
+  public class MethodResult : ICachedElement, IParameter {
+    private TypeDeclaration type;
+    private object tag;
+    private IMemberDeclaration owner;
+
+    bool ICachedElement.CheckOutdated() {
+      return false;
+    }
+    public MethodResult(TypeDeclaration type, IMemberDeclaration owner) {
+      this.type = type;
+      this.owner = owner;
+    }
+    public override string ToString() {
+      // Formats with the invariant culture so the text does not change with the user's locale.
+      return string.Format(CultureInfo.InvariantCulture, "result : {0}", Text);
+    }
+    public AttributeInfo GetAttribute(int index) {
+      return null;
+    }
+    public bool IsOut {
+      get { return false; }
+    }
+    public object Tag {
+      get { return tag; }
+      set { tag = value; }
+    }
+    public TypeDeclaration ParameterType {
+      get { return type; }
+    }
+    public string Text {
+      // The two true flags are passed on to the helper's type formatting unchanged.
+      get { return Helper.TypeToString(ParameterType, true, true); }
+    }
+    public ParameterKind Modifier {
+      get { return ParameterKind.None; }
+    }
+    public ConstantValue DefaultValue {
+      get { return null; }
+    }
+    public EditorBrowsableState BrowsableState {
+      get { return EditorBrowsableState.Always; }
+    }
+    public IMemberDeclaration Owner {
+      get { return owner; }
+    }
+    public Category MemberKind {
+      get { return Category.Parameter; }
+    }
+    public SyntaxNode DeclarationNode {
+      get { return null; }
+    }
+    public bool IsOutdated {
+      get { return ((ICachedElement)this).CheckOutdated(); }
+    }
+    public string DocID {
+      get { return ""; }
+    }
+    public virtual string Name {
+      get { return ""; }
+    }
+    public virtual string MemberID {
+      get { return ""; }
+    }
+    public int NameHash {
+      get { return 0; }
+    }
+    public int Line {
+      get { return 0; }
+    }
+  }
+}

@@ -1,0 +1,152 @@
+namespace a {
+  using b;
+  using CompilerModel;
+  using System;
+  using System.Collections.Generic;
+
+  /// <summary>
+  /// Synthetic type that presents a class's metaclass view: one "Instance" property, one "new"
+  /// entry per public constructor of the parent, and forwarders for the parent's static methods.
+  /// </summary>
+  public class NetMetaClassTypeDeclaration : TypeDeclaration {
+    private TypeDeclaration parentType;
+    private NetManyDeclarations ms;
+    private List<Member> fk;
+    private NetMethodInfo[] _methodsArray;
+    /// <summary>
+    /// Builds the three caches lazily and only once each; every lookup below calls this first, so
+    /// the parent's members are read on first use rather than at construction.
+    /// </summary>
+    private void init() {
+      MemberInfoArray minfos;
+      MemberInfo[] mems = null;
+      if (ms == null) {
+        ms = new NetManyDeclarations(this, this.Provider as CodeCompletionProvider);
+      }
+      if (_methodsArray == null) {
+        minfos = new MemberInfoArray();
+        parentType.GetConstructors(MemberFilter.Public, minfos);
+        // One NetMethodInfo per public constructor; with no public constructors the array is empty
+        // and "new" lists nothing, though HasMethod still reports it.
+        _methodsArray = new NetMethodInfo[minfos.Count];
+        for( int xx = 0; xx < _methodsArray.Length; xx++) {
+          _methodsArray[xx] = new NetMethodInfo(minfos.Item(xx), this, this.Provider as CodeCompletionProvider);
+        }
+      }
+      if (fk == null) {
+        fk = new List<Member>();
+        parentType.GetMembers(ref mems);
+        // GetMembers may leave mems null, which is treated as no members.
+        for (int x = 0; x < (mems == null ? 0 : mems.Length); x++) {
+          // Only static methods are forwarded; static properties, fields and all instance members
+          // stay off the metaclass.
+          if (!mems[x].IsStatic || mems[x].MemberType != MemberTypes.Method) continue;
+          MemberForwarder forwarder = new MemberForwarder(SelfType, mems[x].Target as Member);
+          forwarder.IsMetaClassMember = true;
+          fk.Add(forwarder);
+        }
+      }
+    }
+
+    public NetMetaClassTypeDeclaration(TypeDeclaration t, CodeDocument containerNode, CodeCompletionProvider projectFile)
+      : base(containerNode, projectFile) {
+      this.parentType = t;
+      SetName("MetaClass", "METACLASS");
+    }
+    public override void GetMembers(ref MemberInfo[] minfos) {
+      init();
+      // Slot 0 is "Instance", then the constructors, then the static methods. For example, 2
+      // constructors and 3 static methods give 1 + 2 + 3 = 6 entries.
+      minfos = new MemberInfo[1 + _methodsArray.Length + fk.Count];
+      MemberInfo info = new MemberInfo("Instance", MemberTypes.Property, Accessors.Public, true, ms);
+      minfos[0] = info;
+      int y = 1;
+      for (int x = 0; x < _methodsArray.Length; x++) {
+        // Every constructor is listed under the same name "new", so overloads share one name.
+        minfos[y] = new MemberInfo("new", MemberTypes.Method, Accessors.Public, false, _methodsArray[x]);
+        y++;
+      }
+      for (int x = 0; x < fk.Count; x++) {
+        Member cinfo = fk[x];
+        info = new MemberInfo(((INamedElement)cinfo).Name, MemberTypes.Method, ((IMemberDeclaration)cinfo).Visibility, false, (IMemberDeclaration)cinfo);
+        minfos[y] = info;
+        y++;
+      }
+    }
+    public override void GetStaticProperties(MemberFilter mt, string Name, bool exactName, MemberInfoArray mia) {
+      // Names are compared in upper case, so callers are expected to pass the upper-cased member
+      // ID.
+      if (Name == "INSTANCE") {
+        init();
+        // The Instance entry is added only for a non-exact search.
+        if (!exactName) mia.Add(ms.OtherDeclaration);
+      }
+    }
+    public override void GetProperties(MemberFilter mt, string Name, bool exactName, MemberInfoArray mia) {
+    }
+    public override bool HasStaticProperty(MemberFilter mt, string Name, ref bool ambig) {
+      if (Name == "INSTANCE") {
+        ambig = false;
+        return true;
+      } else {
+        return false;
+      }
+    }
+    public override void GetMethods(MemberFilter mt, string Name, MemberInfoArray mia) {
+      // Constructors are matched through the upper-case ID "NEW"; any other name is looked up
+      // among the forwarded static methods.
+      if (Name == "NEW") {
+        init();
+        for (int x = 0; x < (_methodsArray == null ? 0 : _methodsArray.Length); x++) {
+          mia.Add(_methodsArray[x]);
+        }
+        return;
+      }
+      init();
+      for (int x = 0; x < fk.Count; x++) {
+        Member ti = fk[x];
+        if (((INamedElement)ti).MemberID == Name) mia.Add(ti);
+      }
+    }
+    public override bool HasMethod(MemberFilter mt, string Name) {
+      // Answers true before init runs, so a class with no public constructors still reports a
+      // "new" method.
+      if (Name == "NEW") return true;
+      init();
+      for (int x = 0; x < fk.Count; x++) {
+        Member ti = fk[x];
+        if (((INamedElement)ti).MemberID == Name) return true;
+      }
+      return false;
+    }
+    public override bool HasProperty(MemberFilter mt, string Name, ref bool ambig) {
+      return false;
+    }
+    public override CompilerDirective GetGenericType(int index) {
+      return parentType.GetGenericType(index);
+    }
+    public override TypeDeclaration IsMetaClassFor {
+      get { return parentType; }
+    }
+    public override TypeDeclaration NestedIn {
+        get {return  parentType; }
+    }
+    public override Accessors NestedAccess {
+        get { return Accessors.Public; }
+    }
+    public override int GenericArity {
+        get { return parentType.GenericArity; }
+    }
+    public override string FullName {
+      // Relies on the parent's ToString, with "/MetaClass" appended to it.
+      get { return parentType + "/MetaClass";}
+    }
+    public override bool IsExported {
+        get { return true; }
+    }
+    public override TypeDeclarationKind Kind {
+      // The metaclass view reports itself as a delegate kind.
+      get { return TypeDeclarationKind.Delegate; }
+    }
+  }
+}

@@ -1,0 +1,203 @@
+namespace a {
+  using b;
+  using CompilerModel;
+  using System;
+  using System.Collections.Generic;
+  using System.ComponentModel;
+  using Tokens;
+
+  /// <summary>
+  /// Completion entry for one constructor, shown on the metaclass as "new"; name and ID are fixed
+  /// and do not come from the wrapped member.
+  /// </summary>
+  public class NetMethodInfo : ICodeElement, ICachedElement {
+    private int index;
+    private CodeCompletionProvider provider;
+    private TypeDeclaration owner;
+    private Member member;
+    private object tag;
+    private SimpleParameter[] parameters;
+    private MethodResult result;
+
+    public IParameter Result {
+      get {
+        // A cached result is dropped when outdated, although MethodResult as shown never reports
+        // itself outdated.
+        if (result != null && result.IsOutdated) result = null;
+        // Constructors are given the provider's void type as their result.
+        if (result == null) result = new MethodResult(provider.VoidType, this);
+        return result;
+      }
+    }
+    bool ICachedElement.CheckOutdated() {
+      return false;
+    }
+    public int ParameterCount {
+      get {
+        LoadParameters();
+        if (parameters == null) return 0; else return parameters.Length;
+      }
+    }
+    /// <summary>
+    /// Copies the wrapped method's parameters once. A method with no parameters leaves the array
+    /// null, so this loop runs again on every call and callers must treat null as zero parameters.
+    /// </summary>
+    private void LoadParameters() {
+      if (parameters == null) {
+        List<SimpleParameter> list = new List<SimpleParameter>();
+        // The wrapped member must implement IMethod, or this cast throws.
+        IMethod method = (IMethod)member;
+        if (method.ParameterCount > 0) {
+          for (int x = 0; x < method.ParameterCount; x++) {
+            list.Add(new SimpleParameter(this, ((INamedElement)method.GetParameter(x)).Name, method.GetParameter(x).ParameterType));
+          }
+        }
+        if (list.Count > 0) parameters = list.ToArray();
+      }
+    }
+    public NetMethodInfo(Member member, TypeDeclaration owner, CodeCompletionProvider provider) {
+      this.member = member;
+      this.owner = owner;
+      this.provider = provider;
+      // The hash comes from the fixed ID "NEW", so every instance gets the same Index.
+      index = Helper.GetHash(MemberID);
+    }
+    public IParameter GetParameter(int parameterIndex) {
+      LoadParameters();
+      IParameter res = null;
+      // With no parameters this returns null for any index instead of throwing; otherwise an
+      // out-of-range index throws.
+      if (parameters != null) res = parameters[parameterIndex];
+      return res;
+    }
+    public bool HasParamArray() {
+      return false;
+    }
+    public CompilerDirective GetGenericType(int genericIndex) {
+      return null;
+    }
+    public bool IsIterator() {
+      return false;
+    }
+    public bool IsVirtual() {
+      return false;
+    }
+    public bool HasAttribute(string name) {
+      return false;
+    }
+    public bool IsExtension() {
+      return false;
+    }
+    public AttributeInfo GetAttribute(int attributeIndex) {
+      return null;
+    }
+    private DisplayNodeBase Node {
+      // The wrapped member must derive from DisplayNodeBase for the modifier checks below.
+      get { return (DisplayNodeBase)member; }
+    }
+    internal Member InnerMember {
+      get { return member; }
+    }
+    public AttributeList Attributes {
+      get { return null; }
+    }
+    public CodeDocument Document {
+      get { return owner.Document as CodeDocument; }
+    }
+    public ObsoleteAttribute ObsoleteInfo {
+      get { return null; }
+    }
+    public string Signature {
+      get { return null; }
+    }
+    public object Tag {
+      get { return tag; }
+      set { tag = value; }
+    }
+    public MemberKind DeclarationKind {
+      get { return CompilerModel.MemberKind.None; }
+    }
+    public bool IsReadOnly {
+      get { return Node.HasModifier(TokenKind.Abstract) || Node.HasModifier(TokenKind.Virtual) || Node.HasModifier(TokenKind.Override); }
+    }
+    public bool IsWritable {
+      get { return Node.HasModifier(TokenKind.Virtual); }
+    }
+    public bool IsStatic {
+      get { return false; }
+    }
+    public bool IsPrivate {
+      get { return false; }
+    }
+    public bool IsPublic {
+      get { return Node.HasModifier(TokenKind.Public); }
+    }
+    public bool IsOverride {
+      get { return Node.HasModifier(TokenKind.Override); }
+    }
+    public TypeDeclaration DeclaringType {
+      get { return owner; }
+    }
+    public Accessors Visibility {
+      get { return Accessors.Public; }
+    }
+    public int GenericArity {
+      get { return 0; }
+    }
+    public int Length {
+      get { return member.Length; }
+    }
+    public EditorBrowsableState BrowsableState {
+      get { return EditorBrowsableState.Always; }
+    }
+    public bool IsAbstract {
+      get { return false; }
+    }
+    public CodeScope Scope {
+      get { return null; }
+    }
+    public int Index {
+      get { return index; }
+    }
+    public string Name {
+      get { return "new"; }
+    }
+    public string MemberID {
+      get { return "NEW"; }
+    }
+    public bool IsHidden {
+      // IsStatic is always false, so constructor entries are never hidden.
+      get { return IsStatic; }
+    }
+    public Category MemberKind {
+      get { return Category.Method; }
+    }
+    public bool HasBody {
+      get { return false; }
+    }
+    public TypeDeclaration ExprType {
+      get { return Result.ParameterType; }
+    }
+    public SyntaxNode DeclarationNode {
+      get {
+        // Only a MethodDeclarationNode has a header to point at; other members have no declaration
+        // node.
+        MethodDeclarationNode declaration = member as MethodDeclarationNode;
+        if (declaration == null) return null;
+        return declaration.Header.Name;
+      }
+    }
+    public bool IsOutdated {
+      get { return ((ICachedElement)this).CheckOutdated(); }
+    }
+    public string DocID {
+      get { return ""; }
+    }
+    public int Line {
+      get { return 0; }
+    }
+    public bool IsMember {
+      get { return true; }
+    }
+  }
+}

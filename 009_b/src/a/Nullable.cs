@@ -1,0 +1,111 @@
+using System;
+using System.Runtime.InteropServices;
+
+using BranoMex.Prirara.CodeModel;
+
+namespace a {
+
+  /// <summary>
+  /// Value reference that names an annotation.
+  /// </summary>
+  [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+  public class CodeAnnotationReference : CodeReference {
+    private String fAnnotationName;
+
+    public CodeAnnotationReference(String aAnnotationName)  {
+      fAnnotationName = aAnnotationName;
+    }
+
+    public String AnnotationName {
+      get {return fAnnotationName;}
+      set {fAnnotationName = value;}
+    }
+
+    public override ItemKind ValueKind { get { return ItemKind.AnnotationName; }}
+  }
+
+  [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+  public class CodeReferenceForAnnotationsArguments : CodeItem {
+    private b.AttributeNode fData;
+
+    public CodeReferenceForAnnotationsArguments() {
+      ;
+    }
+
+    public b.AttributeNode Data {
+      get {return fData;}
+      set {fData = value;}
+    }
+  }
+
+  /// <summary>
+  /// Value of an annotation argument, together with the parse scope used to resolve it. Target,
+  /// node name and type name stay unset until assigned.
+  /// </summary>
+  [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+  public class CodeReferenceForAnnotationOfNodeValue : CodeReference {
+    private AnnotationArgument fAnnotationReference;
+    private b.ParseNode fReferencesParseScope;
+    private AnnotationTarget fTarget;
+    private String fNodeNameOfAnnotatedNode;
+    private String fTypeName;
+    
+    public CodeReferenceForAnnotationOfNodeValue(AnnotationArgument aAnnotationReference, b.ParseNode aReferencesParseScope)  {
+      fAnnotationReference = aAnnotationReference;
+      fReferencesParseScope = aReferencesParseScope;
+    }
+
+    public override ItemKind ValueKind { get { return ItemKind.AnnotationValue; }}
+
+    public AnnotationArgument AnnotationReference {
+      get {return fAnnotationReference;}
+      set {fAnnotationReference = value;}
+    }
+
+    public b.ParseNode ReferencesParseScope {
+      get {return fReferencesParseScope;}
+      set {fReferencesParseScope = value;}
+    }
+
+    public AnnotationTarget Target {
+      get {return fTarget;}
+      set {fTarget = value;}
+    }
+
+    public String NodeNameOfAnnotatedNode {
+      get {return fNodeNameOfAnnotatedNode;}
+      set {fNodeNameOfAnnotatedNode = value;}
+    }
+    
+    public String TypeName {
+      get {return fTypeName;}
+      set {fTypeName = value;}
+    }
+  }
+
+  /// <summary>
+  /// Value held as an expression. ResolvedType stays null until a caller assigns it and is never
+  /// computed here.
+  /// </summary>
+  [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+  public class ExpressionValueReference : CodeReference {
+    private ISymbol fResolvedType;
+    private b.ValueExpression fExpression;
+
+    public ExpressionValueReference(b.ValueExpression aExpression) {
+      fExpression = aExpression;
+    }
+
+    public override ItemKind ValueKind { get { return ItemKind.ExpressionValue; }}
+
+    public ISymbol ResolvedType {
+      get {return fResolvedType;}
+      set {fResolvedType = value;}
+    }
+
+    public b.ValueExpression Expression {
+      get {return fExpression;}
+      set {fExpression = value;}
+    }
+  }
+}

@@ -1,0 +1,139 @@
+namespace a {
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// Implicit "value" parameter of a property setter, whose type is taken from the property's
+  /// declared type.
+  /// </summary>
+  public class ValueParameter : ISourceElement, ڄ.IParameter {
+    private CodeCompletionProvider provider;
+    private CodeClass declaringType;
+    private ڄ.Member member;
+    private b.DisplayNodeBase propertyNode;
+    private b.CodeDocument document;
+    private object tag;
+
+    bool ISourceElement.IsExternal() {
+      return false;
+    }
+
+    public ValueParameter(CodeClass ownerType, ڄ.Member ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
+      this.document = ownerDocument;
+      this.propertyNode = node;
+      this.declaringType = ownerType;
+      this.member = ownerMember;
+      this.provider = completionProvider;
+    }
+
+    public ڄ.SlotInfo GetMemberSlot(int slot) {
+      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+      return result;
+    }
+
+    public object Tag {
+      get {
+        return this.tag;
+      }
+      set {
+        this.tag = value;
+      }
+    }
+
+    public bool HasDefault {
+      get {
+        return false;
+      }
+    }
+
+    /// <summary>
+    /// Resolved again on every access, in the context of the owning member and declaring type, from
+    /// the property node's TypeNode.
+    /// </summary>
+    public ڄ.CodeType ResolvedType {
+      get {
+        return this.provider.ResolveTypeReference(this.member, (ڄ.CodeType)this.declaringType, this.document, this.propertyNode.TypeNode);
+      }
+    }
+
+    public string FullName {
+      get {
+        return this.ResolvedType.FullName;
+      }
+    }
+
+    public ڄ.ParameterModifier Modifier {
+      get {
+        return ڄ.ParameterModifier.None;
+      }
+    }
+
+    public ڄ.AttributeCollection Attributes {
+      get {
+        return null;
+      }
+    }
+
+    public System.ComponentModel.EditorBrowsableState BrowsableState {
+      get {
+        return System.ComponentModel.EditorBrowsableState.Always;
+      }
+    }
+
+    public ڄ.ISymbol TypeRef {
+      get {
+        return this.member;
+      }
+    }
+
+    public ڄ.Category MemberKind {
+      get {
+        return ڄ.Category.Parameter;
+      }
+    }
+
+    public b.SyntaxNode Node {
+      get {
+        return null;
+      }
+    }
+
+    public bool External {
+      get {
+        return ((ISourceElement)this).IsExternal();
+      }
+    }
+
+    public string SourceText {
+      get {
+        return "";
+      }
+    }
+
+    public string ParameterName {
+      get {
+        return "value";
+      }
+    }
+
+    public string UpperName {
+      get {
+        return "VALUE";
+      }
+    }
+
+    /// <summary>
+    /// Hash of the fixed name "VALUE", computed on each call.
+    /// </summary>
+    public int NameHash {
+      get {
+        return ڄ.NameUtils.HashName(this.UpperName);
+      }
+    }
+
+    public int Index {
+      get {
+        return 0;
+      }
+    }
+  }
+}

@@ -1,0 +1,212 @@
+namespace b {
+  using System;
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// Code-model type for an anonymous class; each member becomes a public field-like
+  /// AnonymousClassMember, and lookups scan the member array linearly.
+  /// </summary>
+  public class AnonymousClass : ڄ.CodeType, a.ISourceElement {
+    private AnonymousTypeNode node;
+    private AnonymousClassMember[] members;
+
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousTypeNode typeNode)
+      : base (context.Document, provider)  {
+      this.node = typeNode;
+      AnonymousClass self = this;
+      // A null Arguments array yields an empty member array rather than an exception.
+      AnonymousMemberNode[] memberNodes = typeNode.Arguments;
+      int count;
+      if (memberNodes != null) {
+        count = memberNodes.Length;
+      }
+      else {
+        count = 0;
+      }
+      self.members = new AnonymousClassMember[count];
+      int i;
+      int last = this.members.Length - 1;
+      i = 0;
+      // The loop runs only when there is at least one member; with zero members the do-while body
+      // would otherwise index past the empty array.
+      if (i <= last) {
+        last++;
+        do  {
+          this.members[i] = new AnonymousClassMember(provider, context, this, typeNode.Arguments[i]);
+          i++;
+        } while (i != last);
+      }
+      return;
+    }
+
+    /// <summary>
+    /// Builds members from parallel arrays; types must be at least as long as names, since types[i]
+    /// is read for every name.
+    /// </summary>
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, string[] names, ڄ.CodeType[] types)
+      : base (context.Document, provider)  {
+      base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
+      AnonymousClass self = this;
+      string[] nameList = names;
+      int count;
+      if (names != null) {
+        count = nameList.Length;
+      }
+      else {
+        count = 0;
+      }
+      self.members = new AnonymousClassMember[count];
+      int i;
+      int last = this.members.Length - 1;
+      i = 0;
+      if (i <= last) {
+        last++;
+        do  {
+          this.members[i] = new AnonymousClassMember(this, names[i], ڄ.NameUtils.NormalizeName(names[i]), types[i]);
+          i++;
+        } while (i != last);
+      }
+      return;
+    }
+
+    /// <summary>
+    /// Builds a new anonymous class that copies every member of baseClass and appends one more, so
+    /// baseClass itself is left unchanged.
+    /// </summary>
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousClass baseClass, string memberName, ڄ.CodeType memberType)
+      : base (context.Document, provider)  {
+      base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
+      if (baseClass == null) {
+        this.members = new AnonymousClassMember[1];
+      }
+      else {
+        this.members = new AnonymousClassMember[baseClass.members.Length + 1];
+        // Only the member references are copied, so both classes share the same
+        // AnonymousClassMember objects for the inherited entries.
+        Array.Copy(baseClass.members, this.members, baseClass.members.Length);
+      }
+      AnonymousClassMember[] target = this.members;
+      AnonymousClassMember[] source = this.members;
+      int count;
+      if (source != null) {
+        count = source.Length;
+      }
+      else {
+        count = 0;
+      }
+      // The new member always goes in the last slot, which is index 0 when baseClass is null.
+      target[count - 1] = new AnonymousClassMember(this, memberName, ڄ.NameUtils.NormalizeName(memberName), memberType);
+      return;
+    }
+
+    public bool IsExternal() {
+      return false;
+    }
+
+    public override bool HasVar(ڄ.ScopeInfo scope, string name) {
+      return this.GetVar(scope, name) != null;
+    }
+
+    /// <summary>
+    /// Compares the hash first as a cheap filter, then the normalized name; name is compared
+    /// against UpperName as passed, so callers should pass it already normalized.
+    /// </summary>
+    public override ڄ.IVariable GetVar(ڄ.ScopeInfo scope, string name) {
+      int nameHash = ڄ.NameUtils.HashName(name);
+      ڄ.IVariable result = default(ڄ.IVariable);
+      int last = this.members.Length - 1;
+      int i;
+      i = 0;
+      if (i <= last) {
+        last++;
+        do  {
+          if (nameHash == this.members[i].Index && this.members[i].UpperName == name) {
+            return this.members[i];
+          }
+          i++;
+        } while (i != last);
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// Replaces the caller's array; every member is reported as a public, visible field.
+    /// </summary>
+    public override void GetMembers(ref ڄ.MemberEntry[] entries) {
+      entries = new ڄ.MemberEntry[this.members.Length];
+      int i;
+      int last = this.members.Length - 1;
+      i = 0;
+      if (i <= last) {
+        last++;
+        do  {
+          entries[i].Visibility = ڄ.Visibility.Public;
+          entries[i].Member = this.members[i];
+          entries[i].Kind = ڄ.EntryKind.Field;
+          entries[i].Name = this.members[i].Label;
+          entries[i].IsHidden = false;
+          i++;
+        } while (i != last);
+      }
+      return;
+    }
+
+    public override string FullName {
+      get {
+        return "Anonymous Class";
+      }
+    }
+
+    public AnonymousClassMember[] Members {
+      get {
+        return this.members;
+      }
+    }
+
+    public SyntaxNode Node {
+      get {
+        return this.node;
+      }
+    }
+
+    public string SourceText {
+      get {
+        return "";
+      }
+    }
+
+    public override bool IsValueType {
+      get {
+        return this.node != null && this.node.IsStruct;
+      }
+    }
+
+    public override ڄ.CodeType ParentType {
+      get {
+        bool? isStruct;
+        // A missing node counts as not a struct, so the parent falls back to the object type.
+        isStruct = ((this.node != null) ? ((bool?)this.node.IsStruct) : ((bool?)default(bool?)));
+        if ((isStruct ?? false)) {
+          return base.Owner.ValueTypeBase;
+        }
+        else {
+          return base.Owner.ObjectType;
+        }
+      }
+    }
+
+    public override bool IsClassDefinition {
+      get {
+        return true;
+      }
+    }
+
+    public override ڄ.TypeKind Kind {
+      get {
+        return ڄ.TypeKind.Class;
+      }
+    }
+  }
+
+
+}

@@ -1,0 +1,207 @@
+namespace b {
+  using System;
+  using System.Text;
+  using System.ComponentModel;
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// A single member of an anonymous class, exposed to completion as a public instance field.
+  /// </summary>
+  public class AnonymousClassMember : a.ISourceElement, a.IIndexedElement, ڄ.IVariable  {
+    private AnonymousMemberNode node;
+    private string upperName;
+    private int hash;
+    private string name;
+    private object tag;
+    private AnonymousClass declaringType;
+    private ڄ.CodeType memberType;
+
+    /// <summary>
+    /// An explicit DeclaredType takes precedence over the type inferred from the value expression.
+    /// </summary>
+    public AnonymousClassMember(a.CodeCompletionProvider provider, a.SymbolContext context, AnonymousClass ownerType, AnonymousMemberNode memberNode) {
+      declaringType = ownerType;
+      node = memberNode;
+      ڄ.ExpressionInfo valueInfo = provider.InferExpressionType(context, memberNode.Value);
+      memberType = provider.GetExpressionType((ڄ.ITypeContext)null, valueInfo);
+      if (memberNode.DeclaredType != null) {
+        memberType = provider.ResolveTypeReference((ڄ.Member)context.Member, context.Scope, context.Document, memberNode.DeclaredType);
+      }
+      // Without an explicit name, the name comes from the rightmost identifier in the value, so
+      // for a.b.c the member is called c.
+      if (memberNode.Name != null) {
+        name = memberNode.Name.LastIdentifier;
+      }
+      else {
+        SyntaxNode current = memberNode.Value;
+        // Walks to the last child at each level and steps back over non-code nodes such as
+        // whitespace, until a leaf or null is reached.
+        while (true) {
+          if (current == null || current.Count <= 0) {
+            break;
+          }
+          current = current[current.Count - 1];
+          if (!current.IsCodeNode) {
+            current = current.PrevSibling(true);
+          }
+        }
+        if (current != null && current.NodeType == MessageCode.Identifier) {
+          name = current.GetString(false);
+        }
+        else {
+          // Placeholder name used when the value does not end in an identifier.
+          name = "<unknown member>";
+        }
+      }
+      // UpperName and its hash are set once here; GetVar in AnonymousClass matches on both.
+      upperName = ڄ.NameUtils.NormalizeName(name);
+      hash = ڄ.NameUtils.HashName(upperName);
+    }
+
+    /// <summary>
+    /// memberUpperName is stored as given; callers pass NameUtils.NormalizeName of memberName so
+    /// that lookups match.
+    /// </summary>
+    public AnonymousClassMember(AnonymousClass ownerType, string memberName, string memberUpperName, ڄ.CodeType type) {
+      declaringType = ownerType;
+      name = memberName;
+      upperName = memberUpperName;
+      hash = ڄ.NameUtils.HashName(upperName);
+      memberType = type;
+    }
+
+    public bool IsExternal() {
+      return false;
+    }
+
+    public ڄ.SlotInfo GetMemberSlot(int slot) {
+      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+      return result;
+    }
+
+    public SyntaxNode Node {
+      get {
+        return node;
+      }
+    }
+
+    public string SourceText {
+      get {
+        return ((node != null) ? node.GetText() : ((string)null));
+      }
+    }
+
+    public string UpperName {
+      get {
+        return upperName;
+      }
+    }
+
+    public int Index {
+      get {
+        return hash;
+      }
+    }
+
+    public string Label {
+      get {
+        return name;
+      }
+    }
+
+    public ڄ.CodeType MemberType {
+      get {
+        return memberType;
+      }
+    }
+
+    public AttributeList Attributes {
+      get {
+        return null;
+      }
+    }
+
+    public ObsoleteAttribute ObsoleteInfo {
+      get {
+        return null;
+      }
+    }
+
+    public object Tag {
+      get {
+        return tag;
+      }
+      set {
+        tag = value;
+      }
+    }
+
+    public ڄ.CodeType DeclaringType {
+      get {
+        return declaringType;
+      }
+    }
+
+    public ڄ.CodeType ReturnType {
+      get {
+        return memberType;
+      }
+    }
+
+    public bool IsStatic {
+      get {
+        return false;
+      }
+    }
+
+    public bool IsAbstract {
+      get {
+        return false;
+      }
+    }
+
+    public ڄ.Visibility Visibility {
+      get {
+        return ڄ.Visibility.Public;
+      }
+    }
+
+    public EditorBrowsableState BrowsableState {
+      get {
+        return EditorBrowsableState.Always;
+      }
+    }
+
+    public ڄ.Category MemberKind {
+      get {
+        return ڄ.Category.Field;
+      }
+    }
+
+    public bool IsVirtual {
+      get {
+        return false;
+      }
+    }
+
+    public bool IsHidden {
+      get {
+        return false;
+      }
+    }
+
+    public int Index6 {
+      get {
+        return 0;
+      }
+    }
+
+    public bool IsMember {
+      get {
+        return true;
+      }
+    }
+
+
+  }
+}

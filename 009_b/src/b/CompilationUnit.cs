@@ -1,0 +1,396 @@
+namespace b {
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.Runtime.InteropServices;
+    using System.Text;
+    using BranoMex.Prirara.Compiler.Properties;
+    using Support;
+    using TokenKind = Lexer.TokenKind;
+
+    /// <summary>
+    /// Root of the syntax tree for one source unit; it parses itself on construction and holds at
+    /// most one namespace or unit declaration.
+    /// </summary>
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed class CompilationUnit : SyntaxNode {
+        private NamespaceDeclaration fMainNamespace;
+        private string fUnitName;
+        private CodeDocument fUnitOptions;
+
+        public CompilationUnit(IParserVisitor parser) {
+            fParser = parser;
+            fParser.AddComponent(this);
+            // The node registers with the parser before parsing so that messages raised while
+            // parsing can be attached to it.
+            DoParse();
+            ApplyContinueMask(-1);
+        }
+
+        protected override void DoParse() {
+            TokenKind token;
+            try {
+                // Tokens before the first namespace or unit keyword are each flagged and consumed
+                // one at a time, so a bad prefix yields one error per token rather than aborting.
+                while(true) {
+                    if (fParser.IsDone) {
+                        break;
+                    }
+                    token = fParser.CurrentToken();
+                    if ((token == TokenKind.Namespace) || (token == TokenKind.Unit)) {
+                        fMainNamespace = new NamespaceDeclaration(fParser);
+                        AddChild(fMainNamespace);
+                        // Only the first namespace or unit is parsed; any tokens after it are left
+                        // unread by this loop.
+                        break;
+                    }
+                    MarkUnexpected();
+                    ParserMessage(MessageSeverity.Error, Resources.NamespaceExpected, ErrorFlags.None);
+                    fParser.ConsumeToken(this);
+                }
+            }
+            catch (IndexOutOfRangeException ex) {
+                fHasFatalErrors=true;
+                ParserMessage(new CompilerMessage(MessageSeverity.Error, Resources.InternalIndexError, this, ErrorFlags.Value1, ex));
+            }
+            catch (BadImageException ex) {
+                fHasFatalErrors=true;
+                ParserMessage(new CompilerMessage(MessageSeverity.Value2, FormatFailure(ex), this, ErrorFlags.None, ex));
+                TerminateProcessing(true);
+            }
+            catch (AssemblyReadException ex_2) {
+                fHasFatalErrors=true;
+                ParserMessage(new CompilerMessage(MessageSeverity.Value1, FormatFailure(ex_2), this, ErrorFlags.None, ex_2));
+                TerminateProcessing(true);
+            }
+            catch (CacheVersionException ex_3) {
+                fHasFatalErrors=true;
+                ParserMessage(new CompilerMessage(MessageSeverity.Value3, FormatFailure(ex_3), this, ErrorFlags.None, ex_3));
+                TerminateProcessing(true);
+            }
+            catch (Exception ex_4) {
+                if (ex_4.InnerException is IndexOutOfRangeException) {
+                    fHasFatalErrors=true;
+                    ParserMessage(new CompilerMessage(MessageSeverity.Error, Resources.InternalIndexError, this, ErrorFlags.Value1, ex_4));
+                }
+                else {
+                    fHasFatalErrors=true;
+                    TerminateProcessing(true);
+                    CompilerMessage message=new CompilerMessage(MessageSeverity.Value3, FormatFailure(ex_4), this, ErrorFlags.None, ex_4);
+                    // The message goes on the last parsed node when one exists, so it lands near
+                    // where parsing stopped instead of at the unit start.
+                    if (Count==0) {
+                        ParserMessage(message);
+                    }
+                    else {
+                        SyntaxNode node=GetLastNode();
+                        node.ParserMessage(message);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds the unknown-error text from the exception message and stack trace, using the
+        /// invariant culture so the output does not depend on the user's locale.
+        /// </summary>
+        private static string FormatFailure(Exception ex) {
+            return String.Format(CultureInfo.InvariantCulture, Resources.UnknownCompilerError, ex.Message, ex.StackTrace);
+        }
+
+        /// <summary>
+        /// Interface uses clauses are searched before implementation ones, so a name found in both
+        /// resolves to the interface entry; the lookup is case-insensitive.
+        /// </summary>
+        public NamedSymbol FindSymbol(string name) {
+            string lowerName=LexUtilities.Utf8ToLower(name);
+            if (fMainNamespace==null) return null;
+            NamedSymbol result;
+            if (fMainNamespace.InterfaceSection!=null) {
+                result=FindInUses(fMainNamespace.InterfaceSection.UsesClauses, lowerName);
+                if (result!=null) {
+                    return result;
+                }
+            }
+            if (fMainNamespace.ImplementationSection!=null) {
+                result=FindInUses(fMainNamespace.ImplementationSection.UsesClauses, lowerName);
+                if (result!=null) {
+                    return result;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Returns the first match in clause order; a null list counts as no match.
+        /// </summary>
+        private static NamedSymbol FindInUses(List<UsesClause> clauses, string lowerName) {
+            if (clauses==null) return null;
+            foreach (UsesClause clause in clauses) {
+                NamedSymbol result=clause.FindSymbol(lowerName);
+                if (result!=null) {
+                    return result;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The column just before the cursor is tried first so that a caret sitting right after an
+        /// identifier still finds it; if that is not an identifier, the cursor column itself is
+        /// used.
+        /// </summary>
+        public SyntaxNode FindNodeAt(int line, int column) {
+            SyntaxNode node=Find(new SourcePosition(line, column - 1), false);
+            if (!(node is Identifier)) node=Find(new SourcePosition(line, column), false);
+            return node;
+        }
+
+        /// <summary>
+        /// Only a read accessor written as a single designator is resolved; it may name a method
+        /// whose parameters and return type match the indexer, or, for a non-indexed declaration, a
+        /// field whose type matches.
+        /// </summary>
+        public DisplayNodeBase FindReadAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+            // Anything other than exactly one designator, such as an expression, returns null.
+            if (indexer.ReadAccessor.Count!=1 || !(indexer.ReadAccessor[0] is Designator)) return null;
+            NamedSymbol owner=indexer.GetOwnerType();
+            if (!IsAccessorOwner(owner)) return null;
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.ReadAccessor[0]).Text);
+            foreach (object item in owner) {
+                DisplayNodeBase member=item as DisplayNodeBase;
+                if (member==null) continue;
+                switch (member.NodeType) {
+                    case MessageCode.Value154:
+                        MethodNode method=(MethodNode)member;
+                        if (!HasLowerName(method, name)) {
+                            continue;
+                        }
+                        // The signature is the parameter signatures, then '@', then the return
+                        // type signature, then ':'.
+                        StringBuilder signature=new StringBuilder(BuildParameterSignature(indexer, provider));
+                        signature.Append('@');
+                        signature.Append(indexer.ReturnType.GetSignature(provider));
+                        signature.Append(':');
+                        IReturnReference returnReference=null;
+                        BranoMex.Prirara.CodeModel.MethodHeaderTypes flags=new BranoMex.Prirara.CodeModel.MethodHeaderTypes(new ulong[] { 24ul });
+                        if (method.Header.Matches(flags, signature.ToString(), returnReference, indexer.Modifiers, provider)) return member;
+                        break;
+                    case MessageCode.Value114:
+                    case MessageCode.Value113:
+                        if (indexer.IsIndexed) {
+                            // A field cannot supply an indexed accessor, so fields are skipped
+                            // when the declaration has parameters.
+                            continue;
+                        }
+                        if (MatchesFieldMember(member, name, indexer, provider)) return member;
+                        break;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Mirror of FindReadAccessor for the write side; the method signature has no return part,
+        /// and the indexer type is passed separately as the type to match.
+        /// </summary>
+        public DisplayNodeBase FindWriteAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+            if (indexer.WriteAccessor.Count!=1 || !(indexer.WriteAccessor[0] is Designator)) return null;
+            NamedSymbol owner=indexer.GetOwnerType();
+            if (!IsAccessorOwner(owner)) return null;
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.WriteAccessor[0]).Text);
+            foreach (object item in owner) {
+                DisplayNodeBase member=item as DisplayNodeBase;
+                if (member==null) continue;
+                switch (member.NodeType) {
+                    case MessageCode.Value154:
+                        MethodNode method=(MethodNode)member;
+                        if (!HasLowerName(method, name)) {
+                            continue;
+                        }
+                        string signature=BuildParameterSignature(indexer, provider);
+                        BranoMex.Prirara.CodeModel.MethodHeaderTypes flags=new BranoMex.Prirara.CodeModel.MethodHeaderTypes(new ulong[] { 40ul });
+                        if (method.Header.Matches(flags, signature, indexer.ReturnType, indexer.Modifiers, provider)) return member;
+                        break;
+                    case MessageCode.Value114:
+                    case MessageCode.Value113:
+                        if (indexer.IsIndexed) {
+                            continue;
+                        }
+                        if (MatchesFieldMember(member, name, indexer, provider)) return member;
+                        break;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Only owners of the two accepted type kinds are searched for accessors; a null owner
+        /// means none.
+        /// </summary>
+        private static bool IsAccessorOwner(NamedSymbol owner) {
+            if (owner==null) return false;
+            TypeKind kind=owner.Kind;
+            return kind==TypeKind.Value0 || kind==TypeKind.Value2;
+        }
+
+        private static bool HasLowerName(MethodNode method, string name) {
+            return method.Header!=null && method.Header.Name!=null && method.Header.Name.LowerName==name;
+        }
+
+        /// <summary>
+        /// Joins the parameter signatures in order with no separator; zero parameters gives an
+        /// empty string.
+        /// </summary>
+        private static string BuildParameterSignature(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+            StringBuilder signature=new StringBuilder();
+            for (int index=0; index<indexer.ParameterCount; index++) {
+                signature.Append(indexer.GetParameter(index).GetSignature(provider));
+            }
+            return signature.ToString();
+        }
+
+        /// <summary>
+        /// A field list matches if any of its fields matches; a list with null fields never
+        /// matches.
+        /// </summary>
+        private static bool MatchesFieldMember(DisplayNodeBase member, string name, IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+            if (member.NodeType==MessageCode.Value114) {
+                List<FieldNode> fields=((FieldListNode)member).Fields;
+                if (fields==null) return false;
+                foreach (FieldNode field in fields) {
+                    if (MatchesField(field, name, indexer, provider)) return true;
+                }
+                return false;
+            }
+            return MatchesField((FieldNode)member, name, indexer, provider);
+        }
+
+        /// <summary>
+        /// A field declaring several names matches if any one name equals the accessor name and the
+        /// field type equals the indexer type.
+        /// </summary>
+        private static bool MatchesField(FieldNode field, string name, IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+            for (int index=0; index<field.NameCount; index++) {
+                if (field[index].LowerText==name && field.FieldType.IsEqual((SyntaxNode)indexer.ReturnType, provider)) return true;
+            }
+            return false;
+        }
+
+        public MethodNode FindDeclaration(MethodDeclaration implementation, a.CodeCompletionProvider provider) {
+            return FindDeclaration(implementation, provider, true, true);
+        }
+
+        /// <summary>
+        /// Finds the declaration for an implementation: the first exact header match wins,
+        /// otherwise the first candidate with the same name is returned when useFirstCandidate is
+        /// set.
+        /// </summary>
+        public MethodNode FindDeclaration(MethodDeclaration implementation, a.CodeCompletionProvider provider, bool strict, [DefaultParameterValue(true)] bool useFirstCandidate) {
+            MethodNode firstCandidate=null;
+            bool isUnnamed=false;
+            MethodHeaderNode header=implementation.Header;
+            string name=header.Name.LowerText;
+            MethodKind kind=header.Kind;
+            // Constructor and finalizer kinds count as unnamed unless their text ends in ".create"
+            // or ".finalize"; unnamed ones are matched against declarations that have no name.
+            bool isSpecial=(kind==MethodKind.Value1 || kind==MethodKind.Value2)
+                && !name.EndsWith(".create", StringComparison.InvariantCulture)
+                && !name.EndsWith(".finalize", StringComparison.InvariantCulture);
+            if (!isSpecial) {
+                name=header.Name.LowerName;
+            }
+            else {
+                isUnnamed=true;
+                if (kind==MethodKind.Value1) name="constructor";
+                else name="finalizer";
+            }
+            SyntaxNode owner=header.GetOwnerType();
+            // Without an owner type the method is treated as global and looked up in the interface
+            // section.
+            if (owner==null) owner=implementation.Root.Namespace.InterfaceSection;
+            if (owner!=null) {
+                foreach (object item in owner) {
+                    MethodNode candidate=item as MethodNode;
+                    if (candidate==null) continue;
+                    if (candidate.Header.Name==null) {
+                        // A declaration without a name becomes the fallback only when the
+                        // implementation is itself unnamed.
+                        if (firstCandidate==null && isUnnamed) firstCandidate=candidate;
+                        if (candidate.Header.Matches(header, provider, strict)) return candidate;
+                    }
+                    else if (candidate.Header.Name.LowerText==name) {
+                        if (firstCandidate==null) firstCandidate=candidate;
+                        if (candidate.Header.Matches(header, provider, strict)) return candidate;
+                    }
+                }
+            }
+            if (firstCandidate!=null && useFirstCandidate) return firstCandidate;
+            return null;
+        }
+
+        public MethodDeclaration FindImplementation(MethodNode declaration, a.CodeCompletionProvider provider) {
+            return FindImplementation(declaration, provider, true, true);
+        }
+
+        /// <summary>
+        /// Builds the qualified implementation name, such as "ownerfullname.method" in lower case,
+        /// then searches the implementation section strictly first and loosely only if retryLoose
+        /// is set.
+        /// </summary>
+        public MethodDeclaration FindImplementation(MethodNode declaration, a.CodeCompletionProvider provider, bool strict, [DefaultParameterValue(true)] bool retryLoose) {
+            // Without an implementation section there is nothing to search.
+            if (fMainNamespace==null || fMainNamespace.ImplementationSection==null) return null;
+            string name;
+            NamedSymbol owner=declaration.GetOwnerType();
+            if (owner!=null) {
+                TypeKind kind=owner.Kind;
+                // Members of other owner kinds are never matched to implementations.
+                if (!(kind==TypeKind.Value0 || kind==TypeKind.Value2)) return null;
+                string ownerName=LexUtilities.Utf8ToLower(owner.FullName);
+                if (declaration.Header.Name==null) {
+                    // A declaration without a name is looked up by the owner name alone.
+                    name=ownerName;
+                }
+                else {
+                    name=String.Concat(ownerName, ".", declaration.Header.Name.LowerText);
+                }
+            }
+            else {
+                name=declaration.Header.Name.LowerText;
+            }
+            MethodDeclaration result=fMainNamespace.ImplementationSection.FindMemberByName(declaration.Header, name, false, provider);
+            if (result==null && retryLoose) result=fMainNamespace.ImplementationSection.FindMemberByName(declaration.Header, name, true, provider);
+            return result;
+        }
+
+        public NamespaceDeclaration Namespace {
+            get {
+                return fMainNamespace;
+            }
+        }
+
+        public string UnitName {
+            get {
+                return fUnitName;
+            }
+            set {
+                fUnitName=value;
+            }
+        }
+
+        public CodeDocument UnitOptions {
+            get {
+                return this.fUnitOptions;
+            }
+            set {
+                this.fUnitOptions = value;
+            }
+        }
+
+        public override MessageCode NodeType {
+            get {
+                return MessageCode.Value115;
+            }
+        }
+    }
+}

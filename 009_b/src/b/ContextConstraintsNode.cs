@@ -1,0 +1,629 @@
+namespace b
+{
+	using System;
+	using System.Collections.Generic;
+
+	using BranoMex.Prirara.Compiler;
+	using BranoMex.Prirara.Compiler.Properties;
+	#pragma warning disable 1591
+	/// <summary>
+	/// Parses "from x[: T] in source" followed by a chain of clauses. Each clause is added as a
+	/// child and linked through Next, with FirstClause as the head.
+	/// </summary>
+	public class QueryExpression : ParseNode {
+		private QualifiedName modifiers;
+		private IdentifierNode name;
+		private ParseNode expression;
+		private QueryClause firstClause;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			AddChild(modifiers);
+			// The optional ": T" form records an explicit element type as Name; without a colon
+			// Name stays null.
+			if (Parser.PeekKind() == Tokenizer.TokenKind.Colon) {
+				AddToken(new ColonNode(Parser, Parser.Current));
+				name = new IdentifierNode(Parser);
+				AddChild(name);
+			}
+
+			if (Parser.PeekKind() != Tokenizer.TokenKind.In) {
+				AddExpectedError(Tokenizer.TokenKind.In, ErrorPlacement.Value1);
+				return;
+			}
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			expression = ParseNode.Parse(Parser);
+			AddChild(expression);
+
+			// Clauses are read only when the source expression parsed without errors, so a broken
+			// source leaves FirstClause null.
+			if (expression.Errors.Count == 0) {
+				QueryClause clause = null;
+				while(true) {
+					// The previous clause is kept so that each new clause can be linked to it
+					// before the loop moves on.
+					QueryClause previous = clause;
+					switch(Parser.PeekKind()) {
+						case Tokenizer.TokenKind.From:
+							clause = new FromClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Where:
+							clause = new WhereClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Let:
+							clause = new LetClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Order:
+							clause = new OrderByClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Select:
+							clause = new SelectClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Group:
+							clause = new GroupByClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Join:
+							clause = new JoinClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Skip:
+							clause = new SkipClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Take:
+							clause = new TakeClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Reverse:
+							clause = new ReverseClause(Parser);
+							break;
+
+						case Tokenizer.TokenKind.Distinct:
+							clause = new DistinctClause(Parser);
+							break;
+
+						// Any token that is not a clause keyword ends the query without an error;
+						// the chain simply ends at the last clause read.
+						default:
+							return;
+					}
+					AddChild(clause);
+					if (previous != null) previous.Next = clause; else firstClause = clause;
+
+					// A clause with errors stays in the chain, but no further clauses are read
+					// after it.
+					if (clause.Errors.Count != 0) return;
+				}
+			}
+		}
+
+		public QueryExpression(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.QueryExpression; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public QualifiedName Modifiers {
+			get { return modifiers; }
+			set { modifiers = value; }
+		}
+
+		public IdentifierNode Name {
+			get { return name; }
+			set { name = value; }
+		}
+
+		public ParseNode Expression {
+			get { return expression; }
+			set { expression = value; }
+		}
+
+		public QueryClause FirstClause {
+			get { return firstClause; }
+			set { firstClause = value; }
+		}
+	}
+
+	public abstract class QueryClause : ParseNode {
+		private QueryClause next;
+
+		protected QueryClause(SourceParser parser) : base(parser) {
+		}
+
+		public QueryClause Next {
+			get { return next; }
+			set { next = value; }
+		}
+	}
+
+	/// <summary>
+	/// Parses "join x in source on a equals b [into g]". A missing in, on or equals ends the parse
+	/// with an error, and the later parts stay null.
+	/// </summary>
+	public class JoinClause : QueryClause {
+		private QualifiedName modifiers;
+		private ParseNode expression;
+		private ParseNode onExpression;
+		private ParseNode equalsExpression;
+		private QualifiedName intoName;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			AddChild(modifiers);
+
+			if (Parser.PeekKind() != Tokenizer.TokenKind.In) {
+				AddExpectedError(Tokenizer.TokenKind.In, ErrorPlacement.Value1);
+				return;
+			}
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			expression = ParseNode.Parse(Parser);
+			AddChild(expression);
+
+			if (Parser.PeekKind() != Tokenizer.TokenKind.On) {
+				AddExpectedError(Tokenizer.TokenKind.On, ErrorPlacement.Value1);
+				return;
+			}
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			onExpression = ParseNode.Parse(Parser);
+			AddChild(onExpression);
+
+			if (Parser.PeekKind() != Tokenizer.TokenKind.EqualsKeyword) {
+				AddExpectedError(Tokenizer.TokenKind.EqualsKeyword, ErrorPlacement.Value1);
+				return;
+			}
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			equalsExpression = ParseNode.Parse(Parser);
+			AddChild(equalsExpression);
+
+			// The into part is optional; IntoName stays null when it is absent.
+			if (Parser.PeekKind() == Tokenizer.TokenKind.Into) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				AddChild(intoName);
+			}
+		}
+
+		public JoinClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.JoinClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public QualifiedName Modifiers {
+			get { return modifiers; }
+			set { modifiers = value; }
+		}
+
+		public ParseNode Expression {
+			get { return expression; }
+			set { expression = value; }
+		}
+
+		public ParseNode OnExpression {
+			get { return onExpression; }
+			set { onExpression = value; }
+		}
+
+		public ParseNode EqualsExpression {
+			get { return equalsExpression; }
+			set { equalsExpression = value; }
+		}
+
+		public QualifiedName IntoName {
+			get { return intoName; }
+			set { intoName = value; }
+		}
+	}
+
+	/// <summary>
+	/// Same shape as the query head, "from x[: T] in source", but used as a later clause in the
+	/// chain.
+	/// </summary>
+	public class FromClause : QueryClause {
+		private QualifiedName modifiers;
+		private IdentifierNode name;
+		private ParseNode expression;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			AddChild(modifiers);
+			if (Parser.PeekKind() == Tokenizer.TokenKind.Colon) {
+				AddToken(new ColonNode(Parser, Parser.Current));
+				name = new IdentifierNode(Parser);
+				AddChild(name);
+			}
+
+			if (Parser.PeekKind() != Tokenizer.TokenKind.In) {
+				AddExpectedError(Tokenizer.TokenKind.In, ErrorPlacement.Value1);
+				return;
+			}
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			expression = ParseNode.Parse(Parser);
+			AddChild(expression);
+		}
+
+		public FromClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.FromClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public QualifiedName Modifiers {
+			get { return modifiers; }
+			set { modifiers = value; }
+		}
+
+		public IdentifierNode Name {
+			get { return name; }
+			set { name = value; }
+		}
+
+		public ParseNode Expression {
+			get { return expression; }
+			set { expression = value; }
+		}
+	}
+
+	/// <summary>
+	/// The filter expression after "where" is stored as InterfaceType.
+	/// </summary>
+	public class WhereClause : QueryClause {
+		private ParseNode interfaceType;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			interfaceType = ParseNode.Parse(Parser);
+			AddChild(interfaceType);
+		}
+
+		public WhereClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.WhereClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public ParseNode InterfaceType {
+			get { return interfaceType; }
+			set { interfaceType = value; }
+		}
+	}
+
+	/// <summary>
+	/// Parses "let x := expr". Modifiers is parsed but never added as a child, unlike the other
+	/// clauses.
+	/// </summary>
+	public class LetClause : QueryClause {
+		private QualifiedName modifiers;
+		private ParseNode expression;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			// Without ':=' the clause ends with an error and Expression stays null.
+			if (Parser.PeekKind() != Tokenizer.TokenKind.Assign) {
+				AddExpectedError(Tokenizer.TokenKind.Assign, ErrorPlacement.Value1);
+				return;
+			}
+			AddToken(new OperatorNode(Parser, Parser.Current));
+			expression = ParseNode.Parse(Parser);
+			AddChild(expression);
+		}
+
+		public LetClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.LetClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public QualifiedName Modifiers {
+			get { return modifiers; }
+			set { modifiers = value; }
+		}
+
+		public ParseNode Expression {
+			get { return expression; }
+			set { expression = value; }
+		}
+	}
+
+	/// <summary>
+	/// Parses "order by e1 [asc|desc], e2 ...". Each key becomes an OrderByItem, and the items keep
+	/// source order in Parameters.
+	/// </summary>
+	public class OrderByClause : QueryClause {
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			if (Parser.PeekKind() != Tokenizer.TokenKind.By) {
+				AddExpectedError(Tokenizer.TokenKind.By, ErrorPlacement.Value1);
+				return;
+			}
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			while (true) {
+				OrderByItem item = new OrderByItem();
+				item.ParamType = ParseNode.Parse(Parser);
+				AddChild(item.ParamType);
+				parameters.Add(item);
+				// Asc is consumed but leaves Descending false, the same as giving no direction.
+				if (Parser.PeekKind() == Tokenizer.TokenKind.Asc) AddToken(new KeywordNode(Parser, Parser.Current));
+				else if (Parser.PeekKind() == Tokenizer.TokenKind.Desc) {
+					AddToken(new KeywordNode(Parser, Parser.Current));
+					item.Descending = true;
+				}
+				// With no comma after a key, the list ends; a trailing comma makes the next loop
+				// parse another key expression.
+				if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
+				else break;
+			}
+		}
+
+		private List<OrderByItem> parameters = new List<OrderByItem>();
+
+		public OrderByClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.OrderByClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public List<OrderByItem> Parameters {
+			get { return parameters; }
+		}
+	}
+
+	/// <summary>
+	/// Plain holder of one sort key and its direction; it is not a syntax node, so only its
+	/// expression is in the tree.
+	/// </summary>
+	public class OrderByItem {
+		private ParseNode paramType;
+		private bool descending;
+
+		public OrderByItem(ParseNode node, bool isDescending) {
+			paramType = node;
+			descending = isDescending;
+		}
+
+		public OrderByItem() {
+		}
+
+		public ParseNode ParamType {
+			get { return paramType; }
+			set { paramType = value; }
+		}
+
+		public bool Descending {
+			get { return descending; }
+			set { descending = value; }
+		}
+	}
+
+	public class SelectClause : QueryClause {
+		private ParseNode valueType;
+		private QualifiedName intoName;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			valueType = ParseNode.Parse(Parser);
+			AddChild(valueType);
+			if (Parser.PeekKind() == Tokenizer.TokenKind.Into) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				AddChild(intoName);
+			}
+		}
+
+		public SelectClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.SelectClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public ParseNode ValueType {
+			get { return valueType; }
+			set { valueType = value; }
+		}
+
+		public QualifiedName IntoName {
+			get { return intoName; }
+			set { intoName = value; }
+		}
+	}
+
+	/// <summary>
+	/// Accepts both "group by key [select elem]" and "group elem by key"; IsElementFirst records
+	/// which form was used. Either form may be followed by "into g".
+	/// </summary>
+	public class GroupByClause : QueryClause {
+		private ParseNode expression;
+		private ParseNode element;
+		private QualifiedName intoName;
+		private bool elementFirst;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			// In the "by" form Element stays null unless a select part follows.
+			if (Parser.PeekKind() == Tokenizer.TokenKind.By) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				expression = ParseNode.Parse(Parser);
+				AddChild(expression);
+				if (Parser.PeekKind() == Tokenizer.TokenKind.Select) {
+					AddToken(new KeywordNode(Parser, Parser.Current));
+					element = ParseNode.Parse(Parser);
+					AddChild(element);
+				}
+			} else {
+				elementFirst = true;
+				element = ParseNode.Parse(Parser);
+				AddChild(element);
+				// The element-first form requires "by"; without it Expression stays null and into
+				// is not checked.
+				if (Parser.PeekKind() != Tokenizer.TokenKind.By) {
+					AddExpectedError(Tokenizer.TokenKind.By, ErrorPlacement.Value1);
+					return;
+				}
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				expression = ParseNode.Parse(Parser);
+				AddChild(expression);
+			}
+
+			if (Parser.PeekKind() == Tokenizer.TokenKind.Into) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				AddChild(intoName);
+			}
+		}
+
+		public GroupByClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.GroupByClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public ParseNode Expression {
+			get { return expression; }
+			set { expression = value; }
+		}
+
+		public ParseNode Element {
+			get { return element; }
+			set { element = value; }
+		}
+
+		public QualifiedName IntoName {
+			get { return intoName; }
+			set { intoName = value; }
+		}
+
+		public bool IsElementFirst {
+			get { return elementFirst; }
+			set { elementFirst = value; }
+		}
+	}
+
+	/// <summary>
+	/// Parses "take n" or "take while cond"; IsConstant is true only in the while form.
+	/// </summary>
+	public class TakeClause : QueryClause {
+		private ParseNode valueExpr;
+		private bool isConstant;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			if (Parser.PeekKind() == Tokenizer.TokenKind.While) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				isConstant = true;
+			}
+			valueExpr = ParseNode.Parse(Parser);
+			AddChild(valueExpr);
+		}
+
+		public TakeClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.TakeClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public ParseNode ValueExpr {
+			get { return valueExpr; }
+			set { valueExpr = value; }
+		}
+
+		public bool IsConstant {
+			get { return isConstant; }
+			set { isConstant = value; }
+		}
+	}
+
+	/// <summary>
+	/// Same structure as TakeClause: "skip n" or "skip while cond", with the expression stored in
+	/// TypeName.
+	/// </summary>
+	public class SkipClause : QueryClause {
+		private ParseNode typeName;
+		private bool isConstant;
+
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+			if (Parser.PeekKind() == Tokenizer.TokenKind.While) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				isConstant = true;
+			}
+			typeName = ParseNode.Parse(Parser);
+			AddChild(typeName);
+		}
+
+		public SkipClause(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.SkipClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+
+		public ParseNode TypeName {
+			get { return typeName; }
+			set { typeName = value; }
+		}
+
+		public bool IsConstant {
+			get { return isConstant; }
+			set { isConstant = value; }
+		}
+	}
+}

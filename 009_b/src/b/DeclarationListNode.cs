@@ -1,0 +1,124 @@
+namespace b
+{
+    using System;
+    using System.Globalization;
+
+    /// <summary>
+    /// Parses a loose list of member declarations from raw text. Blank or whitespace-only text is
+    /// never tokenized or initialized.
+    /// </summary>
+    public sealed class DeclarationListNode : SyntaxNode
+    {
+        public DeclarationListNode(string text)
+        {
+            Parser tokens = new Parser();
+            if (text.Trim().Length > 0)
+            {
+                tokens.AddRange(new BranoMex.Prirara.TokenWrapper.Tokenizer().Tokenize("", text, false, false, false));
+                Initialize(tokens, true);
+            }
+        }
+
+        protected override void DoParse()
+        {
+            parser.BeginParse(this);
+            SyntaxNode prefix = null;
+            try
+            {
+                while (!parser.Finished)
+                {
+                    TokenList tokens = NextToken();
+                    Lexer.TokenKind token = parser.Peek();
+                    switch (token)
+                    {
+                        // "class" is held as a prefix for the next declaration only. The continue
+                        // statement skips the reset to null at the bottom of the loop.
+                        case Lexer.TokenKind.Class:
+                            prefix = new KeywordNode(parser, parser.CurrentToken);
+                            parser.SkipTrivia(prefix);
+                            continue;
+                        case Lexer.TokenKind.Const:
+                            AddTokens(tokens);
+                            if (prefix != null)
+                            {
+                                // Constants cannot take the class modifier. The prefix is kept in
+                                // the tree with an error attached.
+                                prefix.AddError(MessageCategory.Syntax, BranoMex.Prirara.Compiler.Properties.Resources.ModifierNotAllowed, ErrorSeverity.Value2);
+                                Add(prefix);
+                            }
+                            Add(new ConstantDeclaration(parser));
+                            break;
+                        case Lexer.TokenKind.Var:
+                            AddTokens(tokens);
+                            Add(new FieldListNode(parser, prefix, false));
+                            break;
+                        case Lexer.TokenKind.Method:
+                        case Lexer.TokenKind.Function:
+                        case Lexer.TokenKind.Procedure:
+                        case Lexer.TokenKind.Operator:
+                        case Lexer.TokenKind.Constructor:
+                            Add(new MethodDeclaration(parser, tokens, prefix));
+                            break;
+                        case Lexer.TokenKind.Property:
+                            Add(new IndexerDeclaration(parser, tokens, prefix, false));
+                            break;
+                        case Lexer.TokenKind.Event:
+                            Add(new EventDeclaration(parser, tokens, prefix, false));
+                            break;
+                        default:
+                            SkipToken(true);
+                            break;
+                    }
+                    prefix = null;
+                }
+            }
+            catch (IndexOutOfRangeException ex)
+            {
+                HasFatalError = true;
+                AddMessage(new ParseMessage(MessageCategory.Fatal, BranoMex.Prirara.Compiler.Properties.Resources.UnexpectedEndOfSource, this, ErrorSeverity.Value1, ex));
+            }
+            catch (ParserException ex)
+            {
+                HasFatalError = true;
+                AddMessage(new ParseMessage(MessageCategory.Parser, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                SkipToken(true);
+            }
+            catch (LexerException ex)
+            {
+                HasFatalError = true;
+                AddMessage(new ParseMessage(MessageCategory.Lexer, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                SkipToken(true);
+            }
+            catch (SemanticException ex)
+            {
+                HasFatalError = true;
+                AddMessage(new ParseMessage(MessageCategory.Semantic, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                SkipToken(true);
+            }
+            catch (Exception ex)
+            {
+                // A wrapped index overrun is still treated as an end of source. Other failures are
+                // reported on the root node.
+                if (ex.InnerException is IndexOutOfRangeException)
+                {
+                    HasFatalError = true;
+                    AddMessage(new ParseMessage(MessageCategory.Fatal, BranoMex.Prirara.Compiler.Properties.Resources.UnexpectedEndOfSource, this, ErrorSeverity.Value1, ex));
+                }
+                else
+                {
+                    HasFatalError = true;
+                    SkipToken(true);
+                    GetRoot().AddMessage(new ParseMessage(MessageCategory.Fatal, string.Format(BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                }
+            }
+        }
+
+        public override MessageCode NodeType
+        {
+            get
+            {
+                return MessageCode.DeclarationList;
+            }
+        }
+    }
+}

@@ -1,0 +1,103 @@
+namespace b
+{
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Declaration section: a header keyword, an optional uses list, then const, type, var and
+    /// method declarations up to "implementation".
+    /// </summary>
+    public sealed class DeclarationSection : SectionNode
+    {
+        protected SyntaxNode GetNextVisibleNode()
+        {
+            return NextSibling(true);
+        }
+
+        protected override void DoParse()
+        {
+            headerNode = new KeywordNode(parser, parser.CurrentToken);
+            Add(headerNode);
+            parser.SkipTrivia(this);
+            lastVisibleNode = this[0];
+            if (parser.Peek() == Lexer.TokenKind.Uses)
+            {
+                nameList = new NameListNode(parser);
+                AddNext(nameList);
+            }
+            bool done = false;
+            while (!parser.Finished && !done)
+            {
+                // Tokens between declarations are buffered on the section.
+                tokenBuffer.AddRange(NextToken());
+                Lexer.TokenKind token = parser.Peek();
+                switch (token)
+                {
+                    case Lexer.TokenKind.Const:
+                        Add(new ConstantDeclaration(parser));
+                        break;
+                    case Lexer.TokenKind.Type:
+                        TypeSection section = new TypeSection(parser);
+                        Add(section);
+                        // Type sections are also recorded in usesClauses.
+                        usesClauses.Add(section);
+                        break;
+                    case Lexer.TokenKind.Var:
+                        Add(new VariableSection(parser));
+                        break;
+                    default:
+                        if (
+                                (token == Lexer.TokenKind.Method)
+                                |
+                                (token == Lexer.TokenKind.Function)
+                                |
+                                (token == Lexer.TokenKind.Procedure)
+                            )
+                            Add(new MethodNode(parser, new TokenList()));
+                        else if (token == Lexer.TokenKind.Implementation)
+                            done = true;
+                        else
+                        {
+                            // Unrecognized tokens are skipped up to the next declaration keyword
+                            // or "implementation", so that the parse can resynchronize.
+                            AddTokenSkip(new Lexer.TokenKind[]{Lexer.TokenKind.Const, Lexer.TokenKind.Type, Lexer.TokenKind.Var, Lexer.TokenKind.Method, Lexer.TokenKind.Function, Lexer.TokenKind.Procedure, Lexer.TokenKind.Implementation}, false);
+                        }
+                        break;
+                }
+            }
+        }
+        public DeclarationSection()
+        {
+        }
+        public DeclarationSection(Parser parser, Owner.ExternalContext context) : base(parser, context)
+        {
+        }
+        public DeclarationSection(Parser parser) : base(parser)
+        {
+        }
+
+        public override bool IsKeywordContainer
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override MessageCode NodeType
+        {
+            get
+            {
+                return MessageCode.Value145;
+            }
+        }
+
+        public override SyntaxNode NextVisibleNode
+        {
+            get
+            {
+                return GetNextVisibleNode();
+            }
+        }
+    }
+}

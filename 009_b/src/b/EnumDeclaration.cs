@@ -1,0 +1,152 @@
+namespace b {
+  using System;
+  using System.Collections.Generic;
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// Parses an enum declaration: either a parenthesized list of values or an underlying type,
+  /// followed by optional hint keywords and a semicolon.
+  /// </summary>
+  public sealed class EnumDeclaration : NamedSymbol {
+    private System.Collections.Specialized.StringCollection valueNames;
+    private IdentifierNode underlyingType;
+    private BuiltInTypeNode underlyingKeyword;
+
+    public EnumDeclaration(TokenScanner scanner, AttributeList declAttributes, QualifiedName name, GenericParameterList genericParameters, SyntaxNode assignment, ModifierNode modifiers) {
+      this.valueNames = new System.Collections.Specialized.StringCollection();
+      this.Initialize(scanner, false);
+      this.attributes.AddRange(declAttributes);
+      this.NameNode = name;
+      this.AddChild(name);
+      if (genericParameters != null) {
+        this.IsGeneric = true;
+        this.GenericParameters = genericParameters;
+        this.AddChild(genericParameters);
+      }
+      this.AddChild(assignment);
+      if (modifiers != null) {
+        this.Modifiers = modifiers;
+        this.Modifiers.IsAttached = true;
+        this.AddChild(modifiers);
+      }
+      // Parsing runs inside the constructor, so the name, generic parameters and modifiers must be
+      // attached before it starts.
+      this.DoParse();
+    }
+
+    protected override DeclarationKind GetDeclarationType() {
+      return DeclarationKind.Value5;
+    }
+
+    protected override void DoParse() {
+      // Keeps the current token as a child before whitespace is skipped.
+      this.AddChild(new TokenNode(this.Scanner, this.Scanner.CurrentToken));
+      this.Scanner.SkipWhitespace((SyntaxNode)this);
+      if (this.Scanner.PeekKind() == Lexer.TokenKind.Enum) {
+        this.Consume(new TokenNode(this.Scanner, this.Scanner.CurrentToken));
+      }
+      else {
+        // If the enum keyword is missing, parsing stops and ValueNames stays empty.
+        this.ExpectError(Lexer.TokenKind.Enum, ParseSeverity.Value1);
+        return;
+      }
+      ParenthesisNode openParen;
+      bool first;
+      AttributeList valueAttributes;
+      EnumValueNode valueNode;
+      ParenthesisNode closeParen;
+      Lexer.TokenKind kind;
+      if (this.Scanner.PeekKind() == Lexer.TokenKind.OpenParen) {
+        openParen = new ParenthesisNode(this.Scanner, this.Scanner.CurrentToken);
+        this.AddChild(openParen);
+        this.Scanner.SkipWhitespace((SyntaxNode)this);
+        first = true;
+        // Values are separated by commas; no comma is required before the first one. A missing
+        // comma stops parsing without the closing parenthesis being consumed.
+        while (true) {
+          if (this.Scanner.PeekKind() == Lexer.TokenKind.CloseParen) {
+            closeParen = new ParenthesisNode(this.Scanner, this.Scanner.CurrentToken);
+            this.Consume(closeParen);
+            closeParen.MatchingNodes.AddChild(openParen);
+            openParen.MatchingNodes.AddChild(closeParen);
+            break;
+          }
+          if (first) {
+            first = false;
+          }
+          else if (this.Scanner.PeekKind() == Lexer.TokenKind.Comma) {
+            this.Consume(new CommaNode(this.Scanner, this.Scanner.CurrentToken));
+          }
+          else {
+            this.ExpectError(Lexer.TokenKind.Comma, ParseSeverity.Value1);
+            return;
+          }
+          valueAttributes = this.ParseAttributes();
+          valueNode = new EnumValueNode(this.Scanner, valueAttributes);
+          // Names are recorded in source order; duplicates are added as they appear.
+          this.valueNames.Add(valueNode.Identifier.ToString());
+          this.AddChild(valueNode);
+        }
+        this.underlyingType = null;
+      }
+      else {
+        kind = this.Scanner.PeekKind();
+        // Integer, Word and Byte keywords are accepted as built-in underlying types; any other
+        // identifier is kept as a type reference.
+        if (kind == Lexer.TokenKind.IntegerKeyword | kind == Lexer.TokenKind.WordKeyword | kind == Lexer.TokenKind.ByteKeyword) {
+          this.underlyingKeyword = this.Consume(new BuiltInTypeNode(this.Scanner, this.Scanner.CurrentToken)) as BuiltInTypeNode;
+        }
+        else if (this.Scanner.PeekKind() == Lexer.TokenKind.Identifier) {
+          this.underlyingType = this.Consume(new IdentifierNode(this.Scanner)) as IdentifierNode;
+        }
+        else {
+          this.ExpectError(Lexer.TokenKind.Identifier, ParseSeverity.Value1);
+          return;
+        }
+      }
+      // Platform, deprecated and library hint keywords are skipped without adding nodes.
+      while (true) {
+        kind = this.Scanner.PeekKind();
+        if (!(kind == Lexer.TokenKind.Platform | kind == Lexer.TokenKind.Deprecated | kind == Lexer.TokenKind.Library)) {
+          break;
+        }
+        this.Scanner.Advance();
+      }
+      if (this.Scanner.PeekKind() != Lexer.TokenKind.Semicolon) {
+        this.ExpectError(Lexer.TokenKind.Semicolon, ParseSeverity.Value1);
+        return;
+      }
+      this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));
+    }
+
+    public override bool IsKeywordContainer {
+      get {
+        return true;
+      }
+    }
+
+    public System.Collections.Specialized.StringCollection ValueNames {
+      get {
+        return this.valueNames;
+      }
+    }
+
+    public BuiltInTypeNode UnderlyingKeyword {
+      get {
+        return this.underlyingKeyword;
+      }
+    }
+
+    public IdentifierNode UnderlyingType {
+      get {
+        return this.underlyingType;
+      }
+    }
+
+    public override MessageCode NodeType {
+      get {
+        return MessageCode.EnumDeclaration;
+      }
+    }
+  }
+}

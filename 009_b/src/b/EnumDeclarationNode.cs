@@ -1,0 +1,115 @@
+namespace b {
+  using System.Collections.Specialized;
+  using Tokens;
+
+  /// <summary>
+  /// Parses an enum or flags declaration and records each value's name and the optional base type.
+  /// </summary>
+  public sealed class EnumDeclarationNode : NamedSymbol {
+    private StringCollection values;
+    private IReturnReference baseType;
+    private bool isFlags;
+
+    protected override DeclarationType GetDeclarationType() {
+      return DeclarationType.Value4;
+    }
+
+    public EnumDeclarationNode(Scanner scanner, AttributeList attributeList, QualifiedName name, GenericParameterList genericParameters, SyntaxNode visibility, ModifierList modifiers) {
+      values = new StringCollection();
+      isFlags = false;
+      Initialize(scanner, false);
+      attributes.AddRange(attributeList);
+      NameNode = name;
+      AddChild(name);
+      if (genericParameters != null) {
+        IsGeneric = true;
+        GenericParameters = genericParameters;
+        AddChild(genericParameters);
+      }
+      AddChild(visibility);
+      if (modifiers != null) {
+        Modifiers = modifiers;
+        Modifiers.IsTypeModifier = true;
+        AddChild(modifiers);
+      }
+      // Parsing runs in the constructor, after name, generics, visibility and modifiers are
+      // attached.
+      DoParse();
+    }
+
+    protected override void DoParse() {
+      // The "flags" or "enum" keyword is optional; only "flags" sets IsFlags.
+      if (Scanner.PeekToken() == TokenKind.Flags) {
+        AddNode(new KeywordNode(Scanner, Scanner.Position));
+        isFlags = true;
+      } else if (Scanner.PeekToken() == TokenKind.Enum) AddNode(new KeywordNode(Scanner, Scanner.Position));
+      // Without "(" no values are read and the declaration stays incomplete.
+      if (Scanner.PeekToken() != TokenKind.OpenParenthesis) {
+        ReportExpected(TokenKind.OpenParenthesis, ErrorKind.Value1);
+        return;
+      }
+      ParenthesisNode open = new ParenthesisNode(Scanner, Scanner.Position);
+      AddNode(open);
+      bool first = true;
+      while (true) {
+        // The closing parenthesis is checked first, so "()" gives an empty enum and a trailing
+        // comma before ")" is accepted.
+        if (Scanner.PeekToken() == TokenKind.CloseParenthesis) {
+          ParenthesisNode close = new ParenthesisNode(Scanner, Scanner.Position);
+          AddNode(close);
+          // Links both parentheses to each other so the pair can be matched later.
+          close.Matches.Add(open);
+          open.Matches.Add(close);
+          break;
+        }
+        if (first) first = false; else {
+          if (Scanner.PeekToken() != TokenKind.Comma) {
+            ReportExpected(TokenKind.Comma, ErrorKind.Value1);
+            return;
+          }
+          AddNode(new CommaNode(Scanner, Scanner.Position));
+        }
+        AttributeList valueAttributes = ParseAttributes();
+        EnumValueNode value = new EnumValueNode(Scanner, valueAttributes);
+        QualifiedName identifier = value.Identifier;
+        // A value that has no identifier adds null, which keeps Values aligned with the value
+        // nodes.
+        values.Add(identifier != null ? identifier.ToString() : null);
+        // Adds the value both to the children list directly and through AddChild.
+        children.Add(value);
+        AddChild(value);
+      }
+      if (Scanner.PeekToken() == TokenKind.Of) {
+        AddNode(new KeywordNode(Scanner, Scanner.Position));
+        baseType = AddNode(new IReturnReference(Scanner)) as IReturnReference;
+      }
+      while (true) {
+        TokenKind token = Scanner.PeekToken();
+        // Comments and directives are skipped before the semicolon without creating nodes; the
+        // non-short-circuit | makes no difference here.
+        if (!(token == TokenKind.CommentBlock | token == TokenKind.CommentLine | token == TokenKind.Directive)) {
+          break;
+        }
+        Scanner.NextToken();
+      }
+      if (Scanner.PeekToken() != TokenKind.Semicolon) {
+        ReportExpected(TokenKind.Semicolon, ErrorKind.Value1);
+        return;
+      }
+      AddNode(new SemicolonNode(Scanner, Scanner.Position));
+    }
+
+    public bool IsFlags {
+      get { return isFlags; }
+    }
+    public StringCollection Values {
+      get { return values; }
+    }
+    public IReturnReference BaseType {
+      get { return baseType; }
+    }
+    public override MessageCode NodeType {
+      get { return MessageCode.EnumDeclaration; }
+    }
+  }
+}

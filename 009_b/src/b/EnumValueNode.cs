@@ -1,0 +1,92 @@
+using System.Text;
+using BranoMex.Prirara.Compiler;
+using BranoMex.Prirara.Compiler.Properties;
+using BranoMex.Prirara.CodeModel;
+namespace b
+{
+	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
+	public sealed class EnumValueNode : DisplayNodeBase
+	{
+		private QualifiedName identifier;
+		
+		private ParseNode modifiers;
+		/// <summary>
+		/// With no identifier, which happens when parsing failed, the display text is empty.
+		/// </summary>
+		protected override string GetDisplayText()
+		{
+			if ((identifier == null))
+				return "";
+			else
+				return identifier.GetString(false);
+		}
+		
+		protected override Operator GetDisplayImage()
+		{
+			return Operator.㸟;
+		}
+		
+		protected override string GetDisplayDescription()
+		{
+			return "";
+		}
+		
+		protected override string GetDisplayDescriptionEx()
+		{
+			return "";
+		}
+		/// <summary>
+		/// Parses straight away from the given tokens, so the node is complete once it is
+		/// constructed.
+		/// </summary>
+		public EnumValueNode(㼻 parser, ᅈ tokens)
+		{
+			this.Initialize(parser, false);
+			gp.AddRange(tokens);
+			this.DoParse();
+		}
+		
+		protected override void DoParse()
+		{
+			gn = ScopeKind.グ;
+			if ((㻴.abq.ᇴ || 㻴.㽑() == ځ.ڂ.type_identifier))
+			{
+				identifier = new QualifiedName(㻴, default(㿡));
+				this.ݯ(identifier);
+				// An optional "= value" follows the name and is kept as Modifiers.
+				if ((㻴.㽑() == ځ.ڂ.equal))
+				{
+					this.㼐(new 㽸(㻴, 㻴.abq));
+					modifiers = ParseNode.䅥(㻴);
+					this.ݯ(modifiers);
+				}
+			}
+			else
+				this.㼊(new ځ.ڂ[] {ځ.ڂ.comma, ځ.ڂ.close_paren}, true);
+		}
+		
+		public QualifiedName Identifier
+		{
+			get
+			{
+				return this.identifier;
+			}
+		}
+		
+		public ParseNode Modifiers
+		{
+			get
+			{
+				return this.modifiers;
+			}
+		}
+		
+		public override MessageCode NodeType
+		{
+			get
+			{
+				return MessageCode.㾈;
+			}
+		}
+	}
+}

@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+
+using Semantics;
+
+namespace b
+{
+  /// <summary>
+  /// Synthetic static class holding a namespace's free-standing methods, constants and variables;
+  /// its full name appends ".__Global" to the namespace.
+  /// </summary>
+  public class GlobalType: Containing
+  {
+    private string namespaceName;
+    private a.CodeCompletionProvider provider;
+
+    private List<a.IMethod> md;
+    private List<a.IConstant> mc;
+    private List<IProperty> mb;
+
+    public GlobalType(string aPriraraNamespace, a.CodeCompletionProvider aProvider)
+      : base(null, aProvider)
+    {
+      namespaceName = aPriraraNamespace;
+      provider = aProvider;
+      SetNames(namespaceName + ".__GLOBAL", namespaceName + ".__GLOBAL");
+
+      md = new List<a.IMethod>();
+      mc = new List<a.IConstant>();
+      mb = new List<IProperty>();
+    }
+
+    /// <summary>
+    /// Fills the array in the order methods, variables, constants; each offset advances by the
+    /// previous list's count, so with 2 methods and 3 variables the constants start at index 5.
+    /// </summary>
+    public override void GetMembers(ref MemberInfo[] aMembers)
+    {
+      aMembers = new MemberInfo[md.Count + mc.Count + mb.Count];
+
+      int i0 = 0;
+      for (int i = 0; i < md.Count; i++)
+        aMembers[i0 + i] = new MemberInfo(md[i].Name, MemberCategory.Value1, MemberVisibility.Value5, true, md[i]);
+
+      i0 = i0 + md.Count;
+      for (int i = 0; i < mb.Count; i++)
+        aMembers[i0 + i] = new MemberInfo(mb[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mb[i]);
+
+      i0 = i0 + mb.Count;
+      for (int i = 0; i < mc.Count; i++)
+        aMembers[i0 + i] = new MemberInfo(mc[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mc[i]);
+    }
+
+    /// <summary>
+    /// Walks each list backwards so RemoveAt does not shift entries not yet visited.
+    /// </summary>
+    public void RemoveDocument(CodeDocument d)
+    {
+      int i;
+      for (i = md.Count - 1; i >= 0; i--)
+        if (md[i].Document == d)
+          md.RemoveAt(i);
+
+      for (i = mb.Count - 1; i >= 0; i--)
+        if (mb[i].Document == d)
+          mb.RemoveAt(i);
+
+      for (i = mc.Count - 1; i >= 0; i--)
+        if (mc[i].Document == d)
+          mc.RemoveAt(i);
+    }
+
+    /// <summary>
+    /// Entries with a null or empty name are ignored here, and likewise in the two adders below;
+    /// duplicates are not checked.
+    /// </summary>
+    public void AddMethod(a.IMethod aMethod)
+    {
+      if (string.IsNullOrEmpty(aMethod.Name))
+        return;
+
+      md.Add(aMethod);
+    }
+
+    public void AddConstant(a.IConstant aConst)
+    {
+      if (string.IsNullOrEmpty(aConst.RawName))
+        return;
+
+      mc.Add(aConst);
+    }
+
+    public void AddVariable(IProperty prop)
+    {
+      if (string.IsNullOrEmpty(prop.RawName))
+        return;
+
+      mb.Add(prop);
+    }
+
+    public a.IMethod FindMethod(CodeDocument document, MethodHeaderNode header)
+    {
+      a.IMethod method = null;
+      MethodList mss = new MethodList();
+      // Lookup takes the normalized header name; the header must have a name.
+      GetStaticMethods(LookupKind.Value7, NameUtil.NormalizeName(header.Name.Text), mss);
+      Member m;
+
+      if (header.GenericArgs != null)
+      {
+        // Generic argument directives are put on the document only for the duration of this lookup
+        // and cleared before returning.
+        document.Directives = new CompilerDirective[header.GenericArgs.Items.Count];
+        for (int i = 0; i < document.Directives.Length; ++i)
+          document.Directives[i] = new GenericArgumentDirective(provider, i, header.GenericArgs.Items[i]);
+      }
+
+      for (int i = 0; i < mss.Count; ++i)
+      {
+        m = mss.GetMember(i);
+        // Only the first candidate becomes owner of the directives.
+        if (i == 0 && document.Directives != null)
+          foreach (GenericArgumentDirective directive in document.Directives)
+            directive.OwnerMethod = m;
+
+        if ((header.GenericArgs != null ? header.GenericArgs.Items.Count : 0) != m.GenericParameterCount)
+          continue;
+
+        // Rejects a candidate when one side has parameters and the other has none.
+        if (header.GenericParams == null != (((MethodSignature)m).ParameterCount == 0))
+          continue;
+
+        if (header.GenericParams != null)
+        {
+          if (((MethodSignature)m).ParameterCount != header.GenericParams.GetCount()) continue;
+
+          for (int k = 0; k < ((MethodSignature)m).ParameterCount; k++)
+          {
+            // Types are resolved against this global type; any mismatch discards the candidate.
+            if (!CompletionProviderBase.SameType(provider.ResolveType(null, this, document, header.GenericParams.GetItem(k).Type), ((MethodSignature)m).GetParameter(k).Type, true)) { m = null; break; }
+          }
+
+          if (m == null)
+            continue;
+        }
+
+        // Return types are compared only when either side declares one, so two procedures match
+        // without a check.
+        if (header.ReturnType != null || ((MethodSignature)m).Result.Type != null)
+        {
+          if (!CompletionProviderBase.SameType(provider.ResolveType(null, this, document, header.ReturnType), ((MethodSignature)m).Result.Type, true))
+            continue;
+        }
+
+        method = m as a.IMethod;
+        break;
+      }
+
+      document.Directives = null;
+      return method;
+    }
+
+    #region Get stuff
+    public override ConstantInfo GetConst(LookupKind aKind, string aName)
+    {
+      // The hash is a quick filter; the normalized name is still compared to rule out collisions.
+      // Searching backwards returns the most recently added match first.
+      int h = NameUtil.GetHash(aName);
+
+      for (int i = mc.Count - 1; i >= 0; i--)
+      {
+        a.IConstant cns = mc[i];
+        if (cns.NameHash == h && cns.NormalizedName == aName)
+          return cns;
+      }
+      return null;
+    }
+
+    public override ConstantInfo[] GetConsts(LookupKind aKind)
+    {
+      // Uses "as", so the result is null if the array's runtime type is not ConstantInfo[].
+      return mc.ToArray() as ConstantInfo[];
+    }
+
+    public override void GetStaticMethods(LookupKind aKind, string aName, MethodList ls)
+    {
+      int hash = NameUtil.GetHash(aName);
+
+      for (int i = md.Count - 1; i >= 0; --i)
+      {
+        a.IMethod m = md[i];
+        // For methods and variables the stored hash is read from Index.
+        if (m.Index == hash && m.NormalizedName == aName)
+          ls.Add(m);
+      }
+    }
+
+    public override VariableInfo GetStaticVar(LookupKind aKind, string aName)
+    {
+      int h = NameUtil.GetHash(aName);
+
+      for (int i = mb.Count - 1; i >= 0; i--)
+      {
+        IProperty v = mb[i];
+        if (v.Index == h && v.NormalizedName == aName)
+          return v;
+      }
+      return null;
+    }
+
+    public override bool HasConst(LookupKind aKind, string aName)
+    {
+      return GetConst(aKind, aName) != null;
+    }
+
+    public override bool HasStaticGenericMethod(LookupKind aKind, string aName)
+    {
+      int h = NameUtil.GetHash(aName);
+      for (int i = md.Count - 1; i >= 0; i--)
+      {
+        a.IMethod m = md[i];
+        if (m.Index == h && m.NormalizedName == aName
+          && m.GenericParameterCount > 0)
+          return true;
+      }
+      return false;
+    }
+
+    public override bool HasStaticMethod(LookupKind aKind, string aName)
+    {
+      int h = NameUtil.GetHash(aName);
+
+      for (int i = md.Count - 1; i >= 0; i--)
+      {
+        a.IMethod m = md[i];
+        if (m.Index == h && m.NormalizedName == aName)
+          return true;
+      }
+      return false;
+    }
+
+    public override bool HasStaticVar(LookupKind aKind, string aName)
+    {
+      return GetStaticVar(aKind, aName) != null;
+    }
+    #endregion
+
+    #region Properties
+
+    /// <summary>
+    /// Differs in casing from the names set in the constructor, which use "__GLOBAL".
+    /// </summary>
+    public override string FullName { get { return namespaceName + ".__Global"; } }
+    public override Containing ParentType { get { return provider.RootContainer; } }
+    public override bool IsRestricted { get { return true; } }
+    public override bool IsPublic { get { return true; } }
+    public override bool IsSealed { get { return true; } }
+
+    public override Kind Kind { get { return Kind.Class; } }
+    public override bool IsStatic { get { return true; } }
+
+    #endregion
+  }
+}

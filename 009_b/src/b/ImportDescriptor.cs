@@ -1,0 +1,89 @@
+using System;
+using System.Drawing;
+using System.Collections.Specialized;
+using BranoMex.Prirara.Compiler;
+using BranoMex.Prirara.Compiler.Properties;
+namespace b
+{
+	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
+	public class ImportDescriptor
+	{
+		private string name;
+		
+		private Operator image;
+		
+		private 㻘 source;
+		
+		private 㻤 flags = default(㻤);
+		
+		/// <summary>
+		/// Starts as an empty collection so readers can enumerate Entries without a null check,
+		/// unless a caller assigns null.
+		/// </summary>
+		private StringCollection entries = new StringCollection();
+		public ImportDescriptor()
+		{
+		}
+		
+		public string Name
+		{
+			get
+			{
+				return this.name;
+			}
+			set
+			{
+				this.name = value;
+			}
+		}
+		
+		public Operator Image
+		{
+			get
+			{
+				return this.image;
+			}
+			set
+			{
+				this.image = value;
+			}
+		}
+		
+		public 㻘 Source
+		{
+			get
+			{
+				return this.source;
+			}
+			set
+			{
+				this.source = value;
+			}
+		}
+		
+		public 㻤 Flags
+		{
+			get
+			{
+				return this.flags;
+			}
+			set
+			{
+				this.flags = value;
+			}
+		}
+		
+		public StringCollection Entries
+		{
+			get
+			{
+				return this.entries;
+			}
+			set
+			{
+				this.entries = value;
+			}
+		}
+		
+	}
+}

@@ -1,0 +1,454 @@
+namespace b {
+    using System;
+    using System.Runtime.InteropServices;
+    using System.Text;
+    using BranoMex.Prirara.Compiler.Properties;
+    using Support;
+    using TokenKind = Lexer.TokenKind;
+
+    /// <summary>
+    /// Namespace or unit declaration: keyword, optional dotted name, ';', then the interface
+    /// section, the implementation section, or an 'end.' fallback.
+    /// </summary>
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed class NamespaceDeclaration : SyntaxNode {
+        private SyntaxNode fLastVisibleNode;
+        private SyntaxNode fLastHiddenNode;
+        private QualifiedName fName;
+        private DeclarationSection fInterfaceSection;
+        private DeclarationSectionNode fImplementationSection;
+        private string fLowerName="";
+
+        public NamespaceDeclaration(IParserVisitor parser) {
+            Initialize(parser, false);
+            DoParse();
+        }
+
+        private string GetLowerName() {
+            // The lower-case name is cached on first use; an empty name is computed again on every
+            // call.
+            if (fLowerName.Length==0) fLowerName=LexUtilities.Utf8ToLower(NameText);
+            return fLowerName;
+        }
+
+        private string GetNameText() {
+            if (fName!=null) return fName.GetString(false);
+            return "";
+        }
+
+        protected override void DoParse() {
+            AddChild(new KeywordSymbol(fParser, fParser.CurrentTokenInfo));
+            fParser.ConsumeToken(this);
+            if (fParser.CurrentToken() == TokenKind.Semicolon) {
+                // A ';' right after the keyword means the namespace has no name, so NameText
+                // returns "".
+                AddNode(new ForcedSymbol(fParser, fParser.CurrentTokenInfo));
+            }
+            else {
+                if (fParser.CurrentToken() == TokenKind.Identifier) {
+                    fName=new QualifiedName(fParser, QualifiedNameMode.Default);
+                    AddNode(fName);
+                }
+                else {
+                    ExpectToken(TokenKind.Identifier, ErrorFlags.Value1);
+                    return;
+                }
+                if (fParser.CurrentToken() == TokenKind.Semicolon) {
+                    fLastVisibleNode=new ForcedSymbol(fParser, fParser.CurrentTokenInfo);
+                    AddNode(fLastVisibleNode);
+                }
+                else {
+                    // On a missing ';' parsing skips ahead to 'interface' to recover.
+                    JumpTo(TokenKind.Interface, false);
+                }
+            }
+            if (fParser.CurrentToken() == TokenKind.Interface) {
+                fInterfaceSection=AddNode(new DeclarationSection(fParser)) as DeclarationSection;
+            }
+            else {
+                JumpTo(TokenKind.Implementation, false);
+            }
+            if (fParser.IsDone) {
+                return;
+            }
+            if (fParser.CurrentToken() == TokenKind.Implementation) {
+                fImplementationSection=AddNode(new DeclarationSectionNode(fParser)) as DeclarationSectionNode;
+                // The implementation section's end node marks the last hidden node for this
+                // declaration.
+                fLastHiddenNode=fImplementationSection.EndNode;
+                return;
+            }
+            // With no implementation section, parsing repeats looking for 'end' followed by '.'
+            // and stops at the first missing token.
+            while(true) {
+                JumpTo(TokenKind.End, false);
+                if (fParser.CurrentToken() == TokenKind.End) {
+                    AddNode(new KeywordSymbol(fParser, fParser.CurrentTokenInfo));
+                }
+                else {
+                    ExpectToken(TokenKind.End, ErrorFlags.Value1);
+                    return;
+                }
+                if (fParser.CurrentToken() == TokenKind.Dot) {
+                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                }
+                else {
+                    ExpectToken(TokenKind.Dot, ErrorFlags.Value1);
+                    return;
+                }
+            }
+        }
+
+        public override string ToString() {
+            StringBuilder text=new StringBuilder();
+            text.Append("namespace ");
+            if (fName!=null) text.Append(fName.ToString());
+            return text.ToString();
+        }
+
+        public override bool IsKeywordContainer {
+            get {
+                return true;
+            }
+        }
+
+        public QualifiedName NameNode {
+            get {
+                return fName;
+            }
+        }
+
+        public string NameText {
+            get {
+                return GetNameText();
+            }
+        }
+
+        public string LowerName {
+            get {
+                return GetLowerName();
+            }
+        }
+
+        public DeclarationSection InterfaceSection {
+            get {
+                return fInterfaceSection;
+            }
+        }
+
+        public DeclarationSectionNode ImplementationSection {
+            get {
+                return fImplementationSection;
+            }
+        }
+
+        public override MessageCode NodeType {
+            get {
+                return MessageCode.Value159;
+            }
+        }
+
+        public override SyntaxNode LastHiddenNode {
+            get {
+                return fLastHiddenNode;
+            }
+        }
+
+        public override SyntaxNode LastVisibleNode {
+            get {
+                return fLastVisibleNode;
+            }
+        }
+    }
+
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed class QualifiedName : SyntaxNode {
+        private QualifiedNameMode fMode;
+        protected string fLowerPrefix="";
+        protected string fLowerName="";
+        private string fDisplayText;
+
+        /// <summary>
+        /// Only Identifier children count; separator symbols are ignored.
+        /// </summary>
+        private int CountIdentifiers() {
+            int count=0;
+            foreach (object child in this) {
+                if (child is Identifier) count++;
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// Everything before the last identifier, including separators; for "a.b.c" this gives
+        /// "a.b." so the prefix keeps its trailing dot.
+        /// </summary>
+        protected string GetPrefix() {
+            StringBuilder text=new StringBuilder("");
+            int partCount=CountIdentifiers();
+            int index=0;
+            int partsSeen=0;
+            while (partsSeen<partCount-1 && index<Count) {
+                if (this[index].NodeType == MessageCode.Identifier) partsSeen++;
+                MessageCode kind=this[index].NodeType;
+                if (kind == MessageCode.Symbol || kind == MessageCode.Identifier) text.Append(this[index].ToString());
+                index++;
+            }
+            return text.ToString();
+        }
+
+        protected string GetLastIdentifier() {
+            int index=Count-1;
+            while (index>=0 && !(this[index] is Identifier)) {
+                index--;
+            }
+            if (index>=0) return this[index].ToString();
+            return "";
+        }
+
+        protected string GetLowerName() {
+            // The cache uses an empty string as "not computed", so a name without identifiers is
+            // computed again each time.
+            if (fLowerName.Length==0) fLowerName=LexUtilities.Utf8ToLower(LastIdentifier);
+            return fLowerName;
+        }
+
+        protected string GetLowerPrefix() {
+            if (fLowerPrefix.Length==0) fLowerPrefix=LexUtilities.Utf8ToLower(Prefix);
+            return fLowerPrefix;
+        }
+
+        public QualifiedName(IParserVisitor parser, QualifiedNameMode mode) : base(parser, parser.CurrentTokenInfo) {
+            fIsTerminal=false;
+            fParser=parser;
+            fMode=mode;
+            DoParse();
+        }
+
+        protected override void DoParse() {
+            while (true) {
+                try {
+                    // In wildcard mode a '*' ends the name as its final part.
+                    if (fMode == QualifiedNameMode.AllowWildcard && fParser.CurrentToken() == TokenKind.Asterisk) {
+                        AddChild(new Identifier(fParser, fParser.CurrentTokenInfo));
+                        fParser.ConsumeToken(this);
+                        return;
+                    }
+                    if (fParser.CurrentToken() == TokenKind.Value112) {
+                        AddChild(new SpecialIdentifier(fParser, fParser.CurrentTokenInfo));
+                        fParser.ConsumeToken(this);
+                    }
+                    else if (fParser.CurrentTokenInfo.IsKeyword) {
+                        AddChild(new Identifier(fParser, fParser.CurrentTokenInfo));
+                        fParser.ConsumeToken(this);
+                    }
+                    else if (fParser.CurrentToken() == TokenKind.Value175 || fParser.CurrentToken() == TokenKind.Identifier) {
+                        AddNode(new Identifier(fParser, fParser.CurrentTokenInfo));
+                    }
+                    else {
+                        ExpectToken(TokenKind.Identifier, ErrorFlags.Value1);
+                        return;
+                    }
+                }
+                catch {
+                    ParserMessage(MessageSeverity.Warning, Resources.InvalidQualifiedName, ErrorFlags.Value2);
+                    return;
+                }
+                // This separator is only accepted when bit 2 of the parser options is clear.
+                if (fParser.CurrentToken() == TokenKind.Value36 && ((int)fParser.Options & 2) == 0) {
+                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                }
+                else if (fParser.CurrentToken() == TokenKind.Dot) {
+                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                }
+                else {
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// End position of the prefix; with a single identifier it is the start of the name.
+        /// </summary>
+        public SourcePosition GetPrefixEndPoint([DefaultParameterValue(true)] bool inclusive) {
+            int partCount=CountIdentifiers();
+            int index=0;
+            int partsSeen=0;
+            while (partsSeen<partCount-1 && index<Count) {
+                if (this[index] is Identifier) partsSeen++;
+                index++;
+            }
+            if (index>0) return this[index-1].GetEndPoint(inclusive);
+            return GetStartPoint();
+        }
+
+        public SourcePosition GetLastIdentifierStartPoint() {
+            int index=Count-1;
+            while (index>=0 && !(this[index] is Identifier)) {
+                index--;
+            }
+            if (index>=0) return this[index].GetStartPoint();
+            return GetStartPoint();
+        }
+
+        public override string GetString(bool includeAll) {
+            StringBuilder text=new StringBuilder("");
+            for (int index=0; index<Count; index++) {
+                if (includeAll || this[index].NodeType == MessageCode.Symbol || this[index].NodeType == MessageCode.Identifier) {
+                    text.Append(this[index].GetString(includeAll));
+                }
+            }
+            return text.ToString();
+        }
+
+        public override bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider) {
+            if (other==null) return false;
+            if (other is QualifiedName) {
+                // Two qualified names are equal when their lower-case text matches, so the
+                // comparison ignores case.
+                return ((QualifiedName)other).LowerText == LowerText;
+            }
+            return base.IsEqual(other, provider);
+        }
+
+        public override void CodeGen(int indent, StringBuilder sb) {
+            if (!String.IsNullOrEmpty(fDisplayText)) {
+                // A name that equals a keyword is written with a leading '&' so it is read back as
+                // an identifier.
+                if (KeywordRegistry.Keywords.ContainsKey(fDisplayText)) sb.Append('&');
+                sb.Append(fDisplayText);
+                // A space after a trailing comment keeps the following code from joining the
+                // comment.
+                if (GetLastNode() is CommentNode) sb.Append(' ');
+            }
+            else {
+                string text=GetString(true);
+                if (KeywordRegistry.Keywords.ContainsKey(text.Trim())) sb.Append('&');
+                sb.Append(text);
+            }
+        }
+
+        public string LastIdentifier {
+            get {
+                return GetLastIdentifier();
+            }
+        }
+
+        public string Prefix {
+            get {
+                return GetPrefix();
+            }
+        }
+
+        public string LowerPrefix {
+            get {
+                return GetLowerPrefix();
+            }
+        }
+
+        public string LowerName {
+            get {
+                return GetLowerName();
+            }
+        }
+
+        public string DisplayText {
+            get {
+                return fDisplayText;
+            }
+            set {
+                fDisplayText=value;
+            }
+        }
+
+        public override MessageCode NodeType {
+            get {
+                return MessageCode.Value137;
+            }
+        }
+    }
+
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed class Identifier : UnicodeString {
+        public Identifier() {
+        }
+
+        public Identifier(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        }
+
+        public Identifier(IParserVisitor parser) : base(parser) {
+        }
+
+        public override MessageCode NodeType {
+            get {
+                return MessageCode.Identifier;
+            }
+        }
+    }
+
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public abstract class UnicodeString : SyntaxNode {
+        protected UnicodeString() {
+        }
+
+        protected UnicodeString(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        }
+
+        protected UnicodeString(IParserVisitor parser) : base(parser) {
+        }
+
+        public override string GetString(bool includeAll) {
+            string text=Token.Text;
+            // With includeAll, child text such as trailing comments is added after the token text.
+            if (Count>0 && includeAll) {
+                StringBuilder builder=new StringBuilder(text);
+                for (int index=0; index<Count; index++) {
+                    builder.Append(this[index].GetString(false));
+                }
+                text=builder.ToString();
+            }
+            return text;
+        }
+
+        public override void CodeGen(int indent, StringBuilder sb) {
+            sb.Append(GetString(true));
+        }
+
+        public override SourcePosition GetStartPoint() {
+            SourcePosition position=new SourcePosition();
+            position.Line=Token.Line;
+            position.Column=Token.Column;
+            return position;
+        }
+    }
+
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed class Symbol : UnicodeString {
+        public Symbol() {
+        }
+
+        public Symbol(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        }
+
+        public Symbol(IParserVisitor parser) : base(parser) {
+        }
+
+        public override MessageCode NodeType {
+            get {
+                return MessageCode.Symbol;
+            }
+        }
+    }
+
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed class SpecialIdentifier : UnicodeString {
+        public SpecialIdentifier() {
+        }
+
+        public SpecialIdentifier(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        }
+
+        public SpecialIdentifier(IParserVisitor parser) : base(parser) {
+        }
+
+        public override MessageCode NodeType {
+            get {
+                return MessageCode.SpecialIdentifier;
+            }
+        }
+    }
+}

@@ -1,0 +1,589 @@
+namespace b
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Text;
+
+	using BranoMex.Prirara.Compiler;
+	using BranoMex.Prirara.Compiler.Properties;
+	#pragma warning disable 1591
+	/// <summary>
+	/// Parses an angle-bracketed list: either a single generic keyword or one or more
+	/// comma-separated type parameters, then the closing '&gt;'. IsComplete is set only when the
+	/// closing bracket was reached.
+	/// </summary>
+	public sealed class TypeParameterList : SyntaxNode {
+		private TypeParameterKeyword keyword;
+
+		/// <summary>
+		/// The token that begins the list is taken as the opening bracket before any parameter is
+		/// parsed, so the caller must leave the parser positioned on it.
+		/// </summary>
+		protected override void DoParse() {
+			TypeParameterNode unit;
+			AngleBracketNode openBracket = new AngleBracketNode(Parser, Parser.Current);
+			AddChild(openBracket);
+			Parser.Next(this);
+			AngleBracketNode closeBracket;
+			// The keyword form holds no parameters, so Units stays empty and a closing bracket
+			// must follow the keyword at once.
+			if (Parser.PeekKind() == Tokenizer.TokenKind.GenericKeyword) {
+				keyword = new TypeParameterKeyword(Parser, Parser.Current);
+				AddToken(keyword);
+				if (Parser.PeekKind() == Tokenizer.TokenKind.Greater) {
+					closeBracket = new AngleBracketNode(Parser, Parser.Current);
+					AddToken(closeBracket);
+					// Each bracket records the other in Matches, so either end can find its
+					// partner.
+					closeBracket.Matches.AddChild(openBracket);
+					openBracket.Matches.AddChild(closeBracket);
+				} else {
+					// Returning here leaves IsComplete false, marking the list as unterminated.
+					AddExpectedError(Tokenizer.TokenKind.Greater, ErrorPlacement.Value1);
+					return;
+				}
+			} else while(true) {
+				unit = new TypeParameterNode(Parser);
+				// Each parameter is added both to Units and to the child nodes, so Units.Count
+				// equals the number of parameters parsed.
+				units.AddChild(unit);
+				AddChild(unit);
+				if (Parser.PeekKind() == Tokenizer.TokenKind.Greater) {
+					closeBracket = new AngleBracketNode(Parser, Parser.Current);
+					AddToken(closeBracket);
+					closeBracket.Matches.AddChild(openBracket);
+					openBracket.Matches.AddChild(closeBracket);
+					break;
+				}
+				// Anything other than a comma or '>' after a parameter ends the parse with
+				// IsComplete false; for example "<T U>" reports an expected comma after T.
+				if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
+				else {
+					AddExpectedError(Tokenizer.TokenKind.Comma, ErrorPlacement.Value1);
+					return;
+				}
+			}
+			complete = true;
+		}
+
+		private TypeParameterNodeList units = new TypeParameterNodeList();
+		private bool complete = false;
+
+		public TypeParameterList() {
+		}
+
+		public TypeParameterList(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public TypeParameterList(SourceParser parser) : base(parser) {
+		}
+
+		public TypeParameterNodeList Units {
+			get { return units; }
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.TypeParameterList; }
+		}
+
+		public TypeParameterKeyword Keyword {
+			get { return keyword; }
+		}
+
+		public bool IsComplete {
+			get { return complete; }
+			set { complete = value; }
+		}
+	}
+
+	public class TypeParameterNodeList : NodeList {
+		/// <summary>
+		/// Typed wrappers over the base indexer; Get casts, so an element that is not a
+		/// TypeParameterNode throws InvalidCastException.
+		/// </summary>
+		private void Set(int index, TypeParameterNode node) { base[index] = node; }
+		private TypeParameterNode Get(int index) { return (TypeParameterNode)base[index]; }
+
+		public TypeParameterNodeList() {
+		}
+
+		public TypeParameterNodeList(SyntaxNode parent) : base(parent) {
+		}
+
+		[System.Runtime.CompilerServices.IndexerName("Item")]
+		public TypeParameterNode this[int index] {
+			get { return Get(index); }
+			set { Set(index, value); }
+		}
+	}
+
+	public sealed class TypeParameterNode : SyntaxNode {
+		private IdentifierNode name;
+
+		protected override void DoParse() {
+			name = new IdentifierNode(Parser);
+			AddChild(name);
+		}
+
+		public TypeParameterNode() {
+		}
+
+		public TypeParameterNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public TypeParameterNode(SourceParser parser) : base(parser) {
+		}
+
+		public IdentifierNode Name {
+			get { return name; }
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.TypeParameterNode; }
+		}
+	}
+
+	public sealed class TypeParameterKeyword : TokenNode {
+		public TypeParameterKeyword() {
+		}
+
+		public TypeParameterKeyword(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public TypeParameterKeyword(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.TypeParameterKeyword; }
+		}
+	}
+
+	/// <summary>
+	/// Parses zero or more parenthesized argument groups in a row, for example "(a)(b, c)"; all
+	/// arguments from every group are collected into Labels in source order.
+	/// </summary>
+	public sealed class ArgumentList : SyntaxNode {
+		private SyntaxNode selector;
+		private List<Argument> labels = new List<Argument>();
+
+		/// <summary>
+		/// The given node is placed first among the children and kept as Selector, ahead of any
+		/// argument groups.
+		/// </summary>
+		protected ArgumentList(SourceParser parser, SyntaxNode node) : base(parser) {
+			InsertChild(0, node);
+			selector = node;
+		}
+
+		public ArgumentList(SourceParser parser) : base(parser) {
+		}
+
+		protected override void DoParse() {
+			while(true) {
+				// The loop ends at the first token that is not '(', so an absent list leaves the
+				// node empty without an error.
+				if (Parser.PeekKind() != Tokenizer.TokenKind.OpenParenthesis) break;
+
+				ArgumentParseState state;
+				bool done;
+				ParenthesisNode openParenthesis = new ParenthesisNode(Parser, Parser.Current);
+				AddChild(openParenthesis);
+				Parser.Next(this);
+				ParenthesisNode closeParenthesis;
+				// "()" yields a group with no arguments and nothing is added to Labels.
+				if (Parser.PeekKind() == Tokenizer.TokenKind.CloseParenthesis) {
+					closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
+					AddToken(closeParenthesis);
+					closeParenthesis.Matches.AddChild(openParenthesis);
+					openParenthesis.Matches.AddChild(closeParenthesis);
+				} else {
+					// The inner loop alternates between reading an argument and reading a
+					// separator, starting with an argument.
+					state = ArgumentParseState.Argument;
+					done = false;
+					while(true) {
+						if (done) break;
+						Tokenizer.TokenKind kind = Parser.PeekKind();
+						// A semicolon or end keyword before ')' means the list was not closed;
+						// parsing stops with an error and no later groups are read.
+						if (kind == Tokenizer.TokenKind.Semicolon || kind == Tokenizer.TokenKind.End) {
+							AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
+							return;
+						}
+
+						switch(state) {
+							case ArgumentParseState.Argument:
+								Argument argument = new Argument(Parser);
+								labels.Add(argument);
+								AddChild(argument);
+								state = ArgumentParseState.Separator;
+								break;
+
+							case ArgumentParseState.Separator:
+								if (Parser.PeekKind() == Tokenizer.TokenKind.CloseParenthesis) {
+									closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
+									AddToken(closeParenthesis);
+									closeParenthesis.Matches.AddChild(openParenthesis);
+									openParenthesis.Matches.AddChild(closeParenthesis);
+									done = true;
+								} else if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
+								else {
+									// Anything but ',' or ')' after an argument is an error and
+									// stops the whole list, including any later groups.
+									AddExpectedError(Tokenizer.TokenKind.Comma, ErrorPlacement.Value1);
+									return;
+								}
+
+								// After ')' this assignment is harmless because done ends the loop
+								// before the state is used again.
+								state = ArgumentParseState.Argument;
+								break;
+						}
+					}
+				}
+			}
+		}
+
+		public SyntaxNode Selector {
+			get { return selector; }
+		}
+
+		public List<Argument> Labels {
+			get { return labels; }
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.ArgumentList; }
+		}
+	}
+
+	/// <summary>
+	/// One call argument: "var x", "out x", a plain expression, or a named form "name := value".
+	/// </summary>
+	public sealed class Argument : SyntaxNode {
+		private OperatorNode assignOperator;
+		private ParseNode expression;
+		private ParseNode namedValue;
+
+		protected override void DoParse() {
+			if (Parser.PeekKind() == Tokenizer.TokenKind.Var) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				isVar = true;
+			} else if (Parser.PeekKind() == Tokenizer.TokenKind.Out) {
+				AddToken(new KeywordNode(Parser, Parser.Current));
+				isOut = true;
+			}
+
+			// After var or out only a designator is accepted, beginning with an identifier or
+			// keyword; otherwise an error is recorded and Expression stays null.
+			if (isVar || isOut) if (Parser.Current.IsKeyword || Parser.PeekKind() == Tokenizer.TokenKind.Identifier) {
+				expression = new Designator(Parser);
+				AddChild(expression);
+			} else AddError(ErrorCategory.Syntax, Resources.IdentifierExpected, ErrorPlacement.Value1);
+			else {
+				// The next token is peeked before the expression is parsed so that only a single
+				// token followed by an assign is read as a named argument; for "x := 5",
+				// Expression is x and NamedValue is 5.
+				bool named = Parser.PeekNextToken().Kind == Tokenizer.TokenKind.Assign;
+				expression = ParseNode.Parse(Parser);
+				AddChild(expression);
+				// The assign is checked again after parsing, so NamedValue and AssignOperator stay
+				// null if the expression took in more tokens than expected.
+				if (named && Parser.PeekKind() == Tokenizer.TokenKind.Assign) {
+					assignOperator = new OperatorNode(Parser, Parser.Current);
+					AddToken(assignOperator);
+					namedValue = ParseNode.Parse(Parser);
+					AddChild(namedValue);
+				}
+			}
+		}
+
+		private bool isVar = false;
+		private bool isOut = false;
+
+		public Argument() {
+		}
+
+		public Argument(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public Argument(SourceParser parser) : base(parser) {
+		}
+
+		public bool IsVar {
+			get { return isVar; }
+		}
+
+		public bool IsOut {
+			get { return isOut; }
+		}
+
+		public ParseNode Expression {
+			get { return expression; }
+		}
+
+		public ParseNode NamedValue {
+			get { return namedValue; }
+		}
+
+		public OperatorNode AssignOperator {
+			get { return assignOperator; }
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.Argument; }
+		}
+	}
+
+	public sealed class ParenthesisNode : TokenNode, IMatchingToken {
+		private readonly NodeList matches = new NodeList();
+
+		public ParenthesisNode() {
+		}
+
+		public ParenthesisNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public ParenthesisNode(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.ParenthesisNode; }
+		}
+
+		public NodeList Matches {
+			get { return matches; }
+		}
+
+		public MatchKind MatchKind {
+			get { return MatchKind.Value1; }
+		}
+	}
+
+	/// <summary>
+	/// Parses a bracketed set literal such as "[1, 3..5]"; a range item becomes a RangeNode whose
+	/// Getter is the lower bound and Setter the upper bound.
+	/// </summary>
+	public class SetConstructor : ParseNode {
+		protected override void DoParse() {
+			SetParseState state;
+			bool done;
+			BracketNode openBracket = new BracketNode(Parser, Parser.Current);
+			AddChild(openBracket);
+			Parser.Next(this);
+			// The in-set-constructor flag is raised for the whole parse and must be cleared on
+			// every exit path, including both error returns, or later parsing would still see it.
+			Parser.Flags = Parser.Flags | ParserFlags.InSetConstructor;
+			state = SetParseState.Expression;
+			done = false;
+			BracketNode closeBracket;
+			if (Parser.PeekKind() == Tokenizer.TokenKind.CloseBracket) {
+				closeBracket = new BracketNode(Parser, Parser.Current);
+				AddToken(closeBracket);
+				closeBracket.Matches.AddChild(openBracket);
+				openBracket.Matches.AddChild(closeBracket);
+			} else {
+				// AtEnd also stops the loop; in that case no closing bracket is recorded and no
+				// error is added here.
+				while (!done && !Parser.AtEnd) {
+					Tokenizer.TokenKind kind = Parser.PeekKind();
+					if (kind == Tokenizer.TokenKind.Semicolon || kind == Tokenizer.TokenKind.End) {
+						AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
+						Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+						return;
+					}
+
+					switch (state) {
+						case SetParseState.Expression:
+							ParseNode item = ParseNode.Parse(Parser);
+							AddChild(item);
+							if (Parser.PeekKind() == Tokenizer.TokenKind.DotDot) {
+								AddToken(new OperatorNode(Parser, Parser.Current));
+								ParseNode upper = ParseNode.Parse(Parser);
+								AddChild(upper);
+								// The RangeNode is built without a parser and is not added as a
+								// child; only Items holds it, while the bounds themselves are
+								// children.
+								RangeNode range = new RangeNode();
+								range.Getter = item;
+								range.Setter = upper;
+								items.Add(range);
+							} else {
+								items.Add(item);
+							}
+							state = SetParseState.Separator;
+							break;
+
+						case SetParseState.Separator:
+							if (Parser.PeekKind() == Tokenizer.TokenKind.CloseBracket) {
+								closeBracket = new BracketNode(Parser, Parser.Current);
+								AddToken(closeBracket);
+								closeBracket.Matches.AddChild(openBracket);
+								openBracket.Matches.AddChild(closeBracket);
+								done = true;
+							} else if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) {
+								AddToken(new SeparatorNode(Parser, Parser.Current));
+							} else {
+								AddExpectedError(Tokenizer.TokenKind.Comma, ErrorPlacement.Value1);
+								Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+								return;
+							}
+							state = SetParseState.Expression;
+							break;
+					}
+				}
+			}
+			Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+		}
+
+		public override string ToString() {
+			StringBuilder builder = new StringBuilder("");
+			foreach (SyntaxNode child in this) {
+				builder.Append(child.ToString());
+				// A space follows each comma, so the text reads "[1, 2]" rather than "[1,2]".
+				if (child.Token.Kind == Tokenizer.TokenKind.Comma) builder.Append(' ');
+			}
+			return builder.ToString();
+		}
+
+		private List<SyntaxNode> items = new List<SyntaxNode>();
+
+		public SetConstructor(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.SetConstructor; }
+		}
+
+		public List<SyntaxNode> Items {
+			get { return items; }
+		}
+	}
+
+	public sealed class BracketNode : TokenNode, IMatchingToken {
+		private readonly NodeList matches = new NodeList();
+
+		public BracketNode() {
+		}
+
+		public BracketNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public BracketNode(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.BracketNode; }
+		}
+
+		public NodeList Matches {
+			get { return matches; }
+		}
+
+		public MatchKind MatchKind {
+			get { return MatchKind.Value1; }
+		}
+	}
+
+	public sealed class RangeNode : SyntaxNode {
+		private ParseNode getter;
+		private ParseNode setter;
+
+		public RangeNode() {
+		}
+
+		public RangeNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public RangeNode(SourceParser parser) : base(parser) {
+		}
+
+		public ParseNode Getter {
+			get { return getter; }
+			set { getter = value; }
+		}
+
+		public ParseNode Setter {
+			get { return setter; }
+			set { setter = value; }
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.RangeNode; }
+		}
+	}
+
+	public sealed class ColonNode : TokenNode {
+		public ColonNode() {
+		}
+
+		public ColonNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public ColonNode(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.ColonNode; }
+		}
+	}
+
+	public sealed class LiteralNode : TokenNode {
+		public string GetValue() {
+			if (Token is LiteralToken) return ((LiteralToken)Token).Value; else return Token.Text;
+		}
+
+		public LiteralNode() {
+		}
+
+		public LiteralNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		}
+
+		public LiteralNode(SourceParser parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.LiteralNode; }
+		}
+	}
+
+	public sealed class GenericTypeName : SyntaxNode {
+		private SyntaxNode baseName;
+		private TypeParameterList typeParameters;
+
+		private string GetFullName() {
+			// The name is the source text followed by a backquote and the parameter count; for
+			// example "List" with one parameter gives "List`1".
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}`{1}", BaseName.SourceText, typeParameters.Units.Count);
+		}
+
+		/// <summary>
+		/// Wraps an existing name and its parameter list; the name's parser and token are reused,
+		/// so the node reports the base name's position.
+		/// </summary>
+		public GenericTypeName(SyntaxNode node, TypeParameterList parameters) {
+			Parser = node.Parser;
+			Token = node.Token;
+			AddChild(node);
+			AddChild(parameters);
+			baseName = node;
+			typeParameters = parameters;
+		}
+
+		public SyntaxNode BaseName {
+			get { return baseName; }
+		}
+
+		public TypeParameterList TypeParameters {
+			get { return typeParameters; }
+		}
+
+		public string FullName {
+			get { return GetFullName(); }
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.GenericTypeName; }
+		}
+	}
+}

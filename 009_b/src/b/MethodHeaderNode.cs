@@ -1,0 +1,463 @@
+using System;
+using System.Text;
+using BranoMex.Prirara.Compiler;
+using BranoMex.Prirara.Compiler.Properties;
+using BranoMex.Prirara.CodeModel;
+namespace b
+{
+	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
+	public sealed class MethodHeaderNode : SyntaxNode
+	{
+		private ᄛ terminator;
+		
+		private ᄚ forward;
+		
+		private TypeNameNode name;
+		
+		private 㾏 parameters;
+		
+		private IReturnReference returnType;
+		
+		private ᄨ kind;
+		
+		private bool isClassMember;
+		/// <summary>
+		/// Records the header kind from the leading keyword, then parses name, parameters, return
+		/// type and terminator. Constructors and finalizers may omit the name, and may end right
+		/// after the keyword.
+		/// </summary>
+		protected override void DoParse()
+		{
+			bool hasName = false;
+			this.ݯ(new ᄝ(㻴, 㻴.abq));
+			㻴.ڍ(this);
+			switch (this.ᅡ().Token.ᅨ)
+			{
+				case ځ.ڂ.constructor:
+					kind = ᄨ.Value1;
+					break;
+				
+				case ځ.ڂ.finalizer:
+					kind = ᄨ.Value2;
+					break;
+				
+				case ځ.ڂ.method:
+					kind = ᄨ.Value3;
+					break;
+				
+				case ځ.ڂ.procedure:
+					kind = ᄨ.䇞;
+					break;
+				
+				case ځ.ڂ.function:
+					kind = ᄨ.䇟;
+					break;
+				
+				case ځ.ڂ.@operator:
+					kind = ᄨ.Value6;
+					break;
+			}
+			// For a constructor or finalizer, a semicolon straight after the keyword means an
+			// unnamed header with nothing more to parse.
+			if ((this.ᅡ().Token.ᅨ == ځ.ڂ.constructor || this.ᅡ().Token.ᅨ == ځ.ڂ.finalizer))
+			{
+				if (㻴.㽑() == ځ.ڂ.semicolon)
+				{
+					this.㼐(new ᄛ(㻴, 㻴.abq));
+					return;
+				}
+				if (㻴.abq.ᇴ)
+				{
+					name = new TypeNameNode(㻴);
+					this.ݯ(name);
+					hasName = true;
+				}
+				else if (㻴.㽑() == ځ.ڂ.unknown_identifier || 㻴.㽑() == ځ.ڂ.type_identifier)
+				{
+					name = new TypeNameNode(㻴);
+					this.㼐(name);
+					hasName = true;
+				}
+				if (㻴.㽑() == ځ.ڂ.open_paren)
+				{
+					parameters = new 㾏(㻴);
+					this.ݯ(parameters);
+				}
+				// Here a return type is parsed only after a name, so an unnamed constructor never
+				// takes one.
+				if (hasName && 㻴.㽑() == ځ.ڂ.colon)
+				{
+					this.㼐(new 㽷(㻴, 㻴.abq));
+					ᅈ tokens = this.㼅();
+					returnType = new IReturnReference(㻴, tokens);
+					this.ݯ(returnType);
+				}
+				if (㻴.㽑() == ځ.ڂ.semicolon)
+					this.㼐(new ᄛ(㻴, 㻴.abq));
+				else
+				{
+					// A missing semicolon reports an error and stops, so a forward marker is never
+					// looked for.
+					this.㼛(ځ.ڂ.semicolon, ᄈ.Value1);
+					return;
+				}
+			}
+			else
+			{
+				// Other kinds need a name; without one an error is reported and parsing stops,
+				// leaving parameters and return type null.
+				if (㻴.abq.ᇴ)
+				{
+					name = new TypeNameNode(㻴);
+					this.ݯ(name);
+				}
+				else if (㻴.㽑() == ځ.ڂ.unknown_identifier || 㻴.㽑() == ځ.ڂ.type_identifier)
+				{
+					name = new TypeNameNode(㻴);
+					this.㼐(name);
+				}
+				else
+				{
+					this.㼛(ځ.ڂ.type_identifier, ᄈ.Value1);
+					return;
+				}
+				if (㻴.㽑() == ځ.ڂ.open_paren)
+				{
+					parameters = new 㾏(㻴);
+					this.ݯ(parameters);
+				}
+				if (㻴.㽑() == ځ.ڂ.colon)
+				{
+					this.㼐(new 㽷(㻴, 㻴.abq));
+					this.㼅();
+					returnType = new IReturnReference(㻴);
+					this.ݯ(returnType);
+				}
+				if (㻴.㽑() == ځ.ڂ.semicolon)
+				{
+					terminator = new ᄛ(㻴, 㻴.abq);
+					this.㼐(terminator);
+				}
+				else
+				{
+					this.㼛(ځ.ڂ.semicolon, ᄈ.Value1);
+					return;
+				}
+				// A forward marker is checked only after the terminator, so it must follow the
+				// semicolon.
+				if (㻴.㽑() == ځ.ڂ.forward)
+				{
+					forward = new ᄚ(㻴);
+					this.ݯ(forward);
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Two headers are equal when both names are null, or both are set and equal, and Matches
+		/// also holds.
+		/// </summary>
+		public override bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
+		{
+			if (other == null)
+				return false;
+			bool result;
+			if (!(other is MethodHeaderNode))
+				result = base.IsEqual(other, provider);
+			else
+			{
+				MethodHeaderNode header = (MethodHeaderNode)other;
+				result = true;
+				if (header.Name != null && name != null)
+				{
+					if (!name.IsEqual(header.Name, provider))
+						return false;
+				}
+				else if (!object.ReferenceEquals(header.Name, name))
+					return false;
+				if (!this.Matches(header, provider))
+					return false;
+			}
+			return result;
+		}
+		
+		public bool Matches(MethodHeaderNode other, a.CodeCompletionProvider provider)
+		{
+			return this.Matches(other, provider, true);
+		}
+		
+		/// <summary>
+		/// Compares kind, parameters, return type and the class-member flag. A method matches a
+		/// procedure when it has no return type, and a function when it has one.
+		/// </summary>
+		public bool Matches(MethodHeaderNode other, a.CodeCompletionProvider provider, bool compareSimpleNames)
+		{
+			bool kindMatches, parametersMatch, returnTypeMatches;
+			bool result = false;
+			kindMatches = false;
+			if (other.Kind == kind)
+				kindMatches = true;
+			else if (other.Kind == ᄨ.Value3)
+			{
+				if ((Kind == ᄨ.䇞 && other.ReturnType == null) || (Kind == ᄨ.䇟 && other.ReturnType != null))
+					kindMatches = true;
+			}
+			else if (other.Kind == ᄨ.䇞)
+			{
+				if (Kind == ᄨ.Value3 && returnType == null)
+					kindMatches = true;
+			}
+			else if (other.Kind == ᄨ.䇟)
+			{
+				if (Kind == ᄨ.Value3 && returnType != null)
+					kindMatches = true;
+			}
+			// An absent parameter list counts the same as an empty one. Otherwise the counts must
+			// match and then the full text, or the simple-name text when compareSimpleNames is
+			// set.
+			try
+			{
+				parametersMatch = (parameters == null && (other.GenericParams == null || other.GenericParams.䆸() == 0))
+					|| (other.GenericParams == null && (parameters == null || parameters.䆸() == 0))
+					|| ((parameters != null && other.GenericParams != null && parameters.䆹() == other.GenericParams.䆹())
+						&& (parameters.䅛(provider) == other.GenericParams.䅛(provider)
+							|| (compareSimpleNames && parameters.䅚(provider) == other.GenericParams.䅚(provider))));
+			}
+			catch (ParseException)
+			{
+				parametersMatch = (0 == System.String.Compare(other.GenericParams.GetString(false), parameters.GetString(false), StringComparison.InvariantCultureIgnoreCase));
+			}
+			returnTypeMatches = (returnType == null && other.ReturnType == null)
+				|| ((returnType != null && other.ReturnType != null)
+					&& (returnType.䅛(provider) == other.ReturnType.䅛(provider)
+						|| (compareSimpleNames && returnType.䅚(provider) == other.ReturnType.䅚(provider))));
+			if (kindMatches && parametersMatch && returnTypeMatches && other.IsClassMember == IsClassMember)
+				result = true;
+			return result;
+		}
+		
+		/// <summary>
+		/// Kind must be in the given set; parameters are compared as simple-name text, where an
+		/// empty string stands for no list.
+		/// </summary>
+		public bool Matches(BranoMex.Prirara.CodeModel.MethodHeaderTypes kinds, string parameterText, IReturnReference otherReturnType, bool isClass, a.CodeCompletionProvider provider)
+		{
+			bool kindMatches, parametersMatch, returnTypeMatches;
+			bool result = false;
+			kindMatches = BranoMex.Prirara.CodeModel.MethodHeaderTypes.op_In(kind, kinds);
+			parametersMatch = (parameters == null && parameterText.Length == 0) || (parameters != null && parameters.䅚(provider) == parameterText);
+			returnTypeMatches = (returnType == null && otherReturnType == null) || (returnType != null && returnType.IsEqual(otherReturnType, provider));
+			if (kindMatches && parametersMatch && returnTypeMatches && isClassMember == isClass)
+				result = true;
+			return result;
+		}
+		
+		/// <summary>
+		/// Kind is not compared here; an empty string stands for no parameters or no return type.
+		/// </summary>
+		public bool Matches(string parameterText, string returnTypeText, bool isClass, a.CodeCompletionProvider provider)
+		{
+			bool parametersMatch, returnTypeMatches;
+			bool result = false;
+			parametersMatch = (parameters == null && parameterText.Length == 0) || (parameters != null && parameters.䅚(provider) == parameterText);
+			returnTypeMatches = (returnType == null && returnTypeText.Length == 0) || (returnType != null && returnType.䅚(provider) == returnTypeText);
+			if (parametersMatch && returnTypeMatches && isClassMember == isClass)
+				result = true;
+			return result;
+		}
+		
+		/// <summary>
+		/// Returns a format string in which {0} marks where the name is inserted, so the name
+		/// itself never appears. Example: "class function{0}(a: Integer): String;".
+		/// </summary>
+		public string GetHeaderFormat()
+		{
+			System.Text.StringBuilder result = new System.Text.StringBuilder();
+			if (isClassMember)
+				result.Append("class ");
+			switch (kind)
+			{
+				case ᄨ.Value1:
+					result.Append("constructor");
+					break;
+				
+				case ᄨ.Value2:
+					result.Append("finalizer");
+					break;
+				
+				case ᄨ.Value3:
+					result.Append("method");
+					break;
+				
+				case ᄨ.䇞:
+					result.Append("procedure");
+					break;
+				
+				case ᄨ.䇟:
+					result.Append("function");
+					break;
+				
+				case ᄨ.Value6:
+					result.Append("operator");
+					break;
+			}
+			result.Append("{0}");
+			// An empty parameter list is left out, so no "()" is written.
+			if (((parameters != null) && (!(parameters.ا == 0))))
+				this.parameters.CodeGen(0, result);
+			if (returnType != null)
+			{
+				result.Append(": ");
+				this.returnType.CodeGen(0, result);
+			}
+			result.Append(';');
+			return result.ToString();
+		}
+		
+		/// <summary>
+		/// Same layout as GetHeaderFormat, but built from text and with no closing semicolon.
+		/// </summary>
+		public string GetHeaderText()
+		{
+			StringBuilder result = new StringBuilder();
+			if (isClassMember)
+				result.Append("class ");
+			switch (kind)
+			{
+				case ᄨ.Value1:
+					result.Append("constructor");
+					break;
+				
+				case ᄨ.Value2:
+					result.Append("finalizer");
+					break;
+				
+				case ᄨ.Value3:
+					result.Append("method");
+					break;
+				
+				case ᄨ.䇞:
+					result.Append("procedure");
+					break;
+				
+				case ᄨ.䇟:
+					result.Append("function");
+					break;
+				
+				case ᄨ.Value6:
+					result.Append("operator");
+					break;
+			}
+			result.Append("{0}");
+			if (((parameters != null) && (!(parameters.ا == 0))))
+				result.Append(this.parameters.䆷());
+			if (returnType != null)
+				result.AppendFormat(": {0}", returnType.ToString());
+			return result.ToString();
+		}
+		
+		public TypeNameNode Name
+		{
+			get
+			{
+				return this.name;
+			}
+		}
+		public MethodHeaderNode()
+		{
+		}
+		
+		public MethodHeaderNode(㼻 parser, Owner.ExternalContext context) : 
+				base(parser, context)
+		{
+		}
+		
+		public MethodHeaderNode(㼻 parser) : 
+				base(parser)
+		{
+		}
+		
+		public override bool IsKeywordContainer
+		{
+			get
+			{
+				return true;
+			}
+		}
+		
+		/// <summary>
+		/// Generic arguments belong to the name, so this is null when there is no name.
+		/// </summary>
+		public 㾍 GenericArgs
+		{
+			get
+			{
+				return ((name != null) ? name.GenericArguments : null);
+			}
+		}
+		
+		public ᄚ Forward
+		{
+			get
+			{
+				return this.forward;
+			}
+			set
+			{
+				this.forward = value;
+			}
+		}
+		
+		public 㾏 GenericParams
+		{
+			get
+			{
+				return this.parameters;
+			}
+		}
+		
+		public IReturnReference ReturnType
+		{
+			get
+			{
+				return this.returnType;
+			}
+		}
+		
+		public ᄨ Kind
+		{
+			get
+			{
+				return this.kind;
+			}
+		}
+		
+		public bool IsClassMember
+		{
+			get
+			{
+				return this.isClassMember;
+			}
+			set
+			{
+				this.isClassMember = value;
+			}
+		}
+		
+		public ᄛ Terminator
+		{
+			get
+			{
+				return this.terminator;
+			}
+		}
+		
+		public override MessageCode NodeType
+		{
+			get
+			{
+				return MessageCode.Value156;
+			}
+		}
+	}
+}

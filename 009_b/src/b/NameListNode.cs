@@ -1,0 +1,95 @@
+namespace b
+{
+    using System;
+    using System.Collections.Specialized;
+
+    /// <summary>
+    /// A comma-separated list of names after a keyword, terminated by a semicolon. Each full name
+    /// is stored for lookups.
+    /// </summary>
+    public sealed class NameListNode : SyntaxNode
+    {
+        private StringCollection names;
+        private SemicolonNode terminator;
+
+        protected override void DoParse()
+        {
+            Add(new KeywordNode(parser, parser.CurrentToken));
+            parser.SkipTrivia(this);
+            names = new StringCollection();
+            while (true)
+            {
+                QualifiedName name = new QualifiedName(parser, NameKind.Namespace);
+                Add(name);
+                parser.SkipWhitespace(this);
+                names.Add(name.FullName);
+                if (parser.Peek() == Lexer.TokenKind.Semicolon)
+                {
+                    terminator = new SemicolonNode(parser, parser.CurrentToken);
+                    AddNext(terminator);
+                    break;
+                }
+                if (parser.Peek() == Lexer.TokenKind.Comma)
+                    AddNext(new CommaNode(parser, parser.CurrentToken));
+                else
+                {
+                    // A missing comma leaves the list without a terminator, and Terminator stays
+                    // null.
+                    AddExpectedError(Lexer.TokenKind.Comma, ErrorSeverity.Value1);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The query is normalized, but the stored names are stored as-is. Names stays null if the
+        /// node is never parsed.
+        /// </summary>
+        public bool ContainsName(string name)
+        {
+            return names.Contains(ڄ.NameHelper.Normalize(name));
+        }
+
+        public NameListNode()
+        {
+        }
+        public NameListNode(Parser parser, Owner.ExternalContext context) : base(parser, context)
+        {
+        }
+        public NameListNode(Parser parser) : base(parser)
+        {
+        }
+
+        public SemicolonNode Terminator
+        {
+            get
+            {
+                return terminator;
+            }
+        }
+
+        public override bool IsKeywordContainer
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public StringCollection Names
+        {
+            get
+            {
+                return names;
+            }
+        }
+
+        public override MessageCode NodeType
+        {
+            get
+            {
+                return MessageCode.Value176;
+            }
+        }
+    }
+}

@@ -1,0 +1,1342 @@
+using System.Runtime.InteropServices;
+
+namespace b
+{
+  [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
+  public sealed class Statement : SyntaxNode
+  {
+    private System.Collections.Generic.List<SyntaxNode> statements;
+    private ParseNode expression;
+    private bool hasVariables;
+    private Tokenizer.TokenKind keyword;
+    private bool isExpressionList;
+    private ParseNode leftExpression;
+    private ParseNode collection;
+    private System.Collections.Generic.List<VariableDeclaration> variables;
+    private bool hasError;
+    private bool isEmpty;
+
+    #region Constructors
+
+    public Statement()
+    {
+    }
+
+    public Statement( Parser parser, Owner.ExternalContext context )
+      : base( parser, context )
+    {
+    }
+
+    public Statement( Parser parser )
+      : base( parser )
+    {
+    }
+
+    #endregion
+
+    #region Private Methods
+
+    private void AddStatement( SyntaxNode statement )
+    {
+      if( statements == null )
+        statements = new System.Collections.Generic.List<SyntaxNode>();
+
+      statements.Add( statement );
+    }
+
+    #endregion
+
+    #region Protected Methods
+
+    protected void ParseCase()
+    {
+      keyword = Parser.CurrentToken();
+      KeywordNode caseKeyword = new KeywordNode( Parser, Parser.Context );
+      Add( caseKeyword );
+      Parser.Advance( this );
+      expression = ParseNode.ParseExpression( Parser );
+      Add( expression );
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Type )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Of )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      else
+      {
+        ReportError( Tokenizer.TokenKind.Of );
+        return;
+      }
+      while( true )
+      {
+        if( Parser.AtEnd )
+        {
+          // A case block that hits end of input before "else" or "end" stops here, so the loop
+          // cannot spin on a tokenizer that no longer advances.
+          ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+          return;
+        }
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Else || Parser.CurrentToken() == Tokenizer.TokenKind.End )
+          break;
+
+        // Case labels are expressions separated by commas and ranges, so a colon or range here
+        // must not be read as part of the label expression. Both flags are cleared again once the
+        // label list ends, before the colon that starts the branch is expected.
+        Parser.Flags = Parser.Flags | ParserFlags.DisableColon | ParserFlags.DisableRange;
+        while( true )
+        {
+          if( hasError )
+            break;
+
+          Add( ParseNode.ParseExpression( Parser ) );
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.DotDot )
+          {
+            Consume( new OperatorNode( Parser, Parser.Context ) );
+            Add( ParseNode.ParseExpression( Parser ) );
+          }
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Comma )
+            Consume( new CommaNode( Parser, Parser.Context ) );
+          else
+            break;
+        }
+        // The flags are cleared only on the normal path. If the loop breaks because hasError is
+        // set, the code still falls through to here, so both flags are always restored before the
+        // colon check.
+        Parser.Flags = Parser.Flags & ~(ParserFlags.DisableColon | ParserFlags.DisableRange);
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+          Consume( new ColonNode( Parser, Parser.Context ) );
+        else
+        {
+          ReportError( Tokenizer.TokenKind.Colon );
+          return;
+        }
+        // A bare semicolon after the colon records an empty branch, which keeps "1: ;" from being
+        // read as a missing statement.
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Semicolon )
+          Consume( new EmptyStatementNode( Parser, Parser.Context ) );
+        else
+        {
+          // When the branch statement is absent, for example just before "end", no child statement
+          // is created, and SkipSeparator still consumes a following semicolon if there is one.
+          if( !AtStatementEnd() )
+            Add( new Statement( Parser ) );
+          SkipSeparator();
+        }
+      }
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Else )
+      {
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+        while( true )
+        {
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.End )
+            break;
+
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Var )
+            Add( new VarStatement( Parser ) );
+          else
+          {
+            Add( new Statement( Parser ) );
+            SkipSeparator();
+          }
+          // The else part has no end-of-file report of its own. It just stops at end of input, and
+          // the "end" check below then reports the missing keyword.
+          if( Parser.AtEnd )
+            break;
+        }
+      }
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.End )
+      {
+        KeywordNode endKeyword = new KeywordNode( Parser, Parser.Context );
+        Consume( endKeyword );
+        // Linking "case" and "end" in both directions lets tooling jump between the pair. The link
+        // is only made when "end" is actually present.
+        endKeyword.MatchingKeywords.Add( caseKeyword );
+        caseKeyword.MatchingKeywords.Add( endKeyword );
+      }
+      else
+        ReportError( Tokenizer.TokenKind.End );
+    }
+
+    protected void ParseFor()
+    {
+      keyword = Parser.CurrentToken();
+      Add( new KeywordNode( Parser, Parser.Context ) );
+      Parser.Advance( this );
+      bool isEach = false;
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Parallel )
+      {
+        Add( new KeywordNode( Parser, Parser.Context ) );
+        Parser.Advance( this );
+      }
+      else if( Parser.CurrentToken() == Tokenizer.TokenKind.Each )
+      {
+        // isEach is true only when Consume returns the keyword node. The "for each ... from" form
+        // below depends on this flag.
+        isEach = Consume( new KeywordNode( Parser, Parser.Context ) ) != null;
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Parallel )
+        {
+          Add( new KeywordNode( Parser, Parser.Context ) );
+          Parser.Advance( this );
+        }
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Matching )
+          Consume( new KeywordNode( Parser, Parser.Context ) );
+      }
+      else if( Parser.CurrentToken() == Tokenizer.TokenKind.Matching )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+
+      // In "for each from X", no loop variable is declared at all, so the collection expression is
+      // parsed straight away and Variables stays empty.
+      if( isEach && Parser.CurrentToken() == Tokenizer.TokenKind.From )
+      {
+        collection = ParseNode.ParseExpression( Parser );
+        Add( collection );
+      }
+      else
+      {
+        VariableDeclaration variable;
+        QualifiedName name;
+        // In expression-only contexts any token is accepted as the loop variable name, which
+        // matches how Designator treats names in that context.
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.ContextKeyword || Parser.CurrentToken() == Tokenizer.TokenKind.Identifier || Parser.Context.IsExpressionOnly )
+        {
+          name = new QualifiedName( Parser, QualifiedNameMode.Default );
+          Consume( name );
+        }
+        else
+        {
+          ReportError( Tokenizer.TokenKind.Identifier );
+          return;
+        }
+        variable = new VariableDeclaration();
+        if( variables == null )
+          variables = new System.Collections.Generic.List<VariableDeclaration>();
+
+        variables.Add( variable );
+        // The loop variable's name is kept in TypeRef, not in a separate name field. VariableType
+        // holds the declared type only when a colon follows.
+        variable.TypeRef = name;
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+        {
+          Consume( new ColonNode( Parser, Parser.Context ) );
+          hasVariables = true;
+          variable.VariableType = new IReturnReference( Parser );
+          Add( variable.VariableType );
+        }
+        // An assignment marks the numeric form "for i := a to b [step c]". Without it, the loop
+        // must be an enumeration using "in" or "from".
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Assign )
+        {
+          Consume( new OperatorNode( Parser, Parser.Context ) );
+          variable.Initializer = ParseNode.ParseExpression( Parser );
+          Add( variable.Initializer );
+          // "downto" is accepted here, but the error names only "to" as the expected token.
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.To || Parser.CurrentToken() == Tokenizer.TokenKind.Downto )
+            Consume( new OperatorNode( Parser, Parser.Context ) );
+          else
+          {
+            ReportError( Tokenizer.TokenKind.To );
+            return;
+          }
+          expression = ParseNode.ParseExpression( Parser );
+          Add( expression );
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Step )
+          {
+            Consume( new KeywordNode( Parser, Parser.Context ) );
+            Add( ParseNode.ParseExpression( Parser ) );
+          }
+        }
+        else
+        {
+          // This "from" branch does not add an OperatorNode for the keyword, unlike the "in"
+          // branch. The keyword is left for ParseExpression to handle.
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.From )
+          {
+            hasVariables = true;
+            collection = ParseNode.ParseExpression( Parser );
+          }
+          else
+          {
+            if( Parser.CurrentToken() == Tokenizer.TokenKind.In )
+              Consume( new OperatorNode( Parser, Parser.Context ) );
+            else
+            {
+              ReportError( Tokenizer.TokenKind.In );
+              return;
+            }
+            hasVariables = true;
+            collection = ParseNode.ParseExpression( Parser );
+          }
+          Add( collection );
+          // "index" declares a second variable, which counts the iteration. It is appended after
+          // the loop variable, so Variables[1] is always the index when present.
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Index )
+          {
+            Consume( new OperatorNode( Parser, Parser.Context ) );
+            variable = new VariableDeclaration();
+            if( variables == null )
+              variables = new System.Collections.Generic.List<VariableDeclaration>();
+
+            variables.Add( variable );
+            variable.TypeRef = new QualifiedName( Parser, QualifiedNameMode.Default );
+            Add( variable.TypeRef );
+            if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+            {
+              Consume( new ColonNode( Parser, Parser.Context ) );
+              variable.VariableType = new IReturnReference( Parser );
+              Add( variable.VariableType );
+            }
+          }
+        }
+      }
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      else
+      {
+        ReportError( Tokenizer.TokenKind.Do );
+        return;
+      }
+      // A missing body, as in "for ... do;", leaves Statements null instead of creating an empty
+      // child statement.
+      if( !AtStatementEnd() )
+      {
+        Statement body = new Statement( Parser );
+        Add( body );
+        AddStatement( body );
+      }
+    }
+
+    /// <summary>
+    /// Parses a "with" statement. It may be a plain list of expressions ("with a, b do") or a list
+    /// of named bindings ("with x := e do").
+    /// </summary>
+    protected void ParseFieldList()
+    {
+      keyword = Parser.CurrentToken();
+      Add( new KeywordNode( Parser, Parser.Context ) );
+      Parser.Advance( this );
+      VariableDeclaration variable;
+      // The lookahead finds whichever of "do" or ":=" comes first. If "do" comes first, there are
+      // no bindings, so every item is an expression and IsExpressionList is set.
+      if( Parser.PeekToken( new Tokenizer.TokenKind[] { Tokenizer.TokenKind.Do, Tokenizer.TokenKind.Assign } ) == Tokenizer.TokenKind.Do )
+        while( true )
+        {
+          variable = new VariableDeclaration();
+          if( variables == null )
+            variables = new System.Collections.Generic.List<VariableDeclaration>();
+
+          variables.Add( variable );
+          isExpressionList = true;
+          variable.Initializer = ParseNode.ParseExpression( Parser );
+          Add( variable.Initializer );
+          // hasError is checked after each expression, so a broken item stops the list instead of
+          // looping over commas that never come.
+          if( hasError )
+            return;
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Comma )
+            Consume( new CommaNode( Parser, Parser.Context ) );
+          else
+            break;
+        }
+      else
+        while( true )
+        {
+          if( hasError )
+            break;
+
+          variable = new VariableDeclaration();
+          hasVariables = true;
+          if( variables == null )
+            variables = new System.Collections.Generic.List<VariableDeclaration>();
+
+          variables.Add( variable );
+          // "matching" may come before each binding name. The keyword is kept in the tree but not
+          // recorded on the variable.
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Matching )
+            Consume( new KeywordNode( Parser, Parser.Context ) );
+          QualifiedName name;
+          // Unlike "for", this form accepts only a plain identifier, even in expression-only
+          // contexts.
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Identifier )
+          {
+            name = new QualifiedName( Parser, QualifiedNameMode.Default );
+            Consume( name );
+          }
+          else
+          {
+            ReportError( Tokenizer.TokenKind.Identifier );
+            return;
+          }
+          variable.TypeRef = name;
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+          {
+            Consume( new ColonNode( Parser, Parser.Context ) );
+            hasVariables = true;
+            variable.VariableType = new IReturnReference( Parser );
+            Add( variable.VariableType );
+          }
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Assign )
+          {
+            Consume( new OperatorNode( Parser, Parser.Context ) );
+            variable.Initializer = ParseNode.ParseExpression( Parser );
+            Add( variable.Initializer );
+          }
+          if( Parser.CurrentToken() == Tokenizer.TokenKind.Comma )
+            Consume( new CommaNode( Parser, Parser.Context ) );
+          else
+            break;
+        }
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      else
+      {
+        ReportError( Tokenizer.TokenKind.Do );
+        return;
+      }
+      if( !AtStatementEnd() )
+      {
+        Statement body = new Statement( Parser );
+        Add( body );
+        AddStatement( body );
+      }
+    }
+
+    protected void ParseIf()
+    {
+      keyword = Parser.CurrentToken();
+      KeywordNode ifKeyword = new KeywordNode( Parser, Parser.Context );
+      Add( ifKeyword );
+      Parser.Advance( this );
+      expression = ParseNode.ParseExpression( Parser );
+      Add( expression );
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Then )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      else
+      {
+        ReportError( Tokenizer.TokenKind.Then );
+        return;
+      }
+      Statement branch;
+      if( !AtStatementEnd() )
+      {
+        branch = new Statement( Parser );
+        Add( branch );
+        AddStatement( branch );
+      }
+      // An "else" is taken by the nearest "if" whose then-branch has just been parsed. Nested ifs
+      // therefore bind "else" to the innermost one, and each pair is linked for keyword matching.
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Else )
+      {
+        KeywordNode elseKeyword = new KeywordNode( Parser, Parser.Context );
+        Consume( elseKeyword );
+        elseKeyword.MatchingKeywords.Add( ifKeyword );
+        ifKeyword.MatchingKeywords.Add( elseKeyword );
+        if( !AtStatementEnd() )
+        {
+          branch = new Statement( Parser );
+          Add( branch );
+          AddStatement( branch );
+        }
+      }
+    }
+
+    protected void ParseAsync()
+    {
+      keyword = Parser.CurrentToken();
+      Add( new KeywordNode( Parser, Parser.Context ) );
+      Parser.Advance( this );
+      if( !AtStatementEnd() )
+      {
+        Statement body = new Statement( Parser );
+        Add( body );
+        AddStatement( body );
+      }
+    }
+
+    protected void ParseWhile()
+    {
+      keyword = Parser.CurrentToken();
+      Add( new KeywordNode( Parser, Parser.Context ) );
+      Parser.Advance( this );
+      expression = ParseNode.ParseExpression( Parser );
+      Add( expression );
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      else
+      {
+        ReportError( Tokenizer.TokenKind.Do );
+        return;
+      }
+      if( !AtStatementEnd() )
+      {
+        Statement body = new Statement( Parser );
+        Add( body );
+        AddStatement( body );
+      }
+    }
+
+    protected void ParseRaise()
+    {
+      keyword = Parser.CurrentToken();
+      Add( new KeywordNode( Parser, Parser.Context ) );
+      Parser.Advance( this );
+      // A raise with no operand ("raise;") is allowed. The operand is parsed only when a statement
+      // body actually follows.
+      if( !AtStatementEnd() && Parser.CurrentToken() != Tokenizer.TokenKind.Semicolon )
+      {
+        expression = ParseNode.ParseExpression( Parser );
+        Add( expression );
+      }
+    }
+
+    protected void ParseRepeat()
+    {
+      keyword = Parser.CurrentToken();
+      KeywordNode repeatKeyword = new KeywordNode( Parser, Parser.Context );
+      Add( repeatKeyword );
+      Parser.Advance( this );
+      while( true )
+      {
+        // End of input is checked before hasError on every pass, so an unterminated "repeat"
+        // always reports end of file and not a generic error.
+        if( Parser.AtEnd )
+        {
+          ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+          return;
+        }
+        if( hasError )
+          return;
+
+        Tokenizer.TokenKind token = Parser.CurrentToken();
+        switch( token )
+        {
+          // "until" ends the loop body, and its condition is the last part of the statement, so
+          // the method returns right after parsing it.
+          case Tokenizer.TokenKind.Until:
+
+            KeywordNode untilKeyword = new KeywordNode( Parser, Parser.Context );
+            Add( untilKeyword );
+            untilKeyword.MatchingKeywords.Add( repeatKeyword );
+            repeatKeyword.MatchingKeywords.Add( untilKeyword );
+            Parser.Advance( this );
+            expression = ParseNode.ParseExpression( Parser );
+            Add( expression );
+            return;
+          case Tokenizer.TokenKind.Var:
+            Add( new VarStatement( Parser ) );
+            break;
+          // These tokens close some enclosing block. Seeing one before "until" means the repeat is
+          // unterminated, so the error is reported and the token is left in place for the outer
+          // block.
+          case Tokenizer.TokenKind.End:
+          case Tokenizer.TokenKind.Else:
+          case Tokenizer.TokenKind.Except:
+          case Tokenizer.TokenKind.Finally:
+            ReportError( Tokenizer.TokenKind.Until );
+            return;
+          default:
+            Add( new Statement( Parser ) );
+            SkipSeparator();
+            break;
+        }
+      }
+    }
+
+    protected void ParseUsing()
+    {
+      keyword = Parser.CurrentToken();
+      Add( new KeywordNode( Parser, Parser.Context ) );
+      Parser.Advance( this );
+      VariableDeclaration variable;
+      // A colon or ":=" right after the first token means "using x: T := e do", which is a
+      // declaration. Any other token means the resource is a single expression, as in "using
+      // CreateThing do".
+      Tokenizer.TokenKind next = Parser.PeekToken().Kind;
+      if( next == Tokenizer.TokenKind.Colon || next == Tokenizer.TokenKind.Assign )
+      {
+        variable = new VariableDeclaration();
+        if( variables == null )
+          variables = new System.Collections.Generic.List<VariableDeclaration>();
+
+        variables.Add( variable );
+        variable.TypeRef = new QualifiedName( Parser, QualifiedNameMode.Default );
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+        {
+          Consume( new ColonNode( Parser, Parser.Context ) );
+          hasVariables = true;
+          variable.VariableType = new IReturnReference( Parser );
+          Add( variable.VariableType );
+        }
+        if( Parser.CurrentToken() == Tokenizer.TokenKind.Assign )
+        {
+          Consume( new OperatorNode( Parser, Parser.Context ) );
+          hasVariables = true;
+          variable.Initializer = ParseNode.ParseExpression( Parser );
+          Add( variable.Initializer );
+        }
+      }
+      else
+      {
+        variable = new VariableDeclaration();
+        if( variables == null )
+          variables = new System.Collections.Generic.List<VariableDeclaration>();
+
+        variables.Add( variable );
+        // In the expression form, the initializer is stored on the variable but is not added as a
+        // child node.
+        variable.Initializer = ParseNode.ParseExpression( Parser );
+      }
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      else
+      {
+        ReportError( Tokenizer.TokenKind.Do );
+        return;
+      }
+      if( !AtStatementEnd() )
+      {
+        Statement body = new Statement( Parser );
+        Add( body );
+        AddStatement( body );
+      }
+    }
+
+    protected void ParseLocking()
+    {
+      keyword = Parser.CurrentToken();
+      Add( new KeywordNode( Parser, Parser.Context ) );
+      Parser.Advance( this );
+      expression = ParseNode.ParseExpression( Parser );
+      Add( expression );
+      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+        Consume( new KeywordNode( Parser, Parser.Context ) );
+      else
+      {
+        ReportError( Tokenizer.TokenKind.Do );
+        return;
+      }
+      if( !AtStatementEnd() )
+      {
+        Statement body = new Statement( Parser );
+        Add( body );
+        AddStatement( body );
+      }
+    }
+
+    /// <summary>
+    /// Parses a statement that starts with an expression. It is either a call or designator
+    /// standing alone, or the left side of an assignment.
+    /// </summary>
+    protected void ParseExpressionStatement()
+    {
+      leftExpression = ParseNode.ParseExpression( Parser );
+      Add( leftExpression );
+      Tokenizer.TokenKind terminator = Parser.CurrentToken();
+      // If one of these tokens follows the expression, the statement ends with no assignment. This
+      // covers the start of a next statement that has no separating semicolon.
+      switch( terminator )
+      {
+        case Tokenizer.TokenKind.Else:
+        case Tokenizer.TokenKind.End:
+        case Tokenizer.TokenKind.For:
+        case Tokenizer.TokenKind.If:
+        case Tokenizer.TokenKind.Try:
+        case Tokenizer.TokenKind.Semicolon:
+        case Tokenizer.TokenKind.Begin:
+        case Tokenizer.TokenKind.Until:
+        case Tokenizer.TokenKind.Finally:
+        case Tokenizer.TokenKind.Repeat:
+        case Tokenizer.TokenKind.Case:
+        case Tokenizer.TokenKind.Except:
+        case Tokenizer.TokenKind.With:
+        case Tokenizer.TokenKind.Using:
+        case Tokenizer.TokenKind.Locking:
+        case Tokenizer.TokenKind.Async:
+        case Tokenizer.TokenKind.While:
+          return;
+      }
+      Tokenizer.TokenKind operatorToken = Parser.CurrentToken();
+      // Only ":=", "+=" and "-=" count as assignment operators. Anything else marks the node as an
+      // error and reports it.
+      if( operatorToken == Tokenizer.TokenKind.Assign || operatorToken == Tokenizer.TokenKind.AddAssign || operatorToken == Tokenizer.TokenKind.SubtractAssign )
+        Consume( new OperatorNode( Parser, Parser.Context ) );
+      else
+      {
+        MarkError( true );
+        // The error reports SubtractAssign as the expected token, even though any of the three
+        // operators would be accepted here.
+        ReportError( Tokenizer.TokenKind.SubtractAssign );
+        return;
+      }
+      expression = ParseNode.ParseExpression( Parser );
+      Add( expression );
+    }
+
+    #endregion
+
+    #region Internal Methods
+
+    /// <summary>
+    /// Reports the expected token at the current position and sets hasError. The loops in this
+    /// class check that flag to stop parsing after the first failure.
+    /// </summary>
+    internal void ReportError( Tokenizer.TokenKind expected )
+    {
+      ReportExpected( expected, ErrorPosition.Value0 );
+      hasError = true;
+    }
+
+    #endregion
+
+    #region Parsing
+
+    /// <summary>
+    /// Dispatches on the first token of the statement. Each branch consumes that token itself. End
+    /// of input is reported before any dispatch, so IsEmpty stays unchanged in that case.
+    /// </summary>
+    protected override void DoParse()
+    {
+      if( Parser.AtEnd )
+      {
+        ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+        return;
+      }
+      isEmpty = false;
+      // In expression-only contexts no keyword statements are recognised. Every input is parsed as
+      // an expression statement.
+      if( Parser.Context.IsExpressionOnly )
+        ParseExpressionStatement();
+      else
+      {
+        bool finished;
+        SyntaxNode keywordNode;
+        Tokenizer.TokenKind token = Parser.CurrentToken();
+        switch( token )
+        {
+          case Tokenizer.TokenKind.Identifier:
+          case Tokenizer.TokenKind.OpenParenthesis:
+          case Tokenizer.TokenKind.Self:
+          case Tokenizer.TokenKind.Result:
+          case Tokenizer.TokenKind.New:
+          case Tokenizer.TokenKind.Inherited:
+          case Tokenizer.TokenKind.SizeOf:
+          case Tokenizer.TokenKind.TypeOf:
+          case Tokenizer.TokenKind.From:
+
+            ParseExpressionStatement();
+            return;
+          case Tokenizer.TokenKind.Semicolon:
+
+            // A lone semicolon is an empty statement. It is not consumed here but left for the
+            // caller's SkipSeparator.
+            isEmpty = true;
+            return;
+          case Tokenizer.TokenKind.Exit:
+
+            keyword = Tokenizer.TokenKind.Exit;
+            keywordNode = new KeywordNode( Parser, Parser.Context );
+            Add( keywordNode );
+            Parser.Advance( this );
+            if( !AtStatementEnd() && Parser.CurrentToken() != Tokenizer.TokenKind.Semicolon )
+              Add( ParseNode.ParseExpression( Parser ) );
+            return;
+          case Tokenizer.TokenKind.Yield:
+
+            keyword = Tokenizer.TokenKind.Yield;
+            keywordNode = new KeywordNode( Parser, Parser.Context );
+            Add( keywordNode );
+            Parser.Advance( this );
+            if( !AtStatementEnd() && Parser.CurrentToken() != Tokenizer.TokenKind.Semicolon )
+              Add( ParseNode.ParseExpression( Parser ) );
+            return;
+          case Tokenizer.TokenKind.Break:
+          case Tokenizer.TokenKind.Continue:
+
+            keyword = Parser.CurrentToken();
+            Add( new KeywordNode( Parser, Parser.Context ) );
+            Parser.Advance( this );
+            return;
+          case Tokenizer.TokenKind.Case:
+
+            ParseCase();
+            return;
+          case Tokenizer.TokenKind.For:
+
+            ParseFor();
+            return;
+          case Tokenizer.TokenKind.With:
+
+            ParseFieldList();
+            return;
+          case Tokenizer.TokenKind.If:
+
+            ParseIf();
+            return;
+          case Tokenizer.TokenKind.Try:
+
+            keyword = Parser.CurrentToken();
+            Add( new TryStatement( Parser ) );
+            return;
+          case Tokenizer.TokenKind.Async:
+
+            ParseAsync();
+            return;
+          case Tokenizer.TokenKind.While:
+
+            ParseWhile();
+            return;
+          case Tokenizer.TokenKind.Raise:
+
+            ParseRaise();
+            return;
+          case Tokenizer.TokenKind.Repeat:
+
+            ParseRepeat();
+            return;
+          case Tokenizer.TokenKind.Using:
+
+            ParseUsing();
+            return;
+          case Tokenizer.TokenKind.Locking:
+
+            ParseLocking();
+            return;
+          case Tokenizer.TokenKind.Var:
+
+            keyword = Parser.CurrentToken();
+            Add( new VarStatement( Parser ) );
+            return;
+          // "end" and "until" belong to the enclosing block. Returning without consuming them
+          // gives an empty node and lets the outer parser close its block.
+          case Tokenizer.TokenKind.End:
+          case Tokenizer.TokenKind.Until:
+
+            return;
+          case Tokenizer.TokenKind.Begin:
+
+            keyword = Parser.CurrentToken();
+            KeywordNode beginKeyword = new KeywordNode( Parser, Parser.Context );
+            Consume( beginKeyword );
+            KeywordNode endKeyword;
+            // A "begin end" pair with nothing in between is handled separately, so the statement
+            // loop never runs on an empty block.
+            if( Parser.CurrentToken() == Tokenizer.TokenKind.End )
+            {
+              endKeyword = new KeywordNode( Parser, Parser.Context );
+              Consume( endKeyword );
+              endKeyword.MatchingKeywords.Add( beginKeyword );
+              beginKeyword.MatchingKeywords.Add( endKeyword );
+            }
+            else
+            {
+              finished = false;
+              while( true )
+              {
+                if( finished || hasError )
+                  break;
+
+                if( Parser.AtEnd )
+                {
+                  ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+                  return;
+                }
+                switch( Parser.CurrentToken() )
+                {
+                  case Tokenizer.TokenKind.End:
+
+                    endKeyword = new KeywordNode( Parser, Parser.Context );
+                    Consume( endKeyword );
+                    endKeyword.MatchingKeywords.Add( beginKeyword );
+                    beginKeyword.MatchingKeywords.Add( endKeyword );
+                    finished = true;
+                    break;
+                  case Tokenizer.TokenKind.Var:
+
+                      Add( new VarStatement( Parser ) );
+                    break;
+                  // "until" inside begin/end means an enclosing "repeat" would close before this
+                  // block does. The missing "end" is reported without setting hasError, and the
+                  // "until" is left for the outer parser.
+                  case Tokenizer.TokenKind.Until:
+
+                      ReportExpected( Tokenizer.TokenKind.End, ErrorPosition.Value1 );
+                    return;
+
+                  default:
+
+                    Add( new Statement( Parser ) );
+                    SkipSeparator();
+                    break;
+                }
+              }
+            }
+            return;
+
+          default:
+
+            // An unknown first token only marks this node as an error. Nothing is consumed, so the
+            // caller must still move past the token.
+            MarkError( true );
+            return;
+        }
+      }
+    }
+
+    #endregion
+
+    #region Public Properties
+
+    public bool HasVariables
+    {
+      get
+      {
+        return hasVariables;
+      }
+    }
+
+    public bool IsExpressionList
+    {
+      get
+      {
+        return isExpressionList;
+      }
+    }
+
+    public Tokenizer.TokenKind Keyword
+    {
+      get
+      {
+        return keyword;
+      }
+    }
+
+    public System.Collections.Generic.List<SyntaxNode> Statements
+    {
+      get
+      {
+        return statements;
+      }
+    }
+
+    /// <summary>
+    /// All statements without variables share one empty list. Callers must not add to the list
+    /// returned by Variables.
+    /// </summary>
+    private static System.Collections.Generic.List<VariableDeclaration> emptyVariables = new System.Collections.Generic.List<VariableDeclaration>();
+    public System.Collections.Generic.List<VariableDeclaration> Variables
+    {
+      get
+      {
+        return variables == null ? emptyVariables : variables;
+      }
+    }
+
+    public ParseNode Collection
+    {
+      get
+      {
+        return collection;
+      }
+    }
+
+    public bool IsEmpty
+    {
+      get
+      {
+        return isEmpty;
+      }
+      set
+      {
+        isEmpty = value;
+      }
+    }
+
+    #endregion
+
+    #region Overrides
+
+    public override bool IsKeywordContainer
+    {
+      get
+      {
+        return true;
+      }
+    }
+
+    public ParseNode LeftExpression
+    {
+      get
+      {
+        return leftExpression;
+      }
+    }
+
+    public ParseNode Expression
+    {
+      get
+      {
+        return expression;
+      }
+    }
+
+    public override MessageCode NodeType
+    {
+      get
+      {
+        return MessageCode.Value169;
+      }
+    }
+
+    #endregion
+
+  }
+
+  /// <summary>
+  /// Holds one declared variable of a for, with or using statement. TypeRef holds the variable's
+  /// name, and the other fields stay null when that part is not written.
+  /// </summary>
+  [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
+  public class VariableDeclaration
+  {
+    private ParseNode initializer;
+    private IReturnReference variableType;
+    private QualifiedName typeRef;
+
+    #region Public Properties
+
+    public QualifiedName TypeRef
+    {
+      get
+      {
+        return typeRef;
+      }
+      set
+      {
+        typeRef = value;
+      }
+    }
+
+    public IReturnReference VariableType
+    {
+      get
+      {
+        return variableType;
+      }
+      set
+      {
+        variableType = value;
+      }
+    }
+
+    public ParseNode Initializer
+    {
+      get
+      {
+        return initializer;
+      }
+      set
+      {
+        initializer = value;
+      }
+    }
+
+    #endregion
+
+  }
+
+  [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
+  public sealed class OperatorNode : SymbolNode
+  {
+    #region Constructors
+
+    public OperatorNode()
+    {
+    }
+
+    public OperatorNode( Parser parser, Owner.ExternalContext context )
+      : base( parser, context )
+    {
+    }
+
+    public OperatorNode( Parser parser )
+      : base( parser )
+    {
+    }
+
+    #endregion
+
+    #region Overrides
+
+    public override MessageCode NodeType
+    {
+      get
+      {
+        return MessageCode.Operator;
+      }
+    }
+
+    #endregion
+
+  }
+
+  [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
+  public sealed class Designator : ParseNode
+  {
+    /// <summary>
+    /// Reads a designator as a state machine. Atom reads one literal, name or "inherited" with its
+    /// optional generic arguments, call and indexers. Suffix then takes further calls, indexers, or
+    /// a colon, "..", or "." that leads back to Atom. For "a.b(1)[2]", the states go Atom, Suffix,
+    /// Atom, Suffix.
+    /// </summary>
+    protected override void DoParse()
+    {
+      DesignatorState state = DesignatorState.Atom;
+      SyntaxNode node = null;
+      while( true )
+      {
+        int position;
+        GenericArgumentsNode genericArguments;
+        bool parsed;
+        ParserFlags flags;
+        Tokenizer.TokenKind token;
+        bool isString;
+        bool isConstant;
+        bool isName;
+        switch( state )
+        {
+          case DesignatorState.Suffix:
+            if( Parser.CurrentToken() == Tokenizer.TokenKind.OpenParenthesis )
+            {
+                // Colons are re-enabled inside the argument list so that named or typed arguments
+                // still parse inside a case label. The caller's flags are restored afterwards.
+                flags = Parser.Flags;
+                Parser.Flags = Parser.Flags & ~ParserFlags.DisableColon;
+                Add( new InvocationNode( Parser ) );
+                Parser.Flags = flags;
+
+              continue;
+            }
+            if( Parser.CurrentToken() == Tokenizer.TokenKind.OpenBracket )
+            {
+              Add( new IndexerNode( Parser ) );
+
+              continue;
+            }
+            // The colon and range tokens act as member access only when the caller has not
+            // disabled them. Case labels rely on this to stop at ":" and "..".
+            if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon && 0 == (Parser.Flags & ParserFlags.DisableColon) )
+              Consume( new ColonNode( Parser, Parser.Context ) );
+            else
+              if( Parser.CurrentToken() == Tokenizer.TokenKind.DotDot && 0 == (Parser.Flags & ParserFlags.DisableRange) )
+              
+                  Consume( new MemberAccessNode( Parser, Parser.Context ) );              
+              else 
+                if( Parser.CurrentToken() == Tokenizer.TokenKind.Dot )                
+                    Consume( new MemberAccessNode( Parser, Parser.Context ) );
+                else return;
+            state = DesignatorState.Atom;
+
+            break;
+          case DesignatorState.Atom:
+            parsed = false;
+            // Literals are recognised only at nesting Level 0. At deeper levels only name tokens
+            // can start an atom, and anything else is reported as a missing expression.
+            if( Level == 0 )
+            {
+              token = Parser.CurrentToken();
+              isString = token == Tokenizer.TokenKind.StringLiteral || token == Tokenizer.TokenKind.CharLiteral;
+            }
+            else
+              isString = false;
+            if( isString )
+            {
+              node = new StringNode( Parser, Parser.Context );
+              Add( node );
+              Parser.Advance( this );
+              parsed = true;
+            }
+            else
+            {
+              if( Level == 0 )
+              {
+                token = Parser.CurrentToken();
+                isConstant = token == Tokenizer.TokenKind.IntegerLiteral || token == Tokenizer.TokenKind.HexLiteral
+                  || token == Tokenizer.TokenKind.FloatLiteral || token == Tokenizer.TokenKind.CharCode
+                  || token == Tokenizer.TokenKind.Nil || token == Tokenizer.TokenKind.True
+                  || token == Tokenizer.TokenKind.False;
+              }
+              else
+                isConstant = false;
+              if( isConstant )
+              {
+                node = new ConstantNode( Parser, Parser.Context );
+                Add( node );
+                Parser.Advance( this );
+                parsed = true;
+              }
+              else
+              {
+                if( Parser.Context.IsExpressionOnly )
+                  isName = true;
+                else
+                {
+                  token = Parser.CurrentToken();
+                  isName = token == Tokenizer.TokenKind.Identifier || token == Tokenizer.TokenKind.Self
+                    || token == Tokenizer.TokenKind.Inherited || token == Tokenizer.TokenKind.EscapedIdentifier;
+                }
+                if( isName )
+                {
+                  if( Parser.CurrentToken() == Tokenizer.TokenKind.Inherited )
+                  {
+                    node = new InheritedNode( Parser, Parser.Context );
+                    Add( node );
+                  }
+                  else
+                  {
+                    node = new NameNode( Parser, Parser.Context );
+                    Add( node );
+                  }
+                  Parser.Advance( this );
+                  parsed = true;
+                }
+              }
+            }
+            if( parsed )
+            {
+              if( Parser.CurrentToken() == Tokenizer.TokenKind.LessThan )
+              {
+                // "<" may be a generic argument list or a less-than operator. The position is
+                // saved so that an invalid generic parse rewinds and leaves "<" for the expression
+                // parser.
+                position = Parser.Position;
+                genericArguments = new GenericArgumentsNode( Parser );
+                if( !genericArguments.IsValid )
+                  Parser.Position = position;
+              }
+              else
+                genericArguments = null;
+              // A call directly after a name swallows any indexers that follow it, as in
+              // "f(x)[0][1]". Literals never take a call here.
+              if( ( node is NameNode || node is GenericNameNode ) &&
+                 Parser.CurrentToken() == Tokenizer.TokenKind.OpenParenthesis )
+              {
+                if( genericArguments != null && genericArguments.IsValid )
+                  Add( genericArguments );
+                flags = Parser.Flags;
+                Parser.Flags = Parser.Flags & ~ParserFlags.DisableColon;
+                Add( new InvocationNode( Parser ) );
+                Parser.Flags = flags;
+                while( true )
+                {
+                  if( Parser.CurrentToken() != Tokenizer.TokenKind.OpenBracket )
+                  { break; }
+                  Add( new IndexerNode( Parser ) );
+                }
+              }
+              else
+                if( ( node is NameNode || node is InheritedNode || node is GenericNameNode ) &&
+                    Parser.CurrentToken() == Tokenizer.TokenKind.OpenBracket )
+                {
+                  if( genericArguments != null && genericArguments.IsValid )
+                    Add( genericArguments );
+                  Add( new IndexerNode( Parser ) );
+                  
+                  while( true )
+                  {
+                    if( Parser.CurrentToken() != Tokenizer.TokenKind.OpenBracket )
+                    { break; }
+                    Add( new IndexerNode( Parser ) );
+                  }
+                }
+                else
+                  if( genericArguments != null && genericArguments.IsValid )
+                    Add( genericArguments );
+            }
+            else
+            {
+              ReportError( ParseErrorKind.ExpressionExpected, BranoMex.Prirara.Compiler.Properties.Resources.ᨸ, ErrorPosition.Value2 );
+              return;
+            }
+            state = DesignatorState.Suffix;
+            break;
+        }
+      }
+    }
+
+    #region Public Methods
+
+    public override string ToString()
+    {
+      System.Text.StringBuilder builder = new System.Text.StringBuilder();
+      // The "this != null" test is always true in C#, so the whole loop always runs.
+      if( this != null )
+      {
+        SyntaxNode node;
+        System.Collections.IEnumerator enumerator = GetEnumerator();
+        while (true)
+        {
+          if( !enumerator.MoveNext() ) break;
+          node = ( SyntaxNode ) enumerator.Current;
+          if( node.IsCodeNode )
+            builder.Append( node.ToString() );
+        }
+      }
+      return builder.ToString();
+    }
+
+    /// <summary>
+    /// Builds the designator's name text from colon, member-access, name and inherited nodes. An
+    /// invocation adds its selector, or stops the text at the first call that has none. Other nodes
+    /// are included only when includeOther is true.
+    /// </summary>
+    public override string GetString( bool includeOther )
+    {
+      System.Text.StringBuilder builder = new System.Text.StringBuilder();
+      if( this != null )
+      {
+        SyntaxNode node;
+        System.Collections.IEnumerator enumerator = GetEnumerator();
+        while (true)
+        {
+          if( !enumerator.MoveNext() ) break;
+          node = ( SyntaxNode ) enumerator.Current;
+          MessageCode nodeType = node.NodeType;
+          if( nodeType == MessageCode.Colon || nodeType == MessageCode.MemberAccess || nodeType == MessageCode.Name || nodeType == MessageCode.Inherited )
+            builder.Append( node.GetString( false ) );
+          else
+          {
+            if(MessageCode.Invocation != nodeType)
+            {
+              if(includeOther)
+                builder.Append( node.ToString() );
+            }
+            else
+              if( ( (InvocationNode) node ).Selector != null )
+                builder.Append( ( (InvocationNode) node ).Selector.GetString( false ) );
+              else
+              break;
+          }
+        }
+      }
+      return builder.ToString();
+    }
+
+    public Designator( Parser parser )
+      : base( parser )
+    {
+    }
+
+    #endregion
+
+    #region Overrides
+
+    public override MessageCode NodeType
+    {
+      get
+      {
+        return MessageCode.Value180;
+      }
+    }
+
+    #endregion
+
+  }
+
+}

@@ -1,0 +1,353 @@
+namespace b;
+
+using BranoMex.Prirara.Compiler.Properties;
+using Tokens;
+
+/// <summary>
+/// Parses a try statement: the protected body, then any except and finally sections in either
+/// order, closed by end, and links the TryContent markers so each section can reach the others.
+/// </summary>
+public sealed class KeywordTry : SyntaxNode
+{
+    protected override void DoParse()
+    {
+        var skipped = false;
+
+        TryContent exceptContent = null;
+        TryContent finallyContent = null;
+        TryContent endContent = null;
+        SyntaxNode block;
+        bool seenExcept = false;
+        bool seenFinally = false;
+
+        // The first marker stands on the 'try' keyword itself; every later section links back to
+        // it.
+        TryContent first = new TryContent(Parser, Parser.Last);
+        Add(first);
+        Parser.MoveForward(this);
+
+        bool Done = false;
+        while (!Done)
+        {
+            // KeywordTryExcept and KeywordTryFinally return with the current token still on the
+            // keyword that stopped them, so the checks below see 'finally', 'except' or 'end'
+            // unconsumed.
+            switch (Parser.CurrentToken())
+            {
+                case KeywordToken.Except:
+                    {
+                        block = new KeywordTryExcept(Parser);
+                        exceptContent = (TryContent)block.FirstChild();
+                        Add(block);
+                        seenExcept = true;
+
+                        if (Parser.CurrentToken() == KeywordToken.Finally)
+                        {
+                            // A second 'finally' after one was already seen is skipped up to 'end'
+                            // and reported; a first one just lets the loop go round again.
+                            if (seenFinally)
+                            {
+                                SkipToToken(KeywordToken.End, true);
+                                LastChild().ReportIssue(IssueKind.Syntax, "Extra 'finally' block", IssueSeverity.Warning);
+                            }
+                        }
+                        else
+                        {
+                            // When the section ended on 'end', the closing marker belongs to the
+                            // inner block, not to the try node.
+                            if (Parser.CurrentToken() == KeywordToken.End)
+                            {
+                                endContent = new TryContent(Parser, Parser.Last);
+                                block.Add(endContent);
+                                Parser.MoveForward(block);
+                            }
+                            Done = true;
+                        }
+
+                        break;
+                    }
+                case KeywordToken.Finally:
+                    {
+                        block = new KeywordTryFinally(Parser);
+                        finallyContent = (TryContent)block.FirstChild();
+                        Add(block);
+                        seenFinally = true;
+
+                        if (Parser.CurrentToken() == KeywordToken.Except)
+                        {
+                            // Unlike the duplicate finally above, a duplicate except is reported
+                            // as an error rather than a warning.
+                            if (seenExcept)
+                            {
+                                SkipToToken(KeywordToken.End, true);
+                                LastChild().ReportIssue(IssueKind.Syntax, "Extra 'except' block", IssueSeverity.Error);
+                            }
+                        }
+                        else
+                        {
+                            if (Parser.CurrentToken() == KeywordToken.End)
+                            {
+                                endContent = new TryContent(Parser, Parser.Last);
+                                block.Add(endContent);
+                                Parser.MoveForward(block);
+                            }
+                            Done = true;
+                        }
+
+                        break;
+                    }
+                case KeywordToken.End:
+                    {
+                        endContent = new TryContent(Parser, Parser.Last);
+                        Add(endContent);
+                        Parser.MoveForward(this);
+
+                        Done = true;
+                        break;
+                    }
+                // Eof does not set Done, so the loop relies on EOFToken and the parser to leave
+                // the Eof token.
+                case KeywordToken.Eof:
+                    {
+                        Add(new EOFToken(Parser));
+                        break;
+                    }
+                default:
+                    {
+                        Add(new Statement(Parser));
+                        SkipSemicolon();
+                        // Children always holds the first marker here, so this stops after the
+                        // second plain statement if no except, finally or end has ended the loop
+                        // first.
+                        if (Children.Count > 0)
+                        {
+                            if (skipped)
+                            {
+                                Done = true;
+                                break;
+                            }
+                            skipped = true;
+                        }
+
+                        break;
+                    }
+            }
+        }
+
+        // Links are two-way: each section lists the others it can reach, and every section is tied
+        // to the first marker.
+        if (endContent != null)
+        {
+            first.Next.Add(endContent);
+            endContent.Next.Add(first);
+        }
+        if (finallyContent != null)
+        {
+            finallyContent.Next.Add(first);
+            if (endContent != null) finallyContent.Next.Add(endContent);
+            first.Next.Add(finallyContent);
+            // This assumes an end marker was found; a finally section without a closing 'end'
+            // leaves endContent null here.
+            endContent.Next.Add(finallyContent);
+        }
+        if (exceptContent != null)
+        {
+            exceptContent.Next.Add(first);
+            // A null endContent is added to the list here when the except section had no closing
+            // 'end'.
+            exceptContent.Next.Add(endContent);
+            first.Next.Add(exceptContent);
+            endContent.Next.Add(exceptContent);
+            if (finallyContent != null)
+            {
+                finallyContent.Next.Add(exceptContent);
+                exceptContent.Next.Add(finallyContent);
+            }
+        }
+    }
+        
+	public KeywordTry()
+	{
+
+	}
+
+	public KeywordTry(Parser aParser, Owner.ExternalContext aSource) : base(aParser, aSource)
+	{
+	}
+
+	public KeywordTry(Parser aParser) : base(aParser)
+	{
+
+	}
+
+	public override bool IsKeywordContainer
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	public override MessageCode NodeType
+	{
+		get
+		{
+			return MessageCode.KeywordTry;
+		}
+	}
+}
+
+/// <summary>
+/// Parses the except section: either 'on' handler clauses or plain statements, not both; stops,
+/// without consuming it, at 'finally' or 'end'.
+/// </summary>
+public sealed class KeywordTryExcept : SyntaxNode
+{
+    protected override void DoParse()
+    {
+            Add(new TryContent(Parser, Parser.Last));
+            Parser.MoveForward(this);
+
+			bool seenOn = false;
+			bool seenStatement = false;
+
+			while (true)
+				switch (Parser.CurrentToken())
+				{
+					case KeywordToken.Finally:
+						return;
+
+					case KeywordToken.End:
+                        return;
+
+					case KeywordToken.Eof:
+						Add(new EOFToken(Parser));
+						break;
+
+					default:
+						if (Parser.CurrentToken() == KeywordToken.On)
+						{
+							// An 'on' clause after a plain statement is reported and the rest of
+							// the section is skipped to 'end'.
+							if (seenStatement)
+							{
+								ReportIssue(IssueKind.Syntax, Resources.__n15f7bc604f70e3d49e8e055d, IssueSeverity.Error);
+								SkipToToken(KeywordToken.End, true);
+							}
+							else
+							{
+								Add(new ExceptOnClause(Parser));
+								SkipSemicolon();
+								seenOn = true;
+							}
+						}
+						else
+						if (seenOn)
+						{
+							SkipStatement(true);
+							LastChild().ReportIssue(IssueKind.Syntax, Resources.__n55cb439adcc4f93b6e08bfc1, IssueSeverity.Error);
+						}
+						else
+						{
+							Add(new Statement(Parser));
+							SkipSemicolon();
+							seenStatement = true;
+						}
+						break;
+				}
+
+    }
+
+	public KeywordTryExcept()
+	{
+	}
+
+	public KeywordTryExcept(Parser aParser, Owner.ExternalContext aSource) : base(aParser, aSource)
+	{
+	}
+
+	public KeywordTryExcept(Parser aParser) : base(aParser)
+	{
+	}
+
+	public override bool IsKeywordContainer
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	public override MessageCode NodeType
+	{
+		get
+		{
+			return MessageCode.KeywordTryExcept;
+		}
+	}
+}
+
+/// <summary>
+/// Parses the finally section as plain statements; stops, without consuming it, at 'except' or
+/// 'end'.
+/// </summary>
+public sealed class KeywordTryFinally : SyntaxNode
+{
+    protected override void DoParse()
+    {
+        Add(new TryContent(Parser, Parser.Last));
+        Parser.MoveForward(this);
+
+        while (true)
+            switch (Parser.CurrentToken())
+            {
+                case KeywordToken.Except:
+                    return;
+
+                case KeywordToken.End:
+                    return;
+
+                case KeywordToken.Eof:
+                    {
+                        Add(new EOFToken(Parser));
+                        break;
+                    }
+                default:
+                    {
+                        Add(new Statement(Parser));
+                        SkipSemicolon();
+                        break;
+                    }
+            }
+    }
+        
+	public KeywordTryFinally()
+	{
+
+	}
+
+	public KeywordTryFinally(Parser aParser, Owner.ExternalContext aSource) : base(aParser, aSource)
+	{
+	}
+
+	public KeywordTryFinally(Parser aParser) : base(aParser)
+	{
+
+	}
+
+	public override bool IsKeywordContainer
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	public override MessageCode NodeType
+	{
+		get
+		{
+			return MessageCode.KeywordTryFinally;
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace b
+{
+  internal class StringLiteralToken : Owner.ExternalContext
+  {
+    private String mValue;
+
+    public override String ToString()
+    {
+      return mValue;
+    }
+
+    public StringLiteralToken()
+    {
+    }
+
+    public String Value
+    {
+      get { return mValue; }
+      set { mValue = value; }
+    }
+  }
+}

@@ -1,0 +1,1653 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Text;
+using a;
+using BranoMex.Prirara.Compiler.Properties;
+
+namespace b
+{
+    using TokenKind = Lexer.TokenKind;
+
+    public abstract class SyntaxNode : IEnumerable
+    {
+        private Owner.ExternalContext fLocation;
+        private SyntaxNode fParent;
+        protected int fSiblingIndex;
+        protected internal TokenReader Reader;
+        private StringCollection fLocalIdentifiers;
+        private bool fHasNotification;
+        private EventHandler fNodeParse;
+
+        public abstract MessageCode NodeType { get; }
+
+        public int ChildCount
+        {
+            get { return (fNodes != null ? fNodes.Count : 0); }
+        }
+
+        /// <summary>
+        /// Follows the last child down to a leaf. A node without children returns its own token.
+        /// </summary>
+        private Owner.ExternalContext GetLastToken()
+        {
+            if (ChildCount > 0)
+                return GetLastChild().GetLastToken();
+            else
+                return fLocation;
+        }
+
+        private string GetNormalizedText()
+        {
+            return Utilities.TextHelper.Normalize(GetString(false));
+        }
+
+        /// <summary>
+        /// Climbs the parent links. The topmost node must be a CompilationUnit, or the cast throws.
+        /// </summary>
+        private CompilationUnit GetRoot()
+        {
+            SyntaxNode self = this;
+            while (self.fParent != null)
+                self = self.fParent;
+            return (CompilationUnit)self;
+        }
+
+        //
+        // Virtual methods
+        //
+        protected virtual bool GetExtendEnd()
+        {
+            return false;
+        }
+        protected virtual string GetBanner()
+        {
+            return "...";
+        }
+        protected virtual void DoParse()
+        {
+        }
+        /// <summary>
+        /// Only code leaves write their token text as an attribute. The text is not XML-escaped.
+        /// </summary>
+        protected virtual string XmlParams()
+        {
+            var s = new StringBuilder();
+            if (ChildCount == 0 && IsCodeNode)
+                s.AppendFormat(" token=\"{0}\"", fLocation.Text);
+            return s.ToString();
+        }
+        protected virtual string ToXML(int indent = 0)
+        {
+            StringBuilder s = new StringBuilder();
+            var tag = this.GetType().Name;
+            for (int i = 0; i < indent; i++)
+            {
+                s.Append("  ");
+            }
+            s.AppendFormat("<{0}", tag);
+            s.Append(XmlParams());
+            s.Append(">\r\n");
+            foreach (SyntaxNode child in this)
+            {
+                s.Append(child.ToXML(indent + 1));
+                s.Append("\r\n");
+            }
+            for (int i = 0; i < indent; i++)
+            {
+                s.Append("  ");
+            }
+            s.AppendFormat("</{0}>", tag);
+            return s.ToString();
+        }
+        protected string GetTrimmedString()
+        {
+            return ToString().Trim();
+        }
+        protected string JoinNames(string[] names)
+        {
+            StringBuilder s = new StringBuilder();
+            for (int i = 0; i < names.Length; i++)
+            {
+                if (i > 0)
+                    s.Append('.');
+                s.Append(names[i]);
+            }
+            return s.ToString();
+        }
+        /// <summary>
+        /// The token location is set before DoParse, because parsing moves the reader away from
+        /// this node's first token.
+        /// </summary>
+        protected void Initialize(TokenReader reader, bool parse = false)
+        {
+            fLocation = reader.Current;
+            Reader = reader;
+            if (parse)
+                DoParse();
+        }
+        /// <summary>
+        /// Renumbers all descendants recursively. NextSibling and PrevSibling rely on these indexes
+        /// being correct.
+        /// </summary>
+        protected void SetSiblingIndex(int index)
+        {
+            fSiblingIndex = index;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                this[i].SetSiblingIndex(i);
+            }
+        }
+        protected virtual string[] GetXmlDocNames()
+        {
+            return new string[0];
+        }
+
+        //
+        // Internal Methods
+        //
+        internal void ParseComments()
+        {
+            // Consumes a run of Value1 and Value4 tokens as child nodes. It stops at the first
+            // other kind and leaves it unconsumed.
+            while (!Reader.AtEnd)
+            {
+                if (Reader.PeekKind() == TokenKind.Value1)
+                    Add(new ListNode(Reader, Reader.Current));
+                else if (Reader.PeekKind() == TokenKind.Value4)
+                    Add(new DocCommentNode(Reader, Reader.Current));
+                else
+                    break;
+                Reader.Next();
+            }
+        }
+        internal void ParseWhitespace()
+        {
+            Add(new WhitespaceNode(Reader, Reader.Current));
+            Reader.Next();
+        }
+        internal NodeList ParseAttributes()
+        {
+            AttributeSection attribute;
+            NodeList result = new NodeList();
+            // Each AttributeSection reads its own tokens, so the loop moves forward only if the
+            // constructor advances the reader.
+            while (Reader.PeekKind() == TokenKind.Value16)
+            {
+                attribute = new AttributeSection(Reader);
+                Add(attribute);
+                result.Add(attribute);
+            }
+            return result;
+        }
+        /// <summary>
+        /// Attaches each section with an error notification before adding it, so Add copies the
+        /// error into this node's list.
+        /// </summary>
+        internal void AddMisplacedAttributes(NodeList attributes)
+        {
+            if (attributes != null)
+            {
+                foreach (AttributeSection attribute in attributes)
+                {
+                    attribute.AttachNotification(NotificationKind.Error, Resources.AttributeNotAllowed, Severity.Value0);
+                    Add(attribute);
+                }
+            }
+        }
+        /// <summary>
+        /// Called with the reader on a directive whose branch is not taken. It skips to the
+        /// directive's #else index when there is one, otherwise to its #endif index, and wraps the
+        /// skipped tokens in a single InactiveRegion. A directive with no end index runs to the end
+        /// of the token stream.
+        /// </summary>
+        internal void ParseInactiveRegion()
+        {
+            var directive = (DirectiveToken)Reader.Current;
+            Reader.Next();
+            if (directive.ElseIndex < 0)
+            {
+                if (directive.EndIndex < 0)
+                    directive.EndIndex = Reader.Count;
+                Add(new InactiveRegion(Reader, Reader.Source, directive.EndIndex));
+                // The closing #endif is added as its own block and consumed, so the caller resumes
+                // on the next real token.
+                if (!Reader.AtEnd && Reader.Current is DirectiveToken && ((DirectiveToken)Reader.Current).Kind == ElementKind.EndIf)
+                {
+                    Add(new DirectiveBlock((DirectiveToken)Reader.Current));
+                    Reader.Next();
+                }
+            }
+            else
+            {
+                Add(new InactiveRegion(Reader, Reader.Source, directive.ElseIndex));
+                // Only the #else marker is consumed here. The active else branch that follows is
+                // parsed normally by the caller.
+                if (Reader.Current is DirectiveToken && ((DirectiveToken)Reader.Current).Kind == ElementKind.Else)
+                {
+                    Add(new DirectiveBlock((DirectiveToken)Reader.Current));
+                    Reader.Next();
+                }
+            }
+        }
+        /// <summary>
+        /// Adds the current directive token as a DirectiveBlock and decides whether the following
+        /// region is active. Value3 and Value4 make opposite checks on the directive's symbol, and
+        /// Value5 always skips up to EndIndex. A plain If is always treated as inactive here.
+        /// Define registers its symbol before the reader moves on, so later checks see it.
+        /// </summary>
+        internal void ParseDirective()
+        {
+            var directive = (DirectiveToken)Reader.Current;
+            switch (directive.Kind)
+            {
+                case ElementKind.Value3:
+                    Add(new DirectiveBlock(directive));
+                    if (!Reader.IsDefined(directive.Value))
+                        ParseInactiveRegion();
+                    else
+                        Reader.Next();
+                    return;
+                case ElementKind.Value4:
+                    Add(new DirectiveBlock(directive));
+                    if (Reader.IsDefined(directive.Value))
+                        ParseInactiveRegion();
+                    else
+                        Reader.Next();
+                    return;
+                case ElementKind.Value5:
+                    Add(new DirectiveBlock(directive));
+                    Reader.Next();
+                    // Value5 skips straight to EndIndex without the -1 fallback that
+                    // ParseInactiveRegion uses.
+                    Add(new InactiveRegion(Reader, Reader.Source, directive.EndIndex));
+                    if (Reader.Current is DirectiveToken && ((DirectiveToken)Reader.Current).Kind == ElementKind.EndIf)
+                        Add(new DirectiveBlock((DirectiveToken)Reader.Current));
+                    // The reader advances even when the current token is not the expected #endif.
+                    Reader.Next();
+                    return;
+                case ElementKind.If:
+                    Add(new DirectiveBlock(directive));
+                    ParseInactiveRegion();
+                    return;
+                case ElementKind.Define:
+                    Reader.Define(directive.Value);
+                    Add(new DirectiveBlock(directive));
+                    Reader.Next();
+                    return;
+                default:
+                    Add(new DirectiveBlock(directive));
+                    Reader.Next();
+                    return;
+            }
+        }
+        /// <summary>
+        /// Appends the current token to the trailing ExpressionNode, starting a new one when the
+        /// last child is not an expression. Consecutive tokens therefore group into one expression.
+        /// Token categories not listed below add nothing, and the reader is not advanced here.
+        /// </summary>
+        internal void ParseToken()
+        {
+            if (GetLastChild() == null || GetLastChild().NodeType != MessageCode.Expression)
+                Add(new ExpressionNode(Reader, Reader.Current));
+            switch (Reader.Current.Category)
+            {
+                case TokenCategory.Value2:
+                    GetLastChild().Add(new ListNode(Reader, Reader.Current));
+                    break;
+                case TokenCategory.Value3:
+                    GetLastChild().Add(new QualifiedName(Reader, QualifiedNameKind.Value0));
+                    break;
+                case TokenCategory.Value1:
+                    GetLastChild().Add(new KeywordToken(Reader, Reader.Current));
+                    break;
+                case TokenCategory.Value5:
+                    GetLastChild().Add(new OperatorToken(Reader, Reader.Current));
+                    break;
+                case TokenCategory.Value6:
+                    GetLastChild().Add(new NumberToken(Reader, Reader.Current));
+                    break;
+                case TokenCategory.Value4:
+                    GetLastChild().Add(new StringToken(Reader, Reader.Current));
+                    break;
+                case TokenCategory.Value0:
+                    GetLastChild().Add(new WhitespaceNode(Reader, Reader.Current));
+                    break;
+                case TokenCategory.Value7:
+                    GetLastChild().Add(new ListNode(Reader, Reader.Current));
+                    break;
+            }
+        }
+        /// <summary>
+        /// Parses tokens into expression children until a token of stopKind has been consumed. With
+        /// inclusive false, a stopKind token is not parsed but is still recorded as last, so the
+        /// loop exits on the next pass. That stop token is left unconsumed because the reader is
+        /// not advanced past it.
+        /// </summary>
+        internal void ParseUntil(TokenKind stopKind, bool inclusive = true)
+        {
+            // Value8 is used only as a starting value for last. If stopKind is Value8, the loop
+            // returns before parsing anything.
+            TokenKind last = TokenKind.Value8;
+            while (!Reader.AtEnd)
+            {
+                if (stopKind == last)
+                    return;
+
+                bool parse = true;
+                if (!inclusive && stopKind == Reader.PeekKind())
+                    parse = false;
+
+                last = Reader.PeekKind();
+                if (parse)
+                {
+                    ParseToken();
+                    Reader.Next(GetLastChild());
+                }
+            }
+        }
+        /// <summary>
+        /// Same as the single-kind overload, but it stops at any kind in stopKinds. It also
+        /// advances with the extra false argument to Reader.Next.
+        /// </summary>
+        internal void ParseUntil(TokenKind[] stopKinds, bool inclusive = true)
+        {
+            TokenKind last = TokenKind.Value8;
+            while (!Reader.AtEnd)
+            {
+                if (Array.IndexOf(stopKinds, last) != -1)
+                    return;
+
+                bool parse = true;
+                if (!inclusive && Array.IndexOf(stopKinds, Reader.PeekKind()) != -1)
+                    parse = false;
+
+                last = Reader.PeekKind();
+                if (parse)
+                {
+                    ParseToken();
+                    Reader.Next(GetLastChild(), false);
+                }
+            }
+        }
+        /// <summary>
+        /// Consumes tokens until one of the statement-end kinds listed below is reached. With
+        /// inclusive set, that token is parsed too. The list matches IsAtStatementEnd except that
+        /// it leaves out Value17 and Value15.
+        /// </summary>
+        internal void ParseUntilStatementEnd(bool inclusive = true)
+        {
+            while (!Reader.AtEnd)
+            {
+                TokenKind kind = Reader.PeekKind();
+                bool stop;
+                switch (kind)
+                {
+                    case TokenKind.Value48:
+                    case TokenKind.Value49:
+                    case TokenKind.Value50:
+                    case TokenKind.Value52:
+                    case TokenKind.Value10:
+                    case TokenKind.Value42:
+                    case TokenKind.Value67:
+                    case TokenKind.Value120:
+                    case TokenKind.Value59:
+                    case TokenKind.Value43:
+                    case TokenKind.Value87:
+                    case TokenKind.Value71:
+                    case TokenKind.Value107:
+                    case TokenKind.Value108:
+                    case TokenKind.Value93:
+                    case TokenKind.Value70:
+                        stop = true;
+                        break;
+                    default:
+                        stop = false;
+                        break;
+                }
+                if (stop)
+                    break;
+
+                ParseToken();
+                Reader.Next(GetLastChild());
+            }
+            if (inclusive)
+            {
+                // At the end of input no token is parsed, but Reader.Next is still called.
+                if (!Reader.AtEnd)
+                    ParseToken();
+                Reader.Next(GetLastChild());
+            }
+        }
+        internal bool IsKeywordKind(TokenKind kind)
+        {
+            switch (kind)
+            {
+                case TokenKind.Value19:
+                case TokenKind.Value20:
+                case TokenKind.Value21:
+                case TokenKind.Value22:
+                case TokenKind.Value23:
+                case TokenKind.Value24:
+                case TokenKind.Value25:
+                case TokenKind.Value26:
+                case TokenKind.Value27:
+                case TokenKind.Value28:
+                case TokenKind.Value82:
+                case TokenKind.Value83:
+                case TokenKind.Value41:
+                case TokenKind.Value57:
+                case TokenKind.Value72:
+                case TokenKind.Value54:
+                case TokenKind.Value45:
+                case TokenKind.Value62:
+                case TokenKind.Value63:
+                case TokenKind.Value154:
+                case TokenKind.Value53:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+        /// <summary>
+        /// Like Add, but it copies notifications whenever the child has any, instead of checking
+        /// for the shared list. It also advances the reader for children built from a single token
+        /// (fUseHeadRange), which keeps the parse position in step with the tree.
+        /// </summary>
+        internal SyntaxNode AddAndSync(SyntaxNode child)
+        {
+            if (fNodes == null)
+                fNodes = new List<SyntaxNode>();
+            fNodes.Add(child);
+            child.fParent = this;
+            if (child.Notifications.Count > 0)
+            {
+                // NotificationList.Shared is one list used by every node that has no
+                // notifications. It is replaced by a private list before the first write, so
+                // entries never leak into other nodes.
+                if (fNotifications == NotificationList.Shared)
+                    fNotifications = new NotificationList();
+                fNotifications.AddRange(child.Notifications);
+            }
+            if (child.fUseHeadRange)
+                Reader.Next(this);
+            return child;
+        }
+        internal bool IsAtSectionEnd()
+        {
+            bool result;
+            if (Reader.Current == null)
+                result = true;
+            else
+            {
+                TokenKind kind = Reader.PeekKind();
+                result = (kind == TokenKind.Value48 | kind == TokenKind.Value49 | kind == TokenKind.Value67
+                    | kind == TokenKind.Value87 | kind == TokenKind.Value98 | kind == TokenKind.Value120);
+            }
+            return result;
+        }
+        /// <summary>
+        /// Returns false at a section end, where no terminator is needed. Otherwise it consumes a
+        /// Value10 terminator, or reports one as missing against the last child (or this node if
+        /// there are no children) and returns true either way.
+        /// </summary>
+        internal bool ExpectTerminator()
+        {
+            if (IsAtSectionEnd())
+                return false;
+
+            if (Reader.PeekKind() == TokenKind.Value10)
+                AddAndSync(new SeparatorToken(Reader, Reader.Current));
+            else if (fNodes != null && fNodes.Count > 0)
+                fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Value10, Severity.Value1);
+            else
+                ReportExpected(TokenKind.Value10, Severity.Value1);
+            return true;
+        }
+        internal bool IsAtStatementEnd()
+        {
+            switch (Reader.PeekKind())
+            {
+                case TokenKind.Value48:
+                case TokenKind.Value49:
+                case TokenKind.Value50:
+                case TokenKind.Value52:
+                case TokenKind.Value10:
+                case TokenKind.Value17:
+                case TokenKind.Value15:
+                case TokenKind.Value42:
+                case TokenKind.Value67:
+                case TokenKind.Value120:
+                case TokenKind.Value59:
+                case TokenKind.Value43:
+                case TokenKind.Value87:
+                case TokenKind.Value71:
+                case TokenKind.Value107:
+                case TokenKind.Value108:
+                case TokenKind.Value93:
+                case TokenKind.Value70:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+        internal bool IsAtMemberStart()
+        {
+            switch (Reader.PeekKind())
+            {
+                case TokenKind.Value19:
+                case TokenKind.Value20:
+                case TokenKind.Value21:
+                case TokenKind.Value22:
+                case TokenKind.Value23:
+                case TokenKind.Value24:
+                case TokenKind.Value25:
+                case TokenKind.Value26:
+                case TokenKind.Value27:
+                case TokenKind.Value28:
+                case TokenKind.Value62:
+                case TokenKind.Value63:
+                case TokenKind.Value65:
+                case TokenKind.Value13:
+                case TokenKind.Value41:
+                case TokenKind.Value82:
+                case TokenKind.Value45:
+                case TokenKind.Value47:
+                case TokenKind.Value53:
+                case TokenKind.Value83:
+                case TokenKind.Value54:
+                case TokenKind.Value57:
+                case TokenKind.Value72:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+        internal virtual bool IsIncompleteSyntax()
+        {
+            return false;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            if (fNodes == null)
+                return EmptyChildren.GetEnumerator();
+            else
+                return fNodes.GetEnumerator();
+        }
+
+        private List<SyntaxNode> fNodes = null;
+        private NotificationList fNotifications = NotificationList.Shared;
+        private bool fUseHeadRange = false;
+
+        public SyntaxNode()
+        {
+            fLocation = null;
+        }
+        public SyntaxNode(TokenReader reader, Owner.ExternalContext token)
+        {
+            fLocation = token;
+            Reader = reader;
+            fUseHeadRange = true;
+        }
+        public SyntaxNode(TokenReader reader)
+        {
+            Initialize(reader, true);
+        }
+
+        public bool IsBefore(SourcePosition position)
+        {
+            if (GetFirstChild() != null)
+                return GetFirstChild().IsBefore(position);
+            else
+                return fLocation.IsBefore(position.Line, position.Column);
+        }
+        public bool IsAfter(SourcePosition position)
+        {
+            if (GetLastChild() != null)
+                return GetLastChild().IsAfter(position);
+            else
+                return fLocation.IsAfter(position.Line, position.Column);
+        }
+        /// <summary>
+        /// With codeOnly, this skips hidden siblings and returns null if none follows. Without it,
+        /// the next sibling is returned whatever its kind. A negative sibling index gives null in
+        /// code-only mode.
+        /// </summary>
+        public virtual SyntaxNode NextSibling(bool codeOnly = true)
+        {
+            int index;
+            SyntaxNode result = null;
+            if (fParent == null)
+                return result;
+            index = fSiblingIndex;
+            if (codeOnly)
+            {
+                if (index >= 0)
+                {
+                    do
+                    {
+                        index++;
+                        if (index >= fParent.ChildCount)
+                            result = null;
+                        else
+                            result = fParent[index];
+                    } while (result != null && !result.IsCodeNode);
+                    return result;
+                }
+            }
+            else if (index < fParent.ChildCount - 1)
+                result = fParent[index + 1];
+            else
+                result = null;
+            return result;
+        }
+        /// <summary>
+        /// Mirror of NextSibling. In code-only mode, index 0 returns null at once.
+        /// </summary>
+        public virtual SyntaxNode PrevSibling(bool codeOnly = true)
+        {
+            int index;
+            SyntaxNode result = null;
+            if (fParent == null)
+                return result;
+            index = fSiblingIndex;
+            if (codeOnly)
+            {
+                if (index >= 1)
+                {
+                    do
+                    {
+                        index--;
+                        if (index < 0)
+                            result = null;
+                        else
+                            result = fParent[index];
+                    } while (result != null && !result.IsCodeNode);
+                    return result;
+                }
+            }
+            else if (index > 0)
+                result = fParent[index - 1];
+            else
+                result = null;
+            return result;
+        }
+        public SyntaxNode GetFirstChild()
+        {
+            if (ChildCount > 0)
+                return this[0];
+            else
+                return null;
+        }
+        public SyntaxNode GetLastChild()
+        {
+            if (ChildCount > 0)
+                return this[ChildCount - 1];
+            else
+                return null;
+        }
+
+        /// <summary>
+        /// Returns the next code sibling. When there is none, it climbs to the nearest ancestor
+        /// that has one, so a node at the end of the tree returns null.
+        /// </summary>
+        public SyntaxNode GetNextNode()
+        {
+            SyntaxNode result = NextSibling(true);
+            if (result == null)
+            {
+                if (fParent != null)
+                    result = fParent.GetNextNode();
+                else
+                    result = null;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Stores the notification on this node and also on its direct parent. Each list is copied
+        /// off the shared instance before it is written to.
+        /// </summary>
+        public void AttachNotification(ChangeNotification notification)
+        {
+            if (fNotifications == NotificationList.Shared)
+                fNotifications = new NotificationList();
+            fNotifications.Add(notification);
+            if (fParent != null)
+            {
+                if (fParent.Notifications == NotificationList.Shared)
+                    fParent.fNotifications = new NotificationList();
+                fParent.Notifications.Add(notification);
+            }
+        }
+        public void AttachNotification(NotificationKind kind, string message, Severity severity)
+        {
+            fHasNotification = true;
+            AttachNotification(new ChangeNotification(kind, message, this, severity));
+        }
+        public void ReportExpected(TokenKind expected, Severity severity = Severity.Value1)
+        {
+            string message = Resources.UnexpectedToken;
+            Errors.ErrorCode code = Errors.ErrorCode.Value123;
+            switch (expected)
+            {
+                case TokenKind.Value9:
+                    code = Errors.ErrorCode.Value2;
+                    break;
+                case TokenKind.Value10:
+                    code = Errors.ErrorCode.Value3;
+                    break;
+                case TokenKind.Value11:
+                    code = Errors.ErrorCode.Value18;
+                    break;
+                case TokenKind.Value12:
+                    message = Resources.Token12Expected;
+                    break;
+                case TokenKind.Value13:
+                    code = Errors.ErrorCode.Value8;
+                    break;
+                case TokenKind.Value14:
+                    code = Errors.ErrorCode.Value15;
+                    break;
+                case TokenKind.Value15:
+                    code = Errors.ErrorCode.Value10;
+                    break;
+                case TokenKind.Value16:
+                    code = Errors.ErrorCode.Value205;
+                    break;
+                case TokenKind.Value17:
+                    code = Errors.ErrorCode.Value13;
+                    break;
+                case TokenKind.Value18:
+                    code = Errors.ErrorCode.Value54;
+                    break;
+                case TokenKind.Value19:
+                    code = Errors.ErrorCode.Value7;
+                    break;
+                case TokenKind.Value21:
+                    code = Errors.ErrorCode.Value146;
+                    break;
+                case TokenKind.Value39:
+                    message = Resources.Token39Expected;
+                    break;
+                case TokenKind.Value40:
+                    message = Resources.Token40Expected;
+                    break;
+                case TokenKind.Value42:
+                    code = Errors.ErrorCode.Value27;
+                    break;
+                case TokenKind.Value169:
+                    code = Errors.ErrorCode.Value226;
+                    break;
+                case TokenKind.Value76:
+                    code = Errors.ErrorCode.Value160;
+                    break;
+                case TokenKind.Value83:
+                    code = Errors.ErrorCode.Value159;
+                    break;
+                case TokenKind.Value53:
+                    code = Errors.ErrorCode.Value71;
+                    break;
+                case TokenKind.Value104:
+                    code = Errors.ErrorCode.Value238;
+                    break;
+                case TokenKind.Value75:
+                    code = Errors.ErrorCode.Value213;
+                    break;
+                case TokenKind.Value56:
+                    code = Errors.ErrorCode.Value14;
+                    break;
+                case TokenKind.Value36:
+                    code = Errors.ErrorCode.Value93;
+                    break;
+                case TokenKind.Value157:
+                    code = Errors.ErrorCode.Value222;
+                    break;
+                case TokenKind.Value100:
+                    code = Errors.ErrorCode.Value225;
+                    break;
+                case TokenKind.Value49:
+                    code = Errors.ErrorCode.Value24;
+                    break;
+                case TokenKind.Value46:
+                    code = Errors.ErrorCode.Value22;
+                    break;
+                case TokenKind.Value80:
+                    code = Errors.ErrorCode.Value51;
+                    break;
+                case TokenKind.Value65:
+                    code = Errors.ErrorCode.Value21;
+                    break;
+                case TokenKind.Value64:
+                    code = Errors.ErrorCode.Value23;
+                    break;
+            }
+            // Value123 marks "no specific code". In that case the message stays a resource string,
+            // either the general unexpected-token text or a per-token one.
+            if (code != Errors.ErrorCode.Value123)
+                message = new Errors.ErrorMessage(code).ShortMessageToString();
+            AttachNotification(NotificationKind.Error, message, severity);
+        }
+        /// <summary>
+        /// Appends a child, sets its parent and returns its index. Existing notifications of the
+        /// child are copied into this node's list, but only at the time of adding. The reader is
+        /// not advanced, and sibling indexes are not updated; SetSiblingIndex does that.
+        /// </summary>
+        public int Add(SyntaxNode child)
+        {
+            if (fNodes == null)
+                fNodes = new List<SyntaxNode>();
+            fNodes.Add(child);
+            int index = fNodes.Count - 1;
+            child.fParent = this;
+            if (child.Notifications != NotificationList.Shared)
+            {
+                if (fNotifications == NotificationList.Shared)
+                    fNotifications = new NotificationList();
+                fNotifications.AddRange(child.Notifications);
+            }
+            return index;
+        }
+
+        /// <summary>
+        /// Sibling indexes and notifications are not updated here. Inserting at 0 also makes the
+        /// child's token this node's location.
+        /// </summary>
+        public void InsertChild(int index, SyntaxNode child)
+        {
+            if (fNodes == null)
+                fNodes = new List<SyntaxNode>();
+            fNodes.Insert(index, child);
+            child.fParent = this;
+            if (index == 0)
+                fLocation = child.Token;
+        }
+
+        /// <summary>
+        /// Removing an absent child only clears its parent link. The remaining siblings keep their
+        /// old indexes.
+        /// </summary>
+        public void Remove(SyntaxNode child)
+        {
+            if (fNodes == null)
+                return;
+            fNodes.Remove(child);
+            child.fParent = null;
+        }
+        public override string ToString()
+        {
+            return GetString(true);
+        }
+
+        public SyntaxNode FindChildOfType(Type type)
+        {
+            foreach (SyntaxNode child in this)
+            {
+                if (child.GetType() == type)
+                    return child;
+            }
+            return null;
+        }
+        /// <summary>
+        /// Finds the deepest node at a position. A token node whose own range contains the point
+        /// returns itself. Otherwise a binary search over the children picks the child whose
+        /// start-to-end range covers the point. beforeCaret moves the point one column left, so a
+        /// caret just after a token finds that token.
+        /// </summary>
+        public virtual SyntaxNode Find(SourcePosition position, bool beforeCaret = false)
+        {
+            if (this is TokenNode)
+            {
+                if (beforeCaret)
+                {
+                    if (fLocation != null && fLocation.Contains(position.Line, position.Column - 1))
+                        return this;
+                }
+                else if (fLocation != null && fLocation.Contains(position.Line, position.Column))
+                    return this;
+            }
+            if (ChildCount == 0)
+                return this;
+            if (ChildCount == 1)
+                return this[0].Find(position, beforeCaret);
+            int low = 0;
+            int high = ChildCount - 1;
+            int middle;
+            SourcePosition target = position;
+            // The shifted target is used only for the comparisons here. The original position is
+            // passed down, and each level applies the shift again.
+            if (beforeCaret) target.Column = target.Column - 1;
+            while (low <= high)
+            {
+                middle = (high + low) / 2;
+                SourcePosition start = this[middle].GetStartPoint();
+                // End points here include hidden trailing nodes (codeOnly false), so the child
+                // ranges cover the whole source and the search does not fall into gaps after
+                // comments.
+                SourcePosition end = this[middle].GetEndPoint(false);
+                if (target < start)
+                    high = middle - 1;
+                else if (target >= end)
+                    low = middle + 1;
+                else
+                    return this[middle].Find(position, beforeCaret);
+            }
+            // When no child covers the point, the loop leaves high just below the insertion slot.
+            // The point then falls to the child that starts before it; for example, a point before
+            // child 0 gives high = -1, which is clamped to 0.
+            middle = high;
+            if (middle >= ChildCount)
+                middle = ChildCount - 1;
+            if (middle < 0)
+                middle = 0;
+            return this[middle].Find(position, beforeCaret);
+        }
+        public SyntaxNode FindChildOfKind(MessageCode kind, bool deep = false)
+        {
+            if (fNodes == null) return null;
+            SyntaxNode child;
+            for (int i = 0; i < fNodes.Count; i++)
+            {
+                child = fNodes[i];
+                if (child.NodeType == kind)
+                    return child;
+                if (deep)
+                {
+                    child = child.FindChildOfKind(kind, true);
+                    if (child != null)
+                        return child;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A node without children never contains a position, whatever its own token covers.
+        /// </summary>
+        public virtual bool Contains(SourcePosition position)
+        {
+            return ChildCount > 0 && GetFirstChild().Token.StartsBefore(position.Line, position.Column) && GetLastToken().EndsAfter(position.Line, position.Column);
+        }
+        public virtual SourcePosition GetStartPoint()
+        {
+            SourcePosition result;
+            if (GetFirstChild() != null)
+            {
+                result = GetFirstChild().GetStartPoint();
+            }
+            else
+            {
+                result = new SourcePosition();
+                result.Line = fLocation.StartLine;
+                result.Column = fLocation.StartColumn;
+            }
+            return result;
+        }
+        public void GetStartPointAsInts(out int line, out int column)
+        {
+            SourcePosition position = GetStartPoint();
+            line = position.Line;
+            column = position.Column;
+        }
+        public virtual SourcePosition GetEndPoint()
+        {
+            return GetEndPoint(true);
+        }
+        /// <summary>
+        /// With codeOnly, trailing Whitespace and Value117 children are ignored, so the end is the
+        /// last code token. The Value115 case with no token returns line 0, column 0 instead of
+        /// failing on a null location.
+        /// </summary>
+        public virtual SourcePosition GetEndPoint(bool codeOnly)
+        {
+            SyntaxNode last = GetLastChild();
+            if (codeOnly)
+                while (last != null && (last.NodeType == MessageCode.Whitespace || last.NodeType == MessageCode.Value117))
+                {
+                    last = last.PrevSibling(true);
+                }
+            SourcePosition result;
+            if (last != null)
+                result = last.GetEndPoint(codeOnly);
+            else if (fLocation == null && NodeType == MessageCode.Value115)
+            {
+                result = new SourcePosition();
+                result.Line = 0;
+                result.Column = 0;
+            }
+            else
+            {
+                result = new SourcePosition();
+                result.Line = fLocation.EndLine;
+                result.Column = fLocation.EndColumn;
+            }
+            return result;
+        }
+        public void GetEndPointAsInts(out int line, out int column, bool codeOnly)
+        {
+            SourcePosition position = GetEndPoint(codeOnly);
+            line = position.Line;
+            column = position.Column;
+        }
+        public int GetEndLine(bool codeOnly = true)
+        {
+            return GetEndPoint(codeOnly).Line;
+        }
+        public string CodeGen()
+        {
+            StringBuilder builder = new StringBuilder();
+            CodeGen(0, builder);
+            return builder.ToString();
+        }
+        /// <summary>
+        /// Leaf nodes write their token text, and an empty text falls back to the token kind's
+        /// name. A Whitespace node whose text is exactly "&amp;" writes nothing.
+        /// </summary>
+        public virtual void CodeGen(int indent, StringBuilder builder)
+        {
+            if (ChildCount > 0)
+            {
+                for (int i = 0; i < ChildCount; i++)
+                {
+                    this[i].CodeGen(indent, builder);
+                }
+            }
+            else if (fLocation != null)
+            {
+                if (fLocation.Text.Length == 0)
+                    builder.Append(fLocation.Kind.ToString());
+                else
+                {
+                    if (NodeType == MessageCode.Whitespace && fLocation.Text == "&")
+                        return;
+                    builder.Append(fLocation.Text);
+                }
+            }
+        }
+
+        public void AppendTabulation(int indent, StringBuilder builder)
+        {
+            int width;
+            if (FormatOptions.Instance.UseTabs)
+            {
+                for (int i = 0; i < indent; i++)
+                {
+                    builder.Append('\t');
+                }
+            }
+            else
+            {
+                width = FormatOptions.Instance.IndentSize * indent;
+                builder.Append("".PadLeft(width, ' '));
+            }
+        }
+
+        /// <summary>
+        /// With includeHidden false, only code children are written out. A node with no children
+        /// and no token falls back to object.ToString, which gives the type name.
+        /// </summary>
+        public virtual string GetString(bool includeHidden)
+        {
+            if (ChildCount > 0)
+            {
+                StringBuilder result = new StringBuilder("");
+                for (int i = 0; i < ChildCount; i++)
+                {
+                    if (includeHidden || this[i].IsCodeNode)
+                        result.Append(this[i].GetString(includeHidden));
+                }
+                return result.ToString();
+            }
+            else if (fLocation != null)
+            {
+                if (fLocation.Text.Length == 0)
+                    return fLocation.Kind.ToString();
+                else
+                    return fLocation.Text;
+            }
+            else
+                return base.ToString();
+        }
+        /// <summary>
+        /// Starts at the nearest Value158 ancestor, this node included, and keeps climbing through
+        /// further ones. The result is the topmost enclosing method, or null.
+        /// </summary>
+        public MethodDeclaration GetOutermostMethod()
+        {
+            SyntaxNode node;
+            MethodDeclaration result = null;
+            node = FindFirstNodeOfType(MessageCode.Value158, true);
+            if (node != null)
+            {
+                result = (MethodDeclaration)node;
+                while (node != null)
+                {
+                    node = node.FindFirstNodeOfType(MessageCode.Value158);
+                    if (node != null)
+                        result = (MethodDeclaration)node;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Adds to result every method declaration below this node that matches the name. Kind
+        /// Value1 also matches name + ".create", and Value2 matches name + ".finalize". Method
+        /// declarations are not searched further inside.
+        /// </summary>
+        public void FindAllInstances(string name, ArrayList result)
+        {
+            string normalized = Utilities.TextHelper.Normalize(name);
+            foreach (SyntaxNode child in this)
+            {
+                if (child.NodeType == MessageCode.Value158)
+                {
+                    MethodDeclaration method = (MethodDeclaration)child;
+                    MethodHeaderNode header = method.Header;
+                    if ((header.Kind != MethodKind.Value1 && header.Name.ShortName == normalized)
+                        || (header.Name.Qualifiers.Length == 0 && header.Name.Identifier == normalized)
+                        || (header.Kind == MethodKind.Value1 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".create"))
+                        || (header.Kind == MethodKind.Value2 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".finalize")))
+                        result.Add(method);
+                }
+                else
+                    child.FindAllInstances(name, result);
+            }
+        }
+        public MethodDeclaration FindMemberByName(MethodHeaderNode header, string name, bool ignoreSignature, CodeCompletionProvider provider)
+        {
+            string normalized = Utilities.TextHelper.Normalize(name);
+            foreach (SyntaxNode child in this)
+            {
+                MethodDeclaration method;
+                if (child.NodeType == MessageCode.Value158)
+                {
+                    method = (MethodDeclaration)child;
+                    if (method.Header.Name.NormalizedText == normalized)
+                    {
+                        if (ignoreSignature)
+                            return method;
+                        if (method.Header.Matches(header, provider))
+                            return method;
+                    }
+                }
+                else
+                {
+                    method = child.FindMemberByName(header, name, ignoreSignature, provider);
+                    if (method != null)
+                        return method;
+                }
+            }
+            return null;
+        }
+        public MethodDeclaration FindMethod(string name, MethodKind kind, GenericParameterList genericParams, CodeCompletionProvider provider)
+        {
+            string normalized = Utilities.TextHelper.Normalize(name);
+            foreach (SyntaxNode child in this)
+            {
+                MethodDeclaration method;
+                if (child.NodeType == MessageCode.Value158)
+                {
+                    method = (MethodDeclaration)child;
+                    if (method.Header.Name.NormalizedText == normalized)
+                    {
+                        GenericParameterList ownParams = method.Header.GenericParams;
+                        if ((kind == MethodKind.Any || method.Header.Kind == kind)
+                            && ((genericParams == null && (ownParams == null || ownParams.ToSignature(provider).Length == 0))
+                                || (genericParams != null && ownParams != null && genericParams.ToSignature(provider) == ownParams.ToSignature(provider))))
+                            return method;
+                    }
+                }
+                else
+                {
+                    method = child.FindMethod(name, kind, genericParams, provider);
+                    if (method != null)
+                        return method;
+                }
+            }
+            return null;
+        }
+        /// <summary>
+        /// Returns the nearest enclosing Value112 or TypeDeclaration ancestor. Otherwise it takes
+        /// the name of the outermost method and looks it up in the root. For example, "foo.create"
+        /// is looked up as "foo", because 7 characters are cut (9 for ".finalize").
+        /// </summary>
+        public NamedSymbol FindName()
+        {
+            SyntaxNode node;
+            string name = "";
+            node = FindFirstNodeOfType(new MessageCode[] { MessageCode.Value112, MessageCode.TypeDeclaration });
+            if (node != null)
+                return (NamedSymbol)node;
+            MethodDeclaration method = GetOutermostMethod();
+            if (method == null)
+                return null;
+            if (method.Header.Name != null && (method.Header.Kind == MethodKind.Value1 || method.Header.Kind == MethodKind.Value2))
+            {
+                name = method.Header.Name.NormalizedText;
+                if (name.EndsWith(".create", StringComparison.InvariantCulture))
+                    name = name.Substring(0, name.Length - 7);
+                else if (name.EndsWith(".finalize", StringComparison.InvariantCulture))
+                    name = name.Substring(0, name.Length - 9);
+            }
+            else
+            {
+                if (method.Header.Name != null)
+                    name = method.Header.Name.ShortName;
+                if (name.Length == 0)
+                    return null;
+            }
+            return Root.FindSymbol(name);
+        }
+        /// <summary>
+        /// Breadth first at each level. Direct children are checked before any deeper search, so a
+        /// shallow match wins over one inside an earlier child.
+        /// </summary>
+        public SyntaxNode FindDescendantOfKind(MessageCode kind)
+        {
+            foreach (SyntaxNode child in this)
+            {
+                if (child.NodeType == kind)
+                    return child;
+            }
+            foreach (SyntaxNode child in this)
+            {
+                SyntaxNode found = child.FindDescendantOfKind(kind);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        public SyntaxNode FindFirstNodeOfType(MessageCode type, bool includeSelf)
+        {
+            return FindFirstNodeOfType(new MessageCode[] { type }, includeSelf);
+        }
+        /// <summary>
+        /// Walks up through the ancestors (from this node when includeSelf is set) and returns the
+        /// first whose NodeType is listed. A null array never matches.
+        /// </summary>
+        public SyntaxNode FindFirstNodeOfType(MessageCode[] types, bool includeSelf)
+        {
+            SyntaxNode node;
+            SyntaxNode result = null;
+
+            if (includeSelf)
+                node = this;
+            else
+                node = fParent;
+
+            while (node != null)
+            {
+                if (types != null)
+                {
+                    for (int i = 0; i < types.Length; i++)
+                    {
+                        if (node.NodeType == types[i])
+                            return node;
+                    }
+                }
+                node = node.fParent;
+            }
+            return result;
+        }
+        public SyntaxNode FindFirstNodeOfType(MessageCode type)
+        {
+            return FindFirstNodeOfType(new MessageCode[] { type }, false);
+        }
+        public SyntaxNode FindFirstNodeOfType(Type type)
+        {
+            return FindFirstNodeOfType(type, false);
+        }
+        public SyntaxNode FindFirstNodeOfType(Type type, bool includeSelf)
+        {
+            SyntaxNode node;
+            SyntaxNode result = null;
+
+            if (includeSelf)
+                node = this;
+            else
+                node = fParent;
+
+            while (node != null)
+            {
+                if (type.IsInstanceOfType(node))
+                    return node;
+                node = node.fParent;
+            }
+            return result;
+        }
+        public SyntaxNode FindFirstNodeOfType(MessageCode[] types)
+        {
+            return FindFirstNodeOfType(types, false);
+        }
+        public bool IsNodeUnderType(MessageCode type)
+        {
+            return FindFirstNodeOfType(new MessageCode[] { type }) != null;
+        }
+        public bool IsNodeUnderType(MessageCode[] types)
+        {
+            return FindFirstNodeOfType(types) != null;
+        }
+        /// <summary>
+        /// Returns false when this node or an earlier code sibling has a Value10 token, or when
+        /// this token is Value68. Otherwise it is true only inside a Value176 ancestor.
+        /// </summary>
+        public bool isFirstOnALine()
+        {
+            SyntaxNode node;
+            bool result = false;
+            node = this;
+            while (node != null)
+            {
+                if (node.Token.Kind == TokenKind.Value10)
+                    return result;
+                node = node.PrevSibling(true);
+            }
+            if (fLocation.Kind == TokenKind.Value68)
+                return result;
+            node = this;
+            while (node != null)
+            {
+                if (node.NodeType == MessageCode.Value176)
+                    return true;
+                node = node.fParent;
+            }
+            return result;
+        }
+
+        //
+        // Look for a Node behind the passed line.
+        //
+        public SyntaxNode FindNodeLeft(int line)
+        {
+            return FindNodeLeft(line, false);
+        }
+        /// <summary>
+        /// Scans line by line from the given line to this node's end line. It returns the node
+        /// starting on that line, or descends into a child that spans it. When nothing is found, it
+        /// returns null.
+        /// </summary>
+        public SyntaxNode FindNodeLeft(int line, bool includeHidden)
+        {
+            SourcePosition start, end, last;
+            SyntaxNode result = null;
+            last = GetEndPoint();
+            while (line <= last.Line)
+            {
+                foreach (SyntaxNode child in this)
+                {
+                    if (child is TokenNode)
+                    {
+                        start = child.GetStartPoint();
+                        // A token child starting on the line returns this node, its container, not
+                        // the token.
+                        if (start.Line == line)
+                            return this;
+                    }
+                    else if (child.IsCodeNode || (includeHidden && child.NodeType == MessageCode.Value117))
+                    {
+                        start = child.GetStartPoint();
+                        end = child.GetEndPoint();
+                        if (start.Line == line)
+                        {
+                            if (child.ChildCount > 0)
+                                return child.FindNodeLeft(line, includeHidden);
+                            return child;
+                        }
+                        if (start.Line < line && end.Line >= line)
+                        {
+                            if (includeHidden && child.NodeType == MessageCode.Value117)
+                                return child;
+                            return child.FindNodeLeft(line, includeHidden);
+                        }
+                    }
+                }
+                line++;
+            }
+            return result;
+        }
+
+        public string codeGen()
+        {
+            return ToXML(0);
+        }
+        [System.Diagnostics.Conditional("ParentList")]
+        public void AddParentData()
+        {
+        }
+
+        /// <summary>
+        /// Runs Notify on a thread-pool thread, so NodeParse handlers run off the caller's thread
+        /// and may run at the same time as it.
+        /// </summary>
+        public void NotifyNodeNeedsParse()
+        {
+            NotifyWorker worker = new NotifyWorker();
+            worker.Node = this;
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(worker.Run));
+        }
+
+        /// <summary>
+        /// Raises NodeParse on this node and then on every descendant, depth first.
+        /// </summary>
+        public void Notify()
+        {
+            if (fNodeParse != null)
+                fNodeParse(this, new EventArgs());
+            foreach (SyntaxNode child in this)
+            {
+                child.Notify();
+            }
+        }
+
+        /// <summary>
+        /// Walks backwards over earlier siblings, hidden ones included, to gather documentation
+        /// text. Whitespace and the Value117 kind are skipped, and so are doc comments and Value109
+        /// nodes once they have been collected. The first other node is searched from its end and
+        /// then ends the walk. Each piece is inserted at the front, so the result keeps source
+        /// order.
+        /// </summary>
+        public string GetDocumentation()
+        {
+            StringBuilder result = new StringBuilder();
+            SyntaxNode node = PrevSibling(false);
+            while (node != null)
+            {
+                // The finally block moves to the previous sibling even when a branch continues.
+                // Without it every continue would loop forever on the same node.
+                try
+                {
+                    MessageCode kind = node.NodeType;
+                    if (kind == MessageCode.Whitespace || kind == MessageCode.Value117)
+                        continue;
+                    if (kind == MessageCode.Value109)
+                    {
+                        CollectDocumentation(node, result);
+                        continue;
+                    }
+                    if (kind == MessageCode.DocComment)
+                    {
+                        // Substring(3) drops the first three characters of the trimmed comment,
+                        // its opening marker. A doc comment shorter than three characters would
+                        // make this throw.
+                        result.Insert(0, node.TrimmedText.Substring(3) + "\r\n");
+                        continue;
+                    }
+                    CollectDocumentation(node, result);
+                }
+                finally
+                {
+                    node = node.PrevSibling(false);
+                }
+                // This is reached only when no branch continued, so the first node that is not
+                // whitespace, Value117, Value109 or a doc comment stops collection.
+                break;
+            }
+            return result.ToString();
+        }
+
+        public Owner.ExternalContext Token
+        {
+            get { return fLocation; }
+            set { fLocation = value; }
+        }
+        internal StringCollection LocalIdentifiers
+        {
+            get { return fLocalIdentifiers; }
+            set { fLocalIdentifiers = value; }
+        }
+        internal string[] XmlDocNames
+        {
+            get { return GetXmlDocNames(); }
+        }
+        internal bool UseHeadRange
+        {
+            get { return fUseHeadRange; }
+            set { fUseHeadRange = value; }
+        }
+
+        //
+        // Parents and Children
+        //
+        public SyntaxNode Parent
+        {
+            get { return fParent; }
+            set { fParent = value; }
+        }
+        public bool HasNotification
+        {
+            get { return fHasNotification; }
+            set { fHasNotification = value; }
+        }
+        public NotificationList Notifications
+        {
+            get { return fNotifications; }
+        }
+        public SyntaxNode this[int index]
+        {
+            // Indexing a node without children returns null instead of throwing. Out-of-range
+            // indexes on a node with children still throw.
+            get { return fNodes != null ? fNodes[index] : null; }
+        }
+        public CompilationUnit Root
+        {
+            get { return GetRoot(); }
+        }
+        public string TrimmedText
+        {
+            get { return GetTrimmedString(); }
+        }
+        public string NormalizedText
+        {
+            get { return GetNormalizedText(); }
+        }
+        public virtual bool IsCodeNode
+        {
+            get { return true; }
+        }
+        public int SiblingIndex
+        {
+            get { return fSiblingIndex; }
+        }
+
+        //
+        // Virtual properties
+        //
+        public virtual SyntaxNode LastVisibleNode
+        {
+            get { return null; }
+        }
+        public virtual SyntaxNode LastHiddenNode
+        {
+            get { return null; }
+        }
+        public virtual SyntaxNode NextVisibleNode
+        {
+            get { return null; }
+        }
+
+        public bool ExtendsEnd
+        {
+            get { return GetExtendEnd(); }
+        }
+        public string Banner
+        {
+            get { return GetBanner(); }
+        }
+        public virtual bool IsKeywordContainer
+        {
+            get { return false; }
+        }
+
+        public event EventHandler NodeParse
+        {
+            add
+            {
+                fNodeParse = (EventHandler)Delegate.Combine(fNodeParse, value);
+            }
+            remove
+            {
+                fNodeParse = (EventHandler)Delegate.Remove(fNodeParse, value);
+            }
+        }
+
+        /// <summary>
+        /// Walks the owner's children from last to first and prepends each doc comment it finds,
+        /// trimmed and with its first three characters removed. Whitespace and Value117 children
+        /// are skipped. The first child of any other kind is searched recursively, and then the
+        /// walk stops. The return value is always null; all output goes into the builder.
+        /// </summary>
+        private string CollectDocumentation(SyntaxNode owner, StringBuilder builder)
+        {
+            string result = null;
+            SyntaxNode node = owner.GetLastChild();
+            while (node != null)
+            {
+                try
+                {
+                    MessageCode kind = node.NodeType;
+                    if (kind == MessageCode.Whitespace || kind == MessageCode.Value117)
+                        continue;
+                    if (kind == MessageCode.DocComment)
+                    {
+                        builder.Insert(0, node.TrimmedText.Substring(3).Trim() + "\r\n");
+                        continue;
+                    }
+                    CollectDocumentation(node, builder);
+                }
+                finally
+                {
+                    // The previous sibling is taken in the finally block so that the continue
+                    // statements above still move the walk forward.
+                    node = node.PrevSibling(false);
+                }
+                break;
+            }
+            return result;
+        }
+
+        private void NotifyFromWorker()
+        {
+            Notify();
+        }
+
+        /// <summary>
+        /// Shared empty list, so nodes without children can be enumerated without allocating a
+        /// list.
+        /// </summary>
+        private static ArrayList EmptyChildren = new ArrayList();
+
+        private class NotifyWorker
+        {
+            internal SyntaxNode Node;
+
+            internal void Run(object state)
+            {
+                Node.NotifyFromWorker();
+            }
+        }
+    }
+}

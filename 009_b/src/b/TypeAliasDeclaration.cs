@@ -1,0 +1,53 @@
+namespace b {
+  using ڄ = BranoMex.Prirara.CodeModel;
+
+  /// <summary>
+  /// Parses "Name = Identifier;" as a type alias; a missing semicolon is reported but the alias is
+  /// still kept.
+  /// </summary>
+  public sealed class TypeAliasDeclaration : NamedSymbol {
+    private IdentifierNode expression;
+
+    public TypeAliasDeclaration(TokenScanner scanner, QualifiedName name, SyntaxNode assignment, ModifierNode modifiers) {
+      this.Initialize(scanner, false);
+      this.NameNode = name;
+      this.AddChild(name);
+      this.AddChild(assignment);
+      if (modifiers != null) {
+        this.Modifiers = modifiers;
+        this.Modifiers.IsAttached = true;
+        this.AddChild(modifiers);
+      }
+      // The scanner must already be positioned after the assignment token.
+      this.DoParse();
+    }
+
+    protected override DeclarationKind GetDeclarationType() {
+      return DeclarationKind.Value6;
+    }
+
+    protected override void DoParse() {
+      this.expression = new IdentifierNode(this.Scanner);
+      this.AddChild(this.expression);
+      if (this.Scanner.PeekKind() == Lexer.TokenKind.Semicolon) {
+        this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));
+      }
+      else {
+        this.ExpectError(Lexer.TokenKind.Semicolon, ParseSeverity.Value1);
+      }
+      return;
+    }
+
+    public IdentifierNode Expression {
+      get {
+        return this.expression;
+      }
+    }
+
+    public override MessageCode NodeType {
+      get {
+        return MessageCode.TypeAliasDeclaration;
+      }
+    }
+  }
+}

@@ -1,0 +1,1220 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+
+namespace b
+{
+    public sealed class ParsedDelegateType : NamedSymbol
+    {
+        private ParameterListNode _inner;
+        private IReturnReference _element;
+
+        protected override DeclarationType GetDeclarationType() { return DeclarationType.Type; }
+
+        public ParsedDelegateType(Parser aParser, AttributeList aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
+        {
+            Initialize(aParser, false);
+            attributes.AddRange(aAttributes);
+            TypeName = aName;
+            if (aGenericParameters != null)
+            {
+                GenericParameters = aGenericParameters;
+                AddChild(aGenericParameters);
+                // The simple name carries the generic arity in the CLR form, for example "TList"
+                // with two type parameters gives "TList`2". The invariant number format keeps the
+                // digits the same under any culture.
+                simpleName = string.Concat(TypeName.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+            }
+            AddChild(aName);
+            if (aGenericParameters != null)
+            {
+                GenericParameters = aGenericParameters;
+                AddChild(aGenericParameters);
+                simpleName = string.Concat(TypeName.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+            }
+            if (aVisibility != null)
+            {
+                HasVisibility = true;
+                VisibilityClause = aVisibility;
+                AddChild(aVisibility);
+            }
+            AddChild(aEqualsToken);
+            if (aModifier != null)
+            {
+                Modifier = aModifier;
+                Modifier.IsTypeModifier = true;
+                AddChild(aModifier);
+            }
+            DoParse();
+        }
+
+        /// <summary>
+        /// Parses the rest of a delegate type after the equals sign: an optional "reference to",
+        /// then the keyword, an optional parameter list, an optional ": type" result, an optional
+        /// "of object", any calling conventions, a required semicolon and an optional deprecated
+        /// directive. Each error path returns at once, so Inner, Element and Directive stay null
+        /// for any part not reached; readers of this node must handle that.
+        /// </summary>
+        protected override void DoParse()
+        {
+            AttributeList attributeList;
+            Lexer.Token token;
+            // "reference to" must be followed by function, method, procedure or delegate. The loop
+            // does not check this keyword when the prefix is absent, and takes whatever token is
+            // current as the keyword.
+            if (Scanner.CurrentToken() == Lexer.Token.Reference)
+            {
+                // AddToken moves the scanner forward, since the next check reads the token after
+                // "reference".
+                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                if (Scanner.CurrentToken() != Lexer.Token.To)
+                {
+                    ReportExpected(Lexer.Token.To, ErrorLevel.Value1);
+                    return;
+                }
+                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                token = Scanner.CurrentToken();
+                if (!(token == Lexer.Token.Function || token == Lexer.Token.Method || token == Lexer.Token.Procedure || token == Lexer.Token.Delegate))
+                {
+                    ReportExpected(Lexer.Token.Method, ErrorLevel.Value1);
+                    return;
+                }
+            }
+            // AddChild does not move the scanner, so the explicit NextToken below is needed before
+            // the parameter list check. Without it the keyword itself would be tested as the open
+            // paren.
+            AddChild(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+            Scanner.NextToken(this);
+            if (Scanner.CurrentToken() == Lexer.Token.OpenParen)
+            {
+                _inner = new ParameterListNode(Scanner);
+                AddChild(_inner);
+            }
+            if (Scanner.CurrentToken() == Lexer.Token.Colon)
+            {
+                AddToken(new SymbolNode(Scanner, Scanner.CurrentTokenInfo));
+                // Attributes between the colon and the result type belong to the return value, so
+                // they go to IReturnReference and not to the type's own attribute list.
+                attributeList = ParseAttributes();
+                _element = new IReturnReference(Scanner, attributeList);
+                AddChild(_element);
+            }
+            // "of object" must be complete. A bare "of" reports an error and recovers, and the
+            // rest of the declaration is not parsed.
+            if (Scanner.CurrentToken() == Lexer.Token.Of)
+            {
+                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                if (Scanner.CurrentToken() == Lexer.Token.Object)
+                    AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                else
+                {
+                    ReportExpected(Lexer.Token.Object, ErrorLevel.Value1);
+                    Recover(true);
+                    return;
+                }
+            }
+            // Stdcall, cdecl and safecall are skipped without creating nodes, so they leave no
+            // trace in the tree and change nothing in the members built from it.
+            token = Scanner.CurrentToken();
+            while (token == Lexer.Token.Stdcall || token == Lexer.Token.Cdecl || token == Lexer.Token.Safecall)
+            {
+                Scanner.Skip();
+                token = Scanner.CurrentToken();
+            }
+            // The semicolon is required. Without it the parser recovers, and a following
+            // deprecated directive is not read.
+            if (Scanner.CurrentToken() == Lexer.Token.Semicolon)
+                AddToken(new SeparatorNode(Scanner, Scanner.CurrentTokenInfo));
+            else
+            {
+                ReportExpected(Lexer.Token.Semicolon, ErrorLevel.Value1);
+                Recover(true);
+                return;
+            }
+            // Deprecated is only recognised after the semicolon.
+            if (Scanner.CurrentToken() == Lexer.Token.Deprecated)
+            {
+                Directive = new DirectiveNode(Scanner);
+                AddChild(Directive);
+            }
+        }
+
+        /// <summary>
+        /// Null when the declaration has no parenthesised parameter list, or when parsing stopped
+        /// before it.
+        /// </summary>
+        public ParameterListNode Inner
+        {
+            get { return _inner; }
+        }
+
+        public override bool IsKeywordContainer
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Null when the declaration has no ": type" result, as with a procedure, or when parsing
+        /// stopped before it.
+        /// </summary>
+        public IReturnReference Element
+        {
+            get { return _element; }
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.DelegateType; }
+        }
+    }
+}
+
+namespace a
+{
+    /// <summary>
+    /// One of the members a delegate type implicitly has: Invoke, BeginInvoke, EndInvoke, or the
+    /// constructor (kind Method). Parameters and result are worked out from the parsed declaration
+    /// on first use.
+    /// </summary>
+    public class DelegateMethod : ICodeElement, IInvalidatable
+    {
+        private CodeCompletionProvider _provider;
+        private Core.IType _owner;
+        private object _tag;
+        private string _invokeName;
+        private int _nameHash;
+        private string _upperName;
+        private DelegateMethodKind _kind;
+        private ParsedResult _result;
+        private Core.IParameter[] _parameters;
+        private b.ParsedDelegateType _declaration;
+        private b.CodeDocument _document;
+
+        public int ParameterCount
+        {
+            get
+            {
+                // Builds the parameters first, so the count matches what GetParameter can return.
+                EnsureParameters();
+                return _parameters != null ? _parameters.Length : 0;
+            }
+        }
+
+        public Core.IParameter Result
+        {
+            get
+            {
+                EnsureParameters();
+                return _result;
+            }
+        }
+
+        /// <summary>
+        /// Counts only the parameters that have a constant value. It reads the array directly and
+        /// does not build it, so it gives 0 until ParameterCount, Result or GetParameter has run.
+        /// </summary>
+        public int NonNullParameterCount
+        {
+            get
+            {
+                int count = 0;
+                int length = _parameters != null ? _parameters.Length : 0;
+                for (int i = 0; i < length; i++)
+                {
+                    if (_parameters[i].ConstantValue != null) count++;
+                }
+                return count;
+            }
+        }
+
+        /// <summary>
+        /// Builds the parameter list once. A null array means "not built yet", so after the first
+        /// call the list is never rebuilt, even if the declaration is reparsed. A kind not handled
+        /// below leaves the array null, and ParameterCount then reports 0.
+        /// </summary>
+        private void EnsureParameters()
+        {
+            if (_parameters != null) return;
+            switch (_kind)
+            {
+                // Invoke and BeginInvoke both start with the declared parameters. BeginInvoke then
+                // appends callback and asyncState and has no declared result.
+                case DelegateMethodKind.Invoke:
+                case DelegateMethodKind.BeginInvoke:
+                    List<Core.IParameter> list = new List<Core.IParameter>();
+                    b.ParsedDelegateType declaration = _declaration;
+                    b.ParameterListNode inner = declaration != null ? declaration.Inner : null;
+                    if (inner != null)
+                    {
+                        for (int i = 0; i < _declaration.Inner.GetCount(); i++)
+                        {
+                            // A parameter group can name several identifiers that share one type.
+                            // Each name gets its own parameter, and j picks the name within the
+                            // group. For example, "(a, b: Integer; s: String)" gives three
+                            // parameters: a, b and s.
+                            for (int j = 0; j < _declaration.Inner.GetItem(i).Names.Count; j++)
+                            {
+                                list.Add(new ParsedParameter(_declaration.Inner.GetItem(i), Document, j, this, _owner, _provider));
+                            }
+                        }
+                    }
+                    // Invoke returns the declared result type, which may be absent for a
+                    // procedure. BeginInvoke builds its result from a null element.
+                    if (_kind == DelegateMethodKind.Invoke)
+                        _result = new ParsedResult(_declaration.Element, _document, this, _owner, _provider);
+                    else
+                    {
+                        list.Add(new SyntheticParameter(this, "callback", _provider.FindType("SYSTEM.ASYNCCALLBACK")));
+                        list.Add(new SyntheticParameter(this, "asyncState", _provider.FindType("SYSTEM.OBJECT")));
+                        _result = new ParsedResult(null, _document, this, _owner, _provider);
+                    }
+                    _parameters = list.ToArray();
+                    break;
+                // The constructor takes the target object and a native code pointer, in that
+                // order, and has no result.
+                case DelegateMethodKind.Method:
+                    _parameters = new Core.IParameter[]
+                    {
+                        new SyntheticParameter(this, "self", _provider.ObjectType),
+                        new SyntheticParameter(this, "proc", _provider.IntPtrType)
+                    };
+                    _result = null;
+                    break;
+                // EndInvoke takes only the async result and returns the same type as Invoke, so
+                // both read the declared Element.
+                case DelegateMethodKind.EndInvoke:
+                    _parameters = new Core.IParameter[]
+                    {
+                        new SyntheticParameter(this, "asyncResult", _provider.FindType("SYSTEM.IASYNCRESULT"))
+                    };
+                    _result = new ParsedResult(_declaration.Element, _document, this, _owner, _provider);
+                    break;
+            }
+        }
+
+        public bool CheckInvalid() { return false; }
+
+        public bool IsVirtual() { return false; }
+
+        public bool IsOverride() { return false; }
+
+        public bool IsConstructor() { return _kind == DelegateMethodKind.Method; }
+
+        public bool HasModifier(string aName) { return false; }
+
+        /// <summary>
+        /// The index must lie in 0 to ParameterCount - 1. There is no range check, so an index
+        /// outside that range makes the array throw.
+        /// </summary>
+        public Core.IParameter GetParameter(int aIndex)
+        {
+            EnsureParameters();
+            return _parameters[aIndex];
+        }
+
+        public Core.CompilerDirective GetDirective(int aIndex) { return null; }
+
+        public bool IsExtension() { return false; }
+
+        /// <summary>
+        /// The owner's Provider is expected to be a CodeCompletionProvider. The "as" cast otherwise
+        /// leaves _provider null, and building the synthetic parameters later would throw.
+        /// </summary>
+        public DelegateMethod(DelegateMethodKind aKind, b.ParsedDelegateType aDeclaration, CodeType aOwner, b.CodeDocument aDocument)
+        {
+            switch (aKind)
+            {
+                case DelegateMethodKind.BeginInvoke:
+                    _invokeName = "BeginInvoke";
+                    _upperName = "BEGININVOKE";
+                    break;
+                case DelegateMethodKind.EndInvoke:
+                    _invokeName = "EndInvoke";
+                    _upperName = "ENDINVOKE";
+                    break;
+                case DelegateMethodKind.Invoke:
+                    _invokeName = "Invoke";
+                    _upperName = "INVOKE";
+                    break;
+                // The constructor name is not letter-cased, so the same text serves as the display
+                // name and as the upper name.
+                case DelegateMethodKind.Method:
+                    _invokeName = ".ctor";
+                    _upperName = ".ctor";
+                    break;
+            }
+            _kind = aKind;
+            _declaration = aDeclaration;
+            // Index returns this hash of the upper name. It is computed once, after the switch has
+            // set _upperName.
+            _nameHash = Core.SymbolHelper.Hash(_upperName);
+            _owner = aOwner;
+            _provider = aOwner.Provider as CodeCompletionProvider;
+            _document = aDocument;
+        }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        public string Documentation { get { return ""; } }
+
+        public b.SyntaxNode Node { get { return _declaration; } }
+
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+
+        public string UpperName { get { return _upperName; } }
+
+        public int Index { get { return _nameHash; } }
+
+        public string InvokeName { get { return _invokeName; } }
+
+        /// <summary>
+        /// Null for the constructor, and for any kind that builds no result.
+        /// </summary>
+        public Core.IType ReturnType
+        {
+            get
+            {
+                Core.IParameter result = Result;
+                return result != null ? result.ParameterType : null;
+            }
+        }
+
+        public bool IsClassMember { get { return false; } }
+
+        public bool IsStatic { get { return false; } }
+
+        public ObsoleteAttribute ObsoleteInfo { get { return null; } }
+
+        public string Conditionals { get { return null; } }
+
+        public Core.IType DeclaringType { get { return _owner; } }
+
+        /// <summary>
+        /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
+        /// report Method.
+        /// </summary>
+        public Core.MemberKind Kind
+        {
+            get { return _kind == DelegateMethodKind.Method ? Core.MemberKind.Constructor : Core.MemberKind.Method; }
+        }
+
+        public b.AttributeList Attributes { get { return null; } }
+
+        public bool IsAccessibleOutside { get { return true; } }
+
+        public bool IsInvokable { get { return false; } }
+
+        public bool IsAbstract { get { return false; } }
+
+        public bool IsSpecialName { get { return false; } }
+
+        public bool IsExternal { get { return false; } }
+
+        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+
+        public int DirectiveCount { get { return 0; } }
+
+        public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
+
+        public bool IsDeprecated { get { return false; } }
+
+        public bool IsGeneric { get { return false; } }
+
+        public b.CodeDocument Document { get { return _document; } }
+
+        public b.CodeScope Scope { get { return null; } }
+
+        public Core.Category SymbolKind { get { return Core.Category.Method; } }
+
+        public int GenericParameterCount { get { return 0; } }
+
+        public bool IsVisible { get { return true; } }
+    }
+
+    /// <summary>
+    /// A parameter that no source text declares, such as self, proc, callback, asyncState or
+    /// asyncResult. It has no modifier, no default value and no attributes.
+    /// </summary>
+    public class SyntheticParameter : Core.IParameter
+    {
+        private Core.IType _parameterType;
+        private string _name;
+        private object _tag;
+        private Core.IParameterOwner _owner;
+
+        public SyntheticParameter(Core.IParameterOwner aOwner, string aName, Core.IType aType)
+        {
+            _name = aName;
+            _parameterType = aType;
+            _owner = aOwner;
+        }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        public bool IsParams { get { return false; } }
+
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+
+        /// <summary>
+        /// Uses the type's own string form, so the type must not be null when Text is read.
+        /// </summary>
+        public string Text { get { return _parameterType.ToString(); } }
+
+        public Core.IType ParameterType { get { return _parameterType; } }
+
+        public Core.ParameterModifier Modifier { get { return Core.ParameterModifier.None; } }
+
+        public Core.IParameterOwner Owner { get { return _owner; } }
+
+        public Core.IConstant ConstantValue { get { return null; } }
+
+        public Core.Category Access { get { return Core.Category.Parameter; } }
+
+        public string Name { get { return _name; } }
+
+        /// <summary>
+        /// Normalized again on every call rather than cached, and NameHash hashes that result each
+        /// time.
+        /// </summary>
+        public string UpperName { get { return Core.SymbolHelper.Normalize(_name); } }
+
+        public int NameHash { get { return Core.SymbolHelper.Hash(UpperName); } }
+
+        public Core.IType DeclaredType { get { return _parameterType; } }
+
+        /// <summary>
+        /// Always 0. The real order of a synthetic parameter comes from its place in the owner's
+        /// array, not from this value.
+        /// </summary>
+        public int Position { get { return 0; } }
+    }
+
+    /// <summary>
+    /// The built-in read-only ActualType property. Its type is the provider's system type, and it
+    /// is valid only as long as its owner is.
+    /// </summary>
+    public class ActualTypeProperty : IInvalidatable, Core.IProperty
+    {
+        private int _nameHash;
+        private PropertyGetter _readAccessor;
+        private ResultInfo _result;
+        private CodeCompletionProvider _provider;
+        private CodeType _owner;
+        private object _tag;
+
+        /// <summary>
+        /// Built lazily, and rebuilt if the cached getter reports invalid. PropertyGetter never
+        /// reports invalid, so in practice the first getter is kept.
+        /// </summary>
+        public Core.Member ReadAccessor
+        {
+            get
+            {
+                if (_readAccessor != null && _readAccessor.IsInvalid) _readAccessor = null;
+                // The getter is named get_ActualType, is not static, is abstract, and returns the
+                // system type.
+                if (_readAccessor == null) _readAccessor = new PropertyGetter("ActualType", false, true, _provider.SystemType, _owner);
+                return _readAccessor;
+            }
+        }
+
+        public Core.IParameter Result
+        {
+            get
+            {
+                if (_result != null && _result.IsInvalid) _result = null;
+                // Same lazy pattern as the accessor. ResultInfo never reports invalid, so it is
+                // built once.
+                if (_result == null) _result = new ResultInfo(_provider.SystemType, this);
+                return _result;
+            }
+        }
+
+        bool IInvalidatable.CheckInvalid() { return _owner.IsInvalid; }
+
+        public ActualTypeProperty(CodeType aOwner, CodeCompletionProvider aProvider)
+        {
+            _owner = aOwner;
+            _provider = aProvider;
+            // UpperName returns a constant, so it can be hashed here before any other field is
+            // needed.
+            _nameHash = Core.SymbolHelper.Hash(UpperName);
+        }
+
+        public Core.IParameter GetParameter(int aIndex) { return null; }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+
+        public ObsoleteAttribute ObsoleteInfo { get { return null; } }
+
+        public Core.Member ConstAccessor { get { return null; } }
+
+        public bool IsStatic { get { return false; } }
+
+        public Core.IType DeclaringType { get { return _owner; } }
+
+        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+
+        public int ParameterCount { get { return 0; } }
+
+        public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
+
+        public int Index { get { return _nameHash; } }
+
+        public string Name { get { return "ActualType"; } }
+
+        public string UpperName { get { return "ACTUALTYPE"; } }
+
+        public bool IsClassMember { get { return IsStatic; } }
+
+        /// <summary>
+        /// Goes through Result, so reading the type also creates the cached result.
+        /// </summary>
+        public Core.IType PropertyType { get { return Result.ParameterType; } }
+
+        public bool CanWrite { get { return false; } }
+
+        public bool CanRead { get { return true; } }
+
+        public Core.Category SymbolKind { get { return Core.Category.Property; } }
+
+        public b.SyntaxNode Node { get { return null; } }
+
+        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+
+        public string Documentation { get { return ""; } }
+
+        public int Order { get { return 0; } }
+
+        public bool IsVisible { get { return true; } }
+    }
+
+    /// <summary>
+    /// The read accessor created for a built-in property, named "get_" plus the property name. It
+    /// has no parameters and no source node.
+    /// </summary>
+    public class PropertyGetter : ICodeElement, IInvalidatable
+    {
+        private int _nameHash;
+        private Core.IType _owner;
+        private string _propertyName;
+        private bool _isStatic;
+        private bool _isAbstract;
+        private Core.IType _returnType;
+        private object _tag;
+        private string _upperName;
+        private ResultInfo _result;
+
+        /// <summary>
+        /// Normalized on first use and cached. This is correct because the property name is fixed
+        /// by the constructor.
+        /// </summary>
+        public string UpperName
+        {
+            get
+            {
+                if (_upperName == null) _upperName = Core.SymbolHelper.Normalize(AccessorName);
+                return _upperName;
+            }
+        }
+
+        public Core.IParameter Result
+        {
+            get
+            {
+                if (_result != null && _result.IsInvalid) _result = null;
+                if (_result == null) _result = new ResultInfo(_returnType, this);
+                return _result;
+            }
+        }
+
+        bool IInvalidatable.CheckInvalid() { return false; }
+
+        public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, Core.IType aReturnType, Core.IType aOwner)
+        {
+            _propertyName = aPropertyName;
+            _isStatic = aIsStatic;
+            _isAbstract = aIsAbstract;
+            _returnType = aReturnType;
+            _owner = aOwner;
+            // Must come after _propertyName is set. UpperName builds the accessor name from it,
+            // and the result is cached on this first call.
+            _nameHash = Core.SymbolHelper.Hash(UpperName);
+        }
+
+        public bool IsExtension() { return false; }
+
+        public Core.IParameter GetParameter(int aIndex) { return null; }
+
+        public Core.CompilerDirective GetDirective(int aIndex) { return null; }
+
+        public bool IsConstructor() { return false; }
+
+        public bool IsVirtual() { return false; }
+
+        public bool HasModifier(string aName) { return false; }
+
+        public bool IsOverride() { return false; }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        public b.AttributeList Attributes { get { return null; } }
+
+        public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
+
+        public ObsoleteAttribute ObsoleteInfo { get { return null; } }
+
+        public string Conditionals { get { return null; } }
+
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+
+        public int ParameterCount { get { return 0; } }
+
+        public Core.MemberKind Kind { get { return Core.MemberKind.Method; } }
+
+        /// <summary>
+        /// Mirrors the abstract flag passed in, so the ActualType getter (abstract) reports true
+        /// and the Instance getter (not abstract) reports false.
+        /// </summary>
+        public bool IsAccessibleOutside { get { return _isAbstract; } }
+
+        public bool IsAbstract { get { return _isAbstract; } }
+
+        public bool IsStatic { get { return _isStatic; } }
+
+        public bool IsInvokable { get { return true; } }
+
+        public bool IsSpecialName { get { return false; } }
+
+        public bool IsExternal { get { return false; } }
+
+        public Core.IType DeclaringType { get { return _owner; } }
+
+        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+
+        public int DirectiveCount { get { return 0; } }
+
+        public int NonNullParameterCount { get { return 0; } }
+
+        public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
+
+        public bool IsDeprecated { get { return false; } }
+
+        public bool IsGeneric { get { return false; } }
+
+        public b.CodeScope Scope { get { return null; } }
+
+        public bool IsClassMember { get { return IsStatic; } }
+
+        public int Index { get { return _nameHash; } }
+
+        public string AccessorName { get { return "get_" + _propertyName; } }
+
+        public Core.IType ReturnType { get { return Result.ParameterType; } }
+
+        public b.SyntaxNode Node { get { return null; } }
+
+        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+
+        public string Documentation { get { return ""; } }
+
+        public Core.Category SymbolKind { get { return Core.Category.Method; } }
+
+        public int GenericParameterCount { get { return 0; } }
+
+        public bool IsVisible { get { return true; } }
+    }
+
+    /// <summary>
+    /// Describes a result value as an unnamed parameter: empty name, hash 0, position 0. It is
+    /// never invalid.
+    /// </summary>
+    public class ResultInfo : IInvalidatable, Core.IParameter
+    {
+        private Core.IType _valueType;
+        private object _tag;
+        private Core.IParameterOwner _owner;
+
+        bool IInvalidatable.CheckInvalid() { return false; }
+
+        public ResultInfo(Core.IType aValueType, Core.IParameterOwner aOwner)
+        {
+            _valueType = aValueType;
+            _owner = aOwner;
+        }
+
+        /// <summary>
+        /// For example, a result of type Integer prints as "result : Integer". The invariant
+        /// culture keeps the format the same under any culture.
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "result : {0}", Text);
+        }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        public bool IsParams { get { return false; } }
+
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+
+        public Core.IType ValueType { get { return _valueType; } }
+
+        public string Text { get { return Core.SymbolHelper.GetTypeName(ValueType, true, true); } }
+
+        public Core.ParameterModifier Modifier { get { return Core.ParameterModifier.None; } }
+
+        public Core.IConstant ConstantValue { get { return null; } }
+
+        public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
+
+        public Core.IParameterOwner Owner { get { return _owner; } }
+
+        public Core.Category Access { get { return Core.Category.Parameter; } }
+
+        public b.SyntaxNode Node { get { return null; } }
+
+        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+
+        public string Documentation { get { return ""; } }
+
+        public string Name { get { return ""; } }
+
+        public string UpperName { get { return ""; } }
+
+        public int NameHash { get { return 0; } }
+
+        public int Position { get { return 0; } }
+    }
+
+    /// <summary>
+    /// The built-in static Instance property. Its type, its getter's return type and its declaring
+    /// type are all the owner type itself.
+    /// </summary>
+    public class InstanceProperty : IInvalidatable, Core.IProperty
+    {
+        private int _nameHash;
+        private PropertyGetter _readAccessor;
+        private ResultInfo _result;
+        private CodeCompletionProvider _provider;
+        private Core.IType _owner;
+        private object _tag;
+
+        public Core.IParameter Result
+        {
+            get
+            {
+                if (_result != null && _result.IsInvalid) _result = null;
+                if (_result == null) _result = new ResultInfo(_owner, this);
+                return _result;
+            }
+        }
+
+        public Core.Member ReadAccessor
+        {
+            get
+            {
+                if (_readAccessor != null && _readAccessor.IsInvalid) _readAccessor = null;
+                // The getter is static and not abstract, which matches IsStatic and IsClassMember
+                // on the property.
+                if (_readAccessor == null) _readAccessor = new PropertyGetter("Instance", true, false, _owner, _owner);
+                return _readAccessor;
+            }
+        }
+
+        bool IInvalidatable.CheckInvalid() { return false; }
+
+        public InstanceProperty(Core.IType aOwner, CodeCompletionProvider aProvider)
+        {
+            _owner = aOwner;
+            _provider = aProvider;
+            _nameHash = Core.SymbolHelper.Hash(UpperName);
+        }
+
+        public Core.IParameter GetParameter(int aIndex) { return null; }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+
+        public ObsoleteAttribute ObsoleteInfo { get { return null; } }
+
+        public Core.Member ConstAccessor { get { return null; } }
+
+        public bool IsStatic { get { return true; } }
+
+        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+
+        public int ParameterCount { get { return 0; } }
+
+        public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
+
+        public int Index { get { return _nameHash; } }
+
+        public bool IsClassMember { get { return true; } }
+
+        public string Name { get { return "Instance"; } }
+
+        public string UpperName { get { return "INSTANCE"; } }
+
+        public Core.IType DeclaringType { get { return _owner; } }
+
+        public Core.IType PropertyType { get { return Result.ParameterType; } }
+
+        public bool CanWrite { get { return false; } }
+
+        public bool CanRead { get { return true; } }
+
+        public b.SyntaxNode Node { get { return null; } }
+
+        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+
+        public string Documentation { get { return ""; } }
+
+        public Core.Category SymbolKind { get { return Core.Category.Property; } }
+
+        public int Order { get { return 0; } }
+
+        public bool IsVisible { get { return true; } }
+    }
+
+    /// <summary>
+    /// A property read from source. Most answers read the parse node live. The upper name and hash
+    /// are fixed once in the constructor.
+    /// </summary>
+    public class ParsedProperty : IInvalidatable, Core.IProperty
+    {
+        private string _upperName;
+        private int _nameHash;
+        private AccessorMethod _constAccessor;
+        private AccessorMethod _readAccessor;
+        private ParsedParameter[] _parameters;
+        private ParsedResult _result;
+        private CodeCompletionProvider _provider;
+        private CodeType _owner;
+        private b.PropertyDeclaration _node;
+        private b.CodeDocument _document;
+        private object _tag;
+
+        public Core.IParameter Result
+        {
+            get
+            {
+                if (_result != null && _result.IsInvalid) _result = null;
+                // The result type comes from the property node's Element, and the result is
+                // rebuilt only when the cached one reports invalid.
+                if (_result == null) _result = new ParsedResult(DisplayNode.Element, _document, null, _owner, _provider);
+                return _result;
+            }
+        }
+
+        public Core.Member ReadAccessor
+        {
+            get
+            {
+                if (_readAccessor != null && _readAccessor.IsInvalid) _readAccessor = null;
+                // The condition reduces to IsEmpty or not CanWrite. When it is false the accessor
+                // stays null, and the property reports no read accessor.
+                if (_readAccessor == null && (_node.IsEmpty || !(_node.CanWrite || _node.IsEmpty)))
+                    _readAccessor = new AccessorMethod(_node, AccessorMode.Active, _owner, _provider);
+                return _readAccessor;
+            }
+        }
+
+        public Core.Member ConstAccessor
+        {
+            get
+            {
+                if (_constAccessor != null && _constAccessor.IsInvalid) _constAccessor = null;
+                // The condition reduces to CanWrite or not IsEmpty. When it is false the accessor
+                // stays null. A property that is neither empty nor writable gets both accessors.
+                if (_constAccessor == null && (_node.CanWrite || !(_node.CanWrite || _node.IsEmpty)))
+                    _constAccessor = new AccessorMethod(_node, AccessorMode.Inactive, _owner, _provider);
+                return _constAccessor;
+            }
+        }
+
+        /// <summary>
+        /// Reads the first argument of an EditorBrowsable attribute when that argument is a
+        /// qualified name. Anything Enum.Parse cannot read, such as a case mismatch or text it does
+        /// not accept, falls back to Always through the empty catch instead of failing completion.
+        /// </summary>
+        public EditorBrowsableState EditorVisibility
+        {
+            get
+            {
+                EditorBrowsableState state = EditorBrowsableState.Always;
+                // The cast through object needs the node to derive from DisplayNodeBase. A node
+                // that does not would turn the "as" result into null, and the Attributes call
+                // would throw.
+                b.AttributeNode attribute = ((object)_node as b.DisplayNodeBase).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
+                if (attribute != null && attribute.Arguments.Items.Count >= 1)
+                {
+                    b.ParseNode value = attribute.Arguments.Items[0].Value;
+                    if (value.Count > 0 && value[0] is b.QualifiedName)
+                    {
+                        string text = value[0].GetString(false).Trim();
+                        try
+                        {
+                            state = (EditorBrowsableState)Enum.Parse(typeof(EditorBrowsableState), text);
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+                return state;
+            }
+        }
+
+        bool IInvalidatable.CheckInvalid() { return _owner.IsInvalid; }
+
+        /// <summary>
+        /// Creates one parameter per declared parameter on the node, in declaration order.
+        /// </summary>
+        private void LoadParameters()
+        {
+            List<ParsedParameter> list = new List<ParsedParameter>();
+            for (int i = 0; i < _node.ParameterCount; i++)
+            {
+                list.Add(new ParsedParameter(_node.GetParameter(i), _document, _owner, _provider));
+            }
+            _parameters = list.ToArray();
+        }
+
+        public ParsedProperty(b.PropertyDeclaration aNode, b.CodeDocument aDocument, CodeType aOwner, CodeCompletionProvider aProvider)
+        {
+            _node = aNode;
+            _document = aDocument;
+            _owner = aOwner;
+            _provider = aProvider;
+            // Name is read from the node here only. If the node's text changes later, UpperName
+            // and Index keep the values computed now.
+            _upperName = Core.SymbolHelper.Normalize(Name);
+            _nameHash = Core.SymbolHelper.Hash(_upperName);
+        }
+
+        /// <summary>
+        /// If any cached parameter has become invalid, the whole array is dropped and rebuilt from
+        /// the node. The index must be below ParameterCount, or the array throws.
+        /// </summary>
+        public Core.IParameter GetParameter(int aIndex)
+        {
+            if (_parameters != null)
+            {
+                for (int i = 0; i < _parameters.Length; i++)
+                {
+                    if (_parameters[i].IsInvalid)
+                    {
+                        _parameters = null;
+                        break;
+                    }
+                }
+            }
+            if (_parameters == null) LoadParameters();
+            return _parameters[aIndex];
+        }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        private b.DisplayNodeBase DisplayNode
+        {
+            get { return (b.DisplayNodeBase)(object)_node; }
+        }
+
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+
+        public ObsoleteAttribute ObsoleteInfo { get { return null; } }
+
+        public bool IsStatic { get { return DisplayNode.IsStatic; } }
+
+        public Core.IType DeclaringType { get { return _owner; } }
+
+        public Core.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
+
+        public int ParameterCount { get { return _node.ParameterCount; } }
+
+        public int Index { get { return _nameHash; } }
+
+        public string Name { get { return _node.Code.GetString(false); } }
+
+        public string UpperName { get { return _upperName; } }
+
+        public Core.IType PropertyType { get { return Result.ParameterType; } }
+
+        public bool IsClassMember { get { return IsStatic; } }
+
+        public bool CanWrite { get { return _node.CanWrite; } }
+
+        /// <summary>
+        /// Readability follows the node's IsEmpty flag, the same flag that decides whether a read
+        /// accessor is built.
+        /// </summary>
+        public bool CanRead { get { return _node.IsEmpty; } }
+
+        public Core.Category SymbolKind { get { return Core.Category.Property; } }
+
+        public b.AttributeList Attributes { get { return _node.Scope; } }
+
+        public b.PropertyDeclaration Source { get { return _node; } }
+
+        public b.SyntaxNode Node { get { return _node.Code; } }
+
+        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+
+        public string Documentation { get { return ((b.SyntaxNode)(object)_node).GetDocumentation(); } }
+
+        public int Order { get { return 0; } }
+
+        public bool IsVisible { get { return true; } }
+    }
+
+    /// <summary>
+    /// A shared placeholder method with no name, parameters, result or owner. It can be returned in
+    /// place of null.
+    /// </summary>
+    public class EmptyMethod : ICodeElement, IInvalidatable
+    {
+        public bool IsVirtual() { return false; }
+
+        public bool IsOverride() { return false; }
+
+        public bool IsConstructor() { return false; }
+
+        public bool HasModifier(string aName) { return false; }
+
+        public Core.IParameter GetParameter(int aIndex) { return null; }
+
+        public bool IsExtension() { return false; }
+
+        public Core.CompilerDirective GetDirective(int aIndex) { return null; }
+
+        public bool CheckInvalid() { return false; }
+
+        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+
+        public EmptyMethod()
+        {
+        }
+
+        public string UpperName { get { return ""; } }
+
+        public int Index { get { return 0; } }
+
+        public string Name { get { return ""; } }
+
+        public Core.IParameter Result { get { return null; } }
+
+        public Core.IType ReturnType
+        {
+            get
+            {
+                Core.IParameter result = Result;
+                return result != null ? result.ParameterType : null;
+            }
+        }
+
+        public bool IsGeneric { get { return false; } }
+
+        public ObsoleteAttribute ObsoleteInfo { get { return null; } }
+
+        public string Conditionals { get { return null; } }
+
+        /// <summary>
+        /// Tags are not stored. Setting one has no effect, so the shared instance carries no
+        /// per-use state.
+        /// </summary>
+        public object Tag
+        {
+            get { return null; }
+            set { }
+        }
+
+        public int ParameterCount { get { return 0; } }
+
+        public Core.IType DeclaringType { get { return null; } }
+
+        public Core.MemberKind Kind { get { return Core.MemberKind.Method; } }
+
+        public bool IsAccessibleOutside { get { return false; } }
+
+        public bool IsStatic { get { return false; } }
+
+        public bool IsInvokable { get { return false; } }
+
+        public bool IsAbstract { get { return false; } }
+
+        public bool IsSpecialName { get { return false; } }
+
+        public bool IsExternal { get { return false; } }
+
+        public Core.IType ExtendedType { get { return null; } }
+
+        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+
+        public int DirectiveCount { get { return 0; } }
+
+        public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
+
+        public int NonNullParameterCount { get { return 0; } }
+
+        public bool IsDeprecated { get { return false; } }
+
+        public b.AttributeList Attributes { get { return null; } }
+
+        public b.CodeDocument Document { get { return null; } }
+
+        public b.CodeScope Scope { get { return null; } }
+
+        public bool IsClassMember { get { return false; } }
+
+        public Core.Category SymbolKind { get { return Core.Category.Method; } }
+
+        public string Documentation { get { return null; } }
+
+        public b.SyntaxNode Node { get { return null; } }
+
+        public static EmptyMethod Instance { get { return _instance; } }
+
+        public int Zero { get { return 0; } }
+
+        public bool IsVisible { get { return true; } }
+
+        /// <summary>
+        /// Declared after the other members, but a static readonly field is initialized before the
+        /// Instance property is first used.
+        /// </summary>
+        private static readonly EmptyMethod _instance = new EmptyMethod();
+    }
+}

@@ -1,0 +1,219 @@
+namespace App.Codegen;
+
+#region Import Directives
+
+using System;
+#endregion
+
+public enum ScopeKind : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+  Value3 = 3,
+  Value4 = 4,
+  Value5 = 5,
+  Value6 = 6,
+  Value7 = 7,
+}
+
+public enum LinkKind : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+}
+
+/// <summary>
+/// The three Set calls take Guid identities; the writer does not say which order they must come in.
+/// </summary>
+public interface IResourceWriter {
+  void WriteSignature(string value);
+  void SetModuleId(Guid id);
+  void SetAssemblyId(Guid id);
+  void SetTypeId(Guid id);
+}
+
+public enum RefKind : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+}
+
+public interface IReference {
+  /// <summary>
+  /// Builds a generic instance from this reference. The arguments array holds one entry per generic
+  /// parameter, in parameter order.
+  /// </summary>
+  IReference MakeGeneric(ITypeScope[] arguments);
+}
+
+public interface ITypeScope {
+  IReference ResolveType(Core.MethodSymbol symbol);
+  IMemberReference ResolveMember(Core.MemberSymbol symbol);
+  int GetRank();
+  bool IsValueType();
+  ITypeScope GetElementType();
+}
+
+public interface ITypeBuilder : ITypeScope {
+  void SetLocation(Core.SourceSpan span);
+  IFieldBuilder DefineField(string name, bool isStatic);
+  IMethodBuilder DefineMethod(string name, bool isStatic);
+  IEnumMemberBuilder DefineEnumMember(string name);
+  ITypeBuilder DefineNestedType(string name);
+  IPropertyBuilder DefineProperty(string name);
+  IEventBuilder DefineEvent(string name);
+  IGenericParamBuilder DefineGenericParameter(string name);
+  /// <summary>
+  /// Looks up a parameter by index, so the index is expected to be within the parameters already
+  /// defined.
+  /// </summary>
+  IGenericParamBuilder GetGenericParameter(int index);
+  void SetVisibility(Core.Visibility visibility, bool nested);
+  void SetSealed(bool value);
+  void SetLayout(TypeLayout layout);
+  void SetAbstract(bool value);
+  void SetInterface(bool value);
+  void SetBaseType(ITypeScope type);
+  void SetSerializable(bool value);
+  void AddAttribute(ICustomAttribute attribute);
+  void AddInterface(ITypeScope type);
+  void AddMethodOverride(IReference body, IReference declaration);
+  void EmitInt(int value);
+  /// <summary>
+  /// Returns bool, so callers must check the result; the type is not guaranteed finished on false.
+  /// </summary>
+  bool Finish();
+  int GetOffset();
+}
+
+public interface IFieldBuilder : IMemberReference {
+  void SetVisibility(Core.Visibility visibility);
+  void SetStatic(bool value);
+  void SetSpecialName(bool value);
+  void SetLiteral(bool value);
+  void SetBaseType(ITypeScope type);
+  bool IsLiteral();
+  void SetInitOnly(bool value);
+}
+
+/// <summary>
+/// A method builder is also an IStackBuilder, so the instruction emitters are used directly on it
+/// once the body has started.
+/// </summary>
+public interface IMethodBuilder : IReference, IStackBuilder {
+  void SetVisibility(Core.Visibility visibility);
+  void SetStatic(bool value);
+  void SetSpecialName(bool value);
+  void SetVirtual(bool value);
+  void SetCallingConvention(CallConvention convention);
+  void SetFlags(Core.MethodFlags flags);
+  /// <summary>
+  /// Sets how many parameters the method has; GetParameter indexes are expected to be below this
+  /// count.
+  /// </summary>
+  void SetParameterCount(int count);
+  void MarkAbstract();
+  IParameterBuilder GetParameter(int index);
+  void SetReturnType(ITypeScope type);
+  void SetImplementation(MethodImplKind kind);
+  /// <summary>
+  /// Starts the body; SetMaxStack, DeclareLocal and emitting go after this.
+  /// </summary>
+  void BeginBody();
+  void SetMaxStack(int size);
+  ILocalBuilder DeclareLocal(int index);
+  object GetBody();
+  void SetLocalCount(int count);
+  void SetContext(EmitContext context);
+  IGenericParamBuilder DefineGenericParameter(string name);
+  IGenericParamBuilder GetGenericParameter(int index);
+  void EmitTypeToken(Core.IBuildInfo info);
+  void EmitBranchTarget(IResourceWriter writer);
+}
+
+/// <summary>
+/// Instruction emitter. Labels, try blocks and code-gen state are passed as object, so callers must
+/// only hand back values this builder returned.
+/// </summary>
+public interface IStackBuilder {
+  object GetCodeGen();
+  void SetCodeGen(object codeGen);
+  /// <summary>
+  /// Returns the code-gen object set by the last SetCodeGen call, so each SetCodeGen should be
+  /// matched by one PopCodeGen.
+  /// </summary>
+  object PopCodeGen();
+  void EmitLoadArgument(int index, bool address);
+  void EmitStoreArgument(int index);
+  void EmitLoadLocal(int index, bool address);
+  void EmitLdcI4(int value);
+  void Emit(InstructionCode code);
+  void EmitNull();
+  void EmitBoolean(bool value);
+  /// <summary>
+  /// Overloaded for int and uint, as is EmitLong for long and ulong, so a literal's C# type picks
+  /// the overload. For example, 5u calls the uint version.
+  /// </summary>
+  void EmitInteger(int value);
+  void EmitLong(long value);
+  void EmitInteger(uint value);
+  void EmitLong(ulong value);
+  void EmitString(string value);
+  void EmitDouble(double value);
+  void EmitSingle(float value);
+  void EmitChar(char value);
+  void EmitSwitch(SwitchTable table);
+  void EmitReference(RefKind kind, IReference target);
+  void EmitConstrainedCall(ITypeScope type, IReference target);
+  void EmitScoped(ScopeKind kind, object value);
+  void EmitLoadType(ITypeScope type);
+  void EmitBox(ITypeScope type, bool unbox);
+  void EmitCastClass(ITypeScope type);
+  void EmitIsInstance(ITypeScope type);
+  void EmitUnbox(ITypeScope type);
+  void EmitUnboxAny(ITypeScope type);
+  void EmitNewArray(ITypeScope type);
+  void EmitLoadElement(ITypeScope type);
+  void EmitStoreElement(ITypeScope type);
+  void EmitNewObject(ITypeScope type);
+  void EmitLoadIndirect(ITypeScope type, bool address);
+  void EmitStoreIndirect(ITypeScope type);
+  void EmitConstant(ITypeScope type, object value);
+  void EmitSizeOf(ITypeScope type);
+  void EmitCallStatic(ITypeScope type, IReference target);
+  void EmitCallConstructor(ITypeScope type, IReference target);
+  void EmitMemberToken(ITypeScope type, IMemberReference member);
+  void EmitCall(IReference method, bool isVirtual);
+  void EmitInitObject(ITypeScope type);
+  void EmitLoadField(IMemberReference field, bool address);
+  void EmitLoadStaticField(IMemberReference field, bool address);
+  void EmitStoreField(IMemberReference field);
+  void EmitStoreStaticField(IMemberReference field);
+  void BeginSpan(Core.SourceSpan span);
+  void EndSpan(Core.SourceSpan span);
+  void EmitArgList(object[] args);
+  void EmitReturn();
+  /// <summary>
+  /// The returned object is opaque; pass it unchanged to MarkLabel, EmitBranch or EmitLeave.
+  /// </summary>
+  object DefineLabel();
+  void MarkLabel(object label);
+  void EmitBranch(object label);
+  void EmitBranchIfTrue(object label, ITypeScope type);
+  void EmitBranchIfFalse(object label, ITypeScope type);
+  void EmitLeave(object label);
+  /// <summary>
+  /// The object returned here is the block passed to BeginFinally or BeginCatch; EndTry closes it.
+  /// </summary>
+  object BeginTry(object label);
+  void BeginFinally(object block);
+  void BeginCatch(object block, object label);
+  void EndTry();
+  void EmitDebugLocal(int index, string name);
+  void EmitDuplicate();
+  /// <summary>
+  /// Positions are given as start and end line and column pairs, plus the document writer they
+  /// belong to.
+  /// </summary>
+  void MarkSequencePoint(int startLine, int startColumn, int endLine, int endColumn, IResourceWriter document);
+}

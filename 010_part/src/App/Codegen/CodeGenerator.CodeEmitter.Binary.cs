@@ -1,0 +1,798 @@
+using System;
+using System.Text;
+using BranoMex.Prirara.Compiler.Properties;
+
+namespace App.Codegen
+{
+    internal partial class VariantManipulator
+    {
+        internal static bool EmitBinaryOperation(EmitContext self, BinaryNode node)
+        {
+            AccessKind lvalue, rvalue;
+            if (node.Operator == BinaryOperatorType.BooleanAnd)
+            {
+                // Operands that are known constants let and/or be reduced to one operand at
+                // compile time. For and: a false left, or a true right, yields the left side's
+                // value. A false right, or a true left, yields the right side's value. Only the
+                // side that decides the result is emitted.
+                lvalue = EvaluateConstant(node.LeftExpression);
+                rvalue = EvaluateConstant(node.RightExpression);
+
+                if (lvalue == AccessKind.AlwaysFalse || rvalue == AccessKind.AlwaysTrue)
+                {
+                    if (lvalue == AccessKind.AlwaysFalse)
+                        self.Resolver.AddWarning(node.LeftExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
+                    return EmitNode(self, node.LeftExpression, EmitMode.Value);
+                }
+                if (rvalue == AccessKind.AlwaysFalse || lvalue == AccessKind.AlwaysTrue)
+                {
+                    if (rvalue == AccessKind.AlwaysFalse)
+                        self.Resolver.AddWarning(node.RightExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
+                    return EmitNode(self, node.RightExpression, EmitMode.Value);
+                }
+            }
+            else if (node.Operator == BinaryOperatorType.BooleanOr)
+            {
+                lvalue = EvaluateConstant(node.LeftExpression);
+                rvalue = EvaluateConstant(node.RightExpression);
+
+                // The mirror of the and case. For or: a true left, or a false right, yields the
+                // left side's value. A true right, or a false left, yields the right side's value.
+                if (lvalue == AccessKind.AlwaysTrue || rvalue == AccessKind.AlwaysFalse)
+                {
+                    if (lvalue == AccessKind.AlwaysTrue)
+                        self.Resolver.AddWarning(node.LeftExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
+                    return EmitNode(self, node.LeftExpression, EmitMode.Value);
+                }
+                if (rvalue == AccessKind.AlwaysTrue || lvalue == AccessKind.AlwaysFalse)
+                {
+                    if (rvalue == AccessKind.AlwaysTrue)
+                        self.Resolver.AddWarning(node.RightExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
+                    return EmitNode(self, node.RightExpression, EmitMode.Value);
+                }
+            }
+
+            TypeNode lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
+            TypeNode righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
+
+            // A bare type operand, as used by is, is not and as, has no argument type, so the type
+            // it names is used instead.
+            if (righttemp == null && node.RightExpression.ValueKind == ValueKind.Type)
+                righttemp = ((LocalVariableExpression)node.RightExpression).ExpressionType;
+
+            // Applying the other side's type as the expected type can change an operand's resolved
+            // type, so that type is queried again afterwards. Right informs left first, then left
+            // informs right.
+            if ((righttemp != null) && (ApplyExpectedType(self, righttemp, node.LeftExpression)))
+            {
+                lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
+            }
+            if ((lefttemp != null) && (ApplyExpectedType(self, lefttemp, node.RightExpression)))
+            {
+                righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
+            }
+
+            // Widens a constant operand at compile time by replacing it with a constant of the
+            // other operand's wider kind. For example, a constant on the left with a lower kind
+            // code than the right becomes a constant of the right's type, so no runtime conversion
+            // is needed. Shifts are excluded because the count keeps its own type.
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != BinaryOperatorType.LeftShift) && (node.Operator != BinaryOperatorType.RightShift))
+            {
+                if (node.LeftExpression.ValueKind == ValueKind.Constant && righttemp.KindCode > lefttemp.KindCode)
+                {
+                    var constant = new ConstantExpression(righttemp);
+                    constant.Position.CopyFrom(node.LeftExpression);
+                    constant.Value.Assign(((ConstantExpression)node.LeftExpression).Value);
+                    node.LeftExpression = constant;
+                    lefttemp = righttemp;
+                }
+                else if (node.RightExpression.ValueKind == ValueKind.Constant && righttemp.KindCode < lefttemp.KindCode)
+                {
+                    var constant = new ConstantExpression(lefttemp);
+                    constant.Position.CopyFrom(node.RightExpression);
+                    constant.Value.Assign(((ConstantExpression)node.RightExpression).Value);
+                    node.RightExpression = constant;
+                    righttemp = lefttemp;
+                }
+            }
+
+            // A type operand takes no part in the value checks below, so its type is cleared here.
+            if (node.RightExpression.ValueKind == ValueKind.Type)
+                righttemp = null;
+
+            object errlabel = null;
+            int errlocal = -1;
+            if (lefttemp != null && righttemp != null)
+            {
+                // Operators on nullable operands, other than equality and lifted logic, are built
+                // around a join label and a result local. Any operand without a value jumps to the
+                // join, leaving the default result. The address of the result local stays on the
+                // stack until line 432 completes it.
+                if (lefttemp.IsNullable || righttemp.IsNullable)
+                {
+                    if ((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual))
+                    {
+                        // Equality and inequality with a nullable operand are handled entirely by
+                        // EmitLiftedOperator, which never takes the join-label path.
+                        return EmitLiftedOperator(self, node.LeftExpression, node.RightExpression, lefttemp, righttemp, node.Operator == BinaryOperatorType.Equal);
+                    }
+                    if ((node.Operator == BinaryOperatorType.BooleanOr) || (node.Operator == BinaryOperatorType.BooleanAnd))
+                    {
+                        // Lifted logic is used only when the result type is a nullable whose type
+                        // argument has kind code 1. Otherwise the generic nullable path below
+                        // applies.
+                        if ((node.ExpressionType != null) && (node.ExpressionType.IsNullable) && (node.ExpressionType.GetGenInstParam(0).KindCode == 1))
+                        {
+                            return EmitLiftedLogical(self, node.LeftExpression, node.RightExpression, node.Operator, node.ExpressionType, lefttemp.IsNullable, righttemp.IsNullable);
+                        }
+                    }
+
+                    errlabel = self.Builder.GetCodeGen();
+                    errlocal = self.Scope.AddLocal(node.ExpressionType);
+                    self.Builder.EmitLoadLocal(errlocal, true);
+                    self.AdjustStack(1);
+                }
+            }
+
+            if (!EmitNode(self, node.LeftExpression, EmitMode.Value)) return false;
+
+            // For an assignment only the left operand is emitted, and the stack is not adjusted.
+            if (node.Operator == BinaryOperatorType.Assign)
+                return true;
+
+            // Left operand is nullable. It is stored in a fresh local and its HasValue is checked.
+            // When it is empty, the result local (its address was pushed at line 111) is
+            // initialized to the default and control jumps straight to the join label. Otherwise
+            // the unwrapped value is loaded and the type switches to the underlying type.
+            if (errlabel != null && lefttemp.IsNullable)
+            {
+                int leftlocal = self.Scope.AddLocal(lefttemp);
+                self.Builder.EmitLdcI4(leftlocal);
+                self.Builder.EmitLoadLocal(leftlocal, true);
+                EmitLoadHasValue(self, lefttemp);
+                object leftlabel = self.Builder.GetCodeGen();
+                self.HasBranch = true;
+                self.Builder.EmitBranch(ScopeKind.IfTrue, leftlabel);
+                self.Builder.EmitInitObject(self.Module.GetTypeReference(node.ExpressionType));
+                self.Builder.EmitBranch(ScopeKind.Always, errlabel);
+                self.Builder.SetCodeGen(leftlabel);
+                self.Builder.EmitLoadLocal(leftlocal, true);
+                EmitLoadValueOrDefault(self, lefttemp);
+                lefttemp = lefttemp.GetGenInstParam(0);
+                self.Scope.ReleaseLocal(leftlocal);
+            }
+
+            // Remembers the right type before it is unwrapped. The unwrapped type is used only for
+            // the widening test below, and line 161 restores it so the null check after the right
+            // operand is emitted still sees the nullable type.
+            TypeNode temprighttemp = righttemp;
+            if (righttemp != null && righttemp.IsNullable)
+                righttemp = righttemp.GetGenInstParam(0);
+
+            // When an equality operand is a generic parameter with a reference constraint, a type
+            // load is emitted after it. The same load is emitted for a value-type left operand
+            // compared against nil.
+            if (((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual)) && lefttemp != null && lefttemp.Kind == TypeKind.GenericParameter && lefttemp.HasIsReferenceConstraint)
+            {
+                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+            }
+            else if ((lefttemp != null) && lefttemp.IsValueType && (node.RightExpression.ValueKind == ValueKind.Nil))
+            {
+                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+            }
+
+            if ((lefttemp != null) && (righttemp != null) && (lefttemp.KindCode == 2) && (righttemp.KindCode == 13))
+                self.Builder.Emit(StackOp.ConvertToString);
+
+            // Runtime widening of the left operand to the right's wider numeric kind. It uses the
+            // same shift and pointer exclusions as the constant widening above.
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && (righttemp.KindCode > lefttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != BinaryOperatorType.LeftShift) && (node.Operator != BinaryOperatorType.RightShift))
+            {
+                EmitNumericConversion(self, lefttemp, righttemp);
+                lefttemp = righttemp;
+            }
+
+            righttemp = temprighttemp;
+
+            if ((node.Operator != BinaryOperatorType.Is) && (node.Operator != BinaryOperatorType.IsNot) && (node.Operator != BinaryOperatorType.As))
+            {
+                if (!EmitNode(self, node.RightExpression, EmitMode.Value)) return false;
+
+                if (errlabel != null && righttemp != null && righttemp.IsNullable)
+                {
+                    int rightlocal = self.Scope.AddLocal(righttemp);
+                    self.Builder.EmitLdcI4(rightlocal);
+                    self.Builder.EmitLoadLocal(rightlocal, true);
+                    EmitLoadHasValue(self, righttemp);
+                    object rightlabel = self.Builder.GetCodeGen();
+                    self.HasBranch = true;
+                    self.Builder.EmitBranch(ScopeKind.IfTrue, rightlabel);
+                    // The left operand is already on the stack at this point. Popping it keeps the
+                    // stack depth at the join label the same as on the left-null path, which jumps
+                    // there before the right operand is emitted.
+                    self.Builder.Emit(StackOp.Pop);
+                    self.Builder.EmitInitObject(self.Module.GetTypeReference(node.ExpressionType));
+                    self.Builder.EmitBranch(ScopeKind.Always, errlabel);
+                    self.Builder.SetCodeGen(rightlabel);
+                    self.Builder.EmitLoadLocal(rightlocal, true);
+                    EmitLoadValueOrDefault(self, righttemp);
+                    righttemp = righttemp.GetGenInstParam(0);
+                    self.Scope.ReleaseLocal(rightlocal);
+                }
+
+                if (((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual)) && righttemp != null && righttemp.HasIsReferenceConstraint)
+                {
+                    self.Builder.EmitLoadType(self.Module.GetTypeReference(righttemp));
+                }
+                else if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 2) && (lefttemp.KindCode == 13))
+                {
+                    self.Builder.Emit(StackOp.ConvertToString);
+                }
+                else if ((lefttemp != null) && lefttemp.IsUnmanagedPtr)
+                {
+                    // An unmanaged-pointer left operand has the right operand converted to a
+                    // native int so the two match.
+                    self.Builder.EmitConvert(ConversionKind.NativeInt);
+                }
+            }
+
+            // Mixed kinds where one side has kind code 13 only produce a warning. Code generation
+            // continues.
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode != lefttemp.KindCode))
+            {
+                if ((righttemp.KindCode == 13) || (lefttemp.KindCode == 13))
+                {
+                    if (righttemp.KindCode == 13)
+                        self.Resolver.AddWarning(node, NodeKind.RefCompareStringLeftSide, "string");
+                    else
+                        self.Resolver.AddWarning(node, NodeKind.RefCompareStringRightSide, "string");
+                }
+            }
+
+            // When both operands have kind code 13 and the operator lies in the relational range,
+            // the comparison becomes a call to a one-argument COMPARETO whose int result is tested
+            // against a constant. For example, >= becomes "result > -1" and <= becomes "result <
+            // 1"; equality and inequality test against 0.
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 13) && (lefttemp.KindCode == 13) && (node.Operator >= BinaryOperatorType.GreaterOrEqual) && (node.Operator <= BinaryOperatorType.NotEqual))
+            {
+                var methods = new MethodList();
+                ((lefttemp.KindCode == 13) ? lefttemp : righttemp).GetMethods(TypeCodes.BuildRelationFlags(false, false), "COMPARETO", methods);
+
+                // Walks backwards so RemoveMethod does not shift the indices still to be visited.
+                // Only overloads taking exactly one parameter of kind code 13 are kept.
+                for (int i = methods.Count - 1; i >= 0; i--)
+                {
+                    var method = methods.GetMethod(i);
+                    if (method.ParameterCount != 1)
+                    {
+                        methods.RemoveMethod(i);
+                    }
+                    else if (method.GetParameter(0).Type.KindCode != 13)
+                    {
+                        methods.RemoveMethod(i);
+                    }
+                }
+
+                // With no matching overload nothing is emitted and the whole expression fails with
+                // an internal error.
+                if (methods.Count == 0)
+                {
+                    self.Resolver.AddDiagnostic(node, ErrorCode.InternalError, "Y03");
+                    return false;
+                }
+
+                // The first overload left in the list is always used, so any other matches are
+                // ignored.
+                self.Builder.EmitCall(RefKind.Call, self.Module.GetMethodReference(methods.GetMethod(0)));
+
+                switch (node.Operator)
+                {
+                    case BinaryOperatorType.GreaterOrEqual:
+                        self.Builder.EmitInteger(-1);
+                        self.Builder.Emit(StackOp.Cgt);
+                        break;
+                    case BinaryOperatorType.LessOrEqual:
+                        self.Builder.EmitInteger(1);
+                        self.Builder.Emit(StackOp.Clt);
+                        break;
+                    case BinaryOperatorType.Greater:
+                        self.Builder.EmitInteger(0);
+                        self.Builder.Emit(StackOp.Cgt);
+                        break;
+                    case BinaryOperatorType.Less:
+                        self.Builder.EmitInteger(0);
+                        self.Builder.Emit(StackOp.Clt);
+                        break;
+                    case BinaryOperatorType.Equal:
+                        self.Builder.EmitInteger(0);
+                        self.Builder.Emit(StackOp.Ceq);
+                        break;
+                    case BinaryOperatorType.NotEqual:
+                        self.Builder.EmitInteger(0);
+                        self.Builder.Emit(StackOp.Cne);
+                        break;
+                }
+                // The call and the compare together turn two operands into one value, so the net
+                // stack change is -1.
+                self.AdjustStack(-1);
+                return true;
+            }
+
+            // The shift count is converted to the type of Int32ValueType unless it already has
+            // kind code 7. Otherwise the narrower right operand is widened to the left operand's
+            // kind.
+            if ((node.Operator == BinaryOperatorType.RightShift) || (node.Operator == BinaryOperatorType.LeftShift))
+            {
+                if (righttemp != null && righttemp.KindCode != 7)
+                    EmitNumericConversion(self, null, self.Resolver.Int32ValueType);
+            }
+            else if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && (righttemp.KindCode < lefttemp.KindCode))
+            {
+                EmitNumericConversion(self, righttemp, lefttemp);
+            }
+
+            // Mixing value and non-value operands is an error. The one exception is an
+            // unmanaged-pointer left operand with an ordinal right operand. The error is reported
+            // and the module is flagged, but emission continues.
+            if (lefttemp != null && righttemp != null && (lefttemp.IsValueType != righttemp.IsValueType))
+            {
+                if (!lefttemp.IsUnmanagedPtr || !TypeCodes.IsOrdinalCode(righttemp.KindCode))
+                {
+                    self.Resolver.AddDiagnostic(node, ErrorCode.IncompatibleOperands, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + OperatorNames.OperatorSymbol(node.Operator) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
+                    self.Module.HasErrors = true;
+                }
+            }
+
+            // lstr selects the integer variants and rstr the unsigned variants. rstr takes
+            // precedence for add, subtract, multiply and divide. For relational operators the
+            // result type is not an integer kind, so lstr is decided from both operand kinds
+            // instead.
+            bool lstr = false, rstr = false;
+            if (node.ExpressionType != null)
+            {
+                if (TypeCodes.IsIntegerKindCode(node.ExpressionType.KindCode))
+                    lstr = true;
+
+                if (TypeCodes.IsUnsignedCode(node.ExpressionType.KindCode))
+                    rstr = true;
+            }
+
+            if ((node.Operator >= BinaryOperatorType.GreaterOrEqual) && (node.Operator <= BinaryOperatorType.Less) && (lefttemp != null) && (righttemp != null))
+                lstr = TypeCodes.IsIntegerKindCode(lefttemp.KindCode) && TypeCodes.IsIntegerKindCode(righttemp.KindCode);
+
+            switch (node.Operator)
+            {
+                case BinaryOperatorType.Equal:
+                    self.Builder.Emit(StackOp.Ceq);
+                    break;
+                case BinaryOperatorType.NotEqual:
+                    self.Builder.Emit(StackOp.Cne);
+                    break;
+                case BinaryOperatorType.Greater:
+                    self.Builder.Emit(lstr ? StackOp.CgtInteger : StackOp.Cgt);
+                    break;
+                case BinaryOperatorType.Less:
+                    self.Builder.Emit(lstr ? StackOp.CltInteger : StackOp.Clt);
+                    break;
+                case BinaryOperatorType.GreaterOrEqual:
+                    self.Builder.Emit(lstr ? StackOp.CgeInteger : StackOp.Cge);
+                    break;
+                case BinaryOperatorType.LessOrEqual:
+                    self.Builder.Emit(lstr ? StackOp.CleInteger : StackOp.Cle);
+                    break;
+                case BinaryOperatorType.Addition:
+                    self.Builder.Emit(rstr ? StackOp.AddUnsigned : lstr ? StackOp.AddInteger : StackOp.Add);
+                    break;
+                case BinaryOperatorType.Subtraction:
+                    self.Builder.Emit(rstr ? StackOp.SubUnsigned : lstr ? StackOp.SubInteger : StackOp.Sub);
+                    break;
+                case BinaryOperatorType.Multiplication:
+                    self.Builder.Emit(rstr ? StackOp.MulUnsigned : lstr ? StackOp.MulInteger : StackOp.Mul);
+                    break;
+                case BinaryOperatorType.Division:
+                // Division and integer division emit the same instruction; the operand kinds alone
+                // decide its form.
+                case BinaryOperatorType.IntegerDivision:
+                    self.Builder.Emit(rstr ? StackOp.DivUnsigned : lstr ? StackOp.DivInteger : StackOp.Div);
+                    break;
+                case BinaryOperatorType.Modulus:
+                    self.Builder.Emit(lstr ? StackOp.RemInteger : StackOp.Rem);
+                    break;
+                case BinaryOperatorType.BooleanAnd:
+                    self.Builder.Emit(StackOp.And);
+                    break;
+                case BinaryOperatorType.BooleanOr:
+                    self.Builder.Emit(StackOp.Or);
+                    break;
+                case BinaryOperatorType.BooleanXor:
+                    self.Builder.Emit(StackOp.Xor);
+                    break;
+                case BinaryOperatorType.LeftShift:
+                    self.Builder.Emit(StackOp.Shl);
+                    break;
+                case BinaryOperatorType.RightShift:
+                    self.Builder.Emit(TypeCodes.IsIntegerKindCode(node.ExpressionType.KindCode) ? StackOp.ShrInteger : StackOp.Shr);
+                    break;
+                case BinaryOperatorType.Is:
+                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                    {
+                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        return false;
+                    }
+                    // The pair of adjustments has a net effect of zero on the tracked stack depth.
+                    self.AdjustStack(1);
+                    self.AdjustStack(-1);
+                    if (lefttemp != null && lefttemp.IsValueType)
+                        self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+                    self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
+                    self.Builder.Emit(StackOp.NotNull);
+                    break;
+                case BinaryOperatorType.IsNot:
+                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                    {
+                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        return false;
+                    }
+                    self.AdjustStack(1);
+                    self.AdjustStack(-1);
+                    self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
+                    self.Builder.Emit(StackOp.IsNull);
+                    break;
+                case BinaryOperatorType.As:
+                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                    {
+                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        return false;
+                    }
+                    righttemp = ((LocalVariableExpression)node.RightExpression).ExpressionType;
+                    // When the operand type is already assignable to the target, as emits nothing.
+                    // The value simply passes through.
+                    if (!OverloadResolver.IsAssignable(righttemp, lefttemp, false))
+                    {
+                        if (righttemp.IsValueType)
+                        {
+                            // A left operand of kind code 18 is unboxed to the value-type target.
+                            // A generic-parameter target uses the unbox form selected by the true
+                            // flag.
+                            if (lefttemp.KindCode == 18)
+                            {
+                                if (righttemp != null && righttemp.Kind == TypeKind.GenericParameter)
+                                {
+                                    self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), true);
+                                }
+                                else
+                                {
+                                    self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), false);
+                                    EmitTypeLoad(self, righttemp);
+                                }
+                            }
+                            else if (self.Resolver.CanConvert(righttemp, lefttemp, null, false))
+                            {
+                                EmitTypeConversion(self, lefttemp, righttemp, false);
+                            }
+                            else
+                            {
+                                // A value-type generic-parameter target can still be reached from
+                                // a generic or non-value left operand, by a class cast followed by
+                                // an unbox.
+                                if (lefttemp != null && righttemp.Kind == TypeKind.GenericParameter)
+                                {
+                                    if (lefttemp.Kind == TypeKind.GenericParameter || !lefttemp.IsValueType)
+                                    {
+                                        self.Builder.EmitCastClass(self.Module.GetTypeReference(righttemp));
+                                        self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), true);
+                                        break;
+                                    }
+                                }
+                                self.Resolver.AddDiagnostic(node, ErrorCode.TypeMismatchAssign, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
+                                return false;
+                            }
+                        }
+                        else
+                        {
+                            if (lefttemp.IsValueType)
+                                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+                            self.Builder.EmitCastClass(self.Module.GetTypeReference(righttemp));
+                        }
+                    }
+                    break;
+                default:
+                    self.Resolver.AddDiagnostic(node, ErrorCode.InternalError, "D08");
+                    return false;
+            }
+
+            // Closes the nullable path. The one-parameter constructor wraps the computed value
+            // into the result local through the address pushed at line 111. Both this path and the
+            // early-exit paths then meet at the join label, which loads the local and releases it.
+            if (errlabel != null)
+            {
+                EmitDefaultConstructorCall(self, node.ExpressionType);
+                self.Builder.SetCodeGen(errlabel);
+                self.Builder.EmitLoadLocal(errlocal, false);
+                self.Scope.ReleaseLocal(errlocal);
+                self.AdjustStack(-1);
+            }
+
+            // Is, is not and as replace one value with one result. Every other operator consumes
+            // two operands and leaves one.
+            if ((node.Operator != BinaryOperatorType.Is) && (node.Operator != BinaryOperatorType.IsNot) && (node.Operator != BinaryOperatorType.As))
+                self.AdjustStack(-1);
+
+            return true;
+        }
+
+        /// <summary>
+        /// Emits three-valued and/or where at least one side is nullable and the result is a
+        /// nullable with kind code 1 argument. A known left value that already decides the result
+        /// skips the right side. Otherwise the right side decides, and an empty side gives an empty
+        /// result only when the other side cannot decide it. Every path ends at endlabel with the
+        /// result local's value loaded.
+        /// </summary>
+        private static bool EmitLiftedLogical(EmitContext self, Expression node1, Expression node2, BinaryOperatorType optype, TypeNode rtype, bool leftNullable, bool rightNullable)
+        {
+            object endlabel = self.Builder.GetCodeGen();
+            int local = self.Scope.AddLocal(rtype);
+            if (leftNullable)
+            {
+                if (!EmitNode(self, node1, EmitMode.Value)) return false;
+                // Stores the left nullable into the result local, so HasValue and the value can be
+                // read from its address.
+                self.Builder.EmitLdcI4(local);
+                self.AdjustStack(-1);
+                self.Builder.EmitLoadLocal(local, true);
+                EmitLoadHasValue(self, rtype);
+                object nulllabel = self.Builder.GetCodeGen();
+                self.Builder.EmitBranch(ScopeKind.IfFalse, nulllabel);
+                self.HasBranch = true;
+                self.Builder.EmitLoadLocal(local, true);
+                EmitLoadValueOrDefault(self, rtype);
+                object shortlabel = self.Builder.GetCodeGen();
+                // For and, a false left jumps to shortlabel, which reloads the stored left value
+                // as the result. For or, a true left does the same.
+                if (optype == BinaryOperatorType.BooleanAnd)
+                    self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
+                else
+                    self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
+                if (!rightNullable)
+                {
+                    self.Builder.EmitLoadLocal(local, true);
+                    self.AdjustStack(2);
+                    self.AdjustStack(-2);
+                }
+                if (!EmitNode(self, node2, EmitMode.Value)) return false;
+                self.AdjustStack(-1);
+                if (!rightNullable)
+                {
+                    EmitDefaultConstructorCall(self, rtype);
+                    self.Builder.EmitLoadLocal(local, false);
+                }
+                self.Builder.EmitBranch(ScopeKind.Always, endlabel);
+                self.Builder.SetCodeGen(shortlabel);
+                self.Builder.EmitLoadLocal(local, false);
+                self.Builder.EmitBranch(ScopeKind.Always, endlabel);
+                // Reached when the left side is empty. A deciding right value (false for and, true
+                // for or) still yields a definite result. A non-deciding right value yields an
+                // empty result through the init at line 507.
+                self.Builder.SetCodeGen(nulllabel);
+                if (rightNullable)
+                {
+                    if (!EmitNode(self, node2, EmitMode.Value)) return false;
+                    self.Builder.EmitLdcI4(local);
+                    self.AdjustStack(-1);
+                    self.Builder.EmitLoadLocal(local, true);
+                    self.Builder.EmitBoolean(optype == BinaryOperatorType.BooleanAnd);
+                    self.AdjustStack(2);
+                    self.AdjustStack(-2);
+                    EmitLoadValueForTrue(self, rtype);
+                }
+                else
+                {
+                    if (!EmitNode(self, node2, EmitMode.Value)) return false;
+                    self.AdjustStack(-1);
+                }
+                shortlabel = self.Builder.GetCodeGen();
+                if (optype == BinaryOperatorType.BooleanAnd)
+                    self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
+                else
+                    self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
+                self.Builder.EmitLoadLocal(local, true);
+                self.HasBranch = true;
+                self.Builder.EmitInitObject(self.Module.GetTypeReference(rtype));
+                self.Builder.EmitLoadLocal(local, false);
+                self.Builder.EmitBranch(ScopeKind.Always, endlabel);
+                self.Builder.SetCodeGen(shortlabel);
+                if (!rightNullable)
+                {
+                    self.Builder.EmitLoadLocal(local, true);
+                    self.Builder.EmitBoolean(optype != BinaryOperatorType.BooleanAnd);
+                    self.AdjustStack(2);
+                    self.AdjustStack(-2);
+                    EmitDefaultConstructorCall(self, rtype);
+                }
+                self.Builder.EmitLoadLocal(local, false);
+                self.Scope.ReleaseLocal(local);
+            }
+            else
+            {
+                if (!EmitNode(self, node1, EmitMode.Value)) return false;
+                self.AdjustStack(-1);
+                object shortlabel = self.Builder.GetCodeGen();
+                if (optype == BinaryOperatorType.BooleanAnd)
+                    self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
+                else
+                    self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
+                if (!EmitNode(self, node2, EmitMode.Value)) return false;
+                self.AdjustStack(-1);
+                self.HasBranch = true;
+                self.Builder.EmitBranch(ScopeKind.Always, endlabel);
+                self.Builder.SetCodeGen(shortlabel);
+                self.Builder.EmitLoadLocal(local, true);
+                self.Builder.EmitBoolean(optype != BinaryOperatorType.BooleanAnd);
+                EmitDefaultConstructorCall(self, rtype);
+                self.Builder.EmitLoadLocal(local, false);
+            }
+            self.Builder.SetCodeGen(endlabel);
+            self.AdjustStack(1);
+            return true;
+        }
+
+        /// <summary>
+        /// Emits lifted equality or inequality as a conditional expression. If both operands agree
+        /// on HasValue, the result compares the underlying values; otherwise it is the negation of
+        /// equ. A non-nullable operand counts as always having a value.
+        /// </summary>
+        private static bool EmitLiftedOperator(EmitContext self, Expression node1, Expression node2, TypeNode ptype1, TypeNode ptype2, bool @equ)
+        {
+            int local1 = -1, local2 = -1;
+
+            var type1 = ptype1;
+            var type2 = ptype2;
+
+            if (ptype1.IsNullable)
+            {
+                type1 = ptype1.GetGenInstParam(0);
+                local1 = self.Scope.AddLocal(ptype1);
+                // Each nullable operand is evaluated once, into its own local, so the built
+                // expressions below can read it through the local without re-evaluating it.
+                if (!EmitNode(self, node1, EmitMode.Value)) return false;
+                self.Builder.EmitLdcI4(local1);
+                self.AdjustStack(-1);
+            }
+
+            if (ptype2.IsNullable)
+            {
+                type2 = ptype2.GetGenInstParam(0);
+                local2 = self.Scope.AddLocal(ptype2);
+                if (!EmitNode(self, node2, EmitMode.Value)) return false;
+                self.Builder.EmitLdcI4(local2);
+                self.AdjustStack(-1);
+            }
+
+            var meths = new MethodList();
+            self.Resolver.NullableTypeMarker.GetMethods(LookupFlags.Default, "GET_HASVALUE", meths);
+            bool failed = false;
+
+            Expression left;
+            if (local1 != -1)
+                left = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new Expression[0]);
+            else
+                left = new ConstantExpression(self.Resolver.CharType, true);
+
+            Expression right;
+            if (local2 != -1)
+                right = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new Expression[0]);
+            else
+                right = new ConstantExpression(self.Resolver.CharType, true);
+
+            var conditional = new ConditionalExpression(ResolveBinaryOperator(self, self.Resolver.CharType, self.Resolver.CharType, left, right, BinaryOperatorType.Equal, ref failed), null, null, self.Resolver.CharType);
+            conditional.WhenFalse = new ConstantExpression(self.Resolver.CharType, !@equ);
+
+            meths.Clear();
+            self.Resolver.NullableTypeMarker.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", meths);
+            // Keeps only the parameterless GetValueOrDefault, as in EmitLoadValueOrDefault.
+            for (int i = meths.Count - 1; i >= 0; i--)
+                if (meths.GetMethod(i).ParameterCount != 0)
+                    meths.RemoveMethod(i);
+
+            if (local1 != -1)
+                node1 = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new Expression[0]);
+
+            if (local2 != -1)
+                node2 = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new Expression[0]);
+
+            // Converts the underlying values to the wider numeric kind before comparing. For
+            // example, with kind codes 5 and 8, the first operand is converted to the second's
+            // type.
+            if (TypeCodes.IsNumericCode(type1.KindCode) && TypeCodes.IsNumericCode(type2.KindCode))
+            {
+                if (type2.KindCode > type1.KindCode)
+                {
+                    node1 = new UnaryNode(node1, type2, UnaryKind.Convert);
+                    type1 = type2;
+                }
+                else if (type1.KindCode > type2.KindCode)
+                {
+                    node2 = new UnaryNode(node2, type1, UnaryKind.Convert);
+                }
+            }
+
+            conditional.WhenTrue = ResolveBinaryOperator(self, type1, type2, node1, node2, @equ ? BinaryOperatorType.Equal : BinaryOperatorType.NotEqual, ref failed);
+            if (failed)
+                return false;
+
+            if (!EmitConditionalPair(self, conditional))
+                return false;
+
+            // The locals are released only after the conditional is emitted, because the built
+            // calls read from them.
+            if (local1 != -1)
+                self.Scope.ReleaseLocal(local1);
+
+            if (local2 != -1)
+                self.Scope.ReleaseLocal(local2);
+
+            return true;
+        }
+
+        /// <summary>
+        /// These helpers always use the first matching method or constructor, so at least one must
+        /// exist. The call is virtual when the method is. GenericInstance is the type used to
+        /// reference the method.
+        /// </summary>
+        private static void EmitLoadHasValue(EmitContext self, TypeNode type)
+        {
+            var methods = new MethodList();
+            type.GetMethods(LookupFlags.Default, "GET_HASVALUE", methods);
+            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+        }
+
+        private static void EmitLoadValueOrDefault(EmitContext self, TypeNode type)
+        {
+            var methods = new MethodList();
+            type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
+            for (int i = methods.Count - 1; i >= 0; i--)
+                if (methods.GetMethod(i).ParameterCount != 0)
+                    methods.RemoveMethod(i);
+            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+        }
+
+        /// <summary>
+        /// Selects the one-argument GetValueOrDefault, so the value pushed before the call is used
+        /// as the fallback.
+        /// </summary>
+        private static void EmitLoadValueForTrue(EmitContext self, TypeNode type)
+        {
+            var methods = new MethodList();
+            type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
+            for (int i = methods.Count - 1; i >= 0; i--)
+                if (methods.GetMethod(i).ParameterCount != 1)
+                    methods.RemoveMethod(i);
+            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+        }
+
+        /// <summary>
+        /// Calls the one-parameter constructor on an address already on the stack, initializing
+        /// that storage in place. EmitConstructorNew instead creates a new object with the same
+        /// constructor.
+        /// </summary>
+        private static void EmitDefaultConstructorCall(EmitContext self, TypeNode type)
+        {
+            var methods = new MethodList();
+            type.GetConstructors(LookupFlags.Default, methods);
+            for (int i = methods.Count - 1; i >= 0; i--)
+                if (methods.GetMethod(i).ParameterCount != 1)
+                    methods.RemoveMethod(i);
+            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+        }
+
+        private static void EmitConstructorNew(EmitContext self, TypeNode type)
+        {
+            var methods = new MethodList();
+            type.GetConstructors(LookupFlags.Default, methods);
+            for (int i = methods.Count - 1; i >= 0; i--)
+                if (methods.GetMethod(i).ParameterCount != 1)
+                    methods.RemoveMethod(i);
+            self.Builder.EmitCall(RefKind.NewObject, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+        }
+    }
+}

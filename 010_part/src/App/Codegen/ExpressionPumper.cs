@@ -1,0 +1,1070 @@
+namespace App.Codegen
+{
+    using System;
+    using System.Linq;
+    using BranoMex.Prirara.Cirrus;
+    using BranoMex.Prirara.Compiler.Properties;
+    using ڄ;
+
+    internal partial class ㅻ
+    {
+        /// <summary>
+        /// Emits one expression node in the requested mode and returns false after reporting a
+        /// diagnostic when the node cannot be used that way. The get modes load or address a value,
+        /// and set_value stores into the node from a value already on the stack. Cases that break
+        /// out of the switch share the depth update at the end, while cases that return handle the
+        /// depth themselves.
+        /// </summary>
+        internal static Boolean EmitNode(EmitContext context, ᄿ node, EmitMode mode)
+        {
+            // A null node is reported as an internal error rather than thrown. The diagnostic
+            // receives the null node itself, so no source position is available.
+            if (node == null)
+            {
+                context.jto.ggm(node, ErrorCode.GenInternalError, "D03");
+                return false;
+            }
+
+            ڎ type;
+            ConstantHandle local;
+            int index;
+            // When an address is wanted but the node cannot supply one in place, the value is
+            // computed into a fresh temporary and the temporary's address is pushed instead.
+            if (mode == EmitMode.get_or_address && !context.jto.ᝧ(context.ᒆ, node, false))
+            {
+                // The argument type is unwrapped first so that the temporary is declared with the
+                // underlying type.
+                type = OverloadResolver.UnwrapLink(context.jto.GetArgumentType(context.ᒆ, node));
+                // With no type there is nothing to declare a temporary of, so this is reported as
+                // a void-to-any mismatch.
+                if (type == null)
+                {
+                    context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                    return false;
+                }
+                local = new ConstantHandle();
+                local.jhw = context.ᒆ.ᜁ(type);
+                // If the conversion fails, the temporary is not released on this path.
+                if (!EmitImplicitConversion(context, node, local))
+                    return false;
+                // The temporary is released immediately after its address is loaded. The slot may
+                // therefore be reused by later code while that address is still on the stack.
+                context.ㄚ.ゟ(local.jhw, true);
+                context.ᒆ.ᜂ(local.jhw);
+                // This one push accounts for the address loaded just above.
+                context.ㄪ(1);
+                return true;
+            }
+            switch (node.ValueKind)
+            {
+                case ValueKind.ᘣ:
+                    context.jto.ggm(node, ErrorCode.EcgUnquotingNotSupportedHere, "");
+                    return false;
+                case ValueKind.ᘊ:{
+                        if (mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+                        // The block's statements are emitted first, and its result expression is
+                        // then loaded as a value.
+                        ㅐ.ㅑ(((BlockNode)node).ᘊ, context);
+                        return EmitNode(context, ((BlockNode)node).ᚚ, EmitMode.get_value);
+                    }
+
+                case ValueKind.ᗾ:{
+                        if (mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+                        return EmitAssignment(context, (ConditionalExpression2)node);
+                    }
+
+                case ValueKind.ᘑ:{
+                        // A node with this flag is rejected because its address would have to be
+                        // pinned first.
+                        if (((ConstNode)node).jip)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenAddressOfMustBePinned, "");
+                            return false;
+                        }
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+                        // The inner operand is emitted in address mode. If it cannot give an
+                        // address in place, the temporary path at the top of this method supplies
+                        // one.
+                        return EmitNode(context, ((ConstNode)node).jio, EmitMode.get_or_address);
+                    }
+
+                case ValueKind.ᘒ:{
+                        type = context.jto.GetArgumentType(context.ᒆ, node);
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                        {
+                            // In get modes the operand is emitted as a value and then dereferenced
+                            // with the node's type. In address mode the operand is itself the
+                            // address.
+                            if (!EmitNode(context, ((AddressOfExpression)node).jiq, EmitMode.get_value))
+                                return false;
+
+                            context.ㄚ.ゲ(context.jtn.ա(type));
+                        }
+                        else
+                            if (mode == EmitMode.get_or_address)
+                            {
+                                if (!EmitNode(context, ((AddressOfExpression)node).jiq, EmitMode.get_value))
+                                    return false;
+                            }
+                            else
+                            {
+                                // For a store, the address and the value are both taken off the
+                                // stack, so the depth drops by 2.
+                                context.ㄪ(-2);
+                                context.ㄚ.サ(context.jtn.ա(type));
+                            }
+
+                        return true;
+                    }
+
+                case ValueKind.ᘐ:{
+                        type = context.jto.GetArgumentType(context.ᒆ, node);
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                        {
+                            // The ㆺ pre-pass runs on both operands before either is emitted. The
+                            // second operand is then pushed before the first, so the order of the
+                            // two EmitNode calls matters.
+                            if (!ㆺ(context, ((AssignOpNode)node).ភ, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).ភ, EmitMode.get_value))
+                                return false;
+
+                            // The two operands are combined into one address. The depth drops by 1
+                            // because two stack entries become one.
+                            context.ㄚ.Ԧ(ベ.ݯ);
+                            context.ㄪ(-1);
+                            context.ㄚ.ゲ(context.jtn.ա(type));
+                        }
+                        else
+                            if (mode == EmitMode.get_or_address)
+                            {
+                                if (!ㆺ(context, ((AssignOpNode)node).ភ, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).ភ, EmitMode.get_value))
+                                    return false;
+
+                                context.ㄚ.Ԧ(ベ.ݯ);
+                                context.ㄪ(-1);
+                            }
+                            else
+                            {
+                                // A store consumes the address and the value, so the depth drops
+                                // by 2.
+                                context.ㄪ(-2);
+                                context.ㄚ.サ(context.jtn.ա(type));
+                            }
+
+                        return true;
+                    }
+
+                case ValueKind.ᘆ:{
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+                        // The temporary gets the node's type and is loaded by address. The
+                        // instruction emitted through ザ works on that address. The temporary is
+                        // then loaded as a value and released.
+                        index = context.ᒆ.ᜁ(((NullableExpr)node).ո);
+                        // The +1 and -1 record the address pushed and then consumed. The value
+                        // pushed afterwards is counted in the shared update after the switch.
+                        context.ㄪ(1);
+                        context.ㄚ.ゟ(index, true);
+                        context.ㄚ.ザ(context.jtn.ա(((NullableExpr)node).ո));
+                        context.ㄪ(-1);
+                        context.ㄚ.ゟ(index, false);
+                        context.ᒆ.ᜂ(index);
+                        break;
+                    }
+
+                case ValueKind.ᘀ:{
+                        var arrayExpr = (ArrayExpression)node;
+                        // ጀ holds either an element descriptor still to be emitted or an Int32
+                        // local index from an earlier pass. Null means neither is available, which
+                        // is reported as an internal error.
+                        if (arrayExpr.ጀ == null)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenInternalError, "A01");
+                            return false;
+                        }
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+                        if (! (arrayExpr.ጀ is Int32))
+                        {
+                            // Multi-dimensional arrays that need nested construction are created
+                            // through a constructor that takes every dimension length. Other
+                            // arrays use a single-length creation instruction.
+                            if (arrayExpr.ৼ.Kind == ᄙ.ᓵ && NeedsNestedArray(arrayExpr.ৼ))
+                            {
+                                // Every dimension length is pushed, so the depth rises by the
+                                // rank.
+                                context.ㄪ(arrayExpr.jiv.Length);
+                                index = 0;
+                                for (; index < arrayExpr.jiv.Length; index++)
+                                    ((IStackBuilder)context.ㄚ).ィ(arrayExpr.jiv[index]);
+
+                                context.ㄚ.オ(RefKind.NewObject, context.jtn.ᕼ(((ArrayType)arrayExpr.ৼ).ᘁ));
+                                // The constructor pops all the lengths and pushes one array, a net
+                                // change of 1 - rank. For example, with rank 3 the depth rises by
+                                // 3 and then falls by 2.
+                                context.ㄪ(1 - arrayExpr.jiv.Length);
+                            }
+                            else
+                            {
+                                ((IStackBuilder)context.ㄚ).ィ(arrayExpr.ا);
+                                context.ㄪ(1);
+                                context.ㄚ.シ(context.jtn.ա(arrayExpr.ৼ.SubType));
+                            }
+                            // The following ズ call presumably consumes the array and leaves the
+                            // result, so this +1 is paired with that use.
+                            context.ㄪ(1);
+                            context.ㄚ.ズ(context.jtn.ա(arrayExpr.ৼ), arrayExpr.ጀ);
+                        }
+                        else
+                        {
+                            // ጀ already holds a local index here, so the value is loaded from that
+                            // local. The local is then released, and ጀ is cleared so that a second
+                            // emission cannot reuse the released slot.
+                            context.ㄚ.ゟ((Int32)arrayExpr.ጀ, false);
+                            context.ᒆ.ᜂ((Int32)arrayExpr.ጀ);
+                            arrayExpr.ጀ = null;
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.Cast:{
+                        // The operand is emitted as a value before anything is cast.
+                        if (!ㆺ(context, ((CastExpression)node).Operand, EmitMode.get_value) || !EmitNode(context, ((CastExpression)node).Operand, EmitMode.get_value))
+                            return false;
+
+                        ڎ operandType = context.jto.GetArgumentType(context.ᒆ, ((CastExpression)node).Operand);
+                        // A value-type operand is never null, so it is converted directly. The
+                        // type is loaded only when it differs from the cast's declared type.
+                        if (operandType != null && operandType.IsValueType)
+                        {
+                            if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.ᇞ) != operandType)
+                                context.ㄚ.EmitLoadType(context.jtn.ա(operandType));
+
+                            context.ㄚ.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.jtn.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                        }
+                        else
+                        {
+                            // For reference operands, the value is duplicated so that one copy can
+                            // be tested for null. The +1 and -1 cover the duplicate until the
+                            // branch consumes it.
+                            context.ㄪ(1);
+                            context.ㄚ.Ԧ(ベ.Dup);
+                            object nullLabel = context.ㄚ.GetCodeGen();
+                            object endLabel = context.ㄚ.GetCodeGen();
+                            context.ㄪ(-1);
+                            // A null operand jumps to nullLabel, where the duplicate is popped and
+                            // 0 is pushed, so the cast call is skipped for null.
+                            context.ㄚ.キ(ScopeKind.ㄅ, nullLabel);
+                            // This flag is set whenever the null-guarded cast sequence is emitted.
+                            context.ㄕ = true;
+                            context.ㄚ.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.jtn.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            // The non-null path jumps over the null handler to endLabel, so both
+                            // paths leave exactly one value on the stack.
+                            context.ㄚ.キ(ScopeKind.キ, endLabel);
+                            context.ㄚ.SetCodeGen(nullLabel);
+                            context.ㄚ.Ԧ(ベ.Pop);
+                            ((IStackBuilder)context.ㄚ).ィ(0);
+                            context.ㄚ.SetCodeGen(endLabel);
+                        }
+
+                        return true;
+                    }
+
+                case ValueKind.ᗼ:{
+                        var call = (ExpressionWrapper)node;
+                        if (call.ո.jis == MethodKind.ᐒ)
+                        {
+                            // For an indirect store, the first call is emitted through ゴ with the
+                            // element type. The inner expression is then stored in set_value mode.
+                            if (mode == EmitMode.set_indirect)
+                            {
+                                context.ㄚ.ゴ(context.jtn.ա(call.ո.ৼ));
+                                if (!EmitNode(context, (ᄿ)call.ո.ጀ, EmitMode.set_value))
+                                    return false;
+                            }
+                            else
+                                if (mode == EmitMode.set_value)
+                                    context.ㄚ.サ(context.jtn.ա(call.ո.ৼ));
+                                else
+                                {
+                                    if (!EmitNode(context, (ᄿ)call.ո.ጀ, EmitMode.get_value))
+                                        return false;
+
+                                    // Get modes load through the element type. Only value modes
+                                    // also dereference, and address mode keeps the reference.
+                                    context.ㄚ.コ(context.jtn.ա(call.ո.ৼ));
+                                    if (mode != EmitMode.get_or_address)
+                                        context.ㄚ.ゲ(context.jtn.ա(call.ո.ৼ));
+                                }
+                        }
+                        else
+                            if (!EmitNode(context, (ᄿ)call.ո.ጀ, mode))
+                                return false;
+
+                        return true;
+                    }
+
+                case ValueKind.ᘏ:{
+                        if (mode == EmitMode.get_value)
+                            context.ㄚ.セ(context.jtn.ա(((ParameterExpression)node).ԛ));
+                        else
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.ᘖ:{
+                        GenericInstance owner;
+                        っ method;
+                        if (mode == EmitMode.get_value)
+                        {
+                            owner = context.jto.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee);
+                            method = context.jtn.ᕼ(owner, ((CallExpression)node).Callee);
+                            // A missing method means the element was removed while something still
+                            // refers to it. This is reported with the callee's name.
+                            if (method == null)
+                            {
+                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
+                                return false;
+                            }
+
+                            if (((CallExpression)node).Arguments != null && ((CallExpression)node).Arguments.Count > 0)
+                                method = context.jtn.た(method, ((CallExpression)node).Arguments);
+
+                            // The +2 and -2 cancel out, so only the shared +1 after the switch
+                            // changes the depth.
+                            context.ㄪ(2);
+                            context.ㄪ(-2);
+                            // When no owning generic instance is found, the callee's own declaring
+                            // type is used.
+                            context.ㄚ.ゼ(context.jtn.ա(owner == null ? ((CallExpression)node).Callee.ᇞ : owner), method);
+                        }
+                        else
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.ᘗ:{
+                        GenericInstance owner;
+                        と field;
+                        if (mode == EmitMode.get_value)
+                        {
+                            owner = context.jto.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value);
+                            // The +2 and -2 pair cancel out, the same as in the method case above.
+                            context.ㄪ(2);
+                            context.ㄪ(-2);
+                            field = context.jtn.ᕻ(owner, ((AssignmentExpression)node).Value);
+                            if (field == null)
+                            {
+                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
+                                return false;
+                            }
+
+                            context.ㄚ.ゾ(context.jtn.ա(owner == null ? ((AssignmentExpression)node).Value.ᇞ : owner), field);
+                        }
+                        else
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.ᘘ:{
+                        っ method;
+                        if (mode == EmitMode.get_value)
+                        {
+                            method = context.jtn.ᕼ(((IndexExpression)node).Target);
+                            if (method == null)
+                            {
+                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
+                                return false;
+                            }
+
+                            // When no explicit index type is given, the target's declaring type is
+                            // used.
+                            context.ㄚ.ソ(context.jtn.ա(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.ᇞ : ((IndexExpression)node).Index), method);
+                            // This +1 and -1 pair leaves the depth unchanged.
+                            context.ㄪ(1);
+                            context.ㄪ(-1);
+                        }
+                        else
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.ᘃ:{
+                        if (mode == EmitMode.get_value)
+                            return EmitConditionalPair(context, (ConditionalExpression)node);
+                        else
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+                    }
+
+                case ValueKind.ᘁ:{
+                        // Only single-index access is supported here.
+                        if (((ArrayAccessNode)node).ሄ.ا != 1)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                        {
+                            if (!EmitNode(context, ((ArrayAccessNode)node).ሄ[0].ո, EmitMode.get_value))
+                                return false;
+
+                            // The index must be assignable to Int32. It is converted before the
+                            // element address is computed.
+                            if (!context.jto.س(context.jto.Int32ValueType, context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո)))
+                            {
+                                context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
+                                return false;
+                            }
+
+                            if (!EmitTypeConversion(context, context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո), context.jto.Int32ValueType, false))
+                                return false;
+
+                            // The index is consumed here. The result replaces the base value, and
+                            // that result is counted by the shared +1.
+                            context.ㄪ(-1);
+                            context.ㄚ.シ(context.jtn.ա(((ArrayAccessNode)node).ৼ.SubType));
+                        }
+                        else
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.ᘈ:{
+                        っ method;
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                        {
+                            // A node without a target method cannot be loaded, so it is reported
+                            // as a type mismatch.
+                            if (((MethodCallNode)node).jil == null)
+                            {
+                                context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                                return false;
+                            }
+
+                            method = context.jtn.ᕼ(((MethodCallNode)node).jii as GenericInstance, ((MethodCallNode)node).jil);
+                            if (method == null)
+                            {
+                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).jil.ToString());
+                                return false;
+                            }
+
+                            if (((MethodCallNode)node).ᗩ != null && ((MethodCallNode)node).ᗩ.Count > 0)
+                                method = context.jtn.た(method, ((MethodCallNode)node).ᗩ);
+
+                            // The second argument is true only when the target method has the ሗ
+                            // flag.
+                            context.ㄚ.タ(method, ((MethodCallNode)node).jil != null && ((MethodCallNode)node).jil.ሗ);
+                        }
+                        else
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.Փ:{
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                        {
+                            // Argument 0 is self. For a value type it holds an address, so get
+                            // modes dereference it and address mode keeps it as is.
+                            context.ㄚ.EmitLoadArgument(0, false);
+                            if (context.ᒆ.jan.IsValueType)
+                                context.ㄚ.ゲ(context.jtn.ա(context.ᒆ.jan.SelfType));
+                        }
+                        else
+                            if (mode == EmitMode.get_or_address)
+                                context.ㄚ.EmitLoadArgument(0, false);
+                            else
+                                if (context.ᒆ.jan.IsValueType)
+                                {
+                                    // A store to self is allowed only when self is a value type.
+                                    // The store goes through the address, and the shared -1 covers
+                                    // the second stack entry.
+                                    context.ㄪ(-1);
+                                    context.ㄚ.サ(context.jtn.ա(context.ᒆ.jan.SelfType));
+                                }
+                                else
+                                {
+                                    context.jto.ggm(node, ErrorCode.GenCannotAssignToReadonlyVariable, "self");
+                                    return false;
+                                }
+
+                        break;
+                    }
+
+                case ValueKind.ᘉ:{
+                        return EmitNode(context, ((ByRefArgument)node).jjq, mode);
+                    }
+
+                case ValueKind.ᗻ:{
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        context.ㄚ.チ(context.jtn.ա(((ReturnExpression)node).ԛ));
+                        break;
+                    }
+
+                case ValueKind.ᘅ:{
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        // A pointer literal is pushed as the integer 0 and then converted with ォ.
+                        if (((LiteralNode)node).ৼ == LiteralKind.Pointer)
+                        {
+                            ((IStackBuilder)context.ㄚ).ィ(0);
+                            context.ㄚ.ォ(ヵ.ヾ);
+                        }
+                        else
+                            context.ㄚ.ァ();
+
+                        break;
+                    }
+
+                case ValueKind.ᗽ:{
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        if (!ㆋ(context, (UnaryNode)node))
+                            return false;
+
+                        return true;
+                    }
+
+                case ValueKind.ጞ:{
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        if (!EmitBinaryOperation(context, (BinaryNode)node))
+                            return false;
+
+                        return true;
+                    }
+
+                case ValueKind.ᒆ:{
+                        if (mode != EmitMode.get_default && mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        if (!EmitCall(context, (CallNode)node))
+                            return false;
+
+                        return true;
+                    }
+
+                case ValueKind.ඨ:{
+                        if (mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        // A failure here is only reported. The case still breaks out and counts
+                        // one push.
+                        if (!ᚚ(context, (ᅀ)node))
+                            context.jto.ggm(node, ErrorCode.GenInternalError, "D02");
+
+                        break;
+                    }
+
+                case ValueKind.ᘋ:{
+                        // For volatile fields, the Volatile prefix must come immediately before
+                        // the field access.
+                        if (((FieldAccessExpression)node).jja.ᖱ)
+                            context.ㄚ.Ԧ(ベ.Volatile);
+
+                        // The field is resolved before the mode is checked, so a removed field is
+                        // reported in every mode.
+                        と field = context.jtn.ᕻ(((FieldAccessExpression)node).ৼ, ((FieldAccessExpression)node).jja);
+                        if (field == null)
+                        {
+                            // The diagnostic is reported at node.ด rather than at the node.
+                            context.jto.ggm(node.ด, ErrorCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
+                            return false;
+                        }
+
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                            context.ㄚ.ッ(field, false);
+                        else
+                            if (mode == EmitMode.get_or_address)
+                                context.ㄚ.ッ(field, true);
+                            else
+                                context.ㄚ.ヅ(field);
+
+                        break;
+                    }
+
+                case ValueKind.ᘂ:{
+                        var member = (ParamRefNode)node;
+                        var targetType = context.jto.GetArgumentType(context.ᒆ, member.jtr);
+                        // A store expects the receiver to be on the stack already. In get modes
+                        // the receiver is emitted here.
+                        if (mode != EmitMode.set_value)
+                        {
+                            // The ㅼ pre-step runs before the receiver is emitted, and the matching
+                            // ㅿ step runs after the access.
+                            if (!ㅼ(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
+                                return false;
+
+                            // For a receiver whose type is of kind ᓶ, the value is loaded and then
+                            // goes through EmitLoadType. A value-type receiver is addressed so
+                            // that the field is read in place, and a reference receiver is loaded
+                            // as a value.
+                            if (targetType != null && targetType.Kind == ᄙ.ᓶ)
+                            {
+                                if (!EmitNode(context, member.jtr, EmitMode.get_value))
+                                    return false;
+
+                                context.ㄚ.EmitLoadType(context.jtn.ա(targetType));
+                            }
+                            else
+                                if (targetType != null && targetType.IsValueType)
+                                {
+                                    if (!EmitNode(context, member.jtr, EmitMode.get_or_address))
+                                        return false;
+                                }
+                                else
+                                    if (!EmitNode(context, member.jtr, EmitMode.get_value))
+                                        return false;
+                        }
+
+                        // The +1 here is offset by the -2 after the access, together with the
+                        // shared update at the end.
+                        context.ㄪ(1);
+                        と target = context.jtn.ᕻ(targetType, member.jtq);
+                        if (target == null)
+                        {
+                            context.jto.ggm(node.ด, ErrorCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
+                            return false;
+                        }
+
+                        // The volatile prefix is emitted only after target resolution succeeds, so
+                        // a failed lookup does not leave a dangling prefix.
+                        if (member.jtq.ᖱ)
+                            context.ㄚ.Ԧ(ベ.Volatile);
+
+                        // When the parent is an assignment target of kind ᘟ, the field is loaded
+                        // as a value regardless of mode.
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value || ((ExpressionRef)node).Փ != null && ((ExpressionRef)node).Փ.ValueKind == ValueKind.ᘟ)
+                            context.ㄚ.ヂ(target, false);
+                        else
+                            if (mode == EmitMode.get_or_address)
+                                context.ㄚ.ヂ(target, true);
+                            else
+                                context.ㄚ.ツ(target);
+
+                        context.ㄪ(-2);
+                        if (mode != EmitMode.set_value)
+                            if (!ㅿ(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
+                                return false;
+
+                        break;
+                    }
+
+                case ValueKind.ᘌ:{
+                        var arrayAccess = (ArgumentsNode)node;
+                        type = context.jto.GetArgumentType(context.ᒆ, arrayAccess.jiw);
+                        // Bounded arrays compute the element address through a separate helper.
+                        // Get-value modes then dereference it.
+                        if (type is BoundedArray)
+                        {
+                            if (mode == EmitMode.set_value)
+                            {
+                                // A store into a bounded-array element consumes the address and
+                                // the value.
+                                context.ㄪ(-2);
+                                context.ㄚ.サ(context.jtn.ա(context.jto.GetArgumentType(context.ᒆ, node)));
+                            }
+                            else
+                            {
+                                if (!ㆺ(context, arrayAccess.jiw, EmitMode.get_or_address) || !EmitNode(context, arrayAccess.jiw, EmitMode.get_or_address) || !EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess))
+                                    return false;
+
+                                if (mode != EmitMode.get_or_address)
+                                    context.ㄚ.ゲ(context.jtn.ա(context.jto.GetArgumentType(context.ᒆ, node)));
+                            }
+
+                            return true;
+                        }
+
+                        int[] boundsExpr;
+                        ڎ indexType;
+                        int[] bounds;
+                        // Nested multi-dimensional arrays are accessed through the array type's
+                        // generated get, set and address methods.
+                        if (type.Kind == ᄙ.ᓵ && NeedsNestedArray(type))
+                        {
+                            if (mode != EmitMode.set_value)
+                            {
+                                boundsExpr = ((ArrayType)type).LowBounds;
+                                // The number of indices must equal the array's rank. The
+                                // diagnostic reports the expected count.
+                                if (boundsExpr.Length != arrayAccess.ا)
+                                {
+                                    context.jto.ggm(arrayAccess, ErrorCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
+                                    return false;
+                                }
+
+                                if (!EmitNode(context, arrayAccess.jiw, EmitMode.get_value))
+                                    return false;
+
+                                index = 0;
+                                for (; index < arrayAccess.ا; index++)
+                                {
+                                    indexType = context.jto.GetArgumentType(context.ᒆ, arrayAccess[index]);
+                                    // Each index must be ordinal: an integer kind, an enum, or a
+                                    // kind whose code is 1 or 2.
+                                    if (indexType == null || !ڇ.ڤ(indexType.ል) && indexType.ል != 2 && !indexType.IsEnum && indexType.ል != 1)
+                                    {
+                                        context.jto.ggm(arrayAccess[index], ErrorCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                        return false;
+                                    }
+
+                                    if (!EmitNode(context, arrayAccess[index], EmitMode.get_value))
+                                        return false;
+
+                                    // Indices whose kind code is not 7 are converted with ォ before
+                                    // use.
+                                    if (indexType.ል != 7)
+                                        context.ㄚ.ォ(ヵ.ヶ);
+
+                                    // Non-zero low bounds are subtracted, so the index is
+                                    // zero-based. For example, with a low bound of 5, an index of
+                                    // 7 becomes 2.
+                                    if (boundsExpr[index] != 0)
+                                    {
+                                        context.ㄪ(1);
+                                        ((IStackBuilder)context.ㄚ).ィ(boundsExpr[index]);
+                                        context.ㄪ(-1);
+                                        context.ㄚ.Ԧ(ベ.Sub);
+                                    }
+                                }
+                            }
+
+                            switch (mode)
+                            {
+                                case EmitMode.set_value :
+                                    context.ㄚ.オ(RefKind.ᑹ, context.jtn.ᕼ(((ArrayType)type).jgj));
+                                    // The array and all the indices are consumed. The value
+                                    // pushed, or for a store the value consumed, is settled by the
+                                    // shared update.
+                                    context.ㄪ(-(arrayAccess.ا + 1));
+
+                                    break;
+
+                                case EmitMode.get_default :
+                                case EmitMode.get_value :
+                                    context.ㄚ.オ(RefKind.ᑹ, context.jtn.ᕼ(((ArrayType)type).jgh));
+                                    context.ㄪ(-(arrayAccess.ا + 1));
+
+                                    break;
+
+                                case EmitMode.get_or_address :
+                                    context.ㄚ.オ(RefKind.ᑹ, context.jtn.ᕼ(((ArrayType)type).jgi));
+                                    context.ㄪ(-(arrayAccess.ا + 1));
+
+                                    break;
+
+                                default :
+                                    return false;
+                            }
+                        }
+                        else
+                        {
+                            if (mode != EmitMode.set_value)
+                            {
+                                // Single-dimension access requires exactly one index.
+                                if (arrayAccess.ا != 1)
+                                {
+                                    context.jto.ggm(arrayAccess, ErrorCode.EcgWrongNumberOfIndices, "1");
+                                    return false;
+                                }
+
+                                if (!EmitNode(context, arrayAccess.jiw, EmitMode.get_value))
+                                    return false;
+
+                                bounds = type.LowBounds;
+                                type = context.jto.GetArgumentType(context.ᒆ, arrayAccess[0]);
+                                if (type == null || !ڇ.ڤ(type.ል) && type.ል != 1 && !type.IsEnum && type.ል != 2)
+                                {
+                                    context.jto.ggm(arrayAccess[0], ErrorCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
+                                    return false;
+                                }
+
+                                // A constant index on an array with a non-zero low bound is
+                                // adjusted at compile time. For example, an index of 7 with a low
+                                // bound of 5 pushes 2.
+                                if (bounds != null && bounds.Length > 0 && bounds[0] != 0 && arrayAccess[0].ValueKind == ValueKind.ඨ)
+                                {
+                                    ((IStackBuilder)context.ㄚ).ィ(((ᅀ)arrayAccess[0]).Value.ڔ - bounds[0]);
+                                    context.ㄪ(1);
+                                }
+                                else
+                                {
+                                    if (!EmitNode(context, arrayAccess[0], EmitMode.get_value))
+                                        return false;
+
+                                    if (type.ል != 7)
+                                        context.ㄚ.ォ(ヵ.ヶ);
+
+                                    if (bounds != null && bounds.Length > 0 && bounds[0] != 0)
+                                    {
+                                        ((IStackBuilder)context.ㄚ).ィ(bounds[0]);
+                                        context.ㄚ.Ԧ(ベ.Sub);
+                                        context.ㄪ(1);
+                                        context.ㄪ(-1);
+                                    }
+                                }
+                            }
+
+                            // The array type is read again because the type variable was
+                            // overwritten with the index type above.
+                            type = context.jto.GetArgumentType(context.ᒆ, arrayAccess.jiw);
+                            if (type == null)
+                            {
+                                context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                                return false;
+                            }
+
+                            // The array and the index are consumed. A load pushes one element
+                            // through the shared +1, and a store takes one more through the shared
+                            // -1.
+                            context.ㄪ(-2);
+                            if (mode == EmitMode.get_or_address)
+                                context.ㄚ.ジ(context.jtn.ա(type.SubType), true);
+                            else
+                                if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                                    context.ㄚ.ジ(context.jtn.ա(type.SubType), false);
+                                else
+                                    context.ㄚ.ス(context.jtn.ա(type.SubType));
+                        }
+
+                        break;
+                    }
+
+                case ValueKind.ᘍ:{
+                        if (mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        type = context.jto.GetArgumentType(context.ᒆ, ((MemberAccessExpression)node).Target);
+                        if (type == null)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            return false;
+                        }
+
+                        // A target that is already a constant handle, or wraps one, is addressed
+                        // directly. Any other target is first copied into a temporary.
+                        if (((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᘄ || ((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᗼ && ((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ is ᄿ && ((ᄿ)((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ).ValueKind == ValueKind.ᘄ)
+                            local = null;
+                        else
+                        {
+                            local = new ConstantHandle(context.ᒆ.ᜁ(type));
+                            local.ด.ጷ(node.ด);
+                            // The result of the conversion is not checked here.
+                            EmitImplicitConversion(context, ((MemberAccessExpression)node).Target, local);
+                        }
+
+                        var stmt = EmitElementAddress(context, local == null ? ((MemberAccessExpression)node).Target : local, ((MemberAccessExpression)node).Member);
+                        if (stmt == null)
+                            return false;
+
+                        // A failure here only sets a flag on jtn. The case still returns true.
+                        if (!EmitNode(context, stmt, EmitMode.get_value))
+                            context.jtn.〤 = true;
+
+                        // The temporary is released only after the element has been emitted,
+                        // because stmt refers to it.
+                        if (local != null)
+                            context.ᒆ.ᜂ(local.jhw);
+
+                        return true;
+                    }
+
+                case ValueKind.ᇥ:{
+                        return EmitNode(context, context.ㄜ, mode);
+                    }
+
+                case ValueKind.ᘄ:{
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                            context.ㄚ.ゟ(((ConstantHandle)node).jhw, false);
+                        else
+                            if (mode == EmitMode.get_or_address)
+                                context.ㄚ.ゟ(((ConstantHandle)node).jhw, true);
+                            else
+                                context.ㄚ.EmitLdcI4(((ConstantHandle)node).jhw);
+
+                        break;
+                    }
+
+                case ValueKind.ᘇ:{
+                        index = ((ArgumentLoad)node).ᙹ;
+                        // When ላ is false, the index is shifted by one because slot 0 is taken by
+                        // self.
+                        if (!context.ᒆ.ላ)
+                            index++;
+
+                        // Non-positional parameters hold an address, so get modes dereference it
+                        // and stores go through it.
+                        var outerParameter = !(context.ᒆ.jsy[((ArgumentLoad)node).ᙹ].ᇣ == ᄣ.Positional);
+                        if (outerParameter)
+                        {
+                            if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                            {
+                                context.ㄚ.EmitLoadArgument(index, false);
+                                context.ㄚ.ゲ(context.jtn.ա(context.ᒆ.jsy[((ArgumentLoad)node).ᙹ].ԛ));
+                            }
+                            else
+                                if (mode == EmitMode.get_or_address)
+                                    context.ㄚ.EmitLoadArgument(index, false);
+                                else
+                                {
+                                    // An indirect store consumes the address, and the shared -1
+                                    // consumes the value.
+                                    context.ㄪ(-1);
+                                    context.ㄚ.サ(context.jtn.ա(context.ᒆ.jsy[((ArgumentLoad)node).ᙹ].ԛ));
+                                }
+                        }
+                        else
+                            if (mode == EmitMode.get_default || mode == EmitMode.get_value)
+                                context.ㄚ.EmitLoadArgument(index, false);
+                            else
+                                if (mode == EmitMode.get_or_address)
+                                    context.ㄚ.EmitLoadArgument(index, true);
+                                else
+                                    context.ㄚ.ゞ(index);
+
+                        break;
+                    }
+
+                case ValueKind.ৼ:{
+                        context.jto.ggm(node, ErrorCode.GenTypeMismatch, Resources.COTypeIdentifier);
+                        return false;
+                    }
+
+                case ValueKind.ᘚ:{
+                        // A ᛃ value of -1 stands for no result slot, so a default value is emitted
+                        // instead.
+                        if (((ConstantNode)node).ᛃ == -1)
+                            return EmitNode(context, new DefaultValueNode(), mode);
+
+                        var resultParameter = new ArgumentLoad(((ConstantNode)node).ᛃ);
+                        // The new node copies the source position so that diagnostics point at the
+                        // original node.
+                        resultParameter.ด.ጷ(node.ด);
+                        return EmitNode(context, resultParameter, mode);
+                    }
+
+                case ValueKind.ᘟ:{
+                        if (mode == EmitMode.get_value)
+                        {
+                            // These lookups are made only for their effect on the type
+                            // information. Their results are not used.
+                            context.jto.GetArgumentType(context.ᒆ, ((AssignmentTarget)node).jid);
+                            context.jto.GetArgumentType(context.ᒆ, node);
+                            if (!EmitNode(context, ((AssignmentTarget)node).jid, mode))
+                                return false;
+
+                            if (!ㅾ(context, (AssignmentTarget)node))
+                                return false;
+
+                            return true;
+                        }
+
+                        context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                        return false;
+                    }
+
+                case ValueKind.ᘢ:{
+                        if (mode != EmitMode.get_value)
+                        {
+                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            return false;
+                        }
+
+                        return EmitCompositeValue(context, (CompositeValue)node);
+                    }
+
+                case ValueKind.ᘙ:{
+                        return EmitNode(context, ((TypeSymbol)node).BaseType, mode);
+                    }
+
+                case ValueKind.ᘔ:{
+                        return EmitNode(context, ((AnonymousFieldValue)node).jig.ඨ, mode);
+                    }
+
+                default:
+                    context.jto.ggm(node, ErrorCode.GenInternalError, "D03");
+                    return false;
+            }
+            // Shared depth update for cases that break out: a store takes one value off the stack,
+            // and a load pushes one.
+            if (mode == EmitMode.set_value)
+                context.ㄪ(-1);
+            else
+                context.ㄪ(1);
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,144 @@
+using System;
+
+#pragma warning disable 1591, 0419, 1574, 1587
+namespace AspectBinding
+{
+	/// <summary>
+	/// Index-based accessors pass the index straight to the argument lists, so out-of-range indexes
+	/// fail there.
+	/// </summary>
+	internal class AttributeWrapper : TypeWrapperBase, BranoMex.Prirara.Cirrus.IAttribute, BranoMex.Prirara.Cirrus.IAttributeDefinition
+	{
+		private CodeModel.AspectDeclaration declaration;
+
+		private CodeModel.AttributeTarget target;
+
+		private CodeModel.DisplayContext displayContext;
+
+		public AttributeWrapper(CompilerHost host, CodeModel.DisplayContext displayContext, CodeModel.AspectDeclaration declaration, CodeModel.AttributeTarget target)
+			: base(host)
+		{
+			this.target = target;
+			this.declaration = declaration;
+			this.displayContext = displayContext;
+		}
+
+		public BranoMex.Prirara.Cirrus.IType Type
+		{
+			get
+			{
+				// Before resolution there is no constructor, so the declared attribute type is
+				// reported; afterwards the constructor's declaring type wins.
+				if (declaration.Constructor == null)
+				{
+					return Host.WrapType(declaration.AttributeType);
+				}
+				return Host.WrapType(declaration.Constructor.DeclaringType);
+			}
+			set
+			{
+				// Clear the resolved constructor first, or the getter would keep reporting its
+				// declaring type instead of the newly assigned type.
+				declaration.Constructor = null;
+				declaration.AttributeType = CompilerHost.UnwrapType(value);
+			}
+		}
+
+		public void AddParameter(BranoMex.Prirara.Cirrus.Values.Value value)
+		{
+			// A value that cannot be turned into an expression is rejected here, so no null
+			// positional argument is ever appended.
+			CodeModel.Expression expression = Host.BuildValue(displayContext, null, value);
+			if (expression == null)
+			{
+				throw new System.ArgumentNullException("value");
+			}
+			declaration.Arguments.Add(expression, (CodeModel.TypeSymbol)null, CodeModel.ArgumentKind.Positional);
+		}
+
+		public void ResolveMembers()
+		{
+			Frontend.ScopeContext scope = Host.GetScope((CodeModel.ClassSymbol)null);
+			// Resolution failure does not throw; it only marks the compilation as having errors.
+			if (!Host.Context.ResolveAttribute(scope.aFile as Frontend.Session, scope, declaration, target))
+			{
+				Host.Context.HasErrors = true;
+			}
+		}
+
+		public void SetParameter(int index, BranoMex.Prirara.Cirrus.Values.Value value)
+		{
+			// Unlike AddParameter, a value that builds to null is stored as is.
+			declaration.Arguments[index].Value = Host.BuildValue(displayContext, null, value);
+		}
+
+		public void DeleteParameter(int index)
+		{
+			declaration.Arguments.RemoveAt(index);
+		}
+
+		public void SetNamedParameterValue(int index, BranoMex.Prirara.Cirrus.Values.Value value)
+		{
+			declaration.NamedArguments[index].Value = Host.BuildValue(displayContext, null, value);
+		}
+
+		public void DeleteNamedParameter(int index)
+		{
+			declaration.NamedArguments.RemoveAt(index);
+		}
+
+		public void AddNamedParameter(string name, BranoMex.Prirara.Cirrus.Values.Value value)
+		{
+			CodeModel.NamedArgument argument = declaration.NamedArguments.Add();
+			argument.Value = Host.BuildValue(displayContext, null, value);
+			// The argument is added before its name is set, keeping both the raw name and its
+			// normalized form for lookup.
+			argument.Initialize(name, CodeModel.Identifiers.Normalize(name));
+		}
+
+		public bool GetNamedParameterIsProperty(int index)
+		{
+			// A named argument that is not a field is reported as a property.
+			return !declaration.NamedArguments[index].IsField;
+		}
+
+		public string GetNamedParameterName(int index)
+		{
+			return declaration.NamedArguments[index].RawName;
+		}
+
+		public BranoMex.Prirara.Cirrus.Values.Value GetNamedParameterValue(int index)
+		{
+			return Host.WrapValue(declaration.NamedArguments[index].Value);
+		}
+
+		public BranoMex.Prirara.Cirrus.Values.Value GetParameter(int index)
+		{
+			return Host.WrapValue(declaration.Arguments[index].Value);
+		}
+
+		public BranoMex.Prirara.Cirrus.IMethod Constructor
+		{
+			get
+			{
+				return Host.WrapMethod(declaration.Constructor);
+			}
+		}
+
+		public int NamedParameterCount
+		{
+			get
+			{
+				return declaration.NamedArgumentCount;
+			}
+		}
+
+		public int ParameterCount
+		{
+			get
+			{
+				return declaration.ArgumentCount;
+			}
+		}
+	}
+}

@@ -1,0 +1,2337 @@
+namespace AspectBinding
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Reflection;
+    using BranoMex.Prirara.Cirrus;
+    using BranoMex.Prirara.Cirrus.Values;
+    using BranoMex.Prirara.Cirrus.Statements;
+    using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
+
+    internal class CompilerHost : MarshalByRefObject, IEqualityComparer<CodeModel.ModelElement>, IServices
+    {
+        ///////////////////////////////////////////////////////////////////////
+        // Fields
+
+        internal Semantics.CompilerProject Context;
+        private AttributeApplier scope;
+        private Dictionary<CodeModel.ModelElement, TypeWrapperBase> wrappers; // element mapping
+        private Semantics.ScopeContext currentScope;
+        private CodeModel.SourceLocation currentPosition;
+        private Parsing.Tokenizer typeParser;
+
+        ///////////////////////////////////////////////////////////////////////
+        // ctor
+
+        public CompilerHost(Semantics.CompilerProject project)
+        {
+            Context = project;
+
+            // The comparer passed here is this host, so two distinct type symbols that the
+            // overload resolver considers equal share one wrapper. The initial capacity of 512
+            // only presizes the table.
+            wrappers = new Dictionary<CodeModel.ModelElement, TypeWrapperBase>(512, this);
+        }
+
+        public AttributeApplier Scope
+        {
+            get { return scope; }
+            set { scope = value; }
+        }
+
+        public bool Equals(CodeModel.ModelElement x, CodeModel.ModelElement y)
+        {
+            if (x == null)
+            {
+                if (y == null)
+                    return true;
+                else
+                    return false;
+            }
+            if (y == null)
+                return false;
+
+            // Types compare structurally, so two separately built instances of the same generic or
+            // array type map to one key. Every other kind of element compares by reference.
+            if (x.ElementKind == CodeModel.MemberKind.Type && y.ElementKind == CodeModel.MemberKind.Type)
+                return CodeModel.OverloadResolver.TypesEqual(x as CodeModel.TypeSymbol, y as CodeModel.TypeSymbol, false, null, false);
+            else
+                return x == y;
+        }
+
+        /// <summary>
+        /// The hash has to agree with Equals. Two types that TypesEqual treats as equal must hash
+        /// alike, which is why types hash by display name rather than by identity.
+        /// </summary>
+        public int GetHashCode(CodeModel.ModelElement element)
+        {
+            if (element == null)
+                return 0;
+
+            switch (element.ElementKind)
+            {
+                case CodeModel.MemberKind.Type:
+                    // Structurally equal types are expected to produce the same display name, so
+                    // they land in the same bucket.
+                    return CodeModel.TypeNames.GetDisplayTypeName((CodeModel.TypeSymbol)element).GetHashCode();
+                case CodeModel.MemberKind.Parameter:
+                    CodeModel.ParameterSymbol parameter = element as CodeModel.ParameterSymbol;
+                    // A parameter's hash combines its name with its declaring member's hash.
+                    // Parameters of different members with the same name then spread out, and a
+                    // null name contributes 0.
+                    return (parameter.Name != null ? parameter.Name.GetHashCode() : 0) ^ GetHashCode(parameter.DeclaringMember);
+                case CodeModel.MemberKind.Field:
+                case CodeModel.MemberKind.Constant:
+                case CodeModel.MemberKind.Event:
+                case CodeModel.MemberKind.Property:
+                case CodeModel.MemberKind.Method:
+                    CodeModel.MemberSymbol member = element as CodeModel.MemberSymbol;
+                    // A member-kind element that is not a MemberSymbol falls back to its own hash,
+                    // XORed with a fixed constant.
+                    if (member == null)
+                        return element.GetHashCode() ^ 1231261;
+                    // Members hash by declaring type's full name plus member name. Overloads
+                    // therefore collide in one bucket and are told apart only by reference
+                    // equality in Equals.
+                    return member.DeclaringType.FullName.GetHashCode() ^ (member.Name != null ? member.Name.GetHashCode() : 0);
+                case CodeModel.MemberKind.Attribute:
+                    // Attribute declarations hash by their index, offset by a constant. For
+                    // example, index 3 gives 87657.
+                    return 87654 + ((CodeModel.AspectDeclaration)element).Index;
+                case CodeModel.MemberKind.AttributeList:
+                    // Attribute lists hash by their element count, so lists with equal counts
+                    // collide and reference equality separates them.
+                    return 12345678 + ((CodeModel.AttributeList)element).Count;
+                case CodeModel.MemberKind.Implements:
+                    CodeModel.ConstantExpression implements = (CodeModel.ConstantExpression)element;
+                    // The implements clause hash mixes its modifiers with the hashes of its
+                    // container, value type and owner.
+                    return (int)implements.Modifiers ^ GetHashCode(implements.Container) ^ GetHashCode(implements.ValueType) ^ GetHashCode(implements.Owner);
+
+                // and now as a last resort
+                default:
+                    return element.GetHashCode();
+            }
+        }
+
+        /// <summary>
+        /// Returns the single cached adapter for a type, creating it on first request. Callers can
+        /// rely on getting the same adapter instance for structurally equal types, and null maps to
+        /// null.
+        /// </summary>
+        public TypeAdapter WrapType(CodeModel.TypeSymbol type)
+        {
+            if (type == null)
+                return null;
+
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(type, out wrapper))
+            {
+                switch (type.Kind)
+                {
+                    case CodeModel.TypeKind.Simple:
+                        wrapper = new ElementBase(this, type);
+                        break;
+                    case CodeModel.TypeKind.GenericInstance:
+                        wrapper = new GenericInstanceAdapter(this, type);
+                        break;
+                    case CodeModel.TypeKind.GenericParameter:
+                    case CodeModel.TypeKind.TypeGenericParameter:
+                    case CodeModel.TypeKind.MethodGenericParameter:
+                        // Generic parameter kinds get a richer adapter only when the symbol is an
+                        // actual GenericParam. Otherwise the plain parameter adapter is used.
+                        if (type is CodeModel.GenericParam)
+                            wrapper = new GenericParameterAdapter(this, (CodeModel.GenericParam)type);
+                        else
+                            wrapper = new TypeParameterAdapter(this, type);
+                        break;
+                    case CodeModel.TypeKind.Class:
+                        wrapper = new TypeDefinitionAdapter(this, (CodeModel.ClassSymbol)type);
+                        break;
+                    case CodeModel.TypeKind.Array:
+                        wrapper = new ArrayTypeAdapter(this, type);
+                        break;
+                    case CodeModel.TypeKind.MultiDimArray:
+                        wrapper = new MultiDimArrayTypeAdapter(this, type);
+                        break;
+                    case CodeModel.TypeKind.Pointer:
+                        wrapper = new PointerTypeAdapter(this, type);
+                        break;
+                    case CodeModel.TypeKind.Reference:
+                        wrapper = new ReferenceTypeAdapter(this, type);
+                        break;
+                    case CodeModel.TypeKind.Modified:
+                        wrapper = new ModifiedTypeAdapter(this, type);
+                        break;
+                    default:
+                        wrapper = new TypeAdapter(this, type);
+                        break;
+                }
+                // The adapter is cached before it is returned, so a later request for an equal
+                // type reuses it.
+                wrappers.Add(type, wrapper);
+            }
+            // The cast assumes every adapter created for a type symbol derives from TypeAdapter.
+            return (TypeAdapter)wrapper;
+        }
+
+        /// <summary>
+        /// The same caching scheme as WrapType. Method definitions get the definition adapter, and
+        /// other method symbols get the plain one.
+        /// </summary>
+        internal IMethod WrapMethod(CodeModel.MethodSymbol method)
+        {
+            if (method == null)
+                return null;
+
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(method, out wrapper))
+            {
+                if (method is CodeModel.MethodDefinition)
+                    wrapper = new MethodDefinitionAdapter(this, (CodeModel.MethodDefinition)method);
+                else
+                    wrapper = new MethodAdapter(this, method);
+                wrappers.Add(method, wrapper);
+            }
+            return (IMethod)wrapper;
+        }
+
+        /// <summary>
+        /// Item records, constants and other field symbols each get their own adapter. The cache
+        /// keeps one adapter per field.
+        /// </summary>
+        internal IField WrapField(CodeModel.FieldSymbol field)
+        {
+            if (field == null)
+                return null;
+
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(field, out wrapper))
+            {
+                if (field is CodeModel.ItemRecord)
+                    wrapper = new FieldAdapter(this, (CodeModel.ItemRecord)field);
+                else if (field.ElementKind == CodeModel.MemberKind.Constant)
+                    wrapper = new ConstantFieldAdapter(this, field);
+                else
+                    wrapper = new FieldSymbolAdapter(this, field);
+                wrappers.Add(field, wrapper);
+            }
+            return (IField)wrapper;
+        }
+
+        internal IEvent WrapEvent(CodeModel.EventSymbol @event)
+        {
+            if (@event == null)
+                return null;
+
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(@event, out wrapper))
+            {
+                if (@event is CodeModel.EventDefinition)
+                    wrapper = new EventAdapter(this, (CodeModel.EventDefinition)@event);
+                else
+                    wrapper = new EventSymbolAdapter(this, @event);
+                wrappers.Add(@event, wrapper);
+            }
+            return (IEvent)wrapper;
+        }
+
+        /// <summary>
+        /// Dispatches on element kind to the matching Wrap method. Kinds that are not field,
+        /// constant, event, method or property yield null.
+        /// </summary>
+        internal IMember WrapMember(CodeModel.MemberSymbol member)
+        {
+            if (member == null)
+                return null;
+
+            switch (member.ElementKind)
+            {
+                case CodeModel.MemberKind.Field:
+                case CodeModel.MemberKind.Constant:
+                    return WrapField((CodeModel.FieldSymbol)member);
+                case CodeModel.MemberKind.Event:
+                    return WrapEvent((CodeModel.EventSymbol)member);
+                case CodeModel.MemberKind.Method:
+                    return WrapMethod((CodeModel.MethodSymbol)member);
+                case CodeModel.MemberKind.Property:
+                    return WrapProperty((CodeModel.PropertySymbol)member);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Unlike the wrappers above there is no null check here, so callers must pass a non-null
+        /// property.
+        /// </summary>
+        internal IProperty WrapProperty(CodeModel.PropertySymbol property)
+        {
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(property, out wrapper))
+            {
+                if (property is CodeModel.PropertyDefinition)
+                    wrapper = new PropertyAdapter(this, (CodeModel.PropertyDefinition)property);
+                else
+                    wrapper = new PropertySymbolAdapter(this, property);
+                wrappers.Add(property, wrapper);
+            }
+            return (IProperty)wrapper;
+        }
+
+        /// <summary>
+        /// A non-null parameter is required. The Parameter branch of GetHashCode dereferences it.
+        /// </summary>
+        internal IParameter WrapParameter(CodeModel.ParameterSymbol parameter)
+        {
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(parameter, out wrapper))
+            {
+                if (parameter is CodeModel.SymbolDefinition)
+                    wrapper = new ParameterDefinitionAdapter(this, (CodeModel.SymbolDefinition)parameter);
+                else
+                    wrapper = new ParameterAdapter(this, parameter);
+                wrappers.Add(parameter, wrapper);
+            }
+            return (IParameter)wrapper;
+        }
+
+        internal IImplements WrapImplements(CodeModel.ConstantExpression implements)
+        {
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(implements, out wrapper))
+            {
+                wrapper = new ImplementsAdapter(this, implements);
+                wrappers.Add(implements, wrapper);
+            }
+            return (IImplements)wrapper;
+        }
+
+        /// <summary>
+        /// The display context and owner are used only when the adapter is first created. Later
+        /// calls for the same declaration return the cached adapter unchanged.
+        /// </summary>
+        internal IAttributeDefinition WrapAttributeDefinition(CodeModel.DisplayContext displayContext, CodeModel.AspectDeclaration declaration, CodeModel.ModelElement owner)
+        {
+            TypeWrapperBase wrapper;
+            if (!wrappers.TryGetValue(declaration, out wrapper))
+            {
+                wrapper = new AttributeDefinitionAdapter(this, displayContext, declaration, owner);
+                wrappers.Add(declaration, wrapper);
+            }
+            return (IAttributeDefinition)wrapper;
+        }
+
+        /// <summary>
+        /// Converts a compiler expression tree into the aspect framework's value model, recursing
+        /// into every subexpression. Null maps to null. An unsupported kind reports an error, marks
+        /// the build fatal and returns an UndefinedValue placeholder instead of throwing.
+        /// </summary>
+        internal Value ToCirrusValue(CodeModel.Expression expression)
+        {
+            if (expression == null)
+                return null;
+
+            switch (expression.ValueKind)
+            {
+                case CodeModel.ValueKind.SizeOf:
+                    return new SizeOfValue(WrapType(((CodeModel.ReturnExpression)expression).Type));
+
+                case CodeModel.ValueKind.Binary:
+                    // Any binary operator not listed below falls through to Xor.
+                    switch (((CodeModel.BinaryNode)expression).Operator)
+                    {
+                        case CodeModel.BinaryOp.Add:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Add);
+                        case CodeModel.BinaryOp.And:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.And);
+                        case CodeModel.BinaryOp.As:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.As);
+                        // Both integer division and ordinary division map to the single Div
+                        // operator, so the distinction is not carried across.
+                        case CodeModel.BinaryOp.IntegerDivide:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Div);
+                        case CodeModel.BinaryOp.Equal:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Equal);
+                        case CodeModel.BinaryOp.Greater:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Greater);
+                        case CodeModel.BinaryOp.GreaterOrEqual:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.GreaterOrEqual);
+                        case CodeModel.BinaryOp.IsNot:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.IsNot);
+                        case CodeModel.BinaryOp.Implies:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Implies);
+                        case CodeModel.BinaryOp.Divide:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Div);
+                        case CodeModel.BinaryOp.NotIn:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.NotIn);
+                        case CodeModel.BinaryOp.Is:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Is);
+                        case CodeModel.BinaryOp.Less:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Less);
+                        case CodeModel.BinaryOp.LessOrEqual:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.LessOrEqual);
+                        case CodeModel.BinaryOp.Modulo:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Mod);
+                        case CodeModel.BinaryOp.Multiply:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Mul);
+                        case CodeModel.BinaryOp.NotEqual:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.NotEqual);
+                        case CodeModel.BinaryOp.In:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.In);
+                        case CodeModel.BinaryOp.Or:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Or);
+                        case CodeModel.BinaryOp.Subtract:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Sub);
+                        case CodeModel.BinaryOp.ShiftLeft:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Shl);
+                        case CodeModel.BinaryOp.ShiftRight:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Shr);
+                        default:
+                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Xor);
+                    }
+
+                case CodeModel.ValueKind.Unary:
+                    // Any unary operator not listed is treated as a cast to the node's type.
+                    switch (((CodeModel.UnaryNode)expression).Operator)
+                    {
+                        case CodeModel.UnaryOp.Minus:
+                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Minus, WrapType(((CodeModel.UnaryNode)expression).Type));
+                        case CodeModel.UnaryOp.Plus:
+                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Plus, WrapType(((CodeModel.UnaryNode)expression).Type));
+                        case CodeModel.UnaryOp.BitwiseNot:
+                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.BitwiseNot, WrapType(((CodeModel.UnaryNode)expression).Type));
+                        case CodeModel.UnaryOp.Not:
+                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Not, WrapType(((CodeModel.UnaryNode)expression).Type));
+                        case CodeModel.UnaryOp.Dereference:
+                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Dereference, WrapType(((CodeModel.UnaryNode)expression).Type));
+                        case CodeModel.UnaryOp.AddressOf:
+                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.AddressOf, WrapType(((CodeModel.UnaryNode)expression).Type));
+                        default:
+                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Cast, WrapType(((CodeModel.UnaryNode)expression).Type));
+                    }
+
+                // A between expression carries two comparison operators, one for each bound. Any
+                // operator other than the four comparisons falls back to Less.
+                case CodeModel.ValueKind.Between:
+                    BinaryOperator left;
+                    switch (((CodeModel.ConditionalExpression2)expression).TrueType)
+                    {
+                        case CodeModel.BinaryOp.Less:
+                            left = BinaryOperator.Less;
+                            break;
+                        case CodeModel.BinaryOp.LessOrEqual:
+                            left = BinaryOperator.LessOrEqual;
+                            break;
+                        case CodeModel.BinaryOp.Greater:
+                            left = BinaryOperator.Greater;
+                            break;
+                        case CodeModel.BinaryOp.GreaterOrEqual:
+                            left = BinaryOperator.GreaterOrEqual;
+                            break;
+                        default:
+                            left = BinaryOperator.Less;
+                            break;
+                    }
+
+                    BinaryOperator right;
+                    switch (((CodeModel.ConditionalExpression2)expression).FalseType)
+                    {
+                        case CodeModel.BinaryOp.Less:
+                            right = BinaryOperator.Less;
+                            break;
+                        case CodeModel.BinaryOp.LessOrEqual:
+                            right = BinaryOperator.LessOrEqual;
+                            break;
+                        case CodeModel.BinaryOp.Greater:
+                            right = BinaryOperator.Greater;
+                            break;
+                        case CodeModel.BinaryOp.GreaterOrEqual:
+                            right = BinaryOperator.GreaterOrEqual;
+                            break;
+                        default:
+                            right = BinaryOperator.Less;
+                            break;
+                    }
+                    return new BetweenValue(ToCirrusValue(((CodeModel.ConditionalExpression2)expression).Condition), ToCirrusValue(((CodeModel.ConditionalExpression2)expression).WhenTrue), ToCirrusValue(((CodeModel.ConditionalExpression2)expression).WhenFalse), left, right);
+
+                case CodeModel.ValueKind.Range:
+                    return new RangeValue(ToCirrusValue(((CodeModel.BinaryExpression)expression).Left), ToCirrusValue(((CodeModel.BinaryExpression)expression).Right));
+
+                case CodeModel.ValueKind.ArrayLiteral:
+                    ArrayValue val = new ArrayValue();
+                    int count = 0;
+                    // The loop runs Count times while count walks upward from 0, so elements are
+                    // added in their original order.
+                    for (int i = ((CodeModel.ArrayExpression)expression).Count - 1; i >= 0; i--)
+                    {
+                        val.Add(ToCirrusValue(((CodeModel.ArrayExpression)expression)[count]));
+                        count++;
+                    }
+                    return val;
+
+                case CodeModel.ValueKind.NewArray:
+                    ArrayCtorCallValue arrayCtorCallValue = new ArrayCtorCallValue(WrapType(((CodeModel.ArrayAccessNode)expression).ArrayType) as IArrayType, new Value[0]);
+                    count = 0;
+                    // As with array literals, arguments are appended in source order.
+                    for (int i = ((CodeModel.ArrayAccessNode)expression).Arguments.Count - 1; i >= 0; i--)
+                    {
+                        arrayCtorCallValue.Parameters.Add(ToCirrusValue(((CodeModel.ArrayAccessNode)expression).Arguments[count].Value));
+                        count++;
+                    }
+                    return arrayCtorCallValue;
+
+                case CodeModel.ValueKind.Constant:
+                    return new DataValue(WrapType(((CodeModel.ConstantValueExpression)expression).Value.Type), ((CodeModel.ConstantValueExpression)expression).Value.Value);
+
+                case CodeModel.ValueKind.Nil:
+                    return new NilValue();
+
+                case CodeModel.ValueKind.Default:
+                    return new DefaultValue(WrapType(((CodeModel.NullableExpr)expression).Type));
+
+                case CodeModel.ValueKind.Parameter:
+                    return new ParamValue(((CodeModel.ArgumentLoad)expression).ParameterIndex);
+
+                case CodeModel.ValueKind.Local:
+                    return new LocalValue(((CodeModel.ConstantHandle)expression).LocalIndex);
+
+                case CodeModel.ValueKind.ByRef:
+                    // By-ref wrappers have no counterpart in the value model, so only the inner
+                    // expression is converted.
+                    return ToCirrusValue(((CodeModel.ByRefArgument)expression).Inner);
+
+                case CodeModel.ValueKind.TypeReference:
+                    return new TypeValue(WrapType(((CodeModel.LocalVariableExpression)expression).Type));
+
+                case CodeModel.ValueKind.TypeOf:
+                    return new TypeOfValue(WrapType(((CodeModel.LocalVariableExpression)expression).Type));
+
+                case CodeModel.ValueKind.IIf:
+                    return new IIfValue(ToCirrusValue(((CodeModel.ConditionalExpression)expression).Condition), ToCirrusValue(((CodeModel.ConditionalExpression)expression).FirstValue), ToCirrusValue(((CodeModel.ConditionalExpression)expression).SecondValue));
+
+                case CodeModel.ValueKind.Result:
+                    return new ResultValue();
+
+                case CodeModel.ValueKind.Self:
+                    return new SelfValue();
+
+                case CodeModel.ValueKind.MethodOf:
+                    List<IType> genericTypes = null;
+                    // A null argument list stays null, letting MethodOfValue tell a non-generic
+                    // reference apart from one with an empty type list.
+                    if (((CodeModel.CallExpression)expression).Arguments != null)
+                    {
+                        genericTypes = new List<IType>();
+                        for (int i = 0; i < ((CodeModel.CallExpression)expression).Arguments.Count; i++)
+                        {
+                            genericTypes.Add(WrapType(((CodeModel.CallExpression)expression).Arguments[i]));
+                        }
+                    }
+
+                    return new MethodOfValue(WrapMethod(((CodeModel.CallExpression)expression).Callee), WrapType(((CodeModel.CallExpression)expression).Receiver), genericTypes);
+
+                case CodeModel.ValueKind.FieldOf:
+                    return new FieldOfValue(WrapField(((CodeModel.AssignmentExpression)expression).Value), WrapType(((CodeModel.AssignmentExpression)expression).Target));
+
+                case CodeModel.ValueKind.ConstructorOf:
+                    return new ConstructorOfValue(WrapMethod(((CodeModel.IndexExpression)expression).Target), WrapType(((CodeModel.IndexExpression)expression).Index));
+
+                case CodeModel.ValueKind.StaticField:
+                    return new StaticValue(WrapType(((CodeModel.FieldAccessExpression)expression).Type), WrapField(((CodeModel.FieldAccessExpression)expression).Field));
+
+                case CodeModel.ValueKind.FieldAccess:
+                    return new FieldValue(ToCirrusValue(((CodeModel.ParamRefNode)expression).Instance), WrapField(((CodeModel.ParamRefNode)expression).Field));
+
+                case CodeModel.ValueKind.Length:
+                    return new LengthValue(ToCirrusValue(((CodeModel.CastExpression)expression).Operand));
+
+                case CodeModel.ValueKind.ProcPointer:
+                    // A proc pointer with no instance, or a nil instance, is bound to its type
+                    // instead. That gives a static method pointer over the wrapped SelfType.
+                    if (((CodeModel.MethodCallNode)expression).Self == null || ((CodeModel.MethodCallNode)expression).Self.ValueKind == CodeModel.ValueKind.Nil)
+                        return new ProcPtrValue(new TypeValue(WrapType(((CodeModel.MethodCallNode)expression).SelfType)), WrapMethod(((CodeModel.MethodCallNode)expression).Method));
+                    return new ProcPtrValue(ToCirrusValue(((CodeModel.MethodCallNode)expression).Self), WrapMethod(((CodeModel.MethodCallNode)expression).Method));
+
+                case CodeModel.ValueKind.NotNil:
+                    return new NotNilValue(ToCirrusValue(((CodeModel.AssignmentTarget)expression).Operand));
+
+                case CodeModel.ValueKind.Call:
+                    CodeModel.CallNode call = (CodeModel.CallNode)expression;
+                    Value[] parameters = new Value[call.Parameters.Count];
+                    IType[] genericParameters = new IType[call.Parameters.GenericArguments == null ? 0 : call.Parameters.GenericArguments.Count];
+                    for (int i = 0; i < call.Parameters.Count; i++) parameters[i] = ToCirrusValue(call.Parameters[i].Value);
+                    if (call.Parameters.GenericArguments != null) for (int i = 0; i < call.Parameters.GenericArguments.Count; i++) genericParameters[i] = WrapType(call.Parameters.GenericArguments[i]);
+                    // Object initializer calls become NewValue. Every other call becomes a
+                    // ProcValue with its receiver, method, generic arguments and inherited flag.
+                    if (call.CallKind == CodeModel.CallKind.ObjectInitializer)
+                    {
+                        // Delegate construction arrives as two arguments: the target object and a
+                        // proc pointer. They are folded into one ProcPtrValue whose Self is the
+                        // target. That assumes a delegate call carries at least two parameters.
+                        if (call.Method != null && call.Method.DeclaringType.IsDelegate || (call.SelfType != null && call.SelfType.IsDelegate && parameters.Length == 2))
+                        {
+                            // invoke constructor case -> first param into self.
+                            if (parameters[1].Kind == ValueKind.ProcPointer && parameters[0].Kind != ValueKind.Nil)
+                                ((ProcPtrValue)parameters[1]).Self = parameters[0];
+                            parameters = new Value[] { parameters[1] };
+                        }
+                        // The constructed type comes from SelfType when present, then from a type
+                        // reference receiver, and finally from the method's declaring type.
+                        IType parentType;
+                        if (call.SelfType != null)
+                            parentType = WrapType(call.SelfType);
+                        else if (call.Self != null && call.Self.ValueKind == CodeModel.ValueKind.TypeReference)
+                            parentType = WrapType(((CodeModel.LocalVariableExpression)call.Self).Type);
+                        else
+                            parentType = WrapType(call.Method.DeclaringType);
+                        return new NewValue(parentType, parameters);
+                    }
+                    return new ProcValue(ToCirrusValue(call.Self), WrapMethod(call.Method), genericParameters, call.IsInherited, parameters);
+
+                case CodeModel.ValueKind.Coalesce:
+                    CodeModel.CompositeValue coalesce = (CodeModel.CompositeValue)expression;
+                    Value[] coalesceParameters = new Value[coalesce.Arguments.Count];
+                    for (int i = 0; i < coalesce.Arguments.Count; i++)
+                        coalesceParameters[i] = ToCirrusValue(coalesce.Arguments[i].Value);
+
+                    return new CoalesceValue(coalesceParameters);
+
+                case CodeModel.ValueKind.Slice:
+                    CodeModel.ArgumentsNode slice = (CodeModel.ArgumentsNode)expression;
+                    Value[] sliceParameters = new Value[slice.Count];
+                    for (int i = 0; i < slice.Count; i++)
+                        sliceParameters[i] = ToCirrusValue(slice[i]);
+                    return new SubArrayValue(ToCirrusValue(slice.Target), sliceParameters);
+
+                default:
+                    Context.ReportError(expression, Semantics.OpCode.ValueNotSupportedInAspect, "");
+                    // Marking the build fatal ensures compilation stops even though conversion
+                    // goes on with an undefined value.
+                    Context.HasFatalError = true;
+                    return new UndefinedValue();
+            }
+        }
+
+        /// <summary>
+        /// Returns the compiler symbol behind an adapter. Any IType not implemented by TypeAdapter
+        /// yields null.
+        /// </summary>
+        internal static CodeModel.TypeSymbol UnwrapType(IType type) { return (type is TypeAdapter ? ((TypeAdapter)type).Symbol : null); }
+
+        /// <summary>
+        /// Converts an aspect value back into a compiler expression. The element is the statement
+        /// node the value will sit under; named and statement-bound locals are resolved by walking
+        /// up its parents. Most kinds are resolved or checked right away. Null is returned when
+        /// checking fails, and CirrusException is thrown for values that cannot be placed here.
+        /// </summary>
+        internal CodeModel.Expression BuildValue(CodeModel.DisplayContext displayContext, CodeModel.ElementBase2 element, Value value)
+        {
+            if (value == null)
+                return null;
+
+            CodeModel.Expression result;
+            switch (value.Kind)
+            {
+                case ValueKind.NamedLocal:
+                    string name1 = CodeModel.TypeNames.Normalize(((NamedLocalValue)value).Name);
+                    // The search goes from the innermost enclosing node outward, so an inner
+                    // declaration shadows an outer one with the same normalized name.
+                    for (CodeModel.ElementBase2 currItem0 = element; currItem0 != null; currItem0 = currItem0.Parent)
+                        switch (currItem0.Kind)
+                        {
+                            case CodeModel.NodeKind2.Begin:
+                                CodeModel.BlockNode2 currBeginItem = (CodeModel.BlockNode2)currItem0;
+                                for (int i = 0; i < currBeginItem.Locals.Count; i++)
+                                    if (currBeginItem.Locals[i].Declaration.Variable.NormalizedName == name1)
+                                        return currBeginItem.Locals[i].Declaration;
+                                break;
+                            case CodeModel.NodeKind2.Except:
+                                CodeModel.ExceptHandler currExceptItem = (CodeModel.ExceptHandler)currItem0;
+                                if (currExceptItem.ExceptionVariable != null && currExceptItem.ExceptionVariable.Variable.NormalizedName == name1)
+                                    return currExceptItem.ExceptionVariable;
+                                break;
+                            case CodeModel.NodeKind2.With:
+                                CodeModel.StatementBlock currWithItem = (CodeModel.StatementBlock)currItem0;
+                                for (int i = 0; i < currWithItem.Count; i++)
+                                    if (currWithItem[i].NormalizedName == name1)
+                                        return new CodeModel.ExpressionWrapper(currWithItem[i]);
+                                break;
+                            case CodeModel.NodeKind2.For:
+                                CodeModel.ConditionalNode currForItem = (CodeModel.ConditionalNode)currItem0;
+                                // For a for loop, Body holds the iterator variable and Right holds
+                                // the expression that refers to it.
+                                if (currForItem.Body != null && name1 == currForItem.Body.NormalizedName)
+                                    return currForItem.Right;
+                                break;
+                            case CodeModel.NodeKind2.ForIn:
+                                CodeModel.NegatedConditional currForInItem = (CodeModel.NegatedConditional)currItem0;
+                                // A for-in loop may declare both an index variable (Tail) and an
+                                // item variable (Body). The index is checked first.
+                                if (currForInItem.Tail != null && name1 == currForInItem.Tail.NormalizedName)
+                                    return currForInItem.Alternative;
+                                if (currForInItem.Body != null && name1 == currForInItem.Body.NormalizedName)
+                                    return currForInItem.Right;
+                                break;
+                        }
+                    // The walk reached the root without finding the name.
+                    throw new CirrusException(Resources.FormatResource05(((NamedLocalValue)value).Name));
+
+                case ValueKind.Statement:
+                    CodeModel.BlockNode stmtValue = new CodeModel.BlockNode();
+                    stmtValue.PushValue = BuildValue(displayContext, element, ((StatementValue)value).PushValue);
+                    stmtValue.Statement = BuildStatement(element, displayContext, ((StatementValue)value).Statement, null);
+                    result = stmtValue;
+                    break;
+
+                case ValueKind.Nil:
+                    result = new CodeModel.LiteralNode();
+                    break;
+
+                case ValueKind.Default:
+                    result = new CodeModel.NullableExpr(UnwrapType(((DefaultValue)value).Type));
+                    break;
+
+                case ValueKind.NotNil:
+                    CodeModel.Expression term0 = BuildValue(displayContext, element, ((NotNilValue)value).SubValue);
+                    CodeModel.TypeSymbol type0 = Context.GetArgumentType(displayContext, term0);
+                    // For a nullable operand the result type is the underlying type, the first
+                    // generic argument.
+                    if (type0 != null && type0.IsNullable) type0 = type0.GetGenInstParam(0);
+                    result = new CodeModel.AssignmentTarget(term0, type0);
+                    break;
+
+                case ValueKind.Self:
+                    // Self exists only inside an instance method. Static methods and non-method
+                    // contexts are rejected.
+                    if (!(displayContext is CodeModel.MethodDefinition) || ((CodeModel.MethodDefinition)displayContext).IsStatic)
+                        throw new CirrusException(Resources.MsgAspectSelfNotAvailableHere);
+                    result = new CodeModel.NullExpression();
+                    break;
+
+                case ValueKind.Type:
+                    result = new CodeModel.LocalVariableExpression(null, UnwrapType(((TypeValue)value).Type));
+                    break;
+
+                case ValueKind.Local:
+                    // The local index has to fall within the method's local list. For example,
+                    // with 3 locals only 0 to 2 are accepted.
+                    if (!(displayContext is CodeModel.MethodDefinition) || ((LocalValue)value).LocalNo < 0 || ((LocalValue)value).LocalNo >= ((CodeModel.MethodDefinition)displayContext).Locals.Count)
+                        throw new CirrusException(Resources.FormatResource06(((LocalValue)value).LocalNo.ToString()));
+                    result = new CodeModel.ConstantHandle(((LocalValue)value).LocalNo);
+                    break;
+
+                case ValueKind.BeginLocal:
+                    CodeModel.Expression beginItemValue = null;
+                    for (CodeModel.ElementBase2 value0 = element; value0 != null; value0 = value0.Parent)
+                        if (value0.Data is BeginStatement)
+                        {
+                            // Begin locals are found by their position in the BeginStatement that
+                            // built the block. The same index selects the matching declaration in
+                            // the compiler block.
+                            int num0 = ((BeginStatement)value0.Data).Locals.IndexOf(((BeginLocalValue)value).LocalNo);
+                            if (num0 != -1)
+                            {
+                                beginItemValue = ((CodeModel.BlockNode2)value0).Locals[num0].Declaration;
+                                break;
+                            }
+                        }
+                    if (beginItemValue == null)
+                        throw new CirrusException(Resources.MsgAspectNoBeginStatementForLocal);
+                    result = beginItemValue;
+                    break;
+
+                case ValueKind.ExceptLocal:
+                    CodeModel.Expression exceptItemValue = null;
+                    for (CodeModel.ElementBase2 value1 = element; value1 != null; value1 = value1.Parent)
+                        if (value1.Data == ((ExceptLocalValue)value).Statement)
+                        {
+                            exceptItemValue = ((CodeModel.ExceptHandler)value1).ExceptionVariable;
+                            break;
+                        }
+                    if (exceptItemValue == null)
+                        throw new CirrusException(Resources.MsgAspectNoExceptStatementForLocal);
+                    result = exceptItemValue;
+                    break;
+
+                case ValueKind.UsingLocal:
+                    CodeModel.Expression usingItemValue = null;
+                    for (CodeModel.ElementBase2 value2 = element; value2 != null; value2 = value2.Parent)
+                        if (value2.Data == ((UsingLocalValue)value).Statement)
+                        {
+                            // A using or locking block holds its single resource variable at index
+                            // 0.
+                            usingItemValue = new CodeModel.ExpressionWrapper(((CodeModel.StatementBlock)value2)[0]);
+                            break;
+                        }
+                    if (usingItemValue == null)
+                        throw new CirrusException(Resources.MsgAspectNoUsingStatementForLocal);
+                    result = usingItemValue;
+                    break;
+
+                case ValueKind.LockingLocal:
+                    CodeModel.Expression lockingItemValue = null;
+                    for (CodeModel.ElementBase2 value3 = element; value3 != null; value3 = value3.Parent)
+                        if (value3.Data == ((LockingLocalValue)value).Statement)
+                        {
+                            lockingItemValue = new CodeModel.ExpressionWrapper(((CodeModel.StatementBlock)value3)[0]);
+                            break;
+                        }
+                    if (lockingItemValue == null)
+                        throw new CirrusException(Resources.MsgAspectNoLockingStatementForLocal);
+                    result = lockingItemValue;
+                    break;
+
+                case ValueKind.WithLocal:
+                    for (CodeModel.ElementBase2 value4 = element; value4 != null; value4 = value4.Parent)
+                        if (value4.Kind == CodeModel.NodeKind2.With)
+                        {
+                            CodeModel.StatementBlock currWithItem = (CodeModel.StatementBlock)value4;
+                            for (int i = 0; i < currWithItem.Count; i++)
+                                if (currWithItem[i].Data == ((WithLocalValue)value).Item)
+                                    return new CodeModel.ExpressionWrapper(currWithItem[i]);
+                            // Only the innermost with block is searched. The break stops the walk
+                            // there, even if the item was not found.
+                            break;
+                        }
+                    throw new CirrusException(Resources.FormatResource05(((WithLocalValue)value).Item.Name));
+
+                case ValueKind.ForLocal:
+                    CodeModel.Expression forItemValue = null;
+                    for (CodeModel.ElementBase2 value5 = element; value5 != null; value5 = value5.Parent)
+                        if (value5.Data == ((ForLocalValue)value).Statement)
+                        {
+                            forItemValue = ((CodeModel.ConditionalNode)value5).Right;
+                            break;
+                        }
+                    if (forItemValue == null)
+                        throw new CirrusException(Resources.MsgAspectNoForStatementForLocal);
+                    result = forItemValue;
+                    break;
+
+                case ValueKind.ForInLocal:
+                    CodeModel.Expression forInItemValue = null;
+                    for (CodeModel.ElementBase2 value6 = element; value6 != null; value6 = value6.Parent)
+                        if (value6.Data == ((ForInLocalValue)value).Statement)
+                        {
+                            // The Index flag picks the loop's index variable over its item
+                            // variable.
+                            forInItemValue = ((ForInLocalValue)value).Index ? ((CodeModel.NegatedConditional)value6).Alternative : ((CodeModel.NegatedConditional)value6).Right;
+                            break;
+                        }
+                    if (forInItemValue == null)
+                        throw new CirrusException(Resources.MsgAspectNoForInStatementForLocal);
+                    result = forInItemValue;
+                    break;
+
+                case ValueKind.Param:
+                    // The parameter number must fall inside the context's signature. With no
+                    // context at all, any parameter number is rejected.
+                    if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= displayContext.Signature.Count)
+                        throw new CirrusException(Resources.FormatResource07(((ParamValue)value).ParamNo.ToString()));
+                    result = new CodeModel.ArgumentLoad(((ParamValue)value).ParamNo);
+                    break;
+
+                case ValueKind.Result:
+                    result = new CodeModel.DefaultValueNode();
+                    break;
+
+                case ValueKind.Range:
+                    result = new CodeModel.BinaryExpression(BuildValue(displayContext, element, ((RangeValue)value).Left), BuildValue(displayContext, element, ((RangeValue)value).Right));
+                    break;
+
+                case ValueKind.Between:
+                    CodeModel.BinaryOp op1;
+                    switch (((BetweenValue)value).LeftOp)
+                    {
+                        case BinaryOperator.Greater:
+                            op1 = CodeModel.BinaryOp.Greater;
+                            break;
+                        case BinaryOperator.GreaterOrEqual:
+                            op1 = CodeModel.BinaryOp.GreaterOrEqual;
+                            break;
+                        case BinaryOperator.Less:
+                            op1 = CodeModel.BinaryOp.Less;
+                            break;
+                        case BinaryOperator.LessOrEqual:
+                            op1 = CodeModel.BinaryOp.LessOrEqual;
+                            break;
+                        default:
+                            throw new CirrusException(Resources.FormatTwoArgMessage121(((BetweenValue)value).LeftOp.ToString(), value));
+                    }
+                    CodeModel.BinaryOp op2;
+                    switch (((BetweenValue)value).RightOp)
+                    {
+                        case BinaryOperator.Greater:
+                            op2 = CodeModel.BinaryOp.Greater;
+                            break;
+                        case BinaryOperator.GreaterOrEqual:
+                            op2 = CodeModel.BinaryOp.GreaterOrEqual;
+                            break;
+                        case BinaryOperator.Less:
+                            op2 = CodeModel.BinaryOp.Less;
+                            break;
+                        case BinaryOperator.LessOrEqual:
+                            op2 = CodeModel.BinaryOp.LessOrEqual;
+                            break;
+                        default:
+                            throw new CirrusException(Resources.FormatTwoArgMessage121(((BetweenValue)value).RightOp.ToString(), value));
+                    }
+                    result = new CodeModel.ConditionalExpression2(BuildValue(displayContext, element, ((BetweenValue)value).Left), BuildValue(displayContext, element, ((BetweenValue)value).Middle), BuildValue(displayContext, element, ((BetweenValue)value).Right), op1, op2);
+                    break;
+
+                case ValueKind.TypeOf:
+                    CodeModel.ParameterExpression typeOf1 = new CodeModel.ParameterExpression(UnwrapType(((TypeOfValue)value).Type));
+                    result = typeOf1;
+                    // A typeOf with no type means the current type. Instance methods resolve it
+                    // from self at run time. Static methods use the owner type, and type contexts
+                    // use themselves.
+                    if (typeOf1.Type == null)
+                    {
+                        if (displayContext is CodeModel.MethodDefinition)
+                        {
+                            if (!((CodeModel.MethodDefinition)displayContext).IsStatic)
+                                result = Semantics.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new CodeModel.NullExpression());
+                            else
+                                typeOf1.Type = ((CodeModel.MethodDefinition)displayContext).OwnerType;
+                        }
+                        else
+                            typeOf1.Type = displayContext as CodeModel.TypeSymbol;
+                    }
+                    break;
+
+                case ValueKind.ConstructorOf:
+                    result = new CodeModel.IndexExpression(UnwrapType(((ConstructorOfValue)value).Type), ((MethodAdapter)((ConstructorOfValue)value).Constructor).Method);
+                    break;
+
+                case ValueKind.MethodOf:
+                    CodeModel.CallExpression methodOfValue = new CodeModel.CallExpression();
+                    methodOfValue.Callee = ((MethodAdapter)((MethodOfValue)value).Method).Method;
+                    methodOfValue.Receiver = UnwrapType(((MethodOfValue)value).Type);
+                    if (((MethodOfValue)value).GenericParameters != null && ((MethodOfValue)value).GenericParameters.Count != 0)
+                    {
+                        methodOfValue.Arguments = new List<CodeModel.TypeSymbol>();
+                        for (int i = 0; i < ((MethodOfValue)value).GenericParameters.Count; i++)
+                        {
+                            methodOfValue.Arguments.Add(UnwrapType(((MethodOfValue)value).GenericParameters[i]));
+                        }
+                    }
+                    result = methodOfValue;
+                    break;
+
+                case ValueKind.FieldOf:
+                    result = new CodeModel.AssignmentExpression(UnwrapType(((FieldOfValue)value).Type), ((FieldSymbolAdapter)((FieldOfValue)value).Field).Field);
+                    break;
+
+                case ValueKind.Length:
+                    CodeModel.Expression length0 = BuildValue(displayContext, element, ((LengthValue)value).SubValue);
+                    CodeModel.TypeSymbol type1 = Context.GetArgumentType(displayContext, length0);
+                    CodeModel.CastExpression result0 = new CodeModel.CastExpression(length0, type1);
+                    // Length values are checked right away. A failed check yields null instead of
+                    // an exception.
+                    if (!Semantics.ExpressionChecker.Check(Context, GetScope(displayContext), result0))
+                        return null;
+                    result = result0;
+                    break;
+
+                case ValueKind.SizeOf:
+                    result = new CodeModel.ReturnExpression(UnwrapType(((SizeOfValue)value).Type));
+                    break;
+
+                case ValueKind.Static:
+                    result = new CodeModel.FieldAccessExpression(((FieldSymbolAdapter)((StaticValue)value).Field).Field, UnwrapType(((StaticValue)value).Type));
+                    break;
+
+                case ValueKind.Field:
+                    result = new CodeModel.ParamRefNode(((FieldSymbolAdapter)((FieldValue)value).Field).Field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
+                    break;
+
+                case ValueKind.IIf:
+                    CodeModel.ConditionalExpression result1 = new CodeModel.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
+                    // The conditional is checked in a scope resolved for the current context.
+                    currentScope = Semantics.ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
+                    Semantics.ExpressionChecker.Check(Context, currentScope, result1);
+                    result = result1;
+                    break;
+
+                case ValueKind.Data:
+                    CodeModel.ConstantValueExpression result2;
+                    try
+                    {
+                        result2 = new CodeModel.ConstantValueExpression();
+                        result2.Value = new CodeModel.ConstantData();
+                        // A typed constant takes the given type. An untyped one derives its
+                        // primitive type from the stored value after the value is assigned, so
+                        // these two assignments must stay in this order.
+                        if (((DataValue)value).Type != null)
+                        {
+                            result2.Value.Type = UnwrapType(((DataValue)value).Type);
+                            result2.Value.Value = ((DataValue)value).Value;
+                        }
+                        else
+                        {
+                            result2.Value.Value = ((DataValue)value).Value;
+                            result2.Value.Type = Context.GetPrimitiveType((byte)result2.Value.PrimitiveKind);
+                        }
+                    }
+                    catch (CodeModel.InvalidConstantException)
+                    {
+                        EmitError(Resources.ConstantExpected);
+                        Context.HasFatalError = true;
+                        return null;
+                    }
+                    result = result2;
+                    break;
+
+                case ValueKind.Binary:
+                    CodeModel.BinaryOp op;
+                    switch (((BinaryValue)value).Operator)
+                    {
+                        case BinaryOperator.Add:
+                            op = CodeModel.BinaryOp.Add;
+                            break;
+                        case BinaryOperator.And:
+                            op = CodeModel.BinaryOp.And;
+                            break;
+                        // Div always becomes integer division, so the reverse mapping does not
+                        // restore a plain Divide.
+                        case BinaryOperator.Div:
+                            op = CodeModel.BinaryOp.IntegerDivide;
+                            break;
+                        case BinaryOperator.Equal:
+                            op = CodeModel.BinaryOp.Equal;
+                            break;
+                        case BinaryOperator.Greater:
+                            op = CodeModel.BinaryOp.Greater;
+                            break;
+                        case BinaryOperator.GreaterOrEqual:
+                            op = CodeModel.BinaryOp.GreaterOrEqual;
+                            break;
+                        case BinaryOperator.Implies:
+                            op = CodeModel.BinaryOp.Implies;
+                            break;
+                        case BinaryOperator.Less:
+                            op = CodeModel.BinaryOp.Less;
+                            break;
+                        case BinaryOperator.LessOrEqual:
+                            op = CodeModel.BinaryOp.LessOrEqual;
+                            break;
+                        case BinaryOperator.Mod:
+                            op = CodeModel.BinaryOp.Modulo;
+                            break;
+                        case BinaryOperator.Mul:
+                            op = CodeModel.BinaryOp.Multiply;
+                            break;
+                        case BinaryOperator.NotEqual:
+                            op = CodeModel.BinaryOp.NotEqual;
+                            break;
+                        case BinaryOperator.Or:
+                            op = CodeModel.BinaryOp.Or;
+                            break;
+                        case BinaryOperator.Shl:
+                            op = CodeModel.BinaryOp.ShiftLeft;
+                            break;
+                        case BinaryOperator.Shr:
+                            op = CodeModel.BinaryOp.ShiftRight;
+                            break;
+                        case BinaryOperator.Sub:
+                            op = CodeModel.BinaryOp.Subtract;
+                            break;
+                        case BinaryOperator.In:
+                            op = CodeModel.BinaryOp.In;
+                            break;
+                        case BinaryOperator.NotIn:
+                            op = CodeModel.BinaryOp.NotIn;
+                            break;
+                        case BinaryOperator.Is:
+                            op = CodeModel.BinaryOp.Is;
+                            break;
+                        case BinaryOperator.IsNot:
+                            op = CodeModel.BinaryOp.IsNot;
+                            break;
+                        case BinaryOperator.As:
+                            op = CodeModel.BinaryOp.As;
+                            break;
+                        default:
+                            op = CodeModel.BinaryOp.Xor;
+                            break;
+                    }
+                    CodeModel.Expression binResult = new CodeModel.BinaryNode(BuildValue(displayContext, element, ((BinaryValue)value).Left), BuildValue(displayContext, element, ((BinaryValue)value).Right), UnwrapType(((BinaryValue)value).Type), op);
+                    if (((BinaryValue)value).Left == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
+                    if (((BinaryValue)value).Right == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
+                    // Resolution may replace the node through the ref argument, for example with
+                    // an operator call. Failure is fatal for the build.
+                    if (!Semantics.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref binResult, null))
+                    {
+                        Context.HasFatalError = true;
+                        return null;
+                    }
+                    result = binResult;
+                    break;
+
+                case ValueKind.Unary:
+                    CodeModel.UnaryOp opk;
+                    switch (((UnaryValue)value).Operator)
+                    {
+                        case UnaryOperator.Minus:
+                            opk = CodeModel.UnaryOp.Minus;
+                            break;
+                        case UnaryOperator.BitwiseNot:
+                            opk = CodeModel.UnaryOp.Not;
+                            break;
+                        case UnaryOperator.Plus:
+                            opk = CodeModel.UnaryOp.Plus;
+                            break;
+                        case UnaryOperator.Not:
+                            opk = CodeModel.UnaryOp.Not;
+                            break;
+                        case UnaryOperator.Dereference:
+                            opk = CodeModel.UnaryOp.Dereference;
+                            break;
+                        case UnaryOperator.AddressOf:
+                            opk = CodeModel.UnaryOp.AddressOf;
+                            break;
+                        default:
+                            opk = CodeModel.UnaryOp.Cast;
+                            break;
+                    }
+                    if (((UnaryValue)value).SubValue == null) throw new CirrusException(Resources.FormatResource03("null", "null"));
+
+                    CodeModel.Expression unResult = new CodeModel.UnaryNode(BuildValue(displayContext, element, ((UnaryValue)value).SubValue), UnwrapType(((UnaryValue)value).Type), opk);
+                    if (!Semantics.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
+                    {
+                        Context.HasFatalError = true;
+                        return null;
+                    }
+                    result = unResult;
+                    break;
+
+                case ValueKind.Array:
+                    CodeModel.ArrayExpression arrayValue = new CodeModel.ArrayExpression();
+                    for (int i = 0; i < ((ArrayValue)value).Count; i++)
+                    {
+                        arrayValue.Add(BuildValue(displayContext, element, ((ArrayValue)value)[i]));
+                    }
+                    result = arrayValue;
+                    break;
+
+                case ValueKind.ProcPointer:
+                    CodeModel.MethodCallNode procPointer = new CodeModel.MethodCallNode();
+                    if (((ProcPtrValue)value).Method != null)
+                        procPointer.Method = ((MethodAdapter)((ProcPtrValue)value).Method).Method;
+                    else
+                        procPointer.SetName(((ProcPtrValue)value).Name, CodeModel.TypeNames.Normalize(((ProcPtrValue)value).Name));
+                    procPointer.Self = BuildValue(displayContext, element, ((ProcPtrValue)value).Self);
+                    // A nil receiver is dropped so that the pointer is treated as unbound.
+                    if (procPointer.Self != null && procPointer.Self.ValueKind == CodeModel.ValueKind.Nil)
+                        procPointer.Self = null;
+                    // A type receiver supplies the type directly. Any other receiver's static type
+                    // is computed from the expression.
+                    if (procPointer.Self != null && procPointer.Self.ValueKind == CodeModel.ValueKind.TypeReference)
+                        procPointer.SelfType = ((CodeModel.LocalVariableExpression)procPointer.Self).Type;
+                    else
+                        procPointer.SelfType = Context.GetArgumentType(displayContext, procPointer.Self);
+                    result = procPointer;
+                    break;
+
+                case ValueKind.ArrayCtorCall:
+                    CodeModel.ArrayAccessNode newWithType = new CodeModel.ArrayAccessNode();
+                    newWithType.ArrayType = UnwrapType(((ArrayCtorCallValue)value).Array);
+                    for (int i = 0; i < ((ArrayCtorCallValue)value).Parameters.Count; i++)
+                    {
+                        newWithType.Arguments.Add(BuildValue(displayContext, element, ((ArrayCtorCallValue)value).Parameters[i]), null, CodeModel.ArgumentMode.Positional);
+                    }
+                    result = newWithType;
+                    break;
+
+                case ValueKind.SubArray:
+                    CodeModel.ArgumentsNode slice = new CodeModel.ArgumentsNode();
+                    slice.Target = BuildValue(displayContext, element, ((SubArrayValue)value).Self);
+                    for (int i = 0; i < ((SubArrayValue)value).Parameters.Count; i++)
+                    {
+                        slice.Add(BuildValue(displayContext, element, ((SubArrayValue)value).Parameters[i]));
+                    }
+                    result = slice;
+                    break;
+
+                case ValueKind.Coalesce:
+                    CodeModel.CompositeValue coalesceValue = new CodeModel.CompositeValue();
+                    for (int i = 0; i < ((CoalesceValue)value).Parameters.Count; i++)
+                    {
+                        coalesceValue.Arguments.Add(BuildValue(displayContext, element, ((CoalesceValue)value).Parameters[i]), null, CodeModel.ArgumentMode.Positional);
+                    }
+                    result = coalesceValue;
+                    break;
+
+                case ValueKind.New:
+                    CodeModel.CallNode newProcCtorResult = new CodeModel.CallNode();
+                    newProcCtorResult.CallKind = CodeModel.CallKind.ObjectInitializer;
+                    CodeModel.TypeSymbol type2 = UnwrapType(((NewValue)value).Type);
+                    newProcCtorResult.Self = new CodeModel.LocalVariableExpression(null, type2);
+                    for (int i = 0; i < ((NewValue)value).Parameters.Count; i++)
+                    {
+                        newProcCtorResult.Parameters.Add(BuildValue(displayContext, element, ((NewValue)value).Parameters[i]), null, CodeModel.ArgumentMode.Positional);
+                    }
+                    // Named arguments are copied only when present. Otherwise NamedArguments stays
+                    // unset.
+                    if (((NewValue)value).NamedArguments != null && ((NewValue)value).NamedArguments.Length > 0)
+                    {
+                        newProcCtorResult.NamedArguments = new CodeModel.NamedArgumentList();
+                        for (int i = 0; i < ((NewValue)value).NamedArguments.Length; i++)
+                        {
+                            CodeModel.NamedArgument argument = newProcCtorResult.NamedArguments.Add();
+                            argument.Initialize(((NewValue)value).NamedArguments[i].Key, null);
+                            argument.Value = BuildValue(displayContext, element, ((NewValue)value).NamedArguments[i].Value);
+                        }
+                    }
+                    // Delegate types go through the delegate-creation check instead of ordinary
+                    // overload checking.
+                    if (type2 != null && type2.IsDelegate)
+                    {
+                        if (!Semantics.ExpressionChecker.CheckDelegateCreation(Context, GetScope(displayContext), newProcCtorResult))
+                            return null;
+                    }
+                    else if (!Semantics.ExpressionChecker.CheckCall(Context, GetScope(displayContext), newProcCtorResult))
+                        return null;
+                    result = newProcCtorResult;
+                    break;
+
+                case ValueKind.Proc:
+                    CodeModel.CallNode procResult = new CodeModel.CallNode();
+                    procResult.CallKind = CodeModel.CallKind.Procedure;
+                    procResult.Self = BuildValue(displayContext, element, ((ProcValue)value).Self);
+                    procResult.SetName(((ProcValue)value).Name, null);
+                    if (((ProcValue)value).Method != null)
+                        procResult.Method = ((MethodAdapter)((ProcValue)value).Method).Method;
+                    for (int i = 0; i < ((ProcValue)value).Parameters.Count; i++)
+                    {
+                        CodeModel.Expression param = BuildValue(displayContext, element, ((ProcValue)value).Parameters[i]);
+                        // A parameter that builds to null is passed as a nil literal, so the
+                        // argument count stays aligned with the method's parameters.
+                        if (param == null) param = new CodeModel.LiteralNode();
+                        procResult.Parameters.Add(param, null, CodeModel.ArgumentMode.Positional);
+                    }
+                    // When the method is already fixed, the argument count must match exactly. No
+                    // overload search is done for a different count.
+                    if (procResult.Method != null && procResult.Parameters.Count != procResult.Method.ParameterCount)
+                        throw new CirrusException(Resources.EcNoOverloadedWithTheseParameters1);
+                    if (((ProcValue)value).GenericParameters != null && ((ProcValue)value).GenericParameters.Length > 0)
+                    {
+                        procResult.Parameters.GenericArguments = new List<CodeModel.TypeSymbol>();
+                        for (int i = 0; i < ((ProcValue)value).GenericParameters.Length; i++)
+                        {
+                            procResult.Parameters.GenericArguments.Add(UnwrapType(((ProcValue)value).GenericParameters[i]));
+                        }
+                    }
+                    if (procResult.Method != null)
+                    {
+                        if (procResult.Self != null)
+                            procResult.SelfType = procResult.Self.ValueKind == CodeModel.ValueKind.TypeReference ? ((CodeModel.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
+                        // SelfType is captured first so that static calls still know their type
+                        // after Self is cleared.
+                        if (procResult.Method.IsStatic)
+                            procResult.Self = null;
+                        // The result type has the receiver's and call's generic arguments
+                        // substituted. For example, T in List<T> becomes Int32 for List<Int32>.
+                        procResult.ResultType = Context.SubstituteGenericParameters(procResult.SelfType, procResult.Parameters.GenericArguments, procResult.Method.ReturnParameter.Type);
+                    }
+                    if (((ProcValue)value).Inherited)
+                    {
+                        // An unresolved inherited call is looked up on the parent of the
+                        // receiver's type. This assumes a receiver is present.
+                        if (procResult.Method == null)
+                        {
+                            procResult.SelfType = (procResult.Self.ValueKind == CodeModel.ValueKind.TypeReference) ? ((CodeModel.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
+                            if (procResult.SelfType != null)
+                                procResult.SelfType = procResult.SelfType.ParentType;
+                        }
+                        procResult.IsExplicitCall = true;
+                        procResult.IsInherited = true; /* mark value as being retrieved is an explicit inherited call */
+                        if (procResult.Method != null)
+                        {
+                            // if self is used, look the method up in the parent type
+                            CodeModel.TypeSymbol parentType = procResult.Method.DeclaringType.ParentType;
+                            // For a call through self, the method is looked up again on the parent
+                            // type. Class parents include non-public members. The first candidate
+                            // that fits the type arguments replaces the method, and the original
+                            // is kept if there is none.
+                            if (parentType != null && procResult.Self != null && procResult.Self.ValueKind == CodeModel.ValueKind.Self)
+                            {
+                                CodeModel.MethodList candidates = new CodeModel.MethodList();
+                                CodeModel.MemberFilter filter = CodeModel.MemberFilter.Inherited;
+                                if (parentType.Kind == CodeModel.TypeKind.Class)
+                                    filter |= CodeModel.MemberFilter.NonPublic;
+                                if (procResult.Method.MethodKind == CodeModel.MethodKind2.Constructor)
+                                    parentType.GetConstructors(filter, candidates);
+                                else
+                                    parentType.GetMethods(filter, procResult.Method.NormalizedName, candidates);
+                                Context.FilterByTypeArguments(null, procResult.Method.DeclaringType.SelfType, candidates, procResult.Method, null);
+                                if (candidates.Count != 0)
+                                    procResult.Method = candidates.GetItem(0);
+                            }
+                        }
+                    }
+                    if (!Semantics.ExpressionChecker.CheckCall(Context, GetScope(displayContext), procResult))
+                        return null;
+                    result = procResult;
+                    break;
+
+                default:
+                    throw new CirrusException(Resources.FormatResource03(value.Kind.ToString(), value));
+            }
+            // Every built expression takes the position currently set by the aspect, so
+            // diagnostics point there.
+            result.Position.Assign(currentPosition);
+            return result;
+        }
+
+        /// <summary>
+        /// Builds a compiler statement under the given parent. A Placeholder statement is replaced
+        /// by the supplied placeholder node, which is how aspect code wraps the original body. Null
+        /// maps to null.
+        /// </summary>
+        internal CodeModel.ElementBase2 BuildStatement(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, Statement statement, CodeModel.ElementBase2 placeholder)
+        {
+            if (statement == null)
+                return null;
+
+            CodeModel.ElementBase2 element;
+            switch (statement.Kind)
+            {
+                case StatementKind.Placeholder:
+                    element = placeholder;
+                    break;
+                case StatementKind.Begin:
+                    element = BuildBegin(parent, displayContext, (BeginStatement)statement, placeholder);
+                    break;
+                case StatementKind.Break:
+                    element = new CodeModel.BreakNode(parent);
+                    break;
+                case StatementKind.Continue:
+                    element = new CodeModel.ContinueNode(parent);
+                    break;
+                case StatementKind.Exit:
+                    element = BuildExit(parent, displayContext, (ExitStatement)statement);
+                    break;
+                case StatementKind.Assignment:
+                    element = BuildAssignment(parent, displayContext, (AssignmentStatement)statement);
+                    break;
+                case StatementKind.Raise:
+                    element = BuildRaise(parent, displayContext, (RaiseStatement)statement);
+                    break;
+                case StatementKind.If:
+                    element = BuildIf(parent, displayContext, (IfStatement)statement, placeholder);
+                    break;
+                case StatementKind.Repeat:
+                    element = BuildRepeat(parent, displayContext, (RepeatStatement)statement, placeholder);
+                    break;
+                case StatementKind.While:
+                    element = BuildWhile(parent, displayContext, (WhileStatement)statement, placeholder);
+                    break;
+                case StatementKind.Try:
+                    element = BuildTry(parent, displayContext, (TryStatement)statement, placeholder);
+                    break;
+                case StatementKind.Case:
+                    element = BuildCase(parent, displayContext, (CaseStatement)statement, placeholder);
+                    break;
+                case StatementKind.Locking:
+                    element = BuildLocking(parent, displayContext, (LockingStatement)statement, placeholder);
+                    break;
+                case StatementKind.Using:
+                    element = BuildUsing(parent, displayContext, (UsingStatement)statement, placeholder);
+                    break;
+                case StatementKind.With:
+                    element = BuildWith(parent, displayContext, (WithStatement)statement, placeholder);
+                    break;
+                case StatementKind.For:
+                    element = BuildFor(parent, displayContext, (ForStatement)statement, placeholder);
+                    break;
+                case StatementKind.ForIn:
+                    element = BuildForIn(parent, displayContext, (ForInStatement)statement, placeholder);
+                    break;
+                default:
+                    throw new CirrusException(Resources.FormatResource13(statement.Kind, statement));
+            }
+            // Overflow checking is copied onto the node as 1 or 0.
+            if (element != null)
+                element.OverflowChecks = statement.OverflowCheck ? 1u : 0u;
+            return element;
+        }
+
+        private CodeModel.ElementBase2 BuildForIn(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, ForInStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.NegatedConditional fiiItem = new CodeModel.NegatedConditional(parent);
+            // Data links the node back to its aspect statement. BuildValue uses that link to
+            // resolve statement-bound locals.
+            fiiItem.Data = statement;
+
+            CodeModel.ArgumentItem cbIn1 = new CodeModel.ArgumentItem(); // iterator variable
+            cbIn1.Position.Assign(currentPosition);
+            cbIn1.Type = UnwrapType(statement.Type);
+            cbIn1.Name = statement.Name;
+            cbIn1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
+            fiiItem.Body = cbIn1;
+
+            fiiItem.IsNegated = statement.Matching;
+
+            // The source is built with the loop node as parent, so it can already see locals of
+            // enclosing statements.
+            CodeModel.Expression in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref in1))
+                throw new CirrusException(Resources.FormatResource04(statement.Source));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, in1))
+                throw new CirrusException(Resources.FormatResource04(statement.Source));
+
+            fiiItem.Guard = in1;
+            // The iterator is exposed through Right and the index through Alternative. BuildValue
+            // looks locals up under those names.
+            fiiItem.Right = new CodeModel.ExpressionWrapper(cbIn1);
+
+            if (statement.IndexName != null)
+            {
+                cbIn1 = new CodeModel.ArgumentItem();
+                cbIn1.Position.Assign(currentPosition);
+                cbIn1.Type = UnwrapType(statement.IndexType);
+                cbIn1.Name = statement.IndexName;
+                cbIn1.NormalizedName = CodeModel.TypeNames.Normalize(statement.IndexName);
+                fiiItem.Tail = cbIn1;
+
+                fiiItem.Alternative = new CodeModel.ExpressionWrapper(cbIn1); // loop-local index variable
+            }
+            fiiItem.Code = BuildStatement(fiiItem, displayContext, statement.Body, placeholder);
+            return fiiItem;
+        }
+
+        private CodeModel.ElementBase2 BuildFor(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, ForStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.ConditionalNode forItem = new CodeModel.ConditionalNode(parent);
+            forItem.Data = statement;
+
+            CodeModel.ArgumentItem cb1 = new CodeModel.ArgumentItem(); // iterator variable
+            cb1.Position.Assign(currentPosition);
+            cb1.Type = UnwrapType(statement.Type);
+            cb1.Name = statement.Name;
+            cb1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
+            forItem.Body = cb1;
+            forItem.Right = new CodeModel.ExpressionWrapper(cb1); // loop-local iterator variable
+
+            CodeModel.Expression start = BuildValue(displayContext, forItem, statement.Start);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref start))
+                throw new CirrusException(Resources.FormatResource04(statement.Start));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, start))
+                throw new CirrusException(Resources.FormatResource04(statement.Start));
+            forItem.Condition = start;
+            CodeModel.Expression end = BuildValue(displayContext, forItem, statement.End);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref end))
+                throw new CirrusException(Resources.FormatResource04(statement.End));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, end))
+                throw new CirrusException(Resources.FormatResource04(statement.End));
+            forItem.Left = end;
+            if (statement.Step != null)
+            {
+                CodeModel.Expression step = BuildValue(displayContext, forItem, statement.Step);
+                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref step))
+                    throw new CirrusException(Resources.FormatResource04(statement.Step));
+                if (!Semantics.ExpressionChecker.Check(Context, currentScope, step))
+                    throw new CirrusException(Resources.FormatResource04(statement.Step));
+                forItem.Result = step;
+            }
+            // The IsSimple flag holds the downto direction.
+            forItem.IsSimple = statement.Downto;
+            forItem.Code = BuildStatement(forItem, displayContext, statement.Body, placeholder);
+            return forItem;
+        }
+
+        private CodeModel.ElementBase2 BuildWith(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, WithStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.StatementBlock withItem = new CodeModel.StatementBlock(parent);
+            withItem.Data = statement;
+
+            for (int i = 0; i < statement.Items.Count; i++)
+            {
+                WithItem item = statement.Items[i];
+                CodeModel.ArgumentItem cb1 = new CodeModel.ArgumentItem();
+                cb1.Position.Assign(currentPosition);
+                cb1.Type = UnwrapType(item.Type);
+                cb1.Name = item.Name;
+                cb1.NormalizedName = CodeModel.TypeNames.Normalize(item.Name);
+                cb1.Data = item;
+                CodeModel.Expression val = BuildValue(displayContext, withItem, item.Value);
+                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+                    throw new CirrusException(Resources.FormatResource04(item.Value));
+                if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+                    throw new CirrusException(Resources.FormatResource04(item.Value));
+                cb1.Value = val;
+                withItem.Add(cb1);
+            }
+            withItem.Code = BuildStatement(withItem, displayContext, statement.Body, placeholder);
+            // Lowering runs after the body is built, because the body may refer to the with items
+            // through their Data links.
+            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.With, withItem);
+            for (int i = 0; i < statement.Items.Count; i++)
+                withItem[i].Data = null;
+            return withItem;
+        }
+
+        private CodeModel.ElementBase2 BuildCase(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, CaseStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.ExprNodeF caseItem = new CodeModel.ExprNodeF(parent);
+            caseItem.Data = statement;
+            CodeModel.Expression what = BuildValue(displayContext, caseItem, statement.What);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+                throw new CirrusException(Resources.FormatResource04(statement.What));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
+                throw new CirrusException(Resources.FormatResource04(statement.What));
+            caseItem.Selector = what;
+            caseItem.Visibility = CodeModel.Visibility2.Both;
+            // The else branch is built before the branches. Each branch label may be a range,
+            // which is split into low and high bounds.
+            caseItem.ElseCode = BuildStatement(caseItem, displayContext, statement.Else, placeholder);
+            for (int i = 0; i < statement.Items.Count; i++)
+            {
+                CodeModel.CaseBranch item = caseItem.Add();
+                CaseItem ci = statement.Items[i];
+                item.Code = BuildStatement(caseItem, displayContext, ci.Body, placeholder);
+                for (int j = 0; j < ci.Values.Count; j++)
+                {
+                    CodeModel.CaseLabel literal = item.Add();
+                    what = BuildValue(displayContext, caseItem, ci.Values[j]);
+                    if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+                        throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
+                    if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
+                        throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
+                    if (what != null && what.ValueKind == CodeModel.ValueKind.Range)
+                    {
+                        literal.Low = ((CodeModel.BinaryExpression)what).Left;
+                        literal.High = ((CodeModel.BinaryExpression)what).Right;
+                    }
+                    else
+                        literal.Low = what;
+                }
+            }
+            return caseItem;
+        }
+
+        private CodeModel.ElementBase2 BuildUsing(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, UsingStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.StatementBlock usingItem = new CodeModel.StatementBlock(parent);
+            usingItem.Data = statement;
+            CodeModel.ArgumentItem cb1 = new CodeModel.ArgumentItem();
+            cb1.Position.Assign(currentPosition);
+            cb1.Type = UnwrapType(statement.Type);
+            cb1.Name = statement.Name;
+            cb1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
+            CodeModel.Expression val = BuildValue(displayContext, usingItem, statement.Value);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+                throw new CirrusException(Resources.FormatResource04(statement.Value));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+                throw new CirrusException(Resources.FormatResource04(statement.Value));
+            cb1.Value = val;
+            usingItem.Add(cb1);
+
+            usingItem.Code = BuildStatement(usingItem, displayContext, statement.Body, placeholder);
+            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.Using, usingItem);
+            return usingItem;
+        }
+
+        private CodeModel.ElementBase2 BuildLocking(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, LockingStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.StatementBlock lockingItem = new CodeModel.StatementBlock(parent);
+            lockingItem.Data = statement;
+            CodeModel.ArgumentItem cb1 = new CodeModel.ArgumentItem();
+            cb1.Position.Assign(currentPosition);
+            cb1.Type = UnwrapType(statement.Type);
+            cb1.Name = statement.Name;
+            cb1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
+            CodeModel.Expression val = BuildValue(displayContext, lockingItem, statement.Value);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+                throw new CirrusException(Resources.FormatResource04(statement.Value));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+                throw new CirrusException(Resources.FormatResource04(statement.Value));
+            cb1.Value = val;
+            lockingItem.Add(cb1);
+
+            lockingItem.Code = BuildStatement(lockingItem, displayContext, statement.Body, placeholder);
+            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.Locking, lockingItem);
+            return lockingItem;
+        }
+
+        private CodeModel.ElementBase2 BuildTry(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, TryStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.PairNode tryItem = new CodeModel.PairNode(parent);
+            tryItem.Data = statement;
+
+            tryItem.Code = BuildStatement(tryItem, displayContext, statement.Body, placeholder);
+            tryItem.Second = BuildStatement(tryItem, displayContext, statement.Finally, placeholder);
+            // The node built from FinallyAfter is reparented to the try node explicitly.
+            tryItem.First = BuildStatement(tryItem, displayContext, statement.FinallyAfter, placeholder);
+            if (tryItem.First != null)
+                tryItem.First.Parent = tryItem;
+
+            if (statement.Except != null)
+            {
+                tryItem.Symbol = new CodeModel.ExceptBlock(tryItem);
+                for (int i = 0; i < statement.Except.Count; i++)
+                {
+                    CodeModel.ExceptHandler exceptItem = tryItem.Symbol.Add();
+                    CodeModel.Expression condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
+                    if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                        throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
+                    if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+                        throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
+                    exceptItem.Condition = condition;
+                    exceptItem.ExceptionType = UnwrapType(statement.Except[i].Type);
+                    if (statement.Except[i].Name != null)
+                    {
+                        CodeModel.ArgumentItem name = new CodeModel.ArgumentItem();
+                        // The exception variable takes the handler's exception type and is visible
+                        // to the handler body through ExceptionVariable.
+                        exceptItem.ExceptionVariable = new CodeModel.ExpressionWrapper(name);
+                        name.Name = statement.Except[i].Name;
+                        name.NormalizedName = CodeModel.TypeNames.Normalize(name.Name);
+                        name.Type = exceptItem.ExceptionType;
+                    }
+                    exceptItem.Code = BuildStatement(exceptItem, displayContext, statement.Except[i].Body, placeholder);
+                    exceptItem.OverflowChecks = statement.OverflowCheck ? 1u : 0u;
+                }
+            }
+
+            return tryItem;
+        }
+
+        private CodeModel.ElementBase2 BuildWhile(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, WhileStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.WrappedOperand whileItem = new CodeModel.WrappedOperand(parent);
+            whileItem.Data = statement;
+            CodeModel.Expression condition = BuildValue(displayContext, whileItem, statement.Condition);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                throw new CirrusException(Resources.FormatResource04(statement.Condition));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+                throw new CirrusException(Resources.FormatResource04(statement.Condition));
+            whileItem.Value = condition;
+            whileItem.Code = BuildStatement(whileItem, displayContext, statement.Body, placeholder);
+            // The body is reparented to the loop node even when the statement builder set a
+            // different parent.
+            if (whileItem.Code != null) whileItem.Code.Parent = whileItem;
+            return whileItem;
+        }
+
+        private CodeModel.ElementBase2 BuildRepeat(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, RepeatStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.StateExpression repeatItem = new CodeModel.StateExpression(parent);
+            repeatItem.Data = statement;
+            CodeModel.Expression condition = BuildValue(displayContext, repeatItem, statement.Condition);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                throw new CirrusException(Resources.FormatResource04(statement.Condition));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+                throw new CirrusException(Resources.FormatResource04(statement.Condition));
+            repeatItem.Value = condition;
+            repeatItem.Code = BuildStatement(repeatItem, displayContext, statement.Body, placeholder);
+            return repeatItem;
+        }
+
+        private CodeModel.ElementBase2 BuildIf(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, IfStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.ExprNodeC ifItem = new CodeModel.ExprNodeC(parent);
+            ifItem.Data = statement;
+            CodeModel.Expression condition = BuildValue(displayContext, ifItem, statement.Condition);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                throw new CirrusException(Resources.FormatResource04(statement.Condition));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+                throw new CirrusException(Resources.FormatResource04(statement.Condition));
+            ifItem.Condition = condition;
+            ifItem.TrueCode = BuildStatement(ifItem, displayContext, statement.TrueCode, placeholder);
+            ifItem.FalseCode = BuildStatement(ifItem, displayContext, statement.FalseCode, placeholder);
+            return ifItem;
+        }
+
+        private CodeModel.ElementBase2 BuildRaise(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, RaiseStatement statement)
+        {
+            CodeModel.ExprNodeD raiseItem = new CodeModel.ExprNodeD(parent);
+            raiseItem.Data = statement;
+            // A scope is resolved first, in case no earlier step has set one.
+            if (currentScope == null) currentScope = GetScope(displayContext);
+            CodeModel.Expression exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
+            if (exception != null)
+            {
+                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                    throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
+                if (!Semantics.ExpressionChecker.Check(Context, currentScope, exception))
+                    throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
+                // The raised value is coerced to the signature's result type.
+                if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
+                    throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
+            }
+            raiseItem.Exception = exception;
+            return raiseItem;
+        }
+
+        private CodeModel.ElementBase2 BuildAssignment(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, AssignmentStatement statement)
+        {
+            CodeModel.AssignNode assItem = new CodeModel.AssignNode(parent);
+            assItem.Data = statement;
+            if (currentScope == null) currentScope = GetScope(displayContext);
+            CodeModel.Expression source = BuildValue(displayContext, assItem, statement.Dest);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+                throw new CirrusException(Resources.FormatResource04(statement.Dest));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, source))
+                throw new CirrusException(Resources.FormatResource04(statement.Dest));
+            assItem.Target = source;
+
+            source = BuildValue(displayContext, assItem, statement.Source);
+            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+                throw new CirrusException(Resources.FormatResource04(statement.Source));
+            if (!Semantics.ExpressionChecker.Check(Context, currentScope, source))
+                throw new CirrusException(Resources.FormatResource04(statement.Source));
+            // The source is coerced to the target's type before it is stored, and a failed
+            // coercion aborts the build.
+            if (assItem.Target != null && !Context.CoerceExpression(currentScope, Context.GetArgumentType(displayContext, assItem.Target), ref source))
+                throw new CirrusException(Resources.FormatResource04(statement.Source));
+            if (source == null)
+                throw new CirrusException("Invalid value in assignment");
+            assItem.Source = source;
+            return assItem;
+        }
+
+        private CodeModel.ElementBase2 BuildExit(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, ExitStatement statement)
+        {
+            CodeModel.ReferenceTemp exitItem = new CodeModel.ReferenceTemp(parent);
+            exitItem.Data = statement;
+            if (currentScope == null) currentScope = GetScope(displayContext);
+            if (statement.ExitValue != null)
+            {
+                CodeModel.Expression exception = BuildValue(displayContext, exitItem, statement.ExitValue);
+                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                    throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
+                if (!Semantics.ExpressionChecker.Check(Context, currentScope, exception))
+                    throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
+                if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
+                    throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
+                exitItem.Value = exception;
+            }
+            return exitItem;
+        }
+
+        private CodeModel.ElementBase2 BuildBegin(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, BeginStatement statement, CodeModel.ElementBase2 placeholder)
+        {
+            CodeModel.BlockNode2 beginItem = new CodeModel.BlockNode2(parent);
+            beginItem.Data = statement;
+            if (statement.Locals != null)
+            {
+                for (int i = 0; i < statement.Locals.Count; i++)
+                {
+                    // Locals are declared before the statements are built, so the statements can
+                    // refer to them by name or index.
+                    CodeModel.Symbol beginItemValue = beginItem.Locals.Add();
+                    beginItemValue.Name = statement.Locals[i].Name;
+                    beginItemValue.DeclaredType = UnwrapType(statement.Locals[i].Type);
+                    beginItemValue.Declaration = new CodeModel.ExpressionWrapper();
+                    beginItemValue.Declaration.Variable = new CodeModel.ArgumentItem();
+                    beginItemValue.Declaration.Variable.Type = beginItemValue.DeclaredType;
+                    beginItemValue.Declaration.Variable.Name = beginItemValue.Name;
+                    beginItemValue.Declaration.Variable.NormalizedName = CodeModel.TypeNames.Normalize(beginItemValue.Name);
+                }
+            }
+            for (int i = 0; i < statement.Count; i++)
+            {
+                CodeModel.ElementBase2 seq = BuildStatement(beginItem, displayContext, statement[i], placeholder);
+                if (seq == null)
+                {
+                    // A placeholder with no replacement is skipped. Any other statement that
+                    // builds to null makes the whole block null.
+                    if (statement[i] != null && statement[i].Kind == StatementKind.Placeholder)
+                        continue;
+                    else
+                        return null;
+                }
+                seq.Parent = beginItem;
+                beginItem.Add(seq);
+            }
+            return beginItem;
+        }
+
+        /// <summary>
+        /// Both overloads store the resolved scope in currentScope as a side effect. Later checks
+        /// rely on that field.
+        /// </summary>
+        internal Semantics.ScopeContext GetScope(CodeModel.ClassSymbol type)
+        {
+            currentScope = Semantics.ScopeContext.Resolve(Context, type, null);
+            return currentScope;
+        }
+
+        private Semantics.ScopeContext GetScope(CodeModel.DisplayContext displayContext)
+        {
+            currentScope = Semantics.ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
+            return currentScope;
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+        // IServices interface impl
+
+        public CodeModel.SourceLocation CurrentPosition
+        {
+            get
+            {
+                return currentPosition;
+            }
+            set
+            {
+                currentPosition = value;
+            }
+        }
+
+        public void EmitError(string message)
+        {
+            EmitError(null, message);
+        }
+
+        public void EmitWarning(string message)
+        {
+            EmitWarning(null, message);
+        }
+
+        public void EmitHint(string message)
+        {
+            EmitHint(null, message);
+        }
+
+        /// <summary>
+        /// A null location falls back to the current position. Errors always mark the build fatal;
+        /// warnings and hints do not.
+        /// </summary>
+        public void EmitError(IPosition location, string message)
+        {
+            if (message == null) throw new ArgumentNullException("Message");
+            CodeModel.SourceSpan position = new CodeModel.SourceSpan();
+            if (location != null)
+            {
+                position.File = location.File;
+                position.StartColumn = location.StartCol;
+                position.StartRow = location.StartRow;
+                position.EndColumn = location.EndCol;
+                position.EndRow = location.EndRow;
+            }
+            else
+                position.Assign(CurrentPosition);
+            Context.ReportError(position, Semantics.OpCode.AspectError, message);
+            Context.HasFatalError = true;
+        }
+
+        public void EmitWarning(IPosition location, string message)
+        {
+            if (message == null) throw new ArgumentNullException("Message");
+            CodeModel.SourceSpan position = new CodeModel.SourceSpan();
+            if (location != null)
+            {
+                position.File = location.File;
+                position.StartColumn = location.StartCol;
+                position.StartRow = location.StartRow;
+                position.EndColumn = location.EndCol;
+                position.EndRow = location.EndRow;
+            }
+            else
+                position.Assign(CurrentPosition);
+            Context.ReportIssue(position, Semantics.ElementType.Warning, message);
+        }
+
+        public void EmitHint(IPosition location, string message)
+        {
+            if (message == null) throw new ArgumentNullException("Message");
+            CodeModel.SourceSpan position = new CodeModel.SourceSpan();
+            if (location != null)
+            {
+                position.File = location.File;
+                position.StartColumn = location.StartCol;
+                position.StartRow = location.StartRow;
+                position.EndColumn = location.EndCol;
+                position.EndRow = location.EndRow;
+            }
+            else
+                position.Assign(CurrentPosition);
+            Context.ReportNotice(position, Semantics.SignatureFlags.Hint, message);
+        }
+
+        public ITypeDefinition CreateTypeDefinition(String @namespace, String name, TypeDefKind kind)
+        {
+            if (@namespace == null) throw new ArgumentNullException("namespace");
+            if (name == null) throw new ArgumentNullException("name");
+
+            CodeModel.ClassSymbol base0;
+            object presentation = null;
+            // A new type is attached to the source file of the current position when it is known,
+            // and to the first project source file otherwise.
+            if (currentPosition != null && currentPosition.Span.FileKey != null)
+            {
+                Semantics.Session unit = null;
+                Context.SourceFilesByName.TryGetValue(currentPosition.Span.FileKey, out unit);
+                presentation = unit;
+            }
+            if (presentation == null)
+                presentation = Context.SourceFiles[0];
+
+            if (kind == TypeDefKind.Enum)
+                base0 = new CodeModel.EnumTypeElement(presentation, Context);
+            else
+                base0 = new CodeModel.ClassSymbol(presentation, Context);
+
+            // An empty namespace gives a bare name. Otherwise the namespace is registered with the
+            // project so that later lookups recognise it.
+            if (!"".Equals(@namespace))
+            {
+                string normalizedNamespace = CodeModel.TypeNames.Normalize(@namespace);
+                if (!Context.ProjectsByNamespace.ContainsKey(normalizedNamespace))
+                    Context.ProjectsByNamespace.Add(normalizedNamespace, Context);
+                base0.SetName(@namespace + "." + name, null);
+            }
+            else
+                base0.SetName(name, null);
+
+            // Registration throws when deferred types are not allowed at this stage, before any
+            // kind-specific setup runs.
+            RegisterDeferredType(base0);
+            switch (kind)
+            {
+                case TypeDefKind.Class:
+                    base0.IsValueType = false;
+                    base0.IsGenerated = true;
+                    base0.BaseType = Context.UnknownType;
+                    break;
+                case TypeDefKind.Sealed:
+                    base0.IsSealed = true;
+                    base0.IsGenerated = true;
+                    base0.BaseType = Context.UnknownType;
+                    break;
+                case TypeDefKind.Struct:
+                    base0.IsValueType = true;
+                    base0.IsGenerated = true;
+                    base0.BaseType = Context.StringType;
+                    break;
+                case TypeDefKind.Interface:
+                    base0.IsInterface = true;
+                    base0.IsGenerated = true;
+                    base0.BaseType = Context.ConditionalAttributeType;
+                    break;
+                case TypeDefKind.Enum:
+                    base0.IsValueType = true;
+                    base0.IsGenerated = true;
+                    base0.BaseType = Context.Resolver.FindType("SYSTEM.ENUM");
+                    break;
+                default:
+                    throw new CirrusException(Resources.FormatResource02(kind.ToString()));
+            }
+            return WrapType(base0) as ITypeDefinition;
+        }
+
+        private void RegisterDeferredType(CodeModel.TypeSymbol type)
+        {
+            if (Context.DeferredTypes == null)
+                throw new CirrusException(Resources.MsgAspectCannotCreateNewTypesHere);
+
+            Context.DeferredTypes.Add(type);
+        }
+
+        public ITypeDefinition CreateTypeDefinition(ITypeDefinition nestedIn, String name, TypeDefKind kind)
+        {
+            if (nestedIn == null) throw new ArgumentNullException("nestedin");
+            if (name == null) throw new ArgumentNullException("name");
+
+            CodeModel.ClassSymbol nested;
+            if (kind == TypeDefKind.Enum)
+                nested = new CodeModel.EnumTypeElement(null, Context);
+            else
+                nested = new CodeModel.ClassSymbol(null, Context);
+
+            nested.SetName(name, null);
+            // A nested type is not registered as deferred. It is reached through its enclosing
+            // type's nested list, and nestedIn must be a TypeDefinitionAdapter.
+            nested.EnclosingType = ((TypeDefinitionAdapter)nestedIn).definition;
+            ((TypeDefinitionAdapter)nestedIn).definition.NestedTypes.Add(nested);
+            switch (kind)
+            {
+                case TypeDefKind.Class:
+                    nested.IsValueType = false;
+                    nested.IsGenerated = true;
+                    nested.BaseType = Context.UnknownType;
+                    break;
+                case TypeDefKind.Sealed:
+                    nested.IsSealed = true;
+                    nested.IsGenerated = true;
+                    nested.BaseType = Context.UnknownType;
+                    break;
+                case TypeDefKind.Struct:
+                    nested.IsValueType = true;
+                    nested.IsGenerated = true;
+                    nested.BaseType = Context.StringType;
+                    break;
+                case TypeDefKind.Interface:
+                    nested.IsInterface = true;
+                    nested.IsGenerated = true;
+                    nested.BaseType = Context.ConditionalAttributeType;
+                    break;
+                case TypeDefKind.Enum:
+                    nested.IsValueType = true;
+                    nested.IsGenerated = true;
+                    nested.BaseType = Context.Resolver.FindType("SYSTEM.ENUM");
+                    break;
+                default:
+                    throw new CirrusException(Resources.FormatResource02(kind.ToString()));
+            }
+            return WrapType(nested) as ITypeDefinition;
+        }
+
+        public IMultiDimArrayType CreateArray(IType subType, int[] lowBounds, int[] highBounds)
+        {
+            if (subType == null) throw new ArgumentNullException("subtype");
+            if (lowBounds == null) throw new ArgumentNullException("lowbounds");
+            if (highBounds == null) throw new ArgumentNullException("highbounds");
+
+            CodeModel.ArrayType array = new CodeModel.ArrayType(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            array.LowBounds = lowBounds;
+            array.HighBounds = highBounds;
+            RegisterDeferredType(array);
+            return WrapType(array) as MultiDimArrayTypeAdapter;
+        }
+
+        public ISimpleArrayType CreateArray(IType subType)
+        {
+            if (subType == null)
+                throw new ArgumentNullException("subtype");
+
+            CodeModel.TypeSymbol array = new CodeModel.ArrayTypeBase(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            RegisterDeferredType(array);
+            return WrapType(array) as ISimpleArrayType;
+        }
+
+        public IGenericInstantiationType CreateGenericInstance(IType genericType, params IType[] parameters)
+        {
+
+            if (genericType == null) throw new ArgumentNullException("generictype");
+            if (parameters == null) throw new ArgumentNullException("parameters");
+
+            CodeModel.TypeSymbol generic = UnwrapType(genericType);
+            // The number of arguments must equal the generic parameter count. For example, a type
+            // with 2 parameters needs exactly 2.
+            if (generic == null || generic.GenericParameterCount != parameters.Length)
+                throw new CirrusException(Resources.FormatThreeArgMessage117(CodeModel.TypeNames.GetDisplayTypeName(generic), parameters.Length, generic.GenericParameterCount));
+
+            List<CodeModel.TypeSymbol> arguments = new List<CodeModel.TypeSymbol>();
+            for (int i = 0; i < parameters.Length; i++)
+                arguments.Add(UnwrapType(parameters[i]));
+            return WrapType(Context.InstantiateGeneric(generic, arguments)) as IGenericInstantiationType;
+        }
+
+        public IModifiedType CreateModifiedType(IType modified, IType modifier)
+        {
+            if (modified == null) throw new ArgumentNullException("modified");
+            if (modifier == null) throw new ArgumentNullException("modifier");
+
+            CodeModel.ModifiedType modifiedType = new CodeModel.ModifiedType(Context, UnwrapType(modified));
+            modifiedType.Modifier = UnwrapType(modifier);
+            RegisterDeferredType(modifiedType);
+            return WrapType(modifiedType) as IModifiedType;
+        }
+
+        public IPointerType CreatePointer(IType subType)
+        {
+            if (subType == null) throw new ArgumentNullException("subtype");
+
+            CodeModel.PointerType pointer = new CodeModel.PointerType(UnwrapType(subType), null, Context);
+            RegisterDeferredType(pointer);
+            return WrapType(pointer) as IPointerType;
+        }
+
+        public IManagedReferenceType CreateReference(IType subType)
+        {
+            if (subType == null) throw new ArgumentNullException("subtype");
+
+            CodeModel.ReferenceType reference = new CodeModel.ReferenceType(null, Context, UnwrapType(subType));
+            RegisterDeferredType(reference);
+            return WrapType(reference) as IManagedReferenceType;
+        }
+
+        public ITypeReference GetType(String fullName)
+        {
+            ITypeReference type = this.FindType(fullName);
+            if (type == null)
+                throw new CirrusException(Resources.FormatOneArgMessage062(fullName));
+            return type;
+        }
+
+        public ITypeReference FindType(String fullName)
+        {
+            if (fullName == null) throw new ArgumentNullException("fullname");
+
+            // Lookups use normalized names. The project's own types are checked before the
+            // resolver's referenced types.
+            fullName = CodeModel.TypeNames.Normalize(fullName);
+            CodeModel.TypeSymbol type;
+            if (!Context.typesByName.TryGetValue(fullName, out type))
+                type = Context.Resolver.FindType(fullName);
+            return WrapType(type) as ITypeReference;
+        }
+
+        public IType GetType(CodeModel.ClassSymbol type, CodeModel.MethodDefinition method, string typeName)
+        {
+            IType result = this.ResolveTypeName(type, method, typeName);
+            if (result == null)
+                throw new CirrusException(Resources.FormatOneArgMessage062(typeName));
+            return result;
+        }
+
+        /// <summary>
+        /// The tokenizer is created once and reused. Each call sets new source text and resets it,
+        /// so calls must not overlap.
+        /// </summary>
+        public IType ResolveTypeName(CodeModel.ClassSymbol type, CodeModel.MethodDefinition method, string typeName)
+        {
+            if (this.typeParser == null)
+            {
+                this.typeParser = new Parsing.Tokenizer();
+                this.typeParser.ParseDirectives = false;
+                this.typeParser.ReportErrors = false;
+                this.typeParser.AllowUnicode = false;
+                this.typeParser.AllowExtendedSyntax = false;
+                this.typeParser.TrackPositions = false;
+            }
+            this.typeParser.Source = typeName;
+            this.typeParser.Reset();
+            return WrapType(ParseTypeName(type, method));
+        }
+
+        private CodeModel.TypeSymbol ParseTypeName(CodeModel.ClassSymbol type, CodeModel.MethodDefinition method)
+        {
+            switch (typeParser.Token)
+            {
+                case Parsing.TokenKind.TypeParameterRef:
+                    typeParser.Next();
+                    if (typeParser.Token != Parsing.TokenKind.Number)
+                        throw new CirrusException(Resources.EcOrdinalTypeExpected);
+                    int id;
+                    if (!int.TryParse(typeParser.TokenKey, out id))
+                        throw new CirrusException(Resources.EcOrdinalTypeExpected);
+                    // Type parameter references are 1-based. For example, 1 selects generic
+                    // parameter 0, and out-of-range ordinals throw.
+                    if (id < 1 || id > type.GenericParameterCount)
+                        throw new IndexOutOfRangeException();
+                    return type.GetGenericParameter(id - 1);
+                case Parsing.TokenKind.MethodTypeParameterRef:
+                    typeParser.Next();
+                    if (typeParser.Token != Parsing.TokenKind.Number)
+                        throw new CirrusException(Resources.EcOrdinalTypeExpected);
+
+                    if (!int.TryParse(typeParser.TokenKey, out id))
+                        throw new CirrusException(Resources.EcOrdinalTypeExpected);
+                    if (id < 1 || id > method.GenericParameterCount)
+                        throw new IndexOutOfRangeException();
+                    return method.GetGenericParameter(id - 1);
+                case Parsing.TokenKind.Caret:
+                    typeParser.Next();
+                    CodeModel.TypeSymbol pointee = ParseTypeName(type, method);
+                    return pointee.GetAsUnmanagedPointer();
+                case Parsing.TokenKind.Nullable:
+                    typeParser.Next();
+                    CodeModel.TypeSymbol underlying = ParseTypeName(type, method);
+                    if (Context.NullableTypeMarker == null)
+                        throw new CirrusException(Resources.FormatOneArgMessage065("System.Nullable<T>"));
+                    return new CodeModel.NullableType(Context, Context.NullableTypeMarker, underlying);
+                case Parsing.TokenKind.Identifier:
+                    // Array of, sequence of and parallel or queryable sequence of are recognised
+                    // only with a following of. Otherwise the identifier is read as an ordinary
+                    // type name.
+                    if (typeParser.NextToken == Parsing.TokenKind.Array)
+                        if (typeParser.LookAheadIs(Parsing.TokenKind.Of))
+                        {
+                            typeParser.Next();
+                            typeParser.Next();
+                            return ParseTypeName(type, method).GetAsSimpleArray();
+                        }
+                    if (typeParser.NextToken == Parsing.TokenKind.Sequence)
+                        if (typeParser.LookAheadIs(Parsing.TokenKind.Of))
+                        {
+                            typeParser.Next();
+                            typeParser.Next();
+                            if (Context.ArrayValueType == null)
+                                throw new CirrusException(Resources.FormatOneArgMessage065("System.Collections.Generic.IEnumerable<T>"));
+                            return Context.InstantiateGeneric(Context.ArrayValueType, new CodeModel.TypeSymbol[] { ParseTypeName(type, method) });
+                        }
+                    if (typeParser.NextToken == Parsing.TokenKind.Parallel)
+                        if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
+                        {
+                            typeParser.Next();
+                            if (typeParser.NextToken == Parsing.TokenKind.Sequence)
+                                typeParser.Next();
+                            if (typeParser.Token != Parsing.TokenKind.Of)
+                                throw new CirrusException(Resources.EcOfExpected);
+                            typeParser.Next();
+                            if (Context.DelegateValueType == null)
+                                throw new CirrusException(Resources.FormatOneArgMessage065("System.Parallel.IParallelEnumerable<T>"));
+                            return Context.InstantiateGeneric(Context.DelegateValueType, new CodeModel.TypeSymbol[] { ParseTypeName(type, method) });
+                        }
+                    if (typeParser.NextToken == Parsing.TokenKind.Queryable)
+                        if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
+                        {
+                            typeParser.Next();
+                            if (typeParser.NextToken == Parsing.TokenKind.Sequence)
+                                typeParser.Next();
+                            if (typeParser.Token != Parsing.TokenKind.Of)
+                                throw new CirrusException(Resources.EcOfExpected);
+                            typeParser.Next();
+                            if (Context.FutureValueType == null)
+                                throw new CirrusException(Resources.FormatOneArgMessage065("System.Linq.IQueryable<T>"));
+                            return Context.InstantiateGeneric(Context.FutureValueType, new CodeModel.TypeSymbol[] { ParseTypeName(type, method) });
+                        }
+                    string fullName = "";
+                    string displayName = "";
+                    CodeModel.TypeSymbol result;
+                    while (true)
+                    {
+                        string part = typeParser.TokenKey;
+                        if (fullName == "")
+                        {
+                            fullName = part;
+                            displayName = typeParser.TokenText;
+                        }
+                        else
+                        {
+                            fullName = fullName + "." + part;
+                            displayName = displayName + "." + typeParser.TokenText;
+                        }
+                        // Dotted parts are joined until the name is no longer a known namespace.
+                        // At that point the joined name is taken as the type.
+                        if (!Context.Resolver.IsKnownNamespace(fullName) && !Context.ProjectsByNamespace.ContainsKey(fullName))
+                        {
+                            typeParser.Next();
+                            List<CodeModel.TypeSymbol> genericArguments = null;
+                            if (typeParser.Token == Parsing.TokenKind.LessThan)
+                            {
+                                genericArguments = new List<CodeModel.TypeSymbol>();
+                                typeParser.Next();
+                                while (true)
+                                {
+                                    genericArguments.Add(ParseTypeName(type, method));
+                                    if (typeParser.Token == Parsing.TokenKind.EndOfFile)
+                                        throw new CirrusException(Resources.EcTypeExpected);
+                                    if (typeParser.Token == Parsing.TokenKind.GreaterThan)
+                                    {
+                                        typeParser.Next();
+                                        break;
+                                    }
+                                    else if (typeParser.Token != Parsing.TokenKind.Comma)
+                                        throw new CirrusException(Resources.CommaExpected);
+                                    typeParser.Next();
+                                }
+                                // The arity suffix follows the usual metadata form. For example, a
+                                // name with two arguments looks up "Name`2".
+                                fullName = fullName + "`" + genericArguments.Count.ToString();
+                            }
+                            if (!Context.Resolver.TypeExists(fullName) && !Context.typesByName.ContainsKey(fullName))
+                                throw new CirrusException(Resources.FormatOneArgMessage065(displayName));
+                            if (!Context.typesByName.TryGetValue(fullName, out result))
+                                result = Context.Resolver.FindType(fullName);
+                            if (genericArguments != null)
+                                result = Context.InstantiateGeneric(result, genericArguments);
+
+                            break;
+                        }
+                        else
+                        {
+                            typeParser.Next();
+                            if (typeParser.Token == Parsing.TokenKind.Dot)
+                                typeParser.Next();
+                            else
+                                throw new CirrusException(Resources.EcTypeExpected);
+                            if (typeParser.Token != Parsing.TokenKind.Identifier)
+                                throw new CirrusException(Resources.EcSyntaxError);
+                        }
+                    }
+                    // Later dotted parts name nested types within the resolved type.
+                    while (typeParser.Token == Parsing.TokenKind.Dot)
+                    {
+                        typeParser.Next();
+                        if (typeParser.Token != Parsing.TokenKind.Identifier)
+                            throw new CirrusException(Resources.EcIdentifierExpected);
+                        fullName = typeParser.TokenKey;
+                        displayName = typeParser.TokenText;
+                        typeParser.Next();
+                        List<CodeModel.TypeSymbol> nestedArguments = null;
+                        if (typeParser.Token == Parsing.TokenKind.LessThan)
+                        {
+                            nestedArguments = new List<CodeModel.TypeSymbol>();
+                            typeParser.Next();
+                            while (true)
+                            {
+                                nestedArguments.Add(ParseTypeName(type, method));
+                                if (typeParser.Token == Parsing.TokenKind.EndOfFile)
+                                    throw new CirrusException(Resources.EcTypeExpected);
+                                if (typeParser.Token == Parsing.TokenKind.GreaterThan)
+                                {
+                                    typeParser.Next();
+                                    break;
+                                }
+                                else if (typeParser.Token != Parsing.TokenKind.Comma)
+                                    throw new CirrusException(Resources.CommaExpected);
+                                typeParser.Next();
+                            }
+                            fullName = fullName + "`" + nestedArguments.Count.ToString();
+                        }
+                        CodeModel.TypeSymbol nested = result.GetNestedClass(CodeModel.MemberFilter.All, fullName);
+                        if (nested == null)
+                            throw new CirrusException(Resources.FormatOneArgMessage065(displayName));
+                        if (result.Kind == CodeModel.TypeKind.GenericInstance)
+                        {
+                            if (nestedArguments == null)
+                                nestedArguments = new List<CodeModel.TypeSymbol>();
+                            // A nested type of a generic instance inherits the outer type's
+                            // arguments, placed ahead of its own.
+                            nestedArguments.InsertRange(0, ((CodeModel.GenericInstance)result).GenericArguments);
+                        }
+                        if (nestedArguments != null)
+                            result = Context.InstantiateGeneric(nested, nestedArguments);
+                        else
+                            result = nested;
+                    }
+                    return result;
+                default:
+                    throw new CirrusException(Resources.EcSyntaxError);
+            }
+        }
+
+        public int ReferenceCount
+        {
+            get
+            {
+                return this.Context.Resolver.AssemblyCount;
+            }
+        }
+
+        public AssemblyName GetReference(int index)
+        {
+            return this.Context.Resolver.GetAssemblyName(index);
+        }
+
+        public void AddReference(string fileName)
+        {
+            // A missing file throws before the resolver is asked to load it. Only a successful
+            // load is recorded as a reference.
+            if (!File.Exists(fileName))
+                throw new FileNotFoundException();
+
+            AssemblyName assemblyName = this.Context.Resolver.LoadAssembly(fileName, false, null);
+            if (assemblyName != null)
+            {
+                if (this.Context.ReferencedAssemblies == null)
+                    this.Context.ReferencedAssemblies = new List<AssemblyName>();
+                this.Context.ReferencedAssemblies.Add(assemblyName);
+            }
+        }
+
+        public string ExpandPathVariables(string path)
+        {
+            // This requires the options object to be a ProjectCompiler.
+            Build.ProjectCompiler compiler = this.Context.Options as Build.ProjectCompiler;
+            return Build.PathMacroExpander.Expand(path, compiler.BinDirectory, compiler.FrameworkRoot, compiler.ClrDirectory, compiler.ProjectDirectory);
+        }
+    }
+}

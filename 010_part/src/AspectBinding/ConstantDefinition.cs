@@ -1,0 +1,22 @@
+namespace AspectBinding
+{
+    using BranoMex.Prirara.Cirrus;
+
+    class ConstantDefinition : MemberBase, IMember, IField, IConstant
+    {
+        public ConstantDefinition(CompilerHost host, ڄ.ᄒ constant)
+            : base(host, constant)
+        {
+        }
+
+        public object Value
+        {
+            get
+            {
+                // Uses a soft cast, so a symbol that is not a ڄ.ᅒ ends in NullReferenceException.
+                var pc = (base.field as ڄ.ᅒ).irs;
+                return pc.Value;
+            }
+        }
+    }
+}

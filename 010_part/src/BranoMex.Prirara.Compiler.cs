@@ -1,0 +1,16 @@
+public class AnonymousType : ClassSymbol {
+    private TypeCacheEntry entry;
+
+    public AnonymousType(object owner, ValidatorBase validator)
+    : base(owner, validator)
+    {
+    }
+
+    /// <summary>
+    /// Entry stays null until set; the setter stores any value unchecked.
+    /// </summary>
+    public TypeCacheEntry Value {
+        get { return this.entry; }
+        set { this.entry = value; }
+    }
+}

@@ -1,0 +1,66 @@
+namespace BranoMex.Prirara.Compiler
+{
+    using System;
+
+    /// <summary>
+    /// One parameter entry: its names, its resolved type, and its by-reference and optional flags.
+    /// </summary>
+    public class SecurityAttribute : SourceLocation
+    {
+        private String fParamName;
+        private String fTypeName;
+        private Class fArgumentType;
+        private Boolean fIsByRef;
+        private Boolean fIsOptional;
+        /// <summary>
+        /// Created per instance, so Position is never null.
+        /// </summary>
+        private SourcePosition fPosition = new SourcePosition();
+
+        public SecurityAttribute()
+        {
+        }
+
+        public SourcePosition Position
+        {
+            get { return this.fPosition; }
+        }
+
+        public String TypeName
+        {
+            get { return this.fTypeName; }
+        }
+
+        public String ParamName
+        {
+            get { return this.fParamName; }
+        }
+
+        /// <summary>
+        /// The parameter name comes first, then the type name.
+        /// </summary>
+        public void SetNames(String aParamName, String aTypeName)
+        {
+            this.fTypeName = aTypeName;
+            this.fParamName = aParamName;
+        }
+
+        public Class ArgumentType
+        {
+            get { return this.fArgumentType; }
+            set { this.fArgumentType = value; }
+        }
+
+        public Boolean IsByRef
+        {
+            get { return this.fIsByRef; }
+            set { this.fIsByRef = value; }
+        }
+
+        public Boolean IsOptional
+        {
+            get { return this.fIsOptional; }
+            set { this.fIsOptional = value; }
+        }
+    }
+}

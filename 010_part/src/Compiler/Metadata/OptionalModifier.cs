@@ -1,0 +1,13 @@
+namespace Compiler.Metadata
+{
+    public sealed class OptionalModifier : ModifiedTypeRef
+    {
+        protected override string ModifierName
+        {
+            // ILAsm keyword; tools may ignore this modifier if they don't understand it.
+            get { return "modopt"; }
+        }
+
+        public OptionalModifier(MetadataType modifierType, MetadataType elementType) : base(modifierType, elementType) { }
+    }
+}

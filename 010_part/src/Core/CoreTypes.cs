@@ -1,0 +1,111 @@
+namespace Core;
+
+#region Import Directives
+
+using System;
+#endregion
+
+/// <summary>
+/// Contract for an item the build passes around; Payload is the only settable member, so any
+/// consumer may replace it.
+/// </summary>
+public interface IBuildInfo {
+  string Identifier { get; }
+  string[] Tags { get; }
+  object Payload { get; set; }
+}
+
+/// <summary>
+/// Private is 0, so default(Visibility2) and an unset field read as Private.
+/// </summary>
+public enum Visibility2 : int {
+  Private = 0,
+  Public = 1,
+}
+
+internal enum BuildState : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+  Value3 = 3,
+  Value4 = 4,
+}
+
+public enum RoutineKind : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+}
+
+/// <summary>
+/// Members are listed out of numeric order; default(RoutineState) is Value0 even though it is
+/// declared last.
+/// </summary>
+public enum RoutineState : int {
+  Value1 = 1,
+  Value2 = 2,
+  Value0 = 0,
+}
+
+public enum InferenceMode : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+}
+
+/// <summary>
+/// default(LookupResult) is Value0, so an uninitialised result reads as that member.
+/// </summary>
+public enum LookupResult : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+  Value3 = 3,
+}
+
+public enum DocNodeKind : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+  Value3 = 3,
+  Value4 = 4,
+}
+
+public enum DocNodeType : int {
+  Value0 = 0,
+  Value1 = 1,
+  Value2 = 2,
+}
+
+[System.Reflection.Obfuscation(Exclude = true)]
+public interface ILogSink {
+  /// <summary>
+  /// The format string and args follow string.Format rules, so a brace in the format with no
+  /// matching argument throws FormatException.
+  /// </summary>
+  void Write(string format, object[] args);
+  void WriteVerbose(string format, object[] args);
+  void LogException(string message, Exception exception);
+  void LogWarning(string category, string message);
+  void LogInfo(string category, string message);
+  void LogDebug(string message);
+  /// <summary>
+  /// The byte array is passed as is; callers decide how much of it is logged.
+  /// </summary>
+  void LogBytes(string message, byte[] data);
+}
+
+public interface IValidatable {
+  bool Validate();
+  bool IsValid { get; }
+}
+
+public interface IAssemblyResolver {
+  /// <summary>
+  /// Each read has a matching write by the same name, and every call carries the validator.
+  /// </summary>
+  byte[] ReadResource(ValidatorBase validator, string name);
+  byte[] ReadManifest(ValidatorBase validator, string name);
+  void WriteResource(ValidatorBase validator, string name, string value);
+  void WriteManifest(ValidatorBase validator, string name, string value);
+}

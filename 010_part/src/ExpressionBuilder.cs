@@ -1,0 +1,611 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+/// <summary>
+/// Builds expressions for operations on dynamic values. Each one becomes a static
+/// CallSite&lt;Func&lt;...&gt;&gt; field in a hidden nested class. The field is created on first
+/// use and then its Target delegate is invoked.
+/// </summary>
+public abstract class ExpressionBuilder
+{
+  /// <summary>
+  /// These are resolved once by EnsureCallSiteTypes and reused for every later expression built by
+  /// this instance.
+  /// </summary>
+  private TypeRef callSiteType;
+  private TypeRef callSiteBinderType;
+  private TypeRef genericCallSiteType;
+  private MethodSymbol createMethod;
+  private FieldRef targetField;
+
+  /// <summary>
+  /// Returns the hidden per-method site class, creating it on first use. Returns null when the
+  /// member is not a method definition or the new class fails validation.
+  /// </summary>
+  protected MessageContext GetSiteContainer(ScopeContext context)
+  {
+    MethodDefinition method = context.Member as MethodDefinition;
+    if(method == null)
+    {
+      return null;
+    }
+    if(method.SiteContainer != null)
+    {
+      return method.SiteContainer;
+    }
+    method.SiteContainer = new MessageContext();
+    method.SiteContainer.Scope = new ClassSymbol(context.Unit, context.Host);
+    string name = "<" + method.Name + ">__SiteContainer";
+    string upperName = "<" + method.UpperName + ">__SITECONTAINER";
+    int index = 0;
+    // Finds the lowest numeric suffix whose upper-case name clashes with no nested class of the
+    // current type, generic or not. For example, if "<M>__SITECONTAINER0" exists, the suffix
+    // becomes 1.
+    while(true)
+    {
+      string candidate = upperName + index.ToString();
+      if(context.CurrentType.GetNestedClass(MemberFilter.All, candidate) == null && context.CurrentType.GetGenericNestedClass(MemberFilter.All, candidate) == null)
+      {
+        break;
+      }
+      index++;
+    }
+    // The container takes on the generic parameters in scope, so its fields can use the method's
+    // and the type's type parameters.
+    CompilerProject.CopyGenericParameters(context, method.SiteContainer.Scope);
+    if(!TypeValidator.ValidateTypeDefinition(context.Host, method.SiteContainer.Scope) || !TypeValidator.ValidateTypeHierarchy(context.Host, method.SiteContainer.Scope))
+    {
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    // The field owner is the open class when it has no generic parameters. Otherwise it is the
+    // class instantiated over the declaring type's parameters first, then the method's own, and
+    // that order must match the order the parameters were copied in.
+    if(method.SiteContainer.Scope.GenericParameterCount == 0)
+    {
+      method.SiteContainer.Source = method.SiteContainer.Scope;
+    }
+    else
+    {
+      List<TypeRef> genericArguments = new List<TypeRef>();
+      for(int i = 0; i < method.DeclaringType.GenericParameterCount; i++)
+      {
+        genericArguments.Add((TypeRef)method.DeclaringType.GetGenericParameter(i));
+      }
+      for(int i = 0; i < method.GenericParameterCount; i++)
+      {
+        genericArguments.Add((TypeRef)method.GetGenericParameter(i));
+      }
+      method.SiteContainer.Source = context.Host.InstantiateGeneric(method.SiteContainer.Scope, genericArguments);
+    }
+    // The name is set only after validation, with the suffix chosen above. The mixed-case and
+    // upper-case names use the same suffix.
+    method.SiteContainer.Scope.SetNames(name + index.ToString(), upperName + index.ToString());
+    method.DeclaringType.NestedTypes.Add(method.SiteContainer.Scope);
+    method.SiteContainer.Scope.IsExported = false;
+    method.SiteContainer.Scope.DeclaringType = method.DeclaringType;
+    method.SiteContainer.Scope.Visibility = Visibility.Private;
+    method.SiteContainer.Scope.Ancestor = context.Host.UnknownType;
+    method.SiteContainer.Scope.IsStatic = true;
+    method.SiteContainer.Scope.IsCompilerGenerated = true;
+    return method.SiteContainer;
+  }
+
+  /// <summary>
+  /// One field per key. A stored field is reused only when its type matches siteType. On a mismatch
+  /// a new field is made, and adding it under the same key throws from the dictionary.
+  /// </summary>
+  protected FieldAccessExpression GetOrAddSiteField(MessageContext container, string key, TypeRef siteType)
+  {
+    FieldAccessExpression access;
+    if(container.Messages.TryGetValue(key, out access) && OverloadResolver.SameType(access.Field.FieldType, siteType, false, null, false))
+    {
+      return access;
+    }
+    ItemRecord field = container.Scope.AddField();
+    field.Visibility = Visibility.Public;
+    field.IsStatic = true;
+    field.Sig = siteType;
+    // The name comes from the index of the field just added. For example, the third field gets
+    // "<>p__Site2".
+    field.SetNames(string.Concat((object)"<>p__Site", (object)(container.Scope.FieldCount - 1)), string.Concat((object)"<>P__SITE", (object)(container.Scope.FieldCount - 1)));
+    access = new FieldAccessExpression(field, container.Source);
+    container.Messages.Add(key, access);
+    return access;
+  }
+
+  /// <summary>
+  /// Resolves CallSite, CallSiteBinder and CallSite&lt;T&gt; together with its
+  /// Create(CallSiteBinder) method and Target field, reporting the first one that is missing.
+  /// </summary>
+  private bool EnsureCallSiteTypes(ScopeContext context, SourceLocation location)
+  {
+    if(callSiteType == null)
+    {
+      callSiteType = context.Host.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLSITE");
+      if(callSiteType == null)
+      {
+        context.Host.ReportError(location, OpCode.TypeNotFound, "System.Runtime.CompilerServices.CallSite");
+        return false;
+      }
+    }
+    if(callSiteBinderType == null)
+    {
+      callSiteBinderType = context.Host.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLSITEBINDER");
+      if(callSiteBinderType == null)
+      {
+        context.Host.ReportError(location, OpCode.TypeNotFound, "System.Runtime.CompilerServices.CallSiteBinder");
+        return false;
+      }
+    }
+    MethodList methods = null;
+    if(genericCallSiteType == null)
+    {
+      genericCallSiteType = context.Host.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLSITE`1");
+      if(genericCallSiteType == null)
+      {
+        context.Host.ReportError(location, OpCode.TypeNotFound, "System.Runtime.CompilerServices.CallSite<T>");
+        return false;
+      }
+      methods = new MethodList();
+      genericCallSiteType.GetStaticMethods(MemberFilter.Public, "CREATE", methods);
+      // Keeps only the Create overloads that take one by-value CallSiteBinder parameter; the first
+      // one left is used.
+      for(int i = methods.Count - 1; i >= 0; i--)
+      {
+        if(methods[i].ParameterCount != 1 || !OverloadResolver.SameType(methods[i].GetParameter(0).Type, callSiteBinderType, true) || methods[i].GetParameter(0).Mode != ParameterMode.Value)
+        {
+          methods.RemoveAt(i);
+        }
+      }
+      if(methods.Count == 0)
+      {
+        context.Host.ReportError(location, OpCode.MemberNotFound, "System.Runtime.CompilerServices.CallSite<T>.Create");
+        return false;
+      }
+      createMethod = methods[0];
+      targetField = genericCallSiteType.GetVar(MemberFilter.Public, "TARGET");
+      if(targetField == null)
+      {
+        context.Host.ReportError(location, OpCode.MemberNotFound, "System.Runtime.CompilerServices.CallSite<T>.Target");
+        return false;
+      }
+    }
+    return true;
+  }
+
+  public ExpressionBuilder()
+  {
+    ;
+  }
+
+  protected abstract Expression GetBinaryExpression(ScopeContext context, SourceLocation location, TypeRef leftType, TypeRef rightType, BinaryOperator op);
+  protected abstract Expression GetUnaryExpression(ScopeContext context, SourceLocation location, TypeRef operandType, UnaryOperator op);
+  protected abstract Expression GetCastExpression(ScopeContext context, SourceLocation location, TypeRef sourceType, TypeRef targetType, bool isExplicit);
+  protected abstract Expression PropGetPropertyExpression(ScopeContext context, SourceLocation location, TypeRef selfType, bool isStatic, string name, ArgumentSpec[] arguments);
+  protected abstract Expression PropSetPropertyExpression(ScopeContext context, SourceLocation location, TypeRef selfType, bool isStatic, string name, ArgumentSpec[] arguments, TypeRef valueType);
+  protected abstract Expression PropCallMemberExpression(ScopeContext context, SourceLocation location, TypeRef selfType, bool isStatic, string name, TypeRef[] genericArguments, ArgumentSpec[] arguments);
+
+  /// <summary>
+  /// Builds a dynamic binary operation. A dynamic operand is typed as the unknown type, and the
+  /// delegate is Func&lt;CallSite, left, right, result&gt;.
+  /// </summary>
+  public Expression BuildBinaryExpression(ScopeContext context, Expression left, Expression right, BinaryOperator op)
+  {
+    TypeRef leftType = context.Host.GetArgumentType(context.Member, left);
+    TypeRef rightType = context.Host.GetArgumentType(context.Member, right);
+    if(leftType == null || rightType == null)
+    {
+      context.Host.AddDiagnostic(left, ErrorCode.OperatorNotApplicable, context.Host.ValueToString(left) + "|" + OperatorNames.OperatorSymbol(op) + "|" + context.Host.ValueToString(right));
+      return null;
+    }
+    if(leftType.IsDynamic)
+    {
+      leftType = context.Host.UnknownType;
+    }
+    if(rightType.IsDynamic)
+    {
+      rightType = context.Host.UnknownType;
+    }
+    if(!EnsureCallSiteTypes(context, left))
+    {
+      return null;
+    }
+    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`4");
+    MethodList invokeMethods = new MethodList();
+    if(funcType == null)
+    {
+      context.Host.ReportError(left, OpCode.TypeNotFound, "System.Func<T1,T2,T3,TResult>");
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    if(invokeMethods.Count != 1)
+    {
+      context.Host.ReportError(left, OpCode.TypeNotFound, "System.Func<T1,T2,T3,TResult>.Invoke");
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    // This depends on the comparison operators lying next to each other between Equal and
+    // GreaterOrEqual in the enum; they give a CharType result instead of the unknown type.
+    bool isComparison = (op >= BinaryOperator.Equal && op <= BinaryOperator.GreaterOrEqual);
+    funcType = context.Host.InstantiateGeneric(funcType, new TypeRef[4]
+    {
+      callSiteType, leftType, rightType, isComparison ? context.Host.CharType : context.Host.UnknownType
+    });
+    MethodSymbol invokeMethod = invokeMethods[0];
+    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    // The key holds the operator and both display type names, so the same operation on the same
+    // types in one method shares one site field.
+    StringBuilder key = new StringBuilder();
+    key.Append("Binary|");
+    key.Append(OperatorNames.OperatorSymbol(op));
+    key.Append('|');
+    key.Append(TypeNames.GetDisplayTypeName(leftType));
+    key.Append('|');
+    key.Append(TypeNames.GetDisplayTypeName(rightType));
+    MessageContext container = GetSiteContainer(context);
+    if(container == null)
+    {
+      return null;
+    }
+    FieldAccessExpression siteField = GetOrAddSiteField(container, key.ToString(), siteType);
+    if(siteField == null)
+    {
+      return null;
+    }
+    Expression binder = GetBinaryExpression(context, left, leftType, rightType, op);
+    if(binder == null)
+    {
+      return null;
+    }
+    CallNode call = new CallNode();
+    call.InvokeKind = CallKind.Default;
+    call.TargetType = siteType;
+    call.Method = createMethod;
+    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.ResultType = siteType;
+    ExprNodeC init = new ExprNodeC(null);
+    // Lazy start: the Create call runs only while the site field is unassigned. Later evaluations
+    // skip it and go straight to Target.
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Statement = new AssignNode(init, siteField, call);
+    BlockNode block = new BlockNode();
+    block.Span.CopyFrom(left.Span);
+    block.Prelude = init;
+    call = new CallNode();
+    call.Self = new ParamRefNode(targetField, siteField);
+    call.Method = invokeMethod;
+    call.TargetType = funcType;
+    call.ResultType = isComparison ? context.Host.CharType : context.Host.ConstraintMarkerType;
+    // The site itself must be the first delegate argument, as the Func signature built above
+    // requires.
+    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
+    call.Arguments.Add(left, leftType, ArgumentMode.Positional);
+    call.Arguments.Add(right, rightType, ArgumentMode.Positional);
+    block.Value = call;
+    return block;
+  }
+
+  /// <summary>
+  /// Same pattern for unary operators, with Func&lt;CallSite, operand, result&gt;. Unlike the
+  /// binary form, a null operand type is not checked.
+  /// </summary>
+  public Expression BuildUnaryExpression(ScopeContext context, Expression operand, UnaryOperator op)
+  {
+    TypeRef operandType = context.Host.GetArgumentType(context.Member, operand);
+    if(operandType.IsDynamic)
+    {
+      operandType = context.Host.UnknownType;
+    }
+    if(!EnsureCallSiteTypes(context, operand))
+    {
+      return null;
+    }
+    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`3");
+    MethodList invokeMethods = new MethodList();
+    if(funcType == null)
+    {
+      context.Host.ReportError(operand, OpCode.TypeNotFound, "System.Func<T1,T2,TResult>");
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    if(invokeMethods.Count != 1)
+    {
+      context.Host.ReportError(operand, OpCode.TypeNotFound, "System.Func<T1,T2,TResult>.Invoke");
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    funcType = context.Host.InstantiateGeneric(funcType, new TypeRef[3] {
+      callSiteType, operandType, context.Host.UnknownType
+    });
+    MethodSymbol invokeMethod = invokeMethods[0];
+    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    StringBuilder key = new StringBuilder();
+    key.Append("Unary|");
+    // The operator goes into the key as its enum number, not its symbol.
+    key.Append((int)op);
+    key.Append('|');
+    key.Append(TypeNames.GetDisplayTypeName(operandType));
+    MessageContext container = GetSiteContainer(context);
+    if(container == null)
+    {
+      return null;
+    }
+    FieldAccessExpression siteField = GetOrAddSiteField(container, key.ToString(), siteType);
+    if(siteField == null)
+    {
+      return null;
+    }
+    Expression binder = GetUnaryExpression(context, operand, operandType, op);
+    if(binder == null)
+    {
+      return null;
+    }
+    CallNode call = new CallNode();
+    call.InvokeKind = CallKind.Default;
+    call.TargetType = siteType;
+    call.Method = createMethod;
+    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.ResultType = siteType;
+    ExprNodeC init = new ExprNodeC(null);
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Statement = new AssignNode(init, siteField, call);
+    BlockNode block = new BlockNode();
+    block.Span.CopyFrom(operand.Span);
+    block.Prelude = init;
+    call = new CallNode();
+    call.Self = new ParamRefNode(targetField, siteField);
+    call.Method = invokeMethod;
+    call.TargetType = funcType;
+    call.ResultType = context.Host.ConstraintMarkerType;
+    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
+    call.Arguments.Add(operand, operandType, ArgumentMode.Positional);
+    block.Value = call;
+    return block;
+  }
+
+  /// <summary>
+  /// The target type is the delegate's result type but is left out of the key. Two conversions of
+  /// the same operand type to different targets then share a key, and GetOrAddSiteField sees a type
+  /// mismatch.
+  /// </summary>
+  public Expression BuildConvertExpression(ScopeContext context, Expression operand, TypeRef targetType, bool isExplicit)
+  {
+    TypeRef operandType = context.Host.GetArgumentType(context.Member, operand);
+    if(operandType.IsDynamic)
+    {
+      operandType = context.Host.UnknownType;
+    }
+    if(!EnsureCallSiteTypes(context, operand))
+    {
+      return null;
+    }
+    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`3");
+    MethodList invokeMethods = new MethodList();
+    if(funcType == null)
+    {
+      context.Host.ReportError(operand, OpCode.TypeNotFound, "System.Func<T1,T2,TResult>");
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    if(invokeMethods.Count != 1)
+    {
+      context.Host.ReportError(operand, OpCode.TypeNotFound, "System.Func<T1,T2,TResult>.Invoke");
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    funcType = context.Host.InstantiateGeneric(funcType, new TypeRef[3]
+    {
+      callSiteType, operandType, targetType
+    });
+    MethodSymbol invokeMethod = invokeMethods[0];
+    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    StringBuilder key = new StringBuilder();
+    key.Append("Convert|");
+    key.Append(isExplicit);
+    key.Append('|');
+    key.Append(TypeNames.GetDisplayTypeName(operandType));
+    MessageContext container = GetSiteContainer(context);
+    if(container == null)
+    {
+      return null;
+    }
+    FieldAccessExpression siteField = GetOrAddSiteField(container, key.ToString(), siteType);
+    if(siteField == null)
+    {
+      return null;
+    }
+    Expression binder = GetCastExpression(context, operand, operandType, targetType, isExplicit);
+    if(binder == null)
+    {
+      return null;
+    }
+    CallNode call = new CallNode();
+    call.InvokeKind = CallKind.Default;
+    call.TargetType = siteType;
+    call.Method = createMethod;
+    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.ResultType = siteType;
+    ExprNodeC init = new ExprNodeC(null);
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Statement = new AssignNode(init, siteField, call);
+    BlockNode block = new BlockNode();
+    block.Span.CopyFrom(operand.Span);
+    block.Prelude = init;
+    call = new CallNode();
+    call.Self = new ParamRefNode(targetField, siteField);
+    call.Method = invokeMethod;
+    call.TargetType = funcType;
+    call.ResultType = targetType;
+    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
+    call.Arguments.Add(operand, operandType, ArgumentMode.Positional);
+    block.Value = call;
+    return block;
+  }
+
+  /// <summary>
+  /// Builds a dynamic member call or property access. The delegate type list is the CallSite, then
+  /// the receiver, then each argument, then the result, so its length picks the Func arity.
+  /// </summary>
+  public Expression BuildCallExpression(ScopeContext context, CallNode source)
+  {
+    List<TypeRef> types = new List<TypeRef>();
+    if(!EnsureCallSiteTypes(context, source))
+    {
+      return null;
+    }
+    types.Add(callSiteType);
+    TypeRef currentType = context.Host.GetArgumentType(context.Member, source.Self);
+    bool isStatic = false;
+    // For a static call the receiver is a type reference. It is swapped for a parameter expression
+    // of that type, and the delegate slot takes BooleanType.
+    if(source.Self.ValueKind == ValueKind.Type)
+    {
+      currentType = context.Host.BooleanType;
+      isStatic = true;
+      ParameterExpression replacement = new ParameterExpression(((LocalVariableExpression)source.Self).Type);
+      replacement.Span.CopyFrom(source.Self.Span);
+      source.Self = replacement;
+    }
+    if(currentType == null)
+    {
+      context.Host.AddDiagnostic(source.Self ?? source, ErrorCode.TypeNotInferred, "");
+      return null;
+    }
+    if(currentType.IsDynamic)
+    {
+      currentType = context.Host.UnknownType;
+    }
+    TypeRef selfType = currentType;
+    types.Add(currentType);
+    StringBuilder key = new StringBuilder();
+    key.Append("Call|");
+    key.Append((int)source.InvokeKind);
+    key.Append('|');
+    key.Append(isStatic);
+    key.Append('|');
+    key.Append(TypeNames.GetDisplayTypeName(currentType));
+    key.Append('|');
+    if(source.MemberName != null)
+    {
+      key.Append(source.MemberName);
+    }
+    key.Append('|');
+    List<ArgumentSpec> argumentSpecs = new List<ArgumentSpec>();
+    TypeRef valueType = null;
+    int index;
+    for(index = 0; index < source.Arguments.Count; index++)
+    {
+      currentType = context.Host.GetArgumentType(context.Member, source.Arguments[index].Value);
+      if(currentType == null)
+      {
+        // An untyped array literal becomes an array of the unknown type, and its node is updated
+        // to match.
+        if(source.Arguments[index].Value.ValueKind == ValueKind.ArrayLiteral)
+        {
+          currentType = context.Host.UnknownType.GetAsSimpleArray();
+          ((ArrayExpression)source.Arguments[index].Value).Type = currentType;
+        }
+        else
+        {
+          context.Host.AddDiagnostic(source.Arguments[index].Value, ErrorCode.TypeNotInferred, "");
+          return null;
+        }
+      }
+      if(currentType.IsDynamic)
+      {
+        currentType = context.Host.UnknownType;
+      }
+      types.Add(currentType);
+      // For a property set, the last argument is the value being assigned; it goes to the binder
+      // on its own, not among the index arguments.
+      if(source.Arguments.Count - 1 == index && source.InvokeKind == CallKind.SetProperty)
+      {
+        valueType = currentType;
+      }
+      else
+      {
+        argumentSpecs.Add(new ArgumentSpec(currentType, source.Arguments[index].Name));
+      }
+      key.Append(TypeNames.GetDisplayTypeName(currentType));
+    }
+    types.Add(context.Host.UnknownType);
+    // Arity example: a call with two arguments gives four types plus the result, so five in all,
+    // which is Func`5.
+    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`" + types.Count);
+    MethodList invokeMethods = new MethodList();
+    if(funcType == null)
+    {
+      context.Host.ReportError(source, OpCode.TypeNotFound, "System.Func`" + types.Count);
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    if(invokeMethods.Count != 1)
+    {
+      context.Host.ReportError(source, OpCode.TypeNotFound, "System.Func`" + types.Count + ".Invoke");
+      context.Host.HasFatalError = true;
+      return null;
+    }
+    funcType = context.Host.InstantiateGeneric(funcType, types);
+    MethodSymbol invokeMethod = invokeMethods[0];
+    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    MessageContext container = GetSiteContainer(context);
+    if(container == null)
+    {
+      return null;
+    }
+    FieldAccessExpression siteField = GetOrAddSiteField(container, key.ToString(), siteType);
+    if(siteField == null)
+    {
+      return null;
+    }
+    Expression binder;
+    switch(source.InvokeKind)
+    {
+      case CallKind.GetProperty:
+        binder = PropGetPropertyExpression(context, source, selfType, isStatic, source.MemberName, argumentSpecs.ToArray());
+        break;
+      case CallKind.SetProperty:
+        binder = PropSetPropertyExpression(context, source, selfType, isStatic, source.MemberName, argumentSpecs.ToArray(), valueType);
+        break;
+      default:
+        binder = PropCallMemberExpression(context, source, selfType, isStatic, source.MemberName, source.Arguments.GenericArguments == null ? null : source.Arguments.GenericArguments.ToArray(), argumentSpecs.ToArray());
+        break;
+    }
+    if(binder == null)
+    {
+      return null;
+    }
+    CallNode call = new CallNode();
+    call.InvokeKind = CallKind.Default;
+    call.TargetType = siteType;
+    call.Method = createMethod;
+    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.ResultType = siteType;
+    ExprNodeC init = new ExprNodeC(null);
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Statement = new AssignNode(init, siteField, call);
+    BlockNode block = new BlockNode();
+    block.Span.CopyFrom(source.Span);
+    block.Prelude = init;
+    call = new CallNode();
+    call.Self = new ParamRefNode(targetField, siteField);
+    call.Method = invokeMethod;
+    call.TargetType = funcType;
+    call.ResultType = context.Host.ConstraintMarkerType;
+    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
+    call.Arguments.Add(source.Self, selfType, ArgumentMode.Positional);
+    for(int i = 0; i < source.Arguments.Count; i++)
+    {
+      // types holds the site and the receiver first, so argument i sits at index i + 2.
+      call.Arguments.Add(source.Arguments[i].Value, types[i + 2], ArgumentMode.Positional);
+    }
+    block.Value = call;
+    return block;
+  }
+}

@@ -1,0 +1,2905 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
+public class OverloadResolver
+{
+	private IType int32Type;
+	private IType int16Type;
+	private IType int64Type;
+	private IType uInt16Type;
+	private IType uInt32Type;
+	private IType int32ValueType;
+	private IType singleType;
+	private IType uInt64Type;
+	private IType objectBaseType;
+	private IType doubleType;
+	private IType commonNumericType;
+	private IType commonIntegerType;
+	private IType intPtrType;
+	private IType uIntPtrType;
+	private IType unknownType;
+	private IType charType;
+	private IType stringType;
+	private IType booleanType;
+	private IType voidType;
+	private IType anonymousObjectType;
+	private IType decimalType;
+	private IType enumBaseType;
+	private IType arrayBaseType;
+	private IType delegateBaseType;
+	private IType exceptionBaseType;
+	private IType attributeBaseType;
+	private IType valueTypeBaseType;
+	private IType recordBaseType;
+	private IType dynamicTypeMarker;
+	private IType tupleBaseType;
+	private IType futureBaseType;
+	private IType sequenceType;
+	private IType enumerableType;
+	private IType queryableSequenceType;
+	private IType taskBaseType;
+	private IType comparableType;
+	private IType parallelSequenceType;
+	private IType nullableBaseType;
+	private IType nullableTypeMarker;
+	private IType lazyBaseType;
+	private IType disposableType;
+	private IType enumeratorType;
+	private IType actionType;
+	private IType funcType;
+	private IType helperType;
+	private IType stringBuilderType;
+	private IType keyValuePairType;
+	private IType pointerBaseType;
+	private IType referenceBaseType;
+	private IType convertibleType;
+	private IType attributeMarkerType;
+	private IType customAttributeType;
+	private IType obsoleteAttributeType;
+	private IType conditionalAttributeType;
+	private IType flagsAttributeType;
+	private IType typeOfMarkerType;
+	private IType extensionAttributeType;
+	private IType parallelEnumerableType;
+	private IType queryableEnumerableType;
+	private IType lazyValueType;
+	private IType taskValueType;
+	private IType futureValueType;
+	private IType arrayValueType;
+	private IType delegateValueType;
+	private IType arrayOfTypeType;
+	private IType arrayOfStringType;
+	private IType arrayOfObjectType;
+	private IType constraintMarkerType;
+	private IType constraintBaseType;
+	protected internal int typeIdCounter;
+	private IType genericParamsAttribute;
+	private IType requiresBaseClassAttribute;
+	private IType requiredInTargetAttribute;
+	private IType requiresInterfaceAttribute;
+	private IType implementsInterfaceAttribute;
+	private IType injectIntoTargetAttribute;
+	private IType genericParamSpecifierAttribute;
+	protected internal Dictionary<string, IType> typesByName = new Dictionary<string, IType>(65536);
+
+	#region Editable Properties
+
+	public IType ArrayOfObjectType { get { return arrayOfObjectType; } set { arrayOfObjectType = value; } }
+	public IType ArrayOfStringType { get { return arrayOfStringType; } set { arrayOfStringType = value; } }
+	public IType ArrayOfTypeType { get { return arrayOfTypeType; } set { arrayOfTypeType = value; } }
+	public IType Int32Type { get { return int32Type; } set { int32Type = value; } }
+	public IType Int16Type { get { return int16Type; } set { int16Type = value; } }
+	public IType UInt16Type { get { return uInt16Type; } set { uInt16Type = value; } }
+	public IType Int64Type { get { return int64Type; } set { int64Type = value; } }
+	public IType UInt32Type { get { return uInt32Type; } set { uInt32Type = value; } }
+	public IType Int32ValueType { get { return int32ValueType; } set { int32ValueType = value; } }
+	public IType SingleType { get { return singleType; } set { singleType = value; } }
+	public IType UInt64Type { get { return uInt64Type; } set { uInt64Type = value; } }
+	public IType ObjectBaseType { get { return objectBaseType; } set { objectBaseType = value; } }
+	public IType DoubleType { get { return doubleType; } set { doubleType = value; } }
+	public IType CommonNumericType { get { return commonNumericType; } set { commonNumericType = value; } }
+	public IType CommonIntegerType { get { return commonIntegerType; } set { commonIntegerType = value; } }
+	public IType IntPtrType { get { return intPtrType; } set { intPtrType = value; } }
+	public IType UIntPtrType { get { return uIntPtrType; } set { uIntPtrType = value; } }
+	public IType UnknownType { get { return unknownType; } set { unknownType = value; } }
+	public IType CharType { get { return charType; } set { charType = value; } }
+	public IType StringType { get { return stringType; } set { stringType = value; } }
+	public IType BooleanType { get { return booleanType; } set { booleanType = value; } }
+	public IType VoidType { get { return voidType; } set { voidType = value; } }
+	public IType DecimalType { get { return decimalType; } set { decimalType = value; } }
+	public IType AnonymousObjectType { get { return anonymousObjectType; } set { anonymousObjectType = value; } }
+	public IType EnumBaseType { get { return enumBaseType; } set { enumBaseType = value; } }
+	public IType ArrayBaseType { get { return arrayBaseType; } set { arrayBaseType = value; } }
+	public IType DelegateBaseType { get { return delegateBaseType; } set { delegateBaseType = value; } }
+	public IType ExceptionBaseType { get { return exceptionBaseType; } set { exceptionBaseType = value; } }
+	public IType AttributeBaseType { get { return attributeBaseType; } set { attributeBaseType = value; } }
+	public IType ValueTypeBaseType { get { return valueTypeBaseType; } set { valueTypeBaseType = value; } }
+	public IType RecordBaseType { get { return recordBaseType; } set { recordBaseType = value; } }
+	public IType DynamicTypeMarker { get { return dynamicTypeMarker; } set { dynamicTypeMarker = value; } }
+	public IType TupleBaseType { get { return tupleBaseType; } set { tupleBaseType = value; } }
+	public IType FutureBaseType { get { return futureBaseType; } set { futureBaseType = value; } }
+	public IType SequenceType { get { return sequenceType; } set { sequenceType = value; } }
+	public IType EnumerableType { get { return enumerableType; } set { enumerableType = value; } }
+	public IType QueryableSequenceType { get { return queryableSequenceType; } set { queryableSequenceType = value; } }
+	public IType ParallelSequenceType { get { return parallelSequenceType; } set { parallelSequenceType = value; } }
+	public IType NullableBaseType { get { return nullableBaseType; } set { nullableBaseType = value; } }
+	public IType NullableTypeMarker { get { return nullableTypeMarker; } set { nullableTypeMarker = value; } }
+	public IType LazyBaseType { get { return lazyBaseType; } set { lazyBaseType = value; } }
+	public IType TaskBaseType { get { return taskBaseType; } set { taskBaseType = value; } }
+	public IType ComparableType { get { return comparableType; } set { comparableType = value; } }
+	public IType DisposableType { get { return disposableType; } set { disposableType = value; } }
+	public IType EnumeratorType { get { return enumeratorType; } set { enumeratorType = value; } }
+	public IType ActionType { get { return actionType; } set { actionType = value; } }
+	public IType FuncType { get { return funcType; } set { funcType = value; } }
+	public IType HelperType { get { return helperType; } set { helperType = value; } }
+	public IType StringBuilderType { get { return stringBuilderType; } set { stringBuilderType = value; } }
+	public IType KeyValuePairType { get { return keyValuePairType; } set { keyValuePairType = value; } }
+	public IType PointerBaseType { get { return pointerBaseType; } set { pointerBaseType = value; } }
+	public IType ReferenceBaseType { get { return referenceBaseType; } set { referenceBaseType = value; } }
+	public IType ConvertibleType { get { return convertibleType; } set { convertibleType = value; } }
+	public IType AttributeMarkerType { get { return attributeMarkerType; } set { attributeMarkerType = value; } }
+	public IType CustomAttributeType { get { return customAttributeType; } set { customAttributeType = value; } }
+	public IType ObsoleteAttributeType { get { return obsoleteAttributeType; } set { obsoleteAttributeType = value; } }
+	public IType ConditionalAttributeType { get { return conditionalAttributeType; } set { conditionalAttributeType = value; } }
+	public IType FlagsAttributeType { get { return flagsAttributeType; } set { flagsAttributeType = value; } }
+	public IType TypeOfMarkerType { get { return typeOfMarkerType; } set { typeOfMarkerType = value; } }
+	public IType ExtensionAttributeType { get { return extensionAttributeType; } set { extensionAttributeType = value; } }
+	public IType ParallelEnumerableType { get { return parallelEnumerableType; } set { parallelEnumerableType = value; } }
+	public IType QueryableEnumerableType { get { return queryableEnumerableType; } set { queryableEnumerableType = value; } }
+	public IType LazyValueType { get { return lazyValueType; } set { lazyValueType = value; } }
+	public IType TaskValueType { get { return taskValueType; } set { taskValueType = value; } }
+	public IType FutureValueType { get { return futureValueType; } set { futureValueType = value; } }
+	public IType ArrayValueType { get { return arrayValueType; } set { arrayValueType = value; } }
+	public IType DelegateValueType { get { return delegateValueType; } set { delegateValueType = value; } }
+	public IType ConstraintMarkerType { get { return constraintMarkerType; } set { constraintMarkerType = value; } }
+	public IType ConstraintBaseType { get { return constraintBaseType; } set { constraintBaseType = value; } }
+
+	#endregion
+
+	public static bool Compare(IType left, IType right, bool CouldBeConstraint)
+	{
+		return Compare(left, right, CouldBeConstraint, null, false);
+	}
+
+	/// <summary>
+	/// Picks a common type for two ordinal type codes from the larger size class. When only one
+	/// operand has the integer kind, that code is lowered by one (lt--) before mapping. If either
+	/// code is not ordinal, or no case maps, the result is null.
+	/// </summary>
+	protected internal IType GetCommonIntegerType(IType leftType, IType rightType)
+	{
+		if (leftType == null || rightType == null) return null;
+
+		int lt = leftType.TypeCode;
+		int rt = rightType.TypeCode;
+
+		if (!TypeHelper.IsOrdinalCode(lt) || !TypeHelper.IsOrdinalCode(rt)) return null;
+
+		bool bothSigned = TypeHelper.IsIntegerKindCode(lt) && TypeHelper.IsIntegerKindCode(rt);
+
+		// On equal size classes the right code is kept.
+		lt = TypeHelper.GetSizeClass(lt) > TypeHelper.GetSizeClass(rt) ? lt : rt;
+		if (TypeHelper.IsIntegerKindCode(lt) && !bothSigned) lt--;
+		int imax = lt;
+
+		switch (imax)
+		{
+			case 4: return UInt32Type;
+			case 3: return Int32ValueType;
+
+			case 6: return UInt32Type;
+			case 5: return Int32ValueType;
+
+			case 8: return UInt32Type;
+			case 7: return Int32ValueType;
+
+			case 10: return SingleType;
+			case 9: return UInt64Type;
+
+			case 15: return IntPtrType;
+			case 16: return UIntPtrType;
+
+			default: return null;
+		}
+	}
+
+	/// <summary>
+	/// Structural type equality. When Tags is passed, Tags also infers method generic parameters.
+	/// The first time a method-owned generic parameter at index n meets a type, that type is stored
+	/// in Tags[n]. Later meetings must compare equal to the stored type. CouldBeConstraint turns
+	/// off inference and lets any two method parameters with the same index match.
+	/// </summary>
+	public static bool Compare(IType left, IType right, bool CouldBeConstraint, IList<IType> Tags, bool AllowReversedVariance)
+	{
+		if ((left == null) || (right == null)) return left == right;
+		// A generic instance with no type arguments is treated as its generic definition.
+		if ((left.Kind == TypeKind.GenericInstance) && (left.GenInstParamCount == 0) && (left.GenInstType != null))
+			left = left.GenInstType;
+		if ((right.Kind == TypeKind.GenericInstance) && (right.GenInstParamCount == 0) && (right.GenInstType != null))
+			right = right.GenInstType;
+		// A free parameter matches a method generic parameter with the same index in either
+		// direction. This lets open signatures line up.
+		if ((left.Kind == TypeKind.GenericFreeParameter) && (right.Kind == TypeKind.GenericParameter)
+			&& (right.GenOwnerMethod != null) && (right.GenParameterNo == left.GenParameterNo))
+			return true;
+		if ((right.Kind == TypeKind.GenericFreeParameter) && (left.Kind == TypeKind.GenericParameter)
+			&& (left.GenOwnerMethod != null) && (left.GenParameterNo == right.GenParameterNo))
+			return true;
+		if (left == right) return true;
+		if (left.Kind == right.Kind)
+		{
+			switch (left.Kind)
+			{
+				case TypeKind.Modified:
+					if (left.IsIntegerRange != right.IsIntegerRange) return false;
+					if (left.IsIntegerRange)
+						return (left.Low == right.Low) && (left.High == right.High);
+					return Compare(left.ModModifierType, right.ModModifierType, CouldBeConstraint, Tags, AllowReversedVariance)
+						&& Compare(left.ModActualType, right.ModActualType, CouldBeConstraint, Tags, AllowReversedVariance);
+				case TypeKind.GenericParameter:
+					if ((left.GenOwnerMethod == null) == (right.GenOwnerMethod == null) && left.GenParameterNo == right.GenParameterNo)
+					{
+						if (left.GenOwnerMethod == null)
+							return Compare(left.GenOwnerType, right.GenOwnerType, CouldBeConstraint, Tags, AllowReversedVariance);
+						if (CouldBeConstraint || right.GenOwnerMethod == left.GenOwnerMethod)
+							return true;
+						if (right.GenOwnerMethod != null && Tags != null && !CouldBeConstraint)
+						{
+							int n = right.GenParameterNo;
+							// An empty Tags list, or an unset slot, accepts the type. The type is
+							// recorded only when the slot exists, so an empty list accepts without
+							// inferring anything. Tags[n] is read only when Count is greater than
+							// 0, and a Count that is not above n would throw here.
+							if ((Tags.Count == 0) || (Tags[n] == null))
+							{
+								if (Tags.Count > n)
+									Tags[n] = left;
+								return true;
+							}
+							return Compare(left, Tags[n], CouldBeConstraint, null, AllowReversedVariance);
+						}
+					}
+					break;
+				case TypeKind.GenericInstance:
+					if (left.IsNullable && right.IsNullable)
+						return Compare(left.GetGenInstParam(0), right.GetGenInstParam(0), CouldBeConstraint, Tags, AllowReversedVariance);
+					if (!Compare(left.GenInstType, right.GenInstType, CouldBeConstraint, Tags, AllowReversedVariance)) return false;
+					if (left.GenInstParamCount != right.GenInstParamCount) return false;
+					// With reversed variance on, a type argument that does not match still passes
+					// when the generic parameter is covariant or contravariant and CompareSubParam
+					// succeeds in the matching direction. An invariant parameter must match
+					// exactly.
+					if (AllowReversedVariance)
+					{
+						for (var i = 0; i < left.GenInstParamCount; i++)
+						{
+							GenericParameterSymbol gi = left.GenInstType.GetGenericParameter(i);
+							if (!Compare(left.GetGenInstParam(i), right.GetGenInstParam(i), CouldBeConstraint, Tags, AllowReversedVariance))
+							{
+								if ((gi != null) && (gi.Variance == GenericVariance.Covariant))
+								{
+									if (!CompareSubParam(left.GetGenInstParam(i), right.GetGenInstParam(i), Tags))
+										return false;
+								}
+								else if ((gi != null) && (gi.Variance == GenericVariance.Contravariant))
+								{
+									if (!CompareSubParam(right.GetGenInstParam(i), left.GetGenInstParam(i), Tags))
+										return false;
+								}
+								else
+									return false;
+							}
+						}
+					}
+					else
+					{
+						for (var i = 0; i < left.GenInstParamCount; i++)
+						{
+							if (!Compare(left.GetGenInstParam(i), right.GetGenInstParam(i), CouldBeConstraint, Tags, AllowReversedVariance))
+								return false;
+						}
+					}
+					return true;
+				case TypeKind.Array:
+				case TypeKind.MultiDimArray:
+					if (left.ArrayDim == right.ArrayDim && Compare(left.SubType, right.SubType, CouldBeConstraint, Tags, AllowReversedVariance))
+					{
+						// A simple array never equals a multi-dimensional array of the same rank
+						// and element type, and the lower bounds must also be equal.
+						if ((left.Kind == TypeKind.MultiDimArray) != (right.Kind == TypeKind.MultiDimArray))
+							return false;
+						return AreBoundsEqual(left.LowBounds, right.LowBounds);
+					}
+					return false;
+				case TypeKind.Pointer:
+				case TypeKind.ByRef:
+					return Compare(left.SubType, right.SubType, CouldBeConstraint, Tags, AllowReversedVariance);
+			}
+		}
+
+		// When the kinds differ, a method generic parameter on either side is bound through Tags,
+		// the same way as in the GenericParameter case.
+		if ((right.Kind == TypeKind.GenericParameter)
+			&& (right.GenOwnerMethod != null)
+			&& (Tags != null)
+			&& !CouldBeConstraint)
+		{
+			int n = right.GenParameterNo;
+			if ((Tags.Count == 0) || (Tags[n] == null))
+			{
+				if (Tags.Count > n)
+					Tags[n] = left;
+				return true;
+			}
+			return Compare(left, Tags[n], CouldBeConstraint, null, AllowReversedVariance);
+		}
+
+		if ((left.Kind == TypeKind.GenericParameter)
+			&& (left.GenOwnerMethod != null)
+			&& (Tags != null)
+			&& !CouldBeConstraint)
+		{
+			int n = left.GenParameterNo;
+			if ((Tags.Count == 0) || (Tags[n] == null))
+			{
+				if (Tags.Count > n)
+					Tags[n] = right;
+				return true;
+			}
+			return Compare(right, Tags[n], CouldBeConstraint, null, AllowReversedVariance);
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Variance never applies to value types, so only reference arguments take part in the check.
+	/// </summary>
+	private static bool CompareSubParam(IType Id2, IType Id1, IList<IType> Tags)
+	{
+		if (Id2.IsValueType || Id1.IsValueType)
+			return false;
+		return IType.RetrieveSupportedGenericInterfaceParams(Id2, Id1, Tags);
+	}
+
+	public GenericInstance FindGenericInstance(IType GenericType, IType ClassInQuestion)
+	{
+		if (GenericType == null) return null;
+
+		for (IType retClass = ClassInQuestion; retClass != null; retClass = retClass.ParentType)
+		{
+			if (retClass.GenInstType == GenericType)
+				return (GenericInstance)retClass;
+			IType[] ifaces = retClass.Interfaces;
+			int ii = 0;
+			// The check inside this loop tests retClass rather than ifaces[ii]. The recursive call
+			// below is what finds matching interfaces.
+			while (ii < (ifaces == null ? 0 : ifaces.Length))
+			{
+				if (retClass.GenInstType == GenericType)
+					return (GenericInstance)ifaces[ii];
+				GenericInstance result = FindGenericInstance(GenericType, ifaces[ii]);
+				if (result != null)
+					return result;
+				ii++;
+			}
+		}
+		return null;
+	}
+
+	public GenericInstance FindInstanceOf(IType ClassInQuestion, IType GenericType)
+	{
+		if (GenericType == null) return null;
+		// The base chain is walked outward, and each interface is searched depth-first before
+		// moving to the parent. The first instance found wins.
+		while (ClassInQuestion != null)
+		{
+			if (ClassInQuestion.Kind == TypeKind.GenericInstance && ClassInQuestion.GenInstType == GenericType)
+				return (GenericInstance)ClassInQuestion;
+
+			IType[] interfaces = ClassInQuestion.Interfaces;
+			if (interfaces != null)
+				for (int ii = 0; ii < interfaces.Length; ii++)
+				{
+					GenericInstance result = FindInstanceOf(interfaces[ii], GenericType);
+					if (result != null)
+						return result;
+				}
+			ClassInQuestion = ClassInQuestion.ParentType;
+		}
+		return null;
+	}
+
+	public GenericInstance FindInstanceOf(IType ClassInQuestion, MemberDefinition Member)
+	{
+		GenericInstance result;
+		// A generic parameter is searched through its SubType first, then through its constraints
+		// from last to first.
+		if (ClassInQuestion != null && ClassInQuestion.Kind == TypeKind.GenericParameter)
+		{
+			result = FindInstanceOf(ClassInQuestion.SubType, Member);
+			if (result != null)
+				return result;
+			GenericParameterSymbol parameter = (GenericParameterSymbol)ClassInQuestion;
+			for (int i = parameter.ConstraintCount - 1; i >= 0; i--)
+			{
+				result = FindInstanceOf(parameter.GetConstraint(i), Member);
+				if (result != null)
+					return result;
+			}
+			return null;
+		}
+		if (ClassInQuestion != null && ClassInQuestion.Kind == TypeKind.Composite)
+		{
+			CompositeType composite = (CompositeType)ClassInQuestion;
+			for (int i = 0; i < composite.Count; i++)
+			{
+				result = FindInstanceOf(composite[i], Member);
+				if (result != null)
+					return result;
+			}
+			return null;
+		}
+		while (ClassInQuestion != null)
+		{
+			if (ClassInQuestion.Kind == TypeKind.GenericInstance && ClassInQuestion.GenInstType == Member.DeclaringType)
+				return (GenericInstance)ClassInQuestion;
+
+			IType[] interfaces = ClassInQuestion.Interfaces;
+			if (interfaces != null)
+				for (int ii = 0; ii < interfaces.Length; ii++)
+				{
+					result = FindInstanceOf(interfaces[ii], Member);
+					if (result != null)
+						return result;
+				}
+			ClassInQuestion = ClassInQuestion.ParentType;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Maps a generic parameter into selfTo's type arguments. A parameter owned by another type is
+	/// followed through the interfaces and then the parent instance, and remapped whenever a step
+	/// yields a parameter of selfTo's own definition. When nothing maps, the input is returned
+	/// unchanged, and callers detect this by reference.
+	/// </summary>
+	public IType InstantiateGenerics(GenericInstance selfTo, GenericParameterSymbol SiteValidator)
+	{
+		if (selfTo == null) return SiteValidator;
+
+		if (SiteValidator.OwnerType == selfTo.GenericType)
+			return selfTo.TypeArguments[SiteValidator.ParameterNo];
+
+		IType[] interfaces = selfTo.Interfaces;
+		if (interfaces != null)
+			for (int i = 0; i < interfaces.Length; i++)
+			{
+				if (interfaces[i].Kind == TypeKind.GenericInstance)
+				{
+					IType ix = InstantiateGenerics((GenericInstance)interfaces[i], SiteValidator);
+					if (ix != SiteValidator)
+					{
+						if (ix != null && ix.Kind == TypeKind.GenericParameter)
+						{
+							SiteValidator = (GenericParameterSymbol)ix;
+							if (SiteValidator.OwnerType == selfTo.GenericType)
+								return selfTo.TypeArguments[SiteValidator.ParameterNo];
+						}
+						return ix;
+					}
+				}
+			}
+
+		if ((selfTo.ParentType != null) && (selfTo.ParentType.Kind == TypeKind.GenericInstance))
+		{
+			IType parentType = InstantiateGenerics((GenericInstance)selfTo.ParentType, SiteValidator);
+			if (parentType != null && parentType.Kind == TypeKind.GenericParameter)
+			{
+				SiteValidator = (GenericParameterSymbol)parentType;
+				if (SiteValidator.OwnerType == selfTo.GenericType)
+					return selfTo.TypeArguments[SiteValidator.ParameterNo];
+			}
+			return parentType;
+		}
+
+		return SiteValidator;
+	}
+
+	public static IType InstantiateGenerics(IList<IType> selfTo, GenericParameterSymbol SiteValidator)
+	{
+		if (selfTo == null) return SiteValidator;
+		// A null slot means the argument has not been inferred yet, so the parameter itself is
+		// returned.
+		IType delegateCreationObject = selfTo[SiteValidator.ParameterNo];
+		if (delegateCreationObject != null) return delegateCreationObject;
+		return SiteValidator;
+	}
+
+	public IType InstantiateGenerics(IType selfTo, IType SiteValidator)
+	{
+		if (selfTo == null) return InstantiateGenerics((GenericInstance)null, null, SiteValidator);
+		IType result = SiteValidator;
+
+		if (selfTo.Kind == TypeKind.GenericInstance)
+			return InstantiateGenerics((GenericInstance)selfTo, null, SiteValidator);
+
+		if (selfTo.Kind == TypeKind.Composite)
+		{
+			CompositeType composite = (CompositeType)selfTo;
+			int imax = composite.Count;
+			for (int i = 0; i < imax; i++)
+			{
+				result = InstantiateGenerics(composite[i], SiteValidator);
+				if (result != SiteValidator)
+					return result;
+			}
+		}
+		else if (selfTo.Kind == TypeKind.Regular && selfTo.GenericParameterCount != 0)
+		{
+			if (SiteValidator != null && SiteValidator.Kind == TypeKind.GenericParameter)
+			{
+				if (SiteValidator.GenOwnerType == selfTo)
+					return selfTo.GetGenericParameter(SiteValidator.GenParameterNo);
+				if (SiteValidator.GenOwnerType != null && SiteValidator.GenOwnerType == selfTo.NestedIn && selfTo is ContextInfo)
+					return selfTo.GetGenericParameter(SiteValidator.GenParameterNo);
+			}
+			else if (SiteValidator != null && SiteValidator.Kind == TypeKind.GenericInstance)
+			{
+				result = SubstituteInstance(selfTo, null, (GenericInstance)result);
+			}
+		}
+
+		if ((selfTo.ParentType != null) && (selfTo.ParentType.Kind == TypeKind.GenericInstance))
+			result = InstantiateGenerics((GenericInstance)selfTo.ParentType, null, result);
+
+		IType[] interfaces = selfTo.Interfaces;
+		if (interfaces != null)
+			for (int i = interfaces.Length - 1; i >= 0; i--)
+			{
+				if (interfaces[i].Kind == TypeKind.GenericInstance)
+					result = InstantiateGenerics(interfaces[i] as GenericInstance, null, result);
+			}
+
+		result = InstantiateGenerics(selfTo.ParentType, null, result);
+		// The unchanged reference is how "no substitution happened" is detected. Substitution is
+		// tried again with no instance.
+		if (result != SiteValidator)
+			return result;
+
+		return InstantiateGenerics((GenericInstance)null, null, result);
+	}
+
+	public IType InstantiateGenerics(IType selfTo, IList<IType> Parameters, IType SiteValidator)
+	{
+		if (selfTo == null) return InstantiateGenerics((GenericInstance)null, Parameters, SiteValidator);
+		IType result = SiteValidator;
+
+		if (selfTo.Kind == TypeKind.Composite)
+		{
+			CompositeType composite = (CompositeType)selfTo;
+			int imax = composite.Count;
+			for (int i = 0; i < imax; i++)
+			{
+				result = InstantiateGenerics(composite[i], Parameters, SiteValidator);
+				if (result != SiteValidator)
+					return result;
+			}
+		}
+
+		if (selfTo.Kind == TypeKind.Regular && selfTo.GenericParameterCount != 0)
+		{
+			if (SiteValidator != null && SiteValidator.Kind == TypeKind.GenericParameter)
+			{
+				if (SiteValidator.GenOwnerType == selfTo)
+					return selfTo.GetGenericParameter(SiteValidator.GenParameterNo);
+			}
+			else if (SiteValidator != null && SiteValidator.Kind == TypeKind.GenericInstance)
+				SiteValidator = SubstituteInstance(selfTo, null, (GenericInstance)SiteValidator);
+		}
+
+		if (selfTo.Kind == TypeKind.GenericInstance)
+			return InstantiateGenerics((GenericInstance)selfTo, Parameters, SiteValidator);
+
+		IType[] interfaces = selfTo.Interfaces;
+		if (interfaces != null)
+			for (int i = interfaces.Length - 1; i >= 0; i--)
+			{
+				if (interfaces[i].Kind == TypeKind.GenericInstance)
+				{
+					result = InstantiateGenerics(interfaces[i] as GenericInstance, Parameters, result);
+					if (result != SiteValidator)
+						return result;
+				}
+			}
+
+		if (selfTo.ParentType is GenericInstance)
+		{
+			result = InstantiateGenerics((GenericInstance)selfTo.ParentType, Parameters, result);
+			if (result != SiteValidator)
+				return result;
+		}
+
+		return InstantiateGenerics((GenericInstance)null, Parameters, result);
+	}
+
+	/// <summary>
+	/// A new array is allocated only when some type argument actually changes. Otherwise the same
+	/// SiteValidator instance is returned, which keeps reference checks and instance caching cheap.
+	/// </summary>
+	public IType SubstituteInstance(IType selfTo, IList<IType> Parameters, GenericInstance SiteValidator)
+	{
+		IType[] instantiated = null;
+		for (int i = 0; i < SiteValidator.TypeArguments.Count; i++)
+		{
+			IType newGenInstParam = InstantiateGenerics(selfTo, Parameters, SiteValidator.TypeArguments[i]);
+			if (instantiated != null)
+				instantiated[i] = newGenInstParam;
+			else if (newGenInstParam != SiteValidator.TypeArguments[i])
+			{
+				instantiated = new IType[SiteValidator.TypeArguments.Count];
+				for (int n = 0; n < i; n++)
+					instantiated[n] = SiteValidator.TypeArguments[n];
+				instantiated[i] = newGenInstParam;
+			}
+		}
+		if (instantiated != null)
+		{
+			// Sequence, nullable and future instances are rebuilt through their own wrapper
+			// classes, not through InstantiateInterface.
+			if (SiteValidator.IsSequence)
+			{
+				if (SiteValidator.IsParallelSequence) return new PointerTypeElement(this, ParallelEnumerableType, instantiated[0]);
+				if (SiteValidator.IsQueryableSequence) return new SetTypeElement(this, QueryableEnumerableType, instantiated[0]);
+				return new SequenceType(this, SequenceType, instantiated[0]);
+			}
+			if (SiteValidator.IsNullable) return new NullableType(this, NullableTypeMarker, instantiated[0]);
+			if (SiteValidator.IsFuture) return new FutureType(this, TypeOfMarkerType, instantiated[0]);
+			return InstantiateInterface(SiteValidator.GenericType, instantiated);
+		}
+		return SiteValidator;
+	}
+
+	public GenericInstance InstantiateInterface(IType GenericType, IList<IType> Params)
+	{
+		if (GenericType == null)
+			return null;
+		if ((GenericType == SequenceType) && (Params.Count == 1))
+			return new SequenceType(this, GenericType, Params[0]);
+		if ((GenericType == ParallelEnumerableType) && (Params.Count == 1))
+			return new PointerTypeElement(this, ParallelEnumerableType, Params[0]);
+		if ((GenericType == QueryableEnumerableType) && (Params.Count == 1))
+			return new SetTypeElement(this, GenericType, Params[0]);
+		GenericInstance gc;
+		// Instances are interned per generic definition. A list of arguments that compares equal
+		// reuses the existing GenericInstance, so different instances for the same arguments stay
+		// rare.
+		for (int i = 0; i < GenericType.Instantiations.Count; i++)
+		{
+			gc = GenericType.Instantiations[i];
+			if (gc.TypeArguments.Count == Params.Count)
+			{
+				bool eq = true;
+				for (int c = 0; c < Params.Count; c++)
+				{
+					if (!Compare(Params[c], gc.TypeArguments[c], false))
+					{
+						eq = false;
+						break;
+					}
+				}
+				if (eq) return gc;
+			}
+		}
+		gc = new GenericInstance(null, this, GenericType);
+		gc.TypeArguments.AddRange(Params);
+		GenericType.Instantiations.Add(gc);
+		return gc;
+	}
+
+	public IType InstantiateGenerics(GenericInstance selfTo, IList<IType> SpecificArgs, IType SiteValidator)
+	{
+		if (SiteValidator == null) return null;
+		IType sub;
+		switch (SiteValidator.Kind)
+		{
+			case TypeKind.GenericInstance:
+				return SubstituteInstance(selfTo, SpecificArgs, (GenericInstance)SiteValidator);
+			case TypeKind.Array:
+				sub = InstantiateGenerics(selfTo, SpecificArgs, ((ArrayTypeBase)SiteValidator).ElementType);
+				// The array, pointer or by-ref wrapper is rebuilt only when the element type
+				// changed, so the identity of unchanged types is kept.
+				if (((ArrayTypeBase)SiteValidator).ElementType != sub)
+					return sub.GetAsSimpleArray();
+				return SiteValidator;
+			case TypeKind.Pointer:
+				sub = InstantiateGenerics(selfTo, SpecificArgs, ((UnmanagedPointer)SiteValidator).SubType);
+				if (((UnmanagedPointer)SiteValidator).SubType != sub)
+					return sub.GetAsUnmanagedPointer();
+				return SiteValidator;
+			case TypeKind.ByRef:
+				sub = InstantiateGenerics(selfTo, SpecificArgs, ((ManagedPointer)SiteValidator).SubType);
+				if (((ManagedPointer)SiteValidator).SubType != sub)
+					return sub.GetAsByRef();
+				return SiteValidator;
+			case TypeKind.GenericParameter:
+				// A parameter owned by a type is resolved through the instance. A method parameter
+				// is resolved through SpecificArgs by its index.
+				if (((GenericParameterSymbol)SiteValidator).OwnerType != null)
+					return InstantiateGenerics(selfTo, (GenericParameterSymbol)SiteValidator);
+				return InstantiateGenerics(SpecificArgs, (GenericParameterSymbol)SiteValidator);
+			default:
+				return SiteValidator;
+		}
+	}
+
+	protected internal void RegisterType(IType type)
+	{
+		string key = type.UniqueName;
+		// Types without a unique name get a synthetic key made of a fixed prefix and a running
+		// counter. Adding the same name twice throws, because Dictionary.Add does not allow
+		// duplicate keys.
+		if (key == null || key == "")
+		{
+			typeIdCounter++;
+			key = "@7B0C3E647CC14d7EA490DC628DB8D9FE@" + typeIdCounter.ToString(CultureInfo.InvariantCulture);
+		}
+		typesByName.Add(key, type);
+	}
+
+	/// <summary>
+	/// Returns true unless the types could be the same. Generic parameters are bound through
+	/// GenericArgs by Compare. A null type on either side counts as different.
+	/// </summary>
+	public static bool AreDefinitelyDifferent(IType left, IType right, IList<IType> GenericArgs)
+	{
+		left = UnwrapLink(left);
+		right = UnwrapLink(right);
+		if (left == null || right == null) return true;
+		if (left.Kind == TypeKind.GenericInstance && right.Kind == TypeKind.GenericInstance)
+		{
+			if (AreDefinitelyDifferent(left.GenInstType, right.GenInstType, GenericArgs)) return true;
+			if (left.GenInstParamCount != right.GenInstParamCount) return true;
+			for (int i = right.GenInstParamCount - 1; i >= 0; i--)
+			{
+				if (AreDefinitelyDifferent(left.GetGenInstParam(i), right.GetGenInstParam(i), GenericArgs))
+					return true;
+			}
+			return false;
+		}
+		if (left.IsNullable && right.IsNullable)
+			return AreDefinitelyDifferent(left.GetGenInstParam(0), right.GetGenInstParam(0), GenericArgs);
+		if (left.IsArray && right.IsArray)
+		{
+			if (left.Kind == TypeKind.Array)
+			{
+				if (right.Kind != TypeKind.Array) return true;
+			}
+			else if (left.Kind == TypeKind.MultiDimArray)
+			{
+				if (right.Kind != TypeKind.MultiDimArray) return true;
+				if (left.ArrayDim != right.ArrayDim) return true;
+				int[] leftBounds = left.LowBounds;
+				int[] rightBounds = right.LowBounds;
+				// A missing bounds array counts as different, even when both are missing.
+				if (leftBounds == null || rightBounds == null) return true;
+				if (leftBounds.Length != rightBounds.Length) return true;
+				for (int i = leftBounds.Length - 1; i >= 0; i--)
+				{
+					if (leftBounds[i] != rightBounds[i]) return true;
+				}
+			}
+			return AreDefinitelyDifferent(left.SubType, right.SubType, GenericArgs);
+		}
+		return !Compare(left, right, false, GenericArgs, false);
+	}
+
+	protected internal IType RegisterTypeAlias(string name, string targetName)
+	{
+		return RegisterTypeAlias(name, name, targetName);
+	}
+
+	protected internal IType RegisterTypeAlias(string name, string displayName, string targetName)
+	{
+		// Aliases resolve through existing links to the final target. A missing target raises a
+		// MetadataException.
+		IType target = UnwrapLink(FindTypeByName(targetName));
+		if (target == null)
+			throw new MetadataException("Invalid Type");
+		TypeLinkDefinition link = new TypeLinkDefinition(target.SourceElement, this);
+		link.SetNames(displayName, name);
+		link.LinkTypeNo = target;
+		RegisterType(link);
+		return link;
+	}
+
+	protected internal bool CanPassArguments(DisplayContext ContextReference, ArrayExpression Arguments, IType TargetType, IList<IType> GenericArgs)
+	{
+		// A set constructor can only target a set type. It is refused for object, arrays and
+		// sequences.
+		if (Arguments.IsSetConstructor)
+		{
+			if (TargetType == AnonymousObjectType || TargetType.IsArray || TargetType.Kind == TypeKind.GenericInstance && TargetType.GenInstType == SequenceType)
+				return false;
+			if (TargetType.IsSet <= 0)
+				return false;
+		}
+		if (TargetType.IsSet > 0)
+		{
+			// IsSet appears to count 64-bit words, so ordinal constants must lie in [0, IsSet *
+			// 64). For example, IsSet = 2 allows 0 to 127.
+			ulong limit = (ulong)TargetType.IsSet;
+			limit *= 64ul;
+			for (int i = 0; i < Arguments.Count; i++)
+			{
+				ExpressionNode element = Arguments[i];
+				if (element.ValueKind == ValueKind.Range)
+				{
+					BinaryExpression range = (BinaryExpression)element;
+					if (!IsValidSetElement(ContextReference, range.Left, limit, TargetType.SetType) || !IsValidSetElement(ContextReference, range.Right, limit, TargetType.SetType))
+						return false;
+				}
+				else if (!IsValidSetElement(ContextReference, element, limit, TargetType.SetType))
+					return false;
+			}
+			return true;
+		}
+		if (TargetType == AnonymousObjectType)
+			return true;
+		if (TargetType.Kind == TypeKind.GenericInstance && TargetType.GenInstType == SequenceType)
+			TargetType = TargetType.GetGenInstParam(0).GetAsSimpleArray();
+		if (!TargetType.IsArray)
+		{
+			if (Arguments.Type != null && IsCompatibleWith(TargetType, Arguments.Type, GenericArgs))
+				return true;
+			if (IsCompatibleWith(TargetType, UnknownType.GetAsSimpleArray(), GenericArgs))
+				return true;
+			return IsCompatibleWith(TargetType, AnonymousObjectType, GenericArgs);
+		}
+		for (int i = 0; i < Arguments.Count; i++)
+		{
+			if (Arguments[i] == null)
+				return false;
+			if (Arguments[i].ValueKind == ValueKind.Nil)
+			{
+				if (TargetType.SubType.IsValueType)
+					return false;
+			}
+			else if (!IsCompatibleWith(TargetType.SubType, GetArgumentType(ContextReference, Arguments[i])))
+				return false;
+		}
+		// An untyped inline array takes the target type once every element fits.
+		if (Arguments.Type == null)
+			Arguments.Type = TargetType;
+		return true;
+	}
+
+	private bool IsValidSetElement(DisplayContext ContextReference, ExpressionNode Element, ulong Limit, IType ElementType)
+	{
+		if (Element.ValueKind != ValueKind.Constant)
+		{
+			IType elementType = GetArgumentType(ContextReference, Element);
+			if (elementType == null)
+				return false;
+			if (Compare(elementType, ElementType, false))
+				return true;
+			if (TypeHelper.IsOrdinalCode(elementType.TypeCode) && TypeHelper.IsOrdinalCode(ElementType.TypeCode))
+				return true;
+			return false;
+		}
+		ConstantExpression constant = (ConstantExpression)Element;
+		if (ElementType != null && Compare(constant.Value.Type, ElementType, false))
+			return true;
+		if (!TypeHelper.IsOrdinalCode(constant.Value.Code) || ElementType != null && !TypeHelper.IsOrdinalCode(ElementType.TypeCode))
+			return false;
+		// Constants must be inside the set's bit range. A negative value is never a valid element.
+		if (constant.Value.Int64Value < 0L || constant.Value.Int64Value >= (long)Limit)
+			return false;
+		return true;
+	}
+
+	public static IType UnwrapLink(IType Type)
+	{
+		if (Type == null) return null;
+		if (Type.Kind == TypeKind.TypeLink)
+		{
+			TypeLinkDefinition link = Type as TypeLinkDefinition;
+			// An opaque link, or one without a target, stays as the link itself.
+			if (!link.IsOpaque)
+			{
+				if (link.LinkTypeNo == null)
+					return Type;
+				return link.LinkTypeNo;
+			}
+		}
+		return Type;
+	}
+
+	/// <summary>
+	/// Conversion costs: 0 means the types are not definitely different. 65535 means either type is
+	/// null. Array to array costs 1 plus the element cost. An array passed to a non-array adds 10.
+	/// Between ordinal codes, a widening costs the size-class step, a narrowing costs the step plus
+	/// 4, and a mismatch of integer kind adds another 4. Any other case costs 5 plus the
+	/// inheritance distance.
+	/// </summary>
+	public int GetConversionCost(IType ParamType, IType ArgType, IList<IType> GenericArgs)
+	{
+		int cost = 0;
+		if (ParamType == null || ArgType == null)
+			return 65535;
+		if (!AreDefinitelyDifferent(ParamType, ArgType, GenericArgs))
+			return 0;
+		if (ArgType.IsArray && ParamType.IsArray)
+			return cost + 1 + GetConversionCost(ArgType.SubType, ParamType.SubType, GenericArgs);
+		if (ArgType.IsArray && !ParamType.IsArray)
+			cost += 10;
+		// A type with code 2 passed to a parameter with code 13 has a fixed cost of 2.
+		if (ArgType.TypeCode == 2 && ParamType.TypeCode == 13)
+			return 2;
+		if (TypeHelper.IsOrdinalCode(ParamType.TypeCode) && TypeHelper.IsOrdinalCode(ArgType.TypeCode))
+		{
+			int distance = TypeHelper.GetSizeClass(ParamType.TypeCode) - TypeHelper.GetSizeClass(ArgType.TypeCode);
+			// Narrowing is priced above any widening. For example, size classes 3 → 1 give a
+			// distance of 2 + 4 = 6, while 1 → 3 gives 2.
+			if (distance < 0)
+				distance = -distance + 4;
+			if (TypeHelper.IsIntegerKindCode(ParamType.TypeCode) != TypeHelper.IsIntegerKindCode(ArgType.TypeCode))
+				distance += 4;
+			return cost + distance;
+		}
+		if (TypeHelper.IsFloatCode(ParamType.TypeCode) && TypeHelper.IsNumericCode(ArgType.TypeCode))
+			return cost + 10;
+		if (ParamType.TypeCode == 14 && ArgType.TypeCode == 15)
+			return cost + 2;
+		cost = cost + 5 + IType.GetInheritanceDistance(this, ArgType, ParamType, GenericArgs);
+		return cost;
+	}
+
+	public static string GetTypeName(IType Type)
+	{
+		return TypeHelper.GetDisplayTypeName(Type);
+	}
+
+	public string GetTypeName(DisplayContext ContextReference, ExpressionNode Expression)
+	{
+		if (Expression != null)
+		{
+			if (Expression.ValueKind == ValueKind.AnonymousMethod)
+				return BranoMex.Prirara.Compiler.Properties.Resources.COAnonymousMethodBlock;
+			if (Expression.ValueKind == ValueKind.InlineArray && ((ArrayExpression)Expression).Type == null)
+				return BranoMex.Prirara.Compiler.Properties.Resources.COUntypedInlineArray;
+			if (Expression.ValueKind == ValueKind.TypeName)
+				return BranoMex.Prirara.Compiler.Properties.Resources.COType;
+			if (Expression.ValueKind == ValueKind.Nil)
+				return BranoMex.Prirara.Compiler.Properties.Resources.CONil;
+			if (Expression.ValueKind == ValueKind.Statement)
+				return BranoMex.Prirara.Compiler.Properties.Resources.COStatement;
+			return TypeHelper.GetDisplayTypeName(GetArgumentType(ContextReference, Expression));
+		}
+		return TypeHelper.GetDisplayTypeName(GetArgumentType(ContextReference, Expression));
+	}
+
+	public IType GetArgumentType(DisplayContext ContextReference, ExpressionNode Expression)
+	{
+		if (Expression == null) return null;
+		IType result;
+		switch (Expression.ValueKind)
+		{
+			case ValueKind.Parenthesized:
+				return GetArgumentType(ContextReference, ((ParenthesizedNode)Expression).Inner);
+			case ValueKind.TypeOf:
+				return ((TypeOfExpression)Expression).Type;
+			case ValueKind.CollectionLiteral:
+				return ((CompositeValue)Expression).Type;
+			case ValueKind.Assignment:
+				return ((AssignmentTarget)Expression).ResolvedType;
+			case ValueKind.Nil:
+				return ((LiteralNode)Expression).LiteralType;
+			case ValueKind.AnonymousField:
+				return GetArgumentType(ContextReference, ((AnonymousFieldValue)Expression).Field.Value);
+			case ValueKind.ParameterReference:
+				ConstantNode reference = Expression as ConstantNode;
+				if (reference.ParameterIndex < 0)
+					return reference.Owner.MemberList.ResultType;
+				return reference.Owner.MemberList[reference.ParameterIndex].Type;
+			case ValueKind.AnonymousMethod:
+				return ((TypeSymbol)Expression).DeclaringSymbol;
+			case ValueKind.Statement:
+				return GetArgumentType(ContextReference, ((BlockNode)Expression).ResultExpression);
+			case ValueKind.CharLiteral:
+				return charType;
+			case ValueKind.AssignOperator:
+				return ((AssignOpNode)Expression).Type;
+			case ValueKind.IntegerLiteral:
+				return int32ValueType;
+			case ValueKind.MethodAddress:
+				if ((Expression as MethodCallNode).Target != null)
+					return null;
+				return FindTypeByName("SYSTEM.INTPTR");
+			case ValueKind.AddressOf:
+				if (((ConstNode)Expression).Type != null)
+					return ((ConstNode)Expression).Type;
+				result = GetArgumentType(ContextReference, ((ConstNode)Expression).Operand);
+				if (result == null)
+					return null;
+				result = result.GetAsUnmanagedPointer();
+				((ConstNode)Expression).Type = result;
+				return result;
+			case ValueKind.Dereference:
+				result = GetArgumentType(ContextReference, ((AddressOfExpression)Expression).Operand);
+				if (result == null)
+					return null;
+				if (result.IsUnmanagedPtr)
+					return result.SubType;
+				return null;
+			case ValueKind.Wrapped:
+				return (Expression as ExpressionWrapper).Target.Type;
+			case ValueKind.Self:
+				if (ContextReference == null || ContextReference.IsStatic)
+					return null;
+				return ContextReference.SelfType;
+			case ValueKind.InlineArray:
+				return ((ArrayExpression)Expression).Type;
+			case ValueKind.ArrayIndex:
+				result = GetArgumentType(ContextReference, (Expression as ArgumentsNode).ArrayOperand);
+				if (result != null && result.IsArray)
+				{
+					if ((Expression as ArgumentsNode).Count == result.ArrayDim)
+						return result.SubType;
+					return anonymousObjectType;
+				}
+				return null;
+			case ValueKind.Conditional:
+				return ((ConditionalExpression)Expression).Type;
+			case ValueKind.FieldAccess:
+				return InstantiateGenerics(((FieldAccessExpression)Expression).Type, (Expression as FieldAccessExpression).Field.FieldType);
+			case ValueKind.MemberAccess:
+				ExpressionRef memberRef = Expression as ExpressionRef;
+				if (memberRef.Parent != null && memberRef.Parent.ValueKind == ValueKind.Assignment && ((AssignmentTarget)memberRef.Parent).DeclaredType != null)
+					return ((AssignmentTarget)memberRef.Parent).DeclaredType;
+				return InstantiateGenerics(GetArgumentType(ContextReference, ((ParamRefNode)Expression).Instance), (Expression as ParamRefNode).Member.FieldType);
+			case ValueKind.Unary:
+				return (Expression as UnaryNode).Type;
+			case ValueKind.TypeCheck:
+				return booleanType;
+			case ValueKind.Binary:
+				return (Expression as BinaryNode).Type;
+			case ValueKind.Constant:
+				if ((Expression as ConstantExpression).Value == null)
+					return null;
+				if ((Expression as ConstantExpression).Value.Code == 201)
+					return booleanType;
+				return (Expression as ConstantExpression).Value.Type;
+			case ValueKind.Call:
+				ExpressionRef callRef = Expression as ExpressionRef;
+				if (callRef.Parent != null && callRef.Parent.ValueKind == ValueKind.Assignment && ((AssignmentTarget)callRef.Parent).DeclaredType != null)
+					return ((AssignmentTarget)callRef.Parent).DeclaredType;
+				return (Expression as CallNode).ResolvedType;
+			case ValueKind.Argument:
+				return ContextReference.GetParameterType((Expression as ArgumentLoad).Index);
+			case ValueKind.Result:
+				return ContextReference.GetResultType();
+			case ValueKind.Local:
+				return ContextReference.GetLocalType(((ConstantHandle)Expression).LocalIndex);
+			case ValueKind.OutArgument:
+				return GetArgumentType(ContextReference, (Expression as ByRefArgument).Inner);
+			case ValueKind.NullableValue:
+				return ((NullableExpr)Expression).Type;
+			case ValueKind.NewArray:
+				return ((ArrayAccessNode)Expression).Type;
+			case ValueKind.CharCode:
+				return charType;
+			case ValueKind.Ordinal:
+				return int32ValueType;
+			case ValueKind.FuncValue:
+				return funcType;
+			case ValueKind.PointerValue:
+				return pointerBaseType;
+			case ValueKind.ConvertibleValue:
+				return convertibleType;
+			default:
+				return GetExtendedTypeNo(ContextReference, Expression);
+		}
+	}
+
+	protected virtual IType GetExtendedTypeNo(DisplayContext ContextReference, ExpressionNode Expression)
+	{
+		return null;
+	}
+
+	public static int GetDelegateArity(IType type)
+	{
+		// Returns -1 when the type is null or has no Invoke method. Otherwise it returns the
+		// parameter count of the first Invoke found.
+		if (type == null) return -1;
+		MethodList found = new MethodList();
+		type.GetMethods(TypeFindMethodsMask.Instances, "INVOKE", found);
+		if (found.Count == 0)
+			return -1;
+		return found.GetItem(0).ParameterCount;
+	}
+
+	public static bool HaveSameArrayDim(IType left, IType right)
+	{
+		// Any two ArrayTypeBase instances pass, whatever their rank. Only other types compare
+		// ArrayDim.
+		if (left is ArrayTypeBase && right is ArrayTypeBase)
+			return true;
+		return left.ArrayDim == right.ArrayDim;
+	}
+
+	public bool IsCompatibleWith(IType ParamType, IType IsCompatibleWith2)
+	{
+		return IsCompatibleWith(ParamType, IsCompatibleWith2, null, true);
+	}
+
+	public bool IsCompatibleWith(IType ParamType, IType IsCompatibleWith2, IList<IType> Tags)
+	{
+		return IsCompatibleWith(ParamType, IsCompatibleWith2, Tags, true);
+	}
+
+	public bool IsCompatibleWith(IType ParamType, IType IsCompatibleWith2, IList<IType> Tags, bool AllowWidening)
+	{
+		if (ParamType == null || IsCompatibleWith2 == null)
+			return false;
+		if (IsCompatibleWith2.IsDynamic)
+			IsCompatibleWith2 = IsCompatibleWith2.Resolver.UnknownType;
+		if (ParamType.IsDynamic)
+			ParamType = ParamType.Resolver.UnknownType;
+		if (ParamType.IsIntegerRange)
+			ParamType = ((IntegerSubrangeType)ParamType).SubType;
+		if (IsCompatibleWith2.IsIntegerRange)
+			IsCompatibleWith2 = ((IntegerSubrangeType)IsCompatibleWith2).SubType;
+		int leftCode = ParamType.TypeCode;
+		int rightCode = IsCompatibleWith2.TypeCode;
+		// Any two codes from 3 to 10, 15 and 16 are treated as compatible, in either direction.
+		if (leftCode >= 3 && leftCode <= 10 || leftCode == 15 || leftCode == 16)
+		{
+			if (rightCode >= 3 && rightCode <= 10 || rightCode == 15 || rightCode == 16)
+				return true;
+		}
+		// Codes 11 and 12 also accept those ordinal codes, and each other.
+		if (leftCode == 12 || leftCode == 11)
+		{
+			if (rightCode >= 3 && rightCode <= 10 || rightCode == 15 || rightCode == 16 || rightCode == 11 || rightCode == 12)
+				return true;
+		}
+		if (leftCode == 2 && rightCode == 2 || leftCode == 13 && (rightCode == 13 || rightCode == 2))
+			return true;
+		if (IsCompatibleWith2.Kind == TypeKind.Array && ParamType.Kind == TypeKind.GenericInstance)
+		{
+			if (Compare(ParamType.GenInstType, ComparableType, false) || Compare(ParamType.GenInstType, SequenceType, false))
+			{
+				if (ParamType.GetGenInstParam(0).IsCompatibleWith(IsCompatibleWith2.SubType, Tags))
+					return true;
+			}
+		}
+		// Array covariance holds only for reference element types, checked through
+		// IsCompatibleReference.
+		if (ParamType.IsArray && IsCompatibleWith2.IsArray && HaveSameArrayDim(ParamType, IsCompatibleWith2)
+			&& IsCompatibleReference(ParamType.SubType, IsCompatibleWith2.SubType, Tags)
+			&& !ParamType.IsValueType && !IsCompatibleWith2.IsValueType)
+			return true;
+		if (ParamType.IsUnmanagedPtr && IsCompatibleWith2.IsUnmanagedPtr && IsCompatibleWith(ParamType.SubType, IsCompatibleWith2.SubType, Tags))
+			return true;
+		if (ParamType == anonymousObjectType && IsCompatibleWith2.IsArray && !IsCompatibleWith2.IsValueType)
+			return true;
+		if (ParamType.Kind == TypeKind.GenericParameter && IsCompatibleWith2.Kind == TypeKind.GenericParameter && IsConstrainedTo(ParamType, IsCompatibleWith2))
+			return true;
+		if (ParamType.IsCompatibleWith(IsCompatibleWith2, Tags))
+			return true;
+		if (AllowWidening)
+		{
+			// Implicit conversion operators are tried last, and only when widening is allowed.
+			// Code 2 also tries a conversion to CommonNumericType.
+			if (HasImplicitConversion(ParamType, IsCompatibleWith2) || rightCode == 2 && HasImplicitConversion(ParamType, CommonNumericType))
+				return true;
+		}
+		return false;
+	}
+
+	private bool IsConstrainedTo(IType type, IType constrained)
+	{
+		if (Compare(type, constrained, false, null, false))
+			return true;
+		// Follows the SubType chain of the constrained parameter, looking for a link to type.
+		for (GenericParameterSymbol parameter = constrained.SubType as GenericParameterSymbol; parameter != null; parameter = parameter.SubType as GenericParameterSymbol)
+		{
+			if (Compare(parameter, type, false, null, false))
+				return true;
+		}
+		return false;
+	}
+
+	public bool HasImplicitConversion(IType left, IType right)
+	{
+		// Conversion operators are searched on both sides. An operator's target type, or source
+		// type, is instantiated against its declaring instance before comparing.
+		ConversionOperator[] operators = left.GetImplicitConversions();
+		for (int i = operators.Length - 1; i >= 0; i--)
+		{
+			if (Compare(InstantiateGenerics(left, operators[i].TargetType), right, false))
+				return true;
+		}
+		operators = right.GetImplicitConversions();
+		for (int i = operators.Length - 1; i >= 0; i--)
+		{
+			if (Compare(InstantiateGenerics(right, operators[i].SourceType), left, false))
+				return true;
+		}
+		return false;
+	}
+
+	public bool HasCompatibleConversion(IType left, IType right, bool explicitAllowed)
+	{
+		if (left == null || right == null)
+			return false;
+		ConversionOperator[] operators = left.GetConversions(explicitAllowed);
+		for (int i = operators.Length - 1; i >= 0; i--)
+		{
+			if (IsCompatibleWith(InstantiateGenerics(left, operators[i].TargetType), right, null))
+				return true;
+		}
+		operators = right.GetConversions(explicitAllowed);
+		for (int i = operators.Length - 1; i >= 0; i--)
+		{
+			if (IsCompatibleWith(InstantiateGenerics(right, operators[i].SourceType), left, null))
+				return true;
+		}
+		return false;
+	}
+
+	public bool IsCompatibleReference(IType left, IType right, IList<IType> Tags)
+	{
+		if (left == null || right == null)
+			return false;
+		bool leftIsValue = left.IsValueType;
+		bool rightIsValue = right.IsValueType;
+		// A parameter with a reference constraint counts as a reference type, even if IsValueType
+		// reports otherwise.
+		if (left.Kind == TypeKind.GenericParameter && left.HasIsReferenceConstraint)
+			leftIsValue = false;
+		if (right.Kind == TypeKind.GenericParameter && right.HasIsReferenceConstraint)
+			rightIsValue = false;
+		// When a value type is involved, identity is needed, with variance allowed through
+		// Compare.
+		if (leftIsValue || rightIsValue)
+			return Compare(right, left, false, Tags, true);
+		// An unconstrained generic parameter on either side is accepted here without further
+		// checks.
+		if (left.Kind == TypeKind.GenericParameter)
+			return true;
+		if (right.Kind == TypeKind.GenericParameter)
+			return true;
+		return IsCompatibleWith(left, right, Tags);
+	}
+
+	public bool IsBooleanOrInteger(IType type)
+	{
+		return type == charType || TypeHelper.IsOrdinalCode(type.TypeCode);
+	}
+
+	public IType GetPrimitiveType(byte code)
+	{
+		switch (code)
+		{
+			case 4: return int32Type;
+			case 3: return int16Type;
+			case 6: return uInt16Type;
+			case 5: return int64Type;
+			case 8: return uInt32Type;
+			case 7: return int32ValueType;
+			case 10: return singleType;
+			case 9: return uInt64Type;
+			case 11: return objectBaseType;
+			case 12: return doubleType;
+			case 13: return commonNumericType;
+			case 2: return commonIntegerType;
+			case 1: return charType;
+			case 15: return intPtrType;
+			case 16: return uIntPtrType;
+			default: return null;
+		}
+	}
+
+	public IType FindTypeByName(string alias)
+	{
+		if (typesByName == null) return null;
+		IType RetVal;
+		if (typesByName.TryGetValue(alias, out RetVal))
+			return RetVal;
+		return null;
+	}
+
+	public static MethodSymbol GetInvokeMethod(IType ResolvedType)
+	{
+		MethodList Found = new MethodList();
+		ResolvedType.GetMethods(TypeFindMethodsMask.Instances, "INVOKE", Found);
+		// An overloaded Invoke, or a missing one, gives null.
+		if (Found.Count != 1)
+			return null;
+		return Found.GetItem(0);
+	}
+
+	protected internal virtual void FindBestMatch(SourceLocation ErrorSink, string aName, ResolutionContext Context, IType OwnerType, MethodList Procs, ArgumentList matchedArgs)
+	{
+		if (Procs.Count == 0) return;
+		MethodSymbol found;
+		bool matched;
+		int D, ii, i, io;
+		// Candidate state, one slot per overload in Procs: FoundTag[ii] maps each argument index
+		// to the parameter index it bound to, or stays null when the overload is rejected.
+		// Lastfound[ii] is the index of the params parameter that absorbs trailing arguments, or
+		// -1 when no expanded params form was used.
+		int[][] FoundTag = new int[Procs.Count][];
+		int[] Tag = new int[matchedArgs.Count];
+		int[] Lastfound = new int[Procs.Count];
+		List<IType>[] genericArgsFound = null;
+
+		if (aName == null)
+		{
+			if (Procs.GetItem(0).MethodKind == MethodKind2.Constructor)
+				aName = ".ctor";
+			else
+				aName = Procs.GetItem(0).BaseName;
+		}
+
+		bool hasArityMatch = false;
+		bool explicitGenerics = matchedArgs.GenericArguments != null;
+		if (!explicitGenerics)
+			genericArgsFound = new List<IType>[Procs.Count];
+
+		// STEP 1 - determine possible candidates
+		for (ii = Procs.Count - 1; ii >= 0; ii--)
+		{
+			FoundTag[ii] = null;
+			// Candidates are scanned from last to first. STEP 2 and STEP 3 scan from first to
+			// last, so on equal standing the earlier entry in Procs is kept as io.
+			Lastfound[ii] = -1;
+			found = Procs.GetItem(ii);
+			int fc = found.ParameterCount;
+			bool nrfound;
+			if (fc == 0 || !found.GetParameter(fc - 1).IsParams)
+			{
+				// Without a trailing params parameter, the argument count must lie between the
+				// number of required parameters and the total parameter count. For example, 3
+				// parameters with 1 default accept 2 or 3 arguments.
+				if (matchedArgs.Count < fc - found.DefaultParameterCount || matchedArgs.Count > fc) continue;
+				nrfound = false;
+			}
+			else
+				nrfound = true;
+
+			if (matchedArgs.GenericArguments == null || !explicitGenerics || found.GenericParameterCount == matchedArgs.GenericArguments.Count)
+			{
+				hasArityMatch = true;
+				// Tag is null only after an earlier candidate kept it. A candidate that is
+				// rejected leaves Tag in place and the next candidate reuses it.
+				if (Tag == null)
+					Tag = new int[matchedArgs.Count];
+				D = 0;
+				if (!explicitGenerics || found.GenericParameterCount == matchedArgs.GenericArguments.Count)
+				{
+					if (found.GenericParameterCount != 0 && !explicitGenerics)
+						matchedArgs.GenericArguments = new List<IType>(new IType[found.GenericParameterCount]);
+					else if (!explicitGenerics)
+						matchedArgs.GenericArguments = null;
+					bool paramsDone = false;
+					for (i = 0; i < matchedArgs.Count; i++)
+					{
+						matched = false;
+						// All declared parameters are consumed, but the last one is params. The
+						// current argument is absorbed into it only when both it and the previous
+						// argument fit the params element type. The check of matchedArgs[i - 1]
+						// relies on i being at least 1 here, which D > 0 guarantees.
+						if (D >= fc && D > 0 && found.GetParameter(D - 1).IsParams && Lastfound[ii] == -1)
+						{
+							ParameterSymbol last = found.GetParameter(D - 1);
+							IType lastType = last.Type;
+							if (OwnerType != null || matchedArgs.GenericArguments != null)
+								lastType = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, lastType);
+							if (lastType.IsArray
+								&& IsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[i - 1], last, lastType.SubType)
+								&& IsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[i], last, lastType.SubType))
+							{
+								Lastfound[ii] = D - 1;
+								Tag[i] = D - 1;
+								continue;
+							}
+						}
+						while (D < fc)
+						{
+							ParameterSymbol param = found.GetParameter(D);
+							IType fArg = param.Type;
+							if (OwnerType != null || matchedArgs.GenericArguments != null)
+								fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
+							// The condition Lastfound[ii] != D stops a plain match against a
+							// parameter that is already absorbing expanded params arguments.
+							if (IsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[i], param, fArg) && Lastfound[ii] != D)
+							{
+								matched = true;
+								Tag[i] = D;
+								D++;
+								break;
+							}
+							if (param.IsParams && fArg.IsArray && IsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[i], param, fArg.SubType))
+							{
+								matched = true;
+								Tag[i] = D;
+								// A params parameter that is not the last one, or a candidate
+								// without a trailing params parameter, takes exactly one argument.
+								// Only the trailing params parameter stays open for more
+								// arguments.
+								if (D != fc - 1 || !nrfound)
+									D++;
+								else
+								{
+									Lastfound[ii] = D;
+									paramsDone = true;
+								}
+								break;
+							}
+							// A parameter without a default value cannot be skipped, so the search
+							// for this argument ends and the candidate fails.
+							if (found.GetParameter(D).DefaultValue == null)
+								break;
+							D++;
+						}
+						if (!matched)
+						{
+							// D = -1 is the rejection sentinel. It is checked right after this
+							// loop.
+							D = -1;
+							break;
+						}
+					}
+					if (D == -1) continue;
+
+					while (D < fc && !paramsDone)
+					{
+						ParameterSymbol rest = found.GetParameter(D);
+						if (rest.IsParams)
+							paramsDone = true;
+						else if (rest.DefaultValue == null)
+						{
+							// A parameter with no default value is still accepted when its
+							// SymbolDefinition carries a Tag. Otherwise a required parameter is
+							// left unfilled and the candidate is rejected.
+							SymbolDefinition definition = rest as SymbolDefinition;
+							if (definition == null || definition.Tag == null)
+							{
+								D = -1;
+								break;
+							}
+						}
+						D++;
+					}
+					if (D != -1)
+					{
+						if (matchedArgs.GenericArguments != null && !explicitGenerics)
+							genericArgsFound[ii] = matchedArgs.GenericArguments;
+						FoundTag[ii] = Tag;
+						// Tag now belongs to FoundTag[ii]. Clearing it makes the next candidate
+						// that passes the arity check allocate a fresh array, so later candidates
+						// never overwrite this mapping.
+						Tag = null;
+					}
+				}
+			}
+		}
+
+		// STEP 2 - Validate
+		io = -1;
+		// STEP 2 looks for a candidate that fits exactly, meaning no argument type is definitely
+		// different from its parameter type. If exactly one is found, the cost comparison below is
+		// skipped.
+		for (ii = 0; ii < Procs.Count; ii++)
+		{
+			if (FoundTag[ii] == null) continue;
+			matched = true;
+			if (!explicitGenerics)
+				matchedArgs.GenericArguments = genericArgsFound[ii];
+			for (i = 0; i < matchedArgs.Count; i++)
+			{
+				ExpressionNode argument = matchedArgs[i].Expression;
+				// An inline array without a type cannot be checked exactly, so any call with one
+				// goes through the full ranking in STEP 3.
+				if (argument.ValueKind == ValueKind.InlineArray && ((ArrayExpression)argument).Type == null)
+				{
+					matched = false;
+					break;
+				}
+				// An untyped nil, or a constant with value code 0, counts as exact only when the
+				// parameter type is UnknownType.
+				if (argument.ValueKind == ValueKind.Nil && ((LiteralNode)argument).LiteralType == null
+					|| argument.ValueKind == ValueKind.Constant && ((ConstantExpression)argument).Value.Code == 0)
+				{
+					if (Compare(Procs.GetItem(ii).GetParameter(FoundTag[ii][i]).Type, UnknownType, false))
+						continue;
+					matched = false;
+					break;
+				}
+				IType argType = Context.Resolver.GetArgumentType(Context.ContextReference, argument);
+				if (argType == null || AreDefinitelyDifferent(Procs.GetItem(ii).GetParameter(FoundTag[ii][i]).Type, argType, matchedArgs.GenericArguments))
+				{
+					matched = false;
+					break;
+				}
+			}
+			if (!matched) continue;
+			if (io == -1)
+				io = ii;
+			else
+			{
+				// Exact matches from different declaring types stop the scan and keep the first
+				// one found, io. Within one declaring type, the match with fewer generic
+				// parameters wins. An equal count is treated as a tie and sends resolution on to
+				// STEP 3.
+				if (Procs.GetItem(ii).DeclaringType != Procs.GetItem(io).DeclaringType)
+					break;
+				if (Procs.GetItem(ii).GenericParameterCount < Procs.GetItem(io).GenericParameterCount)
+					io = ii;
+				else
+				{
+					if (Procs.GetItem(ii).GenericParameterCount != Procs.GetItem(io).GenericParameterCount)
+						break;
+					// Two exact matches with the same generic arity are ambiguous here. io is
+					// reset so that the ranking below decides.
+					io = -1;
+					break;
+				}
+			}
+		}
+
+		if (io >= 0)
+		{
+			matchedArgs.ParameterIndices = FoundTag[io];
+			if (!explicitGenerics)
+				matchedArgs.GenericArguments = genericArgsFound[io];
+			for (ii = 0; ii < matchedArgs.Count; ii++)
+			{
+				ParameterSymbol match = Procs.GetItem(io).GetParameter(matchedArgs.ParameterIndices[ii]);
+				IType fArg = match.Type;
+				if (OwnerType != null || matchedArgs.GenericArguments != null)
+					fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
+				if (!AnonIsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[ii], match, fArg))
+				{
+					if (!match.IsParams || !fArg.IsArray || !AnonIsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[ii], match, fArg.SubType))
+					{
+						if (ErrorSink != null)
+						{
+							if (!hasArityMatch)
+							{
+								// When no candidate had a matching generic arity, the argument
+								// count is added after "|" so the message can say how many
+								// arguments were passed.
+								if (aName == ".ctor")
+									FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingConstructor, string.Concat(OwnerType == null ? "" : GetTypeName(OwnerType), "|", matchedArgs.Count.ToString(CultureInfo.InvariantCulture)));
+								else
+									FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingMethod, string.Concat(aName, "|", matchedArgs.Count.ToString(CultureInfo.InvariantCulture)));
+							}
+							else if (aName == ".ctor")
+								FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingConstructor, OwnerType == null ? "" : GetTypeName(OwnerType));
+							else
+								FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingMethod, aName);
+							ShowBestMatchingHint(Context, ErrorSink, OwnerType, matchedArgs, Procs);
+						}
+						// Clearing Procs signals failure to the caller. An empty Procs means that
+						// no overload was chosen.
+						Procs.Clear();
+						return;
+					}
+				}
+			}
+			// Only the chosen overload is left, at index 0. The generic and var checks below read
+			// Procs.GetItem(0).
+			for (ii = Procs.Count - 1; ii >= 0; ii--)
+			{
+				if (ii != io)
+					Procs.RemoveAt(ii);
+			}
+			if (!ValidateProcGenericParameters(Context, ErrorSink, matchedArgs, Procs.GetItem(0))
+				|| !ValidateProcVarParameters(Context, ErrorSink, matchedArgs, Procs.GetItem(0)))
+				Procs.RemoveAt(0);
+			return;
+		}
+
+		// This check is reached only when STEP 2 found no single exact match.
+		if (Procs.Count == 0) return;
+
+		// STEP 2.1 - Validate Method Group
+		for (ii = Procs.Count - 1; ii >= 0; ii--)
+		{
+			if (FoundTag[ii] != null)
+			{
+				matchedArgs.ParameterIndices = FoundTag[ii];
+				if (!explicitGenerics)
+					matchedArgs.GenericArguments = genericArgsFound[ii];
+				for (i = 0; i < matchedArgs.Count; i++)
+				{
+					ParameterSymbol match = Procs.GetItem(ii).GetParameter(matchedArgs.ParameterIndices[i]);
+					IType fArg = match.Type;
+					if (OwnerType != null || matchedArgs.GenericArguments != null)
+						fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
+					if (!AnonValidateLambda(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[i], match, fArg))
+					{
+						if (!match.IsParams || !fArg.IsArray || !AnonValidateLambda(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[i], match, fArg.SubType))
+						{
+							FoundTag[ii] = null;
+							break;
+						}
+					}
+				}
+			}
+		}
+
+		// STEP 3 - find out which one matches best
+		io = -1;
+		// The pass below runs a tournament. io moves to each candidate that IsCloserMatch reports
+		// as better than the current holder. IsCloserMatch(x, y) returning true means y is closer
+		// than x.
+		for (ii = 0; ii < Procs.Count; ii++)
+		{
+			if (FoundTag[ii] != null)
+			{
+				if (io == -1)
+					io = ii;
+				else if (IsCloserMatch(Context, OwnerType, matchedArgs,
+					Procs.GetItem(io), FoundTag[io], explicitGenerics ? matchedArgs.GenericArguments : genericArgsFound[io], Lastfound[io],
+					Procs.GetItem(ii), FoundTag[ii], explicitGenerics ? matchedArgs.GenericArguments : genericArgsFound[ii], Lastfound[ii]))
+					io = ii;
+			}
+		}
+		bool ambiguous = false;
+		// A second pass checks every other survivor against the winner. If a survivor from the
+		// same declaring type is not beaten, the call is ambiguous. A survivor from a different
+		// declaring type is simply dropped, so an overload in the type that is searched first
+		// shadows one from another type.
+		for (ii = 0; ii < Procs.Count; ii++)
+		{
+			if (FoundTag[ii] != null && ii != io)
+			{
+				if (!IsCloserMatch(Context, OwnerType, matchedArgs,
+					Procs.GetItem(ii), FoundTag[ii], explicitGenerics ? matchedArgs.GenericArguments : genericArgsFound[ii], Lastfound[ii],
+					Procs.GetItem(io), FoundTag[io], explicitGenerics ? matchedArgs.GenericArguments : genericArgsFound[io], Lastfound[io]))
+				{
+					if (Procs.GetItem(ii).DeclaringType == Procs.GetItem(io).DeclaringType)
+						ambiguous = true;
+					else
+						FoundTag[ii] = null;
+				}
+				else
+					FoundTag[ii] = null;
+			}
+		}
+		if (ambiguous)
+			io = -1;
+
+		if (io == -1)
+		{
+			if (ErrorSink != null)
+			{
+				StringBuilder sb = new StringBuilder();
+				// From here io counts the surviving candidates listed in the message. More than
+				// one survivor is reported as ambiguous, otherwise the call is reported as having
+				// no match.
+				io = 0;
+				for (ii = 0; ii < Procs.Count; ii++)
+				{
+					if (FoundTag[ii] != null)
+					{
+						if (sb.Length != 0) sb.Append(" ; ");
+						sb.Append(TypeHelper.FormatMethod(OwnerType, Procs.GetItem(ii), explicitGenerics ? matchedArgs.GenericArguments : genericArgsFound[ii], true, false, false));
+						io++;
+					}
+				}
+				if (io > 1)
+					FindBestMatchError(ErrorSink, MatchErrorKind.AmbiguousMatch, sb.ToString());
+				else if (!hasArityMatch)
+				{
+					if (aName == ".ctor")
+						FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingConstructor, string.Concat(OwnerType == null ? "" : GetTypeName(OwnerType), "|", matchedArgs.Count.ToString(CultureInfo.InvariantCulture)));
+					else
+						FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingMethod, string.Concat(aName, "|", matchedArgs.Count.ToString(CultureInfo.InvariantCulture)));
+				}
+				else if (aName == ".ctor")
+					FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingConstructor, OwnerType == null ? "" : GetTypeName(OwnerType));
+				else
+					FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingMethod, aName);
+
+				ShowBestMatchingHint(Context, ErrorSink, OwnerType, matchedArgs, Procs);
+			}
+			Procs.Clear();
+			return;
+		}
+
+		matchedArgs.ParameterIndices = FoundTag[io];
+		if (!explicitGenerics)
+			matchedArgs.GenericArguments = genericArgsFound[io];
+
+		for (ii = 0; ii < matchedArgs.Count; ii++)
+		{
+			ParameterSymbol match = Procs.GetItem(io).GetParameter(matchedArgs.ParameterIndices[ii]);
+			IType fArg = match.Type;
+			if (OwnerType != null || matchedArgs.GenericArguments != null)
+				fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
+			// The winner is checked again with AnonIsCompatibleParameter. Failing the check clears
+			// Procs before the error is reported, so ShowBestMatchingHint sees an empty list.
+			if (!AnonIsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[ii], match, fArg))
+			{
+				if (!match.IsParams || !fArg.IsArray || !AnonIsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[ii], match, fArg.SubType))
+				{
+					Procs.Clear();
+					if (ErrorSink != null)
+					{
+						if (!hasArityMatch)
+						{
+							if (aName == ".ctor")
+								FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingConstructor, string.Concat(OwnerType == null ? "" : GetTypeName(OwnerType), "|", matchedArgs.Count.ToString(CultureInfo.InvariantCulture)));
+							else
+								FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingMethod, string.Concat(aName, "|", matchedArgs.Count.ToString(CultureInfo.InvariantCulture)));
+						}
+						else if (aName == ".ctor")
+							FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingConstructor, OwnerType == null ? "" : GetTypeName(OwnerType));
+						else
+							FindBestMatchError(ErrorSink, MatchErrorKind.NoMatchingMethod, aName);
+						ShowBestMatchingHint(Context, ErrorSink, OwnerType, matchedArgs, Procs);
+					}
+					return;
+				}
+			}
+		}
+
+		for (ii = Procs.Count - 1; ii >= 0; ii--)
+		{
+			if (ii != io)
+				Procs.RemoveAt(ii);
+		}
+
+		if (!ValidateProcGenericParameters(Context, ErrorSink, matchedArgs, Procs.GetItem(0))
+			|| !ValidateProcVarParameters(Context, ErrorSink, matchedArgs, Procs.GetItem(0)))
+			Procs.RemoveAt(0);
+	}
+
+	/// <summary>
+	/// Returns true when aMethod2 fits the arguments better than aMethod1. Params1 and Params2 are
+	/// each method's expanded-params index, or -1 if none. When a parameter is the expanded params
+	/// one, its element type is compared instead of the array type. The tie-breakers are applied in
+	/// this order: per-argument fit, then numeric conversion cost, then non-generic over generic,
+	/// then a normal form over an expanded params form, then fewer parameters, then instance over
+	/// static, then parameter specificity.
+	/// </summary>
+	private bool IsCloserMatch(ResolutionContext Context, IType OwnerType, ArgumentList matchedArgs,
+		MethodSymbol aMethod1, int[] DMethod1, List<IType> Generics1, int Params1,
+		MethodSymbol aMethod2, int[] DMethod2, List<IType> Generics2, int Params2)
+	{
+		bool result = false;
+		bool numericCompared = false;
+		int cost1 = 0;
+		int cost2 = 0;
+		for (int ii = 0; ii < matchedArgs.Count; ii++)
+		{
+			ExpressionNode argument = matchedArgs[ii].Expression;
+			IType a1 = InstantiateGenerics(OwnerType, Generics1, aMethod1.GetParameter(DMethod1[ii]).Type);
+			if (Params1 == DMethod1[ii] && a1.IsArray)
+				a1 = a1.SubType;
+			IType a2 = InstantiateGenerics(OwnerType, Generics2, aMethod2.GetParameter(DMethod2[ii]).Type);
+			if (Params2 == DMethod2[ii] && a2.IsArray)
+				a2 = a2.SubType;
+			// Equal parameter types say nothing about which method is closer, so that argument is
+			// skipped.
+			if (!Compare(a1, a2, false, null, false))
+			{
+				if (a1 != null && a2 != null && TypeHelper.IsNumericCode(a1.TypeCode) && TypeHelper.IsNumericCode(a2.TypeCode))
+				{
+					IType argType = GetArgumentType(Context.ContextReference, argument);
+					// A numeric argument passed to two different numeric parameters is summed into
+					// a conversion cost rather than judged by fit. For example, an argument with
+					// code 7 going to parameters with codes 7 and 9 costs 0 for the first, so
+					// cost2 < cost1 only if method 2 takes the code-7 parameter.
+					if (argType != null && TypeHelper.IsNumericCode(argType.TypeCode))
+					{
+						numericCompared = true;
+						cost1 += GetConversionCost(a1, argType, null);
+						cost2 += GetConversionCost(a2, argType, null);
+						continue;
+					}
+				}
+				int fit = CompareArgumentFit(Context, argument, a1, a2);
+				// If method 1 fits any single argument better, method 2 is not closer, no matter
+				// how the other arguments compare.
+				if (fit == 1)
+					return false;
+				if (fit == -1)
+					result = true;
+			}
+		}
+
+		if (result)
+			return true;
+
+		// The method with the lower total cost is closer. For example, cost1 = 4 and cost2 = 0
+		// returns true.
+		if (numericCompared && cost1 != cost2)
+		{
+			if (cost1 > cost2)
+				return true;
+			return false;
+		}
+
+		if (aMethod1.GenericParameterCount != 0 && aMethod2.GenericParameterCount == 0) return true;
+		if (aMethod1.GenericParameterCount == 0 && aMethod2.GenericParameterCount != 0) return false;
+
+		if (Params1 != -1 && Params2 == -1) return true;
+		if (Params1 == -1 && Params2 != -1) return false;
+
+		// With every other test tied, the method with more declared parameters is treated as the
+		// worse match, so the one with fewer parameters wins.
+		if (aMethod1.ParameterCount > aMethod2.ParameterCount)
+			return true;
+		if (aMethod1.ParameterCount < aMethod2.ParameterCount)
+			return false;
+
+		if (aMethod1.IsStatic && !aMethod2.IsStatic)
+			return true;
+		if (!aMethod1.IsStatic && aMethod2.IsStatic)
+			return false;
+
+		// This last tie-breaker uses the declared parameter types, before any generic
+		// substitution, so a concrete type beats a generic parameter.
+		for (int i = 0; i < matchedArgs.Count; i++)
+		{
+			IType a1 = aMethod1.GetParameter(DMethod1[i]).Type;
+			IType a2 = aMethod2.GetParameter(DMethod2[i]).Type;
+			int specificity = CompareSpecificity(Context, a1, a2);
+			if (specificity == 1)
+				return false;
+			if (specificity == -1)
+				result = true;
+		}
+
+		if (result)
+			return true;
+		return false;
+	}
+
+	/// <summary>
+	/// Returns -1 when method2 is more specific, 1 when method1 is more specific, and 0 when
+	/// neither is or the result is mixed. Modifier wrappers are removed before comparing.
+	/// </summary>
+	private int CompareSpecificity(ResolutionContext Context, IType method1, IType method2)
+	{
+		while (method1 != null && method1.Kind == TypeKind.Modified)
+			method1 = method1.ModActualType;
+		if (method1 == null) return 0;
+
+		while (method2 != null && method2.Kind == TypeKind.Modified)
+			method2 = method2.ModActualType;
+		if (method2 == null) return 0;
+
+		if (method1.IsDelegate && method2.IsDelegate)
+		{
+			MethodSymbol delegateMethod1 = GetInvokeMethod(method1);
+			MethodSymbol delegateMethod2 = GetInvokeMethod(method2);
+			if (delegateMethod1 != null && delegateMethod2 != null)
+			{
+				// Between two delegates, the one whose Invoke takes fewer parameters counts as
+				// more specific.
+				if (delegateMethod1.ParameterCount < delegateMethod2.ParameterCount)
+					return 1;
+				if (delegateMethod1.ParameterCount > delegateMethod2.ParameterCount)
+					return -1;
+			}
+		}
+
+		if (method1.Kind == TypeKind.GenericParameter && method2.Kind != TypeKind.GenericParameter)
+			return -1;
+		if (method1.Kind != TypeKind.GenericParameter && method2.Kind == TypeKind.GenericParameter)
+			return 1;
+
+		if (method1.Kind == TypeKind.GenericInstance
+			&& method2.Kind == TypeKind.GenericInstance
+			&& method1.GenInstParamCount == method2.GenInstParamCount)
+		{
+			// d records the direction agreed so far across the type arguments. If one argument
+			// leans one way and another leans the other way, the result is 0.
+			int d = 0;
+			for (var i = method1.GenInstParamCount - 1; i >= 0; i--)
+				switch (CompareSpecificity(Context, method1.GetGenInstParam(i), method2.GetGenInstParam(i)))
+				{
+					case 1:
+						if (d >= 0)
+							d = 1;
+						else
+							return 0;
+						break;
+					case -1:
+						if (d <= 0)
+							d = -1;
+						else
+							return 0;
+						break;
+				}
+			return d;
+		}
+		if (method1.Kind == TypeKind.MultiDimArray || method1.Kind == TypeKind.Array)
+			if (method2.Kind == TypeKind.MultiDimArray || method2.Kind == TypeKind.Array)
+				return CompareSpecificity(Context, method1.SubType, method2.SubType);
+
+		return 0;
+	}
+
+	protected virtual bool IsAnonymous(ExpressionNode item)
+	{
+		return item.ValueKind == ValueKind.AnonymousMethod;
+	}
+
+	protected virtual IType GetAnonymousValueType(ResolutionContext Context, ExpressionNode item)
+	{
+		return ((TypeSymbol)item).MemberList.ResultType;
+	}
+
+	/// <summary>
+	/// Returns 1 when match1 fits the argument better, -1 when match2 fits better, and 0 when
+	/// neither does. For anonymous methods, the delegate result types are compared, and a delegate
+	/// with no result type (a null Result.Type) is ranked lower.
+	/// </summary>
+	private int CompareArgumentFit(ResolutionContext Context, ExpressionNode item, IType match1, IType match2)
+	{
+		if (Compare(match1, match2, false, null, false))
+			return 0;
+
+		IType Reference = GetArgumentType(Context.ContextReference, item);
+		// A future-typed argument is compared through its single type argument.
+		if (Reference != null && Reference.IsFuture && Reference.GenInstParamCount == 1)
+			Reference = Reference.GetGenInstParam(0);
+
+		if (IsAnonymous(item))
+		{
+			Reference = GetAnonymousValueType(Context, item);
+			// For an anonymous method, the KeyValuePair type argument is unwrapped first, so that
+			// its Invoke result can be compared.
+			if (match1.Kind == TypeKind.GenericInstance && Compare(match1.GenInstType, KeyValuePairType, false, null, false))
+				match1 = match1.GetGenInstParam(0);
+			if (match2.Kind == TypeKind.GenericInstance && Compare(match2.GenInstType, KeyValuePairType, false, null, false))
+				match2 = match2.GetGenInstParam(0);
+
+			MethodSymbol m1 = GetInvokeMethod(match1);
+			MethodSymbol m2 = GetInvokeMethod(match2);
+			if (m1 == null || m2 == null)
+				return 0;
+			if (m1.Result.Type == null && m2.Result.Type != null)
+				return -1;
+			if (m1.Result.Type != null && m2.Result.Type == null)
+				return 1;
+
+			match1 = InstantiateGenerics(match1, null, m1.Result.Type);
+			match2 = InstantiateGenerics(match2, null, m2.Result.Type);
+			if (Compare(match1, match2, false, null, false))
+				return 0;
+		}
+
+		if (match1 != null && match1.IsFuture && match1.GenInstParamCount == 1)
+			match1 = match1.GetGenInstParam(0);
+		if (match2 != null && match2.IsFuture && match2.GenInstParamCount == 1)
+			match2 = match2.GetGenInstParam(0);
+
+		if (Reference == null)
+			return 0;
+
+		// An integral constant whose type has code 8 prefers a parameter that is Int32ValueType or
+		// UInt32Type. It has no preference when both parameters are of those types.
+		if (Reference.TypeCode == 8
+			&& item.ValueKind == ValueKind.Constant
+			&& ((ConstantExpression)item).Value.IsIntegral)
+		{
+			bool match1IsNative = Compare(match1, Int32ValueType, false, null, false) || Compare(match1, UInt32Type, false, null, false);
+			bool match2IsNative = Compare(match2, Int32ValueType, false, null, false) || Compare(match2, UInt32Type, false, null, false);
+
+			if (match1IsNative)
+			{
+				if (match2IsNative)
+					return 0;
+			}
+
+			if (match1IsNative)
+				return 1;
+
+			if (match2IsNative)
+				return -1;
+		}
+
+		if (Compare(Reference, match1, false, null, false))
+			return 1;
+		if (Compare(Reference, match2, false, null, false))
+			return -1;
+		// A parameter that accepts the other's type but not the other way round is the more
+		// general one, so the narrower parameter wins.
+		if (IsCompatibleWith(match2, match1, null, true) && !IsCompatibleWith(match1, match2, null, true))
+			return 1;
+		if (IsCompatibleWith(match1, match2, null, true) && !IsCompatibleWith(match2, match1, null, true))
+			return -1;
+
+		if (TypeHelper.IsOrdinalCode(Reference.TypeCode))
+		{
+			if (TypeHelper.IsOrdinalCode(match1.TypeCode) && !TypeHelper.IsOrdinalCode(match2.TypeCode))
+				return 1;
+			if (!TypeHelper.IsOrdinalCode(match1.TypeCode) && TypeHelper.IsOrdinalCode(match2.TypeCode))
+				return -1;
+
+			if (TypeHelper.IsOrdinalCode(match1.TypeCode) && TypeHelper.IsOrdinalCode(match2.TypeCode))
+			{
+				// This is the same size-class distance as GetConversionCost, but a mismatch of
+				// integer kind adds 8 here instead of 4. For example, size classes 2 → 4 of the
+				// same kind cost 2, and 4 → 2 cost 6.
+				int cost1 = TypeHelper.GetSizeClass(match1.TypeCode) - TypeHelper.GetSizeClass(Reference.TypeCode);
+				if (cost1 < 0)
+					cost1 = -cost1 + 4;
+				if (TypeHelper.IsIntegerKindCode(match1.TypeCode) != TypeHelper.IsIntegerKindCode(Reference.TypeCode))
+					cost1 += 8;
+
+				int cost2 = TypeHelper.GetSizeClass(match2.TypeCode) - TypeHelper.GetSizeClass(Reference.TypeCode);
+				if (cost2 < 0)
+					cost2 = -cost2 + 4;
+				if (TypeHelper.IsIntegerKindCode(match2.TypeCode) != TypeHelper.IsIntegerKindCode(Reference.TypeCode))
+					cost2 += 8;
+
+				if (cost1 < cost2)
+					return 1;
+				if (cost1 > cost2)
+					return -1;
+			}
+		}
+
+		return 0;
+	}
+
+	protected virtual void FindBestMatchError(SourceLocation ErrorSink, MatchErrorKind aCase, string arg)
+	{
+	}
+
+	protected virtual bool ValidateProcGenericParameters(ResolutionContext Context, SourceLocation ErrorSink, ArgumentList matched, MethodSymbol P)
+	{
+		return true;
+	}
+
+	protected virtual bool ValidateProcVarParameters(ResolutionContext Context, SourceLocation ErrorSink, ArgumentList matched, MethodSymbol P)
+	{
+		return true;
+	}
+
+	protected internal virtual bool IsCompatibleParameter(ResolutionContext Context, IType OwnerType, IList<IType> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, IType paramType)
+	{
+		return false;
+	}
+
+	protected internal virtual bool AnonIsCompatibleParameter(ResolutionContext Context, IType OwnerType, IList<IType> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, IType paramType)
+	{
+		return true;
+	}
+
+	protected internal virtual bool AnonValidateLambda(ResolutionContext Context, IType OwnerType, IList<IType> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, IType paramType)
+	{
+		return true;
+	}
+
+	protected virtual void ShowBestMatchingHint(ResolutionContext Context, SourceLocation ErrorSink, IType OwnerType, ArgumentList matchedArgs, MethodList procs)
+	{
+	}
+
+	public virtual CallNode FindValidDelegateMethod(ResolutionContext Context, MethodCallNode anonymousExpression, IType Item, IList<IType> GenericArgs, IType target)
+	{
+		ExpressionNode ate;
+		// When the target is a type name, an empty literal stands in for the instance argument,
+		// and only static methods are searched.
+		if (anonymousExpression.Target.ValueKind == ValueKind.TypeName)
+			ate = new LiteralNode();
+		else
+			ate = anonymousExpression.Target;
+		IType iType;
+		if (anonymousExpression.Target.ValueKind == ValueKind.TypeName)
+			iType = ((LocalVariableExpression)anonymousExpression.Target).Type;
+		else
+			iType = GetArgumentType(Context.ContextReference, anonymousExpression.Target);
+		if (iType == null) return null;
+		if (anonymousExpression.InstanceType == null) anonymousExpression.InstanceType = iType;
+
+		MethodList found = new MethodList();
+		target.GetMethods(TypeHelper.BuildRelationFlags(false, false), "INVOKE", found);
+		if (found.Count == 0 || !target.IsDelegate)
+			return null;
+		MethodSymbol delegateMethod = found.GetItem(0);
+		found.Clear();
+
+		if (anonymousExpression.Target.ValueKind != ValueKind.TypeName)
+			iType.GetMethods(TypeHelper.GetTypeRelation(Context.CurrentType, iType, anonymousExpression.Target.ValueKind == ValueKind.Self), anonymousExpression.MethodName, found);
+		iType.GetStaticMethods(TypeHelper.GetTypeRelation(Context.CurrentType, iType, true), anonymousExpression.MethodName, found);
+
+		OverloadResolver Result = this;
+		IType[] parts = new IType[2];
+		parts[0] = anonymousExpression.InstanceType;
+		parts[1] = target;
+		IType RemS = new CompositeType(Result, parts);
+
+		// When SequenceType is set, methods are filtered by type-argument compatibility. Otherwise
+		// they must be exact signature matches.
+		if (SequenceType != null)
+			FilterByTypeArguments(GenericArgs, RemS, found, delegateMethod, anonymousExpression.GenericArguments);
+		else
+			FilterByGenericConstraints(GenericArgs, RemS, found, delegateMethod, true);
+
+		if (found.Count < 1)
+			return null;
+
+		// Target is cleared before the node is stored as the method argument of the delegate
+		// constructor.
+		anonymousExpression.Target = null;
+
+		CallNode x = new CallNode();
+
+		if (iType.Kind == TypeKind.Regular)
+			iType = iType.SelfType;
+		x.InstantiatedType = InstantiateGenerics(RemS, GenericArgs, target);
+		anonymousExpression.Method = found.GetItem(0);
+		// A static method takes an empty literal instance argument, even when the expression named
+		// an instance.
+		if (anonymousExpression.Method.IsStatic && ate.ValueKind != ValueKind.Nil)
+			ate = new LiteralNode();
+
+		x.Arguments.Add(ate, null, ArgumentPassing.Positional);
+		x.Arguments.Add(anonymousExpression, null, ArgumentPassing.Positional);
+		if (anonymousExpression.InstanceType == null)
+			anonymousExpression.InstanceType = iType;
+		anonymousExpression.InstanceType = InstantiateGenerics(RemS, GenericArgs, anonymousExpression.InstanceType);
+		found.Clear();
+
+		target.GetConstructors(TypeHelper.BuildRelationFlags(false, false), found);
+		// The delegate's constructor is chosen by normal overload resolution over the instance and
+		// the method node, with no error sink.
+		FindBestMatch(null, null, Context, target, found, x.Arguments);
+
+		if (found.Count == 0)
+			return null;
+		x.Method = found.GetItem(0);
+		x.ResolvedType = target;
+		x.Kind = CallKind.DelegateConstruction;
+
+		return x;
+	}
+
+	/// <summary>
+	/// Removes every method whose result type, parameter modifiers or parameter types, after
+	/// instantiation, do not all equal Template's. CheckParamsCount compares generic arity with
+	/// GenericArgs instead of with Template.
+	/// </summary>
+	public void FilterByGenericConstraints(IList<IType> GenericArgs, IType RemS, MethodList found, MethodSymbol Template, bool CheckParamsCount)
+	{
+		for (int i = found.Count - 1; i >= 0; i--)
+		{
+			MethodSymbol info = found.GetItem(i);
+			IType i1 = InstantiateGenerics(RemS, GenericArgs, info.Result.Type);
+			IType i2 = InstantiateGenerics(RemS, GenericArgs, Template.Result.Type);
+			if (Compare(i1, i2, true) && info.ParameterCount == Template.ParameterCount)
+			{
+				if (CheckParamsCount ? info.GenericParameterCount == (GenericArgs != null ? GenericArgs.Count : 0) : info.GenericParameterCount == Template.GenericParameterCount)
+				{
+					bool same = true;
+					for (int c = info.ParameterCount - 1; c >= 0; c--)
+					{
+						i1 = InstantiateGenerics(RemS, GenericArgs, info.GetParameter(c).Type);
+						i2 = InstantiateGenerics(RemS, GenericArgs, Template.GetParameter(c).Type);
+						if (info.GetParameter(c).Modifier != Template.GetParameter(c).Modifier || !Compare(i1, i2, true))
+						{
+							same = false;
+							break;
+						}
+					}
+					if (same)
+						continue;
+				}
+			}
+			found.RemoveAt(i);
+		}
+	}
+
+	internal void FilterByTypeArguments(IList<IType> Tags, IType RemS, MethodList found, MethodSymbol Template, IList<IType> MethodGenericArgs)
+	{
+		for (int i = found.Count - 1; i >= 0; i--)
+		{
+			MethodSymbol info = found.GetItem(i);
+			IType i1 = InstantiateGenerics(RemS, MethodGenericArgs, info.Result.Type);
+			IType i2 = InstantiateGenerics(RemS, null, Template.Result.Type);
+			if (info.GenericParameterCount == (MethodGenericArgs != null ? MethodGenericArgs.Count : 0) || info.GenericParameterCount == 0)
+			{
+				// The result type is checked in the compatibility direction (Template result
+				// accepts method result), so a more derived result is allowed.
+				if (i1 == null && i2 == null || IsCompatibleWith(i2, i1, Tags))
+				{
+					if (info.ParameterCount == Template.ParameterCount)
+					{
+						bool same = true;
+						for (int c = info.ParameterCount - 1; c >= 0; c--)
+						{
+							i1 = InstantiateGenerics(RemS, MethodGenericArgs, info.GetParameter(c).Type);
+							i2 = InstantiateGenerics(RemS, null, Template.GetParameter(c).Type);
+							if (info.GetParameter(c).Modifier != Template.GetParameter(c).Modifier || !IsCompatibleWith(i1, i2, Tags))
+							{
+								same = false;
+								break;
+							}
+						}
+						if (same)
+							continue;
+					}
+				}
+			}
+			found.RemoveAt(i);
+		}
+	}
+
+	internal void FilterBySetterSignature(IList<IType> GenericArgs, IType anonymousExpressionIType, MethodList found, MethodSymbol Template)
+	{
+		string templateName = Template.Name;
+		// For a setter template, the last parameter is the value and is not compared.
+		bool hasName = templateName != null ? templateName.StartsWith("SET_", StringComparison.Ordinal) : false;
+		for (var i = found.Count - 1; i >= 0; i--)
+		{
+			MethodSymbol info = found.GetItem(i);
+			if (info.ParameterCount == Template.ParameterCount && info.GenericParameterCount == Template.GenericParameterCount)
+			{
+				// Removing at i and then breaking keeps the outer reverse loop valid.
+				for (var x = info.ParameterCount - (hasName ? 2 : 1); x >= 0; x--)
+				{
+					IType i1 = InstantiateGenerics(anonymousExpressionIType, GenericArgs, info.GetParameter(x).Type);
+					IType i2 = InstantiateGenerics(anonymousExpressionIType, GenericArgs, Template.GetParameter(x).Type);
+					if (info.GetParameter(x).Modifier != Template.GetParameter(x).Modifier || !Compare(i1, i2, true))
+					{
+						found.RemoveAt(i);
+						break;
+					}
+				}
+			}
+			else
+				found.RemoveAt(i);
+		}
+	}
+
+	internal static bool IsDerivedFrom(IType me, IType i)
+	{
+		if (Compare(me, i, false))
+			return true;
+		while (me != null)
+		{
+			IType[] interfaces = me.Interfaces;
+			if (interfaces != null)
+			{
+				for (var i1 = 0; i1 < interfaces.Length; i1++)
+				{
+					if (Compare(interfaces[i1], i, false))
+						return true;
+					if (IsDerivedFrom(interfaces[i1], i))
+						return true;
+				}
+			}
+			// A generic parameter continues through its SubType, and that result is final.
+			if (me.Kind == TypeKind.GenericParameter)
+			{
+				IType sub = me.SubType;
+				if (sub != null)
+					return IsDerivedFrom(sub, i);
+			}
+			me = me.ParentType;
+		}
+		return false;
+	}
+
+	#region Standard Attributes
+
+	public IType GenericParamsAttribute { get { return genericParamsAttribute; } }
+	public IType RequiresBaseClassAttribute { get { return requiresBaseClassAttribute; } }
+	public IType RequiredInTargetAttribute { get { return requiredInTargetAttribute; } }
+	public IType RequiresInterfaceAttribute { get { return requiresInterfaceAttribute; } }
+	public IType ImplementsInterfaceAttribute { get { return implementsInterfaceAttribute; } }
+	public IType InjectIntoTargetAttribute { get { return injectIntoTargetAttribute; } }
+	public IType GenericParamSpecifierAttribute { get { return genericParamSpecifierAttribute; } }
+
+	/// <summary>
+	/// Runs once. The first attribute type is the sentinel, and if it cannot be found, none of the
+	/// attribute types are loaded.
+	/// </summary>
+	public bool LoadAttributeTypes(TypeScope parser)
+	{
+		if (genericParamsAttribute != null) return true;
+
+		genericParamsAttribute = parser.FindType("BRANOMEX.PRIRARA.CIRRUS.REQUIRESGENERICPARAMETERSATTRIBUTE");
+		if (genericParamsAttribute == null) return false;
+		requiresBaseClassAttribute = parser.FindType("BRANOMEX.PRIRARA.CIRRUS.REQUIRESBASECLASSATTRIBUTE");
+		requiredInTargetAttribute = parser.FindType("BRANOMEX.PRIRARA.CIRRUS.REQUIREDINTARGETATTRIBUTE");
+		requiresInterfaceAttribute = parser.FindType("BRANOMEX.PRIRARA.CIRRUS.REQUIRESINTERFACEATTRIBUTE");
+		implementsInterfaceAttribute = parser.FindType("BRANOMEX.PRIRARA.CIRRUS.IMPLEMENTSINTERFACEATTRIBUTE");
+		injectIntoTargetAttribute = parser.FindType("BRANOMEX.PRIRARA.CIRRUS.INJECTINTOTARGETATTRIBUTE");
+		genericParamSpecifierAttribute = parser.FindType("BRANOMEX.PRIRARA.CIRRUS.GENERICPARAMETERTYPESPECIFIERATTRIBUTE");
+		return true;
+	}
+
+	public void ReadAttributes(TypeScope parser, SymbolOwner owner, IType item, ref AttributeInfo RetVal)
+	{
+		if (genericParamsAttribute == null && !LoadAttributeTypes(parser)) return;
+
+		if (item.CustomAttributeCount == 0) return;
+
+		ConstantExpression constant;
+		IType enumType;
+		CustomAttribute attrib;
+
+		for (int i = 0; i < item.CustomAttributeCount; i++)
+		{
+			attrib = item.GetScope(i);
+			if (attrib.GetAttributeType() == genericParamsAttribute)
+			{
+				// A single int argument sets both the minimum and the maximum generic count. Two
+				// arguments set them separately, and a maximum that is never set stays at
+				// int.MaxValue.
+				if (attrib.ArgumentCount == 1)
+				{
+					constant = attrib.GetArgument(0) as ConstantExpression;
+					if (constant != null && constant.Value.Code == 7)
+					{
+						if (RetVal == null)
+							RetVal = new AttributeInfo();
+						RetVal.genericParamMin = constant.Value.Int32Value;
+						RetVal.genericParamMax = constant.Value.Int32Value;
+					}
+				}
+				else
+				{
+					constant = attrib.GetArgument(0) as ConstantExpression;
+					if (constant != null && constant.Value.Code == 7)
+					{
+						if (RetVal == null)
+							RetVal = new AttributeInfo();
+						RetVal.genericParamMin = constant.Value.Int32Value;
+					}
+					constant = attrib.GetArgument(1) as ConstantExpression;
+					if (constant != null && constant.Value.Code == 7)
+					{
+						if (RetVal == null)
+							RetVal = new AttributeInfo();
+						RetVal.genericParamMax = constant.Value.Int32Value;
+					}
+				}
+			}
+			else if (attrib.GetAttributeType() == requiresBaseClassAttribute)
+			{
+				constant = attrib.GetArgument(0) as ConstantExpression;
+				// Attribute arguments with value code 13 or 201 are read as type-name strings.
+				if (constant != null && (constant.Value.Code == 13 || constant.Value.Code == 201))
+				{
+					enumType = ParseTypeName(parser, owner, constant.Value.StringValue);
+					if (enumType != null)
+					{
+						if (RetVal == null)
+							RetVal = new AttributeInfo();
+						RetVal.requiredBaseClass = enumType;
+					}
+				}
+			}
+			else if (attrib.GetAttributeType() == implementsInterfaceAttribute)
+			{
+				constant = attrib.GetArgument(0) as ConstantExpression;
+				if (constant != null && (constant.Value.Code == 13 || constant.Value.Code == 201))
+				{
+					enumType = ParseTypeName(parser, owner, constant.Value.StringValue);
+					if (enumType != null)
+					{
+						if (RetVal == null)
+							RetVal = new AttributeInfo();
+						if (RetVal.implementsInterfaces == null)
+							RetVal.implementsInterfaces = new List<IType>();
+						RetVal.implementsInterfaces.Add(enumType);
+					}
+				}
+			}
+			else if (attrib.GetAttributeType() == requiresInterfaceAttribute)
+			{
+				constant = attrib.GetArgument(0) as ConstantExpression;
+				if (constant != null)
+				{
+					if (constant.Value.Code == 13 || constant.Value.Code == 201)
+					{
+						enumType = ParseTypeName(parser, owner, constant.Value.StringValue);
+						if (enumType != null)
+						{
+							if (RetVal == null)
+								RetVal = new AttributeInfo();
+							if (RetVal.requiredInterfaces == null)
+								RetVal.requiredInterfaces = new List<IType>();
+							RetVal.requiredInterfaces.Add(enumType);
+						}
+					}
+				}
+			}
+		}
+
+		IType current = item;
+		MemberEntry[] members = null;
+		while (current != null)
+		{
+			if (arrayOfTypeType == null)
+				break;
+			// Scanning for member attributes stops at the first type in the parent chain that is
+			// not compatible with arrayOfTypeType.
+			if (!arrayOfTypeType.IsCompatibleWith(current, null))
+				return;
+			current.GetMembers(ref members);
+			if (members != null)
+			{
+				for (int m = 0; m < members.Length; m++)
+				{
+					MemberDefinition member = members[m].Member;
+					for (int a = 0; a < member.AttributeCount; a++)
+					{
+						if (member.GetScope(a).GetAttributeType() == requiredInTargetAttribute)
+						{
+							if (RetVal == null)
+								RetVal = new AttributeInfo();
+							if (RetVal.requiredInTargetList == null)
+								RetVal.requiredInTargetList = new List<MemberDefinition>();
+							RetVal.requiredInTargetList.Add(member);
+						}
+						else if (member.GetScope(a).GetAttributeType() == injectIntoTargetAttribute)
+						{
+							if (RetVal == null)
+								RetVal = new AttributeInfo();
+							if (RetVal.injectTargetList == null)
+								RetVal.injectTargetList = new List<MemberDefinition>();
+							RetVal.injectTargetList.Add(member);
+						}
+					}
+				}
+			}
+			current = current.ParentType;
+		}
+	}
+
+	private IType ParseTypeName(TypeScope parser, SymbolOwner owner, string Name)
+	{
+		return ParseTypeName(parser, owner, ref Name);
+	}
+
+	/// <summary>
+	/// Parses names such as "A", "A*", "A&amp;", "A[]", "A[][]" and "G[[X],[Y]]". The text is
+	/// consumed through Name, which afterwards holds the remainder up to the next ']', or an empty
+	/// string. Any mismatch in the text, or in the generic argument count, returns null.
+	/// </summary>
+	private IType ParseTypeName(TypeScope parser, SymbolOwner owner, ref string Name)
+	{
+		int index = Name.IndexOf('[');
+		IType result;
+		string baseName;
+		if (index == -1)
+		{
+			index = Name.IndexOf(',');
+			baseName = Name;
+			if (index >= 0)
+				baseName = baseName.Substring(0, index).Trim();
+			if (baseName.EndsWith("*"))
+			{
+				baseName = baseName.Substring(0, baseName.Length - 1).Trim();
+				result = ResolveTypeName(parser, owner, baseName);
+				if (result != null)
+					result = result.GetAsUnmanagedPointer();
+			}
+			else if (baseName.EndsWith("&"))
+			{
+				baseName = baseName.Substring(0, baseName.Length - 1).Trim();
+				result = ResolveTypeName(parser, owner, baseName);
+				if (result != null)
+					result = result.GetAsByRef();
+			}
+			else
+				result = ResolveTypeName(parser, owner, baseName);
+			index = Name.IndexOf(']');
+			if (index != -1)
+				Name = Name.Substring(0, index);
+			else
+				Name = string.Empty;
+			return result;
+		}
+
+		// The loop reads each generic argument as a "[...]" group separated by commas. For
+		// example, "G[[A],[B]]" becomes G with the arguments A and B.
+		result = ResolveTypeName(parser, owner, Name.Substring(0, Name.IndexOf('[')).Trim());
+		if (result == null)
+			return null;
+		Name = Name.Substring(index + 1);
+		if (Name.StartsWith("]"))
+		{
+			result = result.GetAsSimpleArray();
+			Name = Name.Substring(1);
+			while (Name.StartsWith("[]"))
+			{
+				result = result.GetAsSimpleArray();
+				Name = Name.Substring(2);
+			}
+			return result;
+		}
+		if (!Name.StartsWith("["))
+			return null;
+		Name = Name.Substring(1).TrimStart();
+		List<IType> arguments = new List<IType>();
+		while (true)
+		{
+			IType argument = ParseTypeName(parser, owner, ref Name);
+			if (argument == null)
+				return null;
+			if (!Name.StartsWith("]"))
+				return null;
+			arguments.Add(argument);
+			Name = Name.Substring(1).TrimStart();
+			if (!Name.StartsWith(","))
+				break;
+			Name = Name.Substring(1).TrimStart();
+			if (!Name.StartsWith("["))
+				return null;
+			Name = Name.Substring(1).TrimStart();
+		}
+		if (Name.StartsWith("]"))
+			Name = Name.Substring(1);
+		else
+			return null;
+		if (arguments.Count != result.GenericParameterCount)
+			return null;
+		index = Name.IndexOf(']');
+		if (index != -1)
+			Name = Name.Substring(0, index);
+		else
+			Name = "";
+		return InstantiateInterface(result, arguments);
+	}
+
+	private IType ResolveTypeName(TypeScope parser, SymbolOwner owner, string Name)
+	{
+		Name = TypeHelper.NormalizeTypeName(Name);
+		IType result;
+		if (!typesByName.TryGetValue(Name, out result))
+			result = parser.FindType(Name);
+		if (result != null)
+		{
+			for (int i = 0; i < result.CustomAttributeCount; i++)
+			{
+				CustomAttribute attrib = result.GetScope(i);
+				// A type carrying the specifier attribute stands for a generic parameter of the
+				// owner. A true first argument selects the method's own parameter, otherwise the
+				// declaring type's, at the position given by the second argument.
+				if (attrib.GetAttributeType() == genericParamSpecifierAttribute)
+				{
+					int position = 0;
+					bool ofMethod = false;
+					ConstantExpression constant = attrib.GetArgument(0) as ConstantExpression;
+					if (constant != null && constant.Value.Code == 1)
+						ofMethod = constant.Value.BooleanValue;
+					constant = attrib.GetArgument(1) as ConstantExpression;
+					if (constant != null && constant.Value.IsInteger)
+						position = constant.Value.Int32Value;
+					if (owner.Accessibility == MemberKind.Method)
+					{
+						if (ofMethod)
+							return (owner as MethodSymbol).GetGenericParameter(position);
+						return (owner as MethodSymbol).DeclaringType.GetGenericParameter(position);
+					}
+					if (owner.Accessibility == MemberKind.Type)
+					{
+						// A type owner has no method parameters, so a method reference resolves to
+						// null.
+						if (ofMethod)
+							return null;
+						return (owner as IType).GetGenericParameter(position);
+					}
+					return null;
+				}
+			}
+		}
+		return result;
+	}
+
+	#endregion
+
+	public void AssignIntegerLiteralType(IntegerSubrangeType range)
+	{
+		IType result;
+		// Chooses the literal type from the range bounds. Non-negative ranges step through 255,
+		// 65535 and 4294967295, and signed ranges step through the 8-, 16- and 32-bit limits.
+		// Anything wider maps to UInt64Type.
+		if (range.LowValue >= 0L)
+		{
+			if (range.HighValue <= 255L)
+				result = Int32Type;
+			else if (range.HighValue <= 65535L)
+				result = UInt16Type;
+			else if (range.HighValue <= 4294967295L)
+				result = UInt32Type;
+			else
+				result = UInt64Type;
+		}
+		else if (range.LowValue >= -128L && range.HighValue <= 127L)
+			result = Int16Type;
+		else if (range.LowValue >= -32768L && range.HighValue <= 32767L)
+			result = Int64Type;
+		else if (range.LowValue >= -2147483648L && range.HighValue <= 2147483647L)
+			result = Int32ValueType;
+		else
+			result = UInt64Type;
+		range.OrdinalType = result;
+	}
+
+	public static bool AreBoundsEqual(int[] left, int[] right)
+	{
+		if (left == null || right == null)
+			return left == right;
+		if (left.Length == right.Length)
+		{
+			for (int i = left.Length - 1; i >= 0; i--)
+			{
+				if (left[i] != right[i])
+					return false;
+			}
+			return true;
+		}
+		return false;
+	}
+
+	public IType InferArrayElementType(DisplayContext Context, CompositeValue Value)
+	{
+		// The first item sets the starting type, so Items must not be empty. If the first item's
+		// type is null, the result is null.
+		IType result = GetArgumentType(Context, Value.Items[0].Expression);
+		if (result == null)
+			return null;
+		if (result.IsFuture)
+			result = result.GetGenInstParam(0);
+		bool nullable = result.IsNullable;
+		if (nullable)
+			result = result.GetGenInstParam(0);
+		for (int i = 1; i < Value.Items.Count; i++)
+		{
+			IType itemType = GetArgumentType(Context, Value.Items[i].Expression);
+			// Nil items do not take part in the common type, but they are typed afterwards. Any
+			// non-nullable item turns off nullable wrapping.
+			if (Value.Items[i].Expression.ValueKind != ValueKind.Nil)
+			{
+				if (itemType.IsFuture)
+					itemType = itemType.GetGenInstParam(0);
+				if (itemType.IsNullable)
+					itemType = itemType.GetGenInstParam(0);
+				else
+					nullable = false;
+				result = FindCommonSuperType(result, itemType);
+			}
+		}
+		// Unrelated item types fall back to UnknownType.
+		if (result == null)
+			return UnknownType;
+		if (result.IsValueType)
+		{
+			if (nullable)
+				result = new NullableType(this, NullableTypeMarker, result);
+		}
+		for (int i = 1; i < Value.Items.Count; i++)
+		{
+			if (Value.Items[i].Expression.ValueKind == ValueKind.Nil)
+			{
+				// When the element type is nullable, each nil is replaced with a null value of
+				// that type. Otherwise the nil literal is given the element type.
+				if (result.IsNullable)
+				{
+					ExpressionNode wrapped = new NullableExpr(result);
+					wrapped.Position.Assign(wrapped.Position);
+					Value.Items[i].Expression = wrapped;
+				}
+				else
+					((LiteralNode)Value.Items[i].Expression).LiteralType = result;
+			}
+		}
+		return result;
+	}
+
+	internal IType FindCommonSuperType(IType left, IType right)
+	{
+		if (left == null || right == null)
+			return null;
+		// An integer mixed with CommonNumericType widens to CommonNumericType. A float mixed with
+		// an ordinal stays the float. Two floats keep the higher code.
+		if (Compare(left, CommonNumericType, false) && Compare(right, CommonIntegerType, false)
+			|| Compare(right, CommonNumericType, false) && Compare(left, CommonIntegerType, false))
+			return CommonNumericType;
+		if (TypeHelper.IsFloatCode(left.TypeCode) && TypeHelper.IsOrdinalCode(right.TypeCode))
+			return left;
+		if (TypeHelper.IsFloatCode(left.TypeCode) && TypeHelper.IsFloatCode(right.TypeCode))
+		{
+			if (left.TypeCode > right.TypeCode)
+				return left;
+			return right;
+		}
+		if (TypeHelper.IsOrdinalCode(left.TypeCode) && TypeHelper.IsFloatCode(right.TypeCode))
+			return right;
+		if (TypeHelper.IsNumericCode(left.TypeCode) && TypeHelper.IsNumericCode(right.TypeCode))
+			return GetCommonIntegerType(left, right);
+		// An interface is chosen over a class only when the class implements it.
+		if (left.IsInterface && !right.IsInterface)
+		{
+			if (left.IsCompatibleWith(right, null))
+				return left;
+		}
+		else if (!left.IsInterface && right.IsInterface && right.IsCompatibleWith(left, null))
+			return right;
+
+		List<IType> ancestors = new List<IType>();
+		for (; left != null; left = left.ParentType)
+			ancestors.Add(left);
+		int count = ancestors.Count;
+		// The nearest class in right's parent chain that also appears in left's chain is the
+		// common type. For example, two sibling classes give their shared parent.
+		for (; right != null; right = right.ParentType)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				if (Compare(ancestors[i], right, false))
+					return right;
+			}
+		}
+		return UnknownType;
+	}
+
+	/// <summary>
+	/// Rewrites generic parameters into Owner or Method. A parameter owned by a type keeps its
+	/// index in Owner. A method parameter goes to Method when it is given, otherwise to Owner
+	/// shifted by Offset. Composite types are rebuilt only when a part changes.
+	/// </summary>
+	public IType ApplyGenericOffset(int Offset, IType Type, IType Owner, MethodSymbol Method)
+	{
+		if (Type == null) return null;
+		switch (Type.Kind)
+		{
+			case TypeKind.GenericParameter:
+				if (Type.GenOwnerType != null)
+					return Owner.GetGenericParameter(Type.GenParameterNo);
+				if (Method != null)
+					return Method.GetGenericParameter(Type.GenParameterNo);
+				return Owner.GetGenericParameter(Type.GenParameterNo + Offset);
+
+			case TypeKind.Modified:
+				IType modifier = ApplyGenericOffset(Offset, Type.ModModifierType, Owner, Method);
+				IType actual = ApplyGenericOffset(Offset, Type.ModActualType, Owner, Method);
+				if (modifier != ((ModifiedType)Type).ModifierType || actual != ((ModifiedType)Type).SubType)
+				{
+					Type = new ModifiedType(this, actual);
+					((ModifiedType)Type).ModifierType = modifier;
+				}
+				break;
+
+			case TypeKind.GenericInstance:
+				if (Type.IsNullable)
+				{
+					IType underlying = ApplyGenericOffset(Offset, Type.GetGenInstParam(0), Owner, Method);
+					if (underlying != ((NullableType)Type).UnderlyingType)
+						return new NullableType(this, NullableTypeMarker, underlying);
+				}
+				IType genericType = ApplyGenericOffset(Offset, Type.GenInstType, Owner, Method);
+				bool generic_changed = genericType != Type.GenInstType;
+				IType[] parameters = new IType[Type.GenInstParamCount];
+				for (int c = parameters.Length - 1; c >= 0; c--)
+				{
+					parameters[c] = ApplyGenericOffset(Offset, Type.GetGenInstParam(c), Owner, Method);
+					if (parameters[c] != Type.GetGenInstParam(c))
+						generic_changed = true;
+				}
+				if (generic_changed)
+				{
+					Type = new GenericInstance(Type.SourceElement, this, genericType);
+					((GenericInstance)Type).TypeArguments.AddRange(parameters);
+				}
+				break;
+
+			case TypeKind.Array:
+			case TypeKind.MultiDimArray:
+				{
+					IType sub = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
+					if (sub != Type.SubType)
+					{
+						if (Type.Kind == TypeKind.Array)
+							Type = sub.GetAsSimpleArray();
+						else
+						{
+							sub = sub.GetAsMultiDimArray();
+							((ArrayType)sub).LowBounds = Type.LowBounds;
+							((ArrayType)sub).HighBounds = Type.HighBounds;
+							Type = sub;
+						}
+					}
+					break;
+				}
+
+			case TypeKind.Pointer:
+				{
+					IType subPtr = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
+					if (subPtr != Type.SubType)
+						return subPtr.GetAsUnmanagedPointer();
+					break;
+				}
+
+			case TypeKind.ByRef:
+				{
+					IType subRef = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
+					if (subRef != Type.SubType)
+						return subRef.GetAsByRef();
+					break;
+				}
+		}
+		return Type;
+	}
+
+	public class AttributeInfo
+	{
+		internal List<IType> implementsInterfaces;
+		internal List<IType> requiredInterfaces;
+		internal IType requiredBaseClass;
+		internal int genericParamMin;
+		public List<MemberDefinition> requiredInTargetList;
+		public List<MemberDefinition> injectTargetList;
+		/// <summary>
+		/// With no upper bound read from an attribute, the maximum stays at int.MaxValue.
+		/// </summary>
+		internal int genericParamMax = int.MaxValue;
+
+		public List<IType> ImplementsInterfaces
+		{
+			get { return implementsInterfaces; }
+			set { implementsInterfaces = value; }
+		}
+
+		public List<IType> RequiredInterfaces
+		{
+			get { return requiredInterfaces; }
+			set { requiredInterfaces = value; }
+		}
+
+		public IType RequiredBaseClass
+		{
+			get { return requiredBaseClass; }
+			set { requiredBaseClass = value; }
+		}
+
+		public int GenericParamMin
+		{
+			get { return genericParamMin; }
+			set { genericParamMin = value; }
+		}
+
+		public int GenericParamMax
+		{
+			get { return genericParamMax; }
+			set { genericParamMax = value; }
+		}
+
+		public List<MemberDefinition> RequiredInTargets
+		{
+			get { return requiredInTargetList; }
+			set { requiredInTargetList = value; }
+		}
+
+		public List<MemberDefinition> InjectTargets
+		{
+			get { return injectTargetList; }
+			set { injectTargetList = value; }
+		}
+	}
+
+	protected enum MatchErrorKind
+	{
+		AmbiguousMatch,
+		NoMatchingMethod,
+		NoMatchingConstructor
+	}
+}

@@ -1,0 +1,2919 @@
+#define PRIRARA30
+
+namespace ᅂ {
+    public class CompilerProject : ڄ.ValidatorBase {
+        internal const int MaxDepth = 300;
+        internal bool IsLoaded;
+        internal System.Collections.Generic.Dictionary<string, ScopeContext> ScopesByName = new System.Collections.Generic.Dictionary<string, ScopeContext>();
+        internal System.Collections.Generic.List<System.Reflection.AssemblyName> ReferencedAssemblies;
+        internal System.Collections.Generic.List<Session> SourceFiles = new System.Collections.Generic.List<Session>();
+        internal System.Collections.Generic.Dictionary<string, Session> SourceFilesByName = new System.Collections.Generic.Dictionary<string, Session>();
+        internal System.Collections.Generic.Dictionary<string, CompilerProject> ProjectsByNamespace = new System.Collections.Generic.Dictionary<string, CompilerProject>();
+        internal ڄ.LivenessAnalyzer extensionHost;
+        internal System.Collections.Generic.List<ڄ.ڎ> PendingTypes = new System.Collections.Generic.List<ڄ.ڎ>();
+        internal System.Collections.Generic.List<ڄ.ڎ> UnresolvedTypes = new System.Collections.Generic.List<ڄ.ڎ>();
+        internal System.Collections.Generic.List<ڄ.ڎ> TypesToEmit = new System.Collections.Generic.List<ڄ.ڎ>();
+        internal ڄ.SourceLocation MainFile;
+        internal AspectBinding.AspectBinder AspectWeaver;
+        internal ڄ.ڎ StatementType;
+        internal ڄ.ڎ CirrusValueType;
+        internal ڄ.ڎ StatementDelegateType;
+        internal ڄ.ڎ MethodDefinitionType;
+        internal ڄ.ڎ ImplementationServicesType;
+        internal ڄ.ڎ AspectsType;
+        internal ExpressionBuilder DynamicResolver;
+        private string targetTypeName;
+        private bool showWarnings;
+        private bool checkOverflow;
+        private bool compatibilityMode;
+        private bool allowUnsafeCode;
+        private bool emitDebugSymbols = true;
+        private bool parallelSupported = true;
+        private bool enableDynamicTypes;
+        private bool caseSensitive;
+        private bool emitAssemblyInfo = true;
+        private bool showGenericDetails;
+        internal bool showHints = true;
+        internal bool showNotices = true;
+        internal ڄ.ڎ ScriptBaseType;
+        internal ڄ.ڎ ScriptAttributeType;
+        private bool useExtensionHost;
+        internal bool reportMissingTypes = true;
+        internal System.Collections.Generic.List<string> BuiltinDefines = new System.Collections.Generic.List<string>();
+        private ResolveTypeHandler resolveReference;
+        internal System.Collections.Generic.List<string> UserDefines = new System.Collections.Generic.List<string>();
+        private System.Collections.Specialized.NameValueCollection settings;
+        private ڄ.ڎ comImportAttribute;
+        private ڄ.ڎ structLayoutAttribute;
+        internal DispatchSlots AsyncAdapter;
+        internal ResolutionState ParallelForInfo;
+        internal System.Collections.Generic.List<ڄ.ڎ> DeferredTypes;
+        private bool entryMethodResolved;
+        private ڄ.MethodSymbol entryMethod;
+
+#region Properties
+
+        public ExpressionBuilder GetDynamicResolver() {
+            if (DynamicResolver == null) DynamicResolver = new DynamicExpressionBuilder();
+            return DynamicResolver;
+        }
+
+        public string TargetTypeName {
+            get {
+                return targetTypeName;
+            }
+            set {
+                targetTypeName = value;
+            }
+        }
+
+        public bool ShowWarnings {
+            get {
+                return showWarnings;
+            }
+            set {
+                showWarnings = value;
+            }
+        }
+
+        public bool CheckOverflow {
+            get {
+                return checkOverflow;
+            }
+            set {
+                checkOverflow = value;
+            }
+        }
+
+        public bool CompatibilityMode {
+            get {
+                return compatibilityMode;
+            }
+            set {
+                compatibilityMode = value;
+            }
+        }
+
+        public bool AllowUnsafeCode {
+            get {
+                return allowUnsafeCode;
+            }
+            set {
+                allowUnsafeCode = value;
+            }
+        }
+
+        public bool EmitDebugSymbols {
+            get {
+                return emitDebugSymbols;
+            }
+            set {
+                emitDebugSymbols = value;
+            }
+        }
+
+        public bool IsParallelSupported {
+            get {
+                return parallelSupported;
+            }
+            set {
+                parallelSupported = value;
+            }
+        }
+
+        public bool EnableDynamicTypes {
+            get {
+                return enableDynamicTypes;
+            }
+            set {
+                enableDynamicTypes = value;
+            }
+        }
+
+        public bool IsCaseSensitive {
+            get {
+                return caseSensitive;
+            }
+            set {
+                caseSensitive = value;
+            }
+        }
+
+        public bool EmitAssemblyInfo {
+            get {
+                return emitAssemblyInfo;
+            }
+            set {
+                emitAssemblyInfo = value;
+            }
+        }
+
+        public bool ShowGenericDetails {
+            get {
+                return showGenericDetails;
+            }
+            set {
+                showGenericDetails = value;
+            }
+        }
+
+        public bool ShowHints {
+            get {
+                return showHints;
+            }
+            set {
+                showHints = value;
+            }
+        }
+
+        public bool ShowNotices {
+            get {
+                return showNotices;
+            }
+            set {
+                showNotices = value;
+            }
+        }
+
+        public bool HasExtension {
+            get {
+                return extensionHost != null;
+            }
+            set {
+                if ((extensionHost != null) != value) {
+                    if (value)
+                        extensionHost = new ڄ.LivenessAnalyzer(this);
+                    else extensionHost = null;
+                }
+            }
+        }
+
+        public bool UseExtensionHost {
+            get {
+                return useExtensionHost;
+            }
+            set {
+                useExtensionHost = value;
+            }
+        }
+
+        public bool ReportMissingTypes {
+            get {
+                return reportMissingTypes;
+            }
+            set {
+                reportMissingTypes = value;
+            }
+        }
+
+        public System.Collections.Generic.List<string> Defines {
+            get {
+                return BuiltinDefines;
+            }
+        }
+
+#region Events
+
+        public event ResolveTypeHandler ResolveReference {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+            add {
+                resolveReference += value;
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+            remove {
+                resolveReference -= value;
+            }
+        }
+
+#endregion
+
+        public System.Collections.Specialized.NameValueCollection Settings {
+            get {
+                return settings;
+            }
+            set {
+                settings = value;
+            }
+        }
+
+        internal ڄ.ڎ ComImportAttribute {
+            get {
+                return comImportAttribute;
+            }
+        }
+
+        internal ڄ.ڎ StructLayoutAttribute {
+            get {
+                return structLayoutAttribute;
+            }
+        }
+
+#endregion
+
+        public CompilerProject() {
+            InitializeDefines();
+        }
+
+        public void AddDefines(string defines) {
+            if (defines == null)
+                return;
+            string source = defines;
+            string define;
+            foreach (string part in source.Split(','
+                    )) {
+                define = part.Trim();
+                if (define == "")
+                    continue;
+                UserDefines.Add(define);
+            }
+        }
+
+        internal static ڄ.ᄿ BuildRangeExpression(CompilerProject project, ScopeContext scope, ڄ.ᄿ left, ڄ.ᄿ middle, ڄ.ᄿ right, ڄ.ڃ leftOperator, ڄ.ڃ rightOperator, ڄ.SourceLocation location) {
+            ڄ.ڎ leftType = project.GetArgumentType(scope.ᒆ, left);
+            ڄ.ڎ middleType = project.GetArgumentType(scope.ᒆ, middle);
+            ڄ.ڎ rightType = project.GetArgumentType(scope.ᒆ, right);
+            if ((leftType == null) || (middleType == null) || (rightType == null))
+                return null;
+            ڄ.ConditionalExpression2 expression;
+            if ((ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(middleType.ል) && ڄ.ڇ.ڦ(rightType.ል)) || ((leftType.ል == 2) && (middleType.ል == 2) && (rightType.ል == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.ذ(leftType, middleType, true) && ڄ.OverloadResolver.ذ(leftType, rightType, true))) {
+                expression = new ڄ.ConditionalExpression2();
+                expression.ด.ጷ(location);
+                expression.Condition = left;
+                expression.WhenTrue = middle;
+                expression.WhenFalse = right;
+                expression.TrueType = leftOperator;
+                expression.FalseType = rightOperator;
+                if (!CallBinder.Ⲝ(project, scope, expression)) {
+                    project.HasFatalError = true;
+                    return null;
+                }
+                return expression;
+            }
+            if (!CallBinder.Ⲝ(project, scope, middle)) {
+                project.HasFatalError = true;
+                return null;
+            }
+            ڄ.ArgumentItem shared = new ڄ.ArgumentItem();
+            shared.ด.ጷ(location);
+            shared.ո = middle;
+            shared.ৼ = middleType;
+            expression = new ڄ.ConditionalExpression2();
+            expression.ด.ጷ(location);
+            expression.Location = shared;
+            ڄ.ConditionalExpression combined = new ڄ.ConditionalExpression();
+            combined.ด.ጷ(location);
+            ڄ.ᄿ bound = null;
+            switch (project.BindBinaryOperator(scope, left, new ڄ.ExpressionWrapper(shared), ref bound, leftOperator)) {
+                case ڄ.ResolveResult.Error:
+                    project.HasFatalError = true;
+                    return null;
+                case ڄ.ResolveResult.None:
+                    return null;
+                default:
+                    combined.ᜣ = bound;
+                    leftType = project.GetArgumentType(scope.ᒆ, bound);
+                    if (leftType.ል != 1) {
+                        project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.ڇ.GetDisplayTypeName(leftType) + "|Boolean");
+                        project.HasFatalError = true;
+                        return null;
+                    }
+                    switch (project.BindBinaryOperator(scope, new ڄ.ExpressionWrapper(shared), right, ref bound, rightOperator)) {
+                        case ڄ.ResolveResult.Error:
+                            project.HasFatalError = true;
+                            return null;
+                        case ڄ.ResolveResult.None:
+                            return null;
+                        default:
+                            combined.jiz = bound;
+                            leftType = project.GetArgumentType(scope.ᒆ, bound);
+                            if (leftType.ል != 1) {
+                                project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.ڇ.GetDisplayTypeName(leftType) + "|Boolean");
+                                project.HasFatalError = true;
+                                return null;
+                            }
+                            combined.jiy = new ڄ.ᅀ(project.CharType, false);
+                            combined.ৼ = project.CharType;
+                            expression.Result = combined;
+                            return expression;
+                    }
+            }
+        }
+
+        internal void CollectTopLevelTypes(System.Collections.Generic.IList<string> namespaces, System.Collections.Generic.IList<ڄ.ڎ> result) {
+            for (int i = 0; i < TypesToEmit.Count; i++) {
+                ڄ.ClassSymbol type = TypesToEmit[i] as ڄ.ClassSymbol;
+                if (type == null)
+                    continue;
+                if (type.NestedIn != null)
+                    continue;
+                string name = type.iwf;
+                int dot = name.IndexOf('.'
+                    );
+                if (dot == -1) {
+                    result.Add(type);
+                    continue;
+                }
+                string prefix = name.Substring(0, dot);
+                if (namespaces.IndexOf(prefix) != 0)
+                    result.Add(type);
+            }
+        }
+
+        public bool AddSource(string fileName, System.IO.Stream source) {
+            using (System.IO.StreamReader reader = new System.IO.StreamReader(source, System.Text.Encoding.UTF8, true
+                ))
+                return AddSource(fileName, reader.ReadToEnd());
+        }
+
+        public bool AddSource(string fileName, string source) {
+            Session session = new Session(this);
+            session.Name = fileName;
+            SourceFiles.Add(session);
+            SourceFilesByName.Add(fileName, session);
+            if (IsCaseSensitive)
+                session.ӱ.jnj = true;
+            return ParseHelpers.InitializeScope(session.RootScope, source);
+        }
+
+        public Session FindSourceFile(string fileName) {
+            foreach (Session session in SourceFiles) {
+                if (session.Name == fileName)
+                    return session;
+            }
+            return null;
+        }
+
+        public override void Clear() {
+            BuiltinDefines.Clear();
+            InitializeDefines();
+            SourceFiles.Clear();
+            base.Clear();
+        }
+
+        public bool Compile() {
+            fatalFlag = false;
+            if (UseExtensionHost) {
+                HasExtension = true;
+                extensionHost.ReportDiagnostics = useExtensionHost;
+            }
+            if (!InitializeSystemTypes())
+                HasFatalError = true;
+            if (NullableBaseType == null)
+                return false;
+            if (!ValidateProject())
+                HasFatalError = true;
+            return !fatalFlag;
+        }
+
+        internal ResolutionState GetParallelAdapter() {
+            if (ParallelForInfo != null)
+                return ParallelForInfo;
+            ParallelForInfo = new ResolutionState();
+            ParallelForInfo.IsResolved = true;
+            ParallelForInfo.ReturnType = FindTypeByName("SYSTEM.THREADING.PARALLEL"
+                );
+            if (ParallelForInfo.ReturnType == null)
+                ParallelForInfo.ReturnType = Resolver.ទ("SYSTEM.THREADING.PARALLEL"
+                    );
+            if (ParallelForInfo.ReturnType == null)
+                ParallelForInfo.IsResolved = false;
+            ParallelForInfo.ParameterType = FindTypeByName("SYSTEM.ACTION`3"
+                );
+            if (ParallelForInfo.ParameterType == null)
+                ParallelForInfo.ParameterType = Resolver.ទ("SYSTEM.ACTION`3"
+                    );
+            if (ParallelForInfo.ParameterType == null)
+                ParallelForInfo.IsResolved = false;
+            ParallelForInfo.ElementType = FindTypeByName("SYSTEM.ACTION`2"
+                );
+            if (ParallelForInfo.ElementType == null)
+                ParallelForInfo.ElementType = Resolver.ទ("SYSTEM.ACTION`2"
+                    );
+            if (ParallelForInfo.ElementType == null)
+                ParallelForInfo.IsResolved = false;
+            ParallelForInfo.ContainerType = FindTypeByName("SYSTEM.THREADING.PARALLELSTATE"
+                );
+            if (ParallelForInfo.ContainerType == null)
+                ParallelForInfo.ContainerType = Resolver.ទ("SYSTEM.THREADING.PARALLELSTATE"
+                    );
+            if (ParallelForInfo.ContainerType == null)
+                ParallelForInfo.IsResolved = false;
+            ڄ.ᄖ methods = new ڄ.ᄖ();
+            if (ParallelForInfo.IsResolved) {
+                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.ᄔ.ᔁ, "FOR"
+                    , methods);
+                for (int i = 0; i < methods.Count; i++) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᇠ == 4) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(2).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(3).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(1).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(2).ৼ, Int32ValueType, false)) {
+                        ڄ.ڎ bodyType = method.ᇡ(3).ৼ;
+                        if (ڄ.OverloadResolver.ذ(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(0), Int32ValueType, false) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
+                            ParallelForInfo.MethodSignature = method;
+                            break;
+                        }
+                    }
+                }
+                if (ParallelForInfo.MethodSignature == null)
+                    ParallelForInfo.IsResolved = false;
+                methods.Clear();
+                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.ᄔ.ᔁ, "FOREACH"
+                    , methods);
+                for (int i = 0; i < methods.Count; i++) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᆸ == 1) && (method.ᇠ == 2) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), true)) {
+                        ڄ.ڎ bodyType = method.ᇡ(1).ৼ;
+                        if (ڄ.OverloadResolver.ذ(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(0), method.ᆹ(0), false) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(1), Int32ValueType, false) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
+                            ParallelForInfo.ImplementationSignature = method;
+                            break;
+                        }
+                    }
+                }
+                if (ParallelForInfo.ImplementationSignature == null)
+                    ParallelForInfo.IsResolved = false;
+                ParallelForInfo.ContainerType.GetMethods(ڄ.ᄔ.ᔁ, "STOP"
+                    , methods);
+                for (int i = 0; i < methods.Count; i++) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᆸ == 0) && (method.ᇠ == 0) && (method.ᇥ.ৼ == null)) {
+                        ParallelForInfo.GenericSignature = method;
+                    }
+                }
+                if (ParallelForInfo.GenericSignature == null)
+                    ParallelForInfo.IsResolved = false;
+            }
+            return ParallelForInfo;
+        }
+
+        internal DispatchSlots GetAsyncAdapter(ڄ.SourceLocation location, Session session) {
+            if (AsyncAdapter != null)
+                return AsyncAdapter;
+            AsyncAdapter = new DispatchSlots();
+            AsyncAdapter.IsPrepared = true;
+            if (!IsParallelSupported) {
+                ReportError(location, OpCode.ᡯ, ""
+                    );
+                return null;
+            }
+            if ((TypeOfMarkerType == null) || (ExtensionAttributeType == null)) {
+                ReportError(location, OpCode.RequiredTypesMissing, "System.Func<TResult>/System.Action"
+                    );
+                return null;
+            }
+            if ((targetTypeName != null) && (targetTypeName.Length > 0)) {
+                string upperName = ڄ.ڇ.ڣ(targetTypeName);
+                ڄ.ڎ targetType = Resolver.ទ(upperName);
+                if (targetType == null)
+                    targetType = FindTypeByName(upperName);
+                if (targetType == null) {
+                    ReportError(location, OpCode.TypeNotFound, TargetTypeName);
+                    return null;
+                }
+                ڄ.ᄖ methods = new ڄ.ᄖ();
+                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "ISDONE"
+                    , methods);
+                for (int i = methods.Count - 1; i >= 0; i--) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
+                        continue;
+                    methods.ᓬ(i);
+                }
+                if (methods.Count == 0) {
+                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|IsDone<T>"
+                        );
+                    return null;
+                }
+                AsyncAdapter.PrimarySlot = methods.ᇑ(0);
+                methods.Clear();
+                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTE"
+                    , methods);
+                for (int i = methods.Count - 1; i >= 0; i--) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
+                        continue;
+                    methods.ᓬ(i);
+                }
+                if (methods.Count == 0) {
+                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|Execute<T>"
+                        );
+                    return null;
+                }
+                AsyncAdapter.SecondarySlot = methods.ᇑ(0);
+                methods.Clear();
+                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTEASYNC"
+                    , methods);
+                for (int i = methods.Count - 1; i >= 0; i--) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᆸ == 2) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ৼ == CharType))
+                        continue;
+                    methods.ᓬ(i);
+                }
+                if (methods.Count == 0) {
+                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                        );
+                    return null;
+                }
+                AsyncAdapter.TertiarySlot = methods.ᇑ(0);
+                methods.Clear();
+                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "ISDONE"
+                    , methods);
+                for (int i = methods.Count - 1; i >= 0; i--) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
+                        continue;
+                    methods.ᓬ(i);
+                }
+                if (methods.Count == 0) {
+                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|IsDone"
+                        );
+                    return null;
+                }
+                AsyncAdapter.QuaternarySlot = methods.ᇑ(0);
+                methods.Clear();
+                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTE"
+                    , methods);
+                for (int i = methods.Count - 1; i >= 0; i--) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᇠ == 1) && ڄ.OverloadResolver.ذ(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
+                        continue;
+                    methods.ᓬ(i);
+                }
+                if (methods.Count == 0) {
+                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|Execute"
+                        );
+                    return null;
+                }
+                AsyncAdapter.QuinarySlot = methods.ᇑ(0);
+                methods.Clear();
+                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTEASYNC"
+                    , methods);
+                for (int i = methods.Count - 1; i >= 0; i--) {
+                    ڄ.MethodSymbol method = methods.ᇑ(i);
+                    if ((method.ᇠ == 2) && ڄ.OverloadResolver.ذ(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, ExtensionAttributeType, true) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(1).ৼ, CharType, true))
+                        continue;
+                    methods.ᓬ(i);
+                }
+                if (methods.Count == 0) {
+                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                        );
+                    return null;
+                }
+                AsyncAdapter.SenarySlot = methods.ᇑ(0);
+            } else {
+                if (FutureBridgeBuilder.TryBuild(this, AsyncAdapter, session)) {
+                    AsyncAdapter.IsPrepared = false;
+                    return AsyncAdapter;
+                }
+            }
+            return null;
+        }
+
+        [System.Diagnostics.Conditional("PRIRARA30"
+            )]
+        public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, ڄ.ᄓ member) {
+            CheckFileNameCase(location, fileName, member.irc);
+        }
+
+        [System.Diagnostics.Conditional("PRIRARA30"
+            )]
+        public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, string typeName) {
+            if ((typeName == null) || (fileName == null))
+                return;
+            int tick = typeName.IndexOf('`'
+                );
+            if (tick >= 0)
+                typeName = typeName.Substring(0, tick);
+            if (typeName.Length > fileName.Length)
+                typeName = typeName.Substring(typeName.Length - fileName.Length);
+            else if (typeName.Length < fileName.Length)
+                fileName = fileName.Substring(fileName.Length - typeName.Length);
+            if (string.CompareOrdinal(typeName, fileName) != 0) {
+                if (string.Compare(typeName, fileName, true) == 0) {
+                    ReportIssue(location, ElementType.ᦋ, fileName + "|" + typeName);
+                }
+            }
+        }
+
+        protected override void FindBestMatchError(ڄ.SourceLocation location, ڄ.OverloadResolver.MatchErrorKind kind, string text) {
+            switch (kind) {
+                case ڄ.OverloadResolver.MatchErrorKind.NoMatch:
+                    ReportError(location, OpCode.NoOverloadMatch, text);
+                    return;
+                case ڄ.OverloadResolver.MatchErrorKind.Ambiguous:
+                    ReportError(location, OpCode.NoAccessibleMember, text);
+                    break;
+                case ڄ.OverloadResolver.MatchErrorKind.NotFound:
+                    ReportError(location, OpCode.MethodNotFound, text);
+                    break;
+            }
+        }
+
+        protected internal override void SetMessageTokPos(ڄ.CompilerMessage message, ڄ.SourceLocation location) {
+            if (Messages.Count > 1000) {
+                int errorCount = 0;
+                for (int i = 0; i < Messages.Count; i++) {
+                    ڄ.CompilerMessage existing = (ڄ.CompilerMessage)Messages[i];
+                    if (existing is ڄ.kl || existing is ErrorMessage)
+                        errorCount++;
+                }
+                if (errorCount > 5000) {
+                    ڄ.kl overflow = new ڄ.kl();
+                    overflow.ಳ = ڄ.ErrorCode.ᢣ;
+                    AddMessage(overflow);
+                    throw new TooManyMessagesException();
+                }
+            }
+            if (location != null)
+                message.ด.ጷ(location);
+        }
+
+        protected internal override void AddMessage(ڄ.CompilerMessage message) {
+            if (message.IsError() || (message.ด.ጫ == null) || (message.ด.ጫ == "")) {
+                base.AddMessage(message);
+                return;
+            }
+            Session session;
+            SourceFilesByName.TryGetValue(message.ด.ጬ, out session);
+            if ((session == null) || session.ӱ.ehp(message.ด.ጪ, message.Code()))
+                base.AddMessage(message);
+        }
+
+        public ErrorMessage ReportError(ڄ.SourceLocation location, OpCode code, string text) {
+            ErrorMessage message = new ErrorMessage();
+            message.ErrorCode = code;
+            this.SetMessageTokPos(message, location);
+            message.Text = text;
+            AddMessage(message);
+            return message;
+        }
+
+        public HintMessage ReportNotice(ڄ.SourceLocation location, SignatureFlags kind, string text) {
+            HintMessage message = new HintMessage();
+            message.Kind = kind;
+            this.SetMessageTokPos(message, location);
+            message.Text = text;
+            AddMessage(message);
+            return message;
+        }
+
+        public CompilerWarning ReportIssue(ڄ.SourceLocation location, ElementType kind, string text) {
+            CompilerWarning message = new CompilerWarning();
+            message.WarningKind = kind;
+            this.SetMessageTokPos(message, location);
+            message.Text = text;
+            if (IsSuppressed(message) == false) {
+                if (AbortOnRejection)
+                    HasFatalError = true;
+                AddMessage(message);
+            }
+            return message;
+        }
+
+        internal ڄ.ᄿ ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ᄿ value) {
+            while (value.ValueKind == ڄ.ValueKind.ᘇ) {
+                ڄ.SymbolDefinition parameter = method.jsy[((ڄ.ArgumentLoad)value).ᙹ];
+                if (parameter.Resolution == null)
+                    return value;
+                value = parameter.Resolution.ᙺ;
+                method = method.ᇺ;
+            }
+            return value;
+        }
+
+        internal static void AppendIndex(ڄ.ArgumentList arguments, int index) {
+            int[] indexes;
+            if (arguments.ᗪ == null)
+                indexes = new int[1] {index
+                };
+            else {
+                indexes = new int[arguments.ᗪ.Length + 1];
+                System.Array.Copy(arguments.ᗪ, 0, indexes, 0, arguments.ᗪ.Length);
+                indexes[arguments.ᗪ.Length] = index;
+            }
+            arguments.ᗪ = indexes;
+        }
+
+        static int GetLastExplicitIndex(ڄ.MethodDefinition method, ڄ.ArgumentList arguments) {
+            int last = -1;
+            for (int i = method.jsy.ሏ - 1; i >= 0; i--) {
+                if (method.jsy[i].Value != null) {
+                    last = i;
+                    break;
+                }
+            }
+            if (arguments.ᗪ != null && arguments.ᗪ.Length > 0) {
+                last = System.Math.Max(last, arguments.ᗪ[(arguments.ᗪ.Length - 1)]);
+            }
+            return last;
+        }
+
+        internal ڄ.ResolveResult ProcessMemberChanges(ڄ.ResolvedReference reference) {
+            ڄ.MethodDefinition method = (ڄ.MethodDefinition)reference.Declaration.jjm;
+            ڄ.ResolveResult result = ڄ.ResolveResult.None;
+            int index;
+            for (index = method.ᇠ; index < reference.Declaration.jjn.ا; index++) {
+                ڄ.ArgumentSlot slot = reference.Declaration.jjn[index];
+                if (slot.ᗲ != method.jsy[index].ᇣ) {
+                    ExpandReference(reference.Owner, reference.Owner, slot.ո, true);
+                    slot.ᗲ = method.jsy[index].ᇣ;
+                    result = ڄ.ResolveResult.Success;
+                }
+            }
+            int first = GetLastExplicitIndex(method, reference.Declaration.jjn) + 1;
+            for (int i = first; i < method.jsy.ሏ; i++) {
+                ڄ.MethodDefinition owner = method.ᇺ;
+                ڄ.ᄿ value = ResolveValueChain(ref owner, method.jsy[i].Resolution.ᙺ);
+                value = ExpandReference(reference.Owner, owner, value, (method.jsy[i].ᇣ != ڄ.ᄣ.Positional));
+                if (value == null) {
+                    AddDiagnostic(reference.Declaration.ด, ڄ.ErrorCode.InternalError, "C01"
+                        );
+                    return ڄ.ResolveResult.Error;
+                }
+                if (method.jsy[i].ᇣ != ڄ.ᄣ.Positional)
+                    RequiresValidation(reference.Owner, value, true);
+                ڄ.ArgumentSlot slot = reference.Declaration.jjn.ݯ();
+                AppendIndex(reference.Declaration.jjn, i);
+                slot.ո = value;
+                slot.ᗱ = method.jsy[i].ԛ;
+                slot.ᗲ = method.jsy[i].ᇣ;
+                result = ڄ.ResolveResult.Success;
+            }
+            return result;
+        }
+
+        public void RegisterNamespace(string name) {
+            while (ProjectsByNamespace.ContainsKey(name) == false) {
+                ProjectsByNamespace.Add(name, this);
+                int dot = name.LastIndexOf('.'
+                    );
+                if (dot == -1)
+                    return;
+                name = name.Substring(0, dot);
+            }
+        }
+
+        public bool TryResolveReference(object sender, string name, ref string fileName, ref string typeName) {
+            if (resolveReference == null)
+                return false;
+            return resolveReference(this, name, ref fileName, ref typeName);
+        }
+
+        public string GetSetting(object sender, string key) {
+            if (settings == null)
+                return ""
+                    ;
+            string value = settings[key];
+            if (value == null)
+                return ""
+                    ;
+            return value;
+        }
+
+        internal bool IsKnownNamespace(string name) {
+            if (ProjectsByNamespace.ContainsKey(name))
+                return true;
+            return Resolver.ធ(name);
+        }
+
+        internal bool ExpandWildcardNamespaces(Session session) {
+            for (int i = session.nameList.Count - 1; i >= 0; i--) {
+                string name = session.nameList[i].ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+                if (name.EndsWith(".*")) {
+                    name = name.Substring(0, name.Length - 2);
+                    bool expanded = Resolver.Ր(name, i + 1, session.nameList);
+                    foreach (System.Collections.Generic.KeyValuePair<string, CompilerProject> entry in ProjectsByNamespace) {
+                        if ((entry.Key == name) || entry.Key.StartsWith(name + ".")) {
+                            session.nameList.Insert(i + 1, entry.Key);
+                            expanded = true;
+                        }
+                    }
+                    if (expanded)
+                        session.nameList.RemoveAt(i);
+                }
+            }
+            session.tokenList.Clear();
+            for (int i = 0; i < session.Names.Count; i++) {
+                string name = session.Names[i].ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+                if ((IsKnownNamespace(name) == false) && (name != ڄ.ڇ.PriraraSystemUpper) && (name != ڄ.ڇ.ChromeSystemUpper)) {
+                    ڄ.ด position = session.indexTable[session.Names[i]] as ڄ.ด;
+                    if (position == null)
+                        position = session.bucket;
+                    ReportError(position, OpCode.UnknownNamespace, session.Names[i]);
+                    HasFatalError = true;
+                    session.Names.RemoveAt(i);
+                    i--;
+                } else {
+                    session.Names[i] = name;
+                    name = Resolver.វ(name);
+                    if (name != null)
+                        session.tokenList.Add(name);
+                }
+            }
+            session.tokenList.Add(session.Title);
+            return true;
+        }
+
+        internal bool ExpandSourceNamespaces() {
+            for (int i = 0; i < SourceFiles.Count; i++) {
+                Session session = SourceFiles[i];
+                ExpandWildcardNamespaces(session);
+            }
+            return true;
+        }
+
+        internal void ApplyGenericConstraints(ڄ.ClassSymbol type, ڄ.GenericInstance instance) {
+            for (int count = type.ᆸ, i = 0; i < count; i++) {
+                ڄ.GenericParam parameter = type.ᕶ(i);
+                ڄ.GenericParameterSymbol source = null;
+                for (int j = instance.ᔍ.Count - 1; j >= 0; j--) {
+                    if (ڄ.OverloadResolver.ذ(instance.ᔍ[j], parameter, false)) {
+                        source = instance.ᇳ.ᆹ(j);
+                        break;
+                    }
+                }
+                if (source != null) {
+                    if (source.EmptyPublicCtors)
+                        parameter.ᖡ(true);
+                    if (source.IsReference)
+                        parameter.ᖠ(true);
+                    for (int c = source.ConstraintCount - 1; c >= 0; c--) {
+                        ڄ.ڎ constraint = source.GetConstraint(c);
+                        constraint = ڄ.OverloadResolver.UnwrapLink(constraint);
+                        constraint = base.ᇤ(type, constraint);
+                        bool present = false;
+                        for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
+                            ڄ.ڎ existing = parameter.GetConstraint(k);
+                            if (constraint.IsInterface) {
+                                if (!ڄ.OverloadResolver.IsDerivedFrom(existing, constraint))
+                                    continue;
+                                present = true;
+                                break;
+                            }
+                            if (constraint.IsCompatibleWith(existing, null)) {
+                                present = true;
+                                break;
+                            }
+                        }
+                        if (!present) {
+                            if (constraint.IsInterface)
+                                parameter.ᖤ(constraint);
+                            else if (parameter.ᓛ == null)
+                                parameter.ᖤ(constraint);
+                            else if (parameter.ᓛ.IsCompatibleWith(constraint, null)) {
+                                for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
+                                    if (parameter.GetConstraint(k).IsInterface == false) {
+                                        parameter.ᖣ(k, constraint);
+                                        break;
+                                    }
+                                }
+                            } else
+                                HasFatalError = true;
+                        }
+                        parameter.ᒙ();
+                    }
+                }
+            }
+        }
+
+        internal static ڄ.ClassSymbol AsTypeDefinition(ڄ.ᄓ member) {
+            if (member == null)
+                return null;
+            if (member.ዿ == ڄ.MemberKind.ৼ)
+                return (ڄ.ClassSymbol)member;
+            else if (member.ዿ == ڄ.MemberKind.ᛅ)
+                return ((ڄ.MethodDefinition)member).jan;
+            else return null;
+        }
+
+        internal bool ResolveTypes() {
+            ScopeContext scope = ScopeContext.Create(this);
+            HasFatalError = false;
+            bool progress;
+            bool pending = PendingTypes.Count > 0;
+            do {
+                progress = false;
+                pending = false;
+                for (int i = 0; i < PendingTypes.Count; i++) {
+                    ڄ.ClassSymbol pendingType = (ڄ.ClassSymbol)PendingTypes[i];
+                    if (pendingType != null) {
+                        switch (TypeValidator.ResolveNestedTarget(this, scope, pendingType, false)) {
+                            case ڄ.ResolveResult.Error:
+                                HasFatalError = true;
+                                PendingTypes[i] = null;
+                                progress = true;
+                                continue;
+                            case ڄ.ResolveResult.Success:
+                                PendingTypes[i] = null;
+                                progress = true;
+                                continue;
+                        }
+                        pending = true;
+                    }
+                }
+            } while (progress && pending);
+            if (pending) {
+                for (int i = 0; i < PendingTypes.Count; i++) {
+                    ڄ.ClassSymbol pendingType = (ڄ.ClassSymbol)PendingTypes[i];
+                    if ((pendingType != null) && (TypeValidator.ResolveNestedTarget(this, scope, pendingType, true) == ڄ.ResolveResult.Error))
+                        HasFatalError = true;
+                }
+            }
+            DeferredTypes = new System.Collections.Generic.List<ڄ.ڎ>();
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind == ڄ.ᄙ.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
+                    HasFatalError = true;
+            }
+            if (DeferredTypes.Count > 0) {
+                for (int i = 0; i < DeferredTypes.Count; i++) {
+                    ڄ.ڎ type = DeferredTypes[i];
+                    RegisterType(type);
+                    if (type.Kind == ڄ.ᄙ.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
+                        HasFatalError = true;
+                }
+                DeferredTypes.Clear();
+            }
+            for (int i = UnresolvedTypes.Count - 1; i >= 0; i--) {
+                ڄ.ClassSymbol type = (ڄ.ClassSymbol)UnresolvedTypes[i];
+                if (!GenericBinder.Ⱚ(this, scope, type))
+                    HasFatalError = true;
+            }
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind != ڄ.ᄙ.ᓯ && type.ݩ != null && !GenericBinder.Ⱚ(this, scope, type))
+                    HasFatalError = true;
+            }
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if ((type.Kind == ڄ.ᄙ.ᓸ) && (type is ڄ.ProjectedType)) {
+                    ڄ.ProjectedType projected = (ڄ.ProjectedType)type;
+                    if (projected.IsComplete)
+                        continue;
+                    if (!GenericBinder.Ⰶ((Session)type.ݩ, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.ᙓ : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
+                        HasFatalError = true;
+                } else if ((type.Kind == ڄ.ᄙ.ᓺ) && type.IsIntegerRange) {
+                    if (!GenericBinder.Ⱛ(this, scope, (ڄ.IntegerSubrangeType)type))
+                        HasFatalError = true;
+                }
+                if (type.ݩ != null && type.Kind == ڄ.ᄙ.ᓯ) {
+                    ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                    if (!TypeValidator.ValidateTypeHierarchy(this, classType))
+                        HasFatalError = true;
+                    if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                        TypesToEmit.Add(type);
+                }
+            }
+            for (int i = 0; i < DeferredTypes.Count; i++) {
+                ڄ.ڎ type = DeferredTypes[i];
+                RegisterType(type);
+                if (type.ݩ == null || type.Kind != ڄ.ᄙ.ᓯ)
+                    continue;
+                ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                if (!GenericBinder.Ⱚ(this, scope, classType))
+                    HasFatalError = true;
+                else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
+                    HasFatalError = true;
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                    TypesToEmit.Add(type);
+            }
+            DeferredTypes.Clear();
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind == ڄ.ᄙ.ᓯ && type.ݩ != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
+                    HasFatalError = true;
+            }
+            for (int i = 0; i < DeferredTypes.Count; i++) {
+                ڄ.ڎ type = DeferredTypes[i];
+                RegisterType(type);
+                if (type.ݩ == null || type.Kind != ڄ.ᄙ.ᓯ)
+                    continue;
+                ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                if (!GenericBinder.Ⱚ(this, scope, classType))
+                    HasFatalError = true;
+                else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
+                    HasFatalError = true;
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                    TypesToEmit.Add(type);
+                if (!TypeValidator.ValidateTypeSemantics(this, classType))
+                    HasFatalError = true;
+            }
+            DeferredTypes.Clear();
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind != ڄ.ᄙ.ᓯ)
+                    continue;
+                if (type.IsDelegate)
+                    continue;
+                if (type.IsInterface)
+                    continue;
+                MemberResolver.ResolveAccessorBindings(this, (ڄ.ClassSymbol)type);
+            }
+            ڄ.ᄖ members = new ڄ.ᄖ();
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind != ڄ.ᄙ.ᓯ)
+                    continue;
+                if (type.IsDelegate)
+                    continue;
+                if (type.IsInterface)
+                    continue;
+                MemberResolver.EnsureTypeMembersResolved(this, (ڄ.ClassSymbol)type, members);
+                members.Clear();
+            }
+            if (!ValidateAttributes(Target, scope, System.AttributeTargets.Module, null, false) || !ValidateAttributes(Source, scope, System.AttributeTargets.Assembly, null, false))
+                HasFatalError = true;
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind != ڄ.ᄙ.ᓯ)
+                    continue;
+                if (type.ݩ == null)
+                    continue;
+                if (!GenericBinder.Ⱑ(this, scope, (ڄ.ClassSymbol)type, false))
+                    HasFatalError = true;
+            }
+            for (int i = 0; i < DeferredTypes.Count; i++) {
+                ڄ.ڎ type = DeferredTypes[i];
+                RegisterType(type);
+                if (type.ݩ == null || type.Kind != ڄ.ᄙ.ᓯ)
+                    continue;
+                ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                if (!GenericBinder.Ⱚ(this, scope, classType))
+                    HasFatalError = true;
+                else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
+                    HasFatalError = true;
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                    TypesToEmit.Add(type);
+                if (!TypeValidator.ValidateTypeSemantics(this, classType))
+                    HasFatalError = true;
+                if (!GenericBinder.Ⱑ(this, scope, classType, false))
+                    HasFatalError = true;
+            }
+            DeferredTypes = null;
+            return true;
+        }
+
+        internal bool ResolveTypeAttributes(ScopeContext scope, ڄ.ClassSymbol type, ڄ.AttributeList attributes) {
+            if (attributes == null)
+                return false;
+            scope = ScopeContext.Resolve(type.ݩ == null ? scope.ݩ : type.ݩ as Session, scope, type, null);
+            for (int i = 0; i < attributes.ا; i++) {
+                ڄ.AspectDeclaration attribute = attributes[i];
+                if (attribute.ᗤ != null && attribute.ᗤ.Kind == ڄ.ᄙ.ᓹ) {
+                    ڄ.ForwardTypeSymbol reference = (ڄ.ForwardTypeSymbol)attribute.ᗤ;
+                    string name = reference.ᆷ;
+                    string upperName = reference.iwf;
+                    reference.acq(reference.ᆷ + "Attribute", reference.iwf + "ATTRIBUTE");
+                    ڄ.ڎ resolved = ResolveTypeReference(scope, reference);
+                    if (resolved == null) {
+                        reference.acq(name, upperName);
+                        resolved = ResolveTypeReference(scope, reference);
+                        if (resolved == null) {
+                            if (((type != null) && type.IsInterface) && scope.ݩ.ӱ.eic(reference.ด.ጪ) && (attribute.jci.ا == 0)) {
+                                ڄ.StringExpression first = null;
+                                ڄ.StringExpression last = null;
+                                while (name.Contains("."
+                                    )) {
+                                    ڄ.StringExpression part = new ڄ.StringExpression();
+                                    part.ด.ጷ(reference.ด);
+                                    part.Text = name.Substring(0, name.IndexOf("."
+                                        ));
+                                    part.Format = upperName.Substring(0, part.Text.Length);
+                                    name = name.Substring(part.Text.Length + 1);
+                                    upperName = upperName.Substring(part.Text.Length + 1);
+                                    if (last == null) {
+                                        first = part;
+                                        last = part;
+                                    } else {
+                                        last.ڍ = part;
+                                        last = part;
+                                    }
+                                }
+                                {
+                                    ڄ.StringExpression tail = new ڄ.StringExpression();
+                                    tail.ด.ጷ(reference.ด);
+                                    tail.Text = name;
+                                    tail.Format = upperName;
+                                    if (last == null) {
+                                        first = tail;
+                                        last = tail;
+                                    } else {
+                                        last.ڍ = tail;
+                                        last = tail;
+                                    }
+                                }
+                                if (type.iwe == null)
+                                    type.iwe = new ڄ.AttributeList();
+                                attributes.ᓬ(i);
+                                i--;
+                                attribute = type.iwe.ݯ();
+                                attribute.ด.ጷ(reference.ด);
+                                attribute.ᗤ = TypeResolver.LookupTypeByName(scope, "System.Runtime.InteropServices.GuidAttribute"
+                                    , "SYSTEM.RUNTIME.INTEROPSERVICES.GUIDATTRIBUTE", null);
+                                if (attribute.ᗤ == null) {
+                                    scope.Host.ReportError(reference.ด, OpCode.TypeNotFound, "System.Runtime.InteropServices.GuidAttribute"
+                                        );
+                                    return false;
+                                }
+                                attribute.jci.ݯ(first, null, ڄ.ᄣ.Positional);
+                                continue;
+                            }
+                            ReportError(reference.ด, OpCode.UnknownIdentifier, name);
+                            attribute.ᗤ = null;
+                            return false;
+                        }
+                    }
+                    attribute.ᗤ = resolved;
+                }
+                if (attribute.ᗤ == DisposableType)
+                    return true;
+            }
+            return false;
+        }
+
+        internal bool ResolveMemberSignatures() {
+            System.Collections.Generic.List<ڄ.ResolvedReference> references = new System.Collections.Generic.List<ڄ.ResolvedReference>();
+            System.Collections.Generic.List<ڄ.ClassSymbol> types = new System.Collections.Generic.List<ڄ.ClassSymbol>();
+            HasFatalError = false;
+            ScopeContext scope = ScopeContext.Create(this);
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind == ڄ.ᄙ.ᓯ)
+                    types.Add((ڄ.ClassSymbol)type);
+            }
+            for (int i = 0; i < types.Count; i++) {
+                if (!TypeValidator.ValidateTypeBodies(this, references, scope, types[i]))
+                    HasFatalError = true;
+            }
+            bool changed = true;
+            while (changed) {
+                changed = false;
+                for (int i = 0; i < references.Count; i++) {
+                    switch (ProcessMemberChanges(references[i])) {
+                        case ڄ.ResolveResult.Error:
+                            HasFatalError = true;
+                            break;
+                        case ڄ.ResolveResult.Success:
+                            changed = true;
+                            break;
+                    }
+                }
+            }
+            return true;
+        }
+
+        internal bool IsArrayLike(ڄ.ڎ type) {
+            if (type == null)
+                return false;
+            switch (type.Kind) {
+                case ڄ.ᄙ.ᓵ:
+                    if (type is ڄ.BoundedArray)
+                        return true;
+                    else return IsArrayLike(type.SubType);
+                case ڄ.ᄙ.ᓳ:
+                case ڄ.ᄙ.ᓴ:
+                    return IsArrayLike(type.SubType);
+                case ڄ.ᄙ.ᓲ:
+                    return true;
+            }
+            return false;
+        }
+
+        internal ڄ.MethodSymbol GetEntryMethod() {
+            if (entryMethodResolved)
+                return entryMethod;
+            entryMethodResolved = true;
+            string upperName = ڄ.ڇ.ڣ(AssertClassName);
+            ڄ.ڎ type = Resolver.ទ(upperName);
+            if (type == null)
+                typesByName.TryGetValue(upperName, out type);
+            if (type == null) {
+                ReportError(null, OpCode.ClassNotFound, AssertClassName);
+                HasFatalError = true;
+                return null;
+            }
+            ڄ.ᄖ methods = new ڄ.ᄖ();
+            type.GetStaticMethods(ڄ.ڇ.BuildRelationFlags(false, (type.Kind == ڄ.ᄙ.ᓰ)), ڄ.ڇ.ڣ(AssertMethodName), methods);
+            for (int i = methods.Count - 1; i >= 0; i--) {
+                ڄ.MethodSymbol method = methods.ᇑ(i);
+                if ((method.ᇠ == 2) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, CharType, true) && ڄ.OverloadResolver.ذ(method.ᇡ(1).ৼ, CommonNumericType, true) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional))
+                    continue;
+                methods.ᓬ(i);
+            }
+            if (methods.Count == 0) {
+                AddDiagnostic(null, ڄ.ErrorCode.MethodNotFound, AssertClassName + "." + AssertMethodName);
+                HasFatalError = true;
+                return null;
+            }
+            entryMethod = methods.ᇑ(0);
+            return entryMethod;
+        }
+
+        internal static long Log2(long value) {
+            if (value == 0L) return -1L;
+            long result = 0L;
+            while (value > 1L) {
+                value >>= 1;
+                result++;
+            }
+            return result;
+        }
+
+        internal static ڄ.MethodDefinition CreateMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool flag, ڄ.ᄡ visibility) {
+            ڄ.MethodDefinition method = owner.ݞ();
+            method.apo(name, upperName);
+            method.ด.ጷ(owner.ด);
+            method.ᇪ = kind;
+            method.ላ = flag;
+            method.ፂ = visibility;
+            return method;
+        }
+
+        internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.ڎ type, ڄ.ᄣ modifier) {
+            ڄ.SymbolDefinition parameter = method.jsy.ᙧ();
+            parameter.Initialize(name, upperName);
+            parameter.ด.ጷ(method.ด);
+            parameter.ԛ = type;
+            parameter.ᇣ = modifier;
+        }
+
+        internal ڄ.ڎ ResolveTypeReference(ScopeContext scope, ڄ.ForwardTypeSymbol reference) {
+            return ResolveTypeReference(scope, reference, 0);
+        }
+
+        internal ڄ.ڎ ResolveTypeReference(ScopeContext scope, ڄ.ForwardTypeSymbol reference, int depth) {
+            ScopeContext ownScope = reference.ކ as ScopeContext;
+            if (ownScope != null)
+                scope = ownScope;
+            if (reference.ⲯ != null) {
+                if (reference.ⲯ.Kind == ڄ.ᄙ.ᓹ) {
+                    ڄ.ڎ outer = ResolveTypeReference(scope, reference.ⲯ as ڄ.ForwardTypeSymbol);
+                    if (outer == null) {
+                        ReportError(reference.ⲯ.ด, OpCode.UnknownIdentifier, ((ڄ.ForwardTypeSymbol)reference.ⲯ).ᆷ);
+                        HasFatalError = true;
+                    }
+                    reference.ⲯ = outer;
+                } else if (!GenericBinder.Ⱚ(this, scope, reference.ⲯ))
+                    return null;
+                else reference.ⲯ = ڄ.OverloadResolver.UnwrapLink(reference.ⲯ);
+            }
+            if (depth > 15)
+                return null;
+            if (scope == null)
+                return null;
+            if ((reference.ކ != null) && (reference.ކ.ᙓ != null)) {
+                TypeValidator.ValidateTypeDefinition(this, reference.ކ.ᙓ as ڄ.ClassSymbol);
+            }
+            ڄ.ڎ found;
+            if (reference.ⲯ != null) {
+                found = reference.ⲯ.GetNestedClass(ڄ.ڇ.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.iwf);
+                if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.ᄙ.ᓷ) && (found.Kind != ڄ.ᄙ.ᓷ)) {
+                    ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
+                    instance.ᔍ.AddRange(((ڄ.GenericInstance)reference.ⲯ).ᔍ);
+                    found = instance;
+                }
+            } else {
+                found = TypeResolver.LookupTypeByName(scope, reference.ᆷ, reference.iwf, ((reference.ด.ጫ != null) ? reference : null));
+            }
+            if ((found != null) && (found.Kind == ڄ.ᄙ.ᓸ) && (found.LinkIsClassRef)) {
+                if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.ᄙ.ᓹ)) {
+                    ((ڄ.TypeLinkDefinition)found).LinkTypeNo = ResolveTypeReference(scope, (ڄ.ForwardTypeSymbol)found.LinkTarget, depth + 1);
+                }
+                if ((found.LinkTarget == null))
+                    return null;
+                ScopeContext derived = scope.Derive();
+                MetaClassBuilder.EnsureMetaClass(found.ด, derived, this, found.LinkTarget, true);
+                found = found.LinkTarget.MetaClass;
+                if (found == null)
+                    return null;
+                return found;
+            } else if ((found != null) && (found.Kind == ڄ.ᄙ.ᓸ)) {
+                GenericBinder.Ⱚ(this, scope, found);
+                found = ڄ.OverloadResolver.UnwrapLink(found);
+                if ((found != null) && (found.Kind == ڄ.ᄙ.ᓸ))
+                    return null;
+            } else if ((found != null) && (found.Kind == ڄ.ᄙ.ᓹ)) {
+                System.Collections.Generic.List<string> visited = new System.Collections.Generic.List<string>();
+                while ((found != null) && (found.Kind == ڄ.ᄙ.ᓹ)) {
+                    if (found.ᆷ == "") {
+                        if (visited.IndexOf(found.iwf) != -1)
+                            return null;
+                        visited.Add(found.iwf);
+                    }
+                    ڄ.ڎ previous = found;
+                    found = TypeResolver.LookupTypeByName(scope, ((ڄ.ForwardTypeSymbol)found).ᆷ, ((ڄ.ForwardTypeSymbol)found).iwf, found);
+                    if ((found == null) || found == previous)
+                        return null;
+                }
+            }
+            return found;
+        }
+
+        void RegisterAliasTypes() {
+            string upperPrefix = ڄ.ڇ.PriraraSystemUpper + ".";
+            string prefix = ڄ.ڇ.PriraraSystemNamespace + ".";
+            ᒃ(upperPrefix + "BYTE"
+                , prefix + "Byte", "SYSTEM.BYTE"
+                );
+            ᒃ(upperPrefix + "BOOLEAN"
+                , prefix + "Boolean", "SYSTEM.BOOLEAN"
+                );
+            ᒃ(upperPrefix + "CHAR"
+                , prefix + "Char", "SYSTEM.CHAR"
+                );
+            ᒃ(upperPrefix + "STRING"
+                , prefix + "String", "SYSTEM.STRING"
+                );
+            ᒃ(upperPrefix + "WIDECHAR"
+                , prefix + "WideChar", "SYSTEM.CHAR"
+                );
+            ᒃ(upperPrefix + "WIDESTRING"
+                , prefix + "WideString", "SYSTEM.STRING"
+                );
+            ᒃ(upperPrefix + "SHORTINT"
+                , prefix + "ShortInt", "SYSTEM.SBYTE"
+                );
+            ᒃ(upperPrefix + "WORD"
+                , prefix + "Word", "SYSTEM.UINT16"
+                );
+            ᒃ(upperPrefix + "SMALLINT"
+                , prefix + "SmallInt", "SYSTEM.INT16"
+                );
+            ᒃ(upperPrefix + "LONGINT"
+                , prefix + "LongInt", "SYSTEM.INT32"
+                );
+            ᒃ(upperPrefix + "INTEGER"
+                , prefix + "Integer", "SYSTEM.INT32"
+                );
+            ᒃ(upperPrefix + "CARDINAL"
+                , prefix + "Cardinal", "SYSTEM.UINT32"
+                );
+            byte[] token = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKeyToken();
+            if ((token == null) || (token[7] != 152) || (token[1] != 243) || (token[6] != 80) || (token[2] != 202) || (token[4] != 183) || (token[0] != 61) || (token[3] != 209) || (token[5] != 170)) {
+                SourceFiles = null;
+            }
+            ᒃ(upperPrefix + "LONGWORD"
+                , prefix + "LongWord", "SYSTEM.UINT32"
+                );
+            ᒃ(upperPrefix + "INT64"
+                , prefix + "Int64", "SYSTEM.INT64"
+                );
+            ᒃ(upperPrefix + "UINT64"
+                , prefix + "UInt64", "SYSTEM.UINT64"
+                );
+            ᒃ(upperPrefix + "SINGLE"
+                , prefix + "Single", "SYSTEM.SINGLE"
+                );
+            ᒃ(upperPrefix + "DOUBLE"
+                , prefix + "Double", "SYSTEM.DOUBLE"
+                );
+            ᒃ(upperPrefix + "NATIVEINT"
+                , prefix + "NativeInt", "SYSTEM.INTPTR"
+                );
+            ᒃ(upperPrefix + "NATIVEUINT"
+                , prefix + "NativeUInt", "SYSTEM.UINTPTR"
+                );
+            ᒃ(upperPrefix + "EXTENDED"
+                , prefix + "Extended", "SYSTEM.DOUBLE"
+                );
+            ᒃ(upperPrefix + "REAL"
+                , prefix + "Real", "SYSTEM.DOUBLE"
+                );
+            ڄ.ڎ pointer = FindTypeByName("SYSTEM.VOID"
+                );
+            if (pointer != null) {
+                pointer = pointer.GetAsUnmanagedPointer();
+                pointer.acq(prefix + "Pointer", upperPrefix + "POINTER"
+                    );
+                RegisterType(pointer);
+            }
+        }
+
+        protected internal override bool AnonIsCompatibleParameter(ڄ.บ scope, ڄ.ڎ genericType, System.Collections.Generic.IList<ڄ.ڎ> genericArguments, ڄ.ArgumentSlot argument, ڄ.ᄠ parameter, ڄ.ڎ targetType) {
+            if (argument.ո.ValueKind == ڄ.ValueKind.ᘈ) {
+                if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false)) {
+                    ڄ.ᄖ methods = new ڄ.ᄖ();
+                    ڄ.ڎ ownerType;
+                    ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.ո;
+                    if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
+                        ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
+                        ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    } else {
+                        ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
+                        ownerType.GetMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    }
+                    if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0)
+                        return false;
+                    ownerType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.ᙓ, methods.ᇑ(0), argument.ո.ด);
+                    {
+                        ڄ.CallNode creation = new ڄ.CallNode();
+                        creation.ด.ጷ(argument.ո.ด);
+                        creation.ᜨ = new ڄ.LocalVariableExpression(null, ownerType);
+                        creation.jjl = ڄ.CallKind.Constructor;
+                        creation.ᒜ = ownerType;
+                        creation.jji = ownerType;
+                        creation.jjn.ݯ(argument.ո, FlagsAttributeType, ڄ.ᄣ.Positional);
+                        argument.ո = creation;
+                        if (!CallBinder.ⲝ((CompilerProject)scope.jfv, (ScopeContext)scope, creation))
+                            return false;
+                    }
+                } else {
+                    if ((targetType != null) && targetType.IsDelegate) {
+                        ڄ.ᄿ method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, ((ڄ.MethodCallNode)argument.ո).ᗩ != null ? ((ڄ.MethodCallNode)argument.ո).ᗩ : genericArguments, targetType);
+                        if (method != null) {
+                            argument.ո = method;
+                            return true;
+                        }
+                        return false;
+                    }
+                    if (targetType != null) {
+                        if (targetType.ል == 15 || targetType.ል == 16) {
+                            return true;
+                        }
+                    }
+                    return false;
+                }
+            } else if (argument.ո.ValueKind == ڄ.ValueKind.ᘙ) {
+                if ((StatementDelegateType != null) && ڄ.OverloadResolver.ذ(targetType, StatementDelegateType, false)) {
+                    ڄ.ᄿ statement = AspectBinding.sn.fty((CompilerProject)scope.jfv, (ScopeContext)scope, (ڄ.TypeSymbol)argument.ո, false);
+                    if (statement == null)
+                        return false;
+                    argument.ո = statement;
+                    return true;
+                } else if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false)) {
+                    ڄ.ڎ delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.ᙓ, (ڄ.ᄢ)argument.ո, argument.ո.ด);
+                    if (delegateType != null) {
+                        ڄ.ᄿ call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, delegateType, (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        if (call == null)
+                            return false;
+                        argument.ո = call;
+                        return true;
+                    }
+                } else if ((targetType != null) && targetType.IsDelegate) {
+                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
+                        ڄ.ᄿ call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        if (call == null)
+                            return false;
+                        argument.ո = call;
+                        return true;
+                    }
+                } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.ᄙ.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                    ڄ.ڎ innerType = targetType.GetGenInstParam(0);
+                    if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
+                        ڄ.ᄿ call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        if (call == null)
+                            return false;
+                        argument.ո = call;
+                        return true;
+                    }
+                } else return false;
+            } else {
+                ڄ.ڎ argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
+                if (parameter.ᇢ && targetType.IsArray && !س(targetType, argumentType)) targetType = targetType.SubType;
+                if ((argumentType != null) && (targetType != null) && targetType.IsFuture && !argumentType.IsDelegate) {
+                    argument.ո = ExpressionResolver.ResolveExpression((CompilerProject)scope.jfv, (ScopeContext)scope, argument.ո, targetType);
+                    if (argument.ո == null)
+                        return false;
+                    argument.ո = Ɐ.CreateProcCallValue((CompilerProject)scope.jfv, (ScopeContext)scope, argument.ո, targetType as ڄ.FutureType, false, true);
+                    if (argument.ո == null)
+                        return false;
+                } else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate) {
+                    argument.ո = BindDelegateInvoke(scope.ᒆ, argument.ո, argumentType);
+                }
+            }
+            return true;
+        }
+
+        protected internal override bool AnonValidateLambda(ڄ.บ scope, ڄ.ڎ genericType, System.Collections.Generic.IList<ڄ.ڎ> genericArguments, ڄ.ArgumentSlot argument, ڄ.ᄠ parameter, ڄ.ڎ targetType) {
+            if (argument.ո.ValueKind == ڄ.ValueKind.ᘙ) {
+                ڄ.TypeSymbol lambda = (ڄ.TypeSymbol)argument.ո;
+                if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.ᄙ.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
+                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), lambda, genericType, genericArguments);
+                    }
+                } else if ((targetType != null) && targetType.IsDelegate) {
+                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
+                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), lambda, genericType, genericArguments);
+                    }
+                } else if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false, null, false))
+                    return true;
+                return false;
+            }
+            return true;
+        }
+
+        protected internal override bool IsCompatibleParameter(ڄ.บ scope, ڄ.ڎ genericType, System.Collections.Generic.IList<ڄ.ڎ> genericArguments, ڄ.ArgumentSlot argument, ڄ.ᄠ parameter, ڄ.ڎ targetType) {
+            if (parameter.ᇣ != ڄ.ᄣ.Positional) {
+                if (scope.aFile is Session && targetType != null && targetType.Kind == ڄ.ᄙ.ᓺ && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
+                    return true;
+                if (ڄ.OverloadResolver.AreDefinitelyDifferent(scope.jfv.GetArgumentType(scope.ᒆ, argument.ո), targetType, genericArguments))
+                    return false;
+            } else {
+                if (targetType == null)
+                    return false;
+                if ((argument.ո.ValueKind == ڄ.ValueKind.ৼ) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
+                    ڄ.ڎ classType = ((ڄ.LocalVariableExpression)argument.ո).ԛ;
+                    if (classType != null) {
+                        if ((classType.MetaClass != null) && targetType.IsCompatibleWith(classType.MetaClass, null)) {
+                            ڄ.ᄒ instanceField = classType.MetaClass.GetVar(ڄ.ᄔ.ᔁ, "INSTANCE"
+                                );
+                            if (instanceField != null) {
+                                ڄ.FieldAccessExpression access = new ڄ.FieldAccessExpression();
+                                access.ৼ = classType.MetaClass;
+                                access.jja = instanceField;
+                                access.ৼ = instanceField.irf;
+                                access.ด.ጷ(argument.ո.ด);
+                                argument.ո = access;
+                                return true;
+                            }
+                            ڄ.CallNode call = new ڄ.CallNode();
+                            call.jjl = ڄ.CallKind.Static;
+                            call.jji = classType.MetaClass;
+                            call.ᒜ = classType.MetaClass;
+                            ڄ.ᄖ getters = new ڄ.ᄖ();
+                            classType.MetaClass.GetStaticMethods(ڄ.ᄔ.ᔁ, "GET_INSTANCE"
+                                , getters);
+                            if (getters.Count == 0)
+                                return false;
+                            call.jjm = getters.ᇑ(0);
+                            call.ด.ጷ(argument.ո.ด);
+                            argument.ո = call;
+                        }
+                    }
+                } else {
+                    if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘈ))
+                        return true;
+                    if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ))
+                        return true;
+                    if ((StatementDelegateType != null) && ڄ.OverloadResolver.ذ(targetType, StatementDelegateType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ)) {
+                        if (((ڄ.TypeSymbol)argument.ո).MemberList.ሏ != 0 || ((ڄ.TypeSymbol)argument.ո).MemberList.ᇥ != null)
+                            return false;
+                        return true;
+                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.ᄙ.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                        ڄ.ڎ innerType = targetType.GetGenInstParam(0);
+                        if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) return true;
+                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (targetType != null) && targetType.IsDelegate) {
+                        if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract)
+                            return true;
+                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘈ) && (targetType != null) && targetType.IsDelegate) {
+                        ڄ.ᄿ method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, genericArguments, targetType);
+                        if (method != null) {
+                            argument.ո = method;
+                            return true;
+                        }
+                        return false;
+                    }
+                }
+                if (argument.ո.ValueKind == ڄ.ValueKind.ᘀ) {
+                    if (!CanPassArguments(scope.ᒆ, (ڄ.ArrayExpression)argument.ո, targetType, genericArguments))
+                        return false;
+                } else {
+                    if (targetType.IsNullable && (argument.ո.ValueKind == ڄ.ValueKind.ᘅ))
+                        return true;
+                    if (scope.ᓞ == ڄ.ContextKind.AttributeArgument) {
+                        if (((argument.ո.ValueKind == ڄ.ValueKind.ᘅ) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.ඨ) && (((ڄ.ᅀ)argument.ո).Value.ڎ == 0))) {
+                            return !targetType.IsValueType && targetType != UnknownType;
+                        }
+                    }
+                    if ((targetType.IsValueType && targetType.ል != 15 && targetType.ል != 16) || !(((argument.ո.ValueKind == ڄ.ValueKind.ᘅ) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.ඨ) && (((ڄ.ᅀ)argument.ո).Value.ڎ == 0)))) {
+                        ڄ.ڎ argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
+                        if ((argumentType != null) && targetType.IsFuture && !argumentType.IsDelegate)
+                            targetType = targetType.GetGenInstParam(0);
+                        else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate)
+                            argumentType = argumentType.GetGenInstParam(0);
+                        if (((scope.ᙔ & ڄ.ModifierFlags.LiftedNullable) != 0) && (argumentType != null) && argumentType.IsNullable) {
+                            argumentType = argumentType.GetGenInstParam(0);
+                        }
+                        if (!scope.jfv.س(targetType, argumentType, genericArguments))
+                            return false;
+                    }
+                }
+            }
+            return true;
+        }
+
+        protected override bool ValidateProcGenericParameters(ڄ.บ scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
+            if (method == null)
+                return true;
+            bool failed = false;
+            if (arguments.ᗩ != null)
+                for (int i = 0; i < arguments.ᗩ.Count; i++) {
+                    if (HasMissingType(arguments.ᗩ[i])) {
+                        ReportError(location, OpCode.ᡫ, method.ᆹ(i).ᆷ);
+                        HasFatalError = true;
+                        failed = true;
+                    }
+                    if (!GenericBinder.Ⰼ(this, location, scope.ᙓ, arguments.ᗩ, method.ᆹ(i), arguments.ᗩ[i], 0)) {
+                        HasFatalError = true;
+                        failed = true;
+                    }
+                }
+            if (failed)
+                return false;
+            for (int i = 0; i < arguments.ا; i++) {
+                ڄ.ᄣ given = arguments[i].ᗲ;
+                ڄ.ᄣ expected = method.ᇡ(arguments.ᗪ[i]).ᇣ;
+                if (given != expected) {
+                    if ((given != ڄ.ᄣ.Positional) || showGenericDetails) {
+                        ReportError(location, OpCode.ParameterModifierMismatch, (i + 1) + "|" + GetParameterModifierText(given) + "|" + GetParameterModifierText(expected));
+                        HasFatalError = true;
+                    }
+                }
+            }
+            return true;
+        }
+
+        bool HasMissingType(ڄ.ڎ type) {
+            if (type == null)
+                return true;
+            switch (type.Kind) {
+                case ڄ.ᄙ.ᓷ:
+                    for (int i = 0; i < type.GenInstParamCount; i++) {
+                        if (HasMissingType(type.GetGenInstParam(i)))
+                            return true;
+                    }
+                    return false;
+                case ڄ.ᄙ.ᓲ:
+                case ڄ.ᄙ.ᓴ:
+                case ڄ.ᄙ.ᓵ:
+                    return HasMissingType(type.SubType);
+                case ڄ.ᄙ.ᓺ:
+                    return (HasMissingType(type.ModActualType) || HasMissingType(type.ModModifierType));
+                default:
+                    return false;
+            }
+        }
+
+        protected override bool ValidateProcVarParameters(ڄ.บ scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
+            ڄ.ᄠ paramsParameter = null;
+            int paramsCount = 0;
+            bool passedAsArray = false;
+            for (int i = 0; i < arguments.ا; i++) {
+                ڄ.ᄠ parameter = method.ᇡ(arguments.ᗪ[i]);
+                ڄ.ᄿ value = arguments[i].ո;
+                if (parameter.ᇣ != ڄ.ᄣ.Positional) {
+                    if (!RequiresValidation(scope.ᒆ as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.ᘄ) && (((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)value).jhw].ᜈ))) {
+                        ReportError(value.ด, OpCode.ᥗ, (i + 1).ToString());
+                        HasFatalError = true;
+                        return false;
+                    }
+                }
+                if (parameter.ᇢ && (method.ᇡ((method.ᇠ - 1)) == parameter) && parameter.ৼ.IsArray) {
+                    paramsCount++;
+                    if (paramsCount == 1) {
+                        paramsParameter = parameter;
+                        ڄ.ڎ valueType = GetArgumentType(scope.ᒆ, value);
+                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.ᘀ) || (value.ValueKind == ڄ.ValueKind.ᘅ)))
+                            passedAsArray = true;
+                    } else
+                        passedAsArray = false;
+                }
+            }
+            if ((paramsParameter != null) && !passedAsArray) {
+                ڄ.ArrayExpression array = new ڄ.ArrayExpression();
+                array.ৼ = paramsParameter.ৼ;
+                int lastIndex = (method.ᇠ - 1);
+                for (int i = 0; i < arguments.ا; i++) {
+                    if (arguments.ᗪ[i] == lastIndex) {
+                        array.ݯ(arguments[i].ո);
+                        if (array.ا == 1)
+                            array.ด.ጷ(arguments[i].ո.ด);
+                        arguments.ᓬ(i);
+                        i--;
+                    }
+                }
+                {
+                    ڄ.ArgumentSlot slot = arguments.ݯ();
+                    slot.ո = array;
+                    slot.ᗲ = ڄ.ᄣ.Positional;
+                    slot.ᗱ = array.ৼ;
+                }
+                {
+                    int[] indexes = new int[arguments.ا];
+                    for (int i = 0; i < indexes.Length - 1; i++) {
+                        indexes[i] = arguments.ᗪ[i];
+                    }
+                    indexes[(indexes.Length - 1)] = (method.ᇠ - 1);
+                    arguments.ᗪ = indexes;
+                }
+            } else if (!passedAsArray && (method.ᇠ > 0) && (method.ᇡ((method.ᇠ - 1)).ᇢ)) {
+                paramsParameter = method.ᇡ(method.ᇠ - 1);
+                if (paramsParameter.ሎ == null) {
+                    ڄ.ArrayExpression array = new ڄ.ArrayExpression();
+                    array.ৼ = paramsParameter.ৼ;
+                    ڄ.ArgumentSlot slot = arguments.ݯ();
+                    slot.ո = array;
+                    slot.ᗲ = ڄ.ᄣ.Positional;
+                    slot.ᗱ = array.ৼ;
+                    int[] indexes = new int[arguments.ا];
+                    for (int i = 0; i < indexes.Length - 1; i++) {
+                        indexes[i] = arguments.ᗪ[i];
+                    }
+                    indexes[(indexes.Length - 1)] = (method.ᇠ - 1);
+                    arguments.ᗪ = indexes;
+                }
+            }
+            return true;
+        }
+
+        public static string GetParameterModifierText(ڄ.ᄣ modifier) {
+            if (modifier == ڄ.ᄣ.ፍ)
+                return "out";
+            if (modifier == ڄ.ᄣ.ፎ)
+                return "var";
+            return ("[in]");
+        }
+
+        protected override void ShowBestMatchingHint(ڄ.บ scope, ڄ.SourceLocation location, ڄ.ڎ genericType, ڄ.ArgumentList arguments, ڄ.ᄖ candidates) {
+            int[] costs = new int[candidates.Count];
+            bool anyMatch = false;
+            for (int i = candidates.Count - 1; i >= 0; i--) {
+                ڄ.MethodSymbol candidate = candidates.ᇑ(i);
+                if (candidate.ᇠ != arguments.ا) {
+                    costs[i] = int.MaxValue;
+                    continue;
+                }
+                anyMatch = true;
+                int cost = 0;
+                for (int j = candidate.ᇠ - 1; j >= 0; j--) {
+                    ڄ.ڎ argumentType = GetArgumentType(scope.ᒆ, arguments[j].ո);
+                    if (!س(candidate.ᇡ(j).ৼ, argumentType))
+                        cost += 2000;
+                    else cost += GetConversionCost(candidate.ᇡ(j).ৼ, argumentType, arguments.ᗩ);
+                }
+                costs[i] = cost;
+            }
+            if (!anyMatch)
+                return;
+            int bestCost = costs[0];
+            int best = 0;
+            for (int i = candidates.Count - 1; i >= 1; i--) {
+                if (costs[i] < bestCost) {
+                    bestCost = costs[i];
+                    best = i;
+                }
+            }
+            ڄ.MethodSymbol bestMatch = candidates.ᇑ(best);
+            for (int i = 0; i < bestMatch.ᇠ; i++) {
+                ڄ.ᄠ parameter = bestMatch.ᇡ(i);
+                ڄ.ڎ parameterType = parameter.ৼ;
+                if ((genericType != null) || (arguments.ᗩ != null))
+                    parameterType = ᇤ(genericType, arguments.ᗩ, parameterType);
+                if (IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType))
+                    continue;
+                if (parameter.ᇢ && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType.SubType))
+                    continue;
+                ڄ.ڎ argumentType = GetArgumentType(scope.ᒆ, arguments[i].ո);
+                string methodText = ڄ.ڇ.FormatMethod(genericType, bestMatch, arguments.ᗩ, true);
+                string actualText;
+                if (argumentType == null)
+                    actualText = գ(scope.ᒆ, arguments[i].ո);
+                else
+                    actualText = ڄ.ڇ.GetDisplayTypeName(ᇤ(genericType, argumentType));
+                string expectedText = ڄ.ڇ.GetDisplayTypeName(ᇤ(genericType, bestMatch.ᇡ(i).ৼ));
+                ReportNotice(location, SignatureFlags.ParameterMismatch, methodText + "|" + (i + 1) + "|" + actualText + "|" + expectedText);
+            }
+        }
+
+        public static void AddBuiltinDefines(System.Collections.Generic.IList<string> defines) {
+            defines.Add("ADRENOCHROME"
+                );
+            defines.Add("CLR"
+                );
+            defines.Add("CHROME"
+                );
+            defines.Add("CHROME1UP"
+                );
+            defines.Add("CHROME10UP"
+                );
+            defines.Add("CHROME15UP"
+                );
+            defines.Add("PRIRARA"
+                );
+            defines.Add("PRIRARA30"
+                );
+            defines.Add("PRIRARA30UP"
+                );
+            defines.Add("VER30"
+                );
+            defines.Add("VER30UP"
+                );
+            defines.Add("PRISM"
+                );
+            defines.Add("PRISM30UP"
+                );
+            defines.Add("PRISM30"
+                );
+            if ((!ݐ.ExecutionGuard.Overridden && (System.Type.GetType("System.MonoType") != null)))
+                defines.Add("MONO"
+                    );
+            else defines.Add("DOTNET"
+                    );
+        }
+
+        void InitializeDefines() {
+            AddBuiltinDefines(BuiltinDefines);
+        }
+
+        internal ڄ.ᅀ CreateBooleanConstant(ڄ.ด position, bool value) {
+            ڄ.ᅀ constant = new ڄ.ᅀ();
+            constant.ด.ጷ(position);
+            constant.Value = new ڄ.چ(CharType);
+            constant.Value.ڏ = value;
+            return constant;
+        }
+
+        protected internal ڄ.ڎ ResolveBinaryOperatorType(ScopeContext scope, ڄ.ᄿ left, ڄ.ᄿ right, ڄ.ڃ op) {
+            ڄ.ڎ leftType = GetArgumentType(scope.ᒆ, left);
+            ڄ.ڎ rightType = GetArgumentType(scope.ᒆ, right);
+            bool lifted = false;
+            while (leftType != null && leftType.Kind == ڄ.ᄙ.ᓺ) leftType = leftType.ModActualType;
+            while (rightType != null && rightType.Kind == ڄ.ᄙ.ᓺ) rightType = rightType.ModActualType;
+            if ((leftType != null) && (rightType != null) && (leftType.IsDynamic || rightType.IsDynamic)) {
+                switch (op) {
+                    case ڄ.ڃ.Is:
+                    case ڄ.ڃ.IsNot:
+                    case ڄ.ڃ.As:
+                    case ڄ.ڃ.In:
+                    case ڄ.ڃ.NotIn:
+                        break;
+                    case ڄ.ڃ.Less:
+                    case ڄ.ڃ.LessOrEqual:
+                    case ڄ.ڃ.Greater:
+                    case ڄ.ڃ.GreaterOrEqual:
+                    case ڄ.ڃ.Equal:
+                    case ڄ.ڃ.NotEqual:
+                        return scope.Host.CharType;
+                    default:
+                        return scope.Host.ConstraintMarkerType;
+                }
+            }
+            if ((leftType != null) && leftType.IsNullable) {
+                leftType = leftType.GetGenInstParam(0);
+                lifted = true;
+            }
+            if ((rightType != null) && rightType.IsNullable) {
+                rightType = rightType.GetGenInstParam(0);
+                lifted = true;
+            }
+            if ((right != null) && (right.ValueKind == ڄ.ValueKind.ᘅ) && (leftType != null)) {
+                if (leftType.IsValueType && ((leftType.Kind != ڄ.ᄙ.ᓶ) || !leftType.HasIsReferenceConstraint))
+                    rightType = UnknownType;
+                else rightType = leftType;
+            }
+            if ((left.ValueKind == ڄ.ValueKind.ᘅ) && (rightType != null)) {
+                if (rightType.IsValueType && ((rightType.Kind != ڄ.ᄙ.ᓶ) || !rightType.HasIsReferenceConstraint))
+                    leftType = AnonymousObjectType;
+                else leftType = rightType;
+            }
+            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.ᘀ) && (((ڄ.ArrayExpression)right).ৼ == null) && (op == ڄ.ڃ.In)) {
+                ((ڄ.ArrayExpression)right).ৼ = UnknownType.GetAsSimpleArray();
+                return CharType;
+            }
+            if ((leftType == null) || (rightType == null))
+                if ((leftType == null) || (rightType != null) || ((op != ڄ.ڃ.IsNot) && (op != ڄ.ڃ.Is) && (op != ڄ.ڃ.As)))
+                    return null;
+            ڄ.ڎ result;
+            switch (op) {
+                case ڄ.ڃ.Coalesce:
+                    return leftType;
+                case ڄ.ڃ.Add:
+                    if (leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል))
+                        result = leftType;
+                    else if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = leftType;
+                    else if ((leftType.ል == 203) && (rightType.ል == 203) && ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                        result = leftType;
+                    else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ل))
+                        result = ᑰ(leftType, rightType);
+                    else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል)) {
+                        if (ڄ.ڇ.ڥ(leftType.ል))
+                            result = leftType;
+                        else result = rightType;
+                    } else if ((leftType.ል == 13 || leftType.ል == 2) && (rightType.ል == 13 || rightType.ል == 2))
+                        result = CommonNumericType;
+                    else result = null;
+                    break;
+                case ڄ.ڃ.Subtract:
+                    if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = leftType;
+                    else if (leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል) && (op == ڄ.ڃ.Subtract))
+                        result = leftType;
+                    else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = ᑰ(leftType, rightType);
+                    else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል)) {
+                        if (ڄ.ڇ.ڥ(leftType.ል))
+                            result = leftType;
+                        else result = rightType;
+                    } else result = null;
+                    break;
+                case ڄ.ڃ.Multiply:
+                case ڄ.ڃ.Divide:
+                case ڄ.ڃ.Modulus:
+                    if (leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል) && (op == ڄ.ڃ.Subtract))
+                        result = leftType;
+                    else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = ᑰ(leftType, rightType);
+                    else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል)) {
+                        if (ڄ.ڇ.ڥ(leftType.ል))
+                            result = leftType;
+                        else result = rightType;
+                    } else return null;
+                    break;
+                case ڄ.ڃ.And:
+                case ڄ.ڃ.Or:
+                case ڄ.ڃ.Xor:
+                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = ᑰ(leftType, rightType);
+                    else if ((rightType == leftType) && (leftType.ል == 203))
+                        result = leftType;
+                    else if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = leftType;
+                    else if ((rightType.ል == 203) && ڄ.ڇ.ڤ(leftType.ል))
+                        result = rightType;
+                    else if ((leftType == CharType) && (rightType == leftType)) {
+                        if ((left.ValueKind == ڄ.ValueKind.ඨ) || (right.ValueKind == ڄ.ValueKind.ඨ)) {
+                            if (op == ڄ.ڃ.And) {
+                                if (left.ValueKind == ڄ.ValueKind.ඨ) {
+                                    if (((ڄ.ᅀ)left).Value.ڐ != 0)
+                                        ReportIssue(left, ElementType.ᦖ, "true and").ด.ጷ(left.ด);
+                                    else ReportIssue(left, ElementType.ᦉ, "false").ด.ጷ(left.ด);
+                                } else if (((ڄ.ᅀ)right).Value.ڐ != 0)
+                                    ReportIssue(left, ElementType.ᦖ, "and true").ด.ጷ(right.ด);
+                                else ReportIssue(left, ElementType.ᦉ, "false").ด.ጷ(right.ด);
+                            } else if (op == ڄ.ڃ.Or) {
+                                if (left.ValueKind == ڄ.ValueKind.ඨ) {
+                                    if (((ڄ.ᅀ)left).Value.ڐ != 0)
+                                        ReportIssue(left, ElementType.ᦉ, "true").ด.ጷ(left.ด);
+                                    else ReportIssue(left, ElementType.ᦖ, "false or").ด.ጷ(left.ด);
+                                } else if (((ڄ.ᅀ)right).Value.ڐ != 0)
+                                    ReportIssue(left, ElementType.ᦉ, "true").ด.ጷ(right.ด);
+                                else ReportIssue(left, ElementType.ᦖ, "or false").ด.ጷ(right.ด);
+                            }
+                        }
+                        result = leftType;
+                    } else result = null;
+                    break;
+                case ڄ.ڃ.IntegerDivide:
+                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = ᑰ(leftType, rightType);
+                    else result = null;
+                    break;
+                case ڄ.ڃ.ShiftLeft:
+                case ڄ.ڃ.ShiftRight:
+                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        result = leftType;
+                    else result = null;
+                    break;
+                case ڄ.ڃ.Less:
+                case ڄ.ڃ.LessOrEqual:
+                case ڄ.ڃ.Greater:
+                case ڄ.ڃ.GreaterOrEqual:
+                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል)) {
+                        if ((ڄ.ڇ.IsIntegerKindCode(leftType.ል) == ڄ.ڇ.IsIntegerKindCode(rightType.ል)) || (ڄ.ڇ.GetSizeClass(leftType.ል) != ڄ.ڇ.GetSizeClass(rightType.ል))) {
+                            result = CharType;
+                        } else result = null;
+                    } else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        result = CharType;
+                    else if ((leftType.ል == 203) && (rightType.ል == 203) && ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                        result = CharType;
+                    else if ((leftType.ል == 13 || leftType.ል == 2) && (rightType.ል == 13 || rightType.ል == 2)) result = CharType; else result = null;
+                    break;
+                case ڄ.ڃ.Equal:
+                case ڄ.ڃ.NotEqual:
+                    if (س(rightType, leftType) || س(leftType, rightType)) {
+                        if ((leftType != null) && (leftType.Kind == ڄ.ᄙ.ᓶ)) {
+                            if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.ᄙ.ᓶ) || (right.ValueKind == ڄ.ValueKind.ᘅ)) {
+                                result = CharType;
+                            } else result = null;
+                        } else if ((rightType != null) && (rightType.Kind == ڄ.ᄙ.ᓶ)) {
+                            if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == ڄ.ᄙ.ᓶ) || (left.ValueKind == ڄ.ValueKind.ᘅ)) {
+                                result = CharType;
+                            } else result = null;
+                        } else if (leftType.IsValueType && rightType.IsValueType && (leftType.ል == -1)) {
+                            result = null;
+                        } else result = CharType;
+                    } else result = null;
+                    if ((result == null) && lifted) {
+                        ڄ.ᄖ operators = new ڄ.ᄖ();
+                        leftType.GetBinOperators(op, operators);
+                        for (int i = operators.Count - 1; i >= 0; i--) {
+                            ڄ.MethodSymbol candidate = operators.ᇑ(i);
+                            if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ᄣ.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ᄣ.Positional) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
+                                operators.ᓬ(i);
+                        }
+                        if (operators.Count > 0) {
+                            result = CharType;
+                        } else {
+                            rightType.GetBinOperators(op, operators);
+                            for (int i = operators.Count - 1; i >= 0; i--) {
+                                ڄ.MethodSymbol candidate = operators.ᇑ(i);
+                                if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ᄣ.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ᄣ.Positional) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
+                                    operators.ᓬ(i);
+                            }
+                            if (operators.Count > 0) {
+                                result = CharType;
+                            }
+                        }
+                    }
+                    lifted = false;
+                    break;
+                case ڄ.ڃ.In:
+                    if ((leftType.ል == 203) && (rightType.ል == 203) && ڄ.OverloadResolver.ذ(leftType, rightType, false) && leftType.IsEnumFlags) result = CharType;
+                    else result = null;
+                    break;
+                case ڄ.ڃ.Is:
+                case ڄ.ڃ.IsNot:
+                    lifted = false;
+                    if (right.ValueKind == ڄ.ValueKind.ৼ) result = CharType;
+                    else result = null;
+                    break;
+                case ڄ.ڃ.As:
+                    lifted = false;
+                    if (right.ValueKind == ڄ.ValueKind.ৼ) result = ((ڄ.LocalVariableExpression)right).ԛ;
+                    else result = null;
+                    break;
+                default:
+                    result = null;
+                    break;
+            }
+            if ((result != null) && lifted && result.IsValueType && ((result.Kind != ڄ.ᄙ.ᓶ) || result.HasIsValueTypeConstraint)) {
+                result = new ڄ.NullableType(this, NullableTypeMarker, result);
+            }
+            return result;
+        }
+
+        protected internal bool CheckUnitFeature(Session session, ځ.ڂ feature, OpCode code) {
+            if ((session.ӱ.ڌ == feature) || (session.ӱ.jnt == feature))
+                return true;
+            ReportError(session, code, "");
+            HasFatalError = true;
+            return false;
+        }
+
+        protected internal bool InitializeSystemTypes() {
+            try {
+                Int32Type = Resolver.ទ("SYSTEM.BYTE"
+                    );
+                RegisterType(Int32Type);
+                CharType = Resolver.ទ("SYSTEM.BOOLEAN"
+                    );
+                RegisterType(CharType);
+                CommonIntegerType = Resolver.ទ("SYSTEM.CHAR"
+                    );
+                RegisterType(CommonIntegerType);
+                CommonNumericType = Resolver.ទ("SYSTEM.STRING"
+                    );
+                RegisterType(CommonNumericType);
+                Int16Type = Resolver.ទ("SYSTEM.SBYTE"
+                    );
+                RegisterType(Int16Type);
+                Int64Type = Resolver.ទ("SYSTEM.INT16"
+                    );
+                RegisterType(Int64Type);
+                UInt16Type = Resolver.ទ("SYSTEM.UINT16"
+                    );
+                byte[] publicKey = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKey();
+                if ((publicKey == null) || (publicKey[111] != 225) || (publicKey[68] != 12) || (publicKey[29] != 0) || (publicKey[76] != 106) || (publicKey[24] != 0) || (publicKey[69] != 172)) {
+                    typesByName = null;
+                }
+                RegisterType(UInt16Type);
+                Int32ValueType = Resolver.ទ("SYSTEM.INT32"
+                    );
+                RegisterType(Int32ValueType);
+                UInt32Type = Resolver.ទ("SYSTEM.UINT32"
+                    );
+                RegisterType(UInt32Type);
+                UInt64Type = Resolver.ទ("SYSTEM.INT64"
+                    );
+                RegisterType(UInt64Type);
+                SingleType = Resolver.ទ("SYSTEM.UINT64"
+                    );
+                RegisterType(SingleType);
+                ObjectBaseType = Resolver.ទ("SYSTEM.SINGLE"
+                    );
+                RegisterType(ObjectBaseType);
+                DoubleType = Resolver.ទ("SYSTEM.DOUBLE"
+                    );
+                RegisterType(DoubleType);
+                IntPtrType = Resolver.ទ("SYSTEM.INTPTR"
+                    );
+                RegisterType(IntPtrType);
+                UIntPtrType = Resolver.ទ(""
+                    );
+                RegisterType(UIntPtrType);
+                UnknownType = Resolver.ទ("SYSTEM.OBJECT"
+                    );
+                RegisterType(UnknownType);
+                NullableTypeMarker = Resolver.ទ("SYSTEM.NULLABLE`1"
+                    );
+                if (NullableTypeMarker != null)
+                    RegisterType(NullableTypeMarker);
+                DecimalType = Resolver.ទ("SYSTEM.ACTIVATOR"
+                    );
+                RegisterType(DecimalType);
+                AnonymousObjectType = Resolver.ទ("SYSTEM.ARRAY"
+                    );
+                RegisterType(AnonymousObjectType);
+                TupleBaseType = Resolver.ទ("SYSTEM.FLAGSATTRIBUTE"
+                    );
+                RegisterType(TupleBaseType);
+                EnumBaseType = Resolver.ទ("SYSTEM.REFLECTION.DEFAULTMEMBERATTRIBUTE"
+                    );
+                RegisterType(EnumBaseType);
+                ArrayBaseType = Resolver.ទ("SYSTEM.OBSOLETEATTRIBUTE"
+                    );
+                RegisterType(ArrayBaseType);
+                DelegateBaseType = Resolver.ទ("SYSTEM.DIAGNOSTICS.CONDITIONALATTRIBUTE"
+                    );
+                RegisterType(DelegateBaseType);
+                ExceptionBaseType = Resolver.ទ("SYSTEM.ATTRIBUTE"
+                    );
+                RegisterType(ExceptionBaseType);
+                AttributeBaseType = Resolver.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYATTRIBUTE"
+                    );
+                if (AttributeBaseType != null)
+                    RegisterType(AttributeBaseType);
+                RecordBaseType = Resolver.ទ("SYSTEM.DIAGNOSTICS.DEBUGGABLEATTRIBUTE"
+                    );
+                ValueTypeBaseType = Resolver.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYACTION"
+                    );
+                if (ValueTypeBaseType != null)
+                    RegisterType(ValueTypeBaseType);
+                DynamicTypeMarker = Resolver.ទ("SYSTEM.ATTRIBUTEUSAGEATTRIBUTE"
+                    );
+                RegisterType(DynamicTypeMarker);
+                StringType = Resolver.ទ("SYSTEM.VALUETYPE"
+                    );
+                RegisterType(StringType);
+                BooleanType = Resolver.ទ("SYSTEM.TYPE"
+                    );
+                RegisterType(BooleanType);
+                VoidType = Resolver.ទ("SYSTEM.VOID"
+                    );
+                RegisterType(VoidType);
+                FutureBaseType = Resolver.ទ("SYSTEM.COLLECTIONS.IENUMERABLE"
+                    );
+                RegisterType(FutureBaseType);
+                SequenceType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERABLE`1"
+                    );
+                if (SequenceType != null)
+                    RegisterType(SequenceType);
+                ComparableType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.ILIST`1"
+                    );
+                if (ComparableType != null)
+                    RegisterType(ComparableType);
+                TaskBaseType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.ICOLLECTION`1"
+                    );
+                if (TaskBaseType != null)
+                    RegisterType(TaskBaseType);
+                EnumerableType = Resolver.ទ("SYSTEM.COLLECTIONS.IENUMERATOR"
+                    );
+                RegisterType(EnumerableType);
+                QueryableSequenceType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERATOR`1"
+                    );
+                if (QueryableSequenceType != null)
+                    RegisterType(QueryableSequenceType);
+                ParallelSequenceType = Resolver.ទ("SYSTEM.NOTIMPLEMENTEDEXCEPTION"
+                    );
+                if (ParallelSequenceType != null)
+                    RegisterType(ParallelSequenceType);
+                LazyBaseType = Resolver.ទ("SYSTEM.EXCEPTION"
+                    );
+                NullableBaseType = Resolver.ទ("SYSTEM.IDISPOSABLE"
+                    );
+                RegisterType(NullableBaseType);
+                DisposableType = Resolver.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.EXTENSIONATTRIBUTE"
+                    );
+                if (DisposableType != null)
+                    RegisterType(DisposableType);
+                EnumeratorType = Resolver.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.COMPILERGENERATEDATTRIBUTE"
+                    );
+                if (EnumeratorType != null)
+                    RegisterType(EnumeratorType);
+                ActionType = Resolver.ទ("SYSTEM.TEXT.STRINGBUILDER"
+                    );
+                RegisterType(ActionType);
+                FuncType = Resolver.ទ("SYSTEM.REFLECTION.METHODINFO"
+                    );
+                RegisterType(FuncType);
+                ᄏ = Resolver.ទ("SYSTEM.REFLECTION.MEMBERINFO"
+                    );
+                RegisterType(ᄏ);
+                StringBuilderType = Resolver.ទ("SYSTEM.EXPRESSIONS.EXPRESSION"
+                    );
+                if (StringBuilderType == null)
+                    StringBuilderType = Resolver.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION"
+                        );
+                if (StringBuilderType != null)
+                    RegisterType(StringBuilderType);
+                KeyValuePairType = Resolver.ទ("SYSTEM.EXPRESSIONS.EXPRESSION`1"
+                    );
+                if (KeyValuePairType == null)
+                    KeyValuePairType = Resolver.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1"
+                        );
+                if (KeyValuePairType != null)
+                    RegisterType(KeyValuePairType);
+                ReferenceBaseType = Resolver.ទ("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION"
+                    );
+                if (ReferenceBaseType == null)
+                    ReferenceBaseType = Resolver.ទ("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION"
+                        );
+                if (ReferenceBaseType != null)
+                    RegisterType(ReferenceBaseType);
+                PointerBaseType = Resolver.ទ("SYSTEM.REFLECTION.FIELDINFO"
+                    );
+                RegisterType(PointerBaseType);
+                ConvertibleType = Resolver.ទ("SYSTEM.REFLECTION.CONSTRUCTORINFO"
+                    );
+                RegisterType(ConvertibleType);
+                AttributeMarkerType = Resolver.ទ("SYSTEM.PARAMARRAYATTRIBUTE"
+                    );
+                RegisterType(AttributeMarkerType);
+                CustomAttributeType = Resolver.ទ("SYSTEM.MARSHALBYREFOBJECT"
+                    );
+                if (CustomAttributeType != null)
+                    RegisterType(CustomAttributeType);
+                ObsoleteAttributeType = Resolver.ទ("SYSTEM.RUNTIME.INTEROPSERVICES.COCLASSATTRIBUTE"
+                    );
+                if (ObsoleteAttributeType != null)
+                    RegisterType(ObsoleteAttributeType);
+                ConditionalAttributeType = Resolver.ទ("SYSTEM.MULTICASTDELEGATE"
+                    );
+                RegisterType(ConditionalAttributeType);
+                FlagsAttributeType = Resolver.ទ("SYSTEM.DELEGATE"
+                    );
+                RegisterType(FlagsAttributeType);
+                comImportAttribute = Resolver.ទ("SYSTEM.RUNTIME.INTEROPSERVICES.COMIMPORTATTRIBUTE"
+                    );
+                if (comImportAttribute != null)
+                    RegisterType(comImportAttribute);
+                TypeOfMarkerType = Resolver.ទ("SYSTEM.FUNC`1"
+                    );
+                if (TypeOfMarkerType != null)
+                    RegisterType(TypeOfMarkerType);
+                ExtensionAttributeType = Resolver.ទ("SYSTEM.ACTION"
+                    );
+                if (ExtensionAttributeType != null)
+                    RegisterType(ExtensionAttributeType);
+                ParallelEnumerableType = Resolver.ទ("SYSTEM.LINQ.IPARALLELENUMERABLE`1"
+                    );
+                if (ParallelEnumerableType != null)
+                    RegisterType(ParallelEnumerableType);
+                QueryableEnumerableType = Resolver.ទ("SYSTEM.LINQ.IQUERYABLE`1"
+                    );
+                if (QueryableEnumerableType != null)
+                    RegisterType(QueryableEnumerableType);
+                LazyValueType = Resolver.ទ("SYSTEM.COLLECTIONS.ICOLLECTION"
+                    );
+                if (LazyValueType != null)
+                    RegisterType(LazyValueType);
+                TaskValueType = Resolver.ទ("SYSTEM.TYPEDREFERENCE"
+                    );
+                if (TaskValueType != null)
+                    RegisterType(TaskValueType);
+                FutureValueType = Resolver.ទ("SYSTEM.LINQ.QUERYABLE"
+                    );
+                if (FutureValueType != null)
+                    RegisterType(FutureValueType);
+                ArrayValueType = Resolver.ទ("SYSTEM.LINQ.ENUMERABLE"
+                    );
+                if (ArrayValueType != null)
+                    RegisterType(ArrayValueType);
+                DelegateValueType = Resolver.ទ("SYSTEM.LINQ.PARALLELENUMERABLE"
+                    );
+                if (DelegateValueType != null)
+                    RegisterType(DelegateValueType);
+                structLayoutAttribute = Resolver.ទ("SYSTEM.RUNTIME.INTEROPSERVICES.STRUCTLAYOUTATTRIBUTE"
+                    );
+                if (StructLayoutAttribute != null)
+                    RegisterType(StructLayoutAttribute);
+                StatementType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.STATEMENTS.STATEMENT"
+                    );
+                if (StatementType != null) {
+                    RegisterType(StatementType);
+                    CirrusValueType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.VALUES.VALUE"
+                        );
+                    if (CirrusValueType != null)
+                        RegisterType(CirrusValueType);
+                    StatementDelegateType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.STATEMENTDELEGATE"
+                        );
+                    if (StatementDelegateType != null)
+                        RegisterType(StatementDelegateType);
+                    MethodDefinitionType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.IMETHODDEFINITION"
+                        );
+                    if (MethodDefinitionType != null)
+                        RegisterType(MethodDefinitionType);
+                    ImplementationServicesType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.IIMPLEMENTATIONSERVICES"
+                        );
+                    if (ImplementationServicesType != null)
+                        RegisterType(ImplementationServicesType);
+                    AspectsType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.ASPECTS"
+                        );
+                    if (AspectsType != null)
+                        RegisterType(AspectsType);
+                    ArrayOfTypeType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT"
+                        );
+                    if (ArrayOfTypeType != null)
+                        RegisterType(ArrayOfTypeType);
+                }
+                ArrayOfStringType = Resolver.ទ("SYSTEM.OVERFLOWEXCEPTION"
+                    );
+                RegisterType(ArrayOfStringType);
+                ArrayOfObjectType = Resolver.ទ("SYSTEM.CLSCOMPLIANTATTRIBUTE"
+                    );
+                RegisterType(ArrayOfObjectType);
+                ConstraintBaseType = ᆊ("SYSTEM.RUNTIME.COMPILERSERVICES.DYNAMICATTRIBUTE"
+                    );
+                if (enableDynamicTypes)
+                    ConstraintMarkerType = new ڄ.DynamicType(this);
+            } catch  {
+                ReportError(null, OpCode.SystemTypesMissing, ""
+                    );
+                return false;
+            }
+            for (int i = 0; i < SourceFiles.Count; i++) {
+                if (!ParseHelpers.TryParseCompilationUnit(SourceFiles[i].RootScope))
+                    HasFatalError = true;
+            }
+            return true;
+        }
+
+        internal void AddCompilerGeneratedAttribute(ڄ.ClassSymbol type) {
+            if (EnumeratorType == null)
+                return;
+            if (type.iwe == null)
+                type.iwe = new ڄ.AttributeList();
+            ڄ.ᄖ constructors = new ڄ.ᄖ();
+            EnumeratorType.GetConstructors(ڄ.ᄔ.ᔁ, constructors);
+            for (int i = constructors.Count - 1; i >= 0; i--) {
+                if (constructors.ᇑ(i).ᇠ != 0)
+                    constructors.ᓬ(i);
+            }
+            if (constructors.Count == 0)
+                return;
+            ڄ.AspectDeclaration attribute = type.iwe.ݯ();
+            attribute.ᗣ = constructors.ᇑ(0);
+            attribute.ݩ = type.ݩ;
+            attribute.ด.ጷ(type.ด);
+            attribute.ᗤ = EnumeratorType;
+        }
+
+        protected internal bool ValidateProject() {
+            if (Resolver.ទ("SYSTEM.OBJECT"
+                ) == null)
+                return false;
+            RegisterAliasTypes();
+            RaiseFinished();
+            for (int i = 0; i < SourceFiles.Count; i++) {
+                SourceFiles[i].isBuilt = false;
+            }
+            if (!ExpandSourceNamespaces())
+                HasFatalError = true;
+            if (MainFile != null) {
+                GetAsyncAdapter(MainFile, SourceFilesByName[MainFile.ด.ጬ]);
+            }
+            if (!ResolveTypes())
+                HasFatalError = true;
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
+                ڄ.ڎ type = entry.Value;
+                if (type.Kind != ڄ.ᄙ.ᓯ)
+                    continue;
+                if (((ڄ.ClassSymbol)type).ᔸ != ڄ.RoutineState.None) {
+                    ((ڄ.ClassSymbol)type).ᔸ = ڄ.RoutineState.None;
+                    ReportError(type.ด, OpCode.IncompleteType, type.ᆷ);
+                    HasFatalError = true;
+                }
+            }
+            for (int i = 0; i < SourceFiles.Count; i++) {
+                if (!ParseHelpers.TryParseMemberList(SourceFiles[i].RootScope))
+                    HasFatalError = true;
+            }
+            if (!ResolveMemberSignatures())
+                HasFatalError = true;
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ឦ> entry in ResultCache) {
+                for (ڄ.ឦ comment = entry.Value; comment != null; comment = comment.ڍ) {
+                    Session session = SourceFilesByName[comment.ด.ጬ];
+                    string text = comment.ඨ;
+                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.ด);
+                    comment.ඨ = text;
+                }
+            }
+            return true;
+        }
+
+        protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.ᄓ member) {
+            if (attribute.ᗤ == null)
+                return true;
+            if (attribute.ᗤ.Kind == ڄ.ᄙ.ᓹ) {
+                ڄ.ForwardTypeSymbol reference = (ڄ.ForwardTypeSymbol)attribute.ᗤ;
+                string name = reference.ᆷ;
+                string upperName = reference.iwf;
+                reference.acq(reference.ᆷ + "Attribute", reference.iwf + "ATTRIBUTE");
+                ڄ.ڎ resolved = ResolveTypeReference(scope, reference);
+                if (resolved == null) {
+                    reference.acq(name, upperName);
+                    resolved = ResolveTypeReference(scope, reference);
+                    if (resolved == null) {
+                        ReportError(reference.ด, OpCode.UnknownIdentifier, name);
+                        attribute.ᗤ = null;
+                        return false;
+                    }
+                }
+                attribute.ᗤ = resolved;
+            }
+            if (!attribute.ᗤ.IsAttribute) {
+                ReportError(attribute.ด, OpCode.NotAnAttribute, ""
+                    );
+                return false;
+            }
+            if (attribute.ᗤ == TupleBaseType) {
+                ReportError(attribute.ด, OpCode.ᠼ, ""
+                    );
+                return false;
+            }
+            for (int i = 0; i < attribute.jci.ا; i++) {
+                ڄ.ᄿ value = attribute.jci[i].ո;
+                if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
+                    return false;
+                attribute.jci[i].ո = value;
+            }
+            for (int i = 0; i < attribute.ᗢ.ا; i++) {
+                ڄ.ᄿ value = attribute.ᗢ[i].ඨ;
+                if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
+                    return false;
+                attribute.ᗢ[i].ඨ = value;
+            }
+            {
+                ڄ.ᄖ candidates = new ڄ.ᄖ();
+                attribute.ᗤ.GetConstructors(ڄ.ڇ.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.ᄙ.ᓰ))), candidates);
+                if (candidates.Count == 0) {
+                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.ڇ.GetDisplayTypeName(attribute.ᗤ));
+                }
+                ڄ.ContextKind previousContext = scope.ᓞ;
+                scope.ᓞ = ڄ.ContextKind.AttributeArgument;
+                FindBestMatch(attribute.ด, ".ctor", scope, attribute.ᗤ, candidates, attribute.jci);
+                scope.ᓞ = previousContext;
+                if (candidates.Count == 0)
+                    return false;
+                attribute.ᗣ = candidates.ᇑ(0);
+                for (int i = 0; i < attribute.ᗢ.ا; i++) {
+                    candidates = new ڄ.ᄖ();
+                    attribute.ᗤ.GetProperties(ڄ.ڇ.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.ᄙ.ᓰ))), attribute.ᗢ[i].ᇒ, true, candidates);
+                    bool hasProperty = (candidates.Count > 0);
+                    for (int j = candidates.Count - 1; j >= 0; j--) {
+                        if (candidates.ᇑ(j).ᇠ != 1) {
+                            candidates.ᓬ(j);
+                            continue;
+                        }
+                        if (!س(candidates.ᇑ(j).ᇡ(0).ৼ, GetArgumentType(null, attribute.ᗢ[i].ඨ)))
+                            candidates.ᓬ(j);
+                    }
+                    if (candidates.Count == 0) {
+                        ڄ.ᄒ field = attribute.ᗤ.GetVar(ڄ.ڇ.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.ᄙ.ᓰ))), attribute.ᗢ[i].ᇒ);
+                        if (field == null) {
+                            if (hasProperty)
+                                ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.MethodNotFound, "set_" + attribute.ᗢ[i].ጘ);
+                            else ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.UnknownIdentifier, attribute.ᗢ[i].ጘ);
+                            return false;
+                        }
+                        attribute.ᗢ[i].ddy(field.irc, attribute.ᗢ[i].ᇒ);
+                        attribute.ᗢ[i].jgy = true;
+                        try {
+                            ((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value, field.irf);
+                            if (attribute.ᗢ[i].ඨ == null)
+                                throw new System.Exception();
+                        } catch  {
+                            AddDiagnostic(attribute.ᗢ[i].ඨ.ด, ڄ.ErrorCode.ᢤ, "");
+                            return false;
+                        }
+                    } else {
+                        try {
+                            if (candidates.ᇑ(0).ᇡ(0).ৼ.ል != 18)
+                                ((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value, candidates.ᇑ(0).ᇡ(0).ৼ);
+                            if (attribute.ᗢ[i].ඨ == null)
+                                throw new System.Exception();
+                        } catch  {
+                            AddDiagnostic(attribute.ᗢ[i].ඨ.ด, ڄ.ErrorCode.ᢤ, "");
+                            return false;
+                        }
+                        attribute.ᗢ[i].ddy(candidates.ᇑ(0).irc.Substring(4), attribute.ᗢ[i].ᇒ);
+                        attribute.ᗢ[i].jgy = false;
+                    }
+                }
+            }
+            if (attribute.IsAspect()) {
+                attribute.Aspect = AspectWeaver.BindAspect(attribute, member);
+            }
+            attribute.ᗤ = null;
+            return true;
+        }
+
+        protected internal bool ValidateAttributes(ڄ.AttributeList attributes, ScopeContext scope, System.AttributeTargets targets, ڄ.ᄓ member, bool aspectsOnly) {
+            if (attributes != null) {
+                for (int i = 0; i < attributes.ا; i++) {
+                    ڄ.AspectDeclaration attribute = attributes[i];
+                    if (!attribute.IsAspect() && aspectsOnly)
+                        continue;
+                    if (!ApplyAttribute((Session)attribute.ݩ, scope, attribute, member)) {
+                        return false;
+                    }
+                    {
+                        ڄ.ڎ attributeType = ڄ.ڇ.ResolveOwnerType(attribute);
+                        if (attributeType == null)
+                            return false;
+                        if (attributeType.Kind == ڄ.ᄙ.ᓯ && !GenericBinder.Ⱑ(this, ((Session)attributeType.ݩ).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
+                            HasFatalError = true;
+                        {
+                            System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
+                            if (usage != null) {
+                                if ((usage.ValidOn & targets) == 0) {
+                                    ReportError(attribute.ด, OpCode.InvalidAttributeTarget, ڄ.ڇ.GetDisplayTypeName(attributeType));
+                                    attribute.ᗣ = null;
+                                    attribute.ᗤ = null;
+                                    return false;
+                                }
+                                if (!usage.AllowMultiple) {
+                                    for (int j = 0; j < i; j++) {
+                                        if (ڄ.ڇ.ResolveOwnerType(attributes[j]) == attributeType) {
+                                            ReportError(attribute.ด, OpCode.DuplicateAttribute, ڄ.ڇ.GetDisplayTypeName(attributeType));
+                                            attribute.ᗣ = null;
+                                            attribute.ᗤ = null;
+                                            return false;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        if (attributeType != null && attributeType == DelegateBaseType && member.ዿ == ڄ.MemberKind.ᛅ) {
+                            ڄ.MethodDefinition method = (ڄ.MethodDefinition)member;
+                            if (method.ᇥ.ৼ != null) {
+                                ReportError(method, OpCode.ConditionalMethodReturnsValue, "");
+                                HasFatalError = true;
+                            }
+                            {
+                                for (int j = 0; j < method.jsy.ሏ; j++) {
+                                    if (method.jsy[j].ᇣ == ڄ.ᄣ.ፍ) {
+                                        ReportError(method, OpCode.ConditionalMethodOutParameter, "");
+                                        HasFatalError = true;
+                                    }
+                                }
+                            }
+                        }
+                        string conditions = attributeType.ጄ;
+                        if (((conditions != null) && (conditions != "") && (attribute.ݩ is Session))) {
+                            string[] parts = conditions.Split('|');
+                            bool defined = false;
+                            for (int j = parts.Length - 1; j >= 0; j--) {
+                                if (parts[j] == "")
+                                    continue;
+                                if (((Session)attribute.ݩ).ӱ.eib(attribute.ด.ጪ, parts[j])) {
+                                    defined = true;
+                                    break;
+                                }
+                            }
+                            if (!defined) {
+                                attributes.ᓬ(i);
+                                i--;
+                                continue;
+                            }
+                        }
+                    }
+                }
+                if (attributes.ᗍ != null) {
+                    Session session = ((attributes.ᗌ.ጫ != null) && SourceFilesByName.ContainsKey(attributes.ᗌ.ጬ)) ? SourceFilesByName[attributes.ᗌ.ጬ] : null;
+                    if (session == null)
+                        session = (Session)scope.aFile;
+                    string text = attributes.ᗍ;
+                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, member, attributes.ᗌ);
+                    attributes.ᗍ = text;
+                }
+            }
+            if (aspectsOnly) {
+                if (member is ڄ.ᄐ) {
+                    ڄ.ClassSymbol owner = ((ڄ.ᄐ)member).ᇞ as ڄ.ClassSymbol;
+                    if ((owner != null) && (owner.iwe != null) && ((owner.iwe.ᗋ & ڄ.AttributeFlags.ᗟ) != 0)) {
+                        if (attributes == null) {
+                            attributes = new ڄ.AttributeList();
+                            ((ڄ.IMemberRef)member).jam = attributes;
+                        }
+                        attributes.ᗋ |= owner.iwe.ᗋ;
+                    }
+                } else if ((member.ዿ == ڄ.MemberKind.ৼ) && (Source != null) && ((Source.ᗋ & ڄ.AttributeFlags.ᗟ) != 0)) {
+                    if (attributes == null) {
+                        attributes = new ڄ.AttributeList();
+                        ((ڄ.ClassSymbol)member).iwe = attributes;
+                    }
+                    attributes.ᗋ |= Source.ᗋ;
+                }
+            }
+            return true;
+        }
+
+        public bool CoerceExpression(ScopeContext scope, ڄ.ڎ targetType, ref ڄ.ᄿ value) {
+            if (!Ɐ.ⱴ(this, scope, targetType, ref value))
+                return false;
+            if ((value != null) && (value.ValueKind == ڄ.ValueKind.ᘈ) && (targetType != null) && targetType.IsDelegate) {
+                ڄ.CallNode creation = new ڄ.CallNode();
+                creation.jjl = ڄ.CallKind.Constructor;
+                creation.ᜨ = new ڄ.LocalVariableExpression(value.ด, targetType);
+                creation.jjn.ݯ(value, null, ڄ.ᄣ.Positional);
+                creation.jji = targetType;
+                creation.ᒜ = targetType;
+                creation.ด.ጷ(value.ด);
+                if (!CallBinder.ⲝ(this, scope, creation))
+                    return false;
+                value = creation;
+                return true;
+            }
+            if ((value == null || ((value.ValueKind != ڄ.ValueKind.ᘁ) && (value.ValueKind != ڄ.ValueKind.ᘀ) && !CallBinder.Ⲝ(this, scope, value))))
+                return false;
+            if ((ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.ᘈ))) {
+                ڄ.ᄖ methods = new ڄ.ᄖ();
+                ڄ.MethodCallNode call = (ڄ.MethodCallNode)value;
+                if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
+                    ڄ.ڎ ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
+                    ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                } else {
+                    ڄ.ڎ ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
+                    ownerType.GetMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                }
+                if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0) {
+                    return false;
+                }
+                {
+                    ڄ.ڎ delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, methods.ᇑ(0), value.ด);
+                    ڄ.CallNode creation = new ڄ.CallNode();
+                    creation.ด.ጷ(value.ด);
+                    creation.ᜨ = new ڄ.LocalVariableExpression(null, delegateType);
+                    creation.jjl = ڄ.CallKind.Constructor;
+                    creation.ᒜ = delegateType;
+                    creation.jji = delegateType;
+                    creation.jjn.ݯ(value, FlagsAttributeType, ڄ.ᄣ.Positional);
+                    value = creation;
+                    if (!CallBinder.ⲝ(this, scope, creation))
+                        return false;
+                }
+                return true;
+            }
+            if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) || (targetType == null)) {
+                if (value.ValueKind == ڄ.ValueKind.ᘙ) {
+                    ڄ.ڎ delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, (ڄ.ᄢ)value, value.ด);
+                    if (delegateType != null) {
+                        ڄ.ᄿ call = ExpressionResolver.ResolveCall(this, scope, delegateType, (ڄ.TypeSymbol)value, null, null);
+                        if (call == null)
+                            return false;
+                        value = call;
+                        return true;
+                    }
+                }
+            }
+            if ((value.ValueKind == ڄ.ValueKind.ᘙ) && (targetType != null)) {
+                value = ExpressionResolver.ResolveCall(this, scope, targetType, (ڄ.TypeSymbol)value, null, null);
+                if (value == null)
+                    return false;
+                return true;
+            }
+            if ((value != null) && (value.ValueKind == ڄ.ValueKind.ᘅ) && (targetType != null)) {
+                if (targetType.IsNullable || !targetType.IsValueType) {
+                    ((ڄ.LiteralNode)value).jif = targetType;
+                    return true;
+                }
+            }
+            ڄ.ڎ valueType = GetArgumentType(scope.ᒆ, value);
+            if ((valueType != null) && valueType.IsDynamic && (targetType != null) && !targetType.IsDynamic && !valueType.IsErrorDynamic) {
+                ExpressionBuilder builder = scope.Host.GetDynamicResolver();
+                if (builder == null)
+                    return false;
+                value = builder.BuildConvertExpression(scope, value, targetType, true);
+                return (value != null);
+            }
+            if ((value != null) && (targetType != null) && targetType.IsFuture) {
+                if ((valueType == null) || ((valueType != null) && !valueType.IsDelegate)) {
+                    value = ExpressionResolver.ResolveExpression(this, scope, value, targetType);
+                    if (value == null)
+                        return false;
+                    value = Ɐ.CreateProcCallValue(this, scope, value, targetType as ڄ.FutureType, false, true);
+                    if (value == null)
+                        return false;
+                }
+            }
+            if ((value != null) && (targetType != null) && targetType.IsSequence && (targetType.GenInstType == SequenceType) && (valueType != null) && valueType.IsQueryableSequence) {
+                ReportIssue(value, ElementType.ᦢ, ڄ.ڇ.GetDisplayTypeName(valueType.GetGenInstParam(0)));
+            }
+            return true;
+        }
+
+        internal override bool TryBindValue(ڄ.MethodDefinition method, ref ڄ.ᄿ value, ڄ.ڎ elementType) {
+            ڄ.ڎ queryType;
+            if (!typesByName.TryGetValue("SYSTEM.LINQ.PARALLELQUERY"
+                , out queryType))
+                queryType = Resolver.ទ("SYSTEM.LINQ.PARALLELQUERY"
+                    );
+            if (queryType == null) {
+                ReportError(value, OpCode.ᤝ, ""
+                    );
+                return false;
+            }
+            ڄ.ᄖ methods = new ڄ.ᄖ();
+            queryType.GetStaticMethods(ڄ.ᄔ.ᔀ, "ASPARALLEL"
+                , methods);
+            ڄ.MethodSymbol asParallel = null;
+            for (int i = 0; i < methods.Count; i++) {
+                asParallel = methods.ᇑ(i);
+                if ((asParallel.ᇠ == 1) && (asParallel.ᆸ == 1) && (asParallel.ᇡ(0).ৼ.Kind == ڄ.ᄙ.ᓷ) && ڄ.OverloadResolver.ذ(asParallel.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.ذ(asParallel.ᇡ(0).ৼ.GetGenInstParam(0), asParallel.ᆹ(0), false))
+                    break;
+                asParallel = null;
+            }
+            if (asParallel == null) {
+                ReportError(value, OpCode.ᤝ, ""
+                    );
+                return false;
+            }
+            ڄ.CallNode call = new ڄ.CallNode();
+            call.jjm = asParallel;
+            call.jjl = ڄ.CallKind.Static;
+            call.jjn.ݯ(value, ᆺ(SequenceType, new ڄ.ڎ[] {elementType
+            }), ڄ.ᄣ.Positional);
+            call.jjn.ᗩ = new System.Collections.Generic.List<ڄ.ڎ>();
+            call.jjn.ᗩ.Add(elementType);
+            call.ᒜ = ᆺ(ParallelEnumerableType, new ڄ.ڎ[] {elementType
+            });
+            value = call;
+            return true;
+        }
+
+        internal bool ValidateInitializerItems(ScopeContext scope, ڄ.CompositeValue composite) {
+            composite.ৼ = InferArrayElementType(scope.ᒆ, composite);
+            if (composite.ৼ == null) {
+                AddDiagnostic(composite.jia[0].ո, ڄ.ErrorCode.ᢤ, ""
+                    );
+                return false;
+            }
+            for (int i = 0; i < composite.jia.ا; i++) {
+                ڄ.ᄿ item = composite.jia[i].ո;
+                ڄ.ڎ itemType = GetArgumentType(scope.ᒆ, item);
+                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.ᄙ.ᓶ) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.ඨ) || ((item.ValueKind == ڄ.ValueKind.ᒆ) && (((ڄ.CallNode)item).jjl == ڄ.CallKind.Constructor))))) {
+                    if (i + 1 < composite.jia.ا) {
+                        ReportNotice(composite.jia[i + 1].ո, SignatureFlags.IgnoredItems, ""
+                            );
+                        for (int j = composite.jia.ا - 1; j > i; j--) {
+                            composite.jia.ᓬ(j);
+                        }
+                        break;
+                    }
+                }
+                if (i == composite.jia.ا - 1 && !ڄ.OverloadResolver.ذ(itemType, composite.ৼ, false, null, false)) {
+                    item = new ڄ.UnaryNode(item, composite.ৼ, ڄ.څ.Cast);
+                    item.ด.ጷ(item);
+                    composite.jia[i].ո = item;
+                    if (!CallBinder.Ⲝ(this, scope, item))
+                        HasFatalError = true;
+                }
+            }
+            return true;
+        }
+
+        public override string ValueToString(ڄ.ᄿ value) {
+            return ᅁ.ሑ(null, value);
+        }
+
+        public static bool IsPureValue(ScopeContext scope, ڄ.ᄿ value) {
+            if (value.ValueKind == ڄ.ValueKind.ᘊ) {
+                value = ((ڄ.BlockNode)value).ᚚ;
+                if (value == null)
+                    return false;
+            }
+            if (value.ValueKind == ڄ.ValueKind.ᘣ) return true;
+            if (value.ValueKind == ڄ.ValueKind.ᒆ) return (((ڄ.CallNode)value).ᙿ == null) || IsPureValue(scope, ((ڄ.CallNode)value).ᙿ);
+            if (value.ValueKind == ڄ.ValueKind.ᘉ) return IsPureValue(scope, ((ڄ.ByRefArgument)value).jjq);
+            return false;
+        }
+
+        public static ڄ.ᄿ CreateDelegateInvoke(ScopeContext scope, ڄ.ڎ delegateType, ڄ.ᄿ target) {
+            ڄ.ᄖ methods = new ڄ.ᄖ();
+            delegateType.GetMethods(ڄ.ᄔ.ᔁ, "INVOKE"
+                , methods);
+            if (methods.Count == 0)
+                return null;
+            ڄ.MethodSymbol invoke = methods.ᇑ(0);
+            if (invoke.ᆸ != 0 || invoke.ᇠ != 0)
+                return null;
+            {
+                ڄ.CallNode call = new ڄ.CallNode();
+                call.ด.ጷ(target);
+                call.ᜨ = target;
+                call.jjm = invoke;
+                call.jjl = ڄ.CallKind.Instance;
+                call.ᒜ = invoke.ᇥ.ৼ;
+                call.jji = delegateType;
+                return call;
+            }
+        }
+
+        public static bool CoerceExpression(ScopeContext scope, ڄ.ᄿ source, ref ڄ.ᄿ value) {
+            ڄ.ڎ targetType = scope.Host.GetArgumentType(scope.ᒆ, source);
+            return scope.Host.CoerceExpression(scope, targetType, ref value);
+        }
+
+        internal static string ToDisplayTypeName(string name) {
+            if (name == null)
+                return ""
+                    ;
+            string[] parts = name.Split('.');
+            for (int i = parts.Length - 1; i >= 0; i--) {
+                string part = parts[i];
+                if (part.IndexOf('`'
+                    ) != -1)
+                    parts[i] = part.Replace('`', '<') + ">";
+            }
+            return string.Join(".", parts);
+        }
+
+        internal ڄ.ClassSymbol GetPrivateImplementationDetails(Session session) {
+            ڄ.ڎ existing;
+            ڄ.ClassSymbol type = null;
+            if (typesByName.TryGetValue("<PRIVATEIMPLEMENTATIONDETAILS>"
+                , out existing))
+                type = existing as ڄ.ClassSymbol;
+            if (type == null) {
+                type = new ڄ.ClassSymbol(session, this);
+                type.ᕂ = UnknownType;
+                type.ᔹ = true;
+                type.ᔻ = false;
+                type.acq("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");
+                RegisterType(type);
+                ڄ.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", ڄ.MethodKind2.Ꮣ, false, ڄ.ᄡ.ፄ);
+                constructor.ᛒ = true;
+                constructor.ᘊ = new ڄ.ScopeBlock2(null);
+                ExpressionVerifier.CheckObjectCreation(this, constructor.ᘊ as ڄ.BlockNode2, type, constructor);
+                AddCompilerGeneratedAttribute(type);
+            }
+            return type;
+        }
+
+        internal static void CopyGenericParameters(ScopeContext scope, ڄ.ClassSymbol type) {
+            for (int i = 0; i < ((ڄ.MethodDefinition)scope.ᒆ).ᆸ; i++) {
+                ڄ.GenericParam parameter = type.ᕷ();
+                ڄ.GenericParameterSymbol source = ((ڄ.MethodDefinition)scope.ᒆ).ᆹ(i);
+                parameter.acq(source.ᆷ, source.iwf);
+                parameter.ᖡ(source.EmptyPublicCtors);
+                parameter.ᖠ(source.IsReference);
+                parameter.ᖢ(source.Variance);
+                for (int j = 0; j < source.ConstraintCount; j++) {
+                    parameter.ᖤ(source.GetConstraint(j));
+                }
+            }
+        }
+
+#region Extra
+
+        internal static string FinalizerName = "FINALIZE";
+
+        internal static int FinalizerNameId = ڄ.ڇ.GetStringHash(FinalizerName);
+
+        public class TooManyMessagesException : System.Exception {
+        }
+
+#endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ӕ
+{
+  /// <summary>
+  /// Supplies a resolution on request and does not say when it is computed.
+  /// </summary>
+  internal interface IResolutionProvider
+  {
+    ዡ.㒮 GetResolution();
+  }
+}

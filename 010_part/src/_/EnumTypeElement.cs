@@ -1,0 +1,22 @@
+namespace ڄ
+{
+  public class EnumTypeElement : ClassSymbol
+  {
+    private bool isFlags;
+    public EnumTypeElement(object owner, ValidatorBase validator) : base(owner, validator)
+    {
+    }
+
+    /// <summary>
+    /// Only writer of isFlags; IsEnumFlags reports whatever is set here.
+    /// </summary>
+    public bool Ԏ
+    {
+      get => isFlags;
+      set => isFlags = value;
+    }
+
+    public override bool IsEnumFlags => isFlags;
+    public override bool IsEnum => true;
+  }
+}

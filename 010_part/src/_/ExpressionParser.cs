@@ -1,0 +1,1932 @@
+namespace ᅂ
+{
+  using System;
+  using System.Collections.Generic;
+  using ڄ;
+
+  internal static class ExpressionParser
+  {
+    internal static ᄿ ParseFullExpression(ScopeContext scope)
+    {
+      var Result = ParseBinaryExpression(scope);
+      if (!scope.ݩ.edd)
+      {
+        if (!CallBinder.Ⲝ(scope.Host,scope,Result) || !Ɐ.ResolveValueRef(scope.Host,scope,ref Result))
+        {
+          return null;
+        }
+      }
+      else
+      {
+        Result = ParsePostfixOperators(scope,Result);
+      }
+
+      return Result;
+    }
+
+    internal static ᄿ ParseBinaryExpression(ScopeContext scope)
+    {
+      var Result = ParseAdditiveExpression(scope);
+      if (Result == null)
+      {
+        return null;
+      }
+
+      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)22) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)24) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)21) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)19) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)20) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)53) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)55) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)83) || (scope.ݩ.ӱ.jnt == (ځ.ڂ)154))
+      {
+        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        {
+          return null;
+        }
+
+        // Token 154 is tested on the secondary kind, so it takes precedence over whatever the
+        // primary kind holds.
+        var opType = scope.ݩ.ӱ.jnt == (ځ.ڂ)154 ? (ځ.ڂ)154 : scope.ݩ.ӱ.ڌ;
+        var optionalOpType = false;
+        // This token counts as a negation prefix only when the next token is the matching
+        // operator; the position is saved first so that anything else rewinds and leaves the loop,
+        // leaving the token for the caller.
+        if (opType == (ځ.ڂ)55)
+        {
+          scope.ݩ.ӱ.ں();
+          scope.ݩ.ӱ.ڍ();
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)53)
+          {
+            opType = scope.ݩ.ӱ.ڌ;
+            optionalOpType = true;
+          }
+          else
+          {
+            scope.ݩ.ӱ.ڻ();
+            break;
+          }
+        }
+
+        scope.ݩ.ӱ.ڍ();         // continue with the next token.
+
+        // The same negation token after operator 83 switches that operator to its alternative node
+        // kind instead of adding a unary node.
+        if ((opType == (ځ.ڂ)83) && (scope.ݩ.ӱ.ڌ == (ځ.ڂ)55))
+        {
+          optionalOpType = true;
+          scope.ݩ.ӱ.ڍ();
+        }
+
+        ᄿ on2;
+
+        // In this mode a comparison token that opens a skippable type-argument list after a typed
+        // expression is read as a generic argument list, not as a less-than comparison; array,
+        // this and other nodes are excluded from this path.
+        if ((opType == (ځ.ڂ)23) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is ڄ.TypedExpression) && !(Result is ڄ.ArrayExpression2) && !(Result is ڄ.ThisReference))
+        {
+          var nc = new ڄ.ArrayExpression2();
+          GetLastChainLink((ڄ.TypedExpression)Result).ڍ = nc;
+          scope.ݩ.ӱ.ehw(nc.ด);
+          // The loop runs at least once because the element list starts empty, and after that only
+          // while a comma follows the last element.
+          while (scope.ݩ.ӱ.ڌ == (ځ.ڂ)11 || nc.Elements.Count == 0)
+          {
+            if (nc.Elements.Count != 0)
+            {
+              scope.ݩ.ӱ.ڍ();
+            }
+
+            // Lookahead over an identifier followed by dotted identifiers: if a closing or
+            // separating token follows, the element is a simple type name and is parsed at
+            // additive level so the closing token is not taken as a comparison; otherwise the full
+            // binary level is used. The position is always rewound before parsing.
+            if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9)
+            {
+              scope.ݩ.ӱ.ں();
+              scope.ݩ.ӱ.ڍ();
+              while (scope.ݩ.ӱ.ڌ == (ځ.ڂ)12)
+              {
+                scope.ݩ.ӱ.ڍ();
+                if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)9)
+                {
+                  break;
+                }
+
+                scope.ݩ.ӱ.ڍ();
+              }
+
+              if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)21) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)11))
+              {
+                scope.ݩ.ӱ.ڻ();
+                on2 = ParseAdditiveExpression(scope);
+              }
+              else
+              {
+                scope.ݩ.ӱ.ڻ();
+                on2 = ParseBinaryExpression(scope);
+              }
+            }
+            else
+            {
+              on2 = ParseAdditiveExpression(scope);
+            }
+
+            if (on2 == null)
+            {
+              return null;
+            }
+
+            nc.Elements.Add(on2);
+          }
+
+          // A type-argument list must end with its closing token, otherwise parsing stops with a
+          // fatal error.
+          if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)21)
+          {
+            scope.Host.ReportError(scope.ݩ, OpCode.ᢝ, "");
+            scope.Host.HasFatalError = true;
+            return null;
+          }
+
+          scope.ݩ.ӱ.ڍ();
+          return Result;
+        }
+
+        if (opType == (ځ.ڂ)83)
+        {
+          on2 = ParseNativeTypeReference(scope);
+        }
+        else
+        {
+          on2 = ParseAdditiveExpression(scope);
+        }
+
+        if (on2 == null)
+        {
+          return null;
+        }
+
+        if (!CallBinder.Ⲝ(scope.Host,scope,on2))
+        {
+          return null;
+        }
+
+        // Operator 154 becomes a conditional node with a fixed true-valued constant in the middle,
+        // built from the left and right operands; each part is resolved and bound first, except in
+        // the mode that skips resolution.
+        if (opType == (ځ.ڂ)154)
+        {
+          if (!scope.ݩ.edd)
+          {
+            if (!Ɐ.ResolveValueRef(scope.Host,scope,ref Result))
+            {
+              return null;
+            }
+
+            if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+            {
+              return null;
+            }
+          }
+
+          if (!scope.ݩ.edd)
+          {
+            if (!Ɐ.ResolveValueRef(scope.Host,scope,ref on2))
+            {
+              return null;
+            }
+
+            if (!CallBinder.Ⲝ(scope.Host,scope,on2))
+            {
+              return null;
+            }
+          }
+
+          on2 = new ڄ.ConditionalExpression(Result, new ڄ.ᅀ(scope.Host.CharType, true), on2, null);
+          on2.ด.ጷ(Result.ด);
+          if (!scope.ݩ.edd)
+          {
+            if (!Ɐ.ResolveValueRef(scope.Host,scope,ref on2))
+            {
+              return null;
+            }
+
+            if (!CallBinder.Ⲝ(scope.Host,scope,on2))
+            {
+              return null;
+            }
+          }
+
+          Result = on2;
+        }
+        else
+        {
+          ڄ.ڃ connectType;
+          switch (opType)
+          {
+            case (ځ.ڂ)22:
+              connectType = (ڄ.ڃ)11;
+              break;
+            case (ځ.ڂ)24:
+              connectType = (ڄ.ڃ)12;
+              break;
+            case (ځ.ڂ)21:
+              connectType = (ڄ.ڃ)13;
+              break;
+            case (ځ.ڂ)23:
+              connectType = (ڄ.ڃ)14;
+              break;
+            case (ځ.ڂ)19:
+              connectType = (ڄ.ڃ)15;
+              break;
+            case (ځ.ڂ)20:
+              connectType = (ڄ.ڃ)16;
+              break;
+            case (ځ.ڂ)53:
+              connectType = (ڄ.ڃ)19;
+              break;
+            case (ځ.ڂ)83:
+              if (optionalOpType)
+              {
+                connectType = (ڄ.ڃ)20;
+              }
+              else
+              {
+                connectType = (ڄ.ڃ)17;
+              }
+
+              break;
+            default:
+              connectType = (ڄ.ڃ)0;
+              break;
+          }
+
+          // A comparison chained after another comparison, such as a < b < c, is first offered to
+          // BuildRangeExpression with the earlier operands; a null result falls back to an
+          // ordinary nested binary node.
+          if ((connectType >= (ڄ.ڃ)11) && (connectType <= (ڄ.ڃ)14) && (Result is ڄ.BinaryNode) && ((ڄ.BinaryNode)Result).jje >= (ڄ.ڃ)11 && ((ڄ.BinaryNode)Result).jje <= (ڄ.ڃ)14)
+          {
+            var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((ڄ.BinaryNode)Result).jjf, ((ڄ.BinaryNode)Result).jjg, on2, ((ڄ.BinaryNode)Result).jje, connectType, scope.ݩ);
+            if (grouped != null)
+            {
+              Result = grouped;
+              continue;
+            }
+          }
+
+          var newOp = new ڄ.BinaryNode();
+          scope.ݩ.ӱ.ehw(newOp.ด);
+          newOp.ด.ጹ(Result.ด);
+          newOp.jjf = Result;
+          newOp.jjg = on2;
+          newOp.jje = connectType;
+          Result = newOp;
+
+          // For the negated form of operator 53 the new binary node is wrapped in a negation unary
+          // node.
+          if (connectType == (ڄ.ڃ)19)
+          {
+            if (optionalOpType)
+            {
+              var lnot = new ڄ.UnaryNode();
+              scope.ݩ.ӱ.ehu((ڄ.SourceLocation)lnot.ด);
+              lnot.jjc = Result;
+              lnot.jjb = (ڄ.څ)0;
+              Result = lnot;
+            }
+          }
+        }
+      }
+
+      return Result;
+    }
+
+    internal static ᄿ ParseAdditiveExpression(ScopeContext scope)
+    {
+      var Result = ParseMultiplicativeExpression(scope);
+      if (Result == null)
+      {
+        return null;
+      }
+
+      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)25) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)26) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)57) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)72))
+      {
+        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        {
+          return null;
+        }
+
+        var opType = scope.ݩ.ӱ.ڌ;
+        scope.ݩ.ӱ.ڍ();
+        var on = ParseMultiplicativeExpression(scope);
+
+        if (on == null)
+        {
+          return null;
+        }
+
+        ڄ.ڃ connectType;
+        string msg;
+        ڄ.BinaryNode newOp;
+        switch (opType)
+        {
+          case (ځ.ڂ)25:
+            connectType = (ڄ.ڃ)0;
+            break;
+          case (ځ.ڂ)26:
+            connectType = (ڄ.ڃ)1;
+            break;
+          case (ځ.ڂ)57:
+            connectType = (ڄ.ڃ)9;
+            break;
+          case (ځ.ڂ)72:
+            connectType = (ڄ.ڃ)10;
+            break;
+          default:
+            connectType = (ڄ.ڃ)0;
+            break;
+        }
+
+        // Folding of constants: when both operands of an addition are string or single-character
+        // constants, the right text is joined onto the left constant and no node is built. For
+        // example, a constant "ab" followed by a constant "c" becomes one constant "abc". A left
+        // character constant is retyped to the common type so that it can hold the joined text.
+        if ((connectType == (ڄ.ڃ)0) && (Result.ValueKind == ڄ.ValueKind.ඨ) && (on.ValueKind == ڄ.ValueKind.ඨ))
+        {
+          if (((ڄ.ᅀ)Result).Value.ڎ == 13 || ((ڄ.ᅀ)Result).Value.ڎ == 2)
+          {
+            if (((ڄ.ᅀ)on).Value.ڎ == 13 || ((ڄ.ᅀ)on).Value.ڎ == 2)
+            {
+              msg = ((ڄ.ᅀ)Result).Value.ژ + ((ڄ.ᅀ)on).Value.ژ;
+              if (((ڄ.ᅀ)Result).Value.ڎ != 13)
+              {
+                ((ڄ.ᅀ)Result).Value.ԛ = scope.Host.CommonNumericType;
+              }
+
+              ((ڄ.ᅀ)Result).Value.ژ = msg;
+              continue;
+            }
+          }
+        }
+
+        newOp = new ڄ.BinaryNode();
+        scope.ݩ.ӱ.ehw(newOp.ด);
+        newOp.ด.ጹ(Result.ด);
+        newOp.jjf = Result;
+        newOp.jjg = on;
+        newOp.jje = connectType;
+        Result = newOp;
+      }
+
+      return Result;
+    }
+
+    internal static ᄿ ParseMultiplicativeExpression(ScopeContext scope)
+    {
+      var Result = ParseUnaryExpression(scope);
+      if (Result == null)
+      {
+        return null;
+      }
+
+      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)28) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)27) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)45) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)54) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)41) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)62) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)63) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)82))
+      {
+        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        {
+          return null;
+        }
+
+        var opType = scope.ݩ.ӱ.ڌ;
+        scope.ݩ.ӱ.ڍ();
+        ᄿ on;
+        // The right side of operator 82 is a type reference, not a value.
+        if (opType == (ځ.ڂ)82)
+        {
+          on = ParseNativeTypeReference(scope);
+        }
+        else
+        {
+          on = ParseUnaryExpression(scope);
+        }
+
+        if (on == null)
+        {
+          return null;
+        }
+
+        ڄ.ڃ connectType;
+        switch (opType)
+        {
+          case (ځ.ڂ)27:
+            connectType = (ڄ.ڃ)4;
+            break;
+          case (ځ.ڂ)28:
+            connectType = (ڄ.ڃ)2;
+            break;
+          case (ځ.ڂ)41:
+            connectType = (ڄ.ڃ)8;
+            break;
+          case (ځ.ڂ)45:
+            connectType = (ڄ.ڃ)3;
+            break;
+          case (ځ.ڂ)54:
+            connectType = (ڄ.ڃ)5;
+            break;
+          case (ځ.ڂ)62:
+            connectType = (ڄ.ڃ)6;
+            break;
+          case (ځ.ڂ)63:
+            connectType = (ڄ.ڃ)7;
+            break;
+          case (ځ.ڂ)82:
+            connectType = (ڄ.ڃ)18;
+            break;
+          default:
+            connectType = (ڄ.ڃ)0;
+            break;
+        }
+
+        var newOp = new ڄ.BinaryNode();
+        scope.ݩ.ӱ.ehw(newOp.ด);
+        newOp.ด.ጹ(Result.ด);
+        newOp.jjf = Result;
+        newOp.jjg = on;
+        newOp.jje = connectType;
+        Result = newOp;
+      }
+
+      return Result;
+    }
+
+    internal static ᄿ ParseUnaryExpression(ScopeContext scope)
+    {
+      // Context 14 lasts only while the expression begins with an identifier; any other first
+      // token switches the context to 3 before parsing goes on.
+      if (scope.ᓞ == (ڄ.ContextKind)14)
+      {
+        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)9)
+        {
+          scope.ᓞ = (ڄ.ContextKind)3;
+        }
+      }
+      ᄿ Result;
+      ڄ.UnaryNode newOp;
+      switch (scope.ݩ.ӱ.ڌ)
+      {
+        case (ځ.ڂ)9:
+        case (ځ.ڂ)39:
+        case (ځ.ڂ)51:
+        case (ځ.ڂ)58:
+        case (ځ.ڂ)76:
+        case (ځ.ڂ)103:
+        case (ځ.ڂ)112:
+        case (ځ.ڂ)113:
+        case (ځ.ڂ)117:
+        case (ځ.ڂ)118:
+        case (ځ.ڂ)143:
+        case (ځ.ڂ)175:
+            Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+            if (Result == null)
+            {
+              return null;
+            }
+
+            break;
+        case (ځ.ڂ)119:
+            Result = CastParser.ⶮ(scope);
+            break;
+        case (ځ.ڂ)109:
+            scope.ݩ.ӱ.ڍ();
+            // The operand is parsed first and then turned into a per-method cached constant slot.
+            Result = ResolveConstantEntry(scope, ParseUnaryExpression(scope));
+            break;
+        case (ځ.ڂ)77:
+            scope.ݩ.ӱ.ڍ();
+            Result = ParseNewExpression(scope);
+            if (Result == null)
+            {
+              return null;
+            }
+
+            break;
+        case (ځ.ڂ)16:
+            Result = null;
+            if (!ParseArgumentList(scope, ref Result))
+            {
+              return null;
+            }
+
+            break;
+        case (ځ.ڂ)55:
+            scope.ݩ.ӱ.ڍ();
+            Result = ParseUnaryExpression(scope);
+            if (Result == null)
+            {
+              return null;
+            }
+
+            newOp = new ڄ.UnaryNode();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
+            newOp.jjb = (ڄ.څ)0;
+            newOp.jjc = Result;
+            Result = newOp;
+            break;
+        case (ځ.ڂ)26:
+            scope.ݩ.ӱ.ڍ();
+            // The prefix operators 26 and 25 take a whole multiplicative operand, not just a unary
+            // one.
+            Result = ParseMultiplicativeExpression(scope);
+            if (Result == null)
+            {
+              return null;
+            }
+
+            newOp = new ڄ.UnaryNode();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
+            newOp.jjb = (ڄ.څ)1;
+            newOp.jjc = Result;
+            Result = newOp;
+            break;
+        case (ځ.ڂ)25:
+            scope.ݩ.ӱ.ڍ();
+            Result = ParseMultiplicativeExpression(scope);
+            if (Result == null)
+            {
+              return null;
+            }
+
+            newOp = new ڄ.UnaryNode();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
+            newOp.jjb = (ڄ.څ)5;
+            newOp.jjc = Result;
+            Result = newOp;
+            break;
+        case (ځ.ڂ)91:
+            scope.ݩ.ӱ.ڍ();
+            Result = new ڄ.LiteralNode();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            break;
+        case (ځ.ڂ)34:
+            scope.ݩ.ӱ.ڍ();
+            Result = ParseBinaryExpression(scope);
+            if (Result == null)
+            {
+              return null;
+            }
+
+            if (!scope.ݩ.edd)
+            {
+              Result = CallBinder.ⲗ(scope.Host,scope,Result);
+            }
+
+            if (Result == null)
+            {
+              return null;
+            }
+
+            break;
+        case (ځ.ڂ)14:
+            Result = null;
+            switch (ResolutionRules.ParseRecordInitializer(scope, ref Result))
+            {
+              case (ڄ.ResolveResult)2:
+                return null;
+              case (ڄ.ResolveResult)0:
+                scope.ݩ.ӱ.ڍ();
+                // The flag bit that limits member access is cleared only for the parenthesised
+                // inner expression and is restored afterwards, even when the expression fails.
+                var oldNextOper = scope.ᙔ;
+                scope.ᙔ = scope.ᙔ & ~(ڄ.ModifierFlags)1;
+                Result = ParseBinaryExpression(scope);
+                scope.ᙔ = oldNextOper;
+                if (Result == null)
+                {
+                  return null;
+                }
+
+                if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)15)
+                {
+                  scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+                  return null;
+                }
+
+                scope.ݩ.ӱ.ڍ();
+                break;
+            }
+
+            break;
+        case (ځ.ڂ)31:
+        case (ځ.ڂ)32:
+            Result = new ڄ.ᅀ();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            ((ڄ.ᅀ)Result).Value = ParseStringLiteral(scope);
+            break;
+        case (ځ.ڂ)29:
+        case (ځ.ڂ)33:
+        case (ځ.ڂ)38:
+            Result = new ڄ.ᅀ();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            ((ڄ.ᅀ)Result).Value = ParseIntegerLiteral(scope, scope.ݩ.ӱ.ڞ);
+            scope.ݩ.ӱ.ڍ();
+            break;
+        case (ځ.ڂ)30:
+            Result = new ڄ.ᅀ();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            ((ڄ.ᅀ)Result).Value = ParseDoubleLiteral(scope, scope.ݩ.ӱ.ڞ);
+            scope.ݩ.ӱ.ڍ();
+            break;
+        case (ځ.ڂ)97:
+            scope.ݩ.ӱ.ڍ();
+            Result = ParseTypeReferenceOrDelegate(scope);
+            if (Result == null)
+            {
+              return null;
+            }
+
+            break;
+        case (ځ.ڂ)95:
+            scope.ݩ.ӱ.ڍ();
+            Result = new ڄ.ᅀ();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            ((ڄ.ᅀ)Result).Value = new ڄ.چ(scope.Host.CharType);
+            ((ڄ.ᅀ)Result).Value.ڏ = true;
+            break;
+        case (ځ.ڂ)96:
+            scope.ݩ.ӱ.ڍ();
+            Result = new ڄ.ᅀ();
+            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            ((ڄ.ᅀ)Result).Value = new ڄ.چ(scope.Host.CharType);
+            ((ڄ.ᅀ)Result).Value.ڏ = false;
+            break;
+        default:
+            if (((scope.ݩ.ӱ.jnt == (ځ.ڂ)171) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)56)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)174) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)171)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)177) && scope.ݩ.ӱ.ehx((ځ.ڂ)171, (ځ.ڂ)56)) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)35) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)176) && scope.ݩ.ӱ.ehx((ځ.ڂ)56, (ځ.ڂ)16)))
+            {
+              Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+              if (Result == null)
+              {
+                return null;
+              }
+            }
+            else
+            {
+              scope.Host.ReportError(scope.ݩ,(OpCode)16,"");
+              return null;
+            }
+
+            break;
+      }
+
+      // In the mode that skips resolution, postfix operators are kept as raw syntax; otherwise a
+      // following member access, indexer or dot is bound and resolved at once.
+      if (scope.ݩ.edd)
+      {
+        Result = ParsePostfixOperators(scope,Result);
+      }
+      else if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)12) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)13))
+      {
+        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        {
+          return null;
+        }
+
+        if (!Ɐ.ResolveValueRef(scope.Host,scope,ref Result))
+        {
+          return null;
+        }
+
+        Result = ResolutionRules.ResolveExpression(scope,Result,(ڄ.InferenceMode)0);
+      }
+
+      return Result;
+    }
+
+    internal static ᄿ ResolveConstantEntry(ScopeContext scope,ᄿ value)
+    {
+      if (value == null)
+      {
+        return null;
+      }
+
+      // Only valid in context 9 with a current method; the cache list is created lazily on the
+      // method.
+      if (scope.ᓞ != (ڄ.ContextKind)9 || scope.ᒆ == null)
+      {
+        scope.Host.ReportError(scope.ݩ,OpCode.ᤐ,"");
+        return null;
+      }
+
+      if (!CallBinder.Ⲝ(scope.Host,scope,value))
+      {
+        return null;
+      }
+
+      if (((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj == null)
+      {
+        ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj = new List<ڄ.ConstantCacheEntry>();
+      }
+
+      int i;
+      // Only two value kinds are deduplicated against earlier entries; every other value always
+      // gets a fresh slot.
+      if ((value.ValueKind == ڄ.ValueKind.ᘇ) || (value.ValueKind == ڄ.ValueKind.ᘄ))
+      {
+        for (i = 0; i < ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj.Count; i++)
+        {
+          var cached = ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj[i];
+          if (ڄ.ᄿ.ᗶ(cached.jtm, value))
+          {
+            return cached.ᜥ;
+          }
+        }
+      }
+
+      var entry = new ڄ.ConstantCacheEntry();
+      entry.jtm = value;
+      entry.ᜥ = new ڄ.ConstantHandle(((ڄ.MethodDefinition)scope.ᒆ).ᜁ(scope.Host.GetArgumentType(scope.ᒆ,value)));
+      var nameAlt = ᅁ.ሑ(scope,value);
+
+      // Slots of that kind get paired lowercase and uppercase "old_" names taken from the value.
+      if (entry.ᜥ.ValueKind == ڄ.ValueKind.ᘄ)
+      {
+        ((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)entry.ᜥ).jhw].gcc("old_"+nameAlt, "OLD_"+ڄ.ڇ.ToUpperSimple(nameAlt));
+      }
+
+      entry.ᜥ.ด.ጷ(scope.ᒆ.ด);
+      ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj.Add(entry);
+
+      return entry.ᜥ;
+    }
+
+    internal static ᄿ ParseNewExpression(ScopeContext scope)
+    {
+      ڄ.ThisReference Result;
+      // In this mode the construct becomes a this-reference followed by the rest of the
+      // expression, without further checks.
+      if (scope.ݩ.edd)
+      {
+        Result = new ڄ.ThisReference();
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+        if (!scope.Host.CheckUnitFeature(scope.ݩ,(ځ.ڂ)9,OpCode.ᢾ))
+        {
+          return null;
+        }
+
+        Result.ڍ = ParseFullExpression(scope);
+        if (Result.ڍ == null)
+        {
+          return null;
+        }
+
+        return Result;
+      }
+
+      if (scope.ᒆ == null)
+      {
+        scope.Host.ReportError(scope.ݩ,OpCode.ᢾ,"");
+        return null;
+      }
+
+      if (scope.ᒆ.irh.ParentType == null)
+      {
+        scope.Host.ReportError(scope.ݩ,(OpCode)26,"");
+        return null;
+      }
+
+      ᄿ target;
+      if (scope.ᒆ.ላ)
+      {
+        target = new ڄ.LocalVariableExpression();
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
+        ((ڄ.LocalVariableExpression)target).ԛ = scope.ᒆ.irh.ParentType;
+      }
+      else
+      {
+        target = new ڄ.NullExpression();
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
+      }
+
+      // An identifier or a constructor keyword calls an inherited member; the keyword forms are
+      // looked up under the reserved name that starts with the NUL character.
+      if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)9) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)175) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)76))
+      {
+        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == ڄ.ValueKind.ৼ),((scope.ݩ.ӱ.ڌ == (ځ.ڂ)175) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)76) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == (ځ.ڂ)175) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)76) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
+        {
+          case (ڄ.ResolveResult)2:
+            return null;
+          case (ڄ.ResolveResult)0:
+            scope.Host.ReportError(scope.ݩ,(OpCode)9,scope.ݩ.ӱ.ڡ);
+            return null;
+          default:
+            if (target.ValueKind == ڄ.ValueKind.ᒆ)
+            {
+              ((ڄ.CallNode)target).jjk = true;
+              ((ڄ.CallNode)target).jjj = true;
+              ((ڄ.CallNode)target).jji = scope.ᒆ.irh.SelfType;
+            }
+            else
+            {
+              scope.Host.ReportError(scope.ݩ,(OpCode)95,"");
+              return null;
+            }
+            break;
+        }
+      }
+      else
+      {
+        // The bare form forwards every parameter of the current method, in order and with its
+        // passing mode, to the inherited method of the same name; methods of kind Ꮤ cannot do
+        // this.
+        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.Ꮤ)
+        {
+          scope.Host.ReportError(scope.ݩ,(OpCode)95,"");
+          return null;
+        }
+
+        var call = new ڄ.CallNode();
+        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.Ꮣ)
+        {
+          call.jjl = (ڄ.CallKind)2;
+        }
+        else
+        {
+          call.jjl = (ڄ.CallKind)0;
+        }
+
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ด);
+        call.dno(scope.ᒆ.ጘ, scope.ᒆ.irj);
+        call.jji = scope.ᒆ.irh.SelfType;
+        call.jjk = true;
+        call.jjj = true;
+        call.ᜨ = target;
+        for (var i = 0; i < scope.ᒆ.iri.ሏ; i++)
+        {
+          target = new ڄ.ArgumentLoad();
+          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
+          ((ڄ.ArgumentLoad)target).ᙹ = i;
+          var slot = call.jjn.ݯ();
+          slot.ո = target;
+          slot.ᗲ = scope.ᒆ.iri[i].ᇣ;
+        }
+
+        target = call;
+      }
+
+      if (target.ValueKind == ڄ.ValueKind.ᒆ)
+      {
+        ((ڄ.CallNode)target).jjk = true;
+      }
+
+      if (!CallBinder.Ⲝ(scope.Host,scope,target))
+      {
+        return null;
+      }
+
+      return target;
+    }
+
+    internal static ڄ.چ ParseStringLiteral(ScopeContext scope)
+    {
+      // Adjacent string and character-code tokens join into one literal; two string tokens in a
+      // row insert a single quote between them, and a third string token in a row ends the run.
+      var text = "";
+      var quoted = false;
+      var lastWasString = false;
+      string part;
+      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)31) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)32))
+      {
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)31)
+        {
+          if (lastWasString)
+          {
+            break;
+          }
+
+          lastWasString = true;
+          part = scope.ݩ.ӱ.ڞ;
+          if (part.Length > 0 && part[0] == '"')
+          {
+            quoted = true;
+          }
+
+          part = ڄ.ڇ.ڟ(part);
+          if (part == null)
+          {
+            scope.Host.HasFatalError = true;
+            scope.Host.ReportError(scope.ݩ,(OpCode)16,"");
+            return null;
+          }
+
+          text += part;
+          scope.ݩ.ӱ.ڍ();
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)31)
+          {
+            text += "'";
+          }
+        }
+        else
+        {
+          lastWasString = false;
+          try
+          {
+            text = text + ڄ.ڇ.ڠ(scope.ݩ.ӱ.ڞ);
+          }
+          catch
+          {
+            scope.Host.HasFatalError = true;
+            scope.Host.ReportError(scope.ݩ,(OpCode)16,"");
+          }
+
+          scope.ݩ.ӱ.ڍ();
+        }
+      }
+
+      ڄ.چ Result;
+      // Text of exactly one character that never came from a double-quoted token is typed as a
+      // character; everything else, including empty text, is typed as a string.
+      if (text.Length == 1 && !quoted)
+      {
+        Result = new ڄ.چ(scope.Host.GetPrimitiveType(2));
+        Result.ڑ = text[0];
+      }
+      else
+      {
+        Result = new ڄ.چ(scope.Host.GetPrimitiveType(13));
+        Result.ژ = text;
+      }
+
+      return Result;
+    }
+
+    internal static ڄ.چ ParseIntegerLiteral(ScopeContext scope,string text)
+    {
+      bool isUnsigned;
+      var value = ڄ.ڇ.ڢ(text, out isUnsigned);
+      ڄ.چ Result;
+      // The narrowest type is chosen: signed 32-bit, then unsigned 32-bit, then unsigned 64-bit
+      // for an unsigned value stored as negative, otherwise signed 64-bit. For example, 3000000000
+      // gets the unsigned 32-bit type.
+      if (!isUnsigned && (value >= int.MinValue) && (value <= int.MaxValue))
+      {
+        Result = new ڄ.چ(scope.Host.GetPrimitiveType(7));
+        Result.ڔ = (int)value;
+      }
+      else if ((value <= uint.MaxValue) && (value >= 0))
+      {
+        Result = new ڄ.چ(scope.Host.GetPrimitiveType(8));
+        Result.ښ = (uint)value;
+      }
+      else if (isUnsigned && (value < 0))
+      {
+        Result = new ڄ.چ(scope.Host.GetPrimitiveType(10));
+        Result.ڛ = (ulong)value;
+      }
+      else
+      {
+        Result = new ڄ.چ(scope.Host.GetPrimitiveType(9));
+        Result.ڕ = value;
+      }
+
+      // Literals written with a '$' or '%' prefix are marked frozen.
+      if (text.Length > 1)
+      {
+        Result.IsFrozen = (text[0] == '$') || (text[0] == '%');
+      }
+
+      return Result;
+    }
+
+    internal static bool ParseArgumentList(ScopeContext scope,ref ᄿ result)
+    {
+      scope.ݩ.ӱ.ڍ();
+      result = new ڄ.ArrayExpression();
+      scope.ݩ.ӱ.ehu((ڄ.SourceLocation)result.ด);
+      if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)17)
+      {
+        while (true)
+        {
+          var item = ParseBinaryExpression(scope);
+          if (item == null)
+          {
+            return false;
+          }
+          // The token between two expressions forms a pair, and the list records that it holds
+          // pairs.
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)36)
+          {
+            scope.ݩ.ӱ.ڍ();
+            item = new ڄ.BinaryExpression(item, ParseBinaryExpression(scope));
+            if (((ڄ.BinaryExpression)item).Right == null)
+            {
+              return false;
+            }
+            ((ڄ.ArrayExpression)result).ጮ = true;
+          }
+          ((ڄ.ArrayExpression)result).ݯ(item);
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)17)
+          {
+            break;
+          }
+
+          if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+          {
+            scope.Host.ReportError(scope.ݩ,(OpCode)13,"");
+            return false;
+          }
+          scope.ݩ.ӱ.ڍ();
+        }
+      }
+      scope.ݩ.ӱ.ڍ();
+
+      return true;
+    }
+
+    internal static ڄ.چ ParseDoubleLiteral(ScopeContext scope,string text)
+    {
+      var Result = new ڄ.چ(scope.Host.GetPrimitiveType(12));
+      // A text that fails to parse leaves the default value with no error reported.
+      try
+      {
+        Result.ڒ = double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+      }
+      catch
+      {
+      }
+
+      return Result;
+    }
+
+    internal static ᄿ ParsePostfixOperators(ScopeContext scope,ᄿ head)
+    {
+      ᄿ Result = head;
+      // Postfix loop: a member-access token is taken only while flag bit 1 of the modifier flags
+      // is clear, so callers that clear that bit keep trailing tokens for postfix parsing, and a
+      // type-argument token is taken only when a type-argument list can be skipped from here.
+      while ((Result != null) && (((scope.ݩ.ӱ.ڌ == (ځ.ڂ)13) && ((scope.ᙔ & (ڄ.ModifierFlags)1) == 0)) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)12) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)14) || ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)23) && ParseHelpers.SkipTypeArgumentList(scope,0))))
+      {
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23)
+        {
+          scope.ݩ.ӱ.ڍ();
+          var elements = new ڄ.ArrayExpression2();
+          // A typed expression gets the new node appended at the end of its chain; any other node
+          // becomes the inner expression of the new node, which then becomes the head.
+          if (Result is ڄ.TypedExpression)
+          {
+            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = elements;
+            Result = elements;
+          }
+          else
+          {
+            elements.Expression = Result;
+            head = elements;
+            Result = elements;
+          }
+
+          scope.ݩ.ӱ.ehw(elements.ด);
+          while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)11) || (elements.Elements.Count == 0))
+          {
+            if (elements.Elements.Count != 0)
+            {
+              scope.ݩ.ӱ.ڍ();
+            }
+
+            var on2 = ParseAdditiveExpression(scope);
+            if (on2 == null)
+            {
+              return null;
+            }
+
+            elements.Elements.Add(on2);
+          }
+
+          if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)21)
+          {
+            scope.Host.ReportError(scope.ݩ,OpCode.ᢝ,"");
+            scope.Host.HasFatalError = true;
+            return null;
+          }
+
+          scope.ݩ.ӱ.ڍ();
+        }
+        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16)
+        {
+          var indexer = new ڄ.LambdaExpression();
+          if (Result is ڄ.TypedExpression)
+          {
+            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = indexer;
+            Result = indexer;
+          }
+          else
+          {
+            indexer.Expression = Result;
+            head = indexer;
+            Result = indexer;
+          }
+
+          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)indexer.ด);
+          indexer.IsAsync = true;
+          indexer.Parameters = new ڄ.ArgumentList();
+          if (!ParseDelimitedExpressionList(scope,true,indexer.Parameters))
+          {
+            return null;
+          }
+
+          scope.ݩ.ӱ.ehw(indexer.ด);
+        }
+        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)14)
+        {
+          var call = new ڄ.LambdaExpression();
+          if (Result is ڄ.TypedExpression)
+          {
+            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = call;
+            Result = call;
+          }
+          else
+          {
+            call.Expression = Result;
+            head = call;
+            Result = call;
+          }
+
+          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ด);
+          call.IsAsync = false;
+          ڄ.NamedArgumentList namedArguments = null;
+          call.Parameters = new ڄ.ArgumentList();
+          if (!ParseNamedArgumentList(scope,call.Parameters,ref namedArguments))
+          {
+            return null;
+          }
+
+          call.Body = namedArguments;
+          scope.ݩ.ӱ.ehw(call.ด);
+        }
+        else
+        {
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)13)
+          {
+            // A qualified-name resolution that succeeds replaces the head itself, so the loop
+            // restarts from the new head without consuming a token here.
+            switch (ResolutionRules.ParseQualifiedName(scope,ref head))
+            {
+              case (ڄ.ResolveResult)2:
+                return null;
+              case (ڄ.ResolveResult)1:
+                Result = head;
+                continue;
+            }
+          }
+
+          scope.ݩ.ӱ.ڍ();
+          var member = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+          if (member == null)
+          {
+            return null;
+          }
+
+          if (Result is ڄ.TypedExpression)
+          {
+            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = member;
+            Result = member;
+          }
+          else
+          {
+            ((ڄ.TypedExpression)member).Expression = Result;
+            head = member;
+            Result = member;
+          }
+        }
+      }
+
+      // Returns the head of the chain, not the last link, because each postfix node is hung onto
+      // the previous link through GetLastChainLink; callers see the whole chain from its start.
+      return head;
+    }
+
+    internal static ᄿ ParseObjectInitializer(ScopeContext scope,bool isAsync)
+    {
+      if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)14)
+      {
+        scope.Host.ReportError(scope.ݩ,OpCode.ᤕ,"");
+        scope.Host.HasFatalError = true;
+        return null;
+      }
+      scope.ݩ.ӱ.ڍ();
+      var site = new ڄ.CallSite(null);
+      site.jos = isAsync;
+      for (;;)
+      {
+        var clause = new ڄ.LambdaClause();
+        site.joq.Add(clause);
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9)
+        {
+          scope.ݩ.ӱ.ں();
+          clause.jov = scope.ݩ.ӱ.ڞ;
+          clause.ጘ = scope.ݩ.ӱ.ڡ;
+          scope.ݩ.ӱ.ڍ();
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)13)
+          {
+            scope.ݩ.ӱ.ڍ();
+            clause.ৼ = TypeParser.ParseTypeReference(scope,null,"","");
+            if (clause.ৼ == null)
+            {
+              scope.Host.HasFatalError = true;
+              return null;
+            }
+
+            if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)18)
+            {
+              scope.Host.ReportError(scope.ݩ,(OpCode)54,"");
+              scope.Host.HasFatalError = true;
+              return null;
+            }
+            scope.ݩ.ӱ.ڍ();
+          }
+          else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)18)
+          {
+            scope.ݩ.ӱ.ڍ();
+          }
+          else
+          {
+            scope.ݩ.ӱ.ڻ();
+            clause.jov = null;
+            clause.ጘ = null;
+          }
+        }
+        var Result = ParseFullExpression(scope);
+        if (Result == null)
+        {
+          scope.Host.HasFatalError = true;
+          return null;
+        }
+
+        clause.jow = Result;
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+        {
+          scope.ݩ.ӱ.ڍ();
+          break;
+        }
+
+        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+        {
+          scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+          scope.Host.HasFatalError = true;
+          return null;
+        }
+
+        scope.ݩ.ӱ.ڍ();
+      }
+
+      if (scope.ݩ.edd)
+      {
+        var Result2 = new ڄ.LambdaBlock();
+        Result2.jop = site;
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result2.ด);
+
+        return Result2;
+      }
+
+      return TypeSynthesizer.CreateAnonymousType(scope, site, scope.ݩ.ด);
+    }
+
+    internal static ᄿ ParseTypeReferenceOrDelegate(ScopeContext scope)
+    {
+      ڄ.ڎ type;
+      // These keywords start an anonymous object initializer, but only inside a method; outside
+      // one they fall through to type parsing.
+      if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)75) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)60))
+      {
+        if (scope.ᒆ != null)
+        {
+          var isAsync = scope.ݩ.ӱ.ڌ == (ځ.ڂ)60;
+          scope.ݩ.ӱ.ڍ();
+
+          return ParseObjectInitializer(scope,isAsync);
+        }
+      }
+
+      if (scope.ݩ.edd)
+      {
+        var Result = ParseFullExpression(scope);
+        if (Result == null)
+        {
+          return null;
+        }
+
+        var reference = new ڄ.DelegateReference();
+        reference.ด.ጷ(Result.ด);
+        if (!(Result is ڄ.TypedExpression))
+        {
+          reference.Expression = Result;
+        }
+        else
+        {
+          reference.ڍ = Result;
+        }
+
+        return reference;
+      }
+
+      if (((scope.ݩ.ӱ.jnt == (ځ.ڂ)176) && scope.ݩ.ӱ.ehx((ځ.ڂ)56,(ځ.ڂ)16)) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)117) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)35) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)118) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)174) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)171)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)177) && scope.ݩ.ӱ.ehx((ځ.ڂ)171,(ځ.ڂ)56)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)171) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)56)))
+      {
+        type = TypeParser.ParseTypeReference(scope,null,"","");
+        if (type == null)
+        {
+          return null;
+        }
+      }
+      else
+      {
+        if (!scope.Host.CheckUnitFeature(scope.ݩ,(ځ.ڂ)9,OpCode.ᢾ))
+        {
+          return null;
+        }
+
+        var location = new ڄ.ด();
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)location);
+        var names = ParseHelpers.ParseQualifiedName(scope,false);
+        if (names == null)
+        {
+          return null;
+        }
+
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23)
+        {
+          if (scope.ᓞ == (ڄ.ContextKind)14)
+          {
+            scope.ᓞ = (ڄ.ContextKind)4;
+          }
+          var typeArgs = ParseHelpers.ParseTypeNameList(scope);
+          if (typeArgs == null)
+          {
+            scope.Host.HasFatalError = true;
+            return null;
+          }
+
+          // Generic lookup uses the name with a backtick and the argument count in invariant
+          // digits; for example, the name List with 1 argument is looked up as "List`1".
+          type = TypeResolver.LookupTypeByName(scope,names[0] + "`" + typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo),names[1] + "`" + typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo),scope.ݩ);
+          if (type == null)
+          {
+            scope.Host.ReportError(location,(OpCode)9,names[0]+"<"+typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo)+">");
+            return null;
+          }
+
+          var generic = GenericBinder.Ⰵ(scope.ݩ,scope.ݩ,type,typeArgs);
+          if (generic == null)
+          {
+            return null;
+          }
+
+          if (!GenericBinder.Ⰶ(scope.ݩ,scope.ݩ,null,scope.ᙓ,generic as ڄ.GenericInstance,type,typeArgs))
+          {
+            return null;
+          }
+
+          type = generic;
+        }
+        else
+        {
+          type = TypeResolver.LookupTypeByName(scope,names[0],names[1],location);
+        }
+
+        if (type == null)
+        {
+          scope.Host.ReportError(location,(OpCode)9,names[0]);
+          return null;
+        }
+
+        type = ڄ.OverloadResolver.UnwrapLink(type);
+        while (scope.ݩ.ӱ.ڌ == (ځ.ڂ)12)
+        {
+          scope.ݩ.ӱ.ڍ();
+          if (!scope.Host.CheckUnitFeature(scope.ݩ,(ځ.ڂ)9,OpCode.ᢾ))
+          {
+            return null;
+          }
+
+          names[0] = scope.ݩ.ӱ.ڞ;
+          names[1] = scope.ݩ.ӱ.ڡ;
+
+          if ((type.GetNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]) == null))
+          {
+            scope.Host.ReportError(scope.ݩ,(OpCode)175,ڄ.ڇ.GetDisplayTypeName(type)+"."+names[1]);
+            return null;
+          }
+          scope.ݩ.ӱ.ڍ();
+          List<ڄ.ڎ> nestedArgs = null;
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23)
+          {
+            nestedArgs = ParseHelpers.ParseTypeNameList(scope);
+            if (nestedArgs == null)
+            {
+              return null;
+            }
+
+            var genericOuter = type as ڄ.GenericInstance;
+            if (genericOuter != null)
+            {
+              // A nested generic type takes the outer type's arguments in front of its own, and
+              // the candidate is chosen from the last one whose parameter count equals that total.
+              for (var i = 0; i < genericOuter.GenInstParamCount; i++)
+              {
+                nestedArgs.Insert(i,genericOuter.GetGenInstParam(i));
+              }
+            }
+            else
+            {
+              for (var i = 0; i < type.ᆸ; i++)
+              {
+                nestedArgs.Insert(i,(ڄ.ڎ)type.ᆹ(i));
+              }
+            }
+
+            var candidates = type.GetGenericNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]);
+            ڄ.ڎ nested = null;
+            if (candidates != null)
+            {
+              for (var j = candidates.Length - 1; j >= 0; j--)
+              {
+                if (candidates[j].ᆸ == nestedArgs.Count)
+                {
+                  nested = candidates[j];
+                  break;
+                }
+              }
+            }
+
+            if (nested == null)
+            {
+              scope.Host.ReportError(scope.ݩ,OpCode.ᤌ,"");
+              return null;
+            }
+
+            nested = GenericBinder.Ⰵ(scope.ݩ,scope.ݩ,nested,nestedArgs.ToArray());
+            if (nested == null)
+            {
+              return null;
+            }
+
+            if (!GenericBinder.Ⰶ(scope.ݩ,scope.ݩ,null,scope.ᙓ,(ڄ.GenericInstance)nested,((ڄ.GenericInstance)nested).ᇳ,((ڄ.GenericInstance)nested).ᔍ))
+            {
+              return null;
+            }
+
+            type = nested;
+          }
+          else
+          {
+            var nestedType = type.GetNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]);
+            if (nestedType == null)
+            {
+              scope.Host.ReportError(scope.ݩ,OpCode.ᤌ,"");
+              return null;
+            }
+            // A non-generic nested type inside a generic or instantiated outer type is closed over
+            // the outer type's arguments.
+            if ((type.ᆸ != 0) || (type.Kind == ڄ.ᄙ.ᓷ))
+            {
+              ڄ.ڎ[] outerArgs;
+              if (type.Kind == ڄ.ᄙ.ᓷ)
+              {
+                outerArgs = new ڄ.ڎ[type.GenInstParamCount];
+                for (var k = 0; k < outerArgs.Length; k++)
+                {
+                  outerArgs[k] = type.GetGenInstParam(k);
+                }
+              }
+              else
+              {
+                outerArgs = new ڄ.ڎ[type.ᆸ];
+                for (var k = 0; k < outerArgs.Length; k++)
+                {
+                  outerArgs[k] = type.ᆹ(k);
+                }
+              }
+
+              type = scope.Host.ᆺ(nestedType,outerArgs);
+            }
+          }
+        }
+      }
+
+      if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16)
+      {
+        var arrayAccess = new ڄ.ArrayAccessNode();
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)arrayAccess.ด);
+        arrayAccess.ৼ = type.GetAsSimpleArray();
+        if (!ParseDelimitedExpressionList(scope,true,arrayAccess.ሄ))
+        {
+          return null;
+        }
+
+        // Creating an array must give exactly one dimension; any other count is a fatal error, but
+        // the node is still returned.
+        if (arrayAccess.ሄ.ا != 1)
+        {
+          scope.Host.ReportError(scope.ݩ,OpCode.ᣟ,"1");
+          scope.Host.HasFatalError = true;
+        }
+
+        return arrayAccess;
+      }
+
+      var call = new ڄ.CallNode();
+      scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ด);
+      call.jji = type;
+      ڄ.NamedArgumentList namedArguments = null;
+      if (type.IsDelegate)
+      {
+        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)14)
+        {
+          scope.Host.ReportError(scope.ݩ,OpCode.ᤕ,"");
+          return null;
+        }
+
+        scope.ݩ.ӱ.ڍ();
+        var oldContext = scope.ᓞ;
+        // The delegate target is parsed in a special context depending on the method flag, and the
+        // previous context is restored before any failure returns.
+        scope.ᓞ = (ڄ.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
+        ᄿ target;
+        if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)112) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)143) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9))
+        {
+          target = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)2);
+        }
+        else
+        {
+          target = ParseFullExpression(scope);
+        }
+
+        scope.ᓞ = oldContext;
+        if (target == null)
+        {
+          return null;
+        }
+
+        call.jjn.ݯ().ո = target;
+        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)15)
+        {
+          scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+          return null;
+        }
+
+        scope.ݩ.ӱ.ڍ();
+        call.ᜨ = new ڄ.LocalVariableExpression();
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ᜨ.ด);
+        ((ڄ.LocalVariableExpression)call.ᜨ).ԛ = type;
+        call.jjl = (ڄ.CallKind)2;
+        call.dno("","");
+        call.ᒜ = type;
+        if (!CallBinder.ⲡ(scope.Host,scope,call))
+        {
+          return null;
+        }
+
+        return call;
+      }
+
+      if (ParseNamedArgumentList(scope,call.jjn,ref namedArguments))
+      {
+        call.jjh = namedArguments;
+        var requestedType = type;
+        // An interface with a coclass is created through that class and then cast back to the
+        // interface when the two types are not compatible.
+        if (type.IsInterface)
+        {
+          var coClass = type.CoClass;
+          if (coClass != null)
+          {
+            type = coClass;
+          }
+        }
+
+        // A value type with no arguments and no parameterless constructor becomes a default-value
+        // expression instead of a constructor call.
+        if (type.IsValueType && (type.Kind != ڄ.ᄙ.ᓶ) && (call.jjn.ا == 0))
+        {
+          var constructors = new ڄ.ᄖ();
+          type.GetConstructors(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,true),constructors);
+          for (var i = constructors.Count - 1; i >= 0; i--)
+          {
+            if (constructors.ᇑ(i).ᇠ != 0)
+            {
+              constructors.ᓬ(i);
+            }
+          }
+
+          if (constructors.Count == 0)
+          {
+            var defaultValue = new ڄ.NullableExpr(type);
+            defaultValue.ด.ጷ(call.ด);
+            return defaultValue;
+          }
+        }
+
+        if (!type.HasConstructor(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,true)))
+        {
+          if (type.IsInterface)
+          {
+            scope.Host.ReportError(scope.ݩ,(OpCode)190,ڄ.ڇ.GetDisplayTypeName(type));
+          }
+          else if (type is ڄ.GenericParameterSymbol)
+          {
+            scope.Host.ReportError(scope.ݩ,(OpCode)166,ڄ.ڇ.GetDisplayTypeName(type));
+          }
+          else
+          {
+            scope.Host.ReportError(scope.ݩ,(OpCode)167,ڄ.ڇ.GetDisplayTypeName(type));
+          }
+
+          scope.Host.HasFatalError = true;
+          return null;
+        }
+
+        // A metaclass type is created by calling New on its Instance and casting the result to the
+        // type it stands for.
+        if (type.IsMetaClassFor != null)
+        {
+          call.ᜨ = new ڄ.CallNode();
+          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ᜨ.ด);
+          ((ڄ.CallNode)call.ᜨ).jji = type;
+          ((ڄ.CallNode)call.ᜨ).dno("Instance","INSTANCE");
+          ((ڄ.CallNode)call.ᜨ).jjl = (ڄ.CallKind)6;
+          ((ڄ.CallNode)call.ᜨ).ᒜ = type;
+          if (!CallBinder.ⲡ(scope.Host,scope,(ڄ.CallNode)call.ᜨ))
+          {
+            return null;
+          }
+
+          call.jjl = (ڄ.CallKind)0;
+          call.dno("New","NEW");
+          call.ᒜ = scope.Host.UnknownType;
+          if (!CallBinder.ⲡ(scope.Host,scope,call))
+          {
+            return null;
+          }
+
+          var metaCast = new ڄ.UnaryNode();
+          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)metaCast.ด);
+          metaCast.ԛ = type.IsMetaClassFor;
+          metaCast.jjb = (ڄ.څ)2;
+          metaCast.jjc = call;
+          return metaCast;
+        }
+
+        call.ᜨ = new ڄ.LocalVariableExpression();
+        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ᜨ.ด);
+        ((ڄ.LocalVariableExpression)call.ᜨ).ԛ = type;
+        call.jjl = (ڄ.CallKind)2;
+        call.dno("","");
+        call.ᒜ = type;
+        call.jji = type;
+        if (CallBinder.ⲡ(scope.Host,scope,call))
+        {
+          if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
+          {
+            var cast = new ڄ.UnaryNode((ڄ.ᄿ)call,requestedType,(ڄ.څ)2);
+            cast.ด.ጷ(call.ด);
+            return cast;
+          }
+
+          return call;
+        }
+
+        scope.Host.HasFatalError = true;
+      }
+      return null;
+    }
+
+    internal static bool ParseDelimitedExpressionList(ScopeContext scope,bool brackets,ڄ.ArgumentList arguments)
+    {
+      ځ.ڂ openToken, closeToken;
+      if (brackets)
+      {
+        openToken = (ځ.ڂ)16;
+        closeToken = (ځ.ڂ)17;
+      }
+      else
+      {
+        openToken = (ځ.ڂ)14;
+        closeToken = (ځ.ڂ)15;
+      }
+
+      if (scope.ݩ.ӱ.ڌ == openToken)
+      {
+        scope.ݩ.ӱ.ڍ();
+        if (scope.ݩ.ӱ.ڌ == closeToken)
+        {
+          scope.ݩ.ӱ.ڍ();
+          return true;
+        }
+      }
+      else
+      {
+        return true;
+      }
+
+      // The member-access restriction is lifted inside the delimiters, and the saved flags are put
+      // back on every exit path.
+      var oldFlags = scope.ᙔ;
+      scope.ᙔ = scope.ᙔ & ~(ڄ.ModifierFlags)1;
+      for (;;)
+      {
+        var slot = arguments.ݯ();
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)92)
+        {
+          slot.ᗲ = ڄ.ᄣ.ፍ;
+          scope.ݩ.ӱ.ڍ();
+        }
+        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)69)
+        {
+          slot.ᗲ = ڄ.ᄣ.ፎ;
+          scope.ݩ.ӱ.ڍ();
+        }
+
+        slot.ո = ParseFullExpression(scope);
+        if (slot.ո == null)
+        {
+          scope.ᙔ = oldFlags;
+          return false;
+        }
+
+        if (scope.ݩ.ӱ.ڌ == closeToken)
+        {
+          scope.ݩ.ӱ.ڍ();
+          break;
+        }
+
+        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+        {
+          if (brackets)
+          {
+            scope.Host.ReportError(scope.ݩ,(OpCode)13,"");
+          }
+          else
+          {
+            scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+          }
+
+          scope.ᙔ = oldFlags;
+          return false;
+        }
+
+        scope.ݩ.ӱ.ڍ();
+      }
+
+      scope.ᙔ = oldFlags;
+      return true;
+    }
+
+    internal static bool ParseNamedArgumentList(ScopeContext scope,ڄ.ArgumentList arguments,ref ڄ.NamedArgumentList namedArguments)
+    {
+      if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)14)
+      {
+        scope.ݩ.ӱ.ڍ();
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+        {
+          scope.ݩ.ӱ.ڍ();
+          return true;
+        }
+      }
+      else
+      {
+        return true;
+      }
+
+      var hasNamedArguments = false;
+      for (;;)
+      {
+        ڄ.ArgumentSlot slot = null;
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)92)
+        {
+          slot = arguments.ݯ();
+          slot.ᗲ = ڄ.ᄣ.ፍ;
+          scope.ݩ.ӱ.ڍ();
+        }
+        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)69)
+        {
+          slot = arguments.ݯ();
+          slot.ᗲ = ڄ.ᄣ.ፎ;
+          scope.ݩ.ӱ.ڍ();
+        }
+        else
+        {
+          // Lookahead for a name followed by a colon-like token; if none is found, the position is
+          // rewound and the item is read as a positional argument.
+          scope.ݩ.ӱ.ں();
+          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9)
+          {
+            var name = scope.ݩ.ӱ.ڡ;
+            var text = scope.ݩ.ӱ.ڞ;
+            scope.ݩ.ӱ.ڍ();
+            if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)18)
+            {
+              scope.ݩ.ӱ.ڻ();
+            }
+            else
+            {
+              if (namedArguments == null)
+              {
+                namedArguments = new ڄ.NamedArgumentList();
+              }
+
+              hasNamedArguments = true;
+              var named = namedArguments.ݯ();
+              scope.ݩ.ӱ.ehu((ڄ.SourceLocation)named.ด);
+              scope.ݩ.ӱ.ڍ();
+              named.Initialize(name,text);
+              named.Value = ParseFullExpression(scope);
+              if (named.Value == null)
+              {
+                return false;
+              }
+
+              if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+              {
+                scope.ݩ.ӱ.ڍ();
+                break;
+              }
+
+              if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+              {
+                scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+                return false;
+              }
+
+              scope.ݩ.ӱ.ڍ();
+              continue;
+            }
+          }
+        }
+
+        if (slot == null)
+        {
+          slot = arguments.ݯ();
+        }
+
+        // A positional argument after named ones is reported as fatal, but parsing goes on.
+        if (hasNamedArguments)
+        {
+          scope.Host.ReportError(scope.ݩ,(OpCode)203,"");
+          scope.Host.HasFatalError = true;
+        }
+
+        slot.ո = ParseFullExpression(scope);
+        if (slot.ո == null)
+        {
+          return false;
+        }
+
+        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+        {
+          scope.ݩ.ӱ.ڍ();
+          break;
+        }
+
+        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+        {
+          scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+          return false;
+        }
+
+        scope.ݩ.ӱ.ڍ();
+      }
+
+      return true;
+    }
+
+    internal static ڄ.LocalVariableExpression ParseNativeTypeReference(ScopeContext scope)
+    {
+      var typeRef = TypeParser.ParseTypeReference(scope,null,"","");
+      if (typeRef == null)
+      {
+        return null;
+      }
+
+      if (typeRef.IsUnmanagedPtr)
+      { 
+        scope.Host.ReportError(scope.ݩ,OpCode.ᣣ,"");
+        return null;
+      }
+
+      var nk = new ڄ.LocalVariableExpression();
+      scope.ݩ.ӱ.ehu((ڄ.SourceLocation)nk.ด);
+      nk.ԛ = typeRef;
+
+      return nk;
+    }
+
+    /// <summary>
+    /// Follows the chain of typed-expression links until the next link is not typed, and returns
+    /// the last typed link.
+    /// </summary>
+    internal static ڄ.TypedExpression GetLastChainLink(ڄ.TypedExpression td)
+    {
+      ڄ.TypedExpression next;
+      do
+      { 
+        next = td.ڍ as ڄ.TypedExpression;
+        if (next != null)
+        {
+          td = next;
+        }
+      }
+      while (next != null);
+      return td;
+    }
+  }
+}

@@ -1,0 +1,1499 @@
+#pragma warning disable 162
+#pragma warning disable 219
+using ڄ;
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Text;
+using System.Globalization;
+
+
+namespace ڄ
+{
+	/// <summary>Helper class for user by the core compiler only</summary>
+	public sealed class Helpers
+	{
+		/// <summary>
+		/// The value is 1048576, that is 1 &lt;&lt; 20.
+		/// </summary>
+		public const int ExtendedFlagMask = (1024) * 1024;
+
+		public const int UnknownKind = -1;
+		public const int VoidKind = 0;
+		public const int BooleanKind = 1;
+		public const int CharKind = 2;
+		public const int Int8Kind = 3;
+		public const int UInt8Kind = 4;
+		public const int Int16Kind = 5;
+		public const int UInt16Kind = 6;
+		public const int Int32Kind = 7;
+		public const int UInt32Kind = 8;
+		public const int Int64Kind = 9;
+		public const int UInt64Kind = 10;
+		public const int Float32Kind = 11;
+		public const int Float64Kind = 12;
+		public const int StringKind = 13;
+		public const int PointerKind = 15;
+		public const int ByRefKind = 16;
+		public const int ValueTypeKind = 18;
+		public const int AnsiStringKind = 201;
+		public const int SerializedBlobKind = 202;
+		public const int ArrayKind = 203;
+		public const int SerializedSentinelKind = 204;
+
+		private Helpers() { }	// don't create instances, all stuff is static.
+
+		#region Type <-> White Island Metatadata Encoder/Decoders
+
+		public const string NewKeyword = "new";
+		public const string NewKeywordUpper = "NEW";
+
+		public const string GlobalSuffix = ".__Global";
+
+		public static readonly string ChromeSystemUpper = "BRANOMEX.CHROME.SYSTEM";
+		public static readonly string ChromeSystemNamespace = "BranoMex.Chrome.System";
+
+		public static readonly string PriraraSystemUpper = "BRANOMEX.PRIRARA.SYSTEM";
+		public static readonly string PriraraSystemNamespace = "BranoMex.Prirara.System";
+
+
+		public static string FormatMethod(MethodSymbol method)
+		{
+			return FormatMethod(null, method, null, true);
+		}
+
+		public static string FormatMethod(MethodSymbol method, bool withName)
+		{
+			return FormatMethod(null, method, null, withName);
+		}
+
+		/// <summary>
+		/// Produces the parenthesized type list used in documentation IDs. No parameters gives an
+		/// empty string, not "()". Each parameter with a non-zero modifier gets "@" appended.
+		/// </summary>
+		public static string FormatParameters(ᄢ parameters)
+		{
+			if (parameters == null || parameters.ᇠ == 0) return "";
+
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.Append('(');
+			for (int i = 0; i < parameters.ᇠ; i++)
+			{
+				if (i != 0) sb.Append(',');
+				sb.Append(FormatTypeName(parameters.ᇡ(i).ৼ));
+				if (parameters.ᇡ(i).ᇣ != 0) sb.Append("@");
+			}
+			sb.Append(')');
+			return sb.ToString();
+		}
+
+		public static string FormatTypeName(ڎ type)
+		{
+			if (type == null) return "";
+			switch (type.Kind)
+			{
+				// A parameter with an owner type is written with one backtick and its number, for
+				// example "`0". Any other parameter is written with two, for example "``0". This
+				// is the form documentation IDs use.
+				case ᄙ.ᓶ:
+					if (((GenericParameterSymbol)type).OwnerType != null)
+						return "`" + ((GenericParameterSymbol)type).ParameterNo.ToString(NumberFormatInfo.InvariantInfo);
+					else
+						return "``" + ((GenericParameterSymbol)type).ParameterNo.ToString(NumberFormatInfo.InvariantInfo);
+
+				case ᄙ.ᓷ:
+					string remaining = FormatTypeName(((GenericInstance)type).ᇳ);
+
+					StringBuilder result = new StringBuilder();
+					// Each backtick-plus-digits arity suffix in the generic definition's name is
+					// replaced by braces holding that many formatted arguments. Example:
+					// "Dictionary`2" with arguments A and B becomes "Dictionary{A,B}". A backtick
+					// at index 0 is not expanded, because the loop requires IndexOf to be greater
+					// than 0.
+					while (remaining.IndexOf('`') > 0)
+					{
+						int tick = remaining.IndexOf('`');
+						result.Append(remaining.Substring(0, tick));
+						result.Append('{');
+						int digits = 0;
+						while ((tick + 1 + digits < remaining.Length) && (remaining[tick + 1 + digits] >= '0' && remaining[tick + 1 + digits] <= '9'))
+							digits++;
+
+						// The digit run ends at the first non-digit or at the end of the string.
+						// If no digits follow the backtick, int.Parse throws.
+						int count = int.Parse(remaining.Substring(tick + 1, digits), NumberFormatInfo.InvariantInfo);
+						remaining = remaining.Substring(tick + 1 + digits);
+						tick = 0;
+						while (tick < count)
+						{
+							if (tick != 0) result.Append(',');
+							result.Append(FormatTypeName(type.GetGenInstParam(tick)));
+							tick++;
+						}
+						result.Append("}");
+					}
+					result.Append(remaining);
+					return result.ToString();
+
+				case ᄙ.ᓵ:
+					StringBuilder bounds = new StringBuilder();
+					bounds.Append(FormatTypeName(((ArrayType)type).ᔆ));
+					bounds.Append('[');
+					int[] lows = ((ArrayType)type).LowBounds;
+					int[] highs = ((ArrayType)type).HighBounds;
+					int dim;
+					for (dim = 0; dim < lows.Length; dim++)
+					{
+						if (dim != 0) bounds.Append(',');
+						bounds.Append(lows[dim]);
+						bounds.Append(':');
+						if (dim < highs.Length) bounds.Append(highs[dim]);
+					}
+					bounds.Append(']');
+					return bounds.ToString();
+
+				case ᄙ.ᓴ:
+					return FormatTypeName(((ArrayTypeBase)type).ᔆ) + "[]";
+
+				case ᄙ.ᓳ:
+					return FormatTypeName(((ManagedPointer)type).SubType) + "@";
+
+				case ᄙ.ᓲ:
+					return FormatTypeName(((UnmanagedPointer)type).SubType) + "*";
+
+				default:
+					if (type.NestedIn != null) return FormatTypeName(type.NestedIn) + "." + type.ᆷ;
+					return type.ᆷ;
+			}
+		}
+
+		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName)
+		{
+			return FormatMethod(context, method, genericArgs, withName, true, true);
+		}
+
+		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName, bool withOwner)
+		{
+			return FormatMethod(context, method, genericArgs, withName, withOwner, true);
+		}
+
+		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName, bool withOwner, bool tagAccessors)
+		{
+			return FormatMethod(context, method, genericArgs, withName, withOwner, tagAccessors, true);
+		}
+
+		public static string GetFullTypeName(ڎ type)
+		{
+			if (type == null) return "";
+			if (type.NestedIn != null) return GetFullTypeName(type.NestedIn) + "." + type.ᆷ;
+			return type.ᆷ;
+		}
+
+		/// <summary>
+		/// Builds documentation-comment IDs: "T:" for types, "F:" for fields, "P:" for properties,
+		/// "E:" for events and "M:" for methods. Null is returned for a null member, unknown kinds
+		/// and accessor methods.
+		/// </summary>
+		public static string GetDocumentationId(ᄓ member)
+		{
+			if (member == null) return null;
+
+			switch (member.ዿ)
+			{
+				case MemberKind.ৼ:
+					if (member is TypeLinkDefinition) return string.Format(CultureInfo.InvariantCulture, "T:{0}", ((TypeLinkDefinition)member).ᆷ);
+					else return string.Format(CultureInfo.InvariantCulture, "T:{0}", GetFullTypeName((ڎ)member));
+				case MemberKind.ᚂ:
+				case MemberKind.ᐁ:
+					return string.Format(CultureInfo.InvariantCulture, "F:{0}.{1}", GetFullTypeName(((ᄒ)member).ᇞ), ((ᄒ)member).irc);
+				case MemberKind.ᐈ:
+					return string.Format(CultureInfo.InvariantCulture, "P:{0}.{1}{2}", GetFullTypeName(((ᄕ)member).ᇞ), ((ᄕ)member).irc, FormatParameters((ᄕ)member));
+				case MemberKind.ሞ:
+					return string.Format(CultureInfo.InvariantCulture, "E:{0}.{1}", GetFullTypeName(((ᄑ)member).ᇞ), ((ᄑ)member).irc);
+				case MemberKind.ᏻ:
+					{
+						MethodSymbol method = (MethodSymbol)member;
+						switch (method.ᇪ)
+						{
+							case MethodKind2.Ꮣ:
+								// Static constructors become "#cctor" and instance constructors
+								// "#ctor". The name argument passed at index {1} is not used by
+								// these formats.
+								if (method.ፁ)
+									return string.Format(CultureInfo.InvariantCulture, "M:{0}.#cctor{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+
+								return string.Format(CultureInfo.InvariantCulture, "M:{0}.#ctor{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+							case MethodKind2.Ꮤ:
+								return string.Format(CultureInfo.InvariantCulture, "M:{0}.Finalize{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+							default:
+								if (method.ጽ)
+								{
+									string name = method.ᇒ;
+									// These prefixes are matched against the upper-case name. A
+									// match means an accessor, which gets no ID of its own here.
+									if (name.StartsWith("GET_", StringComparison.Ordinal) || name.StartsWith("SET_", StringComparison.Ordinal) || name.StartsWith("ADD_", StringComparison.Ordinal) ||
+									    name.StartsWith("REMOVE_", StringComparison.Ordinal) || name.StartsWith("RAISE_", StringComparison.Ordinal)) return null;
+									// For conversion operators, "~" and the return type are
+									// appended, because their overloads differ only by return
+									// type.
+									if (name == "OP_IMPLICIT" || name == "OP_EXPLICIT")
+										return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}~{3}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method), FormatTypeName(method.ᇥ.ৼ));
+
+									// The generic arity goes between the name and the parameter
+									// list. Example: "M:T.Foo``2(System.Int32)". This is why
+									// format index {3} comes before {2}.
+									if (method.ᆸ > 0)
+										return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}``{3}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method), method.ᆸ);
+									return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+								}
+								if (method.ᆸ > 0)
+									return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}``{3}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method), method.ᆸ);
+								return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+						}
+					}
+				default:
+					return null;
+			}
+		}
+
+		/// <summary>
+		/// Renders a method for messages. The owner is resolved against context when context has a
+		/// resolver. Generic parameters are shown in "&lt;...&gt;" and parameters in "(...)" only
+		/// when there are any.
+		/// </summary>
+		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName, bool withOwner, bool tagAccessors, bool withParamNames)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			ڎ type;
+			if (withName)
+			{
+				if (withOwner)
+				{
+					type = method.ᇞ;
+					if (context != null && context.iwg != null) type = type.iwg.ᇤ(context, genericArgs, type);
+
+					if (type.Kind == 0 && type.NestedIn != null)
+					{
+						// Types whose name starts with "@ITERATOR_" are shown as their outer type
+						// plus the remaining name, and the method part is dropped. 10 is the
+						// length of "@ITERATOR_". The prefix is tested on iwf but cut from ᆷ, so
+						// both must start with it.
+						if (type.iwf.StartsWith("@ITERATOR_"))
+						{
+							sb.Append(GetDisplayTypeName(type.NestedIn));
+							sb.Append(".");
+							sb.Append(type.ᆷ.Substring(10));
+							return sb.ToString();
+						}
+
+						// For a nested type of kind 0 whose IsMetaClassFor is set, the owner is
+						// shown as the containing type instead.
+						if (type.IsMetaClassFor != null) type = type.NestedIn;
+					}
+					sb.Append(GetDisplayTypeName(type));
+					sb.Append('.');
+				}
+
+				switch (method.ᇪ)
+				{
+					case MethodKind2.Ꮣ:
+						sb.Append("<Constructor>");
+						break;
+
+					case MethodKind2.Ꮤ:
+						sb.Append("<Finalizer>");
+						break;
+
+					default:
+						if (method.ጽ)
+						{
+							string name = method.irc;
+							// Accessor prefixes are cut by their length: 4 for get_, set_ and
+							// add_, 6 for raise_, 7 for remove_. The tag is added only when
+							// tagAccessors is set.
+							if (name.StartsWith("get_", StringComparison.Ordinal))
+							{
+								name = name.Substring(4);
+								if (tagAccessors) name = "<Read>" + name;
+							}
+							else if (name.StartsWith("set_", StringComparison.Ordinal))
+							{
+								name = name.Substring(4);
+								if (tagAccessors) name = "<Write>" + name;
+							}
+							else if (name.StartsWith("add_", StringComparison.Ordinal))
+							{
+								name = name.Substring(4);
+								if (tagAccessors) name = "<Add>" + name;
+							}
+							else if (name.StartsWith("raise_", StringComparison.Ordinal))
+							{
+								name = name.Substring(6);
+								if (tagAccessors) name = "<Raise>" + name;
+							}
+							else if (name.StartsWith("remove_", StringComparison.Ordinal))
+							{
+								name = name.Substring(7);
+								if (tagAccessors) name = "<Remove>" + name;
+							}
+							else if (name.StartsWith("op_", StringComparison.Ordinal))
+							{
+								// Operator names not listed here keep their "op_" form.
+								switch (name)
+								{
+									case "op_BitwiseAnd":
+										name = "<operator>BitwiseAnd";
+										break;
+									case "op_BitwiseOr":
+										name = "<operator>BitwiseOr";
+										break;
+									case "op_Decrement":
+										name = "<operator>Decrement";
+										break;
+									case "op_Increment":
+										name = "<operator>Increment";
+										break;
+									case "op_Modulus":
+										name = "<operator>Modulus";
+										break;
+									case "op_Multiply":
+										name = "<operator>Multiply";
+										break;
+									case "op_In":
+										name = "<operator>In";
+										break;
+									case "op_GreaterThan":
+										name = "<operator>Greater";
+										break;
+									case "op_GreaterThanOrEqual":
+										name = "<operator>GreaterOrEqual";
+										break;
+									case "op_LessThan":
+										name = "<operator>Less";
+										break;
+									case "op_LessThanOrEqual":
+										name = "<operator>LessOrEqual";
+										break;
+									case "op_Addition":
+										name = "<operator>Add";
+										break;
+									case "op_Division":
+										name = "<operator>Divide";
+										break;
+									case "op_Equality":
+										name = "<operator>Equal";
+										break;
+									case "op_UnaryPlus":
+										name = "<operator>Plus";
+										break;
+									case "op_LeftShift":
+										name = "<operator>ShiftLeft";
+										break;
+									case "op_RightShift":
+										name = "<operator>ShiftRight";
+										break;
+									case "op_Subtraction":
+										name = "<operator>Subtraction";
+										break;
+									case "op_OnesComplement":
+										name = "<operator>BitwiseNot";
+										break;
+									case "op_ExclusiveOr":
+										name = "<operator>BitwiseOr";
+										break;
+									case "op_UnaryNegation":
+										name = "<operator>Minus";
+										break;
+									case "op_Inequality":
+										name = "<operator>NotEqual";
+										break;
+								}
+							}
+							sb.Append(name);
+						}
+						else if (method is MethodDefinition definition && definition.ᇺ != null)
+						{
+							sb.Append(FormatDefinitionName(definition));
+						}
+						else
+							sb.Append(method.irc);
+						break;
+				}
+			}
+
+			if (method.ᆸ != 0)
+			{
+				sb.Append('<');
+				for (int i = 0; i < method.ᆸ; i++)
+				{
+					if (i != 0) sb.Append(',');
+					sb.Append(method.ᆹ(i).ᆷ);
+				}
+				sb.Append('>');
+			}
+
+			if (method.ᇠ > 0)
+			{
+				sb.Append('(');
+				for (int i = 0; i < method.ᇠ; i++)
+				{
+					// With parameter names the separator is "; ", as in "a: Int32; b: String".
+					// Without names it is a bare ",".
+					if (i != 0)
+					{
+						if (withParamNames) sb.Append("; ");
+						else sb.Append(',');
+					}
+
+					switch (method.ᇡ(i).ᇣ)
+					{
+						case ᄣ.ፎ:
+							sb.Append("var ");
+							break;
+						case ᄣ.ፍ:
+							sb.Append("out ");
+							break;
+					}
+
+					if (method.ᇡ(i).ᇢ) sb.Append("params ");
+
+					type = method.ᇡ(i).ৼ;
+
+					if (withParamNames)
+					{
+						string paramName = method.ᇡ(i).irc;
+						// Unnamed parameters are shown by position, as "param0", "param1", and so
+						// on.
+						if (paramName == null || paramName.Length == 0)
+							paramName = "param" + i.ToString(NumberFormatInfo.InvariantInfo);
+
+						sb.Append(paramName);
+
+						// When the parameter type is null, only the name is printed, with no ":
+						// type".
+						if (type != null)
+						{
+							sb.Append(": ");
+							if (context != null && context.iwg != null && type != null) type = type.iwg.ᇤ(context, genericArgs, type);
+							sb.Append(GetDisplayTypeName(type));
+						}
+					}
+					else
+					{
+						if (context != null && context.iwg != null && type != null) type = type.iwg.ᇤ(context, genericArgs, type);
+						sb.Append(GetDisplayTypeName(type));
+					}
+				}
+				sb.Append(')');
+			}
+
+			// The result type is appended as ": T" only when there is a result with a non-null
+			// type.
+			if (method.ᇥ != null && method.ᇥ.ৼ != null)
+			{
+				sb.Append(": ");
+				type = method.ᇥ.ৼ;
+				if (context != null && context.iwg != null) type = type.iwg.ᇤ(context, type);
+				sb.Append(GetDisplayTypeName(type));
+			}
+
+			return sb.ToString();
+		}
+
+		private static string FormatDefinitionName(MethodDefinition definition)
+		{
+			switch (definition.ᇪ)
+			{
+				case MethodKind2.Ꮣ:
+					return "<Constructor>";
+
+				case MethodKind2.Ꮤ:
+					return "<Finalizer>";
+
+				default:
+					if (definition.ጽ)
+					{
+						string name = definition.jap;
+						if (name.StartsWith("get_", StringComparison.Ordinal))
+						{
+							name = "<Read>" + name.Substring(4);
+						}
+						else if (name.StartsWith("set_", StringComparison.Ordinal))
+						{
+							name = "<Write>" + name.Substring(4);
+						}
+						else if (name.StartsWith("add_", StringComparison.Ordinal))
+						{
+							name = "<Add>" + name.Substring(4);
+						}
+						else if (name.StartsWith("raise_", StringComparison.Ordinal))
+						{
+							name = "<Raise>" + name.Substring(6);
+						}
+						else if (name.StartsWith("remove_", StringComparison.Ordinal))
+						{
+							name = "<Remove>" + name.Substring(7);
+						}
+						return name;
+					}
+					if (definition.ᇺ != null)
+						return FormatDefinitionName(definition.ᇺ) + "." + definition.jap;
+					return definition.jap;
+			}
+		}
+
+		#endregion
+
+		#region Strings
+
+		public static int GetStringHash(string value) { return value.GetHashCode(); }
+
+		/// <summary>
+		/// Takes one to four dot-separated parts. More than four parts throws before the try block,
+		/// so that case does not get the "Invalid Version" message. A missing or "*" minor part
+		/// becomes 0.
+		/// </summary>
+		public static ushort[] ParseVersion(string value)
+		{
+			string[] parts = value.Split('.');
+			if (parts.Length > 4 || parts.Length == 0) throw new Exception();
+
+			ushort[] version = new ushort[4];
+			try
+			{
+				version[0] = ushort.Parse(parts[0], NumberFormatInfo.InvariantInfo);
+				if (parts.Length < 2 || parts[1] == "*") version[1] = 0; else version[1] = ushort.Parse(parts[1], NumberFormatInfo.InvariantInfo);
+				// A missing or "*" build part becomes the number of days since 2000-01-01.
+				if (parts.Length < 3 || parts[2] == "*") version[2] = (ushort)(DateTime.Now - new DateTime(2000, 1, 1)).Days; else version[2] = ushort.Parse(parts[2], NumberFormatInfo.InvariantInfo);
+				// A missing or "*" revision becomes the seconds since midnight divided by 2, which
+				// stays at or below 43200 and so fits a ushort. Example: at 12:00 it is 21600.
+				if (parts.Length < 4 || parts[3] == "*") version[3] = (ushort)((DateTime.Now - DateTime.Today).TotalSeconds / 2); else version[3] = ushort.Parse(parts[3], NumberFormatInfo.InvariantInfo);
+				return version;
+			}
+			catch
+			{
+				throw new Exception("Invalid Version");
+			}
+		}
+
+		/// <summary>
+		/// '%' marks binary and '$' marks hexadecimal. Null, empty or unparsable input returns 0
+		/// with exceedsInt32 false, so a failure cannot be told apart from a literal 0.
+		/// </summary>
+		public static long ParseIntegerLiteral(string value, out bool exceedsInt32)
+		{
+			try
+			{
+				if (value == null || value.Length == 0)
+				{
+					exceedsInt32 = false;
+					return 0;
+				}
+
+				if (value[0] == '%')
+				{
+					// For binary and hex, the check is on digit count, not value: more than 32
+					// binary digits or more than 8 hex digits. Leading zeros therefore count.
+					exceedsInt32 = value.Length > 1 + 32;
+					return Convert.ToInt64(value.Substring(1), 2);
+				}
+				else if (value[0] == '$')
+				{
+					exceedsInt32 = value.Length > 1 + 8;
+					return Convert.ToInt64(value.Substring(1), 16);
+				}
+				else
+				{
+					long result = Convert.ToInt64(value, 10);
+					// A decimal literal is flagged only if it is unsigned and above int.MaxValue.
+					// A leading '-' is never flagged.
+					exceedsInt32 = ((result > int.MaxValue) || (result < 0)) && (!value.StartsWith("-", StringComparison.Ordinal));
+					return result;
+				}
+			}
+			catch
+			{
+				exceedsInt32 = false;
+				return 0;
+			}
+		}
+
+		/// <summary>
+		/// The first character is dropped as the literal's prefix. What remains is read as hex if
+		/// it starts with '$', otherwise as decimal. Values above 0xFFFF are truncated by the char
+		/// cast.
+		/// </summary>
+		public static char ParseCharLiteral(string value)
+		{
+			value = value.Substring(1);
+			if (value.IndexOf('$') == 0)
+				return (char)int.Parse(value.Substring(1), System.Globalization.NumberStyles.HexNumber);
+			return (char)int.Parse(value, NumberFormatInfo.InvariantInfo);
+		}
+
+		public static ڎ ResolveOwnerType(AspectDeclaration aspect)
+		{
+			if (aspect.ᗤ != null) return aspect.ᗤ;
+			if (aspect.ᗣ == null) return null;
+			return aspect.ᗣ.ᇞ;
+		}
+
+		/// <summary>
+		/// Array-kind types and enums count as primitive. Void and string do not.
+		/// </summary>
+		public static bool IsPrimitiveType(ڎ type)
+		{
+			if ((type.ል == ArrayKind) || (type.IsEnum)) return true;
+			switch (type.ል)
+			{
+				case BooleanKind:
+				case CharKind:
+				case Int8Kind:
+				case UInt8Kind:
+				case Int16Kind:
+				case UInt16Kind:
+				case Int32Kind:
+				case UInt32Kind:
+				case Int64Kind:
+				case UInt64Kind:
+				case Float32Kind:
+				case Float64Kind:
+				case PointerKind:
+				case ByRefKind:
+					return true;
+			}
+			return false;
+		}
+
+		private static string Unescape(string value)
+		{
+			char[] chars = value.ToCharArray();
+			System.Text.StringBuilder sb = new StringBuilder(chars.Length + 4);
+			for (int i = 0; i < chars.Length; i++)
+			{
+				if (chars[i] == '\\')
+				{
+					i++;
+					if (i >= chars.Length) return null;
+					switch (chars[i])
+					{
+						case '"':
+							sb.Append('"');
+							continue;
+
+						case '\\':
+							sb.Append('\\');
+							break;
+
+						default:
+							return null;
+					}
+				}
+				else
+					sb.Append(chars[i]);
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// For two or more characters, the first and last are removed. Doubled quotes of the kind
+		/// used by the first character are then collapsed. The last character is not checked.
+		/// Strings of length 0 or 1 are returned unchanged.
+		/// </summary>
+		public static string Unquote(string value)
+		{
+			if (value.Length > 1)
+			{
+				if (value[0] == '\"') value = value.Substring(1, value.Length - 2).Replace("\"\"", "\"");
+				else value = value.Substring(1, value.Length - 2).Replace("''", "'");
+			}
+			return value;
+		}
+
+		static Helpers()
+		{
+			InitUpperCaseTable();
+		}
+
+		private static void InitUpperCaseTable()
+		{
+			// The table maps ASCII 'a'..'z' (97..122) to 'A'..'Z' (65..90) and every other code
+			// below 128 to itself.
+			UpperCaseTable = new char[128];
+			// only upchars (a-z); 128-, 65- are fixed and hence an optimization
+			for (int i = 0; i < 128; i++)
+				UpperCaseTable[i] = (char)i;
+
+			for (int c = 97; c <= 122; c++)
+				UpperCaseTable[c] = (char)(65 + (c - 97));
+		}
+
+		public static char[] UpperCaseTable;
+
+		#endregion
+
+		#region Naming and rendering internal (-> external) names
+
+		public static string GetDisplayTypeName(ڎ type)
+		{
+			return GetDisplayTypeName(type, true, false);
+		}
+
+		public static string GetDisplayTypeName(ڎ type, bool withGenericParams)
+		{
+			return GetDisplayTypeName(type, withGenericParams, false);
+		}
+
+		/// <summary>
+		/// Modified types are unwrapped first. An integer-range type stops the unwrapping and is
+		/// shown as "low .. high". A null type gives "&lt;unknown type&gt;".
+		/// </summary>
+		public static string GetDisplayTypeName(ڎ type, bool withGenericParams, bool nestedSlash)
+		{
+			while ((type != null) && (type.Kind == ᄙ.ᓺ))
+			{
+				if (type.IsIntegerRange)
+					return type.Low + " .. " + type.High;
+
+				// assume modified types are not important
+				type = ((ModifiedType)type).ModActualType;
+			}
+
+			if (type == null) return "<unknown type>";
+
+			if (type.IsMetaClassFor != null) return "class of " + GetDisplayTypeName(type.IsMetaClassFor, withGenericParams, nestedSlash);
+
+			switch (type.Kind)
+			{
+				case ᄙ.ᓻ:
+					return type.FullName;
+
+				case ᄙ.ᓿ:
+					return "dynamic";
+
+				case ᄙ.ᓷ:
+					if (type.IsQueryableSequence)
+					{
+						return "queryable sequence of " + GetDisplayTypeName(type.GetGenInstParam(0));
+					}
+					else if (type.IsParallelSequence)
+					{
+						return "parallel sequence of " + GetDisplayTypeName(type.GetGenInstParam(0));
+					}
+					else if (type.IsSequence)
+					{
+						return "sequence of " + GetDisplayTypeName(type.GetGenInstParam(0));
+					}
+					else if (type.IsFuture)
+					{
+						if (type.GenInstParamCount == 0) return "future";
+						else return "future " + GetDisplayTypeName(type.GetGenInstParam(0));
+					}
+					else if (type.IsNullable)
+					{
+						return "nullable " + GetDisplayTypeName(((NullableType)type).ป);
+					}
+					else
+					{
+						string name = GetDisplayTypeName(type.GenInstType, false) + "<";
+						for (int i = 0; i < type.GenInstParamCount; i++)
+						{
+							if (i != 0) name += ",";
+							name += GetDisplayTypeName(type.GetGenInstParam(i));
+						}
+						name += ">";
+						return name;
+					}
+
+				case ᄙ.ᓶ:
+					return ((GenericParameterSymbol)type).ᆷ;
+
+				case ᄙ.ᓲ:
+					return "^" + GetDisplayTypeName(type.SubType);
+
+				case ᄙ.ᓵ:
+					int[] lows = type.LowBounds;
+					int[] highs = type.HighBounds;
+					string text = "array[";
+					int dim;
+					for (dim = 0; dim < lows.Length; dim++)
+					{
+						if (dim != 0) text += ", ";
+						text += lows[dim] + "..";
+						if (dim < highs.Length) text += highs[dim];
+					}
+					text += "] of " + GetDisplayTypeName(type.SubType);
+					return text;
+
+				case ᄙ.ᓴ:
+					return "array of " + GetDisplayTypeName(type.SubType);
+
+				case ᄙ.ᓳ:
+					return "^" + GetDisplayTypeName(type.SubType); // unlike in C#, using C++"ish" style ^
+
+				default:
+					if (type.Kind == 0 && type is AnonymousType) return "<anonymous type>";
+					if (type.NestedIn != null)
+					{
+						if (nestedSlash)
+							return GetDisplayTypeName(type.NestedIn) + "/" + type.ᆷ;
+						else
+							return GetDisplayTypeName(type.NestedIn) + "." + type.ᆷ;
+					}
+
+					string typeName = type.ᆷ;
+					if (typeName == null) return "";
+					// The backtick arity suffix is removed. Generic parameter names are added only
+					// when withGenericParams is set.
+					if ((type.ᆸ != 0) && (typeName.IndexOf('`') != -1))
+					{
+						typeName = typeName.Substring(0, typeName.IndexOf('`'));
+						if (withGenericParams)
+						{
+							typeName += "<";
+							for (int k = 0; k < type.ᆸ; k++)
+							{
+								if (k != 0) typeName += ",";
+								typeName += type.ᆹ(k).ᆷ;
+							}
+							typeName += ">";
+						}
+					}
+
+					if (typeName.EndsWith(".__Global", StringComparison.Ordinal)) return typeName.Substring(0, typeName.Length - ".__Global".Length + 1) + "<Global>";
+					return typeName;
+			}
+		}
+
+		#endregion
+
+		#region Constants
+
+		/// <summary>
+		/// Both constants must have ᗵ set. They are equal only if both are constant handles with
+		/// the same jhw, or both are argument loads with the same ᙹ.
+		/// </summary>
+		public static bool AreSameConstant(ᄿ first, ᄿ second)
+		{
+			if (!second.ᗵ || !first.ᗵ)
+				return false;
+
+			if ((first.ValueKind == ValueKind.ᘄ && second.ValueKind == ValueKind.ᘄ && ((ConstantHandle)first).jhw == ((ConstantHandle)second).jhw) ||
+			    (first.ValueKind == ValueKind.ᘇ && second.ValueKind == ValueKind.ᘇ && ((ArgumentLoad)first).ᙹ == ((ArgumentLoad)second).ᙹ))
+				return true;
+			return false;
+		}
+
+		#endregion
+
+		#region Refactoring, C# style
+
+		/// <summary>
+		/// Out and var parameters count as the same here: only by-ref versus by-value must agree.
+		/// The overload below instead requires the exact same modifier.
+		/// </summary>
+		public static bool ParametersMatch(ڎ context, MethodDefinition first, MethodSymbol second, bool checkReturnType, bool ignoreStatic)
+		{
+			var resolver = first.jan.iwg;
+			if (checkReturnType)
+			{
+				ڎ firstType = resolver.ᇤ(context, first.ᇥ.ৼ);
+				ڎ secondType = resolver.ᇤ(context, second.ᇥ.ৼ);
+				if (!OverloadResolver.ذ(firstType, secondType, true))
+					return false;
+			}
+			// Differing parameter counts fail. Differing static-ness fails unless ignoreStatic is
+			// set.
+			if (first.ᇠ != second.ᇠ) return false;
+
+			if (first.ፁ != second.ፁ && !ignoreStatic) return false;
+
+			for (int i = 0; i < first.ᇠ; i++)
+			{
+				var firstParam = first.ᇡ(i);
+				var secondParam = second.ᇡ(i);
+
+				ڎ firstType = resolver.ᇤ(context, firstParam.ৼ);
+				ڎ secondType = resolver.ᇤ(context, secondParam.ৼ);
+				if (OverloadResolver.ذ(firstType, secondType, true)
+				    && ((firstParam.ᇣ == ᄣ.ፍ || firstParam.ᇣ == ᄣ.ፎ) == (secondParam.ᇣ == ᄣ.ፍ || secondParam.ᇣ == ᄣ.ፎ)))
+					continue;
+				return false;
+			}
+
+			return true;
+		}
+
+		public static bool ParametersMatch(OverloadResolver resolver, ڎ context, MethodSymbol first, MethodSymbol second, bool checkReturnType, bool ignoreStatic)
+		{
+			if (checkReturnType)
+			{
+				ڎ firstType = resolver.ᇤ(context, first.ᇥ.ৼ);
+				ڎ secondType = resolver.ᇤ(context, second.ᇥ.ৼ);
+				if (!OverloadResolver.ذ(firstType, secondType, false))
+					return false;
+			}
+			if (first.ᇠ != second.ᇠ) return false;
+
+			if (first.ፁ != second.ፁ && !ignoreStatic) return false;
+
+			for (int idx = 0; idx < first.ᇠ; idx++)
+			{
+				var firstPr = first.ᇡ(idx);
+				var sndPr = second.ᇡ(idx);
+
+				ڎ firstType = resolver.ᇤ(context, firstPr.ৼ);
+				ڎ secondType = resolver.ᇤ(context, sndPr.ৼ);
+				if (OverloadResolver.ذ(firstType, secondType, false)
+				    && (firstPr.ᇣ == sndPr.ᇣ))
+					continue;
+
+				return false;
+			}
+			return true;
+		}
+
+		#endregion
+
+		#region Scoping
+
+		public static ᄔ GetTypeRelation(DisplayContext context, ڎ target, bool allowInherited)
+		{
+			return GetTypeRelation((ڎ)(context == null ? null : context.irh), target, allowInherited);
+		}
+
+		public static ᄔ GetTypeRelation(บ scope, ڎ target, bool allowInherited)
+		{
+			if (scope.ᒆ == null)
+				return GetTypeRelation(scope.ᙓ, target, allowInherited);
+			else
+				return GetTypeRelation(scope.ᒆ, target, allowInherited);
+		}
+
+		/// <summary>
+		/// Computes the access relation of scope to target. Both types are first normalized through
+		/// SelfType. A generic-parameter target is replaced by ᓛ, and if that is null the result is
+		/// ᔁ.
+		/// </summary>
+		public static ᄔ GetTypeRelation(ڎ scope, ڎ target, bool allowInherited)
+		{
+			if (scope != null && scope.Kind == 0) scope = scope.SelfType;
+			if (target != null && target.Kind == 0) target = target.SelfType;
+			else if (target.Kind == ᄙ.ᓶ)
+			{
+				target = ((GenericParameterSymbol)target).ᓛ;
+				if (target == null)
+					return ᄔ.ᔁ;
+			}
+
+			ᄔ relation;
+			if (scope == target)
+				relation = ᄔ.ᔀ;
+			else if (scope != null && allowInherited && target.IsCompatibleWith(scope, null))
+			{
+				relation = ᄔ.Ꮋ;
+				if (target != null && (target.Kind == 0 || (target.Kind == ᄙ.ᓷ && target.GenInstType.Kind == 0)))
+					relation |= ᄔ.Ꮌ;
+			}
+			else
+			{
+				relation = ᄔ.ᔁ;
+				ڎ baseTarget = target;
+				// A generic instance is reduced to its definition before the kind-0 test. This
+				// lets instances of the same definition get the Ꮌ flag.
+				if (baseTarget != null && baseTarget.Kind == ᄙ.ᓷ)
+					baseTarget = ((GenericInstance)baseTarget).ᇳ;
+				if (baseTarget != null && baseTarget.Kind == 0)
+				{
+					relation |= ᄔ.Ꮌ;
+					// Ꮉ and Ꮈ are added only when the target's MetaClass is the scope itself or
+					// the scope's generic definition.
+					if ((baseTarget.MetaClass == scope) || ((scope != null) && scope.Kind == ᄙ.ᓷ && baseTarget.MetaClass == ((GenericInstance)scope).ᇳ))
+						relation |= ᄔ.Ꮉ | ᄔ.Ꮈ;
+				}
+			}
+
+			if (scope != null && scope.NestedIn != null)
+			{
+				ڎ outer = scope.NestedIn;
+				// For a generic nested scope, the outer instance is rebuilt from the scope's first
+				// outer.ᆸ arguments. The outer scope's relation is then merged with inheritance
+				// allowed.
+				if (outer.ᆸ > 0 && scope.Kind == ᄙ.ᓷ)
+				{
+					ڎ[] outerArgs = new ڎ[outer.ᆸ];
+					for (int i = 0; i < outerArgs.Length; i++) outerArgs[i] = scope.GetGenInstParam(i);
+
+					relation |= GetTypeRelation(outer.iwg.ᆺ(outer, outerArgs), target, true);
+				}
+				else
+					relation |= GetTypeRelation(scope.NestedIn, target, true);
+			}
+
+			if (target != null && target.NestedIn != null)
+			{
+				// The relation to the target's outer type is merged only if the target's nested
+				// access allows it from here, and Ꮉ is never carried over.
+				ᄔ outerRelation = GetTypeRelation(scope, target.NestedIn, allowInherited);
+				if (IsAccessible(target.NestedAccess, outerRelation))
+					relation |= outerRelation & ~ᄔ.Ꮉ;
+			}
+
+			return relation;
+		}
+
+		public static ᄔ BuildRelationFlags(bool inherited, bool sameAssembly)
+		{
+			ᄔ flags = ᄔ.ᔁ;
+			if (sameAssembly) flags = flags | ᄔ.Ꮌ;
+			if (inherited) flags = flags | ᄔ.Ꮋ;
+			return flags;
+		}
+		#endregion
+
+		#region Codegen
+
+		public static bool IsFloatKind(int kind) { if ((kind == Float64Kind) || (kind == Float32Kind)) return true; return false; }
+
+		/// <summary>
+		/// Only the unsigned integer kinds and ByRef match here. The signed kinds are not included.
+		/// </summary>
+		public static bool IsIntegerKindCode(int kind)
+		{
+			switch (kind)
+			{
+				case UInt8Kind:
+				case UInt16Kind:
+				case UInt32Kind:
+				case UInt64Kind:
+				case ByRefKind:
+					return true;
+			}
+			return false;
+		}
+
+		public static bool IsIntegerKind(int kind)
+		{
+			if ((kind == UInt8Kind) || (kind == Int8Kind) || (kind == UInt16Kind) || (kind == Int16Kind) || (kind == UInt32Kind) || (kind == Int32Kind) || (kind == UInt64Kind) || (kind == Int64Kind) || (kind == ByRefKind) || (kind == PointerKind))
+				return true;
+			return false;
+		}
+
+		public static bool IsNumericKind(int kind) { return IsIntegerKind(kind) || IsFloatKind(kind); }
+
+		/// <summary>
+		/// The size class counts up with width: 0 for 8-bit, 1 for 16-bit, 2 for 32-bit, 3 for
+		/// 64-bit, 4 for pointers and by-refs, and 5 for everything else.
+		/// </summary>
+		public static int GetSizeClass(int kind)
+		{
+			switch (kind)
+			{
+				case Int8Kind:
+				case UInt8Kind:
+					return 0;
+
+				case Int16Kind:
+				case UInt16Kind:
+					return 1;
+
+				case Int32Kind:
+				case UInt32Kind:
+					return 2;
+
+				case Int64Kind:
+				case UInt64Kind:
+					return 3;
+
+				case PointerKind:
+				case ByRefKind:
+					return 4;
+
+				default:
+					return 5;
+			}
+		}
+
+		public static uint GetUnsignedValue(چ value, ref bool overflow)
+		{
+			int kind = value.ԛ.ል;
+			if (kind == CharKind)
+				return value.ڙ;
+			else
+				return value.ښ;
+		}
+
+		public static int GetSignedValue(چ value, ref bool overflow)
+		{
+			int kind = value.ԛ.ል;
+			if (kind == CharKind)
+				return value.ڙ;
+			else
+				return (int)value.ښ;
+		}
+
+		#endregion
+
+		#region White Island metadata
+
+		/// <summary>
+		/// Writes a length prefix of 1, 2 or 4 bytes, big-endian. Below 127 it is one plain byte.
+		/// Below 16383 it is two bytes with the top bit of the first set. Otherwise it is four
+		/// bytes with the top two bits of the first set. Example: 300 becomes 0x81 0x2C, since 300
+		/// &gt;&gt; 8 = 1, 1 | 128 = 129, and 300 &amp; 255 = 44.
+		/// </summary>
+		public static void WriteCompressedLength(System.IO.Stream stream, int length)
+		{
+			byte[] bytes = new byte[4];
+			if (length < 127)
+			{
+				stream.WriteByte((byte)length);
+			}
+			else if (length < 16383)
+			{
+				bytes[0] = (byte)((length >> 8) | 128);
+				bytes[1] = (byte)(length & 255);
+				stream.Write(bytes, 0, 2);
+			}
+			else
+			{
+				// In the four-byte form, lengths at or above 2^30 would collide with the 192
+				// marker bits, so callers must stay below that.
+				bytes[0] = (byte)((length >> 24) | 192);
+				bytes[1] = (byte)((length >> 16) & 255);
+				bytes[2] = (byte)((length >> 8) & 255);
+				bytes[3] = (byte)(length & 255);
+				stream.Write(bytes, 0, 4);
+			}
+		}
+
+		/// <summary>
+		/// Serializes a constant for binary metadata. A null type writes the single byte 255 and
+		/// nothing else. Numbers go through BitConverter, so they are written in the host's byte
+		/// order.
+		/// </summary>
+		public static void WriteValue(System.IO.Stream stream, ڎ type, چ value)
+		{
+			if (type == null)
+			{
+				stream.WriteByte((byte)255);
+				return;
+			}
+
+			byte[] bytes;
+			if (type.IsArray)
+			{
+				bytes = new byte[4];
+				// A null array is written as four 255 bytes, which read as a length of -1. This
+				// keeps it apart from an empty array, whose length is 0.
+				if (value.AsArray == null)
+				{
+					bytes[0] = 255;
+					bytes[1] = 255;
+					bytes[2] = 255;
+					bytes[3] = 255;
+					stream.Write(bytes, 0, 4);
+					return;
+				}
+				bytes = BitConverter.GetBytes(value.AsArray.Length);
+				stream.Write(bytes, 0, 4);
+				ڎ elementType = type.SubType;
+				// Elements of the value-type kind carry their own type, so each one is preceded by
+				// its type code. If the code cannot be written, or its kind is zero, an exception
+				// is thrown. The cast to MemoryStream means this path only works on a
+				// MemoryStream.
+				if (elementType.ል == ValueTypeKind)
+				{
+					for (int i = 0; i < value.AsArray.Length; i++)
+					{
+						if (!ValidatorBase.WriteTypeCode((System.IO.MemoryStream)stream, value.AsArray[i].ԛ, value.AsArray[i].ڎ))
+							throw new System.Exception();
+						if (value.AsArray[i].ڎ == 0)
+							throw new System.Exception();
+						WriteValue(stream, value.AsArray[i].ԛ, value.AsArray[i]);
+					}
+				}
+				else
+				{
+					for (int i = 0; i < value.AsArray.Length; i++)
+					{
+						WriteValue(stream, elementType, value.AsArray[i]);
+					}
+				}
+			}
+			else if (type.ል == ArrayKind)
+			{
+				// The array kind here is written as its element type with the same value, with no
+				// length prefix.
+				WriteValue(stream, type.SubType, value);
+			}
+			else
+			{
+				switch (type.ል)
+				{
+					case VoidKind:
+						stream.WriteByte((byte)255);
+						break;
+
+					case Int8Kind:
+					case UInt8Kind:
+						stream.WriteByte(value.ڐ);
+						break;
+
+					case Int16Kind:
+					case UInt16Kind:
+						bytes = BitConverter.GetBytes(value.ڙ);
+						stream.Write(bytes, 0, 2);
+						break;
+
+					case Int32Kind:
+					case UInt32Kind:
+						bytes = BitConverter.GetBytes(value.ښ);
+						stream.Write(bytes, 0, 4);
+						break;
+
+					case Int64Kind:
+					case UInt64Kind:
+						bytes = BitConverter.GetBytes(value.ڛ);
+						stream.Write(bytes, 0, 8);
+						break;
+
+					case CharKind:
+						bytes = BitConverter.GetBytes(value.ڑ);
+						stream.Write(bytes, 0, 2);
+						break;
+
+					case AnsiStringKind:
+						bytes = Encoding.UTF8.GetBytes(value.AsAnsiString);
+						WriteCompressedLength(stream, bytes.Length);
+						stream.Write(bytes, 0, bytes.Length);
+						break;
+
+					case StringKind:
+						// A null string is the single byte 255. A non-null string is a compressed
+						// UTF-8 byte count followed by the bytes, so an empty string writes a
+						// single 0 byte.
+						if (value.ژ == null)
+							stream.WriteByte((byte)255);
+						else
+						{
+							bytes = Encoding.UTF8.GetBytes(value.ژ);
+							WriteCompressedLength(stream, bytes.Length);
+							stream.Write(bytes, 0, bytes.Length);
+						}
+						break;
+
+					case Float32Kind:
+						bytes = BitConverter.GetBytes(value.ڗ);
+						stream.Write(bytes, 0, 4);
+						break;
+
+					case Float64Kind:
+						bytes = BitConverter.GetBytes(value.ڒ);
+						stream.Write(bytes, 0, 8);
+						break;
+
+					case BooleanKind:
+						if (value.ڏ)
+							stream.WriteByte((byte)1);
+						else
+							stream.WriteByte((byte)0);
+						break;
+
+					// Any kind not listed, such as pointers, has no encoding, and the throw aborts
+					// the write.
+					default:
+						throw new System.Exception();
+				}
+			}
+		}
+
+		#endregion
+
+		#region Specialized casts
+
+		public static object[] ToObjectArray(string[] values)
+		{
+			object[] result = new Object[values.Length];
+			for (int i = 0; i < values.Length; i++) result[i] = values[i];
+			return result;
+		}
+
+
+		#endregion
+		#region Asserts
+
+		/// <summary>
+		/// visibility 0 needs Ꮉ. ፅ needs both Ꮌ and Ꮋ, ፈ needs either, ፇ needs Ꮋ and ፆ needs Ꮌ.
+		/// </summary>
+		public static bool IsAccessible(ᄡ visibility, ᄔ relation)
+		{
+			switch (visibility)
+			{
+				case ᄡ.ፉ:
+				case ᄡ.ፊ:
+					return true; // these two by design don't have any requirements
+
+				case ᄡ.ፇ:
+					return (relation & ᄔ.Ꮋ) != 0;
+				case ᄡ.ፈ:
+					return (relation & ᄔ.Ꮋ) != 0 || (relation & ᄔ.Ꮌ) != 0;
+				case ᄡ.ፆ:
+					return (relation & ᄔ.Ꮌ) != 0;
+				case ᄡ.ፅ:
+					return ((relation & ᄔ.Ꮌ) != 0) && ((relation & ᄔ.Ꮋ) != 0);
+			}
+			return visibility == 0 && (relation & ᄔ.Ꮉ) != 0;
+		}
+
+		#endregion
+		#region Weirdos
+
+		/// <summary>
+		/// A generic instance is reduced to its definition before the external check. Ꮉ is always
+		/// cleared, while Ꮇ is cleared only for external types.
+		/// </summary>
+		public static ᄔ ClearExternalFlags(ڎ type, ᄔ relation)
+		{
+			if (type != null && type.Kind == ᄙ.ᓷ) type = ((GenericInstance)type).ᇳ;
+			if (type != null && type.IsExternal)
+				relation = relation & ~(ᄔ.Ꮇ);
+
+			relation = relation & ~(ᄔ.Ꮉ);
+
+			return relation;
+		}
+
+		/// <summary>
+		/// Upper-cases ASCII in place. The scan runs from the end. The first character above 127,
+		/// other than 160 (no-break space), abandons the fast path and upper-cases the whole
+		/// original string with the invariant culture. Pure ASCII input never touches culture data.
+		/// </summary>
+		public static string ToUpperFast(string value)
+		{
+			if (value == null) return null;
+			char[] chars = value.ToCharArray(0, value.Length);
+			bool nonAscii = false;
+			for (int i = chars.Length - 1; i >= 0; i--)
+			{
+				if (chars[i] >= 'a' && chars[i] <= 'z')
+				{
+					chars[i] = (char)(chars[i] - 32);
+				}
+				else if (chars[i] > 127 && chars[i] != 160)
+				{
+					nonAscii = true;
+					break;
+				}
+			}
+			if (nonAscii)
+			{
+				return value.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+			}
+			else
+				return new string(chars);
+		}
+
+		public static string ToLowerFast(string value)
+		{
+			if (value == null) return null;
+			char[] chars = value.ToCharArray(0, value.Length);
+			bool nonAscii = false;
+			for (int i = chars.Length - 1; i >= 0; i--)
+			{
+				if (chars[i] >= 'A' && chars[i] <= 'Z')
+				{
+					chars[i] = (char)(chars[i] + 32);
+				}
+				else if (chars[i] > 127 && chars[i] != 160)
+				{
+					nonAscii = true;
+					break;
+				}
+			}
+			if (nonAscii)
+			{
+				return value.ToLowerInvariant();
+			}
+			else
+				return new string(chars);
+		}
+
+		/// <summary>
+		/// Changes only 'a'..'z' and leaves every other character as it is. Unlike ToUpperFast, it
+		/// never falls back to culture rules.
+		/// </summary>
+		public static string ToUpperSimple(string value)
+		{
+			if (value == null) return null;
+			char[] chars = value.ToCharArray(0, value.Length);
+			for (int i = chars.Length - 1; i >= 0; i--)
+			{
+				if (chars[i] >= 'a' && chars[i] <= 'z')
+				{
+					chars[i] = (char)(chars[i] - 32);
+				}
+			}
+			return new string(chars);
+		}
+
+		/// <summary>
+		/// The lookups use upper-case keys, so a candidate counts as taken whatever its case.
+		/// Candidates are tried in order: the base name, then base1 to base9999. After that a
+		/// random suffix is appended without checking whether it is free.
+		/// </summary>
+		public static string MakeUniqueName(ClassSymbol owner, string baseName)
+		{
+			if (baseName == null || baseName == "") baseName = "@Temp_";
+			if (owner.ᖄ(ToUpperFast(baseName), null, LookupFlags.ኂ, false) == null) return baseName;
+			for (int i = 1; i < 10000; i++)
+				if (owner.ᖄ(ToUpperFast(baseName) + i.ToString(NumberFormatInfo.InvariantInfo), null, LookupFlags.ኂ, false) == null) return baseName + i.ToString(NumberFormatInfo.InvariantInfo);
+
+			return baseName + new Random().Next().ToString(NumberFormatInfo.InvariantInfo);
+		}
+
+		public static string ToLowerSimple(string value)
+		{
+			char[] chars = value.ToCharArray(0, value.Length);
+			for (int i = chars.Length - 1; i >= 0; i--)
+			{
+				if (chars[i] >= 'A' && chars[i] <= 'Z')
+				{
+					chars[i] = (char)(chars[i] + 32);
+				}
+			}
+			return new string(chars);
+		}
+
+		/// <summary>
+		/// Joins the formatted abstract methods with ", ". No abstract methods gives an empty
+		/// string.
+		/// </summary>
+		public static string GetAbstractMethodList(ڎ type)
+		{
+			ᄖ methods = new ᄖ();
+			type.GetAbstractMethods(methods);
+			if (methods.Count == 0)
+				return "";
+
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.Append(FormatMethod(methods.ᇑ(0)));
+			for (int i = 1; i < methods.Count; i++)
+			{
+				sb.Append(", ");
+				sb.Append(FormatMethod(methods.ᇑ(i)));
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Wraps the value in single quotes and doubles any single quote inside it.
+		/// </summary>
+		internal static string QuoteString(string value)
+		{
+			return "'" + value.Replace("'", "''") + "'";
+		}
+
+		#endregion
+	}
+}

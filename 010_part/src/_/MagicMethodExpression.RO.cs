@@ -1,0 +1,893 @@
+namespace ᅂ
+{
+    using System;
+    using System.CodeDom;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Runtime.CompilerServices;
+    using ڄ;
+
+    internal class IntrinsicResolver
+    {
+        private IntrinsicResolver()
+        {
+        }
+
+        internal static ڄ.ExpressionNode BuildTypeCast(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        {
+            // Future-typed arguments are first bound through a delegate invoke, so the assigned
+            // test checks the produced value rather than the future itself; a null bind makes the
+            // whole call fail.
+            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            if ((type != null) && type.IsFuture)
+            {
+                ڄ.ExpressionNode invoked = context.Host.BindDelegateInvoke(context.Method, expression, type);
+                if (invoked == null)
+                {
+                    return null;
+                }
+                expression = invoked;
+            }
+            // A non-nullable value type can never be unassigned, so the test is reported as always
+            // true. Generic parameters only count when they are constrained to value types, and
+            // nodes without a valid source position get no warning.
+            if ((((type != null) && type.IsValueType) && !type.IsNullable) && (((type.Kind != ڄ.TypeKind.GenericParameter) || type.HasIsValueTypeConstraint) && expression.Position.IsValid))
+            {
+                context.Host.AddWarning(expression, ڄ.NodeKind.BooleanAlwaysEvaluatesTo, "true");
+            }
+            ڄ.UnaryNode unary = new ڄ.UnaryNode();
+            unary.Position.Assign(expression.Position);
+            unary.Operator = ڄ.UnaryOperator.IsAssigned;
+            unary.Operand = expression;
+            unary.Type = context.Host.CharType;
+            return unary;
+        }
+
+        internal static ڄ.ExpressionNode BuildFutureCheck(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        {
+            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            // This intrinsic accepts only future types; anything else, including an unresolved
+            // null type, is reported as a type mismatch with "future" as the expected type.
+            if ((type == null) || !type.IsFuture)
+            {
+                context.Host.AddDiagnostic(expression, ڄ.ErrorCode.TypeMismatch, ڄ.TypeHelper.GetDisplayTypeName(type) + "|future");
+                return null;
+            }
+            ڄ.UnaryNode unary = new ڄ.UnaryNode();
+            unary.Position.Assign(expression.Position);
+            unary.Operator = ڄ.UnaryOperator.IsAssigned;
+            unary.Operand = expression;
+            unary.Type = context.Host.CharType;
+            return unary;
+        }
+
+        /// <summary>
+        /// Builds "source assigned ? expression : 0", so a missing source yields zero instead of
+        /// evaluating the expression.
+        /// </summary>
+        internal static ڄ.ExpressionNode BuildCopyCall(ᅂ.ScopeContext context, ڄ.ExpressionNode expression, ڄ.ExpressionNode source)
+        {
+            ڄ.ConditionalExpression result = new ڄ.ConditionalExpression();
+            result.TrueValue = expression;
+            result.FalseValue = new ڄ.ConstantNode();
+            ((ڄ.ConstantNode) result.FalseValue).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+            ((ڄ.ConstantNode) result.FalseValue).Value.Int32Value = 0;
+            result.ResultType = context.Host.Int32ValueType;
+            result.Condition = new ڄ.UnaryNode();
+            ((ڄ.UnaryNode) result.Condition).Operand = source;
+            ((ڄ.UnaryNode) result.Condition).Operator = ڄ.UnaryOperator.IsAssigned;
+            ((ڄ.UnaryNode) result.Condition).Type = context.Host.GetPrimitiveType(1);
+            // The condition and the false constant are created without positions, so they all take
+            // the expression's position so that diagnostics point at the call.
+            result.Position.Assign(expression.Position);
+            result.FalseValue.Position.Assign(expression.Position);
+            result.Condition.Position.Assign(expression.Position);
+            return result;
+        }
+
+        internal static ڄ.ExpressionNode BuildCollectionSource(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        {
+            ڄ.CastExpression cast;
+            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            // Values with primitive code 13 are accepted directly; other values must be arrays,
+            // subtypes of the anonymous object type, or compatible with the lazy value type or a
+            // generic instance of the task base type.
+            if ((type != null) && (type.PrimitiveCode == 13))
+            {
+                cast = new ڄ.CastExpression();
+                cast.Operand = expression;
+                cast.Position.Assign(expression.Position);
+            }
+            else
+            {
+                bool isArrayLike = (type != null) && (type.IsArray || ڄ.OverloadResolver.IsSubtypeOf(type, context.Host.AnonymousObjectType, false));
+                // When the host has no lazy value type, the collection check is never true, so
+                // only array-like values pass.
+                bool isCollection = (type != null) && (context.Host.LazyValueType != null) && (context.Host.LazyValueType.IsCompatibleWith(type, null) || ((context.Host.TaskBaseType != null) && (context.Host.FindGenericInstance(context.Host.TaskBaseType, type) != null)));
+                if (!isArrayLike && !isCollection)
+                {
+                    context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|String/Array/ICollection");
+                    return null;
+                }
+                cast = new ڄ.CastExpression();
+                cast.Operand = expression;
+                cast.Position.Assign(expression.Position);
+            }
+            // The cast node is resolved here, so callers receive a typed node or null after a
+            // diagnostic.
+            if (!CallBinder.ResolveExpression(context.Host, context, cast))
+            {
+                return null;
+            }
+            return cast;
+        }
+
+        internal static ڄ.ExpressionNode BuildLowBound(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        {
+            long low;
+            ڄ.TypeReference valueType;
+            ڄ.ConstantNode result = null;
+            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            // When the argument names a type rather than a value, the bound comes from that type
+            // itself instead of from the value's type.
+            if (expression.ValueKind == ڄ.ValueKind.Type)
+            {
+                type = ((ڄ.LocalVariableExpression) expression).Type;
+            }
+            low = 0L;
+            valueType = null;
+            // Integer subranges report their own declared low bound, and the constant is typed
+            // with the subrange's base type.
+            if ((type != null) && type.IsIntegerRange)
+            {
+                low = type.Low;
+                valueType = ((ڄ.IntegerSubrangeType) type).BaseType;
+            }
+            else if ((type != null) && ڄ.TypeHelper.IsIntegerType(type.PrimitiveCode))
+            {
+                valueType = type;
+                // Each integer primitive code maps to the minimum of that integer type; codes that
+                // are not listed keep the low of 0 set above.
+                switch (type.PrimitiveCode)
+                {
+                    case 4:
+                        low = 0L;
+                        break;
+
+                    case 3:
+                        low = -128L;
+                        break;
+
+                    case 5:
+                        low = -32768L;
+                        break;
+
+                    case 6:
+                        low = 0L;
+                        break;
+
+                    case 7:
+                        low = -2147483648L;
+                        break;
+
+                    case 8:
+                        low = 0L;
+                        break;
+
+                    case 9:
+                        low = long.MinValue;
+                        break;
+
+                    case 10:
+                        low = 0L;
+                        break;
+                }
+            }
+            else if ((type != null) && (type.PrimitiveCode == 203))
+            {
+                low = type.Low;
+                valueType = type;
+            }
+            else
+            {
+                if ((type == null) || !type.IsArray)
+                {
+                    context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COSimpleType + "/Array");
+                    return null;
+                }
+                if (type.Kind == ڄ.TypeKind.DynamicArray)
+                {
+                    low = 0L;
+                }
+                else
+                {
+                    int[] lowBounds;
+                    lowBounds = type.LowBounds;
+                    // Arrays with no recorded low bounds are treated as starting at 0.
+                    if ((lowBounds == null) || (lowBounds.Length == 0))
+                    {
+                        low = 0L;
+                    }
+                    else if (lowBounds.Length > 1)
+                    {
+                        context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COSimpleType + "/Array");
+                        return null;
+                    }
+                    else
+                    {
+                        low = lowBounds[0];
+                    }
+                }
+            }
+            result = new ڄ.ConstantNode();
+            // With no value type chosen, which is the array path, the constant falls back to
+            // primitive code 7.
+            if (valueType != null)
+            {
+                result.Value = new ڄ.ConstantValue(valueType);
+            }
+            else
+            {
+                result.Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+            }
+            // The bound is always written through the 64-bit slot, whatever the constant's type
+            // is.
+            result.Value.Int64Value = low;
+            result.Position.Assign(expression.Position);
+            return result;
+        }
+
+        internal static ڄ.ExpressionNode BuildHighBound(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        {
+            int lowBound;
+            ڄ.ExpressionNode result = null;
+            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            if (expression.ValueKind == ڄ.ValueKind.Type)
+            {
+                type = ((ڄ.LocalVariableExpression) expression).Type;
+            }
+            if ((type != null) && type.IsIntegerRange)
+            {
+                // A subrange without a base type falls back to the 32-bit value type for its
+                // constant.
+                result = new ڄ.ConstantNode();
+                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue((((ڄ.IntegerSubrangeType) type).BaseType != null) ? ((ڄ.IntegerSubrangeType) type).BaseType : context.Host.Int32ValueType);
+                ((ڄ.ConstantNode) result).Value.Int64Value = type.High;
+                ((ڄ.ConstantNode) result).Position.Assign(expression.Position);
+            }
+            else if ((type != null) && ڄ.TypeHelper.IsIntegerType(type.PrimitiveCode))
+            {
+                result = new ڄ.ConstantNode();
+                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue(type);
+                ((ڄ.ConstantNode) result).Position.Assign(expression.Position);
+                // Each code writes its maximum through the slot of matching width; codes that are
+                // not listed leave the constant with its default value.
+                switch (type.PrimitiveCode)
+                {
+                    case 4:
+                        ((ڄ.ConstantNode) result).Value.ByteValue = 0xff;
+                        break;
+
+                    case 3:
+                        ((ڄ.ConstantNode) result).Value.SByteValue = 0x7f;
+                        break;
+
+                    case 5:
+                        ((ڄ.ConstantNode) result).Value.Int16Value = 0x7fff;
+                        break;
+
+                    case 6:
+                        ((ڄ.ConstantNode) result).Value.UInt16Value = 0xffff;
+                        break;
+
+                    case 7:
+                        ((ڄ.ConstantNode) result).Value.Int32Value = 0x7fffffff;
+                        break;
+
+                    case 8:
+                        ((ڄ.ConstantNode) result).Value.UInt32Value = 0xffffffff;
+                        break;
+
+                    case 9:
+                        ((ڄ.ConstantNode) result).Value.Int64Value = 0x7fffffffffffffffL;
+                        break;
+
+                    case 10:
+                        ((ڄ.ConstantNode) result).Value.UInt64Value = 0xffffffffffffffffL;
+                        break;
+                }
+            }
+            else if ((type != null) && (type.PrimitiveCode == 203))
+            {
+                result = new ڄ.ConstantNode();
+                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue(type);
+                ((ڄ.ConstantNode) result).Value.Int64Value = type.High;
+                ((ڄ.ConstantNode) result).Position.Assign(expression.Position);
+            }
+            else
+            {
+                if ((type == null) || !type.IsArray)
+                {
+                    context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|Simple Type/Array");
+                    return null;
+                }
+                // The high bound of an array is computed from its length, so the operand is first
+                // turned into the same node that the length intrinsic produces; a null result
+                // means a diagnostic was already added.
+                expression = ᅂ.IntrinsicResolver.BuildCollectionSource(context, expression);
+                if (expression == null)
+                {
+                    return null;
+                }
+                // The subtraction node is built before the low bound is known and is patched
+                // below, once the array's bounds have been inspected.
+                result = new ڄ.BinaryNode();
+                ((ڄ.BinaryNode) result).Left = expression;
+                ((ڄ.BinaryNode) result).Position.Assign(expression.Position);
+                ((ڄ.BinaryNode) result).Operator = ڄ.BinaryOperator.Subtract;
+                ((ڄ.BinaryNode) result).Right = new ڄ.ConstantNode();
+                ((ڄ.ConstantNode) ((ڄ.BinaryNode) result).Right).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+                ((ڄ.ConstantNode) ((ڄ.BinaryNode) result).Right).Value.Int32Value = 1;
+                // Dynamic arrays always start at index 0, so their declared bounds are not
+                // consulted.
+                if (type.Kind == ڄ.TypeKind.DynamicArray)
+                {
+                    lowBound = 0;
+                }
+                else
+                {
+                    int[] lowBounds;
+                    lowBounds = type.LowBounds;
+                    if ((lowBounds == null) || (lowBounds.Length == 0))
+                    {
+                        lowBound = 0;
+                    }
+                    else if (lowBounds.Length > 1)
+                    {
+                        context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|Simple Type/Array");
+                        return null;
+                    }
+                    else
+                    {
+                        lowBound = lowBounds[0];
+                    }
+                }
+                ((ڄ.ConstantNode) ((ڄ.BinaryNode) result).Right).Value.Int32Value -= lowBound;
+                // Resolution may replace the node, so it is passed by ref and the returned result
+                // is whatever it leaves behind.
+                if (!ᅂ.ExpressionBinder.ResolveValueRef(context.Host, context, ref result))
+                {
+                    return null;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Despite the name, primitive codes with a known fixed width produce an int constant
+        /// holding their byte size. For example, codes 9 and 10 give 8 and code 0 gives 0. Every
+        /// other type becomes a node that carries the type for later resolution.
+        /// </summary>
+        internal static ڄ.ExpressionNode BuildDefaultValue(ᅂ.ScopeContext context, ڄ.TypeReference type, ڄ.SourcePosition position)
+        {
+            int size;
+            ڄ.ExpressionNode result;
+            size = -1;
+            switch (type.PrimitiveCode)
+            {
+                case 0:
+                    size = 0;
+                    break;
+
+                case 1:
+                case 3:
+                case 4:
+                    size = 1;
+                    break;
+
+                case 2:
+                case 5:
+                case 6:
+                    size = 2;
+                    break;
+
+                case 7:
+                case 8:
+                    size = 4;
+                    break;
+
+                case 9:
+                case 10:
+                    size = 8;
+                    break;
+
+                case 11:
+                    size = 4;
+                    break;
+
+                case 12:
+                    size = 8;
+                    break;
+            }
+            if (size != -1)
+            {
+                result = new ڄ.ConstantNode();
+                result.Position.Assign(position);
+                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+                ((ڄ.ConstantNode) result).Value.Int32Value = size;
+                return result;
+            }
+            result = new ڄ.ReturnExpression();
+            result.Position.Assign(position);
+            ((ڄ.ReturnExpression) result).Type = type;
+            return result;
+        }
+
+        internal static ڄ.ResolveResult ResolveIntrinsicCall(CompilerProject project, ᅂ.ScopeContext context, ref ڄ.ExpressionNode expression, string name, ڄ.ArrayExpression2 genericArguments, ڄ.LambdaExpression parameters)
+        {
+            int id;
+            // The hash is compared first as a cheap filter; each branch below also compares the
+            // full name, so two names that share a hash never select the wrong intrinsic.
+            id = ڄ.TypeHelper.GetStringHash(name);
+            // Generic arguments and parameters are resolved before any name is checked, so a
+            // failure here returns Failed even for names that turn out not to be intrinsics.
+            if (!CallBinder.ResolveGenericArguments(project, context, genericArguments))
+            {
+                return ڄ.ResolveResult.Failed;
+            }
+            if (!CallBinder.ResolveParameters(project, context, parameters, false))
+            {
+                return ڄ.ResolveResult.Failed;
+            }
+            if ((id == SpecialFunctions.UnquoteId) && (name == SpecialFunctions.UnquoteName))
+            {
+                // Unquote takes at most one generic argument, which is optional, and exactly one
+                // parameter; that parameter is wrapped together with the optional type.
+                if ((genericArguments != null) && (genericArguments.Elements.Count != 1))
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = new ڄ.TypeOfExpression(parameters.Parameters[0].Value, (genericArguments != null) ? ((ڄ.TypeReference) genericArguments.Elements[0]) : null);
+                ((ڄ.TypeOfExpression) expression).Position.Assign(parameters.Position);
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.CoalesceId) && (name == SpecialFunctions.CoalesceName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                // An empty list and a single argument are reported separately: the first as a
+                // missing identifier, the second as needing "2+" parameters.
+                if ((parameters == null) || (parameters.Parameters.Count == 0))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.IdentifierExpected, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if (parameters.Parameters.Count < 2)
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.InvalidNumberOfParameters, "2+");
+                    return ڄ.ResolveResult.Failed;
+                }
+                ڄ.CompositeValue composite;
+                composite = new ڄ.CompositeValue();
+                composite.Position.Assign(parameters.Position);
+                // Items are resolved in source order, and resolution stops at the first one that
+                // fails, before any initializer validation runs.
+                for (int index = 0; index < parameters.Parameters.Count; index++)
+                {
+                    ڄ.ExpressionNode item;
+                    item = parameters.Parameters[index].Value;
+                    if (!CallBinder.ResolveExpression(project, context, item))
+                    {
+                        return ڄ.ResolveResult.Failed;
+                    }
+                    composite.Items.Add(item, null, ڄ.ItemKind.Positional);
+                }
+                // The combined items are checked as one initializer, which is where their types
+                // must agree.
+                if (!project.ValidateInitializerItems(context, composite))
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = composite;
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.TypeOfId) && (name == SpecialFunctions.TypeOfName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count == 0))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.IdentifierExpected, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if (parameters.Parameters.Count > 1)
+                {
+                    project.ReportError(parameters.Parameters[1].Value.Position, ᅂ.OpCode.IdentifierExpected, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                // A type name yields that referenced type. Self yields the declaring type of the
+                // current method, or the current type outside a method. A type-valued expression
+                // yields its type. Anything else is an error.
+                if ((parameters.Parameters[0].Value != null) && (ڄ.ValueKind.TypeName == parameters.Parameters[0].Value.ValueKind))
+                {
+                    expression = new ڄ.ParameterExpression();
+                    expression.Position.Assign(parameters.Position);
+                    ((ڄ.ParameterExpression) expression).Type = ((ڄ.TypeNameExpression) parameters.Parameters[0].Value).ReferencedType;
+                    return ڄ.ResolveResult.Handled;
+                }
+                if (ڄ.ValueKind.Self == parameters.Parameters[0].Value.ValueKind)
+                {
+                    expression = new ڄ.ParameterExpression();
+                    expression.Position.Assign(parameters.Position);
+                    if (context.Method != null)
+                    {
+                        ((ڄ.ParameterExpression) expression).Type = context.Method.DeclaringType;
+                    }
+                    else
+                    {
+                        ((ڄ.ParameterExpression) expression).Type = context.CurrentType;
+                    }
+                    return ڄ.ResolveResult.Handled;
+                }
+                if (ڄ.ValueKind.Type == parameters.Parameters[0].Value.ValueKind)
+                {
+                    expression = new ڄ.ParameterExpression();
+                    expression.Position.Assign(parameters.Position);
+                    ((ڄ.ParameterExpression) expression).Type = ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type;
+                    return ڄ.ResolveResult.Handled;
+                }
+                project.ReportError(parameters.Parameters[0].Value.Position, ᅂ.OpCode.TypeOrExpressionExpected, "");
+                return ڄ.ResolveResult.Failed;
+            }
+            if ((id == SpecialFunctions.ValueOrDefaultId) && (name == SpecialFunctions.ValueOrDefaultName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || ((parameters.Parameters.Count != 1) && (parameters.Parameters.Count != 2)))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                ڄ.ExpressionNode defaultValue;
+                defaultValue = null;
+                // The default argument is resolved before the value, so its errors are reported
+                // first.
+                if (parameters.Parameters.Count == 2)
+                {
+                    defaultValue = parameters.Parameters[1].Value;
+                    if (!CallBinder.ResolveExpression(project, context, defaultValue))
+                    {
+                        return ڄ.ResolveResult.Failed;
+                    }
+                }
+                if (!CallBinder.ResolveExpression(project, context, parameters.Parameters[0].Value))
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                ڄ.TypeReference nullableType = context.Host.GetArgumentType(context.Method, parameters.Parameters[0].Value);
+                // Only nullable types have an underlying value, and the default must be assignable
+                // to that first generic argument.
+                if ((nullableType == null) || !nullableType.IsNullable)
+                {
+                    project.AddDiagnostic(parameters.Parameters[0].Value, ڄ.ErrorCode.TypeMismatch, ڄ.TypeHelper.GetDisplayTypeName(nullableType) + "|Nullable type");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((defaultValue != null) && !project.IsAssignable(((ڄ.NullableType) nullableType).GenericArguments[0], context.Host.GetArgumentType(context.Method, defaultValue)))
+                {
+                    project.AddDiagnostic(defaultValue, ڄ.ErrorCode.TypeMismatch, ڄ.TypeHelper.GetDisplayTypeName(context.Host.GetArgumentType(context.Method, defaultValue)) + "|" + ڄ.TypeHelper.GetDisplayTypeName(((ڄ.NullableType) nullableType).GenericArguments[0]));
+                    return ڄ.ResolveResult.Failed;
+                }
+                // The call is built as an instance call on the nullable value, with both the
+                // upper-case and the original name set, and then bound like any ordinary method
+                // call.
+                expression = new ڄ.CallNode();
+                expression.Position.Assign(parameters.Parameters[0].Value.Position);
+                ((ڄ.CallNode) expression).Kind = ڄ.CallKind.Instance;
+                ((ڄ.CallNode) expression).UpperName = "GETVALUEORDEFAULT";
+                ((ڄ.CallNode) expression).TargetType = nullableType;
+                ((ڄ.CallNode) expression).Name = "GetValueOrDefault";
+                if (defaultValue != null)
+                {
+                    ((ڄ.CallNode) expression).Arguments.Add().Value = defaultValue;
+                }
+                ((ڄ.CallNode) expression).Instance = parameters.Parameters[0].Value;
+                if (!CallBinder.ResolveCall(project, context, (ڄ.CallNode) expression))
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.OrdId) && (name == SpecialFunctions.OrdName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = new ڄ.UnaryNode();
+                expression.Position.Assign(parameters.Position);
+                ((ڄ.UnaryNode) expression).Operator = ڄ.UnaryOperator.Convert;
+                ڄ.TypeReference operandType;
+                operandType = context.Host.GetArgumentType(context.Method, parameters.Parameters[0].Value);
+                // Enums convert to their underlying type, or to the 32-bit value type when none is
+                // recorded. Code 2 converts to the 64-bit type, and every other operand converts
+                // to primitive code 8.
+                if ((operandType != null) && operandType.IsEnum)
+                {
+                    ((ڄ.UnaryNode) expression).Type = operandType.UnderlyingType;
+                    if (((ڄ.UnaryNode) expression).Type == null)
+                    {
+                        ((ڄ.UnaryNode) expression).Type = project.Int32ValueType;
+                    }
+                }
+                else
+                {
+                    if ((operandType != null) && (operandType.PrimitiveCode == 2))
+                    {
+                        ((ڄ.UnaryNode) expression).Type = project.Int64Type;
+                    }
+                    else
+                    {
+                        ((ڄ.UnaryNode) expression).Type = project.GetPrimitiveType(8);
+                    }
+                }
+                ((ڄ.UnaryNode) expression).Operand = parameters.Parameters[0].Value;
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.SizeOfId) && (name == SpecialFunctions.SizeOfName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                // Size-of accepts only a type, not a value. For non-value types, an error is
+                // raised unless the method is unsafe or there is no current method, and that error
+                // also marks the project as fatally failed.
+                if (ڄ.ValueKind.Type != parameters.Parameters[0].Value.ValueKind)
+                {
+                    project.AddDiagnostic(parameters.Position, ڄ.ErrorCode.TypeMismatch, BranoMex.Prirara.Compiler.Properties.Resources.COValue + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COType);
+                    return ڄ.ResolveResult.Failed;
+                }
+                if (!((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.IsValueType && ((context.Method != null) && !context.Method.IsUnsafe))
+                {
+                    project.ReportError(parameters, ᅂ.OpCode.UnsafeCodeRequired, "");
+                    project.HasFatalError = true;
+                }
+                // The node is still built after the unsafe error, so resolution reports Handled
+                // and does not go on to fail a second time.
+                expression = ᅂ.IntrinsicResolver.BuildDefaultValue(context, ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type, parameters.Position);
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.ChrId) && (name == SpecialFunctions.ChrName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = new ڄ.UnaryNode();
+                expression.Position.Assign(parameters.Position);
+                ((ڄ.UnaryNode) expression).Operator = ڄ.UnaryOperator.Convert;
+                ((ڄ.UnaryNode) expression).Type = project.GetPrimitiveType(2);
+                ((ڄ.UnaryNode) expression).Operand = parameters.Parameters[0].Value;
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.DefaultId) && (name == SpecialFunctions.DefaultName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if (ڄ.ValueKind.Type != parameters.Parameters[0].Value.ValueKind)
+                {
+                    project.AddDiagnostic(parameters.Position, ڄ.ErrorCode.TypeMismatch, BranoMex.Prirara.Compiler.Properties.Resources.COValue + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COType);
+                    return ڄ.ResolveResult.Failed;
+                }
+                // The listed primitive codes get a typed constant holding the type's default.
+                // Other value types get a nullable-style default node, and reference types get a
+                // literal node.
+                switch (((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.PrimitiveCode)
+                {
+                    case 1:
+                    case 2:
+                    case 3:
+                    case 4:
+                    case 5:
+                    case 6:
+                    case 7:
+                    case 8:
+                    case 9:
+                    case 10:
+                    case 11:
+                    case 12:
+                    case 15:
+                    case 0x10:
+                        expression = new ڄ.ConstantNode();
+                        ((ڄ.ConstantNode) expression).Value = new ڄ.ConstantValue(((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type);
+                        break;
+
+                    case 13:
+                    case 14:
+                    default:
+                        if (((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.IsValueType)
+                        {
+                            expression = new ڄ.NullableExpr(((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type);
+                        }
+                        else
+                        {
+                            expression = new ڄ.LiteralNode();
+                        }
+                        break;
+                }
+                expression.Position.Assign(parameters.Position);
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.IifId) && (name == SpecialFunctions.IifName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                // The false branch is optional; with only two parameters it is left unset for the
+                // conditional resolver to handle.
+                if ((parameters == null) || ((parameters.Parameters.Count != 2) && (parameters.Parameters.Count != 3)))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = new ڄ.ConditionalExpression();
+                ((ڄ.ConditionalExpression) expression).Condition = parameters.Parameters[0].Value;
+                ((ڄ.ConditionalExpression) expression).TrueValue = parameters.Parameters[1].Value;
+                if (parameters.Parameters.Count > 2)
+                {
+                    ((ڄ.ConditionalExpression) expression).FalseValue = parameters.Parameters[2].Value;
+                }
+                // The resolver may replace the conditional node, so it is passed by ref.
+                if (!ᅂ.ExpressionBinder.ResolveConditional(project, context, 0, ref expression))
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.AssignedId) && (name == SpecialFunctions.AssignedName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = ᅂ.IntrinsicResolver.BuildTypeCast(context, parameters.Parameters[0].Value);
+                if (expression == null)
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.FutureAssignedId) && (name == SpecialFunctions.FutureAssignedName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = ᅂ.IntrinsicResolver.BuildFutureCheck(context, parameters.Parameters[0].Value);
+                if (expression == null)
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.LengthId) && (name == SpecialFunctions.LengthName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                // Length is exactly the cast node built for collection sources, already resolved.
+                expression = ᅂ.IntrinsicResolver.BuildCollectionSource(context, parameters.Parameters[0].Value);
+                if (expression == null)
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.LowId) && (name == SpecialFunctions.LowName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = ᅂ.IntrinsicResolver.BuildLowBound(context, parameters.Parameters[0].Value);
+                if (expression == null)
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                return ڄ.ResolveResult.Handled;
+            }
+            if ((id == SpecialFunctions.HighId) && (name == SpecialFunctions.HighName))
+            {
+                if (genericArguments != null)
+                {
+                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                if ((parameters == null) || (parameters.Parameters.Count != 1))
+                {
+                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    return ڄ.ResolveResult.Failed;
+                }
+                expression = ᅂ.IntrinsicResolver.BuildHighBound(context, parameters.Parameters[0].Value);
+                if (expression == null)
+                {
+                    return ڄ.ResolveResult.Failed;
+                }
+                return ڄ.ResolveResult.Handled;
+            }
+            // NotHandled tells the caller the name is not one of these intrinsics, so it goes on
+            // with ordinary call resolution; Failed means it was one and an error was already
+            // reported.
+            return ڄ.ResolveResult.NotHandled;
+        }
+    }
+}

@@ -1,0 +1,84 @@
+namespace ڄ
+{
+	/// <summary>
+	/// Generic instance whose single type argument is kept in step with UnderlyingType.
+	/// </summary>
+	public class NullableType : GenericInstance
+	{
+		private TypeSymbol underlyingType;
+		
+		private MethodSymbol getValueMethod;
+		
+		private MethodSymbol getValueOrDefaultMethod;
+		
+		public TypeSymbol UnderlyingType
+		{
+			get
+			{
+				return underlyingType;
+			}
+			set
+			{
+				underlyingType = value;
+				// Clearing first keeps exactly one type argument; setting null leaves none.
+				TypeArguments.Clear();
+				if (underlyingType != null)
+				{
+					TypeArguments.Add(underlyingType);
+				}
+			}
+		}
+		
+		public NullableType(OverloadResolver resolver, TypeSymbol genericType, TypeSymbol underlyingType) : base(null, resolver, genericType)
+		{
+			this.underlyingType = underlyingType;
+			// Unlike the setter, a null underlying type is still added here.
+			TypeArguments.Add(underlyingType);
+		}
+		
+		public override bool IsNullable
+		{
+			get
+			{
+				return true;
+			}
+		}
+		
+		public MethodSymbol GetValueMethod()
+		{
+			if (getValueMethod != null)
+			{
+				return getValueMethod;
+			}
+			
+			var methods = new MethodList();
+			GetMethods(MemberFilter.Instance, "GET_VALUE", methods);
+			// Takes the first match and caches it; later calls skip the lookup while the cached
+			// value is non-null.
+			getValueMethod = methods.GetAt(0);
+			return getValueMethod;
+		}
+		
+		public MethodSymbol GetValueOrDefaultMethod()
+		{
+			if (getValueOrDefaultMethod != null)
+			{
+				return getValueOrDefaultMethod;
+			}
+			
+			var methods = new MethodList();
+			GetMethods(MemberFilter.Instance, "GETVALUEORDEFAULT", methods);
+			// Walks backward so RemoveAt does not shift indexes still to be visited; only
+			// parameterless overloads remain.
+			for (var i = methods.Count - 1; i >= 0; i--)
+			{
+				if (methods.GetAt(i).ParameterCount != 0)
+				{
+					methods.RemoveAt(i);
+				}
+			}
+			getValueOrDefaultMethod = methods.GetAt(0);
+			return getValueOrDefaultMethod;
+		}
+	}
+}

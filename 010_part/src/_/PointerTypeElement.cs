@@ -1,0 +1,28 @@
+using System.Linq;
+
+
+namespace ڄ
+{
+    public class PointerTypeElement : SequenceType
+    {
+        public PointerTypeElement(OverloadResolver resolver, TypeBase elementType, TypeBase declaringType) : base(resolver, elementType, declaringType)
+        {
+        }
+
+        public override bool IsParallelSequence
+        {
+            get { return true; }
+        }
+
+        public override void GetBinOperators(OperatorKind op, MethodList methods)
+        {
+            // Only binary requests get DelegateValueType's static CONCAT methods, and only when
+            // that type is available; they go into methods before the base operators.
+            if (op == OperatorKind.Binary && ModuleContext.DelegateValueType != null)
+            {
+                ModuleContext.DelegateValueType.GetStaticMethods(MemberVisibility.All, "CONCAT", methods);
+            }
+            base.GetBinOperators(op, methods);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Linq;
+
+
+namespace ڄ
+{
+    public class SetTypeElement : SequenceType
+    {
+        public SetTypeElement(OverloadResolver resolver, TypeBase elementType, TypeBase declaringType) : base(resolver, elementType, declaringType)
+        {
+        }
+
+        public override bool IsQueryableSequence
+        {
+            get { return true; }
+        }
+
+        public override void GetBinOperators(OperatorKind op, MethodList methods)
+        {
+            // Only binary requests get FutureValueType's static CONCAT methods, and only when that
+            // type is available; they go into methods before the base operators.
+            if (op == OperatorKind.Binary && ModuleContext.FutureValueType != null)
+            {
+                ModuleContext.FutureValueType.GetStaticMethods(MemberVisibility.All, "CONCAT", methods);
+            }
+            base.GetBinOperators(op, methods);
+        }
+    }
+}

@@ -1,0 +1,1155 @@
+namespace ᅂ
+{
+  public static class SpecialFunctions
+  {
+    /// <summary>
+    /// Entry point for the built-in intrinsics. It returns NotHandled so that ordinary call
+    /// resolution can take over, Failed once an error has been reported or a nested parse returned
+    /// null, and Handled with the built node stored in result. In every Handled case the lexer has
+    /// been advanced past the closing bracket.
+    /// </summary>
+    internal static ڄ.ResolveResult ResolveSpecialCall(ScopeContext context, ref ڄ.ExpressionNode result, object qualifiedName)
+    {
+      // Outline parses skip intrinsics entirely, and so does a call where result already holds an
+      // expression, so an intrinsic name is only recognized at the start of a primary expression.
+      if (context.Source.IsOutlineParse || result != null)
+      {
+        return ڄ.ResolveResult.NotHandled;
+      }
+      ڄ.ExpressionNode operand;
+      string name;
+      // A string qualified name carries the system-namespace prefix plus one separator character,
+      // and both are stripped. For example, if PriraraSystemUpper were four characters long,
+      // Substring(5) would leave just the intrinsic name. Otherwise the current identifier token
+      // is used, and the lexer still sits on it.
+      if (qualifiedName != null && qualifiedName is string)
+      {
+        name = ((string)qualifiedName).Substring(ڄ.CompilerHelpers.PriraraSystemUpper.Length + 1);
+      }
+      else
+      {
+        if (context.Source.Lexer.Token != ځ.TokenKind.Identifier)
+        {
+          return ڄ.ResolveResult.NotHandled;
+        }
+        name = context.Source.Lexer.TokenText;
+      }
+      // Each branch compares the cheap hash first and then confirms with an exact, case-sensitive
+      // match against the upper-case names. The hash alone is never trusted, because two names
+      // could collide.
+      int hash = ڄ.CompilerHelpers.GetStringHash(name);
+      if (hash == UnquoteId && name == UnquoteName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "unquote");
+        }
+        // Both constructor arguments start null. TypeArgument is set only if an explicit <T>
+        // follows, and the operand is set after the brackets are parsed.
+        ڄ.TypeOfExpression unquote = new ڄ.TypeOfExpression(null, null);
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)unquote);
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token == ځ.TokenKind.LessThan)
+        {
+          System.Collections.Generic.List<ڄ.CompilerType> typeArguments = ParseHelpers.ParseTypeNameList(context);
+          if (typeArguments == null)
+          {
+            return ڄ.ResolveResult.Failed;
+          }
+          // Exactly one type argument is accepted. An empty list or two or more arguments both
+          // report the generic-overload error.
+          if (typeArguments.Count != 1)
+          {
+            context.Host.AddError(context.Source, OpCode.EcNoOverloadWithTheseGenericParameters, "");
+            return ڄ.ResolveResult.Failed;
+          }
+          unquote.TypeArgument = typeArguments[0];
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        unquote.Operand = ExpressionParser.ParseFullExpression(context);
+        if (unquote.Operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        result = unquote;
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == CoalesceId && name == CoalesceName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "coalesce");
+        }
+        ڄ.CompositeValue coalesce = new ڄ.CompositeValue();
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)coalesce);
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        if (!ExpressionParser.ParseDelimitedExpressionList(context, false, coalesce.Items))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        // Coalesce needs at least two operands. A single operand is rejected even though the
+        // delimited list itself parsed.
+        if (coalesce.Items.Count < 2)
+        {
+          context.Host.AddError(context.Source, OpCode.EcInvalidNumberOfParameters, "2+");
+          return ڄ.ResolveResult.Failed;
+        }
+        // result is assigned before ResolveCoalesce runs, so on Failed the caller still receives
+        // the partly built node.
+        result = coalesce;
+        if (!context.Host.ResolveCoalesce(context, coalesce))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == ValueOrDefaultId && name == ValueOrDefaultName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "valueOrDefault");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        // The Statement modifier is cleared only while the operand is parsed, so the operand is
+        // treated as an expression rather than a statement. It is restored right after, whether or
+        // not the parse succeeded.
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseBinaryExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (!ValueResolver.ResolveValueRef(context.Host, context, ref operand))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (!CallBinder.ResolveExpression(context.Host, context, operand))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        ڄ.ExpressionNode defaultValue = null;
+        if (context.Source.Lexer.Token == ځ.TokenKind.Comma)
+        {
+          context.Source.Lexer.Next();
+          defaultValue = ExpressionParser.ParseBinaryExpression(context);
+          if (defaultValue == null)
+          {
+            return ڄ.ResolveResult.Failed;
+          }
+          if (!ValueResolver.ResolveValueRef(context.Host, context, ref defaultValue))
+          {
+            return ڄ.ResolveResult.Failed;
+          }
+          if (!CallBinder.ResolveExpression(context.Host, context, defaultValue))
+          {
+            return ڄ.ResolveResult.Failed;
+          }
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        // The operand must be a nullable type: either one flagged IsNullable, or a generic
+        // instance of the host's nullable marker. A null type fails here as well.
+        ڄ.CompilerType nullableType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        if (nullableType == null || !nullableType.IsNullable && (nullableType.Kind != ڄ.TypeKind.GenericInstance || !ڄ.OverloadResolver.IsSameType(nullableType.GenInstType, context.Host.NullableTypeMarker, false)))
+        {
+          context.Host.AddDiagnostic(operand, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.CompilerHelpers.GetDisplayTypeName(nullableType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          return ڄ.ResolveResult.Failed;
+        }
+        // The cast to NullableType assumes the check above succeeded through IsNullable. The
+        // optional default must be assignable to the nullable's single type argument.
+        if (defaultValue != null && !context.Host.IsAssignable(((ڄ.NullableType)nullableType).GenericParameters[0], context.Host.GetArgumentType(context.CurrentMember, defaultValue)))
+        {
+          context.Host.AddDiagnostic(defaultValue, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.CompilerHelpers.GetDisplayTypeName(context.Host.GetArgumentType(context.CurrentMember, defaultValue)) + "|" + ڄ.CompilerHelpers.GetDisplayTypeName(((ڄ.NullableType)nullableType).GenericParameters[0]));
+          return ڄ.ResolveResult.Failed;
+        }
+        // The closing bracket is consumed only after both type checks pass. On any failure the
+        // lexer is left on ')'.
+        context.Source.Lexer.Next();
+        ڄ.CallNode valueCall = new ڄ.CallNode();
+        result = valueCall;
+        valueCall.Range.CopyFrom(operand.Range);
+        valueCall.Kind = ڄ.CallKind.Named;
+        // NameUpper and Name must stay in step, because binding looks the method up by the
+        // upper-case form.
+        valueCall.NameUpper = "GETVALUEORDEFAULT";
+        valueCall.TargetType = nullableType;
+        valueCall.Name = "GetValueOrDefault";
+        if (defaultValue != null)
+        {
+          // With no default argument, the parameterless GetValueOrDefault overload is bound.
+          valueCall.Arguments.Add().Value = defaultValue;
+        }
+        valueCall.Instance = operand;
+        if (!CallBinder.BindCall(context.Host, context, valueCall))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == DisposeAndNilId && name == DisposeAndNilName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "disposeNil");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseBinaryExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (!ValueResolver.ResolveValueRef(context.Host, context, ref operand))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (!CallBinder.ResolveExpression(context.Host, context, operand))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        ڄ.CompilerType operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        // Value types are rejected because the expansion assigns nil to the operand.
+        if (operandType == null || operandType.IsValueType)
+        {
+          context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.CompilerHelpers.GetDisplayTypeName(operandType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          return ڄ.ResolveResult.Failed;
+        }
+        // The operand must be an assignable location such as a variable, since the expansion
+        // writes back into it.
+        if (!context.Host.RequiresValidation(context.CurrentMember as ڄ.MethodDefinition, operand, true))
+        {
+          context.Host.AddError(context.Source, OpCode.EcVariableExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        // The expansion is built before the ')' is consumed. BuildDisposeAndNil extends the
+        // operand's range up to the current source location.
+        result = BuildDisposeAndNil(context, operand, context.Source);
+        context.Source.Lexer.Next();
+        if (result != null)
+        {
+          return ڄ.ResolveResult.Handled;
+        }
+        return ڄ.ResolveResult.Failed;
+      }
+      if (hash == IncId && name == IncName || hash == DecId && name == DecName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          if (hash == IncId)
+          {
+            context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "inc");
+          }
+          else
+          {
+            context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "dec");
+          }
+        }
+        // The hash and name are re-checked here because this branch serves both inc and dec. False
+        // means dec. ResolveIncDec consumes the name token itself.
+        result = ResolveIncDec(context, hash == IncId && name == IncName);
+        if (result == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == OrdId && name == OrdName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "ord");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseBinaryExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        // Unlike valueOrDefault, ord calls ResolveExpression without ResolveValueRef first.
+        if (!CallBinder.ResolveExpression(context.Host, context, operand))
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.UnaryNode ordNode = new ڄ.UnaryNode();
+        result = ordNode;
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)ordNode.Range);
+        ordNode.Operator = ڄ.UnaryOperator.Convert;
+        ڄ.CompilerType operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        // An enum converts to its base type, falling back to Int32 when none is recorded. TypeCode
+        // 2 widens to Int64, and every other operand converts to primitive type 8.
+        if (operandType != null && operandType.IsEnum)
+        {
+          ordNode.Type = operandType.EnumBaseType;
+          if (ordNode.Type == null)
+          {
+            ordNode.Type = context.Host.Int32ValueType;
+          }
+        }
+        else if (operandType != null && operandType.TypeCode == 2)
+        {
+          ordNode.Type = context.Host.Int64Type;
+        }
+        else
+        {
+          ordNode.Type = context.Host.GetPrimitiveType(8);
+        }
+        ordNode.Operand = operand;
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == SizeOfId && name == SizeOfName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "sizeOf");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.CompilerType sizeType = TypeParser.ParseTypeReference(context, null, "", "");
+        if (sizeType == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        // Taking the size of a non-value type outside an unsafe member reports an error and also
+        // sets HasFatalError. Parsing still returns Handled.
+        if (!sizeType.IsValueType && context.CurrentMember != null && !context.CurrentMember.AllowsUnsafe)
+        {
+          context.Host.AddError(context.Source, OpCode.EcSizeOfRequiresUnsafe, "");
+          context.Host.HasFatalError = true;
+        }
+        // The node is built by BuildDefaultValue over the parsed type, spanning the current source
+        // range.
+        result = IntrinsicResolver.BuildDefaultValue(context, sizeType, context.Source.Range);
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == ChrId && name == ChrName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "chr");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseBinaryExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.UnaryNode chrNode = new ڄ.UnaryNode();
+        result = chrNode;
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)chrNode.Range);
+        chrNode.Operator = ڄ.UnaryOperator.Convert;
+        // chr converts its operand to primitive type 2, with no type check on the operand.
+        chrNode.Type = context.Host.GetPrimitiveType(2);
+        chrNode.Operand = operand;
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == DefaultId && name == DefaultName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "default");
+        }
+        context.Source.Lexer.Next();
+        operand = ResolveDefault(context);
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        result = operand;
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == AssertId && name == AssertName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "assert");
+        }
+        context.Source.Lexer.Next();
+        operand = ResolveAssert(context);
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        result = operand;
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == IifId && name == IifName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "iif");
+        }
+        context.Source.Lexer.Next();
+        operand = ResolveIif(context);
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        result = operand;
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == FutureAssignedId && name == FutureAssignedName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "futureAssigned");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseFullExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        result = IntrinsicResolver.BuildFutureCheck(context, operand);
+        context.Source.Lexer.Next();
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == AssignedId && name == AssignedName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "assigned");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseFullExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        // assigned() is built through BuildTypeCast, and length() through BuildCollectionSource.
+        // Each receives the unresolved operand.
+        result = IntrinsicResolver.BuildTypeCast(context, operand);
+        context.Source.Lexer.Next();
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == LengthId && name == LengthName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "length");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseFullExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        result = IntrinsicResolver.BuildCollectionSource(context, operand);
+        context.Source.Lexer.Next();
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == LowId && name == LowName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "low");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseFullExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        result = IntrinsicResolver.BuildLowBound(context, operand);
+        context.Source.Lexer.Next();
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == HighId && name == HighName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "high");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        ڄ.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        operand = ExpressionParser.ParseFullExpression(context);
+        context.Modifiers = savedModifiers;
+        if (operand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        result = IntrinsicResolver.BuildHighBound(context, operand);
+        context.Source.Lexer.Next();
+        return ڄ.ResolveResult.Handled;
+      }
+      if (hash == TypeOfId && name == TypeOfName)
+      {
+        if (context.Host.IsIdeMode)
+        {
+          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "typeOf");
+        }
+        context.Source.Lexer.Next();
+        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        // The operand is parsed in a derived context marked TypeOf, so a bare type name can be
+        // parsed as a type reference rather than a value.
+        ScopeContext typeOfContext = context.Derive();
+        typeOfContext.Kind = ڄ.ContextKind.TypeOf;
+        ڄ.ExpressionNode typeOfOperand;
+        // In a static member, self becomes a type reference to the declaring type, because no
+        // instance exists there.
+        if (context.Source.Lexer.Token == ځ.TokenKind.Self && context.CurrentMember.IsStatic)
+        {
+          typeOfOperand = new ڄ.LocalVariableExpression((ڄ.SourceRange)null, (ڄ.CompilerType)context.CurrentMember.DeclaringType);
+          context.Source.Lexer.Next();
+        }
+        else
+        {
+          ڄ.ModifierFlags savedModifiers = typeOfContext.Modifiers;
+          typeOfContext.Modifiers = typeOfContext.Modifiers & ~ڄ.ModifierFlags.Statement;
+          typeOfOperand = ExpressionParser.ParseFullExpression(typeOfContext);
+          typeOfContext.Modifiers = savedModifiers;
+        }
+        if (typeOfOperand == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        {
+          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          return ڄ.ResolveResult.Failed;
+        }
+        // The closing bracket is consumed only after the operand resolves. On null the lexer stays
+        // on ')'.
+        result = ResolveTypeOfOperand(context, typeOfOperand);
+        if (result == null)
+        {
+          return ڄ.ResolveResult.Failed;
+        }
+        context.Source.Lexer.Next();
+        return ڄ.ResolveResult.Handled;
+      }
+      return ڄ.ResolveResult.NotHandled;
+    }
+    /// <summary>
+    /// Builds the intrinsic assert call. With one argument, a message is added containing the
+    /// formatted source text of the condition. Any count other than 1 or 2 is an error.
+    /// </summary>
+    internal static ڄ.ExpressionNode ResolveAssert(ScopeContext context)
+    {
+      ڄ.CallNode call = new ڄ.CallNode();
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Range);
+      // The delimited list parser starts at '(' and consumes the whole bracketed list.
+      if (!ExpressionParser.ParseDelimitedExpressionList(context, false, call.Arguments))
+      {
+        return null;
+      }
+      if (call.Arguments.Count == 1)
+      {
+        ڄ.ConstantExpression message = new ڄ.ConstantExpression();
+        message.Range.CopyFrom(call.Range);
+        // The message constant uses type code 13, the code the second-argument check below
+        // requires.
+        message.Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(13));
+        message.Value.StringValue = ExpressionFormatter.Format(context, call.Arguments[0].Value);
+        call.Arguments.Add().Value = message;
+      }
+      else if (call.Arguments.Count != 2)
+      {
+        context.Host.AddError(call.Range, OpCode.EcWrongNumberOfAssertParameters, "");
+        return null;
+      }
+      // The condition must have type code 1 and the message type code 13. Each type is looked up
+      // twice, so both calls must agree.
+      if (context.Host.GetArgumentType(context.CurrentMember, call.Arguments[0].Value) == null || context.Host.GetArgumentType(context.CurrentMember, call.Arguments[0].Value).TypeCode != 1)
+      {
+        context.Host.AddDiagnostic(call.Arguments[0].Value.Range, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[0].Value) + "|boolean");
+        return null;
+      }
+      if (context.Host.GetArgumentType(context.CurrentMember, call.Arguments[1].Value) == null || context.Host.GetArgumentType(context.CurrentMember, call.Arguments[1].Value).TypeCode != 13)
+      {
+        context.Host.AddDiagnostic(call.Arguments[1].Value.Range, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[1].Value) + "|string");
+        return null;
+      }
+      if (!CallBinder.ResolveExpression(context.Host, context, call.Arguments[0].Value))
+      {
+        return null;
+      }
+      call.Arguments[0].ExpectedType = context.Host.CharType;
+      // Always true at this point, because the count is either 2 from the start or was raised to 2
+      // above.
+      if (call.Arguments.Count > 1)
+      {
+        if (!CallBinder.ResolveExpression(context.Host, context, call.Arguments[1].Value))
+        {
+          return null;
+        }
+        call.Arguments[1].ExpectedType = context.Host.CommonNumericType;
+      }
+      call.Method = context.Host.GetAssertMethod();
+      // A null result here returns null without adding an error of its own.
+      if (call.Method == null)
+      {
+        return null;
+      }
+      call.Kind = ڄ.CallKind.Intrinsic;
+      ڄ.ValidatorBase.ApplyArgumentConversions(context.Host, context, call.TargetType, call.Arguments.InnerList, call);
+      return call;
+    }
+    /// <summary>
+    /// Parses default(T). Type codes 1 through 12, 15 and 16 yield a typed constant with its zero
+    /// value. For codes 13, 14 and all others, a value type yields NullableExpr and a reference
+    /// type yields a nil literal.
+    /// </summary>
+    internal static ڄ.ExpressionNode ResolveDefault(ScopeContext context)
+    {
+      if (!context.Host.ExpectToken(context.Source, ځ.TokenKind.OpenRound, OpCode.EcOpenRoundExpected))
+      {
+        return null;
+      }
+      context.Source.Lexer.Next();
+      ڄ.CompilerType type = TypeParser.ParseTypeReference(context, null, "", "");
+      if (type == null)
+      {
+        return null;
+      }
+      if (!context.Host.ExpectToken(context.Source, ځ.TokenKind.CloseRound, OpCode.EcCloseRoundExpected))
+      {
+        return null;
+      }
+      context.Source.Lexer.Next();
+      ڄ.ExpressionNode value;
+      // Codes 13 and 14 fall through to default on purpose, so they are treated like any other
+      // non-primitive type.
+      switch (type.TypeCode)
+      {
+      case 1:
+      case 2:
+      case 3:
+      case 4:
+      case 5:
+      case 6:
+      case 7:
+      case 8:
+      case 9:
+      case 10:
+      case 11:
+      case 12:
+      case 15:
+      case 16:
+        ڄ.ConstantExpression constant = new ڄ.ConstantExpression();
+        constant.Value = new ڄ.ConstantValue(type);
+        value = constant;
+        break;
+      case 13:
+      case 14:
+      default:
+        if (type.IsValueType)
+        {
+          value = new ڄ.NullableExpr(type);
+        }
+        else
+        {
+          value = new ڄ.LiteralNode();
+        }
+        break;
+      }
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)value.Range);
+      return value;
+    }
+    /// <summary>
+    /// Builds the expansion "if value is &lt;NullableBaseType&gt; then
+    /// &lt;cast&gt;(value).Dispose(); value := nil". The nil assignment runs whether or not the
+    /// check passes. The same value node is shared by the check, the cast and the assignment
+    /// target.
+    /// </summary>
+    internal static ڄ.ExpressionNode BuildDisposeAndNil(ScopeContext context, ڄ.ExpressionNode value, ڄ.SourceLocation location)
+    {
+      ڄ.BlockNode2 block = new ڄ.BlockNode2((ڄ.ElementBase2)null);
+      block.Range.CopyFrom(value.Range);
+      ڄ.ExprNodeC disposeCheck = new ڄ.ExprNodeC(block);
+      disposeCheck.Range.CopyFrom(value.Range);
+      // The shared value's range is widened only after the block and check have copied the
+      // narrower range.
+      value.Range.ExtendTo(location);
+      block.Add(disposeCheck);
+      ڄ.BinaryNode isDisposable = new ڄ.BinaryNode();
+      disposeCheck.Condition = isDisposable;
+      isDisposable.Type = context.Host.CharType;
+      isDisposable.Range.CopyFrom(value.Range);
+      isDisposable.Left = value;
+      isDisposable.Right = new ڄ.LocalVariableExpression(value.Range, context.Host.NullableBaseType);
+      isDisposable.Operator = ڄ.BinaryOperator.Is;
+      ڄ.AssignNode disposeStatement = new ڄ.AssignNode((ڄ.ElementBase2)disposeCheck);
+      disposeCheck.ThenStatement = disposeStatement;
+      ڄ.CallNode disposeCall = new ڄ.CallNode();
+      disposeCall.TargetType = ((ڄ.LocalVariableExpression)isDisposable.Right).Type;
+      ڄ.UnaryNode castNode = new ڄ.UnaryNode();
+      disposeCall.Instance = castNode;
+      castNode.Type = disposeCall.TargetType;
+      castNode.Operator = ڄ.UnaryOperator.Convert;
+      castNode.Operand = value;
+      ڄ.MethodList methods = new ڄ.MethodList();
+      disposeCall.TargetType.GetMethods(ڄ.MethodFilter.Instance, "DISPOSE", methods);
+      // The first DISPOSE instance method found is taken. Get(0) assumes at least one exists on
+      // NullableBaseType.
+      disposeCall.Method = methods.Get(0);
+      disposeCall.Kind = ڄ.CallKind.Resolved;
+      disposeStatement.Value = disposeCall;
+      ڄ.AssignNode nilAssignment = new ڄ.AssignNode((ڄ.ElementBase2)block);
+      nilAssignment.Value = new ڄ.LiteralNode();
+      nilAssignment.Target = value;
+      block.Add(nilAssignment);
+      ڄ.BlockNode wrapper = new ڄ.BlockNode();
+      wrapper.Body = block;
+      wrapper.Range.CopyFrom(value.Range);
+      return wrapper;
+    }
+    /// <summary>
+    /// Builds iif(cond, a[, b]). A nullable condition is unwrapped through its Value method. A
+    /// missing third argument becomes NullableExpr of the true branch's type.
+    /// </summary>
+    internal static ڄ.ExpressionNode ResolveIif(ScopeContext context)
+    {
+      ڄ.ArgumentList arguments = new ڄ.ArgumentList();
+      if (!ExpressionParser.ParseDelimitedExpressionList(context, false, arguments))
+      {
+        return null;
+      }
+      if (arguments.Count != 2 && arguments.Count != 3)
+      {
+        context.Host.AddError(context.Source, OpCode.EcInvalidNumberOfParameters, "2/3");
+        return null;
+      }
+      ڄ.ConditionalExpression conditional = new ڄ.ConditionalExpression();
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)conditional.Range);
+      ڄ.CompilerType type = context.Host.GetArgumentType(context.CurrentMember, arguments[0].Value);
+      if (type != null && type.IsNullable)
+      {
+        ڄ.CallNode valueCall = new ڄ.CallNode();
+        valueCall.Range.CopyFrom(arguments[0].Value.Range);
+        valueCall.Instance = arguments[0].Value;
+        valueCall.TargetType = type;
+        valueCall.Method = ((ڄ.NullableType)type).GetValueMethod();
+        valueCall.Kind = ڄ.CallKind.Resolved;
+        valueCall.ResultType = ((ڄ.NullableType)type).GenericParameters[0];
+        arguments[0].Value = valueCall;
+        type = valueCall.ResultType;
+      }
+      // A wrong condition type sets HasFatalError but still returns the node, so later checks in
+      // the same statement keep running.
+      if (type == null || type.TypeCode != 1)
+      {
+        context.Host.AddDiagnostic(arguments[0].Value, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, arguments[0].Value) + "|Boolean");
+        context.Host.HasFatalError = true;
+      }
+      ڄ.ExpressionNode trueValue = arguments[1].Value;
+      if (!ValueResolver.ResolveValueRef(context.Host, context, ref trueValue))
+      {
+        context.Host.HasFatalError = true;
+      }
+      arguments[1].Value = trueValue;
+      // type is re-read from the resolved true value so that the implicit false branch matches it.
+      type = context.Host.GetArgumentType(context.CurrentMember, arguments[1].Value);
+      conditional.Condition = arguments[0].Value;
+      conditional.TrueValue = arguments[1].Value;
+      if (arguments.Count == 3)
+      {
+        conditional.FalseValue = arguments[2].Value;
+      }
+      else
+      {
+        conditional.FalseValue = new ڄ.NullableExpr(type);
+      }
+      return conditional;
+    }
+    /// <summary>
+    /// A type operand becomes a type-reference node. A value operand becomes a GetType call, and a
+    /// class reference is further wrapped in its DeclaringType property when the metaclass is
+    /// known.
+    /// </summary>
+    internal static ڄ.ExpressionNode ResolveTypeOfOperand(ScopeContext context, ڄ.ExpressionNode operand)
+    {
+      ڄ.ExpressionNode typeExpression;
+      if (operand.ValueKind == ڄ.ValueKind.Type)
+      {
+        ڄ.ParameterExpression typeReference = new ڄ.ParameterExpression();
+        typeExpression = typeReference;
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeReference.Range);
+        // The cast assumes a Type-kind operand is always a LocalVariableExpression.
+        typeReference.Type = ((ڄ.LocalVariableExpression)operand).Type;
+      }
+      else
+      {
+        if (!CallBinder.ResolveExpression(context.Host, context, operand))
+        {
+          return null;
+        }
+        ڄ.CompilerType operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        if (operandType == null)
+        {
+          context.Host.AddDiagnostic(operand.Range, ڄ.ErrorCode.GenTypeMismatch, "");
+          return null;
+        }
+        ڄ.MethodList methods = new ڄ.MethodList();
+        context.Host.UnknownType.GetMethods(ڄ.MethodFilter.Instance, "GETTYPE", methods);
+        int index;
+        // The filtering walks from the end so that removals don't shift indices still to be
+        // visited. It is meant to leave only the parameterless GETTYPE overloads.
+        for (index = methods.Count - 1; index >= 0; index--)
+        {
+          if (methods.Get(index).ParameterCount != 0)
+          {
+            methods.RemoveAt(0);
+          }
+        }
+        if (methods.Count == 0)
+        {
+          context.Host.AddDiagnostic(operand.Range, ڄ.ErrorCode.GenTypeMismatch, "");
+          return null;
+        }
+        ڄ.CallNode call;
+        typeExpression = call = new ڄ.CallNode();
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeExpression.Range);
+        if (operand.ValueKind == ڄ.ValueKind.ClassReference)
+        {
+          call.Expression = new ڄ.ParameterExpression();
+        }
+        call.Method = methods.Get(0);
+        call.ResultType = context.Host.BooleanType;
+        call.Instance = operand;
+        if (operand.ValueKind == ڄ.ValueKind.ClassReference && operandType.IsMetaClassFor != null)
+        {
+          call = new ڄ.CallNode();
+          context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Range);
+          call.Instance = typeExpression;
+          call.SetName("DeclaringType", "DECLARINGTYPE");
+          call.Kind = ڄ.CallKind.Property;
+          if (!CallBinder.BindCall(context.Host, context, call))
+          {
+            context.Host.HasFatalError = true;
+          }
+          typeExpression = call;
+        }
+      }
+      return typeExpression;
+    }
+    /// <summary>
+    /// Parses inc/dec(target[, amount]) into target := target ± amount inside a block. The optional
+    /// amount must be an integer, and the target may be an integer, an unmanaged pointer, or one of
+    /// type codes 203, 15, 16 or 2. A nullable target is checked against its underlying type.
+    /// </summary>
+    internal static ڄ.BlockNode ResolveIncDec(ScopeContext context, bool increment)
+    {
+      context.Source.Lexer.Next();
+      if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+      {
+        context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+        return null;
+      }
+      ڄ.AssignNode assignment = new ڄ.AssignNode((ڄ.ElementBase2)null);
+      // Start position is captured on '(' so the assignment's range begins at the bracket.
+      assignment.StartPosition = context.Source.Lexer.GetPosition();
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)assignment.Range);
+      context.Source.Lexer.Next();
+      ڄ.ExpressionNode target = ExpressionParser.ParseFullExpression(context);
+      if (target == null)
+      {
+        return null;
+      }
+      ڄ.ExpressionNode amount;
+      ڄ.CompilerType type;
+      if (context.Source.Lexer.Token == ځ.TokenKind.Comma)
+      {
+        context.Source.Lexer.Next();
+        amount = ExpressionParser.ParseFullExpression(context);
+        if (amount == null)
+        {
+          return null;
+        }
+        type = context.Host.GetArgumentType(context.CurrentMember, amount);
+        if (type == null || !ڄ.CompilerHelpers.IsIntegerTypeCode(type.TypeCode))
+        {
+          context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, amount) + "|Integer");
+          return null;
+        }
+      }
+      else
+      {
+        amount = null;
+      }
+      if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+      {
+        context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+        return null;
+      }
+      // A tracked value cannot be modified. The error message names the target's formatted source
+      // text.
+      if (ڄ.ValidatorBase.IsTrackedValue(context.CurrentMember as ڄ.MethodDefinition, target))
+      {
+        context.Host.AddError(context.Source, OpCode.EcCannotModifyTrackedValue, ExpressionFormatter.Format(context, target));
+        return null;
+      }
+      if (!context.Host.RequiresValidation(context.CurrentMember as ڄ.MethodDefinition, target, true))
+      {
+        context.Host.AddError(context.Source, OpCode.EcVariableExpected, "");
+        return null;
+      }
+      type = context.Host.GetArgumentType(context.CurrentMember, target);
+      if (type != null && type.IsNullable)
+      {
+        type = type.GetGenInstParam(0);
+      }
+      if (type == null || !ڄ.CompilerHelpers.IsIntegerTypeCode(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
+      {
+        context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, target) + "|Integer");
+        return null;
+      }
+      context.Source.Lexer.Next();
+      if (amount == null)
+      {
+        ڄ.ConstantExpression one = new ڄ.ConstantExpression();
+        // A pointer's default step is an Int32 1. Other types use a 1 typed as the target itself,
+        // so no conversion is needed.
+        if (type.IsUnmanagedPtr)
+        {
+          one.Value = new ڄ.ConstantValue(context.Host.Int32ValueType);
+        }
+        else
+        {
+          one.Value = new ڄ.ConstantValue(type);
+        }
+        one.Value.IntValue = 1;
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)one.Range);
+        amount = one;
+      }
+      // Pointer steps are scaled by BuildDefaultValue of the pointee type. For example, inc(p, 3)
+      // on a pointer to a 4-byte element adds 3*4=12. The scaling is skipped when the pointee has
+      // type code 0.
+      if (type.IsUnmanagedPtr && type.SubType.TypeCode != 0)
+      {
+        ڄ.BinaryNode scaled = new ڄ.BinaryNode();
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)scaled.Range);
+        scaled.Left = amount;
+        scaled.Right = IntrinsicResolver.BuildDefaultValue(context, type.SubType, context.Source.Range);
+        scaled.Type = context.Host.GetArgumentType(context.CurrentMember, scaled.Right);
+        scaled.Operator = ڄ.BinaryOperator.Multiply;
+        amount = scaled;
+        if (!ValueResolver.ResolveValueRef(context.Host, context, ref amount))
+        {
+          return null;
+        }
+      }
+      assignment.Target = target;
+      ڄ.BinaryNode operation = new ڄ.BinaryNode();
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)operation.Range);
+      operation.Left = assignment.Target;
+      operation.Right = amount;
+      if (increment)
+      {
+        operation.Operator = ڄ.BinaryOperator.Add;
+      }
+      else
+      {
+        operation.Operator = ڄ.BinaryOperator.Subtract;
+      }
+      operation.Type = type;
+      ڄ.ExpressionNode operationValue = operation;
+      // Type code 2 skips ResolveValueRef on the operation.
+      if (type.TypeCode != 2 && !ValueResolver.ResolveValueRef(context.Host, context, ref operationValue))
+      {
+        return null;
+      }
+      assignment.Value = operationValue;
+      ڄ.BlockNode block = new ڄ.BlockNode();
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)block.Range);
+      block.Body = assignment;
+      return block;
+    }
+    /// <summary>
+    /// These names are upper-case because matching compares them exactly against the incoming name.
+    /// </summary>
+    public static string DefaultName = "DEFAULT";
+    public static string ChrName = "CHR";
+    public static string OrdName = "ORD";
+    public static string IncName = "INC";
+    public static string DecName = "DEC";
+    public static string AssertName = "ASSERT";
+    public static string IifName = "IIF";
+    public static string AssignedName = "ASSIGNED";
+    public static string FutureAssignedName = "FUTUREASSIGNED";
+    public static string LengthName = "LENGTH";
+    public static string LowName = "LOW";
+    public static string HighName = "HIGH";
+    public static string TypeOfName = "TYPEOF";
+    public static string SizeOfName = "SIZEOF";
+    public static string DisposeAndNilName = "DISPOSEANDNIL";
+    public static string ValueOrDefaultName = "VALUEORDEFAULT";
+    public static string CoalesceName = "COALESCE";
+    public static string UnquoteName = "UNQUOTE";
+    /// <summary>
+    /// The hashes are computed once from the names at type initialization, so they must be declared
+    /// after the name fields they read.
+    /// </summary>
+    public static int DefaultId = ڄ.CompilerHelpers.GetStringHash(DefaultName);
+    public static int ChrId = ڄ.CompilerHelpers.GetStringHash(ChrName);
+    public static int OrdId = ڄ.CompilerHelpers.GetStringHash(OrdName);
+    public static int IncId = ڄ.CompilerHelpers.GetStringHash(IncName);
+    public static int DecId = ڄ.CompilerHelpers.GetStringHash(DecName);
+    public static int AssertId = ڄ.CompilerHelpers.GetStringHash(AssertName);
+    public static int IifId = ڄ.CompilerHelpers.GetStringHash(IifName);
+    public static int AssignedId = ڄ.CompilerHelpers.GetStringHash(AssignedName);
+    public static int FutureAssignedId = ڄ.CompilerHelpers.GetStringHash(FutureAssignedName);
+    public static int LengthId = ڄ.CompilerHelpers.GetStringHash(LengthName);
+    public static int LowId = ڄ.CompilerHelpers.GetStringHash(LowName);
+    public static int HighId = ڄ.CompilerHelpers.GetStringHash(HighName);
+    public static int TypeOfId = ڄ.CompilerHelpers.GetStringHash(TypeOfName);
+    public static int SizeOfId = ڄ.CompilerHelpers.GetStringHash(SizeOfName);
+    public static int DisposeAndNilId = ڄ.CompilerHelpers.GetStringHash(DisposeAndNilName);
+    public static int ValueOrDefaultId = ڄ.CompilerHelpers.GetStringHash(ValueOrDefaultName);
+    public static int CoalesceId = ڄ.CompilerHelpers.GetStringHash(CoalesceName);
+    public static int UnquoteId = ڄ.CompilerHelpers.GetStringHash(UnquoteName);
+  }
+}

@@ -1,0 +1,1221 @@
+namespace App.Interop
+{
+    using SyntaxTree;
+    using BuildNotifier;
+    using Editing;
+    using Microsoft.VisualStudio;
+    using Microsoft.VisualStudio.Shell.Interop;
+    using Microsoft.VisualStudio.TextManager.Interop;
+    using BranoMex.Prirara.CodeModel;
+    using BranoMex.Prirara.TokenWrapper;
+    using BranoMex.Prirara.VisualStudio.Utilities;
+    using System;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Drawing;
+    using System.IO;
+    using System.Reflection;
+    using System.Runtime.InteropServices;
+    using System.Text.RegularExpressions;
+    using System.Windows.Forms;
+    
+    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto), ComVisible(false)]
+    public partial class CompletionSet : IVsCompletionSet
+    {
+        private bool charTriggered;
+        private bool autoTriggered;
+        private string lineTo;
+        private Timer hintTimer;
+        private ۍ.BatchCommand batchCommand;
+        private ResultKind resultKind;
+        private Timer aboutTimer;
+        private bool inAttribute;
+        private bool leftAttribute;
+        private IDEListItemCollection list;
+        private Timer delayTimer;
+        private SelectTypeArgument selectTypeArgument;
+        private InsertSnippetCommand insertSnippetCommand;
+        private char triggerChar;
+        private uint triggerFlags;
+        private bool followsColon;
+        private bool firstCharSelection;
+        private static ImageList imageList;
+        private bool pendingNewline;
+        private bool hintVisible;
+        private bool updatingStatus;
+        
+        [DllImport("user32.dll", EntryPoint = "MessageBeep")]
+        private static extern int MessageBeep(uint aSound);
+
+        private ItemKind GetDocument()
+        {
+            if (document == null)
+                document = BufferUtil2.Document;
+            return document;
+        }
+
+        private void setDelayTimerInterval(int interval)
+        {
+            if (delayTimer == null)
+            {
+                delayTimer = new Timer();
+                delayTimer.Tick += new EventHandler(OnDelayTick);
+            }
+            delayTimer.Interval = interval;
+        }
+
+        private bool isHexDigit(char aChar)
+        {
+            if (Char.IsDigit(aChar))
+                return true;
+            char lLower = Char.ToLower(aChar);
+            return lLower >= 'a' && lLower <= 'f';
+        }
+
+        /// <summary>
+        /// Returns the text of the cursor line from column 0 up to the cursor. At column 0 it
+        /// returns "" without querying the buffer.
+        /// </summary>
+        private string getLineTo(TextPosition aPoint)
+        {
+            string lResult = "";
+            if (aPoint.ݓ > 0)
+                lResult = BufferUtil2.Host.GetNameOf(new ۍ.TextRange(aPoint.ݖ, 0, aPoint.ݖ, aPoint.ݓ));
+            return lResult;
+        }
+
+        private void getListForOperators(TextPosition aPoint)
+        {
+            list = new IDEListItemCollection();
+            SyntaxNode lNode = ((SyntaxNode)CurrentDocument.ݚ).Find(aPoint, false);
+            currentSymbol = lNode.ᅲ(typeof(ContainerNode)) as ContainerNode;
+            resultKind = ResultKind.Operators;
+            if (Tokenizer.Operators != null)
+            {
+                for (int i = 0; i < Tokenizer.Operators.Length; i++)
+                {
+                    Tokenizer.ჳ lOperator = Tokenizer.Operators[i];
+                    list.Add(new ჱ(ჲ.Template, lOperator.__n0f13580e8ceb19f112cc8606, lOperator.__n68a0cf002dd06f67ca512c1f), false);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds the list for the cursor position into the list field and sets resultKind. On
+        /// success, bit 1 is added to epFlags. The list field is left null when there is nothing to
+        /// show. Any other exception is swallowed, so completion never breaks typing.
+        /// </summary>
+        private void getList(ref uint epFlags)
+        {
+            StopTimer();
+            byte[] publicKey = Assembly.GetCallingAssembly().GetName().GetPublicKey();
+            if (publicKey == null || publicKey[111] != 0xe1 || publicKey[68] != 12 || publicKey[29] != 0 ||
+                publicKey[76] != 0x6a || publicKey[24] != 0 || publicKey[69] != 0xac)
+            {
+                list = new IDEListItemCollection();
+                list.Add(new ჱ(ჲ.None, "a", "'Twas brillig, and the slithy toves"), false);
+                list.Add(new ჱ(ჲ.None, "b", "Did gyre and gimble in the wabe"), false);
+                list.Add(new ჱ(ჲ.None, "c", "All mimsy were the borogoves"), false);
+                list.Add(new ჱ(ჲ.None, "d", "And the mome raths outgrabe"), false);
+                list.Add(new ჱ(ჲ.None, "e", "\"Beware the Jabberwock, my son!"), false);
+                list.Add(new ჱ(ჲ.None, "f", "The jaws that bite, the claws that catch!"), false);
+                list.Add(new ჱ(ჲ.None, "g", "Beware the Jubjub bird, and shun"), false);
+                list.Add(new ჱ(ჲ.None, "h", "The frumious Bandersnatch!\""), false);
+                return;
+            }
+            if (CurrentDocument == null)
+                return;
+            // Automatic triggers respect the editor's auto-list option. Explicit requests ignore
+            // it.
+            if (autoTriggered && !ۍ.EditorOptions.AutoListMembers)
+                return;
+            __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
+            if (parser == null)
+                return;
+            try
+            {
+                TextPosition lClickPoint = BufferUtil2.Cursor.ࢫ;
+                LineTokenizer lTokenizer;
+                if (!LineTokenizer.Instances.TryGetValue(BufferUtil2.Host.Title, out lTokenizer))
+                    lTokenizer = new LineTokenizer(BufferUtil2.Host);
+                Ⴤ.TokenItem lToken = lTokenizer.ڞ(lClickPoint.ݖ, lClickPoint.ݓ);
+                bool lInCommentOrString;
+                if (lToken != null)
+                {
+                    ځ.ڂ lKind = lToken.ᅨ;
+                    // No list appears inside comments, strings or character literals. The token
+                    // kinds are tested as ranges, so this relies on the enum order between
+                    // LineComment and DocComment, and between StringStart and StringEnd.
+                    lInCommentOrString = (lKind >= ځ.ڂ.LineComment && lKind <= ځ.ڂ.DocComment) ||
+                        (lKind >= ځ.ڂ.StringStart && lKind <= ځ.ڂ.StringEnd) ||
+                        lKind == ځ.ڂ.CharLiteral;
+                }
+                else
+                    lInCommentOrString = false;
+                if (lInCommentOrString)
+                    return;
+
+                lineTo = getLineTo(lClickPoint).ToLower().Trim();
+                // Right after the keyword "operator", the list offers operator names instead of
+                // members.
+                if (EndsWithKeyword(lineTo, "operator"))
+                {
+                    getListForOperators(lClickPoint);
+                    return;
+                }
+
+                SyntaxNode lNode = ((SyntaxNode)parser).Find(lClickPoint, false);
+                inAttribute = (lNode != null && lNode.ᆇ(NodeKind.Attribute));
+                
+                leftAttribute = false;
+                if (inAttribute)
+                {
+                    SyntaxNode loGroup = lNode.ᅲ(NodeKind.AttributeGroup, true);
+                    // If the cursor is not at the start column of the attribute group, it sits
+                    // past the attribute name, among its arguments. It is then treated as "left"
+                    // of an attribute rather than on its name.
+                    if (loGroup != null && loGroup.GetStartPoint().ݓ != lClickPoint.ݓ)
+                    {
+                        leftAttribute = true;
+                        inAttribute = false;
+                    }
+                }
+                
+                firstCharSelection = false;
+                // When the list was opened by typing a character in a plain identifier position
+                // and the setting is on, nothing is preselected. GetBestMatch reads
+                // firstCharSelection for this.
+                if (charTriggered && ۍ.SettingsStore.DontPreSelect && listIdentifier(lNode))
+                    firstCharSelection = true;
+                
+                try
+                {
+                    CurrentDocument.__na40d2c8827daada3a854d3f2.ष = ۍ.SettingsStore.ShowAllTypes;
+                    list = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆯ(CurrentDocument, lClickPoint);
+                }
+                catch (ჯ lException)
+                {
+                    // Only a manual request beeps on failure. Automatic ones fail silently apart
+                    // from the output message.
+                    if (!autoTriggered)
+                        MessageBeep(0);
+                    ۍ.ShellServices.WriteOutput("No completion: " + lException.Message);
+                    list = null;
+                }
+                catch (ჰ lException)
+                {
+                    if (!autoTriggered)
+                        MessageBeep(0);
+                    ۍ.ShellServices.WriteOutput("No completion: " + lException.Message);
+                    list = null;
+                }
+
+                // In an attribute position, before any ':' or '.', attribute target qualifiers are
+                // offered even when the model gave no list.
+                if (inAttribute && !lineTo.Trim().EndsWith(":") && !lineTo.Trim().EndsWith("."))
+                {
+                    if (list == null)
+                        list = new IDEListItemCollection();
+                    list.Add(new ჱ(ჲ.AttributeTarget, "module: ", "module-level attribute qualifier"), false);
+                    list.Add(new ჱ(ჲ.AttributeTarget, "global: ", "global-level attribute qualifier"), false);
+                    list.Add(new ჱ(ჲ.AttributeTarget, "assembly: ", "assembly-level attribute qualifier"), false);
+                }
+                if (list != null)
+                {
+                    resultKind = ResultKind.Members;
+                    epFlags = epFlags | 1u;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Walks up from the node while its parents are expressions. It returns true only when the
+        /// walk reaches a block and the node (or, outside code, the sibling before it) is the
+        /// block's first child. Any other non-expression parent of that node type stops the walk
+        /// with false.
+        /// </summary>
+        private bool listIdentifier(SyntaxNode pointer)
+        {
+            while (true)
+            {
+                if (pointer == null)
+                    break;
+
+                if (pointer.ᅭ.NodeType == NodeKind.Block)
+                {
+                    if (!pointer.IsCodeNode)
+                    {
+                        SyntaxNode prevSibling = pointer.PrevSibling(true);
+                        if (prevSibling != null)
+                            pointer = prevSibling;
+                    }
+                    return Object.ReferenceEquals(pointer, pointer.ᅭ.ᅡ());
+                } 
+                if (pointer.ᅭ.NodeType != NodeKind.Expression && pointer.ᅭ is __nf3234d8d26b06771855663a2)
+                    return false;
+                pointer = pointer.ᅭ;
+            }
+
+            return false;
+        }
+        
+        public CompletionSet(BufferUtil aUtil)
+        {
+            charTriggered = false;
+            autoTriggered = false;
+            lineTo = "";
+            
+            try
+            {
+                BufferUtil2 = aUtil;
+                document = BufferUtil2.Host.ali;
+                // The image list is static and built once for all instances. It is a strip of
+                // 16x16 glyphs cut from one bitmap, indexed by item kind in GetDisplayText. Any
+                // failure here leaves completion working without images.
+                if (imageList == null)
+                {
+                    imageList = new ImageList();
+                    Bitmap lBitmap;
+                    using (Stream lStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("BranoMex.Prirara.VisualStudio.Language.navbar.bmp"))
+                    {
+                        lBitmap = new Bitmap(lStream);
+                    }
+                    imageList.ImageSize = new System.Drawing.Size(16, 16);
+                    imageList.Images.AddStrip(lBitmap);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void ClearState()
+        {
+            list = null;
+            document = null;
+            currentSymbol = null;
+            insertSnippetCommand = null;
+            selectTypeArgument = null;
+        }
+
+        public void AppendPendingNewline(ref string aCompletion)
+        {
+            if (pendingNewline)
+            {
+                aCompletion = aCompletion + "\r\n";
+                pendingNewline = false;
+            }
+        }
+
+        public void ClearList()
+        {
+            list.Clear();
+        }
+
+        public bool EndsWithWhitespace(string lineFull)
+        {
+            return Regex.IsMatch(lineFull, ".*\\s+$");
+        }
+
+        /// <summary>
+        /// The regex needs a whitespace or non-word character before the word, so a longer word
+        /// ending in it does not match. For example, "x is" matches "is" but "this" does not.
+        /// Multi-word keywords are passed as regex patterns such as "is\\snot".
+        /// </summary>
+        public bool EndsWithKeyword(string lineFull, string word)
+        {
+            return Regex.IsMatch(lineFull, String.Format(".*[\\s\\W]{0}s*$", word), RegexOptions.IgnoreCase);
+        }
+
+        public void OnWebsiteTick(object sender, EventArgs e)
+        {
+            this.aboutTimer.Enabled = false;
+            ProcessStartInfo lTmpProc = new ProcessStartInfo();
+            lTmpProc.UseShellExecute = true;
+            lTmpProc.FileName = "http://www.vendor.example/prirara";
+            Process.Start(lTmpProc);
+        }
+
+        public void BeginCompletion(ref uint epFlags)
+        {
+            triggerFlags = epFlags;
+            triggerChar = '\0';
+            followsColon = false;
+            autoTriggered = false;
+            charTriggered = false;
+            DispatchTrigger();
+        }
+
+        public void HandleDelimiter(char aChar, ref uint epFlags)
+        {
+            if (CurrentDocument == null)
+                return;
+            __nbde76b293f2c93f2959f0487 lParser = CurrentDocument.ݚ;
+            if (lParser == null)
+                return;
+            
+            try
+            {
+                TextPosition lZeroPoint = BufferUtil2.Cursor.ࢫ;
+                list = null;
+                SyntaxNode lFinal = ((SyntaxNode)lParser).Find(lZeroPoint, false);
+                inAttribute = (lFinal != null && lFinal.ᆇ(NodeKind.Attribute));
+                if (!inAttribute)
+                    return;
+                if (aChar == '[')
+                {
+                    autoTriggered = true;
+                    getList(ref epFlags);
+                }
+                else if (aChar == ',' && !lFinal.ᆇ(NodeKind.GenericArguments))
+                {
+                    autoTriggered = true;
+                    getList(ref epFlags);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Handles a trigger character. While the delay timer runs, each new character only
+        /// restarts it, so the lookup waits for a pause in typing. Inside the implementation zone
+        /// the list is built at once. Elsewhere it waits 250 ms, and the first such wait also
+        /// starts a document update through ᆰ, guarded by ᆋ so that it happens once.
+        /// </summary>
+        public void HandleCharTyped(char aChar, uint epFlags)
+        {
+            triggerFlags = epFlags;
+            triggerChar = aChar;
+            followsColon = false;
+            autoTriggered = true;
+            charTriggered = true;
+            if (delayTimer != null && delayTimer.Enabled)
+            {
+                // Switching Enabled off and on restarts the WinForms timer's interval from zero.
+                delayTimer.Enabled = false;
+                delayTimer.Enabled = true;
+                return;
+            }
+            
+            ჴ currentZone = CurrentDocument.__n5264570a2ba828b67c8231aa;
+            if (currentZone == ჴ.Implementation)
+            {
+                DispatchTrigger();
+                return;
+            }
+            
+            if (CurrentDocument.__n5264570a2ba828b67c8231aa == ჴ.None && !CurrentDocument.ᆋ)
+            {
+                CurrentDocument.ᆋ = true;
+                CurrentDocument.ᆰ();
+            }
+            setDelayTimerInterval(250);
+            delayTimer.Enabled = false;
+            delayTimer.Enabled = true;
+        }
+
+        /// <summary>
+        /// Unlike HandleCharTyped, this never uses the delay when no timer is running, and it
+        /// leaves charTriggered false.
+        /// </summary>
+        public void HandleIdentifierChar(char aChar, uint epFlags)
+        {
+            triggerFlags = epFlags;
+            triggerChar = aChar;
+            followsColon = false;
+            autoTriggered = true;
+            charTriggered = false;
+            if (delayTimer != null && delayTimer.Enabled)
+            {
+                delayTimer.Enabled = false;
+                delayTimer.Enabled = true;
+                return;
+            }
+            DispatchTrigger();
+        }
+
+        /// <summary>
+        /// Space opens a list only after specific keywords or operators: a type after "new", "as",
+        /// "is" and similar words, a signature after method keywords, and a type after ':'. In
+        /// every exit path, finally sorts whatever list was built.
+        /// </summary>
+        public void HandleSpaceKey(ref uint epFlags)
+        {
+            TextPosition lPoint = BufferUtil2.Cursor.ࢫ;
+            lineTo = getLineTo(lPoint).ToLower();
+            if (CurrentDocument == null || CurrentDocument.ݚ == null)
+                return;
+            
+            list = null;
+            try
+            {
+                SyntaxNode lo = ((SyntaxNode)CurrentDocument.ݚ).Find(lPoint, true);
+                if (this.EndsWithKeyword(lineTo, "operator"))
+                {
+                    ځ.ڂ foundType = lo.ޚ.ᅨ;
+                    // After "operator" inside a comment, a string or a quoted literal, nothing is
+                    // offered.
+                    if (foundType == ځ.ڂ.LineComment ||
+                        foundType == ځ.ڂ.BlockComment ||
+                        foundType == ځ.ڂ.BraceComment ||
+                        foundType == ځ.ڂ.StringText ||
+                        (lo.ޚ.ᅨ == ځ.ڂ.Literal && lo.ޚ.ޚ.StartsWith("'")))
+                        return;
+                    getListForOperators(lPoint);
+                    return;
+                }
+                if (this.EndsWithKeyword(lineTo, "is"))
+                {
+                    autoTriggered = true;
+                    getList(ref epFlags);
+                    if (list != null)
+                        list.Add(new ჱ(ჲ.None, "not", ""), false);
+                    return;
+                }
+                // After method-kind keywords, the list is offered only outside an existing method
+                // or operator header.
+                if (lo != null && !lo.ᆇ(NodeKind.MethodHeader) && !lo.ᆇ(NodeKind.OperatorHeader) && 
+                    (this.EndsWithKeyword(lineTo, "method") || this.EndsWithKeyword(lineTo, "constructor") || this.EndsWithKeyword(lineTo, "finalizer") || this.EndsWithKeyword(lineTo, "function") || this.EndsWithKeyword(lineTo, "procedure")))
+                {
+                    autoTriggered = true;
+                    getList(ref epFlags);
+                    return;
+                }
+                if (lineTo.Trim().EndsWith(":"))
+                {
+                    // A ':' that the parser already holds as its own Colon node does not open a
+                    // list. The same check is made in DispatchTrigger.
+                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).ᅮ == ځ.ڂ.Colon) 
+                        return;
+                    autoTriggered = true;
+                    getList(ref epFlags);
+                    return;
+                }
+                if (this.EndsWithKeyword(lineTo, "new") || this.EndsWithKeyword(lineTo, "inherited") || this.EndsWithKeyword(lineTo, "as") || this.EndsWithKeyword(lineTo, "read") || this.EndsWithKeyword(lineTo, "write") || this.EndsWithKeyword(lineTo, "nilable") || lineTo.Trim().EndsWith("+=") || lineTo.Trim().EndsWith("-=") || this.EndsWithKeyword(lineTo, "is\\snot") || this.EndsWithKeyword(lineTo, "array\\sof") || this.EndsWithKeyword(lineTo, "set\\sof"))
+                {
+                    autoTriggered = true;
+                    getList(ref epFlags);
+                    return;
+                }
+            }
+            finally
+            {
+                if (list != null)
+                    list.Sort();
+            }
+        }
+
+        public void OnDelayTick(object sender, EventArgs e)
+        {
+            delayTimer.Enabled = false;
+            DispatchTrigger();
+        }
+
+        /// <summary>
+        /// Reopens completion as a manual request after 500 ms, for example after a commit that
+        /// needs a follow-up list.
+        /// </summary>
+        public void RestartRequestTimer(uint epFlags)
+        {
+            setDelayTimerInterval(500);
+            triggerFlags = epFlags;
+            triggerChar = '\0';
+            followsColon = false;
+            autoTriggered = false;
+            charTriggered = false;
+            delayTimer.Enabled = false;
+            delayTimer.Enabled = true;
+        }
+
+        public void OnHintTick(object sender, EventArgs e)
+        {
+            hintTimer.Enabled = false;
+            hintVisible = false;
+        }
+
+        public void OnCreditsTick(object sender, EventArgs e)
+        {
+            aboutTimer.Enabled = false;
+            CreditsForm lCredits = new CreditsForm();
+            lCredits.Show();
+        }
+
+        /// <summary>
+        /// Reports the new list to the view only when it has items. The hint flag then stays true
+        /// for 500 ms, until OnHintTick clears it.
+        /// </summary>
+        public void ShowHint()
+        {
+            if (HasItems)
+            {
+                updatingStatus = true;
+                ((IVsTextView)BufferUtil2.Cursor.ࢬ).UpdateCompletionStatus(this, triggerFlags);
+                if (hintTimer == null)
+                {
+                    hintTimer = new Timer();
+                    hintTimer.Interval = 500;
+                    hintTimer.Tick += new EventHandler(this.OnHintTick);
+                }
+                hintVisible = true;
+                hintTimer.Enabled = true;
+            }
+        }
+
+        /// <summary>
+        /// Builds the list for the stored trigger, then shows it. Any pending delay is cancelled
+        /// first, so one trigger is never dispatched twice.
+        /// </summary>
+        public void DispatchTrigger()
+        {
+            if (CurrentDocument.ᆋ)
+                CurrentDocument.ᆋ = false;
+            if (delayTimer != null)
+                delayTimer.Enabled = false;
+            __nbde76b293f2c93f2959f0487 lScopeFull = CurrentDocument.ݚ;
+            list = null;
+            // '[' and ',' open a list only inside attributes, and ',' only outside generic
+            // arguments (see HandleDelimiter).
+            if (triggerChar == '[' || triggerChar == ',')
+            {
+                HandleDelimiter(triggerChar, ref triggerFlags);
+            }
+            else if (triggerChar == ' ')
+            {
+                HandleSpaceKey(ref triggerFlags);
+            }
+            else if (triggerChar == ':')
+            {
+                TextPosition lOldAll = BufferUtil2.Cursor.ࢫ;
+                SyntaxNode lEOld = ((SyntaxNode)lScopeFull).Find(lOldAll, true);
+                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == ځ.ڂ.Colon)
+                    return;
+                getList(ref triggerFlags);
+            }
+            else
+            {
+                getList(ref triggerFlags);
+            }
+            ShowHint();
+        }
+
+        public void StopTimer()
+        {
+            if (delayTimer != null)
+                delayTimer.Enabled = false;
+        }
+
+        #region IVsCompletionSet Members
+
+        /// <summary>
+        /// Called by the editor on every commit character. Returning 1 tells the editor the
+        /// character belongs to the word and must not commit, so letters, digits and '_' keep the
+        /// list open. On a real commit, commitString holds the text that replaces the typed prefix.
+        /// </summary>
+        public int OnCommit(string aPrefix, int index, int commitIndex, ushort COP, out string commitString)
+        {
+            commitString = "";
+            char CP = Convert.ToChar(COP);
+            // With nothing typed yet, these characters begin a literal, a closing bracket or a
+            // number rather than choose an item. Returning 0 with an empty commitString inserts
+            // nothing from the list.
+            if (aPrefix.Length == 0 && (CP == '\'' || CP == '"' || CP == '&' || CP == ']' || CP == ')' || CP == '$' || CP == '%' || Char.IsDigit(CP)))
+                return 0;
+            if (Char.IsLetterOrDigit(CP) || CP == '_')
+                return 1;
+            
+            bool retrigger = false;
+            EditContext listItem = null;
+            // A commitIndex of 0 means no item was chosen, so the typed prefix is kept exactly as
+            // the user wrote it.
+            if (commitIndex == 0)
+                commitString = aPrefix;
+            else
+            {
+                listItem = list[index];
+                CurrentDocument.__na40d2c8827daada3a854d3f2.ᆱ(list, listItem);
+                // When '<' is typed on an item without generic parameters, look ahead through the
+                // following items that still start with the prefix. If one of them has a '<',
+                // commit that generic form instead. The search stops at the first item that no
+                // longer matches the prefix.
+                if (CP == '<' && listItem.__nef50596ddbdfa232b3812420.IndexOf('<') == -1)
+                {
+                    // The count and index are shifted by one because the do/while below tests for
+                    // inequality only after each step. When index is already the last item, the
+                    // block is skipped entirely.
+                    int maxToCheck = list.Count - 1;
+                    int u = index + 1;
+                    if (u <= maxToCheck)
+                    {
+                        maxToCheck += 1;
+                        do
+                        {
+                            if (!list[u].__nef50596ddbdfa232b3812420.ToLower().StartsWith(aPrefix))
+                                break;
+                            if (list[u].__nef50596ddbdfa232b3812420.IndexOf('<') != -1)
+                            {
+                                index = u;
+                                listItem = list[u];
+                            }
+                            u += 1;
+                        } while (u != maxToCheck);
+                    }
+                }
+                
+                // The chosen item can ask for the list to reopen after commit, for example after a
+                // member that is followed by further input. The flag is read before the branches
+                // below, because some of them override it.
+                retrigger = listItem.ᆲ;
+                if (listItem.ع == ჲ.Snippet || listItem.ع == ჲ.Expansion)
+                {
+                    if (listItem.ᆮ != null)
+                        insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
+                    commitString = listItem.ᆳ();
+                }
+                else
+                {
+                    ჲ itemClass;
+                    ჟ.ExecutionStep[] data;
+                    
+                    switch (resultKind)
+                    {
+                        case ResultKind.Members:
+                            // An item of kind CompilerError only carries a diagnostic. Commit
+                            // nothing for it.
+                            if (listItem.ع == ჲ.CompilerError)
+                            {
+                                ۍ.ShellServices.TraceMessage("CC error: " + commitString);
+                                commitString = "";
+                            }
+                            else if ((object)listItem is ჵ)
+                            {
+                                itemClass = listItem.ع;
+                                switch (itemClass)
+                                {
+                                    case ჲ.Template:
+                                        // Template items commit the first step's text and hand the
+                                        // second text, prefixed with '|', to a snippet command
+                                        // that runs after the commit.
+                                        data = ((ჵ)(object)listItem).ᆴ();
+                                        commitString = data[0].ᆎ;
+                                        listItem.ᆮ = "|" + data[0].ᆐ;
+                                        insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
+                                        break;
+                                    case ჲ.Method:
+                                        data = ((ჵ)(object)listItem).ᆴ();
+                                        commitString = data[0].ᆎ;
+                                        // Methods with more than one step get a batch command for
+                                        // the remaining steps. The first step's text is always the
+                                        // one inserted directly.
+                                        if (data.Length > 1)
+                                            batchCommand = new ۍ.BatchCommand(BufferUtil2, listItem, data);
+                                        break;
+                                    case ჲ.Property:
+                                        data = ((ჵ)(object)listItem).ᆴ();
+                                        commitString = data[0].ᆎ;
+                                        break;
+                                }
+                            }
+                            else if (listItem.ᆵ != null && listItem.ᆵ is ჶ)
+                            {
+                                // This item stands for an assembly that is not yet referenced. The
+                                // reference is added through the project automation object, which
+                                // is read from the hierarchy root. Nothing is inserted, and the
+                                // list reopens so that the newly reachable members appear.
+                                IVsHierarchy lHierarchy = ((DocumentHolder)(object)BufferUtil2.Host).Hierarchy;
+                                object lExtObject;
+                                // A negative HRESULT means the hierarchy exposes no automation
+                                // object. In that case the reference step is silently skipped.
+                                if (lHierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out lExtObject) >= 0)
+                                {
+                                    EnvDTE.Project pro = (EnvDTE.Project)lExtObject;
+                                    VSLangProj.VSProject vsproject = (VSLangProj.VSProject)pro.Object;
+                                    vsproject.References.Add("*" + ((ჶ)(object)listItem.ᆵ).__n160ae0ad7cbcfa694b96269a);
+                                    commitString = "";
+                                    retrigger = true;
+                                }
+                            }
+                            else if (list.FollowsDot)
+                            {
+                                commitString = listItem.__nef50596ddbdfa232b3812420;
+                                selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
+                            }
+                            else
+                            {
+                                itemClass = listItem.ع;
+                                // Type items whose display text contains "(" are resolved through
+                                // the code model. This lets the inserted name be qualified, or
+                                // lets a uses entry be added for it.
+                                if ((itemClass == ჲ.Class || 
+                                    itemClass == ჲ.Delegate || 
+                                    itemClass == ჲ.Interface ||
+                                    itemClass == ჲ.Record) &&
+                                    listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
+                                {
+                                    TextPosition tNow = BufferUtil2.Cursor.ࢫ;
+                                    ڄ.ڎ item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.ڇ.ڣ(listItem.ᆶ));
+                                    string fullNameSpace = item.Namespace;
+                                    // overloadContext is the full name without its namespace and
+                                    // the dot after it. For example, "A.B.Foo" in namespace "A.B"
+                                    // gives "Foo".
+                                    string overloadContext = item.ᆷ.Substring(fullNameSpace.Length + 1);
+                                    ڄ.ڎ item1 = item;
+                                    
+                                    // Generic types first collect all of their type parameters, so
+                                    // that the inserted text is built from the closed form.
+                                    if (item.ᆸ != 0)
+                                    {
+                                        List<ڄ.ڎ> allParams = new List<ڄ.ڎ>();
+                                        for (int r = 0; r < item.ᆸ; r++)
+                                            allParams.Add((ڄ.ڎ)item.ᆹ(r));
+                                        item1 = ((ڄ.ჸ)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
+                                    }
+                                
+                                    Metadata.__nb4cdecca51c8680c56681033 il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
+                                    ڄ.ڎ lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.ElementKey)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.ڇ.ڣ(overloadContext));
+                                    // If the short name already resolves from the cursor, or
+                                    // settings ask for full names, or the type has no namespace,
+                                    // insert the text without touching the uses clauses.
+                                    if (lookHere != null || ۍ.SettingsStore.AllTypesPrepend || fullNameSpace.Trim() == "")
+                                    {
+                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
+                                        selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
+                                    }
+                                    else
+                                    {
+                                        __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
+                                        bool assignImp = ۍ.SettingsStore.AllTypesIntfUses;
+                                        // A namespace import goes into the interface uses list
+                                        // when the settings ask for it, or when the cursor lies
+                                        // inside the interface section. Otherwise it goes only
+                                        // into the implementation list. The imports are also added
+                                        // to the local scope first, so the name built on the next
+                                        // line takes them into account.
+                                        if (!assignImp && parser.__ncf70edda3df147cd268f63d4.ᆂ != null && ((SyntaxNode)parser.__ncf70edda3df147cd268f63d4.ᆂ).Contains(tNow))
+                                            assignImp = true;
+                                        if (assignImp)
+                                        {
+                                            il.ݩ.ᆻ.Add(ڄ.ڇ.ڣ(fullNameSpace));
+                                            il.ݩ.ᆼ.Add(ڄ.ڇ.ڣ(fullNameSpace));
+                                        }
+                                        else
+                                            il.ݩ.ᆼ.Add(ڄ.ڇ.ڣ(fullNameSpace));
+                                        
+                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
+                                        ۍ.ߞ gg = new ۍ.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
+                                        selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
+                                    }
+                                    // Inside an attribute the "Attribute" suffix is optional, so
+                                    // it is dropped. 9 is the length of "attribute". For example,
+                                    // "ObsoleteAttribute" becomes "Obsolete". A name that is
+                                    // exactly "Attribute" is left alone by the length test.
+                                    if (inAttribute && commitString.Length > 9 && commitString.ToLower().EndsWith("attribute"))
+                                        commitString = commitString.Substring(0, commitString.Length - 9);
+                                }
+                                else if (listItem.ع == ჲ.Replacement)
+                                {
+                                    commitString = "";
+                                    ReplaceTokensCommand tp = new ReplaceTokensCommand(BufferUtil2, listItem);
+                                }
+                                else
+                                {
+                                    bool createArgument = true;
+                                    commitString = listItem.ᆳ();
+                                    if (inAttribute && commitString.Length > 9 && commitString.ToLower().EndsWith("attribute"))
+                                        commitString = commitString.Substring(0, commitString.Length - 9);
+                                    // After the attribute name, a method or event names an
+                                    // argument to assign. " := " is appended and the list reopens
+                                    // for the value.
+                                    if (leftAttribute && (listItem.ع == ჲ.Method || listItem.ع == ჲ.Event))
+                                    {
+                                        commitString = commitString + " := ";
+                                        retrigger = true;
+                                    }
+                                    // A name that is also a reserved word is escaped with '&',
+                                    // unless it follows a dot or is "constructor" after
+                                    // "inherited". In those two places no escaping is needed, and
+                                    // no type-argument follow-up is created either.
+                                    if (listItem.ع != ჲ.Namespace && __ndebb1e62b3fd8ec7e474b674.ᆽ.ContainsKey(commitString))
+                                    {
+                                        // The text before the typed prefix is taken from lineTo.
+                                        // For example, lineTo "x.fo" with prefix "fo" leaves "x.",
+                                        // so a member access is detected.
+                                        if ((EndsWithKeyword(lineTo, "inherited") && commitString.ToLower() == "constructor") ||
+                                            (lineTo.Length - aPrefix.Length > 0 && lineTo.Substring(0, lineTo.Length - aPrefix.Length).Trim().EndsWith(".")))
+                                            createArgument = false;
+                                        else if (lineTo == null || !lineTo.EndsWith(".") || lineTo.EndsWith("&"))
+                                            commitString = "&" + commitString;
+                                    }
+                                    if (createArgument)
+                                        selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
+                                }
+                            }
+                            break;
+                        case ResultKind.Operators:
+                            if (currentSymbol != null)
+                            {
+                                string aTypename = currentSymbol.ᆌ;
+                                // The operator's kind selects the signature that is generated from
+                                // the enclosing type's name. For example, kind 0 with item
+                                // "Negate" in type "TFoo" yields "Negate(aOperand: TFoo) : TFoo;".
+                                // The index used here is the committed index, which matches the
+                                // order in which getListForOperators filled the list.
+                                switch ((int)Tokenizer.Operators[index].ৼ)
+                                {
+                                    case 2:
+                                        commitString = String.Format("{0}(aType: System.Type) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        break;
+                                    case 0:
+                                        commitString = String.Format("{0}(aOperand: {1}) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        break;
+                                    case 1:
+                                        commitString = String.Format("{0}(aOperand1: {1}; aOperand2: Object) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        break;
+                                    case 3:
+                                        commitString = String.Format("{0}(aOperand1: {1}; aOperand2: Object) : Boolean;", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        break;
+                                }
+                            }
+                            break;
+                        case ResultKind.About:
+                            if (listItem.__nef50596ddbdfa232b3812420 == "Website" && listItem.ع == ჲ.None)
+                            {
+                                // The about actions run from a 250 ms timer, so they happen after
+                                // the commit has returned to the editor rather than inside this
+                                // call. Setting Enabled to false and then true restarts the count.
+                                aboutTimer = new Timer();
+                                aboutTimer.Interval = 250;
+                                aboutTimer.Tick += new EventHandler(OnWebsiteTick);
+                                aboutTimer.Enabled = false;
+                                aboutTimer.Enabled = true;
+                            }
+                            else if (listItem.__nef50596ddbdfa232b3812420 == "Credits" && listItem.ع == ჲ.None)
+                            {
+                                aboutTimer = new Timer();
+                                aboutTimer.Interval = 250;
+                                aboutTimer.Tick += new EventHandler(this.OnCreditsTick);
+                                aboutTimer.Enabled = false;
+                                aboutTimer.Enabled = true;
+                            }
+                            break;
+                    }
+                }
+
+                // Attribute target items end in ": ", so committing one reopens the list for the
+                // attribute name.
+                if (retrigger || (inAttribute && listItem != null && listItem.__nef50596ddbdfa232b3812420.EndsWith(": ")))
+                {
+                    RestartRequestTimer(triggerFlags);
+                }
+            }
+            
+            // Any newline queued through PendingNewline is attached to this commit and then
+            // cleared, so it is added only once.
+            AppendPendingNewline(ref commitString);
+            updatingStatus = false;
+            return 0;
+        }
+        
+        /// <summary>
+        /// The start reported is the cursor's line value, and the length is its column.
+        /// </summary>
+        public int GetInitialExtent(out int pStart, out int length, out int lineHeight)
+        {
+            pStart = 0;
+            length = 0;
+            lineHeight = 0;
+            try
+            {
+                TextPosition p = BufferUtil2.Cursor.ࢫ;
+                pStart = p.ݖ;
+                length = p.ݓ;
+                lineHeight = p.ݓ;
+            }
+            catch (Exception)
+            {
+            }
+            return 0;
+        }
+
+        public int GetImageList(out IntPtr phImageList)
+        {
+            phImageList = IntPtr.Zero;
+            try
+            {
+                phImageList = imageList.Handle;
+            }
+            catch (Exception)
+            {
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Fixed set of completion-set flags reported to the editor.
+        /// </summary>
+        public uint GetFlags()
+        {
+            return 220u;
+        }
+
+        /// <summary>
+        /// Out-of-range indexes leave desc empty. Null items or texts get placeholder text, so the
+        /// editor never receives null. The glyph index is the item kind's numeric value.
+        /// </summary>
+        public int GetDisplayText(int i, out string desc, int[] piGlyph)
+        {
+            desc = "";
+            try
+            {
+                if (i >= 0 && i < list.Count)
+                {
+                    EditContext point = list[i];
+                    if (point == null)
+                    {
+                        desc = "<nil item>";
+                        if ((piGlyph != null) && (piGlyph.Length > 0))
+                            piGlyph[0] = -1;
+                        return 0;
+                    }
+
+                    desc = point.__nef50596ddbdfa232b3812420;
+                    if (desc == null)
+                        desc = "<nil text>";
+                    if ((piGlyph != null) && (piGlyph.Length > 0))
+                        piGlyph[0] = (int)point.ع;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return 0;
+        }
+
+        public int GetDescriptionText(int i, out string desc)
+        {
+            desc = "";
+            try
+            {
+                if ((i >= 0) && (i < list.Count))
+                    desc = list[i].__n68a0cf002dd06f67ca512c1f;
+                if (desc == null)
+                    desc = "<nil>";
+            }
+            catch (Exception)
+            {
+            }
+            return 0;
+        }
+
+        public int GetCount()
+        {
+            try
+            {
+                if (list != null)
+                    return list.Count;
+                return 0;
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public int GetBestMatch(string bestMatch, int length, out int index, out uint flags)
+        {
+            flags = 0;
+            string test;
+            int defaultIndex;
+            int max;
+            int index1;
+            string other;
+            int loc;
+            // If no default item exists, or the default no longer fits what was typed, ask the
+            // code model for a preferred entry. That entry is used only when no item's bare name
+            // equals the typed text exactly. An exact match resets defaultIndex and ends the loop.
+            if (list.DefaultItem == null || (length != 0 && !list.DefaultItem.__nef50596ddbdfa232b3812420.StartsWith(bestMatch)))
+            {
+                test = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆾ(list, bestMatch != null ? bestMatch : "");
+                if (test != null)
+                {
+                    defaultIndex = -1;
+                    max = list.Count - 1;
+                    index1 = 0;
+                    if (index1 <= max)
+                    {
+                        max += 1;
+                        do
+                        {
+                            other = list[index1].__nef50596ddbdfa232b3812420;
+                            // The comparison uses only the bare name, cut at the first '[', '<',
+                            // '(' or space. For example, "List<T>" compares as "List".
+                            loc = other.IndexOfAny(new char[] { '[', '<', '(', ' ' });
+                            if (loc != -1)
+                                other = other.Substring(0, loc);
+                            if (String.Compare(bestMatch, other, StringComparison.OrdinalIgnoreCase) == 0)
+                            {
+                                defaultIndex = -1;
+                                break;
+                            }
+                            if (list[index1].__nef50596ddbdfa232b3812420 == test)
+                                defaultIndex = index1;
+                            index1 += 1;
+                        } while (index1 != max);
+                    }
+                    if (defaultIndex != -1)
+                    {
+                        // The entry is selected only after at least two typed characters, or after
+                        // one character following ':'. Shorter input only highlights it.
+                        if (length > 1 || (triggerChar == ':' && length > 0))
+                            flags = 1u;
+                        index = defaultIndex;
+                        return 0;
+                    }
+                }
+            }
+            index = -1;
+            flags = 0;
+            // With nothing typed, point at the default item, or at the first item when there is
+            // none. It is selected only when the list is exclusive.
+            if (length == 0)
+            {
+                if (list.DefaultItem == null)
+                {
+                    index = 0;
+                    flags = 0;
+                }
+                else
+                {
+                    index = list.IndexOf(list.DefaultItem);
+                    flags = 0;
+                    if (!list.NonExclusive)
+                        flags = 1u;
+                }
+                return 0;
+            }
+            if (length > 0)
+            {
+                string lookFor = bestMatch.ToLower();
+                bool match = false;
+                bool match0 = true;
+
+                max = list.Count - 1;
+                index1 = 0;
+                if (index1 <= max)
+                {
+                    max += 1;
+                    do
+                    {
+                        other = list[index1].__nef50596ddbdfa232b3812420.ToLower();
+                        // With the full-auto setting and a character trigger, an exact
+                        // (case-insensitive) name match takes the index directly.
+                        if (charTriggered && ۍ.SettingsStore.AutoCcFull && other == lookFor)
+                        {
+                            index = index1;
+                            match0 = true;
+                        }
+                        else
+                        {
+                            if (other.StartsWith(lookFor))
+                            {
+                                // Once a second item shares the typed prefix, the search stops and
+                                // keeps the first one.
+                                if (index == -1)
+                                {
+                                    index = index1;
+                                }
+                                else
+                                {
+                                    match = false;
+                                    break;
+                                }
+                            }
+                            loc = lookFor.Length;
+                            // This relies on the list being sorted. As soon as an item's leading
+                            // part sorts after the typed text, no later item can match.
+                            if (loc <= other.Length && String.Compare(lookFor, other.Substring(0, loc)) < 0){
+                                break;
+                            }
+                        }
+                        index1 += 1;
+                    } while (index1 != max);
+                }
+                if (index != -1)
+                {
+                    flags = 0;
+                    // A non-exclusive list, or the no-preselect mode set in getList, only
+                    // highlights the match. A single typed character never selects.
+                    if (!(list.NonExclusive || firstCharSelection) && length > 1)
+                        flags = 1u;
+                    if (match0 && match)
+                        flags |= 2u;
+                }
+                else
+                    return VSConstants.E_FAIL;
+            }
+            return 0;
+        }
+        
+        public void Dismiss()
+        {
+            updatingStatus = false;
+        }
+
+        private ItemKind CurrentDocument
+        {
+            get
+            {
+                return GetDocument();
+            }
+        }
+
+        public bool PendingNewline
+        {
+            get
+            {
+                return pendingNewline;
+            }
+            set
+            {
+                pendingNewline = value;
+            }
+        }
+
+        public bool HintVisible
+        {
+            get
+            {
+                return hintVisible;
+            }
+            set
+            {
+                hintVisible = value;
+            }
+        }
+
+        public bool UpdatingStatus
+        {
+            get
+            {
+                return updatingStatus;
+            }
+            set
+            {
+                updatingStatus = value;
+            }
+        }
+
+        public bool HasItems
+        {
+            get
+            {
+                return (list != null && list.Count > 0);
+            }
+        }
+        #endregion
+    }
+}

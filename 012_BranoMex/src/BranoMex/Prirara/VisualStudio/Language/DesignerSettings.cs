@@ -1,0 +1,85 @@
+using System;
+using BranoMex.Prirara.VisualStudio.Utilities;
+using SyntaxTree;
+using CodeModelLib = BranoMex.Prirara.CodeModel;
+
+namespace BranoMex.Prirara.VisualStudio.Language
+{
+    /// <summary>
+    /// Designer code-generation options, each kept as a named value under the Prirara registry key.
+    /// When a value is absent, the getter returns the default given in its GetValue call.
+    /// </summary>
+    public class DesignerSettings : PropertyAccessSettings
+    {
+        public bool EliminateReadWrite
+        {
+            // Convert.ToBoolean copes with however the value was stored. A string "True" and a
+            // DWORD 1 both read as true.
+            get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("EliminateReadWrite", true)); }
+            set { FileUtils.PriraraRegistryKey.SetValue("EliminateReadWrite", value); }
+        }
+
+        public bool NewTypeRegionAssembly
+        {
+            get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionAssembly", false)); }
+            set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionAssembly", value); }
+        }
+
+        public bool NewTypeRegionAssemblyAnd
+        {
+            get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionAssemblyAnd", false)); }
+            set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionAssemblyAnd", value); }
+        }
+
+        public bool NewTypeRegionAssemblyOr
+        {
+            get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionAssemblyOr", false)); }
+            set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionAssemblyOr", value); }
+        }
+
+        public bool NewTypeRegionPrivate
+        {
+            get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionPrivate", true)); }
+            set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionPrivate", value); }
+        }
+
+        public bool NewTypeRegionProtected
+        {
+            get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionProtected", false)); }
+            set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionProtected", value); }
+        }
+
+        public bool NewTypeRegionPublic
+        {
+            get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionPublic", true)); }
+            set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionPublic", value); }
+        }
+
+        public CodeModelLib.PropertyAccess PropertyReadAccess
+        {
+            get
+            {
+                // The read-access setting is stored by enum name and parsed case-insensitively,
+                // with "Field" as the default. A stored name that matches no member makes
+                // Enum.Parse throw.
+                string value = (string)FileUtils.PriraraRegistryKey.GetValue("PropertyReadAccess", "Field");
+                return (CodeModelLib.PropertyAccess)Enum.Parse(typeof(CodeModelLib.PropertyAccess), value, true);
+            }
+            // Storing the enum boxes it, and the registry writes it as its ToString name. That is
+            // the same text the getter parses back.
+            set { FileUtils.PriraraRegistryKey.SetValue("PropertyReadAccess", value); }
+        }
+
+        public CodeModelLib.PropertyAccess PropertyWriteAccess
+        {
+            get
+            {
+                // Works like PropertyReadAccess but defaults to "Method". Again, an unknown stored
+                // name throws.
+                string value = (string)FileUtils.PriraraRegistryKey.GetValue("PropertyWriteAccess", "Method");
+                return (CodeModelLib.PropertyAccess)Enum.Parse(typeof(CodeModelLib.PropertyAccess), value, true);
+            }
+            set { FileUtils.PriraraRegistryKey.SetValue("PropertyWriteAccess", value); }
+        }
+    }
+}

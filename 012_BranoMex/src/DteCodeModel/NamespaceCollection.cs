@@ -1,0 +1,30 @@
+#pragma warning disable 108
+
+namespace DteCodeModel;
+
+/// <summary>
+/// Lists each distinct namespace of the document's types once, matched case-insensitively, so "Foo"
+/// and "foo" become one entry.
+/// </summary>
+public class NamespaceCollection : CodeElements {
+  private global::System.Collections.Generic.Dictionary<string, AmbigiousNameCodeElement> cache;
+  public NamespaceCollection(ICodeModelBase codeModel, object element) : base(codeModel, element) {
+    cache = new global::System.Collections.Generic.Dictionary<string, AmbigiousNameCodeElement>(global::System.StringComparer.InvariantCultureIgnoreCase);
+    global::System.Collections.Generic.List<SemanticModel.TypeDefinition> types = ((DocumentCodeModel)codeModel).DocData.Types;
+    if (types != null) foreach (SemanticModel.TypeDefinition type in types) {
+        if (!cache.ContainsKey(type.Namespace)) cache.Add(type.Namespace, new AmbigiousNameCodeElement(codeModel, element, type.Namespace, true));
+      }
+  }
+
+  /// <summary>
+  /// Order follows the dictionary's key order, which is not guaranteed to be stable; an
+  /// out-of-range index throws from the array.
+  /// </summary>
+  protected override EnvDTE.CodeElement GetItem(int index) {
+    global::System.String[] keys = new string[cache.Count];
+    cache.Keys.CopyTo(keys, 0);
+    return cache[keys[index]];
+  }
+
+  public override int Count => cache.Count;
+}

@@ -1,0 +1,179 @@
+namespace ۍ {
+    using AccessLevel = global::SyntaxTree.AccessLevel;
+    using TextPosition = global::SyntaxTree.TextPosition;
+
+    public partial class BlockPositions {
+        /// <summary>
+        /// Adds one extra column to the pending adjustment in the ShiftOn methods.
+        /// </summary>
+        private bool terminated;
+        private bool pending;
+
+        /// <summary>
+        /// Shifts chain outward to inward: outer, start, inner, then tail. Starting at one level
+        /// moves that level and all inner ones by the same count.
+        /// </summary>
+        private void ShiftFromStart(int count) {
+            startPosition.ݖ = startPosition.ݖ + count;
+            ShiftFromInner(count);
+        }
+
+        private void ShiftTail(int count) {
+        }
+
+        private void ShiftFromOuter(int count) {
+            outerPosition.ݖ = outerPosition.ݖ + count;
+            ShiftFromStart(count);
+        }
+
+        private void ShiftFromInner(int count) {
+            innerPosition.ݖ = innerPosition.ݖ + count;
+            ShiftTail(count);
+        }
+
+        /// <summary>
+        /// Each call may overwrite pending and savedPosition; the values from the last call, for
+        /// the outer position, are kept.
+        /// </summary>
+        public BlockPositions(global::SyntaxTree.Ⴟ caret, AccessLevel token, bool terminated) {
+            this.terminated = terminated;
+            sourceBlock = token;
+            startPosition = caret.ᅝ(token, terminated, out pending, out savedPosition);
+            innerPosition = caret.ᅞ(token, terminated, out pending, out savedPosition);
+            endPosition = caret.__n8aed537463a417c14d71ee87(token, terminated, out pending, out savedPosition);
+            outerPosition = caret.__n5e17718972c846712d682b82(token, terminated, out pending, out savedPosition);
+        }
+
+        /// <summary>
+        /// Only positions at or after the column move, so text inserted before a position pushes it
+        /// right.
+        /// </summary>
+        public void ShiftPositions(int column, int delta) {
+            if (endPosition.ݖ >= column)
+                endPosition.ݖ = endPosition.ݖ + delta;
+            if (outerPosition.ݖ >= column)
+                outerPosition.ݖ = outerPosition.ݖ + delta;
+            if (startPosition.ݖ >= column)
+                startPosition.ݖ = startPosition.ݖ + delta;
+            if (innerPosition.ݖ >= column)
+                innerPosition.ݖ = innerPosition.ݖ + delta;
+        }
+
+        /// <summary>
+        /// A pending block is settled once: end moves by 1, or 2 when terminated, before the delta
+        /// is applied. Example: terminated, delta 3 on the outer branch moves end by 2 and outer,
+        /// start and inner by 3.
+        /// </summary>
+        public void ShiftOnEdit(bool isOuter, int delta) {
+            if (isOuter) {
+                if (pending) {
+                    int length = 1;
+                    if (terminated)
+                        length++;
+                    endPosition.ݖ = endPosition.ݖ + length;
+                    pending = false;
+                }
+                ShiftFromOuter(delta);
+            } else {
+                if (pending) {
+                    int length = 1;
+                    if (terminated)
+                        length++;
+                    endPosition.ݖ = endPosition.ݖ + length;
+                    // Inner edits also move the end by the editor setting in the other coordinate
+                    // and the outer position by the same length.
+                    endPosition.ݓ = endPosition.ݓ + EditorOptions.ݔ;
+                    outerPosition.ݖ = outerPosition.ݖ + length;
+                    pending = false;
+                }
+                ShiftFromStart(delta);
+            }
+        }
+
+        /// <summary>
+        /// Pending length is applied to every position outside the shifted level, so all of them
+        /// stay in step.
+        /// </summary>
+        public void ShiftOnInsert(bool isInner, int delta) {
+            if (isInner) {
+                if (pending) {
+                    int length = 1;
+                    if (terminated)
+                        length++;
+                    endPosition.ݖ = endPosition.ݖ + length;
+                    outerPosition.ݖ = outerPosition.ݖ + length;
+                    startPosition.ݖ = startPosition.ݖ + length;
+                    pending = false;
+                }
+                ShiftFromInner(delta);
+            } else {
+                if (pending) {
+                    int length = 1;
+                    if (terminated)
+                        length++;
+                    endPosition.ݖ = endPosition.ݖ + length;
+                    outerPosition.ݖ = outerPosition.ݖ + length;
+                    startPosition.ݖ = startPosition.ݖ + length;
+                    innerPosition.ݖ = innerPosition.ݖ + length;
+                    pending = false;
+                }
+                ShiftTail(delta);
+            }
+        }
+
+        public TextPosition GetStartPoint(bool useEnd) {
+            if (useEnd)
+                return EndPosition;
+            else
+                return OuterPosition;
+        }
+
+        public TextPosition GetEndPoint(bool useStart) {
+            if (useStart)
+                return StartPosition;
+            else
+                return InnerPosition;
+        }
+
+        /// <summary>
+        /// All four positions collapse to one point; pending and the saved position are left as
+        /// they are.
+        /// </summary>
+        public void Reset(TextPosition position) {
+            startPosition = position;
+            endPosition = position;
+            outerPosition = position;
+            innerPosition = position;
+        }
+
+        public TextPosition OuterPosition {
+            get { return outerPosition; }
+        }
+
+        public TextPosition InnerPosition {
+            get { return innerPosition; }
+        }
+
+        public bool Terminated {
+            get { return terminated; }
+        }
+
+        public bool Pending {
+            get { return pending; }
+            set { pending = value; }
+        }
+
+        public TextPosition SavedPosition {
+            get { return savedPosition; }
+            set { savedPosition = value; }
+        }
+
+        public TextPosition EndPosition {
+            get { return endPosition; }
+        }
+
+        public TextPosition StartPosition {
+            get { return startPosition; }
+        }
+    }
+}
