@@ -741,8 +741,8 @@ namespace Eco.Ide.VS2005
         {
             get
             {
-                // Index 0 is used here, while the file search above starts at 1.
-                return this.m_ProjectItem.get_FileNames(0);
+                // EnvDTE file indexes start at 1, as in the file search above.
+                return this.m_ProjectItem.get_FileNames(1);
             }
             set
             {

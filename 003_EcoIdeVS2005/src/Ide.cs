@@ -337,6 +337,77 @@ namespace Eco.Ide.VS2005
 			get { return false; }
 		}
 
+		/// <summary>
+		/// Each handler is wrapped in an adapter on the cached DTE event objects. The adapters are
+		/// kept, and remove finds a handler's adapter by the adapter's equality with the handler.
+		/// </summary>
+		readonly List<object> m_Adapters = new List<object>();
+
+		object TakeAdapter(object handler)
+		{
+			for (int i = 0; i < m_Adapters.Count; i++)
+				if (m_Adapters[i].Equals(handler))
+				{
+					object adapter = m_Adapters[i];
+					m_Adapters.RemoveAt(i);
+					return adapter;
+				}
+			return null;
+		}
+
+		public event EventHandler ProjectOpened
+		{
+			add
+			{
+				SolutionEventAdapter adapter = new SolutionEventAdapter(value);
+				SolutionEvents.Opened += adapter.SolutionEvent;
+				m_Adapters.Add(adapter);
+			}
+			remove
+			{
+				SolutionEventAdapter adapter = TakeAdapter(value) as SolutionEventAdapter;
+				if (adapter != null)
+					SolutionEvents.Opened -= adapter.SolutionEvent;
+			}
+		}
+
+		public event PreCompileEventHandler PreCompile
+		{
+			add
+			{
+				PreCompileAdapter_VS adapter = new PreCompileAdapter_VS(value);
+				BuildEvents.OnBuildBegin += adapter.ReceiveSln;
+				BuildEvents.OnBuildProjConfigBegin += adapter.ReceiveProj;
+				m_Adapters.Add(adapter);
+			}
+			remove
+			{
+				PreCompileAdapter_VS adapter = TakeAdapter(value) as PreCompileAdapter_VS;
+				if (adapter == null)
+					return;
+				BuildEvents.OnBuildBegin -= adapter.ReceiveSln;
+				BuildEvents.OnBuildProjConfigBegin -= adapter.ReceiveProj;
+			}
+		}
+
+		public event PostCompileEventHandler PostCompile
+		{
+			add
+			{
+				PostCompileAdapter_VS adapter = new PostCompileAdapter_VS(value);
+				BuildEvents.OnBuildDone += adapter.ReceiveSln;
+				BuildEvents.OnBuildProjConfigDone += adapter.ReceiveProj;
+				m_Adapters.Add(adapter);
+			}
+			remove
+			{
+				PostCompileAdapter_VS adapter = TakeAdapter(value) as PostCompileAdapter_VS;
+				if (adapter == null)
+					return;
+				BuildEvents.OnBuildDone -= adapter.ReceiveSln;
+				BuildEvents.OnBuildProjConfigDone -= adapter.ReceiveProj;
+			}
+		}
 	}
 	#endregion IdeServiceImpl
 }
