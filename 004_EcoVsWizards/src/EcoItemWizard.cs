@@ -117,7 +117,7 @@ namespace Eco.VsWizards
       {
         foreach (ProjectItem childprojectItem in childitems)
         {
-          string filename = childprojectItem.get_FileNames(0);
+          string filename = childprojectItem.get_FileNames(1);
           mainItem.ProjectItems.AddFromFile(filename);
         }
       }

@@ -142,7 +142,7 @@ namespace Eco.VsWizards
             projectName + ".PServerWinform", (destinationFolder + ".PServer"), projectExtension);
           break;
         case Persistence.Console:
-          psProject = new ConsolePSProjectHandler(this.SolutionHandler, safeName, languageExtension, safeName + "PMP", safeName + "ConsoleServer",
+          psProject = new ConsolePSProjectHandler(this.SolutionHandler, safeName, languageExtension, safeName + "ConsoleServer", safeName + "PMP",
             projectName + ".PServerConsole", (destinationFolder + ".PServerConsole"), projectExtension);
           break;
         case Persistence.IisRemoting:
