@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeBehind="$safeitemname$.aspx.cs" Inherits="$rootnamespace$.$safeitemname$" %>

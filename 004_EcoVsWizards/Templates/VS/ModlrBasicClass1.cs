@@ -1,0 +1,6 @@
+namespace $PackageNameSpace$
+{
+  public partial class Class1
+  {
+  }
+}

@@ -1,0 +1,6 @@
+namespace $PackageNameSpace$
+{
+  public partial class $PackageCodeName$
+  {
+  }
+}

@@ -1,0 +1,9 @@
+using Eco.UmlCodeAttributes;
+
+namespace $PackageNameSpace$
+{
+  [UmlElement("Package", Id = "$PackageId$")]
+  public partial class $PackageCodeName$
+  {
+  }
+}

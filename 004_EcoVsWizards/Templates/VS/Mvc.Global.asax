@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="$rootnamespace$.MvcApplication" Language="C#" %>

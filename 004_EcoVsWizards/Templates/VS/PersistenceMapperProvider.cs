@@ -1,0 +1,12 @@
+using Eco.Persistence;
+
+namespace $rootnamespace$
+{
+  public partial class $safeitemname$ : PersistenceMapperProvider
+  {
+    public $safeitemname$()
+    {
+      InitializeComponent();
+    }
+  }
+}

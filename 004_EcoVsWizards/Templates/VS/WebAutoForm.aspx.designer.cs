@@ -1,0 +1,7 @@
+namespace $rootnamespace$
+{
+  public partial class $safeitemname$
+  {
+    protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+  }
+}

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="$safeitemname$.asmx.cs" Class="$rootnamespace$.$safeitemname$" %>

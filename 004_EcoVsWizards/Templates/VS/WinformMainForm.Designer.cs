@@ -1,0 +1,10 @@
+namespace $rootnamespace$
+{
+  public partial class $safeitemname$
+  {
+    private void InitializeComponent()
+    {
+      this.Text = "$safeitemname$";
+    }
+  }
+}
