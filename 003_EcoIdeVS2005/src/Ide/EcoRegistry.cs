@@ -27,7 +27,8 @@ namespace Eco.Handles.Design
 					if (dir != null && dir.ToString().Length > 0)
 						return dir.ToString();
 				}
-				return Path.GetDirectoryName(typeof(EcoRegistry).Assembly.Location);
+				// CodeBase is where the assembly was loaded from, also when a shadow copy runs.
+				return Path.GetDirectoryName(new Uri(typeof(EcoRegistry).Assembly.CodeBase).LocalPath);
 			}
 		}
 
