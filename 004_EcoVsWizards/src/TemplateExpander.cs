@@ -13,10 +13,11 @@ namespace Eco.VsWizards
   /// <list type="bullet">
   /// <item><c>$Name$</c> is replaced by the variable Name, else by the replacement "$Name$" of
   /// the template engine (such as $safeprojectname$); a mark with neither stays as it is.</item>
-  /// <item><c>$if$ (Name)</c>, <c>$if$ (Name == Value)</c>, <c>$if$ (Name != Value)</c>, then
-  /// <c>$else$</c> and <c>$endif$</c>, keep or drop the text between them; they nest. A bare Name
-  /// holds when its value is neither empty nor "false"; values compare without regard to case. A
-  /// mark alone on its line takes the whole line with it.</item>
+  /// <item><c>[%if Name%]</c>, <c>[%if Name == Value%]</c>, <c>[%if Name != Value%]</c>, then
+  /// <c>[%else%]</c> and <c>[%endif%]</c>, keep or drop the text between them; they nest. A bare
+  /// Name holds when its value is neither empty nor "false"; values compare without regard to case.
+  /// A mark alone on its line takes the whole line with it. (Item templates pass through Visual
+  /// Studio's own expansion first, which has a $if$ of its own; these marks are left to this one.)</item>
   /// </list>
   /// Templates are looked up in the template folder (the .vstemplate's), then in
   /// EcoInstallDir\Templates\VS. Expanded files go to a temporary folder of this expander, under
@@ -25,8 +26,8 @@ namespace Eco.VsWizards
   public class TemplateExpander : IDisposable
   {
     static readonly Regex Directive = new Regex(
-      @"^[ \t]*(?:\$if\$[ \t]*\((?<cond>[^)\r\n]*)\)|\$(?<kw>else|endif)\$)[ \t]*(?:\r?\n|$)" +
-      @"|\$if\$[ \t]*\((?<cond>[^)\r\n]*)\)|\$(?<kw>else|endif)\$",
+      @"^[ \t]*\[%(?:if[ \t]+(?<cond>[^%\r\n]*)|(?<kw>else|endif))%\][ \t]*(?:\r?\n|$)" +
+      @"|\[%(?:if[ \t]+(?<cond>[^%\r\n]*)|(?<kw>else|endif))%\]",
       RegexOptions.Multiline);
     static readonly Regex Mark = new Regex(@"\$(?<name>[A-Za-z_][A-Za-z0-9_.]*)\$");
     static readonly Regex Condition = new Regex(@"^\s*(?<name>[A-Za-z_][A-Za-z0-9_.]*)\s*(?:(?<op>==|!=)\s*(?<value>.*?))?\s*$");
@@ -96,7 +97,7 @@ namespace Eco.VsWizards
     public string ExpandContents(string content, Dictionary<string, string> replacements, Dictionary<string, string> variables, string name)
     {
       StringBuilder result = new StringBuilder(content.Length);
-      // One entry per open $if$: whether its current branch is kept, and whether $else$ was seen.
+      // One entry per open [%if%]: whether its current branch is kept, and whether [%else%] was seen.
       Stack<bool[]> open = new Stack<bool[]>();
       bool keeping = true;
       int pos = 0;
@@ -113,12 +114,12 @@ namespace Eco.VsWizards
           keeping = keeping && holds;
         }
         else if (open.Count == 0)
-          throw new FormatException(string.Format("{0}: ${1}$ without $if$", name, kw));
+          throw new FormatException(string.Format("{0}: [%{1}%] without [%if%]", name, kw));
         else if (kw == "else")
         {
           bool[] top = open.Peek();
           if (top[2])
-            throw new FormatException(name + ": second $else$ for one $if$");
+            throw new FormatException(name + ": second [%else%] for one [%if%]");
           top[2] = true;
           keeping = top[0] && !top[1];
         }
@@ -126,7 +127,7 @@ namespace Eco.VsWizards
           keeping = open.Pop()[0];
       }
       if (open.Count > 0)
-        throw new FormatException(name + ": $if$ without $endif$");
+        throw new FormatException(name + ": [%if%] without [%endif%]");
       result.Append(content, pos, content.Length - pos);
 
       return Mark.Replace(result.ToString(), delegate(Match m)

@@ -56,7 +56,7 @@ namespace Eco.VsWizards.Tests
             // Xml storage: the object space holds its own provider, with no persistence assembly.
             Assert.Contains("PersistenceMapperSharer", Text("Shop 1.EcoSpace", "Shop_1EcoSpace.Designer.cs"));
             Assert.Contains("new Eco.Persistence.PersistenceMapperXml()", Text("Shop 1.EcoSpace", "Shop_1PMP.Designer.cs"));
-            Assert.DoesNotContain("$if$", Text("Shop 1.EcoSpace", "Shop_1PMP.Designer.cs"));
+            Assert.DoesNotContain("[%", Text("Shop 1.EcoSpace", "Shop_1PMP.Designer.cs"));
             Assert.Equal(new[] { "Shop 1.Model" }, ecoSpace.References);
             Assert.Equal(new[] { "Shop 1.Model", "Shop 1.EcoSpace" }, host.Solution.Find("Shop 1").References);
             Assert.Equal(new[] { "Shop 1.Model.csproj", "Shop 1.EcoSpace.csproj" }, host.Solution.BuildDependencies["Shop 1.csproj"]);

@@ -20,17 +20,17 @@ namespace Eco.VsWizards.Tests
         {
             string template =
                 "namespace $rootnamespace$ // $safeprojectname$ $unknown$\n" +
-                "$if$ (Persistence == xml)\n" +
+                "[%if Persistence == xml%]\n" +
                 "xml\n" +
-                "$if$ (RegisterPServer)\n" +
+                "[%if RegisterPServer%]\n" +
                 "server\n" +
-                "$else$\n" +
+                "[%else%]\n" +
                 "local\n" +
-                "$endif$\n" +
-                "$else$\n" +
+                "[%endif%]\n" +
+                "[%else%]\n" +
                 "db\n" +
-                "$endif$\n" +
-                "a$if$ (Persistence != Xml)b$endif$c\n";
+                "[%endif%]\n" +
+                "a[%if Persistence != Xml%]b[%endif%]c\n";
             Dictionary<string, string> replacements = Vars("$safeprojectname$", "FromEngine", "$rootnamespace$", "Engine");
             TemplateExpander expander = new TemplateExpander("");
 
@@ -43,10 +43,10 @@ namespace Eco.VsWizards.Tests
         }
 
         [Theory]
-        [InlineData("$if$ (A)\nx\n", "$if$ without $endif$")]
-        [InlineData("x\n$endif$\n", "$endif$ without $if$")]
-        [InlineData("$if$ (A)\n$else$\n$else$\n$endif$\n", "second $else$")]
-        [InlineData("$if$ (A B)\n$endif$\n", "cannot read the condition")]
+        [InlineData("[%if A%]\nx\n", "[%if%] without [%endif%]")]
+        [InlineData("x\n[%endif%]\n", "[%endif%] without [%if%]")]
+        [InlineData("[%if A%]\n[%else%]\n[%else%]\n[%endif%]\n", "second [%else%]")]
+        [InlineData("[%if A B%]\n[%endif%]\n", "cannot read the condition")]
         public void ExpandContents_RejectsUnbalancedOrUnreadableConditions(string template, string message)
         {
             FormatException e = Assert.Throws<FormatException>(() => new TemplateExpander("").ExpandContents(template, null, Vars("A", "1"), "Web.config"));

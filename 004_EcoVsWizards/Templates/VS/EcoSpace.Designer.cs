@@ -4,14 +4,14 @@ namespace $rootnamespace$
   {
     private void InitializeComponent()
     {
-$if$ (EcoSpacePersistence == PMSharer)
+[%if EcoSpacePersistence == PMSharer%]
       this.PersistenceMapper = new Eco.Persistence.PersistenceMapperSharer();
       ((Eco.Persistence.PersistenceMapperSharer)this.PersistenceMapper).MapperProviderTypeName = "$FullPMPTypeName$";
-$endif$
-$if$ (EcoSpacePersistence == PMClient)
+[%endif%]
+[%if EcoSpacePersistence == PMClient%]
       this.PersistenceMapper = new Eco.Persistence.PersistenceMapperClient();
       ((Eco.Persistence.PersistenceMapperClient)this.PersistenceMapper).Url = "$ServerUrl$";
-$endif$
+[%endif%]
     }
   }
 }

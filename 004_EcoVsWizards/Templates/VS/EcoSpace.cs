@@ -1,16 +1,16 @@
 using Eco.Handles;
-$if$ (EcoSpacePersistence == PMClient)
+[%if EcoSpacePersistence == PMClient%]
 using Eco.Persistence;
-$endif$
+[%endif%]
 
 namespace $rootnamespace$
 {
   [Eco.UmlCodeAttributes.EcoSpace]
   public partial class $safeitemname$ : DefaultEcoSpace
   {
-$if$ (PackageFieldType)
+[%if PackageFieldType%]
     private $PackageFieldType$ $PackageFieldName$;
-$endif$
+[%endif%]
     public $safeitemname$()
     {
       InitializeComponent();

@@ -4,19 +4,19 @@ namespace $rootnamespace$
   {
     private void InitializeComponent()
     {
-$if$ (Persistence == Xml)
+[%if Persistence == Xml%]
       this.PersistenceMapper = new Eco.Persistence.PersistenceMapperXml();
       ((Eco.Persistence.PersistenceMapperXml)this.PersistenceMapper).FileName = "$safeitemname$.xml";
-$endif$
-$if$ (Persistence == SqlServer)
+[%endif%]
+[%if Persistence == SqlServer%]
       this.PersistenceMapper = new Eco.Persistence.SqlServer.PersistenceMapperSqlServer();
-$endif$
-$if$ (Persistence == Oracle)
+[%endif%]
+[%if Persistence == Oracle%]
       this.PersistenceMapper = new Eco.Persistence.Oracle.PersistenceMapperOracle();
-$endif$
-$if$ (ForcePMPEcoSpaceReference)
+[%endif%]
+[%if ForcePMPEcoSpaceReference%]
       this.EcoSpaceTypeName = "$FullEcoSpaceTypeName$";
-$endif$
+[%endif%]
     }
   }
 }
