@@ -8,7 +8,7 @@ namespace BranoMex.Prirara.Cirrus
     /// </summary>
     public enum TypeDefKind
     {
-        Class, ValueType, Interface, Delegate, Enum
+        Class, ValueType, Interface, Delegate, Enum, Sealed
     }
 
     /// <summary>

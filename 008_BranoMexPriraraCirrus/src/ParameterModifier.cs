@@ -1,4 +1,4 @@
 namespace BranoMex.Prirara.Cirrus
 {
-    public enum ParameterModifier { In, Out, Ref, Params }
+    public enum ParameterModifier { In, Out, Ref, Params, Const }
 }

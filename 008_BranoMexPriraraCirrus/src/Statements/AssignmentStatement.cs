@@ -33,8 +33,8 @@ namespace BranoMex.Prirara.Cirrus.Statements
             // Without a destination, the bare source value is wrapped as a block statement instead
             // of an assignment.
             if (p_Dest != null)
-                return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.AssignStatement"), p_Dest, p_Source);
-            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.BeginStatement"),
+                return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.AssignmentStatement"), p_Dest, p_Source);
+            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.BeginStatement"),
                 p_Source);
         }
 

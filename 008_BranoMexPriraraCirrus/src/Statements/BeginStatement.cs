@@ -55,14 +55,14 @@ namespace BranoMex.Prirara.Cirrus.Statements
             // Each local turns into a LocalVariable constructor call; its type is looked up again
             // at run time through the services parameter.
             for (int i = 0; i < fLocals.Count; i++)
-                v1.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.LocalVariable"),
+                v1.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.LocalVariable"),
                     new DataValue(fLocals[i].Name),
                     new ProcValue(aServicesParameter, "GetType", new DataValue(fLocals[i].Type))));
             ArrayValue v2 = new ArrayValue();
             for (int i = 0; i < fStatements.Count; i++)
                 v2.Add(fStatements[i].ToValue(aServicesParameter, aServices));
 
-            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.BeginStatement"), v1, v2);
+            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.BeginStatement"), v1, v2);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
         public override Value ToValue(Value aServicesParameter, IServices aServices)
         {
-            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.BreakStatement"));
+            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.BreakStatement"));
         }
 
         #region Properties

@@ -79,20 +79,20 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				var lStatement = lThisItem.Body == null ? new NilValue() : lThisItem.Body.ToValue(aServicesParameter, aServices);
 			
 				if (lThisItem.Values.Count == 1)
-					lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.CaseItem"), lStatement, lThisItem.Values[0]));
+					lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.CaseItem"), lStatement, lThisItem.Values[0]));
 				else
 				{
 					var lConstants = new ArrayValue();
 					for (var j = 0; j < lThisItem.Values.Count; j++)
 						lConstants.Add(lThisItem.Values[j]);
 
-					lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.CaseItem"), lStatement, lConstants));
+					lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.CaseItem"), lStatement, lConstants));
 				}
 			}
 
 			// The selector is passed as it is, not converted, since it is already a value
 			// expression.
-			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.CaseStatement"), this.What, lElsePart, lItems);
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.CaseStatement"), this.What, lElsePart, lItems);
 		}
 
 		/// <summary>

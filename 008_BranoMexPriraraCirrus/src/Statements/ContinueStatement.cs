@@ -24,7 +24,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
 		public override Value ToValue(Value aServicesParameter, IServices aServices)
 		{
-			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.ContinueStatement"));
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ContinueStatement"));
 		}
 	}
 }

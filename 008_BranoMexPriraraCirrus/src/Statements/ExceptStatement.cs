@@ -35,13 +35,13 @@ namespace BranoMex.Prirara.Cirrus.Statements
 			for (var i = 0; i < this.Count; i++)
 			{
 				var lThisItem = this[i];
-				lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.ExceptStatementItem"),
+				lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ExceptStatementItem"),
 					lThisItem.Body == null ? new NilValue() : lThisItem.Body.ToValue(aServicesParameter, aServices),
 					lThisItem.Condition, 
 					lThisItem.Name == null ? (Values.Value)new NilValue() : new DataValue(lThisItem.Name),
 					lThisItem.Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(lThisItem.Type.Fullname))));
 			}			
-			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.ExceptStatement"), lItems);
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ExceptStatement"), lItems);
 		}
 
 		/// <summary>

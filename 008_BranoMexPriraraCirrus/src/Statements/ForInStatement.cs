@@ -95,7 +95,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		/// </summary>
 		public override Values.Value ToValue(Values.Value aServicesParameter, IServices aServices)
 		{
-			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.ForInStatement"), 
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ForInStatement"), 
 				new DataValue(p_Name), 
 				p_Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(p_Type.Fullname)), 
 				new DataValue(p_Matching),

@@ -50,7 +50,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
 		public override Values.Value ToValue(Values.Value aServicesParameter, IServices aServices)
 		{
-			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.IfStatement"), 
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.IfStatement"), 
 				p_Condition, 
 				p_TrueCode == null ? new NilValue() : p_TrueCode.ToValue(aServicesParameter, aServices), 
 				p_FalseCode == null ? new NilValue() : p_FalseCode.ToValue(aServicesParameter, aServices));

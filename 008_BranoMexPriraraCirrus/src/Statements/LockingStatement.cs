@@ -61,7 +61,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		/// </summary>
 		public override Values.Value ToValue(Values.Value aServicesParameter, IServices aServices)
 		{
-			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.LockingStatement"), 
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.LockingStatement"), 
 				p_Value,
 				p_Body == null ? new NilValue() : p_Body.ToValue(aServicesParameter, aServices), 
 				new DataValue(p_Name), 

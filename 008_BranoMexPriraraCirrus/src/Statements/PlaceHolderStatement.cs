@@ -13,7 +13,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
         public override Value ToValue(Value aServicesParameter, IServices aServices)
         {
             // The rebuilt statement takes no arguments because the placeholder carries no state.
-            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.PlaceHolderStatement"));
+            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.PlaceHolderStatement"));
         }
 
         public override void BuildStatement(Int32 anIndent, System.Text.StringBuilder sb)

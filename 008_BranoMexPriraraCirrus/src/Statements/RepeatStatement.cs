@@ -41,7 +41,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
 		public override Values.Value ToValue(Values.Value aServicesParameter, IServices aServices)
 		{
-			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.RepeatStatement"), 
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.RepeatStatement"), 
 				p_Condition, 
 				p_Body == null ? new NilValue() : p_Body.ToValue(aServicesParameter, aServices));
 		}

@@ -3,5 +3,5 @@ namespace BranoMex.Prirara.Cirrus.Values
     /// <summary>
     /// Binary operators used in values and in operator lookups on types.
     /// </summary>
-    public enum BinaryOperator { Add, And, Div, Equal, Greater, GreaterEqual, In, Less, LessEqual, Mod, Mul, NotEqual, Or, Shl, Shr, Sub, Xor, NotIn, Is, IsNot, Implies, As }
+    public enum BinaryOperator { Add, And, Divide, Equal, Greater, GreaterOrEqual, In, Less, LessOrEqual, Modulus, Multiply, NotEqual, Or, ShiftLeft, ShiftRight, Subtract, Xor, NotIn, Is, IsNot, Implies, As }
 }

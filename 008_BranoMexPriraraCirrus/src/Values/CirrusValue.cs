@@ -45,13 +45,13 @@ public class BinaryValue : Value
     // parentheses.
     switch(p_Operator)
     {
-      case BinaryOperator.Plus:
+      case BinaryOperator.Add:
         result += " + ";
         break;
       case BinaryOperator.And:
         result += " and ";
         break;
-      case BinaryOperator.Div:
+      case BinaryOperator.Divide:
         result += " / ";
         break;
       case BinaryOperator.Equal:
@@ -72,10 +72,10 @@ public class BinaryValue : Value
       case BinaryOperator.LessOrEqual:
         result += " <= ";
         break;
-      case BinaryOperator.Mod:
+      case BinaryOperator.Modulus:
         result += " mod ";
         break;
-      case BinaryOperator.Mul:
+      case BinaryOperator.Multiply:
         result += " * ";
         break;
       case BinaryOperator.NotEqual:
@@ -90,7 +90,7 @@ public class BinaryValue : Value
       case BinaryOperator.ShiftRight:
       	result += " shr ";
         break;
-      case BinaryOperator.Minus:
+      case BinaryOperator.Subtract:
         result += " - ";
         break;
       case BinaryOperator.Xor:
@@ -99,16 +99,16 @@ public class BinaryValue : Value
       case BinaryOperator.NotIn:
       	result += " not in ";
         break;
-      case BinaryOperator.IS:
+      case BinaryOperator.Is:
       	result += " is ";
         break;
-      case BinaryOperator.NotIs:
+      case BinaryOperator.IsNot:
       	result += " is not ";
         break;
       case BinaryOperator.Implies:
       	result += " implies ";
         break;
-      case BinaryOperator.AS:
+      case BinaryOperator.As:
         result += " as ";
         break;
     }

@@ -1,7 +1,7 @@
 namespace BranoMex.Prirara.Cirrus.Values
 {
     /// <summary>
-    /// Unary operators. Cast and ImpCast stand for the explicit and implicit conversion operators.
+    /// Unary operators. Cast and ImplicitCast stand for the explicit and implicit conversion operators.
     /// </summary>
-    public enum UnaryOperator { Not, Neg, Cast, ImpCast, Plus, Increment, Decrement }
+    public enum UnaryOperator { Not, Minus, Cast, ImplicitCast, Plus, Increment, Decrement, BitwiseNot, Dereference, AddressOf }
 }

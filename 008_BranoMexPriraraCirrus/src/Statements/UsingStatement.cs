@@ -1,0 +1,96 @@
+namespace BranoMex.Prirara.Cirrus.Statements
+{
+	using System;
+	using System.Text;
+	using BranoMex.Prirara.Cirrus.Values;
+
+	/// <summary>
+	/// Using node: the value is bound to a name, the body runs, and the value is disposed of.
+	/// </summary>
+	[Serializable]
+	public class UsingStatement : Statement
+	{
+		public UsingStatement()
+		{ }
+
+		public UsingStatement(Values.Value aValue, Statement aBody, string aName, IType aType = null)
+		{
+			this.Value = aValue;
+			this.Body = aBody;
+			this.Name = aName;
+			this.Type = aType;
+		}
+
+		Statement p_Body;
+		public Statement Body
+		{
+			get { return p_Body; }
+			set { p_Body = value; }
+		}
+
+		Values.Value p_Value;
+		public Values.Value Value
+		{
+			get { return p_Value; }
+			set { p_Value = value; }
+		}
+
+		public override StatementKind Kind
+		{
+			get { return StatementKind.Using; }
+		}
+
+		string p_Name;
+		public string Name
+		{
+			get { return p_Name; }
+			set { p_Name = value; }
+		}
+
+		IType p_Type;
+		public IType Type
+		{
+			get { return p_Type; }
+			set { p_Type = value; }
+		}
+
+		/// <summary>
+		/// Argument order matches the constructor: value, body, name, type.
+		/// </summary>
+		public override Values.Value ToValue(Values.Value aServicesParameter, IServices aServices)
+		{
+			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.UsingStatement"),
+				p_Value,
+				p_Body == null ? new NilValue() : p_Body.ToValue(aServicesParameter, aServices),
+				new DataValue(p_Name),
+				p_Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(p_Type.Fullname)));
+		}
+
+		/// <summary>
+		/// Output takes the form "using name[: T] := value do", with the body on the next line.
+		/// </summary>
+		public override void BuildStatement(int anIndent, StringBuilder sb)
+		{
+			sb.Append(Spaces(anIndent));
+			sb.Append("using ");
+			sb.Append(Name);
+			if (Type != null)
+			{
+				sb.Append(": ");
+				sb.Append(Type.Fullname);
+			}
+			sb.Append(" := ");
+			sb.Append(Value);
+			sb.AppendLine(" do");
+			if (Body != null)
+				Body.BuildStatement(anIndent + 2, sb);
+		}
+
+		public override void SetOverflowCheckRecursive(bool value)
+		{
+			base.SetOverflowCheckRecursive(value);
+			if (Body != null)
+				Body.SetOverflowCheckRecursive(value);
+		}
+	}
+}
