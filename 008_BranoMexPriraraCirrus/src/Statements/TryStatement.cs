@@ -88,6 +88,9 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				sb.Append(Spaces(anIndent));
 				sb.AppendLine("except");
 				p_Except.BuildStatement(anIndent + 2, sb);
+				// A bare handler body ends without a line break; the next keyword needs its own line.
+				if (sb.Length > 0 && sb[sb.Length - 1] != '\n')
+					sb.AppendLine();
 			}
 			if (p_FinallyAfter != null)
 			{
