@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Build.BuildEngine;
-using Elrevia.Build.Tasks.Common;
+using TwineCompile.Ref.Common;
 using Microsoft.Build.Utilities;
 using Microsoft.Build.Framework;
 using System.Runtime.InteropServices;

@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using TCBccBase;
 using TCCallbackObjectU;
-using Elrevia.Build.Tasks.Common;
+using TwineCompile.Ref.Common;
 using Microsoft.Build.Utilities;
 using Microsoft.Build.Framework;
 using Microsoft.Win32;

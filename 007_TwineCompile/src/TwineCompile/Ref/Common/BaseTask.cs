@@ -6,7 +6,7 @@ using System.Reflection;
 using System.IO;
 using Microsoft.Build.Framework;
 using Microsoft.Build.Utilities;
-using Elrevia.Build.Util;
+using TwineCompile.Ref.Common;
 using TwineCompile.Ref.Common.Metadata;
 
 namespace TwineCompile.Ref.Common
@@ -56,7 +56,7 @@ namespace TwineCompile.Ref.Common
             {
                 foreach (string hint in Metadata.OutputParsing.Hints)
                 {
-                    hints.Add(new Regex(TaskResources.GetString(Metadata, hint)));
+                    hints.Add(new Regex(TwineCompile.Ref.Common.Metadata.TaskResources.GetString(Metadata, hint)));
                 }
             }
             else
@@ -69,7 +69,7 @@ namespace TwineCompile.Ref.Common
             {
                 foreach (string warn in Metadata.OutputParsing.Warnings)
                 {
-                    warns.Add(new Regex(TaskResources.GetString(Metadata, warn)));
+                    warns.Add(new Regex(TwineCompile.Ref.Common.Metadata.TaskResources.GetString(Metadata, warn)));
                 }
             }
             else
@@ -82,7 +82,7 @@ namespace TwineCompile.Ref.Common
             {
                 foreach (string err in Metadata.OutputParsing.Errors)
                 {
-                    errors.Add(new Regex(TaskResources.GetString(Metadata, err)));
+                    errors.Add(new Regex(TwineCompile.Ref.Common.Metadata.TaskResources.GetString(Metadata, err)));
                 }
             }
             else
@@ -95,7 +95,7 @@ namespace TwineCompile.Ref.Common
             {
                 foreach (string ignore in Metadata.OutputParsing.Ignore)
                 {
-                     ignores.Add(new Regex(TaskResources.GetString(Metadata, ignore)));
+                     ignores.Add(new Regex(TwineCompile.Ref.Common.Metadata.TaskResources.GetString(Metadata, ignore)));
                 }
             }
             else

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using TwineCompile.Ref.Common.Interfaces;
+using TwineCompile.Ref.Common.Metadata;
 
 namespace TwineCompile.Ref.Common.Metadata
 {

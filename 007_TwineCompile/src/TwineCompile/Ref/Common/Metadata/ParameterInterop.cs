@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Microsoft.Build.Utilities;
-using TwineCompile.Ref.Common.Interfaces;
+using TwineCompile.Ref.Common.Metadata;
 
 namespace TwineCompile.Ref.Common.Metadata
 {
