@@ -15,9 +15,11 @@ namespace TwineCompile.Tests
         public int ColumnNumberOfTaskNode => 0;
         public string ProjectFileOfTaskNode => "";
         public int Errors;
-        public void LogErrorEvent(BuildErrorEventArgs e) => Errors++;
+        public readonly System.Collections.Generic.List<BuildErrorEventArgs> ErrorEvents = new System.Collections.Generic.List<BuildErrorEventArgs>();
+        public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+        public void LogErrorEvent(BuildErrorEventArgs e) { lock (ErrorEvents) { Errors++; ErrorEvents.Add(e); } }
         public void LogWarningEvent(BuildWarningEventArgs e) { }
-        public void LogMessageEvent(BuildMessageEventArgs e) { }
+        public void LogMessageEvent(BuildMessageEventArgs e) { lock (Messages) Messages.Add(e.Message); }
         public void LogCustomEvent(CustomBuildEventArgs e) { }
         public bool BuildProjectFile(string projectFileName, string[] targetNames, IDictionary globalProperties, IDictionary targetOutputs) => true;
     }
@@ -52,6 +54,27 @@ namespace TwineCompile.Tests
             Assert.True(task.Execute());
             Assert.Equal(new[] { cpp }, Array.ConvertAll(task.OutOfDate, i => i.ItemSpec));
             Assert.Empty(task.Skipped);
+        }
+
+        [Fact]
+        public void UpToDateSourceIsAskedOfTheIdeCheckAndMovesWhenItsHeaderChanged()
+        {
+            Touch("h.h", DateTime.Now);
+            string withHeader = Path.Combine(dir, "a.cpp");
+            File.WriteAllText(withHeader, "#include \"h.h\"\nint a;\n");
+            File.SetLastWriteTime(withHeader, DateTime.Now.AddHours(-2));
+            string plain = Touch("b.cpp", DateTime.Now.AddHours(-2));
+            string obj = Touch("out.obj", DateTime.Now.AddHours(-1));
+            var task = new TCDependencyCheck.TCDependencyCheck
+            {
+                BuildEngine = new RecordingBuildEngine(),
+                InputFiles = new ITaskItem[] { new TaskItem(withHeader), new TaskItem(plain) },
+                OutputFile = new TaskItem(obj),
+            };
+
+            Assert.True(task.Execute());
+            Assert.Equal(new[] { withHeader }, Array.ConvertAll(task.OutOfDate, i => i.ItemSpec));
+            Assert.Equal(new[] { plain }, Array.ConvertAll(task.Skipped, i => i.ItemSpec));
         }
     }
 }

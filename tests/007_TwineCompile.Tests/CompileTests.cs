@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Build.Framework;
+using Microsoft.Build.Utilities;
+using Xunit;
+
+namespace TwineCompile.Tests
+{
+    /// <summary>Sources in a scratch folder; the compiler stand-ins sit beside the tests.</summary>
+    public class CompileTests : IDisposable
+    {
+        internal static readonly string BinDir = AppDomain.CurrentDomain.BaseDirectory;
+        readonly string dir = Path.Combine(Path.GetTempPath(), "tccomp" + Guid.NewGuid().ToString("N"));
+        readonly string outDir;
+        readonly RecordingBuildEngine engine = new RecordingBuildEngine();
+
+        public CompileTests()
+        {
+            Directory.CreateDirectory(dir);
+            outDir = Path.Combine(dir, "out");
+        }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        ITaskItem Source(string name, string text)
+        {
+            string path = Path.Combine(dir, name);
+            File.WriteAllText(path, text);
+            return new TaskItem(path);
+        }
+
+        [Fact]
+        public void ParallelCompileWritesAnObjectPerSource()
+        {
+            var task = new TCCompileU.TCCompile
+            {
+                BuildEngine = engine,
+                Compile = new[] { Source("a.cpp", "int a() {\n return 1;\n}\n"), Source("b.cpp", "int b() { return 2; }\n") },
+                NoLink = true,
+                OutputDir = outDir,
+                Threads = "2",
+                ToolPath = BinDir,
+                ToolExe = "mtbcc32.exe",
+            };
+
+            Assert.True(task.Execute());
+            Assert.Equal(0, engine.Errors);
+            string[] objs = task.ObjFiles.Select(i => i.ItemSpec).ToArray();
+            Assert.Equal(new[] { Path.Combine(outDir, "a.obj"), Path.Combine(outDir, "b.obj") }, objs);
+            Assert.All(objs, o => Assert.True(File.Exists(o), o));
+        }
+
+        [Fact]
+        public void ParallelCompileReportsABadSourceWithFileLineAndCode()
+        {
+            ITaskItem bad = Source("bad.cpp", "int f() {\n#error not ready\n}\n");
+            var task = new TCCompileU.TCCompile
+            {
+                BuildEngine = engine,
+                Compile = new[] { Source("good.cpp", "int g() { return 0; }\n"), bad },
+                NoLink = true,
+                OutputDir = outDir,
+                StopOnErrors = "false",
+                ToolPath = BinDir,
+                ToolExe = "mtbcc32.exe",
+            };
+
+            Assert.False(task.Execute());
+            BuildErrorEventArgs e = engine.ErrorEvents.Single(x => x.Code == "E2040");
+            Assert.Equal(bad.ItemSpec, e.File);
+            Assert.Equal(2, e.LineNumber);
+            Assert.Equal(1, e.ColumnNumber);
+            Assert.Equal("Error directive not ready", e.Message);
+            Assert.True(File.Exists(Path.Combine(outDir, "good.obj")));
+            Assert.False(File.Exists(Path.Combine(outDir, "bad.obj")));
+        }
+
+        [Fact]
+        public void PlainCompileParsesTheCompilersMessagesThroughTheMetadataPatterns()
+        {
+            ITaskItem bad = Source("b.cpp", "int b() {\n return 2;\n");
+            var task = new TCBccBase.TCBCC32Base
+            {
+                BuildEngine = engine,
+                Compile = new[] { Source("a.cpp", "int a() { return 1; }\n"), bad },
+                NoLink = true,
+                OutputDir = outDir,
+                ToolPath = BinDir,
+                ToolExe = "bcc32.exe",
+            };
+
+            Assert.False(task.Execute());
+            BuildErrorEventArgs e = engine.ErrorEvents.Single(x => x.Code == "E2134");
+            Assert.Equal(bad.ItemSpec, e.File);
+            Assert.Equal(2, e.LineNumber);
+            Assert.Equal("Compound statement missing }", e.Message);
+            Assert.True(File.Exists(Path.Combine(outDir, "a.obj")));
+            Assert.Equal(2, task.ObjFiles.Length);
+        }
+
+        [Fact]
+        public void OptionsBecomeSwitchesByTheirArgumentType()
+        {
+            // A kibitz run without a host logs the option part of the command line and runs nothing.
+            var task = new TCBccBase.TCBCC32Base
+            {
+                BuildEngine = engine,
+                Compile = new[] { Source("a.cpp", "int a;\n") },
+                KibitzTask = "options",
+                SuppressBanner = true,
+                NoLink = false,
+                CallingConvention = "Stdcall",
+                Defines = "DEBUG;LEVEL=2",
+                IncludePath = "inc;my inc",
+                OutputDir = "out dir",
+                ToolPath = BinDir,
+                ToolExe = "bcc32.exe",
+            };
+
+            Assert.True(task.Execute());
+            string line = engine.Messages.Single(m => m.StartsWith("-"));
+            Assert.Equal("-q -ps -DDEBUG -DLEVEL=2 -I\"inc;my inc\" -n\"out dir\" -v- -vi -H", line);
+            Assert.False(File.Exists(Path.Combine(dir, "a.obj")));
+        }
+    }
+}
