@@ -123,5 +123,29 @@ namespace TwineCompile.Tests
             Assert.Equal("-q -ps -DDEBUG -DLEVEL=2 -I\"inc;my inc\" -n\"out dir\" -v- -vi -H", line);
             Assert.False(File.Exists(Path.Combine(dir, "a.obj")));
         }
+
+        [Fact]
+        public void ObjectNamesComeFromOutputFilenameForOneSourceElseFromEachSourceAndSuffix()
+        {
+            // Kibitz runs (no tool started) still resolve the outputs.
+            var one = new TCBccBase.TCBCC32Base
+            {
+                BuildEngine = engine, KibitzTask = "outputs", OutputDir = "out",
+                Compile = new[] { Source("main.cpp", "") }, OutputFilename = "app.obj",
+            };
+            ITaskItem withSuffix = Source("util.cpp", "");
+            withSuffix.SetMetadata("Suffix", "_d");
+            var two = new TCBccBase.TCBCC32Base
+            {
+                BuildEngine = engine, KibitzTask = "outputs", OutputDir = "out",
+                Compile = new[] { Source("main.cpp", ""), withSuffix }, OutputFilename = "app.obj",
+            };
+
+            Assert.True(one.Execute());
+            Assert.True(two.Execute());
+            Assert.Equal(new[] { "app.obj" }, one.ObjFiles.Select(i => i.ItemSpec));
+            char sep = Path.DirectorySeparatorChar;
+            Assert.Equal(new[] { "out" + sep + "main.obj", "out" + sep + "util_d.obj" }, two.ObjFiles.Select(i => i.ItemSpec));
+        }
     }
 }

@@ -76,5 +76,29 @@ namespace TwineCompile.Tests
             Assert.Equal(new[] { withHeader }, Array.ConvertAll(task.OutOfDate, i => i.ItemSpec));
             Assert.Equal(new[] { plain }, Array.ConvertAll(task.Skipped, i => i.ItemSpec));
         }
+
+        [Fact]
+        public void AllOrNoneRebuildsEverythingOnceOneIsNewerAndBuildSkipsTheChecks()
+        {
+            string obj = Touch("out.obj", DateTime.Now.AddHours(-1));
+            string newer = Touch("a.cpp", DateTime.Now);
+            string older = Touch("b.cpp", DateTime.Now.AddHours(-2));
+            var allOrNone = new TCDependencyCheck.TCDependencyCheck
+            {
+                BuildEngine = new RecordingBuildEngine(), AllOrNone = true,
+                InputFiles = new ITaskItem[] { new TaskItem(newer), new TaskItem(older) }, OutputFile = new TaskItem(obj),
+            };
+            var build = new TCDependencyCheck.TCDependencyCheck
+            {
+                BuildEngine = new RecordingBuildEngine(), Build = true,
+                InputFiles = new ITaskItem[] { new TaskItem(older) }, OutputFile = new TaskItem(Path.Combine(dir, "missing.obj")),
+            };
+
+            Assert.True(allOrNone.Execute());
+            Assert.True(build.Execute());
+            Assert.Equal(new[] { newer, older }, Array.ConvertAll(allOrNone.OutOfDate, i => i.ItemSpec));
+            Assert.Equal(new[] { older }, Array.ConvertAll(build.OutOfDate, i => i.ItemSpec));
+            Assert.Null(build.Skipped);
+        }
     }
 }
