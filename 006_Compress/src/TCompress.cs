@@ -302,7 +302,7 @@ namespace Compress
                     else
                     {
                         destHdr = srcHdr;
-                        destHdr.w();
+                        destHdr.CopyArrays();
                         destHdr.Fullsize = 0L;
                         WriteHeader(destStream, ref destHdr);
                     }
@@ -476,7 +476,7 @@ namespace Compress
         {
             int result;
 
-            hdr.w();
+            hdr.CopyArrays();
             if (hdr.Fullsize <= 2147483647L || hdr.ArchiveType == TCompressArchiveType.caMulti)
                 result = 21;
             else

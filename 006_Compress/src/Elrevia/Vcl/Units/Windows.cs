@@ -6,6 +6,10 @@ namespace Elrevia.Vcl.Units
 {
 	internal sealed class Windows
 	{
+		/// <summary>
+		/// The attribute bit FileGetAttr sets for a folder.
+		/// </summary>
+		internal const int FILE_ATTRIBUTE_DIRECTORY = 0x10;
 
 		
 		/// <summary>
