@@ -368,7 +368,7 @@ namespace Compress
             if (compressedFile.Size - compressedFile.Position >= SizeOfHeader(hdr))
             {
                 ReadHeader(compressedFile, ref hdr);
-                if (Elrevia.Delphi.Units.System.stringcompare(Elrevia.Delphi.Units.System._Copy(hdr.ComId, 0, 5), "DRALEZA\u001a", false) != 0)
+                if (Elrevia.Delphi.Units.System.stringcompare(Elrevia.Delphi.Units.System._Copy(hdr.ComId, 0, 5), "DRALEZA\u001a".Substring(0, 5), false) != 0)
                     throw new EInvalidHeader("Can't recognize compressed file header");
                 if (hdr.ArchiveType != TCompressArchiveType.caMulti)
                     throw new EInvalidHeaderArchiveType("Archive type must be caMulti");
@@ -499,7 +499,7 @@ namespace Compress
         {
             int j, _one_; // Local
 
-            _one_ = source!=null ? source.Length : 0;
+            _one_ = Math.Min(source!=null ? source.Length : 0, dest.Length);
             for (j = 0; j < _one_; j++)
                 dest[j] = (Elrevia.Delphi.AnsiChar) (byte) source[j];
         }
@@ -722,7 +722,7 @@ namespace Compress
             if (size_ > 21L)
             {
                 ReadHeader(unexpandedStream, ref hdr);
-                if (Elrevia.Delphi.Units.System.stringcompare(Elrevia.Delphi.Units.System._Copy(hdr.ComId, 0, 5), "DRALEZA\u001a", false) == 0)
+                if (Elrevia.Delphi.Units.System.stringcompare(Elrevia.Delphi.Units.System._Copy(hdr.ComId, 0, 5), "DRALEZA\u001a".Substring(0, 5), false) == 0)
                 {
                     if (hdr.ArchiveType != TCompressArchiveType.caSingle)
                         throw new EInvalidHeaderArchiveType("Expand can't handle caMulti archive type in compressed header");
