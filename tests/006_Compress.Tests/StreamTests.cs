@@ -43,3 +43,50 @@ namespace Compress.Tests
         }
     }
 }
+
+namespace Compress.Tests
+{
+    public class StreamFaultTests
+    {
+        [Fact]
+        public void String_round_trip_gives_the_input_back()
+        {
+            string text = string.Concat(System.Linq.Enumerable.Repeat("a string that repeats itself, ", 50));
+            var comp = new TCompress(null);
+            string packed = comp.CompressString(text, TCompressionMethod.coLZH);
+            Assert.True(packed.Length < text.Length / 2);
+            Assert.Equal(text, comp.ExpandString(packed));
+        }
+
+        [Fact]
+        public void Incompressible_data_is_stored_instead()
+        {
+            var data = new byte[5000];
+            new System.Random(1).NextBytes(data);
+            var comp = new TCompress(null);
+            var packed = new TMemoryStream();
+            comp.Compress(packed, StreamTests.StreamOf(data), TCompressionMethod.coLZH5);
+            Assert.Equal(data.Length, packed.Size);
+            packed.Seek(0, TSeekOrigin.soBeginning);
+            var unpacked = new TMemoryStream();
+            comp.Expand(unpacked, packed);
+            Assert.Equal(data, unpacked.ToArray());
+        }
+
+        [Theory]
+        [InlineData(TCompressionMethod.coRLE)]
+        [InlineData(TCompressionMethod.coLZH)]
+        [InlineData(TCompressionMethod.coLZH5)]
+        public void Damaged_data_is_refused(TCompressionMethod method)
+        {
+            byte[] data = StreamTests.Sample();
+            var comp = new TCompress(null);
+            var packed = new TMemoryStream();
+            comp.Compress(packed, StreamTests.StreamOf(data), method);
+            byte[] bytes = packed.ToArray();
+            bytes[bytes.Length / 2] ^= 0x5A;
+            var ex = Record.Exception(() => comp.Expand(new TMemoryStream(), StreamTests.StreamOf(bytes)));
+            Assert.True(ex is EBadChecksum || ex is ELZHBadDecodeTable, ex == null ? "no error" : ex.ToString());
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using Compress;
+using Elrevia.Vcl;
+using Elrevia.Vcl.Units;
+using Xunit;
+
+namespace Compress.Tests
+{
+    public class ArchiveTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "006_" + Guid.NewGuid().ToString("N"));
+        private readonly string src, outDir, arc;
+
+        public ArchiveTests()
+        {
+            src = Path.Combine(root, "src");
+            outDir = Path.Combine(root, "out");
+            Directory.CreateDirectory(src);
+            arc = Path.Combine(root, "test.arc");
+            File.WriteAllBytes(Path.Combine(src, "a.txt"), StreamTests.Sample());
+            File.WriteAllText(Path.Combine(src, "b.txt"), string.Concat(Enumerable.Repeat("bbbbbbbb 12345 ", 400)));
+            File.WriteAllBytes(Path.Combine(src, "c.dat"), new byte[] { 1, 2, 3 });
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(root, true); } catch (IOException) { }
+        }
+
+        private static TStringList List(params string[] items)
+        {
+            var l = new TStringList();
+            foreach (string s in items) l.Add(s);
+            return l;
+        }
+
+        private TStringList Scan(TCompress comp)
+        {
+            var info = new TStringList();
+            comp.ScanCompressedFile(arc, ref info);
+            return info;
+        }
+
+        private TCompress Packer(int key = 0)
+        {
+            var comp = new TCompress(null) { TargetPath = src + "\\", Key = key };
+            comp.CompressFiles(arc, List(src + "\\a.txt", src + "\\b.txt", src + "\\c.dat"), TCompressionMethod.coLZH5);
+            return comp;
+        }
+
+        [Fact]
+        public void Archive_is_written_listed_expanded_and_pruned()
+        {
+            Packer();
+            var comp = new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true };
+            TStringList info = Scan(comp);
+            Assert.Equal(new[] { "a.txt", "b.txt", "c.dat" }, Enumerable.Range(0, info.Count).Select(info.get_Strings));
+            var a = (TCompressedFileInfo)info.get_Objects(0);
+            Assert.Equal(new FileInfo(Path.Combine(src, "a.txt")).Length, a.Fullsize);
+            Assert.Equal(TCompressionMethod.coLZH5, a.CompressedMode);
+            Assert.True(a.CompressedSize < a.Fullsize / 2);
+            // c.dat is too small to gain anything and is stored as it is
+            Assert.Equal(TCompressionMethod.coNone, ((TCompressedFileInfo)info.get_Objects(2)).CompressedMode);
+
+            comp.ExpandFiles(arc, null);
+            foreach (string f in new[] { "a.txt", "b.txt", "c.dat" })
+                Assert.Equal(File.ReadAllBytes(Path.Combine(src, f)), File.ReadAllBytes(Path.Combine(outDir, f)));
+
+            comp.DeleteFiles(arc, List("b.txt"));
+            info = Scan(comp);
+            Assert.Equal(new[] { "a.txt", "c.dat" }, Enumerable.Range(0, info.Count).Select(info.get_Strings));
+            Directory.Delete(outDir, true);
+            comp.ExpandFiles(arc, List("a.txt"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(src, "a.txt")), File.ReadAllBytes(Path.Combine(outDir, "a.txt")));
+            Assert.False(File.Exists(Path.Combine(outDir, "c.dat")));
+        }
+
+        [Fact]
+        public void Locked_archive_needs_its_key()
+        {
+            Packer(key: 4711);
+            var info = Scan(new TCompress(null));
+            Assert.True(((TCompressedFileInfo)info.get_Objects(0)).Locked);
+            foreach (int wrong in new[] { 0, 4712 })
+            {
+                var comp = new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true, Key = wrong };
+                Assert.Throws<EInvalidKey>(() => comp.ExpandFiles(arc, null));
+                Assert.False(File.Exists(Path.Combine(outDir, "a.txt")));
+            }
+            var right = new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true, Key = 4711 };
+            right.ExpandFiles(arc, null);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.txt")), File.ReadAllBytes(Path.Combine(outDir, "b.txt")));
+        }
+
+        [Fact]
+        public void Missing_input_file_is_skipped_or_raised()
+        {
+            var comp = new TCompress(null) { TargetPath = src + "\\" };
+            var files = List(src + "\\a.txt", src + "\\missing.txt");
+            comp.CompressFiles(arc, files, TCompressionMethod.coLZH);
+            Assert.Equal(1, files.Count);
+            Assert.Equal(1, Scan(comp).Count);
+
+            comp.ExceptionOnFileError = true;
+            Assert.Throws<EFOpenError>(() => comp.CompressFiles(arc, List(src + "\\missing.txt"), TCompressionMethod.coLZH));
+        }
+
+        [Fact]
+        public void Wildcards_pick_matching_files()
+        {
+            Directory.CreateDirectory(Path.Combine(src, "sub"));
+            File.WriteAllText(Path.Combine(src, "sub", "d.txt"), "d");
+            var comp = new TCompress(null);
+            var list = new TStringList();
+            comp.GetMatchingFiles(list, Path.Combine(src, "*.txt"));
+            Assert.Equal(new[] { "a.txt", "b.txt" }, Names(list));
+            comp.GetAllFilesInDir(list, src, "*.txt/S", false);
+            Assert.Equal(new[] { "a.txt", "b.txt", "d.txt" }, Names(list));
+        }
+
+        private static string[] Names(TStringList list)
+        {
+            return Enumerable.Range(0, list.Count).Select(i => SysUtils.ExtractFileName(list.get_Strings(i))).OrderBy(s => s).ToArray();
+        }
+    }
+}
