@@ -1,0 +1,62 @@
+// Example: compresses a file into an archive with TCompress, lists the archive and expands the
+// file again into a folder beside it.
+//   mono CompressExample.exe <file> [<archive>] [RLE|LZH|LH5|NON]
+using System;
+using System.IO;
+using Compress;
+using Elrevia.Vcl;
+
+namespace CompressExample
+{
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: CompressExample <file> [<archive>] [RLE|LZH|LH5|NON]");
+                return 2;
+            }
+            string file = Path.GetFullPath(args[0]);
+            string archive = Path.GetFullPath(args.Length > 1 ? args[1] : file + ".arc");
+            string code = args.Length > 2 ? args[2].ToUpperInvariant() : "LH5";
+            var comp = new TCompress(null);
+            TCompressionMethod method = comp.Recognize(code);
+
+            // The component's paths use '\' between folder and name.
+            comp.TargetPath = Path.GetDirectoryName(file) + "\\";
+            string name = comp.TargetPath + Path.GetFileName(file);
+            if (File.Exists(archive))
+                File.Delete(archive);
+            comp.CompressFile(archive, ref name, method);
+            Console.WriteLine("compressed {0} into {1} ({2}% smaller)", file, archive, comp.CompressedPercentage);
+
+            var info = new TStringList();
+            comp.ScanCompressedFile(archive, ref info);
+            for (int i = 0; i < info.Count; i++)
+            {
+                var fi = (TCompressedFileInfo)info.get_Objects(i);
+                Console.WriteLine("  {0}  {1} -> {2} bytes, {3}", info.get_Strings(i), fi.Fullsize, fi.CompressedSize, fi.CompressedMode);
+            }
+            comp.FreeFileList(info);
+
+            string outDir = Path.Combine(Path.GetDirectoryName(archive), "expanded");
+            comp.TargetPath = outDir + "\\";
+            comp.MakeDirectories = true;
+            string expanded = Path.GetFileName(file);
+            comp.ExpandFile(ref expanded, archive);
+            string outFile = Path.Combine(outDir, Path.GetFileName(file));
+            bool same = File.Exists(outFile) && StructuralEquals(File.ReadAllBytes(file), File.ReadAllBytes(outFile));
+            Console.WriteLine("expanded to {0}: {1}", outFile, same ? "same as the original" : "DIFFERENT");
+            return same ? 0 : 1;
+        }
+
+        private static bool StructuralEquals(byte[] a, byte[] b)
+        {
+            if (a.Length != b.Length) return false;
+            for (int i = 0; i < a.Length; i++)
+                if (a[i] != b[i]) return false;
+            return true;
+        }
+    }
+}
