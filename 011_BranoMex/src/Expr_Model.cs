@@ -1,5 +1,6 @@
 using System;
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 
 ///////////////////////////////////////////////////////////////////////////
@@ -100,11 +101,11 @@ internal class ReadOnlyFieldProperty : ObjectFieldProperty
         int hr = base.GetPropertyInfo(dwFields, dwRadix, dwTimeout, prgpArgs, dwArgs, rgPropertyInfo);
         // Clears the bits in the 0x8000F1F0000 mask from what the base set and then adds 0x20.
         // Visibility bits in the 0xFF0000000000 range outside that mask are kept.
-        rgPropertyInfo[0].dwAttrib = (rgPropertyInfo[0].dwAttrib & ~0x8000F1F0000ul) | 0x20ul;
+        rgPropertyInfo[0].dwAttrib = (rgPropertyInfo[0].dwAttrib & ~(enum_DBG_ATTRIB_FLAGS)0x8000F1F0000ul) | (enum_DBG_ATTRIB_FLAGS)0x20ul;
         return hr;
     }
 
-    public ReadOnlyFieldProperty(ExpressionEvaluator peParent, IDebugField pField, PropertyBase pOwner, IDebugObject pObject, IDebugField pTypeField, IDebugField[] prgGenInfo)
+    public ReadOnlyFieldProperty(ParsedExpression peParent, IDebugField pField, PropertyBase pOwner, IDebugObject pObject, IDebugField pTypeField, IDebugField[] prgGenInfo)
         : base(peParent, pField, pOwner, pObject, pTypeField, prgGenInfo)
     {
         // The base setter is called here because this class's own setter does nothing, so this is
@@ -117,7 +118,7 @@ internal class ReadOnlyFieldProperty : ObjectFieldProperty
 //
 // ObjectFieldProperty
 //
-internal class ObjectFieldProperty : SimpleFieldProperty
+internal class ObjectFieldProperty : InternalDebugProperty
 {
     private IDebugObject m_pObject;
     private IDebugField m_pFieldBase;
@@ -171,7 +172,7 @@ internal class ObjectFieldProperty : SimpleFieldProperty
         }
     }
 
-    public ObjectFieldProperty(ExpressionEvaluator peParent, IDebugField pField, PropertyBase pOwner, IDebugObject pObject, IDebugField pTypeField, IDebugField[] prgGenInfo)
+    public ObjectFieldProperty(ParsedExpression peParent, IDebugField pField, PropertyBase pOwner, IDebugObject pObject, IDebugField pTypeField, IDebugField[] prgGenInfo)
         : base(peParent, pTypeField, pOwner, prgGenInfo)
     {
         HACK_FIELD_INFO info;
@@ -228,19 +229,19 @@ internal class ObjectFieldProperty : SimpleFieldProperty
         int hr = base.GetPropertyInfo(dwFields, dwRadix, dwTimeout, rgpArgs, dwArgs, rgPropertyInfo);
         if (m_fDereference)
         {
-            rgPropertyInfo[0].dwAttrib |= 0x40ul;
+            rgPropertyInfo[0].dwAttrib |= (enum_DBG_ATTRIB_FLAGS)0x40ul;
         }
         // These attribute bits are always added, whether or not the base call succeeded.
-        rgPropertyInfo[0].dwAttrib |= 0x10001020010ul;
+        rgPropertyInfo[0].dwAttrib |= (enum_DBG_ATTRIB_FLAGS)0x10001020010ul;
         if (Kind != 0)
         {
-            ulong visVisibility = (ulong)ExpressionEvaluator.ToConstants(m_fieldModifiers, Kind);
+            ulong visVisibility = (ulong)ParsedExpression.ToConstants(m_fieldModifiers, Kind);
             // Only the visibility byte range is taken from the member's own modifiers. It replaces
             // what the base set, which came from the type field's modifiers.
             visVisibility &= 0xFF0000000000ul;
             if (visVisibility != 0)
             {
-                rgPropertyInfo[0].dwAttrib = (rgPropertyInfo[0].dwAttrib & ~0xFF0000000000ul) | visVisibility;
+                rgPropertyInfo[0].dwAttrib = (rgPropertyInfo[0].dwAttrib & ~(enum_DBG_ATTRIB_FLAGS)0xFF0000000000ul) | (enum_DBG_ATTRIB_FLAGS)visVisibility;
             }
         }
         return hr;
@@ -270,14 +271,14 @@ internal class ObjectFieldProperty : SimpleFieldProperty
                 ResolvedField = m_pFieldBase;
 
             // Resolve type
-            ResolvedField = Context.ResolveGenericType(GenericFields, ResolvedField);
+            ResolvedField = Context.SubstituteGenericType(GenericFields, ResolvedField);
             // ResolvedField is already cached before this check, so a later call returns it even
             // when m_dc is null.
-            if (Context.m_dc == null)
+            if (Context.Binder == null)
                 return null;
             if (ResolvedField != null)
             {
-                ResolvedGenericFields = Context.GetGenInfo(ResolvedField);
+                ResolvedGenericFields = Context.GetGenericArguments(ResolvedField);
             }
             return ResolvedField;
         }

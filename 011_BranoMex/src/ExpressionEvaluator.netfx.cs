@@ -1,3 +1,6 @@
+using ә;
+using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
+
 /// <summary>
 /// Evaluates one parsed expression against the debugged process through the binder and symbol
 /// provider. The numeric Type*, ObjectType*, Kind*, Mod* and Attrib* constants must keep the values
@@ -104,6 +107,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
 
     internal Microsoft.VisualStudio.Debugger.Interop.enum_EVALFLAGS EvalFlags;
     internal uint Radix;
+    internal uint fArrIndex;
     internal Microsoft.VisualStudio.Debugger.Interop.enum_PARSEFLAGS ParseFlags;
     internal Microsoft.VisualStudio.Debugger.Interop.IDebugSymbolProvider SymbolProvider;
     internal Microsoft.VisualStudio.Debugger.Interop.IDebugAddress Address;
@@ -740,7 +744,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
           }
 
           default:
-            return new ValueProperty(this, "", new UnavailableValue());
+            return new ValueProperty(this, "", new UnknownValue());
         }
     }
 
@@ -856,7 +860,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 kind-=2;
             return System.Text.Encoding.Unicode.GetString(aBuf, 0, (int)kind);
         } else 
-            return new UnavailableValue();
+            return new UnknownValue();
     }
 
     ///<summary>Convert any value to its external presentation.</summary>
@@ -1155,7 +1159,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
               return aLeft;
             aLeft = CastTo(aLeft, aRight.GetField() as Microsoft.VisualStudio.Debugger.Interop.IDebugClassField);
             if(aLeft==null || aLeft.IsNull)
-              throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidCast);
+              throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidCast);
             return aLeft;
           }
         }
@@ -1180,7 +1184,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         }
         // Every remaining operator needs two numeric operands.
         if (valueThis == null || valueThat == null)
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
 
         // Convert to supertype if there is a choice
         int superType = NumericValue.GetSuperType(valueThis.Kind, valueThat.Kind);
@@ -1258,7 +1262,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 valueThis.BooleanValue = flag;
                 break;
             default:
-                throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
+                throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
         }
         return new ValueProperty(this, BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEValue, NumericConverter.ToObject(valueThis));
     }
@@ -1274,14 +1278,14 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             if(aValue is FieldPropertyBase)
               return GetValue(aValue);
         }
-        return new UnavailableValue();
+        return new UnknownValue();
     }
 
     ///<summary>Unary arithmetic operation.</summary>
     private PropertyBase EvaluateUnary(UnaryOperator aOperator, PropertyBase aOperand) {
         NumericValue obj = NumericConverter.FromObject(GetOperandValue(aOperand, null));
         if (obj == null)
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
         try {
             switch (aOperator) {
                 case UnaryOperator.Negate:
@@ -1293,11 +1297,11 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 case UnaryOperator.Plus:
                     break;
                 default:
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
             }
             return new ValueProperty(this, BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEValue, NumericConverter.ToObject(obj));
         } catch {
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
         }
     }
 
@@ -1611,7 +1615,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             PropertyBase result = ParseExpression();
             // Text left over after a full expression is a syntax error, for example "a b".
             if (tokenizer.Token != TokenKind.EndOfFile)
-                throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEEndOfExpressionExpected);
+                throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEEndOfExpressionExpected);
             if (result != null)
                 result.SetName(expressionText);
             ppResult = result;
@@ -1639,7 +1643,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         if (name[0] == 'A' && name == "ASSIGNED") {
             tokenizer.Next();
             if (tokenizer.Token != TokenKind.OpenParen)
-                throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEOpeningParenthesisExpected);
+                throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEOpeningParenthesisExpected);
             tokenizer.Next();
             result = ParseExpression();
             if (result == null || result.IsNull)
@@ -1647,7 +1651,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             else
                 result = new ValueProperty(this, "", true);
             if (tokenizer.Token != TokenKind.CloseParen)
-                throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEClosingParenthesisExpected);
+                throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEClosingParenthesisExpected);
             tokenizer.Next();
         }
         return result;
@@ -1770,7 +1774,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 if (result == null)
                     return null;
                 if (tokenizer.Token != TokenKind.CloseParen)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEClosingParenthesisExpected);
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEClosingParenthesisExpected);
                 tokenizer.Next();
                 break;
             case TokenKind.StringLiteral:
@@ -1804,7 +1808,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     return null;
                 break;
             default:
-                throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+                throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
         }
         // A designator suffix may follow any factor, for example ('abc').Length or (x)[0].
         if (tokenizer.Token == TokenKind.QuestionDot || tokenizer.Token == TokenKind.Dot || tokenizer.Token == TokenKind.OpenBracket)
@@ -1917,7 +1921,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 afterString = true;
                 string part = EvaluatorUtils.UnquoteString(tokenizer.TokenValue);
                 if (part == null)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
                 text += part;
                 tokenizer.Next();
                 if (tokenizer.Token == TokenKind.StringLiteral)
@@ -1929,7 +1933,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 try {
                     text = text + EvaluatorUtils.ParseCharCode(tokenizer.TokenValue);
                 } catch {
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
                 }
                 tokenizer.Next();
             }
@@ -1945,7 +1949,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             // every system locale.
             return new ValueProperty(this, tokenizer.TokenValue, double.Parse(tokenizer.TokenValue, System.Globalization.CultureInfo.InvariantCulture));
         } catch {
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
         }
     }
 
@@ -1985,8 +1989,8 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             case TokenKind.Self:
                 field = GetThisType();
                 if (field == null)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESelfUnavailable);
-                result = new FieldProperty(this, field, null, GetGenericContext());
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESelfUnavailable);
+                result = new InternalDebugProperty(this, field, null, GetGenericContext());
                 tokenizer.Next();
                 break;
 
@@ -2000,17 +2004,17 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 field = FindLocal(tokenizer.TokenValue);
                 if (field != null) {
                     tokenizer.Next();
-                    result = new FieldProperty(this, field, null, GetGenericContext());
+                    result = new InternalDebugProperty(this, field, null, GetGenericContext());
                     break;
                 }
                 // In a static method there is no self, so members are searched on the declaring
                 // type with the frame's generic arguments applied.
                 field = GetThisType();
                 if (field != null) {
-                    result = new FieldProperty(this, field, null, GetGenericContext());
+                    result = new InternalDebugProperty(this, field, null, GetGenericContext());
                 } else {
                     field = SubstituteGenericType(GetGenericContext(), GetDeclaringType());
-                    result = new FieldProperty(this, field, null, GetGenericContext());
+                    result = new InternalDebugProperty(this, field, null, GetGenericContext());
                 }
                 genericArgs = GetGenericContext();
                 members = FindMembers(ref genericArgs, GetClassField(result.GetMyType()), name);
@@ -2040,7 +2044,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     }
                     if (result != null)
                         break;
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEUnknownIdentifierFormat(name));
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEUnknownIdentifierFormat(name));
                 }
                 tokenizer.Next();
                 result = ResolveMember(result, genericArgs, members, name, false);
@@ -2050,17 +2054,17 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 // Result must name exactly one field in the current method.
                 members = FindFields(GetCurrentMethod(), "Result");
                 if (members == null || members.Length != 1)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEMethodDoesNotHaveAResult);
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEMethodDoesNotHaveAResult);
                 // Result hangs off the method itself, with static treatment suppressed so that it
                 // is read as a frame local.
-                result = new FieldProperty(this, GetCurrentMethod(), null, GetGenericContext());
-                ((FieldProperty)result).IgnoreStatic();
-                result = new FieldProperty(this, members[0], result, null);
+                result = new InternalDebugProperty(this, GetCurrentMethod(), null, GetGenericContext());
+                ((InternalDebugProperty)result).IgnoreStatic();
+                result = new InternalDebugProperty(this, members[0], result, null);
                 tokenizer.Next();
                 break;
 
             default:
-                throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+                throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
         }
         return result;
     }
@@ -2220,25 +2224,25 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     if (args == null)
                         return null;
                     if (args.Length != 1)
-                        throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEClosingParenthesisExpected);
+                        throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEClosingParenthesisExpected);
                     aOwner = CastTo(args[0], aCandidates[0] as Microsoft.VisualStudio.Debugger.Interop.IDebugClassField);
                     if (aOwner != null)
                         return aOwner;
                     // A failed reference cast yields nil rather than an error.
                     return new ValueProperty(this, "", null);
                 }
-                result = new FieldProperty(this, aCandidates[0], aOwner, aGenericArgs);
+                result = new InternalDebugProperty(this, aCandidates[0], aOwner, aGenericArgs);
                 if (!result.IsStatic && aOwner != null && aOwner.IsStatic)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCAllInstanceMembersOnTypes);
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCAllInstanceMembersOnTypes);
                 return result;
 
             case ValueKind.Field:
                 // "?." on nil yields nil without touching the member.
                 if (aOwner != null && aOwner.IsNull && aNullConditional)
                     return new ValueProperty(this, "", null);
-                result = new FieldProperty(this, aCandidates[0], aOwner, aGenericArgs);
+                result = new InternalDebugProperty(this, aCandidates[0], aOwner, aGenericArgs);
                 if (!result.IsStatic && aOwner != null && aOwner.IsStatic)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCAllInstanceMembersOnTypes);
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCAllInstanceMembersOnTypes);
                 return result;
 
             case ValueKind.Method:
@@ -2250,7 +2254,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                         if (args == null)
                             return null;
                         if (args.Length != 0)
-                            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEENoOverloadForXWithTheseParametersFormat(aName));
+                            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEENoOverloadForXWithTheseParametersFormat(aName));
                     }
                     if (aOwner != null && aOwner.IsNull && aNullConditional)
                         return new ValueProperty(this, "", null);
@@ -2260,7 +2264,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                         throw new SideEffectException();
                     result = InvokeMethod(aOwner, aGenericArgs, (uint)EvalFlags, (Microsoft.VisualStudio.Debugger.Interop.IDebugMethodField)aCandidates[0], null);
                     if (!result.IsStatic && aOwner != null && aOwner.IsType)
-                        throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
+                        throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
                     if (result is ObjectFieldProperty && properties != null)
                         ((ObjectFieldProperty)result).PropertyField = properties[0];
                     return result;
@@ -2272,7 +2276,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     return null;
                 var method = SelectOverload(aOwner == null ? GetGenericContext() : aOwner.GetMyGenInfo(), aCandidates, args) as Microsoft.VisualStudio.Debugger.Interop.IDebugMethodField;
                 if (method == null)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
                 if (((uint)EvalFlags & EvalNoSideEffects) != 0 && properties == null)
                     throw new SideEffectException();
                 if (aOwner != null && aOwner.IsNull && aNullConditional)
@@ -2282,12 +2286,12 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 // Instance methods need an instance owner. Calling them on a type name or without
                 // an owner is rejected.
                 if ((aOwner == null || aOwner.IsType) && ((uint)info.dwModifiers & ModStatic) == 0)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
                 result = InvokeMethod(aOwner, aGenericArgs, (uint)EvalFlags, method, args);
                 if (result is ObjectFieldProperty)
                     ((ObjectFieldProperty)result).Children = args;
                 if (!result.IsStatic && aOwner != null && aOwner.IsStatic)
-                    throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
                 if (properties != null) {
                     // The chosen getter's position leads back to the property it belongs to, so
                     // the result can be displayed and edited as that property.
@@ -2356,7 +2360,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return args.ToArray();
             }
             if (tokenizer.Token != TokenKind.Comma)
-                throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECommaExpected);
+                throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECommaExpected);
             tokenizer.Next();
         }
     }
@@ -2389,7 +2393,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     nullConditional = tokenizer.Token == TokenKind.QuestionDot;
                     tokenizer.Next();
                     if (tokenizer.Token != TokenKind.Identifier)
-                        throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEIdentifierExpected);
+                        throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEIdentifierExpected);
                     // A static item is a type name, so its own field is searched. An instance is
                     // searched through its type.
                     if (current.IsStatic)
@@ -2434,7 +2438,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                             current = new ValueProperty(this, "", null);
                             more = true;
                         } else
-                            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEUnknownIdentifierFormat(tokenizer.TokenText));
+                            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEUnknownIdentifierFormat(tokenizer.TokenText));
                     } else {
                         name = tokenizer.TokenText;
                         tokenizer.Next();
@@ -2488,25 +2492,25 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return System.Convert.ToInt32(((ValueProperty)aValue).RawValue);
             return System.Convert.ToInt32(GetValue(aValue));
         } catch {
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidIntegerValue);
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidIntegerValue);
         }
     }
 
     private PropertyBase GetArrayElement(PropertyBase aArray, PropertyBase[] aIndexes) {
         ArrayBounds bounds = GetArrayBounds(aArray as FieldPropertyBase);
         if (bounds == null)
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidArray);
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidArray);
         // The number of indexes must equal the array's rank: a[1] on a 2-D array is rejected.
         if (bounds.lengths.Length != aIndexes.Length)
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEArrayElementCountMismatchFormat(aIndexes.Length, bounds.lengths.Length));
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEArrayElementCountMismatchFormat(aIndexes.Length, bounds.lengths.Length));
         int[] indexes = new int[aIndexes.Length];
         for (int index = 0; index < indexes.Length; index++)
             indexes[index] = ToInt(aIndexes[index]);
         uint flatIndex = bounds.FlattenIndex(indexes);
         // FlattenIndex reports out-of-range indexes as uint.MaxValue.
         if (flatIndex == uint.MaxValue)
-            throw new EvaluationException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEIndexOutOfRange);
-        return new ArrayElementProperty(this, bounds, flatIndex);
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEIndexOutOfRange);
+        return new DebugArrayIndexObject(this, bounds, flatIndex);
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 
 /// <summary>
@@ -9,7 +10,7 @@ using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 /// </summary>
 internal abstract class FieldPropertyBase : PropertyBase
 {
-    protected ExpressionEvaluator Context;
+    protected ParsedExpression Context;
     protected IDebugField DebugField;
     protected IDebugField ResolvedField;
     protected IDebugField OverrideField;
@@ -28,7 +29,7 @@ internal abstract class FieldPropertyBase : PropertyBase
     protected internal IDebugField[] ResolvedGenericFields;
     private int m_iIsValueType;
 
-    public FieldPropertyBase(ExpressionEvaluator peParent, IDebugField pField, PropertyBase pOwner, IDebugField[] prgGenInfo)
+    public FieldPropertyBase(ParsedExpression peParent, IDebugField pField, PropertyBase pOwner, IDebugField[] prgGenInfo)
     {
         GenericFields = prgGenInfo;
         // With no generic arguments passed in, the owner's resolved generic arguments are
@@ -49,9 +50,9 @@ internal abstract class FieldPropertyBase : PropertyBase
         // A property field is resolved to its dynamic type and then flagged as a class, so later
         // checks treat it like an object member. The shown type name becomes the resolved field's
         // full name rather than the declared one.
-        if ((Kind & enum_FIELD_KIND.FIELD_TYPE_PROP) != 0 && Context.m_dc != null)
+        if ((Kind & enum_FIELD_KIND.FIELD_TYPE_PROP) != 0 && Context.Binder != null)
         {
-            Context.m_dc.ResolveDynamicType(DebugField as IDebugDynamicField, out ResolvedField);
+            Context.Binder.ResolveDynamicType(DebugField as IDebugDynamicField, out ResolvedField);
             Kind |= enum_FIELD_KIND.FIELD_TYPE_CLASS;
             ((IHACKDebugField)ResolvedField).GetInfo(enum_FIELD_INFO_FIELDS.FIF_FULLNAME, out info);
             FieldInfoData.bstrType = info.bstrFullName;
@@ -135,30 +136,30 @@ internal abstract class FieldPropertyBase : PropertyBase
 
         if (GenericFields != null)
         {
-            field = Context.ResolveGenericType(GenericFields, field);
+            field = Context.SubstituteGenericType(GenericFields, field);
         }
         // When there is no live object, the result is whatever was cached above: the field itself
         // for a type kind, otherwise null.
         if (pObject != null)
         {
             ParentObject = pObject;
-            if (Context.m_dc == null)
+            if (Context.Binder == null)
                 return null;
             // Generic arguments come first from the object's runtime type. A runtime type, when
             // present, is then used to re-resolve from the generic arguments of the resolved
             // field.
-            Context.m_dc.ResolveRuntimeType(pObject, out pRuntime);
-            ResolvedGenericFields = Context.GetGenInfo(pRuntime);
+            Context.Binder.ResolveRuntimeType(pObject, out pRuntime);
+            ResolvedGenericFields = Context.GetGenericArguments(pRuntime);
 
             if (ResolvedGenericFields != null)
             {
-                ResolvedField = Context.ResolveGenericType(ResolvedGenericFields, field);
+                ResolvedField = Context.SubstituteGenericType(ResolvedGenericFields, field);
             }
 
             if (pRuntime != null)
             {
-                ResolvedGenericFields = Context.GetGenInfo(ResolvedField);
-                ResolvedField = Context.ResolveGenericType(ResolvedGenericFields, field);
+                ResolvedGenericFields = Context.GetGenericArguments(ResolvedField);
+                ResolvedField = Context.SubstituteGenericType(ResolvedGenericFields, field);
             }
             else
             {
@@ -224,7 +225,7 @@ internal abstract class FieldPropertyBase : PropertyBase
             IDebugClassField pClass = m_pFieldToUse as IDebugClassField;
             if (pClass != null)
             {
-                pClass = Context.ResolveTypeField(pClass, ResolvedGenericFields) as IDebugClassField;
+                pClass = Context.SubstituteGenericType(ResolvedGenericFields, pClass) as IDebugClassField;
                 if (pClass == null)
                 {
                     m_iIsValueType = 2;
@@ -352,11 +353,11 @@ internal abstract class FieldPropertyBase : PropertyBase
     {
         object vValue;
         if (this.IsArray)
-            vValue = Context.GetArrayNet(GenericFields, this);
+            vValue = Context.GetArrayDescription(GenericFields, this);
         else if (this.IsEnum)
-            vValue = Context.GetEnumNet(this);
+            vValue = Context.GetEnumValue(this);
         else
-            vValue = Context.GetSimpleValueNet(this);
+            vValue = Context.GetValue(this);
         return vValue;
     }
 
@@ -427,7 +428,7 @@ internal abstract class FieldPropertyBase : PropertyBase
 
     public override int GetPropertyInfo(uint dwFields, uint dwRadix, uint dwTimeout, IDebugReference2[] rgpArgs, uint dwArgs, DEBUG_PROPERTY_INFO[] rgPropertyInfo)
     {
-        Context.m_dwRadix = dwRadix;
+        Context.Radix = dwRadix;
         enum_DEBUGPROP_INFO_FLAGS infoFlags = (enum_DEBUGPROP_INFO_FLAGS)dwFields;
         enum_DEBUGPROP_INFO_FLAGS pdiField = 0;
         // DEBUG_PROPERTY_INFO is a struct, so pi is a copy. It has to be written back to
@@ -529,12 +530,12 @@ internal abstract class FieldPropertyBase : PropertyBase
                     IDebugArrayObject pArrayObject = Context.GetObject(this) as IDebugArrayObject;
                     if (pArrayObject != null && pArrayObject.GetCount(out iCount) == 0 && iCount != 0)
                     {
-                        pi.dwAttrib = pi.dwAttrib | 0x1ul;
+                        pi.dwAttrib = pi.dwAttrib | (enum_DBG_ATTRIB_FLAGS)0x1ul;
                     }
                 }
                 else
                 {
-                    pi.dwAttrib = pi.dwAttrib | 0x1ul;
+                    pi.dwAttrib = pi.dwAttrib | (enum_DBG_ATTRIB_FLAGS)0x1ul;
                 }
             }
 
@@ -543,7 +544,7 @@ internal abstract class FieldPropertyBase : PropertyBase
         if ((infoFlags & enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_ATTRIB) != 0)
         {
             // Modifier and kind attributes are OR-ed onto any expandable bit that was already set.
-            pi.dwAttrib |= (ulong)ExpressionEvaluator.ToConstants(FieldInfoData.dwModifiers, Kind);
+            pi.dwAttrib |= (enum_DBG_ATTRIB_FLAGS)ParsedExpression.ToConstants(FieldInfoData.dwModifiers, Kind);
             pdiField |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_ATTRIB;
             if (!TypeResolved)
             {
@@ -552,23 +553,23 @@ internal abstract class FieldPropertyBase : PropertyBase
             TypeResolved = true;
             if (m_typeStored == typeof(string))
             {
-                pi.dwAttrib |= 0x4000ul;
+                pi.dwAttrib |= (enum_DBG_ATTRIB_FLAGS)0x4000ul;
             }
             if (m_typeStored == typeof(bool))
             {
-                pi.dwAttrib |= 0x100ul;
+                pi.dwAttrib |= (enum_DBG_ATTRIB_FLAGS)0x100ul;
                 // For booleans the raw value is read a second time, so the current true/false
                 // state goes into the attributes.
                 object v = GetRawValue();
                 if (v is bool && (bool)v == true)
                 {
-                    pi.dwAttrib |= 0x200ul;
+                    pi.dwAttrib |= (enum_DBG_ATTRIB_FLAGS)0x200ul;
                 }
             }
         }
 
         // dwFields lists only the members that were actually filled in.
-        pi.dwFields = (uint)pdiField;
+        pi.dwFields = pdiField;
         rgPropertyInfo[0] = pi;	// Struct to struct assignment
 
         return HRESULT.S_OK;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties;
 
@@ -16,7 +17,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 	private Microsoft.VisualStudio.Debugger.Interop.IEEVisualizerService fVisualizerService;
 	private string fString;
 
-	public InternalDebugProperty(CommonEvaluator eval, IDebugField field, PropertyBase host, IDebugField[] altFields)
+	public InternalDebugProperty(ParsedExpression eval, IDebugField field, PropertyBase host, IDebugField[] altFields)
 		: base(eval, field, host, altFields) {
 	}
 
@@ -43,7 +44,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 		// enumeration.
 		if (useIndexOverride && !this.ShowInherited && !this.ShowStatic) {
 			Context.fArrIndex = dwRadix;
-			ppEnum = Context.GetArrayEnum(this, (enum_DEBUGPROP_INFO_FLAGS)dwFields);
+			ppEnum = Context.EnumArrayElements(this, (enum_DEBUGPROP_INFO_FLAGS)dwFields);
 
 			// We have to return earily, cause the index variables
 			// we will add don't need to get enumerated again.
@@ -57,7 +58,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 		enum_FIELD_MODIFIERS modFilter;
 		enum_FIELD_KIND kindFilter;
 		if (DebugField is IDebugContainerField || (Kind & enum_FIELD_KIND.FIELD_TYPE_DYNAMIC) != 0) {
-			CommonEvaluator.FromConstants(dwAddr, out modFilter, out kindFilter);
+			ParsedExpression.FromConstants(dwAddr, out modFilter, out kindFilter);
 			// Every type kind is accepted but methods are removed, so only data members become
 			// children.
 			kindFilter |= enum_FIELD_KIND.FIELD_TYPE_MASK;
@@ -126,7 +127,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 				if (((pszNameFilter == null) || pszNameFilter.Length == 0) && !ShowInherited) {
 					var eo = Context.GetObject(this);
 					if (eo != null) {
-						Context.fProvider.ResolveRuntimeType(eo, out kst);
+						Context.Binder.ResolveRuntimeType(eo, out kst);
 						mainType = kst;
 						kst = GetMyType();
 						if ((mainType != null) && (kst != null)) {
@@ -145,11 +146,11 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 								    (vThisType.bstrName != "System.ValueType")) {
 									var ft = (FieldPropertyBase)this.Clone();
 									ft.OverrideType = mainType;
-									ft.ResolvedGenericFields = Context.GetNextStepDownTable(mainType);
+									ft.ResolvedGenericFields = Context.GetGenericArguments(mainType);
 									// The generic table must be resolved before
 									// AdjustDebugFieldType is called, because that call uses it to
 									// replace the override type.
-									ft.OverrideType = Context.AdjustDebugFieldType(ft.ResolvedGenericFields, mainType);
+									ft.OverrideType = Context.SubstituteGenericType(ft.ResolvedGenericFields, mainType);
 
 									if (newFields == null) {
 										newFields = new List<FieldPropertyBase>(2);
@@ -200,7 +201,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 				if ((pszNameFilter == null) || pszNameFilter.Length == 0) {
 					if (!ShowInherited && !implementsInterface) {
 						InternalDebugProperty ft = (InternalDebugProperty)this.Clone();
-						ft.ResolvedGenericFields = Context.GetNextStepDownTable(mainType);
+						ft.ResolvedGenericFields = Context.GetGenericArguments(mainType);
 						ft.OverrideType = (IDebugClassField)mainType;
 						ft.SetName("inherited");
 						if (newFields == null) {
@@ -281,7 +282,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 		// visualizer service exists.
 		GetCustomViewerCount(out count);
 		if (count > 0) {
-			pPropertyInfo[0].dwAttrib |= (ulong)enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_CUSTOM_VIEWER;
+			pPropertyInfo[0].dwAttrib |= (enum_DBG_ATTRIB_FLAGS)enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_CUSTOM_VIEWER;
 		}
 		return S_OK;
 	}
@@ -296,11 +297,11 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 		// The service is created once for each property and only when every host handle is
 		// present. A throw clears the shared service on Context, so no property tries to create
 		// one again.
-		if ((fVisualizerService == null) && (Context != null) && (Context.fVisualizerService != null) && (Context.fVisualizerThreadHandle != null) && (Context.fVisualizerAppHandle != null)) {
+		if ((fVisualizerService == null) && (Context != null) && (Context.VisualizerServiceProvider != null) && (Context.SymbolProvider != null) && (Context.Address != null)) {
 			try {
-				Context.fVisualizerService.CreateVisualizerService(Context.fProvider, Context.fVisualizerThreadHandle, Context.fVisualizerAppHandle, new VisualizerDataProvider(this), out fVisualizerService);
+				Context.VisualizerServiceProvider.CreateVisualizerService(Context.Binder, Context.SymbolProvider, Context.Address, new VisualizerDataProvider(this), out fVisualizerService);
 			} catch {
-				Context.fVisualizerService = null;
+				Context.VisualizerServiceProvider = null;
 			}
 		}
 	}

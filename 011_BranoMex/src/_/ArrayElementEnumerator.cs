@@ -1,20 +1,21 @@
 namespace ә
 {
     using Microsoft.VisualStudio.Debugger.Interop;
+    using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Hands out array elements one at a time, building a fresh ط for each index on demand.
+    /// Hands out array elements one at a time, building a fresh DebugArrayIndexObject for each index on demand.
     /// </summary>
     internal class ArrayElementEnumerator : IEnumDebugPropertyInfo2
     {
-        private ӧ evaluator;
+        private ParsedExpression evaluator;
         private ArrayBounds bounds;
         private uint position;
         private uint count;
         private enum_DEBUGPROP_INFO_FLAGS fields;
 
-        public ArrayElementEnumerator(ӧ evaluator, ArrayBounds bounds, enum_DEBUGPROP_INFO_FLAGS fields)
+        public ArrayElementEnumerator(ParsedExpression evaluator, ArrayBounds bounds, enum_DEBUGPROP_INFO_FLAGS fields)
         {
             this.evaluator = evaluator;
             this.bounds = bounds;
@@ -56,8 +57,8 @@ namespace ә
                     fetched = i;
                     break;
                 }
-                ط item = new ط(this.evaluator, this.bounds, this.position);
-                item.GetPropertyInfo((uint) this.fields, this.evaluator.ө, 0, null, 0, asInfo);
+                DebugArrayIndexObject item = new DebugArrayIndexObject(this.evaluator, this.bounds, this.position);
+                item.GetPropertyInfo((uint) this.fields, this.evaluator.fArrIndex, 0, null, 0, asInfo);
                 elements[i] = asInfo[0];
                 this.position++;
             }

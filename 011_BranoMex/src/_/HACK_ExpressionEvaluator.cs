@@ -20,7 +20,7 @@ namespace ә
         private string name;
         private object value;
         private IDebugField overrideType;
-        private ӧ evaluator;
+        private ParsedExpression evaluator;
 
         public override ValueKind Type =>
             new ValueKind();
@@ -63,63 +63,63 @@ namespace ә
             switch (System.Type.GetTypeCode(this.RawValue.GetType()))
             {
                 case TypeCode.Boolean:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Boolean", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Boolean", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Byte:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Byte", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Byte", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Int16:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Int16", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Int16", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Int32:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Int32", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Int32", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Int64:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Int64", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Int64", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.SByte:
-                    this.evaluator.ӫ.GetClassTypeByName("System.SByte", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.SByte", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.UInt16:
-                    this.evaluator.ӫ.GetClassTypeByName("System.UInt16", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.UInt16", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.UInt32:
-                    this.evaluator.ӫ.GetClassTypeByName("System.UInt32", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.UInt32", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.UInt64:
-                    this.evaluator.ӫ.GetClassTypeByName("System.UInt64", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.UInt64", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Char:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Char", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Char", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.DateTime:
-                    this.evaluator.ӫ.GetClassTypeByName("System.DateTime", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.DateTime", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Decimal:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Decimal", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Decimal", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Double:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Double", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Double", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.Single:
-                    this.evaluator.ӫ.GetClassTypeByName("System.Single", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.Single", FullNameMatch, out debugType);
                     break;
 
                 case TypeCode.String:
-                    this.evaluator.ӫ.GetClassTypeByName("System.String", FullNameMatch, out debugType);
+                    this.evaluator.SymbolProvider.GetClassTypeByName("System.String", FullNameMatch, out debugType);
                     break;
             }
             return debugType;
@@ -155,7 +155,7 @@ namespace ә
         public override bool IsStatic =>
             false;
 
-        public ValueProperty(ӧ evaluator, string name, object value)
+        public ValueProperty(ParsedExpression evaluator, string name, object value)
         {
             this.name = name;
             this.value = value;
@@ -174,12 +174,12 @@ namespace ә
             if ((fields & 1) != 0)
             {
                 di.bstrFullName = this.name;
-                di.dwFields |= (uint) enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_FULLNAME;
+                di.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_FULLNAME;
             }
             if ((fields & 2) != 0)
             {
                 di.bstrName = this.name;
-                di.dwFields |= (uint) enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_NAME;
+                di.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_NAME;
             }
             if ((fields & 4) != 0)
             {
@@ -206,12 +206,12 @@ namespace ә
                 {
                     di.bstrType = this.value.GetType().ToString();
                 }
-                di.dwFields |= (uint) enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_TYPE;
+                di.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_TYPE;
             }
             if ((fields & 0x20) != 0)
             {
                 di.pProperty = this;
-                di.dwFields |= (uint) enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_PROP;
+                di.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_PROP;
             }
             if ((fields & 8) != 0)
             {
@@ -229,7 +229,7 @@ namespace ә
                 {
                     di.bstrValue = this.evaluator.FormatValue(this.value);
                 }
-                di.dwFields |= (uint) enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_VALUE;
+                di.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_VALUE;
             }
             if ((fields & 0x10) != 0)
             {
@@ -253,8 +253,8 @@ namespace ә
                         flags |= Constants.DBG_ATTRIB_VALUE_BOOLEAN_TRUE;
                     }
                 }
-                di.dwAttrib = (ulong) flags;
-                di.dwFields |= (uint) enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_ATTRIB;
+                di.dwAttrib = (enum_DBG_ATTRIB_FLAGS) flags;
+                di.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_ATTRIB;
             }
             propertyInfo[0] = di;
             return 0;

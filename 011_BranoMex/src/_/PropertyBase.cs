@@ -34,6 +34,10 @@ namespace ә
 
         public abstract IDebugField[] GetMyGenInfo();
         public abstract IDebugField GetMyType();
+        int IDebugProperty2.EnumChildren(enum_DEBUGPROP_INFO_FLAGS fields, uint radix, ref Guid guidFilter, enum_DBG_ATTRIB_FLAGS attributeFilter, string nameFilter, uint timeout, out IEnumDebugPropertyInfo2 enumerator) =>
+            EnumChildren((uint) fields, radix, ref guidFilter, (ulong) attributeFilter, nameFilter, timeout, out enumerator);
+        int IDebugProperty2.GetPropertyInfo(enum_DEBUGPROP_INFO_FLAGS fields, uint radix, uint timeout, IDebugReference2[] argumentRefs, uint argumentCount, DEBUG_PROPERTY_INFO[] propertyInfo) =>
+            GetPropertyInfo((uint) fields, radix, timeout, argumentRefs, argumentCount, propertyInfo);
         public abstract int EnumChildren(uint fields, uint radix, ref Guid guidFilter, ulong attributeFilter, string nameFilter, uint timeout, out IEnumDebugPropertyInfo2 enumerator);
         public abstract int GetDerivedMostProperty(out IDebugProperty2 derivedMost);
         public abstract int GetExtendedInfo(ref Guid guidExtendedInfo, out object extendedInfo);

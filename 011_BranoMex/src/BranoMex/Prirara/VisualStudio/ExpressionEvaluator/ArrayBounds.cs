@@ -1,4 +1,5 @@
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 {

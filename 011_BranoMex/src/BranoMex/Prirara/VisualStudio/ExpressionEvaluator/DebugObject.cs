@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 {
@@ -9,7 +10,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
     /// One element of an array, addressed by its flattened index; the name shows the bracketed
     /// index with lower bounds applied.
     /// </summary>
-    internal class DebugArrayIndexObject : DebugProperty
+    internal class DebugArrayIndexObject : InternalDebugProperty
     {
         private ArrayBounds bounds;
         private uint idx;
@@ -43,7 +44,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
         {
             return new DebugArrayIndexObject(Context, bounds, idx);
         }
-        public DebugArrayIndexObject(DebugEngine debugEngine, ArrayBounds bounds, uint idx)
+        public DebugArrayIndexObject(ParsedExpression debugEngine, ArrayBounds bounds, uint idx)
             : base(debugEngine, bounds.arrayField, bounds.parentValue, null)
         {
             this.idx = idx;
@@ -63,7 +64,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                 overrideType = bounds.arrayField;
             }
             // Without an override type, the element's type field comes from the array's own field.
-            return Context.CreateWrapperField(GenericFields, overrideType);
+            return Context.SubstituteGenericType(GenericFields, overrideType);
         }
     }
 
@@ -76,7 +77,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
         /// <summary>
         /// The owner argument is dropped: the base class always gets a null owner.
         /// </summary>
-        public DebugTypeObject(DebugEngine de, IDebugField idf, PropertyBase dp) : base(de, idf, null, null)
+        public DebugTypeObject(ParsedExpression de, IDebugField idf, PropertyBase dp) : base(de, idf, null, null)
         {
 
         }
@@ -116,12 +117,12 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             else if (refiid == SymbolTypeGuids.SymbolType_Variable)
             {
                 IDebugMethodField methodIDF = DebugField as IDebugMethodField;
-                methodIDF.EnumLocals(Context.pa, out idfs);
+                methodIDF.EnumLocals(Context.Address, out idfs);
             }
             else if (refiid == SymbolTypeGuids.SymbolType_VariableWithFrameFallback)
             {
                 IDebugMethodField methodIDF = DebugField as IDebugMethodField;
-                methodIDF.EnumAllLocals(Context.pa, out idfs);
+                methodIDF.EnumAllLocals(Context.Address, out idfs);
             }
             else if (refiid == SymbolTypeGuids.SymbolType_KnownProperties)
             {
@@ -129,11 +130,11 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                 IDebugMethodField methodIDF = DebugField as IDebugMethodField;
                 IEnumDebugFields ipFields = null;
                 IEnumDebugFields locFields = null;
-                if (Context.debugger2 != null)
+                if (Context.Binder3 != null)
                 {
                     IDebugObject exceptionObj;
                     IDebugField exceptionType;
-                    Context.debugger2.GetExceptionObjectAndType(out exceptionObj, out exceptionType);
+                    Context.Binder3.GetExceptionObjectAndType(out exceptionObj, out exceptionType);
                     // A pending exception is added as an extra entry ahead of the parameters and
                     // locals, with its runtime type resolved.
                     if (exceptionObj != null)
@@ -142,8 +143,8 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                         {
                             additional = new List<FieldPropertyBase>(1);
                         }
-                        Context.oda.ResolveRuntimeType(exceptionObj, out exceptionType);
-                        ObjectFieldProperty exprT = new ObjectFieldProperty(Context, exceptionType, this, exceptionObj, exceptionType, Context.CreateDefaultFieldCollection());
+                        Context.Binder.ResolveRuntimeType(exceptionObj, out exceptionType);
+                        ObjectFieldProperty exprT = new ObjectFieldProperty(Context, exceptionType, this, exceptionObj, exceptionType, Context.GetGenericContext());
                         exprT.SetName(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECurrentException);
                         // Static members are not listed for the exception entry.
                         exprT.IgnoreStatic();
@@ -156,11 +157,11 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                 // the plain local list.
                 if (ShowInherited)
                 {
-                    methodIDF.EnumAllLocals(Context.pa, out locFields);
+                    methodIDF.EnumAllLocals(Context.Address, out locFields);
                 }
                 else
                 {
-                    methodIDF.EnumLocals(Context.pa, out locFields);
+                    methodIDF.EnumLocals(Context.Address, out locFields);
                 }
 
                 CCombinedEnumMethod cem = new CCombinedEnumMethod(clazz, ipFields, locFields);
@@ -180,7 +181,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                 throw new COMException();
             }
 
-            DebugPropertyEnumerator enumDebugProperties = new DebugPropertyEnumerator(Context, null, Context.CreateDefaultFieldCollection(), idfs,
+            DebugPropertyEnumerator enumDebugProperties = new DebugPropertyEnumerator(Context, null, Context.GetGenericContext(), idfs,
                 (enum_DEBUGPROP_INFO_FLAGS)dwFields,
                 additional == null ? null : additional.ToArray(),
                 null);

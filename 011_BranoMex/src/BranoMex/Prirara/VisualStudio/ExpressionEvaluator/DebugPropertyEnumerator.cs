@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 {
@@ -10,7 +11,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
     /// </summary>
     internal class DebugPropertyEnumerator : IEnumDebugPropertyInfo2
     {
-        DebugEngine de;
+        ParsedExpression de;
         IEnumDebugFields idfs;
         internal enum_DEBUGPROP_INFO_FLAGS properties;
         internal uint fieldCount;
@@ -22,7 +23,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
         FieldPropertyBase[] resultsProperties;
         internal IDebugField[] fields;
 
-        public DebugPropertyEnumerator(DebugEngine de, PropertyBase dp,
+        public DebugPropertyEnumerator(ParsedExpression de, PropertyBase dp,
             IDebugField[] fields, IEnumDebugFields idfs,
             enum_DEBUGPROP_INFO_FLAGS properties)
         {
@@ -38,7 +39,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             }
         }
 
-        public DebugPropertyEnumerator(DebugEngine de, PropertyBase dp,
+        public DebugPropertyEnumerator(ParsedExpression de, PropertyBase dp,
             IDebugField[] fields, IEnumDebugFields idfs,
             enum_DEBUGPROP_INFO_FLAGS properties,
             FieldPropertyBase[] surrogateDebugProperties,
@@ -106,12 +107,12 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             }
             if (rtn == null)
             {
-                if (DebugEngine.GetFieldCategory(pprgfld[0]) == ValueKind.Property)
+                if (ParsedExpression.GetFieldCategory(pprgfld[0]) == ValueKind.Property)
                 {
                     IDebugPropertyField ipf = pprgfld[0] as IDebugPropertyField;
                     if (ipf == null)
                     {
-                        rtn = new DebugProperty(de, pprgfld[0], parent, fields);
+                        rtn = new InternalDebugProperty(de, pprgfld[0], parent, fields);
                     }
                     else
                     {
@@ -122,7 +123,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                         // PropertyInfoEnumerator leaves out.
                         if ((!(de.HasArguments(getter))) && (getter != null))
                         {
-                            rtn = de.MakeProperty(parent, fields, (uint)de.StackFrameIndex, getter, null);
+                            rtn = de.InvokeMethod(parent, fields, (uint)de.EvalFlags, getter, null);
                             HACK_FIELD_INFO hfi;
                             ((IHACKDebugField)(pprgfld[0])).GetInfo(enum_FIELD_INFO_FIELDS.FIF_NAME | enum_FIELD_INFO_FIELDS.FIF_MODIFIERS, out hfi);
                             // Takes the property's name instead of the getter's.
@@ -136,7 +137,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                 }
                 else
                 {
-                    rtn = new DebugProperty(de, pprgfld[0], parent, fields);
+                    rtn = new InternalDebugProperty(de, pprgfld[0], parent, fields);
                 }
             }
 

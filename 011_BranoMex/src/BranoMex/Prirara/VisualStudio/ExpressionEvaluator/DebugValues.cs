@@ -1,4 +1,5 @@
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 {
@@ -6,9 +7,9 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
     /// Marker type for property fields that are not evaluated through a getter;
     /// PropertyInfoEnumerator filters it out.
     /// </summary>
-    internal class PlainValueField : DebugProperty
+    internal class PlainValueField : InternalDebugProperty
     {
-        public PlainValueField(DebugEngine de, IDebugField field, PropertyBase parent, IDebugField[] fields) : base(de, field, parent, fields)
+        public PlainValueField(ParsedExpression de, IDebugField field, PropertyBase parent, IDebugField[] fields) : base(de, field, parent, fields)
         {
         }
     }

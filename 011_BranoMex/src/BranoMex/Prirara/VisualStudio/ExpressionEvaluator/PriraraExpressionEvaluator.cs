@@ -1,7 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Debugger.Interop;
-using BranoMex.Prirara.Compiler;
+using ә;
+
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 
 
@@ -43,14 +44,14 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             {
                 @object = null;
             }
-            DebugEngine de = new DebugEngine(address, binder, provider, b3, (IEEVisualizerServiceProvider)@object);
+            ParsedExpression de = new ParsedExpression(address, binder, provider, b3, (IEEVisualizerServiceProvider)@object);
             op = new DebugTypeObject(de, m, null);
             ((DebugTypeObject)op).ShowInheritedFlag = (includeHiddenLocals != 0);
             return 0;
         }
         #endregion
         #region IDebugExpressionEvaluator3 Members
-        public int Parse(string code, uint flags, uint radix, out string error, out uint errorPosition, out IDebugParsedExpression result)
+        public int Parse(string code, enum_PARSEFLAGS flags, uint radix, out string error, out uint errorPosition, out IDebugParsedExpression result)
         {
             // Parses without a symbol provider or address; those are only set when the caller uses
             // Parse2 directly.
@@ -152,7 +153,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             return 1;
         }
 
-        public int Parse2(String pszCode, UInt32 dwFlags, UInt32 dwRadix, IDebugSymbolProvider provider, IDebugAddress address, out String pbstrError, out UInt32 pichError, out IDebugParsedExpression ppResult)
+        public int Parse2(String pszCode, enum_PARSEFLAGS dwFlags, UInt32 dwRadix, IDebugSymbolProvider provider, IDebugAddress address, out String pbstrError, out UInt32 pichError, out IDebugParsedExpression ppResult)
         {
             // Parse errors never surface as a failing HRESULT: S_OK always comes back, and failure
             // shows only as a null result with the exception text and position 1.
@@ -160,9 +161,9 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             {
                 // The engine object is itself the parsed expression; address and provider may be
                 // null when called through Parse.
-                DebugEngine de = new DebugEngine((enum_PARSEFLAGS)dwFlags, dwRadix, pszCode);
-                de.pa = address;
-                de.dsp = provider;
+                ParsedExpression de = new ParsedExpression((enum_PARSEFLAGS)dwFlags, dwRadix, pszCode);
+                de.Address = address;
+                de.SymbolProvider = provider;
                 ppResult = de;
                 pichError = 0;
                 pbstrError = null;

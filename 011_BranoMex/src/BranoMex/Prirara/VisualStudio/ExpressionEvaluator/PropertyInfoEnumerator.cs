@@ -1,4 +1,5 @@
 using Microsoft.VisualStudio.Debugger.Interop;
+using ә;
 
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 {
@@ -12,14 +13,14 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
         int i;
         int nVal;
         enum_DEBUGPROP_INFO_FLAGS properties;
-        DebugEngine de;
+        ParsedExpression de;
 
-        private PropertyInfoEnumerator(DebugEngine de)
+        private PropertyInfoEnumerator(ParsedExpression de)
         {
             this.de = de;
         }
 
-        public PropertyInfoEnumerator(DebugEngine de, DebugPropertyEnumerator epi, bool staticMembers)
+        public PropertyInfoEnumerator(ParsedExpression de, DebugPropertyEnumerator epi, bool staticMembers)
         {
             this.de = de;
 
