@@ -1318,7 +1318,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
 
         if(iState != 0 && iThat != 0) {  // try conversion 
             try {
-                var obj = GetValue(aValue);
+                var obj = GetOperandValue(aValue, null);
                 switch (iThat) {
                     case TypeChar:
                         obj = System.Convert.ToChar(obj);

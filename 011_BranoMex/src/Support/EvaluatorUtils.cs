@@ -16,12 +16,12 @@ internal static class EvaluatorUtils
         return name.ToUpperInvariant();
     }
 
-    /// <summary>'abc' gives abc; text that is not enclosed in quotes gives null.</summary>
+    /// <summary>'It''s' gives It's; text that is not enclosed in quotes gives null.</summary>
     public static string UnquoteString(string text)
     {
         if (text == null || text.Length < 2 || text[0] != '\'' || text[text.Length - 1] != '\'')
             return null;
-        return text.Substring(1, text.Length - 2);
+        return text.Substring(1, text.Length - 2).Replace("''", "'");
     }
 
     /// <summary>#65 and #$41 both give A.</summary>

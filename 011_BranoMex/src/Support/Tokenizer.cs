@@ -166,14 +166,20 @@ internal class Tokenizer
                 Set(TokenKind.CharLiteral, start);
                 return;
             case '\'':
-                // A string ends at the next quote; a doubled quote therefore gives two literals
-                // in a row, which the parser joins again.
-                while (position < source.Length && source[position] != '\'')
+                // A doubled quote inside the literal stands for one quote and does not end it.
+                while (true) {
+                    while (position < source.Length && source[position] != '\'')
+                        position++;
+                    if (position >= source.Length) {
+                        if (Strict)
+                            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+                        break;
+                    }
                     position++;
-                if (position < source.Length)
+                    if (position >= source.Length || source[position] != '\'')
+                        break;
                     position++;
-                else if (Strict)
-                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+                }
                 Set(TokenKind.StringLiteral, start);
                 return;
             case '+': Set(TokenKind.Plus, start); return;

@@ -1,0 +1,123 @@
+using System.Linq;
+using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
+using Microsoft.VisualStudio.Debugger.Interop;
+using Xunit;
+
+namespace BranoMex.Tests
+{
+    /// <summary>Watch expressions evaluated against the stopped program, the way the debugger asks for them.</summary>
+    public class EvaluatorTests
+    {
+        private readonly StoppedProgram program = new StoppedProgram();
+
+        private static readonly System.Guid Locals = new System.Guid("B200F725-E725-4C53-B36A-1EC27AEF12EF");
+
+        [Fact]
+        public void Example_ParseEvaluateReadAndExpand()
+        {
+            IDebugProperty2 result = program.Evaluate("self");
+            DEBUG_PROPERTY_INFO info = StoppedProgram.Info(result);
+            Assert.Equal("self", info.bstrName);
+            Assert.Equal("TPoint", info.bstrType);
+            var children = StoppedProgram.Children(result, System.Guid.Empty);
+            Assert.Equal(new[] { "X=3", "Y=4", "Static members=[TPoint]" }, children.Select(c => c.bstrName + "=" + c.bstrValue));
+        }
+
+        [Fact]
+        public void ArithmeticAndComparisonOnLocals()
+        {
+            Assert.Equal("7", program.ValueOf("1 + 2 * 3"));
+            Assert.Equal("6", program.ValueOf("(i + n) div 2"));
+            Assert.Equal("true", program.ValueOf("i * 2 > n"));
+            Assert.Equal("false", program.ValueOf("(i = 7) and (n <> 5)"));
+        }
+
+        [Fact]
+        public void OperatorPrecedence()
+        {
+            // Unary minus takes the whole term; "not" only the next factor; comparisons bind last.
+            Assert.Equal("-14", program.ValueOf("-i * 2"));
+            Assert.Equal("9", program.ValueOf("1 + 2 * 3 + 10 mod 4"));
+            Assert.Equal("true", program.ValueOf("1 + 1 = 2"));
+            Assert.Equal("-8", program.ValueOf("not i"));
+        }
+
+        [Fact]
+        public void LiteralsAndDisplay()
+        {
+            Assert.Equal("$ff", program.ValueOf("$FF", 16));
+            Assert.Equal("5", program.ValueOf("%101"));
+            Assert.Equal("'It''s'", program.ValueOf("'It''s'"));
+            Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
+            Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
+        }
+
+        [Fact]
+        public void FieldAccess()
+        {
+            Assert.Equal("1", program.ValueOf("p.X"));
+            Assert.Equal("4", program.ValueOf("Y"));
+            Assert.Equal("5", program.ValueOf("self.X + p.y"));
+        }
+
+        [Fact]
+        public void ArrayIndex()
+        {
+            Assert.Equal("20", program.ValueOf("arr[1]"));
+            Assert.Equal("40", program.ValueOf("arr[i - 5] + 10"));
+        }
+
+        [Fact]
+        public void BadArrayIndexIsReportedAsAnError()
+        {
+            DEBUG_PROPERTY_INFO outside = StoppedProgram.Info(program.Evaluate("arr[3]"));
+            Assert.Equal("Index out of range", outside.bstrValue);
+            Assert.NotEqual((enum_DBG_ATTRIB_FLAGS)0, outside.dwAttrib & enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_ERROR);
+            Assert.Equal("2 indexes given for an array of rank 1", program.ValueOf("arr[1, 2]"));
+        }
+
+        [Fact]
+        public void MethodCall()
+        {
+            Assert.Equal("14", program.ValueOf("Scaled(2)"));
+            Assert.Equal("21", program.ValueOf("p.Scaled(i)"));
+        }
+
+        [Fact]
+        public void Casts()
+        {
+            DEBUG_PROPERTY_INFO info = StoppedProgram.Info(program.Evaluate("System.Byte(i)"));
+            Assert.Equal("7", info.bstrValue);
+            Assert.Equal("System.Byte", info.bstrType);
+            Assert.Equal("'A'", program.ValueOf("System.Char(65)"));
+            Assert.Equal("[[Invalid conversion]]", program.ValueOf("System.Byte(big)"));
+        }
+
+        [Fact]
+        public void SyntaxErrorsAreReportedOnTheResult()
+        {
+            DEBUG_PROPERTY_INFO info = StoppedProgram.Info(program.Evaluate("1 +"));
+            Assert.Equal("Syntax error", info.bstrValue);
+            Assert.Equal("1 +", info.bstrName);
+            Assert.Equal(enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_ERROR, info.dwAttrib);
+            Assert.Equal("End of expression expected", program.ValueOf("i n"));
+            Assert.Equal("Closing parenthesis expected", program.ValueOf("(i + 1"));
+            Assert.Equal("Unknown identifier zz", program.ValueOf("zz"));
+        }
+
+        [Fact]
+        public void DivisionByZeroIsAnError()
+        {
+            Assert.Equal(new System.DivideByZeroException().Message, program.ValueOf("i div (n - 5)"));
+        }
+
+        [Fact]
+        public void LocalsWindowListsParametersAndLocals()
+        {
+            IDebugProperty2 method;
+            new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
+            var locals = StoppedProgram.Children(method, Locals);
+            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
+using Microsoft.VisualStudio.Debugger.Interop;
+using VsDebugger;
+
+namespace BranoMex.Tests
+{
+    /// <summary>
+    /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
+    /// i = 7, big = 300, arr = [10, 20, 30] and p = TPoint(X = 1, Y = 2). TPoint.Scaled(factor)
+    /// returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then EvaluateSync.
+    /// </summary>
+    public class StoppedProgram
+    {
+        public readonly SymbolProvider Symbols = new SymbolProvider();
+        public readonly Binder Binder;
+        public readonly Address Address;
+        public readonly PriraraExpressionEvaluator Evaluator = new PriraraExpressionEvaluator();
+        public readonly ClassField Int32;
+        private readonly ClassField point;
+        private readonly Field x, y;
+
+        public StoppedProgram()
+        {
+            Binder = new Binder(Symbols);
+            const enum_FIELD_KIND primitive = enum_FIELD_KIND.FIELD_KIND_TYPE | enum_FIELD_KIND.FIELD_TYPE_PRIMITIVE;
+            const enum_FIELD_KIND klass = enum_FIELD_KIND.FIELD_KIND_TYPE | enum_FIELD_KIND.FIELD_TYPE_CLASS;
+            Int32 = Symbols.AddType(new ClassField("System.Int32", primitive, 4));
+            ClassField byteType = Symbols.AddType(new ClassField("System.Byte", primitive, 1));
+            Symbols.AddType(new ClassField("System.Boolean", primitive, 1));
+            Symbols.AddType(new ClassField("System.Char", primitive, 2));
+            Symbols.AddType(new ClassField("System.Double", primitive, 8));
+            Symbols.AddType(new ClassField("System.String", klass));
+            Symbols.AddType(new ClassField("System.Object", klass));
+
+            point = Symbols.AddType(new ClassField("TPoint", klass));
+            x = point.Add(Field.Symbol("X", enum_FIELD_KIND.FIELD_SYM_MEMBER, Int32));
+            y = point.Add(Field.Symbol("Y", enum_FIELD_KIND.FIELD_SYM_MEMBER, Int32));
+            MethodField scaled = point.Add(new MethodField("Scaled", Int32));
+            scaled.Parameters.Add(Field.Symbol("factor", enum_FIELD_KIND.FIELD_SYM_PARAM, Int32));
+            scaled.Body = (self, args) => DebugValue.Of(Int32, (self.Members[x].ToInt32() + self.Members[y].ToInt32()) * args[0].ToInt32());
+
+            MethodField show = point.Add(new MethodField("Show", null));
+            show.This = new ClassField("this", enum_FIELD_KIND.FIELD_KIND_SYMBOL | enum_FIELD_KIND.FIELD_SYM_THIS | enum_FIELD_KIND.FIELD_TYPE_CLASS, 0, point);
+            Address = new Address(show);
+            Binder.This = NewPoint(3, 4);
+            Parameter(show, "n", Int32, DebugValue.Of(Int32, 5));
+            Local(show, "i", Int32, DebugValue.Of(Int32, 7));
+            Local(show, "big", Int32, DebugValue.Of(Int32, 300));
+            var arrayType = new ArrayField(Int32);
+            var array = new ArrayValue(arrayType);
+            foreach (int element in new[] { 10, 20, 30 })
+                array.Elements.Add(DebugValue.Of(Int32, element));
+            Local(show, "arr", arrayType, array);
+            Local(show, "p", point, NewPoint(1, 2));
+        }
+
+        private DebugValue NewPoint(int xValue, int yValue)
+        {
+            var value = new DebugValue(point);
+            value.Members[x] = DebugValue.Of(Int32, xValue);
+            value.Members[y] = DebugValue.Of(Int32, yValue);
+            return value;
+        }
+
+        private void Local(MethodField method, string name, Field type, DebugValue value)
+        {
+            Field local = Field.Symbol(name, enum_FIELD_KIND.FIELD_SYM_LOCAL, type);
+            method.Locals.Add(local);
+            Binder.Frame[local] = value;
+        }
+
+        private void Parameter(MethodField method, string name, Field type, DebugValue value)
+        {
+            Field parameter = Field.Symbol(name, enum_FIELD_KIND.FIELD_SYM_PARAM, type);
+            method.Parameters.Add(parameter);
+            Binder.Frame[parameter] = value;
+        }
+
+        public IDebugProperty2 Evaluate(string expression, uint radix = 10)
+        {
+            string error;
+            uint errorPosition;
+            IDebugParsedExpression parsed;
+            Evaluator.Parse(expression, 0, radix, out error, out errorPosition, out parsed);
+            IDebugProperty2 result;
+            parsed.EvaluateSync(0, 1000, Symbols, Address, Binder, null, out result);
+            return result;
+        }
+
+        public static DEBUG_PROPERTY_INFO Info(IDebugProperty2 property)
+        {
+            var info = new DEBUG_PROPERTY_INFO[1];
+            property.GetPropertyInfo(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, 1000, null, 0, info);
+            return info[0];
+        }
+
+        public string ValueOf(string expression, uint radix = 10)
+        {
+            return Info(Evaluate(expression, radix)).bstrValue;
+        }
+
+        public static List<DEBUG_PROPERTY_INFO> Children(IDebugProperty2 property, System.Guid filter)
+        {
+            IEnumDebugPropertyInfo2 children;
+            property.EnumChildren(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, ref filter, enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_ALL, null, 1000, out children);
+            uint count;
+            children.GetCount(out count);
+            var infos = new DEBUG_PROPERTY_INFO[count];
+            uint fetched;
+            children.Next(count, infos, out fetched);
+            return new List<DEBUG_PROPERTY_INFO>(infos);
+        }
+    }
+}
