@@ -111,12 +111,13 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             rk.SetValue("1", guidCOMPlusNativeEng.ToString("B"));
 
             // Recursion registers a second hive: the first call writes the "8.0" hive, sets "9.0"
-            // and calls itself once; the second call sees "9.0" and stops. overridehive stays
-            // "9.0" afterwards, so a later call in the same process writes only "9.0".
+            // and calls itself once; the second call sees "9.0" and stops. overridehive is then
+            // "8.0" again, so a later call in the same process handles both hives too.
             if (overridehive != "9.0")
             {
                 overridehive = "9.0";
                 Register(type_t);
+                overridehive = "8.0";
             }
         }
         [ComUnregisterFunction()]
@@ -142,6 +143,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
             {
                 overridehive = "9.0";
                 UnRegister(type_t);
+                overridehive = "8.0";
             }
         }
         #endregion
