@@ -282,7 +282,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 		// visualizer service exists.
 		GetCustomViewerCount(out count);
 		if (count > 0) {
-			pPropertyInfo[0].dwAttrib |= (enum_DBG_ATTRIB_FLAGS)enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_CUSTOM_VIEWER;
+			pPropertyInfo[0].dwAttrib |= enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_CUSTOM_VIEWER;
 		}
 		return S_OK;
 	}

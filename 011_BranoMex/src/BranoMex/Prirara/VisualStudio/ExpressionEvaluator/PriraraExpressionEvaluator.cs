@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Debugger.Interop;
 using ә;
-
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 
 
