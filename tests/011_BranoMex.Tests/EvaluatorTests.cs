@@ -68,6 +68,13 @@ namespace BranoMex.Tests
         }
 
         [Fact]
+        public void ArrayExpandsToItsElements()
+        {
+            var elements = StoppedProgram.Children(program.Evaluate("arr"), System.Guid.Empty);
+            Assert.Equal(new[] { "[0]=10", "[1]=20", "[2]=30" }, elements.Select(e => e.bstrName + "=" + e.bstrValue));
+        }
+
+        [Fact]
         public void BadArrayIndexIsReportedAsAnError()
         {
             DEBUG_PROPERTY_INFO outside = StoppedProgram.Info(program.Evaluate("arr[3]"));
