@@ -11,5 +11,4 @@ namespace Eco.Logging
         void AddMessage(string title, string message);
     }
 
-	public delegate void TraceLogHandler( object sender, TraceEventArgs e );
 }

@@ -6,7 +6,7 @@ namespace Eco.ObjectImplementation
 	/// <summary>
 	/// A typed list of model objects that can still be seen as the untyped IObjectList it wraps.
 	/// </summary>
-	public interface IEcoList<T> : IList<T> where T : class, IEcoObject
+	public interface IEcoList<T> : IList<T>, System.Collections.IList where T : class, IEcoObject
 	{
 		IEcoServiceProvider ServiceProvider
 		{ get; }

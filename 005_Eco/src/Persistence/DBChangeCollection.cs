@@ -1,5 +1,4 @@
 using System;
-using Eco.CollectionUtils;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Eco.DataRepresentation;
-using Eco.Persistence.Representation;
 using SCG = System.Collections.Generic;
 using Eco.Globalization;
 using Eco.ObjectRepresentation;

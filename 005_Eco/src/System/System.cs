@@ -188,53 +188,6 @@ namespace System
 	}
 }
 
-namespace System.IO
-{
-	public static class EcoBinaryReaderExtender
-	{
-		public static decimal ReadDecimal(this BinaryReader reader)
-		{
-			return new decimal(0);
-		}
-	}
-
-	public static class EcoBinaryWriterExtender
-	{
-		public static void Write(this BinaryWriter reader, decimal value)
-		{
-		}
-	}
-}
-
-namespace Eco.Licensing
-{
-	public static class LicenseHandler
-	{
-		public static bool IsFullyLicensed
-		{
-			get
-			{
-				return true;
-			}
-		}
-
-		public static void CheckSeedLicenseClassLimit(object o, Eco.UmlRt.IEcoTypeSystem ts)
-		{
-		}
-
-		public static void CheckLicense(Type t, object o)
-		{
-		}
-	}
-
-	public class EcoLicenseProvider
-	{
-		public EcoLicenseProvider()
-		{
-		}
-	}
-}
-
 namespace Infralution.Licensing
 {
 	public class LicenseProviderAttribute : Attribute

@@ -6,10 +6,7 @@ namespace Eco.Ocl.Support
 	using System.Collections.Generic;
 	using SCG = System.Collections.Generic;
 	using System.Reflection;
-	using Eco.Modeling;
-	using Eco.Modeling.Ocl;
 	using Eco.Support;
-	using Eco.Ocl.Interpreter;
 	using Eco.UmlRt;
 
 	public class OclTypeMethodInstaller
