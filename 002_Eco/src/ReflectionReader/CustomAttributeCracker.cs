@@ -4,7 +4,6 @@ using System.Collections;
 using System.Reflection;
 using System.Globalization;
 using Eco.UmlCodeAttributes;
-using Eco.UmlRt.Tags;
 using Eco.UmlRt.Impl;
 
 namespace Eco.ReflectionReader

@@ -7,7 +7,6 @@ using System.Reflection;
 using Eco.UmlRt;
 using Eco.UmlRt.Impl;
 using Eco.UmlCodeAttributes;
-using Eco.UmlRt.UmlTaggedValues;
 using Eco.Interfaces;
 using Eco.Support;
 
@@ -306,9 +305,9 @@ namespace Eco.ReflectionReader
                 // Ordering is applied only to multi-valued ends. A single-valued end is always
                 // unordered, even when it is tagged Ordered.
                 if( EcoTaggedValues.Ordered.GetValue( ae.TaggedValues, false ) && !ae.Multiplicity.IsSingle )
-                    ae.Ordering = OrderingKind.ordered;
+                    ae.Ordering = OrderingKind.Ordered;
                 else
-                    ae.Ordering = OrderingKind.unordered;
+                    ae.Ordering = OrderingKind.Unordered;
             }
             else
             {
@@ -404,11 +403,11 @@ namespace Eco.ReflectionReader
             // public nor private counts as protected.
             MethodInfo info1 = p.GetGetMethod( true );
             if( info1.IsPublic )
-                member.Visibility = VisibilityKind.Public;
+                member.Visibility = VisibilityKind.Public_;
             else if( info1.IsPrivate )
-                member.Visibility = VisibilityKind.Private;
+                member.Visibility = VisibilityKind.Private_;
             else
-                member.Visibility = VisibilityKind.Protected;
+                member.Visibility = VisibilityKind.Protected_;
         }
 
 
@@ -563,7 +562,7 @@ namespace Eco.ReflectionReader
                         t = new AssociationEndNormal( o.Class_ as UmlClass, ( o.Owner.Name + "__" + o.Name ) );
                         t.Visibility = o.Visibility;
                         t.Multiplicity = MultiplicityImpl.Multi;
-                        t.Ordering = OrderingKind.unordered;
+                        t.Ordering = OrderingKind.Unordered;
                         t.Aggregation = AggregationKind.None;
                         t.IsNavigable = false;
                         t.LoopbackIndex = -1;
@@ -636,7 +635,7 @@ namespace Eco.ReflectionReader
                 ae.Multiplicity = MultiplicityImpl.Multi;
                 ReadAssociationEndUmlAttributes( t, endAttributes, ae );
                 ae.IsNavigable = false;
-                ae.Visibility = VisibilityKind.Private;
+                ae.Visibility = VisibilityKind.Private_;
                 ae.LoopbackIndex = -1;
             }
         }
@@ -671,11 +670,11 @@ namespace Eco.ReflectionReader
             if( !string.IsNullOrEmpty( tv.Value ) )
                 m.Precondition = new OclExpression( tv.Value );
             if( mi.IsPublic )
-                m.Visibility = VisibilityKind.Public;
+                m.Visibility = VisibilityKind.Public_;
             else if( mi.IsPrivate )
-                m.Visibility = VisibilityKind.Private;
+                m.Visibility = VisibilityKind.Private_;
             else
-                m.Visibility = VisibilityKind.Protected;
+                m.Visibility = VisibilityKind.Protected_;
             m_MethodsToScanForParameters.Add( m );
         }
 
@@ -747,11 +746,11 @@ namespace Eco.ReflectionReader
                 if( info.IsOut )
                 {
                     ok = false;
-                    p.Kind = ParameterDirectionKind.inout;
+                    p.Kind = ParameterDirectionKind.InOut;
                 }
                 else
                 {
-                    p.Kind = ParameterDirectionKind.@in;
+                    p.Kind = ParameterDirectionKind.In;
                 }
                 p.Type = ResolveType( info.ParameterType );
                 if( p.Type == null )

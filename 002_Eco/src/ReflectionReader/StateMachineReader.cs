@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Eco.UmlRt.Impl;
 using Eco.UmlRt;
 using Eco.Interfaces;
-using Eco.UmlRt.UmlTaggedValues;
 
 namespace Eco.ReflectionReader
 {

@@ -10,7 +10,7 @@ namespace Eco.ObjectImplementation
 	/// possibility to let objcts access other objects by using ECO properties. There are no design time support for being able to create
 	/// such objects.</note>
 	/// </summary>
-	public interface ILoopBack : IObjectProvider
+	public interface ILoopBack : IObjectProvider, System.ComponentModel.INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Enables access to the objects ECO symbol table.

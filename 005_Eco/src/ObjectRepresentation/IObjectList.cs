@@ -16,11 +16,15 @@ namespace Eco.ObjectRepresentation
     [ComVisible(true)]
     [Guid("CDF87CD2-BB49-44D4-A380-FAB01213F000")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    public interface IObjectList : IObjectContainer, IEnumerable<IObjectInstance>
+    public interface IObjectList : IObjectContainer, IElementCollection, IEnumerable<IObjectInstance>
     {
         /// <summary>
         /// Methods that take IEcoObject accept either generated objects or framework instances.
         /// </summary>
+        // Count and Clear come from both IObjectContainer and IElementCollection; one member each.
+        new int Count { get; }
+        new void Clear();
+
         void Add(IEcoObject value);
         bool Contains(IEcoObject value);
         bool SupportsAddNew { get; }

@@ -11,7 +11,7 @@ namespace Eco.Support {
 			return CultureInfo.InvariantCulture.CompareInfo.Compare(s1, s2, CompareOptions.IgnoreCase);
 		}
 
-		public static bool CaseIndependentEqual(String s1, String s2) {
+		public static bool CaseIndependentEqual(this String s1, String s2) {
 			return CultureInfo.InvariantCulture.CompareInfo.Compare(s1, s2, CompareOptions.IgnoreCase) == 0;
 		}
 
@@ -31,7 +31,7 @@ namespace Eco.Support {
 			return res;
 		}
 
-		public static string SeparateStringCollection(ICollection<string> strings, string separator,
+		public static string SeparateStringCollection(this ICollection<string> strings, string separator,
 				string preString, string postString) {
 			StringBuilder sb = new StringBuilder();
 			bool first = true;
@@ -50,7 +50,7 @@ namespace Eco.Support {
 			return sb.ToString();
 		}
 
-		public static string StringsToLines(System.Collections.IEnumerable objs) {
+		public static string StringsToLines(this System.Collections.IEnumerable objs) {
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			foreach (object obj in objs)
 				sb.AppendLine(obj.ToString());

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 
 namespace Eco.Support {
-	public sealed class TypeSupport {
+	public static class TypeSupport {
 
         public static bool IsRunningInIDE = false;
 
@@ -62,15 +62,15 @@ namespace Eco.Support {
 			queuedAssemblies.Add(assembly.FullName, assembly);
 		}
 
-		public static bool IsNullable(Type type) {
+		public static bool IsNullable(this Type type) {
 			return type != null && type.IsGenericType && type.Name == "Nullable`1";
 		}
 
-		public static Type GetNullableParameterType(Type type) {
+		public static Type GetNullableParameterType(this Type type) {
 			return type.GetGenericArguments()[0];
 		}
 
-		public static Type StripNullable(Type type) {
+		public static Type StripNullable(this Type type) {
 			if (IsNullable(type))
 				return GetNullableParameterType(type);
 			else

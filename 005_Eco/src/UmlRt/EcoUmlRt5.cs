@@ -183,7 +183,7 @@ namespace Eco.UmlRt
 
     }
 
-    public interface IAttributeCollection : System.Collections.ICollection
+    public interface IAttributeCollection : IStructuralFeatureCollection, IFeatureCollection, System.Collections.ICollection
     {
         IAttribute GetItemByName(string name);
 
@@ -336,7 +336,7 @@ namespace Eco.UmlRt
         object EnumValue { get; }
     }
 
-    public interface IEnumerationLiteralCollection : System.Collections.ICollection
+    public interface IEnumerationLiteralCollection : System.Collections.ICollection, IEnumerable<IEnumerationLiteral>
     {
         IEnumerationLiteral this[int index] { get; }
     }
@@ -421,7 +421,7 @@ namespace Eco.UmlRt
         IMethodCollection Overloads { get; }
     }
 
-    public interface IMethodCollection : System.Collections.ICollection
+    public interface IMethodCollection : IFeatureCollection, System.Collections.ICollection
     {
         IMethod GetItemByName(string name);
 
@@ -650,7 +650,7 @@ namespace Eco.UmlRt
         IStereotype this[int index] { get; }
     }
 
-    public interface IStructuralFeatureCollection : System.Collections.ICollection
+    public interface IStructuralFeatureCollection : IFeatureCollection, System.Collections.ICollection
     {
         IStructuralFeature GetItemByName(string name);
 

@@ -51,6 +51,9 @@ namespace Eco.UmlRt
     {
         IClass Class_ { get; }
 
+        /// <summary>The attributes that hold the machine's state, one per region that needs one.</summary>
+        IAttributeCollection AllStateAttributes { get; }
+
         IVertex GetVertexByFullName(string fullName);
 
         IVertex GetVertexByPartialName(string partialName);

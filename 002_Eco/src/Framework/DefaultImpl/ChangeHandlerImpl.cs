@@ -359,14 +359,14 @@ namespace Eco.Framework.DefaultImpl
 							applied = true;
 							break;
 						case ChangeActionKind.KeepChanges:
-							m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.New);
+							m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Modified);
 							applied = true;
 							break;
 						case ChangeActionKind.KeepDbValue:
 							SingleAssociationEnd sae = DbValue as SingleAssociationEnd;
 							if (!m_feature.IsStoredInObject)
 							{
-								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.New);
+								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Modified);
 							}
 							else if (sae != null)
 							{
@@ -374,12 +374,12 @@ namespace Eco.Framework.DefaultImpl
 								if (sae.Id != null) newValue = m_handler.Cache.GetEnsuredLocatorById(sae.Id);
 								m_handler.Cache.SetCurrentAndFetchedValue(m_locator, m_feature, newValue);
 								if (sae.OrderNo != -1) m_handler.Cache.SetCurrentOrderNo(m_locator, m_feature, sae.OrderNo);
-								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Unmodified);
+								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Current);
 							}
 							else
 							{
 								m_handler.Cache.SetCurrentAndFetchedValue(m_locator, m_feature, DbValue);
-								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Unmodified);
+								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Current);
 							}
 							applied = true;
 							break;
@@ -653,18 +653,18 @@ namespace Eco.Framework.DefaultImpl
 										if (m_handler.Cache.GetMemberPersistenceState(m_locator, sf) != PersistenceState.Modified)
 										{
 											m_handler.Cache.SetCurrentAndFetchedValue(m_locator, sf, null);
-											m_handler.Cache.SetMemberPersistenceState(m_locator, sf, PersistenceState.Unmodified);
+											m_handler.Cache.SetMemberPersistenceState(m_locator, sf, PersistenceState.Current);
 										}
 									}
 								}
 							}
 							m_handler.Cache.SetExistenceState(m_locator, Eco.Cache.ExistenceState.NonExistent);
-							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Unmodified);
+							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;
 						case ChangeActionKind.KeepOnlyDbValue:
 							if (m_handler.Cache.GetExistenceState(m_locator) != Eco.Cache.ExistenceState.NonExistent) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForDeletedObjects);
-							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Unmodified);
+							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;
 						case ChangeActionKind.UpdateToDbValue:
@@ -750,12 +750,12 @@ namespace Eco.Framework.DefaultImpl
 								if (curr != null)
 								{
 									m_handler.Cache.SetCurrentAndFetchedValue(curr, m_end, null);
-									m_handler.Cache.SetMemberPersistenceState(curr, m_end, PersistenceState.New);
+									m_handler.Cache.SetMemberPersistenceState(curr, m_end, PersistenceState.Modified);
 								}
 							}
 							m_handler.Cache.SetCurrentAndFetchedValue(m_locator, m_end, m_newValue);
-							m_handler.Cache.SetMemberPersistenceState(m_locator, m_end, PersistenceState.Unmodified);
-							if (m_end.OppositeEnd.Multiplicity.IsSingle) m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Unmodified);
+							m_handler.Cache.SetMemberPersistenceState(m_locator, m_end, PersistenceState.Current);
+							if (m_end.OppositeEnd.Multiplicity.IsSingle) m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Current);
 							applied = true;
 							break;
 						case ChangeActionKind.KeepOnlyDbValue:
@@ -763,7 +763,7 @@ namespace Eco.Framework.DefaultImpl
 							m_handler.Cache.SetFetchedValue(m_locator, m_end, m_newValue);
 							m_handler.Cache.SetCurrentValue(m_locator, m_end, null);
 							m_handler.Cache.SetMemberPersistenceState(m_locator, m_end, PersistenceState.Modified);
-							m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Unmodified);
+							m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Current);
 							applied = true;
 							break;
 						case ChangeActionKind.UpdateToDbValue:

@@ -67,10 +67,10 @@ namespace Eco.Framework.DefaultImpl
         public void ApplyAttributeValue(Locator loc, Eco.UmlRt.IAttribute attribute, object sourceValue)
         {
             PersistenceState pState = Cache.GetMemberPersistenceState(loc, attribute);
-            if (pState == PersistenceState.PCLEAN)
+            if (pState == PersistenceState.Invalid)
             {
                 Cache.SetCurrentAndFetchedValue(loc, attribute, sourceValue);
-                Cache.SetMemberPersistenceState(loc, attribute, PersistenceState.CLEAN);
+                Cache.SetMemberPersistenceState(loc, attribute, PersistenceState.Current);
             }
             else
             {
@@ -113,7 +113,7 @@ namespace Eco.Framework.DefaultImpl
                     // Members are reset to their defaults first, so any member the block does not
                     // assign ends up with an initial value or an empty link. This is skipped for
                     // DIRTY objects so local edits are not overwritten.
-                    if (Cache.GetPersistenceState(loc) != PersistenceState.DIRTY)
+                    if (Cache.GetPersistenceState(loc) != PersistenceState.Modified)
                         // Fyll i värdena för alla medlemmar först
                     {
                         if (contents.ExistenceState == Eco.DataRepresentation.ExistenceState.COMPLETE_STATE)
@@ -216,7 +216,7 @@ namespace Eco.Framework.DefaultImpl
             bool linkedProperly = true;
             Eco.UmlRt.IAssociationEnd aceHere = assocEnd.AssociationClassEndPointingHere;
             Eco.UmlRt.IAssociationEnd aceAway = assocEnd.AssociationClassEndPointingAway;
-            bool orderingFromBelow = assocEnd.Ordering == Eco.UmlRt.OrderingKind.SEQUENCE;
+            bool orderingFromBelow = assocEnd.Ordering == Eco.UmlRt.OrderingKind.Ordered;
             foreach (LocatorPair lp in sourceValue)
             {
                 Locator otherLocator = lp.Loc2;
@@ -231,9 +231,9 @@ namespace Eco.Framework.DefaultImpl
             }
             // A conflict on the link objects marks this member changed only if it was never
             // loaded; the member is CLEAN afterwards in every case.
-            if (!linkedProperly && Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.PCLEAN)
+            if (!linkedProperly && Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.Invalid)
                 ChangeHandler.AddMemberChanged(loc, assocEnd);
-            Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.CLEAN);
+            Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.Current);
         }
 
         private void ApplyIndirectMultilinkFromDatablock(Locator targetLocator, Eco.UmlRt.IAssociationEnd assocEnd,
@@ -269,10 +269,10 @@ namespace Eco.Framework.DefaultImpl
                 Locator linkLocator = sourceValue.Loc1;
                 bool linkedProperly = InternalApplySinglelink(linkLocator, aceHere, loc, -1);
                 InternalApplySinglelink(linkLocator, aceAway, otherLocator, -1);
-                if (!linkedProperly && Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.PCLEAN)
+                if (!linkedProperly && Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.Invalid)
                     ChangeHandler.AddMemberChanged(loc, assocEnd);
             }
-            Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.CLEAN);
+            Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.Current);
         }
 
         private void ApplyIndirectSinglelinkFromDatablock(IndirectSingleAssociationEnd sourceValue, Locator loc, 
@@ -295,7 +295,7 @@ namespace Eco.Framework.DefaultImpl
         public void ApplyMultilink(Locator loc, Eco.UmlRt.IAssociationEnd assocEnd, IEnumerable<Locator> sourceValue)
         {
             Eco.UmlRt.IAssociationEnd otherEnd = assocEnd.OppositeEnd;
-            bool orderingFromBelow = assocEnd.Ordering == Eco.UmlRt.OrderingKind.SEQUENCE;
+            bool orderingFromBelow = assocEnd.Ordering == Eco.UmlRt.OrderingKind.Ordered;
             int orderNo = -1;
             Dictionary<Locator, Locator> distinctLocatorsInLink = new Dictionary<Locator, Locator>();
             foreach (Locator otherLoc in (IEnumerable)Cache.GetFetchedValue(loc, assocEnd))
@@ -322,9 +322,9 @@ namespace Eco.Framework.DefaultImpl
                 // Has to be treated as an update on this member
                 ChangeHandler.AddMemberChanged(existingLocator, assocEnd.OppositeEnd);
             }
-            if (!linkedProperly && Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.PCLEAN)
+            if (!linkedProperly && Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.Invalid)
                 ChangeHandler.AddMemberChanged(loc, assocEnd);
-            Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.CLEAN);
+            Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.Current);
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace Eco.Framework.DefaultImpl
         private bool ApplyEmbeddedLink(Locator loc, Eco.UmlRt.IAssociationEnd assocEnd, Locator value, int orderNo)
         {
             PersistenceState pState = Cache.GetMemberPersistenceState(loc, assocEnd);
-            if (pState == PersistenceState.PCLEAN)
+            if (pState == PersistenceState.Invalid)
             {
                 Cache.SetCurrentAndFetchedValue(loc, assocEnd, value);
                 // An order number of -1 means unordered, so the stored order number is left
@@ -344,11 +344,11 @@ namespace Eco.Framework.DefaultImpl
                 {
                     Cache.SetCurrentAndFetchedOrderNo(loc, assocEnd, orderNo);
                 }
-                Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.CLEAN);
+                Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.Current);
             }
             else
             {
-                if (pState == PersistenceState.DIRTY)  // Client has been changed
+                if (pState == PersistenceState.Modified)  // Client has been changed
                 {
                     if (Cache.GetFetchedValue(loc, assocEnd) != value)
                     {
@@ -356,7 +356,7 @@ namespace Eco.Framework.DefaultImpl
                         return false;
                     }
                 }
-                else if (pState == PersistenceState.CLEAN)
+                else if (pState == PersistenceState.Current)
                 {
                     if (Cache.GetCurrentValue(loc, assocEnd) != value)
                     {
@@ -392,7 +392,7 @@ namespace Eco.Framework.DefaultImpl
                     // The other object has already loaded its back-reference. If that reference
                     // does not point to loc, the link conflicts with local changes and loc is
                     // linked to nothing instead.
-                    if (pState != PersistenceState.PCLEAN) // Konflikt 1 kan inträffa
+                    if (pState != PersistenceState.Invalid) // Konflikt 1 kan inträffa
                     {
                         object fetchValue = Cache.GetFetchedValue(otherLocator, otherEnd);
                         if (otherEnd.Multiplicity.IsSingle)
@@ -423,9 +423,9 @@ namespace Eco.Framework.DefaultImpl
                         // When a single opposite end has not been loaded here, it can be marked
                         // CLEAN, because this fetch fixes its value.
                         if (otherEnd.Multiplicity.IsSingle &&
-                            Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.PCLEAN)
+                            Cache.GetMemberPersistenceState(loc, assocEnd) == PersistenceState.Invalid)
                         {
-                            Cache.SetMemberPersistenceState(otherLocator, otherEnd, PersistenceState.CLEAN);
+                            Cache.SetMemberPersistenceState(otherLocator, otherEnd, PersistenceState.Current);
                         }
                     }
                 }
@@ -452,7 +452,7 @@ namespace Eco.Framework.DefaultImpl
                     else 
                         linkedProperly = true;
                 }
-                Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.CLEAN);
+                Cache.SetMemberPersistenceState(loc, assocEnd, PersistenceState.Current);
             }
             return linkedProperly;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Eco.UmlRt;
-using Eco.Persistence.Storage;
 using Eco.Cache;
 using Eco.DataRepresentation;
 using Eco.Persistence;
@@ -140,7 +139,7 @@ namespace Eco.Framework.DefaultImpl
         if (!assocEnd.IsStoredInObject && assocEnd.Persistent && assocEnd.AssociationEndKind == AssociationEndKind.None)
         {
           foreach (Locator l in objects)
-            if (Cache.GetMemberPersistenceState(l, assocEnd) == PersistenceState.Unfetched)
+            if (Cache.GetMemberPersistenceState(l, assocEnd) == PersistenceState.Invalid)
               hs[l] = l;
 
           // Only members still Unfetched are asked for, so repeated calls on the same objects do
@@ -326,7 +325,7 @@ namespace Eco.Framework.DefaultImpl
         // The cached timestamp travels with the block so the store can detect concurrent changes.
         objectContent.Timestamp = cache.GetTimestamp(locator);
         // Set exist state
-        if (cache.GetPersistenceState(locator) == PersistenceState.Dirty)
+        if (cache.GetPersistenceState(locator) == PersistenceState.Modified)
         {
           if (cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Nonexistent)
             objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Nonexistent;
@@ -345,7 +344,7 @@ namespace Eco.Framework.DefaultImpl
           if (feature.Persistent &&
             (ignoreSaveAction || feature.SaveAction != SaveAction.RuntimeOnly) &&
             feature.IsStoredInObject &&
-            (cache.GetMemberPersistenceState(locator, feature) == PersistenceState.Dirty || updateWholeObjects) &&
+            (cache.GetMemberPersistenceState(locator, feature) == PersistenceState.Modified || updateWholeObjects) &&
             (ignoreSaveAction || feature.SaveAction != SaveAction.OnChangeExist || objectContent.ExistenceState == Eco.DataRepresentation.ExistenceState.Existent))
           { // if the feature should be saved
             // Single-valued association ends are saved as the target's id plus order number; a
@@ -414,7 +413,7 @@ namespace Eco.Framework.DefaultImpl
       {
         if (sf.IsStoredInObject && sf.Persistent
           && !(sf is IAssociationEnd && ((IAssociationEnd)sf).AssociationEndKind == AssociationEndKind.ToLinkObject)
-          && Cache.GetMemberPersistenceState(l, sf) != PersistenceState.Unfetched)
+          && Cache.GetMemberPersistenceState(l, sf) != PersistenceState.Invalid)
           ChangeHandler.AddMemberChanged(l, sf);
       }
     }
@@ -465,7 +464,7 @@ namespace Eco.Framework.DefaultImpl
                 else
                 {
                   IStructuralFeature sf = ((IFeaturedType)lClass).AllStructuralFeatures[NormalMemberID];
-                  if (Cache.GetMemberPersistenceState(loc, sf) != PersistenceState.Unfetched)
+                  if (Cache.GetMemberPersistenceState(loc, sf) != PersistenceState.Invalid)
                     ChangeHandler.AddMemberChanged(loc, sf);
                 }
               }

@@ -16,7 +16,7 @@ namespace Eco.Framework.DefaultImpl
   public class TypeSystemServiceImpl : ITypeSystemService
   {
     readonly IEcoTypeSystem m_TypeSystem;
-    readonly DefaultImpl.EcoServiceProvider m_ServiceProvider = new EcoServiceProvider();
+    readonly EcoServiceProvider m_ServiceProvider = new EcoServiceProvider();
     OclServiceImpl m_StaticOclService;
 
     /// <summary>

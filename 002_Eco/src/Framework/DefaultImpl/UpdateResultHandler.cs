@@ -52,7 +52,7 @@ namespace Eco.Framework.DefaultImpl
           else
           {
             foreach (IStructuralFeature sf in ((IFeaturedType)Cache.GetUmlClass(l)).AllStructuralFeatures)
-              if (sf.Persistent && Cache.GetMemberPersistenceState(l, sf) != PersistenceState.Unfetched)
+              if (sf.Persistent && Cache.GetMemberPersistenceState(l, sf) != PersistenceState.Invalid)
               {
                 ChangeHandler.AddMemberChanged(l, sf);
               }
@@ -107,17 +107,17 @@ namespace Eco.Framework.DefaultImpl
     {
       foreach (IStructuralFeature sf in ((IFeaturedType)Cache.GetUmlClass(locator)).AllStructuralFeatures)
       {
-        if (sf.Persistent && Cache.GetMemberPersistenceState(locator, sf) == PersistenceState.Dirty)
+        if (sf.Persistent && Cache.GetMemberPersistenceState(locator, sf) == PersistenceState.Modified)
         {
           // The current value becomes the fetched value so later edits compare against what was
           // saved.
           if (sf.IsStoredInObject)
             Cache.SetFetchedValue(locator, sf, Cache.GetCurrentValue(locator, sf));
-          Cache.SetMemberPersistenceState(locator, sf, PersistenceState.Persistent);
+          Cache.SetMemberPersistenceState(locator, sf, PersistenceState.Current);
         }
         // On a new object, runtime-only members are reset to Unfetched as they were never stored.
         if (isNew && sf.SaveAction == SaveAction.RuntimeOnly)
-          Cache.SetMemberPersistenceState(locator, sf, PersistenceState.Unfetched);
+          Cache.SetMemberPersistenceState(locator, sf, PersistenceState.Invalid);
       }
     }
 
@@ -131,12 +131,12 @@ namespace Eco.Framework.DefaultImpl
         bool isNew = false;
 
         // update
-        if (Cache.GetPersistenceState(locator) == PersistenceState.Dirty)
+        if (Cache.GetPersistenceState(locator) == PersistenceState.Modified)
         {
           // NotLoaded on a dirty object marks it as newly created, which EndUpdateMembers needs
           // for runtime-only members.
           isNew = Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.NotLoaded;
-          Cache.SetPersistenceState(locator, PersistenceState.Persistent);
+          Cache.SetPersistenceState(locator, PersistenceState.Current);
         }
 
         EndUpdateMembers(locator, isNew);

@@ -1,9 +1,7 @@
 using System;
 using Eco.Cache;
 using Eco.DataRepresentation;
-using Eco.EcoSpace;
 using Eco.Handles;
-using Eco.Handles.Impl;
 using Eco.ObjectRepresentation;
 using Eco.ObjectRepresentation.Impl;
 using Eco.UmlRt;
@@ -93,14 +91,14 @@ namespace Eco.Framework.Impl
             if ((config.ObjectsToSerialize != null) && (config.OptimisticLockingPrecondition == null))
             {
                 // It is del-transaction ok to treat this is as if it were an owner
-                memberFlags = UpdatePersistenceStateFlags(memberFlags, PersistenceState.PreDeleted);
+                memberFlags = UpdatePersistenceStateFlags(memberFlags, PersistenceState.Invalid);
             }
             else if (config.OptimisticLockingPrecondition != null &&
                 !MemberExistsInDatablock(locator, config.OptimisticLockingPrecondition.Datablock)
                 )
             {
                 //It is del-transaction ok to treat this is as if it were an owner
-                memberFlags = UpdatePersistenceStateFlags(memberFlags, PersistenceState.PreDeleted);
+                memberFlags = UpdatePersistenceStateFlags(memberFlags, PersistenceState.Invalid);
             }
             writer.Write((byte)memberFlags);
         }

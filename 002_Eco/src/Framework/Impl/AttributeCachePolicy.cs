@@ -1,9 +1,7 @@
 using System;
 using Eco.Cache;
 using Eco.DataRepresentation;
-using Eco.EcoSpace;
 using Eco.Handles;
-using Eco.Handles.Impl;
 using Eco.ObjectRepresentation;
 using Eco.ObjectRepresentation.Impl;
 using Eco.UmlRt;
@@ -56,10 +54,10 @@ namespace Eco.Framework.Impl
         public override void SetCurrentAndFetchedValue(object value, CacheLocator owningLocator)
         {
             // this is crucial for copyFrom to work... otherwice the dirtiness of the Attribute is distroyed.
-            bool noChange = (OwningCache.GetMemberPersistenceState(owningLocator, m_Attribute) == PersistenceState.PreDeleted) ? true : (value == null) ? (this.GetContents(owningLocator) == null) : value.Equals(this.GetContents(owningLocator));  
+            bool noChange = (OwningCache.GetMemberPersistenceState(owningLocator, m_Attribute) == PersistenceState.Invalid) ? true : (value == null) ? (this.GetContents(owningLocator) == null) : value.Equals(this.GetContents(owningLocator));  
             if (
                 (OwningCache.GetMemberPersistenceState(
-                    owningLocator, m_Attribute) == PersistenceState.PreDeleted) ||
+                    owningLocator, m_Attribute) == PersistenceState.Invalid) ||
                 !object.Equals(value, GetContents(owningLocator)))
             {
                 ValidateDatatype(value);
@@ -109,9 +107,9 @@ namespace Eco.Framework.Impl
             // as PreDeleted with no value, so it is refetched after load.
             if (config.CacheMode == EcoSpaceSerializationConfig.CacheSerializationMode.OnlyDirtyCachedByValue &&
                 OwningCache.Persistent && GetPersistenceState(objectContents)
-                    == PersistenceState.Clean && m_Attribute.IsDelayedFetch)
+                    == PersistenceState.Current && m_Attribute.IsDelayedFetch)
             {
-                memberFlags = UpdatePersistenceStateFlags(memberFlags, PersistenceState.PreDeleted);
+                memberFlags = UpdatePersistenceStateFlags(memberFlags, PersistenceState.Invalid);
             }
             writer.Write(memberFlags);
             PersistenceState persistenceState 
@@ -119,7 +117,7 @@ namespace Eco.Framework.Impl
 
             // Value and optional old value follow the flags only when the written state is not
             // PreDeleted; the reader uses the same rule.
-            if (persistenceState != PersistenceState.PreDeleted)
+            if (persistenceState != PersistenceState.Invalid)
             {
                 SerializationSupport.Write(target, GetContents(objectContents), m_Attribute.AllowNull);
                 if (GetHasOldValue(objectContents))
@@ -135,7 +133,7 @@ namespace Eco.Framework.Impl
             // follow in the stream.
             SetMemberFlags(GetObjectContents(locator), (byte)reader.ReadByte());
             object[] objectContents = GetObjectContents(locator);
-            if (GetPersistenceState(GetObjectContents(locator)) != PersistenceState.PreDeleted)
+            if (GetPersistenceState(GetObjectContents(locator)) != PersistenceState.Invalid)
             {
                 SetContents(objectContents, SerializationSupport.Read(source, m_Attribute.Type_.ObjectType, m_Attribute.AllowNull));
                 if (GetHasOldValue(objectContents))

@@ -32,7 +32,7 @@ namespace Eco.Framework.Impl
     private bool[] m_ExtentsCurrent = null;
   
 		#region events
-    public event ValueChangedDelegate ValueChanged;
+    public event Eco.Cache.ValueChangedDelegate ValueChanged;
     public event LocatorEventHandler ExistenceChanged;
     public event ExtentChangedEventHandler ExtentInvalidated;
     public event LocatorEventHandler LocatorAdded;
@@ -333,13 +333,13 @@ namespace Eco.Framework.Impl
       m_Locators.UpdateID((CacheLocator)locator, newId, true);
     }
 
-    public void SetExistenceState(Locator locator, ExistenceState value)
+    public void SetExistenceState(Locator locator, Eco.Cache.ExistenceState value)
     {
       CacheLocator cl = (CacheLocator)locator;
       this.GetClassPolicy(cl).SetExistenceState(this.GetObjectContents(cl), cl, value);
     }
 
-    public ExistenceState GetExistenceState(Locator locator)
+    public Eco.Cache.ExistenceState GetExistenceState(Locator locator)
     {
       CacheLocator cl = (CacheLocator)locator;
       return this.GetClassPolicy(cl).GetExistenceState(this.GetObjectContents(cl));
@@ -363,8 +363,8 @@ namespace Eco.Framework.Impl
     /// </summary>
     public void DestroyObject(Locator locator)
     {
-      if (GetPersistenceState(locator) == PersistenceState.Dirty ||
-          GetExistenceState(locator) == ExistenceState.Created)
+      if (GetPersistenceState(locator) == PersistenceState.Modified ||
+          GetExistenceState(locator) == Eco.Cache.ExistenceState.NotCreated)
       {
         throw new InvalidOperationException(HandlesStringRes.sObjectNotDestroyable);
       }

@@ -4,6 +4,7 @@ using Eco.Cache;
 using Eco.DataRepresentation;
 using Eco.ObjectImplementation;
 using System.IO;
+using ExistenceState = Eco.Cache.ExistenceState;
 
 namespace Eco.Framework.Impl {
   /// <summary>
@@ -95,14 +96,14 @@ namespace Eco.Framework.Impl {
             if (associationEnd.Multiplicity.IsSingle) {
               if (associationEnd.AssociationEndKind == AssociationEndKind.Part) 
                 CachePolicy = new InnerAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
-              else if (associationEnd.AssociationEndKind == AssociationEndKind.LinkObject) 
+              else if (associationEnd.AssociationEndKind == AssociationEndKind.ToLinkObject) 
                 CachePolicy = new LinkObjectSingleAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
               else if (associationEnd.AssociationClassEndPointingHere != null)
                 CachePolicy = new IndirectSingleAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
               else
                 CachePolicy = new DirectSingleAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
             } else {
-              if (associationEnd.AssociationEndKind == AssociationEndKind.LinkObject) 
+              if (associationEnd.AssociationEndKind == AssociationEndKind.ToLinkObject) 
                 CachePolicy = new LinkObjectMultiAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
               else if (associationEnd.AssociationClassEndPointingHere != null)
                 CachePolicy = new IndirectMultiAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
@@ -119,7 +120,7 @@ namespace Eco.Framework.Impl {
       }
       // The revision slot goes after all member slots, and only when revision-number locking is
       // used. Otherwise VersionIndex is -1, and GetVersion and SetVersion treat -1 as "none".
-      if (class_.OptimisticLockingMode == OptimisticLockingMode.RevisionNumber) {
+      if (class_.OptimisticLockingMode == OptimisticLockingMode.TimeStamp) {
         m_VersionIndex = m_ContentSize;
         m_ContentSize++;
       } else
@@ -187,11 +188,11 @@ namespace Eco.Framework.Impl {
       // These internal setters skip the notifications sent by the public setters. Member state is
       // not set up yet at this point.
       if (isNew) {
-        InternalSetExistenceState(result, ExistenceState.New);
-        InternalSetPersistenceState(result, PersistenceState.New);
+        InternalSetExistenceState(result, ExistenceState.NotCreated);
+        InternalSetPersistenceState(result, PersistenceState.Modified);
       } else {
         InternalSetExistenceState(result, ExistenceState.Existing);
-        InternalSetPersistenceState(result, PersistenceState.Clean);
+        InternalSetPersistenceState(result, PersistenceState.Current);
       }
 
       foreach (MemberCachePolicy m in Members) {
@@ -209,7 +210,7 @@ namespace Eco.Framework.Impl {
       // normal path. The existence state is already Existing, so that call returns early.
       if (!isNew) {
         SetExistenceState(result, locator, ExistenceState.Existing);
-        SetPersistenceState(result, locator, PersistenceState.New);
+        SetPersistenceState(result, locator, PersistenceState.Current);
       }
 
       return result;
@@ -228,11 +229,11 @@ namespace Eco.Framework.Impl {
       } else {
         IAssociationEnd associationEnd = m.StructuralFeature as IAssociationEnd;
         if (m.GetIsPersistent(result))
-          m.InternalSetPersistenceState(result, PersistenceState.Clean);
+          m.InternalSetPersistenceState(result, PersistenceState.Current);
         else if (m.StructuralFeature.FeatureType == FeatureType.AssociationEnd &&
-          (associationEnd.AssociationEndKind == AssociationEndKind.Part || associationEnd.AssociationEndKind == AssociationEndKind.LinkObject)
+          (associationEnd.AssociationEndKind == AssociationEndKind.Part || associationEnd.AssociationEndKind == AssociationEndKind.ToLinkObject)
         )
-          m.InternalSetPersistenceState(result, PersistenceState.Clean);
+          m.InternalSetPersistenceState(result, PersistenceState.Current);
         else
           m.InternalSetPersistenceState(result, PersistenceState.Transient);
       }
@@ -336,7 +337,7 @@ namespace Eco.Framework.Impl {
         return;
 
       foreach (MemberCachePolicy m in Members) {
-        if (m != null && m.IsDefaultFetch && m.GetPersistenceState(objectContents) == PersistenceState.Clean) {
+        if (m != null && m.IsDefaultFetch && m.GetPersistenceState(objectContents) == PersistenceState.Current) {
           SetIsDefaultFetched(objectContents, false);
           return;
         }
@@ -363,7 +364,7 @@ namespace Eco.Framework.Impl {
         return;
 
       InternalSetExistenceState(objectContents, value);
-      if (GetPersistenceState(objectContents) != PersistenceState.Clean)
+      if (GetPersistenceState(objectContents) != PersistenceState.Current)
         Owner.OnExistenceChanged(locator);
     }
 

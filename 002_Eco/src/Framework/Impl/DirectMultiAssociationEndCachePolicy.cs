@@ -45,7 +45,7 @@ namespace Eco.Framework.Impl {
       // New
       EnsureOrder(owningObject);
       InternalAddLocator(owningObject,newLocator);
-      if (AssociationEnd.Ordering == Eco.UmlRt.OrderingKind.Sequential) {
+      if (AssociationEnd.Ordering == Eco.UmlRt.OrderingKind.Ordered) {
         int newOrderNo;
         int count = GetCount(owningObject);
         // The new element gets the previous last number plus one. For example, if the previous
@@ -105,7 +105,7 @@ namespace Eco.Framework.Impl {
       int count = GetCount(owningObject);
       // Ends that are not sequential count as always ordered. Equal neighbouring numbers are
       // accepted.
-      if (count < 2 || AssociationEnd.Ordering != Eco.UmlRt.OrderingKind.Sequential)
+      if (count < 2 || AssociationEnd.Ordering != Eco.UmlRt.OrderingKind.Ordered)
         return true;
 
       int oldOrderNo = GetOtherEndOrderNo(0, owningObject);

@@ -28,7 +28,7 @@ namespace Eco.Framework.Impl {
     public void MarkPossiblyOutOfOrder(CacheLocator owningObject) {
       // Only sequentially ordered ends are flagged. ValueChanged fires only on the first
       // transition to the flagged state.
-      if (AssociationEnd.Ordering == Eco.UmlRt.OrderingKind.Sequential && !GetMayBeOutOfOrder(GetObjectContents(owningObject))) {
+      if (AssociationEnd.Ordering == Eco.UmlRt.OrderingKind.Ordered && !GetMayBeOutOfOrder(GetObjectContents(owningObject))) {
         SetMayBeOutOfOrder(GetObjectContents(owningObject), true);
         ValueChanged(owningObject);
       }

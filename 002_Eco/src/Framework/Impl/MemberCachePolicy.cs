@@ -1,8 +1,6 @@
 using System;
 using Eco.Cache;
 using Eco.DataRepresentation;
-using Eco.EcoSpace;
-using Eco.ObjectHandles;
 using Eco.ObjectRepresentation;
 using Eco.ObjectRepresentation.Impl;
 using Eco.UmlRt;
@@ -56,13 +54,13 @@ namespace Eco.Framework.Impl
             }
             else if (structuralFeature.Persistent)
             {
-                m_InitialFlagsNewPerisistentInstance = (byte)PersistenceState.New;
-                m_InitialFlagsOldInstance = (byte)PersistenceState.PreDeleted;
+                m_InitialFlagsNewPerisistentInstance = (byte)PersistenceState.Modified;
+                m_InitialFlagsOldInstance = (byte)PersistenceState.Invalid;
             }
             else if (IsInnerOrIndirectAassociationEnd(structuralFeature))
             {
                 m_InitialFlagsNewPerisistentInstance = MemberFlags.PersistenceStateMask;
-                m_InitialFlagsOldInstance = (byte)PersistenceState.PreDeleted;
+                m_InitialFlagsOldInstance = (byte)PersistenceState.Invalid;
             }
             else
             {
@@ -76,7 +74,7 @@ namespace Eco.Framework.Impl
         /// </summary>
         private static bool IsInnerOrIndirectAassociationEnd(Eco.UmlRt.IStructuralFeature structuralFeature)
         {
-            if (structuralFeature.FeatureType != Eco.UmlRt.FeatureType.associationEnd)
+            if (structuralFeature.FeatureType != Eco.UmlRt.FeatureType.AssociationEnd)
                 return false;
             AssociationEndKind kind = ((Eco.UmlRt.IAssociationEnd)structuralFeature).AssociationEndKind;
             return kind != AssociationEndKind.directReference;
@@ -178,7 +176,7 @@ namespace Eco.Framework.Impl
 
             Owner.SetIsDefaultFetchedKnown(objectContents, false);
             // Leaving New drops any saved old value.
-            if (oldValue == PersistenceState.New)
+            if (oldValue == PersistenceState.Modified)
             {
                 // NOTE: This is for the constructor function, and is only effective for 
                 //  normal attributes which means that all state saving has the same aditional consequence.
@@ -188,13 +186,13 @@ namespace Eco.Framework.Impl
             InternalSetPersistenceState(objectContents, value);
             // Entering New marks the object dirty; leaving New when a modified member is recorded
             // makes that knowledge unsure, so the cache re-checks whether the object is cleaner.
-            if (value == PersistenceState.New)
+            if (value == PersistenceState.Modified)
             {
                 Owner.SetHasModifedMember(objectContents, true);
                 Owner.SetHasModifedMemberKnown(objectContents, true);
                 OwningCache.MarkObjectDirty(locator);
             }
-            else if (oldValue == PersistenceState.New)
+            else if (oldValue == PersistenceState.Modified)
             {
                 if (Owner.GetHasModifedMember(objectContents))
                 {
@@ -204,7 +202,7 @@ namespace Eco.Framework.Impl
             }
 
             // Free memory if necessary
-            if (value == PersistenceState.PreDeleted)
+            if (value == PersistenceState.Invalid)
             {
                 FreeMemberContent(objectContents);
                 Changed(locator);
@@ -365,7 +363,7 @@ namespace Eco.Framework.Impl
         /// </summary>
         protected void ValueChanged(CacheLocator locator)
         {
-            if (OwningCache.GetMemberPersistenceState(locator, StructuralFeature) != PersistenceState.PreDeleted)
+            if (OwningCache.GetMemberPersistenceState(locator, StructuralFeature) != PersistenceState.Invalid)
             {
                 Changed(locator);
             }

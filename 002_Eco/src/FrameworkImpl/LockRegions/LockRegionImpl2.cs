@@ -645,7 +645,7 @@ namespace Eco.FrameworkImpl.LockRegions {
       foreach (Locator loc in ObjectList) {
         // One object that is missing from the cache, or whose link member is still Hollow, is
         // enough to make the whole list be fetched.
-        fetch = fetch || !Cache.Contains(loc) || (Cache.GetMemberPersistenceState(loc, AssociationEnd) == PersistenceState.Hollow);
+        fetch = fetch || !Cache.Contains(loc) || (Cache.GetMemberPersistenceState(loc, AssociationEnd) == PersistenceState.Invalid);
       } if (fetch) {
         List<Locator> AdditionalObjects = new List<Locator>();
         IClass c = AssociationEnd.Owner as IClass;

@@ -157,21 +157,21 @@ namespace Eco.FrameworkImpl.LockRegions
 									// If a role, find the kind of default region.
 									switch (AEnd.DefaultRegionMode)
 									{
-										case AssociationEndDefaultRegionMode.Empty:
+										case AssociationEndDefaultRegionMode.None:
 										{
 											// Add the setting an empty-region if this association end has been set.
 											new TBoldRegionElementInclusion(Region, F);
 											new TBoldSubregionReference(Region, DefaultEmptyRoot, AEnd, true);
 											break;
 										}
-										case AssociationEndDefaultRegionMode.Include:
+										case AssociationEndDefaultRegionMode.Cascade:
 										{
 											// Add the navigation in the same region if this association end has been set.
 											new TBoldRegionElementInclusion(Region, F);
 											new TBoldSubregionReference(Region, DefaultRoot, AEnd, true);
 											break;
 										}
-										case AssociationEndDefaultRegionMode.Independent:
+										case AssociationEndDefaultRegionMode.IndependentCascade:
 										{
 											// Add the navigation in another region if this association end has been set.
 											new TBoldRegionElementInclusion(Region, F);
@@ -323,7 +323,7 @@ namespace Eco.FrameworkImpl.LockRegions
 			}
 			else
 			{
-				if ((fMember.FeatureType!=FeatureType.Role))
+				if ((fMember.FeatureType!=FeatureType.AssociationEnd))
 				{
 					AddError(m_LastSymbolPosition, "Member {0}.{1} is not a role, unable to navigate", new string[]{ConcreteRegionDefinition.RootClass.Name, MemberName}, RegionParserErrorType.Semantics);
 				}

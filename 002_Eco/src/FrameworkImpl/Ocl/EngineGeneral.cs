@@ -193,7 +193,7 @@ namespace Eco.FrameworkImpl.Ocl
 					throw new EBoldOclRunTimeError(string.Format("{0}: Unable to get allInstances. This evaluator has no system", __Params.Pos));
 				}
 			}
-			else if (__Params.Values[0].ClassifierValue.ClassifierType == ClassifierType.EnumerationType)
+			else if (__Params.Values[0].ClassifierValue.ClassifierType == ClassifierType.Enumeration)
 			{
 				IClassifier Classifier = __Params.Values[0].ClassifierValue;
 				// Enumeration literals are copied in declaration order into a constant collection

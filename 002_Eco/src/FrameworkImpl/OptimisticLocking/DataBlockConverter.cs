@@ -27,7 +27,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 		/// of locators.
 		/// </summary>
 		public static object GetDatablockFetchedValue(ICache cache, Locator locator, IStructuralFeature member) {
-			if (member.FeatureType == FeatureType.cftAttribute)
+			if (member.FeatureType == FeatureType.Attribute)
 			return cache.GetFetchedValue(locator, member);
 			else {
 				IAssociationEnd assEnd = member as IAssociationEnd;
@@ -47,7 +47,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 				else {
 					// A multi end never fetched has no old list, so null is returned and no value
 					// is recorded.
-					if (cache.GetMemberPersistenceState(locator, member) == PersistenceState.New)
+					if (cache.GetMemberPersistenceState(locator, member) == PersistenceState.Modified)
 					return null;
 					else {
 						if (IsDirect(assEnd)) {

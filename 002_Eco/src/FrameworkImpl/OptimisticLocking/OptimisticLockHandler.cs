@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Eco.DataRepresentation;
-using Eco.Managers;
 using Eco.Persistence;
 using Eco.FrameworkImpl.LockRegions;
 using Eco.ObjectRepresentation;
@@ -99,7 +98,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 		private void GetRegionsForDirtyOtherEnds(IEnumerable<Locator> locators, TBoldRegionLookup regions) {
 			foreach (Locator loc in locators) {
 				foreach (IStructuralFeature sf in ((IFeaturedType)Cache.GetUmlClass(loc)).AllStructuralFeatures) {
-					if (!sf.IsDerived && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Changed && sf.FeatureType == FeatureType.cftAssociationEnd && sf.Multiplicity.IsSingle) {
+					if (!sf.IsDerived && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Modified && sf.FeatureType == FeatureType.AssociationEnd && sf.Multiplicity.IsSingle) {
 						Locator remoteLoc = Cache.GetFetchedValue(loc, sf) as Locator;
 						if (remoteLoc != null) {
 							GetRegionsForRemoteMember(remoteLoc, regions, sf as IAssociationEnd);
@@ -126,11 +125,11 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 				foreach (IStructuralFeature sf in regionElement.Members) {
 					// Members still New in the cache were never fetched and have no old value to
 					// check.
-					if (!isNewObject && sf.CanHaveOldValue && Cache.GetMemberPersistenceState(regionElement.MyLocator, sf) != PersistenceState.New) {
+					if (!isNewObject && sf.CanHaveOldValue && Cache.GetMemberPersistenceState(regionElement.MyLocator, sf) != PersistenceState.Modified) {
 						var ObjectId = Cache.GetIdByLocator(regionElement.MyLocator);
 						// In timestamp-everywhere mode a stored member is checked through the
 						// object timestamp rather than its own value.
-						if (sf.IsStoredInObject && Cache.GetUmlClass(regionElement.MyLocator).OptimisticLockingMode == OptimisticLockingMode.eolOptimisticTimestampEverywhere) {
+						if (sf.IsStoredInObject && Cache.GetUmlClass(regionElement.MyLocator).OptimisticLockingMode == OptimisticLockingMode.TimeStamp) {
 							preCondition.Datablock.GetEnsuredObjectContents(ObjectId).Timestamp = Cache.GetTimestamp(regionElement.MyLocator);
 						} else {
 							// handle storage of fetched values
@@ -175,8 +174,8 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 				// Retrieve values for "other end" of links to claim them with lock.
 				foreach (object o in ((IFeaturedType)umlClass).AllStructuralFeatures) {
 					IStructuralFeature sf = (IStructuralFeature)o;
-					if (sf.FeatureType == FeatureType.cftAssociationEnd) {
-						if (sf.Multiplicity.IsSingle && sf.Persistent && sf.IsStoredInObject && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Changed) {
+					if (sf.FeatureType == FeatureType.AssociationEnd) {
+						if (sf.Multiplicity.IsSingle && sf.Persistent && sf.IsStoredInObject && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Modified) {
 							Locator remoteLoc = Cache.GetCurrentValue(loc, sf) as Locator;
 							if ((remoteLoc != null) && (!IsNewObject(remoteLoc))) {
 								// The entry itself is what matters; creating it claims the remote
@@ -191,7 +190,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 				ObjectId objectId = Cache.GetIdByLocator(loc);
 				// New or deleted objects and classes with locking mode eolNone contribute no old
 				// values.
-				if ((!IsNewObject(loc)) && (mode != OptimisticLockingMode.eolNone)) {
+				if ((!IsNewObject(loc)) && (mode != OptimisticLockingMode.Off)) {
 					foreach (object o in ((IFeaturedType)umlClass).AllStructuralFeatures) {
 						IStructuralFeature sf = (IStructuralFeature)o;
 						if (sf.CanHaveOldValue) {
@@ -201,7 +200,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							// Takes the fetched value first in the member-checking modes, but only
 							// if one was fetched, so no fetch is triggered here.
 							if ((mode == OptimisticLockingMode.eolOptimisticMembersDeleted
-							|| mode == OptimisticLockingMode.eolOptimisticMembersChanged
+							|| mode == OptimisticLockingMode.ModifiedMembers
 							|| sf.EncouragesOptimisticLockingOnDeletedOnly)
 							&& Cache.GetMemberHasFetchedValue(loc, sf))
 							oldValue = DataBlockConverter.GetDatablockFetchedValue(Cache, loc, sf);
@@ -210,7 +209,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							if (oldValue == null && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Current) {
 								// if losing old value that points to something, object must be free!
 								if ((mode == OptimisticLockingMode.eolOptimisticMembersDeleted && Cache.GetExistenceState(loc) == ExistenceState.Deleted)
-								|| ((mode == OptimisticLockingMode.eolOptimisticMembersChanged))
+								|| ((mode == OptimisticLockingMode.ModifiedMembers))
 								|| (sf.EncouragesOptimisticLockingOnDeletedOnly))
 								oldValue = DataBlockConverter.GetDatablockFetchedValue(Cache, loc, sf);
 							}
@@ -219,7 +218,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 								oldValue = null;
 							}
 							// Indirect links don't roundtrip, make sure that we retrieve all content every time.
-							if ((oldValue != null) && sf.FeatureType == FeatureType.cftAssociationEnd && sf.Multiplicity.IsSingle && assocEnd.AssociationEndKind == AssociationEndKind.akRoleB) {
+							if ((oldValue != null) && sf.FeatureType == FeatureType.AssociationEnd && sf.Multiplicity.IsSingle && assocEnd.AssociationEndKind == AssociationEndKind.akRoleB) {
 								contents = preCondition.Datablock.GetEnsuredObjectContents(objectId);
 								oldValue = null;
 							}
@@ -231,8 +230,8 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							}
 							// For a changed RoleA link, the new target's back pointer is also
 							// checked when it is single and not stored in that object.
-							if (sf.FeatureType == FeatureType.cftAssociationEnd && sf.Multiplicity.IsSingle && sf.IsStoredInObject) {
-								if (assocEnd.AssociationEndKind == AssociationEndKind.akRoleA && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Changed) {
+							if (sf.FeatureType == FeatureType.AssociationEnd && sf.Multiplicity.IsSingle && sf.IsStoredInObject) {
+								if (assocEnd.AssociationEndKind == AssociationEndKind.akRoleA && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Modified) {
 									Locator remoteLoc = Cache.GetCurrentValue(loc, sf) as Locator;
 									if ((remoteLoc != null) && (!IsNewObject(remoteLoc))) {
 										ObjectId remoteObjectId = Cache.GetIdByLocator(remoteLoc);
@@ -253,7 +252,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 					}
 					// Timestamp is set after member values so it lands on the same entry, created
 					// here if no member produced one.
-					if (!IsNewObject(loc) && (mode == OptimisticLockingMode.eolOptimisticTimestampEverywhere)) {
+					if (!IsNewObject(loc) && (mode == OptimisticLockingMode.TimeStamp)) {
 						if (contents == null)
 						contents = preCondition.Datablock.GetEnsuredObjectContents(objectId);
 						contents.Timestamp = Cache.GetTimestamp(loc);
@@ -279,7 +278,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 			PointsBackTo = ((IFeaturedType)Cache.GetUmlClass(loc)).AllStructuralFeatures[owningAssociationEnd.OppositeEnd.IndexInAllStructuralFeatures];
 			// There is no old value in the DB if new object, so don't check on it. Take care of when it is
 			// read later!
-			if (Cache.GetMemberPersistenceState(loc, PointsBackTo) == PersistenceState.New)
+			if (Cache.GetMemberPersistenceState(loc, PointsBackTo) == PersistenceState.Modified)
 			return;
 			GetRegionsForMember(loc, owningAssociationEnd.OppositeEnd, regions);
 		}
@@ -306,11 +305,11 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 		}
 
 		private void GetRegionsForDirtyMembers(Locator aLocator, TBoldRegionLookup Regions) {
-			if (Cache.GetPersistenceState(aLocator) == PersistenceState.Changed)
+			if (Cache.GetPersistenceState(aLocator) == PersistenceState.Modified)
 			GetRegionsForObject(aLocator, Regions);
 			foreach (IStructuralFeature sf in ((IFeaturedType)Cache.GetUmlClass(aLocator)).AllStructuralFeatures) {
 				// Derived members have no stored state and are not locked.
-				if ((!sf.IsDerived) && Cache.GetMemberPersistenceState(aLocator, sf) == PersistenceState.Changed)
+				if ((!sf.IsDerived) && Cache.GetMemberPersistenceState(aLocator, sf) == PersistenceState.Modified)
 				GetRegionsForMember(aLocator, sf, Regions);
 			}
 		}
@@ -341,11 +340,11 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 		/// </summary>
 		private bool IsNewObject(Locator Loc) {
 			bool result;
-			if (Cache.GetPersistenceState(Loc) == PersistenceState.Changed) {
+			if (Cache.GetPersistenceState(Loc) == PersistenceState.Modified) {
 				result = Cache.GetExistenceState(Loc) == ExistenceState.New;
 			}
 			else
-			result = (Cache.GetPersistenceState(Loc) == PersistenceState.Deleted);
+			result = (Cache.GetPersistenceState(Loc) == PersistenceState.Transient);
 			return result;
 		}
 		#endregion

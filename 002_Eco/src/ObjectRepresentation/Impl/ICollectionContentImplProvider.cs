@@ -1,6 +1,5 @@
 using Eco.Subscription;
 using Eco.Ocl;
-using Eco.ObjectRepresentation.Impl.ObjectMapping;
 using Eco.Services;
 using Eco.Cache;
 using Eco.UmlRt;

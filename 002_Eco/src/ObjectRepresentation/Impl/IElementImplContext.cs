@@ -1,7 +1,6 @@
 using System.Xml.Schema;
 using Eco.Cache;
 using Eco.Subscription;
-using Eco.ObjectRepresentation.Impl.ObjectMapping;
 using Eco.Services;
 
 namespace Eco.ObjectRepresentation.Impl

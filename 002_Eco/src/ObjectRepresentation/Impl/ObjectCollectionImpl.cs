@@ -167,7 +167,7 @@ namespace Eco.ObjectRepresentation.Impl
     {
       get
       {
-        return ContentType.ObjectCollection;
+        return ContentType.ObjectList;
       }
     }
 

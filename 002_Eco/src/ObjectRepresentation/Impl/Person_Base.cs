@@ -4,15 +4,9 @@ using System.Linq;
 using Eco.ObjectRepresentation.Impl;
 using Eco.UmlRt;
 using Eco.ObjectRepresentation;
-using Eco.EcoSpace;
-using Eco.Collections;
 using Eco.Handles;
-using Eco.EcoObjectDefs;
-using Eco.ObjectHandles;
-using Eco.Handles.Impl;
 using Eco.Framework.Impl;
 using Eco.DataRepresentation;
-using Eco.EcoObjects.Model;
 
 namespace Eco.ObjectRepresentation.Impl
 {

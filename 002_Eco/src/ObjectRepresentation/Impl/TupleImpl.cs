@@ -327,15 +327,15 @@ namespace Eco.ObjectRepresentation.Impl
       IStructuralFeature structuralFeature = UmlTupleType.AllStructuralFeatures[index];
       IElement element = m_Parts[index];
 
-      if (structuralFeature.Type_.ClassifierType == ClassifierType.ClassType)
+      if (structuralFeature.Type_.ClassifierType == ClassifierType.Class)
       {
         IObject obj = element as IObject;
         if (obj == null)
           obj = ServiceProvider.GetEcoService<Services.IVariableFactoryService>().CreateConstant(structuralFeature.Type_, null) as IObject;
         return new TuplePartImpl_Object(obj, structuralFeature, this, m_IsReadOnly);
       }
-      else if (structuralFeature.Type_.ClassifierType == ClassifierType.CollectionType &&
-        (structuralFeature.Type_ as ICollectionType).ElementType.ClassifierType == ClassifierType.ClassType)
+      else if (structuralFeature.Type_.ClassifierType == ClassifierType.Collection &&
+        (structuralFeature.Type_ as ICollectionType).ElementType.ClassifierType == ClassifierType.Class)
         return new TuplePartImpl_ElementCollection(element as IElementCollection, structuralFeature, this, m_IsReadOnly);
       else
         return new TuplePartImpl_Attr(element, structuralFeature, this, m_IsReadOnly);

@@ -1,5 +1,4 @@
 using System;
-using Eco.Collections;
 using Eco.ObjectRepresentation;
 using Eco.Support;
 using Eco.FrameworkImpl.Ocl;
@@ -9,7 +8,6 @@ using Eco.Services;
 using Eco.Handles;
 using Eco.Ocl.Support;
 using Eco.Subscription;
-using Eco.Ocl.PS;
 
 namespace Eco.Ocl.Impl
 {    

@@ -1,6 +1,5 @@
 using Eco.ObjectRepresentation;
 using Eco.Ocl.Support;
-using Eco.Ocl.Grammar;
 
 namespace Eco.Ocl.Impl {
   public class OclListCoercion : OclNode {

@@ -1,6 +1,5 @@
 using System;
 using Eco.ObjectRepresentation;
-using Eco.Ocl.Grammar;
 
 namespace Eco.Ocl.Impl {
   /// <summary>

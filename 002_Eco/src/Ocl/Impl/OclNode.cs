@@ -1,6 +1,5 @@
 #nullable disable
 
-using Eco.Buffers;
 using Eco.ObjectRepresentation;
 using Eco.Ocl.Support;
 using Eco.Subscription;

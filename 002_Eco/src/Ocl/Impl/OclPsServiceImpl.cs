@@ -9,7 +9,6 @@ using Eco.Subscription;
 using Eco.UmlRt;
 using Eco.Persistence;
 using Eco.Framework;
-using Eco.Ocl.PS;
 
 namespace Eco.Ocl.Impl
 {
@@ -82,7 +81,7 @@ namespace Eco.Ocl.Impl
         EnsureObjectsAreNotNew(el as IObjectList);
     }
 
-    private OclConditionAndType CreateOclCondition(string Expr, IElement Root, OclEntry OclEntry, OclEnvironment Env, Eco.Ocl.PS.PsMode psmode)
+    private OclConditionAndType CreateOclCondition(string Expr, IElement Root, OclEntry OclEntry, OclEnvironment Env, PsMode psmode)
     {
       // The root is checked before any conversion, so a query that names an unsaved object fails
       // before a condition is built.
@@ -124,7 +123,7 @@ namespace Eco.Ocl.Impl
     /// <summary>
     /// Creates a retrieve condition from an OCL entry.
     /// </summary>
-    public OclConditionAndType CreateRetrieveCondition(OclEntry entry, Eco.Ocl.PS.PsMode psmode)
+    public OclConditionAndType CreateRetrieveCondition(OclEntry entry, PsMode psmode)
     {
       // Only the parsed entry is used here, with no root, no environment and an empty expression
       // text, so the entry must already be semantically checked.
@@ -135,7 +134,7 @@ namespace Eco.Ocl.Impl
     /// <summary>
     /// Creates a retrieve condition from an OCL-expression.
     /// </summary>
-    public OclConditionAndType CreateRetrieveCondition(IElement root, IExternalVariableList vars, string expression, Eco.Ocl.PS.PsMode psmode)
+    public OclConditionAndType CreateRetrieveCondition(IElement root, IExternalVariableList vars, string expression, PsMode psmode)
     {
       if (!Help.CanEvaluate)
         throw new EBoldOclRunTimeError("This evaluator can not be used for evaluation, since some types are missing");
@@ -227,7 +226,7 @@ namespace Eco.Ocl.Impl
     /// </summary>
     public IObjectList Execute(IElement root, IExternalVariableList variableList, string expression, int maxAnswers, int offset)
     {
-      OclPsServiceImpl.OclConditionAndType conAndType = CreateRetrieveCondition(root, variableList, expression, Eco.Ocl.PS.PsMode.ObjectList);
+      OclPsServiceImpl.OclConditionAndType conAndType = CreateRetrieveCondition(root, variableList, expression, PsMode.ObjectList);
       return Help.PersistenceService.GetAllWithCondition(conAndType.Condition, maxAnswers, offset);
     }
 
@@ -236,7 +235,7 @@ namespace Eco.Ocl.Impl
     /// </summary>
     public IElement GetValue(IElement root, IExternalVariableList variableList, string expression, int maxAnswers, int offset)
     {
-      OclPsServiceImpl.OclConditionAndType conAndType = CreateRetrieveCondition(root, variableList, expression, Eco.Ocl.PS.PsMode.Element);
+      OclPsServiceImpl.OclConditionAndType conAndType = CreateRetrieveCondition(root, variableList, expression, PsMode.Element);
       return Help.PersistenceService.GetValueWithCondition(conAndType.Condition, maxAnswers, offset, conAndType.ResultType);
     }
     

@@ -300,7 +300,7 @@ namespace Eco.Ocl.Impl {
 
     public bool IsPrimitiveType() {
       bool result = (fUMLTYpe != null) &&
-        fUMLTYpe.ClassifierType == UmlRt.ClassifierType.PrimitiveType;
+        fUMLTYpe.ClassifierType == UmlRt.ClassifierType.Primitive;
       return result;
     }
 
@@ -308,7 +308,7 @@ namespace Eco.Ocl.Impl {
       // The && binds before the ||, so the enum-literal singleton counts as an enum type even
       // though it has no classifier.
       bool result = (fUMLTYpe != null) &&
-        fUMLTYpe.ClassifierType == UmlRt.ClassifierType.EnumerationType ||
+        fUMLTYpe.ClassifierType == UmlRt.ClassifierType.Enumeration ||
         object.ReferenceEquals(this, EnumLiteralType());
       return result;
     }

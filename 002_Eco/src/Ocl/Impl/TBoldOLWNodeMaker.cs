@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using Eco.UmlRt;
 using Eco.ObjectRepresentation;
 using Eco.DataRepresentation;
-using Eco.ModelRepresentation;
-using Eco.DataRepresentation.Storage;
 using Eco.Cache;
 using Eco.Ocl.Support;
 using Eco.Support;

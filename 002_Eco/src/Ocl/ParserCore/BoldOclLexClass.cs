@@ -1,4 +1,3 @@
-using Eco.Ocl.Parser;
 
 namespace Eco.Ocl.ParserCore
 {

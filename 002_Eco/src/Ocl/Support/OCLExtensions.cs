@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Eco.Handles;
 using Eco.UmlRt.Impl;
-using Eco.ModelRoot;
-using Eco.FuncRde;
 using Eco.ObjectRepresentation;
 using Eco.Services;
 using Eco.UmlRt;

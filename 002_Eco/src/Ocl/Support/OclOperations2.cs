@@ -1,6 +1,4 @@
 using System;
-using Eco.Ocl.Helpers;
-using Eco.Ocl.BuiltIn;
 using Eco.FrameworkImpl.Ocl;
 using Eco.ObjectRepresentation;
 using Eco.Ocl.Impl;

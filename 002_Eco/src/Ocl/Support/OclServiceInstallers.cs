@@ -2,8 +2,6 @@ using System;
 using Eco.ObjectRepresentation;
 using Eco.Services;
 using Eco.Handles;
-using Eco.ModelRoot;
-using Eco.ModelRoot.ModelConstants;
 using Eco.UmlRt;
 namespace Eco.Ocl.Support
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Eco.Subscription;
 using Eco.Framework;
-using Eco.Notification;
 using Eco.Cache;
 using Eco.Services;
 using Eco.UmlRt;

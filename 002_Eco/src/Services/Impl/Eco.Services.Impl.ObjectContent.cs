@@ -185,7 +185,7 @@ namespace Eco.Services.Impl
 	    {
 	        s_NilId = null;
 	        s_NilId = new MemberContent();
-            s_NilId.PersistenceState = PersistenceState.Clean;
+            s_NilId.PersistenceState = PersistenceState.Current;
             s_NilId.Contents = new DirectSingleLinkContent(null, -1);
 
 	    }

@@ -50,7 +50,7 @@ namespace Eco.Services.Impl
 			return
 				(locator!=null)
 				&& Cache.GetExistenceState(locator) == ExistenceState.Existing
-				&& Cache.GetPersistenceState(locator) == PersistenceState.New;
+				&& Cache.GetPersistenceState(locator) == PersistenceState.Modified;
 		}
 
 		public bool IsDirty(IEcoObject obj)
@@ -74,7 +74,7 @@ namespace Eco.Services.Impl
 				Locator locator = this.ObjectRepresentationProvider.LocatorForIObject(prop.Owner as IObjectInstance);
 				// A member is dirty here when its cached persistence state is New, not when it
 				// merely differs from stored data.
-				return this.Cache.GetMemberPersistenceState(locator, prop.StructuralFeature) == PersistenceState.New;
+				return this.Cache.GetMemberPersistenceState(locator, prop.StructuralFeature) == PersistenceState.Modified;
 			}
 			else
 				return false;

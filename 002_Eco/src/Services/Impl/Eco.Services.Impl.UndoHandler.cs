@@ -199,7 +199,7 @@ namespace Eco.Services.Impl
         {
             foreach (IStructuralFeature featur in  m_Cache.GetUmlClass(loc).AllStructuralFeatures)
             {
-                if (featur.FeatureType == FeatureType.Reference)
+                if (featur.FeatureType == FeatureType.AssociationEnd)
                 {
                     IAssociationEnd associationEnd = (IAssociationEnd) featur;
                     MemberContent val = ObjectContents.ValueByIndex(featur.IndexInAllStructuralFeatures);
@@ -259,7 +259,7 @@ namespace Eco.Services.Impl
                 else
                 {
                     redoObjContent.ExistenceState = ExistenceState.NotExisting;
-                    redoObjContent.PersistenceState = PersistenceState.Clean;
+                    redoObjContent.PersistenceState = PersistenceState.Current;
                 }
             }
         }
@@ -284,11 +284,11 @@ namespace Eco.Services.Impl
                     case ExistenceState.Existing:
                         switch (objectContent.PersistenceState)
                         {
-                            case PersistenceState.Clean:
+                            case PersistenceState.Current:
                                 //Not in the rollback envionment, must have been commited and then deleted from the store
                                 objAction = ObjectAction.ExisingPersistent;
                                 break;
-                            case PersistenceState.New:
+                            case PersistenceState.Modified:
                                 objAction = ObjectAction.NewPersistent;
                                 break;
                             case PersistenceState.Transient:
@@ -303,8 +303,8 @@ namespace Eco.Services.Impl
                     case ExistenceState.Deleted:
                         switch (objectContent.PersistenceState)
                         {
-                            case PersistenceState.Clean:
-                            case PersistenceState.New:
+                            case PersistenceState.Current:
+                            case PersistenceState.Modified:
                             case PersistenceState.Transient:
                                 objAction = ObjectAction.Delete;
                                 break;
@@ -353,7 +353,7 @@ namespace Eco.Services.Impl
                         m_Cache.SetPersistenceState(locator, undoObjContent.PersistenceState);
                         // New objects are only marked Deleted; other objects are also destroyed in
                         // the cache.
-                        if (undoObjContent.PersistenceState != PersistenceState.New)
+                        if (undoObjContent.PersistenceState != PersistenceState.Modified)
                             m_Cache.DestroyObject(locator);
                     }
             }

@@ -4,7 +4,6 @@ using Eco.Services;
 using Eco.Subscription;
 using Eco.ObjectRepresentation;
 using Eco.Persistence;
-using Eco.Buffers;
 using Eco.UmlRt;
 using Eco.Cache;
 using Eco.ObjectRepresentation.Impl;
@@ -695,8 +694,8 @@ namespace Eco.Services.Impl
 			if(
 				Cache.GetExistenceState(locator) != ExistenceState.New 
 				&& (Cache.GetExistenceState(locator) != ExistenceState.Exists 
-					|| Cache.GetPersistenceState(locator) != PersistenceState.Persistent)
-				&& Cache.GetPersistenceState(locator) != PersistenceState.Unloaded
+					|| Cache.GetPersistenceState(locator) != PersistenceState.Current)
+				&& Cache.GetPersistenceState(locator) != PersistenceState.Invalid
 			  )
 				LocatorAffected(locator);
 		}

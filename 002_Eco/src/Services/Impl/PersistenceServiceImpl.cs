@@ -7,7 +7,6 @@ using System.Reflection;
 
 using Eco.UmlRt;
 using Eco.Cache;
-using Eco.Collections;
 using Eco.Persistence;
 using Eco.Framework;
 using Eco.ObjectRepresentation;
@@ -243,7 +242,7 @@ namespace Eco.Services.Impl
             Datablock db = PersistenceHandler.GetValueWithCondition(condition, maxAnswers, offset);
 
             
-            bool isCollection = (resultType.ClassifierType== ClassifierType.CollectionType);
+            bool isCollection = (resultType.ClassifierType== ClassifierType.Collection);
             IClassifier subType = (isCollection) ? (resultType as ICollectionType).ElementType : resultType;
 			IElementCollection elementCollection = null;
             if (isCollection)
@@ -341,7 +340,7 @@ namespace Eco.Services.Impl
                 {
                     IStructuralFeature member = (IStructuralFeature)members.Current;
                     if (member.Persistent && !member.IsDerived)
-                        this.Cache.SetMemberPersistenceState(locator, member, PersistenceState.Hollow);
+                        this.Cache.SetMemberPersistenceState(locator, member, PersistenceState.Invalid);
                 }
             }
         }
@@ -396,8 +395,8 @@ namespace Eco.Services.Impl
                 {
                     IStructuralFeature member = (IStructuralFeature)members.Current;
                     if (member.Persistent && !member.IsDerived &&
-                        this.Cache.GetMemberPersistenceState(locator, member) == PersistenceState.Stale) // Not too abusive on external changes (MemberUpdate flags will be dealt with)
-                        this.Cache.SetMemberPersistenceState(locator, member, PersistenceState.Hollow);
+                        this.Cache.GetMemberPersistenceState(locator, member) == PersistenceState.Invalid) // Not too abusive on external changes (MemberUpdate flags will be dealt with)
+                        this.Cache.SetMemberPersistenceState(locator, member, PersistenceState.Invalid);
                 }
             }
 

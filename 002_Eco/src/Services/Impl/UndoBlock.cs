@@ -362,7 +362,7 @@ namespace Eco.Services.Impl
                 oc.SetStates(cache, locator);
                 if (regardAsExisting)
                 {
-                    oc.PersistenceState = PersistenceState.Unknown;
+                    oc.PersistenceState = PersistenceState.Invalid;
                     oc.ExistenceState = ExistenceState.Existent;
 
                 }

@@ -4,6 +4,7 @@ using Eco.Cache;
 using Eco.UmlRt;
 using Eco.DataRepresentation;
 using Eco.Services;
+using ExistenceState = Eco.Cache.ExistenceState;
 
 namespace Eco.Services.Impl
 {

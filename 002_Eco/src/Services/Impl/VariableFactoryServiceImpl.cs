@@ -122,25 +122,25 @@ namespace Eco.Services.Impl
 
             switch (classifier.ClassifierType)
             {
-                case ClassifierType.ClassType:
+                case ClassifierType.Class:
                     return new ObjectRefVariableImpl(this, (IClass)classifier);
-                case ClassifierType.DataType:
-                case ClassifierType.EnumerationType:
+                case ClassifierType.Primitive:
+                case ClassifierType.Enumeration:
                     return new PrimitiveVariableImpl(this, (IDataType)classifier);
-                case ClassifierType.TupleType:
+                case ClassifierType.Tuple:
                     // Tuple variables start with no element values.
                     return new TupleImpl(this, (ITupleType)classifier, null, false, false);
-                case ClassifierType.CollectionType:
+                case ClassifierType.Collection:
                     ICollectionType collectionType = (ICollectionType)classifier;
                     // Class elements get an object-list variable; data, enumeration and tuple
                     // elements share the generic element collection.
                     switch (collectionType.ElementType.ClassifierType)
                     {
-                        case ClassifierType.ClassType:
+                        case ClassifierType.Class:
                             return new ObjectCollectionVariableImpl(this, collectionType);
-                        case ClassifierType.DataType:
-                        case ClassifierType.EnumerationType:
-                        case ClassifierType.TupleType:
+                        case ClassifierType.Primitive:
+                        case ClassifierType.Enumeration:
+                        case ClassifierType.Tuple:
                             return new ElementCollectionVariableImpl(this, collectionType);
                         default:
                             // Compositional types as collections aren't considered valid in UML 2.
@@ -161,7 +161,7 @@ namespace Eco.Services.Impl
 
             switch (classifier.ClassifierType)
             {
-                case ClassifierType.ClassType:
+                case ClassifierType.Class:
                     // A null value for a class type gives a typed null reference of that class,
                     // unlike the shared untyped NullReference.
                     if (asObject == null) 
@@ -178,20 +178,20 @@ namespace Eco.Services.Impl
                     if (!instance.UmlType.ConformsTo(classifier))
                         throw new ArgumentTypeException(instance.UmlType.ObjectType, classifier.ObjectType);
                     return instance;
-                case ClassifierType.DataType:
-                case ClassifierType.EnumerationType:
+                case ClassifierType.Primitive:
+                case ClassifierType.Enumeration:
                     // For data and enumeration types the value is passed on unchecked; tuple types
                     // are not handled by this switch and reach the default branch.
                     return new PrimitiveConstantImpl(this, (IDataType)classifier, asObject);
-                case ClassifierType.CollectionType:
+                case ClassifierType.Collection:
                     ICollectionType collectionType = (ICollectionType)classifier;
                     switch (collectionType.ElementType.ClassifierType)
                     {
-                        case ClassifierType.ClassType:
+                        case ClassifierType.Class:
                             return new ObjectCollectionConstantImpl(this, collectionType, asObject);
-                        case ClassifierType.DataType:
-                        case ClassifierType.EnumerationType:
-                        case ClassifierType.TupleType:
+                        case ClassifierType.Primitive:
+                        case ClassifierType.Enumeration:
+                        case ClassifierType.Tuple:
                             return new ElementCollectionConstantImpl(this, collectionType, asObject);
                         default:
                             // Compositional types as collections aren't considered valid in UML 2.

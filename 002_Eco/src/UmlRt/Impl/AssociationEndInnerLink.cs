@@ -1,6 +1,5 @@
 using System;
 using Eco.Interfaces;
-using Eco.UmlTaggedValues;
 namespace Eco.UmlRt.Impl
 {
   /// <summary>
@@ -60,7 +59,7 @@ namespace Eco.UmlRt.Impl
 
     public AssociationEndKind AssociationEndKind
     {
-      get { return AssociationEndKind.LinkObjectHelper; }
+      get { return AssociationEndKind.InnerLink; }
     }
 
     public IAssociationEnd MainAssociationEnd
@@ -92,17 +91,17 @@ namespace Eco.UmlRt.Impl
 
     public DeleteAction DeleteAction
     {
-      get { return DeleteAction.SetDefault; }
+      get { return DeleteAction.Allow; }
     }
 
     public AssociationEndDefaultRegionMode DefaultRegionMode
     {
-      get { return AssociationEndDefaultRegionMode.ObjectsWithReference; }
+      get { return AssociationEndDefaultRegionMode.Existence; }
     }
 
     public LinkFetchStrategy LinkFetchStrategy
     {
-      get { return LinkFetchStrategy.BaseOrEmbeded; }
+      get { return LinkFetchStrategy.Default; }
     }
   }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Eco.Interfaces;
 using Eco.Support;
-using Eco.UmlTaggedValues;
 namespace Eco.UmlRt.Impl
 {
   /// <summary>
@@ -175,25 +174,25 @@ namespace Eco.UmlRt.Impl
       // Default delete rule from aggregation: none gives SetDefault, aggregation gives Cascade,
       // composite gives SetNull. A tag may replace it below.
       if (Aggregation == AggregationKind.None)
-        m_DeleteAction = DeleteAction.SetDefault;
-      else if (Aggregation == AggregationKind.Aggregation)
+        m_DeleteAction = DeleteAction.Allow;
+      else if (Aggregation == AggregationKind.Aggregate)
         m_DeleteAction = DeleteAction.Cascade;
       else if (Aggregation == AggregationKind.Composite)
-        m_DeleteAction = DeleteAction.SetNull;
+        m_DeleteAction = DeleteAction.Allow;
       else
-        m_DeleteAction = DeleteAction.SetDefault;
+        m_DeleteAction = DeleteAction.Allow;
 
       m_DeleteAction = EcoTaggedValues.DeleteAction.GetValue(
         TaggedValues, m_DeleteAction);          // overwrite 
       // Aggregating ends load all objects by default. Single ends default to Single, and
       // many-valued ends to ObjectsWithReference.
-      if (Aggregation == AggregationKind.Aggregation || 
+      if (Aggregation == AggregationKind.Aggregate || 
           Aggregation == AggregationKind.Composite)
-        m_DefaultRegionMode = AssociationEndDefaultRegionMode.AllObjects;
+        m_DefaultRegionMode = AssociationEndDefaultRegionMode.Cascade;
       else if (Multiplicity.IsSingle)
-        m_DefaultRegionMode = AssociationEndDefaultRegionMode.Single;
+        m_DefaultRegionMode = AssociationEndDefaultRegionMode.Existence;
       else
-        m_DefaultRegionMode = AssociationEndDefaultRegionMode.ObjectsWithReference;
+        m_DefaultRegionMode = AssociationEndDefaultRegionMode.Existence;
       m_DefaultRegionMode = EcoTaggedValues.DefaultRegionMode.GetValue(
         TaggedValues, m_DefaultRegionMode);
       m_LinkFetchStrategy = EcoTaggedValues.LinkFetchStrategy.GetValue(TaggedValues);

@@ -1,5 +1,4 @@
 using Eco.Interfaces;
-using Eco.UmlTaggedValues;
 namespace Eco.UmlRt.Impl
 {
   /// <summary>
@@ -36,7 +35,7 @@ namespace Eco.UmlRt.Impl
       // Never embedded, and ordered just when the main end is ordered.
       TaggedValueImpl.SetValue(EcoTaggedValues.Embed.Tag, "False");
       TaggedValueImpl.SetValue(EcoTaggedValues.Ordered.Tag,
-        UmlTaggedValues.UmlTaggedValues.BoolAsString(EcoTaggedValues.Ordered.GetValue(mainEnd.TaggedValues)));
+        UmlTaggedValues.BoolAsString(EcoTaggedValues.Ordered.GetValue(mainEnd.TaggedValues)));
       // A loopback index exists only for navigable ends of an explicit association class whose
       // main end has one. It is then one past the main end's index.
       if (Association.AssociationClass.IsImplicit ||
@@ -63,7 +62,7 @@ namespace Eco.UmlRt.Impl
 
     public AssociationEndKind AssociationEndKind
     {
-      get { return AssociationEndKind.LinkObject; }
+      get { return AssociationEndKind.ToLinkObject; }
     }
 
     public IAssociationEnd MainAssociationEnd

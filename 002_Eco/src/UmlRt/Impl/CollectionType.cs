@@ -25,7 +25,7 @@ namespace Eco.UmlRt.Impl
         public bool ConformsTo( IClassifier Classifier ) { return m_BaseType.ConformsTo( Classifier ); }
 
         public ClassifierType ClassifierType {
-            get { return ClassifierType.CollectionType; }
+            get { return ClassifierType.Collection; }
         }
 
         public object ConvertAsObject( object value, IClassifier toType ) { return m_BaseType.ConvertAsObject( value, toType ); } 

@@ -9,7 +9,7 @@ namespace Eco.UmlRt.Impl
   /// element gives "Collection()".
   /// </summary>
   public sealed class CollectionTypeImpl
-    : SimpleUmlRtElementWithSystem, ICollectionType
+    : SimpleUmlRtElementWithSystem, ICollectionType, IEcoClassifier
   {
     readonly ICollectionKinds
       m_CollectionKinds;
@@ -39,7 +39,7 @@ namespace Eco.UmlRt.Impl
         throw new ArgumentNullException("toType");
 
       // Datatype elements are passed back unchanged, with no copy or check.
-      if (IsSame(toType) || ElementType.ClassifierType == ClassifierType.Datatype)
+      if (IsSame(toType) || ElementType.ClassifierType == ClassifierType.Primitive)
       {
         return value;
       }
@@ -110,7 +110,7 @@ namespace Eco.UmlRt.Impl
 
     public CollectionTypeKind Kind
     {
-      get { return CollectionTypeKind.Array; }
+      get { return CollectionTypeKind.Sequence; }
     }
 
     public Type ObjectType

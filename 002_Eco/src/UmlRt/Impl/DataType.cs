@@ -50,7 +50,7 @@ namespace Eco.UmlRt.Impl
 				// DateTime.
 				if( nonNullType == typeof( DateTime ) && value.CaseIndependentEqual( "<NOW>" ) )
 					return DateTime.Now;
-				if( ClassifierType == ClassifierType.EnumerationType ) {
+				if( ClassifierType == ClassifierType.Enumeration ) {
 					// Spaces map to underscores, so "Not Set" parses as the member Not_Set;
 					// matching ignores case.
 					return Enum.Parse( ObjectType, value.Replace( ' ', '_' ), true );
@@ -265,7 +265,7 @@ namespace Eco.UmlRt.Impl
             m_Literals = new EnumerationLiteralCollection(objectType);
 		}
 
-        public override ClassifierType ClassifierType => ClassifierType.EnumerationType;
+        public override ClassifierType ClassifierType => ClassifierType.Enumeration;
 
         public IEnumerationLiteralCollection Literals => m_Literals;
     }

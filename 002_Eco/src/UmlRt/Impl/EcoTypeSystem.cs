@@ -20,7 +20,7 @@ namespace Eco.UmlRt.Impl
 	/// <remarks>
 	/// Types are simple types and classes.
 	/// </remarks>
-	public sealed class EcoTypeSystem : UmlRtElement, IEcoTypeSystem
+	public sealed class EcoTypeSystem : UmlRtElement, IEcoTypeSystem, IErrorLogger
 	{
 		private PackageCollection m_AllPackages = new PackageCollection();
 

@@ -169,12 +169,12 @@ namespace Eco.UmlRt.Impl
 
         public void InitializationError(bool Browsable, string Message, params object[] args)
         {
-            TypeSystem.InitializationError(Browsable, Message, args);
+            ((IErrorLogger)TypeSystem).InitializationError(Browsable, Message, args);
         }
 
         public void InitializationError(bool Browsable, string Message)
         {
-            TypeSystem.InitializationError(Browsable, Message);
+            ((IErrorLogger)TypeSystem).InitializationError(Browsable, Message);
         }
     }
 
@@ -345,7 +345,7 @@ namespace Eco.UmlRt.Impl
 
     public abstract class StructuralFeature : Feature, IStructuralFeatureCacheData
     {
-        private ChangeableKind m_Changeability = ChangeableKind.ReadWrite;
+        private ChangeableKind m_Changeability = ChangeableKind.Changeable;
 
         private int m_LoopbackIndex = -1;
 
@@ -623,7 +623,7 @@ namespace Eco.UmlRt.Impl
         protected AssociationEndSpecialBase(UmlClass umlClass, string name)
             : base(umlClass, name)
         {
-            System.Diagnostics.Debug.Assert(umlClass.GetType() == typeof(ClassWithExtentAndPersistence));
+            System.Diagnostics.Debug.Assert(umlClass.GetType() == typeof(UmlClass));
         }
 
         public IAssociationEnd AssociationClassEndPointingAway

@@ -88,7 +88,7 @@ namespace Eco.UmlRt.Impl
 
         public override ClassifierType ClassifierType
         {
-            get { return ClassifierType.PrimitiveType; }
+            get { return ClassifierType.Primitive; }
         }
 
         #endregion

@@ -1,5 +1,4 @@
 using Eco.Interfaces;
-using Eco.UmlTaggedValues;
 namespace Eco.UmlRt.Impl
 {
   /// <summary>

@@ -1,20 +1,11 @@
-using adb = Eco.Base;
-using oc = Eco.Collections;
-using ec = Eco.Collections.SL;
 using ii = Eco.Interfaces;
-using eds = Eco.DataSources;
-using eids = Eco.DataSources.Impl;
 using sp = Eco.Services;
-using po = Eco.Obsolete;
-using cii=Eco.CheckIn.Impl;
 using System;
 using System.Collections;
 using System.Globalization;
 
 using System.Collections.Generic;
 using Eco.Interfaces;
-using Eco.UmlRt.Expressions.SL;
-using Eco.UmlRt.CS;
 
 namespace Eco.UmlRt.Impl
 {
@@ -29,7 +20,7 @@ namespace Eco.UmlRt.Impl
         private readonly Dictionary<string, ITrigger> m_TriggerByName = new Dictionary<string,ITrigger>();
         private AttributeCollection m_AllStateAttributes = new AttributeCollection();
 
-        public StateMachineImpl(string name, ii.IEcoTypeSystem ecoTypeSystem, IClass class_)
+        public StateMachineImpl(string name, IEcoTypeSystem ecoTypeSystem, IClass class_)
           : base(name, ecoTypeSystem)
         {
             m_Class = class_;
@@ -148,7 +139,7 @@ namespace Eco.UmlRt.Impl
             else
             {
                 IFeature feature = c.Features.GetItemByName(name);
-                if (feature != null && feature.FeatureType == FeatureType.Methode)
+                if (feature != null && feature.FeatureType == FeatureType.Method)
                 {
                     // A method without the trigger tag is still returned as a trigger. The only
                     // effect is a logged error.

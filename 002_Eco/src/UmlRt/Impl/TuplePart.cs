@@ -20,7 +20,7 @@ namespace Eco.UmlRt.Impl
 			// Position of this part in the owning tuple's AllStructuralFeatures; TupleType passes
 			// the count before adding, so parts are numbered 0, 1, 2 in order.
 			m_IndexInAllStructuralFeatures = indexInAllStructuraFeatures;
-			Visibility = VisibilityKind.Public;
+			Visibility = VisibilityKind.Public_;
 		}
 
 		public IClassifier Type_
@@ -48,7 +48,7 @@ namespace Eco.UmlRt.Impl
 
 		public ChangeableKind Changeability
 		{
-			get { return ChangeableKind.ReadWrite; }
+			get { return ChangeableKind.Changeable; }
 		}
 
 		//------------------------------- IEcoStructuralFeature --------------------------------------------------

@@ -10,7 +10,7 @@ namespace Eco.UmlRt.Impl
 	/// Tuple classifier with no supertypes or subtypes, empty constraints and tagged values;
 	/// conformance is by identity after unwrapping nullable types.
 	/// </summary>
-	public class TupleType : UmlRtElementBase, ITupleType
+	public class TupleType : UmlRtElementBase, ITupleType, IEcoClassifier
 	{
 		private readonly Type m_ObjectType;
 		private readonly IEcoTypeSystem m_TypeSystem;
@@ -99,7 +99,7 @@ namespace Eco.UmlRt.Impl
 
 		public ClassifierType ClassifierType
 		{
-			get { return ClassifierType.TupleType; }
+			get { return ClassifierType.Tuple; }
 		}
 
 		public ICollectionType CollectionType

@@ -1,7 +1,6 @@
 using System;
 using Eco.Interfaces;
 using Eco.Support;
-using Eco.UmlTaggedValues;
 
 namespace Eco.UmlRt.Impl
 {
@@ -143,24 +142,24 @@ namespace Eco.UmlRt.Impl
     {
       base.Ecoify(IndexInAllStructuralFeatures);
 
-      m_IsDerived = UmlTaggedValues.UmlTaggedValues.Derived.GetValue(TaggedValues, false);
+      m_IsDerived = UmlTaggedValues.Derived.GetValue(TaggedValues, false);
       // A Length tag that is missing or not an integer gives 255.
       m_Length = EcoSupport.StrToIntDef(
-        UmlTaggedValues.EcoTaggedValues.Length.GetValue(TaggedValues, "255"), 255);
-      m_Precision = UmlTaggedValues.EcoTaggedValues.Precision.GetValue(
+        EcoTaggedValues.Length.GetValue(TaggedValues, "255"), 255);
+      m_Precision = EcoTaggedValues.Precision.GetValue(
         TaggedValues);
-      m_Scale  = UmlTaggedValues.EcoTaggedValues.Scale.GetValue(
+      m_Scale  = EcoTaggedValues.Scale.GetValue(
         TaggedValues);
-      m_DefaultDbValue = UmlTaggedValues.EcoTaggedValues.DefaultDBValue.GetValue(
+      m_DefaultDbValue = EcoTaggedValues.DefaultDBValue.GetValue(
         TaggedValues, "");
-      m_IsStateAttribute = UmlTaggedValues.EcoTaggedValues.IsStateAttribute.GetValue(TaggedValues, false);
+      m_IsStateAttribute = EcoTaggedValues.IsStateAttribute.GetValue(TaggedValues, false);
       // Null is allowed when the tag says so, or when the CLR type can already hold null.
       m_AllowNull = EcoTaggedValues.AllowNULL.GetValue(TaggedValues) ||
         TypeSupport.IsNullable(this.Type_.ObjectType);
       m_IsDelayedFetch = EcoTaggedValues.DelayedFetch.GetValue(TaggedValues, false);
       // Persisted only when tagged persistent, not derived, and the owner itself is persistent.
       m_MemberPersistent =
-        UmlTaggedValues.UmlTaggedValues.Persistence.GetIsPersistent(TaggedValues)
+        UmlTaggedValues.Persistence.GetIsPersistent(TaggedValues)
         && !m_IsDerived 
         && UmlRtSupport.IsEffectivePersistent(this.Owner);
       

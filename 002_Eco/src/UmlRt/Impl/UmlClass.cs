@@ -114,7 +114,7 @@ namespace Eco.UmlRt.Impl
 		{
 			get
 			{
-				return ClassifierType.UmlClass;
+				return ClassifierType.Class;
 			}
 		}
 
@@ -400,7 +400,7 @@ namespace Eco.UmlRt.Impl
 			m_GenerateDefaultRegion = EcoTaggedValues.GenerateDefaultRegion.GetValue(TaggedValues, false);
 			// Locking-mode precedence, lowest first: type system tag (default Timestamp), then a
 			// non-implicit superclass or else the package tag, then this class's own tag.
-			OptimisticLockingMode defaultOptimisticLockingMode = EcoTaggedValues.OptimisticLocking.GetValue(this.TypeSystem.TaggedValues, OptimisticLockingMode.Timestamp);
+			OptimisticLockingMode defaultOptimisticLockingMode = EcoTaggedValues.OptimisticLocking.GetValue(this.TypeSystem.TaggedValues, OptimisticLockingMode.TimeStamp);
 			if (SuperClass != null && !SuperClass.IsImplicit)
 				defaultOptimisticLockingMode = SuperClass.OptimisticLockingMode;
 			else if (this.Package != null)
@@ -434,7 +434,7 @@ namespace Eco.UmlRt.Impl
 
 			foreach (IFeature feature in Features)
 			{
-				if (feature.FeatureType == FeatureType.Feature)
+				if (feature.FeatureType == FeatureType.Attribute)
 					AddToAllStructralFeatures((IStructuralFeature)feature);
 				else if (feature.FeatureType == FeatureType.AssociationEnd)
 				{
@@ -695,7 +695,7 @@ namespace Eco.UmlRt.Impl
 
 		public override bool IsA(IClassifier C2)
 		{
-			return (C2.ClassifierType == ClassifierType.UmlClass) && (C2.TypeSystem == TypeSystem);
+			return (C2.ClassifierType == ClassifierType.Class) && (C2.TypeSystem == TypeSystem);
 		}
 	}
 

@@ -37,11 +37,11 @@ namespace Eco.Framework.Impl.Frontside
             {
                 switch (AssociationEnd.LinkFetchStrategy)
                 {
-                    case LinkFetchStrategy.USE_ECOSPACE:
+                    case LinkFetchStrategy.Default:
                         return Owner.Owner.FetchStrategy;
-                    case LinkFetchStrategy.ANSWER_AS_DOWNTO_1:
+                    case LinkFetchStrategy.IdsOnly:
                         return FetchStrategy.FetchAsDownTo1;
-                    case LinkFetchStrategy.ANSWER_AS_COMPLETE_OBJECT:
+                    case LinkFetchStrategy.FetchObjects:
                         return FetchStrategy.FetchCompleteObject;
                     default:
                         return FetchStrategy.FetchAsDownTo1;

@@ -1,5 +1,4 @@
 using Eco.Cache;
-using Eco.Kernel;
 using Eco.ObjectImplementation;
 using Eco.ObjectRepresentation;
 using Eco.Support;
@@ -220,7 +219,7 @@ namespace Eco.Framework.Impl.Frontside
                 ICache cache = GetCache();
                 Locator locator = cache.CreateNewObject(UmlClass);
                 cache.SetExistenceState(locator, ExistenceState.New);
-                cache.SetPersistenceState(locator, PersistenceState.New);
+                cache.SetPersistenceState(locator, PersistenceState.Modified);
                 locator.LoopbackValid();
                 return locator;
             }

@@ -471,7 +471,7 @@ namespace Eco.Framework.Impl.Frontside
       for (int i = 0; i < Properties.Count; i++)
       {
         IStructuralFeature feature = UmlClass.AllStructuralFeatures[i];
-        if (feature.FeatureType != FeatureType.Association)
+        if (feature.FeatureType != FeatureType.AssociationEnd)
           continue;
 
         IAssociationEnd assocEnd = feature as IAssociationEnd;
@@ -485,10 +485,10 @@ namespace Eco.Framework.Impl.Frontside
             case DeleteAction.Cascade:
               Delete_CascadeDelete(this[i]);
               break;
-            case DeleteAction.SetNull:
+            case DeleteAction.Allow:
               ((IObjectContainer)this[feature.IndexInAllStructuralFeatures]).Clear();
               break;
-            case DeleteAction.NoAction:
+            case DeleteAction.Allow:
               // Do nothing, check was done before
               break;
           }
@@ -559,13 +559,13 @@ namespace Eco.Framework.Impl.Frontside
       switch (cache.GetPersistenceState(this))
       {
         case PersistenceState.Transient:
-          cache.SetPersistenceState(this, PersistenceState.Changed);
+          cache.SetPersistenceState(this, PersistenceState.Modified);
           break;
 
-        case PersistenceState.Unchanged:
+        case PersistenceState.Current:
           break;
 
-        case PersistenceState.Changed:
+        case PersistenceState.Modified:
           cache.SetPersistenceState(this, PersistenceState.Transient);
           break;
       }
@@ -700,7 +700,7 @@ namespace Eco.Framework.Impl.Frontside
       for (int i = 0; i < Properties.Count; i++)
       {
         IStructuralFeature feature = UmlClass.AllStructuralFeatures[i];
-        if (feature.FeatureType != FeatureType.Association)
+        if (feature.FeatureType != FeatureType.AssociationEnd)
           continue;
 
         IAssociationEnd assocEnd = (IAssociationEnd)feature;
@@ -717,9 +717,9 @@ namespace Eco.Framework.Impl.Frontside
                 result = InternalCanDelete_CascadeCanDelete(checkedObjects, cascade, this[i]);
               }
                 break;
-            case DeleteAction.SetNull:
+            case DeleteAction.Allow:
               break;
-            case DeleteAction.NoAction:
+            case DeleteAction.Allow:
               if (!InternalCanDelete_CheckEmpty(this[i]))
               {
                 result = new NonDeletableReason(this, assocEnd); ;

@@ -9,7 +9,6 @@ namespace Eco.Framework.Impl.Frontside
   using Eco.ObjectRepresentation;
   using Eco.Services;
   using Eco.UmlRt;
-  using Eco.Utils;
   using System.Globalization;
 
   /// <summary>
@@ -156,7 +155,7 @@ namespace Eco.Framework.Impl.Frontside
       // The existence state is set before the persistence state, so the object counts as existent
       // when it is marked New.
       Cache.SetExistenceState(obj, ExistenceState.Existent);
-      Cache.SetPersistenceState(obj, PersistenceState.New);
+      Cache.SetPersistenceState(obj, PersistenceState.Modified);
       return obj;
     }
 

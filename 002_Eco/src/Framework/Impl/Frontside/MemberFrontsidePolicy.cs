@@ -120,20 +120,20 @@ namespace Eco.Framework.Impl.Frontside
             if (Feature.IsStoredInObject && Feature.Persistent)
             {
                 PersistenceState pState = cache.GetMemberPersistenceState(locator, Feature);
-                if (pState == PersistenceState.CLEAN || pState == PersistenceState.PCLEAN)
-                    cache.SetMemberPersistenceState(locator, Feature, PersistenceState.DIRTY);
+                if (pState == PersistenceState.Current || pState == PersistenceState.Invalid)
+                    cache.SetMemberPersistenceState(locator, Feature, PersistenceState.Modified);
             }
         }
 
         public void EnsureContentsCurrent(Locator locator, FetchStrategy FetchStrategy)
         {
-            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.PCLEAN)
+            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.Invalid)
                 MakeDbCurrent(locator, FetchStrategy);
         }
 
         public void EnsureContentsCurrent(Locator locator)
         {
-            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.PCLEAN)
+            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.Invalid)
                 MakeDbCurrent(locator, EffectiveFetchStrategy);
         }
 
@@ -157,7 +157,7 @@ namespace Eco.Framework.Impl.Frontside
                         junk = true;
                     else
                         junk= Feature.SaveAction == UmlRt.SaveAction.IF_DIRTY &&
-                                   cache.GetPersistenceState(locator) == PersistenceState.CLEAN;
+                                   cache.GetPersistenceState(locator) == PersistenceState.Current;
                 else          // Derived not reverse derived members are read-only
                     junk = true;
             else

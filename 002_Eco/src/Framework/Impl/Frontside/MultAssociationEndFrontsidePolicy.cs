@@ -97,7 +97,7 @@ namespace Eco.Framework.Impl.Frontside
     protected void Reorder(IList<Locator> Locators, MemberFrontsidePolicy singleEndPolicy)
     {
       ICache cache = GetCache();
-      if (AssociationEnd.Ordering == OrderingKind.ordered)
+      if (AssociationEnd.Ordering == OrderingKind.Ordered)
       {
         for (int i = 0; i < Locators.Count; i++)
         {
@@ -111,6 +111,22 @@ namespace Eco.Framework.Impl.Frontside
           }
         }
       }
+    }
+
+    /// <summary>
+    /// Replaces the list's contents with the objects of value (an enumerable of objects; null
+    /// empties the list). The objects are copied first, so value may be the list itself.
+    /// </summary>
+    public override void ApplyMemberValue(Locator locator, object value, bool CallerStateMachine)
+    {
+      List<object> newItems = new List<object>();
+      IEnumerable items = value as IEnumerable;
+      if (items != null)
+        foreach (object item in items)
+          newItems.Add(item);
+      Clear(locator);
+      foreach (object item in newItems)
+        Add(locator, item);
     }
 
     public override object RetrieveMemberValue(DefaultFrontsideLocator locator)

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Eco.ObjectRepresentation;
-using Eco.ObjectSpace;
 using Eco.Cache;
 using Eco.UmlRt;
 using Eco.Services;
@@ -115,6 +114,35 @@ namespace Eco.Framework.Impl.Frontside
                 hashCode ^= GetItem(i).GetIsEqualHashCode();
             }
             return hashCode;
+        }
+
+        /// <summary>
+        /// Equal when the other element is a collection holding the same objects, in any order (the
+        /// same rule as GetIsEqualHashCode).
+        /// </summary>
+        public override bool IsEqual(IElement element)
+        {
+            AutoSubscribe();
+            IElementCollection other = element as IElementCollection;
+            if (other == null)
+                return false;
+            int count = GetAdaptedList().Count;
+            if (other.Count != count)
+                return false;
+            bool[] matched = new bool[count];
+            for (int i = 0; i < count; i++) {
+                IElement item = GetItem(i);
+                bool found = false;
+                for (int j = 0; j < count && !found; j++) {
+                    if (!matched[j] && item.IsEqual(other[j])) {
+                        matched[j] = true;
+                        found = true;
+                    }
+                }
+                if (!found)
+                    return false;
+            }
+            return true;
         }
 
         public override IClassifier UmlType
