@@ -328,16 +328,16 @@ namespace Eco.Handles {
             set {
                 // This obsolete setter maps UndefinedFetch to LoadImmediately and StubFetch to
                 // LoadLazy. Any other value leaves the strategy unchanged.
-                if (value == LinkFetchStrategy.UndefinedFetch) {
-                    DefaultLinkFetchStrategy = FetchStrategy.LoadImmediately;
-                } else if (value == LinkFetchStrategy.StubFetch) {
-                    DefaultLinkFetchStrategy = FetchStrategy.LoadLazy;
+                if (value == LinkFetchStrategy.Default) {
+                    DefaultLinkFetchStrategy = FetchStrategy.FetchObjects;
+                } else if (value == LinkFetchStrategy.IdsOnly) {
+                    DefaultLinkFetchStrategy = FetchStrategy.IdsOnly;
                 }
             }
         }
 
         [LocalizableDescription(typeof(HandlesStringRes), @"sPropertyDefaultLinkFetchStrategy")]
-        [DefaultValue(FetchStrategy.LoadImmediately)]
+        [DefaultValue(FetchStrategy.FetchObjects)]
         [LocalizableCategory(typeof(HandlesStringRes), @"sCategoryPersistence")]
         public FetchStrategy DefaultLinkFetchStrategy {
             get {

@@ -80,7 +80,7 @@ namespace Eco.Support {
                 if (paramList[i].ParameterType != signature[i]) return false;
             return true;
         }
-        public static System.Reflection.MethodInfo GetMethod(Type type, string name, System.Type[] signature) {
+        public static System.Reflection.MethodInfo GetMethod(Type type, string name, params System.Type[] signature) {
             System.Reflection.MethodInfo result = null;
             for (Type currentType = type; currentType != null && result == null; currentType = currentType.BaseType) {
                 System.Reflection.MethodInfo[] methods = currentType.GetMethods(System.Reflection.BindingFlags.NonPublic |

@@ -54,6 +54,8 @@ namespace Eco.UmlRt
         /// <summary>The attributes that hold the machine's state, one per region that needs one.</summary>
         IAttributeCollection AllStateAttributes { get; }
 
+        ITrigger GetTriggerByName(string name);
+
         IVertex GetVertexByFullName(string fullName);
 
         IVertex GetVertexByPartialName(string partialName);

@@ -191,7 +191,7 @@ namespace Eco.Framework.DefaultImpl
 					else
 					{
 						Eco.DataRepresentation.Datablock datablock;
-						PersistenceMapper.Fetch(new ObjectIdList(obj), out datablock, new int[] { mc.StructuralFeature.IndexInAllStructuralFeatures }, FetchStrategy.Shallow);
+						PersistenceMapper.Fetch(new ObjectIdList(obj), out datablock, new int[] { mc.StructuralFeature.IndexInAllStructuralFeatures }, FetchStrategy.FetchObjects);
 						mc.SetDbValue(datablock);
 					}
 				}
@@ -200,7 +200,7 @@ namespace Eco.Framework.DefaultImpl
 			{
 				ObjectIdList remaining = new ObjectIdList(objs.Keys);
 				Eco.DataRepresentation.Datablock datablock;
-				PersistenceMapper.Fetch(remaining, out datablock, new int[0], FetchStrategy.Shallow);
+				PersistenceMapper.Fetch(remaining, out datablock, new int[0], FetchStrategy.FetchObjects);
 				foreach (IChange c in changes)
 				{
 					MemberChange mc = c as MemberChange;
@@ -488,7 +488,7 @@ namespace Eco.Framework.DefaultImpl
 			{
 				ObjectId id = m_handler.Cache.GetIdByLocator(Locator);
 				ObjectContents contents = datablock.GetObjectContents(id);
-				if (contents.ExistenceState == Eco.DataRepresentation.ExistenceState.NonExistent)
+				if (contents.ExistenceState == Eco.DataRepresentation.ExistenceState.Deleted)
 					m_dbValue = null;
 				else m_dbValue = contents.GetMember(StructuralFeature.IndexInAllStructuralFeatures);
 				m_dbValueAssigned = true;
@@ -658,12 +658,12 @@ namespace Eco.Framework.DefaultImpl
 									}
 								}
 							}
-							m_handler.Cache.SetExistenceState(m_locator, Eco.Cache.ExistenceState.NonExistent);
+							m_handler.Cache.SetExistenceState(m_locator, Eco.Cache.ExistenceState.Deleted);
 							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;
 						case ChangeActionKind.KeepOnlyDbValue:
-							if (m_handler.Cache.GetExistenceState(m_locator) != Eco.Cache.ExistenceState.NonExistent) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForDeletedObjects);
+							if (m_handler.Cache.GetExistenceState(m_locator) != Eco.Cache.ExistenceState.Deleted) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForDeletedObjects);
 							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;

@@ -116,9 +116,9 @@ namespace Eco.Framework.DefaultImpl
                     if (Cache.GetPersistenceState(loc) != PersistenceState.Modified)
                         // Fyll i värdena för alla medlemmar först
                     {
-                        if (contents.ExistenceState == Eco.DataRepresentation.ExistenceState.COMPLETE_STATE)
+                        if (contents.ExistenceState == Eco.DataRepresentation.ExistenceState.Existing)
                         {
-                            Cache.SetExistenceState(loc, Eco.Cache.ExistenceState.EXIST);
+                            Cache.SetExistenceState(loc, Eco.Cache.ExistenceState.Existing);
                             for (int j = 0; j < umlClass.AllStructuralFeatures.Count; j++)
                             {
                                 Eco.UmlRt.IStructuralFeature member = umlClass.AllStructuralFeatures[j];
@@ -153,7 +153,7 @@ namespace Eco.Framework.DefaultImpl
                             }
                         }
                         else
-                            Cache.SetExistenceState(loc, Eco.Cache.ExistenceState.NOT_EXIST);
+                            Cache.SetExistenceState(loc, Eco.Cache.ExistenceState.Deleted);
                     }
 
                     // Member index m matches the index in AllStructuralFeatures, so the block must

@@ -127,7 +127,7 @@ namespace Eco.Framework.DefaultImpl
         Dictionary<Locator, Locator> hs = new Dictionary<Locator, Locator>();
 
         // Fetch objects
-        Fetch(objects, new int[] { }, FetchStrategy.Horizontal);
+        Fetch(objects, new int[] { }, FetchStrategy.FetchObjects);
 
         // Fill out our hashset with the objects that haven't got its "normal" members fetched
         // and that is unfetched.
@@ -136,7 +136,7 @@ namespace Eco.Framework.DefaultImpl
 
         // Only links kept outside the owning object, persistent, and not link-object ends need a
         // separate fetch; ends stored in the object arrive with the horizontal fetch above.
-        if (!assocEnd.IsStoredInObject && assocEnd.Persistent && assocEnd.AssociationEndKind == AssociationEndKind.None)
+        if (!assocEnd.IsStoredInObject && assocEnd.Persistent && assocEnd.AssociationEndKind == AssociationEndKind.Normal)
         {
           foreach (Locator l in objects)
             if (Cache.GetMemberPersistenceState(l, assocEnd) == PersistenceState.Invalid)
@@ -149,9 +149,9 @@ namespace Eco.Framework.DefaultImpl
             // When the target type has subtypes the horizontal strategy is used, otherwise
             // vertical.
             if (assocEnd.Type_.SubTypes.Count > 0)
-              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.Horizontal);
+              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.FetchObjects);
             else
-              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.Vertical);
+              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.FetchObjects);
           }
         }
         // The dictionary is reused as a set of link targets that still lack their default members.
@@ -187,7 +187,7 @@ namespace Eco.Framework.DefaultImpl
 
         // fetch objects
         if (hs.Count > 0)
-          Fetch(hs.Keys, new int[] { }, FetchStrategy.Horizontal);
+          Fetch(hs.Keys, new int[] { }, FetchStrategy.FetchObjects);
         return ResultList.Keys;
       }
     }
@@ -211,7 +211,7 @@ namespace Eco.Framework.DefaultImpl
         Locator l = Cache.GetEnsuredLocatorById(ObjId);
         // Ids the store returns for objects already deleted in the cache are dropped from the
         // result.
-        if (Cache.GetExistenceState(l) != Eco.Cache.ExistenceState.Nonexistent)
+        if (Cache.GetExistenceState(l) != Eco.Cache.ExistenceState.Deleted)
           res.Add(l);
       }
       return res;
@@ -327,13 +327,13 @@ namespace Eco.Framework.DefaultImpl
         // Set exist state
         if (cache.GetPersistenceState(locator) == PersistenceState.Modified)
         {
-          if (cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Nonexistent)
-            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Nonexistent;
+          if (cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Deleted)
+            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Deleted;
           else
-            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Existent;
+            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Existing;
         }
         else
-          objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Unknown;
+          objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Existing;
 
         IStructuralFeatureCollection features = ((IFeaturedType)cache.GetUmlClass(locator)).AllStructuralFeatures;
         for (int i = 0; i < features.Count; i++)
@@ -345,7 +345,7 @@ namespace Eco.Framework.DefaultImpl
             (ignoreSaveAction || feature.SaveAction != SaveAction.RuntimeOnly) &&
             feature.IsStoredInObject &&
             (cache.GetMemberPersistenceState(locator, feature) == PersistenceState.Modified || updateWholeObjects) &&
-            (ignoreSaveAction || feature.SaveAction != SaveAction.OnChangeExist || objectContent.ExistenceState == Eco.DataRepresentation.ExistenceState.Existent))
+            (ignoreSaveAction || feature.SaveAction != SaveAction.OnChangeExist || objectContent.ExistenceState == Eco.DataRepresentation.ExistenceState.Existing))
           { // if the feature should be saved
             // Single-valued association ends are saved as the target's id plus order number; a
             // null target is saved as a null id.

@@ -47,7 +47,7 @@ namespace Eco.Framework.DefaultImpl
         foreach (ObjectContents oc in res.Conflicts)
         {
           Locator l = Cache.GetEnsuredLocatorById(oc.ObjectId);
-          if (oc.ExistenceState == Eco.DataRepresentation.ExistenceState.Nonexistent)
+          if (oc.ExistenceState == Eco.DataRepresentation.ExistenceState.Deleted)
             ChangeHandler.AddObjectDeleted(l);
           else
           {
@@ -135,14 +135,14 @@ namespace Eco.Framework.DefaultImpl
         {
           // NotLoaded on a dirty object marks it as newly created, which EndUpdateMembers needs
           // for runtime-only members.
-          isNew = Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.NotLoaded;
+          isNew = Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.NotCreated;
           Cache.SetPersistenceState(locator, PersistenceState.Current);
         }
 
         EndUpdateMembers(locator, isNew);
         // Deleted objects are only collected here; destroying them inside the loop would disturb
         // the later objects' processing.
-        if (Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Nonexistent)
+        if (Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Deleted)
         {
           locatorsToDestroy.Add(locator);
         }

@@ -128,7 +128,7 @@ namespace Eco.Framework.Impl
               IAssociationEnd associationEnd = (IAssociationEnd)f;
               // Ends stored in the object are streamed with it. Non-association-class ends of an
               // association with an association class are skipped.
-              if (!associationEnd.IsStoredInObject && !(associationEnd.Association.AssociationClass != null && associationEnd.AssociationEndKind != AssociationEndKind.AssociationClass))
+              if (!associationEnd.IsStoredInObject && !(associationEnd.Association.AssociationClass != null && associationEnd.AssociationEndKind != AssociationEndKind.ToLinkObject))
               {
                 if (associationEnd.Multiplicity.IsSingle)
                 {

@@ -94,7 +94,7 @@ namespace Eco.Framework.Impl {
           } else {
             IAssociationEnd associationEnd = (IAssociationEnd)child;
             if (associationEnd.Multiplicity.IsSingle) {
-              if (associationEnd.AssociationEndKind == AssociationEndKind.Part) 
+              if (associationEnd.AssociationEndKind == AssociationEndKind.InnerLink) 
                 CachePolicy = new InnerAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
               else if (associationEnd.AssociationEndKind == AssociationEndKind.ToLinkObject) 
                 CachePolicy = new LinkObjectSingleAssociationEndCachePolicy(this, associationEnd, memberContentIndex, flagIndex);
@@ -231,7 +231,7 @@ namespace Eco.Framework.Impl {
         if (m.GetIsPersistent(result))
           m.InternalSetPersistenceState(result, PersistenceState.Current);
         else if (m.StructuralFeature.FeatureType == FeatureType.AssociationEnd &&
-          (associationEnd.AssociationEndKind == AssociationEndKind.Part || associationEnd.AssociationEndKind == AssociationEndKind.ToLinkObject)
+          (associationEnd.AssociationEndKind == AssociationEndKind.InnerLink || associationEnd.AssociationEndKind == AssociationEndKind.ToLinkObject)
         )
           m.InternalSetPersistenceState(result, PersistenceState.Current);
         else

@@ -77,7 +77,7 @@ namespace Eco.Framework.Impl
             if (structuralFeature.FeatureType != Eco.UmlRt.FeatureType.AssociationEnd)
                 return false;
             AssociationEndKind kind = ((Eco.UmlRt.IAssociationEnd)structuralFeature).AssociationEndKind;
-            return kind != AssociationEndKind.directReference;
+            return kind != AssociationEndKind.Normal;
         }
 
 

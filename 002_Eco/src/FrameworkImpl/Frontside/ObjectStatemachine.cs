@@ -121,7 +121,7 @@ namespace Eco.FrameworkImpl.Frontside
       IStateCollection states = null;
 
       // if filter demands traversing inside of the state - add state with all it's sub-states
-      if ((filter & StateFilter.Traverse) == StateFilter.Traverse)
+      if ((filter & StateFilter.Recursive) == StateFilter.Recursive)
         states = region.AllStates;
       else
         states = region.States;
@@ -236,12 +236,12 @@ namespace Eco.FrameworkImpl.Frontside
     public static bool FilterState(IState state, StateFilter filter)
     {
       if (state.IsSimple)
-        return (filter & StateFilter.IncludeSimpleStates) == StateFilter.IncludeSimpleStates;
+        return (filter & StateFilter.Simple) == StateFilter.Simple;
       else
         if (state.IsOrthogonal)
-          return (filter & StateFilter.IncludeOrthogonalStates) == StateFilter.IncludeOrthogonalStates;
+          return (filter & StateFilter.Orthogonal) == StateFilter.Orthogonal;
         else
-          return (filter & StateFilter.IncludeCompositeStates) == StateFilter.IncludeCompositeStates;
+          return (filter & StateFilter.SingleComposite) == StateFilter.SingleComposite;
     }
 
     /// <summary>
@@ -302,7 +302,7 @@ namespace Eco.FrameworkImpl.Frontside
           IElement actualparam = parameters[i];
           // A value is type-checked when it is non-null or carries a defined UML type, so a plain
           // null reference of undefined type passes for any formal parameter type.
-          if ((actualparam.AsObject != null || actualparam.UmlType.ClassifierType != ClassifierType.Undefined) && !(formalparam.Type.ObjectType.IsInstanceOfType(actualparam.AsObject)))
+          if ((actualparam.AsObject != null || !actualparam.UmlType.IsSame(actualparam.UmlType.TypeSystem.PredefinedTypes.NullType)) && !(formalparam.Type.ObjectType.IsInstanceOfType(actualparam.AsObject)))
             throw new InvalidOperationException(InterfacesStringRes.sInvalidParamType(method.Name, i, formalparam.Name, formalparam.Type.Name, actualparam.UmlType.Name));
 
           variables.Add(formalparam.Name, actualparam);
@@ -675,7 +675,7 @@ namespace Eco.FrameworkImpl.Frontside
     {
       foreach(IRegion region in container.Regions)
       {
-        IStateCollection states = GetStates(region, StateFilter.IncludeSimpleStates | StateFilter.IncludeCompositeStates | StateFilter.IncludeOrthogonalStates);
+        IStateCollection states = GetStates(region, StateFilter.Simple | StateFilter.SingleComposite | StateFilter.Orthogonal);
         // A region counts as finished only when exactly one active state is found in it and that
         // state is final.
         if (states.Count != 1 || !states[0].IsFinalState)
@@ -755,7 +755,7 @@ namespace Eco.FrameworkImpl.Frontside
       StateCollection col = new StateCollection();
       // Traverse is not set, so only the directly contained active state is returned. If none is
       // active the result is null.
-      AddStates(col, region, StateFilter.IncludeSimpleStates | StateFilter.IncludeCompositeStates | StateFilter.IncludeOrthogonalStates);
+      AddStates(col, region, StateFilter.Simple | StateFilter.SingleComposite | StateFilter.Orthogonal);
       if (col.Count == 0)
         return null;
       return col[0];

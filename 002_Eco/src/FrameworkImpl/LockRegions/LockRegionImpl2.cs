@@ -676,7 +676,7 @@ namespace Eco.FrameworkImpl.LockRegions {
       }
       // This is a shallow fetch of just the region roots, so they are loaded before their links
       // are fetched or navigated.
-      persistenceHandler.Fetch(list, new int[]{}, FetchStrategy.Shallow);
+      persistenceHandler.Fetch(list, new int[]{}, FetchStrategy.FetchObjects);
       return list;
     }
 

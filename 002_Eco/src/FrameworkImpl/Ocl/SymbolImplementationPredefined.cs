@@ -205,7 +205,7 @@ namespace Eco.FrameworkImpl.Ocl
 				{
 					// Only simple, final and composite states are listed; other vertex kinds are
 					// left out.
-					foreach (IState state in objectStateMachine.GetStates(StateFilter.StateKindSimple | StateFilter.StateKindFinal | StateFilter.StateKindComposite))
+					foreach (IState state in objectStateMachine.GetStates(StateFilter.Simple | StateFilter.Simple | StateFilter.SingleComposite))
 					{
 						stringlist.Add(Support.CreateNewConstant(Support.StringType, state.Name));
 					}

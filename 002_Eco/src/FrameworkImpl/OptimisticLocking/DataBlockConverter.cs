@@ -13,10 +13,10 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 		/// association class end points to it.
 		/// </summary>
 		private static bool IsDirect(IAssociationEnd associationEnd) {
-			if (associationEnd.AssociationEndKind == AssociationEndKind.akRoleB)
+			if (associationEnd.AssociationEndKind == AssociationEndKind.InnerLink)
 			return true;
 			else
-			if (associationEnd.AssociationEndKind == AssociationEndKind.akIndirect)
+			if (associationEnd.AssociationEndKind == AssociationEndKind.ToLinkObject)
 			return true;
 			else
 			return associationEnd.AssociationClassEndPointingHere == null;

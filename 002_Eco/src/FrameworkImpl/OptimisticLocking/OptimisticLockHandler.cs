@@ -218,7 +218,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 								oldValue = null;
 							}
 							// Indirect links don't roundtrip, make sure that we retrieve all content every time.
-							if ((oldValue != null) && sf.FeatureType == FeatureType.AssociationEnd && sf.Multiplicity.IsSingle && assocEnd.AssociationEndKind == AssociationEndKind.akRoleB) {
+							if ((oldValue != null) && sf.FeatureType == FeatureType.AssociationEnd && sf.Multiplicity.IsSingle && assocEnd.AssociationEndKind == AssociationEndKind.InnerLink) {
 								contents = preCondition.Datablock.GetEnsuredObjectContents(objectId);
 								oldValue = null;
 							}
@@ -231,7 +231,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							// For a changed RoleA link, the new target's back pointer is also
 							// checked when it is single and not stored in that object.
 							if (sf.FeatureType == FeatureType.AssociationEnd && sf.Multiplicity.IsSingle && sf.IsStoredInObject) {
-								if (assocEnd.AssociationEndKind == AssociationEndKind.akRoleA && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Modified) {
+								if (assocEnd.AssociationEndKind == AssociationEndKind.Normal && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Modified) {
 									Locator remoteLoc = Cache.GetCurrentValue(loc, sf) as Locator;
 									if ((remoteLoc != null) && (!IsNewObject(remoteLoc))) {
 										ObjectId remoteObjectId = Cache.GetIdByLocator(remoteLoc);
@@ -272,7 +272,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 			IStructuralFeature PointsBackTo;
 			// For RoleB the back pointer is found through the main association end of the opposite
 			// end.
-			if (owningAssociationEnd.AssociationEndKind == AssociationEndKind.akRoleB)
+			if (owningAssociationEnd.AssociationEndKind == AssociationEndKind.InnerLink)
 			PointsBackTo = ((IFeaturedType)Cache.GetUmlClass(loc)).AllStructuralFeatures[owningAssociationEnd.OppositeEnd.MainAssociationEnd.IndexInAllStructuralFeatures];
 			else
 			PointsBackTo = ((IFeaturedType)Cache.GetUmlClass(loc)).AllStructuralFeatures[owningAssociationEnd.OppositeEnd.IndexInAllStructuralFeatures];

@@ -223,8 +223,8 @@ namespace Eco.Ocl.Impl
               IAssociationEnd ae = feature as IAssociationEnd;
               // Association ends of kind Whole or Shared are reported as read-only. Other ends
               // fall through to the final false without checking changeability.
-              if ((ae.AssociationEndKind == AssociationEndKind.Whole) ||
-                  (ae.AssociationEndKind == AssociationEndKind.Shared))
+              if ((ae.Aggregation == AggregationKind.Composite) ||
+                  (ae.Aggregation == AggregationKind.Aggregate))
                 return true;
             }
             else

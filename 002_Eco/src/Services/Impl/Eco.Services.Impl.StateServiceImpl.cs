@@ -69,7 +69,7 @@ namespace Eco.Services.Impl
 			if (prop == null) throw new ArgumentNullException("prop");
 			// Only members owned by an object instance have cache state; members of any other
 			// owner are never reported dirty.
-			if (prop.Owner.ContentType == Eco.ObjectRepresentation.ContentType.ObjectInstance)
+			if (prop.Owner.ContentType == Eco.ObjectRepresentation.ContentType.Object)
 			{
 				Locator locator = this.ObjectRepresentationProvider.LocatorForIObject(prop.Owner as IObjectInstance);
 				// A member is dirty here when its cached persistence state is New, not when it
@@ -84,7 +84,7 @@ namespace Eco.Services.Impl
 		{
 			if (prop == null) throw new ArgumentNullException("prop");
 			// Unlike IsDirty, this also tolerates a member with no owner and reports it as valid.
-			if (prop.Owner != null && prop.Owner.ContentType == Eco.ObjectRepresentation.ContentType.ObjectInstance)
+			if (prop.Owner != null && prop.Owner.ContentType == Eco.ObjectRepresentation.ContentType.Object)
 			{
 				Locator locator = this.ObjectRepresentationProvider.LocatorForIObject(prop.Owner as IObjectInstance);
 				return this.Cache.GetMemberPersistenceState(locator, prop.StructuralFeature) == PersistenceState.Invalid;

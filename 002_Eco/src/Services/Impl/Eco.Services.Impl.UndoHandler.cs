@@ -92,7 +92,7 @@ namespace Eco.Services.Impl
             if (UndoBlocks.BlocksByName(blockName) != null || RedoBlocks.BlocksByName(blockName) != null)
             {
                 throw new InvalidOperationException(
-                    string.Format(CultureInfo.CurrentCulture, UndoConst.sNameInUse, GetType().Name, "StartUndoBlock", blockName));
+                    string.Format(CultureInfo.CurrentCulture, global::UndoConst.Units.UndoConst.sNameInUse, GetType().Name, "StartUndoBlock", blockName));
             }
             UndoBlocks.AddBlock(blockName, null);
         }
@@ -206,10 +206,10 @@ namespace Eco.Services.Impl
                     // Stored information links are restored only when they were recorded.
                     // Persistent links on an object that did not exist are cleared with
                     // NilIdValue.
-                    if (val != null && associationEnd.AssociationEndKind == AssociationEndKind.Information &&
+                    if (val != null && associationEnd.AssociationEndKind == AssociationEndKind.Normal &&
                         associationEnd.IsStoredInObject)
                         UndoSingleLinkContent(loc, associationEnd, val);
-                    else if (associationEnd.AssociationEndKind == AssociationEndKind.Persistent)
+                    else if (associationEnd.AssociationEndKind == AssociationEndKind.InnerLink)
                     {
                         if (ObjectContents.ExistenceState == ExistenceState.Existing)
                         {
@@ -258,7 +258,7 @@ namespace Eco.Services.Impl
                 }
                 else
                 {
-                    redoObjContent.ExistenceState = ExistenceState.NotExisting;
+                    redoObjContent.ExistenceState = ExistenceState.Deleted;
                     redoObjContent.PersistenceState = PersistenceState.Current;
                 }
             }
@@ -299,7 +299,6 @@ namespace Eco.Services.Impl
                         }
                         break;
 
-                    case ExistenceState.NotExisting:
                     case ExistenceState.Deleted:
                         switch (objectContent.PersistenceState)
                         {
@@ -366,13 +365,13 @@ namespace Eco.Services.Impl
             if (block == null)
             {
                 throw new ArgumentException(
-                    string.Format(CultureInfo.CurrentCulture, UndoConst.sInvalidBlockName,blockName));
+                    string.Format(CultureInfo.CurrentCulture, global::UndoConst.Units.UndoConst.sInvalidBlockName,blockName));
             }
             // A block can only be undone or redone if it can be moved to the top of its list.
             if (!fromList.CanMoveToTop(fromList.IndexOf(blockName)))
             {
                 throw new InvalidOperationException(
-                    string.Format(CultureInfo.CurrentCulture, UndoConst.sCannotMoveToTop, blockName));
+                    string.Format(CultureInfo.CurrentCulture, global::UndoConst.Units.UndoConst.sCannotMoveToTop, blockName));
             }
             ObjectContentList newUndo;
             newUndo = new ObjectContentList();
@@ -432,7 +431,7 @@ namespace Eco.Services.Impl
 
         public void StartUndoBlock()
         {
-            StartUndoBlock(GetUniqueBlockName(UndoConst.sUnnamedBlockName));
+            StartUndoBlock(GetUniqueBlockName(global::UndoConst.Units.UndoConst.sUnnamedBlockName));
         }
 
         public void ClearAllUndoBlocks()
@@ -470,13 +469,13 @@ namespace Eco.Services.Impl
         public void CommitTransaction()
         {
             if (m_TransactionNesting < 1)
-                throw new InvalidOperationException(UndoConst.sUnmatchedCallToCommitTransaction);
+                throw new InvalidOperationException(global::UndoConst.Units.UndoConst.sUnmatchedCallToCommitTransaction);
             // At the outermost commit, the transaction block is merged into the block below it, or
             // removed if it is the only block. Any nested rollback makes the commit throw.
             if (m_TransactionNesting == 1)
             {
                 if (m_TransactionRollbackOnly)
-                    throw new InvalidOperationException(UndoConst.sCannotCommit_SubtransactionRolledBack);
+                    throw new InvalidOperationException(global::UndoConst.Units.UndoConst.sCannotCommit_SubtransactionRolledBack);
                 UndoBlockList list = m_UndoBlocks;
                 if (list.Count > 1)
                     list.InternalMergeBlocks(list[list.Count - 2].Name, list.TopBlock.Name);
@@ -489,7 +488,7 @@ namespace Eco.Services.Impl
         public void RollbackTransaction()
         {
             if (m_TransactionNesting < 1)
-                throw new InvalidOperationException(UndoConst.sUnmatchedCallToRollbackTransaction);
+                throw new InvalidOperationException(global::UndoConst.Units.UndoConst.sUnmatchedCallToRollbackTransaction);
             // A nested rollback only marks the whole transaction to roll back. The outermost
             // rollback undoes the transaction block and clears that mark.
             m_TransactionNesting--;
@@ -535,8 +534,8 @@ namespace Eco.Services.Impl
             IAssociationEnd associationEnd = StructuralFeature as IAssociationEnd;
             // Derived members are never stored. References are stored only when they are
             // persistent or are information links held in the object.
-            return (associationEnd.AssociationEndKind == AssociationEndKind.Information && associationEnd.IsStoredInObject)
-                   || associationEnd.AssociationEndKind == AssociationEndKind.Persistent;
+            return (associationEnd.AssociationEndKind == AssociationEndKind.Normal && associationEnd.IsStoredInObject)
+                   || associationEnd.AssociationEndKind == AssociationEndKind.InnerLink;
         }
 
 

@@ -69,7 +69,7 @@ namespace Eco.Services.Impl
 			/// </summary>
 			public override void InternalRemoveAt(int index, bool sendValueChanged)
 			{
-				this[index].Delete();
+				((IObject)this[index]).Delete();
 			}
 
 			public override bool Mutable
@@ -507,7 +507,7 @@ namespace Eco.Services.Impl
 			for (int i = 0; i < allExistingLocators.Length; i++)
 			{
 				Locator loc = allExistingLocators[i];
-				if (Cache.GetExistenceState(loc) == ExistenceState.Exists
+				if (Cache.GetExistenceState(loc) == ExistenceState.Existing
 					&& Cache.GetUmlClass(loc).IsA(fillClass))
 					locators.Add(loc);
 			}
@@ -528,7 +528,7 @@ namespace Eco.Services.Impl
 			foreach (IObjectInstance obj in DirtyListService.AllDirtyObjects())
 			{
 				if (obj.UmlClass.IsA(fillClass)
-					&& Cache.GetExistenceState(ObjectRepresentationProvider.LocatorForIObject(obj)) == ExistenceState.Exists
+					&& Cache.GetExistenceState(ObjectRepresentationProvider.LocatorForIObject(obj)) == ExistenceState.Existing
 					&& !extentList.Contains(obj))
 					extentList.Add(obj);
 			}
@@ -692,8 +692,8 @@ namespace Eco.Services.Impl
 			// Only reacts to locators that are neither New nor an existing persistent object, and
 			// not Unloaded. Objects loaded from storage therefore do not change the extents.
 			if(
-				Cache.GetExistenceState(locator) != ExistenceState.New 
-				&& (Cache.GetExistenceState(locator) != ExistenceState.Exists 
+				Cache.GetExistenceState(locator) != ExistenceState.NotCreated 
+				&& (Cache.GetExistenceState(locator) != ExistenceState.Existing 
 					|| Cache.GetPersistenceState(locator) != PersistenceState.Current)
 				&& Cache.GetPersistenceState(locator) != PersistenceState.Invalid
 			  )
@@ -712,7 +712,7 @@ namespace Eco.Services.Impl
 
 		private void LocatorAffected(Locator locator)
 		{
-			bool exists = Cache.GetExistenceState(locator) == ExistenceState.Exists;
+			bool exists = Cache.GetExistenceState(locator) == ExistenceState.Existing;
 			IObjectInstance obj = ObjectRepresentationProvider.IObjectForLocator(locator);
 
 			// Changes to objects from any version other than the current one are ignored.

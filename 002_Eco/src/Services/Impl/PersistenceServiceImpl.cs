@@ -15,6 +15,7 @@ using Eco.Services;
 using Eco.DataRepresentation;
 using Eco.Subscription;
 using Eco.Handles;
+using ExistenceState = Eco.Cache.ExistenceState;
 
 namespace Eco.Services.Impl
 {   //Dependencies : Cache, IObjectRepresentationProvider, IPersistenceHandler
@@ -176,8 +177,8 @@ namespace Eco.Services.Impl
 				if (!change.IsDirectConflict)
 				{
 					if (fetchValues) 
-						change.Action = ChangeActionKind.Refetch;
-					else change.Action = ChangeActionKind.KeepRemote;
+						change.Action = ChangeActionKind.Reread;
+					else change.Action = ChangeActionKind.Discard;
 				}
 			}
 			ChangeHandler.ApplyAll();									// Apply changes to cached data
@@ -372,13 +373,13 @@ namespace Eco.Services.Impl
             // Locator is used here before the null check further down.
             if (StateService.IsNew(obj))
             {
-                Cache.SetExistenceState(locator, ExistenceState.Nonexistent);
+                Cache.SetExistenceState(locator, ExistenceState.Deleted);
                 Cache.SetPersistenceState(locator, PersistenceState.Transient);
                 destroy = true;
             }
             else if (obj.AsIObject().Deleted) // Restore deleted objects
             {
-                Cache.SetExistenceState(locator, ExistenceState.Existent);
+                Cache.SetExistenceState(locator, ExistenceState.Existing);
                 Cache.SetPersistenceState(locator, PersistenceState.Transient);
             }
 
@@ -440,7 +441,7 @@ namespace Eco.Services.Impl
                     locators.Add(this.ObjectRepresentationProvider.LocatorForIObject(objects.InternalGet(i)));
             }
 
-            this.PersistenceHandler.Fetch(locators, new int[0], FetchStrategy.Default);
+            this.PersistenceHandler.Fetch(locators, new int[0], FetchStrategy.FetchObjects);
         }
 
         /// <summary>
@@ -450,7 +451,7 @@ namespace Eco.Services.Impl
         {
             List<Locator> locators = new List<Locator>(1);
             locators.Add(ObjectRepresentationProvider.LocatorForIObject(obj));
-            this.PersistenceHandler.Fetch(locators, new int[0], FetchStrategy.Default);
+            this.PersistenceHandler.Fetch(locators, new int[0], FetchStrategy.FetchObjects);
         }
 
         IObjectList IPersistenceService.EnsureRelatedObjects<T>(IEnumerable<T> objects, string memberName)

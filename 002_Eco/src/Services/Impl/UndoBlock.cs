@@ -7,6 +7,7 @@ using Eco.ObjectRepresentation;
 using Eco.Support;
 using Eco.UmlRt;
 using Eco.Subscription;
+using ExistenceState = Eco.Cache.ExistenceState;
 
 
 namespace Eco.Services.Impl
@@ -363,7 +364,7 @@ namespace Eco.Services.Impl
                 if (regardAsExisting)
                 {
                     oc.PersistenceState = PersistenceState.Invalid;
-                    oc.ExistenceState = ExistenceState.Existent;
+                    oc.ExistenceState = ExistenceState.Existing;
 
                 }
                 ObjectChanged(locator);
@@ -426,7 +427,7 @@ namespace Eco.Services.Impl
         {
             if (m_ObjectContentList == null) return;
             foreach (Locator locator in m_ObjectContentList.AllLocators)
-                if (cache.GetExistenceState(locator) == ExistenceState.Transient && // Otherwise it won't be auto destroyed
+                if (cache.GetExistenceState(locator) == ExistenceState.Deleted && // Otherwise it won't be auto destroyed
                     cache.GetPersistenceState(locator) != PersistenceState.Modified) cache.DestroyObject(locator);
         }
 

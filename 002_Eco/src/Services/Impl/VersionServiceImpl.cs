@@ -312,7 +312,7 @@ namespace Eco.Services.Impl
             // that is neither a property nor an object returns -1.
             if (element.IsProperty)
                 return ElementVersion((element as IProperty).Owner);
-            else if (element.ContentType == ContentType.IObject)
+            else if (element.ContentType == ContentType.Object)
                 return this.Cache.GetIdByLocator(ObjectRepresentationProvider.LocatorForIObject((element as IObject).ObjectInstance)).Timestamp;
             else
                 return -1;
@@ -330,7 +330,7 @@ namespace Eco.Services.Impl
                 // it. The cast assumes the owner resolves to an object instance.
                 return (GetVersion(version, p.Owner) as IObjectInstance).Properties[p.StructuralFeature];
             }
-            else if (element.ContentType == ContentType.IObject)
+            else if (element.ContentType == ContentType.Object)
             {
                 Locator currentLocator = ObjectRepresentationProvider.LocatorForIObject((element as IObject).ObjectInstance);
                 Locator returnLocator;

@@ -40,11 +40,11 @@ namespace Eco.Framework.Impl.Frontside
                     case LinkFetchStrategy.Default:
                         return Owner.Owner.FetchStrategy;
                     case LinkFetchStrategy.IdsOnly:
-                        return FetchStrategy.FetchAsDownTo1;
+                        return FetchStrategy.IdsOnly;
                     case LinkFetchStrategy.FetchObjects:
-                        return FetchStrategy.FetchCompleteObject;
+                        return FetchStrategy.FetchObjects;
                     default:
-                        return FetchStrategy.FetchAsDownTo1;
+                        return FetchStrategy.IdsOnly;
                 }
             }
         }

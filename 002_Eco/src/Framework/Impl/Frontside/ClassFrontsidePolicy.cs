@@ -102,7 +102,7 @@ namespace Eco.Framework.Impl.Frontside
                         return new DerivedSingleLinkFrontsidePolicy(end, this);
                 }
 
-                if (end.AssociationEndKind == AssociationEndKind.Inner)
+                if (end.AssociationEndKind == AssociationEndKind.ToLinkObject)
                 {
                     if (thisEndIsMulti)
                         return new ToInnerMultiFrontsidePolicy(end, this);
@@ -110,7 +110,7 @@ namespace Eco.Framework.Impl.Frontside
                         return new ToInnerSingleFrontsidePolicy(end, this);
                 }
 
-                if (end.AssociationEndKind == AssociationEndKind.ControlledInner)
+                if (end.AssociationEndKind == AssociationEndKind.InnerLink)
                 {
                     return new InnerLinkFrontsidePolicy(end, this);
                 }
@@ -217,8 +217,8 @@ namespace Eco.Framework.Impl.Frontside
             if (UmlClass.ObjectType == null)
             {
                 ICache cache = GetCache();
-                Locator locator = cache.CreateNewObject(UmlClass);
-                cache.SetExistenceState(locator, ExistenceState.New);
+                DefaultFrontsideLocator locator = (DefaultFrontsideLocator)cache.CreateNewObject(UmlClass);
+                cache.SetExistenceState(locator, ExistenceState.NotCreated);
                 cache.SetPersistenceState(locator, PersistenceState.Modified);
                 locator.LoopbackValid();
                 return locator;

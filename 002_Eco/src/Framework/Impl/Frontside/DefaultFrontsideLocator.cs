@@ -362,7 +362,7 @@ namespace Eco.Framework.Impl.Frontside
       objs[0] = this;
       // The object is wrapped as a one-element ordered set constant, and GetAsList casts that
       // result.
-      return FrontsidePolicy.VariableFactory.CreateConstant(UmlType.CollectionType.CollectionKinds.OrderedSetType, objs);
+      return (IElementCollection)FrontsidePolicy.VariableFactory.CreateConstant(UmlType.CollectionType.CollectionKinds.OrderedSetType, objs);
     }
 
     #endregion
@@ -478,7 +478,7 @@ namespace Eco.Framework.Impl.Frontside
         if (assocEnd.IsDerived)
           continue;
 
-        if (assocEnd.AssociationEndKind == AssociationEndKind.Composite)
+        if (assocEnd.Aggregation == AggregationKind.Composite)
         {
           switch (assocEnd.DeleteAction)
           {
@@ -488,12 +488,12 @@ namespace Eco.Framework.Impl.Frontside
             case DeleteAction.Allow:
               ((IObjectContainer)this[feature.IndexInAllStructuralFeatures]).Clear();
               break;
-            case DeleteAction.Allow:
+            case DeleteAction.Prohibit:
               // Do nothing, check was done before
               break;
           }
         }
-        else if (assocEnd.AssociationEndKind == AssociationEndKind.Shared)
+        else if (assocEnd.Aggregation == AggregationKind.Aggregate)
         {
           // Defer to class policy policy (null is passed as value)
           ClassPolicy.GetMemberPolicy(i).ApplyMemberValue(this, null, false);
@@ -705,7 +705,7 @@ namespace Eco.Framework.Impl.Frontside
 
         IAssociationEnd assocEnd = (IAssociationEnd)feature;
 
-        if (!assocEnd.IsDerived && assocEnd.AssociationEndKind == AssociationEndKind.Composite)
+        if (!assocEnd.IsDerived && assocEnd.Aggregation == AggregationKind.Composite)
         {
           switch (assocEnd.DeleteAction)
           {
@@ -719,7 +719,7 @@ namespace Eco.Framework.Impl.Frontside
                 break;
             case DeleteAction.Allow:
               break;
-            case DeleteAction.Allow:
+            case DeleteAction.Prohibit:
               if (!InternalCanDelete_CheckEmpty(this[i]))
               {
                 result = new NonDeletableReason(this, assocEnd); ;
@@ -730,7 +730,7 @@ namespace Eco.Framework.Impl.Frontside
         else
         {
           // Aggregate ends are followed whatever the cascade flag says.
-          if (assocEnd.AssociationEndKind == AssociationEndKind.Aggregate)
+          if (assocEnd.Aggregation == AggregationKind.Aggregate)
           {
             result = InternalCanDelete_CascadeCanDelete(checkedObjects, cascade, this[i]);
           }
@@ -812,7 +812,7 @@ namespace Eco.Framework.Impl.Frontside
       get
       {
         AutoSubscribe();
-        IElement result = EcoServiceHelper.GetOclService(this).Evaluate(this, UmlClass.DefaultStringRepresentation);
+        IElement result = EcoServiceHelper.GetOclService(ServiceProvider).Evaluate(this, UmlClass.DefaultStringRepresentation);
         if (result != null && result.AsObject != null)
           return result.AsObject.ToString();
         // An empty string is returned when the class expression yields null.

@@ -127,7 +127,7 @@ namespace Eco.Framework.Impl.Frontside
     public DefaultFrontsidePolicy()
     {
       EnforceStringLength = false;
-      FetchStrategy = FetchStrategy.Lazy;
+      FetchStrategy = FetchStrategy.IdsOnly;
     }
 
     /// <inheritdoc />
@@ -154,7 +154,7 @@ namespace Eco.Framework.Impl.Frontside
 
       // The existence state is set before the persistence state, so the object counts as existent
       // when it is marked New.
-      Cache.SetExistenceState(obj, ExistenceState.Existent);
+      Cache.SetExistenceState(obj, ExistenceState.Existing);
       Cache.SetPersistenceState(obj, PersistenceState.Modified);
       return obj;
     }
@@ -224,7 +224,7 @@ namespace Eco.Framework.Impl.Frontside
       foreach (IStructuralFeature f in assoc.AssociationClass.AllStructuralFeatures)
       {
         IAssociationEnd roe = f as IAssociationEnd;
-        if (roe != null && roe.AssociationEndKind == AssociationEndKind.Owned)
+        if (roe != null && roe.AssociationEndKind == AssociationEndKind.InnerLink)
         {
           if (_end1 == null) _end1 = roe; else _end2 = roe;
         }
@@ -415,8 +415,8 @@ namespace Eco.Framework.Impl.Frontside
           throw new ArgumentException("Objects belong to different EcoSpaces");
       }
       // Either locator may be null; only the non-null ones are checked for removal.
-      if (locator1 != null && cache.GetExistenceState(locator1) == ExistenceState.Removed ||
-          locator2 != null && cache.GetExistenceState(locator2) == ExistenceState.Removed)
+      if (locator1 != null && cache.GetExistenceState(locator1) == ExistenceState.Deleted ||
+          locator2 != null && cache.GetExistenceState(locator2) == ExistenceState.Deleted)
         throw new ArgumentException("Object is already deleted");
     }
   }

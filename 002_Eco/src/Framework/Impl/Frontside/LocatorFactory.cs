@@ -30,7 +30,7 @@ namespace Eco.Framework.Impl.Frontside
                 throw new ArgumentException(
                     string.Format("Object of type {0} does not inherit from type {1}", loopback.GetType().Name, umlClass.ObjectType.FullName));
             DefaultFrontsideLocator locator = new DefaultFrontsideLocator(LocatorOwner, umlClass);
-            locator.LoopBack = loopback;
+            locator.set_LoopBack(loopback);
             ILoopBack2 loopback2 = loopback as ILoopBack2;
             if (loopback2 != null)
                 loopback2.SetContent(locator);

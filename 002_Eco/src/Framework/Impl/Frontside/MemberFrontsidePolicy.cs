@@ -153,10 +153,10 @@ namespace Eco.Framework.Impl.Frontside
             bool junk;
             if (cache.GetIdByLocator(locator).Timestamp == Int32.MaxValue)
                 if (!Feature.IsDerived || Feature.IsReverseDerived)
-                    if (Feature.SaveAction == UmlRt.SaveAction.NEVER)
+                    if (Feature.SaveAction == UmlRt.SaveAction.DbAssign)
                         junk = true;
                     else
-                        junk= Feature.SaveAction == UmlRt.SaveAction.IF_DIRTY &&
+                        junk= Feature.SaveAction == UmlRt.SaveAction.Freeze &&
                                    cache.GetPersistenceState(locator) == PersistenceState.Current;
                 else          // Derived not reverse derived members are read-only
                     junk = true;
@@ -173,7 +173,7 @@ namespace Eco.Framework.Impl.Frontside
             // For an object not yet storable, a RelComp end is fetched through its main
             // association end.
             if (!GetCache().GetIdByLocator(loc).IsStorable)      // TemporaryId is checked here
-                if (Feature is IAssociationEnd && ( (IAssociationEnd)Feature).AssociationEndKind == AssociationEndKind.RelComp)
+                if (Feature is IAssociationEnd && ( (IAssociationEnd)Feature).AssociationEndKind == AssociationEndKind.ToLinkObject)
                     conGetter = ( (IAssociationEnd)Feature).MainAssociationEnd;
             // A member is fetched by index only when it is delayed-fetch; an empty array fetches
             // the object's ordinary members.

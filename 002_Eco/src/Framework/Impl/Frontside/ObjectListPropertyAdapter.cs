@@ -286,7 +286,7 @@ namespace Eco.Framework.Impl.Frontside
             // the objects themselves.
             if (UmlClass.SubTypes.Count == 0)
             {
-                InternalEnsure(FetchStrategy.Objects);
+                InternalEnsure(FetchStrategy.FetchObjects);
             }
             else
             {
