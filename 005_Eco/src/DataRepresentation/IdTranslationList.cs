@@ -30,6 +30,19 @@ namespace Eco.DataRepresentation
             return oldId;
         }
 
+        /// <summary>
+        /// The committed timestamp an update gave the object: the timestamp of its new id, or -1
+        /// when the id has no translation or the new id carries no timestamp.
+        /// </summary>
+        public int TranslateTimestamp(ObjectId oldId)
+        {
+            ObjectId newId;
+            if (oldId != null && m_NewIdByOldId.TryGetValue(oldId, out newId) && newId != null
+                && newId.Timestamp != int.MaxValue)
+                return newId.Timestamp;
+            return -1;
+        }
+
         public ICollection<ObjectId> OldIds
         {
             get { return m_OldIds; }

@@ -99,7 +99,7 @@ namespace Eco.Framework.DefaultImpl
 				{
 					case ChangeKind.All: item = new AllChange(source, this); break;
 					case ChangeKind.LinkConflict: item = new LinkConflict(source, this); break;
-					case ChangeKind.MemberChange: item = new MemberChange(source, this); break;
+					case ChangeKind.MemberChanged: item = new MemberChange(source, this); break;
 					case ChangeKind.ObjectCreated: item = new ObjectCreatedChange(source, this); break;
 					case ChangeKind.ObjectDeleted: item = new ObjectDeletedChange(source, this); break;
 				}
@@ -272,7 +272,7 @@ namespace Eco.Framework.DefaultImpl
 		#region Change classes
 		private abstract class Change : IChange
 		{
-			private ChangeActionKind m_action = ChangeActionKind.None;
+			private ChangeActionKind m_action = ChangeActionKind.Undecided;
 			protected ChangeHandlerImpl m_handler;
 			protected bool m_applied;
 
@@ -332,7 +332,7 @@ namespace Eco.Framework.DefaultImpl
 
 			public override ChangeKind Kind
 			{
-				get { return ChangeKind.MemberChange; }
+				get { return ChangeKind.MemberChanged; }
 			}
 
 			public override IElement ChangedElement
@@ -355,14 +355,14 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
+						case ChangeActionKind.Keep:
 							m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Modified);
 							applied = true;
 							break;
-						case ChangeActionKind.KeepDbValue:
+						case ChangeActionKind.Reread:
 							SingleAssociationEnd sae = DbValue as SingleAssociationEnd;
 							if (!m_feature.IsStoredInObject)
 							{
@@ -383,7 +383,7 @@ namespace Eco.Framework.DefaultImpl
 							}
 							applied = true;
 							break;
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Verify:
 							if (m_handler.Cache.GetMemberPersistenceState(m_locator, m_feature) != PersistenceState.Modified) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForModifiedMembers);
 							sae = DbValue as SingleAssociationEnd;
 							if (sae != null)
@@ -396,7 +396,7 @@ namespace Eco.Framework.DefaultImpl
 								m_handler.Cache.SetFetchedValue(m_locator, m_feature, DbValue);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
+						case ChangeActionKind.Ignore:
 							if (StructuralFeature.FeatureType == FeatureType.Attribute)
 								applied = Object.Equals(m_handler.Cache.GetFetchedValue(m_locator, m_feature), DbValue);
 							else if (StructuralFeature.Multiplicity.IsSingle)
@@ -441,7 +441,7 @@ namespace Eco.Framework.DefaultImpl
 								}
 							}
 							break;
-						case ChangeActionKind.None:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -454,7 +454,7 @@ namespace Eco.Framework.DefaultImpl
 
 			public bool NeedsDbValue
 			{
-				get { return !DbValueAssigned && (Action == ChangeActionKind.UpdateToDbValue || Action == ChangeActionKind.KeepDbValue || Action == ChangeActionKind.KeepOnlyDbValue); }
+				get { return !DbValueAssigned && (Action == ChangeActionKind.Ignore || Action == ChangeActionKind.Reread || Action == ChangeActionKind.Verify); }
 			}
 
 			public override bool IsDirectConflict
@@ -560,18 +560,18 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
+						case ChangeActionKind.Verify:
 							// any object created on server, should now also be created on client, so just ensure existence:
 							m_handler.Cache.GetEnsuredLocatorById(m_id);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
-						case ChangeActionKind.None:
+						case ChangeActionKind.Ignore:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -635,11 +635,11 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
 							// clear all links without conflicts
 							IClass klass = m_handler.Cache.GetUmlClass(m_locator);
 							IStructuralFeatureCollection sfs = klass.AllStructuralFeatures;
@@ -662,13 +662,13 @@ namespace Eco.Framework.DefaultImpl
 							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Verify:
 							if (m_handler.Cache.GetExistenceState(m_locator) != Eco.Cache.ExistenceState.Deleted) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForDeletedObjects);
 							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
-						case ChangeActionKind.None:
+						case ChangeActionKind.Ignore:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -739,11 +739,11 @@ namespace Eco.Framework.DefaultImpl
 					IStructuralFeature oppEnd = m_end.OppositeEnd;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
 							if (m_end.OppositeEnd.Multiplicity.IsSingle)
 							{
 								Locator curr = m_handler.Cache.GetCurrentValue(m_newValue, oppEnd) as Locator;
@@ -758,7 +758,7 @@ namespace Eco.Framework.DefaultImpl
 							if (m_end.OppositeEnd.Multiplicity.IsSingle) m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Verify:
 							if (!IsDirectConflict) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForModifiedMembers);
 							m_handler.Cache.SetFetchedValue(m_locator, m_end, m_newValue);
 							m_handler.Cache.SetCurrentValue(m_locator, m_end, null);
@@ -766,8 +766,8 @@ namespace Eco.Framework.DefaultImpl
 							m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
-						case ChangeActionKind.None:
+						case ChangeActionKind.Ignore:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -845,17 +845,17 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
+						case ChangeActionKind.Verify:
 							// At this point, these actions have no meaning, since no applicable changes should be applied.
 							break;
-						case ChangeActionKind.UpdateToDbValue:
+						case ChangeActionKind.Ignore:
 							// nothing to do, really...
-						case ChangeActionKind.None:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)

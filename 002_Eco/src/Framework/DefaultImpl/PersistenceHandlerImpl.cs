@@ -342,10 +342,10 @@ namespace Eco.Framework.DefaultImpl
           // OnChangeExist features are skipped unless the object is being written as existent, so
           // deleted or unchanged objects do not save them.
           if (feature.Persistent &&
-            (ignoreSaveAction || feature.SaveAction != SaveAction.RuntimeOnly) &&
+            (ignoreSaveAction || feature.SaveAction != SaveAction.DbAssign) &&
             feature.IsStoredInObject &&
             (cache.GetMemberPersistenceState(locator, feature) == PersistenceState.Modified || updateWholeObjects) &&
-            (ignoreSaveAction || feature.SaveAction != SaveAction.OnChangeExist || objectContent.ExistenceState == Eco.DataRepresentation.ExistenceState.Existing))
+            (ignoreSaveAction || feature.SaveAction != SaveAction.Freeze || objectContent.ExistenceState == Eco.DataRepresentation.ExistenceState.Existing))
           { // if the feature should be saved
             // Single-valued association ends are saved as the target's id plus order number; a
             // null target is saved as a null id.
@@ -445,14 +445,14 @@ namespace Eco.Framework.DefaultImpl
         Locator loc = Cache.GetLocatorById(dbchange.ObjectId);
         switch (dbchange.Kind)
         {
-          case DBChange.ChangeKind.Updated:
+          case DBChange.ChangeKind.EmbeddedMembersChanged:
             if (loc != null)
               RetrieveChanges_AddEmbeddedMembers(loc, Cache.GetUmlClass(loc));
             else
               ignoredChanges.Add(dbchange);
             break;
-          case DBChange.ChangeKind.MemberUpdated:
-          case DBChange.ChangeKind.Created:
+          case DBChange.ChangeKind.MembersChanged:
+          case DBChange.ChangeKind.ObjectCreated:
             if (loc != null)
             {
               IClass lClass = Cache.GetUmlClass(loc);
@@ -473,11 +473,11 @@ namespace Eco.Framework.DefaultImpl
             {
               // A Created change for an unknown object is forwarded as a new id; an unknown
               // MemberUpdated is dropped silently.
-              if (dbchange.Kind == DBChange.ChangeKind.Created)
+              if (dbchange.Kind == DBChange.ChangeKind.ObjectCreated)
                 ChangeHandler.AddObjectCreated(dbchange.ObjectId);
             }
             break;
-          case DBChange.ChangeKind.Deleted:
+          case DBChange.ChangeKind.ObjectDeleted:
             if (loc != null)
               ChangeHandler.AddObjectDeleted(loc);
             else

@@ -116,7 +116,7 @@ namespace Eco.Framework.DefaultImpl
           Cache.SetMemberPersistenceState(locator, sf, PersistenceState.Current);
         }
         // On a new object, runtime-only members are reset to Unfetched as they were never stored.
-        if (isNew && sf.SaveAction == SaveAction.RuntimeOnly)
+        if (isNew && sf.SaveAction == SaveAction.DbAssign)
           Cache.SetMemberPersistenceState(locator, sf, PersistenceState.Invalid);
       }
     }

@@ -8,6 +8,7 @@ using Eco.ObjectRepresentation;
 using Eco.UmlRt;
 using Eco.Framework;
 using Eco.Cache;
+using ExistenceState = Eco.Cache.ExistenceState;
 
 namespace Eco.FrameworkImpl.OptimisticLocking {
 	public class OptimisticLockHandler : EcoSpacePartWithTypeSystem, IOptimisticLockHandler {
@@ -199,7 +200,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							IAssociationEnd assocEnd = sf as IAssociationEnd;
 							// Takes the fetched value first in the member-checking modes, but only
 							// if one was fetched, so no fetch is triggered here.
-							if ((mode == OptimisticLockingMode.eolOptimisticMembersDeleted
+							if ((mode == OptimisticLockingMode.AllMembers
 							|| mode == OptimisticLockingMode.ModifiedMembers
 							|| sf.EncouragesOptimisticLockingOnDeletedOnly)
 							&& Cache.GetMemberHasFetchedValue(loc, sf))
@@ -208,7 +209,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							// mode-specific conditions below.
 							if (oldValue == null && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Current) {
 								// if losing old value that points to something, object must be free!
-								if ((mode == OptimisticLockingMode.eolOptimisticMembersDeleted && Cache.GetExistenceState(loc) == ExistenceState.Deleted)
+								if ((mode == OptimisticLockingMode.AllMembers && Cache.GetExistenceState(loc) == ExistenceState.Deleted)
 								|| ((mode == OptimisticLockingMode.ModifiedMembers))
 								|| (sf.EncouragesOptimisticLockingOnDeletedOnly))
 								oldValue = DataBlockConverter.GetDatablockFetchedValue(Cache, loc, sf);
@@ -341,7 +342,7 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 		private bool IsNewObject(Locator Loc) {
 			bool result;
 			if (Cache.GetPersistenceState(Loc) == PersistenceState.Modified) {
-				result = Cache.GetExistenceState(Loc) == ExistenceState.New;
+				result = Cache.GetExistenceState(Loc) == ExistenceState.NotCreated;
 			}
 			else
 			result = (Cache.GetPersistenceState(Loc) == PersistenceState.Transient);
