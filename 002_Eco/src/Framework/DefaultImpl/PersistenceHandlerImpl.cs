@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Eco.UmlRt;
-using Eco.Persistence.Storage;
 using Eco.Cache;
 using Eco.DataRepresentation;
 using Eco.Persistence;
@@ -128,7 +127,7 @@ namespace Eco.Framework.DefaultImpl
         Dictionary<Locator, Locator> hs = new Dictionary<Locator, Locator>();
 
         // Fetch objects
-        Fetch(objects, new int[] { }, FetchStrategy.Horizontal);
+        Fetch(objects, new int[] { }, FetchStrategy.FetchObjects);
 
         // Fill out our hashset with the objects that haven't got its "normal" members fetched
         // and that is unfetched.
@@ -137,10 +136,10 @@ namespace Eco.Framework.DefaultImpl
 
         // Only links kept outside the owning object, persistent, and not link-object ends need a
         // separate fetch; ends stored in the object arrive with the horizontal fetch above.
-        if (!assocEnd.IsStoredInObject && assocEnd.Persistent && assocEnd.AssociationEndKind == AssociationEndKind.None)
+        if (!assocEnd.IsStoredInObject && assocEnd.Persistent && assocEnd.AssociationEndKind == AssociationEndKind.Normal)
         {
           foreach (Locator l in objects)
-            if (Cache.GetMemberPersistenceState(l, assocEnd) == PersistenceState.Unfetched)
+            if (Cache.GetMemberPersistenceState(l, assocEnd) == PersistenceState.Invalid)
               hs[l] = l;
 
           // Only members still Unfetched are asked for, so repeated calls on the same objects do
@@ -150,9 +149,9 @@ namespace Eco.Framework.DefaultImpl
             // When the target type has subtypes the horizontal strategy is used, otherwise
             // vertical.
             if (assocEnd.Type_.SubTypes.Count > 0)
-              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.Horizontal);
+              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.FetchObjects);
             else
-              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.Vertical);
+              Fetch(hs.Keys, new int[] { assocEnd.IndexInAllStructuralFeatures }, FetchStrategy.FetchObjects);
           }
         }
         // The dictionary is reused as a set of link targets that still lack their default members.
@@ -188,7 +187,7 @@ namespace Eco.Framework.DefaultImpl
 
         // fetch objects
         if (hs.Count > 0)
-          Fetch(hs.Keys, new int[] { }, FetchStrategy.Horizontal);
+          Fetch(hs.Keys, new int[] { }, FetchStrategy.FetchObjects);
         return ResultList.Keys;
       }
     }
@@ -212,7 +211,7 @@ namespace Eco.Framework.DefaultImpl
         Locator l = Cache.GetEnsuredLocatorById(ObjId);
         // Ids the store returns for objects already deleted in the cache are dropped from the
         // result.
-        if (Cache.GetExistenceState(l) != Eco.Cache.ExistenceState.Nonexistent)
+        if (Cache.GetExistenceState(l) != Eco.Cache.ExistenceState.Deleted)
           res.Add(l);
       }
       return res;
@@ -326,15 +325,15 @@ namespace Eco.Framework.DefaultImpl
         // The cached timestamp travels with the block so the store can detect concurrent changes.
         objectContent.Timestamp = cache.GetTimestamp(locator);
         // Set exist state
-        if (cache.GetPersistenceState(locator) == PersistenceState.Dirty)
+        if (cache.GetPersistenceState(locator) == PersistenceState.Modified)
         {
-          if (cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Nonexistent)
-            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Nonexistent;
+          if (cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Deleted)
+            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Deleted;
           else
-            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Existent;
+            objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Existing;
         }
         else
-          objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Unknown;
+          objectContent.ExistenceState = Eco.DataRepresentation.ExistenceState.Existing;
 
         IStructuralFeatureCollection features = ((IFeaturedType)cache.GetUmlClass(locator)).AllStructuralFeatures;
         for (int i = 0; i < features.Count; i++)
@@ -343,10 +342,10 @@ namespace Eco.Framework.DefaultImpl
           // OnChangeExist features are skipped unless the object is being written as existent, so
           // deleted or unchanged objects do not save them.
           if (feature.Persistent &&
-            (ignoreSaveAction || feature.SaveAction != SaveAction.RuntimeOnly) &&
+            (ignoreSaveAction || feature.SaveAction != SaveAction.DbAssign) &&
             feature.IsStoredInObject &&
-            (cache.GetMemberPersistenceState(locator, feature) == PersistenceState.Dirty || updateWholeObjects) &&
-            (ignoreSaveAction || feature.SaveAction != SaveAction.OnChangeExist || objectContent.ExistenceState == Eco.DataRepresentation.ExistenceState.Existent))
+            (cache.GetMemberPersistenceState(locator, feature) == PersistenceState.Modified || updateWholeObjects) &&
+            (ignoreSaveAction || feature.SaveAction != SaveAction.Freeze || objectContent.ExistenceState == Eco.DataRepresentation.ExistenceState.Existing))
           { // if the feature should be saved
             // Single-valued association ends are saved as the target's id plus order number; a
             // null target is saved as a null id.
@@ -414,7 +413,7 @@ namespace Eco.Framework.DefaultImpl
       {
         if (sf.IsStoredInObject && sf.Persistent
           && !(sf is IAssociationEnd && ((IAssociationEnd)sf).AssociationEndKind == AssociationEndKind.ToLinkObject)
-          && Cache.GetMemberPersistenceState(l, sf) != PersistenceState.Unfetched)
+          && Cache.GetMemberPersistenceState(l, sf) != PersistenceState.Invalid)
           ChangeHandler.AddMemberChanged(l, sf);
       }
     }
@@ -446,14 +445,14 @@ namespace Eco.Framework.DefaultImpl
         Locator loc = Cache.GetLocatorById(dbchange.ObjectId);
         switch (dbchange.Kind)
         {
-          case DBChange.ChangeKind.Updated:
+          case DBChange.ChangeKind.EmbeddedMembersChanged:
             if (loc != null)
               RetrieveChanges_AddEmbeddedMembers(loc, Cache.GetUmlClass(loc));
             else
               ignoredChanges.Add(dbchange);
             break;
-          case DBChange.ChangeKind.MemberUpdated:
-          case DBChange.ChangeKind.Created:
+          case DBChange.ChangeKind.MembersChanged:
+          case DBChange.ChangeKind.ObjectCreated:
             if (loc != null)
             {
               IClass lClass = Cache.GetUmlClass(loc);
@@ -465,7 +464,7 @@ namespace Eco.Framework.DefaultImpl
                 else
                 {
                   IStructuralFeature sf = ((IFeaturedType)lClass).AllStructuralFeatures[NormalMemberID];
-                  if (Cache.GetMemberPersistenceState(loc, sf) != PersistenceState.Unfetched)
+                  if (Cache.GetMemberPersistenceState(loc, sf) != PersistenceState.Invalid)
                     ChangeHandler.AddMemberChanged(loc, sf);
                 }
               }
@@ -474,11 +473,11 @@ namespace Eco.Framework.DefaultImpl
             {
               // A Created change for an unknown object is forwarded as a new id; an unknown
               // MemberUpdated is dropped silently.
-              if (dbchange.Kind == DBChange.ChangeKind.Created)
+              if (dbchange.Kind == DBChange.ChangeKind.ObjectCreated)
                 ChangeHandler.AddObjectCreated(dbchange.ObjectId);
             }
             break;
-          case DBChange.ChangeKind.Deleted:
+          case DBChange.ChangeKind.ObjectDeleted:
             if (loc != null)
               ChangeHandler.AddObjectDeleted(loc);
             else

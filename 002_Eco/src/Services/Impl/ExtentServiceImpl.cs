@@ -4,7 +4,6 @@ using Eco.Services;
 using Eco.Subscription;
 using Eco.ObjectRepresentation;
 using Eco.Persistence;
-using Eco.Buffers;
 using Eco.UmlRt;
 using Eco.Cache;
 using Eco.ObjectRepresentation.Impl;
@@ -70,7 +69,7 @@ namespace Eco.Services.Impl
 			/// </summary>
 			public override void InternalRemoveAt(int index, bool sendValueChanged)
 			{
-				this[index].Delete();
+				((IObject)this[index]).Delete();
 			}
 
 			public override bool Mutable
@@ -508,7 +507,7 @@ namespace Eco.Services.Impl
 			for (int i = 0; i < allExistingLocators.Length; i++)
 			{
 				Locator loc = allExistingLocators[i];
-				if (Cache.GetExistenceState(loc) == ExistenceState.Exists
+				if (Cache.GetExistenceState(loc) == ExistenceState.Existing
 					&& Cache.GetUmlClass(loc).IsA(fillClass))
 					locators.Add(loc);
 			}
@@ -529,7 +528,7 @@ namespace Eco.Services.Impl
 			foreach (IObjectInstance obj in DirtyListService.AllDirtyObjects())
 			{
 				if (obj.UmlClass.IsA(fillClass)
-					&& Cache.GetExistenceState(ObjectRepresentationProvider.LocatorForIObject(obj)) == ExistenceState.Exists
+					&& Cache.GetExistenceState(ObjectRepresentationProvider.LocatorForIObject(obj)) == ExistenceState.Existing
 					&& !extentList.Contains(obj))
 					extentList.Add(obj);
 			}
@@ -693,10 +692,10 @@ namespace Eco.Services.Impl
 			// Only reacts to locators that are neither New nor an existing persistent object, and
 			// not Unloaded. Objects loaded from storage therefore do not change the extents.
 			if(
-				Cache.GetExistenceState(locator) != ExistenceState.New 
-				&& (Cache.GetExistenceState(locator) != ExistenceState.Exists 
-					|| Cache.GetPersistenceState(locator) != PersistenceState.Persistent)
-				&& Cache.GetPersistenceState(locator) != PersistenceState.Unloaded
+				Cache.GetExistenceState(locator) != ExistenceState.NotCreated 
+				&& (Cache.GetExistenceState(locator) != ExistenceState.Existing 
+					|| Cache.GetPersistenceState(locator) != PersistenceState.Current)
+				&& Cache.GetPersistenceState(locator) != PersistenceState.Invalid
 			  )
 				LocatorAffected(locator);
 		}
@@ -713,7 +712,7 @@ namespace Eco.Services.Impl
 
 		private void LocatorAffected(Locator locator)
 		{
-			bool exists = Cache.GetExistenceState(locator) == ExistenceState.Exists;
+			bool exists = Cache.GetExistenceState(locator) == ExistenceState.Existing;
 			IObjectInstance obj = ObjectRepresentationProvider.IObjectForLocator(locator);
 
 			// Changes to objects from any version other than the current one are ignored.

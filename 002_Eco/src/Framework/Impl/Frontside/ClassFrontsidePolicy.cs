@@ -1,5 +1,4 @@
 using Eco.Cache;
-using Eco.Kernel;
 using Eco.ObjectImplementation;
 using Eco.ObjectRepresentation;
 using Eco.Support;
@@ -103,7 +102,7 @@ namespace Eco.Framework.Impl.Frontside
                         return new DerivedSingleLinkFrontsidePolicy(end, this);
                 }
 
-                if (end.AssociationEndKind == AssociationEndKind.Inner)
+                if (end.AssociationEndKind == AssociationEndKind.ToLinkObject)
                 {
                     if (thisEndIsMulti)
                         return new ToInnerMultiFrontsidePolicy(end, this);
@@ -111,7 +110,7 @@ namespace Eco.Framework.Impl.Frontside
                         return new ToInnerSingleFrontsidePolicy(end, this);
                 }
 
-                if (end.AssociationEndKind == AssociationEndKind.ControlledInner)
+                if (end.AssociationEndKind == AssociationEndKind.InnerLink)
                 {
                     return new InnerLinkFrontsidePolicy(end, this);
                 }
@@ -218,9 +217,9 @@ namespace Eco.Framework.Impl.Frontside
             if (UmlClass.ObjectType == null)
             {
                 ICache cache = GetCache();
-                Locator locator = cache.CreateNewObject(UmlClass);
-                cache.SetExistenceState(locator, ExistenceState.New);
-                cache.SetPersistenceState(locator, PersistenceState.New);
+                DefaultFrontsideLocator locator = (DefaultFrontsideLocator)cache.CreateNewObject(UmlClass);
+                cache.SetExistenceState(locator, ExistenceState.NotCreated);
+                cache.SetPersistenceState(locator, PersistenceState.Modified);
                 locator.LoopbackValid();
                 return locator;
             }

@@ -120,20 +120,20 @@ namespace Eco.Framework.Impl.Frontside
             if (Feature.IsStoredInObject && Feature.Persistent)
             {
                 PersistenceState pState = cache.GetMemberPersistenceState(locator, Feature);
-                if (pState == PersistenceState.CLEAN || pState == PersistenceState.PCLEAN)
-                    cache.SetMemberPersistenceState(locator, Feature, PersistenceState.DIRTY);
+                if (pState == PersistenceState.Current || pState == PersistenceState.Invalid)
+                    cache.SetMemberPersistenceState(locator, Feature, PersistenceState.Modified);
             }
         }
 
         public void EnsureContentsCurrent(Locator locator, FetchStrategy FetchStrategy)
         {
-            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.PCLEAN)
+            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.Invalid)
                 MakeDbCurrent(locator, FetchStrategy);
         }
 
         public void EnsureContentsCurrent(Locator locator)
         {
-            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.PCLEAN)
+            if (GetCache().GetMemberPersistenceState(locator, Feature) == PersistenceState.Invalid)
                 MakeDbCurrent(locator, EffectiveFetchStrategy);
         }
 
@@ -153,11 +153,11 @@ namespace Eco.Framework.Impl.Frontside
             bool junk;
             if (cache.GetIdByLocator(locator).Timestamp == Int32.MaxValue)
                 if (!Feature.IsDerived || Feature.IsReverseDerived)
-                    if (Feature.SaveAction == UmlRt.SaveAction.NEVER)
+                    if (Feature.SaveAction == UmlRt.SaveAction.DbAssign)
                         junk = true;
                     else
-                        junk= Feature.SaveAction == UmlRt.SaveAction.IF_DIRTY &&
-                                   cache.GetPersistenceState(locator) == PersistenceState.CLEAN;
+                        junk= Feature.SaveAction == UmlRt.SaveAction.Freeze &&
+                                   cache.GetPersistenceState(locator) == PersistenceState.Current;
                 else          // Derived not reverse derived members are read-only
                     junk = true;
             else
@@ -173,7 +173,7 @@ namespace Eco.Framework.Impl.Frontside
             // For an object not yet storable, a RelComp end is fetched through its main
             // association end.
             if (!GetCache().GetIdByLocator(loc).IsStorable)      // TemporaryId is checked here
-                if (Feature is IAssociationEnd && ( (IAssociationEnd)Feature).AssociationEndKind == AssociationEndKind.RelComp)
+                if (Feature is IAssociationEnd && ( (IAssociationEnd)Feature).AssociationEndKind == AssociationEndKind.ToLinkObject)
                     conGetter = ( (IAssociationEnd)Feature).MainAssociationEnd;
             // A member is fetched by index only when it is delayed-fetch; an empty array fetches
             // the object's ordinary members.
