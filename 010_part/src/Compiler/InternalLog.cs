@@ -1,4 +1,5 @@
 using System;
+using Core;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
