@@ -399,7 +399,7 @@ namespace Build {
       if (!Directory.Exists(baseOutputPath))
         Directory.CreateDirectory(baseOutputPath);
       // For aximp references a leading "ax" is dropped. "AxMedia" looks for AxInterop.Media.dll.
-      if (String.CompareOrdinal(item.CultureName, "aximp") == 0)
+      if (String.CompareOrdinal(item.WrapperTool, "aximp") == 0)
       {
         String assName = item.AssemblyName;
         if (assName.StartsWith("ax", StringComparison.InvariantCultureIgnoreCase))
@@ -407,8 +407,8 @@ namespace Build {
         baseOutputPath = Path.Combine(baseOutputPath, "AxInterop." + assName + ".dll");
         if (File.Exists(baseOutputPath))
           return baseOutputPath;
-        else if (item.PublicKeyToken != "")
-          return item.PublicKeyToken;
+        else if (item.LastKnownPath != "")
+          return item.LastKnownPath;
         else
           return null;
       }
@@ -418,12 +418,12 @@ namespace Build {
         String assemblyPath, intAssemblyPath;
         // For other COM references the registered primary interop assembly is preferred. Otherwise
         // a generated Interop.<name>.dll is looked for under obj\debug.
-        if (converter.GetPrimaryInteropAssembly(item.ProjectGuid, (int)item.MajorVersion, (int)item.MinorVersion, item.BuildNumber, out assemblyPath, out intAssemblyPath))
+        if (converter.GetPrimaryInteropAssembly(item.Guid, (int)item.VersionMajor, (int)item.VersionMinor, item.Lcid, out assemblyPath, out intAssemblyPath))
         {
           if (intAssemblyPath != null && intAssemblyPath != "")
             return intAssemblyPath;
-          else if (item.PublicKeyToken != "")
-            return item.PublicKeyToken;
+          else if (item.LastKnownPath != "")
+            return item.LastKnownPath;
           else
             return null;
         }
@@ -443,12 +443,12 @@ namespace Build {
       try
       {
         String path = "";
-        switch (item.LinkType)
+        switch (item.Kind)
         {
           case ReferenceKind.Project:
           case ReferenceKind.Reference:
-            if (((IProjectReference)item).Path != "")
-              path = ((IProjectReference)item).Path;
+            if (((IProjectReference)item).OutputPath != "")
+              path = ((IProjectReference)item).OutputPath;
             else
               path = ((IProjectReference)item).AssemblyName;
             break;
@@ -497,7 +497,7 @@ namespace Build {
           return;
         AssemblyReference reference = CreateReference();
         reference.ReferenceName = path;
-        switch (item.LinkType)
+        switch (item.Kind)
         {
           case ReferenceKind.Project:
           case ReferenceKind.Reference:
@@ -544,12 +544,12 @@ namespace Build {
       try
       {
         String path = "";
-        switch (item.LinkType)
+        switch (item.Kind)
         {
           case ReferenceKind.Project:
           case ReferenceKind.Reference:
-            if (((IProjectReference)item).Path != null && ((IProjectReference)item).Path != "")
-              path = ((IProjectReference)item).Path;
+            if (((IProjectReference)item).OutputPath != null && ((IProjectReference)item).OutputPath != "")
+              path = ((IProjectReference)item).OutputPath;
             else
               path = ((IProjectReference)item).AssemblyName;
             break;
@@ -861,12 +861,12 @@ namespace Build {
     }
 
     /// <summary>
-    /// Copying is skipped for DoNotCopy, for a missing source, and when source and target are the
+    /// Copying is skipped for Never, for a missing source, and when source and target are the
     /// same file.
     /// </summary>
     private void CopyProjectFile(IPriraraProjectFile projectFile, String a)
     {
-      if (projectFile.CopyAction == FileCopyAction.DoNotCopy)
+      if (projectFile.CopyAction == FileCopyAction.Never)
         return;
       String fileName = NormalizeSeparators(projectFile.Filename);
       fileName = this.GetFullPath(fileName, !Path.IsPathRooted(fileName));

@@ -59,16 +59,16 @@ namespace Project.References
 
         }
 
-        public ReferenceKind RefType
+        public ReferenceKind Kind
         {
             get
             {
                 // An old project reference id alone is enough to make this a project reference,
                 // even when no project name is set.
                 if (_ProjectReferenceName != "" || _OldProjectReferenceName != "")
-                    return ReferenceKind.IDE;
+                    return ReferenceKind.Project;
                 else
-                    return ReferenceKind.Assembly;
+                    return ReferenceKind.Reference;
             }
         }
 
@@ -154,6 +154,15 @@ namespace Project.References
             get { return _IgnoreVersion; }
             set { _IgnoreVersion = value; }
         }
+
+        /// <summary>
+        /// Where the referenced project is and what it builds; set by whoever adds the reference
+        /// (the IDE knows the referenced project), not stored in the project file.
+        /// </summary>
+        public string ProjectPath { get; set; } = "";
+        public string OutputPath { get; set; } = "";
+        public string Platform { get; set; } = "";
+        public string Configuration { get; set; } = "";
 
         public string FullAssemblyName
         {

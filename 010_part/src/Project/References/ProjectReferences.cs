@@ -29,28 +29,28 @@ public interface IProjectReference : BranoMex.Prirara.Project.IPriraraProjectRef
 [System.Runtime.InteropServices.Guid("A4A09BDB-B0F7-456e-ABF8-F2D530C93FF1")]
 [System.Runtime.InteropServices.ComVisible(true)]
 public enum ReferenceKind : int {
-  Value0 = 0,
-  Value1 = 1,
-  Value2 = 2,
+  Reference = 0,
+  Project = 1,
+  COM = 2,
 }
 
 [System.Runtime.InteropServices.ComVisible(true)]
 [System.Runtime.InteropServices.Guid("8F5C9E85-7CF2-4221-84C1-BE714F00F7A9")]
 public interface IAssemblyReference : BranoMex.Prirara.Project.IPriraraProjectReference {
-  Guid ProjectGuid { get; set; }
+  Guid Guid { get; set; }
   /// <summary>
   /// short and int fields, so each version part must fit its type; a part above 32767 does not fit
-  /// MajorVersion or MinorVersion.
+  /// VersionMajor or VersionMinor.
   /// </summary>
-  short MajorVersion { get; set; }
-  short MinorVersion { get; set; }
-  int BuildNumber { get; set; }
-  string CultureName { get; set; }
-  bool IsRetargetable { get; set; }
+  short VersionMajor { get; set; }
+  short VersionMinor { get; set; }
+  int Lcid { get; set; }
+  string WrapperTool { get; set; }
+  bool Isolated { get; set; }
   /// <summary>
   /// Kept as a string; the format of the token is not checked here.
   /// </summary>
-  string PublicKeyToken { get; set; }
+  string LastKnownPath { get; set; }
 }
 
 public delegate void ItemAddedHandler(object sender, PropertyEventArgs e);

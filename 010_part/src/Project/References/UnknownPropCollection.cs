@@ -5,7 +5,6 @@ using System.Xml;
 
 namespace Project.References;
 
-public delegate void ItemAddedHandler(object sender, PropertyEventArgs e);
 
 /// <summary>
 /// An class used to collec the unknow properties saved in a proj file

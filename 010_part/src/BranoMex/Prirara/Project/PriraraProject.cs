@@ -801,6 +801,23 @@ namespace BranoMex.Prirara.Project
                 return "";
             }
         }
+        /// <summary>
+        /// The build action a file gets when its project entry names none: source files compile,
+        /// resource files are embedded, anything else is content.
+        /// </summary>
+        public static BuildAction ProjectItemTypeDefault(string fileName)
+        {
+            switch (Path.GetExtension(fileName).ToLower())
+            {
+                case ".pas":
+                    return BuildAction.Compile;
+                case ".resx":
+                case ".resources":
+                    return BuildAction.EmbeddedResource;
+                default:
+                    return BuildAction.Content;
+            }
+        }
         public bool ForceToolsVersion35
         {
             get
