@@ -1,0 +1,50 @@
+namespace BranoMex.Prirara.Commandline
+{
+  using System;
+  using BranoMex.Prirara.Project;
+  using global::Project.References;
+
+  /// <summary>
+  /// The compiler's start: reads the command line (CommandLineOptions), makes or loads the project
+  /// and hands it to the build (Program.Build.cs: Build.ProjectCompiler.BuildProject), printing each
+  /// message with ProjectCompiler.FormatErrorForLog. The exit code is 0 after a build without
+  /// errors, 1 for a bad command line, a project that cannot be loaded or a build with errors.
+  /// </summary>
+  public static partial class Program
+  {
+    public static int Main(string[] args)
+    {
+      CommandLineOptions options;
+      PriraraProject project;
+      try
+      {
+        options = CommandLineOptions.Parse(args);
+        project = options.CreateProject();
+      }
+      catch (ArgException e)
+      {
+        Console.Error.WriteLine(e.Message);
+        return 1;
+      }
+      catch (ProjectLoadException e)
+      {
+        Console.Error.WriteLine(e.Message);
+        return 1;
+      }
+      int errorCount = -1;
+      BuildProject(project, options.StopOnFirstError, ref errorCount);
+      if (errorCount < 0)
+      {
+        // Program.Build.cs is left out of this build until Build/ProjectCompiler.cs compiles.
+        Console.Error.WriteLine("The build step (Build.ProjectCompiler) is not part of this build of the compiler.");
+        return 2;
+      }
+      return errorCount == 0 ? 0 : 1;
+    }
+
+    /// <summary>
+    /// Builds the project and sets errorCount to the number of errors reported.
+    /// </summary>
+    static partial void BuildProject(IPriraraProject project, bool stopOnFirstError, ref int errorCount);
+  }
+}
