@@ -1,5 +1,6 @@
 // Message properties the Format* methods of the resource class read but no slice held;
-// each reads the key its CompilerMessageKeys constant names.
+// each reads the key its CompilerMessageKeys constant names (or, for a message no constant names, a key of the
+// same form).
 namespace BranoMex.Prirara.Compiler.Properties {
     public partial class Resources {
         public static string AmbiguousOverload {
@@ -450,6 +451,422 @@ namespace BranoMex.Prirara.Compiler.Properties {
         public static string GenericParameterDoesntValidateOnConstaintsFor {
             get {
                 return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGenericParameterDoesntValidateOnConstaintsFor, resourceCulture);
+            }
+        }
+        public static string CommaExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCommaExpected, resourceCulture);
+            }
+        }
+        public static string ConstantExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcConstantExpected, resourceCulture);
+            }
+        }
+        public static string GenErrorWhileProcessingLicenses2 {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgErrorWhileProcessingLicenses2, resourceCulture);
+            }
+        }
+        public static string GenUnableToCreateAppdomain {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgUnableToCreateAppdomain, resourceCulture);
+            }
+        }
+        public static string GenUnableToParseFileVersion {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgUnableToParseFileVersion, resourceCulture);
+            }
+        }
+        public static string GenUnableToParseProjectVersion {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgUnableToParseProjectVersion, resourceCulture);
+            }
+        }
+        // Read by the code model (009_b).
+        public static string AnonymousType {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.MsgCMAnonymousType, resourceCulture);
+            }
+        }
+        public static string AnonymousTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAnonymousTypeName", resourceCulture);
+            }
+        }
+        public static string AnyTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAnyTypeName", resourceCulture);
+            }
+        }
+        public static string ArrayTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMArrayTypeName", resourceCulture);
+            }
+        }
+        public static string AssertConditionHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAssertConditionHint", resourceCulture);
+            }
+        }
+        public static string AssertHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAssertHint", resourceCulture);
+            }
+        }
+        public static string AssertMessageHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAssertMessageHint", resourceCulture);
+            }
+        }
+        public static string AssertWithMessageHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAssertWithMessageHint", resourceCulture);
+            }
+        }
+        public static string AssignedHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAssignedHint", resourceCulture);
+            }
+        }
+        public static string AssignedValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMAssignedValueHint", resourceCulture);
+            }
+        }
+        public static string ChrHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMChrHint", resourceCulture);
+            }
+        }
+        public static string ChrValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMChrValueHint", resourceCulture);
+            }
+        }
+        public static string DecByHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDecByHint", resourceCulture);
+            }
+        }
+        public static string DecDecrementHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDecDecrementHint", resourceCulture);
+            }
+        }
+        public static string DecHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDecHint", resourceCulture);
+            }
+        }
+        public static string DecVariableHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDecVariableHint", resourceCulture);
+            }
+        }
+        public static string DefaultHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDefaultHint", resourceCulture);
+            }
+        }
+        public static string DefaultTypeHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDefaultTypeHint", resourceCulture);
+            }
+        }
+        public static string DefaultValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDefaultValueHint", resourceCulture);
+            }
+        }
+        public static string DisposeAndNilHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDisposeAndNilHint", resourceCulture);
+            }
+        }
+        public static string DisposeAndNilVariableHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDisposeAndNilVariableHint", resourceCulture);
+            }
+        }
+        public static string DisposeAndNilVariableType {
+            get {
+                return ResourceManagerInstance.GetString("msgCMDisposeAndNilVariableType", resourceCulture);
+            }
+        }
+        public static string ErrBaseAspectsNotLoaded {
+            get {
+                return ResourceManagerInstance.GetString("msgCMErrBaseAspectsNotLoaded", resourceCulture);
+            }
+        }
+        public static string ErrQueryMethodNotFound {
+            get {
+                return ResourceManagerInstance.GetString("msgCMErrQueryMethodNotFound", resourceCulture);
+            }
+        }
+        public static string ExpressionExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.MsgCMExpressionExpected, resourceCulture);
+            }
+        }
+        public static string Field {
+            get {
+                return ResourceManagerInstance.GetString("msgCMField", resourceCulture);
+            }
+        }
+        public static string FutureAssignedHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMFutureAssignedHint", resourceCulture);
+            }
+        }
+        public static string HighHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMHighHint", resourceCulture);
+            }
+        }
+        public static string HighValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMHighValueHint", resourceCulture);
+            }
+        }
+        public static string IifConditionHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIifConditionHint", resourceCulture);
+            }
+        }
+        public static string IifFalseHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIifFalseHint", resourceCulture);
+            }
+        }
+        public static string IifHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIifHint", resourceCulture);
+            }
+        }
+        public static string IifTrueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIifTrueHint", resourceCulture);
+            }
+        }
+        public static string IncByHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIncByHint", resourceCulture);
+            }
+        }
+        public static string IncHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIncHint", resourceCulture);
+            }
+        }
+        public static string IncIncrementHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIncIncrementHint", resourceCulture);
+            }
+        }
+        public static string IncVariableHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIncVariableHint", resourceCulture);
+            }
+        }
+        public static string Indexer {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIndexer", resourceCulture);
+            }
+        }
+        public static string IndexerSetter {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIndexerSetter", resourceCulture);
+            }
+        }
+        public static string InternalError {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgInternalError, resourceCulture);
+            }
+        }
+        public static string IsNotAClassMember {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIsNotAClassMember", resourceCulture);
+            }
+        }
+        public static string IsNotAMember {
+            get {
+                return ResourceManagerInstance.GetString("msgCMIsNotAMember", resourceCulture);
+            }
+        }
+        public static string LengthHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMLengthHint", resourceCulture);
+            }
+        }
+        public static string LengthValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMLengthValueHint", resourceCulture);
+            }
+        }
+        public static string LengthValueTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMLengthValueTypeName", resourceCulture);
+            }
+        }
+        public static string LowHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMLowHint", resourceCulture);
+            }
+        }
+        public static string LowValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMLowValueHint", resourceCulture);
+            }
+        }
+        public static string MemberHasNoType {
+            get {
+                return ResourceManagerInstance.GetString("msgCMMemberHasNoType", resourceCulture);
+            }
+        }
+        public static string MissingCaseLabels {
+            get {
+                return ResourceManagerInstance.GetString("msgCMMissingCaseLabels", resourceCulture);
+            }
+        }
+        public static string ModifierNotAllowed {
+            get {
+                return ResourceManagerInstance.GetString("msgCMModifierNotAllowed", resourceCulture);
+            }
+        }
+        public static string NoCompletionContext {
+            get {
+                return ResourceManagerInstance.GetString("msgCMNoCompletionContext", resourceCulture);
+            }
+        }
+        public static string NoMatchingOverload {
+            get {
+                return ResourceManagerInstance.GetString("msgCMNoMatchingOverload", resourceCulture);
+            }
+        }
+        public static string NoOverloadMatches {
+            get {
+                return ResourceManagerInstance.GetString("msgCMNoOverloadMatches", resourceCulture);
+            }
+        }
+        public static string NullPascalName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMNullPascalName", resourceCulture);
+            }
+        }
+        public static string NullableExpectedError {
+            get {
+                return ResourceManagerInstance.GetString("msgCMNullableExpectedError", resourceCulture);
+            }
+        }
+        public static string NullableTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMNullableTypeName", resourceCulture);
+            }
+        }
+        public static string ObjectArrayTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMObjectArrayTypeName", resourceCulture);
+            }
+        }
+        public static string OrdHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMOrdHint", resourceCulture);
+            }
+        }
+        public static string OrdValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMOrdValueHint", resourceCulture);
+            }
+        }
+        public static string OrdinalTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMOrdinalTypeName", resourceCulture);
+            }
+        }
+        public static string ParameterHasNoType {
+            get {
+                return ResourceManagerInstance.GetString("msgCMParameterHasNoType", resourceCulture);
+            }
+        }
+        public static string ResultHasNoType {
+            get {
+                return ResourceManagerInstance.GetString("msgCMResultHasNoType", resourceCulture);
+            }
+        }
+        public static string SizeOfHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMSizeOfHint", resourceCulture);
+            }
+        }
+        public static string SizeOfValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMSizeOfValueHint", resourceCulture);
+            }
+        }
+        public static string StepTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMStepTypeName", resourceCulture);
+            }
+        }
+        public static string TypeOfHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMTypeOfHint", resourceCulture);
+            }
+        }
+        public static string TypeOfTypeHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMTypeOfTypeHint", resourceCulture);
+            }
+        }
+        public static string TypeParameterTypeName {
+            get {
+                return ResourceManagerInstance.GetString("msgCMTypeParameterTypeName", resourceCulture);
+            }
+        }
+        public static string UnexpectedEndOfSource {
+            get {
+                return ResourceManagerInstance.GetString("msgCMUnexpectedEndOfSource", resourceCulture);
+            }
+        }
+        public static string UnknownIdentifier {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.MsgCMUnknownIdentifier, resourceCulture);
+            }
+        }
+        public static string UnknownNestedType {
+            get {
+                return ResourceManagerInstance.GetString("msgCMUnknownNestedType", resourceCulture);
+            }
+        }
+        public static string UnquoteHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMUnquoteHint", resourceCulture);
+            }
+        }
+        public static string UnquoteValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMUnquoteValueHint", resourceCulture);
+            }
+        }
+        public static string UnquoteValueType {
+            get {
+                return ResourceManagerInstance.GetString("msgCMUnquoteValueType", resourceCulture);
+            }
+        }
+        public static string ValueHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMValueHint", resourceCulture);
+            }
+        }
+        public static string ValueOrDefaultHint {
+            get {
+                return ResourceManagerInstance.GetString("msgCMValueOrDefaultHint", resourceCulture);
+            }
+        }
+        public static string VariableHasNoType {
+            get {
+                return ResourceManagerInstance.GetString("msgCMVariableHasNoType", resourceCulture);
             }
         }
     }
