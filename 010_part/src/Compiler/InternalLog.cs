@@ -112,7 +112,7 @@ public static class InternalLog
         {
             try
             {
-                w.WriteFormatted(message, objects);
+                w.WriteVerbose(message, objects);
             }
             catch { }
         }
