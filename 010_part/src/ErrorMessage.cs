@@ -1,4 +1,6 @@
 using System;
+using Compiler;
+using Metadata;
 using BranoMex.Prirara.Compiler.Properties;
 
 /// <summary>

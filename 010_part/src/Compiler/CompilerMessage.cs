@@ -49,7 +49,7 @@ public abstract class CompilerMessage
     /// </summary>
     public void SetSource(string file, int offset, int line, int column)
     {
-        this.sourceInfo.File = file;
+        this.sourceInfo.FileName = file;
         this.sourceInfo.StartOffset = offset;
         this.sourceInfo.StartLine = line;
         this.sourceInfo.StartColumn = column;

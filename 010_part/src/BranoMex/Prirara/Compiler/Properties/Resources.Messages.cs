@@ -483,6 +483,401 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgUnableToParseProjectVersion, resourceCulture);
             }
         }
+        public static string AbstractEventCannotHaveAddRemoveMember {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAbstractEventCannotHaveAddRemoveMember, resourceCulture);
+            }
+        }
+        public static string AbstractPropertyCannotHaveReadWriteMember {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAbstractPropertyCannotHaveReadWriteMember, resourceCulture);
+            }
+        }
+        public static string AbstractRecord {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAbstractRecord, resourceCulture);
+            }
+        }
+        public static string AccessModifierForImplementsNotAllowedHere {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAccessModifierForImplementsNotAllowedHere, resourceCulture);
+            }
+        }
+        public static string AspectsLibraryNotLoaded {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAspectsLibraryNotLoaded, resourceCulture);
+            }
+        }
+        public static string AsyncMethodCannotHaveResult {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAsyncMethodCannotHaveResult, resourceCulture);
+            }
+        }
+        public static string AsyncMethodCannotHaveVarParams {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAsyncMethodCannotHaveVarParams, resourceCulture);
+            }
+        }
+        public static string AttributePrefixNotAllowedHere {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAttributePrefixNotAllowedHere, resourceCulture);
+            }
+        }
+        public static string AttributeTypeExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAttributeTypeExpected, resourceCulture);
+            }
+        }
+        public static string AttributesCanOnlyBeSpecifiedOnce {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAttributesCanOnlyBeSpecifiedOnce, resourceCulture);
+            }
+        }
+        public static string BeginExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcBeginExpected, resourceCulture);
+            }
+        }
+        public static string ByExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcByExpected, resourceCulture);
+            }
+        }
+        public static string CallExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCallExpected, resourceCulture);
+            }
+        }
+        public static string CannotAbstractOverridenMethod {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotAbstractOverridenMethod, resourceCulture);
+            }
+        }
+        public static string CannotAccessEventField {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotAccessEventField, resourceCulture);
+            }
+        }
+        public static string CannotAddFinalToAbstractOrNonVirtualMethod {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotAddFinalToAbstractOrNonVirtualMethod, resourceCulture);
+            }
+        }
+        public static string CannotApplyAbstract {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplyAbstract, resourceCulture);
+            }
+        }
+        public static string CannotApplyAttribute1 {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplyAttribute1, resourceCulture);
+            }
+        }
+        public static string CannotApplyAttributesToMultipleParameters {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplyAttributesToMultipleParameters, resourceCulture);
+            }
+        }
+        public static string CannotApplyPartial {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplyPartial, resourceCulture);
+            }
+        }
+        public static string CannotApplyReadonly {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplyReadonly, resourceCulture);
+            }
+        }
+        public static string CannotApplySealed {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplySealed, resourceCulture);
+            }
+        }
+        public static string CannotApplyStatic {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplyStatic, resourceCulture);
+            }
+        }
+        public static string CannotApplyUnsafe {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotApplyUnsafe, resourceCulture);
+            }
+        }
+        public static string CannotCallAbstractMethod {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotCallAbstractMethod, resourceCulture);
+            }
+        }
+        public static string CannotCallConstructorTwice {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotCallConstructorTwice, resourceCulture);
+            }
+        }
+        public static string CannotCreateDelegateToConditionalMethod {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotCreateDelegateToConditionalMethod, resourceCulture);
+            }
+        }
+        public static string CannotDeriveElementTypeFromIEnumerable {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotDeriveElementTypeFromIEnumerable, resourceCulture);
+            }
+        }
+        public static string CannotExitFromParallelLoop {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotExitFromParallelLoop, resourceCulture);
+            }
+        }
+        public static string CannotFindDefaultProperty {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotFindDefaultProperty, resourceCulture);
+            }
+        }
+        public static string CannotImplementAbstract {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotImplementAbstract, resourceCulture);
+            }
+        }
+        public static string CannotOverrideWithLowerVisibility {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCannotOverrideWithLowerVisibility, resourceCulture);
+            }
+        }
+        public static string ClassConstructorParameters {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcClassConstructorParameters, resourceCulture);
+            }
+        }
+        public static string ClassRecordOrInterfaceExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcClassRecordOrInterfaceExpected, resourceCulture);
+            }
+        }
+        public static string ClassTypeExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcClassTypeExpected, resourceCulture);
+            }
+        }
+        public static string CloseBlockExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCloseBlockExpected, resourceCulture);
+            }
+        }
+        public static string CloseRoundExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcCloseRoundExpected, resourceCulture);
+            }
+        }
+        public static string ColonExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcColonExpected, resourceCulture);
+            }
+        }
+        public static string ConditionalMethodCannotHaveOutParameters {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcConditionalMethodCannotHaveOutParameters, resourceCulture);
+            }
+        }
+        public static string ConditionalMethodCannotHaveResultType {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcConditionalMethodCannotHaveResultType, resourceCulture);
+            }
+        }
+        public static string ConstructorCallNotValidHere {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcConstructorCallNotValidHere, resourceCulture);
+            }
+        }
+        public static string ConstructorExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcConstructorExpected, resourceCulture);
+            }
+        }
+        public static string ConstructorShouldBeNameless {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcConstructorShouldBeNameless, resourceCulture);
+            }
+        }
+        public static string DefaultParametersHaveToBeDefinedInTheInterfaceSection {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDefaultParametersHaveToBeDefinedInTheInterfaceSection, resourceCulture);
+            }
+        }
+        public static string DefaultValueCannotApplyToMultipleItems {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDefaultValueCannotApplyToMultipleItems, resourceCulture);
+            }
+        }
+        public static string DefaultValuesAreNotEqual {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDefaultValuesAreNotEqual, resourceCulture);
+            }
+        }
+        public static string DefaultValuesCanOnlyBeSpecifiedOnce {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDefaultValuesCanOnlyBeSpecifiedOnce, resourceCulture);
+            }
+        }
+        public static string DelegateExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDelegateExpected, resourceCulture);
+            }
+        }
+        public static string DirectiveNotSupportedHere {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDirectiveNotSupportedHere, resourceCulture);
+            }
+        }
+        public static string DoExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDoExpected, resourceCulture);
+            }
+        }
+        public static string DuplicateExceptType {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDuplicateExceptType, resourceCulture);
+            }
+        }
+        public static string DuplicateGenericConstraint {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDuplicateGenericConstraint, resourceCulture);
+            }
+        }
+        public static string DuplicateXMLComment {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcDuplicateXMLComment, resourceCulture);
+            }
+        }
+        public static string EndExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEndExpected, resourceCulture);
+            }
+        }
+        public static string EndPeriodExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEndPeriodExpected, resourceCulture);
+            }
+        }
+        public static string EnumRequiresIntegerConstant {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEnumRequiresIntegerConstant, resourceCulture);
+            }
+        }
+        public static string EqualsExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEqualsExpected, resourceCulture);
+            }
+        }
+        public static string EventAssignmentExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEventAssignmentExpected, resourceCulture);
+            }
+        }
+        public static string EventMustBeDelegateType {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEventMustBeDelegateType, resourceCulture);
+            }
+        }
+        public static string EventMustHaveAddRemoveMember {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEventMustHaveAddRemoveMember, resourceCulture);
+            }
+        }
+        public static string EventsNotAllowedInReadonlyClasses {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcEventsNotAllowedInReadonlyClasses, resourceCulture);
+            }
+        }
+        public static string ExpressionTypeNotSupportedBySystemExpression {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcExpressionTypeNotSupportedBySystemExpression, resourceCulture);
+            }
+        }
+        public static string ExternalMethodMustBeStatic {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcExternalMethodMustBeStatic, resourceCulture);
+            }
+        }
+        public static string FinalizeIsAReservedName {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcFinalizeIsAReservedName, resourceCulture);
+            }
+        }
+        public static string FinalizerCannotBeStatic {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcFinalizerCannotBeStatic, resourceCulture);
+            }
+        }
+        public static string FinalizerCannotHaveParameters {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcFinalizerCannotHaveParameters, resourceCulture);
+            }
+        }
+        public static string FlagsAttributeIsNotSupported {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcFlagsAttributeIsNotSupported, resourceCulture);
+            }
+        }
+        public static string FunctionDeclarationExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcFunctionDeclarationExpected, resourceCulture);
+            }
+        }
+        public static string GenRecursiveConstructorCall {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgRecursiveConstructorCall, resourceCulture);
+            }
+        }
+        public static string GenericInParametersCanOnlyBeUsedInInputParameters {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGenericInParametersCanOnlyBeUsedInInputParameters, resourceCulture);
+            }
+        }
+        public static string GenericOutParametersCanOnlyBeUsedOutInputParameters {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGenericOutParametersCanOnlyBeUsedOutInputParameters, resourceCulture);
+            }
+        }
+        public static string GenericParameterMismatch {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGenericParameterMismatch, resourceCulture);
+            }
+        }
+        public static string GenericParametersNotExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGenericParametersNotExpected, resourceCulture);
+            }
+        }
+        public static string GenericVarianceOnlyAllowedOnDelegatesAndInterfaces {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGenericVarianceOnlyAllowedOnDelegatesAndInterfaces, resourceCulture);
+            }
+        }
+        public static string GenericsNotSupported {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGenericsNotSupported, resourceCulture);
+            }
+        }
+        public static string GlobalMembersNotAllowed {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGlobalMembersNotAllowed, resourceCulture);
+            }
+        }
+        public static string GreaterExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcGreaterExpected, resourceCulture);
+            }
+        }
+        public static string ArrayExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcArrayExpected, resourceCulture);
+            }
+        }
+        public static string AssignmentExpected {
+            get {
+                return ResourceManagerInstance.GetString(CompilerMessageKeys.EcAssignmentExpected, resourceCulture);
+            }
+        }
         // Read by the code model (009_b).
         public static string AnonymousType {
             get {
