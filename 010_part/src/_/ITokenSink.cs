@@ -1,5 +1,7 @@
 namespace Ⴤ;
 
+using BranoMex.Prirara.TokenWrapper;
+
 public interface ITokenSink {
   /// <summary>
   /// Receives one token per call, in the order the producer emits them.
