@@ -8,7 +8,7 @@ using System.Resources;
 using System.Windows.Forms;
 using SHDocVw;
 
-internal class BrowserForm : Form
+internal partial class BrowserForm : Form
 {
     private StatusBarPanel statusPanel;
     private StatusBarPanel infoPanel;
@@ -242,7 +242,7 @@ internal class BrowserForm : Form
     protected override void OnLoad(EventArgs e)
     {
         base.OnLoad(e);
-        Localizer.Default.TranslateControl(this);
+        Localizer.GetDefault().TranslateControl(this);
     }
 
     private void GoBack(object sender, EventArgs e)
@@ -338,7 +338,7 @@ internal class BrowserForm : Form
             // download message is put back.
             if ((e.Text == null) || (e.Text.Length == 0))
             {
-                this.statusPanel.Text = Localizer.Default.GetStringUsingAttribute("ブラウザで個人情報維持(検索履歴とか入力中の文章とか)はしません");
+                this.statusPanel.Text = Localizer.GetDefault().GetStringUsingAttribute("ブラウザで個人情報維持(検索履歴とか入力中の文章とか)はしません");
             }
         }
     }
@@ -348,11 +348,11 @@ internal class BrowserForm : Form
         if (e.Mode != 0)
         {
             this.browserModePanel.Icon = this.browserIcon;
-            this.browserModePanel.ToolTipText = Localizer.Default.GetStringUsingAttribute("IEでwebをブラウズ");
+            this.browserModePanel.ToolTipText = Localizer.GetDefault().GetStringUsingAttribute("IEでwebをブラウズ");
             return;
         }
         this.browserModePanel.Icon = null;
-        this.browserModePanel.ToolTipText = Localizer.Default.GetStringUsingAttribute("ブラウザでwebをブラウズ");
+        this.browserModePanel.ToolTipText = Localizer.GetDefault().GetStringUsingAttribute("ブラウザでwebをブラウズ");
     }
 
     private void OnBeforeNavigate(string url, int flags, string targetFrameName, ref object postData, string headers, ref bool cancel)
@@ -374,7 +374,7 @@ internal class BrowserForm : Form
             this.progressBar.Value = 0;
             this.progressTimer.Enabled = true;
             this.downloading = true;
-            this.statusPanel.Text = Localizer.Default.GetStringUsingAttribute("ブラウザで個人情報維持(検索履歴とか入力中の文章とか)はしません");
+            this.statusPanel.Text = Localizer.GetDefault().GetStringUsingAttribute("ブラウザで個人情報維持(検索履歴とか入力中の文章とか)はしません");
             try
             {
                 try
@@ -455,11 +455,11 @@ internal class BrowserForm : Form
                             {
                                 fileName = Path.GetFileName(new Uri(this.browser.GetLocationUrl()).AbsolutePath);
                             }
-                            fileName = Path.Combine(Path.GetDirectoryName(this.resources.GetConfig().GetFilePath()), fileName);
+                            fileName = Path.Combine(Path.GetDirectoryName(this.resources.GetCollection().GetFilePath()), fileName);
                             fileName = fileName.Replace("/", "");
                             if (File.Exists(fileName))
                             {
-                                switch (MessageBox.Show(this, Localizer.Default.FormatString("ファイル[{0}]は既に存在しますが、上書きしますか？", new object[] { fileName }), Localizer.Default.GetStringUsingAttribute("上書きを確認しています"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
+                                switch (MessageBox.Show(this, Localizer.GetDefault().FormatString("ファイル[{0}]は既に存在しますが、上書きしますか？", new object[] { fileName }), Localizer.GetDefault().GetStringUsingAttribute("上書きを確認しています"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
                                 {
                                     // Cancel leaves without saving; the finally block still resets
                                     // the download state.
@@ -482,7 +482,7 @@ internal class BrowserForm : Form
                             }
                             config.SaveToFileWithFallback(fileName, true);
                             this.resources.ImportFile(fileName);
-                            if (MessageBox.Show(this, Localizer.Default.FormatString("ファイル[{0}]をブラウザで開きますか？", new object[] { fileName }), Localizer.Default.GetStringUsingAttribute("ファイルを開く、ばい"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                            if (MessageBox.Show(this, Localizer.GetDefault().FormatString("ファイル[{0}]をブラウザで開きますか？", new object[] { fileName }), Localizer.GetDefault().GetStringUsingAttribute("ファイルを開く、ばい"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                             {
                                 try
                                 {
@@ -496,7 +496,7 @@ internal class BrowserForm : Form
                                 }
                                 catch (Exception exception)
                                 {
-                                    MessageBox.Show(this, Localizer.Default.FormatString("ファイルのコピーに失敗しました。\n{0}", new object[] { exception.Message }), "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    MessageBox.Show(this, Localizer.GetDefault().FormatString("ファイルのコピーに失敗しました。\n{0}", new object[] { exception.Message }), "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
                             }
                             // Setting DialogResult closes the form when it was shown modally,
@@ -517,7 +517,7 @@ internal class BrowserForm : Form
                     // Any failure, including the timeout, a bad response or an unparsable body, is
                     // shown to the user instead of being passed up into the browser event.
                     this.progressTimer.Enabled = false;
-                    MessageBox.Show(this, Localizer.Default.FormatString("ファイルのダウンロードに失敗しました。\n{0}", new object[] { exception3.Message }), "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(this, Localizer.GetDefault().FormatString("ファイルのダウンロードに失敗しました。\n{0}", new object[] { exception3.Message }), "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
             finally

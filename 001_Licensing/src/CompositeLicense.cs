@@ -37,9 +37,9 @@ internal abstract class CompositeLicense : LicenseBase
         {
             if (children == null)
             {
-                children = new LicenseList(((LicenseBase)this).a());
+                children = new LicenseList(GetLicense());
             }
-            if (((LicenseBase)this).a() != null && ((LicenseBase)this).a().ai() && !((ILockable)children).a())
+            if (GetLicense() != null && GetLicense().IsLocked() && !((ILockable)children).a())
             {
                 children.b();
             }
@@ -97,7 +97,7 @@ internal abstract class CompositeLicense : LicenseBase
 
     protected bool LoadChildrenFromXml(XmlNode node, string name)
     {
-        if (!this.d(node, name))
+        if (!base.LoadFromXml(node, name))
         {
             return false;
         }
@@ -118,7 +118,7 @@ internal abstract class CompositeLicense : LicenseBase
             loaded = LicenseBase.n(typeName);
             if (loaded != null)
             {
-                loaded.b(((LicenseBase)this).a());
+                loaded.SetLicense(GetLicense());
             }
             // Loading stops at the first child that cannot be created or fails to load, and
             // children added before it stay in the list.
@@ -138,7 +138,7 @@ internal abstract class CompositeLicense : LicenseBase
 
     protected XmlNode SaveChildrenToXml(XmlNode parent, string name)
     {
-        XmlNode node = base.c(parent, name);
+        XmlNode node = base.SaveToXml(parent, name);
         foreach (LicenseBase child in Children)
         {
             XmlNode childNode = child.SaveToXml(node);

@@ -118,7 +118,7 @@ internal class ConfigCollection : CollectionBase, IDisposable, ICloneable {
             if ( lic.k().Contains( keyItem ) || lic.k().Contains( ResourceStrings.a( "ᒓ" ) ) ) {
                 list.Add( lic );
             }
-            else if ( lic.h() >= AppResources.aol && lic.k().Count == 0 ) {
+            else if ( lic.getFileVersion() >= AppResources.aol && lic.k().Count == 0 ) {
                 list.Add( lic );
             }
         }
@@ -130,7 +130,7 @@ internal class ConfigCollection : CollectionBase, IDisposable, ICloneable {
     /// </summary>
     public int IndexOfKey( string key ) {
         for ( int i = 0; i < Count; i++ ) {
-            if ( GetItemAt( i ).F() == key || GetItemAt( i ).D() == key ) {
+            if ( GetItemAt( i ).F() == key || GetItemAt( i ).GetSerialNumber() == key ) {
                 return i;
             }
         }
@@ -525,13 +525,13 @@ internal class ConfigCollection : CollectionBase, IDisposable, ICloneable {
     /// </summary>
     internal static string HashPath( string path ) {
         if ( path == null || path.Length == 0 ) {
-            int hcd = LicenseBase.x( ResourceStrings.a( "" ) );
+            int hcd = LicenseBase.UnsignedHash( ResourceStrings.a( "" ) );
             int gfd = hcd.GetHashCode();
             return gfd.ToString( ResourceStrings.a( "ᓁ" ), System.Globalization.CultureInfo.InvariantCulture );
         }
         // Lowercased with the invariant culture and made absolute first, so different spellings of
         // the same folder give the same name.
-        return ( LicenseBase.x( Path.GetFullPath( path.ToLower( System.Globalization.CultureInfo.InvariantCulture ) ) ) ).ToString( ResourceStrings.a( "ᓁ" ), System.Globalization.CultureInfo.InvariantCulture );
+        return ( LicenseBase.UnsignedHash( Path.GetFullPath( path.ToLower( System.Globalization.CultureInfo.InvariantCulture ) ) ) ).ToString( ResourceStrings.a( "ᓁ" ), System.Globalization.CultureInfo.InvariantCulture );
     }
 
     internal static string ResolveStoragePath( string filename ) {
@@ -587,7 +587,7 @@ internal class ConfigCollection : CollectionBase, IDisposable, ICloneable {
         AppResources item;
         foreach ( AppResources lic in this ) {
             item = new AppResources();
-            item.bi( lic.bj() );
+            item.bi( lic.GetLicenseFile() );
             ret.AddItem( item );
         }
         return ret;

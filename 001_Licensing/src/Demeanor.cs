@@ -15,7 +15,7 @@ using System.Windows.Forms;
 /// Maps an assembly's resource tables to display text. One instance is kept per assembly full name
 /// in the static table.
 /// </summary>
-[ComVisible(false)]sealed class Localizer {
+[ComVisible(false)]sealed partial class Localizer {
 	public Localizer(string name){
 		assemblyName = name;
 	}

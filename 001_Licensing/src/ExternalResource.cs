@@ -54,7 +54,7 @@ class ExternalResource : LicenseBase
 		set
 		{
 			// Every setter calls ReLock before changing state, so an edit comes after the relock.
-			ReLock();
+			EnsureNotLocked();
 			myId = value;
 		}
 	}
@@ -66,7 +66,7 @@ class ExternalResource : LicenseBase
 		}
 		set
 		{
-			ReLock();
+			EnsureNotLocked();
 			// Null or empty clears the URL; any other value must parse as an absolute Uri or the
 			// constructor throws.
 			if (value == null || value.Length == 0)
@@ -87,7 +87,7 @@ class ExternalResource : LicenseBase
 		}
 		set
 		{
-			ReLock();
+			EnsureNotLocked();
 			myOrder = value;
 		}
 	}
@@ -99,7 +99,7 @@ class ExternalResource : LicenseBase
 		}
 		set
 		{
-			ReLock();
+			EnsureNotLocked();
 			string value2 = (value == null) ? null : value.ToLower(CultureInfo.InvariantCulture);
 			if (value != null && (value2.StartsWith("http") || value2.StartsWith("https") || value2.StartsWith("ftp")))
 			{
@@ -119,7 +119,7 @@ class ExternalResource : LicenseBase
 		}
 		set
 		{
-			ReLock();
+			EnsureNotLocked();
 			myIsRequired = value;
 		}
 	}
@@ -180,7 +180,7 @@ class ExternalResource : LicenseBase
 		}
 		// A refused dialog reports the cancellation and leaves the entry unvalidated, so the next
 		// call shows the dialog again.
-		PluginSet.ErrorMessage(Localizer.GetLocalizer().GetStringUsingAttribute("CANCEL_INSTALLATION_MESSAGE"));
+		GetLicense().AddError(Localizer.GetLocalizer().GetStringUsingAttribute("CANCEL_INSTALLATION_MESSAGE"));
 		return(false);
 	}
 
@@ -208,9 +208,9 @@ class ExternalResource : LicenseBase
 		{
 			ImagePath = node.Attributes["ValidationPath"].Value;
 		}
-		// LicenseAccepted is read only when there is no PluginSet or its file version is at least
+		// LicenseAccepted is read only when there is no owning licence or its file version is at least
 		// DmrFixMyPath, matching the condition under which SaveToXml writes it.
-		if (PluginSet == null || PluginSet.getFileVersion() >= AppResources.DmrFixMyPath)
+		if (GetLicense() == null || GetLicense().getFileVersion() >= AppResources.DmrFixMyPath)
 		{
 			if (node.Attributes["LicenseAccepted"] != null)
 			{
@@ -239,21 +239,21 @@ class ExternalResource : LicenseBase
 
         // Older file versions always get ValidationPath, even when empty or null; newer ones only
         // get it when a path is set.
-        if ((PluginSet != null && PluginSet.getFileVersion() < FixMyPath) ||
+        if ((GetLicense() != null && GetLicense().getFileVersion() < FixMyPath) ||
 			(myImagePath != null && myImagePath.Length > 0))
 		{
 			attr = node.OwnerDocument.CreateAttribute("ValidationPath");
 			attr.Value = myImagePath;
 			pnode.Attributes.Append(attr);
 		}
-        if ((PluginSet != null && PluginSet.getFileVersion() < FixMyPath) ||
+        if ((GetLicense() != null && GetLicense().getFileVersion() < FixMyPath) ||
 			(myUrl != null && myUrl.Length > 0))
 		{
 			attr = node.OwnerDocument.CreateAttribute("BasePath");
 			attr.Value = myUrl;
 			pnode.Attributes.Append(attr);
 		}
-		if (PluginSet == null || PluginSet.getFileVersion() >= FixMyPath)
+		if (GetLicense() == null || GetLicense().getFileVersion() >= FixMyPath)
 		{
 			// Only true is written, so a missing attribute loads as the default false.
 			if (this.IsRequired)

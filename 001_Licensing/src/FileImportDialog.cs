@@ -51,8 +51,8 @@ internal class FileImportDialog : System.Windows.Forms.Form {
 
     public FileImportDialog(AppResources resources) {
         this.InitializeComponent();
-        this.sidePanel.BackgroundImage = (System.Drawing.Image)LicenseBase.t(LicenseBase.y(ResourceStrings.a("ᓊᓌᓝᓒᓟᓊᓝᓒᓘᓗᒗᓓᓙᓐ"), typeof(AppResources)), null, new string[0]);
-        Localizer.a().TranslateControl(this);
+        this.sidePanel.BackgroundImage = (System.Drawing.Image)LicenseBase.LoadImage(LicenseBase.y(ResourceStrings.a("ᓊᓌᓝᓒᓟᓊᓝᓒᓘᓗᒗᓓᓙᓐ"), typeof(AppResources)), null, new string[0]);
+        Localizer.GetDefault().TranslateControl(this);
         AboutInfo aboutInfo = SupportInfoAttribute.GetSupportInfo(resources.X());
         this.supportUrlLink.Text = aboutInfo.b;
         this.supportPhoneLabel.Text = aboutInfo.c;
@@ -276,7 +276,7 @@ internal class FileImportDialog : System.Windows.Forms.Form {
         // An empty or missing path is rejected before any target is built, because
         // Path.GetFileName and File.Copy below need an existing source file.
         if (this.locationTextBox.Text == null || this.locationTextBox.Text.Length == 0 || !System.IO.File.Exists(this.locationTextBox.Text)) {
-            System.Windows.Forms.MessageBox.Show(this, Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒮᒼᓈᒶᓞᓜᓝᒼᓎᓕᓎᓌᓝᒵᓘᓌᓊᓝᓒᓘᓗ")), ResourceStrings.a("ᒮᓛᓛᓘᓛ"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+            System.Windows.Forms.MessageBox.Show(this, Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒮᒼᓈᒶᓞᓜᓝᒼᓎᓕᓎᓌᓝᒵᓘᓌᓊᓝᓒᓘᓗ")), ResourceStrings.a("ᒮᓛᓛᓘᓛ"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
             return;
         }
         string targetPath = null;
@@ -286,15 +286,15 @@ internal class FileImportDialog : System.Windows.Forms.Form {
                 // in the chosen folder.
                 targetPath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, System.IO.Path.GetFileName(this.locationTextBox.Text));
             } else {
-                targetPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.appResources.j().c()), System.IO.Path.GetFileName(this.locationTextBox.Text));
+                targetPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.appResources.GetCollection().GetFilePath()), System.IO.Path.GetFileName(this.locationTextBox.Text));
             }
         } else {
-            targetPath = System.IO.Path.Combine(AppResources.aA(), System.IO.Path.GetFileName(this.locationTextBox.Text));
+            targetPath = System.IO.Path.Combine(AppResources.GetApplicationDataDirectory(), System.IO.Path.GetFileName(this.locationTextBox.Text));
         }
         if (System.IO.File.Exists(targetPath)) {
-            switch (System.Windows.Forms.MessageBox.Show(this, Localizer.a().FormatString(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎ"), new object[] {
+            switch (System.Windows.Forms.MessageBox.Show(this, Localizer.GetDefault().FormatString(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎ"), new object[] {
         this.saveFileDialog.FileName
-    }), Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎᒽᓒᓝᓕᓎ")), System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.Windows.Forms.MessageBoxIcon.Question)) {
+    }), Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎᒽᓒᓝᓕᓎ")), System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.Windows.Forms.MessageBoxIcon.Question)) {
             // Cancel stops the import. Yes falls through to the copy below with the existing
             // target path, which File.Copy then overwrites.
             case System.Windows.Forms.DialogResult.Cancel: {
@@ -324,10 +324,10 @@ internal class FileImportDialog : System.Windows.Forms.Form {
             // Overwrite is true because a clash was already confirmed with the user above; with
             // false, choosing Yes would throw IOException.
             System.IO.File.Copy(this.locationTextBox.Text, targetPath, true);
-            this.appResources.ab(targetPath);
+            this.appResources.ImportFile(targetPath);
             this.DialogResult = System.Windows.Forms.DialogResult.OK;
         } catch (System.Exception exception) {
-            System.Windows.Forms.MessageBox.Show(this, Localizer.a().FormatString(ResourceStrings.a("ᒮᒼᓈᒬᓘᓞᓕᓍᒷᓘᓝᒬᓘᓙᓢ"), new object[] {
+            System.Windows.Forms.MessageBox.Show(this, Localizer.GetDefault().FormatString(ResourceStrings.a("ᒮᒼᓈᒬᓘᓞᓕᓍᒷᓘᓝᒬᓘᓙᓢ"), new object[] {
         exception.Message
     }), ResourceStrings.a("ᒮᓛᓛᓘᓛ"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
         }

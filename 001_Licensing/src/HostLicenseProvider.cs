@@ -47,7 +47,7 @@ internal class HostLicenseProvider : LicenseBase
     /// </summary>
     public StringCollection AllowedHosts()
     {
-        if (base.GetResources() != null && base.GetResources().IsLocked())
+        if (base.GetLicense() != null && base.GetLicense().IsLocked())
         {
             StringCollection collection = new StringCollection();
             foreach (string s in this.allowedHosts)
@@ -69,7 +69,7 @@ internal class HostLicenseProvider : LicenseBase
 
     public void SetAllowedAddress(IPAddress value)
     {
-        this.EnsureWritable();
+        this.EnsureNotLocked();
         this.allowedAddress = value;
     }
 
@@ -147,7 +147,7 @@ internal class HostLicenseProvider : LicenseBase
             }
         }
 
-        base.GetResources().SetError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒭᓘᓖᓊᓒᓗ"), new object[] { HttpContext.Current.Request.Url.Host }));
+        base.GetLicense().AddError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒭᓘᓖᓊᓒᓗ"), new object[] { HttpContext.Current.Request.Url.Host }));
         return false;
     }
 
@@ -163,7 +163,7 @@ internal class HostLicenseProvider : LicenseBase
 
         // The key joins the instance id and request host, so each provider instance records its
         // own result per host within one request.
-        string keyname = ResourceStrings.Get("ᓁᓑᓎᓘᒗᒵᓒᓌᓎᓗᓜᓒᓗᓐᒗᒭᓘᓖᓊᓒᓗᒵᓒᓖᓒᓝ") + base.GetResources().GetInstanceId() + host;
+        string keyname = ResourceStrings.Get("ᓁᓑᓎᓘᒗᒵᓒᓌᓎᓗᓜᓒᓗᓐᒗᒭᓘᓖᓊᓒᓗᒵᓒᓖᓒᓝ") + base.GetLicense().GetInstanceId() + host;
 
         // A value stored earlier in this request that differs from the success marker makes the
         // grant throw at once, without matching hosts again.
@@ -183,8 +183,8 @@ internal class HostLicenseProvider : LicenseBase
             }
         }
 
-        base.GetResources().SetError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒭᓘᓖᓊᓒᓗ"), new object[] { HttpContext.Current.Request.Url.Host }));
-        throw new LicenseException(type, instance, base.GetResources().GetError());
+        base.GetLicense().AddError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒭᓘᓖᓊᓒᓗ"), new object[] { HttpContext.Current.Request.Url.Host }));
+        throw new LicenseException(type, instance, base.GetLicense().GetError());
 
     }
 

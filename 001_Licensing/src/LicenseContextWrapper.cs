@@ -7,7 +7,7 @@ using System.Reflection;
 /// Passes usage mode, saved keys and services through to the wrapped context and adds a cache that
 /// callers switch on and off.
 /// </summary>
-internal class LicenseContextWrapper : LicenseContext {
+internal partial class LicenseContextWrapper : LicenseContext {
     LicenseContext baseContext;
 
     /// <summary>

@@ -78,14 +78,14 @@ internal sealed partial class LicenseSigner : IDisposable
 				BigNumber sample = new BigNumber(18446744073709551615uL);
 				BigNumber encrypted = sample.btx(PublicExponent, Modulus);
 				BigNumber decrypted = encrypted.btx(PrivateExponent, Modulus);
-				if (BigNumber.b(sample, decrypted))
+				if (sample != decrypted)
 				{
 					return false;
 				}
 				sample = new BigNumber(9223372036854775807uL);
 				encrypted = sample.btx(PublicExponent, Modulus);
 				decrypted = encrypted.btx(PrivateExponent, Modulus);
-				if (BigNumber.b(sample, decrypted))
+				if (sample != decrypted)
 				{
 					return false;
 				}
@@ -552,7 +552,7 @@ internal sealed partial class LicenseSigner : IDisposable
 			Initialize(generateKey: true);
 		}
 		DemandAccess();
-		license.H()[ResourceStrings.a("ᓈᓈᓁᒵᓈᒹᒻᒸ")] = ResourceStrings.a("ᒽᒻᒾᒮ");
+		license.GetProperties()[ResourceStrings.a("ᓈᓈᓁᒵᓈᒹᒻᒸ")] = ResourceStrings.a("ᒽᒻᒾᒮ");
 		string s = GetSignedContent(license);
 		license.g(Convert.ToBase64String(SignBytes(Encoding.UTF8.GetBytes(s))));
 	}
@@ -781,7 +781,7 @@ internal sealed partial class LicenseSigner : IDisposable
 			throw new CryptographicException(ResourceStrings.a("ᒭᓎᓌᓛᓢᓙᓝᓒᓘᓗᒉᓎᓛᓛᓘᓛᒗ"));
 		}
 		BigNumber encrypted = new BigNumber(block);
-		if (BigNumber.c(encrypted, key.Modulus))
+		if (encrypted >= key.Modulus)
 		{
 			throw new CryptographicException(ResourceStrings.a("ᒭᓎᓌᓛᓢᓙᓝᓒᓘᓗᒉᓎᓛᓛᓘᓛᒗ"));
 		}
@@ -845,7 +845,7 @@ internal sealed partial class LicenseSigner : IDisposable
 				text = item.Attributes[ResourceStrings.a("ᓗᓎᓝᒽᓢᓙᓎ")].Value;
 			}
 			limit = LicenseBase.n(text);
-			limit.b(license);
+			limit.SetLicense(license);
 			if (limit != null && limit.UnprotectedAttributes != null)
 			{
 				string[] array = limit.UnprotectedAttributes.Split(',');
@@ -866,7 +866,7 @@ internal sealed partial class LicenseSigner : IDisposable
 		string text = null;
 		if (!Path.IsPathRooted(fileName))
 		{
-			text = Path.GetFullPath(string.Format(CultureInfo.InvariantCulture, ResourceStrings.a("ᓤᒙᓦᓅᓤᒚᓦ"), (directory != null) ? directory : AppResources.@as(), fileName));
+			text = Path.GetFullPath(string.Format(CultureInfo.InvariantCulture, ResourceStrings.a("ᓤᒙᓦᓅᓤᒚᓦ"), (directory != null) ? directory : AppResources.GetDefaultCultureName(), fileName));
 		}
 		else
 		{
@@ -933,7 +933,7 @@ internal sealed partial class LicenseSigner : IDisposable
 		}
 		if (signer == null)
 		{
-			throw new LicenseException(type, null, Localizer.a().FormatString(ResourceStrings.a("ᒮᓈᒷᓘᒹᓞᓋᓕᓒᓌᒴᓎᓢ"), type.Assembly.GetName().Name, type.Namespace, type.Assembly.GetName().Name));
+			throw new LicenseException(type, null, Localizer.GetDefault().FormatString(ResourceStrings.a("ᒮᓈᒷᓘᒹᓞᓋᓕᓒᓌᒴᓎᓢ"), type.Assembly.GetName().Name, type.Namespace, type.Assembly.GetName().Name));
 		}
 		signerCache[type.Assembly.FullName] = signer;
 		return signer;
@@ -949,7 +949,7 @@ internal sealed partial class LicenseSigner : IDisposable
 
 	public string FormatKey(AppResources license, KeyFormat format, int[] groups, int seed)
 	{
-		return FormatKey(license.D(), format, groups, seed);
+		return FormatKey(license.GetSerialNumber(), format, groups, seed);
 	}
 
 	public string FormatKeyWith(AppResources license, KeyFormat format, int seed)
@@ -988,8 +988,8 @@ internal sealed partial class LicenseSigner : IDisposable
 
 	public static string GenerateSerial(AppResources license)
 	{
-		string b = BuildInfo.a().e(license.h());
-		uint num = (uint)(LicenseBase.x(b) & 0x3FFFFFFF);
+		string b = BuildInfo.GetInstance().e(license.getFileVersion());
+		uint num = (uint)(LicenseBase.UnsignedHash(b) & 0x3FFFFFFF);
 		uint num2 = 0u;
 		num = ((num ^ num2) & 0xFF) | ((num ^ (num2 << 8)) & 0xFF00) | ((num ^ (num2 << 16)) & 0xFF0000) | ((num ^ (num2 << 24)) & 0xFF000000);
 		string path = ResourceStrings.a("ᒙᒙᒙᒙᒙᒙᒙᒙᒙᒙ") + num.ToString(CultureInfo.InvariantCulture);
@@ -1015,18 +1015,18 @@ internal sealed partial class LicenseSigner : IDisposable
 
 	public bool CheckSerial(string serial, string activationKey)
 	{
-		return ValidateKey((string)null, activationKey, LicenseBase.x(serial) & 0x3FFFFFFF, LicenseBase.x(serial) & 0x3FFFFFFF, 8);
+		return ValidateKey((string)null, activationKey, LicenseBase.UnsignedHash(serial) & 0x3FFFFFFF, LicenseBase.UnsignedHash(serial) & 0x3FFFFFFF, 8);
 	}
 
 	public bool ValidateKey(AppResources license, string activationKey)
 	{
-		return ValidateKey(license.D(), activationKey, license.u(), license.w(), license.B());
+		return ValidateKey(license.GetSerialNumber(), activationKey, license.u(), license.w(), license.B());
 	}
 
 	public int GetKeyCode(AppResources license, string activationKey)
 	{
 		KeyFormat format;
-		return DecodeKey(license.D(), activationKey, out format);
+		return DecodeKey(license.GetSerialNumber(), activationKey, out format);
 	}
 
 	private BigNumber DecodeSerial(string text, RsaKey rsaKey)

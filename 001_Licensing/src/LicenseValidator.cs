@@ -25,7 +25,7 @@ internal class ClickOnceValidator : LicenseBase
 		}
 		set
 		{
-			e();
+			EnsureNotLocked();
 			enabled = value;
 		}
 	}
@@ -38,7 +38,7 @@ internal class ClickOnceValidator : LicenseBase
 		}
 		set
 		{
-			e();
+			EnsureNotLocked();
 			restricted = value;
 		}
 	}
@@ -47,7 +47,7 @@ internal class ClickOnceValidator : LicenseBase
     {
         get
         {
-            return Localizer.a().GetStringUsingAttribute( ResourceStrings.a( "ᒶᒪᒼᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ" ) );
+            return Localizer.GetDefault().GetStringUsingAttribute( ResourceStrings.a( "ᒶᒪᒼᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ" ) );
         }
     }
 
@@ -61,17 +61,17 @@ internal class ClickOnceValidator : LicenseBase
 
 	public override bool Validate( LicenseContext context, Type type, object instance )
 	{
-		if( AppResources.ar() )
+		if( AppResources.IsWebApplication() )
 		{
 			if( !enabled )
 			{
-				base.a().W( Localizer.a().FormatString( ResourceStrings.a( "ᒮᓈᒷᓘᓝᒪᓕᓕᓘᓠᓎᓍᒸᓗᒼᓎᓛᓟᓎᓛ" ), new object[0] ) );
+				base.GetLicense().AddError( Localizer.GetDefault().FormatString( ResourceStrings.a( "ᒮᓈᒷᓘᓝᒪᓕᓕᓘᓠᓎᓍᒸᓗᒼᓎᓛᓟᓎᓛ" ), new object[0] ) );
 				return false;
 			}
 		}
 		else if( restricted )
 		{
-            base.a().W( Localizer.a().FormatString( ResourceStrings.a( "ᒮᓈᒶᓞᓜᓝᒫᓎᒸᓗᒼᓎᓛᓟᓎᓛ" ), new object[0] ) );
+            base.GetLicense().AddError( Localizer.GetDefault().FormatString( ResourceStrings.a( "ᒮᓈᒶᓞᓜᓝᒫᓎᒸᓗᒼᓎᓛᓟᓎᓛ" ), new object[0] ) );
 			return false;
         }			
 
@@ -120,7 +120,7 @@ internal class ClickOnceValidator : LicenseBase
 
 	public override string GetDetailsDescription()
 	{
-		Localizer localizer = Localizer.a();
+		Localizer localizer = Localizer.GetDefault();
 		string key = ResourceStrings.a( "ᒶᒪᒼᒵᓈᒭᓎᓝᓊᓒᓕᓎᓍᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ" );
 		object[] args = new object[] { enabled, restricted };
 		return localizer.FormatString( key, args );
@@ -133,7 +133,7 @@ internal class TerminalServicesValidator : LicenseBase
     {
         get
         {
-            return Localizer.a().GetStringUsingAttribute( ResourceStrings.a( "ᒶᒵᒬᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ" ) );
+            return Localizer.GetDefault().GetStringUsingAttribute( ResourceStrings.a( "ᒶᒵᒬᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ" ) );
         }
     }
 
@@ -147,7 +147,7 @@ internal class TerminalServicesValidator : LicenseBase
 
 	public override bool Validate( LicenseContext context, Type type, object instance )
 	{
-		if( !AppResources.ar() )
+		if( !AppResources.IsWebApplication() )
 			return true;
 
 		if( System.Web.HttpContext.Current.Request.ServerVariables[ ResourceStrings.a( "ᒵᒸᒬᒪᒵᓈᒪᒭᒭᒻ" ) ] == ResourceStrings.a( "ᒚᒛᒠᒗᒙᒗᒙᒗᒚ" ) )
@@ -155,7 +155,7 @@ internal class TerminalServicesValidator : LicenseBase
 			return true;
 		}
 
-        this.a().W( Localizer.a().GetStringUsingAttribute( ResourceStrings.a( "ᒮᓈᒷᓘᓝᒵᓘᓌᓊᓕ" ) ) );
+        this.GetLicense().AddError( Localizer.GetDefault().GetStringUsingAttribute( ResourceStrings.a( "ᒮᓈᒷᓘᓝᒵᓘᓌᓊᓕ" ) ) );
 		return false;
 	}
 
@@ -164,7 +164,7 @@ internal class TerminalServicesValidator : LicenseBase
 		if( Validate( context, type, instance ) )
 			return;
 
-		throw new LicenseException( type, instance, Localizer.a().GetStringUsingAttribute( ResourceStrings.a( "ᒮᓈᒷᓘᓝᒵᓘᓌᓊᓕ" ) ) );
+		throw new LicenseException( type, instance, Localizer.GetDefault().GetStringUsingAttribute( ResourceStrings.a( "ᒮᓈᒷᓘᓝᒵᓘᓌᓊᓕ" ) ) );
 	}
 
 	public override bool LoadFromXml( System.Xml.XmlNode xml )

@@ -11,7 +11,7 @@ internal class PrioritizedLicense : CompositeLicense
 {
     public override string Description
     {
-        get { return Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒶᒪᒷᒭᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
+        get { return Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒶᒪᒷᒭᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
     }
 
     public override string Name
@@ -35,9 +35,9 @@ internal class PrioritizedLicense : CompositeLicense
         // validated.
         foreach (LicenseBase child in Children)
         {
-            if (child.a() == null)
+            if (child.GetLicense() == null)
             {
-                child.b(((LicenseBase)this).a());
+                child.SetLicense(GetLicense());
             }
             if (child.IsGui)
             {

@@ -62,7 +62,7 @@ internal class RemoteLicenseProvider : LicenseBase
 
     public void SetProductId(int value)
     {
-        this.EnsureWritable();
+        this.EnsureNotLocked();
         this.productId = value;
     }
 
@@ -73,7 +73,7 @@ internal class RemoteLicenseProvider : LicenseBase
 
     public void SetRevision(int value)
     {
-        this.EnsureWritable();
+        this.EnsureNotLocked();
         this.revision = value;
     }
 
@@ -102,7 +102,7 @@ internal class RemoteLicenseProvider : LicenseBase
             }
             if (!u2.CheckToken(RemoteLicenseProvider.token, type.FullName))
             {
-                base.GetResources().SetError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒪᓙᓙᒵᓒᓖᓒᓝᒻᓎᓊᓌᓑᓎᓍ"), new object[] { this.ProductId() }));
+                base.GetLicense().AddError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒪᓙᓙᒵᓒᓖᓒᓝᒻᓎᓊᓌᓑᓎᓍ"), new object[] { this.ProductId() }));
                 return false;
             }
             return true;
@@ -120,7 +120,7 @@ internal class RemoteLicenseProvider : LicenseBase
         // already set it.
         if (!u2.CheckToken(RemoteLicenseProvider.token, type.FullName))
         {
-            base.GetResources().SetError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒪᓙᓙᒵᓒᓖᓒᓝᒻᓎᓊᓌᓑᓎᓍ"), new object[] { this.ProductId() }));
+            base.GetLicense().AddError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒪᓙᓙᒵᓒᓖᓒᓝᒻᓎᓊᓌᓑᓎᓍ"), new object[] { this.ProductId() }));
             return false;
         }
         return true;

@@ -41,7 +41,7 @@ internal class SetupForm : Form
     public SetupForm(ExternalResource externalResource)
     {
         InitializeComponent();
-        Localizer.a().TranslateControl((Control)this);
+        Localizer.GetDefault().TranslateControl((Control)this);
         if (Form.ActiveForm != null)
         {
             Icon = Form.ActiveForm.Icon;
@@ -64,7 +64,7 @@ internal class SetupForm : Form
         {
             buyButton.Visible = false;
         }
-        if (((LicenseBase)externalResource).a().R())
+        if (((LicenseBase)externalResource).GetLicense().R())
         {
             websiteLink.Text = ResourceStrings.a("kB[7#h$H=RK1,:Q8;");
         }
@@ -85,11 +85,11 @@ internal class SetupForm : Form
     /// </summary>
     protected override void OnLoad(EventArgs e)
     {
-        AboutInfo info = SupportInfoAttribute.GetSupportInfo(((LicenseBase)resource).a().X());
+        AboutInfo info = SupportInfoAttribute.GetSupportInfo(((LicenseBase)resource).GetLicense().X());
         if (pictureBox.Image == null)
         {
             pictureBox.SendToBack();
-            defaultPanel.BackgroundImage = (Image)LicenseBase.t(ResourceStrings.a("ᓁᓑᓎᓘᒗᒵᓒᓌᓎᓗᓜᓒᓗᓐᒗᓐᓞᓒᓜᓙᓕᓊᓜᓑᒗᓓᓙᓐᒕᓁᓑᓎᓘᒗᒵᓒᓌᓎᓗᓜᓒᓗᓐ"), null, new string[0]);
+            defaultPanel.BackgroundImage = (Image)LicenseBase.LoadImage(ResourceStrings.a("ᓁᓑᓎᓘᒗᒵᓒᓌᓎᓗᓜᓒᓗᓐᒗᓐᓞᓒᓜᓙᓕᓊᓜᓑᒗᓓᓙᓐᒕᓁᓑᓎᓘᒗᒵᓒᓌᓎᓗᓜᓒᓗᓐ"), null, new string[0]);
             // The company line is shown only when the support info's name differs from this fixed
             // string.
             if (info.a != ResourceStrings.a("ᓝᓑᓎᒉᓖᓊᓗᓞᓏᓊᓌᓝᓞᓛᓎᓛ"))
@@ -317,8 +317,8 @@ internal class SetupForm : Form
         string fmt = ResourceStrings.a("ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛᒦᓤᒙᓦᒏᓙᓛᓘᓏᓒᓕᓎᒱᓊᓜᓑᒦᓤᒚᓦᒏᓌᓞᓕᓝᓞᓛᓎᒦᓤᒛᓦ");
         BrowserForm dialog;
         object[] args = new object[3];
-        args[0] = System.Web.HttpUtility.UrlEncode(((LicenseBase)resource).a().F());
-        args[1] = System.Web.HttpUtility.UrlEncode(BuildInfo.a().f());
+        args[0] = System.Web.HttpUtility.UrlEncode(((LicenseBase)resource).GetLicense().F());
+        args[1] = System.Web.HttpUtility.UrlEncode(BuildInfo.GetInstance().f());
         args[2] = CultureInfo.CurrentUICulture.Name;
         // The query values are URL-encoded and formatted with the invariant culture, so the string
         // does not depend on the user's locale.
@@ -327,7 +327,7 @@ internal class SetupForm : Form
         // closes this form with Cancel.
         if (resource.IsRequired)
         {
-            dialog = new BrowserForm(str, ((LicenseBase)resource).a());
+            dialog = new BrowserForm(str, ((LicenseBase)resource).GetLicense());
             try
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
@@ -345,17 +345,17 @@ internal class SetupForm : Form
             // Otherwise the system browser is opened, and the user may then pick the bought
             // license file to install.
             Process.Start(str);
-            if (MessageBox.Show(this, Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒶᒽᓈᒫᒷᓀᓊᓛᓗᓒᓗᓐ")),
-                Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒶᒽᓈᒫᒷᓀᓊᓛᓗᓒᓗᓐᒽᓒᓝᓕᓎ")), MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK
+            if (MessageBox.Show(this, Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒶᒽᓈᒫᒷᓀᓊᓛᓗᓒᓗᓐ")),
+                Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒶᒽᓈᒫᒷᓀᓊᓛᓗᓒᓗᓐᒽᓒᓝᓕᓎ")), MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK
                 && openLicenseDialog.ShowDialog(this) == DialogResult.OK)
             {
                 // The chosen file is copied under its own file name into the folder of the current
                 // license path.
-                saveLicenseDialog.FileName = Path.GetDirectoryName(((LicenseBase)resource).a().j().c()) + ResourceStrings.a("ᓅ") + Path.GetFileName(openLicenseDialog.FileName);
+                saveLicenseDialog.FileName = Path.GetDirectoryName(((LicenseBase)resource).GetLicense().GetCollection().GetFilePath()) + ResourceStrings.a("ᓅ") + Path.GetFileName(openLicenseDialog.FileName);
                 if (File.Exists(saveLicenseDialog.FileName))
                 {
-                    string msg = Localizer.a().FormatString(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎ"), new object[] { saveLicenseDialog.FileName });
-                    DialogResult answer = MessageBox.Show(this, msg, Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎᒽᓒᓝᓕᓎ")), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+                    string msg = Localizer.GetDefault().FormatString(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎ"), new object[] { saveLicenseDialog.FileName });
+                    DialogResult answer = MessageBox.Show(this, msg, Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒶᓈᒵᓒᓌᓎᓗᓜᓎᒮᓡᓒᓜᓝᓜᒸᓟᓎᓛᓠᓛᓒᓝᓎᒽᓒᓝᓕᓎ")), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                     // Cancel abandons the install; No lets the user choose another target, and
                     // closing that dialog also abandons it; Yes overwrites.
                     if (answer == DialogResult.Cancel)
@@ -374,14 +374,14 @@ internal class SetupForm : Form
                     File.Copy(openLicenseDialog.FileName, saveLicenseDialog.FileName, true);
                 }
                 DialogResult = DialogResult.Cancel;
-                ((LicenseBase)resource).a().ab(openLicenseDialog.FileName);
+                ((LicenseBase)resource).GetLicense().ImportFile(openLicenseDialog.FileName);
             }
         }
     }
 
     private void OnImportLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
     {
-        using (FileImportDialog dialog = new FileImportDialog(((LicenseBase)resource).a()))
+        using (FileImportDialog dialog = new FileImportDialog(((LicenseBase)resource).GetLicense()))
         {
             dialog.Owner = this;
             if (dialog.ShowDialog(this) == DialogResult.OK)
@@ -399,10 +399,10 @@ internal class SetupForm : Form
     private void OnTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
         secondsLeft--;
-        continueButton.Text = Localizer.a().FormatString(ResourceStrings.a("ᒾᒲᒫᓈᒬᓘᓗᓝᓒᓗᓞᓒᓗᓐ"), new object[] { secondsLeft });
+        continueButton.Text = Localizer.GetDefault().FormatString(ResourceStrings.a("ᒾᒲᒫᓈᒬᓘᓗᓝᓒᓗᓞᓒᓗᓐ"), new object[] { secondsLeft });
         if (secondsLeft < 1)
         {
-            continueButton.Text = Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒾᒲᓈᒬᓘᓗᓝᓒᓗᓞᓎ"));
+            continueButton.Text = Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒾᒲᓈᒬᓘᓗᓝᓒᓗᓞᓎ"));
             continueButton.Enabled = true;
             countdownTimer.Enabled = false;
         }

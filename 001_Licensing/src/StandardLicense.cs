@@ -10,7 +10,7 @@ internal class StandardLicense : LicenseBase
 {
     public override string Description
     {
-        get { return Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒶᒭᒽᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
+        get { return Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒶᒭᒽᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
     }
 
     public override string Name
@@ -25,7 +25,7 @@ internal class StandardLicense : LicenseBase
         {
             return true;
         }
-        a().W(Localizer.a().GetStringUsingAttribute(ResourceStrings.a("ᒮᓈᒭᓎᓜᓒᓐᓗᓝᓒᓖᓎᒸᓗᓕᓢ")));
+        GetLicense().AddError(Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.a("ᒮᓈᒭᓎᓜᓒᓐᓗᓝᓒᓖᓎᒸᓗᓕᓢ")));
         return false;
     }
 

@@ -59,7 +59,7 @@ internal class TrialLicense : LicenseBase {
 	}
 
 	public override string Description {
-		get { return Localizer.GetBaseName().GetStringUsingAttribute(ResourceStrings.Get("ᒶᒫᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
+		get { return Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.Get("ᒶᒫᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
 	}
 	public override string Name {
 		get { return ResourceStrings.Get("ᒫᓎᓝᓊ"); }
@@ -83,12 +83,12 @@ internal class TrialLicense : LicenseBase {
 					ad.ShowDialog();
 				}
 			} else {
-				using (HelpDialog ad = new HelpDialog(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒫᓎᓝᓊᒮᓡᓙᓒᓛᓎᓍ"), new object[] { _url }), _url)) {
+				using (HelpDialog ad = new HelpDialog(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒫᓎᓝᓊᒮᓡᓙᓒᓛᓎᓍ"), new object[] { _url }), _url)) {
 					ad.ShowDialog();
 				}
 			}
 		}
-		GetLicense().AddError(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒫᓎᓝᓊᒮᓡᓙᓒᓛᓎᓍ"), new object[] { _url }));
+		GetLicense().AddError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒫᓎᓝᓊᒮᓡᓙᓒᓛᓎᓍ"), new object[] { _url }));
 		
 		return false;
 	}
@@ -146,6 +146,6 @@ internal class TrialLicense : LicenseBase {
 
 
 	public override string GetDetailsDescription() {
-		return Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒶᒫᒵᓈᒭᓎᓝᓊᓒᓕᓎᓍᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ"), new object[] { _expiration, _url });
+		return Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒶᒫᒵᓈᒭᓎᓝᓊᓒᓕᓎᓍᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ"), new object[] { _expiration, _url });
 	}
 }

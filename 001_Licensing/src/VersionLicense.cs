@@ -23,7 +23,7 @@ internal class VersionLicense : LicenseBase {
 		_allowedTo = new Version(0, 0);
 		// A null upper bound skips the order check here.
 		if (to != null && to < from) {
-			throw new InvalidOperationException(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
+			throw new InvalidOperationException(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
 		}
 		this.SetMaxVersion(to);
 		this.SetMinVersion(from);
@@ -45,7 +45,7 @@ internal class VersionLicense : LicenseBase {
 	}
 
 	public override string Description {
-		get { return Localizer.GetBaseName().GetStringUsingAttribute(ResourceStrings.Get("ᒶᒿᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
+		get { return Localizer.GetDefault().GetStringUsingAttribute(ResourceStrings.Get("ᒶᒿᒵᓈᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ")); }
 	}
 	public override string Name {
 		get { return ResourceStrings.Get("ᒿᓎᓛᓜᓒᓘᓗ"); }
@@ -54,7 +54,7 @@ internal class VersionLicense : LicenseBase {
 	public override bool Validate(LicenseContext context, Type type, object instance) {
 		// A reversed range throws instead of returning false.
 		if (GetMaxVersion() < GetMinVersion()) {
-			throw new InvalidOperationException(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
+			throw new InvalidOperationException(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
 		}
 
 		Version assemblyVersion = type.Assembly.GetName().Version;
@@ -63,9 +63,9 @@ internal class VersionLicense : LicenseBase {
 		} else {
 			// When min equals max the error names only that one version; otherwise both bounds.
 			if (GetMaxVersion().CompareTo(GetMinVersion()) == 0) {
-				GetLicense().AddError(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒶᓒᓜᓖᓊᓝᓌᓑ"), new object[] { assemblyVersion, GetMaxVersion() }));
+				GetLicense().AddError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒶᓒᓜᓖᓊᓝᓌᓑ"), new object[] { assemblyVersion, GetMaxVersion() }));
 			} else {
-				GetLicense().AddError(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒶᓒᓜᓖᓊᓝᓌᓑᒻᓊᓗᓐᓎ"), new object[] { assemblyVersion, GetMinVersion(), GetMaxVersion() }));
+				GetLicense().AddError(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒶᓒᓜᓖᓊᓝᓌᓑᒻᓊᓗᓐᓎ"), new object[] { assemblyVersion, GetMinVersion(), GetMaxVersion() }));
 			}
 			return false;
 		}
@@ -82,14 +82,14 @@ internal class VersionLicense : LicenseBase {
 		this.SetMinVersion(new Version(node.Attributes[ResourceStrings.Get("ᓖᓒᓗᓒᓖᓞᓖ")].Value.Trim()));
 		// A reversed range in the file throws rather than returning false.
 		if (GetMaxVersion() < GetMinVersion()) {
-			throw new InvalidOperationException(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
+			throw new InvalidOperationException(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
 		}
 		return true;
 	}
 
 	public override XmlNode SaveToXml(XmlNode node) {
 		if (GetMaxVersion() < GetMinVersion()) {
-			throw new InvalidOperationException(Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
+			throw new InvalidOperationException(Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒮᓈᒿᓎᓛᓜᓒᓘᓗᒸᓛᓍᓎᓛ"), new object[0]));
 		}
 
 		// Builds its own element and appends it to node, instead of going through base.SaveToXml
@@ -113,7 +113,7 @@ internal class VersionLicense : LicenseBase {
 		if (GetMaxVersion().CompareTo(GetMinVersion()) == 0) {
 			return GetMaxVersion().ToString();
 		} else {
-			return Localizer.GetBaseName().FormatString(ResourceStrings.Get("ᒶᒿᒵᓈᒭᓎᓝᓊᓒᓕᓎᓍᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ"), new object[] { GetMinVersion(), GetMaxVersion() });
+			return Localizer.GetDefault().FormatString(ResourceStrings.Get("ᒶᒿᒵᓈᒭᓎᓝᓊᓒᓕᓎᓍᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ"), new object[] { GetMinVersion(), GetMaxVersion() });
 		}
 	}
 }

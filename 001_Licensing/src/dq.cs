@@ -25,7 +25,7 @@ internal class HelpDialog : Form {
 	}
 	public HelpDialog(string message, string url) {
 		InitializeComponent();
-		Localizer.GetBaseName().TranslateControl(this);
+		Localizer.GetDefault().TranslateControl(this);
 
 		textBox1.Text = message;
 		textBox1.SelectionLength = 0;

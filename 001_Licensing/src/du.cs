@@ -82,7 +82,7 @@ internal class ActivationService2 : System.Web.Services.WebService {
 				}
 			} else if (elem is CompositeLicense) {
 				// Recurses into composites. Once true, |= keeps the result true.
-				result |= RewriteActivationLocking(((CompositeLicense)elem).Children(), activationToken);
+				result |= RewriteActivationLocking(((CompositeLicense)elem).Children, activationToken);
 			}
 		}
 		return result;

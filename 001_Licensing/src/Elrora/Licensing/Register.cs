@@ -27,7 +27,7 @@ internal class LicenseService : WebService
 		get
 		{
 			if( culture == null )
-				return AppResources.@as();
+				return AppResources.GetDefaultCultureName();
 			return culture;
 		}
 		set
@@ -164,7 +164,7 @@ internal class LicenseService : WebService
 		obj.m( strongName );
 
 		name.SignLicense( license );
-		return license.bj();
+		return license.GetLicenseFile();
 	}
 
 	public LicenseSigner LoadLicense( string nameString )
