@@ -44,7 +44,7 @@ internal class ActivationService2 : System.Web.Services.WebService {
 	/// Activates a previously issued license.
 	/// </summary>
 	[WebMethodAttribute(false, Description="Activates a previously issued license."),
-	SoapHeaderAttribute("Headers", Direction=SoapHeaderDirection.InOut)]
+	SoapHeaderAttribute("cultureHeader", Direction=SoapHeaderDirection.InOut)]
 	public virtual string Activate(string nonce, string activationFile, string informConfiguration) {
 		// Set first so messages from the exceptions below use the caller's culture.
 		ApplyCulture();
