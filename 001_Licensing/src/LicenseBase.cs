@@ -61,11 +61,16 @@ internal abstract class LicenseBase : IDisposable
     }
 
     /// <summary>
-    /// Validate without user interface.
+    /// Validate without user interface: a condition that shows none is simply validated, one
+    /// that does needs the user.
     /// </summary>
     public virtual PeekResult Peek(LicenseContext context, Type type, object instance)
     {
-        return IsGui ? PeekResult.NeedsUser : PeekResult.Invalid;
+        if (IsGui)
+        {
+            return PeekResult.NeedsUser;
+        }
+        return Validate(context, type, instance) ? PeekResult.Valid : PeekResult.Invalid;
     }
 
     public abstract bool LoadFromXml(XmlNode node);

@@ -159,6 +159,24 @@ namespace Licensing.Tests
         }
 
         [Fact]
+        public void ConcurrentUseIsRefusedWithoutATokenFromTheTokenServer()
+        {
+            RemoteLicenseProvider limit = Owned(new RemoteLicenseProvider(7));
+            Assert.False(limit.Validate(new LicenseContext(), typeof(ProtectedComponent), null));
+            Assert.NotEqual("", limit.GetLicense().GetError());
+        }
+
+        [Fact]
+        public void LicenceCheckedWithoutUserInterfaceRefusesAnAgreementStillToBeShown()
+        {
+            AppResources licence = new AppResources();
+            licence.GetLicenses().e(new VersionLicense(new Version(1, 0), new Version(1, 5)));
+            Assert.True(licence.Validate(new LicenseContext(), typeof(ProtectedComponent), null, false));
+            licence.GetLicenses().e(new ExternalResource("Agreement"));
+            Assert.False(licence.Validate(new LicenseContext(), typeof(ProtectedComponent), null, false));
+        }
+
+        [Fact]
         public void UsageLimitCountsContextChanges()
         {
             LicenseUsageLimiter limiter = new LicenseUsageLimiter();
