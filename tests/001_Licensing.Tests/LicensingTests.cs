@@ -159,6 +159,25 @@ namespace Licensing.Tests
         }
 
         [Fact]
+        public void WebRequestFromAnotherHostIsRefused()
+        {
+            LicenseContext context = new LicenseContext();
+            HostLicenseProvider limit = Owned(new HostLicenseProvider("allowed.example"));
+            try
+            {
+                System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://allowed.example/page", ""), new System.Web.HttpResponse(TextWriter.Null));
+                Assert.True(limit.Validate(context, typeof(ProtectedComponent), null));
+                System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://other.example/page", ""), new System.Web.HttpResponse(TextWriter.Null));
+                Assert.False(limit.Validate(context, typeof(ProtectedComponent), null));
+                Assert.Throws<LicenseException>(() => limit.Granted(context, typeof(ProtectedComponent), null));
+            }
+            finally
+            {
+                System.Web.HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
         public void ConcurrentUseIsRefusedWithoutATokenFromTheTokenServer()
         {
             RemoteLicenseProvider limit = Owned(new RemoteLicenseProvider(7));
