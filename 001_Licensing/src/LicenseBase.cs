@@ -144,7 +144,14 @@ internal abstract class LicenseBase : IDisposable
     /// </summary>
     public static LicenseBase n(string typeName)
     {
-        Type type = Type.GetType(typeName, false);
+        Type type = null;
+        try
+        {
+            type = Type.GetType(typeName, false);
+        }
+        catch (ArgumentException)
+        {
+        }
         if (type != null && typeof(LicenseBase).IsAssignableFrom(type) && !type.IsAbstract)
         {
             return (LicenseBase)Activator.CreateInstance(type, true);
