@@ -23,9 +23,9 @@ internal class AppResources : License
     public static readonly Version DmrFixMyPath = new Version(2, 0);
 
     /// <summary>
-    /// Accepts licence agreements without showing them. Off; nothing in the library turns it on.
+    /// Accepts licence agreements without showing them. Always off: the agreement is shown.
     /// </summary>
-    public static bool LicenseAgree = false;
+    public static readonly bool LicenseAgree = false;
 
     private static StringCollection additionalSearchPaths;
 
