@@ -39,7 +39,7 @@ namespace Units
 				{
 					// Only SortElement keys can flip direction; a descending key makes 2 against 5
 					// give +1.
-					if (((SortElement)List1[i]).Direction == OclSortDirection.Desc)
+					if (((SortElement)List1[i]).Direction == OclSortDirection.descending)
 						result = -result;
 				}
 				i++;

@@ -160,7 +160,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("allInstances", new IOclType[] { this.Support.TypeType }, OclResultTypeDeduceMethod.Same);
+			InternalInit("allInstances", new IOclType[] { this.Support.TypeType }, OclResultTypeDeduceMethod.ObjectListFromSourceType);
 		}
 
 		/// <summary>
@@ -221,7 +221,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("allLoadedObjects", new IOclType[] { this.Support.TypeType }, OclResultTypeDeduceMethod.Same);
+			InternalInit("allLoadedObjects", new IOclType[] { this.Support.TypeType }, OclResultTypeDeduceMethod.ObjectListFromSourceType);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -253,7 +253,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("emptyList", new IOclType[] { Support.TypeType }, OclResultTypeDeduceMethod.Same);
+			InternalInit("emptyList", new IOclType[] { Support.TypeType }, OclResultTypeDeduceMethod.ObjectListFromSourceType);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -396,7 +396,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("oclAsType", new IOclType[] { Support.ObjectType, Support.TypeType }, OclResultTypeDeduceMethod.SelfFix);
+			InternalInit("oclAsType", new IOclType[] { Support.ObjectType, Support.TypeType }, OclResultTypeDeduceMethod.TypeCast);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -429,7 +429,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("safeCast", new IOclType[] { Support.ObjectType, Support.TypeType }, OclResultTypeDeduceMethod.SelfFix);
+			InternalInit("safeCast", new IOclType[] { Support.ObjectType, Support.TypeType }, OclResultTypeDeduceMethod.TypeCast);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -552,7 +552,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("atTime", new IOclType[] { Support.ObjectType, Support.IntegerType }, OclResultTypeDeduceMethod.SelfFix);
+			InternalInit("atTime", new IOclType[] { Support.ObjectType, Support.IntegerType }, OclResultTypeDeduceMethod.TypeOfSource);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -599,7 +599,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("allInstancesAtTime", new IOclType[] { Support.TypeType, Support.IntegerType }, OclResultTypeDeduceMethod.Same);
+			InternalInit("allInstancesAtTime", new IOclType[] { Support.TypeType, Support.IntegerType }, OclResultTypeDeduceMethod.ObjectListFromSourceType);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -697,7 +697,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("filterOnType", new IOclType[] { Support.ListType, Support.TypeType }, OclResultTypeDeduceMethod.UseCollectionArg0);
+			InternalInit("filterOnType", new IOclType[] { Support.ListType, Support.TypeType }, OclResultTypeDeduceMethod.ObjectListFromFirstParamType);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -781,7 +781,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 			// The operation is infix, so 'expr let v : T' binds the variable. The result is the
 			// bound variable's element passed through by reference.
-			InternalInit("let", new IOclType[] { Support.VariableType }, OclResultTypeDeduceMethod.SelfFix);
+			InternalInit("let", new IOclType[] { Support.VariableType }, OclResultTypeDeduceMethod.TypeOfSource);
 			IsInfix = true;
 		}
 
@@ -811,7 +811,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("create", new IOclType[] { Support.TypeType }, OclResultTypeDeduceMethod.SelfArg0Element);
+			InternalInit("create", new IOclType[] { Support.TypeType }, OclResultTypeDeduceMethod.ObjectFromSourceType);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -861,7 +861,7 @@ namespace Eco.FrameworkImpl.Ocl
 		protected override void Init()
 		{
 			// Both argument types are left null, so either side may be of any type.
-			InternalInit(";", new IOclType[2], OclResultTypeDeduceMethod.UseRightArg);
+			InternalInit(";", new IOclType[2], OclResultTypeDeduceMethod.TypeOfFirstParam);
 			IsInfix = true;
 		}
 

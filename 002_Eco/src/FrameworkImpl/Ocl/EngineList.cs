@@ -25,7 +25,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("add", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.SelfFix);
+			InternalInit("add", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.TypeOfSource);
 			// ModifiesSource marks that the source list itself is changed in place instead of
 			// being copied.
 			ModifiesSource = true;
@@ -68,7 +68,7 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
-			InternalInit("remove", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.SelfFix);
+			InternalInit("remove", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.TypeOfSource);
 			// Only the single matching element is removed, in place.
 			ModifiesSource = true;
 		}

@@ -23,7 +23,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("orderBy", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.Copy);
+				}, OclResultTypeDeduceMethod.TypeOfSource);
 		    RepeatParameters = 1;
 		}
 	}
@@ -35,7 +35,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("orderDescending", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.Copy);
+				}, OclResultTypeDeduceMethod.TypeOfSource);
 		    RepeatParameters = 1;
 		}
 	}
@@ -48,7 +48,7 @@ namespace Eco.FrameworkImpl.Ocl
 		    base.InternalInit("orderGeneric", new IOclType[] {
 					this.Support.ListType,
 					this.Support.OclSortDirection,
-				}, OclResultTypeDeduceMethod.Copy);
+				}, OclResultTypeDeduceMethod.TypeOfSource);
             // The list and sort direction parameters repeat as a pair for each sort key.
             RepeatParameters = 2;
 		}

@@ -11,7 +11,7 @@ namespace Eco.FrameworkImpl.Ocl
 		    base.InternalInit("append", new IOclType[] {
 					this.Support.ListType,
 					this.Support.ObjectType 					
-				}, OclResultTypeDeduceMethod.FromParameter_2);
+				}, OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam);
 
 		}
 
@@ -35,7 +35,7 @@ namespace Eco.FrameworkImpl.Ocl
 		    base.InternalInit("prepend", new IOclType[] {
 					this.Support.ListType,
 					this.Support.ObjectType 					
-				}, OclResultTypeDeduceMethod.FromParameter_2);
+				}, OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)

@@ -29,7 +29,7 @@ namespace Eco.FrameworkImpl.Ocl
 		    base.InternalInit("objectfromExternalId", new IOclType[] {
 					this.Support.TypeType,
 					this.Support.StringType
-				}, OclResultTypeDeduceMethod.FromParameter_1);
+				}, OclResultTypeDeduceMethod.ObjectFromSourceType);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)

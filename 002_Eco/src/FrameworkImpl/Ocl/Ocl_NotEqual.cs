@@ -14,7 +14,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      this.InternalInit("<>", new IOclType[2], OclResultTypeDeduceMethod.NotDeduced);
+      this.InternalInit("<>", new IOclType[2], OclResultTypeDeduceMethod.Boolean_TypesMustShareDomain);
       IsInfix = true;
     }
 

@@ -12,7 +12,7 @@ namespace Eco.FrameworkImpl.Ocl
 					this.Support.ListType,
 					this.Support.IntegerType,
 					this.Support.IntegerType 					
-				}, OclResultTypeDeduceMethod.Copy);
+				}, OclResultTypeDeduceMethod.TypeOfSource);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -63,7 +63,7 @@ namespace Eco.FrameworkImpl.Ocl
 		    base.InternalInit("at", new IOclType[] {
 					this.Support.ListType,
 					this.Support.IntegerType 					
-				}, OclResultTypeDeduceMethod.FromListAccessor);
+				}, OclResultTypeDeduceMethod.ListElementTypeOfSource);
 		}
 		
 
@@ -99,7 +99,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("first", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.FromListAccessor);
+				}, OclResultTypeDeduceMethod.ListElementTypeOfSource);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -130,7 +130,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("last", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.FromListAccessor);
+				}, OclResultTypeDeduceMethod.ListElementTypeOfSource);
 		}
 		
 		public override void Evaluate(IOclOperationParameters __Params)

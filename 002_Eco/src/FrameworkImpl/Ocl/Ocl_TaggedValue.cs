@@ -23,7 +23,7 @@ namespace Eco.FrameworkImpl.Ocl
             string taggedValueValue;
 
             // Only objects have class tagged values; any other content gives an empty string.
-            if (__Params.Values[0].Element.ContentType == ContentType.otObject)
+            if (__Params.Values[0].Element.ContentType == ContentType.Object)
             {
                 value = __Params.Values[0].Element as IObject;
                 tag = Support.GetAsString(__Params.Values[1]);

@@ -27,7 +27,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("asSequence", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.AsSequence);
+				}, OclResultTypeDeduceMethod.SourceAsSequence);
 		}
     }
 
@@ -38,7 +38,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("asBag", new IOclType[] {
 					this.Support.ListType 
-				}, OclResultTypeDeduceMethod.AsBag);
+				}, OclResultTypeDeduceMethod.SourceAsBag);
 		}
 	}
 
@@ -49,7 +49,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("asSet", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.AsSet);
+				}, OclResultTypeDeduceMethod.SourceAsSet);
 		}
 	}
 
@@ -60,7 +60,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("asOrderedSet", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.AsOrderedSet);
+				}, OclResultTypeDeduceMethod.SourceAsOrderedSet);
 		}
 	}
 }

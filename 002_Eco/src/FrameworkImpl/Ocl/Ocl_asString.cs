@@ -42,23 +42,23 @@ namespace Eco.FrameworkImpl.Ocl
                 }
                 else switch (Element.ContentType)
                     {
-                        case ContentType.otBoolean:
+                        case ContentType.Primitive:
                             result = Element.AsObject.ToString();
                             break;
-                        case ContentType.otCollection:
+                        case ContentType.Collection:
                             // Collections and lists show as the type name followed by the count,
                             // formatted invariantly, for example "Person(3)".
                             result = ((IClassifier)Element.UmlType).Name
                      + '(' + ((IElementCollection)Element).Count.ToString(CultureInfo.InvariantCulture) + ')';
                             break;
-                        case ContentType.otList:
+                        case ContentType.ObjectList:
                             result = ((IClassifier)Element.UmlType).Name
                          + '(' + ((IObjectList)Element).Count.ToString(CultureInfo.InvariantCulture) + ')';
                             break;
-                        case ContentType.otTuple:
+                        case ContentType.Tuple:
                             result = "No string representation for tuples yet";
                             break;
-                        case ContentType.otObject:
+                        case ContentType.Object:
                             // Objects use their class's DefaultStringRepresentation expression
                             // when one is set, with a subscription so that dependents update when
                             // it changes.

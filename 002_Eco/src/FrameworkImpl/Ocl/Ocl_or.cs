@@ -86,7 +86,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("if", new IOclType[] { Support.BooleanType }, OclResultTypeDeduceMethod.MergeSupertype);
+      InternalInit("if", new IOclType[] { Support.BooleanType }, OclResultTypeDeduceMethod.LeastCommonType_FirstAndSecondParam);
       IsInfix = true;
     }
 
@@ -346,7 +346,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("union", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.MergeSubtype);
+      InternalInit("union", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam);
     }
 
     /// <summary>
@@ -395,7 +395,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("intersection", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.MergeSubtype);
+      InternalInit("intersection", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam);
       ArgsNeedCommonType = true;
     }
 
@@ -437,7 +437,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("difference", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.UseFirst);
+      InternalInit("difference", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.TypeOfSource);
       ArgsNeedCommonType = true;
     }
 
@@ -474,7 +474,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("including", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.MergeSubtype);
+      InternalInit("including", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam);
     }
 
     public override void Evaluate(IOclOperationParameters __Params)
@@ -498,7 +498,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("excluding", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.UseFirst);
+      InternalInit("excluding", new IOclType[] { Support.ListType, Support.ObjectType }, OclResultTypeDeduceMethod.TypeOfSource);
     }
 
     public override void Evaluate(IOclOperationParameters __Params)
@@ -525,7 +525,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("symmetricDifference", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.MergeSubtype);
+      InternalInit("symmetricDifference", new IOclType[] { Support.ListType, Support.ListType }, OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam);
     }
 
     public override void Evaluate(IOclOperationParameters __Params)
@@ -561,7 +561,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("select", new IOclType[] { Support.ListType, Support.BooleanType }, OclResultTypeDeduceMethod.UseFirst);
+      InternalInit("select", new IOclType[] { Support.ListType, Support.BooleanType }, OclResultTypeDeduceMethod.TypeOfSource);
     }
 
     public override void Evaluate(IOclOperationParameters __Params)

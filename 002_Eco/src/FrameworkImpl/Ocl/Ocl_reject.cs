@@ -17,7 +17,7 @@ namespace Eco.FrameworkImpl.Ocl
 		    base.InternalInit("reject", new IOclType[] {
 					this.Support.ListType,
 					this.Support.BooleanType
-				}, OclResultTypeDeduceMethod.Copy);
+				}, OclResultTypeDeduceMethod.TypeOfSource);
 		}
 
 		public override void Evaluate(IOclOperationParameters __Params)
@@ -90,7 +90,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("groupBy", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.ParametersCommonAncestorAsSequence);
+				}, OclResultTypeDeduceMethod.SymbolCalculated);
 		    RepeatParameters = 1;
 		}
 
@@ -136,7 +136,7 @@ namespace Eco.FrameworkImpl.Ocl
 		{
             base.InternalInit("collect", new IOclType[] {
 					this.Support.ListType
-				}, OclResultTypeDeduceMethod.ParametersCommonAncestorAsSequence);
+				}, OclResultTypeDeduceMethod.SymbolCalculated);
 		    RepeatParameters = 1;
 		}
 

@@ -24,7 +24,7 @@ namespace Eco.FrameworkImpl.Ocl
 			IOclType[] Parameters = { Support.ListType, Support.IntegerType };
 			// The result is the same list that was passed in, so the expression yields the
 			// modified source rather than a copy.
-			this.InternalInit(LName, Parameters, OclResultTypeDeduceMethod.listTypeSource);
+			this.InternalInit(LName, Parameters, OclResultTypeDeduceMethod.TypeOfSource);
 			// Marks the operation as mutating its source list, so it can't be treated as a
 			// side-effect-free query.
 			this.ModifiesSource = true;
@@ -67,7 +67,7 @@ namespace Eco.FrameworkImpl.Ocl
 			IOclType[] Parameters = { Support.ListType };
 			// As with removeAt, the result is the source list itself, now empty; a null list is
 			// passed through as null.
-			this.InternalInit(LName, Parameters, OclResultTypeDeduceMethod.listTypeSource);
+			this.InternalInit(LName, Parameters, OclResultTypeDeduceMethod.TypeOfSource);
 			this.ModifiesSource = true;
 			}
 
@@ -230,7 +230,7 @@ namespace Eco.FrameworkImpl.Ocl
             IOclType[] parameters = { Support.TypeType }; // Type
             // The result type is the class given as the argument, so the returned object is typed
             // to that class.
-            this.InternalInit(name, parameters, OclResultTypeDeduceMethod.classifierTypeFromParameter0);
+            this.InternalInit(name, parameters, OclResultTypeDeduceMethod.ObjectFromSourceType);
         }
 
         // SEMANTIC CONTROL: class must be singleton

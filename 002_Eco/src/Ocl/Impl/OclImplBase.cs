@@ -215,7 +215,7 @@ namespace Eco.Ocl.Impl
               IAttribute atr = feature as IAttribute;
               // State attributes and attributes whose SaveAction is Derived are never written
               // directly, even though they are not derived members.
-              if (atr.IsStateAttribute || (atr.SaveAction == SaveAction.Derived))
+              if (atr.IsStateAttribute || (atr.SaveAction == SaveAction.DbAssign))
                 return true;
             }
             else if (feature is IAssociationEnd)

@@ -1,3 +1,4 @@
+using System;
 using Eco.Exceptions;
 using Eco.ObjectRepresentation;
 using Eco.Ocl.Support;
@@ -154,6 +155,14 @@ namespace Eco.Ocl.Impl
     {
       get => this.m_TypeType;
       private set => this.m_TypeType = value;
+    }
+
+    /// <summary>
+    /// A variable parameter takes a value of any type.
+    /// </summary>
+    public IOclType VariableType
+    {
+      get => this.AnyType;
     }
 
     public IOclType AnyType

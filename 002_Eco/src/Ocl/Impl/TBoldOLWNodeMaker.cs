@@ -51,7 +51,7 @@ public class TBoldOLWNodeMaker: OclVisitor
 		this.fObjRepProv = objRepProv;
 		// A PS-only conversion fails from the start when the expression does not yield an object
 		// list, before any node is visited.
-		if (psmode == PsMode.psOnly && (!OclRootNode.OclType.IsObjectListType())) 
+		if (psmode == PsMode.ObjectList && (!OclRootNode.OclType.IsObjectListType())) 
 			SetFailure(0, String.Format("Result of PS-evaluation must be an object list (was type: {0})", OclRootNode.OclType.Name()));
 	}
 
@@ -301,7 +301,7 @@ public class TBoldOLWNodeMaker: OclVisitor
 				}
 				Result.ExternalVarvalue = olist;
 			}
-			else if (N.Element.ContentType == ContentType.Value)
+			else if (N.Element.ContentType == ContentType.Primitive)
 			{
 				Result.ExternalVarvalue = N.Element.AsObject;
 			}

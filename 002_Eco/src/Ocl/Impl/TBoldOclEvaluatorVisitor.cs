@@ -227,18 +227,18 @@ namespace Eco.Ocl.Impl
 							while (j < N.Args.Count())
 							{
 								N.Args[j].AcceptVisitor(this);
-								sortDirection = OclSortDirection.Asc;
+								sortDirection = OclSortDirection.ascending;
 								if (N.IteratorSpecifier == TBoldOCLIteratorSpecifier.OclOrderBy)
-									sortDirection = OclSortDirection.Asc;
+									sortDirection = OclSortDirection.ascending;
 								else if (N.IteratorSpecifier == TBoldOCLIteratorSpecifier.OclOrderDescending)
-									sortDirection = OclSortDirection.Desc;
+									sortDirection = OclSortDirection.descending;
 								else if (N.IteratorSpecifier == TBoldOCLIteratorSpecifier.OclOrderGeneric)
 								{
 									N.Args[j + 1].AcceptVisitor(this);
 									var eElement = N.Args[j+1].Element;
 									if ((eElement != null) && (eElement.AsObject != null))
 										sortDirection = (OclSortDirection)fHelp.ConvertElement(fHelp.OclSortDirection, eElement);
-									else sortDirection = OclSortDirection.Asc;
+									else sortDirection = OclSortDirection.ascending;
 								}
 								var eElement1 = N.Args[j].Element;
 								if (eElement1 != null)
@@ -420,7 +420,7 @@ namespace Eco.Ocl.Impl
 			IFeatured featured = null;
 			N.MemberOf.AcceptVisitor(this);
 			IOclType tempType = N.MemberOf.OclType;
-			if ((tempType.HasUmlType()) && (tempType.UMLType.ClassifierType == ClassifierType.Class || tempType.UMLType.ClassifierType == ClassifierType.Interface))
+			if ((tempType.HasUmlType()) && (tempType.UMLType.ClassifierType == ClassifierType.Class || tempType.UMLType.ClassifierType == ClassifierType.Class))
 			{
 				IObject memberOf = null;
 				if (N.MemberOf.Element != null)

@@ -19,7 +19,7 @@ namespace Eco.Ocl.Impl {
         // The member is read-only when it is reached through a collection, when it is qualified,
         // when it is derived without reverse derivation, or when the database assigns it. MemberOf
         // and MemberMeta must both be non-null.
-        B = (MemberOf.OclType.IsListType() || Qualifier != null || (M.IsDerived && !M.IsReverseDerived)) || M.SaveAction == SaveAction.DBAssigned;
+        B = (MemberOf.OclType.IsListType() || Qualifier != null || (M.IsDerived && !M.IsReverseDerived)) || M.SaveAction == SaveAction.DbAssign;
         return B;
       }
     }

@@ -1158,63 +1158,63 @@ namespace Eco.Ocl.Impl
       /// </summary>
       public void DeduceBoldType(OclOperation N) {
           switch (N.Symbol.DeduceMethod) {
-              case OclResultTypeDeduceMethod.FromSignature:
+              case OclResultTypeDeduceMethod.ExplicitType:
                   N.OclType = N.Symbol.ResultType;
                   break;
-              case OclResultTypeDeduceMethod.FromFirstArg:
+              case OclResultTypeDeduceMethod.TypeOfSource:
                   N.OclType = N.Args[0].OclType;
                   break;
-              case OclResultTypeDeduceMethod.FromSecondArg:
+              case OclResultTypeDeduceMethod.TypeOfFirstParam:
                   N.OclType = N.Args[1].OclType;
                   break;
-              case OclResultTypeDeduceMethod.FromThirdArg:
+              case OclResultTypeDeduceMethod.TypeOfSecondParam:
                   N.OclType = N.Args[2].OclType;
                   break;
               // The collection-kind methods take a list first argument as it is, or wrap a scalar
               // into its collection type first, then convert to the named kind.
-              case OclResultTypeDeduceMethod.DeduceToBag:
+              case OclResultTypeDeduceMethod.SourceAsBag:
                   if (N.Args[0].OclType.IsListType()) {
                       N.OclType = N.Args[0].OclType.BagType();
                   } else {
                       N.OclType = N.Args[0].OclType.CollectionType.BagType();
                   }
                   break;
-              case OclResultTypeDeduceMethod.DeduceToSet:
+              case OclResultTypeDeduceMethod.SourceAsSet:
                   if (N.Args[0].OclType.IsListType()) {
                       N.OclType = N.Args[0].OclType.SetType();
                   } else {
                       N.OclType = N.Args[0].OclType.CollectionType.SetType();
                   }
                   break;
-              case OclResultTypeDeduceMethod.DeduceToSequence:
+              case OclResultTypeDeduceMethod.SourceAsSequence:
                   if (N.Args[0].OclType.IsListType()) {
                       N.OclType = N.Args[0].OclType.SequenceType();
                   } else {
                       N.OclType = N.Args[0].OclType.CollectionType.SequenceType();
                   }
                   break;
-              case OclResultTypeDeduceMethod.DeduceToOrdSet:
+              case OclResultTypeDeduceMethod.SourceAsOrderedSet:
                   if (N.Args[0].OclType.IsListType()) {
                       N.OclType = N.Args[0].OclType.OrderedSetType();
                   } else {
                       N.OclType = N.Args[0].OclType.CollectionType.OrderedSetType();
                   }
                   break;
-              case OclResultTypeDeduceMethod.DeduceToSequenceOfArg1:
+              case OclResultTypeDeduceMethod.FirstParamAsSequence:
                   if (N.Args[1].OclType.IsListType()) {
                       N.OclType = N.Args[1].OclType.SequenceType();
                   } else {
                       N.OclType = N.Args[1].OclType.CollectionType.SequenceType();
                   }
                   break;
-              case OclResultTypeDeduceMethod.ListElement:
+              case OclResultTypeDeduceMethod.ListElementTypeOfSource:
                   if (!N.Args[0].OclType.IsListType()) {
                       throw EBoldOCLAbort.CreateFmt("{0}:Can't take ListElement-type of a non-list",
                                                         N.Position);
                   }
                   N.OclType = N.Args[0].OclType.ElementType;
                   break;
-              case OclResultTypeDeduceMethod.CopyLoopVar:
+              case OclResultTypeDeduceMethod.LoopVariableType:
                   if (!(N is TBoldOclIteration)) {
                       throw EBoldOCLInternalError.CreateFmt("{0}:Only iterations may use CopyLoopVar-semantics! (tried with {1})",
                                                                 N.Position,
@@ -1222,13 +1222,13 @@ namespace Eco.Ocl.Impl
                   }
                   N.OclType = ((TBoldOclIteration)N).LoopVar.OclType;
                   break;
-              case OclResultTypeDeduceMethod.LeastCommonType:
-              case OclResultTypeDeduceMethod.NumeralLeastCommonType:
+              case OclResultTypeDeduceMethod.LeastCommonType_FirstAndSecondParam:
+              case OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam:
                   {
                       // NumeralLeastCommonType compares arguments 0 and 1. LeastCommonType
                       // compares arguments 1 and 2, skipping the first argument.
                       int start;
-                      if (N.Symbol.DeduceMethod == OclResultTypeDeduceMethod.NumeralLeastCommonType) {
+                      if (N.Symbol.DeduceMethod == OclResultTypeDeduceMethod.LeastCommonType_SourceAndFirstParam) {
                           start = 0;
                       } else {
                           start = 1;
@@ -1283,17 +1283,17 @@ namespace Eco.Ocl.Impl
                       }
                       break;
                   }
-              case OclResultTypeDeduceMethod.DeduceToType:
+              case OclResultTypeDeduceMethod.MetaType:
                   {
                       N.OclType = N.Args[0].OclType;
                   }
                   break;
-              case OclResultTypeDeduceMethod.StatisticalType:
+              case OclResultTypeDeduceMethod.TypeCast:
                   {
                       N.OclType = new OclTypeImpl(N.Args[1].ClassifierValue);
                   }
                   break;
-              case OclResultTypeDeduceMethod.OperationToInstancesType:
+              case OclResultTypeDeduceMethod.ObjectListFromSourceType:
                   {
                       // The type stays unset when the first argument names no classifier. The
                       // final check then reports it.
@@ -1302,7 +1302,7 @@ namespace Eco.Ocl.Impl
                       }
                   }
                   break;
-                case OclResultTypeDeduceMethod.OperationToTypeType:
+                case OclResultTypeDeduceMethod.ObjectFromSourceType:
                   {
                       if (N.Args[0].ClassifierValue != null &&
                           (N.Args[0].ClassifierValue is IClass))
@@ -1311,12 +1311,12 @@ namespace Eco.Ocl.Impl
                       }
                   }
                   break;
-                case OclResultTypeDeduceMethod.DeduceToSubTypesOfArg1:
+                case OclResultTypeDeduceMethod.ObjectListFromFirstParamType:
                   {
                       N.OclType = new OclTypeImpl(((IClass)N.Args[1].ClassifierValue).CollectionType);
                   }
                   break;
-              case OclResultTypeDeduceMethod.ConformanceCheck:
+              case OclResultTypeDeduceMethod.Boolean_TypesMustShareDomain:
                   {
                         IOclType t1 = N.Args[0].OclType;
                         IOclType t2 = N.Args[1].OclType;
@@ -1348,7 +1348,7 @@ namespace Eco.Ocl.Impl
                         }
                     }
                   break;
-              case OclResultTypeDeduceMethod.UmlvTableVisitor:
+              case OclResultTypeDeduceMethod.SymbolCalculated:
                   {
                           TBoldOclSymbolParameters TB = PrepareSymbolParameters(N);
                           N.OclType = N.Symbol.CalculateReturnType (TB);

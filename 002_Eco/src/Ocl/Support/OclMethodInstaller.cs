@@ -1,3 +1,4 @@
+using Eco.Services;
 using Eco.ObjectRepresentation;
 using Eco.UmlRt;
 using Eco.Ocl.Support;

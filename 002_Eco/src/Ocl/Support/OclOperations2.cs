@@ -106,7 +106,7 @@ namespace Eco.Ocl.Support
       }
 
       protected override void Init() {
-        base.InternalInit(":=", new IOclType[] { base.Support.AnyType, base.Support.AnyType }, OclResultTypeDeduceMethod.Arg0Type);
+        base.InternalInit(":=", new IOclType[] { base.Support.AnyType, base.Support.AnyType }, OclResultTypeDeduceMethod.TypeOfSource);
         IsInfix = true;
         ModifiesSource = true;
         // Both arguments must share a common type, which is what makes the conversion above
@@ -149,7 +149,7 @@ namespace Eco.Ocl.Support
       }
 
       protected override void Init() {
-        base.InternalInit("setToNull", new IOclType[] { base.Support.AnyType}, OclResultTypeDeduceMethod.ArgsLUB);
+        base.InternalInit("setToNull", new IOclType[] { base.Support.AnyType}, OclResultTypeDeduceMethod.TypeOfSource);
         IsInfix = false;
         ModifiesSource = true;
         ArgsNeedCommonType = false;

@@ -83,7 +83,7 @@ namespace Eco.Ocl.Support
 			IOclType[] parameterTypes = new IOclType[2];
 			parameterTypes[0] = Support.ListType;
 			parameterTypes[1] = Support.IntegerType;
-			InternalInit("at0", parameterTypes, OclResultTypeDeduceMethod.TypeOfElement);
+			InternalInit("at0", parameterTypes, OclResultTypeDeduceMethod.ListElementTypeOfSource);
 		}
 	}
 }

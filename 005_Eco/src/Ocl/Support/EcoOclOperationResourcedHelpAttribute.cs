@@ -6,7 +6,7 @@ namespace Eco.Ocl.Support
     /// Points an OCL operation at its help text in a resource, written "resource set:key", e.g.
     /// "Eco.Interfaces.resources:OclHelpTypeMethod".
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
     public sealed class EcoOclOperationResourcedHelpAttribute : Attribute
     {
         private readonly string m_ResourcedHelp;

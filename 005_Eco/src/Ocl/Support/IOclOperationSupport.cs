@@ -26,6 +26,8 @@ namespace Eco.Ocl.Support {
 		IOclType ObjectType { get; }
 		IOclType TypeType { get; }
 		IOclType AnyType { get; }
+		/// <summary>The type of a variable parameter (e.g. the one of "let"): any type.</summary>
+		IOclType VariableType { get; }
 		IOclType OclSortDirection { get; }
 		IOclType EnumLiteralType { get; }
 		

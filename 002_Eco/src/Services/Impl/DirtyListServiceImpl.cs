@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using Eco.Cache;
+using Eco.Framework;
+using Eco.ObjectRepresentation;
+using Eco.Subscription;
+
+namespace Eco.Services.Impl
+{
+    /// <summary>
+    /// Keeps the list of dirty (unsaved) objects of an object space, in the order they became dirty,
+    /// from the cache's DirtyChanged notifications; subscribers and DirtyListChanged hear of every
+    /// change of the list.
+    /// </summary>
+    public sealed class DirtyListServiceImpl : EcoSpacePart, IDirtyListService
+    {
+        private readonly List<Locator> m_DirtyLocators = new List<Locator>();
+        private readonly Publisher m_Publisher = new Publisher();
+        private ICache m_Cache;
+        private IObjectRepresentationProvider m_ObjectRepresentationProvider;
+        private IVariableFactoryService m_VariableFactoryService;
+
+        public event EventHandler DirtyListChanged;
+
+        public ICache Cache
+        {
+            get { return m_Cache; }
+            set { m_Cache = value; }
+        }
+
+        public IObjectRepresentationProvider ObjectRepresentationProvider
+        {
+            get { return m_ObjectRepresentationProvider; }
+            set { m_ObjectRepresentationProvider = value; }
+        }
+
+        public IVariableFactoryService VariableFactoryService
+        {
+            get { return m_VariableFactoryService; }
+            set { m_VariableFactoryService = value; }
+        }
+
+        public IObjectList AllDirtyObjects()
+        {
+            EnsureActive();
+            IObjectList result = m_VariableFactoryService.CreateUntypedObjectList(false);
+            foreach (Locator locator in m_DirtyLocators)
+                result.Add(m_ObjectRepresentationProvider.IObjectForLocator(locator));
+            return result;
+        }
+
+        public bool HasDirtyObjects()
+        {
+            EnsureActive();
+            return m_DirtyLocators.Count > 0;
+        }
+
+        public void Subscribe(ISubscriber subscriber)
+        {
+            m_Publisher.AddSubscription(subscriber);
+        }
+
+        private void CacheDirtyChanged(object sender, LocatorEventArgs args)
+        {
+            Locator locator = args.Locator;
+            bool dirty = m_Cache.Contains(locator) && m_Cache.IsDirty(locator);
+            int index = m_DirtyLocators.IndexOf(locator);
+            if (dirty == (index >= 0))
+                return;
+            if (dirty)
+                m_DirtyLocators.Add(locator);
+            else
+                m_DirtyLocators.RemoveAt(index);
+            m_Publisher.Send(this, EventArgs.Empty);
+            if (DirtyListChanged != null)
+                DirtyListChanged(this, EventArgs.Empty);
+        }
+
+        protected override void DoActivate()
+        {
+            EnsurePropertySet(m_Cache, "Cache");
+            EnsurePropertySet(m_ObjectRepresentationProvider, "ObjectRepresentationProvider");
+            EnsurePropertySet(m_VariableFactoryService, "VariableFactoryService");
+            m_DirtyLocators.Clear();
+            foreach (Locator locator in m_Cache.GetAllLocators())
+                if (m_Cache.IsDirty(locator))
+                    m_DirtyLocators.Add(locator);
+            m_Cache.DirtyChanged += CacheDirtyChanged;
+        }
+
+        protected override void DoDeactivate()
+        {
+            m_Cache.DirtyChanged -= CacheDirtyChanged;
+            m_DirtyLocators.Clear();
+        }
+    }
+}
