@@ -1,0 +1,136 @@
+// A small model declared the way a caller of the framework declares one: a package type listing
+// its classes and associations, classes whose properties read and write the object's content
+// through IContent, an association, a derived attribute and a state machine.
+using System.ComponentModel;
+using Eco.Handles;
+using Eco.ObjectImplementation;
+using Eco.ObjectRepresentation;
+using Eco.UmlCodeAttributes;
+
+namespace Eco.Tests.Sample
+{
+    [UmlElement("Package")]
+    [UmlMetaAttribute("ownedElement", typeof(Company))]
+    [UmlMetaAttribute("ownedElement", typeof(Person))]
+    public abstract class CorePackage
+    {
+        [UmlElement("Association")]
+        public class Employment
+        {
+        }
+    }
+
+    /// <summary>Base of the sample classes: the object's content and the loopback calls.</summary>
+    public abstract class SampleObject : ILoopBack2
+    {
+        protected IContent eco_Content;
+
+        protected SampleObject(IEcoServiceProvider serviceProvider)
+        {
+            eco_Content = serviceProvider.GetEcoService<IInternalObjectContentFactory>().CreateContent(this);
+            eco_Content.LoopbackValid();
+        }
+
+        protected SampleObject(IContent content)
+        {
+            eco_Content = content;
+        }
+
+        public void SetContent(IContent content) { eco_Content = content; }
+
+        public IObjectInstance AsIObject() { return eco_Content.AsIObject(); }
+
+        IObject IObjectProvider.AsIObject() { return eco_Content.AsIObject(); }
+
+        public event PropertyChangedEventHandler PropertyChanged
+        {
+            add { eco_Content.PropertyChanged += value; }
+            remove { eco_Content.PropertyChanged -= value; }
+        }
+
+        public virtual object get_MemberByIndex(int index) { return eco_Content.get_MemberByIndex(index); }
+
+        public virtual void set_MemberByIndex(int index, object value) { eco_Content.set_MemberByIndex(index, value); }
+    }
+
+    [UmlElement]
+    public class Person : SampleObject
+    {
+        public Person(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
+        protected Person(IContent content) : base(content) { }
+
+        [UmlElement(Index = 0)]
+        public string Name
+        {
+            get { return (string)eco_Content.get_MemberByIndex(0); }
+            set { eco_Content.set_MemberByIndex(0, value); }
+        }
+
+        [UmlElement(Index = 1)]
+        public int Age
+        {
+            get { return (int)eco_Content.get_MemberByIndex(1); }
+            set { eco_Content.set_MemberByIndex(1, value); }
+        }
+
+        [UmlElement("AssociationEnd", Index = 2)]
+        [UmlMetaAttribute("association", typeof(CorePackage.Employment))]
+        [UmlMetaAttribute("multiplicity", "0..1")]
+        public Company Employer
+        {
+            get { return (Company)eco_Content.get_MemberByIndex(2); }
+            set { eco_Content.set_MemberByIndex(2, value); }
+        }
+    }
+
+    [UmlElement]
+    public class Company : SampleObject
+    {
+        public Company(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
+        protected Company(IContent content) : base(content) { }
+
+        [UmlElement(Index = 0)]
+        public string Name
+        {
+            get { return (string)eco_Content.get_MemberByIndex(0); }
+            set { eco_Content.set_MemberByIndex(0, value); }
+        }
+
+        [UmlElement("AssociationEnd", Index = 1)]
+        [UmlMetaAttribute("association", typeof(CorePackage.Employment))]
+        [UmlMetaAttribute("multiplicity", "0..*")]
+        public IEcoList<Person> Employees
+        {
+            get { return (IEcoList<Person>)eco_Content.get_MemberByIndex(1); }
+        }
+
+        [UmlElement(Index = 2)]
+        [UmlTaggedValue("derived", "True")]
+        [UmlTaggedValue("Eco.DerivationOCL", "employees->size")]
+        public int EmployeeCount
+        {
+            get { return (int)eco_Content.get_MemberByIndex(2); }
+        }
+    }
+
+    [EcoSpace("SampleModel")]
+    [EcoSpacePackage(typeof(CorePackage))]
+    public class SampleEcoSpace : DefaultEcoSpace
+    {
+        private static Eco.Services.ITypeSystemService typeSystemProvider;
+
+        public SampleEcoSpace() : base() { }
+
+        public static Eco.Services.ITypeSystemService GetTypeSystemService()
+        {
+            if (typeSystemProvider == null)
+                typeSystemProvider = MakeTypeService(typeof(SampleEcoSpace));
+            return typeSystemProvider;
+        }
+
+        protected override Eco.Services.ITypeSystemService GetTypeSystemProvider()
+        {
+            return GetTypeSystemService();
+        }
+    }
+}
