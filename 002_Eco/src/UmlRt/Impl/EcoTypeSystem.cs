@@ -115,7 +115,7 @@ namespace Eco.UmlRt.Impl
 			// A type with no index entry that is not an array and not from the core library
 			// becomes a fresh TupleType if it has public properties. That tuple type is never
 			// cached, so each call creates a new one.
-			if (result2 == null && !t.IsArray && !t.AssemblyQualifiedName.EndsWith("PublicKeyToken=b77a5c561934e089")) {
+			if (result2 == null && !t.IsArray && t.AssemblyQualifiedName != null && !t.AssemblyQualifiedName.EndsWith("PublicKeyToken=b77a5c561934e089")) {
 				// ignore MSCorLib assembly
 				// It's another class, let's see if there are any properties.
 				PropertyInfo[] properties = t.GetProperties();

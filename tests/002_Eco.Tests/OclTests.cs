@@ -1,0 +1,39 @@
+using System;
+using Eco.FrameworkImpl.Ocl;
+using Eco.ObjectRepresentation;
+using Eco.Services;
+using Eco.Tests.Sample;
+using Eco.UmlRt;
+using Xunit;
+
+namespace Eco.Tests
+{
+    public class OclStaticTests
+    {
+        private static ITypeSystemService TypeService
+        {
+            get { return SampleEcoSpace.GetTypeSystemService(); }
+        }
+
+        [Fact]
+        public void ExpressionTypesAreDeducedFromTheModel()
+        {
+            IOclTypeService ocl = TypeService.StaticEcoServices.GetEcoService<IOclTypeService>();
+            IClass person = TypeService.TypeSystem.GetClassByType(typeof(Person));
+            IClassifier t = ocl.ExpressionType("self.employer.employees->select(p | p.name <> 'Ann')", person, true);
+            Assert.Equal(ClassifierType.Collection, t.ClassifierType);
+            Assert.Same(person, ((ICollectionType)t).ElementType);
+            Assert.Same(TypeService.TypeSystem.GetClassifierByType(typeof(string)), ocl.ExpressionType("name", person, true));
+        }
+
+        [Fact]
+        public void SyntaxErrorIsReportedWithItsPosition()
+        {
+            IOclTypeService ocl = TypeService.StaticEcoServices.GetEcoService<IOclTypeService>();
+            IClass person = TypeService.TypeSystem.GetClassByType(typeof(Person));
+            EBoldOCLAbort e = Assert.Throws<EBoldOCLAbort>(() => ocl.ExpressionType("self.age + ", person, true));
+            Assert.Contains("Syntax error", e.Message);
+            Assert.Null(ocl.ExpressionType("self.nosuchmember", person, false));
+        }
+    }
+}
