@@ -11,6 +11,9 @@ namespace Eco.ObjectImplementation
 		IEcoServiceProvider ServiceProvider
 		{ get; }
 
+		// Count comes from both IList<T> and IList; one member for callers.
+		new int Count { get; }
+
         IObjectList AsIObjectList
         { get; }
     }

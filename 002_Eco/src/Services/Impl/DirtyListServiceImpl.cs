@@ -81,10 +81,8 @@ namespace Eco.Services.Impl
             EnsurePropertySet(m_Cache, "Cache");
             EnsurePropertySet(m_ObjectRepresentationProvider, "ObjectRepresentationProvider");
             EnsurePropertySet(m_VariableFactoryService, "VariableFactoryService");
+            // The space activates its parts before it holds any object, so the list starts empty.
             m_DirtyLocators.Clear();
-            foreach (Locator locator in m_Cache.GetAllLocators())
-                if (m_Cache.IsDirty(locator))
-                    m_DirtyLocators.Add(locator);
             m_Cache.DirtyChanged += CacheDirtyChanged;
         }
 
