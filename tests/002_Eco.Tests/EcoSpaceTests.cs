@@ -36,5 +36,78 @@ namespace Eco.Tests
             Assert.Equal("Acme", ocl.Evaluate(ann.AsIObject(), "employer.name").AsObject);
             Assert.Equal(7, ocl.Evaluate("1 + 2 * 3").AsObject);
         }
+    
+        [Fact]
+        public void DerivedAttributeFollowsItsExpression()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            Assert.Equal(0, acme.EmployeeCount);
+            new Person(space).Employer = acme;
+            new Person(space).Employer = acme;
+            Assert.Equal(2, acme.EmployeeCount);
+        }
+
+        [Fact]
+        public void UndoAndRedoRestoreValuesBlockByBlock()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            ann.Name = "Ann";
+            space.Undo.StartUndoBlock("rename");
+            ann.Name = "Anna";
+            Assert.True(space.Undo.CanUndoBlock("rename"));
+            space.Undo.UndoBlock("rename");
+            Assert.Equal("Ann", ann.Name);
+            Assert.True(space.Undo.CanRedoBlock("rename"));
+            space.Undo.RedoBlock("rename");
+            Assert.Equal("Anna", ann.Name);
+            Assert.Throws<ArgumentException>(() => space.Undo.UndoBlock("no such block"));
+        }
+
+        [Fact]
+        public void ExtentsListAllObjectsOfAClassAndForgetDeletedOnes()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            Person bob = new Person(space);
+            new Company(space);
+            Assert.Equal(2, space.Extents.AllInstances<Person>().Count);
+            ann.AsIObject().Delete();
+            Assert.Single(space.Extents.AllInstances<Person>());
+            Assert.Same(bob, space.Extents.AllInstances<Person>()[0]);
+        }
+
+        [Fact]
+        public void ExternalIdsFindTheirObjectsAgain()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            Company acme = new Company(space);
+            string annId = space.ExternalIds.IdForObject(ann);
+            string acmeId = space.ExternalIds.IdForObject(acme);
+            Assert.NotEqual(annId, acmeId);
+            Assert.Same(ann, space.ExternalIds.ObjectForId(annId).AsObject);
+            Assert.Same(acme, space.ExternalIds.ObjectForId(acmeId).AsObject);
+        }
+
+        [Fact]
+        public void ActionLanguageChangesObjects()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            space.ActionLanguage.Execute(ann.AsIObject(), "self.name := 'Ann'; self.age := 30");
+            Assert.Equal("Ann", ann.Name);
+            Assert.Equal(30, ann.Age);
+        }
+
+        [Fact]
+        public void ParseErrorInEvaluatedExpressionIsReported()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            Assert.ThrowsAny<Exception>(() => space.Ocl.Evaluate(ann.AsIObject(), "self.name->"));
+            Assert.ThrowsAny<Exception>(() => space.Ocl.Evaluate(ann.AsIObject(), "self.nosuchmember"));
+        }
     }
 }

@@ -11,8 +11,9 @@ namespace Eco.ObjectImplementation
 		IEcoServiceProvider ServiceProvider
 		{ get; }
 
-		// Count comes from both IList<T> and IList; one member for callers.
+		// Count and the indexer come from both IList<T> and IList; one member each for callers.
 		new int Count { get; }
+		new T this[int index] { get; set; }
 
         IObjectList AsIObjectList
         { get; }

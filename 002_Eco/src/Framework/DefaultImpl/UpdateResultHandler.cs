@@ -137,9 +137,6 @@ namespace Eco.Framework.DefaultImpl
           // for runtime-only members.
           isNew = Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.NotCreated;
           Cache.SetPersistenceState(locator, PersistenceState.Current);
-          // A new object now exists in the database.
-          if (isNew)
-            Cache.SetExistenceState(locator, Eco.Cache.ExistenceState.Existing);
         }
 
         EndUpdateMembers(locator, isNew);

@@ -45,11 +45,11 @@ namespace Eco.Services.Impl
 			if (obj == null) throw new ArgumentNullException("obj");
 			EnsureActive();
 			Locator locator = ObjectRepresentationProvider.LocatorForIObject(obj.AsIObject().ObjectInstance);
-			// An object counts as new only when it has a locator, is not yet created in the
-			// database, and has never been saved; a deleted new object is not new.
+			// An object counts as new only when it has a locator, still exists in the cache, and
+			// has never been saved; a deleted new object is not new.
 			return
 				(locator!=null)
-				&& Cache.GetExistenceState(locator) == ExistenceState.NotCreated
+				&& Cache.GetExistenceState(locator) == ExistenceState.Existing
 				&& Cache.GetPersistenceState(locator) == PersistenceState.Modified;
 		}
 

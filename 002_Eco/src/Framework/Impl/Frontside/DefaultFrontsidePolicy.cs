@@ -152,9 +152,9 @@ namespace Eco.Framework.Impl.Frontside
       // The cast relies on the cache creating DefaultFrontsideLocator instances.
       DefaultFrontsideLocator obj = (DefaultFrontsideLocator) Cache.CreateNewObject(uClass, dotNetObject);
 
-      // The existence state is set before the persistence state: the object is not yet created in
-      // the database when it is marked modified.
-      Cache.SetExistenceState(obj, ExistenceState.NotCreated);
+      // The existence state is set before the persistence state, so the object counts as existent
+      // when it is marked New.
+      Cache.SetExistenceState(obj, ExistenceState.Existing);
       Cache.SetPersistenceState(obj, PersistenceState.Modified);
       return obj;
     }
