@@ -109,5 +109,37 @@ namespace Eco.Tests
             Assert.ThrowsAny<Exception>(() => space.Ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.ThrowsAny<Exception>(() => space.Ocl.Evaluate(ann.AsIObject(), "self.nosuchmember"));
         }
+    
+        [Fact]
+        public void SerializedSpaceIsRestoredInAnotherSpace()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            acme.Name = "Acme";
+            Person ann = new Person(space);
+            ann.Name = "Ann";
+            ann.Employer = acme;
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            space.Serialize(stream);
+            stream.Position = 0;
+            SampleEcoSpace copy = new SampleEcoSpace();
+            copy.Deserialize(stream);
+            Assert.True(copy.Active);
+            Person annCopy = copy.Extents.AllInstances<Person>().Single();
+            Assert.Equal("Ann", annCopy.Name);
+            Assert.Equal("Acme", annCopy.Employer.Name);
+            Assert.Throws<InvalidOperationException>(() => copy.Deserialize(new System.IO.MemoryStream(new byte[] { 1 })));
+        }
+
+        [Fact]
+        public void RegionDefinitionsAreParsedAgainstTheModel()
+        {
+            Eco.UmlRt.IEcoTypeSystem ts = SampleEcoSpace.GetTypeSystemService().TypeSystem;
+            Eco.FrameworkImpl.LockRegions.RegionParser parser = new Eco.FrameworkImpl.LockRegions.RegionParser(ts);
+            Assert.True(parser.Parse("Staff[Company]: name"), string.Join("\n", parser.Errors));
+            Assert.NotNull(parser.RegionDefinitions.CoreDefinition("Staff"));
+            Assert.False(parser.Parse("Staff[NoSuchClass]: name"));
+            Assert.NotEmpty(parser.Errors);
+        }
     }
 }
