@@ -122,7 +122,8 @@ namespace Eco.Framework.DefaultImpl
                             for (int j = 0; j < umlClass.AllStructuralFeatures.Count; j++)
                             {
                                 Eco.UmlRt.IStructuralFeature member = umlClass.AllStructuralFeatures[j];
-                                if (member.Persistent)
+                                // Members the block assigns are applied below.
+                                if (member.Persistent && !contents.IsMemberAssigned(j))
                                 {
                                     if (member is Eco.UmlRt.IAssociationEnd)
                                     {

@@ -327,7 +327,7 @@ namespace Eco.Framework.Impl {
     } // CalculateMemberModified
 
     /// <summary>
-    /// Starts as fetched and clears the flag at the first default-fetch member that is still Clean.
+    /// Starts as fetched and clears the flag at the first default-fetch member not fetched yet.
     /// Non-persistent objects always count as fetched.
     /// </summary>
     private void CalculateDefaultFetched(object[] objectContents) {
@@ -337,7 +337,7 @@ namespace Eco.Framework.Impl {
         return;
 
       foreach (MemberCachePolicy m in Members) {
-        if (m != null && m.IsDefaultFetch && m.GetPersistenceState(objectContents) == PersistenceState.Current) {
+        if (m != null && m.IsDefaultFetch && m.GetPersistenceState(objectContents) == PersistenceState.Invalid) {
           SetIsDefaultFetched(objectContents, false);
           return;
         }

@@ -9,7 +9,7 @@ namespace Eco.Services.Impl
 {
     /// <summary>
     /// Keeps the list of dirty (unsaved) objects of an object space, in the order they became dirty,
-    /// from the cache's DirtyChanged notifications; subscribers and DirtyListChanged hear of every
+    /// from the cache's DirtyChanged and ExistenceChanged notifications; subscribers and DirtyListChanged hear of every
     /// change of the list.
     /// </summary>
     public sealed class DirtyListServiceImpl : EcoSpacePart, IDirtyListService
@@ -44,6 +44,8 @@ namespace Eco.Services.Impl
         {
             EnsureActive();
             IObjectList result = m_VariableFactoryService.CreateUntypedObjectList(false);
+            // Deleted objects are dirty until their deletion is saved, so the list keeps them.
+            result.RemoveDeletedObjects = false;
             foreach (Locator locator in m_DirtyLocators)
                 result.Add(m_ObjectRepresentationProvider.IObjectForLocator(locator));
             return result;
@@ -84,11 +86,15 @@ namespace Eco.Services.Impl
             // The space activates its parts before it holds any object, so the list starts empty.
             m_DirtyLocators.Clear();
             m_Cache.DirtyChanged += CacheDirtyChanged;
+            // A new object is dirty from its creation; the cache reports it when it comes into
+            // existence rather than as a dirty change.
+            m_Cache.ExistenceChanged += CacheDirtyChanged;
         }
 
         protected override void DoDeactivate()
         {
             m_Cache.DirtyChanged -= CacheDirtyChanged;
+            m_Cache.ExistenceChanged -= CacheDirtyChanged;
             m_DirtyLocators.Clear();
         }
     }

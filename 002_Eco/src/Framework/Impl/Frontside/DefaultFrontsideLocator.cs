@@ -551,26 +551,24 @@ namespace Eco.Framework.Impl.Frontside
     {
       ICache cache = FrontsidePolicy.Cache;
 
-      // The persistence state is swapped as follows: Transient becomes Changed, Changed becomes
-      // Transient, and Unchanged is kept. The object is destroyed in the cache unless it ends as
-      // Transient. For example, an Unchanged or Transient object is destroyed, while a Changed one
-      // stays.
+      // A deleted object that is saved and unchanged becomes modified, so its deletion is saved;
+      // a modified one stays modified. Only an object that is not persistent at all (Transient)
+      // is destroyed in the cache at once.
       cache.SetExistenceState(this, ExistenceState.Deleted);
       switch (cache.GetPersistenceState(this))
       {
-        case PersistenceState.Transient:
+        case PersistenceState.Current:
           cache.SetPersistenceState(this, PersistenceState.Modified);
           break;
 
-        case PersistenceState.Current:
+        case PersistenceState.Transient:
           break;
 
         case PersistenceState.Modified:
-          cache.SetPersistenceState(this, PersistenceState.Transient);
           break;
       }
 
-      if (cache.GetPersistenceState(this) != PersistenceState.Transient)
+      if (cache.GetPersistenceState(this) != PersistenceState.Modified)
       {
         cache.DestroyObject(this);
       }
