@@ -1,6 +1,6 @@
 // A small model declared the way a caller of the framework declares one: a package type listing
 // its classes and associations, classes whose properties read and write the object's content
-// through IContent, an association, a derived attribute and a state machine.
+// through IContent, an association and a derived attribute.
 using System.ComponentModel;
 using Eco.Handles;
 using Eco.ObjectImplementation;
