@@ -64,5 +64,27 @@ namespace Eco.Tests
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);
             Assert.Throws<InvalidOperationException>(() => other.PersistenceMapper = new PersistenceMapperMemory());
         }
+    
+        [Fact]
+        public void OclQueriesAreAnsweredByTheMapper()
+        {
+            PersistenceMapperMemory mapper = new PersistenceMapperMemory();
+            SampleEcoSpace space = NewSpace(mapper);
+            Company acme = new Company(space);
+            acme.Name = "Acme";
+            foreach (string name in new[] { "Ann", "Bob", "Cid" })
+            {
+                Person p = new Person(space);
+                p.Name = name;
+                p.Employer = name == "Cid" ? null : acme;
+            }
+            space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+
+            SampleEcoSpace other = NewSpace(mapper);
+            IObjectList found = other.OclPs.Execute("Person.allInstances->select(p | p.name = 'Bob' or p.employer->isEmpty)");
+            Assert.Equal(new[] { "Bob", "Cid" }, found.Cast<IObjectInstance>().Select(o => ((Person)o.AsObject).Name).OrderBy(n => n));
+            Assert.Equal(2, other.OclPs.Execute("Person.allInstances->select(p | p.employer.name = 'Acme')").Count);
+            Assert.ThrowsAny<Exception>(() => other.OclPs.Execute("Person.allInstances->size"));
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Eco.DataRepresentation;
 using Eco.Framework;
+using Eco.Ocl.Impl;
 using Eco.Services;
 using Eco.UmlRt;
 
@@ -11,8 +12,10 @@ namespace Eco.Persistence
     /// Persistence mapper that keeps the saved objects in memory, for as long as the mapper lives:
     /// object spaces that share one mapper share its objects. It stores what an update sends
     /// (attributes and links stored in the object), gives new objects their permanent ids, answers
-    /// fetches (computing links kept at the other end from the stored opposite links) and class
-    /// extent conditions. It is not versioned and does not synchronize between mappers.
+    /// fetches (computing links kept at the other end from the stored opposite links), class
+    /// extent conditions and OCL conditions (TBoldOclCondition), whose light-weight tree it
+    /// evaluates over the stored objects. It is not versioned and does not synchronize between
+    /// mappers.
     /// </summary>
     public class PersistenceMapperMemory : PersistenceMapper, IPersistenceMapper
     {
@@ -148,23 +151,187 @@ namespace Eco.Persistence
                 result.SetMember(index, new MultiAssociationEnd(linked));
         }
 
-        /// <summary>Answers class extent conditions (AllInstancesCondition): the ids of the class and its subclasses.</summary>
+        /// <summary>
+        /// Answers class extent conditions (AllInstancesCondition: the ids of the class and its
+        /// subclasses) and OCL conditions (the objects the expression gives).
+        /// </summary>
         public void FetchIDListWithCondition(AbstractCondition condition, out ObjectIdList result, int maxResults, int offset)
         {
-            if (!(condition is AllInstancesCondition))
+            List<ObjectContents> found = new List<ObjectContents>();
+            if (condition is AllInstancesCondition)
+                found = AllInstances(m_TypeSystem.AllClasses[condition.ClassId]);
+            else if (condition is TBoldOclCondition)
+                found = AsList(new OlwEvaluator(this, (TBoldOclCondition)condition).Evaluate(((TBoldOclCondition)condition).RootNode));
+            else
                 throw new NotSupportedException(condition.GetType().Name + " is not supported by " + GetType().Name);
-            IClass umlClass = m_TypeSystem.AllClasses[condition.ClassId];
             result = new ObjectIdList();
-            int skipped = 0;
-            foreach (ObjectContents stored in m_Objects.Values)
+            for (int i = Math.Max(offset, 0); i < found.Count; i++)
             {
-                if (!m_TypeSystem.AllClasses[stored.ObjectId.ClassId].IsA(umlClass))
-                    continue;
-                if (skipped++ < offset)
-                    continue;
                 if (maxResults >= 0 && result.Count >= maxResults)
                     break;
-                result.Add(stored.ObjectId);
+                result.Add(found[i].ObjectId);
+            }
+        }
+
+        private List<ObjectContents> AllInstances(IClassifier umlClass)
+        {
+            List<ObjectContents> result = new List<ObjectContents>();
+            foreach (ObjectContents stored in m_Objects.Values)
+                if (m_TypeSystem.AllClasses[stored.ObjectId.ClassId].IsA(umlClass))
+                    result.Add(stored);
+            return result;
+        }
+
+        private static List<ObjectContents> AsList(object value)
+        {
+            List<ObjectContents> list = value as List<ObjectContents>;
+            if (list != null)
+                return list;
+            list = new List<ObjectContents>();
+            if (value is ObjectContents)
+                list.Add((ObjectContents)value);
+            return list;
+        }
+
+        /// <summary>
+        /// Evaluates a condition's light-weight OCL tree over the stored objects: objects are
+        /// ObjectContents, lists are lists of them, other values are plain values.
+        /// </summary>
+        private sealed class OlwEvaluator
+        {
+            private readonly PersistenceMapperMemory m_Mapper;
+            private readonly Dictionary<TBoldOLWVariableBinding, object> m_Variables = new Dictionary<TBoldOLWVariableBinding, object>();
+
+            public OlwEvaluator(PersistenceMapperMemory mapper, TBoldOclCondition condition)
+            {
+                m_Mapper = mapper;
+                foreach (TBoldOLWVariableBinding binding in condition.Env)
+                    m_Variables[binding] = ExternalValue(binding.ExternalVarvalue);
+            }
+
+            private object ExternalValue(object value)
+            {
+                if (value is ObjectIdList)
+                {
+                    List<ObjectContents> list = new List<ObjectContents>();
+                    foreach (ObjectId id in (ObjectIdList)value)
+                        if (m_Mapper.Stored(id) != null)
+                            list.Add(m_Mapper.Stored(id));
+                    return list;
+                }
+                if (value is ObjectId)
+                    return m_Mapper.Stored((ObjectId)value);
+                return value;
+            }
+
+            public object Evaluate(TBoldOLWNode node)
+            {
+                if (node is TBoldOLWLiteral)
+                    return ((TBoldOLWLiteral)node).Value;
+                if (node is TBoldOLWVariableReference)
+                    return m_Variables[((TBoldOLWVariableReference)node).VariableBinding];
+                if (node is TBoldOLWListCoercion)
+                    return AsList(Evaluate(((TBoldOLWListCoercion)node).Child));
+                if (node is TBoldOLWMember)
+                    return Member((TBoldOLWMember)node);
+                if (node is TBoldOLWTypeNode)
+                    return m_Mapper.m_TypeSystem.AllClasses[((TBoldOLWTypeNode)node).TopSortedIndex];
+                if (node is TBoldOLWIteration)
+                    return Iterate((TBoldOLWIteration)node);
+                if (node is TBoldOLWOperation)
+                    return Operation((TBoldOLWOperation)node);
+                throw new NotSupportedException(node.GetType().Name);
+            }
+
+            private object Member(TBoldOLWMember node)
+            {
+                object owner = Evaluate(node.MemberOf);
+                if (owner is List<ObjectContents>)
+                {
+                    List<ObjectContents> result = new List<ObjectContents>();
+                    foreach (ObjectContents o in (List<ObjectContents>)owner)
+                        result.AddRange(AsList(MemberOf(o, node)));
+                    return result;
+                }
+                return owner == null ? null : MemberOf((ObjectContents)owner, node);
+            }
+
+            private object MemberOf(ObjectContents owner, TBoldOLWMember node)
+            {
+                ObjectContents value = new ObjectContents(owner.ObjectId);
+                m_Mapper.FetchMember(owner.ObjectId, owner, node.MemberMeta, value);
+                if (!value.IsMemberAssigned(node.MemberIndex))
+                    return null;
+                object member = value.GetMember(node.MemberIndex);
+                if (member is SingleAssociationEnd)
+                    return m_Mapper.Stored(((SingleAssociationEnd)member).Id);
+                if (member is MultiAssociationEnd)
+                    return ExternalValue(((MultiAssociationEnd)member).List);
+                return member;
+            }
+
+            private object Iterate(TBoldOLWIteration node)
+            {
+                List<ObjectContents> source = AsList(Evaluate(node.Args[0]));
+                List<ObjectContents> selected = new List<ObjectContents>();
+                List<object> collected = new List<object>();
+                foreach (ObjectContents o in source)
+                {
+                    m_Variables[node.LoopVar] = o;
+                    object value = Evaluate(node.Args[1]);
+                    if (value is bool && (bool)value)
+                        selected.Add(o);
+                    collected.Add(value);
+                }
+                switch (node.OperationName)
+                {
+                    case "select": return selected;
+                    case "reject": return source.FindAll(o => !selected.Contains(o));
+                    case "exists": return selected.Count > 0;
+                    case "forAll": return selected.Count == source.Count;
+                    case "collect":
+                        List<ObjectContents> objects = new List<ObjectContents>();
+                        foreach (object c in collected)
+                            objects.AddRange(AsList(c));
+                        return objects;
+                }
+                throw new NotSupportedException(node.OperationName);
+            }
+
+            private object Operation(TBoldOLWOperation node)
+            {
+                object[] args = new object[node.Args.Count];
+                for (int i = 0; i < args.Length; i++)
+                    args[i] = node.Args[i] == null ? null : Evaluate(node.Args[i]);
+                switch (node.OperationName)
+                {
+                    case "allInstances": return m_Mapper.AllInstances((IClassifier)args[0]);
+                    case "=": return Equals(args[0], args[1]);
+                    case "<>": return !Equals(args[0], args[1]);
+                    case "<": return Compare(args) < 0;
+                    case ">": return Compare(args) > 0;
+                    case "<=": return Compare(args) <= 0;
+                    case ">=": return Compare(args) >= 0;
+                    case "and": return (bool)args[0] && (bool)args[1];
+                    case "or": return (bool)args[0] || (bool)args[1];
+                    case "xor": return (bool)args[0] ^ (bool)args[1];
+                    case "implies": return !(bool)args[0] || (bool)args[1];
+                    case "not": return !(bool)args[0];
+                    case "isNull": return args[0] == null;
+                    case "size": return AsList(args[0]).Count;
+                    case "isEmpty": return AsList(args[0]).Count == 0;
+                    case "notEmpty": return AsList(args[0]).Count > 0;
+                    case "includes": return AsList(args[0]).Contains(args[1] as ObjectContents);
+                }
+                throw new NotSupportedException("Operation " + node.OperationName + " is not supported by the memory mapper");
+            }
+
+            private static int Compare(object[] args)
+            {
+                if (args[0] == null || args[1] == null)
+                    return args[0] == null ? (args[1] == null ? 0 : -1) : 1;
+                object right = Convert.ChangeType(args[1], args[0].GetType(), System.Globalization.CultureInfo.InvariantCulture);
+                return ((IComparable)args[0]).CompareTo(right);
             }
         }
 
