@@ -35,6 +35,7 @@ namespace Eco.Tests
             Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "employees->size").AsObject);
             Assert.Equal("Acme", ocl.Evaluate(ann.AsIObject(), "employer.name").AsObject);
             Assert.Equal(7, ocl.Evaluate("1 + 2 * 3").AsObject);
+            Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->select(p | p.age > 40)->size").AsObject);
         }
     
         [Fact]

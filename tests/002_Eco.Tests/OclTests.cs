@@ -20,7 +20,7 @@ namespace Eco.Tests
         {
             IOclTypeService ocl = TypeService.StaticEcoServices.GetEcoService<IOclTypeService>();
             IClass person = TypeService.TypeSystem.GetClassByType(typeof(Person));
-            IClassifier t = ocl.ExpressionType("self.employer.employees->select(p | p.name <> 'Ann')", person, true);
+            IClassifier t = ocl.ExpressionType("self.employer.employees->select(p | p.age > 30)", person, true);
             Assert.Equal(ClassifierType.Collection, t.ClassifierType);
             Assert.Same(person, ((ICollectionType)t).ElementType);
             Assert.Same(TypeService.TypeSystem.GetClassifierByType(typeof(string)), ocl.ExpressionType("name", person, true));

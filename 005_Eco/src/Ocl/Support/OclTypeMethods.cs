@@ -148,7 +148,10 @@ namespace Eco.Ocl.Support
 
 			if (name.StartsWith(@"op_"))
 			{
-				if (m_KnownOperators.ContainsKey(name))
+				// Operators that newer frameworks declare on primitive types (float, double) are
+				// left out: they would make every comparison of two integers ambiguous between
+				// them and decimal's operators.
+				if (m_KnownOperators.ContainsKey(name) && !mi.DeclaringType.IsPrimitive)
 				{
 					name = m_KnownOperators[name];
 					isInfix = true;
