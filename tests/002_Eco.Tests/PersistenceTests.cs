@@ -86,5 +86,18 @@ namespace Eco.Tests
             Assert.Equal(2, other.OclPs.Execute("Person.allInstances->select(p | p.employer.name = 'Acme')").Count);
             Assert.ThrowsAny<Exception>(() => other.OclPs.Execute("Person.allInstances->size"));
         }
+    
+        [Fact]
+        public void VersionsOfLiveObjectsAreTheCurrentVersion()
+        {
+            PersistenceMapperMemory mapper = new PersistenceMapperMemory();
+            SampleEcoSpace space = NewSpace(mapper);
+            Person ann = new Person(space);
+            Assert.Equal(space.Versioning.CurrentVersion, space.Versioning.ElementVersion(ann.AsIObject()));
+            Assert.Equal(-1, space.Versioning.ElementVersion(space.Ocl.Evaluate("1")));
+            space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            Assert.Equal(1, space.Versioning.MaxSavedVersion);
+            Assert.Throws<ArgumentNullException>(() => space.Versioning.ElementVersion(null));
+        }
     }
 }
