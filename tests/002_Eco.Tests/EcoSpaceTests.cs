@@ -142,5 +142,21 @@ namespace Eco.Tests
             Assert.False(parser.Parse("Staff[NoSuchClass]: name"));
             Assert.NotEmpty(parser.Errors);
         }
+    
+        [Fact]
+        public void SubscribersHearOfChangesTheirExpressionDependsOn()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            Person ann = new Person(space);
+            ann.Employer = acme;
+            Eco.Subscription.TestSubscriber subscriber = new Eco.Subscription.TestSubscriber(null);
+            IElement result = space.Ocl.EvaluateAndSubscribe(ann.AsIObject(), "employer.name", subscriber, subscriber);
+            Assert.Equal("", result.AsObject);
+            new Person(space).Name = "Unrelated";
+            Assert.Empty(subscriber.Events);
+            acme.Name = "Acme";
+            Assert.NotEmpty(subscriber.Events);
+        }
     }
 }
