@@ -11,6 +11,10 @@ namespace Eco.ObjectImplementation
 		IEcoServiceProvider ServiceProvider
 		{ get; }
 
+		// Count and the indexer come from both IList<T> and IList; one member each for callers.
+		new int Count { get; }
+		new T this[int index] { get; set; }
+
         IObjectList AsIObjectList
         { get; }
     }
