@@ -11,7 +11,6 @@ namespace App.Interop
 
 
     using TokenType = BranoMex.Prirara.TokenWrapper.TokenType;
-    using Microsoft.VisualStudio.Design.Serialization;
 
     /// <summary>
     /// Default colour entry for one kind of token, handed to the editor's fonts-and-colours
