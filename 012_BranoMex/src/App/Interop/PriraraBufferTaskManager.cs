@@ -66,15 +66,4 @@ namespace App.Interop
             return 0;
         }
     }
-    /// <summary>
-    /// Carries a single line change of a text buffer.
-    /// </summary>
-    public class TextLineChangeArgs
-    {
-        public TextLineChange Change;
-        public TextLineChangeArgs(TextLineChange Change2)
-        {
-            Change = Change2;
-        }
-    }
 }

@@ -137,7 +137,7 @@ namespace App.Levels {
 	/// </summary>
 	public enum Priority {
 		Low,
-		Medium,
+		Normal,
 		High,
 		Critical,
 		Fatal,

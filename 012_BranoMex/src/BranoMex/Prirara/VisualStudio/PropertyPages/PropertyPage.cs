@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
+using PropPageStatus = Microsoft.VisualStudio.OLE.Interop.PROPPAGESTATUS;
 
 namespace BranoMex.Prirara.VisualStudio.PropertyPages
 {
