@@ -333,11 +333,8 @@ public abstract class CodeElementItem : CodeObject, CodeElement, CodeElement2 {
         }
     }
 
-    [System.Runtime.CompilerServices.IndexerName("Extender")]
-    public object this[string extenderName] {
-        get {
-            return null;
-        }
+    public object get_Extender(string extenderName) {
+        return null;
     }
 
     public string ExtenderCATID
@@ -848,11 +845,8 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
         }
     }
 
-    [System.Runtime.CompilerServices.IndexerName("IsDerivedFrom")]
-    public virtual bool this[string fullName] {
-        get {
-            return CheckDerivedFrom(fullName);
-        }
+    public virtual bool get_IsDerivedFrom(string fullName) {
+        return CheckDerivedFrom(fullName);
     }
 
     public CodeElements Members

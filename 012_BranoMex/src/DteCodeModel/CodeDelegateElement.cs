@@ -33,8 +33,7 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
     return result;
   }
 
-  [global::System.Runtime.CompilerServices.IndexerName("Prototype")]
-  public string this[int index] => GetPrototype(index);
+  public string get_Prototype(int index) => GetPrototype(index);
   /// <summary>
   /// Strips the namespace and its dot from the full name; for namespace "A.B" and full name
   /// "A.B.Handler" this yields "delegate Handler". The index is ignored.

@@ -15,7 +15,7 @@ namespace BranoMex.Prirara.VisualStudio
 		{
 		}
 
-		public void Execute(object application, int hwndOwner, ref object[] contextParams, ref object[] customParams, ref wizardResult retval)
+		public void Execute(object application, IntPtr hwndOwner, ref object[] contextParams, ref object[] customParams, ref wizardResult retval)
 		{
 			string tempName = contextParams[1] as string;
 			ProjectItems targetCollection = contextParams[2] as ProjectItems;

@@ -115,12 +115,8 @@ public abstract class MemberElementBase : CodeElementItem
         }
     }
 
-    [IndexerName("Prototype")]
-    public string this[int aFlags]
+    public string get_Prototype(int aFlags)
     {
-        get
-        {
-            return GetString(aFlags);
-        }
+        return GetString(aFlags);
     }
 }

@@ -75,7 +75,7 @@ namespace BranoMex.Prirara.VisualStudio.PropertyPages
 			if (mSize.Height == 0)
 				mSize = Size;
 
-			BranoMex.Prirara.VisualStudio.Language.LanguageService.DecorateControl(this);
+			BranoMex.Prirara.VisualStudio.Language.LanguageService.Setup(this);
 		}
 
 		private void InitializeComponent()
