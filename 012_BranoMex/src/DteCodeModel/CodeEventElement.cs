@@ -8,7 +8,7 @@ namespace DteCodeModel;
 /// </summary>
 public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.CodeEvent {
   private SemanticModel.IEventMember eventMember;
-  public override void Initialize() => eventMember = (SemanticModel.IEventMember)MemberInfo.Member;
+  protected override void Initialize() => eventMember = (SemanticModel.IEventMember)MemberInfo.Member;
   public EnvDTE.CodeAttribute AddAttribute(string name, string value, object position) {
     NotImplemented("EventCodeElement.AddAttribute");
     return default;

@@ -8,7 +8,7 @@ namespace DteCodeModel;
 /// </summary>
 internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.CodeVariable, EnvDTE80.CodeVariable2 {
   private SemanticModel.IField self;
-  public override void Initialize() => self = (SemanticModel.IField)MemberInfo.Member;
+  protected override void Initialize() => self = (SemanticModel.IField)MemberInfo.Member;
   /// <summary>
   /// Attribute and parameter editing is unsupported; these return null or do nothing.
   /// </summary>

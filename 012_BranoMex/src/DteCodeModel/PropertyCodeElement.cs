@@ -9,7 +9,7 @@ namespace DteCodeModel;
 internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.CodeProperty, EnvDTE80.CodeProperty2 {
   private ParameterCollection2 parameterCollection;
   private SemanticModel.IProperty self;
-  public override void Initialize() => self = (SemanticModel.IProperty)MemberInfo.Member;
+  protected override void Initialize() => self = (SemanticModel.IProperty)MemberInfo.Member;
   public EnvDTE.CodeAttribute AddAttribute(string name, string value, object position) {
     return default;
   }

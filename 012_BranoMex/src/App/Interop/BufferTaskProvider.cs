@@ -236,7 +236,7 @@ namespace App.Interop
         /// Get the task provider guid for the BufferTaskProvider.
         /// </summary>
         /// <returns>Returns the GUID for the container.</returns>
-        public override Guid GetProviderGuid()
+        protected override Guid GetProviderGuid()
         {
             // The provider identity must stay constant, because the environment identifies this
             // task provider by this guid.
@@ -247,7 +247,7 @@ namespace App.Interop
         /// Get the task provider name for the BufferTaskProvider.
         /// </summary>
         /// <returns>Returns the name for the container.</returns>
-        public override string GetProviderName()
+        protected override string GetProviderName()
         {
             return "Prirara Buffer Task Provider";
         }

@@ -18,12 +18,12 @@ namespace App.Interop
 
         #region Initialize/Dispose the callback object
 
-        public override Guid GetProviderGuid()
+        protected override Guid GetProviderGuid()
         {
             return new Guid("{939FE3F8-713E-4cbf-8BAC-A7A4A56AA7F6}");
         }
 
-        public override String GetProviderName()
+        protected override String GetProviderName()
         {
             return "PriraraCommentTaskProvider";
         }

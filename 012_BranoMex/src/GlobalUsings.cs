@@ -1,0 +1,26 @@
+// The part's files use each other's namespaces without a using directive for them; these make
+// them visible in every file.
+global using App.Interop;
+global using App.Lookup;
+global using App.Levels;
+global using BuildNotifier;
+global using Editing;
+global using ۍ;
+global using BranoMex.Prirara.VisualStudio;
+global using BranoMex.Prirara.VisualStudio.Language;
+global using BranoMex.Prirara.VisualStudio.Utilities;
+global using BranoMex.Prirara.VisualStudio.Properties;
+
+// The DTE code model names one class several ways; every name points at the fullest class.
+// The model (elements take it as their first constructor argument):
+global using ProjectNode = CodeModelImpl;
+global using OxyCodeElementManager = CodeModelImpl;
+global using ICodeModelBase = CodeModelImpl;
+global using CodeModelBase = CodeModelImpl;
+// The model of one file:
+global using FileCodeModelImpl = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
+// The base of element collections (ctor(model, parent), GetItem(int), Count):
+global using ElementsBase = CodeElementCollection;
+global using CodeElementsBase = CodeElementCollection;
+// The base of every element (Model, Parent, DTE); the model's cache holds it:
+global using BaseElement = CodeObject;
