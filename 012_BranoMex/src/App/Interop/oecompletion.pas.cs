@@ -26,7 +26,7 @@ namespace App.Interop
         private bool autoTriggered;
         private string lineTo;
         private Timer hintTimer;
-        private ۍ.BatchCommand batchCommand;
+        private Editing.BatchCommand batchCommand;
         private ResultKind resultKind;
         private Timer aboutTimer;
         private bool inAttribute;
@@ -127,7 +127,7 @@ namespace App.Interop
                 return;
             // Automatic triggers respect the editor's auto-list option. Explicit requests ignore
             // it.
-            if (autoTriggered && !ۍ.EditorOptions.AutoListMembers)
+            if (autoTriggered && !BranoMex.Prirara.VisualStudio.Language.EditorOptions.AutoListMembers)
                 return;
             __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
             if (parser == null)
@@ -185,12 +185,12 @@ namespace App.Interop
                 // When the list was opened by typing a character in a plain identifier position
                 // and the setting is on, nothing is preselected. GetBestMatch reads
                 // firstCharSelection for this.
-                if (charTriggered && ۍ.SettingsStore.DontPreSelect && listIdentifier(lNode))
+                if (charTriggered && SettingsStore.DontPreSelect && listIdentifier(lNode))
                     firstCharSelection = true;
                 
                 try
                 {
-                    CurrentDocument.__na40d2c8827daada3a854d3f2.ष = ۍ.SettingsStore.ShowAllTypes;
+                    CurrentDocument.__na40d2c8827daada3a854d3f2.ष = SettingsStore.ShowAllTypes;
                     list = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆯ(CurrentDocument, lClickPoint);
                 }
                 catch (ჯ lException)
@@ -712,7 +712,7 @@ namespace App.Interop
                                         // the remaining steps. The first step's text is always the
                                         // one inserted directly.
                                         if (data.Length > 1)
-                                            batchCommand = new ۍ.BatchCommand(BufferUtil2, listItem, data);
+                                            batchCommand = new Editing.BatchCommand(BufferUtil2, listItem, data);
                                         break;
                                     case ჲ.Property:
                                         data = ((ჵ)(object)listItem).ᆴ();
@@ -780,7 +780,7 @@ namespace App.Interop
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
-                                    if (lookHere != null || ۍ.SettingsStore.AllTypesPrepend || fullNameSpace.Trim() == "")
+                                    if (lookHere != null || SettingsStore.AllTypesPrepend || fullNameSpace.Trim() == "")
                                     {
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
@@ -788,7 +788,7 @@ namespace App.Interop
                                     else
                                     {
                                         __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
-                                        bool assignImp = ۍ.SettingsStore.AllTypesIntfUses;
+                                        bool assignImp = SettingsStore.AllTypesIntfUses;
                                         // A namespace import goes into the interface uses list
                                         // when the settings ask for it, or when the cursor lies
                                         // inside the interface section. Otherwise it goes only
@@ -1113,7 +1113,7 @@ namespace App.Interop
                         other = list[index1].__nef50596ddbdfa232b3812420.ToLower();
                         // With the full-auto setting and a character trigger, an exact
                         // (case-insensitive) name match takes the index directly.
-                        if (charTriggered && ۍ.SettingsStore.AutoCcFull && other == lookFor)
+                        if (charTriggered && SettingsStore.AutoCcFull && other == lookFor)
                         {
                             index = index1;
                             match0 = true;

@@ -39,7 +39,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         /// without its extension, and marks the request handled.
         /// </summary>
         private void 
-            ChangeState(ۍ.DocumentActionEventArgs action) {
+            ChangeState(global::DocumentActionEventArgs action) {
             string assemblyName;
             m_intellisenseProjectHost.GetOutputAssembly(out assemblyName);
             assemblyName = Path.GetFileNameWithoutExtension(assemblyName);
@@ -74,7 +74,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             else
                 model = m_projectForFiles.Services.ᆜ[fileName];
 
-            m_projectForFiles.Files.ݯ( new ۍ.Item(fileName, itemId,  model));
+            m_projectForFiles.Files.ݯ( new global::Item(fileName, itemId,  model));
             return 0;
         }
 
@@ -128,14 +128,14 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             string ext=System.IO.Path.GetExtension(path).ToLower();
             if (ext==".pas")
             {
-                ۍ.Item item = m_projectForFiles.Files.FindByName(path);
+                global::Item item = m_projectForFiles.Files.FindByName(path);
                 if (item != null)
                 {
                     BuildNotifier.DocumentHolder holder = new BuildNotifier.DocumentHolder(path, (IVsHierarchy)null);
                     IVsTextLines text = holder.TextLines;
                     if (text != null)
                     {
-                        codeModel = new ซ.ช(item.Kind, ۍ.ShellServices.Dte, f, text);
+                        codeModel = new BranoMex.Prirara.VisualStudio.Language.FileCodeModel(item.Kind, ۍ.ShellServices.Dte, f, text);
                         return 0;
                     }
                 }
@@ -156,7 +156,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
 
         public int GetProjectCodeModel(object project, out object codeModel)
         {
-            codeModel = new  ซ.PriraraProjectCodeModel(m_projectForFiles.Services, ۍ.ShellServices.Dte, (EnvDTE.Project)project);
+            codeModel = new  BranoMex.Prirara.VisualStudio.Language.PriraraProjectCodeModel(m_projectForFiles.Services, ۍ.ShellServices.Dte, (EnvDTE.Project)project);
             return 0;
         }
         
@@ -216,7 +216,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         }
 
         public int RenameFile(string oldName, string newName, uint itemId) {
-            ۍ.Item item = m_projectForFiles.Files.FindById(itemId);
+            global::Item item = m_projectForFiles.Files.FindById(itemId);
 
             if ((item != null)) {
                 item.Name = newName;
