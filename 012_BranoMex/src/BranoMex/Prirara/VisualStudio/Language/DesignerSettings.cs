@@ -11,7 +11,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
     /// </summary>
     public class DesignerSettings : PropertyAccessSettings
     {
-        public bool EliminateReadWrite
+        public override bool EliminateReadWrite
         {
             // Convert.ToBoolean copes with however the value was stored. A string "True" and a
             // DWORD 1 both read as true.
@@ -19,43 +19,43 @@ namespace BranoMex.Prirara.VisualStudio.Language
             set { FileUtils.PriraraRegistryKey.SetValue("EliminateReadWrite", value); }
         }
 
-        public bool NewTypeRegionAssembly
+        public override bool ShowAssembly
         {
             get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionAssembly", false)); }
             set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionAssembly", value); }
         }
 
-        public bool NewTypeRegionAssemblyAnd
+        public override bool ShowAssemblyAndProtected
         {
             get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionAssemblyAnd", false)); }
             set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionAssemblyAnd", value); }
         }
 
-        public bool NewTypeRegionAssemblyOr
+        public override bool ShowAssemblyOrProtected
         {
             get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionAssemblyOr", false)); }
             set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionAssemblyOr", value); }
         }
 
-        public bool NewTypeRegionPrivate
+        public override bool ShowPrivate
         {
             get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionPrivate", true)); }
             set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionPrivate", value); }
         }
 
-        public bool NewTypeRegionProtected
+        public override bool ShowProtected
         {
             get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionProtected", false)); }
             set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionProtected", value); }
         }
 
-        public bool NewTypeRegionPublic
+        public override bool ShowPublic
         {
             get { return Convert.ToBoolean(FileUtils.PriraraRegistryKey.GetValue("NewTypeRegionPublic", true)); }
             set { FileUtils.PriraraRegistryKey.SetValue("NewTypeRegionPublic", value); }
         }
 
-        public CodeModelLib.PropertyAccess PropertyReadAccess
+        public override CodeModelLib.PropertyAccess ReadAccess
         {
             get
             {
@@ -70,11 +70,11 @@ namespace BranoMex.Prirara.VisualStudio.Language
             set { FileUtils.PriraraRegistryKey.SetValue("PropertyReadAccess", value); }
         }
 
-        public CodeModelLib.PropertyAccess PropertyWriteAccess
+        public override CodeModelLib.PropertyAccess WriteAccess
         {
             get
             {
-                // Works like PropertyReadAccess but defaults to "Method". Again, an unknown stored
+                // Works like ReadAccess but defaults to "Method". Again, an unknown stored
                 // name throws.
                 string value = (string)FileUtils.PriraraRegistryKey.GetValue("PropertyWriteAccess", "Method");
                 return (CodeModelLib.PropertyAccess)Enum.Parse(typeof(CodeModelLib.PropertyAccess), value, true);
