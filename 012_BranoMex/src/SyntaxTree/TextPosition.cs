@@ -1,0 +1,26 @@
+namespace SyntaxTree
+{
+	/// <summary>
+	/// A line and column in a text buffer, zero-based as the editor counts them. The files name
+	/// the two numbers several ways: x and y are the fields (the caret position is read into them
+	/// by reference); Line/Column, line/column and ݖ/ݓ are the same two numbers.
+	/// </summary>
+	public struct TextPosition
+	{
+		public int x;
+		public int y;
+
+		public TextPosition(int line, int column)
+		{
+			x = line;
+			y = column;
+		}
+
+		public int Line { get { return x; } set { x = value; } }
+		public int Column { get { return y; } set { y = value; } }
+		public int line { get { return x; } set { x = value; } }
+		public int column { get { return y; } set { y = value; } }
+		public int ݖ { get { return x; } set { x = value; } }
+		public int ݓ { get { return y; } set { y = value; } }
+	}
+}
