@@ -10,6 +10,7 @@ global using BranoMex.Prirara.VisualStudio;
 global using BranoMex.Prirara.VisualStudio.Language;
 global using BranoMex.Prirara.VisualStudio.Utilities;
 global using BranoMex.Prirara.VisualStudio.Properties;
+global using SyntaxTree;
 
 // The DTE code model names one class several ways; every name points at the fullest class.
 // The model (elements take it as their first constructor argument):
@@ -19,6 +20,7 @@ global using ICodeModelBase = CodeModelImpl;
 global using CodeModelBase = CodeModelImpl;
 // The model of one file:
 global using FileCodeModelImpl = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
+global using DocumentCodeModel = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
 // The base of element collections (ctor(model, parent), GetItem(int), Count):
 global using ElementsBase = CodeElementCollection;
 global using CodeElementsBase = CodeElementCollection;

@@ -675,7 +675,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
             {
                 try
                 {
-                    codeModel = new BranoMex.Prirara.VisualStudio.FileCodeModel.FileCodeModel(CompilationEnvironment, ShellServices.Dte, pi, textLines);
+                    codeModel = new BranoMex.Prirara.VisualStudio.Language.FileCodeModel(CompilationEnvironment, ShellServices.Dte, pi, textLines);
                 }
                 catch (Exception)
                 {

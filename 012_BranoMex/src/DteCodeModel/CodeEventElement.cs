@@ -1,5 +1,6 @@
 #pragma warning disable 108
 
+using CodeElement = CodeElementItem;
 namespace DteCodeModel;
 
 /// <summary>

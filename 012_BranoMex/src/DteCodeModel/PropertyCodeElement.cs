@@ -1,5 +1,7 @@
 #pragma warning disable 108
 
+using CodeElements = CodeElementCollection;
+using CodeElement = CodeElementItem;
 namespace DteCodeModel;
 
 /// <summary>
