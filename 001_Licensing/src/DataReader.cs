@@ -1,11 +1,15 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Reflection;
+using System.Reflection.Metadata;
+using System.Reflection.Metadata.Ecma335;
+using System.Reflection.PortableExecutable;
 
 /// <summary>
 /// One row of a metadata table: its token and name.
 /// </summary>
-internal sealed class EntryRecord
+internal class EntryRecord
 {
     public readonly int Token;
     public readonly string Name;
@@ -14,6 +18,26 @@ internal sealed class EntryRecord
     {
         Token = token;
         Name = name;
+    }
+}
+
+/// <summary>
+/// A row of a metadata table with the relative virtual address of its data (a method definition's
+/// body; 0 for rows that have none).
+/// </summary>
+internal sealed class MetadataRow : EntryRecord
+{
+    private readonly uint offset;
+
+    public MetadataRow(int token, string name, uint offset)
+        : base(token, name)
+    {
+        this.offset = offset;
+    }
+
+    public uint GetOffset()
+    {
+        return offset;
     }
 }
 
@@ -28,6 +52,7 @@ internal sealed class DataReader
 
     private readonly Module module;
     private readonly Hashtable tables = new Hashtable();
+    private PEReader image;
 
     public DataReader(Module module)
     {
@@ -36,7 +61,7 @@ internal sealed class DataReader
 
     public Array GetEntries(int table)
     {
-        EntryRecord[] rows = tables[table] as EntryRecord[];
+        MetadataRow[] rows = tables[table] as MetadataRow[];
         if (rows == null)
         {
             ArrayList list = new ArrayList();
@@ -63,12 +88,50 @@ internal sealed class DataReader
                 {
                     break;
                 }
-                list.Add(new EntryRecord(token, member.Name));
+                uint offset = 0;
+                if (table == MethodDefTable)
+                {
+                    offset = (uint)Image.GetMetadataReader().GetMethodDefinition(MetadataTokens.MethodDefinitionHandle(rid)).RelativeVirtualAddress;
+                }
+                list.Add(new MetadataRow(token, member.Name, offset));
             }
-            rows = (EntryRecord[])list.ToArray(typeof(EntryRecord));
+            rows = (MetadataRow[])list.ToArray(typeof(MetadataRow));
             tables[table] = rows;
         }
         return rows;
+    }
+
+    /// <summary>
+    /// The rows of a table with the addresses of their data.
+    /// </summary>
+    public Array GetTable(int table)
+    {
+        return GetEntries(table);
+    }
+
+    /// <summary>
+    /// The module's image from a relative virtual address to the end of its section.
+    /// </summary>
+    public byte[] ReadBlob(uint offset)
+    {
+        byte[] data = new byte[Image.GetSectionData((int)offset).Length];
+        Image.GetSectionData((int)offset).GetContent().CopyTo(data);
+        return data;
+    }
+
+    /// <summary>
+    /// The module's file, read once into memory so that it stays free to be written.
+    /// </summary>
+    private PEReader Image
+    {
+        get
+        {
+            if (image == null)
+            {
+                image = new PEReader(new MemoryStream(File.ReadAllBytes(module.FullyQualifiedName)));
+            }
+            return image;
+        }
     }
 
     public uint GetEntryCount(int table)

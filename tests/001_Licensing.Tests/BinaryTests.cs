@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Licensing.Tests
+{
+    public class BinaryTests
+    {
+        // Stands under the name of a library type, so that an entry naming the library's type is
+        // found here under another token.
+        private sealed class LeaseRecord
+        {
+        }
+
+        private static int CatchFormat(string s)
+        {
+            try
+            {
+                return int.Parse(s);
+            }
+            catch (FormatException)
+            {
+                return -1;
+            }
+        }
+
+        [Fact]
+        public void ResourceDirectoryIsWrittenBackWithItsTokensFixedUp()
+        {
+            DataReader library = new DataReader(typeof(ManifestData).Module);
+            DataReader tests = new DataReader(typeof(BinaryTests).Module);
+            MetadataRow[] rows = (MetadataRow[])tests.GetTable(DataReader.MethodDefTable);
+            uint index = (uint)Array.FindIndex(rows, r => r.Name == nameof(CatchFormat));
+
+            MemoryStream blob = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(blob);
+            writer.Write((ushort)0);
+            writer.Write(0u); // a stale token for the catch clause
+            writer.Write((ushort)1);
+            writer.Write((uint)typeof(global::LeaseRecord).MetadataToken);
+            writer.Write(1u);
+
+            ManifestData manifest = new ManifestData(library, tests, index, blob.ToArray());
+            Assert.Single(manifest.ImageDirs);
+            Assert.False(manifest.CanEditActivations);
+            manifest.ComputeFixupFlags();
+            Assert.True(manifest.CanEditActivations);
+            manifest.UpdateFlags(2);
+
+            BinaryReader reader = new BinaryReader(new MemoryStream(manifest.ToBytes()));
+            Assert.Equal(1, reader.ReadUInt16());
+            Assert.Equal(0x01u, reader.ReadUInt32() >> 24); // the clause's own type reference
+            Assert.Equal(1, reader.ReadUInt16());
+            Assert.Equal((uint)typeof(LeaseRecord).MetadataToken, reader.ReadUInt32());
+            Assert.Equal(3u, reader.ReadUInt32());
+            Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
+        }
+    }
+}
