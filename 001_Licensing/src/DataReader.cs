@@ -42,21 +42,28 @@ internal sealed class MetadataRow : EntryRecord
 }
 
 /// <summary>
-/// Reads the metadata tables of a module by table number (ECMA-335: 2 type definitions, 6 method
-/// definitions); rows are numbered from 1.
+/// Reads the metadata tables of a module image by table number (ECMA-335: 2 type definitions, 6
+/// method definitions); rows are numbered from 1.
 /// </summary>
 internal sealed class DataReader
 {
     public const int TypeDefTable = 2;
     public const int MethodDefTable = 6;
 
-    private readonly Module module;
+    private readonly PEReader image;
     private readonly Hashtable tables = new Hashtable();
-    private PEReader image;
 
+    /// <summary>
+    /// The module's file, read once into memory so that it stays free to be written.
+    /// </summary>
     public DataReader(Module module)
+        : this(File.ReadAllBytes(module.FullyQualifiedName))
     {
-        this.module = module;
+    }
+
+    public DataReader(byte[] image)
+    {
+        this.image = new PEReader(new MemoryStream(image));
     }
 
     public Array GetEntries(int table)
@@ -64,38 +71,26 @@ internal sealed class DataReader
         MetadataRow[] rows = tables[table] as MetadataRow[];
         if (rows == null)
         {
-            ArrayList list = new ArrayList();
-            for (int rid = 1; ; rid++)
+            MetadataReader metadata = image.GetMetadataReader();
+            if (table != TypeDefTable && table != MethodDefTable)
+            {
+                throw new ArgumentOutOfRangeException("table");
+            }
+            rows = new MetadataRow[metadata.GetTableRowCount((TableIndex)table)];
+            for (int rid = 1; rid <= rows.Length; rid++)
             {
                 int token = (table << 24) | rid;
-                MemberInfo member;
-                try
+                if (table == TypeDefTable)
                 {
-                    if (table == TypeDefTable)
-                    {
-                        member = module.ResolveType(token);
-                    }
-                    else if (table == MethodDefTable)
-                    {
-                        member = module.ResolveMethod(token);
-                    }
-                    else
-                    {
-                        throw new ArgumentOutOfRangeException("table");
-                    }
+                    TypeDefinition type = metadata.GetTypeDefinition(MetadataTokens.TypeDefinitionHandle(rid));
+                    rows[rid - 1] = new MetadataRow(token, metadata.GetString(type.Name), 0);
                 }
-                catch (ArgumentException)
+                else
                 {
-                    break;
+                    MethodDefinition method = metadata.GetMethodDefinition(MetadataTokens.MethodDefinitionHandle(rid));
+                    rows[rid - 1] = new MetadataRow(token, metadata.GetString(method.Name), (uint)method.RelativeVirtualAddress);
                 }
-                uint offset = 0;
-                if (table == MethodDefTable)
-                {
-                    offset = (uint)Image.GetMetadataReader().GetMethodDefinition(MetadataTokens.MethodDefinitionHandle(rid)).RelativeVirtualAddress;
-                }
-                list.Add(new MetadataRow(token, member.Name, offset));
             }
-            rows = (MetadataRow[])list.ToArray(typeof(MetadataRow));
             tables[table] = rows;
         }
         return rows;
@@ -114,24 +109,9 @@ internal sealed class DataReader
     /// </summary>
     public byte[] ReadBlob(uint offset)
     {
-        byte[] data = new byte[Image.GetSectionData((int)offset).Length];
-        Image.GetSectionData((int)offset).GetContent().CopyTo(data);
+        byte[] data = new byte[image.GetSectionData((int)offset).Length];
+        image.GetSectionData((int)offset).GetContent().CopyTo(data);
         return data;
-    }
-
-    /// <summary>
-    /// The module's file, read once into memory so that it stays free to be written.
-    /// </summary>
-    private PEReader Image
-    {
-        get
-        {
-            if (image == null)
-            {
-                image = new PEReader(new MemoryStream(File.ReadAllBytes(module.FullyQualifiedName)));
-            }
-            return image;
-        }
     }
 
     public uint GetEntryCount(int table)
