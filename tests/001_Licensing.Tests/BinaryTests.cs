@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using Xunit;
 
@@ -54,6 +55,37 @@ namespace Licensing.Tests
             Assert.Equal((uint)typeof(LeaseRecord).MetadataToken, reader.ReadUInt32());
             Assert.Equal(3u, reader.ReadUInt32());
             Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
+        }
+
+        [Fact]
+        public void AssemblyIsCopiedAndReportedButNeverOntoItself()
+        {
+            string source = Path.GetDirectoryName(typeof(ManifestData).Assembly.Location);
+            string target = Path.Combine(Path.GetTempPath(), "copy" + Guid.NewGuid().ToString("N"));
+            AssemblyRef reference = new AssemblyRef(typeof(ManifestData).Assembly.Location);
+            try
+            {
+                AppDomainPackageInfoForExecution copy = new AppDomainPackageInfoForExecution(
+                    new Licensor(source), null, reference, target, false, new Hashtable(), false);
+                Assert.Equal("Licensing", copy.Identity.Name);
+                Assert.True(File.Exists(Path.Combine(target, "Licensing.dll")));
+                Assert.Same(copy.Manifest, ReportingContext.bmx.Assemblies[ReportingContext.bmx.Assemblies.Count - 1]);
+                Assert.Equal(new object[] { "Licensing.dll" }, copy.Manifest.Modules.ToArray());
+
+                DataReader tables;
+                uint row;
+                Assert.True(copy.TryResolveType(nameof(ManifestData), out tables, out row));
+                Assert.Equal(nameof(ManifestData), tables.GetEntryName(row));
+                copy.Save(true);
+                Assert.Equal(File.ReadAllBytes(reference.c), File.ReadAllBytes(Path.Combine(target, "Licensing.dll")));
+
+                Assert.Throws<SameDirectoryException>(() => new LicensedAssembly(
+                    new Licensor(source), reference, source, false, new Hashtable(), false));
+            }
+            finally
+            {
+                Directory.Delete(target, true);
+            }
         }
     }
 }
