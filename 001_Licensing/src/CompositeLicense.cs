@@ -29,7 +29,7 @@ internal abstract class CompositeLicense : LicenseBase
 
     /// <summary>
     /// The child list is created on first access, and then handed to b() whenever the parent's
-    /// owner reports ai() and the list is not yet locked.
+    /// owner reports IsLocked() and the list is not yet locked.
     /// </summary>
     public LicenseList Children
     {

@@ -109,8 +109,8 @@ internal class ConfigCollection : CollectionBase, IDisposable, ICloneable {
     }
 
     /// <summary>
-    /// An entry matches on the tag, on the wildcard tag, or when it has no tags at all and h() is
-    /// at least AppResources.aol.
+    /// An entry matches on the tag, on the wildcard tag, or when it has no tags at all and
+    /// getFileVersion() is at least AppResources.aol.
     /// </summary>
     public System.Collections.ICollection FindItemsByTag( string keyItem ) {
         System.Collections.ArrayList list = new System.Collections.ArrayList();
@@ -126,7 +126,7 @@ internal class ConfigCollection : CollectionBase, IDisposable, ICloneable {
     }
 
     /// <summary>
-    /// Matches either F() or D(), returning the first hit; -1 when nothing matches.
+    /// Matches either F() or GetSerialNumber(), returning the first hit; -1 when nothing matches.
     /// </summary>
     public int IndexOfKey( string key ) {
         for ( int i = 0; i < Count; i++ ) {

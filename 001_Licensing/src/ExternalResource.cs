@@ -53,7 +53,7 @@ class ExternalResource : LicenseBase
 		}
 		set
 		{
-			// Every setter calls ReLock before changing state, so an edit comes after the relock.
+			// Every setter calls EnsureNotLocked before changing state, so a locked licence refuses the edit.
 			EnsureNotLocked();
 			myId = value;
 		}
