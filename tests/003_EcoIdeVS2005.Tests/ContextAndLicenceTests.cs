@@ -3,7 +3,9 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using Eco.Handles;
 using Eco.Handles.Design;
+using Eco.Ide.Licensing;
 using Eco.Ide.VS2005;
+using Eco.Licensing;
 using VsHost;
 using Xunit;
 
@@ -35,10 +37,26 @@ namespace Eco.Ide.VS2005.Tests
             Assert.Equal(new[] { "handle1 (ElementHandle)", "tree1 (EcoTreeDefinitionHandle)" }, ContextController.Instance.GetContextItems());
         }
 
-        [Fact]
-        public void LicenceCheck_Refuses()
+        class RecordingGui : LicensingGUI
         {
+            public string Told;
+            public override void ShowNotLicensed(IdeKind kind, string message) { Told = kind + ": " + message; }
+        }
+
+        class VisualStudio : IIdeKind
+        {
+            public IdeKind GetKind() { return IdeKind.VisualStudio2005; }
+        }
+
+        [Fact]
+        public void LicenceCheck_RefusesAndTellsTheRegisteredGui()
+        {
+            RecordingGui gui = new RecordingGui();
+            LicenseHandler.RegisterGUI(gui);
+            LicenseHandler.RegisterIdeKind(new VisualStudio());
+
             Assert.Throws<LicenseException>(() => LicenseHandler.CheckLicense());
+            Assert.StartsWith("VisualStudio2005: No valid ECO licence", gui.Told);
         }
     }
 }
