@@ -215,9 +215,18 @@ namespace VsHost
             return Add(new HostItem(project, Path.GetFileName(fileName), path, false));
         }
 
+        /// <summary>Adds a file in place; a file already in the project moves here (it becomes dependent on this item).</summary>
         public ProjectItem AddFromFile(string fileName)
         {
+            project.Items.RemovePath(fileName);
             return Add(new HostItem(project, Path.GetFileName(fileName), fileName, false));
+        }
+
+        internal void RemovePath(string path)
+        {
+            Items.RemoveAll(i => !i.IsFolder && i.Path == path);
+            foreach (HostItem item in Items)
+                item.Children.RemovePath(path);
         }
 
         ProjectItem Add(HostItem item)
@@ -282,7 +291,7 @@ namespace VsHost
         public ProjectItems get_ProjectItems() { return Children.Proxy; }
         public EnvDTE.Properties get_Properties() { return Properties.Proxy; }
         public Project get_ContainingProject() { return project.Proxy; }
-        public Document get_Document() { return null; }
+        public Document get_Document() { return document == null ? null : document.Proxy; }
 
         /// <summary>EnvDTE file indexes start at 1.</summary>
         public string get_FileNames(short index)
@@ -292,17 +301,95 @@ namespace VsHost
             return Path;
         }
 
+        HostDocument document;
+
+        /// <summary>Opens the file in its editor; opening it again gives the same document.</summary>
         public Window Open(string viewKind)
         {
             OpenedAs = viewKind;
-            return StandIn.Of<Window>(new HostWindow());
+            if (document == null && !IsFolder)
+                document = new HostDocument(this);
+            return StandIn.Of<Window>(new HostWindow(this));
+        }
+
+        internal void Close(bool save)
+        {
+            if (document != null && save)
+                File.WriteAllText(Path, document.Text.ToString());
+            document = null;
         }
     }
 
     public class HostWindow
     {
+        readonly HostItem item;
+        public HostWindow(HostItem item) { this.item = item; }
         public void Activate() { }
-        public void Close(vsSaveChanges saveChanges) { }
+        public Document get_Document() { return item.get_Document(); }
+        public void Close(vsSaveChanges saveChanges) { item.Close(saveChanges == vsSaveChanges.vsSaveChangesYes); }
+    }
+
+    /// <summary>An open file's text (Document and its TextDocument); saved when its window closes with vsSaveChangesYes.</summary>
+    public class HostDocument
+    {
+        public readonly System.Text.StringBuilder Text;
+        public readonly Document Proxy;
+
+        public HostDocument(HostItem item)
+        {
+            Text = new System.Text.StringBuilder(File.ReadAllText(item.Path));
+            Proxy = StandIn.Of<Document>(this);
+        }
+
+        /// <summary>Document.Object(""): the text document.</summary>
+        public object Object(string modelKind) { return StandIn.Of<TextDocument>(this); }
+        public TextPoint get_StartPoint() { return new HostPoint(this, 0).Proxy; }
+        public TextPoint get_EndPoint() { return new HostPoint(this, Text.Length).Proxy; }
+        public EditPoint CreateEditPoint(TextPoint point) { return StandIn.Of<EditPoint>(new HostPoint(this, Offset(point))); }
+
+        internal static int Offset(object point)
+        {
+            return ((HostPoint)StandIn.ModelOf(point)).Offset;
+        }
+    }
+
+    /// <summary>A place in an open document (TextPoint, and EditPoint's edits from there).</summary>
+    public class HostPoint
+    {
+        readonly HostDocument document;
+        public int Offset;
+        public readonly TextPoint Proxy;
+
+        public HostPoint(HostDocument document, int offset)
+        {
+            this.document = document;
+            Offset = offset;
+            Proxy = StandIn.Of<TextPoint>(this);
+        }
+
+        int Other(object pointOrCount)
+        {
+            return pointOrCount is int ? Offset + (int)pointOrCount : HostDocument.Offset(pointOrCount);
+        }
+
+        public string GetText(object pointOrCount)
+        {
+            int end = Other(pointOrCount);
+            return document.Text.ToString(Math.Min(Offset, end), Math.Abs(end - Offset));
+        }
+
+        public void Delete(object pointOrCount)
+        {
+            int end = Other(pointOrCount);
+            document.Text.Remove(Math.Min(Offset, end), Math.Abs(end - Offset));
+            Offset = Math.Min(Offset, end);
+        }
+
+        public void Insert(string text)
+        {
+            document.Text.Insert(Offset, text);
+            Offset += text.Length;
+        }
     }
 
     public class HostProperties
