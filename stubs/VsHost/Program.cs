@@ -3,6 +3,8 @@
 // template, and lists what the wizard created. The wizard's dialog needs a display (xvfb-run -a);
 // the example plays the user and accepts it with the storage and persistence given.
 //   mono VsHost.exe [output folder] [None|Xml|SqlServer|Oracle] [Local|Winform|Console|IisRemoting|WinService]
+// With "item", it does Add New Item with an item template into a project of output folder:
+//   mono VsHost.exe item <output folder> <EcoModelItem.vstemplate|EcoSpaceItem.vstemplate|...> <file name>
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +18,8 @@ namespace VsHost
         [STAThread]
         public static int Main(string[] args)
         {
+            if (args.Length == 4 && args[0] == "item")
+                return AddItem(args[1], args[2], args[3]);
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");
             Storage storage = args.Length > 1 ? (Storage)Enum.Parse(typeof(Storage), args[1], true) : Storage.Xml;
             Persistence persistence = args.Length > 2 ? (Persistence)Enum.Parse(typeof(Persistence), args[2], true) : Persistence.Local;
@@ -45,6 +49,33 @@ namespace VsHost
                     Console.WriteLine("    " + file);
                 Console.WriteLine("    references: " + string.Join(", ", project.References.ToArray()));
             }
+            return 0;
+        }
+
+        /// <summary>
+        /// Add New Item with one of the item templates into a project "Shop" in outDir, accepting
+        /// any dialog, then lists the project's files.
+        /// </summary>
+        static int AddItem(string outDir, string template, string fileName)
+        {
+            HostDte host = new HostDte();
+            Directory.CreateDirectory(outDir);
+            HostProject project = new HostProject(host, "Shop", Path.Combine(outDir, "Shop.csproj"));
+            host.Solution.Projects.Add(project);
+            string vstemplate = Path.Combine(TemplateEngine.TemplateDir, template);
+            try
+            {
+                TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(vstemplate), project, vstemplate, fileName,
+                    new Dictionary<string, string>(), form => DialogResult.OK);
+            }
+            catch (FileNotFoundException e) when (e.FileName != null && e.FileName.StartsWith("PresentationFramework"))
+            {
+                // The object-space type lookup asks the shell's DynamicTypeService, which needs WPF.
+                Console.WriteLine("The object-space types are looked up through the shell, which is not available outside Visual Studio (" + e.FileName + ").");
+                return 1;
+            }
+            foreach (string file in project.Files())
+                Console.WriteLine(file);
             return 0;
         }
     }

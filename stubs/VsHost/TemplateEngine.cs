@@ -72,6 +72,15 @@ namespace VsHost
             }
         }
 
+        /// <summary>The wizard a .vstemplate names in its WizardExtension (assembly and full class name).</summary>
+        public static IWizard CreateWizard(string vstemplate)
+        {
+            XNamespace ns = "http://schemas.microsoft.com/developer/vstemplate/2005";
+            XElement extension = XDocument.Load(vstemplate).Root.Element(ns + "WizardExtension");
+            return (IWizard)System.Reflection.Assembly.Load(extension.Element(ns + "Assembly").Value.Trim())
+                .CreateInstance(extension.Element(ns + "FullClassName").Value.Trim(), false);
+        }
+
         /// <summary>The values the engine gives an item run: the names made from fileName and the project's namespace.</summary>
         public static void NameItem(HostProject project, string fileName, Dictionary<string, string> replacements)
         {

@@ -46,7 +46,7 @@ namespace Eco.VsWizards.Tests
         [Fact]
         public void NewModel_NestsPackageAndDiagramUnderTheModel()
         {
-            TemplateEngine.RunItemWizard(new NewEcoModelWizard(), project, Template("EcoModelItem.vstemplate"), "Orders.ecomdl",
+            TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(Template("EcoModelItem.vstemplate")), project, Template("EcoModelItem.vstemplate"), "Orders.ecomdl",
                 new Dictionary<string, string>(), form => DialogResult.OK);
 
             HostItem model = project.Items.Items.Single();
@@ -66,7 +66,7 @@ namespace Eco.VsWizards.Tests
         public void ObjectSpace_IsExpandedToShareItsPersistenceMapperAndRemindsTheUser()
         {
             int told = 0;
-            TemplateEngine.RunItemWizard(new EcoSpaceWizard(), project, Template("EcoSpaceItem.vstemplate"), "OrdersSpace.cs",
+            TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(Template("EcoSpaceItem.vstemplate")), project, Template("EcoSpaceItem.vstemplate"), "OrdersSpace.cs",
                 new Dictionary<string, string>(), form => { told++; return DialogResult.OK; });
 
             Assert.Equal(new[] { "OrdersSpace.cs", "OrdersSpace.Designer.cs" }, project.Files());
@@ -88,7 +88,7 @@ namespace Eco.VsWizards.Tests
             Dictionary<string, string> replacements = new Dictionary<string, string>();
             TemplateEngine.NameItem(project, "OrdersPMP.cs", replacements);
             replacements["$FullEcoSpaceTypeName$"] = "Shop.OrdersSpace";
-            TemplateEngine.AddItems(new PMPWizard(), project, Template("PersistenceMapperProviderItem.vstemplate"), replacements);
+            TemplateEngine.AddItems(TemplateEngine.CreateWizard(Template("PersistenceMapperProviderItem.vstemplate")), project, Template("PersistenceMapperProviderItem.vstemplate"), replacements);
 
             string designer = Text("OrdersPMP.Designer.cs");
             Assert.Contains("new Eco.Persistence.PersistenceMapperXml()", designer);
