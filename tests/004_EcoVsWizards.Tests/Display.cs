@@ -1,7 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.Threading;
 using Xunit;
 
 namespace Eco.VsWizards.Tests
@@ -18,18 +16,13 @@ namespace Eco.VsWizards.Tests
         {
             if (Environment.OSVersion.Platform != PlatformID.Unix || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
                 return;
-            for (int n = 90; n < 110 && xvfb == null; n++)
-            {
-                if (File.Exists("/tmp/.X11-unix/X" + n) || File.Exists("/tmp/.X" + n + "-lock"))
-                    continue;
-                Process p = Process.Start(new ProcessStartInfo("Xvfb", ":" + n + " -nolisten tcp -screen 0 1024x768x24") { UseShellExecute = false });
-                for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + n) && !p.HasExited; i++)
-                    Thread.Sleep(100);
-                if (p.HasExited)
-                    continue;
-                xvfb = p;
-                Environment.SetEnvironmentVariable("DISPLAY", ":" + n);
-            }
+            // Xvfb picks a free display itself and writes its number once it is ready.
+            Process p = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp -screen 0 1024x768x24") { UseShellExecute = false, RedirectStandardOutput = true });
+            string n = p.StandardOutput.ReadLine();
+            if (string.IsNullOrEmpty(n))
+                return;
+            xvfb = p;
+            Environment.SetEnvironmentVariable("DISPLAY", ":" + n.Trim());
         }
 
         public void Dispose()
