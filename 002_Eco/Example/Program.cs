@@ -1,6 +1,6 @@
 // Example of a caller of the framework: the model in SampleModel.cs, an object space, objects
-// created, linked, evaluated with OCL, undone, saved with the in-memory mapper and read back in a
-// second object space.
+// created, linked, evaluated with OCL, moved through their state machine, undone, saved with the
+// in-memory mapper and read back in a second object space.
 using System;
 using System.Linq;
 using Eco.Persistence;
@@ -30,6 +30,13 @@ namespace Eco.Example
             Console.WriteLine("Employees of Acme: " + acme.EmployeeCount);
             Console.WriteLine("OCL employees->collect(name): " + string.Join(", ",
                 ((Eco.ObjectRepresentation.IElementCollection)space.Ocl.Evaluate(acme.AsIObject(), "employees->collect(p | p.name)")).Cast<Eco.ObjectRepresentation.IElement>().Select(e => e.AsObject)));
+
+            Person ann = acme.Employees.Single(e => e.Name == "Ann");
+            Console.Write("State machine: " + ann.State);
+            ann.Hire();
+            Console.Write(" -Hire-> " + ann.State);
+            ann.Quit();
+            Console.WriteLine(" -Quit-> " + ann.State + " (employees of Acme: " + acme.EmployeeCount + ")");
 
             space.Undo.StartUndoBlock("rename");
             acme.Name = "Acme Ltd";

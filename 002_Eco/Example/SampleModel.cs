@@ -1,6 +1,7 @@
 // A small model declared the way a caller of the framework declares one: a package type listing
 // its classes and associations, classes whose properties read and write the object's content
-// through IContent, an association and a derived attribute.
+// through IContent, an association, a derived attribute and a state machine (a person is a
+// candidate until hired by a company, and may then quit).
 using System.ComponentModel;
 using Eco.Handles;
 using Eco.ObjectImplementation;
@@ -54,6 +55,13 @@ namespace Eco.Tests.Sample
     }
 
     [UmlElement]
+    [StateMachine("Career",
+        "<StateMachine StateAttribute='State'>" +
+        "<Vertexes><Vertex Name='Start' Kind='InitialState'/><Vertex Name='Candidate'/><Vertex Name='Employed'/></Vertexes>" +
+        "<Transitions><Transition Source='Start' Target='Candidate'/>" +
+        "<Transition Source='Candidate' Target='Employed' Trigger='Hire' Guard='employer->notEmpty' Effect='self.age := self.age + 1'/>" +
+        "<Transition Source='Employed' Target='Candidate' Trigger='Quit' Effect='self.employer := nil'/></Transitions>" +
+        "</StateMachine>")]
     public class Person : SampleObject
     {
         public Person(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
@@ -81,6 +89,22 @@ namespace Eco.Tests.Sample
             get { return (Company)eco_Content.get_MemberByIndex(2); }
             set { eco_Content.set_MemberByIndex(2, value); }
         }
+
+        [UmlElement(Index = 3)]
+        [UmlTaggedValue("Eco.IsStateAttribute", "True")]
+        public string State
+        {
+            get { return (string)eco_Content.get_MemberByIndex(3); }
+            set { eco_Content.set_MemberByIndex(3, value); }
+        }
+
+        [UmlElement]
+        [UmlTaggedValue("Eco.IsTrigger", "True")]
+        public void Hire() { AsIObject().Invoke("Hire", new object[0]); }
+
+        [UmlElement]
+        [UmlTaggedValue("Eco.IsTrigger", "True")]
+        public void Quit() { AsIObject().Invoke("Quit", new object[0]); }
     }
 
     [UmlElement]

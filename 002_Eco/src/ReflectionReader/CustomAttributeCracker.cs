@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Reflection;
 using System.Globalization;
+using System.IO;
+using System.Xml.Serialization;
 using Eco.UmlCodeAttributes;
 using Eco.UmlRt.Impl;
 
@@ -26,8 +28,6 @@ namespace Eco.ReflectionReader
     /// </summary>
     public CustomAttributeCracker(MemberInfo m)
     {
-      // The list is created empty and never filled here; StateMachines always returns an empty
-      // list.
       m_StateMachineTransports = new List<StateMachineTransport>();
       // Passing true also collects attributes inherited from base members.
       object[] attrs = m.GetCustomAttributes(true);
@@ -51,12 +51,23 @@ namespace Eco.ReflectionReader
         else if (attr is EcoAutoMaintainedAttribute)
           m_EcoAutoMaintained = true;
         else if (attr is StateMachineAttribute)
-        {
-          // Any state machine attribute on a member aborts reading, since state machines cannot be
-          // read from code attributes here.
-          throw new NotSupportedException();
-        }
+          m_StateMachineTransports.Add(ReadStateMachine((StateMachineAttribute) attr));
       }
+    }
+
+    /// <summary>
+    /// A state machine attribute holds one top region of the class's state machine in its
+    /// transport form (the XML of a StateMachineTransport); its name names the region when the
+    /// XML does not.
+    /// </summary>
+    private static StateMachineTransport ReadStateMachine(StateMachineAttribute attr)
+    {
+      StateMachineTransport transport;
+      using (StringReader reader = new StringReader(attr.Value))
+        transport = (StateMachineTransport) new XmlSerializer(typeof(StateMachineTransport)).Deserialize(reader);
+      if (transport.Name == string.Empty)
+        transport.Name = attr.Name;
+      return transport;
     }
 
     /// <summary>

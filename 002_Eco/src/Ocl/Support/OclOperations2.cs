@@ -95,8 +95,8 @@ namespace Eco.Ocl.Support
           throw new ArgumentException(InterfacesStringRes.sLeftSideMustBeProperty);
         IElement elem = oclParameters.Values[1].Element;
         // A non-null value is converted to the left side's OCL type before it is written; a null
-        // value is written as null.
-        if (elem.AsObject != null)
+        // value (nil has no element at all) is written as null.
+        if (elem != null && elem.AsObject != null)
           leftSide.AsObject = elem.UmlType.ConvertAsObject(elem.AsObject, oclParameters.Values[0].OclType.UMLType);
         else
           leftSide.AsObject = null;
