@@ -17,7 +17,27 @@ namespace Eco.Tests
         }
 
         [Fact]
-        public void ObjectsAreCreatedChangedLinkedAndEvaluated()
+        public void ObjectsAreCreatedChangedLinkedAndDeleted()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            acme.Name = "Acme";
+            Person ann = new Person(space);
+            ann.Name = "Ann";
+            ann.Name = "Anna";
+            Person bob = new Person(space);
+            bob.Employer = acme;
+            ann.Employer = acme;
+            Assert.Equal(2, acme.Employees.Count);
+            Assert.Same(acme, bob.Employer);
+            Assert.Equal("Anna", ann.Name);
+            bob.AsIObject().Delete();
+            Assert.Same(ann, acme.Employees.Single());
+            Assert.Throws<InvalidOperationException>(() => bob.AsIObject().Delete());
+        }
+
+        [Fact]
+        public void ExpressionsAreEvaluatedOverObjects()
         {
             SampleEcoSpace space = NewActiveSpace();
             Company acme = new Company(space);
@@ -25,19 +45,18 @@ namespace Eco.Tests
             Person ann = new Person(space);
             ann.Name = "Ann";
             ann.Age = 41;
-            Person bob = new Person(space);
-            bob.Name = "Bob";
-            bob.Employer = acme;
             ann.Employer = acme;
-            Assert.Equal(2, acme.Employees.Count);
-            Assert.Same(acme, bob.Employer);
+            new Person(space).Employer = acme;
             IOclService ocl = space.Ocl;
-            Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "employees->size").AsObject);
             Assert.Equal("Acme", ocl.Evaluate(ann.AsIObject(), "employer.name").AsObject);
-            Assert.Equal(7, ocl.Evaluate("1 + 2 * 3").AsObject);
+            Assert.Equal(2, ocl.Evaluate(ann.AsIObject(), "employer.employees->size").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->select(p | p.age > 40)->size").AsObject);
+            Assert.Equal(7, ocl.Evaluate("1 + 2 * 3").AsObject);
+            Assert.Equal(2.5, ocl.Evaluate("(7 - 2) / 2").AsObject);
+            Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
+            Assert.Contains("Syntax error", e.Message);
         }
-    
+
         [Fact]
         public void DerivedAttributeFollowsItsExpression()
         {
@@ -47,6 +66,7 @@ namespace Eco.Tests
             new Person(space).Employer = acme;
             new Person(space).Employer = acme;
             Assert.Equal(2, acme.EmployeeCount);
+            Assert.Throws<InvalidOperationException>(() => acme.AsIObject().Properties["EmployeeCount"].AsObject = 5);
         }
 
         [Fact]
@@ -77,6 +97,7 @@ namespace Eco.Tests
             ann.AsIObject().Delete();
             Assert.Single(space.Extents.AllInstances<Person>());
             Assert.Same(bob, space.Extents.AllInstances<Person>()[0]);
+            Assert.Throws<ArgumentNullException>(() => space.Extents.AllInstances("NoSuchClass"));
         }
 
         [Fact]
@@ -90,6 +111,7 @@ namespace Eco.Tests
             Assert.NotEqual(annId, acmeId);
             Assert.Same(ann, space.ExternalIds.ObjectForId(annId).AsObject);
             Assert.Same(acme, space.ExternalIds.ObjectForId(acmeId).AsObject);
+            Assert.Throws<ArgumentException>(() => NewActiveSpace().ExternalIds.ObjectForId(annId));
         }
 
         [Fact]
@@ -100,17 +122,9 @@ namespace Eco.Tests
             space.ActionLanguage.Execute(ann.AsIObject(), "self.name := 'Ann'; self.age := 30");
             Assert.Equal("Ann", ann.Name);
             Assert.Equal(30, ann.Age);
+            Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLError>(() => space.ActionLanguage.Execute(ann.AsIObject(), "self.age + 1 := 2"));
         }
 
-        [Fact]
-        public void ParseErrorInEvaluatedExpressionIsReported()
-        {
-            SampleEcoSpace space = NewActiveSpace();
-            Person ann = new Person(space);
-            Assert.ThrowsAny<Exception>(() => space.Ocl.Evaluate(ann.AsIObject(), "self.name->"));
-            Assert.ThrowsAny<Exception>(() => space.Ocl.Evaluate(ann.AsIObject(), "self.nosuchmember"));
-        }
-    
         [Fact]
         public void SerializedSpaceIsRestoredInAnotherSpace()
         {

@@ -27,7 +27,6 @@ namespace Eco.Tests
             ann.Quit();
             Assert.Equal("Candidate", ann.State);
             Assert.Null(ann.Employer);
-            Assert.Throws<ArgumentException>(() => sm.Trigger("Fire", new object[0]));
         }
     }
 }

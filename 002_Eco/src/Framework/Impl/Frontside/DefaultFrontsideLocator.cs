@@ -493,9 +493,9 @@ namespace Eco.Framework.Impl.Frontside
               break;
           }
         }
-        else if (assocEnd.Aggregation == AggregationKind.Aggregate)
+        else
         {
-          // Defer to class policy policy (null is passed as value)
+          // Links of every other end are removed: defer to class policy (null is passed as value)
           ClassPolicy.GetMemberPolicy(i).ApplyMemberValue(this, null, false);
         }
       }
