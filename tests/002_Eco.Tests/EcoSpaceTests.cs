@@ -151,8 +151,9 @@ namespace Eco.Tests
         {
             Eco.UmlRt.IEcoTypeSystem ts = SampleEcoSpace.GetTypeSystemService().TypeSystem;
             Eco.FrameworkImpl.LockRegions.RegionParser parser = new Eco.FrameworkImpl.LockRegions.RegionParser(ts);
-            Assert.True(parser.Parse("Staff[Company]: name"), string.Join("\n", parser.Errors));
+            Assert.True(parser.Parse("\"Staff[Company]: name | Team[employees]\",\"Team[Person]: name age\""), string.Join("\n", parser.Errors));
             Assert.NotNull(parser.RegionDefinitions.CoreDefinition("Staff"));
+            Assert.NotNull(parser.RegionDefinitions.CoreDefinition("Team"));
             Assert.False(parser.Parse("Staff[NoSuchClass]: name"));
             Assert.NotEmpty(parser.Errors);
         }
