@@ -36,12 +36,27 @@ namespace Eco.Tests
         [UmlCodeAttributes.UmlMetaAttribute("ownedElement", typeof(string))]
         private abstract class BrokenPackage { }
 
+        [UmlCodeAttributes.EcoSpacePackage(typeof(MachinePackage))]
+        private class BrokenMachineSpace { }
+
+        [UmlCodeAttributes.UmlElement("Package")]
+        [UmlCodeAttributes.UmlMetaAttribute("ownedElement", typeof(Machine))]
+        private abstract class MachinePackage { }
+
+        [UmlCodeAttributes.UmlElement]
+        [UmlCodeAttributes.StateMachine("Broken", "<StateMachine><Vertexes><Vertex Name='Start' Kind='InitialState'/></Vertexes>" +
+            "<Transitions><Transition Source='Start' Target='Nowhere'/></Transitions></StateMachine>")]
+        private class Machine { }
+
         [Fact]
         public void ModelErrorsMakeTypeSystemNotRunnable()
         {
             IEcoTypeSystem ts = new ReflectionReader.ReflectionReader().Convert(typeof(BrokenSpace));
             Assert.False(ts.IsRunnable);
             Assert.Contains(ts.Errors, e => e.Contains("String"));
+            ts = new ReflectionReader.ReflectionReader().Convert(typeof(BrokenMachineSpace));
+            Assert.False(ts.IsRunnable);
+            Assert.Contains(ts.Errors, e => e.Contains("Machine") && e.Contains("Nowhere"));
         }
     }
 }
