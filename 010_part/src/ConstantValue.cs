@@ -1,5 +1,7 @@
 using System;
 
+namespace ڄ;
+
 /// <summary>
 /// Holds one constant as a boxed value in data, tagged by the numeric code in kind. Every accessor
 /// checks kind before it unboxes, so data and kind must always be changed together. Several codes
@@ -17,7 +19,7 @@ public class ConstantValue
 
 	private bool isFrozen;
 
-	private ConstantTypeInfo typeInfo;
+	private TypeReference typeInfo;
 
 	public object Value
 	{
@@ -35,7 +37,7 @@ public class ConstantValue
 			}
 			if (typeInfo != null && typeInfo.IsEnum && data != null)
 			{
-				ConstantTypeInfo savedType = typeInfo;
+				TypeReference savedType = typeInfo;
 				this.Kind = 203;
 				typeInfo = savedType;
 				AsInt64 = Convert.ToInt64(data);
@@ -112,7 +114,7 @@ public class ConstantValue
 	/// setters. The setters convert to the new kind or throw a type mismatch. An unknown source
 	/// kind returns null instead of throwing.
 	/// </summary>
-	public static ConstantValue CloneAs(ConstantValue source, ConstantTypeInfo type)
+	public static ConstantValue CloneAs(ConstantValue source, TypeReference type)
 	{
 		ConstantValue copy = new ConstantValue(type);
 		switch (source.Kind)
@@ -185,18 +187,18 @@ public class ConstantValue
 		return copy;
 	}
 
-	public ConstantValue(ConstantTypeInfo type)
+	public ConstantValue(TypeReference type)
 	{
 		AssignType(type);
 	}
 
-	public ConstantValue(ConstantTypeInfo type, bool value)
+	public ConstantValue(TypeReference type, bool value)
 	{
 		AssignType(type);
 		AsBoolean = value;
 	}
 
-	public ConstantValue(ConstantTypeInfo type, int value)
+	public ConstantValue(TypeReference type, int value)
 	{
 		AssignType(type);
 		AsInt32 = value;
@@ -210,7 +212,7 @@ public class ConstantValue
 	/// A null type gives kind 0, and array types always get 202. The setters use the resulting kind
 	/// to decide how to store what they are given.
 	/// </summary>
-	private void AssignType(ConstantTypeInfo type)
+	private void AssignType(TypeReference type)
 	{
 		typeInfo = type;
 		if (typeInfo == null)
@@ -223,11 +225,11 @@ public class ConstantValue
 		}
 		else
 		{
-			this.Kind = typeInfo.KindCode;
+			this.Kind = typeInfo.TypeCode;
 		}
 	}
 
-	public ConstantTypeInfo DeclaredType
+	public TypeReference DeclaredType
 	{
 		get
 		{
@@ -255,7 +257,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return TypeKinds.IsIntegralKind(kind);
+			return TypeHelper.IsOrdinalCode(kind);
 		}
 	}
 
@@ -263,7 +265,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return TypeKinds.IsSignedKind(kind);
+			return TypeHelper.IsIntegerKindCode(kind);
 		}
 	}
 
@@ -271,7 +273,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return TypeKinds.IsFloatingPointKind(kind);
+			return TypeHelper.IsFloatCode(kind);
 		}
 	}
 
@@ -2558,7 +2560,7 @@ public class ConstantValue
 
 	/// <summary>
 	/// Reports whether the current value fits a target kind code. Matching kinds always fit. A
-	/// negative signed source is refused for every target that TypeKinds.IsIntegerKindCode accepts,
+	/// negative signed source is refused for every target that TypeHelper.IsIntegerKindCode accepts,
 	/// before any range check. Each listed target is then range-checked, and any pairing not listed
 	/// fits. For example, kind 7 holding 300 does not fit target 4 because 300 &gt; 255, while 100
 	/// does fit.
@@ -2569,7 +2571,7 @@ public class ConstantValue
 		{
 			return true;
 		}
-		bool integerTarget = TypeKinds.IsIntegerKindCode(target);
+		bool integerTarget = TypeHelper.IsIntegerKindCode(target);
 		switch (this.Kind)
 		{
 		case 9:
@@ -2806,7 +2808,7 @@ public class ConstantValue
 	/// </summary>
 	public static int CommonKind(int left, int right)
 	{
-		if (TypeKinds.IsIntegralKind(left) && TypeKinds.IsIntegralKind(right))
+		if (TypeHelper.IsOrdinalCode(left) && TypeHelper.IsOrdinalCode(right))
 		{
 			int result = (right <= left) ? left : right;
 			bool anySigned = left == 3 || left == 5 || left == 7 || left == 9
@@ -2833,7 +2835,7 @@ public class ConstantValue
 				return result;
 			}
 		}
-		if (TypeKinds.IsFloatingPointKind(left) && TypeKinds.IsFloatingPointKind(right))
+		if (TypeHelper.IsFloatCode(left) && TypeHelper.IsFloatCode(right))
 		{
 			return (left == 12 || right == 12) ? 12 : 11;
 		}

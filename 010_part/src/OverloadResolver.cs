@@ -2,163 +2,166 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using App.Semantics;
+namespace ڄ;
+
 
 public class OverloadResolver
 {
-	private IType int32Type;
-	private IType int16Type;
-	private IType int64Type;
-	private IType uInt16Type;
-	private IType uInt32Type;
-	private IType int32ValueType;
-	private IType singleType;
-	private IType uInt64Type;
-	private IType objectBaseType;
-	private IType doubleType;
-	private IType commonNumericType;
-	private IType commonIntegerType;
-	private IType intPtrType;
-	private IType uIntPtrType;
-	private IType unknownType;
-	private IType charType;
-	private IType stringType;
-	private IType booleanType;
-	private IType voidType;
-	private IType anonymousObjectType;
-	private IType decimalType;
-	private IType enumBaseType;
-	private IType arrayBaseType;
-	private IType delegateBaseType;
-	private IType exceptionBaseType;
-	private IType attributeBaseType;
-	private IType valueTypeBaseType;
-	private IType recordBaseType;
-	private IType dynamicTypeMarker;
-	private IType tupleBaseType;
-	private IType futureBaseType;
-	private IType sequenceType;
-	private IType enumerableType;
-	private IType queryableSequenceType;
-	private IType taskBaseType;
-	private IType comparableType;
-	private IType parallelSequenceType;
-	private IType nullableBaseType;
-	private IType nullableTypeMarker;
-	private IType lazyBaseType;
-	private IType disposableType;
-	private IType enumeratorType;
-	private IType actionType;
-	private IType funcType;
-	private IType helperType;
-	private IType stringBuilderType;
-	private IType keyValuePairType;
-	private IType pointerBaseType;
-	private IType referenceBaseType;
-	private IType convertibleType;
-	private IType attributeMarkerType;
-	private IType customAttributeType;
-	private IType obsoleteAttributeType;
-	private IType conditionalAttributeType;
-	private IType flagsAttributeType;
-	private IType typeOfMarkerType;
-	private IType extensionAttributeType;
-	private IType parallelEnumerableType;
-	private IType queryableEnumerableType;
-	private IType lazyValueType;
-	private IType taskValueType;
-	private IType futureValueType;
-	private IType arrayValueType;
-	private IType delegateValueType;
-	private IType arrayOfTypeType;
-	private IType arrayOfStringType;
-	private IType arrayOfObjectType;
-	private IType constraintMarkerType;
-	private IType constraintBaseType;
+	private TypeReference int32Type;
+	private TypeReference int16Type;
+	private TypeReference int64Type;
+	private TypeReference uInt16Type;
+	private TypeReference uInt32Type;
+	private TypeReference int32ValueType;
+	private TypeReference singleType;
+	private TypeReference uInt64Type;
+	private TypeReference objectBaseType;
+	private TypeReference doubleType;
+	private TypeReference commonNumericType;
+	private TypeReference commonIntegerType;
+	private TypeReference intPtrType;
+	private TypeReference uIntPtrType;
+	private TypeReference unknownType;
+	private TypeReference charType;
+	private TypeReference stringType;
+	private TypeReference booleanType;
+	private TypeReference voidType;
+	private TypeReference anonymousObjectType;
+	private TypeReference decimalType;
+	private TypeReference enumBaseType;
+	private TypeReference arrayBaseType;
+	private TypeReference delegateBaseType;
+	private TypeReference exceptionBaseType;
+	private TypeReference attributeBaseType;
+	private TypeReference valueTypeBaseType;
+	private TypeReference recordBaseType;
+	private TypeReference dynamicTypeMarker;
+	private TypeReference tupleBaseType;
+	private TypeReference futureBaseType;
+	private TypeReference sequenceType;
+	private TypeReference enumerableType;
+	private TypeReference queryableSequenceType;
+	private TypeReference taskBaseType;
+	private TypeReference comparableType;
+	private TypeReference parallelSequenceType;
+	private TypeReference nullableBaseType;
+	private TypeReference nullableTypeMarker;
+	private TypeReference lazyBaseType;
+	private TypeReference disposableType;
+	private TypeReference enumeratorType;
+	private TypeReference actionType;
+	private TypeReference funcType;
+	private TypeReference helperType;
+	private TypeReference stringBuilderType;
+	private TypeReference keyValuePairType;
+	private TypeReference pointerBaseType;
+	private TypeReference referenceBaseType;
+	private TypeReference convertibleType;
+	private TypeReference attributeMarkerType;
+	private TypeReference customAttributeType;
+	private TypeReference obsoleteAttributeType;
+	private TypeReference conditionalAttributeType;
+	private TypeReference flagsAttributeType;
+	private TypeReference typeOfMarkerType;
+	private TypeReference extensionAttributeType;
+	private TypeReference parallelEnumerableType;
+	private TypeReference queryableEnumerableType;
+	private TypeReference lazyValueType;
+	private TypeReference taskValueType;
+	private TypeReference futureValueType;
+	private TypeReference arrayValueType;
+	private TypeReference delegateValueType;
+	private TypeReference arrayOfTypeType;
+	private TypeReference arrayOfStringType;
+	private TypeReference arrayOfObjectType;
+	private TypeReference constraintMarkerType;
+	private TypeReference constraintBaseType;
 	protected internal int typeIdCounter;
-	private IType genericParamsAttribute;
-	private IType requiresBaseClassAttribute;
-	private IType requiredInTargetAttribute;
-	private IType requiresInterfaceAttribute;
-	private IType implementsInterfaceAttribute;
-	private IType injectIntoTargetAttribute;
-	private IType genericParamSpecifierAttribute;
-	protected internal Dictionary<string, IType> typesByName = new Dictionary<string, IType>(65536);
+	private TypeReference genericParamsAttribute;
+	private TypeReference requiresBaseClassAttribute;
+	private TypeReference requiredInTargetAttribute;
+	private TypeReference requiresInterfaceAttribute;
+	private TypeReference implementsInterfaceAttribute;
+	private TypeReference injectIntoTargetAttribute;
+	private TypeReference genericParamSpecifierAttribute;
+	protected internal Dictionary<string, TypeReference> typesByName = new Dictionary<string, TypeReference>(65536);
 
 	#region Editable Properties
 
-	public IType ArrayOfObjectType { get { return arrayOfObjectType; } set { arrayOfObjectType = value; } }
-	public IType ArrayOfStringType { get { return arrayOfStringType; } set { arrayOfStringType = value; } }
-	public IType ArrayOfTypeType { get { return arrayOfTypeType; } set { arrayOfTypeType = value; } }
-	public IType Int32Type { get { return int32Type; } set { int32Type = value; } }
-	public IType Int16Type { get { return int16Type; } set { int16Type = value; } }
-	public IType UInt16Type { get { return uInt16Type; } set { uInt16Type = value; } }
-	public IType Int64Type { get { return int64Type; } set { int64Type = value; } }
-	public IType UInt32Type { get { return uInt32Type; } set { uInt32Type = value; } }
-	public IType Int32ValueType { get { return int32ValueType; } set { int32ValueType = value; } }
-	public IType SingleType { get { return singleType; } set { singleType = value; } }
-	public IType UInt64Type { get { return uInt64Type; } set { uInt64Type = value; } }
-	public IType ObjectBaseType { get { return objectBaseType; } set { objectBaseType = value; } }
-	public IType DoubleType { get { return doubleType; } set { doubleType = value; } }
-	public IType CommonNumericType { get { return commonNumericType; } set { commonNumericType = value; } }
-	public IType CommonIntegerType { get { return commonIntegerType; } set { commonIntegerType = value; } }
-	public IType IntPtrType { get { return intPtrType; } set { intPtrType = value; } }
-	public IType UIntPtrType { get { return uIntPtrType; } set { uIntPtrType = value; } }
-	public IType UnknownType { get { return unknownType; } set { unknownType = value; } }
-	public IType CharType { get { return charType; } set { charType = value; } }
-	public IType StringType { get { return stringType; } set { stringType = value; } }
-	public IType BooleanType { get { return booleanType; } set { booleanType = value; } }
-	public IType VoidType { get { return voidType; } set { voidType = value; } }
-	public IType DecimalType { get { return decimalType; } set { decimalType = value; } }
-	public IType AnonymousObjectType { get { return anonymousObjectType; } set { anonymousObjectType = value; } }
-	public IType EnumBaseType { get { return enumBaseType; } set { enumBaseType = value; } }
-	public IType ArrayBaseType { get { return arrayBaseType; } set { arrayBaseType = value; } }
-	public IType DelegateBaseType { get { return delegateBaseType; } set { delegateBaseType = value; } }
-	public IType ExceptionBaseType { get { return exceptionBaseType; } set { exceptionBaseType = value; } }
-	public IType AttributeBaseType { get { return attributeBaseType; } set { attributeBaseType = value; } }
-	public IType ValueTypeBaseType { get { return valueTypeBaseType; } set { valueTypeBaseType = value; } }
-	public IType RecordBaseType { get { return recordBaseType; } set { recordBaseType = value; } }
-	public IType DynamicTypeMarker { get { return dynamicTypeMarker; } set { dynamicTypeMarker = value; } }
-	public IType TupleBaseType { get { return tupleBaseType; } set { tupleBaseType = value; } }
-	public IType FutureBaseType { get { return futureBaseType; } set { futureBaseType = value; } }
-	public IType SequenceType { get { return sequenceType; } set { sequenceType = value; } }
-	public IType EnumerableType { get { return enumerableType; } set { enumerableType = value; } }
-	public IType QueryableSequenceType { get { return queryableSequenceType; } set { queryableSequenceType = value; } }
-	public IType ParallelSequenceType { get { return parallelSequenceType; } set { parallelSequenceType = value; } }
-	public IType NullableBaseType { get { return nullableBaseType; } set { nullableBaseType = value; } }
-	public IType NullableTypeMarker { get { return nullableTypeMarker; } set { nullableTypeMarker = value; } }
-	public IType LazyBaseType { get { return lazyBaseType; } set { lazyBaseType = value; } }
-	public IType TaskBaseType { get { return taskBaseType; } set { taskBaseType = value; } }
-	public IType ComparableType { get { return comparableType; } set { comparableType = value; } }
-	public IType DisposableType { get { return disposableType; } set { disposableType = value; } }
-	public IType EnumeratorType { get { return enumeratorType; } set { enumeratorType = value; } }
-	public IType ActionType { get { return actionType; } set { actionType = value; } }
-	public IType FuncType { get { return funcType; } set { funcType = value; } }
-	public IType HelperType { get { return helperType; } set { helperType = value; } }
-	public IType StringBuilderType { get { return stringBuilderType; } set { stringBuilderType = value; } }
-	public IType KeyValuePairType { get { return keyValuePairType; } set { keyValuePairType = value; } }
-	public IType PointerBaseType { get { return pointerBaseType; } set { pointerBaseType = value; } }
-	public IType ReferenceBaseType { get { return referenceBaseType; } set { referenceBaseType = value; } }
-	public IType ConvertibleType { get { return convertibleType; } set { convertibleType = value; } }
-	public IType AttributeMarkerType { get { return attributeMarkerType; } set { attributeMarkerType = value; } }
-	public IType CustomAttributeType { get { return customAttributeType; } set { customAttributeType = value; } }
-	public IType ObsoleteAttributeType { get { return obsoleteAttributeType; } set { obsoleteAttributeType = value; } }
-	public IType ConditionalAttributeType { get { return conditionalAttributeType; } set { conditionalAttributeType = value; } }
-	public IType FlagsAttributeType { get { return flagsAttributeType; } set { flagsAttributeType = value; } }
-	public IType TypeOfMarkerType { get { return typeOfMarkerType; } set { typeOfMarkerType = value; } }
-	public IType ExtensionAttributeType { get { return extensionAttributeType; } set { extensionAttributeType = value; } }
-	public IType ParallelEnumerableType { get { return parallelEnumerableType; } set { parallelEnumerableType = value; } }
-	public IType QueryableEnumerableType { get { return queryableEnumerableType; } set { queryableEnumerableType = value; } }
-	public IType LazyValueType { get { return lazyValueType; } set { lazyValueType = value; } }
-	public IType TaskValueType { get { return taskValueType; } set { taskValueType = value; } }
-	public IType FutureValueType { get { return futureValueType; } set { futureValueType = value; } }
-	public IType ArrayValueType { get { return arrayValueType; } set { arrayValueType = value; } }
-	public IType DelegateValueType { get { return delegateValueType; } set { delegateValueType = value; } }
-	public IType ConstraintMarkerType { get { return constraintMarkerType; } set { constraintMarkerType = value; } }
-	public IType ConstraintBaseType { get { return constraintBaseType; } set { constraintBaseType = value; } }
+	public TypeReference ArrayOfObjectType { get { return arrayOfObjectType; } set { arrayOfObjectType = value; } }
+	public TypeReference ArrayOfStringType { get { return arrayOfStringType; } set { arrayOfStringType = value; } }
+	public TypeReference ArrayOfTypeType { get { return arrayOfTypeType; } set { arrayOfTypeType = value; } }
+	public TypeReference Int32Type { get { return int32Type; } set { int32Type = value; } }
+	public TypeReference Int16Type { get { return int16Type; } set { int16Type = value; } }
+	public TypeReference UInt16Type { get { return uInt16Type; } set { uInt16Type = value; } }
+	public TypeReference Int64Type { get { return int64Type; } set { int64Type = value; } }
+	public TypeReference UInt32Type { get { return uInt32Type; } set { uInt32Type = value; } }
+	public TypeReference Int32ValueType { get { return int32ValueType; } set { int32ValueType = value; } }
+	public TypeReference SingleType { get { return singleType; } set { singleType = value; } }
+	public TypeReference UInt64Type { get { return uInt64Type; } set { uInt64Type = value; } }
+	public TypeReference ObjectBaseType { get { return objectBaseType; } set { objectBaseType = value; } }
+	public TypeReference DoubleType { get { return doubleType; } set { doubleType = value; } }
+	public TypeReference CommonNumericType { get { return commonNumericType; } set { commonNumericType = value; } }
+	public TypeReference CommonIntegerType { get { return commonIntegerType; } set { commonIntegerType = value; } }
+	public TypeReference IntPtrType { get { return intPtrType; } set { intPtrType = value; } }
+	public TypeReference UIntPtrType { get { return uIntPtrType; } set { uIntPtrType = value; } }
+	public TypeReference UnknownType { get { return unknownType; } set { unknownType = value; } }
+	public TypeReference CharType { get { return charType; } set { charType = value; } }
+	public TypeReference StringType { get { return stringType; } set { stringType = value; } }
+	public TypeReference BooleanType { get { return booleanType; } set { booleanType = value; } }
+	public TypeReference VoidType { get { return voidType; } set { voidType = value; } }
+	public TypeReference DecimalType { get { return decimalType; } set { decimalType = value; } }
+	public TypeReference AnonymousObjectType { get { return anonymousObjectType; } set { anonymousObjectType = value; } }
+	public TypeReference EnumBaseType { get { return enumBaseType; } set { enumBaseType = value; } }
+	public TypeReference ArrayBaseType { get { return arrayBaseType; } set { arrayBaseType = value; } }
+	public TypeReference DelegateBaseType { get { return delegateBaseType; } set { delegateBaseType = value; } }
+	public TypeReference ExceptionBaseType { get { return exceptionBaseType; } set { exceptionBaseType = value; } }
+	public TypeReference AttributeBaseType { get { return attributeBaseType; } set { attributeBaseType = value; } }
+	public TypeReference ValueTypeBaseType { get { return valueTypeBaseType; } set { valueTypeBaseType = value; } }
+	public TypeReference RecordBaseType { get { return recordBaseType; } set { recordBaseType = value; } }
+	public TypeReference DynamicTypeMarker { get { return dynamicTypeMarker; } set { dynamicTypeMarker = value; } }
+	public TypeReference TupleBaseType { get { return tupleBaseType; } set { tupleBaseType = value; } }
+	public TypeReference FutureBaseType { get { return futureBaseType; } set { futureBaseType = value; } }
+	public TypeReference SequenceType { get { return sequenceType; } set { sequenceType = value; } }
+	public TypeReference EnumerableType { get { return enumerableType; } set { enumerableType = value; } }
+	public TypeReference QueryableSequenceType { get { return queryableSequenceType; } set { queryableSequenceType = value; } }
+	public TypeReference ParallelSequenceType { get { return parallelSequenceType; } set { parallelSequenceType = value; } }
+	public TypeReference NullableBaseType { get { return nullableBaseType; } set { nullableBaseType = value; } }
+	public TypeReference NullableTypeMarker { get { return nullableTypeMarker; } set { nullableTypeMarker = value; } }
+	public TypeReference LazyBaseType { get { return lazyBaseType; } set { lazyBaseType = value; } }
+	public TypeReference TaskBaseType { get { return taskBaseType; } set { taskBaseType = value; } }
+	public TypeReference ComparableType { get { return comparableType; } set { comparableType = value; } }
+	public TypeReference DisposableType { get { return disposableType; } set { disposableType = value; } }
+	public TypeReference EnumeratorType { get { return enumeratorType; } set { enumeratorType = value; } }
+	public TypeReference ActionType { get { return actionType; } set { actionType = value; } }
+	public TypeReference FuncType { get { return funcType; } set { funcType = value; } }
+	public TypeReference HelperType { get { return helperType; } set { helperType = value; } }
+	public TypeReference StringBuilderType { get { return stringBuilderType; } set { stringBuilderType = value; } }
+	public TypeReference KeyValuePairType { get { return keyValuePairType; } set { keyValuePairType = value; } }
+	public TypeReference PointerBaseType { get { return pointerBaseType; } set { pointerBaseType = value; } }
+	public TypeReference ReferenceBaseType { get { return referenceBaseType; } set { referenceBaseType = value; } }
+	public TypeReference ConvertibleType { get { return convertibleType; } set { convertibleType = value; } }
+	public TypeReference AttributeMarkerType { get { return attributeMarkerType; } set { attributeMarkerType = value; } }
+	public TypeReference CustomAttributeType { get { return customAttributeType; } set { customAttributeType = value; } }
+	public TypeReference ObsoleteAttributeType { get { return obsoleteAttributeType; } set { obsoleteAttributeType = value; } }
+	public TypeReference ConditionalAttributeType { get { return conditionalAttributeType; } set { conditionalAttributeType = value; } }
+	public TypeReference FlagsAttributeType { get { return flagsAttributeType; } set { flagsAttributeType = value; } }
+	public TypeReference TypeOfMarkerType { get { return typeOfMarkerType; } set { typeOfMarkerType = value; } }
+	public TypeReference ExtensionAttributeType { get { return extensionAttributeType; } set { extensionAttributeType = value; } }
+	public TypeReference ParallelEnumerableType { get { return parallelEnumerableType; } set { parallelEnumerableType = value; } }
+	public TypeReference QueryableEnumerableType { get { return queryableEnumerableType; } set { queryableEnumerableType = value; } }
+	public TypeReference LazyValueType { get { return lazyValueType; } set { lazyValueType = value; } }
+	public TypeReference TaskValueType { get { return taskValueType; } set { taskValueType = value; } }
+	public TypeReference FutureValueType { get { return futureValueType; } set { futureValueType = value; } }
+	public TypeReference ArrayValueType { get { return arrayValueType; } set { arrayValueType = value; } }
+	public TypeReference DelegateValueType { get { return delegateValueType; } set { delegateValueType = value; } }
+	public TypeReference ConstraintMarkerType { get { return constraintMarkerType; } set { constraintMarkerType = value; } }
+	public TypeReference ConstraintBaseType { get { return constraintBaseType; } set { constraintBaseType = value; } }
 
 	#endregion
 
-	public static bool Compare(IType left, IType right, bool CouldBeConstraint)
+	public static bool Compare(TypeReference left, TypeReference right, bool CouldBeConstraint)
 	{
 		return Compare(left, right, CouldBeConstraint, null, false);
 	}
@@ -168,7 +171,7 @@ public class OverloadResolver
 	/// operand has the integer kind, that code is lowered by one (lt--) before mapping. If either
 	/// code is not ordinal, or no case maps, the result is null.
 	/// </summary>
-	protected internal IType GetCommonIntegerType(IType leftType, IType rightType)
+	protected internal TypeReference GetCommonIntegerType(TypeReference leftType, TypeReference rightType)
 	{
 		if (leftType == null || rightType == null) return null;
 
@@ -211,7 +214,7 @@ public class OverloadResolver
 	/// in Tags[n]. Later meetings must compare equal to the stored type. CouldBeConstraint turns
 	/// off inference and lets any two method parameters with the same index match.
 	/// </summary>
-	public static bool Compare(IType left, IType right, bool CouldBeConstraint, IList<IType> Tags, bool AllowReversedVariance)
+	public static bool Compare(TypeReference left, TypeReference right, bool CouldBeConstraint, IList<TypeReference> Tags, bool AllowReversedVariance)
 	{
 		if ((left == null) || (right == null)) return left == right;
 		// A generic instance with no type arguments is treated as its generic definition.
@@ -356,22 +359,22 @@ public class OverloadResolver
 	/// <summary>
 	/// Variance never applies to value types, so only reference arguments take part in the check.
 	/// </summary>
-	private static bool CompareSubParam(IType Id2, IType Id1, IList<IType> Tags)
+	private static bool CompareSubParam(TypeReference Id2, TypeReference Id1, IList<TypeReference> Tags)
 	{
 		if (Id2.IsValueType || Id1.IsValueType)
 			return false;
-		return IType.RetrieveSupportedGenericInterfaceParams(Id2, Id1, Tags);
+		return TypeReference.RetrieveSupportedGenericInterfaceParams(Id2, Id1, Tags);
 	}
 
-	public GenericInstance FindGenericInstance(IType GenericType, IType ClassInQuestion)
+	public GenericInstance FindGenericInstance(TypeReference GenericType, TypeReference ClassInQuestion)
 	{
 		if (GenericType == null) return null;
 
-		for (IType retClass = ClassInQuestion; retClass != null; retClass = retClass.ParentType)
+		for (TypeReference retClass = ClassInQuestion; retClass != null; retClass = retClass.ParentType)
 		{
 			if (retClass.GenInstType == GenericType)
 				return (GenericInstance)retClass;
-			IType[] ifaces = retClass.Interfaces;
+			TypeReference[] ifaces = retClass.Interfaces;
 			int ii = 0;
 			// The check inside this loop tests retClass rather than ifaces[ii]. The recursive call
 			// below is what finds matching interfaces.
@@ -388,7 +391,7 @@ public class OverloadResolver
 		return null;
 	}
 
-	public GenericInstance FindInstanceOf(IType ClassInQuestion, IType GenericType)
+	public GenericInstance FindInstanceOf(TypeReference ClassInQuestion, TypeReference GenericType)
 	{
 		if (GenericType == null) return null;
 		// The base chain is walked outward, and each interface is searched depth-first before
@@ -398,7 +401,7 @@ public class OverloadResolver
 			if (ClassInQuestion.Kind == TypeKind.GenericInstance && ClassInQuestion.GenInstType == GenericType)
 				return (GenericInstance)ClassInQuestion;
 
-			IType[] interfaces = ClassInQuestion.Interfaces;
+			TypeReference[] interfaces = ClassInQuestion.Interfaces;
 			if (interfaces != null)
 				for (int ii = 0; ii < interfaces.Length; ii++)
 				{
@@ -411,7 +414,7 @@ public class OverloadResolver
 		return null;
 	}
 
-	public GenericInstance FindInstanceOf(IType ClassInQuestion, MemberDefinition Member)
+	public GenericInstance FindInstanceOf(TypeReference ClassInQuestion, MemberDefinition Member)
 	{
 		GenericInstance result;
 		// A generic parameter is searched through its SubType first, then through its constraints
@@ -446,7 +449,7 @@ public class OverloadResolver
 			if (ClassInQuestion.Kind == TypeKind.GenericInstance && ClassInQuestion.GenInstType == Member.DeclaringType)
 				return (GenericInstance)ClassInQuestion;
 
-			IType[] interfaces = ClassInQuestion.Interfaces;
+			TypeReference[] interfaces = ClassInQuestion.Interfaces;
 			if (interfaces != null)
 				for (int ii = 0; ii < interfaces.Length; ii++)
 				{
@@ -465,20 +468,20 @@ public class OverloadResolver
 	/// yields a parameter of selfTo's own definition. When nothing maps, the input is returned
 	/// unchanged, and callers detect this by reference.
 	/// </summary>
-	public IType InstantiateGenerics(GenericInstance selfTo, GenericParameterSymbol SiteValidator)
+	public TypeReference InstantiateGenerics(GenericInstance selfTo, GenericParameterSymbol SiteValidator)
 	{
 		if (selfTo == null) return SiteValidator;
 
 		if (SiteValidator.OwnerType == selfTo.GenericType)
 			return selfTo.TypeArguments[SiteValidator.ParameterNo];
 
-		IType[] interfaces = selfTo.Interfaces;
+		TypeReference[] interfaces = selfTo.Interfaces;
 		if (interfaces != null)
 			for (int i = 0; i < interfaces.Length; i++)
 			{
 				if (interfaces[i].Kind == TypeKind.GenericInstance)
 				{
-					IType ix = InstantiateGenerics((GenericInstance)interfaces[i], SiteValidator);
+					TypeReference ix = InstantiateGenerics((GenericInstance)interfaces[i], SiteValidator);
 					if (ix != SiteValidator)
 					{
 						if (ix != null && ix.Kind == TypeKind.GenericParameter)
@@ -494,7 +497,7 @@ public class OverloadResolver
 
 		if ((selfTo.ParentType != null) && (selfTo.ParentType.Kind == TypeKind.GenericInstance))
 		{
-			IType parentType = InstantiateGenerics((GenericInstance)selfTo.ParentType, SiteValidator);
+			TypeReference parentType = InstantiateGenerics((GenericInstance)selfTo.ParentType, SiteValidator);
 			if (parentType != null && parentType.Kind == TypeKind.GenericParameter)
 			{
 				SiteValidator = (GenericParameterSymbol)parentType;
@@ -507,20 +510,20 @@ public class OverloadResolver
 		return SiteValidator;
 	}
 
-	public static IType InstantiateGenerics(IList<IType> selfTo, GenericParameterSymbol SiteValidator)
+	public static TypeReference InstantiateGenerics(IList<TypeReference> selfTo, GenericParameterSymbol SiteValidator)
 	{
 		if (selfTo == null) return SiteValidator;
 		// A null slot means the argument has not been inferred yet, so the parameter itself is
 		// returned.
-		IType delegateCreationObject = selfTo[SiteValidator.ParameterNo];
+		TypeReference delegateCreationObject = selfTo[SiteValidator.ParameterNo];
 		if (delegateCreationObject != null) return delegateCreationObject;
 		return SiteValidator;
 	}
 
-	public IType InstantiateGenerics(IType selfTo, IType SiteValidator)
+	public TypeReference InstantiateGenerics(TypeReference selfTo, TypeReference SiteValidator)
 	{
 		if (selfTo == null) return InstantiateGenerics((GenericInstance)null, null, SiteValidator);
-		IType result = SiteValidator;
+		TypeReference result = SiteValidator;
 
 		if (selfTo.Kind == TypeKind.GenericInstance)
 			return InstantiateGenerics((GenericInstance)selfTo, null, SiteValidator);
@@ -554,7 +557,7 @@ public class OverloadResolver
 		if ((selfTo.ParentType != null) && (selfTo.ParentType.Kind == TypeKind.GenericInstance))
 			result = InstantiateGenerics((GenericInstance)selfTo.ParentType, null, result);
 
-		IType[] interfaces = selfTo.Interfaces;
+		TypeReference[] interfaces = selfTo.Interfaces;
 		if (interfaces != null)
 			for (int i = interfaces.Length - 1; i >= 0; i--)
 			{
@@ -571,10 +574,10 @@ public class OverloadResolver
 		return InstantiateGenerics((GenericInstance)null, null, result);
 	}
 
-	public IType InstantiateGenerics(IType selfTo, IList<IType> Parameters, IType SiteValidator)
+	public TypeReference InstantiateGenerics(TypeReference selfTo, IList<TypeReference> Parameters, TypeReference SiteValidator)
 	{
 		if (selfTo == null) return InstantiateGenerics((GenericInstance)null, Parameters, SiteValidator);
-		IType result = SiteValidator;
+		TypeReference result = SiteValidator;
 
 		if (selfTo.Kind == TypeKind.Composite)
 		{
@@ -602,7 +605,7 @@ public class OverloadResolver
 		if (selfTo.Kind == TypeKind.GenericInstance)
 			return InstantiateGenerics((GenericInstance)selfTo, Parameters, SiteValidator);
 
-		IType[] interfaces = selfTo.Interfaces;
+		TypeReference[] interfaces = selfTo.Interfaces;
 		if (interfaces != null)
 			for (int i = interfaces.Length - 1; i >= 0; i--)
 			{
@@ -628,17 +631,17 @@ public class OverloadResolver
 	/// A new array is allocated only when some type argument actually changes. Otherwise the same
 	/// SiteValidator instance is returned, which keeps reference checks and instance caching cheap.
 	/// </summary>
-	public IType SubstituteInstance(IType selfTo, IList<IType> Parameters, GenericInstance SiteValidator)
+	public TypeReference SubstituteInstance(TypeReference selfTo, IList<TypeReference> Parameters, GenericInstance SiteValidator)
 	{
-		IType[] instantiated = null;
+		TypeReference[] instantiated = null;
 		for (int i = 0; i < SiteValidator.TypeArguments.Count; i++)
 		{
-			IType newGenInstParam = InstantiateGenerics(selfTo, Parameters, SiteValidator.TypeArguments[i]);
+			TypeReference newGenInstParam = InstantiateGenerics(selfTo, Parameters, SiteValidator.TypeArguments[i]);
 			if (instantiated != null)
 				instantiated[i] = newGenInstParam;
 			else if (newGenInstParam != SiteValidator.TypeArguments[i])
 			{
-				instantiated = new IType[SiteValidator.TypeArguments.Count];
+				instantiated = new TypeReference[SiteValidator.TypeArguments.Count];
 				for (int n = 0; n < i; n++)
 					instantiated[n] = SiteValidator.TypeArguments[n];
 				instantiated[i] = newGenInstParam;
@@ -661,7 +664,7 @@ public class OverloadResolver
 		return SiteValidator;
 	}
 
-	public GenericInstance InstantiateInterface(IType GenericType, IList<IType> Params)
+	public GenericInstance InstantiateInterface(TypeReference GenericType, IList<TypeReference> Params)
 	{
 		if (GenericType == null)
 			return null;
@@ -698,10 +701,10 @@ public class OverloadResolver
 		return gc;
 	}
 
-	public IType InstantiateGenerics(GenericInstance selfTo, IList<IType> SpecificArgs, IType SiteValidator)
+	public TypeReference InstantiateGenerics(GenericInstance selfTo, IList<TypeReference> SpecificArgs, TypeReference SiteValidator)
 	{
 		if (SiteValidator == null) return null;
-		IType sub;
+		TypeReference sub;
 		switch (SiteValidator.Kind)
 		{
 			case TypeKind.GenericInstance:
@@ -734,7 +737,7 @@ public class OverloadResolver
 		}
 	}
 
-	protected internal void RegisterType(IType type)
+	protected internal void RegisterType(TypeReference type)
 	{
 		string key = type.UniqueName;
 		// Types without a unique name get a synthetic key made of a fixed prefix and a running
@@ -752,7 +755,7 @@ public class OverloadResolver
 	/// Returns true unless the types could be the same. Generic parameters are bound through
 	/// GenericArgs by Compare. A null type on either side counts as different.
 	/// </summary>
-	public static bool AreDefinitelyDifferent(IType left, IType right, IList<IType> GenericArgs)
+	public static bool AreDefinitelyDifferent(TypeReference left, TypeReference right, IList<TypeReference> GenericArgs)
 	{
 		left = UnwrapLink(left);
 		right = UnwrapLink(right);
@@ -795,16 +798,16 @@ public class OverloadResolver
 		return !Compare(left, right, false, GenericArgs, false);
 	}
 
-	protected internal IType RegisterTypeAlias(string name, string targetName)
+	protected internal TypeReference RegisterTypeAlias(string name, string targetName)
 	{
 		return RegisterTypeAlias(name, name, targetName);
 	}
 
-	protected internal IType RegisterTypeAlias(string name, string displayName, string targetName)
+	protected internal TypeReference RegisterTypeAlias(string name, string displayName, string targetName)
 	{
 		// Aliases resolve through existing links to the final target. A missing target raises a
 		// MetadataException.
-		IType target = UnwrapLink(FindTypeByName(targetName));
+		TypeReference target = UnwrapLink(FindTypeByName(targetName));
 		if (target == null)
 			throw new MetadataException("Invalid Type");
 		TypeLinkDefinition link = new TypeLinkDefinition(target.SourceElement, this);
@@ -814,7 +817,7 @@ public class OverloadResolver
 		return link;
 	}
 
-	protected internal bool CanPassArguments(DisplayContext ContextReference, ArrayExpression Arguments, IType TargetType, IList<IType> GenericArgs)
+	protected internal bool CanPassArguments(DisplayContext ContextReference, ArrayExpression Arguments, TypeReference TargetType, IList<TypeReference> GenericArgs)
 	{
 		// A set constructor can only target a set type. It is refused for object, arrays and
 		// sequences.
@@ -875,11 +878,11 @@ public class OverloadResolver
 		return true;
 	}
 
-	private bool IsValidSetElement(DisplayContext ContextReference, ExpressionNode Element, ulong Limit, IType ElementType)
+	private bool IsValidSetElement(DisplayContext ContextReference, ExpressionNode Element, ulong Limit, TypeReference ElementType)
 	{
 		if (Element.ValueKind != ValueKind.Constant)
 		{
-			IType elementType = GetArgumentType(ContextReference, Element);
+			TypeReference elementType = GetArgumentType(ContextReference, Element);
 			if (elementType == null)
 				return false;
 			if (Compare(elementType, ElementType, false))
@@ -889,17 +892,17 @@ public class OverloadResolver
 			return false;
 		}
 		ConstantExpression constant = (ConstantExpression)Element;
-		if (ElementType != null && Compare(constant.Value.Type, ElementType, false))
+		if (ElementType != null && Compare(constant.Value.DeclaredType, ElementType, false))
 			return true;
-		if (!TypeHelper.IsOrdinalCode(constant.Value.Code) || ElementType != null && !TypeHelper.IsOrdinalCode(ElementType.TypeCode))
+		if (!TypeHelper.IsOrdinalCode(constant.Value.Kind) || ElementType != null && !TypeHelper.IsOrdinalCode(ElementType.TypeCode))
 			return false;
 		// Constants must be inside the set's bit range. A negative value is never a valid element.
-		if (constant.Value.Int64Value < 0L || constant.Value.Int64Value >= (long)Limit)
+		if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 >= (long)Limit)
 			return false;
 		return true;
 	}
 
-	public static IType UnwrapLink(IType Type)
+	public static TypeReference UnwrapLink(TypeReference Type)
 	{
 		if (Type == null) return null;
 		if (Type.Kind == TypeKind.TypeLink)
@@ -923,7 +926,7 @@ public class OverloadResolver
 	/// 4, and a mismatch of integer kind adds another 4. Any other case costs 5 plus the
 	/// inheritance distance.
 	/// </summary>
-	public int GetConversionCost(IType ParamType, IType ArgType, IList<IType> GenericArgs)
+	public int GetConversionCost(TypeReference ParamType, TypeReference ArgType, IList<TypeReference> GenericArgs)
 	{
 		int cost = 0;
 		if (ParamType == null || ArgType == null)
@@ -952,11 +955,11 @@ public class OverloadResolver
 			return cost + 10;
 		if (ParamType.TypeCode == 14 && ArgType.TypeCode == 15)
 			return cost + 2;
-		cost = cost + 5 + IType.GetInheritanceDistance(this, ArgType, ParamType, GenericArgs);
+		cost = cost + 5 + TypeReference.GetInheritanceDistance(this, ArgType, ParamType, GenericArgs);
 		return cost;
 	}
 
-	public static string GetTypeName(IType Type)
+	public static string GetTypeName(TypeReference Type)
 	{
 		return TypeHelper.GetDisplayTypeName(Type);
 	}
@@ -980,10 +983,10 @@ public class OverloadResolver
 		return TypeHelper.GetDisplayTypeName(GetArgumentType(ContextReference, Expression));
 	}
 
-	public IType GetArgumentType(DisplayContext ContextReference, ExpressionNode Expression)
+	public TypeReference GetArgumentType(DisplayContext ContextReference, ExpressionNode Expression)
 	{
 		if (Expression == null) return null;
-		IType result;
+		TypeReference result;
 		switch (Expression.ValueKind)
 		{
 			case ValueKind.Parenthesized:
@@ -1068,9 +1071,9 @@ public class OverloadResolver
 			case ValueKind.Constant:
 				if ((Expression as ConstantExpression).Value == null)
 					return null;
-				if ((Expression as ConstantExpression).Value.Code == 201)
+				if ((Expression as ConstantExpression).Value.Kind == 201)
 					return booleanType;
-				return (Expression as ConstantExpression).Value.Type;
+				return (Expression as ConstantExpression).Value.DeclaredType;
 			case ValueKind.Call:
 				ExpressionRef callRef = Expression as ExpressionRef;
 				if (callRef.Parent != null && callRef.Parent.ValueKind == ValueKind.Assignment && ((AssignmentTarget)callRef.Parent).DeclaredType != null)
@@ -1103,12 +1106,12 @@ public class OverloadResolver
 		}
 	}
 
-	protected virtual IType GetExtendedTypeNo(DisplayContext ContextReference, ExpressionNode Expression)
+	protected virtual TypeReference GetExtendedTypeNo(DisplayContext ContextReference, ExpressionNode Expression)
 	{
 		return null;
 	}
 
-	public static int GetDelegateArity(IType type)
+	public static int GetDelegateArity(TypeReference type)
 	{
 		// Returns -1 when the type is null or has no Invoke method. Otherwise it returns the
 		// parameter count of the first Invoke found.
@@ -1120,7 +1123,7 @@ public class OverloadResolver
 		return found.GetItem(0).ParameterCount;
 	}
 
-	public static bool HaveSameArrayDim(IType left, IType right)
+	public static bool HaveSameArrayDim(TypeReference left, TypeReference right)
 	{
 		// Any two ArrayTypeBase instances pass, whatever their rank. Only other types compare
 		// ArrayDim.
@@ -1129,17 +1132,17 @@ public class OverloadResolver
 		return left.ArrayDim == right.ArrayDim;
 	}
 
-	public bool IsCompatibleWith(IType ParamType, IType IsCompatibleWith2)
+	public bool IsCompatibleWith(TypeReference ParamType, TypeReference IsCompatibleWith2)
 	{
 		return IsCompatibleWith(ParamType, IsCompatibleWith2, null, true);
 	}
 
-	public bool IsCompatibleWith(IType ParamType, IType IsCompatibleWith2, IList<IType> Tags)
+	public bool IsCompatibleWith(TypeReference ParamType, TypeReference IsCompatibleWith2, IList<TypeReference> Tags)
 	{
 		return IsCompatibleWith(ParamType, IsCompatibleWith2, Tags, true);
 	}
 
-	public bool IsCompatibleWith(IType ParamType, IType IsCompatibleWith2, IList<IType> Tags, bool AllowWidening)
+	public bool IsCompatibleWith(TypeReference ParamType, TypeReference IsCompatibleWith2, IList<TypeReference> Tags, bool AllowWidening)
 	{
 		if (ParamType == null || IsCompatibleWith2 == null)
 			return false;
@@ -1199,7 +1202,7 @@ public class OverloadResolver
 		return false;
 	}
 
-	private bool IsConstrainedTo(IType type, IType constrained)
+	private bool IsConstrainedTo(TypeReference type, TypeReference constrained)
 	{
 		if (Compare(type, constrained, false, null, false))
 			return true;
@@ -1212,7 +1215,7 @@ public class OverloadResolver
 		return false;
 	}
 
-	public bool HasImplicitConversion(IType left, IType right)
+	public bool HasImplicitConversion(TypeReference left, TypeReference right)
 	{
 		// Conversion operators are searched on both sides. An operator's target type, or source
 		// type, is instantiated against its declaring instance before comparing.
@@ -1231,7 +1234,7 @@ public class OverloadResolver
 		return false;
 	}
 
-	public bool HasCompatibleConversion(IType left, IType right, bool explicitAllowed)
+	public bool HasCompatibleConversion(TypeReference left, TypeReference right, bool explicitAllowed)
 	{
 		if (left == null || right == null)
 			return false;
@@ -1250,7 +1253,7 @@ public class OverloadResolver
 		return false;
 	}
 
-	public bool IsCompatibleReference(IType left, IType right, IList<IType> Tags)
+	public bool IsCompatibleReference(TypeReference left, TypeReference right, IList<TypeReference> Tags)
 	{
 		if (left == null || right == null)
 			return false;
@@ -1275,12 +1278,12 @@ public class OverloadResolver
 		return IsCompatibleWith(left, right, Tags);
 	}
 
-	public bool IsBooleanOrInteger(IType type)
+	public bool IsBooleanOrInteger(TypeReference type)
 	{
 		return type == charType || TypeHelper.IsOrdinalCode(type.TypeCode);
 	}
 
-	public IType GetPrimitiveType(byte code)
+	public TypeReference GetPrimitiveType(byte code)
 	{
 		switch (code)
 		{
@@ -1303,16 +1306,16 @@ public class OverloadResolver
 		}
 	}
 
-	public IType FindTypeByName(string alias)
+	public TypeReference FindTypeByName(string alias)
 	{
 		if (typesByName == null) return null;
-		IType RetVal;
+		TypeReference RetVal;
 		if (typesByName.TryGetValue(alias, out RetVal))
 			return RetVal;
 		return null;
 	}
 
-	public static MethodSymbol GetInvokeMethod(IType ResolvedType)
+	public static MethodSymbol GetInvokeMethod(TypeReference ResolvedType)
 	{
 		MethodList Found = new MethodList();
 		ResolvedType.GetMethods(TypeFindMethodsMask.Instances, "INVOKE", Found);
@@ -1322,7 +1325,7 @@ public class OverloadResolver
 		return Found.GetItem(0);
 	}
 
-	protected internal virtual void FindBestMatch(SourceLocation ErrorSink, string aName, ResolutionContext Context, IType OwnerType, MethodList Procs, ArgumentList matchedArgs)
+	protected internal virtual void FindBestMatch(SourceLocation ErrorSink, string aName, ResolutionContext Context, TypeReference OwnerType, MethodList Procs, ArgumentList matchedArgs)
 	{
 		if (Procs.Count == 0) return;
 		MethodSymbol found;
@@ -1335,7 +1338,7 @@ public class OverloadResolver
 		int[][] FoundTag = new int[Procs.Count][];
 		int[] Tag = new int[matchedArgs.Count];
 		int[] Lastfound = new int[Procs.Count];
-		List<IType>[] genericArgsFound = null;
+		List<TypeReference>[] genericArgsFound = null;
 
 		if (aName == null)
 		{
@@ -1348,7 +1351,7 @@ public class OverloadResolver
 		bool hasArityMatch = false;
 		bool explicitGenerics = matchedArgs.GenericArguments != null;
 		if (!explicitGenerics)
-			genericArgsFound = new List<IType>[Procs.Count];
+			genericArgsFound = new List<TypeReference>[Procs.Count];
 
 		// STEP 1 - determine possible candidates
 		for (ii = Procs.Count - 1; ii >= 0; ii--)
@@ -1382,7 +1385,7 @@ public class OverloadResolver
 				if (!explicitGenerics || found.GenericParameterCount == matchedArgs.GenericArguments.Count)
 				{
 					if (found.GenericParameterCount != 0 && !explicitGenerics)
-						matchedArgs.GenericArguments = new List<IType>(new IType[found.GenericParameterCount]);
+						matchedArgs.GenericArguments = new List<TypeReference>(new TypeReference[found.GenericParameterCount]);
 					else if (!explicitGenerics)
 						matchedArgs.GenericArguments = null;
 					bool paramsDone = false;
@@ -1396,7 +1399,7 @@ public class OverloadResolver
 						if (D >= fc && D > 0 && found.GetParameter(D - 1).IsParams && Lastfound[ii] == -1)
 						{
 							ParameterSymbol last = found.GetParameter(D - 1);
-							IType lastType = last.Type;
+							TypeReference lastType = last.Type;
 							if (OwnerType != null || matchedArgs.GenericArguments != null)
 								lastType = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, lastType);
 							if (lastType.IsArray
@@ -1411,7 +1414,7 @@ public class OverloadResolver
 						while (D < fc)
 						{
 							ParameterSymbol param = found.GetParameter(D);
-							IType fArg = param.Type;
+							TypeReference fArg = param.Type;
 							if (OwnerType != null || matchedArgs.GenericArguments != null)
 								fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
 							// The condition Lastfound[ii] != D stops a plain match against a
@@ -1513,14 +1516,14 @@ public class OverloadResolver
 				// An untyped nil, or a constant with value code 0, counts as exact only when the
 				// parameter type is UnknownType.
 				if (argument.ValueKind == ValueKind.Nil && ((LiteralNode)argument).LiteralType == null
-					|| argument.ValueKind == ValueKind.Constant && ((ConstantExpression)argument).Value.Code == 0)
+					|| argument.ValueKind == ValueKind.Constant && ((ConstantExpression)argument).Value.Kind == 0)
 				{
 					if (Compare(Procs.GetItem(ii).GetParameter(FoundTag[ii][i]).Type, UnknownType, false))
 						continue;
 					matched = false;
 					break;
 				}
-				IType argType = Context.Resolver.GetArgumentType(Context.ContextReference, argument);
+				TypeReference argType = Context.Resolver.GetArgumentType(Context.ContextReference, argument);
 				if (argType == null || AreDefinitelyDifferent(Procs.GetItem(ii).GetParameter(FoundTag[ii][i]).Type, argType, matchedArgs.GenericArguments))
 				{
 					matched = false;
@@ -1560,7 +1563,7 @@ public class OverloadResolver
 			for (ii = 0; ii < matchedArgs.Count; ii++)
 			{
 				ParameterSymbol match = Procs.GetItem(io).GetParameter(matchedArgs.ParameterIndices[ii]);
-				IType fArg = match.Type;
+				TypeReference fArg = match.Type;
 				if (OwnerType != null || matchedArgs.GenericArguments != null)
 					fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
 				if (!AnonIsCompatibleParameter(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[ii], match, fArg))
@@ -1619,7 +1622,7 @@ public class OverloadResolver
 				for (i = 0; i < matchedArgs.Count; i++)
 				{
 					ParameterSymbol match = Procs.GetItem(ii).GetParameter(matchedArgs.ParameterIndices[i]);
-					IType fArg = match.Type;
+					TypeReference fArg = match.Type;
 					if (OwnerType != null || matchedArgs.GenericArguments != null)
 						fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
 					if (!AnonValidateLambda(Context, OwnerType, matchedArgs.GenericArguments, matchedArgs[i], match, fArg))
@@ -1721,7 +1724,7 @@ public class OverloadResolver
 		for (ii = 0; ii < matchedArgs.Count; ii++)
 		{
 			ParameterSymbol match = Procs.GetItem(io).GetParameter(matchedArgs.ParameterIndices[ii]);
-			IType fArg = match.Type;
+			TypeReference fArg = match.Type;
 			if (OwnerType != null || matchedArgs.GenericArguments != null)
 				fArg = InstantiateGenerics(OwnerType, matchedArgs.GenericArguments, fArg);
 			// The winner is checked again with AnonIsCompatibleParameter. Failing the check clears
@@ -1770,9 +1773,9 @@ public class OverloadResolver
 	/// then a normal form over an expanded params form, then fewer parameters, then instance over
 	/// static, then parameter specificity.
 	/// </summary>
-	private bool IsCloserMatch(ResolutionContext Context, IType OwnerType, ArgumentList matchedArgs,
-		MethodSymbol aMethod1, int[] DMethod1, List<IType> Generics1, int Params1,
-		MethodSymbol aMethod2, int[] DMethod2, List<IType> Generics2, int Params2)
+	private bool IsCloserMatch(ResolutionContext Context, TypeReference OwnerType, ArgumentList matchedArgs,
+		MethodSymbol aMethod1, int[] DMethod1, List<TypeReference> Generics1, int Params1,
+		MethodSymbol aMethod2, int[] DMethod2, List<TypeReference> Generics2, int Params2)
 	{
 		bool result = false;
 		bool numericCompared = false;
@@ -1781,10 +1784,10 @@ public class OverloadResolver
 		for (int ii = 0; ii < matchedArgs.Count; ii++)
 		{
 			ExpressionNode argument = matchedArgs[ii].Expression;
-			IType a1 = InstantiateGenerics(OwnerType, Generics1, aMethod1.GetParameter(DMethod1[ii]).Type);
+			TypeReference a1 = InstantiateGenerics(OwnerType, Generics1, aMethod1.GetParameter(DMethod1[ii]).Type);
 			if (Params1 == DMethod1[ii] && a1.IsArray)
 				a1 = a1.SubType;
-			IType a2 = InstantiateGenerics(OwnerType, Generics2, aMethod2.GetParameter(DMethod2[ii]).Type);
+			TypeReference a2 = InstantiateGenerics(OwnerType, Generics2, aMethod2.GetParameter(DMethod2[ii]).Type);
 			if (Params2 == DMethod2[ii] && a2.IsArray)
 				a2 = a2.SubType;
 			// Equal parameter types say nothing about which method is closer, so that argument is
@@ -1793,7 +1796,7 @@ public class OverloadResolver
 			{
 				if (a1 != null && a2 != null && TypeHelper.IsNumericCode(a1.TypeCode) && TypeHelper.IsNumericCode(a2.TypeCode))
 				{
-					IType argType = GetArgumentType(Context.ContextReference, argument);
+					TypeReference argType = GetArgumentType(Context.ContextReference, argument);
 					// A numeric argument passed to two different numeric parameters is summed into
 					// a conversion cost rather than judged by fit. For example, an argument with
 					// code 7 going to parameters with codes 7 and 9 costs 0 for the first, so
@@ -1850,8 +1853,8 @@ public class OverloadResolver
 		// substitution, so a concrete type beats a generic parameter.
 		for (int i = 0; i < matchedArgs.Count; i++)
 		{
-			IType a1 = aMethod1.GetParameter(DMethod1[i]).Type;
-			IType a2 = aMethod2.GetParameter(DMethod2[i]).Type;
+			TypeReference a1 = aMethod1.GetParameter(DMethod1[i]).Type;
+			TypeReference a2 = aMethod2.GetParameter(DMethod2[i]).Type;
 			int specificity = CompareSpecificity(Context, a1, a2);
 			if (specificity == 1)
 				return false;
@@ -1868,7 +1871,7 @@ public class OverloadResolver
 	/// Returns -1 when method2 is more specific, 1 when method1 is more specific, and 0 when
 	/// neither is or the result is mixed. Modifier wrappers are removed before comparing.
 	/// </summary>
-	private int CompareSpecificity(ResolutionContext Context, IType method1, IType method2)
+	private int CompareSpecificity(ResolutionContext Context, TypeReference method1, TypeReference method2)
 	{
 		while (method1 != null && method1.Kind == TypeKind.Modified)
 			method1 = method1.ModActualType;
@@ -1935,7 +1938,7 @@ public class OverloadResolver
 		return item.ValueKind == ValueKind.AnonymousMethod;
 	}
 
-	protected virtual IType GetAnonymousValueType(ResolutionContext Context, ExpressionNode item)
+	protected virtual TypeReference GetAnonymousValueType(ResolutionContext Context, ExpressionNode item)
 	{
 		return ((TypeSymbol)item).MemberList.ResultType;
 	}
@@ -1945,12 +1948,12 @@ public class OverloadResolver
 	/// neither does. For anonymous methods, the delegate result types are compared, and a delegate
 	/// with no result type (a null Result.Type) is ranked lower.
 	/// </summary>
-	private int CompareArgumentFit(ResolutionContext Context, ExpressionNode item, IType match1, IType match2)
+	private int CompareArgumentFit(ResolutionContext Context, ExpressionNode item, TypeReference match1, TypeReference match2)
 	{
 		if (Compare(match1, match2, false, null, false))
 			return 0;
 
-		IType Reference = GetArgumentType(Context.ContextReference, item);
+		TypeReference Reference = GetArgumentType(Context.ContextReference, item);
 		// A future-typed argument is compared through its single type argument.
 		if (Reference != null && Reference.IsFuture && Reference.GenInstParamCount == 1)
 			Reference = Reference.GetGenInstParam(0);
@@ -2069,26 +2072,26 @@ public class OverloadResolver
 		return true;
 	}
 
-	protected internal virtual bool IsCompatibleParameter(ResolutionContext Context, IType OwnerType, IList<IType> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, IType paramType)
+	protected internal virtual bool IsCompatibleParameter(ResolutionContext Context, TypeReference OwnerType, IList<TypeReference> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, TypeReference paramType)
 	{
 		return false;
 	}
 
-	protected internal virtual bool AnonIsCompatibleParameter(ResolutionContext Context, IType OwnerType, IList<IType> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, IType paramType)
+	protected internal virtual bool AnonIsCompatibleParameter(ResolutionContext Context, TypeReference OwnerType, IList<TypeReference> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, TypeReference paramType)
 	{
 		return true;
 	}
 
-	protected internal virtual bool AnonValidateLambda(ResolutionContext Context, IType OwnerType, IList<IType> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, IType paramType)
+	protected internal virtual bool AnonValidateLambda(ResolutionContext Context, TypeReference OwnerType, IList<TypeReference> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, TypeReference paramType)
 	{
 		return true;
 	}
 
-	protected virtual void ShowBestMatchingHint(ResolutionContext Context, SourceLocation ErrorSink, IType OwnerType, ArgumentList matchedArgs, MethodList procs)
+	protected virtual void ShowBestMatchingHint(ResolutionContext Context, SourceLocation ErrorSink, TypeReference OwnerType, ArgumentList matchedArgs, MethodList procs)
 	{
 	}
 
-	public virtual CallNode FindValidDelegateMethod(ResolutionContext Context, MethodCallNode anonymousExpression, IType Item, IList<IType> GenericArgs, IType target)
+	public virtual CallNode FindValidDelegateMethod(ResolutionContext Context, MethodCallNode anonymousExpression, TypeReference Item, IList<TypeReference> GenericArgs, TypeReference target)
 	{
 		ExpressionNode ate;
 		// When the target is a type name, an empty literal stands in for the instance argument,
@@ -2097,7 +2100,7 @@ public class OverloadResolver
 			ate = new LiteralNode();
 		else
 			ate = anonymousExpression.Target;
-		IType iType;
+		TypeReference iType;
 		if (anonymousExpression.Target.ValueKind == ValueKind.TypeName)
 			iType = ((LocalVariableExpression)anonymousExpression.Target).Type;
 		else
@@ -2117,10 +2120,10 @@ public class OverloadResolver
 		iType.GetStaticMethods(TypeHelper.GetTypeRelation(Context.CurrentType, iType, true), anonymousExpression.MethodName, found);
 
 		OverloadResolver Result = this;
-		IType[] parts = new IType[2];
+		TypeReference[] parts = new TypeReference[2];
 		parts[0] = anonymousExpression.InstanceType;
 		parts[1] = target;
-		IType RemS = new CompositeType(Result, parts);
+		TypeReference RemS = new CompositeType(Result, parts);
 
 		// When SequenceType is set, methods are filtered by type-argument compatibility. Otherwise
 		// they must be exact signature matches.
@@ -2173,13 +2176,13 @@ public class OverloadResolver
 	/// instantiation, do not all equal Template's. CheckParamsCount compares generic arity with
 	/// GenericArgs instead of with Template.
 	/// </summary>
-	public void FilterByGenericConstraints(IList<IType> GenericArgs, IType RemS, MethodList found, MethodSymbol Template, bool CheckParamsCount)
+	public void FilterByGenericConstraints(IList<TypeReference> GenericArgs, TypeReference RemS, MethodList found, MethodSymbol Template, bool CheckParamsCount)
 	{
 		for (int i = found.Count - 1; i >= 0; i--)
 		{
 			MethodSymbol info = found.GetItem(i);
-			IType i1 = InstantiateGenerics(RemS, GenericArgs, info.Result.Type);
-			IType i2 = InstantiateGenerics(RemS, GenericArgs, Template.Result.Type);
+			TypeReference i1 = InstantiateGenerics(RemS, GenericArgs, info.Result.Type);
+			TypeReference i2 = InstantiateGenerics(RemS, GenericArgs, Template.Result.Type);
 			if (Compare(i1, i2, true) && info.ParameterCount == Template.ParameterCount)
 			{
 				if (CheckParamsCount ? info.GenericParameterCount == (GenericArgs != null ? GenericArgs.Count : 0) : info.GenericParameterCount == Template.GenericParameterCount)
@@ -2203,13 +2206,13 @@ public class OverloadResolver
 		}
 	}
 
-	internal void FilterByTypeArguments(IList<IType> Tags, IType RemS, MethodList found, MethodSymbol Template, IList<IType> MethodGenericArgs)
+	internal void FilterByTypeArguments(IList<TypeReference> Tags, TypeReference RemS, MethodList found, MethodSymbol Template, IList<TypeReference> MethodGenericArgs)
 	{
 		for (int i = found.Count - 1; i >= 0; i--)
 		{
 			MethodSymbol info = found.GetItem(i);
-			IType i1 = InstantiateGenerics(RemS, MethodGenericArgs, info.Result.Type);
-			IType i2 = InstantiateGenerics(RemS, null, Template.Result.Type);
+			TypeReference i1 = InstantiateGenerics(RemS, MethodGenericArgs, info.Result.Type);
+			TypeReference i2 = InstantiateGenerics(RemS, null, Template.Result.Type);
 			if (info.GenericParameterCount == (MethodGenericArgs != null ? MethodGenericArgs.Count : 0) || info.GenericParameterCount == 0)
 			{
 				// The result type is checked in the compatibility direction (Template result
@@ -2238,7 +2241,7 @@ public class OverloadResolver
 		}
 	}
 
-	internal void FilterBySetterSignature(IList<IType> GenericArgs, IType anonymousExpressionIType, MethodList found, MethodSymbol Template)
+	internal void FilterBySetterSignature(IList<TypeReference> GenericArgs, TypeReference anonymousExpressionIType, MethodList found, MethodSymbol Template)
 	{
 		string templateName = Template.Name;
 		// For a setter template, the last parameter is the value and is not compared.
@@ -2251,8 +2254,8 @@ public class OverloadResolver
 				// Removing at i and then breaking keeps the outer reverse loop valid.
 				for (var x = info.ParameterCount - (hasName ? 2 : 1); x >= 0; x--)
 				{
-					IType i1 = InstantiateGenerics(anonymousExpressionIType, GenericArgs, info.GetParameter(x).Type);
-					IType i2 = InstantiateGenerics(anonymousExpressionIType, GenericArgs, Template.GetParameter(x).Type);
+					TypeReference i1 = InstantiateGenerics(anonymousExpressionIType, GenericArgs, info.GetParameter(x).Type);
+					TypeReference i2 = InstantiateGenerics(anonymousExpressionIType, GenericArgs, Template.GetParameter(x).Type);
 					if (info.GetParameter(x).Modifier != Template.GetParameter(x).Modifier || !Compare(i1, i2, true))
 					{
 						found.RemoveAt(i);
@@ -2265,13 +2268,13 @@ public class OverloadResolver
 		}
 	}
 
-	internal static bool IsDerivedFrom(IType me, IType i)
+	internal static bool IsDerivedFrom(TypeReference me, TypeReference i)
 	{
 		if (Compare(me, i, false))
 			return true;
 		while (me != null)
 		{
-			IType[] interfaces = me.Interfaces;
+			TypeReference[] interfaces = me.Interfaces;
 			if (interfaces != null)
 			{
 				for (var i1 = 0; i1 < interfaces.Length; i1++)
@@ -2285,7 +2288,7 @@ public class OverloadResolver
 			// A generic parameter continues through its SubType, and that result is final.
 			if (me.Kind == TypeKind.GenericParameter)
 			{
-				IType sub = me.SubType;
+				TypeReference sub = me.SubType;
 				if (sub != null)
 					return IsDerivedFrom(sub, i);
 			}
@@ -2296,13 +2299,13 @@ public class OverloadResolver
 
 	#region Standard Attributes
 
-	public IType GenericParamsAttribute { get { return genericParamsAttribute; } }
-	public IType RequiresBaseClassAttribute { get { return requiresBaseClassAttribute; } }
-	public IType RequiredInTargetAttribute { get { return requiredInTargetAttribute; } }
-	public IType RequiresInterfaceAttribute { get { return requiresInterfaceAttribute; } }
-	public IType ImplementsInterfaceAttribute { get { return implementsInterfaceAttribute; } }
-	public IType InjectIntoTargetAttribute { get { return injectIntoTargetAttribute; } }
-	public IType GenericParamSpecifierAttribute { get { return genericParamSpecifierAttribute; } }
+	public TypeReference GenericParamsAttribute { get { return genericParamsAttribute; } }
+	public TypeReference RequiresBaseClassAttribute { get { return requiresBaseClassAttribute; } }
+	public TypeReference RequiredInTargetAttribute { get { return requiredInTargetAttribute; } }
+	public TypeReference RequiresInterfaceAttribute { get { return requiresInterfaceAttribute; } }
+	public TypeReference ImplementsInterfaceAttribute { get { return implementsInterfaceAttribute; } }
+	public TypeReference InjectIntoTargetAttribute { get { return injectIntoTargetAttribute; } }
+	public TypeReference GenericParamSpecifierAttribute { get { return genericParamSpecifierAttribute; } }
 
 	/// <summary>
 	/// Runs once. The first attribute type is the sentinel, and if it cannot be found, none of the
@@ -2323,14 +2326,14 @@ public class OverloadResolver
 		return true;
 	}
 
-	public void ReadAttributes(TypeScope parser, SymbolOwner owner, IType item, ref AttributeInfo RetVal)
+	public void ReadAttributes(TypeScope parser, SymbolOwner owner, TypeReference item, ref AttributeInfo RetVal)
 	{
 		if (genericParamsAttribute == null && !LoadAttributeTypes(parser)) return;
 
 		if (item.CustomAttributeCount == 0) return;
 
 		ConstantExpression constant;
-		IType enumType;
+		TypeReference enumType;
 		CustomAttribute attrib;
 
 		for (int i = 0; i < item.CustomAttributeCount; i++)
@@ -2344,29 +2347,29 @@ public class OverloadResolver
 				if (attrib.ArgumentCount == 1)
 				{
 					constant = attrib.GetArgument(0) as ConstantExpression;
-					if (constant != null && constant.Value.Code == 7)
+					if (constant != null && constant.Value.Kind == 7)
 					{
 						if (RetVal == null)
 							RetVal = new AttributeInfo();
-						RetVal.genericParamMin = constant.Value.Int32Value;
-						RetVal.genericParamMax = constant.Value.Int32Value;
+						RetVal.genericParamMin = constant.Value.AsInt32;
+						RetVal.genericParamMax = constant.Value.AsInt32;
 					}
 				}
 				else
 				{
 					constant = attrib.GetArgument(0) as ConstantExpression;
-					if (constant != null && constant.Value.Code == 7)
+					if (constant != null && constant.Value.Kind == 7)
 					{
 						if (RetVal == null)
 							RetVal = new AttributeInfo();
-						RetVal.genericParamMin = constant.Value.Int32Value;
+						RetVal.genericParamMin = constant.Value.AsInt32;
 					}
 					constant = attrib.GetArgument(1) as ConstantExpression;
-					if (constant != null && constant.Value.Code == 7)
+					if (constant != null && constant.Value.Kind == 7)
 					{
 						if (RetVal == null)
 							RetVal = new AttributeInfo();
-						RetVal.genericParamMax = constant.Value.Int32Value;
+						RetVal.genericParamMax = constant.Value.AsInt32;
 					}
 				}
 			}
@@ -2374,9 +2377,9 @@ public class OverloadResolver
 			{
 				constant = attrib.GetArgument(0) as ConstantExpression;
 				// Attribute arguments with value code 13 or 201 are read as type-name strings.
-				if (constant != null && (constant.Value.Code == 13 || constant.Value.Code == 201))
+				if (constant != null && (constant.Value.Kind == 13 || constant.Value.Kind == 201))
 				{
-					enumType = ParseTypeName(parser, owner, constant.Value.StringValue);
+					enumType = ParseTypeName(parser, owner, constant.Value.AsString);
 					if (enumType != null)
 					{
 						if (RetVal == null)
@@ -2388,15 +2391,15 @@ public class OverloadResolver
 			else if (attrib.GetAttributeType() == implementsInterfaceAttribute)
 			{
 				constant = attrib.GetArgument(0) as ConstantExpression;
-				if (constant != null && (constant.Value.Code == 13 || constant.Value.Code == 201))
+				if (constant != null && (constant.Value.Kind == 13 || constant.Value.Kind == 201))
 				{
-					enumType = ParseTypeName(parser, owner, constant.Value.StringValue);
+					enumType = ParseTypeName(parser, owner, constant.Value.AsString);
 					if (enumType != null)
 					{
 						if (RetVal == null)
 							RetVal = new AttributeInfo();
 						if (RetVal.implementsInterfaces == null)
-							RetVal.implementsInterfaces = new List<IType>();
+							RetVal.implementsInterfaces = new List<TypeReference>();
 						RetVal.implementsInterfaces.Add(enumType);
 					}
 				}
@@ -2406,15 +2409,15 @@ public class OverloadResolver
 				constant = attrib.GetArgument(0) as ConstantExpression;
 				if (constant != null)
 				{
-					if (constant.Value.Code == 13 || constant.Value.Code == 201)
+					if (constant.Value.Kind == 13 || constant.Value.Kind == 201)
 					{
-						enumType = ParseTypeName(parser, owner, constant.Value.StringValue);
+						enumType = ParseTypeName(parser, owner, constant.Value.AsString);
 						if (enumType != null)
 						{
 							if (RetVal == null)
 								RetVal = new AttributeInfo();
 							if (RetVal.requiredInterfaces == null)
-								RetVal.requiredInterfaces = new List<IType>();
+								RetVal.requiredInterfaces = new List<TypeReference>();
 							RetVal.requiredInterfaces.Add(enumType);
 						}
 					}
@@ -2422,7 +2425,7 @@ public class OverloadResolver
 			}
 		}
 
-		IType current = item;
+		TypeReference current = item;
 		MemberEntry[] members = null;
 		while (current != null)
 		{
@@ -2463,7 +2466,7 @@ public class OverloadResolver
 		}
 	}
 
-	private IType ParseTypeName(TypeScope parser, SymbolOwner owner, string Name)
+	private TypeReference ParseTypeName(TypeScope parser, SymbolOwner owner, string Name)
 	{
 		return ParseTypeName(parser, owner, ref Name);
 	}
@@ -2473,10 +2476,10 @@ public class OverloadResolver
 	/// consumed through Name, which afterwards holds the remainder up to the next ']', or an empty
 	/// string. Any mismatch in the text, or in the generic argument count, returns null.
 	/// </summary>
-	private IType ParseTypeName(TypeScope parser, SymbolOwner owner, ref string Name)
+	private TypeReference ParseTypeName(TypeScope parser, SymbolOwner owner, ref string Name)
 	{
 		int index = Name.IndexOf('[');
-		IType result;
+		TypeReference result;
 		string baseName;
 		if (index == -1)
 		{
@@ -2528,10 +2531,10 @@ public class OverloadResolver
 		if (!Name.StartsWith("["))
 			return null;
 		Name = Name.Substring(1).TrimStart();
-		List<IType> arguments = new List<IType>();
+		List<TypeReference> arguments = new List<TypeReference>();
 		while (true)
 		{
-			IType argument = ParseTypeName(parser, owner, ref Name);
+			TypeReference argument = ParseTypeName(parser, owner, ref Name);
 			if (argument == null)
 				return null;
 			if (!Name.StartsWith("]"))
@@ -2559,10 +2562,10 @@ public class OverloadResolver
 		return InstantiateInterface(result, arguments);
 	}
 
-	private IType ResolveTypeName(TypeScope parser, SymbolOwner owner, string Name)
+	private TypeReference ResolveTypeName(TypeScope parser, SymbolOwner owner, string Name)
 	{
 		Name = TypeHelper.NormalizeTypeName(Name);
-		IType result;
+		TypeReference result;
 		if (!typesByName.TryGetValue(Name, out result))
 			result = parser.FindType(Name);
 		if (result != null)
@@ -2578,11 +2581,11 @@ public class OverloadResolver
 					int position = 0;
 					bool ofMethod = false;
 					ConstantExpression constant = attrib.GetArgument(0) as ConstantExpression;
-					if (constant != null && constant.Value.Code == 1)
-						ofMethod = constant.Value.BooleanValue;
+					if (constant != null && constant.Value.Kind == 1)
+						ofMethod = constant.Value.AsBoolean;
 					constant = attrib.GetArgument(1) as ConstantExpression;
-					if (constant != null && constant.Value.IsInteger)
-						position = constant.Value.Int32Value;
+					if (constant != null && constant.Value.IsIntegral)
+						position = constant.Value.AsInt32;
 					if (owner.Accessibility == MemberKind.Method)
 					{
 						if (ofMethod)
@@ -2595,7 +2598,7 @@ public class OverloadResolver
 						// null.
 						if (ofMethod)
 							return null;
-						return (owner as IType).GetGenericParameter(position);
+						return (owner as TypeReference).GetGenericParameter(position);
 					}
 					return null;
 				}
@@ -2608,7 +2611,7 @@ public class OverloadResolver
 
 	public void AssignIntegerLiteralType(IntegerSubrangeType range)
 	{
-		IType result;
+		TypeReference result;
 		// Chooses the literal type from the range bounds. Non-negative ranges step through 255,
 		// 65535 and 4294967295, and signed ranges step through the 8-, 16- and 32-bit limits.
 		// Anything wider maps to UInt64Type.
@@ -2650,11 +2653,11 @@ public class OverloadResolver
 		return false;
 	}
 
-	public IType InferArrayElementType(DisplayContext Context, CompositeValue Value)
+	public TypeReference InferArrayElementType(DisplayContext Context, CompositeValue Value)
 	{
 		// The first item sets the starting type, so Items must not be empty. If the first item's
 		// type is null, the result is null.
-		IType result = GetArgumentType(Context, Value.Items[0].Expression);
+		TypeReference result = GetArgumentType(Context, Value.Items[0].Expression);
 		if (result == null)
 			return null;
 		if (result.IsFuture)
@@ -2664,7 +2667,7 @@ public class OverloadResolver
 			result = result.GetGenInstParam(0);
 		for (int i = 1; i < Value.Items.Count; i++)
 		{
-			IType itemType = GetArgumentType(Context, Value.Items[i].Expression);
+			TypeReference itemType = GetArgumentType(Context, Value.Items[i].Expression);
 			// Nil items do not take part in the common type, but they are typed afterwards. Any
 			// non-nullable item turns off nullable wrapping.
 			if (Value.Items[i].Expression.ValueKind != ValueKind.Nil)
@@ -2705,7 +2708,7 @@ public class OverloadResolver
 		return result;
 	}
 
-	internal IType FindCommonSuperType(IType left, IType right)
+	internal TypeReference FindCommonSuperType(TypeReference left, TypeReference right)
 	{
 		if (left == null || right == null)
 			return null;
@@ -2735,7 +2738,7 @@ public class OverloadResolver
 		else if (!left.IsInterface && right.IsInterface && right.IsCompatibleWith(left, null))
 			return right;
 
-		List<IType> ancestors = new List<IType>();
+		List<TypeReference> ancestors = new List<TypeReference>();
 		for (; left != null; left = left.ParentType)
 			ancestors.Add(left);
 		int count = ancestors.Count;
@@ -2757,7 +2760,7 @@ public class OverloadResolver
 	/// index in Owner. A method parameter goes to Method when it is given, otherwise to Owner
 	/// shifted by Offset. Composite types are rebuilt only when a part changes.
 	/// </summary>
-	public IType ApplyGenericOffset(int Offset, IType Type, IType Owner, MethodSymbol Method)
+	public TypeReference ApplyGenericOffset(int Offset, TypeReference Type, TypeReference Owner, MethodSymbol Method)
 	{
 		if (Type == null) return null;
 		switch (Type.Kind)
@@ -2770,8 +2773,8 @@ public class OverloadResolver
 				return Owner.GetGenericParameter(Type.GenParameterNo + Offset);
 
 			case TypeKind.Modified:
-				IType modifier = ApplyGenericOffset(Offset, Type.ModModifierType, Owner, Method);
-				IType actual = ApplyGenericOffset(Offset, Type.ModActualType, Owner, Method);
+				TypeReference modifier = ApplyGenericOffset(Offset, Type.ModModifierType, Owner, Method);
+				TypeReference actual = ApplyGenericOffset(Offset, Type.ModActualType, Owner, Method);
 				if (modifier != ((ModifiedType)Type).ModifierType || actual != ((ModifiedType)Type).SubType)
 				{
 					Type = new ModifiedType(this, actual);
@@ -2782,13 +2785,13 @@ public class OverloadResolver
 			case TypeKind.GenericInstance:
 				if (Type.IsNullable)
 				{
-					IType underlying = ApplyGenericOffset(Offset, Type.GetGenInstParam(0), Owner, Method);
+					TypeReference underlying = ApplyGenericOffset(Offset, Type.GetGenInstParam(0), Owner, Method);
 					if (underlying != ((NullableType)Type).UnderlyingType)
 						return new NullableType(this, NullableTypeMarker, underlying);
 				}
-				IType genericType = ApplyGenericOffset(Offset, Type.GenInstType, Owner, Method);
+				TypeReference genericType = ApplyGenericOffset(Offset, Type.GenInstType, Owner, Method);
 				bool generic_changed = genericType != Type.GenInstType;
-				IType[] parameters = new IType[Type.GenInstParamCount];
+				TypeReference[] parameters = new TypeReference[Type.GenInstParamCount];
 				for (int c = parameters.Length - 1; c >= 0; c--)
 				{
 					parameters[c] = ApplyGenericOffset(Offset, Type.GetGenInstParam(c), Owner, Method);
@@ -2805,7 +2808,7 @@ public class OverloadResolver
 			case TypeKind.Array:
 			case TypeKind.MultiDimArray:
 				{
-					IType sub = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
+					TypeReference sub = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
 					if (sub != Type.SubType)
 					{
 						if (Type.Kind == TypeKind.Array)
@@ -2823,7 +2826,7 @@ public class OverloadResolver
 
 			case TypeKind.Pointer:
 				{
-					IType subPtr = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
+					TypeReference subPtr = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
 					if (subPtr != Type.SubType)
 						return subPtr.GetAsUnmanagedPointer();
 					break;
@@ -2831,7 +2834,7 @@ public class OverloadResolver
 
 			case TypeKind.ByRef:
 				{
-					IType subRef = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
+					TypeReference subRef = ApplyGenericOffset(Offset, Type.SubType, Owner, Method);
 					if (subRef != Type.SubType)
 						return subRef.GetAsByRef();
 					break;
@@ -2842,9 +2845,9 @@ public class OverloadResolver
 
 	public class AttributeInfo
 	{
-		internal List<IType> implementsInterfaces;
-		internal List<IType> requiredInterfaces;
-		internal IType requiredBaseClass;
+		internal List<TypeReference> implementsInterfaces;
+		internal List<TypeReference> requiredInterfaces;
+		internal TypeReference requiredBaseClass;
 		internal int genericParamMin;
 		public List<MemberDefinition> requiredInTargetList;
 		public List<MemberDefinition> injectTargetList;
@@ -2853,19 +2856,19 @@ public class OverloadResolver
 		/// </summary>
 		internal int genericParamMax = int.MaxValue;
 
-		public List<IType> ImplementsInterfaces
+		public List<TypeReference> ImplementsInterfaces
 		{
 			get { return implementsInterfaces; }
 			set { implementsInterfaces = value; }
 		}
 
-		public List<IType> RequiredInterfaces
+		public List<TypeReference> RequiredInterfaces
 		{
 			get { return requiredInterfaces; }
 			set { requiredInterfaces = value; }
 		}
 
-		public IType RequiredBaseClass
+		public TypeReference RequiredBaseClass
 		{
 			get { return requiredBaseClass; }
 			set { requiredBaseClass = value; }

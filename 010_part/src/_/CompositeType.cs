@@ -4,18 +4,18 @@ namespace ڄ
 	/// Ordered list of element types shown as a bracketed, comma-separated name list; never
 	/// nullable.
 	/// </summary>
-	public class CompositeType : TypeSymbol
+	public class CompositeType : TypeReference
 	{
-		private System.Collections.Generic.List<TypeSymbol> elements;
+		private System.Collections.Generic.List<TypeReference> elements;
 		
 		/// <summary>
 		/// Gets the kind of type member this is.
 		/// </summary>
-		public override SymbolKind Kind
+		public override TypeKind Kind
 		{
 			get
 			{
-				return SymbolKind.Composite;
+				return TypeKind.Composite;
 			}
 		}
 		
@@ -29,12 +29,12 @@ namespace ڄ
 		
 		public CompositeType(OverloadResolver resolver) : base(null, resolver)
 		{
-			elements = new System.Collections.Generic.List<TypeSymbol>();
+			elements = new System.Collections.Generic.List<TypeReference>();
 		}
 		
-		public CompositeType(OverloadResolver resolver, TypeSymbol[] types) : base(null, resolver)
+		public CompositeType(OverloadResolver resolver, TypeReference[] types) : base(null, resolver)
 		{
-			elements = new System.Collections.Generic.List<TypeSymbol>(types);
+			elements = new System.Collections.Generic.List<TypeReference>(types);
 		}
 		
 		public override string FullName
@@ -46,7 +46,7 @@ namespace ڄ
 				
 				for (var i = 0; i < elements.Count; i++)
 				{
-					result += (i == 0 ? "" : ",") + TypeNames.GetDisplayTypeName(elements[i]);
+					result += (i == 0 ? "" : ",") + TypeHelper.GetDisplayTypeName(elements[i]);
 				}
 				
 				return result + "]";
@@ -65,7 +65,7 @@ namespace ڄ
 		/// Sets the metadata name the indexer is compiled under.
 		/// </summary>
 		[System.Runtime.CompilerServices.IndexerName("ࢶ")]
-		public TypeSymbol this[int index]
+		public TypeReference this[int index]
 		{
 			get
 			{
@@ -73,12 +73,12 @@ namespace ڄ
 			}
 		}
 		
-		public void Add(TypeSymbol type)
+		public void Add(TypeReference type)
 		{
 			elements.Add(type);
 		}
 		
-		public void Remove(TypeSymbol type)
+		public void Remove(TypeReference type)
 		{
 			// Removes only the first matching element; a missing type is ignored.
 			elements.Remove(type);

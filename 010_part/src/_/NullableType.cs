@@ -5,13 +5,13 @@ namespace ڄ
 	/// </summary>
 	public class NullableType : GenericInstance
 	{
-		private TypeSymbol underlyingType;
+		private TypeReference underlyingType;
 		
 		private MethodSymbol getValueMethod;
 		
 		private MethodSymbol getValueOrDefaultMethod;
 		
-		public TypeSymbol UnderlyingType
+		public TypeReference UnderlyingType
 		{
 			get
 			{
@@ -29,7 +29,7 @@ namespace ڄ
 			}
 		}
 		
-		public NullableType(OverloadResolver resolver, TypeSymbol genericType, TypeSymbol underlyingType) : base(null, resolver, genericType)
+		public NullableType(OverloadResolver resolver, TypeReference genericType, TypeReference underlyingType) : base(null, resolver, genericType)
 		{
 			this.underlyingType = underlyingType;
 			// Unlike the setter, a null underlying type is still added here.
@@ -52,10 +52,10 @@ namespace ڄ
 			}
 			
 			var methods = new MethodList();
-			GetMethods(MemberFilter.Instance, "GET_VALUE", methods);
+			GetMethods(TypeFindMethodsMask.Instances, "GET_VALUE", methods);
 			// Takes the first match and caches it; later calls skip the lookup while the cached
 			// value is non-null.
-			getValueMethod = methods.GetAt(0);
+			getValueMethod = methods.GetItem(0);
 			return getValueMethod;
 		}
 		
@@ -67,17 +67,17 @@ namespace ڄ
 			}
 			
 			var methods = new MethodList();
-			GetMethods(MemberFilter.Instance, "GETVALUEORDEFAULT", methods);
+			GetMethods(TypeFindMethodsMask.Instances, "GETVALUEORDEFAULT", methods);
 			// Walks backward so RemoveAt does not shift indexes still to be visited; only
 			// parameterless overloads remain.
 			for (var i = methods.Count - 1; i >= 0; i--)
 			{
-				if (methods.GetAt(i).ParameterCount != 0)
+				if (methods.GetItem(i).ParameterCount != 0)
 				{
 					methods.RemoveAt(i);
 				}
 			}
-			getValueOrDefaultMethod = methods.GetAt(0);
+			getValueOrDefaultMethod = methods.GetItem(0);
 			return getValueOrDefaultMethod;
 		}
 	}

@@ -5,7 +5,7 @@ namespace ڄ
 {
     public class PointerTypeElement : SequenceType
     {
-        public PointerTypeElement(OverloadResolver resolver, TypeBase elementType, TypeBase declaringType) : base(resolver, elementType, declaringType)
+        public PointerTypeElement(OverloadResolver resolver, TypeReference elementType, TypeReference declaringType) : base(resolver, elementType, declaringType)
         {
         }
 
@@ -18,9 +18,9 @@ namespace ڄ
         {
             // Only binary requests get DelegateValueType's static CONCAT methods, and only when
             // that type is available; they go into methods before the base operators.
-            if (op == OperatorKind.Binary && ModuleContext.DelegateValueType != null)
+            if (op == OperatorKind.Binary && Resolver.DelegateValueType != null)
             {
-                ModuleContext.DelegateValueType.GetStaticMethods(MemberVisibility.All, "CONCAT", methods);
+                Resolver.DelegateValueType.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
             }
             base.GetBinOperators(op, methods);
         }

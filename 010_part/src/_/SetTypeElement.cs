@@ -5,7 +5,7 @@ namespace ڄ
 {
     public class SetTypeElement : SequenceType
     {
-        public SetTypeElement(OverloadResolver resolver, TypeBase elementType, TypeBase declaringType) : base(resolver, elementType, declaringType)
+        public SetTypeElement(OverloadResolver resolver, TypeReference elementType, TypeReference declaringType) : base(resolver, elementType, declaringType)
         {
         }
 
@@ -18,9 +18,9 @@ namespace ڄ
         {
             // Only binary requests get FutureValueType's static CONCAT methods, and only when that
             // type is available; they go into methods before the base operators.
-            if (op == OperatorKind.Binary && ModuleContext.FutureValueType != null)
+            if (op == OperatorKind.Binary && Resolver.FutureValueType != null)
             {
-                ModuleContext.FutureValueType.GetStaticMethods(MemberVisibility.All, "CONCAT", methods);
+                Resolver.FutureValueType.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
             }
             base.GetBinOperators(op, methods);
         }

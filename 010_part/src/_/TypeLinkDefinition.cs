@@ -1,8 +1,8 @@
 namespace ڄ {
-    public class TypeLinkDefinition : ڎ {
+    public class TypeLinkDefinition : TypeReference {
         private bool isPublic;
 
-        protected ڎ linkType;
+        protected TypeReference linkType;
 
         private bool isShadowed;
 
@@ -10,7 +10,7 @@ namespace ڄ {
 
         private AttributeList linkRecord;
 
-        public override ᄙ Kind { get { return ᄙ.ᓸ; } }
+        public override TypeKind Kind { get { return TypeKind.TypeLink; } }
 
         public bool IsShadowed { get { return isShadowed; } set { isShadowed = value; } }
 
@@ -26,7 +26,7 @@ namespace ڄ {
 
         public override bool LinkIsInInterface { get { return isSealedLink; } }
 
-        public override ڎ LinkTarget {
+        public override TypeReference LinkTarget {
             get {
                 return linkType;
             }
@@ -37,7 +37,7 @@ namespace ڄ {
 
         public override string FullName {
             get {
-                return ᆷ;
+                return Name;
             }
         }
 
@@ -45,7 +45,7 @@ namespace ڄ {
         /// Uses the same field as LinkTarget, so assigning here changes what LinkTarget returns; a
         /// null value leaves LinkTarget null.
         /// </summary>
-        public virtual ڎ LinkTypeNo {
+        public virtual TypeReference LinkTypeNo {
             get {
                 return linkType;
             }

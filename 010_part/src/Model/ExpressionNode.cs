@@ -1,0 +1,341 @@
+namespace ڄ
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// The kind of an expression node, as the resolver switches on it.
+    /// </summary>
+    public enum ValueKind
+    {
+        Constant, Nil, Self, Result, Local, Argument, OutArgument, ParameterReference,
+        Parenthesized, TypeOf, TypeName, TypeCheck, CollectionLiteral, InlineArray, NewArray,
+        Assignment, AssignOperator, AnonymousField, AnonymousMethod, Statement, CharLiteral,
+        CharCode, IntegerLiteral, Ordinal, MethodAddress, AddressOf, Dereference, Wrapped,
+        ArrayIndex, Conditional, FieldAccess, MemberAccess, Unary, Binary, Call, Range,
+        NullableValue, FuncValue, PointerValue, ConvertibleValue,
+    }
+
+    public enum CallKind
+    {
+        Normal,
+        Virtual,
+        Static,
+        Constructor,
+        DelegateConstruction,
+    }
+
+    /// <summary>A source position of a node; Assign copies another one.</summary>
+    public class NodePosition
+    {
+        public int Line;
+        public int Column;
+        public string File;
+
+        public void Assign(NodePosition other)
+        {
+            if (other == null || other == this) return;
+            Line = other.Line;
+            Column = other.Column;
+            File = other.File;
+        }
+    }
+
+    /// <summary>
+    /// An expression of the compiler's model (callers also name it ᄿ).
+    /// </summary>
+    public abstract class ExpressionNode
+    {
+        private readonly NodePosition position = new NodePosition();
+
+        public abstract ValueKind ValueKind { get; }
+        public NodePosition Position { get { return position; } }
+    }
+
+    /// <summary>An expression whose type is stored on the node.</summary>
+    public abstract class TypedNode : ExpressionNode
+    {
+        public TypeReference Type { get; set; }
+    }
+
+    /// <summary>A node that sits inside a parent expression (a call or member access).</summary>
+    public abstract class ExpressionRef : ExpressionNode
+    {
+        public ExpressionNode Parent { get; set; }
+    }
+
+    public class CallNode : ExpressionRef
+    {
+        private readonly ArgumentList arguments = new ArgumentList();
+
+        public override ValueKind ValueKind { get { return ValueKind.Call; } }
+        public ArgumentList Arguments { get { return arguments; } }
+        public MethodSymbol Method { get; set; }
+        public ExpressionNode Self { get; set; }
+        public CallKind Kind { get; set; }
+        public TypeReference ResolvedType { get; set; }
+        public TypeReference InstantiatedType { get; set; }
+    }
+
+    /// <summary>A method named on a target (Target.MethodName), as in a delegate creation.</summary>
+    public class MethodCallNode : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.MethodAddress; } }
+        public ExpressionNode Target { get; set; }
+        public string MethodName { get; set; }
+        public MethodSymbol Method { get; set; }
+        public TypeReference InstanceType { get; set; }
+        public List<TypeReference> GenericArguments { get; set; }
+    }
+
+    /// <summary>An inline array or set constructor [a, b, c..d].</summary>
+    public class ArrayExpression : TypedNode
+    {
+        private readonly List<ExpressionNode> items = new List<ExpressionNode>();
+
+        public override ValueKind ValueKind { get { return ValueKind.InlineArray; } }
+        public bool IsSetConstructor { get; set; }
+        public int Count { get { return items.Count; } }
+        public ExpressionNode this[int index] { get { return items[index]; } }
+        public void Add(ExpressionNode item) { items.Add(item); }
+        public void AddRange(IEnumerable<ExpressionNode> range) { items.AddRange(range); }
+    }
+
+    /// <summary>A collection literal; its items are argument slots so they can be retyped.</summary>
+    public class CompositeValue : TypedNode
+    {
+        private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
+
+        public override ValueKind ValueKind { get { return ValueKind.CollectionLiteral; } }
+        public List<ArgumentSlot> Items { get { return items; } }
+    }
+
+    public class ParenthesizedNode : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Parenthesized; } }
+        public ExpressionNode Inner { get; set; }
+    }
+
+    public class TypeOfExpression : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.TypeOf; } }
+    }
+
+    /// <summary>The target of an assignment expression, with its declared (inline var) type.</summary>
+    public class AssignmentTarget : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Assignment; } }
+        public ExpressionNode Target { get; set; }
+        public ExpressionNode Value { get; set; }
+        public TypeReference DeclaredType { get; set; }
+        public TypeReference ResolvedType { get; set; }
+    }
+
+    /// <summary>nil, or an empty instance placeholder; LiteralType is set once it is typed.</summary>
+    public class LiteralNode : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Nil; } }
+        public TypeReference LiteralType { get; set; }
+    }
+
+    public class AnonymousFieldValue : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.AnonymousField; } }
+        public AssignmentTarget Field { get; set; }
+    }
+
+    public class BlockNode : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Statement; } }
+        public ExpressionNode ResultExpression { get; set; }
+    }
+
+    public class AssignOpNode : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.AssignOperator; } }
+        public ExpressionNode Target { get; set; }
+        public ExpressionNode Value { get; set; }
+    }
+
+    /// <summary>@x: the pointer type is computed once and kept in Type.</summary>
+    public class ConstNode : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.AddressOf; } }
+        public ExpressionNode Operand { get; set; }
+    }
+
+    /// <summary>x^.</summary>
+    public class AddressOfExpression : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Dereference; } }
+        public ExpressionNode Operand { get; set; }
+    }
+
+    /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
+    public class ExpressionWrapper : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
+        public TypedNode Target { get; set; }
+    }
+
+    /// <summary>a[i, j].</summary>
+    public class ArgumentsNode : ExpressionNode
+    {
+        private readonly List<ExpressionNode> indexes = new List<ExpressionNode>();
+
+        public override ValueKind ValueKind { get { return ValueKind.ArrayIndex; } }
+        public ExpressionNode ArrayOperand { get; set; }
+        public int Count { get { return indexes.Count; } }
+        public void Add(ExpressionNode index) { indexes.Add(index); }
+    }
+
+    public class ConditionalExpression : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Conditional; } }
+        public ExpressionNode Condition { get; set; }
+        public ExpressionNode WhenTrue { get; set; }
+        public ExpressionNode WhenFalse { get; set; }
+    }
+
+    /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
+    public class FieldSymbol : MemberDefinition
+    {
+        public TypeReference FieldType { get; set; }
+    }
+
+    /// <summary>A static field access; Type is the type that holds the field.</summary>
+    public class FieldAccessExpression : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.FieldAccess; } }
+        public FieldSymbol Field { get; set; }
+    }
+
+    /// <summary>instance.member for a field of an instance.</summary>
+    public class ParamRefNode : ExpressionRef
+    {
+        public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
+        public ExpressionNode Instance { get; set; }
+        public FieldSymbol Member { get; set; }
+    }
+
+    public class UnaryNode : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Unary; } }
+        public ExpressionNode Operand { get; set; }
+    }
+
+    public class BinaryNode : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Binary; } }
+        public ExpressionNode Left { get; set; }
+        public ExpressionNode Right { get; set; }
+    }
+
+    /// <summary>a..b inside a set constructor.</summary>
+    public class BinaryExpression : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Range; } }
+        public ExpressionNode Left { get; set; }
+        public ExpressionNode Right { get; set; }
+    }
+
+    /// <summary>The value of parameter Index of the current member.</summary>
+    public class ArgumentLoad : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Argument; } }
+        public int Index { get; set; }
+    }
+
+    /// <summary>The value of local LocalIndex of the current member.</summary>
+    public class ConstantHandle : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Local; } }
+        public int LocalIndex { get; set; }
+    }
+
+    public class ByRefArgument : ExpressionNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.OutArgument; } }
+        public ExpressionNode Inner { get; set; }
+    }
+
+    /// <summary>A null value of a nullable type.</summary>
+    public class NullableExpr : TypedNode
+    {
+        public NullableExpr(TypeReference type)
+        {
+            Type = type;
+        }
+
+        public override ValueKind ValueKind { get { return ValueKind.NullableValue; } }
+    }
+
+    /// <summary>new T[n].</summary>
+    public class ArrayAccessNode : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.NewArray; } }
+        public ExpressionNode Length { get; set; }
+    }
+
+    /// <summary>A type named where a value is expected (T.Method).</summary>
+    public class LocalVariableExpression : TypedNode
+    {
+        public override ValueKind ValueKind { get { return ValueKind.TypeName; } }
+    }
+
+    /// <summary>A constant: its value carries its kind code and declared type.</summary>
+    public class ConstantExpression : ExpressionNode
+    {
+        public ConstantExpression(ConstantValue value)
+        {
+            Value = value;
+        }
+
+        public override ValueKind ValueKind { get { return ValueKind.Constant; } }
+        public ConstantValue Value { get; set; }
+    }
+
+    /// <summary>The parameters and result type of an anonymous method.</summary>
+    public class ParameterList
+    {
+        private readonly List<ParameterSymbol> items = new List<ParameterSymbol>();
+
+        public int Count { get { return items.Count; } }
+        public ParameterSymbol this[int index] { get { return items[index]; } }
+        public void Add(ParameterSymbol parameter) { items.Add(parameter); }
+
+        /// <summary>The declared or inferred result type; null for a procedure.</summary>
+        public TypeReference ResultType { get; set; }
+    }
+
+    /// <summary>
+    /// An anonymous method or lambda; DeclaringSymbol is the delegate type it was bound to.
+    /// </summary>
+    public class TypeSymbol : ExpressionNode
+    {
+        private readonly ParameterList memberList = new ParameterList();
+
+        public override ValueKind ValueKind { get { return ValueKind.AnonymousMethod; } }
+        public ParameterList MemberList { get { return memberList; } }
+        public TypeReference DeclaringSymbol { get; set; }
+
+        /// <summary>True when the parameter list was left out, so any delegate arity fits.</summary>
+        public bool IsAbstract { get; set; }
+        public ExpressionNode Body { get; set; }
+    }
+
+    /// <summary>
+    /// A use of a parameter of an anonymous method (Owner) inside its body; index -1 is its result.
+    /// </summary>
+    public class ConstantNode : ExpressionNode
+    {
+        public ConstantNode(TypeSymbol owner, int parameterIndex)
+        {
+            Owner = owner;
+            ParameterIndex = parameterIndex;
+        }
+
+        public override ValueKind ValueKind { get { return ValueKind.ParameterReference; } }
+        public TypeSymbol Owner { get; private set; }
+        public int ParameterIndex { get; private set; }
+    }
+}

@@ -1,0 +1,256 @@
+namespace ڄ
+{
+    using System.Collections.Generic;
+
+    public enum MethodKind2
+    {
+        Normal,
+        Constructor,
+        ClassConstructor,
+        Operator,
+        Conversion,
+    }
+
+    public enum ArgumentPassing
+    {
+        Positional,
+        Named,
+        Var,
+        Out,
+    }
+
+    /// <summary>
+    /// A place in the source (a file position) that messages point at.
+    /// </summary>
+    public interface SourceLocation
+    {
+    }
+
+    /// <summary>
+    /// The member whose body is being resolved: it answers the types of its self, parameters,
+    /// locals and result.
+    /// </summary>
+    public interface DisplayContext
+    {
+        bool IsStatic { get; }
+        TypeReference SelfType { get; }
+        TypeReference GetParameterType(int index);
+        TypeReference GetLocalType(int index);
+        TypeReference GetResultType();
+    }
+
+    /// <summary>A member of a type (method, field, property, event).</summary>
+    public abstract class MemberDefinition
+    {
+        private readonly List<CustomAttribute> attributes = new List<CustomAttribute>();
+
+        public string Name { get; set; }
+        public TypeReference DeclaringType { get; set; }
+        public bool IsStatic { get; set; }
+        public int AttributeCount { get { return attributes.Count; } }
+        public CustomAttribute GetScope(int index) { return attributes[index]; }
+        public void AddAttribute(CustomAttribute attribute) { attributes.Add(attribute); }
+    }
+
+    /// <summary>A custom attribute applied to a type or member: its type and constant arguments.</summary>
+    public class CustomAttribute
+    {
+        private readonly TypeReference attributeType;
+        private readonly List<ExpressionNode> arguments = new List<ExpressionNode>();
+
+        public CustomAttribute(TypeReference attributeType)
+        {
+            this.attributeType = attributeType;
+        }
+
+        public TypeReference GetAttributeType() { return attributeType; }
+        public int ArgumentCount { get { return arguments.Count; } }
+        public ExpressionNode GetArgument(int index) { return arguments[index]; }
+        public void AddArgument(ExpressionNode argument) { arguments.Add(argument); }
+    }
+
+    /// <summary>The custom attributes declared on an element.</summary>
+    public class AttributeList
+    {
+        private readonly List<CustomAttribute> items = new List<CustomAttribute>();
+
+        public int Count { get { return items.Count; } }
+        public CustomAttribute this[int index] { get { return items[index]; } }
+        public void Add(CustomAttribute attribute) { items.Add(attribute); }
+        public void RemoveAt(int index) { items.RemoveAt(index); }
+        public void Clear() { items.Clear(); }
+    }
+
+    public class ParameterSymbol
+    {
+        public ParameterSymbol(string name, TypeReference type)
+        {
+            Name = name;
+            Type = type;
+        }
+
+        public string Name { get; set; }
+        public TypeReference Type { get; set; }
+        public bool IsParams { get; set; }
+        public ArgumentPassing Modifier { get; set; }
+
+        /// <summary>The default value; null when the parameter is required.</summary>
+        public ExpressionNode DefaultValue { get; set; }
+    }
+
+    /// <summary>
+    /// A parameter declared in source; Tag marks one that may be left out of a call even without
+    /// a default value.
+    /// </summary>
+    public class SymbolDefinition : ParameterSymbol
+    {
+        public SymbolDefinition(string name, TypeReference type) : base(name, type)
+        {
+        }
+
+        public object Tag { get; set; }
+    }
+
+    /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
+    public class ContextInfo
+    {
+    }
+
+    public class MethodSymbol : MemberDefinition, SymbolOwner
+    {
+        private readonly List<ParameterSymbol> parameters = new List<ParameterSymbol>();
+        private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
+
+        public MethodKind2 MethodKind { get; set; }
+
+        /// <summary>For an operator method: which class of operator it implements.</summary>
+        public OperatorKind OperatorKind { get; set; }
+        public bool IsConstructor { get { return MethodKind == MethodKind2.Constructor || MethodKind == MethodKind2.ClassConstructor; } }
+        MemberKind SymbolOwner.Accessibility { get { return MemberKind.Method; } }
+
+        /// <summary>The result; its Type is null for a procedure.</summary>
+        public ParameterSymbol Result { get; set; }
+
+        /// <summary>The name without generic or overload decoration.</summary>
+        public string BaseName
+        {
+            get
+            {
+                int i = Name == null ? -1 : Name.IndexOf('<');
+                return i < 0 ? Name : Name.Substring(0, i);
+            }
+        }
+
+        /// <summary>Set on a conversion operator: what it converts from and to.</summary>
+        public ConversionOperator Conversion { get; set; }
+
+        public int ParameterCount { get { return parameters.Count; } }
+        public ParameterSymbol GetParameter(int index) { return parameters[index]; }
+        public void AddParameter(ParameterSymbol parameter) { parameters.Add(parameter); }
+
+        /// <summary>Number of trailing parameters that have a default value.</summary>
+        public int DefaultParameterCount
+        {
+            get
+            {
+                int count = 0;
+                for (int i = parameters.Count - 1; i >= 0 && parameters[i].DefaultValue != null; i--) count++;
+                return count;
+            }
+        }
+
+        public int GenericParameterCount { get { return genericParameters.Count; } }
+        public GenericParameterSymbol GetGenericParameter(int index)
+        {
+            return index >= 0 && index < genericParameters.Count ? genericParameters[index] : null;
+        }
+        public void AddGenericParameter(GenericParameterSymbol parameter) { genericParameters.Add(parameter); }
+
+        /// <summary>True when both have the same parameter count and parameter types.</summary>
+        public bool HasSameSignature(MethodSymbol other)
+        {
+            if (other.ParameterCount != ParameterCount || other.GenericParameterCount != GenericParameterCount) return false;
+            for (int i = 0; i < parameters.Count; i++)
+                if (!OverloadResolver.Compare(parameters[i].Type, other.GetParameter(i).Type, true)) return false;
+            return true;
+        }
+    }
+
+    /// <summary>The overload candidates a lookup collected (callers also name it ᄖ).</summary>
+    public class MethodList
+    {
+        private readonly List<MethodSymbol> items = new List<MethodSymbol>();
+
+        public int Count { get { return items.Count; } }
+        public MethodSymbol GetItem(int index) { return items[index]; }
+        public void Add(MethodSymbol method) { items.Add(method); }
+        public void RemoveAt(int index) { items.RemoveAt(index); }
+        public void Clear() { items.Clear(); }
+
+        public bool ContainsSignature(MethodSymbol method)
+        {
+            foreach (MethodSymbol item in items)
+                if (item == method || item.HasSameSignature(method)) return true;
+            return false;
+        }
+    }
+
+    /// <summary>One argument of a call: its expression, name and passing mode.</summary>
+    public class ArgumentSlot
+    {
+        public ArgumentSlot(ExpressionNode expression, string name, ArgumentPassing passing)
+        {
+            Expression = expression;
+            Name = name;
+            Passing = passing;
+        }
+
+        public ExpressionNode Expression { get; set; }
+        public string Name { get; set; }
+        public ArgumentPassing Passing { get; set; }
+    }
+
+    /// <summary>
+    /// The arguments of a call, the explicit or inferred generic arguments, and, after overload
+    /// resolution, the parameter each argument was bound to.
+    /// </summary>
+    public class ArgumentList
+    {
+        private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
+
+        public int Count { get { return items.Count; } }
+        public ArgumentSlot this[int index] { get { return items[index]; } }
+        public List<TypeReference> GenericArguments { get; set; }
+        public int[] ParameterIndices { get; set; }
+
+        public void Add(ExpressionNode expression, string name, ArgumentPassing passing)
+        {
+            items.Add(new ArgumentSlot(expression, name, passing));
+        }
+    }
+
+    /// <summary>Finds types by their upper-case full name while attributes are read.</summary>
+    public interface TypeScope
+    {
+        TypeReference FindType(string name);
+    }
+
+    /// <summary>
+    /// The scope a name or call is resolved in (callers also name it บ and ScopeBase).
+    /// </summary>
+    public class ResolutionContext
+    {
+        public ResolutionContext(ResolutionContext parent, OverloadResolver resolver, TypeReference currentType, DisplayContext contextReference)
+        {
+            Parent = parent;
+            Resolver = resolver;
+            CurrentType = currentType;
+            ContextReference = contextReference;
+        }
+
+        public ResolutionContext Parent { get; private set; }
+        public OverloadResolver Resolver { get; private set; }
+        public TypeReference CurrentType { get; private set; }
+        public DisplayContext ContextReference { get; private set; }
+    }
+}

@@ -1,0 +1,416 @@
+namespace ڄ
+{
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Kind of a type in the compiler's model (callers also name it ᄙ).
+    /// </summary>
+    public enum TypeKind
+    {
+        Regular,
+        Array,
+        MultiDimArray,
+        Pointer,
+        ByRef,
+        Modified,
+        GenericParameter,
+        GenericFreeParameter,
+        GenericInstance,
+        Composite,
+        TypeLink,
+    }
+
+    /// <summary>The class of an operator method a lookup asks for.</summary>
+    public enum OperatorKind
+    {
+        Unary,
+        Binary,
+        Conversion,
+        Comparison,
+        Add, Subtract, Multiply, Divide, IntDivide, Modulo, ShiftLeft, ShiftRight,
+        And, Or, Xor, Equal, NotEqual, Less, LessOrEqual, Greater, GreaterOrEqual,
+        In, Is, IsNot, As, Implicit, Explicit,
+    }
+
+    public enum GenericVariance
+    {
+        None,
+        Covariant,
+        Contravariant,
+    }
+
+    /// <summary>
+    /// What a method lookup on a type collects.
+    /// </summary>
+    [Flags]
+    public enum TypeFindMethodsMask
+    {
+        Instances = 1,
+        Statics = 2,
+        All = Instances | Statics,
+    }
+
+    /// <summary>
+    /// Which kind of symbol owns a type name being resolved (SymbolOwner.Accessibility).
+    /// </summary>
+    public enum MemberKind
+    {
+        Type,
+        Method,
+        Field,
+        Property,
+        Event,
+    }
+
+    /// <summary>
+    /// A symbol that can own generic parameters: a type or a method.
+    /// </summary>
+    public interface SymbolOwner
+    {
+        MemberKind Accessibility { get; }
+    }
+
+    /// <summary>
+    /// A user-defined conversion operator of a type.
+    /// </summary>
+    public class ConversionOperator
+    {
+        public ConversionOperator(MethodSymbol method, TypeReference sourceType, TypeReference targetType, bool isExplicit)
+        {
+            Method = method;
+            SourceType = sourceType;
+            TargetType = targetType;
+            IsExplicit = isExplicit;
+        }
+
+        public MethodSymbol Method { get; private set; }
+        public TypeReference SourceType { get; private set; }
+        public TypeReference TargetType { get; private set; }
+        public bool IsExplicit { get; private set; }
+    }
+
+    /// <summary>
+    /// One member of a type as GetMembers lists it.
+    /// </summary>
+    public struct MemberEntry
+    {
+        public MemberEntry(MemberDefinition member)
+        {
+            Member = member;
+        }
+
+        public MemberDefinition Member;
+    }
+
+    /// <summary>
+    /// A type of the compiler's model: the one class behind the names IType, ڎ, TypeNode and
+    /// TypeReference that the files use. Every kind answers the whole surface; members that do not
+    /// apply to a kind answer null, 0 or false, and the kinds override what they hold.
+    /// </summary>
+    public abstract class TypeReference : SymbolOwner
+    {
+        private readonly object sourceElement;
+        private readonly OverloadResolver resolver;
+        private string name;
+        private string uniqueName;
+        private TypeReference parentType;
+        private TypeReference nestedIn;
+        private readonly List<TypeReference> interfaces = new List<TypeReference>();
+        private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
+        private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
+        private readonly List<CustomAttribute> customAttributes = new List<CustomAttribute>();
+        private readonly List<MemberDefinition> members = new List<MemberDefinition>();
+        private readonly List<ConversionOperator> conversions = new List<ConversionOperator>();
+        private TypeReference simpleArray, pointer, byRef;
+        private Dictionary<int, TypeReference> multiDimArrays;
+        private int typeCode = -1;
+
+        protected TypeReference(object sourceElement, OverloadResolver resolver)
+        {
+            this.sourceElement = sourceElement;
+            this.resolver = resolver;
+        }
+
+        /// <summary>The declaration this type was made from (a parse node or a metadata row).</summary>
+        public object SourceElement { get { return sourceElement; } }
+        public OverloadResolver Resolver { get { return resolver; } }
+        public virtual TypeKind Kind { get { return TypeKind.Regular; } }
+        MemberKind SymbolOwner.Accessibility { get { return MemberKind.Type; } }
+
+        public string Name { get { return name; } }
+
+        /// <summary>Display name and the upper-case key the resolver registers the type under.</summary>
+        public void SetNames(string displayName, string key)
+        {
+            name = displayName;
+            uniqueName = key;
+        }
+
+        public virtual string FullName { get { return name; } }
+        public virtual string UniqueName { get { return uniqueName; } }
+
+        /// <summary>
+        /// The type's code for the built-in scalar types (see TypeHelper), found from its full
+        /// name; 0 for every other type.
+        /// </summary>
+        public virtual int TypeCode
+        {
+            get
+            {
+                if (typeCode < 0) typeCode = TypeHelper.GetTypeCode(FullName);
+                return typeCode;
+            }
+        }
+
+        public virtual TypeReference ParentType { get { return parentType; } set { parentType = value; } }
+        public virtual TypeReference NestedIn { get { return nestedIn; } set { nestedIn = value; } }
+        public virtual TypeReference[] Interfaces { get { return interfaces.ToArray(); } }
+        public void AddInterface(TypeReference type) { interfaces.Add(type); }
+
+        public virtual TypeReference SelfType { get { return this; } }
+        public virtual TypeReference SubType { get { return null; } }
+        public virtual bool IsValueType { get { return false; } }
+        public virtual bool IsInterface { get { return false; } }
+        public virtual bool IsEnum { get { return false; } }
+        public virtual bool IsDelegate { get { return false; } }
+        public virtual bool IsDynamic { get { return false; } }
+        public virtual bool IsErrorDynamic { get { return false; } }
+        public virtual bool IsReference { get { return !IsValueType; } }
+        public virtual bool IsPublic { get { return true; } }
+        public virtual bool IsNullable { get { return false; } }
+        public virtual bool IsFuture { get { return false; } }
+        public virtual bool IsSequence { get { return false; } }
+        public virtual bool IsParallelSequence { get { return false; } }
+        public virtual bool IsQueryableSequence { get { return false; } }
+        public virtual bool IsArray { get { return Kind == TypeKind.Array || Kind == TypeKind.MultiDimArray; } }
+        public virtual bool IsUnmanagedPtr { get { return Kind == TypeKind.Pointer; } }
+        public virtual bool HasMethodScope { get { return false; } }
+        public virtual bool LinkIsClassRef { get { return false; } }
+        public virtual bool LinkIsInInterface { get { return false; } }
+        public virtual TypeReference LinkTarget { get { return null; } }
+
+        /// <summary>Set on a type link that stands as a type of its own rather than an alias.</summary>
+        public bool IsOpaque { get; set; }
+
+        /// <summary>Number of 64-bit words of a set type; 0 when the type is not a set.</summary>
+        public virtual int IsSet { get { return 0; } }
+        public virtual TypeReference SetType { get { return null; } }
+
+        public virtual bool IsIntegerRange { get { return false; } }
+        public virtual long Low { get { return 0; } }
+        public virtual long High { get { return 0; } }
+
+        public virtual int ArrayDim { get { return 0; } }
+        /// <summary>Bounds of a multi-dimensional array; only array types keep what is set.</summary>
+        public virtual int[] LowBounds { get { return null; } set { } }
+        public virtual int[] HighBounds { get { return null; } set { } }
+
+        public virtual TypeReference ModModifierType { get { return null; } }
+        public virtual TypeReference ModActualType { get { return null; } }
+
+        // Generic definitions and instances.
+        public virtual int GenericParameterCount { get { return genericParameters.Count; } }
+        public virtual GenericParameterSymbol GetGenericParameter(int index)
+        {
+            return index >= 0 && index < genericParameters.Count ? genericParameters[index] : null;
+        }
+        public void AddGenericParameter(GenericParameterSymbol parameter) { genericParameters.Add(parameter); }
+        public List<GenericInstance> Instantiations { get { return instantiations; } }
+        public virtual TypeReference GenInstType { get { return null; } }
+        public virtual int GenInstParamCount { get { return 0; } }
+        public virtual TypeReference GetGenInstParam(int index) { return null; }
+
+        // Generic parameters.
+        public virtual TypeReference GenOwnerType { get { return null; } }
+        public virtual MethodSymbol GenOwnerMethod { get { return null; } }
+        public virtual int GenParameterNo { get { return -1; } }
+        public virtual GenericVariance GenParameterVariance { get { return GenericVariance.None; } }
+        public virtual bool HasIsReferenceConstraint { get { return false; } }
+
+        // Attributes and members.
+        public virtual int CustomAttributeCount { get { return customAttributes.Count; } }
+        public virtual CustomAttribute GetScope(int index) { return customAttributes[index]; }
+        public void AddCustomAttribute(CustomAttribute attribute) { customAttributes.Add(attribute); }
+
+        public void AddMember(MemberDefinition member)
+        {
+            members.Add(member);
+            if (member is MethodSymbol && ((MethodSymbol)member).Conversion != null)
+                conversions.Add(((MethodSymbol)member).Conversion);
+        }
+
+        /// <summary>Fills members with this type's own members (null when it has none).</summary>
+        public virtual void GetMembers(ref MemberEntry[] result)
+        {
+            if (members.Count == 0)
+            {
+                result = null;
+                return;
+            }
+            result = new MemberEntry[members.Count];
+            for (int i = 0; i < members.Count; i++) result[i] = new MemberEntry(members[i]);
+        }
+
+        /// <summary>
+        /// Adds the methods called name (upper-case, as the parser keys them) of this type and its
+        /// parents to list; a method a subclass already added hides an equal signature further up.
+        /// </summary>
+        public virtual void GetMethods(TypeFindMethodsMask mask, string name, MethodList list)
+        {
+            for (TypeReference type = this; type != null; type = type.ParentType)
+            {
+                foreach (MemberDefinition member in type.members)
+                {
+                    MethodSymbol method = member as MethodSymbol;
+                    if (method == null || method.IsConstructor || !string.Equals(method.Name, name, StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    if (method.IsStatic ? (mask & TypeFindMethodsMask.Statics) == 0 : (mask & TypeFindMethodsMask.Instances) == 0)
+                        continue;
+                    if (!list.ContainsSignature(method)) list.Add(method);
+                }
+            }
+        }
+
+        public void GetStaticMethods(TypeFindMethodsMask mask, string name, MethodList list)
+        {
+            GetMethods(mask & TypeFindMethodsMask.Statics, name, list);
+        }
+
+        public virtual void GetConstructors(TypeFindMethodsMask mask, MethodList list)
+        {
+            foreach (MemberDefinition member in members)
+            {
+                MethodSymbol method = member as MethodSymbol;
+                if (method != null && method.IsConstructor) list.Add(method);
+            }
+        }
+
+        /// <summary>
+        /// Adds the operator methods of this type and its parents for an operator class (unary,
+        /// binary, conversion or comparison); their names start with "OP_".
+        /// </summary>
+        public virtual void GetBinOperators(OperatorKind op, MethodList methods)
+        {
+            for (TypeReference type = this; type != null; type = type.ParentType)
+            {
+                foreach (MemberDefinition member in type.members)
+                {
+                    MethodSymbol method = member as MethodSymbol;
+                    if (method == null || !method.IsStatic || method.MethodKind != MethodKind2.Operator || method.OperatorKind != op)
+                        continue;
+                    if (!methods.ContainsSignature(method)) methods.Add(method);
+                }
+            }
+        }
+
+        public virtual ConversionOperator[] GetImplicitConversions()
+        {
+            return GetConversions(false);
+        }
+
+        /// <summary>The conversion operators of this type; explicit ones only when asked for.</summary>
+        public virtual ConversionOperator[] GetConversions(bool explicitAllowed)
+        {
+            List<ConversionOperator> result = new List<ConversionOperator>();
+            foreach (ConversionOperator op in conversions)
+                if (explicitAllowed || !op.IsExplicit) result.Add(op);
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// True when a value of type other can be used where this type is expected: the same type,
+        /// a parent class or an implemented interface; generic instances compare through
+        /// OverloadResolver.Compare, binding method generic parameters in tags.
+        /// </summary>
+        public virtual bool IsCompatibleWith(TypeReference other, IList<TypeReference> tags)
+        {
+            if (other == null) return false;
+            if (OverloadResolver.Compare(this, other, false, tags, false)) return true;
+            if (other.Kind == TypeKind.GenericParameter)
+            {
+                GenericParameterSymbol parameter = other as GenericParameterSymbol;
+                if (parameter != null)
+                    for (int i = 0; i < parameter.ConstraintCount; i++)
+                        if (IsCompatibleWith(parameter.GetConstraint(i), tags)) return true;
+                return other.SubType != null && IsCompatibleWith(other.SubType, tags);
+            }
+            if (other.ParentType != null && IsCompatibleWith(other.ParentType, tags)) return true;
+            foreach (TypeReference intf in other.Interfaces)
+                if (IsCompatibleWith(intf, tags)) return true;
+            return false;
+        }
+
+        public TypeReference GetAsSimpleArray()
+        {
+            if (simpleArray == null) simpleArray = new ArrayType(resolver, this);
+            return simpleArray;
+        }
+
+        /// <summary>A new multi-dimensional array of this element type; the caller sets its bounds.</summary>
+        public TypeReference GetAsMultiDimArray()
+        {
+            return new ArrayType(resolver, this, 2, null, null);
+        }
+
+        public TypeReference GetAsMultiDimArray(int dimensions)
+        {
+            if (multiDimArrays == null) multiDimArrays = new Dictionary<int, TypeReference>();
+            TypeReference result;
+            if (!multiDimArrays.TryGetValue(dimensions, out result))
+            {
+                result = new ArrayType(resolver, this, dimensions, null, null);
+                multiDimArrays.Add(dimensions, result);
+            }
+            return result;
+        }
+
+        public TypeReference GetAsUnmanagedPointer()
+        {
+            if (pointer == null) pointer = new UnmanagedPointer(resolver, this);
+            return pointer;
+        }
+
+        public TypeReference GetAsByRef()
+        {
+            if (byRef == null) byRef = new ManagedPointer(resolver, this);
+            return byRef;
+        }
+
+        /// <summary>
+        /// Binds the generic parameters of the interface type iface (its instance) so that it
+        /// matches one of the interfaces implemented by type; true when one matches.
+        /// </summary>
+        public static bool RetrieveSupportedGenericInterfaceParams(TypeReference iface, TypeReference type, IList<TypeReference> tags)
+        {
+            for (TypeReference current = type; current != null; current = current.ParentType)
+            {
+                if (OverloadResolver.Compare(iface, current, false, tags, false)) return true;
+                foreach (TypeReference intf in current.Interfaces)
+                    if (RetrieveSupportedGenericInterfaceParams(iface, intf, tags)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Number of steps from type up to target through parent classes; an interface counts one
+        /// step beyond the class that implements it. 1000 when target is not reached.
+        /// </summary>
+        public static int GetInheritanceDistance(OverloadResolver resolver, TypeReference type, TypeReference target, IList<TypeReference> genericArgs)
+        {
+            int distance = 0;
+            for (TypeReference current = type; current != null; current = current.ParentType, distance++)
+            {
+                if (OverloadResolver.Compare(target, current, false, genericArgs, false)) return distance;
+                foreach (TypeReference intf in current.Interfaces)
+                    if (OverloadResolver.Compare(target, intf, false, genericArgs, false)) return distance + 1;
+            }
+            return 1000;
+        }
+
+        public override string ToString()
+        {
+            return FullName ?? base.ToString();
+        }
+    }
+}
