@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+using ڄ;
+
+/// <summary>A named type for the resolver's rules (the importer that makes real ones is not in yet).</summary>
+sealed class NamedType : TypeReference
+{
+    public NamedType(OverloadResolver resolver, string fullName) : base(null, resolver)
+    {
+        SetNames(fullName, fullName.ToUpperInvariant());
+    }
+}
+
+public class OverloadResolverTests
+{
+    private readonly OverloadResolver resolver = new OverloadResolver();
+
+    private TypeReference Type(string name) { return new NamedType(resolver, name); }
+
+    [Fact]
+    public void ScalarCompatibilityFollowsTheTypeCodes()
+    {
+        TypeReference int32 = Type("System.Int32"), b = Type("System.Byte"), single = Type("System.Single"),
+            dbl = Type("System.Double"), str = Type("System.String"), chr = Type("System.Char"), boolean = Type("System.Boolean");
+        Assert.True(resolver.IsCompatibleWith(int32, b));
+        Assert.True(resolver.IsCompatibleWith(single, int32));
+        Assert.True(resolver.IsCompatibleWith(str, chr));
+        Assert.False(resolver.IsCompatibleWith(int32, dbl));
+        Assert.False(resolver.IsCompatibleWith(chr, str));
+        Assert.False(resolver.IsCompatibleWith(int32, boolean));
+    }
+
+    [Fact]
+    public void CompareInfersAMethodGenericParameterOnceAndHoldsIt()
+    {
+        TypeReference list = Type("System.Collections.Generic.List`1");
+        MethodSymbol method = new MethodSymbol { Name = "Sum" };
+        GenericParameterSymbol t = new GenericParameterSymbol(null, resolver, null, method, 0);
+        method.AddGenericParameter(t);
+        TypeReference int32 = Type("System.Int32"), str = Type("System.String");
+
+        GenericInstance ofInt = resolver.InstantiateInterface(list, new[] { int32 });
+        GenericInstance ofT = resolver.InstantiateInterface(list, new[] { (TypeReference)t });
+        var tags = new List<TypeReference> { null };
+        Assert.True(OverloadResolver.Compare(ofInt, ofT, false, tags, false));
+        Assert.Same(int32, tags[0]);
+        Assert.False(OverloadResolver.Compare(resolver.InstantiateInterface(list, new[] { str }), ofT, false, tags, false));
+        Assert.Same(ofInt, resolver.InstantiateInterface(list, new[] { int32 }));
+    }
+
+    [Fact]
+    public void ConstantArithmeticChecksKindAndOverflow()
+    {
+        TypeReference int32 = Type("System.Int32"), b = Type("System.Byte");
+        ConstantValue sum = new ConstantValue(int32, 40);
+        sum.Add(new ConstantValue(int32, 2), null);
+        Assert.Equal(42, sum.AsInt32);
+        Assert.Equal("Type Mismatch", Assert.Throws<EvaluationException>(() => sum.AsBoolean).Message);
+
+        ConstantValue big = new ConstantValue(b) { ReplaceOnAssign = true };
+        big.AsByte = 200;
+        ConstantValue more = new ConstantValue(b) { ReplaceOnAssign = true };
+        more.AsByte = 100;
+        Assert.Throws<OverflowException>(() => big.Add(more, null));
+    }
+}
