@@ -4,6 +4,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using Compiler;
+using Metadata;
+using ᅂ;
+
+namespace ڄ;
 
 public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	protected internal abstract void SetMessageTokPos(CompilerMessage message, SourceLocation location);
@@ -208,7 +213,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		this.Messages.Add(message);
 	}
 	
-	public ErrorMessage AddDiagnostic(SourceLocation location, ErrorCode code, string text) {
+	public ErrorMessage AddDiagnostic(SourceLocation location, OpCode code, string text) {
 		ErrorMessage message = new ErrorMessage();
 		message.ErrorCode = code;
 		this.SetMessageTokPos(message, location);
@@ -225,9 +230,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return !(Array.IndexOf(this.suppressedCodes, message.Code()) == -1);
 	}
 	
-	public RejectionMessage AddRejection(SourceLocation location, MessageId code, string text) {
-		RejectionMessage message = new RejectionMessage();
-		message.MessageId = code;
+	public ErrorMessage AddRejection(SourceLocation location, OpCode code, string text) {
+		ErrorMessage message = new ErrorMessage();
+		message.ErrorCode = code;
 		this.SetMessageTokPos(message, location);
 		message.Text = text;
 		// A suppressed rejection is neither recorded nor made fatal, but it is still returned to
@@ -241,8 +246,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return message;
 	}
 	
-	public WarningMessage AddWarning(SourceLocation location, NodeKind code, string text) {
-		WarningMessage message = new WarningMessage();
+	public CompilerWarning AddWarning(SourceLocation location, ElementType code, string text) {
+		CompilerWarning message = new CompilerWarning();
 		message.WarningKind = code;
 		this.SetMessageTokPos(message, location);
 		message.Text = text;
@@ -250,9 +255,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return message;
 	}
 	
-	public NoteMessage AddNote(SourceLocation location, SlotKind code, string text) {
-		NoteMessage message = new NoteMessage();
-		message.NoteKind = code;
+	public HintMessage AddNote(SourceLocation location, SignatureFlags code, string text) {
+		HintMessage message = new HintMessage();
+		message.Kind = code;
 		this.SetMessageTokPos(message, location);
 		message.Text = text;
 		this.AddMessage(message);
@@ -321,7 +326,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		// A mirror that already targets the same variable is reused, so repeated references share
 		// one local.
 		for (int i = 0; i < method.Locals.Count; i++) {
-			if (method.Locals[i].Resolution != null && CompilerHelpers.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
+			if (method.Locals[i].Resolution != null && TypeHelper.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
 				result = new ArgumentLoad();
 				result.Position.CopyFrom(expression.Position);
 				((ArgumentLoad)result).Index = i;
@@ -661,7 +666,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					return null;
 				}
 				if (value.ValueKind != ValueKind.Constant) {
-					this.AddDiagnostic(value, ErrorCode.ConstantExpected, "");
+					this.AddDiagnostic(value, OpCode.ConstantExpected, "");
 					return null;
 				}
 				ConstantExpression constant = value as ConstantExpression;
@@ -669,19 +674,19 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				// value. A tagless value (type code 0) is rejected there.
 				if (signature.GetParameter(i).ParentScope.TypeCode == 18) {
 					if (!ValidatorBase.WriteTypeCode(stream, constant.Value.Type, constant.Value.TypeCode)) {
-						this.AddDiagnostic(value, ErrorCode.InvalidAttributeArgument, "");
+						this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 						return null;
 					}
 					if (constant.Value.TypeCode == 0) {
-						this.AddDiagnostic(value, ErrorCode.InvalidAttributeArgument, "");
+						this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 						return null;
 					}
-					CompilerHelpers.WriteValue(stream, constant.Value.Type, constant.Value);
+					TypeHelper.WriteValue(stream, constant.Value.Type, constant.Value);
 				} else {
-					CompilerHelpers.WriteValue(stream, signature.GetParameter(i).ParentScope, constant.Value);
+					TypeHelper.WriteValue(stream, signature.GetParameter(i).ParentScope, constant.Value);
 				}
 			} catch {
-				this.AddDiagnostic(value, ErrorCode.InvalidAttributeArgument, "");
+				this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 				return null;
 			}
 		}
@@ -715,7 +720,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 			} else {
 				if (item.ValueKind != ValueKind.Constant) {
-					this.AddDiagnostic(item, ErrorCode.ConstantExpected, "");
+					this.AddDiagnostic(item, OpCode.ConstantExpected, "");
 					return null;
 				}
 			}
@@ -726,7 +731,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	
 	public bool WriteAssemblyEntry(AspectDeclaration aspect, Stream stream) {
 		if (aspect.Constructor == null || aspect.Constructor.DeclaringType == null) {
-			this.AddDiagnostic(aspect, ErrorCode.InvalidAttributeArgument, "");
+			this.AddDiagnostic(aspect, OpCode.InvalidAttributeArgument, "");
 			return false;
 		}
 		byte[] bytes;
@@ -737,15 +742,15 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			name = name + ", " + type.FullModule;
 		}
 		bytes = Encoding.UTF8.GetBytes(name);
-		CompilerHelpers.WriteCompressedLength(stream, bytes.Length);
+		TypeHelper.WriteCompressedLength(stream, bytes.Length);
 		stream.Write(bytes, 0, bytes.Length);
 		// The body is built separately so its byte length can be written as a prefix before it.
 		MemoryStream body = new MemoryStream();
-		CompilerHelpers.WriteCompressedLength(body, aspect.Arguments.Count);
+		TypeHelper.WriteCompressedLength(body, aspect.Arguments.Count);
 		if (!this.WriteAttributes(aspect.Arguments, body)) {
 			return false;
 		}
-		CompilerHelpers.WriteCompressedLength(stream, (int)body.Length);
+		TypeHelper.WriteCompressedLength(stream, (int)body.Length);
 		body.Position = 0;
 		body.WriteTo(stream);
 		return true;
@@ -762,13 +767,13 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				stream.WriteByte(Convert.ToByte('T'));
 			}
 			if (!ValidatorBase.WriteTypeCode(stream, ((ConstantExpression)argument.Value).Value.Type, ((ConstantExpression)argument.Value).Value.TypeCode)) {
-				this.AddDiagnostic(argument.Value, ErrorCode.InvalidAttributeArgument, "");
+				this.AddDiagnostic(argument.Value, OpCode.InvalidAttributeArgument, "");
 				return false;
 			}
 			byte[] name = Encoding.UTF8.GetBytes(argument.RawName);
-			CompilerHelpers.WriteCompressedLength(stream, name.Length);
+			TypeHelper.WriteCompressedLength(stream, name.Length);
 			stream.Write(name, 0, name.Length);
-			CompilerHelpers.WriteValue(stream, ((ConstantExpression)argument.Value).Value.Type, ((ConstantExpression)argument.Value).Value);
+			TypeHelper.WriteValue(stream, ((ConstantExpression)argument.Value).Value.Type, ((ConstantExpression)argument.Value).Value);
 		}
 		return true;
 	}
@@ -787,7 +792,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				name = name + "," + type.FullModule;
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(name);
-			CompilerHelpers.WriteCompressedLength(stream, bytes.Length);
+			TypeHelper.WriteCompressedLength(stream, bytes.Length);
 			stream.Write(bytes, 0, bytes.Length);
 		} else {
 			// Type code 0 writes nothing. Type codes 1 to 13 map to tag 2 to 14, swapping each
@@ -844,7 +849,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return true;
 	}
 	
-	internal ResolveResult BindBinaryOperator(BindingScope scope, ExpressionNode left, ExpressionNode right, ref ExpressionNode result, BinaryOperatorKind op) {
+	internal ResolveResult BindBinaryOperator(ResolutionContext scope, ExpressionNode left, ExpressionNode right, ref ExpressionNode result, OperatorKind op) {
 		TypeReference leftType = this.GetArgumentType(scope.Context, left);
 		TypeReference rightType = this.GetArgumentType(scope.Context, right);
 		bool lifted = false;
@@ -863,9 +868,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			lifted = true;
 		}
 		if (leftType == null) {
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
-		MethodCandidateList candidates = new MethodCandidateList();
+		MethodList candidates = new MethodList();
 		// A chain such as a+b+c on CommonNumericType is folded into one call. The call takes up to
 		// four operands directly; from the fifth on they are packed into a single array argument,
 		// e.g. five operands become one array of five.
@@ -935,7 +940,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				// A lifted == or != keeps the binary node, typed CharType, instead of calling the
 				// user operator.
 				if (lifted) {
-					if (op == BinaryOperatorKind.NotEqual || op == BinaryOperatorKind.Equal) {
+					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
 						if (result != null && result.ValueKind == ValueKind.BinaryOperator) {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
@@ -974,7 +979,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		// with the same operands in the same order.
 		candidates.Clear();
 		if (rightType == null) {
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
 		rightType.GetBinOperators(op, candidates);
 		if (candidates.Count != 0) {
@@ -987,7 +992,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			scope.Flags = rightSavedFlags;
 			if (candidates.Count != 0) {
 				if (lifted) {
-					if (op == BinaryOperatorKind.NotEqual || op == BinaryOperatorKind.Equal) {
+					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
 						if (result != null && result.ValueKind == ValueKind.BinaryOperator) {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
@@ -1012,7 +1017,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				rightCall.ResultType = this.InstantiateType(rightType, rightCall.Arguments.Types, candidates.GetMethod(0).ReturnValue.ParentScope);
 				// Unlike the left-type path, this path leaves equality results unwrapped when
 				// lifted.
-				if (lifted && rightCall.ResultType != null && rightCall.ResultType.IsValueType && !rightCall.ResultType.IsNullable && op != BinaryOperatorKind.NotEqual && op != BinaryOperatorKind.Equal) {
+				if (lifted && rightCall.ResultType != null && rightCall.ResultType.IsValueType && !rightCall.ResultType.IsNullable && op != OperatorKind.NotEqual && op != OperatorKind.Equal) {
 					rightCall.ResultType = new NullableType(this, this.NullableTypeMarker, rightCall.ResultType);
 				}
 				rightCall.OwnerType = this.GetOwnerType(rightType, candidates.GetMethod(0));
@@ -1022,14 +1027,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				return ResolveResult.Resolved;
 			}
 		}
-		return ResolveResult.NotFound;
+		return ResolveResult.None;
 	}
 	
 	public ExpressionNode BindDelegateInvoke(DisplayContext context, ExpressionNode target, TypeReference delegateType) {
-		MethodCandidateList methods = new MethodCandidateList();
+		MethodList methods = new MethodList();
 		// Returns null when the delegate type has no INVOKE method. Otherwise the call is virtual,
 		// and the target serves as both instance and expression.
-		delegateType.GetMethods(CompilerHelpers.GetTypeRelation(context, delegateType, false), "INVOKE", methods);
+		delegateType.GetMethods(TypeHelper.GetTypeRelation(context, delegateType, false), "INVOKE", methods);
 		if (methods.Count == 0) {
 			return null;
 		}
@@ -1043,7 +1048,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return call;
 	}
 	
-	internal ResolveResult BindUnaryOperator(BindingScope scope, TypeReference targetType, ExpressionNode operand, ref ExpressionNode result, UnaryOperatorKind op) {
+	internal ResolveResult BindUnaryOperator(ResolutionContext scope, TypeReference targetType, ExpressionNode operand, ref ExpressionNode result, OperatorKind op) {
 		TypeReference operandType = this.GetArgumentType(scope.Context, operand);
 		bool lifted = false;
 		while (operandType != null && operandType.Kind == TypeKind.Modified) {
@@ -1061,12 +1066,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 			}
 		}
-		if (op == UnaryOperatorKind.Explicit || op == UnaryOperatorKind.Implicit) {
-			MethodCandidateList conversions = new MethodCandidateList();
+		if (op == OperatorKind.Explicit || op == OperatorKind.Implicit) {
+			MethodList conversions = new MethodList();
 			if (targetType != null) {
 				targetType.GetUnOperators(op, conversions);
-				if (op == UnaryOperatorKind.Explicit) {
-					targetType.GetUnOperators(UnaryOperatorKind.Implicit, conversions);
+				if (op == OperatorKind.Explicit) {
+					targetType.GetUnOperators(OperatorKind.Implicit, conversions);
 				}
 			}
 			// Candidates below targetCount come from the target type and the rest from the operand
@@ -1074,8 +1079,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			int targetCount = conversions.Count;
 			if (operandType != null) {
 				operandType.GetUnOperators(op, conversions);
-				if (op == UnaryOperatorKind.Explicit) {
-					operandType.GetUnOperators(UnaryOperatorKind.Implicit, conversions);
+				if (op == OperatorKind.Explicit) {
+					operandType.GetUnOperators(OperatorKind.Implicit, conversions);
 				}
 			}
 			int[] costs = new int[conversions.Count];
@@ -1120,7 +1125,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				// This check comes after OwnerType is set, so a null method still leaves the call
 				// node partly filled before returning.
 				if (conversionCall.Method == null) {
-					return ResolveResult.NotFound;
+					return ResolveResult.None;
 				}
 				slot.Type = base.InstantiateType(best >= targetCount ? operandType : targetType, null, conversionCall.Method.GetParameter(0).ParentScope);
 				slot.Value = result;
@@ -1134,12 +1139,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				result = conversionCall;
 				return ResolveResult.Resolved;
 			}
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
 		if (operandType == null) {
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
-		MethodCandidateList operators = new MethodCandidateList();
+		MethodList operators = new MethodList();
 		operandType.GetUnOperators(op, operators);
 		ArgumentList operands = new ArgumentList();
 		TypeReference ownerType = null;
@@ -1163,7 +1168,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				scope.Flags = targetSavedFlags;
 			}
 			if (operators.Count == 0) {
-				return ResolveResult.NotFound;
+				return ResolveResult.None;
 			} else {
 				ownerType = targetType;
 			}
@@ -1191,7 +1196,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return ResolveResult.Resolved;
 	}
 	
-	protected internal void ResolveOverloads(SourceLocation location, string name, BindingScope scope, MethodCandidateList candidates, ArgumentList arguments) {
+	protected internal void ResolveOverloads(SourceLocation location, string name, ResolutionContext scope, MethodList candidates, ArgumentList arguments) {
 		this.FindBestMatch(location, name, scope, null, candidates, arguments);
 	}
 	
@@ -1210,12 +1215,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				if (binary == null) {
 					binary = ((ConstantExpression)value).Expression as BinaryNode;
 				}
-				if (binary == null || binary.Operator != BinaryOperatorKind.Divide) {
+				if (binary == null || binary.Operator != OperatorKind.Divide) {
 					return value;
 				}
 				leftType = this.GetArgumentType(context, binary.Left);
 				rightType = this.GetArgumentType(context, binary.Right);
-				if (leftType == null || rightType == null || !CompilerHelpers.IsIntegerType(leftType.TypeCode) || !CompilerHelpers.IsIntegerType(rightType.TypeCode)) {
+				if (leftType == null || rightType == null || !TypeHelper.IsIntegerType(leftType.TypeCode) || !TypeHelper.IsIntegerType(rightType.TypeCode)) {
 					return value;
 				}
 				this.AddRejection(binary, MessageId.IntegerDivision, "");
@@ -1232,7 +1237,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// A subrange constant must lie within Low..High inclusive; otherwise the error text is
 			// "value|low|high" and null is returned, e.g. 12 against 1..10 gives "12|1|10".
 			if (constant.Value.Int64Value < type.Low || constant.Value.Int64Value > type.High) {
-				this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, constant.Value.Int64Value.ToString() + "|" + type.Low + "|" + type.High);
+				this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, constant.Value.Int64Value.ToString() + "|" + type.Low + "|" + type.High);
 				return null;
 			}
 			constant.Value = ConstantData.CloneAs(constant.Value, ((IntegerSubrangeType)type).SubType);
@@ -1331,34 +1336,34 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// is still converted below.
 			switch (type.TypeCode) {
 				case 4:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (byte)0 + "|" + (byte)255);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (byte)0 + "|" + (byte)255);
 					return null;
 				case 3:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (sbyte)(-128) + "|" + (sbyte)127);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (sbyte)(-128) + "|" + (sbyte)127);
 					return null;
 				case 5:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (short)(-32768) + "|" + (short)32767);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (short)(-32768) + "|" + (short)32767);
 					return null;
 				case 7:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + int.MinValue + "|" + int.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + int.MinValue + "|" + int.MaxValue);
 					return null;
 				case 9:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + long.MinValue + "|" + long.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + long.MinValue + "|" + long.MaxValue);
 					return null;
 				case 6:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (ushort)0 + "|" + (ushort)65535);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (ushort)0 + "|" + (ushort)65535);
 					return null;
 				case 8:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + 0u + "|" + uint.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + 0u + "|" + uint.MaxValue);
 					return null;
 				case 10:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + 0ul + "|" + ulong.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + 0ul + "|" + ulong.MaxValue);
 					return null;
 				case 11:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + float.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + float.MaxValue.ToString(CultureInfo.InvariantCulture));
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + float.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + float.MaxValue.ToString(CultureInfo.InvariantCulture));
 					return null;
 				case 12:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + double.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + double.MaxValue.ToString(CultureInfo.InvariantCulture));
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + double.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + double.MaxValue.ToString(CultureInfo.InvariantCulture));
 					return null;
 			}
 		}
@@ -1370,7 +1375,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return value;
 	}
 	
-	internal static void ApplyArgumentConversions(ValidatorBase validator, BindingScope scope, TypeReference ownerType, IList<TypeReference> typeArguments, CallNode call) {
+	internal static void ApplyArgumentConversions(ValidatorBase validator, ResolutionContext scope, TypeReference ownerType, IList<TypeReference> typeArguments, CallNode call) {
 		// Without an Order map, argument i binds to parameter i. With one, Order[i] names the
 		// parameter. Only the reordered path marks the run fatal when a conversion returns null.
 		if (call.Arguments.Order == null) {

@@ -19,6 +19,7 @@ namespace ڄ
         GenericInstance,
         Composite,
         TypeLink,
+        GenericArity,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>

@@ -1,11 +1,11 @@
 namespace ڄ
 {
-  public class GenericArity : ڎ
+  public class GenericArity : TypeReference
   {
     private int value;
     public int Value => value;
     public override bool HasMethodScope => true;
-    public override ᄙ Kind => ᄙ.ᓾ;
+    public override TypeKind Kind => TypeKind.GenericArity;
     /// <summary>
     /// Invariant culture keeps the name machine-independent: arity 2 always reads "2".
     /// </summary>

@@ -1,5 +1,7 @@
 using System;
 using ڄ;
+using Compiler;
+using Metadata;
 
 namespace ᅂ
 {
