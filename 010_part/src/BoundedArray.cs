@@ -1,3 +1,5 @@
+using ڄ;
+
 public class BoundedArray : ArrayType
 {
     /// <summary>

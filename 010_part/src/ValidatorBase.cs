@@ -328,7 +328,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		for (int i = 0; i < method.Locals.Count; i++) {
 			if (method.Locals[i].Resolution != null && TypeHelper.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
 				result = new ArgumentLoad();
-				result.Position.CopyFrom(expression.Position);
+				result.Position.Assign(expression.Position);
 				((ArgumentLoad)result).Index = i;
 				return result;
 			}
@@ -342,17 +342,17 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			for (int i = 0; i < method.GenericParameterCount; i++) {
 				genericParameters[i] = method.GetGenericParameter(i);
 			}
-			symbol.Type = base.InstantiateType((GenericInstance)null, genericParameters, symbol.Type);
+			symbol.Type = base.InstantiateGenerics((GenericInstance)null, genericParameters, symbol.Type);
 		}
 		symbol.Resolution = info;
 		if (expression.ValueKind == ValueKind.LocalVariable) {
 			ArgumentLoad local = expression as ArgumentLoad;
 			symbol.Initialize(scope.Locals[local.Index].SourceName, scope.Locals[local.Index].ResolvedFileName);
-			symbol.Position.CopyFrom(scope.Locals[local.Index].Position);
+			symbol.Position.Assign(scope.Locals[local.Index].Position);
 		} else {
 			ConstantHandle parameter = expression as ConstantHandle;
 			symbol.Initialize(scope.Parameters[parameter.Index].SourceName, scope.Parameters[parameter.Index].FileName);
-			symbol.Position.CopyFrom(scope.Parameters[parameter.Index].Position);
+			symbol.Position.Assign(scope.Parameters[parameter.Index].Position);
 		}
 		symbol.IsReadOnly = info.IsResolved;
 		info.IsAmbiguous = capture;
@@ -362,7 +362,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			symbol.Mode = PassingMode.Positional;
 		}
 		result = new ArgumentLoad();
-		result.Position.CopyFrom(expression.Position);
+		result.Position.Assign(expression.Position);
 		((ArgumentLoad)result).Index = method.Locals.Count - 1;
 		return result;
 	}
@@ -673,15 +673,15 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				// Object-typed parameters (type code 18) need an explicit type tag before the
 				// value. A tagless value (type code 0) is rejected there.
 				if (signature.GetParameter(i).ParentScope.TypeCode == 18) {
-					if (!ValidatorBase.WriteTypeCode(stream, constant.Value.Type, constant.Value.TypeCode)) {
+					if (!ValidatorBase.WriteTypeCode(stream, constant.Value.DeclaredType, constant.Value.Kind)) {
 						this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 						return null;
 					}
-					if (constant.Value.TypeCode == 0) {
+					if (constant.Value.Kind == 0) {
 						this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 						return null;
 					}
-					TypeHelper.WriteValue(stream, constant.Value.Type, constant.Value);
+					TypeHelper.WriteValue(stream, constant.Value.DeclaredType, constant.Value);
 				} else {
 					TypeHelper.WriteValue(stream, signature.GetParameter(i).ParentScope, constant.Value);
 				}
@@ -702,11 +702,11 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	
 	private ExpressionNode FlattenArray(ArrayExpression array) {
 		ConstantExpression result = new ConstantExpression();
-		result.Position.CopyFrom(array.Position);
+		result.Position.Assign(array.Position);
 		result.Value = new ConstantData();
 		// Every level of a nested array becomes a constant with type code 202, holding its items
 		// as constants. A null or non-constant item stops the flattening.
-		result.Value.TypeCode = 202;
+		result.Value.Kind = 202;
 		result.Value.Redim(array.Count);
 		for (int i = 0; i < array.Count; i++) {
 			ExpressionNode item = array[i];
@@ -766,14 +766,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			} else {
 				stream.WriteByte(Convert.ToByte('T'));
 			}
-			if (!ValidatorBase.WriteTypeCode(stream, ((ConstantExpression)argument.Value).Value.Type, ((ConstantExpression)argument.Value).Value.TypeCode)) {
+			if (!ValidatorBase.WriteTypeCode(stream, ((ConstantExpression)argument.Value).Value.DeclaredType, ((ConstantExpression)argument.Value).Value.Kind)) {
 				this.AddDiagnostic(argument.Value, OpCode.InvalidAttributeArgument, "");
 				return false;
 			}
 			byte[] name = Encoding.UTF8.GetBytes(argument.RawName);
 			TypeHelper.WriteCompressedLength(stream, name.Length);
 			stream.Write(name, 0, name.Length);
-			TypeHelper.WriteValue(stream, ((ConstantExpression)argument.Value).Value.Type, ((ConstantExpression)argument.Value).Value);
+			TypeHelper.WriteValue(stream, ((ConstantExpression)argument.Value).Value.DeclaredType, ((ConstantExpression)argument.Value).Value);
 		}
 		return true;
 	}
@@ -850,8 +850,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	}
 	
 	internal ResolveResult BindBinaryOperator(ResolutionContext scope, ExpressionNode left, ExpressionNode right, ref ExpressionNode result, OperatorKind op) {
-		TypeReference leftType = this.GetArgumentType(scope.Context, left);
-		TypeReference rightType = this.GetArgumentType(scope.Context, right);
+		TypeReference leftType = this.GetArgumentType(scope.ContextReference, left);
+		TypeReference rightType = this.GetArgumentType(scope.ContextReference, right);
 		bool lifted = false;
 		while (leftType != null && leftType.Kind == TypeKind.Modified) {
 			leftType = leftType.ModActualType;
@@ -890,7 +890,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				chainedArguments.Add().Value = right;
 			} else {
 				ArrayExpression newArray = new ArrayExpression();
-				newArray.Position.CopyFrom(chainedCall.Arguments[0].Value.Position);
+				newArray.Position.Assign(chainedCall.Arguments[0].Value.Position);
 				for (int i = 0; i < chainedCall.Arguments.Count; i++) {
 					newArray.Add(chainedCall.Arguments[i].Value);
 				}
@@ -900,7 +900,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// Only overloads whose parameter count matches the folded argument count stay in the
 			// candidate list.
 			for (int i = candidates.Count - 1; i >= 0; i--) {
-				if (candidates.GetMethod(i).ParameterCount != chainedArguments.Count) {
+				if (candidates.GetItem(i).ParameterCount != chainedArguments.Count) {
 					candidates.RemoveAt(i);
 				}
 			}
@@ -911,12 +911,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					chainedCall.Arguments.Add(chainedArguments[i].Value, null, PassingMode.Positional);
 				}
 				chainedCall.Arguments.Order = null;
-				chainedCall.Method = candidates.GetMethod(0);
+				chainedCall.Method = candidates.GetItem(0);
 				for (int i = 0; i < chainedCall.Arguments.Count; i++) {
-					chainedCall.Arguments[i].Type = this.InstantiateType(leftType, chainedCall.Arguments.Types, chainedCall.Method.GetParameter(i).ParentScope);
+					chainedCall.Arguments[i].Type = this.InstantiateGenerics(leftType, chainedCall.Arguments.Types, chainedCall.Method.GetParameter(i).ParentScope);
 				}
-				chainedCall.ResultType = this.InstantiateType(leftType, chainedCall.Arguments.Types, candidates.GetMethod(0).ReturnValue.ParentScope);
-				chainedCall.OwnerType = this.GetOwnerType(leftType, candidates.GetMethod(0));
+				chainedCall.ResolvedType = this.InstantiateGenerics(leftType, chainedCall.Arguments.Types, candidates.GetItem(0).ReturnValue.ParentScope);
+				chainedCall.OwnerType = this.GetOwnerType(leftType, candidates.GetItem(0));
 				((BinaryNode)result).Left = chainedCall.Expression;
 				chainedCall.Expression = result;
 				result = chainedCall;
@@ -945,30 +945,30 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
 							result = new BinaryNode(left, right, this.CharType, op);
-							result.Position.CopyFrom(left.Position);
+							result.Position.Assign(left.Position);
 						}
 						return ResolveResult.Resolved;
 					}
 				}
 				CallNode leftCall = new CallNode(leftOperands);
-				leftCall.Position.CopyFrom(left.Position);
-				leftCall.Method = candidates.GetMethod(0);
+				leftCall.Position.Assign(left.Position);
+				leftCall.Method = candidates.GetItem(0);
 				for (int i = 0; i < leftCall.Arguments.Count; i++) {
-					leftCall.Arguments[i].Type = this.InstantiateType(leftType, leftCall.Arguments.Types, leftCall.Method.GetParameter(i).ParentScope);
+					leftCall.Arguments[i].Type = this.InstantiateGenerics(leftType, leftCall.Arguments.Types, leftCall.Method.GetParameter(i).ParentScope);
 				}
 				if (lifted) {
-					leftCall.CallKind = CallKind.Lifted;
+					leftCall.Kind = CallKind.Lifted;
 				} else {
-					leftCall.CallKind = CallKind.Direct;
+					leftCall.Kind = CallKind.Direct;
 				}
 				leftCall.Instance = null;
-				leftCall.ResultType = this.InstantiateType(leftType, leftCall.Arguments.Types, candidates.GetMethod(0).ReturnValue.ParentScope);
+				leftCall.ResolvedType = this.InstantiateGenerics(leftType, leftCall.Arguments.Types, candidates.GetItem(0).ReturnValue.ParentScope);
 				// A lifted operator that returns a non-nullable value type gets its result wrapped
 				// as nullable, so a null operand can give a null result.
-				if (lifted && leftCall.ResultType != null && leftCall.ResultType.IsValueType && !leftCall.ResultType.IsNullable) {
-					leftCall.ResultType = new NullableType(this, this.NullableTypeMarker, leftCall.ResultType);
+				if (lifted && leftCall.ResolvedType != null && leftCall.ResolvedType.IsValueType && !leftCall.ResolvedType.IsNullable) {
+					leftCall.ResolvedType = new NullableType(this, this.NullableTypeMarker, leftCall.ResolvedType);
 				}
-				leftCall.OwnerType = this.GetOwnerType(leftType, candidates.GetMethod(0));
+				leftCall.OwnerType = this.GetOwnerType(leftType, candidates.GetItem(0));
 				leftCall.Expression = result;
 				result = leftCall;
 				ValidatorBase.ApplyArgumentConversions(this, scope, leftType, leftCall.Arguments.Types, leftCall);
@@ -997,30 +997,30 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
 							result = new BinaryNode(left, right, this.CharType, op);
-							result.Position.CopyFrom(left.Position);
+							result.Position.Assign(left.Position);
 						}
 						return ResolveResult.Resolved;
 					}
 				}
 				CallNode rightCall = new CallNode(rightOperands);
-				rightCall.Position.CopyFrom(left.Position);
-				rightCall.Method = candidates.GetMethod(0);
+				rightCall.Position.Assign(left.Position);
+				rightCall.Method = candidates.GetItem(0);
 				for (int i = 0; i < rightCall.Arguments.Count; i++) {
-					rightCall.Arguments[i].Type = this.InstantiateType(rightType, rightCall.Arguments.Types, rightCall.Method.GetParameter(i).ParentScope);
+					rightCall.Arguments[i].Type = this.InstantiateGenerics(rightType, rightCall.Arguments.Types, rightCall.Method.GetParameter(i).ParentScope);
 				}
 				if (lifted) {
-					rightCall.CallKind = CallKind.Lifted;
+					rightCall.Kind = CallKind.Lifted;
 				} else {
-					rightCall.CallKind = CallKind.Direct;
+					rightCall.Kind = CallKind.Direct;
 				}
 				rightCall.Instance = null;
-				rightCall.ResultType = this.InstantiateType(rightType, rightCall.Arguments.Types, candidates.GetMethod(0).ReturnValue.ParentScope);
+				rightCall.ResolvedType = this.InstantiateGenerics(rightType, rightCall.Arguments.Types, candidates.GetItem(0).ReturnValue.ParentScope);
 				// Unlike the left-type path, this path leaves equality results unwrapped when
 				// lifted.
-				if (lifted && rightCall.ResultType != null && rightCall.ResultType.IsValueType && !rightCall.ResultType.IsNullable && op != OperatorKind.NotEqual && op != OperatorKind.Equal) {
-					rightCall.ResultType = new NullableType(this, this.NullableTypeMarker, rightCall.ResultType);
+				if (lifted && rightCall.ResolvedType != null && rightCall.ResolvedType.IsValueType && !rightCall.ResolvedType.IsNullable && op != OperatorKind.NotEqual && op != OperatorKind.Equal) {
+					rightCall.ResolvedType = new NullableType(this, this.NullableTypeMarker, rightCall.ResolvedType);
 				}
-				rightCall.OwnerType = this.GetOwnerType(rightType, candidates.GetMethod(0));
+				rightCall.OwnerType = this.GetOwnerType(rightType, candidates.GetItem(0));
 				rightCall.Expression = result;
 				ValidatorBase.ApplyArgumentConversions(this, scope, rightType, rightCall.Arguments.Types, rightCall);
 				result = rightCall;
@@ -1039,17 +1039,17 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			return null;
 		}
 		CallNode call = new CallNode();
-		call.Method = methods.GetMethod(0);
-		call.CallKind = CallKind.Virtual;
+		call.Method = methods.GetItem(0);
+		call.Kind = CallKind.Virtual;
 		call.Instance = target;
 		call.Expression = target;
 		call.OwnerType = delegateType;
-		call.ResultType = this.InstantiateType(delegateType, call.Method.ReturnValue.ParentScope);
+		call.ResolvedType = this.InstantiateGenerics(delegateType, call.Method.ReturnValue.ParentScope);
 		return call;
 	}
 	
 	internal ResolveResult BindUnaryOperator(ResolutionContext scope, TypeReference targetType, ExpressionNode operand, ref ExpressionNode result, OperatorKind op) {
-		TypeReference operandType = this.GetArgumentType(scope.Context, operand);
+		TypeReference operandType = this.GetArgumentType(scope.ContextReference, operand);
 		bool lifted = false;
 		while (operandType != null && operandType.Kind == TypeKind.Modified) {
 			operandType = operandType.ModActualType;
@@ -1086,11 +1086,11 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			int[] costs = new int[conversions.Count];
 			bool found = false;
 			for (int i = conversions.Count - 1; i >= 0; i--) {
-				MethodSymbol conversion = conversions.GetMethod(i);
+				MethodSymbol conversion = conversions.GetItem(i);
 				TypeReference owner = i >= targetCount ? operandType : targetType;
-				if (this.IsAssignable(targetType, base.InstantiateType(owner, null, conversion.ReturnValue.ParentScope))) {
-					if (this.IsAssignable(base.InstantiateType(owner, null, conversion.GetParameter(0).ParentScope), operandType)) {
-						costs[i] = this.GetConversionCost(base.InstantiateType(owner, null, conversion.GetParameter(0).ParentScope), operandType, null) + this.GetConversionCost(targetType, base.InstantiateType(owner, null, conversion.ReturnValue.ParentScope), null);
+				if (this.IsAssignable(targetType, base.InstantiateGenerics(owner, null, conversion.ReturnValue.ParentScope))) {
+					if (this.IsAssignable(base.InstantiateGenerics(owner, null, conversion.GetParameter(0).ParentScope), operandType)) {
+						costs[i] = this.GetConversionCost(base.InstantiateGenerics(owner, null, conversion.GetParameter(0).ParentScope), operandType, null) + this.GetConversionCost(targetType, base.InstantiateGenerics(owner, null, conversion.ReturnValue.ParentScope), null);
 						found = true;
 						// A negative total cost means an unknown step. It is set to 65536 so it
 						// still counts as viable but loses to any costed route.
@@ -1118,22 +1118,22 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					}
 				}
 				CallNode conversionCall = new CallNode();
-				conversionCall.Position.CopyFrom(result.Position);
+				conversionCall.Position.Assign(result.Position);
 				ArgumentSlot slot = conversionCall.Arguments.Add();
-				conversionCall.Method = conversions.GetMethod(best);
+				conversionCall.Method = conversions.GetItem(best);
 				conversionCall.OwnerType = best >= targetCount ? operandType : targetType;
 				// This check comes after OwnerType is set, so a null method still leaves the call
 				// node partly filled before returning.
 				if (conversionCall.Method == null) {
 					return ResolveResult.None;
 				}
-				slot.Type = base.InstantiateType(best >= targetCount ? operandType : targetType, null, conversionCall.Method.GetParameter(0).ParentScope);
+				slot.Type = base.InstantiateGenerics(best >= targetCount ? operandType : targetType, null, conversionCall.Method.GetParameter(0).ParentScope);
 				slot.Value = result;
-				conversionCall.ResultType = base.InstantiateType(best >= targetCount ? operandType : targetType, null, conversionCall.Method.ReturnValue.ParentScope);
+				conversionCall.ResolvedType = base.InstantiateGenerics(best >= targetCount ? operandType : targetType, null, conversionCall.Method.ReturnValue.ParentScope);
 				if (lifted) {
-					conversionCall.CallKind = CallKind.Lifted;
-					if (conversionCall.ResultType != null && conversionCall.ResultType.IsValueType && !conversionCall.ResultType.IsNullable) {
-						conversionCall.ResultType = new NullableType(this, this.NullableTypeMarker, conversionCall.ResultType);
+					conversionCall.Kind = CallKind.Lifted;
+					if (conversionCall.ResolvedType != null && conversionCall.ResolvedType.IsValueType && !conversionCall.ResolvedType.IsNullable) {
+						conversionCall.ResolvedType = new NullableType(this, this.NullableTypeMarker, conversionCall.ResolvedType);
 					}
 				}
 				result = conversionCall;
@@ -1176,20 +1176,20 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			ownerType = operandType;
 		}
 		CallNode call = new CallNode(operands);
-		call.Position.CopyFrom(operand.Position);
-		call.Method = operators.GetMethod(0);
+		call.Position.Assign(operand.Position);
+		call.Method = operators.GetItem(0);
 		call.OwnerType = ownerType;
 		for (int i = 0; i < call.Arguments.Count; i++) {
-			call.Arguments[i].Type = this.InstantiateType(call.OwnerType, call.Method.GetParameter(i).ParentScope);
+			call.Arguments[i].Type = this.InstantiateGenerics(call.OwnerType, call.Method.GetParameter(i).ParentScope);
 		}
-		call.CallKind = CallKind.Direct;
+		call.Kind = CallKind.Direct;
 		call.Instance = null;
-		call.ResultType = this.InstantiateType(call.OwnerType, operators.GetMethod(0).ReturnValue.ParentScope);
+		call.ResolvedType = this.InstantiateGenerics(call.OwnerType, operators.GetItem(0).ReturnValue.ParentScope);
 		call.Expression = result;
 		if (lifted) {
-			call.CallKind = CallKind.Lifted;
-			if (call.ResultType != null && call.ResultType.IsValueType && !call.ResultType.IsNullable) {
-				call.ResultType = new NullableType(this, this.NullableTypeMarker, call.ResultType);
+			call.Kind = CallKind.Lifted;
+			if (call.ResolvedType != null && call.ResolvedType.IsValueType && !call.ResolvedType.IsNullable) {
+				call.ResolvedType = new NullableType(this, this.NullableTypeMarker, call.ResolvedType);
 			}
 		}
 		result = call;
@@ -1236,8 +1236,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		if (type.IsIntegerRange) {
 			// A subrange constant must lie within Low..High inclusive; otherwise the error text is
 			// "value|low|high" and null is returned, e.g. 12 against 1..10 gives "12|1|10".
-			if (constant.Value.Int64Value < type.Low || constant.Value.Int64Value > type.High) {
-				this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, constant.Value.Int64Value.ToString() + "|" + type.Low + "|" + type.High);
+			if (constant.Value.AsInt64 < type.Low || constant.Value.AsInt64 > type.High) {
+				this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, constant.Value.AsInt64.ToString() + "|" + type.Low + "|" + type.High);
 				return null;
 			}
 			constant.Value = ConstantData.CloneAs(constant.Value, ((IntegerSubrangeType)type).SubType);
@@ -1245,14 +1245,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		}
 		// Unknown (-1) or object (18) type codes on either side, or an exact type-code match, need
 		// no range check or conversion, so the node is returned untouched.
-		if (type.TypeCode == -1 || constant.Value.TypeCode == -1 || type.TypeCode == 18 || constant.Value.TypeCode == 18 || constant.Value.TypeCode == type.TypeCode) {
+		if (type.TypeCode == -1 || constant.Value.Kind == -1 || type.TypeCode == 18 || constant.Value.Kind == 18 || constant.Value.Kind == type.TypeCode) {
 			return value;
 		}
 		outOfRange = false;
 		try {
 			switch (type.TypeCode) {
 				case 4:
-					if (constant.Value.Int64Value < 0L || constant.Value.Int64Value > 255L) {
+					if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 > 255L) {
 						outOfRange = true;
 					}
 					break;
@@ -1261,57 +1261,57 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					// is accepted here instead of -128..127; the same widening applies to the 16-
 					// and 32-bit cases below.
 					if (constant.Value.IsFrozen) {
-						if (constant.Value.Int64Value < -128L || constant.Value.Int64Value > 255L) {
+						if (constant.Value.AsInt64 < -128L || constant.Value.AsInt64 > 255L) {
 							outOfRange = true;
 						}
-					} else if (constant.Value.Int64Value < -128L || constant.Value.Int64Value > 127L) {
+					} else if (constant.Value.AsInt64 < -128L || constant.Value.AsInt64 > 127L) {
 						outOfRange = true;
 					}
 					break;
 				case 5:
 					if (constant.Value.IsFrozen) {
-						if (constant.Value.Int64Value < -32768L || constant.Value.Int64Value > 65535L) {
+						if (constant.Value.AsInt64 < -32768L || constant.Value.AsInt64 > 65535L) {
 							outOfRange = true;
 						}
-					} else if (constant.Value.Int64Value < -32768L || constant.Value.Int64Value > 32767L) {
+					} else if (constant.Value.AsInt64 < -32768L || constant.Value.AsInt64 > 32767L) {
 						outOfRange = true;
 					}
 					break;
 				case 7:
 					if (constant.Value.IsFrozen) {
-						if (constant.Value.Int64Value < -2147483648L || constant.Value.Int64Value > 4294967295L) {
+						if (constant.Value.AsInt64 < -2147483648L || constant.Value.AsInt64 > 4294967295L) {
 							outOfRange = true;
 						}
-					} else if (constant.Value.Int64Value < -2147483648L || constant.Value.Int64Value > 2147483647L) {
+					} else if (constant.Value.AsInt64 < -2147483648L || constant.Value.AsInt64 > 2147483647L) {
 						outOfRange = true;
 					}
 					break;
 				case 9:
 					// Only an unfrozen value of type code 10 above 9223372036854775807 is rejected
 					// here; every other source is taken as fitting.
-					if (!constant.Value.IsFrozen && constant.Value.TypeCode == 10 && constant.Value.UInt64Value > 9223372036854775807ul) {
+					if (!constant.Value.IsFrozen && constant.Value.Kind == 10 && constant.Value.AsUInt64 > 9223372036854775807ul) {
 						outOfRange = true;
 					}
 					break;
 				case 6:
-					if (constant.Value.Int64Value < 0L || constant.Value.Int64Value > 65535L) {
+					if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 > 65535L) {
 						outOfRange = true;
 					}
 					break;
 				case 8:
-					if (constant.Value.Int64Value < 0L || constant.Value.Int64Value > 4294967295L) {
+					if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 > 4294967295L) {
 						outOfRange = true;
 					}
 					break;
 				case 10:
 					// Only a negative value of type code 9 is rejected for this target; other
 					// sources pass without a bounds check.
-					if (constant.Value.TypeCode == 9 && constant.Value.Int64Value < 0L) {
+					if (constant.Value.Kind == 9 && constant.Value.AsInt64 < 0L) {
 						outOfRange = true;
 					}
 					break;
 				case 11:
-					if (constant.Value.DoubleValue < -3.4028234663852886e+38 || constant.Value.DoubleValue > 3.4028234663852886e+38) {
+					if (constant.Value.AsDouble < -3.4028234663852886e+38 || constant.Value.AsDouble > 3.4028234663852886e+38) {
 						outOfRange = true;
 					}
 					break;
@@ -1324,12 +1324,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// DoubleValue with invariant culture, type codes 10 and 16 as unsigned 64-bit, and the
 			// rest as Int64.
 			if (constant.Value.IsSigned) {
-				double number = constant.Value.DoubleValue;
+				double number = constant.Value.AsDouble;
 				text = number.ToString(CultureInfo.InvariantCulture);
-			} else if (constant.Value.TypeCode == 10 || constant.Value.TypeCode == 16) {
-				text = constant.Value.UInt64Value.ToString();
+			} else if (constant.Value.Kind == 10 || constant.Value.Kind == 16) {
+				text = constant.Value.AsUInt64.ToString();
 			} else {
-				text = constant.Value.Int64Value.ToString();
+				text = constant.Value.AsInt64.ToString();
 			}
 			// Each diagnostic carries "value|min|max" for the target; for example 300 into type
 			// code 4 gives "300|0|255". Type codes without a case here fall through, and the value
@@ -1381,15 +1381,15 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		if (call.Arguments.Order == null) {
 			for (int i = 0; i < call.Arguments.Count; i++) {
 				call.Arguments[i].Mode = call.Method.GetParameter(i).Mode;
-				call.Arguments[i].Type = validator.InstantiateType(ownerType, typeArguments, call.Method.GetParameter(i).ParentScope);
-				call.Arguments[i].Value = validator.ConvertConstantToType(scope.Context, call.Arguments[i].Value, call.Arguments[i].Type);
+				call.Arguments[i].Type = validator.InstantiateGenerics(ownerType, typeArguments, call.Method.GetParameter(i).ParentScope);
+				call.Arguments[i].Value = validator.ConvertConstantToType(scope.ContextReference, call.Arguments[i].Value, call.Arguments[i].Type);
 			}
 			return;
 		}
 		for (int i = 0; i < call.Arguments.Count; i++) {
 			call.Arguments[i].Mode = call.Method.GetParameter(call.Arguments.Order[i]).Mode;
-			call.Arguments[i].Type = validator.InstantiateType(ownerType, typeArguments, call.Method.GetParameter(call.Arguments.Order[i]).ParentScope);
-			call.Arguments[i].Value = validator.ConvertConstantToType(scope.Context, call.Arguments[i].Value, call.Arguments[i].Type);
+			call.Arguments[i].Type = validator.InstantiateGenerics(ownerType, typeArguments, call.Method.GetParameter(call.Arguments.Order[i]).ParentScope);
+			call.Arguments[i].Value = validator.ConvertConstantToType(scope.ContextReference, call.Arguments[i].Value, call.Arguments[i].Type);
 			// ConvertConstantToType returns null after reporting an out-of-range constant.
 			if (call.Arguments[i].Value == null) {
 				validator.HasFatalError = true;

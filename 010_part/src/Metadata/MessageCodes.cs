@@ -294,6 +294,8 @@ public enum OpCode : int {
   Value285 = 285,
   Value286 = 286,
   Value287 = 287,
+  InvalidAttributeArgument = 288,
+  ConstantOutOfRange = 289,
 }
 
 /// <summary>

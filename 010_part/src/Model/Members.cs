@@ -252,5 +252,8 @@ namespace ڄ
         public OverloadResolver Resolver { get; private set; }
         public TypeReference CurrentType { get; private set; }
         public DisplayContext ContextReference { get; private set; }
+
+        /// <summary>The file (session or data) this scope belongs to; null for a scope of no file.</summary>
+        public virtual object aFile { get { return Parent == null ? null : Parent.aFile; } }
     }
 }

@@ -134,7 +134,11 @@ namespace ڄ
     {
         private readonly TypeReference elementType;
 
-        protected ArrayTypeBase(OverloadResolver resolver, TypeReference elementType) : base(null, resolver)
+        protected ArrayTypeBase(OverloadResolver resolver, TypeReference elementType) : this(null, resolver, elementType)
+        {
+        }
+
+        protected ArrayTypeBase(object sourceElement, OverloadResolver resolver, TypeReference elementType) : base(sourceElement, resolver)
         {
             this.elementType = elementType;
         }
@@ -147,6 +151,18 @@ namespace ڄ
     {
         private readonly int dimensions;
         private int[] lowBounds, highBounds;
+        private readonly TypeReference baseType;
+
+        /// <summary>
+        /// An array declared with bounds (low..high per dimension) that derives from baseType; the
+        /// bounds are set through LowBounds and HighBounds.
+        /// </summary>
+        public ArrayType(object sourceElement, OverloadResolver resolver, TypeReference baseType, TypeReference elementType)
+            : base(sourceElement, resolver, elementType)
+        {
+            this.baseType = baseType;
+            dimensions = 1;
+        }
 
         public ArrayType(OverloadResolver resolver, TypeReference elementType) : this(resolver, elementType, 1, null, null)
         {
@@ -167,7 +183,7 @@ namespace ڄ
         public override int ArrayDim { get { return lowBounds != null ? lowBounds.Length : dimensions; } }
         public override int[] LowBounds { get { return lowBounds; } set { lowBounds = value; } }
         public override int[] HighBounds { get { return highBounds; } set { highBounds = value; } }
-        public override TypeReference ParentType { get { return Resolver.ArrayBaseType; } set { } }
+        public override TypeReference ParentType { get { return baseType ?? Resolver.ArrayBaseType; } set { } }
         public override string FullName { get { return TypeHelper.GetDisplayTypeName(ElementType) + "[" + new string(',', dimensions - 1) + "]"; } }
     }
 

@@ -1,12 +1,12 @@
 namespace ڄ
 {
-    public class DataFile : บ
+    public class DataFile : ResolutionContext
     {
         private object data;
 
-        public DataFile(บ parent,
+        public DataFile(ResolutionContext parent,
             OverloadResolver resolver,
-            ڎ owner,
+            TypeReference owner,
             DisplayContext context)
             :
             base(parent, resolver, owner, context)
