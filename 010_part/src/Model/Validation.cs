@@ -1,0 +1,74 @@
+namespace ڄ
+{
+    using System.Collections.Generic;
+
+    /// <summary>Outcome of binding an operator, a name or a call.</summary>
+    public enum ResolveResult
+    {
+        None,
+        Resolved,
+        Error,
+    }
+
+    public delegate void MessageHandler(Compiler.CompilerMessage message);
+
+    /// <summary>What the validator checks beyond the language rules.</summary>
+    [System.Flags]
+    public enum ValidationOptions
+    {
+        None = 0,
+    }
+
+    /// <summary>A cached outcome of a resolution, keyed by name in ValidatorBase.ResultCache.</summary>
+    public class ResultEntry
+    {
+    }
+
+    /// <summary>
+    /// Finds types by name for the validator (AssemblyImporter does it over the referenced
+    /// assemblies).
+    /// </summary>
+    public abstract class TypeResolver
+    {
+    }
+
+    /// <summary>A method declared in source, with its body, parameters and locals.</summary>
+    public class MethodDefinition : MethodSymbol, DisplayContext
+    {
+        public TypeReference SelfType { get { return DeclaringType; } }
+
+        public TypeReference GetParameterType(int index)
+        {
+            return GetParameter(index).Type;
+        }
+
+        public TypeReference GetLocalType(int index)
+        {
+            return null;
+        }
+
+        public TypeReference GetResultType()
+        {
+            return Result == null ? null : Result.Type;
+        }
+    }
+
+    /// <summary>The signature of an attribute's constructor: its parameters with their default values.</summary>
+    public class MethodSignature
+    {
+    }
+
+    /// <summary>One named argument of an attribute (a field or a property set by name).</summary>
+    public class NamedArgument
+    {
+    }
+
+    public class NamedArgumentList
+    {
+    }
+
+    /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
+    public class AspectDeclaration : SourceLocation
+    {
+    }
+}
