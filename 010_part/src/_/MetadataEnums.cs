@@ -226,8 +226,8 @@ public enum ElementTypeCode : byte {
 
 public enum StringKind : int {
   Value1 = 1,
-  Value2 = 2,
-  Value3 = 3,
+  WindowsGui = 2,
+  WindowsConsole = 3,
   Value5 = 5,
   Value7 = 7,
   Value8 = 8,

@@ -1,0 +1,305 @@
+// Stand-in for the metadata elements of BranoMex.Prirara.PERWAPI, the PE-writer library 010's
+// output side is written against (outside code no registry serves). Compiled into 010_part. Only
+// the members 010 calls. Each element stands for a Mono.Cecil definition or reference, which does
+// the actual writing; tokens are Cecil's, so they are final once the file has been written.
+using System;
+using System.Collections.Generic;
+using Mono.Cecil;
+
+namespace ዡ
+{
+    /// <summary>
+    /// A type as it appears in a signature. Resolve gives the Cecil type for the module written.
+    /// </summary>
+    public abstract class TypeSignature : BranoMex.Prirara.PERWAPI.MetaDataElement
+    {
+        internal abstract Mono.Cecil.TypeReference Resolve(ModuleDefinition module);
+
+        public override uint GetToken()
+        {
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// The built-in types, taken from the module's own type system when written.
+    /// </summary>
+    public sealed class PrimitiveType : TypeSignature
+    {
+        public static readonly PrimitiveType Void = new PrimitiveType("Void");
+        public static readonly PrimitiveType Boolean = new PrimitiveType("Boolean");
+        public static readonly PrimitiveType Char = new PrimitiveType("Char");
+        public static readonly PrimitiveType Int8 = new PrimitiveType("SByte");
+        public static readonly PrimitiveType UInt8 = new PrimitiveType("Byte");
+        public static readonly PrimitiveType Int16 = new PrimitiveType("Int16");
+        public static readonly PrimitiveType UInt16 = new PrimitiveType("UInt16");
+        public static readonly PrimitiveType Int32 = new PrimitiveType("Int32");
+        public static readonly PrimitiveType UInt32 = new PrimitiveType("UInt32");
+        public static readonly PrimitiveType Int64 = new PrimitiveType("Int64");
+        public static readonly PrimitiveType UInt64 = new PrimitiveType("UInt64");
+        public static readonly PrimitiveType Float32 = new PrimitiveType("Single");
+        public static readonly PrimitiveType Float64 = new PrimitiveType("Double");
+        public static readonly PrimitiveType String = new PrimitiveType("String");
+        public static readonly PrimitiveType Object = new PrimitiveType("Object");
+        public static readonly PrimitiveType IntPtr = new PrimitiveType("IntPtr");
+        public static readonly PrimitiveType UIntPtr = new PrimitiveType("UIntPtr");
+        public static readonly PrimitiveType TypedRef = new PrimitiveType("TypedReference");
+
+        private readonly string name;
+
+        private PrimitiveType(string name)
+        {
+            this.name = name;
+        }
+
+        internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
+        {
+            return (Mono.Cecil.TypeReference) typeof(TypeSystem).GetProperty(this.name).GetValue(module.TypeSystem, null);
+        }
+    }
+
+    /// <summary>
+    /// A type with a required or optional custom modifier.
+    /// </summary>
+    public class ModifiedType : TypeSignature
+    {
+        private readonly TypeSignature type;
+        private readonly BranoMex.Prirara.PERWAPI.MetaDataItem modifier;
+        private readonly bool required;
+
+        public ModifiedType(TypeSignature type, BranoMex.Prirara.PERWAPI.MetaDataItem modifier, bool required)
+        {
+            this.type = type;
+            this.modifier = modifier;
+            this.required = required;
+        }
+
+        public TypeSignature GetUnmodifiedType()
+        {
+            return this.type;
+        }
+
+        internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
+        {
+            if (this.required)
+            {
+                return new RequiredModifierType(this.modifier.Resolve(module), this.type.Resolve(module));
+            }
+            return new OptionalModifierType(this.modifier.Resolve(module), this.type.Resolve(module));
+        }
+    }
+
+    /// <summary>
+    /// A member of a type (method or field).
+    /// </summary>
+    public abstract class MetaDataMember : BranoMex.Prirara.PERWAPI.MetaDataElement
+    {
+    }
+
+    /// <summary>
+    /// A method that code can call (definition or reference).
+    /// </summary>
+    public abstract class AttributeConstructorRef : MetaDataMember
+    {
+        public abstract string MemberName { get; }
+
+        public abstract BranoMex.Prirara.PERWAPI.MetaDataElement GetParent();
+
+        internal abstract MethodReference Resolve(ModuleDefinition module);
+    }
+
+    /// <summary>
+    /// A field that code can load or store (definition or reference).
+    /// </summary>
+    public abstract class FieldRef : MetaDataMember
+    {
+        internal abstract FieldReference Resolve(ModuleDefinition module);
+    }
+
+    /// <summary>
+    /// A field defined in the file being written.
+    /// </summary>
+    public class FieldDef : FieldRef
+    {
+        internal readonly FieldDefinition Definition;
+
+        internal FieldDef(FieldDefinition definition)
+        {
+            this.Definition = definition;
+        }
+
+        internal override FieldReference Resolve(ModuleDefinition module)
+        {
+            return this.Definition;
+        }
+
+        public override uint GetToken()
+        {
+            return this.Definition.MetadataToken.ToUInt32();
+        }
+    }
+
+    /// <summary>
+    /// A class defined in the file being written.
+    /// </summary>
+    public class ClassDef : BranoMex.Prirara.PERWAPI.MetaDataItem
+    {
+        internal readonly TypeDefinition Definition;
+        internal readonly List<FieldDef> Fields = new List<FieldDef>();
+
+        internal ClassDef(TypeDefinition definition)
+            : base(definition.Namespace, definition.Name)
+        {
+            this.Definition = definition;
+        }
+
+        public List<FieldDef> GetFields()
+        {
+            return this.Fields;
+        }
+
+        internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
+        {
+            return this.Definition;
+        }
+
+        public override uint GetToken()
+        {
+            return this.Definition.MetadataToken.ToUInt32();
+        }
+    }
+
+    /// <summary>
+    /// A method parameter. Name and type may be filled in after the method's parameters are set,
+    /// up to the time the file is written.
+    /// </summary>
+    public class Param
+    {
+        public string Name;
+        public TypeSignature Type;
+
+        public Param(string name, TypeSignature type)
+        {
+            this.Name = name;
+            this.Type = type;
+        }
+    }
+
+    [Flags]
+    public enum LocalFlags
+    {
+        None = 0,
+        Pinned = 1,
+    }
+
+    /// <summary>
+    /// A local variable slot of a method body. Its type may be set up to the time the file is
+    /// written.
+    /// </summary>
+    public class ParameterTypeBuilder
+    {
+        public LocalFlags Flags;
+        public string Name;
+        public TypeSignature Type;
+
+        public ParameterTypeBuilder(LocalFlags flags, string name, TypeSignature type)
+        {
+            this.Flags = flags;
+            this.Name = name;
+            this.Type = type;
+        }
+    }
+
+    /// <summary>
+    /// A generic parameter of a method or class.
+    /// </summary>
+    public class GenericParam : TypeSignature
+    {
+        internal readonly GenericParameter Parameter;
+
+        internal GenericParam(GenericParameter parameter)
+        {
+            this.Parameter = parameter;
+        }
+
+        public string Name
+        {
+            get { return this.Parameter.Name; }
+        }
+
+        internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
+        {
+            return this.Parameter;
+        }
+    }
+
+    /// <summary>
+    /// ECMA-335 method attributes (II.23.1.10).
+    /// </summary>
+    [Flags]
+    public enum FlagsMethodAttr
+    {
+        Default = 0x0000,
+        Private = 0x0001,
+        FamANDAssem = 0x0002,
+        Assembly = 0x0003,
+        Family = 0x0004,
+        FamORAssem = 0x0005,
+        Public = 0x0006,
+        Static = 0x0010,
+        Final = 0x0020,
+        Virtual = 0x0040,
+        HideBySig = 0x0080,
+        NewSlot = 0x0100,
+        Abstract = 0x0400,
+        SpecialName = 0x0800,
+        PInvokeImpl = 0x2000,
+        RTSpecialName = 0x1000,
+        RequireSecObject = 0x8000,
+    }
+
+    /// <summary>
+    /// ECMA-335 method implementation attributes (II.23.1.11).
+    /// </summary>
+    [Flags]
+    public enum FlagsImplAttr
+    {
+        IL = 0x0000,
+        Native = 0x0001,
+        OPTIL = 0x0002,
+        Runtime = 0x0003,
+        CodeTypeMask = 0x0003,
+        Unmanaged = 0x0004,
+        NoInlining = 0x0008,
+        ForwardRef = 0x0010,
+        Synchronized = 0x0020,
+        PreserveSig = 0x0080,
+        InternalCall = 0x1000,
+    }
+}
+
+namespace BranoMex.Prirara.PERWAPI
+{
+    /// <summary>
+    /// Base of everything that gets a metadata token in the written file.
+    /// </summary>
+    public abstract class MetaDataElement
+    {
+        public abstract uint GetToken();
+    }
+
+    /// <summary>
+    /// A named class (defined here or referenced from another assembly).
+    /// </summary>
+    public abstract class MetaDataItem : ዡ.TypeSignature
+    {
+        public string NameSpace;
+        public string Name;
+
+        protected MetaDataItem(string nameSpace, string name)
+        {
+            this.NameSpace = nameSpace;
+            this.Name = name;
+        }
+    }
+}

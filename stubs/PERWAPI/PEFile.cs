@@ -1,0 +1,769 @@
+// Stand-in for the file, assembly, class and method builders of BranoMex.Prirara.PERWAPI, the
+// PE-writer library 010's output side is written against (outside code no registry serves).
+// Compiled into 010_part, because the library's members take enums 010 declares itself
+// (ዡ.StringKind, ዡ.MethodImplFlags in _/MetadataEnums.cs). Only the members 010 calls. The image
+// is built and written by Mono.Cecil.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using Mono.Cecil.Rocks;
+using ዡ;
+
+namespace BranoMex.Prirara.PERWAPI
+{
+    public enum MachineType
+    {
+        I386 = 0x014c,
+        IA64 = 0x0200,
+        AMD64 = 0x8664,
+    }
+
+    /// <summary>
+    /// CLI header flags (ECMA-335 II.25.3.3.1).
+    /// </summary>
+    [Flags]
+    public enum CorHeaderFlags
+    {
+        ILOnly = 0x00001,
+        Required32Bit = 0x00002,
+        StrongNameSigned = 0x00008,
+        TrackDebugData = 0x10000,
+    }
+
+    public enum StrongNameFlags
+    {
+        None = 0,
+        PublicKey = 1,
+    }
+
+    [Flags]
+    public enum AssemblyAttributeFlags
+    {
+        None = 0x0000,
+        PublicKey = 0x0001,
+        Retargetable = 0x0100,
+    }
+
+    /// <summary>
+    /// Type attributes (ECMA-335 II.23.1.15). StaticClass is the abstract sealed class a static
+    /// holder is written as.
+    /// </summary>
+    [Flags]
+    public enum TypeFlags
+    {
+        NotPublic = 0x00000000,
+        Public = 0x00000001,
+        NestedPublic = 0x00000002,
+        NestedPrivate = 0x00000003,
+        NestedFamily = 0x00000004,
+        NestedAssembly = 0x00000005,
+        NestedFamANDAssem = 0x00000006,
+        NestedFamORAssem = 0x00000007,
+        SequentialLayout = 0x00000008,
+        ExplicitLayout = 0x00000010,
+        Interface = 0x00000020,
+        Abstract = 0x00000080,
+        Sealed = 0x00000100,
+        StaticClass = Abstract | Sealed,
+        SpecialName = 0x00000400,
+        Import = 0x00001000,
+        Serializable = 0x00002000,
+        BeforeFieldInit = 0x00100000,
+    }
+
+    /// <summary>
+    /// Method attributes (ECMA-335 II.23.1.10), as builders take them.
+    /// </summary>
+    [Flags]
+    public enum MethodFlags
+    {
+        Private = 0x0001,
+        Assembly = 0x0003,
+        Public = 0x0006,
+        Static = 0x0010,
+        Final = 0x0020,
+        Virtual = 0x0040,
+        HideBySig = 0x0080,
+        NewSlot = 0x0100,
+        Abstract = 0x0400,
+        SpecialName = 0x0800,
+        RTSpecialName = 0x1000,
+    }
+
+    /// <summary>
+    /// Field attributes (ECMA-335 II.23.1.5).
+    /// </summary>
+    [Flags]
+    public enum FieldFlags
+    {
+        Private = 0x0001,
+        Assembly = 0x0003,
+        Public = 0x0006,
+        Static = 0x0010,
+        InitOnly = 0x0020,
+        Literal = 0x0040,
+        NotSerialized = 0x0080,
+        HasFieldRVA = 0x0100,
+    }
+
+    public class PEHeader
+    {
+        public int MinorRuntimeVersion = 5;
+    }
+
+    /// <summary>
+    /// The file being written: one assembly with one module.
+    /// </summary>
+    public class PEFile
+    {
+        internal readonly ModuleDefinition Module;
+        internal readonly List<MethodDef> Methods = new List<MethodDef>();
+        private readonly AssemblyBuilder assembly;
+        private readonly PEHeader header = new PEHeader();
+        private readonly Dictionary<string, ClassDefBuilder> classes = new Dictionary<string, ClassDefBuilder>();
+        private bool isDll = true;
+        private StringKind subSystem = StringKind.WindowsConsole;
+        private Stream output;
+        private string symbolFile;
+        private bool symbolsAsMdb;
+
+        public string FileName;
+
+        public PEFile(string assemblyName, string fileName)
+        {
+            AssemblyDefinition definition = AssemblyDefinition.CreateAssembly(new AssemblyNameDefinition(assemblyName, new Version(0, 0, 0, 0)), fileName, ModuleKind.Dll);
+            this.Module = definition.MainModule;
+            this.FileName = fileName;
+            this.assembly = new AssemblyBuilder(this, definition);
+        }
+
+        public AssemblyBuilder GetThisAssembly()
+        {
+            return this.assembly;
+        }
+
+        public PEHeader GetHeader()
+        {
+            return this.header;
+        }
+
+        /// <summary>
+        /// Takes the runtime version string of the metadata root, e.g. "v4.0.30319".
+        /// </summary>
+        public void SetRuntimeVersion(string version)
+        {
+            this.Module.RuntimeVersion = version;
+            this.Module.Runtime = version.StartsWith("v4", StringComparison.Ordinal) ? TargetRuntime.Net_4_0 : TargetRuntime.Net_2_0;
+        }
+
+        public void SetIsDll(bool isDll)
+        {
+            this.isDll = isDll;
+        }
+
+        public void SetSubSystem(StringKind subSystem)
+        {
+            this.subSystem = subSystem;
+        }
+
+        public void SetOutputStream(Stream output)
+        {
+            this.output = output;
+        }
+
+        public void SetMachine(MachineType machine)
+        {
+            switch (machine)
+            {
+                case MachineType.AMD64:
+                    this.Module.Architecture = TargetArchitecture.AMD64;
+                    break;
+                case MachineType.IA64:
+                    this.Module.Architecture = TargetArchitecture.IA64;
+                    break;
+                default:
+                    this.Module.Architecture = TargetArchitecture.I386;
+                    break;
+            }
+        }
+
+        public void SetCorFlags(CorHeaderFlags flags)
+        {
+            this.Module.Attributes = (ModuleAttributes) (flags | CorHeaderFlags.ILOnly);
+        }
+
+        /// <summary>
+        /// Nothing is signed here: the image carries the public key given to the assembly, and
+        /// its signature is left to a signing tool.
+        /// </summary>
+        public void SetStrongNameSize(int size)
+        {
+        }
+
+        public void SetSymbolFile(string fileName, bool mdb)
+        {
+            this.symbolFile = fileName;
+            this.symbolsAsMdb = mdb;
+        }
+
+        public AssemblyRefBuilder AddAssemblyRef(string name)
+        {
+            AssemblyNameReference reference = new AssemblyNameReference(name, new Version(0, 0, 0, 0));
+            this.Module.AssemblyReferences.Add(reference);
+            return new AssemblyRefBuilder(reference);
+        }
+
+        public ModuleRef AddModuleRef(string name)
+        {
+            ModuleReference reference = new ModuleReference(name);
+            this.Module.ModuleReferences.Add(reference);
+            return new ModuleRef(reference);
+        }
+
+        public ClassDefBuilder AddClass(TypeFlags flags, string nameSpace, string name)
+        {
+            return this.AddClass(flags, nameSpace, name, null);
+        }
+
+        public ClassDefBuilder AddClass(TypeFlags flags, string nameSpace, string name, MetaDataItem superType)
+        {
+            TypeDefinition definition = new TypeDefinition(nameSpace, name, (TypeAttributes) flags);
+            if (superType != null)
+            {
+                definition.BaseType = superType.Resolve(this.Module);
+            }
+            this.Module.Types.Add(definition);
+            ClassDefBuilder result = new ClassDefBuilder(this, definition);
+            this.classes[nameSpace + "." + name] = result;
+            return result;
+        }
+
+        public ClassDefBuilder GetClass(string nameSpace, string name)
+        {
+            ClassDefBuilder result;
+            this.classes.TryGetValue(nameSpace + "." + name, out result);
+            return result;
+        }
+
+        public void AddResource(string name, byte[] data, bool isPublic)
+        {
+            this.Module.Resources.Add(new EmbeddedResource(name, isPublic ? ManifestResourceAttributes.Public : ManifestResourceAttributes.Private, data));
+        }
+
+        /// <summary>
+        /// Completes every method, then writes the image to the output stream (or to FileName when
+        /// none was given), with the symbol file when asked for.
+        /// </summary>
+        public void WritePEFile(bool writeSymbols)
+        {
+            foreach (MethodDef method in this.Methods)
+            {
+                method.Complete();
+            }
+            if (this.isDll)
+            {
+                this.Module.Kind = ModuleKind.Dll;
+            }
+            else if (this.subSystem == StringKind.WindowsGui)
+            {
+                this.Module.Kind = ModuleKind.Windows;
+            }
+            else
+            {
+                this.Module.Kind = ModuleKind.Console;
+            }
+            WriterParameters parameters = new WriterParameters();
+            Stream symbols = null;
+            if (writeSymbols && this.symbolFile != null)
+            {
+                parameters.WriteSymbols = true;
+                parameters.SymbolWriterProvider = this.symbolsAsMdb ? (ISymbolWriterProvider) new Mono.Cecil.Mdb.MdbWriterProvider() : new PortablePdbWriterProvider();
+                if (!this.symbolsAsMdb)
+                {
+                    symbols = new FileStream(this.symbolFile, FileMode.Create, FileAccess.ReadWrite);
+                    parameters.SymbolStream = symbols;
+                }
+            }
+            try
+            {
+                if (this.output != null)
+                {
+                    this.Module.Write(this.output, parameters);
+                    this.output.Flush();
+                }
+                else
+                {
+                    this.Module.Write(this.FileName, parameters);
+                }
+            }
+            finally
+            {
+                if (symbols != null)
+                {
+                    symbols.Dispose();
+                }
+            }
+        }
+    }
+
+    public class AssemblyBuilder
+    {
+        private readonly PEFile file;
+        internal readonly AssemblyDefinition Definition;
+
+        internal AssemblyBuilder(PEFile file, AssemblyDefinition definition)
+        {
+            this.file = file;
+            this.Definition = definition;
+        }
+
+        public string FileName
+        {
+            get { return this.file.FileName; }
+        }
+
+        public string GetName()
+        {
+            return this.Definition.Name.Name;
+        }
+
+        public void AddAssemblyFlags(AssemblyAttributeFlags flags)
+        {
+            this.Definition.Name.Attributes |= (AssemblyAttributes) flags;
+        }
+
+        /// <summary>
+        /// A public key is recorded only with StrongNameFlags.PublicKey.
+        /// </summary>
+        public void SetVersionInfo(ushort major, ushort minor, ushort build, ushort revision, byte[] key, StrongNameFlags flags, string culture)
+        {
+            this.Definition.Name.Version = new Version(major, minor, build, revision);
+            this.Definition.Name.PublicKey = flags == StrongNameFlags.PublicKey ? key : null;
+            this.Definition.Name.Culture = culture ?? "";
+        }
+    }
+
+    public class AssemblyRefBuilder
+    {
+        internal readonly AssemblyNameReference Reference;
+        private readonly Dictionary<string, ValueTypeBuilder> classes = new Dictionary<string, ValueTypeBuilder>();
+
+        internal AssemblyRefBuilder(AssemblyNameReference reference)
+        {
+            this.Reference = reference;
+        }
+
+        public void SetVersion(int major, int minor, int build, int revision)
+        {
+            this.Reference.Version = new Version(major, minor, build, revision);
+        }
+
+        public void SetCulture(string culture)
+        {
+            this.Reference.Culture = culture;
+        }
+
+        public void SetPublicKey(byte[] key)
+        {
+            this.Reference.PublicKey = key;
+        }
+
+        public void SetPublicKeyToken(byte[] token)
+        {
+            this.Reference.PublicKeyToken = token;
+        }
+
+        public ValueTypeBuilder AddClass(string nameSpace, string name)
+        {
+            ValueTypeBuilder result = new ValueTypeBuilder(this.Reference, null, nameSpace, name);
+            this.classes[nameSpace + "." + name] = result;
+            return result;
+        }
+
+        public ValueTypeBuilder AddValueClass(string nameSpace, string name)
+        {
+            ValueTypeBuilder result = this.AddClass(nameSpace, name);
+            result.MakeValueClass();
+            return result;
+        }
+
+        public ValueTypeBuilder GetClass(string nameSpace, string name)
+        {
+            ValueTypeBuilder result;
+            this.classes.TryGetValue(nameSpace + "." + name, out result);
+            return result;
+        }
+    }
+
+    public class ModuleRef
+    {
+        internal readonly ModuleReference Reference;
+
+        internal ModuleRef(ModuleReference reference)
+        {
+            this.Reference = reference;
+        }
+
+        public string Name
+        {
+            get { return this.Reference.Name; }
+        }
+    }
+
+    /// <summary>
+    /// A class of another assembly (or nested in one).
+    /// </summary>
+    public class ValueTypeBuilder : MetaDataItem
+    {
+        private readonly IMetadataScope scope;
+        private readonly ValueTypeBuilder enclosing;
+        private readonly Dictionary<ModuleDefinition, Mono.Cecil.TypeReference> resolved = new Dictionary<ModuleDefinition, Mono.Cecil.TypeReference>();
+        private bool isValueType;
+
+        internal ValueTypeBuilder(IMetadataScope scope, ValueTypeBuilder enclosing, string nameSpace, string name)
+            : base(nameSpace, name)
+        {
+            this.scope = scope;
+            this.enclosing = enclosing;
+        }
+
+        public ValueTypeBuilder AddNestedClass(string name)
+        {
+            return new ValueTypeBuilder(this.scope, this, "", name);
+        }
+
+        public void MakeValueClass()
+        {
+            this.isValueType = true;
+            foreach (Mono.Cecil.TypeReference reference in this.resolved.Values)
+            {
+                reference.IsValueType = true;
+            }
+        }
+
+        internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
+        {
+            Mono.Cecil.TypeReference result;
+            if (!this.resolved.TryGetValue(module, out result))
+            {
+                result = new Mono.Cecil.TypeReference(this.NameSpace, this.Name, module, this.scope, this.isValueType);
+                if (this.enclosing != null)
+                {
+                    result.DeclaringType = this.enclosing.Resolve(module);
+                }
+                this.resolved[module] = result;
+            }
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// A class defined in the file being written.
+    /// </summary>
+    public class ClassDefBuilder : ClassDef
+    {
+        private readonly PEFile file;
+
+        internal ClassDefBuilder(PEFile file, TypeDefinition definition)
+            : base(definition)
+        {
+            this.file = file;
+        }
+
+        public ClassDefBuilder AddNestedClass(TypeFlags flags, string name, MetaDataItem superType)
+        {
+            TypeDefinition definition = new TypeDefinition("", name, (TypeAttributes) flags);
+            if (superType != null)
+            {
+                definition.BaseType = superType.Resolve(this.file.Module);
+            }
+            this.Definition.NestedTypes.Add(definition);
+            return new ClassDefBuilder(this.file, definition);
+        }
+
+        public ClassDefBuilder GetNestedClass(string name)
+        {
+            foreach (TypeDefinition nested in this.Definition.NestedTypes)
+            {
+                if (nested.Name == name)
+                {
+                    return new ClassDefBuilder(this.file, nested);
+                }
+            }
+            return null;
+        }
+
+        public void MakeValueClass()
+        {
+            ModuleDefinition module = this.file.Module;
+            this.Definition.BaseType = new Mono.Cecil.TypeReference("System", "ValueType", module, module.TypeSystem.CoreLibrary);
+        }
+
+        public void SetLayout(int packing, int size)
+        {
+            this.Definition.PackingSize = (short) packing;
+            this.Definition.ClassSize = size;
+        }
+
+        public MethodDef AddMethod(MethodFlags flags, MethodImplFlags implFlags, string name, TypeSignature returnType, ParameterTypeBuilder[] parameters, bool isVarArg)
+        {
+            MethodDefinition definition = new MethodDefinition(name, (MethodAttributes) flags, this.file.Module.TypeSystem.Void);
+            definition.ImplAttributes = (MethodImplAttributes) implFlags;
+            if (isVarArg)
+            {
+                definition.CallingConvention = MethodCallingConvention.VarArg;
+            }
+            this.Definition.Methods.Add(definition);
+            MethodDef result = new MethodDef(this.file, this, definition);
+            result.SetReturnType(returnType);
+            Param[] list = new Param[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                list[i] = new Param(parameters[i].Name, parameters[i].Type);
+            }
+            result.SetParams(list, true);
+            return result;
+        }
+
+        public FieldDefBuilder AddField(string name, TypeSignature type)
+        {
+            return this.AddField(0, name, type);
+        }
+
+        public FieldDefBuilder AddField(FieldFlags flags, string name, TypeSignature type)
+        {
+            FieldDefinition definition = new FieldDefinition(name, (FieldAttributes) flags, type.Resolve(this.file.Module));
+            this.Definition.Fields.Add(definition);
+            FieldDefBuilder result = new FieldDefBuilder(definition);
+            this.Fields.Add(result);
+            return result;
+        }
+    }
+
+    public class FieldDefBuilder : FieldDef
+    {
+        internal FieldDefBuilder(FieldDefinition definition)
+            : base(definition)
+        {
+        }
+
+        public void AddFieldFlags(FieldFlags flags)
+        {
+            this.Definition.Attributes |= (FieldAttributes) flags;
+        }
+
+        public void SetOffset(uint offset)
+        {
+            this.Definition.Offset = (int) offset;
+        }
+    }
+
+    /// <summary>
+    /// A method defined in the file being written. Its signature, locals and code are kept here
+    /// and written into the Cecil method by Complete (or when the file is written).
+    /// </summary>
+    public class MethodDef : AttributeConstructorRef
+    {
+        private readonly PEFile file;
+        private readonly ClassDefBuilder owner;
+        internal readonly MethodDefinition Definition;
+        private TypeSignature returnType = PrimitiveType.Void;
+        private Param[] parameters = new Param[0];
+        private ParameterTypeBuilder[] locals = new ParameterTypeBuilder[0];
+        private CilWriter code;
+        private bool completed;
+
+        internal MethodDef(PEFile file, ClassDefBuilder owner, MethodDefinition definition)
+        {
+            this.file = file;
+            this.owner = owner;
+            this.Definition = definition;
+            file.Methods.Add(this);
+        }
+
+        public string Name
+        {
+            get { return this.Definition.Name; }
+            set { this.Definition.Name = value; }
+        }
+
+        public override string MemberName
+        {
+            get { return this.Definition.Name; }
+        }
+
+        public override MetaDataElement GetParent()
+        {
+            return this.owner;
+        }
+
+        public FlagsMethodAttr GetAttributes()
+        {
+            return (FlagsMethodAttr) this.Definition.Attributes;
+        }
+
+        public void SetAttributes(FlagsMethodAttr attributes)
+        {
+            this.Definition.Attributes = (MethodAttributes) attributes;
+        }
+
+        public FlagsImplAttr GetImplAttributes()
+        {
+            return (FlagsImplAttr) this.Definition.ImplAttributes;
+        }
+
+        public void SetImplAttributes(FlagsImplAttr attributes)
+        {
+            this.Definition.ImplAttributes = (MethodImplAttributes) attributes;
+        }
+
+        public GenericParam AddGenericParam(string name)
+        {
+            GenericParameter parameter = new GenericParameter(name, this.Definition);
+            this.Definition.GenericParameters.Add(parameter);
+            return new GenericParam(parameter);
+        }
+
+        public AttributeConstructorRef MakeGenericInstance(TypeSignature[] arguments)
+        {
+            return new MethodSpec(this, arguments);
+        }
+
+        public void SetReturnType(TypeSignature type)
+        {
+            this.returnType = type;
+        }
+
+        /// <summary>
+        /// The parameters' names and types are read when the method is completed, so they may be
+        /// filled in after this call.
+        /// </summary>
+        public void SetParams(Param[] parameters, bool replace)
+        {
+            this.parameters = replace ? parameters : Concat(this.parameters, parameters);
+        }
+
+        private static Param[] Concat(Param[] first, Param[] second)
+        {
+            Param[] result = new Param[first.Length + second.Length];
+            first.CopyTo(result, 0);
+            second.CopyTo(result, first.Length);
+            return result;
+        }
+
+        public void AddLocals(ParameterTypeBuilder[] locals)
+        {
+            this.locals = locals;
+        }
+
+        public object GetCode()
+        {
+            return this.code;
+        }
+
+        public void CreateCode()
+        {
+            this.code = new CilWriter();
+        }
+
+        public CilWriter CreateInstructions()
+        {
+            if (this.code == null)
+            {
+                this.CreateCode();
+            }
+            return this.code;
+        }
+
+        public void SetMaxStack(int maxStack)
+        {
+            this.Definition.Body.MaxStackSize = maxStack;
+        }
+
+        /// <summary>
+        /// Writes signature, locals and code into the Cecil method. Later calls do nothing.
+        /// </summary>
+        public void Complete()
+        {
+            if (this.completed)
+            {
+                return;
+            }
+            this.completed = true;
+            ModuleDefinition module = this.file.Module;
+            this.Definition.HasThis = !this.Definition.IsStatic;
+            this.Definition.ReturnType = this.returnType.Resolve(module);
+            this.Definition.Parameters.Clear();
+            foreach (Param parameter in this.parameters)
+            {
+                this.Definition.Parameters.Add(new ParameterDefinition(parameter.Name, ParameterAttributes.None, parameter.Type.Resolve(module)));
+            }
+            if (this.code == null)
+            {
+                return;
+            }
+            MethodBody body = this.Definition.Body;
+            body.Variables.Clear();
+            foreach (ParameterTypeBuilder local in this.locals)
+            {
+                Mono.Cecil.TypeReference type = local.Type.Resolve(module);
+                body.Variables.Add(new VariableDefinition((local.Flags & LocalFlags.Pinned) != 0 ? new PinnedType(type) : type));
+            }
+            body.InitLocals = body.Variables.Count > 0;
+            this.code.WriteTo(this.Definition, module);
+            body.OptimizeMacros();
+        }
+
+        internal override MethodReference Resolve(ModuleDefinition module)
+        {
+            return module == this.Definition.Module ? this.Definition : module.ImportReference(this.Definition);
+        }
+
+        public override uint GetToken()
+        {
+            return this.Definition.MetadataToken.ToUInt32();
+        }
+
+        /// <summary>
+        /// A generic method with its type arguments.
+        /// </summary>
+        private sealed class MethodSpec : AttributeConstructorRef
+        {
+            private readonly MethodDef method;
+            private readonly TypeSignature[] arguments;
+
+            internal MethodSpec(MethodDef method, TypeSignature[] arguments)
+            {
+                this.method = method;
+                this.arguments = arguments;
+            }
+
+            public override string MemberName
+            {
+                get { return this.method.MemberName; }
+            }
+
+            public override MetaDataElement GetParent()
+            {
+                return this.method.GetParent();
+            }
+
+            internal override MethodReference Resolve(ModuleDefinition module)
+            {
+                GenericInstanceMethod result = new GenericInstanceMethod(this.method.Resolve(module));
+                foreach (TypeSignature argument in this.arguments)
+                {
+                    result.GenericArguments.Add(argument.Resolve(module));
+                }
+                return result;
+            }
+
+            public override uint GetToken()
+            {
+                return 0;
+            }
+        }
+    }
+}
