@@ -729,12 +729,3 @@ namespace App.Codegen
         }
     }
 }
-namespace App.Semantics
-{
-    public class MetadataException : System.Exception
-    {
-        public MetadataException(string message) : base(message)
-        {
-        }
-    }
-}
