@@ -46,7 +46,7 @@ namespace Binary
 		/// Visit order is fixed: begin, header, streams, end; header and streams must be set first
 		/// or this throws.
 		/// </summary>
-		public void Accept(IMetadataVisitor visitor)
+		public void Accept(MetadataVisitor visitor)
 		{
 			visitor.BeginVisit(this);
 			header.Accept(visitor);
@@ -86,7 +86,7 @@ namespace Binary
 				Flags = 0;
 			}
 			
-			public void Accept(IMetadataVisitor visitor)
+			public void Accept(MetadataVisitor visitor)
 			{
 				visitor.VisitHeader(this);
 			}

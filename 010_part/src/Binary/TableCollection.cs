@@ -4,7 +4,7 @@ namespace Binary
     using System.Collections;
 
     /// <summary>
-    /// A fixed 45-slot store keyed by each table's TableIndex. Empty slots are null and are skipped
+    /// A fixed 45-slot store keyed by each table's Id. Empty slots are null and are skipped
     /// by Count, CopyTo and enumeration.
     /// </summary>
     public class TableCollection : TableNode, IEnumerable, ICollection
@@ -45,11 +45,11 @@ namespace Binary
         }
 
         /// <summary>
-        /// A table already held at the same TableIndex is replaced.
+        /// A table already held at the same Id is replaced.
         /// </summary>
         internal void Add(IMetadataTable aTable)
         {
-            this.fTables[aTable.TableIndex] = aTable;
+            this.fTables[aTable.Id] = aTable;
         }
 
         /// <summary>
@@ -57,12 +57,12 @@ namespace Binary
         /// </summary>
         public Boolean Contains(IMetadataTable aTable)
         {
-            return this.fTables[aTable.TableIndex] != null;
+            return this.fTables[aTable.Id] != null;
         }
 
         internal void Remove(IMetadataTable aTable)
         {
-            this.fTables[aTable.TableIndex] = null;
+            this.fTables[aTable.Id] = null;
         }
 
         public void CopyTo(Array aArray, Int32 aIndex)

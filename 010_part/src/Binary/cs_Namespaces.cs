@@ -4,7 +4,7 @@ namespace Binary
 	{
 		private MetadataContainer container;
 
-		private TableStream tables;
+		private TablesStream tables;
 
 		private NodeReader nodeReader;
 
@@ -12,7 +12,7 @@ namespace Binary
 
 		/// <summary>
 		/// Holds one row count per table index, from 0 to 44. Every slot starts at 0 and is only
-		/// set by VisitRoot. The size must cover the highest index read there, or assigning index
+		/// set by VisitTableCollection. The size must cover the highest index read there, or assigning index
 		/// 44 throws IndexOutOfRangeException.
 		/// </summary>
 		private int[] rowCounts = new int[45];
@@ -29,7 +29,7 @@ namespace Binary
 			// this visitor is alive and are handed out by GetReader.
 			this.reader = new System.IO.BinaryReader(new System.IO.MemoryStream(this.tables.Data));
 			// Reading starts at byte 24 of the table stream data, so the first row count is taken
-			// from there. Changing this offset shifts every count read in VisitRoot.
+			// from there. Changing this offset shifts every count read in VisitTableCollection.
 			this.reader.BaseStream.Position = 24;
 			// The node reader is created with this visitor, so it can reach the container, the
 			// reader and the row counts through the public getters.
@@ -43,20 +43,20 @@ namespace Binary
 
 		/// <summary>
 		/// Returns the shared reader itself, not a copy. Any read through it moves the same
-		/// position that VisitRoot and the node reader depend on.
+		/// position that VisitTableCollection and the node reader depend on.
 		/// </summary>
 		public System.IO.BinaryReader GetReader()
 		{
 			return this.reader;
 		}
 
-		public override INodeReader GetNodeReader()
+		public override RowVisitor GetRowVisitor()
 		{
 			return this.nodeReader;
 		}
 
 		/// <summary>
-		/// Only meaningful after VisitRoot has run; until then every index returns 0. An index
+		/// Only meaningful after VisitTableCollection has run; until then every index returns 0. An index
 		/// outside 0 to 44 throws IndexOutOfRangeException.
 		/// </summary>
 		public int GetNodeCount(int index)
@@ -68,9 +68,9 @@ namespace Binary
 		/// Each of these getters casts the table held at a fixed index to its node type. The cast
 		/// throws InvalidCastException if a different node type sits at that index.
 		/// </summary>
-		public Node32 GetNode32()
+		public AssemblyTable GetNode32()
 		{
-			return (Node32)this.tables[32];
+			return (AssemblyTable)this.tables[32];
 		}
 
 		public FieldContainer GetNode34()
@@ -289,7 +289,7 @@ namespace Binary
 		/// for absent tables, so the order of these blocks must match the reads. Moving one block
 		/// misassigns every count after it.
 		/// </summary>
-		public override void VisitRoot(NodeCollection root)
+		public override void VisitTableCollection(TableCollection root)
 		{
 			// An absent table adds no node and reads nothing, so its entry in rowCounts stays 0. A
 			// later Visit method for that index would then build an empty list.
@@ -477,7 +477,7 @@ namespace Binary
 			// and no node is added for them even if HasTable would report them.
 			if (this.tables.HasTable(32))
 			{
-				root.Add(new Node32());
+				root.Add(new AssemblyTable());
 				this.rowCounts[32] = this.reader.ReadInt32();
 			}
 
@@ -554,7 +554,7 @@ namespace Binary
 			}
 
 			// The check runs only after every count has been read. Bad counts are rejected before
-			// any Visit method sizes a RowList from them. The loop covers all 45 slots, including
+			// any Visit method sizes a RowCollection from them. The loop covers all 45 slots, including
 			// zeros left for absent tables, and zeros always pass.
 			for (int index = 0; index < this.rowCounts.Length; index++)
 			{
@@ -571,26 +571,26 @@ namespace Binary
 		}
 
 		/// <summary>
-		/// Each Visit method builds a list presized to the count from VisitRoot and fills it with
-		/// that many new, empty rows. Each relies on VisitRoot having run first. If it has not, the
+		/// Each Visit method builds a list presized to the count from VisitTableCollection and fills it with
+		/// that many new, empty rows. Each relies on VisitTableCollection having run first. If it has not, the
 		/// count is 0 and the list stays empty.
 		/// </summary>
-		public override void VisitNode32(Node32 node)
+		public override void VisitAssemblyTable(AssemblyTable node)
 		{
 			int count = this.rowCounts[32];
 			// Assigning a new list drops any rows the node held before, so visiting a node twice
 			// leaves only the fresh rows.
-			node.Items = new RowList(count);
+			node.Rows = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
-				node.Items.Add(new AssemblyDefRow());
+				node.Rows.Add(new AssemblyDefRow());
 			}
 		}
 
 		public override void VisitNode34(FieldContainer node)
 		{
 			int count = this.rowCounts[34];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new AssemblyOsRow());
@@ -600,7 +600,7 @@ namespace Binary
 		public override void VisitNode33(MethodContainer node)
 		{
 			int count = this.rowCounts[33];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ModuleRow());
@@ -610,7 +610,7 @@ namespace Binary
 		public override void VisitNode35(EventContainer node)
 		{
 			int count = this.rowCounts[35];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new MethodRow());
@@ -620,7 +620,7 @@ namespace Binary
 		public override void VisitNode37(PropertyContainer node)
 		{
 			int count = this.rowCounts[37];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new TypeRow());
@@ -630,7 +630,7 @@ namespace Binary
 		public override void VisitNode36(ParamContainer node)
 		{
 			int count = this.rowCounts[36];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ParamRow());
@@ -640,7 +640,7 @@ namespace Binary
 		public override void VisitNode15(Node15 node)
 		{
 			int count = this.rowCounts[15];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new EventRow());
@@ -650,7 +650,7 @@ namespace Binary
 		public override void VisitNode11(Node11 node)
 		{
 			int count = this.rowCounts[11];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new PropertyRow());
@@ -660,7 +660,7 @@ namespace Binary
 		public override void VisitNode12(Node12 node)
 		{
 			int count = this.rowCounts[12];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ConstantRow());
@@ -670,7 +670,7 @@ namespace Binary
 		public override void VisitNode14(Node14 node)
 		{
 			int count = this.rowCounts[14];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new AssemblyRow());
@@ -680,7 +680,7 @@ namespace Binary
 		public override void VisitNode20(Node20 node)
 		{
 			int count = this.rowCounts[20];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new InterfaceRow());
@@ -690,7 +690,7 @@ namespace Binary
 		public override void VisitNode18(Node18 node)
 		{
 			int count = this.rowCounts[18];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ExportRow());
@@ -700,7 +700,7 @@ namespace Binary
 		public override void VisitNode19(Node19 node)
 		{
 			int count = this.rowCounts[19];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new FileRow());
@@ -710,7 +710,7 @@ namespace Binary
 		public override void VisitNode39(Node39 node)
 		{
 			int count = this.rowCounts[39];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ResourceRow());
@@ -720,7 +720,7 @@ namespace Binary
 		public override void VisitNode4(Node4 node)
 		{
 			int count = this.rowCounts[4];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ModuleRefRow());
@@ -730,7 +730,7 @@ namespace Binary
 		public override void VisitNode16(Node16 node)
 		{
 			int count = this.rowCounts[16];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new MemberRefRow());
@@ -740,7 +740,7 @@ namespace Binary
 		public override void VisitNode13(Node13 node)
 		{
 			int count = this.rowCounts[13];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new MethodImplRow());
@@ -750,7 +750,7 @@ namespace Binary
 		public override void VisitNode3(Node3 node)
 		{
 			int count = this.rowCounts[3];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new FieldRow());
@@ -760,7 +760,7 @@ namespace Binary
 		public override void VisitNode29(Node29 node)
 		{
 			int count = this.rowCounts[29];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new StandAloneSigRow());
@@ -770,7 +770,7 @@ namespace Binary
 		public override void VisitNode38(EventMapContainer node)
 		{
 			int count = this.rowCounts[38];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new EventMapRow());
@@ -780,7 +780,7 @@ namespace Binary
 		public override void VisitNode42(FieldRvaContainer node)
 		{
 			int count = this.rowCounts[42];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new GenericParamRow());
@@ -790,7 +790,7 @@ namespace Binary
 		public override void VisitNode44(MethodSpecContainer node)
 		{
 			int count = this.rowCounts[44];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new MethodSpecRow());
@@ -800,7 +800,7 @@ namespace Binary
 		public override void VisitNode28(NestedClassContainer node)
 		{
 			int count = this.rowCounts[28];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new NestedRow());
@@ -810,7 +810,7 @@ namespace Binary
 		public override void VisitNode9(Node9 node)
 		{
 			int count = this.rowCounts[9];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new BlobRow());
@@ -820,7 +820,7 @@ namespace Binary
 		public override void VisitNode40(Node40 node)
 		{
 			int count = this.rowCounts[40];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new PropertyMapRow());
@@ -830,7 +830,7 @@ namespace Binary
 		public override void VisitNode10(Node10 node)
 		{
 			int count = this.rowCounts[10];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ImplMapRow());
@@ -840,7 +840,7 @@ namespace Binary
 		public override void VisitNode6(Node6 node)
 		{
 			int count = this.rowCounts[6];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new DeclSecurityRow());
@@ -850,7 +850,7 @@ namespace Binary
 		public override void VisitNode25(Node25 node)
 		{
 			int count = this.rowCounts[25];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new StringRow());
@@ -860,7 +860,7 @@ namespace Binary
 		public override void VisitNode5(Node5 node)
 		{
 			int count = this.rowCounts[5];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new GuidRow());
@@ -870,7 +870,7 @@ namespace Binary
 		public override void VisitNode24(Node24 node)
 		{
 			int count = this.rowCounts[24];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new CustomAttrRow());
@@ -880,7 +880,7 @@ namespace Binary
 		public override void VisitNode43(Node43 node)
 		{
 			int count = this.rowCounts[43];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new UserStringRow());
@@ -890,7 +890,7 @@ namespace Binary
 		public override void VisitNode0(Node0 node)
 		{
 			int count = this.rowCounts[0];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new TypeSpecRow());
@@ -900,7 +900,7 @@ namespace Binary
 		public override void VisitNode26(Node26 node)
 		{
 			int count = this.rowCounts[26];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new FieldRvaRow());
@@ -910,7 +910,7 @@ namespace Binary
 		public override void VisitNode41(Node41 node)
 		{
 			int count = this.rowCounts[41];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new AssemblyRefRow());
@@ -920,7 +920,7 @@ namespace Binary
 		public override void VisitNode8(Node8 node)
 		{
 			int count = this.rowCounts[8];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new FileRefRow());
@@ -930,7 +930,7 @@ namespace Binary
 		public override void VisitNode7(Node7 node)
 		{
 			int count = this.rowCounts[7];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ExportedTypeRow());
@@ -940,7 +940,7 @@ namespace Binary
 		public override void VisitNode23(Node23 node)
 		{
 			int count = this.rowCounts[23];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ManifestRow());
@@ -950,7 +950,7 @@ namespace Binary
 		public override void VisitNode21(Node21 node)
 		{
 			int count = this.rowCounts[21];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new SignatureRow());
@@ -960,7 +960,7 @@ namespace Binary
 		public override void VisitNode22(Node22 node)
 		{
 			int count = this.rowCounts[22];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new ConstantBlobRow());
@@ -970,7 +970,7 @@ namespace Binary
 		public override void VisitNode17(Node17 node)
 		{
 			int count = this.rowCounts[17];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new LocalRow());
@@ -980,7 +980,7 @@ namespace Binary
 		public override void VisitNode2(Node2 node)
 		{
 			int count = this.rowCounts[2];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new GenericConstraintRow());
@@ -990,7 +990,7 @@ namespace Binary
 		public override void VisitNode1(Node1 node)
 		{
 			int count = this.rowCounts[1];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new MethodDebugRow());
@@ -1000,7 +1000,7 @@ namespace Binary
 		public override void VisitNode27(Node27 node)
 		{
 			int count = this.rowCounts[27];
-			node.Items = new RowList(count);
+			node.Items = new RowCollection(count);
 			for (int index = 0; index < count; index++)
 			{
 				node.Items.Add(new TableRow());
@@ -1010,17 +1010,17 @@ namespace Binary
 
 	/// <summary>
 	/// Base for visitors over the table node tree. Every Visit method does nothing by default, so a
-	/// subclass overrides only the nodes it handles. Only GetNodeReader must be supplied.
+	/// subclass overrides only the nodes it handles. Only GetRowVisitor must be supplied.
 	/// </summary>
-	public abstract class NodeVisitorBase : NodeVisitor
+	public abstract class NodeVisitorBase : TableVisitor
 	{
-		public abstract INodeReader GetNodeReader();
+		public abstract RowVisitor GetRowVisitor();
 
-		public virtual void VisitRoot(NodeCollection root)
+		public virtual void VisitTableCollection(TableCollection root)
 		{
 		}
 
-		public virtual void VisitNode32(Node32 node)
+		public virtual void VisitAssemblyTable(AssemblyTable node)
 		{
 		}
 
@@ -1196,7 +1196,7 @@ namespace Binary
 		/// This hook does nothing by default. A subclass can override it to act once the root has
 		/// been handled.
 		/// </summary>
-		public virtual void LeaveRoot(NodeCollection root)
+		public virtual void EndVisitTableCollection(TableCollection root)
 		{
 		}
 
