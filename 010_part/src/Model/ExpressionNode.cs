@@ -25,13 +25,13 @@ namespace ڄ
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
-    public class NodePosition
+    public class SourcePosition
     {
         public int Line;
         public int Column;
         public string File;
 
-        public void Assign(NodePosition other)
+        public void Assign(SourcePosition other)
         {
             if (other == null || other == this) return;
             Line = other.Line;
@@ -45,10 +45,10 @@ namespace ڄ
     /// </summary>
     public abstract class ExpressionNode
     {
-        private readonly NodePosition position = new NodePosition();
+        private readonly SourcePosition position = new SourcePosition();
 
         public abstract ValueKind ValueKind { get; }
-        public NodePosition Position { get { return position; } }
+        public SourcePosition Position { get { return position; } }
     }
 
     /// <summary>An expression whose type is stored on the node.</summary>
