@@ -4,6 +4,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using Compiler;
+using Metadata;
+using ᅂ;
+
+namespace ڄ;
 
 public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	protected internal abstract void SetMessageTokPos(CompilerMessage message, SourceLocation location);
@@ -208,7 +213,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		this.Messages.Add(message);
 	}
 	
-	public ErrorMessage AddDiagnostic(SourceLocation location, ErrorCode code, string text) {
+	public ErrorMessage AddDiagnostic(SourceLocation location, OpCode code, string text) {
 		ErrorMessage message = new ErrorMessage();
 		message.ErrorCode = code;
 		this.SetMessageTokPos(message, location);
@@ -225,9 +230,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return !(Array.IndexOf(this.suppressedCodes, message.Code()) == -1);
 	}
 	
-	public RejectionMessage AddRejection(SourceLocation location, MessageId code, string text) {
-		RejectionMessage message = new RejectionMessage();
-		message.MessageId = code;
+	public ErrorMessage AddRejection(SourceLocation location, OpCode code, string text) {
+		ErrorMessage message = new ErrorMessage();
+		message.ErrorCode = code;
 		this.SetMessageTokPos(message, location);
 		message.Text = text;
 		// A suppressed rejection is neither recorded nor made fatal, but it is still returned to
@@ -241,8 +246,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return message;
 	}
 	
-	public WarningMessage AddWarning(SourceLocation location, NodeKind code, string text) {
-		WarningMessage message = new WarningMessage();
+	public CompilerWarning AddWarning(SourceLocation location, ElementType code, string text) {
+		CompilerWarning message = new CompilerWarning();
 		message.WarningKind = code;
 		this.SetMessageTokPos(message, location);
 		message.Text = text;
@@ -250,9 +255,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return message;
 	}
 	
-	public NoteMessage AddNote(SourceLocation location, SlotKind code, string text) {
-		NoteMessage message = new NoteMessage();
-		message.NoteKind = code;
+	public HintMessage AddNote(SourceLocation location, SignatureFlags code, string text) {
+		HintMessage message = new HintMessage();
+		message.Kind = code;
 		this.SetMessageTokPos(message, location);
 		message.Text = text;
 		this.AddMessage(message);
@@ -321,9 +326,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		// A mirror that already targets the same variable is reused, so repeated references share
 		// one local.
 		for (int i = 0; i < method.Locals.Count; i++) {
-			if (method.Locals[i].Resolution != null && CompilerHelpers.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
+			if (method.Locals[i].Resolution != null && TypeHelper.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
 				result = new ArgumentLoad();
-				result.Position.CopyFrom(expression.Position);
+				result.Position.Assign(expression.Position);
 				((ArgumentLoad)result).Index = i;
 				return result;
 			}
@@ -337,17 +342,17 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			for (int i = 0; i < method.GenericParameterCount; i++) {
 				genericParameters[i] = method.GetGenericParameter(i);
 			}
-			symbol.Type = base.InstantiateType((GenericInstance)null, genericParameters, symbol.Type);
+			symbol.Type = base.InstantiateGenerics((GenericInstance)null, genericParameters, symbol.Type);
 		}
 		symbol.Resolution = info;
 		if (expression.ValueKind == ValueKind.LocalVariable) {
 			ArgumentLoad local = expression as ArgumentLoad;
 			symbol.Initialize(scope.Locals[local.Index].SourceName, scope.Locals[local.Index].ResolvedFileName);
-			symbol.Position.CopyFrom(scope.Locals[local.Index].Position);
+			symbol.Position.Assign(scope.Locals[local.Index].Position);
 		} else {
 			ConstantHandle parameter = expression as ConstantHandle;
 			symbol.Initialize(scope.Parameters[parameter.Index].SourceName, scope.Parameters[parameter.Index].FileName);
-			symbol.Position.CopyFrom(scope.Parameters[parameter.Index].Position);
+			symbol.Position.Assign(scope.Parameters[parameter.Index].Position);
 		}
 		symbol.IsReadOnly = info.IsResolved;
 		info.IsAmbiguous = capture;
@@ -357,7 +362,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			symbol.Mode = PassingMode.Positional;
 		}
 		result = new ArgumentLoad();
-		result.Position.CopyFrom(expression.Position);
+		result.Position.Assign(expression.Position);
 		((ArgumentLoad)result).Index = method.Locals.Count - 1;
 		return result;
 	}
@@ -661,27 +666,27 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					return null;
 				}
 				if (value.ValueKind != ValueKind.Constant) {
-					this.AddDiagnostic(value, ErrorCode.ConstantExpected, "");
+					this.AddDiagnostic(value, OpCode.ConstantExpected, "");
 					return null;
 				}
 				ConstantExpression constant = value as ConstantExpression;
 				// Object-typed parameters (type code 18) need an explicit type tag before the
 				// value. A tagless value (type code 0) is rejected there.
 				if (signature.GetParameter(i).ParentScope.TypeCode == 18) {
-					if (!ValidatorBase.WriteTypeCode(stream, constant.Value.Type, constant.Value.TypeCode)) {
-						this.AddDiagnostic(value, ErrorCode.InvalidAttributeArgument, "");
+					if (!ValidatorBase.WriteTypeCode(stream, constant.Value.DeclaredType, constant.Value.Kind)) {
+						this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 						return null;
 					}
-					if (constant.Value.TypeCode == 0) {
-						this.AddDiagnostic(value, ErrorCode.InvalidAttributeArgument, "");
+					if (constant.Value.Kind == 0) {
+						this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 						return null;
 					}
-					CompilerHelpers.WriteValue(stream, constant.Value.Type, constant.Value);
+					TypeHelper.WriteValue(stream, constant.Value.DeclaredType, constant.Value);
 				} else {
-					CompilerHelpers.WriteValue(stream, signature.GetParameter(i).ParentScope, constant.Value);
+					TypeHelper.WriteValue(stream, signature.GetParameter(i).ParentScope, constant.Value);
 				}
 			} catch {
-				this.AddDiagnostic(value, ErrorCode.InvalidAttributeArgument, "");
+				this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 				return null;
 			}
 		}
@@ -697,11 +702,11 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	
 	private ExpressionNode FlattenArray(ArrayExpression array) {
 		ConstantExpression result = new ConstantExpression();
-		result.Position.CopyFrom(array.Position);
+		result.Position.Assign(array.Position);
 		result.Value = new ConstantData();
 		// Every level of a nested array becomes a constant with type code 202, holding its items
 		// as constants. A null or non-constant item stops the flattening.
-		result.Value.TypeCode = 202;
+		result.Value.Kind = 202;
 		result.Value.Redim(array.Count);
 		for (int i = 0; i < array.Count; i++) {
 			ExpressionNode item = array[i];
@@ -715,7 +720,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 			} else {
 				if (item.ValueKind != ValueKind.Constant) {
-					this.AddDiagnostic(item, ErrorCode.ConstantExpected, "");
+					this.AddDiagnostic(item, OpCode.ConstantExpected, "");
 					return null;
 				}
 			}
@@ -726,7 +731,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	
 	public bool WriteAssemblyEntry(AspectDeclaration aspect, Stream stream) {
 		if (aspect.Constructor == null || aspect.Constructor.DeclaringType == null) {
-			this.AddDiagnostic(aspect, ErrorCode.InvalidAttributeArgument, "");
+			this.AddDiagnostic(aspect, OpCode.InvalidAttributeArgument, "");
 			return false;
 		}
 		byte[] bytes;
@@ -737,15 +742,15 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			name = name + ", " + type.FullModule;
 		}
 		bytes = Encoding.UTF8.GetBytes(name);
-		CompilerHelpers.WriteCompressedLength(stream, bytes.Length);
+		TypeHelper.WriteCompressedLength(stream, bytes.Length);
 		stream.Write(bytes, 0, bytes.Length);
 		// The body is built separately so its byte length can be written as a prefix before it.
 		MemoryStream body = new MemoryStream();
-		CompilerHelpers.WriteCompressedLength(body, aspect.Arguments.Count);
+		TypeHelper.WriteCompressedLength(body, aspect.Arguments.Count);
 		if (!this.WriteAttributes(aspect.Arguments, body)) {
 			return false;
 		}
-		CompilerHelpers.WriteCompressedLength(stream, (int)body.Length);
+		TypeHelper.WriteCompressedLength(stream, (int)body.Length);
 		body.Position = 0;
 		body.WriteTo(stream);
 		return true;
@@ -761,14 +766,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			} else {
 				stream.WriteByte(Convert.ToByte('T'));
 			}
-			if (!ValidatorBase.WriteTypeCode(stream, ((ConstantExpression)argument.Value).Value.Type, ((ConstantExpression)argument.Value).Value.TypeCode)) {
-				this.AddDiagnostic(argument.Value, ErrorCode.InvalidAttributeArgument, "");
+			if (!ValidatorBase.WriteTypeCode(stream, ((ConstantExpression)argument.Value).Value.DeclaredType, ((ConstantExpression)argument.Value).Value.Kind)) {
+				this.AddDiagnostic(argument.Value, OpCode.InvalidAttributeArgument, "");
 				return false;
 			}
 			byte[] name = Encoding.UTF8.GetBytes(argument.RawName);
-			CompilerHelpers.WriteCompressedLength(stream, name.Length);
+			TypeHelper.WriteCompressedLength(stream, name.Length);
 			stream.Write(name, 0, name.Length);
-			CompilerHelpers.WriteValue(stream, ((ConstantExpression)argument.Value).Value.Type, ((ConstantExpression)argument.Value).Value);
+			TypeHelper.WriteValue(stream, ((ConstantExpression)argument.Value).Value.DeclaredType, ((ConstantExpression)argument.Value).Value);
 		}
 		return true;
 	}
@@ -787,7 +792,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				name = name + "," + type.FullModule;
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(name);
-			CompilerHelpers.WriteCompressedLength(stream, bytes.Length);
+			TypeHelper.WriteCompressedLength(stream, bytes.Length);
 			stream.Write(bytes, 0, bytes.Length);
 		} else {
 			// Type code 0 writes nothing. Type codes 1 to 13 map to tag 2 to 14, swapping each
@@ -844,9 +849,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return true;
 	}
 	
-	internal ResolveResult BindBinaryOperator(BindingScope scope, ExpressionNode left, ExpressionNode right, ref ExpressionNode result, BinaryOperatorKind op) {
-		TypeReference leftType = this.GetArgumentType(scope.Context, left);
-		TypeReference rightType = this.GetArgumentType(scope.Context, right);
+	internal ResolveResult BindBinaryOperator(ResolutionContext scope, ExpressionNode left, ExpressionNode right, ref ExpressionNode result, OperatorKind op) {
+		TypeReference leftType = this.GetArgumentType(scope.ContextReference, left);
+		TypeReference rightType = this.GetArgumentType(scope.ContextReference, right);
 		bool lifted = false;
 		while (leftType != null && leftType.Kind == TypeKind.Modified) {
 			leftType = leftType.ModActualType;
@@ -863,9 +868,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			lifted = true;
 		}
 		if (leftType == null) {
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
-		MethodCandidateList candidates = new MethodCandidateList();
+		MethodList candidates = new MethodList();
 		// A chain such as a+b+c on CommonNumericType is folded into one call. The call takes up to
 		// four operands directly; from the fifth on they are packed into a single array argument,
 		// e.g. five operands become one array of five.
@@ -885,7 +890,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				chainedArguments.Add().Value = right;
 			} else {
 				ArrayExpression newArray = new ArrayExpression();
-				newArray.Position.CopyFrom(chainedCall.Arguments[0].Value.Position);
+				newArray.Position.Assign(chainedCall.Arguments[0].Value.Position);
 				for (int i = 0; i < chainedCall.Arguments.Count; i++) {
 					newArray.Add(chainedCall.Arguments[i].Value);
 				}
@@ -895,7 +900,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// Only overloads whose parameter count matches the folded argument count stay in the
 			// candidate list.
 			for (int i = candidates.Count - 1; i >= 0; i--) {
-				if (candidates.GetMethod(i).ParameterCount != chainedArguments.Count) {
+				if (candidates.GetItem(i).ParameterCount != chainedArguments.Count) {
 					candidates.RemoveAt(i);
 				}
 			}
@@ -906,12 +911,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					chainedCall.Arguments.Add(chainedArguments[i].Value, null, PassingMode.Positional);
 				}
 				chainedCall.Arguments.Order = null;
-				chainedCall.Method = candidates.GetMethod(0);
+				chainedCall.Method = candidates.GetItem(0);
 				for (int i = 0; i < chainedCall.Arguments.Count; i++) {
-					chainedCall.Arguments[i].Type = this.InstantiateType(leftType, chainedCall.Arguments.Types, chainedCall.Method.GetParameter(i).ParentScope);
+					chainedCall.Arguments[i].Type = this.InstantiateGenerics(leftType, chainedCall.Arguments.Types, chainedCall.Method.GetParameter(i).ParentScope);
 				}
-				chainedCall.ResultType = this.InstantiateType(leftType, chainedCall.Arguments.Types, candidates.GetMethod(0).ReturnValue.ParentScope);
-				chainedCall.OwnerType = this.GetOwnerType(leftType, candidates.GetMethod(0));
+				chainedCall.ResolvedType = this.InstantiateGenerics(leftType, chainedCall.Arguments.Types, candidates.GetItem(0).ReturnValue.ParentScope);
+				chainedCall.OwnerType = this.GetOwnerType(leftType, candidates.GetItem(0));
 				((BinaryNode)result).Left = chainedCall.Expression;
 				chainedCall.Expression = result;
 				result = chainedCall;
@@ -935,35 +940,35 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				// A lifted == or != keeps the binary node, typed CharType, instead of calling the
 				// user operator.
 				if (lifted) {
-					if (op == BinaryOperatorKind.NotEqual || op == BinaryOperatorKind.Equal) {
+					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
 						if (result != null && result.ValueKind == ValueKind.BinaryOperator) {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
 							result = new BinaryNode(left, right, this.CharType, op);
-							result.Position.CopyFrom(left.Position);
+							result.Position.Assign(left.Position);
 						}
 						return ResolveResult.Resolved;
 					}
 				}
 				CallNode leftCall = new CallNode(leftOperands);
-				leftCall.Position.CopyFrom(left.Position);
-				leftCall.Method = candidates.GetMethod(0);
+				leftCall.Position.Assign(left.Position);
+				leftCall.Method = candidates.GetItem(0);
 				for (int i = 0; i < leftCall.Arguments.Count; i++) {
-					leftCall.Arguments[i].Type = this.InstantiateType(leftType, leftCall.Arguments.Types, leftCall.Method.GetParameter(i).ParentScope);
+					leftCall.Arguments[i].Type = this.InstantiateGenerics(leftType, leftCall.Arguments.Types, leftCall.Method.GetParameter(i).ParentScope);
 				}
 				if (lifted) {
-					leftCall.CallKind = CallKind.Lifted;
+					leftCall.Kind = CallKind.Lifted;
 				} else {
-					leftCall.CallKind = CallKind.Direct;
+					leftCall.Kind = CallKind.Direct;
 				}
 				leftCall.Instance = null;
-				leftCall.ResultType = this.InstantiateType(leftType, leftCall.Arguments.Types, candidates.GetMethod(0).ReturnValue.ParentScope);
+				leftCall.ResolvedType = this.InstantiateGenerics(leftType, leftCall.Arguments.Types, candidates.GetItem(0).ReturnValue.ParentScope);
 				// A lifted operator that returns a non-nullable value type gets its result wrapped
 				// as nullable, so a null operand can give a null result.
-				if (lifted && leftCall.ResultType != null && leftCall.ResultType.IsValueType && !leftCall.ResultType.IsNullable) {
-					leftCall.ResultType = new NullableType(this, this.NullableTypeMarker, leftCall.ResultType);
+				if (lifted && leftCall.ResolvedType != null && leftCall.ResolvedType.IsValueType && !leftCall.ResolvedType.IsNullable) {
+					leftCall.ResolvedType = new NullableType(this, this.NullableTypeMarker, leftCall.ResolvedType);
 				}
-				leftCall.OwnerType = this.GetOwnerType(leftType, candidates.GetMethod(0));
+				leftCall.OwnerType = this.GetOwnerType(leftType, candidates.GetItem(0));
 				leftCall.Expression = result;
 				result = leftCall;
 				ValidatorBase.ApplyArgumentConversions(this, scope, leftType, leftCall.Arguments.Types, leftCall);
@@ -974,7 +979,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		// with the same operands in the same order.
 		candidates.Clear();
 		if (rightType == null) {
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
 		rightType.GetBinOperators(op, candidates);
 		if (candidates.Count != 0) {
@@ -987,64 +992,64 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			scope.Flags = rightSavedFlags;
 			if (candidates.Count != 0) {
 				if (lifted) {
-					if (op == BinaryOperatorKind.NotEqual || op == BinaryOperatorKind.Equal) {
+					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
 						if (result != null && result.ValueKind == ValueKind.BinaryOperator) {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
 							result = new BinaryNode(left, right, this.CharType, op);
-							result.Position.CopyFrom(left.Position);
+							result.Position.Assign(left.Position);
 						}
 						return ResolveResult.Resolved;
 					}
 				}
 				CallNode rightCall = new CallNode(rightOperands);
-				rightCall.Position.CopyFrom(left.Position);
-				rightCall.Method = candidates.GetMethod(0);
+				rightCall.Position.Assign(left.Position);
+				rightCall.Method = candidates.GetItem(0);
 				for (int i = 0; i < rightCall.Arguments.Count; i++) {
-					rightCall.Arguments[i].Type = this.InstantiateType(rightType, rightCall.Arguments.Types, rightCall.Method.GetParameter(i).ParentScope);
+					rightCall.Arguments[i].Type = this.InstantiateGenerics(rightType, rightCall.Arguments.Types, rightCall.Method.GetParameter(i).ParentScope);
 				}
 				if (lifted) {
-					rightCall.CallKind = CallKind.Lifted;
+					rightCall.Kind = CallKind.Lifted;
 				} else {
-					rightCall.CallKind = CallKind.Direct;
+					rightCall.Kind = CallKind.Direct;
 				}
 				rightCall.Instance = null;
-				rightCall.ResultType = this.InstantiateType(rightType, rightCall.Arguments.Types, candidates.GetMethod(0).ReturnValue.ParentScope);
+				rightCall.ResolvedType = this.InstantiateGenerics(rightType, rightCall.Arguments.Types, candidates.GetItem(0).ReturnValue.ParentScope);
 				// Unlike the left-type path, this path leaves equality results unwrapped when
 				// lifted.
-				if (lifted && rightCall.ResultType != null && rightCall.ResultType.IsValueType && !rightCall.ResultType.IsNullable && op != BinaryOperatorKind.NotEqual && op != BinaryOperatorKind.Equal) {
-					rightCall.ResultType = new NullableType(this, this.NullableTypeMarker, rightCall.ResultType);
+				if (lifted && rightCall.ResolvedType != null && rightCall.ResolvedType.IsValueType && !rightCall.ResolvedType.IsNullable && op != OperatorKind.NotEqual && op != OperatorKind.Equal) {
+					rightCall.ResolvedType = new NullableType(this, this.NullableTypeMarker, rightCall.ResolvedType);
 				}
-				rightCall.OwnerType = this.GetOwnerType(rightType, candidates.GetMethod(0));
+				rightCall.OwnerType = this.GetOwnerType(rightType, candidates.GetItem(0));
 				rightCall.Expression = result;
 				ValidatorBase.ApplyArgumentConversions(this, scope, rightType, rightCall.Arguments.Types, rightCall);
 				result = rightCall;
 				return ResolveResult.Resolved;
 			}
 		}
-		return ResolveResult.NotFound;
+		return ResolveResult.None;
 	}
 	
 	public ExpressionNode BindDelegateInvoke(DisplayContext context, ExpressionNode target, TypeReference delegateType) {
-		MethodCandidateList methods = new MethodCandidateList();
+		MethodList methods = new MethodList();
 		// Returns null when the delegate type has no INVOKE method. Otherwise the call is virtual,
 		// and the target serves as both instance and expression.
-		delegateType.GetMethods(CompilerHelpers.GetTypeRelation(context, delegateType, false), "INVOKE", methods);
+		delegateType.GetMethods(TypeHelper.GetTypeRelation(context, delegateType, false), "INVOKE", methods);
 		if (methods.Count == 0) {
 			return null;
 		}
 		CallNode call = new CallNode();
-		call.Method = methods.GetMethod(0);
-		call.CallKind = CallKind.Virtual;
+		call.Method = methods.GetItem(0);
+		call.Kind = CallKind.Virtual;
 		call.Instance = target;
 		call.Expression = target;
 		call.OwnerType = delegateType;
-		call.ResultType = this.InstantiateType(delegateType, call.Method.ReturnValue.ParentScope);
+		call.ResolvedType = this.InstantiateGenerics(delegateType, call.Method.ReturnValue.ParentScope);
 		return call;
 	}
 	
-	internal ResolveResult BindUnaryOperator(BindingScope scope, TypeReference targetType, ExpressionNode operand, ref ExpressionNode result, UnaryOperatorKind op) {
-		TypeReference operandType = this.GetArgumentType(scope.Context, operand);
+	internal ResolveResult BindUnaryOperator(ResolutionContext scope, TypeReference targetType, ExpressionNode operand, ref ExpressionNode result, OperatorKind op) {
+		TypeReference operandType = this.GetArgumentType(scope.ContextReference, operand);
 		bool lifted = false;
 		while (operandType != null && operandType.Kind == TypeKind.Modified) {
 			operandType = operandType.ModActualType;
@@ -1061,12 +1066,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 			}
 		}
-		if (op == UnaryOperatorKind.Explicit || op == UnaryOperatorKind.Implicit) {
-			MethodCandidateList conversions = new MethodCandidateList();
+		if (op == OperatorKind.Explicit || op == OperatorKind.Implicit) {
+			MethodList conversions = new MethodList();
 			if (targetType != null) {
 				targetType.GetUnOperators(op, conversions);
-				if (op == UnaryOperatorKind.Explicit) {
-					targetType.GetUnOperators(UnaryOperatorKind.Implicit, conversions);
+				if (op == OperatorKind.Explicit) {
+					targetType.GetUnOperators(OperatorKind.Implicit, conversions);
 				}
 			}
 			// Candidates below targetCount come from the target type and the rest from the operand
@@ -1074,18 +1079,18 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			int targetCount = conversions.Count;
 			if (operandType != null) {
 				operandType.GetUnOperators(op, conversions);
-				if (op == UnaryOperatorKind.Explicit) {
-					operandType.GetUnOperators(UnaryOperatorKind.Implicit, conversions);
+				if (op == OperatorKind.Explicit) {
+					operandType.GetUnOperators(OperatorKind.Implicit, conversions);
 				}
 			}
 			int[] costs = new int[conversions.Count];
 			bool found = false;
 			for (int i = conversions.Count - 1; i >= 0; i--) {
-				MethodSymbol conversion = conversions.GetMethod(i);
+				MethodSymbol conversion = conversions.GetItem(i);
 				TypeReference owner = i >= targetCount ? operandType : targetType;
-				if (this.IsAssignable(targetType, base.InstantiateType(owner, null, conversion.ReturnValue.ParentScope))) {
-					if (this.IsAssignable(base.InstantiateType(owner, null, conversion.GetParameter(0).ParentScope), operandType)) {
-						costs[i] = this.GetConversionCost(base.InstantiateType(owner, null, conversion.GetParameter(0).ParentScope), operandType, null) + this.GetConversionCost(targetType, base.InstantiateType(owner, null, conversion.ReturnValue.ParentScope), null);
+				if (this.IsAssignable(targetType, base.InstantiateGenerics(owner, null, conversion.ReturnValue.ParentScope))) {
+					if (this.IsAssignable(base.InstantiateGenerics(owner, null, conversion.GetParameter(0).ParentScope), operandType)) {
+						costs[i] = this.GetConversionCost(base.InstantiateGenerics(owner, null, conversion.GetParameter(0).ParentScope), operandType, null) + this.GetConversionCost(targetType, base.InstantiateGenerics(owner, null, conversion.ReturnValue.ParentScope), null);
 						found = true;
 						// A negative total cost means an unknown step. It is set to 65536 so it
 						// still counts as viable but loses to any costed route.
@@ -1113,33 +1118,33 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					}
 				}
 				CallNode conversionCall = new CallNode();
-				conversionCall.Position.CopyFrom(result.Position);
+				conversionCall.Position.Assign(result.Position);
 				ArgumentSlot slot = conversionCall.Arguments.Add();
-				conversionCall.Method = conversions.GetMethod(best);
+				conversionCall.Method = conversions.GetItem(best);
 				conversionCall.OwnerType = best >= targetCount ? operandType : targetType;
 				// This check comes after OwnerType is set, so a null method still leaves the call
 				// node partly filled before returning.
 				if (conversionCall.Method == null) {
-					return ResolveResult.NotFound;
+					return ResolveResult.None;
 				}
-				slot.Type = base.InstantiateType(best >= targetCount ? operandType : targetType, null, conversionCall.Method.GetParameter(0).ParentScope);
+				slot.Type = base.InstantiateGenerics(best >= targetCount ? operandType : targetType, null, conversionCall.Method.GetParameter(0).ParentScope);
 				slot.Value = result;
-				conversionCall.ResultType = base.InstantiateType(best >= targetCount ? operandType : targetType, null, conversionCall.Method.ReturnValue.ParentScope);
+				conversionCall.ResolvedType = base.InstantiateGenerics(best >= targetCount ? operandType : targetType, null, conversionCall.Method.ReturnValue.ParentScope);
 				if (lifted) {
-					conversionCall.CallKind = CallKind.Lifted;
-					if (conversionCall.ResultType != null && conversionCall.ResultType.IsValueType && !conversionCall.ResultType.IsNullable) {
-						conversionCall.ResultType = new NullableType(this, this.NullableTypeMarker, conversionCall.ResultType);
+					conversionCall.Kind = CallKind.Lifted;
+					if (conversionCall.ResolvedType != null && conversionCall.ResolvedType.IsValueType && !conversionCall.ResolvedType.IsNullable) {
+						conversionCall.ResolvedType = new NullableType(this, this.NullableTypeMarker, conversionCall.ResolvedType);
 					}
 				}
 				result = conversionCall;
 				return ResolveResult.Resolved;
 			}
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
 		if (operandType == null) {
-			return ResolveResult.NotFound;
+			return ResolveResult.None;
 		}
-		MethodCandidateList operators = new MethodCandidateList();
+		MethodList operators = new MethodList();
 		operandType.GetUnOperators(op, operators);
 		ArgumentList operands = new ArgumentList();
 		TypeReference ownerType = null;
@@ -1163,7 +1168,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				scope.Flags = targetSavedFlags;
 			}
 			if (operators.Count == 0) {
-				return ResolveResult.NotFound;
+				return ResolveResult.None;
 			} else {
 				ownerType = targetType;
 			}
@@ -1171,27 +1176,27 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			ownerType = operandType;
 		}
 		CallNode call = new CallNode(operands);
-		call.Position.CopyFrom(operand.Position);
-		call.Method = operators.GetMethod(0);
+		call.Position.Assign(operand.Position);
+		call.Method = operators.GetItem(0);
 		call.OwnerType = ownerType;
 		for (int i = 0; i < call.Arguments.Count; i++) {
-			call.Arguments[i].Type = this.InstantiateType(call.OwnerType, call.Method.GetParameter(i).ParentScope);
+			call.Arguments[i].Type = this.InstantiateGenerics(call.OwnerType, call.Method.GetParameter(i).ParentScope);
 		}
-		call.CallKind = CallKind.Direct;
+		call.Kind = CallKind.Direct;
 		call.Instance = null;
-		call.ResultType = this.InstantiateType(call.OwnerType, operators.GetMethod(0).ReturnValue.ParentScope);
+		call.ResolvedType = this.InstantiateGenerics(call.OwnerType, operators.GetItem(0).ReturnValue.ParentScope);
 		call.Expression = result;
 		if (lifted) {
-			call.CallKind = CallKind.Lifted;
-			if (call.ResultType != null && call.ResultType.IsValueType && !call.ResultType.IsNullable) {
-				call.ResultType = new NullableType(this, this.NullableTypeMarker, call.ResultType);
+			call.Kind = CallKind.Lifted;
+			if (call.ResolvedType != null && call.ResolvedType.IsValueType && !call.ResolvedType.IsNullable) {
+				call.ResolvedType = new NullableType(this, this.NullableTypeMarker, call.ResolvedType);
 			}
 		}
 		result = call;
 		return ResolveResult.Resolved;
 	}
 	
-	protected internal void ResolveOverloads(SourceLocation location, string name, BindingScope scope, MethodCandidateList candidates, ArgumentList arguments) {
+	protected internal void ResolveOverloads(SourceLocation location, string name, ResolutionContext scope, MethodList candidates, ArgumentList arguments) {
 		this.FindBestMatch(location, name, scope, null, candidates, arguments);
 	}
 	
@@ -1210,12 +1215,12 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				if (binary == null) {
 					binary = ((ConstantExpression)value).Expression as BinaryNode;
 				}
-				if (binary == null || binary.Operator != BinaryOperatorKind.Divide) {
+				if (binary == null || binary.Operator != OperatorKind.Divide) {
 					return value;
 				}
 				leftType = this.GetArgumentType(context, binary.Left);
 				rightType = this.GetArgumentType(context, binary.Right);
-				if (leftType == null || rightType == null || !CompilerHelpers.IsIntegerType(leftType.TypeCode) || !CompilerHelpers.IsIntegerType(rightType.TypeCode)) {
+				if (leftType == null || rightType == null || !TypeHelper.IsIntegerType(leftType.TypeCode) || !TypeHelper.IsIntegerType(rightType.TypeCode)) {
 					return value;
 				}
 				this.AddRejection(binary, MessageId.IntegerDivision, "");
@@ -1231,8 +1236,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		if (type.IsIntegerRange) {
 			// A subrange constant must lie within Low..High inclusive; otherwise the error text is
 			// "value|low|high" and null is returned, e.g. 12 against 1..10 gives "12|1|10".
-			if (constant.Value.Int64Value < type.Low || constant.Value.Int64Value > type.High) {
-				this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, constant.Value.Int64Value.ToString() + "|" + type.Low + "|" + type.High);
+			if (constant.Value.AsInt64 < type.Low || constant.Value.AsInt64 > type.High) {
+				this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, constant.Value.AsInt64.ToString() + "|" + type.Low + "|" + type.High);
 				return null;
 			}
 			constant.Value = ConstantData.CloneAs(constant.Value, ((IntegerSubrangeType)type).SubType);
@@ -1240,14 +1245,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		}
 		// Unknown (-1) or object (18) type codes on either side, or an exact type-code match, need
 		// no range check or conversion, so the node is returned untouched.
-		if (type.TypeCode == -1 || constant.Value.TypeCode == -1 || type.TypeCode == 18 || constant.Value.TypeCode == 18 || constant.Value.TypeCode == type.TypeCode) {
+		if (type.TypeCode == -1 || constant.Value.Kind == -1 || type.TypeCode == 18 || constant.Value.Kind == 18 || constant.Value.Kind == type.TypeCode) {
 			return value;
 		}
 		outOfRange = false;
 		try {
 			switch (type.TypeCode) {
 				case 4:
-					if (constant.Value.Int64Value < 0L || constant.Value.Int64Value > 255L) {
+					if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 > 255L) {
 						outOfRange = true;
 					}
 					break;
@@ -1256,57 +1261,57 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					// is accepted here instead of -128..127; the same widening applies to the 16-
 					// and 32-bit cases below.
 					if (constant.Value.IsFrozen) {
-						if (constant.Value.Int64Value < -128L || constant.Value.Int64Value > 255L) {
+						if (constant.Value.AsInt64 < -128L || constant.Value.AsInt64 > 255L) {
 							outOfRange = true;
 						}
-					} else if (constant.Value.Int64Value < -128L || constant.Value.Int64Value > 127L) {
+					} else if (constant.Value.AsInt64 < -128L || constant.Value.AsInt64 > 127L) {
 						outOfRange = true;
 					}
 					break;
 				case 5:
 					if (constant.Value.IsFrozen) {
-						if (constant.Value.Int64Value < -32768L || constant.Value.Int64Value > 65535L) {
+						if (constant.Value.AsInt64 < -32768L || constant.Value.AsInt64 > 65535L) {
 							outOfRange = true;
 						}
-					} else if (constant.Value.Int64Value < -32768L || constant.Value.Int64Value > 32767L) {
+					} else if (constant.Value.AsInt64 < -32768L || constant.Value.AsInt64 > 32767L) {
 						outOfRange = true;
 					}
 					break;
 				case 7:
 					if (constant.Value.IsFrozen) {
-						if (constant.Value.Int64Value < -2147483648L || constant.Value.Int64Value > 4294967295L) {
+						if (constant.Value.AsInt64 < -2147483648L || constant.Value.AsInt64 > 4294967295L) {
 							outOfRange = true;
 						}
-					} else if (constant.Value.Int64Value < -2147483648L || constant.Value.Int64Value > 2147483647L) {
+					} else if (constant.Value.AsInt64 < -2147483648L || constant.Value.AsInt64 > 2147483647L) {
 						outOfRange = true;
 					}
 					break;
 				case 9:
 					// Only an unfrozen value of type code 10 above 9223372036854775807 is rejected
 					// here; every other source is taken as fitting.
-					if (!constant.Value.IsFrozen && constant.Value.TypeCode == 10 && constant.Value.UInt64Value > 9223372036854775807ul) {
+					if (!constant.Value.IsFrozen && constant.Value.Kind == 10 && constant.Value.AsUInt64 > 9223372036854775807ul) {
 						outOfRange = true;
 					}
 					break;
 				case 6:
-					if (constant.Value.Int64Value < 0L || constant.Value.Int64Value > 65535L) {
+					if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 > 65535L) {
 						outOfRange = true;
 					}
 					break;
 				case 8:
-					if (constant.Value.Int64Value < 0L || constant.Value.Int64Value > 4294967295L) {
+					if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 > 4294967295L) {
 						outOfRange = true;
 					}
 					break;
 				case 10:
 					// Only a negative value of type code 9 is rejected for this target; other
 					// sources pass without a bounds check.
-					if (constant.Value.TypeCode == 9 && constant.Value.Int64Value < 0L) {
+					if (constant.Value.Kind == 9 && constant.Value.AsInt64 < 0L) {
 						outOfRange = true;
 					}
 					break;
 				case 11:
-					if (constant.Value.DoubleValue < -3.4028234663852886e+38 || constant.Value.DoubleValue > 3.4028234663852886e+38) {
+					if (constant.Value.AsDouble < -3.4028234663852886e+38 || constant.Value.AsDouble > 3.4028234663852886e+38) {
 						outOfRange = true;
 					}
 					break;
@@ -1319,46 +1324,46 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// DoubleValue with invariant culture, type codes 10 and 16 as unsigned 64-bit, and the
 			// rest as Int64.
 			if (constant.Value.IsSigned) {
-				double number = constant.Value.DoubleValue;
+				double number = constant.Value.AsDouble;
 				text = number.ToString(CultureInfo.InvariantCulture);
-			} else if (constant.Value.TypeCode == 10 || constant.Value.TypeCode == 16) {
-				text = constant.Value.UInt64Value.ToString();
+			} else if (constant.Value.Kind == 10 || constant.Value.Kind == 16) {
+				text = constant.Value.AsUInt64.ToString();
 			} else {
-				text = constant.Value.Int64Value.ToString();
+				text = constant.Value.AsInt64.ToString();
 			}
 			// Each diagnostic carries "value|min|max" for the target; for example 300 into type
 			// code 4 gives "300|0|255". Type codes without a case here fall through, and the value
 			// is still converted below.
 			switch (type.TypeCode) {
 				case 4:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (byte)0 + "|" + (byte)255);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (byte)0 + "|" + (byte)255);
 					return null;
 				case 3:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (sbyte)(-128) + "|" + (sbyte)127);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (sbyte)(-128) + "|" + (sbyte)127);
 					return null;
 				case 5:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (short)(-32768) + "|" + (short)32767);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (short)(-32768) + "|" + (short)32767);
 					return null;
 				case 7:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + int.MinValue + "|" + int.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + int.MinValue + "|" + int.MaxValue);
 					return null;
 				case 9:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + long.MinValue + "|" + long.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + long.MinValue + "|" + long.MaxValue);
 					return null;
 				case 6:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + (ushort)0 + "|" + (ushort)65535);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + (ushort)0 + "|" + (ushort)65535);
 					return null;
 				case 8:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + 0u + "|" + uint.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + 0u + "|" + uint.MaxValue);
 					return null;
 				case 10:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + 0ul + "|" + ulong.MaxValue);
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + 0ul + "|" + ulong.MaxValue);
 					return null;
 				case 11:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + float.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + float.MaxValue.ToString(CultureInfo.InvariantCulture));
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + float.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + float.MaxValue.ToString(CultureInfo.InvariantCulture));
 					return null;
 				case 12:
-					this.AddDiagnostic(constant, ErrorCode.ConstantOutOfRange, text + "|" + double.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + double.MaxValue.ToString(CultureInfo.InvariantCulture));
+					this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, text + "|" + double.MinValue.ToString(CultureInfo.InvariantCulture) + "|" + double.MaxValue.ToString(CultureInfo.InvariantCulture));
 					return null;
 			}
 		}
@@ -1370,21 +1375,21 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		return value;
 	}
 	
-	internal static void ApplyArgumentConversions(ValidatorBase validator, BindingScope scope, TypeReference ownerType, IList<TypeReference> typeArguments, CallNode call) {
+	internal static void ApplyArgumentConversions(ValidatorBase validator, ResolutionContext scope, TypeReference ownerType, IList<TypeReference> typeArguments, CallNode call) {
 		// Without an Order map, argument i binds to parameter i. With one, Order[i] names the
 		// parameter. Only the reordered path marks the run fatal when a conversion returns null.
 		if (call.Arguments.Order == null) {
 			for (int i = 0; i < call.Arguments.Count; i++) {
 				call.Arguments[i].Mode = call.Method.GetParameter(i).Mode;
-				call.Arguments[i].Type = validator.InstantiateType(ownerType, typeArguments, call.Method.GetParameter(i).ParentScope);
-				call.Arguments[i].Value = validator.ConvertConstantToType(scope.Context, call.Arguments[i].Value, call.Arguments[i].Type);
+				call.Arguments[i].Type = validator.InstantiateGenerics(ownerType, typeArguments, call.Method.GetParameter(i).ParentScope);
+				call.Arguments[i].Value = validator.ConvertConstantToType(scope.ContextReference, call.Arguments[i].Value, call.Arguments[i].Type);
 			}
 			return;
 		}
 		for (int i = 0; i < call.Arguments.Count; i++) {
 			call.Arguments[i].Mode = call.Method.GetParameter(call.Arguments.Order[i]).Mode;
-			call.Arguments[i].Type = validator.InstantiateType(ownerType, typeArguments, call.Method.GetParameter(call.Arguments.Order[i]).ParentScope);
-			call.Arguments[i].Value = validator.ConvertConstantToType(scope.Context, call.Arguments[i].Value, call.Arguments[i].Type);
+			call.Arguments[i].Type = validator.InstantiateGenerics(ownerType, typeArguments, call.Method.GetParameter(call.Arguments.Order[i]).ParentScope);
+			call.Arguments[i].Value = validator.ConvertConstantToType(scope.ContextReference, call.Arguments[i].Value, call.Arguments[i].Type);
 			// ConvertConstantToType returns null after reporting an out-of-range constant.
 			if (call.Arguments[i].Value == null) {
 				validator.HasFatalError = true;
