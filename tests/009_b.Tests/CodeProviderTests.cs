@@ -1,0 +1,82 @@
+using System;
+using System.CodeDom;
+using System.CodeDom.Compiler;
+using System.IO;
+using System.Reflection;
+using BranoMex.Prirara.CodeDom;
+using Xunit;
+
+namespace Tests009
+{
+  public class CodeProviderTests
+  {
+    private static string Generate(CodeNamespace aNamespace)
+    {
+      var lWriter = new StringWriter();
+      new PriraraCodeProvider().GenerateCodeFromNamespace(aNamespace, lWriter, new CodeGeneratorOptions { IndentString = "  " });
+      return lWriter.ToString().Replace("\r\n", "\n");
+    }
+
+    private static CodeNamespace CounterUnit()
+    {
+      var lType = new CodeTypeDeclaration("Counter") { IsClass = true, TypeAttributes = TypeAttributes.Public };
+      lType.Members.Add(new CodeMemberField(typeof(int), "fCount"));
+      var lMethod = new CodeMemberMethod { Name = "Add", ReturnType = new CodeTypeReference("Int32"), Attributes = MemberAttributes.Public | MemberAttributes.Final };
+      lMethod.Parameters.Add(new CodeParameterDeclarationExpression("Int32", "aValue"));
+      var lField = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "fCount");
+      lMethod.Statements.Add(new CodeAssignStatement(lField, new CodeBinaryOperatorExpression(lField, CodeBinaryOperatorType.Add, new CodeArgumentReferenceExpression("aValue"))));
+      lMethod.Statements.Add(new CodeMethodReturnStatement(lField));
+      lType.Members.Add(lMethod);
+      var lNamespace = new CodeNamespace("Demo");
+      lNamespace.Imports.Add(new CodeNamespaceImport("System"));
+      lNamespace.Types.Add(lType);
+      return lNamespace;
+    }
+
+    [Fact]
+    public void ClassWithFieldAndMethodBecomesUnit()
+    {
+      Assert.Equal(
+        "namespace Demo;\n\ninterface\n\nuses\n  System;\n\ntype\n" +
+        "  Counter = public class\n  private\n    var fCount: System.Int32;\n  public\n    method Add(aValue: Int32): Int32;\n  end;\n\n" +
+        "implementation\n\n{ Counter }\n\n" +
+        "method Counter.Add(aValue: Int32): Int32;\nbegin\n  self.fCount := (self.fCount + aValue);\n  exit(self.fCount);\nend;\n\nend.\n",
+        Generate(CounterUnit()));
+    }
+  
+    [Fact]
+    public void PropertyReadsFieldDirectlyAndWritesThroughSetter()
+    {
+      var lType = new CodeTypeDeclaration("Box") { IsClass = true };
+      var lProperty = new CodeMemberProperty { Name = "Size", Type = new CodeTypeReference("Int32"), Attributes = MemberAttributes.Public | MemberAttributes.Final, HasGet = true, HasSet = true };
+      lProperty.GetStatements.Add(new CodeMethodReturnStatement(new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "fSize")));
+      lProperty.SetStatements.Add(new CodeMethodInvokeExpression(new CodeThisReferenceExpression(), "Resize", new CodePropertySetValueReferenceExpression()));
+      lType.Members.Add(lProperty);
+      var lNamespace = new CodeNamespace("Demo");
+      lNamespace.Types.Add(lType);
+
+      string lText = Generate(lNamespace);
+
+      Assert.Contains("  private\n    method set_Size(aValue: Int32);\n  public\n    property Size: Int32 read fSize write set_Size;\n", lText);
+      Assert.Contains("method Box.set_Size(aValue: Int32);\nbegin\n  self.Resize(aValue);\nend;\n", lText);
+      Assert.DoesNotContain("get_Size", lText);
+    }
+
+    [Fact]
+    public void StringLiteralDoublesQuotesAndEscapesControlCharacters()
+    {
+      var lWriter = new StringWriter();
+      new PriraraCodeProvider().GenerateCodeFromExpression(new CodePrimitiveExpression("it's\nok"), lWriter, new CodeGeneratorOptions());
+      Assert.Equal("'it''s'#10'ok'", lWriter.ToString());
+    }
+
+    [Fact]
+    public void ConverterShowsAccessLevelsByName()
+    {
+      var lConverter = new PriraraCodeProvider().GetConverter(typeof(MemberAttributes));
+      Assert.Equal("Protected or Assembly", lConverter.ConvertToString(MemberAttributes.FamilyOrAssembly));
+      Assert.Equal(MemberAttributes.Family, lConverter.ConvertFromString("Protected"));
+      Assert.Equal(5, lConverter.GetStandardValues().Count);
+    }
+  }
+}
