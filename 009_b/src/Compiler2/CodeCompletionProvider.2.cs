@@ -1,10 +1,10 @@
-namespace Compiler2;
+namespace a;
 
 using System;
 using System.Globalization;
 
 using BranoMex.Prirara.CodeModel;
-using Metadata;
+using b;
 using ڄ;
 using ځ;
 

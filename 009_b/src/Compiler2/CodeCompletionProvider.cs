@@ -6,16 +6,16 @@ using System.Text;
 
 using Microsoft.Win32;
 
-namespace Compiler2
+namespace a
 {
-	public partial class CodeCompletionProvider : Symbols.CompletionProviderBase
+	public partial class CodeCompletionProvider : ڄ.CompletionProviderBase
 	{
 		/// <summary>
 		/// Builds the chain of syntax nodes from the cursor up to the root and records the
 		/// enclosing type, routine and scope. Runs under the provider lock; the lock is released in
 		/// the finally even when an exception is thrown.
 		/// </summary>
-		public SymbolContext GetContext(Metadata.CodeDocument document, Metadata.SyntaxNode node, bool ignoreInvalid, [DefaultParameterValue(true)] bool skipToParent)
+		public SymbolContext GetContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, [DefaultParameterValue(true)] bool skipToParent)
 		{
 			SymbolContext context = new SymbolContext();
 			Lock();
@@ -25,35 +25,35 @@ namespace Compiler2
 				context.Document = document;
 				if (context.Document == null)
 				{
-					throw new Metadata.InvalidContextException("Invalid context");
+					throw new b.InvalidContextException("Invalid context");
 				}
 				context.OriginalNode = node;
 				// Unless ignoreInvalid is set, a cursor inside a string or char literal (or a
 				// Value117 node) yields no completion at all.
-				if (!ignoreInvalid && node.NodeType == Metadata.MessageCode.Value117)
+				if (!ignoreInvalid && node.NodeType == b.MessageCode.Value117)
 				{
-					throw new Metadata.CompletionUnavailableException("");
+					throw new b.CompletionUnavailableException("");
 				}
-				if (!ignoreInvalid && node.NodeType == Metadata.MessageCode.StringLiteral)
+				if (!ignoreInvalid && node.NodeType == b.MessageCode.StringLiteral)
 				{
-					throw new Metadata.CompletionUnavailableException("");
+					throw new b.CompletionUnavailableException("");
 				}
-				if (!ignoreInvalid && node.NodeType == Metadata.MessageCode.CharLiteral)
+				if (!ignoreInvalid && node.NodeType == b.MessageCode.CharLiteral)
 				{
-					throw new Metadata.CompletionUnavailableException("");
+					throw new b.CompletionUnavailableException("");
 				}
 				// A lone child is folded into its parent, except for parentheses, identifiers,
 				// argument separators and qualified names, which keep their own node so call and
 				// name lookups still see them.
 				if (node.Parent != null && node.Parent.ChildCount == 1 && skipToParent)
 				{
-					Metadata.MessageCode kind = node.NodeType;
-					if (!(kind == Metadata.MessageCode.OpenParenthesis || kind == Metadata.MessageCode.Identifier || kind == Metadata.MessageCode.ArgumentSeparator || kind == Metadata.MessageCode.QualifiedName))
+					b.MessageCode kind = node.NodeType;
+					if (!(kind == b.MessageCode.OpenParenthesis || kind == b.MessageCode.Identifier || kind == b.MessageCode.ArgumentSeparator || kind == b.MessageCode.QualifiedName))
 					{
 						node = node.Parent;
 					}
 				}
-				if (node != null && node.NodeType == Metadata.MessageCode.MemberAccess)
+				if (node != null && node.NodeType == b.MessageCode.MemberAccess)
 				{
 					// Value9 tokens make the walk climb past the member access, and a keyword
 					// container above it as well. Any other token just moves to the parent.
@@ -71,19 +71,19 @@ namespace Compiler2
 					}
 					// Nested Value129 nodes are collapsed by one level so the chain starts at the
 					// outer one.
-					if (node.NodeType == Metadata.MessageCode.Value129 && node.Parent.NodeType == Metadata.MessageCode.Value129)
+					if (node.NodeType == b.MessageCode.Value129 && node.Parent.NodeType == b.MessageCode.Value129)
 					{
 						node = SkipNode(node);
 					}
 				}
-				else if (node.NodeType == Metadata.MessageCode.QualifiedName && skipToParent)
+				else if (node.NodeType == b.MessageCode.QualifiedName && skipToParent)
 				{
 					node = SkipNode(node);
 				}
-				else if (node.NodeType == Metadata.MessageCode.Value137
-					|| node.NodeType == Metadata.MessageCode.GenericName
-					|| (node.NodeType == Metadata.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.Value41)
-					|| node.NodeType == Metadata.MessageCode.Value157)
+				else if (node.NodeType == b.MessageCode.Value137
+					|| node.NodeType == b.MessageCode.GenericName
+					|| (node.NodeType == b.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.Value41)
+					|| node.NodeType == b.MessageCode.Value157)
 				{
 					node = SkipNode(node);
 					if (node != null && node.IsKeywordContainer)
@@ -97,8 +97,8 @@ namespace Compiler2
 				}
 				context.ContextNode = node;
 				ChainLink previous = null;
-				Metadata.NamedSymbol namedSymbol = null;
-				Metadata.RoutineDeclaration routine = null;
+				b.NamedSymbol namedSymbol = null;
+				b.RoutineDeclaration routine = null;
 				// Links are built from the innermost node outward, so FirstLink is the node at the
 				// cursor and LastLink is the root.
 				while (node != null)
@@ -108,42 +108,42 @@ namespace Compiler2
 						// The innermost declaration of each kind does not win here. Later matches
 						// overwrite earlier ones, so namedSymbol and routine end up holding the
 						// outermost match.
-						case Metadata.MessageCode.Value165:
+						case b.MessageCode.Value165:
 						{
-							context.Declaration = (Metadata.IndexerDeclaration)node;
+							context.Declaration = (b.IndexerDeclaration)node;
 							break;
 						}
-						case Metadata.MessageCode.Value166:
-						case Metadata.MessageCode.Value168:
-						case Metadata.MessageCode.Value112:
-						case Metadata.MessageCode.ClassDeclaration:
-						case Metadata.MessageCode.RecordDeclaration:
-						case Metadata.MessageCode.InterfaceDeclaration:
-						case Metadata.MessageCode.EnumDeclaration:
-						case Metadata.MessageCode.DelegateDeclaration:
-						case Metadata.MessageCode.ModuleDeclaration:
+						case b.MessageCode.Value166:
+						case b.MessageCode.Value168:
+						case b.MessageCode.Value112:
+						case b.MessageCode.ClassDeclaration:
+						case b.MessageCode.RecordDeclaration:
+						case b.MessageCode.InterfaceDeclaration:
+						case b.MessageCode.EnumDeclaration:
+						case b.MessageCode.DelegateDeclaration:
+						case b.MessageCode.ModuleDeclaration:
 						{
-							namedSymbol = node as Metadata.NamedSymbol;
+							namedSymbol = node as b.NamedSymbol;
 							break;
 						}
-						case Metadata.MessageCode.Value145:
+						case b.MessageCode.Value145:
 						{
 							context.InImplementation = false;
 							break;
 						}
-						case Metadata.MessageCode.Value138:
+						case b.MessageCode.Value138:
 						{
 							context.InImplementation = true;
 							break;
 						}
-						case Metadata.MessageCode.Value158:
+						case b.MessageCode.Value158:
 						{
-							routine = (Metadata.MethodDeclaration)node;
+							routine = (b.MethodDeclaration)node;
 							break;
 						}
-						case Metadata.MessageCode.ConstructorDeclaration:
+						case b.MessageCode.ConstructorDeclaration:
 						{
-							routine = (Metadata.ConstructorDeclaration)node;
+							routine = (b.ConstructorDeclaration)node;
 							break;
 						}
 					}
@@ -179,26 +179,26 @@ namespace Compiler2
 					// For a routine outside any type declaration, the scope comes from the class
 					// name in its header. A prefixed name is looked up by its full name; an
 					// unprefixed one only when the method kind is Value1 or Value2.
-					if (namedSymbol == null && routine is Metadata.MethodDeclaration)
+					if (namedSymbol == null && routine is b.MethodDeclaration)
 					{
-						Metadata.TypeNameNode className = routine.Header.ClassName;
+						b.TypeNameNode className = routine.Header.ClassName;
 						string prefix = className != null ? className.Prefix : null;
 						int prefixLength = prefix != null ? prefix.Length : 0;
 						if (prefixLength != 0)
 						{
-							Metadata.TypeNameNode typeName = (routine as Metadata.MethodDeclaration).Header.ClassName;
+							b.TypeNameNode typeName = (routine as b.MethodDeclaration).Header.ClassName;
 							string fullName = typeName != null ? typeName.GetFullName() : null;
 							if (fullName != null)
 							{
-								context.Scope = FindType((Symbols.Member)null, (Symbols.TypeSymbol)null, context.Document, Symbols.SymbolHelper.ToKey(fullName)) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeSymbol)null, context.Document, ڄ.SymbolHelper.ToKey(fullName)) as UnitType;
 							}
 						}
 						else
 						{
-							Metadata.MethodKind kind = routine.Header.Kind;
-							if (kind == Metadata.MethodKind.Value1 || kind == Metadata.MethodKind.Value2)
+							b.MethodKind kind = routine.Header.Kind;
+							if (kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2)
 							{
-								context.Scope = FindType((Symbols.Member)null, (Symbols.TypeSymbol)null, context.Document, Symbols.SymbolHelper.ToKey((routine as Metadata.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeSymbol)null, context.Document, ڄ.SymbolHelper.ToKey((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
 						}
 					}
@@ -211,7 +211,7 @@ namespace Compiler2
 					// the unit of the document file when there is no scope.
 					if (context.Member == null && routine.Header.ClassName != null)
 					{
-						Symbols.TypeSymbol owner;
+						ڄ.TypeSymbol owner;
 						if (context.Scope != null)
 						{
 							owner = context.Scope;
@@ -220,7 +220,7 @@ namespace Compiler2
 						{
 							owner = GetOrAddUnit(context.Document.FileName, true);
 						}
-						context.Member = new ImplementationMember(routine as Metadata.RoutineImplementation, owner, context.Document, this);
+						context.Member = new ImplementationMember(routine as b.RoutineImplementation, owner, context.Document, this);
 						if (context.Scope == null)
 						{
 							context.Scope = GetOrAddUnit(context.Document.FileName, true);
@@ -229,9 +229,9 @@ namespace Compiler2
 				}
 				// The outermost node must be Value115. A chain that ends anywhere else, or is
 				// empty, is rejected even after all the work above.
-				if (previous == null || previous.Node.NodeType != Metadata.MessageCode.Value115)
+				if (previous == null || previous.Node.NodeType != b.MessageCode.Value115)
 				{
-					throw new Metadata.InvalidContextException("Invalid context");
+					throw new b.InvalidContextException("Invalid context");
 				}
 				result = context;
 			}
@@ -245,23 +245,23 @@ namespace Compiler2
 		/// Returns the overload hints for the call or attribute around the position. The nested
 		/// GetContext also takes the lock, so the lock must allow re-entry.
 		/// </summary>
-		public Metadata.CustomAttributeCollection GetParameterHints(Metadata.CodeDocument document, Metadata.SourcePosition position)
+		public b.CustomAttributeCollection GetParameterHints(b.CodeDocument document, b.SourcePosition position)
 		{
 			Lock();
-			Metadata.CustomAttributeCollection result;
+			b.CustomAttributeCollection result;
 			try
 			{
 				SymbolContext context = GetContext(document, position, true, true);
 				ChainLink callLink;
 				FindCallLink(context, out callLink);
 				context.CurrentLink = context.FirstLink;
-				Metadata.MessageCode kind = context.CurrentLink.NodeType;
+				b.MessageCode kind = context.CurrentLink.NodeType;
 				// When the cursor is on "(" or ",", the walk starts from the enclosing call,
 				// new-expression or inherited call instead.
-				if (kind == Metadata.MessageCode.OpenParenthesis || kind == Metadata.MessageCode.ArgumentSeparator)
+				if (kind == b.MessageCode.OpenParenthesis || kind == b.MessageCode.ArgumentSeparator)
 				{
 					kind = context.CurrentLink.Next.NodeType;
-					if (kind == Metadata.MessageCode.MethodCall || kind == Metadata.MessageCode.NewExpression || kind == Metadata.MessageCode.InheritedCall)
+					if (kind == b.MessageCode.MethodCall || kind == b.MessageCode.NewExpression || kind == b.MessageCode.InheritedCall)
 					{
 						context.CurrentLink = context.CurrentLink.Next;
 					}
@@ -270,35 +270,35 @@ namespace Compiler2
 				// bounds the expression being hinted.
 				while (context.CurrentLink != null && context.CurrentLink.Next != null)
 				{
-					if (context.CurrentLink.Next.NodeType == Metadata.MessageCode.AttributeArguments)
+					if (context.CurrentLink.Next.NodeType == b.MessageCode.AttributeArguments)
 					{
 						break;
 					}
-					if (context.CurrentLink.NodeType == Metadata.MessageCode.Value129)
+					if (context.CurrentLink.NodeType == b.MessageCode.Value129)
 					{
 						break;
 					}
 					context.CurrentLink = context.CurrentLink.Next;
 				}
-				context.ParameterHints = new Metadata.CustomAttributeCollection();
+				context.ParameterHints = new b.CustomAttributeCollection();
 				ResolveContext(context);
-				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == Metadata.MessageCode.AttributeArguments)
+				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == b.MessageCode.AttributeArguments)
 				{
 					// The attribute type is looked up first by its written name and then with
 					// ATTRIBUTE appended, which lets a short attribute name resolve. The return
 					// inside the try still runs Unlock through the finally.
-					Metadata.AttributeNode attribute = context.CurrentLink.Next.Next.Node as Metadata.AttributeNode;
-					context.ParameterHints = new Metadata.CustomAttributeCollection();
+					b.AttributeNode attribute = context.CurrentLink.Next.Next.Node as b.AttributeNode;
+					context.ParameterHints = new b.CustomAttributeCollection();
 					if (attribute != null)
 					{
-						Symbols.TypeSymbol attributeType = FindType((Symbols.Member)context.Member, context.Scope, context.Document, Symbols.SymbolHelper.ToKey(attribute.Name.GetString(false)));
+						ڄ.TypeSymbol attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)));
 						if (attributeType == null)
 						{
-							attributeType = FindType((Symbols.Member)context.Member, context.Scope, context.Document, Symbols.SymbolHelper.ToKey(attribute.Name.GetString(false)) + "ATTRIBUTE");
+							attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)) + "ATTRIBUTE");
 						}
 						if (attributeType != null)
 						{
-							Symbols.MemberList constructors = new Symbols.MemberList();
+							ڄ.MemberList constructors = new ڄ.MemberList();
 							attributeType.GetConstructors(SymbolContext.GetAccessLevel(context.Scope, context.Document, attributeType), constructors);
 							AddOverloadHints(attributeType, context, null, null, context.CurrentLink.Next.Node, constructors, false);
 							return context.ParameterHints;
@@ -311,7 +311,7 @@ namespace Compiler2
 					if (context.CurrentLink.Next != null)
 					{
 						kind = context.CurrentLink.Next.NodeType;
-						isCall = kind == Metadata.MessageCode.MethodCall || kind == Metadata.MessageCode.NewExpression || kind == Metadata.MessageCode.InheritedCall;
+						isCall = kind == b.MessageCode.MethodCall || kind == b.MessageCode.NewExpression || kind == b.MessageCode.InheritedCall;
 					}
 					else
 					{
@@ -322,7 +322,7 @@ namespace Compiler2
 						context.CurrentLink = context.CurrentLink.Next;
 						while (context.CurrentLink != null && context.CurrentLink.Next != null)
 						{
-							if (context.CurrentLink.NodeType == Metadata.MessageCode.Value129)
+							if (context.CurrentLink.NodeType == b.MessageCode.Value129)
 							{
 								break;
 							}
@@ -331,7 +331,7 @@ namespace Compiler2
 					}
 				}
 				// callLink is filled by FindCallLink and assumed non-null here.
-				EvaluateNode(context, callLink.Node as Metadata.ParseNode);
+				EvaluateNode(context, callLink.Node as b.ParseNode);
 				result = context.ParameterHints;
 			}
 			finally
@@ -346,7 +346,7 @@ namespace Compiler2
 		/// end the cursor has reached or passed is rejected. On success it clears the previous
 		/// hints.
 		/// </summary>
-		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] Metadata.SyntaxNode startNode, [DefaultParameterValue(null)] IList<Symbols.TypeSymbol> types, Metadata.SyntaxNode target)
+		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] b.SyntaxNode startNode, [DefaultParameterValue(null)] IList<ڄ.TypeSymbol> types, b.SyntaxNode target)
 		{
 			bool result = false;
 			if (context.ParameterHints == null) return result;
@@ -369,9 +369,9 @@ namespace Compiler2
 			if (target != null) context.ParameterHints.StartPoint = target.GetStartPoint(); else context.ParameterHints.StartPoint = context.ContextNode.GetStartPoint();
 			return true;
 		}
-		public string GetDelegateSignature(SymbolContext context, Symbols.TypeSymbol delegateType)
+		public string GetDelegateSignature(SymbolContext context, ڄ.TypeSymbol delegateType)
 		{
-			Symbols.MemberList methods = new Symbols.MemberList();
+			ڄ.MemberList methods = new ڄ.MemberList();
 			// A delegate's signature is taken from its first INVOKE method. With no INVOKE method
 			// the result is null.
 			delegateType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, delegateType), "INVOKE", methods);
@@ -382,12 +382,12 @@ namespace Compiler2
 		/// Keeps, per scope string, up to 10 recently chosen names with the most recent first.
 		/// Keywords, snippets and templates are not recorded.
 		/// </summary>
-		public void RecordSelection(BranoMex.Prirara.CodeModel.IDEListItemCollection items, Metadata.CompletionItem item)
+		public void RecordSelection(BranoMex.Prirara.CodeModel.IDEListItemCollection items, b.CompletionItem item)
 		{
 			if (items.ScopeString == (string)null || item == null) return;
 			RecentItems recent;
-			Metadata.Operator kind = item.Kind;
-			if (kind == Metadata.Operator.Keyword || kind == Metadata.Operator.Snippet || kind == Metadata.Operator.Template) return;
+			b.Operator kind = item.Kind;
+			if (kind == b.Operator.Keyword || kind == b.Operator.Snippet || kind == b.Operator.Template) return;
 			Dictionary<string, RecentItems> dictionary = 㿩;
 			System.Threading.Monitor.Enter(dictionary);
 			try
@@ -562,17 +562,17 @@ namespace Compiler2
 			}
 			return text;
 		}
-		public void RefreshFromEvent(object sender, Metadata.ParseEventArgs e) => RefreshDocument((Metadata.CodeDocument)sender, e.Tree, true);
-		public Symbols.Symbol GetSymbolAt(Metadata.CodeDocument document, Metadata.SyntaxNode node)
+		public void RefreshFromEvent(object sender, b.ParseEventArgs e) => RefreshDocument((b.CodeDocument)sender, e.Tree, true);
+		public ڄ.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
 		{
-			Symbols.Symbol result = null;
+			ڄ.Symbol result = null;
 			Lock();
 			try
 			{
 				SymbolContext context = GetContext(document, node, false, false);
 				node = context.ContextNode;
-				Metadata.SyntaxNode current;
-				Metadata.MessageCode kind;
+				b.SyntaxNode current;
+				b.MessageCode kind;
 				bool inReference;
 				// A code node under a Value137, new-expression or Value180 node whose grandparent
 				// (skipping a new-expression) is Value173 resolves directly to that type
@@ -580,24 +580,24 @@ namespace Compiler2
 				if (node.IsCodeNode)
 				{
 					kind = node.Parent.NodeType;
-					inReference = kind == Metadata.MessageCode.Value137 || kind == Metadata.MessageCode.NewExpression || kind == Metadata.MessageCode.Value180;
+					inReference = kind == b.MessageCode.Value137 || kind == b.MessageCode.NewExpression || kind == b.MessageCode.Value180;
 				}
 				else inReference = false;
 				if (inReference)
 				{
-					Metadata.SyntaxNode parent = node.Parent;
-					if (parent.NodeType == Metadata.MessageCode.NewExpression)
+					b.SyntaxNode parent = node.Parent;
+					if (parent.NodeType == b.MessageCode.NewExpression)
 					{
 						parent = parent.Parent;
 					}
-					if (parent.Parent.NodeType == Metadata.MessageCode.Value173)
+					if (parent.Parent.NodeType == b.MessageCode.Value173)
 					{
-						return FindType((Symbols.Member)context.Member, context.Scope, context.Document, (Metadata.IReturnReference)parent.Parent);
+						return FindType((ڄ.Member)context.Member, context.Scope, context.Document, (b.IReturnReference)parent.Parent);
 					}
 				}
-				if (node is Metadata.IReturnReference)
+				if (node is b.IReturnReference)
 				{
-					return FindType((Symbols.Member)context.Member, context.Scope, context.Document, (Metadata.IReturnReference)node);
+					return FindType((ڄ.Member)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
 				}
 				ResolveContext(context);
 				context.CurrentLink = context.FirstLink;
@@ -608,11 +608,11 @@ namespace Compiler2
 				while (current != null)
 				{
 					kind = current.NodeType;
-					if (kind == Metadata.MessageCode.Value173 || kind == Metadata.MessageCode.Value129)
+					if (kind == b.MessageCode.Value173 || kind == b.MessageCode.Value129)
 					{
 						break;
 					}
-					if (kind == Metadata.MessageCode.Value169 || kind == Metadata.MessageCode.Value145 || kind == Metadata.MessageCode.Value138 || kind == Metadata.MessageCode.Value112)
+					if (kind == b.MessageCode.Value169 || kind == b.MessageCode.Value145 || kind == b.MessageCode.Value138 || kind == b.MessageCode.Value112)
 					{
 						return result;
 					}
@@ -629,26 +629,26 @@ namespace Compiler2
 				{
 					switch (current.Parent.NodeType)
 					{
-						case Metadata.MessageCode.Value104:
-						case Metadata.MessageCode.Value105:
-						case Metadata.MessageCode.Value106:
-						case Metadata.MessageCode.Value108:
-						case Metadata.MessageCode.Value183:
-						case Metadata.MessageCode.Value184:
-						case Metadata.MessageCode.Value186:
-						case Metadata.MessageCode.Value187:
-						case Metadata.MessageCode.Value188:
-						case Metadata.MessageCode.Value189:
-						case Metadata.MessageCode.Value190:
-						case Metadata.MessageCode.Value191:
-						case Metadata.MessageCode.ArrayAccess:
-						case Metadata.MessageCode.TypeCast:
-						case Metadata.MessageCode.ParenthesizedExpression:
-						case Metadata.MessageCode.Value129:
-						case Metadata.MessageCode.UnaryExpression:
-						case Metadata.MessageCode.BinaryExpression:
-						case Metadata.MessageCode.ConditionalExpression:
-						case Metadata.MessageCode.Value180:
+						case b.MessageCode.Value104:
+						case b.MessageCode.Value105:
+						case b.MessageCode.Value106:
+						case b.MessageCode.Value108:
+						case b.MessageCode.Value183:
+						case b.MessageCode.Value184:
+						case b.MessageCode.Value186:
+						case b.MessageCode.Value187:
+						case b.MessageCode.Value188:
+						case b.MessageCode.Value189:
+						case b.MessageCode.Value190:
+						case b.MessageCode.Value191:
+						case b.MessageCode.ArrayAccess:
+						case b.MessageCode.TypeCast:
+						case b.MessageCode.ParenthesizedExpression:
+						case b.MessageCode.Value129:
+						case b.MessageCode.UnaryExpression:
+						case b.MessageCode.BinaryExpression:
+						case b.MessageCode.ConditionalExpression:
+						case b.MessageCode.Value180:
 						{
 							current = current.Parent;
 							break;
@@ -660,11 +660,11 @@ namespace Compiler2
 						}
 					}
 				}
-				if (!(current is Metadata.ParseNode))
+				if (!(current is b.ParseNode))
 				{
 					return result;
 				}
-				EvaluateNode(context, current as Metadata.ParseNode);
+				EvaluateNode(context, current as b.ParseNode);
 				result = context.ResolvedSymbol;
 			}
 			finally
@@ -673,7 +673,7 @@ namespace Compiler2
 			}
 			return result;
 		}
-		public string BuildSignatureKey(Symbols.Signature signature)
+		public string BuildSignatureKey(ڄ.Signature signature)
 		{
 			Lock();
 			try
@@ -681,20 +681,20 @@ namespace Compiler2
 				StringBuilder key = new StringBuilder();
 				for (int i = 0; i < signature.ParameterCount; i++)
 				{
-					Symbols.Parameter parameter = signature.GetParameter(i);
-					Symbols.ParameterModifier modifier = parameter.Modifier;
-					if (modifier == Symbols.ParameterModifier.Out)
+					ڄ.Parameter parameter = signature.GetParameter(i);
+					ڄ.ParameterModifier modifier = parameter.Modifier;
+					if (modifier == ڄ.ParameterModifier.Out)
 					{
 						key.Append('@');
 					}
 					else
 					{
-						if (modifier == Symbols.ParameterModifier.Var)
+						if (modifier == ڄ.ParameterModifier.Var)
 						{
 							key.Append('#');
 						}
 					}
-					Symbols.TypeSymbol parameterType = parameter.Type;
+					ڄ.TypeSymbol parameterType = parameter.Type;
 					string typeName;
 					if (parameterType != null)
 					{
@@ -708,7 +708,7 @@ namespace Compiler2
 					key.Append('|');
 				}
 				key.Append('$');
-				Symbols.TypeSymbol resultType = signature.Result.Type;
+				ڄ.TypeSymbol resultType = signature.Result.Type;
 				string resultName;
 				if (resultType != null)
 				{
@@ -730,14 +730,14 @@ namespace Compiler2
 		/// Checks an explicit interface mapping first, then same-named methods with a matching
 		/// signature and the same static-ness, then the base types.
 		/// </summary>
-		public bool IsImplemented(Symbols.TypeSymbol context, Symbols.TypeSymbol type, Symbols.TypeSymbol interfaceType, Symbols.Member member, Symbols.AccessLevel access, bool searchAll)
+		public bool IsImplemented(ڄ.TypeSymbol context, ڄ.TypeSymbol type, ڄ.TypeSymbol interfaceType, ڄ.Member member, ڄ.AccessLevel access, bool searchAll)
 		{
 			Lock();
 			try
 			{
 				if (type == null) return false;
 				string key = member.Key;
-				Symbols.Member implementation = type.GetInterfaceImpl(interfaceType, type, member);
+				ڄ.Member implementation = type.GetInterfaceImpl(interfaceType, type, member);
 				if (implementation != null)
 				{
 					// A mapped member that is not hidden counts only when interfaceType is really
@@ -745,12 +745,12 @@ namespace Compiler2
 					if (!implementation.IsHidden && !interfaceType.IsInterface) return false;
 					return true;
 				}
-				Symbols.MemberList methods = new Symbols.MemberList();
+				ڄ.MemberList methods = new ڄ.MemberList();
 				type.GetMethods(access, key, methods);
 				for (int i = methods.Count - 1; i >= 0; i--)
 				{
 					implementation = methods.GetMember(i);
-					if (Symbols.SymbolHelper.SignaturesMatch(this, context, implementation, member, true, false) && implementation.IsStatic == member.IsStatic)
+					if (ڄ.SymbolHelper.SignaturesMatch(this, context, implementation, member, true, false) && implementation.IsStatic == member.IsStatic)
 					{
 						if (!implementation.IsHidden && type.IsExternal) return false;
 						return true;
@@ -758,11 +758,11 @@ namespace Compiler2
 				}
 				if (type.ParentType != null)
 				{
-					Symbols.AccessLevel parentAccess = access;
+					ڄ.AccessLevel parentAccess = access;
 					// With searchAll, base types are searched at default access instead of the
 					// caller's access level.
 					if (searchAll)
-						parentAccess = Symbols.AccessLevel.Default;
+						parentAccess = ڄ.AccessLevel.Default;
 					return IsImplemented(context, type.ParentType, interfaceType, member, parentAccess, searchAll);
 				}
 				return false;
@@ -772,31 +772,31 @@ namespace Compiler2
 				Unlock();
 			}
 		}
-		public bool IsImplemented(Symbols.TypeSymbol type, Symbols.TypeSymbol interfaceType, Symbols.Member member)
+		public bool IsImplemented(ڄ.TypeSymbol type, ڄ.TypeSymbol interfaceType, ڄ.Member member)
 		{
 			// The context is a collection of the interface and the type, used when comparing
 			// signatures.
-			Symbols.TypeSymbol context = new Symbols.SymbolCollection(this, new Symbols.TypeSymbol[] { interfaceType, type });
-			return IsImplemented(context, type, interfaceType, member, Symbols.AccessLevel.All, true);
+			ڄ.TypeSymbol context = new ڄ.SymbolCollection(this, new ڄ.TypeSymbol[] { interfaceType, type });
+			return IsImplemented(context, type, interfaceType, member, ڄ.AccessLevel.All, true);
 		}
-		public string GetQualifiedNameAt(Metadata.CodeDocument document, Metadata.SyntaxNode node)
+		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)
 		{
 			Lock();
 			string result;
 			try
 			{
 				result = null;
-				Symbols.Symbol symbol = GetSymbolAt(document, node);
-				Symbols.TypeSymbol type = null;
+				ڄ.Symbol symbol = GetSymbolAt(document, node);
+				ڄ.TypeSymbol type = null;
 				string name = null;
-				if (symbol is Symbols.TypeMember)
+				if (symbol is ڄ.TypeMember)
 				{
-					type = ((Symbols.TypeMember)symbol).DeclaringType;
+					type = ((ڄ.TypeMember)symbol).DeclaringType;
 					name = symbol.Name;
 				}
-				else if (symbol is Symbols.TypeSymbol)
+				else if (symbol is ڄ.TypeSymbol)
 				{
-					type = symbol as Symbols.TypeSymbol;
+					type = symbol as ڄ.TypeSymbol;
 				}
 				if (type != null)
 				{
@@ -822,13 +822,13 @@ namespace Compiler2
 		/// Formats the INVOKE parameters as "(a: T; b: U)". A non-delegate, or a delegate with no
 		/// INVOKE method, gives an empty string.
 		/// </summary>
-		public string GetDelegateParameters(Symbols.TypeSymbol type)
+		public string GetDelegateParameters(ڄ.TypeSymbol type)
 		{
-			Symbols.MemberList methods = new Symbols.MemberList();
+			ڄ.MemberList methods = new ڄ.MemberList();
 			Lock();
-			Symbols.Member invoke;
-			Symbols.Parameter parameter;
-			Symbols.TypeSymbol parameterType;
+			ڄ.Member invoke;
+			ڄ.Parameter parameter;
+			ڄ.TypeSymbol parameterType;
 			string result;
 			try
 			{
@@ -838,19 +838,19 @@ namespace Compiler2
 					return result;
 				}
 				result = "";
-				type.GetMethods(Symbols.AccessLevel.Default, "INVOKE", methods);
+				type.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
 				if (methods.Count > 0)
 				{
 					invoke = methods.GetMember(0);
 					StringBuilder builder = new StringBuilder();
 					builder.Append('(');
-					for (int i = 0; i < ((Symbols.Signature)invoke).ParameterCount; i++)
+					for (int i = 0; i < ((ڄ.Signature)invoke).ParameterCount; i++)
 					{
 						if (i > 0)
 						{
 							builder.Append("; ");
 						}
-						parameter = ((Symbols.Signature)invoke).GetParameter(i);
+						parameter = ((ڄ.Signature)invoke).GetParameter(i);
 						builder.Append(parameter.Name);
 						builder.Append(": ");
 						parameterType = parameter.Type;
@@ -860,7 +860,7 @@ namespace Compiler2
 						}
 						else
 						{
-							builder.Append(Symbols.SymbolHelper.FormatTypeName(base.GetTypeName(type, parameterType)));
+							builder.Append(ڄ.SymbolHelper.FormatTypeName(base.GetTypeName(type, parameterType)));
 						}
 					}
 					builder.Append(')');
@@ -873,7 +873,7 @@ namespace Compiler2
 			}
 			return result;
 		}
-		public void UpdateOverloads(SymbolContext context, Metadata.SyntaxNode node, bool compareStart)
+		public void UpdateOverloads(SymbolContext context, b.SyntaxNode node, bool compareStart)
 		{
 			if (context.Overloads == null) return;
 			if (node == null) return;
@@ -894,7 +894,7 @@ namespace Compiler2
 				for (int i = 0; i < context.Candidates.Count; i++)
 				{
 					OverloadCandidate candidate = context.Candidates[i] as OverloadCandidate;
-					if (candidate != null) context.Overloads.Add((Symbols.TypeMember)candidate);
+					if (candidate != null) context.Overloads.Add((ڄ.TypeMember)candidate);
 				}
 			}
 		}
@@ -909,18 +909,18 @@ namespace Compiler2
 			try
 			{
 				result = new string[0];
-				Symbols.TypeSymbol delegateType = LookupType(delegateUnit, delegateTypeName);
+				ڄ.TypeSymbol delegateType = LookupType(delegateUnit, delegateTypeName);
 				if (delegateType != null)
 				{
-					Symbols.TypeSymbol type = FindType(Symbols.SymbolHelper.ToKey(typeName));
-					Symbols.MemberList methods = new Symbols.MemberList();
-					delegateType.GetMethods(Symbols.AccessLevel.Default, "INVOKE", methods);
+					ڄ.TypeSymbol type = FindType(ڄ.SymbolHelper.ToKey(typeName));
+					ڄ.MemberList methods = new ڄ.MemberList();
+					delegateType.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
 					if (methods.Count > 0)
 					{
 						string signature = BuildSignatureKey(methods.GetMember(0));
 						List<string> names = new List<string>();
 						methods.Clear();
-						type.GetMethods(Symbols.AccessLevel.All, "", methods);
+						type.GetMethods(ڄ.AccessLevel.All, "", methods);
 						for (int i = 0; i < methods.Count; i++)
 						{
 							string candidate = BuildSignatureKey(methods.GetMember(i));

@@ -1,4 +1,4 @@
-namespace Compiler2 {
+namespace a {
     using BranoMex.Prirara.Compiler;
 
 /// <summary>
@@ -37,7 +37,7 @@ public class TypeValue : ValueBase {
 /// </summary>
 public class ErrorValue : ValueBase {
     private string message;
-    public ErrorValue(Metadata.SyntaxNode node)
+    public ErrorValue(b.SyntaxNode node)
     {
         string text;
         // With a null node the message ends in an empty string after the prefix, since

@@ -1,6 +1,6 @@
-namespace Compiler2 {
+namespace a {
     using BranoMex.Prirara.Compiler;
-    using Metadata;
+    using b;
 using System;
 using System.ComponentModel;
 

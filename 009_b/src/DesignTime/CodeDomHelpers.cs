@@ -4,7 +4,7 @@ using System.Globalization;
 using b;
 using BranoMex.Prirara.CMCD;
 using BranoMex.Prirara.Compiler.Properties;
-using TokenKind = TokenInfo.TokenKind;
+using TokenKind = Tokens.TokenKind;
 
 namespace DesignTime
 {

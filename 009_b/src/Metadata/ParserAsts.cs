@@ -1,6 +1,6 @@
-namespace Metadata {
+namespace b {
     using BranoMex.Prirara.Compiler;
-    using Compiler2;
+    using a;
 
 /// <summary>
 /// Parse node for a keyword-led construction: the leading keyword, a type identifier, then an

@@ -1,6 +1,6 @@
-namespace Metadata {
+namespace b {
     using BranoMex.Prirara.Compiler;
-    using Compiler2;
+    using a;
 /// <summary>
 /// Parenthesised expression; the two parenthesis delimiters are linked to each other as children.
 /// </summary>

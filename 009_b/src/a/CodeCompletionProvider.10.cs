@@ -229,7 +229,7 @@ namespace a {
                 if (link.NodeType != b.MessageCode.Group) 
                     return result;
                 if (link.ParentNodeType == b.MessageCode.Token) {
-                    if ((link.Parent.Node as b.TokenNode).Token.Kind != ځ.TokenKind.Value55)
+                    if ((link.Parent.Node as b.TokenNode).Token.Kind != Tokens.TokenKind.Value55)
                         return false;
                     link = link.Parent;
                     if (link.NodeType != b.MessageCode.Group)
@@ -312,7 +312,7 @@ namespace a {
             // An empty modifier list aborts completion.
             if (modifiers.Count == 0)
                 throw new b.CompletionAbortException("c445d60");
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == ځ.TokenKind.Value66)
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value66)
                 throw new b.CompletionAbortException("c445d60");
             // Returning false leaves the choice to the caller's generic completion.
             if (context.CurrentNode.NodeType == b.MessageCode.Empty) {
@@ -324,7 +324,7 @@ namespace a {
                 return true;
             }
             // Right after "=", every modifier and every kind of type declaration is offered.
-            if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentNode.Token.Kind == ځ.TokenKind.Equal) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentNode.Token.Kind == Tokens.TokenKind.Equal) {
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "public", ""), false);
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "assembly", ""), false);
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "abstract", ""), false);
@@ -356,14 +356,14 @@ namespace a {
             // After modifiers, each modifier is offered only if it is not already present. Kinds
             // that the present modifiers exclude are left out, so enums and sequences need no
             // modifier at all, and delegates and methods allow only unsafe.
-            if (context.CurrentNode.NodeType == b.MessageCode.Modifiers || context.CurrentNode.Previous.NodeType == b.MessageCode.Modifiers || (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode.Token.Kind == ځ.TokenKind.Sealed || context.CurrentNode.Token.Kind == ځ.TokenKind.Partial || context.CurrentNode.Token.Kind == ځ.TokenKind.Unsafe || context.CurrentNode.Token.Kind == ځ.TokenKind.Static))) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Modifiers || context.CurrentNode.Previous.NodeType == b.MessageCode.Modifiers || (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode.Token.Kind == Tokens.TokenKind.Sealed || context.CurrentNode.Token.Kind == Tokens.TokenKind.Partial || context.CurrentNode.Token.Kind == Tokens.TokenKind.Unsafe || context.CurrentNode.Token.Kind == Tokens.TokenKind.Static))) {
                 bool hasSealed = false, hasStatic = false, hasPartial = false, hasUnsafe = false;
                 int last = modifiers.Count-1;
                 for (int i = 0; i<=last; i++) {if (modifiers[i].NodeType == b.MessageCode.Keyword) {switch(modifiers[i].Token.Kind) {
-                    case ځ.TokenKind.Sealed : hasSealed = true; break;
-                    case ځ.TokenKind.Partial : hasPartial = true; break;
-                    case ځ.TokenKind.Unsafe : hasUnsafe = true; break;
-                    case ځ.TokenKind.Static : hasStatic = true; break;
+                    case Tokens.TokenKind.Sealed : hasSealed = true; break;
+                    case Tokens.TokenKind.Partial : hasPartial = true; break;
+                    case Tokens.TokenKind.Unsafe : hasUnsafe = true; break;
+                    case Tokens.TokenKind.Static : hasStatic = true; break;
                 }}}; if (!hasSealed) items.Add(new b.CompletionItem2(b.Operator.Keyword, "sealed", ""), false); if (!hasStatic) items.Add(new b.CompletionItem2(b.Operator.Keyword, "static", ""), false); if (!hasPartial) items.Add(new b.CompletionItem2(b.Operator.Keyword, "partial", ""), false); if (!hasUnsafe) items.Add(new b.CompletionItem2(b.Operator.Keyword, "unsafe", ""), false);
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "interface", ""), false);
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "class", ""), false);
@@ -394,7 +394,7 @@ namespace a {
         }
 
         internal bool CompleteStatement(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == ځ.TokenKind.Value44)
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value44)
                 throw new b.CompletionAbortException("c445d60");
             // NonExclusive with false lets other completion sources add their items as well.
             items.NonExclusive = true;
@@ -402,18 +402,18 @@ namespace a {
         }
 
         internal bool CompleteExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == ځ.TokenKind.Value69)
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value69)
                 throw new b.CompletionAbortException("c445d60");
             items.NonExclusive = true;
             return false;
         }
 
         internal bool CompleteForLoop(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == ځ.TokenKind.For) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == Tokens.TokenKind.For) {
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "in", ""), false);
                 return true;
             }
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == ځ.TokenKind.Value53) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == Tokens.TokenKind.Value53) {
                 // After this keyword the scan starts from an empty prefix, so every visible symbol
                 // is offered.
                 CollectCompletions(context, "", items);
@@ -433,7 +433,7 @@ namespace a {
             bool result = default (bool);
             if (context.CurrentNode.NodeType == b.MessageCode.Empty)
                 return result;
-            if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentToken.Token.Kind == ځ.TokenKind.Value28)
+            if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentToken.Token.Kind == Tokens.TokenKind.Value28)
                 throw new b.CompletionAbortException("c445d60");
             string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             // With nothing typed, namespaces under the document's own namespace are offered as
@@ -490,7 +490,7 @@ namespace a {
         }
 
         internal bool CompleteCall(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Call && context.CurrentNode.Token.Kind == ځ.TokenKind.Value15) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Call && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value15) {
                 return false;
             }
             bool result = default (bool);
@@ -526,11 +526,11 @@ namespace a {
                         // offered and the other member keywords are skipped.
                         b.SyntaxNode modifier = context.Link.Parent.Parent.Node;
                         switch (modifier.Token.Kind) {
-                            case ځ.TokenKind.Strict: 
-                            case ځ.TokenKind.Unit:
+                            case Tokens.TokenKind.Strict: 
+                            case Tokens.TokenKind.Unit:
                                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "protected", ""), false);
                                 return true;
-                            case ځ.TokenKind.Assembly: {
+                            case Tokens.TokenKind.Assembly: {
                                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "and protected", ""), false);
                                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "or protected", ""), false);
                                 break;
@@ -581,7 +581,7 @@ namespace a {
             bool result = default(bool);
             if (context.CurrentNode.NodeType == b.MessageCode.Empty)
                 return false;
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == ځ.TokenKind.Array) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Array) {
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "of", ""), false);
                 return true;
             }
@@ -608,14 +608,14 @@ namespace a {
         /// Allowed only inside a statement of one token kind. Every other place aborts completion.
         /// </summary>
         internal bool CheckStatement(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == ځ.TokenKind.Value21) {
+            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
                 return false;
             }
             throw new b.CompletionAbortException("c445d60");
         }
 
         internal bool CompleteStatementExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == ځ.TokenKind.Value21) {
+            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
                 return false;
             }
             return CollectCompletions(context, GetQualifiedName(context, context.CurrentNode, true), items);

@@ -5,7 +5,7 @@ namespace a
   using BranoMex.Prirara.CodeModel;
   using b;
   using Lexer;
-  using Symbols;
+  using ڄ;
 
   public partial class CodeCompletionProvider : CompletionProviderBase
   {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using b;
-using Symbols;
+using ڄ;
 using AssemblyModel;
 using Interop;
 using Utilities;

@@ -3,7 +3,7 @@ namespace a
     using System.Collections.Generic;
     using b;
     using Lexer;
-    using Symbols;
+    using ڄ;
     using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
     public partial class CodeCompletionProvider : CompletionProviderBase

@@ -3,7 +3,7 @@ namespace a
 	using System;
 	using System.Collections.Generic;
 	using b;
-	using Symbols;
+	using ڄ;
 
 	public partial class CodeCompletionProvider : CompletionProviderBase
 	{
@@ -31,7 +31,7 @@ namespace a
 			// A "new" keyword or a bare "." both map to the internal constructor name, which only
 			// the constructor branch below tests for, so ordinary member lookups for that name
 			// fall through to it.
-			if (node != null && node.NodeType == MessageCode.Keyword && node.Token.Kind == Lexer.TokenKind.New) name = ".CTOR\0"; else if (name == ".") name = ".CTOR\0";
+			if (node != null && node.NodeType == MessageCode.Keyword && node.Token.Kind == Tokens.TokenKind.New) name = ".CTOR\0"; else if (name == ".") name = ".CTOR\0";
 			// Without a caret position, instance members are searched even when staticOnly was
 			// requested.
 			if (context.Caret == null) staticOnly = false;

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using b;
-using Symbols;
+using ڄ;
 using Tokens;
 
 public partial class CodeCompletionProvider : CompletionProviderBase

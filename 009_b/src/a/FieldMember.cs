@@ -100,7 +100,7 @@ namespace a {
 
     public bool IsAbstract {
       get {
-        return this.node.HasModifier(Lexer.TokenKind.Abstract);
+        return this.node.HasModifier(Tokens.TokenKind.Abstract);
       }
     }
 

@@ -2,7 +2,7 @@ namespace a;
 
 using System;
 using System.Text;
-using Symbols;
+using ڄ;
 
 /// <summary>
 /// Pairs a property's getter and setter members and formats a declaration from them for display.

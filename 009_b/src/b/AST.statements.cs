@@ -6,7 +6,7 @@ namespace b {
   using System.Globalization;
   using BranoMex.Prirara.Compiler.Properties;
   using Semantics;
-  using TokenKind = Lexing.TokenKind;
+  using TokenKind = Tokens.TokenKind;
 
   /// <summary>
   /// Parses a declaration section from its opening keyword to a closing "end" followed by a dot,

@@ -1,7 +1,7 @@
 namespace b {
   #pragma warning disable 1591
 
-  using TokenKind = Lexing.TokenKind;
+  using TokenKind = Tokens.TokenKind;
 
   /// <summary>
   /// A class implementation block: opening keyword, "class", a type name with optional generic

@@ -6,7 +6,7 @@ namespace b {
     using System.Text;
     using BranoMex.Prirara.Compiler.Properties;
     using Support;
-    using TokenKind = Lexer.TokenKind;
+    using TokenKind = Tokens.TokenKind;
 
     /// <summary>
     /// Root of the syntax tree for one source unit; it parses itself on construction and holds at

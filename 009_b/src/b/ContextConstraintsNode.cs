@@ -22,14 +22,14 @@ namespace b
 			AddChild(modifiers);
 			// The optional ": T" form records an explicit element type as Name; without a colon
 			// Name stays null.
-			if (Parser.PeekKind() == Tokenizer.TokenKind.Colon) {
+			if (Parser.PeekKind() == Tokens.TokenKind.Colon) {
 				AddToken(new ColonNode(Parser, Parser.Current));
 				name = new IdentifierNode(Parser);
 				AddChild(name);
 			}
 
-			if (Parser.PeekKind() != Tokenizer.TokenKind.In) {
-				AddExpectedError(Tokenizer.TokenKind.In, ErrorPlacement.Value1);
+			if (Parser.PeekKind() != Tokens.TokenKind.In) {
+				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -45,47 +45,47 @@ namespace b
 					// before the loop moves on.
 					QueryClause previous = clause;
 					switch(Parser.PeekKind()) {
-						case Tokenizer.TokenKind.From:
+						case Tokens.TokenKind.From:
 							clause = new FromClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Where:
+						case Tokens.TokenKind.Where:
 							clause = new WhereClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Let:
+						case Tokens.TokenKind.Let:
 							clause = new LetClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Order:
+						case Tokens.TokenKind.Order:
 							clause = new OrderByClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Select:
+						case Tokens.TokenKind.Select:
 							clause = new SelectClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Group:
+						case Tokens.TokenKind.Group:
 							clause = new GroupByClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Join:
+						case Tokens.TokenKind.Join:
 							clause = new JoinClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Skip:
+						case Tokens.TokenKind.Skip:
 							clause = new SkipClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Take:
+						case Tokens.TokenKind.Take:
 							clause = new TakeClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Reverse:
+						case Tokens.TokenKind.Reverse:
 							clause = new ReverseClause(Parser);
 							break;
 
-						case Tokenizer.TokenKind.Distinct:
+						case Tokens.TokenKind.Distinct:
 							clause = new DistinctClause(Parser);
 							break;
 
@@ -164,24 +164,24 @@ namespace b
 			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
 			AddChild(modifiers);
 
-			if (Parser.PeekKind() != Tokenizer.TokenKind.In) {
-				AddExpectedError(Tokenizer.TokenKind.In, ErrorPlacement.Value1);
+			if (Parser.PeekKind() != Tokens.TokenKind.In) {
+				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			expression = ParseNode.Parse(Parser);
 			AddChild(expression);
 
-			if (Parser.PeekKind() != Tokenizer.TokenKind.On) {
-				AddExpectedError(Tokenizer.TokenKind.On, ErrorPlacement.Value1);
+			if (Parser.PeekKind() != Tokens.TokenKind.On) {
+				AddExpectedError(Tokens.TokenKind.On, ErrorPlacement.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			onExpression = ParseNode.Parse(Parser);
 			AddChild(onExpression);
 
-			if (Parser.PeekKind() != Tokenizer.TokenKind.EqualsKeyword) {
-				AddExpectedError(Tokenizer.TokenKind.EqualsKeyword, ErrorPlacement.Value1);
+			if (Parser.PeekKind() != Tokens.TokenKind.EqualsKeyword) {
+				AddExpectedError(Tokens.TokenKind.EqualsKeyword, ErrorPlacement.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -189,7 +189,7 @@ namespace b
 			AddChild(equalsExpression);
 
 			// The into part is optional; IntoName stays null when it is absent.
-			if (Parser.PeekKind() == Tokenizer.TokenKind.Into) {
+			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
 				AddChild(intoName);
@@ -246,14 +246,14 @@ namespace b
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
 			AddChild(modifiers);
-			if (Parser.PeekKind() == Tokenizer.TokenKind.Colon) {
+			if (Parser.PeekKind() == Tokens.TokenKind.Colon) {
 				AddToken(new ColonNode(Parser, Parser.Current));
 				name = new IdentifierNode(Parser);
 				AddChild(name);
 			}
 
-			if (Parser.PeekKind() != Tokenizer.TokenKind.In) {
-				AddExpectedError(Tokenizer.TokenKind.In, ErrorPlacement.Value1);
+			if (Parser.PeekKind() != Tokens.TokenKind.In) {
+				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -329,8 +329,8 @@ namespace b
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
 			// Without ':=' the clause ends with an error and Expression stays null.
-			if (Parser.PeekKind() != Tokenizer.TokenKind.Assign) {
-				AddExpectedError(Tokenizer.TokenKind.Assign, ErrorPlacement.Value1);
+			if (Parser.PeekKind() != Tokens.TokenKind.Assign) {
+				AddExpectedError(Tokens.TokenKind.Assign, ErrorPlacement.Value1);
 				return;
 			}
 			AddToken(new OperatorNode(Parser, Parser.Current));
@@ -367,8 +367,8 @@ namespace b
 	public class OrderByClause : QueryClause {
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			if (Parser.PeekKind() != Tokenizer.TokenKind.By) {
-				AddExpectedError(Tokenizer.TokenKind.By, ErrorPlacement.Value1);
+			if (Parser.PeekKind() != Tokens.TokenKind.By) {
+				AddExpectedError(Tokens.TokenKind.By, ErrorPlacement.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -378,14 +378,14 @@ namespace b
 				AddChild(item.ParamType);
 				parameters.Add(item);
 				// Asc is consumed but leaves Descending false, the same as giving no direction.
-				if (Parser.PeekKind() == Tokenizer.TokenKind.Asc) AddToken(new KeywordNode(Parser, Parser.Current));
-				else if (Parser.PeekKind() == Tokenizer.TokenKind.Desc) {
+				if (Parser.PeekKind() == Tokens.TokenKind.Asc) AddToken(new KeywordNode(Parser, Parser.Current));
+				else if (Parser.PeekKind() == Tokens.TokenKind.Desc) {
 					AddToken(new KeywordNode(Parser, Parser.Current));
 					item.Descending = true;
 				}
 				// With no comma after a key, the list ends; a trailing comma makes the next loop
 				// parse another key expression.
-				if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
+				if (Parser.PeekKind() == Tokens.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
 				else break;
 			}
 		}
@@ -443,7 +443,7 @@ namespace b
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			valueType = ParseNode.Parse(Parser);
 			AddChild(valueType);
-			if (Parser.PeekKind() == Tokenizer.TokenKind.Into) {
+			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
 				AddChild(intoName);
@@ -485,11 +485,11 @@ namespace b
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			// In the "by" form Element stays null unless a select part follows.
-			if (Parser.PeekKind() == Tokenizer.TokenKind.By) {
+			if (Parser.PeekKind() == Tokens.TokenKind.By) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				expression = ParseNode.Parse(Parser);
 				AddChild(expression);
-				if (Parser.PeekKind() == Tokenizer.TokenKind.Select) {
+				if (Parser.PeekKind() == Tokens.TokenKind.Select) {
 					AddToken(new KeywordNode(Parser, Parser.Current));
 					element = ParseNode.Parse(Parser);
 					AddChild(element);
@@ -500,8 +500,8 @@ namespace b
 				AddChild(element);
 				// The element-first form requires "by"; without it Expression stays null and into
 				// is not checked.
-				if (Parser.PeekKind() != Tokenizer.TokenKind.By) {
-					AddExpectedError(Tokenizer.TokenKind.By, ErrorPlacement.Value1);
+				if (Parser.PeekKind() != Tokens.TokenKind.By) {
+					AddExpectedError(Tokens.TokenKind.By, ErrorPlacement.Value1);
 					return;
 				}
 				AddToken(new KeywordNode(Parser, Parser.Current));
@@ -509,7 +509,7 @@ namespace b
 				AddChild(expression);
 			}
 
-			if (Parser.PeekKind() == Tokenizer.TokenKind.Into) {
+			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
 				AddChild(intoName);
@@ -557,7 +557,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			if (Parser.PeekKind() == Tokenizer.TokenKind.While) {
+			if (Parser.PeekKind() == Tokens.TokenKind.While) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isConstant = true;
 			}
@@ -597,7 +597,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			if (Parser.PeekKind() == Tokenizer.TokenKind.While) {
+			if (Parser.PeekKind() == Tokens.TokenKind.While) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isConstant = true;
 			}

@@ -28,16 +28,16 @@ namespace b
                 while (!parser.Finished)
                 {
                     TokenList tokens = NextToken();
-                    Lexer.TokenKind token = parser.Peek();
+                    Tokens.TokenKind token = parser.Peek();
                     switch (token)
                     {
                         // "class" is held as a prefix for the next declaration only. The continue
                         // statement skips the reset to null at the bottom of the loop.
-                        case Lexer.TokenKind.Class:
+                        case Tokens.TokenKind.Class:
                             prefix = new KeywordNode(parser, parser.CurrentToken);
                             parser.SkipTrivia(prefix);
                             continue;
-                        case Lexer.TokenKind.Const:
+                        case Tokens.TokenKind.Const:
                             AddTokens(tokens);
                             if (prefix != null)
                             {
@@ -48,21 +48,21 @@ namespace b
                             }
                             Add(new ConstantDeclaration(parser));
                             break;
-                        case Lexer.TokenKind.Var:
+                        case Tokens.TokenKind.Var:
                             AddTokens(tokens);
                             Add(new FieldListNode(parser, prefix, false));
                             break;
-                        case Lexer.TokenKind.Method:
-                        case Lexer.TokenKind.Function:
-                        case Lexer.TokenKind.Procedure:
-                        case Lexer.TokenKind.Operator:
-                        case Lexer.TokenKind.Constructor:
+                        case Tokens.TokenKind.Method:
+                        case Tokens.TokenKind.Function:
+                        case Tokens.TokenKind.Procedure:
+                        case Tokens.TokenKind.Operator:
+                        case Tokens.TokenKind.Constructor:
                             Add(new MethodDeclaration(parser, tokens, prefix));
                             break;
-                        case Lexer.TokenKind.Property:
+                        case Tokens.TokenKind.Property:
                             Add(new IndexerDeclaration(parser, tokens, prefix, false));
                             break;
-                        case Lexer.TokenKind.Event:
+                        case Tokens.TokenKind.Event:
                             Add(new EventDeclaration(parser, tokens, prefix, false));
                             break;
                         default:

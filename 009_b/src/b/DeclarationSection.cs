@@ -20,7 +20,7 @@ namespace b
             Add(headerNode);
             parser.SkipTrivia(this);
             lastVisibleNode = this[0];
-            if (parser.Peek() == Lexer.TokenKind.Uses)
+            if (parser.Peek() == Tokens.TokenKind.Uses)
             {
                 nameList = new NameListNode(parser);
                 AddNext(nameList);
@@ -30,37 +30,37 @@ namespace b
             {
                 // Tokens between declarations are buffered on the section.
                 tokenBuffer.AddRange(NextToken());
-                Lexer.TokenKind token = parser.Peek();
+                Tokens.TokenKind token = parser.Peek();
                 switch (token)
                 {
-                    case Lexer.TokenKind.Const:
+                    case Tokens.TokenKind.Const:
                         Add(new ConstantDeclaration(parser));
                         break;
-                    case Lexer.TokenKind.Type:
+                    case Tokens.TokenKind.Type:
                         TypeSection section = new TypeSection(parser);
                         Add(section);
                         // Type sections are also recorded in usesClauses.
                         usesClauses.Add(section);
                         break;
-                    case Lexer.TokenKind.Var:
+                    case Tokens.TokenKind.Var:
                         Add(new VariableSection(parser));
                         break;
                     default:
                         if (
-                                (token == Lexer.TokenKind.Method)
+                                (token == Tokens.TokenKind.Method)
                                 |
-                                (token == Lexer.TokenKind.Function)
+                                (token == Tokens.TokenKind.Function)
                                 |
-                                (token == Lexer.TokenKind.Procedure)
+                                (token == Tokens.TokenKind.Procedure)
                             )
                             Add(new MethodNode(parser, new TokenList()));
-                        else if (token == Lexer.TokenKind.Implementation)
+                        else if (token == Tokens.TokenKind.Implementation)
                             done = true;
                         else
                         {
                             // Unrecognized tokens are skipped up to the next declaration keyword
                             // or "implementation", so that the parse can resynchronize.
-                            AddTokenSkip(new Lexer.TokenKind[]{Lexer.TokenKind.Const, Lexer.TokenKind.Type, Lexer.TokenKind.Var, Lexer.TokenKind.Method, Lexer.TokenKind.Function, Lexer.TokenKind.Procedure, Lexer.TokenKind.Implementation}, false);
+                            AddTokenSkip(new Tokens.TokenKind[]{Tokens.TokenKind.Const, Tokens.TokenKind.Type, Tokens.TokenKind.Var, Tokens.TokenKind.Method, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Implementation}, false);
                         }
                         break;
                 }

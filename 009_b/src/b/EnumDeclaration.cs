@@ -42,12 +42,12 @@ namespace b {
       // Keeps the current token as a child before whitespace is skipped.
       this.AddChild(new TokenNode(this.Scanner, this.Scanner.CurrentToken));
       this.Scanner.SkipWhitespace((SyntaxNode)this);
-      if (this.Scanner.PeekKind() == Lexer.TokenKind.Enum) {
+      if (this.Scanner.PeekKind() == Tokens.TokenKind.Enum) {
         this.Consume(new TokenNode(this.Scanner, this.Scanner.CurrentToken));
       }
       else {
         // If the enum keyword is missing, parsing stops and ValueNames stays empty.
-        this.ExpectError(Lexer.TokenKind.Enum, ParseSeverity.Value1);
+        this.ExpectError(Tokens.TokenKind.Enum, ParseSeverity.Value1);
         return;
       }
       ParenthesisNode openParen;
@@ -55,8 +55,8 @@ namespace b {
       AttributeList valueAttributes;
       EnumValueNode valueNode;
       ParenthesisNode closeParen;
-      Lexer.TokenKind kind;
-      if (this.Scanner.PeekKind() == Lexer.TokenKind.OpenParen) {
+      Tokens.TokenKind kind;
+      if (this.Scanner.PeekKind() == Tokens.TokenKind.OpenParen) {
         openParen = new ParenthesisNode(this.Scanner, this.Scanner.CurrentToken);
         this.AddChild(openParen);
         this.Scanner.SkipWhitespace((SyntaxNode)this);
@@ -64,7 +64,7 @@ namespace b {
         // Values are separated by commas; no comma is required before the first one. A missing
         // comma stops parsing without the closing parenthesis being consumed.
         while (true) {
-          if (this.Scanner.PeekKind() == Lexer.TokenKind.CloseParen) {
+          if (this.Scanner.PeekKind() == Tokens.TokenKind.CloseParen) {
             closeParen = new ParenthesisNode(this.Scanner, this.Scanner.CurrentToken);
             this.Consume(closeParen);
             closeParen.MatchingNodes.AddChild(openParen);
@@ -74,11 +74,11 @@ namespace b {
           if (first) {
             first = false;
           }
-          else if (this.Scanner.PeekKind() == Lexer.TokenKind.Comma) {
+          else if (this.Scanner.PeekKind() == Tokens.TokenKind.Comma) {
             this.Consume(new CommaNode(this.Scanner, this.Scanner.CurrentToken));
           }
           else {
-            this.ExpectError(Lexer.TokenKind.Comma, ParseSeverity.Value1);
+            this.ExpectError(Tokens.TokenKind.Comma, ParseSeverity.Value1);
             return;
           }
           valueAttributes = this.ParseAttributes();
@@ -93,27 +93,27 @@ namespace b {
         kind = this.Scanner.PeekKind();
         // Integer, Word and Byte keywords are accepted as built-in underlying types; any other
         // identifier is kept as a type reference.
-        if (kind == Lexer.TokenKind.IntegerKeyword | kind == Lexer.TokenKind.WordKeyword | kind == Lexer.TokenKind.ByteKeyword) {
+        if (kind == Tokens.TokenKind.IntegerKeyword | kind == Tokens.TokenKind.WordKeyword | kind == Tokens.TokenKind.ByteKeyword) {
           this.underlyingKeyword = this.Consume(new BuiltInTypeNode(this.Scanner, this.Scanner.CurrentToken)) as BuiltInTypeNode;
         }
-        else if (this.Scanner.PeekKind() == Lexer.TokenKind.Identifier) {
+        else if (this.Scanner.PeekKind() == Tokens.TokenKind.Identifier) {
           this.underlyingType = this.Consume(new IdentifierNode(this.Scanner)) as IdentifierNode;
         }
         else {
-          this.ExpectError(Lexer.TokenKind.Identifier, ParseSeverity.Value1);
+          this.ExpectError(Tokens.TokenKind.Identifier, ParseSeverity.Value1);
           return;
         }
       }
       // Platform, deprecated and library hint keywords are skipped without adding nodes.
       while (true) {
         kind = this.Scanner.PeekKind();
-        if (!(kind == Lexer.TokenKind.Platform | kind == Lexer.TokenKind.Deprecated | kind == Lexer.TokenKind.Library)) {
+        if (!(kind == Tokens.TokenKind.Platform | kind == Tokens.TokenKind.Deprecated | kind == Tokens.TokenKind.Library)) {
           break;
         }
         this.Scanner.Advance();
       }
-      if (this.Scanner.PeekKind() != Lexer.TokenKind.Semicolon) {
-        this.ExpectError(Lexer.TokenKind.Semicolon, ParseSeverity.Value1);
+      if (this.Scanner.PeekKind() != Tokens.TokenKind.Semicolon) {
+        this.ExpectError(Tokens.TokenKind.Semicolon, ParseSeverity.Value1);
         return;
       }
       this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));

@@ -4,7 +4,7 @@ namespace b {
     using System.Text;
     using BranoMex.Prirara.Compiler.Properties;
     using Support;
-    using TokenKind = Lexer.TokenKind;
+    using TokenKind = Tokens.TokenKind;
 
     /// <summary>
     /// Namespace or unit declaration: keyword, optional dotted name, ';', then the interface

@@ -3,7 +3,7 @@ namespace b {
     using System.Globalization;
     using System.Runtime.InteropServices;
     using System.Text;
-    using Symbols;
+    using ڄ;
     using Imports;
 
     /// <summary>

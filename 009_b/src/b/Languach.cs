@@ -27,10 +27,10 @@ namespace b
 			AngleBracketNode closeBracket;
 			// The keyword form holds no parameters, so Units stays empty and a closing bracket
 			// must follow the keyword at once.
-			if (Parser.PeekKind() == Tokenizer.TokenKind.GenericKeyword) {
+			if (Parser.PeekKind() == Tokens.TokenKind.GenericKeyword) {
 				keyword = new TypeParameterKeyword(Parser, Parser.Current);
 				AddToken(keyword);
-				if (Parser.PeekKind() == Tokenizer.TokenKind.Greater) {
+				if (Parser.PeekKind() == Tokens.TokenKind.Greater) {
 					closeBracket = new AngleBracketNode(Parser, Parser.Current);
 					AddToken(closeBracket);
 					// Each bracket records the other in Matches, so either end can find its
@@ -39,7 +39,7 @@ namespace b
 					openBracket.Matches.AddChild(closeBracket);
 				} else {
 					// Returning here leaves IsComplete false, marking the list as unterminated.
-					AddExpectedError(Tokenizer.TokenKind.Greater, ErrorPlacement.Value1);
+					AddExpectedError(Tokens.TokenKind.Greater, ErrorPlacement.Value1);
 					return;
 				}
 			} else while(true) {
@@ -48,7 +48,7 @@ namespace b
 				// equals the number of parameters parsed.
 				units.AddChild(unit);
 				AddChild(unit);
-				if (Parser.PeekKind() == Tokenizer.TokenKind.Greater) {
+				if (Parser.PeekKind() == Tokens.TokenKind.Greater) {
 					closeBracket = new AngleBracketNode(Parser, Parser.Current);
 					AddToken(closeBracket);
 					closeBracket.Matches.AddChild(openBracket);
@@ -57,9 +57,9 @@ namespace b
 				}
 				// Anything other than a comma or '>' after a parameter ends the parse with
 				// IsComplete false; for example "<T U>" reports an expected comma after T.
-				if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
+				if (Parser.PeekKind() == Tokens.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
 				else {
-					AddExpectedError(Tokenizer.TokenKind.Comma, ErrorPlacement.Value1);
+					AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
 					return;
 				}
 			}
@@ -182,7 +182,7 @@ namespace b
 			while(true) {
 				// The loop ends at the first token that is not '(', so an absent list leaves the
 				// node empty without an error.
-				if (Parser.PeekKind() != Tokenizer.TokenKind.OpenParenthesis) break;
+				if (Parser.PeekKind() != Tokens.TokenKind.OpenParenthesis) break;
 
 				ArgumentParseState state;
 				bool done;
@@ -191,7 +191,7 @@ namespace b
 				Parser.Next(this);
 				ParenthesisNode closeParenthesis;
 				// "()" yields a group with no arguments and nothing is added to Labels.
-				if (Parser.PeekKind() == Tokenizer.TokenKind.CloseParenthesis) {
+				if (Parser.PeekKind() == Tokens.TokenKind.CloseParenthesis) {
 					closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
 					AddToken(closeParenthesis);
 					closeParenthesis.Matches.AddChild(openParenthesis);
@@ -203,10 +203,10 @@ namespace b
 					done = false;
 					while(true) {
 						if (done) break;
-						Tokenizer.TokenKind kind = Parser.PeekKind();
+						Tokens.TokenKind kind = Parser.PeekKind();
 						// A semicolon or end keyword before ')' means the list was not closed;
 						// parsing stops with an error and no later groups are read.
-						if (kind == Tokenizer.TokenKind.Semicolon || kind == Tokenizer.TokenKind.End) {
+						if (kind == Tokens.TokenKind.Semicolon || kind == Tokens.TokenKind.End) {
 							AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
 							return;
 						}
@@ -220,17 +220,17 @@ namespace b
 								break;
 
 							case ArgumentParseState.Separator:
-								if (Parser.PeekKind() == Tokenizer.TokenKind.CloseParenthesis) {
+								if (Parser.PeekKind() == Tokens.TokenKind.CloseParenthesis) {
 									closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
 									AddToken(closeParenthesis);
 									closeParenthesis.Matches.AddChild(openParenthesis);
 									openParenthesis.Matches.AddChild(closeParenthesis);
 									done = true;
-								} else if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
+								} else if (Parser.PeekKind() == Tokens.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
 								else {
 									// Anything but ',' or ')' after an argument is an error and
 									// stops the whole list, including any later groups.
-									AddExpectedError(Tokenizer.TokenKind.Comma, ErrorPlacement.Value1);
+									AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
 									return;
 								}
 
@@ -266,17 +266,17 @@ namespace b
 		private ParseNode namedValue;
 
 		protected override void DoParse() {
-			if (Parser.PeekKind() == Tokenizer.TokenKind.Var) {
+			if (Parser.PeekKind() == Tokens.TokenKind.Var) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isVar = true;
-			} else if (Parser.PeekKind() == Tokenizer.TokenKind.Out) {
+			} else if (Parser.PeekKind() == Tokens.TokenKind.Out) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isOut = true;
 			}
 
 			// After var or out only a designator is accepted, beginning with an identifier or
 			// keyword; otherwise an error is recorded and Expression stays null.
-			if (isVar || isOut) if (Parser.Current.IsKeyword || Parser.PeekKind() == Tokenizer.TokenKind.Identifier) {
+			if (isVar || isOut) if (Parser.Current.IsKeyword || Parser.PeekKind() == Tokens.TokenKind.Identifier) {
 				expression = new Designator(Parser);
 				AddChild(expression);
 			} else AddError(ErrorCategory.Syntax, Resources.IdentifierExpected, ErrorPlacement.Value1);
@@ -284,12 +284,12 @@ namespace b
 				// The next token is peeked before the expression is parsed so that only a single
 				// token followed by an assign is read as a named argument; for "x := 5",
 				// Expression is x and NamedValue is 5.
-				bool named = Parser.PeekNextToken().Kind == Tokenizer.TokenKind.Assign;
+				bool named = Parser.PeekNextToken().Kind == Tokens.TokenKind.Assign;
 				expression = ParseNode.Parse(Parser);
 				AddChild(expression);
 				// The assign is checked again after parsing, so NamedValue and AssignOperator stay
 				// null if the expression took in more tokens than expected.
-				if (named && Parser.PeekKind() == Tokenizer.TokenKind.Assign) {
+				if (named && Parser.PeekKind() == Tokens.TokenKind.Assign) {
 					assignOperator = new OperatorNode(Parser, Parser.Current);
 					AddToken(assignOperator);
 					namedValue = ParseNode.Parse(Parser);
@@ -377,7 +377,7 @@ namespace b
 			state = SetParseState.Expression;
 			done = false;
 			BracketNode closeBracket;
-			if (Parser.PeekKind() == Tokenizer.TokenKind.CloseBracket) {
+			if (Parser.PeekKind() == Tokens.TokenKind.CloseBracket) {
 				closeBracket = new BracketNode(Parser, Parser.Current);
 				AddToken(closeBracket);
 				closeBracket.Matches.AddChild(openBracket);
@@ -386,8 +386,8 @@ namespace b
 				// AtEnd also stops the loop; in that case no closing bracket is recorded and no
 				// error is added here.
 				while (!done && !Parser.AtEnd) {
-					Tokenizer.TokenKind kind = Parser.PeekKind();
-					if (kind == Tokenizer.TokenKind.Semicolon || kind == Tokenizer.TokenKind.End) {
+					Tokens.TokenKind kind = Parser.PeekKind();
+					if (kind == Tokens.TokenKind.Semicolon || kind == Tokens.TokenKind.End) {
 						AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
 						Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
 						return;
@@ -397,7 +397,7 @@ namespace b
 						case SetParseState.Expression:
 							ParseNode item = ParseNode.Parse(Parser);
 							AddChild(item);
-							if (Parser.PeekKind() == Tokenizer.TokenKind.DotDot) {
+							if (Parser.PeekKind() == Tokens.TokenKind.DotDot) {
 								AddToken(new OperatorNode(Parser, Parser.Current));
 								ParseNode upper = ParseNode.Parse(Parser);
 								AddChild(upper);
@@ -415,16 +415,16 @@ namespace b
 							break;
 
 						case SetParseState.Separator:
-							if (Parser.PeekKind() == Tokenizer.TokenKind.CloseBracket) {
+							if (Parser.PeekKind() == Tokens.TokenKind.CloseBracket) {
 								closeBracket = new BracketNode(Parser, Parser.Current);
 								AddToken(closeBracket);
 								closeBracket.Matches.AddChild(openBracket);
 								openBracket.Matches.AddChild(closeBracket);
 								done = true;
-							} else if (Parser.PeekKind() == Tokenizer.TokenKind.Comma) {
+							} else if (Parser.PeekKind() == Tokens.TokenKind.Comma) {
 								AddToken(new SeparatorNode(Parser, Parser.Current));
 							} else {
-								AddExpectedError(Tokenizer.TokenKind.Comma, ErrorPlacement.Value1);
+								AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
 								Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
 								return;
 							}
@@ -441,7 +441,7 @@ namespace b
 			foreach (SyntaxNode child in this) {
 				builder.Append(child.ToString());
 				// A space follows each comma, so the text reads "[1, 2]" rather than "[1,2]".
-				if (child.Token.Kind == Tokenizer.TokenKind.Comma) builder.Append(' ');
+				if (child.Token.Kind == Tokens.TokenKind.Comma) builder.Append(' ');
 			}
 			return builder.ToString();
 		}

@@ -12,7 +12,7 @@ public abstract class MemberCodeProvider : CompletionItem
     /// <summary>
     /// Returns the metadata entries for the member called name.
     /// </summary>
-    public abstract Metadata.MetadataEntry[] GetMemberCode(string name);
+    public abstract b.MetadataEntry[] GetMemberCode(string name);
 
     internal static string NormalizeTypeName(string name)
     {

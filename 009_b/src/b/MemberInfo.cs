@@ -3,7 +3,7 @@ using System.Text;
 using a;
 using Comments;
 using Configuration;
-using Symbols;
+using ڄ;
 using PropertyAccess = BranoMex.Prirara.CodeModel.PropertyAccess;
 
 namespace b

@@ -23,19 +23,19 @@ namespace b
                 Add(name);
                 parser.SkipWhitespace(this);
                 names.Add(name.FullName);
-                if (parser.Peek() == Lexer.TokenKind.Semicolon)
+                if (parser.Peek() == Tokens.TokenKind.Semicolon)
                 {
                     terminator = new SemicolonNode(parser, parser.CurrentToken);
                     AddNext(terminator);
                     break;
                 }
-                if (parser.Peek() == Lexer.TokenKind.Comma)
+                if (parser.Peek() == Tokens.TokenKind.Comma)
                     AddNext(new CommaNode(parser, parser.CurrentToken));
                 else
                 {
                     // A missing comma leaves the list without a terminator, and Terminator stays
                     // null.
-                    AddExpectedError(Lexer.TokenKind.Comma, ErrorSeverity.Value1);
+                    AddExpectedError(Tokens.TokenKind.Comma, ErrorSeverity.Value1);
                     return;
                 }
             }

@@ -8,7 +8,7 @@ namespace b
     private System.Collections.Generic.List<SyntaxNode> statements;
     private ParseNode expression;
     private bool hasVariables;
-    private Tokenizer.TokenKind keyword;
+    private Tokens.TokenKind keyword;
     private bool isExpressionList;
     private ParseNode leftExpression;
     private ParseNode collection;
@@ -56,13 +56,13 @@ namespace b
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Type )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Type )
         Consume( new KeywordNode( Parser, Parser.Context ) );
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Of )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Of )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokenizer.TokenKind.Of );
+        ReportError( Tokens.TokenKind.Of );
         return;
       }
       while( true )
@@ -74,7 +74,7 @@ namespace b
           ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
           return;
         }
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Else || Parser.CurrentToken() == Tokenizer.TokenKind.End )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Else || Parser.CurrentToken() == Tokens.TokenKind.End )
           break;
 
         // Case labels are expressions separated by commas and ranges, so a colon or range here
@@ -87,12 +87,12 @@ namespace b
             break;
 
           Add( ParseNode.ParseExpression( Parser ) );
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.DotDot )
+          if( Parser.CurrentToken() == Tokens.TokenKind.DotDot )
           {
             Consume( new OperatorNode( Parser, Parser.Context ) );
             Add( ParseNode.ParseExpression( Parser ) );
           }
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Comma )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Comma )
             Consume( new CommaNode( Parser, Parser.Context ) );
           else
             break;
@@ -101,16 +101,16 @@ namespace b
         // set, the code still falls through to here, so both flags are always restored before the
         // colon check.
         Parser.Flags = Parser.Flags & ~(ParserFlags.DisableColon | ParserFlags.DisableRange);
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
           Consume( new ColonNode( Parser, Parser.Context ) );
         else
         {
-          ReportError( Tokenizer.TokenKind.Colon );
+          ReportError( Tokens.TokenKind.Colon );
           return;
         }
         // A bare semicolon after the colon records an empty branch, which keeps "1: ;" from being
         // read as a missing statement.
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Semicolon )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Semicolon )
           Consume( new EmptyStatementNode( Parser, Parser.Context ) );
         else
         {
@@ -121,15 +121,15 @@ namespace b
           SkipSeparator();
         }
       }
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Else )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Else )
       {
         Consume( new KeywordNode( Parser, Parser.Context ) );
         while( true )
         {
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.End )
+          if( Parser.CurrentToken() == Tokens.TokenKind.End )
             break;
 
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Var )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Var )
             Add( new VarStatement( Parser ) );
           else
           {
@@ -142,7 +142,7 @@ namespace b
             break;
         }
       }
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.End )
+      if( Parser.CurrentToken() == Tokens.TokenKind.End )
       {
         KeywordNode endKeyword = new KeywordNode( Parser, Parser.Context );
         Consume( endKeyword );
@@ -152,7 +152,7 @@ namespace b
         caseKeyword.MatchingKeywords.Add( endKeyword );
       }
       else
-        ReportError( Tokenizer.TokenKind.End );
+        ReportError( Tokens.TokenKind.End );
     }
 
     protected void ParseFor()
@@ -161,30 +161,30 @@ namespace b
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       bool isEach = false;
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Parallel )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Parallel )
       {
         Add( new KeywordNode( Parser, Parser.Context ) );
         Parser.Advance( this );
       }
-      else if( Parser.CurrentToken() == Tokenizer.TokenKind.Each )
+      else if( Parser.CurrentToken() == Tokens.TokenKind.Each )
       {
         // isEach is true only when Consume returns the keyword node. The "for each ... from" form
         // below depends on this flag.
         isEach = Consume( new KeywordNode( Parser, Parser.Context ) ) != null;
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Parallel )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Parallel )
         {
           Add( new KeywordNode( Parser, Parser.Context ) );
           Parser.Advance( this );
         }
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Matching )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Matching )
           Consume( new KeywordNode( Parser, Parser.Context ) );
       }
-      else if( Parser.CurrentToken() == Tokenizer.TokenKind.Matching )
+      else if( Parser.CurrentToken() == Tokens.TokenKind.Matching )
         Consume( new KeywordNode( Parser, Parser.Context ) );
 
       // In "for each from X", no loop variable is declared at all, so the collection expression is
       // parsed straight away and Variables stays empty.
-      if( isEach && Parser.CurrentToken() == Tokenizer.TokenKind.From )
+      if( isEach && Parser.CurrentToken() == Tokens.TokenKind.From )
       {
         collection = ParseNode.ParseExpression( Parser );
         Add( collection );
@@ -195,14 +195,14 @@ namespace b
         QualifiedName name;
         // In expression-only contexts any token is accepted as the loop variable name, which
         // matches how Designator treats names in that context.
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.ContextKeyword || Parser.CurrentToken() == Tokenizer.TokenKind.Identifier || Parser.Context.IsExpressionOnly )
+        if( Parser.CurrentToken() == Tokens.TokenKind.ContextKeyword || Parser.CurrentToken() == Tokens.TokenKind.Identifier || Parser.Context.IsExpressionOnly )
         {
           name = new QualifiedName( Parser, QualifiedNameMode.Default );
           Consume( name );
         }
         else
         {
-          ReportError( Tokenizer.TokenKind.Identifier );
+          ReportError( Tokens.TokenKind.Identifier );
           return;
         }
         variable = new VariableDeclaration();
@@ -213,7 +213,7 @@ namespace b
         // The loop variable's name is kept in TypeRef, not in a separate name field. VariableType
         // holds the declared type only when a colon follows.
         variable.TypeRef = name;
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
         {
           Consume( new ColonNode( Parser, Parser.Context ) );
           hasVariables = true;
@@ -222,22 +222,22 @@ namespace b
         }
         // An assignment marks the numeric form "for i := a to b [step c]". Without it, the loop
         // must be an enumeration using "in" or "from".
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Assign )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Assign )
         {
           Consume( new OperatorNode( Parser, Parser.Context ) );
           variable.Initializer = ParseNode.ParseExpression( Parser );
           Add( variable.Initializer );
           // "downto" is accepted here, but the error names only "to" as the expected token.
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.To || Parser.CurrentToken() == Tokenizer.TokenKind.Downto )
+          if( Parser.CurrentToken() == Tokens.TokenKind.To || Parser.CurrentToken() == Tokens.TokenKind.Downto )
             Consume( new OperatorNode( Parser, Parser.Context ) );
           else
           {
-            ReportError( Tokenizer.TokenKind.To );
+            ReportError( Tokens.TokenKind.To );
             return;
           }
           expression = ParseNode.ParseExpression( Parser );
           Add( expression );
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Step )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Step )
           {
             Consume( new KeywordNode( Parser, Parser.Context ) );
             Add( ParseNode.ParseExpression( Parser ) );
@@ -247,18 +247,18 @@ namespace b
         {
           // This "from" branch does not add an OperatorNode for the keyword, unlike the "in"
           // branch. The keyword is left for ParseExpression to handle.
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.From )
+          if( Parser.CurrentToken() == Tokens.TokenKind.From )
           {
             hasVariables = true;
             collection = ParseNode.ParseExpression( Parser );
           }
           else
           {
-            if( Parser.CurrentToken() == Tokenizer.TokenKind.In )
+            if( Parser.CurrentToken() == Tokens.TokenKind.In )
               Consume( new OperatorNode( Parser, Parser.Context ) );
             else
             {
-              ReportError( Tokenizer.TokenKind.In );
+              ReportError( Tokens.TokenKind.In );
               return;
             }
             hasVariables = true;
@@ -267,7 +267,7 @@ namespace b
           Add( collection );
           // "index" declares a second variable, which counts the iteration. It is appended after
           // the loop variable, so Variables[1] is always the index when present.
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Index )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Index )
           {
             Consume( new OperatorNode( Parser, Parser.Context ) );
             variable = new VariableDeclaration();
@@ -277,7 +277,7 @@ namespace b
             variables.Add( variable );
             variable.TypeRef = new QualifiedName( Parser, QualifiedNameMode.Default );
             Add( variable.TypeRef );
-            if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+            if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
             {
               Consume( new ColonNode( Parser, Parser.Context ) );
               variable.VariableType = new IReturnReference( Parser );
@@ -286,11 +286,11 @@ namespace b
           }
         }
       }
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokenizer.TokenKind.Do );
+        ReportError( Tokens.TokenKind.Do );
         return;
       }
       // A missing body, as in "for ... do;", leaves Statements null instead of creating an empty
@@ -315,7 +315,7 @@ namespace b
       VariableDeclaration variable;
       // The lookahead finds whichever of "do" or ":=" comes first. If "do" comes first, there are
       // no bindings, so every item is an expression and IsExpressionList is set.
-      if( Parser.PeekToken( new Tokenizer.TokenKind[] { Tokenizer.TokenKind.Do, Tokenizer.TokenKind.Assign } ) == Tokenizer.TokenKind.Do )
+      if( Parser.PeekToken( new Tokens.TokenKind[] { Tokens.TokenKind.Do, Tokens.TokenKind.Assign } ) == Tokens.TokenKind.Do )
         while( true )
         {
           variable = new VariableDeclaration();
@@ -330,7 +330,7 @@ namespace b
           // looping over commas that never come.
           if( hasError )
             return;
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Comma )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Comma )
             Consume( new CommaNode( Parser, Parser.Context ) );
           else
             break;
@@ -349,45 +349,45 @@ namespace b
           variables.Add( variable );
           // "matching" may come before each binding name. The keyword is kept in the tree but not
           // recorded on the variable.
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Matching )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Matching )
             Consume( new KeywordNode( Parser, Parser.Context ) );
           QualifiedName name;
           // Unlike "for", this form accepts only a plain identifier, even in expression-only
           // contexts.
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Identifier )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Identifier )
           {
             name = new QualifiedName( Parser, QualifiedNameMode.Default );
             Consume( name );
           }
           else
           {
-            ReportError( Tokenizer.TokenKind.Identifier );
+            ReportError( Tokens.TokenKind.Identifier );
             return;
           }
           variable.TypeRef = name;
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
           {
             Consume( new ColonNode( Parser, Parser.Context ) );
             hasVariables = true;
             variable.VariableType = new IReturnReference( Parser );
             Add( variable.VariableType );
           }
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Assign )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Assign )
           {
             Consume( new OperatorNode( Parser, Parser.Context ) );
             variable.Initializer = ParseNode.ParseExpression( Parser );
             Add( variable.Initializer );
           }
-          if( Parser.CurrentToken() == Tokenizer.TokenKind.Comma )
+          if( Parser.CurrentToken() == Tokens.TokenKind.Comma )
             Consume( new CommaNode( Parser, Parser.Context ) );
           else
             break;
         }
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokenizer.TokenKind.Do );
+        ReportError( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -406,11 +406,11 @@ namespace b
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Then )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Then )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokenizer.TokenKind.Then );
+        ReportError( Tokens.TokenKind.Then );
         return;
       }
       Statement branch;
@@ -422,7 +422,7 @@ namespace b
       }
       // An "else" is taken by the nearest "if" whose then-branch has just been parsed. Nested ifs
       // therefore bind "else" to the innermost one, and each pair is linked for keyword matching.
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Else )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Else )
       {
         KeywordNode elseKeyword = new KeywordNode( Parser, Parser.Context );
         Consume( elseKeyword );
@@ -457,11 +457,11 @@ namespace b
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokenizer.TokenKind.Do );
+        ReportError( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -479,7 +479,7 @@ namespace b
       Parser.Advance( this );
       // A raise with no operand ("raise;") is allowed. The operand is parsed only when a statement
       // body actually follows.
-      if( !AtStatementEnd() && Parser.CurrentToken() != Tokenizer.TokenKind.Semicolon )
+      if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
       {
         expression = ParseNode.ParseExpression( Parser );
         Add( expression );
@@ -504,12 +504,12 @@ namespace b
         if( hasError )
           return;
 
-        Tokenizer.TokenKind token = Parser.CurrentToken();
+        Tokens.TokenKind token = Parser.CurrentToken();
         switch( token )
         {
           // "until" ends the loop body, and its condition is the last part of the statement, so
           // the method returns right after parsing it.
-          case Tokenizer.TokenKind.Until:
+          case Tokens.TokenKind.Until:
 
             KeywordNode untilKeyword = new KeywordNode( Parser, Parser.Context );
             Add( untilKeyword );
@@ -519,17 +519,17 @@ namespace b
             expression = ParseNode.ParseExpression( Parser );
             Add( expression );
             return;
-          case Tokenizer.TokenKind.Var:
+          case Tokens.TokenKind.Var:
             Add( new VarStatement( Parser ) );
             break;
           // These tokens close some enclosing block. Seeing one before "until" means the repeat is
           // unterminated, so the error is reported and the token is left in place for the outer
           // block.
-          case Tokenizer.TokenKind.End:
-          case Tokenizer.TokenKind.Else:
-          case Tokenizer.TokenKind.Except:
-          case Tokenizer.TokenKind.Finally:
-            ReportError( Tokenizer.TokenKind.Until );
+          case Tokens.TokenKind.End:
+          case Tokens.TokenKind.Else:
+          case Tokens.TokenKind.Except:
+          case Tokens.TokenKind.Finally:
+            ReportError( Tokens.TokenKind.Until );
             return;
           default:
             Add( new Statement( Parser ) );
@@ -548,8 +548,8 @@ namespace b
       // A colon or ":=" right after the first token means "using x: T := e do", which is a
       // declaration. Any other token means the resource is a single expression, as in "using
       // CreateThing do".
-      Tokenizer.TokenKind next = Parser.PeekToken().Kind;
-      if( next == Tokenizer.TokenKind.Colon || next == Tokenizer.TokenKind.Assign )
+      Tokens.TokenKind next = Parser.PeekToken().Kind;
+      if( next == Tokens.TokenKind.Colon || next == Tokens.TokenKind.Assign )
       {
         variable = new VariableDeclaration();
         if( variables == null )
@@ -557,14 +557,14 @@ namespace b
 
         variables.Add( variable );
         variable.TypeRef = new QualifiedName( Parser, QualifiedNameMode.Default );
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
         {
           Consume( new ColonNode( Parser, Parser.Context ) );
           hasVariables = true;
           variable.VariableType = new IReturnReference( Parser );
           Add( variable.VariableType );
         }
-        if( Parser.CurrentToken() == Tokenizer.TokenKind.Assign )
+        if( Parser.CurrentToken() == Tokens.TokenKind.Assign )
         {
           Consume( new OperatorNode( Parser, Parser.Context ) );
           hasVariables = true;
@@ -583,11 +583,11 @@ namespace b
         // child node.
         variable.Initializer = ParseNode.ParseExpression( Parser );
       }
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokenizer.TokenKind.Do );
+        ReportError( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -605,11 +605,11 @@ namespace b
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokenizer.TokenKind.Do )
+      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokenizer.TokenKind.Do );
+        ReportError( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -628,41 +628,41 @@ namespace b
     {
       leftExpression = ParseNode.ParseExpression( Parser );
       Add( leftExpression );
-      Tokenizer.TokenKind terminator = Parser.CurrentToken();
+      Tokens.TokenKind terminator = Parser.CurrentToken();
       // If one of these tokens follows the expression, the statement ends with no assignment. This
       // covers the start of a next statement that has no separating semicolon.
       switch( terminator )
       {
-        case Tokenizer.TokenKind.Else:
-        case Tokenizer.TokenKind.End:
-        case Tokenizer.TokenKind.For:
-        case Tokenizer.TokenKind.If:
-        case Tokenizer.TokenKind.Try:
-        case Tokenizer.TokenKind.Semicolon:
-        case Tokenizer.TokenKind.Begin:
-        case Tokenizer.TokenKind.Until:
-        case Tokenizer.TokenKind.Finally:
-        case Tokenizer.TokenKind.Repeat:
-        case Tokenizer.TokenKind.Case:
-        case Tokenizer.TokenKind.Except:
-        case Tokenizer.TokenKind.With:
-        case Tokenizer.TokenKind.Using:
-        case Tokenizer.TokenKind.Locking:
-        case Tokenizer.TokenKind.Async:
-        case Tokenizer.TokenKind.While:
+        case Tokens.TokenKind.Else:
+        case Tokens.TokenKind.End:
+        case Tokens.TokenKind.For:
+        case Tokens.TokenKind.If:
+        case Tokens.TokenKind.Try:
+        case Tokens.TokenKind.Semicolon:
+        case Tokens.TokenKind.Begin:
+        case Tokens.TokenKind.Until:
+        case Tokens.TokenKind.Finally:
+        case Tokens.TokenKind.Repeat:
+        case Tokens.TokenKind.Case:
+        case Tokens.TokenKind.Except:
+        case Tokens.TokenKind.With:
+        case Tokens.TokenKind.Using:
+        case Tokens.TokenKind.Locking:
+        case Tokens.TokenKind.Async:
+        case Tokens.TokenKind.While:
           return;
       }
-      Tokenizer.TokenKind operatorToken = Parser.CurrentToken();
+      Tokens.TokenKind operatorToken = Parser.CurrentToken();
       // Only ":=", "+=" and "-=" count as assignment operators. Anything else marks the node as an
       // error and reports it.
-      if( operatorToken == Tokenizer.TokenKind.Assign || operatorToken == Tokenizer.TokenKind.AddAssign || operatorToken == Tokenizer.TokenKind.SubtractAssign )
+      if( operatorToken == Tokens.TokenKind.Assign || operatorToken == Tokens.TokenKind.AddAssign || operatorToken == Tokens.TokenKind.SubtractAssign )
         Consume( new OperatorNode( Parser, Parser.Context ) );
       else
       {
         MarkError( true );
         // The error reports SubtractAssign as the expected token, even though any of the three
         // operators would be accepted here.
-        ReportError( Tokenizer.TokenKind.SubtractAssign );
+        ReportError( Tokens.TokenKind.SubtractAssign );
         return;
       }
       expression = ParseNode.ParseExpression( Parser );
@@ -677,7 +677,7 @@ namespace b
     /// Reports the expected token at the current position and sets hasError. The loops in this
     /// class check that flag to stop parsing after the first failure.
     /// </summary>
-    internal void ReportError( Tokenizer.TokenKind expected )
+    internal void ReportError( Tokens.TokenKind expected )
     {
       ReportExpected( expected, ErrorPosition.Value0 );
       hasError = true;
@@ -707,109 +707,109 @@ namespace b
       {
         bool finished;
         SyntaxNode keywordNode;
-        Tokenizer.TokenKind token = Parser.CurrentToken();
+        Tokens.TokenKind token = Parser.CurrentToken();
         switch( token )
         {
-          case Tokenizer.TokenKind.Identifier:
-          case Tokenizer.TokenKind.OpenParenthesis:
-          case Tokenizer.TokenKind.Self:
-          case Tokenizer.TokenKind.Result:
-          case Tokenizer.TokenKind.New:
-          case Tokenizer.TokenKind.Inherited:
-          case Tokenizer.TokenKind.SizeOf:
-          case Tokenizer.TokenKind.TypeOf:
-          case Tokenizer.TokenKind.From:
+          case Tokens.TokenKind.Identifier:
+          case Tokens.TokenKind.OpenParenthesis:
+          case Tokens.TokenKind.Self:
+          case Tokens.TokenKind.Result:
+          case Tokens.TokenKind.New:
+          case Tokens.TokenKind.Inherited:
+          case Tokens.TokenKind.SizeOf:
+          case Tokens.TokenKind.TypeOf:
+          case Tokens.TokenKind.From:
 
             ParseExpressionStatement();
             return;
-          case Tokenizer.TokenKind.Semicolon:
+          case Tokens.TokenKind.Semicolon:
 
             // A lone semicolon is an empty statement. It is not consumed here but left for the
             // caller's SkipSeparator.
             isEmpty = true;
             return;
-          case Tokenizer.TokenKind.Exit:
+          case Tokens.TokenKind.Exit:
 
-            keyword = Tokenizer.TokenKind.Exit;
+            keyword = Tokens.TokenKind.Exit;
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !AtStatementEnd() && Parser.CurrentToken() != Tokenizer.TokenKind.Semicolon )
+            if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
-          case Tokenizer.TokenKind.Yield:
+          case Tokens.TokenKind.Yield:
 
-            keyword = Tokenizer.TokenKind.Yield;
+            keyword = Tokens.TokenKind.Yield;
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !AtStatementEnd() && Parser.CurrentToken() != Tokenizer.TokenKind.Semicolon )
+            if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
-          case Tokenizer.TokenKind.Break:
-          case Tokenizer.TokenKind.Continue:
+          case Tokens.TokenKind.Break:
+          case Tokens.TokenKind.Continue:
 
             keyword = Parser.CurrentToken();
             Add( new KeywordNode( Parser, Parser.Context ) );
             Parser.Advance( this );
             return;
-          case Tokenizer.TokenKind.Case:
+          case Tokens.TokenKind.Case:
 
             ParseCase();
             return;
-          case Tokenizer.TokenKind.For:
+          case Tokens.TokenKind.For:
 
             ParseFor();
             return;
-          case Tokenizer.TokenKind.With:
+          case Tokens.TokenKind.With:
 
             ParseFieldList();
             return;
-          case Tokenizer.TokenKind.If:
+          case Tokens.TokenKind.If:
 
             ParseIf();
             return;
-          case Tokenizer.TokenKind.Try:
+          case Tokens.TokenKind.Try:
 
             keyword = Parser.CurrentToken();
             Add( new TryStatement( Parser ) );
             return;
-          case Tokenizer.TokenKind.Async:
+          case Tokens.TokenKind.Async:
 
             ParseAsync();
             return;
-          case Tokenizer.TokenKind.While:
+          case Tokens.TokenKind.While:
 
             ParseWhile();
             return;
-          case Tokenizer.TokenKind.Raise:
+          case Tokens.TokenKind.Raise:
 
             ParseRaise();
             return;
-          case Tokenizer.TokenKind.Repeat:
+          case Tokens.TokenKind.Repeat:
 
             ParseRepeat();
             return;
-          case Tokenizer.TokenKind.Using:
+          case Tokens.TokenKind.Using:
 
             ParseUsing();
             return;
-          case Tokenizer.TokenKind.Locking:
+          case Tokens.TokenKind.Locking:
 
             ParseLocking();
             return;
-          case Tokenizer.TokenKind.Var:
+          case Tokens.TokenKind.Var:
 
             keyword = Parser.CurrentToken();
             Add( new VarStatement( Parser ) );
             return;
           // "end" and "until" belong to the enclosing block. Returning without consuming them
           // gives an empty node and lets the outer parser close its block.
-          case Tokenizer.TokenKind.End:
-          case Tokenizer.TokenKind.Until:
+          case Tokens.TokenKind.End:
+          case Tokens.TokenKind.Until:
 
             return;
-          case Tokenizer.TokenKind.Begin:
+          case Tokens.TokenKind.Begin:
 
             keyword = Parser.CurrentToken();
             KeywordNode beginKeyword = new KeywordNode( Parser, Parser.Context );
@@ -817,7 +817,7 @@ namespace b
             KeywordNode endKeyword;
             // A "begin end" pair with nothing in between is handled separately, so the statement
             // loop never runs on an empty block.
-            if( Parser.CurrentToken() == Tokenizer.TokenKind.End )
+            if( Parser.CurrentToken() == Tokens.TokenKind.End )
             {
               endKeyword = new KeywordNode( Parser, Parser.Context );
               Consume( endKeyword );
@@ -839,7 +839,7 @@ namespace b
                 }
                 switch( Parser.CurrentToken() )
                 {
-                  case Tokenizer.TokenKind.End:
+                  case Tokens.TokenKind.End:
 
                     endKeyword = new KeywordNode( Parser, Parser.Context );
                     Consume( endKeyword );
@@ -847,16 +847,16 @@ namespace b
                     beginKeyword.MatchingKeywords.Add( endKeyword );
                     finished = true;
                     break;
-                  case Tokenizer.TokenKind.Var:
+                  case Tokens.TokenKind.Var:
 
                       Add( new VarStatement( Parser ) );
                     break;
                   // "until" inside begin/end means an enclosing "repeat" would close before this
                   // block does. The missing "end" is reported without setting hasError, and the
                   // "until" is left for the outer parser.
-                  case Tokenizer.TokenKind.Until:
+                  case Tokens.TokenKind.Until:
 
-                      ReportExpected( Tokenizer.TokenKind.End, ErrorPosition.Value1 );
+                      ReportExpected( Tokens.TokenKind.End, ErrorPosition.Value1 );
                     return;
 
                   default:
@@ -899,7 +899,7 @@ namespace b
       }
     }
 
-    public Tokenizer.TokenKind Keyword
+    public Tokens.TokenKind Keyword
     {
       get
       {
@@ -1095,14 +1095,14 @@ namespace b
         GenericArgumentsNode genericArguments;
         bool parsed;
         ParserFlags flags;
-        Tokenizer.TokenKind token;
+        Tokens.TokenKind token;
         bool isString;
         bool isConstant;
         bool isName;
         switch( state )
         {
           case DesignatorState.Suffix:
-            if( Parser.CurrentToken() == Tokenizer.TokenKind.OpenParenthesis )
+            if( Parser.CurrentToken() == Tokens.TokenKind.OpenParenthesis )
             {
                 // Colons are re-enabled inside the argument list so that named or typed arguments
                 // still parse inside a case label. The caller's flags are restored afterwards.
@@ -1113,7 +1113,7 @@ namespace b
 
               continue;
             }
-            if( Parser.CurrentToken() == Tokenizer.TokenKind.OpenBracket )
+            if( Parser.CurrentToken() == Tokens.TokenKind.OpenBracket )
             {
               Add( new IndexerNode( Parser ) );
 
@@ -1121,14 +1121,14 @@ namespace b
             }
             // The colon and range tokens act as member access only when the caller has not
             // disabled them. Case labels rely on this to stop at ":" and "..".
-            if( Parser.CurrentToken() == Tokenizer.TokenKind.Colon && 0 == (Parser.Flags & ParserFlags.DisableColon) )
+            if( Parser.CurrentToken() == Tokens.TokenKind.Colon && 0 == (Parser.Flags & ParserFlags.DisableColon) )
               Consume( new ColonNode( Parser, Parser.Context ) );
             else
-              if( Parser.CurrentToken() == Tokenizer.TokenKind.DotDot && 0 == (Parser.Flags & ParserFlags.DisableRange) )
+              if( Parser.CurrentToken() == Tokens.TokenKind.DotDot && 0 == (Parser.Flags & ParserFlags.DisableRange) )
               
                   Consume( new MemberAccessNode( Parser, Parser.Context ) );              
               else 
-                if( Parser.CurrentToken() == Tokenizer.TokenKind.Dot )                
+                if( Parser.CurrentToken() == Tokens.TokenKind.Dot )                
                     Consume( new MemberAccessNode( Parser, Parser.Context ) );
                 else return;
             state = DesignatorState.Atom;
@@ -1141,7 +1141,7 @@ namespace b
             if( Level == 0 )
             {
               token = Parser.CurrentToken();
-              isString = token == Tokenizer.TokenKind.StringLiteral || token == Tokenizer.TokenKind.CharLiteral;
+              isString = token == Tokens.TokenKind.StringLiteral || token == Tokens.TokenKind.CharLiteral;
             }
             else
               isString = false;
@@ -1157,10 +1157,10 @@ namespace b
               if( Level == 0 )
               {
                 token = Parser.CurrentToken();
-                isConstant = token == Tokenizer.TokenKind.IntegerLiteral || token == Tokenizer.TokenKind.HexLiteral
-                  || token == Tokenizer.TokenKind.FloatLiteral || token == Tokenizer.TokenKind.CharCode
-                  || token == Tokenizer.TokenKind.Nil || token == Tokenizer.TokenKind.True
-                  || token == Tokenizer.TokenKind.False;
+                isConstant = token == Tokens.TokenKind.IntegerLiteral || token == Tokens.TokenKind.HexLiteral
+                  || token == Tokens.TokenKind.FloatLiteral || token == Tokens.TokenKind.CharCode
+                  || token == Tokens.TokenKind.Nil || token == Tokens.TokenKind.True
+                  || token == Tokens.TokenKind.False;
               }
               else
                 isConstant = false;
@@ -1178,12 +1178,12 @@ namespace b
                 else
                 {
                   token = Parser.CurrentToken();
-                  isName = token == Tokenizer.TokenKind.Identifier || token == Tokenizer.TokenKind.Self
-                    || token == Tokenizer.TokenKind.Inherited || token == Tokenizer.TokenKind.EscapedIdentifier;
+                  isName = token == Tokens.TokenKind.Identifier || token == Tokens.TokenKind.Self
+                    || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier;
                 }
                 if( isName )
                 {
-                  if( Parser.CurrentToken() == Tokenizer.TokenKind.Inherited )
+                  if( Parser.CurrentToken() == Tokens.TokenKind.Inherited )
                   {
                     node = new InheritedNode( Parser, Parser.Context );
                     Add( node );
@@ -1200,7 +1200,7 @@ namespace b
             }
             if( parsed )
             {
-              if( Parser.CurrentToken() == Tokenizer.TokenKind.LessThan )
+              if( Parser.CurrentToken() == Tokens.TokenKind.LessThan )
               {
                 // "<" may be a generic argument list or a less-than operator. The position is
                 // saved so that an invalid generic parse rewinds and leaves "<" for the expression
@@ -1215,7 +1215,7 @@ namespace b
               // A call directly after a name swallows any indexers that follow it, as in
               // "f(x)[0][1]". Literals never take a call here.
               if( ( node is NameNode || node is GenericNameNode ) &&
-                 Parser.CurrentToken() == Tokenizer.TokenKind.OpenParenthesis )
+                 Parser.CurrentToken() == Tokens.TokenKind.OpenParenthesis )
               {
                 if( genericArguments != null && genericArguments.IsValid )
                   Add( genericArguments );
@@ -1225,14 +1225,14 @@ namespace b
                 Parser.Flags = flags;
                 while( true )
                 {
-                  if( Parser.CurrentToken() != Tokenizer.TokenKind.OpenBracket )
+                  if( Parser.CurrentToken() != Tokens.TokenKind.OpenBracket )
                   { break; }
                   Add( new IndexerNode( Parser ) );
                 }
               }
               else
                 if( ( node is NameNode || node is InheritedNode || node is GenericNameNode ) &&
-                    Parser.CurrentToken() == Tokenizer.TokenKind.OpenBracket )
+                    Parser.CurrentToken() == Tokens.TokenKind.OpenBracket )
                 {
                   if( genericArguments != null && genericArguments.IsValid )
                     Add( genericArguments );
@@ -1240,7 +1240,7 @@ namespace b
                   
                   while( true )
                   {
-                    if( Parser.CurrentToken() != Tokenizer.TokenKind.OpenBracket )
+                    if( Parser.CurrentToken() != Tokens.TokenKind.OpenBracket )
                     { break; }
                     Add( new IndexerNode( Parser ) );
                   }

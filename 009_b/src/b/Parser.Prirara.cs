@@ -34,10 +34,10 @@ namespace b
 		protected override void DoParse()
 		{
 			Consume(new KeywordToken(Reader, Reader.CurrentToken));
-			if (Reader.PeekKind() == Lexer.TokenKind.OpenParen) { variables = new ParameterList(Reader); Add(variables); }
-			if (Reader.PeekKind() == Lexer.TokenKind.Colon) { Consume(new ColonToken(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
-			if (Reader.PeekKind() == Lexer.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken));
-			if (Reader.PeekKind() == Lexer.TokenKind.Begin) { body = new Statement(Reader); Add(body); }
+			if (Reader.PeekKind() == Tokens.TokenKind.OpenParen) { variables = new ParameterList(Reader); Add(variables); }
+			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonToken(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
+			if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken));
+			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new Statement(Reader); Add(body); }
 			else AddMessage(DiagnosticKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.__n77adafa3c417606db17952aa, MessageLevel.Value1);
 		}
 		public AnonymousMethodExpression(TokenReader reader) : base(reader) { }
@@ -71,7 +71,7 @@ namespace b
 			Reader.SetCurrentNode(this);
 			done = false;
 			// An empty "()" returns here with no items, and closingParen is set.
-			if (Reader.PeekKind() == Lexer.TokenKind.CloseParen)
+			if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
 			{
 				closingParen = new ParenthesisToken(Reader, Reader.CurrentToken);
 				Consume(closingParen);
@@ -87,7 +87,7 @@ namespace b
 				parameter = new Parameter(Reader, attributes);
 				Add(parameter);
 				items.Add(parameter);
-				if (Reader.PeekKind() == Lexer.TokenKind.CloseParen)
+				if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
 				{
 					closingParen = new ParenthesisToken(Reader, Reader.CurrentToken);
 					Consume(closingParen);
@@ -98,10 +98,10 @@ namespace b
 				// Anything other than ";" or ")" ends the list with an error. Tokens are skipped
 				// up to a closing parenthesis or a keyword from the stop set, so the enclosing
 				// declaration can resume. closingParen then stays null.
-				if (Reader.PeekKind() != Lexer.TokenKind.Semicolon)
+				if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
 				{
-					AddExpectedError(Lexer.TokenKind.CloseParen, MessageLevel.Value1);
-					SkipTo(new Lexer.TokenKind[] { Lexer.TokenKind.CloseParen, Lexer.TokenKind.Begin, Lexer.TokenKind.Value103, Lexer.TokenKind.Value49, Lexer.TokenKind.Value51, Lexer.TokenKind.Value58, Lexer.TokenKind.Value76, Lexer.TokenKind.Value114 }, false);
+					AddExpectedError(Tokens.TokenKind.CloseParen, MessageLevel.Value1);
+					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.Value49, Tokens.TokenKind.Value51, Tokens.TokenKind.Value58, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
 				Consume(new SemicolonToken(Reader, Reader.CurrentToken));
@@ -124,7 +124,7 @@ namespace b
 					node = (SyntaxNode)enumerator.Current;
 					// Separators are written as a bare ";" with no space. GetSignature uses "; "
 					// instead.
-					if (node.Token.Kind == Lexer.TokenKind.Semicolon) { lStr.Append(';'); continue; }
+					if (node.Token.Kind == Tokens.TokenKind.Semicolon) { lStr.Append(';'); continue; }
 					lStr.Append(node.ToString());
 				}
 			}
@@ -275,8 +275,8 @@ namespace b
 		/// </summary>
 		protected override void DoParse()
 		{
-			Lexer.TokenKind kind = Reader.PeekKind();
-			if (kind == Lexer.TokenKind.Value170 || kind == Lexer.TokenKind.Value92 || kind == Lexer.TokenKind.Var || kind == Lexer.TokenKind.Const)
+			Tokens.TokenKind kind = Reader.PeekKind();
+			if (kind == Tokens.TokenKind.Value170 || kind == Tokens.TokenKind.Value92 || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
 			{
 				modifier = new KeywordToken(Reader, Reader.CurrentToken);
 				Consume(modifier);
@@ -284,12 +284,12 @@ namespace b
 			QualifiedName name = new QualifiedName(Reader, 0);
 			// With no first name, the parameter stays empty with no type. Its keys are then "" and
 			// it adds nothing to the list keys.
-			if (name.IsMissing) { AddExpectedError(Lexer.TokenKind.Identifier, MessageLevel.Value1); return; }
+			if (name.IsMissing) { AddExpectedError(Tokens.TokenKind.Identifier, MessageLevel.Value1); return; }
 			names.Add(name);
 			Add(name);
 			while (true)
 			{
-				if (Reader.PeekKind() != Lexer.TokenKind.Comma)
+				if (Reader.PeekKind() != Tokens.TokenKind.Comma)
 				{
 					break;
 				}
@@ -298,8 +298,8 @@ namespace b
 				names.Add(name);
 				Add(name);
 			}
-			if (Reader.PeekKind() == Lexer.TokenKind.Colon) { Consume(new ColonToken(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
-			if (Reader.PeekKind() == Lexer.TokenKind.Assign)
+			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonToken(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
+			if (Reader.PeekKind() == Tokens.TokenKind.Assign)
 			{
 				hasInitializer = true;
 				Consume(new AssignToken(Reader, Reader.CurrentToken));
@@ -324,7 +324,7 @@ namespace b
 					node = (SyntaxNode)enumerator.Current;
 					// The colon is written as ": " so the type separates from the names. Every
 					// other child is written by its raw Text.
-					if (node.Token.Kind == Lexer.TokenKind.Colon) { result.Append(": "); continue; }
+					if (node.Token.Kind == Tokens.TokenKind.Colon) { result.Append(": "); continue; }
 					result.Append(node.Text);
 				}
 			}
@@ -349,19 +349,19 @@ namespace b
 			if (resolvedKey == null)
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder("");
-				string typeName = ""; Symbols.TypeSymbol symbol;
+				string typeName = ""; ڄ.TypeSymbol symbol;
 				if (typeSpec != null)
 				{
 					symbol = provider.ResolveType(typeSpec);
 					// When the type cannot be resolved, the written type text is used instead. The
 					// same type can then produce different keys depending on whether resolution
 					// succeeds.
-					if (symbol == null) typeName = Symbols.NameHelper.Normalize(typeSpec.GetString(false)); else
+					if (symbol == null) typeName = ڄ.NameHelper.Normalize(typeSpec.GetString(false)); else
 					{
 						// A generic type symbol is replaced by its SelfType before naming, so the
 						// key uses that type's name.
-						if (symbol is Symbols.GenericTypeSymbol) symbol = symbol.SelfType;
-						typeName = Symbols.NameHelper.Normalize(Symbols.CompletionProviderBase.GetTypeName(symbol));
+						if (symbol is ڄ.GenericTypeSymbol) symbol = symbol.SelfType;
+						typeName = ڄ.NameHelper.Normalize(ڄ.CompletionProviderBase.GetTypeName(symbol));
 					}
 				}
 				int index;
@@ -387,7 +387,7 @@ namespace b
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder("");
 				string typeName = "";
-				if (typeSpec != null) typeName = Symbols.NameHelper.Normalize(typeSpec.GetString(false));
+				if (typeSpec != null) typeName = ڄ.NameHelper.Normalize(typeSpec.GetString(false));
 				int index;
 				int last = names.Count - 1;
 				index = 0;
@@ -473,7 +473,7 @@ namespace b
 		/// </summary>
 		public AttributeNode FindAttribute(string name)
 		{
-			name = Symbols.NameHelper.Normalize(name); string alternateName;
+			name = ڄ.NameHelper.Normalize(name); string alternateName;
 			// The number 9 is the length of "attribute". The match against that literal relies on
 			// Normalize producing that spelling. A name that is exactly "attribute" yields an
 			// empty alternate name.
@@ -510,7 +510,7 @@ namespace b
 		/// </summary>
 		public AttributeNode[] FindAttributes(string name)
 		{
-			name = Symbols.NameHelper.Normalize(name);
+			name = ڄ.NameHelper.Normalize(name);
 			string alternateName;
 			if (name.EndsWith("attribute", System.StringComparison.InvariantCulture)) alternateName = name.Substring(0, name.Length - 9); else alternateName = name + "attribute";
 			string attributeName;
@@ -563,11 +563,11 @@ namespace b
 			while (true)
 			{
 				Add(new AttributeNode(Reader));
-				if (Reader.PeekKind() == Lexer.TokenKind.Comma) Consume(new CommaToken(Reader, Reader.CurrentToken));
+				if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaToken(Reader, Reader.CurrentToken));
 				else break;
 			}
-			if (Reader.PeekKind() == Lexer.TokenKind.CloseBracket) { BracketToken closingBracket = new BracketToken(Reader, Reader.CurrentToken); Consume(closingBracket); closingBracket.Matches.Add(openingBracket); openingBracket.Matches.Add(closingBracket); }
-			else { AddExpectedError(Lexer.TokenKind.CloseBracket, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.CloseBracket) { BracketToken closingBracket = new BracketToken(Reader, Reader.CurrentToken); Consume(closingBracket); closingBracket.Matches.Add(openingBracket); openingBracket.Matches.Add(closingBracket); }
+			else { AddExpectedError(Tokens.TokenKind.CloseBracket, MessageLevel.Value1); return; }
 		}
 
 		public AttributeSection() { }
@@ -591,35 +591,35 @@ namespace b
 			target = 0;
 			switch (Reader.PeekKind())
 			{
-				case Lexer.TokenKind.Value132: target = AttributeTarget.Value1; break;
-				case Lexer.TokenKind.Value105: target = AttributeTarget.Value2; break;
-				case Lexer.TokenKind.Value106: target = AttributeTarget.Value3; break;
-				case Lexer.TokenKind.Value125: target = AttributeTarget.Value4; break;
-				case Lexer.TokenKind.Value126: target = AttributeTarget.Value5; break;
+				case Tokens.TokenKind.Value132: target = AttributeTarget.Value1; break;
+				case Tokens.TokenKind.Value105: target = AttributeTarget.Value2; break;
+				case Tokens.TokenKind.Value106: target = AttributeTarget.Value3; break;
+				case Tokens.TokenKind.Value125: target = AttributeTarget.Value4; break;
+				case Tokens.TokenKind.Value126: target = AttributeTarget.Value5; break;
 			}
 			if (target != 0)
 			{
 				Add(new KeywordToken(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
-				if (Reader.PeekKind() == Lexer.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
-				else { AddExpectedError(Lexer.TokenKind.Colon, MessageLevel.Value1); return; }
+				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
+				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
 			}
-			if (Reader.PeekKind() == Lexer.TokenKind.Value178)
+			if (Reader.PeekKind() == Tokens.TokenKind.Value178)
 			{
 				// This prefix is OR-ed onto the target as a flag, so it can combine with any of
 				// the target values set above.
 				target |= AttributeTarget.Flag;
 				Add(new KeywordToken(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
-				if (Reader.PeekKind() == Lexer.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
-				else { AddExpectedError(Lexer.TokenKind.Colon, MessageLevel.Value1); return; }
+				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
+				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
 			}
 			// At a completion token the name is parsed even though it is not an identifier yet, so
 			// completion has a node to attach to.
 			if (Reader.CurrentToken.IsCompletionToken) { name = new QualifiedName(Reader, 0); Add(name); }
-			else if (Reader.PeekKind() == Lexer.TokenKind.Identifier) { name = new QualifiedName(Reader, 0); Consume(name); }
-			else { AddExpectedError(Lexer.TokenKind.Identifier, MessageLevel.Value1); return; }
-			if (Reader.PeekKind() == Lexer.TokenKind.OpenParen) { arguments = new AttributeArguments(Reader); Consume(arguments); }
+			else if (Reader.PeekKind() == Tokens.TokenKind.Identifier) { name = new QualifiedName(Reader, 0); Consume(name); }
+			else { AddExpectedError(Tokens.TokenKind.Identifier, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.OpenParen) { arguments = new AttributeArguments(Reader); Consume(arguments); }
 		}
 
 		public AttributeNode() { }
@@ -649,7 +649,7 @@ namespace b
 			{
 				if (done) { break; }
 				ParenthesisToken closingParen;
-				if (Reader.PeekKind() == Lexer.TokenKind.CloseParen)
+				if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
 				{
 					closingParen = new ParenthesisToken(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); done = true;
 				}
@@ -660,16 +660,16 @@ namespace b
 						// belongs to a positional expression. The reader must rewind so the whole
 						// expression is parsed again from its start.
 						position = Reader.Position; argumentName = default;
-						if (Reader.CurrentToken.IsCompletionToken || Reader.PeekKind() == Lexer.TokenKind.Identifier) argumentName = new QualifiedName(Reader, 0);
-						if (argumentName != null && Reader.PeekKind() == Lexer.TokenKind.Assign) { Add(argumentName); Add(new AssignToken(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
+						if (Reader.CurrentToken.IsCompletionToken || Reader.PeekKind() == Tokens.TokenKind.Identifier) argumentName = new QualifiedName(Reader, 0);
+						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Add(new AssignToken(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
 						else { Reader.Position = position; value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(value)); }
-						if (Reader.PeekKind() == Lexer.TokenKind.Comma) Consume(new CommaToken(Reader, Reader.CurrentToken));
+						if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaToken(Reader, Reader.CurrentToken));
 						else
 						{
 							// Without a comma, the argument list must end with ")". Otherwise it
 							// reports an error and returns without a closing parenthesis linked.
-							if (Reader.PeekKind() == Lexer.TokenKind.CloseParen) { closingParen = new ParenthesisToken(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); }
-							else { AddExpectedError(Lexer.TokenKind.CloseParen, MessageLevel.Value1); return; }
+							if (Reader.PeekKind() == Tokens.TokenKind.CloseParen) { closingParen = new ParenthesisToken(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); }
+							else { AddExpectedError(Tokens.TokenKind.CloseParen, MessageLevel.Value1); return; }
 							done = true;
 							break;
 						}
@@ -793,28 +793,28 @@ namespace b
 			if (header.GenericParams != null && header.GenericParams.ClosingToken != null && header.GenericParams.GetStartPoint().Line != ((TokenNode)header.GenericParams.ClosingToken).GetStartPoint().Line) lastVisibleNode = header.Name; else lastVisibleNode = header;
 			// Each of these two keywords completes the declaration with a trailing ";" and no
 			// body. The method returns before locals or a body are looked for.
-			if (Reader.PeekKind() == Lexer.TokenKind.Value88) { Consume(new KeywordToken(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Lexer.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Lexer.TokenKind.Semicolon, MessageLevel.Value1); return; }
-			if (Reader.PeekKind() == Lexer.TokenKind.Value124) { Consume(new KeywordToken(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Lexer.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Lexer.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordToken(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordToken(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
 			// Nested methods, var sections and const clauses may appear in any order and any
 			// number of times. The loop continues until the next token starts none of them.
 			bool found; do
 			{
-				found = false; Lexer.TokenKind kind = Reader.PeekKind();
-				if (kind == Lexer.TokenKind.Value51 || kind == Lexer.TokenKind.Value58 || kind == Lexer.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
-				else if (Reader.PeekKind() == Lexer.TokenKind.Var) { VariableDeclaration variable = new VariableDeclaration(Reader); Consume(variable); variables.Add(variable); found = true; }
-				else if (Reader.PeekKind() == Lexer.TokenKind.Const) { Clause clause = new Clause(Reader); Consume(clause); clauses.Add(clause); found = true; }
+				found = false; Tokens.TokenKind kind = Reader.PeekKind();
+				if (kind == Tokens.TokenKind.Value51 || kind == Tokens.TokenKind.Value58 || kind == Tokens.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
+				else if (Reader.PeekKind() == Tokens.TokenKind.Var) { VariableDeclaration variable = new VariableDeclaration(Reader); Consume(variable); variables.Add(variable); found = true; }
+				else if (Reader.PeekKind() == Tokens.TokenKind.Const) { Clause clause = new Clause(Reader); Consume(clause); clauses.Add(clause); found = true; }
 			}
 			while (found);
 			// The require and ensure blocks are only recognised in this order, after the
 			// declarations and before begin.
-			if (Reader.PeekKind() == Lexer.TokenKind.Value99) requireSection = Consume(new RequireBlock(Reader)) as RequireBlock;
-			if (Reader.PeekKind() == Lexer.TokenKind.Value98) ensureSection = Consume(new EnsureBlock(Reader)) as EnsureBlock;
+			if (Reader.PeekKind() == Tokens.TokenKind.Value99) requireSection = Consume(new RequireBlock(Reader)) as RequireBlock;
+			if (Reader.PeekKind() == Tokens.TokenKind.Value98) ensureSection = Consume(new EnsureBlock(Reader)) as EnsureBlock;
 			// lastHiddenNode comes from the body, so it stays null when the begin block is
 			// missing.
-			if (Reader.PeekKind() == Lexer.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastNode; }
-			else AddExpectedError(Lexer.TokenKind.Begin, MessageLevel.Value1);
+			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastNode; }
+			else AddExpectedError(Tokens.TokenKind.Begin, MessageLevel.Value1);
 		}
-		public bool HandlesToken(Lexer.TokenKind kind) => false;
+		public bool HandlesToken(Tokens.TokenKind kind) => false;
 		/// <summary>
 		/// When there is no name, the text falls back to the method kind, for example
 		/// "constructor".

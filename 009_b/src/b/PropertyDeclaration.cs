@@ -42,7 +42,7 @@ namespace b
         /// Count of type Integer with read and write, this yields three entries: Count, the getter,
         /// and SetCount.
         /// </summary>
-        internal override Metadata.MetadataEntry[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider serviceProvider)
+        internal override b.MetadataEntry[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider serviceProvider)
         {
 
             System.Text.StringBuilder data = new System.Text.StringBuilder();
@@ -191,18 +191,18 @@ namespace b
                 ++count;
             }
 
-            Metadata.MetadataEntry[] result = new Metadata.MetadataEntry[count];
+            b.MetadataEntry[] result = new b.MetadataEntry[count];
 
-            result[0] = new Metadata.MetadataEntry();
+            result[0] = new b.MetadataEntry();
 
             if (hasRead)
                 switch (readAccess)
                 {
                     case PropertyAccess.Field:
                         data.AppendFormat(CultureInfo.InvariantCulture, " read f{0}", m_Name.LastIdentifier);
-                        result[access] = new Metadata.MetadataEntry();
+                        result[access] = new b.MetadataEntry();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "f{0}", m_Name.LastIdentifier);
-                        result[access].DisplayImage = Metadata.EntryKind.Field;
+                        result[access].DisplayImage = b.EntryKind.Field;
                         result[access].DisplayScope = ScopeKind.Member;
                         result[access].DisplayLongText = implemented.ToString();
                         result[access].DisplayLongDescription = m_ReturnType.GetString(serviceProvider);
@@ -211,9 +211,9 @@ namespace b
 
                     case PropertyAccess.Method:
                         data.AppendFormat(" read Get{0}", m_Name.LastIdentifier);
-                        result[access] = new Metadata.MetadataEntry();
+                        result[access] = new b.MetadataEntry();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "Get{0}", m_Name.LastIdentifier);
-                        result[access].DisplayImage = Metadata.EntryKind.Method;
+                        result[access].DisplayImage = b.EntryKind.Method;
                         result[access].DisplayScope = ScopeKind.Member;
                         result[access].DisplayLongText = implemented.ToString();
                         result[access].DisplayDescriptionSelectableText = methods.ToString();
@@ -238,9 +238,9 @@ namespace b
 
                     case PropertyAccess.Method:
                         data.AppendFormat(" write Set{0}", m_Name.LastIdentifier);
-                        result[assign] = new Metadata.MetadataEntry();
+                        result[assign] = new b.MetadataEntry();
                         result[assign].Label = String.Format(CultureInfo.InvariantCulture, "Set{0}", m_Name.LastIdentifier);
-                        result[assign].DisplayImage = Metadata.EntryKind.Method;
+                        result[assign].DisplayImage = b.EntryKind.Method;
                         result[assign].DisplayScope = ScopeKind.Member;
                         result[assign].DisplayLongText = implementedForViewing.ToString();
                         result[assign].DisplayDescriptionSelectableText = methodsForViewing.ToString();
@@ -256,7 +256,7 @@ namespace b
             data.Append(';');
 
             result[0].Label = m_Name.LastIdentifier;
-            result[0].DisplayImage = Metadata.EntryKind.Property;
+            result[0].DisplayImage = b.EntryKind.Property;
             result[0].DisplayLongText = data.ToString();
 
             return result;
@@ -285,18 +285,18 @@ namespace b
                 m_Name = new QualifiedName(parser, NameKind.Identifier);
                 Add(m_Name);
             }
-            else if (parser.Peek() == Lexer.TokenKind.Identifier)
+            else if (parser.Peek() == Tokens.TokenKind.Identifier)
             {
                 m_Name = new QualifiedName(parser, NameKind.Identifier);
                 AddNext(m_Name);
             }
             else
             {
-                AddExpectedError(Lexer.TokenKind.Identifier, ErrorSeverity.Value1);
+                AddExpectedError(Tokens.TokenKind.Identifier, ErrorSeverity.Value1);
                 return;
             }
 
-            if (parser.Peek() == Lexer.TokenKind.OpenBracket)
+            if (parser.Peek() == Tokens.TokenKind.OpenBracket)
             {
                 BracketNode openBracket = new BracketNode(parser, parser.CurrentToken);
                 AddNext(openBracket);
@@ -307,7 +307,7 @@ namespace b
                     ParameterNode parameter = new ParameterNode(parser);
                     m_Parameters.Add(parameter);
                     Add(parameter);
-                    if (parser.Peek() == Lexer.TokenKind.CloseBracket)
+                    if (parser.Peek() == Tokens.TokenKind.CloseBracket)
                     {
                         BracketNode closeBracket = new BracketNode(parser, parser.CurrentToken);
                         AddNext(closeBracket);
@@ -315,21 +315,21 @@ namespace b
                         openBracket.Partners.Add(closeBracket);
                         break;
                     }
-                    if (parser.Peek() == Lexer.TokenKind.Semicolon)
+                    if (parser.Peek() == Tokens.TokenKind.Semicolon)
                         AddNext(new SemicolonNode(parser, parser.CurrentToken));
                     else
                     {
-                        AddExpectedError(Lexer.TokenKind.Semicolon, ErrorSeverity.Value1);
+                        AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
                         return;
                     }
                 }
             }
 
-            if (parser.Peek() == Lexer.TokenKind.Colon)
+            if (parser.Peek() == Tokens.TokenKind.Colon)
                 AddNext(new ColonNode(parser, parser.CurrentToken));
             else
             {
-                AddExpectedError(Lexer.TokenKind.Colon, ErrorSeverity.Value1);
+                AddExpectedError(Tokens.TokenKind.Colon, ErrorSeverity.Value1);
                 return;
             }
 
@@ -337,19 +337,19 @@ namespace b
             Add(m_ReturnType);
 
             // Read must come before write; a write followed by read would not be recognized.
-            if (parser.Peek() == Lexer.TokenKind.Read)
+            if (parser.Peek() == Tokens.TokenKind.Read)
                 m_HasRead = AddNext(new KeywordNode(parser, parser.CurrentToken)) != null;
-            if (parser.Peek() == Lexer.TokenKind.Write)
+            if (parser.Peek() == Tokens.TokenKind.Write)
                 m_HasWrite = AddNext(new KeywordNode(parser, parser.CurrentToken)) != null;
 
-            if (parser.Peek() == Lexer.TokenKind.Semicolon)
+            if (parser.Peek() == Tokens.TokenKind.Semicolon)
             {
                 m_Terminator = new SemicolonNode(parser, parser.CurrentToken);
                 AddNext(m_Terminator);
             }
             else
             {
-                AddExpectedError(Lexer.TokenKind.Semicolon, ErrorSeverity.Value1);
+                AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
                 return;
             }
 

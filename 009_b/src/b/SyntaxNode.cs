@@ -8,7 +8,7 @@ using BranoMex.Prirara.Compiler.Properties;
 
 namespace b
 {
-    using TokenKind = Lexer.TokenKind;
+    using TokenKind = Tokens.TokenKind;
 
     public abstract class SyntaxNode : IEnumerable
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using BranoMex.Prirara.TokenWrapper;
-using TokenKind = TokenInfo.TokenKind;
+using TokenKind = Tokens.TokenKind;
 
 namespace b
 {

@@ -29,11 +29,11 @@ namespace b {
     protected override void DoParse() {
       this.expression = new IdentifierNode(this.Scanner);
       this.AddChild(this.expression);
-      if (this.Scanner.PeekKind() == Lexer.TokenKind.Semicolon) {
+      if (this.Scanner.PeekKind() == Tokens.TokenKind.Semicolon) {
         this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));
       }
       else {
-        this.ExpectError(Lexer.TokenKind.Semicolon, ParseSeverity.Value1);
+        this.ExpectError(Tokens.TokenKind.Semicolon, ParseSeverity.Value1);
       }
       return;
     }

@@ -180,14 +180,14 @@ namespace a
     public class DelegateMethod : ICodeElement, IInvalidatable
     {
         private CodeCompletionProvider _provider;
-        private Core.IType _owner;
+        private ڄ.IType _owner;
         private object _tag;
         private string _invokeName;
         private int _nameHash;
         private string _upperName;
         private DelegateMethodKind _kind;
         private ParsedResult _result;
-        private Core.IParameter[] _parameters;
+        private ڄ.IParameter[] _parameters;
         private b.ParsedDelegateType _declaration;
         private b.CodeDocument _document;
 
@@ -201,7 +201,7 @@ namespace a
             }
         }
 
-        public Core.IParameter Result
+        public ڄ.IParameter Result
         {
             get
             {
@@ -242,7 +242,7 @@ namespace a
                 // appends callback and asyncState and has no declared result.
                 case DelegateMethodKind.Invoke:
                 case DelegateMethodKind.BeginInvoke:
-                    List<Core.IParameter> list = new List<Core.IParameter>();
+                    List<ڄ.IParameter> list = new List<ڄ.IParameter>();
                     b.ParsedDelegateType declaration = _declaration;
                     b.ParameterListNode inner = declaration != null ? declaration.Inner : null;
                     if (inner != null)
@@ -274,7 +274,7 @@ namespace a
                 // The constructor takes the target object and a native code pointer, in that
                 // order, and has no result.
                 case DelegateMethodKind.Method:
-                    _parameters = new Core.IParameter[]
+                    _parameters = new ڄ.IParameter[]
                     {
                         new SyntheticParameter(this, "self", _provider.ObjectType),
                         new SyntheticParameter(this, "proc", _provider.IntPtrType)
@@ -284,7 +284,7 @@ namespace a
                 // EndInvoke takes only the async result and returns the same type as Invoke, so
                 // both read the declared Element.
                 case DelegateMethodKind.EndInvoke:
-                    _parameters = new Core.IParameter[]
+                    _parameters = new ڄ.IParameter[]
                     {
                         new SyntheticParameter(this, "asyncResult", _provider.FindType("SYSTEM.IASYNCRESULT"))
                     };
@@ -307,13 +307,13 @@ namespace a
         /// The index must lie in 0 to ParameterCount - 1. There is no range check, so an index
         /// outside that range makes the array throw.
         /// </summary>
-        public Core.IParameter GetParameter(int aIndex)
+        public ڄ.IParameter GetParameter(int aIndex)
         {
             EnsureParameters();
             return _parameters[aIndex];
         }
 
-        public Core.CompilerDirective GetDirective(int aIndex) { return null; }
+        public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
         public bool IsExtension() { return false; }
 
@@ -348,13 +348,13 @@ namespace a
             _declaration = aDeclaration;
             // Index returns this hash of the upper name. It is computed once, after the switch has
             // set _upperName.
-            _nameHash = Core.SymbolHelper.Hash(_upperName);
+            _nameHash = ڄ.SymbolHelper.Hash(_upperName);
             _owner = aOwner;
             _provider = aOwner.Provider as CodeCompletionProvider;
             _document = aDocument;
         }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         public string Documentation { get { return ""; } }
 
@@ -375,11 +375,11 @@ namespace a
         /// <summary>
         /// Null for the constructor, and for any kind that builds no result.
         /// </summary>
-        public Core.IType ReturnType
+        public ڄ.IType ReturnType
         {
             get
             {
-                Core.IParameter result = Result;
+                ڄ.IParameter result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }
@@ -392,15 +392,15 @@ namespace a
 
         public string Conditionals { get { return null; } }
 
-        public Core.IType DeclaringType { get { return _owner; } }
+        public ڄ.IType DeclaringType { get { return _owner; } }
 
         /// <summary>
         /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
         /// report Method.
         /// </summary>
-        public Core.MemberKind Kind
+        public ڄ.MemberKind Kind
         {
-            get { return _kind == DelegateMethodKind.Method ? Core.MemberKind.Constructor : Core.MemberKind.Method; }
+            get { return _kind == DelegateMethodKind.Method ? ڄ.MemberKind.Constructor : ڄ.MemberKind.Method; }
         }
 
         public b.AttributeList Attributes { get { return null; } }
@@ -415,7 +415,7 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
         public int DirectiveCount { get { return 0; } }
 
@@ -429,7 +429,7 @@ namespace a
 
         public b.CodeScope Scope { get { return null; } }
 
-        public Core.Category SymbolKind { get { return Core.Category.Method; } }
+        public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
         public int GenericParameterCount { get { return 0; } }
 
@@ -440,21 +440,21 @@ namespace a
     /// A parameter that no source text declares, such as self, proc, callback, asyncState or
     /// asyncResult. It has no modifier, no default value and no attributes.
     /// </summary>
-    public class SyntheticParameter : Core.IParameter
+    public class SyntheticParameter : ڄ.IParameter
     {
-        private Core.IType _parameterType;
+        private ڄ.IType _parameterType;
         private string _name;
         private object _tag;
-        private Core.IParameterOwner _owner;
+        private ڄ.IParameterOwner _owner;
 
-        public SyntheticParameter(Core.IParameterOwner aOwner, string aName, Core.IType aType)
+        public SyntheticParameter(ڄ.IParameterOwner aOwner, string aName, ڄ.IType aType)
         {
             _name = aName;
             _parameterType = aType;
             _owner = aOwner;
         }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         public bool IsParams { get { return false; } }
 
@@ -469,15 +469,15 @@ namespace a
         /// </summary>
         public string Text { get { return _parameterType.ToString(); } }
 
-        public Core.IType ParameterType { get { return _parameterType; } }
+        public ڄ.IType ParameterType { get { return _parameterType; } }
 
-        public Core.ParameterModifier Modifier { get { return Core.ParameterModifier.None; } }
+        public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
 
-        public Core.IParameterOwner Owner { get { return _owner; } }
+        public ڄ.IParameterOwner Owner { get { return _owner; } }
 
-        public Core.IConstant ConstantValue { get { return null; } }
+        public ڄ.IConstant ConstantValue { get { return null; } }
 
-        public Core.Category Access { get { return Core.Category.Parameter; } }
+        public ڄ.Category Access { get { return ڄ.Category.Parameter; } }
 
         public string Name { get { return _name; } }
 
@@ -485,11 +485,11 @@ namespace a
         /// Normalized again on every call rather than cached, and NameHash hashes that result each
         /// time.
         /// </summary>
-        public string UpperName { get { return Core.SymbolHelper.Normalize(_name); } }
+        public string UpperName { get { return ڄ.SymbolHelper.Normalize(_name); } }
 
-        public int NameHash { get { return Core.SymbolHelper.Hash(UpperName); } }
+        public int NameHash { get { return ڄ.SymbolHelper.Hash(UpperName); } }
 
-        public Core.IType DeclaredType { get { return _parameterType; } }
+        public ڄ.IType DeclaredType { get { return _parameterType; } }
 
         /// <summary>
         /// Always 0. The real order of a synthetic parameter comes from its place in the owner's
@@ -502,7 +502,7 @@ namespace a
     /// The built-in read-only ActualType property. Its type is the provider's system type, and it
     /// is valid only as long as its owner is.
     /// </summary>
-    public class ActualTypeProperty : IInvalidatable, Core.IProperty
+    public class ActualTypeProperty : IInvalidatable, ڄ.IProperty
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -515,7 +515,7 @@ namespace a
         /// Built lazily, and rebuilt if the cached getter reports invalid. PropertyGetter never
         /// reports invalid, so in practice the first getter is kept.
         /// </summary>
-        public Core.Member ReadAccessor
+        public ڄ.Member ReadAccessor
         {
             get
             {
@@ -527,7 +527,7 @@ namespace a
             }
         }
 
-        public Core.IParameter Result
+        public ڄ.IParameter Result
         {
             get
             {
@@ -547,12 +547,12 @@ namespace a
             _provider = aProvider;
             // UpperName returns a constant, so it can be hashed here before any other field is
             // needed.
-            _nameHash = Core.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
         }
 
-        public Core.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.IParameter GetParameter(int aIndex) { return null; }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         public object Tag
         {
@@ -562,13 +562,13 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public Core.Member ConstAccessor { get { return null; } }
+        public ڄ.Member ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return false; } }
 
-        public Core.IType DeclaringType { get { return _owner; } }
+        public ڄ.IType DeclaringType { get { return _owner; } }
 
-        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
         public int ParameterCount { get { return 0; } }
 
@@ -585,13 +585,13 @@ namespace a
         /// <summary>
         /// Goes through Result, so reading the type also creates the cached result.
         /// </summary>
-        public Core.IType PropertyType { get { return Result.ParameterType; } }
+        public ڄ.IType PropertyType { get { return Result.ParameterType; } }
 
         public bool CanWrite { get { return false; } }
 
         public bool CanRead { get { return true; } }
 
-        public Core.Category SymbolKind { get { return Core.Category.Property; } }
+        public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
         public b.SyntaxNode Node { get { return null; } }
 
@@ -611,11 +611,11 @@ namespace a
     public class PropertyGetter : ICodeElement, IInvalidatable
     {
         private int _nameHash;
-        private Core.IType _owner;
+        private ڄ.IType _owner;
         private string _propertyName;
         private bool _isStatic;
         private bool _isAbstract;
-        private Core.IType _returnType;
+        private ڄ.IType _returnType;
         private object _tag;
         private string _upperName;
         private ResultInfo _result;
@@ -628,12 +628,12 @@ namespace a
         {
             get
             {
-                if (_upperName == null) _upperName = Core.SymbolHelper.Normalize(AccessorName);
+                if (_upperName == null) _upperName = ڄ.SymbolHelper.Normalize(AccessorName);
                 return _upperName;
             }
         }
 
-        public Core.IParameter Result
+        public ڄ.IParameter Result
         {
             get
             {
@@ -645,7 +645,7 @@ namespace a
 
         bool IInvalidatable.CheckInvalid() { return false; }
 
-        public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, Core.IType aReturnType, Core.IType aOwner)
+        public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, ڄ.IType aReturnType, ڄ.IType aOwner)
         {
             _propertyName = aPropertyName;
             _isStatic = aIsStatic;
@@ -654,14 +654,14 @@ namespace a
             _owner = aOwner;
             // Must come after _propertyName is set. UpperName builds the accessor name from it,
             // and the result is cached on this first call.
-            _nameHash = Core.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
         }
 
         public bool IsExtension() { return false; }
 
-        public Core.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.IParameter GetParameter(int aIndex) { return null; }
 
-        public Core.CompilerDirective GetDirective(int aIndex) { return null; }
+        public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
         public bool IsConstructor() { return false; }
 
@@ -671,7 +671,7 @@ namespace a
 
         public bool IsOverride() { return false; }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         public b.AttributeList Attributes { get { return null; } }
 
@@ -689,7 +689,7 @@ namespace a
 
         public int ParameterCount { get { return 0; } }
 
-        public Core.MemberKind Kind { get { return Core.MemberKind.Method; } }
+        public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
 
         /// <summary>
         /// Mirrors the abstract flag passed in, so the ActualType getter (abstract) reports true
@@ -707,9 +707,9 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public Core.IType DeclaringType { get { return _owner; } }
+        public ڄ.IType DeclaringType { get { return _owner; } }
 
-        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
         public int DirectiveCount { get { return 0; } }
 
@@ -729,7 +729,7 @@ namespace a
 
         public string AccessorName { get { return "get_" + _propertyName; } }
 
-        public Core.IType ReturnType { get { return Result.ParameterType; } }
+        public ڄ.IType ReturnType { get { return Result.ParameterType; } }
 
         public b.SyntaxNode Node { get { return null; } }
 
@@ -737,7 +737,7 @@ namespace a
 
         public string Documentation { get { return ""; } }
 
-        public Core.Category SymbolKind { get { return Core.Category.Method; } }
+        public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
         public int GenericParameterCount { get { return 0; } }
 
@@ -748,15 +748,15 @@ namespace a
     /// Describes a result value as an unnamed parameter: empty name, hash 0, position 0. It is
     /// never invalid.
     /// </summary>
-    public class ResultInfo : IInvalidatable, Core.IParameter
+    public class ResultInfo : IInvalidatable, ڄ.IParameter
     {
-        private Core.IType _valueType;
+        private ڄ.IType _valueType;
         private object _tag;
-        private Core.IParameterOwner _owner;
+        private ڄ.IParameterOwner _owner;
 
         bool IInvalidatable.CheckInvalid() { return false; }
 
-        public ResultInfo(Core.IType aValueType, Core.IParameterOwner aOwner)
+        public ResultInfo(ڄ.IType aValueType, ڄ.IParameterOwner aOwner)
         {
             _valueType = aValueType;
             _owner = aOwner;
@@ -771,7 +771,7 @@ namespace a
             return string.Format(CultureInfo.InvariantCulture, "result : {0}", Text);
         }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         public bool IsParams { get { return false; } }
 
@@ -781,19 +781,19 @@ namespace a
             set { _tag = value; }
         }
 
-        public Core.IType ValueType { get { return _valueType; } }
+        public ڄ.IType ValueType { get { return _valueType; } }
 
-        public string Text { get { return Core.SymbolHelper.GetTypeName(ValueType, true, true); } }
+        public string Text { get { return ڄ.SymbolHelper.GetTypeName(ValueType, true, true); } }
 
-        public Core.ParameterModifier Modifier { get { return Core.ParameterModifier.None; } }
+        public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
 
-        public Core.IConstant ConstantValue { get { return null; } }
+        public ڄ.IConstant ConstantValue { get { return null; } }
 
         public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
 
-        public Core.IParameterOwner Owner { get { return _owner; } }
+        public ڄ.IParameterOwner Owner { get { return _owner; } }
 
-        public Core.Category Access { get { return Core.Category.Parameter; } }
+        public ڄ.Category Access { get { return ڄ.Category.Parameter; } }
 
         public b.SyntaxNode Node { get { return null; } }
 
@@ -814,16 +814,16 @@ namespace a
     /// The built-in static Instance property. Its type, its getter's return type and its declaring
     /// type are all the owner type itself.
     /// </summary>
-    public class InstanceProperty : IInvalidatable, Core.IProperty
+    public class InstanceProperty : IInvalidatable, ڄ.IProperty
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
         private ResultInfo _result;
         private CodeCompletionProvider _provider;
-        private Core.IType _owner;
+        private ڄ.IType _owner;
         private object _tag;
 
-        public Core.IParameter Result
+        public ڄ.IParameter Result
         {
             get
             {
@@ -833,7 +833,7 @@ namespace a
             }
         }
 
-        public Core.Member ReadAccessor
+        public ڄ.Member ReadAccessor
         {
             get
             {
@@ -847,16 +847,16 @@ namespace a
 
         bool IInvalidatable.CheckInvalid() { return false; }
 
-        public InstanceProperty(Core.IType aOwner, CodeCompletionProvider aProvider)
+        public InstanceProperty(ڄ.IType aOwner, CodeCompletionProvider aProvider)
         {
             _owner = aOwner;
             _provider = aProvider;
-            _nameHash = Core.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
         }
 
-        public Core.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.IParameter GetParameter(int aIndex) { return null; }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         public object Tag
         {
@@ -866,11 +866,11 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public Core.Member ConstAccessor { get { return null; } }
+        public ڄ.Member ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return true; } }
 
-        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
         public int ParameterCount { get { return 0; } }
 
@@ -884,9 +884,9 @@ namespace a
 
         public string UpperName { get { return "INSTANCE"; } }
 
-        public Core.IType DeclaringType { get { return _owner; } }
+        public ڄ.IType DeclaringType { get { return _owner; } }
 
-        public Core.IType PropertyType { get { return Result.ParameterType; } }
+        public ڄ.IType PropertyType { get { return Result.ParameterType; } }
 
         public bool CanWrite { get { return false; } }
 
@@ -898,7 +898,7 @@ namespace a
 
         public string Documentation { get { return ""; } }
 
-        public Core.Category SymbolKind { get { return Core.Category.Property; } }
+        public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
         public int Order { get { return 0; } }
 
@@ -909,7 +909,7 @@ namespace a
     /// A property read from source. Most answers read the parse node live. The upper name and hash
     /// are fixed once in the constructor.
     /// </summary>
-    public class ParsedProperty : IInvalidatable, Core.IProperty
+    public class ParsedProperty : IInvalidatable, ڄ.IProperty
     {
         private string _upperName;
         private int _nameHash;
@@ -923,7 +923,7 @@ namespace a
         private b.CodeDocument _document;
         private object _tag;
 
-        public Core.IParameter Result
+        public ڄ.IParameter Result
         {
             get
             {
@@ -935,7 +935,7 @@ namespace a
             }
         }
 
-        public Core.Member ReadAccessor
+        public ڄ.Member ReadAccessor
         {
             get
             {
@@ -948,7 +948,7 @@ namespace a
             }
         }
 
-        public Core.Member ConstAccessor
+        public ڄ.Member ConstAccessor
         {
             get
             {
@@ -1017,15 +1017,15 @@ namespace a
             _provider = aProvider;
             // Name is read from the node here only. If the node's text changes later, UpperName
             // and Index keep the values computed now.
-            _upperName = Core.SymbolHelper.Normalize(Name);
-            _nameHash = Core.SymbolHelper.Hash(_upperName);
+            _upperName = ڄ.SymbolHelper.Normalize(Name);
+            _nameHash = ڄ.SymbolHelper.Hash(_upperName);
         }
 
         /// <summary>
         /// If any cached parameter has become invalid, the whole array is dropped and rebuilt from
         /// the node. The index must be below ParameterCount, or the array throws.
         /// </summary>
-        public Core.IParameter GetParameter(int aIndex)
+        public ڄ.IParameter GetParameter(int aIndex)
         {
             if (_parameters != null)
             {
@@ -1042,7 +1042,7 @@ namespace a
             return _parameters[aIndex];
         }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         private b.DisplayNodeBase DisplayNode
         {
@@ -1059,9 +1059,9 @@ namespace a
 
         public bool IsStatic { get { return DisplayNode.IsStatic; } }
 
-        public Core.IType DeclaringType { get { return _owner; } }
+        public ڄ.IType DeclaringType { get { return _owner; } }
 
-        public Core.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
+        public ڄ.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
 
         public int ParameterCount { get { return _node.ParameterCount; } }
 
@@ -1071,7 +1071,7 @@ namespace a
 
         public string UpperName { get { return _upperName; } }
 
-        public Core.IType PropertyType { get { return Result.ParameterType; } }
+        public ڄ.IType PropertyType { get { return Result.ParameterType; } }
 
         public bool IsClassMember { get { return IsStatic; } }
 
@@ -1083,7 +1083,7 @@ namespace a
         /// </summary>
         public bool CanRead { get { return _node.IsEmpty; } }
 
-        public Core.Category SymbolKind { get { return Core.Category.Property; } }
+        public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
         public b.AttributeList Attributes { get { return _node.Scope; } }
 
@@ -1114,15 +1114,15 @@ namespace a
 
         public bool HasModifier(string aName) { return false; }
 
-        public Core.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.IParameter GetParameter(int aIndex) { return null; }
 
         public bool IsExtension() { return false; }
 
-        public Core.CompilerDirective GetDirective(int aIndex) { return null; }
+        public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
         public bool CheckInvalid() { return false; }
 
-        public Core.IAttributeInfo GetAttributeAt(int aIndex) { return default(Core.IAttributeInfo); }
+        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
         public EmptyMethod()
         {
@@ -1134,13 +1134,13 @@ namespace a
 
         public string Name { get { return ""; } }
 
-        public Core.IParameter Result { get { return null; } }
+        public ڄ.IParameter Result { get { return null; } }
 
-        public Core.IType ReturnType
+        public ڄ.IType ReturnType
         {
             get
             {
-                Core.IParameter result = Result;
+                ڄ.IParameter result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }
@@ -1163,9 +1163,9 @@ namespace a
 
         public int ParameterCount { get { return 0; } }
 
-        public Core.IType DeclaringType { get { return null; } }
+        public ڄ.IType DeclaringType { get { return null; } }
 
-        public Core.MemberKind Kind { get { return Core.MemberKind.Method; } }
+        public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
 
         public bool IsAccessibleOutside { get { return false; } }
 
@@ -1179,9 +1179,9 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public Core.IType ExtendedType { get { return null; } }
+        public ڄ.IType ExtendedType { get { return null; } }
 
-        public Core.AccessLevel Accessibility { get { return Core.AccessLevel.Public; } }
+        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
         public int DirectiveCount { get { return 0; } }
 
@@ -1199,7 +1199,7 @@ namespace a
 
         public bool IsClassMember { get { return false; } }
 
-        public Core.Category SymbolKind { get { return Core.Category.Method; } }
+        public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
         public string Documentation { get { return null; } }
 

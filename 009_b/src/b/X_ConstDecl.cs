@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
-using TokenKind = Lexer.TokenKind;
+using TokenKind = Tokens.TokenKind;
 namespace b
 {
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
