@@ -1,4 +1,5 @@
 using System;
+using Core;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
@@ -111,7 +112,7 @@ public static class InternalLog
         {
             try
             {
-                w.WriteFormatted(message, objects);
+                w.WriteVerbose(message, objects);
             }
             catch { }
         }

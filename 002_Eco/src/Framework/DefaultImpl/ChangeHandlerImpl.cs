@@ -99,7 +99,7 @@ namespace Eco.Framework.DefaultImpl
 				{
 					case ChangeKind.All: item = new AllChange(source, this); break;
 					case ChangeKind.LinkConflict: item = new LinkConflict(source, this); break;
-					case ChangeKind.MemberChange: item = new MemberChange(source, this); break;
+					case ChangeKind.MemberChanged: item = new MemberChange(source, this); break;
 					case ChangeKind.ObjectCreated: item = new ObjectCreatedChange(source, this); break;
 					case ChangeKind.ObjectDeleted: item = new ObjectDeletedChange(source, this); break;
 				}
@@ -191,7 +191,7 @@ namespace Eco.Framework.DefaultImpl
 					else
 					{
 						Eco.DataRepresentation.Datablock datablock;
-						PersistenceMapper.Fetch(new ObjectIdList(obj), out datablock, new int[] { mc.StructuralFeature.IndexInAllStructuralFeatures }, FetchStrategy.Shallow);
+						PersistenceMapper.Fetch(new ObjectIdList(obj), out datablock, new int[] { mc.StructuralFeature.IndexInAllStructuralFeatures }, FetchStrategy.FetchObjects);
 						mc.SetDbValue(datablock);
 					}
 				}
@@ -200,7 +200,7 @@ namespace Eco.Framework.DefaultImpl
 			{
 				ObjectIdList remaining = new ObjectIdList(objs.Keys);
 				Eco.DataRepresentation.Datablock datablock;
-				PersistenceMapper.Fetch(remaining, out datablock, new int[0], FetchStrategy.Shallow);
+				PersistenceMapper.Fetch(remaining, out datablock, new int[0], FetchStrategy.FetchObjects);
 				foreach (IChange c in changes)
 				{
 					MemberChange mc = c as MemberChange;
@@ -272,7 +272,7 @@ namespace Eco.Framework.DefaultImpl
 		#region Change classes
 		private abstract class Change : IChange
 		{
-			private ChangeActionKind m_action = ChangeActionKind.None;
+			private ChangeActionKind m_action = ChangeActionKind.Undecided;
 			protected ChangeHandlerImpl m_handler;
 			protected bool m_applied;
 
@@ -332,7 +332,7 @@ namespace Eco.Framework.DefaultImpl
 
 			public override ChangeKind Kind
 			{
-				get { return ChangeKind.MemberChange; }
+				get { return ChangeKind.MemberChanged; }
 			}
 
 			public override IElement ChangedElement
@@ -355,18 +355,18 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-							m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.New);
+						case ChangeActionKind.Keep:
+							m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Modified);
 							applied = true;
 							break;
-						case ChangeActionKind.KeepDbValue:
+						case ChangeActionKind.Reread:
 							SingleAssociationEnd sae = DbValue as SingleAssociationEnd;
 							if (!m_feature.IsStoredInObject)
 							{
-								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.New);
+								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Modified);
 							}
 							else if (sae != null)
 							{
@@ -374,16 +374,16 @@ namespace Eco.Framework.DefaultImpl
 								if (sae.Id != null) newValue = m_handler.Cache.GetEnsuredLocatorById(sae.Id);
 								m_handler.Cache.SetCurrentAndFetchedValue(m_locator, m_feature, newValue);
 								if (sae.OrderNo != -1) m_handler.Cache.SetCurrentOrderNo(m_locator, m_feature, sae.OrderNo);
-								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Unmodified);
+								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Current);
 							}
 							else
 							{
 								m_handler.Cache.SetCurrentAndFetchedValue(m_locator, m_feature, DbValue);
-								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Unmodified);
+								m_handler.Cache.SetMemberPersistenceState(m_locator, m_feature, PersistenceState.Current);
 							}
 							applied = true;
 							break;
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Verify:
 							if (m_handler.Cache.GetMemberPersistenceState(m_locator, m_feature) != PersistenceState.Modified) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForModifiedMembers);
 							sae = DbValue as SingleAssociationEnd;
 							if (sae != null)
@@ -396,7 +396,7 @@ namespace Eco.Framework.DefaultImpl
 								m_handler.Cache.SetFetchedValue(m_locator, m_feature, DbValue);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
+						case ChangeActionKind.Ignore:
 							if (StructuralFeature.FeatureType == FeatureType.Attribute)
 								applied = Object.Equals(m_handler.Cache.GetFetchedValue(m_locator, m_feature), DbValue);
 							else if (StructuralFeature.Multiplicity.IsSingle)
@@ -441,7 +441,7 @@ namespace Eco.Framework.DefaultImpl
 								}
 							}
 							break;
-						case ChangeActionKind.None:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -454,7 +454,7 @@ namespace Eco.Framework.DefaultImpl
 
 			public bool NeedsDbValue
 			{
-				get { return !DbValueAssigned && (Action == ChangeActionKind.UpdateToDbValue || Action == ChangeActionKind.KeepDbValue || Action == ChangeActionKind.KeepOnlyDbValue); }
+				get { return !DbValueAssigned && (Action == ChangeActionKind.Ignore || Action == ChangeActionKind.Reread || Action == ChangeActionKind.Verify); }
 			}
 
 			public override bool IsDirectConflict
@@ -488,7 +488,7 @@ namespace Eco.Framework.DefaultImpl
 			{
 				ObjectId id = m_handler.Cache.GetIdByLocator(Locator);
 				ObjectContents contents = datablock.GetObjectContents(id);
-				if (contents.ExistenceState == Eco.DataRepresentation.ExistenceState.NonExistent)
+				if (contents.ExistenceState == Eco.DataRepresentation.ExistenceState.Deleted)
 					m_dbValue = null;
 				else m_dbValue = contents.GetMember(StructuralFeature.IndexInAllStructuralFeatures);
 				m_dbValueAssigned = true;
@@ -560,18 +560,18 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
+						case ChangeActionKind.Verify:
 							// any object created on server, should now also be created on client, so just ensure existence:
 							m_handler.Cache.GetEnsuredLocatorById(m_id);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
-						case ChangeActionKind.None:
+						case ChangeActionKind.Ignore:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -635,11 +635,11 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
 							// clear all links without conflicts
 							IClass klass = m_handler.Cache.GetUmlClass(m_locator);
 							IStructuralFeatureCollection sfs = klass.AllStructuralFeatures;
@@ -653,22 +653,22 @@ namespace Eco.Framework.DefaultImpl
 										if (m_handler.Cache.GetMemberPersistenceState(m_locator, sf) != PersistenceState.Modified)
 										{
 											m_handler.Cache.SetCurrentAndFetchedValue(m_locator, sf, null);
-											m_handler.Cache.SetMemberPersistenceState(m_locator, sf, PersistenceState.Unmodified);
+											m_handler.Cache.SetMemberPersistenceState(m_locator, sf, PersistenceState.Current);
 										}
 									}
 								}
 							}
-							m_handler.Cache.SetExistenceState(m_locator, Eco.Cache.ExistenceState.NonExistent);
-							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Unmodified);
+							m_handler.Cache.SetExistenceState(m_locator, Eco.Cache.ExistenceState.Deleted);
+							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.KeepOnlyDbValue:
-							if (m_handler.Cache.GetExistenceState(m_locator) != Eco.Cache.ExistenceState.NonExistent) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForDeletedObjects);
-							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Unmodified);
+						case ChangeActionKind.Verify:
+							if (m_handler.Cache.GetExistenceState(m_locator) != Eco.Cache.ExistenceState.Deleted) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForDeletedObjects);
+							m_handler.Cache.SetPersistenceState(m_locator, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
-						case ChangeActionKind.None:
+						case ChangeActionKind.Ignore:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -739,35 +739,35 @@ namespace Eco.Framework.DefaultImpl
 					IStructuralFeature oppEnd = m_end.OppositeEnd;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
 							if (m_end.OppositeEnd.Multiplicity.IsSingle)
 							{
 								Locator curr = m_handler.Cache.GetCurrentValue(m_newValue, oppEnd) as Locator;
 								if (curr != null)
 								{
 									m_handler.Cache.SetCurrentAndFetchedValue(curr, m_end, null);
-									m_handler.Cache.SetMemberPersistenceState(curr, m_end, PersistenceState.New);
+									m_handler.Cache.SetMemberPersistenceState(curr, m_end, PersistenceState.Modified);
 								}
 							}
 							m_handler.Cache.SetCurrentAndFetchedValue(m_locator, m_end, m_newValue);
-							m_handler.Cache.SetMemberPersistenceState(m_locator, m_end, PersistenceState.Unmodified);
-							if (m_end.OppositeEnd.Multiplicity.IsSingle) m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Unmodified);
+							m_handler.Cache.SetMemberPersistenceState(m_locator, m_end, PersistenceState.Current);
+							if (m_end.OppositeEnd.Multiplicity.IsSingle) m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Verify:
 							if (!IsDirectConflict) throw new InvalidOperationException(InterfacesStringRes.sKeepOnlyValidForModifiedMembers);
 							m_handler.Cache.SetFetchedValue(m_locator, m_end, m_newValue);
 							m_handler.Cache.SetCurrentValue(m_locator, m_end, null);
 							m_handler.Cache.SetMemberPersistenceState(m_locator, m_end, PersistenceState.Modified);
-							m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Unmodified);
+							m_handler.Cache.SetMemberPersistenceState(m_newValue, oppEnd, PersistenceState.Current);
 							applied = true;
 							break;
-						case ChangeActionKind.UpdateToDbValue:
-						case ChangeActionKind.None:
+						case ChangeActionKind.Ignore:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)
@@ -845,17 +845,17 @@ namespace Eco.Framework.DefaultImpl
 					bool applied = false;
 					switch (Action)
 					{
-						case ChangeActionKind.Cancel:
+						case ChangeActionKind.Discard:
 							applied = true;
 							break;
-						case ChangeActionKind.KeepChanges:
-						case ChangeActionKind.KeepDbValue:
-						case ChangeActionKind.KeepOnlyDbValue:
+						case ChangeActionKind.Keep:
+						case ChangeActionKind.Reread:
+						case ChangeActionKind.Verify:
 							// At this point, these actions have no meaning, since no applicable changes should be applied.
 							break;
-						case ChangeActionKind.UpdateToDbValue:
+						case ChangeActionKind.Ignore:
 							// nothing to do, really...
-						case ChangeActionKind.None:
+						case ChangeActionKind.Undecided:
 							break;
 					}
 					if (applied)

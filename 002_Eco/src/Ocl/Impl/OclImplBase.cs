@@ -1,5 +1,4 @@
 using System;
-using Eco.Collections;
 using Eco.ObjectRepresentation;
 using Eco.Support;
 using Eco.FrameworkImpl.Ocl;
@@ -9,7 +8,6 @@ using Eco.Services;
 using Eco.Handles;
 using Eco.Ocl.Support;
 using Eco.Subscription;
-using Eco.Ocl.PS;
 
 namespace Eco.Ocl.Impl
 {    
@@ -225,8 +223,8 @@ namespace Eco.Ocl.Impl
               IAssociationEnd ae = feature as IAssociationEnd;
               // Association ends of kind Whole or Shared are reported as read-only. Other ends
               // fall through to the final false without checking changeability.
-              if ((ae.AssociationEndKind == AssociationEndKind.Whole) ||
-                  (ae.AssociationEndKind == AssociationEndKind.Shared))
+              if ((ae.Aggregation == AggregationKind.Composite) ||
+                  (ae.Aggregation == AggregationKind.Aggregate))
                 return true;
             }
             else

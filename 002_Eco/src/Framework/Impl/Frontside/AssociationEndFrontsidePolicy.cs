@@ -37,14 +37,14 @@ namespace Eco.Framework.Impl.Frontside
             {
                 switch (AssociationEnd.LinkFetchStrategy)
                 {
-                    case LinkFetchStrategy.USE_ECOSPACE:
+                    case LinkFetchStrategy.Default:
                         return Owner.Owner.FetchStrategy;
-                    case LinkFetchStrategy.ANSWER_AS_DOWNTO_1:
-                        return FetchStrategy.FetchAsDownTo1;
-                    case LinkFetchStrategy.ANSWER_AS_COMPLETE_OBJECT:
-                        return FetchStrategy.FetchCompleteObject;
+                    case LinkFetchStrategy.IdsOnly:
+                        return FetchStrategy.IdsOnly;
+                    case LinkFetchStrategy.FetchObjects:
+                        return FetchStrategy.FetchObjects;
                     default:
-                        return FetchStrategy.FetchAsDownTo1;
+                        return FetchStrategy.IdsOnly;
                 }
             }
         }
