@@ -825,7 +825,7 @@ namespace a
       else
         assemblyLoader = loader;
       typeContext = new TypeContext(null, this, null, null);
-      parser = new Parser();
+      parser = new TokenList();
       typeTable = new Hashtable();
       currentUnitName = GetMonoFrameworkDirectory();
       currentFileName = GetMonoRootDirectory();

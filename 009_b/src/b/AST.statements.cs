@@ -73,7 +73,7 @@ namespace b {
           case TokenKind.End:
             // Only peeks at the next token, so the dot is not consumed until it is confirmed to
             // close the section.
-            Owner.ExternalContext following = Parser.PeekToken();
+            BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekToken();
             if (following != null && following.Kind == TokenKind.Dot) {
               closingKeyword = new TokenNode(Parser, Parser.LastToken);
               Add(closingKeyword);
@@ -102,8 +102,8 @@ namespace b {
     }
 
     public DeclarationSectionNode() { }
-    public DeclarationSectionNode(Parser aParser, Owner.ExternalContext aContext) : base(aParser, aContext) { }
-    public DeclarationSectionNode(Parser aParser) : base(aParser) { }
+    public DeclarationSectionNode(TokenList aParser, BranoMex.Prirara.TokenWrapper.TokenItem aContext) : base(aParser, aContext) { }
+    public DeclarationSectionNode(TokenList aParser) : base(aParser) { }
 
     public override bool IsKeywordContainer { get { return true; } }
 
@@ -209,7 +209,7 @@ namespace b {
     /// <summary>
     /// The lists are created before DoParse, which fills them.
     /// </summary>
-    public MethodImplementation(Parser aParser, TokenBuffer aTokens, SyntaxNode aPrefix) {
+    public MethodImplementation(TokenList aParser, TokenBuffer aTokens, SyntaxNode aPrefix) {
       variableSections = new List<VariableSection>();
       constantSections = new List<Clause>();
       nestedMethods = new List<MethodDeclaration>();

@@ -23,7 +23,7 @@ namespace b {
       return DeclarationKind.Value0;
     }
 
-    public ClassBlockNode(Parser aParser) : base(aParser) { }
+    public ClassBlockNode(TokenList aParser) : base(aParser) { }
 
     protected override void DoParse() {
       Add(new TokenNode(Parser, Parser.LastToken));

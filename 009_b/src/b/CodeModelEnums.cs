@@ -314,46 +314,36 @@ namespace b {
     グ = 18,
   }
 
+  /// <summary>
+  /// Kinds of compiler directives. DirectiveToken reads them from the directive name in this
+  /// order (delphi, define, ifdef, ... with warning as Value9 and error as Value10), and
+  /// ParseDirective treats Value3, Value4 and Value5 as ifdef, ifndef and else; If is the one
+  /// number left.
+  /// </summary>
   public enum ElementKind {
-    Value0 = 0,
-    Value1 = 1,
-    Value2 = 2,
-    Value3 = 3,
-    Value4 = 4,
-    Value5 = 5,
-    Value6 = 6,
-    Value7 = 7,
-    Value8 = 8,
+    None = 0,
+    Delphi = 1,
+    Define = 2,
+    IfDef = 3,
+    Value3 = IfDef,
+    IfNDef = 4,
+    Value4 = IfNDef,
+    Else = 5,
+    Value5 = Else,
+    EndIf = 6,
+    Region = 7,
+    EndRegion = 8,
     Value9 = 9,
     Value10 = 10,
-    Value11 = 11,
-    Value12 = 12,
-    Value13 = 13,
-    Value14 = 14,
-    Value15 = 15,
-    Value16 = 16,
-    Value17 = 17,
-    Value18 = 18,
-    Value19 = 19,
-    // Directive kinds the callers name; their numbers are not known, so they follow the last one.
-    Define = 20,
-    Delphi = 21,
-    Else = 22,
-    EndExternalSource = 23,
-    EndIf = 24,
-    EndRegion = 25,
-    ExternalSource = 26,
-    ExternalSym = 27,
-    Hint = 28,
-    HppEmit = 29,
-    If = 30,
-    IfDef = 31,
-    IfNDef = 32,
-    IfOpt = 33,
-    Include = 34,
-    Message = 35,
-    None = 36,
-    Region = 37,
+    Hint = 11,
+    Message = 12,
+    HppEmit = 13,
+    ExternalSym = 14,
+    Include = 15,
+    IfOpt = 16,
+    ExternalSource = 17,
+    EndExternalSource = 18,
+    If = 19,
   }
 
   /// <summary>

@@ -17,7 +17,7 @@ namespace b {
         private string fUnitName;
         private CodeDocument fUnitOptions;
 
-        public CompilationUnit(IParserVisitor parser) {
+        public CompilationUnit(TokenList parser) {
             fParser = parser;
             fParser.AddComponent(this);
             // The node registers with the parser before parsing so that messages raised while

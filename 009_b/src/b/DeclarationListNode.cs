@@ -11,7 +11,7 @@ namespace b
     {
         public DeclarationListNode(string text)
         {
-            Parser tokens = new Parser();
+            TokenList tokens = new TokenList();
             if (text.Trim().Length > 0)
             {
                 tokens.AddRange(new BranoMex.Prirara.TokenWrapper.Tokenizer().Tokenize("", text, false, false, false));

@@ -69,10 +69,10 @@ namespace b
         public DeclarationSection()
         {
         }
-        public DeclarationSection(Parser parser, Owner.ExternalContext context) : base(parser, context)
+        public DeclarationSection(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context)
         {
         }
-        public DeclarationSection(Parser parser) : base(parser)
+        public DeclarationSection(TokenList parser) : base(parser)
         {
         }
 

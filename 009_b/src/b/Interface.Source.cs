@@ -18,7 +18,7 @@ namespace b {
         private DeclarationSectionNode fImplementationSection;
         private string fLowerName="";
 
-        public NamespaceDeclaration(IParserVisitor parser) {
+        public NamespaceDeclaration(TokenList parser) {
             Initialize(parser, false);
             DoParse();
         }
@@ -216,7 +216,7 @@ namespace b {
             return fLowerPrefix;
         }
 
-        public QualifiedName(IParserVisitor parser, QualifiedNameMode mode) : base(parser, parser.CurrentTokenInfo) {
+        public QualifiedName(TokenList parser, QualifiedNameMode mode) : base(parser, parser.CurrentTokenInfo) {
             fIsTerminal=false;
             fParser=parser;
             fMode=mode;
@@ -370,10 +370,10 @@ namespace b {
         public Identifier() {
         }
 
-        public Identifier(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        public Identifier(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
         }
 
-        public Identifier(IParserVisitor parser) : base(parser) {
+        public Identifier(TokenList parser) : base(parser) {
         }
 
         public override MessageCode NodeType {
@@ -387,10 +387,10 @@ namespace b {
         protected UnicodeString() {
         }
 
-        protected UnicodeString(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        protected UnicodeString(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
         }
 
-        protected UnicodeString(IParserVisitor parser) : base(parser) {
+        protected UnicodeString(TokenList parser) : base(parser) {
         }
 
         public override string GetString(bool includeAll) {
@@ -422,10 +422,10 @@ namespace b {
         public Symbol() {
         }
 
-        public Symbol(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        public Symbol(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
         }
 
-        public Symbol(IParserVisitor parser) : base(parser) {
+        public Symbol(TokenList parser) : base(parser) {
         }
 
         public override MessageCode NodeType {
@@ -439,10 +439,10 @@ namespace b {
         public SpecialIdentifier() {
         }
 
-        public SpecialIdentifier(IParserVisitor parser, Owner.ExternalContext context) : base(parser, context) {
+        public SpecialIdentifier(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
         }
 
-        public SpecialIdentifier(IParserVisitor parser) : base(parser) {
+        public SpecialIdentifier(TokenList parser) : base(parser) {
         }
 
         public override MessageCode NodeType {

@@ -72,7 +72,7 @@ namespace b
 		public TypeParameterList() {
 		}
 
-		public TypeParameterList(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public TypeParameterList(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public TypeParameterList(SourceParser parser) : base(parser) {
@@ -128,7 +128,7 @@ namespace b
 		public TypeParameterNode() {
 		}
 
-		public TypeParameterNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public TypeParameterNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public TypeParameterNode(SourceParser parser) : base(parser) {
@@ -147,7 +147,7 @@ namespace b
 		public TypeParameterKeyword() {
 		}
 
-		public TypeParameterKeyword(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public TypeParameterKeyword(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public TypeParameterKeyword(SourceParser parser) : base(parser) {
@@ -304,7 +304,7 @@ namespace b
 		public Argument() {
 		}
 
-		public Argument(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public Argument(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public Argument(SourceParser parser) : base(parser) {
@@ -341,7 +341,7 @@ namespace b
 		public ParenthesisNode() {
 		}
 
-		public ParenthesisNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public ParenthesisNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public ParenthesisNode(SourceParser parser) : base(parser) {
@@ -466,7 +466,7 @@ namespace b
 		public BracketNode() {
 		}
 
-		public BracketNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public BracketNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public BracketNode(SourceParser parser) : base(parser) {
@@ -492,7 +492,7 @@ namespace b
 		public RangeNode() {
 		}
 
-		public RangeNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public RangeNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public RangeNode(SourceParser parser) : base(parser) {
@@ -517,7 +517,7 @@ namespace b
 		public ColonNode() {
 		}
 
-		public ColonNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public ColonNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public ColonNode(SourceParser parser) : base(parser) {
@@ -536,7 +536,7 @@ namespace b
 		public LiteralNode() {
 		}
 
-		public LiteralNode(SourceParser parser, Owner.ExternalContext context) : base(parser, context) {
+		public LiteralNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
 		public LiteralNode(SourceParser parser) : base(parser) {

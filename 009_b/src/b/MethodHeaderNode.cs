@@ -367,7 +367,7 @@ namespace b
 		{
 		}
 		
-		public MethodHeaderNode(㼻 parser, Owner.ExternalContext context) : 
+		public MethodHeaderNode(㼻 parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
 				base(parser, context)
 		{
 		}

@@ -69,7 +69,7 @@ namespace b {
 
     public TypeListClause() {}
 
-    public TypeListClause(SyntaxParser aStart, Owner.ExternalContext aEnd) : base(aStart, aEnd) {}
+    public TypeListClause(SyntaxParser aStart, BranoMex.Prirara.TokenWrapper.TokenItem aEnd) : base(aStart, aEnd) {}
 
     public TypeListClause(SyntaxParser aStart) : base(aStart) {}
 
@@ -571,7 +571,7 @@ namespace b {
 
     public AnonymousTypeMember() {}
 
-    public AnonymousTypeMember(SyntaxParser aStart, Owner.ExternalContext aEnd) : base(aStart, aEnd) {}
+    public AnonymousTypeMember(SyntaxParser aStart, BranoMex.Prirara.TokenWrapper.TokenItem aEnd) : base(aStart, aEnd) {}
 
     public AnonymousTypeMember(SyntaxParser aStart) : base(aStart) {}
 

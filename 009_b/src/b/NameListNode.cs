@@ -53,10 +53,10 @@ namespace b
         public NameListNode()
         {
         }
-        public NameListNode(Parser parser, Owner.ExternalContext context) : base(parser, context)
+        public NameListNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context)
         {
         }
-        public NameListNode(Parser parser) : base(parser)
+        public NameListNode(TokenList parser) : base(parser)
         {
         }
 

@@ -22,12 +22,12 @@ namespace b
     {
     }
 
-    public Statement( Parser parser, Owner.ExternalContext context )
+    public Statement( TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context )
       : base( parser, context )
     {
     }
 
-    public Statement( Parser parser )
+    public Statement( TokenList parser )
       : base( parser )
     {
     }
@@ -1050,12 +1050,12 @@ namespace b
     {
     }
 
-    public OperatorNode( Parser parser, Owner.ExternalContext context )
+    public OperatorNode( TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context )
       : base( parser, context )
     {
     }
 
-    public OperatorNode( Parser parser )
+    public OperatorNode( TokenList parser )
       : base( parser )
     {
     }
@@ -1318,7 +1318,7 @@ namespace b
       return builder.ToString();
     }
 
-    public Designator( Parser parser )
+    public Designator( TokenList parser )
       : base( parser )
     {
     }

@@ -4,7 +4,7 @@ namespace b
 	public class KeywordExpression1 : KeywordExpressionBase
 	{
 		protected override void DoParse() => Consume(new KeywordToken(Reader, Reader.CurrentToken));
-		public KeywordExpression1(TokenReader reader) : base(reader) { }
+		public KeywordExpression1(TokenList reader) : base(reader) { }
 
 		public override MessageCode NodeType { get => MessageCode.KeywordExpression1; }
 		public override bool IsKeywordContainer { get => true; }
@@ -14,7 +14,7 @@ namespace b
 	public class KeywordExpression2 : KeywordExpressionBase
 	{
 		protected override void DoParse() => Consume(new KeywordToken(Reader, Reader.CurrentToken));
-		public KeywordExpression2(TokenReader reader) : base(reader) { }
+		public KeywordExpression2(TokenList reader) : base(reader) { }
 
 		public override MessageCode NodeType { get => MessageCode.KeywordExpression2; }
 		public override bool IsKeywordContainer { get => true; }
@@ -40,7 +40,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new Statement(Reader); Add(body); }
 			else AddMessage(DiagnosticKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.__n77adafa3c417606db17952aa, MessageLevel.Value1);
 		}
-		public AnonymousMethodExpression(TokenReader reader) : base(reader) { }
+		public AnonymousMethodExpression(TokenList reader) : base(reader) { }
 
 		public override bool IsKeywordContainer { get => true; }
 		public ParameterList Variables { get => variables; }
@@ -237,8 +237,8 @@ namespace b
 		}
 
 		public ParameterList() { }
-		public ParameterList(TokenReader reader, Owner.ExternalContext context) : base(reader, context) { }
-		public ParameterList(TokenReader reader) : base(reader) { }
+		public ParameterList(TokenList reader, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(reader, context) { }
+		public ParameterList(TokenList reader) : base(reader) { }
 
 		public override MessageCode NodeType => MessageCode.ParameterList;
 		public ParenthesisToken ClosingToken { get => closingParen; }
@@ -256,13 +256,13 @@ namespace b
 		private string key = null;
 		private AttributeSectionCollection attributes = new AttributeSectionCollection();
 
-		public Parameter(TokenReader reader) : base(reader) { }
+		public Parameter(TokenList reader) : base(reader) { }
 
 		/// <summary>
 		/// The attributes are copied in before DoParse runs, so they are already available while
 		/// the parameter parses. The caller's collection is not kept.
 		/// </summary>
-		public Parameter(TokenReader reader, AttributeSectionCollection sourceAttributes)
+		public Parameter(TokenList reader, AttributeSectionCollection sourceAttributes)
 		{
 			Initialize(reader, false);
 			attributes.AddRange(sourceAttributes);
@@ -571,8 +571,8 @@ namespace b
 		}
 
 		public AttributeSection() { }
-		public AttributeSection(TokenReader reader, Owner.ExternalContext context) : base(reader, context) { }
-		public AttributeSection(TokenReader reader) : base(reader) { }
+		public AttributeSection(TokenList reader, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(reader, context) { }
+		public AttributeSection(TokenList reader) : base(reader) { }
 
 		public override MessageCode NodeType => MessageCode.Value109;
 	}
@@ -623,8 +623,8 @@ namespace b
 		}
 
 		public AttributeNode() { }
-		public AttributeNode(TokenReader reader, Owner.ExternalContext context) : base(reader, context) { }
-		public AttributeNode(TokenReader reader) : base(reader) { }
+		public AttributeNode(TokenList reader, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(reader, context) { }
+		public AttributeNode(TokenList reader) : base(reader) { }
 
 		public QualifiedName Name { get => name; }
 		public AttributeArguments Arguments { get => arguments; }
@@ -678,8 +678,8 @@ namespace b
 		}
 
 		public AttributeArguments() { }
-		public AttributeArguments(TokenReader reader, Owner.ExternalContext context) : base(reader, context) { }
-		public AttributeArguments(TokenReader reader) : base(reader) { }
+		public AttributeArguments(TokenList reader, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(reader, context) { }
+		public AttributeArguments(TokenList reader) : base(reader) { }
 
 		public ArgumentCollection ArgumentList { get => argumentList; }
 
@@ -770,13 +770,13 @@ namespace b
 		private System.Collections.Generic.List<Clause> clauses = new System.Collections.Generic.List<Clause>();
 		private System.Collections.Generic.List<MethodDeclaration> nestedMethods = new System.Collections.Generic.List<MethodDeclaration>();
 
-		public MethodDeclaration(TokenReader reader) : base(reader) { }
+		public MethodDeclaration(TokenList reader) : base(reader) { }
 
 		/// <summary>
 		/// The prefix node is added before DoParse so it comes first among the children. HasPrefix
 		/// is set afterwards because the header only exists once DoParse has created it.
 		/// </summary>
-		public MethodDeclaration(TokenReader reader, SyntaxNode prefix)
+		public MethodDeclaration(TokenList reader, SyntaxNode prefix)
 		{
 			Initialize(reader, false);
 			if (prefix != null) Add(prefix);

@@ -7,7 +7,7 @@ namespace b
   [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class ParseNode : SyntaxNode
   {
-    public ParseNode(Parser ahParser) : base(ahParser)
+    public ParseNode(TokenList ahParser) : base(ahParser)
     {
     }
 
@@ -23,7 +23,7 @@ namespace b
       return lBuilder.ToString();
     }
 
-    public static LambdaExpression TryParseLambda(Parser ahParser)
+    public static LambdaExpression TryParseLambda(TokenList ahParser)
     {
       // A bare arrow starts a parameterless lambda, so no lookahead is needed.
       if (ahParser.TokenKind() == Tokens.Arrow)
@@ -82,7 +82,7 @@ namespace b
     /// Multiplicative level. The loop builds a left-nested tree, so "a * b / c" parses as "(a * b)
     /// / c". Returns null only when ParseFactor does.
     /// </summary>
-    public static ParseNode ParseTerm(Parser ahParser)
+    public static ParseNode ParseTerm(TokenList ahParser)
     {
       ParseNode lNode = ParseFactor(ahParser);
       if (lNode == null) return null;
@@ -119,7 +119,7 @@ namespace b
     /// Parses one operand and then any postfix chain. Keywords are routed to Designator, except the
     /// ones listed, which start creation, sequence or array forms and are handled by the switch.
     /// </summary>
-    public static ParseNode ParseFactor(Parser ahParser)
+    public static ParseNode ParseFactor(TokenList ahParser)
     {
       ParseNode lResult = null;
       ParseNode lNode;
@@ -243,7 +243,7 @@ namespace b
     /// Additive level, which sits between terms and relational operators. It is left-associative,
     /// so "a - b - c" parses as "(a - b) - c".
     /// </summary>
-    public static ParseNode ParseSimpleExpression(Parser ahParser)
+    public static ParseNode ParseSimpleExpression(TokenList ahParser)
     {
       ParseNode lNode = ParseTerm(ahParser);
       if (lNode == null) return null;
@@ -273,7 +273,7 @@ namespace b
     /// Relational level, the lowest precedence. The result is always wrapped in a fresh ParseNode
     /// unless the operand fails to parse, in which case it returns null.
     /// </summary>
-    public static ParseNode ParseExpression(Parser ahParser)
+    public static ParseNode ParseExpression(TokenList ahParser)
     {
       BinaryOperator lOperator = default(BinaryOperator);
       ParseNode lNode = ParseSimpleExpression(ahParser);
@@ -337,7 +337,7 @@ namespace b
     /// nodes. A colon and a generic opener are treated as postfix only when the parser options
     /// allow them.
     /// </summary>
-    public static ParseNode ParsePostfix(ParseNode aNode, Parser ahParser)
+    public static ParseNode ParsePostfix(ParseNode aNode, TokenList ahParser)
     {
       while (true)
       {
@@ -437,7 +437,7 @@ namespace b
 
     private List<QualifiedName> parameters = new List<QualifiedName>();
 
-    public LambdaExpression(Parser ahParser) : base(ahParser)
+    public LambdaExpression(TokenList ahParser) : base(ahParser)
     {
     }
 

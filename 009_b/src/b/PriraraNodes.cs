@@ -171,11 +171,11 @@ public sealed class KeywordTry : SyntaxNode
 
 	}
 
-	public KeywordTry(Parser aParser, Owner.ExternalContext aSource) : base(aParser, aSource)
+	public KeywordTry(TokenList aParser, BranoMex.Prirara.TokenWrapper.TokenItem aSource) : base(aParser, aSource)
 	{
 	}
 
-	public KeywordTry(Parser aParser) : base(aParser)
+	public KeywordTry(TokenList aParser) : base(aParser)
 	{
 
 	}
@@ -262,11 +262,11 @@ public sealed class KeywordTryExcept : SyntaxNode
 	{
 	}
 
-	public KeywordTryExcept(Parser aParser, Owner.ExternalContext aSource) : base(aParser, aSource)
+	public KeywordTryExcept(TokenList aParser, BranoMex.Prirara.TokenWrapper.TokenItem aSource) : base(aParser, aSource)
 	{
 	}
 
-	public KeywordTryExcept(Parser aParser) : base(aParser)
+	public KeywordTryExcept(TokenList aParser) : base(aParser)
 	{
 	}
 
@@ -326,11 +326,11 @@ public sealed class KeywordTryFinally : SyntaxNode
 
 	}
 
-	public KeywordTryFinally(Parser aParser, Owner.ExternalContext aSource) : base(aParser, aSource)
+	public KeywordTryFinally(TokenList aParser, BranoMex.Prirara.TokenWrapper.TokenItem aSource) : base(aParser, aSource)
 	{
 	}
 
-	public KeywordTryFinally(Parser aParser) : base(aParser)
+	public KeywordTryFinally(TokenList aParser) : base(aParser)
 	{
 
 	}

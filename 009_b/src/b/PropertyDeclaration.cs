@@ -266,7 +266,7 @@ namespace b
         private List<ParameterNode> m_Parameters = new List<ParameterNode>();
         private string m_ParameterString = null;
 
-        public PropertyDeclaration(Parser parser, TokenList modifiers) : base(parser)
+        public PropertyDeclaration(TokenList parser, TokenList modifiers) : base(parser)
         {
             m_Modifiers = modifiers;
             m_Scope = ScopeKind.Property;

@@ -21,10 +21,10 @@ namespace b
         public SectionNode()
         {
         }
-        public SectionNode(Parser parser, Owner.ExternalContext context) : base(parser, context)
+        public SectionNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context)
         {
         }
-        public SectionNode(Parser parser) : base(parser)
+        public SectionNode(TokenList parser) : base(parser)
         {
         }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace b
 {
-  internal class StringLiteralToken : Owner.ExternalContext
+  internal class StringLiteralToken : BranoMex.Prirara.TokenWrapper.TokenItem
   {
     private String mValue;
 

@@ -12,10 +12,10 @@ namespace b
 
     public abstract class SyntaxNode : IEnumerable
     {
-        private Owner.ExternalContext fLocation;
+        private BranoMex.Prirara.TokenWrapper.TokenItem fLocation;
         private SyntaxNode fParent;
         protected int fSiblingIndex;
-        protected internal TokenReader Reader;
+        protected internal TokenList Reader;
         private StringCollection fLocalIdentifiers;
         private bool fHasNotification;
         private EventHandler fNodeParse;
@@ -30,7 +30,7 @@ namespace b
         /// <summary>
         /// Follows the last child down to a leaf. A node without children returns its own token.
         /// </summary>
-        private Owner.ExternalContext GetLastToken()
+        private BranoMex.Prirara.TokenWrapper.TokenItem GetLastToken()
         {
             if (ChildCount > 0)
                 return GetLastChild().GetLastToken();
@@ -120,7 +120,7 @@ namespace b
         /// The token location is set before DoParse, because parsing moves the reader away from
         /// this node's first token.
         /// </summary>
-        protected void Initialize(TokenReader reader, bool parse = false)
+        protected void Initialize(TokenList reader, bool parse = false)
         {
             fLocation = reader.Current;
             Reader = reader;
@@ -585,13 +585,13 @@ namespace b
         {
             fLocation = null;
         }
-        public SyntaxNode(TokenReader reader, Owner.ExternalContext token)
+        public SyntaxNode(TokenList reader, BranoMex.Prirara.TokenWrapper.TokenItem token)
         {
             fLocation = token;
             Reader = reader;
             fUseHeadRange = true;
         }
-        public SyntaxNode(TokenReader reader)
+        public SyntaxNode(TokenList reader)
         {
             Initialize(reader, true);
         }
@@ -1489,7 +1489,7 @@ namespace b
             return result.ToString();
         }
 
-        public Owner.ExternalContext Token
+        public BranoMex.Prirara.TokenWrapper.TokenItem Token
         {
             get { return fLocation; }
             set { fLocation = value; }

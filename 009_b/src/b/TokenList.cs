@@ -6,7 +6,7 @@ using TokenKind = Tokens.TokenKind;
 
 namespace b
 {
-  public class TokenList : List<Owner.ExternalContext>, Owner.ITokenReceiver
+  public class TokenList : List<BranoMex.Prirara.TokenWrapper.TokenItem>, Ⴤ.ITokenSink
   {
     private const String cEndExternalSource = "{#ENDEXTERNALSOURCE}";
 
@@ -33,7 +33,7 @@ namespace b
 
     #region Directives
 
-    void AddDirective(Owner.ExternalContext aToken)
+    void AddDirective(BranoMex.Prirara.TokenWrapper.TokenItem aToken)
     {
       var lDirective = new DirectiveToken(this, aToken);
       Int32 lIndex;
@@ -165,9 +165,9 @@ namespace b
 
     #region Loading
 
-    void Owner.ITokenReceiver.AddToken(Owner.ExternalContext aToken)
+    void Ⴤ.ITokenSink.Add(BranoMex.Prirara.TokenWrapper.TokenItem aToken)
     {
-      Owner.ExternalContext lTrailingDirective = null;
+      BranoMex.Prirara.TokenWrapper.TokenItem lTrailingDirective = null;
 
       if (aToken.Kind == TokenKind.StringLiteral || aToken.Kind == TokenKind.CharLiteral)
       {
@@ -235,13 +235,13 @@ namespace b
       if (Capacity < aTokens.Count)
         Capacity = aTokens.Count + 64;
 
-      Owner.ExternalContext lLastToken = null;
+      BranoMex.Prirara.TokenWrapper.TokenItem lLastToken = null;
 
       if (aTokens != null)
-        foreach (Owner.ExternalContext lToken in aTokens)
+        foreach (BranoMex.Prirara.TokenWrapper.TokenItem lToken in aTokens)
           if (lToken != lLastToken && lToken.Kind != TokenKind.None)
           {
-            ((Owner.ITokenReceiver)this).AddToken(lToken);
+            ((Ⴤ.ITokenSink)this).Add(lToken);
             lLastToken = lToken;
           }
     }
@@ -251,7 +251,7 @@ namespace b
       mPendingString = null;
       Capacity = aLines.Count * 16;
 
-      Owner.ExternalContext lLastToken = null;
+      BranoMex.Prirara.TokenWrapper.TokenItem lLastToken = null;
 
       for (var i = 0; i < aLines.Count; i++)
         for (var j = 0; j < aLines[i].Count; j++)
@@ -260,7 +260,7 @@ namespace b
 
           if (lToken != lLastToken && lToken.Kind != TokenKind.None)
           {
-            ((Owner.ITokenReceiver)this).AddToken(lToken);
+            ((Ⴤ.ITokenSink)this).Add(lToken);
             lLastToken = lToken;
           }
         }
@@ -332,7 +332,7 @@ namespace b
 
     #region Navigation
 
-    public Owner.ExternalContext First(SyntaxNode aNode, bool aSkipTrivia)
+    public BranoMex.Prirara.TokenWrapper.TokenItem First(SyntaxNode aNode, bool aSkipTrivia)
     {
       if (Count > 0)
       {
@@ -352,12 +352,12 @@ namespace b
       return null;
     }
 
-    public Owner.ExternalContext First(SyntaxNode aNode)
+    public BranoMex.Prirara.TokenWrapper.TokenItem First(SyntaxNode aNode)
     {
       return First(aNode, true);
     }
 
-    public Owner.ExternalContext Last(bool aSkipComments)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Last(bool aSkipComments)
     {
       if (Count > 0)
       {
@@ -372,19 +372,19 @@ namespace b
       return null;
     }
 
-    public Owner.ExternalContext Last()
+    public BranoMex.Prirara.TokenWrapper.TokenItem Last()
     {
       return Last(true);
     }
 
-    public Owner.ExternalContext Next()
+    public BranoMex.Prirara.TokenWrapper.TokenItem Next()
     {
       mPosition++;
 
       return mPosition < Count ? this[mPosition] : null;
     }
 
-    public Owner.ExternalContext Next(SyntaxNode aNode, bool aSkipTrivia)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Next(SyntaxNode aNode, bool aSkipTrivia)
     {
       mPosition++;
 
@@ -394,7 +394,7 @@ namespace b
       return mPosition < Count ? this[mPosition] : null;
     }
 
-    public Owner.ExternalContext NextSignificant()
+    public BranoMex.Prirara.TokenWrapper.TokenItem NextSignificant()
     {
       while (true)
       {
@@ -419,7 +419,7 @@ namespace b
       }
     }
 
-    public Owner.ExternalContext Next(SyntaxNode aNode)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Next(SyntaxNode aNode)
     {
       return Next(aNode, true);
     }
@@ -454,12 +454,12 @@ namespace b
       }
     }
 
-    public Owner.ExternalContext Previous()
+    public BranoMex.Prirara.TokenWrapper.TokenItem Previous()
     {
       return Previous(true);
     }
 
-    public Owner.ExternalContext Previous(bool aSkipComments)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Previous(bool aSkipComments)
     {
       mPosition--;
 
@@ -469,7 +469,7 @@ namespace b
       return mPosition >= 0 ? this[mPosition] : null;
     }
 
-    public Owner.ExternalContext PeekNext()
+    public BranoMex.Prirara.TokenWrapper.TokenItem PeekNext()
     {
       var lIndex = mPosition + 1;
 
@@ -497,7 +497,7 @@ namespace b
       return mPosition < Count && Count != 0 ? this[mPosition].Kind : TokenKind.None;
     }
 
-    public Owner.ExternalContext Current
+    public BranoMex.Prirara.TokenWrapper.TokenItem Current
     {
       get { return mPosition < Count ? this[mPosition] : null; }
     }

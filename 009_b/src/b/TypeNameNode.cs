@@ -368,7 +368,7 @@ namespace b
 		{
 		}
 		
-		public TypeNameNode(㼻 parser, Owner.ExternalContext context) : 
+		public TypeNameNode(㼻 parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
 				base(parser, context)
 		{
 		}

@@ -12,7 +12,7 @@ namespace b
 
         protected override DeclarationType GetDeclarationType() { return DeclarationType.Type; }
 
-        public ParsedDelegateType(Parser aParser, AttributeList aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
+        public ParsedDelegateType(TokenList aParser, AttributeList aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
         {
             Initialize(aParser, false);
             attributes.AddRange(aAttributes);

@@ -1,7 +1,7 @@
 namespace b {
 
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)] 
-  public class DirectiveToken: Owner.ExternalContext {
+  public class DirectiveToken: BranoMex.Prirara.TokenWrapper.TokenItem {
 
       private string name;
       private string argument;
@@ -10,7 +10,7 @@ namespace b {
       private int elseIndex;
       private ElementKind kind;
       private DirectiveBlock block;
-      private TokenStream tree;
+      private TokenList tree;
 
       /// <summary>
       /// The stored indexes point into the token stream, and the token found there must be a
@@ -36,7 +36,7 @@ namespace b {
       }
 
 
-      public DirectiveToken(TokenStream tree, Owner.ExternalContext source): base() {
+      public DirectiveToken(TokenList tree, BranoMex.Prirara.TokenWrapper.TokenItem source): base() {
           this.tree = tree;
           source.AssignTo(this);
           // All three links start at -1, meaning no matching start, else or end directive; the
@@ -132,13 +132,13 @@ namespace b {
           }
       }
 
-      public override Owner.ExternalContext Clone() {
+      public override BranoMex.Prirara.TokenWrapper.TokenItem Clone() {
           // Cloning reparses the text, so Name, Value and Kind are rebuilt while the start, else
           // and end links and the Block are not carried over.
           return new DirectiveToken(tree, this);
       }
 
-      public TokenStream Tree {
+      public TokenList Tree {
           get {
               return tree;
           }
@@ -310,16 +310,16 @@ namespace b {
 
       private TokenCollection tokens;
 
-      public TokenGroupNode(TokenStream tree, Owner.ExternalContext token): base(tree, token) {
+      public TokenGroupNode(TokenList tree, BranoMex.Prirara.TokenWrapper.TokenItem token): base(tree, token) {
           tokens = new TokenCollection();
           tokens.Add(token);
       }
 
-      public TokenGroupNode(TokenStream tree): base(tree) {
+      public TokenGroupNode(TokenList tree): base(tree) {
           tokens = new TokenCollection();
       }
 
-      public void AddToken(Owner.ExternalContext token) {
+      public void AddToken(BranoMex.Prirara.TokenWrapper.TokenItem token) {
           tokens.Add(token);
       }
 
@@ -338,7 +338,7 @@ namespace b {
       public override string ToString() {
           System.Text.StringBuilder builder = new System.Text.StringBuilder();
           for (int index = 0; index < tokens.Count; index++) {
-              Owner.ExternalContext token = tokens[index];
+              BranoMex.Prirara.TokenWrapper.TokenItem token = tokens[index];
               // Tokens containing a line break are left out, which keeps the result on a single
               // line.
               if ((token != null)
@@ -351,7 +351,7 @@ namespace b {
 
       public override void CodeGen(int indent, System.Text.StringBuilder builder) {
           for (int index = 0; index < tokens.Count; index++) {
-              Owner.ExternalContext token = tokens[index];
+              BranoMex.Prirara.TokenWrapper.TokenItem token = tokens[index];
               if ((token == null))
                   continue;
               // A token with no text writes its category name instead, so the output still shows
@@ -396,20 +396,20 @@ namespace b {
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)] 
   public sealed class TokenCollection: System.Collections.CollectionBase {
 
-      public Owner.ExternalContext this[int index] {
+      public BranoMex.Prirara.TokenWrapper.TokenItem this[int index] {
           get {
-              return (Owner.ExternalContext)(List[index]);
+              return (BranoMex.Prirara.TokenWrapper.TokenItem)(List[index]);
           }
           set {
               List[index] = value;
           }
       }
 
-      public int Add(Owner.ExternalContext node) {
+      public int Add(BranoMex.Prirara.TokenWrapper.TokenItem node) {
           return List.Add(node);
       }
 
-      public int IndexOfNode(Owner.ExternalContext node) {
+      public int IndexOfNode(BranoMex.Prirara.TokenWrapper.TokenItem node) {
           for (int index = 0; index < List.Count; index++) {
               // Compares by reference, so an equal but different instance is not found.
               if (((object)this[index] == (object)node))
@@ -418,24 +418,24 @@ namespace b {
           return -1;
       }
 
-      public void InsertNode(int position, Owner.ExternalContext node) {
+      public void InsertNode(int position, BranoMex.Prirara.TokenWrapper.TokenItem node) {
           List.Insert(position, node);
       }
 
-      public void Remove(Owner.ExternalContext node) {
+      public void Remove(BranoMex.Prirara.TokenWrapper.TokenItem node) {
           List.Remove(node);
       }
 
-      public Owner.ExternalContext FindNode(Owner.ExternalContext node) {
+      public BranoMex.Prirara.TokenWrapper.TokenItem FindNode(BranoMex.Prirara.TokenWrapper.TokenItem node) {
           foreach (object item in this) {
-              Owner.ExternalContext current = (Owner.ExternalContext)(item);
+              BranoMex.Prirara.TokenWrapper.TokenItem current = (BranoMex.Prirara.TokenWrapper.TokenItem)(item);
               if (((object)current == (object)node))
                   return current;
           }
           return null;
       }
 
-      public bool ContainsNode(Owner.ExternalContext node) {
+      public bool ContainsNode(BranoMex.Prirara.TokenWrapper.TokenItem node) {
           return (FindNode(node) != null);
       }
   }
@@ -749,10 +749,10 @@ namespace b {
       private uint kind;
       private int startColumn;
       private int endColumn;
-      private Owner.ExternalContext context;
+      private BranoMex.Prirara.TokenWrapper.TokenItem context;
       private Line parent;
 
-      public Token(string text, BranoMex.Prirara.TokenWrapper.TokenType tokenType, int startColumn, int endColumn, Owner.ExternalContext context) : base() {
+      public Token(string text, BranoMex.Prirara.TokenWrapper.TokenType tokenType, int startColumn, int endColumn, BranoMex.Prirara.TokenWrapper.TokenItem context) : base() {
           this.text = text;
           this.startColumn = startColumn;
           this.endColumn = endColumn;
@@ -821,7 +821,7 @@ namespace b {
           }
       }
 
-      public Owner.ExternalContext Context {
+      public BranoMex.Prirara.TokenWrapper.TokenItem Context {
           get {
               return context;
           }
@@ -835,7 +835,7 @@ namespace b {
       /// Starts from the stream's current token and groups the tokens strictly between the two
       /// indexes; both bounds are left out. For 5 and 9 it adds tokens 6, 7 and 8.
       /// </summary>
-      public SkippedNode(TokenStream tree, int startIndex, int endIndex): base(tree, tree.CurrentToken) {
+      public SkippedNode(TokenList tree, int startIndex, int endIndex): base(tree, tree.CurrentToken) {
           // Skipped text is marked not significant.
           Significant = false;
           for (int index = (startIndex + 1); index < endIndex; index++)
@@ -862,7 +862,7 @@ namespace b {
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)] 
   public sealed class ListNode: TokenGroupNode {
 
-      public ListNode(TokenStream tree, Owner.ExternalContext token): base(tree, token) {
+      public ListNode(TokenList tree, BranoMex.Prirara.TokenWrapper.TokenItem token): base(tree, token) {
       }
 
       public override MessageCode NodeType {
@@ -881,7 +881,7 @@ namespace b {
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)] 
   public sealed class CommentNode: TokenGroupNode {
 
-      public CommentNode(TokenStream tree, Owner.ExternalContext token): base(tree, token) {
+      public CommentNode(TokenList tree, BranoMex.Prirara.TokenWrapper.TokenItem token): base(tree, token) {
       }
 
       public override MessageCode NodeType {
@@ -900,7 +900,7 @@ namespace b {
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)] 
   public sealed class WhitespaceNode: SyntaxNode {
 
-      public WhitespaceNode(TokenStream tree, Owner.ExternalContext token): base(tree, token) {
+      public WhitespaceNode(TokenList tree, BranoMex.Prirara.TokenWrapper.TokenItem token): base(tree, token) {
       }
 
       /// <summary>
