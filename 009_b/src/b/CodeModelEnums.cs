@@ -611,6 +611,9 @@ namespace b {
     Value1 = 1,
     Value2 = 2,
     Value3 = 3,
+    // Names the callers use; their numbers are not known, so they follow the last one.
+    Dirty = 4,
+    Updating = 5,
   }
 
   public enum ResolveMode {
@@ -640,6 +643,15 @@ namespace b {
     Value4 = 4,
     Value5 = 5,
     Value6 = 6,
+    // Names the callers use; their numbers are not known, so they follow the last one.
+    Constant = 7,
+    Constructor = 8,
+    Event = 9,
+    Field = 10,
+    Indexer = 11,
+    Method = 12,
+    Normal = 13,
+    Property = 14,
   }
 
   public enum TokenKind {
@@ -726,16 +738,24 @@ namespace b {
 
   /// <summary>
   /// Value128 stands apart from the run 0 to 5, but this type has no Flags attribute, so it is not
-  /// meant to be OR-ed with the others.
+  /// meant to be OR-ed with the others. Value1 and Value2 are the constructor and the finalizer
+  /// (MethodDeclaration.GetName names them so).
   /// </summary>
   public enum MethodKind {
     Value0 = 0,
-    Value1 = 1,
-    Value2 = 2,
+    Constructor = 1,
+    Value1 = Constructor,
+    Finalizer = 2,
+    Value2 = Finalizer,
     Value3 = 3,
     Value4 = 4,
     Value5 = 5,
     Value128 = 128,
+    // Names the callers use; their numbers are not known, so they follow the last one.
+    Any = 129,
+    Function = 130,
+    Method = 131,
+    Procedure = 132,
   }
 
   internal enum MatchResult {

@@ -474,6 +474,41 @@ namespace b
                 Reader.Next(this);
             return child;
         }
+        /// <summary>
+        /// The reader under the name the parse nodes use.
+        /// </summary>
+        protected internal TokenList Parser
+        {
+            get { return Reader; }
+        }
+        /// <summary>
+        /// Appends a child without moving the reader and returns it.
+        /// </summary>
+        protected internal SyntaxNode AddChild(SyntaxNode child)
+        {
+            Add(child);
+            return child;
+        }
+        /// <summary>
+        /// Appends a child and moves the reader past it when it stands for one token (AddAndSync).
+        /// </summary>
+        protected internal SyntaxNode Consume(SyntaxNode child)
+        {
+            return AddAndSync(child);
+        }
+        protected internal SyntaxNode AddToken(SyntaxNode child)
+        {
+            return AddAndSync(child);
+        }
+        /// <summary>
+        /// Two nodes are equal when they are of one kind and their text matches without regard to
+        /// case; subclasses compare by their own keys and fall back to this.
+        /// </summary>
+        public virtual bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
+        {
+            return other != null && other.NodeType == NodeType
+                && string.Equals(other.NormalizedText, NormalizedText, StringComparison.OrdinalIgnoreCase);
+        }
         internal bool IsAtSectionEnd()
         {
             bool result;

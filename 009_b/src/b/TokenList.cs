@@ -15,6 +15,7 @@ namespace b
     private Int32 mPosition;
     private StringCollection mDefines;
     private ParserState mState;
+    private SyntaxNode mCurrentNode;
 
     public TokenList()
     {
@@ -434,17 +435,17 @@ namespace b
         {
           case TokenKind.Directive:
           case TokenKind.ExternalSourceDirective:
-            aNode.ConsumeDirective();
+            aNode.ParseDirective();
             break;
 
           case TokenKind.Whitespace:
           case TokenKind.LineBreak:
-            aNode.ConsumeWhitespace();
+            aNode.ParseWhitespace();
             break;
 
           case TokenKind.Comment:
           case TokenKind.LineComment:
-            aNode.ConsumeComment();
+            aNode.ParseComments();
             break;
 
           default:
@@ -512,6 +513,41 @@ namespace b
     {
       get { return mState; }
       set { mState = value; }
+    }
+
+    // The parse nodes read the list by these names.
+
+    public TokenKind PeekKind()
+    {
+      return CurrentKind();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem CurrentToken
+    {
+      get { return Current; }
+    }
+
+    public bool AtEnd
+    {
+      get { return IsEof; }
+    }
+
+    public void Define(string aName)
+    {
+      AddDefine(aName);
+    }
+
+    /// <summary>
+    /// The node being parsed, set by the nodes as they start on their tokens.
+    /// </summary>
+    public void SetCurrentNode(SyntaxNode aNode)
+    {
+      mCurrentNode = aNode;
+    }
+
+    public SyntaxNode CurrentNode
+    {
+      get { return mCurrentNode; }
     }
 
     #endregion
