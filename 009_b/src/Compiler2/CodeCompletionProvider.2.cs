@@ -6,7 +6,7 @@ using System.Globalization;
 using BranoMex.Prirara.CodeModel;
 using b;
 using ڄ;
-using ځ;
+using Tokens;
 
 public partial class CodeCompletionProvider : CompletionProviderBase
 {

@@ -29,7 +29,7 @@ public sealed class Rule_NewExpression : ParseNode {
         }
     }
 
-    public Rule_NewExpression(CodeParser parser): base(parser) { }
+    public Rule_NewExpression(TokenList parser): base(parser) { }
 
     public override bool IsKeywordContainer
     {
@@ -72,7 +72,7 @@ public class Rule_IndexedElement : ParseNode {
     private ParseNode element;
     private IdentifierNode index;
 
-    public Rule_IndexedElement(CodeParser parser): base(parser) { }
+    public Rule_IndexedElement(TokenList parser): base(parser) { }
 
     protected override void DoParse()
     {
@@ -156,7 +156,7 @@ public sealed class Rule_NewArrayExpression : ParseNode {
         }
     }
 
-    public Rule_NewArrayExpression(CodeParser parser): base(parser) { }
+    public Rule_NewArrayExpression(TokenList parser): base(parser) { }
 
     public override bool IsKeywordContainer
     {
@@ -250,7 +250,7 @@ public sealed class Rule_ModifierExpression : ParseNode {
         }
     }
 
-    public Rule_ModifierExpression(CodeParser parser): base(parser) { }
+    public Rule_ModifierExpression(TokenList parser): base(parser) { }
 
     public override bool IsKeywordContainer
     {
@@ -302,7 +302,7 @@ public class Rule_MemberAccess : ParseNode {
     private SyntaxNode operatorNode;
     private ParseNode member;
 
-    public Rule_MemberAccess(CodeParser parser, ParseNode target): base(parser)
+    public Rule_MemberAccess(TokenList parser, ParseNode target): base(parser)
     {
         this.target = target;
     }

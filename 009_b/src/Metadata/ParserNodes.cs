@@ -42,7 +42,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
         return "(" + inner.ToString() + ")";
     }
 
-    public Rule_ParenthesizedExpression(CodeParser parser): base(parser) { }
+    public Rule_ParenthesizedExpression(TokenList parser): base(parser) { }
 
     public ParseNode Expression
     {
@@ -177,7 +177,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         }
     }
 
-    public Rule_NilCoalescingOp(CodeParser parser): base(parser) { }
+    public Rule_NilCoalescingOp(TokenList parser): base(parser) { }
 
     public override bool IsKeywordContainer
     {
@@ -237,7 +237,7 @@ public sealed class Rule_DereferenceOp : ParseNode {
         AddChild(statement);
     }
 
-    public Rule_DereferenceOp(CodeParser parser): base(parser) { }
+    public Rule_DereferenceOp(TokenList parser): base(parser) { }
 
     public override MessageCode NodeType
     {

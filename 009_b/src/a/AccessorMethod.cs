@@ -5,6 +5,7 @@ namespace a
     using System.ComponentModel;
     using System.Text;
     using b;
+    using Tokens;
     using Compiler;
     using Parser;
 

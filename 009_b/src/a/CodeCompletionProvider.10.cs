@@ -393,14 +393,6 @@ namespace a {
             return result;
         }
 
-        internal bool CompleteStatement(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value44)
-                throw new b.CompletionAbortException("c445d60");
-            // NonExclusive with false lets other completion sources add their items as well.
-            items.NonExclusive = true;
-            return false;
-        }
-
         internal bool CompleteExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value69)
                 throw new b.CompletionAbortException("c445d60");

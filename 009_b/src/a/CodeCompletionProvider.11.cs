@@ -4,7 +4,7 @@ namespace a
   using System.Collections.Generic;
   using BranoMex.Prirara.CodeModel;
   using b;
-  using Lexer;
+  using Tokens;
   using ڄ;
 
   public partial class CodeCompletionProvider : CompletionProviderBase
@@ -272,24 +272,6 @@ namespace a
         return CompleteAt(context, items);
       }
       throw new CompletionAbortedException("");
-    }
-
-    internal bool CompleteTypeReference(SymbolContext context, IDEListItemCollection items)
-    {
-      if (context.Current.Previous != null && context.Current.PreviousKind == MessageCode.QualifiedName)
-        return CompleteExpression(context, items);
-
-      if (context.Current.Previous != null
-          && (context.Current.Previous.Node.NodeType == MessageCode.Identifier
-              || context.Current.Previous.Node.NodeType == MessageCode.Value173))
-        return CollectCompletions(context, GetExpressionText(context, context.Current.Previous.Node, true), items);
-
-      // "where" is offered only after a semicolon in a type declaration that already has members;
-      // the method still returns false in this case.
-      if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Semicolon
-          && (context.Current.Node as TypeDeclarationNode).Members != null)
-        items.Add(new CompletionItem2(Operator.Keyword, "where", ""), false);
-      return false;
     }
 
     internal bool CompleteNothing(SymbolContext context, IDEListItemCollection items) => false;

@@ -2,7 +2,7 @@ namespace a
 {
     using System.Collections.Generic;
     using b;
-    using Lexer;
+    using Tokens;
     using ڄ;
     using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 

@@ -8,7 +8,7 @@ using System.Threading;
 using BranoMex.Prirara.CodeModel;
 using b;
 using Semantics;
-using Lexing;
+using Tokens;
 using Loading;
 using Parsing;
 

@@ -654,16 +654,6 @@ namespace b {
     Property = 14,
   }
 
-  public enum TokenKind {
-    Value0 = 0,
-    Value1 = 1,
-    Value2 = 2,
-    Value3 = 3,
-    Value4 = 4,
-    Value5 = 5,
-    Value6 = 6,
-  }
-
   /// <summary>
   /// Each member is a single bit, so members can be combined with bitwise OR and tested with AND.
   /// </summary>

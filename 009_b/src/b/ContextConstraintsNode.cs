@@ -104,7 +104,7 @@ namespace b
 			}
 		}
 
-		public QueryExpression(SourceParser parser) : base(parser) {
+		public QueryExpression(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -139,7 +139,7 @@ namespace b
 	public abstract class QueryClause : ParseNode {
 		private QueryClause next;
 
-		protected QueryClause(SourceParser parser) : base(parser) {
+		protected QueryClause(TokenList parser) : base(parser) {
 		}
 
 		public QueryClause Next {
@@ -196,7 +196,7 @@ namespace b
 			}
 		}
 
-		public JoinClause(SourceParser parser) : base(parser) {
+		public JoinClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -261,7 +261,7 @@ namespace b
 			AddChild(expression);
 		}
 
-		public FromClause(SourceParser parser) : base(parser) {
+		public FromClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -300,7 +300,7 @@ namespace b
 			AddChild(interfaceType);
 		}
 
-		public WhereClause(SourceParser parser) : base(parser) {
+		public WhereClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -338,7 +338,7 @@ namespace b
 			AddChild(expression);
 		}
 
-		public LetClause(SourceParser parser) : base(parser) {
+		public LetClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -392,7 +392,7 @@ namespace b
 
 		private List<OrderByItem> parameters = new List<OrderByItem>();
 
-		public OrderByClause(SourceParser parser) : base(parser) {
+		public OrderByClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -450,7 +450,7 @@ namespace b
 			}
 		}
 
-		public SelectClause(SourceParser parser) : base(parser) {
+		public SelectClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -516,7 +516,7 @@ namespace b
 			}
 		}
 
-		public GroupByClause(SourceParser parser) : base(parser) {
+		public GroupByClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -565,7 +565,7 @@ namespace b
 			AddChild(valueExpr);
 		}
 
-		public TakeClause(SourceParser parser) : base(parser) {
+		public TakeClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -605,7 +605,7 @@ namespace b
 			AddChild(typeName);
 		}
 
-		public SkipClause(SourceParser parser) : base(parser) {
+		public SkipClause(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {

@@ -72,10 +72,10 @@ namespace b
 		public TypeParameterList() {
 		}
 
-		public TypeParameterList(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public TypeParameterList(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public TypeParameterList(SourceParser parser) : base(parser) {
+		public TypeParameterList(TokenList parser) : base(parser) {
 		}
 
 		public TypeParameterNodeList Units {
@@ -128,10 +128,10 @@ namespace b
 		public TypeParameterNode() {
 		}
 
-		public TypeParameterNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public TypeParameterNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public TypeParameterNode(SourceParser parser) : base(parser) {
+		public TypeParameterNode(TokenList parser) : base(parser) {
 		}
 
 		public IdentifierNode Name {
@@ -147,10 +147,10 @@ namespace b
 		public TypeParameterKeyword() {
 		}
 
-		public TypeParameterKeyword(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public TypeParameterKeyword(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public TypeParameterKeyword(SourceParser parser) : base(parser) {
+		public TypeParameterKeyword(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -170,12 +170,12 @@ namespace b
 		/// The given node is placed first among the children and kept as Selector, ahead of any
 		/// argument groups.
 		/// </summary>
-		protected ArgumentList(SourceParser parser, SyntaxNode node) : base(parser) {
+		protected ArgumentList(TokenList parser, SyntaxNode node) : base(parser) {
 			InsertChild(0, node);
 			selector = node;
 		}
 
-		public ArgumentList(SourceParser parser) : base(parser) {
+		public ArgumentList(TokenList parser) : base(parser) {
 		}
 
 		protected override void DoParse() {
@@ -260,7 +260,7 @@ namespace b
 	/// <summary>
 	/// One call argument: "var x", "out x", a plain expression, or a named form "name := value".
 	/// </summary>
-	public sealed class Argument : SyntaxNode {
+	public sealed partial class Argument : SyntaxNode {
 		private OperatorNode assignOperator;
 		private ParseNode expression;
 		private ParseNode namedValue;
@@ -304,10 +304,10 @@ namespace b
 		public Argument() {
 		}
 
-		public Argument(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public Argument(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public Argument(SourceParser parser) : base(parser) {
+		public Argument(TokenList parser) : base(parser) {
 		}
 
 		public bool IsVar {
@@ -341,10 +341,10 @@ namespace b
 		public ParenthesisNode() {
 		}
 
-		public ParenthesisNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public ParenthesisNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public ParenthesisNode(SourceParser parser) : base(parser) {
+		public ParenthesisNode(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -448,7 +448,7 @@ namespace b
 
 		private List<SyntaxNode> items = new List<SyntaxNode>();
 
-		public SetConstructor(SourceParser parser) : base(parser) {
+		public SetConstructor(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -466,10 +466,10 @@ namespace b
 		public BracketNode() {
 		}
 
-		public BracketNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public BracketNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public BracketNode(SourceParser parser) : base(parser) {
+		public BracketNode(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -492,10 +492,10 @@ namespace b
 		public RangeNode() {
 		}
 
-		public RangeNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public RangeNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public RangeNode(SourceParser parser) : base(parser) {
+		public RangeNode(TokenList parser) : base(parser) {
 		}
 
 		public ParseNode Getter {
@@ -517,10 +517,10 @@ namespace b
 		public ColonNode() {
 		}
 
-		public ColonNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public ColonNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public ColonNode(SourceParser parser) : base(parser) {
+		public ColonNode(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {
@@ -536,10 +536,10 @@ namespace b
 		public LiteralNode() {
 		}
 
-		public LiteralNode(SourceParser parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
+		public LiteralNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : base(parser, context) {
 		}
 
-		public LiteralNode(SourceParser parser) : base(parser) {
+		public LiteralNode(TokenList parser) : base(parser) {
 		}
 
 		public override MessageCode NodeType {

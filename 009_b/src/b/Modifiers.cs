@@ -69,9 +69,9 @@ namespace b {
 
     public TypeListClause() {}
 
-    public TypeListClause(SyntaxParser aStart, BranoMex.Prirara.TokenWrapper.TokenItem aEnd) : base(aStart, aEnd) {}
+    public TypeListClause(TokenList aStart, BranoMex.Prirara.TokenWrapper.TokenItem aEnd) : base(aStart, aEnd) {}
 
-    public TypeListClause(SyntaxParser aStart) : base(aStart) {}
+    public TypeListClause(TokenList aStart) : base(aStart) {}
 
     public QualifiedName Identifier {
       get {return fTypeName;}
@@ -247,7 +247,7 @@ namespace b {
       Add(fOperand);
     }
 
-    public UnaryExpression(SyntaxParser aStart) : base(aStart) {}
+    public UnaryExpression(TokenList aStart) : base(aStart) {}
 
     public ParseNode Operand {
       get {return fOperand;}
@@ -268,7 +268,7 @@ namespace b {
     private ParseNode fRight;
     private BinaryOperator fOperatorKind;
 
-    public BinaryExpression(SyntaxParser aStart, ParseNode aLeft, BinaryOperator aOperator) : base(aStart) {
+    public BinaryExpression(TokenList aStart, ParseNode aLeft, BinaryOperator aOperator) : base(aStart) {
       fLeft = aLeft;
       fOperatorKind = aOperator;
     }
@@ -357,7 +357,7 @@ namespace b {
       }
     }
 
-    public InheritedExpression(SyntaxParser aStart) : base(aStart) {}
+    public InheritedExpression(TokenList aStart) : base(aStart) {}
 
     public Designator Designator {
       get {return fDesignator;}
@@ -441,7 +441,7 @@ namespace b {
       }
     }
 
-    public NewExpression(SyntaxParser aStart) : base(aStart) {}
+    public NewExpression(TokenList aStart) : base(aStart) {}
 
     public ParseNode Member {
       get {return fMember;}
@@ -515,7 +515,7 @@ namespace b {
       get {return fIsClass;}
     }
 
-    public AnonymousTypeExpression(SyntaxParser aStart) : base(aStart) {}
+    public AnonymousTypeExpression(TokenList aStart) : base(aStart) {}
 
     public override bool IsKeywordContainer {
       get {return true;}
@@ -571,9 +571,9 @@ namespace b {
 
     public AnonymousTypeMember() {}
 
-    public AnonymousTypeMember(SyntaxParser aStart, BranoMex.Prirara.TokenWrapper.TokenItem aEnd) : base(aStart, aEnd) {}
+    public AnonymousTypeMember(TokenList aStart, BranoMex.Prirara.TokenWrapper.TokenItem aEnd) : base(aStart, aEnd) {}
 
-    public AnonymousTypeMember(SyntaxParser aStart) : base(aStart) {}
+    public AnonymousTypeMember(TokenList aStart) : base(aStart) {}
 
     public QualifiedName Name {
       get {return fName;}
@@ -600,7 +600,7 @@ namespace b {
     /// The already-parsed operand is passed in, and DoParse then adds only the postfix operator
     /// token after it.
     /// </summary>
-    public PostfixExpression(SyntaxParser aStart, ParseNode aInner) : base(aStart) {
+    public PostfixExpression(TokenList aStart, ParseNode aInner) : base(aStart) {
       fInner = aInner;
     }
 

@@ -739,7 +739,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public class Argument
+	public partial class Argument
 	{
 		private ParseNode value; private QualifiedName name;
 

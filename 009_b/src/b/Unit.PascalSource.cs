@@ -59,25 +59,25 @@ namespace b
         protected override void DoParse()
         {
             AttributeList attributeList;
-            Lexer.Token token;
+            Tokens.TokenKind token;
             // "reference to" must be followed by function, method, procedure or delegate. The loop
             // does not check this keyword when the prefix is absent, and takes whatever token is
             // current as the keyword.
-            if (Scanner.CurrentToken() == Lexer.Token.Reference)
+            if (Scanner.CurrentToken() == Tokens.TokenKind.Reference)
             {
                 // AddToken moves the scanner forward, since the next check reads the token after
                 // "reference".
                 AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
-                if (Scanner.CurrentToken() != Lexer.Token.To)
+                if (Scanner.CurrentToken() != Tokens.TokenKind.To)
                 {
-                    ReportExpected(Lexer.Token.To, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.To, ErrorLevel.Value1);
                     return;
                 }
                 AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
                 token = Scanner.CurrentToken();
-                if (!(token == Lexer.Token.Function || token == Lexer.Token.Method || token == Lexer.Token.Procedure || token == Lexer.Token.Delegate))
+                if (!(token == Tokens.TokenKind.Function || token == Tokens.TokenKind.Method || token == Tokens.TokenKind.Procedure || token == Tokens.TokenKind.Delegate))
                 {
-                    ReportExpected(Lexer.Token.Method, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.Method, ErrorLevel.Value1);
                     return;
                 }
             }
@@ -86,12 +86,12 @@ namespace b
             // paren.
             AddChild(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
             Scanner.NextToken(this);
-            if (Scanner.CurrentToken() == Lexer.Token.OpenParen)
+            if (Scanner.CurrentToken() == Tokens.TokenKind.OpenParen)
             {
                 _inner = new ParameterListNode(Scanner);
                 AddChild(_inner);
             }
-            if (Scanner.CurrentToken() == Lexer.Token.Colon)
+            if (Scanner.CurrentToken() == Tokens.TokenKind.Colon)
             {
                 AddToken(new SymbolNode(Scanner, Scanner.CurrentTokenInfo));
                 // Attributes between the colon and the result type belong to the return value, so
@@ -102,14 +102,14 @@ namespace b
             }
             // "of object" must be complete. A bare "of" reports an error and recovers, and the
             // rest of the declaration is not parsed.
-            if (Scanner.CurrentToken() == Lexer.Token.Of)
+            if (Scanner.CurrentToken() == Tokens.TokenKind.Of)
             {
                 AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
-                if (Scanner.CurrentToken() == Lexer.Token.Object)
+                if (Scanner.CurrentToken() == Tokens.TokenKind.Object)
                     AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
                 else
                 {
-                    ReportExpected(Lexer.Token.Object, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.Object, ErrorLevel.Value1);
                     Recover(true);
                     return;
                 }
@@ -117,23 +117,23 @@ namespace b
             // Stdcall, cdecl and safecall are skipped without creating nodes, so they leave no
             // trace in the tree and change nothing in the members built from it.
             token = Scanner.CurrentToken();
-            while (token == Lexer.Token.Stdcall || token == Lexer.Token.Cdecl || token == Lexer.Token.Safecall)
+            while (token == Tokens.TokenKind.Stdcall || token == Tokens.TokenKind.Cdecl || token == Tokens.TokenKind.Safecall)
             {
                 Scanner.Skip();
                 token = Scanner.CurrentToken();
             }
             // The semicolon is required. Without it the parser recovers, and a following
             // deprecated directive is not read.
-            if (Scanner.CurrentToken() == Lexer.Token.Semicolon)
+            if (Scanner.CurrentToken() == Tokens.TokenKind.Semicolon)
                 AddToken(new SeparatorNode(Scanner, Scanner.CurrentTokenInfo));
             else
             {
-                ReportExpected(Lexer.Token.Semicolon, ErrorLevel.Value1);
+                ReportExpected(Tokens.TokenKind.Semicolon, ErrorLevel.Value1);
                 Recover(true);
                 return;
             }
             // Deprecated is only recognised after the semicolon.
-            if (Scanner.CurrentToken() == Lexer.Token.Deprecated)
+            if (Scanner.CurrentToken() == Tokens.TokenKind.Deprecated)
             {
                 Directive = new DirectiveNode(Scanner);
                 AddChild(Directive);

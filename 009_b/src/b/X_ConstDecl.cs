@@ -68,7 +68,7 @@ namespace b
 			return text.ToString();
 		}
 
-		public ConstDeclaration(ParserContext context, SyntaxNode prefix, ScopeKind visibility)
+		public ConstDeclaration(TokenList context, SyntaxNode prefix, ScopeKind visibility)
 			: base(context)
 		{
 			if (prefix != null)
@@ -77,7 +77,7 @@ namespace b
 			Visibility = visibility;
 		}
 
-		public ConstDeclaration(ParserContext context, [DefaultParameterValue(false)] bool loading)
+		public ConstDeclaration(TokenList context, [DefaultParameterValue(false)] bool loading)
 		{
 			Initialize(context, false);
 			m_isLoading = loading;
@@ -220,7 +220,7 @@ namespace b
 				text = "class " + text;
 			return text;
 		}
-		public IndexerDeclaration(ParserContext context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
+		public IndexerDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
@@ -237,7 +237,7 @@ namespace b
 			DoParse();
 		}
 
-		public IndexerDeclaration(ParserContext context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
+		public IndexerDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
@@ -454,7 +454,7 @@ namespace b
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public sealed class InvariantsSection : SyntaxNode
 	{
-		public InvariantsSection(ParserContext context, SyntaxNode prefix, SyntaxNode owner)
+		public InvariantsSection(TokenList context, SyntaxNode prefix, SyntaxNode owner)
 		{
 			Initialize(context, false);
 			if (prefix != null)
@@ -565,7 +565,7 @@ namespace b
 			// enclosing type it becomes "E:.Name".
 			return new string[]{string.Format(CultureInfo.InvariantCulture, "E:{0}.{1}", new object[]{typeName, Name})};
 		}
-		public EventDeclaration(ParserContext context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
+		public EventDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
 		{
 			m_isLoading = false;
 			Initialize(context, false);
@@ -579,7 +579,7 @@ namespace b
 			DoParse();
 		}
 
-		public EventDeclaration(ParserContext context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
+		public EventDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
 		{
 			m_isLoading = false;
 			Initialize(context, false);
@@ -723,7 +723,7 @@ namespace b
 		private SyntaxNode m_endSemicolon;
 		private SyntaxNode m_firstMember;
 
-		public DeclarationList(ParserContext context, MethodImplementation owner)
+		public DeclarationList(TokenList context, MethodImplementation owner)
 		{
 			Initialize(context, false);
 			m_owner = owner;
