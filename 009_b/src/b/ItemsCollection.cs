@@ -19,17 +19,17 @@ namespace b
 
     #region Routines
 
-    protected Item GetItem(int index)
+    protected CompilerMessage GetItem(int index)
     {
-      return ((Item)(List[index]));
+      return ((CompilerMessage)(List[index]));
     }
 
-    protected void SetItem(int index, Item value)
+    protected void SetItem(int index, CompilerMessage value)
     {
       List[index] = value;
     }
     
-    public int Add(Item value)
+    public int Add(CompilerMessage value)
     {
       return List.Add(value);
     }
@@ -39,37 +39,37 @@ namespace b
       // A null source is ignored and adds nothing.
       if (value != null)
       {
-        foreach (Item item in value)
+        foreach (CompilerMessage item in value)
         {
           Add(item);
         }
       }
     }
 
-    public int IndexOf(Item value)
+    public int IndexOf(CompilerMessage value)
     {
       return List.IndexOf(value);
     }
 
-    public void Insert(int index, Item value)
+    public void Insert(int index, CompilerMessage value)
     {
       List.Insert(index, value);
     }
 
-    public bool Contains(Item value)
+    public bool Contains(CompilerMessage value)
     {
       return List.Contains(value);
     }
 
-    public Severity GetHighestSeverity()
+    public MessageSeverity GetHighestSeverity()
     {
       // Starts from the enum's zero value, so an empty collection reports that level rather than
       // failing.
-      Severity result = (Severity)0;
+      MessageSeverity result = (MessageSeverity)0;
 
       if (this != null)
       {
-        foreach (Item co in this)
+        foreach (CompilerMessage co in this)
         {
           // Compared as integers, so the most serious level must have the largest underlying
           // value; on ties the earlier entry is kept.
@@ -98,7 +98,7 @@ namespace b
     #region Properties
     
     [System.Runtime.CompilerServices.IndexerName("Item")]
-    public Item this[int index]
+    public CompilerMessage this[int index]
     {
       get
       {

@@ -231,7 +231,7 @@ namespace b
           default:
             lNode = new ParseNode(ahParser);
             lNode.AddChild(new UnknownTokenNode(ahParser, ahParser.Token));
-            lNode.ReportError(Severity.Error, BranoMex.Prirara.Compiler.Properties.Resources.ExpressionExpected, ErrorLocation.Value0);
+            lNode.ReportError(MessageSeverity.Error, BranoMex.Prirara.Compiler.Properties.Resources.ExpressionExpected, ErrorLocation.Value0);
             break;
         }
       }

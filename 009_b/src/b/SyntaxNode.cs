@@ -191,7 +191,7 @@ namespace b
             {
                 foreach (AttributeSection attribute in attributes)
                 {
-                    attribute.AttachNotification(NotificationKind.Error, Resources.AttributeNotAllowed, Severity.Value0);
+                    attribute.AttachNotification(MessageKind.Error, Resources.AttributeNotAllowed, MessageSeverity.Value0);
                     Add(attribute);
                 }
             }
@@ -463,11 +463,11 @@ namespace b
             child.fParent = this;
             if (child.Notifications.Count > 0)
             {
-                // NotificationList.Shared is one list used by every node that has no
+                // ItemsCollection.Shared is one list used by every node that has no
                 // notifications. It is replaced by a private list before the first write, so
                 // entries never leak into other nodes.
-                if (fNotifications == NotificationList.Shared)
-                    fNotifications = new NotificationList();
+                if (fNotifications == ItemsCollection.Shared)
+                    fNotifications = new ItemsCollection();
                 fNotifications.AddRange(child.Notifications);
             }
             if (child.fUseHeadRange)
@@ -535,9 +535,9 @@ namespace b
             if (Reader.PeekKind() == TokenKind.Value10)
                 AddAndSync(new SeparatorToken(Reader, Reader.Current));
             else if (fNodes != null && fNodes.Count > 0)
-                fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Value10, Severity.Value1);
+                fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Value10, MessageSeverity.Value1);
             else
-                ReportExpected(TokenKind.Value10, Severity.Value1);
+                ReportExpected(TokenKind.Value10, MessageSeverity.Value1);
             return true;
         }
         internal bool IsAtStatementEnd()
@@ -613,7 +613,7 @@ namespace b
         }
 
         private List<SyntaxNode> fNodes = null;
-        private NotificationList fNotifications = NotificationList.Shared;
+        private ItemsCollection fNotifications = ItemsCollection.Shared;
         private bool fUseHeadRange = false;
 
         public SyntaxNode()
@@ -745,24 +745,24 @@ namespace b
         /// Stores the notification on this node and also on its direct parent. Each list is copied
         /// off the shared instance before it is written to.
         /// </summary>
-        public void AttachNotification(ChangeNotification notification)
+        public void AttachNotification(CompilerMessage notification)
         {
-            if (fNotifications == NotificationList.Shared)
-                fNotifications = new NotificationList();
+            if (fNotifications == ItemsCollection.Shared)
+                fNotifications = new ItemsCollection();
             fNotifications.Add(notification);
             if (fParent != null)
             {
-                if (fParent.Notifications == NotificationList.Shared)
-                    fParent.fNotifications = new NotificationList();
+                if (fParent.Notifications == ItemsCollection.Shared)
+                    fParent.fNotifications = new ItemsCollection();
                 fParent.Notifications.Add(notification);
             }
         }
-        public void AttachNotification(NotificationKind kind, string message, Severity severity)
+        public void AttachNotification(MessageKind kind, string message, MessageSeverity severity)
         {
             fHasNotification = true;
-            AttachNotification(new ChangeNotification(kind, message, this, severity));
+            AttachNotification(new CompilerMessage(kind, message, this, severity));
         }
-        public void ReportExpected(TokenKind expected, Severity severity = Severity.Value1)
+        public void ReportExpected(TokenKind expected, MessageSeverity severity = MessageSeverity.Value1)
         {
             string message = Resources.UnexpectedToken;
             Errors.ErrorCode code = Errors.ErrorCode.Value123;
@@ -863,7 +863,7 @@ namespace b
             // either the general unexpected-token text or a per-token one.
             if (code != Errors.ErrorCode.Value123)
                 message = new Errors.ErrorMessage(code).ShortMessageToString();
-            AttachNotification(NotificationKind.Error, message, severity);
+            AttachNotification(MessageKind.Error, message, severity);
         }
         /// <summary>
         /// Appends a child, sets its parent and returns its index. Existing notifications of the
@@ -877,10 +877,10 @@ namespace b
             fNodes.Add(child);
             int index = fNodes.Count - 1;
             child.fParent = this;
-            if (child.Notifications != NotificationList.Shared)
+            if (child.Notifications != ItemsCollection.Shared)
             {
-                if (fNotifications == NotificationList.Shared)
-                    fNotifications = new NotificationList();
+                if (fNotifications == ItemsCollection.Shared)
+                    fNotifications = new ItemsCollection();
                 fNotifications.AddRange(child.Notifications);
             }
             return index;
@@ -1557,7 +1557,7 @@ namespace b
             get { return fHasNotification; }
             set { fHasNotification = value; }
         }
-        public NotificationList Notifications
+        public ItemsCollection Notifications
         {
             get { return fNotifications; }
         }
