@@ -78,5 +78,68 @@ namespace Tests009
       Assert.Equal(MemberAttributes.Family, lConverter.ConvertFromString("Protected"));
       Assert.Equal(5, lConverter.GetStandardValues().Count);
     }
+  
+    [Fact]
+    public void ConstructorBodyHasVarBlockInheritedCallAndLoop()
+    {
+      var lType = new CodeTypeDeclaration("Worker") { IsClass = true };
+      var lConstructor = new CodeConstructor { Attributes = MemberAttributes.Public };
+      lConstructor.Parameters.Add(new CodeParameterDeclarationExpression("String", "aName"));
+      lConstructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression("aName"));
+      lConstructor.Statements.Add(new CodeVariableDeclarationStatement("Int32", "i", new CodePrimitiveExpression(0)));
+      var i = new CodeVariableReferenceExpression("i");
+      lConstructor.Statements.Add(new CodeIterationStatement(
+        new CodeAssignStatement(i, new CodePrimitiveExpression(0)),
+        new CodeBinaryOperatorExpression(i, CodeBinaryOperatorType.LessThan, new CodePrimitiveExpression(3)),
+        new CodeAssignStatement(i, new CodeBinaryOperatorExpression(i, CodeBinaryOperatorType.Add, new CodePrimitiveExpression(1))),
+        new CodeExpressionStatement(new CodeMethodInvokeExpression(new CodeTypeReferenceExpression("Console"), "WriteLine", i))));
+      lType.Members.Add(lConstructor);
+      var lNamespace = new CodeNamespace("Demo");
+      lNamespace.Types.Add(lType);
+
+      string lText = Generate(lNamespace);
+
+      Assert.Contains("  public\n    constructor(aName: String);\n", lText);
+      Assert.Contains(
+        "constructor Worker(aName: String);\nvar\n  i: Int32;\nbegin\n  inherited constructor(aName);\n  i := 0;\n" +
+        "  i := 0;\n  while (i < 3) do begin\n    Console.WriteLine(i);\n    i := (i + 1);\n  end;\nend;\n", lText);
+    }
+
+    [Fact]
+    public void EnumsInterfacesAndKeywordNamesAreDeclared()
+    {
+      var lEnum = new CodeTypeDeclaration("Color") { IsEnum = true, TypeAttributes = TypeAttributes.Public };
+      lEnum.Members.Add(new CodeMemberField("Color", "Red"));
+      lEnum.Members.Add(new CodeMemberField("Color", "Green") { InitExpression = new CodePrimitiveExpression(5) });
+      var lInterface = new CodeTypeDeclaration("IShape") { IsInterface = true };
+      lInterface.Members.Add(new CodeMemberMethod { Name = "Area", ReturnType = new CodeTypeReference("Double"), Attributes = MemberAttributes.Public });
+      var lClass = new CodeTypeDeclaration("Square") { IsClass = true };
+      lClass.BaseTypes.Add("IShape");
+      lClass.Members.Add(new CodeMemberField("Double", "end") { Attributes = MemberAttributes.Private });
+      var lNamespace = new CodeNamespace("Demo");
+      lNamespace.Types.Add(lEnum);
+      lNamespace.Types.Add(lInterface);
+      lNamespace.Types.Add(lClass);
+
+      string lText = Generate(lNamespace);
+
+      Assert.Contains("  Color = public enum (Red, Green = 5);\n\n  IShape", lText);
+      Assert.Contains("  IShape = public interface\n    method Area: Double;\n  end;\n", lText);
+      Assert.Contains("  Square = public class(IShape)\n  private\n    var &end: Double;\n  end;\n", lText);
+      Assert.DoesNotContain("{ IShape }", lText);
+    }
+
+    [Fact]
+    public void GotoIsRefused()
+    {
+      var lMethod = new CodeMemberMethod { Name = "Jump" };
+      lMethod.Statements.Add(new CodeGotoStatement("there"));
+      var lType = new CodeTypeDeclaration("Jumper") { IsClass = true };
+      lType.Members.Add(lMethod);
+      var lNamespace = new CodeNamespace("Demo");
+      lNamespace.Types.Add(lType);
+
+      Assert.Throws<NotSupportedException>(() => Generate(lNamespace));
+    }
   }
 }

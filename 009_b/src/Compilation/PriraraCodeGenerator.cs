@@ -455,7 +455,7 @@ namespace Compilation
           }
         }
         Output.WriteLine(");");
-        Output.WriteLine();
+        Output.WriteLineNoTabs(string.Empty);
         return;
       }
 

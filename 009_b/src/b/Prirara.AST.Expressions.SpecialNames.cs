@@ -3,6 +3,7 @@ namespace b
   using System;
   using System.Collections.Generic;
   using System.Runtime.InteropServices;
+  using Tokens = global::Tokens.TokenKind;
 
   [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class ParseNode : SyntaxNode
