@@ -1,0 +1,65 @@
+namespace ڄ
+{
+  // Kinds of the code model's symbol layer that only the code model (009) names; the compiler's
+  // own symbol model in this namespace lives in 010.
+
+  /// <summary>
+  /// How a symbol lookup ended: found, not there, or stopped by a failed resolution or an error.
+  /// </summary>
+  public enum LookupOutcome
+  {
+    NotFound,
+    Found,
+    Failed,
+    Error,
+  }
+
+  /// <summary>
+  /// What a resolved item stands for: a type (the ty* kinds), a method group, an expression
+  /// form, an attribute or annotation value; Unresolved, Invalid and Error when it is none.
+  /// </summary>
+  public enum ItemKind
+  {
+    Invalid,
+    AnnotationName,
+    AnnotationValue,
+    Anonymous,
+    AttributeValue,
+    CallableSelectorExpression,
+    ClassReference,
+    ConversionExpression,
+    Error,
+    Event,
+    Expression,
+    ExpressionValue,
+    ExtendedTypeExpression,
+    ImplicitSelectorExpression,
+    InheritedExpression,
+    Method,
+    MethodGroup,
+    Nil,
+    Type,
+    TypeReference,
+    Unresolved,
+    tyAnonymousMethod,
+    tyError,
+    tyMetaType,
+    tyNull,
+  }
+
+  /// <summary>
+  /// The kind of member a completion or hint entry shows.
+  /// </summary>
+  public enum Category
+  {
+    Constant,
+    EnumValue,
+    Event,
+    Field,
+    Method,
+    Parameter,
+    Property,
+    Reference,
+    Result,
+  }
+}
