@@ -9,16 +9,16 @@ internal class CaseInsensitiveComparer : System.Collections.IComparer, System.Co
     }
 
     /// <summary>
-    /// Compares MemberKey ids or plain strings without regard to case. Anything else, or a null id,
+    /// Compares a.XmlMemberDoc ids or plain strings without regard to case. Anything else, or a null id,
     /// gives -1, so such a pair never compares as equal.
     /// </summary>
     public int Compare(object x, object y) {
         string left = "";
         string right = "";
-        if (x is MemberKey) left = ((MemberKey)x).MemberId;
+        if (x is a.XmlMemberDoc) left = ((a.XmlMemberDoc)x).MemberId;
         else if (x is string) left = (string)x;
         else return -1;
-        if (y is MemberKey) right = ((MemberKey)y).MemberId;
+        if (y is a.XmlMemberDoc) right = ((a.XmlMemberDoc)y).MemberId;
         else if (y is string) right = (string)y;
         else return -1;
         if (left == null || right == null) return -1;
