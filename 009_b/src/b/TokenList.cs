@@ -550,6 +550,31 @@ namespace b
       get { return mCurrentNode; }
     }
 
+    public TokenKind Peek()
+    {
+      return CurrentKind();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem Token
+    {
+      get { return Current; }
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem Advance(SyntaxNode aNode)
+    {
+      return Next(aNode);
+    }
+
+    public bool IsEndOfFile
+    {
+      get { return IsEof; }
+    }
+
+    public bool Finished
+    {
+      get { return IsEof; }
+    }
+
     #endregion
   }
 }
