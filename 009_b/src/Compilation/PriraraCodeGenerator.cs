@@ -7,6 +7,7 @@ namespace Compilation
   using System.IO;
   using System.Reflection;
   using System.Text;
+  using System.Text.RegularExpressions;
 
   /// <summary>
   /// The generator PriraraCodeProvider hands out: writes a CodeDom tree as Pascal-style source,
@@ -52,19 +53,48 @@ namespace Compilation
       set { Output.Indent = value; }
     }
 
-    protected override string CompilerName { get { return "Prirara"; } }
+    /// <summary>
+    /// The command-line compiler (BranoMex.Prirara.Commandline.Program in 010's assembly).
+    /// </summary>
+    protected override string CompilerName { get { return "BranoMex.Prirara.Compiler.exe"; } }
 
     protected override string FileExtension { get { return "pas"; } }
 
     protected override string NullToken { get { return "nil"; } }
 
+    /// <summary>
+    /// The switches of the command-line compiler: /out, /type, /ref and the caller's own options;
+    /// the source files follow.
+    /// </summary>
     protected override string CmdArgsFromParameters(CompilerParameters options)
     {
-      throw new NotSupportedException("Compiling through CodeDom needs the command-line compiler, which this generator does not start.");
+      var lArgs = new StringBuilder();
+      if (!string.IsNullOrEmpty(options.OutputAssembly))
+        lArgs.Append("\"/out:").Append(options.OutputAssembly).Append("\" ");
+      lArgs.Append(options.GenerateExecutable ? "/type:exe " : "/type:library ");
+      if (options.ReferencedAssemblies.Count > 0)
+      {
+        var lReferences = new string[options.ReferencedAssemblies.Count];
+        options.ReferencedAssemblies.CopyTo(lReferences, 0);
+        lArgs.Append("\"/ref:").Append(string.Join(";", lReferences)).Append("\" ");
+      }
+      if (!string.IsNullOrEmpty(options.CompilerOptions))
+        lArgs.Append(options.CompilerOptions).Append(' ');
+      return lArgs.ToString();
     }
 
+    /// <summary>
+    /// The compiler prints each message as "File.pas(12) : Error : (CE48) text".
+    /// </summary>
     protected override void ProcessCompilerOutputLine(CompilerResults results, string line)
     {
+      Match lMatch = Regex.Match(line, @"^(?<file>.*)\((?<line>\d+)\) : (?<kind>\w+) : \((?<code>[^)]*)\) (?<text>.*)$");
+      if (!lMatch.Success)
+        return;
+      var lError = new CompilerError(lMatch.Groups["file"].Value, int.Parse(lMatch.Groups["line"].Value, CultureInfo.InvariantCulture), 0,
+        lMatch.Groups["code"].Value, lMatch.Groups["text"].Value);
+      lError.IsWarning = lMatch.Groups["kind"].Value != "Error";
+      results.Errors.Add(lError);
     }
 
     protected override bool Supports(GeneratorSupport support)
