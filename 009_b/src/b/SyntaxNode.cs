@@ -475,9 +475,17 @@ namespace b
             return child;
         }
         /// <summary>
-        /// The reader under the name the parse nodes use.
+        /// The reader under the names the parse nodes use.
         /// </summary>
         protected internal TokenList Parser
+        {
+            get { return Reader; }
+        }
+        protected internal TokenList Scanner
+        {
+            get { return Reader; }
+        }
+        protected internal TokenList Context
         {
             get { return Reader; }
         }
@@ -497,6 +505,10 @@ namespace b
             return AddAndSync(child);
         }
         protected internal SyntaxNode AddToken(SyntaxNode child)
+        {
+            return AddAndSync(child);
+        }
+        protected internal SyntaxNode AddAndAdvance(SyntaxNode child)
         {
             return AddAndSync(child);
         }

@@ -565,6 +565,37 @@ namespace b
       return Next(aNode);
     }
 
+    public TokenKind CurrentTokenKind()
+    {
+      return CurrentKind();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem Context
+    {
+      get { return Current; }
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem NextToken()
+    {
+      return Next();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem NextToken(SyntaxNode aNode)
+    {
+      return Next(aNode);
+    }
+
+    public void SkipWhitespace(SyntaxNode aNode)
+    {
+      SkipTrivia(aNode);
+    }
+
+    public ParserState Flags
+    {
+      get { return mState; }
+      set { mState = value; }
+    }
+
     public bool IsEndOfFile
     {
       get { return IsEof; }
