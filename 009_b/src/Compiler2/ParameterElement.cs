@@ -8,7 +8,7 @@ using System.ComponentModel;
 /// Code-completion element for one name of a parameter declaration. Type and default value are
 /// resolved on first use and cached.
 /// </summary>
-public class ParameterElement : IInvalidatable, IParameter, ICodeNode {
+public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     private CodeCompletionProvider provider;
     private ParameterDeclaration declaration;
     private IType parameterType;
@@ -19,7 +19,7 @@ public class ParameterElement : IInvalidatable, IParameter, ICodeNode {
     private CodeDocument document;
     private object tag;
 
-    bool IInvalidatable.CheckInvalid()
+    bool IOutdatable.CheckOutdated()
     {
         bool result = false;
         // Validity follows the declaring type; parameters of non-source types are never invalid.
@@ -178,7 +178,7 @@ public class ParameterElement : IInvalidatable, IParameter, ICodeNode {
     {
         get
         {
-            return ((IInvalidatable)this).CheckInvalid();
+            return ((IOutdatable)this).CheckOutdated();
         }
     }
 

@@ -8,7 +8,7 @@ namespace a {
   /// Synthetic "GetMetaClass" member whose result type is the metaclass of the type it was built
   /// for.
   /// </summary>
-  public class MetaClassMemberDeclaration : ICodeElement, ICachedElement {
+  public class MetaClassMemberDeclaration : ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
     private TypeDeclaration dummyMetaClass;

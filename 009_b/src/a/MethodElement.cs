@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ICodeElement, IStaleAware
+  public partial class MethodElement : ICodeElement, b.IOutdatable
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -334,7 +334,7 @@ namespace a
       return result;
     }
     
-    bool IStaleAware.CheckStale()
+    bool b.IOutdatable.CheckOutdated()
     {
       // Staleness follows the declaring source type only; any other declaring type is never stale.
       if ((declaringType is SourceTypeElement))
@@ -720,7 +720,7 @@ namespace a
     
     public bool IsStale
     {
-      get { return ((IStaleAware)(this)).CheckStale(); }
+      get { return ((b.IOutdatable)(this)).CheckOutdated(); }
     }
     
     public string DocSummary

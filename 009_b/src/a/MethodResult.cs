@@ -8,12 +8,12 @@ namespace a {
   /// Result slot of a method for completion, carrying only a type; it has no name and never becomes
   /// outdated.
   /// </summary>
-  public class MethodResult : ICachedElement, IParameter {
+  public class MethodResult : IOutdatable, IParameter {
     private TypeDeclaration type;
     private object tag;
     private IMemberDeclaration owner;
 
-    bool ICachedElement.CheckOutdated() {
+    bool IOutdatable.CheckOutdated() {
       return false;
     }
     public MethodResult(TypeDeclaration type, IMemberDeclaration owner) {
@@ -60,7 +60,7 @@ namespace a {
       get { return null; }
     }
     public bool IsOutdated {
-      get { return ((ICachedElement)this).CheckOutdated(); }
+      get { return ((IOutdatable)this).CheckOutdated(); }
     }
     public string DocID {
       get { return ""; }

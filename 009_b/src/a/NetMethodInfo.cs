@@ -10,7 +10,7 @@ namespace a {
   /// Completion entry for one constructor, shown on the metaclass as "new"; name and ID are fixed
   /// and do not come from the wrapped member.
   /// </summary>
-  public class NetMethodInfo : ICodeElement, ICachedElement {
+  public class NetMethodInfo : ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
     private TypeDeclaration owner;
@@ -29,7 +29,7 @@ namespace a {
         return result;
       }
     }
-    bool ICachedElement.CheckOutdated() {
+    bool IOutdatable.CheckOutdated() {
       return false;
     }
     public int ParameterCount {
@@ -188,7 +188,7 @@ namespace a {
       }
     }
     public bool IsOutdated {
-      get { return ((ICachedElement)this).CheckOutdated(); }
+      get { return ((IOutdatable)this).CheckOutdated(); }
     }
     public string DocID {
       get { return ""; }

@@ -177,7 +177,7 @@ namespace a
     /// constructor (kind Method). Parameters and result are worked out from the parsed declaration
     /// on first use.
     /// </summary>
-    public class DelegateMethod : ICodeElement, IInvalidatable
+    public class DelegateMethod : ICodeElement, IOutdatable
     {
         private CodeCompletionProvider _provider;
         private ڄ.IType _owner;
@@ -293,7 +293,7 @@ namespace a
             }
         }
 
-        public bool CheckInvalid() { return false; }
+        public bool CheckOutdated() { return false; }
 
         public bool IsVirtual() { return false; }
 
@@ -502,7 +502,7 @@ namespace a
     /// The built-in read-only ActualType property. Its type is the provider's system type, and it
     /// is valid only as long as its owner is.
     /// </summary>
-    public class ActualTypeProperty : IInvalidatable, ڄ.IProperty
+    public class ActualTypeProperty : IOutdatable, ڄ.IProperty
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -539,7 +539,7 @@ namespace a
             }
         }
 
-        bool IInvalidatable.CheckInvalid() { return _owner.IsInvalid; }
+        bool IOutdatable.CheckOutdated() { return _owner.IsInvalid; }
 
         public ActualTypeProperty(CodeType aOwner, CodeCompletionProvider aProvider)
         {
@@ -595,7 +595,7 @@ namespace a
 
         public b.SyntaxNode Node { get { return null; } }
 
-        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+        public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
 
@@ -608,7 +608,7 @@ namespace a
     /// The read accessor created for a built-in property, named "get_" plus the property name. It
     /// has no parameters and no source node.
     /// </summary>
-    public class PropertyGetter : ICodeElement, IInvalidatable
+    public class PropertyGetter : ICodeElement, IOutdatable
     {
         private int _nameHash;
         private ڄ.IType _owner;
@@ -643,7 +643,7 @@ namespace a
             }
         }
 
-        bool IInvalidatable.CheckInvalid() { return false; }
+        bool IOutdatable.CheckOutdated() { return false; }
 
         public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, ڄ.IType aReturnType, ڄ.IType aOwner)
         {
@@ -733,7 +733,7 @@ namespace a
 
         public b.SyntaxNode Node { get { return null; } }
 
-        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+        public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
 
@@ -748,13 +748,13 @@ namespace a
     /// Describes a result value as an unnamed parameter: empty name, hash 0, position 0. It is
     /// never invalid.
     /// </summary>
-    public class ResultInfo : IInvalidatable, ڄ.IParameter
+    public class ResultInfo : IOutdatable, ڄ.IParameter
     {
         private ڄ.IType _valueType;
         private object _tag;
         private ڄ.IParameterOwner _owner;
 
-        bool IInvalidatable.CheckInvalid() { return false; }
+        bool IOutdatable.CheckOutdated() { return false; }
 
         public ResultInfo(ڄ.IType aValueType, ڄ.IParameterOwner aOwner)
         {
@@ -797,7 +797,7 @@ namespace a
 
         public b.SyntaxNode Node { get { return null; } }
 
-        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+        public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
 
@@ -814,7 +814,7 @@ namespace a
     /// The built-in static Instance property. Its type, its getter's return type and its declaring
     /// type are all the owner type itself.
     /// </summary>
-    public class InstanceProperty : IInvalidatable, ڄ.IProperty
+    public class InstanceProperty : IOutdatable, ڄ.IProperty
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -845,7 +845,7 @@ namespace a
             }
         }
 
-        bool IInvalidatable.CheckInvalid() { return false; }
+        bool IOutdatable.CheckOutdated() { return false; }
 
         public InstanceProperty(ڄ.IType aOwner, CodeCompletionProvider aProvider)
         {
@@ -894,7 +894,7 @@ namespace a
 
         public b.SyntaxNode Node { get { return null; } }
 
-        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+        public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
 
@@ -909,7 +909,7 @@ namespace a
     /// A property read from source. Most answers read the parse node live. The upper name and hash
     /// are fixed once in the constructor.
     /// </summary>
-    public class ParsedProperty : IInvalidatable, ڄ.IProperty
+    public class ParsedProperty : IOutdatable, ڄ.IProperty
     {
         private string _upperName;
         private int _nameHash;
@@ -994,7 +994,7 @@ namespace a
             }
         }
 
-        bool IInvalidatable.CheckInvalid() { return _owner.IsInvalid; }
+        bool IOutdatable.CheckOutdated() { return _owner.IsInvalid; }
 
         /// <summary>
         /// Creates one parameter per declared parameter on the node, in declaration order.
@@ -1091,7 +1091,7 @@ namespace a
 
         public b.SyntaxNode Node { get { return _node.Code; } }
 
-        public bool IsInvalid { get { return ((IInvalidatable)this).CheckInvalid(); } }
+        public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ((b.SyntaxNode)(object)_node).GetDocumentation(); } }
 
@@ -1104,7 +1104,7 @@ namespace a
     /// A shared placeholder method with no name, parameters, result or owner. It can be returned in
     /// place of null.
     /// </summary>
-    public class EmptyMethod : ICodeElement, IInvalidatable
+    public class EmptyMethod : ICodeElement, IOutdatable
     {
         public bool IsVirtual() { return false; }
 
@@ -1120,7 +1120,7 @@ namespace a
 
         public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
-        public bool CheckInvalid() { return false; }
+        public bool CheckOutdated() { return false; }
 
         public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
