@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
+using PropPageStatus = Microsoft.VisualStudio.OLE.Interop.PROPPAGESTATUS;
 
 namespace BranoMex.Prirara.VisualStudio.PropertyPages
 {
@@ -74,7 +75,7 @@ namespace BranoMex.Prirara.VisualStudio.PropertyPages
 			if (mSize.Height == 0)
 				mSize = Size;
 
-			BranoMex.Prirara.VisualStudio.Language.LanguageService.DecorateControl(this);
+			BranoMex.Prirara.VisualStudio.Language.LanguageService.Setup(this);
 		}
 
 		private void InitializeComponent()

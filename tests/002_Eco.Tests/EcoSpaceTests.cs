@@ -1,0 +1,177 @@
+using System;
+using System.Linq;
+using Eco.ObjectRepresentation;
+using Eco.Services;
+using Eco.Tests.Sample;
+using Xunit;
+
+namespace Eco.Tests
+{
+    public class EcoSpaceTests
+    {
+        private static SampleEcoSpace NewActiveSpace()
+        {
+            SampleEcoSpace space = new SampleEcoSpace();
+            space.Active = true;
+            return space;
+        }
+
+        [Fact]
+        public void ObjectsAreCreatedChangedLinkedAndDeleted()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            acme.Name = "Acme";
+            Person ann = new Person(space);
+            ann.Name = "Ann";
+            ann.Name = "Anna";
+            Person bob = new Person(space);
+            bob.Employer = acme;
+            ann.Employer = acme;
+            Assert.Equal(2, acme.Employees.Count);
+            Assert.Same(acme, bob.Employer);
+            Assert.Equal("Anna", ann.Name);
+            bob.AsIObject().Delete();
+            Assert.Same(ann, acme.Employees.Single());
+            Assert.Throws<InvalidOperationException>(() => bob.AsIObject().Delete());
+        }
+
+        [Fact]
+        public void ExpressionsAreEvaluatedOverObjects()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            acme.Name = "Acme";
+            Person ann = new Person(space);
+            ann.Name = "Ann";
+            ann.Age = 41;
+            ann.Employer = acme;
+            new Person(space).Employer = acme;
+            IOclService ocl = space.Ocl;
+            Assert.Equal("Acme", ocl.Evaluate(ann.AsIObject(), "employer.name").AsObject);
+            Assert.Equal(2, ocl.Evaluate(ann.AsIObject(), "employer.employees->size").AsObject);
+            Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->select(p | p.age > 40)->size").AsObject);
+            Assert.Equal(7, ocl.Evaluate("1 + 2 * 3").AsObject);
+            Assert.Equal(2.5, ocl.Evaluate("(7 - 2) / 2").AsObject);
+            Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
+            Assert.Contains("Syntax error", e.Message);
+        }
+
+        [Fact]
+        public void DerivedAttributeFollowsItsExpression()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            Assert.Equal(0, acme.EmployeeCount);
+            new Person(space).Employer = acme;
+            new Person(space).Employer = acme;
+            Assert.Equal(2, acme.EmployeeCount);
+            Assert.Throws<InvalidOperationException>(() => acme.AsIObject().Properties["EmployeeCount"].AsObject = 5);
+        }
+
+        [Fact]
+        public void UndoAndRedoRestoreValuesBlockByBlock()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            ann.Name = "Ann";
+            space.Undo.StartUndoBlock("rename");
+            ann.Name = "Anna";
+            Assert.True(space.Undo.CanUndoBlock("rename"));
+            space.Undo.UndoBlock("rename");
+            Assert.Equal("Ann", ann.Name);
+            Assert.True(space.Undo.CanRedoBlock("rename"));
+            space.Undo.RedoBlock("rename");
+            Assert.Equal("Anna", ann.Name);
+            Assert.Throws<ArgumentException>(() => space.Undo.UndoBlock("no such block"));
+        }
+
+        [Fact]
+        public void ExtentsListAllObjectsOfAClassAndForgetDeletedOnes()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            Person bob = new Person(space);
+            new Company(space);
+            Assert.Equal(2, space.Extents.AllInstances<Person>().Count);
+            ann.AsIObject().Delete();
+            Assert.Single(space.Extents.AllInstances<Person>());
+            Assert.Same(bob, space.Extents.AllInstances<Person>()[0]);
+            Assert.Throws<ArgumentNullException>(() => space.Extents.AllInstances("NoSuchClass"));
+        }
+
+        [Fact]
+        public void ExternalIdsFindTheirObjectsAgain()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            Company acme = new Company(space);
+            string annId = space.ExternalIds.IdForObject(ann);
+            string acmeId = space.ExternalIds.IdForObject(acme);
+            Assert.NotEqual(annId, acmeId);
+            Assert.Same(ann, space.ExternalIds.ObjectForId(annId).AsObject);
+            Assert.Same(acme, space.ExternalIds.ObjectForId(acmeId).AsObject);
+            Assert.Throws<ArgumentException>(() => NewActiveSpace().ExternalIds.ObjectForId(annId));
+        }
+
+        [Fact]
+        public void ActionLanguageChangesObjects()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Person ann = new Person(space);
+            space.ActionLanguage.Execute(ann.AsIObject(), "self.name := 'Ann'; self.age := 30");
+            Assert.Equal("Ann", ann.Name);
+            Assert.Equal(30, ann.Age);
+            Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLError>(() => space.ActionLanguage.Execute(ann.AsIObject(), "self.age + 1 := 2"));
+        }
+
+        [Fact]
+        public void SerializedSpaceIsRestoredInAnotherSpace()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            acme.Name = "Acme";
+            Person ann = new Person(space);
+            ann.Name = "Ann";
+            ann.Employer = acme;
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            space.Serialize(stream);
+            stream.Position = 0;
+            SampleEcoSpace copy = new SampleEcoSpace();
+            copy.Deserialize(stream);
+            Assert.True(copy.Active);
+            Person annCopy = copy.Extents.AllInstances<Person>().Single();
+            Assert.Equal("Ann", annCopy.Name);
+            Assert.Equal("Acme", annCopy.Employer.Name);
+            Assert.Throws<InvalidOperationException>(() => copy.Deserialize(new System.IO.MemoryStream(new byte[] { 1 })));
+        }
+
+        [Fact]
+        public void RegionDefinitionsAreParsedAgainstTheModel()
+        {
+            Eco.UmlRt.IEcoTypeSystem ts = SampleEcoSpace.GetTypeSystemService().TypeSystem;
+            Eco.FrameworkImpl.LockRegions.RegionParser parser = new Eco.FrameworkImpl.LockRegions.RegionParser(ts);
+            Assert.True(parser.Parse("\"Staff[Company]: name | Team[employees]\",\"Team[Person]: name age\""), string.Join("\n", parser.Errors));
+            Assert.NotNull(parser.RegionDefinitions.CoreDefinition("Staff"));
+            Assert.NotNull(parser.RegionDefinitions.CoreDefinition("Team"));
+            Assert.False(parser.Parse("Staff[NoSuchClass]: name"));
+            Assert.NotEmpty(parser.Errors);
+        }
+    
+        [Fact]
+        public void SubscribersHearOfChangesTheirExpressionDependsOn()
+        {
+            SampleEcoSpace space = NewActiveSpace();
+            Company acme = new Company(space);
+            Person ann = new Person(space);
+            ann.Employer = acme;
+            Eco.Subscription.TestSubscriber subscriber = new Eco.Subscription.TestSubscriber(null);
+            IElement result = space.Ocl.EvaluateAndSubscribe(ann.AsIObject(), "employer.name", subscriber, subscriber);
+            Assert.Equal("", result.AsObject);
+            new Person(space).Name = "Unrelated";
+            Assert.Empty(subscriber.Events);
+            acme.Name = "Acme";
+            Assert.NotEmpty(subscriber.Events);
+        }
+    }
+}
