@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using Xunit;
 
+// InternalLog is process-wide: no other test may log while this one has it enabled.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class RecordingSink : Core.ILogSink
 {
     public static readonly List<string> Lines = new List<string>();
@@ -19,7 +22,6 @@ public class InternalLogTests
     [Fact]
     public void SinkNamedInTheEnvironmentGetsTheLogOnceEnabled()
     {
-        Environment.SetEnvironmentVariable("PRIRARA_DEBUG_LIBRARY", "recordingsink, 010_part.Tests");
         Compiler.InternalLog.Dump("before");
         Compiler.InternalLog.Enabled = true;
         Compiler.InternalLog.Write("{0}+{1}", 1, 2);

@@ -2,8 +2,8 @@ namespace a
 {
     using System.Collections.Generic;
     using b;
-    using Lexer;
-    using Symbols;
+    using Tokens;
+    using ڄ;
     using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
     public partial class CodeCompletionProvider : CompletionProviderBase

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using BranoMex.Prirara.TokenWrapper;
-using TokenKind = TokenInfo.TokenKind;
+using TokenKind = Tokens.TokenKind;
 
 namespace b
 {
-  public class TokenList : List<Owner.ExternalContext>, Owner.ITokenReceiver
+  public class TokenList : List<BranoMex.Prirara.TokenWrapper.TokenItem>, Ⴤ.ITokenSink
   {
     private const String cEndExternalSource = "{#ENDEXTERNALSOURCE}";
 
@@ -15,6 +15,7 @@ namespace b
     private Int32 mPosition;
     private StringCollection mDefines;
     private ParserState mState;
+    private SyntaxNode mCurrentNode;
 
     public TokenList()
     {
@@ -33,7 +34,7 @@ namespace b
 
     #region Directives
 
-    void AddDirective(Owner.ExternalContext aToken)
+    void AddDirective(BranoMex.Prirara.TokenWrapper.TokenItem aToken)
     {
       var lDirective = new DirectiveToken(this, aToken);
       Int32 lIndex;
@@ -165,9 +166,9 @@ namespace b
 
     #region Loading
 
-    void Owner.ITokenReceiver.AddToken(Owner.ExternalContext aToken)
+    void Ⴤ.ITokenSink.Add(BranoMex.Prirara.TokenWrapper.TokenItem aToken)
     {
-      Owner.ExternalContext lTrailingDirective = null;
+      BranoMex.Prirara.TokenWrapper.TokenItem lTrailingDirective = null;
 
       if (aToken.Kind == TokenKind.StringLiteral || aToken.Kind == TokenKind.CharLiteral)
       {
@@ -235,13 +236,13 @@ namespace b
       if (Capacity < aTokens.Count)
         Capacity = aTokens.Count + 64;
 
-      Owner.ExternalContext lLastToken = null;
+      BranoMex.Prirara.TokenWrapper.TokenItem lLastToken = null;
 
       if (aTokens != null)
-        foreach (Owner.ExternalContext lToken in aTokens)
+        foreach (BranoMex.Prirara.TokenWrapper.TokenItem lToken in aTokens)
           if (lToken != lLastToken && lToken.Kind != TokenKind.None)
           {
-            ((Owner.ITokenReceiver)this).AddToken(lToken);
+            ((Ⴤ.ITokenSink)this).Add(lToken);
             lLastToken = lToken;
           }
     }
@@ -251,7 +252,7 @@ namespace b
       mPendingString = null;
       Capacity = aLines.Count * 16;
 
-      Owner.ExternalContext lLastToken = null;
+      BranoMex.Prirara.TokenWrapper.TokenItem lLastToken = null;
 
       for (var i = 0; i < aLines.Count; i++)
         for (var j = 0; j < aLines[i].Count; j++)
@@ -260,7 +261,7 @@ namespace b
 
           if (lToken != lLastToken && lToken.Kind != TokenKind.None)
           {
-            ((Owner.ITokenReceiver)this).AddToken(lToken);
+            ((Ⴤ.ITokenSink)this).Add(lToken);
             lLastToken = lToken;
           }
         }
@@ -332,7 +333,7 @@ namespace b
 
     #region Navigation
 
-    public Owner.ExternalContext First(SyntaxNode aNode, bool aSkipTrivia)
+    public BranoMex.Prirara.TokenWrapper.TokenItem First(SyntaxNode aNode, bool aSkipTrivia)
     {
       if (Count > 0)
       {
@@ -352,12 +353,12 @@ namespace b
       return null;
     }
 
-    public Owner.ExternalContext First(SyntaxNode aNode)
+    public BranoMex.Prirara.TokenWrapper.TokenItem First(SyntaxNode aNode)
     {
       return First(aNode, true);
     }
 
-    public Owner.ExternalContext Last(bool aSkipComments)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Last(bool aSkipComments)
     {
       if (Count > 0)
       {
@@ -372,19 +373,19 @@ namespace b
       return null;
     }
 
-    public Owner.ExternalContext Last()
+    public BranoMex.Prirara.TokenWrapper.TokenItem Last()
     {
       return Last(true);
     }
 
-    public Owner.ExternalContext Next()
+    public BranoMex.Prirara.TokenWrapper.TokenItem Next()
     {
       mPosition++;
 
       return mPosition < Count ? this[mPosition] : null;
     }
 
-    public Owner.ExternalContext Next(SyntaxNode aNode, bool aSkipTrivia)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Next(SyntaxNode aNode, bool aSkipTrivia)
     {
       mPosition++;
 
@@ -394,7 +395,7 @@ namespace b
       return mPosition < Count ? this[mPosition] : null;
     }
 
-    public Owner.ExternalContext NextSignificant()
+    public BranoMex.Prirara.TokenWrapper.TokenItem NextSignificant()
     {
       while (true)
       {
@@ -419,7 +420,7 @@ namespace b
       }
     }
 
-    public Owner.ExternalContext Next(SyntaxNode aNode)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Next(SyntaxNode aNode)
     {
       return Next(aNode, true);
     }
@@ -434,17 +435,17 @@ namespace b
         {
           case TokenKind.Directive:
           case TokenKind.ExternalSourceDirective:
-            aNode.ConsumeDirective();
+            aNode.ParseDirective();
             break;
 
           case TokenKind.Whitespace:
           case TokenKind.LineBreak:
-            aNode.ConsumeWhitespace();
+            aNode.ParseWhitespace();
             break;
 
           case TokenKind.Comment:
           case TokenKind.LineComment:
-            aNode.ConsumeComment();
+            aNode.ParseComments();
             break;
 
           default:
@@ -454,12 +455,12 @@ namespace b
       }
     }
 
-    public Owner.ExternalContext Previous()
+    public BranoMex.Prirara.TokenWrapper.TokenItem Previous()
     {
       return Previous(true);
     }
 
-    public Owner.ExternalContext Previous(bool aSkipComments)
+    public BranoMex.Prirara.TokenWrapper.TokenItem Previous(bool aSkipComments)
     {
       mPosition--;
 
@@ -469,7 +470,7 @@ namespace b
       return mPosition >= 0 ? this[mPosition] : null;
     }
 
-    public Owner.ExternalContext PeekNext()
+    public BranoMex.Prirara.TokenWrapper.TokenItem PeekNext()
     {
       var lIndex = mPosition + 1;
 
@@ -497,7 +498,7 @@ namespace b
       return mPosition < Count && Count != 0 ? this[mPosition].Kind : TokenKind.None;
     }
 
-    public Owner.ExternalContext Current
+    public BranoMex.Prirara.TokenWrapper.TokenItem Current
     {
       get { return mPosition < Count ? this[mPosition] : null; }
     }
@@ -512,6 +513,97 @@ namespace b
     {
       get { return mState; }
       set { mState = value; }
+    }
+
+    // The parse nodes read the list by these names.
+
+    public TokenKind PeekKind()
+    {
+      return CurrentKind();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem CurrentToken
+    {
+      get { return Current; }
+    }
+
+    public bool AtEnd
+    {
+      get { return IsEof; }
+    }
+
+    public void Define(string aName)
+    {
+      AddDefine(aName);
+    }
+
+    /// <summary>
+    /// The node being parsed, set by the nodes as they start on their tokens.
+    /// </summary>
+    public void SetCurrentNode(SyntaxNode aNode)
+    {
+      mCurrentNode = aNode;
+    }
+
+    public SyntaxNode CurrentNode
+    {
+      get { return mCurrentNode; }
+    }
+
+    public TokenKind Peek()
+    {
+      return CurrentKind();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem Token
+    {
+      get { return Current; }
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem Advance(SyntaxNode aNode)
+    {
+      return Next(aNode);
+    }
+
+    public TokenKind CurrentTokenKind()
+    {
+      return CurrentKind();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem Context
+    {
+      get { return Current; }
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem NextToken()
+    {
+      return Next();
+    }
+
+    public BranoMex.Prirara.TokenWrapper.TokenItem NextToken(SyntaxNode aNode)
+    {
+      return Next(aNode);
+    }
+
+    public void SkipWhitespace(SyntaxNode aNode)
+    {
+      SkipTrivia(aNode);
+    }
+
+    public ParserState Flags
+    {
+      get { return mState; }
+      set { mState = value; }
+    }
+
+    public bool IsEndOfFile
+    {
+      get { return IsEof; }
+    }
+
+    public bool Finished
+    {
+      get { return IsEof; }
     }
 
     #endregion
