@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text;
 
 /// <summary>
 /// Helpers for reading literals and names of the expression language and for grouping the
@@ -16,20 +17,59 @@ internal static class EvaluatorUtils
         return name.ToUpperInvariant();
     }
 
-    /// <summary>'It''s' gives It's; text that is not enclosed in quotes gives null.</summary>
+    /// <summary>
+    /// Decodes a string token of the language's scanner, a run of quoted parts and character codes:
+    /// 'It''s' gives It's, 'a'#13'b' gives a, CR, b. Text that is not such a run gives null.
+    /// </summary>
     public static string UnquoteString(string text)
     {
-        if (text == null || text.Length < 2 || text[0] != '\'' || text[text.Length - 1] != '\'')
+        if (string.IsNullOrEmpty(text))
             return null;
-        return text.Substring(1, text.Length - 2).Replace("''", "'");
+        StringBuilder result = new StringBuilder();
+        int i = 0;
+        while (i < text.Length) {
+            char ch = text[i];
+            if (ch == '#') {
+                int start = ++i;
+                bool hex = i < text.Length && text[i] == '$';
+                if (hex)
+                    start = ++i;
+                while (i < text.Length && (hex ? System.Uri.IsHexDigit(text[i]) : char.IsDigit(text[i])))
+                    i++;
+                ushort code;
+                if (!ushort.TryParse(text.Substring(start, i - start), hex ? NumberStyles.AllowHexSpecifier : NumberStyles.None, CultureInfo.InvariantCulture, out code))
+                    return null;
+                result.Append((char)code);
+            } else if (ch == '\'' || ch == '"') {
+                // A doubled quote inside the part stands for one quote.
+                i++;
+                while (true) {
+                    if (i >= text.Length)
+                        return null;
+                    if (text[i] == ch) {
+                        if (i + 1 < text.Length && text[i + 1] == ch) {
+                            result.Append(ch);
+                            i += 2;
+                            continue;
+                        }
+                        i++;
+                        break;
+                    }
+                    result.Append(text[i++]);
+                }
+            } else
+                return null;
+        }
+        return result.ToString();
     }
 
-    /// <summary>#65 and #$41 both give A.</summary>
-    public static char ParseCharCode(string text)
+    /// <summary>#65 and #$41 both give A; a run such as #13#10 gives its characters.</summary>
+    public static string ParseCharCode(string text)
     {
-        if (text.StartsWith("#$"))
-            return (char)ushort.Parse(text.Substring(2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
-        return (char)ushort.Parse(text.Substring(1), NumberStyles.None, CultureInfo.InvariantCulture);
+        string result = text.StartsWith("#") ? UnquoteString(text) : null;
+        if (result == null)
+            throw new System.FormatException();
+        return result;
     }
 
     /// <summary>

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Token kinds of the watch expression language.
+/// Token kinds of the watch expression language, as the parser (ParsedExpression) reads them.
+/// Tokenizer maps the kinds of the language's scanner (Tokens.TokenKind, part 010) onto these.
 /// </summary>
 internal enum TokenKind
 {
@@ -46,31 +47,37 @@ internal enum TokenKind
     False,
     Self,
     Inherited,
-    Result
+    Result,
+    /// <summary>A token the expression language has no kind for; the parser reports a syntax error.</summary>
+    Invalid
 }
 
 /// <summary>
-/// Scanner for one Pascal-style expression. Start reads the first token, Next moves on; Token,
-/// TokenText (the source text) and TokenValue (identifiers normalised, literals as written) describe
-/// the current one. SaveState and RestoreState allow a one-step look-ahead.
+/// Reads one expression through the language's scanner (Scanning.Scanner of part 010). Start
+/// scans it, Next moves on; Token, TokenText (the source text) and TokenValue (identifiers
+/// normalised, literals as written) describe the current token. SaveState and RestoreState allow
+/// a one-step look-ahead. A token the expression language has no kind for (";", "^", "begin", an
+/// unknown character, an unterminated string) comes as Invalid, which the parser rejects.
 /// </summary>
 internal class Tokenizer
 {
-    private static readonly Dictionary<string, TokenKind> keywords = new Dictionary<string, TokenKind>
+    private struct Item
     {
-        { "AND", TokenKind.And }, { "OR", TokenKind.Or }, { "XOR", TokenKind.Xor }, { "NOT", TokenKind.Not },
-        { "DIV", TokenKind.Div }, { "MOD", TokenKind.Mod }, { "SHL", TokenKind.Shl }, { "SHR", TokenKind.Shr },
-        { "IN", TokenKind.In }, { "IS", TokenKind.Is }, { "AS", TokenKind.As }, { "NIL", TokenKind.Nil },
-        { "TRUE", TokenKind.True }, { "FALSE", TokenKind.False }, { "SELF", TokenKind.Self },
-        { "INHERITED", TokenKind.Inherited }, { "RESULT", TokenKind.Result }
-    };
+        public TokenKind Kind;
+        public string Text;
+    }
 
-    private int position;
-    private int savedPosition;
-    private TokenKind savedToken;
-    private string savedText;
+    private readonly Scanning.Scanner scanner = new Scanning.Scanner();
+    private readonly List<Item> items = new List<Item>();
+    private int index;
+    private int savedIndex;
+    // Where the previous token ends, to tell "?." and "%101" from "? ." and "% 101".
+    private int endLine;
+    private int endColumn;
 
-    /// <summary>When set, an unterminated string literal is a syntax error.</summary>
+    /// <summary>
+    /// When set, an Invalid token anywhere in the source is a syntax error at once in Start.
+    /// </summary>
     public bool Strict { get; set; }
     public string Source { get; set; }
     public string FileName { get; set; }
@@ -84,150 +91,122 @@ internal class Tokenizer
 
     public void Start()
     {
-        position = 0;
+        items.Clear();
+        // Bad text comes back as an Invalid token; "%" must, to be joined into a binary literal.
+        scanner.RaiseErrors = false;
+        scanner.Source = Source;
+        scanner.FileName = FileName;
+        scanner.Start();
+        while (true) {
+            Read();
+            if (scanner.Token == Tokens.TokenKind.EndOfFile)
+                break;
+            scanner.Next();
+        }
+        if (Strict && items.Exists(item => item.Kind == TokenKind.Invalid))
+            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
+        index = -1;
         Next();
     }
 
     public void SaveState()
     {
-        savedPosition = position;
-        savedToken = Token;
-        savedText = TokenText;
+        savedIndex = index;
     }
 
     public void RestoreState()
     {
-        position = savedPosition;
-        Token = savedToken;
-        TokenText = savedText;
+        index = savedIndex;
+        Token = items[index].Kind;
+        TokenText = items[index].Text;
     }
 
     public void Next()
     {
-        string source = Source ?? "";
-        while (position < source.Length && char.IsWhiteSpace(source[position]))
-            position++;
-        int start = position;
-        if (position >= source.Length) {
-            Set(TokenKind.EndOfFile, start);
+        if (index < items.Count - 1)
+            index++;
+        Token = items[index].Kind;
+        TokenText = items[index].Text;
+    }
+
+    private void Read()
+    {
+        string text = scanner.TokenText;
+        int last = items.Count - 1;
+        bool adjacent = last >= 0 && scanner.StartLine == endLine && scanner.StartColumn == endColumn;
+        endLine = scanner.EndLine;
+        endColumn = scanner.EndColumn;
+        // "?." is one token here; the scanner returns "?" and "." apart.
+        if (scanner.Token == Tokens.TokenKind.Dot && adjacent && items[last].Kind == TokenKind.Invalid && items[last].Text == "?") {
+            items[last] = new Item { Kind = TokenKind.QuestionDot, Text = "?." };
             return;
         }
-        char ch = source[position++];
-        if (char.IsLetter(ch) || ch == '_' || (ch == '&' && position < source.Length && IsIdentifierPart(source[position]))) {
-            while (position < source.Length && IsIdentifierPart(source[position]))
-                position++;
-            TokenKind keyword;
-            if (ch != '&' && keywords.TryGetValue(source.Substring(start, position - start).ToUpperInvariant(), out keyword))
-                Set(keyword, start);
-            else
-                Set(TokenKind.Identifier, start);
+        // The scanner has no %binary literal (noted in tools/010-coordination.md): it returns "%"
+        // as a bad character and the digits as a number, which are joined here.
+        if (scanner.Token == Tokens.TokenKind.Number && adjacent && items[last].Kind == TokenKind.Invalid && items[last].Text == "%"
+            && text.Trim('0', '1') == "") {
+            items[last] = new Item { Kind = TokenKind.BinaryLiteral, Text = "%" + text };
             return;
         }
-        if (char.IsDigit(ch)) {
-            TokenKind kind = TokenKind.IntegerLiteral;
-            while (position < source.Length && char.IsDigit(source[position]))
-                position++;
-            if (position + 1 < source.Length && source[position] == '.' && char.IsDigit(source[position + 1])) {
-                kind = TokenKind.FloatLiteral;
-                position++;
-                while (position < source.Length && char.IsDigit(source[position]))
-                    position++;
-            }
-            if (position < source.Length && (source[position] == 'e' || source[position] == 'E')) {
-                int exponent = position + 1;
-                if (exponent < source.Length && (source[exponent] == '+' || source[exponent] == '-'))
-                    exponent++;
-                if (exponent < source.Length && char.IsDigit(source[exponent])) {
-                    kind = TokenKind.FloatLiteral;
-                    position = exponent;
-                    while (position < source.Length && char.IsDigit(source[position]))
-                        position++;
-                }
-            }
-            Set(kind, start);
-            return;
-        }
-        switch (ch) {
-            case '$':
-                while (position < source.Length && System.Uri.IsHexDigit(source[position]))
-                    position++;
-                Set(TokenKind.HexLiteral, start);
-                return;
-            case '%':
-                while (position < source.Length && (source[position] == '0' || source[position] == '1'))
-                    position++;
-                Set(TokenKind.BinaryLiteral, start);
-                return;
-            case '#':
-                if (position < source.Length && source[position] == '$')
-                    position++;
-                while (position < source.Length && System.Uri.IsHexDigit(source[position]))
-                    position++;
-                Set(TokenKind.CharLiteral, start);
-                return;
-            case '\'':
-                // A doubled quote inside the literal stands for one quote and does not end it.
-                while (true) {
-                    while (position < source.Length && source[position] != '\'')
-                        position++;
-                    if (position >= source.Length) {
-                        if (Strict)
-                            throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
-                        break;
-                    }
-                    position++;
-                    if (position >= source.Length || source[position] != '\'')
-                        break;
-                    position++;
-                }
-                Set(TokenKind.StringLiteral, start);
-                return;
-            case '+': Set(TokenKind.Plus, start); return;
-            case '-': Set(TokenKind.Minus, start); return;
-            case '*': Set(TokenKind.Asterisk, start); return;
-            case '/': Set(TokenKind.Slash, start); return;
-            case '=': Set(TokenKind.Equal, start); return;
-            case '(': Set(TokenKind.OpenParen, start); return;
-            case ')': Set(TokenKind.CloseParen, start); return;
-            case '[': Set(TokenKind.OpenBracket, start); return;
-            case ']': Set(TokenKind.CloseBracket, start); return;
-            case '.': Set(TokenKind.Dot, start); return;
-            case ',': Set(TokenKind.Comma, start); return;
-            case '<':
-                if (Follows('>')) Set(TokenKind.NotEqual, start);
-                else if (Follows('=')) Set(TokenKind.LessOrEqual, start);
-                else Set(TokenKind.Less, start);
-                return;
-            case '>':
-                Set(Follows('=') ? TokenKind.GreaterOrEqual : TokenKind.Greater, start);
-                return;
-            case '?':
-                if (Follows('.')) {
-                    Set(TokenKind.QuestionDot, start);
-                    return;
+        items.Add(new Item { Kind = Map(scanner.Token, scanner.SpecialToken, text), Text = text });
+    }
+
+    private static TokenKind Map(Tokens.TokenKind token, Tokens.TokenKind special, string text)
+    {
+        TokenKind kind;
+        switch (token) {
+            case Tokens.TokenKind.EndOfFile: kind = TokenKind.EndOfFile; break;
+            case Tokens.TokenKind.Identifier:
+                // true, false, self and result are soft keywords to the scanner.
+                switch (special) {
+                    case Tokens.TokenKind.True: kind = TokenKind.True; break;
+                    case Tokens.TokenKind.False: kind = TokenKind.False; break;
+                    case Tokens.TokenKind.Self: kind = TokenKind.Self; break;
+                    case Tokens.TokenKind.Result: kind = TokenKind.Result; break;
+                    default: kind = TokenKind.Identifier; break;
                 }
                 break;
+            case Tokens.TokenKind.Number:
+                if (text.StartsWith("$"))
+                    kind = TokenKind.HexLiteral;
+                else if (text.IndexOfAny(new[] { '.', 'e', 'E' }) >= 0)
+                    kind = TokenKind.FloatLiteral;
+                else
+                    kind = TokenKind.IntegerLiteral;
+                break;
+            case Tokens.TokenKind.StringLiteral: kind = TokenKind.StringLiteral; break;
+            case Tokens.TokenKind.CharLiteral: kind = TokenKind.CharLiteral; break;
+            case Tokens.TokenKind.Plus: kind = TokenKind.Plus; break;
+            case Tokens.TokenKind.Minus: kind = TokenKind.Minus; break;
+            case Tokens.TokenKind.Asterisk: kind = TokenKind.Asterisk; break;
+            case Tokens.TokenKind.Slash: kind = TokenKind.Slash; break;
+            case Tokens.TokenKind.Equal: kind = TokenKind.Equal; break;
+            case Tokens.TokenKind.NotEqual: kind = TokenKind.NotEqual; break;
+            case Tokens.TokenKind.LessThan: kind = TokenKind.Less; break;
+            case Tokens.TokenKind.LessOrEqual: kind = TokenKind.LessOrEqual; break;
+            case Tokens.TokenKind.GreaterThan: kind = TokenKind.Greater; break;
+            case Tokens.TokenKind.GreaterOrEqual: kind = TokenKind.GreaterOrEqual; break;
+            case Tokens.TokenKind.OpenParen: kind = TokenKind.OpenParen; break;
+            case Tokens.TokenKind.CloseParen: kind = TokenKind.CloseParen; break;
+            case Tokens.TokenKind.OpenBracket: kind = TokenKind.OpenBracket; break;
+            case Tokens.TokenKind.CloseBracket: kind = TokenKind.CloseBracket; break;
+            case Tokens.TokenKind.Dot: kind = TokenKind.Dot; break;
+            case Tokens.TokenKind.Comma: kind = TokenKind.Comma; break;
+            case Tokens.TokenKind.And: kind = TokenKind.And; break;
+            case Tokens.TokenKind.Or: kind = TokenKind.Or; break;
+            case Tokens.TokenKind.Xor: kind = TokenKind.Xor; break;
+            case Tokens.TokenKind.Not: kind = TokenKind.Not; break;
+            case Tokens.TokenKind.Div: kind = TokenKind.Div; break;
+            case Tokens.TokenKind.Mod: kind = TokenKind.Mod; break;
+            case Tokens.TokenKind.Shl: kind = TokenKind.Shl; break;
+            case Tokens.TokenKind.Shr: kind = TokenKind.Shr; break;
+            case Tokens.TokenKind.In: kind = TokenKind.In; break;
+            case Tokens.TokenKind.Is: kind = TokenKind.Is; break;
+            case Tokens.TokenKind.As: kind = TokenKind.As; break;
+            case Tokens.TokenKind.Nil: kind = TokenKind.Nil; break;
+            case Tokens.TokenKind.Inherited: kind = TokenKind.Inherited; break;
+            default: kind = TokenKind.Invalid; break;
         }
-        throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
-    }
-
-    private bool Follows(char expected)
-    {
-        if (position < Source.Length && Source[position] == expected) {
-            position++;
-            return true;
-        }
-        return false;
-    }
-
-    private static bool IsIdentifierPart(char ch)
-    {
-        return char.IsLetterOrDigit(ch) || ch == '_';
-    }
-
-    private void Set(TokenKind kind, int start)
-    {
-        Token = kind;
-        TokenText = (Source ?? "").Substring(start, position - start);
+        return kind;
     }
 }
