@@ -58,6 +58,8 @@ namespace BranoMex.Tests
             Assert.Equal("1", program.ValueOf("p.X"));
             Assert.Equal("4", program.ValueOf("Y"));
             Assert.Equal("5", program.ValueOf("self.X + p.y"));
+            // The scanner returns "?" and "." apart; the evaluator reads them as one null-conditional dot.
+            Assert.Equal("1", program.ValueOf("p?.X"));
         }
 
         [Fact]
