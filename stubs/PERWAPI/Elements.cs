@@ -232,50 +232,6 @@ namespace ዡ
             return this.Parameter;
         }
     }
-
-    /// <summary>
-    /// ECMA-335 method attributes (II.23.1.10).
-    /// </summary>
-    [Flags]
-    public enum FlagsMethodAttr
-    {
-        Default = 0x0000,
-        Private = 0x0001,
-        FamANDAssem = 0x0002,
-        Assembly = 0x0003,
-        Family = 0x0004,
-        FamORAssem = 0x0005,
-        Public = 0x0006,
-        Static = 0x0010,
-        Final = 0x0020,
-        Virtual = 0x0040,
-        HideBySig = 0x0080,
-        NewSlot = 0x0100,
-        Abstract = 0x0400,
-        SpecialName = 0x0800,
-        PInvokeImpl = 0x2000,
-        RTSpecialName = 0x1000,
-        RequireSecObject = 0x8000,
-    }
-
-    /// <summary>
-    /// ECMA-335 method implementation attributes (II.23.1.11).
-    /// </summary>
-    [Flags]
-    public enum FlagsImplAttr
-    {
-        IL = 0x0000,
-        Native = 0x0001,
-        OPTIL = 0x0002,
-        Runtime = 0x0003,
-        CodeTypeMask = 0x0003,
-        Unmanaged = 0x0004,
-        NoInlining = 0x0008,
-        ForwardRef = 0x0010,
-        Synchronized = 0x0020,
-        PreserveSig = 0x0080,
-        InternalCall = 0x1000,
-    }
 }
 
 namespace BranoMex.Prirara.PERWAPI

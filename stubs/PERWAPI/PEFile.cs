@@ -1,7 +1,8 @@
 // Stand-in for the file, assembly, class and method builders of BranoMex.Prirara.PERWAPI, the
 // PE-writer library 010's output side is written against (outside code no registry serves).
 // Compiled into 010_part, because the library's members take enums 010 declares itself
-// (ዡ.StringKind, ዡ.MethodImplFlags in _/MetadataEnums.cs). Only the members 010 calls. The image
+// (ዡ.StringKind, the ECMA attribute enums TypeDefFlags, MethodDefFlags, FieldDefFlags, MethodImplFlags
+// in _/MetadataEnums.cs). Only the members 010 calls. The image
 // is built and written by Mono.Cecil.
 using System;
 using System.Collections.Generic;
@@ -44,68 +45,6 @@ namespace BranoMex.Prirara.PERWAPI
         None = 0x0000,
         PublicKey = 0x0001,
         Retargetable = 0x0100,
-    }
-
-    /// <summary>
-    /// Type attributes (ECMA-335 II.23.1.15). StaticClass is the abstract sealed class a static
-    /// holder is written as.
-    /// </summary>
-    [Flags]
-    public enum TypeFlags
-    {
-        NotPublic = 0x00000000,
-        Public = 0x00000001,
-        NestedPublic = 0x00000002,
-        NestedPrivate = 0x00000003,
-        NestedFamily = 0x00000004,
-        NestedAssembly = 0x00000005,
-        NestedFamANDAssem = 0x00000006,
-        NestedFamORAssem = 0x00000007,
-        SequentialLayout = 0x00000008,
-        ExplicitLayout = 0x00000010,
-        Interface = 0x00000020,
-        Abstract = 0x00000080,
-        Sealed = 0x00000100,
-        StaticClass = Abstract | Sealed,
-        SpecialName = 0x00000400,
-        Import = 0x00001000,
-        Serializable = 0x00002000,
-        BeforeFieldInit = 0x00100000,
-    }
-
-    /// <summary>
-    /// Method attributes (ECMA-335 II.23.1.10), as builders take them.
-    /// </summary>
-    [Flags]
-    public enum MethodFlags
-    {
-        Private = 0x0001,
-        Assembly = 0x0003,
-        Public = 0x0006,
-        Static = 0x0010,
-        Final = 0x0020,
-        Virtual = 0x0040,
-        HideBySig = 0x0080,
-        NewSlot = 0x0100,
-        Abstract = 0x0400,
-        SpecialName = 0x0800,
-        RTSpecialName = 0x1000,
-    }
-
-    /// <summary>
-    /// Field attributes (ECMA-335 II.23.1.5).
-    /// </summary>
-    [Flags]
-    public enum FieldFlags
-    {
-        Private = 0x0001,
-        Assembly = 0x0003,
-        Public = 0x0006,
-        Static = 0x0010,
-        InitOnly = 0x0020,
-        Literal = 0x0040,
-        NotSerialized = 0x0080,
-        HasFieldRVA = 0x0100,
     }
 
     public class PEHeader
@@ -222,12 +161,12 @@ namespace BranoMex.Prirara.PERWAPI
             return new ModuleRef(reference);
         }
 
-        public ClassDefBuilder AddClass(TypeFlags flags, string nameSpace, string name)
+        public ClassDefBuilder AddClass(TypeDefFlags flags, string nameSpace, string name)
         {
             return this.AddClass(flags, nameSpace, name, null);
         }
 
-        public ClassDefBuilder AddClass(TypeFlags flags, string nameSpace, string name, MetaDataItem superType)
+        public ClassDefBuilder AddClass(TypeDefFlags flags, string nameSpace, string name, MetaDataItem superType)
         {
             TypeDefinition definition = new TypeDefinition(nameSpace, name, (TypeAttributes) flags);
             if (superType != null)
@@ -464,6 +403,11 @@ namespace BranoMex.Prirara.PERWAPI
     /// </summary>
     public class ClassDefBuilder : ClassDef
     {
+        /// <summary>
+        /// The type attribute bit for declarative security (ECMA-335 II.23.1.15).
+        /// </summary>
+        public const int HasSecurity = 0x40000;
+
         private readonly PEFile file;
 
         internal ClassDefBuilder(PEFile file, TypeDefinition definition)
@@ -472,7 +416,7 @@ namespace BranoMex.Prirara.PERWAPI
             this.file = file;
         }
 
-        public ClassDefBuilder AddNestedClass(TypeFlags flags, string name, MetaDataItem superType)
+        public ClassDefBuilder AddNestedClass(TypeDefFlags flags, string name, MetaDataItem superType)
         {
             TypeDefinition definition = new TypeDefinition("", name, (TypeAttributes) flags);
             if (superType != null)
@@ -495,6 +439,21 @@ namespace BranoMex.Prirara.PERWAPI
             return null;
         }
 
+        public TypeDefFlags GetFlags()
+        {
+            return (TypeDefFlags) this.Definition.Attributes;
+        }
+
+        public void SetFlags(TypeDefFlags flags)
+        {
+            this.Definition.Attributes = (TypeAttributes) flags;
+        }
+
+        public void AddFlags(TypeDefFlags flags)
+        {
+            this.Definition.Attributes |= (TypeAttributes) flags;
+        }
+
         public void MakeValueClass()
         {
             ModuleDefinition module = this.file.Module;
@@ -507,7 +466,7 @@ namespace BranoMex.Prirara.PERWAPI
             this.Definition.ClassSize = size;
         }
 
-        public MethodDef AddMethod(MethodFlags flags, MethodImplFlags implFlags, string name, TypeSignature returnType, ParameterTypeBuilder[] parameters, bool isVarArg)
+        public MethodDef AddMethod(MethodDefFlags flags, MethodImplFlags implFlags, string name, TypeSignature returnType, ParameterTypeBuilder[] parameters, bool isVarArg)
         {
             MethodDefinition definition = new MethodDefinition(name, (MethodAttributes) flags, this.file.Module.TypeSystem.Void);
             definition.ImplAttributes = (MethodImplAttributes) implFlags;
@@ -532,7 +491,7 @@ namespace BranoMex.Prirara.PERWAPI
             return this.AddField(0, name, type);
         }
 
-        public FieldDefBuilder AddField(FieldFlags flags, string name, TypeSignature type)
+        public FieldDefBuilder AddField(FieldDefFlags flags, string name, TypeSignature type)
         {
             FieldDefinition definition = new FieldDefinition(name, (FieldAttributes) flags, type.Resolve(this.file.Module));
             this.Definition.Fields.Add(definition);
@@ -549,9 +508,14 @@ namespace BranoMex.Prirara.PERWAPI
         {
         }
 
-        public void AddFieldFlags(FieldFlags flags)
+        public void AddFieldFlags(FieldDefFlags flags)
         {
             this.Definition.Attributes |= (FieldAttributes) flags;
+        }
+
+        public void SetFieldFlags(FieldDefFlags flags)
+        {
+            this.Definition.Attributes = (FieldAttributes) flags;
         }
 
         public void SetOffset(uint offset)
@@ -566,6 +530,11 @@ namespace BranoMex.Prirara.PERWAPI
     /// </summary>
     public class MethodDef : AttributeConstructorRef
     {
+        /// <summary>
+        /// The method attribute bit for declarative security (ECMA-335 II.23.1.10).
+        /// </summary>
+        public const int HasSecurity = 0x4000;
+
         private readonly PEFile file;
         private readonly ClassDefBuilder owner;
         internal readonly MethodDefinition Definition;
@@ -599,24 +568,34 @@ namespace BranoMex.Prirara.PERWAPI
             return this.owner;
         }
 
-        public FlagsMethodAttr GetAttributes()
+        public MethodDefFlags GetAttributes()
         {
-            return (FlagsMethodAttr) this.Definition.Attributes;
+            return (MethodDefFlags) this.Definition.Attributes;
         }
 
-        public void SetAttributes(FlagsMethodAttr attributes)
+        public void SetAttributes(MethodDefFlags attributes)
         {
             this.Definition.Attributes = (MethodAttributes) attributes;
         }
 
-        public FlagsImplAttr GetImplAttributes()
+        public void AddMethodFlags(MethodDefFlags flags)
         {
-            return (FlagsImplAttr) this.Definition.ImplAttributes;
+            this.Definition.Attributes |= (MethodAttributes) flags;
         }
 
-        public void SetImplAttributes(FlagsImplAttr attributes)
+        public MethodImplFlags GetImplFlags()
         {
-            this.Definition.ImplAttributes = (MethodImplAttributes) attributes;
+            return (MethodImplFlags) this.Definition.ImplAttributes;
+        }
+
+        public void SetImplFlags(MethodImplFlags flags)
+        {
+            this.Definition.ImplAttributes = (MethodImplAttributes) flags;
+        }
+
+        public void AddImplFlags(MethodImplFlags flags)
+        {
+            this.Definition.ImplAttributes |= (MethodImplAttributes) flags;
         }
 
         public GenericParam AddGenericParam(string name)

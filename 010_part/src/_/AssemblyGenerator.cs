@@ -90,7 +90,7 @@ namespace Ӕ
                 this.privateImplementationClass = (this.peFile.GetClass("", "<PrivateImplementationDetails>") as ClassDefBuilder);
                 if (this.privateImplementationClass == null)
                 {
-                    this.privateImplementationClass = this.peFile.AddClass(TypeFlags.Sealed, "", "<PrivateImplementationDetails>", this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
+                    this.privateImplementationClass = this.peFile.AddClass(TypeDefFlags.Sealed, "", "<PrivateImplementationDetails>", this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
                 }
             }
             return this.privateImplementationClass;
@@ -106,7 +106,7 @@ namespace Ӕ
             {
                 return result;
             }
-            result = owner.AddNestedClass(TypeFlags.NestedAssembly | TypeFlags.ExplicitLayout | TypeFlags.Sealed, name, this.ResolveType(this.Validator.StringType, false) as MetaDataItem);
+            result = owner.AddNestedClass(TypeDefFlags.NestedAssembly | TypeDefFlags.ExplicitLayout | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.StringType, false) as MetaDataItem);
             result.MakeValueClass();
             result.SetLayout(1, size);
             return result;
@@ -115,7 +115,7 @@ namespace Ӕ
         {
             if (this.publicImplementationClass == null)
             {
-                this.publicImplementationClass = this.peFile.AddClass(TypeFlags.Abstract | TypeFlags.Sealed, "", "<PublicImplementationDetails>", this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
+                this.publicImplementationClass = this.peFile.AddClass(TypeDefFlags.Abstract | TypeDefFlags.Sealed, "", "<PublicImplementationDetails>", this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
             }
             return this.publicImplementationClass;
         }
@@ -177,7 +177,7 @@ namespace Ӕ
             {
                 return result;
             }
-            result = owner.AddNestedClass(TypeFlags.NestedPublic | TypeFlags.Abstract | TypeFlags.Sealed, name, this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
+            result = owner.AddNestedClass(TypeDefFlags.NestedPublic | TypeDefFlags.Abstract | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
             return result;
         }
         internal TypeSignature ResolveType(TypeSymbol type, bool useFallback)
@@ -731,7 +731,7 @@ namespace Ӕ
                         TypeSymbol type = attribute.Constructor.DeclaringType;
                         int hash = TypeHelper.GetStringHash(type.UpperFullName);
                         uint size, pack;
-                        TypeFlags typeFlags;
+                        TypeDefFlags typeFlags;
                         NativeTypeSpec nativeType;
                         SafeArrayMarshalSpec marshalSpec;
                         DllImportAttribute import;
@@ -744,11 +744,11 @@ namespace Ӕ
                         {
                             if (target is ClassDefBuilder)
                             {
-                                ((ClassDefBuilder) target).AddFlags((TypeFlags) ClassDefBuilder.HasSecurity);
+                                ((ClassDefBuilder) target).AddFlags((TypeDefFlags) ClassDefBuilder.HasSecurity);
                             }
                             else if (target is MethodDef)
                             {
-                                ((MethodDef) target).AddMethodFlags((MethodFlags) MethodDef.HasSecurity);
+                                ((MethodDef) target).AddMethodFlags((MethodDefFlags) MethodDef.HasSecurity);
                             }
                         }
                         else if ((this.Validator.AttributeBaseType != null) && this.Validator.AttributeBaseType.IsCompatibleWith(type, null))
@@ -840,7 +840,7 @@ namespace Ӕ
                             }
                             else if ((hash == ComImportAttributeHash) && (type.UpperFullName == ComImportAttributeName) && (target is ClassDefBuilder))
                             {
-                                ((ClassDefBuilder) target).AddFlags(TypeFlags.Import);
+                                ((ClassDefBuilder) target).AddFlags(TypeDefFlags.Import);
                                 attribute = null;
                             }
                             else if ((hash == StructLayoutAttributeHash) && (type.UpperFullName == StructLayoutAttributeName) && (target is ClassDefBuilder))
@@ -896,22 +896,22 @@ namespace Ӕ
                                             // Both charset bits are cleared first, so the default
                                             // is Ansi. The value 4 (Auto) sets AutoClass and 3
                                             // (Unicode) sets UnicodeClass.
-                                            if ((typeFlags & TypeFlags.AutoClass) != 0)
+                                            if ((typeFlags & TypeDefFlags.AutoClass) != 0)
                                             {
-                                                typeFlags ^= TypeFlags.AutoClass;
+                                                typeFlags ^= TypeDefFlags.AutoClass;
                                             }
-                                            if ((typeFlags & TypeFlags.UnicodeClass) != 0)
+                                            if ((typeFlags & TypeDefFlags.UnicodeClass) != 0)
                                             {
-                                                typeFlags ^= TypeFlags.UnicodeClass;
+                                                typeFlags ^= TypeDefFlags.UnicodeClass;
                                             }
                                             switch (((ConstantExpression) named.Value).Value.AsUInt32)
                                             {
                                                 case 4:
-                                                    typeFlags |= TypeFlags.AutoClass;
+                                                    typeFlags |= TypeDefFlags.AutoClass;
                                                     break;
 
                                                 case 3:
-                                                    typeFlags |= TypeFlags.UnicodeClass;
+                                                    typeFlags |= TypeDefFlags.UnicodeClass;
                                                     break;
                                             }
                                             ((ClassDefBuilder) target).SetFlags(typeFlags);
@@ -1043,12 +1043,12 @@ namespace Ӕ
                             }
                             else if ((hash == NonSerializedAttributeHash) && ((type.UpperFullName == NonSerializedAttributeName) && (target is FieldDefBuilder)))
                             {
-                                ((FieldDefBuilder) target).AddFieldFlags(FieldFlags.NotSerialized);
+                                ((FieldDefBuilder) target).AddFieldFlags(FieldDefFlags.NotSerialized);
                                 attribute = null;
                             }
                             else if ((hash == SerializableAttributeHash) && ((type.UpperFullName == SerializableAttributeName) && (target is ClassDefBuilder)))
                             {
-                                ((ClassDefBuilder) target).AddFlags(TypeFlags.Serializable);
+                                ((ClassDefBuilder) target).AddFlags(TypeDefFlags.Serializable);
                                 attribute = null;
                             }
                             else if ((hash == DllImportAttributeHash) && ((type.UpperFullName == DllImportAttributeName) && (target is MethodDef)))
@@ -1238,7 +1238,7 @@ namespace Ӕ
                 nameSpace = name.Substring(0, dot);
                 name = name.Substring(dot + 1);
             }
-            ClassDefBuilder definition = this.peFile.AddClass(TypeFlags.StaticClass, nameSpace, name);
+            ClassDefBuilder definition = this.peFile.AddClass(TypeDefFlags.StaticClass, nameSpace, name);
             return new TypeDefinitionHandle(this, definition, null);
         }
         private ITypeRef CreateFixedBufferType(BoundedArray array)
@@ -1650,7 +1650,7 @@ namespace Ӕ
             // Each blob gets a field named from the current field count, such as "$vt$f3". It is
             // static with RVA data, so the bytes are stored in the image.
             FieldDefBuilder field = this.GetPrivateImplementationClass().AddField("$vt$f" + this.GetPrivateImplementationClass().GetFields().Count, (TypeSignature) blobType);
-            field.SetFieldFlags((FieldFlags.Static | FieldFlags.Assembly) | FieldFlags.HasFieldRVA);
+            field.SetFieldFlags((FieldDefFlags.Static | FieldDefFlags.Assembly) | FieldDefFlags.HasFieldRVA);
             field.AddDataValue(new ByteArrayInitializer(data));
             return field;
         }
@@ -1667,11 +1667,11 @@ namespace Ӕ
                 nameSpace = name.Substring(0, dot);
                 name = name.Substring(dot + 1);
             }
-            TypeFlags flags = TypeFlags.Abstract | TypeFlags.Sealed;
+            TypeDefFlags flags = TypeDefFlags.Abstract | TypeDefFlags.Sealed;
             ClassDefBuilder link = this.peFile.AddClass(flags, nameSpace, name);
             // The private constructor just calls the first constructor of the base type. ldarg.0
             // is the only stack item, so the max stack is 1.
-            MethodDef constructor = link.AddMethod(MethodFlags.Private | MethodFlags.HideBySig | MethodFlags.SpecialName | MethodFlags.RTSpecialName, MethodImplFlags.IL, ".ctor", this.ResolveType(this.Validator.VoidType, true), new ParameterTypeBuilder[0], false);
+            MethodDef constructor = link.AddMethod(MethodDefFlags.Private | MethodDefFlags.HideBySig | MethodDefFlags.SpecialName | MethodDefFlags.RTSpecialName, MethodImplFlags.IL, ".ctor", this.ResolveType(this.Validator.VoidType, true), new ParameterTypeBuilder[0], false);
             InstructionBuffer code = constructor.CreateCodeBuffer();
             MethodList baseConstructors = new MethodList();
             this.Validator.UnknownType.GetConstructors(RelationFlags.All, baseConstructors);
@@ -1680,7 +1680,7 @@ namespace Ӕ
             code.Instruction(SimpleOpcode.Ret);
             constructor.SetMaxStack(1);
             // The single public field "@Alias" carries the linked type in its signature.
-            link.AddField(FieldFlags.Public, "@Alias", ResolveType(type, true));
+            link.AddField(FieldDefFlags.Public, "@Alias", ResolveType(type, true));
             return new TypeReferenceHandle(this, link, null);
         }
         private bool AddAssemblyReferences()

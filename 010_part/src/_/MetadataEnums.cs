@@ -369,26 +369,30 @@ public enum GenericParamFlags : int {
 public enum TypeDefFlags : int {
   Value0 = 0,
   Value1 = 1,
-  Value2 = 2,
+  NestedPublic = 2,
   Value3 = 3,
   Value4 = 4,
-  Value5 = 5,
+  NestedAssembly = 5,
   Value6 = 6,
   Value7 = 7,
   Value8 = 8,
-  Value16 = 16,
+  ExplicitLayout = 16,
   Value32 = 32,
-  Value128 = 128,
+  Abstract = 128,
   Value129 = 129,
-  Value256 = 256,
+  Sealed = 256,
   Value257 = 257,
   Value1024 = 1024,
   Value2048 = 2048,
-  Value4096 = 4096,
-  Value8192 = 8192,
-  Value65536 = 65536,
-  Value131072 = 131072,
+  Import = 4096,
+  Serializable = 8192,
+  UnicodeClass = 65536,
+  AutoClass = 131072,
   Value1048576 = 1048576,
+  /// <summary>
+  /// A class of static members only: abstract and sealed.
+  /// </summary>
+  StaticClass = Abstract | Sealed,
 }
 
 public enum NativeTypeKind : int {
@@ -478,17 +482,18 @@ public enum FieldDefFlags : int {
   Value0 = 0,
   Value1 = 1,
   Value2 = 2,
-  Value3 = 3,
+  Assembly = 3,
   Value4 = 4,
   Value5 = 5,
-  Value6 = 6,
-  Value16 = 16,
+  Public = 6,
+  Static = 16,
   Value22 = 22,
   Value32 = 32,
   Value64 = 64,
-  Value128 = 128,
+  NotSerialized = 128,
   Value512 = 512,
   Value1024 = 1024,
+  HasFieldRVA = 256,
 }
 
 /// <summary>
@@ -612,37 +617,37 @@ internal enum SectionKind : int {
 [System.Flags]
 public enum MethodDefFlags : int {
   Value0 = 0,
-  Value1 = 1,
-  Value2 = 2,
-  Value3 = 3,
-  Value4 = 4,
-  Value5 = 5,
-  Value6 = 6,
+  Private = 1,
+  FamANDAssem = 2,
+  Assembly = 3,
+  Family = 4,
+  FamORAssem = 5,
+  Public = 6,
   Value16 = 16,
   Value22 = 22,
-  Value32 = 32,
+  Final = 32,
   Value54 = 54,
-  Value64 = 64,
+  Virtual = 64,
   Value65 = 65,
   Value70 = 70,
-  Value128 = 128,
-  Value256 = 256,
-  Value1024 = 1024,
-  Value2048 = 2048,
-  Value4096 = 4096,
+  HideBySig = 128,
+  NewSlot = 256,
+  Abstract = 1024,
+  SpecialName = 2048,
+  RTSpecialName = 4096,
   Value6144 = 6144,
   Value32768 = 32768,
 }
 
 [System.Flags]
 public enum MethodImplFlags : int {
-  Value0 = 0,
-  Value1 = 1,
-  Value2 = 2,
-  Value3 = 3,
+  IL = 0,
+  Native = 1,
+  OPTIL = 2,
+  Runtime = 3,
   Value4 = 4,
   Value16 = 16,
-  Value128 = 128,
+  PreserveSig = 128,
   Value4096 = 4096,
   /// <summary>
   /// Value32 and Value32Alias share 32; Enum.GetName or ToString may return either name, so do not
@@ -651,6 +656,7 @@ public enum MethodImplFlags : int {
   Value32 = 32,
   Value32Alias = 32,
   Value8 = 8,
+  CodeTypeMask = 3,
 }
 
 [System.Flags]

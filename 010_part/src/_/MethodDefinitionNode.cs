@@ -85,50 +85,50 @@ namespace Ӕ {
             int flags = (int)Method.GetAttributes() & ~0xF;
             switch (aVis) {
                 case Sym.MethodVisibility.Private:
-                    flags |= (int)Meta.FlagsMethodAttr.Private;
+                    flags |= (int)Meta.MethodDefFlags.Private;
                     break;
                 case Sym.MethodVisibility.Family:
-                    flags |= (int)Meta.FlagsMethodAttr.Family;
+                    flags |= (int)Meta.MethodDefFlags.Family;
                     break;
                 case Sym.MethodVisibility.Assembly:
-                    flags |= (int)Meta.FlagsMethodAttr.Assembly;
+                    flags |= (int)Meta.MethodDefFlags.Assembly;
                     break;
                 case Sym.MethodVisibility.FamilyOrAssembly:
-                    flags |= (int)Meta.FlagsMethodAttr.FamORAssem;
+                    flags |= (int)Meta.MethodDefFlags.FamORAssem;
                     break;
                 case Sym.MethodVisibility.FamilyAndAssembly:
-                    flags |= (int)Meta.FlagsMethodAttr.FamANDAssem;
+                    flags |= (int)Meta.MethodDefFlags.FamANDAssem;
                     break;
                 default:
-                    flags |= (int)Meta.FlagsMethodAttr.Public;
+                    flags |= (int)Meta.MethodDefFlags.Public;
                     break;
             }
-            Method.SetAttributes((Meta.FlagsMethodAttr)flags);
+            Method.SetAttributes((Meta.MethodDefFlags)flags);
         }
         public void MarkSpecialName(bool aValue) {
-            Meta.FlagsMethodAttr attr = Method.GetAttributes();
+            Meta.MethodDefFlags attr = Method.GetAttributes();
             if (aValue) {
-                attr |= Meta.FlagsMethodAttr.SpecialName;
+                attr |= Meta.MethodDefFlags.SpecialName;
             } else {
-                attr &= ~Meta.FlagsMethodAttr.SpecialName;
+                attr &= ~Meta.MethodDefFlags.SpecialName;
             }
             Method.SetAttributes(attr);
         }
         public void MarkRTSpecialName(bool aValue) {
-            Meta.FlagsMethodAttr attr = Method.GetAttributes();
+            Meta.MethodDefFlags attr = Method.GetAttributes();
             if (aValue) {
-                attr |= Meta.FlagsMethodAttr.RTSpecialName;
+                attr |= Meta.MethodDefFlags.RTSpecialName;
             } else {
-                attr &= ~Meta.FlagsMethodAttr.RTSpecialName;
+                attr &= ~Meta.MethodDefFlags.RTSpecialName;
             }
             Method.SetAttributes(attr);
         }
         public void MarkFinal(bool aValue) {
-            Meta.FlagsMethodAttr attr = Method.GetAttributes();
+            Meta.MethodDefFlags attr = Method.GetAttributes();
             if (aValue) {
-                attr |= Meta.FlagsMethodAttr.Final;
+                attr |= Meta.MethodDefFlags.Final;
             } else {
-                attr &= ~Meta.FlagsMethodAttr.Final;
+                attr &= ~Meta.MethodDefFlags.Final;
             }
             Method.SetAttributes(attr);
         }
@@ -142,12 +142,12 @@ namespace Ӕ {
                     return;
                 case SpecialMethodType.Cctor:
                     Method.Name = ".cctor";
-                    Method.SetAttributes(Method.GetAttributes() | Meta.FlagsMethodAttr.SpecialName | Meta.FlagsMethodAttr.RTSpecialName);
+                    Method.SetAttributes(Method.GetAttributes() | Meta.MethodDefFlags.SpecialName | Meta.MethodDefFlags.RTSpecialName);
                     SetVisibility(Sym.MethodVisibility.Private);
                     return;
                 case SpecialMethodType.Ctor:
                     Method.Name = ".ctor";
-                    Method.SetAttributes(Method.GetAttributes() | Meta.FlagsMethodAttr.SpecialName | Meta.FlagsMethodAttr.RTSpecialName);
+                    Method.SetAttributes(Method.GetAttributes() | Meta.MethodDefFlags.SpecialName | Meta.MethodDefFlags.RTSpecialName);
                     return;
                 case SpecialMethodType.Finalizer:
                     Method.Name = "Finalize";
@@ -161,22 +161,22 @@ namespace Ӕ {
         /// strips all four flags.
         /// </summary>
         public void SetMethodFlags(Sym.MethodFlags aFlags) {
-            Meta.FlagsMethodAttr attr = Method.GetAttributes();
+            Meta.MethodDefFlags attr = Method.GetAttributes();
             switch (aFlags) {
                 case Sym.MethodFlags.Abstract:
-                    attr &= ~Meta.FlagsMethodAttr.Final;
-                    attr |= (Meta.FlagsMethodAttr.Abstract | Meta.FlagsMethodAttr.NewSlot | Meta.FlagsMethodAttr.Virtual);
+                    attr &= ~Meta.MethodDefFlags.Final;
+                    attr |= (Meta.MethodDefFlags.Abstract | Meta.MethodDefFlags.NewSlot | Meta.MethodDefFlags.Virtual);
                     break;
                 case Sym.MethodFlags.Override:
-                    attr &= ~(Meta.FlagsMethodAttr.Abstract | Meta.FlagsMethodAttr.NewSlot | Meta.FlagsMethodAttr.Final);
-                    attr |= Meta.FlagsMethodAttr.Virtual;
+                    attr &= ~(Meta.MethodDefFlags.Abstract | Meta.MethodDefFlags.NewSlot | Meta.MethodDefFlags.Final);
+                    attr |= Meta.MethodDefFlags.Virtual;
                     break;
                 case Sym.MethodFlags.Virtual:
-                    attr &= ~(Meta.FlagsMethodAttr.Abstract | Meta.FlagsMethodAttr.Final);
-                    attr |= (Meta.FlagsMethodAttr.NewSlot | Meta.FlagsMethodAttr.Virtual);
+                    attr &= ~(Meta.MethodDefFlags.Abstract | Meta.MethodDefFlags.Final);
+                    attr |= (Meta.MethodDefFlags.NewSlot | Meta.MethodDefFlags.Virtual);
                     break;
                 default:
-                    attr &= ~(Meta.FlagsMethodAttr.Abstract | Meta.FlagsMethodAttr.NewSlot | Meta.FlagsMethodAttr.Virtual | Meta.FlagsMethodAttr.Final);
+                    attr &= ~(Meta.MethodDefFlags.Abstract | Meta.MethodDefFlags.NewSlot | Meta.MethodDefFlags.Virtual | Meta.MethodDefFlags.Final);
                     break;
             }
             Method.SetAttributes(attr);
@@ -220,10 +220,10 @@ namespace Ӕ {
                 default:
                     return;
                 case ImplementationKind.Managed:
-                    Method.SetImplAttributes(Method.GetImplAttributes() & ~Meta.FlagsImplAttr.CodeTypeMask);
+                    Method.SetImplFlags(Method.GetImplFlags() & ~Meta.MethodImplFlags.CodeTypeMask);
                     return;
                 case ImplementationKind.Runtime:
-                    Method.SetImplAttributes(Method.GetImplAttributes() | Meta.FlagsImplAttr.Runtime);
+                    Method.SetImplFlags(Method.GetImplFlags() | Meta.MethodImplFlags.Runtime);
                     return;
             }
         }
