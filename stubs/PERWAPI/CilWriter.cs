@@ -1,7 +1,9 @@
 // Stand-in for the instruction buffer of BranoMex.Prirara.PERWAPI, the PE-writer library 010's
 // output side is written against (outside code no registry serves). Compiled into 010_part. Only
-// the members 010 calls. Instructions are kept in order until the method is completed, then turned
-// into a Mono.Cecil method body (labels, exception blocks, argument and local slots resolved there).
+// the members 010 calls; the instruction codes are 010's own ILCode, ILBranchCode... enums
+// (_/MetadataEnums.cs), whose values are the ECMA-335 opcodes. Instructions are kept in order until
+// the method is completed, then turned into a Mono.Cecil method body (labels, exception blocks,
+// argument and local slots resolved there).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -101,54 +103,60 @@ namespace ዡ
             set { this.instructions.RemoveRange(value, this.instructions.Count - value); }
         }
 
-        public void Inst(Op op)
+        public void Inst(ILCode op)
         {
             this.Add(Code((int) op), null);
         }
 
-        public void IntInst(IntOp op, int value)
+        /// <summary>
+        /// The operand is an 8-bit constant for ldc.i4.s (0x1F), a 32-bit one for ldc.i4 (0x20),
+        /// an alignment for unaligned. (0xFE12), an argument slot for ldarg/ldarga/starg (0x0E-0x10,
+        /// 0xFE09-0xFE0B) and a local slot otherwise.
+        /// </summary>
+        public void IntInst(ILIndexedCode op, int value)
         {
-            switch (op)
+            int code = (int) op;
+            switch (code)
             {
-                case IntOp.ldc_i4_s:
-                    this.Add(Code((int) op), (sbyte) value);
+                case 0x1F:
+                    this.Add(Code(code), (sbyte) value);
                     break;
-                case IntOp.ldc_i4:
-                    this.Add(Code((int) op), value);
+                case 0x20:
+                    this.Add(Code(code), value);
                     break;
-                case IntOp.unaligned:
-                    this.Add(Code((int) op), (byte) value);
+                case 0xFE12:
+                    this.Add(Code(code), (byte) value);
                     break;
-                case IntOp.ldarg_s:
-                case IntOp.ldarga_s:
-                case IntOp.starg_s:
-                case IntOp.ldarg:
-                case IntOp.ldarga:
-                case IntOp.starg:
-                    this.Add(Code((int) op), new ArgSlot { Index = value });
+                case 0x0E:
+                case 0x0F:
+                case 0x10:
+                case 0xFE09:
+                case 0xFE0A:
+                case 0xFE0B:
+                    this.Add(Code(code), new ArgSlot { Index = value });
                     break;
                 default:
-                    this.Add(Code((int) op), new LocalSlot { Index = value });
+                    this.Add(Code(code), new LocalSlot { Index = value });
                     break;
             }
         }
 
-        public void FieldInst(FieldOp op, FieldRef field)
+        public void FieldInst(ILFieldCode op, FieldRef field)
         {
             this.Add(Code((int) op), field);
         }
 
-        public void MethInst(MethodOp op, AttributeConstructorRef method)
+        public void MethInst(ILMethodRefCode op, AttributeConstructorRef method)
         {
             this.Add(Code((int) op), method);
         }
 
-        public void TypeInst(TypeOp op, TypeSignature type)
+        public void TypeInst(ILTypeCode op, TypeSignature type)
         {
             this.Add(Code((int) op), type);
         }
 
-        public void Branch(BranchOp op, CilLabel label)
+        public void Branch(ILBranchCode op, CilLabel label)
         {
             this.Add(Code((int) op), label);
         }

@@ -317,7 +317,7 @@ namespace Ӕ {
         }
         public void EmitNull() {
             mLastOp = Operation.None;
-            mCilWriter.Inst(Meta.Op.ldnull);
+            mCilWriter.Inst(Meta.ILCode.ldnull);
         }
         public void EmitBoolean(bool aValue) {
             mLastOp = Operation.None;
@@ -399,15 +399,15 @@ namespace Ӕ {
         }
         public void EmitLoadType(IAstType aType) {
             mLastOp = Operation.None;
-            mCilWriter.TypeInst(Meta.TypeOp.box, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.box, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         public void EmitUnbox(IAstType aType, bool aAny) {
             mLastOp = Operation.None;
             if (aAny) {
-                mCilWriter.TypeInst(Meta.TypeOp.unbox_any, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                mCilWriter.TypeInst(Meta.ILTypeCode.unbox_any, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
                 return;
             }
-            mCilWriter.TypeInst(Meta.TypeOp.unbox, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.unbox, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         /// <summary>
         /// For IfFalse and IfTrue, a comparison written immediately before is removed by stepping
@@ -419,7 +419,7 @@ namespace Ӕ {
         public void EmitBranch(ScopeKind aKind, object aLabel) {
             switch (aKind) {
                 case ScopeKind.Always:
-                    mCilWriter.Branch(Meta.BranchOp.br, (Meta.CilLabel)aLabel);
+                    mCilWriter.Branch(Meta.ILBranchCode.br, (Meta.CilLabel)aLabel);
                     break;
                 case ScopeKind.IfFalse:
                     // a comparison emitted right before is folded into the branch
@@ -433,60 +433,60 @@ namespace Ӕ {
                             } else {
                                 mCilWriter.Position -= 2;
                             }
-                            mCilWriter.Branch(Meta.BranchOp.brfalse, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brfalse, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.Less:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.bge, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bge, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.Greater:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.ble, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.ble, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.LessUnsigned:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.bge_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bge_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.GreaterUnsigned:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.ble_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.ble_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.LessOrEqual:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.bgt, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bgt, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.GreaterOrEqual:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.blt, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.blt, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.LessOrEqualUnsigned:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.bgt_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bgt_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.GreaterOrEqualUnsigned:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.blt_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.blt_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.Equal:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.bne_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bne_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.NotEqual:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.beq, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.beq, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.IsNotNull:
                             mCilWriter.Position -= 2;
-                            mCilWriter.Branch(Meta.BranchOp.brfalse, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brfalse, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.IsNull:
                             mCilWriter.Position -= 2;
-                            mCilWriter.Branch(Meta.BranchOp.brtrue, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brtrue, (Meta.CilLabel)aLabel);
                             break;
                         // With no foldable comparison pending, the boolean already on the stack is
                         // tested directly.
                         default:
-                            mCilWriter.Branch(Meta.BranchOp.brfalse, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brfalse, (Meta.CilLabel)aLabel);
                             break;
                     }
                     break;
@@ -500,75 +500,75 @@ namespace Ӕ {
                             } else {
                                 mCilWriter.Position -= 2;
                             }
-                            mCilWriter.Branch(Meta.BranchOp.brtrue, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brtrue, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.Less:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.blt, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.blt, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.Greater:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.bgt, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bgt, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.LessUnsigned:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.blt_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.blt_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.GreaterUnsigned:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.bgt_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bgt_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.LessOrEqual:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.ble, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.ble, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.GreaterOrEqual:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.bge, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bge, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.LessOrEqualUnsigned:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.ble_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.ble_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.GreaterOrEqualUnsigned:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.bge_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bge_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.Equal:
                             mCilWriter.Position -= 1;
-                            mCilWriter.Branch(Meta.BranchOp.beq, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.beq, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.NotEqual:
                             mCilWriter.Position -= 3;
-                            mCilWriter.Branch(Meta.BranchOp.bne_un, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.bne_un, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.IsNotNull:
                             mCilWriter.Position -= 2;
-                            mCilWriter.Branch(Meta.BranchOp.brtrue, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brtrue, (Meta.CilLabel)aLabel);
                             break;
                         case Operation.IsNull:
                             mCilWriter.Position -= 2;
-                            mCilWriter.Branch(Meta.BranchOp.brfalse, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brfalse, (Meta.CilLabel)aLabel);
                             break;
                         default:
-                            mCilWriter.Branch(Meta.BranchOp.brtrue, (Meta.CilLabel)aLabel);
+                            mCilWriter.Branch(Meta.ILBranchCode.brtrue, (Meta.CilLabel)aLabel);
                             break;
                     }
                     break;
                 case ScopeKind.Leave:
-                    mCilWriter.Branch(Meta.BranchOp.leave, (Meta.CilLabel)aLabel);
+                    mCilWriter.Branch(Meta.ILBranchCode.leave, (Meta.CilLabel)aLabel);
                     break;
                 case ScopeKind.UnlessLess:
-                    mCilWriter.Branch(Meta.BranchOp.bge, (Meta.CilLabel)aLabel);
+                    mCilWriter.Branch(Meta.ILBranchCode.bge, (Meta.CilLabel)aLabel);
                     break;
                 case ScopeKind.UnlessGreater:
-                    mCilWriter.Branch(Meta.BranchOp.ble, (Meta.CilLabel)aLabel);
+                    mCilWriter.Branch(Meta.ILBranchCode.ble, (Meta.CilLabel)aLabel);
                     break;
                 case ScopeKind.UnlessEqual:
-                    mCilWriter.Branch(Meta.BranchOp.bne_un, (Meta.CilLabel)aLabel);
+                    mCilWriter.Branch(Meta.ILBranchCode.bne_un, (Meta.CilLabel)aLabel);
                     break;
                 case ScopeKind.UnlessNotEqual:
-                    mCilWriter.Branch(Meta.BranchOp.beq, (Meta.CilLabel)aLabel);
+                    mCilWriter.Branch(Meta.ILBranchCode.beq, (Meta.CilLabel)aLabel);
                     break;
             }
             // Reset after every branch so a later branch cannot rewind into instructions that
@@ -587,11 +587,11 @@ namespace Ӕ {
         }
         public void EmitIsInst(IAstType aType) {
             mLastOp = Operation.None;
-            mCilWriter.TypeInst(Meta.TypeOp.isinst, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.isinst, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         public void EmitCastClass(IAstType aType) {
             mLastOp = Operation.None;
-            mCilWriter.TypeInst(Meta.TypeOp.castclass, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.castclass, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         public void EmitConvert(ConversionTarget aTarget) {
             mLastOp = Operation.None;
@@ -599,42 +599,42 @@ namespace Ӕ {
                 default:
                     return;
                 case ConversionTarget.Double:
-                    mCilWriter.Inst(Meta.Op.conv_r8);
+                    mCilWriter.Inst(Meta.ILCode.conv_r8);
                     return;
                 case ConversionTarget.Single:
-                    mCilWriter.Inst(Meta.Op.conv_r4);
+                    mCilWriter.Inst(Meta.ILCode.conv_r4);
                     return;
                 case ConversionTarget.Boolean:
                 case ConversionTarget.SByte:
-                    mCilWriter.Inst(Meta.Op.conv_i1);
+                    mCilWriter.Inst(Meta.ILCode.conv_i1);
                     return;
                 case ConversionTarget.Byte:
-                    mCilWriter.Inst(Meta.Op.conv_u1);
+                    mCilWriter.Inst(Meta.ILCode.conv_u1);
                     return;
                 case ConversionTarget.Int16:
                 case ConversionTarget.Char:
-                    mCilWriter.Inst(Meta.Op.conv_i2);
+                    mCilWriter.Inst(Meta.ILCode.conv_i2);
                     return;
                 case ConversionTarget.UInt16:
-                    mCilWriter.Inst(Meta.Op.conv_u2);
+                    mCilWriter.Inst(Meta.ILCode.conv_u2);
                     return;
                 case ConversionTarget.Int32:
-                    mCilWriter.Inst(Meta.Op.conv_i4);
+                    mCilWriter.Inst(Meta.ILCode.conv_i4);
                     return;
                 case ConversionTarget.UInt32:
-                    mCilWriter.Inst(Meta.Op.conv_u4);
+                    mCilWriter.Inst(Meta.ILCode.conv_u4);
                     return;
                 case ConversionTarget.Int64:
-                    mCilWriter.Inst(Meta.Op.conv_i8);
+                    mCilWriter.Inst(Meta.ILCode.conv_i8);
                     return;
                 case ConversionTarget.UInt64:
-                    mCilWriter.Inst(Meta.Op.conv_u8);
+                    mCilWriter.Inst(Meta.ILCode.conv_u8);
                     return;
                 case ConversionTarget.IntPtr:
-                    mCilWriter.Inst(Meta.Op.conv_i);
+                    mCilWriter.Inst(Meta.ILCode.conv_i);
                     return;
                 case ConversionTarget.UIntPtr:
-                    mCilWriter.Inst(Meta.Op.conv_u);
+                    mCilWriter.Inst(Meta.ILCode.conv_u);
                     return;
             }
         }
@@ -642,15 +642,15 @@ namespace Ӕ {
             mLastOp = Operation.None;
             Sym.GenericInstance instance = aType as Sym.GenericInstance;
             mNodes.EnsureGenericHelper();
-            mCilWriter.MethInst(Meta.MethodOp.call, (mNodes.Generics.Instantiate(instance, mNodes.GenericHelper) as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
+            mCilWriter.MethInst(Meta.ILMethodRefCode.call, (mNodes.Generics.Instantiate(instance, mNodes.GenericHelper) as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
         }
         public void EmitOperation(Operation aOp) {
             switch (aOp) {
                 case Operation.Volatile:
-                    mCilWriter.Inst(Meta.Op.@volatile);
+                    mCilWriter.Inst(Meta.ILCode.@volatile);
                     break;
                 case Operation.Nop:
-                    mCilWriter.Inst(Meta.Op.nop);
+                    mCilWriter.Inst(Meta.ILCode.nop);
                     break;
                 // Pushes 1 as the constructor argument before newobj. AdjustStack records the
                 // extra slot, then drops it as newobj consumes the argument.
@@ -658,175 +658,175 @@ namespace Ӕ {
                     mNodes.EnsureHelperCtor();
                     mCilWriter.PushInt(1);
                     mContext.AdjustStack(1);
-                    mCilWriter.MethInst(Meta.MethodOp.newobj, mNodes.GetAttributeTypeRef(mNodes.HelperCtor));
+                    mCilWriter.MethInst(Meta.ILMethodRefCode.newobj, mNodes.GetAttributeTypeRef(mNodes.HelperCtor));
                     mContext.AdjustStack(-1);
                     break;
                 case Operation.Return:
-                    mCilWriter.Inst(Meta.Op.ret);
+                    mCilWriter.Inst(Meta.ILCode.ret);
                     break;
                 case Operation.Pop:
-                    mCilWriter.Inst(Meta.Op.pop);
+                    mCilWriter.Inst(Meta.ILCode.pop);
                     break;
                 // Checked arithmetic throws on overflow only when the context asks for it. The
                 // Wrapped variants below never check.
                 case Operation.Add:
                     if (mContext.CheckOverflow) {
-                        mCilWriter.Inst(Meta.Op.add_ovf);
+                        mCilWriter.Inst(Meta.ILCode.add_ovf);
                     } else {
-                        mCilWriter.Inst(Meta.Op.add);
+                        mCilWriter.Inst(Meta.ILCode.add);
                     }
                     break;
                 case Operation.Subtract:
                     if (mContext.CheckOverflow) {
-                        mCilWriter.Inst(Meta.Op.sub_ovf);
+                        mCilWriter.Inst(Meta.ILCode.sub_ovf);
                     } else {
-                        mCilWriter.Inst(Meta.Op.sub);
+                        mCilWriter.Inst(Meta.ILCode.sub);
                     }
                     break;
                 case Operation.Multiply:
                     if (mContext.CheckOverflow) {
-                        mCilWriter.Inst(Meta.Op.mul_ovf);
+                        mCilWriter.Inst(Meta.ILCode.mul_ovf);
                     } else {
-                        mCilWriter.Inst(Meta.Op.mul);
+                        mCilWriter.Inst(Meta.ILCode.mul);
                     }
                     break;
                 case Operation.AddWrapped:
-                    mCilWriter.Inst(Meta.Op.add);
+                    mCilWriter.Inst(Meta.ILCode.add);
                     break;
                 case Operation.DivideWrapped:
-                    mCilWriter.Inst(Meta.Op.div);
+                    mCilWriter.Inst(Meta.ILCode.div);
                     break;
                 case Operation.SubtractWrapped:
-                    mCilWriter.Inst(Meta.Op.sub);
+                    mCilWriter.Inst(Meta.ILCode.sub);
                     break;
                 case Operation.MultiplyWrapped:
-                    mCilWriter.Inst(Meta.Op.mul);
+                    mCilWriter.Inst(Meta.ILCode.mul);
                     break;
                 case Operation.AddUnsigned:
                     if (mContext.CheckOverflow) {
-                        mCilWriter.Inst(Meta.Op.add_ovf_un);
+                        mCilWriter.Inst(Meta.ILCode.add_ovf_un);
                     } else {
-                        mCilWriter.Inst(Meta.Op.add);
+                        mCilWriter.Inst(Meta.ILCode.add);
                     }
                     break;
                 case Operation.SubtractUnsigned:
                     if (mContext.CheckOverflow) {
-                        mCilWriter.Inst(Meta.Op.sub_ovf_un);
+                        mCilWriter.Inst(Meta.ILCode.sub_ovf_un);
                     } else {
-                        mCilWriter.Inst(Meta.Op.sub);
+                        mCilWriter.Inst(Meta.ILCode.sub);
                     }
                     break;
                 case Operation.MultiplyUnsigned:
                     if (mContext.CheckOverflow) {
-                        mCilWriter.Inst(Meta.Op.mul_ovf_un);
+                        mCilWriter.Inst(Meta.ILCode.mul_ovf_un);
                     } else {
-                        mCilWriter.Inst(Meta.Op.mul);
+                        mCilWriter.Inst(Meta.ILCode.mul);
                     }
                     break;
                 case Operation.Divide:
-                    mCilWriter.Inst(Meta.Op.div);
+                    mCilWriter.Inst(Meta.ILCode.div);
                     break;
                 case Operation.Remainder:
-                    mCilWriter.Inst(Meta.Op.rem);
+                    mCilWriter.Inst(Meta.ILCode.rem);
                     break;
                 case Operation.Less:
-                    mCilWriter.Inst(Meta.Op.clt);
+                    mCilWriter.Inst(Meta.ILCode.clt);
                     break;
                 case Operation.Greater:
-                    mCilWriter.Inst(Meta.Op.cgt);
+                    mCilWriter.Inst(Meta.ILCode.cgt);
                     break;
                 case Operation.LessUnsigned:
-                    mCilWriter.Inst(Meta.Op.clt_un);
+                    mCilWriter.Inst(Meta.ILCode.clt_un);
                     break;
                 case Operation.GreaterUnsigned:
-                    mCilWriter.Inst(Meta.Op.cgt_un);
+                    mCilWriter.Inst(Meta.ILCode.cgt_un);
                     break;
                 // There is no single "less or equal" compare, so it is written as "not greater":
                 // cgt, then compare with 0. For example 3 <= 5 gives cgt = 0, and 0 == 0 gives 1.
                 // EmitBranch steps back 3 over these.
                 case Operation.LessOrEqual:
-                    mCilWriter.Inst(Meta.Op.cgt);
-                    mCilWriter.IntInst(Meta.IntOp.ldc_i4_s, 0);
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.Inst(Meta.ILCode.cgt);
+                    mCilWriter.IntInst(Meta.ILIndexedCode.ldc_i4_s, 0);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     break;
                 case Operation.GreaterOrEqual:
-                    mCilWriter.Inst(Meta.Op.clt);
-                    mCilWriter.IntInst(Meta.IntOp.ldc_i4_s, 0);
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.Inst(Meta.ILCode.clt);
+                    mCilWriter.IntInst(Meta.ILIndexedCode.ldc_i4_s, 0);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     break;
                 // The unsigned form uses cgt.un, so with unordered floating values it yields "not
                 // greater" in the unordered sense.
                 case Operation.LessOrEqualUnsigned:
-                    mCilWriter.Inst(Meta.Op.cgt_un);
-                    mCilWriter.IntInst(Meta.IntOp.ldc_i4_s, 0);
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.Inst(Meta.ILCode.cgt_un);
+                    mCilWriter.IntInst(Meta.ILIndexedCode.ldc_i4_s, 0);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     break;
                 case Operation.GreaterOrEqualUnsigned:
-                    mCilWriter.Inst(Meta.Op.clt_un);
-                    mCilWriter.IntInst(Meta.IntOp.ldc_i4_s, 0);
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.Inst(Meta.ILCode.clt_un);
+                    mCilWriter.IntInst(Meta.ILIndexedCode.ldc_i4_s, 0);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     break;
                 case Operation.Equal:
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     break;
                 // Written as (a == b) == 0, three instructions that EmitBranch steps back over.
                 case Operation.NotEqual:
-                    mCilWriter.Inst(Meta.Op.ceq);
-                    mCilWriter.IntInst(Meta.IntOp.ldc_i4_s, 0);
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
+                    mCilWriter.IntInst(Meta.ILIndexedCode.ldc_i4_s, 0);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     break;
                 case Operation.DivideUnsigned:
-                    mCilWriter.Inst(Meta.Op.div_un);
+                    mCilWriter.Inst(Meta.ILCode.div_un);
                     break;
                 case Operation.RemainderUnsigned:
-                    mCilWriter.Inst(Meta.Op.rem_un);
+                    mCilWriter.Inst(Meta.ILCode.rem_un);
                     break;
                 case Operation.And:
-                    mCilWriter.Inst(Meta.Op.and);
+                    mCilWriter.Inst(Meta.ILCode.and);
                     break;
                 case Operation.Or:
-                    mCilWriter.Inst(Meta.Op.or);
+                    mCilWriter.Inst(Meta.ILCode.or);
                     break;
                 case Operation.Xor:
-                    mCilWriter.Inst(Meta.Op.xor);
+                    mCilWriter.Inst(Meta.ILCode.xor);
                     break;
                 case Operation.ShiftLeft:
-                    mCilWriter.Inst(Meta.Op.shl);
+                    mCilWriter.Inst(Meta.ILCode.shl);
                     break;
                 case Operation.ShiftRight:
-                    mCilWriter.Inst(Meta.Op.shr);
+                    mCilWriter.Inst(Meta.ILCode.shr);
                     break;
                 case Operation.ShiftRightUnsigned:
-                    mCilWriter.Inst(Meta.Op.shr_un);
+                    mCilWriter.Inst(Meta.ILCode.shr_un);
                     break;
                 // References compare as unsigned values, so any non-null reference is greater than
                 // null and cgt.un yields 1. That is two instructions for the branch fold.
                 case Operation.IsNotNull:
-                    mCilWriter.Inst(Meta.Op.ldnull);
-                    mCilWriter.Inst(Meta.Op.cgt_un);
+                    mCilWriter.Inst(Meta.ILCode.ldnull);
+                    mCilWriter.Inst(Meta.ILCode.cgt_un);
                     break;
                 // ldnull then ceq gives 1 only for null. These are the two instructions EmitBranch
                 // rewinds for IsNull.
                 case Operation.IsNull:
-                    mCilWriter.Inst(Meta.Op.ldnull);
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.Inst(Meta.ILCode.ldnull);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     break;
                 case Operation.Rethrow:
-                    mCilWriter.Inst(Meta.Op.rethrow);
+                    mCilWriter.Inst(Meta.ILCode.rethrow);
                     break;
                 case Operation.Throw:
-                    mCilWriter.Inst(Meta.Op.@throw);
+                    mCilWriter.Inst(Meta.ILCode.@throw);
                     break;
                 case Operation.Dup:
-                    mCilWriter.Inst(Meta.Op.dup);
+                    mCilWriter.Inst(Meta.ILCode.dup);
                     break;
                 // Logical not compares with 0, so 0 becomes 1 and any nonzero value becomes 0. The
                 // pushed 0 raises stack depth by one for a moment, and AdjustStack records that
                 // peak before lowering it again.
                 case Operation.LogicalNot:
                     mContext.AdjustStack(1);
-                    mCilWriter.IntInst(Meta.IntOp.ldc_i4_s, 0);
-                    mCilWriter.Inst(Meta.Op.ceq);
+                    mCilWriter.IntInst(Meta.ILIndexedCode.ldc_i4_s, 0);
+                    mCilWriter.Inst(Meta.ILCode.ceq);
                     mContext.AdjustStack(-1);
                     break;
                 // Two adjacent bitwise nots cancel, so the first is removed and no instruction is
@@ -838,7 +838,7 @@ namespace Ӕ {
                         mCilWriter.Position -= 1;
                         aOp = Operation.None;
                     } else {
-                        mCilWriter.Inst(Meta.Op.not);
+                        mCilWriter.Inst(Meta.ILCode.not);
                     }
                     break;
                 // Same cancellation for two adjacent negations.
@@ -847,7 +847,7 @@ namespace Ӕ {
                         mCilWriter.Position -= 1;
                         aOp = Operation.None;
                     } else {
-                        mCilWriter.Inst(Meta.Op.neg);
+                        mCilWriter.Inst(Meta.ILCode.neg);
                     }
                     break;
                 // Both forms leave 1 when the value is not null. The instruction counts (4 versus
@@ -857,15 +857,15 @@ namespace Ӕ {
                     if (mNodes.StrongName == e.StrongNameKind.Full) {
                         mContext.AdjustStack(1);
                         mContext.AdjustStack(-1);
-                        mCilWriter.Inst(Meta.Op.ldnull);
-                        mCilWriter.Inst(Meta.Op.ceq);
+                        mCilWriter.Inst(Meta.ILCode.ldnull);
+                        mCilWriter.Inst(Meta.ILCode.ceq);
                         mCilWriter.PushInt(0);
-                        mCilWriter.Inst(Meta.Op.ceq);
+                        mCilWriter.Inst(Meta.ILCode.ceq);
                     } else {
                         mContext.AdjustStack(1);
                         mContext.AdjustStack(-1);
-                        mCilWriter.Inst(Meta.Op.ldnull);
-                        mCilWriter.Inst(Meta.Op.cgt_un);
+                        mCilWriter.Inst(Meta.ILCode.ldnull);
+                        mCilWriter.Inst(Meta.ILCode.cgt_un);
                     }
                     break;
             }
@@ -891,7 +891,7 @@ namespace Ӕ {
         /// </summary>
         public void EndFinally(object aTryBlock) {
             mLastOp = Operation.None;
-            mCilWriter.Inst(Meta.Op.endfinally);
+            mCilWriter.Inst(Meta.ILCode.endfinally);
             mCilWriter.EndFinallyBlock((Meta.TryBlock)aTryBlock);
         }
         public void BeginCatch(object aTryBlock, IAstType aType) {
@@ -918,7 +918,7 @@ namespace Ӕ {
         /// </summary>
         public object EndFilter(object aTryBlock) {
             mLastOp = Operation.None;
-            mCilWriter.Inst(Meta.Op.endfilter);
+            mCilWriter.Inst(Meta.ILCode.endfilter);
             object label = mFilterLabels[mFilterLabels.Count - 1];
             mFilterLabels.Remove(label);
             return label;
@@ -944,53 +944,53 @@ namespace Ӕ {
             switch (aType.GetTypeCode()) {
                 case 1:
                 case 4:
-                    mCilWriter.Inst(Meta.Op.ldind_u1);
+                    mCilWriter.Inst(Meta.ILCode.ldind_u1);
                     return;
                 case 3:
-                    mCilWriter.Inst(Meta.Op.ldind_i1);
+                    mCilWriter.Inst(Meta.ILCode.ldind_i1);
                     return;
                 case 6:
-                    mCilWriter.Inst(Meta.Op.ldind_u2);
+                    mCilWriter.Inst(Meta.ILCode.ldind_u2);
                     return;
                 case 2:
                 case 5:
-                    mCilWriter.Inst(Meta.Op.ldind_i2);
+                    mCilWriter.Inst(Meta.ILCode.ldind_i2);
                     return;
                 case 8:
-                    mCilWriter.Inst(Meta.Op.ldind_u4);
+                    mCilWriter.Inst(Meta.ILCode.ldind_u4);
                     return;
                 case 7:
                 case 203:
-                    mCilWriter.Inst(Meta.Op.ldind_i4);
+                    mCilWriter.Inst(Meta.ILCode.ldind_i4);
                     return;
                 case 9:
                 case 10:
-                    mCilWriter.Inst(Meta.Op.ldind_i8);
+                    mCilWriter.Inst(Meta.ILCode.ldind_i8);
                     return;
                 case 11:
-                    mCilWriter.Inst(Meta.Op.ldind_r4);
+                    mCilWriter.Inst(Meta.ILCode.ldind_r4);
                     return;
                 case 12:
-                    mCilWriter.Inst(Meta.Op.ldind_r8);
+                    mCilWriter.Inst(Meta.ILCode.ldind_r8);
                     return;
                 case 15:
                 case 16:
-                    mCilWriter.Inst(Meta.Op.ldind_i);
+                    mCilWriter.Inst(Meta.ILCode.ldind_i);
                     return;
                 default:
                     if (aType.IsValueType()) {
-                        mCilWriter.TypeInst(Meta.TypeOp.ldobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                        mCilWriter.TypeInst(Meta.ILTypeCode.ldobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
                         return;
                     }
-                    mCilWriter.Inst(Meta.Op.ldind_ref);
+                    mCilWriter.Inst(Meta.ILCode.ldind_ref);
                     return;
             }
         }
         public void EmitRefAnyVal(IAstType aType) {
-            mCilWriter.TypeInst(Meta.TypeOp.refanyval, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.refanyval, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         public void EmitMkRefAny(IAstType aType) {
-            mCilWriter.TypeInst(Meta.TypeOp.mkrefany, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.mkrefany, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         /// <summary>
         /// Mirrors EmitLoadIndirect. Stores ignore signedness, so signed and unsigned codes of the
@@ -1005,38 +1005,38 @@ namespace Ӕ {
                 case 1:
                 case 3:
                 case 4:
-                    mCilWriter.Inst(Meta.Op.stind_i1);
+                    mCilWriter.Inst(Meta.ILCode.stind_i1);
                     return;
                 case 2:
                 case 5:
                 case 6:
-                    mCilWriter.Inst(Meta.Op.stind_i2);
+                    mCilWriter.Inst(Meta.ILCode.stind_i2);
                     return;
                 case 7:
                 case 8:
                 case 203:
-                    mCilWriter.Inst(Meta.Op.stind_i4);
+                    mCilWriter.Inst(Meta.ILCode.stind_i4);
                     return;
                 case 9:
                 case 10:
-                    mCilWriter.Inst(Meta.Op.stind_i8);
+                    mCilWriter.Inst(Meta.ILCode.stind_i8);
                     return;
                 case 11:
-                    mCilWriter.Inst(Meta.Op.stind_r4);
+                    mCilWriter.Inst(Meta.ILCode.stind_r4);
                     return;
                 case 12:
-                    mCilWriter.Inst(Meta.Op.stind_r8);
+                    mCilWriter.Inst(Meta.ILCode.stind_r8);
                     return;
                 case 15:
                 case 16:
-                    mCilWriter.Inst(Meta.Op.stind_i);
+                    mCilWriter.Inst(Meta.ILCode.stind_i);
                     return;
                 default:
                     if (aType.IsValueType()) {
-                        mCilWriter.TypeInst(Meta.TypeOp.stobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                        mCilWriter.TypeInst(Meta.ILTypeCode.stobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
                         return;
                     }
-                    mCilWriter.Inst(Meta.Op.stind_ref);
+                    mCilWriter.Inst(Meta.ILCode.stind_ref);
                     return;
             }
         }
@@ -1048,8 +1048,8 @@ namespace Ӕ {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
-            mCilWriter.TypeInst(Meta.TypeOp.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
-            mCilWriter.MethInst(Meta.MethodOp.call, mNodes.GetAttributeTypeRef(mNodes.GetTypeFromHandleMethod()));
+            mCilWriter.TypeInst(Meta.ILTypeCode.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.MethInst(Meta.ILMethodRefCode.call, mNodes.GetAttributeTypeRef(mNodes.GetTypeFromHandleMethod()));
         }
         /// <summary>
         /// The helper's parameter count decides whether the declaring type handle is passed too.
@@ -1060,13 +1060,13 @@ namespace Ӕ {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
-            mCilWriter.MethInst(Meta.MethodOp.ldtoken, ((IResolvedNode)aMethod).GetResolution() as Meta.AttributeConstructorRef);
+            mCilWriter.MethInst(Meta.ILMethodRefCode.ldtoken, ((IResolvedNode)aMethod).GetResolution() as Meta.AttributeConstructorRef);
             Meta.AttributeConstructorRef helper = mNodes.GetAttributeTypeRef(mNodes.GetMethodFromHandleMethod());
             if (helper.GetParams().Length == 2) {
-                mCilWriter.TypeInst(Meta.TypeOp.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                mCilWriter.TypeInst(Meta.ILTypeCode.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
             }
-            mCilWriter.MethInst(Meta.MethodOp.call, helper);
-            mCilWriter.TypeInst(Meta.TypeOp.castclass, mNodes.ResolveType(mNodes.CoreTypes.MethodInfoType, true));
+            mCilWriter.MethInst(Meta.ILMethodRefCode.call, helper);
+            mCilWriter.TypeInst(Meta.ILTypeCode.castclass, mNodes.ResolveType(mNodes.CoreTypes.MethodInfoType, true));
         }
         /// <summary>
         /// Same as EmitMethodOf, but cast to the constructor type.
@@ -1075,13 +1075,13 @@ namespace Ӕ {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
-            mCilWriter.MethInst(Meta.MethodOp.ldtoken, ((IResolvedNode)aMethod).GetResolution() as Meta.AttributeConstructorRef);
+            mCilWriter.MethInst(Meta.ILMethodRefCode.ldtoken, ((IResolvedNode)aMethod).GetResolution() as Meta.AttributeConstructorRef);
             Meta.AttributeConstructorRef helper = mNodes.GetAttributeTypeRef(mNodes.GetMethodFromHandleMethod());
             if (helper.GetParams().Length == 2) {
-                mCilWriter.TypeInst(Meta.TypeOp.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                mCilWriter.TypeInst(Meta.ILTypeCode.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
             }
-            mCilWriter.MethInst(Meta.MethodOp.call, helper);
-            mCilWriter.TypeInst(Meta.TypeOp.castclass, mNodes.ResolveType(mNodes.CoreTypes.ConstructorInfoType, true));
+            mCilWriter.MethInst(Meta.ILMethodRefCode.call, helper);
+            mCilWriter.TypeInst(Meta.ILTypeCode.castclass, mNodes.ResolveType(mNodes.CoreTypes.ConstructorInfoType, true));
         }
         /// <summary>
         /// Same pattern for fields. No cast follows, since the helper already returns the field
@@ -1091,16 +1091,16 @@ namespace Ӕ {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
-            mCilWriter.FieldInst(Meta.FieldOp.ldtoken, ((IResolvedNode)aField).GetResolution() as Meta.FieldRef);
+            mCilWriter.FieldInst(Meta.ILFieldCode.ldtoken, ((IResolvedNode)aField).GetResolution() as Meta.FieldRef);
             Meta.AttributeConstructorRef helper = mNodes.GetAttributeTypeRef(mNodes.GetFieldFromHandleMethod());
             if (helper.GetParams().Length == 2) {
-                mCilWriter.TypeInst(Meta.TypeOp.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                mCilWriter.TypeInst(Meta.ILTypeCode.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
             }
-            mCilWriter.MethInst(Meta.MethodOp.call, helper);
+            mCilWriter.MethInst(Meta.ILMethodRefCode.call, helper);
         }
         public void EmitSizeOf(IAstType aType) {
             mLastOp = Operation.None;
-            mCilWriter.TypeInst(Meta.TypeOp.@sizeof, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.@sizeof, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         public void EmitCall(RefKind aKind, IMethodNode aMethod) {
             mLastOp = Operation.None;
@@ -1108,13 +1108,13 @@ namespace Ӕ {
                 default:
                     return;
                 case RefKind.Call:
-                    mCilWriter.MethInst(Meta.MethodOp.call, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
+                    mCilWriter.MethInst(Meta.ILMethodRefCode.call, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
                     return;
                 case RefKind.NewObject:
-                    mCilWriter.MethInst(Meta.MethodOp.newobj, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
+                    mCilWriter.MethInst(Meta.ILMethodRefCode.newobj, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
                     return;
                 case RefKind.CallVirtual:
-                    mCilWriter.MethInst(Meta.MethodOp.callvirt, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
+                    mCilWriter.MethInst(Meta.ILMethodRefCode.callvirt, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
                     return;
             }
         }
@@ -1122,16 +1122,16 @@ namespace Ӕ {
         /// The constrained prefix must come directly before the callvirt it modifies.
         /// </summary>
         public void EmitConstrainedCall(IAstType aType, IMethodNode aMethod) {
-            mCilWriter.TypeInst(Meta.TypeOp.constrained, AssemblyGenerator.ResolveType(aType, true));
-            mCilWriter.MethInst(Meta.MethodOp.callvirt, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
+            mCilWriter.TypeInst(Meta.ILTypeCode.constrained, AssemblyGenerator.ResolveType(aType, true));
+            mCilWriter.MethInst(Meta.ILMethodRefCode.callvirt, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
         }
         public void EmitInitObj(IAstType aType) {
             mLastOp = Operation.None;
-            mCilWriter.TypeInst(Meta.TypeOp.initobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.initobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         public void EmitNewArray(IAstType aType) {
             mLastOp = Operation.None;
-            mCilWriter.TypeInst(Meta.TypeOp.newarr, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+            mCilWriter.TypeInst(Meta.ILTypeCode.newarr, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         /// <summary>
         /// Value-type elements that are not generic parameters are read as element address followed
@@ -1141,7 +1141,7 @@ namespace Ӕ {
         public void EmitLoadElement(IAstType aType, bool aAddress) {
             mLastOp = Operation.None;
             if (aAddress) {
-                mCilWriter.TypeInst(Meta.TypeOp.ldelema, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                mCilWriter.TypeInst(Meta.ILTypeCode.ldelema, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
                 return;
             }
             if (aType.GetTypeCode() == 203) {
@@ -1150,50 +1150,50 @@ namespace Ӕ {
             switch (aType.GetTypeCode()) {
                 case 1:
                 case 4:
-                    mCilWriter.Inst(Meta.Op.ldelem_u1);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_u1);
                     return;
                 case 3:
-                    mCilWriter.Inst(Meta.Op.ldelem_i1);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_i1);
                     return;
                 case 6:
-                    mCilWriter.Inst(Meta.Op.ldelem_u2);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_u2);
                     return;
                 case 2:
                 case 5:
-                    mCilWriter.Inst(Meta.Op.ldelem_i2);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_i2);
                     return;
                 case 8:
-                    mCilWriter.Inst(Meta.Op.ldelem_u4);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_u4);
                     return;
                 case 7:
                 case 203:
-                    mCilWriter.Inst(Meta.Op.ldelem_i4);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_i4);
                     return;
                 case 9:
                 case 10:
-                    mCilWriter.Inst(Meta.Op.ldelem_i8);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_i8);
                     return;
                 case 11:
-                    mCilWriter.Inst(Meta.Op.ldelem_r4);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_r4);
                     return;
                 case 12:
-                    mCilWriter.Inst(Meta.Op.ldelem_r8);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_r8);
                     return;
                 case 15:
                 case 16:
-                    mCilWriter.Inst(Meta.Op.ldelem_i);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_i);
                     return;
                 default:
                     if (aType.IsValueType()) {
                         if (aType is Sym.GenericParameterSymbol) {
-                            mCilWriter.TypeInst(Meta.TypeOp.ldelem, AssemblyGenerator.ResolveType(aType, true));
+                            mCilWriter.TypeInst(Meta.ILTypeCode.ldelem, AssemblyGenerator.ResolveType(aType, true));
                             return;
                         }
-                        mCilWriter.TypeInst(Meta.TypeOp.ldelema, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
-                        mCilWriter.TypeInst(Meta.TypeOp.ldobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                        mCilWriter.TypeInst(Meta.ILTypeCode.ldelema, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                        mCilWriter.TypeInst(Meta.ILTypeCode.ldobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
                         return;
                     }
-                    mCilWriter.Inst(Meta.Op.ldelem_ref);
+                    mCilWriter.Inst(Meta.ILCode.ldelem_ref);
                     return;
             }
         }
@@ -1210,38 +1210,38 @@ namespace Ӕ {
                 case 1:
                 case 3:
                 case 4:
-                    mCilWriter.Inst(Meta.Op.stelem_i1);
+                    mCilWriter.Inst(Meta.ILCode.stelem_i1);
                     return;
                 case 2:
                 case 5:
                 case 6:
-                    mCilWriter.Inst(Meta.Op.stelem_i2);
+                    mCilWriter.Inst(Meta.ILCode.stelem_i2);
                     return;
                 case 7:
                 case 8:
                 case 203:
-                    mCilWriter.Inst(Meta.Op.stelem_i4);
+                    mCilWriter.Inst(Meta.ILCode.stelem_i4);
                     return;
                 case 9:
                 case 10:
-                    mCilWriter.Inst(Meta.Op.stelem_i8);
+                    mCilWriter.Inst(Meta.ILCode.stelem_i8);
                     return;
                 case 11:
-                    mCilWriter.Inst(Meta.Op.stelem_r4);
+                    mCilWriter.Inst(Meta.ILCode.stelem_r4);
                     return;
                 case 12:
-                    mCilWriter.Inst(Meta.Op.stelem_r8);
+                    mCilWriter.Inst(Meta.ILCode.stelem_r8);
                     return;
                 case 15:
                 case 16:
-                    mCilWriter.Inst(Meta.Op.stelem_i);
+                    mCilWriter.Inst(Meta.ILCode.stelem_i);
                     return;
                 default:
                     if (aType.IsValueType()) {
-                        mCilWriter.TypeInst(Meta.TypeOp.stobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
+                        mCilWriter.TypeInst(Meta.ILTypeCode.stobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
                         return;
                     }
-                    mCilWriter.Inst(Meta.Op.stelem_ref);
+                    mCilWriter.Inst(Meta.ILCode.stelem_ref);
                     return;
             }
         }
@@ -1252,11 +1252,11 @@ namespace Ӕ {
         public void EmitLoadFunction(IMethodNode aMethod, bool aVirtual) {
             mLastOp = Operation.None;
             if (aVirtual) {
-                mCilWriter.Inst(Meta.Op.dup);
-                mCilWriter.MethInst(Meta.MethodOp.ldvirtftn, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
+                mCilWriter.Inst(Meta.ILCode.dup);
+                mCilWriter.MethInst(Meta.ILMethodRefCode.ldvirtftn, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
                 return;
             }
-            mCilWriter.MethInst(Meta.MethodOp.ldftn, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
+            mCilWriter.MethInst(Meta.ILMethodRefCode.ldftn, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
         }
         /// <summary>
         /// dup keeps the new array on the stack after the initializing call consumes one copy
@@ -1264,39 +1264,39 @@ namespace Ӕ {
         /// </summary>
         public void EmitInitializeArray(IAstType aType, object aField) {
             mLastOp = Operation.None;
-            mCilWriter.Inst(Meta.Op.dup);
+            mCilWriter.Inst(Meta.ILCode.dup);
             mContext.AdjustStack(1);
-            mCilWriter.FieldInst(Meta.FieldOp.ldtoken, (Meta.FieldDef)aField);
-            mCilWriter.MethInst(Meta.MethodOp.call, mNodes.GetAttributeTypeRef(mNodes.InitializeArrayMethod()));
+            mCilWriter.FieldInst(Meta.ILFieldCode.ldtoken, (Meta.FieldDef)aField);
+            mCilWriter.MethInst(Meta.ILMethodRefCode.call, mNodes.GetAttributeTypeRef(mNodes.InitializeArrayMethod()));
             mContext.AdjustStack(-3);
         }
         public void EmitLoadField(IFieldNode aField, bool aAddress) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
             if (aAddress) {
-                mCilWriter.FieldInst(Meta.FieldOp.ldflda, field);
+                mCilWriter.FieldInst(Meta.ILFieldCode.ldflda, field);
                 return;
             }
-            mCilWriter.FieldInst(Meta.FieldOp.ldfld, field);
+            mCilWriter.FieldInst(Meta.ILFieldCode.ldfld, field);
         }
         public void EmitLoadStaticField(IFieldNode aField, bool aAddress) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
             if (aAddress) {
-                mCilWriter.FieldInst(Meta.FieldOp.ldsflda, field);
+                mCilWriter.FieldInst(Meta.ILFieldCode.ldsflda, field);
                 return;
             }
-            mCilWriter.FieldInst(Meta.FieldOp.ldsfld, field);
+            mCilWriter.FieldInst(Meta.ILFieldCode.ldsfld, field);
         }
         public void EmitStoreField(IFieldNode aField) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
-            mCilWriter.FieldInst(Meta.FieldOp.stfld, field);
+            mCilWriter.FieldInst(Meta.ILFieldCode.stfld, field);
         }
         public void EmitStoreStaticField(IFieldNode aField) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
-            mCilWriter.FieldInst(Meta.FieldOp.stsfld, field);
+            mCilWriter.FieldInst(Meta.ILFieldCode.stsfld, field);
         }
         /// <summary>
         /// Switch jumps by index into this table, so label order must match case values starting at
@@ -1324,8 +1324,8 @@ namespace Ӕ {
             if (definition == null || definition.GetFields() == null) {
                 return;
             }
-            mCilWriter.FieldInst(Meta.FieldOp.ldflda, definition.GetFields()[0] as Meta.FieldRef);
-            mCilWriter.Inst(Meta.Op.conv_u);
+            mCilWriter.FieldInst(Meta.ILFieldCode.ldflda, definition.GetFields()[0] as Meta.FieldRef);
+            mCilWriter.Inst(Meta.ILCode.conv_u);
         }
         #endregion
     }
