@@ -133,6 +133,16 @@ namespace ዡ
             return this.Definition;
         }
 
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
+        }
+
         public override uint GetToken()
         {
             return this.Definition.MetadataToken.ToUInt32();
@@ -161,6 +171,16 @@ namespace ዡ
         internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
         {
             return this.Definition;
+        }
+
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
         }
 
         public override uint GetToken()
@@ -237,11 +257,42 @@ namespace ዡ
 namespace BranoMex.Prirara.PERWAPI
 {
     /// <summary>
-    /// Base of everything that gets a metadata token in the written file.
+    /// Base of everything that gets a metadata token in the written file. Elements that are
+    /// definitions of this file take custom attributes.
     /// </summary>
     public abstract class MetaDataElement
     {
         public abstract uint GetToken();
+
+        internal virtual ICustomAttributeProvider AttributeOwner
+        {
+            get { return null; }
+        }
+
+        internal virtual ModuleDefinition OwnerModule
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// blob is the attribute's value blob (ECMA-335 II.23.3), prolog included.
+        /// </summary>
+        public void AddCustomAttribute(ዡ.AttributeConstructorRef constructor, byte[] blob)
+        {
+            if (this.AttributeOwner == null)
+            {
+                throw new NotSupportedException("Custom attributes go on definitions of the file being written.");
+            }
+            this.AttributeOwner.CustomAttributes.Add(new CustomAttribute(constructor.Resolve(this.OwnerModule), blob));
+        }
+
+        /// <summary>
+        /// Attaches a permission set (its serialized blob) with its security action.
+        /// </summary>
+        internal static void AddSecurity(ISecurityDeclarationProvider owner, ዡ.ConstantKind action, byte[] blob)
+        {
+            owner.SecurityDeclarations.Add(new SecurityDeclaration((SecurityAction) action, blob));
+        }
     }
 
     /// <summary>

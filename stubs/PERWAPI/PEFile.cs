@@ -154,11 +154,11 @@ namespace BranoMex.Prirara.PERWAPI
             return new AssemblyRefBuilder(reference);
         }
 
-        public ModuleRef AddModuleRef(string name)
+        public ModuleReference AddModuleRef(string name)
         {
-            ModuleReference reference = new ModuleReference(name);
+            Mono.Cecil.ModuleReference reference = new Mono.Cecil.ModuleReference(name);
             this.Module.ModuleReferences.Add(reference);
-            return new ModuleRef(reference);
+            return new ModuleReference(reference);
         }
 
         public ClassDefBuilder AddClass(TypeDefFlags flags, string nameSpace, string name)
@@ -247,7 +247,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class AssemblyBuilder
+    public class AssemblyBuilder : MetaDataElement
     {
         private readonly PEFile file;
         internal readonly AssemblyDefinition Definition;
@@ -266,6 +266,26 @@ namespace BranoMex.Prirara.PERWAPI
         public string GetName()
         {
             return this.Definition.Name.Name;
+        }
+
+        public override uint GetToken()
+        {
+            return this.Definition.MetadataToken.ToUInt32();
+        }
+
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.MainModule; }
+        }
+
+        public void AddSecurity(ConstantKind action, byte[] blob)
+        {
+            MetaDataElement.AddSecurity(this.Definition, action, blob);
         }
 
         public void AddAssemblyFlags(AssemblyAttributeFlags flags)
@@ -336,11 +356,14 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class ModuleRef
+    /// <summary>
+    /// A module (native DLL) that P/Invoke methods import from.
+    /// </summary>
+    public class ModuleReference
     {
-        internal readonly ModuleReference Reference;
+        internal readonly Mono.Cecil.ModuleReference Reference;
 
-        internal ModuleRef(ModuleReference reference)
+        internal ModuleReference(Mono.Cecil.ModuleReference reference)
         {
             this.Reference = reference;
         }
@@ -439,6 +462,11 @@ namespace BranoMex.Prirara.PERWAPI
             return null;
         }
 
+        public void AddSecurity(ConstantKind action, byte[] blob)
+        {
+            MetaDataElement.AddSecurity(this.Definition, action, blob);
+        }
+
         public TypeDefFlags GetFlags()
         {
             return (TypeDefFlags) this.Definition.Attributes;
@@ -501,6 +529,19 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
+    /// <summary>
+    /// Initial data of a field, as bytes.
+    /// </summary>
+    public class ByteArrayInitializer
+    {
+        internal readonly byte[] Data;
+
+        public ByteArrayInitializer(byte[] data)
+        {
+            this.Data = data;
+        }
+    }
+
     public class FieldDefBuilder : FieldDef
     {
         internal FieldDefBuilder(FieldDefinition definition)
@@ -516,6 +557,14 @@ namespace BranoMex.Prirara.PERWAPI
         public void SetFieldFlags(FieldDefFlags flags)
         {
             this.Definition.Attributes = (FieldAttributes) flags;
+        }
+
+        /// <summary>
+        /// The field's initial data, stored in the image at the field's RVA.
+        /// </summary>
+        public void AddDataValue(ByteArrayInitializer value)
+        {
+            this.Definition.InitialValue = value.Data;
         }
 
         public void SetOffset(uint offset)
@@ -576,6 +625,20 @@ namespace BranoMex.Prirara.PERWAPI
         public void SetAttributes(MethodDefFlags attributes)
         {
             this.Definition.Attributes = (MethodAttributes) attributes;
+        }
+
+        public void AddSecurity(ConstantKind action, byte[] blob)
+        {
+            MetaDataElement.AddSecurity(this.Definition, action, blob);
+        }
+
+        /// <summary>
+        /// Makes the method a P/Invoke import of entryPoint from module.
+        /// </summary>
+        public void AddPInvokeInfo(ModuleReference module, string entryPoint, ImportFlags flags)
+        {
+            this.Definition.IsPInvokeImpl = true;
+            this.Definition.PInvokeInfo = new PInvokeInfo((PInvokeAttributes) flags, entryPoint, module.Reference);
         }
 
         public void AddMethodFlags(MethodDefFlags flags)
@@ -703,6 +766,16 @@ namespace BranoMex.Prirara.PERWAPI
         public override uint GetToken()
         {
             return this.Definition.MetadataToken.ToUInt32();
+        }
+
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
         }
 
         /// <summary>

@@ -735,7 +735,7 @@ namespace Ӕ
                         NativeTypeSpec nativeType;
                         SafeArrayMarshalSpec marshalSpec;
                         DllImportAttribute import;
-                        PInvokeFlags pinvokeFlags;
+                        ImportFlags pinvokeFlags;
                         byte[] blob;
                         AttributeConstructorRef constructor;
                         // The hash is checked first as a cheap filter. The full-name comparison
@@ -1114,52 +1114,52 @@ namespace Ӕ
                                 {
                                     import.EntryPoint = ((MethodDefinition) owner).Name;
                                 }
-                                pinvokeFlags = PInvokeFlags.None;
+                                pinvokeFlags = ImportFlags.None;
                                 // Unknown calling conventions are emitted as Winapi. A charset not
                                 // listed adds no charset flag.
                                 switch (import.CallingConvention)
                                 {
                                     case CallingConvention.Cdecl:
-                                        pinvokeFlags |= PInvokeFlags.Cdecl;
+                                        pinvokeFlags |= ImportFlags.Cdecl;
                                         break;
 
                                     case CallingConvention.FastCall:
-                                        pinvokeFlags |= PInvokeFlags.FastCall;
+                                        pinvokeFlags |= ImportFlags.FastCall;
                                         break;
 
                                     case CallingConvention.StdCall:
-                                        pinvokeFlags |= PInvokeFlags.StdCall;
+                                        pinvokeFlags |= ImportFlags.StdCall;
                                         break;
 
                                     case CallingConvention.ThisCall:
-                                        pinvokeFlags |= PInvokeFlags.ThisCall;
+                                        pinvokeFlags |= ImportFlags.ThisCall;
                                         break;
 
                                     case CallingConvention.Winapi:
-                                        pinvokeFlags |= PInvokeFlags.Winapi;
+                                        pinvokeFlags |= ImportFlags.Winapi;
                                         break;
 
                                     default:
-                                        pinvokeFlags |= PInvokeFlags.Winapi;
+                                        pinvokeFlags |= ImportFlags.Winapi;
                                         break;
                                 }
                                 switch (import.CharSet)
                                 {
                                     case CharSet.Ansi:
-                                        pinvokeFlags |= PInvokeFlags.Ansi;
+                                        pinvokeFlags |= ImportFlags.Ansi;
                                         break;
 
                                     case CharSet.Auto:
-                                        pinvokeFlags |= PInvokeFlags.Auto;
+                                        pinvokeFlags |= ImportFlags.Auto;
                                         break;
 
                                     case CharSet.Unicode:
-                                        pinvokeFlags |= PInvokeFlags.Unicode;
+                                        pinvokeFlags |= ImportFlags.Unicode;
                                         break;
                                 }
                                 if (import.SetLastError)
                                 {
-                                    pinvokeFlags |= PInvokeFlags.SupportsLastError;
+                                    pinvokeFlags |= ImportFlags.SupportsLastError;
                                 }
                                 if (import.PreserveSig)
                                 {

@@ -679,15 +679,16 @@ public enum FixupKind : int {
 /// </summary>
 [System.Flags]
 public enum ImportFlags : int {
-  Value2 = 2,
-  Value4 = 4,
-  Value6 = 6,
-  Value64 = 64,
-  Value256 = 256,
-  Value512 = 512,
-  Value768 = 768,
-  Value1024 = 1024,
-  Value1280 = 1280,
+  None = 0,
+  Ansi = 2,
+  Unicode = 4,
+  Auto = 6,
+  SupportsLastError = 64,
+  Winapi = 256,
+  Cdecl = 512,
+  StdCall = 768,
+  ThisCall = 1024,
+  FastCall = 1280,
 }
 
 public delegate uint MethodTokenCallback(BranoMex.Prirara.PERWAPI.MethodDef method, object state);

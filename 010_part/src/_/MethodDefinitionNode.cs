@@ -900,7 +900,7 @@ namespace Ӕ {
         }
         public void EndCatch(object aTryBlock, IAstType aType) {
             mLastOp = Operation.None;
-            mCilWriter.EndCatchBlock(AssemblyGenerator.ResolveType(aType, false) as Meta.MetaDataItem, (Meta.TryBlock)aTryBlock);
+            mCilWriter.EndCatchBlock(AssemblyGenerator.ResolveType(aType, false) as PER.MetaDataItem, (Meta.TryBlock)aTryBlock);
         }
         /// <summary>
         /// Marks the start of the filter code. EndFilter returns this label so EndFilterHandler can
