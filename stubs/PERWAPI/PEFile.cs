@@ -432,6 +432,7 @@ namespace BranoMex.Prirara.PERWAPI
         public const int HasSecurity = 0x40000;
 
         private readonly PEFile file;
+        private readonly Dictionary<string, ClassDefBuilder> nested = new Dictionary<string, ClassDefBuilder>();
 
         internal ClassDefBuilder(PEFile file, TypeDefinition definition)
             : base(definition)
@@ -447,19 +448,16 @@ namespace BranoMex.Prirara.PERWAPI
                 definition.BaseType = superType.Resolve(this.file.Module);
             }
             this.Definition.NestedTypes.Add(definition);
-            return new ClassDefBuilder(this.file, definition);
+            ClassDefBuilder result = new ClassDefBuilder(this.file, definition);
+            this.nested[name] = result;
+            return result;
         }
 
         public ClassDefBuilder GetNestedClass(string name)
         {
-            foreach (TypeDefinition nested in this.Definition.NestedTypes)
-            {
-                if (nested.Name == name)
-                {
-                    return new ClassDefBuilder(this.file, nested);
-                }
-            }
-            return null;
+            ClassDefBuilder result;
+            this.nested.TryGetValue(name, out result);
+            return result;
         }
 
         public void AddSecurity(ConstantKind action, byte[] blob)
