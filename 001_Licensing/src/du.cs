@@ -44,7 +44,7 @@ internal class ActivationService2 : System.Web.Services.WebService {
 	/// Activates a previously issued license.
 	/// </summary>
 	[WebMethodAttribute(false, Description="Activates a previously issued license."),
-	SoapHeaderAttribute("Headers", Direction=SoapHeaderDirection.InOut)]
+	SoapHeaderAttribute("cultureHeader", Direction=SoapHeaderDirection.InOut)]
 	public virtual string Activate(string nonce, string activationFile, string informConfiguration) {
 		// Set first so messages from the exceptions below use the caller's culture.
 		ApplyCulture();
@@ -82,7 +82,7 @@ internal class ActivationService2 : System.Web.Services.WebService {
 				}
 			} else if (elem is CompositeLicense) {
 				// Recurses into composites. Once true, |= keeps the result true.
-				result |= RewriteActivationLocking(((CompositeLicense)elem).Children(), activationToken);
+				result |= RewriteActivationLocking(((CompositeLicense)elem).Children, activationToken);
 			}
 		}
 		return result;

@@ -1,12 +1,12 @@
-namespace Compiler2;
+namespace a;
 
 using System;
 using System.Globalization;
 
 using BranoMex.Prirara.CodeModel;
-using Metadata;
+using b;
 using ڄ;
-using ځ;
+using Tokens;
 
 public partial class CodeCompletionProvider : CompletionProviderBase
 {

@@ -8,7 +8,7 @@ using System.Threading;
 using BranoMex.Prirara.CodeModel;
 using b;
 using Semantics;
-using Lexing;
+using Tokens;
 using Loading;
 using Parsing;
 
@@ -825,7 +825,7 @@ namespace a
       else
         assemblyLoader = loader;
       typeContext = new TypeContext(null, this, null, null);
-      parser = new Parser();
+      parser = new TokenList();
       typeTable = new Hashtable();
       currentUnitName = GetMonoFrameworkDirectory();
       currentFileName = GetMonoRootDirectory();

@@ -1,7 +1,7 @@
 namespace b {
   #pragma warning disable 1591
 
-  using TokenKind = Lexing.TokenKind;
+  using TokenKind = Tokens.TokenKind;
 
   /// <summary>
   /// A class implementation block: opening keyword, "class", a type name with optional generic
@@ -23,7 +23,7 @@ namespace b {
       return DeclarationKind.Value0;
     }
 
-    public ClassBlockNode(Parser aParser) : base(aParser) { }
+    public ClassBlockNode(TokenList aParser) : base(aParser) { }
 
     protected override void DoParse() {
       Add(new TokenNode(Parser, Parser.LastToken));

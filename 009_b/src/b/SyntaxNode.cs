@@ -8,14 +8,14 @@ using BranoMex.Prirara.Compiler.Properties;
 
 namespace b
 {
-    using TokenKind = Lexer.TokenKind;
+    using TokenKind = Tokens.TokenKind;
 
     public abstract class SyntaxNode : IEnumerable
     {
-        private Owner.ExternalContext fLocation;
+        private BranoMex.Prirara.TokenWrapper.TokenItem fLocation;
         private SyntaxNode fParent;
         protected int fSiblingIndex;
-        protected internal TokenReader Reader;
+        protected internal TokenList Reader;
         private StringCollection fLocalIdentifiers;
         private bool fHasNotification;
         private EventHandler fNodeParse;
@@ -30,7 +30,7 @@ namespace b
         /// <summary>
         /// Follows the last child down to a leaf. A node without children returns its own token.
         /// </summary>
-        private Owner.ExternalContext GetLastToken()
+        private BranoMex.Prirara.TokenWrapper.TokenItem GetLastToken()
         {
             if (ChildCount > 0)
                 return GetLastChild().GetLastToken();
@@ -120,7 +120,7 @@ namespace b
         /// The token location is set before DoParse, because parsing moves the reader away from
         /// this node's first token.
         /// </summary>
-        protected void Initialize(TokenReader reader, bool parse = false)
+        protected void Initialize(TokenList reader, bool parse = false)
         {
             fLocation = reader.Current;
             Reader = reader;
@@ -191,7 +191,7 @@ namespace b
             {
                 foreach (AttributeSection attribute in attributes)
                 {
-                    attribute.AttachNotification(NotificationKind.Error, Resources.AttributeNotAllowed, Severity.Value0);
+                    attribute.AttachNotification(MessageKind.Error, Resources.AttributeNotAllowed, MessageSeverity.Value0);
                     Add(attribute);
                 }
             }
@@ -463,16 +463,63 @@ namespace b
             child.fParent = this;
             if (child.Notifications.Count > 0)
             {
-                // NotificationList.Shared is one list used by every node that has no
+                // ItemsCollection.Shared is one list used by every node that has no
                 // notifications. It is replaced by a private list before the first write, so
                 // entries never leak into other nodes.
-                if (fNotifications == NotificationList.Shared)
-                    fNotifications = new NotificationList();
+                if (fNotifications == ItemsCollection.Shared)
+                    fNotifications = new ItemsCollection();
                 fNotifications.AddRange(child.Notifications);
             }
             if (child.fUseHeadRange)
                 Reader.Next(this);
             return child;
+        }
+        /// <summary>
+        /// The reader under the names the parse nodes use.
+        /// </summary>
+        protected internal TokenList Parser
+        {
+            get { return Reader; }
+        }
+        protected internal TokenList Scanner
+        {
+            get { return Reader; }
+        }
+        protected internal TokenList Context
+        {
+            get { return Reader; }
+        }
+        /// <summary>
+        /// Appends a child without moving the reader and returns it.
+        /// </summary>
+        protected internal SyntaxNode AddChild(SyntaxNode child)
+        {
+            Add(child);
+            return child;
+        }
+        /// <summary>
+        /// Appends a child and moves the reader past it when it stands for one token (AddAndSync).
+        /// </summary>
+        protected internal SyntaxNode Consume(SyntaxNode child)
+        {
+            return AddAndSync(child);
+        }
+        protected internal SyntaxNode AddToken(SyntaxNode child)
+        {
+            return AddAndSync(child);
+        }
+        protected internal SyntaxNode AddAndAdvance(SyntaxNode child)
+        {
+            return AddAndSync(child);
+        }
+        /// <summary>
+        /// Two nodes are equal when they are of one kind and their text matches without regard to
+        /// case; subclasses compare by their own keys and fall back to this.
+        /// </summary>
+        public virtual bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
+        {
+            return other != null && other.NodeType == NodeType
+                && string.Equals(other.NormalizedText, NormalizedText, StringComparison.OrdinalIgnoreCase);
         }
         internal bool IsAtSectionEnd()
         {
@@ -500,9 +547,9 @@ namespace b
             if (Reader.PeekKind() == TokenKind.Value10)
                 AddAndSync(new SeparatorToken(Reader, Reader.Current));
             else if (fNodes != null && fNodes.Count > 0)
-                fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Value10, Severity.Value1);
+                fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Value10, MessageSeverity.Value1);
             else
-                ReportExpected(TokenKind.Value10, Severity.Value1);
+                ReportExpected(TokenKind.Value10, MessageSeverity.Value1);
             return true;
         }
         internal bool IsAtStatementEnd()
@@ -578,20 +625,20 @@ namespace b
         }
 
         private List<SyntaxNode> fNodes = null;
-        private NotificationList fNotifications = NotificationList.Shared;
+        private ItemsCollection fNotifications = ItemsCollection.Shared;
         private bool fUseHeadRange = false;
 
         public SyntaxNode()
         {
             fLocation = null;
         }
-        public SyntaxNode(TokenReader reader, Owner.ExternalContext token)
+        public SyntaxNode(TokenList reader, BranoMex.Prirara.TokenWrapper.TokenItem token)
         {
             fLocation = token;
             Reader = reader;
             fUseHeadRange = true;
         }
-        public SyntaxNode(TokenReader reader)
+        public SyntaxNode(TokenList reader)
         {
             Initialize(reader, true);
         }
@@ -710,24 +757,24 @@ namespace b
         /// Stores the notification on this node and also on its direct parent. Each list is copied
         /// off the shared instance before it is written to.
         /// </summary>
-        public void AttachNotification(ChangeNotification notification)
+        public void AttachNotification(CompilerMessage notification)
         {
-            if (fNotifications == NotificationList.Shared)
-                fNotifications = new NotificationList();
+            if (fNotifications == ItemsCollection.Shared)
+                fNotifications = new ItemsCollection();
             fNotifications.Add(notification);
             if (fParent != null)
             {
-                if (fParent.Notifications == NotificationList.Shared)
-                    fParent.fNotifications = new NotificationList();
+                if (fParent.Notifications == ItemsCollection.Shared)
+                    fParent.fNotifications = new ItemsCollection();
                 fParent.Notifications.Add(notification);
             }
         }
-        public void AttachNotification(NotificationKind kind, string message, Severity severity)
+        public void AttachNotification(MessageKind kind, string message, MessageSeverity severity)
         {
             fHasNotification = true;
-            AttachNotification(new ChangeNotification(kind, message, this, severity));
+            AttachNotification(new CompilerMessage(kind, message, this, severity));
         }
-        public void ReportExpected(TokenKind expected, Severity severity = Severity.Value1)
+        public void ReportExpected(TokenKind expected, MessageSeverity severity = MessageSeverity.Value1)
         {
             string message = Resources.UnexpectedToken;
             Errors.ErrorCode code = Errors.ErrorCode.Value123;
@@ -828,7 +875,7 @@ namespace b
             // either the general unexpected-token text or a per-token one.
             if (code != Errors.ErrorCode.Value123)
                 message = new Errors.ErrorMessage(code).ShortMessageToString();
-            AttachNotification(NotificationKind.Error, message, severity);
+            AttachNotification(MessageKind.Error, message, severity);
         }
         /// <summary>
         /// Appends a child, sets its parent and returns its index. Existing notifications of the
@@ -842,10 +889,10 @@ namespace b
             fNodes.Add(child);
             int index = fNodes.Count - 1;
             child.fParent = this;
-            if (child.Notifications != NotificationList.Shared)
+            if (child.Notifications != ItemsCollection.Shared)
             {
-                if (fNotifications == NotificationList.Shared)
-                    fNotifications = new NotificationList();
+                if (fNotifications == ItemsCollection.Shared)
+                    fNotifications = new ItemsCollection();
                 fNotifications.AddRange(child.Notifications);
             }
             return index;
@@ -1489,7 +1536,7 @@ namespace b
             return result.ToString();
         }
 
-        public Owner.ExternalContext Token
+        public BranoMex.Prirara.TokenWrapper.TokenItem Token
         {
             get { return fLocation; }
             set { fLocation = value; }
@@ -1522,7 +1569,7 @@ namespace b
             get { return fHasNotification; }
             set { fHasNotification = value; }
         }
-        public NotificationList Notifications
+        public ItemsCollection Notifications
         {
             get { return fNotifications; }
         }
