@@ -53,6 +53,16 @@ namespace ዡ
             internal BranoMex.Prirara.PERWAPI.MetaDataItem CatchType;
         }
 
+        private sealed class PendingLine
+        {
+            internal int Position;
+            internal BranoMex.Prirara.PERWAPI.SourceFile File;
+            internal int StartLine;
+            internal int StartColumn;
+            internal int EndLine;
+            internal int EndColumn;
+        }
+
         private sealed class ArgSlot
         {
             internal int Index;
@@ -69,6 +79,7 @@ namespace ዡ
         private readonly List<Handler> handlers = new List<Handler>();
         private readonly Stack<int> blockStarts = new Stack<int>();
         private readonly Dictionary<int, string> localNames = new Dictionary<int, string>();
+        private readonly List<PendingLine> lines = new List<PendingLine>();
         private int scopeDepth;
 
         static CilWriter()
@@ -299,6 +310,22 @@ namespace ዡ
         }
 
         /// <summary>
+        /// Marks the source span of the instructions written next, for the symbol file. Without a
+        /// file, the method's document (MethodDef.SetDocument) is meant.
+        /// </summary>
+        public void Line(uint startLine, uint startColumn, uint endLine, uint endColumn, BranoMex.Prirara.PERWAPI.SourceFile file)
+        {
+            PendingLine line = new PendingLine();
+            line.Position = this.instructions.Count;
+            line.File = file;
+            line.StartLine = (int) startLine;
+            line.StartColumn = (int) startColumn;
+            line.EndLine = (int) endLine;
+            line.EndColumn = (int) endColumn;
+            this.lines.Add(line);
+        }
+
+        /// <summary>
         /// Names a local slot; the name goes to the symbol file.
         /// </summary>
         public void BindLocalName(string name, int index)
@@ -310,7 +337,7 @@ namespace ዡ
         /// Writes the instructions into the Cecil body of method. Labels marked at the end of the
         /// code point at a closing nop.
         /// </summary>
-        internal void WriteTo(MethodDefinition method, ModuleDefinition module)
+        internal void WriteTo(MethodDefinition method, ModuleDefinition module, Document document)
         {
             Mono.Cecil.Cil.MethodBody body = method.Body;
             body.Instructions.Clear();
@@ -400,6 +427,20 @@ namespace ዡ
             foreach (Instruction instruction in written)
             {
                 body.Instructions.Add(instruction);
+            }
+            foreach (PendingLine line in this.lines)
+            {
+                Document file = line.File != null ? line.File.Document : document;
+                if (file == null)
+                {
+                    continue;
+                }
+                SequencePoint point = new SequencePoint(at(line.Position), file);
+                point.StartLine = line.StartLine;
+                point.StartColumn = line.StartColumn;
+                point.EndLine = line.EndLine;
+                point.EndColumn = line.EndColumn;
+                method.DebugInformation.SequencePoints.Add(point);
             }
             foreach (KeyValuePair<int, string> name in this.localNames)
             {

@@ -47,6 +47,34 @@ namespace BranoMex.Prirara.PERWAPI
         Retargetable = 0x0100,
     }
 
+    /// <summary>
+    /// A source file named in the symbol file.
+    /// </summary>
+    public class SourceFile
+    {
+        internal readonly Document Document;
+
+        public SourceFile(string path)
+        {
+            this.Document = new Document(path);
+        }
+    }
+
+    /// <summary>
+    /// A namespace that source code uses (its identifier and the name it is shown under).
+    /// </summary>
+    public class Namespace
+    {
+        public readonly string Name;
+        public readonly string DisplayName;
+
+        public Namespace(string name, string displayName)
+        {
+            this.Name = name;
+            this.DisplayName = displayName;
+        }
+    }
+
     public class PEHeader
     {
         public int MinorRuntimeVersion = 5;
@@ -590,6 +618,8 @@ namespace BranoMex.Prirara.PERWAPI
         private ParameterTypeBuilder[] locals = new ParameterTypeBuilder[0];
         private CilWriter code;
         private bool completed;
+        private SourceFile document;
+        private readonly List<Namespace> namespaces = new List<Namespace>();
 
         internal MethodDef(PEFile file, ClassDefBuilder owner, MethodDefinition definition)
         {
@@ -717,6 +747,22 @@ namespace BranoMex.Prirara.PERWAPI
             return this.code;
         }
 
+        /// <summary>
+        /// The source file the method's lines belong to, unless a line names its own.
+        /// </summary>
+        public void SetDocument(SourceFile document)
+        {
+            this.document = document;
+        }
+
+        /// <summary>
+        /// Records a namespace the method's source uses, for the debugger's name lookup.
+        /// </summary>
+        public void AddMetaData(Namespace usedNamespace)
+        {
+            this.namespaces.Add(usedNamespace);
+        }
+
         public void SetMaxStack(int maxStack)
         {
             this.Definition.Body.MaxStackSize = maxStack;
@@ -752,8 +798,20 @@ namespace BranoMex.Prirara.PERWAPI
                 body.Variables.Add(new VariableDefinition((local.Flags & LocalFlags.Pinned) != 0 ? new PinnedType(type) : type));
             }
             body.InitLocals = body.Variables.Count > 0;
-            this.code.WriteTo(this.Definition, module);
+            this.code.WriteTo(this.Definition, module, this.document == null ? null : this.document.Document);
             body.OptimizeMacros();
+            if (this.namespaces.Count > 0 && body.Instructions.Count > 0)
+            {
+                ScopeDebugInformation scope = this.Definition.DebugInformation.Scope ?? new ScopeDebugInformation(body.Instructions[0], null);
+                this.Definition.DebugInformation.Scope = scope;
+                scope.Import = new ImportDebugInformation();
+                foreach (Namespace usedNamespace in this.namespaces)
+                {
+                    ImportTarget target = new ImportTarget(ImportTargetKind.ImportNamespace);
+                    target.Namespace = usedNamespace.Name;
+                    scope.Import.Targets.Add(target);
+                }
+            }
         }
 
         internal override MethodReference Resolve(ModuleDefinition module)

@@ -47,7 +47,7 @@ namespace Ӕ {
         }
         public void EmitTypeToken(Sym.IBuildInfo aInfo) {
             if (aInfo != null) {
-                Method.AddMetaData(AssemblyGenerator.GetMetaData(aInfo));
+                Method.AddMetaData(AssemblyGenerator.GetNamespace(aInfo));
             }
         }
 
