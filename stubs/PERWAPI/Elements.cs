@@ -197,6 +197,7 @@ namespace ዡ
     {
         public string Name;
         public TypeSignature Type;
+        internal ParameterTypeBuilder Source;
 
         public Param(string name, TypeSignature type)
         {
@@ -213,20 +214,56 @@ namespace ዡ
     }
 
     /// <summary>
-    /// A local variable slot of a method body. Its type may be set up to the time the file is
-    /// written.
+    /// A parameter or local variable slot of a method. Its type may be set up to the time the
+    /// method is completed; as a parameter it takes custom attributes and marshalling info, which
+    /// are written with it.
     /// </summary>
-    public class ParameterTypeBuilder
+    public class ParameterTypeBuilder : BranoMex.Prirara.PERWAPI.MetaDataElement
     {
         public LocalFlags Flags;
         public string Name;
         public TypeSignature Type;
+        private BranoMex.Prirara.PERWAPI.SafeArrayMarshalSpec marshal;
+        private readonly List<KeyValuePair<AttributeConstructorRef, byte[]>> attributes = new List<KeyValuePair<AttributeConstructorRef, byte[]>>();
+        private ParameterDefinition definition;
 
         public ParameterTypeBuilder(LocalFlags flags, string name, TypeSignature type)
         {
             this.Flags = flags;
             this.Name = name;
             this.Type = type;
+        }
+
+        public void SetMarshalInfo(BranoMex.Prirara.PERWAPI.SafeArrayMarshalSpec spec)
+        {
+            this.marshal = spec;
+        }
+
+        public override void AddCustomAttribute(AttributeConstructorRef constructor, byte[] blob)
+        {
+            this.attributes.Add(new KeyValuePair<AttributeConstructorRef, byte[]>(constructor, blob));
+        }
+
+        public override uint GetToken()
+        {
+            return this.definition == null ? 0 : this.definition.MetadataToken.ToUInt32();
+        }
+
+        /// <summary>
+        /// Writes the marshalling info and attributes into the parameter made for this slot.
+        /// </summary>
+        internal void WriteTo(ParameterDefinition parameter, ModuleDefinition module)
+        {
+            this.definition = parameter;
+            if (this.marshal != null)
+            {
+                parameter.MarshalInfo = this.marshal.ToMarshalInfo(module);
+                parameter.Attributes |= ParameterAttributes.HasFieldMarshal;
+            }
+            foreach (KeyValuePair<AttributeConstructorRef, byte[]> attribute in this.attributes)
+            {
+                parameter.CustomAttributes.Add(new CustomAttribute(attribute.Key.Resolve(module), attribute.Value));
+            }
         }
     }
 
@@ -277,7 +314,7 @@ namespace BranoMex.Prirara.PERWAPI
         /// <summary>
         /// blob is the attribute's value blob (ECMA-335 II.23.3), prolog included.
         /// </summary>
-        public void AddCustomAttribute(ዡ.AttributeConstructorRef constructor, byte[] blob)
+        public virtual void AddCustomAttribute(ዡ.AttributeConstructorRef constructor, byte[] blob)
         {
             if (this.AttributeOwner == null)
             {

@@ -535,6 +535,7 @@ namespace BranoMex.Prirara.PERWAPI
             for (int i = 0; i < parameters.Length; i++)
             {
                 list[i] = new Param(parameters[i].Name, parameters[i].Type);
+                list[i].Source = parameters[i];
             }
             result.SetParams(list, true);
             return result;
@@ -578,6 +579,12 @@ namespace BranoMex.Prirara.PERWAPI
         public void AddFieldFlags(FieldDefFlags flags)
         {
             this.Definition.Attributes |= (FieldAttributes) flags;
+        }
+
+        public void SetMarshalInfo(SafeArrayMarshalSpec spec)
+        {
+            this.Definition.MarshalInfo = spec.ToMarshalInfo(this.Definition.Module);
+            this.Definition.Attributes |= FieldAttributes.HasFieldMarshal;
         }
 
         public void SetFieldFlags(FieldDefFlags flags)
@@ -784,7 +791,12 @@ namespace BranoMex.Prirara.PERWAPI
             this.Definition.Parameters.Clear();
             foreach (Param parameter in this.parameters)
             {
-                this.Definition.Parameters.Add(new ParameterDefinition(parameter.Name, ParameterAttributes.None, parameter.Type.Resolve(module)));
+                ParameterDefinition definition = new ParameterDefinition(parameter.Name, ParameterAttributes.None, parameter.Type.Resolve(module));
+                this.Definition.Parameters.Add(definition);
+                if (parameter.Source != null)
+                {
+                    parameter.Source.WriteTo(definition, module);
+                }
             }
             if (this.code == null)
             {

@@ -940,7 +940,7 @@ namespace Ӕ
                                     named = attribute.NamedArguments.Find("ARRAYSUBTYPE");
                                     if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xcb)))
                                     {
-                                        marshalSpec.ArraySubType = (NativeSubType) ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.ArraySubType = (VariantKind) ((ConstantExpression) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("MARSHALCOOKIE");
                                     if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 13)))
@@ -965,7 +965,7 @@ namespace Ӕ
                                     named = attribute.NamedArguments.Find("SAFEARRAYSUBTYPE");
                                     if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xcb)))
                                     {
-                                        marshalSpec.SafeArraySubType = (SafeArrayType) ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.SafeArraySubType = (NativeTypeKind) ((ConstantExpression) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SAFEARRAYUSERDEFINEDSUBTYPE");
                                     if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xc9)))
