@@ -133,6 +133,16 @@ namespace ዡ
             return this.Definition;
         }
 
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
+        }
+
         public override uint GetToken()
         {
             return this.Definition.MetadataToken.ToUInt32();
@@ -163,6 +173,16 @@ namespace ዡ
             return this.Definition;
         }
 
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
+        }
+
         public override uint GetToken()
         {
             return this.Definition.MetadataToken.ToUInt32();
@@ -177,6 +197,7 @@ namespace ዡ
     {
         public string Name;
         public TypeSignature Type;
+        internal ParameterTypeBuilder Source;
 
         public Param(string name, TypeSignature type)
         {
@@ -193,20 +214,56 @@ namespace ዡ
     }
 
     /// <summary>
-    /// A local variable slot of a method body. Its type may be set up to the time the file is
-    /// written.
+    /// A parameter or local variable slot of a method. Its type may be set up to the time the
+    /// method is completed; as a parameter it takes custom attributes and marshalling info, which
+    /// are written with it.
     /// </summary>
-    public class ParameterTypeBuilder
+    public class ParameterTypeBuilder : BranoMex.Prirara.PERWAPI.MetaDataElement
     {
         public LocalFlags Flags;
         public string Name;
         public TypeSignature Type;
+        private BranoMex.Prirara.PERWAPI.SafeArrayMarshalSpec marshal;
+        private readonly List<KeyValuePair<AttributeConstructorRef, byte[]>> attributes = new List<KeyValuePair<AttributeConstructorRef, byte[]>>();
+        private ParameterDefinition definition;
 
         public ParameterTypeBuilder(LocalFlags flags, string name, TypeSignature type)
         {
             this.Flags = flags;
             this.Name = name;
             this.Type = type;
+        }
+
+        public void SetMarshalInfo(BranoMex.Prirara.PERWAPI.SafeArrayMarshalSpec spec)
+        {
+            this.marshal = spec;
+        }
+
+        public override void AddCustomAttribute(AttributeConstructorRef constructor, byte[] blob)
+        {
+            this.attributes.Add(new KeyValuePair<AttributeConstructorRef, byte[]>(constructor, blob));
+        }
+
+        public override uint GetToken()
+        {
+            return this.definition == null ? 0 : this.definition.MetadataToken.ToUInt32();
+        }
+
+        /// <summary>
+        /// Writes the marshalling info and attributes into the parameter made for this slot.
+        /// </summary>
+        internal void WriteTo(ParameterDefinition parameter, ModuleDefinition module)
+        {
+            this.definition = parameter;
+            if (this.marshal != null)
+            {
+                parameter.MarshalInfo = this.marshal.ToMarshalInfo(module);
+                parameter.Attributes |= ParameterAttributes.HasFieldMarshal;
+            }
+            foreach (KeyValuePair<AttributeConstructorRef, byte[]> attribute in this.attributes)
+            {
+                parameter.CustomAttributes.Add(new CustomAttribute(attribute.Key.Resolve(module), attribute.Value));
+            }
         }
     }
 
@@ -232,60 +289,47 @@ namespace ዡ
             return this.Parameter;
         }
     }
-
-    /// <summary>
-    /// ECMA-335 method attributes (II.23.1.10).
-    /// </summary>
-    [Flags]
-    public enum FlagsMethodAttr
-    {
-        Default = 0x0000,
-        Private = 0x0001,
-        FamANDAssem = 0x0002,
-        Assembly = 0x0003,
-        Family = 0x0004,
-        FamORAssem = 0x0005,
-        Public = 0x0006,
-        Static = 0x0010,
-        Final = 0x0020,
-        Virtual = 0x0040,
-        HideBySig = 0x0080,
-        NewSlot = 0x0100,
-        Abstract = 0x0400,
-        SpecialName = 0x0800,
-        PInvokeImpl = 0x2000,
-        RTSpecialName = 0x1000,
-        RequireSecObject = 0x8000,
-    }
-
-    /// <summary>
-    /// ECMA-335 method implementation attributes (II.23.1.11).
-    /// </summary>
-    [Flags]
-    public enum FlagsImplAttr
-    {
-        IL = 0x0000,
-        Native = 0x0001,
-        OPTIL = 0x0002,
-        Runtime = 0x0003,
-        CodeTypeMask = 0x0003,
-        Unmanaged = 0x0004,
-        NoInlining = 0x0008,
-        ForwardRef = 0x0010,
-        Synchronized = 0x0020,
-        PreserveSig = 0x0080,
-        InternalCall = 0x1000,
-    }
 }
 
 namespace BranoMex.Prirara.PERWAPI
 {
     /// <summary>
-    /// Base of everything that gets a metadata token in the written file.
+    /// Base of everything that gets a metadata token in the written file. Elements that are
+    /// definitions of this file take custom attributes.
     /// </summary>
     public abstract class MetaDataElement
     {
         public abstract uint GetToken();
+
+        internal virtual ICustomAttributeProvider AttributeOwner
+        {
+            get { return null; }
+        }
+
+        internal virtual ModuleDefinition OwnerModule
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// blob is the attribute's value blob (ECMA-335 II.23.3), prolog included.
+        /// </summary>
+        public virtual void AddCustomAttribute(ዡ.AttributeConstructorRef constructor, byte[] blob)
+        {
+            if (this.AttributeOwner == null)
+            {
+                throw new NotSupportedException("Custom attributes go on definitions of the file being written.");
+            }
+            this.AttributeOwner.CustomAttributes.Add(new CustomAttribute(constructor.Resolve(this.OwnerModule), blob));
+        }
+
+        /// <summary>
+        /// Attaches a permission set (its serialized blob) with its security action.
+        /// </summary>
+        internal static void AddSecurity(ISecurityDeclarationProvider owner, ዡ.ConstantKind action, byte[] blob)
+        {
+            owner.SecurityDeclarations.Add(new SecurityDeclaration((SecurityAction) action, blob));
+        }
     }
 
     /// <summary>

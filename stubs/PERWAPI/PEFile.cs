@@ -1,7 +1,8 @@
 // Stand-in for the file, assembly, class and method builders of BranoMex.Prirara.PERWAPI, the
 // PE-writer library 010's output side is written against (outside code no registry serves).
 // Compiled into 010_part, because the library's members take enums 010 declares itself
-// (ዡ.StringKind, ዡ.MethodImplFlags in _/MetadataEnums.cs). Only the members 010 calls. The image
+// (ዡ.StringKind, the ECMA attribute enums TypeDefFlags, MethodDefFlags, FieldDefFlags, MethodImplFlags
+// in _/MetadataEnums.cs). Only the members 010 calls. The image
 // is built and written by Mono.Cecil.
 using System;
 using System.Collections.Generic;
@@ -47,65 +48,31 @@ namespace BranoMex.Prirara.PERWAPI
     }
 
     /// <summary>
-    /// Type attributes (ECMA-335 II.23.1.15). StaticClass is the abstract sealed class a static
-    /// holder is written as.
+    /// A source file named in the symbol file.
     /// </summary>
-    [Flags]
-    public enum TypeFlags
+    public class SourceFile
     {
-        NotPublic = 0x00000000,
-        Public = 0x00000001,
-        NestedPublic = 0x00000002,
-        NestedPrivate = 0x00000003,
-        NestedFamily = 0x00000004,
-        NestedAssembly = 0x00000005,
-        NestedFamANDAssem = 0x00000006,
-        NestedFamORAssem = 0x00000007,
-        SequentialLayout = 0x00000008,
-        ExplicitLayout = 0x00000010,
-        Interface = 0x00000020,
-        Abstract = 0x00000080,
-        Sealed = 0x00000100,
-        StaticClass = Abstract | Sealed,
-        SpecialName = 0x00000400,
-        Import = 0x00001000,
-        Serializable = 0x00002000,
-        BeforeFieldInit = 0x00100000,
+        internal readonly Document Document;
+
+        public SourceFile(string path)
+        {
+            this.Document = new Document(path);
+        }
     }
 
     /// <summary>
-    /// Method attributes (ECMA-335 II.23.1.10), as builders take them.
+    /// A namespace that source code uses (its identifier and the name it is shown under).
     /// </summary>
-    [Flags]
-    public enum MethodFlags
+    public class Namespace
     {
-        Private = 0x0001,
-        Assembly = 0x0003,
-        Public = 0x0006,
-        Static = 0x0010,
-        Final = 0x0020,
-        Virtual = 0x0040,
-        HideBySig = 0x0080,
-        NewSlot = 0x0100,
-        Abstract = 0x0400,
-        SpecialName = 0x0800,
-        RTSpecialName = 0x1000,
-    }
+        public readonly string Name;
+        public readonly string DisplayName;
 
-    /// <summary>
-    /// Field attributes (ECMA-335 II.23.1.5).
-    /// </summary>
-    [Flags]
-    public enum FieldFlags
-    {
-        Private = 0x0001,
-        Assembly = 0x0003,
-        Public = 0x0006,
-        Static = 0x0010,
-        InitOnly = 0x0020,
-        Literal = 0x0040,
-        NotSerialized = 0x0080,
-        HasFieldRVA = 0x0100,
+        public Namespace(string name, string displayName)
+        {
+            this.Name = name;
+            this.DisplayName = displayName;
+        }
     }
 
     public class PEHeader
@@ -215,19 +182,19 @@ namespace BranoMex.Prirara.PERWAPI
             return new AssemblyRefBuilder(reference);
         }
 
-        public ModuleRef AddModuleRef(string name)
+        public ModuleReference AddModuleRef(string name)
         {
-            ModuleReference reference = new ModuleReference(name);
+            Mono.Cecil.ModuleReference reference = new Mono.Cecil.ModuleReference(name);
             this.Module.ModuleReferences.Add(reference);
-            return new ModuleRef(reference);
+            return new ModuleReference(reference);
         }
 
-        public ClassDefBuilder AddClass(TypeFlags flags, string nameSpace, string name)
+        public ClassDefBuilder AddClass(TypeDefFlags flags, string nameSpace, string name)
         {
             return this.AddClass(flags, nameSpace, name, null);
         }
 
-        public ClassDefBuilder AddClass(TypeFlags flags, string nameSpace, string name, MetaDataItem superType)
+        public ClassDefBuilder AddClass(TypeDefFlags flags, string nameSpace, string name, MetaDataItem superType)
         {
             TypeDefinition definition = new TypeDefinition(nameSpace, name, (TypeAttributes) flags);
             if (superType != null)
@@ -308,7 +275,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class AssemblyBuilder
+    public class AssemblyBuilder : MetaDataElement
     {
         private readonly PEFile file;
         internal readonly AssemblyDefinition Definition;
@@ -327,6 +294,26 @@ namespace BranoMex.Prirara.PERWAPI
         public string GetName()
         {
             return this.Definition.Name.Name;
+        }
+
+        public override uint GetToken()
+        {
+            return this.Definition.MetadataToken.ToUInt32();
+        }
+
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.MainModule; }
+        }
+
+        public void AddSecurity(ConstantKind action, byte[] blob)
+        {
+            MetaDataElement.AddSecurity(this.Definition, action, blob);
         }
 
         public void AddAssemblyFlags(AssemblyAttributeFlags flags)
@@ -397,11 +384,14 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class ModuleRef
+    /// <summary>
+    /// A module (native DLL) that P/Invoke methods import from.
+    /// </summary>
+    public class ModuleReference
     {
-        internal readonly ModuleReference Reference;
+        internal readonly Mono.Cecil.ModuleReference Reference;
 
-        internal ModuleRef(ModuleReference reference)
+        internal ModuleReference(Mono.Cecil.ModuleReference reference)
         {
             this.Reference = reference;
         }
@@ -464,7 +454,13 @@ namespace BranoMex.Prirara.PERWAPI
     /// </summary>
     public class ClassDefBuilder : ClassDef
     {
+        /// <summary>
+        /// The type attribute bit for declarative security (ECMA-335 II.23.1.15).
+        /// </summary>
+        public const int HasSecurity = 0x40000;
+
         private readonly PEFile file;
+        private readonly Dictionary<string, ClassDefBuilder> nested = new Dictionary<string, ClassDefBuilder>();
 
         internal ClassDefBuilder(PEFile file, TypeDefinition definition)
             : base(definition)
@@ -472,7 +468,7 @@ namespace BranoMex.Prirara.PERWAPI
             this.file = file;
         }
 
-        public ClassDefBuilder AddNestedClass(TypeFlags flags, string name, MetaDataItem superType)
+        public ClassDefBuilder AddNestedClass(TypeDefFlags flags, string name, MetaDataItem superType)
         {
             TypeDefinition definition = new TypeDefinition("", name, (TypeAttributes) flags);
             if (superType != null)
@@ -480,19 +476,36 @@ namespace BranoMex.Prirara.PERWAPI
                 definition.BaseType = superType.Resolve(this.file.Module);
             }
             this.Definition.NestedTypes.Add(definition);
-            return new ClassDefBuilder(this.file, definition);
+            ClassDefBuilder result = new ClassDefBuilder(this.file, definition);
+            this.nested[name] = result;
+            return result;
         }
 
         public ClassDefBuilder GetNestedClass(string name)
         {
-            foreach (TypeDefinition nested in this.Definition.NestedTypes)
-            {
-                if (nested.Name == name)
-                {
-                    return new ClassDefBuilder(this.file, nested);
-                }
-            }
-            return null;
+            ClassDefBuilder result;
+            this.nested.TryGetValue(name, out result);
+            return result;
+        }
+
+        public void AddSecurity(ConstantKind action, byte[] blob)
+        {
+            MetaDataElement.AddSecurity(this.Definition, action, blob);
+        }
+
+        public TypeDefFlags GetFlags()
+        {
+            return (TypeDefFlags) this.Definition.Attributes;
+        }
+
+        public void SetFlags(TypeDefFlags flags)
+        {
+            this.Definition.Attributes = (TypeAttributes) flags;
+        }
+
+        public void AddFlags(TypeDefFlags flags)
+        {
+            this.Definition.Attributes |= (TypeAttributes) flags;
         }
 
         public void MakeValueClass()
@@ -507,7 +520,7 @@ namespace BranoMex.Prirara.PERWAPI
             this.Definition.ClassSize = size;
         }
 
-        public MethodDef AddMethod(MethodFlags flags, MethodImplFlags implFlags, string name, TypeSignature returnType, ParameterTypeBuilder[] parameters, bool isVarArg)
+        public MethodDef AddMethod(MethodDefFlags flags, MethodImplFlags implFlags, string name, TypeSignature returnType, ParameterTypeBuilder[] parameters, bool isVarArg)
         {
             MethodDefinition definition = new MethodDefinition(name, (MethodAttributes) flags, this.file.Module.TypeSystem.Void);
             definition.ImplAttributes = (MethodImplAttributes) implFlags;
@@ -522,6 +535,7 @@ namespace BranoMex.Prirara.PERWAPI
             for (int i = 0; i < parameters.Length; i++)
             {
                 list[i] = new Param(parameters[i].Name, parameters[i].Type);
+                list[i].Source = parameters[i];
             }
             result.SetParams(list, true);
             return result;
@@ -532,13 +546,26 @@ namespace BranoMex.Prirara.PERWAPI
             return this.AddField(0, name, type);
         }
 
-        public FieldDefBuilder AddField(FieldFlags flags, string name, TypeSignature type)
+        public FieldDefBuilder AddField(FieldDefFlags flags, string name, TypeSignature type)
         {
             FieldDefinition definition = new FieldDefinition(name, (FieldAttributes) flags, type.Resolve(this.file.Module));
             this.Definition.Fields.Add(definition);
             FieldDefBuilder result = new FieldDefBuilder(definition);
             this.Fields.Add(result);
             return result;
+        }
+    }
+
+    /// <summary>
+    /// Initial data of a field, as bytes.
+    /// </summary>
+    public class ByteArrayInitializer
+    {
+        internal readonly byte[] Data;
+
+        public ByteArrayInitializer(byte[] data)
+        {
+            this.Data = data;
         }
     }
 
@@ -549,9 +576,28 @@ namespace BranoMex.Prirara.PERWAPI
         {
         }
 
-        public void AddFieldFlags(FieldFlags flags)
+        public void AddFieldFlags(FieldDefFlags flags)
         {
             this.Definition.Attributes |= (FieldAttributes) flags;
+        }
+
+        public void SetMarshalInfo(SafeArrayMarshalSpec spec)
+        {
+            this.Definition.MarshalInfo = spec.ToMarshalInfo(this.Definition.Module);
+            this.Definition.Attributes |= FieldAttributes.HasFieldMarshal;
+        }
+
+        public void SetFieldFlags(FieldDefFlags flags)
+        {
+            this.Definition.Attributes = (FieldAttributes) flags;
+        }
+
+        /// <summary>
+        /// The field's initial data, stored in the image at the field's RVA.
+        /// </summary>
+        public void AddDataValue(ByteArrayInitializer value)
+        {
+            this.Definition.InitialValue = value.Data;
         }
 
         public void SetOffset(uint offset)
@@ -566,6 +612,11 @@ namespace BranoMex.Prirara.PERWAPI
     /// </summary>
     public class MethodDef : AttributeConstructorRef
     {
+        /// <summary>
+        /// The method attribute bit for declarative security (ECMA-335 II.23.1.10).
+        /// </summary>
+        public const int HasSecurity = 0x4000;
+
         private readonly PEFile file;
         private readonly ClassDefBuilder owner;
         internal readonly MethodDefinition Definition;
@@ -574,6 +625,8 @@ namespace BranoMex.Prirara.PERWAPI
         private ParameterTypeBuilder[] locals = new ParameterTypeBuilder[0];
         private CilWriter code;
         private bool completed;
+        private SourceFile document;
+        private readonly List<Namespace> namespaces = new List<Namespace>();
 
         internal MethodDef(PEFile file, ClassDefBuilder owner, MethodDefinition definition)
         {
@@ -599,24 +652,48 @@ namespace BranoMex.Prirara.PERWAPI
             return this.owner;
         }
 
-        public FlagsMethodAttr GetAttributes()
+        public MethodDefFlags GetAttributes()
         {
-            return (FlagsMethodAttr) this.Definition.Attributes;
+            return (MethodDefFlags) this.Definition.Attributes;
         }
 
-        public void SetAttributes(FlagsMethodAttr attributes)
+        public void SetAttributes(MethodDefFlags attributes)
         {
             this.Definition.Attributes = (MethodAttributes) attributes;
         }
 
-        public FlagsImplAttr GetImplAttributes()
+        public void AddSecurity(ConstantKind action, byte[] blob)
         {
-            return (FlagsImplAttr) this.Definition.ImplAttributes;
+            MetaDataElement.AddSecurity(this.Definition, action, blob);
         }
 
-        public void SetImplAttributes(FlagsImplAttr attributes)
+        /// <summary>
+        /// Makes the method a P/Invoke import of entryPoint from module.
+        /// </summary>
+        public void AddPInvokeInfo(ModuleReference module, string entryPoint, ImportFlags flags)
         {
-            this.Definition.ImplAttributes = (MethodImplAttributes) attributes;
+            this.Definition.IsPInvokeImpl = true;
+            this.Definition.PInvokeInfo = new PInvokeInfo((PInvokeAttributes) flags, entryPoint, module.Reference);
+        }
+
+        public void AddMethodFlags(MethodDefFlags flags)
+        {
+            this.Definition.Attributes |= (MethodAttributes) flags;
+        }
+
+        public MethodImplFlags GetImplFlags()
+        {
+            return (MethodImplFlags) this.Definition.ImplAttributes;
+        }
+
+        public void SetImplFlags(MethodImplFlags flags)
+        {
+            this.Definition.ImplAttributes = (MethodImplAttributes) flags;
+        }
+
+        public void AddImplFlags(MethodImplFlags flags)
+        {
+            this.Definition.ImplAttributes |= (MethodImplAttributes) flags;
         }
 
         public GenericParam AddGenericParam(string name)
@@ -677,6 +754,22 @@ namespace BranoMex.Prirara.PERWAPI
             return this.code;
         }
 
+        /// <summary>
+        /// The source file the method's lines belong to, unless a line names its own.
+        /// </summary>
+        public void SetDocument(SourceFile document)
+        {
+            this.document = document;
+        }
+
+        /// <summary>
+        /// Records a namespace the method's source uses, for the debugger's name lookup.
+        /// </summary>
+        public void AddMetaData(Namespace usedNamespace)
+        {
+            this.namespaces.Add(usedNamespace);
+        }
+
         public void SetMaxStack(int maxStack)
         {
             this.Definition.Body.MaxStackSize = maxStack;
@@ -698,7 +791,12 @@ namespace BranoMex.Prirara.PERWAPI
             this.Definition.Parameters.Clear();
             foreach (Param parameter in this.parameters)
             {
-                this.Definition.Parameters.Add(new ParameterDefinition(parameter.Name, ParameterAttributes.None, parameter.Type.Resolve(module)));
+                ParameterDefinition definition = new ParameterDefinition(parameter.Name, ParameterAttributes.None, parameter.Type.Resolve(module));
+                this.Definition.Parameters.Add(definition);
+                if (parameter.Source != null)
+                {
+                    parameter.Source.WriteTo(definition, module);
+                }
             }
             if (this.code == null)
             {
@@ -712,8 +810,20 @@ namespace BranoMex.Prirara.PERWAPI
                 body.Variables.Add(new VariableDefinition((local.Flags & LocalFlags.Pinned) != 0 ? new PinnedType(type) : type));
             }
             body.InitLocals = body.Variables.Count > 0;
-            this.code.WriteTo(this.Definition, module);
+            this.code.WriteTo(this.Definition, module, this.document == null ? null : this.document.Document);
             body.OptimizeMacros();
+            if (this.namespaces.Count > 0 && body.Instructions.Count > 0)
+            {
+                ScopeDebugInformation scope = this.Definition.DebugInformation.Scope ?? new ScopeDebugInformation(body.Instructions[0], null);
+                this.Definition.DebugInformation.Scope = scope;
+                scope.Import = new ImportDebugInformation();
+                foreach (Namespace usedNamespace in this.namespaces)
+                {
+                    ImportTarget target = new ImportTarget(ImportTargetKind.ImportNamespace);
+                    target.Namespace = usedNamespace.Name;
+                    scope.Import.Targets.Add(target);
+                }
+            }
         }
 
         internal override MethodReference Resolve(ModuleDefinition module)
@@ -724,6 +834,16 @@ namespace BranoMex.Prirara.PERWAPI
         public override uint GetToken()
         {
             return this.Definition.MetadataToken.ToUInt32();
+        }
+
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
         }
 
         /// <summary>
