@@ -28,8 +28,9 @@ namespace BranoMex.Prirara.TokenWrapper
           case TokenKind.Identifier:
             return TokenType.Identifier;
           case TokenKind.Comment:
-          case TokenKind.DocComment:
             return TokenType.Comment;
+          case TokenKind.DocComment:
+            return TokenType.DocComment;
           case TokenKind.Directive:
             return TokenType.Directive;
           case TokenKind.StringLiteral:
@@ -37,12 +38,15 @@ namespace BranoMex.Prirara.TokenWrapper
             return TokenType.String;
           case TokenKind.Number:
             return TokenType.Number;
-          case TokenKind.Invalid:
-          case TokenKind.EndOfFile:
           case TokenKind.Whitespace:
           case TokenKind.NewLine:
+            return TokenType.Whitespace;
+          case TokenKind.Invalid:
+          case TokenKind.EndOfFile:
             return TokenType.Text;
         }
+        if (Kind >= TokenKind.Assign && Kind <= TokenKind.MinusAssign && Kind != TokenKind.Dot && Kind != TokenKind.DotDot)
+          return TokenType.Operator;
         return Kind >= TokenKind.And ? TokenType.Keyword : TokenType.Symbol;
       }
     }

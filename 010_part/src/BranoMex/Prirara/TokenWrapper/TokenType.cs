@@ -16,10 +16,13 @@ namespace BranoMex.Prirara.TokenWrapper
     Text,
     Keyword,
     Comment,
+    DocComment,
     Identifier,
     String,
     Number,
+    Operator,
     Symbol,
-    Directive
+    Directive,
+    Whitespace
   }
 }
