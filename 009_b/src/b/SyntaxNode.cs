@@ -9,6 +9,7 @@ using BranoMex.Prirara.Compiler.Properties;
 namespace b
 {
     using TokenKind = Tokens.TokenKind;
+    using TokenCategory = Tokens.TokenCategory;
 
     public abstract class SyntaxNode : IEnumerable
     {

@@ -588,7 +588,7 @@ namespace b {
           if ((columnKinds == null)) {
               Token last = Last;
               while (((last != null) 
-                          && (last.Context.Category == Lexer.TokenCategory.None)))
+                          && (last.Context.Category == Tokens.TokenCategory.None)))
                   last = last.Previous();
               // A line with no tokens, or with only None-category tokens, yields an empty array
               // rather than null.
@@ -601,7 +601,7 @@ namespace b {
                   columnKinds = new uint[(last.EndColumn + 1)];
                   for (int index = 0; index < tokens.Count; index++) {
                       Token token = this[index];
-                      if ((token.Context.Category != Lexer.TokenCategory.None)) {
+                      if ((token.Context.Category != Tokens.TokenCategory.None)) {
                           // Only columns from StartColumn up to but not including EndColumn are
                           // filled, so the EndColumn cell itself stays 0 even though the array is
                           // sized to hold it.

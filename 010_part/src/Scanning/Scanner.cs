@@ -166,7 +166,30 @@ namespace Scanning
       { "UNSAFE", TokenKind.Unsafe },
       { "USING", TokenKind.Using },
       { "WHERE", TokenKind.Where },
-      { "YIELD", TokenKind.Yield }
+      { "YIELD", TokenKind.Yield },
+      { "ADD", TokenKind.Add },
+      { "REMOVE", TokenKind.Remove },
+      { "READ", TokenKind.Read },
+      { "WRITE", TokenKind.Write },
+      { "DEFAULT", TokenKind.Default },
+      { "DESTRUCTOR", TokenKind.Destructor },
+      { "FINAL", TokenKind.Final },
+      { "IMPLEMENTS", TokenKind.Implements },
+      { "IMPLIES", TokenKind.Implies },
+      { "LET", TokenKind.Let },
+      { "LOCKED", TokenKind.Locked },
+      { "OLD", TokenKind.Old },
+      { "OVERRIDE", TokenKind.Override },
+      { "REINTRODUCE", TokenKind.Reintroduce },
+      { "VIRTUAL", TokenKind.Virtual },
+      { "STRICT", TokenKind.Strict },
+      { "STDCALL", TokenKind.Stdcall },
+      { "CDECL", TokenKind.Cdecl },
+      { "SAFECALL", TokenKind.Safecall },
+      { "SIZEOF", TokenKind.SizeOf },
+      { "EQUALS", TokenKind.EqualsKeyword },
+      { "OBJECT", TokenKind.Object },
+      { "STRING", TokenKind.String }
     };
 
     private string source = "";

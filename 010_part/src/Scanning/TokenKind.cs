@@ -71,6 +71,15 @@ namespace Tokens
     PlusAssign,
     /// <summary>-=</summary>
     MinusAssign,
+    /// <summary>&lt; opening a generic argument list (the code model's parser tells it from LessThan)</summary>
+    OpenGeneric,
+    // literal and token forms the code model (009) tells apart; the scanner returns Number,
+    // CharLiteral, Identifier and Directive for them
+    HexLiteral,
+    RealLiteral,
+    CharCode,
+    EscapedIdentifier,
+    ExternalSourceDirective,
     // reserved words
     And,
     Array,
@@ -199,6 +208,87 @@ namespace Tokens
     Unsafe,
     Using,
     Where,
-    Yield
+    Yield,
+    // further soft keywords the code model's parser reads
+    Add,
+    Remove,
+    Read,
+    Write,
+    Default,
+    Destructor,
+    Final,
+    Implements,
+    Implies,
+    Let,
+    Locked,
+    Old,
+    Override,
+    Reintroduce,
+    Virtual,
+    Strict,
+    Stdcall,
+    Cdecl,
+    Safecall,
+    SizeOf,
+    EqualsKeyword,
+    Object,
+    String,
+    // words the code model's parser asks for by their role; the scanner returns Identifier
+    Create,
+    GenericKeyword,
+    IntegerKeyword,
+    WordKeyword,
+    ByteKeyword,
+    ContextKeyword,
+    AccessHint,
+
+    // the code model's (009) names for the kinds above
+    None = Invalid,
+    LineBreak = NewLine,
+    LineComment = Comment,
+    CommentLine = Comment,
+    CommentBlock = Comment,
+    OpenParenthesis = OpenParen,
+    OpenRound = OpenParen,
+    CloseParenthesis = CloseParen,
+    CloseRound = CloseParen,
+    OpenSquare = OpenBracket,
+    Less = LessThan,
+    Greater = GreaterThan,
+    AddAssign = PlusAssign,
+    SubtractAssign = MinusAssign,
+    IntegerLiteral = Number,
+    FloatLiteral = RealLiteral,
+    CharCodeLiteral = CharCode,
+    KeywordNil = Nil,
+    KeywordTrue = True,
+    KeywordFalse = False,
+    TypeOf = Typeof,
+    Equals = EqualsKeyword
+  }
+
+  /// <summary>
+  /// The groups a code-model parser sorts tokens into (TokenItem.Category): None holds what
+  /// carries no code (whitespace, line breaks, comments, directives). The ValueN names are the
+  /// code model's.
+  /// </summary>
+  public enum TokenCategory
+  {
+    None,
+    Keyword,
+    Parenthesis,
+    Identifier,
+    String,
+    Operator,
+    Number,
+    Bracket,
+    Value0 = None,
+    Value1 = Keyword,
+    Value2 = Parenthesis,
+    Value3 = Identifier,
+    Value4 = String,
+    Value5 = Operator,
+    Value6 = Number,
+    Value7 = Bracket
   }
 }

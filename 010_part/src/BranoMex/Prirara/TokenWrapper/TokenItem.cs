@@ -26,17 +26,22 @@ namespace BranoMex.Prirara.TokenWrapper
         switch (Kind)
         {
           case TokenKind.Identifier:
+          case TokenKind.EscapedIdentifier:
             return TokenType.Identifier;
           case TokenKind.Comment:
             return TokenType.Comment;
           case TokenKind.DocComment:
             return TokenType.DocComment;
           case TokenKind.Directive:
+          case TokenKind.ExternalSourceDirective:
             return TokenType.Directive;
           case TokenKind.StringLiteral:
           case TokenKind.CharLiteral:
+          case TokenKind.CharCode:
             return TokenType.String;
           case TokenKind.Number:
+          case TokenKind.HexLiteral:
+          case TokenKind.RealLiteral:
             return TokenType.Number;
           case TokenKind.Whitespace:
           case TokenKind.NewLine:
@@ -45,10 +50,69 @@ namespace BranoMex.Prirara.TokenWrapper
           case TokenKind.EndOfFile:
             return TokenType.Text;
         }
-        if (Kind >= TokenKind.Assign && Kind <= TokenKind.MinusAssign && Kind != TokenKind.Dot && Kind != TokenKind.DotDot)
+        if (Kind >= TokenKind.Assign && Kind <= TokenKind.OpenGeneric && Kind != TokenKind.Dot && Kind != TokenKind.DotDot)
           return TokenType.Operator;
         return Kind >= TokenKind.And ? TokenType.Keyword : TokenType.Symbol;
       }
+    }
+
+    /// <summary>
+    /// The group a code-model parser sorts the token into: parentheses and brackets open or close
+    /// a list, the other symbols are operators.
+    /// </summary>
+    public TokenCategory Category
+    {
+      get
+      {
+        switch (Kind)
+        {
+          case TokenKind.OpenParen:
+          case TokenKind.CloseParen:
+            return TokenCategory.Parenthesis;
+          case TokenKind.OpenBracket:
+          case TokenKind.CloseBracket:
+            return TokenCategory.Bracket;
+        }
+        switch (Type)
+        {
+          case TokenType.Keyword:
+            return TokenCategory.Keyword;
+          case TokenType.Identifier:
+            return TokenCategory.Identifier;
+          case TokenType.String:
+            return TokenCategory.String;
+          case TokenType.Number:
+            return TokenCategory.Number;
+          case TokenType.Operator:
+          case TokenType.Symbol:
+            return TokenCategory.Operator;
+        }
+        return TokenCategory.None;
+      }
+    }
+
+    /// <summary>
+    /// Copies position, text and kind into another token (a subclass such as a directive token
+    /// takes them over this way).
+    /// </summary>
+    public void AssignTo(TokenItem target)
+    {
+      target.StartLine = StartLine;
+      target.StartColumn = StartColumn;
+      target.EndLine = EndLine;
+      target.EndColumn = EndColumn;
+      target.Text = Text;
+      target.Kind = Kind;
+    }
+
+    /// <summary>
+    /// A copy of the token; subclasses that hold more return their own kind.
+    /// </summary>
+    public virtual TokenItem Clone()
+    {
+      TokenItem result = new TokenItem();
+      AssignTo(result);
+      return result;
     }
   }
 

@@ -11,11 +11,6 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString("AttributeNotAllowed", resourceCulture);
             }
         }
-        public static string FormatInvalidConstant {
-            get {
-                return ResourceManagerInstance.GetString("FormatInvalidConstant", resourceCulture);
-            }
-        }
         public static string IdentifierExpected {
             get {
                 return ResourceManagerInstance.GetString("IdentifierExpected", resourceCulture);
@@ -285,6 +280,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
             get {
                 return ResourceManagerInstance.GetString("ᪧ", resourceCulture);
             }
+        }
+        public static string FormatInvalidConstant(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("FormatInvalidConstant", resourceCulture), arg0);
         }
         public static string ᯢ(object arg0) {
             return string.Format(resourceCulture, ResourceManagerInstance.GetString("ᯢ", resourceCulture), arg0);
