@@ -180,7 +180,7 @@ namespace a
     public class DelegateMethod : ICodeElement, IOutdatable
     {
         private CodeCompletionProvider _provider;
-        private ڄ.IType _owner;
+        private ڄ.TypeReference _owner;
         private object _tag;
         private string _invokeName;
         private int _nameHash;
@@ -375,7 +375,7 @@ namespace a
         /// <summary>
         /// Null for the constructor, and for any kind that builds no result.
         /// </summary>
-        public ڄ.IType ReturnType
+        public ڄ.TypeReference ReturnType
         {
             get
             {
@@ -392,7 +392,7 @@ namespace a
 
         public string Conditionals { get { return null; } }
 
-        public ڄ.IType DeclaringType { get { return _owner; } }
+        public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         /// <summary>
         /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
@@ -442,12 +442,12 @@ namespace a
     /// </summary>
     public class SyntheticParameter : ڄ.IParameter
     {
-        private ڄ.IType _parameterType;
+        private ڄ.TypeReference _parameterType;
         private string _name;
         private object _tag;
         private ڄ.IParameterOwner _owner;
 
-        public SyntheticParameter(ڄ.IParameterOwner aOwner, string aName, ڄ.IType aType)
+        public SyntheticParameter(ڄ.IParameterOwner aOwner, string aName, ڄ.TypeReference aType)
         {
             _name = aName;
             _parameterType = aType;
@@ -469,7 +469,7 @@ namespace a
         /// </summary>
         public string Text { get { return _parameterType.ToString(); } }
 
-        public ڄ.IType ParameterType { get { return _parameterType; } }
+        public ڄ.TypeReference ParameterType { get { return _parameterType; } }
 
         public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
 
@@ -489,7 +489,7 @@ namespace a
 
         public int NameHash { get { return ڄ.SymbolHelper.Hash(UpperName); } }
 
-        public ڄ.IType DeclaredType { get { return _parameterType; } }
+        public ڄ.TypeReference DeclaredType { get { return _parameterType; } }
 
         /// <summary>
         /// Always 0. The real order of a synthetic parameter comes from its place in the owner's
@@ -566,7 +566,7 @@ namespace a
 
         public bool IsStatic { get { return false; } }
 
-        public ڄ.IType DeclaringType { get { return _owner; } }
+        public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
@@ -585,7 +585,7 @@ namespace a
         /// <summary>
         /// Goes through Result, so reading the type also creates the cached result.
         /// </summary>
-        public ڄ.IType PropertyType { get { return Result.ParameterType; } }
+        public ڄ.TypeReference PropertyType { get { return Result.ParameterType; } }
 
         public bool CanWrite { get { return false; } }
 
@@ -611,11 +611,11 @@ namespace a
     public class PropertyGetter : ICodeElement, IOutdatable
     {
         private int _nameHash;
-        private ڄ.IType _owner;
+        private ڄ.TypeReference _owner;
         private string _propertyName;
         private bool _isStatic;
         private bool _isAbstract;
-        private ڄ.IType _returnType;
+        private ڄ.TypeReference _returnType;
         private object _tag;
         private string _upperName;
         private ResultInfo _result;
@@ -645,7 +645,7 @@ namespace a
 
         bool IOutdatable.CheckOutdated() { return false; }
 
-        public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, ڄ.IType aReturnType, ڄ.IType aOwner)
+        public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, ڄ.TypeReference aReturnType, ڄ.TypeReference aOwner)
         {
             _propertyName = aPropertyName;
             _isStatic = aIsStatic;
@@ -707,7 +707,7 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public ڄ.IType DeclaringType { get { return _owner; } }
+        public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
@@ -729,7 +729,7 @@ namespace a
 
         public string AccessorName { get { return "get_" + _propertyName; } }
 
-        public ڄ.IType ReturnType { get { return Result.ParameterType; } }
+        public ڄ.TypeReference ReturnType { get { return Result.ParameterType; } }
 
         public b.SyntaxNode Node { get { return null; } }
 
@@ -750,13 +750,13 @@ namespace a
     /// </summary>
     public class ResultInfo : IOutdatable, ڄ.IParameter
     {
-        private ڄ.IType _valueType;
+        private ڄ.TypeReference _valueType;
         private object _tag;
         private ڄ.IParameterOwner _owner;
 
         bool IOutdatable.CheckOutdated() { return false; }
 
-        public ResultInfo(ڄ.IType aValueType, ڄ.IParameterOwner aOwner)
+        public ResultInfo(ڄ.TypeReference aValueType, ڄ.IParameterOwner aOwner)
         {
             _valueType = aValueType;
             _owner = aOwner;
@@ -781,7 +781,7 @@ namespace a
             set { _tag = value; }
         }
 
-        public ڄ.IType ValueType { get { return _valueType; } }
+        public ڄ.TypeReference ValueType { get { return _valueType; } }
 
         public string Text { get { return ڄ.SymbolHelper.GetTypeName(ValueType, true, true); } }
 
@@ -820,7 +820,7 @@ namespace a
         private PropertyGetter _readAccessor;
         private ResultInfo _result;
         private CodeCompletionProvider _provider;
-        private ڄ.IType _owner;
+        private ڄ.TypeReference _owner;
         private object _tag;
 
         public ڄ.IParameter Result
@@ -847,7 +847,7 @@ namespace a
 
         bool IOutdatable.CheckOutdated() { return false; }
 
-        public InstanceProperty(ڄ.IType aOwner, CodeCompletionProvider aProvider)
+        public InstanceProperty(ڄ.TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _owner = aOwner;
             _provider = aProvider;
@@ -884,9 +884,9 @@ namespace a
 
         public string UpperName { get { return "INSTANCE"; } }
 
-        public ڄ.IType DeclaringType { get { return _owner; } }
+        public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
-        public ڄ.IType PropertyType { get { return Result.ParameterType; } }
+        public ڄ.TypeReference PropertyType { get { return Result.ParameterType; } }
 
         public bool CanWrite { get { return false; } }
 
@@ -1059,7 +1059,7 @@ namespace a
 
         public bool IsStatic { get { return DisplayNode.IsStatic; } }
 
-        public ڄ.IType DeclaringType { get { return _owner; } }
+        public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         public ڄ.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
 
@@ -1071,7 +1071,7 @@ namespace a
 
         public string UpperName { get { return _upperName; } }
 
-        public ڄ.IType PropertyType { get { return Result.ParameterType; } }
+        public ڄ.TypeReference PropertyType { get { return Result.ParameterType; } }
 
         public bool IsClassMember { get { return IsStatic; } }
 
@@ -1136,7 +1136,7 @@ namespace a
 
         public ڄ.IParameter Result { get { return null; } }
 
-        public ڄ.IType ReturnType
+        public ڄ.TypeReference ReturnType
         {
             get
             {
@@ -1163,7 +1163,7 @@ namespace a
 
         public int ParameterCount { get { return 0; } }
 
-        public ڄ.IType DeclaringType { get { return null; } }
+        public ڄ.TypeReference DeclaringType { get { return null; } }
 
         public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
 
@@ -1179,7 +1179,7 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public ڄ.IType ExtendedType { get { return null; } }
+        public ڄ.TypeReference ExtendedType { get { return null; } }
 
         public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 

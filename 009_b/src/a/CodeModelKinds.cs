@@ -1,0 +1,40 @@
+namespace a
+{
+  // Kinds the completion side (a) names for its own elements.
+
+  /// <summary>
+  /// Which member of a delegate type a DelegateMethod stands for: the constructor (Method),
+  /// Invoke, or the asynchronous pair BeginInvoke and EndInvoke.
+  /// </summary>
+  public enum DelegateMethodKind
+  {
+    Method,
+    Invoke,
+    BeginInvoke,
+    EndInvoke,
+  }
+
+  /// <summary>
+  /// What a type name offered by IDEManager.AddCompletionItem is; each kind gets its own icon.
+  /// </summary>
+  public enum CompletionKind
+  {
+    Class,
+    Enumeration,
+    Interface,
+    Record,
+    Namespace,
+  }
+
+  /// <summary>
+  /// Which members a type's lookups (GetConstructors, GetNestedClass, GetEventProcs, ...) return:
+  /// all of them (None filters nothing), only public ones, or those the current context can
+  /// reach.
+  /// </summary>
+  public enum MemberFilter
+  {
+    None,
+    Public,
+    Accessible,
+  }
+}
