@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Eco.Design.WebUpdate;
@@ -18,22 +17,13 @@ namespace Eco.Ide.VS2005.Tests
         void IMessageService.ClearEcoTab() { }
         void IMessageService.CloseEcoTab() { }
 
-        static int FreePort()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void CheckForUpdates_AsksTheConfiguredServerAndReportsANewerVersion()
         {
             EcoIdeIntegration.RegisterService(typeof(IMessageService), this);
-            int port = FreePort();
+            // The address is the test project's App.config setting Eco.UpdateUrl.
             HttpListener server = new HttpListener();
-            server.Prefixes.Add("http://localhost:" + port + "/eco/");
+            server.Prefixes.Add(UpdateManager.UpdateUrl);
             server.Start();
             Thread serving = new Thread(() =>
             {
@@ -45,7 +35,6 @@ namespace Eco.Ide.VS2005.Tests
             serving.Start();
             try
             {
-                Environment.SetEnvironmentVariable("ECO_UPDATE_URL", "http://localhost:" + port + "/eco");
                 UpdateManager.CheckForUpdates(false);
                 Assert.Equal(new[] { "ECO 5.1 is available (installed: 5.0)." }, messages);
 
@@ -61,7 +50,6 @@ namespace Eco.Ide.VS2005.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("ECO_UPDATE_URL", null);
                 server.Close();
             }
         }
