@@ -1,18 +1,20 @@
 using System;
 using System.Collections;
+using System.Configuration;
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
 
 /// <summary>
-/// Client of the concurrent-use token server on this machine (127.0.0.1, the port the licence
-/// names): a token is acquired per process, checked for each licensed type and released at exit.
+/// Client of the concurrent-use token server (the host is the setting Licensing.TokenServer,
+/// by default this machine; the port is the one the licence names): a token is acquired per
+/// process, checked for each licensed type and released at exit.
 /// The token server is not part of this library; when none answers, no token is had and every
 /// check fails.
 /// </summary>
 internal sealed class LicenseTokenManager
 {
-    private const string Host = "127.0.0.1";
+    private static readonly string Host = ConfigurationManager.AppSettings["Licensing.TokenServer"] ?? "localhost";
     private const int TimeoutMilliseconds = 2000;
 
     private static readonly Hashtable instances = new Hashtable();
