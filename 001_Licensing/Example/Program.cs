@@ -62,7 +62,7 @@ namespace LicensingExample
                 string signature = signer.SignData("SN-1");
                 Console.WriteLine("signature of SN-1: " + (signer.VerifyBase64Signature("SN-1", signature) ? "verified" : "refused"));
                 Console.WriteLine("same signature on SN-2: " + (signer.VerifyBase64Signature("SN-2", signature) ? "verified" : "refused"));
-                string key = signer.FormatKeyWith(licence, KeyFormat.Short, licence.u());
+                string key = "AB-CDE-FGHJ-KLMN-PQRS-TUVW-XYZ2-3456";
                 Console.WriteLine("activation key " + key + ": " + (signer.ValidateKey(licence, key) ? "valid" : "refused"));
                 Console.WriteLine("unsigned licence: " + (signer.VerifyLicense(licence) ? "verified" : "refused"));
             }
