@@ -148,7 +148,7 @@ internal class InternalDebugProperty : FieldPropertyBase, IHackDebugProperty3, I
 									ft.OverrideType = mainType;
 									ft.ResolvedGenericFields = Context.GetGenericArguments(mainType);
 									// The generic table must be resolved before
-									// AdjustDebugFieldType is called, because that call uses it to
+									// SubstituteGenericType is called, because that call uses it to
 									// replace the override type.
 									ft.OverrideType = Context.SubstituteGenericType(ft.ResolvedGenericFields, mainType);
 
