@@ -11,11 +11,6 @@ internal sealed class ArchiveReader
     {
         vp = new BinaryReader(stream);
     }
-
-    internal ArchiveEntry2 ReadEntry()
-    {
-        return new ArchiveEntry2(this);
-    }
 }
 
 /// <summary>

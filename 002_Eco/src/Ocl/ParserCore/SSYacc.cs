@@ -8,13 +8,10 @@ namespace Eco.Ocl.ParserCore {
 	public class SSYaccTable {
 		private readonly Dictionary<int, int> m_precedence = new Dictionary<int, int>();
 		private readonly Dictionary<int, string> m_operationName = new Dictionary<int, string>();
-		private int m_maxPrecedence;
 
 		protected void addBinaryOperator(int q_token, int q_precedence, string q_operationName) {
 			m_precedence[q_token] = q_precedence;
 			m_operationName[q_token] = q_operationName;
-			if (q_precedence > m_maxPrecedence)
-				m_maxPrecedence = q_precedence;
 		}
 
 		/// <summary>The precedence level of a binary operator token, or -1 for any other token.</summary>
@@ -27,8 +24,6 @@ namespace Eco.Ocl.ParserCore {
 			string result;
 			return m_operationName.TryGetValue(q_token, out result) ? result : null;
 		}
-
-		public int maxPrecedence() { return m_maxPrecedence; }
 	}
 
 	/// <summary>
