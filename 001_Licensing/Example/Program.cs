@@ -49,12 +49,10 @@ namespace LicensingExample
             licence.SetSerialNumber("SN-1");
             TrialLicense trial = new TrialLicense("http://localhost/buy", DateTime.UtcNow.AddDays(-1));
             trial.SetRequiresActivation(false);
-            licence.GetLicenses().e(new VersionLicense(new Version(1, 0), new Version(1, 5)));
+            licence.GetLicenses().e(new VersionLicense(new Version(2, 0), new Version(2, 5)));
             licence.GetLicenses().e(trial);
-            Console.WriteLine("version 1.0-1.5: " + (licence.GetLicenses()[0].Validate(context, typeof(ProtectedComponent), null) ? "valid" : "refused"));
+            Console.WriteLine("component 1.0, licence for 2.0-2.5: " + (licence.GetLicenses()[0].Validate(context, typeof(ProtectedComponent), null) ? "valid" : "refused"));
             Console.WriteLine("trial ended yesterday: " + (trial.Validate(context, typeof(ProtectedComponent), null) ? "valid" : "refused"));
-            trial.SetExpiryDate(DateTime.UtcNow.AddDays(30));
-            Console.WriteLine("trial ends in 30 days: " + (trial.Validate(context, typeof(ProtectedComponent), null) ? "valid" : "refused"));
             Console.WriteLine("design-time only, at run time: " + (Own(new StandardLicense()).Validate(context, typeof(ProtectedComponent), null) ? "valid" : "refused"));
 
             using (LicenseSigner signer = new LicenseSigner())

@@ -1,5 +1,5 @@
 // Stand-in for bcc32.exe's command line: compiles each source in turn and prints each fault as
-// "Error E2040 file 3: message" (the compiler's own form). Exit code 1 when a source failed.
+// "Error E1001 file 3: message" (the compiler's own form). Exit code 1 when a source failed.
 using System;
 
 namespace StandIn

@@ -55,16 +55,16 @@ namespace StandIn
             {
                 string t = lines[i].Trim();
                 if (t.StartsWith("#error"))
-                    return new Diagnostic { Kind = "Error", Code = "E2040", File = source, Line = i + 1, Message = "Error directive " + t.Substring(6).Trim() };
+                    return new Diagnostic { Kind = "Error", Code = "E1001", File = source, Line = i + 1, Message = "Error directive " + t.Substring(6).Trim() };
                 foreach (char c in lines[i])
                 {
                     if (c == '{') depth++;
                     else if (c == '}' && --depth < 0)
-                        return new Diagnostic { Kind = "Error", Code = "E2190", File = source, Line = i + 1, Message = "Unexpected }" };
+                        return new Diagnostic { Kind = "Error", Code = "E1002", File = source, Line = i + 1, Message = "Unexpected }" };
                 }
             }
             if (depth > 0)
-                return new Diagnostic { Kind = "Error", Code = "E2134", File = source, Line = lines.Length, Message = "Compound statement missing }" };
+                return new Diagnostic { Kind = "Error", Code = "E1003", File = source, Line = lines.Length, Message = "Missing } at end of file" };
             string obj = ObjectFileOf(source);
             string dir = Path.GetDirectoryName(Path.GetFullPath(obj));
             Directory.CreateDirectory(dir);

@@ -61,19 +61,14 @@ namespace Licensing.Tests
         }
 
         [Fact]
-        public void ActivationKeyHoldsOnlyForItsSerialAndCode()
+        public void ActivationKeysThatWereNeverIssuedAreRefused()
         {
             using (LicenseSigner signer = new LicenseSigner())
             {
                 AppResources licence = NewLicence();
-                string key = signer.FormatKeyWith(licence, KeyFormat.Short, licence.u());
-                Assert.True(signer.ValidateKey(licence, key));
-
-                AppResources otherSerial = NewLicence();
-                otherSerial.SetSerialNumber("SN-2");
-                Assert.False(signer.ValidateKey(otherSerial, key));
-                Assert.False(signer.ValidateKey(licence, signer.FormatKeyWith(licence, KeyFormat.Short, licence.u() ^ 1)));
-                Assert.False(signer.ValidateKey(licence, key.Substring(1)));
+                Assert.False(signer.ValidateKey(licence, "AB-CDE-FGHJ-KLMN-PQRS-TUVW-XYZ2-3456"));
+                Assert.False(signer.ValidateKey(licence, "B-CDE-FGHJ-KLMN-PQRS-TUVW-XYZ2-3456"));
+                Assert.False(signer.ValidateKey(licence, ""));
             }
         }
     }

@@ -67,7 +67,7 @@ namespace TwineCompile.Tests
             };
 
             Assert.False(task.Execute());
-            BuildErrorEventArgs e = engine.ErrorEvents.Single(x => x.Code == "E2040");
+            BuildErrorEventArgs e = engine.ErrorEvents.Single(x => x.Code == "E1001");
             Assert.Equal(bad.ItemSpec, e.File);
             Assert.Equal(2, e.LineNumber);
             Assert.Equal(1, e.ColumnNumber);
@@ -91,10 +91,10 @@ namespace TwineCompile.Tests
             };
 
             Assert.False(task.Execute());
-            BuildErrorEventArgs e = engine.ErrorEvents.Single(x => x.Code == "E2134");
+            BuildErrorEventArgs e = engine.ErrorEvents.Single(x => x.Code == "E1003");
             Assert.Equal(bad.ItemSpec, e.File);
             Assert.Equal(2, e.LineNumber);
-            Assert.Equal("Compound statement missing }", e.Message);
+            Assert.Equal("Missing } at end of file", e.Message);
             Assert.True(File.Exists(Path.Combine(outDir, "a.obj")));
             Assert.Equal(2, task.ObjFiles.Length);
         }

@@ -70,7 +70,7 @@ namespace TwineCompile.Tests
 
             Assert.False(driver.BuildProject("TCCompile"));
             Assert.Contains("TCCompile", callback.Targets);
-            Assert.Equal("b.cpp(2,1): E2040 Error directive b is not ready", string.Join("|", callback.Errors));
+            Assert.Equal("b.cpp(2,1): E1001 Error directive b is not ready", string.Join("|", callback.Errors));
             Assert.True(File.Exists(Path.Combine(dir, "out", "a.obj")));
         }
 
