@@ -2,7 +2,6 @@ namespace a {
   using System;
   using System.ComponentModel;
   using System.Text;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// An enum value exposed as a static constant whose type is the enum itself.

@@ -1,7 +1,6 @@
 namespace a {
   using System;
   using System.ComponentModel;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// A single name in a field declaration; a node with several names yields one FieldMember per

@@ -1,6 +1,5 @@
 namespace a {
   using System;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Wraps a method of a generic type so that its parameter and return types are instantiated for

@@ -1,6 +1,5 @@
 namespace a {
   using System;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Wraps a parameter so that its type is instantiated against the declaring generic type.

@@ -1,5 +1,4 @@
 namespace a {
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Mutable holder for the element, declaring type and member that make up a lookup context; every

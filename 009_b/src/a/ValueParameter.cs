@@ -1,5 +1,4 @@
 namespace a {
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Implicit "value" parameter of a property setter, whose type is taken from the property's

@@ -1,6 +1,5 @@
 namespace b {
   using System;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Code-model type for an anonymous class; each member becomes a public field-like

@@ -2,7 +2,6 @@ namespace b {
   using System;
   using System.Text;
   using System.ComponentModel;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// A single member of an anonymous class, exposed to completion as a public instance field.

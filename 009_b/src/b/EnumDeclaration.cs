@@ -1,7 +1,6 @@
 namespace b {
   using System;
   using System.Collections.Generic;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Parses an enum declaration: either a parenthesized list of values or an underlying type,

@@ -1,5 +1,4 @@
 namespace b {
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Parses "Name = Identifier;" as a type alias; a missing semicolon is reported but the alias is

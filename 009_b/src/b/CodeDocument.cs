@@ -1,0 +1,176 @@
+namespace b
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
+    using System.IO;
+    using BranoMex.Prirara.TokenWrapper;
+
+    /// <summary>
+    /// One source file of the code model: its text, the unit parsed from it, the types it
+    /// declares and the namespaces it uses. The completion provider (Host) owns it; UpdateQueue
+    /// reparses it on its background thread once DueDate has passed.
+    /// </summary>
+    public class CodeDocument
+    {
+        private readonly a.CodeCompletionProvider host;
+        private string filePath;
+        private string source;
+        private CompilationUnit unit;
+        private ConstantKind state;
+        private DateTime dueDate;
+        private CompilerDirective[] directives;
+        private readonly List<TypeSymbol> items = new List<TypeSymbol>();
+        private readonly List<string> usings = new List<string>();
+        private StringCollection interfaceUses = new StringCollection();
+        private StringCollection implementationUses = new StringCollection();
+
+        public CodeDocument(a.CodeCompletionProvider host, string filePath)
+        {
+            this.host = host;
+            this.filePath = filePath;
+        }
+
+        public a.CodeCompletionProvider Host
+        {
+            get { return host; }
+        }
+
+        public string FilePath
+        {
+            get { return filePath; }
+            set { filePath = value; }
+        }
+
+        /// <summary>The namespace the unit names, or "" before the first parse.</summary>
+        public string Namespace
+        {
+            get
+            {
+                if (unit == null || unit.Namespace == null)
+                    return "";
+                return unit.Namespace.NameText;
+            }
+        }
+
+        /// <summary>Interface uses first, then implementation uses, in source order.</summary>
+        public List<string> Usings
+        {
+            get { return usings; }
+        }
+
+        public StringCollection InterfaceUses
+        {
+            get { return interfaceUses; }
+        }
+
+        public StringCollection ImplementationUses
+        {
+            get { return implementationUses; }
+        }
+
+        /// <summary>The generic parameters in scope while a generic method's header is resolved.</summary>
+        public CompilerDirective[] Directives
+        {
+            get { return directives; }
+            set { directives = value; }
+        }
+
+        /// <summary>The types this document declares (the completion provider's global entries).</summary>
+        public List<TypeSymbol> Items
+        {
+            get { return items; }
+        }
+
+        public ConstantKind State
+        {
+            get { return state; }
+            set { state = value; }
+        }
+
+        public DateTime DueDate
+        {
+            get { return dueDate; }
+            set { dueDate = value; }
+        }
+
+        public CompilationUnit Unit
+        {
+            get { return unit; }
+        }
+
+        public CompilationUnit Tree
+        {
+            get { return unit; }
+        }
+
+        /// <summary>
+        /// Takes a freshly parsed unit: the unit points back at this document and the uses lists
+        /// are read from its interface and implementation sections.
+        /// </summary>
+        public void SetUnit(CompilationUnit unit)
+        {
+            this.unit = unit;
+            usings.Clear();
+            interfaceUses = new StringCollection();
+            implementationUses = new StringCollection();
+            if (unit == null)
+                return;
+            unit.UnitOptions = this;
+            NamespaceDeclaration main = unit.Namespace;
+            if (main == null)
+                return;
+            if (main.InterfaceSection != null && main.InterfaceSection.NameList != null)
+                interfaceUses = main.InterfaceSection.NameList.Names;
+            if (main.ImplementationSection != null && main.ImplementationSection.NameList != null)
+                implementationUses = main.ImplementationSection.NameList.Names;
+            foreach (string name in interfaceUses)
+                usings.Add(name);
+            foreach (string name in implementationUses)
+                usings.Add(name);
+        }
+
+        /// <summary>Reads the file's text now and schedules the parse after the delay (milliseconds).</summary>
+        public void ReadSource(int delay)
+        {
+            lock (this)
+            {
+                source = File.Exists(filePath) ? File.ReadAllText(filePath) : "";
+                state = ConstantKind.Dirty;
+            }
+            UpdateQueue.Enqueue(this, DateTime.Now.AddMilliseconds(delay));
+        }
+
+        /// <summary>Schedules a new parse of the text already read (the defines changed).</summary>
+        public void ScheduleLoad(int delay)
+        {
+            if (source == null)
+            {
+                ReadSource(delay);
+                return;
+            }
+            lock (this)
+                state = ConstantKind.Dirty;
+            UpdateQueue.Enqueue(this, DateTime.Now.AddMilliseconds(delay));
+        }
+
+        /// <summary>
+        /// Called by UpdateQueue with State set to Updating: scans and parses the text and hands
+        /// the unit to the host, which registers the document's types.
+        /// </summary>
+        public void Update()
+        {
+            string text;
+            lock (this)
+                text = source ?? "";
+            TokenItemCollection tokens = new Tokenizer().Tokenize(filePath, text, true, false, true);
+            CompilationUnit parsed = new CompilationUnit(new TokenList(tokens));
+            host.AddDocument(this, parsed);
+            lock (this)
+            {
+                if (state == ConstantKind.Updating)
+                    state = ConstantKind.Value0;
+            }
+        }
+    }
+}
