@@ -8,7 +8,7 @@ using b;
 using ڄ;
 using Tokens;
 
-public partial class CodeCompletionProvider : CompletionProviderBase
+public partial class CodeCompletionProvider : OverloadResolver
 {
     /// <summary>
     /// Completes a declaration whose cursor sits inside an event-like member declaration. Returns

@@ -8,7 +8,7 @@ using Microsoft.Win32;
 
 namespace a
 {
-	public partial class CodeCompletionProvider : ڄ.CompletionProviderBase
+	public partial class CodeCompletionProvider : ڄ.OverloadResolver
 	{
 		/// <summary>
 		/// Builds the chain of syntax nodes from the cursor up to the root and records the
@@ -190,7 +190,7 @@ namespace a
 							string fullName = typeName != null ? typeName.GetFullName() : null;
 							if (fullName != null)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeSymbol)null, context.Document, ڄ.SymbolHelper.ToKey(fullName)) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.SymbolHelper.ToKey(fullName)) as UnitType;
 							}
 						}
 						else
@@ -198,7 +198,7 @@ namespace a
 							b.MethodKind kind = routine.Header.Kind;
 							if (kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeSymbol)null, context.Document, ڄ.SymbolHelper.ToKey((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.SymbolHelper.ToKey((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
 						}
 					}
@@ -211,7 +211,7 @@ namespace a
 					// the unit of the document file when there is no scope.
 					if (context.Member == null && routine.Header.ClassName != null)
 					{
-						ڄ.TypeSymbol owner;
+						ڄ.TypeReference owner;
 						if (context.Scope != null)
 						{
 							owner = context.Scope;
@@ -281,7 +281,7 @@ namespace a
 					context.CurrentLink = context.CurrentLink.Next;
 				}
 				context.ParameterHints = new b.CustomAttributeCollection();
-				ResolveContext(context);
+				ResolutionContext(context);
 				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == b.MessageCode.AttributeArguments)
 				{
 					// The attribute type is looked up first by its written name and then with
@@ -291,7 +291,7 @@ namespace a
 					context.ParameterHints = new b.CustomAttributeCollection();
 					if (attribute != null)
 					{
-						ڄ.TypeSymbol attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)));
+						ڄ.TypeReference attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)));
 						if (attributeType == null)
 						{
 							attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)) + "ATTRIBUTE");
@@ -346,7 +346,7 @@ namespace a
 		/// end the cursor has reached or passed is rejected. On success it clears the previous
 		/// hints.
 		/// </summary>
-		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] b.SyntaxNode startNode, [DefaultParameterValue(null)] IList<ڄ.TypeSymbol> types, b.SyntaxNode target)
+		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] b.SyntaxNode startNode, [DefaultParameterValue(null)] IList<ڄ.TypeReference> types, b.SyntaxNode target)
 		{
 			bool result = false;
 			if (context.ParameterHints == null) return result;
@@ -369,7 +369,7 @@ namespace a
 			if (target != null) context.ParameterHints.StartPoint = target.GetStartPoint(); else context.ParameterHints.StartPoint = context.ContextNode.GetStartPoint();
 			return true;
 		}
-		public string GetDelegateSignature(SymbolContext context, ڄ.TypeSymbol delegateType)
+		public string GetDelegateSignature(SymbolContext context, ڄ.TypeReference delegateType)
 		{
 			ڄ.MemberList methods = new ڄ.MemberList();
 			// A delegate's signature is taken from its first INVOKE method. With no INVOKE method
@@ -599,7 +599,7 @@ namespace a
 				{
 					return FindType((ڄ.Member)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
 				}
-				ResolveContext(context);
+				ResolutionContext(context);
 				context.CurrentLink = context.FirstLink;
 				current = context.CurrentLink.Node;
 				// Looks for the nearest enclosing Value173 or Value129 node. Reaching Value169,
@@ -694,7 +694,7 @@ namespace a
 							key.Append('#');
 						}
 					}
-					ڄ.TypeSymbol parameterType = parameter.Type;
+					ڄ.TypeReference parameterType = parameter.Type;
 					string typeName;
 					if (parameterType != null)
 					{
@@ -708,7 +708,7 @@ namespace a
 					key.Append('|');
 				}
 				key.Append('$');
-				ڄ.TypeSymbol resultType = signature.Result.Type;
+				ڄ.TypeReference resultType = signature.Result.Type;
 				string resultName;
 				if (resultType != null)
 				{
@@ -730,7 +730,7 @@ namespace a
 		/// Checks an explicit interface mapping first, then same-named methods with a matching
 		/// signature and the same static-ness, then the base types.
 		/// </summary>
-		public bool IsImplemented(ڄ.TypeSymbol context, ڄ.TypeSymbol type, ڄ.TypeSymbol interfaceType, ڄ.Member member, ڄ.AccessLevel access, bool searchAll)
+		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member, ڄ.AccessLevel access, bool searchAll)
 		{
 			Lock();
 			try
@@ -772,11 +772,11 @@ namespace a
 				Unlock();
 			}
 		}
-		public bool IsImplemented(ڄ.TypeSymbol type, ڄ.TypeSymbol interfaceType, ڄ.Member member)
+		public bool IsImplemented(ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member)
 		{
 			// The context is a collection of the interface and the type, used when comparing
 			// signatures.
-			ڄ.TypeSymbol context = new ڄ.SymbolCollection(this, new ڄ.TypeSymbol[] { interfaceType, type });
+			ڄ.TypeReference context = new ڄ.SymbolCollection(this, new ڄ.TypeReference[] { interfaceType, type });
 			return IsImplemented(context, type, interfaceType, member, ڄ.AccessLevel.All, true);
 		}
 		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)
@@ -787,16 +787,16 @@ namespace a
 			{
 				result = null;
 				ڄ.Symbol symbol = GetSymbolAt(document, node);
-				ڄ.TypeSymbol type = null;
+				ڄ.TypeReference type = null;
 				string name = null;
 				if (symbol is ڄ.TypeMember)
 				{
 					type = ((ڄ.TypeMember)symbol).DeclaringType;
 					name = symbol.Name;
 				}
-				else if (symbol is ڄ.TypeSymbol)
+				else if (symbol is ڄ.TypeReference)
 				{
-					type = symbol as ڄ.TypeSymbol;
+					type = symbol as ڄ.TypeReference;
 				}
 				if (type != null)
 				{
@@ -822,13 +822,13 @@ namespace a
 		/// Formats the INVOKE parameters as "(a: T; b: U)". A non-delegate, or a delegate with no
 		/// INVOKE method, gives an empty string.
 		/// </summary>
-		public string GetDelegateParameters(ڄ.TypeSymbol type)
+		public string GetDelegateParameters(ڄ.TypeReference type)
 		{
 			ڄ.MemberList methods = new ڄ.MemberList();
 			Lock();
 			ڄ.Member invoke;
 			ڄ.Parameter parameter;
-			ڄ.TypeSymbol parameterType;
+			ڄ.TypeReference parameterType;
 			string result;
 			try
 			{
@@ -909,10 +909,10 @@ namespace a
 			try
 			{
 				result = new string[0];
-				ڄ.TypeSymbol delegateType = LookupType(delegateUnit, delegateTypeName);
+				ڄ.TypeReference delegateType = LookupType(delegateUnit, delegateTypeName);
 				if (delegateType != null)
 				{
-					ڄ.TypeSymbol type = FindType(ڄ.SymbolHelper.ToKey(typeName));
+					ڄ.TypeReference type = FindType(ڄ.SymbolHelper.ToKey(typeName));
 					ڄ.MemberList methods = new ڄ.MemberList();
 					delegateType.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
 					if (methods.Count > 0)

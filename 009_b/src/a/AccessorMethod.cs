@@ -382,12 +382,12 @@ namespace a
             get { return fIndex; }
         }
 
-        public IDEType DeclaringType
+        public TypeReference DeclaringType
         {
             get { return fOwner; }
         }
 
-        public IDEType ReturnType
+        public TypeReference ReturnType
         {
             get { return Result.ResolvedType; }
         }

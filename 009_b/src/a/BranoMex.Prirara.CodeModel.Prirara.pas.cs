@@ -46,7 +46,7 @@ namespace a {
       }
     }
 
-    public ExpressionTypeLink(CodeDocument document, CompletionProviderBase provider, ExpressionNode node) : base(document, provider) {
+    public ExpressionTypeLink(CodeDocument document, OverloadResolver provider, ExpressionNode node) : base(document, provider) {
       expression = node;
       // Marked linked immediately, since the type comes from the stored expression rather than
       // from a later link step.

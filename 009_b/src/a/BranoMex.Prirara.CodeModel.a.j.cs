@@ -1,14 +1,14 @@
 namespace a {
 	using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
-	public partial class CodeCompletionProvider : ڄ.CompletionProviderBase {
+	public partial class CodeCompletionProvider : ڄ.OverloadResolver {
 		/// <summary>
 		/// Looks a member up on the type itself first, then on each directly listed interface in
 		/// order. The first Found or Error ends the search, so a member on the type hides one with
 		/// the same name on an interface, and an error on an earlier interface stops later ones
 		/// from being tried.
 		/// </summary>
-		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ڄ.ResolvedValue result, bool isStatic, ڄ.TypeSymbol type, string name, ref b.SyntaxNode node, b.ArgumentListNode argumentList) {
+		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ڄ.ResolvedValue result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentListNode argumentList) {
 			ڄ.LookupOutcome outcome = LookupInType(context, ref result, isStatic, type, name, ref node, argumentList);
 			switch (outcome) {
 				case ڄ.LookupOutcome.Found:
@@ -18,7 +18,7 @@ namespace a {
 			}
 			// A null interface list is treated as empty, so a type without interfaces just returns
 			// NotFound after its own lookup.
-			ڄ.TypeSymbol[] interfaces = type.Interfaces;
+			ڄ.TypeReference[] interfaces = type.Interfaces;
 			int count;
 			if (interfaces != null) count = interfaces.Length; else {
 				count = 0;
@@ -149,7 +149,7 @@ namespace a {
 				// Only the first argument decides the result type; the optional default argument
 				// is counted but not inspected.
 				result = arguments[0];
-				ڄ.TypeSymbol valueType = base.GetValueType((ڄ.ITypeContext)null, result);
+				ڄ.TypeReference valueType = base.GetValueType((ڄ.DisplayContext)null, result);
 				// Any argument whose type is unknown or not nullable is reported as an error value
 				// rather than guessed, so completion does not carry on with a wrong type.
 				if (valueType == null || !valueType.IsNullable) {
@@ -181,10 +181,10 @@ namespace a {
 				// all of them, for example a common type of an Integer and a nullable Integer
 				// argument.
 				for (int i = 0; i < count; i++) {
-					candidates.Items.Add(arguments[i], (ڄ.TypeSymbol)null, ڄ.ValueKind.None);
+					candidates.Items.Add(arguments[i], (ڄ.TypeReference)null, ڄ.ValueKind.None);
 				}
 				node = argumentList.NextSibling(true);
-				result = new TypedValue(base.ResolveCommonType((ڄ.ITypeContext)null, candidates));
+				result = new TypedValue(base.ResolveCommonType((ڄ.DisplayContext)null, candidates));
 				return ڄ.LookupOutcome.Found;
 			}
 			if (hash == ᅂ.IntrinsicNames.DefaultHash && name == ᅂ.IntrinsicNames.Default) {

@@ -1,19 +1,19 @@
 namespace a {
-    public partial class CodeCompletionProvider : ڄ.CompletionProviderBase {
+    public partial class CodeCompletionProvider : ڄ.OverloadResolver {
 
 		/// <summary>
 		/// Resolves a possibly generic type name. With arguments, the lookup name gets a backtick
 		/// and the argument count, so "List" with one argument is looked up as "List`1". Returns
 		/// null when the name is null, the type is not found, or any argument cannot be resolved.
 		/// </summary>
-		public ڄ.TypeSymbol FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeSymbol scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentList genericArguments)
+		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentList genericArguments)
         {
             EnterCall();
             try
             {
                 if (name == null)
                     return null;
-                ڄ.TypeSymbol result;
+                ڄ.TypeReference result;
                 int match, i;
                 // The name is cleaned before lookup so that the same cleaning applies with or
                 // without generic arguments.
@@ -26,7 +26,7 @@ namespace a {
                     // inside the generic type itself.
                     match = 0;
                     if (genericArguments != null) {
-                        var arguments = new ڄ.TypeSymbol[genericArguments.Units.Count];
+                        var arguments = new ڄ.TypeReference[genericArguments.Units.Count];
                         var last = arguments.Length-1;
                         for (i = 0; i<=last; i++) {
                             arguments[i] = FindType(member, scope, document, genericArguments.Units[i].Name);
@@ -59,7 +59,7 @@ namespace a {
 		/// <summary>
 		/// Shorthand for a lookup with no member, scope or document context.
 		/// </summary>
-		public ڄ.TypeSymbol FindType(string name) {
+		public ڄ.TypeReference FindType(string name) {
 			return FindType(null, null, null, name);
 		}
 
@@ -67,7 +67,7 @@ namespace a {
 		/// Derives member, scope and document from the cursor position before looking up the
 		/// cleaned name.
 		/// </summary>
-		public ڄ.TypeSymbol FindType(b.CodeDocument document, b.SourcePosition position, string name) {
+		public ڄ.TypeReference FindType(b.CodeDocument document, b.SourcePosition position, string name) {
 			EnterCall();
 			try {
                 SymbolContext context = GetContext(document, position, false, true);
@@ -81,7 +81,7 @@ namespace a {
         /// <summary>
         /// Starts the base-type walk with the given type as both the start and the current type.
         /// </summary>
-        public void CompleteBaseTypes(SymbolContext context, ڄ.TypeSymbol baseType, bool isInterface, BranoMex.Prirara.CodeModel.IDEListItemCollection items, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool includeAll) {
+        public void CompleteBaseTypes(SymbolContext context, ڄ.TypeReference baseType, bool isInterface, BranoMex.Prirara.CodeModel.IDEListItemCollection items, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool includeAll) {
             EnterCall();
             try {
                 CompleteBaseTypes(context, baseType, baseType, isInterface, items, includeAll);
@@ -93,7 +93,7 @@ namespace a {
         /// <summary>
         /// Looks up in lookupScope with no member, and returns no result to the caller.
         /// </summary>
-        public void LookupMatch(string name, ڄ.TypeSymbol expectedType, ڄ.SymbolUse use, ڄ.ArgumentSet arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
+        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.SymbolUse use, ڄ.ArgumentSet arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
 
         /// <summary>
         /// Renders a type as source text. In order: an integer range as "low .. high", an array as
@@ -101,7 +101,7 @@ namespace a {
         /// nested type as "Outer.Name", and any other type by name. Returns an empty string for
         /// null.
         /// </summary>
-        public string FormatTypeName(b.CodeDocument document, bool implementation,  ڄ.TypeSymbol type) {
+        public string FormatTypeName(b.CodeDocument document, bool implementation,  ڄ.TypeReference type) {
         	EnterCall();
 	            string result;
 	            try {
@@ -163,7 +163,7 @@ namespace a {
         /// <summary>
         /// Uses the context's section to decide which uses list can shorten names.
         /// </summary>
-        public string FormatContextTypeName(SymbolContext context, ڄ.TypeSymbol type) {
+        public string FormatContextTypeName(SymbolContext context, ڄ.TypeReference type) {
         	return FormatTypeName(context.Document, context.IsImplementation, type);
         }
 
@@ -173,8 +173,8 @@ namespace a {
         /// non-null expected type. If it does not fit, the result stays null. Events use their
         /// declared type. Every other kind asks the base class.
         /// </summary>
-        public ڄ.TypeSymbol ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeSymbol expectedType) {
-	            ڄ.TypeSymbol result = default (ڄ.TypeSymbol);
+        public ڄ.TypeReference ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference expectedType) {
+	            ڄ.TypeReference result = default (ڄ.TypeReference);
 	            EnterCall();
 	            try {
 	                // The context must be parsed before the symbol is resolved.
@@ -209,7 +209,7 @@ namespace a {
         /// Instantiates with no explicit argument list, so only the owner supplies the generic
         /// bindings.
         /// </summary>
-        public ڄ.TypeSymbol Instantiate(ڄ.TypeSymbol type, ڄ.TypeSymbol owner) {
+        public ڄ.TypeReference Instantiate(ڄ.TypeReference type, ڄ.TypeReference owner) {
         	return base.InstantiateType(type, null, owner);
         }
 

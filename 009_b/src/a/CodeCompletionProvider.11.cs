@@ -7,7 +7,7 @@ namespace a
   using Tokens;
   using ڄ;
 
-  public partial class CodeCompletionProvider : CompletionProviderBase
+  public partial class CodeCompletionProvider : OverloadResolver
   {
     internal bool CompleteAttribute(SymbolContext context, IDEListItemCollection items)
     {
@@ -59,7 +59,7 @@ namespace a
         // The attribute name is looked up first as written and then with the "ATTRIBUTE" suffix,
         // so both "Obsolete" and "ObsoleteAttribute" resolve to the same type.
         string name = StringUtils.ToUpper((context.Current.Node.Parent as AttributeNode).Name.GetString(false));
-        TypeSymbol type = FindType(null, context.Scope, context.Unit, name);
+        TypeReference type = FindType(null, context.Scope, context.Unit, name);
         if (type == null)
           type = FindType(null, context.Scope, context.Unit, name + "ATTRIBUTE");
 
@@ -130,7 +130,7 @@ namespace a
         // Type parameters of the enclosing scope come first, followed by the generic parameters of
         // the method header when the outer node is one.
         for (int i = 0; i < context.Scope.TypeParameterCount; i++)
-          items.Add(new CompletionItem2(Operator.TypeParameter, ((TypeSymbol)context.Scope.GetTypeParameter(i)).Name,
+          items.Add(new CompletionItem2(Operator.TypeParameter, ((TypeReference)context.Scope.GetTypeParameter(i)).Name,
             Describe(context.Scope.GetTypeParameter(i))), false);
 
         MethodHeaderNode header = context.Current.Outer.Node as MethodHeaderNode;

@@ -7,7 +7,7 @@ using ڄ;
 
 namespace a
 {
-  public partial class CodeCompletionProvider : CompletionProviderBase
+  public partial class CodeCompletionProvider : OverloadResolver
   {
     /// <summary>
     /// All registry access is serialised on docCache, and each Enter must be paired with ExitLock
@@ -33,7 +33,7 @@ namespace a
       }
     }
 
-    internal void RemoveType(ڎ type)
+    internal void RemoveType(TypeReference type)
     {
       string key;
       if (type != null)
@@ -43,7 +43,7 @@ namespace a
       this.RemoveType(key);
     }
 
-    internal void AddType(ڎ type)
+    internal void AddType(TypeReference type)
     {
       this.EnterLock();
       try
@@ -289,11 +289,11 @@ namespace a
         builder.aResult.ScopeString = "Namespace:" + builder.aReferenceSoFar;
       this.AddNamespaceCompletions(builder.aReferenceSoFar, builder.aResult);
       string text;
-      ڎ type;
+      TypeReference type;
       b.CompletionItem item;
       if (this.ᐟ != null)
       {
-        foreach (KeyValuePair<string, ڎ> keyValuePair in this.ᐟ)
+        foreach (KeyValuePair<string, TypeReference> keyValuePair in this.ᐟ)
         {
           text = keyValuePair.Key;
           string qualifier = null;
@@ -345,7 +345,7 @@ namespace a
             {
               if (i != 0)
                 text += ",";
-              text += ((ڎ) type.ᆹ(i)).ᆷ;
+              text += ((TypeReference) type.ᆹ(i)).ᆷ;
             }
             text += ">";
           }
@@ -418,7 +418,7 @@ namespace a
         if (builder.aResult.DefaultItem == null)
           builder.aResult.DefaultItem = item;
       }
-      ڎ current = null;
+      TypeReference current = null;
       if (builder.aReferenceSoFar.Length == 0)
       {
         current = builder.aContext.Scope;
@@ -460,16 +460,16 @@ namespace a
       }
       // Nested types are gathered from the base chain (ParentType) of each outer type, moving
       // outwards through NestedIn.
-      ڎ outer = current;
+      TypeReference outer = current;
       while (outer != null)
       {
         current = outer;
         while (current != null)
         {
-          ڎ[] nestedTypes = current.GetNestedClasses();
+          TypeReference[] nestedTypes = current.GetNestedClasses();
           if (nestedTypes != null)
           {
-            foreach (ڎ nested in nestedTypes)
+            foreach (TypeReference nested in nestedTypes)
             {
               if (ڄ.ڇ.Ꮗ(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
@@ -484,7 +484,7 @@ namespace a
                   {
                     if (i != 0)
                       text += ",";
-                    text += ((ڎ) nested.ᆹ(current.ᆸ + i)).ᆷ;
+                    text += ((TypeReference) nested.ᆹ(current.ᆸ + i)).ᆷ;
                   }
                   text += ">";
                 }
@@ -597,17 +597,17 @@ namespace a
       }
     }
 
-    public List<ڎ> GetTypesInNamespace(string namespaceName)
+    public List<TypeReference> GetTypesInNamespace(string namespaceName)
     {
-      List<ڎ> types;
+      List<TypeReference> types;
       string text = ڄ.ڇ.ڣ(namespaceName);
-      types = new List<ڎ>();
+      types = new List<TypeReference>();
       // This enumeration takes no lock, so callers must hold it while the registry may change.
       if (this.ᐟ != null)
       {
-        foreach (KeyValuePair<string, ڎ> keyValuePair in this.ᐟ)
+        foreach (KeyValuePair<string, TypeReference> keyValuePair in this.ᐟ)
         {
-          ڎ type = keyValuePair.Value;
+          TypeReference type = keyValuePair.Value;
           if (text == type.NamespaceUp)
             types.Add(type);
         }
@@ -615,7 +615,7 @@ namespace a
       return types;
     }
 
-    public string FormatMemberSignature(SymbolContext context, ڎ type, ڄ.Member member, bool includeName = false)
+    public string FormatMemberSignature(SymbolContext context, TypeReference type, ڄ.Member member, bool includeName = false)
     {
       StringBuilder builder = new StringBuilder();
       string text;
@@ -641,7 +641,7 @@ namespace a
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
-          while (i + 1 < ((ڄ.ᄢ) member).ᇠ && CompletionProviderBase.ذ(((ڄ.ᄢ) member).ᇡ(i + 1).ৼ, parameter.ৼ, true) && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇣ == parameter.ᇣ && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇢ == parameter.ᇢ)
+          while (i + 1 < ((ڄ.ᄢ) member).ᇠ && OverloadResolver.ذ(((ڄ.ᄢ) member).ᇡ(i + 1).ৼ, parameter.ৼ, true) && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇣ == parameter.ᇣ && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇢ == parameter.ᇢ)
           {
             parameter = ((ڄ.ᄢ) member).ᇡ(++i);
             if (b.KeywordRegistry.ᆽ.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))

@@ -13,7 +13,7 @@ using Utilities;
 
 namespace a
 {
-  public partial class CodeCompletionProvider : CompletionProviderBase
+  public partial class CodeCompletionProvider : OverloadResolver
   {
     #region Initialization
 
@@ -47,7 +47,7 @@ namespace a
     /// walked first, so a derived member that matches an inherited signature can remove or replace
     /// the earlier entry. Interface types return at once and add nothing.
     /// </summary>
-    public void GetAllMembers(TypeSymbol type, MemberList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly = false)
+    public void GetAllMembers(TypeReference type, MemberList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly = false)
     {
       MemberEntry[] entries = null;
       BeginAccess();
@@ -132,14 +132,14 @@ namespace a
         MemberList abstractMembers = new MemberList();
         if (includeInterfaces)
         {
-          TypeSymbol[] interfaces = type.Interfaces;
+          TypeReference[] interfaces = type.Interfaces;
           int interfaceCount = interfaces != null ? interfaces.Length : 0;
           for (int i = 0; i < interfaceCount; i++)
           {
-            TypeSymbol interfaceType = interfaces[i];
+            TypeReference interfaceType = interfaces[i];
             // Pairing the interface with the type lets IsMemberImplemented and BoundMember see
             // both, so generic members bind against this type.
-            TypeSymbol combined = new SymbolCollection(this, new TypeSymbol[] { interfaceType, type });
+            TypeReference combined = new SymbolCollection(this, new TypeReference[] { interfaceType, type });
             abstractMembers.Clear();
             interfaceType.GetAbstractMethods(abstractMembers);
             for (int j = 0; j < abstractMembers.Count; j++)
@@ -177,7 +177,7 @@ namespace a
     /// Starts from the parent's visible constructors, then removes each one whose signature matches
     /// one of this type's own constructors. Nothing from this type is added to result.
     /// </summary>
-    public void GetInheritedConstructors(TypeSymbol type, MemberList result)
+    public void GetInheritedConstructors(TypeReference type, MemberList result)
     {
       BeginAccess();
       try
@@ -228,7 +228,7 @@ namespace a
           childScopes.Add(document.FilePath, document);
         document.SetUnit(unit);
         if (㿯 == null)
-          㿯 = new List<TypeSymbol>();
+          㿯 = new List<TypeReference>();
         // Collected types stay pending until ResolvePendingTypes links them to an outer type.
         // Passing resolvePending false lets a caller add several documents and resolve them once.
         document.CollectTypes(unit, 㿯);
@@ -371,7 +371,7 @@ namespace a
           AttributeNode node = sections[i][j] as AttributeNode;
           if (node == null) continue;
           string typeName = SymbolHelper.NormalizeName(node.Name.LastIdentifier);
-          TypeSymbol attributeType = FindType(null, null, document, typeName);
+          TypeReference attributeType = FindType(null, null, document, typeName);
           // If the written name is not found, it is tried again with the ATTRIBUTE suffix. For
           // example "Obsolete" then becomes "OBSOLETEATTRIBUTE". Both forms are normalized names.
           if (attributeType == null) attributeType = FindType(null, null, document, typeName + "ATTRIBUTE");
@@ -431,7 +431,7 @@ namespace a
       {
         if (GlobalTypes != null)
         {
-          foreach (KeyValuePair<string, TypeSymbol> entry in GlobalTypes)
+          foreach (KeyValuePair<string, TypeReference> entry in GlobalTypes)
           {
             if (entry.Value.Kind == TypeOrigin.Source)
               㿲.Add(entry.Value);
@@ -440,7 +440,7 @@ namespace a
         GlobalTypes.Clear();
         for (int i = 0; i < 㿲.Count; i++)
         {
-          TypeSymbol type = 㿲[i];
+          TypeReference type = 㿲[i];
           SourceClass sourceClass = type as SourceClass;
           if (sourceClass != null)
             sourceClass.ResetMembers();

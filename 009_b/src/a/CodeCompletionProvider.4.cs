@@ -8,7 +8,7 @@ using XmlDocumentation;
 
 namespace a
 {
-	public partial class CodeCompletionProvider : CompletionProviderBase
+	public partial class CodeCompletionProvider : OverloadResolver
 	{
 		public bool FindEventHandler(String className, String typeName, String eventName, String methodName, out SourcePosition position)
 		{
@@ -23,13 +23,13 @@ namespace a
 				// found.
 				position = new SourcePosition(0, 0);
 
-				TypeSymbol delegateType = this.GetEventDelegateType(typeName, eventName);
+				TypeReference delegateType = this.GetEventDelegateType(typeName, eventName);
 
 				if (delegateType != null)
 				{
 					AnonymousMethodValue anonymousMethod = new AnonymousMethodValue();
 
-					TypeSymbol classType = this.ResolveTypeName(NameHelper.Parse(className));
+					TypeReference classType = this.ResolveTypeName(NameHelper.Parse(className));
 					TypeResolveContext context = new TypeResolveContext(this.㿧, this, classType, null);
 
 					anonymousMethod.SelfValue = new ExtendedTypeValue(classType);
@@ -86,14 +86,14 @@ namespace a
 			}
 		}
 
-		public TypeSymbol GetEventDelegateType(String typeName, String eventName)
+		public TypeReference GetEventDelegateType(String typeName, String eventName)
 		{
 			EnterLock();
 			try
 			{
-				TypeSymbol result = null;
+				TypeReference result = null;
 
-				TypeSymbol type = this.ResolveTypeName(NameHelper.Parse(typeName));
+				TypeReference type = this.ResolveTypeName(NameHelper.Parse(typeName));
 
 				if (type != null)
 				{
@@ -193,7 +193,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocSummary(TypeSymbol type)
+		public static String GetDocSummary(TypeReference type)
 		{
 			String result = "";
 
@@ -277,7 +277,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocRemarks(TypeSymbol type)
+		public static String GetDocRemarks(TypeReference type)
 		{
 			String result = "";
 
@@ -375,7 +375,7 @@ namespace a
 			}
 		}
 
-		protected override Boolean IsAnonymous(ValueExpression value)
+		protected override Boolean IsAnonymous(ExpressionNode value)
 		{
 			if (value.ValueKind == ItemKind.ImplicitSelectorExpression)
 				return true;
@@ -383,7 +383,7 @@ namespace a
 			return base.IsAnonymous(value);
 		}
 
-		protected override TypeSymbol GetAnonymousValueType(ResolveContext context, ValueExpression value)
+		protected override TypeReference GetAnonymousValueType(ResolutionContext context, ExpressionNode value)
 		{
 			if (value.ValueKind == ItemKind.ImplicitSelectorExpression)
 				return (value as ImplicitSelectorValue).AnonymousType;
@@ -391,7 +391,7 @@ namespace a
 			return base.GetAnonymousValueType(context, value);
 		}
 
-		protected override TypeSymbol GetExtendedTypeNo(ITypeContext typeContext, ValueExpression value)
+		protected override TypeReference GetExtendedTypeNo(DisplayContext typeContext, ExpressionNode value)
 		{
 			if (value.ValueKind == ItemKind.ExtendedTypeExpression)
 				return (value as ExtendedTypeValue).Type;
@@ -399,7 +399,7 @@ namespace a
 			return null;
 		}
 
-		protected override Boolean IsCompatibleParameter(ResolveContext context, TypeSymbol ownerType, IList<TypeSymbol> genericArgs, Argument argument, Parameter parameter, TypeSymbol paramType)
+		protected override Boolean IsCompatibleParameter(ResolutionContext context, TypeReference ownerType, IList<TypeReference> genericArgs, ArgumentSlot argument, ParameterSymbol parameter, TypeReference paramType)
 		{
 			// For var, out or similar modes the argument type must match exactly, except for an
 			// unspecified type owned by the current context, which accepts anything.
@@ -408,7 +408,7 @@ namespace a
 				if (paramType is UnspecifiedType && (paramType as UnspecifiedType).Owner == this.ContextOwner)
 					return true;
 
-				if (CompletionProviderBase.TypesDiffer(base.GetValueType((ITypeContext)null, argument.Value), paramType, genericArgs))
+				if (OverloadResolver.TypesDiffer(base.GetValueType((DisplayContext)null, argument.Value), paramType, genericArgs))
 					return false;
 			}
 			else
@@ -421,10 +421,10 @@ namespace a
 				{
 					// An anonymous method fits a plain Delegate or MulticastDelegate parameter
 					// without a signature check.
-					if (CompletionProviderBase.IsSameType(paramType, base.DelegateType, false))
+					if (OverloadResolver.IsSameType(paramType, base.DelegateType, false))
 						return true;
 
-					if (CompletionProviderBase.IsSameType(paramType, base.MulticastDelegateType, false))
+					if (OverloadResolver.IsSameType(paramType, base.MulticastDelegateType, false))
 						return true;
 
 					if (paramType != null && paramType.IsDelegate && this.FindValidDelegateMethod(this.㿧, argument.Value as AnonymousMethodValue, ownerType, genericArgs, paramType) != null)
@@ -444,17 +444,17 @@ namespace a
 				}
 				else if (argument.Value.ValueKind == ItemKind.MethodGroup && paramType.IsDelegate)
 				{
-					if (CompletionProviderBase.GetDelegateParamCount(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
+					if (OverloadResolver.GetDelegateParamCount(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
 						return true;
 				}
 				else if (argument.Value.ValueKind == ItemKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
 				{
-					if (CompletionProviderBase.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
+					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ItemKind.ImplicitSelectorExpression && paramType.IsDelegate)
 				{
-					var paramCount = CompletionProviderBase.GetDelegateParamCount(paramType);
+					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
 
 					if (paramCount == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 					{
@@ -468,12 +468,12 @@ namespace a
 				}
 				else if (argument.Value.ValueKind == ItemKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
 				{
-					if (CompletionProviderBase.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == 1)
+					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == 1)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ItemKind.CallableSelectorExpression && paramType.IsDelegate)
 				{
-					var paramCount = CompletionProviderBase.GetDelegateParamCount(paramType);
+					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
 
 					// A callable property, field or delegate selector may fit a two-parameter
 					// delegate; every selector fits a one-parameter one.
@@ -526,9 +526,9 @@ namespace a
 			return true;
 		}
 
-		internal TypeSymbol FindTypeByName([Optional, DefaultParameterValue(null)] Member method, [Optional, DefaultParameterValue(null)] TypeSymbol type, [Optional, DefaultParameterValue(null)] CodeDocument document, String name)
+		internal TypeReference FindTypeByName([Optional, DefaultParameterValue(null)] Member method, [Optional, DefaultParameterValue(null)] TypeReference type, [Optional, DefaultParameterValue(null)] CodeDocument document, String name)
 		{
-			TypeSymbol result;
+			TypeReference result;
 
 			// Simple names are searched in order: method generic parameters, then each enclosing
 			// type's generic parameters and nested classes, then document directives, then the

@@ -5,7 +5,7 @@ using System;
 
 namespace a
 {
-    public partial class CodeCompletionProvider : CompletionProviderBase
+    public partial class CodeCompletionProvider : OverloadResolver
     {
 		/// <summary>
 		/// Walks the chain from FirstLink along Next and adds every parameter, local, constant,
@@ -146,7 +146,7 @@ namespace a
 										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = Int32Type });
 										else
 										{
-											TypeSymbol elementType = GetExpressionType(context, (link.Node as b.Statement).Expression, null);
+											TypeReference elementType = GetExpressionType(context, (link.Node as b.Statement).Expression, null);
 											if (elementType != null)
 											{
 												// The element type comes from the generic enumerable
@@ -201,13 +201,13 @@ namespace a
 			range.Value = EvaluateExpression(context, query.Expression);
 			if (range.Value == null) return null;
 			var lastNode = (b.SyntaxNode)null;
-			TypeSymbol resultType, castType;
+			TypeReference resultType, castType;
 			if (query.Name != null)
 			{
 				castType = ResolveType((Member)context.Member, context.Scope, context.Document, query.Name);
 				if (castType != null)
 				{
-					TypeSymbol[] typeArguments = new TypeSymbol[1] { castType };
+					TypeReference[] typeArguments = new TypeReference[1] { castType };
 					// A typed range variable becomes a Cast call with the range type as its one
 					// generic argument, applied before any clause.
 					range.Value = CallQueryMethod(context, range.Value, "CAST", "Cast", typeArguments, new ExpressionValue[0]);
@@ -337,7 +337,7 @@ namespace a
 		/// return type with generic arguments substituted. Returns null when the source type is
 		/// unknown, and ErrorValue when no overload matches.
 		/// </summary>
-		internal ExpressionValue CallQueryMethod(SymbolContext context, ExpressionValue source, string methodName, string displayName, TypeSymbol[] genericArguments, ExpressionValue[] arguments)
+		internal ExpressionValue CallQueryMethod(SymbolContext context, ExpressionValue source, string methodName, string displayName, TypeReference[] genericArguments, ExpressionValue[] arguments)
 		{
 			var sourceType = GetValueType(null, source); if (sourceType == null) return null;
 			var methods = new MemberList();
@@ -345,7 +345,7 @@ namespace a
 			// A null argument array counts as zero arguments; last becomes -1 and the loop does
 			// not run.
 			for (int index = 0, last = (arguments == null ? 0 : arguments.Length) - 1; index <= last; index++) argumentSet.AddArgument().Value = arguments[index];
-			if ((genericArguments == null ? 0 : genericArguments.Length) > 0) argumentSet.GenericArguments = new List<TypeSymbol>(genericArguments);
+			if ((genericArguments == null ? 0 : genericArguments.Length) > 0) argumentSet.GenericArguments = new List<TypeReference>(genericArguments);
 			sourceType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, sourceType), methodName, methods);
 			resolutionContext.Tag = context;
 			// Extension methods are searched only when the type itself has no method of that name.

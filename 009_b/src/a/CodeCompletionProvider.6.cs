@@ -6,7 +6,7 @@ namespace a
     using ڄ;
     using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
-    public partial class CodeCompletionProvider : CompletionProviderBase
+    public partial class CodeCompletionProvider : OverloadResolver
     {
         /// <summary>
         /// Resolves one segment of an expression. A null previousResult means the segment is the
@@ -19,7 +19,7 @@ namespace a
             EvalResult result;
             string identifierText;
             string identifierKey;
-            TypeSymbol type;
+            TypeReference type;
 
             if (previousResult == null)
             {
@@ -261,7 +261,7 @@ namespace a
                                 type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Units.Count);
                                 if (type != null)
                                 {
-                                    var tempElements = new TypeSymbol[genericInstance.Units.Count];
+                                    var tempElements = new TypeReference[genericInstance.Units.Count];
 
                                     // Every type argument must resolve. The first one that does
                                     // not is reported, and the generic type is not built.
@@ -318,7 +318,7 @@ namespace a
             // From here on, a segment is applied to the previous result. A class reference exposes
             // its referenced type, and any other value exposes its type.
             var isClassReference = previousResult.ValueKind == ItemKind.ClassReference;
-            type = !isClassReference ? base.GetTypeOf((ITypeContext)null, previousResult) : (previousResult as ClassReference).ReferencedType;
+            type = !isClassReference ? base.GetTypeOf((DisplayContext)null, previousResult) : (previousResult as ClassReference).ReferencedType;
             // The type is walked up to the root by the ancestor search, so the starting type is
             // kept for the extension method lookup.
             var originalType = type;
@@ -369,7 +369,7 @@ namespace a
                         arguments.AddArgument().Value = previousResult;
                         if (genericInstance != null)
                         {
-                            var genericArguments = new List<TypeSymbol>();
+                            var genericArguments = new List<TypeReference>();
                             EvalResult failure = null;
                             for (var i = 0; i < genericInstance.Units.Count; i++)
                             {
@@ -410,7 +410,7 @@ namespace a
                 }
 
                 if (previousResult is ClassReference) result = new Failure(Resources.IsNotAClassMember(Utilities.GetTypeName((previousResult as ClassReference).ReferencedType), identifierText));
-                else result = new Failure(Resources.IsNotAMember(Utilities.GetTypeName(base.GetTypeOf((ITypeContext)null, previousResult)), identifierText));
+                else result = new Failure(Resources.IsNotAMember(Utilities.GetTypeName(base.GetTypeOf((DisplayContext)null, previousResult)), identifierText));
             }
             else if (node.NodeType == MessageCode.ParensValue)
             {

@@ -5,7 +5,7 @@ namespace a
 	using b;
 	using ڄ;
 
-	public partial class CodeCompletionProvider : CompletionProviderBase
+	public partial class CodeCompletionProvider : OverloadResolver
 	{
 		/// <summary>
 		/// Resolves one member access "target.name" at the current syntax node: tries instance
@@ -14,7 +14,7 @@ namespace a
 		/// argument lists; on Failed, result holds an ErrorValue; NotFound leaves result untouched
 		/// so the caller can try other lookups.
 		/// </summary>
-		internal LookupOutcome DetectType(SymbolContext context, ref ResolvedValue result, bool staticOnly, TypeSymbol target, string name, ref SyntaxNode node, ArgumentListNode arguments)
+		internal LookupOutcome DetectType(SymbolContext context, ref ResolvedValue result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, ArgumentListNode arguments)
 		{
 			if (target == null) return LookupOutcome.NotFound;
 			// Unwrap wrapper types before lookup so members are searched on the element or first
@@ -56,7 +56,7 @@ namespace a
 					node = node.NextSibling(true);
 					if (((TypedSymbol)field).Type == null)
 					{
-						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(CompletionProviderBase.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
 						return LookupOutcome.Failed;
 					}
 					return LookupOutcome.Found;
@@ -156,7 +156,7 @@ namespace a
 							context.FoundSymbol = members.MemberAt(0);
 							context.FoundSymbolOwner = target;
 						}
-						target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+						target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 						result = new TypeValue(target);
 						return LookupOutcome.Found;
 					}
@@ -199,7 +199,7 @@ namespace a
 					// list that follows them.
 					if (node is GenericArgumentsNode)
 					{
-						List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+						List<TypeReference> typeArgs = new List<TypeReference>();
 						ResolvedValue typeError = null;
 						GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 						for (int i = 0; i < genericArgs.Units.Count; i++)
@@ -248,7 +248,7 @@ namespace a
 					}
 					// The return type is instantiated with both the owner's and the explicit
 					// method generic arguments.
-					target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					return LookupOutcome.Found;
 				}
@@ -259,10 +259,10 @@ namespace a
 			if (target.GetNestedClass(access, name) != null || target.GetGenericNestedClass(access, name) != null)
 			{
 				node = node.NextSibling(true);
-				TypeSymbol nestedType;
+				TypeReference nestedType;
 				if (node is GenericArgumentsNode)
 				{
-					List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+					List<TypeReference> typeArgs = new List<TypeReference>();
 					GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 					for (int i = 0; i < genericArgs.Units.Count; i++)
 					{
@@ -287,9 +287,9 @@ namespace a
 					else
 					{
 						for (int i = 0; i < target.GenericParamCount; i++)
-							typeArgs.Insert(i, (TypeSymbol)target.GetGenericParam(i));
+							typeArgs.Insert(i, (TypeReference)target.GetGenericParam(i));
 					}
-					TypeSymbol[] candidates = target.GetGenericNestedClass(access, name);
+					TypeReference[] candidates = target.GetGenericNestedClass(access, name);
 					nestedType = null;
 					int candidateCount = candidates != null ? candidates.Length : 0;
 					for (int i = 0; i < candidateCount; i++)
@@ -305,7 +305,7 @@ namespace a
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.UnknownNestedType(string.Concat(TypeFormatter.GetTypeName(target), ".", startNode.GetString(false))));
 						return LookupOutcome.Failed;
 					}
-					target = MakeGenericType(nestedType, (IList<TypeSymbol>)typeArgs);
+					target = MakeGenericType(nestedType, (IList<TypeReference>)typeArgs);
 					if (context.HoverTarget.Node == startNode)
 					{
 						context.FoundSymbol = target;
@@ -324,7 +324,7 @@ namespace a
 				// parameters, so it is built with those arguments alone.
 				if (target.GenericParamCount != 0 || target is GenericTypeSymbol)
 				{
-					List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+					List<TypeReference> typeArgs = new List<TypeReference>();
 					if (target is GenericTypeSymbol)
 					{
 						GenericTypeSymbol genericOwner = target as GenericTypeSymbol;
@@ -334,9 +334,9 @@ namespace a
 					else
 					{
 						for (int i = 0; i < target.GenericParamCount; i++)
-							typeArgs.Add((TypeSymbol)target.GetGenericParam(i));
+							typeArgs.Add((TypeReference)target.GetGenericParam(i));
 					}
-					nestedType = MakeGenericType(nestedType, (IList<TypeSymbol>)typeArgs);
+					nestedType = MakeGenericType(nestedType, (IList<TypeReference>)typeArgs);
 				}
 				if (context.HoverTarget.Node == startNode)
 				{
@@ -446,7 +446,7 @@ namespace a
 				node = node.NextSibling(true);
 				if (((TypedSymbol)field).Type == null)
 				{
-					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(CompletionProviderBase.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
 					return LookupOutcome.Failed;
 				}
 				return LookupOutcome.Found;
@@ -457,7 +457,7 @@ namespace a
 				ConstantSymbol constant = target.GetConst(access, name);
 				if (((TypedSymbol)constant).Type == null)
 				{
-					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(CompletionProviderBase.GetTypeName(target), ".", ((NamedSymbol)constant).Name)));
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", ((NamedSymbol)constant).Name)));
 					return LookupOutcome.Failed;
 				}
 				if (context.HoverTarget.Node == startNode)
@@ -557,7 +557,7 @@ namespace a
 						context.FoundSymbol = members.MemberAt(0);
 						context.FoundSymbolOwner = target;
 					}
-					target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					return LookupOutcome.Found;
 				}
@@ -596,7 +596,7 @@ namespace a
 				}
 				if (node is GenericArgumentsNode)
 				{
-					List<TypeSymbol> typeArgs = new List<TypeSymbol>();
+					List<TypeReference> typeArgs = new List<TypeReference>();
 					ResolvedValue typeError = null;
 					GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 					for (int i = 0; i < genericArgs.Units.Count; i++)
@@ -641,7 +641,7 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				target = InstantiateType(target, (IList<TypeSymbol>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+				target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 				result = new TypeValue(target);
 				return LookupOutcome.Found;
 			}

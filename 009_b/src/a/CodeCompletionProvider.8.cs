@@ -9,7 +9,7 @@ namespace a
     using b;
     using BranoMex.Prirara.Compiler.Properties;
 
-    public partial class CodeCompletionProvider : ڄ.CompletionProviderBase
+    public partial class CodeCompletionProvider : ڄ.OverloadResolver
     {
         /// <summary>
         /// Computes the result type of a binary operator for completion. Built-in rules are tried
@@ -20,9 +20,9 @@ namespace a
         internal ڄ.ᄿ GetBinaryOperatorResult(SymbolContext context, ڄ.ᄿ left, ڄ.ᄿ right, ڄ.ڃ op)
         {
             ڄ.ᄿ result;
-            ڄ.ڎ leftType = base.ᒏ(null, left);
-            ڄ.ڎ rightType = base.ᒏ(null, right);
-            ڄ.ڎ resultType = null;
+            ڄ.TypeReference leftType = base.ᒏ(null, left);
+            ڄ.TypeReference rightType = base.ᒏ(null, right);
+            ڄ.TypeReference resultType = null;
             bool nullable = false;
             // Nullable operands are unwrapped to their underlying type so the built-in rules see
             // the plain type. The nullable flag makes the result nullable again at the end.
@@ -71,7 +71,7 @@ namespace a
                         {
                             resultType = leftType;
                         }
-                        else if (((leftType.ል == 203) && (rightType.ል == 203)) && ڄ.CompletionProviderBase.ذ(leftType, rightType, false))
+                        else if (((leftType.ል == 203) && (rightType.ል == 203)) && ڄ.OverloadResolver.ذ(leftType, rightType, false))
                         {
                             resultType = leftType;
                         }
@@ -208,7 +208,7 @@ namespace a
                         }
                         else if ((leftType.ል == 203) && (rightType.ል == 203))
                         {
-                            if (ڄ.CompletionProviderBase.ذ(leftType, rightType, false))
+                            if (ڄ.OverloadResolver.ذ(leftType, rightType, false))
                             {
                                 resultType = this.Ꮶ;
                             }
@@ -353,14 +353,14 @@ namespace a
         /// same as earlier ones. When typeArgs is given, only members with that many generic
         /// parameters are considered.
         /// </summary>
-        internal void AddMethodHints(ڄ.ڎ type, SymbolContext context, [DefaultParameterValue(null)] b.㽽 typeArgs, [DefaultParameterValue(null)] IList<ڄ.ڎ> genericArgs, b.SyntaxNode node, ڄ.ᄖ members, [DefaultParameterValue(false)] bool isExtension)
+        internal void AddMethodHints(ڄ.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.㽽 typeArgs, [DefaultParameterValue(null)] IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.ᄖ members, [DefaultParameterValue(false)] bool isExtension)
         {
             if (!䀤(context, typeArgs, genericArgs, node))
             {
                 return;
             }
             StringBuilder sb = new StringBuilder();
-            IList<ڄ.ڎ> originalArgs = genericArgs;
+            IList<ڄ.TypeReference> originalArgs = genericArgs;
             for (int i = 0; i < members.Count; i++)
             {
                 ڄ.Member member = members.ᇑ(i);
@@ -368,7 +368,7 @@ namespace a
                 {
                     continue;
                 }
-                ڄ.ڎ owner = base.ᑷ(type, (ڄ.ᄐ)member);
+                ڄ.TypeReference owner = base.ᑷ(type, (ڄ.ᄐ)member);
                 // An earlier member counts as a duplicate when its parameter count, generic count,
                 // result type, and each parameter's modifier and type all match once instantiated
                 // on the owner. The later one is then dropped, so the first occurrence is the one
@@ -376,7 +376,7 @@ namespace a
                 for (int k = 0; k < i; k++)
                 {
                     ڄ.Member other = members.ᇑ(k);
-                    ڄ.ڎ otherOwner = base.ᑷ(type, (ڄ.ᄐ)other);
+                    ڄ.TypeReference otherOwner = base.ᑷ(type, (ڄ.ᄐ)other);
                     if (other.ᇠ != member.ᇠ)
                     {
                         continue;
@@ -385,13 +385,13 @@ namespace a
                     {
                         continue;
                     }
-                    if (!ڄ.CompletionProviderBase.ذ(base.ᇤ(owner, null, member.ᇥ.ৼ), base.ᇤ(otherOwner, null, other.ᇥ.ৼ), true))
+                    if (!ڄ.OverloadResolver.ذ(base.ᇤ(owner, null, member.ᇥ.ৼ), base.ᇤ(otherOwner, null, other.ᇥ.ৼ), true))
                     {
                         continue;
                     }
                     for (int p = 0; p < member.ᇠ; p++)
                     {
-                        if ((member.ᇡ(p).ᇣ != other.ᇡ(p).ᇣ) || !ڄ.CompletionProviderBase.ذ(base.ᇤ(owner, null, member.ᇡ(p).ৼ), base.ᇤ(otherOwner, null, other.ᇡ(p).ৼ), true))
+                        if ((member.ᇡ(p).ᇣ != other.ᇡ(p).ᇣ) || !ڄ.OverloadResolver.ذ(base.ᇤ(owner, null, member.ᇡ(p).ৼ), base.ᇤ(otherOwner, null, other.ᇡ(p).ৼ), true))
                         {
                             other = null;
                             break;
@@ -415,7 +415,7 @@ namespace a
                 // match are skipped.
                 if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ᇠ > 0))
                 {
-                    genericArgs = new List<ڄ.ڎ>();
+                    genericArgs = new List<ڄ.TypeReference>();
                     for (int k = 0; k < member.ᆸ; k++)
                     {
                         genericArgs.Add(null);
@@ -498,9 +498,9 @@ namespace a
         /// normalised first, and a field is preferred over a property. Returns null when the type
         /// is null or nothing matches; when several properties remain, the first one is used.
         /// </summary>
-        internal ڄ.ڎ FindNamedMemberType(SymbolContext context, ڄ.ڎ type, ڄ.ᄔ visibility, string name)
+        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.ᄔ visibility, string name)
         {
-            ڄ.ڎ result = default(ڄ.ڎ);
+            ڄ.TypeReference result = default(ڄ.TypeReference);
             if (type == null) return result;
             name = ڄ.ڇ.ڣ(name);
             if (type.HasVar(visibility, name)) return ((ڄ.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
@@ -518,7 +518,7 @@ namespace a
         /// Offers "Name := " items for visible properties, only inside a member-access or
         /// get-message node.
         /// </summary>
-        internal void AddPropertyAssignments(SymbolContext context, ڄ.ڎ type, ڄ.ᄔ visibility, IDEListItemCollection items)
+        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.ᄔ visibility, IDEListItemCollection items)
         {
             if (context.ᅶ == null)
             {
@@ -565,7 +565,7 @@ namespace a
         /// delegate is not a delegate type, the context is null, or the parameter count differs
         /// from Invoke.
         /// </summary>
-        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.ڎ delegateType, ڄ.ڎ owner, 䌻 method, IList<ڄ.ڎ> genericArgs)
+        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, 䌻 method, IList<ڄ.TypeReference> genericArgs)
         {
             if (((this.ᐃ != null) && this.ᐃ.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericTypeSymbol))
             {
@@ -579,12 +579,12 @@ namespace a
             {
                 return false;
             }
-            ڄ.Member invoke = ڄ.CompletionProviderBase.ᒛ(base.ᇤ(owner, genericArgs, delegateType));
+            ڄ.Member invoke = ڄ.OverloadResolver.ᒛ(base.ᇤ(owner, genericArgs, delegateType));
             if ((invoke == null) || (invoke.ᇠ != method.䌦.ᆗ.Count))
             {
                 return false;
             }
-            ڄ.ڎ resolvedDelegate = base.ᇤ(owner, genericArgs, delegateType);
+            ڄ.TypeReference resolvedDelegate = base.ᇤ(owner, genericArgs, delegateType);
             䎥[] locals = new 䎥[method.䌦.ᆗ.Count];
             // Parameters are typed from Invoke and added as temporary locals. Every exit after
             // this point removes them in reverse order, so later lookups do not see them.
@@ -613,8 +613,8 @@ namespace a
                 }
                 return false;
             }
-            ڄ.ڎ targetType = base.ᇤ(owner, genericArgs, delegateType);
-            ڄ.ڎ genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
+            ڄ.TypeReference targetType = base.ᇤ(owner, genericArgs, delegateType);
+            ڄ.TypeReference genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
             if (invoke.ᇥ.ৼ != null)
             {
                 // Unifying the declared return type with the body result fills genericArgs in

@@ -7,7 +7,7 @@ using b;
 using ڄ;
 using Tokens;
 
-public partial class CodeCompletionProvider : CompletionProviderBase
+public partial class CodeCompletionProvider : OverloadResolver
 {
 
     /// <summary>
@@ -101,7 +101,7 @@ public partial class CodeCompletionProvider : CompletionProviderBase
         // With an explicit type name, the body result becomes a signature of the parameters plus
         // that name.
         if (typeNameLength > 0) bodyResult = CreateLambdaResult(context, lambda.Parameters, locals, lambda.TypeName, bodyResult);
-        bodyType = GetResultType((ITypeContext)null, bodyResult);
+        bodyType = GetResultType((DisplayContext)null, bodyResult);
         returnType = Resolve(delegateType, ((IMethodSignature)invoke).ReturnParameter.Type);
         // A nullable Boolean body is accepted where the delegate returns Boolean. Every other pair
         // goes through the normal assignability test.
@@ -246,7 +246,7 @@ public partial class CodeCompletionProvider : CompletionProviderBase
             parameters.Value = bodyResult;
             return result;
         }
-        IType resultType = GetResultType((ITypeContext)null, bodyResult);
+        IType resultType = GetResultType((DisplayContext)null, bodyResult);
         if (resultType == null)
         {
             parameters.Value = new ErrorResult("Invalid type");

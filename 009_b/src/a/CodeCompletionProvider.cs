@@ -6,7 +6,7 @@ namespace a {
   using System.Text;
 
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-  public partial class CodeCompletionProvider : ڄ.CompletionProviderBase {
+  public partial class CodeCompletionProvider : ڄ.OverloadResolver {
     #region Fields
     private Dictionary<string, 䂸> FleCacheH;
     private System.DateTime LastFleCacheHScanDate;
@@ -18,9 +18,9 @@ namespace a {
     private string currentUnitName;
     private string currentFileName;
     private bool IgnoreDefaultPath;
-    private List<ڄ.ڎ> IgnoreDefaultPath_n;
+    private List<ڄ.TypeReference> IgnoreDefaultPath_n;
     private System.Collections.Hashtable FileNameContexts;
-    private List<ڄ.ڎ> _ScannedFileNames;
+    private List<ڄ.TypeReference> _ScannedFileNames;
     private bool allowUnqualified;
     private Ӕ.㴒 AddFileHooks;
     private bool RefreshingDocumentHierarchy;

@@ -68,7 +68,7 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         return this.declaringType;
       }
@@ -125,13 +125,13 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
     }
 
-    public ڄ.CodeType ResolvedTypeAlias {
+    public ڄ.TypeReference ResolvedTypeAlias {
       get {
         return this.ResolvedType;
       }

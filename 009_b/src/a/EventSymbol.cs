@@ -29,7 +29,7 @@ namespace a
                 {
                     // The event's delegate type is resolved on first access only; a null result
                     // leaves fInvokeMethod null, so resolution is retried on the next call.
-                    IDEType eventType = fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, ((DisplayNodeBase)fNode).TypeReference);
+                    TypeReference eventType = fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, ((DisplayNodeBase)fNode).TypeReference);
 
                     if (eventType != null)
                     {
@@ -150,12 +150,12 @@ namespace a
             get { return null; }
         }
 
-        public IDEType ResolvedType
+        public TypeReference ResolvedType
         {
             get { return fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, Declaration.TypeReference); }
         }
 
-        public IDEType DeclaringType
+        public TypeReference DeclaringType
         {
             get { return fOwner; }
         }
@@ -180,7 +180,7 @@ namespace a
             get { return fKey; }
         }
 
-        public IDEType Resolved
+        public TypeReference Resolved
         {
             get { return ResolvedType; }
         }

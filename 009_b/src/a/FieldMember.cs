@@ -83,11 +83,11 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         // Resolved without a member context, against the declaring type's document, on every
         // access.
-        return this.provider.ResolveTypeReference((ڄ.Member)null, (ڄ.CodeType)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
+        return this.provider.ResolveTypeReference((ڄ.Member)null, (ڄ.TypeReference)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
       }
     }
 
@@ -121,13 +121,13 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
     }
 
-    public ڄ.CodeType ResolvedTypeAlias {
+    public ڄ.TypeReference ResolvedTypeAlias {
       get {
         return this.ResolvedType;
       }

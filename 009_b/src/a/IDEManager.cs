@@ -8,7 +8,7 @@ namespace a {
   using BranoMex.Prirara.Compiler;
   using BranoMex.Prirara.CodeModel;
 
-  public partial class CodeCompletionProvider : CompletionProviderBase {
+  public partial class CodeCompletionProvider : OverloadResolver {
     public CodeDocument AddDocument(String aFileName, Boolean aLoad) {
       var l_ext = Path.GetExtension(aFileName);
       CodeDocument l_doc = null;
@@ -111,12 +111,12 @@ namespace a {
       set { isModified = value; }
     }
 
-    private void CheckType(TypeSymbol aType) {
+    private void CheckType(TypeReference aType) {
       if (aType == null)
         throw new Exception();
     }
 
-    private void AddTypeAlias(String aName, String aFullName, TypeSymbol aLinkType) {
+    private void AddTypeAlias(String aName, String aFullName, TypeReference aLinkType) {
       // An alias is never registered over a full name that is already known.
       if (knownTypes.ContainsKey(aFullName))
         return;
@@ -136,7 +136,7 @@ namespace a {
       return l_doc.Summary.Trim();
     }
 
-    private String GetTypeName(TypeSymbol aType, Boolean aWithGenericParams = true) {
+    private String GetTypeName(TypeReference aType, Boolean aWithGenericParams = true) {
       if (aType == null)
         return "<unknown type>";
       if (aType is SequenceType)
@@ -231,7 +231,7 @@ namespace a {
           ParameterSymbol l_param = aMember.GetParameter(i);
           if (i > 0)
             l_builder.Append(',');
-          TypeSymbol l_paramType = l_param.ParameterType;
+          TypeReference l_paramType = l_param.ParameterType;
           // Parameters typed by a directive are written by their parameter number with a backtick,
           // for example `0. Other parameter types use the readable type name.
           if (l_paramType is CompilerDirective)
@@ -293,7 +293,7 @@ namespace a {
       public CompletionBuilder() {
       }
 
-      public void AddCompletionItem(String aName, String aFullName, String aSuffix, CompletionKind aKind, TypeSymbol aType, Object aData) {
+      public void AddCompletionItem(String aName, String aFullName, String aSuffix, CompletionKind aKind, TypeReference aType, Object aData) {
         String l_qualifier = null;
         // With nothing typed yet, a dotted name whose namespace is not in the used namespaces is
         // either skipped or, when unqualified names are allowed, shown with its qualifier. With a

@@ -6,7 +6,7 @@ namespace a {
   /// declaringType; every other query is passed through to the wrapped member.
   /// </summary>
   class InstantiatedMember : ICodeElement, ISourceElement, ڄ.Member {
-    private ڄ.CodeType declaringType;
+    private ڄ.TypeReference declaringType;
     private ڄ.Member member;
     private string overrideName;
     private InstantiatedParameter[] parameters;
@@ -42,7 +42,7 @@ namespace a {
     /// baseMember must implement IMethod; the casts throw otherwise. Parameters are wrapped once
     /// here, in the same order.
     /// </summary>
-    public InstantiatedMember(ڄ.CodeType ownerType, ڄ.Member baseMember) {
+    public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.Member baseMember) {
       this.declaringType = ownerType;
       this.member = baseMember;
       this.returnParameter = new InstantiatedParameter(this.declaringType, ((ڄ.IMethod)this.member).ReturnParameter);
@@ -235,7 +235,7 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
@@ -311,7 +311,7 @@ namespace a {
     /// The return type comes from the instantiated return parameter, not from the wrapped member
     /// directly.
     /// </summary>
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         return this.ReturnParameter.ResolvedType;
       }

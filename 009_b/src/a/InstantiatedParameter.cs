@@ -5,11 +5,11 @@ namespace a {
   /// Wraps a parameter so that its type is instantiated against the declaring generic type.
   /// </summary>
   class InstantiatedParameter : ڄ.IParameter {
-    private ڄ.CodeType declaringType;
+    private ڄ.TypeReference declaringType;
     private ڄ.IParameter parameter;
     private object tag;
 
-    public InstantiatedParameter(ڄ.CodeType ownerType, ڄ.IParameter baseParameter) {
+    public InstantiatedParameter(ڄ.TypeReference ownerType, ڄ.IParameter baseParameter) {
       this.declaringType = ownerType;
       this.parameter = baseParameter;
     }
@@ -44,7 +44,7 @@ namespace a {
     /// Instantiated on every access through the owner; e.g. a parameter of type T on a
     /// List&lt;Integer&gt; would resolve to Integer.
     /// </summary>
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         return this.declaringType.Owner.InstantiateType(this.declaringType, this.parameter.ResolvedType);
       }

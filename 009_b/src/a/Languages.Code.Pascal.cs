@@ -18,7 +18,7 @@ namespace a
 {
 
   /// <summary>CodeModel's language support for Pascal</summary>
-  public partial class CodeCompletionProvider : CompletionProviderBase
+  public partial class CodeCompletionProvider : OverloadResolver
   {
     internal bool CompleteStatement(SymbolContext context, IDEListItemCollection items)
     {
@@ -184,7 +184,7 @@ namespace a
         {
           // The selector expression is taken from the current statement node; a null result skips
           // the enum branch.
-          TypeSymbol type = ResolveType(context, (context.Current.Node as Statement).Expression, null);
+          TypeReference type = ResolveType(context, (context.Current.Node as Statement).Expression, null);
           if (type != null && type.IsEnum)
           {
             MemberSymbol[] members = null;
@@ -801,7 +801,7 @@ namespace a
     {
       symbolCache = new Dictionary<string, SymbolEntry>();
       initialized = false;
-      knownTypes = new List<TypeSymbol>();
+      knownTypes = new List<TypeReference>();
       allowUnqualified = true;
       allLoaded = false;
       searchPaths = new StringCollection();

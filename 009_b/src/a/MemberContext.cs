@@ -6,10 +6,10 @@ namespace a {
   /// </summary>
   class MemberContext {
     private ICodeElement element;
-    private ڄ.CodeType declaringType;
+    private ڄ.TypeReference declaringType;
     private ڄ.Member member;
 
-    public MemberContext(ICodeElement codeElement, ڄ.CodeType ownerType, ڄ.Member contextMember) {
+    public MemberContext(ICodeElement codeElement, ڄ.TypeReference ownerType, ڄ.Member contextMember) {
       this.element = codeElement;
       this.declaringType = ownerType;
       this.member = contextMember;
@@ -24,7 +24,7 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }

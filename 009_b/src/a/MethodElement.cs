@@ -14,7 +14,7 @@ namespace a
     /// parameters, generic parameters, return type, attributes and implementation are built lazily
     /// on first use.
     /// </summary>
-    public MethodElement(b.RoutineNode node, ڄ.CodeType declaringType, b.CodeDocument document, CodeCompletionProvider provider)
+    public MethodElement(b.RoutineNode node, ڄ.TypeReference declaringType, b.CodeDocument document, CodeCompletionProvider provider)
     {
       this.node = node;
       this.declaringType = declaringType;
@@ -35,7 +35,7 @@ namespace a
     private GenericParameterElement[] genericParameters;
     private int index;
     private CodeCompletionProvider provider;
-    private ڄ.CodeType declaringType;
+    private ڄ.TypeReference declaringType;
     private b.RoutineNode node;
     private object tag;
     private string nameKey;
@@ -419,7 +419,7 @@ namespace a
           GenericParameterElement parameter = new GenericParameterElement(this, declaringType.Module, i);
           // Relies on GenericArgs being non-null whenever GenericParameterCount is above zero.
           string parameterName = node.Header.GenericArgs.Items[i];
-          ((ڄ.CodeType)(parameter)).SetName(parameterName, ((string)(null)));
+          ((ڄ.TypeReference)(parameter)).SetName(parameterName, ((string)(null)));
           list.Add(parameter);
         }
         if ((list.Count > 0))
@@ -442,9 +442,9 @@ namespace a
               // "T".
               if (((constraint.IsTypeConstraint == true) 
                     && ((constraint.Type != null) 
-                    && (string.Compare(constraint.ParameterName, ((ڄ.CodeType)(parameter)).Name, System.StringComparison.InvariantCultureIgnoreCase) == 0))))
+                    && (string.Compare(constraint.ParameterName, ((ڄ.TypeReference)(parameter)).Name, System.StringComparison.InvariantCultureIgnoreCase) == 0))))
               {
-                ڄ.CodeType resolved = provider.ResolveType(this, declaringType, declaringType.Document as b.CodeDocument, constraint.Type);
+                ڄ.TypeReference resolved = provider.ResolveType(this, declaringType, declaringType.Document as b.CodeDocument, constraint.Type);
                 // A constraint that resolves back to the parameter itself is not added, avoiding a
                 // self-reference.
                 if (!object.ReferenceEquals(resolved, parameter))
@@ -670,7 +670,7 @@ namespace a
       }
     }
     
-    public ڄ.CodeType DeclaringType
+    public ڄ.TypeReference DeclaringType
     {
       get { return declaringType; }
     }
@@ -690,7 +690,7 @@ namespace a
       get { return nameKey; }
     }
     
-    public ڄ.CodeType Target
+    public ڄ.TypeReference Target
     {
       get { return ReturnType.ResolvedType; }
     }

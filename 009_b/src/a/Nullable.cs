@@ -90,9 +90,9 @@ namespace a {
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class ExpressionValueReference : CodeReference {
     private ISymbol fResolvedType;
-    private b.ValueExpression fExpression;
+    private ڄ.ExpressionNode fExpression;
 
-    public ExpressionValueReference(b.ValueExpression aExpression) {
+    public ExpressionValueReference(ڄ.ExpressionNode aExpression) {
       fExpression = aExpression;
     }
 
@@ -103,7 +103,7 @@ namespace a {
       set {fResolvedType = value;}
     }
 
-    public b.ValueExpression Expression {
+    public ڄ.ExpressionNode Expression {
       get {return fExpression;}
       set {fExpression = value;}
     }

@@ -9,7 +9,7 @@ namespace a
 
     public partial class GenericParameter : CompilerDirective, IOutdatable
     {
-        private List<IDEType> fConstraints;
+        private List<TypeReference> fConstraints;
         private bool fEmptyPublicCtors;
         private bool fIsReference;
         private GenericVariance fVariance;
@@ -30,7 +30,7 @@ namespace a
             {
                 // A constraint that is itself a source type and has gone outdated makes this
                 // parameter outdated too; non-source constraints are never checked.
-                foreach (IDEType constraint in fConstraints)
+                foreach (TypeReference constraint in fConstraints)
                 {
                     SourceType sourceType = constraint as SourceType;
                     if (sourceType != null && sourceType.IsOutdated)
@@ -41,42 +41,42 @@ namespace a
             return result;
         }
 
-        public GenericParameter(SourceType ownerType, CompletionProviderBase provider, int parameterNo) : base(null, provider)
+        public GenericParameter(SourceType ownerType, OverloadResolver provider, int parameterNo) : base(null, provider)
         {
-            fConstraints = new List<IDEType>();
+            fConstraints = new List<TypeReference>();
             fOwnerType = ownerType;
             fParameterNo = parameterNo;
         }
 
-        public GenericParameter(Member ownerMethod, CompletionProviderBase provider, int parameterNo) : base(null, provider)
+        public GenericParameter(Member ownerMethod, OverloadResolver provider, int parameterNo) : base(null, provider)
         {
-            fConstraints = new List<IDEType>();
+            fConstraints = new List<TypeReference>();
             fOwnerMethod = ownerMethod;
             fParameterNo = parameterNo;
         }
 
-        public void AddConstraint(IDEType constraint)
+        public void AddConstraint(TypeReference constraint)
         {
             fConstraints.Add(constraint);
         }
 
-        public override IDEType GetConstraint(int index)
+        public override TypeReference GetConstraint(int index)
         {
             // The index must lie in 0..ConstraintCount-1; it is not range-checked.
             return fConstraints[index];
         }
 
-        public bool HasConstraint(IDEType constraint)
+        public bool HasConstraint(TypeReference constraint)
         {
             bool result = false;
 
             if (fConstraints != null)
             {
-                foreach (IDEType item in fConstraints)
+                foreach (TypeReference item in fConstraints)
                 {
                     // The comparison is by type identity through SameType, not by reference, so
                     // two resolutions of the same type match.
-                    if (CompletionProviderBase.SameType(constraint, item, false))
+                    if (OverloadResolver.SameType(constraint, item, false))
                         return true;
                 }
             }
@@ -87,7 +87,7 @@ namespace a
         /// <summary>
         /// Replaces a constraint in place, so ConstraintCount is unchanged.
         /// </summary>
-        public void SetConstraint(int index, IDEType constraint)
+        public void SetConstraint(int index, TypeReference constraint)
         {
             fConstraints[index] = constraint;
         }
@@ -146,7 +146,7 @@ namespace a
             get { return fOwnerMethod; }
         }
 
-        public override IDEType OwnerType
+        public override TypeReference OwnerType
         {
             get { return fOwnerType; }
         }
@@ -182,10 +182,10 @@ namespace a
     /// </summary>
     public class ResultParameter : IOutdatable, IDEParameter
     {
-        private IDEType fResolvedType;
+        private TypeReference fResolvedType;
         private CodeCompletionProvider fProvider;
         private IReturnReference fReturnType;
-        private IDEType fOwnerType;
+        private TypeReference fOwnerType;
         private Member fOwnerMethod;
         private CodeDocument fDocument;
         private object fTag;
@@ -201,11 +201,11 @@ namespace a
             return result;
         }
 
-        public IDEType ResolvedType
+        public TypeReference ResolvedType
         {
             get
             {
-                IDEType result = null;
+                TypeReference result = null;
 
                 // With no return reference, ResolvedType is always null, and DisplayName is built
                 // from null.
@@ -225,7 +225,7 @@ namespace a
             }
         }
 
-        public ResultParameter(IReturnReference returnType, CodeDocument document, Member ownerMethod, IDEType ownerType, CodeCompletionProvider provider)
+        public ResultParameter(IReturnReference returnType, CodeDocument document, Member ownerMethod, TypeReference ownerType, CodeCompletionProvider provider)
         {
             fReturnType = returnType;
             fOwnerMethod = ownerMethod;

@@ -7,20 +7,20 @@ namespace a
     /// Base for types backed by source; Container records the enclosing type and is set from
     /// outside.
     /// </summary>
-    public abstract class SourceTypeBase : IDEType
+    public abstract class SourceTypeBase : TypeReference
     {
-        private IDEType fContainer;
+        private TypeReference fContainer;
 
         public abstract NamedSymbol Node
         {
             get;
         }
 
-        public SourceTypeBase(object source, CompletionProviderBase provider) : base(source, provider)
+        public SourceTypeBase(object source, OverloadResolver provider) : base(source, provider)
         {
         }
 
-        public IDEType Container
+        public TypeReference Container
         {
             get { return fContainer; }
             set { fContainer = value; }

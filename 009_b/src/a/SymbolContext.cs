@@ -13,7 +13,7 @@ namespace a
         private CompletionMode fKind;
         private SourcePosition fPosition;
         private CodeDocument fDocument;
-        private IDEType fScope;
+        private TypeReference fScope;
         private ICodeElement fMember;
         private IndexerDeclaration fDeclaration;
         private bool fIsStatic;
@@ -24,14 +24,14 @@ namespace a
         private ChainLink fTail;
         private List<CompletionItem> fItems;
         private List<IDESymbol> fSymbols;
-        private IDEType fExpectedType;
+        private TypeReference fExpectedType;
         private string fPrefix;
         private CustomAttributeCollection fAttributes;
         private BranoMex.Prirara.CodeModel.IDEListItemCollection fListItems;
-        private IDEType fTargetType;
+        private TypeReference fTargetType;
         private CompletionOptions fOptions;
         private CompletionItem fSelectedItem;
-        private IDEType fSelfType;
+        private TypeReference fSelfType;
         private bool fIsResolved;
 
         public SymbolContext()
@@ -48,7 +48,7 @@ namespace a
             fDocument = other.fDocument;
         }
 
-        public static AccessLevel GetAccessLevel(IDEType fromType, CodeDocument document, IDEType targetType)
+        public static AccessLevel GetAccessLevel(TypeReference fromType, CodeDocument document, TypeReference targetType)
         {
             // With no originating type, for example at file level, only public members are
             // reachable.
@@ -58,11 +58,11 @@ namespace a
                 return TypeUtils.GetAccessLevel(fromType, targetType, true);
         }
 
-        public static bool IsTypeAccessible(IDEType fromType, CodeDocument document, IDEType targetType)
+        public static bool IsTypeAccessible(TypeReference fromType, CodeDocument document, TypeReference targetType)
         {
             // A nested type is reachable only if every enclosing type is reachable and its own
             // nested access level allows it; checked recursively outward.
-            IDEType nestedIn = targetType.NestedIn;
+            TypeReference nestedIn = targetType.NestedIn;
 
             if (nestedIn != null)
             {
@@ -90,7 +90,7 @@ namespace a
             set { fDocument = value; }
         }
 
-        public IDEType Scope
+        public TypeReference Scope
         {
             get { return fScope; }
             set { fScope = value; }
@@ -162,7 +162,7 @@ namespace a
             set { fSymbols = value; }
         }
 
-        public IDEType ExpectedType
+        public TypeReference ExpectedType
         {
             get { return fExpectedType; }
             set { fExpectedType = value; }
@@ -186,7 +186,7 @@ namespace a
             set { fListItems = value; }
         }
 
-        public IDEType TargetType
+        public TypeReference TargetType
         {
             get { return fTargetType; }
             set { fTargetType = value; }
@@ -204,7 +204,7 @@ namespace a
             set { fSelectedItem = value; }
         }
 
-        public IDEType SelfType
+        public TypeReference SelfType
         {
             get { return fSelfType; }
             set { fSelfType = value; }

@@ -48,9 +48,9 @@ namespace a {
     /// Resolved again on every access, in the context of the owning member and declaring type, from
     /// the property node's TypeNode.
     /// </summary>
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
-        return this.provider.ResolveTypeReference(this.member, (ڄ.CodeType)this.declaringType, this.document, this.propertyNode.TypeNode);
+        return this.provider.ResolveTypeReference(this.member, (ڄ.TypeReference)this.declaringType, this.document, this.propertyNode.TypeNode);
       }
     }
 

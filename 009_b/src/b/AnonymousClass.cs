@@ -5,7 +5,7 @@ namespace b {
   /// Code-model type for an anonymous class; each member becomes a public field-like
   /// AnonymousClassMember, and lookups scan the member array linearly.
   /// </summary>
-  public class AnonymousClass : ڄ.CodeType, a.ISourceElement {
+  public class AnonymousClass : ڄ.TypeReference, a.ISourceElement {
     private AnonymousTypeNode node;
     private AnonymousClassMember[] members;
 
@@ -42,7 +42,7 @@ namespace b {
     /// Builds members from parallel arrays; types must be at least as long as names, since types[i]
     /// is read for every name.
     /// </summary>
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, string[] names, ڄ.CodeType[] types)
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, string[] names, ڄ.TypeReference[] types)
       : base (context.Document, provider)  {
       base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
       AnonymousClass self = this;
@@ -72,7 +72,7 @@ namespace b {
     /// Builds a new anonymous class that copies every member of baseClass and appends one more, so
     /// baseClass itself is left unchanged.
     /// </summary>
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousClass baseClass, string memberName, ڄ.CodeType memberType)
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousClass baseClass, string memberName, ڄ.TypeReference memberType)
       : base (context.Document, provider)  {
       base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
       if (baseClass == null) {
@@ -180,7 +180,7 @@ namespace b {
       }
     }
 
-    public override ڄ.CodeType ParentType {
+    public override ڄ.TypeReference ParentType {
       get {
         bool? isStruct;
         // A missing node counts as not a struct, so the parent falls back to the object type.

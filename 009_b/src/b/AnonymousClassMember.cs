@@ -13,7 +13,7 @@ namespace b {
     private string name;
     private object tag;
     private AnonymousClass declaringType;
-    private ڄ.CodeType memberType;
+    private ڄ.TypeReference memberType;
 
     /// <summary>
     /// An explicit DeclaredType takes precedence over the type inferred from the value expression.
@@ -22,7 +22,7 @@ namespace b {
       declaringType = ownerType;
       node = memberNode;
       ڄ.ExpressionInfo valueInfo = provider.InferExpressionType(context, memberNode.Value);
-      memberType = provider.GetExpressionType((ڄ.ITypeContext)null, valueInfo);
+      memberType = provider.GetExpressionType((ڄ.DisplayContext)null, valueInfo);
       if (memberNode.DeclaredType != null) {
         memberType = provider.ResolveTypeReference((ڄ.Member)context.Member, context.Scope, context.Document, memberNode.DeclaredType);
       }
@@ -61,7 +61,7 @@ namespace b {
     /// memberUpperName is stored as given; callers pass NameUtils.NormalizeName of memberName so
     /// that lookups match.
     /// </summary>
-    public AnonymousClassMember(AnonymousClass ownerType, string memberName, string memberUpperName, ڄ.CodeType type) {
+    public AnonymousClassMember(AnonymousClass ownerType, string memberName, string memberUpperName, ڄ.TypeReference type) {
       declaringType = ownerType;
       name = memberName;
       upperName = memberUpperName;
@@ -108,7 +108,7 @@ namespace b {
       }
     }
 
-    public ڄ.CodeType MemberType {
+    public ڄ.TypeReference MemberType {
       get {
         return memberType;
       }
@@ -135,13 +135,13 @@ namespace b {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return declaringType;
       }
     }
 
-    public ڄ.CodeType ReturnType {
+    public ڄ.TypeReference ReturnType {
       get {
         return memberType;
       }

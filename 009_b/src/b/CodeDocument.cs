@@ -20,7 +20,7 @@ namespace b
         private ConstantKind state;
         private DateTime dueDate;
         private CompilerDirective[] directives;
-        private readonly List<TypeSymbol> items = new List<TypeSymbol>();
+        private readonly List<TypeReference> items = new List<TypeReference>();
         private readonly List<string> usings = new List<string>();
         private StringCollection interfaceUses = new StringCollection();
         private StringCollection implementationUses = new StringCollection();
@@ -77,7 +77,7 @@ namespace b
         }
 
         /// <summary>The types this document declares (the completion provider's global entries).</summary>
-        public List<TypeSymbol> Items
+        public List<TypeReference> Items
         {
             get { return items; }
         }

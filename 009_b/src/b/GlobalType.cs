@@ -137,7 +137,7 @@ namespace b
           for (int k = 0; k < ((MethodSignature)m).ParameterCount; k++)
           {
             // Types are resolved against this global type; any mismatch discards the candidate.
-            if (!CompletionProviderBase.SameType(provider.ResolveType(null, this, document, header.GenericParams.GetItem(k).Type), ((MethodSignature)m).GetParameter(k).Type, true)) { m = null; break; }
+            if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.GenericParams.GetItem(k).Type), ((MethodSignature)m).GetParameter(k).Type, true)) { m = null; break; }
           }
 
           if (m == null)
@@ -148,7 +148,7 @@ namespace b
         // without a check.
         if (header.ReturnType != null || ((MethodSignature)m).Result.Type != null)
         {
-          if (!CompletionProviderBase.SameType(provider.ResolveType(null, this, document, header.ReturnType), ((MethodSignature)m).Result.Type, true))
+          if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.ReturnType), ((MethodSignature)m).Result.Type, true))
             continue;
         }
 

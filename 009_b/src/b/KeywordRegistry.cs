@@ -222,7 +222,7 @@ namespace b {
         /// in Outer gives "Outer/Inner". Generic types are handed whole to GenericTypeNames and do
         /// not get the nesting walk.
         /// </summary>
-        public static string GetNestedTypeName(TypeSymbol type) {
+        public static string GetNestedTypeName(TypeReference type) {
             if (type is GenericTypeSymbol) return GenericTypeNames.GetName(type);
             StringBuilder sb = new StringBuilder();
             while (type != null) {
@@ -257,7 +257,7 @@ namespace b {
         /// A constructed generic reports its actual argument count. Any other type reports its
         /// declared generic parameter count.
         /// </summary>
-        public static int GetGenericArgumentCount(TypeSymbol type) {
+        public static int GetGenericArgumentCount(TypeReference type) {
             if (type is GenericTypeSymbol) return (type as GenericTypeSymbol).TypeArguments.Count;
             else return type.GenericParameterCount;
         }

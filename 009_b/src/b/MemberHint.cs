@@ -4,9 +4,9 @@ namespace b {
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     public class MemberHint : CompletionItem {
         private MemberReference member;
-        private CompletionProviderBase provider;
+        private OverloadResolver provider;
         private string memberId;
-        private TypeSymbol ownerType;
+        private TypeReference ownerType;
         private string description;
         private string className;
 
@@ -27,12 +27,12 @@ namespace b {
         /// Builds a readable type name by recursing through wrapper, generic, pointer, array and
         /// nested types. A null type gives "&lt;unknown type&gt;" rather than an exception.
         /// </summary>
-        private static string GetTypeDisplayName(TypeSymbol type, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool withGenericParameters) {
+        private static string GetTypeDisplayName(TypeReference type, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool withGenericParameters) {
             if (type == null) return "<unknown type>";
             if (type is SequenceType) return "sequence of " + GetTypeDisplayName((type as SequenceType).ElementType, true);
             if (type is ArrayTypeWrapper) return "nullable " + GetTypeDisplayName((type as ArrayTypeWrapper).ElementType, true);
             if (type is UnspecifiedType) return "<untyped var>";
-            if (type is CompilerDirective) return ((TypeSymbol)(type as CompilerDirective)).TypeName;
+            if (type is CompilerDirective) return ((TypeReference)(type as CompilerDirective)).TypeName;
             string name;
             if (type is GenericTypeSymbol) {
                 // The generic definition is named without its own parameter list, because the
@@ -89,7 +89,7 @@ namespace b {
                     int index = 0, last = type.GenericParameterCount - 1;
                     if (index <= last) do {
                         if (index != 0) name = name + ",";
-                        name = name + ((TypeSymbol)type.GetGenericParameter(index)).TypeName;
+                        name = name + ((TypeReference)type.GetGenericParameter(index)).TypeName;
                         index++;
                     } while (index != last + 1);
                     name = name + ">";
@@ -117,7 +117,7 @@ namespace b {
             return description;
         }
 
-        public MemberHint(TypeSymbol ownerType, MemberReference member, string className) {
+        public MemberHint(TypeReference ownerType, MemberReference member, string className) {
             // memberId and DisplayText start empty, so members whose kind has no case below (for
             // example fields) keep empty text and get no description.
             this.memberId = "";
@@ -166,7 +166,7 @@ namespace b {
                     } while (index != last + 1);
                     text.Append(')');
                 }
-                TypeSymbol returnType = ((ParameterizedMember)method).ReturnParameter.Type;
+                TypeReference returnType = ((ParameterizedMember)method).ReturnParameter.Type;
                 // A null return type means the method returns nothing, so no ": Type" suffix is
                 // added.
                 if (returnType != null) {
@@ -210,7 +210,7 @@ namespace b {
             if (!(other is MemberCompletion)) return result;
             MemberCompletion item = (MemberCompletion)other;
             if (item.Source.Kind == member.Kind && (member.Kind == MemberKind.Method || member.Kind == MemberKind.Constructor)) {
-                if (TypeNames.SameSignature(provider, (TypeSymbol)null, (Member)item.Source.Definition, (Member)member.Definition, true, false)) return true;
+                if (TypeNames.SameSignature(provider, (TypeReference)null, (Member)item.Source.Definition, (Member)member.Definition, true, false)) return true;
             }
             return result;
         }
@@ -265,7 +265,7 @@ namespace b {
                     } while (index != last + 1);
                     parameters.Append(')'); declaration.Append(parameters.ToString()); implementation.Append(parameters.ToString());
                     signature = signatureText.ToString();
-                } TypeSymbol returnType = ((ParameterizedMember)method).ReturnParameter.Type;
+                } TypeReference returnType = ((ParameterizedMember)method).ReturnParameter.Type;
                 if (returnType != null) {
                     typeName = TypeNames.GetDisplayName(returnType); declaration.AppendFormat(": {0}", typeName); implementation.AppendFormat(": {0}", typeName);
                     entries[0].ResultType = ToIdTypeName(typeName);

@@ -305,7 +305,7 @@ namespace b
         /// Builds the "M:Owner.Name(T1,T2)" key for documentation lookup, with parameter types
         /// separated by commas and no spaces. A method with no parameters gets no parentheses.
         /// </summary>
-        public static string GetClassName(TypeReference ownerType, Member method, CompletionProviderBase provider)
+        public static string GetClassName(TypeReference ownerType, Member method, OverloadResolver provider)
         {
             var pCount = method.ParameterCount;
             var sb = new StringBuilder();
@@ -342,7 +342,7 @@ namespace b
         /// <summary>
         /// Same key format as the method overload but with the "P:" prefix, for indexed properties.
         /// </summary>
-        public static string GetClassName(TypeReference ownerType, PropertyValue pv, CompletionProviderBase provider)
+        public static string GetClassName(TypeReference ownerType, PropertyValue pv, OverloadResolver provider)
         {
             var sb = new StringBuilder();
             sb.AppendFormat("P:{0}.{1}", ownerType.Name, pv.Name);

@@ -349,7 +349,7 @@ namespace b
 			if (resolvedKey == null)
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder("");
-				string typeName = ""; ڄ.TypeSymbol symbol;
+				string typeName = ""; ڄ.TypeReference symbol;
 				if (typeSpec != null)
 				{
 					symbol = provider.ResolveType(typeSpec);
@@ -361,7 +361,7 @@ namespace b
 						// A generic type symbol is replaced by its SelfType before naming, so the
 						// key uses that type's name.
 						if (symbol is ڄ.GenericTypeSymbol) symbol = symbol.SelfType;
-						typeName = ڄ.NameHelper.Normalize(ڄ.CompletionProviderBase.GetTypeName(symbol));
+						typeName = ڄ.NameHelper.Normalize(ڄ.OverloadResolver.GetTypeName(symbol));
 					}
 				}
 				int index;

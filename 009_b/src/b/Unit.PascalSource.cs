@@ -321,7 +321,7 @@ namespace a
         /// The owner's Provider is expected to be a CodeCompletionProvider. The "as" cast otherwise
         /// leaves _provider null, and building the synthetic parameters later would throw.
         /// </summary>
-        public DelegateMethod(DelegateMethodKind aKind, b.ParsedDelegateType aDeclaration, CodeType aOwner, b.CodeDocument aDocument)
+        public DelegateMethod(DelegateMethodKind aKind, b.ParsedDelegateType aDeclaration, TypeReference aOwner, b.CodeDocument aDocument)
         {
             switch (aKind)
             {
@@ -350,7 +350,7 @@ namespace a
             // set _upperName.
             _nameHash = ڄ.SymbolHelper.Hash(_upperName);
             _owner = aOwner;
-            _provider = aOwner.Provider as CodeCompletionProvider;
+            _provider = aOwner.Resolver as CodeCompletionProvider;
             _document = aDocument;
         }
 
@@ -508,7 +508,7 @@ namespace a
         private PropertyGetter _readAccessor;
         private ResultInfo _result;
         private CodeCompletionProvider _provider;
-        private CodeType _owner;
+        private TypeReference _owner;
         private object _tag;
 
         /// <summary>
@@ -541,7 +541,7 @@ namespace a
 
         bool IOutdatable.CheckOutdated() { return _owner.IsInvalid; }
 
-        public ActualTypeProperty(CodeType aOwner, CodeCompletionProvider aProvider)
+        public ActualTypeProperty(TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _owner = aOwner;
             _provider = aProvider;
@@ -918,7 +918,7 @@ namespace a
         private ParsedParameter[] _parameters;
         private ParsedResult _result;
         private CodeCompletionProvider _provider;
-        private CodeType _owner;
+        private TypeReference _owner;
         private b.PropertyDeclaration _node;
         private b.CodeDocument _document;
         private object _tag;
@@ -1009,7 +1009,7 @@ namespace a
             _parameters = list.ToArray();
         }
 
-        public ParsedProperty(b.PropertyDeclaration aNode, b.CodeDocument aDocument, CodeType aOwner, CodeCompletionProvider aProvider)
+        public ParsedProperty(b.PropertyDeclaration aNode, b.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _node = aNode;
             _document = aDocument;
