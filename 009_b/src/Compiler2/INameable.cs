@@ -5,13 +5,13 @@ namespace a {
 /// Value result that stands for a type reference rather than an instance value.
 /// </summary>
 public class TypeValue : ValueBase {
-    private IType type;
-    public TypeValue(IType type)
+    private TypeReference type;
+    public TypeValue(TypeReference type)
     {
         this.type = type;
     }
 
-    public IType Type
+    public TypeReference Type
     {
         get
         {

@@ -11,11 +11,11 @@ using System.ComponentModel;
 public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     private CodeCompletionProvider provider;
     private ParameterDeclaration declaration;
-    private IType parameterType;
+    private TypeReference parameterType;
     private IConstant constantValue;
     private int index;
     private ICodeElement owner;
-    private IType declaringType;
+    private TypeReference declaringType;
     private CodeDocument document;
     private object tag;
 
@@ -59,7 +59,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public IType ParameterType
+    public TypeReference ParameterType
     {
         get
         {
@@ -72,7 +72,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, int index, ICodeElement owner, IType declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, int index, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;
@@ -83,7 +83,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         this.document = document;
     }
 
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, ICodeElement owner, IType declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.owner = owner;
@@ -97,7 +97,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     /// This constructor sets no owner, so ParameterType, which casts the owner, must not be used on
     /// such elements.
     /// </summary>
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, IType declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;
@@ -133,7 +133,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public IType Definition
+    public TypeReference Definition
     {
         get
         {
@@ -216,7 +216,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public IType DeclaringType
+    public TypeReference DeclaringType
     {
         get
         {

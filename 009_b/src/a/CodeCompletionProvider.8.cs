@@ -17,9 +17,9 @@ namespace a
         /// operand are searched. When no type is found, an error item naming both operands and the
         /// operator is returned instead of null.
         /// </summary>
-        internal ڄ.ᄿ GetBinaryOperatorResult(SymbolContext context, ڄ.ᄿ left, ڄ.ᄿ right, ڄ.ڃ op)
+        internal ڄ.ExpressionNode GetBinaryOperatorResult(SymbolContext context, ڄ.ExpressionNode left, ڄ.ExpressionNode right, ڄ.ڃ op)
         {
-            ڄ.ᄿ result;
+            ڄ.ExpressionNode result;
             ڄ.TypeReference leftType = base.ᒏ(null, left);
             ڄ.TypeReference rightType = base.ᒏ(null, right);
             ڄ.TypeReference resultType = null;
@@ -326,9 +326,9 @@ namespace a
         /// context.䊽, and a result stored in context.䊻 takes priority. Outside a parameter list,
         /// only meta-type results are kept; any other result becomes null.
         /// </summary>
-        internal ڄ.ᄿ ResolveExpressionType(SymbolContext context, b.ParseNode node)
+        internal ڄ.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
         {
-            ڄ.ᄿ result = 䀹(context, node);
+            ڄ.ExpressionNode result = 䀹(context, node);
             if (((result != null) && (result.ValueKind == ڄ.ItemKind.tyAnonymousMethod)) && (context.䊽 != null))
             {
                 ResolveAnonymousMethod(context, context.䊽, null, result as 䌻, null);
@@ -603,7 +603,7 @@ namespace a
                 node = method.䌦.FindDescendantOfKind(b.MessageCode.ntExpression);
             }
             this.䀬(context, node, true);
-            ڄ.ᄿ bodyResult = this.䀹(context, method.䌦.ᅳ);
+            ڄ.ExpressionNode bodyResult = this.䀹(context, method.䌦.ᅳ);
             if ((bodyResult == null) || (bodyResult.ValueKind == ڄ.ItemKind.tyMetaType))
             {
                 this.䀬(context, method.䌦.ᅳ, false);

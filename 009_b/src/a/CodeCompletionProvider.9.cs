@@ -15,11 +15,11 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// and testing that body's type against the delegate's Invoke return type. Every path that
     /// declares locals also removes them, so the context keeps its locals after the call.
     /// </summary>
-    internal bool IsLambdaCompatible(SymbolContext context, IType delegateType, IType contextType, LambdaNode lambda, IList<IType> typeArguments)
+    internal bool IsLambdaCompatible(SymbolContext context, TypeReference delegateType, TypeReference contextType, LambdaNode lambda, IList<TypeReference> typeArguments)
     {
         // When a target type is set and fits the delegate type, a generic delegate type is
         // replaced by its first type argument before the delegate check.
-        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<IType>)null) && delegateType is GenericTypeSymbol) delegateType = ((GenericTypeSymbol)delegateType).TypeArguments[0];
+        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<TypeReference>)null) && delegateType is GenericTypeSymbol) delegateType = ((GenericTypeSymbol)delegateType).TypeArguments[0];
         if (!delegateType.IsDelegate)
             return false;
         if (context == null) return false;
@@ -34,7 +34,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         if (invokeMethods.Count != 1) return false;
         Member invoke = invokeMethods.GetMember(0);
         ResolveResult bodyResult;
-        IType bodyType, returnType;
+        TypeReference bodyType, returnType;
         LambdaSignature signature;
         int i;
         if (lambda.Parameters.IsNamed)
@@ -75,7 +75,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         if (lambda.Kind == LambdaKind.TwoParameters)
         {
             string[] names = new string[] { lambda.Parameters.Name, lambda.SecondParameterName };
-            bodyResult = new TypeResult(new LambdaSignature(context, this, names, new IType[] { Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(0).Type)), Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(1).Type)) }));
+            bodyResult = new TypeResult(new LambdaSignature(context, this, names, new TypeReference[] { Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(0).Type)), Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(1).Type)) }));
         }
         else
         {
@@ -121,7 +121,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// Adds accessible members of the type and of each parent type to the list, keeping only static
     /// or only instance members. In static mode it also adds accessible nested types.
     /// </summary>
-    internal void AddMembers(SymbolContext context, IType type, IType ownerType, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted = true)
+    internal void AddMembers(SymbolContext context, TypeReference type, TypeReference ownerType, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted = true)
     {
         MemberEntry[] members = null;
         // An array wrapper lists the members of its element type, taken from the first type
@@ -160,12 +160,12 @@ public partial class CodeCompletionProvider : OverloadResolver
             }
             if (staticOnly)
             {
-                IType[] nestedTypes = type.GetNestedClasses();
+                TypeReference[] nestedTypes = type.GetNestedClasses();
                 if (nestedTypes != null)
                 {
                     for (int i = 0; i < nestedTypes.Length; i++)
                     {
-                        IType nestedType = nestedTypes[i];
+                        TypeReference nestedType = nestedTypes[i];
                         if (!AccessRules.IsAccessible(nestedType.NestedAccess, access)) continue;
                         int visibilityOffset;
                         // Turns the nested access level into an offset from the public variant of
@@ -202,7 +202,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                             for (int k = 0; k <= lastArgument; k++)
                             {
                                 if (k != 0) name += ",";
-                                name += ((IType)nestedType.GetGenericParameter(outerCount + k)).Name;
+                                name += ((TypeReference)nestedType.GetGenericParameter(outerCount + k)).Name;
                             }
                             name += ">";
                         }
@@ -219,7 +219,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             // mode. Interfaces stop here rather than walking parent types.
             if (type.IsInterface || type is CompilerDirective)
             {
-                IType[] interfaces = type.Interfaces;
+                TypeReference[] interfaces = type.Interfaces;
                 if (interfaces != null)
                 {
                     for (int i = 0; i < interfaces.Length; i++)
@@ -246,7 +246,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             parameters.Value = bodyResult;
             return result;
         }
-        IType resultType = GetResultType((DisplayContext)null, bodyResult);
+        TypeReference resultType = GetResultType((DisplayContext)null, bodyResult);
         if (resultType == null)
         {
             parameters.Value = new ErrorResult("Invalid type");
@@ -258,7 +258,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         else
             count = 0;
         string[] names = new string[count + 1];
-        IType[] types = new IType[count + 1];
+        TypeReference[] types = new TypeReference[count + 1];
         for (int i = 0; i < count; i++)
         {
             names[i] = locals[i].Name;
@@ -275,7 +275,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// exception is swallowed and gives the default SymbolInfo. IsResolving is reset after the try
     /// block.
     /// </summary>
-    internal SymbolInfo GetSymbolInfo(SymbolContext context, CodeDocument document, IType scope, ParseNode node)
+    internal SymbolInfo GetSymbolInfo(SymbolContext context, CodeDocument document, TypeReference scope, ParseNode node)
     {
         if (context == null)
         {
@@ -309,7 +309,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// Adds extension methods found for the type, skipping any item the list already holds. The
     /// binary search relies on the list being sorted, so items are added sorted.
     /// </summary>
-    internal void AddExtensionMethods(SymbolContext context, IType type, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    internal void AddExtensionMethods(SymbolContext context, TypeReference type, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
     {
         bool hasSymbols;
         if (type != null)
@@ -373,7 +373,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                             if (statement.Left != null && statement.Right != null && (context.Caret.Token.GetStartPoint() >= statement.Right.GetStartPoint() || context.Node.NodeType == MessageCode.Identifier))
                             {
                                 context.ExpectedType = ResolveExpressionType(context, statement.Left, null);
-                                IType scope = context.Scope;
+                                TypeReference scope = context.Scope;
                                 string scopeName;
                                 if (scope != null) scopeName = scope.Name; else
                                 {
@@ -406,7 +406,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                             {
                                 returnParameter = null;
                             }
-                            IType expected;
+                            TypeReference expected;
                             if (returnParameter != null) expected = returnParameter.Type; else
                             {
                                 expected = null;

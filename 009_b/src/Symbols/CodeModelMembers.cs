@@ -1,0 +1,70 @@
+namespace ڄ
+{
+  using System;
+  using System.ComponentModel;
+
+  // The code model's member contracts: the members their implementing elements share. They name
+  // the parse tree (b), so they stay with it.
+
+  /// <summary>A member of a type: method, accessor, property or metadata member.</summary>
+  public interface Member
+  {
+    object Tag { get; }
+    EditorBrowsableState BrowsableState { get; }
+    TypeReference DeclaringType { get; }
+    b.CodeDocument Document { get; }
+    ObsoleteAttribute ObsoleteInfo { get; }
+    int ParameterCount { get; }
+    IParameter GetParameter(int index);
+  }
+
+  /// <summary>A field-like member: field, enum value or member of an anonymous class.</summary>
+  public interface IVariable
+  {
+    object Tag { get; }
+    string UpperName { get; }
+    EditorBrowsableState BrowsableState { get; }
+    TypeReference DeclaringType { get; }
+    Category MemberKind { get; }
+    Visibility Visibility { get; }
+    ObsoleteAttribute ObsoleteInfo { get; }
+    bool IsStatic { get; }
+    bool IsVirtual { get; }
+    bool IsAbstract { get; }
+    bool IsHidden { get; }
+    bool IsMember { get; }
+  }
+
+  /// <summary>A constant value member (an enum value).</summary>
+  public interface IConstant : IVariable
+  {
+  }
+
+  /// <summary>A property of a type (parsed, or made for a delegate or the instance).</summary>
+  public interface IProperty
+  {
+    object Tag { get; }
+    string Name { get; }
+    string UpperName { get; }
+    string Documentation { get; }
+    int Index { get; }
+    int Order { get; }
+    Category SymbolKind { get; }
+    AccessLevel Accessibility { get; }
+    TypeReference DeclaringType { get; }
+    TypeReference PropertyType { get; }
+    IParameter Result { get; }
+    Member ReadAccessor { get; }
+    Member ConstAccessor { get; }
+    bool CanRead { get; }
+    bool CanWrite { get; }
+    bool IsStatic { get; }
+    bool IsClassMember { get; }
+    bool IsVisible { get; }
+    bool IsInvalid { get; }
+    ObsoleteAttribute ObsoleteInfo { get; }
+    int ParameterCount { get; }
+    IParameter GetParameter(int index);
+    b.SyntaxNode Node { get; }
+  }
+}

@@ -1,0 +1,56 @@
+namespace ڄ
+{
+  using System;
+  using System.ComponentModel;
+
+  // The code model's symbol contracts that only the code model (009) names. Each holds the members
+  // its implementing elements share; the compiler's own symbol model in this namespace lives in 010.
+
+  /// <summary>How a parameter is passed. Names the callers use; their numbers are not known.</summary>
+  public enum ParameterModifier
+  {
+    None,
+    Var,
+    Out,
+    In,
+  }
+
+  /// <summary>
+  /// Which members a lookup takes: Default the ones visible from the caller, All every member.
+  /// Names the callers use; their numbers are not known.
+  /// </summary>
+  public enum AccessLevel
+  {
+    Default,
+    Private,
+    Public,
+    All,
+  }
+
+  /// <summary>A member's declared visibility. Names the callers use; their numbers are not known.</summary>
+  public enum Visibility
+  {
+    None,
+    Private,
+    Protected,
+    Assembly,
+    ProtectedAndAssembly,
+    ProtectedOrAssembly,
+    Family,
+    FamilyAndAssembly,
+    FamilyOrAssembly,
+    AssemblyVisible,
+    ExternallyVisible,
+    Public,
+    All,
+  }
+
+  /// <summary>A parameter of a member (source, metadata or synthetic).</summary>
+  public interface IParameter
+  {
+    object Tag { get; }
+    ParameterModifier Modifier { get; }
+    string UpperName { get; }
+    int NameHash { get; }
+  }
+}
