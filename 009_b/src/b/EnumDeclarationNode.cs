@@ -10,8 +10,8 @@ namespace b {
     private IReturnReference baseType;
     private bool isFlags;
 
-    protected override DeclarationType GetDeclarationType() {
-      return DeclarationType.Value4;
+    protected override DeclarationKind GetDeclarationType() {
+      return DeclarationKind.Value4;
     }
 
     public EnumDeclarationNode(Scanner scanner, AttributeList attributeList, QualifiedName name, GenericParameterList genericParameters, SyntaxNode visibility, ModifierList modifiers) {

@@ -10,7 +10,7 @@ namespace b
         private ParameterListNode _inner;
         private IReturnReference _element;
 
-        protected override DeclarationType GetDeclarationType() { return DeclarationType.Type; }
+        protected override DeclarationKind GetDeclarationType() { return DeclarationKind.Type; }
 
         public ParsedDelegateType(TokenList aParser, AttributeList aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
         {
