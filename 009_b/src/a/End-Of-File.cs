@@ -15,10 +15,10 @@ namespace a {
     private int fNameHash;
     private String fShortName;
     private CodeCompletionProvider fProvider;
-    private ISymbol fParent;
+    private TypeReference fParent;
     private b.ConstDeclaration fTypedNode;
     private object fTag;
-    private ISymbol fResolvedType;
+    private TypeReference fResolvedType;
     private SymbolContext fContext;
     private b.CodeDocument fDocument;
     private ISymbolValue fConvertedReference;
@@ -75,7 +75,7 @@ namespace a {
       }
     }
 
-    public ISymbol ResolvedType {
+    public TypeReference ResolvedType {
       get {
         EnsureResolvedType();
         return fResolvedType;
@@ -90,7 +90,7 @@ namespace a {
       try {
         // A declared type is resolved directly. Otherwise the type is inferred from the value
         // expression, using a context scoped to the parent.
-        if (fTypedNode.Type != null) fResolvedType = fProvider.ResolveType((Member)null, (ISymbol)null, fDocument, fTypedNode.Type); else {
+        if (fTypedNode.Type != null) fResolvedType = fProvider.ResolveType((Member)null, (TypeReference)null, fDocument, fTypedNode.Type); else {
           // A context is built only when none was passed in, and it is then kept for later
           // inference. Its Scope is null when the parent is not a TypeDefinition.
           if (fContext == null) {
@@ -105,7 +105,7 @@ namespace a {
       }
     }
 
-    public ConstantReference(b.ConstDeclaration aDeclaration, ISymbol aParent, CodeCompletionProvider aProvider, [DefaultParameterValue (null)] SymbolContext aContext, b.CodeDocument aDocument) {
+    public ConstantReference(b.ConstDeclaration aDeclaration, TypeReference aParent, CodeCompletionProvider aProvider, [DefaultParameterValue (null)] SymbolContext aContext, b.CodeDocument aDocument) {
       fTypedNode = aDeclaration;
       fParent = aParent;
       fProvider = aProvider;
@@ -146,7 +146,7 @@ namespace a {
       get { return true; }
     }
 
-    public ISymbol Parent {
+    public TypeReference Parent {
       get => fParent;
     }
 
@@ -168,11 +168,11 @@ namespace a {
       get { return fShortName; }
     }
 
-    public ISymbol DeclaringCodeType {
+    public TypeReference DeclaringCodeType {
       get { return fParent; }
     }
 
-    public ISymbol ValueType {
+    public TypeReference ValueType {
       get { return ResolvedType; }
     }
 
@@ -221,7 +221,7 @@ namespace a {
 
     private AnnotationArgument fAnnotation;
 
-    public AnnotatedElement(ISymbol aParent) : base(aParent)  {
+    public AnnotatedElement(TypeReference aParent) : base(aParent)  {
       ;
     }
     
@@ -281,7 +281,7 @@ namespace a {
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class TypeReferenceSymbol : ISymbolSource, ISymbolReference {
     private b.TypeReferenceNode fTypedNode;
-    private ISymbol fParent;
+    private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
@@ -297,7 +297,7 @@ namespace a {
     /// <summary>
     /// This constructor leaves the node null, so SourceNode returns null for symbols made this way.
     /// </summary>
-    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, String aName, ISymbol aParent) {
+    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, String aName, TypeReference aParent) {
       fRawName = aName;
       fShortName = NameHelper.StripGenericSuffix(aName);
       fParent = aParent;
@@ -308,7 +308,7 @@ namespace a {
     public TypeArgument GetTypeArgument(int aIndex) {
       return default(TypeArgument);
     }
-    public ISymbol ResolvedType {
+    public TypeReference ResolvedType {
       get {return fParent;}
       set {fParent = value;}
     }
@@ -331,7 +331,7 @@ namespace a {
       get => null;
     }
 
-    public ISymbol DeclaredType {
+    public TypeReference DeclaredType {
       get {return fParent;}
     }
 
@@ -342,7 +342,7 @@ namespace a {
     public bool IsVisibleToCaller {
       get => false;
     }
-    public ISymbol DeclaringCodeType {
+    public TypeReference DeclaringCodeType {
       get => null;
     }
     public AccessLevel Accessibility {
@@ -365,7 +365,7 @@ namespace a {
       get => false;
     }
 
-    public ISymbol OwnerType {
+    public TypeReference OwnerType {
       get {return fParent;}
     }
 
@@ -399,7 +399,7 @@ namespace a {
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class IdentifierSymbol : ISymbolSource, ISymbolReference {
     private b.DottedName fTypedNode;
-    private ISymbol fParent;
+    private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
@@ -444,7 +444,7 @@ namespace a {
     public bool IsFlagged {
       get => false;
     }
-    public ISymbol DeclaringCodeType {
+    public TypeReference DeclaringCodeType {
       get => null;
     }
     public Category Kind {
@@ -469,7 +469,7 @@ namespace a {
     public int NameHash {
       get => NameHelper.ComputeNameHash(ShortName);
     }
-    public ISymbol ValueType {
+    public TypeReference ValueType {
       get => fParent;
     }
     public int GenericArity {

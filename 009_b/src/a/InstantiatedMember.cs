@@ -162,7 +162,7 @@ namespace a {
 
     public System.ObsoleteAttribute ObsoleteInfo {
       get {
-        return ((ڄ.ISymbol)this.member).ObsoleteInfo;
+        return ((ڄ.TypeReference)this.member).ObsoleteInfo;
       }
     }
 
@@ -213,7 +213,7 @@ namespace a {
 
     public bool IsStatic {
       get {
-        return ((ڄ.ISymbol)this.member).IsStatic;
+        return ((ڄ.TypeReference)this.member).IsStatic;
       }
     }
 
@@ -243,7 +243,7 @@ namespace a {
 
     public ڄ.Visibility Visibility {
       get {
-        return ((ڄ.ISymbol)this.member).Visibility;
+        return ((ڄ.TypeReference)this.member).Visibility;
       }
     }
 
@@ -255,7 +255,7 @@ namespace a {
 
     public System.ComponentModel.EditorBrowsableState BrowsableState {
       get {
-        return ((ڄ.ISymbol)this.member).BrowsableState;
+        return ((ڄ.TypeReference)this.member).BrowsableState;
       }
     }
 
@@ -303,7 +303,7 @@ namespace a {
     /// </summary>
     public bool IsHidden {
       get {
-        return ((ڄ.ISymbol)this.member).IsStatic;
+        return ((ڄ.TypeReference)this.member).IsStatic;
       }
     }
 

@@ -19,7 +19,7 @@ namespace a {
       return result;
     }
 
-    public ڄ.ISymbol Symbol {
+    public ڄ.TypeReference Symbol {
       get {
         return this.parameter.Owner;
       }

@@ -11,7 +11,7 @@ namespace a {
   public class MetaClassMemberDeclaration : ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
-    private TypeDeclaration dummyMetaClass;
+    private TypeReference dummyMetaClass;
     private object tag;
 
     public IParameter Result {
@@ -19,7 +19,7 @@ namespace a {
       // identity.
       get { return new SimpleParameter(this, "Result", dummyMetaClass.MetaClass); }
     }
-    public MetaClassMemberDeclaration(TypeDeclaration dummyMetaClass, CodeCompletionProvider provider) {
+    public MetaClassMemberDeclaration(TypeReference dummyMetaClass, CodeCompletionProvider provider) {
       this.dummyMetaClass = dummyMetaClass;
       this.provider = provider;
       // Every instance hashes the same ID "GETMETACLASS", so all share one Index.
@@ -94,7 +94,7 @@ namespace a {
     public bool IsOverride {
       get { return false; }
     }
-    public TypeDeclaration DeclaringType {
+    public TypeReference DeclaringType {
       get { return dummyMetaClass; }
     }
     public Accessors Visibility {
@@ -133,7 +133,7 @@ namespace a {
     public bool HasBody {
       get { return false; }
     }
-    public TypeDeclaration ExprType {
+    public TypeReference ExprType {
       // Resolves through Result, which reads dummyMetaClass.MetaClass each time.
       get {
         return Result.ParameterType;

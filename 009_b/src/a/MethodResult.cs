@@ -9,14 +9,14 @@ namespace a {
   /// outdated.
   /// </summary>
   public class MethodResult : IOutdatable, IParameter {
-    private TypeDeclaration type;
+    private TypeReference type;
     private object tag;
     private IMemberDeclaration owner;
 
     bool IOutdatable.CheckOutdated() {
       return false;
     }
-    public MethodResult(TypeDeclaration type, IMemberDeclaration owner) {
+    public MethodResult(TypeReference type, IMemberDeclaration owner) {
       this.type = type;
       this.owner = owner;
     }
@@ -34,7 +34,7 @@ namespace a {
       get { return tag; }
       set { tag = value; }
     }
-    public TypeDeclaration ParameterType {
+    public TypeReference ParameterType {
       get { return type; }
     }
     public string Text {

@@ -8,8 +8,8 @@ namespace a {
   /// Synthetic type that presents a class's metaclass view: one "Instance" property, one "new"
   /// entry per public constructor of the parent, and forwarders for the parent's static methods.
   /// </summary>
-  public class NetMetaClassTypeDeclaration : TypeDeclaration {
-    private TypeDeclaration parentType;
+  public class NetMetaClassTypeDeclaration : TypeReference {
+    private TypeReference parentType;
     private NetManyDeclarations ms;
     private List<Member> fk;
     private NetMethodInfo[] _methodsArray;
@@ -48,7 +48,7 @@ namespace a {
       }
     }
 
-    public NetMetaClassTypeDeclaration(TypeDeclaration t, CodeDocument containerNode, CodeCompletionProvider projectFile)
+    public NetMetaClassTypeDeclaration(TypeReference t, CodeDocument containerNode, CodeCompletionProvider projectFile)
       : base(containerNode, projectFile) {
       this.parentType = t;
       SetName("MetaClass", "METACLASS");
@@ -125,10 +125,10 @@ namespace a {
     public override CompilerDirective GetGenericType(int index) {
       return parentType.GetGenericType(index);
     }
-    public override TypeDeclaration IsMetaClassFor {
+    public override TypeReference IsMetaClassFor {
       get { return parentType; }
     }
-    public override TypeDeclaration NestedIn {
+    public override TypeReference NestedIn {
         get {return  parentType; }
     }
     public override Accessors NestedAccess {

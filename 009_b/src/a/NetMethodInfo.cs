@@ -13,7 +13,7 @@ namespace a {
   public class NetMethodInfo : ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
-    private TypeDeclaration owner;
+    private TypeReference owner;
     private Member member;
     private object tag;
     private SimpleParameter[] parameters;
@@ -55,7 +55,7 @@ namespace a {
         if (list.Count > 0) parameters = list.ToArray();
       }
     }
-    public NetMethodInfo(Member member, TypeDeclaration owner, CodeCompletionProvider provider) {
+    public NetMethodInfo(Member member, TypeReference owner, CodeCompletionProvider provider) {
       this.member = member;
       this.owner = owner;
       this.provider = provider;
@@ -135,7 +135,7 @@ namespace a {
     public bool IsOverride {
       get { return Node.HasModifier(TokenKind.Override); }
     }
-    public TypeDeclaration DeclaringType {
+    public TypeReference DeclaringType {
       get { return owner; }
     }
     public Accessors Visibility {
@@ -175,7 +175,7 @@ namespace a {
     public bool HasBody {
       get { return false; }
     }
-    public TypeDeclaration ExprType {
+    public TypeReference ExprType {
       get { return Result.ParameterType; }
     }
     public SyntaxNode DeclarationNode {

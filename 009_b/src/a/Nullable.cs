@@ -89,7 +89,7 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class ExpressionValueReference : CodeReference {
-    private ISymbol fResolvedType;
+    private TypeReference fResolvedType;
     private ڄ.ExpressionNode fExpression;
 
     public ExpressionValueReference(ڄ.ExpressionNode aExpression) {
@@ -98,7 +98,7 @@ namespace a {
 
     public override ItemKind ValueKind { get { return ItemKind.ExpressionValue; }}
 
-    public ISymbol ResolvedType {
+    public TypeReference ResolvedType {
       get {return fResolvedType;}
       set {fResolvedType = value;}
     }

@@ -78,7 +78,7 @@ namespace a {
       }
     }
 
-    public ڄ.ISymbol TypeRef {
+    public ڄ.TypeReference TypeRef {
       get {
         return this.member;
       }

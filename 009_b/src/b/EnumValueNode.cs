@@ -39,7 +39,7 @@ namespace b
 		/// Parses straight away from the given tokens, so the node is complete once it is
 		/// constructed.
 		/// </summary>
-		public EnumValueNode(㼻 parser, ᅈ tokens)
+		public EnumValueNode(TokenList parser, ᅈ tokens)
 		{
 			this.Initialize(parser, false);
 			gp.AddRange(tokens);

@@ -367,12 +367,12 @@ namespace b
 		{
 		}
 		
-		public MethodHeaderNode(㼻 parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
+		public MethodHeaderNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
 				base(parser, context)
 		{
 		}
 		
-		public MethodHeaderNode(㼻 parser) : 
+		public MethodHeaderNode(TokenList parser) : 
 				base(parser)
 		{
 		}

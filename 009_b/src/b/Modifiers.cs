@@ -111,7 +111,7 @@ namespace b {
   public class GenericNameSymbol : a.ISymbolSource, a.IIndexedSymbol, ISymbolReference {
     private CodeDocument fDocument;
     private a.CodeCompletionProvider fProvider;
-    private ISymbol fOwner;
+    private TypeReference fOwner;
     private int fIndex;
     private DottedName fTypedNode;
     private int fNameHash;
@@ -120,7 +120,7 @@ namespace b {
 
     public bool ComputeIsExternal() => false;
 
-    public GenericNameSymbol(DottedName aNode, int aIndex, ISymbol aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
+    public GenericNameSymbol(DottedName aNode, int aIndex, TypeReference aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
       fTypedNode = aNode;
       fIndex = aIndex;
       fOwner = aOwner;
@@ -155,7 +155,7 @@ namespace b {
       set { fTag = value; }
     }
 
-    public ISymbol ResolvedType {
+    public TypeReference ResolvedType {
       get => fProvider.ResolveType((Member)null, fOwner, fDocument, fTypedNode.Type);
     }
 
@@ -166,7 +166,7 @@ namespace b {
       get => false;
     }
 
-    public ISymbol Container {
+    public TypeReference Container {
       get => fOwner;
     }
 
@@ -201,11 +201,11 @@ namespace b {
       get { return fShortName; }
     }
 
-    public ISymbol DeclaringCodeType {
+    public TypeReference DeclaringCodeType {
       get { return fOwner; }
     }
 
-    public ISymbol ValueType {
+    public TypeReference ValueType {
       get { return ResolvedType; }
     }
 

@@ -14,43 +14,43 @@ namespace b {
       : base(null, pf) {
       this.parNo = number;
       // Stores the name together with its upper-cased form used for lookups.
-      SetName(name, Helper.GetUpperName(name));
+      SetNames(name, Helper.GetUpperName(name));
     }
-    public override TypeDeclaration GetConstraint(int constraintNr) {
+    public override TypeReference GetConstraint(int constraintNr) {
       return null;
     }
 
-    public override int get_ParameterNo() {
-      return parNo;
+    public override int ParameterNo {
+      get { return parNo; }
     }
 
-    public override TypeDeclaration get_OwnerType() {
-        return null;
+    public override TypeReference OwnerType {
+        get { return null; }
     }
 
-    public override Member get_OwnerMethod() {
-      return parentDecl;
+    public override Member OwnerMethod {
+      get { return parentDecl; }
     }
 
-    public override bool get_IsReference() {
-      return false;
+    public override bool IsReference {
+      get { return false; }
     }
 
-    public override bool get_EmptyPublicCtors() {
-      return false;
+    public override bool EmptyPublicCtors {
+      get { return false; }
     }
-    public override int get_ConstraintCount() {
-      return 0;
+    public override int ConstraintCount {
+      get { return 0; }
     }
     /// <summary>
-    /// Set-only; the owner stays null until it is assigned, and get_OwnerMethod returns that value.
+    /// The owner stays null until it is assigned, and OwnerMethod returns that value.
     /// </summary>
-    public Member OwnerMethod {
-      set { parentDecl = value; }
+    public void SetOwnerMethod(Member value) {
+      parentDecl = value;
     }
 
-    public override GenericsVariance Variance {
-      get { return GenericsVariance.Invariant; }
+    public override GenericVariance Variance {
+      get { return GenericVariance.None; }
     }
 
     public override bool IsExported {

@@ -368,12 +368,12 @@ namespace b
 		{
 		}
 		
-		public TypeNameNode(㼻 parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
+		public TypeNameNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
 				base(parser, context)
 		{
 		}
 		
-		public TypeNameNode(㼻 parser) : 
+		public TypeNameNode(TokenList parser) : 
 				base(parser)
 		{
 		}

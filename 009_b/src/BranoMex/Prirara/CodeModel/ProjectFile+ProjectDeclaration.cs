@@ -65,8 +65,8 @@ namespace b {
     public SourcePosition file;
     public CompilationUnit project;
     public CodeCompletionProvider module;
-    public TypeDeclaration csym;
-    public TypeDeclaration ExpectedType;
+    public TypeReference csym;
+    public TypeReference ExpectedType;
     public RefMemberScope scope = RefMemberScope.Both();
     public bool hasGlobalScope = false;
     public bool hasSystemRef = false;
