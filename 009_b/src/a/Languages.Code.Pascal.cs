@@ -59,7 +59,7 @@ namespace a
       TokenKind kind = (context.Current.Node as Statement).Kind;
       switch (kind)
       {
-        case TokenKind.Value70:
+        case TokenKind.While:
           CompleteWhileStatement(context, items);
           return true;
         case TokenKind.Value71:
@@ -76,15 +76,15 @@ namespace a
           // These kinds abort completion through an exception rather than returning false, so the
           // outer loop does not try any enclosing link.
           throw new UnsupportedCompletionException("");
-        case TokenKind.Value43:
+        case TokenKind.Case:
           CompleteCaseStatement(context, items);
           return true;
-        case TokenKind.Value50:
+        case TokenKind.For:
           CompleteForStatement(context, items);
           return true;
-        case TokenKind.Value52:
+        case TokenKind.If:
           return CompleteIfStatement(context, items);
-        case TokenKind.Value93:
+        case TokenKind.Begin:
           CompleteBlockStatement(context, items);
           return true;
         case TokenKind.Value104:
@@ -93,7 +93,7 @@ namespace a
           context.Current = context.Current.Previous;
           AddDefaultCompletions(context, items);
           return true;
-        case TokenKind.Value59:
+        case TokenKind.Repeat:
           CompleteRepeatStatement(context, items);
           return true;
       }
@@ -157,7 +157,7 @@ namespace a
         {
           // Directly after the opening keyword the selector expression is expected, so ordinary
           // symbols are proposed from the preceding position.
-          if (previous.Token.Kind == TokenKind.Value43)
+          if (previous.Token.Kind == TokenKind.Case)
           {
             context.Current = context.Current.Previous;
             return AddDefaultCompletions(context, items);
@@ -234,7 +234,7 @@ namespace a
         SyntaxNode previous = context.Current.Previous.Node;
         // Right after the loop keyword the loop form is chosen, so only "each" and "parallel" are
         // offered.
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Value50)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.For)
         {
           items.Add(new CompletionItem2(Operator.Keyword, "each", ""), false);
           items.Add(new CompletionItem2(Operator.Keyword, "parallel", ""), false);
@@ -365,7 +365,7 @@ namespace a
         {
           // Right after "if" a condition is expected, so symbols are offered; any other keyword
           // hands over to the statement rules at the previous link.
-          if (previous.Token.Kind == TokenKind.Value52)
+          if (previous.Token.Kind == TokenKind.If)
           {
             context.Current = context.Current.Previous;
             return AddDefaultCompletions(context, items);
@@ -403,7 +403,7 @@ namespace a
         {
           // Right after "while" a condition is expected; any other preceding keyword sends
           // completion on to the statement rules.
-          if (previous.Token.Kind == TokenKind.Value70)
+          if (previous.Token.Kind == TokenKind.While)
           {
             context.Current = context.Current.Previous;
             return AddDefaultCompletions(context, items);
@@ -455,7 +455,7 @@ namespace a
         {
           // Directly after "repeat" the body starts, so "until" is still added together with the
           // statement keywords.
-          if (previous.Token.Kind == TokenKind.Value59)
+          if (previous.Token.Kind == TokenKind.Repeat)
           {
             context.Current = context.Current.Previous;
             items.Add(new CompletionItem2(Operator.Keyword, "until", ""), false);

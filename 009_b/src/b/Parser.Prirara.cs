@@ -807,8 +807,8 @@ namespace b
 			while (found);
 			// The require and ensure blocks are only recognised in this order, after the
 			// declarations and before begin.
-			if (Reader.PeekKind() == Tokens.TokenKind.Value99) requireSection = Consume(new RequireBlock(Reader)) as RequireBlock;
-			if (Reader.PeekKind() == Tokens.TokenKind.Value98) ensureSection = Consume(new EnsureBlock(Reader)) as EnsureBlock;
+			if (Reader.PeekKind() == Tokens.TokenKind.Require) requireSection = Consume(new RequireBlock(Reader)) as RequireBlock;
+			if (Reader.PeekKind() == Tokens.TokenKind.Ensure) ensureSection = Consume(new EnsureBlock(Reader)) as EnsureBlock;
 			// lastHiddenNode comes from the body, so it stays null when the begin block is
 			// missing.
 			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastNode; }

@@ -150,13 +150,13 @@ namespace b
         //
         internal void ParseComments()
         {
-            // Consumes a run of Value1 and Value4 tokens as child nodes. It stops at the first
+            // Consumes a run of Comment and DocComment tokens as child nodes. It stops at the first
             // other kind and leaves it unconsumed.
             while (!Reader.AtEnd)
             {
-                if (Reader.PeekKind() == TokenKind.Value1)
+                if (Reader.PeekKind() == TokenKind.Comment)
                     Add(new ListNode(Reader, Reader.Current));
-                else if (Reader.PeekKind() == TokenKind.Value4)
+                else if (Reader.PeekKind() == TokenKind.DocComment)
                     Add(new DocCommentNode(Reader, Reader.Current));
                 else
                     break;
@@ -174,7 +174,7 @@ namespace b
             NodeList result = new NodeList();
             // Each AttributeSection reads its own tokens, so the loop moves forward only if the
             // constructor advances the reader.
-            while (Reader.PeekKind() == TokenKind.Value16)
+            while (Reader.PeekKind() == TokenKind.OpenBracket)
             {
                 attribute = new AttributeSection(Reader);
                 Add(attribute);
@@ -387,20 +387,20 @@ namespace b
                 {
                     case TokenKind.Value48:
                     case TokenKind.Value49:
-                    case TokenKind.Value50:
-                    case TokenKind.Value52:
-                    case TokenKind.Value10:
+                    case TokenKind.For:
+                    case TokenKind.If:
+                    case TokenKind.Semicolon:
                     case TokenKind.Value42:
                     case TokenKind.Value67:
                     case TokenKind.Value120:
-                    case TokenKind.Value59:
-                    case TokenKind.Value43:
+                    case TokenKind.Repeat:
+                    case TokenKind.Case:
                     case TokenKind.Value87:
                     case TokenKind.Value71:
                     case TokenKind.Value107:
                     case TokenKind.Value108:
-                    case TokenKind.Value93:
-                    case TokenKind.Value70:
+                    case TokenKind.Begin:
+                    case TokenKind.While:
                         stop = true;
                         break;
                     default:
@@ -531,13 +531,13 @@ namespace b
             {
                 TokenKind kind = Reader.PeekKind();
                 result = (kind == TokenKind.Value48 | kind == TokenKind.Value49 | kind == TokenKind.Value67
-                    | kind == TokenKind.Value87 | kind == TokenKind.Value98 | kind == TokenKind.Value120);
+                    | kind == TokenKind.Value87 | kind == TokenKind.Ensure | kind == TokenKind.Value120);
             }
             return result;
         }
         /// <summary>
         /// Returns false at a section end, where no terminator is needed. Otherwise it consumes a
-        /// Value10 terminator, or reports one as missing against the last child (or this node if
+        /// Semicolon terminator, or reports one as missing against the last child (or this node if
         /// there are no children) and returns true either way.
         /// </summary>
         internal bool ExpectTerminator()
@@ -545,12 +545,12 @@ namespace b
             if (IsAtSectionEnd())
                 return false;
 
-            if (Reader.PeekKind() == TokenKind.Value10)
+            if (Reader.PeekKind() == TokenKind.Semicolon)
                 AddAndSync(new SeparatorToken(Reader, Reader.Current));
             else if (fNodes != null && fNodes.Count > 0)
-                fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Value10, MessageSeverity.Value1);
+                fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
             else
-                ReportExpected(TokenKind.Value10, MessageSeverity.Value1);
+                ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
             return true;
         }
         internal bool IsAtStatementEnd()
@@ -559,22 +559,22 @@ namespace b
             {
                 case TokenKind.Value48:
                 case TokenKind.Value49:
-                case TokenKind.Value50:
-                case TokenKind.Value52:
-                case TokenKind.Value10:
+                case TokenKind.For:
+                case TokenKind.If:
+                case TokenKind.Semicolon:
                 case TokenKind.Value17:
                 case TokenKind.Value15:
                 case TokenKind.Value42:
                 case TokenKind.Value67:
                 case TokenKind.Value120:
-                case TokenKind.Value59:
-                case TokenKind.Value43:
+                case TokenKind.Repeat:
+                case TokenKind.Case:
                 case TokenKind.Value87:
                 case TokenKind.Value71:
                 case TokenKind.Value107:
                 case TokenKind.Value108:
-                case TokenKind.Value93:
-                case TokenKind.Value70:
+                case TokenKind.Begin:
+                case TokenKind.While:
                     return true;
                 default:
                     return false;
@@ -784,7 +784,7 @@ namespace b
                 case TokenKind.Value9:
                     code = Errors.ErrorCode.Value2;
                     break;
-                case TokenKind.Value10:
+                case TokenKind.Semicolon:
                     code = Errors.ErrorCode.Value3;
                     break;
                 case TokenKind.Value11:
@@ -802,7 +802,7 @@ namespace b
                 case TokenKind.Value15:
                     code = Errors.ErrorCode.Value10;
                     break;
-                case TokenKind.Value16:
+                case TokenKind.OpenBracket:
                     code = Errors.ErrorCode.Value205;
                     break;
                 case TokenKind.Value17:
@@ -1390,7 +1390,7 @@ namespace b
             node = this;
             while (node != null)
             {
-                if (node.Token.Kind == TokenKind.Value10)
+                if (node.Token.Kind == TokenKind.Semicolon)
                     return result;
                 node = node.PrevSibling(true);
             }
