@@ -45,15 +45,15 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public ParameterKind Kind
+    public ParameterModifier Kind
     {
         get
         {
-            ParameterKind result = ParameterKind.None;
+            ParameterModifier result = ParameterModifier.None;
             if (declaration.Modifier != null)
             {
-                if (declaration.Modifier.Token.Kind == Token.DescriptionType.VarKeyword) result = ParameterKind.Var;
-                else if (declaration.Modifier.Token.Kind == Token.DescriptionType.OutKeyword) result = ParameterKind.Out;
+                if (declaration.Modifier.Token.Kind == Token.DescriptionType.VarKeyword) result = ParameterModifier.Var;
+                else if (declaration.Modifier.Token.Kind == Token.DescriptionType.OutKeyword) result = ParameterModifier.Out;
             }
             return result;
         }

@@ -41,8 +41,8 @@ namespace a {
       // The two true flags are passed on to the helper's type formatting unchanged.
       get { return Helper.TypeToString(ParameterType, true, true); }
     }
-    public ParameterKind Modifier {
-      get { return ParameterKind.None; }
+    public ParameterModifier Modifier {
+      get { return ParameterModifier.None; }
     }
     public ConstantValue DefaultValue {
       get { return null; }
