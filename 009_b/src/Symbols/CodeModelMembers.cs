@@ -6,8 +6,20 @@ namespace ڄ
   // The code model's member contracts: the members their implementing elements share. They name
   // the parse tree (b), so they stay with it.
 
+  /// <summary>What parameters belong to: a member or a property.</summary>
+  public interface IParameterOwner
+  {
+    int ParameterCount { get; }
+    IParameter GetParameter(int index);
+  }
+
+  /// <summary>An attribute applied to a symbol (GetAttributeAt).</summary>
+  public interface IAttributeInfo
+  {
+  }
+
   /// <summary>A member of a type: method, accessor, property or metadata member.</summary>
-  public interface Member
+  public interface Member : IParameterOwner
   {
     object Tag { get; }
     EditorBrowsableState BrowsableState { get; }
@@ -41,7 +53,7 @@ namespace ڄ
   }
 
   /// <summary>A property of a type (parsed, or made for a delegate or the instance).</summary>
-  public interface IProperty
+  public interface IProperty : IParameterOwner
   {
     object Tag { get; }
     string Name { get; }

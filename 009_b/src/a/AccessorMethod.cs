@@ -23,7 +23,7 @@ namespace a
         private AccessorKind fKind;
         private object fTag;
         private string fKey;
-        private IDEParameter[] fParameters;
+        private IParameter[] fParameters;
         private ResultParameter fResult;
 
         public int ParameterCount
@@ -106,7 +106,7 @@ namespace a
             }
         }
 
-        public IDEParameter Result
+        public IParameter Result
         {
             get
             {
@@ -138,7 +138,7 @@ namespace a
         {
             // Index parameters come first and the value parameter last, so the order matches
             // ParameterCount.
-            List<IDEParameter> parameters = new List<IDEParameter>(4);
+            List<IParameter> parameters = new List<IParameter>(4);
 
             if (fProperty != null)
             {
@@ -178,7 +178,7 @@ namespace a
             return false;
         }
 
-        public IDEParameter GetParameter(int index)
+        public IParameter GetParameter(int index)
         {
             if (fParameters != null)
             {
@@ -254,7 +254,7 @@ namespace a
             return false;
         }
 
-        public IDEAttribute GetAttributeAt(int index)
+        public IAttributeInfo GetAttributeAt(int index)
         {
             return null;
         }

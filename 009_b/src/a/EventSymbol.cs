@@ -129,7 +129,7 @@ namespace a
             fIndex = TypeUtils.GetHash(fKey);
         }
 
-        public IDEAttribute GetAttributeAt(int index)
+        public IAttributeInfo GetAttributeAt(int index)
         {
             return null;
         }

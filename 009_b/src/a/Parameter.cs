@@ -180,7 +180,7 @@ namespace a
     /// <summary>
     /// The return slot of a member; it has a type only when built with a return reference.
     /// </summary>
-    public class ResultParameter : IOutdatable, IDEParameter
+    public class ResultParameter : IOutdatable, IParameter
     {
         private TypeReference fResolvedType;
         private CodeCompletionProvider fProvider;
@@ -239,7 +239,7 @@ namespace a
             return string.Format(CultureInfo.InvariantCulture, "result : {0}", DisplayName);
         }
 
-        public IDEAttribute GetAttributeAt(int index)
+        public IAttributeInfo GetAttributeAt(int index)
         {
             return null;
         }
@@ -265,7 +265,7 @@ namespace a
             get { return ParameterModifier.In; }
         }
 
-        public IDEConstant Constant
+        public IConstant Constant
         {
             get { return null; }
         }
