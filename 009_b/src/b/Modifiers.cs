@@ -19,7 +19,7 @@ namespace b {
     private ParseNode fImplementsSection;
 
     protected override void DoParse() {
-      Add(new KeywordToken(Parser, Parser.Current));
+      Add(new KeywordNode(Parser, Parser.Current));
       Parser.Advance(this);
       // Looks ahead one identifier. Only an identifier followed by a colon is taken as a name, so
       // a plain type list is re-read from its start.
@@ -52,13 +52,13 @@ namespace b {
            (fTypeName != null)
         && (Parser.CurrentKind() == TokenType.Implements)
          ) {
-        EnsureNode(new KeywordToken(Parser, Parser.Current));
+        EnsureNode(new KeywordNode(Parser, Parser.Current));
         fImplementsSection = ParseNode.ParseExpression(Parser);
         Add(fImplementsSection);
       }
 
       if (Parser.CurrentKind() == TokenType.Semicolon)
-        EnsureNode(new KeywordToken(Parser, Parser.Current));
+        EnsureNode(new KeywordNode(Parser, Parser.Current));
       else {
         // Without a semicolon parsing stops here, and no following statement is attached.
         ReportExpected(TokenType.Semicolon, SyntaxError.Value1);
@@ -345,7 +345,7 @@ namespace b {
     private Designator fDesignator;
 
     protected override void DoParse() {
-      Add(new KeywordToken(Parser, Parser.Current));
+      Add(new KeywordNode(Parser, Parser.Current));
       Parser.Advance(this);
       // A bare "inherited" at the end of a statement or block has no designator, and Designator
       // stays null.
@@ -373,11 +373,11 @@ namespace b {
     private IReturnReference fTypeNode;
     private ArgumentList fArgumentList;
     private ParseNode fMember;
-    private KeywordToken fKeyword;
+    private KeywordNode fKeyword;
     private ArrayBounds fArrayBounds;
 
     protected override void DoParse() {
-      fKeyword = new KeywordToken(Parser, Parser.Current);
+      fKeyword = new KeywordNode(Parser, Parser.Current);
       Add(fKeyword);
       Parser.Advance(this);
       // The kind of construct is chosen from the token after "new". Sequence is treated as a type
@@ -447,7 +447,7 @@ namespace b {
       get {return fMember;}
     }
 
-    public KeywordToken Keyword {
+    public KeywordNode Keyword {
       get {return fKeyword;}
     }
 
@@ -476,7 +476,7 @@ namespace b {
     protected override void DoParse() {
       List<AnonymousTypeMember> members = new List<AnonymousTypeMember>();
       fIsClass = Parser.CurrentKind() == TokenType.Class;
-      EnsureNode(new KeywordToken(Parser, Parser.Current));
+      EnsureNode(new KeywordNode(Parser, Parser.Current));
       BracketToken open;
       // Without "(" the node is left with Arguments null.
       if (Parser.CurrentKind() == TokenType.OpenParen) {

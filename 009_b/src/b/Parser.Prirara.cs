@@ -3,7 +3,7 @@ namespace b
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 	public class KeywordExpression1 : KeywordExpressionBase
 	{
-		protected override void DoParse() => Consume(new KeywordToken(Reader, Reader.CurrentToken));
+		protected override void DoParse() => Consume(new KeywordNode(Reader, Reader.CurrentToken));
 		public KeywordExpression1(TokenList reader) : base(reader) { }
 
 		public override MessageCode NodeType { get => MessageCode.KeywordExpression1; }
@@ -13,7 +13,7 @@ namespace b
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 	public class KeywordExpression2 : KeywordExpressionBase
 	{
-		protected override void DoParse() => Consume(new KeywordToken(Reader, Reader.CurrentToken));
+		protected override void DoParse() => Consume(new KeywordNode(Reader, Reader.CurrentToken));
 		public KeywordExpression2(TokenList reader) : base(reader) { }
 
 		public override MessageCode NodeType { get => MessageCode.KeywordExpression2; }
@@ -33,7 +33,7 @@ namespace b
 		/// </summary>
 		protected override void DoParse()
 		{
-			Consume(new KeywordToken(Reader, Reader.CurrentToken));
+			Consume(new KeywordNode(Reader, Reader.CurrentToken));
 			if (Reader.PeekKind() == Tokens.TokenKind.OpenParen) { variables = new ParameterList(Reader); Add(variables); }
 			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonToken(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
 			if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken));
@@ -247,7 +247,7 @@ namespace b
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 	public sealed class Parameter : SyntaxNode
 	{
-		private KeywordToken modifier;
+		private KeywordNode modifier;
 		private IReturnReference typeSpec;
 		private ParseNode initializer;
 		private bool hasInitializer = false;
@@ -278,7 +278,7 @@ namespace b
 			Tokens.TokenKind kind = Reader.PeekKind();
 			if (kind == Tokens.TokenKind.Value170 || kind == Tokens.TokenKind.Value92 || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
 			{
-				modifier = new KeywordToken(Reader, Reader.CurrentToken);
+				modifier = new KeywordNode(Reader, Reader.CurrentToken);
 				Consume(modifier);
 			}
 			QualifiedName name = new QualifiedName(Reader, 0);
@@ -398,7 +398,7 @@ namespace b
 		}
 
 		public AttributeSectionCollection Attributes { get => attributes; }
-		public KeywordToken Modifier { get => modifier; }
+		public KeywordNode Modifier { get => modifier; }
 		public System.Collections.Generic.List<QualifiedName> Names { get => names; }
 		public IReturnReference TypeSpec { get => typeSpec; }
 		public ParseNode Initializer { get => initializer; }
@@ -599,7 +599,7 @@ namespace b
 			}
 			if (target != 0)
 			{
-				Add(new KeywordToken(Reader, Reader.CurrentToken));
+				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
 				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
@@ -609,7 +609,7 @@ namespace b
 				// This prefix is OR-ed onto the target as a flag, so it can combine with any of
 				// the target values set above.
 				target |= AttributeTarget.Flag;
-				Add(new KeywordToken(Reader, Reader.CurrentToken));
+				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
 				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
@@ -793,8 +793,8 @@ namespace b
 			if (header.GenericParams != null && header.GenericParams.ClosingToken != null && header.GenericParams.GetStartPoint().Line != ((TokenNode)header.GenericParams.ClosingToken).GetStartPoint().Line) lastVisibleNode = header.Name; else lastVisibleNode = header;
 			// Each of these two keywords completes the declaration with a trailing ";" and no
 			// body. The method returns before locals or a body are looked for.
-			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordToken(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
-			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordToken(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
 			// Nested methods, var sections and const clauses may appear in any order and any
 			// number of times. The loop continues until the next token starts none of them.
 			bool found; do

@@ -301,7 +301,7 @@ namespace b
                     GetLastChild().Add(new QualifiedName(Reader, QualifiedNameKind.Value0));
                     break;
                 case TokenCategory.Value1:
-                    GetLastChild().Add(new KeywordToken(Reader, Reader.Current));
+                    GetLastChild().Add(new KeywordNode(Reader, Reader.Current));
                     break;
                 case TokenCategory.Value5:
                     GetLastChild().Add(new OperatorToken(Reader, Reader.Current));
@@ -512,6 +512,34 @@ namespace b
         protected internal SyntaxNode AddAndAdvance(SyntaxNode child)
         {
             return AddAndSync(child);
+        }
+        /// <summary>
+        /// Appends a child without moving the reader and returns it (AddChild).
+        /// </summary>
+        protected internal SyntaxNode AddNode(SyntaxNode child)
+        {
+            return AddChild(child);
+        }
+        /// <summary>
+        /// Appends the node read next and moves the reader past it when it stands for one token
+        /// (AddAndSync).
+        /// </summary>
+        protected internal SyntaxNode AddNext(SyntaxNode child)
+        {
+            return AddAndSync(child);
+        }
+        /// <summary>
+        /// The reader under the field names the older parse nodes use.
+        /// </summary>
+        protected internal TokenList fParser
+        {
+            get { return Reader; }
+            set { Reader = value; }
+        }
+        protected internal TokenList parser
+        {
+            get { return Reader; }
+            set { Reader = value; }
         }
         /// <summary>
         /// Two nodes are equal when they are of one kind and their text matches without regard to

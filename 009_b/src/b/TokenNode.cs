@@ -1,0 +1,59 @@
+namespace b
+{
+    using BranoMex.Prirara.TokenWrapper;
+
+    /// <summary>
+    /// A node that stands for one token of the source (a symbol, a literal, a keyword); the
+    /// punctuation and keyword nodes derive from it.
+    /// </summary>
+    public class TokenNode : SyntaxNode
+    {
+        public TokenNode()
+        {
+        }
+
+        public TokenNode(TokenList parser, TokenItem context) : base(parser, context)
+        {
+        }
+
+        public TokenNode(TokenList parser) : base(parser)
+        {
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.Token; }
+        }
+    }
+
+    /// <summary>
+    /// A keyword of the source. Keywords that open and close one construct (begin/end, case/end,
+    /// if/else, repeat/until) list each other in MatchingKeywords, so the editor can pair them.
+    /// </summary>
+    public class KeywordNode : TokenNode
+    {
+        private readonly NodeList matchingKeywords = new NodeList();
+
+        public KeywordNode()
+        {
+        }
+
+        public KeywordNode(TokenList parser, TokenItem context) : base(parser, context)
+        {
+        }
+
+        public KeywordNode(TokenList parser) : base(parser)
+        {
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.Keyword; }
+        }
+
+        public NodeList MatchingKeywords
+        {
+            get { return matchingKeywords; }
+        }
+    }
+}
