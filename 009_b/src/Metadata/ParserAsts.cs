@@ -7,7 +7,7 @@ namespace b {
 /// optional argument list.
 /// </summary>
 public sealed class Rule_NewExpression : ParseNode {
-    private IdentifierNode identifier;
+    private Identifier identifier;
     private ArgumentList arguments;
 
     protected override void DoParse()
@@ -18,7 +18,7 @@ public sealed class Rule_NewExpression : ParseNode {
         // The parser enters this node only after the keyword is added, so the keyword belongs to
         // the node before scoping begins.
         Parser.Enter(this);
-        identifier = new IdentifierNode(Parser);
+        identifier = new Identifier(Parser);
         AddChild(identifier);
         // The argument list is optional; Arguments stays null when no left parenthesis follows the
         // identifier.
@@ -39,7 +39,7 @@ public sealed class Rule_NewExpression : ParseNode {
         }
     }
 
-    public IdentifierNode Identifier
+    public Identifier Identifier
     {
         get
         {
@@ -70,7 +70,7 @@ public sealed class Rule_NewExpression : ParseNode {
 /// </summary>
 public class Rule_IndexedElement : ParseNode {
     private ParseNode element;
-    private IdentifierNode index;
+    private Identifier index;
 
     public Rule_IndexedElement(TokenList parser): base(parser) { }
 
@@ -78,7 +78,7 @@ public class Rule_IndexedElement : ParseNode {
     {
         // The index identifier is parsed but never added as a child, so it reaches callers only
         // through Index.
-        index = new IdentifierNode(Parser);
+        index = new Identifier(Parser);
         if (Parser.CurrentToken() != Token.DescriptionType.LParen)
         {
             // On a missing parenthesis the method returns early, leaving Element null.
@@ -97,7 +97,7 @@ public class Rule_IndexedElement : ParseNode {
         AddNodes(new DelimiterNode(Parser, Parser.NextToken));
     }
 
-    public IdentifierNode Index
+    public Identifier Index
     {
         get
         {
@@ -127,7 +127,7 @@ public class Rule_IndexedElement : ParseNode {
 /// identifier and optional arguments.
 /// </summary>
 public sealed class Rule_NewArrayExpression : ParseNode {
-    private IdentifierNode identifier;
+    private Identifier identifier;
     private ArgumentList arguments;
     private BracketNode brackets;
 
@@ -147,7 +147,7 @@ public sealed class Rule_NewArrayExpression : ParseNode {
             RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
             return;
         }
-        identifier = new IdentifierNode(Parser);
+        identifier = new Identifier(Parser);
         AddChild(identifier);
         if (Parser.CurrentToken() == Token.DescriptionType.LParen)
         {
@@ -174,7 +174,7 @@ public sealed class Rule_NewArrayExpression : ParseNode {
         }
     }
 
-    public IdentifierNode Identifier
+    public Identifier Identifier
     {
         get
         {
@@ -206,7 +206,7 @@ public sealed class Rule_NewArrayExpression : ParseNode {
 public sealed class Rule_ModifierExpression : ParseNode {
     private ModifierKind modifier;
     private ArgumentList arguments;
-    private IdentifierNode identifier;
+    private Identifier identifier;
 
     protected override void DoParse()
     {
@@ -241,7 +241,7 @@ public sealed class Rule_ModifierExpression : ParseNode {
             RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
             return;
         }
-        identifier = new IdentifierNode(Parser);
+        identifier = new Identifier(Parser);
         AddChild(identifier);
         if (Parser.CurrentToken() == Token.DescriptionType.LParen)
         {
@@ -260,7 +260,7 @@ public sealed class Rule_ModifierExpression : ParseNode {
         }
     }
 
-    public IdentifierNode Identifier
+    public Identifier Identifier
     {
         get
         {

@@ -67,7 +67,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
 /// </summary>
 public sealed class Rule_NilCoalescingOp : ParseNode {
     private ParseNode firstExpression;
-    private IdentifierNode identifier;
+    private Identifier identifier;
     private bool firstIsNot;
 
     private static bool IsStatementKeyword(Token.DescriptionType kind)
@@ -149,7 +149,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         {
             if (Parser.CurrentToken() != Token.DescriptionType.LParen)
             {
-                identifier = new IdentifierNode(Parser);
+                identifier = new Identifier(Parser);
 
                 AddChild(identifier);
             }
@@ -187,7 +187,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         }
     }
 
-    public IdentifierNode Identifier
+    public Identifier Identifier
     {
         get
         {

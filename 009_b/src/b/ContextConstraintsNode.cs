@@ -12,7 +12,7 @@ namespace b
 	/// </summary>
 	public class QueryExpression : ParseNode {
 		private QualifiedName modifiers;
-		private IdentifierNode name;
+		private Identifier name;
 		private ParseNode expression;
 		private QueryClause firstClause;
 
@@ -24,7 +24,7 @@ namespace b
 			// Name stays null.
 			if (Parser.PeekKind() == Tokens.TokenKind.Colon) {
 				AddToken(new ColonNode(Parser, Parser.Current));
-				name = new IdentifierNode(Parser);
+				name = new Identifier(Parser);
 				AddChild(name);
 			}
 
@@ -120,7 +120,7 @@ namespace b
 			set { modifiers = value; }
 		}
 
-		public IdentifierNode Name {
+		public Identifier Name {
 			get { return name; }
 			set { name = value; }
 		}
@@ -239,7 +239,7 @@ namespace b
 	/// </summary>
 	public class FromClause : QueryClause {
 		private QualifiedName modifiers;
-		private IdentifierNode name;
+		private Identifier name;
 		private ParseNode expression;
 
 		protected override void DoParse() {
@@ -248,7 +248,7 @@ namespace b
 			AddChild(modifiers);
 			if (Parser.PeekKind() == Tokens.TokenKind.Colon) {
 				AddToken(new ColonNode(Parser, Parser.Current));
-				name = new IdentifierNode(Parser);
+				name = new Identifier(Parser);
 				AddChild(name);
 			}
 
@@ -277,7 +277,7 @@ namespace b
 			set { modifiers = value; }
 		}
 
-		public IdentifierNode Name {
+		public Identifier Name {
 			get { return name; }
 			set { name = value; }
 		}

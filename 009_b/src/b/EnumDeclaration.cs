@@ -8,7 +8,7 @@ namespace b {
   /// </summary>
   public sealed class EnumDeclaration : NamedSymbol {
     private System.Collections.Specialized.StringCollection valueNames;
-    private IdentifierNode underlyingType;
+    private Identifier underlyingType;
     private BuiltInTypeNode underlyingKeyword;
 
     public EnumDeclaration(TokenScanner scanner, AttributeList declAttributes, QualifiedName name, GenericParameterList genericParameters, SyntaxNode assignment, ModifierNode modifiers) {
@@ -96,7 +96,7 @@ namespace b {
           this.underlyingKeyword = this.Consume(new BuiltInTypeNode(this.Scanner, this.Scanner.CurrentToken)) as BuiltInTypeNode;
         }
         else if (this.Scanner.PeekKind() == Tokens.TokenKind.Identifier) {
-          this.underlyingType = this.Consume(new IdentifierNode(this.Scanner)) as IdentifierNode;
+          this.underlyingType = this.Consume(new Identifier(this.Scanner)) as Identifier;
         }
         else {
           this.ExpectError(Tokens.TokenKind.Identifier, ParseSeverity.Value1);
@@ -136,7 +136,7 @@ namespace b {
       }
     }
 
-    public IdentifierNode UnderlyingType {
+    public Identifier UnderlyingType {
       get {
         return this.underlyingType;
       }

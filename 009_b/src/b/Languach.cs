@@ -118,10 +118,10 @@ namespace b
 	}
 
 	public sealed class TypeParameterNode : SyntaxNode {
-		private IdentifierNode name;
+		private Identifier name;
 
 		protected override void DoParse() {
-			name = new IdentifierNode(Parser);
+			name = new Identifier(Parser);
 			AddChild(name);
 		}
 
@@ -134,7 +134,7 @@ namespace b
 		public TypeParameterNode(TokenList parser) : base(parser) {
 		}
 
-		public IdentifierNode Name {
+		public Identifier Name {
 			get { return name; }
 		}
 

@@ -333,7 +333,7 @@ namespace b
                 return;
             }
 
-            m_ReturnType = new IdentifierNode(parser);
+            m_ReturnType = new Identifier(parser);
             Add(m_ReturnType);
 
             // Read must come before write; a write followed by read would not be recognized.

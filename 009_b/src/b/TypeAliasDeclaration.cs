@@ -5,7 +5,7 @@ namespace b {
   /// still kept.
   /// </summary>
   public sealed class TypeAliasDeclaration : NamedSymbol {
-    private IdentifierNode expression;
+    private Identifier expression;
 
     public TypeAliasDeclaration(TokenScanner scanner, QualifiedName name, SyntaxNode assignment, ModifierNode modifiers) {
       this.Initialize(scanner, false);
@@ -26,7 +26,7 @@ namespace b {
     }
 
     protected override void DoParse() {
-      this.expression = new IdentifierNode(this.Scanner);
+      this.expression = new Identifier(this.Scanner);
       this.AddChild(this.expression);
       if (this.Scanner.PeekKind() == Tokens.TokenKind.Semicolon) {
         this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));
@@ -37,7 +37,7 @@ namespace b {
       return;
     }
 
-    public IdentifierNode Expression {
+    public Identifier Expression {
       get {
         return this.expression;
       }

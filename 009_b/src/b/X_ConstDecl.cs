@@ -107,7 +107,7 @@ namespace b
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
 			{
 				AddAndAdvance(new ColonNode(Context, Context.CurrentToken));
-				DataType = new IdentifierNode(Context);
+				DataType = new Identifier(Context);
 				AddChild(DataType);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Equal)
@@ -323,7 +323,7 @@ namespace b
 				ExpectAndRecover(TokenKind.Colon);
 				return;
 			}
-			DataType = new IdentifierNode(Context);
+			DataType = new Identifier(Context);
 			AddChild(DataType);
 			TokenKind kind = Context.CurrentTokenKind();
 			// The range test relies on the token kinds from Private to Protected being declared
@@ -622,7 +622,7 @@ namespace b
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				DataType = new IdentifierNode(Context);
+				DataType = new Identifier(Context);
 				AddAndAdvance(DataType);
 			}
 			else
