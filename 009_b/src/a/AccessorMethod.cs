@@ -270,7 +270,7 @@ namespace a
             }
         }
 
-        public AttributeList AttributeTable
+        public AttributeSectionCollection AttributeTable
         {
             get { return Definition.Attributes; }
         }

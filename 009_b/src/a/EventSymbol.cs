@@ -209,7 +209,7 @@ namespace a
             get { return Category.Event; }
         }
 
-        public AttributeList Scope
+        public AttributeSectionCollection Scope
         {
             get { return fNode.End; }
         }

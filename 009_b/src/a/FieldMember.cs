@@ -77,7 +77,7 @@ namespace a {
       }
     }
 
-    public b.AttributeList Document {
+    public b.AttributeSectionCollection Document {
       get {
         return this.node.Attributes;
       }

@@ -274,7 +274,7 @@ namespace a {
       }
     }
 
-    public b.AttributeList Attributes {
+    public b.AttributeSectionCollection Attributes {
       get {
         return null;
       }

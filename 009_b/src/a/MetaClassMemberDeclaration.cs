@@ -52,7 +52,7 @@ namespace a {
     public AttributeInfo GetAttribute(int attributeIndex) {
       return null;
     }
-    public AttributeList Attributes {
+    public AttributeSectionCollection Attributes {
       get { return null; }
     }
     public CodeDocument Document {

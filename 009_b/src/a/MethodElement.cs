@@ -65,7 +65,7 @@ namespace a
       {
         EditorBrowsableState result = System.ComponentModel.EditorBrowsableState.Always;
         // Looked up by its fully qualified name; a method without the attribute reports Always.
-        b.AttributeNode browsable = ((b.DisplayNodeBase)(node)).Attributes.FindByName("System.ComponentModel.EditorBrowsable");
+        b.AttributeNode browsable = ((b.DisplayNodeBase)(node)).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
         if (((browsable != null) 
               && (browsable.Arguments.Items.Count >= 1)))
         {
@@ -97,7 +97,7 @@ namespace a
       {
         string result = default(string);
         // Only a MethodNode carries attributes here; any other routine node yields null.
-        b.AttributeList attributes = (SourceNode as b.MethodNode)?.Attributes;
+        b.AttributeSectionCollection attributes = (SourceNode as b.MethodNode)?.Attributes;
         b.AttributeNode[] conditionals = attributes?.FindAllByName("conditional");
         if ((conditionals == null))
         {
@@ -246,11 +246,11 @@ namespace a
       }
     }
     
-    public b.AttributeList CustomAttributes
+    public b.AttributeSectionCollection CustomAttributes
     {
       get
       {
-        b.AttributeList result = default(b.AttributeList);
+        b.AttributeSectionCollection result = default(b.AttributeSectionCollection);
         if ((node is b.MethodNode))
         {
           result = ((b.MethodNode)(node)).Attributes;
@@ -531,8 +531,8 @@ namespace a
     
     public bool HasAttribute(string name)
     {
-      b.AttributeList attributes = (SourceNode as b.MethodNode)?.Attributes;
-      b.AttributeNode attribute = attributes?.FindByName(name);
+      b.AttributeSectionCollection attributes = (SourceNode as b.MethodNode)?.Attributes;
+      b.AttributeNode attribute = attributes?.FindAttribute(name);
       return (attribute != null);
     }
     

@@ -98,7 +98,7 @@ namespace a {
     internal Member InnerMember {
       get { return member; }
     }
-    public AttributeList Attributes {
+    public AttributeSectionCollection Attributes {
       get { return null; }
     }
     public CodeDocument Document {

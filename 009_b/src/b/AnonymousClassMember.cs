@@ -114,7 +114,7 @@ namespace b {
       }
     }
 
-    public AttributeList Attributes {
+    public AttributeSectionCollection Attributes {
       get {
         return null;
       }

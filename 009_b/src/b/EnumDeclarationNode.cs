@@ -14,7 +14,7 @@ namespace b {
       return DeclarationKind.Value4;
     }
 
-    public EnumDeclarationNode(Scanner scanner, AttributeList attributeList, QualifiedName name, GenericParameterList genericParameters, SyntaxNode visibility, ModifierList modifiers) {
+    public EnumDeclarationNode(Scanner scanner, AttributeSectionCollection attributeList, QualifiedName name, GenericParameterList genericParameters, SyntaxNode visibility, ModifierList modifiers) {
       values = new StringCollection();
       isFlags = false;
       Initialize(scanner, false);
@@ -69,7 +69,7 @@ namespace b {
           }
           AddNode(new CommaNode(Scanner, Scanner.Position));
         }
-        AttributeList valueAttributes = ParseAttributes();
+        AttributeSectionCollection valueAttributes = ParseAttributes();
         EnumValueNode value = new EnumValueNode(Scanner, valueAttributes);
         QualifiedName identifier = value.Identifier;
         // A value that has no identifier adds null, which keeps Values aligned with the value

@@ -168,10 +168,10 @@ namespace b
             Add(new WhitespaceNode(Reader, Reader.Current));
             Reader.Next();
         }
-        internal NodeList ParseAttributes()
+        internal AttributeSectionCollection ParseAttributes()
         {
             AttributeSection attribute;
-            NodeList result = new NodeList();
+            AttributeSectionCollection result = new AttributeSectionCollection();
             // Each AttributeSection reads its own tokens, so the loop moves forward only if the
             // constructor advances the reader.
             while (Reader.PeekKind() == TokenKind.OpenBracket)

@@ -12,7 +12,7 @@ namespace b
 
         protected override DeclarationKind GetDeclarationType() { return DeclarationKind.Type; }
 
-        public ParsedDelegateType(TokenList aParser, AttributeList aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
+        public ParsedDelegateType(TokenList aParser, AttributeSectionCollection aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
         {
             Initialize(aParser, false);
             attributes.AddRange(aAttributes);
@@ -58,7 +58,7 @@ namespace b
         /// </summary>
         protected override void DoParse()
         {
-            AttributeList attributeList;
+            AttributeSectionCollection attributeList;
             Tokens.TokenKind token;
             // "reference to" must be followed by function, method, procedure or delegate. The loop
             // does not check this keyword when the prefix is absent, and takes whatever token is
@@ -403,7 +403,7 @@ namespace a
             get { return _kind == DelegateMethodKind.Method ? ڄ.MemberKind.Constructor : ڄ.MemberKind.Method; }
         }
 
-        public b.AttributeList Attributes { get { return null; } }
+        public b.AttributeSectionCollection Attributes { get { return null; } }
 
         public bool IsAccessibleOutside { get { return true; } }
 
@@ -673,7 +673,7 @@ namespace a
 
         public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
-        public b.AttributeList Attributes { get { return null; } }
+        public b.AttributeSectionCollection Attributes { get { return null; } }
 
         public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
 
@@ -1085,7 +1085,7 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
-        public b.AttributeList Attributes { get { return _node.Scope; } }
+        public b.AttributeSectionCollection Attributes { get { return _node.Scope; } }
 
         public b.PropertyDeclaration Source { get { return _node; } }
 
@@ -1191,7 +1191,7 @@ namespace a
 
         public bool IsDeprecated { get { return false; } }
 
-        public b.AttributeList Attributes { get { return null; } }
+        public b.AttributeSectionCollection Attributes { get { return null; } }
 
         public b.CodeDocument Document { get { return null; } }
 
