@@ -1,0 +1,78 @@
+namespace b
+{
+    /// <summary>
+    /// A type as written in the source: after the colon of a result, variable, parameter or
+    /// property, or after "of". Either "array of T", "set of T", "^T", or a dotted type name
+    /// (generic arguments go with the name). Attributes written between the colon and the type
+    /// belong to it (a delegate's return value).
+    /// </summary>
+    public class IReturnReference : SyntaxNode
+    {
+        private QualifiedName name;
+        private IReturnReference elementType;
+        private AttributeSectionCollection attributes;
+
+        public IReturnReference()
+        {
+        }
+
+        public IReturnReference(TokenList parser) : base(parser)
+        {
+        }
+
+        public IReturnReference(TokenList parser, AttributeSectionCollection attributes) : base(parser)
+        {
+            this.attributes = attributes;
+        }
+
+        protected override void DoParse()
+        {
+            Tokens.TokenKind kind = Reader.PeekKind();
+            if (kind == Tokens.TokenKind.Array || kind == Tokens.TokenKind.Set)
+            {
+                Consume(new KeywordNode(Reader, Reader.CurrentToken));
+                if (Reader.PeekKind() != Tokens.TokenKind.Of)
+                {
+                    ReportExpected(Tokens.TokenKind.Of);
+                    return;
+                }
+                Consume(new KeywordNode(Reader, Reader.CurrentToken));
+                elementType = new IReturnReference(Reader);
+                Add(elementType);
+                return;
+            }
+            if (kind == Tokens.TokenKind.Caret)
+            {
+                Consume(new TokenNode(Reader, Reader.CurrentToken));
+                elementType = new IReturnReference(Reader);
+                Add(elementType);
+                return;
+            }
+            name = new QualifiedName(Reader, QualifiedNameMode.Default);
+            Add(name);
+        }
+
+        /// <summary>The type name; null for an array, set or pointer type.</summary>
+        public QualifiedName Name
+        {
+            get { return name; }
+        }
+
+        /// <summary>The element type of an array or set, or the target of a pointer type.</summary>
+        public IReturnReference ElementType
+        {
+            get { return elementType; }
+        }
+
+        /// <summary>The attribute sections that belong to this type; null when none were written.</summary>
+        public AttributeSectionCollection Attributes
+        {
+            get { return attributes; }
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.TypeExpression; }
+        }
+    }
+}
