@@ -34,7 +34,7 @@ namespace b {
       }
 
       if (Parser.CurrentKind() == TokenType.Colon)
-        EnsureNode(new ColonToken(Parser, Parser.Current));
+        EnsureNode(new ColonNode(Parser, Parser.Current));
 
       List<IReturnReference> erased = new List<IReturnReference>(2);
       while (true) {
@@ -42,7 +42,7 @@ namespace b {
         erased.Add(temp);
         EnsureNode(temp);
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaToken(Parser, Parser.Current));
+          EnsureNode(new CommaNode(Parser, Parser.Current));
         else
           break;
       }
@@ -477,10 +477,10 @@ namespace b {
       List<AnonymousTypeMember> members = new List<AnonymousTypeMember>();
       fIsClass = Parser.CurrentKind() == TokenType.Class;
       EnsureNode(new KeywordNode(Parser, Parser.Current));
-      BracketToken open;
+      BracketNode open;
       // Without "(" the node is left with Arguments null.
       if (Parser.CurrentKind() == TokenType.OpenParen) {
-        open = new BracketToken(Parser, Parser.Current);
+        open = new BracketNode(Parser, Parser.Current);
         EnsureNode(open);
       }
       else {
@@ -492,7 +492,7 @@ namespace b {
         members.Add(member);
         EnsureNode(member);
         if (Parser.CurrentKind() == TokenType.CloseParen) {
-          BracketToken close = new BracketToken(Parser, Parser.Current);
+          BracketNode close = new BracketNode(Parser, Parser.Current);
           EnsureNode(close);
           // The brackets are linked both ways for matching, but only when the closing paren is
           // found.
@@ -501,7 +501,7 @@ namespace b {
           break;
         }
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaToken(Parser, Parser.Current));
+          EnsureNode(new CommaNode(Parser, Parser.Current));
         else {
           // A missing ")" is reported and the loop ends. The members parsed so far are still kept.
           ReportExpected(TokenType.CloseParen, SyntaxError.Value1);
@@ -552,7 +552,7 @@ namespace b {
           return;
         }
         if (Parser.CurrentKind() == TokenType.Colon) {
-          EnsureNode(new ColonToken(Parser, Parser.Current));
+          EnsureNode(new ColonNode(Parser, Parser.Current));
           fTypeNode = new IReturnReference(Parser);
           EnsureNode(fTypeNode);
         }

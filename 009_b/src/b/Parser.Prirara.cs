@@ -35,8 +35,8 @@ namespace b
 		{
 			Consume(new KeywordNode(Reader, Reader.CurrentToken));
 			if (Reader.PeekKind() == Tokens.TokenKind.OpenParen) { variables = new ParameterList(Reader); Add(variables); }
-			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonToken(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
-			if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken));
+			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonNode(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
+			if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken));
 			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new Statement(Reader); Add(body); }
 			else AddMessage(DiagnosticKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.__n77adafa3c417606db17952aa, MessageLevel.Value1);
 		}
@@ -52,7 +52,7 @@ namespace b
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 	public sealed class ParameterList : SyntaxNode
 	{
-		private ParenthesisToken closingParen;
+		private ParenthesisNode closingParen;
 		private string resolvedKey = null;
 		private string key = null;
 		private System.Collections.Generic.List<Parameter> items = new System.Collections.Generic.List<Parameter>();
@@ -64,7 +64,7 @@ namespace b
 		protected override void DoParse()
 		{
 			bool done; Parameter parameter; AttributeSectionCollection attributes;
-			ParenthesisToken openingParen = new ParenthesisToken(Reader, Reader.CurrentToken);
+			ParenthesisNode openingParen = new ParenthesisNode(Reader, Reader.CurrentToken);
 			Add(openingParen);
 			// This makes the list the current node, so tokens consumed afterwards, including by
 			// nested nodes, are attributed to it.
@@ -73,7 +73,7 @@ namespace b
 			// An empty "()" returns here with no items, and closingParen is set.
 			if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
 			{
-				closingParen = new ParenthesisToken(Reader, Reader.CurrentToken);
+				closingParen = new ParenthesisNode(Reader, Reader.CurrentToken);
 				Consume(closingParen);
 				closingParen.Matches.Add(openingParen);
 				openingParen.Matches.Add(closingParen);
@@ -89,7 +89,7 @@ namespace b
 				items.Add(parameter);
 				if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
 				{
-					closingParen = new ParenthesisToken(Reader, Reader.CurrentToken);
+					closingParen = new ParenthesisNode(Reader, Reader.CurrentToken);
 					Consume(closingParen);
 					closingParen.Matches.Add(openingParen);
 					openingParen.Matches.Add(closingParen);
@@ -104,7 +104,7 @@ namespace b
 					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.Value49, Tokens.TokenKind.Value51, Tokens.TokenKind.Value58, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
-				Consume(new SemicolonToken(Reader, Reader.CurrentToken));
+				Consume(new SemicolonNode(Reader, Reader.CurrentToken));
 			} while (!done);
 		}
 
@@ -241,7 +241,7 @@ namespace b
 		public ParameterList(TokenList reader) : base(reader) { }
 
 		public override MessageCode NodeType => MessageCode.ParameterList;
-		public ParenthesisToken ClosingToken { get => closingParen; }
+		public ParenthesisNode ClosingToken { get => closingParen; }
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
@@ -293,12 +293,12 @@ namespace b
 				{
 					break;
 				}
-				Consume(new CommaToken(Reader, Reader.CurrentToken));
+				Consume(new CommaNode(Reader, Reader.CurrentToken));
 				name = new QualifiedName(Reader, 0);
 				names.Add(name);
 				Add(name);
 			}
-			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonToken(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
+			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonNode(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
 			if (Reader.PeekKind() == Tokens.TokenKind.Assign)
 			{
 				hasInitializer = true;
@@ -557,16 +557,16 @@ namespace b
 	{
 		protected override void DoParse()
 		{
-			BracketToken openingBracket = new BracketToken(Reader, Reader.CurrentToken);
+			BracketNode openingBracket = new BracketNode(Reader, Reader.CurrentToken);
 			Add(openingBracket);
 			Reader.SetCurrentNode(this);
 			while (true)
 			{
 				Add(new AttributeNode(Reader));
-				if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaToken(Reader, Reader.CurrentToken));
+				if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaNode(Reader, Reader.CurrentToken));
 				else break;
 			}
-			if (Reader.PeekKind() == Tokens.TokenKind.CloseBracket) { BracketToken closingBracket = new BracketToken(Reader, Reader.CurrentToken); Consume(closingBracket); closingBracket.Matches.Add(openingBracket); openingBracket.Matches.Add(closingBracket); }
+			if (Reader.PeekKind() == Tokens.TokenKind.CloseBracket) { BracketNode closingBracket = new BracketNode(Reader, Reader.CurrentToken); Consume(closingBracket); closingBracket.Matches.Add(openingBracket); openingBracket.Matches.Add(closingBracket); }
 			else { AddExpectedError(Tokens.TokenKind.CloseBracket, MessageLevel.Value1); return; }
 		}
 
@@ -601,7 +601,7 @@ namespace b
 			{
 				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
-				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
+				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
 				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
 			}
 			if (Reader.PeekKind() == Tokens.TokenKind.Value178)
@@ -611,7 +611,7 @@ namespace b
 				target |= AttributeTarget.Flag;
 				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
-				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonToken(Reader, Reader.CurrentToken));
+				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
 				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
 			}
 			// At a completion token the name is parsed even though it is not an identifier yet, so
@@ -644,14 +644,14 @@ namespace b
 		protected override void DoParse()
 		{
 			bool done; int position; QualifiedName argumentName; ParseNode value;
-			ParenthesisToken openingParen = new ParenthesisToken(Reader, Reader.CurrentToken); Add(openingParen); Reader.SetCurrentNode(this); done = false;
+			ParenthesisNode openingParen = new ParenthesisNode(Reader, Reader.CurrentToken); Add(openingParen); Reader.SetCurrentNode(this); done = false;
 			while (true)
 			{
 				if (done) { break; }
-				ParenthesisToken closingParen;
+				ParenthesisNode closingParen;
 				if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
 				{
-					closingParen = new ParenthesisToken(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); done = true;
+					closingParen = new ParenthesisNode(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); done = true;
 				}
 				else
 					while (true)
@@ -663,12 +663,12 @@ namespace b
 						if (Reader.CurrentToken.IsCompletionToken || Reader.PeekKind() == Tokens.TokenKind.Identifier) argumentName = new QualifiedName(Reader, 0);
 						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Add(new AssignToken(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
 						else { Reader.Position = position; value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(value)); }
-						if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaToken(Reader, Reader.CurrentToken));
+						if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaNode(Reader, Reader.CurrentToken));
 						else
 						{
 							// Without a comma, the argument list must end with ")". Otherwise it
 							// reports an error and returns without a closing parenthesis linked.
-							if (Reader.PeekKind() == Tokens.TokenKind.CloseParen) { closingParen = new ParenthesisToken(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); }
+							if (Reader.PeekKind() == Tokens.TokenKind.CloseParen) { closingParen = new ParenthesisNode(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); }
 							else { AddExpectedError(Tokens.TokenKind.CloseParen, MessageLevel.Value1); return; }
 							done = true;
 							break;
@@ -793,8 +793,8 @@ namespace b
 			if (header.GenericParams != null && header.GenericParams.ClosingToken != null && header.GenericParams.GetStartPoint().Line != ((TokenNode)header.GenericParams.ClosingToken).GetStartPoint().Line) lastVisibleNode = header.Name; else lastVisibleNode = header;
 			// Each of these two keywords completes the declaration with a trailing ";" and no
 			// body. The method returns before locals or a body are looked for.
-			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
-			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonToken(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
 			// Nested methods, var sections and const clauses may appear in any order and any
 			// number of times. The loop continues until the next token starts none of them.
 			bool found; do

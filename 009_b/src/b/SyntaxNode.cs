@@ -574,7 +574,7 @@ namespace b
                 return false;
 
             if (Reader.PeekKind() == TokenKind.Semicolon)
-                AddAndSync(new SeparatorToken(Reader, Reader.Current));
+                AddAndSync(new SemicolonNode(Reader, Reader.Current));
             else if (fNodes != null && fNodes.Count > 0)
                 fNodes[fNodes.Count - 1].ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
             else

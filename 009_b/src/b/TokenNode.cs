@@ -57,3 +57,50 @@ namespace b
         }
     }
 }
+
+namespace b
+{
+    using BranoMex.Prirara.TokenWrapper;
+
+    /// <summary>A ";" of the source (a statement or declaration terminator).</summary>
+    public sealed class SemicolonNode : TokenNode
+    {
+        public SemicolonNode()
+        {
+        }
+
+        public SemicolonNode(TokenList parser, TokenItem context) : base(parser, context)
+        {
+        }
+
+        public SemicolonNode(TokenList parser) : base(parser)
+        {
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.Semicolon; }
+        }
+    }
+
+    /// <summary>A "," of the source (between names, values or arguments).</summary>
+    public sealed class CommaNode : TokenNode
+    {
+        public CommaNode()
+        {
+        }
+
+        public CommaNode(TokenList parser, TokenItem context) : base(parser, context)
+        {
+        }
+
+        public CommaNode(TokenList parser) : base(parser)
+        {
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.Comma; }
+        }
+    }
+}
