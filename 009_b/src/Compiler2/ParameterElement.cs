@@ -23,7 +23,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     {
         bool result = false;
         // Validity follows the declaring type; parameters of non-source types are never invalid.
-        if (declaringType is SourceType) result = ((SourceType)declaringType).IsInvalid;
+        if (declaringType is SourceTypeBase) result = ((SourceTypeBase)declaringType).IsInvalid;
         return result;
     }
 
@@ -64,7 +64,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         get
         {
             // A cached type from a now-invalid source type is dropped and resolved again below.
-            if (parameterType is SourceType && ((SourceType)parameterType).IsInvalid) parameterType = null;
+            if (parameterType is SourceTypeBase && ((SourceTypeBase)parameterType).IsInvalid) parameterType = null;
             // The owner must be a Member, or the cast throws; owner is null from the four-argument
             // constructor.
             if (parameterType == null) parameterType = provider.ResolveType((Member)owner, declaringType, document, declaration.TypeSpec);

@@ -17,7 +17,7 @@ namespace a
     {
         private int fIndex;
         private CodeCompletionProvider fProvider;
-        private SourceType fOwner;
+        private SourceTypeBase fOwner;
         private PropertyDeclaration fProperty;
         private EventDeclaration fEvent;
         private AccessorKind fKind;
@@ -154,7 +154,7 @@ namespace a
             fParameters = parameters.ToArray();
         }
 
-        public AccessorMethod(PropertyDeclaration property, AccessorKind kind, SourceType owner, CodeCompletionProvider provider)
+        public AccessorMethod(PropertyDeclaration property, AccessorKind kind, SourceTypeBase owner, CodeCompletionProvider provider)
         {
             fProperty = property;
             fKind = kind;
@@ -165,7 +165,7 @@ namespace a
             fIndex = TypeUtils.GetHash(Key);
         }
 
-        public AccessorMethod(EventDeclaration eventNode, AccessorKind kind, SourceType owner, CodeCompletionProvider provider)
+        public AccessorMethod(EventDeclaration eventNode, AccessorKind kind, SourceTypeBase owner, CodeCompletionProvider provider)
         {
             fEvent = eventNode;
             fKind = kind;

@@ -302,7 +302,7 @@ namespace a
         changed = false;
         for (int i = 㿯.Count - 1; i >= 0; i--)
         {
-          SourceType pending = 㿯[i] as SourceType;
+          SourceTypeBase pending = 㿯[i] as SourceTypeBase;
           if (pending == null) continue;
           NamedSymbol node = pending.Node;
           if (node == null) continue;

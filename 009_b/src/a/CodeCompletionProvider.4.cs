@@ -197,8 +197,8 @@ namespace a
 		{
 			String result = "";
 
-			if (type is SourceType)
-				return (type as SourceType).DocText;
+			if (type is SourceTypeBase)
+				return (type as SourceTypeBase).DocText;
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "T:{0}", XmlDocIds.GetTypeId(type, true));
 
@@ -281,7 +281,7 @@ namespace a
 		{
 			String result = "";
 
-			if (type is SourceType)
+			if (type is SourceTypeBase)
 				return result;
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "T:{0}", XmlDocIds.GetTypeId(type, true));

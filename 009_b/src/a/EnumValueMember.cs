@@ -9,7 +9,7 @@ namespace a {
   public class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant {
     private int hash;
     private string upperName;
-    private CodeClass declaringType;
+    private SourceTypeBase declaringType;
     private b.EnumValueNode node;
     private object tag;
     private ڄ.AttributeCollection cache;
@@ -35,7 +35,7 @@ namespace a {
       return this.cache;
     }
 
-    public EnumValueMember(b.EnumValueNode valueNode, CodeClass ownerType) {
+    public EnumValueMember(b.EnumValueNode valueNode, SourceTypeBase ownerType) {
       this.node = valueNode;
       this.declaringType = ownerType;
       this.upperName = ڄ.NameUtils.NormalizeName(this.RawName);

@@ -17,7 +17,7 @@ namespace a
         private AccessorMethod fRemoveMethod;
         private Member fInvokeMethod;
         private CodeCompletionProvider fProvider;
-        private SourceType fOwner;
+        private SourceTypeBase fOwner;
         private EventDeclaration fNode;
         private object fTag;
 
@@ -118,7 +118,7 @@ namespace a
             return fOwner.IsOutdated;
         }
 
-        public EventSymbol(EventDeclaration node, SourceType owner, CodeCompletionProvider provider)
+        public EventSymbol(EventDeclaration node, SourceTypeBase owner, CodeCompletionProvider provider)
         {
             fNode = node;
             fOwner = owner;

@@ -10,7 +10,7 @@ namespace a {
     private int hash;
     private string upperName;
     private CodeCompletionProvider provider;
-    private CodeClass declaringType;
+    private SourceTypeBase declaringType;
     private int nameIndex;
     private b.FieldNode node;
     private object tag;
@@ -46,7 +46,7 @@ namespace a {
       return this.declaringType.External;
     }
 
-    public FieldMember(b.FieldNode fieldNode, int index, CodeClass ownerType, CodeCompletionProvider completionProvider) {
+    public FieldMember(b.FieldNode fieldNode, int index, SourceTypeBase ownerType, CodeCompletionProvider completionProvider) {
       this.provider = completionProvider;
       this.node = fieldNode;
       this.nameIndex = index;

@@ -13,7 +13,7 @@ namespace a
         private bool fEmptyPublicCtors;
         private bool fIsReference;
         private GenericVariance fVariance;
-        private SourceType fOwnerType;
+        private SourceTypeBase fOwnerType;
         private Member fOwnerMethod;
         private int fParameterNo;
 
@@ -32,7 +32,7 @@ namespace a
                 // parameter outdated too; non-source constraints are never checked.
                 foreach (TypeReference constraint in fConstraints)
                 {
-                    SourceType sourceType = constraint as SourceType;
+                    SourceTypeBase sourceType = constraint as SourceTypeBase;
                     if (sourceType != null && sourceType.IsOutdated)
                         return true;
                 }
@@ -41,7 +41,7 @@ namespace a
             return result;
         }
 
-        public GenericParameter(SourceType ownerType, OverloadResolver provider, int parameterNo) : base(null, provider)
+        public GenericParameter(SourceTypeBase ownerType, OverloadResolver provider, int parameterNo) : base(null, provider)
         {
             fConstraints = new List<TypeReference>();
             fOwnerType = ownerType;
@@ -195,8 +195,8 @@ namespace a
             bool result = false;
 
             // A result owned by a non-source type is never reported as outdated.
-            if (fOwnerType is SourceType)
-                result = (fOwnerType as SourceType).IsOutdated;
+            if (fOwnerType is SourceTypeBase)
+                result = (fOwnerType as SourceTypeBase).IsOutdated;
 
             return result;
         }
@@ -213,7 +213,7 @@ namespace a
                 {
                     // A cached resolution is dropped when the resolved source type becomes
                     // outdated, then resolved again.
-                    if (fResolvedType is SourceType && ((SourceType)fResolvedType).IsOutdated)
+                    if (fResolvedType is SourceTypeBase && ((SourceTypeBase)fResolvedType).IsOutdated)
                         fResolvedType = null;
                     if (fResolvedType == null)
                         fResolvedType = fProvider.ResolveType(fOwnerMethod, fOwnerType, fDocument, fReturnType);

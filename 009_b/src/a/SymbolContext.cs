@@ -75,7 +75,7 @@ namespace a
 
             // Types defined in source are always treated as accessible; metadata types must be
             // public.
-            return targetType is SourceType || targetType.IsPublic;
+            return targetType is SourceTypeBase || targetType.IsPublic;
         }
 
         public SourcePosition Position

@@ -6,7 +6,7 @@ namespace a {
   /// </summary>
   public class ValueParameter : ISourceElement, ڄ.IParameter {
     private CodeCompletionProvider provider;
-    private CodeClass declaringType;
+    private SourceTypeBase declaringType;
     private ڄ.Member member;
     private b.DisplayNodeBase propertyNode;
     private b.CodeDocument document;
@@ -16,7 +16,7 @@ namespace a {
       return false;
     }
 
-    public ValueParameter(CodeClass ownerType, ڄ.Member ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
+    public ValueParameter(SourceTypeBase ownerType, ڄ.Member ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
       this.document = ownerDocument;
       this.propertyNode = node;
       this.declaringType = ownerType;
