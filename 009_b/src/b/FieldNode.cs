@@ -1,0 +1,44 @@
+namespace b
+{
+    using BranoMex.Prirara.TokenWrapper;
+
+    /// <summary>
+    /// A member declaration with a type after its name (field, property): the declared type
+    /// node, the modifier tokens written before it, the scope it sits in and its ";".
+    /// </summary>
+    public abstract class FieldNode : DisplayNodeBase
+    {
+        protected SyntaxNode m_ReturnType;
+        protected TokenList m_Modifiers;
+        protected ScopeKind m_Scope;
+        protected SemicolonNode m_Terminator;
+
+        public FieldNode()
+        {
+        }
+
+        public FieldNode(TokenList parser) : base(parser)
+        {
+        }
+
+        public FieldNode(TokenList parser, TokenItem token) : base(parser, token)
+        {
+        }
+
+        /// <summary>The declared type; null until the type has been parsed.</summary>
+        public SyntaxNode FieldType
+        {
+            get { return m_ReturnType; }
+        }
+
+        public TokenList Modifiers
+        {
+            get { return m_Modifiers; }
+        }
+
+        public ScopeKind Scope
+        {
+            get { return m_Scope; }
+        }
+    }
+}
