@@ -1,0 +1,74 @@
+namespace b
+{
+    /// <summary>
+    /// A method declared in a class or interface section: its header (kind keyword, name,
+    /// parameters, result type, directives) and the modifier tokens read before it. FindDeclaration
+    /// and FindImplementation pair it with its implementation by comparing headers.
+    /// </summary>
+    public class MethodNode : DisplayNodeBase
+    {
+        private MethodHeaderNode header;
+        private TokenList modifiers;
+
+        public MethodNode()
+        {
+        }
+
+        public MethodNode(TokenList parser) : base(parser)
+        {
+        }
+
+        public MethodNode(TokenList parser, TokenList modifiers) : base(parser)
+        {
+            this.modifiers = modifiers;
+        }
+
+        protected override void DoParse()
+        {
+            header = new MethodHeaderNode(Reader);
+            Add(header);
+        }
+
+        public MethodHeaderNode Header
+        {
+            get { return header; }
+        }
+
+        /// <summary>The tokens of the modifiers written before the method (class, static, ...).</summary>
+        public TokenList Modifiers
+        {
+            get { return modifiers; }
+        }
+
+        /// <summary>The method's name as written, without its class qualifier.</summary>
+        public string Name
+        {
+            get { return header == null || header.Name == null ? "" : header.Name.LeafName; }
+        }
+
+        protected override string GetDisplayText()
+        {
+            return Name;
+        }
+
+        protected override Operator GetDisplayImage()
+        {
+            return Operator.Method;
+        }
+
+        protected override string GetDisplayDescription()
+        {
+            return header == null ? "" : header.GetHeaderText();
+        }
+
+        protected override string GetDisplayDescriptionEx()
+        {
+            return header == null ? "" : string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetHeaderFormat(), Name);
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.Value154; }
+        }
+    }
+}
