@@ -104,3 +104,32 @@ namespace b
         }
     }
 }
+
+namespace b
+{
+    using BranoMex.Prirara.TokenWrapper;
+
+    /// <summary>
+    /// The visibility keyword written before an accessor or member (private, protected, public,
+    /// assembly ...), as the indexer and event declarations read it.
+    /// </summary>
+    public sealed class VisibilityNode : KeywordNode
+    {
+        public VisibilityNode()
+        {
+        }
+
+        public VisibilityNode(TokenList parser, TokenItem context) : base(parser, context)
+        {
+        }
+
+        public VisibilityNode(TokenList parser) : base(parser, parser.CurrentToken)
+        {
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.Modifier; }
+        }
+    }
+}

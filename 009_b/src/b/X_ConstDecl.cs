@@ -220,7 +220,7 @@ namespace b
 				text = "class " + text;
 			return text;
 		}
-		public IndexerDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
+		public IndexerDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, ScopeKind visibility)
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
@@ -237,7 +237,7 @@ namespace b
 			DoParse();
 		}
 
-		public IndexerDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
+		public IndexerDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
@@ -565,7 +565,7 @@ namespace b
 			// enclosing type it becomes "E:.Name".
 			return new string[]{string.Format(CultureInfo.InvariantCulture, "E:{0}.{1}", new object[]{typeName, Name})};
 		}
-		public EventDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
+		public EventDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, ScopeKind visibility)
 		{
 			m_isLoading = false;
 			Initialize(context, false);
@@ -579,7 +579,7 @@ namespace b
 			DoParse();
 		}
 
-		public EventDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
+		public EventDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
 		{
 			m_isLoading = false;
 			Initialize(context, false);
