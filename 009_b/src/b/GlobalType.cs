@@ -15,7 +15,7 @@ namespace b
     private a.CodeCompletionProvider provider;
 
     private List<a.IMethod> md;
-    private List<a.IConstant> mc;
+    private List<ڄ.IConstant> mc;
     private List<IProperty> mb;
 
     public GlobalType(string aPriraraNamespace, a.CodeCompletionProvider aProvider)
@@ -26,7 +26,7 @@ namespace b
       SetNames(namespaceName + ".__GLOBAL", namespaceName + ".__GLOBAL");
 
       md = new List<a.IMethod>();
-      mc = new List<a.IConstant>();
+      mc = new List<ڄ.IConstant>();
       mb = new List<IProperty>();
     }
 
@@ -82,7 +82,7 @@ namespace b
       md.Add(aMethod);
     }
 
-    public void AddConstant(a.IConstant aConst)
+    public void AddConstant(ڄ.IConstant aConst)
     {
       if (string.IsNullOrEmpty(aConst.RawName))
         return;
@@ -169,7 +169,7 @@ namespace b
 
       for (int i = mc.Count - 1; i >= 0; i--)
       {
-        a.IConstant cns = mc[i];
+        ڄ.IConstant cns = mc[i];
         if (cns.NameHash == h && cns.NormalizedName == aName)
           return cns;
       }

@@ -8,7 +8,7 @@ namespace b
 	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
 	public sealed class MethodHeaderNode : SyntaxNode
 	{
-		private ᄛ terminator;
+		private SemicolonNode terminator;
 		
 		private ᄚ forward;
 		
@@ -63,7 +63,7 @@ namespace b
 			{
 				if (㻴.㽑() == ځ.ڂ.semicolon)
 				{
-					this.㼐(new ᄛ(㻴, 㻴.abq));
+					this.㼐(new SemicolonNode(㻴, 㻴.abq));
 					return;
 				}
 				if (㻴.abq.ᇴ)
@@ -93,7 +93,7 @@ namespace b
 					this.ݯ(returnType);
 				}
 				if (㻴.㽑() == ځ.ڂ.semicolon)
-					this.㼐(new ᄛ(㻴, 㻴.abq));
+					this.㼐(new SemicolonNode(㻴, 㻴.abq));
 				else
 				{
 					// A missing semicolon reports an error and stops, so a forward marker is never
@@ -135,7 +135,7 @@ namespace b
 				}
 				if (㻴.㽑() == ځ.ڂ.semicolon)
 				{
-					terminator = new ᄛ(㻴, 㻴.abq);
+					terminator = new SemicolonNode(㻴, 㻴.abq);
 					this.㼐(terminator);
 				}
 				else
@@ -444,7 +444,7 @@ namespace b
 			}
 		}
 		
-		public ᄛ Terminator
+		public SemicolonNode Terminator
 		{
 			get
 			{
