@@ -18,6 +18,11 @@ namespace ڄ
   {
   }
 
+  /// <summary>The attributes applied to a symbol, made on first use by the element that owns them.</summary>
+  public class AttributeCollection : System.Collections.Generic.List<IAttributeInfo>
+  {
+  }
+
   /// <summary>A member of a type: method, accessor, property or metadata member.</summary>
   public interface Member : IParameterOwner
   {

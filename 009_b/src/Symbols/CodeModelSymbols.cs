@@ -53,4 +53,12 @@ namespace ڄ
     string UpperName { get; }
     int NameHash { get; }
   }
+
+  /// <summary>
+  /// Where a member's value sits in its owner's storage. The code model's elements hand out an
+  /// empty one (GetMemberSlot); the compiler fills its own.
+  /// </summary>
+  public struct SlotInfo
+  {
+  }
 }
