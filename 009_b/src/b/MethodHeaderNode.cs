@@ -14,7 +14,7 @@ namespace b
 		
 		private TypeNameNode name;
 		
-		private 㾏 parameters;
+		private ParameterList parameters;
 		
 		private IReturnReference returnType;
 		
@@ -80,7 +80,7 @@ namespace b
 				}
 				if (㻴.㽑() == ځ.ڂ.open_paren)
 				{
-					parameters = new 㾏(㻴);
+					parameters = new ParameterList(㻴);
 					this.ݯ(parameters);
 				}
 				// Here a return type is parsed only after a name, so an unnamed constructor never
@@ -123,7 +123,7 @@ namespace b
 				}
 				if (㻴.㽑() == ځ.ڂ.open_paren)
 				{
-					parameters = new 㾏(㻴);
+					parameters = new ParameterList(㻴);
 					this.ݯ(parameters);
 				}
 				if (㻴.㽑() == ځ.ڂ.colon)
@@ -408,7 +408,7 @@ namespace b
 			}
 		}
 		
-		public 㾏 GenericParams
+		public ParameterList GenericParams
 		{
 			get
 			{
