@@ -11,11 +11,11 @@ using System.ComponentModel;
 public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     private CodeCompletionProvider provider;
     private ParameterDeclaration declaration;
-    private IType parameterType;
+    private TypeReference parameterType;
     private IConstant constantValue;
     private int index;
     private ICodeElement owner;
-    private IType declaringType;
+    private TypeReference declaringType;
     private CodeDocument document;
     private object tag;
 
@@ -23,7 +23,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     {
         bool result = false;
         // Validity follows the declaring type; parameters of non-source types are never invalid.
-        if (declaringType is SourceType) result = ((SourceType)declaringType).IsInvalid;
+        if (declaringType is SourceTypeBase) result = ((SourceTypeBase)declaringType).IsInvalid;
         return result;
     }
 
@@ -45,26 +45,26 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public ParameterKind Kind
+    public ParameterModifier Kind
     {
         get
         {
-            ParameterKind result = ParameterKind.None;
+            ParameterModifier result = ParameterModifier.None;
             if (declaration.Modifier != null)
             {
-                if (declaration.Modifier.Token.Kind == Token.DescriptionType.VarKeyword) result = ParameterKind.Var;
-                else if (declaration.Modifier.Token.Kind == Token.DescriptionType.OutKeyword) result = ParameterKind.Out;
+                if (declaration.Modifier.Token.Kind == Token.DescriptionType.VarKeyword) result = ParameterModifier.Var;
+                else if (declaration.Modifier.Token.Kind == Token.DescriptionType.OutKeyword) result = ParameterModifier.Out;
             }
             return result;
         }
     }
 
-    public IType ParameterType
+    public TypeReference ParameterType
     {
         get
         {
             // A cached type from a now-invalid source type is dropped and resolved again below.
-            if (parameterType is SourceType && ((SourceType)parameterType).IsInvalid) parameterType = null;
+            if (parameterType is SourceTypeBase && ((SourceTypeBase)parameterType).IsInvalid) parameterType = null;
             // The owner must be a Member, or the cast throws; owner is null from the four-argument
             // constructor.
             if (parameterType == null) parameterType = provider.ResolveType((Member)owner, declaringType, document, declaration.TypeSpec);
@@ -72,7 +72,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, int index, ICodeElement owner, IType declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, int index, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;
@@ -83,7 +83,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         this.document = document;
     }
 
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, ICodeElement owner, IType declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.owner = owner;
@@ -97,7 +97,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     /// This constructor sets no owner, so ParameterType, which casts the owner, must not be used on
     /// such elements.
     /// </summary>
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, IType declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;
@@ -133,7 +133,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public IType Definition
+    public TypeReference Definition
     {
         get
         {
@@ -216,7 +216,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public IType DeclaringType
+    public TypeReference DeclaringType
     {
         get
         {

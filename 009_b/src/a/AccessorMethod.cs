@@ -17,13 +17,13 @@ namespace a
     {
         private int fIndex;
         private CodeCompletionProvider fProvider;
-        private SourceType fOwner;
+        private SourceTypeBase fOwner;
         private PropertyDeclaration fProperty;
         private EventDeclaration fEvent;
         private AccessorKind fKind;
         private object fTag;
         private string fKey;
-        private IDEParameter[] fParameters;
+        private IParameter[] fParameters;
         private ResultParameter fResult;
 
         public int ParameterCount
@@ -106,7 +106,7 @@ namespace a
             }
         }
 
-        public IDEParameter Result
+        public IParameter Result
         {
             get
             {
@@ -138,7 +138,7 @@ namespace a
         {
             // Index parameters come first and the value parameter last, so the order matches
             // ParameterCount.
-            List<IDEParameter> parameters = new List<IDEParameter>(4);
+            List<IParameter> parameters = new List<IParameter>(4);
 
             if (fProperty != null)
             {
@@ -154,7 +154,7 @@ namespace a
             fParameters = parameters.ToArray();
         }
 
-        public AccessorMethod(PropertyDeclaration property, AccessorKind kind, SourceType owner, CodeCompletionProvider provider)
+        public AccessorMethod(PropertyDeclaration property, AccessorKind kind, SourceTypeBase owner, CodeCompletionProvider provider)
         {
             fProperty = property;
             fKind = kind;
@@ -165,7 +165,7 @@ namespace a
             fIndex = TypeUtils.GetHash(Key);
         }
 
-        public AccessorMethod(EventDeclaration eventNode, AccessorKind kind, SourceType owner, CodeCompletionProvider provider)
+        public AccessorMethod(EventDeclaration eventNode, AccessorKind kind, SourceTypeBase owner, CodeCompletionProvider provider)
         {
             fEvent = eventNode;
             fKind = kind;
@@ -178,7 +178,7 @@ namespace a
             return false;
         }
 
-        public IDEParameter GetParameter(int index)
+        public IParameter GetParameter(int index)
         {
             if (fParameters != null)
             {
@@ -254,7 +254,7 @@ namespace a
             return false;
         }
 
-        public IDEAttribute GetAttributeAt(int index)
+        public IAttributeInfo GetAttributeAt(int index)
         {
             return null;
         }
@@ -270,7 +270,7 @@ namespace a
             }
         }
 
-        public AttributeList AttributeTable
+        public AttributeSectionCollection AttributeTable
         {
             get { return Definition.Attributes; }
         }
@@ -382,12 +382,12 @@ namespace a
             get { return fIndex; }
         }
 
-        public IDEType DeclaringType
+        public TypeReference DeclaringType
         {
             get { return fOwner; }
         }
 
-        public IDEType ReturnType
+        public TypeReference ReturnType
         {
             get { return Result.ResolvedType; }
         }

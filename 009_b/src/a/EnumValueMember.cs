@@ -2,7 +2,6 @@ namespace a {
   using System;
   using System.ComponentModel;
   using System.Text;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// An enum value exposed as a static constant whose type is the enum itself.
@@ -10,7 +9,7 @@ namespace a {
   public class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant {
     private int hash;
     private string upperName;
-    private CodeClass declaringType;
+    private SourceTypeBase declaringType;
     private b.EnumValueNode node;
     private object tag;
     private ڄ.AttributeCollection cache;
@@ -36,7 +35,7 @@ namespace a {
       return this.cache;
     }
 
-    public EnumValueMember(b.EnumValueNode valueNode, CodeClass ownerType) {
+    public EnumValueMember(b.EnumValueNode valueNode, SourceTypeBase ownerType) {
       this.node = valueNode;
       this.declaringType = ownerType;
       this.upperName = ڄ.NameUtils.NormalizeName(this.RawName);
@@ -69,7 +68,7 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         return this.declaringType;
       }
@@ -102,7 +101,7 @@ namespace a {
       }
     }
 
-    public b.AttributeList Attributes {
+    public b.AttributeSectionCollection Attributes {
       get {
         return null;
       }
@@ -126,13 +125,13 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
     }
 
-    public ڄ.CodeType ResolvedTypeAlias {
+    public ڄ.TypeReference ResolvedTypeAlias {
       get {
         return this.ResolvedType;
       }

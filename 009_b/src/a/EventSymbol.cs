@@ -17,7 +17,7 @@ namespace a
         private AccessorMethod fRemoveMethod;
         private Member fInvokeMethod;
         private CodeCompletionProvider fProvider;
-        private SourceType fOwner;
+        private SourceTypeBase fOwner;
         private EventDeclaration fNode;
         private object fTag;
 
@@ -29,7 +29,7 @@ namespace a
                 {
                     // The event's delegate type is resolved on first access only; a null result
                     // leaves fInvokeMethod null, so resolution is retried on the next call.
-                    IDEType eventType = fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, ((DisplayNodeBase)fNode).TypeReference);
+                    TypeReference eventType = fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, ((DisplayNodeBase)fNode).TypeReference);
 
                     if (eventType != null)
                     {
@@ -118,7 +118,7 @@ namespace a
             return fOwner.IsOutdated;
         }
 
-        public EventSymbol(EventDeclaration node, SourceType owner, CodeCompletionProvider provider)
+        public EventSymbol(EventDeclaration node, SourceTypeBase owner, CodeCompletionProvider provider)
         {
             fNode = node;
             fOwner = owner;
@@ -129,7 +129,7 @@ namespace a
             fIndex = TypeUtils.GetHash(fKey);
         }
 
-        public IDEAttribute GetAttributeAt(int index)
+        public IAttributeInfo GetAttributeAt(int index)
         {
             return null;
         }
@@ -150,12 +150,12 @@ namespace a
             get { return null; }
         }
 
-        public IDEType ResolvedType
+        public TypeReference ResolvedType
         {
             get { return fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, Declaration.TypeReference); }
         }
 
-        public IDEType DeclaringType
+        public TypeReference DeclaringType
         {
             get { return fOwner; }
         }
@@ -180,7 +180,7 @@ namespace a
             get { return fKey; }
         }
 
-        public IDEType Resolved
+        public TypeReference Resolved
         {
             get { return ResolvedType; }
         }
@@ -209,7 +209,7 @@ namespace a
             get { return Category.Event; }
         }
 
-        public AttributeList Scope
+        public AttributeSectionCollection Scope
         {
             get { return fNode.End; }
         }

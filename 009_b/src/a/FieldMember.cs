@@ -1,7 +1,6 @@
 namespace a {
   using System;
   using System.ComponentModel;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// A single name in a field declaration; a node with several names yields one FieldMember per
@@ -11,7 +10,7 @@ namespace a {
     private int hash;
     private string upperName;
     private CodeCompletionProvider provider;
-    private CodeClass declaringType;
+    private SourceTypeBase declaringType;
     private int nameIndex;
     private b.FieldNode node;
     private object tag;
@@ -47,7 +46,7 @@ namespace a {
       return this.declaringType.External;
     }
 
-    public FieldMember(b.FieldNode fieldNode, int index, CodeClass ownerType, CodeCompletionProvider completionProvider) {
+    public FieldMember(b.FieldNode fieldNode, int index, SourceTypeBase ownerType, CodeCompletionProvider completionProvider) {
       this.provider = completionProvider;
       this.node = fieldNode;
       this.nameIndex = index;
@@ -78,17 +77,17 @@ namespace a {
       }
     }
 
-    public b.AttributeList Document {
+    public b.AttributeSectionCollection Document {
       get {
         return this.node.Attributes;
       }
     }
 
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         // Resolved without a member context, against the declaring type's document, on every
         // access.
-        return this.provider.ResolveTypeReference((ڄ.Member)null, (ڄ.CodeType)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
+        return this.provider.ResolveTypeReference((ڄ.Member)null, (ڄ.TypeReference)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
       }
     }
 
@@ -122,13 +121,13 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
     }
 
-    public ڄ.CodeType ResolvedTypeAlias {
+    public ڄ.TypeReference ResolvedTypeAlias {
       get {
         return this.ResolvedType;
       }

@@ -1,13 +1,12 @@
 namespace a {
   using System;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Wraps a method of a generic type so that its parameter and return types are instantiated for
   /// declaringType; every other query is passed through to the wrapped member.
   /// </summary>
   class InstantiatedMember : ICodeElement, ISourceElement, ڄ.Member {
-    private ڄ.CodeType declaringType;
+    private ڄ.TypeReference declaringType;
     private ڄ.Member member;
     private string overrideName;
     private InstantiatedParameter[] parameters;
@@ -43,7 +42,7 @@ namespace a {
     /// baseMember must implement IMethod; the casts throw otherwise. Parameters are wrapped once
     /// here, in the same order.
     /// </summary>
-    public InstantiatedMember(ڄ.CodeType ownerType, ڄ.Member baseMember) {
+    public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.Member baseMember) {
       this.declaringType = ownerType;
       this.member = baseMember;
       this.returnParameter = new InstantiatedParameter(this.declaringType, ((ڄ.IMethod)this.member).ReturnParameter);
@@ -163,7 +162,7 @@ namespace a {
 
     public System.ObsoleteAttribute ObsoleteInfo {
       get {
-        return ((ڄ.ISymbol)this.member).ObsoleteInfo;
+        return ((ڄ.TypeReference)this.member).ObsoleteInfo;
       }
     }
 
@@ -214,7 +213,7 @@ namespace a {
 
     public bool IsStatic {
       get {
-        return ((ڄ.ISymbol)this.member).IsStatic;
+        return ((ڄ.TypeReference)this.member).IsStatic;
       }
     }
 
@@ -236,7 +235,7 @@ namespace a {
       }
     }
 
-    public ڄ.CodeType DeclaringType {
+    public ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
@@ -244,7 +243,7 @@ namespace a {
 
     public ڄ.Visibility Visibility {
       get {
-        return ((ڄ.ISymbol)this.member).Visibility;
+        return ((ڄ.TypeReference)this.member).Visibility;
       }
     }
 
@@ -256,7 +255,7 @@ namespace a {
 
     public System.ComponentModel.EditorBrowsableState BrowsableState {
       get {
-        return ((ڄ.ISymbol)this.member).BrowsableState;
+        return ((ڄ.TypeReference)this.member).BrowsableState;
       }
     }
 
@@ -275,7 +274,7 @@ namespace a {
       }
     }
 
-    public b.AttributeList Attributes {
+    public b.AttributeSectionCollection Attributes {
       get {
         return null;
       }
@@ -304,7 +303,7 @@ namespace a {
     /// </summary>
     public bool IsHidden {
       get {
-        return ((ڄ.ISymbol)this.member).IsStatic;
+        return ((ڄ.TypeReference)this.member).IsStatic;
       }
     }
 
@@ -312,7 +311,7 @@ namespace a {
     /// The return type comes from the instantiated return parameter, not from the wrapped member
     /// directly.
     /// </summary>
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         return this.ReturnParameter.ResolvedType;
       }

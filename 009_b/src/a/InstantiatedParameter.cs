@@ -1,16 +1,15 @@
 namespace a {
   using System;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Wraps a parameter so that its type is instantiated against the declaring generic type.
   /// </summary>
   class InstantiatedParameter : ڄ.IParameter {
-    private ڄ.CodeType declaringType;
+    private ڄ.TypeReference declaringType;
     private ڄ.IParameter parameter;
     private object tag;
 
-    public InstantiatedParameter(ڄ.CodeType ownerType, ڄ.IParameter baseParameter) {
+    public InstantiatedParameter(ڄ.TypeReference ownerType, ڄ.IParameter baseParameter) {
       this.declaringType = ownerType;
       this.parameter = baseParameter;
     }
@@ -20,7 +19,7 @@ namespace a {
       return result;
     }
 
-    public ڄ.ISymbol Symbol {
+    public ڄ.TypeReference Symbol {
       get {
         return this.parameter.Owner;
       }
@@ -45,7 +44,7 @@ namespace a {
     /// Instantiated on every access through the owner; e.g. a parameter of type T on a
     /// List&lt;Integer&gt; would resolve to Integer.
     /// </summary>
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
         return this.declaringType.Owner.InstantiateType(this.declaringType, this.parameter.ResolvedType);
       }

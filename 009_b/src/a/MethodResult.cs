@@ -9,14 +9,14 @@ namespace a {
   /// outdated.
   /// </summary>
   public class MethodResult : IOutdatable, IParameter {
-    private TypeDeclaration type;
+    private TypeReference type;
     private object tag;
     private IMemberDeclaration owner;
 
     bool IOutdatable.CheckOutdated() {
       return false;
     }
-    public MethodResult(TypeDeclaration type, IMemberDeclaration owner) {
+    public MethodResult(TypeReference type, IMemberDeclaration owner) {
       this.type = type;
       this.owner = owner;
     }
@@ -34,15 +34,15 @@ namespace a {
       get { return tag; }
       set { tag = value; }
     }
-    public TypeDeclaration ParameterType {
+    public TypeReference ParameterType {
       get { return type; }
     }
     public string Text {
       // The two true flags are passed on to the helper's type formatting unchanged.
       get { return Helper.TypeToString(ParameterType, true, true); }
     }
-    public ParameterKind Modifier {
-      get { return ParameterKind.None; }
+    public ParameterModifier Modifier {
+      get { return ParameterModifier.None; }
     }
     public ConstantValue DefaultValue {
       get { return null; }

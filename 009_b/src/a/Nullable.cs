@@ -89,21 +89,21 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class ExpressionValueReference : CodeReference {
-    private ISymbol fResolvedType;
-    private b.ValueExpression fExpression;
+    private TypeReference fResolvedType;
+    private ڄ.ExpressionNode fExpression;
 
-    public ExpressionValueReference(b.ValueExpression aExpression) {
+    public ExpressionValueReference(ڄ.ExpressionNode aExpression) {
       fExpression = aExpression;
     }
 
     public override ItemKind ValueKind { get { return ItemKind.ExpressionValue; }}
 
-    public ISymbol ResolvedType {
+    public TypeReference ResolvedType {
       get {return fResolvedType;}
       set {fResolvedType = value;}
     }
 
-    public b.ValueExpression Expression {
+    public ڄ.ExpressionNode Expression {
       get {return fExpression;}
       set {fExpression = value;}
     }

@@ -9,11 +9,11 @@ namespace a
 
     public partial class GenericParameter : CompilerDirective, IOutdatable
     {
-        private List<IDEType> fConstraints;
+        private List<TypeReference> fConstraints;
         private bool fEmptyPublicCtors;
         private bool fIsReference;
         private GenericVariance fVariance;
-        private SourceType fOwnerType;
+        private SourceTypeBase fOwnerType;
         private Member fOwnerMethod;
         private int fParameterNo;
 
@@ -30,9 +30,9 @@ namespace a
             {
                 // A constraint that is itself a source type and has gone outdated makes this
                 // parameter outdated too; non-source constraints are never checked.
-                foreach (IDEType constraint in fConstraints)
+                foreach (TypeReference constraint in fConstraints)
                 {
-                    SourceType sourceType = constraint as SourceType;
+                    SourceTypeBase sourceType = constraint as SourceTypeBase;
                     if (sourceType != null && sourceType.IsOutdated)
                         return true;
                 }
@@ -41,42 +41,42 @@ namespace a
             return result;
         }
 
-        public GenericParameter(SourceType ownerType, CompletionProviderBase provider, int parameterNo) : base(null, provider)
+        public GenericParameter(SourceTypeBase ownerType, OverloadResolver provider, int parameterNo) : base(null, provider)
         {
-            fConstraints = new List<IDEType>();
+            fConstraints = new List<TypeReference>();
             fOwnerType = ownerType;
             fParameterNo = parameterNo;
         }
 
-        public GenericParameter(Member ownerMethod, CompletionProviderBase provider, int parameterNo) : base(null, provider)
+        public GenericParameter(Member ownerMethod, OverloadResolver provider, int parameterNo) : base(null, provider)
         {
-            fConstraints = new List<IDEType>();
+            fConstraints = new List<TypeReference>();
             fOwnerMethod = ownerMethod;
             fParameterNo = parameterNo;
         }
 
-        public void AddConstraint(IDEType constraint)
+        public void AddConstraint(TypeReference constraint)
         {
             fConstraints.Add(constraint);
         }
 
-        public override IDEType GetConstraint(int index)
+        public override TypeReference GetConstraint(int index)
         {
             // The index must lie in 0..ConstraintCount-1; it is not range-checked.
             return fConstraints[index];
         }
 
-        public bool HasConstraint(IDEType constraint)
+        public bool HasConstraint(TypeReference constraint)
         {
             bool result = false;
 
             if (fConstraints != null)
             {
-                foreach (IDEType item in fConstraints)
+                foreach (TypeReference item in fConstraints)
                 {
                     // The comparison is by type identity through SameType, not by reference, so
                     // two resolutions of the same type match.
-                    if (CompletionProviderBase.SameType(constraint, item, false))
+                    if (OverloadResolver.SameType(constraint, item, false))
                         return true;
                 }
             }
@@ -87,7 +87,7 @@ namespace a
         /// <summary>
         /// Replaces a constraint in place, so ConstraintCount is unchanged.
         /// </summary>
-        public void SetConstraint(int index, IDEType constraint)
+        public void SetConstraint(int index, TypeReference constraint)
         {
             fConstraints[index] = constraint;
         }
@@ -146,7 +146,7 @@ namespace a
             get { return fOwnerMethod; }
         }
 
-        public override IDEType OwnerType
+        public override TypeReference OwnerType
         {
             get { return fOwnerType; }
         }
@@ -180,12 +180,12 @@ namespace a
     /// <summary>
     /// The return slot of a member; it has a type only when built with a return reference.
     /// </summary>
-    public class ResultParameter : IOutdatable, IDEParameter
+    public class ResultParameter : IOutdatable, IParameter
     {
-        private IDEType fResolvedType;
+        private TypeReference fResolvedType;
         private CodeCompletionProvider fProvider;
         private IReturnReference fReturnType;
-        private IDEType fOwnerType;
+        private TypeReference fOwnerType;
         private Member fOwnerMethod;
         private CodeDocument fDocument;
         private object fTag;
@@ -195,17 +195,17 @@ namespace a
             bool result = false;
 
             // A result owned by a non-source type is never reported as outdated.
-            if (fOwnerType is SourceType)
-                result = (fOwnerType as SourceType).IsOutdated;
+            if (fOwnerType is SourceTypeBase)
+                result = (fOwnerType as SourceTypeBase).IsOutdated;
 
             return result;
         }
 
-        public IDEType ResolvedType
+        public TypeReference ResolvedType
         {
             get
             {
-                IDEType result = null;
+                TypeReference result = null;
 
                 // With no return reference, ResolvedType is always null, and DisplayName is built
                 // from null.
@@ -213,7 +213,7 @@ namespace a
                 {
                     // A cached resolution is dropped when the resolved source type becomes
                     // outdated, then resolved again.
-                    if (fResolvedType is SourceType && ((SourceType)fResolvedType).IsOutdated)
+                    if (fResolvedType is SourceTypeBase && ((SourceTypeBase)fResolvedType).IsOutdated)
                         fResolvedType = null;
                     if (fResolvedType == null)
                         fResolvedType = fProvider.ResolveType(fOwnerMethod, fOwnerType, fDocument, fReturnType);
@@ -225,7 +225,7 @@ namespace a
             }
         }
 
-        public ResultParameter(IReturnReference returnType, CodeDocument document, Member ownerMethod, IDEType ownerType, CodeCompletionProvider provider)
+        public ResultParameter(IReturnReference returnType, CodeDocument document, Member ownerMethod, TypeReference ownerType, CodeCompletionProvider provider)
         {
             fReturnType = returnType;
             fOwnerMethod = ownerMethod;
@@ -239,7 +239,7 @@ namespace a
             return string.Format(CultureInfo.InvariantCulture, "result : {0}", DisplayName);
         }
 
-        public IDEAttribute GetAttributeAt(int index)
+        public IAttributeInfo GetAttributeAt(int index)
         {
             return null;
         }
@@ -265,7 +265,7 @@ namespace a
             get { return ParameterModifier.In; }
         }
 
-        public IDEConstant Constant
+        public IConstant Constant
         {
             get { return null; }
         }

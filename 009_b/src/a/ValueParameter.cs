@@ -1,5 +1,4 @@
 namespace a {
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Implicit "value" parameter of a property setter, whose type is taken from the property's
@@ -7,7 +6,7 @@ namespace a {
   /// </summary>
   public class ValueParameter : ISourceElement, ڄ.IParameter {
     private CodeCompletionProvider provider;
-    private CodeClass declaringType;
+    private SourceTypeBase declaringType;
     private ڄ.Member member;
     private b.DisplayNodeBase propertyNode;
     private b.CodeDocument document;
@@ -17,7 +16,7 @@ namespace a {
       return false;
     }
 
-    public ValueParameter(CodeClass ownerType, ڄ.Member ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
+    public ValueParameter(SourceTypeBase ownerType, ڄ.Member ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
       this.document = ownerDocument;
       this.propertyNode = node;
       this.declaringType = ownerType;
@@ -49,9 +48,9 @@ namespace a {
     /// Resolved again on every access, in the context of the owning member and declaring type, from
     /// the property node's TypeNode.
     /// </summary>
-    public ڄ.CodeType ResolvedType {
+    public ڄ.TypeReference ResolvedType {
       get {
-        return this.provider.ResolveTypeReference(this.member, (ڄ.CodeType)this.declaringType, this.document, this.propertyNode.TypeNode);
+        return this.provider.ResolveTypeReference(this.member, (ڄ.TypeReference)this.declaringType, this.document, this.propertyNode.TypeNode);
       }
     }
 
@@ -79,7 +78,7 @@ namespace a {
       }
     }
 
-    public ڄ.ISymbol TypeRef {
+    public ڄ.TypeReference TypeRef {
       get {
         return this.member;
       }

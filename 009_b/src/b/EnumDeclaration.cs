@@ -1,7 +1,6 @@
 namespace b {
   using System;
   using System.Collections.Generic;
-  using ڄ = BranoMex.Prirara.CodeModel;
 
   /// <summary>
   /// Parses an enum declaration: either a parenthesized list of values or an underlying type,
@@ -9,10 +8,10 @@ namespace b {
   /// </summary>
   public sealed class EnumDeclaration : NamedSymbol {
     private System.Collections.Specialized.StringCollection valueNames;
-    private IdentifierNode underlyingType;
+    private Identifier underlyingType;
     private BuiltInTypeNode underlyingKeyword;
 
-    public EnumDeclaration(TokenScanner scanner, AttributeList declAttributes, QualifiedName name, GenericParameterList genericParameters, SyntaxNode assignment, ModifierNode modifiers) {
+    public EnumDeclaration(TokenScanner scanner, AttributeSectionCollection declAttributes, QualifiedName name, GenericParameterList genericParameters, SyntaxNode assignment, ModifierNode modifiers) {
       this.valueNames = new System.Collections.Specialized.StringCollection();
       this.Initialize(scanner, false);
       this.attributes.AddRange(declAttributes);
@@ -52,7 +51,7 @@ namespace b {
       }
       ParenthesisNode openParen;
       bool first;
-      AttributeList valueAttributes;
+      AttributeSectionCollection valueAttributes;
       EnumValueNode valueNode;
       ParenthesisNode closeParen;
       Tokens.TokenKind kind;
@@ -97,7 +96,7 @@ namespace b {
           this.underlyingKeyword = this.Consume(new BuiltInTypeNode(this.Scanner, this.Scanner.CurrentToken)) as BuiltInTypeNode;
         }
         else if (this.Scanner.PeekKind() == Tokens.TokenKind.Identifier) {
-          this.underlyingType = this.Consume(new IdentifierNode(this.Scanner)) as IdentifierNode;
+          this.underlyingType = this.Consume(new Identifier(this.Scanner)) as Identifier;
         }
         else {
           this.ExpectError(Tokens.TokenKind.Identifier, ParseSeverity.Value1);
@@ -137,7 +136,7 @@ namespace b {
       }
     }
 
-    public IdentifierNode UnderlyingType {
+    public Identifier UnderlyingType {
       get {
         return this.underlyingType;
       }

@@ -10,11 +10,11 @@ namespace b {
     private IReturnReference baseType;
     private bool isFlags;
 
-    protected override DeclarationType GetDeclarationType() {
-      return DeclarationType.Value4;
+    protected override DeclarationKind GetDeclarationType() {
+      return DeclarationKind.Value4;
     }
 
-    public EnumDeclarationNode(Scanner scanner, AttributeList attributeList, QualifiedName name, GenericParameterList genericParameters, SyntaxNode visibility, ModifierList modifiers) {
+    public EnumDeclarationNode(Scanner scanner, AttributeSectionCollection attributeList, QualifiedName name, GenericParameterList genericParameters, SyntaxNode visibility, TokenList modifiers) {
       values = new StringCollection();
       isFlags = false;
       Initialize(scanner, false);
@@ -69,7 +69,7 @@ namespace b {
           }
           AddNode(new CommaNode(Scanner, Scanner.Position));
         }
-        AttributeList valueAttributes = ParseAttributes();
+        AttributeSectionCollection valueAttributes = ParseAttributes();
         EnumValueNode value = new EnumValueNode(Scanner, valueAttributes);
         QualifiedName identifier = value.Identifier;
         // A value that has no identifier adds null, which keeps Values aligned with the value

@@ -8,13 +8,13 @@ namespace b
 	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
 	public sealed class MethodHeaderNode : SyntaxNode
 	{
-		private ᄛ terminator;
+		private SemicolonNode terminator;
 		
 		private ᄚ forward;
 		
 		private TypeNameNode name;
 		
-		private 㾏 parameters;
+		private ParameterList parameters;
 		
 		private IReturnReference returnType;
 		
@@ -63,7 +63,7 @@ namespace b
 			{
 				if (㻴.㽑() == ځ.ڂ.semicolon)
 				{
-					this.㼐(new ᄛ(㻴, 㻴.abq));
+					this.㼐(new SemicolonNode(㻴, 㻴.abq));
 					return;
 				}
 				if (㻴.abq.ᇴ)
@@ -80,7 +80,7 @@ namespace b
 				}
 				if (㻴.㽑() == ځ.ڂ.open_paren)
 				{
-					parameters = new 㾏(㻴);
+					parameters = new ParameterList(㻴);
 					this.ݯ(parameters);
 				}
 				// Here a return type is parsed only after a name, so an unnamed constructor never
@@ -93,7 +93,7 @@ namespace b
 					this.ݯ(returnType);
 				}
 				if (㻴.㽑() == ځ.ڂ.semicolon)
-					this.㼐(new ᄛ(㻴, 㻴.abq));
+					this.㼐(new SemicolonNode(㻴, 㻴.abq));
 				else
 				{
 					// A missing semicolon reports an error and stops, so a forward marker is never
@@ -123,7 +123,7 @@ namespace b
 				}
 				if (㻴.㽑() == ځ.ڂ.open_paren)
 				{
-					parameters = new 㾏(㻴);
+					parameters = new ParameterList(㻴);
 					this.ݯ(parameters);
 				}
 				if (㻴.㽑() == ځ.ڂ.colon)
@@ -135,7 +135,7 @@ namespace b
 				}
 				if (㻴.㽑() == ځ.ڂ.semicolon)
 				{
-					terminator = new ᄛ(㻴, 㻴.abq);
+					terminator = new SemicolonNode(㻴, 㻴.abq);
 					this.㼐(terminator);
 				}
 				else
@@ -367,12 +367,12 @@ namespace b
 		{
 		}
 		
-		public MethodHeaderNode(㼻 parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
+		public MethodHeaderNode(TokenList parser, BranoMex.Prirara.TokenWrapper.TokenItem context) : 
 				base(parser, context)
 		{
 		}
 		
-		public MethodHeaderNode(㼻 parser) : 
+		public MethodHeaderNode(TokenList parser) : 
 				base(parser)
 		{
 		}
@@ -408,7 +408,7 @@ namespace b
 			}
 		}
 		
-		public 㾏 GenericParams
+		public ParameterList GenericParams
 		{
 			get
 			{
@@ -444,7 +444,7 @@ namespace b
 			}
 		}
 		
-		public ᄛ Terminator
+		public SemicolonNode Terminator
 		{
 			get
 			{

@@ -19,7 +19,7 @@ namespace b {
     private ParseNode fImplementsSection;
 
     protected override void DoParse() {
-      Add(new KeywordToken(Parser, Parser.Current));
+      Add(new KeywordNode(Parser, Parser.Current));
       Parser.Advance(this);
       // Looks ahead one identifier. Only an identifier followed by a colon is taken as a name, so
       // a plain type list is re-read from its start.
@@ -34,7 +34,7 @@ namespace b {
       }
 
       if (Parser.CurrentKind() == TokenType.Colon)
-        EnsureNode(new ColonToken(Parser, Parser.Current));
+        EnsureNode(new ColonNode(Parser, Parser.Current));
 
       List<IReturnReference> erased = new List<IReturnReference>(2);
       while (true) {
@@ -42,7 +42,7 @@ namespace b {
         erased.Add(temp);
         EnsureNode(temp);
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaToken(Parser, Parser.Current));
+          EnsureNode(new CommaNode(Parser, Parser.Current));
         else
           break;
       }
@@ -52,13 +52,13 @@ namespace b {
            (fTypeName != null)
         && (Parser.CurrentKind() == TokenType.Implements)
          ) {
-        EnsureNode(new KeywordToken(Parser, Parser.Current));
+        EnsureNode(new KeywordNode(Parser, Parser.Current));
         fImplementsSection = ParseNode.ParseExpression(Parser);
         Add(fImplementsSection);
       }
 
       if (Parser.CurrentKind() == TokenType.Semicolon)
-        EnsureNode(new KeywordToken(Parser, Parser.Current));
+        EnsureNode(new KeywordNode(Parser, Parser.Current));
       else {
         // Without a semicolon parsing stops here, and no following statement is attached.
         ReportExpected(TokenType.Semicolon, SyntaxError.Value1);
@@ -111,7 +111,7 @@ namespace b {
   public class GenericNameSymbol : a.ISymbolSource, a.IIndexedSymbol, ISymbolReference {
     private CodeDocument fDocument;
     private a.CodeCompletionProvider fProvider;
-    private ISymbol fOwner;
+    private TypeReference fOwner;
     private int fIndex;
     private DottedName fTypedNode;
     private int fNameHash;
@@ -120,7 +120,7 @@ namespace b {
 
     public bool ComputeIsExternal() => false;
 
-    public GenericNameSymbol(DottedName aNode, int aIndex, ISymbol aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
+    public GenericNameSymbol(DottedName aNode, int aIndex, TypeReference aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
       fTypedNode = aNode;
       fIndex = aIndex;
       fOwner = aOwner;
@@ -155,7 +155,7 @@ namespace b {
       set { fTag = value; }
     }
 
-    public ISymbol ResolvedType {
+    public TypeReference ResolvedType {
       get => fProvider.ResolveType((Member)null, fOwner, fDocument, fTypedNode.Type);
     }
 
@@ -166,7 +166,7 @@ namespace b {
       get => false;
     }
 
-    public ISymbol Container {
+    public TypeReference Container {
       get => fOwner;
     }
 
@@ -201,11 +201,11 @@ namespace b {
       get { return fShortName; }
     }
 
-    public ISymbol DeclaringCodeType {
+    public TypeReference DeclaringCodeType {
       get { return fOwner; }
     }
 
-    public ISymbol ValueType {
+    public TypeReference ValueType {
       get { return ResolvedType; }
     }
 
@@ -345,7 +345,7 @@ namespace b {
     private Designator fDesignator;
 
     protected override void DoParse() {
-      Add(new KeywordToken(Parser, Parser.Current));
+      Add(new KeywordNode(Parser, Parser.Current));
       Parser.Advance(this);
       // A bare "inherited" at the end of a statement or block has no designator, and Designator
       // stays null.
@@ -373,11 +373,11 @@ namespace b {
     private IReturnReference fTypeNode;
     private ArgumentList fArgumentList;
     private ParseNode fMember;
-    private KeywordToken fKeyword;
+    private KeywordNode fKeyword;
     private ArrayBounds fArrayBounds;
 
     protected override void DoParse() {
-      fKeyword = new KeywordToken(Parser, Parser.Current);
+      fKeyword = new KeywordNode(Parser, Parser.Current);
       Add(fKeyword);
       Parser.Advance(this);
       // The kind of construct is chosen from the token after "new". Sequence is treated as a type
@@ -447,7 +447,7 @@ namespace b {
       get {return fMember;}
     }
 
-    public KeywordToken Keyword {
+    public KeywordNode Keyword {
       get {return fKeyword;}
     }
 
@@ -476,11 +476,11 @@ namespace b {
     protected override void DoParse() {
       List<AnonymousTypeMember> members = new List<AnonymousTypeMember>();
       fIsClass = Parser.CurrentKind() == TokenType.Class;
-      EnsureNode(new KeywordToken(Parser, Parser.Current));
-      BracketToken open;
+      EnsureNode(new KeywordNode(Parser, Parser.Current));
+      BracketNode open;
       // Without "(" the node is left with Arguments null.
       if (Parser.CurrentKind() == TokenType.OpenParen) {
-        open = new BracketToken(Parser, Parser.Current);
+        open = new BracketNode(Parser, Parser.Current);
         EnsureNode(open);
       }
       else {
@@ -492,7 +492,7 @@ namespace b {
         members.Add(member);
         EnsureNode(member);
         if (Parser.CurrentKind() == TokenType.CloseParen) {
-          BracketToken close = new BracketToken(Parser, Parser.Current);
+          BracketNode close = new BracketNode(Parser, Parser.Current);
           EnsureNode(close);
           // The brackets are linked both ways for matching, but only when the closing paren is
           // found.
@@ -501,7 +501,7 @@ namespace b {
           break;
         }
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaToken(Parser, Parser.Current));
+          EnsureNode(new CommaNode(Parser, Parser.Current));
         else {
           // A missing ")" is reported and the loop ends. The members parsed so far are still kept.
           ReportExpected(TokenType.CloseParen, SyntaxError.Value1);
@@ -552,7 +552,7 @@ namespace b {
           return;
         }
         if (Parser.CurrentKind() == TokenType.Colon) {
-          EnsureNode(new ColonToken(Parser, Parser.Current));
+          EnsureNode(new ColonNode(Parser, Parser.Current));
           fTypeNode = new IReturnReference(Parser);
           EnsureNode(fTypeNode);
         }

@@ -10,9 +10,9 @@ namespace b
         private ParameterListNode _inner;
         private IReturnReference _element;
 
-        protected override DeclarationType GetDeclarationType() { return DeclarationType.Type; }
+        protected override DeclarationKind GetDeclarationType() { return DeclarationKind.Type; }
 
-        public ParsedDelegateType(TokenList aParser, AttributeList aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
+        public ParsedDelegateType(TokenList aParser, AttributeSectionCollection aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
         {
             Initialize(aParser, false);
             attributes.AddRange(aAttributes);
@@ -58,7 +58,7 @@ namespace b
         /// </summary>
         protected override void DoParse()
         {
-            AttributeList attributeList;
+            AttributeSectionCollection attributeList;
             Tokens.TokenKind token;
             // "reference to" must be followed by function, method, procedure or delegate. The loop
             // does not check this keyword when the prefix is absent, and takes whatever token is
@@ -321,7 +321,7 @@ namespace a
         /// The owner's Provider is expected to be a CodeCompletionProvider. The "as" cast otherwise
         /// leaves _provider null, and building the synthetic parameters later would throw.
         /// </summary>
-        public DelegateMethod(DelegateMethodKind aKind, b.ParsedDelegateType aDeclaration, CodeType aOwner, b.CodeDocument aDocument)
+        public DelegateMethod(DelegateMethodKind aKind, b.ParsedDelegateType aDeclaration, TypeReference aOwner, b.CodeDocument aDocument)
         {
             switch (aKind)
             {
@@ -350,7 +350,7 @@ namespace a
             // set _upperName.
             _nameHash = ڄ.SymbolHelper.Hash(_upperName);
             _owner = aOwner;
-            _provider = aOwner.Provider as CodeCompletionProvider;
+            _provider = aOwner.Resolver as CodeCompletionProvider;
             _document = aDocument;
         }
 
@@ -403,7 +403,7 @@ namespace a
             get { return _kind == DelegateMethodKind.Method ? ڄ.MemberKind.Constructor : ڄ.MemberKind.Method; }
         }
 
-        public b.AttributeList Attributes { get { return null; } }
+        public b.AttributeSectionCollection Attributes { get { return null; } }
 
         public bool IsAccessibleOutside { get { return true; } }
 
@@ -508,7 +508,7 @@ namespace a
         private PropertyGetter _readAccessor;
         private ResultInfo _result;
         private CodeCompletionProvider _provider;
-        private CodeType _owner;
+        private TypeReference _owner;
         private object _tag;
 
         /// <summary>
@@ -541,7 +541,7 @@ namespace a
 
         bool IOutdatable.CheckOutdated() { return _owner.IsInvalid; }
 
-        public ActualTypeProperty(CodeType aOwner, CodeCompletionProvider aProvider)
+        public ActualTypeProperty(TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _owner = aOwner;
             _provider = aProvider;
@@ -673,7 +673,7 @@ namespace a
 
         public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
-        public b.AttributeList Attributes { get { return null; } }
+        public b.AttributeSectionCollection Attributes { get { return null; } }
 
         public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
 
@@ -918,7 +918,7 @@ namespace a
         private ParsedParameter[] _parameters;
         private ParsedResult _result;
         private CodeCompletionProvider _provider;
-        private CodeType _owner;
+        private TypeReference _owner;
         private b.PropertyDeclaration _node;
         private b.CodeDocument _document;
         private object _tag;
@@ -1009,7 +1009,7 @@ namespace a
             _parameters = list.ToArray();
         }
 
-        public ParsedProperty(b.PropertyDeclaration aNode, b.CodeDocument aDocument, CodeType aOwner, CodeCompletionProvider aProvider)
+        public ParsedProperty(b.PropertyDeclaration aNode, b.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _node = aNode;
             _document = aDocument;
@@ -1085,7 +1085,7 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
-        public b.AttributeList Attributes { get { return _node.Scope; } }
+        public b.AttributeSectionCollection Attributes { get { return _node.Scope; } }
 
         public b.PropertyDeclaration Source { get { return _node; } }
 
@@ -1191,7 +1191,7 @@ namespace a
 
         public bool IsDeprecated { get { return false; } }
 
-        public b.AttributeList Attributes { get { return null; } }
+        public b.AttributeSectionCollection Attributes { get { return null; } }
 
         public b.CodeDocument Document { get { return null; } }
 

@@ -107,7 +107,7 @@ namespace b
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
 			{
 				AddAndAdvance(new ColonNode(Context, Context.CurrentToken));
-				DataType = new IdentifierNode(Context);
+				DataType = new Identifier(Context);
 				AddChild(DataType);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Equal)
@@ -220,7 +220,7 @@ namespace b
 				text = "class " + text;
 			return text;
 		}
-		public IndexerDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
+		public IndexerDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, ScopeKind visibility)
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
@@ -237,7 +237,7 @@ namespace b
 			DoParse();
 		}
 
-		public IndexerDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
+		public IndexerDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
@@ -323,7 +323,7 @@ namespace b
 				ExpectAndRecover(TokenKind.Colon);
 				return;
 			}
-			DataType = new IdentifierNode(Context);
+			DataType = new Identifier(Context);
 			AddChild(DataType);
 			TokenKind kind = Context.CurrentTokenKind();
 			// The range test relies on the token kinds from Private to Protected being declared
@@ -565,7 +565,7 @@ namespace b
 			// enclosing type it becomes "E:.Name".
 			return new string[]{string.Format(CultureInfo.InvariantCulture, "E:{0}.{1}", new object[]{typeName, Name})};
 		}
-		public EventDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, ScopeKind visibility)
+		public EventDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, ScopeKind visibility)
 		{
 			m_isLoading = false;
 			Initialize(context, false);
@@ -579,7 +579,7 @@ namespace b
 			DoParse();
 		}
 
-		public EventDeclaration(TokenList context, ModifierList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
+		public EventDeclaration(TokenList context, TokenList modifiers, SyntaxNode prefix, [DefaultParameterValue(false)] bool loading)
 		{
 			m_isLoading = false;
 			Initialize(context, false);
@@ -622,7 +622,7 @@ namespace b
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				DataType = new IdentifierNode(Context);
+				DataType = new Identifier(Context);
 				AddAndAdvance(DataType);
 			}
 			else
