@@ -133,6 +133,16 @@ namespace ዡ
             return this.Definition;
         }
 
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
+        }
+
         public override uint GetToken()
         {
             return this.Definition.MetadataToken.ToUInt32();
@@ -161,6 +171,16 @@ namespace ዡ
         internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
         {
             return this.Definition;
+        }
+
+        internal override ICustomAttributeProvider AttributeOwner
+        {
+            get { return this.Definition; }
+        }
+
+        internal override ModuleDefinition OwnerModule
+        {
+            get { return this.Definition.Module; }
         }
 
         public override uint GetToken()
@@ -232,60 +252,47 @@ namespace ዡ
             return this.Parameter;
         }
     }
-
-    /// <summary>
-    /// ECMA-335 method attributes (II.23.1.10).
-    /// </summary>
-    [Flags]
-    public enum FlagsMethodAttr
-    {
-        Default = 0x0000,
-        Private = 0x0001,
-        FamANDAssem = 0x0002,
-        Assembly = 0x0003,
-        Family = 0x0004,
-        FamORAssem = 0x0005,
-        Public = 0x0006,
-        Static = 0x0010,
-        Final = 0x0020,
-        Virtual = 0x0040,
-        HideBySig = 0x0080,
-        NewSlot = 0x0100,
-        Abstract = 0x0400,
-        SpecialName = 0x0800,
-        PInvokeImpl = 0x2000,
-        RTSpecialName = 0x1000,
-        RequireSecObject = 0x8000,
-    }
-
-    /// <summary>
-    /// ECMA-335 method implementation attributes (II.23.1.11).
-    /// </summary>
-    [Flags]
-    public enum FlagsImplAttr
-    {
-        IL = 0x0000,
-        Native = 0x0001,
-        OPTIL = 0x0002,
-        Runtime = 0x0003,
-        CodeTypeMask = 0x0003,
-        Unmanaged = 0x0004,
-        NoInlining = 0x0008,
-        ForwardRef = 0x0010,
-        Synchronized = 0x0020,
-        PreserveSig = 0x0080,
-        InternalCall = 0x1000,
-    }
 }
 
 namespace BranoMex.Prirara.PERWAPI
 {
     /// <summary>
-    /// Base of everything that gets a metadata token in the written file.
+    /// Base of everything that gets a metadata token in the written file. Elements that are
+    /// definitions of this file take custom attributes.
     /// </summary>
     public abstract class MetaDataElement
     {
         public abstract uint GetToken();
+
+        internal virtual ICustomAttributeProvider AttributeOwner
+        {
+            get { return null; }
+        }
+
+        internal virtual ModuleDefinition OwnerModule
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// blob is the attribute's value blob (ECMA-335 II.23.3), prolog included.
+        /// </summary>
+        public void AddCustomAttribute(ዡ.AttributeConstructorRef constructor, byte[] blob)
+        {
+            if (this.AttributeOwner == null)
+            {
+                throw new NotSupportedException("Custom attributes go on definitions of the file being written.");
+            }
+            this.AttributeOwner.CustomAttributes.Add(new CustomAttribute(constructor.Resolve(this.OwnerModule), blob));
+        }
+
+        /// <summary>
+        /// Attaches a permission set (its serialized blob) with its security action.
+        /// </summary>
+        internal static void AddSecurity(ISecurityDeclarationProvider owner, ዡ.ConstantKind action, byte[] blob)
+        {
+            owner.SecurityDeclarations.Add(new SecurityDeclaration((SecurityAction) action, blob));
+        }
     }
 
     /// <summary>
