@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using CodeModel;
+using ڄ;
 
 /// <summary>
 /// Parameter list of a signature. Items keep insertion order, and that order is what Matches
@@ -9,7 +11,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
 {
     private object tag;
     private List<SymbolDefinition> items;
-    private TypeNode declaration;
+    private TypeReference declaration;
     private AttributeList source;
     /// <summary>
     /// -1 means not yet counted. The value is computed lazily and is not reset when items are added
@@ -17,7 +19,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
     /// </summary>
     private int resolvedCount = -1;
     
-    private ModuleHost host;
+    private IAccessibleMember host;
 
     public MemberKind
         Kind
@@ -29,7 +31,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
     }
 
 
-    public ItemList(ModuleHost moduleHost)
+    public ItemList(IAccessibleMember moduleHost)
     {
         host = moduleHost;
         items = new List<SymbolDefinition>();
@@ -61,7 +63,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
         }
     }
 
-    public SymbolDefinition AddItem(string name, string fileName, TypeNode type, ParameterMode mode)
+    public SymbolDefinition AddItem(string name, string fileName, TypeReference type, ParameterMode mode)
     {
         SymbolDefinition item = new SymbolDefinition(host);
         items.Add(item);
@@ -164,7 +166,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
     }
 
 
-    public TypeNode
+    public TypeReference
         Declaration
     {
         get
@@ -192,7 +194,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
     {
         // Lists match only with equal counts and equal owner types. Two empty lists with the same
         // owner match.
-        if (other == null || other.Count != Count || !OverloadResolver.TypesEqual(other.OwnerType, OwnerType, true))
+        if (other == null || other.Count != Count || !OverloadResolver.Compare(other.OwnerType, OwnerType, true))
         {
             return false;
         }
@@ -201,7 +203,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
         {
             // The mode difference only counts when compareModes is true. The type at each position
             // must always be equal.
-            if (other[index].Mode != this[index].Mode && compareModes != false || !OverloadResolver.TypesEqual(other[index].Type, this[index].Type, true))
+            if (other[index].Mode != this[index].Mode && compareModes != false || !OverloadResolver.Compare(other[index].Type, this[index].Type, true))
             {
                 return false;
             }
@@ -230,7 +232,12 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
     }
 
 
-    public TypeNode OwnerType
+    /// <summary>The result type of the signature (the list's owner type).</summary>
+    public TypeReference ResultType { get { return declaration; } set { declaration = value; } }
+
+    public TypeReference ParentScope { get { return declaration; } }
+
+    public TypeReference OwnerType
     {
         get
         {
@@ -268,7 +275,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
     }
 
 
-    public ModuleHost
+    public IAccessibleMember
         Host
     {
         get
@@ -295,7 +302,7 @@ public sealed class ItemList : INamedEntity, IItemContainer, ISignature
     }
 
 
-    public AttributeEntry GetSourceItem(int index)
+    public CustomAttribute GetSourceItem(int index)
     {
         // No bounds or null check here. The caller must stay below SourceLength, which is 0 when
         // there is no source.

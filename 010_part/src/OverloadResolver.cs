@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using App.Semantics;
+using CodeModel;
 namespace ڄ;
 
 
@@ -891,7 +892,7 @@ public class OverloadResolver
 				return true;
 			return false;
 		}
-		ConstantExpression constant = (ConstantExpression)Element;
+		ConstantInitializer constant = (ConstantInitializer)Element;
 		if (ElementType != null && Compare(constant.Value.DeclaredType, ElementType, false))
 			return true;
 		if (!TypeHelper.IsOrdinalCode(constant.Value.Kind) || ElementType != null && !TypeHelper.IsOrdinalCode(ElementType.TypeCode))
@@ -1069,11 +1070,11 @@ public class OverloadResolver
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;
 			case ValueKind.Constant:
-				if ((Expression as ConstantExpression).Value == null)
+				if ((Expression as ConstantInitializer).Value == null)
 					return null;
-				if ((Expression as ConstantExpression).Value.Kind == 201)
+				if ((Expression as ConstantInitializer).Value.Kind == 201)
 					return booleanType;
-				return (Expression as ConstantExpression).Value.DeclaredType;
+				return (Expression as ConstantInitializer).Value.DeclaredType;
 			case ValueKind.Call:
 				ExpressionRef callRef = Expression as ExpressionRef;
 				if (callRef.Parent != null && callRef.Parent.ValueKind == ValueKind.Assignment && ((AssignmentTarget)callRef.Parent).DeclaredType != null)
@@ -1516,7 +1517,7 @@ public class OverloadResolver
 				// An untyped nil, or a constant with value code 0, counts as exact only when the
 				// parameter type is UnknownType.
 				if (argument.ValueKind == ValueKind.Nil && ((LiteralNode)argument).LiteralType == null
-					|| argument.ValueKind == ValueKind.Constant && ((ConstantExpression)argument).Value.Kind == 0)
+					|| argument.ValueKind == ValueKind.Constant && ((ConstantInitializer)argument).Value.Kind == 0)
 				{
 					if (Compare(Procs.GetItem(ii).GetParameter(FoundTag[ii][i]).Type, UnknownType, false))
 						continue;
@@ -1995,7 +1996,7 @@ public class OverloadResolver
 		// UInt32Type. It has no preference when both parameters are of those types.
 		if (Reference.TypeCode == 8
 			&& item.ValueKind == ValueKind.Constant
-			&& ((ConstantExpression)item).Value.IsIntegral)
+			&& ((ConstantInitializer)item).Value.IsIntegral)
 		{
 			bool match1IsNative = Compare(match1, Int32ValueType, false, null, false) || Compare(match1, UInt32Type, false, null, false);
 			bool match2IsNative = Compare(match2, Int32ValueType, false, null, false) || Compare(match2, UInt32Type, false, null, false);
@@ -2150,8 +2151,8 @@ public class OverloadResolver
 		if (anonymousExpression.Method.IsStatic && ate.ValueKind != ValueKind.Nil)
 			ate = new LiteralNode();
 
-		x.Arguments.Add(ate, null, ArgumentPassing.Positional);
-		x.Arguments.Add(anonymousExpression, null, ArgumentPassing.Positional);
+		x.Arguments.Add(ate, null, ParameterMode.Positional);
+		x.Arguments.Add(anonymousExpression, null, ParameterMode.Positional);
 		if (anonymousExpression.InstanceType == null)
 			anonymousExpression.InstanceType = iType;
 		anonymousExpression.InstanceType = InstantiateGenerics(RemS, GenericArgs, anonymousExpression.InstanceType);
@@ -2332,7 +2333,7 @@ public class OverloadResolver
 
 		if (item.CustomAttributeCount == 0) return;
 
-		ConstantExpression constant;
+		ConstantInitializer constant;
 		TypeReference enumType;
 		CustomAttribute attrib;
 
@@ -2346,7 +2347,7 @@ public class OverloadResolver
 				// int.MaxValue.
 				if (attrib.ArgumentCount == 1)
 				{
-					constant = attrib.GetArgument(0) as ConstantExpression;
+					constant = attrib.GetArgument(0) as ConstantInitializer;
 					if (constant != null && constant.Value.Kind == 7)
 					{
 						if (RetVal == null)
@@ -2357,14 +2358,14 @@ public class OverloadResolver
 				}
 				else
 				{
-					constant = attrib.GetArgument(0) as ConstantExpression;
+					constant = attrib.GetArgument(0) as ConstantInitializer;
 					if (constant != null && constant.Value.Kind == 7)
 					{
 						if (RetVal == null)
 							RetVal = new AttributeInfo();
 						RetVal.genericParamMin = constant.Value.AsInt32;
 					}
-					constant = attrib.GetArgument(1) as ConstantExpression;
+					constant = attrib.GetArgument(1) as ConstantInitializer;
 					if (constant != null && constant.Value.Kind == 7)
 					{
 						if (RetVal == null)
@@ -2375,7 +2376,7 @@ public class OverloadResolver
 			}
 			else if (attrib.GetAttributeType() == requiresBaseClassAttribute)
 			{
-				constant = attrib.GetArgument(0) as ConstantExpression;
+				constant = attrib.GetArgument(0) as ConstantInitializer;
 				// Attribute arguments with value code 13 or 201 are read as type-name strings.
 				if (constant != null && (constant.Value.Kind == 13 || constant.Value.Kind == 201))
 				{
@@ -2390,7 +2391,7 @@ public class OverloadResolver
 			}
 			else if (attrib.GetAttributeType() == implementsInterfaceAttribute)
 			{
-				constant = attrib.GetArgument(0) as ConstantExpression;
+				constant = attrib.GetArgument(0) as ConstantInitializer;
 				if (constant != null && (constant.Value.Kind == 13 || constant.Value.Kind == 201))
 				{
 					enumType = ParseTypeName(parser, owner, constant.Value.AsString);
@@ -2406,7 +2407,7 @@ public class OverloadResolver
 			}
 			else if (attrib.GetAttributeType() == requiresInterfaceAttribute)
 			{
-				constant = attrib.GetArgument(0) as ConstantExpression;
+				constant = attrib.GetArgument(0) as ConstantInitializer;
 				if (constant != null)
 				{
 					if (constant.Value.Kind == 13 || constant.Value.Kind == 201)
@@ -2580,10 +2581,10 @@ public class OverloadResolver
 				{
 					int position = 0;
 					bool ofMethod = false;
-					ConstantExpression constant = attrib.GetArgument(0) as ConstantExpression;
+					ConstantInitializer constant = attrib.GetArgument(0) as ConstantInitializer;
 					if (constant != null && constant.Value.Kind == 1)
 						ofMethod = constant.Value.AsBoolean;
-					constant = attrib.GetArgument(1) as ConstantExpression;
+					constant = attrib.GetArgument(1) as ConstantInitializer;
 					if (constant != null && constant.Value.IsIntegral)
 						position = constant.Value.AsInt32;
 					if (owner.Accessibility == MemberKind.Method)

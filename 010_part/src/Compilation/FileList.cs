@@ -1,42 +1,44 @@
+using ڄ;
+using DeclarationInfo = Prirara.Compiler.DeclarationInfo;
 namespace Compilation {
     public class MessageList : System.Collections.CollectionBase {
 
         public MessageList() {
         }
-        public int Add(CodeModel.CompilerMessage  message) {
+        public int Add(Compiler.CompilerMessage  message) {
             return List.Add(message);
         }
-        public int IndexOf(CodeModel.CompilerMessage  message) {
+        public int IndexOf(Compiler.CompilerMessage  message) {
             // The comparison uses reference equality with ==, so only the very same instance is
             // found, never an equal copy.
             for (int index = 0; index < List.Count; index++)
                 if (this[index] == message) return index;
             return -1;
         }
-        public void Insert(int index, CodeModel.CompilerMessage  message) {
+        public void Insert(int index, Compiler.CompilerMessage  message) {
             List.Insert(index, message);
         }
-        public void Remove(CodeModel.CompilerMessage  message) {
+        public void Remove(Compiler.CompilerMessage  message) {
             List.Remove(message);
         }
         /// <summary>
         /// This returns the stored instance only if it is the same reference as the argument.
         /// Otherwise it returns null, so Contains is an identity test too.
         /// </summary>
-        public CodeModel.CompilerMessage  Find(CodeModel.CompilerMessage  message) {
-            CodeModel.CompilerMessage  result = null;
-            foreach (CodeModel.CompilerMessage  item in this)
+        public Compiler.CompilerMessage  Find(Compiler.CompilerMessage  message) {
+            Compiler.CompilerMessage  result = null;
+            foreach (Compiler.CompilerMessage  item in this)
                 if (item == message) {
                     result = item;
                     break;
                 }
             return result;
         }
-        public bool Contains(CodeModel.CompilerMessage  message) {
+        public bool Contains(Compiler.CompilerMessage  message) {
             return Find(message) != null;
         }
         [System.Runtime.CompilerServices.IndexerName("Item")]
-        public CodeModel.CompilerMessage  this[int index] { get { return (CodeModel.CompilerMessage ) List[index]; } set { List[index] = value; } }
+        public Compiler.CompilerMessage  this[int index] { get { return (Compiler.CompilerMessage ) List[index]; } set { List[index] = value; } }
 }
 }
 namespace Compilation {
@@ -127,7 +129,7 @@ namespace BranoMex.Prirara.Output.AbstractOutput {
     }
 }
 namespace CodeModel {
-    public sealed class SymbolDefinition : SourceLocation, INamedSymbol, IMemberSymbol, IScope {
+    public sealed class SymbolDefinition : ParameterSymbol, SourceLocation, INamedSymbol, IMemberSymbol, IScope {
 
         private IAccessibleMember owner;
         internal AttributeList scopes;
@@ -152,6 +154,7 @@ namespace CodeModel {
         public MemberKind Accessibility { get { return MemberKind.None; } }
         public string Prefix { get { return  ""; } }
         public ConstantInitializer Initializer { get { return initializer; } set { initializer = value; } }
+        public override ExpressionNode DefaultValue { get { return initializer; } set { initializer = (ConstantInitializer)value; } }
         public object Tag { get { return tag; } set { tag = value; } }
         public ConstantValue Value {
             get {
@@ -173,12 +176,13 @@ namespace CodeModel {
         public object UserData { get { return userData; } set { userData = value; } }
         public void Initialize(string newSourceName, string resolvedName) {
             sourceName = newSourceName;
+            Name = newSourceName;
             // A null resolvedName means the resolved name is derived from the source name.
             // NameHash is always computed from the final resolved name, so the two stay
             // consistent.
-            if (resolvedName == null) resolvedName = NameUtils.ResolveName(sourceName);
+            if (resolvedName == null) resolvedName = TypeHelper.ResolveName(sourceName);
             resolvedFileName = resolvedName;
-            nameHash = NameUtils.GetStringHash(resolvedFileName);
+            nameHash = TypeHelper.GetStringHash(resolvedFileName);
         }
         public AttributeList Scopes { get { return scopes; } set { scopes = value; } }
         public TypeReference  ScopeType { get { return parentScope; } set { parentScope = value; } }
@@ -234,7 +238,7 @@ namespace CodeModel {
         /// </summary>
         public int ScopeCount { get { if (scopes != null) return scopes.Count; else return 0; } }
 
-        public ScopeNode GetScope(int index) {
+        public CustomAttribute GetScope(int index) {
             return scopes[index];
         }
     }
@@ -242,18 +246,18 @@ namespace CodeModel {
         private bool isResolved;
         private bool isAmbiguous;
         private int depth;
-        private SymbolNode target;
+        private ExpressionNode target;
 
         public bool IsResolved { get { return isResolved; } set { isResolved = value; } }
         public bool IsAmbiguous { get { return isAmbiguous; } set { isAmbiguous = value; } }
         public int Depth { get { return depth; } set { depth = value; } }
-        public SymbolNode Target { get { return target; } set { target = value; } }
+        public ExpressionNode Target { get { return target; } set { target = value; } }
         public ResolutionInfo() {
         }
     }
-    public sealed class ConstantInitializer : SymbolNode {
+    public sealed class ConstantInitializer : ExpressionNode {
         private ConstantValue constantValue;
-        private SymbolNode expression;
+        private ExpressionNode expression;
 
         public ConstantInitializer() {
         }
@@ -266,7 +270,7 @@ namespace CodeModel {
         }
         public ConstantInitializer(TypeReference  type, bool  flag) {
             constantValue = new ConstantValue(type);
-            constantValue.BoolValue = flag;
+            constantValue.AsBoolean = flag;
         }
         public ConstantInitializer(TypeReference  type, object  data) {
             constantValue = new ConstantValue(type);
@@ -274,25 +278,25 @@ namespace CodeModel {
         }
         public ConstantInitializer(TypeReference  type, string  text) {
             constantValue = new ConstantValue(type);
-            constantValue.StringValue = text;
+            constantValue.AsString = text;
         }
         public ConstantInitializer(TypeReference  type, int  number) {
             constantValue = new ConstantValue(type);
-            constantValue.IntValue = number;
+            constantValue.AsInt32 = number;
         }
         public override ValueKind ValueKind { get { return ValueKind.Constant; } }
         public ConstantValue Value { get { return constantValue; } set { constantValue = value; } }
-        public SymbolNode Expression { get { return expression; } set { expression = value; } }
+        public ExpressionNode Expression { get { return expression; } set { expression = value; } }
     }
     public class ScopeList : System.Collections.Generic.List<ScopeEntry> {
         private System.Collections.Generic.List<DeclarationInfo> members;
         private bool isSealed;
-        private SymbolNode container;
+        private ExpressionNode container;
         private bool isGeneric;
 
         public System.Collections.Generic.List<DeclarationInfo> Members { get { return members; } set { members = value; } }
         public bool IsSealed { get { return isSealed; } set { isSealed = value; } }
-        public SymbolNode Container { get { return container; } set { container = value; } }
+        public ExpressionNode Container { get { return container; } set { container = value; } }
         public bool IsGeneric { get { return isGeneric; } set { isGeneric = value; } }
         public ScopeList() {
         }
@@ -314,13 +318,13 @@ namespace CodeModel {
         }
         public System.Collections.Generic.List<ScopeItem> Entries { get { return entries; } }
     }
-    public sealed class TypeSymbol : SymbolNode, INamedSymbol, IMemberSymbol, IMemberContainer, IAccessibleMember {
+    public sealed class TypeSymbol : ExpressionNode, INamedSymbol, IMemberSymbol, IMemberContainer, IAccessibleMember {
         private TypeSymbol parent;
         private ScopeEntry scopeData;
-        private SymbolNode baseType;
+        private ExpressionNode baseType;
         private ElementBase2 origin;
         private ItemList memberList;
-        private SymbolNode declaredType;
+        private ExpressionNode declaredType;
         private bool isAbstract;
         private bool isPublic;
         private bool isStaticClass;
@@ -328,6 +332,7 @@ namespace CodeModel {
         private TypeReference declaringSymbol;
         public TypeSymbol Parent { get { return parent; } set { parent = value; } }
         int INamedSymbol.NameHash { get { return 0; } }
+        string INamedSymbol.Name { get { return DisplayName; } }
         bool IAccessibleMember.IsExternal { get { return false; } }
         System.ObsoleteAttribute IAccessibleMember.ObsoleteInfo { get { return null; } }
         AccessLevel IAccessibleMember.Access { get { return AccessLevel.Public; } }
@@ -340,7 +345,7 @@ namespace CodeModel {
             }
         }
         bool IAccessibleMember.IsAccessible { get { return true; } }
-        public SymbolNode BaseType { get { return baseType; } set { baseType = value; } }
+        public ExpressionNode BaseType { get { return baseType; } set { baseType = value; } }
 
         public TypeSymbol(bool  abstractType, bool  publicType, bool  nestedType) {
             // The member list starts empty and has no parent.
@@ -349,7 +354,7 @@ namespace CodeModel {
             isPublic = publicType;
             isNested = nestedType;
         }
-        public override ValueKind ValueKind { get { return ValueKind.Type; } }
+        public override ValueKind ValueKind { get { return ValueKind.AnonymousMethod; } }
         /// <summary>
         /// This constructor leaves the abstract, public and nested flags false and adopts the given
         /// list without copying it.
@@ -359,7 +364,7 @@ namespace CodeModel {
         }
         public ElementBase2 Origin { get { return origin; } set { origin = value; } }
         public ItemList MemberList { get { return memberList; } }
-        public SymbolNode DeclaredType { get { return declaredType; } set { declaredType = value; } }
+        public ExpressionNode DeclaredType { get { return declaredType; } set { declaredType = value; } }
         public bool IsAbstract { get { return isAbstract; } set { isAbstract = value; } }
         public bool IsPublic { get { return isPublic; } set { isPublic = value; } }
         public bool IsStaticClass { get { return isStaticClass; } set { isStaticClass = value; } }
@@ -384,7 +389,7 @@ namespace CodeModel {
         public MemberKind Accessibility { get { return MemberKind.Public; } }
         public int TypeArity { get { return 0; } }
 
-        public ScopeNode GetScope(int index) {
+        public CustomAttribute GetScope(int index) {
             return null;
         }
 
@@ -413,7 +418,7 @@ namespace CodeModel {
     }
 }
 namespace Build {
-    public class ErrorMessage : CodeModel.CompilerMessage  {
+    public class ErrorMessage : Compiler.CompilerMessage  {
         private string errorType;
         private string message;
         private string code;
@@ -423,23 +428,23 @@ namespace Build {
         /// strings. Any string that matches none of them, including an empty one, counts as an
         /// error.
         /// </summary>
-        public override CodeModel.MessageKind   MessageType {
+        public override Compiler.MessageKind   MessageType {
             get {
                 if (errorType == BranoMex.Prirara.Compiler.Properties.Resources.StringHint) {
-                    return CodeModel.MessageKind.Hint;
+                    return Compiler.MessageKind.Hint;
                 }
                 if (errorType == BranoMex.Prirara.Compiler.Properties.Resources.StringWarning) {
-                    return CodeModel.MessageKind.Warning;
+                    return Compiler.MessageKind.Warning;
                 }
                 if (errorType == BranoMex.Prirara.Compiler.Properties.Resources.StringMessage) {
-                    return CodeModel.MessageKind.Message;
+                    return Compiler.MessageKind.Message;
                 }
 
-                return CodeModel.MessageKind.Error;
+                return Compiler.MessageKind.Error;
             }
         }
 
-        public override void Assign(CodeModel.CompilerMessage  source) {
+        public override void Assign(Compiler.CompilerMessage  source) {
             base.Assign(source);
             // The source must itself be an ErrorMessage, or the cast throws after base.Assign has
             // already run.
@@ -448,10 +453,10 @@ namespace Build {
             code = ((ErrorMessage)source).code;
         }
 
-        public override CodeModel.CompilerMessage  Clone() {
+        public override Compiler.CompilerMessage  Clone() {
             // The empty strings are placeholders only, because Assign overwrites all three fields
             // straight away.
-            CodeModel.CompilerMessage  result = new ErrorMessage("", "", "");
+            Compiler.CompilerMessage  result = new ErrorMessage("", "", "");
             result.Assign(this);
             return result;
         }
@@ -472,8 +477,8 @@ namespace Build {
         /// The fileName argument is not stored. Only the row and column are recorded.
         /// </summary>
         public ErrorMessage(string type, string text, string errorCode, string  fileName, int  row, int  column) :this(type, text, errorCode)  {
-            Position.Row = row;
-            Position.Column = column;
+            sourceInfo.StartLine = row;
+            sourceInfo.StartColumn = column;
         }
         public override string ErrorType() {
             return errorType;

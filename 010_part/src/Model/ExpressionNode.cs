@@ -13,6 +13,7 @@ namespace ڄ
         CharCode, IntegerLiteral, Ordinal, MethodAddress, AddressOf, Dereference, Wrapped,
         ArrayIndex, Conditional, FieldAccess, MemberAccess, Unary, Binary, Call, Range,
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
+        Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
     }
 
     public enum CallKind
@@ -30,6 +31,12 @@ namespace ڄ
         public int Line;
         public int Column;
         public string File;
+
+        /// <summary>The same as Assign, as the element files call it.</summary>
+        public void CopyFrom(SourcePosition other)
+        {
+            Assign(other);
+        }
 
         public void Assign(SourcePosition other)
         {
@@ -49,6 +56,9 @@ namespace ڄ
 
         public abstract ValueKind ValueKind { get; }
         public SourcePosition Position { get { return position; } }
+
+        /// <summary>The node's place in the source as the element files read it (the same as Position).</summary>
+        public SourcePosition Span { get { return position; } }
     }
 
     /// <summary>An expression whose type is stored on the node.</summary>
@@ -282,60 +292,19 @@ namespace ڄ
         public override ValueKind ValueKind { get { return ValueKind.TypeName; } }
     }
 
-    /// <summary>A constant: its value carries its kind code and declared type.</summary>
-    public class ConstantExpression : ExpressionNode
-    {
-        public ConstantExpression(ConstantValue value)
-        {
-            Value = value;
-        }
-
-        public override ValueKind ValueKind { get { return ValueKind.Constant; } }
-        public ConstantValue Value { get; set; }
-    }
-
-    /// <summary>The parameters and result type of an anonymous method.</summary>
-    public class ParameterList
-    {
-        private readonly List<ParameterSymbol> items = new List<ParameterSymbol>();
-
-        public int Count { get { return items.Count; } }
-        public ParameterSymbol this[int index] { get { return items[index]; } }
-        public void Add(ParameterSymbol parameter) { items.Add(parameter); }
-
-        /// <summary>The declared or inferred result type; null for a procedure.</summary>
-        public TypeReference ResultType { get; set; }
-    }
-
-    /// <summary>
-    /// An anonymous method or lambda; DeclaringSymbol is the delegate type it was bound to.
-    /// </summary>
-    public class TypeSymbol : ExpressionNode
-    {
-        private readonly ParameterList memberList = new ParameterList();
-
-        public override ValueKind ValueKind { get { return ValueKind.AnonymousMethod; } }
-        public ParameterList MemberList { get { return memberList; } }
-        public TypeReference DeclaringSymbol { get; set; }
-
-        /// <summary>True when the parameter list was left out, so any delegate arity fits.</summary>
-        public bool IsAbstract { get; set; }
-        public ExpressionNode Body { get; set; }
-    }
-
     /// <summary>
     /// A use of a parameter of an anonymous method (Owner) inside its body; index -1 is its result.
     /// </summary>
     public class ConstantNode : ExpressionNode
     {
-        public ConstantNode(TypeSymbol owner, int parameterIndex)
+        public ConstantNode(CodeModel.TypeSymbol owner, int parameterIndex)
         {
             Owner = owner;
             ParameterIndex = parameterIndex;
         }
 
         public override ValueKind ValueKind { get { return ValueKind.ParameterReference; } }
-        public TypeSymbol Owner { get; private set; }
+        public CodeModel.TypeSymbol Owner { get; private set; }
         public int ParameterIndex { get; private set; }
     }
 }

@@ -11,12 +11,16 @@ namespace ڄ
         Conversion,
     }
 
-    public enum ArgumentPassing
+    /// <summary>How a parameter is passed, or how an argument is given at a call.</summary>
+    public enum ParameterMode
     {
         Positional,
         Named,
         Var,
         Out,
+        Default,
+        In,
+        Value,
     }
 
     /// <summary>
@@ -37,6 +41,24 @@ namespace ڄ
         TypeReference GetParameterType(int index);
         TypeReference GetLocalType(int index);
         TypeReference GetResultType();
+
+        /// <summary>The member's qualified name, for messages.</summary>
+        string ContextName { get; }
+    }
+
+    /// <summary>A node of the source model.</summary>
+    public interface ICodeNode
+    {
+    }
+
+    /// <summary>A named element of the source model.</summary>
+    public interface INamedElement
+    {
+    }
+
+    /// <summary>An attribute as a named element resolves it.</summary>
+    public interface IAttributeData
+    {
     }
 
     /// <summary>A member of a type (method, field, property, event).</summary>
@@ -64,6 +86,12 @@ namespace ڄ
         }
 
         public TypeReference GetAttributeType() { return attributeType; }
+
+        /// <summary>The attribute's type as the symbols read it (the same as GetAttributeType()).</summary>
+        public TypeReference Type { get { return attributeType; } }
+
+        /// <summary>The symbol the attribute stands for when its type is not resolved yet.</summary>
+        public CodeModel.TypeSymbol Symbol { get; set; }
         public int ArgumentCount { get { return arguments.Count; } }
         public ExpressionNode GetArgument(int index) { return arguments[index]; }
         public void AddArgument(ExpressionNode argument) { arguments.Add(argument); }
@@ -75,12 +103,19 @@ namespace ڄ
         private readonly List<CustomAttribute> items = new List<CustomAttribute>();
 
         public int Count { get { return items.Count; } }
+
+        /// <summary>The count as the parameter lists read it.</summary>
+        public int Length { get { return items.Count; } }
         public CustomAttribute this[int index] { get { return items[index]; } }
         public void Add(CustomAttribute attribute) { items.Add(attribute); }
         public void RemoveAt(int index) { items.RemoveAt(index); }
         public void Clear() { items.Clear(); }
     }
 
+    /// <summary>
+    /// A parameter of a method; a parameter declared in source is a CodeModel.SymbolDefinition,
+    /// whose Tag marks one that may be left out of a call even without a default value.
+    /// </summary>
     public class ParameterSymbol
     {
         public ParameterSymbol(string name, TypeReference type)
@@ -89,26 +124,21 @@ namespace ڄ
             Type = type;
         }
 
-        public string Name { get; set; }
-        public TypeReference Type { get; set; }
-        public bool IsParams { get; set; }
-        public ArgumentPassing Modifier { get; set; }
-
-        /// <summary>The default value; null when the parameter is required.</summary>
-        public ExpressionNode DefaultValue { get; set; }
-    }
-
-    /// <summary>
-    /// A parameter declared in source; Tag marks one that may be left out of a call even without
-    /// a default value.
-    /// </summary>
-    public class SymbolDefinition : ParameterSymbol
-    {
-        public SymbolDefinition(string name, TypeReference type) : base(name, type)
+        protected ParameterSymbol()
         {
         }
 
-        public object Tag { get; set; }
+        public string Name { get; set; }
+        public TypeReference Type { get; set; }
+        public bool IsParams { get; set; }
+        public ParameterMode Modifier { get; set; }
+
+        /// <summary>The passing mode as the parameter lists set it (the same value as Modifier).</summary>
+        public ParameterMode Mode { get { return Modifier; } set { Modifier = value; } }
+        public int Flags { get; set; }
+
+        /// <summary>The default value; null when the parameter is required.</summary>
+        public virtual ExpressionNode DefaultValue { get; set; }
     }
 
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
@@ -198,7 +228,7 @@ namespace ڄ
     /// <summary>One argument of a call: its expression, name and passing mode.</summary>
     public class ArgumentSlot
     {
-        public ArgumentSlot(ExpressionNode expression, string name, ArgumentPassing passing)
+        public ArgumentSlot(ExpressionNode expression, string name, ParameterMode passing)
         {
             Expression = expression;
             Name = name;
@@ -207,7 +237,7 @@ namespace ڄ
 
         public ExpressionNode Expression { get; set; }
         public string Name { get; set; }
-        public ArgumentPassing Passing { get; set; }
+        public ParameterMode Passing { get; set; }
     }
 
     /// <summary>
@@ -223,7 +253,7 @@ namespace ڄ
         public List<TypeReference> GenericArguments { get; set; }
         public int[] ParameterIndices { get; set; }
 
-        public void Add(ExpressionNode expression, string name, ArgumentPassing passing)
+        public void Add(ExpressionNode expression, string name, ParameterMode passing)
         {
             items.Add(new ArgumentSlot(expression, name, passing));
         }

@@ -62,6 +62,26 @@ namespace ڄ
         Field,
         Property,
         Event,
+        Parameter,
+        ParameterList,
+        List,
+        None,
+        Public,
+    }
+
+    /// <summary>The access a member is declared with, or that a lookup asks for.</summary>
+    public enum AccessLevel
+    {
+        None,
+        Default,
+        Private,
+        Protected,
+        AssemblyAndProtected,
+        Assembly,
+        AssemblyOrProtected,
+        Public,
+        Any,
+        All,
     }
 
     /// <summary>
@@ -170,6 +190,12 @@ namespace ڄ
         public void AddInterface(TypeReference type) { interfaces.Add(type); }
 
         public virtual TypeReference SelfType { get { return this; } }
+
+        /// <summary>The type's descriptive data as the symbols read it (type.Info.CanonicalType).</summary>
+        public TypeReference Info { get { return this; } }
+
+        /// <summary>The type that stands for this one: a generic instance's definition, else the type itself.</summary>
+        public TypeReference CanonicalType { get { return GenInstType ?? this; } }
         public virtual TypeReference SubType { get { return null; } }
         public virtual bool IsValueType { get { return false; } }
         public virtual bool IsInterface { get { return false; } }

@@ -51,6 +51,8 @@ namespace ڄ
         {
             return Result == null ? null : Result.Type;
         }
+
+        public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
     }
 
     /// <summary>The signature of an attribute's constructor: its parameters with their default values.</summary>

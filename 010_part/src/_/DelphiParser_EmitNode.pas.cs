@@ -66,7 +66,7 @@ namespace ᅂ {
                 if (arguments[i] == null) {
                     return null;
                 }
-                call.Arguments.Add(arguments[i], null, ArgumentPassing.Positional);
+                call.Arguments.Add(arguments[i], null, ParameterMode.Positional);
             }
             call.SourceNode = source;
             call.Kind = CallKind.Static;

@@ -13,6 +13,8 @@ using System.Xml.Serialization;
 
 using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara.Cirrus.Implementation;
+using ڄ;
+using CodeModel;
 
 namespace Prirara.Compiler
 {
@@ -27,7 +29,7 @@ namespace Prirara.Compiler
 		private ScopeList GetterValue;
 		private AttributeList GetterBodyValue;
 		private AttributeList SetterBodyValue;
-		private Expression DocumentationValue;
+		private ExpressionNode DocumentationValue;
 		private ElementBase DeclaringScopeValue;
 		private MethodDefinition ContainingTypeValue;
 		private ElementBase ImplementedScopeValue;
@@ -37,8 +39,8 @@ namespace Prirara.Compiler
 		private bool IsStaticValue;
 		private bool IsVirtualValue;
 		private bool IsOverrideValue;
-		private Expression ImplementsValue;
-		private Expression ImplementsAccessorValue;
+		private ExpressionNode ImplementsValue;
+		private ExpressionNode ImplementsAccessorValue;
 		private bool IsAbstractValue;
 		private bool IsSealedValue;
 		public override string ToString()
@@ -52,7 +54,7 @@ namespace Prirara.Compiler
 		public ScopeList Getter { get { return GetterValue; } set { GetterValue = value; } }
 		public AttributeList GetterBody { get { return GetterBodyValue; } set { GetterBodyValue = value; } }
 		public AttributeList SetterBody { get { return SetterBodyValue; } set { SetterBodyValue = value; } }
-		public Expression Documentation { get { return DocumentationValue; } set { DocumentationValue = value; } }
+		public ExpressionNode Documentation { get { return DocumentationValue; } set { DocumentationValue = value; } }
 		public AccessLevel Accessibility { get { return AccessibilityValue; } set { AccessibilityValue = value; } }
 		public AccessLevel SetterAccessibility { get { return SetterAccessibilityValue; } set { SetterAccessibilityValue = value; } }
 		public ElementBase DeclaringScope { get { return DeclaringScopeValue; } set { DeclaringScopeValue = value; } }
@@ -114,8 +116,8 @@ namespace Prirara.Compiler
 		public bool IsStatic { get { return IsStaticValue; } set { IsStaticValue = value; } }
 		public bool IsVirtual { get { return IsVirtualValue; } set { IsVirtualValue = value; } }
 		public bool IsOverride { get { return IsOverrideValue; } set { IsOverrideValue = value; } }
-		public Expression Implements { get { return ImplementsValue; } set { ImplementsValue = value; } }
-		public Expression ImplementsAccessor { get { return ImplementsAccessorValue; } set { ImplementsAccessorValue = value; } }
+		public ExpressionNode Implements { get { return ImplementsValue; } set { ImplementsValue = value; } }
+		public ExpressionNode ImplementsAccessor { get { return ImplementsAccessorValue; } set { ImplementsAccessorValue = value; } }
 		/// <summary>
 		/// Both access levels stay Default until the parser sets them.
 		/// </summary>
@@ -188,12 +190,12 @@ namespace Prirara.Compiler
 	/// </summary>
 	public abstract class ElementBase : SourceLocation
 	{
-		private SourceSpan SpanValue;
+		private SourcePosition SpanValue;
 		protected ElementBase()
 		{
-			SpanValue = new SourceSpan();
+			SpanValue = new SourcePosition();
 		}
-		public SourceSpan Span { get { return SpanValue; } }
+		public SourcePosition Span { get { return SpanValue; } }
 	}
 	/// <summary>
 	/// Syntax node for an event. Its getter, setter and adder methods are linked back to it through
@@ -209,7 +211,7 @@ namespace Prirara.Compiler
 		private ElementBaseWithMembers EventBodyValue;
 		private MethodFlags AttributesValue;
 		private bool IsOverrideValue;
-		private Expression DocumentationValue;
+		private ExpressionNode DocumentationValue;
 		public override string ToString()
 		{
 			return String.Concat("", Title, ": ", Tools.GetDisplayTypeName(EventType));
@@ -281,7 +283,7 @@ namespace Prirara.Compiler
 		public ElementBaseWithMembers EventBody { get { return EventBodyValue; } set { EventBodyValue = value; } }
 		public MethodFlags Attributes { get { return AttributesValue; } set { AttributesValue = value; } }
 		public bool IsOverride { get { return IsOverrideValue; } set { IsOverrideValue = value; } }
-		public Expression Documentation { get { return DocumentationValue; } set { DocumentationValue = value; } }
+		public ExpressionNode Documentation { get { return DocumentationValue; } set { DocumentationValue = value; } }
 		public EventDefinition(ClassSymbol owner) : base(owner)
 		{
 		}
@@ -295,12 +297,12 @@ namespace Prirara.Compiler
 	}
 	public abstract class ElementBaseWithMembers
 	{
-		private SourceSpan SpanValue;
+		private SourcePosition SpanValue;
 		protected ElementBaseWithMembers()
 		{
-			SpanValue = new SourceSpan();
+			SpanValue = new SourcePosition();
 		}
-		public SourceSpan Span { get { return SpanValue; } }
+		public SourcePosition Span { get { return SpanValue; } }
 	}
 	/// <summary>
 	/// Chained node (Next) whose INamedElement members are fixed. Length and Count are 0, Name and
@@ -313,8 +315,8 @@ namespace Prirara.Compiler
 		private MethodSymbol ContainerValue;
 		private TypeReference ValueTypeValue;
 		private ConstantValue TargetValue;
-		private SourceSpan SpanValue;
-		private Expression OperandValue;
+		private SourcePosition SpanValue;
+		private ExpressionNode OperandValue;
 		private AccessorKind ModifierValue;
 		private AccessLevel VisibilityValue;
 		public int Length { get { return 0; } }
@@ -324,7 +326,7 @@ namespace Prirara.Compiler
 		/// </summary>
 		public ConstantExpression()
 		{
-			SpanValue = new SourceSpan();
+			SpanValue = new SourcePosition();
 			VisibilityValue = AccessLevel.Default;
 			ModifierValue = AccessorKind.None;
 		}
@@ -332,8 +334,8 @@ namespace Prirara.Compiler
 		public AccessorKind Modifier { get { return ModifierValue; } set { ModifierValue = value; } }
 		public TypeReference ValueType { get { return ValueTypeValue; } set { ValueTypeValue = value; } }
 		public ConstantValue Target { get { return TargetValue; } set { TargetValue = value; } }
-		public Expression Operand { get { return OperandValue; } set { OperandValue = value; } }
-		public SourceSpan Span { get { return SpanValue; } }
+		public ExpressionNode Operand { get { return OperandValue; } set { OperandValue = value; } }
+		public SourcePosition Span { get { return SpanValue; } }
 		public IMemberRef Owner { get { return OwnerValue; } set { OwnerValue = value; } }
 		public MethodSymbol Container { get { return ContainerValue; } set { ContainerValue = value; } }
 		/// <summary>
@@ -353,7 +355,7 @@ namespace Prirara.Compiler
 	/// Constant value carrying its type, member kind and both names. Every one of them can be
 	/// reassigned after construction.
 	/// </summary>
-	public sealed class ConstantValue : Expression
+	public sealed class ConstantValue : ExpressionNode
 	{
 		private TypeReference TypeValue;
 		private string NameValue;
@@ -378,15 +380,15 @@ namespace Prirara.Compiler
 	/// </summary>
 	public class ScopeBlock : SourceLocation
 	{
-		private SourceSpan SpanValue;
+		private SourcePosition SpanValue;
 		private List<TypeReference> ItemsValue;
 		private StatementList OwnerValue;
 		public StatementList Owner { get { return OwnerValue; } set { OwnerValue = value; } }
-		public SourceSpan Span { get { return SpanValue; } }
+		public SourcePosition Span { get { return SpanValue; } }
 		public List<TypeReference> Items { get { return ItemsValue; } }
 		public ScopeBlock()
 		{
-			SpanValue = new SourceSpan();
+			SpanValue = new SourcePosition();
 			ItemsValue = new List<TypeReference>();
 		}
 	}

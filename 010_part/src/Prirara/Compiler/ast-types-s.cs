@@ -15,6 +15,8 @@ using System.Xml.Serialization;
 
 using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara.Cirrus.Implementation;
+using ڄ;
+using CodeModel;
 
 namespace Prirara.Compiler
 {
@@ -80,15 +82,20 @@ namespace Prirara.Compiler
 			return null;
 		}
 		public bool IsGenericContext { get { return false; } }
+		public bool IsStatic { get { return false; } }
+		public TypeReference GetLocalType(int index)
+		{
+			return null;
+		}
 		public ScopeList Getter { get { return null; } set { } }
 		/// <summary>
 		/// SelfType is always null, so Scope is always null too.
 		/// </summary>
 		public ClassSymbol Scope { get { return SelfType as ClassSymbol; } }
 		/// <summary>
-		/// Unlike the other nodes here, Span is null rather than a fresh SourceSpan.
+		/// Unlike the other nodes here, Span is null rather than a fresh SourcePosition.
 		/// </summary>
-		public SourceSpan Span { get { return null; } }
+		public SourcePosition Span { get { return null; } }
 	}
 	/// <summary>
 	/// A label, qualified name and generic variance triple, printed by StatementList.ToString.
@@ -145,54 +152,54 @@ namespace Prirara.Compiler
 	}
 	public class DeclarationInfo
 	{
-		private Expression TargetValue;
-		private ItemRecord LocationValue;
+		private ExpressionNode TargetValue;
+		private FieldSymbol LocationValue;
 		public DeclarationInfo()
 		{
 		}
-		public DeclarationInfo(Expression target)
+		public DeclarationInfo(ExpressionNode target)
 		{
 			TargetValue = target;
 		}
-		public Expression Target { get { return TargetValue; } set { TargetValue = value; } }
-		public ItemRecord Location { get { return LocationValue; } set { LocationValue = value; } }
+		public ExpressionNode Target { get { return TargetValue; } set { TargetValue = value; } }
+		public FieldSymbol Location { get { return LocationValue; } set { LocationValue = value; } }
 	}
 	/// <summary>
 	/// Two-operand node. The parameterless constructor leaves both sides null.
 	/// </summary>
-	public sealed class BinaryExpression : Expression
+	public sealed class BinaryExpression : ExpressionNode
 	{
-		private Expression LeftValue;
-		private Expression RightValue;
+		private ExpressionNode LeftValue;
+		private ExpressionNode RightValue;
 		public BinaryExpression()
 		{
 		}
 		public override ValueKind ValueKind { get { return ValueKind.Binary; } }
-		public BinaryExpression(Expression left, Expression right)
+		public BinaryExpression(ExpressionNode left, ExpressionNode right)
 		{
 			LeftValue = left;
 			RightValue = right;
 		}
-		public Expression Left { get { return LeftValue; } set { LeftValue = value; } }
-		public Expression Right { get { return RightValue; } set { RightValue = value; } }
+		public ExpressionNode Left { get { return LeftValue; } set { LeftValue = value; } }
+		public ExpressionNode Right { get { return RightValue; } set { RightValue = value; } }
 	}
 	/// <summary>
 	/// Conditional node. Location and Result are never set by a constructor and stay null until
 	/// assigned.
 	/// </summary>
-	public sealed class ConditionalExpression2 : Expression
+	public sealed class ConditionalExpression2 : ExpressionNode
 	{
-		private Expression ConditionValue;
-		private Expression WhenTrueValue;
-		private Expression WhenFalseValue;
-		private ResolvedType TrueTypeValue;
-		private ResolvedType FalseTypeValue;
+		private ExpressionNode ConditionValue;
+		private ExpressionNode WhenTrueValue;
+		private ExpressionNode WhenFalseValue;
+		private TypeReference TrueTypeValue;
+		private TypeReference FalseTypeValue;
 		private ArgumentItem LocationValue;
-		private Expression ResultValue;
+		private ExpressionNode ResultValue;
 		public ConditionalExpression2()
 		{
 		}
-		public ConditionalExpression2(Expression condition, Expression whenTrue, Expression whenFalse, ResolvedType trueType, ResolvedType falseType)
+		public ConditionalExpression2(ExpressionNode condition, ExpressionNode whenTrue, ExpressionNode whenFalse, TypeReference trueType, TypeReference falseType)
 		{
 			ConditionValue = condition;
 			WhenTrueValue = whenTrue;
@@ -201,26 +208,26 @@ namespace Prirara.Compiler
 			FalseTypeValue = falseType;
 		}
 		public override ValueKind ValueKind { get { return ValueKind.Conditional; } }
-		public Expression Condition { get { return ConditionValue; } set { ConditionValue = value; } }
-		public Expression WhenTrue { get { return WhenTrueValue; } set { WhenTrueValue = value; } }
-		public Expression WhenFalse { get { return WhenFalseValue; } set { WhenFalseValue = value; } }
-		public ResolvedType TrueType { get { return TrueTypeValue; } set { TrueTypeValue = value; } }
-		public ResolvedType FalseType { get { return FalseTypeValue; } set { FalseTypeValue = value; } }
+		public ExpressionNode Condition { get { return ConditionValue; } set { ConditionValue = value; } }
+		public ExpressionNode WhenTrue { get { return WhenTrueValue; } set { WhenTrueValue = value; } }
+		public ExpressionNode WhenFalse { get { return WhenFalseValue; } set { WhenFalseValue = value; } }
+		public TypeReference TrueType { get { return TrueTypeValue; } set { TrueTypeValue = value; } }
+		public TypeReference FalseType { get { return FalseTypeValue; } set { FalseTypeValue = value; } }
 		public ArgumentItem Location { get { return LocationValue; } set { LocationValue = value; } }
-		public Expression Result { get { return ResultValue; } set { ResultValue = value; } }
+		public ExpressionNode Result { get { return ResultValue; } set { ResultValue = value; } }
 	}
 	/// <summary>
 	/// Base for expressions that keep the source expression beside a converted form.
 	/// </summary>
-	public abstract class TypedExpression : Expression
+	public abstract class TypedExpression : ExpressionNode
 	{
-		private Expression ExpressionValue;
-		private Expression ConvertedValue;
+		private ExpressionNode ExpressionValue;
+		private ExpressionNode ConvertedValue;
 		protected TypedExpression()
 		{
 		}
-		public Expression Expression { get { return ExpressionValue; } set { ExpressionValue = value; } }
-		public Expression Converted { get { return ConvertedValue; } set { ConvertedValue = value; } }
+		public ExpressionNode Expression { get { return ExpressionValue; } set { ExpressionValue = value; } }
+		public ExpressionNode Converted { get { return ConvertedValue; } set { ConvertedValue = value; } }
 	}
 	public sealed class ArrayExpression2 : TypedExpression
 	{
@@ -258,43 +265,43 @@ namespace Prirara.Compiler
 		public bool IsAsync { get { return IsAsyncValue; } set { IsAsyncValue = value; } }
 		public ArgumentList Parameters { get { return ParametersValue; } set { ParametersValue = value; } }
 	}
-	public sealed class CastExpression : Expression
+	public sealed class CastExpression : ExpressionNode
 	{
-		private Expression OperandValue;
+		private ExpressionNode OperandValue;
 		private MethodSymbol TargetTypeValue;
 		private TypeReference TypeValue;
 		public override ValueKind ValueKind { get { return ValueKind.Cast; } }
 		public CastExpression()
 		{
 		}
-		public CastExpression(Expression operand, TypeReference type)
+		public CastExpression(ExpressionNode operand, TypeReference type)
 		{
 			OperandValue = operand;
 			TypeValue = type;
 		}
-		public Expression Operand { get { return OperandValue; } set { OperandValue = value; } }
+		public ExpressionNode Operand { get { return OperandValue; } set { OperandValue = value; } }
 		public MethodSymbol TargetType { get { return TargetTypeValue; } set { TargetTypeValue = value; } }
 		public TypeReference Type { get { return TypeValue; } set { TypeValue = value; } }
 	}
-	public sealed class MemberAccessExpression : Expression
+	public sealed class MemberAccessExpression : ExpressionNode
 	{
-		private Expression TargetValue;
+		private ExpressionNode TargetValue;
 		private ArrayExpression MemberValue;
 		public MemberAccessExpression()
 		{
 		}
-		public Expression Target { get { return TargetValue; } set { TargetValue = value; } }
+		public ExpressionNode Target { get { return TargetValue; } set { TargetValue = value; } }
 		public ArrayExpression Member { get { return MemberValue; } set { MemberValue = value; } }
 		public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
 	}
-	public sealed class NullExpression : IStatement
+	public sealed class NullExpression : ExpressionNode
 	{
 		public NullExpression()
 		{
 		}
 		public override ValueKind ValueKind { get { return ValueKind.Null; } }
 	}
-	public sealed class LocalVariableExpression : Expression
+	public sealed class LocalVariableExpression : ExpressionNode
 	{
 		private TypeReference TypeValue;
 		public LocalVariableExpression()
@@ -305,14 +312,14 @@ namespace Prirara.Compiler
 		/// The given span's contents are copied into this node's own Span, so the two spans do not
 		/// share state.
 		/// </summary>
-		public LocalVariableExpression(SourceSpan span, TypeReference type)
+		public LocalVariableExpression(SourcePosition span, TypeReference type)
 		{
 			this.Span.CopyFrom(span);
 			TypeValue = type;
 		}
 		public TypeReference Type { get { return TypeValue; } set { TypeValue = value; } }
 	}
-	public sealed class ParameterExpression : Expression
+	public sealed class ParameterExpression : ExpressionNode
 	{
 		private TypeReference TypeValue;
 		public ParameterExpression()
@@ -325,7 +332,7 @@ namespace Prirara.Compiler
 		public override ValueKind ValueKind { get { return ValueKind.Parameter; } }
 		public TypeReference Type { get { return TypeValue; } set { TypeValue = value; } }
 	}
-	public sealed class CallExpression : Expression
+	public sealed class CallExpression : ExpressionNode
 	{
 		private MethodSymbol CalleeValue;
 		private TypeReference ReceiverValue;
@@ -351,7 +358,7 @@ namespace Prirara.Compiler
 			ArgumentsValue = arguments;
 		}
 	}
-	public sealed class IndexExpression : Expression
+	public sealed class IndexExpression : ExpressionNode
 	{
 		private MethodSymbol TargetValue;
 		private TypeReference IndexValue;
@@ -370,7 +377,7 @@ namespace Prirara.Compiler
 			IndexValue = index;
 		}
 	}
-	public sealed class AssignmentExpression : Expression
+	public sealed class AssignmentExpression : ExpressionNode
 	{
 		private TypeReference TargetValue;
 		private IField ValueValue;
@@ -389,7 +396,7 @@ namespace Prirara.Compiler
 		public TypeReference Target { get { return TargetValue; } set { TargetValue = value; } }
 		public IField Value { get { return ValueValue; } set { ValueValue = value; } }
 	}
-	public class ReturnExpression : Expression
+	public class ReturnExpression : ExpressionNode
 	{
 		private TypeReference TypeValue;
 		public ReturnExpression()

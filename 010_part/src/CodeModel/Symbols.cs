@@ -1,0 +1,116 @@
+namespace CodeModel
+{
+    using ڄ;
+
+    /// <summary>A symbol with the name it was written under and its resolved (upper-case) name.</summary>
+    public interface INamedSymbol
+    {
+        string Name { get; }
+        string FullName { get; }
+        int NameHash { get; }
+    }
+
+    /// <summary>Something names are looked up in: its enclosing type.</summary>
+    public interface IScope
+    {
+        TypeReference ParentScope { get; }
+    }
+
+    /// <summary>A declared member symbol: where it sits, its kind and its custom attributes.</summary>
+    public interface IMemberSymbol
+    {
+        TypeReference ParentScope { get; }
+        object UserData { get; set; }
+        MemberKind Accessibility { get; }
+        CustomAttribute GetScope(int index);
+    }
+
+    /// <summary>A symbol that holds member symbols.</summary>
+    public interface IMemberContainer
+    {
+        int ItemCount { get; }
+        IScope GetItem(int index);
+    }
+
+    /// <summary>The owner of a parameter list, as access checks see it.</summary>
+    public interface IAccessibleMember
+    {
+        bool IsExternal { get; }
+        System.ObsoleteAttribute ObsoleteInfo { get; }
+        AccessLevel Access { get; }
+        bool IsAccessible { get; }
+    }
+
+    /// <summary>The declaration a symbol was made in (a unit or a type body).</summary>
+    public interface IDeclarationContext
+    {
+    }
+
+    /// <summary>An entry of a scope (ScopeEntry.Entries).</summary>
+    public class ScopeItem
+    {
+    }
+
+    /// <summary>The kind of a statement element.</summary>
+    public enum NodeKind2
+    {
+        Empty,
+        Block,
+        Begin,
+        Assignment,
+        ExpressionStatement,
+        If,
+        Case,
+        While,
+        WhileLoop,
+        Repeat,
+        RepeatLoop,
+        For,
+        ForLoop,
+        ForIn,
+        ForEach,
+        ForEachLoop,
+        With,
+        Except,
+        Exit,
+        Return,
+        ReferenceTemp,
+    }
+}
+
+/// <summary>An element with a description and a display name.</summary>
+public interface INamedEntity
+{
+    string Description { get; }
+    string DisplayName { get; }
+}
+
+/// <summary>A list of items that is a scope of its own.</summary>
+public interface IItemContainer : CodeModel.IScope
+{
+}
+
+/// <summary>A parameter list as a signature.</summary>
+public interface ISignature
+{
+}
+
+/// <summary>The element a list belongs to.</summary>
+public interface ParentItem
+{
+}
+
+namespace CodeModel
+{
+    using ڄ;
+
+    /// <summary>A local declared by a statement (a loop's iterator variable): its place, type and name.</summary>
+    public class ArgumentItem
+    {
+        private readonly SourcePosition position = new SourcePosition();
+
+        public SourcePosition Position { get { return position; } }
+        public TypeReference Type { get; set; }
+        public string Name { get; set; }
+    }
+}

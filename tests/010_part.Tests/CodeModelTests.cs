@@ -1,0 +1,65 @@
+using Compiler;
+using Xunit;
+using ڄ;
+using Res = BranoMex.Prirara.Compiler.Properties.Resources;
+
+public class CodeModelTests
+{
+    private readonly OverloadResolver resolver = new OverloadResolver();
+
+    private TypeReference Type(string name) { return new NamedType(resolver, name); }
+
+    [Fact]
+    public void AnonymousMethodParametersAreTypedThroughItsParameterList()
+    {
+        TypeReference int32 = Type("System.Int32"), str = Type("System.String"), callback = Type("Demo.Callback");
+        var method = new CodeModel.TypeSymbol(false, false, false) { DeclaringSymbol = callback };
+        CodeModel.SymbolDefinition text = method.MemberList.AddItem("text", null, str, ParameterMode.Default);
+        method.MemberList.ResultType = int32;
+
+        Assert.Equal("TEXT", text.ResolvedFileName);
+        Assert.Equal("text", text.Name);
+        Assert.Same(str, resolver.GetArgumentType(null, new ConstantNode(method, 0)));
+        Assert.Same(int32, resolver.GetArgumentType(null, new ConstantNode(method, -1)));
+        Assert.Same(callback, resolver.GetArgumentType(null, method));
+    }
+
+    [Fact]
+    public void ParameterListsCopyAndMatchByTypeAndModeAndCountDefaults()
+    {
+        TypeReference int32 = Type("System.Int32"), str = Type("System.String");
+        var list = new ItemList(null);
+        list.AddItem("a", null, int32, ParameterMode.Var);
+        CodeModel.SymbolDefinition b = list.AddItem("b", null, str, ParameterMode.Default);
+        b.Initializer = new CodeModel.ConstantInitializer(str, "x");
+        Assert.Same(b.Initializer, b.DefaultValue);
+        Assert.Equal(1, list.ResolvedCount);
+
+        var copy = new ItemList(null);
+        copy.CopyFrom(list);
+        Assert.Equal(2, copy.Count);
+        Assert.Equal("x", ((CodeModel.ConstantInitializer)copy[1].DefaultValue).Value.AsString);
+        Assert.True(copy.Matches(list, true));
+
+        copy[0].Mode = ParameterMode.Default;
+        Assert.True(copy.Matches(list, false));
+        Assert.False(copy.Matches(list, true));
+        copy[1].Type = int32;
+        Assert.False(copy.Matches(list, false));
+    }
+
+    [Fact]
+    public void BuildMessagesTakeTheirKindFromTheTypeTextAndKeepRowAndColumn()
+    {
+        var warning = new Build.ErrorMessage(Res.StringWarning, "unused", "RW1", "a.pas", 3, 5);
+        Assert.Equal(MessageKind.Warning, warning.MessageType);
+        Assert.Equal(3, warning.SourceInfo.StartLine);
+        Assert.Equal(5, warning.SourceInfo.StartColumn);
+        Assert.Equal("RW1", warning.Code());
+
+        var copy = (Build.ErrorMessage)warning.Clone();
+        Assert.Equal(MessageKind.Warning, copy.MessageType);
+        Assert.Equal("unused", copy.ShortMessageToString());
+        Assert.Equal(MessageKind.Error, new Build.ErrorMessage("", "x", "CE1").MessageType);
+    }
+}
