@@ -1,3 +1,4 @@
+using ڄ;
 using BranoMex.Prirara.Cirrus;
 
 /// <summary>
@@ -7,9 +8,9 @@ using BranoMex.Prirara.Cirrus;
 public struct ArgumentSpec
 {
     public TypeReference ArgType;
-    public ArgumentModifier ArgFlags;
+    public ParameterMode ArgFlags;
 
-    public ArgumentSpec(TypeReference type, ArgumentModifier flags)
+    public ArgumentSpec(TypeReference type, ParameterMode flags)
     {
         this.ArgType = type;
         this.ArgFlags = flags;
@@ -27,7 +28,7 @@ public struct ArgumentSpec
         }
     }
 
-    public ArgumentModifier Flags
+    public ParameterMode Flags
     {
         get
         {

@@ -22,7 +22,7 @@ public abstract class ExpressionHelper
         // A null argument array binds as a call with no arguments.
         if (arguments != null) {
             for (int i = 0; i < arguments.Length; i++) {
-                call.Parameters.Add(arguments[i], (TypeReference)null, ArgumentModifier.Positional);
+                call.Parameters.Add(arguments[i], (TypeReference)null, ParameterMode.Positional);
             }
         }
         if (!CallBinder.Bind(context.Host, context, call))

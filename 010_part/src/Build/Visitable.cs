@@ -10,5 +10,5 @@ public interface IVisitable {
 
 [System.Reflection.Obfuscation(Exclude = true)]
 public interface IDetailedVisitable : IVisitable {
-  void AcceptDetailed(Core.ErrorMessage message);
+  void AcceptDetailed(Compiler.CompilerMessage message);
 }

@@ -12,6 +12,9 @@ namespace ڄ
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
 
+    /// <summary>Raised when a validator has finished a compile (sender is the validator).</summary>
+    public delegate void FinishedHandler(object sender);
+
     /// <summary>What the validator checks beyond the language rules.</summary>
     [System.Flags]
     public enum ValidationOptions
