@@ -7,6 +7,7 @@ using System.Text;
 using Compiler;
 using Metadata;
 using ᅂ;
+using CodeModel;
 
 namespace ڄ;
 
@@ -299,7 +300,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 						return result;
 					}
 					symbol.Resolution.IsAmbiguous = true;
-					symbol.Mode = PassingMode.ByReference;
+					symbol.Mode = ParameterMode.Var;
 					scope = scope.Parent;
 					expression = symbol.Resolution.Target;
 				}
@@ -357,9 +358,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		symbol.IsReadOnly = info.IsResolved;
 		info.IsAmbiguous = capture;
 		if (capture) {
-			symbol.Mode = PassingMode.ByReference;
+			symbol.Mode = ParameterMode.Var;
 		} else {
-			symbol.Mode = PassingMode.Positional;
+			symbol.Mode = ParameterMode.Positional;
 		}
 		result = new ArgumentLoad();
 		result.Position.Assign(expression.Position);
@@ -450,9 +451,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			case ValueKind.FieldReference:
 				{
 					ParamRefNode fieldRef = expression as ParamRefNode;
-					ItemRecord record = fieldRef.Field as ItemRecord;
+					FieldSymbol record = fieldRef.Field as FieldSymbol;
 					if (record != null) {
-						// Any field written through here is marked Final on its ItemRecord before
+						// Any field written through here is marked Final on its FieldSymbol before
 						// writability is decided.
 						record.Final = true;
 					}
@@ -486,7 +487,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			case ValueKind.FieldAccess:
 				{
 					FieldAccessExpression access = expression as FieldAccessExpression;
-					ItemRecord record = access.Field as ItemRecord;
+					FieldSymbol record = access.Field as FieldSymbol;
 					if (record != null) {
 						record.Final = true;
 					}
@@ -512,7 +513,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 								if (this.RequiresValidation(scope, wrapper.Value.Value, validate) && this.TaskValueType != null) {
 									wrapper.Value.MethodKind = MethodKind.Async;
 								} else {
-									this.AddRejection(expression, MessageId.AsyncNotAvailable, "");
+									this.AddRejection(expression, OpCode.AsyncNotAvailable, "");
 									wrapper.Value.MethodKind = MethodKind.Synchronous;
 								}
 							}
@@ -559,7 +560,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			}
 		}
 		if (hasInvariants) {
-			this.AddRejection(location, MessageId.InvariantsNotChecked, "");
+			this.AddRejection(location, OpCode.InvariantsNotChecked, "");
 		}
 	}
 	
@@ -650,8 +651,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					}
 				}
 				if (position == -1) {
-					value = new ConstantExpression();
-					((ConstantExpression)value).Value = signature.GetParameter(i).Value;
+					value = new ConstantInitializer();
+					((ConstantInitializer)value).Value = signature.GetParameter(i).Value;
 				} else {
 					value = arguments[position].Value;
 				}
@@ -669,7 +670,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					this.AddDiagnostic(value, OpCode.ConstantExpected, "");
 					return null;
 				}
-				ConstantExpression constant = value as ConstantExpression;
+				ConstantInitializer constant = value as ConstantInitializer;
 				// Object-typed parameters (type code 18) need an explicit type tag before the
 				// value. A tagless value (type code 0) is rejected there.
 				if (signature.GetParameter(i).ParentScope.TypeCode == 18) {
@@ -701,9 +702,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 	}
 	
 	private ExpressionNode FlattenArray(ArrayExpression array) {
-		ConstantExpression result = new ConstantExpression();
+		ConstantInitializer result = new ConstantInitializer();
 		result.Position.Assign(array.Position);
-		result.Value = new ConstantData();
+		result.Value = new ConstantValue();
 		// Every level of a nested array becomes a constant with type code 202, holding its items
 		// as constants. A null or non-constant item stops the flattening.
 		result.Value.Kind = 202;
@@ -724,7 +725,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					return null;
 				}
 			}
-			result.Value.AsArray[i] = ((ConstantExpression)item).Value;
+			result.Value.AsArray[i] = ((ConstantInitializer)item).Value;
 		}
 		return result;
 	}
@@ -766,14 +767,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			} else {
 				stream.WriteByte(Convert.ToByte('T'));
 			}
-			if (!ValidatorBase.WriteTypeCode(stream, ((ConstantExpression)argument.Value).Value.DeclaredType, ((ConstantExpression)argument.Value).Value.Kind)) {
+			if (!ValidatorBase.WriteTypeCode(stream, ((ConstantInitializer)argument.Value).Value.DeclaredType, ((ConstantInitializer)argument.Value).Value.Kind)) {
 				this.AddDiagnostic(argument.Value, OpCode.InvalidAttributeArgument, "");
 				return false;
 			}
 			byte[] name = Encoding.UTF8.GetBytes(argument.RawName);
 			TypeHelper.WriteCompressedLength(stream, name.Length);
 			stream.Write(name, 0, name.Length);
-			TypeHelper.WriteValue(stream, ((ConstantExpression)argument.Value).Value.DeclaredType, ((ConstantExpression)argument.Value).Value);
+			TypeHelper.WriteValue(stream, ((ConstantInitializer)argument.Value).Value.DeclaredType, ((ConstantInitializer)argument.Value).Value);
 		}
 		return true;
 	}
@@ -908,7 +909,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			if (candidates.Count != 0) {
 				chainedCall.Arguments.Clear();
 				for (int i = 0; i < chainedArguments.Count; i++) {
-					chainedCall.Arguments.Add(chainedArguments[i].Value, null, PassingMode.Positional);
+					chainedCall.Arguments.Add(chainedArguments[i].Value, null, ParameterMode.Positional);
 				}
 				chainedCall.Arguments.Order = null;
 				chainedCall.Method = candidates.GetItem(0);
@@ -1210,10 +1211,10 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// For type codes 11 and 12, a division is only checked for integer-by-integer
 			// operands, and is then reported without changing the node. The check runs whether the
 			// division is bare or held by a folded constant.
-			if (value.ValueKind == ValueKind.BinaryOperator || value.ValueKind == ValueKind.Constant && ((ConstantExpression)value).Expression != null && ((ConstantExpression)value).Expression.ValueKind == ValueKind.BinaryOperator) {
+			if (value.ValueKind == ValueKind.BinaryOperator || value.ValueKind == ValueKind.Constant && ((ConstantInitializer)value).Expression != null && ((ConstantInitializer)value).Expression.ValueKind == ValueKind.BinaryOperator) {
 				binary = value as BinaryNode;
 				if (binary == null) {
-					binary = ((ConstantExpression)value).Expression as BinaryNode;
+					binary = ((ConstantInitializer)value).Expression as BinaryNode;
 				}
 				if (binary == null || binary.Operator != OperatorKind.Divide) {
 					return value;
@@ -1223,14 +1224,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				if (leftType == null || rightType == null || !TypeHelper.IsIntegerType(leftType.TypeCode) || !TypeHelper.IsIntegerType(rightType.TypeCode)) {
 					return value;
 				}
-				this.AddRejection(binary, MessageId.IntegerDivision, "");
+				this.AddRejection(binary, OpCode.IntegerDivision, "");
 				return value;
 			}
 		}
 		if (value.ValueKind != ValueKind.Constant) {
 			return value;
 		}
-		ConstantExpression constant = (ConstantExpression)value;
+		ConstantInitializer constant = (ConstantInitializer)value;
 		bool outOfRange;
 		string text;
 		if (type.IsIntegerRange) {
@@ -1240,7 +1241,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				this.AddDiagnostic(constant, OpCode.ConstantOutOfRange, constant.Value.AsInt64.ToString() + "|" + type.Low + "|" + type.High);
 				return null;
 			}
-			constant.Value = ConstantData.CloneAs(constant.Value, ((IntegerSubrangeType)type).SubType);
+			constant.Value = ConstantValue.CloneAs(constant.Value, ((IntegerSubrangeType)type).SubType);
 			return constant;
 		}
 		// Unknown (-1) or object (18) type codes on either side, or an exact type-code match, need
@@ -1369,7 +1370,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		}
 		// A failed conversion is ignored, so the constant keeps its old value and type.
 		try {
-			constant.Value = ConstantData.CloneAs(constant.Value, type);
+			constant.Value = ConstantValue.CloneAs(constant.Value, type);
 		} catch {
 		}
 		return value;

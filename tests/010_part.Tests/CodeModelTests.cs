@@ -63,3 +63,35 @@ public class CodeModelTests
         Assert.Equal(MessageKind.Error, new Build.ErrorMessage("", "x", "CE1").MessageType);
     }
 }
+
+public class SourceMemberTests
+{
+    private readonly OverloadResolver resolver = new OverloadResolver();
+
+    [Fact]
+    public void PropertyAccessorsPointBackAtTheirPropertyAndItsParametersTypeIt()
+    {
+        var owner = new ClassSymbol(null, resolver);
+        owner.SetNames("Shop", "SHOP");
+        TypeReference int32 = new NamedType(resolver, "System.Int32"), str = new NamedType(resolver, "System.String");
+        var property = new Prirara.Compiler.PropertyDefinition(owner) { Name = "Items" };
+        property.Parameters.AddItem("index", null, int32, ParameterMode.Default);
+        property.Parameters.ResultType = str;
+
+        var first = new MethodDefinition { Name = "get_Items" };
+        var second = new MethodDefinition { Name = "get_Items2" };
+        property.ContainingType = first;
+        Assert.Same(property, first.OwnerMember);
+        property.ContainingType = second;
+        Assert.Null(first.OwnerMember);
+        Assert.Same(second, ((IProperty)property).ReadMethod);
+
+        DisplayContext context = property;
+        Assert.Same(owner, context.SelfType);
+        Assert.Same(int32, context.GetParameterType(0));
+        Assert.Same(str, context.GetResultType());
+        Assert.Same(str, property.ReturnType);
+        Assert.Equal("Shop.Items", context.ContextName);
+        Assert.Equal("Items: System.String", property.ToString());
+    }
+}

@@ -91,7 +91,7 @@ public interface IItemContainer : CodeModel.IScope
 }
 
 /// <summary>A parameter list as a signature.</summary>
-public interface ISignature
+public interface ISignature : ڄ.IParameterInfo
 {
 }
 

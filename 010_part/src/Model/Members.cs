@@ -44,6 +44,10 @@ namespace ڄ
 
         /// <summary>The member's qualified name, for messages.</summary>
         string ContextName { get; }
+        bool IsExternal { get; }
+        ClassSymbol Scope { get; }
+        bool IsGenericContext { get; }
+        TypeReference GetGenericArgument(int index);
     }
 
     /// <summary>A node of the source model.</summary>
@@ -116,7 +120,7 @@ namespace ڄ
     /// A parameter of a method; a parameter declared in source is a CodeModel.SymbolDefinition,
     /// whose Tag marks one that may be left out of a call even without a default value.
     /// </summary>
-    public class ParameterSymbol
+    public class ParameterSymbol : IParameterInfo
     {
         public ParameterSymbol(string name, TypeReference type)
         {
@@ -136,6 +140,9 @@ namespace ڄ
         /// <summary>The passing mode as the parameter lists set it (the same value as Modifier).</summary>
         public ParameterMode Mode { get { return Modifier; } set { Modifier = value; } }
         public int Flags { get; set; }
+
+        /// <summary>The declared type, as a parameter list's entries are read.</summary>
+        public TypeReference Declaration { get { return Type; } }
 
         /// <summary>The default value; null when the parameter is required.</summary>
         public virtual ExpressionNode DefaultValue { get; set; }

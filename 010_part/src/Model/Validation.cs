@@ -56,6 +56,17 @@ namespace ڄ
         }
 
         public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
+        public bool IsExternal { get { return false; } }
+        public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } }
+        public bool IsGenericContext { get { return GenericParameterCount > 0; } }
+
+        public TypeReference GetGenericArgument(int index)
+        {
+            return GetGenericParameter(index);
+        }
+
+        /// <summary>The property or event this method is an accessor of; null for a plain method.</summary>
+        public IMemberRef OwnerMember { get; set; }
     }
 
     /// <summary>The signature of an attribute's constructor: its parameters with their default values.</summary>

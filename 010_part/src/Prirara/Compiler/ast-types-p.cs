@@ -15,6 +15,8 @@ using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara.Cirrus.Implementation;
 using ڄ;
 using CodeModel;
+using IProperty = ڄ.IProperty;
+using IEvent = ڄ.IEvent;
 
 namespace Prirara.Compiler
 {
@@ -47,7 +49,7 @@ namespace Prirara.Compiler
 		{
 			// Produces "Title: result type", e.g. a property Count of type Int32 gives "Count: "
 			// followed by the display name of Int32.
-			return String.Concat("", Title, ": ", Tools.GetDisplayTypeName(Parameters.ResultType));
+			return String.Concat("", Title, ": ", TypeHelper.GetDisplayTypeName(Parameters.ResultType));
 		}
 		public override MemberKind Kind { get { return MemberKind.Property; } }
 		public IMethodSignature Signature { get { return SignatureValue; } set { SignatureValue = value; } }
@@ -183,6 +185,10 @@ namespace Prirara.Compiler
 		{
 			return null;
 		}
+		TypeReference DisplayContext.GetLocalType(int index)
+		{
+			return null;
+		}
 		public override TypeReference ReturnType { get { return ParameterList.Declaration; } }
 	}
 	/// <summary>
@@ -214,7 +220,7 @@ namespace Prirara.Compiler
 		private ExpressionNode DocumentationValue;
 		public override string ToString()
 		{
-			return String.Concat("", Title, ": ", Tools.GetDisplayTypeName(EventType));
+			return String.Concat("", Title, ": ", TypeHelper.GetDisplayTypeName(EventType));
 		}
 		public override MemberKind Kind { get { return MemberKind.Event; } }
 		/// <summary>
