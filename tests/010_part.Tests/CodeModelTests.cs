@@ -95,3 +95,43 @@ public class SourceMemberTests
         Assert.Equal("Items: System.String", property.ToString());
     }
 }
+
+public class SourceMethodOverloadTests
+{
+    private sealed class Resolver : OverloadResolver
+    {
+        public void Match(MethodList candidates, ArgumentList arguments)
+        {
+            FindBestMatch(null, "Put", new ResolutionContext(null, this, null, null), null, candidates, arguments);
+        }
+
+        // The validator decides compatibility; here an argument fits a parameter of its own type.
+        protected override bool IsCompatibleParameter(ResolutionContext context, TypeReference ownerType, System.Collections.Generic.IList<TypeReference> genericArgs, ArgumentSlot arg, ParameterSymbol parameter, TypeReference paramType)
+        {
+            return Compare(paramType, GetArgumentType(null, arg.Value), false);
+        }
+    }
+
+    private static int[] BindOneInt32(bool secondHasInitializer)
+    {
+        var resolver = new Resolver();
+        TypeReference int32 = new NamedType(resolver, "System.Int32"), str = new NamedType(resolver, "System.String");
+        var put = new MethodDefinition { Name = "Put" };
+        put.Parameters.AddItem("count", null, int32, ParameterMode.Default);
+        CodeModel.SymbolDefinition text = put.Parameters.AddItem("text", null, str, ParameterMode.Default);
+        if (secondHasInitializer) text.Initializer = new CodeModel.ConstantInitializer(str, "none");
+        var candidates = new MethodList();
+        candidates.Add(put);
+        var arguments = new ArgumentList();
+        arguments.Add(new CodeModel.ConstantInitializer(int32, 5), null, ParameterMode.Positional);
+        resolver.Match(candidates, arguments);
+        return arguments.ParameterIndices;
+    }
+
+    [Fact]
+    public void ASourceParameterWithAnInitializerMayBeLeftOutOfACall()
+    {
+        Assert.Null(BindOneInt32(false));
+        Assert.Equal(new[] { 0 }, BindOneInt32(true));
+    }
+}

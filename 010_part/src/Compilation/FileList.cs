@@ -186,6 +186,7 @@ namespace CodeModel {
         }
         public AttributeList Scopes { get { return scopes; } set { scopes = value; } }
         public TypeReference  ScopeType { get { return parentScope; } set { parentScope = value; } }
+        public override TypeReference Type { get { return parentScope; } set { parentScope = value; } }
         public IDeclarationContext  DeclarationContext { get { return declarationContext; } set { declarationContext = value; } }
         public string  ResolvedFileName { get { return resolvedFileName; } }
         public ResolutionInfo  Resolution { get { return resolution; } set { resolution = value; } }

@@ -133,7 +133,10 @@ namespace ڄ
         }
 
         public string Name { get; set; }
-        public TypeReference Type { get; set; }
+        public virtual TypeReference Type { get; set; }
+
+        /// <summary>The declared type as the validator reads it (the same as Type).</summary>
+        public TypeReference ParentScope { get { return Type; } }
         public bool IsParams { get; set; }
         public ParameterMode Modifier { get; set; }
 
@@ -181,8 +184,11 @@ namespace ڄ
         /// <summary>Set on a conversion operator: what it converts from and to.</summary>
         public ConversionOperator Conversion { get; set; }
 
-        public int ParameterCount { get { return parameters.Count; } }
-        public ParameterSymbol GetParameter(int index) { return parameters[index]; }
+        /// <summary>The result as the validator reads it (the same as Result).</summary>
+        public ParameterSymbol ReturnValue { get { return Result; } }
+
+        public virtual int ParameterCount { get { return parameters.Count; } }
+        public virtual ParameterSymbol GetParameter(int index) { return parameters[index]; }
         public void AddParameter(ParameterSymbol parameter) { parameters.Add(parameter); }
 
         /// <summary>Number of trailing parameters that have a default value.</summary>
@@ -191,7 +197,7 @@ namespace ڄ
             get
             {
                 int count = 0;
-                for (int i = parameters.Count - 1; i >= 0 && parameters[i].DefaultValue != null; i--) count++;
+                for (int i = ParameterCount - 1; i >= 0 && GetParameter(i).DefaultValue != null; i--) count++;
                 return count;
             }
         }
@@ -207,8 +213,8 @@ namespace ڄ
         public bool HasSameSignature(MethodSymbol other)
         {
             if (other.ParameterCount != ParameterCount || other.GenericParameterCount != GenericParameterCount) return false;
-            for (int i = 0; i < parameters.Count; i++)
-                if (!OverloadResolver.Compare(parameters[i].Type, other.GetParameter(i).Type, true)) return false;
+            for (int i = 0; i < ParameterCount; i++)
+                if (!OverloadResolver.Compare(GetParameter(i).Type, other.GetParameter(i).Type, true)) return false;
             return true;
         }
     }
@@ -245,6 +251,15 @@ namespace ڄ
         public ExpressionNode Expression { get; set; }
         public string Name { get; set; }
         public ParameterMode Passing { get; set; }
+
+        /// <summary>The argument's expression as the validator reads and replaces it (the same as Expression).</summary>
+        public ExpressionNode Value { get { return Expression; } set { Expression = value; } }
+
+        /// <summary>The passing mode taken over from the bound parameter (the same as Passing).</summary>
+        public ParameterMode Mode { get { return Passing; } set { Passing = value; } }
+
+        /// <summary>The bound parameter's type, instantiated for the call.</summary>
+        public TypeReference Type { get; set; }
     }
 
     /// <summary>
@@ -260,9 +275,28 @@ namespace ڄ
         public List<TypeReference> GenericArguments { get; set; }
         public int[] ParameterIndices { get; set; }
 
+        /// <summary>The generic arguments as the validator reads them (the same list as GenericArguments).</summary>
+        public List<TypeReference> Types { get { return GenericArguments; } set { GenericArguments = value; } }
+
+        /// <summary>The parameter each argument is bound to, as the validator reads it (the same as ParameterIndices).</summary>
+        public int[] Order { get { return ParameterIndices; } set { ParameterIndices = value; } }
+
         public void Add(ExpressionNode expression, string name, ParameterMode passing)
         {
             items.Add(new ArgumentSlot(expression, name, passing));
+        }
+
+        /// <summary>Appends a positional slot with no expression yet and returns it for the caller to fill.</summary>
+        public ArgumentSlot Add()
+        {
+            ArgumentSlot slot = new ArgumentSlot(null, null, ParameterMode.Positional);
+            items.Add(slot);
+            return slot;
+        }
+
+        public void Clear()
+        {
+            items.Clear();
         }
     }
 

@@ -38,6 +38,19 @@ namespace ڄ
     /// <summary>A method declared in source, with its body, parameters and locals.</summary>
     public class MethodDefinition : MethodSymbol, DisplayContext
     {
+        private readonly ItemList parameterList = new ItemList(null);
+
+        /// <summary>The parameters declared in source, with the result type as the list's ResultType.</summary>
+        public ItemList Parameters { get { return parameterList; } }
+        public override int ParameterCount { get { return parameterList.Count; } }
+        public override ParameterSymbol GetParameter(int index) { return parameterList[index]; }
+
+        /// <summary>The method kind as the validator reads it (the same as MethodKind).</summary>
+        public MethodKind2 Kind { get { return MethodKind; } set { MethodKind = value; } }
+
+        /// <summary>The method this one is nested in (an anonymous method's enclosing method); null at top level.</summary>
+        public MethodDefinition Parent { get; set; }
+
         public TypeReference SelfType { get { return DeclaringType; } }
 
         public TypeReference GetParameterType(int index)
@@ -52,7 +65,7 @@ namespace ڄ
 
         public TypeReference GetResultType()
         {
-            return Result == null ? null : Result.Type;
+            return Result == null ? parameterList.ResultType : Result.Type;
         }
 
         public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
@@ -77,10 +90,21 @@ namespace ڄ
     /// <summary>One named argument of an attribute (a field or a property set by name).</summary>
     public class NamedArgument
     {
+        /// <summary>True for a field set by name, false for a property.</summary>
+        public bool IsField { get; set; }
+
+        /// <summary>The member's name as written.</summary>
+        public string RawName { get; set; }
+        public ExpressionNode Value { get; set; }
     }
 
     public class NamedArgumentList
     {
+        private readonly System.Collections.Generic.List<NamedArgument> items = new System.Collections.Generic.List<NamedArgument>();
+
+        public int Count { get { return items.Count; } }
+        public NamedArgument this[int index] { get { return items[index]; } }
+        public void Add(NamedArgument argument) { items.Add(argument); }
     }
 
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
