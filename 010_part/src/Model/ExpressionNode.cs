@@ -14,6 +14,7 @@ namespace ڄ
         ArrayIndex, Conditional, FieldAccess, MemberAccess, Unary, Binary, Call, Range,
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
         Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
+        EventAccess, Indexer,
     }
 
     public enum CallKind
@@ -23,6 +24,8 @@ namespace ڄ
         Static,
         Constructor,
         DelegateConstruction,
+        Direct,
+        Lifted,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -50,7 +53,7 @@ namespace ڄ
     /// <summary>
     /// An expression of the compiler's model (callers also name it ᄿ).
     /// </summary>
-    public abstract class ExpressionNode
+    public abstract class ExpressionNode : SourceLocation
     {
         private readonly SourcePosition position = new SourcePosition();
 
@@ -75,7 +78,17 @@ namespace ڄ
 
     public class CallNode : ExpressionRef
     {
-        private readonly ArgumentList arguments = new ArgumentList();
+        private readonly ArgumentList arguments;
+
+        public CallNode() : this(new ArgumentList())
+        {
+        }
+
+        /// <summary>A call that takes over the given operand list as its arguments.</summary>
+        public CallNode(ArgumentList arguments)
+        {
+            this.arguments = arguments;
+        }
 
         public override ValueKind ValueKind { get { return ValueKind.Call; } }
         public ArgumentList Arguments { get { return arguments; } }
@@ -84,6 +97,15 @@ namespace ڄ
         public CallKind Kind { get; set; }
         public TypeReference ResolvedType { get; set; }
         public TypeReference InstantiatedType { get; set; }
+
+        /// <summary>The instance the method is called on, as the validator names it (the same as Self).</summary>
+        public ExpressionNode Instance { get { return Self; } set { Self = value; } }
+
+        /// <summary>The type whose method is called (a base of the operand type that declares it).</summary>
+        public TypeReference OwnerType { get; set; }
+
+        /// <summary>The expression the call was bound from (an operator node or the invoked value).</summary>
+        public ExpressionNode Expression { get; set; }
     }
 
     /// <summary>A method named on a target (Target.MethodName), as in a delegate creation.</summary>
@@ -210,6 +232,22 @@ namespace ڄ
     public class FieldSymbol : MemberDefinition
     {
         public TypeReference FieldType { get; set; }
+
+        /// <summary>A readonly field: assignable only in its own type's constructors.</summary>
+        public bool IsInitOnly { get; set; }
+
+        /// <summary>Set once the field has been written through an assignment.</summary>
+        public bool Final { get; set; }
+        public MemberVisibility Visibility { get; set; }
+    }
+
+    /// <summary>The declared visibility of a field.</summary>
+    public enum MemberVisibility
+    {
+        Private,
+        Protected,
+        Assembly,
+        Public,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
@@ -225,6 +263,9 @@ namespace ڄ
         public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
         public ExpressionNode Instance { get; set; }
         public FieldSymbol Member { get; set; }
+
+        /// <summary>The field as the validator reads it (the same as Member).</summary>
+        public FieldSymbol Field { get { return Member; } set { Member = value; } }
     }
 
     public class UnaryNode : TypedNode
@@ -235,7 +276,20 @@ namespace ڄ
 
     public class BinaryNode : TypedNode
     {
+        public BinaryNode()
+        {
+        }
+
+        public BinaryNode(ExpressionNode left, ExpressionNode right, TypeReference type, OperatorKind op)
+        {
+            Left = left;
+            Right = right;
+            Type = type;
+            Operator = op;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Binary; } }
+        public OperatorKind Operator { get; set; }
         public ExpressionNode Left { get; set; }
         public ExpressionNode Right { get; set; }
     }

@@ -138,6 +138,9 @@ namespace ڄ
         /// <summary>The declared type as the validator reads it (the same as Type).</summary>
         public TypeReference ParentScope { get { return Type; } }
         public bool IsParams { get; set; }
+
+        /// <summary>A parameter or local that may not be assigned (a const parameter, a captured read-only copy).</summary>
+        public bool IsReadOnly { get; set; }
         public ParameterMode Modifier { get; set; }
 
         /// <summary>The passing mode as the parameter lists set it (the same value as Modifier).</summary>
@@ -300,6 +303,20 @@ namespace ڄ
         }
     }
 
+    /// <summary>How an expression is being resolved.</summary>
+    [System.Flags]
+    public enum ModifierFlags
+    {
+        None = 0,
+        Statement = 1,
+        CaseLabel = 2,
+        InContract = 4,
+        NoColonAccess = 8,
+        InMetaClassLookup = 16,
+        SkipImplicitConversions = 32,
+        LiftedNullable = 64,
+    }
+
     /// <summary>Finds types by their upper-case full name while attributes are read.</summary>
     public interface TypeScope
     {
@@ -323,6 +340,9 @@ namespace ڄ
         public OverloadResolver Resolver { get; private set; }
         public TypeReference CurrentType { get; private set; }
         public DisplayContext ContextReference { get; private set; }
+
+        /// <summary>What the expression being resolved is (a statement, a case label, ...) and what it may skip.</summary>
+        public ModifierFlags Flags { get; set; }
 
         /// <summary>The file (session or data) this scope belongs to; null for a scope of no file.</summary>
         public virtual object aFile { get { return Parent == null ? null : Parent.aFile; } }
