@@ -286,10 +286,10 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				// method. The walk stops at a non-local, a plain local or one already marked. A
 				// resolved (read-only) mirror gives null.
 				while (scope != null) {
-					if (expression.ValueKind != ValueKind.LocalVariable) {
+					if (expression.ValueKind != ValueKind.Local) {
 						return result;
 					}
-					symbol = scope.Locals[((ArgumentLoad)expression).Index];
+					symbol = scope.Locals[((ConstantHandle)expression).LocalIndex];
 					if (symbol.Resolution == null) {
 						return result;
 					}
@@ -314,8 +314,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		}
 		ResolutionInfo info = new ResolutionInfo();
 		info.Target = expression;
-		if (expression.ValueKind == ValueKind.LocalVariable) {
-			info.IsResolved = scope.Locals[((ArgumentLoad)expression).Index].IsReadOnly;
+		if (expression.ValueKind == ValueKind.Local) {
+			info.IsResolved = scope.Locals[((ConstantHandle)expression).LocalIndex].IsReadOnly;
 			if (info.IsResolved) {
 				if (capture) {
 					return null;
@@ -327,14 +327,14 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		// A mirror that already targets the same variable is reused, so repeated references share
 		// one local.
 		for (int i = 0; i < method.Locals.Count; i++) {
-			if (method.Locals[i].Resolution != null && TypeHelper.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
-				result = new ArgumentLoad();
+			if (method.Locals[i].Resolution != null && Helpers.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
+				result = new ConstantHandle();
 				result.Position.Assign(expression.Position);
-				((ArgumentLoad)result).Index = i;
+				((ConstantHandle)result).LocalIndex = i;
 				return result;
 			}
 		}
-		symbol = method.Locals.AddNew();
+		symbol = method.Locals.AddItem();
 		symbol.Type = this.GetArgumentType(scope, expression);
 		// The new local's type is re-instantiated with this method's generic parameters so it
 		// refers to the nested method's own parameters.
@@ -346,13 +346,13 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			symbol.Type = base.InstantiateGenerics((GenericInstance)null, genericParameters, symbol.Type);
 		}
 		symbol.Resolution = info;
-		if (expression.ValueKind == ValueKind.LocalVariable) {
-			ArgumentLoad local = expression as ArgumentLoad;
-			symbol.Initialize(scope.Locals[local.Index].SourceName, scope.Locals[local.Index].ResolvedFileName);
-			symbol.Position.Assign(scope.Locals[local.Index].Position);
+		if (expression.ValueKind == ValueKind.Local) {
+			ConstantHandle local = expression as ConstantHandle;
+			symbol.Initialize(scope.Locals[local.LocalIndex].SourceName, scope.Locals[local.LocalIndex].ResolvedFileName);
+			symbol.Position.Assign(scope.Locals[local.LocalIndex].Position);
 		} else {
-			ConstantHandle parameter = expression as ConstantHandle;
-			symbol.Initialize(scope.Parameters[parameter.Index].SourceName, scope.Parameters[parameter.Index].FileName);
+			ArgumentLoad parameter = expression as ArgumentLoad;
+			symbol.Initialize(scope.Parameters[parameter.Index].SourceName, scope.Parameters[parameter.Index].ResolvedFileName);
 			symbol.Position.Assign(scope.Parameters[parameter.Index].Position);
 		}
 		symbol.IsReadOnly = info.IsResolved;
@@ -362,9 +362,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		} else {
 			symbol.Mode = ParameterMode.Positional;
 		}
-		result = new ArgumentLoad();
+		result = new ConstantHandle();
 		result.Position.Assign(expression.Position);
-		((ArgumentLoad)result).Index = method.Locals.Count - 1;
+		((ConstantHandle)result).LocalIndex = method.Locals.Count - 1;
 		return result;
 	}
 	
@@ -373,7 +373,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			return false;
 		}
 		switch (expression.ValueKind) {
-			case ValueKind.FieldReference:
+			case ValueKind.MemberAccess:
 				{
 					ParamRefNode fieldRef = (ParamRefNode)expression;
 					if (fieldRef.Field.IsInitOnly) {
@@ -419,28 +419,28 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				{
 					return true;
 				}
-			case ValueKind.ByRefArgument:
+			case ValueKind.OutArgument:
 				{
 					return this.RequiresValidation(scope, ((ByRefArgument)expression).Inner, validate);
 				}
-			case ValueKind.ConstantNode:
+			case ValueKind.ParameterReference:
 				{
 					ConstantNode node = expression as ConstantNode;
 					// Index -1 stands for the return value, which is writable only when a return
 					// value exists.
-					if (node.Index == -1) {
-						return !(node.Owner.Signature.ReturnValue == null);
+					if (node.ParameterIndex == -1) {
+						return !(node.Owner.MemberList.ResultType == null);
 					}
-					return !node.Owner.Signature[node.Index].IsReadOnly;
+					return !node.Owner.MemberList[node.ParameterIndex].IsReadOnly;
 				}
-			case ValueKind.LocalVariable:
+			case ValueKind.Local:
 				{
-					int index = ((ArgumentLoad)expression).Index;
+					int index = ((ConstantHandle)expression).LocalIndex;
 					bool writable = !scope.Locals[index].IsReadOnly;
 					// A writable local that mirrors an outer variable must, when validating, be
 					// promoted to by-reference capture. Null from the expansion means the outer
 					// variable is read-only.
-					if (writable && scope.Locals[index].Resolution != null && expression.ValueKind == ValueKind.LocalVariable) {
+					if (writable && scope.Locals[index].Resolution != null && expression.ValueKind == ValueKind.Local) {
 						if (!validate) {
 							return true;
 						}
@@ -448,7 +448,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					}
 					return writable;
 				}
-			case ValueKind.FieldReference:
+			case ValueKind.MemberAccess:
 				{
 					ParamRefNode fieldRef = expression as ParamRefNode;
 					FieldSymbol record = fieldRef.Field as FieldSymbol;
@@ -522,10 +522,10 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 					}
 					return false;
 				}
-			case ValueKind.Parameter:
+			case ValueKind.Argument:
 				{
 					if (scope != null) {
-						return !scope.Parameters[((ConstantHandle)expression).Index].IsReadOnly;
+						return !scope.Parameters[((ArgumentLoad)expression).Index].IsReadOnly;
 					}
 					return true;
 				}
@@ -682,9 +682,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 						this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
 						return null;
 					}
-					TypeHelper.WriteValue(stream, constant.Value.DeclaredType, constant.Value);
+					Helpers.WriteValue(stream, constant.Value.DeclaredType, constant.Value);
 				} else {
-					TypeHelper.WriteValue(stream, signature.GetParameter(i).ParentScope, constant.Value);
+					Helpers.WriteValue(stream, signature.GetParameter(i).ParentScope, constant.Value);
 				}
 			} catch {
 				this.AddDiagnostic(value, OpCode.InvalidAttributeArgument, "");
@@ -743,15 +743,15 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			name = name + ", " + type.FullModule;
 		}
 		bytes = Encoding.UTF8.GetBytes(name);
-		TypeHelper.WriteCompressedLength(stream, bytes.Length);
+		Helpers.WriteCompressedLength(stream, bytes.Length);
 		stream.Write(bytes, 0, bytes.Length);
 		// The body is built separately so its byte length can be written as a prefix before it.
 		MemoryStream body = new MemoryStream();
-		TypeHelper.WriteCompressedLength(body, aspect.Arguments.Count);
+		Helpers.WriteCompressedLength(body, aspect.Arguments.Count);
 		if (!this.WriteAttributes(aspect.Arguments, body)) {
 			return false;
 		}
-		TypeHelper.WriteCompressedLength(stream, (int)body.Length);
+		Helpers.WriteCompressedLength(stream, (int)body.Length);
 		body.Position = 0;
 		body.WriteTo(stream);
 		return true;
@@ -772,9 +772,9 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				return false;
 			}
 			byte[] name = Encoding.UTF8.GetBytes(argument.RawName);
-			TypeHelper.WriteCompressedLength(stream, name.Length);
+			Helpers.WriteCompressedLength(stream, name.Length);
 			stream.Write(name, 0, name.Length);
-			TypeHelper.WriteValue(stream, ((ConstantInitializer)argument.Value).Value.DeclaredType, ((ConstantInitializer)argument.Value).Value);
+			Helpers.WriteValue(stream, ((ConstantInitializer)argument.Value).Value.DeclaredType, ((ConstantInitializer)argument.Value).Value);
 		}
 		return true;
 	}
@@ -793,7 +793,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				name = name + "," + type.FullModule;
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(name);
-			TypeHelper.WriteCompressedLength(stream, bytes.Length);
+			Helpers.WriteCompressedLength(stream, bytes.Length);
 			stream.Write(bytes, 0, bytes.Length);
 		} else {
 			// Type code 0 writes nothing. Type codes 1 to 13 map to tag 2 to 14, swapping each
@@ -883,7 +883,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				ArrayExpression existingArray = (ArrayExpression)chainedCall.Arguments[0].Value;
 				existingArray.Add(right);
 				chainedArguments.Add().Value = existingArray;
-				existingArray.ParentScope = null;
+				existingArray.Type = null;
 			} else if (chainedCall.Arguments.Count < 4) {
 				for (int i = 0; i < chainedCall.Arguments.Count; i++) {
 					chainedArguments.Add().Value = chainedCall.Arguments[i].Value;
@@ -942,7 +942,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				// user operator.
 				if (lifted) {
 					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
-						if (result != null && result.ValueKind == ValueKind.BinaryOperator) {
+						if (result != null && result.ValueKind == ValueKind.Binary) {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
 							result = new BinaryNode(left, right, this.CharType, op);
@@ -994,7 +994,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			if (candidates.Count != 0) {
 				if (lifted) {
 					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
-						if (result != null && result.ValueKind == ValueKind.BinaryOperator) {
+						if (result != null && result.ValueKind == ValueKind.Binary) {
 							((BinaryNode)result).Type = this.CharType;
 						} else {
 							result = new BinaryNode(left, right, this.CharType, op);
@@ -1029,6 +1029,19 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			}
 		}
 		return ResolveResult.None;
+	}
+	
+	/// <summary>
+	/// The type in type's parent chain that declares method (the generic instance of it when the
+	/// chain holds one), or the method's declaring type when the chain has none.
+	/// </summary>
+	internal TypeReference GetOwnerType(TypeReference type, MethodSymbol method) {
+		for (TypeReference owner = type; owner != null; owner = owner.ParentType) {
+			if (owner == method.DeclaringType || owner.CanonicalType == method.DeclaringType) {
+				return owner;
+			}
+		}
+		return method.DeclaringType;
 	}
 	
 	public ExpressionNode BindDelegateInvoke(DisplayContext context, ExpressionNode target, TypeReference delegateType) {
@@ -1070,18 +1083,18 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		if (op == OperatorKind.Explicit || op == OperatorKind.Implicit) {
 			MethodList conversions = new MethodList();
 			if (targetType != null) {
-				targetType.GetUnOperators(op, conversions);
+				targetType.GetBinOperators(op, conversions);
 				if (op == OperatorKind.Explicit) {
-					targetType.GetUnOperators(OperatorKind.Implicit, conversions);
+					targetType.GetBinOperators(OperatorKind.Implicit, conversions);
 				}
 			}
 			// Candidates below targetCount come from the target type and the rest from the operand
 			// type. That index decides which type each one is instantiated against.
 			int targetCount = conversions.Count;
 			if (operandType != null) {
-				operandType.GetUnOperators(op, conversions);
+				operandType.GetBinOperators(op, conversions);
 				if (op == OperatorKind.Explicit) {
-					operandType.GetUnOperators(OperatorKind.Implicit, conversions);
+					operandType.GetBinOperators(OperatorKind.Implicit, conversions);
 				}
 			}
 			int[] costs = new int[conversions.Count];
@@ -1089,8 +1102,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			for (int i = conversions.Count - 1; i >= 0; i--) {
 				MethodSymbol conversion = conversions.GetItem(i);
 				TypeReference owner = i >= targetCount ? operandType : targetType;
-				if (this.IsAssignable(targetType, base.InstantiateGenerics(owner, null, conversion.ReturnValue.ParentScope))) {
-					if (this.IsAssignable(base.InstantiateGenerics(owner, null, conversion.GetParameter(0).ParentScope), operandType)) {
+				if (this.IsCompatibleWith(targetType, base.InstantiateGenerics(owner, null, conversion.ReturnValue.ParentScope))) {
+					if (this.IsCompatibleWith(base.InstantiateGenerics(owner, null, conversion.GetParameter(0).ParentScope), operandType)) {
 						costs[i] = this.GetConversionCost(base.InstantiateGenerics(owner, null, conversion.GetParameter(0).ParentScope), operandType, null) + this.GetConversionCost(targetType, base.InstantiateGenerics(owner, null, conversion.ReturnValue.ParentScope), null);
 						found = true;
 						// A negative total cost means an unknown step. It is set to 65536 so it
@@ -1146,7 +1159,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			return ResolveResult.None;
 		}
 		MethodList operators = new MethodList();
-		operandType.GetUnOperators(op, operators);
+		operandType.GetBinOperators(op, operators);
 		ArgumentList operands = new ArgumentList();
 		TypeReference ownerType = null;
 		operands.Add().Value = operand;
@@ -1160,7 +1173,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		// when the operand's own search found no match.
 		if (operators.Count == 0) {
 			if (targetType != null) {
-				targetType.GetUnOperators(op, operators);
+				targetType.GetBinOperators(op, operators);
 			}
 			if (operators.Count != 0) {
 				ModifierFlags targetSavedFlags = scope.Flags;
@@ -1211,7 +1224,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 			// For type codes 11 and 12, a division is only checked for integer-by-integer
 			// operands, and is then reported without changing the node. The check runs whether the
 			// division is bare or held by a folded constant.
-			if (value.ValueKind == ValueKind.BinaryOperator || value.ValueKind == ValueKind.Constant && ((ConstantInitializer)value).Expression != null && ((ConstantInitializer)value).Expression.ValueKind == ValueKind.BinaryOperator) {
+			if (value.ValueKind == ValueKind.Binary || value.ValueKind == ValueKind.Constant && ((ConstantInitializer)value).Expression != null && ((ConstantInitializer)value).Expression.ValueKind == ValueKind.Binary) {
 				binary = value as BinaryNode;
 				if (binary == null) {
 					binary = ((ConstantInitializer)value).Expression as BinaryNode;
@@ -1221,7 +1234,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 				leftType = this.GetArgumentType(context, binary.Left);
 				rightType = this.GetArgumentType(context, binary.Right);
-				if (leftType == null || rightType == null || !TypeHelper.IsIntegerType(leftType.TypeCode) || !TypeHelper.IsIntegerType(rightType.TypeCode)) {
+				if (leftType == null || rightType == null || !TypeHelper.IsIntegerKindCode(leftType.TypeCode) || !TypeHelper.IsIntegerKindCode(rightType.TypeCode)) {
 					return value;
 				}
 				this.AddRejection(binary, OpCode.IntegerDivision, "");

@@ -135,3 +135,31 @@ public class SourceMethodOverloadTests
         Assert.Equal(new[] { 0 }, BindOneInt32(true));
     }
 }
+
+public class AttributeBlobTests
+{
+    private readonly OverloadResolver resolver = new OverloadResolver();
+
+    [Fact]
+    public void ArgumentsAreWrittenWithTheirTypeTagAndLittleEndianValue()
+    {
+        TypeReference int32 = new NamedType(resolver, "System.Int32"), str = new NamedType(resolver, "System.String");
+        var stream = new System.IO.MemoryStream();
+        Assert.True(ValidatorBase.WriteTypeCode(stream, int32, 7));
+        Helpers.WriteValue(stream, int32, new ConstantValue(int32, 300));
+        Assert.True(ValidatorBase.WriteTypeCode(stream, str, 13));
+        Helpers.WriteValue(stream, str, new ConstantValue(str) { AsString = "ab" });
+        Helpers.WriteValue(stream, str, new ConstantValue(str) { AsString = null });
+        Assert.Equal(new byte[] { 8, 0x2C, 1, 0, 0, 14, 2, (byte)'a', (byte)'b', 255 }, stream.ToArray());
+    }
+
+    [Fact]
+    public void LengthsTakeOneTwoOrFourBytes()
+    {
+        var stream = new System.IO.MemoryStream();
+        Helpers.WriteCompressedLength(stream, 5);
+        Helpers.WriteCompressedLength(stream, 300);
+        Helpers.WriteCompressedLength(stream, 70000);
+        Assert.Equal(new byte[] { 5, 0x81, 0x2C, 0xC0, 0x01, 0x11, 0x70 }, stream.ToArray());
+    }
+}

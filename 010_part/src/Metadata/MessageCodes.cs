@@ -296,6 +296,9 @@ public enum OpCode : int {
   Value287 = 287,
   InvalidAttributeArgument = 288,
   ConstantOutOfRange = 289,
+  AsyncNotAvailable = 290,
+  InvariantsNotChecked = 291,
+  IntegerDivision = 292,
 }
 
 /// <summary>

@@ -62,6 +62,9 @@ namespace ڄ
 
         /// <summary>The node's place in the source as the element files read it (the same as Position).</summary>
         public SourcePosition Span { get { return position; } }
+
+        /// <summary>Set on a node that may stand on the left of an assignment (beyond locals, parameters and fields).</summary>
+        public bool IsAssignable { get; set; }
     }
 
     /// <summary>An expression whose type is stored on the node.</summary>
@@ -206,7 +209,31 @@ namespace ڄ
     public class ExpressionWrapper : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
-        public TypedNode Target { get; set; }
+        public WrappedVariable Target { get; set; }
+
+        /// <summary>The wrapped variable as the validator and the parsers read it (the same as Target).</summary>
+        public WrappedVariable Value { get { return Target; } set { Target = value; } }
+        public WrappedVariable Inner { get { return Target; } set { Target = value; } }
+    }
+
+    /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>
+    public enum MethodKind
+    {
+        Synchronous,
+        Deferred,
+        Async,
+    }
+
+    /// <summary>
+    /// The variable an ExpressionWrapper stands for: its type, its initial value, whether it may be
+    /// assigned and how its value is produced.
+    /// </summary>
+    public class WrappedVariable
+    {
+        public TypeReference Type { get; set; }
+        public ExpressionNode Value { get; set; }
+        public bool IsReadOnly { get; set; }
+        public MethodKind MethodKind { get; set; }
     }
 
     /// <summary>a[i, j].</summary>
@@ -305,6 +332,11 @@ namespace ڄ
     /// <summary>The value of parameter Index of the current member.</summary>
     public class ArgumentLoad : ExpressionNode
     {
+        public ArgumentLoad()
+        {
+            IsAssignable = true;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Argument; } }
         public int Index { get; set; }
     }
@@ -312,6 +344,11 @@ namespace ڄ
     /// <summary>The value of local LocalIndex of the current member.</summary>
     public class ConstantHandle : ExpressionNode
     {
+        public ConstantHandle()
+        {
+            IsAssignable = true;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Local; } }
         public int LocalIndex { get; set; }
     }

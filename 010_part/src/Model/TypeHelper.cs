@@ -73,6 +73,12 @@ namespace ڄ
         /// The methods of type that code in current sees through a value: instance methods, and
         /// static ones as well when the value is self or a type name.
         /// </summary>
+        /// <summary>The relation of the member being resolved (its self type) to type.</summary>
+        public static TypeFindMethodsMask GetTypeRelation(DisplayContext context, TypeReference type, bool throughSelfOrType)
+        {
+            return GetTypeRelation(context == null ? null : context.SelfType, type, throughSelfOrType);
+        }
+
         public static TypeFindMethodsMask GetTypeRelation(TypeReference current, TypeReference type, bool throughSelfOrType)
         {
             return BuildRelationFlags(throughSelfOrType, false);

@@ -299,6 +299,28 @@ namespace ڄ
             }
         }
 
+        /// <summary>
+        /// Whether the type or a parent has an instance method called name (upper-case). The model
+        /// keeps no access level on methods, so every method counts for any access asked for.
+        /// </summary>
+        public bool HasMethod(AccessLevel access, string name)
+        {
+            MethodList list = new MethodList();
+            GetMethods(TypeFindMethodsMask.Instances, name, list);
+            return list.Count != 0;
+        }
+
+        /// <summary>Whether the type or a parent has a static method called name (upper-case).</summary>
+        public bool HasStaticMethod(AccessLevel access, string name)
+        {
+            MethodList list = new MethodList();
+            GetMethods(TypeFindMethodsMask.Statics, name, list);
+            return list.Count != 0;
+        }
+
+        /// <summary>The assembly the type comes from, as written after a type name in attribute blobs.</summary>
+        public string FullModule { get; set; }
+
         public void GetStaticMethods(TypeFindMethodsMask mask, string name, MethodList list)
         {
             GetMethods(mask & TypeFindMethodsMask.Statics, name, list);

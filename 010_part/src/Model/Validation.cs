@@ -33,12 +33,18 @@ namespace ڄ
     /// </summary>
     public abstract class TypeResolver
     {
+        /// <summary>Finds a type by its upper-case full name; null when there is none.</summary>
+        public abstract TypeReference ResolveType(string name);
     }
 
     /// <summary>A method declared in source, with its body, parameters and locals.</summary>
     public class MethodDefinition : MethodSymbol, DisplayContext
     {
         private readonly ItemList parameterList = new ItemList(null);
+        private readonly ItemList locals = new ItemList(null);
+
+        /// <summary>The method's local variables (captured copies of outer variables among them).</summary>
+        public ItemList Locals { get { return locals; } }
 
         /// <summary>The parameters declared in source, with the result type as the list's ResultType.</summary>
         public ItemList Parameters { get { return parameterList; } }
@@ -60,7 +66,7 @@ namespace ڄ
 
         public TypeReference GetLocalType(int index)
         {
-            return null;
+            return locals[index].Type;
         }
 
         public TypeReference GetResultType()
@@ -85,6 +91,12 @@ namespace ڄ
     /// <summary>The signature of an attribute's constructor: its parameters with their default values.</summary>
     public class MethodSignature
     {
+        private readonly ItemList parameters = new ItemList(null);
+
+        /// <summary>The constructor's parameters; each one's Value is its default.</summary>
+        public ItemList Parameters { get { return parameters; } }
+        public int ParameterCount { get { return parameters.Count; } }
+        public CodeModel.SymbolDefinition GetParameter(int index) { return parameters[index]; }
     }
 
     /// <summary>One named argument of an attribute (a field or a property set by name).</summary>
@@ -110,5 +122,10 @@ namespace ڄ
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
     public class AspectDeclaration : SourceLocation
     {
+        private readonly NamedArgumentList arguments = new NamedArgumentList();
+
+        /// <summary>The attribute constructor the aspect is applied with.</summary>
+        public MethodSymbol Constructor { get; set; }
+        public NamedArgumentList Arguments { get { return arguments; } }
     }
 }

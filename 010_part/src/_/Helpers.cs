@@ -11,35 +11,13 @@ using System.Globalization;
 namespace ڄ
 {
 	/// <summary>Helper class for user by the core compiler only</summary>
-	public sealed class Helpers
+	public sealed partial class Helpers
 	{
 		/// <summary>
 		/// The value is 1048576, that is 1 &lt;&lt; 20.
 		/// </summary>
 		public const int ExtendedFlagMask = (1024) * 1024;
 
-		public const int UnknownKind = -1;
-		public const int VoidKind = 0;
-		public const int BooleanKind = 1;
-		public const int CharKind = 2;
-		public const int Int8Kind = 3;
-		public const int UInt8Kind = 4;
-		public const int Int16Kind = 5;
-		public const int UInt16Kind = 6;
-		public const int Int32Kind = 7;
-		public const int UInt32Kind = 8;
-		public const int Int64Kind = 9;
-		public const int UInt64Kind = 10;
-		public const int Float32Kind = 11;
-		public const int Float64Kind = 12;
-		public const int StringKind = 13;
-		public const int PointerKind = 15;
-		public const int ByRefKind = 16;
-		public const int ValueTypeKind = 18;
-		public const int AnsiStringKind = 201;
-		public const int SerializedBlobKind = 202;
-		public const int ArrayKind = 203;
-		public const int SerializedSentinelKind = 204;
 
 		private Helpers() { }	// don't create instances, all stuff is static.
 
@@ -869,20 +847,6 @@ namespace ڄ
 
 		#region Constants
 
-		/// <summary>
-		/// Both constants must have ᗵ set. They are equal only if both are constant handles with
-		/// the same jhw, or both are argument loads with the same ᙹ.
-		/// </summary>
-		public static bool AreSameConstant(ᄿ first, ᄿ second)
-		{
-			if (!second.ᗵ || !first.ᗵ)
-				return false;
-
-			if ((first.ValueKind == ValueKind.ᘄ && second.ValueKind == ValueKind.ᘄ && ((ConstantHandle)first).jhw == ((ConstantHandle)second).jhw) ||
-			    (first.ValueKind == ValueKind.ᘇ && second.ValueKind == ValueKind.ᘇ && ((ArgumentLoad)first).ᙹ == ((ArgumentLoad)second).ᙹ))
-				return true;
-			return false;
-		}
 
 		#endregion
 
@@ -1136,177 +1100,7 @@ namespace ڄ
 
 		#region White Island metadata
 
-		/// <summary>
-		/// Writes a length prefix of 1, 2 or 4 bytes, big-endian. Below 127 it is one plain byte.
-		/// Below 16383 it is two bytes with the top bit of the first set. Otherwise it is four
-		/// bytes with the top two bits of the first set. Example: 300 becomes 0x81 0x2C, since 300
-		/// &gt;&gt; 8 = 1, 1 | 128 = 129, and 300 &amp; 255 = 44.
-		/// </summary>
-		public static void WriteCompressedLength(System.IO.Stream stream, int length)
-		{
-			byte[] bytes = new byte[4];
-			if (length < 127)
-			{
-				stream.WriteByte((byte)length);
-			}
-			else if (length < 16383)
-			{
-				bytes[0] = (byte)((length >> 8) | 128);
-				bytes[1] = (byte)(length & 255);
-				stream.Write(bytes, 0, 2);
-			}
-			else
-			{
-				// In the four-byte form, lengths at or above 2^30 would collide with the 192
-				// marker bits, so callers must stay below that.
-				bytes[0] = (byte)((length >> 24) | 192);
-				bytes[1] = (byte)((length >> 16) & 255);
-				bytes[2] = (byte)((length >> 8) & 255);
-				bytes[3] = (byte)(length & 255);
-				stream.Write(bytes, 0, 4);
-			}
-		}
 
-		/// <summary>
-		/// Serializes a constant for binary metadata. A null type writes the single byte 255 and
-		/// nothing else. Numbers go through BitConverter, so they are written in the host's byte
-		/// order.
-		/// </summary>
-		public static void WriteValue(System.IO.Stream stream, ڎ type, چ value)
-		{
-			if (type == null)
-			{
-				stream.WriteByte((byte)255);
-				return;
-			}
-
-			byte[] bytes;
-			if (type.IsArray)
-			{
-				bytes = new byte[4];
-				// A null array is written as four 255 bytes, which read as a length of -1. This
-				// keeps it apart from an empty array, whose length is 0.
-				if (value.AsArray == null)
-				{
-					bytes[0] = 255;
-					bytes[1] = 255;
-					bytes[2] = 255;
-					bytes[3] = 255;
-					stream.Write(bytes, 0, 4);
-					return;
-				}
-				bytes = BitConverter.GetBytes(value.AsArray.Length);
-				stream.Write(bytes, 0, 4);
-				ڎ elementType = type.SubType;
-				// Elements of the value-type kind carry their own type, so each one is preceded by
-				// its type code. If the code cannot be written, or its kind is zero, an exception
-				// is thrown. The cast to MemoryStream means this path only works on a
-				// MemoryStream.
-				if (elementType.ል == ValueTypeKind)
-				{
-					for (int i = 0; i < value.AsArray.Length; i++)
-					{
-						if (!ValidatorBase.WriteTypeCode((System.IO.MemoryStream)stream, value.AsArray[i].ԛ, value.AsArray[i].ڎ))
-							throw new System.Exception();
-						if (value.AsArray[i].ڎ == 0)
-							throw new System.Exception();
-						WriteValue(stream, value.AsArray[i].ԛ, value.AsArray[i]);
-					}
-				}
-				else
-				{
-					for (int i = 0; i < value.AsArray.Length; i++)
-					{
-						WriteValue(stream, elementType, value.AsArray[i]);
-					}
-				}
-			}
-			else if (type.ል == ArrayKind)
-			{
-				// The array kind here is written as its element type with the same value, with no
-				// length prefix.
-				WriteValue(stream, type.SubType, value);
-			}
-			else
-			{
-				switch (type.ል)
-				{
-					case VoidKind:
-						stream.WriteByte((byte)255);
-						break;
-
-					case Int8Kind:
-					case UInt8Kind:
-						stream.WriteByte(value.ڐ);
-						break;
-
-					case Int16Kind:
-					case UInt16Kind:
-						bytes = BitConverter.GetBytes(value.ڙ);
-						stream.Write(bytes, 0, 2);
-						break;
-
-					case Int32Kind:
-					case UInt32Kind:
-						bytes = BitConverter.GetBytes(value.ښ);
-						stream.Write(bytes, 0, 4);
-						break;
-
-					case Int64Kind:
-					case UInt64Kind:
-						bytes = BitConverter.GetBytes(value.ڛ);
-						stream.Write(bytes, 0, 8);
-						break;
-
-					case CharKind:
-						bytes = BitConverter.GetBytes(value.ڑ);
-						stream.Write(bytes, 0, 2);
-						break;
-
-					case AnsiStringKind:
-						bytes = Encoding.UTF8.GetBytes(value.AsAnsiString);
-						WriteCompressedLength(stream, bytes.Length);
-						stream.Write(bytes, 0, bytes.Length);
-						break;
-
-					case StringKind:
-						// A null string is the single byte 255. A non-null string is a compressed
-						// UTF-8 byte count followed by the bytes, so an empty string writes a
-						// single 0 byte.
-						if (value.ژ == null)
-							stream.WriteByte((byte)255);
-						else
-						{
-							bytes = Encoding.UTF8.GetBytes(value.ژ);
-							WriteCompressedLength(stream, bytes.Length);
-							stream.Write(bytes, 0, bytes.Length);
-						}
-						break;
-
-					case Float32Kind:
-						bytes = BitConverter.GetBytes(value.ڗ);
-						stream.Write(bytes, 0, 4);
-						break;
-
-					case Float64Kind:
-						bytes = BitConverter.GetBytes(value.ڒ);
-						stream.Write(bytes, 0, 8);
-						break;
-
-					case BooleanKind:
-						if (value.ڏ)
-							stream.WriteByte((byte)1);
-						else
-							stream.WriteByte((byte)0);
-						break;
-
-					// Any kind not listed, such as pointers, has no encoding, and the throw aborts
-					// the write.
-					default:
-						throw new System.Exception();
-				}
-			}
-		}
 
 		#endregion
 
