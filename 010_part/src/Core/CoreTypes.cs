@@ -3,6 +3,7 @@ namespace Core;
 #region Import Directives
 
 using System;
+using ڄ;
 #endregion
 
 /// <summary>
