@@ -47,6 +47,34 @@ namespace BranoMex.Prirara.PERWAPI
         Retargetable = 0x0100,
     }
 
+    /// <summary>
+    /// A source file named in the symbol file.
+    /// </summary>
+    public class SourceFile
+    {
+        internal readonly Document Document;
+
+        public SourceFile(string path)
+        {
+            this.Document = new Document(path);
+        }
+    }
+
+    /// <summary>
+    /// A namespace that source code uses (its identifier and the name it is shown under).
+    /// </summary>
+    public class Namespace
+    {
+        public readonly string Name;
+        public readonly string DisplayName;
+
+        public Namespace(string name, string displayName)
+        {
+            this.Name = name;
+            this.DisplayName = displayName;
+        }
+    }
+
     public class PEHeader
     {
         public int MinorRuntimeVersion = 5;
@@ -432,6 +460,7 @@ namespace BranoMex.Prirara.PERWAPI
         public const int HasSecurity = 0x40000;
 
         private readonly PEFile file;
+        private readonly Dictionary<string, ClassDefBuilder> nested = new Dictionary<string, ClassDefBuilder>();
 
         internal ClassDefBuilder(PEFile file, TypeDefinition definition)
             : base(definition)
@@ -447,19 +476,16 @@ namespace BranoMex.Prirara.PERWAPI
                 definition.BaseType = superType.Resolve(this.file.Module);
             }
             this.Definition.NestedTypes.Add(definition);
-            return new ClassDefBuilder(this.file, definition);
+            ClassDefBuilder result = new ClassDefBuilder(this.file, definition);
+            this.nested[name] = result;
+            return result;
         }
 
         public ClassDefBuilder GetNestedClass(string name)
         {
-            foreach (TypeDefinition nested in this.Definition.NestedTypes)
-            {
-                if (nested.Name == name)
-                {
-                    return new ClassDefBuilder(this.file, nested);
-                }
-            }
-            return null;
+            ClassDefBuilder result;
+            this.nested.TryGetValue(name, out result);
+            return result;
         }
 
         public void AddSecurity(ConstantKind action, byte[] blob)
@@ -509,6 +535,7 @@ namespace BranoMex.Prirara.PERWAPI
             for (int i = 0; i < parameters.Length; i++)
             {
                 list[i] = new Param(parameters[i].Name, parameters[i].Type);
+                list[i].Source = parameters[i];
             }
             result.SetParams(list, true);
             return result;
@@ -554,6 +581,12 @@ namespace BranoMex.Prirara.PERWAPI
             this.Definition.Attributes |= (FieldAttributes) flags;
         }
 
+        public void SetMarshalInfo(SafeArrayMarshalSpec spec)
+        {
+            this.Definition.MarshalInfo = spec.ToMarshalInfo(this.Definition.Module);
+            this.Definition.Attributes |= FieldAttributes.HasFieldMarshal;
+        }
+
         public void SetFieldFlags(FieldDefFlags flags)
         {
             this.Definition.Attributes = (FieldAttributes) flags;
@@ -592,6 +625,8 @@ namespace BranoMex.Prirara.PERWAPI
         private ParameterTypeBuilder[] locals = new ParameterTypeBuilder[0];
         private CilWriter code;
         private bool completed;
+        private SourceFile document;
+        private readonly List<Namespace> namespaces = new List<Namespace>();
 
         internal MethodDef(PEFile file, ClassDefBuilder owner, MethodDefinition definition)
         {
@@ -719,6 +754,22 @@ namespace BranoMex.Prirara.PERWAPI
             return this.code;
         }
 
+        /// <summary>
+        /// The source file the method's lines belong to, unless a line names its own.
+        /// </summary>
+        public void SetDocument(SourceFile document)
+        {
+            this.document = document;
+        }
+
+        /// <summary>
+        /// Records a namespace the method's source uses, for the debugger's name lookup.
+        /// </summary>
+        public void AddMetaData(Namespace usedNamespace)
+        {
+            this.namespaces.Add(usedNamespace);
+        }
+
         public void SetMaxStack(int maxStack)
         {
             this.Definition.Body.MaxStackSize = maxStack;
@@ -740,7 +791,12 @@ namespace BranoMex.Prirara.PERWAPI
             this.Definition.Parameters.Clear();
             foreach (Param parameter in this.parameters)
             {
-                this.Definition.Parameters.Add(new ParameterDefinition(parameter.Name, ParameterAttributes.None, parameter.Type.Resolve(module)));
+                ParameterDefinition definition = new ParameterDefinition(parameter.Name, ParameterAttributes.None, parameter.Type.Resolve(module));
+                this.Definition.Parameters.Add(definition);
+                if (parameter.Source != null)
+                {
+                    parameter.Source.WriteTo(definition, module);
+                }
             }
             if (this.code == null)
             {
@@ -754,8 +810,20 @@ namespace BranoMex.Prirara.PERWAPI
                 body.Variables.Add(new VariableDefinition((local.Flags & LocalFlags.Pinned) != 0 ? new PinnedType(type) : type));
             }
             body.InitLocals = body.Variables.Count > 0;
-            this.code.WriteTo(this.Definition, module);
+            this.code.WriteTo(this.Definition, module, this.document == null ? null : this.document.Document);
             body.OptimizeMacros();
+            if (this.namespaces.Count > 0 && body.Instructions.Count > 0)
+            {
+                ScopeDebugInformation scope = this.Definition.DebugInformation.Scope ?? new ScopeDebugInformation(body.Instructions[0], null);
+                this.Definition.DebugInformation.Scope = scope;
+                scope.Import = new ImportDebugInformation();
+                foreach (Namespace usedNamespace in this.namespaces)
+                {
+                    ImportTarget target = new ImportTarget(ImportTargetKind.ImportNamespace);
+                    target.Namespace = usedNamespace.Name;
+                    scope.Import.Targets.Add(target);
+                }
+            }
         }
 
         internal override MethodReference Resolve(ModuleDefinition module)
