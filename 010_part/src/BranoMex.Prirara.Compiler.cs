@@ -1,3 +1,5 @@
+using ڄ;
+
 public class AnonymousType : ClassSymbol {
     private TypeCacheEntry entry;
 
