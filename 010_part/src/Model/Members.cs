@@ -50,6 +50,11 @@ namespace ڄ
         TypeReference GetGenericArgument(int index);
     }
 
+    /// <summary>The declaration a forward-declared type stands for until it is resolved.</summary>
+    public interface IStatementElement
+    {
+    }
+
     /// <summary>A node of the source model.</summary>
     public interface ICodeNode
     {

@@ -20,6 +20,9 @@ namespace ڄ
         Composite,
         TypeLink,
         GenericArity,
+
+        /// <summary>A forward-declared type not resolved yet.</summary>
+        Reference,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>

@@ -1,17 +1,18 @@
 namespace BranoMex.Prirara.Compiler {
 	using System.Windows.Forms;
+	using ڄ;
 
-	public class ForwardTypeSymbol : Symbol {
+	public class ForwardTypeSymbol : TypeReference {
 		private IStatementElement __Target;
-		private Symbol __Parent;
+		private TypeReference __Parent;
 		private bool __IsMarked;
 
 		public ForwardTypeSymbol(object aToken, OverloadResolver aResolver) : base(aToken, aResolver) {
 		}
 
-		public override ElementKind Kind {
+		public override TypeKind Kind {
 			get {
-				return ElementKind.Reference;
+				return TypeKind.Reference;
 			}
 		}
 		public override bool HasMethodScope {
@@ -29,7 +30,7 @@ namespace BranoMex.Prirara.Compiler {
 			}
 		}
 
-		public Symbol Parent {
+		public TypeReference Parent {
 			get {
 				return __Parent;
 			}
