@@ -408,6 +408,12 @@ public class ErrorMessage : CompilerMessage
             case OpCode.InvalidExternalValueInAspect: return Resources.EcInvalidExternalValueInAspect;
             case OpCode.ParamsParameterShouldBeArray: return Resources.EcParamsParameterShouldBeArray;
             case OpCode.MethodSigAfterReferenceToExpected: return Resources.EcMethodSigAfterReferenceToExpected;
+            case OpCode.KeyFileNotReadable: return string.Format(Resources.GenFatalErrorWhileRetrievePublicKey, text);
+            case OpCode.SigningFailed:
+            case OpCode.SignWithKeyFileFailed: return Resources.FormatOneArgMessage018(text);
+            case OpCode.SignWithKeyContainerFailed: return Resources.FormatOneArgMessage019(text);
+            case OpCode.PublicKeyFromFileFailed: return Resources.FormatOneArgMessage017(text);
+            case OpCode.PublicKeyFromContainerFailed: return string.Format(Resources.GenCannotLoadPublicKeyFromKeyName, text);
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;

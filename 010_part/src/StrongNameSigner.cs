@@ -1,5 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
+using Compiler;
+using Core;
+using ڄ;
+using Metadata;
 
 /// <summary>
 /// Signs assemblies and extracts public keys through the mscoree strong-name API. Each failure is
@@ -46,7 +50,7 @@ class StrongNameSigner : IAssemblyResolver {
         if (!StrongNameSignatureGeneration(fileName, null, signatureKey, (UInt32)signatureKey.Length, IntPtr.Zero, out signatureLen)) {
             // The diagnostic is added before throwing so the key file name reaches the user
             // whatever the caller does with the exception.
-            o.AddDiagnostic(null, ErrorCode.SignWithKeyFileFailed, '"'+keyFile+"\": "+GetStrongNameErrorMessage());
+            o.AddDiagnostic(null, OpCode.SignWithKeyFileFailed, '"'+keyFile+"\": "+GetStrongNameErrorMessage());
             throw new Exception("Unable to sign assembly using key from file ");
         }
     }
@@ -55,7 +59,7 @@ class StrongNameSigner : IAssemblyResolver {
         var signatureLen = default(UInt32);
         // A null blob with zero length makes the API take the key pair from the named container.
         if (!StrongNameSignatureGeneration(fileName, keyContainer, null, 0, IntPtr.Zero, out signatureLen)) {
-            o.AddDiagnostic(null, ErrorCode.SignWithKeyContainerFailed, '"'+keyContainer+"\": "+GetStrongNameErrorMessage());
+            o.AddDiagnostic(null, OpCode.SignWithKeyContainerFailed, '"'+keyContainer+"\": "+GetStrongNameErrorMessage());
             throw new Exception("Unable to sign assembly using key from key container ");
         }
     }
@@ -71,7 +75,7 @@ class StrongNameSigner : IAssemblyResolver {
         var publicKeySize = default(UInt32);
         // A null container name makes the API read the key pair from pk.
         if (!StrongNameGetPublicKey(null, pk, (UInt32)pk.Length, out pPublicKeyBlob, out publicKeySize)) {
-            o.AddDiagnostic(null, ErrorCode.PublicKeyFromFileFailed, '"'+keyFile+"\": "+GetStrongNameErrorMessage());
+            o.AddDiagnostic(null, OpCode.PublicKeyFromFileFailed, '"'+keyFile+"\": "+GetStrongNameErrorMessage());
             throw new Exception("Unable to load public key from file");
         }
         // The native buffer belongs to the strong-name API and must be released with
@@ -85,11 +89,11 @@ class StrongNameSigner : IAssemblyResolver {
         }
     }
 
-    public byte[] GetPublicKeyFromContainer(ValidatorBase o, String keyContainer) {
+    public byte[] ReadManifest(ValidatorBase o, String keyContainer) {
         var pPublicKeyBlob = default(IntPtr);
         var publicKeySize = default(UInt32);
         if (!StrongNameGetPublicKey(keyContainer, null, 0, out pPublicKeyBlob, out publicKeySize)) {
-            o.AddDiagnostic(null, ErrorCode.PublicKeyFromContainerFailed, '"'+keyContainer+"\": "+GetStrongNameErrorMessage());
+            o.AddDiagnostic(null, OpCode.PublicKeyFromContainerFailed, '"'+keyContainer+"\": "+GetStrongNameErrorMessage());
             throw new Exception("Unable to load public key from key container, error");
         }
         // Same ownership rule as in ReadResource: copy into managed memory first, then always free

@@ -1,6 +1,9 @@
 namespace Compiler;
 
 using System;
+using Core;
+using ڄ;
+using Metadata;
 using System.Reflection;
 
 /// <summary>
@@ -51,7 +54,7 @@ public sealed class StrongNameKeys
         catch
         {
             // The diagnostic is recorded and the original exception is rethrown.
-            message.AddDiagnostic(null, ErrorCode.KeyFileNotReadable, keyFileName);
+            message.AddDiagnostic(null, OpCode.KeyFileNotReadable, keyFileName);
             throw;
         }
     }
@@ -98,7 +101,7 @@ public sealed class StrongNameKeys
     /// <returns></returns>
     public static byte[] LoadKeyPair(ValidatorBase message, string keyPairFile)
     {
-        return Implementation.LoadKeyPair(message, keyPairFile);
+        return Implementation.ReadManifest(message, keyPairFile);
     }
 
     /// <summary>
@@ -212,7 +215,7 @@ class MonoStrongNameKeys : IAssemblyResolver
         return buffer2;
     }
 
-    public byte[] LoadKeyPair(ValidatorBase message, string keyPairFile)
+    public byte[] ReadManifest(ValidatorBase message, string keyPairFile)
     {
         throw new Exception();
     }
@@ -232,7 +235,7 @@ class MonoStrongNameKeys : IAssemblyResolver
         {
             // Any failure, including Sign returning false, is reported with the key file and
             // exception text, then rethrown as a generic exception.
-            message.AddDiagnostic(null, ErrorCode.SigningFailed, keyPairFile + " " + ex.ToString());
+            message.AddDiagnostic(null, OpCode.SigningFailed, keyPairFile + " " + ex.ToString());
             throw new Exception("Unable to sign assembly using key from file");
         }
     }

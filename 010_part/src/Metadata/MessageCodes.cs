@@ -299,6 +299,12 @@ public enum OpCode : int {
   AsyncNotAvailable = 290,
   InvariantsNotChecked = 291,
   IntegerDivision = 292,
+  KeyFileNotReadable = 293,
+  SigningFailed = 294,
+  SignWithKeyFileFailed = 295,
+  SignWithKeyContainerFailed = 296,
+  PublicKeyFromFileFailed = 297,
+  PublicKeyFromContainerFailed = 298,
 }
 
 /// <summary>
