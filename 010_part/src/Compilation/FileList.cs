@@ -180,9 +180,9 @@ namespace CodeModel {
             // A null resolvedName means the resolved name is derived from the source name.
             // NameHash is always computed from the final resolved name, so the two stay
             // consistent.
-            if (resolvedName == null) resolvedName = TypeHelper.ResolveName(sourceName);
+            if (resolvedName == null) resolvedName = Helpers.ToUpperFast(sourceName);
             resolvedFileName = resolvedName;
-            nameHash = TypeHelper.GetStringHash(resolvedFileName);
+            nameHash = Helpers.GetStringHash(resolvedFileName);
         }
         public AttributeList Scopes { get { return scopes; } set { scopes = value; } }
         public TypeReference  ScopeType { get { return parentScope; } set { parentScope = value; } }

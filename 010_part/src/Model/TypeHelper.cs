@@ -120,21 +120,6 @@ namespace ڄ
             return sb.ToString();
         }
 
-        /// <summary>The key a name is resolved under: the name in upper case ("value" gives "VALUE").</summary>
-        public static string ResolveName(string name)
-        {
-            return name == null ? null : name.ToUpperInvariant();
-        }
-
-        /// <summary>Hash of a resolved (upper-case) name, the same on every run.</summary>
-        public static int GetStringHash(string name)
-        {
-            int hash = 0;
-            if (name != null)
-                foreach (char c in name) hash = unchecked(hash * 31 + c);
-            return hash;
-        }
-
         /// <summary>Upper-case key of a type name as the resolver registers it ("System.Int32" gives "SYSTEM.INT32").</summary>
         public static string NormalizeTypeName(string name)
         {

@@ -3,8 +3,9 @@ using System.Text;
 
 namespace ڄ
 {
-	// The kind codes and the custom-attribute blob writers of Helpers (moved out of _/Helpers.cs,
-	// whose rest does not compile yet; the validator writes attribute blobs with them).
+	// The parts of Helpers the compiled files call (moved out of _/Helpers.cs, whose rest does not
+	// compile yet): the kind codes, the name hash and upper-casing of resolved names, and the
+	// custom-attribute blob writers the validator uses.
 	public sealed partial class Helpers
 	{
 		public const int UnknownKind = -1;
@@ -29,6 +30,38 @@ namespace ڄ
 		public const int SerializedBlobKind = 202;
 		public const int ArrayKind = 203;
 		public const int SerializedSentinelKind = 204;
+
+		public static int GetStringHash(string value) { return value.GetHashCode(); }
+
+		/// <summary>
+		/// Upper-cases ASCII in place. The scan runs from the end. The first character above 127,
+		/// other than 160 (no-break space), abandons the fast path and upper-cases the whole
+		/// original string with the invariant culture. Pure ASCII input never touches culture data.
+		/// </summary>
+		public static string ToUpperFast(string value)
+		{
+			if (value == null) return null;
+			char[] chars = value.ToCharArray(0, value.Length);
+			bool nonAscii = false;
+			for (int i = chars.Length - 1; i >= 0; i--)
+			{
+				if (chars[i] >= 'a' && chars[i] <= 'z')
+				{
+					chars[i] = (char)(chars[i] - 32);
+				}
+				else if (chars[i] > 127 && chars[i] != 160)
+				{
+					nonAscii = true;
+					break;
+				}
+			}
+			if (nonAscii)
+			{
+				return value.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+			}
+			else
+				return new string(chars);
+		}
 
 		/// <summary>
 		/// Both constants must be assignable. They are equal only if both are constant handles with

@@ -524,7 +524,6 @@ namespace ڄ
 
 		#region Strings
 
-		public static int GetStringHash(string value) { return value.GetHashCode(); }
 
 		/// <summary>
 		/// Takes one to four dot-separated parts. More than four parts throws before the try block,
@@ -1156,36 +1155,6 @@ namespace ڄ
 			relation = relation & ~(ᄔ.Ꮉ);
 
 			return relation;
-		}
-
-		/// <summary>
-		/// Upper-cases ASCII in place. The scan runs from the end. The first character above 127,
-		/// other than 160 (no-break space), abandons the fast path and upper-cases the whole
-		/// original string with the invariant culture. Pure ASCII input never touches culture data.
-		/// </summary>
-		public static string ToUpperFast(string value)
-		{
-			if (value == null) return null;
-			char[] chars = value.ToCharArray(0, value.Length);
-			bool nonAscii = false;
-			for (int i = chars.Length - 1; i >= 0; i--)
-			{
-				if (chars[i] >= 'a' && chars[i] <= 'z')
-				{
-					chars[i] = (char)(chars[i] - 32);
-				}
-				else if (chars[i] > 127 && chars[i] != 160)
-				{
-					nonAscii = true;
-					break;
-				}
-			}
-			if (nonAscii)
-			{
-				return value.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-			}
-			else
-				return new string(chars);
 		}
 
 		public static string ToLowerFast(string value)

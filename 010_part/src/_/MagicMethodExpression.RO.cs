@@ -429,7 +429,7 @@ namespace ᅂ
             int id;
             // The hash is compared first as a cheap filter; each branch below also compares the
             // full name, so two names that share a hash never select the wrong intrinsic.
-            id = ڄ.TypeHelper.GetStringHash(name);
+            id = ڄ.Helpers.GetStringHash(name);
             // Generic arguments and parameters are resolved before any name is checked, so a
             // failure here returns Failed even for names that turn out not to be intrinsics.
             if (!CallBinder.ResolveGenericArguments(project, context, genericArguments))
