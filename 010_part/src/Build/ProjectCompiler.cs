@@ -1110,7 +1110,7 @@ namespace Build {
         project.AssertMethodName = config.DebugMethodName;
       // The emitter must be hooked to Finished before Compile runs, or it misses the completion
       // callback.
-      project.Finished += new ProgressHandler(emitter.OnCompileFinished);
+      project.Finished += new FinishedHandler(emitter.OnCompileFinished);
       if (!project.Compile())
         return false;
       ExecutionGuard.ThrowIfLocked();
