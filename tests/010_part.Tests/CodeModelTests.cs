@@ -163,3 +163,21 @@ public class AttributeBlobTests
         Assert.Equal(new byte[] { 5, 0x81, 0x2C, 0xC0, 0x01, 0x11, 0x70 }, stream.ToArray());
     }
 }
+
+public class CompileReferenceTests
+{
+    [Fact]
+    public void AReferenceTakesNameTokenAndVersionFromTheAssemblyName()
+    {
+        var name = new System.Reflection.AssemblyName("Shop.Core, Version=1.2.3.4, Culture=neutral, PublicKeyToken=b77a5c561934e089");
+        var reference = new Compilation.AssemblyReference { ReferenceName = "core" };
+        reference.LoadAssemblyName(name);
+        Assert.Equal("Shop.Core", reference.Name);
+        Assert.Equal(new ushort[] { 1, 2, 3, 4 }, reference.Version);
+        Assert.Equal(name.GetPublicKeyToken(), reference.PublicKeyToken);
+
+        reference.Version = null;
+        Assert.Null(reference.Version);
+        Assert.Throws<System.Exception>(() => reference.Version = new ushort[0]);
+    }
+}
