@@ -296,6 +296,15 @@ public enum OpCode : int {
   Value287 = 287,
   InvalidAttributeArgument = 288,
   ConstantOutOfRange = 289,
+  AsyncNotAvailable = 290,
+  InvariantsNotChecked = 291,
+  IntegerDivision = 292,
+  KeyFileNotReadable = 293,
+  SigningFailed = 294,
+  SignWithKeyFileFailed = 295,
+  SignWithKeyContainerFailed = 296,
+  PublicKeyFromFileFailed = 297,
+  PublicKeyFromContainerFailed = 298,
 }
 
 /// <summary>

@@ -13,6 +13,8 @@ namespace ڄ
         CharCode, IntegerLiteral, Ordinal, MethodAddress, AddressOf, Dereference, Wrapped,
         ArrayIndex, Conditional, FieldAccess, MemberAccess, Unary, Binary, Call, Range,
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
+        Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
+        EventAccess, Indexer,
     }
 
     public enum CallKind
@@ -22,6 +24,8 @@ namespace ڄ
         Static,
         Constructor,
         DelegateConstruction,
+        Direct,
+        Lifted,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -30,6 +34,12 @@ namespace ڄ
         public int Line;
         public int Column;
         public string File;
+
+        /// <summary>The same as Assign, as the element files call it.</summary>
+        public void CopyFrom(SourcePosition other)
+        {
+            Assign(other);
+        }
 
         public void Assign(SourcePosition other)
         {
@@ -43,12 +53,18 @@ namespace ڄ
     /// <summary>
     /// An expression of the compiler's model (callers also name it ᄿ).
     /// </summary>
-    public abstract class ExpressionNode
+    public abstract class ExpressionNode : SourceLocation
     {
         private readonly SourcePosition position = new SourcePosition();
 
         public abstract ValueKind ValueKind { get; }
         public SourcePosition Position { get { return position; } }
+
+        /// <summary>The node's place in the source as the element files read it (the same as Position).</summary>
+        public SourcePosition Span { get { return position; } }
+
+        /// <summary>Set on a node that may stand on the left of an assignment (beyond locals, parameters and fields).</summary>
+        public bool IsAssignable { get; set; }
     }
 
     /// <summary>An expression whose type is stored on the node.</summary>
@@ -65,7 +81,17 @@ namespace ڄ
 
     public class CallNode : ExpressionRef
     {
-        private readonly ArgumentList arguments = new ArgumentList();
+        private readonly ArgumentList arguments;
+
+        public CallNode() : this(new ArgumentList())
+        {
+        }
+
+        /// <summary>A call that takes over the given operand list as its arguments.</summary>
+        public CallNode(ArgumentList arguments)
+        {
+            this.arguments = arguments;
+        }
 
         public override ValueKind ValueKind { get { return ValueKind.Call; } }
         public ArgumentList Arguments { get { return arguments; } }
@@ -74,6 +100,15 @@ namespace ڄ
         public CallKind Kind { get; set; }
         public TypeReference ResolvedType { get; set; }
         public TypeReference InstantiatedType { get; set; }
+
+        /// <summary>The instance the method is called on, as the validator names it (the same as Self).</summary>
+        public ExpressionNode Instance { get { return Self; } set { Self = value; } }
+
+        /// <summary>The type whose method is called (a base of the operand type that declares it).</summary>
+        public TypeReference OwnerType { get; set; }
+
+        /// <summary>The expression the call was bound from (an operator node or the invoked value).</summary>
+        public ExpressionNode Expression { get; set; }
     }
 
     /// <summary>A method named on a target (Target.MethodName), as in a delegate creation.</summary>
@@ -174,7 +209,31 @@ namespace ڄ
     public class ExpressionWrapper : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
-        public TypedNode Target { get; set; }
+        public WrappedVariable Target { get; set; }
+
+        /// <summary>The wrapped variable as the validator and the parsers read it (the same as Target).</summary>
+        public WrappedVariable Value { get { return Target; } set { Target = value; } }
+        public WrappedVariable Inner { get { return Target; } set { Target = value; } }
+    }
+
+    /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>
+    public enum MethodKind
+    {
+        Synchronous,
+        Deferred,
+        Async,
+    }
+
+    /// <summary>
+    /// The variable an ExpressionWrapper stands for: its type, its initial value, whether it may be
+    /// assigned and how its value is produced.
+    /// </summary>
+    public class WrappedVariable
+    {
+        public TypeReference Type { get; set; }
+        public ExpressionNode Value { get; set; }
+        public bool IsReadOnly { get; set; }
+        public MethodKind MethodKind { get; set; }
     }
 
     /// <summary>a[i, j].</summary>
@@ -200,6 +259,22 @@ namespace ڄ
     public class FieldSymbol : MemberDefinition
     {
         public TypeReference FieldType { get; set; }
+
+        /// <summary>A readonly field: assignable only in its own type's constructors.</summary>
+        public bool IsInitOnly { get; set; }
+
+        /// <summary>Set once the field has been written through an assignment.</summary>
+        public bool Final { get; set; }
+        public MemberVisibility Visibility { get; set; }
+    }
+
+    /// <summary>The declared visibility of a field.</summary>
+    public enum MemberVisibility
+    {
+        Private,
+        Protected,
+        Assembly,
+        Public,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
@@ -215,6 +290,9 @@ namespace ڄ
         public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
         public ExpressionNode Instance { get; set; }
         public FieldSymbol Member { get; set; }
+
+        /// <summary>The field as the validator reads it (the same as Member).</summary>
+        public FieldSymbol Field { get { return Member; } set { Member = value; } }
     }
 
     public class UnaryNode : TypedNode
@@ -225,7 +303,20 @@ namespace ڄ
 
     public class BinaryNode : TypedNode
     {
+        public BinaryNode()
+        {
+        }
+
+        public BinaryNode(ExpressionNode left, ExpressionNode right, TypeReference type, OperatorKind op)
+        {
+            Left = left;
+            Right = right;
+            Type = type;
+            Operator = op;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Binary; } }
+        public OperatorKind Operator { get; set; }
         public ExpressionNode Left { get; set; }
         public ExpressionNode Right { get; set; }
     }
@@ -241,6 +332,11 @@ namespace ڄ
     /// <summary>The value of parameter Index of the current member.</summary>
     public class ArgumentLoad : ExpressionNode
     {
+        public ArgumentLoad()
+        {
+            IsAssignable = true;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Argument; } }
         public int Index { get; set; }
     }
@@ -248,6 +344,11 @@ namespace ڄ
     /// <summary>The value of local LocalIndex of the current member.</summary>
     public class ConstantHandle : ExpressionNode
     {
+        public ConstantHandle()
+        {
+            IsAssignable = true;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Local; } }
         public int LocalIndex { get; set; }
     }
@@ -282,60 +383,19 @@ namespace ڄ
         public override ValueKind ValueKind { get { return ValueKind.TypeName; } }
     }
 
-    /// <summary>A constant: its value carries its kind code and declared type.</summary>
-    public class ConstantExpression : ExpressionNode
-    {
-        public ConstantExpression(ConstantValue value)
-        {
-            Value = value;
-        }
-
-        public override ValueKind ValueKind { get { return ValueKind.Constant; } }
-        public ConstantValue Value { get; set; }
-    }
-
-    /// <summary>The parameters and result type of an anonymous method.</summary>
-    public class ParameterList
-    {
-        private readonly List<ParameterSymbol> items = new List<ParameterSymbol>();
-
-        public int Count { get { return items.Count; } }
-        public ParameterSymbol this[int index] { get { return items[index]; } }
-        public void Add(ParameterSymbol parameter) { items.Add(parameter); }
-
-        /// <summary>The declared or inferred result type; null for a procedure.</summary>
-        public TypeReference ResultType { get; set; }
-    }
-
-    /// <summary>
-    /// An anonymous method or lambda; DeclaringSymbol is the delegate type it was bound to.
-    /// </summary>
-    public class TypeSymbol : ExpressionNode
-    {
-        private readonly ParameterList memberList = new ParameterList();
-
-        public override ValueKind ValueKind { get { return ValueKind.AnonymousMethod; } }
-        public ParameterList MemberList { get { return memberList; } }
-        public TypeReference DeclaringSymbol { get; set; }
-
-        /// <summary>True when the parameter list was left out, so any delegate arity fits.</summary>
-        public bool IsAbstract { get; set; }
-        public ExpressionNode Body { get; set; }
-    }
-
     /// <summary>
     /// A use of a parameter of an anonymous method (Owner) inside its body; index -1 is its result.
     /// </summary>
     public class ConstantNode : ExpressionNode
     {
-        public ConstantNode(TypeSymbol owner, int parameterIndex)
+        public ConstantNode(CodeModel.TypeSymbol owner, int parameterIndex)
         {
             Owner = owner;
             ParameterIndex = parameterIndex;
         }
 
         public override ValueKind ValueKind { get { return ValueKind.ParameterReference; } }
-        public TypeSymbol Owner { get; private set; }
+        public CodeModel.TypeSymbol Owner { get; private set; }
         public int ParameterIndex { get; private set; }
     }
 }

@@ -11,12 +11,16 @@ namespace ڄ
         Conversion,
     }
 
-    public enum ArgumentPassing
+    /// <summary>How a parameter is passed, or how an argument is given at a call.</summary>
+    public enum ParameterMode
     {
         Positional,
         Named,
         Var,
         Out,
+        Default,
+        In,
+        Value,
     }
 
     /// <summary>
@@ -37,6 +41,33 @@ namespace ڄ
         TypeReference GetParameterType(int index);
         TypeReference GetLocalType(int index);
         TypeReference GetResultType();
+
+        /// <summary>The member's qualified name, for messages.</summary>
+        string ContextName { get; }
+        bool IsExternal { get; }
+        ClassSymbol Scope { get; }
+        bool IsGenericContext { get; }
+        TypeReference GetGenericArgument(int index);
+    }
+
+    /// <summary>The declaration a forward-declared type stands for until it is resolved.</summary>
+    public interface IStatementElement
+    {
+    }
+
+    /// <summary>A node of the source model.</summary>
+    public interface ICodeNode
+    {
+    }
+
+    /// <summary>A named element of the source model.</summary>
+    public interface INamedElement
+    {
+    }
+
+    /// <summary>An attribute as a named element resolves it.</summary>
+    public interface IAttributeData
+    {
     }
 
     /// <summary>A member of a type (method, field, property, event).</summary>
@@ -64,6 +95,12 @@ namespace ڄ
         }
 
         public TypeReference GetAttributeType() { return attributeType; }
+
+        /// <summary>The attribute's type as the symbols read it (the same as GetAttributeType()).</summary>
+        public TypeReference Type { get { return attributeType; } }
+
+        /// <summary>The symbol the attribute stands for when its type is not resolved yet.</summary>
+        public CodeModel.TypeSymbol Symbol { get; set; }
         public int ArgumentCount { get { return arguments.Count; } }
         public ExpressionNode GetArgument(int index) { return arguments[index]; }
         public void AddArgument(ExpressionNode argument) { arguments.Add(argument); }
@@ -75,13 +112,20 @@ namespace ڄ
         private readonly List<CustomAttribute> items = new List<CustomAttribute>();
 
         public int Count { get { return items.Count; } }
+
+        /// <summary>The count as the parameter lists read it.</summary>
+        public int Length { get { return items.Count; } }
         public CustomAttribute this[int index] { get { return items[index]; } }
         public void Add(CustomAttribute attribute) { items.Add(attribute); }
         public void RemoveAt(int index) { items.RemoveAt(index); }
         public void Clear() { items.Clear(); }
     }
 
-    public class ParameterSymbol
+    /// <summary>
+    /// A parameter of a method; a parameter declared in source is a CodeModel.SymbolDefinition,
+    /// whose Tag marks one that may be left out of a call even without a default value.
+    /// </summary>
+    public class ParameterSymbol : IParameterInfo
     {
         public ParameterSymbol(string name, TypeReference type)
         {
@@ -89,26 +133,30 @@ namespace ڄ
             Type = type;
         }
 
-        public string Name { get; set; }
-        public TypeReference Type { get; set; }
-        public bool IsParams { get; set; }
-        public ArgumentPassing Modifier { get; set; }
-
-        /// <summary>The default value; null when the parameter is required.</summary>
-        public ExpressionNode DefaultValue { get; set; }
-    }
-
-    /// <summary>
-    /// A parameter declared in source; Tag marks one that may be left out of a call even without
-    /// a default value.
-    /// </summary>
-    public class SymbolDefinition : ParameterSymbol
-    {
-        public SymbolDefinition(string name, TypeReference type) : base(name, type)
+        protected ParameterSymbol()
         {
         }
 
-        public object Tag { get; set; }
+        public string Name { get; set; }
+        public virtual TypeReference Type { get; set; }
+
+        /// <summary>The declared type as the validator reads it (the same as Type).</summary>
+        public TypeReference ParentScope { get { return Type; } }
+        public bool IsParams { get; set; }
+
+        /// <summary>A parameter or local that may not be assigned (a const parameter, a captured read-only copy).</summary>
+        public bool IsReadOnly { get; set; }
+        public ParameterMode Modifier { get; set; }
+
+        /// <summary>The passing mode as the parameter lists set it (the same value as Modifier).</summary>
+        public ParameterMode Mode { get { return Modifier; } set { Modifier = value; } }
+        public int Flags { get; set; }
+
+        /// <summary>The declared type, as a parameter list's entries are read.</summary>
+        public TypeReference Declaration { get { return Type; } }
+
+        /// <summary>The default value; null when the parameter is required.</summary>
+        public virtual ExpressionNode DefaultValue { get; set; }
     }
 
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
@@ -144,8 +192,11 @@ namespace ڄ
         /// <summary>Set on a conversion operator: what it converts from and to.</summary>
         public ConversionOperator Conversion { get; set; }
 
-        public int ParameterCount { get { return parameters.Count; } }
-        public ParameterSymbol GetParameter(int index) { return parameters[index]; }
+        /// <summary>The result as the validator reads it (the same as Result).</summary>
+        public ParameterSymbol ReturnValue { get { return Result; } }
+
+        public virtual int ParameterCount { get { return parameters.Count; } }
+        public virtual ParameterSymbol GetParameter(int index) { return parameters[index]; }
         public void AddParameter(ParameterSymbol parameter) { parameters.Add(parameter); }
 
         /// <summary>Number of trailing parameters that have a default value.</summary>
@@ -154,7 +205,7 @@ namespace ڄ
             get
             {
                 int count = 0;
-                for (int i = parameters.Count - 1; i >= 0 && parameters[i].DefaultValue != null; i--) count++;
+                for (int i = ParameterCount - 1; i >= 0 && GetParameter(i).DefaultValue != null; i--) count++;
                 return count;
             }
         }
@@ -170,8 +221,8 @@ namespace ڄ
         public bool HasSameSignature(MethodSymbol other)
         {
             if (other.ParameterCount != ParameterCount || other.GenericParameterCount != GenericParameterCount) return false;
-            for (int i = 0; i < parameters.Count; i++)
-                if (!OverloadResolver.Compare(parameters[i].Type, other.GetParameter(i).Type, true)) return false;
+            for (int i = 0; i < ParameterCount; i++)
+                if (!OverloadResolver.Compare(GetParameter(i).Type, other.GetParameter(i).Type, true)) return false;
             return true;
         }
     }
@@ -198,7 +249,7 @@ namespace ڄ
     /// <summary>One argument of a call: its expression, name and passing mode.</summary>
     public class ArgumentSlot
     {
-        public ArgumentSlot(ExpressionNode expression, string name, ArgumentPassing passing)
+        public ArgumentSlot(ExpressionNode expression, string name, ParameterMode passing)
         {
             Expression = expression;
             Name = name;
@@ -207,7 +258,16 @@ namespace ڄ
 
         public ExpressionNode Expression { get; set; }
         public string Name { get; set; }
-        public ArgumentPassing Passing { get; set; }
+        public ParameterMode Passing { get; set; }
+
+        /// <summary>The argument's expression as the validator reads and replaces it (the same as Expression).</summary>
+        public ExpressionNode Value { get { return Expression; } set { Expression = value; } }
+
+        /// <summary>The passing mode taken over from the bound parameter (the same as Passing).</summary>
+        public ParameterMode Mode { get { return Passing; } set { Passing = value; } }
+
+        /// <summary>The bound parameter's type, instantiated for the call.</summary>
+        public TypeReference Type { get; set; }
     }
 
     /// <summary>
@@ -223,10 +283,43 @@ namespace ڄ
         public List<TypeReference> GenericArguments { get; set; }
         public int[] ParameterIndices { get; set; }
 
-        public void Add(ExpressionNode expression, string name, ArgumentPassing passing)
+        /// <summary>The generic arguments as the validator reads them (the same list as GenericArguments).</summary>
+        public List<TypeReference> Types { get { return GenericArguments; } set { GenericArguments = value; } }
+
+        /// <summary>The parameter each argument is bound to, as the validator reads it (the same as ParameterIndices).</summary>
+        public int[] Order { get { return ParameterIndices; } set { ParameterIndices = value; } }
+
+        public void Add(ExpressionNode expression, string name, ParameterMode passing)
         {
             items.Add(new ArgumentSlot(expression, name, passing));
         }
+
+        /// <summary>Appends a positional slot with no expression yet and returns it for the caller to fill.</summary>
+        public ArgumentSlot Add()
+        {
+            ArgumentSlot slot = new ArgumentSlot(null, null, ParameterMode.Positional);
+            items.Add(slot);
+            return slot;
+        }
+
+        public void Clear()
+        {
+            items.Clear();
+        }
+    }
+
+    /// <summary>How an expression is being resolved.</summary>
+    [System.Flags]
+    public enum ModifierFlags
+    {
+        None = 0,
+        Statement = 1,
+        CaseLabel = 2,
+        InContract = 4,
+        NoColonAccess = 8,
+        InMetaClassLookup = 16,
+        SkipImplicitConversions = 32,
+        LiftedNullable = 64,
     }
 
     /// <summary>Finds types by their upper-case full name while attributes are read.</summary>
@@ -252,6 +345,9 @@ namespace ڄ
         public OverloadResolver Resolver { get; private set; }
         public TypeReference CurrentType { get; private set; }
         public DisplayContext ContextReference { get; private set; }
+
+        /// <summary>What the expression being resolved is (a statement, a case label, ...) and what it may skip.</summary>
+        public ModifierFlags Flags { get; set; }
 
         /// <summary>The file (session or data) this scope belongs to; null for a scope of no file.</summary>
         public virtual object aFile { get { return Parent == null ? null : Parent.aFile; } }

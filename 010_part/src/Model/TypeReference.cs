@@ -20,6 +20,9 @@ namespace ڄ
         Composite,
         TypeLink,
         GenericArity,
+
+        /// <summary>A forward-declared type not resolved yet.</summary>
+        Reference,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -62,6 +65,26 @@ namespace ڄ
         Field,
         Property,
         Event,
+        Parameter,
+        ParameterList,
+        List,
+        None,
+        Public,
+    }
+
+    /// <summary>The access a member is declared with, or that a lookup asks for.</summary>
+    public enum AccessLevel
+    {
+        None,
+        Default,
+        Private,
+        Protected,
+        AssemblyAndProtected,
+        Assembly,
+        AssemblyOrProtected,
+        Public,
+        Any,
+        All,
     }
 
     /// <summary>
@@ -170,6 +193,12 @@ namespace ڄ
         public void AddInterface(TypeReference type) { interfaces.Add(type); }
 
         public virtual TypeReference SelfType { get { return this; } }
+
+        /// <summary>The type's descriptive data as the symbols read it (type.Info.CanonicalType).</summary>
+        public TypeReference Info { get { return this; } }
+
+        /// <summary>The type that stands for this one: a generic instance's definition, else the type itself.</summary>
+        public TypeReference CanonicalType { get { return GenInstType ?? this; } }
         public virtual TypeReference SubType { get { return null; } }
         public virtual bool IsValueType { get { return false; } }
         public virtual bool IsInterface { get { return false; } }
@@ -272,6 +301,28 @@ namespace ڄ
                 }
             }
         }
+
+        /// <summary>
+        /// Whether the type or a parent has an instance method called name (upper-case). The model
+        /// keeps no access level on methods, so every method counts for any access asked for.
+        /// </summary>
+        public bool HasMethod(AccessLevel access, string name)
+        {
+            MethodList list = new MethodList();
+            GetMethods(TypeFindMethodsMask.Instances, name, list);
+            return list.Count != 0;
+        }
+
+        /// <summary>Whether the type or a parent has a static method called name (upper-case).</summary>
+        public bool HasStaticMethod(AccessLevel access, string name)
+        {
+            MethodList list = new MethodList();
+            GetMethods(TypeFindMethodsMask.Statics, name, list);
+            return list.Count != 0;
+        }
+
+        /// <summary>The assembly the type comes from, as written after a type name in attribute blobs.</summary>
+        public string FullModule { get; set; }
 
         public void GetStaticMethods(TypeFindMethodsMask mask, string name, MethodList list)
         {

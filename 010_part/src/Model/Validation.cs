@@ -12,6 +12,9 @@ namespace ڄ
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
 
+    /// <summary>Raised when a validator has finished a compile (sender is the validator).</summary>
+    public delegate void FinishedHandler(object sender);
+
     /// <summary>What the validator checks beyond the language rules.</summary>
     [System.Flags]
     public enum ValidationOptions
@@ -30,11 +33,30 @@ namespace ڄ
     /// </summary>
     public abstract class TypeResolver
     {
+        /// <summary>Finds a type by its upper-case full name; null when there is none.</summary>
+        public abstract TypeReference ResolveType(string name);
     }
 
     /// <summary>A method declared in source, with its body, parameters and locals.</summary>
     public class MethodDefinition : MethodSymbol, DisplayContext
     {
+        private readonly ItemList parameterList = new ItemList(null);
+        private readonly ItemList locals = new ItemList(null);
+
+        /// <summary>The method's local variables (captured copies of outer variables among them).</summary>
+        public ItemList Locals { get { return locals; } }
+
+        /// <summary>The parameters declared in source, with the result type as the list's ResultType.</summary>
+        public ItemList Parameters { get { return parameterList; } }
+        public override int ParameterCount { get { return parameterList.Count; } }
+        public override ParameterSymbol GetParameter(int index) { return parameterList[index]; }
+
+        /// <summary>The method kind as the validator reads it (the same as MethodKind).</summary>
+        public MethodKind2 Kind { get { return MethodKind; } set { MethodKind = value; } }
+
+        /// <summary>The method this one is nested in (an anonymous method's enclosing method); null at top level.</summary>
+        public MethodDefinition Parent { get; set; }
+
         public TypeReference SelfType { get { return DeclaringType; } }
 
         public TypeReference GetParameterType(int index)
@@ -44,31 +66,66 @@ namespace ڄ
 
         public TypeReference GetLocalType(int index)
         {
-            return null;
+            return locals[index].Type;
         }
 
         public TypeReference GetResultType()
         {
-            return Result == null ? null : Result.Type;
+            return Result == null ? parameterList.ResultType : Result.Type;
         }
+
+        public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
+        public bool IsExternal { get { return false; } }
+        public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } }
+        public bool IsGenericContext { get { return GenericParameterCount > 0; } }
+
+        public TypeReference GetGenericArgument(int index)
+        {
+            return GetGenericParameter(index);
+        }
+
+        /// <summary>The property or event this method is an accessor of; null for a plain method.</summary>
+        public IMemberRef OwnerMember { get; set; }
     }
 
     /// <summary>The signature of an attribute's constructor: its parameters with their default values.</summary>
     public class MethodSignature
     {
+        private readonly ItemList parameters = new ItemList(null);
+
+        /// <summary>The constructor's parameters; each one's Value is its default.</summary>
+        public ItemList Parameters { get { return parameters; } }
+        public int ParameterCount { get { return parameters.Count; } }
+        public CodeModel.SymbolDefinition GetParameter(int index) { return parameters[index]; }
     }
 
     /// <summary>One named argument of an attribute (a field or a property set by name).</summary>
     public class NamedArgument
     {
+        /// <summary>True for a field set by name, false for a property.</summary>
+        public bool IsField { get; set; }
+
+        /// <summary>The member's name as written.</summary>
+        public string RawName { get; set; }
+        public ExpressionNode Value { get; set; }
     }
 
     public class NamedArgumentList
     {
+        private readonly System.Collections.Generic.List<NamedArgument> items = new System.Collections.Generic.List<NamedArgument>();
+
+        public int Count { get { return items.Count; } }
+        public NamedArgument this[int index] { get { return items[index]; } }
+        public void Add(NamedArgument argument) { items.Add(argument); }
     }
 
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
     public class AspectDeclaration : SourceLocation
     {
+        private readonly NamedArgumentList arguments = new NamedArgumentList();
+
+        /// <summary>The attribute constructor the aspect is applied with.</summary>
+        public MethodSymbol Constructor { get; set; }
+        public NamedArgumentList Arguments { get { return arguments; } }
     }
 }
