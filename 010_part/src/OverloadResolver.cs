@@ -160,6 +160,71 @@ public class OverloadResolver
 	public TypeReference ConstraintMarkerType { get { return constraintMarkerType; } set { constraintMarkerType = value; } }
 	public TypeReference ConstraintBaseType { get { return constraintBaseType; } set { constraintBaseType = value; } }
 
+	// The same built-in types under the names the code model's provider (a subclass) gives them;
+	// each one is the property CompilerProject.InitializeSystemTypes fills with the same system type
+	// (FByteTypeDef and Int32Type both hold SYSTEM.BYTE).
+	public TypeReference FByteTypeDef { get { return Int32Type; } set { Int32Type = value; } }
+	public TypeReference FBooleanTypeDef { get { return CharType; } set { CharType = value; } }
+	public TypeReference FCharTypeDef { get { return CommonIntegerType; } set { CommonIntegerType = value; } }
+	public TypeReference FStringTypeDef { get { return CommonNumericType; } set { CommonNumericType = value; } }
+	public TypeReference FSByteTypeDef { get { return Int16Type; } set { Int16Type = value; } }
+	public TypeReference FInt16TypeDef { get { return Int64Type; } set { Int64Type = value; } }
+	public TypeReference FUInt16TypeDef { get { return UInt16Type; } set { UInt16Type = value; } }
+	public TypeReference FInt32TypeDef { get { return Int32ValueType; } set { Int32ValueType = value; } }
+	public TypeReference FUInt32TypeDef { get { return UInt32Type; } set { UInt32Type = value; } }
+	public TypeReference FInt64TypeDef { get { return UInt64Type; } set { UInt64Type = value; } }
+	public TypeReference FUInt64TypeDef { get { return SingleType; } set { SingleType = value; } }
+	public TypeReference FSingleTypeDef { get { return ObjectBaseType; } set { ObjectBaseType = value; } }
+	public TypeReference FDoubleTypeDef { get { return DoubleType; } set { DoubleType = value; } }
+	public TypeReference FIntPtrTypeDef { get { return IntPtrType; } set { IntPtrType = value; } }
+	public TypeReference FUIntPtrTypeDef { get { return UIntPtrType; } set { UIntPtrType = value; } }
+	public TypeReference FObjectTypeDef { get { return UnknownType; } set { UnknownType = value; } }
+	public TypeReference FNullableTypeDef { get { return NullableTypeMarker; } set { NullableTypeMarker = value; } }
+	public TypeReference FActivatorTypeDef { get { return DecimalType; } set { DecimalType = value; } }
+	public TypeReference FTArrayTypeDef { get { return AnonymousObjectType; } set { AnonymousObjectType = value; } }
+	public TypeReference FFlagsAttributeTypeDef { get { return TupleBaseType; } set { TupleBaseType = value; } }
+	public TypeReference FDefaultMemberTypeDef { get { return EnumBaseType; } set { EnumBaseType = value; } }
+	public TypeReference FObsoleteTypeDef { get { return ArrayBaseType; } set { ArrayBaseType = value; } }
+	public TypeReference FConditionalTypeDef { get { return DelegateBaseType; } set { DelegateBaseType = value; } }
+	public TypeReference FAttributeTypeDef { get { return ExceptionBaseType; } set { ExceptionBaseType = value; } }
+	public TypeReference FSecurityAttributeTypeDef { get { return AttributeBaseType; } set { AttributeBaseType = value; } }
+	public TypeReference FDebuggableAttributeTypeDef { get { return RecordBaseType; } set { RecordBaseType = value; } }
+	public TypeReference FSecurityActionTypeDef { get { return ValueTypeBaseType; } set { ValueTypeBaseType = value; } }
+	public TypeReference FAttributeUsageAttributeTypeDef { get { return DynamicTypeMarker; } set { DynamicTypeMarker = value; } }
+	public TypeReference FValueTypeDef { get { return StringType; } set { StringType = value; } }
+	public TypeReference FTypeTypeDef { get { return BooleanType; } set { BooleanType = value; } }
+	public TypeReference FVoidType { get { return VoidType; } set { VoidType = value; } }
+	public TypeReference FIEnumerableTypeDef { get { return FutureBaseType; } set { FutureBaseType = value; } }
+	public TypeReference FIEnumerableOfTypeDef { get { return SequenceType; } set { SequenceType = value; } }
+	public TypeReference FIListOfTypeDef { get { return ComparableType; } set { ComparableType = value; } }
+	public TypeReference FICollectionOfTypeDef { get { return TaskBaseType; } set { TaskBaseType = value; } }
+	public TypeReference FIEnumeratorTypeDef { get { return EnumerableType; } set { EnumerableType = value; } }
+	public TypeReference FIEnumeratorOfTypeDef { get { return QueryableSequenceType; } set { QueryableSequenceType = value; } }
+	public TypeReference FNotImplementedException { get { return ParallelSequenceType; } set { ParallelSequenceType = value; } }
+	public TypeReference FExceptionTypeDef { get { return LazyBaseType; } set { LazyBaseType = value; } }
+	public TypeReference FIDisposableTypeDef { get { return NullableBaseType; } set { NullableBaseType = value; } }
+	public TypeReference FExtensionAttributeDef { get { return DisposableType; } set { DisposableType = value; } }
+	public TypeReference FCompilerGeneratedAttributeDef { get { return EnumeratorType; } set { EnumeratorType = value; } }
+	public TypeReference FStringBuilderTypeDef { get { return ActionType; } set { ActionType = value; } }
+	public TypeReference FMethodInfoTypeDef { get { return FuncType; } set { FuncType = value; } }
+	public TypeReference FExpressionTypeDef { get { return StringBuilderType; } set { StringBuilderType = value; } }
+	public TypeReference FExpressionOfTypeDef { get { return KeyValuePairType; } set { KeyValuePairType = value; } }
+	public TypeReference FParameterExpressionTypeDef { get { return ReferenceBaseType; } set { ReferenceBaseType = value; } }
+	public TypeReference FFieldInfoTypeDef { get { return PointerBaseType; } set { PointerBaseType = value; } }
+	public TypeReference FConstructorInfoTypeDef { get { return ConvertibleType; } set { ConvertibleType = value; } }
+	public TypeReference FParamArrayAttributeTypeDef { get { return AttributeMarkerType; } set { AttributeMarkerType = value; } }
+	public TypeReference FMarshalByRefObjTypeDef { get { return CustomAttributeType; } set { CustomAttributeType = value; } }
+	public TypeReference FMulticastDelegateTypeDef { get { return ConditionalAttributeType; } set { ConditionalAttributeType = value; } }
+	public TypeReference FDelegateTypeDef { get { return FlagsAttributeType; } set { FlagsAttributeType = value; } }
+	public TypeReference FFuncGenDelegateTypeDef { get { return TypeOfMarkerType; } set { TypeOfMarkerType = value; } }
+	public TypeReference FActionDelegateTypeDef { get { return ExtensionAttributeType; } set { ExtensionAttributeType = value; } }
+	public TypeReference IParallelEnumerable { get { return ParallelEnumerableType; } set { ParallelEnumerableType = value; } }
+	public TypeReference IQueryable { get { return QueryableEnumerableType; } set { QueryableEnumerableType = value; } }
+	public TypeReference FLinqQueryableClass { get { return FutureValueType; } set { FutureValueType = value; } }
+	public TypeReference FLinqEnumerableClass { get { return ArrayValueType; } set { ArrayValueType = value; } }
+	public TypeReference FLinqParallelEnumerableClass { get { return DelegateValueType; } set { DelegateValueType = value; } }
+	public TypeReference FBaseAspectType { get { return ArrayOfTypeType; } set { ArrayOfTypeType = value; } }
+
 	#endregion
 
 	public static bool Compare(TypeReference left, TypeReference right, bool CouldBeConstraint)

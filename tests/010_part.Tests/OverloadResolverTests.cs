@@ -12,6 +12,23 @@ sealed class NamedType : TypeReference
     }
 }
 
+/// <summary>A resolver whose parameter check is the type comparison (CompilerProject's override is not in yet).</summary>
+sealed class ComparingResolver : OverloadResolver
+{
+    protected override bool IsCompatibleParameter(ResolutionContext Context, TypeReference OwnerType, IList<TypeReference> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, TypeReference paramType)
+    {
+        return Compare(GetArgumentType(null, Arg.Expression), paramType, false, GenericArgs, false);
+    }
+
+    public MethodSymbol Pick(ArgumentList args, params MethodSymbol[] candidates)
+    {
+        MethodList procs = new MethodList();
+        foreach (MethodSymbol m in candidates) procs.Add(m);
+        FindBestMatch(null, null, new ResolutionContext(null, this, null, null), null, procs, args);
+        return procs.Count == 1 ? procs.GetItem(0) : null;
+    }
+}
+
 public class OverloadResolverTests
 {
     private readonly OverloadResolver resolver = new OverloadResolver();
@@ -63,5 +80,31 @@ public class OverloadResolverTests
         ConstantValue more = new ConstantValue(b) { ReplaceOnAssign = true };
         more.AsByte = 100;
         Assert.Throws<OverflowException>(() => big.Add(more, null));
+    }
+
+    [Fact]
+    public void FindBestMatchPicksTheFittingOverloadAndInfersGenericsOnEveryCall()
+    {
+        ComparingResolver r = new ComparingResolver();
+        TypeReference int32 = new NamedType(r, "System.Int32"), str = new NamedType(r, "System.String");
+        MethodSymbol ofInt = new MethodSymbol { Name = "F" }, ofString = new MethodSymbol { Name = "F" }, id = new MethodSymbol { Name = "Id" };
+        ofInt.AddParameter(new ParameterSymbol("a", int32));
+        ofString.AddParameter(new ParameterSymbol("a", str));
+        GenericParameterSymbol t = new GenericParameterSymbol(null, r, null, id, 0);
+        id.AddGenericParameter(t);
+        id.AddParameter(new ParameterSymbol("x", t));
+        for (int call = 0; call < 2; call++)
+        {
+            ArgumentList args = new ArgumentList();
+            args.Add(new NullableExpr(str), null, ParameterMode.Positional);
+            Assert.Same(ofString, r.Pick(args, ofInt, ofString));
+            args = new ArgumentList();
+            args.Add(new NullableExpr(int32), null, ParameterMode.Positional);
+            Assert.Same(id, r.Pick(args, id));
+            Assert.Same(int32, args.GenericArguments[0]);
+        }
+        ArgumentList none = new ArgumentList();
+        none.Add(new NullableExpr(int32), null, ParameterMode.Positional);
+        Assert.Null(r.Pick(none, ofString));
     }
 }

@@ -245,6 +245,10 @@ namespace ڄ
         {
             return index >= 0 && index < genericParameters.Count ? genericParameters[index] : null;
         }
+        /// <summary>The number of generic parameters the type declares.</summary>
+        public virtual int GenericArity { get { return GenericParameterCount; } }
+        /// <summary>The generic parameter at index, as a type.</summary>
+        public virtual TypeReference GetGenericType(int index) { return GetGenericParameter(index); }
         public void AddGenericParameter(GenericParameterSymbol parameter) { genericParameters.Add(parameter); }
         public List<GenericInstance> Instantiations { get { return instantiations; } }
         public virtual TypeReference GenInstType { get { return null; } }
@@ -306,7 +310,7 @@ namespace ڄ
         /// Whether the type or a parent has an instance method called name (upper-case). The model
         /// keeps no access level on methods, so every method counts for any access asked for.
         /// </summary>
-        public bool HasMethod(AccessLevel access, string name)
+        public virtual bool HasMethod(AccessLevel access, string name)
         {
             MethodList list = new MethodList();
             GetMethods(TypeFindMethodsMask.Instances, name, list);
@@ -319,6 +323,70 @@ namespace ڄ
             MethodList list = new MethodList();
             GetMethods(TypeFindMethodsMask.Statics, name, list);
             return list.Count != 0;
+        }
+
+        /// <summary>
+        /// Whether the type or a parent has an instance property called name (upper-case);
+        /// isIndexed tells whether the one found takes parameters.
+        /// </summary>
+        public virtual bool HasProperty(AccessLevel access, string name, ref bool isIndexed)
+        {
+            return FindProperty(false, name, ref isIndexed);
+        }
+
+        /// <summary>Whether the type or a parent has a static property called name (upper-case).</summary>
+        public virtual bool HasStaticProperty(AccessLevel access, string name, ref bool isIndexed)
+        {
+            return FindProperty(true, name, ref isIndexed);
+        }
+
+        private bool FindProperty(bool isStatic, string name, ref bool isIndexed)
+        {
+            for (TypeReference type = this; type != null; type = type.ParentType)
+                foreach (MemberDefinition member in type.members)
+                {
+                    IMemberRef property = member as IMemberRef;
+                    if (property == null || property.Kind != MemberKind.Property || property.IsStatic != isStatic
+                        || !string.Equals(property.Name, name, StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    Prirara.Compiler.PropertyDefinition definition = property as Prirara.Compiler.PropertyDefinition;
+                    isIndexed = definition != null && definition.Parameters.Count > 0;
+                    return true;
+                }
+            return false;
+        }
+
+        /// <summary>Whether the type or a parent has a field called name (upper-case).</summary>
+        public virtual bool HasVar(AccessLevel access, string name)
+        {
+            return GetVar(access, name) != null;
+        }
+
+        /// <summary>The field called name (upper-case) of the type or a parent; null when there is none.</summary>
+        public virtual FieldSymbol GetVar(AccessLevel access, string name)
+        {
+            for (TypeReference type = this; type != null; type = type.ParentType)
+                foreach (MemberDefinition member in type.members)
+                {
+                    FieldSymbol field = member as FieldSymbol;
+                    if (field != null && string.Equals(field.Name, name, StringComparison.OrdinalIgnoreCase)) return field;
+                }
+            return null;
+        }
+
+        /// <summary>For a metaclass (class of T): the type T it stands for; null for every other type.</summary>
+        public virtual TypeReference IsMetaClassFor { get { return null; } }
+
+        /// <summary>Whether the type is visible outside the assembly that declares it.</summary>
+        public virtual bool IsExported { get { return IsPublic; } }
+
+        /// <summary>The access a nested type is declared with, checked against the access of whoever looks it up.</summary>
+        public virtual AccessLevel NestedAccess { get { return IsPublic ? AccessLevel.Public : AccessLevel.Assembly; } }
+
+        /// <summary>Whether the type is the definition of a class (not a value type, interface, delegate or constructed type).</summary>
+        public virtual bool IsClassDefinition
+        {
+            get { return Kind == TypeKind.Regular && !IsValueType && !IsInterface && !IsDelegate && !IsEnum; }
         }
 
         /// <summary>The assembly the type comes from, as written after a type name in attribute blobs.</summary>
