@@ -1,10 +1,16 @@
+using Compiler;
+using Core;
+using Metadata;
+using ڄ;
+using ᅂ;
+
 #region ScopeContext
 
 /// <summary>
 /// Scope used for name resolution, bound to one Session. Cached instances are shared, so their
 /// RuleSet and Mode setters do nothing once isCached is set.
 /// </summary>
-public class ScopeContext: ScopeBase
+public class ScopeContext: ResolutionContext
 {
     private Session session;
     private bool isCached;
@@ -18,7 +24,7 @@ public class ScopeContext: ScopeBase
     /// A child scope inherits the parent's session, rule set and kind. With no parent, the session
     /// stays null until Create(Session) assigns it.
     /// </summary>
-    private ScopeContext(ScopeContext parent, CompilerProject project, TypeNode type, DisplayContext member)
+    private ScopeContext(ScopeContext parent, CompilerProject project, TypeReference type, DisplayContext member)
     : base(parent, project, type, member)
     {
         host = project;
@@ -37,13 +43,13 @@ public class ScopeContext: ScopeBase
         return Derive(CurrentType, CurrentMember);
     }
 
-    public ScopeContext Derive(TypeNode type)
+    public ScopeContext Derive(TypeReference type)
     {
         // A null member gives a type-level child scope.
         return Derive(type, null);
     }
 
-    public ScopeContext Derive(TypeNode type, DisplayContext member)
+    public ScopeContext Derive(TypeReference type, DisplayContext member)
     {
         return new ScopeContext(this, Host, type, member);
     }
@@ -57,7 +63,7 @@ public class ScopeContext: ScopeBase
         return context;
     }
 
-    public static ScopeContext Resolve(ScopeContext context, TypeNode type, DisplayContext member)
+    public static ScopeContext Resolve(ScopeContext context, TypeReference type, DisplayContext member)
     {
         // Reuse only applies to cached scopes whose type and member are the very same references.
         // Any other scope falls back to a lookup through its own session.
@@ -69,7 +75,7 @@ public class ScopeContext: ScopeBase
         return Resolve(context.Session, type, member);
     }
 
-    public static ScopeContext Resolve(Session session, ScopeContext context, TypeNode type, DisplayContext member)
+    public static ScopeContext Resolve(Session session, ScopeContext context, TypeReference type, DisplayContext member)
     {
         // Also requires this scope's file to be the given session, so a scope cached for another
         // file is never returned.
@@ -87,13 +93,13 @@ public class ScopeContext: ScopeBase
         // root-level scope is built for the project and is not cached.
         if (classSymbol != null && classSymbol.Session != null)
         {
-            return Resolve(classSymbol.Session as Session, (TypeNode) classSymbol, member);
+            return Resolve(classSymbol.Session as Session, (TypeReference) classSymbol, member);
         }
 
         return new ScopeContext(null, project, classSymbol, member);
     }
 
-    public static ScopeContext Resolve(Session session, TypeNode type, DisplayContext member)
+    public static ScopeContext Resolve(Session session, TypeReference type, DisplayContext member)
     {
         // Methods and properties declared on this type keep their scope on the member itself, so
         // each member builds it once. Other member kinds fall through to the keyed cache.
@@ -272,7 +278,7 @@ public class Session : SourceLocation, IBuildInfo
     internal ClassSymbol root;
     internal AttributeList source;
     internal string name;
-    internal System.Collections.Generic.List<TypeNode> candidates;
+    internal System.Collections.Generic.List<TypeReference> candidates;
     internal ClassSymbol parentNode;
     internal ScopeContext scopeRoot;
     internal bool isBuilt;
@@ -305,7 +311,7 @@ public class Session : SourceLocation, IBuildInfo
         engine.DebugInfo = project.EmitDebugSymbols;
         engine.Defines = project.Conditionals;
         engine.EventRaised += OnEngineEvent;
-        candidates = new System.Collections.Generic.List<TypeNode>();
+        candidates = new System.Collections.Generic.List<TypeReference>();
 
         nameList = new System.Collections.Generic.List<string>();
         tokenList = new System.Collections.Generic.List<string>();

@@ -35,6 +35,8 @@ namespace ڄ
         Add, Subtract, Multiply, Divide, IntDivide, Modulo, ShiftLeft, ShiftRight,
         And, Or, Xor, Equal, NotEqual, Less, LessOrEqual, Greater, GreaterOrEqual,
         In, Is, IsNot, As, Implicit, Explicit,
+        NotIn, Coalesce,
+        IntegerDivide = IntDivide, Modulus = Modulo,
     }
 
     public enum GenericVariance

@@ -1,4 +1,7 @@
 #define PRIRARA30
+using Compiler;
+using Core;
+using Metadata;
 
 namespace ᅂ {
     public class CompilerProject : ڄ.ValidatorBase {
@@ -10,17 +13,17 @@ namespace ᅂ {
         internal System.Collections.Generic.Dictionary<string, Session> SourceFilesByName = new System.Collections.Generic.Dictionary<string, Session>();
         internal System.Collections.Generic.Dictionary<string, CompilerProject> ProjectsByNamespace = new System.Collections.Generic.Dictionary<string, CompilerProject>();
         internal ڄ.LivenessAnalyzer extensionHost;
-        internal System.Collections.Generic.List<ڄ.ڎ> PendingTypes = new System.Collections.Generic.List<ڄ.ڎ>();
-        internal System.Collections.Generic.List<ڄ.ڎ> UnresolvedTypes = new System.Collections.Generic.List<ڄ.ڎ>();
-        internal System.Collections.Generic.List<ڄ.ڎ> TypesToEmit = new System.Collections.Generic.List<ڄ.ڎ>();
+        internal System.Collections.Generic.List<ڄ.TypeReference> PendingTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
+        internal System.Collections.Generic.List<ڄ.TypeReference> UnresolvedTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
+        internal System.Collections.Generic.List<ڄ.TypeReference> TypesToEmit = new System.Collections.Generic.List<ڄ.TypeReference>();
         internal ڄ.SourceLocation MainFile;
         internal AspectBinding.AspectBinder AspectWeaver;
-        internal ڄ.ڎ StatementType;
-        internal ڄ.ڎ CirrusValueType;
-        internal ڄ.ڎ StatementDelegateType;
-        internal ڄ.ڎ MethodDefinitionType;
-        internal ڄ.ڎ ImplementationServicesType;
-        internal ڄ.ڎ AspectsType;
+        internal ڄ.TypeReference StatementType;
+        internal ڄ.TypeReference CirrusValueType;
+        internal ڄ.TypeReference StatementDelegateType;
+        internal ڄ.TypeReference MethodDefinitionType;
+        internal ڄ.TypeReference ImplementationServicesType;
+        internal ڄ.TypeReference AspectsType;
         internal ExpressionBuilder DynamicResolver;
         private string targetTypeName;
         private bool showWarnings;
@@ -35,19 +38,19 @@ namespace ᅂ {
         private bool showGenericDetails;
         internal bool showHints = true;
         internal bool showNotices = true;
-        internal ڄ.ڎ ScriptBaseType;
-        internal ڄ.ڎ ScriptAttributeType;
+        internal ڄ.TypeReference ScriptBaseType;
+        internal ڄ.TypeReference ScriptAttributeType;
         private bool useExtensionHost;
         internal bool reportMissingTypes = true;
         internal System.Collections.Generic.List<string> BuiltinDefines = new System.Collections.Generic.List<string>();
         private ResolveTypeHandler resolveReference;
         internal System.Collections.Generic.List<string> UserDefines = new System.Collections.Generic.List<string>();
         private System.Collections.Specialized.NameValueCollection settings;
-        private ڄ.ڎ comImportAttribute;
-        private ڄ.ڎ structLayoutAttribute;
+        private ڄ.TypeReference comImportAttribute;
+        private ڄ.TypeReference structLayoutAttribute;
         internal DispatchSlots AsyncAdapter;
         internal ResolutionState ParallelForInfo;
-        internal System.Collections.Generic.List<ڄ.ڎ> DeferredTypes;
+        internal System.Collections.Generic.List<ڄ.TypeReference> DeferredTypes;
         private bool entryMethodResolved;
         private ڄ.MethodSymbol entryMethod;
 
@@ -236,13 +239,13 @@ namespace ᅂ {
             }
         }
 
-        internal ڄ.ڎ ComImportAttribute {
+        internal ڄ.TypeReference ComImportAttribute {
             get {
                 return comImportAttribute;
             }
         }
 
-        internal ڄ.ڎ StructLayoutAttribute {
+        internal ڄ.TypeReference StructLayoutAttribute {
             get {
                 return structLayoutAttribute;
             }
@@ -268,14 +271,14 @@ namespace ᅂ {
             }
         }
 
-        internal static ڄ.ᄿ BuildRangeExpression(CompilerProject project, ScopeContext scope, ڄ.ᄿ left, ڄ.ᄿ middle, ڄ.ᄿ right, ڄ.ڃ leftOperator, ڄ.ڃ rightOperator, ڄ.SourceLocation location) {
-            ڄ.ڎ leftType = project.GetArgumentType(scope.ᒆ, left);
-            ڄ.ڎ middleType = project.GetArgumentType(scope.ᒆ, middle);
-            ڄ.ڎ rightType = project.GetArgumentType(scope.ᒆ, right);
+        internal static ڄ.ExpressionNode BuildRangeExpression(CompilerProject project, ScopeContext scope, ڄ.ExpressionNode left, ڄ.ExpressionNode middle, ڄ.ExpressionNode right, ڄ.OperatorKind leftOperator, ڄ.OperatorKind rightOperator, ڄ.SourceLocation location) {
+            ڄ.TypeReference leftType = project.GetArgumentType(scope.ᒆ, left);
+            ڄ.TypeReference middleType = project.GetArgumentType(scope.ᒆ, middle);
+            ڄ.TypeReference rightType = project.GetArgumentType(scope.ᒆ, right);
             if ((leftType == null) || (middleType == null) || (rightType == null))
                 return null;
             ڄ.ConditionalExpression2 expression;
-            if ((ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(middleType.ል) && ڄ.ڇ.ڦ(rightType.ል)) || ((leftType.ል == 2) && (middleType.ል == 2) && (rightType.ል == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.ذ(leftType, middleType, true) && ڄ.OverloadResolver.ذ(leftType, rightType, true))) {
+            if ((ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(middleType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.Compare(leftType, middleType, true) && ڄ.OverloadResolver.Compare(leftType, rightType, true))) {
                 expression = new ڄ.ConditionalExpression2();
                 expression.ด.ጷ(location);
                 expression.Condition = left;
@@ -302,7 +305,7 @@ namespace ᅂ {
             expression.Location = shared;
             ڄ.ConditionalExpression combined = new ڄ.ConditionalExpression();
             combined.ด.ጷ(location);
-            ڄ.ᄿ bound = null;
+            ڄ.ExpressionNode bound = null;
             switch (project.BindBinaryOperator(scope, left, new ڄ.ExpressionWrapper(shared), ref bound, leftOperator)) {
                 case ڄ.ResolveResult.Error:
                     project.HasFatalError = true;
@@ -312,8 +315,8 @@ namespace ᅂ {
                 default:
                     combined.ᜣ = bound;
                     leftType = project.GetArgumentType(scope.ᒆ, bound);
-                    if (leftType.ል != 1) {
-                        project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.ڇ.GetDisplayTypeName(leftType) + "|Boolean");
+                    if (leftType.TypeCode != 1) {
+                        project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.TypeHelper.GetDisplayTypeName(leftType) + "|Boolean");
                         project.HasFatalError = true;
                         return null;
                     }
@@ -326,12 +329,12 @@ namespace ᅂ {
                         default:
                             combined.jiz = bound;
                             leftType = project.GetArgumentType(scope.ᒆ, bound);
-                            if (leftType.ል != 1) {
-                                project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.ڇ.GetDisplayTypeName(leftType) + "|Boolean");
+                            if (leftType.TypeCode != 1) {
+                                project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.TypeHelper.GetDisplayTypeName(leftType) + "|Boolean");
                                 project.HasFatalError = true;
                                 return null;
                             }
-                            combined.jiy = new ڄ.ᅀ(project.CharType, false);
+                            combined.jiy = new CodeModel.ConstantInitializer(project.CharType, false);
                             combined.ৼ = project.CharType;
                             expression.Result = combined;
                             return expression;
@@ -339,7 +342,7 @@ namespace ᅂ {
             }
         }
 
-        internal void CollectTopLevelTypes(System.Collections.Generic.IList<string> namespaces, System.Collections.Generic.IList<ڄ.ڎ> result) {
+        internal void CollectTopLevelTypes(System.Collections.Generic.IList<string> namespaces, System.Collections.Generic.IList<ڄ.TypeReference> result) {
             for (int i = 0; i < TypesToEmit.Count; i++) {
                 ڄ.ClassSymbol type = TypesToEmit[i] as ڄ.ClassSymbol;
                 if (type == null)
@@ -438,15 +441,15 @@ namespace ᅂ {
                     );
             if (ParallelForInfo.ContainerType == null)
                 ParallelForInfo.IsResolved = false;
-            ڄ.ᄖ methods = new ڄ.ᄖ();
+            ڄ.MethodList methods = new ڄ.MethodList();
             if (ParallelForInfo.IsResolved) {
                 ParallelForInfo.ReturnType.GetStaticMethods(ڄ.ᄔ.ᔁ, "FOR"
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 4) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(2).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(3).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(1).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(2).ৼ, Int32ValueType, false)) {
-                        ڄ.ڎ bodyType = method.ᇡ(3).ৼ;
-                        if (ڄ.OverloadResolver.ذ(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(0), Int32ValueType, false) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
+                    if ((method.ᇠ == 4) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(2).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(3).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(1).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(2).ৼ, Int32ValueType, false)) {
+                        ڄ.TypeReference bodyType = method.ᇡ(3).ৼ;
+                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), Int32ValueType, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.MethodSignature = method;
                             break;
                         }
@@ -459,9 +462,9 @@ namespace ᅂ {
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 1) && (method.ᇠ == 2) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), true)) {
-                        ڄ.ڎ bodyType = method.ᇡ(1).ৼ;
-                        if (ڄ.OverloadResolver.ذ(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(0), method.ᆹ(0), false) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(1), Int32ValueType, false) && ڄ.OverloadResolver.ذ(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
+                    if ((method.ᆸ == 1) && (method.ᇠ == 2) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), true)) {
+                        ڄ.TypeReference bodyType = method.ᇡ(1).ৼ;
+                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), method.ᆹ(0), false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), Int32ValueType, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.ImplementationSignature = method;
                             break;
                         }
@@ -499,25 +502,25 @@ namespace ᅂ {
                 return null;
             }
             if ((targetTypeName != null) && (targetTypeName.Length > 0)) {
-                string upperName = ڄ.ڇ.ڣ(targetTypeName);
-                ڄ.ڎ targetType = Resolver.ទ(upperName);
+                string upperName = ڄ.Helpers.ToUpperFast(targetTypeName);
+                ڄ.TypeReference targetType = Resolver.ទ(upperName);
                 if (targetType == null)
                     targetType = FindTypeByName(upperName);
                 if (targetType == null) {
                     ReportError(location, OpCode.TypeNotFound, TargetTypeName);
                     return null;
                 }
-                ڄ.ᄖ methods = new ڄ.ᄖ();
+                ڄ.MethodList methods = new ڄ.MethodList();
                 targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "ISDONE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
+                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
                         continue;
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|IsDone<T>"
+                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|IsDone<T>"
                         );
                     return null;
                 }
@@ -527,12 +530,12 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
+                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
                         continue;
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|Execute<T>"
+                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|Execute<T>"
                         );
                     return null;
                 }
@@ -542,12 +545,12 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 2) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ৼ == CharType))
+                    if ((method.ᆸ == 2) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ৼ == CharType))
                         continue;
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|ExecuteAsync"
                         );
                     return null;
                 }
@@ -557,12 +560,12 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
+                    if ((method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
                         continue;
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|IsDone"
+                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|IsDone"
                         );
                     return null;
                 }
@@ -572,12 +575,12 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 1) && ڄ.OverloadResolver.ذ(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
+                    if ((method.ᇠ == 1) && ڄ.OverloadResolver.Compare(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
                         continue;
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|Execute"
+                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|Execute"
                         );
                     return null;
                 }
@@ -587,12 +590,12 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 2) && ڄ.OverloadResolver.ذ(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, ExtensionAttributeType, true) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional) && ڄ.OverloadResolver.ذ(method.ᇡ(1).ৼ, CharType, true))
+                    if ((method.ᇠ == 2) && ڄ.OverloadResolver.Compare(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, ExtensionAttributeType, true) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(1).ৼ, CharType, true))
                         continue;
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.ڇ.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|ExecuteAsync"
                         );
                     return null;
                 }
@@ -646,11 +649,11 @@ namespace ᅂ {
             }
         }
 
-        protected internal override void SetMessageTokPos(ڄ.CompilerMessage message, ڄ.SourceLocation location) {
+        protected internal override void SetMessageTokPos(CompilerMessage message, ڄ.SourceLocation location) {
             if (Messages.Count > 1000) {
                 int errorCount = 0;
                 for (int i = 0; i < Messages.Count; i++) {
-                    ڄ.CompilerMessage existing = (ڄ.CompilerMessage)Messages[i];
+                    CompilerMessage existing = (CompilerMessage)Messages[i];
                     if (existing is ڄ.kl || existing is ErrorMessage)
                         errorCount++;
                 }
@@ -665,7 +668,7 @@ namespace ᅂ {
                 message.ด.ጷ(location);
         }
 
-        protected internal override void AddMessage(ڄ.CompilerMessage message) {
+        protected internal override void AddMessage(CompilerMessage message) {
             if (message.IsError() || (message.ด.ጫ == null) || (message.ด.ጫ == "")) {
                 base.AddMessage(message);
                 return;
@@ -707,7 +710,7 @@ namespace ᅂ {
             return message;
         }
 
-        internal ڄ.ᄿ ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ᄿ value) {
+        internal ڄ.ExpressionNode ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ExpressionNode value) {
             while (value.ValueKind == ڄ.ValueKind.ᘇ) {
                 ڄ.SymbolDefinition parameter = method.jsy[((ڄ.ArgumentLoad)value).ᙹ];
                 if (parameter.Resolution == null)
@@ -745,7 +748,7 @@ namespace ᅂ {
             return last;
         }
 
-        internal ڄ.ResolveResult ProcessMemberChanges(ڄ.ResolvedReference reference) {
+        internal ڄ.ResolveResult ProcessMemberChanges(Prirara.Compiler.ResolvedReference reference) {
             ڄ.MethodDefinition method = (ڄ.MethodDefinition)reference.Declaration.jjm;
             ڄ.ResolveResult result = ڄ.ResolveResult.None;
             int index;
@@ -760,14 +763,14 @@ namespace ᅂ {
             int first = GetLastExplicitIndex(method, reference.Declaration.jjn) + 1;
             for (int i = first; i < method.jsy.ሏ; i++) {
                 ڄ.MethodDefinition owner = method.ᇺ;
-                ڄ.ᄿ value = ResolveValueChain(ref owner, method.jsy[i].Resolution.ᙺ);
-                value = ExpandReference(reference.Owner, owner, value, (method.jsy[i].ᇣ != ڄ.ᄣ.Positional));
+                ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.jsy[i].Resolution.ᙺ);
+                value = ExpandReference(reference.Owner, owner, value, (method.jsy[i].ᇣ != ڄ.ParameterMode.Positional));
                 if (value == null) {
                     AddDiagnostic(reference.Declaration.ด, ڄ.ErrorCode.InternalError, "C01"
                         );
                     return ڄ.ResolveResult.Error;
                 }
-                if (method.jsy[i].ᇣ != ڄ.ᄣ.Positional)
+                if (method.jsy[i].ᇣ != ڄ.ParameterMode.Positional)
                     RequiresValidation(reference.Owner, value, true);
                 ڄ.ArgumentSlot slot = reference.Declaration.jjn.ݯ();
                 AppendIndex(reference.Declaration.jjn, i);
@@ -832,7 +835,7 @@ namespace ᅂ {
             session.tokenList.Clear();
             for (int i = 0; i < session.Names.Count; i++) {
                 string name = session.Names[i].ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-                if ((IsKnownNamespace(name) == false) && (name != ڄ.ڇ.PriraraSystemUpper) && (name != ڄ.ڇ.ChromeSystemUpper)) {
+                if ((IsKnownNamespace(name) == false) && (name != ڄ.Helpers.PriraraSystemUpper) && (name != ڄ.Helpers.ChromeSystemUpper)) {
                     ڄ.ด position = session.indexTable[session.Names[i]] as ڄ.ด;
                     if (position == null)
                         position = session.bucket;
@@ -864,7 +867,7 @@ namespace ᅂ {
                 ڄ.GenericParam parameter = type.ᕶ(i);
                 ڄ.GenericParameterSymbol source = null;
                 for (int j = instance.ᔍ.Count - 1; j >= 0; j--) {
-                    if (ڄ.OverloadResolver.ذ(instance.ᔍ[j], parameter, false)) {
+                    if (ڄ.OverloadResolver.Compare(instance.ᔍ[j], parameter, false)) {
                         source = instance.ᇳ.ᆹ(j);
                         break;
                     }
@@ -875,12 +878,12 @@ namespace ᅂ {
                     if (source.IsReference)
                         parameter.ᖠ(true);
                     for (int c = source.ConstraintCount - 1; c >= 0; c--) {
-                        ڄ.ڎ constraint = source.GetConstraint(c);
+                        ڄ.TypeReference constraint = source.GetConstraint(c);
                         constraint = ڄ.OverloadResolver.UnwrapLink(constraint);
                         constraint = base.ᇤ(type, constraint);
                         bool present = false;
                         for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
-                            ڄ.ڎ existing = parameter.GetConstraint(k);
+                            ڄ.TypeReference existing = parameter.GetConstraint(k);
                             if (constraint.IsInterface) {
                                 if (!ڄ.OverloadResolver.IsDerivedFrom(existing, constraint))
                                     continue;
@@ -956,17 +959,17 @@ namespace ᅂ {
                         HasFatalError = true;
                 }
             }
-            DeferredTypes = new System.Collections.Generic.List<ڄ.ڎ>();
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind == ڄ.ᄙ.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
+            DeferredTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind == ڄ.TypeKind.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
             if (DeferredTypes.Count > 0) {
                 for (int i = 0; i < DeferredTypes.Count; i++) {
-                    ڄ.ڎ type = DeferredTypes[i];
+                    ڄ.TypeReference type = DeferredTypes[i];
                     RegisterType(type);
-                    if (type.Kind == ڄ.ᄙ.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
+                    if (type.Kind == ڄ.TypeKind.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
                         HasFatalError = true;
                 }
                 DeferredTypes.Clear();
@@ -976,24 +979,24 @@ namespace ᅂ {
                 if (!GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind != ڄ.ᄙ.ᓯ && type.ݩ != null && !GenericBinder.Ⱚ(this, scope, type))
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind != ڄ.TypeKind.ᓯ && type.ݩ != null && !GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if ((type.Kind == ڄ.ᄙ.ᓸ) && (type is ڄ.ProjectedType)) {
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if ((type.Kind == ڄ.TypeKind.ᓸ) && (type is ڄ.ProjectedType)) {
                     ڄ.ProjectedType projected = (ڄ.ProjectedType)type;
                     if (projected.IsComplete)
                         continue;
                     if (!GenericBinder.Ⰶ((Session)type.ݩ, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.ᙓ : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
                         HasFatalError = true;
-                } else if ((type.Kind == ڄ.ᄙ.ᓺ) && type.IsIntegerRange) {
+                } else if ((type.Kind == ڄ.TypeKind.ᓺ) && type.IsIntegerRange) {
                     if (!GenericBinder.Ⱛ(this, scope, (ڄ.IntegerSubrangeType)type))
                         HasFatalError = true;
                 }
-                if (type.ݩ != null && type.Kind == ڄ.ᄙ.ᓯ) {
+                if (type.ݩ != null && type.Kind == ڄ.TypeKind.ᓯ) {
                     ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                     if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                         HasFatalError = true;
@@ -1002,9 +1005,9 @@ namespace ᅂ {
                 }
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
-                ڄ.ڎ type = DeferredTypes[i];
+                ڄ.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.ݩ == null || type.Kind != ڄ.ᄙ.ᓯ)
+                if (type.ݩ == null || type.Kind != ڄ.TypeKind.ᓯ)
                     continue;
                 ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
@@ -1015,15 +1018,15 @@ namespace ᅂ {
                     TypesToEmit.Add(type);
             }
             DeferredTypes.Clear();
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind == ڄ.ᄙ.ᓯ && type.ݩ != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind == ڄ.TypeKind.ᓯ && type.ݩ != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
                     HasFatalError = true;
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
-                ڄ.ڎ type = DeferredTypes[i];
+                ڄ.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.ݩ == null || type.Kind != ڄ.ᄙ.ᓯ)
+                if (type.ݩ == null || type.Kind != ڄ.TypeKind.ᓯ)
                     continue;
                 ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
@@ -1036,9 +1039,9 @@ namespace ᅂ {
                     HasFatalError = true;
             }
             DeferredTypes.Clear();
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind != ڄ.ᄙ.ᓯ)
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind != ڄ.TypeKind.ᓯ)
                     continue;
                 if (type.IsDelegate)
                     continue;
@@ -1046,10 +1049,10 @@ namespace ᅂ {
                     continue;
                 MemberResolver.ResolveAccessorBindings(this, (ڄ.ClassSymbol)type);
             }
-            ڄ.ᄖ members = new ڄ.ᄖ();
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind != ڄ.ᄙ.ᓯ)
+            ڄ.MethodList members = new ڄ.MethodList();
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind != ڄ.TypeKind.ᓯ)
                     continue;
                 if (type.IsDelegate)
                     continue;
@@ -1060,9 +1063,9 @@ namespace ᅂ {
             }
             if (!ValidateAttributes(Target, scope, System.AttributeTargets.Module, null, false) || !ValidateAttributes(Source, scope, System.AttributeTargets.Assembly, null, false))
                 HasFatalError = true;
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind != ڄ.ᄙ.ᓯ)
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind != ڄ.TypeKind.ᓯ)
                     continue;
                 if (type.ݩ == null)
                     continue;
@@ -1070,9 +1073,9 @@ namespace ᅂ {
                     HasFatalError = true;
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
-                ڄ.ڎ type = DeferredTypes[i];
+                ڄ.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.ݩ == null || type.Kind != ڄ.ᄙ.ᓯ)
+                if (type.ݩ == null || type.Kind != ڄ.TypeKind.ᓯ)
                     continue;
                 ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
@@ -1096,12 +1099,12 @@ namespace ᅂ {
             scope = ScopeContext.Resolve(type.ݩ == null ? scope.ݩ : type.ݩ as Session, scope, type, null);
             for (int i = 0; i < attributes.ا; i++) {
                 ڄ.AspectDeclaration attribute = attributes[i];
-                if (attribute.ᗤ != null && attribute.ᗤ.Kind == ڄ.ᄙ.ᓹ) {
-                    ڄ.ForwardTypeSymbol reference = (ڄ.ForwardTypeSymbol)attribute.ᗤ;
+                if (attribute.ᗤ != null && attribute.ᗤ.Kind == ڄ.TypeKind.ᓹ) {
+                    BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.ᗤ;
                     string name = reference.ᆷ;
                     string upperName = reference.iwf;
                     reference.acq(reference.ᆷ + "Attribute", reference.iwf + "ATTRIBUTE");
-                    ڄ.ڎ resolved = ResolveTypeReference(scope, reference);
+                    ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
                     if (resolved == null) {
                         reference.acq(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
@@ -1152,7 +1155,7 @@ namespace ᅂ {
                                         );
                                     return false;
                                 }
-                                attribute.jci.ݯ(first, null, ڄ.ᄣ.Positional);
+                                attribute.jci.ݯ(first, null, ڄ.ParameterMode.Positional);
                                 continue;
                             }
                             ReportError(reference.ด, OpCode.UnknownIdentifier, name);
@@ -1169,13 +1172,13 @@ namespace ᅂ {
         }
 
         internal bool ResolveMemberSignatures() {
-            System.Collections.Generic.List<ڄ.ResolvedReference> references = new System.Collections.Generic.List<ڄ.ResolvedReference>();
+            System.Collections.Generic.List<Prirara.Compiler.ResolvedReference> references = new System.Collections.Generic.List<Prirara.Compiler.ResolvedReference>();
             System.Collections.Generic.List<ڄ.ClassSymbol> types = new System.Collections.Generic.List<ڄ.ClassSymbol>();
             HasFatalError = false;
             ScopeContext scope = ScopeContext.Create(this);
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind == ڄ.ᄙ.ᓯ)
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind == ڄ.TypeKind.ᓯ)
                     types.Add((ڄ.ClassSymbol)type);
             }
             for (int i = 0; i < types.Count; i++) {
@@ -1199,18 +1202,18 @@ namespace ᅂ {
             return true;
         }
 
-        internal bool IsArrayLike(ڄ.ڎ type) {
+        internal bool IsArrayLike(ڄ.TypeReference type) {
             if (type == null)
                 return false;
             switch (type.Kind) {
-                case ڄ.ᄙ.ᓵ:
+                case ڄ.TypeKind.ᓵ:
                     if (type is ڄ.BoundedArray)
                         return true;
                     else return IsArrayLike(type.SubType);
-                case ڄ.ᄙ.ᓳ:
-                case ڄ.ᄙ.ᓴ:
+                case ڄ.TypeKind.ᓳ:
+                case ڄ.TypeKind.ᓴ:
                     return IsArrayLike(type.SubType);
-                case ڄ.ᄙ.ᓲ:
+                case ڄ.TypeKind.ᓲ:
                     return true;
             }
             return false;
@@ -1220,8 +1223,8 @@ namespace ᅂ {
             if (entryMethodResolved)
                 return entryMethod;
             entryMethodResolved = true;
-            string upperName = ڄ.ڇ.ڣ(AssertClassName);
-            ڄ.ڎ type = Resolver.ទ(upperName);
+            string upperName = ڄ.Helpers.ToUpperFast(AssertClassName);
+            ڄ.TypeReference type = Resolver.ទ(upperName);
             if (type == null)
                 typesByName.TryGetValue(upperName, out type);
             if (type == null) {
@@ -1229,11 +1232,11 @@ namespace ᅂ {
                 HasFatalError = true;
                 return null;
             }
-            ڄ.ᄖ methods = new ڄ.ᄖ();
-            type.GetStaticMethods(ڄ.ڇ.BuildRelationFlags(false, (type.Kind == ڄ.ᄙ.ᓰ)), ڄ.ڇ.ڣ(AssertMethodName), methods);
+            ڄ.MethodList methods = new ڄ.MethodList();
+            type.GetStaticMethods(ڄ.TypeHelper.BuildRelationFlags(false, (type.Kind == ڄ.TypeKind.ᓰ)), ڄ.Helpers.ToUpperFast(AssertMethodName), methods);
             for (int i = methods.Count - 1; i >= 0; i--) {
                 ڄ.MethodSymbol method = methods.ᇑ(i);
-                if ((method.ᇠ == 2) && ڄ.OverloadResolver.ذ(method.ᇡ(0).ৼ, CharType, true) && ڄ.OverloadResolver.ذ(method.ᇡ(1).ৼ, CommonNumericType, true) && (method.ᇡ(0).ᇣ == ڄ.ᄣ.Positional) && (method.ᇡ(1).ᇣ == ڄ.ᄣ.Positional))
+                if ((method.ᇠ == 2) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, CharType, true) && ڄ.OverloadResolver.Compare(method.ᇡ(1).ৼ, CommonNumericType, true) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional))
                     continue;
                 methods.ᓬ(i);
             }
@@ -1266,7 +1269,7 @@ namespace ᅂ {
             return method;
         }
 
-        internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.ڎ type, ڄ.ᄣ modifier) {
+        internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode modifier) {
             ڄ.SymbolDefinition parameter = method.jsy.ᙧ();
             parameter.Initialize(name, upperName);
             parameter.ด.ጷ(method.ด);
@@ -1274,19 +1277,19 @@ namespace ᅂ {
             parameter.ᇣ = modifier;
         }
 
-        internal ڄ.ڎ ResolveTypeReference(ScopeContext scope, ڄ.ForwardTypeSymbol reference) {
+        internal ڄ.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference) {
             return ResolveTypeReference(scope, reference, 0);
         }
 
-        internal ڄ.ڎ ResolveTypeReference(ScopeContext scope, ڄ.ForwardTypeSymbol reference, int depth) {
+        internal ڄ.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference, int depth) {
             ScopeContext ownScope = reference.ކ as ScopeContext;
             if (ownScope != null)
                 scope = ownScope;
             if (reference.ⲯ != null) {
-                if (reference.ⲯ.Kind == ڄ.ᄙ.ᓹ) {
-                    ڄ.ڎ outer = ResolveTypeReference(scope, reference.ⲯ as ڄ.ForwardTypeSymbol);
+                if (reference.ⲯ.Kind == ڄ.TypeKind.ᓹ) {
+                    ڄ.TypeReference outer = ResolveTypeReference(scope, reference.ⲯ as BranoMex.Prirara.Compiler.ForwardTypeSymbol);
                     if (outer == null) {
-                        ReportError(reference.ⲯ.ด, OpCode.UnknownIdentifier, ((ڄ.ForwardTypeSymbol)reference.ⲯ).ᆷ);
+                        ReportError(reference.ⲯ.ด, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.ⲯ).ᆷ);
                         HasFatalError = true;
                     }
                     reference.ⲯ = outer;
@@ -1301,10 +1304,10 @@ namespace ᅂ {
             if ((reference.ކ != null) && (reference.ކ.ᙓ != null)) {
                 TypeValidator.ValidateTypeDefinition(this, reference.ކ.ᙓ as ڄ.ClassSymbol);
             }
-            ڄ.ڎ found;
+            ڄ.TypeReference found;
             if (reference.ⲯ != null) {
-                found = reference.ⲯ.GetNestedClass(ڄ.ڇ.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.iwf);
-                if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.ᄙ.ᓷ) && (found.Kind != ڄ.ᄙ.ᓷ)) {
+                found = reference.ⲯ.GetNestedClass(ڄ.TypeHelper.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.iwf);
+                if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.TypeKind.ᓷ) && (found.Kind != ڄ.TypeKind.ᓷ)) {
                     ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
                     instance.ᔍ.AddRange(((ڄ.GenericInstance)reference.ⲯ).ᔍ);
                     found = instance;
@@ -1312,9 +1315,9 @@ namespace ᅂ {
             } else {
                 found = TypeResolver.LookupTypeByName(scope, reference.ᆷ, reference.iwf, ((reference.ด.ጫ != null) ? reference : null));
             }
-            if ((found != null) && (found.Kind == ڄ.ᄙ.ᓸ) && (found.LinkIsClassRef)) {
-                if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.ᄙ.ᓹ)) {
-                    ((ڄ.TypeLinkDefinition)found).LinkTypeNo = ResolveTypeReference(scope, (ڄ.ForwardTypeSymbol)found.LinkTarget, depth + 1);
+            if ((found != null) && (found.Kind == ڄ.TypeKind.ᓸ) && (found.LinkIsClassRef)) {
+                if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.TypeKind.ᓹ)) {
+                    ((ڄ.TypeLinkDefinition)found).LinkTypeNo = ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)found.LinkTarget, depth + 1);
                 }
                 if ((found.LinkTarget == null))
                     return null;
@@ -1324,21 +1327,21 @@ namespace ᅂ {
                 if (found == null)
                     return null;
                 return found;
-            } else if ((found != null) && (found.Kind == ڄ.ᄙ.ᓸ)) {
+            } else if ((found != null) && (found.Kind == ڄ.TypeKind.ᓸ)) {
                 GenericBinder.Ⱚ(this, scope, found);
                 found = ڄ.OverloadResolver.UnwrapLink(found);
-                if ((found != null) && (found.Kind == ڄ.ᄙ.ᓸ))
+                if ((found != null) && (found.Kind == ڄ.TypeKind.ᓸ))
                     return null;
-            } else if ((found != null) && (found.Kind == ڄ.ᄙ.ᓹ)) {
+            } else if ((found != null) && (found.Kind == ڄ.TypeKind.ᓹ)) {
                 System.Collections.Generic.List<string> visited = new System.Collections.Generic.List<string>();
-                while ((found != null) && (found.Kind == ڄ.ᄙ.ᓹ)) {
+                while ((found != null) && (found.Kind == ڄ.TypeKind.ᓹ)) {
                     if (found.ᆷ == "") {
                         if (visited.IndexOf(found.iwf) != -1)
                             return null;
                         visited.Add(found.iwf);
                     }
-                    ڄ.ڎ previous = found;
-                    found = TypeResolver.LookupTypeByName(scope, ((ڄ.ForwardTypeSymbol)found).ᆷ, ((ڄ.ForwardTypeSymbol)found).iwf, found);
+                    ڄ.TypeReference previous = found;
+                    found = TypeResolver.LookupTypeByName(scope, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).ᆷ, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).iwf, found);
                     if ((found == null) || found == previous)
                         return null;
                 }
@@ -1347,8 +1350,8 @@ namespace ᅂ {
         }
 
         void RegisterAliasTypes() {
-            string upperPrefix = ڄ.ڇ.PriraraSystemUpper + ".";
-            string prefix = ڄ.ڇ.PriraraSystemNamespace + ".";
+            string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
+            string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
             ᒃ(upperPrefix + "BYTE"
                 , prefix + "Byte", "SYSTEM.BYTE"
                 );
@@ -1416,7 +1419,7 @@ namespace ᅂ {
             ᒃ(upperPrefix + "REAL"
                 , prefix + "Real", "SYSTEM.DOUBLE"
                 );
-            ڄ.ڎ pointer = FindTypeByName("SYSTEM.VOID"
+            ڄ.TypeReference pointer = FindTypeByName("SYSTEM.VOID"
                 );
             if (pointer != null) {
                 pointer = pointer.GetAsUnmanagedPointer();
@@ -1426,19 +1429,19 @@ namespace ᅂ {
             }
         }
 
-        protected internal override bool AnonIsCompatibleParameter(ڄ.บ scope, ڄ.ڎ genericType, System.Collections.Generic.IList<ڄ.ڎ> genericArguments, ڄ.ArgumentSlot argument, ڄ.ᄠ parameter, ڄ.ڎ targetType) {
+        protected internal override bool AnonIsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
             if (argument.ո.ValueKind == ڄ.ValueKind.ᘈ) {
-                if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false)) {
-                    ڄ.ᄖ methods = new ڄ.ᄖ();
-                    ڄ.ڎ ownerType;
+                if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
+                    ڄ.MethodList methods = new ڄ.MethodList();
+                    ڄ.TypeReference ownerType;
                     ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.ո;
                     if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
                         ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
-                        ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                     } else {
                         ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
-                        ownerType.GetMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
-                        ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType.GetMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                     }
                     if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0)
                         return false;
@@ -1450,14 +1453,14 @@ namespace ᅂ {
                         creation.jjl = ڄ.CallKind.Constructor;
                         creation.ᒜ = ownerType;
                         creation.jji = ownerType;
-                        creation.jjn.ݯ(argument.ո, FlagsAttributeType, ڄ.ᄣ.Positional);
+                        creation.jjn.ݯ(argument.ո, FlagsAttributeType, ڄ.ParameterMode.Positional);
                         argument.ո = creation;
                         if (!CallBinder.ⲝ((CompilerProject)scope.jfv, (ScopeContext)scope, creation))
                             return false;
                     }
                 } else {
                     if ((targetType != null) && targetType.IsDelegate) {
-                        ڄ.ᄿ method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, ((ڄ.MethodCallNode)argument.ո).ᗩ != null ? ((ڄ.MethodCallNode)argument.ո).ᗩ : genericArguments, targetType);
+                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, ((ڄ.MethodCallNode)argument.ո).ᗩ != null ? ((ڄ.MethodCallNode)argument.ո).ᗩ : genericArguments, targetType);
                         if (method != null) {
                             argument.ո = method;
                             return true;
@@ -1465,23 +1468,23 @@ namespace ᅂ {
                         return false;
                     }
                     if (targetType != null) {
-                        if (targetType.ል == 15 || targetType.ል == 16) {
+                        if (targetType.TypeCode == 15 || targetType.TypeCode == 16) {
                             return true;
                         }
                     }
                     return false;
                 }
             } else if (argument.ո.ValueKind == ڄ.ValueKind.ᘙ) {
-                if ((StatementDelegateType != null) && ڄ.OverloadResolver.ذ(targetType, StatementDelegateType, false)) {
-                    ڄ.ᄿ statement = AspectBinding.sn.fty((CompilerProject)scope.jfv, (ScopeContext)scope, (ڄ.TypeSymbol)argument.ո, false);
+                if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false)) {
+                    ڄ.ExpressionNode statement = AspectBinding.sn.fty((CompilerProject)scope.jfv, (ScopeContext)scope, (ڄ.TypeSymbol)argument.ո, false);
                     if (statement == null)
                         return false;
                     argument.ո = statement;
                     return true;
-                } else if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false)) {
-                    ڄ.ڎ delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.ᙓ, (ڄ.ᄢ)argument.ո, argument.ո.ด);
+                } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.ᙓ, (ڄ.ᄢ)argument.ո, argument.ո.ด);
                     if (delegateType != null) {
-                        ڄ.ᄿ call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, delegateType, (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, delegateType, (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.ո = call;
@@ -1489,16 +1492,16 @@ namespace ᅂ {
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
-                        ڄ.ᄿ call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.ո = call;
                         return true;
                     }
-                } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.ᄙ.ᓷ) && (targetType.GenInstParamCount == 1)) {
-                    ڄ.ڎ innerType = targetType.GetGenInstParam(0);
+                } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                    ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
                     if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
-                        ڄ.ᄿ call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.ո = call;
@@ -1506,7 +1509,7 @@ namespace ᅂ {
                     }
                 } else return false;
             } else {
-                ڄ.ڎ argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
+                ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
                 if (parameter.ᇢ && targetType.IsArray && !س(targetType, argumentType)) targetType = targetType.SubType;
                 if ((argumentType != null) && (targetType != null) && targetType.IsFuture && !argumentType.IsDelegate) {
                     argument.ո = ExpressionResolver.ResolveExpression((CompilerProject)scope.jfv, (ScopeContext)scope, argument.ո, targetType);
@@ -1522,10 +1525,10 @@ namespace ᅂ {
             return true;
         }
 
-        protected internal override bool AnonValidateLambda(ڄ.บ scope, ڄ.ڎ genericType, System.Collections.Generic.IList<ڄ.ڎ> genericArguments, ڄ.ArgumentSlot argument, ڄ.ᄠ parameter, ڄ.ڎ targetType) {
+        protected internal override bool AnonValidateLambda(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
             if (argument.ո.ValueKind == ڄ.ValueKind.ᘙ) {
                 ڄ.TypeSymbol lambda = (ڄ.TypeSymbol)argument.ո;
-                if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.ᄙ.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
                         return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), lambda, genericType, genericArguments);
                     }
@@ -1533,16 +1536,16 @@ namespace ᅂ {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
                         return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), lambda, genericType, genericArguments);
                     }
-                } else if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false, null, false))
+                } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false, null, false))
                     return true;
                 return false;
             }
             return true;
         }
 
-        protected internal override bool IsCompatibleParameter(ڄ.บ scope, ڄ.ڎ genericType, System.Collections.Generic.IList<ڄ.ڎ> genericArguments, ڄ.ArgumentSlot argument, ڄ.ᄠ parameter, ڄ.ڎ targetType) {
-            if (parameter.ᇣ != ڄ.ᄣ.Positional) {
-                if (scope.aFile is Session && targetType != null && targetType.Kind == ڄ.ᄙ.ᓺ && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
+        protected internal override bool IsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
+            if (parameter.ᇣ != ڄ.ParameterMode.Positional) {
+                if (scope.aFile is Session && targetType != null && targetType.Kind == ڄ.TypeKind.ᓺ && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
                     return true;
                 if (ڄ.OverloadResolver.AreDefinitelyDifferent(scope.jfv.GetArgumentType(scope.ᒆ, argument.ո), targetType, genericArguments))
                     return false;
@@ -1550,7 +1553,7 @@ namespace ᅂ {
                 if (targetType == null)
                     return false;
                 if ((argument.ո.ValueKind == ڄ.ValueKind.ৼ) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
-                    ڄ.ڎ classType = ((ڄ.LocalVariableExpression)argument.ո).ԛ;
+                    ڄ.TypeReference classType = ((ڄ.LocalVariableExpression)argument.ո).ԛ;
                     if (classType != null) {
                         if ((classType.MetaClass != null) && targetType.IsCompatibleWith(classType.MetaClass, null)) {
                             ڄ.ᄒ instanceField = classType.MetaClass.GetVar(ڄ.ᄔ.ᔁ, "INSTANCE"
@@ -1568,7 +1571,7 @@ namespace ᅂ {
                             call.jjl = ڄ.CallKind.Static;
                             call.jji = classType.MetaClass;
                             call.ᒜ = classType.MetaClass;
-                            ڄ.ᄖ getters = new ڄ.ᄖ();
+                            ڄ.MethodList getters = new ڄ.MethodList();
                             classType.MetaClass.GetStaticMethods(ڄ.ᄔ.ᔁ, "GET_INSTANCE"
                                 , getters);
                             if (getters.Count == 0)
@@ -1579,22 +1582,22 @@ namespace ᅂ {
                         }
                     }
                 } else {
-                    if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘈ))
+                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘈ))
                         return true;
-                    if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ))
+                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ))
                         return true;
-                    if ((StatementDelegateType != null) && ڄ.OverloadResolver.ذ(targetType, StatementDelegateType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ)) {
+                    if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ)) {
                         if (((ڄ.TypeSymbol)argument.ո).MemberList.ሏ != 0 || ((ڄ.TypeSymbol)argument.ո).MemberList.ᇥ != null)
                             return false;
                         return true;
-                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.ᄙ.ᓷ) && (targetType.GenInstParamCount == 1)) {
-                        ڄ.ڎ innerType = targetType.GetGenInstParam(0);
+                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                        ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
                         if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) return true;
                     } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (targetType != null) && targetType.IsDelegate) {
                         if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract)
                             return true;
                     } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘈ) && (targetType != null) && targetType.IsDelegate) {
-                        ڄ.ᄿ method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, genericArguments, targetType);
+                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, genericArguments, targetType);
                         if (method != null) {
                             argument.ո = method;
                             return true;
@@ -1606,15 +1609,15 @@ namespace ᅂ {
                     if (!CanPassArguments(scope.ᒆ, (ڄ.ArrayExpression)argument.ո, targetType, genericArguments))
                         return false;
                 } else {
-                    if (targetType.IsNullable && (argument.ո.ValueKind == ڄ.ValueKind.ᘅ))
+                    if (targetType.IsNullable && (argument.ո.ValueKind == ڄ.ValueKind.Nil))
                         return true;
                     if (scope.ᓞ == ڄ.ContextKind.AttributeArgument) {
-                        if (((argument.ո.ValueKind == ڄ.ValueKind.ᘅ) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.ඨ) && (((ڄ.ᅀ)argument.ո).Value.ڎ == 0))) {
+                        if (((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.ڎ == 0))) {
                             return !targetType.IsValueType && targetType != UnknownType;
                         }
                     }
-                    if ((targetType.IsValueType && targetType.ል != 15 && targetType.ል != 16) || !(((argument.ո.ValueKind == ڄ.ValueKind.ᘅ) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.ඨ) && (((ڄ.ᅀ)argument.ո).Value.ڎ == 0)))) {
-                        ڄ.ڎ argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
+                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.ڎ == 0)))) {
+                        ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
                         if ((argumentType != null) && targetType.IsFuture && !argumentType.IsDelegate)
                             targetType = targetType.GetGenInstParam(0);
                         else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate)
@@ -1630,7 +1633,7 @@ namespace ᅂ {
             return true;
         }
 
-        protected override bool ValidateProcGenericParameters(ڄ.บ scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
+        protected override bool ValidateProcGenericParameters(ڄ.ResolutionContext scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
             if (method == null)
                 return true;
             bool failed = false;
@@ -1649,10 +1652,10 @@ namespace ᅂ {
             if (failed)
                 return false;
             for (int i = 0; i < arguments.ا; i++) {
-                ڄ.ᄣ given = arguments[i].ᗲ;
-                ڄ.ᄣ expected = method.ᇡ(arguments.ᗪ[i]).ᇣ;
+                ڄ.ParameterMode given = arguments[i].ᗲ;
+                ڄ.ParameterMode expected = method.ᇡ(arguments.ᗪ[i]).ᇣ;
                 if (given != expected) {
-                    if ((given != ڄ.ᄣ.Positional) || showGenericDetails) {
+                    if ((given != ڄ.ParameterMode.Positional) || showGenericDetails) {
                         ReportError(location, OpCode.ParameterModifierMismatch, (i + 1) + "|" + GetParameterModifierText(given) + "|" + GetParameterModifierText(expected));
                         HasFatalError = true;
                     }
@@ -1661,35 +1664,35 @@ namespace ᅂ {
             return true;
         }
 
-        bool HasMissingType(ڄ.ڎ type) {
+        bool HasMissingType(ڄ.TypeReference type) {
             if (type == null)
                 return true;
             switch (type.Kind) {
-                case ڄ.ᄙ.ᓷ:
+                case ڄ.TypeKind.ᓷ:
                     for (int i = 0; i < type.GenInstParamCount; i++) {
                         if (HasMissingType(type.GetGenInstParam(i)))
                             return true;
                     }
                     return false;
-                case ڄ.ᄙ.ᓲ:
-                case ڄ.ᄙ.ᓴ:
-                case ڄ.ᄙ.ᓵ:
+                case ڄ.TypeKind.ᓲ:
+                case ڄ.TypeKind.ᓴ:
+                case ڄ.TypeKind.ᓵ:
                     return HasMissingType(type.SubType);
-                case ڄ.ᄙ.ᓺ:
+                case ڄ.TypeKind.ᓺ:
                     return (HasMissingType(type.ModActualType) || HasMissingType(type.ModModifierType));
                 default:
                     return false;
             }
         }
 
-        protected override bool ValidateProcVarParameters(ڄ.บ scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
-            ڄ.ᄠ paramsParameter = null;
+        protected override bool ValidateProcVarParameters(ڄ.ResolutionContext scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
+            ڄ.ParameterSymbol paramsParameter = null;
             int paramsCount = 0;
             bool passedAsArray = false;
             for (int i = 0; i < arguments.ا; i++) {
-                ڄ.ᄠ parameter = method.ᇡ(arguments.ᗪ[i]);
-                ڄ.ᄿ value = arguments[i].ո;
-                if (parameter.ᇣ != ڄ.ᄣ.Positional) {
+                ڄ.ParameterSymbol parameter = method.ᇡ(arguments.ᗪ[i]);
+                ڄ.ExpressionNode value = arguments[i].ո;
+                if (parameter.ᇣ != ڄ.ParameterMode.Positional) {
                     if (!RequiresValidation(scope.ᒆ as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.ᘄ) && (((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)value).jhw].ᜈ))) {
                         ReportError(value.ด, OpCode.ᥗ, (i + 1).ToString());
                         HasFatalError = true;
@@ -1700,8 +1703,8 @@ namespace ᅂ {
                     paramsCount++;
                     if (paramsCount == 1) {
                         paramsParameter = parameter;
-                        ڄ.ڎ valueType = GetArgumentType(scope.ᒆ, value);
-                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.ᘀ) || (value.ValueKind == ڄ.ValueKind.ᘅ)))
+                        ڄ.TypeReference valueType = GetArgumentType(scope.ᒆ, value);
+                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.ᘀ) || (value.ValueKind == ڄ.ValueKind.Nil)))
                             passedAsArray = true;
                     } else
                         passedAsArray = false;
@@ -1723,7 +1726,7 @@ namespace ᅂ {
                 {
                     ڄ.ArgumentSlot slot = arguments.ݯ();
                     slot.ո = array;
-                    slot.ᗲ = ڄ.ᄣ.Positional;
+                    slot.ᗲ = ڄ.ParameterMode.Positional;
                     slot.ᗱ = array.ৼ;
                 }
                 {
@@ -1741,7 +1744,7 @@ namespace ᅂ {
                     array.ৼ = paramsParameter.ৼ;
                     ڄ.ArgumentSlot slot = arguments.ݯ();
                     slot.ո = array;
-                    slot.ᗲ = ڄ.ᄣ.Positional;
+                    slot.ᗲ = ڄ.ParameterMode.Positional;
                     slot.ᗱ = array.ৼ;
                     int[] indexes = new int[arguments.ا];
                     for (int i = 0; i < indexes.Length - 1; i++) {
@@ -1754,15 +1757,15 @@ namespace ᅂ {
             return true;
         }
 
-        public static string GetParameterModifierText(ڄ.ᄣ modifier) {
-            if (modifier == ڄ.ᄣ.ፍ)
+        public static string GetParameterModifierText(ڄ.ParameterMode modifier) {
+            if (modifier == ڄ.ParameterMode.ፍ)
                 return "out";
-            if (modifier == ڄ.ᄣ.ፎ)
+            if (modifier == ڄ.ParameterMode.ፎ)
                 return "var";
             return ("[in]");
         }
 
-        protected override void ShowBestMatchingHint(ڄ.บ scope, ڄ.SourceLocation location, ڄ.ڎ genericType, ڄ.ArgumentList arguments, ڄ.ᄖ candidates) {
+        protected override void ShowBestMatchingHint(ڄ.ResolutionContext scope, ڄ.SourceLocation location, ڄ.TypeReference genericType, ڄ.ArgumentList arguments, ڄ.MethodList candidates) {
             int[] costs = new int[candidates.Count];
             bool anyMatch = false;
             for (int i = candidates.Count - 1; i >= 0; i--) {
@@ -1774,7 +1777,7 @@ namespace ᅂ {
                 anyMatch = true;
                 int cost = 0;
                 for (int j = candidate.ᇠ - 1; j >= 0; j--) {
-                    ڄ.ڎ argumentType = GetArgumentType(scope.ᒆ, arguments[j].ո);
+                    ڄ.TypeReference argumentType = GetArgumentType(scope.ᒆ, arguments[j].ո);
                     if (!س(candidate.ᇡ(j).ৼ, argumentType))
                         cost += 2000;
                     else cost += GetConversionCost(candidate.ᇡ(j).ৼ, argumentType, arguments.ᗩ);
@@ -1793,22 +1796,22 @@ namespace ᅂ {
             }
             ڄ.MethodSymbol bestMatch = candidates.ᇑ(best);
             for (int i = 0; i < bestMatch.ᇠ; i++) {
-                ڄ.ᄠ parameter = bestMatch.ᇡ(i);
-                ڄ.ڎ parameterType = parameter.ৼ;
+                ڄ.ParameterSymbol parameter = bestMatch.ᇡ(i);
+                ڄ.TypeReference parameterType = parameter.ৼ;
                 if ((genericType != null) || (arguments.ᗩ != null))
                     parameterType = ᇤ(genericType, arguments.ᗩ, parameterType);
                 if (IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType))
                     continue;
                 if (parameter.ᇢ && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType.SubType))
                     continue;
-                ڄ.ڎ argumentType = GetArgumentType(scope.ᒆ, arguments[i].ո);
-                string methodText = ڄ.ڇ.FormatMethod(genericType, bestMatch, arguments.ᗩ, true);
+                ڄ.TypeReference argumentType = GetArgumentType(scope.ᒆ, arguments[i].ո);
+                string methodText = ڄ.TypeHelper.FormatMethod(genericType, bestMatch, arguments.ᗩ, true);
                 string actualText;
                 if (argumentType == null)
                     actualText = գ(scope.ᒆ, arguments[i].ո);
                 else
-                    actualText = ڄ.ڇ.GetDisplayTypeName(ᇤ(genericType, argumentType));
-                string expectedText = ڄ.ڇ.GetDisplayTypeName(ᇤ(genericType, bestMatch.ᇡ(i).ৼ));
+                    actualText = ڄ.TypeHelper.GetDisplayTypeName(ᇤ(genericType, argumentType));
+                string expectedText = ڄ.TypeHelper.GetDisplayTypeName(ᇤ(genericType, bestMatch.ᇡ(i).ৼ));
                 ReportNotice(location, SignatureFlags.ParameterMismatch, methodText + "|" + (i + 1) + "|" + actualText + "|" + expectedText);
             }
         }
@@ -1853,34 +1856,34 @@ namespace ᅂ {
             AddBuiltinDefines(BuiltinDefines);
         }
 
-        internal ڄ.ᅀ CreateBooleanConstant(ڄ.ด position, bool value) {
-            ڄ.ᅀ constant = new ڄ.ᅀ();
+        internal CodeModel.ConstantInitializer CreateBooleanConstant(ڄ.ด position, bool value) {
+            CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
             constant.ด.ጷ(position);
             constant.Value = new ڄ.چ(CharType);
             constant.Value.ڏ = value;
             return constant;
         }
 
-        protected internal ڄ.ڎ ResolveBinaryOperatorType(ScopeContext scope, ڄ.ᄿ left, ڄ.ᄿ right, ڄ.ڃ op) {
-            ڄ.ڎ leftType = GetArgumentType(scope.ᒆ, left);
-            ڄ.ڎ rightType = GetArgumentType(scope.ᒆ, right);
+        protected internal ڄ.TypeReference ResolveBinaryOperatorType(ScopeContext scope, ڄ.ExpressionNode left, ڄ.ExpressionNode right, ڄ.OperatorKind op) {
+            ڄ.TypeReference leftType = GetArgumentType(scope.ᒆ, left);
+            ڄ.TypeReference rightType = GetArgumentType(scope.ᒆ, right);
             bool lifted = false;
-            while (leftType != null && leftType.Kind == ڄ.ᄙ.ᓺ) leftType = leftType.ModActualType;
-            while (rightType != null && rightType.Kind == ڄ.ᄙ.ᓺ) rightType = rightType.ModActualType;
+            while (leftType != null && leftType.Kind == ڄ.TypeKind.ᓺ) leftType = leftType.ModActualType;
+            while (rightType != null && rightType.Kind == ڄ.TypeKind.ᓺ) rightType = rightType.ModActualType;
             if ((leftType != null) && (rightType != null) && (leftType.IsDynamic || rightType.IsDynamic)) {
                 switch (op) {
-                    case ڄ.ڃ.Is:
-                    case ڄ.ڃ.IsNot:
-                    case ڄ.ڃ.As:
-                    case ڄ.ڃ.In:
-                    case ڄ.ڃ.NotIn:
+                    case ڄ.OperatorKind.Is:
+                    case ڄ.OperatorKind.IsNot:
+                    case ڄ.OperatorKind.As:
+                    case ڄ.OperatorKind.In:
+                    case ڄ.OperatorKind.NotIn:
                         break;
-                    case ڄ.ڃ.Less:
-                    case ڄ.ڃ.LessOrEqual:
-                    case ڄ.ڃ.Greater:
-                    case ڄ.ڃ.GreaterOrEqual:
-                    case ڄ.ڃ.Equal:
-                    case ڄ.ڃ.NotEqual:
+                    case ڄ.OperatorKind.Less:
+                    case ڄ.OperatorKind.LessOrEqual:
+                    case ڄ.OperatorKind.Greater:
+                    case ڄ.OperatorKind.GreaterOrEqual:
+                    case ڄ.OperatorKind.Equal:
+                    case ڄ.OperatorKind.NotEqual:
                         return scope.Host.CharType;
                     default:
                         return scope.Host.ConstraintMarkerType;
@@ -1894,97 +1897,97 @@ namespace ᅂ {
                 rightType = rightType.GetGenInstParam(0);
                 lifted = true;
             }
-            if ((right != null) && (right.ValueKind == ڄ.ValueKind.ᘅ) && (leftType != null)) {
-                if (leftType.IsValueType && ((leftType.Kind != ڄ.ᄙ.ᓶ) || !leftType.HasIsReferenceConstraint))
+            if ((right != null) && (right.ValueKind == ڄ.ValueKind.Nil) && (leftType != null)) {
+                if (leftType.IsValueType && ((leftType.Kind != ڄ.TypeKind.ᓶ) || !leftType.HasIsReferenceConstraint))
                     rightType = UnknownType;
                 else rightType = leftType;
             }
-            if ((left.ValueKind == ڄ.ValueKind.ᘅ) && (rightType != null)) {
-                if (rightType.IsValueType && ((rightType.Kind != ڄ.ᄙ.ᓶ) || !rightType.HasIsReferenceConstraint))
+            if ((left.ValueKind == ڄ.ValueKind.Nil) && (rightType != null)) {
+                if (rightType.IsValueType && ((rightType.Kind != ڄ.TypeKind.ᓶ) || !rightType.HasIsReferenceConstraint))
                     leftType = AnonymousObjectType;
                 else leftType = rightType;
             }
-            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.ᘀ) && (((ڄ.ArrayExpression)right).ৼ == null) && (op == ڄ.ڃ.In)) {
+            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.ᘀ) && (((ڄ.ArrayExpression)right).ৼ == null) && (op == ڄ.OperatorKind.In)) {
                 ((ڄ.ArrayExpression)right).ৼ = UnknownType.GetAsSimpleArray();
                 return CharType;
             }
             if ((leftType == null) || (rightType == null))
-                if ((leftType == null) || (rightType != null) || ((op != ڄ.ڃ.IsNot) && (op != ڄ.ڃ.Is) && (op != ڄ.ڃ.As)))
+                if ((leftType == null) || (rightType != null) || ((op != ڄ.OperatorKind.IsNot) && (op != ڄ.OperatorKind.Is) && (op != ڄ.OperatorKind.As)))
                     return null;
-            ڄ.ڎ result;
+            ڄ.TypeReference result;
             switch (op) {
-                case ڄ.ڃ.Coalesce:
+                case ڄ.OperatorKind.Coalesce:
                     return leftType;
-                case ڄ.ڃ.Add:
-                    if (leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል))
+                case ڄ.OperatorKind.Add:
+                    if (leftType.IsUnmanagedPtr && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
                         result = leftType;
-                    else if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                    else if ((leftType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
                         result = leftType;
-                    else if ((leftType.ል == 203) && (rightType.ል == 203) && ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                    else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
                         result = leftType;
-                    else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ل))
-                        result = ᑰ(leftType, rightType);
-                    else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል)) {
-                        if (ڄ.ڇ.ڥ(leftType.ል))
+                    else if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.ل))
+                        result = GetCommonIntegerType(leftType, rightType);
+                    else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) {
+                        if (ڄ.TypeHelper.IsFloatCode(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
-                    } else if ((leftType.ል == 13 || leftType.ል == 2) && (rightType.ል == 13 || rightType.ል == 2))
+                    } else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2))
                         result = CommonNumericType;
                     else result = null;
                     break;
-                case ڄ.ڃ.Subtract:
-                    if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                case ڄ.OperatorKind.Subtract:
+                    if ((leftType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
                         result = leftType;
-                    else if (leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል) && (op == ڄ.ڃ.Subtract))
+                    else if (leftType.IsUnmanagedPtr && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
                         result = leftType;
-                    else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
-                        result = ᑰ(leftType, rightType);
-                    else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል)) {
-                        if (ڄ.ڇ.ڥ(leftType.ል))
+                    else if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                        result = GetCommonIntegerType(leftType, rightType);
+                    else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) {
+                        if (ڄ.TypeHelper.IsFloatCode(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else result = null;
                     break;
-                case ڄ.ڃ.Multiply:
-                case ڄ.ڃ.Divide:
-                case ڄ.ڃ.Modulus:
-                    if (leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል) && (op == ڄ.ڃ.Subtract))
+                case ڄ.OperatorKind.Multiply:
+                case ڄ.OperatorKind.Divide:
+                case ڄ.OperatorKind.Modulus:
+                    if (leftType.IsUnmanagedPtr && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
                         result = leftType;
-                    else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
-                        result = ᑰ(leftType, rightType);
-                    else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል)) {
-                        if (ڄ.ڇ.ڥ(leftType.ል))
+                    else if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                        result = GetCommonIntegerType(leftType, rightType);
+                    else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) {
+                        if (ڄ.TypeHelper.IsFloatCode(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else return null;
                     break;
-                case ڄ.ڃ.And:
-                case ڄ.ڃ.Or:
-                case ڄ.ڃ.Xor:
-                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
-                        result = ᑰ(leftType, rightType);
-                    else if ((rightType == leftType) && (leftType.ል == 203))
+                case ڄ.OperatorKind.And:
+                case ڄ.OperatorKind.Or:
+                case ڄ.OperatorKind.Xor:
+                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                        result = GetCommonIntegerType(leftType, rightType);
+                    else if ((rightType == leftType) && (leftType.TypeCode == 203))
                         result = leftType;
-                    else if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                    else if ((leftType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
                         result = leftType;
-                    else if ((rightType.ል == 203) && ڄ.ڇ.ڤ(leftType.ል))
+                    else if ((rightType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode))
                         result = rightType;
                     else if ((leftType == CharType) && (rightType == leftType)) {
-                        if ((left.ValueKind == ڄ.ValueKind.ඨ) || (right.ValueKind == ڄ.ValueKind.ඨ)) {
-                            if (op == ڄ.ڃ.And) {
-                                if (left.ValueKind == ڄ.ValueKind.ඨ) {
-                                    if (((ڄ.ᅀ)left).Value.ڐ != 0)
+                        if ((left.ValueKind == ڄ.ValueKind.Constant) || (right.ValueKind == ڄ.ValueKind.Constant)) {
+                            if (op == ڄ.OperatorKind.And) {
+                                if (left.ValueKind == ڄ.ValueKind.Constant) {
+                                    if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
                                         ReportIssue(left, ElementType.ᦖ, "true and").ด.ጷ(left.ด);
                                     else ReportIssue(left, ElementType.ᦉ, "false").ด.ጷ(left.ด);
-                                } else if (((ڄ.ᅀ)right).Value.ڐ != 0)
+                                } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
                                     ReportIssue(left, ElementType.ᦖ, "and true").ด.ጷ(right.ด);
                                 else ReportIssue(left, ElementType.ᦉ, "false").ด.ጷ(right.ด);
-                            } else if (op == ڄ.ڃ.Or) {
-                                if (left.ValueKind == ڄ.ValueKind.ඨ) {
-                                    if (((ڄ.ᅀ)left).Value.ڐ != 0)
+                            } else if (op == ڄ.OperatorKind.Or) {
+                                if (left.ValueKind == ڄ.ValueKind.Constant) {
+                                    if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
                                         ReportIssue(left, ElementType.ᦉ, "true").ด.ጷ(left.ด);
                                     else ReportIssue(left, ElementType.ᦖ, "false or").ด.ጷ(left.ด);
-                                } else if (((ڄ.ᅀ)right).Value.ڐ != 0)
+                                } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
                                     ReportIssue(left, ElementType.ᦉ, "true").ด.ጷ(right.ด);
                                 else ReportIssue(left, ElementType.ᦖ, "or false").ด.ጷ(right.ด);
                             }
@@ -1992,52 +1995,52 @@ namespace ᅂ {
                         result = leftType;
                     } else result = null;
                     break;
-                case ڄ.ڃ.IntegerDivide:
-                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
-                        result = ᑰ(leftType, rightType);
+                case ڄ.OperatorKind.IntegerDivide:
+                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                        result = GetCommonIntegerType(leftType, rightType);
                     else result = null;
                     break;
-                case ڄ.ڃ.ShiftLeft:
-                case ڄ.ڃ.ShiftRight:
-                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                case ڄ.OperatorKind.ShiftLeft:
+                case ڄ.OperatorKind.ShiftRight:
+                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
                         result = leftType;
                     else result = null;
                     break;
-                case ڄ.ڃ.Less:
-                case ڄ.ڃ.LessOrEqual:
-                case ڄ.ڃ.Greater:
-                case ڄ.ڃ.GreaterOrEqual:
-                    if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል)) {
-                        if ((ڄ.ڇ.IsIntegerKindCode(leftType.ል) == ڄ.ڇ.IsIntegerKindCode(rightType.ል)) || (ڄ.ڇ.GetSizeClass(leftType.ል) != ڄ.ڇ.GetSizeClass(rightType.ል))) {
+                case ڄ.OperatorKind.Less:
+                case ڄ.OperatorKind.LessOrEqual:
+                case ڄ.OperatorKind.Greater:
+                case ڄ.OperatorKind.GreaterOrEqual:
+                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode)) {
+                        if ((ڄ.TypeHelper.IsIntegerKindCode(leftType.TypeCode) == ڄ.TypeHelper.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.TypeHelper.GetSizeClass(leftType.TypeCode) != ڄ.TypeHelper.GetSizeClass(rightType.TypeCode))) {
                             result = CharType;
                         } else result = null;
-                    } else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                    } else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode))
                         result = CharType;
-                    else if ((leftType.ል == 203) && (rightType.ል == 203) && ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                    else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
                         result = CharType;
-                    else if ((leftType.ል == 13 || leftType.ል == 2) && (rightType.ል == 13 || rightType.ል == 2)) result = CharType; else result = null;
+                    else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2)) result = CharType; else result = null;
                     break;
-                case ڄ.ڃ.Equal:
-                case ڄ.ڃ.NotEqual:
+                case ڄ.OperatorKind.Equal:
+                case ڄ.OperatorKind.NotEqual:
                     if (س(rightType, leftType) || س(leftType, rightType)) {
-                        if ((leftType != null) && (leftType.Kind == ڄ.ᄙ.ᓶ)) {
-                            if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.ᄙ.ᓶ) || (right.ValueKind == ڄ.ValueKind.ᘅ)) {
+                        if ((leftType != null) && (leftType.Kind == ڄ.TypeKind.ᓶ)) {
+                            if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.TypeKind.ᓶ) || (right.ValueKind == ڄ.ValueKind.Nil)) {
                                 result = CharType;
                             } else result = null;
-                        } else if ((rightType != null) && (rightType.Kind == ڄ.ᄙ.ᓶ)) {
-                            if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == ڄ.ᄙ.ᓶ) || (left.ValueKind == ڄ.ValueKind.ᘅ)) {
+                        } else if ((rightType != null) && (rightType.Kind == ڄ.TypeKind.ᓶ)) {
+                            if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == ڄ.TypeKind.ᓶ) || (left.ValueKind == ڄ.ValueKind.Nil)) {
                                 result = CharType;
                             } else result = null;
-                        } else if (leftType.IsValueType && rightType.IsValueType && (leftType.ል == -1)) {
+                        } else if (leftType.IsValueType && rightType.IsValueType && (leftType.TypeCode == -1)) {
                             result = null;
                         } else result = CharType;
                     } else result = null;
                     if ((result == null) && lifted) {
-                        ڄ.ᄖ operators = new ڄ.ᄖ();
+                        ڄ.MethodList operators = new ڄ.MethodList();
                         leftType.GetBinOperators(op, operators);
                         for (int i = operators.Count - 1; i >= 0; i--) {
                             ڄ.MethodSymbol candidate = operators.ᇑ(i);
-                            if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ᄣ.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ᄣ.Positional) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
+                            if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ParameterMode.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
                                 operators.ᓬ(i);
                         }
                         if (operators.Count > 0) {
@@ -2046,7 +2049,7 @@ namespace ᅂ {
                             rightType.GetBinOperators(op, operators);
                             for (int i = operators.Count - 1; i >= 0; i--) {
                                 ڄ.MethodSymbol candidate = operators.ᇑ(i);
-                                if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ᄣ.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ᄣ.Positional) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.ذ(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
+                                if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ParameterMode.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
                                     operators.ᓬ(i);
                             }
                             if (operators.Count > 0) {
@@ -2056,17 +2059,17 @@ namespace ᅂ {
                     }
                     lifted = false;
                     break;
-                case ڄ.ڃ.In:
-                    if ((leftType.ል == 203) && (rightType.ል == 203) && ڄ.OverloadResolver.ذ(leftType, rightType, false) && leftType.IsEnumFlags) result = CharType;
+                case ڄ.OperatorKind.In:
+                    if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false) && leftType.IsEnumFlags) result = CharType;
                     else result = null;
                     break;
-                case ڄ.ڃ.Is:
-                case ڄ.ڃ.IsNot:
+                case ڄ.OperatorKind.Is:
+                case ڄ.OperatorKind.IsNot:
                     lifted = false;
                     if (right.ValueKind == ڄ.ValueKind.ৼ) result = CharType;
                     else result = null;
                     break;
-                case ڄ.ڃ.As:
+                case ڄ.OperatorKind.As:
                     lifted = false;
                     if (right.ValueKind == ڄ.ValueKind.ৼ) result = ((ڄ.LocalVariableExpression)right).ԛ;
                     else result = null;
@@ -2075,7 +2078,7 @@ namespace ᅂ {
                     result = null;
                     break;
             }
-            if ((result != null) && lifted && result.IsValueType && ((result.Kind != ڄ.ᄙ.ᓶ) || result.HasIsValueTypeConstraint)) {
+            if ((result != null) && lifted && result.IsValueType && ((result.Kind != ڄ.TypeKind.ᓶ) || result.HasIsValueTypeConstraint)) {
                 result = new ڄ.NullableType(this, NullableTypeMarker, result);
             }
             return result;
@@ -2382,7 +2385,7 @@ namespace ᅂ {
                 return;
             if (type.iwe == null)
                 type.iwe = new ڄ.AttributeList();
-            ڄ.ᄖ constructors = new ڄ.ᄖ();
+            ڄ.MethodList constructors = new ڄ.MethodList();
             EnumeratorType.GetConstructors(ڄ.ᄔ.ᔁ, constructors);
             for (int i = constructors.Count - 1; i >= 0; i--) {
                 if (constructors.ᇑ(i).ᇠ != 0)
@@ -2413,9 +2416,9 @@ namespace ᅂ {
             }
             if (!ResolveTypes())
                 HasFatalError = true;
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ڎ> entry in typesByName) {
-                ڄ.ڎ type = entry.Value;
-                if (type.Kind != ڄ.ᄙ.ᓯ)
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+                ڄ.TypeReference type = entry.Value;
+                if (type.Kind != ڄ.TypeKind.ᓯ)
                     continue;
                 if (((ڄ.ClassSymbol)type).ᔸ != ڄ.RoutineState.None) {
                     ((ڄ.ClassSymbol)type).ᔸ = ڄ.RoutineState.None;
@@ -2443,12 +2446,12 @@ namespace ᅂ {
         protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.ᄓ member) {
             if (attribute.ᗤ == null)
                 return true;
-            if (attribute.ᗤ.Kind == ڄ.ᄙ.ᓹ) {
-                ڄ.ForwardTypeSymbol reference = (ڄ.ForwardTypeSymbol)attribute.ᗤ;
+            if (attribute.ᗤ.Kind == ڄ.TypeKind.ᓹ) {
+                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.ᗤ;
                 string name = reference.ᆷ;
                 string upperName = reference.iwf;
                 reference.acq(reference.ᆷ + "Attribute", reference.iwf + "ATTRIBUTE");
-                ڄ.ڎ resolved = ResolveTypeReference(scope, reference);
+                ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
                 if (resolved == null) {
                     reference.acq(name, upperName);
                     resolved = ResolveTypeReference(scope, reference);
@@ -2471,22 +2474,22 @@ namespace ᅂ {
                 return false;
             }
             for (int i = 0; i < attribute.jci.ا; i++) {
-                ڄ.ᄿ value = attribute.jci[i].ո;
+                ڄ.ExpressionNode value = attribute.jci[i].ո;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
                 attribute.jci[i].ո = value;
             }
             for (int i = 0; i < attribute.ᗢ.ا; i++) {
-                ڄ.ᄿ value = attribute.ᗢ[i].ඨ;
+                ڄ.ExpressionNode value = attribute.ᗢ[i].ඨ;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
                 attribute.ᗢ[i].ඨ = value;
             }
             {
-                ڄ.ᄖ candidates = new ڄ.ᄖ();
-                attribute.ᗤ.GetConstructors(ڄ.ڇ.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.ᄙ.ᓰ))), candidates);
+                ڄ.MethodList candidates = new ڄ.MethodList();
+                attribute.ᗤ.GetConstructors(ڄ.TypeHelper.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), candidates);
                 if (candidates.Count == 0) {
-                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.ڇ.GetDisplayTypeName(attribute.ᗤ));
+                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.TypeHelper.GetDisplayTypeName(attribute.ᗤ));
                 }
                 ڄ.ContextKind previousContext = scope.ᓞ;
                 scope.ᓞ = ڄ.ContextKind.AttributeArgument;
@@ -2496,8 +2499,8 @@ namespace ᅂ {
                     return false;
                 attribute.ᗣ = candidates.ᇑ(0);
                 for (int i = 0; i < attribute.ᗢ.ا; i++) {
-                    candidates = new ڄ.ᄖ();
-                    attribute.ᗤ.GetProperties(ڄ.ڇ.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.ᄙ.ᓰ))), attribute.ᗢ[i].ᇒ, true, candidates);
+                    candidates = new ڄ.MethodList();
+                    attribute.ᗤ.GetProperties(ڄ.TypeHelper.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ, true, candidates);
                     bool hasProperty = (candidates.Count > 0);
                     for (int j = candidates.Count - 1; j >= 0; j--) {
                         if (candidates.ᇑ(j).ᇠ != 1) {
@@ -2508,7 +2511,7 @@ namespace ᅂ {
                             candidates.ᓬ(j);
                     }
                     if (candidates.Count == 0) {
-                        ڄ.ᄒ field = attribute.ᗤ.GetVar(ڄ.ڇ.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.ᄙ.ᓰ))), attribute.ᗢ[i].ᇒ);
+                        ڄ.ᄒ field = attribute.ᗤ.GetVar(ڄ.TypeHelper.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ);
                         if (field == null) {
                             if (hasProperty)
                                 ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.MethodNotFound, "set_" + attribute.ᗢ[i].ጘ);
@@ -2518,7 +2521,7 @@ namespace ᅂ {
                         attribute.ᗢ[i].ddy(field.irc, attribute.ᗢ[i].ᇒ);
                         attribute.ᗢ[i].jgy = true;
                         try {
-                            ((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value, field.irf);
+                            ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, field.irf);
                             if (attribute.ᗢ[i].ඨ == null)
                                 throw new System.Exception();
                         } catch  {
@@ -2527,8 +2530,8 @@ namespace ᅂ {
                         }
                     } else {
                         try {
-                            if (candidates.ᇑ(0).ᇡ(0).ৼ.ል != 18)
-                                ((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((ڄ.ᅀ)attribute.ᗢ[i].ඨ).Value, candidates.ᇑ(0).ᇡ(0).ৼ);
+                            if (candidates.ᇑ(0).ᇡ(0).ৼ.TypeCode != 18)
+                                ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, candidates.ᇑ(0).ᇡ(0).ৼ);
                             if (attribute.ᗢ[i].ඨ == null)
                                 throw new System.Exception();
                         } catch  {
@@ -2557,24 +2560,24 @@ namespace ᅂ {
                         return false;
                     }
                     {
-                        ڄ.ڎ attributeType = ڄ.ڇ.ResolveOwnerType(attribute);
+                        ڄ.TypeReference attributeType = ڄ.Helpers.ResolveOwnerType(attribute);
                         if (attributeType == null)
                             return false;
-                        if (attributeType.Kind == ڄ.ᄙ.ᓯ && !GenericBinder.Ⱑ(this, ((Session)attributeType.ݩ).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
+                        if (attributeType.Kind == ڄ.TypeKind.ᓯ && !GenericBinder.Ⱑ(this, ((Session)attributeType.ݩ).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
                             HasFatalError = true;
                         {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
                             if (usage != null) {
                                 if ((usage.ValidOn & targets) == 0) {
-                                    ReportError(attribute.ด, OpCode.InvalidAttributeTarget, ڄ.ڇ.GetDisplayTypeName(attributeType));
+                                    ReportError(attribute.ด, OpCode.InvalidAttributeTarget, ڄ.TypeHelper.GetDisplayTypeName(attributeType));
                                     attribute.ᗣ = null;
                                     attribute.ᗤ = null;
                                     return false;
                                 }
                                 if (!usage.AllowMultiple) {
                                     for (int j = 0; j < i; j++) {
-                                        if (ڄ.ڇ.ResolveOwnerType(attributes[j]) == attributeType) {
-                                            ReportError(attribute.ด, OpCode.DuplicateAttribute, ڄ.ڇ.GetDisplayTypeName(attributeType));
+                                        if (ڄ.Helpers.ResolveOwnerType(attributes[j]) == attributeType) {
+                                            ReportError(attribute.ด, OpCode.DuplicateAttribute, ڄ.TypeHelper.GetDisplayTypeName(attributeType));
                                             attribute.ᗣ = null;
                                             attribute.ᗤ = null;
                                             return false;
@@ -2591,7 +2594,7 @@ namespace ᅂ {
                             }
                             {
                                 for (int j = 0; j < method.jsy.ሏ; j++) {
-                                    if (method.jsy[j].ᇣ == ڄ.ᄣ.ፍ) {
+                                    if (method.jsy[j].ᇣ == ڄ.ParameterMode.ፍ) {
                                         ReportError(method, OpCode.ConditionalMethodOutParameter, "");
                                         HasFatalError = true;
                                     }
@@ -2648,14 +2651,14 @@ namespace ᅂ {
             return true;
         }
 
-        public bool CoerceExpression(ScopeContext scope, ڄ.ڎ targetType, ref ڄ.ᄿ value) {
+        public bool CoerceExpression(ScopeContext scope, ڄ.TypeReference targetType, ref ڄ.ExpressionNode value) {
             if (!Ɐ.ⱴ(this, scope, targetType, ref value))
                 return false;
             if ((value != null) && (value.ValueKind == ڄ.ValueKind.ᘈ) && (targetType != null) && targetType.IsDelegate) {
                 ڄ.CallNode creation = new ڄ.CallNode();
                 creation.jjl = ڄ.CallKind.Constructor;
                 creation.ᜨ = new ڄ.LocalVariableExpression(value.ด, targetType);
-                creation.jjn.ݯ(value, null, ڄ.ᄣ.Positional);
+                creation.jjn.ݯ(value, null, ڄ.ParameterMode.Positional);
                 creation.jji = targetType;
                 creation.ᒜ = targetType;
                 creation.ด.ጷ(value.ด);
@@ -2666,40 +2669,40 @@ namespace ᅂ {
             }
             if ((value == null || ((value.ValueKind != ڄ.ValueKind.ᘁ) && (value.ValueKind != ڄ.ValueKind.ᘀ) && !CallBinder.Ⲝ(this, scope, value))))
                 return false;
-            if ((ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.ᘈ))) {
-                ڄ.ᄖ methods = new ڄ.ᄖ();
+            if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.ᘈ))) {
+                ڄ.MethodList methods = new ڄ.MethodList();
                 ڄ.MethodCallNode call = (ڄ.MethodCallNode)value;
                 if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
-                    ڄ.ڎ ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
-                    ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ڄ.TypeReference ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
+                    ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                 } else {
-                    ڄ.ڎ ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
-                    ownerType.GetMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
-                    ownerType.GetStaticMethods(ڄ.ڇ.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ڄ.TypeReference ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
+                    ownerType.GetMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                 }
                 if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0) {
                     return false;
                 }
                 {
-                    ڄ.ڎ delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, methods.ᇑ(0), value.ด);
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, methods.ᇑ(0), value.ด);
                     ڄ.CallNode creation = new ڄ.CallNode();
                     creation.ด.ጷ(value.ด);
                     creation.ᜨ = new ڄ.LocalVariableExpression(null, delegateType);
                     creation.jjl = ڄ.CallKind.Constructor;
                     creation.ᒜ = delegateType;
                     creation.jji = delegateType;
-                    creation.jjn.ݯ(value, FlagsAttributeType, ڄ.ᄣ.Positional);
+                    creation.jjn.ݯ(value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                     value = creation;
                     if (!CallBinder.ⲝ(this, scope, creation))
                         return false;
                 }
                 return true;
             }
-            if (ڄ.OverloadResolver.ذ(targetType, FlagsAttributeType, false) || (targetType == null)) {
+            if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) || (targetType == null)) {
                 if (value.ValueKind == ڄ.ValueKind.ᘙ) {
-                    ڄ.ڎ delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, (ڄ.ᄢ)value, value.ด);
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, (ڄ.ᄢ)value, value.ด);
                     if (delegateType != null) {
-                        ڄ.ᄿ call = ExpressionResolver.ResolveCall(this, scope, delegateType, (ڄ.TypeSymbol)value, null, null);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall(this, scope, delegateType, (ڄ.TypeSymbol)value, null, null);
                         if (call == null)
                             return false;
                         value = call;
@@ -2713,13 +2716,13 @@ namespace ᅂ {
                     return false;
                 return true;
             }
-            if ((value != null) && (value.ValueKind == ڄ.ValueKind.ᘅ) && (targetType != null)) {
+            if ((value != null) && (value.ValueKind == ڄ.ValueKind.Nil) && (targetType != null)) {
                 if (targetType.IsNullable || !targetType.IsValueType) {
                     ((ڄ.LiteralNode)value).jif = targetType;
                     return true;
                 }
             }
-            ڄ.ڎ valueType = GetArgumentType(scope.ᒆ, value);
+            ڄ.TypeReference valueType = GetArgumentType(scope.ᒆ, value);
             if ((valueType != null) && valueType.IsDynamic && (targetType != null) && !targetType.IsDynamic && !valueType.IsErrorDynamic) {
                 ExpressionBuilder builder = scope.Host.GetDynamicResolver();
                 if (builder == null)
@@ -2738,13 +2741,13 @@ namespace ᅂ {
                 }
             }
             if ((value != null) && (targetType != null) && targetType.IsSequence && (targetType.GenInstType == SequenceType) && (valueType != null) && valueType.IsQueryableSequence) {
-                ReportIssue(value, ElementType.ᦢ, ڄ.ڇ.GetDisplayTypeName(valueType.GetGenInstParam(0)));
+                ReportIssue(value, ElementType.ᦢ, ڄ.TypeHelper.GetDisplayTypeName(valueType.GetGenInstParam(0)));
             }
             return true;
         }
 
-        internal override bool TryBindValue(ڄ.MethodDefinition method, ref ڄ.ᄿ value, ڄ.ڎ elementType) {
-            ڄ.ڎ queryType;
+        internal override bool TryBindValue(ڄ.MethodDefinition method, ref ڄ.ExpressionNode value, ڄ.TypeReference elementType) {
+            ڄ.TypeReference queryType;
             if (!typesByName.TryGetValue("SYSTEM.LINQ.PARALLELQUERY"
                 , out queryType))
                 queryType = Resolver.ទ("SYSTEM.LINQ.PARALLELQUERY"
@@ -2754,13 +2757,13 @@ namespace ᅂ {
                     );
                 return false;
             }
-            ڄ.ᄖ methods = new ڄ.ᄖ();
+            ڄ.MethodList methods = new ڄ.MethodList();
             queryType.GetStaticMethods(ڄ.ᄔ.ᔀ, "ASPARALLEL"
                 , methods);
             ڄ.MethodSymbol asParallel = null;
             for (int i = 0; i < methods.Count; i++) {
                 asParallel = methods.ᇑ(i);
-                if ((asParallel.ᇠ == 1) && (asParallel.ᆸ == 1) && (asParallel.ᇡ(0).ৼ.Kind == ڄ.ᄙ.ᓷ) && ڄ.OverloadResolver.ذ(asParallel.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.ذ(asParallel.ᇡ(0).ৼ.GetGenInstParam(0), asParallel.ᆹ(0), false))
+                if ((asParallel.ᇠ == 1) && (asParallel.ᆸ == 1) && (asParallel.ᇡ(0).ৼ.Kind == ڄ.TypeKind.ᓷ) && ڄ.OverloadResolver.Compare(asParallel.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(asParallel.ᇡ(0).ৼ.GetGenInstParam(0), asParallel.ᆹ(0), false))
                     break;
                 asParallel = null;
             }
@@ -2772,11 +2775,11 @@ namespace ᅂ {
             ڄ.CallNode call = new ڄ.CallNode();
             call.jjm = asParallel;
             call.jjl = ڄ.CallKind.Static;
-            call.jjn.ݯ(value, ᆺ(SequenceType, new ڄ.ڎ[] {elementType
-            }), ڄ.ᄣ.Positional);
-            call.jjn.ᗩ = new System.Collections.Generic.List<ڄ.ڎ>();
+            call.jjn.ݯ(value, ᆺ(SequenceType, new ڄ.TypeReference[] {elementType
+            }), ڄ.ParameterMode.Positional);
+            call.jjn.ᗩ = new System.Collections.Generic.List<ڄ.TypeReference>();
             call.jjn.ᗩ.Add(elementType);
-            call.ᒜ = ᆺ(ParallelEnumerableType, new ڄ.ڎ[] {elementType
+            call.ᒜ = ᆺ(ParallelEnumerableType, new ڄ.TypeReference[] {elementType
             });
             value = call;
             return true;
@@ -2790,9 +2793,9 @@ namespace ᅂ {
                 return false;
             }
             for (int i = 0; i < composite.jia.ا; i++) {
-                ڄ.ᄿ item = composite.jia[i].ո;
-                ڄ.ڎ itemType = GetArgumentType(scope.ᒆ, item);
-                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.ᄙ.ᓶ) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.ඨ) || ((item.ValueKind == ڄ.ValueKind.ᒆ) && (((ڄ.CallNode)item).jjl == ڄ.CallKind.Constructor))))) {
+                ڄ.ExpressionNode item = composite.jia[i].ո;
+                ڄ.TypeReference itemType = GetArgumentType(scope.ᒆ, item);
+                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.ᓶ) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.ᒆ) && (((ڄ.CallNode)item).jjl == ڄ.CallKind.Constructor))))) {
                     if (i + 1 < composite.jia.ا) {
                         ReportNotice(composite.jia[i + 1].ո, SignatureFlags.IgnoredItems, ""
                             );
@@ -2802,7 +2805,7 @@ namespace ᅂ {
                         break;
                     }
                 }
-                if (i == composite.jia.ا - 1 && !ڄ.OverloadResolver.ذ(itemType, composite.ৼ, false, null, false)) {
+                if (i == composite.jia.ا - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.ৼ, false, null, false)) {
                     item = new ڄ.UnaryNode(item, composite.ৼ, ڄ.څ.Cast);
                     item.ด.ጷ(item);
                     composite.jia[i].ո = item;
@@ -2813,11 +2816,11 @@ namespace ᅂ {
             return true;
         }
 
-        public override string ValueToString(ڄ.ᄿ value) {
+        public override string ValueToString(ڄ.ExpressionNode value) {
             return ᅁ.ሑ(null, value);
         }
 
-        public static bool IsPureValue(ScopeContext scope, ڄ.ᄿ value) {
+        public static bool IsPureValue(ScopeContext scope, ڄ.ExpressionNode value) {
             if (value.ValueKind == ڄ.ValueKind.ᘊ) {
                 value = ((ڄ.BlockNode)value).ᚚ;
                 if (value == null)
@@ -2829,8 +2832,8 @@ namespace ᅂ {
             return false;
         }
 
-        public static ڄ.ᄿ CreateDelegateInvoke(ScopeContext scope, ڄ.ڎ delegateType, ڄ.ᄿ target) {
-            ڄ.ᄖ methods = new ڄ.ᄖ();
+        public static ڄ.ExpressionNode CreateDelegateInvoke(ScopeContext scope, ڄ.TypeReference delegateType, ڄ.ExpressionNode target) {
+            ڄ.MethodList methods = new ڄ.MethodList();
             delegateType.GetMethods(ڄ.ᄔ.ᔁ, "INVOKE"
                 , methods);
             if (methods.Count == 0)
@@ -2850,8 +2853,8 @@ namespace ᅂ {
             }
         }
 
-        public static bool CoerceExpression(ScopeContext scope, ڄ.ᄿ source, ref ڄ.ᄿ value) {
-            ڄ.ڎ targetType = scope.Host.GetArgumentType(scope.ᒆ, source);
+        public static bool CoerceExpression(ScopeContext scope, ڄ.ExpressionNode source, ref ڄ.ExpressionNode value) {
+            ڄ.TypeReference targetType = scope.Host.GetArgumentType(scope.ᒆ, source);
             return scope.Host.CoerceExpression(scope, targetType, ref value);
         }
 
@@ -2870,7 +2873,7 @@ namespace ᅂ {
         }
 
         internal ڄ.ClassSymbol GetPrivateImplementationDetails(Session session) {
-            ڄ.ڎ existing;
+            ڄ.TypeReference existing;
             ڄ.ClassSymbol type = null;
             if (typesByName.TryGetValue("<PRIVATEIMPLEMENTATIONDETAILS>"
                 , out existing))
@@ -2909,7 +2912,7 @@ namespace ᅂ {
 
         internal static string FinalizerName = "FINALIZE";
 
-        internal static int FinalizerNameId = ڄ.ڇ.GetStringHash(FinalizerName);
+        internal static int FinalizerNameId = ڄ.Helpers.GetStringHash(FinalizerName);
 
         public class TooManyMessagesException : System.Exception {
         }
