@@ -12,7 +12,7 @@ using ڄ;
 /// </summary>
 public interface IBuildInfo {
   string Identifier { get; }
-  string[] Tags { get; }
+  string[] Tokens { get; }
   object Payload { get; set; }
 }
 

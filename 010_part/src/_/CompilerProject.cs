@@ -280,7 +280,7 @@ namespace ᅂ {
             ڄ.ConditionalExpression2 expression;
             if ((ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(middleType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.Compare(leftType, middleType, true) && ڄ.OverloadResolver.Compare(leftType, rightType, true))) {
                 expression = new ڄ.ConditionalExpression2();
-                expression.ด.ጷ(location);
+                expression.ด.Assign(location);
                 expression.Condition = left;
                 expression.WhenTrue = middle;
                 expression.WhenFalse = right;
@@ -297,14 +297,14 @@ namespace ᅂ {
                 return null;
             }
             ڄ.ArgumentItem shared = new ڄ.ArgumentItem();
-            shared.ด.ጷ(location);
+            shared.ด.Assign(location);
             shared.ո = middle;
             shared.ৼ = middleType;
             expression = new ڄ.ConditionalExpression2();
-            expression.ด.ጷ(location);
+            expression.ด.Assign(location);
             expression.Location = shared;
             ڄ.ConditionalExpression combined = new ڄ.ConditionalExpression();
-            combined.ด.ጷ(location);
+            combined.ด.Assign(location);
             ڄ.ExpressionNode bound = null;
             switch (project.BindBinaryOperator(scope, left, new ڄ.ExpressionWrapper(shared), ref bound, leftOperator)) {
                 case ڄ.ResolveResult.Error:
@@ -611,7 +611,7 @@ namespace ᅂ {
 
         [System.Diagnostics.Conditional("PRIRARA30"
             )]
-        public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, ڄ.ᄓ member) {
+        public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, ڄ.SymbolOwner member) {
             CheckFileNameCase(location, fileName, member.irc);
         }
 
@@ -665,7 +665,7 @@ namespace ᅂ {
                 }
             }
             if (location != null)
-                message.ด.ጷ(location);
+                message.ด.Assign(location);
         }
 
         protected internal override void AddMessage(CompilerMessage message) {
@@ -836,7 +836,7 @@ namespace ᅂ {
             for (int i = 0; i < session.Names.Count; i++) {
                 string name = session.Names[i].ToUpper(System.Globalization.CultureInfo.InvariantCulture);
                 if ((IsKnownNamespace(name) == false) && (name != ڄ.Helpers.PriraraSystemUpper) && (name != ڄ.Helpers.ChromeSystemUpper)) {
-                    ڄ.ด position = session.indexTable[session.Names[i]] as ڄ.ด;
+                    ڄ.SourcePosition position = session.indexTable[session.Names[i]] as ڄ.SourcePosition;
                     if (position == null)
                         position = session.bucket;
                     ReportError(position, OpCode.UnknownNamespace, session.Names[i]);
@@ -916,12 +916,12 @@ namespace ᅂ {
             }
         }
 
-        internal static ڄ.ClassSymbol AsTypeDefinition(ڄ.ᄓ member) {
+        internal static ڄ.ClassSymbol AsTypeDefinition(ڄ.SymbolOwner member) {
             if (member == null)
                 return null;
-            if (member.ዿ == ڄ.MemberKind.ৼ)
+            if (member.Accessibility == ڄ.MemberKind.Type)
                 return (ڄ.ClassSymbol)member;
-            else if (member.ዿ == ڄ.MemberKind.ᛅ)
+            else if (member.Accessibility == ڄ.MemberKind.Method)
                 return ((ڄ.MethodDefinition)member).jan;
             else return null;
         }
@@ -1115,7 +1115,7 @@ namespace ᅂ {
                                 while (name.Contains("."
                                     )) {
                                     ڄ.StringExpression part = new ڄ.StringExpression();
-                                    part.ด.ጷ(reference.ด);
+                                    part.ด.Assign(reference.ด);
                                     part.Text = name.Substring(0, name.IndexOf("."
                                         ));
                                     part.Format = upperName.Substring(0, part.Text.Length);
@@ -1131,7 +1131,7 @@ namespace ᅂ {
                                 }
                                 {
                                     ڄ.StringExpression tail = new ڄ.StringExpression();
-                                    tail.ด.ጷ(reference.ด);
+                                    tail.ด.Assign(reference.ด);
                                     tail.Text = name;
                                     tail.Format = upperName;
                                     if (last == null) {
@@ -1147,7 +1147,7 @@ namespace ᅂ {
                                 attributes.ᓬ(i);
                                 i--;
                                 attribute = type.iwe.ݯ();
-                                attribute.ด.ጷ(reference.ด);
+                                attribute.ด.Assign(reference.ด);
                                 attribute.ᗤ = TypeResolver.LookupTypeByName(scope, "System.Runtime.InteropServices.GuidAttribute"
                                     , "SYSTEM.RUNTIME.INTEROPSERVICES.GUIDATTRIBUTE", null);
                                 if (attribute.ᗤ == null) {
@@ -1262,7 +1262,7 @@ namespace ᅂ {
         internal static ڄ.MethodDefinition CreateMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool flag, ڄ.ᄡ visibility) {
             ڄ.MethodDefinition method = owner.ݞ();
             method.apo(name, upperName);
-            method.ด.ጷ(owner.ด);
+            method.ด.Assign(owner.ด);
             method.ᇪ = kind;
             method.ላ = flag;
             method.ፂ = visibility;
@@ -1272,7 +1272,7 @@ namespace ᅂ {
         internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode modifier) {
             ڄ.SymbolDefinition parameter = method.jsy.ᙧ();
             parameter.Initialize(name, upperName);
-            parameter.ด.ጷ(method.ด);
+            parameter.ด.Assign(method.ด);
             parameter.ԛ = type;
             parameter.ᇣ = modifier;
         }
@@ -1448,7 +1448,7 @@ namespace ᅂ {
                     ownerType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.ᙓ, methods.ᇑ(0), argument.ո.ด);
                     {
                         ڄ.CallNode creation = new ڄ.CallNode();
-                        creation.ด.ጷ(argument.ո.ด);
+                        creation.ด.Assign(argument.ո.ด);
                         creation.ᜨ = new ڄ.LocalVariableExpression(null, ownerType);
                         creation.jjl = ڄ.CallKind.Constructor;
                         creation.ᒜ = ownerType;
@@ -1563,7 +1563,7 @@ namespace ᅂ {
                                 access.ৼ = classType.MetaClass;
                                 access.jja = instanceField;
                                 access.ৼ = instanceField.irf;
-                                access.ด.ጷ(argument.ո.ด);
+                                access.ด.Assign(argument.ո.ด);
                                 argument.ո = access;
                                 return true;
                             }
@@ -1577,7 +1577,7 @@ namespace ᅂ {
                             if (getters.Count == 0)
                                 return false;
                             call.jjm = getters.ᇑ(0);
-                            call.ด.ጷ(argument.ո.ด);
+                            call.ด.Assign(argument.ո.ด);
                             argument.ո = call;
                         }
                     }
@@ -1718,7 +1718,7 @@ namespace ᅂ {
                     if (arguments.ᗪ[i] == lastIndex) {
                         array.ݯ(arguments[i].ո);
                         if (array.ا == 1)
-                            array.ด.ጷ(arguments[i].ո.ด);
+                            array.ด.Assign(arguments[i].ո.ด);
                         arguments.ᓬ(i);
                         i--;
                     }
@@ -1856,9 +1856,9 @@ namespace ᅂ {
             AddBuiltinDefines(BuiltinDefines);
         }
 
-        internal CodeModel.ConstantInitializer CreateBooleanConstant(ڄ.ด position, bool value) {
+        internal CodeModel.ConstantInitializer CreateBooleanConstant(ڄ.SourcePosition position, bool value) {
             CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
-            constant.ด.ጷ(position);
+            constant.ด.Assign(position);
             constant.Value = new ڄ.چ(CharType);
             constant.Value.ڏ = value;
             return constant;
@@ -1977,19 +1977,19 @@ namespace ᅂ {
                             if (op == ڄ.OperatorKind.And) {
                                 if (left.ValueKind == ڄ.ValueKind.Constant) {
                                     if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
-                                        ReportIssue(left, ElementType.ᦖ, "true and").ด.ጷ(left.ด);
-                                    else ReportIssue(left, ElementType.ᦉ, "false").ด.ጷ(left.ด);
+                                        ReportIssue(left, ElementType.ᦖ, "true and").ด.Assign(left.ด);
+                                    else ReportIssue(left, ElementType.ᦉ, "false").ด.Assign(left.ด);
                                 } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
-                                    ReportIssue(left, ElementType.ᦖ, "and true").ด.ጷ(right.ด);
-                                else ReportIssue(left, ElementType.ᦉ, "false").ด.ጷ(right.ด);
+                                    ReportIssue(left, ElementType.ᦖ, "and true").ด.Assign(right.ด);
+                                else ReportIssue(left, ElementType.ᦉ, "false").ด.Assign(right.ด);
                             } else if (op == ڄ.OperatorKind.Or) {
                                 if (left.ValueKind == ڄ.ValueKind.Constant) {
                                     if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
-                                        ReportIssue(left, ElementType.ᦉ, "true").ด.ጷ(left.ด);
-                                    else ReportIssue(left, ElementType.ᦖ, "false or").ด.ጷ(left.ด);
+                                        ReportIssue(left, ElementType.ᦉ, "true").ด.Assign(left.ด);
+                                    else ReportIssue(left, ElementType.ᦖ, "false or").ด.Assign(left.ด);
                                 } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
-                                    ReportIssue(left, ElementType.ᦉ, "true").ด.ጷ(right.ด);
-                                else ReportIssue(left, ElementType.ᦖ, "or false").ด.ጷ(right.ด);
+                                    ReportIssue(left, ElementType.ᦉ, "true").ด.Assign(right.ด);
+                                else ReportIssue(left, ElementType.ᦖ, "or false").ด.Assign(right.ด);
                             }
                         }
                         result = leftType;
@@ -2396,7 +2396,7 @@ namespace ᅂ {
             ڄ.AspectDeclaration attribute = type.iwe.ݯ();
             attribute.ᗣ = constructors.ᇑ(0);
             attribute.ݩ = type.ݩ;
-            attribute.ด.ጷ(type.ด);
+            attribute.ด.Assign(type.ด);
             attribute.ᗤ = EnumeratorType;
         }
 
@@ -2443,7 +2443,7 @@ namespace ᅂ {
             return true;
         }
 
-        protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.ᄓ member) {
+        protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.SymbolOwner member) {
             if (attribute.ᗤ == null)
                 return true;
             if (attribute.ᗤ.Kind == ڄ.TypeKind.ᓹ) {
@@ -2550,7 +2550,7 @@ namespace ᅂ {
             return true;
         }
 
-        protected internal bool ValidateAttributes(ڄ.AttributeList attributes, ScopeContext scope, System.AttributeTargets targets, ڄ.ᄓ member, bool aspectsOnly) {
+        protected internal bool ValidateAttributes(ڄ.AttributeList attributes, ScopeContext scope, System.AttributeTargets targets, ڄ.SymbolOwner member, bool aspectsOnly) {
             if (attributes != null) {
                 for (int i = 0; i < attributes.ا; i++) {
                     ڄ.AspectDeclaration attribute = attributes[i];
@@ -2586,7 +2586,7 @@ namespace ᅂ {
                                 }
                             }
                         }
-                        if (attributeType != null && attributeType == DelegateBaseType && member.ዿ == ڄ.MemberKind.ᛅ) {
+                        if (attributeType != null && attributeType == DelegateBaseType && member.Accessibility == ڄ.MemberKind.Method) {
                             ڄ.MethodDefinition method = (ڄ.MethodDefinition)member;
                             if (method.ᇥ.ৼ != null) {
                                 ReportError(method, OpCode.ConditionalMethodReturnsValue, "");
@@ -2640,7 +2640,7 @@ namespace ᅂ {
                         }
                         attributes.ᗋ |= owner.iwe.ᗋ;
                     }
-                } else if ((member.ዿ == ڄ.MemberKind.ৼ) && (Source != null) && ((Source.ᗋ & ڄ.AttributeFlags.ᗟ) != 0)) {
+                } else if ((member.Accessibility == ڄ.MemberKind.Type) && (Source != null) && ((Source.ᗋ & ڄ.AttributeFlags.ᗟ) != 0)) {
                     if (attributes == null) {
                         attributes = new ڄ.AttributeList();
                         ((ڄ.ClassSymbol)member).iwe = attributes;
@@ -2661,7 +2661,7 @@ namespace ᅂ {
                 creation.jjn.ݯ(value, null, ڄ.ParameterMode.Positional);
                 creation.jji = targetType;
                 creation.ᒜ = targetType;
-                creation.ด.ጷ(value.ด);
+                creation.ด.Assign(value.ด);
                 if (!CallBinder.ⲝ(this, scope, creation))
                     return false;
                 value = creation;
@@ -2686,7 +2686,7 @@ namespace ᅂ {
                 {
                     ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, methods.ᇑ(0), value.ด);
                     ڄ.CallNode creation = new ڄ.CallNode();
-                    creation.ด.ጷ(value.ด);
+                    creation.ด.Assign(value.ด);
                     creation.ᜨ = new ڄ.LocalVariableExpression(null, delegateType);
                     creation.jjl = ڄ.CallKind.Constructor;
                     creation.ᒜ = delegateType;
@@ -2807,7 +2807,7 @@ namespace ᅂ {
                 }
                 if (i == composite.jia.ا - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.ৼ, false, null, false)) {
                     item = new ڄ.UnaryNode(item, composite.ৼ, ڄ.څ.Cast);
-                    item.ด.ጷ(item);
+                    item.ด.Assign(item);
                     composite.jia[i].ո = item;
                     if (!CallBinder.Ⲝ(this, scope, item))
                         HasFatalError = true;
@@ -2843,7 +2843,7 @@ namespace ᅂ {
                 return null;
             {
                 ڄ.CallNode call = new ڄ.CallNode();
-                call.ด.ጷ(target);
+                call.ด.Assign(target);
                 call.ᜨ = target;
                 call.jjm = invoke;
                 call.jjl = ڄ.CallKind.Instance;
