@@ -362,7 +362,7 @@ namespace a
             get { return false; }
         }
 
-        public ScopeBlock Scope
+        public b.MethodDeclaration Scope
         {
             get { return null; }
         }
@@ -422,5 +422,15 @@ namespace a
         {
             get { return 0; }
         }
+
+        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+        bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
+        b.SyntaxNode INodeElement.Node { get { return SourceNode; } }
     }
 }

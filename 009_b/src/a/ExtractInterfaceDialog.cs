@@ -5,20 +5,20 @@ namespace a {
         bool CanMove();
         bool CanRenameTo(string name);
         bool CanExtract();
-        b.ClassNode Owner { get; }
+        b.NamedSymbol Owner { get; }
         int Index { get; }
-        b.ScopeNode Scope { get; }
+        b.MethodDeclaration Scope { get; }
     }
 
     public interface INodeElement {
         bool IsValid();
         b.SyntaxNode Node { get; }
-        string Text { get; }
+        string SourceText { get; }
     }
 
     public interface IFieldElement : FieldMember {
         int Index { get; }
-        b.ClassNode Owner { get; }
+        b.NamedSymbol Owner { get; }
     }
 
     public interface IEventElement : EventMember {

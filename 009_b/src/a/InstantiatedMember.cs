@@ -154,7 +154,7 @@ namespace a {
       }
     }
 
-    public b.ScopeNode Scope {
+    public b.MethodDeclaration Scope {
       get {
         return ((!(this.member is ICodeElement)) ? null : ((this.member as ICodeElement).Scope));
       }
@@ -328,5 +328,14 @@ namespace a {
         return true;
       }
     }
+
+    // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+    bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+    bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+    b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+    bool INodeElement.IsValid() { return !(this.member is ICodeElement) || (this.member as ICodeElement).IsValid(); }
   }
 }

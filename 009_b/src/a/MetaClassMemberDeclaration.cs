@@ -112,7 +112,7 @@ namespace a {
     public bool IsAbstract {
       get { return false; }
     }
-    public CodeScope Scope {
+    public b.MethodDeclaration Scope {
       get { return null; }
     }
     public int Index {
@@ -155,5 +155,16 @@ namespace a {
     public bool IsMember {
       get { return true; }
     }
+
+    // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+    bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+    bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+    b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+    bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
+    b.SyntaxNode INodeElement.Node { get { return null; } }
+    string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
   }
 }

@@ -42,7 +42,7 @@ namespace a
     private ParameterElement[] parameters;
     private TypeReferenceElement returnType;
     private b.CodeDocument document;
-    private b.MethodImplementationNode implementation;
+    private b.MethodDeclaration implementation;
     
     public ڄ.MemberVisibility Visibility
     {
@@ -289,7 +289,7 @@ namespace a
       // The implementation's comment is used only when the declaration has none or an empty one.
       if (string.IsNullOrEmpty(result))
       {
-        b.MethodImplementationNode found = FindImplementation();
+        b.MethodDeclaration found = FindImplementation();
         if ((found != null))
         {
           result = found.GetDocComment();
@@ -298,9 +298,9 @@ namespace a
       return result;
     }
     
-    private b.MethodImplementationNode FindImplementation()
+    private b.MethodDeclaration FindImplementation()
     {
-      b.MethodImplementationNode result = default(b.MethodImplementationNode);
+      b.MethodDeclaration result = default(b.MethodDeclaration);
       // Methods without a body, in interfaces, or marked external never have an implementation, so
       // the search is skipped.
       if ((HasNoBody || declaringType.IsInterface))
@@ -319,7 +319,7 @@ namespace a
         return implementation;
       }
       // When the node is itself an implementation it is its own implementation.
-      result = node as b.MethodImplementationNode;
+      result = node as b.MethodDeclaration;
       if (((result == null) 
             && (node is b.MethodNode)))
       {
@@ -460,10 +460,10 @@ namespace a
       }
     }
     
-    public ڄ.ITypedElement GetParameter(int parameterIndex)
+    public ڄ.IParameter GetParameter(int parameterIndex)
     {
       EnsureParameters();
-      ڄ.ITypedElement result = default(ڄ.ITypedElement);
+      ڄ.IParameter result = default(ڄ.IParameter);
       if ((parameters != null))
       {
         // No bounds check: an index outside 0..ParameterCount-1 throws, but with no parameters
@@ -577,7 +577,7 @@ namespace a
       get { return node; }
     }
     
-    internal b.CodeDocument Document
+    public b.CodeDocument Document
     {
       get { return this.document; }
     }
@@ -738,7 +738,7 @@ namespace a
       get { return 0; }
     }
     
-    public b.MethodImplementationNode Scope
+    public b.MethodDeclaration Scope
     {
       get { return FindImplementation(); }
       // Setting this fills the cache FindImplementation returns, but only for methods that pass
@@ -750,5 +750,16 @@ namespace a
     {
       get { return true; }
     }
+
+    // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+    bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+    bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+    b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+    bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
+    b.SyntaxNode INodeElement.Node { get { return SourceNode; } }
+    string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
   }
 }

@@ -427,13 +427,23 @@ namespace a
 
         public b.CodeDocument Document { get { return _document; } }
 
-        public b.CodeScope Scope { get { return null; } }
+        public b.MethodDeclaration Scope { get { return null; } }
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
         public int GenericParameterCount { get { return 0; } }
 
         public bool IsVisible { get { return true; } }
+
+        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+        bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
+        string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
     }
 
     /// <summary>
@@ -721,7 +731,7 @@ namespace a
 
         public bool IsGeneric { get { return false; } }
 
-        public b.CodeScope Scope { get { return null; } }
+        public b.MethodDeclaration Scope { get { return null; } }
 
         public bool IsClassMember { get { return IsStatic; } }
 
@@ -742,6 +752,16 @@ namespace a
         public int GenericParameterCount { get { return 0; } }
 
         public bool IsVisible { get { return true; } }
+
+        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+        bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
+        string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
     }
 
     /// <summary>
@@ -1195,7 +1215,7 @@ namespace a
 
         public b.CodeDocument Document { get { return null; } }
 
-        public b.CodeScope Scope { get { return null; } }
+        public b.MethodDeclaration Scope { get { return null; } }
 
         public bool IsClassMember { get { return false; } }
 
@@ -1216,5 +1236,15 @@ namespace a
         /// Instance property is first used.
         /// </summary>
         private static readonly EmptyMethod _instance = new EmptyMethod();
+
+        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+        bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+        bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
+        string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
     }
 }
