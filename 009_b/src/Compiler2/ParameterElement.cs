@@ -271,5 +271,10 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
             return true;
         }
     }
+
+    // IParameter under this element's names: the modifier is Kind, the name hash NameKey.
+    ParameterModifier IParameter.Modifier { get { return Kind; } }
+    int IParameter.NameHash { get { return NameKey; } }
+    string IParameter.UpperName { get { return Name.ToUpperInvariant(); } }
 }
 }

@@ -77,5 +77,8 @@ namespace a {
     public int Line {
       get { return 0; }
     }
+
+    // The upper-case name is MemberID here.
+    string IParameter.UpperName { get { return MemberID; } }
   }
 }

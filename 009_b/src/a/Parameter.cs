@@ -320,5 +320,9 @@ namespace a
         {
             get { return 0; }
         }
+
+        // The upper-case name is Key here, the name hash Index.
+        string IParameter.UpperName { get { return Key; } }
+        int IParameter.NameHash { get { return Index; } }
     }
 }
