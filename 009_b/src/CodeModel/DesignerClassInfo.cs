@@ -8,8 +8,8 @@ namespace CodeModel {
     internal class DesignerClassInfo {
         internal b.CodeDocument PrimaryDocument;
         internal b.CodeDocument SecondaryDocument;
-        private b.Scope classScope;
-        private b.Scope secondaryClassScope;
+        private b.ClassBlockNode classScope;
+        private b.ClassBlockNode secondaryClassScope;
         private b.MethodNode method;
         private b.MethodDeclaration methodDeclaration;
         private string className;
@@ -21,12 +21,12 @@ namespace CodeModel {
         public DesignerClassInfo() {
         }
 
-        public b.Scope ClassScope {
+        public b.ClassBlockNode ClassScope {
             get { return this.classScope; }
             set { this.classScope = value; }
         }
 
-        public b.Scope SecondaryClassScope {
+        public b.ClassBlockNode SecondaryClassScope {
             get { return this.secondaryClassScope; }
             set { this.secondaryClassScope = value; }
         }
@@ -166,7 +166,7 @@ namespace CodeModel {
                 foreach (var section in sections) {
                     if (section != null) {
                         foreach (object item in section) {
-                            var candidate = item as b.Scope;
+                            var candidate = item as b.ClassBlockNode;
                             if (candidate != null && candidate.Name == this.className) {
                                 this.classScope = candidate;
                                 found = true;
@@ -195,7 +195,7 @@ namespace CodeModel {
                     foreach (var section in secondarySections) {
                         if (section != null) {
                             foreach (object item in section) {
-                                var candidate = item as b.Scope;
+                                var candidate = item as b.ClassBlockNode;
                                 if (candidate != null && candidate.Name == this.className) {
                                     this.secondaryClassScope = candidate;
                                     found = true;
@@ -279,7 +279,7 @@ namespace CodeModel {
         }
 
 
-        private b.FieldNode FindFieldInScope(b.Scope scope, ref string name) {
+        private b.FieldNode FindFieldInScope(b.ClassBlockNode scope, ref string name) {
             // First resolve the field through the host's type symbols. If that yields a
             // FieldSymbol, its source node is returned and the syntax scan below is skipped.
             var type = this.PrimaryDocument.Host.FindType(ڄ.ڇ.ڣ(scope.FullName));

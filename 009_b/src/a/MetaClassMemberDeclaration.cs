@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using CompilerModel;
+  using ڄ;
   using System;
   using System.ComponentModel;
 
@@ -72,7 +72,7 @@ namespace a {
       get { return 0; }
     }
     public MemberKind DeclarationKind {
-      get { return CompilerModel.MemberKind.None; }
+      get { return ڄ.MemberKind.None; }
     }
     public bool IsReadOnly {
       get { return true; }

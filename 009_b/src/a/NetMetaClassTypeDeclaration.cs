@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using CompilerModel;
+  using ڄ;
   using System;
   using System.Collections.Generic;
 

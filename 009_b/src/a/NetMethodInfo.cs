@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using CompilerModel;
+  using ڄ;
   using System;
   using System.Collections.Generic;
   using System.ComponentModel;
@@ -115,7 +115,7 @@ namespace a {
       set { tag = value; }
     }
     public MemberKind DeclarationKind {
-      get { return CompilerModel.MemberKind.None; }
+      get { return ڄ.MemberKind.None; }
     }
     public bool IsReadOnly {
       get { return Node.HasModifier(TokenKind.Abstract) || Node.HasModifier(TokenKind.Virtual) || Node.HasModifier(TokenKind.Override); }

@@ -1,6 +1,6 @@
 namespace b {
   using a;
-  using CompilerModel;
+  using ڄ;
 
   /// <summary>
   /// Placeholder for a method's generic parameter, identified by position; it has no constraints

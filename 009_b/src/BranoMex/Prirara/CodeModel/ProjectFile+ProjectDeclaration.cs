@@ -51,7 +51,7 @@ namespace BranoMex.Prirara.CodeModel {
 
 namespace b {
   using a;
-  using CompilerModel;
+  using ڄ;
   using BranoMex.Prirara.CodeModel;
   using System.Collections.Generic;
   using System.Globalization;
