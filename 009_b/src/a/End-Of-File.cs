@@ -117,8 +117,8 @@ namespace a {
       fDocument = aDocument;
     }
 
-    public TypeArgument GetTypeArgument(int aIndex) {
-      return default(TypeArgument);
+    public TypeReference GetTypeArgument(int aIndex) {
+      return default(TypeReference);
     }
 
     public b.CodeDocument Document {
@@ -305,8 +305,8 @@ namespace a {
 
     public bool ComputeIsExternal() => false;
 
-    public TypeArgument GetTypeArgument(int aIndex) {
-      return default(TypeArgument);
+    public TypeReference GetTypeArgument(int aIndex) {
+      return default(TypeReference);
     }
     public TypeReference ResolvedType {
       get {return fParent;}
@@ -417,8 +417,8 @@ namespace a {
     
     public bool ComputeIsExternal() => false;
 
-    public TypeArgument GetTypeArgument(int aIndex) {
-      return default(TypeArgument);
+    public TypeReference GetTypeArgument(int aIndex) {
+      return default(TypeReference);
     }
 
     public b.SyntaxNode SourceNode {

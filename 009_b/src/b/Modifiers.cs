@@ -131,8 +131,8 @@ namespace b {
       fNameHash = NameHelper.ComputeNameHash(fShortName);
     }
 
-    public TypeArgument GetTypeArgument(int aIndex) {
-      return default(TypeArgument);
+    public TypeReference GetTypeArgument(int aIndex) {
+      return default(TypeReference);
     }
     public SyntaxNode SourceNode {
       get => fTypedNode;
