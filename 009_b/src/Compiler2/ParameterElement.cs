@@ -10,7 +10,7 @@ using System.ComponentModel;
 /// </summary>
 public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     private CodeCompletionProvider provider;
-    private ParameterDeclaration declaration;
+    private b.Parameter declaration;
     private TypeReference parameterType;
     private IConstant constantValue;
     private int index;
@@ -72,7 +72,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, int index, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
+    public ParameterElement(b.Parameter declaration, CodeDocument document, int index, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;
@@ -83,7 +83,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         this.document = document;
     }
 
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
+    public ParameterElement(b.Parameter declaration, CodeDocument document, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.owner = owner;
@@ -97,7 +97,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     /// This constructor sets no owner, so ParameterType, which casts the owner, must not be used on
     /// such elements.
     /// </summary>
-    public ParameterElement(ParameterDeclaration declaration, CodeDocument document, TypeReference declaringType, CodeCompletionProvider provider)
+    public ParameterElement(b.Parameter declaration, CodeDocument document, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;

@@ -127,7 +127,7 @@ namespace b
 
                 for (int i = 0; i < m_Parameters.Count; i++)
                 {
-                    ParameterNode p = m_Parameters[i];
+                    Parameter p = m_Parameters[i];
                     if (i > 0)
                     {
                         data.Append("; ");
@@ -263,7 +263,7 @@ namespace b
         }
 
         private bool m_IsDefault = false;
-        private List<ParameterNode> m_Parameters = new List<ParameterNode>();
+        private List<Parameter> m_Parameters = new List<Parameter>();
         private string m_ParameterString = null;
 
         public PropertyDeclaration(TokenList parser, TokenList modifiers) : base(parser)
@@ -304,7 +304,7 @@ namespace b
                 // the parse with an error, so at least one parameter is always read.
                 while (true)
                 {
-                    ParameterNode parameter = new ParameterNode(parser);
+                    Parameter parameter = new Parameter(parser);
                     m_Parameters.Add(parameter);
                     Add(parameter);
                     if (parser.Peek() == Tokens.TokenKind.CloseBracket)
@@ -356,7 +356,7 @@ namespace b
             FinishDeclaration(false, DeclarationKind.Property);
         }
 
-        public ParameterNode GetParameter(int index)
+        public Parameter GetParameter(int index)
         {
             return m_Parameters[index];
         }
@@ -373,7 +373,7 @@ namespace b
 
                 if (m_Parameters != null)
                 {
-                    foreach (ParameterNode parameter in m_Parameters)
+                    foreach (Parameter parameter in m_Parameters)
                         sb.Append(parameter.GetString(provider));
                 }
 

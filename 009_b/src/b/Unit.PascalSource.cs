@@ -7,7 +7,7 @@ namespace b
 {
     public sealed class ParsedDelegateType : NamedSymbol
     {
-        private ParameterListNode _inner;
+        private ParameterList _inner;
         private IReturnReference _element;
 
         protected override DeclarationKind GetDeclarationType() { return DeclarationKind.Type; }
@@ -88,7 +88,7 @@ namespace b
             Scanner.NextToken(this);
             if (Scanner.CurrentToken() == Tokens.TokenKind.OpenParen)
             {
-                _inner = new ParameterListNode(Scanner);
+                _inner = new ParameterList(Scanner);
                 AddChild(_inner);
             }
             if (Scanner.CurrentToken() == Tokens.TokenKind.Colon)
@@ -144,7 +144,7 @@ namespace b
         /// Null when the declaration has no parenthesised parameter list, or when parsing stopped
         /// before it.
         /// </summary>
-        public ParameterListNode Inner
+        public ParameterList Inner
         {
             get { return _inner; }
         }
@@ -244,7 +244,7 @@ namespace a
                 case DelegateMethodKind.BeginInvoke:
                     List<ڄ.IParameter> list = new List<ڄ.IParameter>();
                     b.ParsedDelegateType declaration = _declaration;
-                    b.ParameterListNode inner = declaration != null ? declaration.Inner : null;
+                    b.ParameterList inner = declaration != null ? declaration.Inner : null;
                     if (inner != null)
                     {
                         for (int i = 0; i < _declaration.Inner.GetCount(); i++)
@@ -255,7 +255,7 @@ namespace a
                             // parameters: a, b and s.
                             for (int j = 0; j < _declaration.Inner.GetItem(i).Names.Count; j++)
                             {
-                                list.Add(new ParsedParameter(_declaration.Inner.GetItem(i), Document, j, this, _owner, _provider));
+                                list.Add(new a.ParameterElement(_declaration.Inner.GetItem(i), Document, j, this, _owner, _provider));
                             }
                         }
                     }
@@ -935,7 +935,7 @@ namespace a
         private int _nameHash;
         private AccessorMethod _constAccessor;
         private AccessorMethod _readAccessor;
-        private ParsedParameter[] _parameters;
+        private a.ParameterElement[] _parameters;
         private ParsedResult _result;
         private CodeCompletionProvider _provider;
         private TypeReference _owner;
@@ -1021,10 +1021,10 @@ namespace a
         /// </summary>
         private void LoadParameters()
         {
-            List<ParsedParameter> list = new List<ParsedParameter>();
+            List<a.ParameterElement> list = new List<a.ParameterElement>();
             for (int i = 0; i < _node.ParameterCount; i++)
             {
-                list.Add(new ParsedParameter(_node.GetParameter(i), _document, _owner, _provider));
+                list.Add(new a.ParameterElement(_node.GetParameter(i), _document, _owner, _provider));
             }
             _parameters = list.ToArray();
         }
