@@ -38,7 +38,7 @@ namespace b {
 
       TypeName = new QualifiedName(Parser, QualifiedNameMode.Value0);
       if (Parser.NextToken() == TokenKind.LessThan) {
-        GenericParameters = new GenericParameterList(Parser);
+        GenericParameters = new ParameterList(Parser);
         Add(GenericParameters);
         // The simple name includes the generic parameter text, so differently parameterised types
         // keep distinct names.

@@ -1258,7 +1258,7 @@ namespace b
             }
             return null;
         }
-        public MethodDeclaration FindMethod(string name, MethodKind kind, GenericParameterList genericParams, CodeCompletionProvider provider)
+        public MethodDeclaration FindMethod(string name, MethodKind kind, ParameterList genericParams, CodeCompletionProvider provider)
         {
             string normalized = Utilities.TextHelper.Normalize(name);
             foreach (SyntaxNode child in this)
@@ -1269,7 +1269,7 @@ namespace b
                     method = (MethodDeclaration)child;
                     if (method.Header.Name.NormalizedText == normalized)
                     {
-                        GenericParameterList ownParams = method.Header.GenericParams;
+                        ParameterList ownParams = method.Header.GenericParams;
                         if ((kind == MethodKind.Any || method.Header.Kind == kind)
                             && ((genericParams == null && (ownParams == null || ownParams.ToSignature(provider).Length == 0))
                                 || (genericParams != null && ownParams != null && genericParams.ToSignature(provider) == ownParams.ToSignature(provider))))

@@ -12,7 +12,7 @@ namespace b
 
         protected override DeclarationKind GetDeclarationType() { return DeclarationKind.Type; }
 
-        public ParsedDelegateType(TokenList aParser, AttributeSectionCollection aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, GenericParameterList aGenericParameters)
+        public ParsedDelegateType(TokenList aParser, AttributeSectionCollection aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, ParameterList aGenericParameters)
         {
             Initialize(aParser, false);
             attributes.AddRange(aAttributes);
