@@ -4,7 +4,7 @@ namespace a {
 /// <summary>
 /// Value result that stands for a type reference rather than an instance value.
 /// </summary>
-public class TypeValue : ValueBase {
+public class TypeValue : ExpressionValue {
     private TypeReference type;
     public TypeValue(TypeReference type)
     {
@@ -35,7 +35,7 @@ public class TypeValue : ValueBase {
 /// <summary>
 /// Value result marking an expression that could not be evaluated.
 /// </summary>
-public class ErrorValue : ValueBase {
+public class ErrorValue : ExpressionValue {
     private string message;
     public ErrorValue(b.SyntaxNode node)
     {

@@ -241,7 +241,7 @@ namespace a {
     private TypeReferenceSymbol fReference;
     private String fName;
     private String fText;
-    private CodeReference fValue;
+    private ExpressionValue fValue;
     private bool fIsNamed = false;
 
     public AnnotationArgument()  {
@@ -263,7 +263,7 @@ namespace a {
       set {fText = value;}
     }
     
-    public CodeReference Value {
+    public ExpressionValue Value {
       get {return fValue;}
       set {fValue = value;}
     }

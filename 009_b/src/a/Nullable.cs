@@ -9,7 +9,7 @@ namespace a {
   /// Value reference that names an annotation.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class CodeAnnotationReference : CodeReference {
+  public class CodeAnnotationReference : ExpressionValue {
     private String fAnnotationName;
 
     public CodeAnnotationReference(String aAnnotationName)  {
@@ -43,7 +43,7 @@ namespace a {
   /// node name and type name stay unset until assigned.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class CodeReferenceForAnnotationOfNodeValue : CodeReference {
+  public class CodeReferenceForAnnotationOfNodeValue : ExpressionValue {
     private AnnotationArgument fAnnotationReference;
     private b.ParseNode fReferencesParseScope;
     private AnnotationTarget fTarget;
@@ -88,7 +88,7 @@ namespace a {
   /// computed here.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class ExpressionValueReference : CodeReference {
+  public class ExpressionValueReference : ExpressionValue {
     private TypeReference fResolvedType;
     private ڄ.ExpressionNode fExpression;
 
