@@ -49,7 +49,7 @@ namespace a {
     public bool IsExtension() {
       return false;
     }
-    public AttributeInfo GetAttribute(int attributeIndex) {
+    public IAttributeInfo GetAttribute(int attributeIndex) {
       return null;
     }
     public AttributeSectionCollection Attributes {

@@ -11,12 +11,12 @@ namespace a {
   public class MethodResult : IOutdatable, IParameter {
     private TypeReference type;
     private object tag;
-    private IMemberDeclaration owner;
+    private ڄ.Member owner;
 
     bool IOutdatable.CheckOutdated() {
       return false;
     }
-    public MethodResult(TypeReference type, IMemberDeclaration owner) {
+    public MethodResult(TypeReference type, ڄ.Member owner) {
       this.type = type;
       this.owner = owner;
     }
@@ -24,7 +24,7 @@ namespace a {
       // Formats with the invariant culture so the text does not change with the user's locale.
       return string.Format(CultureInfo.InvariantCulture, "result : {0}", Text);
     }
-    public AttributeInfo GetAttribute(int index) {
+    public IAttributeInfo GetAttribute(int index) {
       return null;
     }
     public bool IsOut {
@@ -50,7 +50,7 @@ namespace a {
     public EditorBrowsableState BrowsableState {
       get { return EditorBrowsableState.Always; }
     }
-    public IMemberDeclaration Owner {
+    public ڄ.Member Owner {
       get { return owner; }
     }
     public Category MemberKind {
