@@ -17,7 +17,7 @@ namespace a
         /// operand are searched. When no type is found, an error item naming both operands and the
         /// operator is returned instead of null.
         /// </summary>
-        internal ڄ.ExpressionNode GetBinaryOperatorResult(SymbolContext context, ڄ.ExpressionNode left, ڄ.ExpressionNode right, ڄ.ڃ op)
+        internal ڄ.ExpressionNode GetBinaryOperatorResult(SymbolContext context, ڄ.ExpressionNode left, ڄ.ExpressionNode right, b.BinaryOperator op)
         {
             ڄ.ExpressionNode result;
             ڄ.TypeReference leftType = base.ᒏ(null, left);
@@ -60,11 +60,11 @@ namespace a
             // Normally both types must be known. Is, IsNot and As are the exception and may
             // proceed without a right type, so every case below that reads rightType must be one
             // that both types reach.
-            if (((leftType != null) && (rightType != null)) || (((leftType != null) && (rightType == null)) && (((op == ڄ.ڃ.IsNot) || (op == ڄ.ڃ.Is)) || (op == ڄ.ڃ.As))))
+            if (((leftType != null) && (rightType != null)) || (((leftType != null) && (rightType == null)) && (((op == b.BinaryOperator.IsNot) || (op == b.BinaryOperator.Is)) || (op == b.BinaryOperator.As))))
             {
                 switch (op)
                 {
-                    case ڄ.ڃ.Add:
+                    case b.BinaryOperator.Add:
                         // Adding an integer to an unmanaged pointer, or to a type of kind 203,
                         // keeps the left type. Pointer arithmetic does not widen to an integer.
                         if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) || ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል)))
@@ -101,12 +101,12 @@ namespace a
                         }
                         break;
 
-                    case ڄ.ڃ.Subtract:
+                    case b.BinaryOperator.Subtract:
                         if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) && (op == ڄ.ڃ.Subtract))
+                        else if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) && (op == b.BinaryOperator.Subtract))
                         {
                             resultType = leftType;
                         }
@@ -127,9 +127,9 @@ namespace a
                         }
                         break;
 
-                    case ڄ.ڃ.Multiply:
-                    case ڄ.ڃ.Divide:
-                    case ڄ.ڃ.Modulus:
+                    case b.BinaryOperator.Multiply:
+                    case b.BinaryOperator.Divide:
+                    case b.BinaryOperator.Modulus:
                         if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
                         {
                             resultType = base.ᑰ(leftType, rightType);
@@ -147,7 +147,7 @@ namespace a
                         }
                         break;
 
-                    case ڄ.ڃ.IntegerDivide:
+                    case b.BinaryOperator.IntegerDivide:
                         if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
                         {
                             resultType = base.ᑰ(leftType, rightType);
@@ -156,17 +156,17 @@ namespace a
 
                     // A shift keeps the type of the value being shifted; the width of the shift
                     // count does not affect the result.
-                    case ڄ.ڃ.ShiftLeft:
-                    case ڄ.ڃ.ShiftRight:
+                    case b.BinaryOperator.ShiftLeft:
+                    case b.BinaryOperator.ShiftRight:
                         if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
                         {
                             resultType = leftType;
                         }
                         break;
 
-                    case ڄ.ڃ.And:
-                    case ڄ.ڃ.Or:
-                    case ڄ.ڃ.Xor:
+                    case b.BinaryOperator.And:
+                    case b.BinaryOperator.Or:
+                    case b.BinaryOperator.Xor:
                         if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
                         {
                             resultType = base.ᑰ(leftType, rightType);
@@ -189,10 +189,10 @@ namespace a
                         }
                         break;
 
-                    case ڄ.ڃ.Less:
-                    case ڄ.ڃ.Greater:
-                    case ڄ.ڃ.LessOrEqual:
-                    case ڄ.ڃ.GreaterOrEqual:
+                    case b.BinaryOperator.Less:
+                    case b.BinaryOperator.Greater:
+                    case b.BinaryOperator.LessOrEqual:
+                    case b.BinaryOperator.GreaterOrEqual:
                         if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
                         {
                             // Ordering between integers is accepted when the two Ꮍ values match or
@@ -222,8 +222,8 @@ namespace a
                         }
                         break;
 
-                    case ڄ.ڃ.Equal:
-                    case ڄ.ڃ.NotEqual:
+                    case b.BinaryOperator.Equal:
+                    case b.BinaryOperator.NotEqual:
                         // Equality needs either side to be assignable to the other. It is refused
                         // when either side is a CompilerDirective, and for two value types whose ል
                         // is -1.
@@ -233,11 +233,11 @@ namespace a
                         }
                         break;
 
-                    case ڄ.ڃ.Is:
-                    case ڄ.ڃ.IsNot:
+                    case b.BinaryOperator.Is:
+                    case b.BinaryOperator.IsNot:
                         return new 䋺(this.Ꮶ);
 
-                    case ڄ.ڃ.As:
+                    case b.BinaryOperator.As:
                         // An As with no right operand gives an error item instead of a type.
                         if (right == null)
                         {
@@ -251,12 +251,12 @@ namespace a
                         }
                         return new 䋺(rightType);
 
-                    case ڄ.ڃ.In:
+                    case b.BinaryOperator.In:
                         return new 䋺(this.Ꮶ);
 
                     // Coalesce gives back the left operand unchanged, including any nullable
                     // wrapper that was removed earlier.
-                    case ڄ.ڃ.Coalesce:
+                    case b.BinaryOperator.Coalesce:
                         return left;
                 }
             }
