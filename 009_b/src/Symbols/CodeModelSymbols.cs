@@ -61,4 +61,11 @@ namespace ڄ
   public struct SlotInfo
   {
   }
+
+  /// <summary>An event of a type (EventSymbol): its owner and the delegate type it carries.</summary>
+  public interface IEventSymbol
+  {
+    TypeReference DeclaringType { get; }
+    TypeReference MemberType { get; }
+  }
 }

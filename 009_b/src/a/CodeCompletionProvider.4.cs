@@ -121,7 +121,7 @@ namespace a
 			}
 		}
 
-		public static String GetDocSummary(EventMember member)
+		public static String GetDocSummary(ڄ.IEventSymbol member)
 		{
 			String result = "";
 
@@ -157,7 +157,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocSummary(PropertyMember member)
+		public static String GetDocSummary(ڄ.IProperty member)
 		{
 			String result = "";
 
@@ -209,7 +209,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocRemarks(EventMember member)
+		public static String GetDocRemarks(ڄ.IEventSymbol member)
 		{
 			String result = "";
 
@@ -243,7 +243,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocRemarks(PropertyMember member)
+		public static String GetDocRemarks(ڄ.IProperty member)
 		{
 			String result = "";
 

@@ -155,6 +155,12 @@ namespace a
             get { return fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, Declaration.TypeReference); }
         }
 
+        // The event's delegate type under IEventSymbol's name.
+        TypeReference IEventSymbol.MemberType
+        {
+            get { return ResolvedType; }
+        }
+
         public TypeReference DeclaringType
         {
             get { return fOwner; }

@@ -16,12 +16,12 @@ namespace a {
         string SourceText { get; }
     }
 
-    public interface IFieldElement : FieldMember {
+    public interface IFieldElement : ڄ.IVariable {
         int Index { get; }
         b.NamedSymbol Owner { get; }
     }
 
-    public interface IEventElement : EventMember {
+    public interface IEventElement : ڄ.IEventSymbol {
         int Index { get; }
         bool IsReadOnly { get; }
     }

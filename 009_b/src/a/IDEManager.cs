@@ -244,7 +244,7 @@ namespace a {
       return l_builder.ToString();
     }
 
-    private String GetPropertyDocId(PropertyMember aProperty) {
+    private String GetPropertyDocId(ڄ.IProperty aProperty) {
       var l_builder = new StringBuilder();
       l_builder.AppendFormat("P:{0}.{1}", KeywordRegistry.GetNamespaceQualifiedName(aProperty.DeclaringType), aProperty.Name);
       if (aProperty.ParameterCount > 0) {

@@ -128,7 +128,7 @@ namespace b {
             this.member = member;
             this.className = className;
             int count;
-            EventMember eventMember;
+            ڄ.IEventSymbol eventMember;
             Member method;
             System.Text.StringBuilder text;
             int first, index, last;
@@ -136,7 +136,7 @@ namespace b {
             switch (member.Kind) {
             case MemberKind.Event:
                 this.Glyph = Operator.Value30;
-                eventMember = (EventMember)member.Definition;
+                eventMember = (ڄ.IEventSymbol)member.Definition;
                 // Event ids use the "E:" prefix followed by the owner type name and member name.
                 // The same id is used for the documentation lookup in IntGetDescription.
                 this.memberId = string.Format(System.Globalization.CultureInfo.InvariantCulture,
@@ -221,7 +221,7 @@ namespace b {
         /// </summary>
         public Configuration.ParseOptions[] CreateOverrideEntries() {
             int count; string signature = ""; Configuration.ParseOptions[] entries = default;
-            EventMember eventMember; string typeName;
+            ڄ.IEventSymbol eventMember; string typeName;
             object[] args;
             FieldMember field;
             Member method;
@@ -229,7 +229,7 @@ namespace b {
             int index, last;
             Parameter parameter;
             switch (member.Kind) {
-            case MemberKind.Event: eventMember = (EventMember)member.Definition;
+            case MemberKind.Event: eventMember = (ڄ.IEventSymbol)member.Definition;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name; entries[0].Kind = Configuration.Verbosity.Value1;
                 typeName = TypeNames.GetDisplayName(((TypedMember)eventMember).Type);
