@@ -9,7 +9,7 @@ namespace b
   /// Synthetic static class holding a namespace's free-standing methods, constants and variables;
   /// its full name appends ".__Global" to the namespace.
   /// </summary>
-  public class GlobalType: Containing
+  public class GlobalType: TypeReference
   {
     private string namespaceName;
     private a.CodeCompletionProvider provider;
@@ -251,7 +251,7 @@ namespace b
     /// Differs in casing from the names set in the constructor, which use "__GLOBAL".
     /// </summary>
     public override string FullName { get { return namespaceName + ".__Global"; } }
-    public override Containing ParentType { get { return provider.RootContainer; } }
+    public override TypeReference ParentType { get { return provider.RootContainer; } }
     public override bool IsRestricted { get { return true; } }
     public override bool IsPublic { get { return true; } }
     public override bool IsSealed { get { return true; } }
