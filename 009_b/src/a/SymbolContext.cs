@@ -3,7 +3,7 @@ namespace a
     using System.Collections.Generic;
     using b;
     using Compiler;
-    using Parser;
+    using Tokens;
 
     /// <summary>
     /// Mutable bag of state for one completion request.

@@ -209,7 +209,7 @@ namespace b {
     /// <summary>
     /// The lists are created before DoParse, which fills them.
     /// </summary>
-    public MethodImplementation(TokenList aParser, TokenBuffer aTokens, SyntaxNode aPrefix) {
+    public MethodImplementation(TokenList aParser, TokenList aTokens, SyntaxNode aPrefix) {
       variableSections = new List<VariableSection>();
       constantSections = new List<Clause>();
       nestedMethods = new List<MethodDeclaration>();

@@ -11,7 +11,7 @@ namespace b {
     private Identifier underlyingType;
     private BuiltInTypeNode underlyingKeyword;
 
-    public EnumDeclaration(TokenScanner scanner, AttributeSectionCollection declAttributes, QualifiedName name, ParameterList genericParameters, SyntaxNode assignment, ModifierNode modifiers) {
+    public EnumDeclaration(TokenList scanner, AttributeSectionCollection declAttributes, QualifiedName name, ParameterList genericParameters, SyntaxNode assignment, ModifierNode modifiers) {
       this.valueNames = new System.Collections.Specialized.StringCollection();
       this.Initialize(scanner, false);
       this.attributes.AddRange(declAttributes);

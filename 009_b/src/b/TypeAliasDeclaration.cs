@@ -7,7 +7,7 @@ namespace b {
   public sealed class TypeAliasDeclaration : NamedSymbol {
     private Identifier expression;
 
-    public TypeAliasDeclaration(TokenScanner scanner, QualifiedName name, SyntaxNode assignment, ModifierNode modifiers) {
+    public TypeAliasDeclaration(TokenList scanner, QualifiedName name, SyntaxNode assignment, ModifierNode modifiers) {
       this.Initialize(scanner, false);
       this.NameNode = name;
       this.AddChild(name);
