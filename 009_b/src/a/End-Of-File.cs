@@ -117,8 +117,8 @@ namespace a {
       fDocument = aDocument;
     }
 
-    public TypeArgument GetTypeArgument(int aIndex) {
-      return default(TypeArgument);
+    public TypeReference GetTypeArgument(int aIndex) {
+      return default(TypeReference);
     }
 
     public b.CodeDocument Document {
@@ -241,7 +241,7 @@ namespace a {
     private TypeReferenceSymbol fReference;
     private String fName;
     private String fText;
-    private CodeReference fValue;
+    private ExpressionValue fValue;
     private bool fIsNamed = false;
 
     public AnnotationArgument()  {
@@ -263,7 +263,7 @@ namespace a {
       set {fText = value;}
     }
     
-    public CodeReference Value {
+    public ExpressionValue Value {
       get {return fValue;}
       set {fValue = value;}
     }
@@ -305,8 +305,8 @@ namespace a {
 
     public bool ComputeIsExternal() => false;
 
-    public TypeArgument GetTypeArgument(int aIndex) {
-      return default(TypeArgument);
+    public TypeReference GetTypeArgument(int aIndex) {
+      return default(TypeReference);
     }
     public TypeReference ResolvedType {
       get {return fParent;}
@@ -417,8 +417,8 @@ namespace a {
     
     public bool ComputeIsExternal() => false;
 
-    public TypeArgument GetTypeArgument(int aIndex) {
-      return default(TypeArgument);
+    public TypeReference GetTypeArgument(int aIndex) {
+      return default(TypeReference);
     }
 
     public b.SyntaxNode SourceNode {

@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using CompilerModel;
+  using ڄ;
   using System;
   using System.ComponentModel;
 
@@ -49,7 +49,7 @@ namespace a {
     public bool IsExtension() {
       return false;
     }
-    public AttributeInfo GetAttribute(int attributeIndex) {
+    public IAttributeInfo GetAttribute(int attributeIndex) {
       return null;
     }
     public AttributeSectionCollection Attributes {
@@ -72,7 +72,7 @@ namespace a {
       get { return 0; }
     }
     public MemberKind DeclarationKind {
-      get { return CompilerModel.MemberKind.None; }
+      get { return ڄ.MemberKind.None; }
     }
     public bool IsReadOnly {
       get { return true; }
@@ -112,7 +112,7 @@ namespace a {
     public bool IsAbstract {
       get { return false; }
     }
-    public CodeScope Scope {
+    public b.MethodDeclaration Scope {
       get { return null; }
     }
     public int Index {
@@ -155,5 +155,16 @@ namespace a {
     public bool IsMember {
       get { return true; }
     }
+
+    // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+    bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
+    bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
+    bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
+    b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+    bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
+    b.SyntaxNode INodeElement.Node { get { return null; } }
+    string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
   }
 }
