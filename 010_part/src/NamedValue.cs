@@ -1,0 +1,32 @@
+/// <summary>
+/// A name bound in a scope to a value the parser built (a with-clause, a query variable, a for-each
+/// variable or index). ScopeContext.Children holds them; a null Name makes the value's members
+/// visible unqualified (with).
+/// </summary>
+public class NamedValue
+{
+    private readonly string name;
+    private readonly ڄ.ExpressionNode value;
+
+    public NamedValue(string name, ڄ.ExpressionNode value)
+    {
+        this.name = name;
+        this.value = value;
+    }
+
+    public string Name
+    {
+        get
+        {
+            return name;
+        }
+    }
+
+    public ڄ.ExpressionNode Value
+    {
+        get
+        {
+            return value;
+        }
+    }
+}
