@@ -268,6 +268,14 @@ namespace ڄ
         public MemberVisibility Visibility { get; set; }
     }
 
+    /// <summary>A constant member of a type: a field whose value is fixed at compile time.</summary>
+    public class ConstantSymbol : FieldSymbol
+    {
+        /// <summary>The constant's declared type (the same as FieldType).</summary>
+        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
+        public ConstantValue Value { get; set; }
+    }
+
     /// <summary>The declared visibility of a field.</summary>
     public enum MemberVisibility
     {

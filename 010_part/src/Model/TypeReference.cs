@@ -376,6 +376,55 @@ namespace ڄ
             return null;
         }
 
+        /// <summary>Whether the type or a parent has a static field called name (upper-case).</summary>
+        public virtual bool HasStaticVar(AccessLevel access, string name)
+        {
+            return GetStaticVar(access, name) != null;
+        }
+
+        /// <summary>The static field called name (upper-case) of the type or a parent; null when there is none.</summary>
+        public virtual FieldSymbol GetStaticVar(AccessLevel access, string name)
+        {
+            FieldSymbol field = GetVar(access, name);
+            return field != null && field.IsStatic ? field : null;
+        }
+
+        /// <summary>Whether the type or a parent declares a constant called name (upper-case).</summary>
+        public virtual bool HasConst(AccessLevel access, string name)
+        {
+            return GetConst(access, name) != null;
+        }
+
+        /// <summary>The constant called name (upper-case) of the type or a parent; null when there is none.</summary>
+        public virtual ConstantSymbol GetConst(AccessLevel access, string name)
+        {
+            return GetVar(access, name) as ConstantSymbol;
+        }
+
+        /// <summary>Whether the type or a parent has a generic instance method called name (upper-case).</summary>
+        public virtual bool HasGenericMethod(AccessLevel access, string name)
+        {
+            return HasGenericMethod(TypeFindMethodsMask.Instances, name);
+        }
+
+        /// <summary>Whether the type or a parent has a generic static method called name (upper-case).</summary>
+        public bool HasStaticGenericMethod(AccessLevel access, string name)
+        {
+            return HasGenericMethod(TypeFindMethodsMask.Statics, name);
+        }
+
+        private bool HasGenericMethod(TypeFindMethodsMask mask, string name)
+        {
+            MethodList list = new MethodList();
+            GetMethods(mask, name, list);
+            for (int i = 0; i < list.Count; i++)
+                if (list.GetItem(i).GenericParameterCount > 0) return true;
+            return false;
+        }
+
+        /// <summary>Whether no type can derive from this one: value types (enums too) always; a declared class when it says so.</summary>
+        public virtual bool IsSealed { get { return IsValueType; } }
+
         /// <summary>For a metaclass (class of T): the type T it stands for; null for every other type.</summary>
         public virtual TypeReference IsMetaClassFor { get { return null; } }
 
