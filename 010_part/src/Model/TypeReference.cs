@@ -320,7 +320,7 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a static method called name (upper-case).</summary>
-        public bool HasStaticMethod(AccessLevel access, string name)
+        public virtual bool HasStaticMethod(AccessLevel access, string name)
         {
             MethodList list = new MethodList();
             GetMethods(TypeFindMethodsMask.Statics, name, list);
@@ -401,6 +401,15 @@ namespace ڄ
             return GetVar(access, name) as ConstantSymbol;
         }
 
+        /// <summary>The constants this type itself declares (none when it has none).</summary>
+        public virtual ConstantSymbol[] GetConsts(AccessLevel access)
+        {
+            List<ConstantSymbol> result = new List<ConstantSymbol>();
+            foreach (MemberDefinition member in members)
+                if (member is ConstantSymbol) result.Add((ConstantSymbol)member);
+            return result.ToArray();
+        }
+
         /// <summary>Whether the type or a parent has a generic instance method called name (upper-case).</summary>
         public virtual bool HasGenericMethod(AccessLevel access, string name)
         {
@@ -408,7 +417,7 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a generic static method called name (upper-case).</summary>
-        public bool HasStaticGenericMethod(AccessLevel access, string name)
+        public virtual bool HasStaticGenericMethod(AccessLevel access, string name)
         {
             return HasGenericMethod(TypeFindMethodsMask.Statics, name);
         }
@@ -424,6 +433,12 @@ namespace ڄ
 
         /// <summary>Whether no type can derive from this one: value types (enums too) always; a declared class when it says so.</summary>
         public virtual bool IsSealed { get { return IsValueType; } }
+
+        /// <summary>A static class: it holds static members only and has no instances.</summary>
+        public virtual bool IsStatic { get { return false; } }
+
+        /// <summary>A type that source code cannot name or instantiate as an ordinary type (such as a unit's global-members holder).</summary>
+        public virtual bool IsRestricted { get { return false; } }
 
         /// <summary>For a metaclass (class of T): the type T it stands for; null for every other type.</summary>
         public virtual TypeReference IsMetaClassFor { get { return null; } }
