@@ -284,6 +284,8 @@ namespace b {
     㽽 = 354,
     㾈 = 355,
     㾝 = 356,
+    // The const section (b.Clause); no number of the first commit names it.
+    ConstSection = 357,
   }
 
   /// <summary>

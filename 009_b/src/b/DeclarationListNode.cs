@@ -46,7 +46,7 @@ namespace b
                                 prefix.AddError(MessageCategory.Syntax, BranoMex.Prirara.Compiler.Properties.Resources.ModifierNotAllowed, ErrorSeverity.Value2);
                                 Add(prefix);
                             }
-                            Add(new ConstantDeclaration(parser));
+                            Add(new Clause(parser));
                             break;
                         case Tokens.TokenKind.Var:
                             AddTokens(tokens);

@@ -34,7 +34,7 @@ namespace b
                 switch (token)
                 {
                     case Tokens.TokenKind.Const:
-                        Add(new ConstantDeclaration(parser));
+                        Add(new Clause(parser));
                         break;
                     case Tokens.TokenKind.Type:
                         TypeSection section = new TypeSection(parser);
