@@ -71,7 +71,7 @@ namespace a {
     public int ParameterCount {
       get { return 0; }
     }
-    public MemberKind DeclarationKind {
+    public ڄ.MemberKind DeclarationKind {
       get { return ڄ.MemberKind.None; }
     }
     public bool IsReadOnly {

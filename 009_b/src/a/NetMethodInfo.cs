@@ -114,7 +114,7 @@ namespace a {
       get { return tag; }
       set { tag = value; }
     }
-    public MemberKind DeclarationKind {
+    public ڄ.MemberKind DeclarationKind {
       get { return ڄ.MemberKind.None; }
     }
     public bool IsReadOnly {

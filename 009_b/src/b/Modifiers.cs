@@ -5,6 +5,8 @@ using System.Runtime.InteropServices;
 
 using BranoMex.Prirara.CodeModel;
 using BranoMex.Prirara.Compiler;
+// The scanner kinds TokenList.CurrentKind returns.
+using TokenType = Tokens.TokenKind;
 
 namespace b {
 
