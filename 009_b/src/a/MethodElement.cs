@@ -285,14 +285,14 @@ namespace a
     
     private string GetDocSummary()
     {
-      string result = node.GetDocComment();
+      string result = node.GetDocumentation();
       // The implementation's comment is used only when the declaration has none or an empty one.
       if (string.IsNullOrEmpty(result))
       {
         b.MethodDeclaration found = FindImplementation();
         if ((found != null))
         {
-          result = found.GetDocComment();
+          result = found.GetDocumentation();
         }
       }
       return result;

@@ -5,7 +5,7 @@ namespace b
     /// parameters, result type, directives) and the modifier tokens read before it. FindDeclaration
     /// and FindImplementation pair it with its implementation by comparing headers.
     /// </summary>
-    public class MethodNode : DisplayNodeBase
+    public class MethodNode : DisplayNodeBase, RoutineNode
     {
         private MethodHeaderNode header;
         private TokenList modifiers;

@@ -754,7 +754,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable
+	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode
 	{
 		/// <summary>
 		/// Reports an extended end when the last child ends on a later line than the body, which
