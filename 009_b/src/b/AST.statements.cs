@@ -121,8 +121,8 @@ namespace b {
   public sealed class MethodImplementation : MethodNodeBase, IMethodNode {
     private MethodHeaderNode header;
     private DeclarationList body;
-    private EnsureNode ensureSection;
-    private RequireNode requireSection;
+    private EnsureBlock ensureSection;
+    private RequireBlock requireSection;
     private List<VariableSection> variableSections;
     private List<Clause> constantSections;
     private List<MethodDeclaration> nestedMethods;
@@ -264,11 +264,11 @@ namespace b {
       // Require, ensure and begin are each checked once after the loop, so they are accepted only
       // in that order.
       if (Parser.NextToken() == TokenKind.Require) {
-        requireSection = new RequireNode(Parser);
+        requireSection = new RequireBlock(Parser);
         AddChild(requireSection);
       }
       if (Parser.NextToken() == TokenKind.Ensure) {
-        ensureSection = new EnsureNode(Parser);
+        ensureSection = new EnsureBlock(Parser);
         AddChild(ensureSection);
       }
       if (Parser.NextToken() == TokenKind.Begin) {
@@ -286,12 +286,12 @@ namespace b {
 
     public DeclarationList Body { get { return body; } }
 
-    public EnsureNode EnsureSection {
+    public EnsureBlock EnsureSection {
       get { return ensureSection; }
       set { ensureSection = value; }
     }
 
-    public RequireNode RequireSection { get { return requireSection; } }
+    public RequireBlock RequireSection { get { return requireSection; } }
 
     public List<VariableSection> VariableSections { get { return variableSections; } }
 

@@ -286,6 +286,9 @@ namespace b {
     㾝 = 356,
     // The const section (b.Clause); no number of the first commit names it.
     ConstSection = 357,
+    // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
+    RequireSection = 358,
+    EnsureSection = 359,
   }
 
   /// <summary>

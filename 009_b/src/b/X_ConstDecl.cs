@@ -749,7 +749,7 @@ namespace b
 				case TokenKind.Ensure:
 					// "ensure" ends the body. The ensure section is stored on the owning method,
 					// and the "end" that follows is matched against "begin" here.
-					m_owner.Ensure = new EnsureSection(Context);
+					m_owner.Ensure = new EnsureBlock(Context);
 					if (m_firstMember == null)
 						m_firstMember = m_owner.Ensure;
 					AddChild(m_owner.Ensure);
