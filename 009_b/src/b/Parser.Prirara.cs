@@ -342,6 +342,15 @@ namespace b
 			if (typeSpec != null) { result.Append(": "); result.Append(typeSpec.ToString()); }
 			return result.ToString();
 		}
+		/// <summary>
+		/// The parameter's names only, comma-separated, as an indexer shows them: "a, b".
+		/// </summary>
+		public string NameString()
+		{
+			System.Text.StringBuilder result = new System.Text.StringBuilder("");
+			for (int index = 0; index < names.Count; index++) { if (index > 0) result.Append(", "); result.Append(names[index].GetString(false)); }
+			return result.ToString();
+		}
 		public string GetResolvedKey(a.CodeCompletionProvider provider)
 		{
 			// The key is cached on first use and never recomputed. The provider passed on that

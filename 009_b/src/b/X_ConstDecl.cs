@@ -156,7 +156,7 @@ namespace b
 		private VisibilityNode m_writeVisibility;
 		private VisibilityNode m_readVisibility;
 		private bool m_isIndexed;
-		private List<IndexerParameter> m_parameters;
+		private List<Parameter> m_parameters;
 		private TokenKind[] m_recoveryTokens;
 		private bool m_isLoading;
 
@@ -224,7 +224,7 @@ namespace b
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
-			m_parameters = new List<IndexerParameter>();
+			m_parameters = new List<Parameter>();
 			m_isLoading = false;
 			Initialize(context, false);
 			Modifiers.AddRange(modifiers);
@@ -241,7 +241,7 @@ namespace b
 		{
 			m_parametersText = null;
 			m_isIndexed = false;
-			m_parameters = new List<IndexerParameter>();
+			m_parameters = new List<Parameter>();
 			m_isLoading = false;
 			Initialize(context, false);
 			m_isLoading = loading;
@@ -293,7 +293,7 @@ namespace b
 				// recovery, and m_isIndexed stays false.
 				while (true)
 				{
-					IndexerParameter parameter = new IndexerParameter(Context);
+					Parameter parameter = new Parameter(Context);
 					m_parameters.Add(parameter);
 					AddChild(parameter);
 					if (Context.CurrentTokenKind() == TokenKind.CloseBracket)
@@ -391,7 +391,7 @@ namespace b
 			RegisterMember(m_isLoading, MemberKind.Indexer);
 		}
 
-		public IndexerParameter GetParameter(int index)
+		public Parameter GetParameter(int index)
 		{
 			return m_parameters[index];
 		}
@@ -407,8 +407,8 @@ namespace b
 				StringBuilder text = new StringBuilder();
 				if (m_parameters != null)
 				{
-					foreach (IndexerParameter parameter in m_parameters)
-						text.Append(parameter.GetText(provider));
+					foreach (Parameter parameter in m_parameters)
+						text.Append(parameter.GetResolvedKey(provider));
 				}
 				m_parametersText = text.ToString();
 			}
