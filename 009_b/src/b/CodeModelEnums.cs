@@ -289,6 +289,8 @@ namespace b {
     // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
     RequireSection = 358,
     EnsureSection = 359,
+    // The bracketed bounds of "new T[n, m]" (b.ArrayBounds).
+    ArrayBounds = 360,
   }
 
   /// <summary>

@@ -1,0 +1,42 @@
+namespace b
+{
+    using TokenKind = Tokens.TokenKind;
+
+    /// <summary>
+    /// The bounds of an array creation, "[n]" or "[n, m]": one expression a dimension between
+    /// brackets that are linked to each other for the editor.
+    /// </summary>
+    public sealed class ArrayBounds : SyntaxNode
+    {
+        public ArrayBounds(TokenList parser) : base(parser)
+        {
+        }
+
+        protected override void DoParse()
+        {
+            BracketNode open = new BracketNode(Context, Context.CurrentToken);
+            AddAndAdvance(open);
+            while (true)
+            {
+                AddChild(ParseNode.ParseExpression(Context));
+                if (Context.CurrentTokenKind() != TokenKind.Comma)
+                    break;
+                AddAndAdvance(new CommaNode(Context, Context.CurrentToken));
+            }
+            if (Context.CurrentTokenKind() != TokenKind.CloseBracket)
+            {
+                ReportExpected(TokenKind.CloseBracket);
+                return;
+            }
+            BracketNode close = new BracketNode(Context, Context.CurrentToken);
+            AddAndAdvance(close);
+            open.Matches.AddChild(close);
+            close.Matches.AddChild(open);
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.ArrayBounds; }
+        }
+    }
+}
