@@ -33,11 +33,11 @@ namespace b
         internal static bool ParseCondition(SyntaxNode owner)
         {
             TokenList context = owner.Context;
-            owner.AddAndAdvance(ParseNode.ParseExpression(context));
+            owner.AddChild(ParseNode.ParseExpression(context));
             if (context.CurrentTokenKind() == TokenKind.Colon)
             {
                 owner.AddAndAdvance(new AssignmentNode(context, context.CurrentToken));
-                owner.AddAndAdvance(ParseNode.ParseExpression(context));
+                owner.AddChild(ParseNode.ParseExpression(context));
             }
             if (context.CurrentTokenKind() != TokenKind.Semicolon)
             {
