@@ -489,7 +489,7 @@ namespace a {
             string name = GetQualifiedName(context, context.CurrentNode, true);
             // The Qualified flag is set on the shared context before collecting, so the flag stays
             // set for the rest of this completion.
-            context.Options = context.Options | CompletionFlags.Qualified;
+            context.Options = context.Options | CompletionOptions.Qualified;
             result = CollectCompletions(context, name, items);
             return result;
         }
