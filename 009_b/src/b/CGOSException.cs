@@ -3,7 +3,8 @@ namespace b;
 using System;
 
 /// <summary>
-/// Base of the code generator's errors (CGOSParseException, CGOSSourceReferenceException).
+/// Base of the code model's errors (CGOSParseException, CGOSSourceReferenceException, and the
+/// parser's ParseException, which names it CodeModelException).
 /// </summary>
 public class CGOSException : Exception
 {

@@ -707,7 +707,7 @@ namespace b
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public class ParseException : CodeModelException
+	public class ParseException : CGOSException
 	{
 		public ParseException(string message)
 			: base(message)
