@@ -37,4 +37,20 @@ namespace a
     Public,
     Accessible,
   }
+
+  /// <summary>
+  /// Which members GetAllMembers and CollectMembers gather: None takes all; NonPrivate leaves
+  /// out private ones; Events and Properties keep only the private add_/remove_ and get_/set_
+  /// accessor methods; Inherited and Virtual are what the completion of overrides and of a
+  /// type's members ask for.
+  /// </summary>
+  public enum LookupFlags
+  {
+    None,
+    NonPrivate,
+    Events,
+    Properties,
+    Inherited,
+    Virtual,
+  }
 }
