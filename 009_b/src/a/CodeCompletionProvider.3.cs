@@ -362,7 +362,7 @@ namespace a
 
     #region LoadDll
 
-    public void AddAssemblyAttributes(CodeDocument document, AttributeSectionList sections, CodeAttributeCollection target)
+    public void AddAssemblyAttributes(CodeDocument document, AttributeSectionCollection sections, CodeAttributeCollection target)
     {
       for (int i = 0; i < sections.Count; i++)
       {
