@@ -284,6 +284,13 @@ namespace b {
     㽽 = 354,
     㾈 = 355,
     㾝 = 356,
+    // The const section (b.Clause); no number of the first commit names it.
+    ConstSection = 357,
+    // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
+    RequireSection = 358,
+    EnsureSection = 359,
+    // The bracketed bounds of "new T[n, m]" (b.ArrayBounds).
+    ArrayBounds = 360,
   }
 
   /// <summary>

@@ -342,6 +342,15 @@ namespace b
 			if (typeSpec != null) { result.Append(": "); result.Append(typeSpec.ToString()); }
 			return result.ToString();
 		}
+		/// <summary>
+		/// The parameter's names only, comma-separated, as an indexer shows them: "a, b".
+		/// </summary>
+		public string NameString()
+		{
+			System.Text.StringBuilder result = new System.Text.StringBuilder("");
+			for (int index = 0; index < names.Count; index++) { if (index > 0) result.Append(", "); result.Append(names[index].GetString(false)); }
+			return result.ToString();
+		}
 		public string GetResolvedKey(a.CodeCompletionProvider provider)
 		{
 			// The key is cached on first use and never recomputed. The provider passed on that
@@ -754,7 +763,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable
+	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode
 	{
 		/// <summary>
 		/// Reports an extended end when the last child ends on a later line than the body, which
