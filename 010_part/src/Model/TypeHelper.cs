@@ -62,11 +62,14 @@ namespace ڄ
             }
         }
 
-        /// <summary>Which methods a lookup may see: instance ones, and static ones too when asked.</summary>
-        public static TypeFindMethodsMask BuildRelationFlags(bool includeStatics, bool staticsOnly)
+        /// <summary>
+        /// The relation a lookup is made under: inherited (through a descendant) and/or from the same
+        /// assembly. The model's lookups take no relation yet, so the mask does not narrow by it;
+        /// which of instance and static members are seen is chosen by the lookup called.
+        /// </summary>
+        public static TypeFindMethodsMask BuildRelationFlags(bool inherited, bool sameAssembly)
         {
-            if (staticsOnly) return TypeFindMethodsMask.Statics;
-            return includeStatics ? TypeFindMethodsMask.All : TypeFindMethodsMask.Instances;
+            return TypeFindMethodsMask.All;
         }
 
         /// <summary>
@@ -81,7 +84,7 @@ namespace ڄ
 
         public static TypeFindMethodsMask GetTypeRelation(TypeReference current, TypeReference type, bool throughSelfOrType)
         {
-            return BuildRelationFlags(throughSelfOrType, false);
+            return throughSelfOrType ? TypeFindMethodsMask.All : TypeFindMethodsMask.Instances;
         }
 
         public static string GetDisplayTypeName(TypeReference type)
