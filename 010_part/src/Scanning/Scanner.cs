@@ -256,6 +256,23 @@ namespace Scanning
     public int EndColumn { get { return endColumn; } }
 
     /// <summary>
+    /// The reading state (place and current token), for a caller that reads ahead and goes back
+    /// with RestoreState.
+    /// </summary>
+    public object SaveState()
+    {
+      return new object[] { position, line, column, token, specialToken, tokenText, startLine, startColumn, endLine, endColumn };
+    }
+
+    public void RestoreState(object state)
+    {
+      object[] s = (object[])state;
+      position = (int)s[0]; line = (int)s[1]; column = (int)s[2];
+      token = (TokenKind)s[3]; specialToken = (TokenKind)s[4]; tokenText = (string)s[5];
+      startLine = (int)s[6]; startColumn = (int)s[7]; endLine = (int)s[8]; endColumn = (int)s[9];
+    }
+
+    /// <summary>
     /// Goes back to the beginning of Source and reads the first token. Line breaks are not
     /// returned as tokens unless ReturnNewLines is set again afterwards.
     /// </summary>
