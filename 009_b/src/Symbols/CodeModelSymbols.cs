@@ -15,18 +15,6 @@ namespace ڄ
     In,
   }
 
-  /// <summary>
-  /// Which members a lookup takes: Default the ones visible from the caller, All every member.
-  /// Names the callers use; their numbers are not known.
-  /// </summary>
-  public enum AccessLevel
-  {
-    Default,
-    Private,
-    Public,
-    All,
-  }
-
   /// <summary>A member's declared visibility. Names the callers use; their numbers are not known.</summary>
   public enum Visibility
   {
