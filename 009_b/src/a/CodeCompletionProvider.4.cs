@@ -100,7 +100,7 @@ namespace a
 					MemberList eventProcs = new MemberList();
 					// Event procedures are looked up without regard to case (MatchMode.Ignore),
 					// and only the first match is used.
-					type.GetEventProcs(MemberFilter.None, NameHelper.Parse(eventName), MatchMode.Ignore, eventProcs);
+					type.GetEventProcs(AccessLevel.None, NameHelper.Parse(eventName), MatchMode.Ignore, eventProcs);
 
 					if (eventProcs.Count > 0)
 					{
@@ -550,7 +550,7 @@ namespace a
 							return type.GetGenericParam(i);
 					}
 
-					var nested = type.GetNestedClass(MemberFilter.Accessible, name);
+					var nested = type.GetNestedClass(AccessLevel.Default, name);
 
 					if (nested != null)
 						return nested;

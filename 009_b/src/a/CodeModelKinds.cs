@@ -27,18 +27,6 @@ namespace a
   }
 
   /// <summary>
-  /// Which members a type's lookups (GetConstructors, GetNestedClass, GetEventProcs, ...) return:
-  /// all of them (None filters nothing), only public ones, or those the current context can
-  /// reach.
-  /// </summary>
-  public enum MemberFilter
-  {
-    None,
-    Public,
-    Accessible,
-  }
-
-  /// <summary>
   /// Which members GetAllMembers and CollectMembers gather: None takes all; NonPrivate leaves
   /// out private ones; Events and Properties keep only the private add_/remove_ and get_/set_
   /// accessor methods; Inherited and Virtual are what the completion of overrides and of a

@@ -25,7 +25,7 @@ namespace a {
       }
       if (_methodsArray == null) {
         minfos = new MemberInfoArray();
-        parentType.GetConstructors(MemberFilter.Public, minfos);
+        parentType.GetConstructors(AccessLevel.Public, minfos);
         // One NetMethodInfo per public constructor; with no public constructors the array is empty
         // and "new" lists nothing, though HasMethod still reports it.
         _methodsArray = new NetMethodInfo[minfos.Count];
@@ -73,7 +73,7 @@ namespace a {
         y++;
       }
     }
-    public override void GetStaticProperties(MemberFilter mt, string Name, bool exactName, MemberInfoArray mia) {
+    public override void GetStaticProperties(AccessLevel mt, string Name, bool exactName, MemberInfoArray mia) {
       // Names are compared in upper case, so callers are expected to pass the upper-cased member
       // ID.
       if (Name == "INSTANCE") {
@@ -82,9 +82,9 @@ namespace a {
         if (!exactName) mia.Add(ms.OtherDeclaration);
       }
     }
-    public override void GetProperties(MemberFilter mt, string Name, bool exactName, MemberInfoArray mia) {
+    public override void GetProperties(AccessLevel mt, string Name, bool exactName, MemberInfoArray mia) {
     }
-    public override bool HasStaticProperty(MemberFilter mt, string Name, ref bool ambig) {
+    public override bool HasStaticProperty(AccessLevel mt, string Name, ref bool ambig) {
       if (Name == "INSTANCE") {
         ambig = false;
         return true;
@@ -92,7 +92,7 @@ namespace a {
         return false;
       }
     }
-    public override void GetMethods(MemberFilter mt, string Name, MemberInfoArray mia) {
+    public override void GetMethods(AccessLevel mt, string Name, MemberInfoArray mia) {
       // Constructors are matched through the upper-case ID "NEW"; any other name is looked up
       // among the forwarded static methods.
       if (Name == "NEW") {
@@ -108,7 +108,7 @@ namespace a {
         if (((INamedElement)ti).MemberID == Name) mia.Add(ti);
       }
     }
-    public override bool HasMethod(MemberFilter mt, string Name) {
+    public override bool HasMethod(AccessLevel mt, string Name) {
       // Answers true before init runs, so a class with no public constructors still reports a
       // "new" method.
       if (Name == "NEW") return true;
@@ -119,7 +119,7 @@ namespace a {
       }
       return false;
     }
-    public override bool HasProperty(MemberFilter mt, string Name, ref bool ambig) {
+    public override bool HasProperty(AccessLevel mt, string Name, ref bool ambig) {
       return false;
     }
     public override CompilerDirective GetGenericType(int index) {
