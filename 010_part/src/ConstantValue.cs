@@ -257,7 +257,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return TypeHelper.IsOrdinalCode(kind);
+			return Helpers.IsIntegerKind(kind);
 		}
 	}
 
@@ -265,7 +265,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return TypeHelper.IsIntegerKindCode(kind);
+			return Helpers.IsIntegerKindCode(kind);
 		}
 	}
 
@@ -273,7 +273,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return TypeHelper.IsFloatCode(kind);
+			return Helpers.IsFloatKind(kind);
 		}
 	}
 
@@ -2560,7 +2560,7 @@ public class ConstantValue
 
 	/// <summary>
 	/// Reports whether the current value fits a target kind code. Matching kinds always fit. A
-	/// negative signed source is refused for every target that TypeHelper.IsIntegerKindCode accepts,
+	/// negative signed source is refused for every target that Helpers.IsIntegerKindCode accepts,
 	/// before any range check. Each listed target is then range-checked, and any pairing not listed
 	/// fits. For example, kind 7 holding 300 does not fit target 4 because 300 &gt; 255, while 100
 	/// does fit.
@@ -2571,7 +2571,7 @@ public class ConstantValue
 		{
 			return true;
 		}
-		bool integerTarget = TypeHelper.IsIntegerKindCode(target);
+		bool integerTarget = Helpers.IsIntegerKindCode(target);
 		switch (this.Kind)
 		{
 		case 9:
@@ -2808,7 +2808,7 @@ public class ConstantValue
 	/// </summary>
 	public static int CommonKind(int left, int right)
 	{
-		if (TypeHelper.IsOrdinalCode(left) && TypeHelper.IsOrdinalCode(right))
+		if (Helpers.IsIntegerKind(left) && Helpers.IsIntegerKind(right))
 		{
 			int result = (right <= left) ? left : right;
 			bool anySigned = left == 3 || left == 5 || left == 7 || left == 9
@@ -2835,7 +2835,7 @@ public class ConstantValue
 				return result;
 			}
 		}
-		if (TypeHelper.IsFloatCode(left) && TypeHelper.IsFloatCode(right))
+		if (Helpers.IsFloatKind(left) && Helpers.IsFloatKind(right))
 		{
 			return (left == 12 || right == 12) ? 12 : 11;
 		}

@@ -332,7 +332,7 @@ internal static class ExpressionVerifier
             call.Target.Position.CopyFrom(owner.Position);
 
             MethodList constructors = new MethodList();
-            owner.ParentType.GetConstructors(TypeHelper.GetTypeRelation((TypeReference)method.DeclaringType, owner.ParentType, true), constructors);
+            owner.ParentType.GetConstructors(Helpers.GetTypeRelation((TypeReference)method.DeclaringType, owner.ParentType, true), constructors);
             ScopeContext context = ((Session)owner.Context).RootScope.Derive((TypeReference)method.DeclaringType, (DisplayContext)method);
             project.FindBestMatch(null, "constructor", context, owner.ParentType, constructors, call.Arguments);
             // If no base constructor takes these arguments, this falls back to one with no
@@ -340,7 +340,7 @@ internal static class ExpressionVerifier
             if (constructors.Count < 1)
             {
                 call.Arguments.Clear();
-                owner.ParentType.GetConstructors(TypeHelper.GetTypeRelation((TypeReference)method.DeclaringType, owner.ParentType, true), constructors);
+                owner.ParentType.GetConstructors(Helpers.GetTypeRelation((TypeReference)method.DeclaringType, owner.ParentType, true), constructors);
                 project.ResolveOverloads(null, "constructor", context, constructors, call.Arguments);
                 if (constructors.Count == 0)
                 {
@@ -453,7 +453,7 @@ internal static class ExpressionVerifier
             {
                 if (block[0].ResolvedType.IsSealed || block[0].ResolvedType.IsValueType)
                 {
-                    project.AddDiagnostic(block[0].Position, ErrorCode.GenTypeMismatchAssign, string.Concat(TypeHelper.GetDisplayTypeName(block[0].ResolvedType), "|IDispose"));
+                    project.AddDiagnostic(block[0].Position, ErrorCode.GenTypeMismatchAssign, string.Concat(Helpers.GetDisplayTypeName(block[0].ResolvedType), "|IDispose"));
                     project.HasFatalError = true;
                 }
             }
@@ -468,7 +468,7 @@ internal static class ExpressionVerifier
             // With no Dispose at all, the block is left unchanged after reporting.
             if (disposeMethods.Count == 0)
             {
-                project.AddDiagnostic(block[0].Position, ErrorCode.GenTypeMismatchAssign, string.Concat(TypeHelper.GetDisplayTypeName(block[0].ResolvedType), "|IDispose"));
+                project.AddDiagnostic(block[0].Position, ErrorCode.GenTypeMismatchAssign, string.Concat(Helpers.GetDisplayTypeName(block[0].ResolvedType), "|IDispose"));
                 project.HasFatalError = true;
                 return;
             }

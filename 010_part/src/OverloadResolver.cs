@@ -244,13 +244,13 @@ public class OverloadResolver
 		int lt = leftType.TypeCode;
 		int rt = rightType.TypeCode;
 
-		if (!TypeHelper.IsOrdinalCode(lt) || !TypeHelper.IsOrdinalCode(rt)) return null;
+		if (!Helpers.IsIntegerKind(lt) || !Helpers.IsIntegerKind(rt)) return null;
 
-		bool bothSigned = TypeHelper.IsIntegerKindCode(lt) && TypeHelper.IsIntegerKindCode(rt);
+		bool bothSigned = Helpers.IsIntegerKindCode(lt) && Helpers.IsIntegerKindCode(rt);
 
 		// On equal size classes the right code is kept.
-		lt = TypeHelper.GetSizeClass(lt) > TypeHelper.GetSizeClass(rt) ? lt : rt;
-		if (TypeHelper.IsIntegerKindCode(lt) && !bothSigned) lt--;
+		lt = Helpers.GetSizeClass(lt) > Helpers.GetSizeClass(rt) ? lt : rt;
+		if (Helpers.IsIntegerKindCode(lt) && !bothSigned) lt--;
 		int imax = lt;
 
 		switch (imax)
@@ -953,14 +953,14 @@ public class OverloadResolver
 				return false;
 			if (Compare(elementType, ElementType, false))
 				return true;
-			if (TypeHelper.IsOrdinalCode(elementType.TypeCode) && TypeHelper.IsOrdinalCode(ElementType.TypeCode))
+			if (Helpers.IsIntegerKind(elementType.TypeCode) && Helpers.IsIntegerKind(ElementType.TypeCode))
 				return true;
 			return false;
 		}
 		ConstantInitializer constant = (ConstantInitializer)Element;
 		if (ElementType != null && Compare(constant.Value.DeclaredType, ElementType, false))
 			return true;
-		if (!TypeHelper.IsOrdinalCode(constant.Value.Kind) || ElementType != null && !TypeHelper.IsOrdinalCode(ElementType.TypeCode))
+		if (!Helpers.IsIntegerKind(constant.Value.Kind) || ElementType != null && !Helpers.IsIntegerKind(ElementType.TypeCode))
 			return false;
 		// Constants must be inside the set's bit range. A negative value is never a valid element.
 		if (constant.Value.AsInt64 < 0L || constant.Value.AsInt64 >= (long)Limit)
@@ -1006,18 +1006,18 @@ public class OverloadResolver
 		// A type with code 2 passed to a parameter with code 13 has a fixed cost of 2.
 		if (ArgType.TypeCode == 2 && ParamType.TypeCode == 13)
 			return 2;
-		if (TypeHelper.IsOrdinalCode(ParamType.TypeCode) && TypeHelper.IsOrdinalCode(ArgType.TypeCode))
+		if (Helpers.IsIntegerKind(ParamType.TypeCode) && Helpers.IsIntegerKind(ArgType.TypeCode))
 		{
-			int distance = TypeHelper.GetSizeClass(ParamType.TypeCode) - TypeHelper.GetSizeClass(ArgType.TypeCode);
+			int distance = Helpers.GetSizeClass(ParamType.TypeCode) - Helpers.GetSizeClass(ArgType.TypeCode);
 			// Narrowing is priced above any widening. For example, size classes 3 → 1 give a
 			// distance of 2 + 4 = 6, while 1 → 3 gives 2.
 			if (distance < 0)
 				distance = -distance + 4;
-			if (TypeHelper.IsIntegerKindCode(ParamType.TypeCode) != TypeHelper.IsIntegerKindCode(ArgType.TypeCode))
+			if (Helpers.IsIntegerKindCode(ParamType.TypeCode) != Helpers.IsIntegerKindCode(ArgType.TypeCode))
 				distance += 4;
 			return cost + distance;
 		}
-		if (TypeHelper.IsFloatCode(ParamType.TypeCode) && TypeHelper.IsNumericCode(ArgType.TypeCode))
+		if (Helpers.IsFloatKind(ParamType.TypeCode) && Helpers.IsNumericCode(ArgType.TypeCode))
 			return cost + 10;
 		if (ParamType.TypeCode == 14 && ArgType.TypeCode == 15)
 			return cost + 2;
@@ -1027,7 +1027,7 @@ public class OverloadResolver
 
 	public static string GetTypeName(TypeReference Type)
 	{
-		return TypeHelper.GetDisplayTypeName(Type);
+		return Helpers.GetDisplayTypeName(Type);
 	}
 
 	public string GetTypeName(DisplayContext ContextReference, ExpressionNode Expression)
@@ -1044,9 +1044,9 @@ public class OverloadResolver
 				return BranoMex.Prirara.Compiler.Properties.Resources.CONil;
 			if (Expression.ValueKind == ValueKind.Statement)
 				return BranoMex.Prirara.Compiler.Properties.Resources.COStatement;
-			return TypeHelper.GetDisplayTypeName(GetArgumentType(ContextReference, Expression));
+			return Helpers.GetDisplayTypeName(GetArgumentType(ContextReference, Expression));
 		}
-		return TypeHelper.GetDisplayTypeName(GetArgumentType(ContextReference, Expression));
+		return Helpers.GetDisplayTypeName(GetArgumentType(ContextReference, Expression));
 	}
 
 	public TypeReference GetArgumentType(DisplayContext ContextReference, ExpressionNode Expression)
@@ -1346,7 +1346,7 @@ public class OverloadResolver
 
 	public bool IsBooleanOrInteger(TypeReference type)
 	{
-		return type == charType || TypeHelper.IsOrdinalCode(type.TypeCode);
+		return type == charType || Helpers.IsIntegerKind(type.TypeCode);
 	}
 
 	public TypeReference GetPrimitiveType(byte code)
@@ -1759,7 +1759,7 @@ public class OverloadResolver
 					if (FoundTag[ii] != null)
 					{
 						if (sb.Length != 0) sb.Append(" ; ");
-						sb.Append(TypeHelper.FormatMethod(OwnerType, Procs.GetItem(ii), explicitGenerics ? matchedArgs.GenericArguments : genericArgsFound[ii], true, false, false));
+						sb.Append(Helpers.FormatMethod(OwnerType, Procs.GetItem(ii), explicitGenerics ? matchedArgs.GenericArguments : genericArgsFound[ii], true, false, false));
 						io++;
 					}
 				}
@@ -1860,14 +1860,14 @@ public class OverloadResolver
 			// skipped.
 			if (!Compare(a1, a2, false, null, false))
 			{
-				if (a1 != null && a2 != null && TypeHelper.IsNumericCode(a1.TypeCode) && TypeHelper.IsNumericCode(a2.TypeCode))
+				if (a1 != null && a2 != null && Helpers.IsNumericCode(a1.TypeCode) && Helpers.IsNumericCode(a2.TypeCode))
 				{
 					TypeReference argType = GetArgumentType(Context.ContextReference, argument);
 					// A numeric argument passed to two different numeric parameters is summed into
 					// a conversion cost rather than judged by fit. For example, an argument with
 					// code 7 going to parameters with codes 7 and 9 costs 0 for the first, so
 					// cost2 < cost1 only if method 2 takes the code-7 parameter.
-					if (argType != null && TypeHelper.IsNumericCode(argType.TypeCode))
+					if (argType != null && Helpers.IsNumericCode(argType.TypeCode))
 					{
 						numericCompared = true;
 						cost1 += GetConversionCost(a1, argType, null);
@@ -2090,28 +2090,28 @@ public class OverloadResolver
 		if (IsCompatibleWith(match1, match2, null, true) && !IsCompatibleWith(match2, match1, null, true))
 			return -1;
 
-		if (TypeHelper.IsOrdinalCode(Reference.TypeCode))
+		if (Helpers.IsIntegerKind(Reference.TypeCode))
 		{
-			if (TypeHelper.IsOrdinalCode(match1.TypeCode) && !TypeHelper.IsOrdinalCode(match2.TypeCode))
+			if (Helpers.IsIntegerKind(match1.TypeCode) && !Helpers.IsIntegerKind(match2.TypeCode))
 				return 1;
-			if (!TypeHelper.IsOrdinalCode(match1.TypeCode) && TypeHelper.IsOrdinalCode(match2.TypeCode))
+			if (!Helpers.IsIntegerKind(match1.TypeCode) && Helpers.IsIntegerKind(match2.TypeCode))
 				return -1;
 
-			if (TypeHelper.IsOrdinalCode(match1.TypeCode) && TypeHelper.IsOrdinalCode(match2.TypeCode))
+			if (Helpers.IsIntegerKind(match1.TypeCode) && Helpers.IsIntegerKind(match2.TypeCode))
 			{
 				// This is the same size-class distance as GetConversionCost, but a mismatch of
 				// integer kind adds 8 here instead of 4. For example, size classes 2 → 4 of the
 				// same kind cost 2, and 4 → 2 cost 6.
-				int cost1 = TypeHelper.GetSizeClass(match1.TypeCode) - TypeHelper.GetSizeClass(Reference.TypeCode);
+				int cost1 = Helpers.GetSizeClass(match1.TypeCode) - Helpers.GetSizeClass(Reference.TypeCode);
 				if (cost1 < 0)
 					cost1 = -cost1 + 4;
-				if (TypeHelper.IsIntegerKindCode(match1.TypeCode) != TypeHelper.IsIntegerKindCode(Reference.TypeCode))
+				if (Helpers.IsIntegerKindCode(match1.TypeCode) != Helpers.IsIntegerKindCode(Reference.TypeCode))
 					cost1 += 8;
 
-				int cost2 = TypeHelper.GetSizeClass(match2.TypeCode) - TypeHelper.GetSizeClass(Reference.TypeCode);
+				int cost2 = Helpers.GetSizeClass(match2.TypeCode) - Helpers.GetSizeClass(Reference.TypeCode);
 				if (cost2 < 0)
 					cost2 = -cost2 + 4;
-				if (TypeHelper.IsIntegerKindCode(match2.TypeCode) != TypeHelper.IsIntegerKindCode(Reference.TypeCode))
+				if (Helpers.IsIntegerKindCode(match2.TypeCode) != Helpers.IsIntegerKindCode(Reference.TypeCode))
 					cost2 += 8;
 
 				if (cost1 < cost2)
@@ -2175,15 +2175,15 @@ public class OverloadResolver
 		if (anonymousExpression.InstanceType == null) anonymousExpression.InstanceType = iType;
 
 		MethodList found = new MethodList();
-		target.GetMethods(TypeHelper.BuildRelationFlags(false, false), "INVOKE", found);
+		target.GetMethods(Helpers.BuildRelationFlags(false, false), "INVOKE", found);
 		if (found.Count == 0 || !target.IsDelegate)
 			return null;
 		MethodSymbol delegateMethod = found.GetItem(0);
 		found.Clear();
 
 		if (anonymousExpression.Target.ValueKind != ValueKind.TypeName)
-			iType.GetMethods(TypeHelper.GetTypeRelation(Context.CurrentType, iType, anonymousExpression.Target.ValueKind == ValueKind.Self), anonymousExpression.MethodName, found);
-		iType.GetStaticMethods(TypeHelper.GetTypeRelation(Context.CurrentType, iType, true), anonymousExpression.MethodName, found);
+			iType.GetMethods(Helpers.GetTypeRelation(Context.CurrentType, iType, anonymousExpression.Target.ValueKind == ValueKind.Self), anonymousExpression.MethodName, found);
+		iType.GetStaticMethods(Helpers.GetTypeRelation(Context.CurrentType, iType, true), anonymousExpression.MethodName, found);
 
 		OverloadResolver Result = this;
 		TypeReference[] parts = new TypeReference[2];
@@ -2223,7 +2223,7 @@ public class OverloadResolver
 		anonymousExpression.InstanceType = InstantiateGenerics(RemS, GenericArgs, anonymousExpression.InstanceType);
 		found.Clear();
 
-		target.GetConstructors(TypeHelper.BuildRelationFlags(false, false), found);
+		target.GetConstructors(Helpers.BuildRelationFlags(false, false), found);
 		// The delegate's constructor is chosen by normal overload resolution over the instance and
 		// the method node, with no error sink.
 		FindBestMatch(null, null, Context, target, found, x.Arguments);
@@ -2630,7 +2630,7 @@ public class OverloadResolver
 
 	private TypeReference ResolveTypeName(TypeScope parser, SymbolOwner owner, string Name)
 	{
-		Name = TypeHelper.NormalizeTypeName(Name);
+		Name = Helpers.NormalizeTypeName(Name);
 		TypeReference result;
 		if (!typesByName.TryGetValue(Name, out result))
 			result = parser.FindType(Name);
@@ -2783,17 +2783,17 @@ public class OverloadResolver
 		if (Compare(left, CommonNumericType, false) && Compare(right, CommonIntegerType, false)
 			|| Compare(right, CommonNumericType, false) && Compare(left, CommonIntegerType, false))
 			return CommonNumericType;
-		if (TypeHelper.IsFloatCode(left.TypeCode) && TypeHelper.IsOrdinalCode(right.TypeCode))
+		if (Helpers.IsFloatKind(left.TypeCode) && Helpers.IsIntegerKind(right.TypeCode))
 			return left;
-		if (TypeHelper.IsFloatCode(left.TypeCode) && TypeHelper.IsFloatCode(right.TypeCode))
+		if (Helpers.IsFloatKind(left.TypeCode) && Helpers.IsFloatKind(right.TypeCode))
 		{
 			if (left.TypeCode > right.TypeCode)
 				return left;
 			return right;
 		}
-		if (TypeHelper.IsOrdinalCode(left.TypeCode) && TypeHelper.IsFloatCode(right.TypeCode))
+		if (Helpers.IsIntegerKind(left.TypeCode) && Helpers.IsFloatKind(right.TypeCode))
 			return right;
-		if (TypeHelper.IsNumericCode(left.TypeCode) && TypeHelper.IsNumericCode(right.TypeCode))
+		if (Helpers.IsNumericCode(left.TypeCode) && Helpers.IsNumericCode(right.TypeCode))
 			return GetCommonIntegerType(left, right);
 		// An interface is chosen over a class only when the class implements it.
 		if (left.IsInterface && !right.IsInterface)

@@ -178,7 +178,7 @@ internal class ExpressionResolver
         // the Invoke method afterwards, so any count is accepted here.
         if (invokeMethod is null || invokeMethod.ParameterCount != codeParameters.MemberList.Count && !codeParameters.IsAbstract)
         {
-            ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, TypeHelper.GetDisplayTypeName(contextType));
+            ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
             return false;
         }
         var token = ascope.InstantiateType(containerType, typeParameters, contextType);
@@ -193,7 +193,7 @@ internal class ExpressionResolver
                 // matches a plain Invoke parameter, while any other kind must match exactly.
                 if (invokeMethod.GetParameter(i).Kind != (parameter.Kind == ParameterKind.Unspecified ? ParameterKind.Positional : parameter.Kind))
                 {
-                    ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, TypeHelper.GetDisplayTypeName(contextType));
+                    ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return false;
                 }
                 // The declared types are saved here so they can be put back after the body has
@@ -301,7 +301,7 @@ internal class ExpressionResolver
                 var parameter = codeParameters.MemberList[i];
                 if (invokeMethod.GetParameter(i).Kind != (parameter.Kind == ParameterKind.Unspecified ? ParameterKind.Positional : parameter.Kind))
                 {
-                    ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, TypeHelper.GetDisplayTypeName(contextType));
+                    ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return null;
                 }
                 if (parameter.DeclaredType is null) parameter.DeclaredType = ascope.InstantiateType(token, invokeMethod.GetParameter(i).Type);
@@ -488,7 +488,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                 }
                 // Every declaration is added to the derived scope, typed or not, before the
                 // statements are visited, so they can see it.
-                this.scope.Children.Add(new NamedValue(TypeHelper.ToName(node.Declarations[i].NameToken), node.Declarations[i].Reference));
+                this.scope.Children.Add(new NamedValue(Helpers.ToName(node.Declarations[i].NameToken), node.Declarations[i].Reference));
             }
         }
         node = (BlockNode2)base.VisitBegin(node);
@@ -544,9 +544,9 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         if (node.Result != null)
         {
             type = this.scope.Host.GetArgumentType(this.scope.Method, node.Result);
-            if (type == null || TypeHelper.IsIntegerType(type.TypeKind) == false)
+            if (type == null || Helpers.IsIntegerType(type.TypeKind) == false)
             {
-                this.scope.Host.AddDiagnostic(node.Result, ErrorCode.GenTypeMismatchAssign, TypeHelper.GetDisplayTypeName(type) + "|Integer");
+                this.scope.Host.AddDiagnostic(node.Result, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|Integer");
                 this.scope.Host.HasFatalError = true;
             }
         }
@@ -598,7 +598,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             }
             else
             {
-                this.scope.Host.AddDiagnostic(node.Guard, ErrorCode.GenTypeMismatchAssign, TypeHelper.GetDisplayTypeName(type) + "|IEnumerable/IEnumerable<T>");
+                this.scope.Host.AddDiagnostic(node.Guard, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|IEnumerable/IEnumerable<T>");
                 this.scope.Host.HasFatalError = true;
             }
         }

@@ -1048,7 +1048,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		MethodList methods = new MethodList();
 		// Returns null when the delegate type has no INVOKE method. Otherwise the call is virtual,
 		// and the target serves as both instance and expression.
-		delegateType.GetMethods(TypeHelper.GetTypeRelation(context, delegateType, false), "INVOKE", methods);
+		delegateType.GetMethods(Helpers.GetTypeRelation(context, delegateType, false), "INVOKE", methods);
 		if (methods.Count == 0) {
 			return null;
 		}
@@ -1234,7 +1234,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 				leftType = this.GetArgumentType(context, binary.Left);
 				rightType = this.GetArgumentType(context, binary.Right);
-				if (leftType == null || rightType == null || !TypeHelper.IsIntegerKindCode(leftType.TypeCode) || !TypeHelper.IsIntegerKindCode(rightType.TypeCode)) {
+				if (leftType == null || rightType == null || !Helpers.IsIntegerKindCode(leftType.TypeCode) || !Helpers.IsIntegerKindCode(rightType.TypeCode)) {
 					return value;
 				}
 				this.AddRejection(binary, OpCode.IntegerDivision, "");

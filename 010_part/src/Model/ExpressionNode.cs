@@ -256,8 +256,10 @@ namespace ڄ
     }
 
     /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
-    public class FieldSymbol : MemberDefinition
+    public class FieldSymbol : MemberDefinition, SymbolOwner
     {
+        MemberKind SymbolOwner.Accessibility { get { return this is ConstantSymbol ? MemberKind.Constant : MemberKind.Field; } }
+
         public TypeReference FieldType { get; set; }
 
         /// <summary>A readonly field: assignable only in its own type's constructors.</summary>

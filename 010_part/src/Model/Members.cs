@@ -9,6 +9,7 @@ namespace ڄ
         ClassConstructor,
         Operator,
         Conversion,
+        Finalizer,
     }
 
     /// <summary>How a parameter is passed, or how an argument is given at a call.</summary>
@@ -164,7 +165,7 @@ namespace ڄ
     {
     }
 
-    public class MethodSymbol : MemberDefinition, SymbolOwner
+    public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember
     {
         private readonly List<ParameterSymbol> parameters = new List<ParameterSymbol>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();

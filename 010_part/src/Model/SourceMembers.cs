@@ -22,8 +22,10 @@ namespace ڄ
     }
 
     /// <summary>A member of a type declared in source (a property or an event); Owner is the declaring class.</summary>
-    public abstract class IMemberRef : MemberDefinition, CodeModel.IAccessibleMember
+    public abstract class IMemberRef : MemberDefinition, CodeModel.IAccessibleMember, SymbolOwner
     {
+        MemberKind SymbolOwner.Accessibility { get { return Kind; } }
+
         protected IMemberRef(ClassSymbol owner)
         {
             base.DeclaringType = owner;
@@ -48,6 +50,8 @@ namespace ڄ
     /// <summary>A member that takes parameters (a method or an indexed property).</summary>
     public interface IParameterizedMember
     {
+        int ParameterCount { get; }
+        ParameterSymbol GetParameter(int index);
     }
 
     /// <summary>The signature a property was declared with.</summary>

@@ -59,7 +59,7 @@ namespace ڄ
             get
             {
                 string[] names = new string[typeArguments.Count];
-                for (int i = 0; i < names.Length; i++) names[i] = TypeHelper.GetDisplayTypeName(typeArguments[i]);
+                for (int i = 0; i < names.Length; i++) names[i] = Helpers.GetDisplayTypeName(typeArguments[i]);
                 return (genericType == null ? "" : genericType.FullName) + "<" + string.Join(",", names) + ">";
             }
         }
@@ -184,7 +184,7 @@ namespace ڄ
         public override int[] LowBounds { get { return lowBounds; } set { lowBounds = value; } }
         public override int[] HighBounds { get { return highBounds; } set { highBounds = value; } }
         public override TypeReference ParentType { get { return baseType ?? Resolver.ArrayBaseType; } set { } }
-        public override string FullName { get { return TypeHelper.GetDisplayTypeName(ElementType) + "[" + new string(',', dimensions - 1) + "]"; } }
+        public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "[" + new string(',', dimensions - 1) + "]"; } }
     }
 
     public class UnmanagedPointer : ArrayTypeBase
@@ -192,14 +192,14 @@ namespace ڄ
         public UnmanagedPointer(OverloadResolver resolver, TypeReference elementType) : base(resolver, elementType) { }
         public override TypeKind Kind { get { return TypeKind.Pointer; } }
         public override bool IsValueType { get { return true; } }
-        public override string FullName { get { return TypeHelper.GetDisplayTypeName(ElementType) + "*"; } }
+        public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "*"; } }
     }
 
     public class ManagedPointer : ArrayTypeBase
     {
         public ManagedPointer(OverloadResolver resolver, TypeReference elementType) : base(resolver, elementType) { }
         public override TypeKind Kind { get { return TypeKind.ByRef; } }
-        public override string FullName { get { return TypeHelper.GetDisplayTypeName(ElementType) + "&"; } }
+        public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "&"; } }
     }
 
     /// <summary>A type with a required or optional modifier (ModifierType) on SubType.</summary>

@@ -23,6 +23,9 @@ namespace ڄ
 
         /// <summary>A forward-declared type not resolved yet.</summary>
         Reference,
+
+        /// <summary>The dynamic type (late-bound calls, shown as "dynamic").</summary>
+        Dynamic,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -47,14 +50,35 @@ namespace ڄ
     }
 
     /// <summary>
-    /// What a method lookup on a type collects.
+    /// The relation of the code doing a member lookup to the type looked in (callers also name it
+    /// ᄔ): Helpers.GetTypeRelation and BuildRelationFlags build it, the lookups take it, and
+    /// Helpers.IsAccessible checks a member's AccessLevel against it. None is no relation (what
+    /// any code sees); All is the type itself.
     /// </summary>
     [Flags]
     public enum TypeFindMethodsMask
     {
-        Instances = 1,
-        Statics = 2,
-        All = Instances | Statics,
+        None = 0,
+
+        /// <summary>A plain lookup of the members anyone sees (the same as None).</summary>
+        Instances = None,
+
+        /// <summary>Code inside the type itself (its private members).</summary>
+        SameType = 1,
+
+        /// <summary>Code of the class the type is the metaclass of.</summary>
+        MetaClass = 2,
+
+        /// <summary>Code of a descendant (protected members).</summary>
+        Inherited = 4,
+
+        /// <summary>Code of the same assembly (assembly members).</summary>
+        SameAssembly = 8,
+
+        /// <summary>Code of the same module; cleared for a type from a referenced assembly.</summary>
+        SameModule = 16,
+
+        All = SameType | MetaClass | Inherited | SameAssembly | SameModule,
     }
 
     /// <summary>
@@ -72,6 +96,7 @@ namespace ڄ
         List,
         None,
         Public,
+        Constant,
     }
 
     /// <summary>The access a member is declared with, or that a lookup asks for.</summary>
@@ -134,7 +159,7 @@ namespace ڄ
     /// TypeReference that the files use. Every kind answers the whole surface; members that do not
     /// apply to a kind answer null, 0 or false, and the kinds override what they hold.
     /// </summary>
-    public abstract class TypeReference : SymbolOwner
+    public abstract partial class TypeReference : SymbolOwner
     {
         private readonly object sourceElement;
         private readonly OverloadResolver resolver;
@@ -177,14 +202,14 @@ namespace ڄ
         public virtual string UniqueName { get { return uniqueName; } }
 
         /// <summary>
-        /// The type's code for the built-in scalar types (see TypeHelper), found from its full
+        /// The type's code for the built-in scalar types (see Helpers.GetTypeCode), found from its full
         /// name; 0 for every other type.
         /// </summary>
         public virtual int TypeCode
         {
             get
             {
-                if (typeCode < 0) typeCode = TypeHelper.GetTypeCode(FullName);
+                if (typeCode < 0) typeCode = Helpers.GetTypeCode(FullName);
                 return typeCode;
             }
         }
@@ -291,8 +316,10 @@ namespace ڄ
         /// <summary>
         /// Adds the methods called name (upper-case, as the parser keys them) of this type and its
         /// parents to list; a method a subclass already added hides an equal signature further up.
+        /// Instance and static methods both count; the model keeps no access level on methods, so
+        /// the relation does not narrow the list.
         /// </summary>
-        public virtual void GetMethods(TypeFindMethodsMask mask, string name, MethodList list)
+        public virtual void GetMethods(TypeFindMethodsMask relation, string name, MethodList list)
         {
             for (TypeReference type = this; type != null; type = type.ParentType)
             {
@@ -301,21 +328,19 @@ namespace ڄ
                     MethodSymbol method = member as MethodSymbol;
                     if (method == null || method.IsConstructor || !string.Equals(method.Name, name, StringComparison.OrdinalIgnoreCase))
                         continue;
-                    if (method.IsStatic ? (mask & TypeFindMethodsMask.Statics) == 0 : (mask & TypeFindMethodsMask.Instances) == 0)
-                        continue;
                     if (!list.ContainsSignature(method)) list.Add(method);
                 }
             }
         }
 
         /// <summary>
-        /// Whether the type or a parent has an instance method called name (upper-case). The model
+        /// Whether the type or a parent has a method called name (upper-case). The model
         /// keeps no access level on methods, so every method counts for any access asked for.
         /// </summary>
         public virtual bool HasMethod(AccessLevel access, string name)
         {
             MethodList list = new MethodList();
-            GetMethods(TypeFindMethodsMask.Instances, name, list);
+            GetMethods(TypeFindMethodsMask.None, name, list);
             return list.Count != 0;
         }
 
@@ -323,7 +348,7 @@ namespace ڄ
         public virtual bool HasStaticMethod(AccessLevel access, string name)
         {
             MethodList list = new MethodList();
-            GetMethods(TypeFindMethodsMask.Statics, name, list);
+            GetStaticMethods(TypeFindMethodsMask.None, name, list);
             return list.Count != 0;
         }
 
@@ -413,19 +438,20 @@ namespace ڄ
         /// <summary>Whether the type or a parent has a generic instance method called name (upper-case).</summary>
         public virtual bool HasGenericMethod(AccessLevel access, string name)
         {
-            return HasGenericMethod(TypeFindMethodsMask.Instances, name);
+            return HasGenericMethod(false, name);
         }
 
         /// <summary>Whether the type or a parent has a generic static method called name (upper-case).</summary>
         public virtual bool HasStaticGenericMethod(AccessLevel access, string name)
         {
-            return HasGenericMethod(TypeFindMethodsMask.Statics, name);
+            return HasGenericMethod(true, name);
         }
 
-        private bool HasGenericMethod(TypeFindMethodsMask mask, string name)
+        private bool HasGenericMethod(bool staticsOnly, string name)
         {
             MethodList list = new MethodList();
-            GetMethods(mask, name, list);
+            if (staticsOnly) GetStaticMethods(TypeFindMethodsMask.None, name, list);
+            else GetMethods(TypeFindMethodsMask.None, name, list);
             for (int i = 0; i < list.Count; i++)
                 if (list.GetItem(i).GenericParameterCount > 0) return true;
             return false;
@@ -458,9 +484,13 @@ namespace ڄ
         /// <summary>The assembly the type comes from, as written after a type name in attribute blobs.</summary>
         public string FullModule { get; set; }
 
-        public void GetStaticMethods(TypeFindMethodsMask mask, string name, MethodList list)
+        /// <summary>The static methods among those GetMethods finds for the same relation.</summary>
+        public void GetStaticMethods(TypeFindMethodsMask relation, string name, MethodList list)
         {
-            GetMethods(mask & TypeFindMethodsMask.Statics, name, list);
+            MethodList all = new MethodList();
+            GetMethods(relation, name, all);
+            for (int i = 0; i < all.Count; i++)
+                if (all.GetItem(i).IsStatic) list.Add(all.GetItem(i));
         }
 
         public virtual void GetConstructors(TypeFindMethodsMask mask, MethodList list)

@@ -284,7 +284,7 @@ namespace Ӕ
         {
             TypeSymbol type = this.Validator.RecordBaseType;
             MethodList constructors = new MethodList();
-            type.GetConstructors(TypeHelper.BuildRelationFlags(false, false), constructors);
+            type.GetConstructors(Helpers.BuildRelationFlags(false, false), constructors);
             // Only a constructor taking exactly two bool parameters fits the fixed blob below. If
             // none remains, no attribute is added.
             for (int index = constructors.Count - 1; index >= 0; index--)
@@ -729,7 +729,7 @@ namespace Ӕ
                     if (!attribute.IsAspect() && (attribute.Constructor != null))
                     {
                         TypeSymbol type = attribute.Constructor.DeclaringType;
-                        int hash = TypeHelper.GetStringHash(type.UpperFullName);
+                        int hash = Helpers.GetStringHash(type.UpperFullName);
                         uint size, pack;
                         TypeDefFlags typeFlags;
                         NativeTypeSpec nativeType;
@@ -872,12 +872,12 @@ namespace Ӕ
                                     size = 0;
                                     pack = 0;
                                     named = attribute.NamedArguments.Find("SIZE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && TypeHelper.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
                                     {
                                         size = ((ConstantExpression) named.Value).Value.AsUInt32;
                                     }
                                     named = attribute.NamedArguments.Find("PACK");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && TypeHelper.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
                                     {
                                         pack = ((ConstantExpression) named.Value).Value.AsUInt32;
                                     }
@@ -890,7 +890,7 @@ namespace Ӕ
                                     named = attribute.NamedArguments.Find("CHARSET");
                                     if ((named != null) && (named.Value.ValueKind == ValueKind.Constant))
                                     {
-                                        if (TypeHelper.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode) || (((ConstantExpression) named.Value).Value.Type.TypeCode == 0xcb))
+                                        if (Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode) || (((ConstantExpression) named.Value).Value.Type.TypeCode == 0xcb))
                                         {
                                             typeFlags = ((ClassDefBuilder) target).GetFlags();
                                             // Both charset bits are cleared first, so the default
@@ -973,12 +973,12 @@ namespace Ӕ
                                         marshalSpec.SafeArrayUserDefinedSubType = ((ConstantExpression) named.Value).Value.AsAnsiString;
                                     }
                                     named = attribute.NamedArguments.Find("SIZECONST");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && TypeHelper.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
                                     {
                                         marshalSpec.SizeConst = ((ConstantExpression) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SIZEPARAMINDEX");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && TypeHelper.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
                                     {
                                         marshalSpec.SizeParamIndex = ((ConstantExpression) named.Value).Value.AsInt32;
                                     }
@@ -1017,7 +1017,7 @@ namespace Ӕ
                             {
                                 try
                                 {
-                                    this.AssemblyVersion = TypeHelper.ParseVersion(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
+                                    this.AssemblyVersion = Helpers.ParseVersion(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
                                 }
                                 catch
                                 {
@@ -1285,7 +1285,7 @@ namespace Ӕ
             if (elementSize == 0)
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, TypeHelper.GetDisplayTypeName(array.ElementType));
+                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, Helpers.GetDisplayTypeName(array.ElementType));
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
             // The element count is the product of all dimension lengths, so a 4×3 array has 12
@@ -2785,30 +2785,30 @@ namespace Ӕ
         private static string GuidAttributeName = "SYSTEM.RUNTIME.INTEROPSERVICES.GUIDATTRIBUTE";
         private static string MethodImplAttributeName = "SYSTEM.RUNTIME.COMPILERSERVICES.METHODIMPLATTRIBUTE";
         private static string SuppressUnmanagedCodeSecurityAttributeName = "SYSTEM.SECURITY.SUPPRESSUNMANAGEDCODESECURITYATTRIBUTE";
-        private static int CopyrightAttributeHash = TypeHelper.GetStringHash(CopyrightAttributeName);
-        private static int DescriptionAttributeHash = TypeHelper.GetStringHash(DescriptionAttributeName);
-        private static int FileVersionAttributeHash = TypeHelper.GetStringHash(FileVersionAttributeName);
-        private static int CompanyAttributeHash = TypeHelper.GetStringHash(CompanyAttributeName);
-        private static int ProductAttributeHash = TypeHelper.GetStringHash(ProductAttributeName);
-        private static int TrademarkAttributeHash = TypeHelper.GetStringHash(TrademarkAttributeName);
-        private static int TitleAttributeHash = TypeHelper.GetStringHash(TitleAttributeName);
-        private static int FieldOffsetAttributeHash = TypeHelper.GetStringHash(FieldOffsetAttributeName);
-        private static int StructLayoutAttributeHash = TypeHelper.GetStringHash(StructLayoutAttributeName);
-        private static int MarshalAsAttributeHash = TypeHelper.GetStringHash(MarshalAsAttributeName);
-        private static int KeyFileAttributeHash = TypeHelper.GetStringHash(KeyFileAttributeName);
-        private static int DelaySignAttributeHash = TypeHelper.GetStringHash(DelaySignAttributeName);
-        private static int KeyNameAttributeHash = TypeHelper.GetStringHash(KeyNameAttributeName);
-        private static int VersionAttributeHash = TypeHelper.GetStringHash(VersionAttributeName);
-        private static int InAttributeHash = TypeHelper.GetStringHash(InAttributeName);
-        private static int OutAttributeHash = TypeHelper.GetStringHash(OutAttributeName);
-        private static int OptionalAttributeHash = TypeHelper.GetStringHash(OptionalAttributeName);
-        private static int NonSerializedAttributeHash = TypeHelper.GetStringHash(NonSerializedAttributeName);
-        private static int SerializableAttributeHash = TypeHelper.GetStringHash(SerializableAttributeName);
-        private static int DllImportAttributeHash = TypeHelper.GetStringHash(DllImportAttributeName);
-        private static int DebuggableAttributeHash = TypeHelper.GetStringHash(DebuggableAttributeName);
-        private static int GuidAttributeHash = TypeHelper.GetStringHash(GuidAttributeName);
-        private static int MethodImplAttributeHash = TypeHelper.GetStringHash(MethodImplAttributeName);
-        private static int ComImportAttributeHash = TypeHelper.GetStringHash(ComImportAttributeName);
-        private static int SuppressUnmanagedCodeSecurityAttributeHash = TypeHelper.GetStringHash(SuppressUnmanagedCodeSecurityAttributeName);
+        private static int CopyrightAttributeHash = Helpers.GetStringHash(CopyrightAttributeName);
+        private static int DescriptionAttributeHash = Helpers.GetStringHash(DescriptionAttributeName);
+        private static int FileVersionAttributeHash = Helpers.GetStringHash(FileVersionAttributeName);
+        private static int CompanyAttributeHash = Helpers.GetStringHash(CompanyAttributeName);
+        private static int ProductAttributeHash = Helpers.GetStringHash(ProductAttributeName);
+        private static int TrademarkAttributeHash = Helpers.GetStringHash(TrademarkAttributeName);
+        private static int TitleAttributeHash = Helpers.GetStringHash(TitleAttributeName);
+        private static int FieldOffsetAttributeHash = Helpers.GetStringHash(FieldOffsetAttributeName);
+        private static int StructLayoutAttributeHash = Helpers.GetStringHash(StructLayoutAttributeName);
+        private static int MarshalAsAttributeHash = Helpers.GetStringHash(MarshalAsAttributeName);
+        private static int KeyFileAttributeHash = Helpers.GetStringHash(KeyFileAttributeName);
+        private static int DelaySignAttributeHash = Helpers.GetStringHash(DelaySignAttributeName);
+        private static int KeyNameAttributeHash = Helpers.GetStringHash(KeyNameAttributeName);
+        private static int VersionAttributeHash = Helpers.GetStringHash(VersionAttributeName);
+        private static int InAttributeHash = Helpers.GetStringHash(InAttributeName);
+        private static int OutAttributeHash = Helpers.GetStringHash(OutAttributeName);
+        private static int OptionalAttributeHash = Helpers.GetStringHash(OptionalAttributeName);
+        private static int NonSerializedAttributeHash = Helpers.GetStringHash(NonSerializedAttributeName);
+        private static int SerializableAttributeHash = Helpers.GetStringHash(SerializableAttributeName);
+        private static int DllImportAttributeHash = Helpers.GetStringHash(DllImportAttributeName);
+        private static int DebuggableAttributeHash = Helpers.GetStringHash(DebuggableAttributeName);
+        private static int GuidAttributeHash = Helpers.GetStringHash(GuidAttributeName);
+        private static int MethodImplAttributeHash = Helpers.GetStringHash(MethodImplAttributeName);
+        private static int ComImportAttributeHash = Helpers.GetStringHash(ComImportAttributeName);
+        private static int SuppressUnmanagedCodeSecurityAttributeHash = Helpers.GetStringHash(SuppressUnmanagedCodeSecurityAttributeName);
     }
 }

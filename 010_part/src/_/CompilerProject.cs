@@ -278,7 +278,7 @@ namespace ᅂ {
             if ((leftType == null) || (middleType == null) || (rightType == null))
                 return null;
             ڄ.ConditionalExpression2 expression;
-            if ((ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(middleType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.Compare(leftType, middleType, true) && ڄ.OverloadResolver.Compare(leftType, rightType, true))) {
+            if ((ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(middleType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.Compare(leftType, middleType, true) && ڄ.OverloadResolver.Compare(leftType, rightType, true))) {
                 expression = new ڄ.ConditionalExpression2();
                 expression.ด.Assign(location);
                 expression.Condition = left;
@@ -316,7 +316,7 @@ namespace ᅂ {
                     combined.ᜣ = bound;
                     leftType = project.GetArgumentType(scope.ᒆ, bound);
                     if (leftType.TypeCode != 1) {
-                        project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.TypeHelper.GetDisplayTypeName(leftType) + "|Boolean");
+                        project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                         project.HasFatalError = true;
                         return null;
                     }
@@ -330,7 +330,7 @@ namespace ᅂ {
                             combined.jiz = bound;
                             leftType = project.GetArgumentType(scope.ᒆ, bound);
                             if (leftType.TypeCode != 1) {
-                                project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.TypeHelper.GetDisplayTypeName(leftType) + "|Boolean");
+                                project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                                 project.HasFatalError = true;
                                 return null;
                             }
@@ -520,7 +520,7 @@ namespace ᅂ {
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|IsDone<T>"
+                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|IsDone<T>"
                         );
                     return null;
                 }
@@ -535,7 +535,7 @@ namespace ᅂ {
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|Execute<T>"
+                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|Execute<T>"
                         );
                     return null;
                 }
@@ -550,7 +550,7 @@ namespace ᅂ {
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
                         );
                     return null;
                 }
@@ -565,7 +565,7 @@ namespace ᅂ {
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|IsDone"
+                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|IsDone"
                         );
                     return null;
                 }
@@ -580,7 +580,7 @@ namespace ᅂ {
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|Execute"
+                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|Execute"
                         );
                     return null;
                 }
@@ -595,7 +595,7 @@ namespace ᅂ {
                     methods.ᓬ(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.TypeHelper.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
                         );
                     return null;
                 }
@@ -1233,7 +1233,7 @@ namespace ᅂ {
                 return null;
             }
             ڄ.MethodList methods = new ڄ.MethodList();
-            type.GetStaticMethods(ڄ.TypeHelper.BuildRelationFlags(false, (type.Kind == ڄ.TypeKind.ᓰ)), ڄ.Helpers.ToUpperFast(AssertMethodName), methods);
+            type.GetStaticMethods(ڄ.Helpers.BuildRelationFlags(false, (type.Kind == ڄ.TypeKind.ᓰ)), ڄ.Helpers.ToUpperFast(AssertMethodName), methods);
             for (int i = methods.Count - 1; i >= 0; i--) {
                 ڄ.MethodSymbol method = methods.ᇑ(i);
                 if ((method.ᇠ == 2) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, CharType, true) && ڄ.OverloadResolver.Compare(method.ᇡ(1).ৼ, CommonNumericType, true) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional))
@@ -1306,7 +1306,7 @@ namespace ᅂ {
             }
             ڄ.TypeReference found;
             if (reference.ⲯ != null) {
-                found = reference.ⲯ.GetNestedClass(ڄ.TypeHelper.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.iwf);
+                found = reference.ⲯ.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.iwf);
                 if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.TypeKind.ᓷ) && (found.Kind != ڄ.TypeKind.ᓷ)) {
                     ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
                     instance.ᔍ.AddRange(((ڄ.GenericInstance)reference.ⲯ).ᔍ);
@@ -1437,11 +1437,11 @@ namespace ᅂ {
                     ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.ո;
                     if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
                         ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
-                        ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                     } else {
                         ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
-                        ownerType.GetMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
-                        ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                     }
                     if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0)
                         return false;
@@ -1805,13 +1805,13 @@ namespace ᅂ {
                 if (parameter.ᇢ && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType.SubType))
                     continue;
                 ڄ.TypeReference argumentType = GetArgumentType(scope.ᒆ, arguments[i].ո);
-                string methodText = ڄ.TypeHelper.FormatMethod(genericType, bestMatch, arguments.ᗩ, true);
+                string methodText = ڄ.Helpers.FormatMethod(genericType, bestMatch, arguments.ᗩ, true);
                 string actualText;
                 if (argumentType == null)
                     actualText = գ(scope.ᒆ, arguments[i].ո);
                 else
-                    actualText = ڄ.TypeHelper.GetDisplayTypeName(ᇤ(genericType, argumentType));
-                string expectedText = ڄ.TypeHelper.GetDisplayTypeName(ᇤ(genericType, bestMatch.ᇡ(i).ৼ));
+                    actualText = ڄ.Helpers.GetDisplayTypeName(ᇤ(genericType, argumentType));
+                string expectedText = ڄ.Helpers.GetDisplayTypeName(ᇤ(genericType, bestMatch.ᇡ(i).ৼ));
                 ReportNotice(location, SignatureFlags.ParameterMismatch, methodText + "|" + (i + 1) + "|" + actualText + "|" + expectedText);
             }
         }
@@ -1919,16 +1919,16 @@ namespace ᅂ {
                 case ڄ.OperatorKind.Coalesce:
                     return leftType;
                 case ڄ.OperatorKind.Add:
-                    if (leftType.IsUnmanagedPtr && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    if (leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
-                    else if ((leftType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    else if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
                     else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
                         result = leftType;
-                    else if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.ل))
+                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.ل))
                         result = GetCommonIntegerType(leftType, rightType);
-                    else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) {
-                        if (ڄ.TypeHelper.IsFloatCode(leftType.TypeCode))
+                    else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) {
+                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2))
@@ -1936,14 +1936,14 @@ namespace ᅂ {
                     else result = null;
                     break;
                 case ڄ.OperatorKind.Subtract:
-                    if ((leftType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
-                    else if (leftType.IsUnmanagedPtr && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
+                    else if (leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
                         result = leftType;
-                    else if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
-                    else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) {
-                        if (ڄ.TypeHelper.IsFloatCode(leftType.TypeCode))
+                    else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) {
+                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else result = null;
@@ -1951,12 +1951,12 @@ namespace ᅂ {
                 case ڄ.OperatorKind.Multiply:
                 case ڄ.OperatorKind.Divide:
                 case ڄ.OperatorKind.Modulus:
-                    if (leftType.IsUnmanagedPtr && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
+                    if (leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
                         result = leftType;
-                    else if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
-                    else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode)) {
-                        if (ڄ.TypeHelper.IsFloatCode(leftType.TypeCode))
+                    else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) {
+                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else return null;
@@ -1964,13 +1964,13 @@ namespace ᅂ {
                 case ڄ.OperatorKind.And:
                 case ڄ.OperatorKind.Or:
                 case ڄ.OperatorKind.Xor:
-                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
                     else if ((rightType == leftType) && (leftType.TypeCode == 203))
                         result = leftType;
-                    else if ((leftType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    else if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
-                    else if ((rightType.TypeCode == 203) && ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode))
+                    else if ((rightType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(leftType.TypeCode))
                         result = rightType;
                     else if ((leftType == CharType) && (rightType == leftType)) {
                         if ((left.ValueKind == ڄ.ValueKind.Constant) || (right.ValueKind == ڄ.ValueKind.Constant)) {
@@ -1996,13 +1996,13 @@ namespace ᅂ {
                     } else result = null;
                     break;
                 case ڄ.OperatorKind.IntegerDivide:
-                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
                     else result = null;
                     break;
                 case ڄ.OperatorKind.ShiftLeft:
                 case ڄ.OperatorKind.ShiftRight:
-                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode))
+                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
                     else result = null;
                     break;
@@ -2010,11 +2010,11 @@ namespace ᅂ {
                 case ڄ.OperatorKind.LessOrEqual:
                 case ڄ.OperatorKind.Greater:
                 case ڄ.OperatorKind.GreaterOrEqual:
-                    if (ڄ.TypeHelper.IsOrdinalCode(leftType.TypeCode) && ڄ.TypeHelper.IsOrdinalCode(rightType.TypeCode)) {
-                        if ((ڄ.TypeHelper.IsIntegerKindCode(leftType.TypeCode) == ڄ.TypeHelper.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.TypeHelper.GetSizeClass(leftType.TypeCode) != ڄ.TypeHelper.GetSizeClass(rightType.TypeCode))) {
+                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)) {
+                        if ((ڄ.Helpers.IsIntegerKindCode(leftType.TypeCode) == ڄ.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.Helpers.GetSizeClass(leftType.TypeCode) != ڄ.Helpers.GetSizeClass(rightType.TypeCode))) {
                             result = CharType;
                         } else result = null;
-                    } else if (ڄ.TypeHelper.IsNumericCode(leftType.TypeCode) && ڄ.TypeHelper.IsNumericCode(rightType.TypeCode))
+                    } else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
                         result = CharType;
                     else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
                         result = CharType;
@@ -2487,9 +2487,9 @@ namespace ᅂ {
             }
             {
                 ڄ.MethodList candidates = new ڄ.MethodList();
-                attribute.ᗤ.GetConstructors(ڄ.TypeHelper.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), candidates);
+                attribute.ᗤ.GetConstructors(ڄ.Helpers.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), candidates);
                 if (candidates.Count == 0) {
-                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.TypeHelper.GetDisplayTypeName(attribute.ᗤ));
+                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.Helpers.GetDisplayTypeName(attribute.ᗤ));
                 }
                 ڄ.ContextKind previousContext = scope.ᓞ;
                 scope.ᓞ = ڄ.ContextKind.AttributeArgument;
@@ -2500,7 +2500,7 @@ namespace ᅂ {
                 attribute.ᗣ = candidates.ᇑ(0);
                 for (int i = 0; i < attribute.ᗢ.ا; i++) {
                     candidates = new ڄ.MethodList();
-                    attribute.ᗤ.GetProperties(ڄ.TypeHelper.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ, true, candidates);
+                    attribute.ᗤ.GetProperties(ڄ.Helpers.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ, true, candidates);
                     bool hasProperty = (candidates.Count > 0);
                     for (int j = candidates.Count - 1; j >= 0; j--) {
                         if (candidates.ᇑ(j).ᇠ != 1) {
@@ -2511,7 +2511,7 @@ namespace ᅂ {
                             candidates.ᓬ(j);
                     }
                     if (candidates.Count == 0) {
-                        ڄ.ᄒ field = attribute.ᗤ.GetVar(ڄ.TypeHelper.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ);
+                        ڄ.ᄒ field = attribute.ᗤ.GetVar(ڄ.Helpers.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ);
                         if (field == null) {
                             if (hasProperty)
                                 ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.MethodNotFound, "set_" + attribute.ᗢ[i].ጘ);
@@ -2569,7 +2569,7 @@ namespace ᅂ {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
                             if (usage != null) {
                                 if ((usage.ValidOn & targets) == 0) {
-                                    ReportError(attribute.ด, OpCode.InvalidAttributeTarget, ڄ.TypeHelper.GetDisplayTypeName(attributeType));
+                                    ReportError(attribute.ด, OpCode.InvalidAttributeTarget, ڄ.Helpers.GetDisplayTypeName(attributeType));
                                     attribute.ᗣ = null;
                                     attribute.ᗤ = null;
                                     return false;
@@ -2577,7 +2577,7 @@ namespace ᅂ {
                                 if (!usage.AllowMultiple) {
                                     for (int j = 0; j < i; j++) {
                                         if (ڄ.Helpers.ResolveOwnerType(attributes[j]) == attributeType) {
-                                            ReportError(attribute.ด, OpCode.DuplicateAttribute, ڄ.TypeHelper.GetDisplayTypeName(attributeType));
+                                            ReportError(attribute.ด, OpCode.DuplicateAttribute, ڄ.Helpers.GetDisplayTypeName(attributeType));
                                             attribute.ᗣ = null;
                                             attribute.ᗤ = null;
                                             return false;
@@ -2674,11 +2674,11 @@ namespace ᅂ {
                 ڄ.MethodCallNode call = (ڄ.MethodCallNode)value;
                 if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
                     ڄ.TypeReference ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
-                    ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                 } else {
                     ڄ.TypeReference ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
-                    ownerType.GetMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
-                    ownerType.GetStaticMethods(ڄ.TypeHelper.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
                 }
                 if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0) {
                     return false;
@@ -2741,7 +2741,7 @@ namespace ᅂ {
                 }
             }
             if ((value != null) && (targetType != null) && targetType.IsSequence && (targetType.GenInstType == SequenceType) && (valueType != null) && valueType.IsQueryableSequence) {
-                ReportIssue(value, ElementType.ᦢ, ڄ.TypeHelper.GetDisplayTypeName(valueType.GetGenInstParam(0)));
+                ReportIssue(value, ElementType.ᦢ, ڄ.Helpers.GetDisplayTypeName(valueType.GetGenInstParam(0)));
             }
             return true;
         }

@@ -46,7 +46,7 @@ namespace ڄ
 				
 				for (var i = 0; i < elements.Count; i++)
 				{
-					result += (i == 0 ? "" : ",") + TypeHelper.GetDisplayTypeName(elements[i]);
+					result += (i == 0 ? "" : ",") + Helpers.GetDisplayTypeName(elements[i]);
 				}
 				
 				return result + "]";

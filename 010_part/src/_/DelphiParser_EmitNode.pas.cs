@@ -21,7 +21,7 @@ namespace ᅂ {
             // absent Invoke cannot supply the parameter and return types, so it is reported.
             delegateType.GetMethods(LookupFlags.CaseInsensitive, "INVOKE", methods);
             if (methods.Count != 1) {
-                project.ReportError(lambda, OpCode.MissingInvokeMethod, TypeHelper.GetDisplayTypeName(delegateType));
+                project.ReportError(lambda, OpCode.MissingInvokeMethod, Helpers.GetDisplayTypeName(delegateType));
                 return null;
             }
             MethodSymbol invokeMethod = methods.GetAt(0);
@@ -119,7 +119,7 @@ namespace ᅂ {
                     // typeof(x) is accepted only when its operand is assignable to the factory
                     // type, meaning it is already a tree. It is then spliced in as it is.
                     if (!project.IsAssignable(project.StringBuilderType, project.GetArgumentType(scope.CurrentMethod, ((TypeOfExpression)expression).Operand), genericParameters, false)) {
-                        project.AddDiagnostic(expression, ErrorCode.ExpressionTypeMismatch, TypeHelper.GetDisplayTypeName(project.GetArgumentType(scope.CurrentMethod, ((TypeOfExpression)expression).Operand)) + "|" + TypeHelper.GetDisplayTypeName(project.StringBuilderType));
+                        project.AddDiagnostic(expression, ErrorCode.ExpressionTypeMismatch, Helpers.GetDisplayTypeName(project.GetArgumentType(scope.CurrentMethod, ((TypeOfExpression)expression).Operand)) + "|" + Helpers.GetDisplayTypeName(project.StringBuilderType));
                         project.HasFatalError = true;
                         return null;
                     }
@@ -192,7 +192,7 @@ namespace ᅂ {
                     BinaryNode binary = (BinaryNode)expression;
                     // Integer result types, and type code 203, choose the bitwise factory methods
                     // for And/Or. Every other type gets the short-circuiting AndAlso/OrElse.
-                    bool isBitwise = binary.ResultType != null && (TypeHelper.IsIntegerTypeCode(binary.ResultType.TypeCode) || binary.ResultType.TypeCode == 203);
+                    bool isBitwise = binary.ResultType != null && (Helpers.IsIntegerTypeCode(binary.ResultType.TypeCode) || binary.ResultType.TypeCode == 203);
                     bool isComparison = false;
                     string methodName, upperName;
                     switch (binary.Operator) {

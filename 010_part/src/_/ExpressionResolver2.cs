@@ -159,7 +159,7 @@ namespace ᅂ {
                         unary.IsLifted = lifted;
                         break;
                       default:
-                        project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.TypeHelper.GetDisplayTypeName(type) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
+                        project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(type) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
                         return false;
                     }
                   } else {
@@ -317,12 +317,12 @@ namespace ᅂ {
                         ((ڄ.LiteralNode)expression).Kind = ڄ.LiteralKind.Typed;
                         ((ڄ.LiteralNode)expression).TargetType = unary.ActualType;
                         if (unary.ActualType == null) {
-                          project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.TypeHelper.GetDisplayTypeName(unary.ActualType));
+                          project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.ActualType));
                           return false;
                         }
                         if (unary.ActualType.KindCode != 15 && unary.ActualType.KindCode != 16) {
                           if (unary.ActualType.IsValueType && !unary.ActualType.IsNullable) {
-                            project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.TypeHelper.GetDisplayTypeName(unary.ActualType));
+                            project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.ActualType));
                             return false;
                           }
                         }
@@ -352,13 +352,13 @@ namespace ᅂ {
                   break;
                 case ڄ.UnaryOperator.Not:
                   if (type != null) {
-                    if (ڄ.TypeHelper.IsNumericKind(type.KindCode) || type.KindCode == 1 || type.IsEnum) {
+                    if (ڄ.Helpers.IsNumericKind(type.KindCode) || type.KindCode == 1 || type.IsEnum) {
                       if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                         // Before complementing an integral constant that is not an integer kind
                         // code, it moves to the type of the next kind code when its value fits
                         // there. The result is then typed by that wider kind, not the original
                         // one.
-                        if (ڄ.TypeHelper.IsIntegralKind(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode) && !ڄ.TypeHelper.IsIntegerKindCode(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode) && ((ڄ.ConstantExpression)unary.Operand).Value.CanConvertTo(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode + 1)) {
+                        if (ڄ.Helpers.IsIntegralKind(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode) && !ڄ.Helpers.IsIntegerKindCode(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode) && ((ڄ.ConstantExpression)unary.Operand).Value.CanConvertTo(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode + 1)) {
                           switch (((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode + 1) {
                             case 4: type = project.Int32Type; break;
                             case 6: type = project.UInt16Type; break;
@@ -416,17 +416,17 @@ namespace ᅂ {
           if (type != null && project.CheckOverflow) {
             if (binary.Operator == ڄ.BinaryOperator.IntDivide || binary.Operator == ڄ.BinaryOperator.Divide) {
               if (binary.Operator == ڄ.BinaryOperator.IntDivide) {
-                if (ڄ.TypeHelper.IsFloatKind(type.KindCode)) {
-                  project.AddDiagnostic(binary.Left, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.TypeHelper.GetDisplayTypeName(type) + "|Integer");
+                if (ڄ.Helpers.IsFloatKind(type.KindCode)) {
+                  project.AddDiagnostic(binary.Left, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(type) + "|Integer");
                   project.HasFatalError = true;
                 }
                 rightType = project.GetArgumentType(scope.CallContext, binary.Right);
-                if (rightType != null && ڄ.TypeHelper.IsFloatKind(rightType.KindCode)) {
-                  project.AddDiagnostic(binary.Right, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.TypeHelper.GetDisplayTypeName(rightType) + "|Integer");
+                if (rightType != null && ڄ.Helpers.IsFloatKind(rightType.KindCode)) {
+                  project.AddDiagnostic(binary.Right, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(rightType) + "|Integer");
                   project.HasFatalError = true;
                 }
               } else {
-                if (ڄ.TypeHelper.IsIntegralKind(type.KindCode)) {
+                if (ڄ.Helpers.IsIntegralKind(type.KindCode)) {
                   binary.Left = new ڄ.UnaryNode(binary.Left, project.DoubleType, ڄ.UnaryOperator.Cast);
                   binary.Left.Position.CopyFrom(((ڄ.UnaryNode)binary.Left).Operand);
                 }
@@ -487,7 +487,7 @@ namespace ᅂ {
                 // common type cannot hold both values, the next kind code up is used instead,
                 // provided either value fits there.
                 type = project.GetCommonType(((ڄ.ConstantExpression)binary.Left).Value.ActualType, ((ڄ.ConstantExpression)binary.Right).Value.ActualType);
-                if (type != null && !ڄ.TypeHelper.IsIntegerKindCode(type.KindCode)) {
+                if (type != null && !ڄ.Helpers.IsIntegerKindCode(type.KindCode)) {
                   if (!(((ڄ.ConstantExpression)binary.Left).Value.CanConvertTo(type.KindCode) && ((ڄ.ConstantExpression)binary.Right).Value.CanConvertTo(type.KindCode))) {
                     if (((ڄ.ConstantExpression)binary.Left).Value.CanConvertTo(type.KindCode + 1) || ((ڄ.ConstantExpression)binary.Right).Value.CanConvertTo(type.KindCode + 1)) {
                       type = project.GetPrimitiveType((byte)(type.KindCode + 1));
@@ -521,7 +521,7 @@ namespace ᅂ {
                 // Only one side is constant here. The constant is narrowed to the other side's
                 // integral type, and only when its own kind code is lower and the value fits;
                 // otherwise it is left unchanged.
-                if (type != null && ڄ.TypeHelper.IsIntegralKind(type.KindCode) && leftOperandType != null && ڄ.TypeHelper.IsIntegralKind(leftOperandType.KindCode) && leftOperandType.KindCode < type.KindCode) {
+                if (type != null && ڄ.Helpers.IsIntegralKind(type.KindCode) && leftOperandType != null && ڄ.Helpers.IsIntegralKind(leftOperandType.KindCode) && leftOperandType.KindCode < type.KindCode) {
                   //try narrowing down first argument to coerce its type.
                   if (((ڄ.ConstantExpression)binary.Left).Value.CanConvertTo(type.KindCode)) {
                     constant = new ڄ.ConstantValue(type);
@@ -532,7 +532,7 @@ namespace ᅂ {
               } else {
                 type = project.GetArgumentType(scope.CallContext, binary.Left);
                 rightOperandType = project.GetArgumentType(scope.CallContext, binary.Right);
-                if (type != null && ڄ.TypeHelper.IsIntegralKind(type.KindCode) && rightOperandType != null && ڄ.TypeHelper.IsIntegralKind(rightOperandType.KindCode) && rightOperandType.KindCode < type.KindCode) {
+                if (type != null && ڄ.Helpers.IsIntegralKind(type.KindCode) && rightOperandType != null && ڄ.Helpers.IsIntegralKind(rightOperandType.KindCode) && rightOperandType.KindCode < type.KindCode) {
                   //try narrowing down second argument to coerce its type.
                   if (((ڄ.ConstantExpression)binary.Right).Value.CanConvertTo(type.KindCode)) {
                     constant = new ڄ.ConstantValue(type);
@@ -801,7 +801,7 @@ namespace ᅂ {
 
       // Integral, kind 203 and kind 1 sources move between these kinds by reading the field for
       // the target kind from the snapshot. Targets with no case keep only the new ActualType.
-      if (ڄ.TypeHelper.IsIntegralKind(targetType.KindCode) || targetType.KindCode == 203 || targetType.KindCode == 1) {
+      if (ڄ.Helpers.IsIntegralKind(targetType.KindCode) || targetType.KindCode == 203 || targetType.KindCode == 1) {
         if (value.IsIntegral || value.KindCode == 203 || value.KindCode == 1) {
           value.ActualType = targetType;
           switch (targetType.KindCode) {
@@ -838,7 +838,7 @@ namespace ᅂ {
       }
       // Any numeric source converts to a float kind: kind 12 reads DoubleValue and kind 11 reads
       // SingleValue.
-      if (ڄ.TypeHelper.IsFloatKind(targetType.KindCode) && ڄ.TypeHelper.IsNumericKind(value.KindCode)) {
+      if (ڄ.Helpers.IsFloatKind(targetType.KindCode) && ڄ.Helpers.IsNumericKind(value.KindCode)) {
         value.ActualType = targetType;
         switch (targetType.KindCode) {
           case 12:
@@ -854,7 +854,7 @@ namespace ᅂ {
       if (targetType.KindCode == value.KindCode) {
         return true;
       }
-      if (targetType.IsEnum || ڄ.TypeHelper.IsIntegralKind(targetType.KindCode)) {
+      if (targetType.IsEnum || ڄ.Helpers.IsIntegralKind(targetType.KindCode)) {
         // A kind 2 source converts to an enum or integral target by casting CharValue to the
         // target's field type.
         if (value.KindCode == 2) {
@@ -890,7 +890,7 @@ namespace ᅂ {
       }
       // Integral or enum values become kind 2 through their Int32Value.
       if (targetType.KindCode == 2) {
-        if (ڄ.TypeHelper.IsIntegralKind(value.KindCode) || value.ActualType != null && value.ActualType.IsEnum) {
+        if (ڄ.Helpers.IsIntegralKind(value.KindCode) || value.ActualType != null && value.ActualType.IsEnum) {
           value.ActualType = targetType;
           value.CharValue = (char)original.Int32Value;
           return true;

@@ -3,9 +3,8 @@ using System.Text;
 
 namespace ڄ
 {
-	// The parts of Helpers the compiled files call (moved out of _/Helpers.cs, whose rest does not
-	// compile yet): the kind codes, the name hash and upper-casing of resolved names, and the
-	// custom-attribute blob writers the validator uses.
+	// The kind codes, the kind of a type by its name, the name hash and upper-casing of resolved
+	// names, and the custom-attribute blob writers the validator uses.
 	public sealed partial class Helpers
 	{
 		public const int UnknownKind = -1;
@@ -30,6 +29,36 @@ namespace ڄ
 		public const int SerializedBlobKind = 202;
 		public const int ArrayKind = 203;
 		public const int SerializedSentinelKind = 204;
+
+		private static readonly System.Collections.Generic.Dictionary<string, int> kindsByName = new System.Collections.Generic.Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
+		{
+			{ "System.Boolean", BooleanKind }, { "System.Char", CharKind }, { "System.SByte", Int8Kind }, { "System.Byte", UInt8Kind },
+			{ "System.Int16", Int16Kind }, { "System.UInt16", UInt16Kind }, { "System.Int32", Int32Kind }, { "System.UInt32", UInt32Kind },
+			{ "System.Int64", Int64Kind }, { "System.UInt64", UInt64Kind }, { "System.Single", Float32Kind }, { "System.Double", Float64Kind },
+			{ "System.String", StringKind }, { "System.Decimal", 14 }, { "System.IntPtr", PointerKind }, { "System.UIntPtr", ByRefKind },
+		};
+
+		/// <summary>
+		/// The kind code of a built-in scalar type from its full name (a type's TypeCode): the
+		/// kinds above, 14 for System.Decimal, 0 for any other type.
+		/// </summary>
+		public static int GetTypeCode(string fullName)
+		{
+			int code;
+			return fullName != null && kindsByName.TryGetValue(fullName, out code) ? code : 0;
+		}
+
+		/// <summary>The integer and float kinds, and Decimal (14).</summary>
+		public static bool IsNumericCode(int code)
+		{
+			return IsNumericKind(code) || code == 14;
+		}
+
+		/// <summary>Upper-case key of a type name as the resolver registers it ("System.Int32" gives "SYSTEM.INT32").</summary>
+		public static string NormalizeTypeName(string name)
+		{
+			return name == null ? null : name.Trim().ToUpperInvariant();
+		}
 
 		public static int GetStringHash(string value) { return value.GetHashCode(); }
 

@@ -49,23 +49,23 @@ namespace ڄ
 		/// Produces the parenthesized type list used in documentation IDs. No parameters gives an
 		/// empty string, not "()". Each parameter with a non-zero modifier gets "@" appended.
 		/// </summary>
-		public static string FormatParameters(ᄢ parameters)
+		public static string FormatParameters(IParameterizedMember parameters)
 		{
-			if (parameters == null || parameters.ᇠ == 0) return "";
+			if (parameters == null || parameters.ParameterCount == 0) return "";
 
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			sb.Append('(');
-			for (int i = 0; i < parameters.ᇠ; i++)
+			for (int i = 0; i < parameters.ParameterCount; i++)
 			{
 				if (i != 0) sb.Append(',');
-				sb.Append(FormatTypeName(parameters.ᇡ(i).ৼ));
-				if (parameters.ᇡ(i).ᇣ != 0) sb.Append("@");
+				sb.Append(FormatTypeName(parameters.GetParameter(i).Type));
+				if (parameters.GetParameter(i).Modifier != 0) sb.Append("@");
 			}
 			sb.Append(')');
 			return sb.ToString();
 		}
 
-		public static string FormatTypeName(ڎ type)
+		public static string FormatTypeName(TypeReference type)
 		{
 			if (type == null) return "";
 			switch (type.Kind)
@@ -73,14 +73,14 @@ namespace ڄ
 				// A parameter with an owner type is written with one backtick and its number, for
 				// example "`0". Any other parameter is written with two, for example "``0". This
 				// is the form documentation IDs use.
-				case ᄙ.ᓶ:
+				case TypeKind.GenericParameter:
 					if (((GenericParameterSymbol)type).OwnerType != null)
 						return "`" + ((GenericParameterSymbol)type).ParameterNo.ToString(NumberFormatInfo.InvariantInfo);
 					else
 						return "``" + ((GenericParameterSymbol)type).ParameterNo.ToString(NumberFormatInfo.InvariantInfo);
 
-				case ᄙ.ᓷ:
-					string remaining = FormatTypeName(((GenericInstance)type).ᇳ);
+				case TypeKind.GenericInstance:
+					string remaining = FormatTypeName(((GenericInstance)type).GenInstType);
 
 					StringBuilder result = new StringBuilder();
 					// Each backtick-plus-digits arity suffix in the generic definition's name is
@@ -113,9 +113,9 @@ namespace ڄ
 					result.Append(remaining);
 					return result.ToString();
 
-				case ᄙ.ᓵ:
+				case TypeKind.MultiDimArray:
 					StringBuilder bounds = new StringBuilder();
-					bounds.Append(FormatTypeName(((ArrayType)type).ᔆ));
+					bounds.Append(FormatTypeName(((ArrayType)type).SubType));
 					bounds.Append('[');
 					int[] lows = ((ArrayType)type).LowBounds;
 					int[] highs = ((ArrayType)type).HighBounds;
@@ -130,41 +130,41 @@ namespace ڄ
 					bounds.Append(']');
 					return bounds.ToString();
 
-				case ᄙ.ᓴ:
-					return FormatTypeName(((ArrayTypeBase)type).ᔆ) + "[]";
+				case TypeKind.Array:
+					return FormatTypeName(((ArrayTypeBase)type).SubType) + "[]";
 
-				case ᄙ.ᓳ:
+				case TypeKind.ByRef:
 					return FormatTypeName(((ManagedPointer)type).SubType) + "@";
 
-				case ᄙ.ᓲ:
+				case TypeKind.Pointer:
 					return FormatTypeName(((UnmanagedPointer)type).SubType) + "*";
 
 				default:
-					if (type.NestedIn != null) return FormatTypeName(type.NestedIn) + "." + type.ᆷ;
-					return type.ᆷ;
+					if (type.NestedIn != null) return FormatTypeName(type.NestedIn) + "." + type.Name;
+					return type.Name;
 			}
 		}
 
-		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName)
+		public static string FormatMethod(TypeReference context, MethodSymbol method, System.Collections.Generic.IList<TypeReference> genericArgs, bool withName)
 		{
 			return FormatMethod(context, method, genericArgs, withName, true, true);
 		}
 
-		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName, bool withOwner)
+		public static string FormatMethod(TypeReference context, MethodSymbol method, System.Collections.Generic.IList<TypeReference> genericArgs, bool withName, bool withOwner)
 		{
 			return FormatMethod(context, method, genericArgs, withName, withOwner, true);
 		}
 
-		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName, bool withOwner, bool tagAccessors)
+		public static string FormatMethod(TypeReference context, MethodSymbol method, System.Collections.Generic.IList<TypeReference> genericArgs, bool withName, bool withOwner, bool tagAccessors)
 		{
 			return FormatMethod(context, method, genericArgs, withName, withOwner, tagAccessors, true);
 		}
 
-		public static string GetFullTypeName(ڎ type)
+		public static string GetFullTypeName(TypeReference type)
 		{
 			if (type == null) return "";
-			if (type.NestedIn != null) return GetFullTypeName(type.NestedIn) + "." + type.ᆷ;
-			return type.ᆷ;
+			if (type.NestedIn != null) return GetFullTypeName(type.NestedIn) + "." + type.Name;
+			return type.Name;
 		}
 
 		/// <summary>
@@ -172,41 +172,41 @@ namespace ڄ
 		/// "E:" for events and "M:" for methods. Null is returned for a null member, unknown kinds
 		/// and accessor methods.
 		/// </summary>
-		public static string GetDocumentationId(ᄓ member)
+		public static string GetDocumentationId(SymbolOwner member)
 		{
 			if (member == null) return null;
 
-			switch (member.ዿ)
+			switch (member.Accessibility)
 			{
-				case MemberKind.ৼ:
-					if (member is TypeLinkDefinition) return string.Format(CultureInfo.InvariantCulture, "T:{0}", ((TypeLinkDefinition)member).ᆷ);
-					else return string.Format(CultureInfo.InvariantCulture, "T:{0}", GetFullTypeName((ڎ)member));
-				case MemberKind.ᚂ:
-				case MemberKind.ᐁ:
-					return string.Format(CultureInfo.InvariantCulture, "F:{0}.{1}", GetFullTypeName(((ᄒ)member).ᇞ), ((ᄒ)member).irc);
-				case MemberKind.ᐈ:
-					return string.Format(CultureInfo.InvariantCulture, "P:{0}.{1}{2}", GetFullTypeName(((ᄕ)member).ᇞ), ((ᄕ)member).irc, FormatParameters((ᄕ)member));
-				case MemberKind.ሞ:
-					return string.Format(CultureInfo.InvariantCulture, "E:{0}.{1}", GetFullTypeName(((ᄑ)member).ᇞ), ((ᄑ)member).irc);
-				case MemberKind.ᏻ:
+				case MemberKind.Type:
+					if (member is TypeLinkDefinition) return string.Format(CultureInfo.InvariantCulture, "T:{0}", ((TypeLinkDefinition)member).Name);
+					else return string.Format(CultureInfo.InvariantCulture, "T:{0}", GetFullTypeName((TypeReference)member));
+				case MemberKind.Field:
+				case MemberKind.Constant:
+					return string.Format(CultureInfo.InvariantCulture, "F:{0}.{1}", GetFullTypeName(((FieldSymbol)member).DeclaringType), ((FieldSymbol)member).Name);
+				case MemberKind.Property:
+					return string.Format(CultureInfo.InvariantCulture, "P:{0}.{1}{2}", GetFullTypeName(((IMemberRef)member).DeclaringType), ((IMemberRef)member).Name, FormatParameters((Prirara.Compiler.PropertyDefinition)member));
+				case MemberKind.Event:
+					return string.Format(CultureInfo.InvariantCulture, "E:{0}.{1}", GetFullTypeName(((IMemberRef)member).DeclaringType), ((IMemberRef)member).Name);
+				case MemberKind.Method:
 					{
 						MethodSymbol method = (MethodSymbol)member;
-						switch (method.ᇪ)
+						switch (method.MethodKind)
 						{
-							case MethodKind2.Ꮣ:
+							case MethodKind2.Constructor:
 								// Static constructors become "#cctor" and instance constructors
 								// "#ctor". The name argument passed at index {1} is not used by
 								// these formats.
-								if (method.ፁ)
-									return string.Format(CultureInfo.InvariantCulture, "M:{0}.#cctor{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+								if (method.IsStatic)
+									return string.Format(CultureInfo.InvariantCulture, "M:{0}.#cctor{2}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method));
 
-								return string.Format(CultureInfo.InvariantCulture, "M:{0}.#ctor{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
-							case MethodKind2.Ꮤ:
-								return string.Format(CultureInfo.InvariantCulture, "M:{0}.Finalize{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+								return string.Format(CultureInfo.InvariantCulture, "M:{0}.#ctor{2}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method));
+							case MethodKind2.Finalizer:
+								return string.Format(CultureInfo.InvariantCulture, "M:{0}.Finalize{2}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method));
 							default:
-								if (method.ጽ)
+								if (method.IsSpecialName)
 								{
-									string name = method.ᇒ;
+									string name = method.UpperName;
 									// These prefixes are matched against the upper-case name. A
 									// match means an accessor, which gets no ID of its own here.
 									if (name.StartsWith("GET_", StringComparison.Ordinal) || name.StartsWith("SET_", StringComparison.Ordinal) || name.StartsWith("ADD_", StringComparison.Ordinal) ||
@@ -215,18 +215,18 @@ namespace ڄ
 									// appended, because their overloads differ only by return
 									// type.
 									if (name == "OP_IMPLICIT" || name == "OP_EXPLICIT")
-										return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}~{3}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method), FormatTypeName(method.ᇥ.ৼ));
+										return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}~{3}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method), FormatTypeName(method.Result.Type));
 
 									// The generic arity goes between the name and the parameter
 									// list. Example: "M:T.Foo``2(System.Int32)". This is why
 									// format index {3} comes before {2}.
-									if (method.ᆸ > 0)
-										return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}``{3}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method), method.ᆸ);
-									return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+									if (method.GenericParameterCount > 0)
+										return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}``{3}{2}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method), method.GenericParameterCount);
+									return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method));
 								}
-								if (method.ᆸ > 0)
-									return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}``{3}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method), method.ᆸ);
-								return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}", GetFullTypeName(method.ᇞ), method.irc, FormatParameters(method));
+								if (method.GenericParameterCount > 0)
+									return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}``{3}{2}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method), method.GenericParameterCount);
+								return string.Format(CultureInfo.InvariantCulture, "M:{0}.{1}{2}", GetFullTypeName(method.DeclaringType), method.Name, FormatParameters(method));
 						}
 					}
 				default:
@@ -239,28 +239,28 @@ namespace ڄ
 		/// resolver. Generic parameters are shown in "&lt;...&gt;" and parameters in "(...)" only
 		/// when there are any.
 		/// </summary>
-		public static string FormatMethod(ڎ context, MethodSymbol method, System.Collections.Generic.IList<ڎ> genericArgs, bool withName, bool withOwner, bool tagAccessors, bool withParamNames)
+		public static string FormatMethod(TypeReference context, MethodSymbol method, System.Collections.Generic.IList<TypeReference> genericArgs, bool withName, bool withOwner, bool tagAccessors, bool withParamNames)
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
-			ڎ type;
+			TypeReference type;
 			if (withName)
 			{
 				if (withOwner)
 				{
-					type = method.ᇞ;
-					if (context != null && context.iwg != null) type = type.iwg.ᇤ(context, genericArgs, type);
+					type = method.DeclaringType;
+					if (context != null && context.Resolver != null) type = type.Resolver.InstantiateGenerics(context, genericArgs, type);
 
 					if (type.Kind == 0 && type.NestedIn != null)
 					{
 						// Types whose name starts with "@ITERATOR_" are shown as their outer type
 						// plus the remaining name, and the method part is dropped. 10 is the
-						// length of "@ITERATOR_". The prefix is tested on iwf but cut from ᆷ, so
+						// length of "@ITERATOR_". The prefix is tested on UniqueName but cut from Name, so
 						// both must start with it.
-						if (type.iwf.StartsWith("@ITERATOR_"))
+						if (type.UniqueName.StartsWith("@ITERATOR_"))
 						{
 							sb.Append(GetDisplayTypeName(type.NestedIn));
 							sb.Append(".");
-							sb.Append(type.ᆷ.Substring(10));
+							sb.Append(type.Name.Substring(10));
 							return sb.ToString();
 						}
 
@@ -272,20 +272,20 @@ namespace ڄ
 					sb.Append('.');
 				}
 
-				switch (method.ᇪ)
+				switch (method.MethodKind)
 				{
-					case MethodKind2.Ꮣ:
+					case MethodKind2.Constructor:
 						sb.Append("<Constructor>");
 						break;
 
-					case MethodKind2.Ꮤ:
+					case MethodKind2.Finalizer:
 						sb.Append("<Finalizer>");
 						break;
 
 					default:
-						if (method.ጽ)
+						if (method.IsSpecialName)
 						{
-							string name = method.irc;
+							string name = method.Name;
 							// Accessor prefixes are cut by their length: 4 for get_, set_ and
 							// add_, 6 for raise_, 7 for remove_. The tag is added only when
 							// tagAccessors is set.
@@ -389,31 +389,31 @@ namespace ڄ
 							}
 							sb.Append(name);
 						}
-						else if (method is MethodDefinition definition && definition.ᇺ != null)
+						else if (method is MethodDefinition definition && definition.Parent != null)
 						{
 							sb.Append(FormatDefinitionName(definition));
 						}
 						else
-							sb.Append(method.irc);
+							sb.Append(method.Name);
 						break;
 				}
 			}
 
-			if (method.ᆸ != 0)
+			if (method.GenericParameterCount != 0)
 			{
 				sb.Append('<');
-				for (int i = 0; i < method.ᆸ; i++)
+				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
 					if (i != 0) sb.Append(',');
-					sb.Append(method.ᆹ(i).ᆷ);
+					sb.Append(method.GetGenericParameter(i).Name);
 				}
 				sb.Append('>');
 			}
 
-			if (method.ᇠ > 0)
+			if (method.ParameterCount > 0)
 			{
 				sb.Append('(');
-				for (int i = 0; i < method.ᇠ; i++)
+				for (int i = 0; i < method.ParameterCount; i++)
 				{
 					// With parameter names the separator is "; ", as in "a: Int32; b: String".
 					// Without names it is a bare ",".
@@ -423,23 +423,23 @@ namespace ڄ
 						else sb.Append(',');
 					}
 
-					switch (method.ᇡ(i).ᇣ)
+					switch (method.GetParameter(i).Modifier)
 					{
-						case ᄣ.ፎ:
+						case ParameterMode.Var:
 							sb.Append("var ");
 							break;
-						case ᄣ.ፍ:
+						case ParameterMode.Out:
 							sb.Append("out ");
 							break;
 					}
 
-					if (method.ᇡ(i).ᇢ) sb.Append("params ");
+					if (method.GetParameter(i).IsParams) sb.Append("params ");
 
-					type = method.ᇡ(i).ৼ;
+					type = method.GetParameter(i).Type;
 
 					if (withParamNames)
 					{
-						string paramName = method.ᇡ(i).irc;
+						string paramName = method.GetParameter(i).Name;
 						// Unnamed parameters are shown by position, as "param0", "param1", and so
 						// on.
 						if (paramName == null || paramName.Length == 0)
@@ -452,13 +452,13 @@ namespace ڄ
 						if (type != null)
 						{
 							sb.Append(": ");
-							if (context != null && context.iwg != null && type != null) type = type.iwg.ᇤ(context, genericArgs, type);
+							if (context != null && context.Resolver != null && type != null) type = type.Resolver.InstantiateGenerics(context, genericArgs, type);
 							sb.Append(GetDisplayTypeName(type));
 						}
 					}
 					else
 					{
-						if (context != null && context.iwg != null && type != null) type = type.iwg.ᇤ(context, genericArgs, type);
+						if (context != null && context.Resolver != null && type != null) type = type.Resolver.InstantiateGenerics(context, genericArgs, type);
 						sb.Append(GetDisplayTypeName(type));
 					}
 				}
@@ -467,11 +467,11 @@ namespace ڄ
 
 			// The result type is appended as ": T" only when there is a result with a non-null
 			// type.
-			if (method.ᇥ != null && method.ᇥ.ৼ != null)
+			if (method.Result != null && method.Result.Type != null)
 			{
 				sb.Append(": ");
-				type = method.ᇥ.ৼ;
-				if (context != null && context.iwg != null) type = type.iwg.ᇤ(context, type);
+				type = method.Result.Type;
+				if (context != null && context.Resolver != null) type = type.Resolver.InstantiateGenerics(context, type);
 				sb.Append(GetDisplayTypeName(type));
 			}
 
@@ -480,18 +480,18 @@ namespace ڄ
 
 		private static string FormatDefinitionName(MethodDefinition definition)
 		{
-			switch (definition.ᇪ)
+			switch (definition.MethodKind)
 			{
-				case MethodKind2.Ꮣ:
+				case MethodKind2.Constructor:
 					return "<Constructor>";
 
-				case MethodKind2.Ꮤ:
+				case MethodKind2.Finalizer:
 					return "<Finalizer>";
 
 				default:
-					if (definition.ጽ)
+					if (definition.IsSpecialName)
 					{
-						string name = definition.jap;
+						string name = definition.Name;
 						if (name.StartsWith("get_", StringComparison.Ordinal))
 						{
 							name = "<Read>" + name.Substring(4);
@@ -514,9 +514,9 @@ namespace ڄ
 						}
 						return name;
 					}
-					if (definition.ᇺ != null)
-						return FormatDefinitionName(definition.ᇺ) + "." + definition.jap;
-					return definition.jap;
+					if (definition.Parent != null)
+						return FormatDefinitionName(definition.Parent) + "." + definition.Name;
+					return definition.Name;
 			}
 		}
 
@@ -608,20 +608,20 @@ namespace ڄ
 			return (char)int.Parse(value, NumberFormatInfo.InvariantInfo);
 		}
 
-		public static ڎ ResolveOwnerType(AspectDeclaration aspect)
+		public static TypeReference ResolveOwnerType(AspectDeclaration aspect)
 		{
-			if (aspect.ᗤ != null) return aspect.ᗤ;
-			if (aspect.ᗣ == null) return null;
-			return aspect.ᗣ.ᇞ;
+			if (aspect.Type != null) return aspect.Type;
+			if (aspect.Constructor == null) return null;
+			return aspect.Constructor.DeclaringType;
 		}
 
 		/// <summary>
 		/// Array-kind types and enums count as primitive. Void and string do not.
 		/// </summary>
-		public static bool IsPrimitiveType(ڎ type)
+		public static bool IsPrimitiveType(TypeReference type)
 		{
-			if ((type.ል == ArrayKind) || (type.IsEnum)) return true;
-			switch (type.ል)
+			if ((type.TypeCode == ArrayKind) || (type.IsEnum)) return true;
+			switch (type.TypeCode)
 			{
 				case BooleanKind:
 				case CharKind:
@@ -711,12 +711,12 @@ namespace ڄ
 
 		#region Naming and rendering internal (-> external) names
 
-		public static string GetDisplayTypeName(ڎ type)
+		public static string GetDisplayTypeName(TypeReference type)
 		{
 			return GetDisplayTypeName(type, true, false);
 		}
 
-		public static string GetDisplayTypeName(ڎ type, bool withGenericParams)
+		public static string GetDisplayTypeName(TypeReference type, bool withGenericParams)
 		{
 			return GetDisplayTypeName(type, withGenericParams, false);
 		}
@@ -725,9 +725,9 @@ namespace ڄ
 		/// Modified types are unwrapped first. An integer-range type stops the unwrapping and is
 		/// shown as "low .. high". A null type gives "&lt;unknown type&gt;".
 		/// </summary>
-		public static string GetDisplayTypeName(ڎ type, bool withGenericParams, bool nestedSlash)
+		public static string GetDisplayTypeName(TypeReference type, bool withGenericParams, bool nestedSlash)
 		{
-			while ((type != null) && (type.Kind == ᄙ.ᓺ))
+			while ((type != null) && (type.Kind == TypeKind.Modified))
 			{
 				if (type.IsIntegerRange)
 					return type.Low + " .. " + type.High;
@@ -742,13 +742,13 @@ namespace ڄ
 
 			switch (type.Kind)
 			{
-				case ᄙ.ᓻ:
+				case TypeKind.TypeLink:
 					return type.FullName;
 
-				case ᄙ.ᓿ:
+				case TypeKind.Dynamic:
 					return "dynamic";
 
-				case ᄙ.ᓷ:
+				case TypeKind.GenericInstance:
 					if (type.IsQueryableSequence)
 					{
 						return "queryable sequence of " + GetDisplayTypeName(type.GetGenInstParam(0));
@@ -768,7 +768,7 @@ namespace ڄ
 					}
 					else if (type.IsNullable)
 					{
-						return "nullable " + GetDisplayTypeName(((NullableType)type).ป);
+						return "nullable " + GetDisplayTypeName(((NullableType)type).UnderlyingType);
 					}
 					else
 					{
@@ -782,13 +782,13 @@ namespace ڄ
 						return name;
 					}
 
-				case ᄙ.ᓶ:
-					return ((GenericParameterSymbol)type).ᆷ;
+				case TypeKind.GenericParameter:
+					return ((GenericParameterSymbol)type).Name;
 
-				case ᄙ.ᓲ:
+				case TypeKind.Pointer:
 					return "^" + GetDisplayTypeName(type.SubType);
 
-				case ᄙ.ᓵ:
+				case TypeKind.MultiDimArray:
 					int[] lows = type.LowBounds;
 					int[] highs = type.HighBounds;
 					string text = "array[";
@@ -802,10 +802,10 @@ namespace ڄ
 					text += "] of " + GetDisplayTypeName(type.SubType);
 					return text;
 
-				case ᄙ.ᓴ:
+				case TypeKind.Array:
 					return "array of " + GetDisplayTypeName(type.SubType);
 
-				case ᄙ.ᓳ:
+				case TypeKind.ByRef:
 					return "^" + GetDisplayTypeName(type.SubType); // unlike in C#, using C++"ish" style ^
 
 				default:
@@ -813,25 +813,25 @@ namespace ڄ
 					if (type.NestedIn != null)
 					{
 						if (nestedSlash)
-							return GetDisplayTypeName(type.NestedIn) + "/" + type.ᆷ;
+							return GetDisplayTypeName(type.NestedIn) + "/" + type.Name;
 						else
-							return GetDisplayTypeName(type.NestedIn) + "." + type.ᆷ;
+							return GetDisplayTypeName(type.NestedIn) + "." + type.Name;
 					}
 
-					string typeName = type.ᆷ;
+					string typeName = type.Name;
 					if (typeName == null) return "";
 					// The backtick arity suffix is removed. Generic parameter names are added only
 					// when withGenericParams is set.
-					if ((type.ᆸ != 0) && (typeName.IndexOf('`') != -1))
+					if ((type.GenericParameterCount != 0) && (typeName.IndexOf('`') != -1))
 					{
 						typeName = typeName.Substring(0, typeName.IndexOf('`'));
 						if (withGenericParams)
 						{
 							typeName += "<";
-							for (int k = 0; k < type.ᆸ; k++)
+							for (int k = 0; k < type.GenericParameterCount; k++)
 							{
 								if (k != 0) typeName += ",";
-								typeName += type.ᆹ(k).ᆷ;
+								typeName += type.GetGenericParameter(k).Name;
 							}
 							typeName += ">";
 						}
@@ -855,31 +855,31 @@ namespace ڄ
 		/// Out and var parameters count as the same here: only by-ref versus by-value must agree.
 		/// The overload below instead requires the exact same modifier.
 		/// </summary>
-		public static bool ParametersMatch(ڎ context, MethodDefinition first, MethodSymbol second, bool checkReturnType, bool ignoreStatic)
+		public static bool ParametersMatch(TypeReference context, MethodDefinition first, MethodSymbol second, bool checkReturnType, bool ignoreStatic)
 		{
-			var resolver = first.jan.iwg;
+			var resolver = first.Scope.Resolver;
 			if (checkReturnType)
 			{
-				ڎ firstType = resolver.ᇤ(context, first.ᇥ.ৼ);
-				ڎ secondType = resolver.ᇤ(context, second.ᇥ.ৼ);
-				if (!OverloadResolver.ذ(firstType, secondType, true))
+				TypeReference firstType = resolver.InstantiateGenerics(context, first.Result.Type);
+				TypeReference secondType = resolver.InstantiateGenerics(context, second.Result.Type);
+				if (!OverloadResolver.Compare(firstType, secondType, true))
 					return false;
 			}
 			// Differing parameter counts fail. Differing static-ness fails unless ignoreStatic is
 			// set.
-			if (first.ᇠ != second.ᇠ) return false;
+			if (first.ParameterCount != second.ParameterCount) return false;
 
-			if (first.ፁ != second.ፁ && !ignoreStatic) return false;
+			if (first.IsStatic != second.IsStatic && !ignoreStatic) return false;
 
-			for (int i = 0; i < first.ᇠ; i++)
+			for (int i = 0; i < first.ParameterCount; i++)
 			{
-				var firstParam = first.ᇡ(i);
-				var secondParam = second.ᇡ(i);
+				var firstParam = first.GetParameter(i);
+				var secondParam = second.GetParameter(i);
 
-				ڎ firstType = resolver.ᇤ(context, firstParam.ৼ);
-				ڎ secondType = resolver.ᇤ(context, secondParam.ৼ);
-				if (OverloadResolver.ذ(firstType, secondType, true)
-				    && ((firstParam.ᇣ == ᄣ.ፍ || firstParam.ᇣ == ᄣ.ፎ) == (secondParam.ᇣ == ᄣ.ፍ || secondParam.ᇣ == ᄣ.ፎ)))
+				TypeReference firstType = resolver.InstantiateGenerics(context, firstParam.Type);
+				TypeReference secondType = resolver.InstantiateGenerics(context, secondParam.Type);
+				if (OverloadResolver.Compare(firstType, secondType, true)
+				    && ((firstParam.Modifier == ParameterMode.Out || firstParam.Modifier == ParameterMode.Var) == (secondParam.Modifier == ParameterMode.Out || secondParam.Modifier == ParameterMode.Var)))
 					continue;
 				return false;
 			}
@@ -887,28 +887,28 @@ namespace ڄ
 			return true;
 		}
 
-		public static bool ParametersMatch(OverloadResolver resolver, ڎ context, MethodSymbol first, MethodSymbol second, bool checkReturnType, bool ignoreStatic)
+		public static bool ParametersMatch(OverloadResolver resolver, TypeReference context, MethodSymbol first, MethodSymbol second, bool checkReturnType, bool ignoreStatic)
 		{
 			if (checkReturnType)
 			{
-				ڎ firstType = resolver.ᇤ(context, first.ᇥ.ৼ);
-				ڎ secondType = resolver.ᇤ(context, second.ᇥ.ৼ);
-				if (!OverloadResolver.ذ(firstType, secondType, false))
+				TypeReference firstType = resolver.InstantiateGenerics(context, first.Result.Type);
+				TypeReference secondType = resolver.InstantiateGenerics(context, second.Result.Type);
+				if (!OverloadResolver.Compare(firstType, secondType, false))
 					return false;
 			}
-			if (first.ᇠ != second.ᇠ) return false;
+			if (first.ParameterCount != second.ParameterCount) return false;
 
-			if (first.ፁ != second.ፁ && !ignoreStatic) return false;
+			if (first.IsStatic != second.IsStatic && !ignoreStatic) return false;
 
-			for (int idx = 0; idx < first.ᇠ; idx++)
+			for (int idx = 0; idx < first.ParameterCount; idx++)
 			{
-				var firstPr = first.ᇡ(idx);
-				var sndPr = second.ᇡ(idx);
+				var firstPr = first.GetParameter(idx);
+				var sndPr = second.GetParameter(idx);
 
-				ڎ firstType = resolver.ᇤ(context, firstPr.ৼ);
-				ڎ secondType = resolver.ᇤ(context, sndPr.ৼ);
-				if (OverloadResolver.ذ(firstType, secondType, false)
-				    && (firstPr.ᇣ == sndPr.ᇣ))
+				TypeReference firstType = resolver.InstantiateGenerics(context, firstPr.Type);
+				TypeReference secondType = resolver.InstantiateGenerics(context, sndPr.Type);
+				if (OverloadResolver.Compare(firstType, secondType, false)
+				    && (firstPr.Modifier == sndPr.Modifier))
 					continue;
 
 				return false;
@@ -920,74 +920,74 @@ namespace ڄ
 
 		#region Scoping
 
-		public static ᄔ GetTypeRelation(DisplayContext context, ڎ target, bool allowInherited)
+		public static TypeFindMethodsMask GetTypeRelation(DisplayContext context, TypeReference target, bool allowInherited)
 		{
-			return GetTypeRelation((ڎ)(context == null ? null : context.irh), target, allowInherited);
+			return GetTypeRelation((TypeReference)(context == null ? null : context.SelfType), target, allowInherited);
 		}
 
-		public static ᄔ GetTypeRelation(บ scope, ڎ target, bool allowInherited)
+		public static TypeFindMethodsMask GetTypeRelation(ResolutionContext scope, TypeReference target, bool allowInherited)
 		{
-			if (scope.ᒆ == null)
-				return GetTypeRelation(scope.ᙓ, target, allowInherited);
+			if (scope.ContextReference == null)
+				return GetTypeRelation(scope.CurrentType, target, allowInherited);
 			else
-				return GetTypeRelation(scope.ᒆ, target, allowInherited);
+				return GetTypeRelation(scope.ContextReference, target, allowInherited);
 		}
 
 		/// <summary>
 		/// Computes the access relation of scope to target. Both types are first normalized through
-		/// SelfType. A generic-parameter target is replaced by ᓛ, and if that is null the result is
-		/// ᔁ.
+		/// SelfType. A generic-parameter target is replaced by ClassConstraint, and if that is null the result is
+		/// None.
 		/// </summary>
-		public static ᄔ GetTypeRelation(ڎ scope, ڎ target, bool allowInherited)
+		public static TypeFindMethodsMask GetTypeRelation(TypeReference scope, TypeReference target, bool allowInherited)
 		{
 			if (scope != null && scope.Kind == 0) scope = scope.SelfType;
 			if (target != null && target.Kind == 0) target = target.SelfType;
-			else if (target.Kind == ᄙ.ᓶ)
+			else if (target.Kind == TypeKind.GenericParameter)
 			{
-				target = ((GenericParameterSymbol)target).ᓛ;
+				target = ((GenericParameterSymbol)target).ClassConstraint;
 				if (target == null)
-					return ᄔ.ᔁ;
+					return TypeFindMethodsMask.None;
 			}
 
-			ᄔ relation;
+			TypeFindMethodsMask relation;
 			if (scope == target)
-				relation = ᄔ.ᔀ;
+				relation = TypeFindMethodsMask.All;
 			else if (scope != null && allowInherited && target.IsCompatibleWith(scope, null))
 			{
-				relation = ᄔ.Ꮋ;
-				if (target != null && (target.Kind == 0 || (target.Kind == ᄙ.ᓷ && target.GenInstType.Kind == 0)))
-					relation |= ᄔ.Ꮌ;
+				relation = TypeFindMethodsMask.Inherited;
+				if (target != null && (target.Kind == 0 || (target.Kind == TypeKind.GenericInstance && target.GenInstType.Kind == 0)))
+					relation |= TypeFindMethodsMask.SameAssembly;
 			}
 			else
 			{
-				relation = ᄔ.ᔁ;
-				ڎ baseTarget = target;
+				relation = TypeFindMethodsMask.None;
+				TypeReference baseTarget = target;
 				// A generic instance is reduced to its definition before the kind-0 test. This
-				// lets instances of the same definition get the Ꮌ flag.
-				if (baseTarget != null && baseTarget.Kind == ᄙ.ᓷ)
-					baseTarget = ((GenericInstance)baseTarget).ᇳ;
+				// lets instances of the same definition get the SameAssembly flag.
+				if (baseTarget != null && baseTarget.Kind == TypeKind.GenericInstance)
+					baseTarget = ((GenericInstance)baseTarget).GenInstType;
 				if (baseTarget != null && baseTarget.Kind == 0)
 				{
-					relation |= ᄔ.Ꮌ;
-					// Ꮉ and Ꮈ are added only when the target's MetaClass is the scope itself or
+					relation |= TypeFindMethodsMask.SameAssembly;
+					// SameType and MetaClass are added only when the target's MetaClass is the scope itself or
 					// the scope's generic definition.
-					if ((baseTarget.MetaClass == scope) || ((scope != null) && scope.Kind == ᄙ.ᓷ && baseTarget.MetaClass == ((GenericInstance)scope).ᇳ))
-						relation |= ᄔ.Ꮉ | ᄔ.Ꮈ;
+					if ((baseTarget.MetaClass == scope) || ((scope != null) && scope.Kind == TypeKind.GenericInstance && baseTarget.MetaClass == ((GenericInstance)scope).GenInstType))
+						relation |= TypeFindMethodsMask.SameType | TypeFindMethodsMask.MetaClass;
 				}
 			}
 
 			if (scope != null && scope.NestedIn != null)
 			{
-				ڎ outer = scope.NestedIn;
+				TypeReference outer = scope.NestedIn;
 				// For a generic nested scope, the outer instance is rebuilt from the scope's first
-				// outer.ᆸ arguments. The outer scope's relation is then merged with inheritance
+				// outer.GenericParameterCount arguments. The outer scope's relation is then merged with inheritance
 				// allowed.
-				if (outer.ᆸ > 0 && scope.Kind == ᄙ.ᓷ)
+				if (outer.GenericParameterCount > 0 && scope.Kind == TypeKind.GenericInstance)
 				{
-					ڎ[] outerArgs = new ڎ[outer.ᆸ];
+					TypeReference[] outerArgs = new TypeReference[outer.GenericParameterCount];
 					for (int i = 0; i < outerArgs.Length; i++) outerArgs[i] = scope.GetGenInstParam(i);
 
-					relation |= GetTypeRelation(outer.iwg.ᆺ(outer, outerArgs), target, true);
+					relation |= GetTypeRelation(outer.Resolver.InstantiateInterface(outer, outerArgs), target, true);
 				}
 				else
 					relation |= GetTypeRelation(scope.NestedIn, target, true);
@@ -996,20 +996,20 @@ namespace ڄ
 			if (target != null && target.NestedIn != null)
 			{
 				// The relation to the target's outer type is merged only if the target's nested
-				// access allows it from here, and Ꮉ is never carried over.
-				ᄔ outerRelation = GetTypeRelation(scope, target.NestedIn, allowInherited);
+				// access allows it from here, and SameType is never carried over.
+				TypeFindMethodsMask outerRelation = GetTypeRelation(scope, target.NestedIn, allowInherited);
 				if (IsAccessible(target.NestedAccess, outerRelation))
-					relation |= outerRelation & ~ᄔ.Ꮉ;
+					relation |= outerRelation & ~TypeFindMethodsMask.SameType;
 			}
 
 			return relation;
 		}
 
-		public static ᄔ BuildRelationFlags(bool inherited, bool sameAssembly)
+		public static TypeFindMethodsMask BuildRelationFlags(bool inherited, bool sameAssembly)
 		{
-			ᄔ flags = ᄔ.ᔁ;
-			if (sameAssembly) flags = flags | ᄔ.Ꮌ;
-			if (inherited) flags = flags | ᄔ.Ꮋ;
+			TypeFindMethodsMask flags = TypeFindMethodsMask.None;
+			if (sameAssembly) flags = flags | TypeFindMethodsMask.SameAssembly;
+			if (inherited) flags = flags | TypeFindMethodsMask.Inherited;
 			return flags;
 		}
 		#endregion
@@ -1077,22 +1077,22 @@ namespace ڄ
 			}
 		}
 
-		public static uint GetUnsignedValue(چ value, ref bool overflow)
+		public static uint GetUnsignedValue(ConstantValue value, ref bool overflow)
 		{
-			int kind = value.ԛ.ል;
+			int kind = value.Kind;
 			if (kind == CharKind)
-				return value.ڙ;
+				return value.AsChar;
 			else
-				return value.ښ;
+				return value.AsUInt32;
 		}
 
-		public static int GetSignedValue(چ value, ref bool overflow)
+		public static int GetSignedValue(ConstantValue value, ref bool overflow)
 		{
-			int kind = value.ԛ.ል;
+			int kind = value.Kind;
 			if (kind == CharKind)
-				return value.ڙ;
+				return value.AsChar;
 			else
-				return (int)value.ښ;
+				return (int)value.AsUInt32;
 		}
 
 		#endregion
@@ -1117,42 +1117,42 @@ namespace ڄ
 		#region Asserts
 
 		/// <summary>
-		/// visibility 0 needs Ꮉ. ፅ needs both Ꮌ and Ꮋ, ፈ needs either, ፇ needs Ꮋ and ፆ needs Ꮌ.
+		/// visibility 0 needs SameType. AssemblyAndProtected needs both SameAssembly and Inherited, AssemblyOrProtected needs either, Protected needs Inherited and Assembly needs SameAssembly.
 		/// </summary>
-		public static bool IsAccessible(ᄡ visibility, ᄔ relation)
+		public static bool IsAccessible(AccessLevel visibility, TypeFindMethodsMask relation)
 		{
 			switch (visibility)
 			{
-				case ᄡ.ፉ:
-				case ᄡ.ፊ:
+				case AccessLevel.Public:
+				case AccessLevel.Any:
 					return true; // these two by design don't have any requirements
 
-				case ᄡ.ፇ:
-					return (relation & ᄔ.Ꮋ) != 0;
-				case ᄡ.ፈ:
-					return (relation & ᄔ.Ꮋ) != 0 || (relation & ᄔ.Ꮌ) != 0;
-				case ᄡ.ፆ:
-					return (relation & ᄔ.Ꮌ) != 0;
-				case ᄡ.ፅ:
-					return ((relation & ᄔ.Ꮌ) != 0) && ((relation & ᄔ.Ꮋ) != 0);
+				case AccessLevel.Protected:
+					return (relation & TypeFindMethodsMask.Inherited) != 0;
+				case AccessLevel.AssemblyOrProtected:
+					return (relation & TypeFindMethodsMask.Inherited) != 0 || (relation & TypeFindMethodsMask.SameAssembly) != 0;
+				case AccessLevel.Assembly:
+					return (relation & TypeFindMethodsMask.SameAssembly) != 0;
+				case AccessLevel.AssemblyAndProtected:
+					return ((relation & TypeFindMethodsMask.SameAssembly) != 0) && ((relation & TypeFindMethodsMask.Inherited) != 0);
 			}
-			return visibility == 0 && (relation & ᄔ.Ꮉ) != 0;
+			return visibility == 0 && (relation & TypeFindMethodsMask.SameType) != 0;
 		}
 
 		#endregion
 		#region Weirdos
 
 		/// <summary>
-		/// A generic instance is reduced to its definition before the external check. Ꮉ is always
-		/// cleared, while Ꮇ is cleared only for external types.
+		/// A generic instance is reduced to its definition before the external check. SameType is always
+		/// cleared, while SameModule is cleared only for external types.
 		/// </summary>
-		public static ᄔ ClearExternalFlags(ڎ type, ᄔ relation)
+		public static TypeFindMethodsMask ClearExternalFlags(TypeReference type, TypeFindMethodsMask relation)
 		{
-			if (type != null && type.Kind == ᄙ.ᓷ) type = ((GenericInstance)type).ᇳ;
+			if (type != null && type.Kind == TypeKind.GenericInstance) type = ((GenericInstance)type).GenInstType;
 			if (type != null && type.IsExternal)
-				relation = relation & ~(ᄔ.Ꮇ);
+				relation = relation & ~(TypeFindMethodsMask.SameModule);
 
-			relation = relation & ~(ᄔ.Ꮉ);
+			relation = relation & ~(TypeFindMethodsMask.SameType);
 
 			return relation;
 		}
@@ -1208,9 +1208,9 @@ namespace ڄ
 		public static string MakeUniqueName(ClassSymbol owner, string baseName)
 		{
 			if (baseName == null || baseName == "") baseName = "@Temp_";
-			if (owner.ᖄ(ToUpperFast(baseName), null, LookupFlags.ኂ, false) == null) return baseName;
+			if (owner.FindMember(ToUpperFast(baseName), null, CodeModel.LookupFlags.None, false) == null) return baseName;
 			for (int i = 1; i < 10000; i++)
-				if (owner.ᖄ(ToUpperFast(baseName) + i.ToString(NumberFormatInfo.InvariantInfo), null, LookupFlags.ኂ, false) == null) return baseName + i.ToString(NumberFormatInfo.InvariantInfo);
+				if (owner.FindMember(ToUpperFast(baseName) + i.ToString(NumberFormatInfo.InvariantInfo), null, CodeModel.LookupFlags.None, false) == null) return baseName + i.ToString(NumberFormatInfo.InvariantInfo);
 
 			return baseName + new Random().Next().ToString(NumberFormatInfo.InvariantInfo);
 		}
@@ -1232,19 +1232,19 @@ namespace ڄ
 		/// Joins the formatted abstract methods with ", ". No abstract methods gives an empty
 		/// string.
 		/// </summary>
-		public static string GetAbstractMethodList(ڎ type)
+		public static string GetAbstractMethodList(TypeReference type)
 		{
-			ᄖ methods = new ᄖ();
+			MethodList methods = new MethodList();
 			type.GetAbstractMethods(methods);
 			if (methods.Count == 0)
 				return "";
 
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
-			sb.Append(FormatMethod(methods.ᇑ(0)));
+			sb.Append(FormatMethod(methods.GetItem(0)));
 			for (int i = 1; i < methods.Count; i++)
 			{
 				sb.Append(", ");
-				sb.Append(FormatMethod(methods.ᇑ(i)));
+				sb.Append(FormatMethod(methods.GetItem(i)));
 			}
 			return sb.ToString();
 		}

@@ -51,7 +51,7 @@ namespace ᅂ
             // null type, is reported as a type mismatch with "future" as the expected type.
             if ((type == null) || !type.IsFuture)
             {
-                context.Host.AddDiagnostic(expression, ڄ.ErrorCode.TypeMismatch, ڄ.TypeHelper.GetDisplayTypeName(type) + "|future");
+                context.Host.AddDiagnostic(expression, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(type) + "|future");
                 return null;
             }
             ڄ.UnaryNode unary = new ڄ.UnaryNode();
@@ -144,7 +144,7 @@ namespace ᅂ
                 low = type.Low;
                 valueType = ((ڄ.IntegerSubrangeType) type).BaseType;
             }
-            else if ((type != null) && ڄ.TypeHelper.IsIntegerType(type.PrimitiveCode))
+            else if ((type != null) && ڄ.Helpers.IsIntegerType(type.PrimitiveCode))
             {
                 valueType = type;
                 // Each integer primitive code maps to the minimum of that integer type; codes that
@@ -256,7 +256,7 @@ namespace ᅂ
                 ((ڄ.ConstantNode) result).Value.Int64Value = type.High;
                 ((ڄ.ConstantNode) result).Position.Assign(expression.Position);
             }
-            else if ((type != null) && ڄ.TypeHelper.IsIntegerType(type.PrimitiveCode))
+            else if ((type != null) && ڄ.Helpers.IsIntegerType(type.PrimitiveCode))
             {
                 result = new ڄ.ConstantNode();
                 ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue(type);
@@ -585,12 +585,12 @@ namespace ᅂ
                 // to that first generic argument.
                 if ((nullableType == null) || !nullableType.IsNullable)
                 {
-                    project.AddDiagnostic(parameters.Parameters[0].Value, ڄ.ErrorCode.TypeMismatch, ڄ.TypeHelper.GetDisplayTypeName(nullableType) + "|Nullable type");
+                    project.AddDiagnostic(parameters.Parameters[0].Value, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(nullableType) + "|Nullable type");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((defaultValue != null) && !project.IsAssignable(((ڄ.NullableType) nullableType).GenericArguments[0], context.Host.GetArgumentType(context.Method, defaultValue)))
                 {
-                    project.AddDiagnostic(defaultValue, ڄ.ErrorCode.TypeMismatch, ڄ.TypeHelper.GetDisplayTypeName(context.Host.GetArgumentType(context.Method, defaultValue)) + "|" + ڄ.TypeHelper.GetDisplayTypeName(((ڄ.NullableType) nullableType).GenericArguments[0]));
+                    project.AddDiagnostic(defaultValue, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.Method, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType) nullableType).GenericArguments[0]));
                     return ڄ.ResolveResult.Failed;
                 }
                 // The call is built as an instance call on the nullable value, with both the

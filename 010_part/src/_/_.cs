@@ -515,7 +515,7 @@ namespace ڄ
             get { return true; }
         }
 
-        public override ᄙ Kind
+        public override TypeKind Kind
         {
             get { return ᄙ.ᓿ; }
         }

@@ -184,9 +184,9 @@ namespace App.Codegen
                         if (item.ValueKind == ValueKind.Constant)
                         {
                             ConstantExpression constant = (ConstantExpression)item;
-                            if (constant.Value == null || constant.Value.Type == null || !TypeHelper.IsIntegerType(constant.Value.TypeCode) && constant.Value.TypeCode != 203 && constant.Value.TypeCode != 2)
+                            if (constant.Value == null || constant.Value.Type == null || !Helpers.IsIntegerType(constant.Value.TypeCode) && constant.Value.TypeCode != 203 && constant.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(location, ErrorCode.GenTypeMismatchAssign, String.Concat(TypeHelper.GetDisplayTypeName(constant.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Validator.AddDiagnostic(location, ErrorCode.GenTypeMismatchAssign, String.Concat(Helpers.GetDisplayTypeName(constant.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             long bit = constant.Value.Int64Value;
@@ -203,14 +203,14 @@ namespace App.Codegen
                         {
                             ConstantExpression low = (ConstantExpression)((BinaryExpression)item).Left;
                             ConstantExpression high = (ConstantExpression)((BinaryExpression)item).Right;
-                            if (!TypeHelper.IsIntegerType(low.Value.TypeCode) && low.Value.TypeCode != 203 && low.Value.TypeCode != 2)
+                            if (!Helpers.IsIntegerType(low.Value.TypeCode) && low.Value.TypeCode != 203 && low.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(low, ErrorCode.GenTypeMismatch, String.Concat(TypeHelper.GetDisplayTypeName(low.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Validator.AddDiagnostic(low, ErrorCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(low.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
-                            if (!TypeHelper.IsIntegerType(high.Value.TypeCode) && high.Value.TypeCode != 203 && high.Value.TypeCode != 2)
+                            if (!Helpers.IsIntegerType(high.Value.TypeCode) && high.Value.TypeCode != 203 && high.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(high, ErrorCode.GenTypeMismatch, String.Concat(TypeHelper.GetDisplayTypeName(high.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Validator.AddDiagnostic(high, ErrorCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(high.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             long lowBit = low.Value.Int64Value;
@@ -513,7 +513,7 @@ namespace App.Codegen
                 {
                     // Integral zero constants into numeric arrays are skipped, since a newly
                     // created array already holds zeros; every other item is stored.
-                    if (!TypeHelper.IsNumeric(type.SubType.TypeCode) || array[i].ValueKind != ValueKind.Constant || !((ConstantExpression)array[i]).Value.IsIntegral || ((ConstantExpression)array[i]).Value.Int64Value != 0L)
+                    if (!Helpers.IsNumeric(type.SubType.TypeCode) || array[i].ValueKind != ValueKind.Constant || !((ConstantExpression)array[i]).Value.IsIntegral || ((ConstantExpression)array[i]).Value.Int64Value != 0L)
                     {
                         ((ConstantExpression)target[0]).Value.Int32Value = i;
                         if (!EmitImplicitConversion(context, array[i], target))

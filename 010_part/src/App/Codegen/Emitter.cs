@@ -151,11 +151,11 @@ namespace App.Codegen
                     {
                         // Primitive sources go through numeric conversion; a conversion the helper
                         // rejects becomes an InvalidTypecast error.
-                        if (lValType != null && (TypeHelper.IsNumericTypeCode(lValType.TypeCode) || lValType.TypeCode == 203 || lValType.TypeCode == 2 || lValType.TypeCode == 1 || lValType.TypeCode == 16 || lValType.TypeCode == 15))
+                        if (lValType != null && (Helpers.IsNumericTypeCode(lValType.TypeCode) || lValType.TypeCode == 203 || lValType.TypeCode == 2 || lValType.TypeCode == 1 || lValType.TypeCode == 16 || lValType.TypeCode == 15))
                         {
                             if (EmitNumericConversion(ctx, lValType, resultType))
                                 break;
-                            ctx.Resolver.ReportError(el, ErrorCode.InvalidTypecast, TypeHelper.GetDisplayTypeName(lValType) + "|" + TypeHelper.GetDisplayTypeName(resultType));
+                            ctx.Resolver.ReportError(el, ErrorCode.InvalidTypecast, Helpers.GetDisplayTypeName(lValType) + "|" + Helpers.GetDisplayTypeName(resultType));
                             return false;
                         }
 
@@ -194,7 +194,7 @@ namespace App.Codegen
                             break;
                         }
 
-                        ctx.Resolver.ReportError(el, ErrorCode.InvalidTypecast, TypeHelper.GetDisplayTypeName(lValType) + "|" + TypeHelper.GetDisplayTypeName(resultType));
+                        ctx.Resolver.ReportError(el, ErrorCode.InvalidTypecast, Helpers.GetDisplayTypeName(lValType) + "|" + Helpers.GetDisplayTypeName(resultType));
                         return false;
                     }
 

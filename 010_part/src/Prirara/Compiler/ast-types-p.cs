@@ -49,7 +49,7 @@ namespace Prirara.Compiler
 		{
 			// Produces "Title: result type", e.g. a property Count of type Int32 gives "Count: "
 			// followed by the display name of Int32.
-			return String.Concat("", Title, ": ", TypeHelper.GetDisplayTypeName(Parameters.ResultType));
+			return String.Concat("", Title, ": ", Helpers.GetDisplayTypeName(Parameters.ResultType));
 		}
 		public override MemberKind Kind { get { return MemberKind.Property; } }
 		public IMethodSignature Signature { get { return SignatureValue; } set { SignatureValue = value; } }
@@ -139,6 +139,7 @@ namespace Prirara.Compiler
 			return ParametersValue[index];
 		}
 		public int ParameterCount { get { return ParametersValue.Count; } }
+		ParameterSymbol IParameterizedMember.GetParameter(int index) { return ParametersValue[index]; }
 		/// <summary>
 		/// The interface's read method is the ContainingType method.
 		/// </summary>
@@ -220,7 +221,7 @@ namespace Prirara.Compiler
 		private ExpressionNode DocumentationValue;
 		public override string ToString()
 		{
-			return String.Concat("", Title, ": ", TypeHelper.GetDisplayTypeName(EventType));
+			return String.Concat("", Title, ": ", Helpers.GetDisplayTypeName(EventType));
 		}
 		public override MemberKind Kind { get { return MemberKind.Event; } }
 		/// <summary>

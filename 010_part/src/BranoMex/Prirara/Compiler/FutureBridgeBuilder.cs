@@ -429,7 +429,7 @@ namespace BranoMex.Prirara.Compiler
       var candidates = new MemberCollection();
       var callback = new CallNode();
       callback.DeclaringType = project.Resolver.FindType("SYSTEM.THREADING.WAITCALLBACK");
-      callback.DeclaringType.GetConstructors(TypeHelper.BuildRelationFlags(false, false), candidates);
+      callback.DeclaringType.GetConstructors(Helpers.BuildRelationFlags(false, false), candidates);
       callback.ResultType = callback.DeclaringType;
       callback.Method = candidates.At(0);
       callback.Kind = CallKind.Create;
@@ -439,7 +439,7 @@ namespace BranoMex.Prirara.Compiler
       callback.Arguments.Add(new NullExpression(), project.UnknownType, ParameterMode.Positional);
       callback.Arguments.Add(reference, project.IntPtrType, ParameterMode.Positional);
       candidates.Clear();
-      call.DeclaringType.GetStaticMethods(TypeHelper.BuildRelationFlags(false, false), "QUEUEUSERWORKITEM", candidates);
+      call.DeclaringType.GetStaticMethods(Helpers.BuildRelationFlags(false, false), "QUEUEUSERWORKITEM", candidates);
       for (var i = candidates.Count - 1; i >= 0; i -= 1) {
         if (candidates.At(i).ParameterCount != 1) {
           candidates.RemoveAt(i);
@@ -843,7 +843,7 @@ namespace BranoMex.Prirara.Compiler
       var candidates = new MemberCollection();
       var callback = new CallNode();
       callback.DeclaringType = project.Resolver.FindType("SYSTEM.THREADING.WAITCALLBACK");
-      callback.DeclaringType.GetConstructors(TypeHelper.BuildRelationFlags(false, false), candidates);
+      callback.DeclaringType.GetConstructors(Helpers.BuildRelationFlags(false, false), candidates);
       callback.ResultType = callback.DeclaringType;
       callback.Method = candidates.At(0);
       callback.Kind = CallKind.Create;
@@ -853,7 +853,7 @@ namespace BranoMex.Prirara.Compiler
       callback.Arguments.Add(new NullExpression(), project.UnknownType, ParameterMode.Positional);
       callback.Arguments.Add(reference, project.IntPtrType, ParameterMode.Positional);
       candidates.Clear();
-      call.DeclaringType.GetStaticMethods(TypeHelper.BuildRelationFlags(false, false), "QUEUEUSERWORKITEM", candidates);
+      call.DeclaringType.GetStaticMethods(Helpers.BuildRelationFlags(false, false), "QUEUEUSERWORKITEM", candidates);
       for (var i = candidates.Count - 1; i >= 0; i -= 1) {
         if (candidates.At(i).ParameterCount != 1) {
           candidates.RemoveAt(i);
@@ -1089,7 +1089,7 @@ namespace BranoMex.Prirara.Compiler
           return loop;
         }
         if (loop.Tail.Type != project.Int32ValueType) {
-          project.AddDiagnostic(loop.Tail.Position, ErrorCode.TypeMismatch, TypeHelper.GetDisplayTypeName(loop.Tail.Type) + "|Integer");
+          project.AddDiagnostic(loop.Tail.Position, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(loop.Tail.Type) + "|Integer");
           project.HasFatalError = true;
           return loop;
         }
@@ -1102,7 +1102,7 @@ namespace BranoMex.Prirara.Compiler
       if (sequence != null) {
         elementType = sequence.GetGenInstParam(0);
       } else {
-        project.AddDiagnostic(loop.Guard, ErrorCode.TypeMismatch, TypeHelper.GetDisplayTypeName(elementType) + "|System.IEnumerable<T>");
+        project.AddDiagnostic(loop.Guard, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(elementType) + "|System.IEnumerable<T>");
         project.HasFatalError = true;
         return loop;
       }
@@ -1232,7 +1232,7 @@ namespace BranoMex.Prirara.Compiler
         return loop;
       }
       if (loop.Body.Type != project.Int32ValueType) {
-        project.AddDiagnostic(loop.Body.Position, ErrorCode.TypeMismatch, TypeHelper.GetDisplayTypeName(loop.Body.Type) + "|Integer");
+        project.AddDiagnostic(loop.Body.Position, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(loop.Body.Type) + "|Integer");
         project.HasFatalError = true;
         return loop;
       }
@@ -1261,15 +1261,15 @@ namespace BranoMex.Prirara.Compiler
       // The start and end bounds are checked only after the callback has been resolved. An error
       // here therefore comes after the body has already been visited.
       var boundType = project.GetArgumentType(context.Frame, loop.Condition);
-      if (boundType == null || !TypeHelper.IsOrdinal(boundType.OrdinalKind)) {
-        project.AddDiagnostic(loop.Condition, ErrorCode.TypeMismatch, TypeHelper.GetDisplayTypeName(boundType) + "|Integer");
+      if (boundType == null || !Helpers.IsOrdinal(boundType.OrdinalKind)) {
+        project.AddDiagnostic(loop.Condition, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(boundType) + "|Integer");
         project.HasFatalError = true;
         return loop;
       }
       call.Arguments.Add(loop.Condition, project.Int32ValueType, ParameterMode.Positional);
       boundType = project.GetArgumentType(context.Frame, loop.Left);
-      if (boundType == null || !TypeHelper.IsOrdinal(boundType.OrdinalKind)) {
-        project.AddDiagnostic(loop.Left, ErrorCode.TypeMismatch, TypeHelper.GetDisplayTypeName(boundType) + "|Integer");
+      if (boundType == null || !Helpers.IsOrdinal(boundType.OrdinalKind)) {
+        project.AddDiagnostic(loop.Left, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(boundType) + "|Integer");
         project.HasFatalError = true;
         return loop;
       }

@@ -1,17 +1,18 @@
 namespace BranoMex.Prirara.Compiler {
 	using System;
+	using ڄ;
 
 	public class OrdinalTypeElement : ClassSymbol {
-		private Symbol __DeclaredType;
+		private TypeReference __DeclaredType;
 		private int __Ordinal;
 		private int __Size;
-		private IExpressionElement __StartLocation;
-		private IExpressionElement __EndLocation;
+		private ExpressionNode __StartLocation;
+		private ExpressionNode __EndLocation;
 
 		public OrdinalTypeElement(object aToken, ValidatorBase aValidator) : base(aToken, aValidator) {
 		}
 
-		public Symbol DeclaredType {
+		public TypeReference DeclaredType {
 			get {
 				return __DeclaredType;
 			}
@@ -23,7 +24,7 @@ namespace BranoMex.Prirara.Compiler {
 		/// Reads the same field as DeclaredType, so SetType stays null until DeclaredType is
 		/// assigned.
 		/// </summary>
-		public override Symbol SetType {
+		public override TypeReference SetType {
 			get {
 				return __DeclaredType;
 			}
@@ -56,7 +57,7 @@ namespace BranoMex.Prirara.Compiler {
 				return Int32.MaxValue;
 			}
 		}
-		public IExpressionElement StartLocation {
+		public ExpressionNode StartLocation {
 			get {
 				return __StartLocation;
 			}
@@ -64,7 +65,7 @@ namespace BranoMex.Prirara.Compiler {
 				__StartLocation = value;
 			}
 		}
-		public IExpressionElement EndLocation {
+		public ExpressionNode EndLocation {
 			get {
 				return __EndLocation;
 			}
