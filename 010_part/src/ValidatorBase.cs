@@ -548,15 +548,15 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		// the private ones. The static and instance sets are checked separately.
 		if (field.Visibility == MemberVisibility.Public) {
 			if (isStatic) {
-				hasInvariants = type.HasStaticMethod(AccessLevel.Any, "@@STATICPUBLICINVARIANTS") | type.HasStaticMethod(AccessLevel.Any, "@@STATICPRIVATEINVARIANTS");
+				hasInvariants = type.HasStaticMethod(TypeFindMethodsMask.All, "@@STATICPUBLICINVARIANTS") | type.HasStaticMethod(TypeFindMethodsMask.All, "@@STATICPRIVATEINVARIANTS");
 			} else {
-				hasInvariants = type.HasMethod(AccessLevel.Any, "@@PUBLICINVARIANTS") | type.HasMethod(AccessLevel.Any, "@@PRIVATEINVARIANTS");
+				hasInvariants = type.HasMethod(TypeFindMethodsMask.All, "@@PUBLICINVARIANTS") | type.HasMethod(TypeFindMethodsMask.All, "@@PRIVATEINVARIANTS");
 			}
 		} else {
 			if (isStatic) {
-				hasInvariants = type.HasStaticMethod(AccessLevel.Any, "@@STATICPRIVATEINVARIANTS");
+				hasInvariants = type.HasStaticMethod(TypeFindMethodsMask.All, "@@STATICPRIVATEINVARIANTS");
 			} else {
-				hasInvariants = type.HasMethod(AccessLevel.Any, "@@PRIVATEINVARIANTS");
+				hasInvariants = type.HasMethod(TypeFindMethodsMask.All, "@@PRIVATEINVARIANTS");
 			}
 		}
 		if (hasInvariants) {

@@ -84,7 +84,7 @@ namespace a {
     }
     public override void GetProperties(AccessLevel mt, string Name, bool exactName, MemberInfoArray mia) {
     }
-    public override bool HasStaticProperty(AccessLevel mt, string Name, ref bool ambig) {
+    public override bool HasStaticProperty(ڄ.TypeFindMethodsMask mt, string Name, ref bool ambig) {
       if (Name == "INSTANCE") {
         ambig = false;
         return true;
@@ -108,7 +108,7 @@ namespace a {
         if (((INamedElement)ti).MemberID == Name) mia.Add(ti);
       }
     }
-    public override bool HasMethod(AccessLevel mt, string Name) {
+    public override bool HasMethod(ڄ.TypeFindMethodsMask mt, string Name) {
       // Answers true before init runs, so a class with no public constructors still reports a
       // "new" method.
       if (Name == "NEW") return true;
@@ -119,7 +119,7 @@ namespace a {
       }
       return false;
     }
-    public override bool HasProperty(AccessLevel mt, string Name, ref bool ambig) {
+    public override bool HasProperty(ڄ.TypeFindMethodsMask mt, string Name, ref bool ambig) {
       return false;
     }
     public override CompilerDirective GetGenericType(int index) {

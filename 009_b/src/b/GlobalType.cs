@@ -161,7 +161,7 @@ namespace b
     }
 
     #region Get stuff
-    public override ڄ.ConstantSymbol GetConst(ڄ.AccessLevel aKind, string aName)
+    public override ڄ.ConstantSymbol GetConst(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       // The hash is a quick filter; the normalized name is still compared to rule out collisions.
       // Searching backwards returns the most recently added match first.
@@ -176,13 +176,13 @@ namespace b
       return null;
     }
 
-    public override ڄ.ConstantSymbol[] GetConsts(ڄ.AccessLevel aKind)
+    public override ڄ.ConstantSymbol[] GetConsts(ڄ.TypeFindMethodsMask aKind)
     {
       // Uses "as", so the result is null if the array's runtime type is not ConstantSymbol[].
       return mc.ToArray() as ڄ.ConstantSymbol[];
     }
 
-    public override void GetStaticMethods(ڄ.AccessLevel aKind, string aName, MethodList ls)
+    public override void GetStaticMethods(ڄ.TypeFindMethodsMask aKind, string aName, MethodList ls)
     {
       int hash = NameUtil.GetHash(aName);
 
@@ -195,7 +195,7 @@ namespace b
       }
     }
 
-    public override ڄ.FieldSymbol GetStaticVar(ڄ.AccessLevel aKind, string aName)
+    public override ڄ.FieldSymbol GetStaticVar(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       int h = NameUtil.GetHash(aName);
 
@@ -208,12 +208,12 @@ namespace b
       return null;
     }
 
-    public override bool HasConst(ڄ.AccessLevel aKind, string aName)
+    public override bool HasConst(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       return GetConst(aKind, aName) != null;
     }
 
-    public override bool HasStaticGenericMethod(ڄ.AccessLevel aKind, string aName)
+    public override bool HasStaticGenericMethod(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       int h = NameUtil.GetHash(aName);
       for (int i = md.Count - 1; i >= 0; i--)
@@ -226,7 +226,7 @@ namespace b
       return false;
     }
 
-    public override bool HasStaticMethod(ڄ.AccessLevel aKind, string aName)
+    public override bool HasStaticMethod(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       int h = NameUtil.GetHash(aName);
 
@@ -239,7 +239,7 @@ namespace b
       return false;
     }
 
-    public override bool HasStaticVar(ڄ.AccessLevel aKind, string aName)
+    public override bool HasStaticVar(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       return GetStaticVar(aKind, aName) != null;
     }

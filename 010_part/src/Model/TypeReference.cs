@@ -99,7 +99,7 @@ namespace ڄ
         Constant,
     }
 
-    /// <summary>The access a member is declared with, or that a lookup asks for.</summary>
+    /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>
     public enum AccessLevel
     {
         None,
@@ -337,7 +337,7 @@ namespace ڄ
         /// Whether the type or a parent has a method called name (upper-case). The model
         /// keeps no access level on methods, so every method counts for any access asked for.
         /// </summary>
-        public virtual bool HasMethod(AccessLevel access, string name)
+        public virtual bool HasMethod(TypeFindMethodsMask relation, string name)
         {
             MethodList list = new MethodList();
             GetMethods(TypeFindMethodsMask.None, name, list);
@@ -345,7 +345,7 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a static method called name (upper-case).</summary>
-        public virtual bool HasStaticMethod(AccessLevel access, string name)
+        public virtual bool HasStaticMethod(TypeFindMethodsMask relation, string name)
         {
             MethodList list = new MethodList();
             GetStaticMethods(TypeFindMethodsMask.None, name, list);
@@ -356,13 +356,13 @@ namespace ڄ
         /// Whether the type or a parent has an instance property called name (upper-case);
         /// isIndexed tells whether the one found takes parameters.
         /// </summary>
-        public virtual bool HasProperty(AccessLevel access, string name, ref bool isIndexed)
+        public virtual bool HasProperty(TypeFindMethodsMask relation, string name, ref bool isIndexed)
         {
             return FindProperty(false, name, ref isIndexed);
         }
 
         /// <summary>Whether the type or a parent has a static property called name (upper-case).</summary>
-        public virtual bool HasStaticProperty(AccessLevel access, string name, ref bool isIndexed)
+        public virtual bool HasStaticProperty(TypeFindMethodsMask relation, string name, ref bool isIndexed)
         {
             return FindProperty(true, name, ref isIndexed);
         }
@@ -384,13 +384,13 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a field called name (upper-case).</summary>
-        public virtual bool HasVar(AccessLevel access, string name)
+        public virtual bool HasVar(TypeFindMethodsMask relation, string name)
         {
-            return GetVar(access, name) != null;
+            return GetVar(relation, name) != null;
         }
 
         /// <summary>The field called name (upper-case) of the type or a parent; null when there is none.</summary>
-        public virtual FieldSymbol GetVar(AccessLevel access, string name)
+        public virtual FieldSymbol GetVar(TypeFindMethodsMask relation, string name)
         {
             for (TypeReference type = this; type != null; type = type.ParentType)
                 foreach (MemberDefinition member in type.members)
@@ -402,32 +402,32 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a static field called name (upper-case).</summary>
-        public virtual bool HasStaticVar(AccessLevel access, string name)
+        public virtual bool HasStaticVar(TypeFindMethodsMask relation, string name)
         {
-            return GetStaticVar(access, name) != null;
+            return GetStaticVar(relation, name) != null;
         }
 
         /// <summary>The static field called name (upper-case) of the type or a parent; null when there is none.</summary>
-        public virtual FieldSymbol GetStaticVar(AccessLevel access, string name)
+        public virtual FieldSymbol GetStaticVar(TypeFindMethodsMask relation, string name)
         {
-            FieldSymbol field = GetVar(access, name);
+            FieldSymbol field = GetVar(relation, name);
             return field != null && field.IsStatic ? field : null;
         }
 
         /// <summary>Whether the type or a parent declares a constant called name (upper-case).</summary>
-        public virtual bool HasConst(AccessLevel access, string name)
+        public virtual bool HasConst(TypeFindMethodsMask relation, string name)
         {
-            return GetConst(access, name) != null;
+            return GetConst(relation, name) != null;
         }
 
         /// <summary>The constant called name (upper-case) of the type or a parent; null when there is none.</summary>
-        public virtual ConstantSymbol GetConst(AccessLevel access, string name)
+        public virtual ConstantSymbol GetConst(TypeFindMethodsMask relation, string name)
         {
-            return GetVar(access, name) as ConstantSymbol;
+            return GetVar(relation, name) as ConstantSymbol;
         }
 
         /// <summary>The constants this type itself declares (none when it has none).</summary>
-        public virtual ConstantSymbol[] GetConsts(AccessLevel access)
+        public virtual ConstantSymbol[] GetConsts(TypeFindMethodsMask relation)
         {
             List<ConstantSymbol> result = new List<ConstantSymbol>();
             foreach (MemberDefinition member in members)
@@ -436,13 +436,13 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a generic instance method called name (upper-case).</summary>
-        public virtual bool HasGenericMethod(AccessLevel access, string name)
+        public virtual bool HasGenericMethod(TypeFindMethodsMask relation, string name)
         {
             return HasGenericMethod(false, name);
         }
 
         /// <summary>Whether the type or a parent has a generic static method called name (upper-case).</summary>
-        public virtual bool HasStaticGenericMethod(AccessLevel access, string name)
+        public virtual bool HasStaticGenericMethod(TypeFindMethodsMask relation, string name)
         {
             return HasGenericMethod(true, name);
         }
@@ -485,7 +485,7 @@ namespace ڄ
         public string FullModule { get; set; }
 
         /// <summary>The static methods among those GetMethods finds for the same relation.</summary>
-        public void GetStaticMethods(TypeFindMethodsMask relation, string name, MethodList list)
+        public virtual void GetStaticMethods(TypeFindMethodsMask relation, string name, MethodList list)
         {
             MethodList all = new MethodList();
             GetMethods(relation, name, all);
