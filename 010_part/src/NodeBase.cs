@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using ڄ;
+using CodeModel;
+using Core;
 
 /// <summary>
 /// A block node that holds an ordered list of argument items together with an access mode and an
@@ -6,9 +9,9 @@ using System.Collections.Generic;
 /// </summary>
 public class StatementBlock : NodeBase
 {
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.StatementBlock; }
+    get { return NodeKind2.StatementBlock; }
   }
 
   private bool isEnabled;
@@ -101,9 +104,9 @@ public class StatementBlock : NodeBase
 /// </summary>
 public class PairNode : NodeBase
 {
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.PairNode; }
+    get { return NodeKind2.PairNode; }
   }
 
   private Symbol2 symbol;
@@ -156,13 +159,13 @@ public class PairNode : NodeBase
 /// </summary>
 public class StateExpression : Operand
 {
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.StateExpression; }
+    get { return NodeKind2.StateExpression; }
   }
 
-  private Expression value;
-  public Expression Value
+  private ExpressionNode value;
+  public ExpressionNode Value
   {
     get
     {
@@ -177,8 +180,8 @@ public class StateExpression : Operand
   /// <summary>
   /// Created with the node, so States is never null even before any state is recorded.
   /// </summary>
-  private SpanList states = new SpanList();
-  public SpanList States
+  private SourcePosition states = new SourcePosition();
+  public SourcePosition States
   {
     get { return states; }
   }
@@ -202,13 +205,13 @@ public abstract class Operand : NodeBase
 
 public class WrappedOperand : Operand
 {
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.WrappedOperand; }
+    get { return NodeKind2.WrappedOperand; }
   }
 
-  private Expression value;
-  public Expression Value
+  private ExpressionNode value;
+  public ExpressionNode Value
   {
     get
     {
@@ -232,24 +235,24 @@ public class WrappedOperand : Operand
 /// </summary>
 public class ConditionalNode : Operand
 {
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.ConditionalNode; }
+    get { return NodeKind2.ConditionalNode; }
   }
 
   private bool isSimple;
-  private Expression left;
-  private Expression condition;
-  private Expression right;
+  private ExpressionNode left;
+  private ExpressionNode condition;
+  private ExpressionNode right;
   private ArgumentItem body;
-  private Expression result;
+  private ExpressionNode result;
 
   public ConditionalNode(ElementBase2 parent) : base(parent)
   {
     ;
   }
 
-  public Expression Left
+  public ExpressionNode Left
   {
     get
     {
@@ -261,7 +264,7 @@ public class ConditionalNode : Operand
     }
   }
 
-  public Expression Right
+  public ExpressionNode Right
   {
     get
     {
@@ -273,7 +276,7 @@ public class ConditionalNode : Operand
     }
   }
 
-  public Expression Result
+  public ExpressionNode Result
   {
     get
     {
@@ -297,7 +300,7 @@ public class ConditionalNode : Operand
     }
   }
 
-  public Expression Condition
+  public ExpressionNode Condition
   {
     get
     {
@@ -327,9 +330,9 @@ public class ConditionalNode : Operand
 /// </summary>
 public class NegatedConditional : ConditionalNode
 {
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.NegatedConditional; }
+    get { return NodeKind2.NegatedConditional; }
   }
 
   public NegatedConditional(ElementBase2 parent) : base(parent)
@@ -337,7 +340,7 @@ public class NegatedConditional : ConditionalNode
     ;
   }
 
-  public Expression Guard
+  public ExpressionNode Guard
   {
     get
     {
@@ -362,8 +365,8 @@ public class NegatedConditional : ConditionalNode
     }
   }
 
-  private Expression alternative;
-  public Expression Alternative
+  private ExpressionNode alternative;
+  public ExpressionNode Alternative
   {
     get
     {
@@ -401,9 +404,9 @@ public class ScopedContext : ElementBase2
     ;
   }
 
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.ScopedContext; }
+    get { return NodeKind2.ScopedContext; }
   }
 
   public LeafContext Scope
@@ -426,9 +429,9 @@ public class LeafContext : ElementBase2
     ;
   }
 
-  public override ElementKind2 Kind
+  public override NodeKind2 Kind
   {
-    get { return ElementKind2.LeafContext; }
+    get { return NodeKind2.LeafContext; }
   }
 }
 

@@ -51,30 +51,48 @@ namespace CodeModel
     {
     }
 
-    /// <summary>The kind of a statement element.</summary>
+    /// <summary>
+    /// The kind of a statement element (NodeBase.cs names it ElementKind2, after its node classes).
+    /// Where the files name one kind twice, the second name is an alias: a begin block is a Block
+    /// (BlockNode2), a for loop a ConditionalNode, a for-in/for-each loop a NegatedConditional, a
+    /// while loop a StateExpression, a repeat loop a WrappedOperand, a with a StatementBlock.
+    /// </summary>
     public enum NodeKind2
     {
         Empty,
         Block,
-        Begin,
         Assignment,
         ExpressionStatement,
         If,
         Case,
         While,
-        WhileLoop,
         Repeat,
-        RepeatLoop,
         For,
-        ForLoop,
         ForIn,
-        ForEach,
-        ForEachLoop,
         With,
         Except,
         Exit,
         Return,
         ReferenceTemp,
+        /// <summary>A try statement (PairNode).</summary>
+        PairNode,
+        /// <summary>The except part of a try (Symbol2).</summary>
+        Symbol2,
+        /// <summary>A goto (ScopedContext).</summary>
+        ScopedContext,
+        /// <summary>A label (LeafContext).</summary>
+        LeafContext,
+        Begin = Block,
+        WhileLoop = While,
+        RepeatLoop = Repeat,
+        ForLoop = For,
+        ForEach = ForIn,
+        ForEachLoop = ForIn,
+        StatementBlock = With,
+        StateExpression = While,
+        WrappedOperand = Repeat,
+        ConditionalNode = For,
+        NegatedConditional = ForIn,
     }
 }
 
