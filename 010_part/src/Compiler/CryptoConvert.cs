@@ -3,7 +3,7 @@ namespace Compiler;
 using System;
 using Core;
 using ڄ;
-using Metadata;
+using global::Metadata;
 using System.Reflection;
 
 /// <summary>

@@ -32,7 +32,7 @@ namespace Ỗ
 	{
 		public ModelEntry.EntryKind Kind;
 		
-		public Binary.Category Category;
+		public Mono.Cecil.MetadataToken Category;
 		
 		public ModelEntry()
 		{}
@@ -58,9 +58,9 @@ namespace Ỗ
 	
 	internal class OriginInfo
 	{
-		public Binary.MetadataEntry Source;
+		public ዡ.ElementTypeCode Source;
 		
-		public OriginInfo(Binary.MetadataEntry source)
+		public OriginInfo(ዡ.ElementTypeCode source)
 		{
 			Source = source;
 		}

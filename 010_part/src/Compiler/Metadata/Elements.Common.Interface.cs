@@ -26,7 +26,7 @@ namespace Compiler.Metadata
 
   public interface IContextHolder
   {
-    global::Binary.Category Context { get; set; }
+    global::Mono.Cecil.MetadataToken Context { get; set; }
   }
 
   public interface IDictionaryProvider
@@ -158,21 +158,6 @@ namespace Compiler.Metadata
     /// Returns an index, so the element's position is looked up by its scope and not stored here.
     /// </summary>
     int GetIndex();
-  }
-
-  /// <summary>
-  /// Byte-sized; Published is 16 and stands apart from the 0 to 5 range, so the values form no
-  /// single ordered scale.
-  /// </summary>
-  public enum Visibility2 : byte
-  {
-    None = 0,
-    Private = 1,
-    Assembly = 2,
-    Protected = 3,
-    ProtectedOrAssembly = 4,
-    Public = 5,
-    Published = 16
   }
 
   public interface ITypeInfoHolder : IContextHolder

@@ -129,16 +129,16 @@ public sealed class ModuleScope : MetadataNode, IContextHolder, IVisitable, INam
         cache = new ImportCache(assembly);
     }
 
-    public IContextHolder Resolve(Binary.Category token)
+    public IContextHolder Resolve(Mono.Cecil.MetadataToken token)
     {
         return services.Store.Resolve(token);
     }
 
-    public IContextHolder Resolve(Binary.TableKind table, Int32 row)
+    public IContextHolder Resolve(Mono.Cecil.TokenType table, Int32 row)
     {
         // The row is cast to uint, so a negative row wraps to a large index instead of failing
         // here.
-        return Resolve(new Binary.Category(table, (uint)row));
+        return Resolve(new Mono.Cecil.MetadataToken(table, (uint)row));
     }
 
     private void ValidateContext(RawArrayInfo context)
@@ -614,11 +614,11 @@ public sealed class ModuleScope : MetadataNode, IContextHolder, IVisitable, INam
 public class MetadataNode : IContextHolder, IDictionaryProvider, INamedElement, IElementAcceptor
 {
     private String name;
-    private Binary.Category context;
+    private Mono.Cecil.MetadataToken context;
     private IDictionary dictionary;
 
     public String Name { get { return name; } set { name = value; } }
-    public Binary.Category Context { get { return context; } set { context = value; } }
+    public Mono.Cecil.MetadataToken Context { get { return context; } set { context = value; } }
     IDictionary IDictionaryProvider.Dictionary { get { return dictionary ?? (dictionary = new Hashtable()); } }
 
     public MetadataNode(String name)
