@@ -6,14 +6,14 @@ using System;
 #endregion
 
 public enum ScopeKind : int {
-  Value0 = 0,
-  Value1 = 1,
-  Value2 = 2,
-  Value3 = 3,
-  Value4 = 4,
-  Value5 = 5,
-  Value6 = 6,
-  Value7 = 7,
+  Always = 0,
+  IfFalse = 1,
+  IfTrue = 2,
+  Leave = 3,
+  UnlessLess = 4,
+  UnlessGreater = 5,
+  UnlessEqual = 6,
+  UnlessNotEqual = 7,
 }
 
 public enum LinkKind : int {
@@ -33,9 +33,9 @@ public interface IResourceWriter {
 }
 
 public enum RefKind : int {
-  Value0 = 0,
-  Value1 = 1,
-  Value2 = 2,
+  Call = 0,
+  NewObject = 1,
+  CallVirtual = 2,
 }
 
 public interface IReference {
@@ -47,15 +47,15 @@ public interface IReference {
 }
 
 public interface ITypeScope {
-  IReference ResolveType(Core.MethodSymbol symbol);
-  IMemberReference ResolveMember(Core.MemberSymbol symbol);
+  IReference ResolveType(ڄ.MethodSymbol symbol);
+  IMemberReference ResolveMember(ڄ.MemberDefinition symbol);
   int GetRank();
   bool IsValueType();
   ITypeScope GetElementType();
 }
 
 public interface ITypeBuilder : ITypeScope {
-  void SetLocation(Core.SourceSpan span);
+  void SetLocation(ڄ.SourcePosition span);
   IFieldBuilder DefineField(string name, bool isStatic);
   IMethodBuilder DefineMethod(string name, bool isStatic);
   IEnumMemberBuilder DefineEnumMember(string name);
@@ -68,7 +68,7 @@ public interface ITypeBuilder : ITypeScope {
   /// defined.
   /// </summary>
   IGenericParamBuilder GetGenericParameter(int index);
-  void SetVisibility(Core.Visibility visibility, bool nested);
+  void SetVisibility(ڄ.MemberVisibility visibility, bool nested);
   void SetSealed(bool value);
   void SetLayout(TypeLayout layout);
   void SetAbstract(bool value);
@@ -87,7 +87,7 @@ public interface ITypeBuilder : ITypeScope {
 }
 
 public interface IFieldBuilder : IMemberReference {
-  void SetVisibility(Core.Visibility visibility);
+  void SetVisibility(ڄ.MemberVisibility visibility);
   void SetStatic(bool value);
   void SetSpecialName(bool value);
   void SetLiteral(bool value);
@@ -101,12 +101,12 @@ public interface IFieldBuilder : IMemberReference {
 /// once the body has started.
 /// </summary>
 public interface IMethodBuilder : IReference, IStackBuilder {
-  void SetVisibility(Core.Visibility visibility);
+  void SetVisibility(ڄ.MemberVisibility visibility);
   void SetStatic(bool value);
   void SetSpecialName(bool value);
   void SetVirtual(bool value);
   void SetCallingConvention(CallConvention convention);
-  void SetFlags(Core.MethodFlags flags);
+  void SetFlags(ڄ.MethodFlags flags);
   /// <summary>
   /// Sets how many parameters the method has; GetParameter indexes are expected to be below this
   /// count.
@@ -115,7 +115,7 @@ public interface IMethodBuilder : IReference, IStackBuilder {
   void MarkAbstract();
   IParameterBuilder GetParameter(int index);
   void SetReturnType(ITypeScope type);
-  void SetImplementation(MethodImplKind kind);
+  void SetImplementation(ImplementationKind kind);
   /// <summary>
   /// Starts the body; SetMaxStack, DeclareLocal and emitting go after this.
   /// </summary>
@@ -147,7 +147,7 @@ public interface IStackBuilder {
   void EmitStoreArgument(int index);
   void EmitLoadLocal(int index, bool address);
   void EmitLdcI4(int value);
-  void Emit(InstructionCode code);
+  void Emit(Operation code);
   void EmitNull();
   void EmitBoolean(bool value);
   /// <summary>
@@ -189,8 +189,8 @@ public interface IStackBuilder {
   void EmitLoadStaticField(IMemberReference field, bool address);
   void EmitStoreField(IMemberReference field);
   void EmitStoreStaticField(IMemberReference field);
-  void BeginSpan(Core.SourceSpan span);
-  void EndSpan(Core.SourceSpan span);
+  void BeginSpan(ڄ.SourcePosition span);
+  void EndSpan(ڄ.SourcePosition span);
   void EmitArgList(object[] args);
   void EmitReturn();
   /// <summary>
