@@ -3,7 +3,7 @@ using ᅂ;
 using BranoMex.Prirara.Compiler.Properties;
 using System;
 using System.Collections.Generic;
-using TokenKind = ځ.TokenKind;
+using TokenKind = Tokens.TokenKind;
 
 /// <summary>
 /// This class provides partial support at parsing Prirara constructs.

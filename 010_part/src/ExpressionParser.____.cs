@@ -1,9 +1,13 @@
 using System.Collections.Generic;
+using TokenKind = Tokens.TokenKind;
+using Core;
+using ڄ;
+using ᅂ;
 using System.Globalization;
 
 internal static class ResolutionRules {
-    internal static ExpressionBase ResolveExpression(ScopeContext scope, ExpressionBase expression, InferenceMode mode) {
-        ExpressionBase current = expression;
+    internal static ExpressionNode ResolveExpression(ScopeContext scope, ExpressionNode expression, InferenceMode mode) {
+        ExpressionNode current = expression;
         bool again = true;
         bool reportErrors = true;
         // The outer loop grows one expression step by step. Each pass resolves at most one more
@@ -82,11 +86,11 @@ internal static class ResolutionRules {
         if (current == null) {
             if (reportErrors) {
                 if (expression != null) {
-                    TypeRef type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
+                    TypeReference type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
                     if (type != null) {
                         // The message arguments are joined with '|': display type name, member
                         // text, then the dotted source text. For example, "TFoo|Bar|x.Bar".
-                        scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, CompilerUtils.GetDisplayTypeName(type) + "|" + scope.Session.Lexer.Text + "|" + ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
+                        scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, Helpers.GetDisplayTypeName(type) + "|" + scope.Session.Lexer.Text + "|" + ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
                     } else {
                         scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
                     }
@@ -118,7 +122,7 @@ internal static class ResolutionRules {
     /// constants, then enclosing-method members, then nested methods. So an inner declaration hides
     /// an outer one of the same name.
     /// </summary>
-    private static ResolveResult ResolveInRootScope(ScopeContext scope, ref ExpressionBase current) {
+    private static ResolveResult ResolveInRootScope(ScopeContext scope, ref ExpressionNode current) {
         ResolveResult result = ResolveResult.NotFound;
         // With nothing parsed yet the token starts a primary expression. Otherwise it may only
         // extend current as a postfix step.
@@ -371,7 +375,7 @@ internal static class ResolutionRules {
     /// parentheses. "future Type" with no parenthesis after it is just a type reference and is
     /// returned as such.
     /// </summary>
-    internal static ResolveResult ParseAnonymousMethod(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ParseAnonymousMethod(ScopeContext scope, ref ExpressionNode expression) {
         bool expectCloseParen = true;
         bool isStatement = false;
         bool isAsync = false;
@@ -439,13 +443,13 @@ internal static class ResolutionRules {
             scope.Host.ReportError(scope.Session, OpCode.EcRequiredTypeNotFound, "System.Func<TResult>/System.Action");
             return ResolveResult.Failed;
         }
-        ExpressionBase body = isStatement ? ParseBlockBody(scope) : ExpressionParser.ParseFullExpression(scope);
+        ExpressionNode body = isStatement ? ParseBlockBody(scope) : ExpressionParser.ParseFullExpression(scope);
         if (body == null) {
             return ResolveResult.Failed;
         }
         if (!scope.Session.isBuilt) {
             // A declared future type takes precedence over the type inferred from the body.
-            TypeRef resultType = (expression is LocalVariableExpression) ? ((LocalVariableExpression)expression).Type : scope.Host.GetArgumentType(scope.CurrentMember, body);
+            TypeReference resultType = (expression is LocalVariableExpression) ? ((LocalVariableExpression)expression).Type : scope.Host.GetArgumentType(scope.CurrentMember, body);
             FutureType futureType;
             // A statement body never carries a result type, even when one was declared.
             if (resultType == null || isStatement) {
@@ -491,7 +495,7 @@ internal static class ResolutionRules {
     /// Parses an inline "method/function/procedure [params] begin ... end" block into a TypeSymbol.
     /// Its parameters are kept in MemberList and its body in Origin.
     /// </summary>
-    internal static ResolveResult ParseBlockExpression(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ParseBlockExpression(ScopeContext scope, ref ExpressionNode expression) {
         TypeSymbol block = new TypeSymbol(false, false, false);
         scope.Session.Lexer.MarkStart(block.Position);
         int parameterMode;
@@ -544,8 +548,8 @@ internal static class ResolutionRules {
     /// Within a block the last member is checked first. The cheap hash comparison runs before the
     /// string comparison.
     /// </summary>
-    internal static ResolveResult ResolveScopedVariable(ScopeContext scope, ref ExpressionBase expression) {
-        int hash = CompilerUtils.GetStringHash(scope.Session.Lexer.UpperText);
+    internal static ResolveResult ResolveScopedVariable(ScopeContext scope, ref ExpressionNode expression) {
+        int hash = Helpers.GetStringHash(scope.Session.Lexer.UpperText);
         for (ScopeContext level = scope; level != null; level = level.Parent) {
             TypeSymbol block = level.RuleSet;
             if (block != null) {
@@ -573,11 +577,11 @@ internal static class ResolutionRules {
     /// Handles "x[...]" on a value that is not an array or pointer. A type reference looks up a
     /// static default property; an instance looks up an instance one.
     /// </summary>
-    internal static ResolveResult ResolveDefaultProperty(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ResolveDefaultProperty(ScopeContext scope, ref ExpressionNode expression) {
         if (!CallBinder.EnsureResolved(scope.Host, scope, expression)) {
             return ResolveResult.Failed;
         }
-        TypeRef type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
+        TypeReference type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
         bool isStatic;
         if (expression.ValueKind == ValueKind.TypeReference) {
             isStatic = true;
@@ -628,16 +632,16 @@ internal static class ResolutionRules {
     /// Treats "expr(args)" as a call to the delegate's Invoke method. A non-delegate operand is a
     /// fatal error.
     /// </summary>
-    internal static ResolveResult ResolveDelegateInvoke(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ResolveDelegateInvoke(ScopeContext scope, ref ExpressionNode expression) {
         if (!CallBinder.EnsureResolved(scope.Host, scope, expression)) {
             return ResolveResult.Failed;
         }
-        TypeRef type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
+        TypeReference type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
         if (type == null) {
             return ResolveResult.NotFound;
         }
         if (!type.IsDelegate) {
-            scope.Host.ReportError(scope.Session, OpCode.EcDelegateTypeExpected, CompilerUtils.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.Session, OpCode.EcDelegateTypeExpected, Helpers.GetDisplayTypeName(type));
             scope.Host.HasFatalError = true;
             return ResolveResult.Failed;
         }
@@ -657,8 +661,8 @@ internal static class ResolutionRules {
 	/// Parses "Type(expr)" after a type reference. An array literal becomes a literal typed to that
 	/// type; any other operand becomes a type cast.
 	/// </summary>
-	internal static ResolveResult ParseArrayCreation(ScopeContext scope, ref ExpressionBase expression) {
-		TypeRef type = ((LocalVariableExpression)expression).Type;
+	internal static ResolveResult ParseArrayCreation(ScopeContext scope, ref ExpressionNode expression) {
+		TypeReference type = ((LocalVariableExpression)expression).Type;
 		if (type == null) {
 			return ResolveResult.NotFound;
 		}
@@ -669,7 +673,7 @@ internal static class ResolutionRules {
 			scope.Host.HasFatalError = true;
 		}
 		scope.Session.Lexer.Next();
-		ExpressionBase operand = ExpressionParser.ParseFullExpression(scope);
+		ExpressionNode operand = ExpressionParser.ParseFullExpression(scope);
 		if (operand == null) {
 			return ResolveResult.Failed;
 		}
@@ -713,7 +717,7 @@ internal static class ResolutionRules {
 	/// Used only in built mode with nothing parsed yet, and only when the token begins a type such
 	/// as "array of" or '^'. Otherwise it returns NotFound.
 	/// </summary>
-	internal static ResolveResult ParseConstructorCall(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ParseConstructorCall(ScopeContext scope, ref ExpressionNode expression) {
 		if (!scope.Session.isBuilt || expression != null
 			|| (scope.Session.Lexer.CurrentKeyword != TokenKind.Array || !scope.Session.Lexer.PeekTokenIn(TokenKind.Of, TokenKind.OpenBracket))
 			&& (scope.Session.Lexer.CurrentKeyword != TokenKind.Packed || scope.Session.Lexer.PeekToken() != TokenKind.Set)
@@ -725,7 +729,7 @@ internal static class ResolutionRules {
 		}
 		SourceRange position = new SourceRange();
 		scope.Session.Lexer.MarkStart(position);
-		TypeRef type = TypeParser.ParseTypeReference(scope, null, "", "");
+		TypeReference type = TypeParser.ParseTypeReference(scope, null, "", "");
 		if (type == null) {
 			return ResolveResult.NotFound;
 		}
@@ -761,7 +765,7 @@ internal static class ResolutionRules {
 	/// receiver in an AssignmentTarget to mark nil-safe access. A bare identifier is accepted only
 	/// when nothing has been parsed yet.
 	/// </summary>
-	internal static ResolveResult ParseQualifiedName(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ParseQualifiedName(ScopeContext scope, ref ExpressionNode expression) {
 		AssignmentTarget target;
 		if (scope.Session.Lexer.Token == TokenKind.Colon) {
 			if (expression == null) {
@@ -816,8 +820,8 @@ internal static class ResolutionRules {
 	/// ParseThisReference. Only NotFound falls through to ResolveMemberReference; a failure is
 	/// returned as is.
 	/// </summary>
-	internal static ResolveResult ResolveInheritedConstructor(ScopeContext scope, ref ExpressionBase expression) {
-		TypeRef type = scope.CurrentMember.DeclaringType;
+	internal static ResolveResult ResolveInheritedConstructor(ScopeContext scope, ref ExpressionNode expression) {
+		TypeReference type = scope.CurrentMember.DeclaringType;
 		string name;
 		string upperName;
 		if (scope.Session.Lexer.Token == TokenKind.Constructor || scope.Session.Lexer.Token == TokenKind.Inherited) {
@@ -828,7 +832,7 @@ internal static class ResolutionRules {
 			upperName = scope.Session.Lexer.UpperText;
 			name = scope.Session.Lexer.Text;
 		}
-		ExpressionBase target = new NullExpression();
+		ExpressionNode target = new NullExpression();
 		scope.Session.Lexer.MarkStart(target.Position);
 		ResolveResult status = MemberResolver2.FindMemberInHierarchy(scope, false, name, upperName, type, ref target);
 		if (status == ResolveResult.Resolved) {
@@ -847,8 +851,8 @@ internal static class ResolutionRules {
     /// Static lookup on the enclosing type. When there is no current member, as in a field
     /// initializer, CurrentType is used.
     /// </summary>
-    internal static ResolveResult ResolveSelfConstructor(ScopeContext scope, ref ExpressionBase expression) {
-        TypeRef type = (scope.CurrentMember == null) ? scope.CurrentType : scope.CurrentMember.DeclaringType;
+    internal static ResolveResult ResolveSelfConstructor(ScopeContext scope, ref ExpressionNode expression) {
+        TypeReference type = (scope.CurrentMember == null) ? scope.CurrentType : scope.CurrentMember.DeclaringType;
         if (!CallBinder.EnsureResolved(scope.Host, scope, expression)) {
             return ResolveResult.Failed;
         }
@@ -862,7 +866,7 @@ internal static class ResolutionRules {
             name = scope.Session.Lexer.Text;
             upperName = scope.Session.Lexer.UpperText;
         }
-        ExpressionBase target = new LocalVariableExpression();
+        ExpressionNode target = new LocalVariableExpression();
         ((LocalVariableExpression)target).Type = type.SelfType;
         scope.Session.Lexer.MarkStart(target.Position);
         ResolveResult status = MemberResolver2.FindMemberInHierarchy(scope, true, name, upperName, type, ref target);
@@ -878,11 +882,11 @@ internal static class ResolutionRules {
     /// "App" gives "App.__Global", and an empty title gives plain "__Global". The first result
     /// other than NotFound wins.
     /// </summary>
-    internal static ResolveResult ResolveGlobalMember(ScopeContext scope, ref ExpressionBase expression) {
-        TypeRef globalType = TypeResolver.GetOrCreateGlobalClass(scope, false);
+    internal static ResolveResult ResolveGlobalMember(ScopeContext scope, ref ExpressionNode expression) {
+        TypeReference globalType = TypeResolver.GetOrCreateGlobalClass(scope, false);
         string name = scope.Session.Lexer.Text;
         string upperName = scope.Session.Lexer.UpperText;
-        ExpressionBase target = new LocalVariableExpression();
+        ExpressionNode target = new LocalVariableExpression();
         scope.Session.Lexer.MarkStart(target.Position);
         if (globalType == null) {
             globalType = ((scope.Session.title.Length == 0) ? TypeResolver.LookupTypeInContext(scope, "__Global", "__GLOBAL", null) : TypeResolver.LookupTypeInContext(scope, scope.Session.title + ".__Global", scope.Session.label + ".__GLOBAL", null));
@@ -921,7 +925,7 @@ internal static class ResolutionRules {
     /// <summary>
     /// The current token is New; the rest is parsed as a new-expression.
     /// </summary>
-    internal static ResolveResult ParseCurrentTypeReference(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ParseCurrentTypeReference(ScopeContext scope, ref ExpressionNode expression) {
         scope.Session.Lexer.Next();
         expression = ExpressionParser.ParseNewExpression(scope);
         if (expression == null) {
@@ -934,7 +938,7 @@ internal static class ResolutionRules {
     /// Matches parameters by their upper-case name, so the first declared parameter with that name
     /// wins. The node keeps the parameter's index.
     /// </summary>
-    internal static ResolveResult ResolveParameter(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ResolveParameter(ScopeContext scope, ref ExpressionNode expression) {
         string upperName = scope.Session.Lexer.UpperText;
         for (int i = 0; i < scope.CurrentMember.Parameters.Count; i++) {
             SymbolDefinition parameter = scope.CurrentMember.Parameters[i];
@@ -958,7 +962,7 @@ internal static class ResolutionRules {
     /// one, otherwise to a NullExpression. In a static member, self becomes a type reference to the
     /// declaring type.
     /// </summary>
-    internal static ResolveResult ParseThisReference(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ParseThisReference(ScopeContext scope, ref ExpressionNode expression) {
         scope.Session.Lexer.Next();
         if (scope.Kind == ContextKind.FieldInitializer || !scope.CurrentMember.IsStatic) {
             if (scope != null && scope.CurrentMember is MethodDefinition && ((MethodDefinition)scope.CurrentMember).Context != null && ((MethodDefinition)scope.CurrentMember).Context.SelfExpression != null) {
@@ -981,7 +985,7 @@ internal static class ResolutionRules {
     /// rather than to one of its parameters, whose indexes start at 0. Otherwise the method is
     /// marked as using its result variable.
     /// </summary>
-    internal static ResolveResult ParseThisCapture(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ParseThisCapture(ScopeContext scope, ref ExpressionNode expression) {
         if (scope.RuleSet != null && scope.RuleSet.ValueKind == ValueKind.Closure) {
             expression = new ConstantNode(scope.RuleSet, -1);
             scope.Session.Lexer.MarkStart(expression.Position);
@@ -1004,7 +1008,7 @@ internal static class ResolutionRules {
     /// Recognizes lambdas "-&gt; body", "x -&gt; body", "() -&gt; body" and "(a, b) -&gt; body".
     /// The lexer state is saved so that any other form is rewound and returns NotFound.
     /// </summary>
-    internal static ResolveResult ParseRecordInitializer(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ParseRecordInitializer(ScopeContext scope, ref ExpressionNode expression) {
         if (scope.Session.Lexer.Token == TokenKind.Arrow) {
             PendingNames.Clear();
         }
@@ -1066,7 +1070,7 @@ internal static class ResolutionRules {
         scope.Session.Lexer.MarkStart(block.Position);
         for (int i = 0; i < PendingNames.Count; i += 2) {
             // Each parameter is added untyped and positional; its type is inferred later.
-            scope.Session.Lexer.MarkStart(block.MemberList.AddParameter(PendingNames[i], PendingNames[i + 1], (TypeRef)null, ParameterMode.Positional));
+            scope.Session.Lexer.MarkStart(block.MemberList.AddParameter(PendingNames[i], PendingNames[i + 1], (TypeReference)null, ParameterMode.Positional));
         }
         if (scope.Session.Lexer.Token == TokenKind.Begin) {
             ScopeContext inner = scope.Derive();
@@ -1079,7 +1083,7 @@ internal static class ResolutionRules {
             block.Position.AssignEnd(block.Origin);
         }
         else {
-            ExpressionBase body = ExpressionParser.ParseFullExpression(scope);
+            ExpressionNode body = ExpressionParser.ParseFullExpression(scope);
             block.Origin = new ReferenceTemp((ElementBase2)null, body);
             block.Origin.Position.Assign(body);
             block.Position.AssignEnd(body);
@@ -1096,9 +1100,9 @@ internal static class ResolutionRules {
     /// Looks up locals of the current method first. Constants are then searched up through every
     /// enclosing method, so a nearer constant hides an outer one.
     /// </summary>
-    internal static ResolveResult ResolveField(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ResolveField(ScopeContext scope, ref ExpressionNode expression) {
         string upperName = scope.Session.Lexer.UpperText;
-        int hash = CompilerUtils.GetStringHash(upperName);
+        int hash = Helpers.GetStringHash(upperName);
         MethodDefinition method = scope.CurrentMember as MethodDefinition;
         if (method == null) {
             return ResolveResult.NotFound;
@@ -1153,9 +1157,9 @@ internal static class ResolutionRules {
     /// access reachable from the nested method. Deeper ancestors are searched recursively, and the
     /// result is expanded again at each level.
     /// </summary>
-    internal static ResolveResult ResolveBaseMember(ScopeContext scope, ref ExpressionBase expression) {
+    internal static ResolveResult ResolveBaseMember(ScopeContext scope, ref ExpressionNode expression) {
         string upperName = scope.Session.Lexer.UpperText;
-        int hash = CompilerUtils.GetStringHash(upperName);
+        int hash = Helpers.GetStringHash(upperName);
         MethodDefinition parent = (scope.CurrentMember as MethodDefinition).ParentMethod;
 
         for (int i = 0; i < parent.LocalVariables.Count; i++) {
@@ -1165,7 +1169,7 @@ internal static class ResolutionRules {
                     scope.Host.CheckFileNameCase(scope.Session, scope.Session.Lexer.Text, local);
                 }
                 local.MarkUsed();
-                ExpressionBase reference = new ConstantHandle();
+                ExpressionNode reference = new ConstantHandle();
                 scope.Session.Lexer.MarkStart(reference.Position);
                 ((ConstantHandle)reference).Index = i;
                 scope.Session.Lexer.Next();
@@ -1183,7 +1187,7 @@ internal static class ResolutionRules {
                 if (scope.Host.ShowWarnings) {
                     scope.Host.CheckFileNameCase(scope.Session, scope.Session.Lexer.Text, parent.Signature[i]);
                 }
-                ExpressionBase argument = new ArgumentLoad();
+                ExpressionNode argument = new ArgumentLoad();
                 scope.Session.Lexer.MarkStart(argument.Position);
                 ((ArgumentLoad)argument).Index = i;
                 scope.Session.Lexer.Next();
@@ -1213,9 +1217,9 @@ internal static class ResolutionRules {
 	/// one of its ancestors qualify, searched from the innermost level outward. It does nothing
 	/// unless the method is nested or has nested methods.
 	/// </summary>
-	internal static ResolveResult ResolveMethodCall(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ResolveMethodCall(ScopeContext scope, ref ExpressionNode expression) {
 		string upperName = scope.Session.Lexer.UpperText;
-		int hash = CompilerUtils.GetStringHash(upperName);
+		int hash = Helpers.GetStringHash(upperName);
 		MethodDefinition method = scope.CurrentMember as MethodDefinition;
 		if (method == null || (method.ParentMethod == null && !method.HasNestedMethods)) {
 			return ResolveResult.NotFound;
@@ -1290,11 +1294,11 @@ internal static class ResolutionRules {
 	/// dimensions are accepted, but more are rejected as soon as one too many is seen. For example,
 	/// a two-dimensional array fails at the third index.
 	/// </summary>
-	internal static ResolveResult ParseArrayIndex(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ParseArrayIndex(ScopeContext scope, ref ExpressionNode expression) {
 		if (!CallBinder.EnsureResolved(scope.Host, scope, expression)) {
 			return ResolveResult.Failed;
 		}
-		TypeRef type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
+		TypeReference type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
 		if (type == null) {
 			return ResolveResult.NotFound;
 		}
@@ -1320,7 +1324,7 @@ internal static class ResolutionRules {
 			return ResolveResult.Failed;
 		}
 		for (int i = 0; i < arguments.Count; i++) {
-			ExpressionBase index = arguments[i].Value;
+			ExpressionNode index = arguments[i].Value;
 			if (!ValueResolver.ResolveValueRef(scope.Host, scope, ref index)) {
 				return ResolveResult.Failed;
 			}
@@ -1337,11 +1341,11 @@ internal static class ResolutionRules {
 	/// Handles "p[i]" on an unmanaged pointer. The element type is the pointer's SubType, and the
 	/// offset is the index multiplied by the value built for that element type.
 	/// </summary>
-	internal static ResolveResult ParsePointerDereference(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ParsePointerDereference(ScopeContext scope, ref ExpressionNode expression) {
 		if (!CallBinder.EnsureResolved(scope.Host, scope, expression)) {
 			return ResolveResult.Failed;
 		}
-		TypeRef type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
+		TypeReference type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
 		if (type == null) {
 			return ResolveResult.NotFound;
 		}
@@ -1373,12 +1377,12 @@ internal static class ResolutionRules {
 		offset.Right = IntrinsicResolver.BuildDefaultValue(scope, type.SubType, scope.Session.Position);
 		type = scope.Host.GetArgumentType(scope.CurrentMember, access.Offset);
 		// The index must have an integer type; the scaled offset is typed as Int32.
-		if (!CompilerUtils.IsIntegerTypeCode(type.TypeCode)) {
+		if (!Helpers.IsIntegerKindCode(type.TypeCode)) {
 			scope.Host.AddDiagnostic(scope.Session, ErrorCode.GenTypeMismatchAssign, scope.Host.GetExpressionTypeName(scope.CurrentMember, access.Offset) + "|Integer");
 			return ResolveResult.Failed;
 		}
 		offset.Type = scope.Host.Int32ValueType;
-		ExpressionBase resolved = offset;
+		ExpressionNode resolved = offset;
 		if (!ValueResolver.ResolveValueRef(scope.Host, scope, ref resolved)) {
 			return ResolveResult.Failed;
 		}
@@ -1390,7 +1394,7 @@ internal static class ResolutionRules {
 	/// Handles a postfix '^' on a pointer. Errors are flagged as fatal but the node is still built
 	/// so that parsing continues.
 	/// </summary>
-	internal static ResolveResult ParseAddressOf(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ParseAddressOf(ScopeContext scope, ref ExpressionNode expression) {
 		if (!scope.CurrentMember.IsUnsafe) {
 			scope.Host.ReportError(scope.Session, OpCode.EcUnsafeCodeNotAllowed, "");
 			scope.Host.HasFatalError = true;
@@ -1398,7 +1402,7 @@ internal static class ResolutionRules {
 		if (!CallBinder.EnsureResolved(scope.Host, scope, expression)) {
 			return ResolveResult.Failed;
 		}
-		TypeRef type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
+		TypeReference type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
 		if (!type.IsUnmanagedPtr) {
 			scope.Host.ReportError(scope.Session, OpCode.EcPointerTypeExpected, "");
 			scope.Host.HasFatalError = true;
@@ -1415,12 +1419,12 @@ internal static class ResolutionRules {
 	/// Handles ".name" and ":name", where a colon means nil-safe access. A type reference selects
 	/// static members, with "constructor" mapped to the creation member.
 	/// </summary>
-	internal static ResolveResult ParseMemberSelection(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ParseMemberSelection(ScopeContext scope, ref ExpressionNode expression) {
 		bool nilSafe = scope.Session.Lexer.Token == TokenKind.Colon;
 		string name;
 		string upperName;
 		if (expression.ValueKind == ValueKind.TypeReference) {
-			TypeRef staticType = ((LocalVariableExpression)expression).Type;
+			TypeReference staticType = ((LocalVariableExpression)expression).Type;
 			scope.Session.Lexer.Next();
 			if (scope.Session.Lexer.Token != TokenKind.Identifier && scope.Session.Lexer.Token != TokenKind.Constructor) {
 				scope.Host.ReportError(scope.Session, OpCode.EcIdentifierExpected, "");
@@ -1437,7 +1441,7 @@ internal static class ResolutionRules {
 			ResolveResult staticStatus = MemberResolver2.FindMemberInHierarchy(scope, true, name, upperName, staticType, ref expression);
 			if (staticStatus == ResolveResult.NotFound) {
 				if (!MemberResolver2.CheckMemberNameConflict(scope, name, upperName, staticType, scope.Session)) {
-					scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, CompilerUtils.GetDisplayTypeName(staticType) + "|" + name + "|" + CompilerUtils.GetDisplayTypeName(staticType) + "." + scope.Session.Lexer.Text);
+					scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, Helpers.GetDisplayTypeName(staticType) + "|" + name + "|" + Helpers.GetDisplayTypeName(staticType) + "." + scope.Session.Lexer.Text);
 				}
 				return ResolveResult.Failed;
 			}
@@ -1447,7 +1451,7 @@ internal static class ResolutionRules {
 			return ResolveResult.Failed;
 		}
 
-		TypeRef type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
+		TypeReference type = scope.Host.GetArgumentType(scope.CurrentMember, expression);
 		// Dynamic receivers are handed to the dynamic binder first, which consumes the dot itself.
 		// Only NotFound lets ordinary member lookup go on.
 		if (type != null && type.IsDynamic) {
@@ -1519,7 +1523,7 @@ internal static class ResolutionRules {
 				}
 				if (status != ResolveResult.Resolved) {
 					if (type != null) {
-						scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, CompilerUtils.GetDisplayTypeName(type) + "|" + name + "|" + ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
+						scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, Helpers.GetDisplayTypeName(type) + "|" + name + "|" + ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
 					}
 					else {
 						scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
@@ -1566,8 +1570,8 @@ internal static class ResolutionRules {
 	/// Parses a type keyword form as a type, or a name as a type or global member. A dotted name is
 	/// split at its last dot. For example, "A.B.Foo" looks up member "Foo" in type "A.B.__GLOBAL".
 	/// </summary>
-	internal static ResolveResult ParseGlobalReference(ScopeContext scope, ref ExpressionBase expression) {
-		TypeRef type;
+	internal static ResolveResult ParseGlobalReference(ScopeContext scope, ref ExpressionNode expression) {
+		TypeReference type;
 		string upperName = "";
 		string name = "";
 		SourceRange position = new SourceRange();
@@ -1587,9 +1591,9 @@ internal static class ResolutionRules {
 			case LookupResult.DottedName:
 				// Names under the system namespace prefix are tried as special functions before
 				// the global lookup.
-				if (upperName.Length > CompilerUtils.PriraraSystemUpper.Length && upperName.Substring(0, CompilerUtils.PriraraSystemUpper.Length) == CompilerUtils.PriraraSystemUpper) {
+				if (upperName.Length > Helpers.PriraraSystemUpper.Length && upperName.Substring(0, Helpers.PriraraSystemUpper.Length) == Helpers.PriraraSystemUpper) {
 					if (scope.Host.ShowWarnings) {
-						scope.Host.CheckFileNameCase(scope.Session, name, CompilerUtils.PriraraSystemNamespace);
+						scope.Host.CheckFileNameCase(scope.Session, name, Helpers.PriraraSystemNamespace);
 					}
 					ResolveResult special = SpecialFunctions.ResolveSpecialCall(scope, ref expression, upperName);
 					if (special != ResolveResult.NotFound) {
@@ -1635,7 +1639,7 @@ internal static class ResolutionRules {
 				break;
 			}
 
-			List<TypeRef> genericArguments = null;
+			List<TypeReference> genericArguments = null;
 			if (scope.Session.Lexer.Token == TokenKind.LessThan) {
 				genericArguments = ParseHelpers.ParseTypeNameList(scope);
 				if (genericArguments == null) {
@@ -1688,13 +1692,13 @@ internal static class ResolutionRules {
 	/// searched for a member of that name on its value, statically when the value is a type. A
 	/// named child matches when its name equals the identifier.
 	/// </summary>
-	internal static ResolveResult ResolveCandidate(ScopeContext scope, ref ExpressionBase expression, NamedValue candidate) {
+	internal static ResolveResult ResolveCandidate(ScopeContext scope, ref ExpressionNode expression, NamedValue candidate) {
 		if (scope.Session.isBuilt || expression != null || scope.Session.Lexer.Token != TokenKind.Identifier) {
 			return ResolveResult.NotFound;
 		}
 		if (candidate.Name == null) {
-			TypeRef type;
-			ExpressionBase target;
+			TypeReference type;
+			ExpressionNode target;
 			// An indirect inner value, or a type reference, is unwrapped so that the lookup runs
 			// on the inner value.
 			if (candidate.Value != null && candidate.Value.ValueKind == ValueKind.Wrapped && ((ExpressionWrapper)candidate.Value).Inner.IsIndirect) {
@@ -1733,10 +1737,10 @@ internal static class ResolutionRules {
 	/// Looks the identifier up as a member of the enclosing context's self. The lookup is static
 	/// when that self is a type reference.
 	/// </summary>
-	internal static ResolveResult ResolveIndirectMember(ScopeContext scope, ref ExpressionBase expression, object state) {
+	internal static ResolveResult ResolveIndirectMember(ScopeContext scope, ref ExpressionNode expression, object state) {
 		ContextInfo context = ((MethodDefinition)scope.CurrentMember).Context;
-		TypeRef type;
-		ExpressionBase target;
+		TypeReference type;
+		ExpressionNode target;
 		if (context.SelfExpression.ValueKind == ValueKind.TypeReference) {
 			target = context.SelfExpression;
 			type = ((LocalVariableExpression)target).Type;
@@ -1758,7 +1762,7 @@ internal static class ResolutionRules {
 	/// Recognizes "A.B.Name&lt;...&gt;". The lexer is rewound with NotFound unless the dotted name
 	/// is followed by '&lt;'.
 	/// </summary>
-	internal static ResolveResult ParseGenericTypeName(ScopeContext scope, ref ExpressionBase expression) {
+	internal static ResolveResult ParseGenericTypeName(ScopeContext scope, ref ExpressionNode expression) {
 		SourceRange position = new SourceRange();
 		scope.Session.Lexer.MarkStart(position);
 		scope.Session.Lexer.SaveState();
@@ -1779,7 +1783,7 @@ internal static class ResolutionRules {
 			scope.Session.Lexer.RestoreState();
 			return ResolveResult.NotFound;
 		}
-		List<TypeRef> genericArguments = ParseHelpers.ParseTypeNameList(scope);
+		List<TypeReference> genericArguments = ParseHelpers.ParseTypeNameList(scope);
 		// Once type arguments have been read, a statement context is treated as an expression
 		// context.
 		if (scope.Kind == ContextKind.Statement) {
@@ -1788,7 +1792,7 @@ internal static class ResolutionRules {
 		if (genericArguments == null) {
 			return ResolveResult.Failed;
 		}
-		TypeRef genericType;
+		TypeReference genericType;
 		if (genericArguments.Count == 1 && genericArguments[0] is GenericArity) {
 			// A single GenericArity argument names the open type. For example, "Dict<,>" with
 			// arity 2 looks up "Dict`2".
@@ -1826,7 +1830,7 @@ internal static class ResolutionRules {
 	/// Wraps a statement body in its own block scope and turns it into a call typed with
 	/// ExtensionAttributeType, so that it has no result value.
 	/// </summary>
-	internal static ExpressionBase ParseBlockBody(ScopeContext scope) {
+	internal static ExpressionNode ParseBlockBody(ScopeContext scope) {
 		TypeSymbol block = new TypeSymbol(false, false, false);
 		ScopeContext inner = scope.Derive();
 		inner.Kind = ContextKind.Expression;
@@ -1843,7 +1847,7 @@ internal static class ResolutionRules {
 	/// "(args)", ".name&lt;T&gt;(args)", "[args]", ".name" and ".name := value". It starts either
 	/// at the dot or at the token after the receiver.
 	/// </summary>
-	internal static ResolveResult ResolveDynamicMember(ScopeContext scope, TypeRef type, ref ExpressionBase expression) {
+	internal static ResolveResult ResolveDynamicMember(ScopeContext scope, TypeReference type, ref ExpressionNode expression) {
 		if (type == null || !type.IsDynamic) {
 			return ResolveResult.NotFound;
 		}
@@ -1902,7 +1906,7 @@ internal static class ResolutionRules {
 			if (!ExpressionParser.ParseDelimitedExpressionList(scope, true, arguments)) {
 				return ResolveResult.Failed;
 			}
-			ExpressionBase assignedValue;
+			ExpressionNode assignedValue;
 			if (scope.Session.Lexer.Token == TokenKind.Assign) {
 				scope.Session.Lexer.Next();
 				assignedValue = ExpressionParser.ParseFullExpression(scope);
@@ -1928,7 +1932,7 @@ internal static class ResolutionRules {
 				call.Kind = CallKind.GetProperty;
 			}
 			else {
-				arguments.Add(assignedValue, (TypeRef)null, ParameterMode.Positional);
+				arguments.Add(assignedValue, (TypeReference)null, ParameterMode.Positional);
 				call.Kind = CallKind.SetProperty;
 			}
 			scope.Session.Lexer.MarkEnd(call.Position);

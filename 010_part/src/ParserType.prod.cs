@@ -2,6 +2,11 @@
 
 using System;
 using System.Collections.Generic;
+using TokenKind = Tokens.TokenKind;
+using Core;
+using Prirara.Compiler;
+using ڄ;
+using ᅂ;
 
 internal static class TypeParser
 {
@@ -130,7 +135,7 @@ internal static class TypeParser
             {
                 return false;
             }
-            TypeNode declared;
+            TypeReference declared;
             AttributeList attributes;
             // The form "Name nested in Outer = ..." declares a type inside another one. The outer
             // name may have several segments, and its position is saved before parsing so that
@@ -248,11 +253,11 @@ internal static class TypeParser
         } while (context.Unit.Tokenizer.Token == TokenKind.Identifier);
         return true;
     }
-    internal static TypeNode ParseTypeReference(ScopeContext context, TypeNode existingType, string name, string upperName)
+    internal static TypeReference ParseTypeReference(ScopeContext context, TypeReference existingType, string name, string upperName)
     {
-        TypeNode result = null;
-        TypeNode temp;
-        TypeNode wrapper;
+        TypeReference result = null;
+        TypeReference temp;
+        TypeReference wrapper;
         bool isPublic = false;
         bool isPartial = false;
         bool isSealed = false;
@@ -1057,7 +1062,7 @@ internal static class TypeParser
                         // previous result becomes the outer type of the next segment.
                         if (context.Unit.Tokenizer.Token == TokenKind.Less)
                         {
-                            List<TypeNode> typeArguments;
+                            List<TypeReference> typeArguments;
                             bool finished = false;
                             do
                             {
@@ -1179,7 +1184,7 @@ internal static class TypeParser
                                             ProjectedType projected = new ProjectedType(context.Unit, context.Host);
                                             projected.Container = context;
                                             context.Unit.Tokenizer.FillStartPosition(projected.Position);
-                                            List<TypeNode> nestedArguments = ParseHelpers.ParseTypeNameList(context);
+                                            List<TypeReference> nestedArguments = ParseHelpers.ParseTypeNameList(context);
                                             if (nestedArguments == null)
                                             {
                                                 return null;
@@ -1215,7 +1220,7 @@ internal static class TypeParser
                                 if (result != null && !context.Unit.IsInterfaceSection)
                                 {
                                     existingType = result;
-                                    typeArguments = new List<TypeNode>();
+                                    typeArguments = new List<TypeReference>();
                                     int dotIndex = nameParts[0].IndexOf('.');
                                     while (dotIndex != -1)
                                     {
@@ -1380,7 +1385,7 @@ internal static class TypeParser
         }
         return result;
     }
-    internal static TypeNode ParseSubrangeType(ScopeContext context)
+    internal static TypeReference ParseSubrangeType(ScopeContext context)
     {
         // The subrange bounds are kept as expressions. They are evaluated by BindSubrange only in
         // the implementation section, because in the interface section constants may still be
@@ -1520,10 +1525,10 @@ internal static class TypeParser
         }
         return setType;
     }
-    internal static TypeNode ParseArrayType(ScopeContext context, string name, string upperName, bool inline)
+    internal static TypeReference ParseArrayType(ScopeContext context, string name, string upperName, bool inline)
     {
         context.Unit.Tokenizer.Next();
-        TypeNode elementType;
+        TypeReference elementType;
         // "array [] of T" has no bounds, and each extra "[]" adds a dimension. For "array [][] of
         // Integer" the result is Integer[][], a jagged array built one simple-array level at a
         // time.
@@ -1648,10 +1653,10 @@ internal static class TypeParser
         context.Host.RegisterType(arrayType);
         return arrayType;
     }
-    internal static TypeNode ParseRoutineDeclaration(ScopeContext context, TypeNode existingType, string name, string upperName, RoutineKind kind, bool isStatic, bool isExtension)
+    internal static TypeReference ParseRoutineDeclaration(ScopeContext context, TypeReference existingType, string name, string upperName, RoutineKind kind, bool isStatic, bool isExtension)
     {
         context.Unit.Tokenizer.Next();
-        TypeNode targetType, link;
+        TypeReference targetType, link;
         // "class of T" declares a metaclass. Static and extension classes cannot take this form.
         if (context.Unit.Tokenizer.Token == TokenKind.Of && isStatic == false && isExtension == false)
         {
@@ -2245,7 +2250,7 @@ internal static class TypeParser
         if (context.Unit.Tokenizer.Token == TokenKind.Of)
         {
             context.Unit.Tokenizer.Next();
-            TypeNode baseType = ParseTypeReference(enumContext, null, "", "");
+            TypeReference baseType = ParseTypeReference(enumContext, null, "", "");
             if (baseType == null)
             {
                 return null;

@@ -19,6 +19,11 @@ namespace Build {
   using App.Codegen;
   using Project.References;
   using CompilerStrings = BranoMex.Prirara.Compiler.Properties.Resources;
+  using Compilation;
+  using Compiler;
+  using ڄ;
+  using ᅂ;
+  using AbstractOutput = BranoMex.Prirara.Output.AbstractOutput;
 
   public class ProjectCompiler : IReferenceFinder
   {
@@ -32,7 +37,7 @@ namespace Build {
     private string fOutputPath;
     private string fAssemblyVersion;
     private bool fHasTranslations;
-    private IStatusView StatusView;
+    private IVisitable StatusView;
     private IPriraraProject fProject;
 
     private Hashtable fXmlCache = new Hashtable();
@@ -750,6 +755,12 @@ namespace Build {
       }
     }
 
+    // A doc comment's include (CompilerProject.Options) is the nodes its path selects in its file.
+    string IReferenceFinder.ResolveInclude(string fileName, string path)
+    {
+      return SelectXmlNodes(fileName, path);
+    }
+
     /// <summary>
     /// The output counts as built only when it exists and is strictly newer than all of these: the
     /// project file, every reference, the icon, every included project file and this compiler's
@@ -894,7 +905,7 @@ namespace Build {
     /// <summary>
     /// StatusView is only set for this call and cleared afterwards, even when the build throws.
     /// </summary>
-    public bool BuildProjectWithLogger(IPriraraProject project, IStatusView view, Boolean stopOnFirstError)
+    public bool BuildProjectWithLogger(IPriraraProject project, IVisitable view, Boolean stopOnFirstError)
     {
       StatusView = view;
       try

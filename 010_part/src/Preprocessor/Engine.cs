@@ -10,7 +10,7 @@ namespace ڄ
     /// {$ENDIF}, {$DEFINE}, {$UNDEF}) itself and reports what goes wrong as EngineEventKind events.
     /// Other directives (compiler switches) are passed over.
     /// </summary>
-    public class Engine
+    public partial class Engine
     {
         public delegate bool OpenHandler(object sender, string name, ref string fileName, ref string typeName);
         public delegate string BindHandler(object sender, string key);
@@ -61,13 +61,14 @@ namespace ڄ
 
         public void Next()
         {
+            previousEnd = new int[] { scanner.EndLine, scanner.EndColumn, scanner.EndOffset };
             scanner.Next();
             Skip();
         }
 
         public void SavePosition()
         {
-            saved = new object[] { scanner.SaveState(), conditions.ToArray() };
+            saved = new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd };
         }
 
         public void RestorePosition()
@@ -78,6 +79,7 @@ namespace ڄ
             bool[][] open = (bool[][])state[1];
             for (int i = open.Length - 1; i >= 0; i--)
                 conditions.Push(open[i]);
+            previousEnd = (int[])state[2];
         }
 
         /// <summary>Fills the line map with the current token's place (its end when end is set).</summary>
@@ -163,7 +165,7 @@ namespace ڄ
 
         private void Raise(EngineEventKind kind, string text)
         {
-            if (EventRaised != null)
+            if (EventRaised != null && !peeking)
                 EventRaised(this, kind, text);
         }
     }

@@ -202,6 +202,7 @@ namespace Scanning
     private TokenKind specialToken;
     private string tokenText = "";
     private int startLine, startColumn, endLine, endColumn;
+    private int startOffset, endOffset;
 
     private bool raiseErrors = true;
     private bool returnWhitespace;
@@ -254,6 +255,9 @@ namespace Scanning
     public int StartColumn { get { return startColumn; } }
     public int EndLine { get { return endLine; } }
     public int EndColumn { get { return endColumn; } }
+    /// <summary>The offsets in Source of the token's first character and of the one just after it.</summary>
+    public int StartOffset { get { return startOffset; } }
+    public int EndOffset { get { return endOffset; } }
 
     /// <summary>
     /// The reading state (place and current token), for a caller that reads ahead and goes back
@@ -261,7 +265,7 @@ namespace Scanning
     /// </summary>
     public object SaveState()
     {
-      return new object[] { position, line, column, token, specialToken, tokenText, startLine, startColumn, endLine, endColumn };
+      return new object[] { position, line, column, token, specialToken, tokenText, startLine, startColumn, endLine, endColumn, startOffset, endOffset };
     }
 
     public void RestoreState(object state)
@@ -270,6 +274,7 @@ namespace Scanning
       position = (int)s[0]; line = (int)s[1]; column = (int)s[2];
       token = (TokenKind)s[3]; specialToken = (TokenKind)s[4]; tokenText = (string)s[5];
       startLine = (int)s[6]; startColumn = (int)s[7]; endLine = (int)s[8]; endColumn = (int)s[9];
+      startOffset = (int)s[10]; endOffset = (int)s[11];
     }
 
     /// <summary>
@@ -356,6 +361,8 @@ namespace Scanning
       int start = position;
       token = Scan();
       tokenText = source.Substring(start, position - start);
+      startOffset = start;
+      endOffset = position;
       endLine = line;
       endColumn = column;
       if (token == TokenKind.Identifier)

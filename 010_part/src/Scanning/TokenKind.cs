@@ -264,7 +264,12 @@ namespace Tokens
     KeywordTrue = True,
     KeywordFalse = False,
     TypeOf = Typeof,
-    Equals = EqualsKeyword
+    Equals = EqualsKeyword,
+    // the compiler's parsers' names (DeclarationParser, ParseHelpers, ExpressionParser2)
+    EOF = EndOfFile,
+    Period = Dot,
+    // CastParser: a word the scanner reads as an identifier, whose keyword kind is the engine's KeywordToken
+    SoftKeyword = Identifier
   }
 
   /// <summary>

@@ -6,7 +6,7 @@ namespace ᅂ
 
   internal static class ExpressionParser
   {
-    internal static ᄿ ParseFullExpression(ScopeContext scope)
+    internal static ExpressionNode ParseFullExpression(ScopeContext scope)
     {
       var Result = ParseBinaryExpression(scope);
       if (!scope.ݩ.edd)
@@ -24,7 +24,7 @@ namespace ᅂ
       return Result;
     }
 
-    internal static ᄿ ParseBinaryExpression(ScopeContext scope)
+    internal static ExpressionNode ParseBinaryExpression(ScopeContext scope)
     {
       var Result = ParseAdditiveExpression(scope);
       if (Result == null)
@@ -72,7 +72,7 @@ namespace ᅂ
           scope.ݩ.ӱ.ڍ();
         }
 
-        ᄿ on2;
+        ExpressionNode on2;
 
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
@@ -197,7 +197,7 @@ namespace ᅂ
             }
           }
 
-          on2 = new ڄ.ConditionalExpression(Result, new ڄ.ᅀ(scope.Host.CharType, true), on2, null);
+          on2 = new ڄ.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.CharType, true), on2, null);
           on2.ด.ጷ(Result.ด);
           if (!scope.ݩ.edd)
           {
@@ -216,50 +216,50 @@ namespace ᅂ
         }
         else
         {
-          ڄ.ڃ connectType;
+          ڄ.OperatorKind connectType;
           switch (opType)
           {
             case (ځ.ڂ)22:
-              connectType = (ڄ.ڃ)11;
+              connectType = (ڄ.OperatorKind)11;
               break;
             case (ځ.ڂ)24:
-              connectType = (ڄ.ڃ)12;
+              connectType = (ڄ.OperatorKind)12;
               break;
             case (ځ.ڂ)21:
-              connectType = (ڄ.ڃ)13;
+              connectType = (ڄ.OperatorKind)13;
               break;
             case (ځ.ڂ)23:
-              connectType = (ڄ.ڃ)14;
+              connectType = (ڄ.OperatorKind)14;
               break;
             case (ځ.ڂ)19:
-              connectType = (ڄ.ڃ)15;
+              connectType = (ڄ.OperatorKind)15;
               break;
             case (ځ.ڂ)20:
-              connectType = (ڄ.ڃ)16;
+              connectType = (ڄ.OperatorKind)16;
               break;
             case (ځ.ڂ)53:
-              connectType = (ڄ.ڃ)19;
+              connectType = (ڄ.OperatorKind)19;
               break;
             case (ځ.ڂ)83:
               if (optionalOpType)
               {
-                connectType = (ڄ.ڃ)20;
+                connectType = (ڄ.OperatorKind)20;
               }
               else
               {
-                connectType = (ڄ.ڃ)17;
+                connectType = (ڄ.OperatorKind)17;
               }
 
               break;
             default:
-              connectType = (ڄ.ڃ)0;
+              connectType = (ڄ.OperatorKind)0;
               break;
           }
 
           // A comparison chained after another comparison, such as a < b < c, is first offered to
           // BuildRangeExpression with the earlier operands; a null result falls back to an
           // ordinary nested binary node.
-          if ((connectType >= (ڄ.ڃ)11) && (connectType <= (ڄ.ڃ)14) && (Result is ڄ.BinaryNode) && ((ڄ.BinaryNode)Result).jje >= (ڄ.ڃ)11 && ((ڄ.BinaryNode)Result).jje <= (ڄ.ڃ)14)
+          if ((connectType >= (ڄ.OperatorKind)11) && (connectType <= (ڄ.OperatorKind)14) && (Result is ڄ.BinaryNode) && ((ڄ.BinaryNode)Result).jje >= (ڄ.OperatorKind)11 && ((ڄ.BinaryNode)Result).jje <= (ڄ.OperatorKind)14)
           {
             var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((ڄ.BinaryNode)Result).jjf, ((ڄ.BinaryNode)Result).jjg, on2, ((ڄ.BinaryNode)Result).jje, connectType, scope.ݩ);
             if (grouped != null)
@@ -279,7 +279,7 @@ namespace ᅂ
 
           // For the negated form of operator 53 the new binary node is wrapped in a negation unary
           // node.
-          if (connectType == (ڄ.ڃ)19)
+          if (connectType == (ڄ.OperatorKind)19)
           {
             if (optionalOpType)
             {
@@ -296,7 +296,7 @@ namespace ᅂ
       return Result;
     }
 
-    internal static ᄿ ParseAdditiveExpression(ScopeContext scope)
+    internal static ExpressionNode ParseAdditiveExpression(ScopeContext scope)
     {
       var Result = ParseMultiplicativeExpression(scope);
       if (Result == null)
@@ -320,25 +320,25 @@ namespace ᅂ
           return null;
         }
 
-        ڄ.ڃ connectType;
+        ڄ.OperatorKind connectType;
         string msg;
         ڄ.BinaryNode newOp;
         switch (opType)
         {
           case (ځ.ڂ)25:
-            connectType = (ڄ.ڃ)0;
+            connectType = (ڄ.OperatorKind)0;
             break;
           case (ځ.ڂ)26:
-            connectType = (ڄ.ڃ)1;
+            connectType = (ڄ.OperatorKind)1;
             break;
           case (ځ.ڂ)57:
-            connectType = (ڄ.ڃ)9;
+            connectType = (ڄ.OperatorKind)9;
             break;
           case (ځ.ڂ)72:
-            connectType = (ڄ.ڃ)10;
+            connectType = (ڄ.OperatorKind)10;
             break;
           default:
-            connectType = (ڄ.ڃ)0;
+            connectType = (ڄ.OperatorKind)0;
             break;
         }
 
@@ -346,19 +346,19 @@ namespace ᅂ
         // constants, the right text is joined onto the left constant and no node is built. For
         // example, a constant "ab" followed by a constant "c" becomes one constant "abc". A left
         // character constant is retyped to the common type so that it can hold the joined text.
-        if ((connectType == (ڄ.ڃ)0) && (Result.ValueKind == ڄ.ValueKind.ඨ) && (on.ValueKind == ڄ.ValueKind.ඨ))
+        if ((connectType == (ڄ.OperatorKind)0) && (Result.ValueKind == ڄ.ValueKind.ඨ) && (on.ValueKind == ڄ.ValueKind.ඨ))
         {
-          if (((ڄ.ᅀ)Result).Value.ڎ == 13 || ((ڄ.ᅀ)Result).Value.ڎ == 2)
+          if (((CodeModel.ConstantInitializer)Result).Value.ڎ == 13 || ((CodeModel.ConstantInitializer)Result).Value.ڎ == 2)
           {
-            if (((ڄ.ᅀ)on).Value.ڎ == 13 || ((ڄ.ᅀ)on).Value.ڎ == 2)
+            if (((CodeModel.ConstantInitializer)on).Value.ڎ == 13 || ((CodeModel.ConstantInitializer)on).Value.ڎ == 2)
             {
-              msg = ((ڄ.ᅀ)Result).Value.ژ + ((ڄ.ᅀ)on).Value.ژ;
-              if (((ڄ.ᅀ)Result).Value.ڎ != 13)
+              msg = ((CodeModel.ConstantInitializer)Result).Value.ژ + ((CodeModel.ConstantInitializer)on).Value.ژ;
+              if (((CodeModel.ConstantInitializer)Result).Value.ڎ != 13)
               {
-                ((ڄ.ᅀ)Result).Value.ԛ = scope.Host.CommonNumericType;
+                ((CodeModel.ConstantInitializer)Result).Value.ԛ = scope.Host.CommonNumericType;
               }
 
-              ((ڄ.ᅀ)Result).Value.ژ = msg;
+              ((CodeModel.ConstantInitializer)Result).Value.ژ = msg;
               continue;
             }
           }
@@ -376,7 +376,7 @@ namespace ᅂ
       return Result;
     }
 
-    internal static ᄿ ParseMultiplicativeExpression(ScopeContext scope)
+    internal static ExpressionNode ParseMultiplicativeExpression(ScopeContext scope)
     {
       var Result = ParseUnaryExpression(scope);
       if (Result == null)
@@ -393,7 +393,7 @@ namespace ᅂ
 
         var opType = scope.ݩ.ӱ.ڌ;
         scope.ݩ.ӱ.ڍ();
-        ᄿ on;
+        ExpressionNode on;
         // The right side of operator 82 is a type reference, not a value.
         if (opType == (ځ.ڂ)82)
         {
@@ -409,35 +409,35 @@ namespace ᅂ
           return null;
         }
 
-        ڄ.ڃ connectType;
+        ڄ.OperatorKind connectType;
         switch (opType)
         {
           case (ځ.ڂ)27:
-            connectType = (ڄ.ڃ)4;
+            connectType = (ڄ.OperatorKind)4;
             break;
           case (ځ.ڂ)28:
-            connectType = (ڄ.ڃ)2;
+            connectType = (ڄ.OperatorKind)2;
             break;
           case (ځ.ڂ)41:
-            connectType = (ڄ.ڃ)8;
+            connectType = (ڄ.OperatorKind)8;
             break;
           case (ځ.ڂ)45:
-            connectType = (ڄ.ڃ)3;
+            connectType = (ڄ.OperatorKind)3;
             break;
           case (ځ.ڂ)54:
-            connectType = (ڄ.ڃ)5;
+            connectType = (ڄ.OperatorKind)5;
             break;
           case (ځ.ڂ)62:
-            connectType = (ڄ.ڃ)6;
+            connectType = (ڄ.OperatorKind)6;
             break;
           case (ځ.ڂ)63:
-            connectType = (ڄ.ڃ)7;
+            connectType = (ڄ.OperatorKind)7;
             break;
           case (ځ.ڂ)82:
-            connectType = (ڄ.ڃ)18;
+            connectType = (ڄ.OperatorKind)18;
             break;
           default:
-            connectType = (ڄ.ڃ)0;
+            connectType = (ڄ.OperatorKind)0;
             break;
         }
 
@@ -453,7 +453,7 @@ namespace ᅂ
       return Result;
     }
 
-    internal static ᄿ ParseUnaryExpression(ScopeContext scope)
+    internal static ExpressionNode ParseUnaryExpression(ScopeContext scope)
     {
       // Context 14 lasts only while the expression begins with an identifier; any other first
       // token switches the context to 3 before parsing goes on.
@@ -464,7 +464,7 @@ namespace ᅂ
           scope.ᓞ = (ڄ.ContextKind)3;
         }
       }
-      ᄿ Result;
+      ExpressionNode Result;
       ڄ.UnaryNode newOp;
       switch (scope.ݩ.ӱ.ڌ)
       {
@@ -612,22 +612,22 @@ namespace ᅂ
             break;
         case (ځ.ڂ)31:
         case (ځ.ڂ)32:
-            Result = new ڄ.ᅀ();
+            Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((ڄ.ᅀ)Result).Value = ParseStringLiteral(scope);
+            ((CodeModel.ConstantInitializer)Result).Value = ParseStringLiteral(scope);
             break;
         case (ځ.ڂ)29:
         case (ځ.ڂ)33:
         case (ځ.ڂ)38:
-            Result = new ڄ.ᅀ();
+            Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((ڄ.ᅀ)Result).Value = ParseIntegerLiteral(scope, scope.ݩ.ӱ.ڞ);
+            ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.ݩ.ӱ.ڞ);
             scope.ݩ.ӱ.ڍ();
             break;
         case (ځ.ڂ)30:
-            Result = new ڄ.ᅀ();
+            Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((ڄ.ᅀ)Result).Value = ParseDoubleLiteral(scope, scope.ݩ.ӱ.ڞ);
+            ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.ݩ.ӱ.ڞ);
             scope.ݩ.ӱ.ڍ();
             break;
         case (ځ.ڂ)97:
@@ -641,17 +641,17 @@ namespace ᅂ
             break;
         case (ځ.ڂ)95:
             scope.ݩ.ӱ.ڍ();
-            Result = new ڄ.ᅀ();
+            Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((ڄ.ᅀ)Result).Value = new ڄ.چ(scope.Host.CharType);
-            ((ڄ.ᅀ)Result).Value.ڏ = true;
+            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.چ(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
             break;
         case (ځ.ڂ)96:
             scope.ݩ.ӱ.ڍ();
-            Result = new ڄ.ᅀ();
+            Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((ڄ.ᅀ)Result).Value = new ڄ.چ(scope.Host.CharType);
-            ((ڄ.ᅀ)Result).Value.ڏ = false;
+            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.چ(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
             break;
         default:
             if (((scope.ݩ.ӱ.jnt == (ځ.ڂ)171) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)56)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)174) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)171)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)177) && scope.ݩ.ӱ.ehx((ځ.ڂ)171, (ځ.ڂ)56)) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)35) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)176) && scope.ݩ.ӱ.ehx((ځ.ڂ)56, (ځ.ڂ)16)))
@@ -695,7 +695,7 @@ namespace ᅂ
       return Result;
     }
 
-    internal static ᄿ ResolveConstantEntry(ScopeContext scope,ᄿ value)
+    internal static ExpressionNode ResolveConstantEntry(ScopeContext scope,ExpressionNode value)
     {
       if (value == null)
       {
@@ -728,7 +728,7 @@ namespace ᅂ
         for (i = 0; i < ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj.Count; i++)
         {
           var cached = ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj[i];
-          if (ڄ.ᄿ.ᗶ(cached.jtm, value))
+          if (ڄ.ExpressionNode.ᗶ(cached.jtm, value))
           {
             return cached.ᜥ;
           }
@@ -743,7 +743,7 @@ namespace ᅂ
       // Slots of that kind get paired lowercase and uppercase "old_" names taken from the value.
       if (entry.ᜥ.ValueKind == ڄ.ValueKind.ᘄ)
       {
-        ((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)entry.ᜥ).jhw].gcc("old_"+nameAlt, "OLD_"+ڄ.ڇ.ToUpperSimple(nameAlt));
+        ((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)entry.ᜥ).jhw].gcc("old_"+nameAlt, "OLD_"+ڄ.Helpers.ToUpperSimple(nameAlt));
       }
 
       entry.ᜥ.ด.ጷ(scope.ᒆ.ด);
@@ -752,7 +752,7 @@ namespace ᅂ
       return entry.ᜥ;
     }
 
-    internal static ᄿ ParseNewExpression(ScopeContext scope)
+    internal static ExpressionNode ParseNewExpression(ScopeContext scope)
     {
       ڄ.ThisReference Result;
       // In this mode the construct becomes a this-reference followed by the rest of the
@@ -787,7 +787,7 @@ namespace ᅂ
         return null;
       }
 
-      ᄿ target;
+      ExpressionNode target;
       if (scope.ᒆ.ላ)
       {
         target = new ڄ.LocalVariableExpression();
@@ -903,7 +903,7 @@ namespace ᅂ
             quoted = true;
           }
 
-          part = ڄ.ڇ.ڟ(part);
+          part = ڄ.Helpers.ڟ(part);
           if (part == null)
           {
             scope.Host.HasFatalError = true;
@@ -923,7 +923,7 @@ namespace ᅂ
           lastWasString = false;
           try
           {
-            text = text + ڄ.ڇ.ڠ(scope.ݩ.ӱ.ڞ);
+            text = text + ڄ.Helpers.ڠ(scope.ݩ.ӱ.ڞ);
           }
           catch
           {
@@ -955,7 +955,7 @@ namespace ᅂ
     internal static ڄ.چ ParseIntegerLiteral(ScopeContext scope,string text)
     {
       bool isUnsigned;
-      var value = ڄ.ڇ.ڢ(text, out isUnsigned);
+      var value = ڄ.Helpers.ڢ(text, out isUnsigned);
       ڄ.چ Result;
       // The narrowest type is chosen: signed 32-bit, then unsigned 32-bit, then unsigned 64-bit
       // for an unsigned value stored as negative, otherwise signed 64-bit. For example, 3000000000
@@ -990,7 +990,7 @@ namespace ᅂ
       return Result;
     }
 
-    internal static bool ParseArgumentList(ScopeContext scope,ref ᄿ result)
+    internal static bool ParseArgumentList(ScopeContext scope,ref ExpressionNode result)
     {
       scope.ݩ.ӱ.ڍ();
       result = new ڄ.ArrayExpression();
@@ -1050,9 +1050,9 @@ namespace ᅂ
       return Result;
     }
 
-    internal static ᄿ ParsePostfixOperators(ScopeContext scope,ᄿ head)
+    internal static ExpressionNode ParsePostfixOperators(ScopeContext scope,ExpressionNode head)
     {
-      ᄿ Result = head;
+      ExpressionNode Result = head;
       // Postfix loop: a member-access token is taken only while flag bit 1 of the modifier flags
       // is clear, so callers that clear that bit keep trailing tokens for postfix parsing, and a
       // type-argument token is taken only when a type-argument list can be skipped from here.
@@ -1196,7 +1196,7 @@ namespace ᅂ
       return head;
     }
 
-    internal static ᄿ ParseObjectInitializer(ScopeContext scope,bool isAsync)
+    internal static ExpressionNode ParseObjectInitializer(ScopeContext scope,bool isAsync)
     {
       if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)14)
       {
@@ -1282,9 +1282,9 @@ namespace ᅂ
       return TypeSynthesizer.CreateAnonymousType(scope, site, scope.ݩ.ด);
     }
 
-    internal static ᄿ ParseTypeReferenceOrDelegate(ScopeContext scope)
+    internal static ExpressionNode ParseTypeReferenceOrDelegate(ScopeContext scope)
     {
-      ڄ.ڎ type;
+      ڄ.TypeReference type;
       // These keywords start an anonymous object initializer, but only inside a method; outside
       // one they fall through to type parsing.
       if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)75) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)60))
@@ -1401,13 +1401,13 @@ namespace ᅂ
           names[0] = scope.ݩ.ӱ.ڞ;
           names[1] = scope.ݩ.ӱ.ڡ;
 
-          if ((type.GetNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]) == null))
+          if ((type.GetNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]) == null))
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)175,ڄ.ڇ.GetDisplayTypeName(type)+"."+names[1]);
+            scope.Host.ReportError(scope.ݩ,(OpCode)175,ڄ.Helpers.GetDisplayTypeName(type)+"."+names[1]);
             return null;
           }
           scope.ݩ.ӱ.ڍ();
-          List<ڄ.ڎ> nestedArgs = null;
+          List<ڄ.TypeReference> nestedArgs = null;
           if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23)
           {
             nestedArgs = ParseHelpers.ParseTypeNameList(scope);
@@ -1430,12 +1430,12 @@ namespace ᅂ
             {
               for (var i = 0; i < type.ᆸ; i++)
               {
-                nestedArgs.Insert(i,(ڄ.ڎ)type.ᆹ(i));
+                nestedArgs.Insert(i,(ڄ.TypeReference)type.ᆹ(i));
               }
             }
 
-            var candidates = type.GetGenericNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]);
-            ڄ.ڎ nested = null;
+            var candidates = type.GetGenericNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]);
+            ڄ.TypeReference nested = null;
             if (candidates != null)
             {
               for (var j = candidates.Length - 1; j >= 0; j--)
@@ -1469,7 +1469,7 @@ namespace ᅂ
           }
           else
           {
-            var nestedType = type.GetNestedClass(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,false),names[0]);
+            var nestedType = type.GetNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]);
             if (nestedType == null)
             {
               scope.Host.ReportError(scope.ݩ,OpCode.ᤌ,"");
@@ -1477,12 +1477,12 @@ namespace ᅂ
             }
             // A non-generic nested type inside a generic or instantiated outer type is closed over
             // the outer type's arguments.
-            if ((type.ᆸ != 0) || (type.Kind == ڄ.ᄙ.ᓷ))
+            if ((type.ᆸ != 0) || (type.Kind == ڄ.TypeKind.ᓷ))
             {
-              ڄ.ڎ[] outerArgs;
-              if (type.Kind == ڄ.ᄙ.ᓷ)
+              ڄ.TypeReference[] outerArgs;
+              if (type.Kind == ڄ.TypeKind.ᓷ)
               {
-                outerArgs = new ڄ.ڎ[type.GenInstParamCount];
+                outerArgs = new ڄ.TypeReference[type.GenInstParamCount];
                 for (var k = 0; k < outerArgs.Length; k++)
                 {
                   outerArgs[k] = type.GetGenInstParam(k);
@@ -1490,7 +1490,7 @@ namespace ᅂ
               }
               else
               {
-                outerArgs = new ڄ.ڎ[type.ᆸ];
+                outerArgs = new ڄ.TypeReference[type.ᆸ];
                 for (var k = 0; k < outerArgs.Length; k++)
                 {
                   outerArgs[k] = type.ᆹ(k);
@@ -1541,7 +1541,7 @@ namespace ᅂ
         // The delegate target is parsed in a special context depending on the method flag, and the
         // previous context is restored before any failure returns.
         scope.ᓞ = (ڄ.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
-        ᄿ target;
+        ExpressionNode target;
         if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)112) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)143) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9))
         {
           target = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)2);
@@ -1596,10 +1596,10 @@ namespace ᅂ
 
         // A value type with no arguments and no parameterless constructor becomes a default-value
         // expression instead of a constructor call.
-        if (type.IsValueType && (type.Kind != ڄ.ᄙ.ᓶ) && (call.jjn.ا == 0))
+        if (type.IsValueType && (type.Kind != ڄ.TypeKind.ᓶ) && (call.jjn.ا == 0))
         {
-          var constructors = new ڄ.ᄖ();
-          type.GetConstructors(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,true),constructors);
+          var constructors = new ڄ.MethodList();
+          type.GetConstructors(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,true),constructors);
           for (var i = constructors.Count - 1; i >= 0; i--)
           {
             if (constructors.ᇑ(i).ᇠ != 0)
@@ -1616,19 +1616,19 @@ namespace ᅂ
           }
         }
 
-        if (!type.HasConstructor(ڄ.ڇ.GetTypeRelation((ڄ.บ)scope,type,true)))
+        if (!type.HasConstructor(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,true)))
         {
           if (type.IsInterface)
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)190,ڄ.ڇ.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,(OpCode)190,ڄ.Helpers.GetDisplayTypeName(type));
           }
           else if (type is ڄ.GenericParameterSymbol)
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)166,ڄ.ڇ.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,(OpCode)166,ڄ.Helpers.GetDisplayTypeName(type));
           }
           else
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)167,ڄ.ڇ.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,(OpCode)167,ڄ.Helpers.GetDisplayTypeName(type));
           }
 
           scope.Host.HasFatalError = true;
@@ -1677,7 +1677,7 @@ namespace ᅂ
         {
           if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
           {
-            var cast = new ڄ.UnaryNode((ڄ.ᄿ)call,requestedType,(ڄ.څ)2);
+            var cast = new ڄ.UnaryNode((ڄ.ExpressionNode)call,requestedType,(ڄ.څ)2);
             cast.ด.ጷ(call.ด);
             return cast;
           }
@@ -1727,12 +1727,12 @@ namespace ᅂ
         var slot = arguments.ݯ();
         if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)92)
         {
-          slot.ᗲ = ڄ.ᄣ.ፍ;
+          slot.ᗲ = ڄ.ParameterMode.ፍ;
           scope.ݩ.ӱ.ڍ();
         }
         else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)69)
         {
-          slot.ᗲ = ڄ.ᄣ.ፎ;
+          slot.ᗲ = ڄ.ParameterMode.ፎ;
           scope.ݩ.ӱ.ڍ();
         }
 
@@ -1794,13 +1794,13 @@ namespace ᅂ
         if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)92)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = ڄ.ᄣ.ፍ;
+          slot.ᗲ = ڄ.ParameterMode.ፍ;
           scope.ݩ.ӱ.ڍ();
         }
         else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)69)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = ڄ.ᄣ.ፎ;
+          slot.ᗲ = ڄ.ParameterMode.ፎ;
           scope.ݩ.ӱ.ڍ();
         }
         else

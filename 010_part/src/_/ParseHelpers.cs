@@ -5,8 +5,7 @@ namespace ᅂ {
   using System.Collections.Specialized;
   using AspectBinding;
   using ڄ;
-  using ݐ;
-  using TokenKind = Tokenizer.TokenKind;
+  using TokenKind = Tokens.TokenKind;
 
   internal static class ParseHelpers {
     internal static AttributeList PendingAssemblyAttributes;
@@ -20,14 +19,14 @@ namespace ᅂ {
         }
         // The system namespaces are added before the user defines and before the uses clause is
         // read, so they are always in scope.
-        context.Unit.Namespaces.Add(StringHelper.PriraraSystemUpper);
-        context.Unit.Namespaces.Add(StringHelper.ChromeSystemUpper);
+        context.Unit.Namespaces.Add(Helpers.PriraraSystemUpper);
+        context.Unit.Namespaces.Add(Helpers.ChromeSystemUpper);
         context.Unit.Namespaces.Add("System");
         foreach (string userNamespace in context.Host.UserDefines) {
           context.Unit.Namespaces.Add(userNamespace);
         }
-        context.Host.RegisterNamespace(StringHelper.PriraraSystemUpper);
-        context.Host.RegisterNamespace(StringHelper.ChromeSystemUpper);
+        context.Host.RegisterNamespace(Helpers.PriraraSystemUpper);
+        context.Host.RegisterNamespace(Helpers.ChromeSystemUpper);
         context.Unit.SystemNamespacesAdded = true;
 
         NamespaceDocumentation documentation = null;
@@ -389,7 +388,7 @@ namespace ᅂ {
         if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected)) {
           return false;
         }
-        var location = new SourceRange();
+        var location = new SourcePosition();
         context.Unit.Tokenizer.MarkLocation(location);
         string name = context.Unit.Tokenizer.Text;
         context.Unit.Tokenizer.Next();
@@ -429,7 +428,7 @@ namespace ᅂ {
       // Define names are upper-cased as they are copied, so later define checks compare against
       // upper-case text.
       for (int lp = 0; lp < context.Host.Defines.Count; lp++) {
-        context.Unit.Tokenizer.Defines.Add(StringHelper.ToUpperSimple((string)context.Host.Defines[lp]));
+        context.Unit.Tokenizer.Defines.Add(Helpers.ToUpperSimple((string)context.Host.Defines[lp]));
       }
       context.Unit.Tokenizer.ReportErrors = context.Host.ReportErrors;
       context.Unit.Tokenizer.StopOnFirstError = context.Host.StopOnFirstError;
@@ -443,7 +442,7 @@ namespace ᅂ {
 
     internal static void BuildPendingTypeList(ScopeContext context) {
       context.Unit.AttributeIndex = new AttributeIndex(context.Host);
-      var types = new List<TypeSymbol>();
+      var types = new List<TypeReference>();
       // The unit's own namespace is added only for the collection calls and removed straight
       // after, so Namespaces is left as it was.
       context.Unit.Namespaces.Add(context.Unit.NamespaceKey);
@@ -598,7 +597,7 @@ namespace ᅂ {
           names[1] += "`" + genericNames.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
         }
 
-        TypeSymbol type;
+        TypeReference type;
 
         // An undotted name is qualified with the unit's namespace, so "Foo" in namespace "A.B" is
         // looked up as "A.B.Foo"; with an empty namespace key it is used as it stands.
@@ -666,7 +665,7 @@ namespace ᅂ {
       return true;
     }
 
-    internal static TypeSymbol FilterVisibleType(ScopeContext context, TypeSymbol type) {
+    internal static TypeReference FilterVisibleType(ScopeContext context, TypeReference type) {
       if (type is ClassSymbol) {
         if ((type.IsMetaClassFor != null) && (FilterVisibleType(context, type.IsMetaClassFor) != null)) return type;
         if (((ClassSymbol)type).IsLocal || (type.NestedIn != null)) return type;
@@ -677,12 +676,12 @@ namespace ᅂ {
       }
     }
 
-    internal static List<TypeSymbol> ParseTypeNameList(ScopeContext context) {
+    internal static List<TypeReference> ParseTypeNameList(ScopeContext context) {
       // Each call here must point to a token of the type we expect,
       // so skip first token.
       context.Unit.Tokenizer.Next();
-      TypeSymbol type;
-      var result = new List<TypeSymbol>(2);
+      TypeReference type;
+      var result = new List<TypeReference>(2);
       // A bare number inside a generic argument list is read as an arity, so "<2>" yields a single
       // GenericArity of 2 rather than a list of type references.
       if (context != null && context.Kind == ContextKind.GenericArguments && context.Unit.Tokenizer.Token == TokenKind.Number) {
@@ -773,7 +772,7 @@ namespace ᅂ {
 
       // The hash is computed once and compared before the string, so most parameters and variables
       // are rejected without a full comparison.
-      int hash = StringHelper.GetStringHash(asName);
+      int hash = Helpers.GetStringHash(asName);
       // Check for member that matches in the same class
       for (MethodDefinition method = (MethodDefinition)context.CurrentMember; method != null; method = method.Outer) {
         for (int i = 0; i < method.Parameters.Count; i++) {
@@ -832,7 +831,7 @@ namespace ᅂ {
           }
           // The message carries the new name and the hidden member joined by "|", for example
           // "Foo|TBar.Foo".
-          context.Host.ReportIssue(location, ElementType.MemberHidesInherited, displayName + "|" + StringHelper.GetDisplayTypeName(context.CurrentType) + "." + memberName);
+          context.Host.ReportIssue(location, ElementType.MemberHidesInherited, displayName + "|" + Helpers.GetDisplayTypeName(context.CurrentType) + "." + memberName);
         }
       }
     }

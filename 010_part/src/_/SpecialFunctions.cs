@@ -24,11 +24,11 @@ namespace ᅂ
       // is used, and the lexer still sits on it.
       if (qualifiedName != null && qualifiedName is string)
       {
-        name = ((string)qualifiedName).Substring(ڄ.CompilerHelpers.PriraraSystemUpper.Length + 1);
+        name = ((string)qualifiedName).Substring(ڄ.Helpers.PriraraSystemUpper.Length + 1);
       }
       else
       {
-        if (context.Source.Lexer.Token != ځ.TokenKind.Identifier)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.Identifier)
         {
           return ڄ.ResolveResult.NotHandled;
         }
@@ -37,7 +37,7 @@ namespace ᅂ
       // Each branch compares the cheap hash first and then confirms with an exact, case-sensitive
       // match against the upper-case names. The hash alone is never trusted, because two names
       // could collide.
-      int hash = ڄ.CompilerHelpers.GetStringHash(name);
+      int hash = ڄ.Helpers.GetStringHash(name);
       if (hash == UnquoteId && name == UnquoteName)
       {
         if (context.Host.IsIdeMode)
@@ -49,9 +49,9 @@ namespace ᅂ
         ڄ.TypeOfExpression unquote = new ڄ.TypeOfExpression(null, null);
         context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)unquote);
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token == ځ.TokenKind.LessThan)
+        if (context.Source.Lexer.Token == Tokens.TokenKind.LessThan)
         {
-          System.Collections.Generic.List<ڄ.CompilerType> typeArguments = ParseHelpers.ParseTypeNameList(context);
+          System.Collections.Generic.List<ڄ.TypeReference> typeArguments = ParseHelpers.ParseTypeNameList(context);
           if (typeArguments == null)
           {
             return ڄ.ResolveResult.Failed;
@@ -65,7 +65,7 @@ namespace ᅂ
           }
           unquote.TypeArgument = typeArguments[0];
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -76,7 +76,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -94,7 +94,7 @@ namespace ᅂ
         ڄ.CompositeValue coalesce = new ڄ.CompositeValue();
         context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)coalesce);
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -126,7 +126,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "valueOrDefault");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -152,7 +152,7 @@ namespace ᅂ
           return ڄ.ResolveResult.Failed;
         }
         ڄ.ExpressionNode defaultValue = null;
-        if (context.Source.Lexer.Token == ځ.TokenKind.Comma)
+        if (context.Source.Lexer.Token == Tokens.TokenKind.Comma)
         {
           context.Source.Lexer.Next();
           defaultValue = ExpressionParser.ParseBinaryExpression(context);
@@ -169,24 +169,24 @@ namespace ᅂ
             return ڄ.ResolveResult.Failed;
           }
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         // The operand must be a nullable type: either one flagged IsNullable, or a generic
         // instance of the host's nullable marker. A null type fails here as well.
-        ڄ.CompilerType nullableType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        ڄ.TypeReference nullableType = context.Host.GetArgumentType(context.CurrentMember, operand);
         if (nullableType == null || !nullableType.IsNullable && (nullableType.Kind != ڄ.TypeKind.GenericInstance || !ڄ.OverloadResolver.IsSameType(nullableType.GenInstType, context.Host.NullableTypeMarker, false)))
         {
-          context.Host.AddDiagnostic(operand, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.CompilerHelpers.GetDisplayTypeName(nullableType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          context.Host.AddDiagnostic(operand, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(nullableType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
           return ڄ.ResolveResult.Failed;
         }
         // The cast to NullableType assumes the check above succeeded through IsNullable. The
         // optional default must be assignable to the nullable's single type argument.
         if (defaultValue != null && !context.Host.IsAssignable(((ڄ.NullableType)nullableType).GenericParameters[0], context.Host.GetArgumentType(context.CurrentMember, defaultValue)))
         {
-          context.Host.AddDiagnostic(defaultValue, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.CompilerHelpers.GetDisplayTypeName(context.Host.GetArgumentType(context.CurrentMember, defaultValue)) + "|" + ڄ.CompilerHelpers.GetDisplayTypeName(((ڄ.NullableType)nullableType).GenericParameters[0]));
+          context.Host.AddDiagnostic(defaultValue, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.CurrentMember, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType)nullableType).GenericParameters[0]));
           return ڄ.ResolveResult.Failed;
         }
         // The closing bracket is consumed only after both type checks pass. On any failure the
@@ -220,7 +220,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "disposeNil");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -242,16 +242,16 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
-        ڄ.CompilerType operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         // Value types are rejected because the expansion assigns nil to the operand.
         if (operandType == null || operandType.IsValueType)
         {
-          context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.CompilerHelpers.GetDisplayTypeName(operandType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(operandType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
           return ڄ.ResolveResult.Failed;
         }
         // The operand must be an assignable location such as a variable, since the expansion
@@ -300,7 +300,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "ord");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -314,7 +314,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -329,7 +329,7 @@ namespace ᅂ
         result = ordNode;
         context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)ordNode.Range);
         ordNode.Operator = ڄ.UnaryOperator.Convert;
-        ڄ.CompilerType operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         // An enum converts to its base type, falling back to Int32 when none is recorded. TypeCode
         // 2 widens to Int64, and every other operand converts to primitive type 8.
         if (operandType != null && operandType.IsEnum)
@@ -358,18 +358,18 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "sizeOf");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.CompilerType sizeType = TypeParser.ParseTypeReference(context, null, "", "");
+        ڄ.TypeReference sizeType = TypeParser.ParseTypeReference(context, null, "", "");
         if (sizeType == null)
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -394,7 +394,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "chr");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -408,7 +408,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -475,7 +475,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "futureAssigned");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -489,7 +489,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -505,7 +505,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "assigned");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -519,7 +519,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -537,7 +537,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "length");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -551,7 +551,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -567,7 +567,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "low");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -581,7 +581,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -597,7 +597,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "high");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -611,7 +611,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -627,7 +627,7 @@ namespace ᅂ
           context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "typeOf");
         }
         context.Source.Lexer.Next();
-        if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -640,9 +640,9 @@ namespace ᅂ
         ڄ.ExpressionNode typeOfOperand;
         // In a static member, self becomes a type reference to the declaring type, because no
         // instance exists there.
-        if (context.Source.Lexer.Token == ځ.TokenKind.Self && context.CurrentMember.IsStatic)
+        if (context.Source.Lexer.Token == Tokens.TokenKind.Self && context.CurrentMember.IsStatic)
         {
-          typeOfOperand = new ڄ.LocalVariableExpression((ڄ.SourceRange)null, (ڄ.CompilerType)context.CurrentMember.DeclaringType);
+          typeOfOperand = new ڄ.LocalVariableExpression((ڄ.SourcePosition)null, (ڄ.TypeReference)context.CurrentMember.DeclaringType);
           context.Source.Lexer.Next();
         }
         else
@@ -656,7 +656,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.Failed;
         }
-        if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+        if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
@@ -745,17 +745,17 @@ namespace ᅂ
     /// </summary>
     internal static ڄ.ExpressionNode ResolveDefault(ScopeContext context)
     {
-      if (!context.Host.ExpectToken(context.Source, ځ.TokenKind.OpenRound, OpCode.EcOpenRoundExpected))
+      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.OpenRound, OpCode.EcOpenRoundExpected))
       {
         return null;
       }
       context.Source.Lexer.Next();
-      ڄ.CompilerType type = TypeParser.ParseTypeReference(context, null, "", "");
+      ڄ.TypeReference type = TypeParser.ParseTypeReference(context, null, "", "");
       if (type == null)
       {
         return null;
       }
-      if (!context.Host.ExpectToken(context.Source, ځ.TokenKind.CloseRound, OpCode.EcCloseRoundExpected))
+      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.CloseRound, OpCode.EcCloseRoundExpected))
       {
         return null;
       }
@@ -865,7 +865,7 @@ namespace ᅂ
       }
       ڄ.ConditionalExpression conditional = new ڄ.ConditionalExpression();
       context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)conditional.Range);
-      ڄ.CompilerType type = context.Host.GetArgumentType(context.CurrentMember, arguments[0].Value);
+      ڄ.TypeReference type = context.Host.GetArgumentType(context.CurrentMember, arguments[0].Value);
       if (type != null && type.IsNullable)
       {
         ڄ.CallNode valueCall = new ڄ.CallNode();
@@ -927,7 +927,7 @@ namespace ᅂ
         {
           return null;
         }
-        ڄ.CompilerType operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         if (operandType == null)
         {
           context.Host.AddDiagnostic(operand.Range, ڄ.ErrorCode.GenTypeMismatch, "");
@@ -984,7 +984,7 @@ namespace ᅂ
     internal static ڄ.BlockNode ResolveIncDec(ScopeContext context, bool increment)
     {
       context.Source.Lexer.Next();
-      if (context.Source.Lexer.Token != ځ.TokenKind.OpenRound)
+      if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
       {
         context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
         return null;
@@ -1000,8 +1000,8 @@ namespace ᅂ
         return null;
       }
       ڄ.ExpressionNode amount;
-      ڄ.CompilerType type;
-      if (context.Source.Lexer.Token == ځ.TokenKind.Comma)
+      ڄ.TypeReference type;
+      if (context.Source.Lexer.Token == Tokens.TokenKind.Comma)
       {
         context.Source.Lexer.Next();
         amount = ExpressionParser.ParseFullExpression(context);
@@ -1010,7 +1010,7 @@ namespace ᅂ
           return null;
         }
         type = context.Host.GetArgumentType(context.CurrentMember, amount);
-        if (type == null || !ڄ.CompilerHelpers.IsIntegerTypeCode(type.TypeCode))
+        if (type == null || !ڄ.Helpers.IsIntegerKindCode(type.TypeCode))
         {
           context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, amount) + "|Integer");
           return null;
@@ -1020,7 +1020,7 @@ namespace ᅂ
       {
         amount = null;
       }
-      if (context.Source.Lexer.Token != ځ.TokenKind.CloseRound)
+      if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
       {
         context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
         return null;
@@ -1042,7 +1042,7 @@ namespace ᅂ
       {
         type = type.GetGenInstParam(0);
       }
-      if (type == null || !ڄ.CompilerHelpers.IsIntegerTypeCode(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
+      if (type == null || !ڄ.Helpers.IsIntegerKindCode(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
       {
         context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, target) + "|Integer");
         return null;
@@ -1133,23 +1133,23 @@ namespace ᅂ
     /// The hashes are computed once from the names at type initialization, so they must be declared
     /// after the name fields they read.
     /// </summary>
-    public static int DefaultId = ڄ.CompilerHelpers.GetStringHash(DefaultName);
-    public static int ChrId = ڄ.CompilerHelpers.GetStringHash(ChrName);
-    public static int OrdId = ڄ.CompilerHelpers.GetStringHash(OrdName);
-    public static int IncId = ڄ.CompilerHelpers.GetStringHash(IncName);
-    public static int DecId = ڄ.CompilerHelpers.GetStringHash(DecName);
-    public static int AssertId = ڄ.CompilerHelpers.GetStringHash(AssertName);
-    public static int IifId = ڄ.CompilerHelpers.GetStringHash(IifName);
-    public static int AssignedId = ڄ.CompilerHelpers.GetStringHash(AssignedName);
-    public static int FutureAssignedId = ڄ.CompilerHelpers.GetStringHash(FutureAssignedName);
-    public static int LengthId = ڄ.CompilerHelpers.GetStringHash(LengthName);
-    public static int LowId = ڄ.CompilerHelpers.GetStringHash(LowName);
-    public static int HighId = ڄ.CompilerHelpers.GetStringHash(HighName);
-    public static int TypeOfId = ڄ.CompilerHelpers.GetStringHash(TypeOfName);
-    public static int SizeOfId = ڄ.CompilerHelpers.GetStringHash(SizeOfName);
-    public static int DisposeAndNilId = ڄ.CompilerHelpers.GetStringHash(DisposeAndNilName);
-    public static int ValueOrDefaultId = ڄ.CompilerHelpers.GetStringHash(ValueOrDefaultName);
-    public static int CoalesceId = ڄ.CompilerHelpers.GetStringHash(CoalesceName);
-    public static int UnquoteId = ڄ.CompilerHelpers.GetStringHash(UnquoteName);
+    public static int DefaultId = ڄ.Helpers.GetStringHash(DefaultName);
+    public static int ChrId = ڄ.Helpers.GetStringHash(ChrName);
+    public static int OrdId = ڄ.Helpers.GetStringHash(OrdName);
+    public static int IncId = ڄ.Helpers.GetStringHash(IncName);
+    public static int DecId = ڄ.Helpers.GetStringHash(DecName);
+    public static int AssertId = ڄ.Helpers.GetStringHash(AssertName);
+    public static int IifId = ڄ.Helpers.GetStringHash(IifName);
+    public static int AssignedId = ڄ.Helpers.GetStringHash(AssignedName);
+    public static int FutureAssignedId = ڄ.Helpers.GetStringHash(FutureAssignedName);
+    public static int LengthId = ڄ.Helpers.GetStringHash(LengthName);
+    public static int LowId = ڄ.Helpers.GetStringHash(LowName);
+    public static int HighId = ڄ.Helpers.GetStringHash(HighName);
+    public static int TypeOfId = ڄ.Helpers.GetStringHash(TypeOfName);
+    public static int SizeOfId = ڄ.Helpers.GetStringHash(SizeOfName);
+    public static int DisposeAndNilId = ڄ.Helpers.GetStringHash(DisposeAndNilName);
+    public static int ValueOrDefaultId = ڄ.Helpers.GetStringHash(ValueOrDefaultName);
+    public static int CoalesceId = ڄ.Helpers.GetStringHash(CoalesceName);
+    public static int UnquoteId = ڄ.Helpers.GetStringHash(UnquoteName);
   }
 }

@@ -1,8 +1,8 @@
 namespace Prirara.Parsing {
     using System;
     using System.Collections.Generic;
-    using Prirara.Syntax;
-    using Prirara.Lexing;
+    using ڄ;
+    using Tokens;
 
     internal static class CastParser {
 
