@@ -23,6 +23,8 @@ namespace Build {
   using Compiler;
   using ڄ;
   using ᅂ;
+  using Metadata;
+  using BranoMex.Prirara.Compiler;
   using AbstractOutput = BranoMex.Prirara.Output.AbstractOutput;
 
   public class ProjectCompiler : IReferenceFinder
@@ -254,7 +256,7 @@ namespace Build {
     {
       // Produces text such as "Unit1.pas(12) | Error | (CE48) text". The log form replaces every
       // '|' with ':'.
-      return message.Position.FileName + "(" + message.Position.Line.ToString(NumberFormatInfo.InvariantInfo) + ") | " +
+      return message.SourceInfo.FileName + "(" + message.SourceInfo.StartLine.ToString(NumberFormatInfo.InvariantInfo) + ") | " +
         message.ErrorType() + " | (" + message.Code() + ") " + message.ShortMessageToString();
     }
 
@@ -363,7 +365,7 @@ namespace Build {
           clean = clean.Remove(cnt, 1);
       if (clean == "")
         clean = replace;
-      if (Keywords.IsReservedWord(clean))
+      if (Scanning.Scanner.IsReservedWord(clean))
         return "&" + clean;
       else
         return clean;
@@ -536,7 +538,7 @@ namespace Build {
 
     private void ReportMessage(CompilerMessage cm)
     {
-      Messages.AddMessage(cm);
+      Messages.Add(cm);
       DisplayMessage(cm);
     }
 
@@ -1089,7 +1091,7 @@ namespace Build {
       project.EmitDebugSymbols = fProject.Options.AllowLegacyCreate;
       project.Settings = fPathAliases;
       project.AbortOnRejection = config.TreatWarningsAsErrors;
-      project.ShowWarnings = config.ShowWarnings;
+      project.ShowWarnings = config.WarnOnCaseMismatch;
       project.Options = this;
       project.Context = fContext;
       project.ReportErrors = false;
@@ -1112,7 +1114,7 @@ namespace Build {
       project.EmitAssemblyInfo = fProject.Options.AllowLegacyWith;
       project.AddDefines(fProject.Options.DefaultUses.Replace(";", ","));
       project.HasExtension = config.CodeFlowAnalysis;
-      project.TargetTypeName = config.TargetTypeName;
+      project.TargetTypeName = config.FutureHelperClassName;
       project.UseExtensionHost = config.UseExtensionHost;
       project.TraceEnabled = true;
       if (config.DebugClass != null && config.DebugClass != "")
@@ -1202,8 +1204,8 @@ namespace Build {
       }
       catch
       {
-        ErrorInfo versionError = new ErrorInfo();
-        versionError.ErrorKind = ErrorCode.GenCustomError;
+        global::ErrorMessage versionError = new global::ErrorMessage();
+        versionError.ErrorCode = ErrorCode.GenCustomError;
         versionError.Text = CompilerStrings.GenUnableToParseProjectVersion;
         ReportMessage(versionError);
         return false;
@@ -1214,8 +1216,8 @@ namespace Build {
       }
       catch
       {
-        ErrorInfo fileVersionError = new ErrorInfo();
-        fileVersionError.ErrorKind = ErrorCode.GenCustomError;
+        global::ErrorMessage fileVersionError = new global::ErrorMessage();
+        fileVersionError.ErrorCode = ErrorCode.GenCustomError;
         fileVersionError.Text = CompilerStrings.GenUnableToParseFileVersion;
         ReportMessage(fileVersionError);
         return false;
@@ -1280,7 +1282,7 @@ namespace Build {
         compilerProject.Resolver = importer;
         // Compiler messages reach the status view as they arrive. ResolveInclude serves include
         // files from the files gathered in memory.
-        compilerProject.MessageReceived += new ErrorHandler(DisplayMessage);
+        compilerProject.MessageReceived += new MessageHandler(DisplayMessage);
         compilerProject.ResolveReference += new ResolveTypeHandler(ResolveInclude);
         bool success = false;
         string regAsm = "";
@@ -1538,8 +1540,8 @@ namespace Build {
             }
             else
             {
-              ErrorInfo internalError = new ErrorInfo();
-              internalError.ErrorKind = ErrorCode.GenInternalError;
+              global::ErrorMessage internalError = new global::ErrorMessage();
+              internalError.ErrorCode = ErrorCode.GenInternalError;
               internalError.Text = "IECW";
               ReportMessage(internalError);
             }
@@ -1552,7 +1554,7 @@ namespace Build {
           // The compiler's own messages are copied into fMessages before the project is disposed,
           // so they survive it. The resource AppDomain is released here on every path.
           for (int i = 0; i < compilerProject.GetMessageCount(); i++)
-            fMessages.AddMessage(compilerProject.GetMessage(i));
+            fMessages.Add(compilerProject.GetMessage(i));
           compilerProject.Dispose();
           if (fContext.ResourceDomain != null)
           {

@@ -192,6 +192,12 @@ namespace Scanning
       { "STRING", TokenKind.String }
     };
 
+    /// <summary>Whether the word (any case) is a reserved word, which an identifier must escape with '&amp;'.</summary>
+    public static bool IsReservedWord(string word)
+    {
+      return word != null && reservedWords.ContainsKey(word.ToUpperInvariant());
+    }
+
     private string source = "";
     private string fileName = "";
     private int position;

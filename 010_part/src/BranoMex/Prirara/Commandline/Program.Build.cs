@@ -14,7 +14,7 @@ namespace BranoMex.Prirara.Commandline
       for (int i = 0; i < compiler.Messages.Count; i++)
       {
         Console.WriteLine(ProjectCompiler.FormatErrorForLog(compiler.Messages[i]));
-        if (compiler.Messages[i].MessageType == CodeModel.MessageKind.Error)
+        if (compiler.Messages[i].MessageType == global::Compiler.MessageKind.Error)
           errorCount++;
       }
       if (!built && errorCount == 0)
