@@ -31,22 +31,22 @@ namespace AspectBinding
     /// </summary>
     class TypeAdapter : TypeWrapperBase, IType
     {
-		internal Rock.Type Symbol;
+		internal ڄ.TypeReference Symbol;
 
-        public TypeAdapter(CompilerHost host, Rock.Type type) : base(host) {
+        public TypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host) {
         	this.Symbol = type;
         }
 
 		public bool IsAssignableFrom(IType type) {
 			// An argument that does not unwrap to a compiler type is reported as incompatible
 			// rather than raising an error.
-			Rock.Type ttype = CompilerHost.UnwrapType(type);
+			ڄ.TypeReference ttype = CompilerHost.UnwrapType(type);
 			if (ttype == null) return false;
 			return this.Symbol.IsCompatibleWith(ttype, null);
 		}
 
 		public bool IsAssignableTo(IType type) {
-			Rock.Type ttype = CompilerHost.UnwrapType(type);
+			ڄ.TypeReference ttype = CompilerHost.UnwrapType(type);
 			if (ttype == null) return false;
 			// The roles are swapped relative to IsAssignableFrom: here the argument is checked
 			// against this symbol.
@@ -59,16 +59,16 @@ namespace AspectBinding
             }
         }
 
-        public static string DescribeType(Rock.Type type) {
+        public static string DescribeType(ڄ.TypeReference type) {
             // Rename (Local) kinds can be stacked, so unwrap every layer until the underlying type
             // is reached before describing it.
-            for(;type != null && type.Kind == Rock.TypeKinds.Local;) {
-                type = ((Rock.ModifiedType)type).ModActualType;
+            for(;type != null && type.Kind == ڄ.TypeKind.Modified;) {
+                type = ((ڄ.ModifiedType)type).ModActualType;
             }
             switch (type.Kind) {
-                case Rock.TypeKinds.Named:
+                case ڄ.TypeKind.Regular:
                     return type.FullName;
-                case Rock.TypeKinds.Instance: {
+                case ڄ.TypeKind.GenericInstance: {
                     // These checks run in this order and the first match wins, so the queryable
                     // and parallel wordings take priority over the plain "sequence of" text.
                     if (type.IsQueryableSequence) {
@@ -90,7 +90,7 @@ namespace AspectBinding
                         }
                     }
                     if (type.IsNullable) {
-                        return "nullable " + DescribeType(((Rock.NullableType)type).PrimaryType);
+                        return "nullable " + DescribeType(((ڄ.NullableType)type).UnderlyingType);
                     }
                     // A generic instance is shown as its definition plus arguments. The arity
                     // suffix is cut off first, so "List`1" over Int32 becomes
@@ -108,16 +108,16 @@ namespace AspectBinding
                 }
                 // Generic parameters are described only by owner and position, for example "method
                 // 0" or "type 1", never by their declared name.
-                case Rock.TypeKinds.GenParam: 
+                case ڄ.TypeKind.GenericParameter: 
                     if (type.GenOwnerMethod != null) 
                         return "method " + type.GenParameterNo;
                     else
                         return "type " + type.GenParameterNo;
-                case Rock.TypeKinds.PriraraStandardMod:
+                case ڄ.TypeKind.Pointer:
                     return "^" + DescribeType(type.SubType);
                 // Each dimension prints as low..high. A missing high bound leaves the range open,
                 // so lows [0,1] with highs [9] give "array[0..9, 1..] of X".
-                case Rock.TypeKinds.ByteArray: {
+                case ڄ.TypeKind.MultiDimArray: {
                     int[] lows = type.LowBounds;
                     int[] highs = type.HighBounds;
                     string result = "array[";
@@ -130,14 +130,14 @@ namespace AspectBinding
                     result += "] of "+DescribeType(type.SubType);
                     return result;
                 }
-                case Rock.TypeKinds.Array:
+                case ڄ.TypeKind.Array:
                     return "array of " + DescribeType(type.SubType);
-                case Rock.TypeKinds.PriraraStdByRefMod:
+                case ڄ.TypeKind.ByRef:
                     return "^" + DescribeType(type.SubType);
                 default:
                     // Anonymous types are recognised by a zero kind together with the
                     // AnonymousType class, before any name is used.
-                    if (type.Kind == 0 && type is Rock.AnonymousType) return "<anonymous type>";
+                    if (type.Kind == 0 && type is AnonymousType) return "<anonymous type>";
                     // Nested types are prefixed with the recursive description of their outer
                     // type, for example "Outer.Inner".
                     if (type.NestedIn != null) return DescribeType(type.NestedIn) + "." + type.Name;
@@ -168,25 +168,25 @@ namespace AspectBinding
 		}
 
 		public IMethod[] GetBinaryOperators(BinaryOperator op) {
-			Rock.MethodList list = new Rock.MethodList();
+			ڄ.MethodList list = new ڄ.MethodList();
 			switch(op) {
-				case BinaryOperator.Add: this.Symbol.GetBinOperators(Rock.BinOpKinds.Add, list); break;
-				case BinaryOperator.Subtract: this.Symbol.GetBinOperators(Rock.BinOpKinds.Sub, list); break;
-				case BinaryOperator.Multiply: this.Symbol.GetBinOperators(Rock.BinOpKinds.Mul, list); break;
-				case BinaryOperator.Divide: this.Symbol.GetBinOperators(Rock.BinOpKinds.Div, list); break;
-				case BinaryOperator.Modulus: this.Symbol.GetBinOperators(Rock.BinOpKinds.Rem, list); break;
-				case BinaryOperator.BitwiseAnd: this.Symbol.GetBinOperators(Rock.BinOpKinds.BitAnd, list); break;
-				case BinaryOperator.BitwiseOr: this.Symbol.GetBinOperators(Rock.BinOpKinds.BitOr, list); break;
-				case BinaryOperator.BitwiseXor: this.Symbol.GetBinOperators(Rock.BinOpKinds.BitXOr, list); break;
-				case BinaryOperator.Equals: this.Symbol.GetBinOperators(Rock.BinOpKinds.Eq, list); break;
-				case BinaryOperator.NotEquals: this.Symbol.GetBinOperators(Rock.BinOpKinds.Neq, list); break;
-				case BinaryOperator.Greater: this.Symbol.GetBinOperators(Rock.BinOpKinds.Greater, list); break;
-				case BinaryOperator.GreaterOrEquals: this.Symbol.GetBinOperators(Rock.BinOpKinds.GreaterOrEq, list); break;
-				case BinaryOperator.Less: this.Symbol.GetBinOperators(Rock.BinOpKinds.Less, list); break;
-				case BinaryOperator.LessOrEquals: this.Symbol.GetBinOperators(Rock.BinOpKinds.LessOrEq, list); break;
-				case BinaryOperator.ShiftLeft: this.Symbol.GetBinOperators(Rock.BinOpKinds.Shl, list); break;
-				case BinaryOperator.ShiftRight: this.Symbol.GetBinOperators(Rock.BinOpKinds.Shr, list); break;
-				default: this.Symbol.GetBinOperators(Rock.BinOpKinds.LogAnd, list); break;
+				case BinaryOperator.Add: this.Symbol.GetBinOperators(ڄ.OperatorKind.Add, list); break;
+				case BinaryOperator.Subtract: this.Symbol.GetBinOperators(ڄ.OperatorKind.Subtract, list); break;
+				case BinaryOperator.Multiply: this.Symbol.GetBinOperators(ڄ.OperatorKind.Multiply, list); break;
+				case BinaryOperator.Divide: this.Symbol.GetBinOperators(ڄ.OperatorKind.Divide, list); break;
+				case BinaryOperator.Modulus: this.Symbol.GetBinOperators(ڄ.OperatorKind.Modulus, list); break;
+				case BinaryOperator.And: this.Symbol.GetBinOperators(ڄ.OperatorKind.And, list); break;
+				case BinaryOperator.Or: this.Symbol.GetBinOperators(ڄ.OperatorKind.Or, list); break;
+				case BinaryOperator.Xor: this.Symbol.GetBinOperators(ڄ.OperatorKind.Xor, list); break;
+				case BinaryOperator.Equal: this.Symbol.GetBinOperators(ڄ.OperatorKind.Equal, list); break;
+				case BinaryOperator.NotEqual: this.Symbol.GetBinOperators(ڄ.OperatorKind.NotEqual, list); break;
+				case BinaryOperator.Greater: this.Symbol.GetBinOperators(ڄ.OperatorKind.Greater, list); break;
+				case BinaryOperator.GreaterOrEqual: this.Symbol.GetBinOperators(ڄ.OperatorKind.GreaterOrEqual, list); break;
+				case BinaryOperator.Less: this.Symbol.GetBinOperators(ڄ.OperatorKind.Less, list); break;
+				case BinaryOperator.LessOrEqual: this.Symbol.GetBinOperators(ڄ.OperatorKind.LessOrEqual, list); break;
+				case BinaryOperator.ShiftLeft: this.Symbol.GetBinOperators(ڄ.OperatorKind.ShiftLeft, list); break;
+				case BinaryOperator.ShiftRight: this.Symbol.GetBinOperators(ڄ.OperatorKind.ShiftRight, list); break;
+				default: this.Symbol.GetBinOperators(ڄ.OperatorKind.LogicalAnd, list); break;
 			}
 			// The result array is sized to the number of matching operator methods and is empty
 			// when none exist.
@@ -202,12 +202,12 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			// The cast yields null when the wrapped field does not implement IConstant.
-			return Host.WrapField(this.Symbol.GetConst(Rock.LookupOpts.Default, Rock.StringEntry.Get(name))) as IConstant;
+			return Host.WrapField(this.Symbol.GetConst(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name))) as IConstant;
 		}
 
 		public IMethod[] GetConstructors() {
-			Rock.MethodList list = new Rock.MethodList();
-			this.Symbol.GetConstructors(Rock.LookupOpts.Default, list);
+			ڄ.MethodList list = new ڄ.MethodList();
+			this.Symbol.GetConstructors(ڄ.TypeFindMethodsMask.All, list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -219,10 +219,10 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			Rock.MethodList list = new Rock.MethodList();
+			ڄ.MethodList list = new ڄ.MethodList();
 			// Every accessor found is mapped back to its owning event. Unlike the property
 			// lookups, no deduplication happens here, so one event may appear once per accessor.
-			this.Symbol.GetEventProcs(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), Rock.EventAspect.Unknown, list);
+			this.Symbol.GetEventProcs(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
 			IEvent[] result = new IEvent[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapEvent(this.Symbol.GetEventForMethod(list.GetItem(i)));
@@ -234,7 +234,7 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			return Host.WrapField(this.Symbol.GetVar(Rock.LookupOpts.Default, Rock.StringEntry.Get(name)));
+			return Host.WrapField(this.Symbol.GetVar(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name)));
 		}
 
 		/// <summary>
@@ -251,14 +251,14 @@ namespace AspectBinding
 		}
 
 		public IMember[] GetMembers() {
-			Rock.MemberSignature[] list = null;
+			ڄ.MemberEntry[] list = null;
 			this.Symbol.GetMembers(ref list);
 			// The compiler leaves the list null when there are no members, so return an empty
 			// array instead.
 			if (list == null) return new IMember[0];
 			IMember[] result = new IMember[list.Length];
 			for (int i = 0; i < list.Length; i++) {
-				result[i] = Host.WrapMember(list[i].Mbr);
+				result[i] = Host.WrapMember(list[i].Member);
 			}
 			return result;
 		}
@@ -267,8 +267,8 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			Rock.MethodList list = new Rock.MethodList();
-			this.Symbol.GetMethods(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), list);
+			ڄ.MethodList list = new ڄ.MethodList();
+			this.Symbol.GetMethods(ڄ.TypeFindMethodsMask.Instances, ڄ.Helpers.ToUpperFast(name), list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -281,7 +281,7 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			// The cast yields null when the wrapped result does not implement ITypeReference.
-			return Host.WrapType(this.Symbol.GetNestedClass(Rock.LookupOpts.Default, Rock.StringEntry.Get(name))) as ITypeReference;
+			return Host.WrapType(this.Symbol.GetNestedClass(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name))) as ITypeReference;
 		}
 
 		public ITypeReference GetNestedClass(int i) {
@@ -290,15 +290,15 @@ namespace AspectBinding
 		}
 
 		public IMethod[] GetOperators(UnaryOperator op) {
-			Rock.MethodList list = new Rock.MethodList();
+			ڄ.MethodList list = new ڄ.MethodList();
 			switch(op) {
-				case UnaryOperator.BitwiseNot: this.Symbol.GetUnOperators(Rock.UnOpKinds.BitNot, list); break;
-				case UnaryOperator.Dereference: this.Symbol.GetUnOperators(Rock.UnOpKinds.Deref, list); break;
-				case UnaryOperator.LogicalNot: this.Symbol.GetUnOperators(Rock.UnOpKinds.LogNot, list); break;
-				case UnaryOperator.Minus: this.Symbol.GetUnOperators(Rock.UnOpKinds.Neg, list); break;
-				case UnaryOperator.Plus: this.Symbol.GetUnOperators(Rock.UnOpKinds.Plus, list); break;
-				case UnaryOperator.PointerTo: this.Symbol.GetUnOperators(Rock.UnOpKinds.PtrOf, list); break;
-				default: this.Symbol.GetUnOperators(Rock.UnOpKinds.Inc, list); break;
+				case UnaryOperator.BitwiseNot: this.Symbol.GetUnOperators(ڄ.OperatorKind.BitwiseNot, list); break;
+				case UnaryOperator.Dereference: this.Symbol.GetUnOperators(ڄ.OperatorKind.Dereference, list); break;
+				case UnaryOperator.Not: this.Symbol.GetUnOperators(ڄ.OperatorKind.Not, list); break;
+				case UnaryOperator.Minus: this.Symbol.GetUnOperators(ڄ.OperatorKind.Minus, list); break;
+				case UnaryOperator.Plus: this.Symbol.GetUnOperators(ڄ.OperatorKind.Plus, list); break;
+				case UnaryOperator.AddressOf: this.Symbol.GetUnOperators(ڄ.OperatorKind.AddressOf, list); break;
+				default: this.Symbol.GetUnOperators(ڄ.OperatorKind.Increment, list); break;
 			}
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
@@ -311,12 +311,12 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			Rock.MethodList list = new Rock.MethodList();
+			ڄ.MethodList list = new ڄ.MethodList();
 			// Both passes of the lookup (false, then true) append to the same list. Several
 			// accessor methods can map back to one property, so wrapped results are deduplicated
 			// with List.Contains, which relies on the wrapper's equality.
-			this.Symbol.GetProperties(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), false, list);
-			this.Symbol.GetProperties(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), true, list);
+			this.Symbol.GetProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), false, list);
+			this.Symbol.GetProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), true, list);
 			System.Collections.Generic.List<IProperty> res = new List<IProperty>();
 			for (int i = 0; i < list.Count; i++) {
 				IProperty potential = Host.WrapProperty(this.Symbol.GetPropertyForMethod(list.GetItem(i)));
@@ -329,9 +329,9 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			Rock.MethodList list = new Rock.MethodList();
+			ڄ.MethodList list = new ڄ.MethodList();
 			// Same accessor-to-event mapping as GetEvents, for static events.
-			this.Symbol.GetStaticEventProcs(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), Rock.EventAspect.Unknown, list);
+			this.Symbol.GetStaticEventProcs(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
 			IEvent[] result = new IEvent[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapEvent( this.Symbol.GetEventForMethod(list.GetItem(i)));
@@ -343,15 +343,15 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			return Host.WrapField(this.Symbol.GetStaticVar(Rock.LookupOpts.Default, Rock.StringEntry.Get(name)));
+			return Host.WrapField(this.Symbol.GetStaticVar(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name)));
 		}
 
 		public IMethod[] GetStaticMethods(string name) {
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			Rock.MethodList list = new Rock.MethodList();
-			this.Symbol.GetStaticMethods(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), list);
+			ڄ.MethodList list = new ڄ.MethodList();
+			this.Symbol.GetStaticMethods(ڄ.TypeFindMethodsMask.Statics, ڄ.Helpers.ToUpperFast(name), list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -363,10 +363,10 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			Rock.MethodList list = new Rock.MethodList();
+			ڄ.MethodList list = new ڄ.MethodList();
 			// Same two-pass lookup and deduplication as GetProperties, for static members.
-			this.Symbol.GetStaticProperties(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), false, list);
-			this.Symbol.GetStaticProperties(Rock.LookupOpts.Default, Rock.StringEntry.Get(name), true, list);
+			this.Symbol.GetStaticProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), false, list);
+			this.Symbol.GetStaticProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), true, list);
 			System.Collections.Generic.List<IProperty> res = new List<IProperty>();
 			for (int i = 0; i < list.Count; i++) {
 				IProperty potential = Host.WrapProperty(this.Symbol.GetPropertyForMethod(list.GetItem(i)));
@@ -384,37 +384,34 @@ namespace AspectBinding
 
 		public TypeKind Kind {
 			get { 
-				// Compiler kinds not listed below are all reported as Anonymous.
+				// Compiler kinds not listed below are all reported as Unresolved.
 				switch (this.Symbol.Kind) {
-                    case Rock.TypeKinds.Struct:
-						return TypeKind.Value;
-                    case Rock.TypeKinds.Instance:
-						return TypeKind.Generic; 
-                    case Rock.TypeKinds.GenParam:
-                    case Rock.TypeKinds.GenMethodParam:
-                    case Rock.TypeKinds.GenParamRef:
+                    case ڄ.TypeKind.Regular:
+						return TypeKind.TypeReference;
+                    case ڄ.TypeKind.GenericInstance:
+						return TypeKind.GenericInstance; 
+                    case ڄ.TypeKind.GenericParameter:
+                    case ڄ.TypeKind.GenericFreeParameter:
 						return TypeKind.GenericParameter;
-                    case Rock.TypeKinds.Class:
-						return TypeKind.Class;
-					case Rock.TypeKinds.PriraraStdByRefMod:
-						return TypeKind.Reference;
-                    case Rock.TypeKinds.ByteArray:
-                        return TypeKind.ByteArray;
-                    case Rock.TypeKinds.PriraraStandardMod:
+					case ڄ.TypeKind.ByRef:
+						return TypeKind.ManagedReference;
+                    case ڄ.TypeKind.MultiDimArray:
+                        return TypeKind.SimpleArray;
+                    case ڄ.TypeKind.Pointer:
 						return TypeKind.Pointer;
-                    case Rock.TypeKinds.Array:
-						return TypeKind.Array;
-                    case Rock.TypeKinds.Local:
-                        return TypeKind.Rename;
+                    case ڄ.TypeKind.Array:
+						return TypeKind.SimpleArray;
+                    case ڄ.TypeKind.Modified:
+                        return TypeKind.TypeReference;
 					default:
-						return TypeKind.Anonymous;
+						return TypeKind.Unresolved;
 				}
 			}
 		}
 
 		public int NestedClassCount {
 			get {
-				Rock.Type[] nests = this.Symbol.GetNestedClasses();
+				ڄ.TypeReference[] nests = this.Symbol.GetNestedClasses();
 				// A null nested-class array counts as zero.
 				if (nests != null) return nests.Length;
 				return 0;

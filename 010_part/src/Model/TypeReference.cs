@@ -37,6 +37,7 @@ namespace ڄ
         In, Is, IsNot, As, Implicit, Explicit,
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
+        LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
     }
 
     public enum GenericVariance
@@ -134,7 +135,7 @@ namespace ڄ
     /// TypeReference that the files use. Every kind answers the whole surface; members that do not
     /// apply to a kind answer null, 0 or false, and the kinds override what they hold.
     /// </summary>
-    public abstract class TypeReference : SymbolOwner
+    public abstract partial class TypeReference : SymbolOwner
     {
         private readonly object sourceElement;
         private readonly OverloadResolver resolver;
