@@ -384,18 +384,18 @@ public class ErrorMessage : CompilerMessage
             case OpCode.VolatileFieldTypeMismatch: return Resources.EcVolatileFieldTypeMismatch;
             case OpCode.AspectsLibraryNotLoaded: return Resources.AspectsLibraryNotLoaded;
             // Uses the Text property instead of the field, as does the next case.
-            case OpCode.Error266: return Resources.FormatOneArgC(Text);
+            case OpCode.InvalidAspectType: return Resources.FormatOneArgC(Text);
             case OpCode.ExceptionDuringAspect: return Resources.FormatOneArgAl(Text);
             case OpCode.NotSupportedInAspect: return Resources.EcNotSupportedInAspect;
-            case OpCode.Error269: return Resources.FormatOneArgD(text);
-            case OpCode.Error270: return Resources.FormatOneArgH(text);
-            case OpCode.Error271: return Resources.FormatOneArgE(text);
-            case OpCode.Error272: return Resources.FormatOneArgG(text);
+            case OpCode.AspectRequiresType: return Resources.FormatOneArgD(text);
+            case OpCode.AspectRequiresInterface: return Resources.FormatOneArgH(text);
+            case OpCode.AspectRequiresConstant: return Resources.FormatOneArgE(text);
+            case OpCode.AspectRequiresField: return Resources.FormatOneArgG(text);
             case OpCode.AspectRequiresEvent: return Resources.FormatOneArgF(text);
-            case OpCode.Error274: return Resources.FormatOneArgI(text);
-            case OpCode.Error275: return Resources.FormatOneArgJ(text);
-            case OpCode.Error276: return Resources.FormatTwoArgsA(parts[0], parts[1]);
-            case OpCode.Error277: return Resources.FormatTwoArgsB(parts[0], parts[1]);
+            case OpCode.AspectRequiresMethod: return Resources.FormatOneArgI(text);
+            case OpCode.AspectRequiresProperty: return Resources.FormatOneArgJ(text);
+            case OpCode.AspectTargetVisibilityTooHigh: return Resources.FormatTwoArgsA(parts[0], parts[1]);
+            case OpCode.AspectTargetVisibilityTooLow: return Resources.FormatTwoArgsB(parts[0], parts[1]);
             case OpCode.ValueNotSupportedInAspect: return Resources.EcValueNotSupportedInAspect;
             case OpCode.GenericVarianceOnlyAllowedOnDelegatesAndInterfaces: return Resources.GenericVarianceOnlyAllowedOnDelegatesAndInterfaces;
             case OpCode.GenericInParametersCanOnlyBeUsedInInputParameters: return Resources.GenericInParametersCanOnlyBeUsedInInputParameters;

@@ -7,8 +7,9 @@ namespace AspectBinding
 		using BranoMex.Prirara.Cirrus;
 		using BranoMex.Prirara.Compiler.Properties;
 
-		using Projects;
-		using Symbols;
+		using Metadata;
+		using ڄ;
+		using ᅂ;
 	#endregion
 	public class AspectBinder
 	{
@@ -43,7 +44,7 @@ namespace AspectBinding
 			}
 		}
 
-		public AttributeApplier BindAspect(AspectDeclaration aspect, ISymbol target)
+		public AttributeApplier BindAspect(AspectDeclaration aspect, SymbolOwner target)
 		{
 			TypeReference lAspectType = aspect.ImplementationType;
 			if (lAspectType == null)
@@ -53,7 +54,7 @@ namespace AspectBinding
 			// names the aspect type and IBaseAspect, joined by "|", and the build is marked fatal.
 			if ((!DecoratorsAvailable) || (!Host.ArrayOfTypeType.IsCompatibleWith(lAspectType, null)))
 			{
-				Host.AddDiagnostic(aspect.Location, ErrorCode.GenTypeMismatchAssign, SymbolFormatter.GetDisplayTypeName(lAspectType) + "|BranoMex.Prirara.Cirrus.IBaseAspect");
+				Host.AddDiagnostic(aspect.Location, ErrorCode.GenTypeMismatchAssign, TypeHelper.GetDisplayTypeName(lAspectType) + "|BranoMex.Prirara.Cirrus.IBaseAspect");
 				Host.HasFatalError = true;
 				return null;
 			}
@@ -88,7 +89,7 @@ namespace AspectBinding
 				// Named arguments are evaluated only after validation passes. Any non-constant
 				// value throws, and the catch below turns that into an aspect error.
 				for (int i = 0; i < aspect.NamedArguments.Count; i++)
-					result.SetNamedValue(aspect.NamedArguments[i].Name, this.CreateValue(aspect.NamedArguments[i].Value));
+					result.SetAttributeNamedParameter(aspect.NamedArguments[i].Name, this.CreateValue(aspect.NamedArguments[i].Value));
 				return result;
 			}
 			catch (Exception ex)
@@ -106,17 +107,17 @@ namespace AspectBinding
 		/// requirements at once. Targets that are not methods, classes or members are accepted, and
 		/// so is a member whose type is not a class.
 		/// </summary>
-		private bool ValidateAspectTarget(OverloadResolver.AttributeInfo info, ISymbol target, SourceLocation location)
+		private bool ValidateAspectTarget(OverloadResolver.AttributeInfo info, SymbolOwner target, SourceLocation location)
 		{
 			ClassSymbol lClass;
 
 			MethodDefinition lMethodDefinition = target as MethodDefinition;
 			if (lMethodDefinition != null)
-				lClass = lMethodDefinition.DeclaringClass;
-			else if (target.Kind == MemberKind.Class)
+				lClass = lMethodDefinition.Scope;
+			else if (target.Accessibility == MemberKind.Type)
 				lClass = target as ClassSymbol;
-			else if (target is MemberSymbol)
-				lClass = ((MemberSymbol)target).Type as ClassSymbol;
+			else if (target is MemberDefinition)
+				lClass = ((MemberDefinition)target).DeclaringType as ClassSymbol;
 			else
 				return true;
 
@@ -124,9 +125,9 @@ namespace AspectBinding
 				return true;
 
 			bool Result = false;
-			if ((info.RequiredType != null) && (!info.RequiredType.IsCompatibleWith(lClass.SelfType, null)))
+			if ((info.RequiredBaseClass != null) && (!info.RequiredBaseClass.IsCompatibleWith(lClass.SelfType, null)))
 			{
-				Host.ReportError(location, OpCode.AspectRequiresType, SymbolFormatter.GetDisplayTypeName(info.RequiredType));
+				Host.ReportError(location, OpCode.AspectRequiresType, TypeHelper.GetDisplayTypeName(info.RequiredBaseClass));
 				Result = true;
 			}
 			if (info.RequiredInterfaces != null)
@@ -134,23 +135,23 @@ namespace AspectBinding
 				{
 					if (!info.RequiredInterfaces[i].IsCompatibleWith(lClass.SelfType, null))
 					{
-						Host.ReportError(location, OpCode.AspectRequiresInterface, SymbolFormatter.GetDisplayTypeName(info.RequiredInterfaces[i]));
+						Host.ReportError(location, OpCode.AspectRequiresInterface, TypeHelper.GetDisplayTypeName(info.RequiredInterfaces[i]));
 						Result = true;
 					}
 				}
-			if (info.RequiredMembers != null)
+			if (info.RequiredInTargets != null)
 			{
 				// One list is shared by every HasMatchingMethod call. It is cleared each time, so
 				// it only saves allocations.
 				MethodList lMethods = new MethodList();
-				for (int i = 0; i < info.RequiredMembers.Count; i++)
+				for (int i = 0; i < info.RequiredInTargets.Count; i++)
 				{
-					MemberSymbol lMember = info.RequiredMembers[i];
-					switch (lMember.Kind)
+					MemberDefinition lMember = info.RequiredInTargets[i];
+					switch (lMember.ElementKind)
 					{
 						case MemberKind.Constant :
-							FieldSymbol lConstant = lClass.GetConst(Visibility.All, lMember.Name);
-							if ((lConstant == null) || (!OverloadResolver.TypesMatch(((FieldSymbol)lMember).FieldType, lConstant.FieldType, false, null, false)))
+							FieldSymbol lConstant = lClass.GetConst(AccessLevel.All, lMember.Name);
+							if ((lConstant == null) || (!OverloadResolver.Compare(((FieldSymbol)lMember).FieldType, lConstant.FieldType, false, null, false)))
 							{
 								Host.ReportError(location, OpCode.AspectRequiresConstant, lMember.Digest);
 								Result = true;
@@ -160,18 +161,18 @@ namespace AspectBinding
 							FieldSymbol lField;
 
 							if (((FieldSymbol)lMember).IsStatic)
-								lField = lClass.GetStaticVar(Visibility.All, lMember.Name);
+								lField = lClass.GetStaticVar(AccessLevel.All, lMember.Name);
 							else
-								lField = lClass.GetVar(Visibility.All, lMember.Name);
+								lField = lClass.GetVar(AccessLevel.All, lMember.Name);
 
-							if ((lField == null) || (!OverloadResolver.TypesMatch(((FieldSymbol)lMember).FieldType, lField.FieldType, false, null, false)))
+							if ((lField == null) || (!OverloadResolver.Compare(((FieldSymbol)lMember).FieldType, lField.FieldType, false, null, false)))
 							{
 								Host.ReportError(location, OpCode.AspectRequiresField, lMember.Digest);
 								Result = true;
 							}
 							break;
 						case MemberKind.Event :
-							EventSymbol lEvent = (EventSymbol)lMember;
+							ڄ.IEvent lEvent = (ڄ.IEvent)lMember;
 							// The else-if chain reports at most one error per required event, even
 							// if several accessors are missing.
 							if (!HasMatchingMethod(lClass, lEvent.AddMethod, lMethods))
@@ -179,12 +180,12 @@ namespace AspectBinding
 								Host.ReportError(location, OpCode.AspectRequiresEvent, lMember.Digest);
 								Result = true;
 							}
-							else if (!HasMatchingMethod(lClass, lEvent.RemoveMethod, lMethods))
+							else if (!HasMatchingMethod(lClass, lEvent.SetMethod, lMethods))
 							{
 								Host.ReportError(location, OpCode.AspectRequiresEvent, lMember.Digest);
 								Result = true;
 							}
-							else if (!HasMatchingMethod(lClass, lEvent.RaiseMethod, lMethods))
+							else if (!HasMatchingMethod(lClass, lEvent.GetMethod, lMethods))
 							{
 								Host.ReportError(location, OpCode.AspectRequiresEvent, lMember.Digest);
 								Result = true;
@@ -198,7 +199,7 @@ namespace AspectBinding
 							}
 							break;
 						case MemberKind.Property :
-							PropertySymbol lProperty = (PropertySymbol)lMember;
+							ڄ.IProperty lProperty = (ڄ.IProperty)lMember;
 							// A property that lacks both its read and write methods still gets a
 							// single error.
 							if (!HasMatchingMethod(lClass, lProperty.ReadMethod, lMethods))
@@ -206,7 +207,7 @@ namespace AspectBinding
 								Host.ReportError(location, OpCode.AspectRequiresProperty, lMember.Digest);
 								Result = true;
 							}
-							else if (!HasMatchingMethod(lClass, lProperty.WriteMethod, lMethods))
+							else if (!HasMatchingMethod(lClass, lProperty.ImplementedAccessor, lMethods))
 							{
 								Host.ReportError(location, OpCode.AspectRequiresProperty, lMember.Digest);
 								Result = true;
@@ -215,16 +216,16 @@ namespace AspectBinding
 					}
 				}
 			}
-			// Visibility is an ordered enum. Too high is tested first, so at most one visibility
-			// error is reported.
-			if (lClass.Visibility > info.MaxVisibility)
+			// The target's generic parameter count must lie within the aspect's bounds. Too many is
+			// tested first, so at most one of the two errors is reported.
+			if (lClass.GenericParameterCount > info.GenericParamMax)
 			{
-				Host.ReportError(location, OpCode.AspectTargetVisibilityTooHigh, lClass.Visibility.ToString() + "|" + info.MaxVisibility.ToString());
+				Host.ReportError(location, OpCode.AspectTargetVisibilityTooHigh, lClass.GenericParameterCount.ToString() + "|" + info.GenericParamMax.ToString());
 				Result = true;
 			}
-			else if (lClass.Visibility < info.MinVisibility)
+			else if (lClass.GenericParameterCount < info.GenericParamMin)
 			{
-				Host.ReportError(location, OpCode.AspectTargetVisibilityTooLow, lClass.Visibility.ToString() + "|" + info.MinVisibility.ToString());
+				Host.ReportError(location, OpCode.AspectTargetVisibilityTooLow, lClass.GenericParameterCount.ToString() + "|" + info.GenericParamMin.ToString());
 				Result = true;
 			}
 			//Just colect all the errors/warnings first and Return False(don't continue) 
@@ -246,9 +247,9 @@ namespace AspectBinding
 
 			Arr.Clear();
 			if (lMethod.IsStatic)
-				lClass.GetStaticMethods(Visibility.All, lMethod.Name, Arr);
+				lClass.GetStaticMethods(TypeFindMethodsMask.All, lMethod.Name, Arr);
 			else
-				lClass.GetMethods(Visibility.All, lMethod.Name, Arr);
+				lClass.GetMethods(TypeFindMethodsMask.All, lMethod.Name, Arr);
 
 			// Drops candidates whose generic constraints do not fit the required method. If none
 			// remain, the requirement fails.
@@ -260,10 +261,10 @@ namespace AspectBinding
 		/// Aspect arguments must be compile-time constants, and the raw constant value is passed to
 		/// the runner.
 		/// </summary>
-		private object CreateValue(TypedValue @value)
+		private object CreateValue(ExpressionNode @value)
 		{
-			if (@value.ValueKind == ValueKind.Value)
-				return ((ConstantValue)@value).Value.Value;
+			if (@value.ValueKind == ValueKind.Constant)
+				return ((CodeModel.ConstantInitializer)@value).Value.Value;
 			else
 				throw new Exception(Resources.ConstantExpected);
 		}

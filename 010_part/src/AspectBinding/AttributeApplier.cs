@@ -12,10 +12,9 @@ using System.Security.Permissions;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using Compiler.Metadata;
+using Metadata;
 using Prirara.Compiler;
-using Prirara.Compiler.Import;
-using Prirara.Compiler.Validation;
+using ڄ;
 
 namespace AspectBinding
 {
@@ -29,7 +28,7 @@ namespace AspectBinding
 		private BranoMex.Prirara.Cirrus.Implementation.AttributeReference AttributeLinkedValue;
 		private AttributeFlags FlagsValue;
 		private SourceLocation CodeNodeValue;
-		private Dictionary<ICodeNode, int> AssociatedValue;
+		private Dictionary<CodeModel.ModelElement, int> AssociatedValue;
 		private OverloadResolver.AttributeInfo InfoValue;
 		public AttributeFlags Flags
 		{
@@ -59,12 +58,12 @@ namespace AspectBinding
 		/// </summary>
 		public AttributeApplier(AspectBinder owner, SourceLocation node, TypeReference type, object[] args)
 		{
-			AssociatedValue = new Dictionary<ICodeNode, int>();
+			AssociatedValue = new Dictionary<CodeModel.ModelElement, int>();
 			CodeNodeValue = node;
 			OwnerValue = owner;
 			if (!type.IsExternal || !(((MetadataTypeReference)type).Reference.Scope is ModuleScope))
 			{
-				OwnerValue.Host.Error(CodeNodeValue, OpCode.InvalidAspectType, Tools.GetDisplayTypeName(type));
+				OwnerValue.Host.Error(CodeNodeValue, OpCode.InvalidAspectType, TypeHelper.GetDisplayTypeName(type));
 				return;
 			}
 			ModuleScope scope = ((MetadataTypeReference)type).Reference.Scope as ModuleScope;
@@ -139,7 +138,7 @@ namespace AspectBinding
 		/// Bit 1 marks the interface pass and bit 2 the implementation pass, so each runs at most
 		/// once per member. Doing interface then implementation leaves the value 3.
 		/// </summary>
-		public void AssociateWith(ICodeNode Member, bool Interface)
+		public void AssociateWith(CodeModel.ModelElement Member, bool Interface)
 		{
 			int association;
 			if (!AssociatedValue.TryGetValue(Member, out association))
@@ -169,9 +168,9 @@ namespace AspectBinding
 			{
 				// The runner's callbacks read the current element and applier from services. These
 				// values are not reset afterwards.
-				OwnerValue.services.CurrentElement = CodeNodeValue;
-				OwnerValue.services.CurrentApplier = this;
-				switch (Member.Kind)
+				OwnerValue.services.CurrentPosition = CodeNodeValue;
+				OwnerValue.services.Scope = this;
+				switch (Member.ElementKind)
 				{
 					case MemberKind.Type:
 					{
@@ -179,12 +178,12 @@ namespace AspectBinding
 						{
 							if ((FlagsValue & AttributeFlags.InterfaceFor) != 0)
 							{
-								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.ITypeDefinition)OwnerValue.services.TypeImplementation((TypeReference)Member));
+								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.ITypeDefinition)OwnerValue.services.WrapType((TypeReference)Member));
 							}
 						}
 						else if ((FlagsValue & AttributeFlags.ImplementationFor) != 0)
 						{
-							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.ITypeDefinition)OwnerValue.services.TypeImplementation((TypeReference)Member));
+							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.ITypeDefinition)OwnerValue.services.WrapType((TypeReference)Member));
 						}
 						break;
 					}
@@ -194,12 +193,12 @@ namespace AspectBinding
 						{
 							if ((FlagsValue & AttributeFlags.MethodInterfaceFor) != 0)
 							{
-								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IMethodDefinition)OwnerValue.services.MethodImplementation((MethodSymbol)Member));
+								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IMethodDefinition)OwnerValue.services.WrapMethod((MethodSymbol)Member));
 							}
 						}
 						else if ((FlagsValue & AttributeFlags.MethodImplementationFor) != 0)
 						{
-							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IMethodDefinition)OwnerValue.services.MethodImplementation((MethodSymbol)Member));
+							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IMethodDefinition)OwnerValue.services.WrapMethod((MethodSymbol)Member));
 						}
 						break;
 					}
@@ -210,7 +209,7 @@ namespace AspectBinding
 					{
 						if (Interface && (FlagsValue & AttributeFlags.FieldInterfaceFor) != 0)
 						{
-							OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IFieldDefinition)OwnerValue.services.FieldImplementation((IField)Member));
+							OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IFieldDefinition)OwnerValue.services.WrapField((FieldSymbol)Member));
 						}
 						break;
 					}
@@ -220,12 +219,12 @@ namespace AspectBinding
 						{
 							if ((FlagsValue & AttributeFlags.EventInterfaceFor) != 0)
 							{
-								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.EventImplementation((IEvent)Member));
+								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.WrapEvent((ڄ.IEvent)Member));
 							}
 						}
 						else if ((FlagsValue & AttributeFlags.EventImplementationFor) != 0)
 						{
-							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.EventImplementation((IEvent)Member));
+							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.WrapEvent((ڄ.IEvent)Member));
 						}
 						break;
 					}
@@ -235,12 +234,12 @@ namespace AspectBinding
 						{
 							if ((FlagsValue & AttributeFlags.PropertyInterfaceFor) != 0)
 							{
-								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.PropertyImplementation((IProperty)Member));
+								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.WrapProperty((ڄ.IProperty)Member));
 							}
 						}
 						else if ((FlagsValue & AttributeFlags.PropertyImplementationFor) != 0)
 						{
-							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.PropertyImplementation((IProperty)Member));
+							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.WrapProperty((ڄ.IProperty)Member));
 						}
 						break;
 					}
@@ -250,7 +249,7 @@ namespace AspectBinding
 			{
 				// Any exception is reported against the attribute's node and aborts the
 				// compilation.
-				OwnerValue.Host.Error(CodeNodeValue, OpCode.InternalConversionError, ex.Message);
+				OwnerValue.Host.Error(CodeNodeValue, OpCode.ExceptionDuringAspect, ex.Message);
 				OwnerValue.Host.Aborted = true;
 			}
 		}

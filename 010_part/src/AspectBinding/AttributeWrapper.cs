@@ -9,13 +9,13 @@ namespace AspectBinding
 	/// </summary>
 	internal class AttributeWrapper : TypeWrapperBase, BranoMex.Prirara.Cirrus.IAttribute, BranoMex.Prirara.Cirrus.IAttributeDefinition
 	{
-		private CodeModel.AspectDeclaration declaration;
+		private ڄ.AspectDeclaration declaration;
 
 		private CodeModel.AttributeTarget target;
 
-		private CodeModel.DisplayContext displayContext;
+		private ڄ.DisplayContext displayContext;
 
-		public AttributeWrapper(CompilerHost host, CodeModel.DisplayContext displayContext, CodeModel.AspectDeclaration declaration, CodeModel.AttributeTarget target)
+		public AttributeWrapper(CompilerHost host, ڄ.DisplayContext displayContext, ڄ.AspectDeclaration declaration, CodeModel.AttributeTarget target)
 			: base(host)
 		{
 			this.target = target;
@@ -48,17 +48,17 @@ namespace AspectBinding
 		{
 			// A value that cannot be turned into an expression is rejected here, so no null
 			// positional argument is ever appended.
-			CodeModel.Expression expression = Host.BuildValue(displayContext, null, value);
+			ڄ.ExpressionNode expression = Host.BuildValue(displayContext, null, value);
 			if (expression == null)
 			{
 				throw new System.ArgumentNullException("value");
 			}
-			declaration.Arguments.Add(expression, (CodeModel.TypeSymbol)null, CodeModel.ArgumentKind.Positional);
+			declaration.Arguments.Add(expression, (ڄ.TypeReference)null, ڄ.ParameterMode.Positional);
 		}
 
 		public void ResolveMembers()
 		{
-			Frontend.ScopeContext scope = Host.GetScope((CodeModel.ClassSymbol)null);
+			Frontend.ScopeContext scope = Host.GetScope((ڄ.ClassSymbol)null);
 			// Resolution failure does not throw; it only marks the compilation as having errors.
 			if (!Host.Context.ResolveAttribute(scope.aFile as Frontend.Session, scope, declaration, target))
 			{
@@ -89,11 +89,11 @@ namespace AspectBinding
 
 		public void AddNamedParameter(string name, BranoMex.Prirara.Cirrus.Values.Value value)
 		{
-			CodeModel.NamedArgument argument = declaration.NamedArguments.Add();
+			ڄ.NamedArgument argument = declaration.NamedArguments.Add();
 			argument.Value = Host.BuildValue(displayContext, null, value);
 			// The argument is added before its name is set, keeping both the raw name and its
 			// normalized form for lookup.
-			argument.Initialize(name, CodeModel.Identifiers.Normalize(name));
+			argument.Initialize(name, ڄ.Helpers.ToUpperFast(name));
 		}
 
 		public bool GetNamedParameterIsProperty(int index)

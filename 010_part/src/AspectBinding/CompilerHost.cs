@@ -18,7 +18,7 @@ namespace AspectBinding
         private AttributeApplier scope;
         private Dictionary<CodeModel.ModelElement, TypeWrapperBase> wrappers; // element mapping
         private Semantics.ScopeContext currentScope;
-        private CodeModel.SourceLocation currentPosition;
+        private ڄ.SourceLocation currentPosition;
         private Parsing.Tokenizer typeParser;
 
         ///////////////////////////////////////////////////////////////////////
@@ -54,8 +54,8 @@ namespace AspectBinding
 
             // Types compare structurally, so two separately built instances of the same generic or
             // array type map to one key. Every other kind of element compares by reference.
-            if (x.ElementKind == CodeModel.MemberKind.Type && y.ElementKind == CodeModel.MemberKind.Type)
-                return CodeModel.OverloadResolver.TypesEqual(x as CodeModel.TypeSymbol, y as CodeModel.TypeSymbol, false, null, false);
+            if (x.ElementKind == ڄ.MemberKind.Type && y.ElementKind == ڄ.MemberKind.Type)
+                return OverloadResolver.TypesEqual(x as ڄ.TypeReference, y as ڄ.TypeReference, false, null, false);
             else
                 return x == y;
         }
@@ -71,22 +71,22 @@ namespace AspectBinding
 
             switch (element.ElementKind)
             {
-                case CodeModel.MemberKind.Type:
+                case ڄ.MemberKind.Type:
                     // Structurally equal types are expected to produce the same display name, so
                     // they land in the same bucket.
-                    return CodeModel.TypeNames.GetDisplayTypeName((CodeModel.TypeSymbol)element).GetHashCode();
-                case CodeModel.MemberKind.Parameter:
-                    CodeModel.ParameterSymbol parameter = element as CodeModel.ParameterSymbol;
+                    return ڄ.TypeHelper.GetDisplayTypeName((ڄ.TypeReference)element).GetHashCode();
+                case ڄ.MemberKind.Parameter:
+                    ڄ.ParameterSymbol parameter = element as ڄ.ParameterSymbol;
                     // A parameter's hash combines its name with its declaring member's hash.
                     // Parameters of different members with the same name then spread out, and a
                     // null name contributes 0.
                     return (parameter.Name != null ? parameter.Name.GetHashCode() : 0) ^ GetHashCode(parameter.DeclaringMember);
-                case CodeModel.MemberKind.Field:
-                case CodeModel.MemberKind.Constant:
-                case CodeModel.MemberKind.Event:
-                case CodeModel.MemberKind.Property:
-                case CodeModel.MemberKind.Method:
-                    CodeModel.MemberSymbol member = element as CodeModel.MemberSymbol;
+                case ڄ.MemberKind.Field:
+                case ڄ.MemberKind.Constant:
+                case ڄ.MemberKind.Event:
+                case ڄ.MemberKind.Property:
+                case ڄ.MemberKind.Method:
+                    ڄ.MemberDefinition member = element as ڄ.MemberDefinition;
                     // A member-kind element that is not a MemberSymbol falls back to its own hash,
                     // XORed with a fixed constant.
                     if (member == null)
@@ -95,16 +95,16 @@ namespace AspectBinding
                     // therefore collide in one bucket and are told apart only by reference
                     // equality in Equals.
                     return member.DeclaringType.FullName.GetHashCode() ^ (member.Name != null ? member.Name.GetHashCode() : 0);
-                case CodeModel.MemberKind.Attribute:
+                case ڄ.MemberKind.Attribute:
                     // Attribute declarations hash by their index, offset by a constant. For
                     // example, index 3 gives 87657.
-                    return 87654 + ((CodeModel.AspectDeclaration)element).Index;
-                case CodeModel.MemberKind.AttributeList:
+                    return 87654 + ((ڄ.AspectDeclaration)element).Index;
+                case ڄ.MemberKind.AttributeList:
                     // Attribute lists hash by their element count, so lists with equal counts
                     // collide and reference equality separates them.
-                    return 12345678 + ((CodeModel.AttributeList)element).Count;
-                case CodeModel.MemberKind.Implements:
-                    CodeModel.ConstantExpression implements = (CodeModel.ConstantExpression)element;
+                    return 12345678 + ((ڄ.AttributeList)element).Count;
+                case ڄ.MemberKind.Implements:
+                    Prirara.Compiler.ConstantExpression implements = (Prirara.Compiler.ConstantExpression)element;
                     // The implements clause hash mixes its modifiers with the hashes of its
                     // container, value type and owner.
                     return (int)implements.Modifiers ^ GetHashCode(implements.Container) ^ GetHashCode(implements.ValueType) ^ GetHashCode(implements.Owner);
@@ -120,7 +120,7 @@ namespace AspectBinding
         /// rely on getting the same adapter instance for structurally equal types, and null maps to
         /// null.
         /// </summary>
-        public TypeAdapter WrapType(CodeModel.TypeSymbol type)
+        public TypeAdapter WrapType(ڄ.TypeReference type)
         {
             if (type == null)
                 return null;
@@ -130,38 +130,38 @@ namespace AspectBinding
             {
                 switch (type.Kind)
                 {
-                    case CodeModel.TypeKind.Simple:
+                    case ڄ.TypeKind.Simple:
                         wrapper = new ElementBase(this, type);
                         break;
-                    case CodeModel.TypeKind.GenericInstance:
+                    case ڄ.TypeKind.GenericInstance:
                         wrapper = new GenericInstanceAdapter(this, type);
                         break;
-                    case CodeModel.TypeKind.GenericParameter:
-                    case CodeModel.TypeKind.TypeGenericParameter:
-                    case CodeModel.TypeKind.MethodGenericParameter:
+                    case ڄ.TypeKind.GenericParameter:
+                    case ڄ.TypeKind.TypeGenericParameter:
+                    case ڄ.TypeKind.MethodGenericParameter:
                         // Generic parameter kinds get a richer adapter only when the symbol is an
                         // actual GenericParam. Otherwise the plain parameter adapter is used.
-                        if (type is CodeModel.GenericParam)
-                            wrapper = new GenericParameterAdapter(this, (CodeModel.GenericParam)type);
+                        if (type is BranoMex.Prirara.Compiler.GenericParam)
+                            wrapper = new GenericParameterAdapter(this, (BranoMex.Prirara.Compiler.GenericParam)type);
                         else
                             wrapper = new TypeParameterAdapter(this, type);
                         break;
-                    case CodeModel.TypeKind.Class:
-                        wrapper = new TypeDefinitionAdapter(this, (CodeModel.ClassSymbol)type);
+                    case ڄ.TypeKind.Class:
+                        wrapper = new TypeDefinitionAdapter(this, (ڄ.ClassSymbol)type);
                         break;
-                    case CodeModel.TypeKind.Array:
+                    case ڄ.TypeKind.Array:
                         wrapper = new ArrayTypeAdapter(this, type);
                         break;
-                    case CodeModel.TypeKind.MultiDimArray:
+                    case ڄ.TypeKind.MultiDimArray:
                         wrapper = new MultiDimArrayTypeAdapter(this, type);
                         break;
-                    case CodeModel.TypeKind.Pointer:
+                    case ڄ.TypeKind.Pointer:
                         wrapper = new PointerTypeAdapter(this, type);
                         break;
-                    case CodeModel.TypeKind.Reference:
+                    case ڄ.TypeKind.Reference:
                         wrapper = new ReferenceTypeAdapter(this, type);
                         break;
-                    case CodeModel.TypeKind.Modified:
+                    case ڄ.TypeKind.Modified:
                         wrapper = new ModifiedTypeAdapter(this, type);
                         break;
                     default:
@@ -180,7 +180,7 @@ namespace AspectBinding
         /// The same caching scheme as WrapType. Method definitions get the definition adapter, and
         /// other method symbols get the plain one.
         /// </summary>
-        internal IMethod WrapMethod(CodeModel.MethodSymbol method)
+        internal IMethod WrapMethod(ڄ.MethodSymbol method)
         {
             if (method == null)
                 return null;
@@ -188,8 +188,8 @@ namespace AspectBinding
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(method, out wrapper))
             {
-                if (method is CodeModel.MethodDefinition)
-                    wrapper = new MethodDefinitionAdapter(this, (CodeModel.MethodDefinition)method);
+                if (method is ڄ.MethodDefinition)
+                    wrapper = new MethodDefinitionAdapter(this, (ڄ.MethodDefinition)method);
                 else
                     wrapper = new MethodAdapter(this, method);
                 wrappers.Add(method, wrapper);
@@ -201,7 +201,7 @@ namespace AspectBinding
         /// Item records, constants and other field symbols each get their own adapter. The cache
         /// keeps one adapter per field.
         /// </summary>
-        internal IField WrapField(CodeModel.FieldSymbol field)
+        internal IField WrapField(ڄ.FieldSymbol field)
         {
             if (field == null)
                 return null;
@@ -209,9 +209,9 @@ namespace AspectBinding
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(field, out wrapper))
             {
-                if (field is CodeModel.ItemRecord)
-                    wrapper = new FieldAdapter(this, (CodeModel.ItemRecord)field);
-                else if (field.ElementKind == CodeModel.MemberKind.Constant)
+                if (field is ڄ.FieldSymbol)
+                    wrapper = new FieldAdapter(this, (ڄ.FieldSymbol)field);
+                else if (field.ElementKind == ڄ.MemberKind.Constant)
                     wrapper = new ConstantFieldAdapter(this, field);
                 else
                     wrapper = new FieldSymbolAdapter(this, field);
@@ -220,7 +220,7 @@ namespace AspectBinding
             return (IField)wrapper;
         }
 
-        internal IEvent WrapEvent(CodeModel.EventSymbol @event)
+        internal IEvent WrapEvent(ڄ.IEvent @event)
         {
             if (@event == null)
                 return null;
@@ -228,8 +228,8 @@ namespace AspectBinding
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(@event, out wrapper))
             {
-                if (@event is CodeModel.EventDefinition)
-                    wrapper = new EventAdapter(this, (CodeModel.EventDefinition)@event);
+                if (@event is Prirara.Compiler.EventDefinition)
+                    wrapper = new EventAdapter(this, (Prirara.Compiler.EventDefinition)@event);
                 else
                     wrapper = new EventSymbolAdapter(this, @event);
                 wrappers.Add(@event, wrapper);
@@ -241,22 +241,22 @@ namespace AspectBinding
         /// Dispatches on element kind to the matching Wrap method. Kinds that are not field,
         /// constant, event, method or property yield null.
         /// </summary>
-        internal IMember WrapMember(CodeModel.MemberSymbol member)
+        internal IMember WrapMember(ڄ.MemberDefinition member)
         {
             if (member == null)
                 return null;
 
             switch (member.ElementKind)
             {
-                case CodeModel.MemberKind.Field:
-                case CodeModel.MemberKind.Constant:
-                    return WrapField((CodeModel.FieldSymbol)member);
-                case CodeModel.MemberKind.Event:
-                    return WrapEvent((CodeModel.EventSymbol)member);
-                case CodeModel.MemberKind.Method:
-                    return WrapMethod((CodeModel.MethodSymbol)member);
-                case CodeModel.MemberKind.Property:
-                    return WrapProperty((CodeModel.PropertySymbol)member);
+                case ڄ.MemberKind.Field:
+                case ڄ.MemberKind.Constant:
+                    return WrapField((ڄ.FieldSymbol)member);
+                case ڄ.MemberKind.Event:
+                    return WrapEvent((ڄ.IEvent)member);
+                case ڄ.MemberKind.Method:
+                    return WrapMethod((ڄ.MethodSymbol)member);
+                case ڄ.MemberKind.Property:
+                    return WrapProperty((ڄ.IProperty)member);
                 default:
                     return null;
             }
@@ -266,13 +266,13 @@ namespace AspectBinding
         /// Unlike the wrappers above there is no null check here, so callers must pass a non-null
         /// property.
         /// </summary>
-        internal IProperty WrapProperty(CodeModel.PropertySymbol property)
+        internal IProperty WrapProperty(ڄ.IProperty property)
         {
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(property, out wrapper))
             {
-                if (property is CodeModel.PropertyDefinition)
-                    wrapper = new PropertyAdapter(this, (CodeModel.PropertyDefinition)property);
+                if (property is Prirara.Compiler.PropertyDefinition)
+                    wrapper = new PropertyAdapter(this, (Prirara.Compiler.PropertyDefinition)property);
                 else
                     wrapper = new PropertySymbolAdapter(this, property);
                 wrappers.Add(property, wrapper);
@@ -283,7 +283,7 @@ namespace AspectBinding
         /// <summary>
         /// A non-null parameter is required. The Parameter branch of GetHashCode dereferences it.
         /// </summary>
-        internal IParameter WrapParameter(CodeModel.ParameterSymbol parameter)
+        internal IParameter WrapParameter(ڄ.ParameterSymbol parameter)
         {
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(parameter, out wrapper))
@@ -297,7 +297,7 @@ namespace AspectBinding
             return (IParameter)wrapper;
         }
 
-        internal IImplements WrapImplements(CodeModel.ConstantExpression implements)
+        internal IImplements WrapImplements(Prirara.Compiler.ConstantExpression implements)
         {
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(implements, out wrapper))
@@ -312,7 +312,7 @@ namespace AspectBinding
         /// The display context and owner are used only when the adapter is first created. Later
         /// calls for the same declaration return the cached adapter unchanged.
         /// </summary>
-        internal IAttributeDefinition WrapAttributeDefinition(CodeModel.DisplayContext displayContext, CodeModel.AspectDeclaration declaration, CodeModel.ModelElement owner)
+        internal IAttributeDefinition WrapAttributeDefinition(ڄ.DisplayContext displayContext, ڄ.AspectDeclaration declaration, CodeModel.ModelElement owner)
         {
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(declaration, out wrapper))
@@ -328,106 +328,106 @@ namespace AspectBinding
         /// into every subexpression. Null maps to null. An unsupported kind reports an error, marks
         /// the build fatal and returns an UndefinedValue placeholder instead of throwing.
         /// </summary>
-        internal Value ToCirrusValue(CodeModel.Expression expression)
+        internal Value ToCirrusValue(ڄ.ExpressionNode expression)
         {
             if (expression == null)
                 return null;
 
             switch (expression.ValueKind)
             {
-                case CodeModel.ValueKind.SizeOf:
-                    return new SizeOfValue(WrapType(((CodeModel.ReturnExpression)expression).Type));
+                case ڄ.ValueKind.SizeOf:
+                    return new SizeOfValue(WrapType(((Prirara.Compiler.ReturnExpression)expression).Type));
 
-                case CodeModel.ValueKind.Binary:
+                case ڄ.ValueKind.Binary:
                     // Any binary operator not listed below falls through to Xor.
-                    switch (((CodeModel.BinaryNode)expression).Operator)
+                    switch (((ڄ.BinaryNode)expression).Operator)
                     {
-                        case CodeModel.BinaryOp.Add:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Add);
-                        case CodeModel.BinaryOp.And:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.And);
-                        case CodeModel.BinaryOp.As:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.As);
+                        case ڄ.OperatorKind.Add:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Add);
+                        case ڄ.OperatorKind.And:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.And);
+                        case ڄ.OperatorKind.As:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.As);
                         // Both integer division and ordinary division map to the single Div
                         // operator, so the distinction is not carried across.
-                        case CodeModel.BinaryOp.IntegerDivide:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Div);
-                        case CodeModel.BinaryOp.Equal:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Equal);
-                        case CodeModel.BinaryOp.Greater:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Greater);
-                        case CodeModel.BinaryOp.GreaterOrEqual:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.GreaterOrEqual);
-                        case CodeModel.BinaryOp.IsNot:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.IsNot);
-                        case CodeModel.BinaryOp.Implies:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Implies);
-                        case CodeModel.BinaryOp.Divide:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Div);
-                        case CodeModel.BinaryOp.NotIn:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.NotIn);
-                        case CodeModel.BinaryOp.Is:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Is);
-                        case CodeModel.BinaryOp.Less:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Less);
-                        case CodeModel.BinaryOp.LessOrEqual:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.LessOrEqual);
-                        case CodeModel.BinaryOp.Modulo:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Mod);
-                        case CodeModel.BinaryOp.Multiply:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Mul);
-                        case CodeModel.BinaryOp.NotEqual:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.NotEqual);
-                        case CodeModel.BinaryOp.In:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.In);
-                        case CodeModel.BinaryOp.Or:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Or);
-                        case CodeModel.BinaryOp.Subtract:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Sub);
-                        case CodeModel.BinaryOp.ShiftLeft:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Shl);
-                        case CodeModel.BinaryOp.ShiftRight:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Shr);
+                        case ڄ.OperatorKind.IntegerDivide:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Div);
+                        case ڄ.OperatorKind.Equal:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Equal);
+                        case ڄ.OperatorKind.Greater:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Greater);
+                        case ڄ.OperatorKind.GreaterOrEqual:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.GreaterOrEqual);
+                        case ڄ.OperatorKind.IsNot:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.IsNot);
+                        case ڄ.OperatorKind.Implies:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Implies);
+                        case ڄ.OperatorKind.Divide:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Div);
+                        case ڄ.OperatorKind.NotIn:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotIn);
+                        case ڄ.OperatorKind.Is:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Is);
+                        case ڄ.OperatorKind.Less:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Less);
+                        case ڄ.OperatorKind.LessOrEqual:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.LessOrEqual);
+                        case ڄ.OperatorKind.Modulo:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Mod);
+                        case ڄ.OperatorKind.Multiply:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Mul);
+                        case ڄ.OperatorKind.NotEqual:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotEqual);
+                        case ڄ.OperatorKind.In:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.In);
+                        case ڄ.OperatorKind.Or:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Or);
+                        case ڄ.OperatorKind.Subtract:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Sub);
+                        case ڄ.OperatorKind.ShiftLeft:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Shl);
+                        case ڄ.OperatorKind.ShiftRight:
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Shr);
                         default:
-                            return new BinaryValue(ToCirrusValue(((CodeModel.BinaryNode)expression).Left), ToCirrusValue(((CodeModel.BinaryNode)expression).Right), BinaryOperator.Xor);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Xor);
                     }
 
-                case CodeModel.ValueKind.Unary:
+                case ڄ.ValueKind.Unary:
                     // Any unary operator not listed is treated as a cast to the node's type.
-                    switch (((CodeModel.UnaryNode)expression).Operator)
+                    switch (((ڄ.UnaryNode)expression).Operator)
                     {
-                        case CodeModel.UnaryOp.Minus:
-                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Minus, WrapType(((CodeModel.UnaryNode)expression).Type));
-                        case CodeModel.UnaryOp.Plus:
-                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Plus, WrapType(((CodeModel.UnaryNode)expression).Type));
-                        case CodeModel.UnaryOp.BitwiseNot:
-                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.BitwiseNot, WrapType(((CodeModel.UnaryNode)expression).Type));
-                        case CodeModel.UnaryOp.Not:
-                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Not, WrapType(((CodeModel.UnaryNode)expression).Type));
-                        case CodeModel.UnaryOp.Dereference:
-                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Dereference, WrapType(((CodeModel.UnaryNode)expression).Type));
-                        case CodeModel.UnaryOp.AddressOf:
-                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.AddressOf, WrapType(((CodeModel.UnaryNode)expression).Type));
+                        case ڄ.OperatorKind.Minus:
+                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Minus, WrapType(((ڄ.UnaryNode)expression).Type));
+                        case ڄ.OperatorKind.Plus:
+                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Plus, WrapType(((ڄ.UnaryNode)expression).Type));
+                        case ڄ.OperatorKind.BitwiseNot:
+                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.BitwiseNot, WrapType(((ڄ.UnaryNode)expression).Type));
+                        case ڄ.OperatorKind.Not:
+                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Not, WrapType(((ڄ.UnaryNode)expression).Type));
+                        case ڄ.OperatorKind.Dereference:
+                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Dereference, WrapType(((ڄ.UnaryNode)expression).Type));
+                        case ڄ.OperatorKind.AddressOf:
+                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.AddressOf, WrapType(((ڄ.UnaryNode)expression).Type));
                         default:
-                            return new UnaryValue(ToCirrusValue(((CodeModel.UnaryNode)expression).Operand), UnaryOperator.Cast, WrapType(((CodeModel.UnaryNode)expression).Type));
+                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Cast, WrapType(((ڄ.UnaryNode)expression).Type));
                     }
 
                 // A between expression carries two comparison operators, one for each bound. Any
                 // operator other than the four comparisons falls back to Less.
-                case CodeModel.ValueKind.Between:
+                case ڄ.ValueKind.Between:
                     BinaryOperator left;
-                    switch (((CodeModel.ConditionalExpression2)expression).TrueType)
+                    switch (((Prirara.Compiler.ConditionalExpression2)expression).TrueType)
                     {
-                        case CodeModel.BinaryOp.Less:
+                        case ڄ.OperatorKind.Less:
                             left = BinaryOperator.Less;
                             break;
-                        case CodeModel.BinaryOp.LessOrEqual:
+                        case ڄ.OperatorKind.LessOrEqual:
                             left = BinaryOperator.LessOrEqual;
                             break;
-                        case CodeModel.BinaryOp.Greater:
+                        case ڄ.OperatorKind.Greater:
                             left = BinaryOperator.Greater;
                             break;
-                        case CodeModel.BinaryOp.GreaterOrEqual:
+                        case ڄ.OperatorKind.GreaterOrEqual:
                             left = BinaryOperator.GreaterOrEqual;
                             break;
                         default:
@@ -436,136 +436,136 @@ namespace AspectBinding
                     }
 
                     BinaryOperator right;
-                    switch (((CodeModel.ConditionalExpression2)expression).FalseType)
+                    switch (((Prirara.Compiler.ConditionalExpression2)expression).FalseType)
                     {
-                        case CodeModel.BinaryOp.Less:
+                        case ڄ.OperatorKind.Less:
                             right = BinaryOperator.Less;
                             break;
-                        case CodeModel.BinaryOp.LessOrEqual:
+                        case ڄ.OperatorKind.LessOrEqual:
                             right = BinaryOperator.LessOrEqual;
                             break;
-                        case CodeModel.BinaryOp.Greater:
+                        case ڄ.OperatorKind.Greater:
                             right = BinaryOperator.Greater;
                             break;
-                        case CodeModel.BinaryOp.GreaterOrEqual:
+                        case ڄ.OperatorKind.GreaterOrEqual:
                             right = BinaryOperator.GreaterOrEqual;
                             break;
                         default:
                             right = BinaryOperator.Less;
                             break;
                     }
-                    return new BetweenValue(ToCirrusValue(((CodeModel.ConditionalExpression2)expression).Condition), ToCirrusValue(((CodeModel.ConditionalExpression2)expression).WhenTrue), ToCirrusValue(((CodeModel.ConditionalExpression2)expression).WhenFalse), left, right);
+                    return new BetweenValue(ToCirrusValue(((Prirara.Compiler.ConditionalExpression2)expression).Condition), ToCirrusValue(((Prirara.Compiler.ConditionalExpression2)expression).WhenTrue), ToCirrusValue(((Prirara.Compiler.ConditionalExpression2)expression).WhenFalse), left, right);
 
-                case CodeModel.ValueKind.Range:
-                    return new RangeValue(ToCirrusValue(((CodeModel.BinaryExpression)expression).Left), ToCirrusValue(((CodeModel.BinaryExpression)expression).Right));
+                case ڄ.ValueKind.Range:
+                    return new RangeValue(ToCirrusValue(((ڄ.BinaryExpression)expression).Left), ToCirrusValue(((ڄ.BinaryExpression)expression).Right));
 
-                case CodeModel.ValueKind.ArrayLiteral:
+                case ڄ.ValueKind.ArrayLiteral:
                     ArrayValue val = new ArrayValue();
                     int count = 0;
                     // The loop runs Count times while count walks upward from 0, so elements are
                     // added in their original order.
-                    for (int i = ((CodeModel.ArrayExpression)expression).Count - 1; i >= 0; i--)
+                    for (int i = ((ڄ.ArrayExpression)expression).Count - 1; i >= 0; i--)
                     {
-                        val.Add(ToCirrusValue(((CodeModel.ArrayExpression)expression)[count]));
+                        val.Add(ToCirrusValue(((ڄ.ArrayExpression)expression)[count]));
                         count++;
                     }
                     return val;
 
-                case CodeModel.ValueKind.NewArray:
-                    ArrayCtorCallValue arrayCtorCallValue = new ArrayCtorCallValue(WrapType(((CodeModel.ArrayAccessNode)expression).ArrayType) as IArrayType, new Value[0]);
+                case ڄ.ValueKind.NewArray:
+                    ArrayCtorCallValue arrayCtorCallValue = new ArrayCtorCallValue(WrapType(((ڄ.ArrayAccessNode)expression).ArrayType) as IArrayType, new Value[0]);
                     count = 0;
                     // As with array literals, arguments are appended in source order.
-                    for (int i = ((CodeModel.ArrayAccessNode)expression).Arguments.Count - 1; i >= 0; i--)
+                    for (int i = ((ڄ.ArrayAccessNode)expression).Arguments.Count - 1; i >= 0; i--)
                     {
-                        arrayCtorCallValue.Parameters.Add(ToCirrusValue(((CodeModel.ArrayAccessNode)expression).Arguments[count].Value));
+                        arrayCtorCallValue.Parameters.Add(ToCirrusValue(((ڄ.ArrayAccessNode)expression).Arguments[count].Value));
                         count++;
                     }
                     return arrayCtorCallValue;
 
-                case CodeModel.ValueKind.Constant:
+                case ڄ.ValueKind.Constant:
                     return new DataValue(WrapType(((CodeModel.ConstantValueExpression)expression).Value.Type), ((CodeModel.ConstantValueExpression)expression).Value.Value);
 
-                case CodeModel.ValueKind.Nil:
+                case ڄ.ValueKind.Nil:
                     return new NilValue();
 
-                case CodeModel.ValueKind.Default:
-                    return new DefaultValue(WrapType(((CodeModel.NullableExpr)expression).Type));
+                case ڄ.ValueKind.Default:
+                    return new DefaultValue(WrapType(((ڄ.NullableExpr)expression).Type));
 
-                case CodeModel.ValueKind.Parameter:
-                    return new ParamValue(((CodeModel.ArgumentLoad)expression).ParameterIndex);
+                case ڄ.ValueKind.Parameter:
+                    return new ParamValue(((ڄ.ArgumentLoad)expression).ParameterIndex);
 
-                case CodeModel.ValueKind.Local:
-                    return new LocalValue(((CodeModel.ConstantHandle)expression).LocalIndex);
+                case ڄ.ValueKind.Local:
+                    return new LocalValue(((ڄ.ConstantHandle)expression).LocalIndex);
 
-                case CodeModel.ValueKind.ByRef:
+                case ڄ.ValueKind.ByRef:
                     // By-ref wrappers have no counterpart in the value model, so only the inner
                     // expression is converted.
-                    return ToCirrusValue(((CodeModel.ByRefArgument)expression).Inner);
+                    return ToCirrusValue(((ڄ.ByRefArgument)expression).Inner);
 
-                case CodeModel.ValueKind.TypeReference:
-                    return new TypeValue(WrapType(((CodeModel.LocalVariableExpression)expression).Type));
+                case ڄ.ValueKind.TypeReference:
+                    return new TypeValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
 
-                case CodeModel.ValueKind.TypeOf:
-                    return new TypeOfValue(WrapType(((CodeModel.LocalVariableExpression)expression).Type));
+                case ڄ.ValueKind.TypeOf:
+                    return new TypeOfValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
 
-                case CodeModel.ValueKind.IIf:
-                    return new IIfValue(ToCirrusValue(((CodeModel.ConditionalExpression)expression).Condition), ToCirrusValue(((CodeModel.ConditionalExpression)expression).FirstValue), ToCirrusValue(((CodeModel.ConditionalExpression)expression).SecondValue));
+                case ڄ.ValueKind.IIf:
+                    return new IIfValue(ToCirrusValue(((ڄ.ConditionalExpression)expression).Condition), ToCirrusValue(((ڄ.ConditionalExpression)expression).FirstValue), ToCirrusValue(((ڄ.ConditionalExpression)expression).SecondValue));
 
-                case CodeModel.ValueKind.Result:
+                case ڄ.ValueKind.Result:
                     return new ResultValue();
 
-                case CodeModel.ValueKind.Self:
+                case ڄ.ValueKind.Self:
                     return new SelfValue();
 
-                case CodeModel.ValueKind.MethodOf:
+                case ڄ.ValueKind.MethodOf:
                     List<IType> genericTypes = null;
                     // A null argument list stays null, letting MethodOfValue tell a non-generic
                     // reference apart from one with an empty type list.
-                    if (((CodeModel.CallExpression)expression).Arguments != null)
+                    if (((Prirara.Compiler.CallExpression)expression).Arguments != null)
                     {
                         genericTypes = new List<IType>();
-                        for (int i = 0; i < ((CodeModel.CallExpression)expression).Arguments.Count; i++)
+                        for (int i = 0; i < ((Prirara.Compiler.CallExpression)expression).Arguments.Count; i++)
                         {
-                            genericTypes.Add(WrapType(((CodeModel.CallExpression)expression).Arguments[i]));
+                            genericTypes.Add(WrapType(((Prirara.Compiler.CallExpression)expression).Arguments[i]));
                         }
                     }
 
-                    return new MethodOfValue(WrapMethod(((CodeModel.CallExpression)expression).Callee), WrapType(((CodeModel.CallExpression)expression).Receiver), genericTypes);
+                    return new MethodOfValue(WrapMethod(((Prirara.Compiler.CallExpression)expression).Callee), WrapType(((Prirara.Compiler.CallExpression)expression).Receiver), genericTypes);
 
-                case CodeModel.ValueKind.FieldOf:
-                    return new FieldOfValue(WrapField(((CodeModel.AssignmentExpression)expression).Value), WrapType(((CodeModel.AssignmentExpression)expression).Target));
+                case ڄ.ValueKind.FieldOf:
+                    return new FieldOfValue(WrapField(((Prirara.Compiler.AssignmentExpression)expression).Value), WrapType(((Prirara.Compiler.AssignmentExpression)expression).Target));
 
-                case CodeModel.ValueKind.ConstructorOf:
-                    return new ConstructorOfValue(WrapMethod(((CodeModel.IndexExpression)expression).Target), WrapType(((CodeModel.IndexExpression)expression).Index));
+                case ڄ.ValueKind.ConstructorOf:
+                    return new ConstructorOfValue(WrapMethod(((Prirara.Compiler.IndexExpression)expression).Target), WrapType(((Prirara.Compiler.IndexExpression)expression).Index));
 
-                case CodeModel.ValueKind.StaticField:
-                    return new StaticValue(WrapType(((CodeModel.FieldAccessExpression)expression).Type), WrapField(((CodeModel.FieldAccessExpression)expression).Field));
+                case ڄ.ValueKind.StaticField:
+                    return new StaticValue(WrapType(((ڄ.FieldAccessExpression)expression).Type), WrapField(((ڄ.FieldAccessExpression)expression).Field));
 
-                case CodeModel.ValueKind.FieldAccess:
-                    return new FieldValue(ToCirrusValue(((CodeModel.ParamRefNode)expression).Instance), WrapField(((CodeModel.ParamRefNode)expression).Field));
+                case ڄ.ValueKind.FieldAccess:
+                    return new FieldValue(ToCirrusValue(((ڄ.ParamRefNode)expression).Instance), WrapField(((ڄ.ParamRefNode)expression).Field));
 
-                case CodeModel.ValueKind.Length:
-                    return new LengthValue(ToCirrusValue(((CodeModel.CastExpression)expression).Operand));
+                case ڄ.ValueKind.Length:
+                    return new LengthValue(ToCirrusValue(((Prirara.Compiler.CastExpression)expression).Operand));
 
-                case CodeModel.ValueKind.ProcPointer:
+                case ڄ.ValueKind.ProcPointer:
                     // A proc pointer with no instance, or a nil instance, is bound to its type
                     // instead. That gives a static method pointer over the wrapped SelfType.
-                    if (((CodeModel.MethodCallNode)expression).Self == null || ((CodeModel.MethodCallNode)expression).Self.ValueKind == CodeModel.ValueKind.Nil)
-                        return new ProcPtrValue(new TypeValue(WrapType(((CodeModel.MethodCallNode)expression).SelfType)), WrapMethod(((CodeModel.MethodCallNode)expression).Method));
-                    return new ProcPtrValue(ToCirrusValue(((CodeModel.MethodCallNode)expression).Self), WrapMethod(((CodeModel.MethodCallNode)expression).Method));
+                    if (((ڄ.MethodCallNode)expression).Self == null || ((ڄ.MethodCallNode)expression).Self.ValueKind == ڄ.ValueKind.Nil)
+                        return new ProcPtrValue(new TypeValue(WrapType(((ڄ.MethodCallNode)expression).SelfType)), WrapMethod(((ڄ.MethodCallNode)expression).Method));
+                    return new ProcPtrValue(ToCirrusValue(((ڄ.MethodCallNode)expression).Self), WrapMethod(((ڄ.MethodCallNode)expression).Method));
 
-                case CodeModel.ValueKind.NotNil:
-                    return new NotNilValue(ToCirrusValue(((CodeModel.AssignmentTarget)expression).Operand));
+                case ڄ.ValueKind.NotNil:
+                    return new NotNilValue(ToCirrusValue(((ڄ.AssignmentTarget)expression).Operand));
 
-                case CodeModel.ValueKind.Call:
-                    CodeModel.CallNode call = (CodeModel.CallNode)expression;
+                case ڄ.ValueKind.Call:
+                    ڄ.CallNode call = (ڄ.CallNode)expression;
                     Value[] parameters = new Value[call.Parameters.Count];
                     IType[] genericParameters = new IType[call.Parameters.GenericArguments == null ? 0 : call.Parameters.GenericArguments.Count];
                     for (int i = 0; i < call.Parameters.Count; i++) parameters[i] = ToCirrusValue(call.Parameters[i].Value);
                     if (call.Parameters.GenericArguments != null) for (int i = 0; i < call.Parameters.GenericArguments.Count; i++) genericParameters[i] = WrapType(call.Parameters.GenericArguments[i]);
                     // Object initializer calls become NewValue. Every other call becomes a
                     // ProcValue with its receiver, method, generic arguments and inherited flag.
-                    if (call.CallKind == CodeModel.CallKind.ObjectInitializer)
+                    if (call.CallKind == ڄ.CallKind.ObjectInitializer)
                     {
                         // Delegate construction arrives as two arguments: the target object and a
                         // proc pointer. They are folded into one ProcPtrValue whose Self is the
@@ -582,24 +582,24 @@ namespace AspectBinding
                         IType parentType;
                         if (call.SelfType != null)
                             parentType = WrapType(call.SelfType);
-                        else if (call.Self != null && call.Self.ValueKind == CodeModel.ValueKind.TypeReference)
-                            parentType = WrapType(((CodeModel.LocalVariableExpression)call.Self).Type);
+                        else if (call.Self != null && call.Self.ValueKind == ڄ.ValueKind.TypeReference)
+                            parentType = WrapType(((ڄ.LocalVariableExpression)call.Self).Type);
                         else
                             parentType = WrapType(call.Method.DeclaringType);
                         return new NewValue(parentType, parameters);
                     }
                     return new ProcValue(ToCirrusValue(call.Self), WrapMethod(call.Method), genericParameters, call.IsInherited, parameters);
 
-                case CodeModel.ValueKind.Coalesce:
-                    CodeModel.CompositeValue coalesce = (CodeModel.CompositeValue)expression;
+                case ڄ.ValueKind.Coalesce:
+                    ڄ.CompositeValue coalesce = (ڄ.CompositeValue)expression;
                     Value[] coalesceParameters = new Value[coalesce.Arguments.Count];
                     for (int i = 0; i < coalesce.Arguments.Count; i++)
                         coalesceParameters[i] = ToCirrusValue(coalesce.Arguments[i].Value);
 
                     return new CoalesceValue(coalesceParameters);
 
-                case CodeModel.ValueKind.Slice:
-                    CodeModel.ArgumentsNode slice = (CodeModel.ArgumentsNode)expression;
+                case ڄ.ValueKind.Slice:
+                    ڄ.ArgumentsNode slice = (ڄ.ArgumentsNode)expression;
                     Value[] sliceParameters = new Value[slice.Count];
                     for (int i = 0; i < slice.Count; i++)
                         sliceParameters[i] = ToCirrusValue(slice[i]);
@@ -618,7 +618,7 @@ namespace AspectBinding
         /// Returns the compiler symbol behind an adapter. Any IType not implemented by TypeAdapter
         /// yields null.
         /// </summary>
-        internal static CodeModel.TypeSymbol UnwrapType(IType type) { return (type is TypeAdapter ? ((TypeAdapter)type).Symbol : null); }
+        internal static ڄ.TypeReference UnwrapType(IType type) { return (type is TypeAdapter ? ((TypeAdapter)type).Symbol : null); }
 
         /// <summary>
         /// Converts an aspect value back into a compiler expression. The element is the statement
@@ -626,16 +626,16 @@ namespace AspectBinding
         /// up its parents. Most kinds are resolved or checked right away. Null is returned when
         /// checking fails, and CirrusException is thrown for values that cannot be placed here.
         /// </summary>
-        internal CodeModel.Expression BuildValue(CodeModel.DisplayContext displayContext, CodeModel.ElementBase2 element, Value value)
+        internal ڄ.ExpressionNode BuildValue(ڄ.DisplayContext displayContext, CodeModel.ElementBase2 element, Value value)
         {
             if (value == null)
                 return null;
 
-            CodeModel.Expression result;
+            ڄ.ExpressionNode result;
             switch (value.Kind)
             {
                 case ValueKind.NamedLocal:
-                    string name1 = CodeModel.TypeNames.Normalize(((NamedLocalValue)value).Name);
+                    string name1 = ڄ.TypeHelper.Normalize(((NamedLocalValue)value).Name);
                     // The search goes from the innermost enclosing node outward, so an inner
                     // declaration shadows an outer one with the same normalized name.
                     for (CodeModel.ElementBase2 currItem0 = element; currItem0 != null; currItem0 = currItem0.Parent)
@@ -653,20 +653,20 @@ namespace AspectBinding
                                     return currExceptItem.ExceptionVariable;
                                 break;
                             case CodeModel.NodeKind2.With:
-                                CodeModel.StatementBlock currWithItem = (CodeModel.StatementBlock)currItem0;
+                                StatementBlock currWithItem = (StatementBlock)currItem0;
                                 for (int i = 0; i < currWithItem.Count; i++)
                                     if (currWithItem[i].NormalizedName == name1)
-                                        return new CodeModel.ExpressionWrapper(currWithItem[i]);
+                                        return new ڄ.ExpressionWrapper(currWithItem[i]);
                                 break;
                             case CodeModel.NodeKind2.For:
-                                CodeModel.ConditionalNode currForItem = (CodeModel.ConditionalNode)currItem0;
+                                ConditionalNode currForItem = (ConditionalNode)currItem0;
                                 // For a for loop, Body holds the iterator variable and Right holds
                                 // the expression that refers to it.
                                 if (currForItem.Body != null && name1 == currForItem.Body.NormalizedName)
                                     return currForItem.Right;
                                 break;
                             case CodeModel.NodeKind2.ForIn:
-                                CodeModel.NegatedConditional currForInItem = (CodeModel.NegatedConditional)currItem0;
+                                NegatedConditional currForInItem = (NegatedConditional)currItem0;
                                 // A for-in loop may declare both an index variable (Tail) and an
                                 // item variable (Body). The index is checked first.
                                 if (currForInItem.Tail != null && name1 == currForInItem.Tail.NormalizedName)
@@ -679,51 +679,51 @@ namespace AspectBinding
                     throw new CirrusException(Resources.FormatResource05(((NamedLocalValue)value).Name));
 
                 case ValueKind.Statement:
-                    CodeModel.BlockNode stmtValue = new CodeModel.BlockNode();
+                    ڄ.BlockNode stmtValue = new ڄ.BlockNode();
                     stmtValue.PushValue = BuildValue(displayContext, element, ((StatementValue)value).PushValue);
                     stmtValue.Statement = BuildStatement(element, displayContext, ((StatementValue)value).Statement, null);
                     result = stmtValue;
                     break;
 
                 case ValueKind.Nil:
-                    result = new CodeModel.LiteralNode();
+                    result = new ڄ.LiteralNode();
                     break;
 
                 case ValueKind.Default:
-                    result = new CodeModel.NullableExpr(UnwrapType(((DefaultValue)value).Type));
+                    result = new ڄ.NullableExpr(UnwrapType(((DefaultValue)value).Type));
                     break;
 
                 case ValueKind.NotNil:
-                    CodeModel.Expression term0 = BuildValue(displayContext, element, ((NotNilValue)value).SubValue);
-                    CodeModel.TypeSymbol type0 = Context.GetArgumentType(displayContext, term0);
+                    ڄ.ExpressionNode term0 = BuildValue(displayContext, element, ((NotNilValue)value).SubValue);
+                    ڄ.TypeReference type0 = Context.GetArgumentType(displayContext, term0);
                     // For a nullable operand the result type is the underlying type, the first
                     // generic argument.
                     if (type0 != null && type0.IsNullable) type0 = type0.GetGenInstParam(0);
-                    result = new CodeModel.AssignmentTarget(term0, type0);
+                    result = new ڄ.AssignmentTarget(term0, type0);
                     break;
 
                 case ValueKind.Self:
                     // Self exists only inside an instance method. Static methods and non-method
                     // contexts are rejected.
-                    if (!(displayContext is CodeModel.MethodDefinition) || ((CodeModel.MethodDefinition)displayContext).IsStatic)
+                    if (!(displayContext is ڄ.MethodDefinition) || ((ڄ.MethodDefinition)displayContext).IsStatic)
                         throw new CirrusException(Resources.MsgAspectSelfNotAvailableHere);
-                    result = new CodeModel.NullExpression();
+                    result = new Prirara.Compiler.NullExpression();
                     break;
 
                 case ValueKind.Type:
-                    result = new CodeModel.LocalVariableExpression(null, UnwrapType(((TypeValue)value).Type));
+                    result = new ڄ.LocalVariableExpression(null, UnwrapType(((TypeValue)value).Type));
                     break;
 
                 case ValueKind.Local:
                     // The local index has to fall within the method's local list. For example,
                     // with 3 locals only 0 to 2 are accepted.
-                    if (!(displayContext is CodeModel.MethodDefinition) || ((LocalValue)value).LocalNo < 0 || ((LocalValue)value).LocalNo >= ((CodeModel.MethodDefinition)displayContext).Locals.Count)
+                    if (!(displayContext is ڄ.MethodDefinition) || ((LocalValue)value).LocalNo < 0 || ((LocalValue)value).LocalNo >= ((ڄ.MethodDefinition)displayContext).Locals.Count)
                         throw new CirrusException(Resources.FormatResource06(((LocalValue)value).LocalNo.ToString()));
-                    result = new CodeModel.ConstantHandle(((LocalValue)value).LocalNo);
+                    result = new ڄ.ConstantHandle(((LocalValue)value).LocalNo);
                     break;
 
                 case ValueKind.BeginLocal:
-                    CodeModel.Expression beginItemValue = null;
+                    ڄ.ExpressionNode beginItemValue = null;
                     for (CodeModel.ElementBase2 value0 = element; value0 != null; value0 = value0.Parent)
                         if (value0.Data is BeginStatement)
                         {
@@ -743,7 +743,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.ExceptLocal:
-                    CodeModel.Expression exceptItemValue = null;
+                    ڄ.ExpressionNode exceptItemValue = null;
                     for (CodeModel.ElementBase2 value1 = element; value1 != null; value1 = value1.Parent)
                         if (value1.Data == ((ExceptLocalValue)value).Statement)
                         {
@@ -756,13 +756,13 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.UsingLocal:
-                    CodeModel.Expression usingItemValue = null;
+                    ڄ.ExpressionNode usingItemValue = null;
                     for (CodeModel.ElementBase2 value2 = element; value2 != null; value2 = value2.Parent)
                         if (value2.Data == ((UsingLocalValue)value).Statement)
                         {
                             // A using or locking block holds its single resource variable at index
                             // 0.
-                            usingItemValue = new CodeModel.ExpressionWrapper(((CodeModel.StatementBlock)value2)[0]);
+                            usingItemValue = new ڄ.ExpressionWrapper(((StatementBlock)value2)[0]);
                             break;
                         }
                     if (usingItemValue == null)
@@ -771,11 +771,11 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.LockingLocal:
-                    CodeModel.Expression lockingItemValue = null;
+                    ڄ.ExpressionNode lockingItemValue = null;
                     for (CodeModel.ElementBase2 value3 = element; value3 != null; value3 = value3.Parent)
                         if (value3.Data == ((LockingLocalValue)value).Statement)
                         {
-                            lockingItemValue = new CodeModel.ExpressionWrapper(((CodeModel.StatementBlock)value3)[0]);
+                            lockingItemValue = new ڄ.ExpressionWrapper(((StatementBlock)value3)[0]);
                             break;
                         }
                     if (lockingItemValue == null)
@@ -787,10 +787,10 @@ namespace AspectBinding
                     for (CodeModel.ElementBase2 value4 = element; value4 != null; value4 = value4.Parent)
                         if (value4.Kind == CodeModel.NodeKind2.With)
                         {
-                            CodeModel.StatementBlock currWithItem = (CodeModel.StatementBlock)value4;
+                            StatementBlock currWithItem = (StatementBlock)value4;
                             for (int i = 0; i < currWithItem.Count; i++)
                                 if (currWithItem[i].Data == ((WithLocalValue)value).Item)
-                                    return new CodeModel.ExpressionWrapper(currWithItem[i]);
+                                    return new ڄ.ExpressionWrapper(currWithItem[i]);
                             // Only the innermost with block is searched. The break stops the walk
                             // there, even if the item was not found.
                             break;
@@ -798,11 +798,11 @@ namespace AspectBinding
                     throw new CirrusException(Resources.FormatResource05(((WithLocalValue)value).Item.Name));
 
                 case ValueKind.ForLocal:
-                    CodeModel.Expression forItemValue = null;
+                    ڄ.ExpressionNode forItemValue = null;
                     for (CodeModel.ElementBase2 value5 = element; value5 != null; value5 = value5.Parent)
                         if (value5.Data == ((ForLocalValue)value).Statement)
                         {
-                            forItemValue = ((CodeModel.ConditionalNode)value5).Right;
+                            forItemValue = ((ConditionalNode)value5).Right;
                             break;
                         }
                     if (forItemValue == null)
@@ -811,13 +811,13 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.ForInLocal:
-                    CodeModel.Expression forInItemValue = null;
+                    ڄ.ExpressionNode forInItemValue = null;
                     for (CodeModel.ElementBase2 value6 = element; value6 != null; value6 = value6.Parent)
                         if (value6.Data == ((ForInLocalValue)value).Statement)
                         {
                             // The Index flag picks the loop's index variable over its item
                             // variable.
-                            forInItemValue = ((ForInLocalValue)value).Index ? ((CodeModel.NegatedConditional)value6).Alternative : ((CodeModel.NegatedConditional)value6).Right;
+                            forInItemValue = ((ForInLocalValue)value).Index ? ((NegatedConditional)value6).Alternative : ((NegatedConditional)value6).Right;
                             break;
                         }
                     if (forInItemValue == null)
@@ -830,7 +830,7 @@ namespace AspectBinding
                     // context at all, any parameter number is rejected.
                     if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= displayContext.Signature.Count)
                         throw new CirrusException(Resources.FormatResource07(((ParamValue)value).ParamNo.ToString()));
-                    result = new CodeModel.ArgumentLoad(((ParamValue)value).ParamNo);
+                    result = new ڄ.ArgumentLoad(((ParamValue)value).ParamNo);
                     break;
 
                 case ValueKind.Result:
@@ -838,80 +838,80 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Range:
-                    result = new CodeModel.BinaryExpression(BuildValue(displayContext, element, ((RangeValue)value).Left), BuildValue(displayContext, element, ((RangeValue)value).Right));
+                    result = new ڄ.BinaryExpression(BuildValue(displayContext, element, ((RangeValue)value).Left), BuildValue(displayContext, element, ((RangeValue)value).Right));
                     break;
 
                 case ValueKind.Between:
-                    CodeModel.BinaryOp op1;
+                    ڄ.OperatorKind op1;
                     switch (((BetweenValue)value).LeftOp)
                     {
                         case BinaryOperator.Greater:
-                            op1 = CodeModel.BinaryOp.Greater;
+                            op1 = ڄ.OperatorKind.Greater;
                             break;
                         case BinaryOperator.GreaterOrEqual:
-                            op1 = CodeModel.BinaryOp.GreaterOrEqual;
+                            op1 = ڄ.OperatorKind.GreaterOrEqual;
                             break;
                         case BinaryOperator.Less:
-                            op1 = CodeModel.BinaryOp.Less;
+                            op1 = ڄ.OperatorKind.Less;
                             break;
                         case BinaryOperator.LessOrEqual:
-                            op1 = CodeModel.BinaryOp.LessOrEqual;
+                            op1 = ڄ.OperatorKind.LessOrEqual;
                             break;
                         default:
                             throw new CirrusException(Resources.FormatTwoArgMessage121(((BetweenValue)value).LeftOp.ToString(), value));
                     }
-                    CodeModel.BinaryOp op2;
+                    ڄ.OperatorKind op2;
                     switch (((BetweenValue)value).RightOp)
                     {
                         case BinaryOperator.Greater:
-                            op2 = CodeModel.BinaryOp.Greater;
+                            op2 = ڄ.OperatorKind.Greater;
                             break;
                         case BinaryOperator.GreaterOrEqual:
-                            op2 = CodeModel.BinaryOp.GreaterOrEqual;
+                            op2 = ڄ.OperatorKind.GreaterOrEqual;
                             break;
                         case BinaryOperator.Less:
-                            op2 = CodeModel.BinaryOp.Less;
+                            op2 = ڄ.OperatorKind.Less;
                             break;
                         case BinaryOperator.LessOrEqual:
-                            op2 = CodeModel.BinaryOp.LessOrEqual;
+                            op2 = ڄ.OperatorKind.LessOrEqual;
                             break;
                         default:
                             throw new CirrusException(Resources.FormatTwoArgMessage121(((BetweenValue)value).RightOp.ToString(), value));
                     }
-                    result = new CodeModel.ConditionalExpression2(BuildValue(displayContext, element, ((BetweenValue)value).Left), BuildValue(displayContext, element, ((BetweenValue)value).Middle), BuildValue(displayContext, element, ((BetweenValue)value).Right), op1, op2);
+                    result = new Prirara.Compiler.ConditionalExpression2(BuildValue(displayContext, element, ((BetweenValue)value).Left), BuildValue(displayContext, element, ((BetweenValue)value).Middle), BuildValue(displayContext, element, ((BetweenValue)value).Right), op1, op2);
                     break;
 
                 case ValueKind.TypeOf:
-                    CodeModel.ParameterExpression typeOf1 = new CodeModel.ParameterExpression(UnwrapType(((TypeOfValue)value).Type));
+                    Prirara.Compiler.ParameterExpression typeOf1 = new Prirara.Compiler.ParameterExpression(UnwrapType(((TypeOfValue)value).Type));
                     result = typeOf1;
                     // A typeOf with no type means the current type. Instance methods resolve it
                     // from self at run time. Static methods use the owner type, and type contexts
                     // use themselves.
                     if (typeOf1.Type == null)
                     {
-                        if (displayContext is CodeModel.MethodDefinition)
+                        if (displayContext is ڄ.MethodDefinition)
                         {
-                            if (!((CodeModel.MethodDefinition)displayContext).IsStatic)
-                                result = Semantics.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new CodeModel.NullExpression());
+                            if (!((ڄ.MethodDefinition)displayContext).IsStatic)
+                                result = Semantics.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new Prirara.Compiler.NullExpression());
                             else
-                                typeOf1.Type = ((CodeModel.MethodDefinition)displayContext).OwnerType;
+                                typeOf1.Type = ((ڄ.MethodDefinition)displayContext).OwnerType;
                         }
                         else
-                            typeOf1.Type = displayContext as CodeModel.TypeSymbol;
+                            typeOf1.Type = displayContext as ڄ.TypeReference;
                     }
                     break;
 
                 case ValueKind.ConstructorOf:
-                    result = new CodeModel.IndexExpression(UnwrapType(((ConstructorOfValue)value).Type), ((MethodAdapter)((ConstructorOfValue)value).Constructor).Method);
+                    result = new Prirara.Compiler.IndexExpression(UnwrapType(((ConstructorOfValue)value).Type), ((MethodAdapter)((ConstructorOfValue)value).Constructor).Method);
                     break;
 
                 case ValueKind.MethodOf:
-                    CodeModel.CallExpression methodOfValue = new CodeModel.CallExpression();
+                    Prirara.Compiler.CallExpression methodOfValue = new Prirara.Compiler.CallExpression();
                     methodOfValue.Callee = ((MethodAdapter)((MethodOfValue)value).Method).Method;
                     methodOfValue.Receiver = UnwrapType(((MethodOfValue)value).Type);
                     if (((MethodOfValue)value).GenericParameters != null && ((MethodOfValue)value).GenericParameters.Count != 0)
                     {
-                        methodOfValue.Arguments = new List<CodeModel.TypeSymbol>();
+                        methodOfValue.Arguments = new List<ڄ.TypeReference>();
                         for (int i = 0; i < ((MethodOfValue)value).GenericParameters.Count; i++)
                         {
                             methodOfValue.Arguments.Add(UnwrapType(((MethodOfValue)value).GenericParameters[i]));
@@ -921,13 +921,13 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.FieldOf:
-                    result = new CodeModel.AssignmentExpression(UnwrapType(((FieldOfValue)value).Type), ((FieldSymbolAdapter)((FieldOfValue)value).Field).Field);
+                    result = new Prirara.Compiler.AssignmentExpression(UnwrapType(((FieldOfValue)value).Type), ((FieldSymbolAdapter)((FieldOfValue)value).Field).Field);
                     break;
 
                 case ValueKind.Length:
-                    CodeModel.Expression length0 = BuildValue(displayContext, element, ((LengthValue)value).SubValue);
-                    CodeModel.TypeSymbol type1 = Context.GetArgumentType(displayContext, length0);
-                    CodeModel.CastExpression result0 = new CodeModel.CastExpression(length0, type1);
+                    ڄ.ExpressionNode length0 = BuildValue(displayContext, element, ((LengthValue)value).SubValue);
+                    ڄ.TypeReference type1 = Context.GetArgumentType(displayContext, length0);
+                    Prirara.Compiler.CastExpression result0 = new Prirara.Compiler.CastExpression(length0, type1);
                     // Length values are checked right away. A failed check yields null instead of
                     // an exception.
                     if (!Semantics.ExpressionChecker.Check(Context, GetScope(displayContext), result0))
@@ -936,19 +936,19 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.SizeOf:
-                    result = new CodeModel.ReturnExpression(UnwrapType(((SizeOfValue)value).Type));
+                    result = new Prirara.Compiler.ReturnExpression(UnwrapType(((SizeOfValue)value).Type));
                     break;
 
                 case ValueKind.Static:
-                    result = new CodeModel.FieldAccessExpression(((FieldSymbolAdapter)((StaticValue)value).Field).Field, UnwrapType(((StaticValue)value).Type));
+                    result = new ڄ.FieldAccessExpression(((FieldSymbolAdapter)((StaticValue)value).Field).Field, UnwrapType(((StaticValue)value).Type));
                     break;
 
                 case ValueKind.Field:
-                    result = new CodeModel.ParamRefNode(((FieldSymbolAdapter)((FieldValue)value).Field).Field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
+                    result = new ڄ.ParamRefNode(((FieldSymbolAdapter)((FieldValue)value).Field).Field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
                     break;
 
                 case ValueKind.IIf:
-                    CodeModel.ConditionalExpression result1 = new CodeModel.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
+                    ڄ.ConditionalExpression result1 = new ڄ.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
                     // The conditional is checked in a scope resolved for the current context.
                     currentScope = Semantics.ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
                     Semantics.ExpressionChecker.Check(Context, currentScope, result1);
@@ -985,79 +985,79 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Binary:
-                    CodeModel.BinaryOp op;
+                    ڄ.OperatorKind op;
                     switch (((BinaryValue)value).Operator)
                     {
                         case BinaryOperator.Add:
-                            op = CodeModel.BinaryOp.Add;
+                            op = ڄ.OperatorKind.Add;
                             break;
                         case BinaryOperator.And:
-                            op = CodeModel.BinaryOp.And;
+                            op = ڄ.OperatorKind.And;
                             break;
                         // Div always becomes integer division, so the reverse mapping does not
                         // restore a plain Divide.
                         case BinaryOperator.Div:
-                            op = CodeModel.BinaryOp.IntegerDivide;
+                            op = ڄ.OperatorKind.IntegerDivide;
                             break;
                         case BinaryOperator.Equal:
-                            op = CodeModel.BinaryOp.Equal;
+                            op = ڄ.OperatorKind.Equal;
                             break;
                         case BinaryOperator.Greater:
-                            op = CodeModel.BinaryOp.Greater;
+                            op = ڄ.OperatorKind.Greater;
                             break;
                         case BinaryOperator.GreaterOrEqual:
-                            op = CodeModel.BinaryOp.GreaterOrEqual;
+                            op = ڄ.OperatorKind.GreaterOrEqual;
                             break;
                         case BinaryOperator.Implies:
-                            op = CodeModel.BinaryOp.Implies;
+                            op = ڄ.OperatorKind.Implies;
                             break;
                         case BinaryOperator.Less:
-                            op = CodeModel.BinaryOp.Less;
+                            op = ڄ.OperatorKind.Less;
                             break;
                         case BinaryOperator.LessOrEqual:
-                            op = CodeModel.BinaryOp.LessOrEqual;
+                            op = ڄ.OperatorKind.LessOrEqual;
                             break;
                         case BinaryOperator.Mod:
-                            op = CodeModel.BinaryOp.Modulo;
+                            op = ڄ.OperatorKind.Modulo;
                             break;
                         case BinaryOperator.Mul:
-                            op = CodeModel.BinaryOp.Multiply;
+                            op = ڄ.OperatorKind.Multiply;
                             break;
                         case BinaryOperator.NotEqual:
-                            op = CodeModel.BinaryOp.NotEqual;
+                            op = ڄ.OperatorKind.NotEqual;
                             break;
                         case BinaryOperator.Or:
-                            op = CodeModel.BinaryOp.Or;
+                            op = ڄ.OperatorKind.Or;
                             break;
                         case BinaryOperator.Shl:
-                            op = CodeModel.BinaryOp.ShiftLeft;
+                            op = ڄ.OperatorKind.ShiftLeft;
                             break;
                         case BinaryOperator.Shr:
-                            op = CodeModel.BinaryOp.ShiftRight;
+                            op = ڄ.OperatorKind.ShiftRight;
                             break;
                         case BinaryOperator.Sub:
-                            op = CodeModel.BinaryOp.Subtract;
+                            op = ڄ.OperatorKind.Subtract;
                             break;
                         case BinaryOperator.In:
-                            op = CodeModel.BinaryOp.In;
+                            op = ڄ.OperatorKind.In;
                             break;
                         case BinaryOperator.NotIn:
-                            op = CodeModel.BinaryOp.NotIn;
+                            op = ڄ.OperatorKind.NotIn;
                             break;
                         case BinaryOperator.Is:
-                            op = CodeModel.BinaryOp.Is;
+                            op = ڄ.OperatorKind.Is;
                             break;
                         case BinaryOperator.IsNot:
-                            op = CodeModel.BinaryOp.IsNot;
+                            op = ڄ.OperatorKind.IsNot;
                             break;
                         case BinaryOperator.As:
-                            op = CodeModel.BinaryOp.As;
+                            op = ڄ.OperatorKind.As;
                             break;
                         default:
-                            op = CodeModel.BinaryOp.Xor;
+                            op = ڄ.OperatorKind.Xor;
                             break;
                     }
-                    CodeModel.Expression binResult = new CodeModel.BinaryNode(BuildValue(displayContext, element, ((BinaryValue)value).Left), BuildValue(displayContext, element, ((BinaryValue)value).Right), UnwrapType(((BinaryValue)value).Type), op);
+                    ڄ.ExpressionNode binResult = new ڄ.BinaryNode(BuildValue(displayContext, element, ((BinaryValue)value).Left), BuildValue(displayContext, element, ((BinaryValue)value).Right), UnwrapType(((BinaryValue)value).Type), op);
                     if (((BinaryValue)value).Left == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
                     if (((BinaryValue)value).Right == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
                     // Resolution may replace the node through the ref argument, for example with
@@ -1071,34 +1071,34 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Unary:
-                    CodeModel.UnaryOp opk;
+                    ڄ.OperatorKind opk;
                     switch (((UnaryValue)value).Operator)
                     {
                         case UnaryOperator.Minus:
-                            opk = CodeModel.UnaryOp.Minus;
+                            opk = ڄ.OperatorKind.Minus;
                             break;
                         case UnaryOperator.BitwiseNot:
-                            opk = CodeModel.UnaryOp.Not;
+                            opk = ڄ.OperatorKind.Not;
                             break;
                         case UnaryOperator.Plus:
-                            opk = CodeModel.UnaryOp.Plus;
+                            opk = ڄ.OperatorKind.Plus;
                             break;
                         case UnaryOperator.Not:
-                            opk = CodeModel.UnaryOp.Not;
+                            opk = ڄ.OperatorKind.Not;
                             break;
                         case UnaryOperator.Dereference:
-                            opk = CodeModel.UnaryOp.Dereference;
+                            opk = ڄ.OperatorKind.Dereference;
                             break;
                         case UnaryOperator.AddressOf:
-                            opk = CodeModel.UnaryOp.AddressOf;
+                            opk = ڄ.OperatorKind.AddressOf;
                             break;
                         default:
-                            opk = CodeModel.UnaryOp.Cast;
+                            opk = ڄ.OperatorKind.Cast;
                             break;
                     }
                     if (((UnaryValue)value).SubValue == null) throw new CirrusException(Resources.FormatResource03("null", "null"));
 
-                    CodeModel.Expression unResult = new CodeModel.UnaryNode(BuildValue(displayContext, element, ((UnaryValue)value).SubValue), UnwrapType(((UnaryValue)value).Type), opk);
+                    ڄ.ExpressionNode unResult = new ڄ.UnaryNode(BuildValue(displayContext, element, ((UnaryValue)value).SubValue), UnwrapType(((UnaryValue)value).Type), opk);
                     if (!Semantics.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
                     {
                         Context.HasFatalError = true;
@@ -1108,7 +1108,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Array:
-                    CodeModel.ArrayExpression arrayValue = new CodeModel.ArrayExpression();
+                    ڄ.ArrayExpression arrayValue = new ڄ.ArrayExpression();
                     for (int i = 0; i < ((ArrayValue)value).Count; i++)
                     {
                         arrayValue.Add(BuildValue(displayContext, element, ((ArrayValue)value)[i]));
@@ -1117,36 +1117,36 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.ProcPointer:
-                    CodeModel.MethodCallNode procPointer = new CodeModel.MethodCallNode();
+                    ڄ.MethodCallNode procPointer = new ڄ.MethodCallNode();
                     if (((ProcPtrValue)value).Method != null)
                         procPointer.Method = ((MethodAdapter)((ProcPtrValue)value).Method).Method;
                     else
-                        procPointer.SetName(((ProcPtrValue)value).Name, CodeModel.TypeNames.Normalize(((ProcPtrValue)value).Name));
+                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.TypeHelper.Normalize(((ProcPtrValue)value).Name));
                     procPointer.Self = BuildValue(displayContext, element, ((ProcPtrValue)value).Self);
                     // A nil receiver is dropped so that the pointer is treated as unbound.
-                    if (procPointer.Self != null && procPointer.Self.ValueKind == CodeModel.ValueKind.Nil)
+                    if (procPointer.Self != null && procPointer.Self.ValueKind == ڄ.ValueKind.Nil)
                         procPointer.Self = null;
                     // A type receiver supplies the type directly. Any other receiver's static type
                     // is computed from the expression.
-                    if (procPointer.Self != null && procPointer.Self.ValueKind == CodeModel.ValueKind.TypeReference)
-                        procPointer.SelfType = ((CodeModel.LocalVariableExpression)procPointer.Self).Type;
+                    if (procPointer.Self != null && procPointer.Self.ValueKind == ڄ.ValueKind.TypeReference)
+                        procPointer.SelfType = ((ڄ.LocalVariableExpression)procPointer.Self).Type;
                     else
                         procPointer.SelfType = Context.GetArgumentType(displayContext, procPointer.Self);
                     result = procPointer;
                     break;
 
                 case ValueKind.ArrayCtorCall:
-                    CodeModel.ArrayAccessNode newWithType = new CodeModel.ArrayAccessNode();
+                    ڄ.ArrayAccessNode newWithType = new ڄ.ArrayAccessNode();
                     newWithType.ArrayType = UnwrapType(((ArrayCtorCallValue)value).Array);
                     for (int i = 0; i < ((ArrayCtorCallValue)value).Parameters.Count; i++)
                     {
-                        newWithType.Arguments.Add(BuildValue(displayContext, element, ((ArrayCtorCallValue)value).Parameters[i]), null, CodeModel.ArgumentMode.Positional);
+                        newWithType.Arguments.Add(BuildValue(displayContext, element, ((ArrayCtorCallValue)value).Parameters[i]), null, ڄ.ParameterMode.Positional);
                     }
                     result = newWithType;
                     break;
 
                 case ValueKind.SubArray:
-                    CodeModel.ArgumentsNode slice = new CodeModel.ArgumentsNode();
+                    ڄ.ArgumentsNode slice = new ڄ.ArgumentsNode();
                     slice.Target = BuildValue(displayContext, element, ((SubArrayValue)value).Self);
                     for (int i = 0; i < ((SubArrayValue)value).Parameters.Count; i++)
                     {
@@ -1156,31 +1156,31 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Coalesce:
-                    CodeModel.CompositeValue coalesceValue = new CodeModel.CompositeValue();
+                    ڄ.CompositeValue coalesceValue = new ڄ.CompositeValue();
                     for (int i = 0; i < ((CoalesceValue)value).Parameters.Count; i++)
                     {
-                        coalesceValue.Arguments.Add(BuildValue(displayContext, element, ((CoalesceValue)value).Parameters[i]), null, CodeModel.ArgumentMode.Positional);
+                        coalesceValue.Arguments.Add(BuildValue(displayContext, element, ((CoalesceValue)value).Parameters[i]), null, ڄ.ParameterMode.Positional);
                     }
                     result = coalesceValue;
                     break;
 
                 case ValueKind.New:
-                    CodeModel.CallNode newProcCtorResult = new CodeModel.CallNode();
-                    newProcCtorResult.CallKind = CodeModel.CallKind.ObjectInitializer;
-                    CodeModel.TypeSymbol type2 = UnwrapType(((NewValue)value).Type);
-                    newProcCtorResult.Self = new CodeModel.LocalVariableExpression(null, type2);
+                    ڄ.CallNode newProcCtorResult = new ڄ.CallNode();
+                    newProcCtorResult.CallKind = ڄ.CallKind.ObjectInitializer;
+                    ڄ.TypeReference type2 = UnwrapType(((NewValue)value).Type);
+                    newProcCtorResult.Self = new ڄ.LocalVariableExpression(null, type2);
                     for (int i = 0; i < ((NewValue)value).Parameters.Count; i++)
                     {
-                        newProcCtorResult.Parameters.Add(BuildValue(displayContext, element, ((NewValue)value).Parameters[i]), null, CodeModel.ArgumentMode.Positional);
+                        newProcCtorResult.Parameters.Add(BuildValue(displayContext, element, ((NewValue)value).Parameters[i]), null, ڄ.ParameterMode.Positional);
                     }
                     // Named arguments are copied only when present. Otherwise NamedArguments stays
                     // unset.
                     if (((NewValue)value).NamedArguments != null && ((NewValue)value).NamedArguments.Length > 0)
                     {
-                        newProcCtorResult.NamedArguments = new CodeModel.NamedArgumentList();
+                        newProcCtorResult.NamedArguments = new ڄ.NamedArgumentList();
                         for (int i = 0; i < ((NewValue)value).NamedArguments.Length; i++)
                         {
-                            CodeModel.NamedArgument argument = newProcCtorResult.NamedArguments.Add();
+                            ڄ.NamedArgument argument = newProcCtorResult.NamedArguments.Add();
                             argument.Initialize(((NewValue)value).NamedArguments[i].Key, null);
                             argument.Value = BuildValue(displayContext, element, ((NewValue)value).NamedArguments[i].Value);
                         }
@@ -1198,19 +1198,19 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Proc:
-                    CodeModel.CallNode procResult = new CodeModel.CallNode();
-                    procResult.CallKind = CodeModel.CallKind.Procedure;
+                    ڄ.CallNode procResult = new ڄ.CallNode();
+                    procResult.CallKind = ڄ.CallKind.Procedure;
                     procResult.Self = BuildValue(displayContext, element, ((ProcValue)value).Self);
                     procResult.SetName(((ProcValue)value).Name, null);
                     if (((ProcValue)value).Method != null)
                         procResult.Method = ((MethodAdapter)((ProcValue)value).Method).Method;
                     for (int i = 0; i < ((ProcValue)value).Parameters.Count; i++)
                     {
-                        CodeModel.Expression param = BuildValue(displayContext, element, ((ProcValue)value).Parameters[i]);
+                        ڄ.ExpressionNode param = BuildValue(displayContext, element, ((ProcValue)value).Parameters[i]);
                         // A parameter that builds to null is passed as a nil literal, so the
                         // argument count stays aligned with the method's parameters.
-                        if (param == null) param = new CodeModel.LiteralNode();
-                        procResult.Parameters.Add(param, null, CodeModel.ArgumentMode.Positional);
+                        if (param == null) param = new ڄ.LiteralNode();
+                        procResult.Parameters.Add(param, null, ڄ.ParameterMode.Positional);
                     }
                     // When the method is already fixed, the argument count must match exactly. No
                     // overload search is done for a different count.
@@ -1218,7 +1218,7 @@ namespace AspectBinding
                         throw new CirrusException(Resources.EcNoOverloadedWithTheseParameters1);
                     if (((ProcValue)value).GenericParameters != null && ((ProcValue)value).GenericParameters.Length > 0)
                     {
-                        procResult.Parameters.GenericArguments = new List<CodeModel.TypeSymbol>();
+                        procResult.Parameters.GenericArguments = new List<ڄ.TypeReference>();
                         for (int i = 0; i < ((ProcValue)value).GenericParameters.Length; i++)
                         {
                             procResult.Parameters.GenericArguments.Add(UnwrapType(((ProcValue)value).GenericParameters[i]));
@@ -1227,7 +1227,7 @@ namespace AspectBinding
                     if (procResult.Method != null)
                     {
                         if (procResult.Self != null)
-                            procResult.SelfType = procResult.Self.ValueKind == CodeModel.ValueKind.TypeReference ? ((CodeModel.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
+                            procResult.SelfType = procResult.Self.ValueKind == ڄ.ValueKind.TypeReference ? ((ڄ.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
                         // SelfType is captured first so that static calls still know their type
                         // after Self is cleared.
                         if (procResult.Method.IsStatic)
@@ -1242,7 +1242,7 @@ namespace AspectBinding
                         // receiver's type. This assumes a receiver is present.
                         if (procResult.Method == null)
                         {
-                            procResult.SelfType = (procResult.Self.ValueKind == CodeModel.ValueKind.TypeReference) ? ((CodeModel.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
+                            procResult.SelfType = (procResult.Self.ValueKind == ڄ.ValueKind.TypeReference) ? ((ڄ.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
                             if (procResult.SelfType != null)
                                 procResult.SelfType = procResult.SelfType.ParentType;
                         }
@@ -1251,18 +1251,18 @@ namespace AspectBinding
                         if (procResult.Method != null)
                         {
                             // if self is used, look the method up in the parent type
-                            CodeModel.TypeSymbol parentType = procResult.Method.DeclaringType.ParentType;
+                            ڄ.TypeReference parentType = procResult.Method.DeclaringType.ParentType;
                             // For a call through self, the method is looked up again on the parent
                             // type. Class parents include non-public members. The first candidate
                             // that fits the type arguments replaces the method, and the original
                             // is kept if there is none.
-                            if (parentType != null && procResult.Self != null && procResult.Self.ValueKind == CodeModel.ValueKind.Self)
+                            if (parentType != null && procResult.Self != null && procResult.Self.ValueKind == ڄ.ValueKind.Self)
                             {
-                                CodeModel.MethodList candidates = new CodeModel.MethodList();
-                                CodeModel.MemberFilter filter = CodeModel.MemberFilter.Inherited;
-                                if (parentType.Kind == CodeModel.TypeKind.Class)
-                                    filter |= CodeModel.MemberFilter.NonPublic;
-                                if (procResult.Method.MethodKind == CodeModel.MethodKind2.Constructor)
+                                ڄ.MethodList candidates = new ڄ.MethodList();
+                                ڄ.AccessLevel filter = ڄ.AccessLevel.Inherited;
+                                if (parentType.Kind == ڄ.TypeKind.Class)
+                                    filter |= ڄ.AccessLevel.NonPublic;
+                                if (procResult.Method.MethodKind == ڄ.MethodKind2.Constructor)
                                     parentType.GetConstructors(filter, candidates);
                                 else
                                     parentType.GetMethods(filter, procResult.Method.NormalizedName, candidates);
@@ -1291,7 +1291,7 @@ namespace AspectBinding
         /// by the supplied placeholder node, which is how aspect code wraps the original body. Null
         /// maps to null.
         /// </summary>
-        internal CodeModel.ElementBase2 BuildStatement(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, Statement statement, CodeModel.ElementBase2 placeholder)
+        internal CodeModel.ElementBase2 BuildStatement(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, Statement statement, CodeModel.ElementBase2 placeholder)
         {
             if (statement == null)
                 return null;
@@ -1359,9 +1359,9 @@ namespace AspectBinding
             return element;
         }
 
-        private CodeModel.ElementBase2 BuildForIn(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, ForInStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildForIn(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ForInStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.NegatedConditional fiiItem = new CodeModel.NegatedConditional(parent);
+            NegatedConditional fiiItem = new NegatedConditional(parent);
             // Data links the node back to its aspect statement. BuildValue uses that link to
             // resolve statement-bound locals.
             fiiItem.Data = statement;
@@ -1370,14 +1370,14 @@ namespace AspectBinding
             cbIn1.Position.Assign(currentPosition);
             cbIn1.Type = UnwrapType(statement.Type);
             cbIn1.Name = statement.Name;
-            cbIn1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
+            cbIn1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
             fiiItem.Body = cbIn1;
 
             fiiItem.IsNegated = statement.Matching;
 
             // The source is built with the loop node as parent, so it can already see locals of
             // enclosing statements.
-            CodeModel.Expression in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
+            ڄ.ExpressionNode in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, in1))
@@ -1386,7 +1386,7 @@ namespace AspectBinding
             fiiItem.Guard = in1;
             // The iterator is exposed through Right and the index through Alternative. BuildValue
             // looks locals up under those names.
-            fiiItem.Right = new CodeModel.ExpressionWrapper(cbIn1);
+            fiiItem.Right = new ڄ.ExpressionWrapper(cbIn1);
 
             if (statement.IndexName != null)
             {
@@ -1394,35 +1394,35 @@ namespace AspectBinding
                 cbIn1.Position.Assign(currentPosition);
                 cbIn1.Type = UnwrapType(statement.IndexType);
                 cbIn1.Name = statement.IndexName;
-                cbIn1.NormalizedName = CodeModel.TypeNames.Normalize(statement.IndexName);
+                cbIn1.NormalizedName = ڄ.TypeHelper.Normalize(statement.IndexName);
                 fiiItem.Tail = cbIn1;
 
-                fiiItem.Alternative = new CodeModel.ExpressionWrapper(cbIn1); // loop-local index variable
+                fiiItem.Alternative = new ڄ.ExpressionWrapper(cbIn1); // loop-local index variable
             }
             fiiItem.Code = BuildStatement(fiiItem, displayContext, statement.Body, placeholder);
             return fiiItem;
         }
 
-        private CodeModel.ElementBase2 BuildFor(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, ForStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildFor(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ForStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.ConditionalNode forItem = new CodeModel.ConditionalNode(parent);
+            ConditionalNode forItem = new ConditionalNode(parent);
             forItem.Data = statement;
 
             CodeModel.ArgumentItem cb1 = new CodeModel.ArgumentItem(); // iterator variable
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
             forItem.Body = cb1;
-            forItem.Right = new CodeModel.ExpressionWrapper(cb1); // loop-local iterator variable
+            forItem.Right = new ڄ.ExpressionWrapper(cb1); // loop-local iterator variable
 
-            CodeModel.Expression start = BuildValue(displayContext, forItem, statement.Start);
+            ڄ.ExpressionNode start = BuildValue(displayContext, forItem, statement.Start);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
             forItem.Condition = start;
-            CodeModel.Expression end = BuildValue(displayContext, forItem, statement.End);
+            ڄ.ExpressionNode end = BuildValue(displayContext, forItem, statement.End);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, end))
@@ -1430,7 +1430,7 @@ namespace AspectBinding
             forItem.Left = end;
             if (statement.Step != null)
             {
-                CodeModel.Expression step = BuildValue(displayContext, forItem, statement.Step);
+                ڄ.ExpressionNode step = BuildValue(displayContext, forItem, statement.Step);
                 if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
                 if (!Semantics.ExpressionChecker.Check(Context, currentScope, step))
@@ -1443,9 +1443,9 @@ namespace AspectBinding
             return forItem;
         }
 
-        private CodeModel.ElementBase2 BuildWith(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, WithStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildWith(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, WithStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.StatementBlock withItem = new CodeModel.StatementBlock(parent);
+            StatementBlock withItem = new StatementBlock(parent);
             withItem.Data = statement;
 
             for (int i = 0; i < statement.Items.Count; i++)
@@ -1455,9 +1455,9 @@ namespace AspectBinding
                 cb1.Position.Assign(currentPosition);
                 cb1.Type = UnwrapType(item.Type);
                 cb1.Name = item.Name;
-                cb1.NormalizedName = CodeModel.TypeNames.Normalize(item.Name);
+                cb1.NormalizedName = ڄ.TypeHelper.Normalize(item.Name);
                 cb1.Data = item;
-                CodeModel.Expression val = BuildValue(displayContext, withItem, item.Value);
+                ڄ.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
                 if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
                 if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
@@ -1474,11 +1474,11 @@ namespace AspectBinding
             return withItem;
         }
 
-        private CodeModel.ElementBase2 BuildCase(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, CaseStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildCase(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, CaseStatement statement, CodeModel.ElementBase2 placeholder)
         {
             CodeModel.ExprNodeF caseItem = new CodeModel.ExprNodeF(parent);
             caseItem.Data = statement;
-            CodeModel.Expression what = BuildValue(displayContext, caseItem, statement.What);
+            ڄ.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
@@ -1501,10 +1501,10 @@ namespace AspectBinding
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
                     if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
-                    if (what != null && what.ValueKind == CodeModel.ValueKind.Range)
+                    if (what != null && what.ValueKind == ڄ.ValueKind.Range)
                     {
-                        literal.Low = ((CodeModel.BinaryExpression)what).Left;
-                        literal.High = ((CodeModel.BinaryExpression)what).Right;
+                        literal.Low = ((ڄ.BinaryExpression)what).Left;
+                        literal.High = ((ڄ.BinaryExpression)what).Right;
                     }
                     else
                         literal.Low = what;
@@ -1513,16 +1513,16 @@ namespace AspectBinding
             return caseItem;
         }
 
-        private CodeModel.ElementBase2 BuildUsing(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, UsingStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildUsing(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, UsingStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.StatementBlock usingItem = new CodeModel.StatementBlock(parent);
+            StatementBlock usingItem = new StatementBlock(parent);
             usingItem.Data = statement;
             CodeModel.ArgumentItem cb1 = new CodeModel.ArgumentItem();
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
-            CodeModel.Expression val = BuildValue(displayContext, usingItem, statement.Value);
+            cb1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
+            ڄ.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
@@ -1535,16 +1535,16 @@ namespace AspectBinding
             return usingItem;
         }
 
-        private CodeModel.ElementBase2 BuildLocking(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, LockingStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildLocking(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, LockingStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.StatementBlock lockingItem = new CodeModel.StatementBlock(parent);
+            StatementBlock lockingItem = new StatementBlock(parent);
             lockingItem.Data = statement;
             CodeModel.ArgumentItem cb1 = new CodeModel.ArgumentItem();
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = CodeModel.TypeNames.Normalize(statement.Name);
-            CodeModel.Expression val = BuildValue(displayContext, lockingItem, statement.Value);
+            cb1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
+            ڄ.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
@@ -1557,9 +1557,9 @@ namespace AspectBinding
             return lockingItem;
         }
 
-        private CodeModel.ElementBase2 BuildTry(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, TryStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildTry(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, TryStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.PairNode tryItem = new CodeModel.PairNode(parent);
+            PairNode tryItem = new PairNode(parent);
             tryItem.Data = statement;
 
             tryItem.Code = BuildStatement(tryItem, displayContext, statement.Body, placeholder);
@@ -1575,7 +1575,7 @@ namespace AspectBinding
                 for (int i = 0; i < statement.Except.Count; i++)
                 {
                     CodeModel.ExceptHandler exceptItem = tryItem.Symbol.Add();
-                    CodeModel.Expression condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
+                    ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
                     if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
                     if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
@@ -1587,9 +1587,9 @@ namespace AspectBinding
                         CodeModel.ArgumentItem name = new CodeModel.ArgumentItem();
                         // The exception variable takes the handler's exception type and is visible
                         // to the handler body through ExceptionVariable.
-                        exceptItem.ExceptionVariable = new CodeModel.ExpressionWrapper(name);
+                        exceptItem.ExceptionVariable = new ڄ.ExpressionWrapper(name);
                         name.Name = statement.Except[i].Name;
-                        name.NormalizedName = CodeModel.TypeNames.Normalize(name.Name);
+                        name.NormalizedName = ڄ.TypeHelper.Normalize(name.Name);
                         name.Type = exceptItem.ExceptionType;
                     }
                     exceptItem.Code = BuildStatement(exceptItem, displayContext, statement.Except[i].Body, placeholder);
@@ -1600,11 +1600,11 @@ namespace AspectBinding
             return tryItem;
         }
 
-        private CodeModel.ElementBase2 BuildWhile(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, WhileStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildWhile(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, WhileStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.WrappedOperand whileItem = new CodeModel.WrappedOperand(parent);
+            WrappedOperand whileItem = new WrappedOperand(parent);
             whileItem.Data = statement;
-            CodeModel.Expression condition = BuildValue(displayContext, whileItem, statement.Condition);
+            ڄ.ExpressionNode condition = BuildValue(displayContext, whileItem, statement.Condition);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
@@ -1617,11 +1617,11 @@ namespace AspectBinding
             return whileItem;
         }
 
-        private CodeModel.ElementBase2 BuildRepeat(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, RepeatStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildRepeat(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, RepeatStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.StateExpression repeatItem = new CodeModel.StateExpression(parent);
+            StateExpression repeatItem = new StateExpression(parent);
             repeatItem.Data = statement;
-            CodeModel.Expression condition = BuildValue(displayContext, repeatItem, statement.Condition);
+            ڄ.ExpressionNode condition = BuildValue(displayContext, repeatItem, statement.Condition);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
@@ -1631,11 +1631,11 @@ namespace AspectBinding
             return repeatItem;
         }
 
-        private CodeModel.ElementBase2 BuildIf(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, IfStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildIf(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, IfStatement statement, CodeModel.ElementBase2 placeholder)
         {
             CodeModel.ExprNodeC ifItem = new CodeModel.ExprNodeC(parent);
             ifItem.Data = statement;
-            CodeModel.Expression condition = BuildValue(displayContext, ifItem, statement.Condition);
+            ڄ.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
@@ -1646,13 +1646,13 @@ namespace AspectBinding
             return ifItem;
         }
 
-        private CodeModel.ElementBase2 BuildRaise(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, RaiseStatement statement)
+        private CodeModel.ElementBase2 BuildRaise(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, RaiseStatement statement)
         {
             CodeModel.ExprNodeD raiseItem = new CodeModel.ExprNodeD(parent);
             raiseItem.Data = statement;
             // A scope is resolved first, in case no earlier step has set one.
             if (currentScope == null) currentScope = GetScope(displayContext);
-            CodeModel.Expression exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
+            ڄ.ExpressionNode exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
             if (exception != null)
             {
                 if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
@@ -1667,12 +1667,12 @@ namespace AspectBinding
             return raiseItem;
         }
 
-        private CodeModel.ElementBase2 BuildAssignment(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, AssignmentStatement statement)
+        private CodeModel.ElementBase2 BuildAssignment(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, AssignmentStatement statement)
         {
             CodeModel.AssignNode assItem = new CodeModel.AssignNode(parent);
             assItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
-            CodeModel.Expression source = BuildValue(displayContext, assItem, statement.Dest);
+            ڄ.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
             if (!Semantics.ExpressionChecker.Check(Context, currentScope, source))
@@ -1694,14 +1694,14 @@ namespace AspectBinding
             return assItem;
         }
 
-        private CodeModel.ElementBase2 BuildExit(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, ExitStatement statement)
+        private CodeModel.ElementBase2 BuildExit(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ExitStatement statement)
         {
             CodeModel.ReferenceTemp exitItem = new CodeModel.ReferenceTemp(parent);
             exitItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             if (statement.ExitValue != null)
             {
-                CodeModel.Expression exception = BuildValue(displayContext, exitItem, statement.ExitValue);
+                ڄ.ExpressionNode exception = BuildValue(displayContext, exitItem, statement.ExitValue);
                 if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 if (!Semantics.ExpressionChecker.Check(Context, currentScope, exception))
@@ -1713,7 +1713,7 @@ namespace AspectBinding
             return exitItem;
         }
 
-        private CodeModel.ElementBase2 BuildBegin(CodeModel.ElementBase2 parent, CodeModel.DisplayContext displayContext, BeginStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildBegin(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, BeginStatement statement, CodeModel.ElementBase2 placeholder)
         {
             CodeModel.BlockNode2 beginItem = new CodeModel.BlockNode2(parent);
             beginItem.Data = statement;
@@ -1726,11 +1726,11 @@ namespace AspectBinding
                     CodeModel.Symbol beginItemValue = beginItem.Locals.Add();
                     beginItemValue.Name = statement.Locals[i].Name;
                     beginItemValue.DeclaredType = UnwrapType(statement.Locals[i].Type);
-                    beginItemValue.Declaration = new CodeModel.ExpressionWrapper();
+                    beginItemValue.Declaration = new ڄ.ExpressionWrapper();
                     beginItemValue.Declaration.Variable = new CodeModel.ArgumentItem();
                     beginItemValue.Declaration.Variable.Type = beginItemValue.DeclaredType;
                     beginItemValue.Declaration.Variable.Name = beginItemValue.Name;
-                    beginItemValue.Declaration.Variable.NormalizedName = CodeModel.TypeNames.Normalize(beginItemValue.Name);
+                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.TypeHelper.Normalize(beginItemValue.Name);
                 }
             }
             for (int i = 0; i < statement.Count; i++)
@@ -1755,13 +1755,13 @@ namespace AspectBinding
         /// Both overloads store the resolved scope in currentScope as a side effect. Later checks
         /// rely on that field.
         /// </summary>
-        internal Semantics.ScopeContext GetScope(CodeModel.ClassSymbol type)
+        internal Semantics.ScopeContext GetScope(ڄ.ClassSymbol type)
         {
             currentScope = Semantics.ScopeContext.Resolve(Context, type, null);
             return currentScope;
         }
 
-        private Semantics.ScopeContext GetScope(CodeModel.DisplayContext displayContext)
+        private Semantics.ScopeContext GetScope(ڄ.DisplayContext displayContext)
         {
             currentScope = Semantics.ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
             return currentScope;
@@ -1770,7 +1770,7 @@ namespace AspectBinding
         ///////////////////////////////////////////////////////////////////////
         // IServices interface impl
 
-        public CodeModel.SourceLocation CurrentPosition
+        public ڄ.SourceLocation CurrentPosition
         {
             get
             {
@@ -1804,7 +1804,7 @@ namespace AspectBinding
         public void EmitError(IPosition location, string message)
         {
             if (message == null) throw new ArgumentNullException("Message");
-            CodeModel.SourceSpan position = new CodeModel.SourceSpan();
+            ڄ.SourcePosition position = new ڄ.SourcePosition();
             if (location != null)
             {
                 position.File = location.File;
@@ -1822,7 +1822,7 @@ namespace AspectBinding
         public void EmitWarning(IPosition location, string message)
         {
             if (message == null) throw new ArgumentNullException("Message");
-            CodeModel.SourceSpan position = new CodeModel.SourceSpan();
+            ڄ.SourcePosition position = new ڄ.SourcePosition();
             if (location != null)
             {
                 position.File = location.File;
@@ -1839,7 +1839,7 @@ namespace AspectBinding
         public void EmitHint(IPosition location, string message)
         {
             if (message == null) throw new ArgumentNullException("Message");
-            CodeModel.SourceSpan position = new CodeModel.SourceSpan();
+            ڄ.SourcePosition position = new ڄ.SourcePosition();
             if (location != null)
             {
                 position.File = location.File;
@@ -1858,7 +1858,7 @@ namespace AspectBinding
             if (@namespace == null) throw new ArgumentNullException("namespace");
             if (name == null) throw new ArgumentNullException("name");
 
-            CodeModel.ClassSymbol base0;
+            ڄ.ClassSymbol base0;
             object presentation = null;
             // A new type is attached to the source file of the current position when it is known,
             // and to the first project source file otherwise.
@@ -1872,15 +1872,15 @@ namespace AspectBinding
                 presentation = Context.SourceFiles[0];
 
             if (kind == TypeDefKind.Enum)
-                base0 = new CodeModel.EnumTypeElement(presentation, Context);
+                base0 = new ڄ.EnumTypeElement(presentation, Context);
             else
-                base0 = new CodeModel.ClassSymbol(presentation, Context);
+                base0 = new ڄ.ClassSymbol(presentation, Context);
 
             // An empty namespace gives a bare name. Otherwise the namespace is registered with the
             // project so that later lookups recognise it.
             if (!"".Equals(@namespace))
             {
-                string normalizedNamespace = CodeModel.TypeNames.Normalize(@namespace);
+                string normalizedNamespace = ڄ.TypeHelper.Normalize(@namespace);
                 if (!Context.ProjectsByNamespace.ContainsKey(normalizedNamespace))
                     Context.ProjectsByNamespace.Add(normalizedNamespace, Context);
                 base0.SetName(@namespace + "." + name, null);
@@ -1924,7 +1924,7 @@ namespace AspectBinding
             return WrapType(base0) as ITypeDefinition;
         }
 
-        private void RegisterDeferredType(CodeModel.TypeSymbol type)
+        private void RegisterDeferredType(ڄ.TypeReference type)
         {
             if (Context.DeferredTypes == null)
                 throw new CirrusException(Resources.MsgAspectCannotCreateNewTypesHere);
@@ -1937,11 +1937,11 @@ namespace AspectBinding
             if (nestedIn == null) throw new ArgumentNullException("nestedin");
             if (name == null) throw new ArgumentNullException("name");
 
-            CodeModel.ClassSymbol nested;
+            ڄ.ClassSymbol nested;
             if (kind == TypeDefKind.Enum)
-                nested = new CodeModel.EnumTypeElement(null, Context);
+                nested = new ڄ.EnumTypeElement(null, Context);
             else
-                nested = new CodeModel.ClassSymbol(null, Context);
+                nested = new ڄ.ClassSymbol(null, Context);
 
             nested.SetName(name, null);
             // A nested type is not registered as deferred. It is reached through its enclosing
@@ -1987,7 +1987,7 @@ namespace AspectBinding
             if (lowBounds == null) throw new ArgumentNullException("lowbounds");
             if (highBounds == null) throw new ArgumentNullException("highbounds");
 
-            CodeModel.ArrayType array = new CodeModel.ArrayType(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            ڄ.ArrayType array = new ڄ.ArrayType(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
             array.LowBounds = lowBounds;
             array.HighBounds = highBounds;
             RegisterDeferredType(array);
@@ -1999,7 +1999,7 @@ namespace AspectBinding
             if (subType == null)
                 throw new ArgumentNullException("subtype");
 
-            CodeModel.TypeSymbol array = new CodeModel.ArrayTypeBase(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            ڄ.TypeReference array = new ڄ.ArrayTypeBase(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
             RegisterDeferredType(array);
             return WrapType(array) as ISimpleArrayType;
         }
@@ -2010,13 +2010,13 @@ namespace AspectBinding
             if (genericType == null) throw new ArgumentNullException("generictype");
             if (parameters == null) throw new ArgumentNullException("parameters");
 
-            CodeModel.TypeSymbol generic = UnwrapType(genericType);
+            ڄ.TypeReference generic = UnwrapType(genericType);
             // The number of arguments must equal the generic parameter count. For example, a type
             // with 2 parameters needs exactly 2.
             if (generic == null || generic.GenericParameterCount != parameters.Length)
-                throw new CirrusException(Resources.FormatThreeArgMessage117(CodeModel.TypeNames.GetDisplayTypeName(generic), parameters.Length, generic.GenericParameterCount));
+                throw new CirrusException(Resources.FormatThreeArgMessage117(ڄ.TypeHelper.GetDisplayTypeName(generic), parameters.Length, generic.GenericParameterCount));
 
-            List<CodeModel.TypeSymbol> arguments = new List<CodeModel.TypeSymbol>();
+            List<ڄ.TypeReference> arguments = new List<ڄ.TypeReference>();
             for (int i = 0; i < parameters.Length; i++)
                 arguments.Add(UnwrapType(parameters[i]));
             return WrapType(Context.InstantiateGeneric(generic, arguments)) as IGenericInstantiationType;
@@ -2027,7 +2027,7 @@ namespace AspectBinding
             if (modified == null) throw new ArgumentNullException("modified");
             if (modifier == null) throw new ArgumentNullException("modifier");
 
-            CodeModel.ModifiedType modifiedType = new CodeModel.ModifiedType(Context, UnwrapType(modified));
+            ڄ.ModifiedType modifiedType = new ڄ.ModifiedType(Context, UnwrapType(modified));
             modifiedType.Modifier = UnwrapType(modifier);
             RegisterDeferredType(modifiedType);
             return WrapType(modifiedType) as IModifiedType;
@@ -2037,7 +2037,7 @@ namespace AspectBinding
         {
             if (subType == null) throw new ArgumentNullException("subtype");
 
-            CodeModel.PointerType pointer = new CodeModel.PointerType(UnwrapType(subType), null, Context);
+            ڄ.UnmanagedPointer pointer = new ڄ.UnmanagedPointer(UnwrapType(subType), null, Context);
             RegisterDeferredType(pointer);
             return WrapType(pointer) as IPointerType;
         }
@@ -2046,7 +2046,7 @@ namespace AspectBinding
         {
             if (subType == null) throw new ArgumentNullException("subtype");
 
-            CodeModel.ReferenceType reference = new CodeModel.ReferenceType(null, Context, UnwrapType(subType));
+            ڄ.ManagedPointer reference = new ڄ.ManagedPointer(null, Context, UnwrapType(subType));
             RegisterDeferredType(reference);
             return WrapType(reference) as IManagedReferenceType;
         }
@@ -2065,14 +2065,14 @@ namespace AspectBinding
 
             // Lookups use normalized names. The project's own types are checked before the
             // resolver's referenced types.
-            fullName = CodeModel.TypeNames.Normalize(fullName);
-            CodeModel.TypeSymbol type;
+            fullName = ڄ.TypeHelper.Normalize(fullName);
+            ڄ.TypeReference type;
             if (!Context.typesByName.TryGetValue(fullName, out type))
                 type = Context.Resolver.FindType(fullName);
             return WrapType(type) as ITypeReference;
         }
 
-        public IType GetType(CodeModel.ClassSymbol type, CodeModel.MethodDefinition method, string typeName)
+        public IType GetType(ڄ.ClassSymbol type, ڄ.MethodDefinition method, string typeName)
         {
             IType result = this.ResolveTypeName(type, method, typeName);
             if (result == null)
@@ -2084,7 +2084,7 @@ namespace AspectBinding
         /// The tokenizer is created once and reused. Each call sets new source text and resets it,
         /// so calls must not overlap.
         /// </summary>
-        public IType ResolveTypeName(CodeModel.ClassSymbol type, CodeModel.MethodDefinition method, string typeName)
+        public IType ResolveTypeName(ڄ.ClassSymbol type, ڄ.MethodDefinition method, string typeName)
         {
             if (this.typeParser == null)
             {
@@ -2100,7 +2100,7 @@ namespace AspectBinding
             return WrapType(ParseTypeName(type, method));
         }
 
-        private CodeModel.TypeSymbol ParseTypeName(CodeModel.ClassSymbol type, CodeModel.MethodDefinition method)
+        private ڄ.TypeReference ParseTypeName(ڄ.ClassSymbol type, ڄ.MethodDefinition method)
         {
             switch (typeParser.Token)
             {
@@ -2128,14 +2128,14 @@ namespace AspectBinding
                     return method.GetGenericParameter(id - 1);
                 case Parsing.TokenKind.Caret:
                     typeParser.Next();
-                    CodeModel.TypeSymbol pointee = ParseTypeName(type, method);
+                    ڄ.TypeReference pointee = ParseTypeName(type, method);
                     return pointee.GetAsUnmanagedPointer();
                 case Parsing.TokenKind.Nullable:
                     typeParser.Next();
-                    CodeModel.TypeSymbol underlying = ParseTypeName(type, method);
+                    ڄ.TypeReference underlying = ParseTypeName(type, method);
                     if (Context.NullableTypeMarker == null)
                         throw new CirrusException(Resources.FormatOneArgMessage065("System.Nullable<T>"));
-                    return new CodeModel.NullableType(Context, Context.NullableTypeMarker, underlying);
+                    return new ڄ.NullableType(Context, Context.NullableTypeMarker, underlying);
                 case Parsing.TokenKind.Identifier:
                     // Array of, sequence of and parallel or queryable sequence of are recognised
                     // only with a following of. Otherwise the identifier is read as an ordinary
@@ -2154,7 +2154,7 @@ namespace AspectBinding
                             typeParser.Next();
                             if (Context.ArrayValueType == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Collections.Generic.IEnumerable<T>"));
-                            return Context.InstantiateGeneric(Context.ArrayValueType, new CodeModel.TypeSymbol[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.ArrayValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
                     if (typeParser.NextToken == Parsing.TokenKind.Parallel)
                         if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
@@ -2167,7 +2167,7 @@ namespace AspectBinding
                             typeParser.Next();
                             if (Context.DelegateValueType == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Parallel.IParallelEnumerable<T>"));
-                            return Context.InstantiateGeneric(Context.DelegateValueType, new CodeModel.TypeSymbol[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.DelegateValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
                     if (typeParser.NextToken == Parsing.TokenKind.Queryable)
                         if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
@@ -2180,11 +2180,11 @@ namespace AspectBinding
                             typeParser.Next();
                             if (Context.FutureValueType == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Linq.IQueryable<T>"));
-                            return Context.InstantiateGeneric(Context.FutureValueType, new CodeModel.TypeSymbol[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.FutureValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
                     string fullName = "";
                     string displayName = "";
-                    CodeModel.TypeSymbol result;
+                    ڄ.TypeReference result;
                     while (true)
                     {
                         string part = typeParser.TokenKey;
@@ -2203,10 +2203,10 @@ namespace AspectBinding
                         if (!Context.Resolver.IsKnownNamespace(fullName) && !Context.ProjectsByNamespace.ContainsKey(fullName))
                         {
                             typeParser.Next();
-                            List<CodeModel.TypeSymbol> genericArguments = null;
+                            List<ڄ.TypeReference> genericArguments = null;
                             if (typeParser.Token == Parsing.TokenKind.LessThan)
                             {
-                                genericArguments = new List<CodeModel.TypeSymbol>();
+                                genericArguments = new List<ڄ.TypeReference>();
                                 typeParser.Next();
                                 while (true)
                                 {
@@ -2255,10 +2255,10 @@ namespace AspectBinding
                         fullName = typeParser.TokenKey;
                         displayName = typeParser.TokenText;
                         typeParser.Next();
-                        List<CodeModel.TypeSymbol> nestedArguments = null;
+                        List<ڄ.TypeReference> nestedArguments = null;
                         if (typeParser.Token == Parsing.TokenKind.LessThan)
                         {
-                            nestedArguments = new List<CodeModel.TypeSymbol>();
+                            nestedArguments = new List<ڄ.TypeReference>();
                             typeParser.Next();
                             while (true)
                             {
@@ -2276,16 +2276,16 @@ namespace AspectBinding
                             }
                             fullName = fullName + "`" + nestedArguments.Count.ToString();
                         }
-                        CodeModel.TypeSymbol nested = result.GetNestedClass(CodeModel.MemberFilter.All, fullName);
+                        ڄ.TypeReference nested = result.GetNestedClass(ڄ.AccessLevel.All, fullName);
                         if (nested == null)
                             throw new CirrusException(Resources.FormatOneArgMessage065(displayName));
-                        if (result.Kind == CodeModel.TypeKind.GenericInstance)
+                        if (result.Kind == ڄ.TypeKind.GenericInstance)
                         {
                             if (nestedArguments == null)
-                                nestedArguments = new List<CodeModel.TypeSymbol>();
+                                nestedArguments = new List<ڄ.TypeReference>();
                             // A nested type of a generic instance inherits the outer type's
                             // arguments, placed ahead of its own.
-                            nestedArguments.InsertRange(0, ((CodeModel.GenericInstance)result).GenericArguments);
+                            nestedArguments.InsertRange(0, ((ڄ.GenericInstance)result).GenericArguments);
                         }
                         if (nestedArguments != null)
                             result = Context.InstantiateGeneric(nested, nestedArguments);

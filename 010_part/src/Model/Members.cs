@@ -71,7 +71,7 @@ namespace ڄ
     }
 
     /// <summary>A member of a type (method, field, property, event).</summary>
-    public abstract class MemberDefinition
+    public abstract partial class MemberDefinition
     {
         private readonly List<CustomAttribute> attributes = new List<CustomAttribute>();
 
@@ -107,7 +107,7 @@ namespace ڄ
     }
 
     /// <summary>The custom attributes declared on an element.</summary>
-    public class AttributeList
+    public partial class AttributeList
     {
         private readonly List<CustomAttribute> items = new List<CustomAttribute>();
 
@@ -125,7 +125,7 @@ namespace ڄ
     /// A parameter of a method; a parameter declared in source is a CodeModel.SymbolDefinition,
     /// whose Tag marks one that may be left out of a call even without a default value.
     /// </summary>
-    public class ParameterSymbol : IParameterInfo
+    public partial class ParameterSymbol : IParameterInfo
     {
         public ParameterSymbol(string name, TypeReference type)
         {

@@ -73,6 +73,10 @@ namespace ڄ
         List,
         None,
         Public,
+        Constant,
+        Attribute,
+        AttributeList,
+        Implements,
     }
 
     /// <summary>The access a member is declared with, or that a lookup asks for.</summary>

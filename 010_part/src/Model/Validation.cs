@@ -120,7 +120,7 @@ namespace ڄ
     }
 
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
-    public class AspectDeclaration : SourceLocation
+    public partial class AspectDeclaration : SourceLocation
     {
         private readonly NamedArgumentList arguments = new NamedArgumentList();
 

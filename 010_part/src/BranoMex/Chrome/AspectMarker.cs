@@ -2,7 +2,7 @@ namespace BranoMex.Chrome {
   using System;
   using AspectBinding;
 
-  public class AspectMarker : AspectBase {
+  public class AspectMarker : ڄ.AspectDeclaration {
     private AttributeApplier _aspect;
 
     public override AttributeApplier Aspect {
@@ -10,13 +10,13 @@ namespace BranoMex.Chrome {
       set { _aspect = value; }
     }
 
-    public override AspectUsageKind AspectUsage {
+    public override AttributeFlags AspectUsage {
       get {
         // Without an applied aspect, usage reports None instead of failing.
         if (_aspect != null)
           return _aspect.Flags;
 
-        return AspectUsageKind.None;
+        return AttributeFlags.None;
       }
     }
 

@@ -314,7 +314,7 @@ namespace Prirara.Compiler
 	/// Chained node (Next) whose INamedElement members are fixed. Length and Count are 0, Name and
 	/// QualifiedName are null, Kind is always Parameter.
 	/// </summary>
-	public class ConstantExpression : SourceLocation, ICodeNode, INamedElement
+	public partial class ConstantExpression : SourceLocation, ICodeNode, INamedElement
 	{
 		private IMemberRef OwnerValue;
 		private ConstantExpression NextValue;
