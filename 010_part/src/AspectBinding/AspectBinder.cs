@@ -54,7 +54,7 @@ namespace AspectBinding
 			// names the aspect type and IBaseAspect, joined by "|", and the build is marked fatal.
 			if ((!DecoratorsAvailable) || (!Host.ArrayOfTypeType.IsCompatibleWith(lAspectType, null)))
 			{
-				Host.AddDiagnostic(aspect.Location, ErrorCode.GenTypeMismatchAssign, TypeHelper.GetDisplayTypeName(lAspectType) + "|BranoMex.Prirara.Cirrus.IBaseAspect");
+				Host.AddDiagnostic(aspect.Location, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(lAspectType) + "|BranoMex.Prirara.Cirrus.IBaseAspect");
 				Host.HasFatalError = true;
 				return null;
 			}
@@ -127,7 +127,7 @@ namespace AspectBinding
 			bool Result = false;
 			if ((info.RequiredBaseClass != null) && (!info.RequiredBaseClass.IsCompatibleWith(lClass.SelfType, null)))
 			{
-				Host.ReportError(location, OpCode.AspectRequiresType, TypeHelper.GetDisplayTypeName(info.RequiredBaseClass));
+				Host.ReportError(location, OpCode.AspectRequiresType, Helpers.GetDisplayTypeName(info.RequiredBaseClass));
 				Result = true;
 			}
 			if (info.RequiredInterfaces != null)
@@ -135,7 +135,7 @@ namespace AspectBinding
 				{
 					if (!info.RequiredInterfaces[i].IsCompatibleWith(lClass.SelfType, null))
 					{
-						Host.ReportError(location, OpCode.AspectRequiresInterface, TypeHelper.GetDisplayTypeName(info.RequiredInterfaces[i]));
+						Host.ReportError(location, OpCode.AspectRequiresInterface, Helpers.GetDisplayTypeName(info.RequiredInterfaces[i]));
 						Result = true;
 					}
 				}

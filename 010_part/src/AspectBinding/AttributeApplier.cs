@@ -63,7 +63,7 @@ namespace AspectBinding
 			OwnerValue = owner;
 			if (!type.IsExternal || !(((MetadataTypeReference)type).Reference.Scope is ModuleScope))
 			{
-				OwnerValue.Host.Error(CodeNodeValue, OpCode.InvalidAspectType, TypeHelper.GetDisplayTypeName(type));
+				OwnerValue.Host.Error(CodeNodeValue, OpCode.InvalidAspectType, Helpers.GetDisplayTypeName(type));
 				return;
 			}
 			ModuleScope scope = ((MetadataTypeReference)type).Reference.Scope as ModuleScope;

@@ -207,7 +207,7 @@ namespace AspectBinding
 
 		public IMethod[] GetConstructors() {
 			ڄ.MethodList list = new ڄ.MethodList();
-			this.Symbol.GetConstructors(ڄ.TypeFindMethodsMask.All, list);
+			this.Symbol.GetConstructors(ڄ.TypeFindMethodsMask.None, list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -268,7 +268,7 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			ڄ.MethodList list = new ڄ.MethodList();
-			this.Symbol.GetMethods(ڄ.TypeFindMethodsMask.Instances, ڄ.Helpers.ToUpperFast(name), list);
+			this.Symbol.GetMethods(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -351,7 +351,7 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			ڄ.MethodList list = new ڄ.MethodList();
-			this.Symbol.GetStaticMethods(ڄ.TypeFindMethodsMask.Statics, ڄ.Helpers.ToUpperFast(name), list);
+			this.Symbol.GetStaticMethods(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));

@@ -74,7 +74,7 @@ namespace AspectBinding
                 case ڄ.MemberKind.Type:
                     // Structurally equal types are expected to produce the same display name, so
                     // they land in the same bucket.
-                    return ڄ.TypeHelper.GetDisplayTypeName((ڄ.TypeReference)element).GetHashCode();
+                    return ڄ.Helpers.GetDisplayTypeName((ڄ.TypeReference)element).GetHashCode();
                 case ڄ.MemberKind.Parameter:
                     ڄ.ParameterSymbol parameter = element as ڄ.ParameterSymbol;
                     // A parameter's hash combines its name with its declaring member's hash.
@@ -635,7 +635,7 @@ namespace AspectBinding
             switch (value.Kind)
             {
                 case ValueKind.NamedLocal:
-                    string name1 = ڄ.TypeHelper.Normalize(((NamedLocalValue)value).Name);
+                    string name1 = ڄ.Helpers.Normalize(((NamedLocalValue)value).Name);
                     // The search goes from the innermost enclosing node outward, so an inner
                     // declaration shadows an outer one with the same normalized name.
                     for (CodeModel.ElementBase2 currItem0 = element; currItem0 != null; currItem0 = currItem0.Parent)
@@ -1121,7 +1121,7 @@ namespace AspectBinding
                     if (((ProcPtrValue)value).Method != null)
                         procPointer.Method = ((MethodAdapter)((ProcPtrValue)value).Method).Method;
                     else
-                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.TypeHelper.Normalize(((ProcPtrValue)value).Name));
+                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.Helpers.Normalize(((ProcPtrValue)value).Name));
                     procPointer.Self = BuildValue(displayContext, element, ((ProcPtrValue)value).Self);
                     // A nil receiver is dropped so that the pointer is treated as unbound.
                     if (procPointer.Self != null && procPointer.Self.ValueKind == ڄ.ValueKind.Nil)
@@ -1370,7 +1370,7 @@ namespace AspectBinding
             cbIn1.Position.Assign(currentPosition);
             cbIn1.Type = UnwrapType(statement.Type);
             cbIn1.Name = statement.Name;
-            cbIn1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
+            cbIn1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
             fiiItem.Body = cbIn1;
 
             fiiItem.IsNegated = statement.Matching;
@@ -1394,7 +1394,7 @@ namespace AspectBinding
                 cbIn1.Position.Assign(currentPosition);
                 cbIn1.Type = UnwrapType(statement.IndexType);
                 cbIn1.Name = statement.IndexName;
-                cbIn1.NormalizedName = ڄ.TypeHelper.Normalize(statement.IndexName);
+                cbIn1.NormalizedName = ڄ.Helpers.Normalize(statement.IndexName);
                 fiiItem.Tail = cbIn1;
 
                 fiiItem.Alternative = new ڄ.ExpressionWrapper(cbIn1); // loop-local index variable
@@ -1412,7 +1412,7 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
             forItem.Body = cb1;
             forItem.Right = new ڄ.ExpressionWrapper(cb1); // loop-local iterator variable
 
@@ -1455,7 +1455,7 @@ namespace AspectBinding
                 cb1.Position.Assign(currentPosition);
                 cb1.Type = UnwrapType(item.Type);
                 cb1.Name = item.Name;
-                cb1.NormalizedName = ڄ.TypeHelper.Normalize(item.Name);
+                cb1.NormalizedName = ڄ.Helpers.Normalize(item.Name);
                 cb1.Data = item;
                 ڄ.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
                 if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
@@ -1521,7 +1521,7 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
@@ -1543,7 +1543,7 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.TypeHelper.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
             if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
@@ -1589,7 +1589,7 @@ namespace AspectBinding
                         // to the handler body through ExceptionVariable.
                         exceptItem.ExceptionVariable = new ڄ.ExpressionWrapper(name);
                         name.Name = statement.Except[i].Name;
-                        name.NormalizedName = ڄ.TypeHelper.Normalize(name.Name);
+                        name.NormalizedName = ڄ.Helpers.Normalize(name.Name);
                         name.Type = exceptItem.ExceptionType;
                     }
                     exceptItem.Code = BuildStatement(exceptItem, displayContext, statement.Except[i].Body, placeholder);
@@ -1730,7 +1730,7 @@ namespace AspectBinding
                     beginItemValue.Declaration.Variable = new CodeModel.ArgumentItem();
                     beginItemValue.Declaration.Variable.Type = beginItemValue.DeclaredType;
                     beginItemValue.Declaration.Variable.Name = beginItemValue.Name;
-                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.TypeHelper.Normalize(beginItemValue.Name);
+                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.Helpers.Normalize(beginItemValue.Name);
                 }
             }
             for (int i = 0; i < statement.Count; i++)
@@ -1880,7 +1880,7 @@ namespace AspectBinding
             // project so that later lookups recognise it.
             if (!"".Equals(@namespace))
             {
-                string normalizedNamespace = ڄ.TypeHelper.Normalize(@namespace);
+                string normalizedNamespace = ڄ.Helpers.Normalize(@namespace);
                 if (!Context.ProjectsByNamespace.ContainsKey(normalizedNamespace))
                     Context.ProjectsByNamespace.Add(normalizedNamespace, Context);
                 base0.SetName(@namespace + "." + name, null);
@@ -2014,7 +2014,7 @@ namespace AspectBinding
             // The number of arguments must equal the generic parameter count. For example, a type
             // with 2 parameters needs exactly 2.
             if (generic == null || generic.GenericParameterCount != parameters.Length)
-                throw new CirrusException(Resources.FormatThreeArgMessage117(ڄ.TypeHelper.GetDisplayTypeName(generic), parameters.Length, generic.GenericParameterCount));
+                throw new CirrusException(Resources.FormatThreeArgMessage117(ڄ.Helpers.GetDisplayTypeName(generic), parameters.Length, generic.GenericParameterCount));
 
             List<ڄ.TypeReference> arguments = new List<ڄ.TypeReference>();
             for (int i = 0; i < parameters.Length; i++)
@@ -2065,7 +2065,7 @@ namespace AspectBinding
 
             // Lookups use normalized names. The project's own types are checked before the
             // resolver's referenced types.
-            fullName = ڄ.TypeHelper.Normalize(fullName);
+            fullName = ڄ.Helpers.Normalize(fullName);
             ڄ.TypeReference type;
             if (!Context.typesByName.TryGetValue(fullName, out type))
                 type = Context.Resolver.FindType(fullName);
@@ -2331,7 +2331,7 @@ namespace AspectBinding
         {
             // This requires the options object to be a ProjectCompiler.
             Build.ProjectCompiler compiler = this.Context.Options as Build.ProjectCompiler;
-            return Build.PathMacroExpander.Expand(path, compiler.BinDirectory, compiler.FrameworkRoot, compiler.ClrDirectory, compiler.ProjectDirectory);
+            return Build.PathMacroExpander.Expand(path, compiler.FrameworkFolder, compiler.FrameworkRoot, compiler.ClrDirectory, compiler.ProjectDirectory);
         }
     }
 }

@@ -41,8 +41,8 @@ namespace ڄ
             get
             {
                 MethodSymbol method = this as MethodSymbol;
-                if (method != null) return TypeHelper.FormatMethod(DeclaringType, method, null, true, true, true);
-                return DeclaringType == null ? Name : TypeHelper.GetDisplayTypeName(DeclaringType) + "." + Name;
+                if (method != null) return Helpers.FormatMethod(DeclaringType, method, null, true, true, true);
+                return DeclaringType == null ? Name : Helpers.GetDisplayTypeName(DeclaringType) + "." + Name;
             }
         }
     }
