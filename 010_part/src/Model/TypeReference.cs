@@ -40,6 +40,7 @@ namespace ڄ
         In, Is, IsNot, As, Implicit, Explicit,
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
+        LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
     }
 
     public enum GenericVariance
@@ -97,6 +98,9 @@ namespace ڄ
         None,
         Public,
         Constant,
+        Attribute,
+        AttributeList,
+        Implements,
     }
 
     /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>
