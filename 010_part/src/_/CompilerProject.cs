@@ -272,9 +272,9 @@ namespace ᅂ {
         }
 
         internal static ڄ.ExpressionNode BuildRangeExpression(CompilerProject project, ScopeContext scope, ڄ.ExpressionNode left, ڄ.ExpressionNode middle, ڄ.ExpressionNode right, ڄ.OperatorKind leftOperator, ڄ.OperatorKind rightOperator, ڄ.SourceLocation location) {
-            ڄ.TypeReference leftType = project.GetArgumentType(scope.ᒆ, left);
-            ڄ.TypeReference middleType = project.GetArgumentType(scope.ᒆ, middle);
-            ڄ.TypeReference rightType = project.GetArgumentType(scope.ᒆ, right);
+            ڄ.TypeReference leftType = project.GetArgumentType(scope.ContextReference, left);
+            ڄ.TypeReference middleType = project.GetArgumentType(scope.ContextReference, middle);
+            ڄ.TypeReference rightType = project.GetArgumentType(scope.ContextReference, right);
             if ((leftType == null) || (middleType == null) || (rightType == null))
                 return null;
             ڄ.ConditionalExpression2 expression;
@@ -299,7 +299,7 @@ namespace ᅂ {
             ڄ.ArgumentItem shared = new ڄ.ArgumentItem();
             shared.ด.Assign(location);
             shared.ո = middle;
-            shared.ৼ = middleType;
+            shared.Type = middleType;
             expression = new ڄ.ConditionalExpression2();
             expression.ด.Assign(location);
             expression.Location = shared;
@@ -314,7 +314,7 @@ namespace ᅂ {
                     return null;
                 default:
                     combined.ᜣ = bound;
-                    leftType = project.GetArgumentType(scope.ᒆ, bound);
+                    leftType = project.GetArgumentType(scope.ContextReference, bound);
                     if (leftType.TypeCode != 1) {
                         project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                         project.HasFatalError = true;
@@ -328,14 +328,14 @@ namespace ᅂ {
                             return null;
                         default:
                             combined.jiz = bound;
-                            leftType = project.GetArgumentType(scope.ᒆ, bound);
+                            leftType = project.GetArgumentType(scope.ContextReference, bound);
                             if (leftType.TypeCode != 1) {
                                 project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                                 project.HasFatalError = true;
                                 return null;
                             }
                             combined.jiy = new CodeModel.ConstantInitializer(project.CharType, false);
-                            combined.ৼ = project.CharType;
+                            combined.Type = project.CharType;
                             expression.Result = combined;
                             return expression;
                     }
@@ -349,7 +349,7 @@ namespace ᅂ {
                     continue;
                 if (type.NestedIn != null)
                     continue;
-                string name = type.iwf;
+                string name = type.UniqueName;
                 int dot = name.IndexOf('.'
                     );
                 if (dot == -1) {
@@ -443,12 +443,12 @@ namespace ᅂ {
                 ParallelForInfo.IsResolved = false;
             ڄ.MethodList methods = new ڄ.MethodList();
             if (ParallelForInfo.IsResolved) {
-                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.ᄔ.ᔁ, "FOR"
+                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "FOR"
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 4) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(2).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(3).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(1).ৼ, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(2).ৼ, Int32ValueType, false)) {
-                        ڄ.TypeReference bodyType = method.ᇡ(3).ৼ;
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 4) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(2).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(3).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(2).Type, Int32ValueType, false)) {
+                        ڄ.TypeReference bodyType = method.GetParameter(3).Type;
                         if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), Int32ValueType, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.MethodSignature = method;
                             break;
@@ -458,13 +458,13 @@ namespace ᅂ {
                 if (ParallelForInfo.MethodSignature == null)
                     ParallelForInfo.IsResolved = false;
                 methods.Clear();
-                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.ᄔ.ᔁ, "FOREACH"
+                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "FOREACH"
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 1) && (method.ᇠ == 2) && (method.ᇥ.ৼ == null) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), true)) {
-                        ڄ.TypeReference bodyType = method.ᇡ(1).ৼ;
-                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), method.ᆹ(0), false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), Int32ValueType, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 1) && (method.ParameterCount == 2) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), true)) {
+                        ڄ.TypeReference bodyType = method.GetParameter(1).Type;
+                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), method.GetGenericParameter(0), false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), Int32ValueType, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.ImplementationSignature = method;
                             break;
                         }
@@ -472,11 +472,11 @@ namespace ᅂ {
                 }
                 if (ParallelForInfo.ImplementationSignature == null)
                     ParallelForInfo.IsResolved = false;
-                ParallelForInfo.ContainerType.GetMethods(ڄ.ᄔ.ᔁ, "STOP"
+                ParallelForInfo.ContainerType.GetMethods(ڄ.TypeFindMethodsMask.None, "STOP"
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 0) && (method.ᇠ == 0) && (method.ᇥ.ৼ == null)) {
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 0) && (method.ParameterCount == 0) && (method.Result.Type == null)) {
                         ParallelForInfo.GenericSignature = method;
                     }
                 }
@@ -511,11 +511,11 @@ namespace ᅂ {
                     return null;
                 }
                 ڄ.MethodList methods = new ڄ.MethodList();
-                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "ISDONE"
+                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "ISDONE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.ᓬ(i);
                 }
@@ -524,13 +524,13 @@ namespace ᅂ {
                         );
                     return null;
                 }
-                AsyncAdapter.PrimarySlot = methods.ᇑ(0);
+                AsyncAdapter.PrimarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTE"
+                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 1) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false))
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.ᓬ(i);
                 }
@@ -539,13 +539,13 @@ namespace ᅂ {
                         );
                     return null;
                 }
-                AsyncAdapter.SecondarySlot = methods.ᇑ(0);
+                AsyncAdapter.SecondarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTEASYNC"
+                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTEASYNC"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᆸ == 2) && method.ᆹ(0).ᓙ() && (method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ.GetGenInstParam(0), method.ᆹ(0), false) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ৼ == CharType))
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Type == CharType))
                         continue;
                     methods.ᓬ(i);
                 }
@@ -554,13 +554,13 @@ namespace ᅂ {
                         );
                     return null;
                 }
-                AsyncAdapter.TertiarySlot = methods.ᇑ(0);
+                AsyncAdapter.TertiarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "ISDONE"
+                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "ISDONE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 1) && (method.ᇥ.ৼ == CharType) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true))
                         continue;
                     methods.ᓬ(i);
                 }
@@ -569,13 +569,13 @@ namespace ᅂ {
                         );
                     return null;
                 }
-                AsyncAdapter.QuaternarySlot = methods.ᇑ(0);
+                AsyncAdapter.QuaternarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTE"
+                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 1) && ڄ.OverloadResolver.Compare(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, ExtensionAttributeType, true))
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 1) && ڄ.OverloadResolver.Compare(method.Result.Type, ExtensionAttributeType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true))
                         continue;
                     methods.ᓬ(i);
                 }
@@ -584,13 +584,13 @@ namespace ᅂ {
                         );
                     return null;
                 }
-                AsyncAdapter.QuinarySlot = methods.ᇑ(0);
+                AsyncAdapter.QuinarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.ᄔ.ᔁ, "EXECUTEASYNC"
+                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTEASYNC"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.ᇑ(i);
-                    if ((method.ᇠ == 2) && ڄ.OverloadResolver.Compare(method.ᇥ.ৼ, ExtensionAttributeType, true) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, ExtensionAttributeType, true) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.ᇡ(1).ৼ, CharType, true))
+                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.Result.Type, ExtensionAttributeType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, CharType, true))
                         continue;
                     methods.ᓬ(i);
                 }
@@ -599,7 +599,7 @@ namespace ᅂ {
                         );
                     return null;
                 }
-                AsyncAdapter.SenarySlot = methods.ᇑ(0);
+                AsyncAdapter.SenarySlot = methods.GetItem(0);
             } else {
                 if (FutureBridgeBuilder.TryBuild(this, AsyncAdapter, session)) {
                     AsyncAdapter.IsPrepared = false;
@@ -612,7 +612,7 @@ namespace ᅂ {
         [System.Diagnostics.Conditional("PRIRARA30"
             )]
         public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, ڄ.SymbolOwner member) {
-            CheckFileNameCase(location, fileName, member.irc);
+            CheckFileNameCase(location, fileName, member.Name);
         }
 
         [System.Diagnostics.Conditional("PRIRARA30"
@@ -716,7 +716,7 @@ namespace ᅂ {
                 if (parameter.Resolution == null)
                     return value;
                 value = parameter.Resolution.ᙺ;
-                method = method.ᇺ;
+                method = method.Parent;
             }
             return value;
         }
@@ -752,31 +752,31 @@ namespace ᅂ {
             ڄ.MethodDefinition method = (ڄ.MethodDefinition)reference.Declaration.jjm;
             ڄ.ResolveResult result = ڄ.ResolveResult.None;
             int index;
-            for (index = method.ᇠ; index < reference.Declaration.jjn.ا; index++) {
+            for (index = method.ParameterCount; index < reference.Declaration.jjn.ا; index++) {
                 ڄ.ArgumentSlot slot = reference.Declaration.jjn[index];
-                if (slot.ᗲ != method.jsy[index].ᇣ) {
+                if (slot.ᗲ != method.jsy[index].Modifier) {
                     ExpandReference(reference.Owner, reference.Owner, slot.ո, true);
-                    slot.ᗲ = method.jsy[index].ᇣ;
+                    slot.ᗲ = method.jsy[index].Modifier;
                     result = ڄ.ResolveResult.Success;
                 }
             }
             int first = GetLastExplicitIndex(method, reference.Declaration.jjn) + 1;
             for (int i = first; i < method.jsy.ሏ; i++) {
-                ڄ.MethodDefinition owner = method.ᇺ;
+                ڄ.MethodDefinition owner = method.Parent;
                 ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.jsy[i].Resolution.ᙺ);
-                value = ExpandReference(reference.Owner, owner, value, (method.jsy[i].ᇣ != ڄ.ParameterMode.Positional));
+                value = ExpandReference(reference.Owner, owner, value, (method.jsy[i].Modifier != ڄ.ParameterMode.Positional));
                 if (value == null) {
                     AddDiagnostic(reference.Declaration.ด, ڄ.ErrorCode.InternalError, "C01"
                         );
                     return ڄ.ResolveResult.Error;
                 }
-                if (method.jsy[i].ᇣ != ڄ.ParameterMode.Positional)
+                if (method.jsy[i].Modifier != ڄ.ParameterMode.Positional)
                     RequiresValidation(reference.Owner, value, true);
                 ڄ.ArgumentSlot slot = reference.Declaration.jjn.ݯ();
                 AppendIndex(reference.Declaration.jjn, i);
                 slot.ո = value;
-                slot.ᗱ = method.jsy[i].ԛ;
-                slot.ᗲ = method.jsy[i].ᇣ;
+                slot.ᗱ = method.jsy[i].Type;
+                slot.ᗲ = method.jsy[i].Modifier;
                 result = ڄ.ResolveResult.Success;
             }
             return result;
@@ -863,12 +863,12 @@ namespace ᅂ {
         }
 
         internal void ApplyGenericConstraints(ڄ.ClassSymbol type, ڄ.GenericInstance instance) {
-            for (int count = type.ᆸ, i = 0; i < count; i++) {
+            for (int count = type.GenericParameterCount, i = 0; i < count; i++) {
                 ڄ.GenericParam parameter = type.ᕶ(i);
                 ڄ.GenericParameterSymbol source = null;
                 for (int j = instance.ᔍ.Count - 1; j >= 0; j--) {
                     if (ڄ.OverloadResolver.Compare(instance.ᔍ[j], parameter, false)) {
-                        source = instance.ᇳ.ᆹ(j);
+                        source = instance.GenInstType.GetGenericParameter(j);
                         break;
                     }
                 }
@@ -880,7 +880,7 @@ namespace ᅂ {
                     for (int c = source.ConstraintCount - 1; c >= 0; c--) {
                         ڄ.TypeReference constraint = source.GetConstraint(c);
                         constraint = ڄ.OverloadResolver.UnwrapLink(constraint);
-                        constraint = base.ᇤ(type, constraint);
+                        constraint = base.InstantiateGenerics(type, constraint);
                         bool present = false;
                         for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
                             ڄ.TypeReference existing = parameter.GetConstraint(k);
@@ -898,9 +898,9 @@ namespace ᅂ {
                         if (!present) {
                             if (constraint.IsInterface)
                                 parameter.ᖤ(constraint);
-                            else if (parameter.ᓛ == null)
+                            else if (parameter.ClassConstraint == null)
                                 parameter.ᖤ(constraint);
-                            else if (parameter.ᓛ.IsCompatibleWith(constraint, null)) {
+                            else if (parameter.ClassConstraint.IsCompatibleWith(constraint, null)) {
                                 for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
                                     if (parameter.GetConstraint(k).IsInterface == false) {
                                         parameter.ᖣ(k, constraint);
@@ -922,7 +922,7 @@ namespace ᅂ {
             if (member.Accessibility == ڄ.MemberKind.Type)
                 return (ڄ.ClassSymbol)member;
             else if (member.Accessibility == ڄ.MemberKind.Method)
-                return ((ڄ.MethodDefinition)member).jan;
+                return ((ڄ.MethodDefinition)member).Scope;
             else return null;
         }
 
@@ -990,7 +990,7 @@ namespace ᅂ {
                     ڄ.ProjectedType projected = (ڄ.ProjectedType)type;
                     if (projected.IsComplete)
                         continue;
-                    if (!GenericBinder.Ⰶ((Session)type.ݩ, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.ᙓ : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
+                    if (!GenericBinder.Ⰶ((Session)type.ݩ, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
                         HasFatalError = true;
                 } else if ((type.Kind == ڄ.TypeKind.ᓺ) && type.IsIntegerRange) {
                     if (!GenericBinder.Ⱛ(this, scope, (ڄ.IntegerSubrangeType)type))
@@ -1099,11 +1099,11 @@ namespace ᅂ {
             scope = ScopeContext.Resolve(type.ݩ == null ? scope.ݩ : type.ݩ as Session, scope, type, null);
             for (int i = 0; i < attributes.ا; i++) {
                 ڄ.AspectDeclaration attribute = attributes[i];
-                if (attribute.ᗤ != null && attribute.ᗤ.Kind == ڄ.TypeKind.ᓹ) {
-                    BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.ᗤ;
-                    string name = reference.ᆷ;
-                    string upperName = reference.iwf;
-                    reference.acq(reference.ᆷ + "Attribute", reference.iwf + "ATTRIBUTE");
+                if (attribute.Type != null && attribute.Type.Kind == ڄ.TypeKind.ᓹ) {
+                    BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.Type;
+                    string name = reference.Name;
+                    string upperName = reference.UniqueName;
+                    reference.acq(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
                     ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
                     if (resolved == null) {
                         reference.acq(name, upperName);
@@ -1148,9 +1148,9 @@ namespace ᅂ {
                                 i--;
                                 attribute = type.iwe.ݯ();
                                 attribute.ด.Assign(reference.ด);
-                                attribute.ᗤ = TypeResolver.LookupTypeByName(scope, "System.Runtime.InteropServices.GuidAttribute"
+                                attribute.Type = TypeResolver.LookupTypeByName(scope, "System.Runtime.InteropServices.GuidAttribute"
                                     , "SYSTEM.RUNTIME.INTEROPSERVICES.GUIDATTRIBUTE", null);
-                                if (attribute.ᗤ == null) {
+                                if (attribute.Type == null) {
                                     scope.Host.ReportError(reference.ด, OpCode.TypeNotFound, "System.Runtime.InteropServices.GuidAttribute"
                                         );
                                     return false;
@@ -1159,13 +1159,13 @@ namespace ᅂ {
                                 continue;
                             }
                             ReportError(reference.ด, OpCode.UnknownIdentifier, name);
-                            attribute.ᗤ = null;
+                            attribute.Type = null;
                             return false;
                         }
                     }
-                    attribute.ᗤ = resolved;
+                    attribute.Type = resolved;
                 }
-                if (attribute.ᗤ == DisposableType)
+                if (attribute.Type == DisposableType)
                     return true;
             }
             return false;
@@ -1235,8 +1235,8 @@ namespace ᅂ {
             ڄ.MethodList methods = new ڄ.MethodList();
             type.GetStaticMethods(ڄ.Helpers.BuildRelationFlags(false, (type.Kind == ڄ.TypeKind.ᓰ)), ڄ.Helpers.ToUpperFast(AssertMethodName), methods);
             for (int i = methods.Count - 1; i >= 0; i--) {
-                ڄ.MethodSymbol method = methods.ᇑ(i);
-                if ((method.ᇠ == 2) && ڄ.OverloadResolver.Compare(method.ᇡ(0).ৼ, CharType, true) && ڄ.OverloadResolver.Compare(method.ᇡ(1).ৼ, CommonNumericType, true) && (method.ᇡ(0).ᇣ == ڄ.ParameterMode.Positional) && (method.ᇡ(1).ᇣ == ڄ.ParameterMode.Positional))
+                ڄ.MethodSymbol method = methods.GetItem(i);
+                if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, CharType, true) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, CommonNumericType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional))
                     continue;
                 methods.ᓬ(i);
             }
@@ -1245,7 +1245,7 @@ namespace ᅂ {
                 HasFatalError = true;
                 return null;
             }
-            entryMethod = methods.ᇑ(0);
+            entryMethod = methods.GetItem(0);
             return entryMethod;
         }
 
@@ -1259,11 +1259,11 @@ namespace ᅂ {
             return result;
         }
 
-        internal static ڄ.MethodDefinition CreateMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool flag, ڄ.ᄡ visibility) {
+        internal static ڄ.MethodDefinition CreateMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool flag, ڄ.AccessLevel visibility) {
             ڄ.MethodDefinition method = owner.ݞ();
             method.apo(name, upperName);
             method.ด.Assign(owner.ด);
-            method.ᇪ = kind;
+            method.MethodKind = kind;
             method.ላ = flag;
             method.ፂ = visibility;
             return method;
@@ -1273,8 +1273,8 @@ namespace ᅂ {
             ڄ.SymbolDefinition parameter = method.jsy.ᙧ();
             parameter.Initialize(name, upperName);
             parameter.ด.Assign(method.ด);
-            parameter.ԛ = type;
-            parameter.ᇣ = modifier;
+            parameter.Type = type;
+            parameter.Modifier = modifier;
         }
 
         internal ڄ.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference) {
@@ -1289,7 +1289,7 @@ namespace ᅂ {
                 if (reference.ⲯ.Kind == ڄ.TypeKind.ᓹ) {
                     ڄ.TypeReference outer = ResolveTypeReference(scope, reference.ⲯ as BranoMex.Prirara.Compiler.ForwardTypeSymbol);
                     if (outer == null) {
-                        ReportError(reference.ⲯ.ด, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.ⲯ).ᆷ);
+                        ReportError(reference.ⲯ.ด, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.ⲯ).Name);
                         HasFatalError = true;
                     }
                     reference.ⲯ = outer;
@@ -1301,19 +1301,19 @@ namespace ᅂ {
                 return null;
             if (scope == null)
                 return null;
-            if ((reference.ކ != null) && (reference.ކ.ᙓ != null)) {
-                TypeValidator.ValidateTypeDefinition(this, reference.ކ.ᙓ as ڄ.ClassSymbol);
+            if ((reference.ކ != null) && (reference.ކ.CurrentType != null)) {
+                TypeValidator.ValidateTypeDefinition(this, reference.ކ.CurrentType as ڄ.ClassSymbol);
             }
             ڄ.TypeReference found;
             if (reference.ⲯ != null) {
-                found = reference.ⲯ.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.iwf);
+                found = reference.ⲯ.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.UniqueName);
                 if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.TypeKind.ᓷ) && (found.Kind != ڄ.TypeKind.ᓷ)) {
                     ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
                     instance.ᔍ.AddRange(((ڄ.GenericInstance)reference.ⲯ).ᔍ);
                     found = instance;
                 }
             } else {
-                found = TypeResolver.LookupTypeByName(scope, reference.ᆷ, reference.iwf, ((reference.ด.ጫ != null) ? reference : null));
+                found = TypeResolver.LookupTypeByName(scope, reference.Name, reference.UniqueName, ((reference.ด.ጫ != null) ? reference : null));
             }
             if ((found != null) && (found.Kind == ڄ.TypeKind.ᓸ) && (found.LinkIsClassRef)) {
                 if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.TypeKind.ᓹ)) {
@@ -1335,13 +1335,13 @@ namespace ᅂ {
             } else if ((found != null) && (found.Kind == ڄ.TypeKind.ᓹ)) {
                 System.Collections.Generic.List<string> visited = new System.Collections.Generic.List<string>();
                 while ((found != null) && (found.Kind == ڄ.TypeKind.ᓹ)) {
-                    if (found.ᆷ == "") {
-                        if (visited.IndexOf(found.iwf) != -1)
+                    if (found.Name == "") {
+                        if (visited.IndexOf(found.UniqueName) != -1)
                             return null;
-                        visited.Add(found.iwf);
+                        visited.Add(found.UniqueName);
                     }
                     ڄ.TypeReference previous = found;
-                    found = TypeResolver.LookupTypeByName(scope, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).ᆷ, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).iwf, found);
+                    found = TypeResolver.LookupTypeByName(scope, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).Name, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).UniqueName, found);
                     if ((found == null) || found == previous)
                         return null;
                 }
@@ -1435,17 +1435,17 @@ namespace ᅂ {
                     ڄ.MethodList methods = new ڄ.MethodList();
                     ڄ.TypeReference ownerType;
                     ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.ո;
-                    if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
-                        ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
-                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.Type) {
+                        ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).Type;
+                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
                     } else {
-                        ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
-                        ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
-                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                        ownerType = GetArgumentType(scope.ContextReference, call.ᜨ);
+                        ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
+                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
                     }
-                    if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0)
+                    if (methods.Count != 1 || methods.GetItem(0).GenericParameterCount != 0)
                         return false;
-                    ownerType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.ᙓ, methods.ᇑ(0), argument.ո.ด);
+                    ownerType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.CurrentType, methods.GetItem(0), argument.ո.ด);
                     {
                         ڄ.CallNode creation = new ڄ.CallNode();
                         creation.ด.Assign(argument.ո.ด);
@@ -1482,7 +1482,7 @@ namespace ᅂ {
                     argument.ո = statement;
                     return true;
                 } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.ᙓ, (ڄ.ᄢ)argument.ո, argument.ո.ด);
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.CurrentType, (ڄ.IParameterizedMember)argument.ո, argument.ո.ด);
                     if (delegateType != null) {
                         ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, delegateType, (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
                         if (call == null)
@@ -1492,7 +1492,7 @@ namespace ᅂ {
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.ո = call;
@@ -1501,7 +1501,7 @@ namespace ᅂ {
                 } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
                     ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
                     if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && !targetType.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.ո = call;
@@ -1509,8 +1509,8 @@ namespace ᅂ {
                     }
                 } else return false;
             } else {
-                ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
-                if (parameter.ᇢ && targetType.IsArray && !س(targetType, argumentType)) targetType = targetType.SubType;
+                ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ContextReference, argument.ո);
+                if (parameter.IsParams && targetType.IsArray && !س(targetType, argumentType)) targetType = targetType.SubType;
                 if ((argumentType != null) && (targetType != null) && targetType.IsFuture && !argumentType.IsDelegate) {
                     argument.ո = ExpressionResolver.ResolveExpression((CompilerProject)scope.jfv, (ScopeContext)scope, argument.ո, targetType);
                     if (argument.ո == null)
@@ -1519,7 +1519,7 @@ namespace ᅂ {
                     if (argument.ո == null)
                         return false;
                 } else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate) {
-                    argument.ո = BindDelegateInvoke(scope.ᒆ, argument.ո, argumentType);
+                    argument.ո = BindDelegateInvoke(scope.ContextReference, argument.ո, argumentType);
                 }
             }
             return true;
@@ -1530,11 +1530,11 @@ namespace ᅂ {
                 ڄ.TypeSymbol lambda = (ڄ.TypeSymbol)argument.ո;
                 if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
-                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), lambda, genericType, genericArguments);
+                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
-                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.ৼ.IsArray && parameter.ᇢ) ? parameter.ৼ.SubType : parameter.ৼ), lambda, genericType, genericArguments);
+                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
                 } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false, null, false))
                     return true;
@@ -1544,25 +1544,25 @@ namespace ᅂ {
         }
 
         protected internal override bool IsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
-            if (parameter.ᇣ != ڄ.ParameterMode.Positional) {
+            if (parameter.Modifier != ڄ.ParameterMode.Positional) {
                 if (scope.aFile is Session && targetType != null && targetType.Kind == ڄ.TypeKind.ᓺ && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
                     return true;
-                if (ڄ.OverloadResolver.AreDefinitelyDifferent(scope.jfv.GetArgumentType(scope.ᒆ, argument.ո), targetType, genericArguments))
+                if (ڄ.OverloadResolver.AreDefinitelyDifferent(scope.jfv.GetArgumentType(scope.ContextReference, argument.ո), targetType, genericArguments))
                     return false;
             } else {
                 if (targetType == null)
                     return false;
-                if ((argument.ո.ValueKind == ڄ.ValueKind.ৼ) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
-                    ڄ.TypeReference classType = ((ڄ.LocalVariableExpression)argument.ո).ԛ;
+                if ((argument.ո.ValueKind == ڄ.ValueKind.Type) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
+                    ڄ.TypeReference classType = ((ڄ.LocalVariableExpression)argument.ո).Type;
                     if (classType != null) {
                         if ((classType.MetaClass != null) && targetType.IsCompatibleWith(classType.MetaClass, null)) {
-                            ڄ.ᄒ instanceField = classType.MetaClass.GetVar(ڄ.ᄔ.ᔁ, "INSTANCE"
+                            ڄ.FieldSymbol instanceField = classType.MetaClass.GetVar(ڄ.TypeFindMethodsMask.None, "INSTANCE"
                                 );
                             if (instanceField != null) {
                                 ڄ.FieldAccessExpression access = new ڄ.FieldAccessExpression();
-                                access.ৼ = classType.MetaClass;
+                                access.Type = classType.MetaClass;
                                 access.jja = instanceField;
-                                access.ৼ = instanceField.irf;
+                                access.Type = instanceField.irf;
                                 access.ด.Assign(argument.ո.ด);
                                 argument.ո = access;
                                 return true;
@@ -1572,11 +1572,11 @@ namespace ᅂ {
                             call.jji = classType.MetaClass;
                             call.ᒜ = classType.MetaClass;
                             ڄ.MethodList getters = new ڄ.MethodList();
-                            classType.MetaClass.GetStaticMethods(ڄ.ᄔ.ᔁ, "GET_INSTANCE"
+                            classType.MetaClass.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "GET_INSTANCE"
                                 , getters);
                             if (getters.Count == 0)
                                 return false;
-                            call.jjm = getters.ᇑ(0);
+                            call.jjm = getters.GetItem(0);
                             call.ด.Assign(argument.ո.ด);
                             argument.ո = call;
                         }
@@ -1587,7 +1587,7 @@ namespace ᅂ {
                     if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ))
                         return true;
                     if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ)) {
-                        if (((ڄ.TypeSymbol)argument.ո).MemberList.ሏ != 0 || ((ڄ.TypeSymbol)argument.ո).MemberList.ᇥ != null)
+                        if (((ڄ.TypeSymbol)argument.ո).MemberList.ሏ != 0 || ((ڄ.TypeSymbol)argument.ո).MemberList.Result != null)
                             return false;
                         return true;
                     } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
@@ -1606,18 +1606,18 @@ namespace ᅂ {
                     }
                 }
                 if (argument.ո.ValueKind == ڄ.ValueKind.ᘀ) {
-                    if (!CanPassArguments(scope.ᒆ, (ڄ.ArrayExpression)argument.ո, targetType, genericArguments))
+                    if (!CanPassArguments(scope.ContextReference, (ڄ.ArrayExpression)argument.ո, targetType, genericArguments))
                         return false;
                 } else {
                     if (targetType.IsNullable && (argument.ո.ValueKind == ڄ.ValueKind.Nil))
                         return true;
                     if (scope.ᓞ == ڄ.ContextKind.AttributeArgument) {
-                        if (((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.ڎ == 0))) {
+                        if (((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.TypeReference == 0))) {
                             return !targetType.IsValueType && targetType != UnknownType;
                         }
                     }
-                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.ڎ == 0)))) {
-                        ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ᒆ, argument.ո);
+                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.TypeReference == 0)))) {
+                        ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ContextReference, argument.ո);
                         if ((argumentType != null) && targetType.IsFuture && !argumentType.IsDelegate)
                             targetType = targetType.GetGenInstParam(0);
                         else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate)
@@ -1640,11 +1640,11 @@ namespace ᅂ {
             if (arguments.ᗩ != null)
                 for (int i = 0; i < arguments.ᗩ.Count; i++) {
                     if (HasMissingType(arguments.ᗩ[i])) {
-                        ReportError(location, OpCode.ᡫ, method.ᆹ(i).ᆷ);
+                        ReportError(location, OpCode.ᡫ, method.GetGenericParameter(i).Name);
                         HasFatalError = true;
                         failed = true;
                     }
-                    if (!GenericBinder.Ⰼ(this, location, scope.ᙓ, arguments.ᗩ, method.ᆹ(i), arguments.ᗩ[i], 0)) {
+                    if (!GenericBinder.Ⰼ(this, location, scope.CurrentType, arguments.ᗩ, method.GetGenericParameter(i), arguments.ᗩ[i], 0)) {
                         HasFatalError = true;
                         failed = true;
                     }
@@ -1653,7 +1653,7 @@ namespace ᅂ {
                 return false;
             for (int i = 0; i < arguments.ا; i++) {
                 ڄ.ParameterMode given = arguments[i].ᗲ;
-                ڄ.ParameterMode expected = method.ᇡ(arguments.ᗪ[i]).ᇣ;
+                ڄ.ParameterMode expected = method.GetParameter(arguments.ᗪ[i]).Modifier;
                 if (given != expected) {
                     if ((given != ڄ.ParameterMode.Positional) || showGenericDetails) {
                         ReportError(location, OpCode.ParameterModifierMismatch, (i + 1) + "|" + GetParameterModifierText(given) + "|" + GetParameterModifierText(expected));
@@ -1690,20 +1690,20 @@ namespace ᅂ {
             int paramsCount = 0;
             bool passedAsArray = false;
             for (int i = 0; i < arguments.ا; i++) {
-                ڄ.ParameterSymbol parameter = method.ᇡ(arguments.ᗪ[i]);
+                ڄ.ParameterSymbol parameter = method.GetParameter(arguments.ᗪ[i]);
                 ڄ.ExpressionNode value = arguments[i].ո;
-                if (parameter.ᇣ != ڄ.ParameterMode.Positional) {
-                    if (!RequiresValidation(scope.ᒆ as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.ᘄ) && (((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)value).jhw].ᜈ))) {
+                if (parameter.Modifier != ڄ.ParameterMode.Positional) {
+                    if (!RequiresValidation(scope.ContextReference as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.ᘄ) && (((ڄ.MethodDefinition)scope.ContextReference).ᛐ[((ڄ.ConstantHandle)value).jhw].ᜈ))) {
                         ReportError(value.ด, OpCode.ᥗ, (i + 1).ToString());
                         HasFatalError = true;
                         return false;
                     }
                 }
-                if (parameter.ᇢ && (method.ᇡ((method.ᇠ - 1)) == parameter) && parameter.ৼ.IsArray) {
+                if (parameter.IsParams && (method.GetParameter((method.ParameterCount - 1)) == parameter) && parameter.Type.IsArray) {
                     paramsCount++;
                     if (paramsCount == 1) {
                         paramsParameter = parameter;
-                        ڄ.TypeReference valueType = GetArgumentType(scope.ᒆ, value);
+                        ڄ.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
                         if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.ᘀ) || (value.ValueKind == ڄ.ValueKind.Nil)))
                             passedAsArray = true;
                     } else
@@ -1712,8 +1712,8 @@ namespace ᅂ {
             }
             if ((paramsParameter != null) && !passedAsArray) {
                 ڄ.ArrayExpression array = new ڄ.ArrayExpression();
-                array.ৼ = paramsParameter.ৼ;
-                int lastIndex = (method.ᇠ - 1);
+                array.Type = paramsParameter.Type;
+                int lastIndex = (method.ParameterCount - 1);
                 for (int i = 0; i < arguments.ا; i++) {
                     if (arguments.ᗪ[i] == lastIndex) {
                         array.ݯ(arguments[i].ո);
@@ -1727,30 +1727,30 @@ namespace ᅂ {
                     ڄ.ArgumentSlot slot = arguments.ݯ();
                     slot.ո = array;
                     slot.ᗲ = ڄ.ParameterMode.Positional;
-                    slot.ᗱ = array.ৼ;
+                    slot.ᗱ = array.Type;
                 }
                 {
                     int[] indexes = new int[arguments.ا];
                     for (int i = 0; i < indexes.Length - 1; i++) {
                         indexes[i] = arguments.ᗪ[i];
                     }
-                    indexes[(indexes.Length - 1)] = (method.ᇠ - 1);
+                    indexes[(indexes.Length - 1)] = (method.ParameterCount - 1);
                     arguments.ᗪ = indexes;
                 }
-            } else if (!passedAsArray && (method.ᇠ > 0) && (method.ᇡ((method.ᇠ - 1)).ᇢ)) {
-                paramsParameter = method.ᇡ(method.ᇠ - 1);
+            } else if (!passedAsArray && (method.ParameterCount > 0) && (method.GetParameter((method.ParameterCount - 1)).IsParams)) {
+                paramsParameter = method.GetParameter(method.ParameterCount - 1);
                 if (paramsParameter.ሎ == null) {
                     ڄ.ArrayExpression array = new ڄ.ArrayExpression();
-                    array.ৼ = paramsParameter.ৼ;
+                    array.Type = paramsParameter.Type;
                     ڄ.ArgumentSlot slot = arguments.ݯ();
                     slot.ո = array;
                     slot.ᗲ = ڄ.ParameterMode.Positional;
-                    slot.ᗱ = array.ৼ;
+                    slot.ᗱ = array.Type;
                     int[] indexes = new int[arguments.ا];
                     for (int i = 0; i < indexes.Length - 1; i++) {
                         indexes[i] = arguments.ᗪ[i];
                     }
-                    indexes[(indexes.Length - 1)] = (method.ᇠ - 1);
+                    indexes[(indexes.Length - 1)] = (method.ParameterCount - 1);
                     arguments.ᗪ = indexes;
                 }
             }
@@ -1769,18 +1769,18 @@ namespace ᅂ {
             int[] costs = new int[candidates.Count];
             bool anyMatch = false;
             for (int i = candidates.Count - 1; i >= 0; i--) {
-                ڄ.MethodSymbol candidate = candidates.ᇑ(i);
-                if (candidate.ᇠ != arguments.ا) {
+                ڄ.MethodSymbol candidate = candidates.GetItem(i);
+                if (candidate.ParameterCount != arguments.ا) {
                     costs[i] = int.MaxValue;
                     continue;
                 }
                 anyMatch = true;
                 int cost = 0;
-                for (int j = candidate.ᇠ - 1; j >= 0; j--) {
-                    ڄ.TypeReference argumentType = GetArgumentType(scope.ᒆ, arguments[j].ո);
-                    if (!س(candidate.ᇡ(j).ৼ, argumentType))
+                for (int j = candidate.ParameterCount - 1; j >= 0; j--) {
+                    ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[j].ո);
+                    if (!س(candidate.GetParameter(j).Type, argumentType))
                         cost += 2000;
-                    else cost += GetConversionCost(candidate.ᇡ(j).ৼ, argumentType, arguments.ᗩ);
+                    else cost += GetConversionCost(candidate.GetParameter(j).Type, argumentType, arguments.ᗩ);
                 }
                 costs[i] = cost;
             }
@@ -1794,24 +1794,24 @@ namespace ᅂ {
                     best = i;
                 }
             }
-            ڄ.MethodSymbol bestMatch = candidates.ᇑ(best);
-            for (int i = 0; i < bestMatch.ᇠ; i++) {
-                ڄ.ParameterSymbol parameter = bestMatch.ᇡ(i);
-                ڄ.TypeReference parameterType = parameter.ৼ;
+            ڄ.MethodSymbol bestMatch = candidates.GetItem(best);
+            for (int i = 0; i < bestMatch.ParameterCount; i++) {
+                ڄ.ParameterSymbol parameter = bestMatch.GetParameter(i);
+                ڄ.TypeReference parameterType = parameter.Type;
                 if ((genericType != null) || (arguments.ᗩ != null))
-                    parameterType = ᇤ(genericType, arguments.ᗩ, parameterType);
+                    parameterType = InstantiateGenerics(genericType, arguments.ᗩ, parameterType);
                 if (IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType))
                     continue;
-                if (parameter.ᇢ && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType.SubType))
+                if (parameter.IsParams && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType.SubType))
                     continue;
-                ڄ.TypeReference argumentType = GetArgumentType(scope.ᒆ, arguments[i].ո);
+                ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[i].ո);
                 string methodText = ڄ.Helpers.FormatMethod(genericType, bestMatch, arguments.ᗩ, true);
                 string actualText;
                 if (argumentType == null)
-                    actualText = գ(scope.ᒆ, arguments[i].ո);
+                    actualText = գ(scope.ContextReference, arguments[i].ո);
                 else
-                    actualText = ڄ.Helpers.GetDisplayTypeName(ᇤ(genericType, argumentType));
-                string expectedText = ڄ.Helpers.GetDisplayTypeName(ᇤ(genericType, bestMatch.ᇡ(i).ৼ));
+                    actualText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, argumentType));
+                string expectedText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, bestMatch.GetParameter(i).Type));
                 ReportNotice(location, SignatureFlags.ParameterMismatch, methodText + "|" + (i + 1) + "|" + actualText + "|" + expectedText);
             }
         }
@@ -1859,14 +1859,14 @@ namespace ᅂ {
         internal CodeModel.ConstantInitializer CreateBooleanConstant(ڄ.SourcePosition position, bool value) {
             CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
             constant.ด.Assign(position);
-            constant.Value = new ڄ.چ(CharType);
+            constant.Value = new ڄ.ConstantValue(CharType);
             constant.Value.ڏ = value;
             return constant;
         }
 
         protected internal ڄ.TypeReference ResolveBinaryOperatorType(ScopeContext scope, ڄ.ExpressionNode left, ڄ.ExpressionNode right, ڄ.OperatorKind op) {
-            ڄ.TypeReference leftType = GetArgumentType(scope.ᒆ, left);
-            ڄ.TypeReference rightType = GetArgumentType(scope.ᒆ, right);
+            ڄ.TypeReference leftType = GetArgumentType(scope.ContextReference, left);
+            ڄ.TypeReference rightType = GetArgumentType(scope.ContextReference, right);
             bool lifted = false;
             while (leftType != null && leftType.Kind == ڄ.TypeKind.ᓺ) leftType = leftType.ModActualType;
             while (rightType != null && rightType.Kind == ڄ.TypeKind.ᓺ) rightType = rightType.ModActualType;
@@ -1907,8 +1907,8 @@ namespace ᅂ {
                     leftType = AnonymousObjectType;
                 else leftType = rightType;
             }
-            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.ᘀ) && (((ڄ.ArrayExpression)right).ৼ == null) && (op == ڄ.OperatorKind.In)) {
-                ((ڄ.ArrayExpression)right).ৼ = UnknownType.GetAsSimpleArray();
+            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.ᘀ) && (((ڄ.ArrayExpression)right).Type == null) && (op == ڄ.OperatorKind.In)) {
+                ((ڄ.ArrayExpression)right).Type = UnknownType.GetAsSimpleArray();
                 return CharType;
             }
             if ((leftType == null) || (rightType == null))
@@ -2039,8 +2039,8 @@ namespace ᅂ {
                         ڄ.MethodList operators = new ڄ.MethodList();
                         leftType.GetBinOperators(op, operators);
                         for (int i = operators.Count - 1; i >= 0; i--) {
-                            ڄ.MethodSymbol candidate = operators.ᇑ(i);
-                            if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ParameterMode.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
+                            ڄ.MethodSymbol candidate = operators.GetItem(i);
+                            if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != ڄ.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
                                 operators.ᓬ(i);
                         }
                         if (operators.Count > 0) {
@@ -2048,8 +2048,8 @@ namespace ᅂ {
                         } else {
                             rightType.GetBinOperators(op, operators);
                             for (int i = operators.Count - 1; i >= 0; i--) {
-                                ڄ.MethodSymbol candidate = operators.ᇑ(i);
-                                if ((candidate.ᇠ != 2) || (candidate.ᇡ(0).ᇣ != ڄ.ParameterMode.Positional) || (candidate.ᇡ(1).ᇣ != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(0).ৼ), leftType, false) || !ڄ.OverloadResolver.Compare(base.ᇤ(leftType, null, candidate.ᇡ(1).ৼ), rightType, false))
+                                ڄ.MethodSymbol candidate = operators.GetItem(i);
+                                if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != ڄ.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
                                     operators.ᓬ(i);
                             }
                             if (operators.Count > 0) {
@@ -2066,12 +2066,12 @@ namespace ᅂ {
                 case ڄ.OperatorKind.Is:
                 case ڄ.OperatorKind.IsNot:
                     lifted = false;
-                    if (right.ValueKind == ڄ.ValueKind.ৼ) result = CharType;
+                    if (right.ValueKind == ڄ.ValueKind.Type) result = CharType;
                     else result = null;
                     break;
                 case ڄ.OperatorKind.As:
                     lifted = false;
-                    if (right.ValueKind == ڄ.ValueKind.ৼ) result = ((ڄ.LocalVariableExpression)right).ԛ;
+                    if (right.ValueKind == ڄ.ValueKind.Type) result = ((ڄ.LocalVariableExpression)right).Type;
                     else result = null;
                     break;
                 default:
@@ -2386,18 +2386,18 @@ namespace ᅂ {
             if (type.iwe == null)
                 type.iwe = new ڄ.AttributeList();
             ڄ.MethodList constructors = new ڄ.MethodList();
-            EnumeratorType.GetConstructors(ڄ.ᄔ.ᔁ, constructors);
+            EnumeratorType.GetConstructors(ڄ.TypeFindMethodsMask.None, constructors);
             for (int i = constructors.Count - 1; i >= 0; i--) {
-                if (constructors.ᇑ(i).ᇠ != 0)
+                if (constructors.GetItem(i).ParameterCount != 0)
                     constructors.ᓬ(i);
             }
             if (constructors.Count == 0)
                 return;
             ڄ.AspectDeclaration attribute = type.iwe.ݯ();
-            attribute.ᗣ = constructors.ᇑ(0);
+            attribute.Constructor = constructors.GetItem(0);
             attribute.ݩ = type.ݩ;
             attribute.ด.Assign(type.ด);
-            attribute.ᗤ = EnumeratorType;
+            attribute.Type = EnumeratorType;
         }
 
         protected internal bool ValidateProject() {
@@ -2422,7 +2422,7 @@ namespace ᅂ {
                     continue;
                 if (((ڄ.ClassSymbol)type).ᔸ != ڄ.RoutineState.None) {
                     ((ڄ.ClassSymbol)type).ᔸ = ڄ.RoutineState.None;
-                    ReportError(type.ด, OpCode.IncompleteType, type.ᆷ);
+                    ReportError(type.ด, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
             }
@@ -2444,31 +2444,31 @@ namespace ᅂ {
         }
 
         protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.SymbolOwner member) {
-            if (attribute.ᗤ == null)
+            if (attribute.Type == null)
                 return true;
-            if (attribute.ᗤ.Kind == ڄ.TypeKind.ᓹ) {
-                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.ᗤ;
-                string name = reference.ᆷ;
-                string upperName = reference.iwf;
-                reference.acq(reference.ᆷ + "Attribute", reference.iwf + "ATTRIBUTE");
+            if (attribute.Type.Kind == ڄ.TypeKind.ᓹ) {
+                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.Type;
+                string name = reference.Name;
+                string upperName = reference.UniqueName;
+                reference.acq(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
                 ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
                 if (resolved == null) {
                     reference.acq(name, upperName);
                     resolved = ResolveTypeReference(scope, reference);
                     if (resolved == null) {
                         ReportError(reference.ด, OpCode.UnknownIdentifier, name);
-                        attribute.ᗤ = null;
+                        attribute.Type = null;
                         return false;
                     }
                 }
-                attribute.ᗤ = resolved;
+                attribute.Type = resolved;
             }
-            if (!attribute.ᗤ.IsAttribute) {
+            if (!attribute.Type.IsAttribute) {
                 ReportError(attribute.ด, OpCode.NotAnAttribute, ""
                     );
                 return false;
             }
-            if (attribute.ᗤ == TupleBaseType) {
+            if (attribute.Type == TupleBaseType) {
                 ReportError(attribute.ด, OpCode.ᠼ, ""
                     );
                 return false;
@@ -2487,41 +2487,41 @@ namespace ᅂ {
             }
             {
                 ڄ.MethodList candidates = new ڄ.MethodList();
-                attribute.ᗤ.GetConstructors(ڄ.Helpers.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), candidates);
+                attribute.Type.GetConstructors(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), candidates);
                 if (candidates.Count == 0) {
-                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.Helpers.GetDisplayTypeName(attribute.ᗤ));
+                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.Helpers.GetDisplayTypeName(attribute.Type));
                 }
                 ڄ.ContextKind previousContext = scope.ᓞ;
                 scope.ᓞ = ڄ.ContextKind.AttributeArgument;
-                FindBestMatch(attribute.ด, ".ctor", scope, attribute.ᗤ, candidates, attribute.jci);
+                FindBestMatch(attribute.ด, ".ctor", scope, attribute.Type, candidates, attribute.jci);
                 scope.ᓞ = previousContext;
                 if (candidates.Count == 0)
                     return false;
-                attribute.ᗣ = candidates.ᇑ(0);
+                attribute.Constructor = candidates.GetItem(0);
                 for (int i = 0; i < attribute.ᗢ.ا; i++) {
                     candidates = new ڄ.MethodList();
-                    attribute.ᗤ.GetProperties(ڄ.Helpers.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ, true, candidates);
+                    attribute.Type.GetProperties(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].UpperName, true, candidates);
                     bool hasProperty = (candidates.Count > 0);
                     for (int j = candidates.Count - 1; j >= 0; j--) {
-                        if (candidates.ᇑ(j).ᇠ != 1) {
+                        if (candidates.GetItem(j).ParameterCount != 1) {
                             candidates.ᓬ(j);
                             continue;
                         }
-                        if (!س(candidates.ᇑ(j).ᇡ(0).ৼ, GetArgumentType(null, attribute.ᗢ[i].ඨ)))
+                        if (!س(candidates.GetItem(j).GetParameter(0).Type, GetArgumentType(null, attribute.ᗢ[i].ඨ)))
                             candidates.ᓬ(j);
                     }
                     if (candidates.Count == 0) {
-                        ڄ.ᄒ field = attribute.ᗤ.GetVar(ڄ.Helpers.BuildRelationFlags(false, (attribute.ᗤ != null && (attribute.ᗤ.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].ᇒ);
+                        ڄ.FieldSymbol field = attribute.Type.GetVar(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].UpperName);
                         if (field == null) {
                             if (hasProperty)
                                 ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.MethodNotFound, "set_" + attribute.ᗢ[i].ጘ);
                             else ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.UnknownIdentifier, attribute.ᗢ[i].ጘ);
                             return false;
                         }
-                        attribute.ᗢ[i].ddy(field.irc, attribute.ᗢ[i].ᇒ);
+                        attribute.ᗢ[i].ddy(field.Name, attribute.ᗢ[i].UpperName);
                         attribute.ᗢ[i].jgy = true;
                         try {
-                            ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, field.irf);
+                            ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, field.irf);
                             if (attribute.ᗢ[i].ඨ == null)
                                 throw new System.Exception();
                         } catch  {
@@ -2530,15 +2530,15 @@ namespace ᅂ {
                         }
                     } else {
                         try {
-                            if (candidates.ᇑ(0).ᇡ(0).ৼ.TypeCode != 18)
-                                ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.چ.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, candidates.ᇑ(0).ᇡ(0).ৼ);
+                            if (candidates.GetItem(0).GetParameter(0).Type.TypeCode != 18)
+                                ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, candidates.GetItem(0).GetParameter(0).Type);
                             if (attribute.ᗢ[i].ඨ == null)
                                 throw new System.Exception();
                         } catch  {
                             AddDiagnostic(attribute.ᗢ[i].ඨ.ด, ڄ.ErrorCode.ᢤ, "");
                             return false;
                         }
-                        attribute.ᗢ[i].ddy(candidates.ᇑ(0).irc.Substring(4), attribute.ᗢ[i].ᇒ);
+                        attribute.ᗢ[i].ddy(candidates.GetItem(0).Name.Substring(4), attribute.ᗢ[i].UpperName);
                         attribute.ᗢ[i].jgy = false;
                     }
                 }
@@ -2546,7 +2546,7 @@ namespace ᅂ {
             if (attribute.IsAspect()) {
                 attribute.Aspect = AspectWeaver.BindAspect(attribute, member);
             }
-            attribute.ᗤ = null;
+            attribute.Type = null;
             return true;
         }
 
@@ -2570,16 +2570,16 @@ namespace ᅂ {
                             if (usage != null) {
                                 if ((usage.ValidOn & targets) == 0) {
                                     ReportError(attribute.ด, OpCode.InvalidAttributeTarget, ڄ.Helpers.GetDisplayTypeName(attributeType));
-                                    attribute.ᗣ = null;
-                                    attribute.ᗤ = null;
+                                    attribute.Constructor = null;
+                                    attribute.Type = null;
                                     return false;
                                 }
                                 if (!usage.AllowMultiple) {
                                     for (int j = 0; j < i; j++) {
                                         if (ڄ.Helpers.ResolveOwnerType(attributes[j]) == attributeType) {
                                             ReportError(attribute.ด, OpCode.DuplicateAttribute, ڄ.Helpers.GetDisplayTypeName(attributeType));
-                                            attribute.ᗣ = null;
-                                            attribute.ᗤ = null;
+                                            attribute.Constructor = null;
+                                            attribute.Type = null;
                                             return false;
                                         }
                                     }
@@ -2588,13 +2588,13 @@ namespace ᅂ {
                         }
                         if (attributeType != null && attributeType == DelegateBaseType && member.Accessibility == ڄ.MemberKind.Method) {
                             ڄ.MethodDefinition method = (ڄ.MethodDefinition)member;
-                            if (method.ᇥ.ৼ != null) {
+                            if (method.Result.Type != null) {
                                 ReportError(method, OpCode.ConditionalMethodReturnsValue, "");
                                 HasFatalError = true;
                             }
                             {
                                 for (int j = 0; j < method.jsy.ሏ; j++) {
-                                    if (method.jsy[j].ᇣ == ڄ.ParameterMode.ፍ) {
+                                    if (method.jsy[j].Modifier == ڄ.ParameterMode.ፍ) {
                                         ReportError(method, OpCode.ConditionalMethodOutParameter, "");
                                         HasFatalError = true;
                                     }
@@ -2632,7 +2632,7 @@ namespace ᅂ {
             }
             if (aspectsOnly) {
                 if (member is ڄ.ᄐ) {
-                    ڄ.ClassSymbol owner = ((ڄ.ᄐ)member).ᇞ as ڄ.ClassSymbol;
+                    ڄ.ClassSymbol owner = ((ڄ.ᄐ)member).DeclaringType as ڄ.ClassSymbol;
                     if ((owner != null) && (owner.iwe != null) && ((owner.iwe.ᗋ & ڄ.AttributeFlags.ᗟ) != 0)) {
                         if (attributes == null) {
                             attributes = new ڄ.AttributeList();
@@ -2672,19 +2672,19 @@ namespace ᅂ {
             if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.ᘈ))) {
                 ڄ.MethodList methods = new ڄ.MethodList();
                 ڄ.MethodCallNode call = (ڄ.MethodCallNode)value;
-                if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.ৼ) {
-                    ڄ.TypeReference ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).ԛ;
-                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.Type) {
+                    ڄ.TypeReference ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).Type;
+                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
                 } else {
-                    ڄ.TypeReference ownerType = GetArgumentType(scope.ᒆ, call.ᜨ);
-                    ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
-                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ᒆ, ownerType, false), call.jin, methods);
+                    ڄ.TypeReference ownerType = GetArgumentType(scope.ContextReference, call.ᜨ);
+                    ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
+                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
                 }
-                if (methods.Count != 1 || methods.ᇑ(0).ᆸ != 0) {
+                if (methods.Count != 1 || methods.GetItem(0).GenericParameterCount != 0) {
                     return false;
                 }
                 {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, methods.ᇑ(0), value.ด);
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, methods.GetItem(0), value.ด);
                     ڄ.CallNode creation = new ڄ.CallNode();
                     creation.ด.Assign(value.ด);
                     creation.ᜨ = new ڄ.LocalVariableExpression(null, delegateType);
@@ -2700,7 +2700,7 @@ namespace ᅂ {
             }
             if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) || (targetType == null)) {
                 if (value.ValueKind == ڄ.ValueKind.ᘙ) {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.ᙓ, (ڄ.ᄢ)value, value.ด);
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, (ڄ.IParameterizedMember)value, value.ด);
                     if (delegateType != null) {
                         ڄ.ExpressionNode call = ExpressionResolver.ResolveCall(this, scope, delegateType, (ڄ.TypeSymbol)value, null, null);
                         if (call == null)
@@ -2722,7 +2722,7 @@ namespace ᅂ {
                     return true;
                 }
             }
-            ڄ.TypeReference valueType = GetArgumentType(scope.ᒆ, value);
+            ڄ.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
             if ((valueType != null) && valueType.IsDynamic && (targetType != null) && !targetType.IsDynamic && !valueType.IsErrorDynamic) {
                 ExpressionBuilder builder = scope.Host.GetDynamicResolver();
                 if (builder == null)
@@ -2758,12 +2758,12 @@ namespace ᅂ {
                 return false;
             }
             ڄ.MethodList methods = new ڄ.MethodList();
-            queryType.GetStaticMethods(ڄ.ᄔ.ᔀ, "ASPARALLEL"
+            queryType.GetStaticMethods(ڄ.TypeFindMethodsMask.All, "ASPARALLEL"
                 , methods);
             ڄ.MethodSymbol asParallel = null;
             for (int i = 0; i < methods.Count; i++) {
-                asParallel = methods.ᇑ(i);
-                if ((asParallel.ᇠ == 1) && (asParallel.ᆸ == 1) && (asParallel.ᇡ(0).ৼ.Kind == ڄ.TypeKind.ᓷ) && ڄ.OverloadResolver.Compare(asParallel.ᇡ(0).ৼ.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(asParallel.ᇡ(0).ৼ.GetGenInstParam(0), asParallel.ᆹ(0), false))
+                asParallel = methods.GetItem(i);
+                if ((asParallel.ParameterCount == 1) && (asParallel.GenericParameterCount == 1) && (asParallel.GetParameter(0).Type.Kind == ڄ.TypeKind.ᓷ) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GetGenInstParam(0), asParallel.GetGenericParameter(0), false))
                     break;
                 asParallel = null;
             }
@@ -2775,27 +2775,27 @@ namespace ᅂ {
             ڄ.CallNode call = new ڄ.CallNode();
             call.jjm = asParallel;
             call.jjl = ڄ.CallKind.Static;
-            call.jjn.ݯ(value, ᆺ(SequenceType, new ڄ.TypeReference[] {elementType
+            call.jjn.ݯ(value, InstantiateInterface(SequenceType, new ڄ.TypeReference[] {elementType
             }), ڄ.ParameterMode.Positional);
             call.jjn.ᗩ = new System.Collections.Generic.List<ڄ.TypeReference>();
             call.jjn.ᗩ.Add(elementType);
-            call.ᒜ = ᆺ(ParallelEnumerableType, new ڄ.TypeReference[] {elementType
+            call.ᒜ = InstantiateInterface(ParallelEnumerableType, new ڄ.TypeReference[] {elementType
             });
             value = call;
             return true;
         }
 
         internal bool ValidateInitializerItems(ScopeContext scope, ڄ.CompositeValue composite) {
-            composite.ৼ = InferArrayElementType(scope.ᒆ, composite);
-            if (composite.ৼ == null) {
+            composite.Type = InferArrayElementType(scope.ContextReference, composite);
+            if (composite.Type == null) {
                 AddDiagnostic(composite.jia[0].ո, ڄ.ErrorCode.ᢤ, ""
                     );
                 return false;
             }
             for (int i = 0; i < composite.jia.ا; i++) {
                 ڄ.ExpressionNode item = composite.jia[i].ո;
-                ڄ.TypeReference itemType = GetArgumentType(scope.ᒆ, item);
-                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.ᓶ) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.ᒆ) && (((ڄ.CallNode)item).jjl == ڄ.CallKind.Constructor))))) {
+                ڄ.TypeReference itemType = GetArgumentType(scope.ContextReference, item);
+                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.ᓶ) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.ContextReference) && (((ڄ.CallNode)item).jjl == ڄ.CallKind.Constructor))))) {
                     if (i + 1 < composite.jia.ا) {
                         ReportNotice(composite.jia[i + 1].ո, SignatureFlags.IgnoredItems, ""
                             );
@@ -2805,8 +2805,8 @@ namespace ᅂ {
                         break;
                     }
                 }
-                if (i == composite.jia.ا - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.ৼ, false, null, false)) {
-                    item = new ڄ.UnaryNode(item, composite.ৼ, ڄ.څ.Cast);
+                if (i == composite.jia.ا - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
+                    item = new ڄ.UnaryNode(item, composite.Type, ڄ.څ.Cast);
                     item.ด.Assign(item);
                     composite.jia[i].ո = item;
                     if (!CallBinder.Ⲝ(this, scope, item))
@@ -2827,19 +2827,19 @@ namespace ᅂ {
                     return false;
             }
             if (value.ValueKind == ڄ.ValueKind.ᘣ) return true;
-            if (value.ValueKind == ڄ.ValueKind.ᒆ) return (((ڄ.CallNode)value).ᙿ == null) || IsPureValue(scope, ((ڄ.CallNode)value).ᙿ);
+            if (value.ValueKind == ڄ.ValueKind.ContextReference) return (((ڄ.CallNode)value).ᙿ == null) || IsPureValue(scope, ((ڄ.CallNode)value).ᙿ);
             if (value.ValueKind == ڄ.ValueKind.ᘉ) return IsPureValue(scope, ((ڄ.ByRefArgument)value).jjq);
             return false;
         }
 
         public static ڄ.ExpressionNode CreateDelegateInvoke(ScopeContext scope, ڄ.TypeReference delegateType, ڄ.ExpressionNode target) {
             ڄ.MethodList methods = new ڄ.MethodList();
-            delegateType.GetMethods(ڄ.ᄔ.ᔁ, "INVOKE"
+            delegateType.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE"
                 , methods);
             if (methods.Count == 0)
                 return null;
-            ڄ.MethodSymbol invoke = methods.ᇑ(0);
-            if (invoke.ᆸ != 0 || invoke.ᇠ != 0)
+            ڄ.MethodSymbol invoke = methods.GetItem(0);
+            if (invoke.GenericParameterCount != 0 || invoke.ParameterCount != 0)
                 return null;
             {
                 ڄ.CallNode call = new ڄ.CallNode();
@@ -2847,14 +2847,14 @@ namespace ᅂ {
                 call.ᜨ = target;
                 call.jjm = invoke;
                 call.jjl = ڄ.CallKind.Instance;
-                call.ᒜ = invoke.ᇥ.ৼ;
+                call.ᒜ = invoke.Result.Type;
                 call.jji = delegateType;
                 return call;
             }
         }
 
         public static bool CoerceExpression(ScopeContext scope, ڄ.ExpressionNode source, ref ڄ.ExpressionNode value) {
-            ڄ.TypeReference targetType = scope.Host.GetArgumentType(scope.ᒆ, source);
+            ڄ.TypeReference targetType = scope.Host.GetArgumentType(scope.ContextReference, source);
             return scope.Host.CoerceExpression(scope, targetType, ref value);
         }
 
@@ -2885,7 +2885,7 @@ namespace ᅂ {
                 type.ᔻ = false;
                 type.acq("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");
                 RegisterType(type);
-                ڄ.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", ڄ.MethodKind2.Ꮣ, false, ڄ.ᄡ.ፄ);
+                ڄ.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", ڄ.MethodKind2.Constructor, false, ڄ.AccessLevel.Private);
                 constructor.ᛒ = true;
                 constructor.ᘊ = new ڄ.ScopeBlock2(null);
                 ExpressionVerifier.CheckObjectCreation(this, constructor.ᘊ as ڄ.BlockNode2, type, constructor);
@@ -2895,10 +2895,10 @@ namespace ᅂ {
         }
 
         internal static void CopyGenericParameters(ScopeContext scope, ڄ.ClassSymbol type) {
-            for (int i = 0; i < ((ڄ.MethodDefinition)scope.ᒆ).ᆸ; i++) {
+            for (int i = 0; i < ((ڄ.MethodDefinition)scope.ContextReference).GenericParameterCount; i++) {
                 ڄ.GenericParam parameter = type.ᕷ();
-                ڄ.GenericParameterSymbol source = ((ڄ.MethodDefinition)scope.ᒆ).ᆹ(i);
-                parameter.acq(source.ᆷ, source.iwf);
+                ڄ.GenericParameterSymbol source = ((ڄ.MethodDefinition)scope.ContextReference).GetGenericParameter(i);
+                parameter.acq(source.Name, source.UniqueName);
                 parameter.ᖡ(source.EmptyPublicCtors);
                 parameter.ᖠ(source.IsReference);
                 parameter.ᖢ(source.Variance);

@@ -19,12 +19,12 @@ namespace ᅂ
             // For a generic result type, the first type argument becomes the element type and the
             // generic definition is the one checked. A non-generic result leaves the element type
             // null, and the typed members are then skipped.
-            ڎ resultType = method.jsy.ᇥ;
-            ڎ elementType = null;
+            TypeReference resultType = method.jsy.Result;
+            TypeReference elementType = null;
             if (resultType is GenericInstance)
             {
                 elementType = ((GenericInstance)resultType).ᔍ[0];
-                resultType = ((GenericInstance)resultType).ᇳ;
+                resultType = ((GenericInstance)resultType).GenInstType;
             }
             else
             {
@@ -33,7 +33,7 @@ namespace ᅂ
             // The error is raised only when the result type matches none of the listed types and
             // both SequenceType and QueryableSequenceType are present. If either is null, no error
             // is reported here.
-            if (!OverloadResolver.ذ(resultType, project.FutureBaseType, false) && (project.SequenceType != null) && !OverloadResolver.ذ(resultType, project.SequenceType, false) && !OverloadResolver.ذ(resultType, project.EnumerableType, false) && (project.QueryableSequenceType != null) && !OverloadResolver.ذ(resultType, project.QueryableSequenceType, false))
+            if (!OverloadResolver.Compare(resultType, project.FutureBaseType, false) && (project.SequenceType != null) && !OverloadResolver.Compare(resultType, project.SequenceType, false) && !OverloadResolver.Compare(resultType, project.EnumerableType, false) && (project.QueryableSequenceType != null) && !OverloadResolver.Compare(resultType, project.QueryableSequenceType, false))
             {
                 project.ReportError(method.ด, OpCode.Value199, "");
                 // Clearing ᛌ after the error makes AddHoistedField return false for this method,
@@ -44,7 +44,7 @@ namespace ᅂ
             method.ᛌ.ᖆ(project.EnumerableType);
             method.ᛌ.ᖆ(project.FutureBaseType);
             method.ᛌ.ᕂ = project.UnknownType;
-            if ((project.CustomAttributeType != null) && project.CustomAttributeType.IsCompatibleWith(method.jan, null))
+            if ((project.CustomAttributeType != null) && project.CustomAttributeType.IsCompatibleWith(method.Scope, null))
             {
                 method.ᛌ.ᕂ = project.CustomAttributeType;
             }
@@ -55,19 +55,19 @@ namespace ᅂ
             GenericParam genericParam;
             // The method's own generic parameters are appended after whatever ClosureHelper.Ⱅ
             // already placed on the class. Lines 118 and 128 depend on this order.
-            if (method.ᆸ > 0)
+            if (method.GenericParameterCount > 0)
             {
-                for (index = 0; index < method.ᆸ; index += 1)
+                for (index = 0; index < method.GenericParameterCount; index += 1)
                 {
                     genericParam = method.ᕶ(index);
                     method.ᛌ.ᕷ(genericParam);
                 }
             }
-            if (method.ᛌ.ᆸ > 0)
+            if (method.ᛌ.GenericParameterCount > 0)
             {
                 // The arity suffix follows the backtick convention. For a method Foo with two
                 // class type parameters the name is "@Iterator_Foo`2".
-                method.ᛌ.acq((("@Iterator_" + method.ጘ) + "`") + method.ᛌ.ᆸ.ToString(), (("@ITERATOR_" + method.ᇒ) + "`") + method.ᛌ.ᆸ.ToString());
+                method.ᛌ.acq((("@Iterator_" + method.ጘ) + "`") + method.ᛌ.GenericParameterCount.ToString(), (("@ITERATOR_" + method.UpperName) + "`") + method.ᛌ.GenericParameterCount.ToString());
                 if (!TypeValidator.ValidateTypeParameters(project, ((Session)owner.ݩ).RootScope, (ClassSymbol)method.ᛌ))
                 {
                     project.ᝂ = true;
@@ -75,11 +75,11 @@ namespace ᅂ
             }
             else
             {
-                method.ᛌ.acq("@Iterator_" + method.ጘ, "@ITERATOR_" + method.ᇒ);
+                method.ᛌ.acq("@Iterator_" + method.ጘ, "@ITERATOR_" + method.UpperName);
             }
-            elementType = project.ᇤ((ڎ)method.ᛌ, elementType);
-            ڎ genericEnumeratorType = project.ᆺ(project.QueryableSequenceType, new ڎ[] { elementType });
-            ڎ genericEnumerableType = project.ᆺ(project.SequenceType, new ڎ[] { elementType });
+            elementType = project.InstantiateGenerics((TypeReference)method.ᛌ, elementType);
+            TypeReference genericEnumeratorType = project.InstantiateInterface(project.QueryableSequenceType, new TypeReference[] { elementType });
+            TypeReference genericEnumerableType = project.InstantiateInterface(project.SequenceType, new TypeReference[] { elementType });
             if (elementType != null)
             {
                 method.ᛌ.ᖆ(genericEnumeratorType);
@@ -91,21 +91,21 @@ namespace ᅂ
             int suffix = 0;
             while (true)
             {
-                if (owner.GetNestedClass(ᄔ.ᔀ, method.ᛌ.iwf + suffix.ToString()) == null)
+                if (owner.GetNestedClass(TypeFindMethodsMask.All, method.ᛌ.UniqueName + suffix.ToString()) == null)
                 {
-                    method.ᛌ.acq(method.ᛌ.ᆷ + suffix.ToString(), method.ᛌ.iwf + suffix.ToString());
+                    method.ᛌ.acq(method.ᛌ.Name + suffix.ToString(), method.ᛌ.UniqueName + suffix.ToString());
                     break;
                 }
                 suffix += 1;
             }
-            owner.ᔪ.Add((ڎ)method.ᛌ);
+            owner.ᔪ.Add((TypeReference)method.ᛌ);
             // A new method on owner takes over the public signature, name, flags and declaring
             // context. The original definition is then rebuilt in place into the class's MoveNext
             // body.
             MethodDefinition original = owner.ݞ();
             original.jsy.ጷ(method.jsy);
             original.ด.ጷ(method.ด);
-            original.apo(method.ጘ, method.ᇒ);
+            original.apo(method.ጘ, method.UpperName);
             original.ᛎ = method.ᛎ;
             original.ᛖ = method.ᛖ;
             original.ݩ = method.ݩ;
@@ -113,16 +113,16 @@ namespace ᅂ
             // Each generic parameter is copied with its position, constructor and reference flags,
             // name and every constraint. Only then are the source's parameters dropped, because
             // the copy reads from them.
-            if (method.ᆸ > 0)
+            if (method.GenericParameterCount > 0)
             {
-                for (int i = 0; i < method.ᆸ; i += 1)
+                for (int i = 0; i < method.GenericParameterCount; i += 1)
                 {
                     GenericParam source = method.ᕶ(i);
                     GenericParam target = original.ᕷ();
                     target.ᖟ(i);
                     target.ᖡ(source.EmptyPublicCtors);
                     target.ᖠ(source.IsReference);
-                    target.acq(source.ᆷ, source.iwf);
+                    target.acq(source.Name, source.UniqueName);
                     for (int j = 0; j < source.ConstraintCount; j += 1)
                     {
                         target.ᖤ(source.GetConstraint(j));
@@ -131,36 +131,36 @@ namespace ᅂ
                 }
                 method.gbv();
             }
-            ڎ selfType = owner;
+            TypeReference selfType = owner;
             // The owner's type arguments are filled from the closure class's leading generic
             // parameters, so those must come first and in the owner's order.
-            if (selfType.ᆸ > 0)
+            if (selfType.GenericParameterCount > 0)
             {
-                ڎ[] typeArguments = new ڎ[selfType.ᆸ];
+                TypeReference[] typeArguments = new TypeReference[selfType.GenericParameterCount];
                 for (int i = 0; i < typeArguments.Length; i += 1)
                 {
                     typeArguments[i] = method.ᛌ.ᕶ(i);
                 }
-                selfType = project.ᆺ(selfType, typeArguments);
+                selfType = project.InstantiateInterface(selfType, typeArguments);
             }
-            ڎ closureType = method.ᛌ;
-            if ((owner.ᆸ > 0) || (original.ᆸ > 0))
+            TypeReference closureType = method.ᛌ;
+            if ((owner.GenericParameterCount > 0) || (original.GenericParameterCount > 0))
             {
                 // Owner parameters come first, then the new method's. For an owner with 1
                 // parameter and a method with 2, the array is [owner0, original0, original1].
-                ڎ[] ConstructorTypes = new ڎ[owner.ᆸ + original.ᆸ];
+                TypeReference[] ConstructorTypes = new TypeReference[owner.GenericParameterCount + original.GenericParameterCount];
                 for (int i = 0; i < ConstructorTypes.Length; i += 1)
                 {
-                    if (i < owner.ᆸ)
+                    if (i < owner.GenericParameterCount)
                     {
                         ConstructorTypes[i] = owner.ᕶ(i);
                     }
                     else
                     {
-                        ConstructorTypes[i] = original.ᆹ(i - owner.ᆸ);
+                        ConstructorTypes[i] = original.GetGenericParameter(i - owner.GenericParameterCount);
                     }
                 }
-                closureType = project.ᆺ(closureType, ConstructorTypes);
+                closureType = project.InstantiateInterface(closureType, ConstructorTypes);
             }
             ItemRecord selfField;
             // When ላ is set, the instance is reached through a local expression and no @Self
@@ -184,13 +184,13 @@ namespace ᅂ
                 ((ParamRefNode)method.ᛌ.ᜨ).jtr = new NullExpression();
                 ((ParamRefNode)method.ᛌ.ᜨ).ด.ጷ(method.ด);
             }
-            method.ᛌ.ᔩ = ᄡ.ፄ;
-            MethodDefinition constructor = CompilerProject.ݞ(method.ᛌ, ".ctor", ".CTOR", MethodKind2.Ꮣ, false, ᄡ.ፉ);
+            method.ᛌ.ᔩ = AccessLevel.Private;
+            MethodDefinition constructor = CompilerProject.ݞ(method.ᛌ, ".ctor", ".CTOR", MethodKind2.Constructor, false, AccessLevel.Public);
             constructor.ᘊ = new ScopeBlock2(null);
             ExpressionVerifier.CheckObjectCreation(project, (BlockNode2)constructor.ᘊ, method.ᛌ, method);
             if (selfField != null)
             {
-                CompilerProject.AddParameter(constructor, "Self", "SELF", selfType, ᄣ.Positional);
+                CompilerProject.AddParameter(constructor, "Self", "SELF", selfType, ParameterMode.Positional);
             }
             constructor.ᛒ = true;
             if (selfField != null)
@@ -215,7 +215,7 @@ namespace ᅂ
             // From here the definition becomes the class's MoveNext: it is moved into the closure,
             // made non-ላ and given the CharType result, and its jam moves to the outer method.
             original.ላ = method.ላ;
-            method.jan = method.ᛌ;
+            method.Scope = method.ᛌ;
             method.ላ = false;
             original.ᛛ = method;
             original.ፂ = method.ፂ;
@@ -226,9 +226,9 @@ namespace ᅂ
             method.jam = null;
             method.ᛎ = (MethodFlags)1;
             method.ᛕ = true;
-            method.ፂ = ᄡ.ፉ;
+            method.ፂ = AccessLevel.Public;
             method.apo("MoveNext", "MOVENEXT");
-            method.jsy.ᇥ = project.CharType;
+            method.jsy.Result = project.CharType;
             // Parameters are removed from the end so the indices still to be removed stay valid.
             // Their values now come from fields.
             for (int i = method.jsy.ሏ - 1; i >= 0; i -= 1)
@@ -255,20 +255,20 @@ namespace ᅂ
             ((BlockNode2)original.ᘊ).ݯ(statement);
             for (int i = 0; i < original.jsy.ሏ; i += 1)
             {
-                // A nonzero ᇣ on a parameter reports error 198 and marks the project, but the
+                // A nonzero Modifier on a parameter reports error 198 and marks the project, but the
                 // field and constructor parameter are still created so processing can go on.
-                if ((int)(original.jsy[i].ᇣ) != 0)
+                if ((int)(original.jsy[i].Modifier) != 0)
                 {
                     project.ReportError(original.ด, OpCode.Value198, "");
                     project.ᝂ = true;
                 }
-                ItemRecord parameterField = method.jan.ࢅ();
+                ItemRecord parameterField = method.Scope.ࢅ();
                 parameterField.Final = true;
                 parameterField.Static = true;
-                parameterField.ፂ = ᄡ.ፄ;
+                parameterField.ፂ = AccessLevel.Private;
                 parameterField.apo(original.jsy[i].ጘ, original.jsy[i].jru);
-                parameterField.Sig = ((OverloadResolver)project).ᇤ(selfType, null, original.jsy[i].ԛ);
-                CompilerProject.AddParameter(constructor, parameterField.ጘ, parameterField.ᇒ, parameterField.Sig, ᄣ.Positional);
+                parameterField.Sig = ((OverloadResolver)project).InstantiateGenerics(selfType, null, original.jsy[i].Type);
+                CompilerProject.AddParameter(constructor, parameterField.ጘ, parameterField.UpperName, parameterField.Sig, ParameterMode.Positional);
                 statement = new AssignNode(constructor.ᘊ);
                 ((ScopeBlock2)constructor.ᘊ).ݯ(statement);
                 statement.ጙ = new ParamRefNode();
@@ -284,7 +284,7 @@ namespace ᅂ
             currentField.ด.ጷ(method.ด);
             // Without an element type, @Current falls back to UnknownType and only the non-generic
             // members exist.
-            currentField.Sig = project.ᇤ(selfType, elementType == null ? project.UnknownType : elementType);
+            currentField.Sig = project.InstantiateGenerics(selfType, elementType == null ? project.UnknownType : elementType);
             currentField.apo("@Current", "@CURRENT");
             ItemRecord stateField = method.ᛌ.ࢅ();
             stateField.ด.ጷ(method.ด);
@@ -292,15 +292,15 @@ namespace ᅂ
             stateField.Static = true;
             stateField.Sig = project.Int32ValueType;
             stateField.apo("@State", "@STATE");
-            ᄖ foundMethods = new ᄖ();
-            MethodDefinition getCurrent = CompilerProject.ݞ(method.ᛌ, "get_Current", "GET_CURRENT", MethodKind2.Ꮥ, false, ᄡ.ፉ);
+            MethodList foundMethods = new MethodList();
+            MethodDefinition getCurrent = CompilerProject.ݞ(method.ᛌ, "get_Current", "GET_CURRENT", MethodKind2.Ꮥ, false, AccessLevel.Public);
             getCurrent.ᛎ = (MethodFlags)1;
             getCurrent.ᛕ = true;
             getCurrent.ᛒ = true;
             getCurrent.Virtual = true;
             getCurrent.ᘊ = new BlockNode2(null);
-            getCurrent.jsy.ᇥ = project.UnknownType;
-            getCurrent.ፂ = ᄡ.ፉ;
+            getCurrent.jsy.Result = project.UnknownType;
+            getCurrent.ፂ = AccessLevel.Public;
             statement = new AssignNode(getCurrent.ᘊ);
             ((BlockNode2)getCurrent.ᘊ).ݯ(statement);
             statement.ጙ = new DefaultValueNode();
@@ -308,45 +308,45 @@ namespace ᅂ
             ((ParamRefNode)statement.jpa).jtq = currentField;
             ((ParamRefNode)statement.jpa).jtr = new NullExpression();
             ConstantExpression implementation = new ConstantExpression();
-            // ᇑ(0) takes the first match by name. Clear is needed because foundMethods is reused
+            // GetItem(0) takes the first match by name. Clear is needed because foundMethods is reused
             // for every later lookup.
-            project.EnumerableType.GetMethods(ᄔ.ᔁ, "GET_CURRENT", foundMethods);
-            implementation.Container = foundMethods.ᇑ(0);
+            project.EnumerableType.GetMethods(TypeFindMethodsMask.None, "GET_CURRENT", foundMethods);
+            implementation.Container = foundMethods.GetItem(0);
             foundMethods.Clear();
             implementation.Owner = getCurrent;
             method.ᛌ.ᔯ.Add(implementation);
             if (elementType != null)
             {
-                MethodDefinition getCurrentGeneric = CompilerProject.ݞ(method.ᛌ, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Ꮥ, false, ᄡ.ፉ);
+                MethodDefinition getCurrentGeneric = CompilerProject.ݞ(method.ᛌ, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Ꮥ, false, AccessLevel.Public);
                 getCurrentGeneric.ᛎ = (MethodFlags)1;
                 getCurrentGeneric.ᛕ = true;
                 getCurrentGeneric.ᛒ = true;
                 getCurrentGeneric.ᘊ = new BlockNode2(null);
-                getCurrentGeneric.jsy.ᇥ = project.ᇤ(selfType, elementType);
+                getCurrentGeneric.jsy.Result = project.InstantiateGenerics(selfType, elementType);
                 // The generic getter reuses the same body object as get_Current, so both return
                 // the @Current field. The fresh block assigned just before is replaced.
                 getCurrentGeneric.ᘊ = getCurrent.ᘊ;
                 implementation = new ConstantExpression();
                 implementation.ValueType = genericEnumeratorType;
-                genericEnumeratorType.GetMethods(ᄔ.ᔁ, "GET_CURRENT", foundMethods);
-                implementation.Container = foundMethods.ᇑ(0);
+                genericEnumeratorType.GetMethods(TypeFindMethodsMask.None, "GET_CURRENT", foundMethods);
+                implementation.Container = foundMethods.GetItem(0);
                 foundMethods.Clear();
                 implementation.Owner = getCurrentGeneric;
                 method.ᛌ.ᔯ.Add(implementation);
             }
-            MethodDefinition dispose = CompilerProject.ݞ(method.ᛌ, "Dispose", "DISPOSE", MethodKind2.Ꮥ, false, ᄡ.ፉ);
+            MethodDefinition dispose = CompilerProject.ݞ(method.ᛌ, "Dispose", "DISPOSE", MethodKind2.Ꮥ, false, AccessLevel.Public);
             dispose.ᛕ = true;
             dispose.ᛎ = (MethodFlags)1;
             dispose.ᘊ = new BlockNode2(null);
             // Dispose gets an empty body, and NullableBaseType is added to the implemented list
             // here.
             method.ᛌ.ᖆ(project.NullableBaseType);
-            MethodDefinition reset = CompilerProject.ݞ(method.ᛌ, "Reset", "RESET", MethodKind2.Ꮥ, false, ᄡ.ፉ);
+            MethodDefinition reset = CompilerProject.ݞ(method.ᛌ, "Reset", "RESET", MethodKind2.Ꮥ, false, AccessLevel.Public);
             reset.ᛎ = (MethodFlags)1;
             reset.ᛕ = true;
             reset.ᛒ = true;
             reset.ᘊ = new BlockNode2(null);
-            reset.ፂ = ᄡ.ፉ;
+            reset.ፂ = AccessLevel.Public;
             // Reset's body is a single expression that calls a constructor of
             // ParallelSequenceType, or of LazyBaseType when that is null, resolved in a scope
             // derived from owner.
@@ -357,26 +357,26 @@ namespace ᅂ
             ((CallNode)raise.jpl).ᜨ = new LocalVariableExpression(null, project.ParallelSequenceType == null ? project.LazyBaseType : project.ParallelSequenceType);
             ScopeContext resetScope = ((Session)owner.ݩ).RootScope.Derive(owner, (DisplayContext)reset);
             FieldWiring.ⲡ(project, resetScope, (CallNode)raise.jpl);
-            MethodDefinition getEnumerator = CompilerProject.ݞ(method.ᛌ, "GetEnumerator", "GETENUMERATOR", MethodKind2.Ꮥ, false, ᄡ.ፉ);
+            MethodDefinition getEnumerator = CompilerProject.ݞ(method.ᛌ, "GetEnumerator", "GETENUMERATOR", MethodKind2.Ꮥ, false, AccessLevel.Public);
             getEnumerator.ᛎ = (MethodFlags)1;
             getEnumerator.ᛕ = true;
             getEnumerator.ᛒ = true;
             getEnumerator.Virtual = true;
-            getEnumerator.ፂ = ᄡ.ፉ;
+            getEnumerator.ፂ = AccessLevel.Public;
             getEnumerator.ᘊ = new BlockNode2(null);
-            getEnumerator.jsy.ᇥ = project.EnumerableType;
+            getEnumerator.jsy.Result = project.EnumerableType;
             statement = new AssignNode(getEnumerator.ᘊ);
             ((BlockNode2)getEnumerator.ᘊ).ݯ(statement);
             statement.ጙ = new DefaultValueNode();
             // GetEnumerator chooses between two branches by comparing @State against a constant.
             // The other branch builds a new instance from the stored self and parameter fields.
             statement.jpa = new ConditionalExpression();
-            ((ConditionalExpression)statement.jpa).ৼ = method.ᛌ.SelfType;
+            ((ConditionalExpression)statement.jpa).Type = method.ᛌ.SelfType;
             BinaryNode condition = new BinaryNode();
             ((ConditionalExpression)statement.jpa).ᜣ = condition;
-            condition.ԛ = project.CharType;
+            condition.Type = project.CharType;
             condition.jjg = new ᅀ();
-            ((ᅀ)condition.jjg).Value = new چ(project.Int32ValueType);
+            ((ᅀ)condition.jjg).Value = new ConstantValue(project.Int32ValueType);
             condition.jjf = new ParamRefNode();
             ((ParamRefNode)condition.jjf).jtq = stateField;
             ((ParamRefNode)condition.jjf).jtr = new NullExpression();
@@ -398,31 +398,31 @@ namespace ᅂ
                 ((CallNode)((ConditionalExpression)statement.jpa).jiy).jjn.ݯ().ո = argument;
                 // Stored parameters are found by their jru name on the class, so the field names
                 // set at line 233 must stay unique there.
-                argument.jtq = method.ᛌ.GetVar((ᄔ)2, original.jsy[i].jru);
+                argument.jtq = method.ᛌ.GetVar((TypeFindMethodsMask)2, original.jsy[i].jru);
                 argument.jtr = new NullExpression();
             }
             ((CallNode)((ConditionalExpression)statement.jpa).jiy).ᒜ = method.ᛌ.SelfType;
             implementation = new ConstantExpression();
-            project.FutureBaseType.GetMethods(ᄔ.ᔁ, "GETENUMERATOR", foundMethods);
-            implementation.Container = foundMethods.ᇑ(0);
+            project.FutureBaseType.GetMethods(TypeFindMethodsMask.None, "GETENUMERATOR", foundMethods);
+            implementation.Container = foundMethods.GetItem(0);
             foundMethods.Clear();
             implementation.Owner = getEnumerator;
             method.ᛌ.ᔯ.Add(implementation);
             if (elementType != null)
             {
-                MethodDefinition getEnumeratorGeneric = CompilerProject.ݞ(method.ᛌ, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Ꮥ, false, ᄡ.ፉ);
+                MethodDefinition getEnumeratorGeneric = CompilerProject.ݞ(method.ᛌ, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Ꮥ, false, AccessLevel.Public);
                 getEnumeratorGeneric.ᛎ = (MethodFlags)1;
                 getEnumeratorGeneric.ᛕ = true;
                 getEnumeratorGeneric.ᛒ = true;
                 getEnumeratorGeneric.Virtual = true;
-                getEnumeratorGeneric.ፂ = ᄡ.ፉ;
-                getEnumeratorGeneric.jsy.ᇥ = genericEnumeratorType;
+                getEnumeratorGeneric.ፂ = AccessLevel.Public;
+                getEnumeratorGeneric.jsy.Result = genericEnumeratorType;
                 // GetEnumeratorGeneric shares GetEnumerator's body.
                 getEnumeratorGeneric.ᘊ = getEnumerator.ᘊ;
                 implementation = new ConstantExpression();
-                project.SequenceType.GetMethods(ᄔ.ᔁ, "GETENUMERATOR", foundMethods);
+                project.SequenceType.GetMethods(TypeFindMethodsMask.None, "GETENUMERATOR", foundMethods);
                 implementation.ValueType = genericEnumerableType;
-                implementation.Container = foundMethods.ᇑ(0);
+                implementation.Container = foundMethods.GetItem(0);
                 foundMethods.Clear();
                 implementation.Owner = getEnumeratorGeneric;
                 method.ᛌ.ᔯ.Add(implementation);
@@ -435,17 +435,17 @@ namespace ᅂ
             // arguments only after the fields have taken the unmapped types.
             for (int i = 0; i < original.jsy.ሏ; i += 1)
             {
-                original.jsy[i].ԛ = project.ᇤ(closureType, original.jsy[i].ԛ);
+                original.jsy[i].Type = project.InstantiateGenerics(closureType, original.jsy[i].Type);
             }
-            if (original.jsy.ᇥ != null)
+            if (original.jsy.Result != null)
             {
-                original.jsy.ᇥ = project.ᇤ(closureType, original.jsy.ᇥ);
+                original.jsy.Result = project.InstantiateGenerics(closureType, original.jsy.Result);
             }
         }
 
         /// <summary>
         /// Returns false when the method has no closure class (never rewritten, or its return type
-        /// was rejected). Otherwise it adds a field under a name made unique within jan.
+        /// was rejected). Otherwise it adds a field under a name made unique within Scope.
         /// </summary>
         public static bool AddHoistedField(CompilerProject project, MethodDefinition method, AttributeSpec variable)
         {
@@ -453,7 +453,7 @@ namespace ᅂ
             {
                 return false;
             }
-            string name = ڇ.MakeUniqueName(method.jan, variable.ጘ);
+            string name = ڇ.MakeUniqueName(method.Scope, variable.ጘ);
             ItemRecord field = method.ᛌ.ࢅ();
             field.Static = true;
             field.Final = true;
@@ -493,7 +493,7 @@ namespace ڄ
     /// The dynamic type is a reference type whose symbol name is "dynamic" while FullName reports
     /// "Variant".
     /// </summary>
-    public class DynamicType : ڎ
+    public class DynamicType : TypeReference
     {
         public DynamicType(OverloadResolver resolver) : base(null, resolver)
         {
@@ -517,7 +517,7 @@ namespace ڄ
 
         public override TypeKind Kind
         {
-            get { return ᄙ.ᓿ; }
+            get { return TypeKind.Dynamic; }
         }
     }
 }
