@@ -114,7 +114,7 @@ namespace ڄ
     }
 
     /// <summary>A method named on a target (Target.MethodName), as in a delegate creation.</summary>
-    public class MethodCallNode : ExpressionNode
+    public partial class MethodCallNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.MethodAddress; } }
         public ExpressionNode Target { get; set; }

@@ -18,7 +18,45 @@ namespace ڄ
     /// <summary>An attribute applied in source: the attribute type, when it is known without its constructor.</summary>
     public partial class AspectDeclaration
     {
+        private readonly SourcePosition position = new SourcePosition();
+
         public TypeReference Type { get; set; }
+
+        /// <summary>Where the attribute is written.</summary>
+        public SourcePosition Position { get { return position; } }
+
+        /// <summary>The source file (a Session) the attribute is written in.</summary>
+        public object Session { get; set; }
+    }
+
+    public abstract partial class MemberDefinition
+    {
+        private readonly SourcePosition position = new SourcePosition();
+
+        /// <summary>Where the member is declared.</summary>
+        public SourcePosition Position { get { return position; } }
+
+        /// <summary>Sets the name; upperName is its upper-case key, which UpperName computes from the name.</summary>
+        public void SetNames(string name, string upperName)
+        {
+            Name = name;
+        }
+    }
+
+    /// <summary>What a method declared in source holds beyond its signature.</summary>
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's statements.</summary>
+        public ExpressionNode Body { get; set; }
+
+        /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
+        public ClassSymbol ClosureClass { get; set; }
+    }
+
+    /// <summary>The target a method is named on, as the call nodes name it (the same as Target).</summary>
+    public partial class MethodCallNode
+    {
+        public ExpressionNode Self { get { return Target; } set { Target = value; } }
     }
 }
 

@@ -6,6 +6,14 @@ namespace ڄ
         /// <summary>An enum declared as a set of flags (its values combine with "or"; "in" tests a flag).</summary>
         public virtual bool IsEnumFlags { get { return false; } }
 
+        private readonly SourcePosition position = new SourcePosition();
+
+        /// <summary>Where the type is declared (empty for a type read from an assembly).</summary>
+        public SourcePosition Position { get { return position; } }
+
+        /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
+        public object Session { get; set; }
+
         /// <summary>The metaclass of a class ("class of T"), once one is made for it.</summary>
         public virtual TypeReference MetaClass { get; set; }
 

@@ -38,7 +38,7 @@ namespace ڄ
     }
 
     /// <summary>A method declared in source, with its body, parameters and locals.</summary>
-    public class MethodDefinition : MethodSymbol, DisplayContext
+    public partial class MethodDefinition : MethodSymbol, DisplayContext
     {
         private readonly ItemList parameterList = new ItemList(null);
         private readonly ItemList locals = new ItemList(null);

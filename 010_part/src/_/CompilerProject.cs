@@ -280,7 +280,7 @@ namespace ᅂ {
             ڄ.ConditionalExpression2 expression;
             if ((ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(middleType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.Compare(leftType, middleType, true) && ڄ.OverloadResolver.Compare(leftType, rightType, true))) {
                 expression = new ڄ.ConditionalExpression2();
-                expression.ด.Assign(location);
+                expression.Position.Assign(location);
                 expression.Condition = left;
                 expression.WhenTrue = middle;
                 expression.WhenFalse = right;
@@ -297,14 +297,14 @@ namespace ᅂ {
                 return null;
             }
             ڄ.ArgumentItem shared = new ڄ.ArgumentItem();
-            shared.ด.Assign(location);
-            shared.ո = middle;
+            shared.Position.Assign(location);
+            shared.Value = middle;
             shared.Type = middleType;
             expression = new ڄ.ConditionalExpression2();
-            expression.ด.Assign(location);
+            expression.Position.Assign(location);
             expression.Location = shared;
             ڄ.ConditionalExpression combined = new ڄ.ConditionalExpression();
-            combined.ด.Assign(location);
+            combined.Position.Assign(location);
             ڄ.ExpressionNode bound = null;
             switch (project.BindBinaryOperator(scope, left, new ڄ.ExpressionWrapper(shared), ref bound, leftOperator)) {
                 case ڄ.ResolveResult.Error:
@@ -416,28 +416,28 @@ namespace ᅂ {
             ParallelForInfo.ReturnType = FindTypeByName("SYSTEM.THREADING.PARALLEL"
                 );
             if (ParallelForInfo.ReturnType == null)
-                ParallelForInfo.ReturnType = Resolver.ទ("SYSTEM.THREADING.PARALLEL"
+                ParallelForInfo.ReturnType = Resolver.ResolveType("SYSTEM.THREADING.PARALLEL"
                     );
             if (ParallelForInfo.ReturnType == null)
                 ParallelForInfo.IsResolved = false;
             ParallelForInfo.ParameterType = FindTypeByName("SYSTEM.ACTION`3"
                 );
             if (ParallelForInfo.ParameterType == null)
-                ParallelForInfo.ParameterType = Resolver.ទ("SYSTEM.ACTION`3"
+                ParallelForInfo.ParameterType = Resolver.ResolveType("SYSTEM.ACTION`3"
                     );
             if (ParallelForInfo.ParameterType == null)
                 ParallelForInfo.IsResolved = false;
             ParallelForInfo.ElementType = FindTypeByName("SYSTEM.ACTION`2"
                 );
             if (ParallelForInfo.ElementType == null)
-                ParallelForInfo.ElementType = Resolver.ទ("SYSTEM.ACTION`2"
+                ParallelForInfo.ElementType = Resolver.ResolveType("SYSTEM.ACTION`2"
                     );
             if (ParallelForInfo.ElementType == null)
                 ParallelForInfo.IsResolved = false;
             ParallelForInfo.ContainerType = FindTypeByName("SYSTEM.THREADING.PARALLELSTATE"
                 );
             if (ParallelForInfo.ContainerType == null)
-                ParallelForInfo.ContainerType = Resolver.ទ("SYSTEM.THREADING.PARALLELSTATE"
+                ParallelForInfo.ContainerType = Resolver.ResolveType("SYSTEM.THREADING.PARALLELSTATE"
                     );
             if (ParallelForInfo.ContainerType == null)
                 ParallelForInfo.IsResolved = false;
@@ -503,7 +503,7 @@ namespace ᅂ {
             }
             if ((targetTypeName != null) && (targetTypeName.Length > 0)) {
                 string upperName = ڄ.Helpers.ToUpperFast(targetTypeName);
-                ڄ.TypeReference targetType = Resolver.ទ(upperName);
+                ڄ.TypeReference targetType = Resolver.ResolveType(upperName);
                 if (targetType == null)
                     targetType = FindTypeByName(upperName);
                 if (targetType == null) {
@@ -517,7 +517,7 @@ namespace ᅂ {
                     ڄ.MethodSymbol method = methods.GetItem(i);
                     if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
-                    methods.ᓬ(i);
+                    methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
                     ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|IsDone<T>"
@@ -532,7 +532,7 @@ namespace ᅂ {
                     ڄ.MethodSymbol method = methods.GetItem(i);
                     if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
-                    methods.ᓬ(i);
+                    methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
                     ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|Execute<T>"
@@ -547,7 +547,7 @@ namespace ᅂ {
                     ڄ.MethodSymbol method = methods.GetItem(i);
                     if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Type == CharType))
                         continue;
-                    methods.ᓬ(i);
+                    methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
                     ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
@@ -562,7 +562,7 @@ namespace ᅂ {
                     ڄ.MethodSymbol method = methods.GetItem(i);
                     if ((method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true))
                         continue;
-                    methods.ᓬ(i);
+                    methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
                     ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|IsDone"
@@ -577,7 +577,7 @@ namespace ᅂ {
                     ڄ.MethodSymbol method = methods.GetItem(i);
                     if ((method.ParameterCount == 1) && ڄ.OverloadResolver.Compare(method.Result.Type, ExtensionAttributeType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true))
                         continue;
-                    methods.ᓬ(i);
+                    methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
                     ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|Execute"
@@ -592,7 +592,7 @@ namespace ᅂ {
                     ڄ.MethodSymbol method = methods.GetItem(i);
                     if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.Result.Type, ExtensionAttributeType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, CharType, true))
                         continue;
-                    methods.ᓬ(i);
+                    methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
                     ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
@@ -665,17 +665,17 @@ namespace ᅂ {
                 }
             }
             if (location != null)
-                message.ด.Assign(location);
+                message.Position.Assign(location);
         }
 
         protected internal override void AddMessage(CompilerMessage message) {
-            if (message.IsError() || (message.ด.ጫ == null) || (message.ด.ጫ == "")) {
+            if (message.IsError() || (message.Position.ጫ == null) || (message.Position.ጫ == "")) {
                 base.AddMessage(message);
                 return;
             }
             Session session;
-            SourceFilesByName.TryGetValue(message.ด.ጬ, out session);
-            if ((session == null) || session.ӱ.ehp(message.ด.ጪ, message.Code()))
+            SourceFilesByName.TryGetValue(message.Position.ጬ, out session);
+            if ((session == null) || session.ӱ.ehp(message.Position.ጪ, message.Code()))
                 base.AddMessage(message);
         }
 
@@ -712,7 +712,7 @@ namespace ᅂ {
 
         internal ڄ.ExpressionNode ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ExpressionNode value) {
             while (value.ValueKind == ڄ.ValueKind.ᘇ) {
-                ڄ.SymbolDefinition parameter = method.jsy[((ڄ.ArgumentLoad)value).ᙹ];
+                ڄ.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).ᙹ];
                 if (parameter.Resolution == null)
                     return value;
                 value = parameter.Resolution.ᙺ;
@@ -723,60 +723,60 @@ namespace ᅂ {
 
         internal static void AppendIndex(ڄ.ArgumentList arguments, int index) {
             int[] indexes;
-            if (arguments.ᗪ == null)
+            if (arguments.Order == null)
                 indexes = new int[1] {index
                 };
             else {
-                indexes = new int[arguments.ᗪ.Length + 1];
-                System.Array.Copy(arguments.ᗪ, 0, indexes, 0, arguments.ᗪ.Length);
-                indexes[arguments.ᗪ.Length] = index;
+                indexes = new int[arguments.Order.Length + 1];
+                System.Array.Copy(arguments.Order, 0, indexes, 0, arguments.Order.Length);
+                indexes[arguments.Order.Length] = index;
             }
-            arguments.ᗪ = indexes;
+            arguments.Order = indexes;
         }
 
         static int GetLastExplicitIndex(ڄ.MethodDefinition method, ڄ.ArgumentList arguments) {
             int last = -1;
-            for (int i = method.jsy.ሏ - 1; i >= 0; i--) {
-                if (method.jsy[i].Value != null) {
+            for (int i = method.Parameters.Count - 1; i >= 0; i--) {
+                if (method.Parameters[i].Value != null) {
                     last = i;
                     break;
                 }
             }
-            if (arguments.ᗪ != null && arguments.ᗪ.Length > 0) {
-                last = System.Math.Max(last, arguments.ᗪ[(arguments.ᗪ.Length - 1)]);
+            if (arguments.Order != null && arguments.Order.Length > 0) {
+                last = System.Math.Max(last, arguments.Order[(arguments.Order.Length - 1)]);
             }
             return last;
         }
 
         internal ڄ.ResolveResult ProcessMemberChanges(Prirara.Compiler.ResolvedReference reference) {
-            ڄ.MethodDefinition method = (ڄ.MethodDefinition)reference.Declaration.jjm;
+            ڄ.MethodDefinition method = (ڄ.MethodDefinition)reference.Declaration.Method;
             ڄ.ResolveResult result = ڄ.ResolveResult.None;
             int index;
-            for (index = method.ParameterCount; index < reference.Declaration.jjn.ا; index++) {
-                ڄ.ArgumentSlot slot = reference.Declaration.jjn[index];
-                if (slot.ᗲ != method.jsy[index].Modifier) {
-                    ExpandReference(reference.Owner, reference.Owner, slot.ո, true);
-                    slot.ᗲ = method.jsy[index].Modifier;
+            for (index = method.ParameterCount; index < reference.Declaration.Arguments.Count; index++) {
+                ڄ.ArgumentSlot slot = reference.Declaration.Arguments[index];
+                if (slot.Mode != method.Parameters[index].Modifier) {
+                    ExpandReference(reference.Owner, reference.Owner, slot.Value, true);
+                    slot.Mode = method.Parameters[index].Modifier;
                     result = ڄ.ResolveResult.Success;
                 }
             }
-            int first = GetLastExplicitIndex(method, reference.Declaration.jjn) + 1;
-            for (int i = first; i < method.jsy.ሏ; i++) {
+            int first = GetLastExplicitIndex(method, reference.Declaration.Arguments) + 1;
+            for (int i = first; i < method.Parameters.Count; i++) {
                 ڄ.MethodDefinition owner = method.Parent;
-                ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.jsy[i].Resolution.ᙺ);
-                value = ExpandReference(reference.Owner, owner, value, (method.jsy[i].Modifier != ڄ.ParameterMode.Positional));
+                ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.Parameters[i].Resolution.ᙺ);
+                value = ExpandReference(reference.Owner, owner, value, (method.Parameters[i].Modifier != ڄ.ParameterMode.Positional));
                 if (value == null) {
-                    AddDiagnostic(reference.Declaration.ด, ڄ.ErrorCode.InternalError, "C01"
+                    AddDiagnostic(reference.Declaration.Position, ڄ.ErrorCode.InternalError, "C01"
                         );
                     return ڄ.ResolveResult.Error;
                 }
-                if (method.jsy[i].Modifier != ڄ.ParameterMode.Positional)
+                if (method.Parameters[i].Modifier != ڄ.ParameterMode.Positional)
                     RequiresValidation(reference.Owner, value, true);
-                ڄ.ArgumentSlot slot = reference.Declaration.jjn.ݯ();
-                AppendIndex(reference.Declaration.jjn, i);
-                slot.ո = value;
-                slot.ᗱ = method.jsy[i].Type;
-                slot.ᗲ = method.jsy[i].Modifier;
+                ڄ.ArgumentSlot slot = reference.Declaration.Arguments.Add();
+                AppendIndex(reference.Declaration.Arguments, i);
+                slot.Value = value;
+                slot.Type = method.Parameters[i].Type;
+                slot.Mode = method.Parameters[i].Modifier;
                 result = ڄ.ResolveResult.Success;
             }
             return result;
@@ -864,19 +864,19 @@ namespace ᅂ {
 
         internal void ApplyGenericConstraints(ڄ.ClassSymbol type, ڄ.GenericInstance instance) {
             for (int count = type.GenericParameterCount, i = 0; i < count; i++) {
-                ڄ.GenericParam parameter = type.ᕶ(i);
+                ڄ.GenericParam parameter = type.GetGenericParameter(i);
                 ڄ.GenericParameterSymbol source = null;
-                for (int j = instance.ᔍ.Count - 1; j >= 0; j--) {
-                    if (ڄ.OverloadResolver.Compare(instance.ᔍ[j], parameter, false)) {
+                for (int j = instance.TypeArguments.Count - 1; j >= 0; j--) {
+                    if (ڄ.OverloadResolver.Compare(instance.TypeArguments[j], parameter, false)) {
                         source = instance.GenInstType.GetGenericParameter(j);
                         break;
                     }
                 }
                 if (source != null) {
                     if (source.EmptyPublicCtors)
-                        parameter.ᖡ(true);
+                        parameter.SetEmptyPublicCtors(true);
                     if (source.IsReference)
-                        parameter.ᖠ(true);
+                        parameter.SetIsReference(true);
                     for (int c = source.ConstraintCount - 1; c >= 0; c--) {
                         ڄ.TypeReference constraint = source.GetConstraint(c);
                         constraint = ڄ.OverloadResolver.UnwrapLink(constraint);
@@ -897,9 +897,9 @@ namespace ᅂ {
                         }
                         if (!present) {
                             if (constraint.IsInterface)
-                                parameter.ᖤ(constraint);
+                                parameter.AddConstraint(constraint);
                             else if (parameter.ClassConstraint == null)
-                                parameter.ᖤ(constraint);
+                                parameter.AddConstraint(constraint);
                             else if (parameter.ClassConstraint.IsCompatibleWith(constraint, null)) {
                                 for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
                                     if (parameter.GetConstraint(k).IsInterface == false) {
@@ -910,7 +910,7 @@ namespace ᅂ {
                             } else
                                 HasFatalError = true;
                         }
-                        parameter.ᒙ();
+                        parameter.ComputeConstraints();
                     }
                 }
             }
@@ -962,14 +962,14 @@ namespace ᅂ {
             DeferredTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind == ڄ.TypeKind.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
+                if (type.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
             if (DeferredTypes.Count > 0) {
                 for (int i = 0; i < DeferredTypes.Count; i++) {
                     ڄ.TypeReference type = DeferredTypes[i];
                     RegisterType(type);
-                    if (type.Kind == ڄ.TypeKind.ᓯ && !GenericBinder.Ⱚ(this, scope, type))
+                    if (type.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
                         HasFatalError = true;
                 }
                 DeferredTypes.Clear();
@@ -981,22 +981,22 @@ namespace ᅂ {
             }
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.ᓯ && type.ݩ != null && !GenericBinder.Ⱚ(this, scope, type))
+                if (type.Kind != ڄ.TypeKind.Regular && type.Session != null && !GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if ((type.Kind == ڄ.TypeKind.ᓸ) && (type is ڄ.ProjectedType)) {
+                if ((type.Kind == ڄ.TypeKind.TypeLink) && (type is ڄ.ProjectedType)) {
                     ڄ.ProjectedType projected = (ڄ.ProjectedType)type;
                     if (projected.IsComplete)
                         continue;
-                    if (!GenericBinder.Ⰶ((Session)type.ݩ, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
+                    if (!GenericBinder.Ⰶ((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
                         HasFatalError = true;
-                } else if ((type.Kind == ڄ.TypeKind.ᓺ) && type.IsIntegerRange) {
+                } else if ((type.Kind == ڄ.TypeKind.Modified) && type.IsIntegerRange) {
                     if (!GenericBinder.Ⱛ(this, scope, (ڄ.IntegerSubrangeType)type))
                         HasFatalError = true;
                 }
-                if (type.ݩ != null && type.Kind == ڄ.TypeKind.ᓯ) {
+                if (type.Session != null && type.Kind == ڄ.TypeKind.Regular) {
                     ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                     if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                         HasFatalError = true;
@@ -1007,7 +1007,7 @@ namespace ᅂ {
             for (int i = 0; i < DeferredTypes.Count; i++) {
                 ڄ.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.ݩ == null || type.Kind != ڄ.TypeKind.ᓯ)
+                if (type.Session == null || type.Kind != ڄ.TypeKind.Regular)
                     continue;
                 ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
@@ -1020,13 +1020,13 @@ namespace ᅂ {
             DeferredTypes.Clear();
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind == ڄ.TypeKind.ᓯ && type.ݩ != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
+                if (type.Kind == ڄ.TypeKind.Regular && type.Session != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
                     HasFatalError = true;
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
                 ڄ.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.ݩ == null || type.Kind != ڄ.TypeKind.ᓯ)
+                if (type.Session == null || type.Kind != ڄ.TypeKind.Regular)
                     continue;
                 ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
@@ -1041,7 +1041,7 @@ namespace ᅂ {
             DeferredTypes.Clear();
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.ᓯ)
+                if (type.Kind != ڄ.TypeKind.Regular)
                     continue;
                 if (type.IsDelegate)
                     continue;
@@ -1052,7 +1052,7 @@ namespace ᅂ {
             ڄ.MethodList members = new ڄ.MethodList();
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.ᓯ)
+                if (type.Kind != ڄ.TypeKind.Regular)
                     continue;
                 if (type.IsDelegate)
                     continue;
@@ -1065,9 +1065,9 @@ namespace ᅂ {
                 HasFatalError = true;
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.ᓯ)
+                if (type.Kind != ڄ.TypeKind.Regular)
                     continue;
-                if (type.ݩ == null)
+                if (type.Session == null)
                     continue;
                 if (!GenericBinder.Ⱑ(this, scope, (ڄ.ClassSymbol)type, false))
                     HasFatalError = true;
@@ -1075,7 +1075,7 @@ namespace ᅂ {
             for (int i = 0; i < DeferredTypes.Count; i++) {
                 ڄ.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.ݩ == null || type.Kind != ڄ.TypeKind.ᓯ)
+                if (type.Session == null || type.Kind != ڄ.TypeKind.Regular)
                     continue;
                 ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
@@ -1096,26 +1096,26 @@ namespace ᅂ {
         internal bool ResolveTypeAttributes(ScopeContext scope, ڄ.ClassSymbol type, ڄ.AttributeList attributes) {
             if (attributes == null)
                 return false;
-            scope = ScopeContext.Resolve(type.ݩ == null ? scope.ݩ : type.ݩ as Session, scope, type, null);
-            for (int i = 0; i < attributes.ا; i++) {
+            scope = ScopeContext.Resolve(type.Session == null ? scope.Session : type.Session as Session, scope, type, null);
+            for (int i = 0; i < attributes.Count; i++) {
                 ڄ.AspectDeclaration attribute = attributes[i];
-                if (attribute.Type != null && attribute.Type.Kind == ڄ.TypeKind.ᓹ) {
+                if (attribute.Type != null && attribute.Type.Kind == ڄ.TypeKind.Reference) {
                     BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.Type;
                     string name = reference.Name;
                     string upperName = reference.UniqueName;
-                    reference.acq(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
+                    reference.SetNames(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
                     ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
                     if (resolved == null) {
-                        reference.acq(name, upperName);
+                        reference.SetNames(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
                         if (resolved == null) {
-                            if (((type != null) && type.IsInterface) && scope.ݩ.ӱ.eic(reference.ด.ጪ) && (attribute.jci.ا == 0)) {
+                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.ጪ) && (attribute.jci.Count == 0)) {
                                 ڄ.StringExpression first = null;
                                 ڄ.StringExpression last = null;
                                 while (name.Contains("."
                                     )) {
                                     ڄ.StringExpression part = new ڄ.StringExpression();
-                                    part.ด.Assign(reference.ด);
+                                    part.Position.Assign(reference.Position);
                                     part.Text = name.Substring(0, name.IndexOf("."
                                         ));
                                     part.Format = upperName.Substring(0, part.Text.Length);
@@ -1131,7 +1131,7 @@ namespace ᅂ {
                                 }
                                 {
                                     ڄ.StringExpression tail = new ڄ.StringExpression();
-                                    tail.ด.Assign(reference.ด);
+                                    tail.Position.Assign(reference.Position);
                                     tail.Text = name;
                                     tail.Format = upperName;
                                     if (last == null) {
@@ -1144,21 +1144,21 @@ namespace ᅂ {
                                 }
                                 if (type.iwe == null)
                                     type.iwe = new ڄ.AttributeList();
-                                attributes.ᓬ(i);
+                                attributes.RemoveAt(i);
                                 i--;
-                                attribute = type.iwe.ݯ();
-                                attribute.ด.Assign(reference.ด);
+                                attribute = type.iwe.Add();
+                                attribute.Position.Assign(reference.Position);
                                 attribute.Type = TypeResolver.LookupTypeByName(scope, "System.Runtime.InteropServices.GuidAttribute"
                                     , "SYSTEM.RUNTIME.INTEROPSERVICES.GUIDATTRIBUTE", null);
                                 if (attribute.Type == null) {
-                                    scope.Host.ReportError(reference.ด, OpCode.TypeNotFound, "System.Runtime.InteropServices.GuidAttribute"
+                                    scope.Host.ReportError(reference.Position, OpCode.TypeNotFound, "System.Runtime.InteropServices.GuidAttribute"
                                         );
                                     return false;
                                 }
-                                attribute.jci.ݯ(first, null, ڄ.ParameterMode.Positional);
+                                attribute.jci.Add(first, null, ڄ.ParameterMode.Positional);
                                 continue;
                             }
-                            ReportError(reference.ด, OpCode.UnknownIdentifier, name);
+                            ReportError(reference.Position, OpCode.UnknownIdentifier, name);
                             attribute.Type = null;
                             return false;
                         }
@@ -1178,7 +1178,7 @@ namespace ᅂ {
             ScopeContext scope = ScopeContext.Create(this);
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind == ڄ.TypeKind.ᓯ)
+                if (type.Kind == ڄ.TypeKind.Regular)
                     types.Add((ڄ.ClassSymbol)type);
             }
             for (int i = 0; i < types.Count; i++) {
@@ -1206,14 +1206,14 @@ namespace ᅂ {
             if (type == null)
                 return false;
             switch (type.Kind) {
-                case ڄ.TypeKind.ᓵ:
+                case ڄ.TypeKind.MultiDimArray:
                     if (type is ڄ.BoundedArray)
                         return true;
                     else return IsArrayLike(type.SubType);
-                case ڄ.TypeKind.ᓳ:
-                case ڄ.TypeKind.ᓴ:
+                case ڄ.TypeKind.ByRef:
+                case ڄ.TypeKind.Array:
                     return IsArrayLike(type.SubType);
-                case ڄ.TypeKind.ᓲ:
+                case ڄ.TypeKind.Pointer:
                     return true;
             }
             return false;
@@ -1224,7 +1224,7 @@ namespace ᅂ {
                 return entryMethod;
             entryMethodResolved = true;
             string upperName = ڄ.Helpers.ToUpperFast(AssertClassName);
-            ڄ.TypeReference type = Resolver.ទ(upperName);
+            ڄ.TypeReference type = Resolver.ResolveType(upperName);
             if (type == null)
                 typesByName.TryGetValue(upperName, out type);
             if (type == null) {
@@ -1238,7 +1238,7 @@ namespace ᅂ {
                 ڄ.MethodSymbol method = methods.GetItem(i);
                 if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, CharType, true) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, CommonNumericType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional))
                     continue;
-                methods.ᓬ(i);
+                methods.RemoveAt(i);
             }
             if (methods.Count == 0) {
                 AddDiagnostic(null, ڄ.ErrorCode.MethodNotFound, AssertClassName + "." + AssertMethodName);
@@ -1261,8 +1261,8 @@ namespace ᅂ {
 
         internal static ڄ.MethodDefinition CreateMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool flag, ڄ.AccessLevel visibility) {
             ڄ.MethodDefinition method = owner.ݞ();
-            method.apo(name, upperName);
-            method.ด.Assign(owner.ด);
+            method.SetNames(name, upperName);
+            method.Position.Assign(owner.Position);
             method.MethodKind = kind;
             method.ላ = flag;
             method.ፂ = visibility;
@@ -1270,9 +1270,9 @@ namespace ᅂ {
         }
 
         internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode modifier) {
-            ڄ.SymbolDefinition parameter = method.jsy.ᙧ();
+            ڄ.SymbolDefinition parameter = method.Parameters.ᙧ();
             parameter.Initialize(name, upperName);
-            parameter.ด.Assign(method.ด);
+            parameter.Position.Assign(method.Position);
             parameter.Type = type;
             parameter.Modifier = modifier;
         }
@@ -1286,10 +1286,10 @@ namespace ᅂ {
             if (ownScope != null)
                 scope = ownScope;
             if (reference.ⲯ != null) {
-                if (reference.ⲯ.Kind == ڄ.TypeKind.ᓹ) {
+                if (reference.ⲯ.Kind == ڄ.TypeKind.Reference) {
                     ڄ.TypeReference outer = ResolveTypeReference(scope, reference.ⲯ as BranoMex.Prirara.Compiler.ForwardTypeSymbol);
                     if (outer == null) {
-                        ReportError(reference.ⲯ.ด, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.ⲯ).Name);
+                        ReportError(reference.ⲯ.Position, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.ⲯ).Name);
                         HasFatalError = true;
                     }
                     reference.ⲯ = outer;
@@ -1307,34 +1307,34 @@ namespace ᅂ {
             ڄ.TypeReference found;
             if (reference.ⲯ != null) {
                 found = reference.ⲯ.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.UniqueName);
-                if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.TypeKind.ᓷ) && (found.Kind != ڄ.TypeKind.ᓷ)) {
+                if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.TypeKind.GenericInstance) && (found.Kind != ڄ.TypeKind.GenericInstance)) {
                     ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
-                    instance.ᔍ.AddRange(((ڄ.GenericInstance)reference.ⲯ).ᔍ);
+                    instance.TypeArguments.AddRange(((ڄ.GenericInstance)reference.ⲯ).TypeArguments);
                     found = instance;
                 }
             } else {
-                found = TypeResolver.LookupTypeByName(scope, reference.Name, reference.UniqueName, ((reference.ด.ጫ != null) ? reference : null));
+                found = TypeResolver.LookupTypeByName(scope, reference.Name, reference.UniqueName, ((reference.Position.ጫ != null) ? reference : null));
             }
-            if ((found != null) && (found.Kind == ڄ.TypeKind.ᓸ) && (found.LinkIsClassRef)) {
-                if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.TypeKind.ᓹ)) {
+            if ((found != null) && (found.Kind == ڄ.TypeKind.TypeLink) && (found.LinkIsClassRef)) {
+                if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.TypeKind.Reference)) {
                     ((ڄ.TypeLinkDefinition)found).LinkTypeNo = ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)found.LinkTarget, depth + 1);
                 }
                 if ((found.LinkTarget == null))
                     return null;
                 ScopeContext derived = scope.Derive();
-                MetaClassBuilder.EnsureMetaClass(found.ด, derived, this, found.LinkTarget, true);
+                MetaClassBuilder.EnsureMetaClass(found.Position, derived, this, found.LinkTarget, true);
                 found = found.LinkTarget.MetaClass;
                 if (found == null)
                     return null;
                 return found;
-            } else if ((found != null) && (found.Kind == ڄ.TypeKind.ᓸ)) {
+            } else if ((found != null) && (found.Kind == ڄ.TypeKind.TypeLink)) {
                 GenericBinder.Ⱚ(this, scope, found);
                 found = ڄ.OverloadResolver.UnwrapLink(found);
-                if ((found != null) && (found.Kind == ڄ.TypeKind.ᓸ))
+                if ((found != null) && (found.Kind == ڄ.TypeKind.TypeLink))
                     return null;
-            } else if ((found != null) && (found.Kind == ڄ.TypeKind.ᓹ)) {
+            } else if ((found != null) && (found.Kind == ڄ.TypeKind.Reference)) {
                 System.Collections.Generic.List<string> visited = new System.Collections.Generic.List<string>();
-                while ((found != null) && (found.Kind == ڄ.TypeKind.ᓹ)) {
+                while ((found != null) && (found.Kind == ڄ.TypeKind.Reference)) {
                     if (found.Name == "") {
                         if (visited.IndexOf(found.UniqueName) != -1)
                             return null;
@@ -1423,46 +1423,46 @@ namespace ᅂ {
                 );
             if (pointer != null) {
                 pointer = pointer.GetAsUnmanagedPointer();
-                pointer.acq(prefix + "Pointer", upperPrefix + "POINTER"
+                pointer.SetNames(prefix + "Pointer", upperPrefix + "POINTER"
                     );
                 RegisterType(pointer);
             }
         }
 
         protected internal override bool AnonIsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
-            if (argument.ո.ValueKind == ڄ.ValueKind.ᘈ) {
+            if (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress) {
                 if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
                     ڄ.MethodList methods = new ڄ.MethodList();
                     ڄ.TypeReference ownerType;
-                    ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.ո;
-                    if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.Type) {
-                        ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).Type;
-                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
+                    ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.Value;
+                    if (call.Self != null && call.Self.ValueKind == ڄ.ValueKind.TypeName) {
+                        ownerType = ((ڄ.LocalVariableExpression)call.Self).Type;
+                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                     } else {
-                        ownerType = GetArgumentType(scope.ContextReference, call.ᜨ);
-                        ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
-                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
+                        ownerType = GetArgumentType(scope.ContextReference, call.Self);
+                        ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                     }
                     if (methods.Count != 1 || methods.GetItem(0).GenericParameterCount != 0)
                         return false;
-                    ownerType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.CurrentType, methods.GetItem(0), argument.ո.ด);
+                    ownerType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.Resolver, (ScopeContext)scope, scope.CurrentType, methods.GetItem(0), argument.Value.Position);
                     {
                         ڄ.CallNode creation = new ڄ.CallNode();
-                        creation.ด.Assign(argument.ո.ด);
-                        creation.ᜨ = new ڄ.LocalVariableExpression(null, ownerType);
-                        creation.jjl = ڄ.CallKind.Constructor;
+                        creation.Position.Assign(argument.Value.Position);
+                        creation.Self = new ڄ.LocalVariableExpression(null, ownerType);
+                        creation.Kind = ڄ.CallKind.Constructor;
                         creation.ᒜ = ownerType;
                         creation.jji = ownerType;
-                        creation.jjn.ݯ(argument.ո, FlagsAttributeType, ڄ.ParameterMode.Positional);
-                        argument.ո = creation;
-                        if (!CallBinder.ⲝ((CompilerProject)scope.jfv, (ScopeContext)scope, creation))
+                        creation.Arguments.Add(argument.Value, FlagsAttributeType, ڄ.ParameterMode.Positional);
+                        argument.Value = creation;
+                        if (!CallBinder.ⲝ((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
                             return false;
                     }
                 } else {
                     if ((targetType != null) && targetType.IsDelegate) {
-                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, ((ڄ.MethodCallNode)argument.ո).ᗩ != null ? ((ڄ.MethodCallNode)argument.ո).ᗩ : genericArguments, targetType);
+                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.Value, genericType, ((ڄ.MethodCallNode)argument.Value).GenericArguments != null ? ((ڄ.MethodCallNode)argument.Value).GenericArguments : genericArguments, targetType);
                         if (method != null) {
-                            argument.ո = method;
+                            argument.Value = method;
                             return true;
                         }
                         return false;
@@ -1474,67 +1474,67 @@ namespace ᅂ {
                     }
                     return false;
                 }
-            } else if (argument.ո.ValueKind == ڄ.ValueKind.ᘙ) {
+            } else if (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
                 if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false)) {
-                    ڄ.ExpressionNode statement = AspectBinding.sn.fty((CompilerProject)scope.jfv, (ScopeContext)scope, (ڄ.TypeSymbol)argument.ո, false);
+                    ڄ.ExpressionNode statement = AspectBinding.sn.fty((CompilerProject)scope.Resolver, (ScopeContext)scope, (ڄ.TypeSymbol)argument.Value, false);
                     if (statement == null)
                         return false;
-                    argument.ո = statement;
+                    argument.Value = statement;
                     return true;
                 } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.jfv, (ScopeContext)scope, scope.CurrentType, (ڄ.IParameterizedMember)argument.ո, argument.ո.ด);
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.Resolver, (ScopeContext)scope, scope.CurrentType, (ڄ.IParameterizedMember)argument.Value, argument.Value.Position);
                     if (delegateType != null) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, delegateType, (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, delegateType, (ڄ.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
-                        argument.ո = call;
+                        argument.Value = call;
                         return true;
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
-                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract) {
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
-                        argument.ո = call;
+                        argument.Value = call;
                         return true;
                     }
-                } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                     ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
-                    if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.ո, genericType, genericArguments);
+                    if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract) {
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
-                        argument.ո = call;
+                        argument.Value = call;
                         return true;
                     }
                 } else return false;
             } else {
-                ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ContextReference, argument.ո);
+                ڄ.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
                 if (parameter.IsParams && targetType.IsArray && !س(targetType, argumentType)) targetType = targetType.SubType;
                 if ((argumentType != null) && (targetType != null) && targetType.IsFuture && !argumentType.IsDelegate) {
-                    argument.ո = ExpressionResolver.ResolveExpression((CompilerProject)scope.jfv, (ScopeContext)scope, argument.ո, targetType);
-                    if (argument.ո == null)
+                    argument.Value = ExpressionResolver.ResolveExpression((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType);
+                    if (argument.Value == null)
                         return false;
-                    argument.ո = Ɐ.CreateProcCallValue((CompilerProject)scope.jfv, (ScopeContext)scope, argument.ո, targetType as ڄ.FutureType, false, true);
-                    if (argument.ո == null)
+                    argument.Value = Ɐ.CreateProcCallValue((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType as ڄ.FutureType, false, true);
+                    if (argument.Value == null)
                         return false;
                 } else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate) {
-                    argument.ո = BindDelegateInvoke(scope.ContextReference, argument.ո, argumentType);
+                    argument.Value = BindDelegateInvoke(scope.ContextReference, argument.Value, argumentType);
                 }
             }
             return true;
         }
 
         protected internal override bool AnonValidateLambda(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
-            if (argument.ո.ValueKind == ڄ.ValueKind.ᘙ) {
-                ڄ.TypeSymbol lambda = (ڄ.TypeSymbol)argument.ո;
-                if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
-                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
-                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
+            if (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
+                ڄ.TypeSymbol lambda = (ڄ.TypeSymbol)argument.Value;
+                if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
+                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.Count) || lambda.IsAbstract) {
+                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
-                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.ሏ) || lambda.IsAbstract) {
-                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.jfv, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
+                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.Count) || lambda.IsAbstract) {
+                        return ExpressionResolver.TryBindInvoke((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
                 } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false, null, false))
                     return true;
@@ -1545,15 +1545,15 @@ namespace ᅂ {
 
         protected internal override bool IsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
             if (parameter.Modifier != ڄ.ParameterMode.Positional) {
-                if (scope.aFile is Session && targetType != null && targetType.Kind == ڄ.TypeKind.ᓺ && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
+                if (scope.aFile is Session && targetType != null && targetType.Kind == ڄ.TypeKind.Modified && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
                     return true;
-                if (ڄ.OverloadResolver.AreDefinitelyDifferent(scope.jfv.GetArgumentType(scope.ContextReference, argument.ո), targetType, genericArguments))
+                if (ڄ.OverloadResolver.AreDefinitelyDifferent(scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value), targetType, genericArguments))
                     return false;
             } else {
                 if (targetType == null)
                     return false;
-                if ((argument.ո.ValueKind == ڄ.ValueKind.Type) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
-                    ڄ.TypeReference classType = ((ڄ.LocalVariableExpression)argument.ո).Type;
+                if ((argument.Value.ValueKind == ڄ.ValueKind.TypeName) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
+                    ڄ.TypeReference classType = ((ڄ.LocalVariableExpression)argument.Value).Type;
                     if (classType != null) {
                         if ((classType.MetaClass != null) && targetType.IsCompatibleWith(classType.MetaClass, null)) {
                             ڄ.FieldSymbol instanceField = classType.MetaClass.GetVar(ڄ.TypeFindMethodsMask.None, "INSTANCE"
@@ -1563,12 +1563,12 @@ namespace ᅂ {
                                 access.Type = classType.MetaClass;
                                 access.jja = instanceField;
                                 access.Type = instanceField.irf;
-                                access.ด.Assign(argument.ո.ด);
-                                argument.ո = access;
+                                access.Position.Assign(argument.Value.Position);
+                                argument.Value = access;
                                 return true;
                             }
                             ڄ.CallNode call = new ڄ.CallNode();
-                            call.jjl = ڄ.CallKind.Static;
+                            call.Kind = ڄ.CallKind.Static;
                             call.jji = classType.MetaClass;
                             call.ᒜ = classType.MetaClass;
                             ڄ.MethodList getters = new ڄ.MethodList();
@@ -1576,48 +1576,48 @@ namespace ᅂ {
                                 , getters);
                             if (getters.Count == 0)
                                 return false;
-                            call.jjm = getters.GetItem(0);
-                            call.ด.Assign(argument.ո.ด);
-                            argument.ո = call;
+                            call.Method = getters.GetItem(0);
+                            call.Position.Assign(argument.Value.Position);
+                            argument.Value = call;
                         }
                     }
                 } else {
-                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘈ))
+                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress))
                         return true;
-                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ))
+                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod))
                         return true;
-                    if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.ո.ValueKind == ڄ.ValueKind.ᘙ)) {
-                        if (((ڄ.TypeSymbol)argument.ո).MemberList.ሏ != 0 || ((ڄ.TypeSymbol)argument.ո).MemberList.Result != null)
+                    if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod)) {
+                        if (((ڄ.TypeSymbol)argument.Value).MemberList.Count != 0 || ((ڄ.TypeSymbol)argument.Value).MemberList.Result != null)
                             return false;
                         return true;
-                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.ᓷ) && (targetType.GenInstParamCount == 1)) {
+                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                         ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
-                        if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract) return true;
-                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘙ) && (targetType != null) && targetType.IsDelegate) {
-                        if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.ո).MemberList.ሏ) || ((ڄ.TypeSymbol)argument.ո).IsAbstract)
+                        if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract) return true;
+                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (targetType != null) && targetType.IsDelegate) {
+                        if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract)
                             return true;
-                    } else if ((argument.ո.ValueKind == ڄ.ValueKind.ᘈ) && (targetType != null) && targetType.IsDelegate) {
-                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.ո, genericType, genericArguments, targetType);
+                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
+                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.Value, genericType, genericArguments, targetType);
                         if (method != null) {
-                            argument.ո = method;
+                            argument.Value = method;
                             return true;
                         }
                         return false;
                     }
                 }
-                if (argument.ո.ValueKind == ڄ.ValueKind.ᘀ) {
-                    if (!CanPassArguments(scope.ContextReference, (ڄ.ArrayExpression)argument.ո, targetType, genericArguments))
+                if (argument.Value.ValueKind == ڄ.ValueKind.ᘀ) {
+                    if (!CanPassArguments(scope.ContextReference, (ڄ.ArrayExpression)argument.Value, targetType, genericArguments))
                         return false;
                 } else {
-                    if (targetType.IsNullable && (argument.ո.ValueKind == ڄ.ValueKind.Nil))
+                    if (targetType.IsNullable && (argument.Value.ValueKind == ڄ.ValueKind.Nil))
                         return true;
                     if (scope.ᓞ == ڄ.ContextKind.AttributeArgument) {
-                        if (((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.TypeReference == 0))) {
+                        if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).jif == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0))) {
                             return !targetType.IsValueType && targetType != UnknownType;
                         }
                     }
-                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.ո.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.ո).jif == null)) || ((argument.ո.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.ո).Value.TypeReference == 0)))) {
-                        ڄ.TypeReference argumentType = scope.jfv.GetArgumentType(scope.ContextReference, argument.ո);
+                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).jif == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0)))) {
+                        ڄ.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
                         if ((argumentType != null) && targetType.IsFuture && !argumentType.IsDelegate)
                             targetType = targetType.GetGenInstParam(0);
                         else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate)
@@ -1625,7 +1625,7 @@ namespace ᅂ {
                         if (((scope.ᙔ & ڄ.ModifierFlags.LiftedNullable) != 0) && (argumentType != null) && argumentType.IsNullable) {
                             argumentType = argumentType.GetGenInstParam(0);
                         }
-                        if (!scope.jfv.س(targetType, argumentType, genericArguments))
+                        if (!scope.Resolver.س(targetType, argumentType, genericArguments))
                             return false;
                     }
                 }
@@ -1637,23 +1637,23 @@ namespace ᅂ {
             if (method == null)
                 return true;
             bool failed = false;
-            if (arguments.ᗩ != null)
-                for (int i = 0; i < arguments.ᗩ.Count; i++) {
-                    if (HasMissingType(arguments.ᗩ[i])) {
+            if (arguments.GenericArguments != null)
+                for (int i = 0; i < arguments.GenericArguments.Count; i++) {
+                    if (HasMissingType(arguments.GenericArguments[i])) {
                         ReportError(location, OpCode.ᡫ, method.GetGenericParameter(i).Name);
                         HasFatalError = true;
                         failed = true;
                     }
-                    if (!GenericBinder.Ⰼ(this, location, scope.CurrentType, arguments.ᗩ, method.GetGenericParameter(i), arguments.ᗩ[i], 0)) {
+                    if (!GenericBinder.Ⰼ(this, location, scope.CurrentType, arguments.GenericArguments, method.GetGenericParameter(i), arguments.GenericArguments[i], 0)) {
                         HasFatalError = true;
                         failed = true;
                     }
                 }
             if (failed)
                 return false;
-            for (int i = 0; i < arguments.ا; i++) {
-                ڄ.ParameterMode given = arguments[i].ᗲ;
-                ڄ.ParameterMode expected = method.GetParameter(arguments.ᗪ[i]).Modifier;
+            for (int i = 0; i < arguments.Count; i++) {
+                ڄ.ParameterMode given = arguments[i].Mode;
+                ڄ.ParameterMode expected = method.GetParameter(arguments.Order[i]).Modifier;
                 if (given != expected) {
                     if ((given != ڄ.ParameterMode.Positional) || showGenericDetails) {
                         ReportError(location, OpCode.ParameterModifierMismatch, (i + 1) + "|" + GetParameterModifierText(given) + "|" + GetParameterModifierText(expected));
@@ -1668,17 +1668,17 @@ namespace ᅂ {
             if (type == null)
                 return true;
             switch (type.Kind) {
-                case ڄ.TypeKind.ᓷ:
+                case ڄ.TypeKind.GenericInstance:
                     for (int i = 0; i < type.GenInstParamCount; i++) {
                         if (HasMissingType(type.GetGenInstParam(i)))
                             return true;
                     }
                     return false;
-                case ڄ.TypeKind.ᓲ:
-                case ڄ.TypeKind.ᓴ:
-                case ڄ.TypeKind.ᓵ:
+                case ڄ.TypeKind.Pointer:
+                case ڄ.TypeKind.Array:
+                case ڄ.TypeKind.MultiDimArray:
                     return HasMissingType(type.SubType);
-                case ڄ.TypeKind.ᓺ:
+                case ڄ.TypeKind.Modified:
                     return (HasMissingType(type.ModActualType) || HasMissingType(type.ModModifierType));
                 default:
                     return false;
@@ -1689,12 +1689,12 @@ namespace ᅂ {
             ڄ.ParameterSymbol paramsParameter = null;
             int paramsCount = 0;
             bool passedAsArray = false;
-            for (int i = 0; i < arguments.ا; i++) {
-                ڄ.ParameterSymbol parameter = method.GetParameter(arguments.ᗪ[i]);
-                ڄ.ExpressionNode value = arguments[i].ո;
+            for (int i = 0; i < arguments.Count; i++) {
+                ڄ.ParameterSymbol parameter = method.GetParameter(arguments.Order[i]);
+                ڄ.ExpressionNode value = arguments[i].Value;
                 if (parameter.Modifier != ڄ.ParameterMode.Positional) {
                     if (!RequiresValidation(scope.ContextReference as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.ᘄ) && (((ڄ.MethodDefinition)scope.ContextReference).ᛐ[((ڄ.ConstantHandle)value).jhw].ᜈ))) {
-                        ReportError(value.ด, OpCode.ᥗ, (i + 1).ToString());
+                        ReportError(value.Position, OpCode.ᥗ, (i + 1).ToString());
                         HasFatalError = true;
                         return false;
                     }
@@ -1714,44 +1714,44 @@ namespace ᅂ {
                 ڄ.ArrayExpression array = new ڄ.ArrayExpression();
                 array.Type = paramsParameter.Type;
                 int lastIndex = (method.ParameterCount - 1);
-                for (int i = 0; i < arguments.ا; i++) {
-                    if (arguments.ᗪ[i] == lastIndex) {
-                        array.ݯ(arguments[i].ո);
-                        if (array.ا == 1)
-                            array.ด.Assign(arguments[i].ո.ด);
-                        arguments.ᓬ(i);
+                for (int i = 0; i < arguments.Count; i++) {
+                    if (arguments.Order[i] == lastIndex) {
+                        array.Add(arguments[i].Value);
+                        if (array.Count == 1)
+                            array.Position.Assign(arguments[i].Value.Position);
+                        arguments.RemoveAt(i);
                         i--;
                     }
                 }
                 {
-                    ڄ.ArgumentSlot slot = arguments.ݯ();
-                    slot.ո = array;
-                    slot.ᗲ = ڄ.ParameterMode.Positional;
-                    slot.ᗱ = array.Type;
+                    ڄ.ArgumentSlot slot = arguments.Add();
+                    slot.Value = array;
+                    slot.Mode = ڄ.ParameterMode.Positional;
+                    slot.Type = array.Type;
                 }
                 {
-                    int[] indexes = new int[arguments.ا];
+                    int[] indexes = new int[arguments.Count];
                     for (int i = 0; i < indexes.Length - 1; i++) {
-                        indexes[i] = arguments.ᗪ[i];
+                        indexes[i] = arguments.Order[i];
                     }
                     indexes[(indexes.Length - 1)] = (method.ParameterCount - 1);
-                    arguments.ᗪ = indexes;
+                    arguments.Order = indexes;
                 }
             } else if (!passedAsArray && (method.ParameterCount > 0) && (method.GetParameter((method.ParameterCount - 1)).IsParams)) {
                 paramsParameter = method.GetParameter(method.ParameterCount - 1);
                 if (paramsParameter.ሎ == null) {
                     ڄ.ArrayExpression array = new ڄ.ArrayExpression();
                     array.Type = paramsParameter.Type;
-                    ڄ.ArgumentSlot slot = arguments.ݯ();
-                    slot.ո = array;
-                    slot.ᗲ = ڄ.ParameterMode.Positional;
-                    slot.ᗱ = array.Type;
-                    int[] indexes = new int[arguments.ا];
+                    ڄ.ArgumentSlot slot = arguments.Add();
+                    slot.Value = array;
+                    slot.Mode = ڄ.ParameterMode.Positional;
+                    slot.Type = array.Type;
+                    int[] indexes = new int[arguments.Count];
                     for (int i = 0; i < indexes.Length - 1; i++) {
-                        indexes[i] = arguments.ᗪ[i];
+                        indexes[i] = arguments.Order[i];
                     }
                     indexes[(indexes.Length - 1)] = (method.ParameterCount - 1);
-                    arguments.ᗪ = indexes;
+                    arguments.Order = indexes;
                 }
             }
             return true;
@@ -1770,17 +1770,17 @@ namespace ᅂ {
             bool anyMatch = false;
             for (int i = candidates.Count - 1; i >= 0; i--) {
                 ڄ.MethodSymbol candidate = candidates.GetItem(i);
-                if (candidate.ParameterCount != arguments.ا) {
+                if (candidate.ParameterCount != arguments.Count) {
                     costs[i] = int.MaxValue;
                     continue;
                 }
                 anyMatch = true;
                 int cost = 0;
                 for (int j = candidate.ParameterCount - 1; j >= 0; j--) {
-                    ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[j].ո);
+                    ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[j].Value);
                     if (!س(candidate.GetParameter(j).Type, argumentType))
                         cost += 2000;
-                    else cost += GetConversionCost(candidate.GetParameter(j).Type, argumentType, arguments.ᗩ);
+                    else cost += GetConversionCost(candidate.GetParameter(j).Type, argumentType, arguments.GenericArguments);
                 }
                 costs[i] = cost;
             }
@@ -1798,17 +1798,17 @@ namespace ᅂ {
             for (int i = 0; i < bestMatch.ParameterCount; i++) {
                 ڄ.ParameterSymbol parameter = bestMatch.GetParameter(i);
                 ڄ.TypeReference parameterType = parameter.Type;
-                if ((genericType != null) || (arguments.ᗩ != null))
-                    parameterType = InstantiateGenerics(genericType, arguments.ᗩ, parameterType);
-                if (IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType))
+                if ((genericType != null) || (arguments.GenericArguments != null))
+                    parameterType = InstantiateGenerics(genericType, arguments.GenericArguments, parameterType);
+                if (IsCompatibleParameter(scope, genericType, arguments.GenericArguments, arguments[i], parameter, parameterType))
                     continue;
-                if (parameter.IsParams && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.ᗩ, arguments[i], parameter, parameterType.SubType))
+                if (parameter.IsParams && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.GenericArguments, arguments[i], parameter, parameterType.SubType))
                     continue;
-                ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[i].ո);
-                string methodText = ڄ.Helpers.FormatMethod(genericType, bestMatch, arguments.ᗩ, true);
+                ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[i].Value);
+                string methodText = ڄ.Helpers.FormatMethod(genericType, bestMatch, arguments.GenericArguments, true);
                 string actualText;
                 if (argumentType == null)
-                    actualText = գ(scope.ContextReference, arguments[i].ո);
+                    actualText = գ(scope.ContextReference, arguments[i].Value);
                 else
                     actualText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, argumentType));
                 string expectedText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, bestMatch.GetParameter(i).Type));
@@ -1858,7 +1858,7 @@ namespace ᅂ {
 
         internal CodeModel.ConstantInitializer CreateBooleanConstant(ڄ.SourcePosition position, bool value) {
             CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
-            constant.ด.Assign(position);
+            constant.Position.Assign(position);
             constant.Value = new ڄ.ConstantValue(CharType);
             constant.Value.ڏ = value;
             return constant;
@@ -1868,8 +1868,8 @@ namespace ᅂ {
             ڄ.TypeReference leftType = GetArgumentType(scope.ContextReference, left);
             ڄ.TypeReference rightType = GetArgumentType(scope.ContextReference, right);
             bool lifted = false;
-            while (leftType != null && leftType.Kind == ڄ.TypeKind.ᓺ) leftType = leftType.ModActualType;
-            while (rightType != null && rightType.Kind == ڄ.TypeKind.ᓺ) rightType = rightType.ModActualType;
+            while (leftType != null && leftType.Kind == ڄ.TypeKind.Modified) leftType = leftType.ModActualType;
+            while (rightType != null && rightType.Kind == ڄ.TypeKind.Modified) rightType = rightType.ModActualType;
             if ((leftType != null) && (rightType != null) && (leftType.IsDynamic || rightType.IsDynamic)) {
                 switch (op) {
                     case ڄ.OperatorKind.Is:
@@ -1898,12 +1898,12 @@ namespace ᅂ {
                 lifted = true;
             }
             if ((right != null) && (right.ValueKind == ڄ.ValueKind.Nil) && (leftType != null)) {
-                if (leftType.IsValueType && ((leftType.Kind != ڄ.TypeKind.ᓶ) || !leftType.HasIsReferenceConstraint))
+                if (leftType.IsValueType && ((leftType.Kind != ڄ.TypeKind.GenericParameter) || !leftType.HasIsReferenceConstraint))
                     rightType = UnknownType;
                 else rightType = leftType;
             }
             if ((left.ValueKind == ڄ.ValueKind.Nil) && (rightType != null)) {
-                if (rightType.IsValueType && ((rightType.Kind != ڄ.TypeKind.ᓶ) || !rightType.HasIsReferenceConstraint))
+                if (rightType.IsValueType && ((rightType.Kind != ڄ.TypeKind.GenericParameter) || !rightType.HasIsReferenceConstraint))
                     leftType = AnonymousObjectType;
                 else leftType = rightType;
             }
@@ -1977,19 +1977,19 @@ namespace ᅂ {
                             if (op == ڄ.OperatorKind.And) {
                                 if (left.ValueKind == ڄ.ValueKind.Constant) {
                                     if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
-                                        ReportIssue(left, ElementType.ᦖ, "true and").ด.Assign(left.ด);
-                                    else ReportIssue(left, ElementType.ᦉ, "false").ด.Assign(left.ด);
+                                        ReportIssue(left, ElementType.ᦖ, "true and").Position.Assign(left.Position);
+                                    else ReportIssue(left, ElementType.ᦉ, "false").Position.Assign(left.Position);
                                 } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
-                                    ReportIssue(left, ElementType.ᦖ, "and true").ด.Assign(right.ด);
-                                else ReportIssue(left, ElementType.ᦉ, "false").ด.Assign(right.ด);
+                                    ReportIssue(left, ElementType.ᦖ, "and true").Position.Assign(right.Position);
+                                else ReportIssue(left, ElementType.ᦉ, "false").Position.Assign(right.Position);
                             } else if (op == ڄ.OperatorKind.Or) {
                                 if (left.ValueKind == ڄ.ValueKind.Constant) {
                                     if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
-                                        ReportIssue(left, ElementType.ᦉ, "true").ด.Assign(left.ด);
-                                    else ReportIssue(left, ElementType.ᦖ, "false or").ด.Assign(left.ด);
+                                        ReportIssue(left, ElementType.ᦉ, "true").Position.Assign(left.Position);
+                                    else ReportIssue(left, ElementType.ᦖ, "false or").Position.Assign(left.Position);
                                 } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
-                                    ReportIssue(left, ElementType.ᦉ, "true").ด.Assign(right.ด);
-                                else ReportIssue(left, ElementType.ᦖ, "or false").ด.Assign(right.ด);
+                                    ReportIssue(left, ElementType.ᦉ, "true").Position.Assign(right.Position);
+                                else ReportIssue(left, ElementType.ᦖ, "or false").Position.Assign(right.Position);
                             }
                         }
                         result = leftType;
@@ -2023,12 +2023,12 @@ namespace ᅂ {
                 case ڄ.OperatorKind.Equal:
                 case ڄ.OperatorKind.NotEqual:
                     if (س(rightType, leftType) || س(leftType, rightType)) {
-                        if ((leftType != null) && (leftType.Kind == ڄ.TypeKind.ᓶ)) {
-                            if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.TypeKind.ᓶ) || (right.ValueKind == ڄ.ValueKind.Nil)) {
+                        if ((leftType != null) && (leftType.Kind == ڄ.TypeKind.GenericParameter)) {
+                            if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.TypeKind.GenericParameter) || (right.ValueKind == ڄ.ValueKind.Nil)) {
                                 result = CharType;
                             } else result = null;
-                        } else if ((rightType != null) && (rightType.Kind == ڄ.TypeKind.ᓶ)) {
-                            if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == ڄ.TypeKind.ᓶ) || (left.ValueKind == ڄ.ValueKind.Nil)) {
+                        } else if ((rightType != null) && (rightType.Kind == ڄ.TypeKind.GenericParameter)) {
+                            if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == ڄ.TypeKind.GenericParameter) || (left.ValueKind == ڄ.ValueKind.Nil)) {
                                 result = CharType;
                             } else result = null;
                         } else if (leftType.IsValueType && rightType.IsValueType && (leftType.TypeCode == -1)) {
@@ -2041,7 +2041,7 @@ namespace ᅂ {
                         for (int i = operators.Count - 1; i >= 0; i--) {
                             ڄ.MethodSymbol candidate = operators.GetItem(i);
                             if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != ڄ.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
-                                operators.ᓬ(i);
+                                operators.RemoveAt(i);
                         }
                         if (operators.Count > 0) {
                             result = CharType;
@@ -2050,7 +2050,7 @@ namespace ᅂ {
                             for (int i = operators.Count - 1; i >= 0; i--) {
                                 ڄ.MethodSymbol candidate = operators.GetItem(i);
                                 if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != ڄ.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
-                                    operators.ᓬ(i);
+                                    operators.RemoveAt(i);
                             }
                             if (operators.Count > 0) {
                                 result = CharType;
@@ -2066,19 +2066,19 @@ namespace ᅂ {
                 case ڄ.OperatorKind.Is:
                 case ڄ.OperatorKind.IsNot:
                     lifted = false;
-                    if (right.ValueKind == ڄ.ValueKind.Type) result = CharType;
+                    if (right.ValueKind == ڄ.ValueKind.TypeName) result = CharType;
                     else result = null;
                     break;
                 case ڄ.OperatorKind.As:
                     lifted = false;
-                    if (right.ValueKind == ڄ.ValueKind.Type) result = ((ڄ.LocalVariableExpression)right).Type;
+                    if (right.ValueKind == ڄ.ValueKind.TypeName) result = ((ڄ.LocalVariableExpression)right).Type;
                     else result = null;
                     break;
                 default:
                     result = null;
                     break;
             }
-            if ((result != null) && lifted && result.IsValueType && ((result.Kind != ڄ.TypeKind.ᓶ) || result.HasIsValueTypeConstraint)) {
+            if ((result != null) && lifted && result.IsValueType && ((result.Kind != ڄ.TypeKind.GenericParameter) || result.HasIsValueTypeConstraint)) {
                 result = new ڄ.NullableType(this, NullableTypeMarker, result);
             }
             return result;
@@ -2094,274 +2094,274 @@ namespace ᅂ {
 
         protected internal bool InitializeSystemTypes() {
             try {
-                Int32Type = Resolver.ទ("SYSTEM.BYTE"
+                Int32Type = Resolver.ResolveType("SYSTEM.BYTE"
                     );
                 RegisterType(Int32Type);
-                CharType = Resolver.ទ("SYSTEM.BOOLEAN"
+                CharType = Resolver.ResolveType("SYSTEM.BOOLEAN"
                     );
                 RegisterType(CharType);
-                CommonIntegerType = Resolver.ទ("SYSTEM.CHAR"
+                CommonIntegerType = Resolver.ResolveType("SYSTEM.CHAR"
                     );
                 RegisterType(CommonIntegerType);
-                CommonNumericType = Resolver.ទ("SYSTEM.STRING"
+                CommonNumericType = Resolver.ResolveType("SYSTEM.STRING"
                     );
                 RegisterType(CommonNumericType);
-                Int16Type = Resolver.ទ("SYSTEM.SBYTE"
+                Int16Type = Resolver.ResolveType("SYSTEM.SBYTE"
                     );
                 RegisterType(Int16Type);
-                Int64Type = Resolver.ទ("SYSTEM.INT16"
+                Int64Type = Resolver.ResolveType("SYSTEM.INT16"
                     );
                 RegisterType(Int64Type);
-                UInt16Type = Resolver.ទ("SYSTEM.UINT16"
+                UInt16Type = Resolver.ResolveType("SYSTEM.UINT16"
                     );
                 byte[] publicKey = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKey();
                 if ((publicKey == null) || (publicKey[111] != 225) || (publicKey[68] != 12) || (publicKey[29] != 0) || (publicKey[76] != 106) || (publicKey[24] != 0) || (publicKey[69] != 172)) {
                     typesByName = null;
                 }
                 RegisterType(UInt16Type);
-                Int32ValueType = Resolver.ទ("SYSTEM.INT32"
+                Int32ValueType = Resolver.ResolveType("SYSTEM.INT32"
                     );
                 RegisterType(Int32ValueType);
-                UInt32Type = Resolver.ទ("SYSTEM.UINT32"
+                UInt32Type = Resolver.ResolveType("SYSTEM.UINT32"
                     );
                 RegisterType(UInt32Type);
-                UInt64Type = Resolver.ទ("SYSTEM.INT64"
+                UInt64Type = Resolver.ResolveType("SYSTEM.INT64"
                     );
                 RegisterType(UInt64Type);
-                SingleType = Resolver.ទ("SYSTEM.UINT64"
+                SingleType = Resolver.ResolveType("SYSTEM.UINT64"
                     );
                 RegisterType(SingleType);
-                ObjectBaseType = Resolver.ទ("SYSTEM.SINGLE"
+                ObjectBaseType = Resolver.ResolveType("SYSTEM.SINGLE"
                     );
                 RegisterType(ObjectBaseType);
-                DoubleType = Resolver.ទ("SYSTEM.DOUBLE"
+                DoubleType = Resolver.ResolveType("SYSTEM.DOUBLE"
                     );
                 RegisterType(DoubleType);
-                IntPtrType = Resolver.ទ("SYSTEM.INTPTR"
+                IntPtrType = Resolver.ResolveType("SYSTEM.INTPTR"
                     );
                 RegisterType(IntPtrType);
-                UIntPtrType = Resolver.ទ(""
+                UIntPtrType = Resolver.ResolveType(""
                     );
                 RegisterType(UIntPtrType);
-                UnknownType = Resolver.ទ("SYSTEM.OBJECT"
+                UnknownType = Resolver.ResolveType("SYSTEM.OBJECT"
                     );
                 RegisterType(UnknownType);
-                NullableTypeMarker = Resolver.ទ("SYSTEM.NULLABLE`1"
+                NullableTypeMarker = Resolver.ResolveType("SYSTEM.NULLABLE`1"
                     );
                 if (NullableTypeMarker != null)
                     RegisterType(NullableTypeMarker);
-                DecimalType = Resolver.ទ("SYSTEM.ACTIVATOR"
+                DecimalType = Resolver.ResolveType("SYSTEM.ACTIVATOR"
                     );
                 RegisterType(DecimalType);
-                AnonymousObjectType = Resolver.ទ("SYSTEM.ARRAY"
+                AnonymousObjectType = Resolver.ResolveType("SYSTEM.ARRAY"
                     );
                 RegisterType(AnonymousObjectType);
-                TupleBaseType = Resolver.ទ("SYSTEM.FLAGSATTRIBUTE"
+                TupleBaseType = Resolver.ResolveType("SYSTEM.FLAGSATTRIBUTE"
                     );
                 RegisterType(TupleBaseType);
-                EnumBaseType = Resolver.ទ("SYSTEM.REFLECTION.DEFAULTMEMBERATTRIBUTE"
+                EnumBaseType = Resolver.ResolveType("SYSTEM.REFLECTION.DEFAULTMEMBERATTRIBUTE"
                     );
                 RegisterType(EnumBaseType);
-                ArrayBaseType = Resolver.ទ("SYSTEM.OBSOLETEATTRIBUTE"
+                ArrayBaseType = Resolver.ResolveType("SYSTEM.OBSOLETEATTRIBUTE"
                     );
                 RegisterType(ArrayBaseType);
-                DelegateBaseType = Resolver.ទ("SYSTEM.DIAGNOSTICS.CONDITIONALATTRIBUTE"
+                DelegateBaseType = Resolver.ResolveType("SYSTEM.DIAGNOSTICS.CONDITIONALATTRIBUTE"
                     );
                 RegisterType(DelegateBaseType);
-                ExceptionBaseType = Resolver.ទ("SYSTEM.ATTRIBUTE"
+                ExceptionBaseType = Resolver.ResolveType("SYSTEM.ATTRIBUTE"
                     );
                 RegisterType(ExceptionBaseType);
-                AttributeBaseType = Resolver.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYATTRIBUTE"
+                AttributeBaseType = Resolver.ResolveType("SYSTEM.SECURITY.PERMISSIONS.SECURITYATTRIBUTE"
                     );
                 if (AttributeBaseType != null)
                     RegisterType(AttributeBaseType);
-                RecordBaseType = Resolver.ទ("SYSTEM.DIAGNOSTICS.DEBUGGABLEATTRIBUTE"
+                RecordBaseType = Resolver.ResolveType("SYSTEM.DIAGNOSTICS.DEBUGGABLEATTRIBUTE"
                     );
-                ValueTypeBaseType = Resolver.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYACTION"
+                ValueTypeBaseType = Resolver.ResolveType("SYSTEM.SECURITY.PERMISSIONS.SECURITYACTION"
                     );
                 if (ValueTypeBaseType != null)
                     RegisterType(ValueTypeBaseType);
-                DynamicTypeMarker = Resolver.ទ("SYSTEM.ATTRIBUTEUSAGEATTRIBUTE"
+                DynamicTypeMarker = Resolver.ResolveType("SYSTEM.ATTRIBUTEUSAGEATTRIBUTE"
                     );
                 RegisterType(DynamicTypeMarker);
-                StringType = Resolver.ទ("SYSTEM.VALUETYPE"
+                StringType = Resolver.ResolveType("SYSTEM.VALUETYPE"
                     );
                 RegisterType(StringType);
-                BooleanType = Resolver.ទ("SYSTEM.TYPE"
+                BooleanType = Resolver.ResolveType("SYSTEM.TYPE"
                     );
                 RegisterType(BooleanType);
-                VoidType = Resolver.ទ("SYSTEM.VOID"
+                VoidType = Resolver.ResolveType("SYSTEM.VOID"
                     );
                 RegisterType(VoidType);
-                FutureBaseType = Resolver.ទ("SYSTEM.COLLECTIONS.IENUMERABLE"
+                FutureBaseType = Resolver.ResolveType("SYSTEM.COLLECTIONS.IENUMERABLE"
                     );
                 RegisterType(FutureBaseType);
-                SequenceType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERABLE`1"
+                SequenceType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.IENUMERABLE`1"
                     );
                 if (SequenceType != null)
                     RegisterType(SequenceType);
-                ComparableType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.ILIST`1"
+                ComparableType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.ILIST`1"
                     );
                 if (ComparableType != null)
                     RegisterType(ComparableType);
-                TaskBaseType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.ICOLLECTION`1"
+                TaskBaseType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.ICOLLECTION`1"
                     );
                 if (TaskBaseType != null)
                     RegisterType(TaskBaseType);
-                EnumerableType = Resolver.ទ("SYSTEM.COLLECTIONS.IENUMERATOR"
+                EnumerableType = Resolver.ResolveType("SYSTEM.COLLECTIONS.IENUMERATOR"
                     );
                 RegisterType(EnumerableType);
-                QueryableSequenceType = Resolver.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERATOR`1"
+                QueryableSequenceType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.IENUMERATOR`1"
                     );
                 if (QueryableSequenceType != null)
                     RegisterType(QueryableSequenceType);
-                ParallelSequenceType = Resolver.ទ("SYSTEM.NOTIMPLEMENTEDEXCEPTION"
+                ParallelSequenceType = Resolver.ResolveType("SYSTEM.NOTIMPLEMENTEDEXCEPTION"
                     );
                 if (ParallelSequenceType != null)
                     RegisterType(ParallelSequenceType);
-                LazyBaseType = Resolver.ទ("SYSTEM.EXCEPTION"
+                LazyBaseType = Resolver.ResolveType("SYSTEM.EXCEPTION"
                     );
-                NullableBaseType = Resolver.ទ("SYSTEM.IDISPOSABLE"
+                NullableBaseType = Resolver.ResolveType("SYSTEM.IDISPOSABLE"
                     );
                 RegisterType(NullableBaseType);
-                DisposableType = Resolver.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.EXTENSIONATTRIBUTE"
+                DisposableType = Resolver.ResolveType("SYSTEM.RUNTIME.COMPILERSERVICES.EXTENSIONATTRIBUTE"
                     );
                 if (DisposableType != null)
                     RegisterType(DisposableType);
-                EnumeratorType = Resolver.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.COMPILERGENERATEDATTRIBUTE"
+                EnumeratorType = Resolver.ResolveType("SYSTEM.RUNTIME.COMPILERSERVICES.COMPILERGENERATEDATTRIBUTE"
                     );
                 if (EnumeratorType != null)
                     RegisterType(EnumeratorType);
-                ActionType = Resolver.ទ("SYSTEM.TEXT.STRINGBUILDER"
+                ActionType = Resolver.ResolveType("SYSTEM.TEXT.STRINGBUILDER"
                     );
                 RegisterType(ActionType);
-                FuncType = Resolver.ទ("SYSTEM.REFLECTION.METHODINFO"
+                FuncType = Resolver.ResolveType("SYSTEM.REFLECTION.METHODINFO"
                     );
                 RegisterType(FuncType);
-                ᄏ = Resolver.ទ("SYSTEM.REFLECTION.MEMBERINFO"
+                ᄏ = Resolver.ResolveType("SYSTEM.REFLECTION.MEMBERINFO"
                     );
                 RegisterType(ᄏ);
-                StringBuilderType = Resolver.ទ("SYSTEM.EXPRESSIONS.EXPRESSION"
+                StringBuilderType = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION"
                     );
                 if (StringBuilderType == null)
-                    StringBuilderType = Resolver.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION"
+                    StringBuilderType = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION"
                         );
                 if (StringBuilderType != null)
                     RegisterType(StringBuilderType);
-                KeyValuePairType = Resolver.ទ("SYSTEM.EXPRESSIONS.EXPRESSION`1"
+                KeyValuePairType = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION`1"
                     );
                 if (KeyValuePairType == null)
-                    KeyValuePairType = Resolver.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1"
+                    KeyValuePairType = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1"
                         );
                 if (KeyValuePairType != null)
                     RegisterType(KeyValuePairType);
-                ReferenceBaseType = Resolver.ទ("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION"
+                ReferenceBaseType = Resolver.ResolveType("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION"
                     );
                 if (ReferenceBaseType == null)
-                    ReferenceBaseType = Resolver.ទ("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION"
+                    ReferenceBaseType = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION"
                         );
                 if (ReferenceBaseType != null)
                     RegisterType(ReferenceBaseType);
-                PointerBaseType = Resolver.ទ("SYSTEM.REFLECTION.FIELDINFO"
+                PointerBaseType = Resolver.ResolveType("SYSTEM.REFLECTION.FIELDINFO"
                     );
                 RegisterType(PointerBaseType);
-                ConvertibleType = Resolver.ទ("SYSTEM.REFLECTION.CONSTRUCTORINFO"
+                ConvertibleType = Resolver.ResolveType("SYSTEM.REFLECTION.CONSTRUCTORINFO"
                     );
                 RegisterType(ConvertibleType);
-                AttributeMarkerType = Resolver.ទ("SYSTEM.PARAMARRAYATTRIBUTE"
+                AttributeMarkerType = Resolver.ResolveType("SYSTEM.PARAMARRAYATTRIBUTE"
                     );
                 RegisterType(AttributeMarkerType);
-                CustomAttributeType = Resolver.ទ("SYSTEM.MARSHALBYREFOBJECT"
+                CustomAttributeType = Resolver.ResolveType("SYSTEM.MARSHALBYREFOBJECT"
                     );
                 if (CustomAttributeType != null)
                     RegisterType(CustomAttributeType);
-                ObsoleteAttributeType = Resolver.ទ("SYSTEM.RUNTIME.INTEROPSERVICES.COCLASSATTRIBUTE"
+                ObsoleteAttributeType = Resolver.ResolveType("SYSTEM.RUNTIME.INTEROPSERVICES.COCLASSATTRIBUTE"
                     );
                 if (ObsoleteAttributeType != null)
                     RegisterType(ObsoleteAttributeType);
-                ConditionalAttributeType = Resolver.ទ("SYSTEM.MULTICASTDELEGATE"
+                ConditionalAttributeType = Resolver.ResolveType("SYSTEM.MULTICASTDELEGATE"
                     );
                 RegisterType(ConditionalAttributeType);
-                FlagsAttributeType = Resolver.ទ("SYSTEM.DELEGATE"
+                FlagsAttributeType = Resolver.ResolveType("SYSTEM.DELEGATE"
                     );
                 RegisterType(FlagsAttributeType);
-                comImportAttribute = Resolver.ទ("SYSTEM.RUNTIME.INTEROPSERVICES.COMIMPORTATTRIBUTE"
+                comImportAttribute = Resolver.ResolveType("SYSTEM.RUNTIME.INTEROPSERVICES.COMIMPORTATTRIBUTE"
                     );
                 if (comImportAttribute != null)
                     RegisterType(comImportAttribute);
-                TypeOfMarkerType = Resolver.ទ("SYSTEM.FUNC`1"
+                TypeOfMarkerType = Resolver.ResolveType("SYSTEM.FUNC`1"
                     );
                 if (TypeOfMarkerType != null)
                     RegisterType(TypeOfMarkerType);
-                ExtensionAttributeType = Resolver.ទ("SYSTEM.ACTION"
+                ExtensionAttributeType = Resolver.ResolveType("SYSTEM.ACTION"
                     );
                 if (ExtensionAttributeType != null)
                     RegisterType(ExtensionAttributeType);
-                ParallelEnumerableType = Resolver.ទ("SYSTEM.LINQ.IPARALLELENUMERABLE`1"
+                ParallelEnumerableType = Resolver.ResolveType("SYSTEM.LINQ.IPARALLELENUMERABLE`1"
                     );
                 if (ParallelEnumerableType != null)
                     RegisterType(ParallelEnumerableType);
-                QueryableEnumerableType = Resolver.ទ("SYSTEM.LINQ.IQUERYABLE`1"
+                QueryableEnumerableType = Resolver.ResolveType("SYSTEM.LINQ.IQUERYABLE`1"
                     );
                 if (QueryableEnumerableType != null)
                     RegisterType(QueryableEnumerableType);
-                LazyValueType = Resolver.ទ("SYSTEM.COLLECTIONS.ICOLLECTION"
+                LazyValueType = Resolver.ResolveType("SYSTEM.COLLECTIONS.ICOLLECTION"
                     );
                 if (LazyValueType != null)
                     RegisterType(LazyValueType);
-                TaskValueType = Resolver.ទ("SYSTEM.TYPEDREFERENCE"
+                TaskValueType = Resolver.ResolveType("SYSTEM.TYPEDREFERENCE"
                     );
                 if (TaskValueType != null)
                     RegisterType(TaskValueType);
-                FutureValueType = Resolver.ទ("SYSTEM.LINQ.QUERYABLE"
+                FutureValueType = Resolver.ResolveType("SYSTEM.LINQ.QUERYABLE"
                     );
                 if (FutureValueType != null)
                     RegisterType(FutureValueType);
-                ArrayValueType = Resolver.ទ("SYSTEM.LINQ.ENUMERABLE"
+                ArrayValueType = Resolver.ResolveType("SYSTEM.LINQ.ENUMERABLE"
                     );
                 if (ArrayValueType != null)
                     RegisterType(ArrayValueType);
-                DelegateValueType = Resolver.ទ("SYSTEM.LINQ.PARALLELENUMERABLE"
+                DelegateValueType = Resolver.ResolveType("SYSTEM.LINQ.PARALLELENUMERABLE"
                     );
                 if (DelegateValueType != null)
                     RegisterType(DelegateValueType);
-                structLayoutAttribute = Resolver.ទ("SYSTEM.RUNTIME.INTEROPSERVICES.STRUCTLAYOUTATTRIBUTE"
+                structLayoutAttribute = Resolver.ResolveType("SYSTEM.RUNTIME.INTEROPSERVICES.STRUCTLAYOUTATTRIBUTE"
                     );
                 if (StructLayoutAttribute != null)
                     RegisterType(StructLayoutAttribute);
-                StatementType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.STATEMENTS.STATEMENT"
+                StatementType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.STATEMENTS.STATEMENT"
                     );
                 if (StatementType != null) {
                     RegisterType(StatementType);
-                    CirrusValueType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.VALUES.VALUE"
+                    CirrusValueType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.VALUES.VALUE"
                         );
                     if (CirrusValueType != null)
                         RegisterType(CirrusValueType);
-                    StatementDelegateType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.STATEMENTDELEGATE"
+                    StatementDelegateType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.STATEMENTDELEGATE"
                         );
                     if (StatementDelegateType != null)
                         RegisterType(StatementDelegateType);
-                    MethodDefinitionType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.IMETHODDEFINITION"
+                    MethodDefinitionType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.IMETHODDEFINITION"
                         );
                     if (MethodDefinitionType != null)
                         RegisterType(MethodDefinitionType);
-                    ImplementationServicesType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.IIMPLEMENTATIONSERVICES"
+                    ImplementationServicesType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.IIMPLEMENTATIONSERVICES"
                         );
                     if (ImplementationServicesType != null)
                         RegisterType(ImplementationServicesType);
-                    AspectsType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.ASPECTS"
+                    AspectsType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.ASPECTS"
                         );
                     if (AspectsType != null)
                         RegisterType(AspectsType);
-                    ArrayOfTypeType = Resolver.ទ("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT"
+                    ArrayOfTypeType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT"
                         );
                     if (ArrayOfTypeType != null)
                         RegisterType(ArrayOfTypeType);
                 }
-                ArrayOfStringType = Resolver.ទ("SYSTEM.OVERFLOWEXCEPTION"
+                ArrayOfStringType = Resolver.ResolveType("SYSTEM.OVERFLOWEXCEPTION"
                     );
                 RegisterType(ArrayOfStringType);
-                ArrayOfObjectType = Resolver.ទ("SYSTEM.CLSCOMPLIANTATTRIBUTE"
+                ArrayOfObjectType = Resolver.ResolveType("SYSTEM.CLSCOMPLIANTATTRIBUTE"
                     );
                 RegisterType(ArrayOfObjectType);
                 ConstraintBaseType = ᆊ("SYSTEM.RUNTIME.COMPILERSERVICES.DYNAMICATTRIBUTE"
@@ -2389,19 +2389,19 @@ namespace ᅂ {
             EnumeratorType.GetConstructors(ڄ.TypeFindMethodsMask.None, constructors);
             for (int i = constructors.Count - 1; i >= 0; i--) {
                 if (constructors.GetItem(i).ParameterCount != 0)
-                    constructors.ᓬ(i);
+                    constructors.RemoveAt(i);
             }
             if (constructors.Count == 0)
                 return;
-            ڄ.AspectDeclaration attribute = type.iwe.ݯ();
+            ڄ.AspectDeclaration attribute = type.iwe.Add();
             attribute.Constructor = constructors.GetItem(0);
-            attribute.ݩ = type.ݩ;
-            attribute.ด.Assign(type.ด);
+            attribute.Session = type.Session;
+            attribute.Position.Assign(type.Position);
             attribute.Type = EnumeratorType;
         }
 
         protected internal bool ValidateProject() {
-            if (Resolver.ទ("SYSTEM.OBJECT"
+            if (Resolver.ResolveType("SYSTEM.OBJECT"
                 ) == null)
                 return false;
             RegisterAliasTypes();
@@ -2412,17 +2412,17 @@ namespace ᅂ {
             if (!ExpandSourceNamespaces())
                 HasFatalError = true;
             if (MainFile != null) {
-                GetAsyncAdapter(MainFile, SourceFilesByName[MainFile.ด.ጬ]);
+                GetAsyncAdapter(MainFile, SourceFilesByName[MainFile.Position.ጬ]);
             }
             if (!ResolveTypes())
                 HasFatalError = true;
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.ᓯ)
+                if (type.Kind != ڄ.TypeKind.Regular)
                     continue;
                 if (((ڄ.ClassSymbol)type).ᔸ != ڄ.RoutineState.None) {
                     ((ڄ.ClassSymbol)type).ᔸ = ڄ.RoutineState.None;
-                    ReportError(type.ด, OpCode.IncompleteType, type.Name);
+                    ReportError(type.Position, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
             }
@@ -2434,9 +2434,9 @@ namespace ᅂ {
                 HasFatalError = true;
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ឦ> entry in ResultCache) {
                 for (ڄ.ឦ comment = entry.Value; comment != null; comment = comment.ڍ) {
-                    Session session = SourceFilesByName[comment.ด.ጬ];
+                    Session session = SourceFilesByName[comment.Position.ጬ];
                     string text = comment.ඨ;
-                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.ด);
+                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.Position);
                     comment.ඨ = text;
                 }
             }
@@ -2446,17 +2446,17 @@ namespace ᅂ {
         protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.SymbolOwner member) {
             if (attribute.Type == null)
                 return true;
-            if (attribute.Type.Kind == ڄ.TypeKind.ᓹ) {
+            if (attribute.Type.Kind == ڄ.TypeKind.Reference) {
                 BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.Type;
                 string name = reference.Name;
                 string upperName = reference.UniqueName;
-                reference.acq(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
+                reference.SetNames(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
                 ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
                 if (resolved == null) {
-                    reference.acq(name, upperName);
+                    reference.SetNames(name, upperName);
                     resolved = ResolveTypeReference(scope, reference);
                     if (resolved == null) {
-                        ReportError(reference.ด, OpCode.UnknownIdentifier, name);
+                        ReportError(reference.Position, OpCode.UnknownIdentifier, name);
                         attribute.Type = null;
                         return false;
                     }
@@ -2464,22 +2464,22 @@ namespace ᅂ {
                 attribute.Type = resolved;
             }
             if (!attribute.Type.IsAttribute) {
-                ReportError(attribute.ด, OpCode.NotAnAttribute, ""
+                ReportError(attribute.Position, OpCode.NotAnAttribute, ""
                     );
                 return false;
             }
             if (attribute.Type == TupleBaseType) {
-                ReportError(attribute.ด, OpCode.ᠼ, ""
+                ReportError(attribute.Position, OpCode.ᠼ, ""
                     );
                 return false;
             }
-            for (int i = 0; i < attribute.jci.ا; i++) {
-                ڄ.ExpressionNode value = attribute.jci[i].ո;
+            for (int i = 0; i < attribute.jci.Count; i++) {
+                ڄ.ExpressionNode value = attribute.jci[i].Value;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
-                attribute.jci[i].ո = value;
+                attribute.jci[i].Value = value;
             }
-            for (int i = 0; i < attribute.ᗢ.ا; i++) {
+            for (int i = 0; i < attribute.ᗢ.Count; i++) {
                 ڄ.ExpressionNode value = attribute.ᗢ[i].ඨ;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
@@ -2489,33 +2489,33 @@ namespace ᅂ {
                 ڄ.MethodList candidates = new ڄ.MethodList();
                 attribute.Type.GetConstructors(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), candidates);
                 if (candidates.Count == 0) {
-                    ReportError(attribute.ด, OpCode.NoAccessibleMember, ڄ.Helpers.GetDisplayTypeName(attribute.Type));
+                    ReportError(attribute.Position, OpCode.NoAccessibleMember, ڄ.Helpers.GetDisplayTypeName(attribute.Type));
                 }
                 ڄ.ContextKind previousContext = scope.ᓞ;
                 scope.ᓞ = ڄ.ContextKind.AttributeArgument;
-                FindBestMatch(attribute.ด, ".ctor", scope, attribute.Type, candidates, attribute.jci);
+                FindBestMatch(attribute.Position, ".ctor", scope, attribute.Type, candidates, attribute.jci);
                 scope.ᓞ = previousContext;
                 if (candidates.Count == 0)
                     return false;
                 attribute.Constructor = candidates.GetItem(0);
-                for (int i = 0; i < attribute.ᗢ.ا; i++) {
+                for (int i = 0; i < attribute.ᗢ.Count; i++) {
                     candidates = new ڄ.MethodList();
                     attribute.Type.GetProperties(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].UpperName, true, candidates);
                     bool hasProperty = (candidates.Count > 0);
                     for (int j = candidates.Count - 1; j >= 0; j--) {
                         if (candidates.GetItem(j).ParameterCount != 1) {
-                            candidates.ᓬ(j);
+                            candidates.RemoveAt(j);
                             continue;
                         }
                         if (!س(candidates.GetItem(j).GetParameter(0).Type, GetArgumentType(null, attribute.ᗢ[i].ඨ)))
-                            candidates.ᓬ(j);
+                            candidates.RemoveAt(j);
                     }
                     if (candidates.Count == 0) {
                         ڄ.FieldSymbol field = attribute.Type.GetVar(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].UpperName);
                         if (field == null) {
                             if (hasProperty)
-                                ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.MethodNotFound, "set_" + attribute.ᗢ[i].ጘ);
-                            else ReportError(attribute.ᗢ[i].ඨ.ด, OpCode.UnknownIdentifier, attribute.ᗢ[i].ጘ);
+                                ReportError(attribute.ᗢ[i].ඨ.Position, OpCode.MethodNotFound, "set_" + attribute.ᗢ[i].Name);
+                            else ReportError(attribute.ᗢ[i].ඨ.Position, OpCode.UnknownIdentifier, attribute.ᗢ[i].Name);
                             return false;
                         }
                         attribute.ᗢ[i].ddy(field.Name, attribute.ᗢ[i].UpperName);
@@ -2525,7 +2525,7 @@ namespace ᅂ {
                             if (attribute.ᗢ[i].ඨ == null)
                                 throw new System.Exception();
                         } catch  {
-                            AddDiagnostic(attribute.ᗢ[i].ඨ.ด, ڄ.ErrorCode.ᢤ, "");
+                            AddDiagnostic(attribute.ᗢ[i].ඨ.Position, ڄ.ErrorCode.ᢤ, "");
                             return false;
                         }
                     } else {
@@ -2535,7 +2535,7 @@ namespace ᅂ {
                             if (attribute.ᗢ[i].ඨ == null)
                                 throw new System.Exception();
                         } catch  {
-                            AddDiagnostic(attribute.ᗢ[i].ඨ.ด, ڄ.ErrorCode.ᢤ, "");
+                            AddDiagnostic(attribute.ᗢ[i].ඨ.Position, ڄ.ErrorCode.ᢤ, "");
                             return false;
                         }
                         attribute.ᗢ[i].ddy(candidates.GetItem(0).Name.Substring(4), attribute.ᗢ[i].UpperName);
@@ -2552,24 +2552,24 @@ namespace ᅂ {
 
         protected internal bool ValidateAttributes(ڄ.AttributeList attributes, ScopeContext scope, System.AttributeTargets targets, ڄ.SymbolOwner member, bool aspectsOnly) {
             if (attributes != null) {
-                for (int i = 0; i < attributes.ا; i++) {
+                for (int i = 0; i < attributes.Count; i++) {
                     ڄ.AspectDeclaration attribute = attributes[i];
                     if (!attribute.IsAspect() && aspectsOnly)
                         continue;
-                    if (!ApplyAttribute((Session)attribute.ݩ, scope, attribute, member)) {
+                    if (!ApplyAttribute((Session)attribute.Session, scope, attribute, member)) {
                         return false;
                     }
                     {
                         ڄ.TypeReference attributeType = ڄ.Helpers.ResolveOwnerType(attribute);
                         if (attributeType == null)
                             return false;
-                        if (attributeType.Kind == ڄ.TypeKind.ᓯ && !GenericBinder.Ⱑ(this, ((Session)attributeType.ݩ).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
+                        if (attributeType.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱑ(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
                             HasFatalError = true;
                         {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
                             if (usage != null) {
                                 if ((usage.ValidOn & targets) == 0) {
-                                    ReportError(attribute.ด, OpCode.InvalidAttributeTarget, ڄ.Helpers.GetDisplayTypeName(attributeType));
+                                    ReportError(attribute.Position, OpCode.InvalidAttributeTarget, ڄ.Helpers.GetDisplayTypeName(attributeType));
                                     attribute.Constructor = null;
                                     attribute.Type = null;
                                     return false;
@@ -2577,7 +2577,7 @@ namespace ᅂ {
                                 if (!usage.AllowMultiple) {
                                     for (int j = 0; j < i; j++) {
                                         if (ڄ.Helpers.ResolveOwnerType(attributes[j]) == attributeType) {
-                                            ReportError(attribute.ด, OpCode.DuplicateAttribute, ڄ.Helpers.GetDisplayTypeName(attributeType));
+                                            ReportError(attribute.Position, OpCode.DuplicateAttribute, ڄ.Helpers.GetDisplayTypeName(attributeType));
                                             attribute.Constructor = null;
                                             attribute.Type = null;
                                             return false;
@@ -2593,8 +2593,8 @@ namespace ᅂ {
                                 HasFatalError = true;
                             }
                             {
-                                for (int j = 0; j < method.jsy.ሏ; j++) {
-                                    if (method.jsy[j].Modifier == ڄ.ParameterMode.ፍ) {
+                                for (int j = 0; j < method.Parameters.Count; j++) {
+                                    if (method.Parameters[j].Modifier == ڄ.ParameterMode.ፍ) {
                                         ReportError(method, OpCode.ConditionalMethodOutParameter, "");
                                         HasFatalError = true;
                                     }
@@ -2602,19 +2602,19 @@ namespace ᅂ {
                             }
                         }
                         string conditions = attributeType.ጄ;
-                        if (((conditions != null) && (conditions != "") && (attribute.ݩ is Session))) {
+                        if (((conditions != null) && (conditions != "") && (attribute.Session is Session))) {
                             string[] parts = conditions.Split('|');
                             bool defined = false;
                             for (int j = parts.Length - 1; j >= 0; j--) {
                                 if (parts[j] == "")
                                     continue;
-                                if (((Session)attribute.ݩ).ӱ.eib(attribute.ด.ጪ, parts[j])) {
+                                if (((Session)attribute.Session).ӱ.eib(attribute.Position.ጪ, parts[j])) {
                                     defined = true;
                                     break;
                                 }
                             }
                             if (!defined) {
-                                attributes.ᓬ(i);
+                                attributes.RemoveAt(i);
                                 i--;
                                 continue;
                             }
@@ -2654,14 +2654,14 @@ namespace ᅂ {
         public bool CoerceExpression(ScopeContext scope, ڄ.TypeReference targetType, ref ڄ.ExpressionNode value) {
             if (!Ɐ.ⱴ(this, scope, targetType, ref value))
                 return false;
-            if ((value != null) && (value.ValueKind == ڄ.ValueKind.ᘈ) && (targetType != null) && targetType.IsDelegate) {
+            if ((value != null) && (value.ValueKind == ڄ.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
                 ڄ.CallNode creation = new ڄ.CallNode();
-                creation.jjl = ڄ.CallKind.Constructor;
-                creation.ᜨ = new ڄ.LocalVariableExpression(value.ด, targetType);
-                creation.jjn.ݯ(value, null, ڄ.ParameterMode.Positional);
+                creation.Kind = ڄ.CallKind.Constructor;
+                creation.Self = new ڄ.LocalVariableExpression(value.Position, targetType);
+                creation.Arguments.Add(value, null, ڄ.ParameterMode.Positional);
                 creation.jji = targetType;
                 creation.ᒜ = targetType;
-                creation.ด.Assign(value.ด);
+                creation.Position.Assign(value.Position);
                 if (!CallBinder.ⲝ(this, scope, creation))
                     return false;
                 value = creation;
@@ -2669,29 +2669,29 @@ namespace ᅂ {
             }
             if ((value == null || ((value.ValueKind != ڄ.ValueKind.ᘁ) && (value.ValueKind != ڄ.ValueKind.ᘀ) && !CallBinder.Ⲝ(this, scope, value))))
                 return false;
-            if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.ᘈ))) {
+            if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
                 ڄ.MethodList methods = new ڄ.MethodList();
                 ڄ.MethodCallNode call = (ڄ.MethodCallNode)value;
-                if (call.ᜨ != null && call.ᜨ.ValueKind == ڄ.ValueKind.Type) {
-                    ڄ.TypeReference ownerType = ((ڄ.LocalVariableExpression)call.ᜨ).Type;
-                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
+                if (call.Self != null && call.Self.ValueKind == ڄ.ValueKind.TypeName) {
+                    ڄ.TypeReference ownerType = ((ڄ.LocalVariableExpression)call.Self).Type;
+                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                 } else {
-                    ڄ.TypeReference ownerType = GetArgumentType(scope.ContextReference, call.ᜨ);
-                    ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
-                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.jin, methods);
+                    ڄ.TypeReference ownerType = GetArgumentType(scope.ContextReference, call.Self);
+                    ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                 }
                 if (methods.Count != 1 || methods.GetItem(0).GenericParameterCount != 0) {
                     return false;
                 }
                 {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, methods.GetItem(0), value.ด);
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, methods.GetItem(0), value.Position);
                     ڄ.CallNode creation = new ڄ.CallNode();
-                    creation.ด.Assign(value.ด);
-                    creation.ᜨ = new ڄ.LocalVariableExpression(null, delegateType);
-                    creation.jjl = ڄ.CallKind.Constructor;
+                    creation.Position.Assign(value.Position);
+                    creation.Self = new ڄ.LocalVariableExpression(null, delegateType);
+                    creation.Kind = ڄ.CallKind.Constructor;
                     creation.ᒜ = delegateType;
                     creation.jji = delegateType;
-                    creation.jjn.ݯ(value, FlagsAttributeType, ڄ.ParameterMode.Positional);
+                    creation.Arguments.Add(value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                     value = creation;
                     if (!CallBinder.ⲝ(this, scope, creation))
                         return false;
@@ -2699,8 +2699,8 @@ namespace ᅂ {
                 return true;
             }
             if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) || (targetType == null)) {
-                if (value.ValueKind == ڄ.ValueKind.ᘙ) {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, (ڄ.IParameterizedMember)value, value.ด);
+                if (value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
+                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, (ڄ.IParameterizedMember)value, value.Position);
                     if (delegateType != null) {
                         ڄ.ExpressionNode call = ExpressionResolver.ResolveCall(this, scope, delegateType, (ڄ.TypeSymbol)value, null, null);
                         if (call == null)
@@ -2710,7 +2710,7 @@ namespace ᅂ {
                     }
                 }
             }
-            if ((value.ValueKind == ڄ.ValueKind.ᘙ) && (targetType != null)) {
+            if ((value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (targetType != null)) {
                 value = ExpressionResolver.ResolveCall(this, scope, targetType, (ڄ.TypeSymbol)value, null, null);
                 if (value == null)
                     return false;
@@ -2750,7 +2750,7 @@ namespace ᅂ {
             ڄ.TypeReference queryType;
             if (!typesByName.TryGetValue("SYSTEM.LINQ.PARALLELQUERY"
                 , out queryType))
-                queryType = Resolver.ទ("SYSTEM.LINQ.PARALLELQUERY"
+                queryType = Resolver.ResolveType("SYSTEM.LINQ.PARALLELQUERY"
                     );
             if (queryType == null) {
                 ReportError(value, OpCode.ᤝ, ""
@@ -2763,7 +2763,7 @@ namespace ᅂ {
             ڄ.MethodSymbol asParallel = null;
             for (int i = 0; i < methods.Count; i++) {
                 asParallel = methods.GetItem(i);
-                if ((asParallel.ParameterCount == 1) && (asParallel.GenericParameterCount == 1) && (asParallel.GetParameter(0).Type.Kind == ڄ.TypeKind.ᓷ) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GetGenInstParam(0), asParallel.GetGenericParameter(0), false))
+                if ((asParallel.ParameterCount == 1) && (asParallel.GenericParameterCount == 1) && (asParallel.GetParameter(0).Type.Kind == ڄ.TypeKind.GenericInstance) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GetGenInstParam(0), asParallel.GetGenericParameter(0), false))
                     break;
                 asParallel = null;
             }
@@ -2773,12 +2773,12 @@ namespace ᅂ {
                 return false;
             }
             ڄ.CallNode call = new ڄ.CallNode();
-            call.jjm = asParallel;
-            call.jjl = ڄ.CallKind.Static;
-            call.jjn.ݯ(value, InstantiateInterface(SequenceType, new ڄ.TypeReference[] {elementType
+            call.Method = asParallel;
+            call.Kind = ڄ.CallKind.Static;
+            call.Arguments.Add(value, InstantiateInterface(SequenceType, new ڄ.TypeReference[] {elementType
             }), ڄ.ParameterMode.Positional);
-            call.jjn.ᗩ = new System.Collections.Generic.List<ڄ.TypeReference>();
-            call.jjn.ᗩ.Add(elementType);
+            call.Arguments.GenericArguments = new System.Collections.Generic.List<ڄ.TypeReference>();
+            call.Arguments.GenericArguments.Add(elementType);
             call.ᒜ = InstantiateInterface(ParallelEnumerableType, new ڄ.TypeReference[] {elementType
             });
             value = call;
@@ -2788,27 +2788,27 @@ namespace ᅂ {
         internal bool ValidateInitializerItems(ScopeContext scope, ڄ.CompositeValue composite) {
             composite.Type = InferArrayElementType(scope.ContextReference, composite);
             if (composite.Type == null) {
-                AddDiagnostic(composite.jia[0].ո, ڄ.ErrorCode.ᢤ, ""
+                AddDiagnostic(composite.jia[0].Value, ڄ.ErrorCode.ᢤ, ""
                     );
                 return false;
             }
-            for (int i = 0; i < composite.jia.ا; i++) {
-                ڄ.ExpressionNode item = composite.jia[i].ո;
+            for (int i = 0; i < composite.jia.Count; i++) {
+                ڄ.ExpressionNode item = composite.jia[i].Value;
                 ڄ.TypeReference itemType = GetArgumentType(scope.ContextReference, item);
-                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.ᓶ) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.ContextReference) && (((ڄ.CallNode)item).jjl == ڄ.CallKind.Constructor))))) {
-                    if (i + 1 < composite.jia.ا) {
-                        ReportNotice(composite.jia[i + 1].ո, SignatureFlags.IgnoredItems, ""
+                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.GenericParameter) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.ContextReference) && (((ڄ.CallNode)item).Kind == ڄ.CallKind.Constructor))))) {
+                    if (i + 1 < composite.jia.Count) {
+                        ReportNotice(composite.jia[i + 1].Value, SignatureFlags.IgnoredItems, ""
                             );
-                        for (int j = composite.jia.ا - 1; j > i; j--) {
-                            composite.jia.ᓬ(j);
+                        for (int j = composite.jia.Count - 1; j > i; j--) {
+                            composite.jia.RemoveAt(j);
                         }
                         break;
                     }
                 }
-                if (i == composite.jia.ا - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
+                if (i == composite.jia.Count - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
                     item = new ڄ.UnaryNode(item, composite.Type, ڄ.څ.Cast);
-                    item.ด.Assign(item);
-                    composite.jia[i].ո = item;
+                    item.Position.Assign(item);
+                    composite.jia[i].Value = item;
                     if (!CallBinder.Ⲝ(this, scope, item))
                         HasFatalError = true;
                 }
@@ -2821,7 +2821,7 @@ namespace ᅂ {
         }
 
         public static bool IsPureValue(ScopeContext scope, ڄ.ExpressionNode value) {
-            if (value.ValueKind == ڄ.ValueKind.ᘊ) {
+            if (value.ValueKind == ڄ.ValueKind.Body) {
                 value = ((ڄ.BlockNode)value).ᚚ;
                 if (value == null)
                     return false;
@@ -2843,10 +2843,10 @@ namespace ᅂ {
                 return null;
             {
                 ڄ.CallNode call = new ڄ.CallNode();
-                call.ด.Assign(target);
-                call.ᜨ = target;
-                call.jjm = invoke;
-                call.jjl = ڄ.CallKind.Instance;
+                call.Position.Assign(target);
+                call.Self = target;
+                call.Method = invoke;
+                call.Kind = ڄ.CallKind.Instance;
                 call.ᒜ = invoke.Result.Type;
                 call.jji = delegateType;
                 return call;
@@ -2880,15 +2880,15 @@ namespace ᅂ {
                 type = existing as ڄ.ClassSymbol;
             if (type == null) {
                 type = new ڄ.ClassSymbol(session, this);
-                type.ᕂ = UnknownType;
+                type.ParentType = UnknownType;
                 type.ᔹ = true;
                 type.ᔻ = false;
-                type.acq("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");
+                type.SetNames("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");
                 RegisterType(type);
                 ڄ.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", ڄ.MethodKind2.Constructor, false, ڄ.AccessLevel.Private);
                 constructor.ᛒ = true;
-                constructor.ᘊ = new ڄ.ScopeBlock2(null);
-                ExpressionVerifier.CheckObjectCreation(this, constructor.ᘊ as ڄ.BlockNode2, type, constructor);
+                constructor.Body = new ڄ.ScopeBlock2(null);
+                ExpressionVerifier.CheckObjectCreation(this, constructor.Body as ڄ.BlockNode2, type, constructor);
                 AddCompilerGeneratedAttribute(type);
             }
             return type;
@@ -2896,14 +2896,14 @@ namespace ᅂ {
 
         internal static void CopyGenericParameters(ScopeContext scope, ڄ.ClassSymbol type) {
             for (int i = 0; i < ((ڄ.MethodDefinition)scope.ContextReference).GenericParameterCount; i++) {
-                ڄ.GenericParam parameter = type.ᕷ();
+                ڄ.GenericParam parameter = type.AddGenericParameter();
                 ڄ.GenericParameterSymbol source = ((ڄ.MethodDefinition)scope.ContextReference).GetGenericParameter(i);
-                parameter.acq(source.Name, source.UniqueName);
-                parameter.ᖡ(source.EmptyPublicCtors);
-                parameter.ᖠ(source.IsReference);
+                parameter.SetNames(source.Name, source.UniqueName);
+                parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
+                parameter.SetIsReference(source.IsReference);
                 parameter.ᖢ(source.Variance);
                 for (int j = 0; j < source.ConstraintCount; j++) {
-                    parameter.ᖤ(source.GetConstraint(j));
+                    parameter.AddConstraint(source.GetConstraint(j));
                 }
             }
         }

@@ -742,7 +742,7 @@ namespace ڄ
 
 			switch (type.Kind)
 			{
-				case TypeKind.TypeLink:
+				case TypeKind.Composite:
 					return type.FullName;
 
 				case TypeKind.Dynamic:
