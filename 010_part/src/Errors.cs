@@ -114,14 +114,14 @@ public class ScopeContext: ResolutionContext
 
                 return (ScopeContext) ((MethodDefinition) member).parentType;
             }
-            else if (member is PropertyDefinition)
+            else if (member is Prirara.Compiler.PropertyDefinition)
             {
-                if (((PropertyDefinition) member).parentType == null)
+                if (((Prirara.Compiler.PropertyDefinition) member).parentType == null)
                 {
-                    ((PropertyDefinition) member).parentType = new ScopeContext(session.RootScope, session.host, type, member);
+                    ((Prirara.Compiler.PropertyDefinition) member).parentType = new ScopeContext(session.RootScope, session.host, type, member);
                 }
 
-                return (ScopeContext) ((PropertyDefinition) member).parentType;
+                return (ScopeContext) ((Prirara.Compiler.PropertyDefinition) member).parentType;
             }
         }
         else if (member == null && type != null && type.Session == session && type.Kind == TypeKind.Class)
@@ -388,74 +388,74 @@ public class Session : SourceLocation, IBuildInfo
         }
         else if (current == EngineEventKind.InvalidDirective)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidDirective, "");
+            host.AddDiagnostic(this, OpCode.InvalidDirective, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidExpression)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidExpression, "");
+            host.AddDiagnostic(this, OpCode.InvalidExpression, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidSymbol)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidSymbol, "");
+            host.AddDiagnostic(this, OpCode.InvalidSymbol, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.UnknownDirective)
         {
-            host.AddDiagnostic(this, ErrorCode.UnknownDirective, "");
+            host.AddDiagnostic(this, OpCode.UnknownDirective, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.Message)
         {
-            host.AddRejection(this, MessageId.UserMessage, text);
+            host.AddRejection(this, OpCode.UserMessage, text);
         }
         else if (current == EngineEventKind.Error)
         {
-            host.AddDiagnostic(this, ErrorCode.UserError, text);
+            host.AddDiagnostic(this, OpCode.UserError, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.Warning)
         {
-            host.AddWarning(this, NodeKind.UserWarning, text);
+            host.AddWarning(this, ElementType.UserWarning, text);
         }
         else if (current == EngineEventKind.Hint)
         {
-            host.AddNote(this, SlotKind.UserHint, text);
+            host.AddNote(this, SignatureFlags.UserHint, text);
         }
         else if (current == EngineEventKind.CustomError)
         {
-            host.AddDiagnostic(this, ErrorCode.CustomError, text);
+            host.AddDiagnostic(this, OpCode.CustomError, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.IncludeNotFound)
         {
-            host.AddDiagnostic(this, ErrorCode.IncludeNotFound, text);
+            host.AddDiagnostic(this, OpCode.IncludeNotFound, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.RecursiveInclude)
         {
-            host.AddDiagnostic(this, ErrorCode.RecursiveInclude, null);
+            host.AddDiagnostic(this, OpCode.RecursiveInclude, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidInclude)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidInclude, null);
+            host.AddDiagnostic(this, OpCode.InvalidInclude, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.UnsafeNotAllowed)
         {
-            host.AddDiagnostic(this, ErrorCode.UnsafeNotAllowed, null);
+            host.AddDiagnostic(this, OpCode.UnsafeNotAllowed, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.UnterminatedString)
         {
-            host.AddDiagnostic(this, ErrorCode.UnterminatedString, null);
+            host.AddDiagnostic(this, OpCode.UnterminatedString, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidSetting)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidSetting, text);
+            host.AddDiagnostic(this, OpCode.InvalidSetting, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.None)

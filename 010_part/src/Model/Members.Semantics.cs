@@ -53,6 +53,21 @@ namespace ڄ
         public ClassSymbol ClosureClass { get; set; }
     }
 
+    /// <summary>A named attribute argument under the names the attribute binder reads.</summary>
+    public partial class NamedArgument
+    {
+        /// <summary>The member's name (the same as RawName).</summary>
+        public string Name { get { return RawName; } }
+
+        public string UpperName { get { return Helpers.ToUpperFast(RawName); } }
+
+        /// <summary>Sets the name to the member's own, once the field or property is found.</summary>
+        public void SetNames(string name, string upperName)
+        {
+            RawName = name;
+        }
+    }
+
     /// <summary>The target a method is named on, as the call nodes name it (the same as Target).</summary>
     public partial class MethodCallNode
     {

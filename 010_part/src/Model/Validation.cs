@@ -100,7 +100,7 @@ namespace ڄ
     }
 
     /// <summary>One named argument of an attribute (a field or a property set by name).</summary>
-    public class NamedArgument
+    public partial class NamedArgument
     {
         /// <summary>True for a field set by name, false for a property.</summary>
         public bool IsField { get; set; }
@@ -122,10 +122,18 @@ namespace ڄ
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
     public partial class AspectDeclaration : SourceLocation
     {
-        private readonly NamedArgumentList arguments = new NamedArgumentList();
+        private readonly ArgumentList arguments = new ArgumentList();
+        private readonly NamedArgumentList namedArguments = new NamedArgumentList();
 
         /// <summary>The attribute constructor the aspect is applied with.</summary>
         public MethodSymbol Constructor { get; set; }
-        public NamedArgumentList Arguments { get { return arguments; } }
+
+        /// <summary>The constructor's arguments, in order.</summary>
+        public ArgumentList Arguments { get { return arguments; } }
+        public int ArgumentCount { get { return arguments.Count; } }
+
+        /// <summary>The fields and properties set by name.</summary>
+        public NamedArgumentList NamedArguments { get { return namedArguments; } }
+        public int NamedArgumentCount { get { return namedArguments.Count; } }
     }
 }

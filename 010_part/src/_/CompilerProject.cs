@@ -277,9 +277,9 @@ namespace ᅂ {
             ڄ.TypeReference rightType = project.GetArgumentType(scope.ContextReference, right);
             if ((leftType == null) || (middleType == null) || (rightType == null))
                 return null;
-            ڄ.ConditionalExpression2 expression;
+            Prirara.Compiler.ConditionalExpression2 expression;
             if ((ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(middleType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.Compare(leftType, middleType, true) && ڄ.OverloadResolver.Compare(leftType, rightType, true))) {
-                expression = new ڄ.ConditionalExpression2();
+                expression = new Prirara.Compiler.ConditionalExpression2();
                 expression.Position.Assign(location);
                 expression.Condition = left;
                 expression.WhenTrue = middle;
@@ -300,7 +300,7 @@ namespace ᅂ {
             shared.Position.Assign(location);
             shared.Value = middle;
             shared.Type = middleType;
-            expression = new ڄ.ConditionalExpression2();
+            expression = new Prirara.Compiler.ConditionalExpression2();
             expression.Position.Assign(location);
             expression.Location = shared;
             ڄ.ConditionalExpression combined = new ڄ.ConditionalExpression();
@@ -316,7 +316,7 @@ namespace ᅂ {
                     combined.ᜣ = bound;
                     leftType = project.GetArgumentType(scope.ContextReference, bound);
                     if (leftType.TypeCode != 1) {
-                        project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
+                        project.AddDiagnostic(left, OpCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                         project.HasFatalError = true;
                         return null;
                     }
@@ -330,7 +330,7 @@ namespace ᅂ {
                             combined.jiz = bound;
                             leftType = project.GetArgumentType(scope.ContextReference, bound);
                             if (leftType.TypeCode != 1) {
-                                project.AddDiagnostic(left, ڄ.ErrorCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
+                                project.AddDiagnostic(left, OpCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                                 project.HasFatalError = true;
                                 return null;
                             }
@@ -659,7 +659,7 @@ namespace ᅂ {
                 }
                 if (errorCount > 5000) {
                     ڄ.kl overflow = new ڄ.kl();
-                    overflow.ಳ = ڄ.ErrorCode.ᢣ;
+                    overflow.ಳ = OpCode.ᢣ;
                     AddMessage(overflow);
                     throw new TooManyMessagesException();
                 }
@@ -712,7 +712,7 @@ namespace ᅂ {
 
         internal ڄ.ExpressionNode ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ExpressionNode value) {
             while (value.ValueKind == ڄ.ValueKind.ᘇ) {
-                ڄ.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).ᙹ];
+                CodeModel.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).ᙹ];
                 if (parameter.Resolution == null)
                     return value;
                 value = parameter.Resolution.ᙺ;
@@ -757,7 +757,7 @@ namespace ᅂ {
                 if (slot.Mode != method.Parameters[index].Modifier) {
                     ExpandReference(reference.Owner, reference.Owner, slot.Value, true);
                     slot.Mode = method.Parameters[index].Modifier;
-                    result = ڄ.ResolveResult.Success;
+                    result = ڄ.ResolveResult.Resolved;
                 }
             }
             int first = GetLastExplicitIndex(method, reference.Declaration.Arguments) + 1;
@@ -766,7 +766,7 @@ namespace ᅂ {
                 ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.Parameters[i].Resolution.ᙺ);
                 value = ExpandReference(reference.Owner, owner, value, (method.Parameters[i].Modifier != ڄ.ParameterMode.Positional));
                 if (value == null) {
-                    AddDiagnostic(reference.Declaration.Position, ڄ.ErrorCode.InternalError, "C01"
+                    AddDiagnostic(reference.Declaration.Position, OpCode.InternalError, "C01"
                         );
                     return ڄ.ResolveResult.Error;
                 }
@@ -777,7 +777,7 @@ namespace ᅂ {
                 slot.Value = value;
                 slot.Type = method.Parameters[i].Type;
                 slot.Mode = method.Parameters[i].Modifier;
-                result = ڄ.ResolveResult.Success;
+                result = ڄ.ResolveResult.Resolved;
             }
             return result;
         }
@@ -864,7 +864,7 @@ namespace ᅂ {
 
         internal void ApplyGenericConstraints(ڄ.ClassSymbol type, ڄ.GenericInstance instance) {
             for (int count = type.GenericParameterCount, i = 0; i < count; i++) {
-                ڄ.GenericParam parameter = type.GetGenericParameter(i);
+                BranoMex.Prirara.Compiler.GenericParam parameter = type.GetGenericParameter(i);
                 ڄ.GenericParameterSymbol source = null;
                 for (int j = instance.TypeArguments.Count - 1; j >= 0; j--) {
                     if (ڄ.OverloadResolver.Compare(instance.TypeArguments[j], parameter, false)) {
@@ -943,7 +943,7 @@ namespace ᅂ {
                                 PendingTypes[i] = null;
                                 progress = true;
                                 continue;
-                            case ڄ.ResolveResult.Success:
+                            case ڄ.ResolveResult.Resolved:
                                 PendingTypes[i] = null;
                                 progress = true;
                                 continue;
@@ -986,8 +986,8 @@ namespace ᅂ {
             }
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
-                if ((type.Kind == ڄ.TypeKind.TypeLink) && (type is ڄ.ProjectedType)) {
-                    ڄ.ProjectedType projected = (ڄ.ProjectedType)type;
+                if ((type.Kind == ڄ.TypeKind.TypeLink) && (type is global::ProjectedType)) {
+                    global::ProjectedType projected = (global::ProjectedType)type;
                     if (projected.IsComplete)
                         continue;
                     if (!GenericBinder.Ⰶ((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
@@ -1109,12 +1109,12 @@ namespace ᅂ {
                         reference.SetNames(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
                         if (resolved == null) {
-                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.ጪ) && (attribute.jci.Count == 0)) {
-                                ڄ.StringExpression first = null;
-                                ڄ.StringExpression last = null;
+                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.ጪ) && (attribute.Arguments.Count == 0)) {
+                                Prirara.Compiler.StringExpression first = null;
+                                Prirara.Compiler.StringExpression last = null;
                                 while (name.Contains("."
                                     )) {
-                                    ڄ.StringExpression part = new ڄ.StringExpression();
+                                    Prirara.Compiler.StringExpression part = new Prirara.Compiler.StringExpression();
                                     part.Position.Assign(reference.Position);
                                     part.Text = name.Substring(0, name.IndexOf("."
                                         ));
@@ -1130,7 +1130,7 @@ namespace ᅂ {
                                     }
                                 }
                                 {
-                                    ڄ.StringExpression tail = new ڄ.StringExpression();
+                                    Prirara.Compiler.StringExpression tail = new Prirara.Compiler.StringExpression();
                                     tail.Position.Assign(reference.Position);
                                     tail.Text = name;
                                     tail.Format = upperName;
@@ -1155,7 +1155,7 @@ namespace ᅂ {
                                         );
                                     return false;
                                 }
-                                attribute.jci.Add(first, null, ڄ.ParameterMode.Positional);
+                                attribute.Arguments.Add(first, null, ڄ.ParameterMode.Positional);
                                 continue;
                             }
                             ReportError(reference.Position, OpCode.UnknownIdentifier, name);
@@ -1193,7 +1193,7 @@ namespace ᅂ {
                         case ڄ.ResolveResult.Error:
                             HasFatalError = true;
                             break;
-                        case ڄ.ResolveResult.Success:
+                        case ڄ.ResolveResult.Resolved:
                             changed = true;
                             break;
                     }
@@ -1207,7 +1207,7 @@ namespace ᅂ {
                 return false;
             switch (type.Kind) {
                 case ڄ.TypeKind.MultiDimArray:
-                    if (type is ڄ.BoundedArray)
+                    if (type is global::BoundedArray)
                         return true;
                     else return IsArrayLike(type.SubType);
                 case ڄ.TypeKind.ByRef:
@@ -1241,7 +1241,7 @@ namespace ᅂ {
                 methods.RemoveAt(i);
             }
             if (methods.Count == 0) {
-                AddDiagnostic(null, ڄ.ErrorCode.MethodNotFound, AssertClassName + "." + AssertMethodName);
+                AddDiagnostic(null, OpCode.MethodNotFound, AssertClassName + "." + AssertMethodName);
                 HasFatalError = true;
                 return null;
             }
@@ -1270,7 +1270,7 @@ namespace ᅂ {
         }
 
         internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode modifier) {
-            ڄ.SymbolDefinition parameter = method.Parameters.ᙧ();
+            CodeModel.SymbolDefinition parameter = method.Parameters.ᙧ();
             parameter.Initialize(name, upperName);
             parameter.Position.Assign(method.Position);
             parameter.Type = type;
@@ -1476,7 +1476,7 @@ namespace ᅂ {
                 }
             } else if (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
                 if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false)) {
-                    ڄ.ExpressionNode statement = AspectBinding.sn.fty((CompilerProject)scope.Resolver, (ScopeContext)scope, (ڄ.TypeSymbol)argument.Value, false);
+                    ڄ.ExpressionNode statement = AspectBinding.sn.fty((CompilerProject)scope.Resolver, (ScopeContext)scope, (CodeModel.TypeSymbol)argument.Value, false);
                     if (statement == null)
                         return false;
                     argument.Value = statement;
@@ -1484,15 +1484,15 @@ namespace ᅂ {
                 } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
                     ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.Resolver, (ScopeContext)scope, scope.CurrentType, (ڄ.IParameterizedMember)argument.Value, argument.Value.Position);
                     if (delegateType != null) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, delegateType, (ڄ.TypeSymbol)argument.Value, genericType, genericArguments);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, delegateType, (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.Value = call;
                         return true;
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
-                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.Value, genericType, genericArguments);
+                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) {
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.Value = call;
@@ -1500,8 +1500,8 @@ namespace ᅂ {
                     }
                 } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                     ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
-                    if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (ڄ.TypeSymbol)argument.Value, genericType, genericArguments);
+                    if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) {
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.Value = call;
@@ -1527,7 +1527,7 @@ namespace ᅂ {
 
         protected internal override bool AnonValidateLambda(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
             if (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
-                ڄ.TypeSymbol lambda = (ڄ.TypeSymbol)argument.Value;
+                CodeModel.TypeSymbol lambda = (CodeModel.TypeSymbol)argument.Value;
                 if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.Count) || lambda.IsAbstract) {
                         return ExpressionResolver.TryBindInvoke((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
@@ -1587,14 +1587,14 @@ namespace ᅂ {
                     if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod))
                         return true;
                     if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod)) {
-                        if (((ڄ.TypeSymbol)argument.Value).MemberList.Count != 0 || ((ڄ.TypeSymbol)argument.Value).MemberList.Result != null)
+                        if (((CodeModel.TypeSymbol)argument.Value).MemberList.Count != 0 || ((CodeModel.TypeSymbol)argument.Value).MemberList.Result != null)
                             return false;
                         return true;
                     } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                         ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
-                        if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract) return true;
+                        if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) return true;
                     } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (targetType != null) && targetType.IsDelegate) {
-                        if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((ڄ.TypeSymbol)argument.Value).MemberList.Count) || ((ڄ.TypeSymbol)argument.Value).IsAbstract)
+                        if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract)
                             return true;
                     } else if ((argument.Value.ValueKind == ڄ.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
                         ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.Value, genericType, genericArguments, targetType);
@@ -2420,8 +2420,8 @@ namespace ᅂ {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind != ڄ.TypeKind.Regular)
                     continue;
-                if (((ڄ.ClassSymbol)type).ᔸ != ڄ.RoutineState.None) {
-                    ((ڄ.ClassSymbol)type).ᔸ = ڄ.RoutineState.None;
+                if (((ڄ.ClassSymbol)type).ᔸ != Core.RoutineState.Value0) {
+                    ((ڄ.ClassSymbol)type).ᔸ = Core.RoutineState.Value0;
                     ReportError(type.Position, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
@@ -2435,9 +2435,9 @@ namespace ᅂ {
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ឦ> entry in ResultCache) {
                 for (ڄ.ឦ comment = entry.Value; comment != null; comment = comment.ڍ) {
                     Session session = SourceFilesByName[comment.Position.ጬ];
-                    string text = comment.ඨ;
+                    string text = comment.Value;
                     DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.Position);
-                    comment.ඨ = text;
+                    comment.Value = text;
                 }
             }
             return true;
@@ -2473,17 +2473,17 @@ namespace ᅂ {
                     );
                 return false;
             }
-            for (int i = 0; i < attribute.jci.Count; i++) {
-                ڄ.ExpressionNode value = attribute.jci[i].Value;
+            for (int i = 0; i < attribute.Arguments.Count; i++) {
+                ڄ.ExpressionNode value = attribute.Arguments[i].Value;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
-                attribute.jci[i].Value = value;
+                attribute.Arguments[i].Value = value;
             }
-            for (int i = 0; i < attribute.ᗢ.Count; i++) {
-                ڄ.ExpressionNode value = attribute.ᗢ[i].ඨ;
+            for (int i = 0; i < attribute.NamedArguments.Count; i++) {
+                ڄ.ExpressionNode value = attribute.NamedArguments[i].Value;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
-                attribute.ᗢ[i].ඨ = value;
+                attribute.NamedArguments[i].Value = value;
             }
             {
                 ڄ.MethodList candidates = new ڄ.MethodList();
@@ -2493,53 +2493,53 @@ namespace ᅂ {
                 }
                 ڄ.ContextKind previousContext = scope.ᓞ;
                 scope.ᓞ = ڄ.ContextKind.AttributeArgument;
-                FindBestMatch(attribute.Position, ".ctor", scope, attribute.Type, candidates, attribute.jci);
+                FindBestMatch(attribute.Position, ".ctor", scope, attribute.Type, candidates, attribute.Arguments);
                 scope.ᓞ = previousContext;
                 if (candidates.Count == 0)
                     return false;
                 attribute.Constructor = candidates.GetItem(0);
-                for (int i = 0; i < attribute.ᗢ.Count; i++) {
+                for (int i = 0; i < attribute.NamedArguments.Count; i++) {
                     candidates = new ڄ.MethodList();
-                    attribute.Type.GetProperties(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].UpperName, true, candidates);
+                    attribute.Type.GetProperties(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.NamedArguments[i].UpperName, true, candidates);
                     bool hasProperty = (candidates.Count > 0);
                     for (int j = candidates.Count - 1; j >= 0; j--) {
                         if (candidates.GetItem(j).ParameterCount != 1) {
                             candidates.RemoveAt(j);
                             continue;
                         }
-                        if (!س(candidates.GetItem(j).GetParameter(0).Type, GetArgumentType(null, attribute.ᗢ[i].ඨ)))
+                        if (!س(candidates.GetItem(j).GetParameter(0).Type, GetArgumentType(null, attribute.NamedArguments[i].Value)))
                             candidates.RemoveAt(j);
                     }
                     if (candidates.Count == 0) {
-                        ڄ.FieldSymbol field = attribute.Type.GetVar(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.ᗢ[i].UpperName);
+                        ڄ.FieldSymbol field = attribute.Type.GetVar(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.NamedArguments[i].UpperName);
                         if (field == null) {
                             if (hasProperty)
-                                ReportError(attribute.ᗢ[i].ඨ.Position, OpCode.MethodNotFound, "set_" + attribute.ᗢ[i].Name);
-                            else ReportError(attribute.ᗢ[i].ඨ.Position, OpCode.UnknownIdentifier, attribute.ᗢ[i].Name);
+                                ReportError(attribute.NamedArguments[i].Value.Position, OpCode.MethodNotFound, "set_" + attribute.NamedArguments[i].Name);
+                            else ReportError(attribute.NamedArguments[i].Value.Position, OpCode.UnknownIdentifier, attribute.NamedArguments[i].Name);
                             return false;
                         }
-                        attribute.ᗢ[i].ddy(field.Name, attribute.ᗢ[i].UpperName);
-                        attribute.ᗢ[i].jgy = true;
+                        attribute.NamedArguments[i].SetNames(field.Name, attribute.NamedArguments[i].UpperName);
+                        attribute.NamedArguments[i].IsField = true;
                         try {
-                            ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, field.irf);
-                            if (attribute.ᗢ[i].ඨ == null)
+                            ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, field.irf);
+                            if (attribute.NamedArguments[i].Value == null)
                                 throw new System.Exception();
                         } catch  {
-                            AddDiagnostic(attribute.ᗢ[i].ඨ.Position, ڄ.ErrorCode.ᢤ, "");
+                            AddDiagnostic(attribute.NamedArguments[i].Value.Position, OpCode.ᢤ, "");
                             return false;
                         }
                     } else {
                         try {
                             if (candidates.GetItem(0).GetParameter(0).Type.TypeCode != 18)
-                                ((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.ᗢ[i].ඨ).Value, candidates.GetItem(0).GetParameter(0).Type);
-                            if (attribute.ᗢ[i].ඨ == null)
+                                ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, candidates.GetItem(0).GetParameter(0).Type);
+                            if (attribute.NamedArguments[i].Value == null)
                                 throw new System.Exception();
                         } catch  {
-                            AddDiagnostic(attribute.ᗢ[i].ඨ.Position, ڄ.ErrorCode.ᢤ, "");
+                            AddDiagnostic(attribute.NamedArguments[i].Value.Position, OpCode.ᢤ, "");
                             return false;
                         }
-                        attribute.ᗢ[i].ddy(candidates.GetItem(0).Name.Substring(4), attribute.ᗢ[i].UpperName);
-                        attribute.ᗢ[i].jgy = false;
+                        attribute.NamedArguments[i].SetNames(candidates.GetItem(0).Name.Substring(4), attribute.NamedArguments[i].UpperName);
+                        attribute.NamedArguments[i].IsField = false;
                     }
                 }
             }
@@ -2702,7 +2702,7 @@ namespace ᅂ {
                 if (value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
                     ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, (ڄ.IParameterizedMember)value, value.Position);
                     if (delegateType != null) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall(this, scope, delegateType, (ڄ.TypeSymbol)value, null, null);
+                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall(this, scope, delegateType, (CodeModel.TypeSymbol)value, null, null);
                         if (call == null)
                             return false;
                         value = call;
@@ -2711,7 +2711,7 @@ namespace ᅂ {
                 }
             }
             if ((value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (targetType != null)) {
-                value = ExpressionResolver.ResolveCall(this, scope, targetType, (ڄ.TypeSymbol)value, null, null);
+                value = ExpressionResolver.ResolveCall(this, scope, targetType, (CodeModel.TypeSymbol)value, null, null);
                 if (value == null)
                     return false;
                 return true;
@@ -2788,7 +2788,7 @@ namespace ᅂ {
         internal bool ValidateInitializerItems(ScopeContext scope, ڄ.CompositeValue composite) {
             composite.Type = InferArrayElementType(scope.ContextReference, composite);
             if (composite.Type == null) {
-                AddDiagnostic(composite.jia[0].Value, ڄ.ErrorCode.ᢤ, ""
+                AddDiagnostic(composite.jia[0].Value, OpCode.ᢤ, ""
                     );
                 return false;
             }
@@ -2896,7 +2896,7 @@ namespace ᅂ {
 
         internal static void CopyGenericParameters(ScopeContext scope, ڄ.ClassSymbol type) {
             for (int i = 0; i < ((ڄ.MethodDefinition)scope.ContextReference).GenericParameterCount; i++) {
-                ڄ.GenericParam parameter = type.AddGenericParameter();
+                BranoMex.Prirara.Compiler.GenericParam parameter = type.AddGenericParameter();
                 ڄ.GenericParameterSymbol source = ((ڄ.MethodDefinition)scope.ContextReference).GetGenericParameter(i);
                 parameter.SetNames(source.Name, source.UniqueName);
                 parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);

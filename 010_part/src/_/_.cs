@@ -181,7 +181,7 @@ namespace ᅂ
                 selfField.SetNames("@Self", "@SELF");
                 method.ClosureClass.Self = new ParamRefNode();
                 ((ParamRefNode)method.ClosureClass.Self).Field = selfField;
-                ((ParamRefNode)method.ClosureClass.Self).Instance = new NullExpression();
+                ((ParamRefNode)method.ClosureClass.Self).Instance = new Prirara.Compiler.NullExpression();
                 ((ParamRefNode)method.ClosureClass.Self).Position.Assign(method.Position);
             }
             method.ClosureClass.ᔩ = AccessLevel.Private;
@@ -198,7 +198,7 @@ namespace ᅂ
                 AssignNode selfAssignment = new AssignNode(constructor.Body);
                 ((BlockNode2)constructor.Body).Add(selfAssignment);
                 selfAssignment.Target = new ParamRefNode();
-                ((ParamRefNode)selfAssignment.Target).Instance = new NullExpression();
+                ((ParamRefNode)selfAssignment.Target).Instance = new Prirara.Compiler.NullExpression();
                 ((ParamRefNode)selfAssignment.Target).Field = selfField;
                 selfAssignment.jpa = new ArgumentLoad(0);
             }
@@ -206,7 +206,7 @@ namespace ᅂ
             // definition turns into MoveNext, so they keep pointing at the public signature.
             for (int i = owner.ᔯ.Count - 1; i >= 0; i -= 1)
             {
-                ConstantExpression entry = owner.ᔯ[i];
+                Prirara.Compiler.ConstantExpression entry = owner.ᔯ[i];
                 if (entry.Owner == method)
                 {
                     entry.Owner = original;
@@ -245,7 +245,7 @@ namespace ᅂ
             // each incoming argument by position.
             if (selfField != null)
             {
-                ((CallNode)statement.jpa).Arguments.Add().Value = new NullExpression();
+                ((CallNode)statement.jpa).Arguments.Add().Value = new Prirara.Compiler.NullExpression();
             }
             for (int i = 0; i < original.Parameters.Count; i += 1)
             {
@@ -272,7 +272,7 @@ namespace ᅂ
                 statement = new AssignNode(constructor.Body);
                 ((ScopeBlock2)constructor.Body).Add(statement);
                 statement.Target = new ParamRefNode();
-                ((ParamRefNode)statement.Target).Instance = new NullExpression();
+                ((ParamRefNode)statement.Target).Instance = new Prirara.Compiler.NullExpression();
                 ((ParamRefNode)statement.Target).Field = parameterField;
                 // Constructor arguments are shifted by one when a self parameter comes first. With
                 // a self field, parameter 0 loads argument 1.
@@ -306,7 +306,7 @@ namespace ᅂ
             statement.Target = new DefaultValueNode();
             statement.jpa = new ParamRefNode();
             ((ParamRefNode)statement.jpa).Field = currentField;
-            ((ParamRefNode)statement.jpa).Instance = new NullExpression();
+            ((ParamRefNode)statement.jpa).Instance = new Prirara.Compiler.NullExpression();
             ConstantExpression implementation = new ConstantExpression();
             // GetItem(0) takes the first match by name. Clear is needed because foundMethods is reused
             // for every later lookup.
@@ -379,9 +379,9 @@ namespace ᅂ
             ((ᅀ)condition.jjg).Value = new ConstantValue(project.Int32ValueType);
             condition.jjf = new ParamRefNode();
             ((ParamRefNode)condition.jjf).Field = stateField;
-            ((ParamRefNode)condition.jjf).Instance = new NullExpression();
+            ((ParamRefNode)condition.jjf).Instance = new Prirara.Compiler.NullExpression();
             condition.jje = (ڃ)15;
-            ((ConditionalExpression)statement.jpa).jiz = new NullExpression();
+            ((ConditionalExpression)statement.jpa).jiz = new Prirara.Compiler.NullExpression();
             ((ConditionalExpression)statement.jpa).jiy = new CallNode();
             ((CallNode)((ConditionalExpression)statement.jpa).jiy).Method = constructor;
             ((CallNode)((ConditionalExpression)statement.jpa).jiy).jji = method.ClosureClass.SelfType;
@@ -389,7 +389,7 @@ namespace ᅂ
             if (selfField != null)
             {
                 ((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments.Add().Value = new ParamRefNode();
-                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments[0].Value).Instance = new NullExpression();
+                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments[0].Value).Instance = new Prirara.Compiler.NullExpression();
                 ((ParamRefNode)((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments[0].Value).Field = selfField;
             }
             for (int i = 0; i < original.Parameters.Count; i += 1)
@@ -399,7 +399,7 @@ namespace ᅂ
                 // Stored parameters are found by their jru name on the class, so the field names
                 // set at line 233 must stay unique there.
                 argument.Field = method.ClosureClass.GetVar((TypeFindMethodsMask)2, original.Parameters[i].jru);
-                argument.Instance = new NullExpression();
+                argument.Instance = new Prirara.Compiler.NullExpression();
             }
             ((CallNode)((ConditionalExpression)statement.jpa).jiy).ᒜ = method.ClosureClass.SelfType;
             implementation = new ConstantExpression();
@@ -430,7 +430,7 @@ namespace ᅂ
             // ᜪ points at @Current, the field the generated getters read.
             method.ClosureClass.ᜪ = new ParamRefNode();
             method.ClosureClass.ᜪ.Field = currentField;
-            method.ClosureClass.ᜪ.Instance = new NullExpression();
+            method.ClosureClass.ᜪ.Instance = new Prirara.Compiler.NullExpression();
             // Parameter and result types of the outer method are mapped through the closure's type
             // arguments only after the fields have taken the unmapped types.
             for (int i = 0; i < original.Parameters.Count; i += 1)
@@ -464,7 +464,7 @@ namespace ᅂ
             // is still returned.
             if (variable.ᜈ)
             {
-                project.ggm(variable.Position, ErrorCode.ᡔ, "");
+                project.ggm(variable.Position, OpCode.ᡔ, "");
                 project.ᝂ = true;
             }
             return true;
