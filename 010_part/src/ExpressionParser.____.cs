@@ -727,7 +727,7 @@ internal static class ResolutionRules {
 			&& scope.Session.Lexer.Token != TokenKind.Future && scope.Session.Lexer.Token != TokenKind.Nullable) {
 			return ResolveResult.NotFound;
 		}
-		SourceRange position = new SourceRange();
+		SourcePosition position = new SourcePosition();
 		scope.Session.Lexer.MarkStart(position);
 		TypeReference type = TypeParser.ParseTypeReference(scope, null, "", "");
 		if (type == null) {
@@ -1574,7 +1574,7 @@ internal static class ResolutionRules {
 		TypeReference type;
 		string upperName = "";
 		string name = "";
-		SourceRange position = new SourceRange();
+		SourcePosition position = new SourcePosition();
 		scope.Session.Lexer.MarkStart(position);
 		if (scope.Session.Lexer.CurrentKeyword == TokenKind.Array && scope.Session.Lexer.PeekTokenIn(TokenKind.Of, TokenKind.OpenBracket)
 			|| scope.Session.Lexer.Token == TokenKind.Nullable || scope.Session.Lexer.Token == TokenKind.Future || scope.Session.Lexer.Token == TokenKind.Caret
@@ -1615,7 +1615,7 @@ internal static class ResolutionRules {
 				}
 				type = TypeResolver.LookupTypeInContext(scope, null, upperName + ".__GLOBAL", null);
 				if (type != null) {
-					expression = new LocalVariableExpression((SourceRange)null, type);
+					expression = new LocalVariableExpression((SourcePosition)null, type);
 					expression.Position.Assign(position);
 					switch (MemberResolver2.FindMemberInHierarchy(scope, true, memberName, memberUpperName, type, ref expression)) {
 					case ResolveResult.Failed:
@@ -1763,7 +1763,7 @@ internal static class ResolutionRules {
 	/// is followed by '&lt;'.
 	/// </summary>
 	internal static ResolveResult ParseGenericTypeName(ScopeContext scope, ref ExpressionNode expression) {
-		SourceRange position = new SourceRange();
+		SourcePosition position = new SourcePosition();
 		scope.Session.Lexer.MarkStart(position);
 		scope.Session.Lexer.SaveState();
 		string name = scope.Session.Lexer.Text;

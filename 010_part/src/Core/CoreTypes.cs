@@ -62,6 +62,16 @@ public enum LookupResult : int {
   Value1 = 1,
   Value2 = 2,
   Value3 = 3,
+  // ParseHelpers.ParseNameReference's results: an unknown single name (not read), a type (read),
+  // a namespace (read), a dotted name whose last part is unknown or that ends in a namespace
+  // prefix; the second names are ResolutionRules'.
+  None = Value0,
+  Type = Value1,
+  Namespace = Value2,
+  NamespacePrefix = Value3,
+  SimpleName = None,
+  Consumed = Type,
+  DottedName = NamespacePrefix,
 }
 
 public enum DocNodeKind : int {

@@ -77,10 +77,10 @@ namespace ᅂ
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
         // this and other nodes are excluded from this path.
-        if ((opType == (ځ.ڂ)23) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is ڄ.TypedExpression) && !(Result is ڄ.ArrayExpression2) && !(Result is ڄ.ThisReference))
+        if ((opType == (ځ.ڂ)23) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is ڄ.ArrayExpression2) && !(Result is ڄ.ThisReference))
         {
           var nc = new ڄ.ArrayExpression2();
-          GetLastChainLink((ڄ.TypedExpression)Result).ڍ = nc;
+          GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = nc;
           scope.ݩ.ӱ.ehw(nc.ด);
           // The loop runs at least once because the element list starts empty, and after that only
           // while a comma follows the last element.
@@ -643,14 +643,14 @@ namespace ᅂ
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.چ(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value = new global::ConstantValue(scope.Host.CharType);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
             break;
         case (ځ.ڂ)96:
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.چ(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value = new global::ConstantValue(scope.Host.CharType);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
             break;
         default:
@@ -879,7 +879,7 @@ namespace ᅂ
       return target;
     }
 
-    internal static ڄ.چ ParseStringLiteral(ScopeContext scope)
+    internal static global::ConstantValue ParseStringLiteral(ScopeContext scope)
     {
       // Adjacent string and character-code tokens join into one literal; two string tokens in a
       // row insert a single quote between them, and a third string token in a row ends the run.
@@ -935,49 +935,49 @@ namespace ᅂ
         }
       }
 
-      ڄ.چ Result;
+      global::ConstantValue Result;
       // Text of exactly one character that never came from a double-quoted token is typed as a
       // character; everything else, including empty text, is typed as a string.
       if (text.Length == 1 && !quoted)
       {
-        Result = new ڄ.چ(scope.Host.GetPrimitiveType(2));
+        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(2));
         Result.ڑ = text[0];
       }
       else
       {
-        Result = new ڄ.چ(scope.Host.GetPrimitiveType(13));
+        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(13));
         Result.ژ = text;
       }
 
       return Result;
     }
 
-    internal static ڄ.چ ParseIntegerLiteral(ScopeContext scope,string text)
+    internal static global::ConstantValue ParseIntegerLiteral(ScopeContext scope,string text)
     {
       bool isUnsigned;
       var value = ڄ.Helpers.ڢ(text, out isUnsigned);
-      ڄ.چ Result;
+      global::ConstantValue Result;
       // The narrowest type is chosen: signed 32-bit, then unsigned 32-bit, then unsigned 64-bit
       // for an unsigned value stored as negative, otherwise signed 64-bit. For example, 3000000000
       // gets the unsigned 32-bit type.
       if (!isUnsigned && (value >= int.MinValue) && (value <= int.MaxValue))
       {
-        Result = new ڄ.چ(scope.Host.GetPrimitiveType(7));
+        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(7));
         Result.ڔ = (int)value;
       }
       else if ((value <= uint.MaxValue) && (value >= 0))
       {
-        Result = new ڄ.چ(scope.Host.GetPrimitiveType(8));
+        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(8));
         Result.ښ = (uint)value;
       }
       else if (isUnsigned && (value < 0))
       {
-        Result = new ڄ.چ(scope.Host.GetPrimitiveType(10));
+        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(10));
         Result.ڛ = (ulong)value;
       }
       else
       {
-        Result = new ڄ.چ(scope.Host.GetPrimitiveType(9));
+        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(9));
         Result.ڕ = value;
       }
 
@@ -1035,9 +1035,9 @@ namespace ᅂ
       return true;
     }
 
-    internal static ڄ.چ ParseDoubleLiteral(ScopeContext scope,string text)
+    internal static global::ConstantValue ParseDoubleLiteral(ScopeContext scope,string text)
     {
-      var Result = new ڄ.چ(scope.Host.GetPrimitiveType(12));
+      var Result = new global::ConstantValue(scope.Host.GetPrimitiveType(12));
       // A text that fails to parse leaves the default value with no error reported.
       try
       {
@@ -1064,9 +1064,9 @@ namespace ᅂ
           var elements = new ڄ.ArrayExpression2();
           // A typed expression gets the new node appended at the end of its chain; any other node
           // becomes the inner expression of the new node, which then becomes the head.
-          if (Result is ڄ.TypedExpression)
+          if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = elements;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = elements;
             Result = elements;
           }
           else
@@ -1105,9 +1105,9 @@ namespace ᅂ
         else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16)
         {
           var indexer = new ڄ.LambdaExpression();
-          if (Result is ڄ.TypedExpression)
+          if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = indexer;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = indexer;
             Result = indexer;
           }
           else
@@ -1130,9 +1130,9 @@ namespace ᅂ
         else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)14)
         {
           var call = new ڄ.LambdaExpression();
-          if (Result is ڄ.TypedExpression)
+          if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = call;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = call;
             Result = call;
           }
           else
@@ -1177,14 +1177,14 @@ namespace ᅂ
             return null;
           }
 
-          if (Result is ڄ.TypedExpression)
+          if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((ڄ.TypedExpression)Result).ڍ = member;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = member;
             Result = member;
           }
           else
           {
-            ((ڄ.TypedExpression)member).Expression = Result;
+            ((Prirara.Compiler.TypedExpression)member).Expression = Result;
             head = member;
             Result = member;
           }
@@ -1308,7 +1308,7 @@ namespace ᅂ
 
         var reference = new ڄ.DelegateReference();
         reference.ด.ጷ(Result.ด);
-        if (!(Result is ڄ.TypedExpression))
+        if (!(Result is Prirara.Compiler.TypedExpression))
         {
           reference.Expression = Result;
         }
@@ -1914,12 +1914,12 @@ namespace ᅂ
     /// Follows the chain of typed-expression links until the next link is not typed, and returns
     /// the last typed link.
     /// </summary>
-    internal static ڄ.TypedExpression GetLastChainLink(ڄ.TypedExpression td)
+    internal static Prirara.Compiler.TypedExpression GetLastChainLink(Prirara.Compiler.TypedExpression td)
     {
-      ڄ.TypedExpression next;
+      Prirara.Compiler.TypedExpression next;
       do
       { 
-        next = td.ڍ as ڄ.TypedExpression;
+        next = td.ڍ as Prirara.Compiler.TypedExpression;
         if (next != null)
         {
           td = next;

@@ -3,6 +3,8 @@ namespace ᅂ
     using ڄ;
     using System.Collections.Generic;
     using Tokens;
+    using CodeModel;
+    using Core;
 
     internal static class ExpressionParser2
     {
@@ -26,7 +28,7 @@ namespace ᅂ
             node.Comments = context.Source.Tokenizer.TakeComments();
             context.Source.Tokenizer.SetStart(node.Range);
             context.Source.Tokenizer.Next();
-            ExprNode expression = ExpressionParser.ParseFullExpression(context);
+            ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.IfBranch;
             if (expression == null)
@@ -213,7 +215,7 @@ namespace ᅂ
             AssignNode node = new AssignNode(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
             context.Source.Tokenizer.SetStart(node.Range);
-            ExprNode expression = ExpressionParser.ParseFullExpression(context);
+            ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             // Validation runs before the null check, so it also sees a null expression. A false
             // result abandons the statement.
             if (!FieldWiring.Validate(context.Host, context, expression))
@@ -257,7 +259,7 @@ namespace ᅂ
                         return null;
                     }
                     context.Source.Tokenizer.Next();
-                    ExprNode value = ExpressionParser.ParseFullExpression(context);
+                    ExpressionNode value = ExpressionParser.ParseFullExpression(context);
                     // The right side is coerced to the target. CoerceExpression may replace value,
                     // so it is passed by ref.
                     if (!CompilerProject.CoerceExpression(context, expression, ref value))
@@ -388,7 +390,7 @@ namespace ᅂ
             node.Comments = context.Source.Tokenizer.TakeComments();
             context.Source.Tokenizer.SetStart(node.Range);
             context.Source.Tokenizer.Next();
-            ExprNode condition = ExpressionParser.ParseFullExpression(context);
+            ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             // On a bad condition, tokens up to then are skipped and then consumed, but null is
             // still returned. The caller then skips to the member boundary.
             if (condition == null)
@@ -464,7 +466,7 @@ namespace ᅂ
             WrappedOperand node = new WrappedOperand(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
             context.Source.Tokenizer.SetStart(node.Range);
-            ExprNode condition = new ConstantNode();
+            ExpressionNode condition = new ConstantNode();
             // The condition's range starts at the introducing keyword, which is consumed only
             // after SetMiddle.
             context.Source.Tokenizer.SetStart(condition.Range);
@@ -501,7 +503,7 @@ namespace ᅂ
             context.Source.Tokenizer.Next();
             if (context.Source.Tokenizer.Token == TokenKind.Identifier || context.Source.Tokenizer.Token == TokenKind.Self || context.Source.Tokenizer.Token == TokenKind.New || context.Source.Tokenizer.Token == TokenKind.Typeof)
             {
-                ExprNode value = ExpressionParser.ParseFullExpression(context);
+                ExpressionNode value = ExpressionParser.ParseFullExpression(context);
                 if (value == null)
                 {
                     return null;
@@ -536,7 +538,7 @@ namespace ᅂ
             }
             context.Source.Tokenizer.SetStart(node.States);
             context.Source.Tokenizer.Next();
-            ExprNode condition = ExpressionParser.ParseFullExpression(context);
+            ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             TypeReference type = context.Host.GetArgumentType(context.Member, condition);
             // The nullable unwrap uses GetValueMethod and is done even when errors are suppressed.
             if (type != null && type.IsNullable)
@@ -951,7 +953,7 @@ namespace ᅂ
                         // "exit;" and "exit end" carry no value; "exit x;" does.
                         if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Until)
                         {
-                            ExprNode value = ExpressionParser.ParseFullExpression(context);
+                            ExpressionNode value = ExpressionParser.ParseFullExpression(context);
                             if (value == null)
                             {
                                 context.Host.HasErrors = true;
@@ -1126,7 +1128,7 @@ namespace ᅂ
             node.Comments = context.Source.Tokenizer.TakeComments();
             context.Source.Tokenizer.SetStart(node.Range);
             context.Source.Tokenizer.Next();
-            ExprNode value = ExpressionParser.ParseFullExpression(context);
+            ExpressionNode value = ExpressionParser.ParseFullExpression(context);
             if (value == null)
             {
                 context.Host.HasErrors = true;
@@ -1280,7 +1282,7 @@ namespace ᅂ
             node.Comments = context.Source.Tokenizer.TakeComments();
             context.Source.Tokenizer.SetStart(node.Range);
             context.Source.Tokenizer.Next();
-            ExprNode condition = ExpressionParser.ParseFullExpression(context);
+            ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             if (condition == null && !ParseHelpers.SkipUntilToken(context, TokenKind.Do))
             {
                 return null;
@@ -1451,7 +1453,7 @@ namespace ᅂ
                 item.IsPinned = pinned;
                 // Values are parsed in bodyContext, where earlier items are already registered. So
                 // in "with a := x, b := a.y do" the second item can see a.
-                ExprNode value = ExpressionParser.ParseFullExpression(bodyContext);
+                ExpressionNode value = ExpressionParser.ParseFullExpression(bodyContext);
                 if (value == null)
                 {
                     ParseHelpers.SkipNestedBlock(context, 0);
@@ -1641,7 +1643,7 @@ namespace ᅂ
                     }
                     ScopeContext clauseContext = context.Derive();
                     clauseContext.Context = ContextKind.LoopBody;
-                    ExprNode condition = null;
+                    ExpressionNode condition = null;
                     if (name != null)
                     {
                         // The name is duplicate-checked against the outer context but registered
@@ -1755,7 +1757,7 @@ namespace ᅂ
         /// and skipping to the member boundary, and the caller then returns null. collection is
         /// replaced when a future is resolved.
         /// </summary>
-        private static bool ResolveElementType(ScopeContext context, ref ExprNode collection, ref TypeReference elementType)
+        private static bool ResolveElementType(ScopeContext context, ref ExpressionNode collection, ref TypeReference elementType)
         {
             if (elementType == null)
             {
@@ -1831,7 +1833,7 @@ namespace ᅂ
                 isMatching = true;
             }
             ArgumentItem variable = null;
-            ExprNode variableExpression;
+            ExpressionNode variableExpression;
             NamedValue variableName;
             NamedValue indexName = null;
             ConditionalNode loop;
@@ -1862,7 +1864,7 @@ namespace ᅂ
                 // keeps the collection's type.
                 if (!context.Source.SuppressErrors)
                 {
-                    ExprNode collection = eachLoop.Guard;
+                    ExpressionNode collection = eachLoop.Guard;
                     if (!ResolveElementType(context, ref collection, ref elementType))
                     {
                         return null;
@@ -1979,7 +1981,7 @@ namespace ᅂ
                         // parse.
                         context.Source.Tokenizer.Next();
                     }
-                    ExprNode collection = ExpressionParser.ParseFullExpression(context);
+                    ExpressionNode collection = ExpressionParser.ParseFullExpression(context);
                     if (collection == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
@@ -2061,7 +2063,7 @@ namespace ᅂ
                         return null;
                     }
                     context.Source.Tokenizer.Next();
-                    ExprNode startValue = ExpressionParser.ParseFullExpression(context);
+                    ExpressionNode startValue = ExpressionParser.ParseFullExpression(context);
                     if (startValue == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
@@ -2128,7 +2130,7 @@ namespace ᅂ
                         return null;
                     }
                     context.Source.Tokenizer.Next();
-                    ExprNode endValue = ExpressionParser.ParseFullExpression(context);
+                    ExpressionNode endValue = ExpressionParser.ParseFullExpression(context);
                     if (endValue == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
@@ -2142,7 +2144,7 @@ namespace ᅂ
                 if (context.Source.Tokenizer.KeywordToken == TokenKind.Step)
                 {
                     context.Source.Tokenizer.Next();
-                    ExprNode step = ExpressionParser.ParseFullExpression(context);
+                    ExpressionNode step = ExpressionParser.ParseFullExpression(context);
                     if (step == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);

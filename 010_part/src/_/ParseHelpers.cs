@@ -6,6 +6,7 @@ namespace ᅂ {
   using AspectBinding;
   using ڄ;
   using TokenKind = Tokens.TokenKind;
+  using Core;
 
   internal static class ParseHelpers {
     internal static AttributeList PendingAssemblyAttributes;

@@ -807,7 +807,7 @@ namespace ᅂ
     /// </summary>
     internal static ڄ.ExpressionNode BuildDisposeAndNil(ScopeContext context, ڄ.ExpressionNode value, ڄ.SourceLocation location)
     {
-      ڄ.BlockNode2 block = new ڄ.BlockNode2((ڄ.ElementBase2)null);
+      ڄ.BlockNode2 block = new ڄ.BlockNode2((CodeModel.ElementBase2)null);
       block.Range.CopyFrom(value.Range);
       ڄ.ExprNodeC disposeCheck = new ڄ.ExprNodeC(block);
       disposeCheck.Range.CopyFrom(value.Range);
@@ -822,7 +822,7 @@ namespace ᅂ
       isDisposable.Left = value;
       isDisposable.Right = new ڄ.LocalVariableExpression(value.Range, context.Host.NullableBaseType);
       isDisposable.Operator = ڄ.BinaryOperator.Is;
-      ڄ.AssignNode disposeStatement = new ڄ.AssignNode((ڄ.ElementBase2)disposeCheck);
+      ڄ.AssignNode disposeStatement = new ڄ.AssignNode((CodeModel.ElementBase2)disposeCheck);
       disposeCheck.ThenStatement = disposeStatement;
       ڄ.CallNode disposeCall = new ڄ.CallNode();
       disposeCall.TargetType = ((ڄ.LocalVariableExpression)isDisposable.Right).Type;
@@ -838,7 +838,7 @@ namespace ᅂ
       disposeCall.Method = methods.Get(0);
       disposeCall.Kind = ڄ.CallKind.Resolved;
       disposeStatement.Value = disposeCall;
-      ڄ.AssignNode nilAssignment = new ڄ.AssignNode((ڄ.ElementBase2)block);
+      ڄ.AssignNode nilAssignment = new ڄ.AssignNode((CodeModel.ElementBase2)block);
       nilAssignment.Value = new ڄ.LiteralNode();
       nilAssignment.Target = value;
       block.Add(nilAssignment);
@@ -989,7 +989,7 @@ namespace ᅂ
         context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
         return null;
       }
-      ڄ.AssignNode assignment = new ڄ.AssignNode((ڄ.ElementBase2)null);
+      ڄ.AssignNode assignment = new ڄ.AssignNode((CodeModel.ElementBase2)null);
       // Start position is captured on '(' so the assignment's range begins at the bracket.
       assignment.StartPosition = context.Source.Lexer.GetPosition();
       context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)assignment.Range);
