@@ -1,13 +1,16 @@
+using ڄ;
+using Prirara.Compiler;
+
 /// <summary>
 /// Syntax node holding one value expression.
 /// </summary>
 public class ValueHolderNode : ElementBase
 {
-	private ValueBase m_value;
+	private ExpressionNode m_value;
 	public ValueHolderNode()
 	{
 	}
-	public ValueBase Value { get { return m_value; } set { m_value = value; } }
+	public ExpressionNode Value { get { return m_value; } set { m_value = value; } }
 }
 
 /// <summary>
@@ -24,11 +27,11 @@ public class ProcPtrHolderNode : ElementBase
 
 public class ValueNode : ElementBase
 {
-	private ValueBase m_value;
+	private ExpressionNode m_value;
 	public ValueNode()
 	{
 	}
-	public ValueBase Value { get { return m_value; } set { m_value = value; } }
+	public ExpressionNode Value { get { return m_value; } set { m_value = value; } }
 }
 
 /// <summary>
@@ -58,11 +61,11 @@ public class EmptyNode : ElementBase
 /// </summary>
 public class KindedNode : ElementBaseWithMembers
 {
-	private NodeKind m_kind = NodeKind.Default;
+	private AccessLevel m_kind = AccessLevel.Default;
 	public KindedNode()
 	{
 	}
-	public NodeKind Kind { get { return m_kind; } set { m_kind = value; } }
+	public AccessLevel Kind { get { return m_kind; } set { m_kind = value; } }
 }
 
 /// <summary>
@@ -74,12 +77,12 @@ public class NamedTypedNode : ElementBaseWithMembers
 	private bool m_flag;
 	private string m_name;
 	private string m_label;
-	private NodeKind m_kind = NodeKind.Default;
+	private AccessLevel m_kind = AccessLevel.Default;
 	public NamedTypedNode()
 	{
 	}
 	public TypeReference Target { get { return m_target; } set { m_target = value; } }
-	public NodeKind Kind { get { return m_kind; } set { m_kind = value; } }
+	public AccessLevel Kind { get { return m_kind; } set { m_kind = value; } }
 	public bool Flag { get { return m_flag; } set { m_flag = value; } }
 	public string Name { get { return m_name; } set { m_name = value; } }
 	public string Label { get { return m_label; } set { m_label = value; } }
@@ -99,19 +102,19 @@ public class DeclarationNode : ElementBaseWithMembers
 	private string m_suffix;
 	private string m_path;
 	private string m_text;
-	private ElementList m_children;
-	private ElementList m_parameters;
-	private ElementList m_attributes;
-	private NodeKind m_kind = NodeKind.Default;
+	private SourcePosition m_children;
+	private SourcePosition m_parameters;
+	private SourcePosition m_attributes;
+	private AccessLevel m_kind = AccessLevel.Default;
 	/// <summary>
 	/// The element lists are created here and have no setters, so they are never null and are only
 	/// changed in place.
 	/// </summary>
 	public DeclarationNode()
 	{
-		m_children = new ElementList();
-		m_parameters = new ElementList();
-		m_attributes = new ElementList();
+		m_children = new SourcePosition();
+		m_parameters = new SourcePosition();
+		m_attributes = new SourcePosition();
 	}
 	public MethodSymbol First { get { return m_first; } set { m_first = value; } }
 	public MethodSymbol Second { get { return m_second; } set { m_second = value; } }
@@ -122,8 +125,8 @@ public class DeclarationNode : ElementBaseWithMembers
 	public string Suffix { get { return m_suffix; } set { m_suffix = value; } }
 	public string Path { get { return m_path; } set { m_path = value; } }
 	public string Text { get { return m_text; } set { m_text = value; } }
-	public ElementList Children { get { return m_children; } }
-	public ElementList Parameters { get { return m_parameters; } }
-	public ElementList Attributes { get { return m_attributes; } }
-	public NodeKind Kind { get { return m_kind; } set { m_kind = value; } }
+	public SourcePosition Children { get { return m_children; } }
+	public SourcePosition Parameters { get { return m_parameters; } }
+	public SourcePosition Attributes { get { return m_attributes; } }
+	public AccessLevel Kind { get { return m_kind; } set { m_kind = value; } }
 }
