@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Specialized;
 using System.Windows.Forms;
+using ڄ;
+using CodeModel;
 
 /// <summary>
 /// Only the parent, types and the two name lists hold state. Every other member answers with null,
 /// zero, false or an empty string, and GetSourceItem returns null for any index.
 /// </summary>
-public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItemList, DisplayContext {
+public sealed class ClassContainer : SourceLocation, ICodeNode, INamedElement, DisplayContext {
     private ClassSymbol fParent;
-    private TypeSymbol[] fTypes;
+    private TypeReference[] fTypes;
     /// <summary>
     /// Both lists are created with the object and have no setter, so they are never null and
     /// callers fill them in place.
@@ -38,7 +40,20 @@ public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItem
       get { return m_References; }
     }
 
-    public TypeSymbol[] Types {
+    /// <summary>The upper-case names (the parsers' name for References).</summary>
+    public StringCollection UpperNames
+    {
+      get { return m_References; }
+    }
+
+    /// <summary>The class the parameters belong to (the parsers' name for Parent).</summary>
+    public ClassSymbol Owner
+    {
+      get { return fParent; }
+      set { fParent = value; }
+    }
+
+    public TypeReference[] Types {
       get {
           return fTypes;
       }
@@ -49,7 +64,7 @@ public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItem
       }
     }
 
-    object ISourceElement.Tag {
+    public object Tag {
       get {
         return null;
       }
@@ -58,37 +73,37 @@ public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItem
       }
     }
 
-    MemberKind ISourceElement.Kind {
+    public MemberKind Kind {
       get {
         return MemberKind.None;
       }
     }
 
-    string ISourceElement.Name {
+    public string Name {
       get {
         return "";
       }
     }
 
-    string ISourceElement.FileName {
+    public string FileName {
       get {
         return "";
       }
     }
 
-    int ISourceElement.Offset {
+    public int Offset {
       get {
         return 0;
       }
     }
 
-    int ISourceItemList.Count {
+    public int Count {
       get {
         return 0;
       }
     }
 
-    SourceItem ISourceItemList.GetSourceItem( int Index ) {
+    public IAttributeData GetSourceItem( int Index ) {
       return null;
     }
 
@@ -98,7 +113,7 @@ public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItem
       }
     }
 
-    public TypeSymbol BaseType {
+    public TypeReference BaseType {
       get {
         return null;
       }
@@ -110,7 +125,7 @@ public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItem
       }
     }
 
-    string DisplayContext.Description {
+    string DisplayContext.ContextName {
       get {
         return null;
       }
@@ -122,15 +137,15 @@ public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItem
       }
     }
 
-    public TypeSymbol FindType( int Index ) {
+    public TypeReference FindType( int Index ) {
       return null;
     }
 
-    public TypeSymbol GetEnclosing() {
+    public TypeReference GetEnclosing() {
       return null;
     }
 
-    public TypeSymbol GetNested( int Index ) {
+    public TypeReference GetNested( int Index ) {
       return null;
     }
 
@@ -148,20 +163,31 @@ public sealed class ClassContainer : SourceLocation, ISourceElement, ISourceItem
         }
     }
 
-    public Metadata Metadata {
+    public ClassSymbol Metadata {
       get {
         return null;
       }
     }
+
+    // ڄ.DisplayContext as the resolvers read the current member, answered by the members above.
+    bool DisplayContext.IsStatic { get { return false; } }
+    bool DisplayContext.IsExternal { get { return IsPlaceholder; } }
+    TypeReference DisplayContext.SelfType { get { return BaseType; } }
+    ClassSymbol DisplayContext.Scope { get { return Metadata; } }
+    bool DisplayContext.IsGenericContext { get { return IsValid; } }
+    TypeReference DisplayContext.GetParameterType( int index ) { return FindType(index); }
+    TypeReference DisplayContext.GetResultType() { return GetEnclosing(); }
+    TypeReference DisplayContext.GetGenericArgument( int index ) { return GetNested(index); }
+    TypeReference DisplayContext.GetLocalType( int index ) { return null; }
 }
 
-public class FieldReference : TypeSymbol
+public class FieldReference : TypeReference
 {
     private int fParamNumber;
 
-    public override SymbolKind Kind {
+    public override TypeKind Kind {
       get {
-          return SymbolKind.GenericParameter;
+          return TypeKind.GenericParameter;
       }
     }
 

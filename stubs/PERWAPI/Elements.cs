@@ -113,7 +113,7 @@ namespace ዡ
     /// </summary>
     public abstract class FieldRef : MetaDataMember
     {
-        internal abstract FieldReference Resolve(ModuleDefinition module);
+        internal abstract Mono.Cecil.FieldReference Resolve(ModuleDefinition module);
     }
 
     /// <summary>
@@ -128,7 +128,7 @@ namespace ዡ
             this.Definition = definition;
         }
 
-        internal override FieldReference Resolve(ModuleDefinition module)
+        internal override Mono.Cecil.FieldReference Resolve(ModuleDefinition module)
         {
             return this.Definition;
         }

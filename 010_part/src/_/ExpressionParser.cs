@@ -643,14 +643,14 @@ namespace ᅂ
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new global::ConstantValue(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.CharType);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
             break;
         case (ځ.ڂ)96:
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new global::ConstantValue(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.CharType);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
             break;
         default:
@@ -879,7 +879,7 @@ namespace ᅂ
       return target;
     }
 
-    internal static global::ConstantValue ParseStringLiteral(ScopeContext scope)
+    internal static ڄ.ConstantValue ParseStringLiteral(ScopeContext scope)
     {
       // Adjacent string and character-code tokens join into one literal; two string tokens in a
       // row insert a single quote between them, and a third string token in a row ends the run.
@@ -935,49 +935,49 @@ namespace ᅂ
         }
       }
 
-      global::ConstantValue Result;
+      ڄ.ConstantValue Result;
       // Text of exactly one character that never came from a double-quoted token is typed as a
       // character; everything else, including empty text, is typed as a string.
       if (text.Length == 1 && !quoted)
       {
-        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(2));
+        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(2));
         Result.ڑ = text[0];
       }
       else
       {
-        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(13));
+        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(13));
         Result.ژ = text;
       }
 
       return Result;
     }
 
-    internal static global::ConstantValue ParseIntegerLiteral(ScopeContext scope,string text)
+    internal static ڄ.ConstantValue ParseIntegerLiteral(ScopeContext scope,string text)
     {
       bool isUnsigned;
       var value = ڄ.Helpers.ڢ(text, out isUnsigned);
-      global::ConstantValue Result;
+      ڄ.ConstantValue Result;
       // The narrowest type is chosen: signed 32-bit, then unsigned 32-bit, then unsigned 64-bit
       // for an unsigned value stored as negative, otherwise signed 64-bit. For example, 3000000000
       // gets the unsigned 32-bit type.
       if (!isUnsigned && (value >= int.MinValue) && (value <= int.MaxValue))
       {
-        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(7));
+        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(7));
         Result.ڔ = (int)value;
       }
       else if ((value <= uint.MaxValue) && (value >= 0))
       {
-        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(8));
+        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(8));
         Result.ښ = (uint)value;
       }
       else if (isUnsigned && (value < 0))
       {
-        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(10));
+        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(10));
         Result.ڛ = (ulong)value;
       }
       else
       {
-        Result = new global::ConstantValue(scope.Host.GetPrimitiveType(9));
+        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(9));
         Result.ڕ = value;
       }
 
@@ -1035,9 +1035,9 @@ namespace ᅂ
       return true;
     }
 
-    internal static global::ConstantValue ParseDoubleLiteral(ScopeContext scope,string text)
+    internal static ڄ.ConstantValue ParseDoubleLiteral(ScopeContext scope,string text)
     {
-      var Result = new global::ConstantValue(scope.Host.GetPrimitiveType(12));
+      var Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(12));
       // A text that fails to parse leaves the default value with no error reported.
       try
       {
