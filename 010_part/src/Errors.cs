@@ -182,6 +182,13 @@ public class ScopeContext: ResolutionContext
     }
 
 
+    // The session as the parsers name it (context.Unit, context.Source, context.Parser, scope.ݩ).
+    public Session Unit { get { return session; } }
+    public Session Source { get { return session; } }
+    public Session Parser { get { return session; } }
+    public Session ݩ { get { return session; } }
+
+
     public override object
         aFile
     {
@@ -466,6 +473,16 @@ public class Session : SourceLocation, IBuildInfo
             host.ReportError(this, OpCode.UnknownEvent, "");
         }
     }
+
+
+    // The unit's engine as the parsers name it; DeferResolve (ݩ.edd) is set while a query is
+    // parsed, whose names are resolved once the whole expression stands.
+    public Engine Tokenizer { get { return engine; } }
+    public Engine Lexer { get { return engine; } }
+    public Engine Scanner { get { return engine; } }
+    public Engine ӱ { get { return engine; } }
+    public bool DeferResolve { get; set; }
+    public bool edd { get { return DeferResolve; } set { DeferResolve = value; } }
 
 
     public LineMap

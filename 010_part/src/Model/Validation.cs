@@ -8,6 +8,12 @@ namespace ڄ
         None,
         Resolved,
         Error,
+        // the parsers' names: a rule that does not apply (NotFound, an intrinsic NotHandled), one
+        // that built its node (Handled), one that reported an error (Failed)
+        NotFound = None,
+        NotHandled = None,
+        Handled = Resolved,
+        Failed = Error,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
