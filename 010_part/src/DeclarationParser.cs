@@ -4,6 +4,9 @@ using BranoMex.Prirara.Compiler.Properties;
 using System;
 using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
+using Metadata;
+using CodeModel;
+using Core;
 
 /// <summary>
 /// This class provides partial support at parsing Prirara constructs.
@@ -45,7 +48,7 @@ internal static class DeclarationParser
                 signatureKind = 0;
                 break;
         }
-        SourceSpan span = new SourceSpan();
+        SourcePosition span = new SourcePosition();
         // The span starts at the introducing keyword, so a method created below reports its
         // position from the keyword rather than from the name.
         context.Unit.Tokenizer.MarkStart(span);
@@ -722,11 +725,11 @@ internal static class DeclarationParser
                     context.Host.ReportError(parameters[i].Span, OpCode.ParameterModifierMismatch, (i + 1).ToString() + "|" + (parameters[i].IsConst ? "const" : CompilerProject.GetParameterModifierText(parameters[i].Modifier)) + "|" + (method.Parameters[i].IsConst ? "const" : CompilerProject.GetParameterModifierText(method.Parameters[i].Modifier)));
                     context.Host.HasFatalError = true;
                 }
-                if (parameters[i].Tag is Expression)
+                if (parameters[i].Tag is ExpressionNode)
                 {
                     // A default value written in the implementation is evaluated now, in the
                     // method's context, to be compared with the declared one.
-                    parameters[i].Initializer = GenericBinder.EvaluateDefault(context.Host, methodContext, (Expression)parameters[i].Tag);
+                    parameters[i].Initializer = GenericBinder.EvaluateDefault(context.Host, methodContext, (ExpressionNode)parameters[i].Tag);
                     if (parameters[i].Value == null)
                     {
                         context.Host.HasFatalError = true;
@@ -1110,7 +1113,7 @@ internal static class DeclarationParser
             string names = context.Unit.Tokenizer.TokenText + "|";
             string upperNames = context.Unit.Tokenizer.TokenUpper + "|";
             locations.Clear();
-            SourceSpan span = new SourceSpan();
+            SourcePosition span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
             locations.Add(span);
             context.Unit.Tokenizer.Next();
@@ -1125,7 +1128,7 @@ internal static class DeclarationParser
                 }
                 else
                 {
-                    span = new SourceSpan();
+                    span = new SourcePosition();
                     context.Unit.Tokenizer.MarkStart(span);
                     locations.Add(span);
                     names = names + context.Unit.Tokenizer.TokenText + "|";
@@ -1151,7 +1154,7 @@ internal static class DeclarationParser
             {
                 type = null;
             }
-            Expression initializer = null;
+            ExpressionNode initializer = null;
             if (context.Unit.Tokenizer.Token == TokenKind.Assign || (context.Unit.Tokenizer.Token == TokenKind.Equal && context.Unit.Tokenizer.AllowsEqualAssign()))
             {
                 // Only a single name may have an initializer. The error is reported, but the
@@ -1245,7 +1248,7 @@ internal static class DeclarationParser
                         // The field just added is the last one in the iterator class, so
                         // FieldCount - 1 refers to this local's field.
                         ParamRefNode fieldRef = new ParamRefNode((FieldDefinition)method.IteratorClass.GetField(method.IteratorClass.FieldCount - 1), new NullExpression());
-                        if (initializer != null && !CompilerProject.CoerceExpression(context, (Expression)fieldRef, ref initializer))
+                        if (initializer != null && !CompilerProject.CoerceExpression(context, (ExpressionNode)fieldRef, ref initializer))
                         {
                             context.Host.HasFatalError = true;
                         }
@@ -1285,7 +1288,7 @@ internal static class DeclarationParser
                         // The local is referenced by its index in Locals, so it must be added
                         // before the handle is created.
                         ConstantHandle handle = new ConstantHandle(method.Locals.Count - 1);
-                        if (initializer != null && !CompilerProject.CoerceExpression(context, (Expression)handle, ref initializer))
+                        if (initializer != null && !CompilerProject.CoerceExpression(context, (ExpressionNode)handle, ref initializer))
                         {
                             context.Host.HasFatalError = true;
                         }
@@ -1316,7 +1319,7 @@ internal static class DeclarationParser
         // Inline "var a, b: T := x" inside a block. Each name becomes a block symbol, and an
         // initializer becomes an assignment added to the block at that point.
         bool multiple = false;
-        SourceSpan span = new SourceSpan();
+        SourcePosition span = new SourcePosition();
         // The first span starts at the var keyword, not at the first name, so the first symbol's
         // span covers the whole declaration.
         context.Unit.Tokenizer.MarkStart(span);
@@ -1341,7 +1344,7 @@ internal static class DeclarationParser
                 context.Host.HasFatalError = true;
                 return;
             }
-            span = new SourceSpan();
+            span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
             locations.Add(span);
             names = names + context.Unit.Tokenizer.TokenText + "|";
@@ -1360,7 +1363,7 @@ internal static class DeclarationParser
                 return;
             }
         }
-        Expression initializer = null;
+        ExpressionNode initializer = null;
         if (context.Unit.Tokenizer.Token == TokenKind.Assign || (context.Unit.Tokenizer.Token == TokenKind.Equal && context.Unit.Tokenizer.AllowsEqualAssign()))
         {
             if (multiple)
@@ -1619,7 +1622,7 @@ internal static class DeclarationParser
                     }
                     // A default value is kept only as a parse tree in Tag. It is evaluated later
                     // against the method context.
-                    Expression defaultValue = null;
+                    ExpressionNode defaultValue = null;
                     if (context.Unit.Tokenizer.Token == TokenKind.Assign || (context.Unit.Tokenizer.Token == TokenKind.Equal && context.Unit.Tokenizer.AllowsEqualAssign()))
                     {
                         if (multiple)
@@ -1762,14 +1765,14 @@ internal static class DeclarationParser
                 case TokenKind.Require:
                     return true;
             }
-            SourceSpan span = new SourceSpan();
+            SourcePosition span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
             // The in-contract flag is added for the expression only. The saved value comes from
             // the outer context and is written to the derived context, which resets it to the
             // outer flags.
             ModifierFlags savedModifiers = context.Modifiers;
             contractContext.Modifiers = contractContext.Modifiers | ModifierFlags.InContract;
-            Expression condition = ExpressionParser.ParseFullExpression(contractContext);
+            ExpressionNode condition = ExpressionParser.ParseFullExpression(contractContext);
             contractContext.Modifiers = savedModifiers;
             if (condition == null)
             {
@@ -1792,7 +1795,7 @@ internal static class DeclarationParser
             {
                 context.Host.AddWarning(condition.Span, NodeKind.EchBooleanCalculationWillAlwaysEvaluateTo, ((ConstantNode)condition).Value.BooleanValue.ToString());
             }
-            Expression message = null;
+            ExpressionNode message = null;
             if (context.Unit.Tokenizer.Token == TokenKind.Colon)
             {
                 context.Unit.Tokenizer.Next();

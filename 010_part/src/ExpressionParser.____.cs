@@ -3,6 +3,8 @@ using TokenKind = Tokens.TokenKind;
 using Core;
 using ڄ;
 using ᅂ;
+using Metadata;
+using CodeModel;
 using System.Globalization;
 
 internal static class ResolutionRules {

@@ -7,6 +7,9 @@ using Core;
 using Prirara.Compiler;
 using ڄ;
 using ᅂ;
+using Metadata;
+using CodeModel;
+using BranoMex.Prirara.Compiler;
 
 internal static class TypeParser
 {

@@ -38,11 +38,13 @@ namespace ڄ
         }
 
         public string TokenName { get { return Text; } }
+        public string Identifier { get { return Text; } }
 
         /// <summary>The token's lookup key: the text in upper case (as written when CaseSensitive).</summary>
         public string Key { get { return CaseSensitive ? Text : Text.ToUpperInvariant(); } }
         public string TokenUpper { get { return Key; } }
         public string UpperText { get { return Key; } }
+        public string IdentifierKey { get { return Key; } }
 
         /// <summary>
         /// The token's keyword kind: a soft keyword's keyword kind, otherwise the token's own kind.
@@ -118,6 +120,7 @@ namespace ڄ
         public void FillPosition(SourcePosition position) { MarkStart(position); }
         public void FillStartPosition(SourcePosition position) { MarkStart(position); }
         public void MarkLocation(SourcePosition position) { MarkStart(position); }
+        public void StoreLocation(SourcePosition position) { MarkStart(position); }
 
         /// <summary>Ends the span at the end of the last token read (the one before the current).</summary>
         public void MarkEnd(SourcePosition position)

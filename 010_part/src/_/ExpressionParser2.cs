@@ -5,6 +5,7 @@ namespace ᅂ
     using Tokens;
     using CodeModel;
     using Core;
+    using Metadata;
 
     internal static class ExpressionParser2
     {
@@ -1575,7 +1576,7 @@ namespace ᅂ
             CatchClauseNode clause;
             if (context.Source.Tokenizer.Token == TokenKind.On)
             {
-                SourceSpan span = new SourceSpan();
+                SourcePosition span = new SourcePosition();
                 while (context.Source.Tokenizer.Token == TokenKind.On)
                 {
                     context.Source.Tokenizer.SetStart(span);
@@ -1809,7 +1810,7 @@ namespace ᅂ
             bool isEach = false;
             bool isMatching = false;
             bool isParallel = false;
-            SourceSpan start = new SourceSpan();
+            SourcePosition start = new SourcePosition();
             context.Source.Tokenizer.SetStart(start);
             context.Source.Tokenizer.Next();
             if (context.Source.Tokenizer.KeywordToken == TokenKind.Parallel)

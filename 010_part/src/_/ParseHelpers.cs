@@ -7,6 +7,9 @@ namespace ᅂ {
   using ڄ;
   using TokenKind = Tokens.TokenKind;
   using Core;
+  using Metadata;
+  using CodeModel;
+  using BranoMex.Prirara.Compiler;
 
   internal static class ParseHelpers {
     internal static AttributeList PendingAssemblyAttributes;

@@ -1,5 +1,6 @@
 namespace ᅂ
 {
+  using Metadata;
   public static class SpecialFunctions
   {
     /// <summary>

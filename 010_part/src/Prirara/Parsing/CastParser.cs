@@ -3,6 +3,9 @@ namespace Prirara.Parsing {
     using System.Collections.Generic;
     using ڄ;
     using Tokens;
+    using Metadata;
+    using ᅂ;
+    using Prirara.Compiler;
 
     internal static class CastParser {
 
