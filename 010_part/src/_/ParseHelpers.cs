@@ -6,6 +6,10 @@ namespace ᅂ {
   using AspectBinding;
   using ڄ;
   using TokenKind = Tokens.TokenKind;
+  using Core;
+  using Metadata;
+  using CodeModel;
+  using BranoMex.Prirara.Compiler;
 
   internal static class ParseHelpers {
     internal static AttributeList PendingAssemblyAttributes;
