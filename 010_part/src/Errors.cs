@@ -10,7 +10,7 @@ using ᅂ;
 /// Scope used for name resolution, bound to one Session. Cached instances are shared, so their
 /// RuleSet and Mode setters do nothing once isCached is set.
 /// </summary>
-public class ScopeContext: ResolutionContext
+public class ScopeContext: ResolutionContext, TypeScope
 {
     private Session session;
     private bool isCached;
@@ -40,7 +40,7 @@ public class ScopeContext: ResolutionContext
     public ScopeContext Derive()
     {
         // Copies this scope's type and member into a new child scope that is not cached.
-        return Derive(CurrentType, CurrentMember);
+        return Derive(CurrentType, ContextReference);
     }
 
     public ScopeContext Derive(TypeReference type)
@@ -67,7 +67,7 @@ public class ScopeContext: ResolutionContext
     {
         // Reuse only applies to cached scopes whose type and member are the very same references.
         // Any other scope falls back to a lookup through its own session.
-        if (context.isCached && context.CurrentType == type && context.CurrentMember == member)
+        if (context.isCached && context.CurrentType == type && context.ContextReference == member)
         {
             return context;
         }
@@ -79,7 +79,7 @@ public class ScopeContext: ResolutionContext
     {
         // Also requires this scope's file to be the given session, so a scope cached for another
         // file is never returned.
-        if (context.isCached && context.CurrentType == type && context.CurrentMember == member && context.aFile == session)
+        if (context.isCached && context.CurrentType == type && context.ContextReference == member && context.aFile == session)
         {
             return context;
         }
@@ -124,7 +124,7 @@ public class ScopeContext: ResolutionContext
                 return (ScopeContext) ((Prirara.Compiler.PropertyDefinition) member).parentType;
             }
         }
-        else if (member == null && type != null && type.Session == session && type.Kind == TypeKind.Class)
+        else if (member == null && type != null && type.Session == session && type.Kind == TypeKind.Regular)
         {
             ((ClassSymbol) type).parentType = new ScopeContext(session.RootScope, session.host, type, null);
             return (ScopeContext) ((ClassSymbol) type).parentType;
@@ -167,7 +167,7 @@ public class ScopeContext: ResolutionContext
     {
         get
         {
-            return base.Outer as ScopeContext;
+            return base.Parent as ScopeContext;
         }
     }
 
@@ -266,6 +266,12 @@ public class ScopeContext: ResolutionContext
         }
     }
 
+    /// <summary>A type by its upper-case full name, as the project knows it.</summary>
+    public TypeReference FindType(string name)
+    {
+        return host.FindType(name);
+    }
+
     internal static ScopeContext Create(CompilerProject project)
     {
         return new ScopeContext(null, project, null, null);
@@ -316,7 +322,7 @@ public class Session : SourceLocation, IBuildInfo
         engine.Opening += new Engine.OpenHandler(host.TryResolveReference);
         engine.Binding += new Engine.BindHandler(host.GetSetting);
         engine.DebugInfo = project.EmitDebugSymbols;
-        engine.Defines = project.Conditionals;
+        engine.Defines = project.UserDefines;
         engine.EventRaised += OnEngineEvent;
         candidates = new System.Collections.Generic.List<TypeReference>();
 
@@ -424,7 +430,7 @@ public class Session : SourceLocation, IBuildInfo
         }
         else if (current == EngineEventKind.Warning)
         {
-            host.AddWarning(this, ElementType.UserWarning, text);
+            host.AddWarning(this, ElementType.EwGenericWarning, text);
         }
         else if (current == EngineEventKind.Hint)
         {

@@ -173,6 +173,7 @@ public sealed class ClassContainer : SourceLocation, ICodeNode, INamedElement, D
     bool DisplayContext.IsStatic { get { return false; } }
     bool DisplayContext.IsExternal { get { return IsPlaceholder; } }
     TypeReference DisplayContext.SelfType { get { return BaseType; } }
+    TypeReference DisplayContext.DeclaringType { get { return BaseType; } }
     ClassSymbol DisplayContext.Scope { get { return Metadata; } }
     bool DisplayContext.IsGenericContext { get { return IsValid; } }
     TypeReference DisplayContext.GetParameterType( int index ) { return FindType(index); }

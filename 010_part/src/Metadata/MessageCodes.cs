@@ -305,6 +305,22 @@ public enum OpCode : int {
   SignWithKeyContainerFailed = 296,
   PublicKeyFromFileFailed = 297,
   PublicKeyFromContainerFailed = 298,
+  // The preprocessor's events as a session reports them (Session.OnEngineEvent).
+  MissingEndIf = 299,
+  UnmatchedEndIf = 300,
+  InvalidDirective = 301,
+  InvalidExpression = 302,
+  InvalidSymbol = 303,
+  UnknownDirective = 304,
+  UserMessage = 305,
+  UserError = 306,
+  CustomError = 307,
+  IncludeNotFound = 308,
+  RecursiveInclude = 309,
+  InvalidInclude = 310,
+  UnsafeNotAllowed = 311,
+  InvalidSetting = 312,
+  UnknownEvent = 313,
 }
 
 /// <summary>
@@ -359,4 +375,6 @@ public enum SignatureFlags : int {
   ValueWillNeverBeEvaluated = 5,
   AspectHint = 6,
   ValueAssignedToItself = 7,
+  // A {$HINT} directive's text.
+  UserHint = 8,
 }

@@ -6,5 +6,8 @@ namespace ڄ
         public ClassSymbol(object sourceElement, OverloadResolver resolver) : base(sourceElement, resolver)
         {
         }
+
+        /// <summary>The scope the class's own declarations resolve in, made once by ScopeContext.Resolve.</summary>
+        internal TypeScope parentType;
     }
 }

@@ -49,8 +49,17 @@ namespace ڄ
         /// <summary>The method's statements.</summary>
         public ExpressionNode Body { get; set; }
 
+        /// <summary>The scope the method's body resolves in, made once by ScopeContext.Resolve.</summary>
+        internal TypeScope parentType;
+
         /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
         public ClassSymbol ClosureClass { get; set; }
+    }
+
+    /// <summary>What the scope is resolving (set by the parsers as they enter a body or clause).</summary>
+    public partial class ResolutionContext
+    {
+        public ContextKind Kind { get; set; }
     }
 
     /// <summary>A named attribute argument under the names the attribute binder reads.</summary>

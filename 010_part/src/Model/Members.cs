@@ -39,6 +39,9 @@ namespace ڄ
     {
         bool IsStatic { get; }
         TypeReference SelfType { get; }
+
+        /// <summary>The type that declares the member (null for a context of no type).</summary>
+        TypeReference DeclaringType { get; }
         TypeReference GetParameterType(int index);
         TypeReference GetLocalType(int index);
         TypeReference GetResultType();
@@ -332,7 +335,7 @@ namespace ڄ
     /// <summary>
     /// The scope a name or call is resolved in (callers also name it บ and ScopeBase).
     /// </summary>
-    public class ResolutionContext
+    public partial class ResolutionContext
     {
         public ResolutionContext(ResolutionContext parent, OverloadResolver resolver, TypeReference currentType, DisplayContext contextReference)
         {

@@ -169,7 +169,7 @@ namespace ڄ
         private readonly OverloadResolver resolver;
         private string name;
         private string uniqueName;
-        private TypeReference parentType;
+        private TypeReference parentTypeValue;
         private TypeReference nestedIn;
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
@@ -218,7 +218,7 @@ namespace ڄ
             }
         }
 
-        public virtual TypeReference ParentType { get { return parentType; } set { parentType = value; } }
+        public virtual TypeReference ParentType { get { return parentTypeValue; } set { parentTypeValue = value; } }
         public virtual TypeReference NestedIn { get { return nestedIn; } set { nestedIn = value; } }
         public virtual TypeReference[] Interfaces { get { return interfaces.ToArray(); } }
         public void AddInterface(TypeReference type) { interfaces.Add(type); }

@@ -1352,71 +1352,71 @@ namespace ᅂ {
         void RegisterAliasTypes() {
             string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
             string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
-            ᒃ(upperPrefix + "BYTE"
+            RegisterTypeAlias(upperPrefix + "BYTE"
                 , prefix + "Byte", "SYSTEM.BYTE"
                 );
-            ᒃ(upperPrefix + "BOOLEAN"
+            RegisterTypeAlias(upperPrefix + "BOOLEAN"
                 , prefix + "Boolean", "SYSTEM.BOOLEAN"
                 );
-            ᒃ(upperPrefix + "CHAR"
+            RegisterTypeAlias(upperPrefix + "CHAR"
                 , prefix + "Char", "SYSTEM.CHAR"
                 );
-            ᒃ(upperPrefix + "STRING"
+            RegisterTypeAlias(upperPrefix + "STRING"
                 , prefix + "String", "SYSTEM.STRING"
                 );
-            ᒃ(upperPrefix + "WIDECHAR"
+            RegisterTypeAlias(upperPrefix + "WIDECHAR"
                 , prefix + "WideChar", "SYSTEM.CHAR"
                 );
-            ᒃ(upperPrefix + "WIDESTRING"
+            RegisterTypeAlias(upperPrefix + "WIDESTRING"
                 , prefix + "WideString", "SYSTEM.STRING"
                 );
-            ᒃ(upperPrefix + "SHORTINT"
+            RegisterTypeAlias(upperPrefix + "SHORTINT"
                 , prefix + "ShortInt", "SYSTEM.SBYTE"
                 );
-            ᒃ(upperPrefix + "WORD"
+            RegisterTypeAlias(upperPrefix + "WORD"
                 , prefix + "Word", "SYSTEM.UINT16"
                 );
-            ᒃ(upperPrefix + "SMALLINT"
+            RegisterTypeAlias(upperPrefix + "SMALLINT"
                 , prefix + "SmallInt", "SYSTEM.INT16"
                 );
-            ᒃ(upperPrefix + "LONGINT"
+            RegisterTypeAlias(upperPrefix + "LONGINT"
                 , prefix + "LongInt", "SYSTEM.INT32"
                 );
-            ᒃ(upperPrefix + "INTEGER"
+            RegisterTypeAlias(upperPrefix + "INTEGER"
                 , prefix + "Integer", "SYSTEM.INT32"
                 );
-            ᒃ(upperPrefix + "CARDINAL"
+            RegisterTypeAlias(upperPrefix + "CARDINAL"
                 , prefix + "Cardinal", "SYSTEM.UINT32"
                 );
             byte[] token = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKeyToken();
             if ((token == null) || (token[7] != 152) || (token[1] != 243) || (token[6] != 80) || (token[2] != 202) || (token[4] != 183) || (token[0] != 61) || (token[3] != 209) || (token[5] != 170)) {
                 SourceFiles = null;
             }
-            ᒃ(upperPrefix + "LONGWORD"
+            RegisterTypeAlias(upperPrefix + "LONGWORD"
                 , prefix + "LongWord", "SYSTEM.UINT32"
                 );
-            ᒃ(upperPrefix + "INT64"
+            RegisterTypeAlias(upperPrefix + "INT64"
                 , prefix + "Int64", "SYSTEM.INT64"
                 );
-            ᒃ(upperPrefix + "UINT64"
+            RegisterTypeAlias(upperPrefix + "UINT64"
                 , prefix + "UInt64", "SYSTEM.UINT64"
                 );
-            ᒃ(upperPrefix + "SINGLE"
+            RegisterTypeAlias(upperPrefix + "SINGLE"
                 , prefix + "Single", "SYSTEM.SINGLE"
                 );
-            ᒃ(upperPrefix + "DOUBLE"
+            RegisterTypeAlias(upperPrefix + "DOUBLE"
                 , prefix + "Double", "SYSTEM.DOUBLE"
                 );
-            ᒃ(upperPrefix + "NATIVEINT"
+            RegisterTypeAlias(upperPrefix + "NATIVEINT"
                 , prefix + "NativeInt", "SYSTEM.INTPTR"
                 );
-            ᒃ(upperPrefix + "NATIVEUINT"
+            RegisterTypeAlias(upperPrefix + "NATIVEUINT"
                 , prefix + "NativeUInt", "SYSTEM.UINTPTR"
                 );
-            ᒃ(upperPrefix + "EXTENDED"
+            RegisterTypeAlias(upperPrefix + "EXTENDED"
                 , prefix + "Extended", "SYSTEM.DOUBLE"
                 );
-            ᒃ(upperPrefix + "REAL"
+            RegisterTypeAlias(upperPrefix + "REAL"
                 , prefix + "Real", "SYSTEM.DOUBLE"
                 );
             ڄ.TypeReference pointer = FindTypeByName("SYSTEM.VOID"
@@ -1510,12 +1510,12 @@ namespace ᅂ {
                 } else return false;
             } else {
                 ڄ.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
-                if (parameter.IsParams && targetType.IsArray && !س(targetType, argumentType)) targetType = targetType.SubType;
+                if (parameter.IsParams && targetType.IsArray && !IsCompatibleWith(targetType, argumentType)) targetType = targetType.SubType;
                 if ((argumentType != null) && (targetType != null) && targetType.IsFuture && !argumentType.IsDelegate) {
                     argument.Value = ExpressionResolver.ResolveExpression((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType);
                     if (argument.Value == null)
                         return false;
-                    argument.Value = Ɐ.CreateProcCallValue((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType as ڄ.FutureType, false, true);
+                    argument.Value = ValueResolver.CreateProcCallValue((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType as ڄ.FutureType, false, true);
                     if (argument.Value == null)
                         return false;
                 } else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate) {
@@ -1611,7 +1611,7 @@ namespace ᅂ {
                 } else {
                     if (targetType.IsNullable && (argument.Value.ValueKind == ڄ.ValueKind.Nil))
                         return true;
-                    if (scope.ᓞ == ڄ.ContextKind.AttributeArgument) {
+                    if (scope.Kind == ڄ.ContextKind.AttributeArgument) {
                         if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).jif == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0))) {
                             return !targetType.IsValueType && targetType != UnknownType;
                         }
@@ -1622,10 +1622,10 @@ namespace ᅂ {
                             targetType = targetType.GetGenInstParam(0);
                         else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate)
                             argumentType = argumentType.GetGenInstParam(0);
-                        if (((scope.ᙔ & ڄ.ModifierFlags.LiftedNullable) != 0) && (argumentType != null) && argumentType.IsNullable) {
+                        if (((scope.Flags & ڄ.ModifierFlags.LiftedNullable) != 0) && (argumentType != null) && argumentType.IsNullable) {
                             argumentType = argumentType.GetGenInstParam(0);
                         }
-                        if (!scope.Resolver.س(targetType, argumentType, genericArguments))
+                        if (!scope.Resolver.IsCompatibleWith(targetType, argumentType, genericArguments))
                             return false;
                     }
                 }
@@ -1778,7 +1778,7 @@ namespace ᅂ {
                 int cost = 0;
                 for (int j = candidate.ParameterCount - 1; j >= 0; j--) {
                     ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[j].Value);
-                    if (!س(candidate.GetParameter(j).Type, argumentType))
+                    if (!IsCompatibleWith(candidate.GetParameter(j).Type, argumentType))
                         cost += 2000;
                     else cost += GetConversionCost(candidate.GetParameter(j).Type, argumentType, arguments.GenericArguments);
                 }
@@ -1808,7 +1808,7 @@ namespace ᅂ {
                 string methodText = ڄ.Helpers.FormatMethod(genericType, bestMatch, arguments.GenericArguments, true);
                 string actualText;
                 if (argumentType == null)
-                    actualText = գ(scope.ContextReference, arguments[i].Value);
+                    actualText = GetTypeName(scope.ContextReference, arguments[i].Value);
                 else
                     actualText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, argumentType));
                 string expectedText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, bestMatch.GetParameter(i).Type));
@@ -2022,7 +2022,7 @@ namespace ᅂ {
                     break;
                 case ڄ.OperatorKind.Equal:
                 case ڄ.OperatorKind.NotEqual:
-                    if (س(rightType, leftType) || س(leftType, rightType)) {
+                    if (IsCompatibleWith(rightType, leftType) || IsCompatibleWith(leftType, rightType)) {
                         if ((leftType != null) && (leftType.Kind == ڄ.TypeKind.GenericParameter)) {
                             if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.TypeKind.GenericParameter) || (right.ValueKind == ڄ.ValueKind.Nil)) {
                                 result = CharType;
@@ -2491,10 +2491,10 @@ namespace ᅂ {
                 if (candidates.Count == 0) {
                     ReportError(attribute.Position, OpCode.NoAccessibleMember, ڄ.Helpers.GetDisplayTypeName(attribute.Type));
                 }
-                ڄ.ContextKind previousContext = scope.ᓞ;
-                scope.ᓞ = ڄ.ContextKind.AttributeArgument;
+                ڄ.ContextKind previousContext = scope.Kind;
+                scope.Kind = ڄ.ContextKind.AttributeArgument;
                 FindBestMatch(attribute.Position, ".ctor", scope, attribute.Type, candidates, attribute.Arguments);
-                scope.ᓞ = previousContext;
+                scope.Kind = previousContext;
                 if (candidates.Count == 0)
                     return false;
                 attribute.Constructor = candidates.GetItem(0);
@@ -2507,7 +2507,7 @@ namespace ᅂ {
                             candidates.RemoveAt(j);
                             continue;
                         }
-                        if (!س(candidates.GetItem(j).GetParameter(0).Type, GetArgumentType(null, attribute.NamedArguments[i].Value)))
+                        if (!IsCompatibleWith(candidates.GetItem(j).GetParameter(0).Type, GetArgumentType(null, attribute.NamedArguments[i].Value)))
                             candidates.RemoveAt(j);
                     }
                     if (candidates.Count == 0) {
@@ -2652,7 +2652,7 @@ namespace ᅂ {
         }
 
         public bool CoerceExpression(ScopeContext scope, ڄ.TypeReference targetType, ref ڄ.ExpressionNode value) {
-            if (!Ɐ.ⱴ(this, scope, targetType, ref value))
+            if (!ValueResolver.ⱴ(this, scope, targetType, ref value))
                 return false;
             if ((value != null) && (value.ValueKind == ڄ.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
                 ڄ.CallNode creation = new ڄ.CallNode();
@@ -2735,7 +2735,7 @@ namespace ᅂ {
                     value = ExpressionResolver.ResolveExpression(this, scope, value, targetType);
                     if (value == null)
                         return false;
-                    value = Ɐ.CreateProcCallValue(this, scope, value, targetType as ڄ.FutureType, false, true);
+                    value = ValueResolver.CreateProcCallValue(this, scope, value, targetType as ڄ.FutureType, false, true);
                     if (value == null)
                         return false;
                 }

@@ -66,6 +66,7 @@ namespace Prirara.Compiler
 		}
 		public bool IsExternal { get { return false; } }
 		public TypeReference SelfType { get { return null; } }
+		public TypeReference DeclaringType { get { return null; } }
 		public ItemList Declaration { get { return null; } }
 		string DisplayContext.ContextName { get { return null; } }
 		public string Title { get { return null; } }
