@@ -321,6 +321,16 @@ public enum OpCode : int {
   UnsafeNotAllowed = 311,
   InvalidSetting = 312,
   UnknownEvent = 313,
+  // CompilerProject's lookups and checks.
+  UnknownIdentifier = 314,
+  MethodNotFound = 315,
+  TypeNotFound = 316,
+  NoAccessibleMember = 317,
+  UnknownNamespace = 318,
+  ClassNotFound = 319,
+  InternalError = 320,
+  IncompleteType = 321,
+  RequiredTypesMissing = 322,
 }
 
 /// <summary>
@@ -377,4 +387,8 @@ public enum SignatureFlags : int {
   ValueAssignedToItself = 7,
   // A {$HINT} directive's text.
   UserHint = 8,
+  // CompilerProject's notes on a failed overload match: the parameter that did not match, the
+  // candidates left out of the list.
+  ParameterMismatch = 9,
+  IgnoredItems = 10,
 }

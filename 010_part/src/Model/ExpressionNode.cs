@@ -49,6 +49,7 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
+            Offset = other.Offset;
         }
     }
 

@@ -36,6 +36,9 @@ namespace ڄ
         /// <summary>Where the member is declared.</summary>
         public SourcePosition Position { get { return position; } }
 
+        /// <summary>The attributes declared on the member (the list GetScope/AddAttribute read and fill).</summary>
+        public AttributeList Attributes { get { return attributes; } set { attributes = value ?? new AttributeList(); } }
+
         /// <summary>Sets the name; upperName is its upper-case key, which UpperName computes from the name.</summary>
         public void SetNames(string name, string upperName)
         {
@@ -54,6 +57,27 @@ namespace ڄ
 
         /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
         public ClassSymbol ClosureClass { get; set; }
+    }
+
+    /// <summary>The offset in the file's text, which the preprocessor's queries take.</summary>
+    public partial class SourcePosition
+    {
+        public int Offset;
+    }
+
+    /// <summary>What a declaration's attribute list carries beside the attributes.</summary>
+    public partial class AttributeList
+    {
+        private readonly SourcePosition position = new SourcePosition();
+
+        /// <summary>The documentation comment written before the declaration; null when there is none.</summary>
+        public string DocComment { get; set; }
+
+        /// <summary>Where the documentation comment stands.</summary>
+        public SourcePosition Position { get { return position; } }
+
+        /// <summary>What the aspects among the attributes ask for (interfaces or implementations for the members).</summary>
+        public AspectBinding.AttributeFlags Flags { get; set; }
     }
 
     /// <summary>What the scope is resolving (set by the parsers as they enter a body or clause).</summary>

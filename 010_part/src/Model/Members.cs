@@ -77,7 +77,7 @@ namespace ڄ
     /// <summary>A member of a type (method, field, property, event).</summary>
     public abstract partial class MemberDefinition
     {
-        private readonly List<CustomAttribute> attributes = new List<CustomAttribute>();
+        private AttributeList attributes = new AttributeList();
 
         public string Name { get; set; }
         public TypeReference DeclaringType { get; set; }

@@ -14,6 +14,9 @@ namespace ڄ
         /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
         public object Session { get; set; }
 
+        /// <summary>The attributes declared on the type (the list GetScope/AddCustomAttribute read and fill).</summary>
+        public AttributeList Attributes { get { return customAttributes; } set { customAttributes = value ?? new AttributeList(); } }
+
         /// <summary>The metaclass of a class ("class of T"), once one is made for it.</summary>
         public virtual TypeReference MetaClass { get; set; }
 

@@ -174,7 +174,7 @@ namespace ڄ
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
         private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
-        private readonly List<CustomAttribute> customAttributes = new List<CustomAttribute>();
+        private AttributeList customAttributes = new AttributeList();
         private readonly List<MemberDefinition> members = new List<MemberDefinition>();
         private readonly List<ConversionOperator> conversions = new List<ConversionOperator>();
         private TypeReference simpleArray, pointer, byRef;

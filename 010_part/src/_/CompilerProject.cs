@@ -638,7 +638,7 @@ namespace ᅂ {
         protected override void FindBestMatchError(ڄ.SourceLocation location, ڄ.OverloadResolver.MatchErrorKind kind, string text) {
             switch (kind) {
                 case ڄ.OverloadResolver.MatchErrorKind.NoMatch:
-                    ReportError(location, OpCode.NoOverloadMatch, text);
+                    ReportError(location, OpCode.NoOverloadedWithTheseParameters, text);
                     return;
                 case ڄ.OverloadResolver.MatchErrorKind.Ambiguous:
                     ReportError(location, OpCode.NoAccessibleMember, text);
@@ -669,13 +669,13 @@ namespace ᅂ {
         }
 
         protected internal override void AddMessage(CompilerMessage message) {
-            if (message.IsError() || (message.Position.ጫ == null) || (message.Position.ጫ == "")) {
+            if (message.IsError() || (message.Position.File == null) || (message.Position.File == "")) {
                 base.AddMessage(message);
                 return;
             }
             Session session;
-            SourceFilesByName.TryGetValue(message.Position.ጬ, out session);
-            if ((session == null) || session.ӱ.ehp(message.Position.ጪ, message.Code()))
+            SourceFilesByName.TryGetValue(message.Position.File, out session);
+            if ((session == null) || session.ӱ.ehp(message.Position.Offset, message.Code()))
                 base.AddMessage(message);
         }
 
@@ -1000,7 +1000,7 @@ namespace ᅂ {
                     ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                     if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                         HasFatalError = true;
-                    if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                    if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
                         TypesToEmit.Add(type);
                 }
             }
@@ -1014,7 +1014,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
                     TypesToEmit.Add(type);
             }
             DeferredTypes.Clear();
@@ -1033,7 +1033,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
@@ -1082,7 +1082,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.iwe))
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
@@ -1109,7 +1109,7 @@ namespace ᅂ {
                         reference.SetNames(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
                         if (resolved == null) {
-                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.ጪ) && (attribute.Arguments.Count == 0)) {
+                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.Offset) && (attribute.Arguments.Count == 0)) {
                                 Prirara.Compiler.StringExpression first = null;
                                 Prirara.Compiler.StringExpression last = null;
                                 while (name.Contains("."
@@ -1142,11 +1142,11 @@ namespace ᅂ {
                                         last = tail;
                                     }
                                 }
-                                if (type.iwe == null)
-                                    type.iwe = new ڄ.AttributeList();
+                                if (type.Attributes == null)
+                                    type.Attributes = new ڄ.AttributeList();
                                 attributes.RemoveAt(i);
                                 i--;
-                                attribute = type.iwe.Add();
+                                attribute = type.Attributes.Add();
                                 attribute.Position.Assign(reference.Position);
                                 attribute.Type = TypeResolver.LookupTypeByName(scope, "System.Runtime.InteropServices.GuidAttribute"
                                     , "SYSTEM.RUNTIME.INTEROPSERVICES.GUIDATTRIBUTE", null);
@@ -1313,7 +1313,7 @@ namespace ᅂ {
                     found = instance;
                 }
             } else {
-                found = TypeResolver.LookupTypeByName(scope, reference.Name, reference.UniqueName, ((reference.Position.ጫ != null) ? reference : null));
+                found = TypeResolver.LookupTypeByName(scope, reference.Name, reference.UniqueName, ((reference.Position.File != null) ? reference : null));
             }
             if ((found != null) && (found.Kind == ڄ.TypeKind.TypeLink) && (found.LinkIsClassRef)) {
                 if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.TypeKind.Reference)) {
@@ -1656,7 +1656,7 @@ namespace ᅂ {
                 ڄ.ParameterMode expected = method.GetParameter(arguments.Order[i]).Modifier;
                 if (given != expected) {
                     if ((given != ڄ.ParameterMode.Positional) || showGenericDetails) {
-                        ReportError(location, OpCode.ParameterModifierMismatch, (i + 1) + "|" + GetParameterModifierText(given) + "|" + GetParameterModifierText(expected));
+                        ReportError(location, OpCode.ParameterModifierMismatchForParameter, (i + 1) + "|" + GetParameterModifierText(given) + "|" + GetParameterModifierText(expected));
                         HasFatalError = true;
                     }
                 }
@@ -1758,9 +1758,9 @@ namespace ᅂ {
         }
 
         public static string GetParameterModifierText(ڄ.ParameterMode modifier) {
-            if (modifier == ڄ.ParameterMode.ፍ)
+            if (modifier == ڄ.ParameterMode.Out)
                 return "out";
-            if (modifier == ڄ.ParameterMode.ፎ)
+            if (modifier == ڄ.ParameterMode.Var)
                 return "var";
             return ("[in]");
         }
@@ -2369,7 +2369,7 @@ namespace ᅂ {
                 if (enableDynamicTypes)
                     ConstraintMarkerType = new ڄ.DynamicType(this);
             } catch  {
-                ReportError(null, OpCode.SystemTypesMissing, ""
+                ReportError(null, OpCode.MscorlibMissing, ""
                     );
                 return false;
             }
@@ -2383,8 +2383,8 @@ namespace ᅂ {
         internal void AddCompilerGeneratedAttribute(ڄ.ClassSymbol type) {
             if (EnumeratorType == null)
                 return;
-            if (type.iwe == null)
-                type.iwe = new ڄ.AttributeList();
+            if (type.Attributes == null)
+                type.Attributes = new ڄ.AttributeList();
             ڄ.MethodList constructors = new ڄ.MethodList();
             EnumeratorType.GetConstructors(ڄ.TypeFindMethodsMask.None, constructors);
             for (int i = constructors.Count - 1; i >= 0; i--) {
@@ -2393,7 +2393,7 @@ namespace ᅂ {
             }
             if (constructors.Count == 0)
                 return;
-            ڄ.AspectDeclaration attribute = type.iwe.Add();
+            ڄ.AspectDeclaration attribute = type.Attributes.Add();
             attribute.Constructor = constructors.GetItem(0);
             attribute.Session = type.Session;
             attribute.Position.Assign(type.Position);
@@ -2412,7 +2412,7 @@ namespace ᅂ {
             if (!ExpandSourceNamespaces())
                 HasFatalError = true;
             if (MainFile != null) {
-                GetAsyncAdapter(MainFile, SourceFilesByName[MainFile.Position.ጬ]);
+                GetAsyncAdapter(MainFile, SourceFilesByName[MainFile.Position.File]);
             }
             if (!ResolveTypes())
                 HasFatalError = true;
@@ -2434,7 +2434,7 @@ namespace ᅂ {
                 HasFatalError = true;
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ឦ> entry in ResultCache) {
                 for (ڄ.ឦ comment = entry.Value; comment != null; comment = comment.ڍ) {
-                    Session session = SourceFilesByName[comment.Position.ጬ];
+                    Session session = SourceFilesByName[comment.Position.File];
                     string text = comment.Value;
                     DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.Position);
                     comment.Value = text;
@@ -2464,7 +2464,7 @@ namespace ᅂ {
                 attribute.Type = resolved;
             }
             if (!attribute.Type.IsAttribute) {
-                ReportError(attribute.Position, OpCode.NotAnAttribute, ""
+                ReportError(attribute.Position, OpCode.AttributeTypeExpected, ""
                     );
                 return false;
             }
@@ -2569,7 +2569,7 @@ namespace ᅂ {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
                             if (usage != null) {
                                 if ((usage.ValidOn & targets) == 0) {
-                                    ReportError(attribute.Position, OpCode.InvalidAttributeTarget, ڄ.Helpers.GetDisplayTypeName(attributeType));
+                                    ReportError(attribute.Position, OpCode.CannotApplyAttribute, ڄ.Helpers.GetDisplayTypeName(attributeType));
                                     attribute.Constructor = null;
                                     attribute.Type = null;
                                     return false;
@@ -2577,7 +2577,7 @@ namespace ᅂ {
                                 if (!usage.AllowMultiple) {
                                     for (int j = 0; j < i; j++) {
                                         if (ڄ.Helpers.ResolveOwnerType(attributes[j]) == attributeType) {
-                                            ReportError(attribute.Position, OpCode.DuplicateAttribute, ڄ.Helpers.GetDisplayTypeName(attributeType));
+                                            ReportError(attribute.Position, OpCode.AttributesCanOnlyBeSpecifiedOnce, ڄ.Helpers.GetDisplayTypeName(attributeType));
                                             attribute.Constructor = null;
                                             attribute.Type = null;
                                             return false;
@@ -2589,13 +2589,13 @@ namespace ᅂ {
                         if (attributeType != null && attributeType == DelegateBaseType && member.Accessibility == ڄ.MemberKind.Method) {
                             ڄ.MethodDefinition method = (ڄ.MethodDefinition)member;
                             if (method.Result.Type != null) {
-                                ReportError(method, OpCode.ConditionalMethodReturnsValue, "");
+                                ReportError(method, OpCode.ConditionalMethodCannotHaveResultType, "");
                                 HasFatalError = true;
                             }
                             {
                                 for (int j = 0; j < method.Parameters.Count; j++) {
-                                    if (method.Parameters[j].Modifier == ڄ.ParameterMode.ፍ) {
-                                        ReportError(method, OpCode.ConditionalMethodOutParameter, "");
+                                    if (method.Parameters[j].Modifier == ڄ.ParameterMode.Out) {
+                                        ReportError(method, OpCode.ConditionalMethodCannotHaveOutParameters, "");
                                         HasFatalError = true;
                                     }
                                 }
@@ -2608,7 +2608,7 @@ namespace ᅂ {
                             for (int j = parts.Length - 1; j >= 0; j--) {
                                 if (parts[j] == "")
                                     continue;
-                                if (((Session)attribute.Session).ӱ.eib(attribute.Position.ጪ, parts[j])) {
+                                if (((Session)attribute.Session).ӱ.eib(attribute.Position.Offset, parts[j])) {
                                     defined = true;
                                     break;
                                 }
@@ -2621,31 +2621,31 @@ namespace ᅂ {
                         }
                     }
                 }
-                if (attributes.ᗍ != null) {
-                    Session session = ((attributes.ᗌ.ጫ != null) && SourceFilesByName.ContainsKey(attributes.ᗌ.ጬ)) ? SourceFilesByName[attributes.ᗌ.ጬ] : null;
+                if (attributes.DocComment != null) {
+                    Session session = ((attributes.Position.File != null) && SourceFilesByName.ContainsKey(attributes.Position.File)) ? SourceFilesByName[attributes.Position.File] : null;
                     if (session == null)
                         session = (Session)scope.aFile;
-                    string text = attributes.ᗍ;
-                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, member, attributes.ᗌ);
-                    attributes.ᗍ = text;
+                    string text = attributes.DocComment;
+                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, member, attributes.Position);
+                    attributes.DocComment = text;
                 }
             }
             if (aspectsOnly) {
-                if (member is ڄ.ᄐ) {
-                    ڄ.ClassSymbol owner = ((ڄ.ᄐ)member).DeclaringType as ڄ.ClassSymbol;
-                    if ((owner != null) && (owner.iwe != null) && ((owner.iwe.ᗋ & ڄ.AttributeFlags.ᗟ) != 0)) {
+                if (member is ڄ.MemberDefinition) {
+                    ڄ.ClassSymbol owner = ((ڄ.MemberDefinition)member).DeclaringType as ڄ.ClassSymbol;
+                    if ((owner != null) && (owner.Attributes != null) && ((owner.Attributes.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
                         if (attributes == null) {
                             attributes = new ڄ.AttributeList();
-                            ((ڄ.IMemberRef)member).jam = attributes;
+                            ((ڄ.IMemberRef)member).Attributes = attributes;
                         }
-                        attributes.ᗋ |= owner.iwe.ᗋ;
+                        attributes.Flags |= owner.Attributes.Flags;
                     }
-                } else if ((member.Accessibility == ڄ.MemberKind.Type) && (Source != null) && ((Source.ᗋ & ڄ.AttributeFlags.ᗟ) != 0)) {
+                } else if ((member.Accessibility == ڄ.MemberKind.Type) && (Source != null) && ((Source.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
                     if (attributes == null) {
                         attributes = new ڄ.AttributeList();
-                        ((ڄ.ClassSymbol)member).iwe = attributes;
+                        ((ڄ.ClassSymbol)member).Attributes = attributes;
                     }
-                    attributes.ᗋ |= Source.ᗋ;
+                    attributes.Flags |= Source.Flags;
                 }
             }
             return true;

@@ -213,7 +213,7 @@ namespace ᅂ
                 }
             }
             // From here the definition becomes the class's MoveNext: it is moved into the closure,
-            // made non-ላ and given the CharType result, and its jam moves to the outer method.
+            // made non-ላ and given the CharType result, and its Attributes moves to the outer method.
             original.ላ = method.ላ;
             method.Scope = method.ClosureClass;
             method.ላ = false;
@@ -222,8 +222,8 @@ namespace ᅂ
             original.Body = new BlockNode2(null);
             original.Body.Position.Assign(original.Position);
             original.ᛒ = true;
-            original.jam = method.jam;
-            method.jam = null;
+            original.Attributes = method.Attributes;
+            method.Attributes = null;
             method.ᛎ = (MethodFlags)1;
             method.ᛕ = true;
             method.ፂ = AccessLevel.Public;
@@ -293,7 +293,7 @@ namespace ᅂ
             stateField.Sig = project.Int32ValueType;
             stateField.SetNames("@State", "@STATE");
             MethodList foundMethods = new MethodList();
-            MethodDefinition getCurrent = CompilerProject.ݞ(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Ꮥ, false, AccessLevel.Public);
+            MethodDefinition getCurrent = CompilerProject.ݞ(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Normal, false, AccessLevel.Public);
             getCurrent.ᛎ = (MethodFlags)1;
             getCurrent.ᛕ = true;
             getCurrent.ᛒ = true;
@@ -317,7 +317,7 @@ namespace ᅂ
             method.ClosureClass.ᔯ.Add(implementation);
             if (elementType != null)
             {
-                MethodDefinition getCurrentGeneric = CompilerProject.ݞ(method.ClosureClass, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Ꮥ, false, AccessLevel.Public);
+                MethodDefinition getCurrentGeneric = CompilerProject.ݞ(method.ClosureClass, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Normal, false, AccessLevel.Public);
                 getCurrentGeneric.ᛎ = (MethodFlags)1;
                 getCurrentGeneric.ᛕ = true;
                 getCurrentGeneric.ᛒ = true;
@@ -334,14 +334,14 @@ namespace ᅂ
                 implementation.Owner = getCurrentGeneric;
                 method.ClosureClass.ᔯ.Add(implementation);
             }
-            MethodDefinition dispose = CompilerProject.ݞ(method.ClosureClass, "Dispose", "DISPOSE", MethodKind2.Ꮥ, false, AccessLevel.Public);
+            MethodDefinition dispose = CompilerProject.ݞ(method.ClosureClass, "Dispose", "DISPOSE", MethodKind2.Normal, false, AccessLevel.Public);
             dispose.ᛕ = true;
             dispose.ᛎ = (MethodFlags)1;
             dispose.Body = new BlockNode2(null);
             // Dispose gets an empty body, and NullableBaseType is added to the implemented list
             // here.
             method.ClosureClass.AddInterface(project.NullableBaseType);
-            MethodDefinition reset = CompilerProject.ݞ(method.ClosureClass, "Reset", "RESET", MethodKind2.Ꮥ, false, AccessLevel.Public);
+            MethodDefinition reset = CompilerProject.ݞ(method.ClosureClass, "Reset", "RESET", MethodKind2.Normal, false, AccessLevel.Public);
             reset.ᛎ = (MethodFlags)1;
             reset.ᛕ = true;
             reset.ᛒ = true;
@@ -357,7 +357,7 @@ namespace ᅂ
             ((CallNode)raise.jpl).Self = new LocalVariableExpression(null, project.ParallelSequenceType == null ? project.LazyBaseType : project.ParallelSequenceType);
             ScopeContext resetScope = ((Session)owner.Session).RootScope.Derive(owner, (DisplayContext)reset);
             FieldWiring.ⲡ(project, resetScope, (CallNode)raise.jpl);
-            MethodDefinition getEnumerator = CompilerProject.ݞ(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Ꮥ, false, AccessLevel.Public);
+            MethodDefinition getEnumerator = CompilerProject.ݞ(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Normal, false, AccessLevel.Public);
             getEnumerator.ᛎ = (MethodFlags)1;
             getEnumerator.ᛕ = true;
             getEnumerator.ᛒ = true;
@@ -410,7 +410,7 @@ namespace ᅂ
             method.ClosureClass.ᔯ.Add(implementation);
             if (elementType != null)
             {
-                MethodDefinition getEnumeratorGeneric = CompilerProject.ݞ(method.ClosureClass, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Ꮥ, false, AccessLevel.Public);
+                MethodDefinition getEnumeratorGeneric = CompilerProject.ݞ(method.ClosureClass, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Normal, false, AccessLevel.Public);
                 getEnumeratorGeneric.ᛎ = (MethodFlags)1;
                 getEnumeratorGeneric.ᛕ = true;
                 getEnumeratorGeneric.ᛒ = true;
