@@ -12,6 +12,7 @@ public abstract class CompilerMessage
 
     protected internal string text;
     protected internal SourceInfo sourceInfo;
+    private readonly ڄ.SourcePosition position = new ڄ.SourcePosition();
 
     // internal use only
     protected CompilerMessage()
@@ -74,10 +75,34 @@ public abstract class CompilerMessage
         }
     }
 
+    /// <summary>
+    /// The place the compiler reports the message at (CompilerProject.SetMessageTokPos sets it);
+    /// once it names a file, SourceInfo shows it.
+    /// </summary>
+    public ڄ.SourcePosition Position
+    {
+        get
+        {
+            return this.position;
+        }
+    }
+
     public SourceInfo SourceInfo
     {
         get
         {
+            if (this.position.File != null)
+            {
+                this.sourceInfo.FileName = this.position.File;
+                this.sourceInfo.StartOffset = this.position.Offset;
+                this.sourceInfo.StartLine = this.position.Line;
+                this.sourceInfo.StartColumn = this.position.Column;
+                if (this.position.EndLine > 0)
+                {
+                    this.sourceInfo.EndLine = this.position.EndLine;
+                    this.sourceInfo.EndColumn = this.position.EndColumn;
+                }
+            }
             return this.sourceInfo;
         }
     }
@@ -87,6 +112,7 @@ public abstract class CompilerMessage
     public virtual void Assign(CompilerMessage other)
     {
         this.SourceInfo.Assign(other.SourceInfo);
+        this.position.Assign(other.position);
         this.Text = other.Text;
     }
     public abstract bool IsError();

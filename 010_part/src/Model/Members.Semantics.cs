@@ -29,7 +29,7 @@ namespace ڄ
         public object Session { get; set; }
     }
 
-    public abstract partial class MemberDefinition
+    public abstract partial class MemberDefinition : SourceLocation
     {
         private readonly SourcePosition position = new SourcePosition();
 
@@ -59,10 +59,24 @@ namespace ڄ
         public ClassSymbol ClosureClass { get; set; }
     }
 
-    /// <summary>The offset in the file's text, which the preprocessor's queries take.</summary>
-    public partial class SourcePosition
+    /// <summary>
+    /// The offset in the file's text, which the preprocessor's queries take. A position is itself a
+    /// place messages point at, and takes over the place of a node, type, member or attribute.
+    /// </summary>
+    public partial class SourcePosition : SourceLocation
     {
         public int Offset;
+
+        /// <summary>Copies the position of location; a location with no position leaves this one as it is.</summary>
+        public void Assign(SourceLocation location)
+        {
+            SourcePosition position = location as SourcePosition;
+            if (position == null && location is ExpressionNode) position = ((ExpressionNode)location).Position;
+            if (position == null && location is TypeReference) position = ((TypeReference)location).Position;
+            if (position == null && location is MemberDefinition) position = ((MemberDefinition)location).Position;
+            if (position == null && location is AspectDeclaration) position = ((AspectDeclaration)location).Position;
+            Assign(position);
+        }
     }
 
     /// <summary>What a declaration's attribute list carries beside the attributes.</summary>

@@ -1,7 +1,7 @@
 namespace ڄ
 {
     /// <summary>Members of the type model that the semantic hub's files read (CompilerProject, the resolvers, the type elements).</summary>
-    public abstract partial class TypeReference
+    public abstract partial class TypeReference : SourceLocation
     {
         /// <summary>An enum declared as a set of flags (its values combine with "or"; "in" tests a flag).</summary>
         public virtual bool IsEnumFlags { get { return false; } }
