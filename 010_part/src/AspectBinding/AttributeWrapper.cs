@@ -58,9 +58,9 @@ namespace AspectBinding
 
 		public void ResolveMembers()
 		{
-			Frontend.ScopeContext scope = Host.GetScope((ڄ.ClassSymbol)null);
+			ScopeContext scope = Host.GetScope((ڄ.ClassSymbol)null);
 			// Resolution failure does not throw; it only marks the compilation as having errors.
-			if (!Host.Context.ResolveAttribute(scope.aFile as Frontend.Session, scope, declaration, target))
+			if (!Host.Context.ResolveAttribute(scope.aFile as Session, scope, declaration, target))
 			{
 				Host.Context.HasErrors = true;
 			}

@@ -422,4 +422,294 @@ namespace AspectBinding
 			get { return Host.WrapType(this.Symbol.ParentType); }
 		}
 	}
+
+	// The adapters below fill the classes CompilerHost constructs for each kind of model element
+	// (WrapType, WrapMethod, WrapField, WrapEvent, WrapProperty, WrapParameter). Each reads the
+	// wrapped symbol on every call and wraps what it returns through the host.
+
+	/// <summary>Maps the model's access levels onto the plug-in visibilities.</summary>
+	static class CirrusVisibility
+	{
+		public static Visibility FromAccess(ڄ.AccessLevel access) {
+			switch (access) {
+				case ڄ.AccessLevel.Private: return Visibility.Private;
+				case ڄ.AccessLevel.Protected: return Visibility.Protected;
+				case ڄ.AccessLevel.Assembly: return Visibility.Assembly;
+				case ڄ.AccessLevel.AssemblyOrProtected: return Visibility.AssemblyOrProtected;
+				case ڄ.AccessLevel.AssemblyAndProtected: return Visibility.AssemblyAndProtected;
+				default: return Visibility.Public;
+			}
+		}
+	}
+
+	/// <summary>
+	/// A named type (class, record, interface, enum or value type). TypeDefinitionAdapter derives
+	/// from it for the classes declared in source.
+	/// </summary>
+	class ElementBase : TypeAdapter, ITypeReference
+	{
+		public ElementBase(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+
+		/// <summary>The element the attributes of this type are kept on.</summary>
+		internal CodeModel.ModelElement Element { get { return Symbol; } }
+
+		/// <summary>The class constructor (a static constructor) of a type read from metadata; null when it has none.</summary>
+		public virtual IMethod GetClassConstructor() {
+			ڄ.MethodList list = new ڄ.MethodList();
+			Symbol.GetConstructors(ڄ.TypeFindMethodsMask.All, list);
+			for (int i = 0; i < list.Count; i++)
+				if (list.GetItem(i).IsStatic) return Host.WrapMethod(list.GetItem(i));
+			return null;
+		}
+
+		/// <summary>The type of an enum's value__ field; null for any other type.</summary>
+		public IType EnumUnderlyingType {
+			get {
+				if (!Symbol.IsEnum) return null;
+				ڄ.FieldSymbol valueField = Symbol.GetVar(ڄ.AccessLevel.All, "VALUE__");
+				return valueField == null ? null : Host.WrapType(valueField.FieldType);
+			}
+		}
+
+		public bool Nested { get { return Symbol.NestedIn != null; } }
+		public IType NestedIn { get { return Host.WrapType(Symbol.NestedIn); } }
+		public bool Sealed { get { return Symbol.IsSealed; } }
+
+		public TypeDefKind TypeKind {
+			get {
+				if (Symbol.IsInterface) return TypeDefKind.Interface;
+				if (Symbol.IsDelegate) return TypeDefKind.Delegate;
+				if (Symbol.IsEnum) return TypeDefKind.Enum;
+				if (Symbol.IsValueType) return TypeDefKind.ValueType;
+				if (Symbol.IsSealed) return TypeDefKind.Sealed;
+				return TypeDefKind.Class;
+			}
+		}
+
+		/// <summary>A nested type answers its declared access; a top-level one is public or assembly.</summary>
+		public Visibility Visibility {
+			get {
+				if (Symbol.NestedIn != null) return CirrusVisibility.FromAccess(Symbol.NestedAccess);
+				return Symbol.IsPublic ? Visibility.Public : Visibility.Assembly;
+			}
+		}
+
+		public virtual int AttributeCount { get { return Symbol.CustomAttributeCount; } }
+
+		public IAttribute GetAttribute(int index) {
+			return Host.WrapAttributeDefinition(null, Symbol.GetScope(index), Element);
+		}
+
+		public IGenericParameterType GetGenericParameter(int index) {
+			return Host.WrapType(Symbol.GetGenericParameter(index)) as IGenericParameterType;
+		}
+
+		public int GenericParameterCount { get { return Symbol.GenericParameterCount; } }
+		public bool IsGeneric { get { return Symbol.GenericParameterCount > 0; } }
+	}
+
+	/// <summary>A generic type with its type arguments put in.</summary>
+	class GenericInstanceAdapter : TypeAdapter, IGenericInstantiationType
+	{
+		public GenericInstanceAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public IType GetParameter(int index) { return Host.WrapType(Symbol.GetGenInstParam(index)); }
+		public IType GenericType { get { return Host.WrapType(Symbol.GenInstType); } }
+		public int ParameterCount { get { return Symbol.GenInstParamCount; } }
+	}
+
+	/// <summary>A generic parameter of a type or method read from metadata.</summary>
+	class TypeParameterAdapter : TypeAdapter, IGenericParameterType
+	{
+		public TypeParameterAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+
+		public GenericParameterVariance Variance {
+			get {
+				switch (Symbol.GenParameterVariance) {
+					case ڄ.GenericVariance.Covariant: return GenericParameterVariance.Out;
+					case ڄ.GenericVariance.Contravariant: return GenericParameterVariance.In;
+					default: return GenericParameterVariance.None;
+				}
+			}
+		}
+
+		public bool IsReferenceType { get { return Symbol.HasIsReferenceConstraint; } }
+		public bool IsValueType { get { return Symbol.IsValueType; } }
+		public virtual bool HasEmptyConstructor { get { return false; } }
+
+		/// <summary>The constraints; a metadata parameter answers its class constraint only.</summary>
+		public virtual IType GetConstraint(int index) { return Host.WrapType(Symbol.SubType); }
+		public virtual int ConstraintCount { get { return Symbol.SubType == null ? 0 : 1; } }
+	}
+
+	/// <summary>A generic parameter declared in source, with all its constraints.</summary>
+	class GenericParameterAdapter : TypeParameterAdapter
+	{
+		internal BranoMex.Prirara.Compiler.GenericParam parameter;
+		public GenericParameterAdapter(CompilerHost host, BranoMex.Prirara.Compiler.GenericParam type) : base(host, type) { parameter = type; }
+		public override bool HasEmptyConstructor { get { return parameter.EmptyPublicCtors; } }
+		public override IType GetConstraint(int index) { return Host.WrapType(parameter.GetConstraint(index)); }
+		public override int ConstraintCount { get { return parameter.ConstraintCount; } }
+	}
+
+	/// <summary>array of T.</summary>
+	class ArrayTypeAdapter : TypeAdapter, ISimpleArrayType
+	{
+		public ArrayTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
+	}
+
+	/// <summary>array[low..high, ...] of T: one low bound per dimension, a high bound where one is given.</summary>
+	class MultiDimArrayTypeAdapter : TypeAdapter, IMultiDimArrayType
+	{
+		public MultiDimArrayTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
+		public int GetHigh(int dimension) { return Symbol.HighBounds[dimension]; }
+		public int GetLow(int dimension) { return Symbol.LowBounds[dimension]; }
+		public int DimCount { get { return Symbol.LowBounds == null ? Symbol.ArrayDim : Symbol.LowBounds.Length; } }
+		public int HighCount { get { return Symbol.HighBounds == null ? 0 : Symbol.HighBounds.Length; } }
+	}
+
+	/// <summary>^T.</summary>
+	class PointerTypeAdapter : TypeAdapter, IPointerType
+	{
+		public PointerTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
+	}
+
+	/// <summary>A by-reference type (a var or out parameter's type).</summary>
+	class ReferenceTypeAdapter : TypeAdapter, IManagedReferenceType
+	{
+		public ReferenceTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
+	}
+
+	/// <summary>A type with a custom modifier.</summary>
+	class ModifiedTypeAdapter : TypeAdapter, IModifiedType
+	{
+		public ModifiedTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public IType ModifiedType { get { return Host.WrapType(Symbol.ModActualType); } }
+		public IType ModifierType { get { return Host.WrapType(Symbol.ModModifierType); } }
+	}
+
+	/// <summary>
+	/// A field (or constant) of a type. FieldDefinition and ConstantDefinition derive from it; a
+	/// field read from metadata is wrapped by this class itself.
+	/// </summary>
+	class MemberBase : TypeWrapperBase, IMember, IField
+	{
+		internal ڄ.FieldSymbol field;
+		public MemberBase(CompilerHost host, ڄ.FieldSymbol field) : base(host) { this.field = field; }
+		public string Name { get { return this.field.Name; } }
+		IType IMember.Owner { get { return Host.WrapType(this.field.DeclaringType); } }
+		public bool Static { get { return this.field.IsStatic; } }
+		public Visibility Visibility { get { return CirrusVisibility.FromAccess(this.field.Visibility); } }
+		public IType Type { get { return Host.WrapType(this.field.FieldType); } }
+		public bool ReadOnly { get { return this.field.IsInitOnly; } }
+		public bool Volatile { get { return this.field.IsVolatile; } }
+	}
+
+	/// <summary>A parameter of a method or indexed property. ParameterDefinition derives from it for source parameters.</summary>
+	class ParameterReference : TypeWrapperBase, IParameter
+	{
+		internal ڄ.ParameterSymbol Symbol;
+		public ParameterReference(CompilerHost host, ڄ.ParameterSymbol symbol) : base(host) { Symbol = symbol; }
+
+		/// <summary>The default's constant value; null when the parameter has no constant default.</summary>
+		public object Default {
+			get {
+				CodeModel.ConstantInitializer initializer = Symbol.DefaultValue as CodeModel.ConstantInitializer;
+				return initializer == null || initializer.Value == null ? null : initializer.Value.Value;
+			}
+		}
+
+		public bool HasDefault { get { return Symbol.DefaultValue != null; } }
+
+		public ParameterModifier Mode {
+			get {
+				if (Symbol.IsParams) return ParameterModifier.Params;
+				switch (Symbol.Modifier) {
+					case ڄ.ParameterMode.Var: return ParameterModifier.Ref;
+					case ڄ.ParameterMode.Out: return ParameterModifier.Out;
+					default: return Symbol.IsReadOnly ? ParameterModifier.Const : ParameterModifier.In;
+				}
+			}
+		}
+
+		public string Name { get { return Symbol.Name; } }
+		public IType Type { get { return Host.WrapType(Symbol.Type); } }
+		public ElementKind ElementKind { get { return ElementKind.Parameter; } }
+		public int EndCol { get { return 0; } }
+		public int EndRow { get { return 0; } }
+		public string File { get { return null; } }
+		public int StartCol { get { return 0; } }
+		public int StartRow { get { return 0; } }
+	}
+
+	/// <summary>A method of a type read from metadata; MethodDefinitionAdapter derives from it for source methods.</summary>
+	class MethodAdapter : TypeWrapperBase, IMethod
+	{
+		internal ڄ.MethodSymbol Method;
+		public MethodAdapter(CompilerHost host, ڄ.MethodSymbol method) : base(host) { Method = method; }
+		public string Name { get { return Method.Name; } }
+		public IType Owner { get { return Host.WrapType(Method.DeclaringType); } }
+		public bool Static { get { return Method.IsStatic; } }
+		public Visibility Visibility { get { return CirrusVisibility.FromAccess(Method.Visibility); } }
+		public IParameter GetParameter(int index) { return Host.WrapParameter(Method.GetParameter(index)); }
+		public bool Final { get { return Method.IsFinal; } }
+		public int ParameterCount { get { return Method.ParameterCount; } }
+		public IType Result { get { return Method.Result == null ? null : Host.WrapType(Method.Result.Type); } }
+		public bool SpecialName { get { return Method.IsSpecialName; } }
+
+		public VirtualMode Virtual {
+			get {
+				switch (Method.Flags) {
+					case ڄ.MethodFlags.Virtual: return VirtualMode.Virtual;
+					case ڄ.MethodFlags.Abstract: return VirtualMode.Abstract;
+					case ڄ.MethodFlags.Override: return VirtualMode.Override;
+					default: return Method.IsAbstract ? VirtualMode.Abstract : VirtualMode.None;
+				}
+			}
+		}
+
+		public IGenericParameterType GetGenericParameter(int index) { return Host.WrapType(Method.GetGenericParameter(index)) as IGenericParameterType; }
+		public int GenericParameterCount { get { return Method.GenericParameterCount; } }
+		public bool IsGeneric { get { return Method.GenericParameterCount > 0; } }
+	}
+
+	/// <summary>A property read from metadata, through its accessors.</summary>
+	class PropertySymbolAdapter : TypeWrapperBase, IProperty
+	{
+		internal ڄ.IProperty property;
+		public PropertySymbolAdapter(CompilerHost host, ڄ.IProperty property) : base(host) { this.property = property; }
+		ڄ.MemberDefinition Member { get { return (ڄ.MemberDefinition)property; } }
+		public string Name { get { return Member.Name; } }
+		public IType Owner { get { return Host.WrapType(Member.DeclaringType); } }
+		public bool Static { get { return Member.IsStatic; } }
+		public Visibility Visibility { get { return property.ReadMethod != null ? Host.WrapMethod(property.ReadMethod).Visibility : Visibility.Public; } }
+
+		/// <summary>The index parameters, read from the read accessor.</summary>
+		public IParameter GetParameter(int index) { return Host.WrapParameter(property.ReadMethod.GetParameter(index)); }
+		public int ParameterCount { get { return property.ReadMethod == null ? 0 : property.ReadMethod.ParameterCount; } }
+		public IMethod ReadMethod { get { return Host.WrapMethod(property.ReadMethod); } }
+		public IType Type { get { return property.ReadMethod == null || property.ReadMethod.Result == null ? null : Host.WrapType(property.ReadMethod.Result.Type); } }
+		public IMethod WriteMethod { get { return Host.WrapMethod(property.ImplementedAccessor); } }
+	}
+
+	/// <summary>An event read from metadata, through its accessors.</summary>
+	class EventSymbolAdapter : TypeWrapperBase, IEvent
+	{
+		internal ڄ.IEvent @event;
+		public EventSymbolAdapter(CompilerHost host, ڄ.IEvent @event) : base(host) { this.@event = @event; }
+		ڄ.MemberDefinition Member { get { return (ڄ.MemberDefinition)@event; } }
+		public string Name { get { return Member.Name; } }
+		public IType Owner { get { return Host.WrapType(Member.DeclaringType); } }
+		public bool Static { get { return Member.IsStatic; } }
+		public Visibility Visibility { get { return @event.AddMethod != null ? Host.WrapMethod(@event.AddMethod).Visibility : Visibility.Public; } }
+
+		/// <summary>The delegate type: the type of the add accessor's one parameter.</summary>
+		public IType Type { get { return @event.AddMethod == null || @event.AddMethod.ParameterCount == 0 ? null : Host.WrapType(@event.AddMethod.GetParameter(0).Type); } }
+		public IMethod AddMethod { get { return Host.WrapMethod(@event.AddMethod); } }
+		public IMethod RemoveMethod { get { return Host.WrapMethod(@event.SetMethod); } }
+		public IMethod RaiseMethod { get { return Host.WrapMethod(@event.GetMethod); } }
+	}
 }

@@ -14,17 +14,17 @@ namespace AspectBinding
         ///////////////////////////////////////////////////////////////////////
         // Fields
 
-        internal Semantics.CompilerProject Context;
+        internal ᅂ.CompilerProject Context;
         private AttributeApplier scope;
         private Dictionary<CodeModel.ModelElement, TypeWrapperBase> wrappers; // element mapping
-        private Semantics.ScopeContext currentScope;
+        private ScopeContext currentScope;
         private ڄ.SourceLocation currentPosition;
-        private Parsing.Tokenizer typeParser;
+        private Scanning.Scanner typeParser;
 
         ///////////////////////////////////////////////////////////////////////
         // ctor
 
-        public CompilerHost(Semantics.CompilerProject project)
+        public CompilerHost(ᅂ.CompilerProject project)
         {
             Context = project;
 
@@ -130,24 +130,25 @@ namespace AspectBinding
             {
                 switch (type.Kind)
                 {
-                    case ڄ.TypeKind.Simple:
-                        wrapper = new ElementBase(this, type);
+                    case ڄ.TypeKind.Regular:
+                        // A class declared in source gets the definition adapter, any other named
+                        // type the plain one.
+                        if (type is ڄ.ClassSymbol)
+                            wrapper = new TypeDefinitionAdapter(this, (ڄ.ClassSymbol)type);
+                        else
+                            wrapper = new ElementBase(this, type);
                         break;
                     case ڄ.TypeKind.GenericInstance:
                         wrapper = new GenericInstanceAdapter(this, type);
                         break;
                     case ڄ.TypeKind.GenericParameter:
-                    case ڄ.TypeKind.TypeGenericParameter:
-                    case ڄ.TypeKind.MethodGenericParameter:
+                    case ڄ.TypeKind.GenericFreeParameter:
                         // Generic parameter kinds get a richer adapter only when the symbol is an
                         // actual GenericParam. Otherwise the plain parameter adapter is used.
                         if (type is BranoMex.Prirara.Compiler.GenericParam)
                             wrapper = new GenericParameterAdapter(this, (BranoMex.Prirara.Compiler.GenericParam)type);
                         else
                             wrapper = new TypeParameterAdapter(this, type);
-                        break;
-                    case ڄ.TypeKind.Class:
-                        wrapper = new TypeDefinitionAdapter(this, (ڄ.ClassSymbol)type);
                         break;
                     case ڄ.TypeKind.Array:
                         wrapper = new ArrayTypeAdapter(this, type);
@@ -158,7 +159,7 @@ namespace AspectBinding
                     case ڄ.TypeKind.Pointer:
                         wrapper = new PointerTypeAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.Reference:
+                    case ڄ.TypeKind.ByRef:
                         wrapper = new ReferenceTypeAdapter(this, type);
                         break;
                     case ڄ.TypeKind.Modified:
@@ -210,11 +211,11 @@ namespace AspectBinding
             if (!wrappers.TryGetValue(field, out wrapper))
             {
                 if (field is ڄ.FieldSymbol)
-                    wrapper = new FieldAdapter(this, (ڄ.FieldSymbol)field);
+                    wrapper = new FieldDefinition(this, (ڄ.FieldSymbol)field);
                 else if (field.ElementKind == ڄ.MemberKind.Constant)
-                    wrapper = new ConstantFieldAdapter(this, field);
+                    wrapper = new ConstantDefinition(this, field);
                 else
-                    wrapper = new FieldSymbolAdapter(this, field);
+                    wrapper = new MemberBase(this, field);
                 wrappers.Add(field, wrapper);
             }
             return (IField)wrapper;
@@ -289,9 +290,9 @@ namespace AspectBinding
             if (!wrappers.TryGetValue(parameter, out wrapper))
             {
                 if (parameter is CodeModel.SymbolDefinition)
-                    wrapper = new ParameterDefinitionAdapter(this, (CodeModel.SymbolDefinition)parameter);
+                    wrapper = new ParameterDefinition(this, (CodeModel.SymbolDefinition)parameter);
                 else
-                    wrapper = new ParameterAdapter(this, parameter);
+                    wrapper = new ParameterReference(this, parameter);
                 wrappers.Add(parameter, wrapper);
             }
             return (IParameter)wrapper;
@@ -317,7 +318,7 @@ namespace AspectBinding
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(declaration, out wrapper))
             {
-                wrapper = new AttributeDefinitionAdapter(this, displayContext, declaration, owner);
+                wrapper = new AttributeWrapper(this, displayContext, declaration, owner);
                 wrappers.Add(declaration, wrapper);
             }
             return (IAttributeDefinition)wrapper;
@@ -606,7 +607,7 @@ namespace AspectBinding
                     return new SubArrayValue(ToCirrusValue(slice.Target), sliceParameters);
 
                 default:
-                    Context.ReportError(expression, Semantics.OpCode.ValueNotSupportedInAspect, "");
+                    Context.ReportError(expression, Metadata.OpCode.ValueNotSupportedInAspect, "");
                     // Marking the build fatal ensures compilation stops even though conversion
                     // goes on with an undefined value.
                     Context.HasFatalError = true;
@@ -892,7 +893,7 @@ namespace AspectBinding
                         if (displayContext is ڄ.MethodDefinition)
                         {
                             if (!((ڄ.MethodDefinition)displayContext).IsStatic)
-                                result = Semantics.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new Prirara.Compiler.NullExpression());
+                                result = ᅂ.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new Prirara.Compiler.NullExpression());
                             else
                                 typeOf1.Type = ((ڄ.MethodDefinition)displayContext).OwnerType;
                         }
@@ -921,7 +922,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.FieldOf:
-                    result = new Prirara.Compiler.AssignmentExpression(UnwrapType(((FieldOfValue)value).Type), ((FieldSymbolAdapter)((FieldOfValue)value).Field).Field);
+                    result = new Prirara.Compiler.AssignmentExpression(UnwrapType(((FieldOfValue)value).Type), ((MemberBase)((FieldOfValue)value).Field).field);
                     break;
 
                 case ValueKind.Length:
@@ -930,7 +931,7 @@ namespace AspectBinding
                     Prirara.Compiler.CastExpression result0 = new Prirara.Compiler.CastExpression(length0, type1);
                     // Length values are checked right away. A failed check yields null instead of
                     // an exception.
-                    if (!Semantics.ExpressionChecker.Check(Context, GetScope(displayContext), result0))
+                    if (!ᅂ.CallBinder.Ⲝ(Context, GetScope(displayContext), result0))
                         return null;
                     result = result0;
                     break;
@@ -940,18 +941,18 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Static:
-                    result = new ڄ.FieldAccessExpression(((FieldSymbolAdapter)((StaticValue)value).Field).Field, UnwrapType(((StaticValue)value).Type));
+                    result = new ڄ.FieldAccessExpression(((MemberBase)((StaticValue)value).Field).field, UnwrapType(((StaticValue)value).Type));
                     break;
 
                 case ValueKind.Field:
-                    result = new ڄ.ParamRefNode(((FieldSymbolAdapter)((FieldValue)value).Field).Field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
+                    result = new ڄ.ParamRefNode(((MemberBase)((FieldValue)value).Field).field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
                     break;
 
                 case ValueKind.IIf:
                     ڄ.ConditionalExpression result1 = new ڄ.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
                     // The conditional is checked in a scope resolved for the current context.
-                    currentScope = Semantics.ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
-                    Semantics.ExpressionChecker.Check(Context, currentScope, result1);
+                    currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
+                    ᅂ.CallBinder.Ⲝ(Context, currentScope, result1);
                     result = result1;
                     break;
 
@@ -1062,7 +1063,7 @@ namespace AspectBinding
                     if (((BinaryValue)value).Right == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
                     // Resolution may replace the node through the ref argument, for example with
                     // an operator call. Failure is fatal for the build.
-                    if (!Semantics.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref binResult, null))
+                    if (!ᅂ.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref binResult, null))
                     {
                         Context.HasFatalError = true;
                         return null;
@@ -1099,7 +1100,7 @@ namespace AspectBinding
                     if (((UnaryValue)value).SubValue == null) throw new CirrusException(Resources.FormatResource03("null", "null"));
 
                     ڄ.ExpressionNode unResult = new ڄ.UnaryNode(BuildValue(displayContext, element, ((UnaryValue)value).SubValue), UnwrapType(((UnaryValue)value).Type), opk);
-                    if (!Semantics.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
+                    if (!ᅂ.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
                     {
                         Context.HasFatalError = true;
                         return null;
@@ -1189,10 +1190,10 @@ namespace AspectBinding
                     // overload checking.
                     if (type2 != null && type2.IsDelegate)
                     {
-                        if (!Semantics.ExpressionChecker.CheckDelegateCreation(Context, GetScope(displayContext), newProcCtorResult))
+                        if (!ᅂ.CallBinder.CheckDelegateCreation(Context, GetScope(displayContext), newProcCtorResult))
                             return null;
                     }
-                    else if (!Semantics.ExpressionChecker.CheckCall(Context, GetScope(displayContext), newProcCtorResult))
+                    else if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), newProcCtorResult))
                         return null;
                     result = newProcCtorResult;
                     break;
@@ -1272,7 +1273,7 @@ namespace AspectBinding
                             }
                         }
                     }
-                    if (!Semantics.ExpressionChecker.CheckCall(Context, GetScope(displayContext), procResult))
+                    if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), procResult))
                         return null;
                     result = procResult;
                     break;
@@ -1378,9 +1379,9 @@ namespace AspectBinding
             // The source is built with the loop node as parent, so it can already see locals of
             // enclosing statements.
             ڄ.ExpressionNode in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref in1))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, in1))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
 
             fiiItem.Guard = in1;
@@ -1417,23 +1418,23 @@ namespace AspectBinding
             forItem.Right = new ڄ.ExpressionWrapper(cb1); // loop-local iterator variable
 
             ڄ.ExpressionNode start = BuildValue(displayContext, forItem, statement.Start);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref start))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, start))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
             forItem.Condition = start;
             ڄ.ExpressionNode end = BuildValue(displayContext, forItem, statement.End);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref end))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, end))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
             forItem.Left = end;
             if (statement.Step != null)
             {
                 ڄ.ExpressionNode step = BuildValue(displayContext, forItem, statement.Step);
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref step))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, step))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
                 forItem.Result = step;
             }
@@ -1458,9 +1459,9 @@ namespace AspectBinding
                 cb1.NormalizedName = ڄ.Helpers.Normalize(item.Name);
                 cb1.Data = item;
                 ڄ.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
                 cb1.Value = val;
                 withItem.Add(cb1);
@@ -1468,7 +1469,7 @@ namespace AspectBinding
             withItem.Code = BuildStatement(withItem, displayContext, statement.Body, placeholder);
             // Lowering runs after the body is built, because the body may refer to the with items
             // through their Data links.
-            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.With, withItem);
+            ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Tokens.TokenKind.With, withItem);
             for (int i = 0; i < statement.Items.Count; i++)
                 withItem[i].Data = null;
             return withItem;
@@ -1479,9 +1480,9 @@ namespace AspectBinding
             CodeModel.ExprNodeF caseItem = new CodeModel.ExprNodeF(parent);
             caseItem.Data = statement;
             ڄ.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
             caseItem.Selector = what;
             caseItem.Visibility = CodeModel.Visibility2.Both;
@@ -1497,9 +1498,9 @@ namespace AspectBinding
                 {
                     CodeModel.CaseLabel literal = item.Add();
                     what = BuildValue(displayContext, caseItem, ci.Values[j]);
-                    if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+                    if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
-                    if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
+                    if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
                     if (what != null && what.ValueKind == ڄ.ValueKind.Range)
                     {
@@ -1523,15 +1524,15 @@ namespace AspectBinding
             cb1.Name = statement.Name;
             cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             usingItem.Add(cb1);
 
             usingItem.Code = BuildStatement(usingItem, displayContext, statement.Body, placeholder);
-            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.Using, usingItem);
+            ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Tokens.TokenKind.Using, usingItem);
             return usingItem;
         }
 
@@ -1545,15 +1546,15 @@ namespace AspectBinding
             cb1.Name = statement.Name;
             cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             lockingItem.Add(cb1);
 
             lockingItem.Code = BuildStatement(lockingItem, displayContext, statement.Body, placeholder);
-            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.Locking, lockingItem);
+            ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Tokens.TokenKind.Locking, lockingItem);
             return lockingItem;
         }
 
@@ -1576,9 +1577,9 @@ namespace AspectBinding
                 {
                     CodeModel.ExceptHandler exceptItem = tryItem.Symbol.Add();
                     ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
-                    if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                    if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
-                    if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+                    if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
                     exceptItem.Condition = condition;
                     exceptItem.ExceptionType = UnwrapType(statement.Except[i].Type);
@@ -1605,9 +1606,9 @@ namespace AspectBinding
             WrappedOperand whileItem = new WrappedOperand(parent);
             whileItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, whileItem, statement.Condition);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             whileItem.Value = condition;
             whileItem.Code = BuildStatement(whileItem, displayContext, statement.Body, placeholder);
@@ -1622,9 +1623,9 @@ namespace AspectBinding
             StateExpression repeatItem = new StateExpression(parent);
             repeatItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, repeatItem, statement.Condition);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             repeatItem.Value = condition;
             repeatItem.Code = BuildStatement(repeatItem, displayContext, statement.Body, placeholder);
@@ -1636,9 +1637,9 @@ namespace AspectBinding
             CodeModel.ExprNodeC ifItem = new CodeModel.ExprNodeC(parent);
             ifItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             ifItem.Condition = condition;
             ifItem.TrueCode = BuildStatement(ifItem, displayContext, statement.TrueCode, placeholder);
@@ -1655,9 +1656,9 @@ namespace AspectBinding
             ڄ.ExpressionNode exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
             if (exception != null)
             {
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, exception))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
                 // The raised value is coerced to the signature's result type.
                 if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
@@ -1673,16 +1674,16 @@ namespace AspectBinding
             assItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             ڄ.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, source))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
             assItem.Target = source;
 
             source = BuildValue(displayContext, assItem, statement.Source);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, source))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
             // The source is coerced to the target's type before it is stored, and a failed
             // coercion aborts the build.
@@ -1702,9 +1703,9 @@ namespace AspectBinding
             if (statement.ExitValue != null)
             {
                 ڄ.ExpressionNode exception = BuildValue(displayContext, exitItem, statement.ExitValue);
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, exception))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
@@ -1755,15 +1756,15 @@ namespace AspectBinding
         /// Both overloads store the resolved scope in currentScope as a side effect. Later checks
         /// rely on that field.
         /// </summary>
-        internal Semantics.ScopeContext GetScope(ڄ.ClassSymbol type)
+        internal ScopeContext GetScope(ڄ.ClassSymbol type)
         {
-            currentScope = Semantics.ScopeContext.Resolve(Context, type, null);
+            currentScope = ScopeContext.Resolve(Context, type, null);
             return currentScope;
         }
 
-        private Semantics.ScopeContext GetScope(ڄ.DisplayContext displayContext)
+        private ScopeContext GetScope(ڄ.DisplayContext displayContext)
         {
-            currentScope = Semantics.ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
+            currentScope = ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
             return currentScope;
         }
 
@@ -1815,7 +1816,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportError(position, Semantics.OpCode.AspectError, message);
+            Context.ReportError(position, Metadata.OpCode.AspectError, message);
             Context.HasFatalError = true;
         }
 
@@ -1833,7 +1834,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportIssue(position, Semantics.ElementType.Warning, message);
+            Context.ReportIssue(position, Metadata.ElementType.Warning, message);
         }
 
         public void EmitHint(IPosition location, string message)
@@ -1850,7 +1851,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportNotice(position, Semantics.SignatureFlags.Hint, message);
+            Context.ReportNotice(position, Metadata.SignatureFlags.Hint, message);
         }
 
         public ITypeDefinition CreateTypeDefinition(String @namespace, String name, TypeDefKind kind)
@@ -1864,7 +1865,7 @@ namespace AspectBinding
             // and to the first project source file otherwise.
             if (currentPosition != null && currentPosition.Span.FileKey != null)
             {
-                Semantics.Session unit = null;
+                Session unit = null;
                 Context.SourceFilesByName.TryGetValue(currentPosition.Span.FileKey, out unit);
                 presentation = unit;
             }
@@ -1883,10 +1884,10 @@ namespace AspectBinding
                 string normalizedNamespace = ڄ.Helpers.Normalize(@namespace);
                 if (!Context.ProjectsByNamespace.ContainsKey(normalizedNamespace))
                     Context.ProjectsByNamespace.Add(normalizedNamespace, Context);
-                base0.SetName(@namespace + "." + name, null);
+                base0.SetNames(@namespace + "." + name, null);
             }
             else
-                base0.SetName(name, null);
+                base0.SetNames(name, null);
 
             // Registration throws when deferred types are not allowed at this stage, before any
             // kind-specific setup runs.
@@ -1896,27 +1897,27 @@ namespace AspectBinding
                 case TypeDefKind.Class:
                     base0.IsValueType = false;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.UnknownType;
+                    base0.ParentType = Context.UnknownType;
                     break;
                 case TypeDefKind.Sealed:
                     base0.IsSealed = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.UnknownType;
+                    base0.ParentType = Context.UnknownType;
                     break;
-                case TypeDefKind.Struct:
+                case TypeDefKind.ValueType:
                     base0.IsValueType = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.StringType;
+                    base0.ParentType = Context.StringType;
                     break;
                 case TypeDefKind.Interface:
                     base0.IsInterface = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.ConditionalAttributeType;
+                    base0.ParentType = Context.ConditionalAttributeType;
                     break;
                 case TypeDefKind.Enum:
                     base0.IsValueType = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.Resolver.FindType("SYSTEM.ENUM");
+                    base0.ParentType = Context.Resolver.FindType("SYSTEM.ENUM");
                     break;
                 default:
                     throw new CirrusException(Resources.FormatResource02(kind.ToString()));
@@ -1943,37 +1944,37 @@ namespace AspectBinding
             else
                 nested = new ڄ.ClassSymbol(null, Context);
 
-            nested.SetName(name, null);
+            nested.SetNames(name, null);
             // A nested type is not registered as deferred. It is reached through its enclosing
             // type's nested list, and nestedIn must be a TypeDefinitionAdapter.
-            nested.EnclosingType = ((TypeDefinitionAdapter)nestedIn).definition;
+            nested.NestedIn = ((TypeDefinitionAdapter)nestedIn).definition;
             ((TypeDefinitionAdapter)nestedIn).definition.NestedTypes.Add(nested);
             switch (kind)
             {
                 case TypeDefKind.Class:
                     nested.IsValueType = false;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.UnknownType;
+                    nested.ParentType = Context.UnknownType;
                     break;
                 case TypeDefKind.Sealed:
                     nested.IsSealed = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.UnknownType;
+                    nested.ParentType = Context.UnknownType;
                     break;
-                case TypeDefKind.Struct:
+                case TypeDefKind.ValueType:
                     nested.IsValueType = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.StringType;
+                    nested.ParentType = Context.StringType;
                     break;
                 case TypeDefKind.Interface:
                     nested.IsInterface = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.ConditionalAttributeType;
+                    nested.ParentType = Context.ConditionalAttributeType;
                     break;
                 case TypeDefKind.Enum:
                     nested.IsValueType = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.Resolver.FindType("SYSTEM.ENUM");
+                    nested.ParentType = Context.Resolver.FindType("SYSTEM.ENUM");
                     break;
                 default:
                     throw new CirrusException(Resources.FormatResource02(kind.ToString()));
@@ -2088,15 +2089,15 @@ namespace AspectBinding
         {
             if (this.typeParser == null)
             {
-                this.typeParser = new Parsing.Tokenizer();
-                this.typeParser.ParseDirectives = false;
-                this.typeParser.ReportErrors = false;
+                this.typeParser = new Scanning.Scanner();
+                this.typeParser.ReturnDirectives = false;
+                this.typeParser.RaiseErrors = false;
                 this.typeParser.AllowUnicode = false;
-                this.typeParser.AllowExtendedSyntax = false;
+                this.typeParser.AllowExtensions = false;
                 this.typeParser.TrackPositions = false;
             }
             this.typeParser.Source = typeName;
-            this.typeParser.Reset();
+            this.typeParser.Start();
             return WrapType(ParseTypeName(type, method));
         }
 
@@ -2104,51 +2105,51 @@ namespace AspectBinding
         {
             switch (typeParser.Token)
             {
-                case Parsing.TokenKind.TypeParameterRef:
+                case Tokens.TokenKind.TypeParameterRef:
                     typeParser.Next();
-                    if (typeParser.Token != Parsing.TokenKind.Number)
+                    if (typeParser.Token != Tokens.TokenKind.Number)
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     int id;
-                    if (!int.TryParse(typeParser.TokenKey, out id))
+                    if (!int.TryParse(typeParser.TokenText, out id))
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     // Type parameter references are 1-based. For example, 1 selects generic
                     // parameter 0, and out-of-range ordinals throw.
                     if (id < 1 || id > type.GenericParameterCount)
                         throw new IndexOutOfRangeException();
                     return type.GetGenericParameter(id - 1);
-                case Parsing.TokenKind.MethodTypeParameterRef:
+                case Tokens.TokenKind.MethodTypeParameterRef:
                     typeParser.Next();
-                    if (typeParser.Token != Parsing.TokenKind.Number)
+                    if (typeParser.Token != Tokens.TokenKind.Number)
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
 
-                    if (!int.TryParse(typeParser.TokenKey, out id))
+                    if (!int.TryParse(typeParser.TokenText, out id))
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     if (id < 1 || id > method.GenericParameterCount)
                         throw new IndexOutOfRangeException();
                     return method.GetGenericParameter(id - 1);
-                case Parsing.TokenKind.Caret:
+                case Tokens.TokenKind.Caret:
                     typeParser.Next();
                     ڄ.TypeReference pointee = ParseTypeName(type, method);
                     return pointee.GetAsUnmanagedPointer();
-                case Parsing.TokenKind.Nullable:
+                case Tokens.TokenKind.Nullable:
                     typeParser.Next();
                     ڄ.TypeReference underlying = ParseTypeName(type, method);
                     if (Context.NullableTypeMarker == null)
                         throw new CirrusException(Resources.FormatOneArgMessage065("System.Nullable<T>"));
                     return new ڄ.NullableType(Context, Context.NullableTypeMarker, underlying);
-                case Parsing.TokenKind.Identifier:
+                case Tokens.TokenKind.Identifier:
                     // Array of, sequence of and parallel or queryable sequence of are recognised
                     // only with a following of. Otherwise the identifier is read as an ordinary
                     // type name.
-                    if (typeParser.NextToken == Parsing.TokenKind.Array)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Of))
+                    if (typeParser.NextToken == Tokens.TokenKind.Array)
+                        if (typeParser.LookAheadIs(Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
                             typeParser.Next();
                             return ParseTypeName(type, method).GetAsSimpleArray();
                         }
-                    if (typeParser.NextToken == Parsing.TokenKind.Sequence)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Of))
+                    if (typeParser.NextToken == Tokens.TokenKind.Sequence)
+                        if (typeParser.LookAheadIs(Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
                             typeParser.Next();
@@ -2156,26 +2157,26 @@ namespace AspectBinding
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Collections.Generic.IEnumerable<T>"));
                             return Context.InstantiateGeneric(Context.ArrayValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
-                    if (typeParser.NextToken == Parsing.TokenKind.Parallel)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
+                    if (typeParser.NextToken == Tokens.TokenKind.Parallel)
+                        if (typeParser.LookAheadIs(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
-                            if (typeParser.NextToken == Parsing.TokenKind.Sequence)
+                            if (typeParser.NextToken == Tokens.TokenKind.Sequence)
                                 typeParser.Next();
-                            if (typeParser.Token != Parsing.TokenKind.Of)
+                            if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
                             typeParser.Next();
                             if (Context.DelegateValueType == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Parallel.IParallelEnumerable<T>"));
                             return Context.InstantiateGeneric(Context.DelegateValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
-                    if (typeParser.NextToken == Parsing.TokenKind.Queryable)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
+                    if (typeParser.NextToken == Tokens.TokenKind.Queryable)
+                        if (typeParser.LookAheadIs(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
-                            if (typeParser.NextToken == Parsing.TokenKind.Sequence)
+                            if (typeParser.NextToken == Tokens.TokenKind.Sequence)
                                 typeParser.Next();
-                            if (typeParser.Token != Parsing.TokenKind.Of)
+                            if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
                             typeParser.Next();
                             if (Context.FutureValueType == null)
@@ -2187,7 +2188,7 @@ namespace AspectBinding
                     ڄ.TypeReference result;
                     while (true)
                     {
-                        string part = typeParser.TokenKey;
+                        string part = typeParser.TokenText;
                         if (fullName == "")
                         {
                             fullName = part;
@@ -2204,21 +2205,21 @@ namespace AspectBinding
                         {
                             typeParser.Next();
                             List<ڄ.TypeReference> genericArguments = null;
-                            if (typeParser.Token == Parsing.TokenKind.LessThan)
+                            if (typeParser.Token == Tokens.TokenKind.LessThan)
                             {
                                 genericArguments = new List<ڄ.TypeReference>();
                                 typeParser.Next();
                                 while (true)
                                 {
                                     genericArguments.Add(ParseTypeName(type, method));
-                                    if (typeParser.Token == Parsing.TokenKind.EndOfFile)
+                                    if (typeParser.Token == Tokens.TokenKind.EndOfFile)
                                         throw new CirrusException(Resources.EcTypeExpected);
-                                    if (typeParser.Token == Parsing.TokenKind.GreaterThan)
+                                    if (typeParser.Token == Tokens.TokenKind.GreaterThan)
                                     {
                                         typeParser.Next();
                                         break;
                                     }
-                                    else if (typeParser.Token != Parsing.TokenKind.Comma)
+                                    else if (typeParser.Token != Tokens.TokenKind.Comma)
                                         throw new CirrusException(Resources.CommaExpected);
                                     typeParser.Next();
                                 }
@@ -2238,39 +2239,39 @@ namespace AspectBinding
                         else
                         {
                             typeParser.Next();
-                            if (typeParser.Token == Parsing.TokenKind.Dot)
+                            if (typeParser.Token == Tokens.TokenKind.Dot)
                                 typeParser.Next();
                             else
                                 throw new CirrusException(Resources.EcTypeExpected);
-                            if (typeParser.Token != Parsing.TokenKind.Identifier)
+                            if (typeParser.Token != Tokens.TokenKind.Identifier)
                                 throw new CirrusException(Resources.EcSyntaxError);
                         }
                     }
                     // Later dotted parts name nested types within the resolved type.
-                    while (typeParser.Token == Parsing.TokenKind.Dot)
+                    while (typeParser.Token == Tokens.TokenKind.Dot)
                     {
                         typeParser.Next();
-                        if (typeParser.Token != Parsing.TokenKind.Identifier)
+                        if (typeParser.Token != Tokens.TokenKind.Identifier)
                             throw new CirrusException(Resources.EcIdentifierExpected);
-                        fullName = typeParser.TokenKey;
+                        fullName = typeParser.TokenText;
                         displayName = typeParser.TokenText;
                         typeParser.Next();
                         List<ڄ.TypeReference> nestedArguments = null;
-                        if (typeParser.Token == Parsing.TokenKind.LessThan)
+                        if (typeParser.Token == Tokens.TokenKind.LessThan)
                         {
                             nestedArguments = new List<ڄ.TypeReference>();
                             typeParser.Next();
                             while (true)
                             {
                                 nestedArguments.Add(ParseTypeName(type, method));
-                                if (typeParser.Token == Parsing.TokenKind.EndOfFile)
+                                if (typeParser.Token == Tokens.TokenKind.EndOfFile)
                                     throw new CirrusException(Resources.EcTypeExpected);
-                                if (typeParser.Token == Parsing.TokenKind.GreaterThan)
+                                if (typeParser.Token == Tokens.TokenKind.GreaterThan)
                                 {
                                     typeParser.Next();
                                     break;
                                 }
-                                else if (typeParser.Token != Parsing.TokenKind.Comma)
+                                else if (typeParser.Token != Tokens.TokenKind.Comma)
                                     throw new CirrusException(Resources.CommaExpected);
                                 typeParser.Next();
                             }

@@ -11,7 +11,7 @@ namespace AspectBinding
     /// </summary>
     class FieldDefinition : MemberBase, IMember, IElementDefinition, IPosition, IMemberDefinition, IAttributeDefinitionProvider, IAttributesProvider, IField, IFieldDefinition, IConstant
     {
-        public FieldDefinition(CompilerHost host, ڄ.ItemRecord item)
+        public FieldDefinition(CompilerHost host, ڄ.FieldSymbol item)
             : base(host, item)
         {
         }
@@ -27,17 +27,17 @@ namespace AspectBinding
         public IType GetContextType(string typeName)
         {
             // No method is passed, so the name is looked up without any method scope.
-            return CirrusBridge.GetType(((ڄ.ItemRecord)base.field).jan, (ڄ.MethodDefinition)null, typeName);
+            return Host.GetType((base.field.DeclaringType as ڄ.ClassSymbol), (ڄ.MethodDefinition)null, typeName);
         }
 
         public IType FindContextType(string typeName)
         {
-            return CirrusBridge.ResolveTypeName(((ڄ.ItemRecord)base.field).jan, null, typeName);
+            return Host.ResolveTypeName((base.field.DeclaringType as ڄ.ClassSymbol), null, typeName);
         }
 
         public string GetOwnerTypeName()
         {
-            return base.field.ᇞ.FullName;
+            return base.field.DeclaringType.FullName;
         }
 
         public ITypeDefinition Owner
@@ -45,7 +45,7 @@ namespace AspectBinding
             get
             {
                 // Null when the wrapped owner type does not implement ITypeDefinition.
-                return (CirrusBridge.WrapType(base.field.ᇞ)) as ITypeDefinition;
+                return (Host.WrapType(base.field.DeclaringType)) as ITypeDefinition;
             }
         }
 
@@ -53,11 +53,11 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.ItemRecord)base.field).Hidden;
+                return ((ڄ.FieldSymbol)base.field).Hidden;
             }
             set
             {
-                ((ڄ.ItemRecord)base.field).Hidden = value;
+                ((ڄ.FieldSymbol)base.field).Hidden = value;
             }
         }
 
@@ -65,29 +65,29 @@ namespace AspectBinding
         {
             get
             {
-                return CirrusBridge.ԑ(((ڄ.ItemRecord)base.field).Attributes);
+                return Host.ԑ(((ڄ.FieldSymbol)base.field).Attributes);
             }
             set
             {
                 // Assigning null removes the initial value instead of building one.
                 if (value == null)
                 {
-                    ((ڄ.ItemRecord)base.field).Attributes = null;
+                    ((ڄ.FieldSymbol)base.field).Attributes = null;
                     return;
                 }
                 // The value is built, resolved in the owning class's scope, then checked. It is
                 // stored only if both steps succeed, so a rejected value leaves the previous
                 // initial value in place.
-                ڄ.ᄿ resolved = CirrusBridge.BuildValue(null, null, value);
+                ڄ.ExpressionNode resolved = Host.BuildValue(null, null, value);
                 // The owner is cast directly, so an owner that is not a ڄ.ClassSymbol throws
                 // InvalidCastException here.
-                if (!ᅂ.Ɐ.ResolveValueRef(CirrusBridge.Context, CirrusBridge.GetScope((ڄ.ClassSymbol)base.field.ᇞ), ref resolved)) {
+                if (!ᅂ.Ɐ.ResolveValueRef(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), ref resolved)) {
                     throw new CirrusException(Resources.FormatResource04(value));
                 }
-                if (!ᅂ.FieldWiring.Ⲝ(CirrusBridge.Context, CirrusBridge.GetScope((ڄ.ClassSymbol)base.field.ᇞ), resolved)) {
+                if (!ᅂ.CallBinder.Ⲝ(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), resolved)) {
                     throw new CirrusException(Resources.FormatResource04(value));
                 }
-                ((ڄ.ItemRecord)base.field).Attributes = resolved;
+                ((ڄ.FieldSymbol)base.field).Attributes = resolved;
             }
         }
 
@@ -95,7 +95,7 @@ namespace AspectBinding
         {
             get
             {
-                return CirrusBridge.WrapType(((ڄ.ItemRecord)base.field).Sig);
+                return Host.WrapType(base.field.FieldType);
             }
             set
             {
@@ -103,7 +103,7 @@ namespace AspectBinding
                 if (value == null) {
                     throw new ArgumentNullException("type");
                 }
-                ((ڄ.ItemRecord)base.field).Sig = CompilerHost.UnwrapType(value);
+                base.field.FieldType = CompilerHost.UnwrapType(value);
             }
         }
         
@@ -111,11 +111,11 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.ItemRecord)base.field).ላ;
+                return base.field.IsStatic;
             }
             set
             {
-                ((ڄ.ItemRecord)base.field).ላ = value;
+                base.field.IsStatic = value;
             }
         }
 
@@ -123,11 +123,11 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.ItemRecord)base.field).Abstract;
+                return base.field.IsInitOnly;
             }
             set
             {
-                ((ڄ.ItemRecord)base.field).Abstract = value;
+                base.field.IsInitOnly = value;
             }
         }
 
@@ -144,7 +144,7 @@ namespace AspectBinding
                 {
                     throw new ArgumentNullException("value");
                 }
-                ((ڄ.ItemRecord)base.field).apo(value, ڄ.ڇ.ڣ(value));
+                base.field.Name = value;
             }
         }
 
@@ -161,26 +161,26 @@ namespace AspectBinding
                 switch (value)
                 {
                     case Visibility.Public:
-                        ((ڄ.ItemRecord)base.field).ፂ = ڄ.ᄡ.ፆ;
+                        base.field.Visibility = ڄ.AccessLevel.Public;
                         return;
 
-                    case Visibility.Internal:
-                        ((ڄ.ItemRecord)base.field).ፂ = ڄ.ᄡ.ፅ;
+                    case Visibility.Assembly:
+                        base.field.Visibility = ڄ.AccessLevel.Assembly;
                         return;
 
                     case Visibility.Protected:
-                        ((ڄ.ItemRecord)base.field).ፂ = ڄ.ᄡ.ፈ;
+                        base.field.Visibility = ڄ.AccessLevel.Protected;
                         return;
 
                     case Visibility.Private:
-                        ((ڄ.ItemRecord)base.field).ፂ = ڄ.ᄡ.ፄ;
+                        base.field.Visibility = ڄ.AccessLevel.Private;
                         return;
 
-                    case Visibility.ProtectedInternal:
-                        ((ڄ.ItemRecord)base.field).ፂ = ڄ.ᄡ.ፇ;
+                    case Visibility.AssemblyOrProtected:
+                        base.field.Visibility = ڄ.AccessLevel.AssemblyOrProtected;
                         return;
                 }
-                ((ڄ.ItemRecord)base.field).ፂ = ڄ.ᄡ.ፉ;
+                base.field.Visibility = ڄ.AccessLevel.AssemblyAndProtected;
             }
         }
 
@@ -227,27 +227,27 @@ namespace AspectBinding
 
         public object Value {
             // A direct cast, so a symbol that is not a ڄ.ᅒ throws InvalidCastException.
-            get { return ((ڄ.ᅒ)base.field).irs.Value; }
+            get { return ((ڄ.ConstantSymbol)base.field).Value.Value; }
         }
 
         public IAttributeDefinition GetAttribute(int value)
         {
             // The attribute list is created on first use, so indexing, adding, clearing and
             // removing never run on a null list.
-            if (((ڄ.ItemRecord)base.field).jam == null)
+            if (((ڄ.FieldSymbol)base.field).jam == null)
             {
-                ((ڄ.ItemRecord)base.field).jam = new ڄ.AttributeList();
+                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
             }
-            return CirrusBridge.WrapAttributeDefinition(null, ((ڄ.ItemRecord)base.field).jam[value], base.field);
+            return Host.WrapAttributeDefinition(null, ((ڄ.FieldSymbol)base.field).jam[value], base.field);
         }
 
         public IAttributeDefinition AddAttribute()
         {
-            if (((ڄ.ItemRecord)base.field).jam == null)
+            if (((ڄ.FieldSymbol)base.field).jam == null)
             {
-                ((ڄ.ItemRecord)base.field).jam = new ڄ.AttributeList();
+                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
             }
-            return CirrusBridge.WrapAttributeDefinition(null, ((ڄ.ItemRecord)base.field).jam.ݯ(), base.field);
+            return Host.WrapAttributeDefinition(null, ((ڄ.FieldSymbol)base.field).jam.ݯ(), base.field);
         }
 
         public IAttributeDefinition AddAttribute(IType caller, params CirrusValues.Value[] values)
@@ -268,30 +268,30 @@ namespace AspectBinding
 
         public void ClearAttributes()
         {
-            if (((ڄ.ItemRecord)base.field).jam == null)
+            if (((ڄ.FieldSymbol)base.field).jam == null)
             {
-                ((ڄ.ItemRecord)base.field).jam = new ڄ.AttributeList();
+                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
             }
-            ((ڄ.ItemRecord)base.field).jam.ݧ();
+            ((ڄ.FieldSymbol)base.field).jam.ݧ();
         }
 
         public void RemoveAttribute(int value)
         {
-            if (((ڄ.ItemRecord)base.field).jam == null)
+            if (((ڄ.FieldSymbol)base.field).jam == null)
             {
-                ((ڄ.ItemRecord)base.field).jam = new ڄ.AttributeList();
+                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
             }
-            ((ڄ.ItemRecord)base.field).jam.ᓬ(value);
+            ((ڄ.FieldSymbol)base.field).jam.ᓬ(value);
         }
 
         IAttribute IAttributesProvider.GetAttribute(int value)
         {
-            return CirrusBridge.WrapAttributeDefinition(null, ((ڄ.ItemRecord)base.field).jam[value], base.field);
+            return Host.WrapAttributeDefinition(null, ((ڄ.FieldSymbol)base.field).jam[value], base.field);
         }
 
         public int AttributeCount {
             get {
-                return base.field.ird;
+                return base.field.AttributeCount;
             }
         }
     }

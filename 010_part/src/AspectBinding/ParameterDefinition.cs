@@ -6,11 +6,11 @@ namespace AspectBinding {
   /// changes that symbol in place.
   /// </summary>
   internal class ParameterDefinition : ParameterReference, BranoMex.Prirara.Cirrus.IParameter, BranoMex.Prirara.Cirrus.IParameterDefinition, BranoMex.Prirara.Cirrus.IElementDefinition, BranoMex.Prirara.Cirrus.IPosition {
-    public ParameterDefinition(CompilerHost host, Semantics.SymbolDefinition symbol) : base(host, symbol) {
+    public ParameterDefinition(CompilerHost host, CodeModel.SymbolDefinition symbol) : base(host, symbol) {
     }
     
     public void RemoveDefault() {
-      ((Semantics.SymbolDefinition)(Symbol)).Initializer = null;
+      ((CodeModel.SymbolDefinition)(Symbol)).Initializer = null;
     }
     
     public new object Default {
@@ -20,11 +20,11 @@ namespace AspectBinding {
       set {
         // A new constant initializer is built on every set, so assigning null stores a null
         // default rather than removing it. Use RemoveDefault to clear.
-        var initializer = new Semantics.ValueInitializer();
-        initializer.Value = new Semantics.ConstantExpression();
+        var initializer = new CodeModel.ConstantInitializer();
+        initializer.Value = new ConstantValue();
         initializer.Value.ReplaceOnAssign = true;
         initializer.Value.Value = value;
-        ((Semantics.SymbolDefinition)(Symbol)).Initializer = initializer;
+        ((CodeModel.SymbolDefinition)(Symbol)).Initializer = initializer;
       }
     }
     
@@ -36,24 +36,24 @@ namespace AspectBinding {
         // Every branch sets IsLocked, so leaving Const for another mode never keeps the lock.
         switch (value) {
           case BranoMex.Prirara.Cirrus.ParameterModifier.Const : {
-            ((Semantics.SymbolDefinition)(Symbol)).Passing = Semantics.ParameterPassing.Positional;
-            ((Semantics.SymbolDefinition)(Symbol)).IsLocked = true;
+            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Positional;
+            ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = true;
             break;
           }
           case BranoMex.Prirara.Cirrus.ParameterModifier.None : {
-            ((Semantics.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((Semantics.SymbolDefinition)(Symbol)).Passing = Semantics.ParameterPassing.Positional;
+            ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
+            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Positional;
             break;
           }
           case BranoMex.Prirara.Cirrus.ParameterModifier.Out : {
-            ((Semantics.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((Semantics.SymbolDefinition)(Symbol)).Passing = Semantics.ParameterPassing.Out;
+            ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
+            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Out;
             break;
           }
           // Any modifier not listed above, including reference ones, becomes by-reference passing.
           default : {
-            ((Semantics.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((Semantics.SymbolDefinition)(Symbol)).Passing = Semantics.ParameterPassing.ByReference;
+            ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
+            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Var;
             break;
           }
         }
@@ -70,7 +70,7 @@ namespace AspectBinding {
         if (value == null) {
           throw new System.ArgumentNullException("value");
         }
-        ((Semantics.SymbolDefinition)(Symbol)).Initialize(value, Semantics.Identifiers.ToKey(value));
+        ((CodeModel.SymbolDefinition)(Symbol)).Initialize(value, ڄ.Helpers.ToUpperFast(value));
       }
     }
     
@@ -83,7 +83,7 @@ namespace AspectBinding {
         if (value == null) {
           throw new System.ArgumentNullException("type");
         }
-        ((Semantics.SymbolDefinition)(Symbol)).ParameterType = CompilerHost.UnwrapType(value);
+        ((CodeModel.SymbolDefinition)(Symbol)).ParameterType = CompilerHost.UnwrapType(value);
       }
     }
     
@@ -100,31 +100,31 @@ namespace AspectBinding {
     /// </summary>
     public new int EndCol {
       get {
-        return ((Semantics.SymbolDefinition)(Symbol)).Position.EndCol;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.EndCol;
       }
     }
     
     public new int EndRow {
       get {
-        return ((Semantics.SymbolDefinition)(Symbol)).Position.EndRow;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.EndRow;
       }
     }
     
     public new string File {
       get {
-        return ((Semantics.SymbolDefinition)(Symbol)).Position.File;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.File;
       }
     }
     
     public new int StartCol {
       get {
-        return ((Semantics.SymbolDefinition)(Symbol)).Position.StartCol;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.StartCol;
       }
     }
     
     public new int StartRow {
       get {
-        return ((Semantics.SymbolDefinition)(Symbol)).Position.StartRow;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.StartRow;
       }
     }
     #endregion

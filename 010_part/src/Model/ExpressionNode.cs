@@ -256,7 +256,7 @@ namespace ڄ
     }
 
     /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
-    public class FieldSymbol : MemberDefinition, SymbolOwner
+    public partial class FieldSymbol : MemberDefinition, SymbolOwner
     {
         MemberKind SymbolOwner.Accessibility { get { return this is ConstantSymbol ? MemberKind.Constant : MemberKind.Field; } }
 
