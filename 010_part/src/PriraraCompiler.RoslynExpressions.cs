@@ -1,6 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Metadata;
+using Prirara.Compiler;
+using ڄ;
+using ᅂ;
 
 /// <summary>
 /// Binds one name part at a time against the declaring type chain and builds the bound node that
@@ -19,7 +23,7 @@ internal class MemberResolver3
 	/// node and aNext holds the node to continue from. NotFound leaves aTarget as it was, so the
 	/// caller can retry on another type.
 	/// </summary>
-	internal static ResolveResult ResolveMember(CompilerProject aProject, Boolean aStaticOnly, IType aType, ref ExpressionBase aTarget, StringExpression aPart, out ExpressionBase aNext, LambdaExpression aArguments, ScopeContext aScope)
+	internal static ResolveResult ResolveMember(CompilerProject aProject, Boolean aStaticOnly, TypeReference aType, ref ExpressionNode aTarget, StringExpression aPart, out ExpressionNode aNext, LambdaExpression aArguments, ScopeContext aScope)
 	{
 		Boolean lHasParameters = false;
 		// Visibility depends on the relation between the calling type and aType. A missing target
@@ -39,7 +43,7 @@ internal class MemberResolver3
 		// An interface cannot be constructed directly. Creation is redirected to its CoClass, and
 		// it is an error when none is declared.
 		if (aPart.Format == ".CTOR" && aType.IsInterface) {
-			IType lCoClass = aType.CoClass;
+			TypeReference lCoClass = aType.CoClass;
 			if (lCoClass != null)
 				aType = lCoClass;
 			if (aType.IsInterface) {
@@ -54,12 +58,12 @@ internal class MemberResolver3
 				// no access is built. The same pattern repeats for every member kind below.
 				if (aScope.Kind == ContextKind.MemberReference) {
 					ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Field, aPart.Text, aPart.Format);
-					lMemberRef.Position.AssignFrom(aPart.Position);
+					lMemberRef.Position.Assign(aPart.Position);
 					aTarget = lMemberRef;
 					return ResolveResult.Found;
 				}
 				ParamRefNode lFieldRef = new ParamRefNode();
-				lFieldRef.Position.AssignFrom(aPart.Position);
+				lFieldRef.Position.Assign(aPart.Position);
 				lFieldRef.Field = aType.GetVar(lVisibility, aPart.Format);
 				// Checks that the spelling used in source matches the declared casing. This only
 				// happens when warnings are on.
@@ -83,7 +87,7 @@ internal class MemberResolver3
 				// self. It carries the name's position so diagnostics can point somewhere.
 				if (aTarget == null) {
 					lFieldRef.Target = new NullExpression();
-					lFieldRef.Target.Position.AssignFrom(aPart.Position);
+					lFieldRef.Target.Position.Assign(aPart.Position);
 				}
 				else {
 					lFieldRef.Target = aTarget;
@@ -95,16 +99,16 @@ internal class MemberResolver3
 			if (aType.HasProperty(lVisibility, aPart.Format, ref lHasParameters)) {
 				if (aScope.Kind == ContextKind.MemberReference) {
 					ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Property, aPart.Text, aPart.Format);
-					lMemberRef.Position.AssignFrom(aPart.Position);
+					lMemberRef.Position.Assign(aPart.Position);
 					aTarget = lMemberRef;
 					return ResolveResult.Found;
 				}
 				// The property declaration may not be resolved yet. EnsureProperty is given the
 				// open class symbol, including when aType is an instance of a generic class.
 				if (aType is ClassSymbol)
-					ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
+					Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
 				else if (aType is GenericInstance && ((GenericInstance)aType).GenericType is ClassSymbol)
-					ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
+					Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
 				// For properties, only an IsAsync list (used here for bracketed index arguments)
 				// counts as arguments. A parenthesised list is dropped so it is not taken as a
 				// call. The method branch below does the reverse.
@@ -114,13 +118,13 @@ internal class MemberResolver3
 				// a reference to the property getter rather than a call.
 				if (aPart.Next == null && aArguments == null && (aScope.Kind == ContextKind.StaticMethodReference || aScope.Kind == ContextKind.MethodReference)) {
 					MethodCallNode lMethodRef = new MethodCallNode();
-					lMethodRef.Position.AssignFrom(aPart.Position);
+					lMethodRef.Position.Assign(aPart.Position);
 					if (aTarget == null) {
 						lMethodRef.Target = new NullExpression();
 						// The implicit-self reference needs a declaring type. The owner of the
 						// current method is used when no current type is set.
 						lMethodRef.DeclaringType = aScope.CurrentType == null ? aScope.Method.Owner.SelfType : aScope.CurrentType;
-						lMethodRef.Target.Position.AssignFrom(aPart.Position);
+						lMethodRef.Target.Position.Assign(aPart.Position);
 					}
 					else {
 						lMethodRef.Target = aTarget;
@@ -130,10 +134,10 @@ internal class MemberResolver3
 					aTarget = lMethodRef;
 					return ResolveResult.Found;
 				}
-				ExpressionBase lSelf;
+				ExpressionNode lSelf;
 				if (aTarget == null) {
 					lSelf = new NullExpression();
-					lSelf.Position.AssignFrom(aPart.Position);
+					lSelf.Position.Assign(aPart.Position);
 				}
 				else {
 					lSelf = aTarget;
@@ -152,7 +156,7 @@ internal class MemberResolver3
 					// The index list has been consumed, so resolution continues after it.
 					aNext = aArguments.Next;
 				}
-				lPropertyCall.Position.AssignFrom(aPart.Position);
+				lPropertyCall.Position.Assign(aPart.Position);
 				lPropertyCall.Target = lSelf;
 				// For a class symbol, SelfType is the declaring type. For a generic class this
 				// keeps the type parameters in place.
@@ -168,7 +172,7 @@ internal class MemberResolver3
 			if (aType.HasMethod(lVisibility, aPart.Format)) {
 				if (aScope.Kind == ContextKind.MemberReference) {
 					ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Method, aPart.Text, aPart.Format);
-					lMemberRef.Position.AssignFrom(aPart.Position);
+					lMemberRef.Position.Assign(aPart.Position);
 					aTarget = lMemberRef;
 					return ResolveResult.Found;
 				}
@@ -192,10 +196,10 @@ internal class MemberResolver3
 					aArguments = null;
 				if (aPart.Next == null && aArguments == null && (aScope.Kind == ContextKind.StaticMethodReference || aScope.Kind == ContextKind.MethodReference)) {
 					MethodCallNode lMethodRef = new MethodCallNode();
-					lMethodRef.Position.AssignFrom(aPart.Position);
+					lMethodRef.Position.Assign(aPart.Position);
 					if (aTarget == null) {
 						lMethodRef.Target = new NullExpression();
-						lMethodRef.Target.Position.AssignFrom(aPart.Position);
+						lMethodRef.Target.Position.Assign(aPart.Position);
 					}
 					else {
 						lMethodRef.Target = aTarget;
@@ -225,14 +229,14 @@ internal class MemberResolver3
 				if (lGenerics != null) {
 					// Explicit generic arguments are copied onto the call so overload resolution
 					// can match on arity and types.
-					lMethodCall.Arguments.GenericArguments = new List<IType>();
+					lMethodCall.Arguments.GenericArguments = new List<TypeReference>();
 					for (Int32 i = 0; i < lGenerics.Elements.Count; i++)
-						lMethodCall.Arguments.GenericArguments.Add(lGenerics.Elements[i] as IType);
+						lMethodCall.Arguments.GenericArguments.Add(lGenerics.Elements[i] as TypeReference);
 				}
-				lMethodCall.Position.AssignFrom(aPart.Position);
+				lMethodCall.Position.Assign(aPart.Position);
 				if (aTarget == null) {
 					lMethodCall.Target = new NullExpression();
-					lMethodCall.Target.Position.AssignFrom(aPart.Position);
+					lMethodCall.Target.Position.Assign(aPart.Position);
 				}
 				else {
 					lMethodCall.Target = aTarget;
@@ -250,7 +254,7 @@ internal class MemberResolver3
 			// only an event falls through to NotFound.
 			if (aType.HasEvent(lVisibility, aPart.Format) && aScope.Kind == ContextKind.MemberReference) {
 				ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Event, aPart.Text, aPart.Format);
-				lMemberRef.Position.AssignFrom(aPart.Position);
+				lMemberRef.Position.Assign(aPart.Position);
 				aTarget = lMemberRef;
 				return ResolveResult.Found;
 			}
@@ -280,10 +284,10 @@ internal class MemberResolver3
 					for (Int32 i = 0; i < aType.GenericParameterCount; i++)
 						lTypeArguments.Insert(i, aType.GetGenericParameter(i));
 				}
-				IType[] lCandidates = aType.GetGenericNestedClass(lVisibility, aPart.Format);
+				TypeReference[] lCandidates = aType.GetGenericNestedClass(lVisibility, aPart.Format);
 				LocalVariableExpression lGenericTypeRef = new LocalVariableExpression();
 				aTarget = lGenericTypeRef;
-				lGenericTypeRef.Position.AssignFrom(aPart.Position);
+				lGenericTypeRef.Position.Assign(aPart.Position);
 				// The candidates are scanned from the end, and the first one whose arity equals
 				// the combined argument count is taken.
 				for (Int32 i = lCandidates.Length - 1; i >= 0; i--) {
@@ -298,7 +302,7 @@ internal class MemberResolver3
 				}
 				if (aProject.ShowWarnings)
 					aProject.CheckFileNameCase((SourceLocation)aPart, aPart.Text, (ISymbolRef)lGenericTypeRef.Type);
-				lGenericTypeRef.Type = GenericBinder.Instantiate(aScope.aFile as Session, aPart, lGenericTypeRef.Type, (IType[])lTypeArguments.ToArray(typeof(IType)));
+				lGenericTypeRef.Type = GenericBinder.Instantiate(aScope.aFile as Session, aPart, lGenericTypeRef.Type, (TypeReference[])lTypeArguments.ToArray(typeof(TypeReference)));
 				if (lGenericTypeRef.Type == null)
 					return ResolveResult.Error;
 				GenericInstance lNestedInstance = (GenericInstance)lGenericTypeRef.Type;
@@ -311,7 +315,7 @@ internal class MemberResolver3
 			// when there is no target, and swaps in the nested type.
 			if (aTarget == null) {
 				aTarget = new LocalVariableExpression();
-				aTarget.Position.AssignFrom(aPart.Position);
+				aTarget.Position.Assign(aPart.Position);
 			}
 			LocalVariableExpression lNestedTypeRef = (LocalVariableExpression)aTarget;
 			lNestedTypeRef.Type = aType.GetNestedClass(lVisibility, aPart.Format);
@@ -323,15 +327,15 @@ internal class MemberResolver3
 			// It is instantiated with the outer arguments, or with the outer's own open
 			// parameters.
 			if (aType.GenericParameterCount != 0 || aType is GenericInstance) {
-				IType[] lOuterArguments;
+				TypeReference[] lOuterArguments;
 				if (aType is GenericInstance) {
 					GenericInstance lOuter = (GenericInstance)aType;
-					lOuterArguments = new IType[lOuter.TypeArguments.Count];
+					lOuterArguments = new TypeReference[lOuter.TypeArguments.Count];
 					for (Int32 i = 0; i < lOuter.TypeArguments.Count; i++)
 						lOuterArguments[i] = lOuter.TypeArguments[i];
 				}
 				else {
-					lOuterArguments = new IType[aType.GenericParameterCount];
+					lOuterArguments = new TypeReference[aType.GenericParameterCount];
 					for (Int32 i = 0; i < lOuterArguments.Length; i++)
 						lOuterArguments[i] = aType.GetGenericParameter(i);
 				}
@@ -360,7 +364,7 @@ internal class MemberResolver3
 			else {
 				lConstructorCall = new CallNode();
 			}
-			lConstructorCall.Position.AssignFrom(aPart.Position);
+			lConstructorCall.Position.Assign(aPart.Position);
 			lConstructorCall.DeclaringType = aType is ClassSymbol ? ((ClassSymbol)aType).SelfType : aType;
 			lConstructorCall.Target = new LocalVariableExpression(aPart.Position, aType);
 			lConstructorCall.Kind = CallKind.Constructor;
@@ -382,7 +386,7 @@ internal class MemberResolver3
 		if (aType.HasStaticVar(lVisibility, aPart.Format)) {
 			if (aScope.Kind == ContextKind.MemberReference) {
 				ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Field, aPart.Text, aPart.Format);
-				lMemberRef.Position.AssignFrom(aPart.Position);
+				lMemberRef.Position.Assign(aPart.Position);
 				aTarget = lMemberRef;
 				return ResolveResult.Found;
 			}
@@ -390,7 +394,7 @@ internal class MemberResolver3
 			// A static field access records the declaring type as its target type, because no
 			// instance is involved.
 			lStaticField.Type = aType is ClassSymbol ? ((ClassSymbol)aType).SelfType : aType;
-			lStaticField.Position.AssignFrom(aPart.Position);
+			lStaticField.Position.Assign(aPart.Position);
 			lStaticField.Field = aType.GetStaticVar(lVisibility, aPart.Format);
 			if (aProject.ShowWarnings)
 				aProject.CheckFileNameCase((SourceLocation)aPart, aPart.Text, (ISymbolRef)lStaticField.Field);
@@ -411,7 +415,7 @@ internal class MemberResolver3
 
 		if (aType.HasConst(lVisibility, aPart.Format)) {
 			ConstantExpression lConstant = new ConstantExpression();
-			lConstant.Position.AssignFrom(aPart.Position);
+			lConstant.Position.Assign(aPart.Position);
 			IConstantSymbol lConstSymbol = aType.GetConst(lVisibility, aPart.Format);
 			if (aProject.ShowWarnings)
 				aProject.CheckFileNameCase((SourceLocation)aPart, aPart.Text, (ISymbolRef)lConstSymbol);
@@ -440,19 +444,19 @@ internal class MemberResolver3
 		if (aType.HasStaticProperty(lVisibility, aPart.Format, ref lHasParameters)) {
 			if (aScope.Kind == ContextKind.MemberReference) {
 				ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Property, aPart.Text, aPart.Format);
-				lMemberRef.Position.AssignFrom(aPart.Position);
+				lMemberRef.Position.Assign(aPart.Position);
 				aTarget = lMemberRef;
 				return ResolveResult.Found;
 			}
 			if (aType is ClassSymbol)
-				ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
+				Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
 			else if (aType is GenericInstance && ((GenericInstance)aType).GenericType is ClassSymbol)
-				ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
+				Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
 			if (aArguments != null && !aArguments.IsAsync)
 				aArguments = null;
 			if (aPart.Next == null && aArguments == null && (aScope.Kind == ContextKind.StaticMethodReference || aScope.Kind == ContextKind.MethodReference)) {
 				MethodCallNode lStaticPropertyRef = new MethodCallNode();
-				lStaticPropertyRef.Position.AssignFrom(aPart.Position);
+				lStaticPropertyRef.Position.Assign(aPart.Position);
 				// A static property reference has no instance. Its target is a type reference to
 				// the declaring type.
 				lStaticPropertyRef.Target = new LocalVariableExpression(lStaticPropertyRef.Position, aType is ClassSymbol ? ((ClassSymbol)aType).SelfType : aType);
@@ -472,7 +476,7 @@ internal class MemberResolver3
 				lStaticPropertyCall.TypeParameters = aArguments.Body;
 				aNext = aArguments.Next;
 			}
-			lStaticPropertyCall.Position.AssignFrom(aPart.Position);
+			lStaticPropertyCall.Position.Assign(aPart.Position);
 			lStaticPropertyCall.DeclaringType = aType is ClassSymbol ? ((ClassSymbol)aType).SelfType : aType;
 			lStaticPropertyCall.Kind = CallKind.Property;
 			lStaticPropertyCall.SetName(aPart.Text, aPart.Format);
@@ -485,7 +489,7 @@ internal class MemberResolver3
 		if (aType.HasStaticMethod(lVisibility, aPart.Format)) {
 			if (aScope.Kind == ContextKind.MemberReference) {
 				ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Method, aPart.Text, aPart.Format);
-				lMemberRef.Position.AssignFrom(aPart.Position);
+				lMemberRef.Position.Assign(aPart.Position);
 				aTarget = lMemberRef;
 				return ResolveResult.Found;
 			}
@@ -503,7 +507,7 @@ internal class MemberResolver3
 				aArguments = null;
 			if (aPart.Next == null && aArguments == null && (aScope.Kind == ContextKind.StaticMethodReference || aScope.Kind == ContextKind.MethodReference)) {
 				MethodCallNode lStaticMethodRef = new MethodCallNode();
-				lStaticMethodRef.Position.AssignFrom(aPart.Position);
+				lStaticMethodRef.Position.Assign(aPart.Position);
 				lStaticMethodRef.Target = new LocalVariableExpression(lStaticMethodRef.Position, aType);
 				lStaticMethodRef.SetName(aPart.Text, aPart.Format);
 				aTarget = lStaticMethodRef;
@@ -523,11 +527,11 @@ internal class MemberResolver3
 					aNext = lStaticGenerics.Next;
 			}
 			if (lStaticGenerics != null) {
-				lStaticMethodCall.Arguments.GenericArguments = new List<IType>();
+				lStaticMethodCall.Arguments.GenericArguments = new List<TypeReference>();
 				for (Int32 i = 0; i < lStaticGenerics.Elements.Count; i++)
-					lStaticMethodCall.Arguments.GenericArguments.Add(lStaticGenerics.Elements[i] as IType);
+					lStaticMethodCall.Arguments.GenericArguments.Add(lStaticGenerics.Elements[i] as TypeReference);
 			}
-			lStaticMethodCall.Position.AssignFrom(aPart.Position);
+			lStaticMethodCall.Position.Assign(aPart.Position);
 			lStaticMethodCall.DeclaringType = aType is ClassSymbol ? ((ClassSymbol)aType).SelfType : aType;
 			lStaticMethodCall.Kind = CallKind.Method;
 			lStaticMethodCall.SetName(aPart.Text, aPart.Format);
@@ -539,7 +543,7 @@ internal class MemberResolver3
 
 		if (aType.HasStaticEvent(lVisibility, aPart.Format) && aScope.Kind == ContextKind.MemberReference) {
 			ConstantValue lMemberRef = new ConstantValue(aType, MemberKind.Event, aPart.Text, aPart.Format);
-			lMemberRef.Position.AssignFrom(aPart.Position);
+			lMemberRef.Position.Assign(aPart.Position);
 			aTarget = lMemberRef;
 			return ResolveResult.Found;
 		}
@@ -551,14 +555,14 @@ internal class MemberResolver3
 	/// aNode forward. A step that does not is a syntax error, and this check also stops an endless
 	/// loop.
 	/// </summary>
-	internal static ExpressionBase ResolveExpression(CompilerProject aProject, ScopeContext aScope, TypedExpression aNode)
+	internal static ExpressionNode ResolveExpression(CompilerProject aProject, ScopeContext aScope, TypedExpression aNode)
 	{
 		// When the expression comes from another source file, the scope is rebuilt for that file
 		// so its uses clauses and namespace apply.
 		if (aNode.Position.File != null && (object)aScope.FileNode != aProject.SourceFilesByName[aNode.Position.FileName]) {
 			aScope = ScopeContext.Resolve(aProject.SourceFilesByName[aNode.Position.FileName], aScope, aScope.CurrentType, aScope.Method);
 		}
-		ExpressionBase lResult = null;
+		ExpressionNode lResult = null;
 		while (aNode != null) {
 			TypedExpression lPrevious = aNode;
 			if (!TryResolveNamePart(aProject, aScope, ref lResult, ref aNode)) {
@@ -579,16 +583,16 @@ internal class MemberResolver3
 	/// scope. With a target this is a member access or a call on that target. On success, aTarget
 	/// holds the result and aNode points past everything consumed.
 	/// </summary>
-	internal static Boolean TryResolveNamePart(CompilerProject aProject, ScopeContext aScope, ref ExpressionBase aTarget, ref TypedExpression aNode)
+	internal static Boolean TryResolveNamePart(CompilerProject aProject, ScopeContext aScope, ref ExpressionNode aTarget, ref TypedExpression aNode)
 	{
 		if (aTarget == null) {
 			aTarget = aNode.Expression;
-			if (aTarget != null && !ValueResolver.ResolveValueRef(aProject, aScope, ref aTarget))
+			if (aTarget != null && !Ɐ.ResolveValueRef(aProject, aScope, ref aTarget))
 				return false;
 		}
 		Boolean lStaticOnly;
-		IType lType;
-		ExpressionBase lNext;
+		TypeReference lType;
+		ExpressionNode lNext;
 
 		// The leading-name path also runs for prefix nodes (inherited and new), even when a target
 		// exists.
@@ -662,7 +666,7 @@ internal class MemberResolver3
 				if (aNode is LambdaExpression && aTarget == null)
 					aTarget = aNode.Expression;
 				lStaticOnly = true;
-				ScopeContext lTypeScope = aScope.Derive((IType)null, aScope.Method);
+				ScopeContext lTypeScope = aScope.Derive((TypeReference)null, aScope.Method);
 				while (aNode is StringExpression) {
 					TypedExpression lPart = aNode;
 					if (!TryResolveNamePart(aProject, lTypeScope, ref aTarget, ref aNode))
@@ -674,9 +678,9 @@ internal class MemberResolver3
 				}
 				if (aTarget is LocalVariableExpression) {
 					LocalVariableExpression lCreatedTypeRef = (LocalVariableExpression)aTarget;
-					IType lRequestedType = lCreatedTypeRef.Type;
+					TypeReference lRequestedType = lCreatedTypeRef.Type;
 					if (lCreatedTypeRef.Type.IsInterface) {
-						IType lCoClass = lCreatedTypeRef.Type.CoClass;
+						TypeReference lCoClass = lCreatedTypeRef.Type.CoClass;
 						if (lCoClass != null)
 							lCreatedTypeRef.Type = lCoClass;
 						if (lCreatedTypeRef.Type.IsInterface) {
@@ -711,7 +715,7 @@ internal class MemberResolver3
 					else {
 						lCreateCall = new CallNode();
 					}
-					lCreateCall.Position.AssignFrom(aTarget.Position);
+					lCreateCall.Position.Assign(aTarget.Position);
 					lCreateCall.Kind = CallKind.Constructor;
 					lCreateCall.DeclaringType = lCreatedTypeRef.Type;
 					lCreateCall.ResultType = lCreateCall.DeclaringType;
@@ -727,7 +731,7 @@ internal class MemberResolver3
 						}
 						if (lConstructors.Count == 0) {
 							NullableExpr lDefaultValue = new NullableExpr(lCreateCall.DeclaringType);
-							lDefaultValue.Position.AssignFrom(lCreateCall.Position);
+							lDefaultValue.Position.Assign(lCreateCall.Position);
 							aTarget = lDefaultValue;
 							return true;
 						}
@@ -736,9 +740,9 @@ internal class MemberResolver3
 						return false;
 					// When creation was redirected to a CoClass that is not assignable to the
 					// requested interface, the result is cast back to the interface type.
-					if ((object)lRequestedType != lCreatedTypeRef.Type && !aProject.IsAssignableTo(lRequestedType, lCreatedTypeRef.Type, (IList<IType>)null, false)) {
-						aTarget = new UnaryNode((ExpressionBase)lCreateCall, lRequestedType, ConversionKind.Cast);
-						aTarget.Position.AssignFrom(lCreateCall.Position);
+					if ((object)lRequestedType != lCreatedTypeRef.Type && !aProject.IsAssignableTo(lRequestedType, lCreatedTypeRef.Type, (IList<TypeReference>)null, false)) {
+						aTarget = new UnaryNode((ExpressionNode)lCreateCall, lRequestedType, ConversionKind.Cast);
+						aTarget.Position.Assign(lCreateCall.Position);
 					}
 					else {
 						aTarget = lCreateCall;
@@ -768,7 +772,7 @@ internal class MemberResolver3
 								if (aProject.ShowWarnings)
 									aProject.CheckFileNameCase((SourceLocation)aNode, lName.Text, lScopeEntry.MemberList[i].Symbol);
 								aTarget = new ConstantNode(lScopeEntry, i);
-								aTarget.Position.AssignFrom(aNode.Position);
+								aTarget.Position.Assign(aNode.Position);
 								aNode = aNode.Next as TypedExpression;
 								return true;
 							}
@@ -776,12 +780,12 @@ internal class MemberResolver3
 						// A with entry exposes the members of its anonymous value without
 						// qualification, so the name is tried against that value's fields.
 						if (lScopeEntry.MemberList.Count > 0 && lScopeEntry.GetEntry(0).Kind == ScopeEntryKind.With) {
-							IType lWithType = lScopeEntry.MemberList[0].Type;
+							TypeReference lWithType = lScopeEntry.MemberList[0].Type;
 							if (lWithType is GenericInstance)
 								lWithType = lWithType.GenInstType;
-							aTarget = ValueResolver.ResolveAnonymousMember(new ConstantNode(lScopeEntry, 0), lScopeEntry.MemberList[0].Type, lWithType as AnonymousType, lName.Format);
+							aTarget = Ɐ.ResolveAnonymousMember(new ConstantNode(lScopeEntry, 0), lScopeEntry.MemberList[0].Type, lWithType as AnonymousType, lName.Format);
 							if (aTarget != null) {
-								aTarget.Position.AssignFrom(aNode.Position);
+								aTarget.Position.Assign(aNode.Position);
 								aNode = aNode.Next as TypedExpression;
 								return true;
 							}
@@ -842,7 +846,7 @@ internal class MemberResolver3
 							if (lType.GenericParameterCount > 0 && lType.SelfType.Kind == TypeKind.Generic)
 								lType = aScope.Host.InstantiateGeneric(lType, ((GenericInstance)aScope.CurrentType.SelfType).TypeArguments);
 							aTarget = new NullExpression();
-							aTarget.Position.AssignFrom(lName);
+							aTarget.Position.Assign(lName);
 							ResolveResult lMetaResult = ResolveMember(aProject, lStaticOnly, lType, ref aTarget, lName, out lNext, lName.Next as LambdaExpression, aScope);
 							if (lMetaResult == ResolveResult.Error)
 								return false;
@@ -907,7 +911,7 @@ internal class MemberResolver3
 						if (lGenericParameter.UpperName == lName.Format) {
 							if (aProject.ShowWarnings)
 								aProject.CheckFileNameCase((SourceLocation)aNode, lDisplayName, (ISymbolRef)lGenericParameter);
-							aTarget = new LocalVariableExpression(lName.Position, (IType)lGenericParameter);
+							aTarget = new LocalVariableExpression(lName.Position, (TypeReference)lGenericParameter);
 							aNode = aNode.Next as TypedExpression;
 							return true;
 						}
@@ -930,7 +934,7 @@ internal class MemberResolver3
 									aProject.CheckFileNameCase((SourceLocation)aNode, lDisplayName, (ISymbolRef)lType);
 								GenericTypeReference lArityRef = new GenericTypeReference();
 								lArityRef.Type = lType;
-								lArityRef.Position.AssignFrom(aNode.Position);
+								lArityRef.Position.Assign(aNode.Position);
 								aTarget = lArityRef;
 								aNode = aNode.Next as TypedExpression;
 								// Both the generic list and the node after it are skipped.
@@ -945,7 +949,7 @@ internal class MemberResolver3
 									aProject.CheckFileNameCase((SourceLocation)aNode, lDisplayName, (ISymbolRef)lType);
 								if (!CallBinder.BindGenericArguments(aProject, aScope, lGenerics))
 									return false;
-								lType = GenericBinder.Instantiate(aScope.aFile as Session, aNode.Position, lType, (IType[])lGenerics.Elements.ToArray(typeof(IType)));
+								lType = GenericBinder.Instantiate(aScope.aFile as Session, aNode.Position, lType, (TypeReference[])lGenerics.Elements.ToArray(typeof(TypeReference)));
 								if (lType == null)
 									return false;
 								if (lType is GenericInstance && !GenericBinder.CheckConstraints(aScope.aFile as Session, aNode.Position, null, aScope.CurrentType, (GenericInstance)lType, ((GenericInstance)lType).GenericType, ((GenericInstance)lType).TypeArguments))
@@ -1057,7 +1061,7 @@ internal class MemberResolver3
 			lValueCall.DeclaringType = lType;
 			lValueCall.Method = ((NullableType)lType).GetValueProperty();
 			lValueCall.Target = aTarget;
-			lValueCall.Position.AssignFrom(aTarget.Position);
+			lValueCall.Position.Assign(aTarget.Position);
 			lValueCall.ResultType = ((NullableType)lType).UnderlyingType;
 			lType = lValueCall.ResultType;
 			aTarget = lValueCall;
@@ -1073,9 +1077,9 @@ internal class MemberResolver3
 					if (aScope.Kind == ContextKind.MethodReference)
 						aScope.Kind = ContextKind.InstanceBody;
 					AssignmentTarget lAssignment = (AssignmentTarget)aTarget;
-					ExpressionBase lAssignedValue = lAssignment.Value;
-					ValueResolver.PrepareAssignment(aProject, aScope, ref lAssignedValue);
-					if (!ValueResolver.ResolveValueRef(aProject, aScope, ref lAssignedValue))
+					ExpressionNode lAssignedValue = lAssignment.Value;
+					Ɐ.PrepareAssignment(aProject, aScope, ref lAssignedValue);
+					if (!Ɐ.ResolveValueRef(aProject, aScope, ref lAssignedValue))
 						return false;
 					if (!CallBinder.Bind(aProject, aScope, lAssignedValue))
 						return false;
@@ -1145,9 +1149,9 @@ internal class MemberResolver3
 								ArrayExpression2 lExtensionGenerics = (ArrayExpression2)aNode.Next;
 								if (!CallBinder.BindGenericArguments(aProject, aScope, lExtensionGenerics))
 									return false;
-								lExtensionCall.Arguments.GenericArguments = new List<IType>();
+								lExtensionCall.Arguments.GenericArguments = new List<TypeReference>();
 								for (Int32 i = 0; i < lExtensionGenerics.Elements.Count; i++)
-									lExtensionCall.Arguments.GenericArguments.Add(lExtensionGenerics.Elements[i] as IType);
+									lExtensionCall.Arguments.GenericArguments.Add(lExtensionGenerics.Elements[i] as TypeReference);
 								// The explicit generic list is spliced out of the chain so the
 								// argument list that follows is found next.
 								aNode.Next = ((TypedExpression)aNode.Next).Next;
@@ -1168,7 +1172,7 @@ internal class MemberResolver3
 								lExtensionCall.Arguments.Add().Expression = lExtensionArguments.Parameters[i].Expression;
 							aNode.Next = lExtensionArguments.Next;
 						}
-						lExtensionCall.Position.AssignFrom(lNamePart.Position);
+						lExtensionCall.Position.Assign(lNamePart.Position);
 						lExtensionCall.Kind = CallKind.Method;
 						lExtensionCall.SetName(lNamePart.Text, lNamePart.Format);
 						// The scope kind is switched only while overloads are resolved, then
@@ -1198,7 +1202,7 @@ internal class MemberResolver3
 						lExtensionCall.Kind = CallKind.Extension;
 						lExtensionCall.ResultType = lExtensionCall.Method.Result.Type;
 						if (lExtensionCall.Arguments.GenericArguments != null)
-							lExtensionCall.ResultType = aProject.SubstituteGenericArguments(lType, (IList<IType>)lExtensionCall.Arguments.GenericArguments, lExtensionCall.ResultType);
+							lExtensionCall.ResultType = aProject.SubstituteGenericArguments(lType, (IList<TypeReference>)lExtensionCall.Arguments.GenericArguments, lExtensionCall.ResultType);
 						lExtensionCall.DeclaringType = lType;
 						aTarget = lExtensionCall;
 						aNode = aNode.Next as TypedExpression;
@@ -1212,7 +1216,7 @@ internal class MemberResolver3
 					else
 						lType = aProject.GetArgumentType(aScope.Method, aTarget);
 					if (lType is AnonymousType && ((AnonymousType)lType).Fields != null) {
-						ExpressionBase lAnonymousMember = ValueResolver.ResolveAnonymousMember(aTarget, lType, lType as AnonymousType, ((StringExpression)aNode).Format);
+						ExpressionNode lAnonymousMember = Ɐ.ResolveAnonymousMember(aTarget, lType, lType as AnonymousType, ((StringExpression)aNode).Format);
 						if (lAnonymousMember != null) {
 							aTarget = lAnonymousMember;
 							aNode = aNode.Next as TypedExpression;
@@ -1267,7 +1271,7 @@ internal class MemberResolver3
 				if (lArguments.IsAsync) {
 					if (lType != null && lType.GetDefaultPropertyName() != null) {
 						StringExpression lDefaultProperty = new StringExpression();
-						lDefaultProperty.Position.AssignFrom(aNode.Position);
+						lDefaultProperty.Position.Assign(aNode.Position);
 						lDefaultProperty.Text = lType.GetDefaultPropertyName();
 						lDefaultProperty.Format = SymbolUtil.UpperCase(lDefaultProperty.Text);
 						lDefaultProperty.Next = lArguments;
@@ -1286,7 +1290,7 @@ internal class MemberResolver3
 						if (lType != null && lType.IsArray && lArguments.Body == null) {
 							ArgumentsNode lIndexer = new ArgumentsNode();
 							lIndexer.Target = aTarget;
-							lIndexer.Position.AssignFrom(aNode.Position);
+							lIndexer.Position.Assign(aNode.Position);
 							for (Int32 i = 0; i < lArguments.Parameters.Count; i++)
 								lIndexer.Add(lArguments.Parameters[i].Expression);
 							if (!CallBinder.Bind(aProject, aScope, lIndexer))
@@ -1314,20 +1318,20 @@ internal class MemberResolver3
 							return false;
 						}
 						UnaryNode lTypeCast = new UnaryNode();
-						lTypeCast.Position.AssignFrom(aTarget.Position);
+						lTypeCast.Position.Assign(aTarget.Position);
 						lTypeCast.Type = ((LocalVariableExpression)aTarget).Type;
 						lTypeCast.Conversion = ConversionKind.Cast;
 						lTypeCast.Operand = lArguments.Parameters[0].Expression;
 						aTarget = lTypeCast;
 						aNode = lArguments.Next as TypedExpression;
-						ValueResolver.ResolveConversion(aProject, aScope, ref aTarget);
+						Ɐ.ResolveConversion(aProject, aScope, ref aTarget);
 						return true;
 					}
 					// Calling a delegate value directly is rewritten to a call of its Invoke
 					// method.
 					if (!lStaticOnly && lType != null && lType.IsDelegate) {
 						StringExpression lInvoke = new StringExpression();
-						lInvoke.Position.AssignFrom(aNode.Position);
+						lInvoke.Position.Assign(aNode.Position);
 						lInvoke.Format = "INVOKE";
 						lInvoke.Text = "Invoke";
 						lInvoke.Next = lArguments;
@@ -1359,12 +1363,12 @@ internal class MemberResolver3
 	/// Searches the type itself, then each directly declared interface, then the parent. Only one
 	/// level of interfaces and parent is searched here. The first Found or Error is returned.
 	/// </summary>
-	internal static ResolveResult ResolveInheritedMember(CompilerProject aProject, Boolean aStaticOnly, IType aType, ref ExpressionBase aTarget, StringExpression aPart, out ExpressionBase aNext, LambdaExpression aArguments, ScopeContext aScope)
+	internal static ResolveResult ResolveInheritedMember(CompilerProject aProject, Boolean aStaticOnly, TypeReference aType, ref ExpressionNode aTarget, StringExpression aPart, out ExpressionNode aNext, LambdaExpression aArguments, ScopeContext aScope)
 	{
 		ResolveResult lResult = ResolveMember(aProject, aStaticOnly, aType, ref aTarget, aPart, out aNext, aArguments, aScope);
 		if (lResult == ResolveResult.Found || lResult == ResolveResult.Error)
 			return lResult;
-		IType[] lInterfaces = aType.Interfaces;
+		TypeReference[] lInterfaces = aType.Interfaces;
 		if (lInterfaces == null)
 			return ResolveResult.NotFound;
 		for (Int32 i = 0; i < lInterfaces.Length; i++) {

@@ -109,12 +109,12 @@ namespace AspectBinding
 
 		public BranoMex.Prirara.Cirrus.Values.Value GetNamedParameterValue(int index)
 		{
-			return Host.WrapValue(declaration.NamedArguments[index].Value);
+			return Host.ToCirrusValue(declaration.NamedArguments[index].Value);
 		}
 
 		public BranoMex.Prirara.Cirrus.Values.Value GetParameter(int index)
 		{
-			return Host.WrapValue(declaration.Arguments[index].Value);
+			return Host.ToCirrusValue(declaration.Arguments[index].Value);
 		}
 
 		public BranoMex.Prirara.Cirrus.IMethod Constructor

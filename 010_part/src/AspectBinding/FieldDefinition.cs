@@ -53,11 +53,11 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.FieldSymbol)base.field).Hidden;
+                return base.field.IsVolatile;
             }
             set
             {
-                ((ڄ.FieldSymbol)base.field).Hidden = value;
+                base.field.IsVolatile = value;
             }
         }
 
@@ -65,14 +65,14 @@ namespace AspectBinding
         {
             get
             {
-                return Host.ԑ(((ڄ.FieldSymbol)base.field).Attributes);
+                return Host.ToCirrusValue(base.field.InitialValue);
             }
             set
             {
                 // Assigning null removes the initial value instead of building one.
                 if (value == null)
                 {
-                    ((ڄ.FieldSymbol)base.field).Attributes = null;
+                    base.field.InitialValue = null;
                     return;
                 }
                 // The value is built, resolved in the owning class's scope, then checked. It is
@@ -87,7 +87,7 @@ namespace AspectBinding
                 if (!ᅂ.CallBinder.Ⲝ(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), resolved)) {
                     throw new CirrusException(Resources.FormatResource04(value));
                 }
-                ((ڄ.FieldSymbol)base.field).Attributes = resolved;
+                base.field.InitialValue = resolved;
             }
         }
 
@@ -189,7 +189,7 @@ namespace AspectBinding
             get
             {
                 // All position members read the same position record of the member.
-                return ((ڄ.IMemberRef)base.field).ด.jtd;
+                return base.field.Position.EndColumn;
             }
         }
 
@@ -197,7 +197,7 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.IMemberRef)base.field).ด.jte;
+                return base.field.Position.EndRow;
             }
         }
 
@@ -205,7 +205,7 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.IMemberRef)base.field).ด.ከ;
+                return base.field.Position.File;
             }
         }
 
@@ -213,7 +213,7 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.IMemberRef)base.field).ด.jtf;
+                return base.field.Position.StartColumn;
             }
         }
 
@@ -221,7 +221,7 @@ namespace AspectBinding
         {
             get
             {
-                return ((ڄ.IMemberRef)base.field).ด.jtg;
+                return base.field.Position.StartRow;
             }
         }
 
@@ -234,20 +234,20 @@ namespace AspectBinding
         {
             // The attribute list is created on first use, so indexing, adding, clearing and
             // removing never run on a null list.
-            if (((ڄ.FieldSymbol)base.field).jam == null)
+            if (base.field.CustomAttributes == null)
             {
-                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
+                base.field.CustomAttributes = new ڄ.AttributeList();
             }
-            return Host.WrapAttributeDefinition(null, ((ڄ.FieldSymbol)base.field).jam[value], base.field);
+            return Host.WrapAttributeDefinition(null, base.field.CustomAttributes[value], base.field);
         }
 
         public IAttributeDefinition AddAttribute()
         {
-            if (((ڄ.FieldSymbol)base.field).jam == null)
+            if (base.field.CustomAttributes == null)
             {
-                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
+                base.field.CustomAttributes = new ڄ.AttributeList();
             }
-            return Host.WrapAttributeDefinition(null, ((ڄ.FieldSymbol)base.field).jam.ݯ(), base.field);
+            return Host.WrapAttributeDefinition(null, base.field.CustomAttributes.Add(), base.field);
         }
 
         public IAttributeDefinition AddAttribute(IType caller, params CirrusValues.Value[] values)
@@ -268,25 +268,25 @@ namespace AspectBinding
 
         public void ClearAttributes()
         {
-            if (((ڄ.FieldSymbol)base.field).jam == null)
+            if (base.field.CustomAttributes == null)
             {
-                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
+                base.field.CustomAttributes = new ڄ.AttributeList();
             }
-            ((ڄ.FieldSymbol)base.field).jam.ݧ();
+            base.field.CustomAttributes.Clear();
         }
 
         public void RemoveAttribute(int value)
         {
-            if (((ڄ.FieldSymbol)base.field).jam == null)
+            if (base.field.CustomAttributes == null)
             {
-                ((ڄ.FieldSymbol)base.field).jam = new ڄ.AttributeList();
+                base.field.CustomAttributes = new ڄ.AttributeList();
             }
-            ((ڄ.FieldSymbol)base.field).jam.ᓬ(value);
+            base.field.CustomAttributes.RemoveAt(value);
         }
 
         IAttribute IAttributesProvider.GetAttribute(int value)
         {
-            return Host.WrapAttributeDefinition(null, ((ڄ.FieldSymbol)base.field).jam[value], base.field);
+            return Host.WrapAttributeDefinition(null, base.field.CustomAttributes[value], base.field);
         }
 
         public int AttributeCount {

@@ -21,7 +21,7 @@ namespace AspectBinding {
         // A new constant initializer is built on every set, so assigning null stores a null
         // default rather than removing it. Use RemoveDefault to clear.
         var initializer = new CodeModel.ConstantInitializer();
-        initializer.Value = new ConstantValue();
+        initializer.Value = new ڄ.ConstantValue();
         initializer.Value.ReplaceOnAssign = true;
         initializer.Value.Value = value;
         ((CodeModel.SymbolDefinition)(Symbol)).Initializer = initializer;
@@ -36,24 +36,24 @@ namespace AspectBinding {
         // Every branch sets IsLocked, so leaving Const for another mode never keeps the lock.
         switch (value) {
           case BranoMex.Prirara.Cirrus.ParameterModifier.Const : {
-            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Positional;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Positional;
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = true;
             break;
           }
-          case BranoMex.Prirara.Cirrus.ParameterModifier.None : {
+          case BranoMex.Prirara.Cirrus.ParameterModifier.In : {
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Positional;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Positional;
             break;
           }
           case BranoMex.Prirara.Cirrus.ParameterModifier.Out : {
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Out;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Out;
             break;
           }
           // Any modifier not listed above, including reference ones, becomes by-reference passing.
           default : {
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((CodeModel.SymbolDefinition)(Symbol)).Passing = ڄ.ParameterMode.Var;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Var;
             break;
           }
         }
@@ -83,7 +83,7 @@ namespace AspectBinding {
         if (value == null) {
           throw new System.ArgumentNullException("type");
         }
-        ((CodeModel.SymbolDefinition)(Symbol)).ParameterType = CompilerHost.UnwrapType(value);
+        ((CodeModel.SymbolDefinition)(Symbol)).Type = CompilerHost.UnwrapType(value);
       }
     }
     
@@ -100,7 +100,7 @@ namespace AspectBinding {
     /// </summary>
     public new int EndCol {
       get {
-        return ((CodeModel.SymbolDefinition)(Symbol)).Position.EndCol;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.EndColumn;
       }
     }
     
@@ -118,7 +118,7 @@ namespace AspectBinding {
     
     public new int StartCol {
       get {
-        return ((CodeModel.SymbolDefinition)(Symbol)).Position.StartCol;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.StartColumn;
       }
     }
     

@@ -29,7 +29,7 @@ namespace ڄ
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
-    public class SourcePosition
+    public partial class SourcePosition
     {
         public int Line;
         public int Column;
@@ -47,6 +47,8 @@ namespace ڄ
             Line = other.Line;
             Column = other.Column;
             File = other.File;
+            EndRow = other.EndRow;
+            EndColumn = other.EndColumn;
         }
     }
 
