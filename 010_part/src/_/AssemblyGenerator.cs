@@ -13,14 +13,12 @@ namespace Ӕ
     using System.Security.Permissions;
     using System.Text;
     using ڄ;
-    using ᅕ;
     using App.Codegen;
     using ዡ;
-    using Ӗ;
     using BranoMex.Prirara.PERWAPI;
     using BranoMex.Prirara.Project;
 
-    internal class AssemblyGenerator : CodeGeneratorBase, IDisposable
+    internal class AssemblyGenerator : CodeGenerator, IDisposable
     {
         internal bool emitSymbols;
         private bool hasUnsignedReferences;
@@ -180,7 +178,7 @@ namespace Ӕ
             result = owner.AddNestedClass(TypeDefFlags.NestedPublic | TypeDefFlags.Abstract | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
             return result;
         }
-        internal TypeSignature ResolveType(TypeSymbol type, bool useFallback)
+        internal TypeSignature ResolveType(TypeReference type, bool useFallback)
         {
             return ResolveType(this.Emitter.GetTypeRef(type), useFallback);
         }
@@ -188,7 +186,7 @@ namespace Ӕ
         /// Returns the definition for types declared in this module. For referenced types, it
         /// returns the reference signature, or a primitive when the fallback applies.
         /// </summary>
-        internal static TypeSignature ResolveType(ITypeRef type, bool useFallback)
+        internal static TypeSignature ResolveType(ITypeScope type, bool useFallback)
         {
             TypeReferenceHandle reference = type as TypeReferenceHandle;
             if (reference == null)
@@ -282,7 +280,7 @@ namespace Ӕ
         }
         private void AddDebuggableAttribute(MetaDataElement target)
         {
-            TypeSymbol type = this.Validator.RecordBaseType;
+            TypeReference type = this.Validator.RecordBaseType;
             MethodList constructors = new MethodList();
             type.GetConstructors(TypeHelper.BuildRelationFlags(false, false), constructors);
             // Only a constructor taking exactly two bool parameters fits the fixed blob below. If
@@ -313,7 +311,7 @@ namespace Ӕ
             int index;
             AspectDeclaration attribute;
             SecurityAction action;
-            TypeSymbol type;
+            TypeReference type;
             IPermissionSource set;
             int setIndex;
             TypeSignature signature;
@@ -559,7 +557,7 @@ namespace Ӕ
             this.exportAttributeType = new ExportAttributeType(null, validator, validator.ExceptionBaseType, validator.Resolver.FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
             validator.RegisterType(this.exportAttributeType);
         }
-        protected virtual bool ProcessCompilerAttribute(object owner, TypeSymbol type, object target, ref AspectDeclaration attribute)
+        protected virtual bool ProcessCompilerAttribute(object owner, TypeReference type, object target, ref AspectDeclaration attribute)
         {
             if (type == this.exportAttributeType)
             {
@@ -728,7 +726,7 @@ namespace Ӕ
                     AspectDeclaration attribute = attributes[index];
                     if (!attribute.IsAspect() && (attribute.Constructor != null))
                     {
-                        TypeSymbol type = attribute.Constructor.DeclaringType;
+                        TypeReference type = attribute.Constructor.DeclaringType;
                         int hash = TypeHelper.GetStringHash(type.UpperFullName);
                         uint size, pack;
                         TypeDefFlags typeFlags;
@@ -858,15 +856,15 @@ namespace Ӕ
                                     switch (layout)
                                     {
                                         case 3:
-                                            ((ITypeDefinition) original).SetLayout(TypeLayout.Auto);
+                                            ((ITypeBuilder) original).SetLayout(TypeLayout.Auto);
                                             break;
 
                                         case 2:
-                                            ((ITypeDefinition) original).SetLayout(TypeLayout.Explicit);
+                                            ((ITypeBuilder) original).SetLayout(TypeLayout.Explicit);
                                             break;
 
                                         case 0:
-                                            ((ITypeDefinition) original).SetLayout(TypeLayout.Sequential);
+                                            ((ITypeBuilder) original).SetLayout(TypeLayout.Sequential);
                                             break;
                                     }
                                     size = 0;
@@ -1225,7 +1223,7 @@ namespace Ӕ
             this.FinishAttributes((attributes == null) ? null : attributes.Aspects, owner as SourceLocation);
             return true;
         }
-        public override ITypeDefinition CreateType(string name)
+        public override ITypeBuilder CreateType(string name)
         {
             int dot = name.LastIndexOf('.');
             string nameSpace;
@@ -1241,7 +1239,7 @@ namespace Ӕ
             ClassDefBuilder definition = this.peFile.AddClass(TypeDefFlags.StaticClass, nameSpace, name);
             return new TypeDefinitionHandle(this, definition, null);
         }
-        private ITypeRef CreateFixedBufferType(BoundedArray array)
+        private ITypeScope CreateFixedBufferType(BoundedArray array)
         {
             if (array.ElementType == null)
             {
@@ -1322,10 +1320,10 @@ namespace Ӕ
             field.SetFieldType(this.Emitter.GetTypeRef(array.ElementType));
             return buffer;
         }
-        public override ITypeRef GetTypeRef(TypeSymbol type)
+        public override ITypeScope GetTypeRef(TypeReference type)
         {
             TypeSignature signature;
-            ITypeRef result;
+            ITypeScope result;
             int index;
             string name, nameSpace;
             AssemblyRefBuilder assemblyRef;
@@ -1351,7 +1349,7 @@ namespace Ӕ
                         if (assemblyRef == null)
                         {
                             AssemblyName assemblyName = new AssemblyName();
-                            CodeGeneratorBase.ParseAssemblyName(assemblyName, unresolved.Module);
+                            CodeGenerator.ParseAssemblyName(assemblyName, unresolved.Module);
                             assemblyRef = this.peFile.AddAssemblyRef(assemblyName.Name);
                             // A public key longer than 8 bytes is treated as a full key. Otherwise
                             // the 8-byte token is used if present.
@@ -1455,7 +1453,7 @@ namespace Ӕ
                     }
                     if (type.IsNullable)
                     {
-                        TypeSymbol definition = ((NullableType) type).NullableDefinition;
+                        TypeReference definition = ((NullableType) type).NullableDefinition;
                         signature = this.ResolveType(definition, false);
                         if ((signature == null) || !(signature is MetaDataItem))
                         {
@@ -1536,7 +1534,7 @@ namespace Ӕ
                         type.Payload = result;
                         return result;
                     }
-                    if (((type.HighBounds != null) && (type.HighBounds.Length > 0)) || CodeGeneratorBase.HasNonZeroBounds(type.LowBounds))
+                    if (((type.HighBounds != null) && (type.HighBounds.Length > 0)) || CodeGenerator.HasNonZeroBounds(type.LowBounds))
                     {
                         if (((ArrayType) type).ReplacementType != null)
                         {
@@ -1588,7 +1586,7 @@ namespace Ӕ
                     ValueTypeBuilder classRef;
                     // Nested types are reached through their resolved outer type. If the outer
                     // type cannot be resolved, this type yields null too.
-                    TypeSymbol nestedIn = type.NestedIn;
+                    TypeReference nestedIn = type.NestedIn;
                     if (nestedIn != null)
                     {
                         ValueTypeBuilder outer = this.ResolveType(nestedIn, false) as ValueTypeBuilder;
@@ -1654,7 +1652,7 @@ namespace Ӕ
             field.AddDataValue(new ByteArrayInitializer(data));
             return field;
         }
-        public override ITypeRef CreateTypeLink(string name, ITypeRef type)
+        public override ITypeScope CreateTypeLink(string name, ITypeScope type)
         {
             int dot = name.LastIndexOf('.');
             string nameSpace;
@@ -1756,7 +1754,7 @@ namespace Ӕ
         {
             // Mono uses the MDB switch and the Microsoft runtime uses the PDB switch to decide
             // whether symbols are written.
-            if (CodeGeneratorBase.IsMono())
+            if (CodeGenerator.IsMono())
             {
                 this.emitSymbols = this.debugMdb;
             }
@@ -1823,7 +1821,7 @@ namespace Ӕ
             if (this.emitSymbols)
             {
                 string symbolFile = this.Emitter.OutputName;
-                if (!CodeGeneratorBase.IsMono())
+                if (!CodeGenerator.IsMono())
                 {
                     symbolFile = Path.ChangeExtension(this.Emitter.OutputName, "pdb");
                 }
@@ -2557,7 +2555,7 @@ namespace Ӕ
                 publicKeyToken = null;
                 if ((this.KeyPair != null) && (this.KeyPair.Length != 0))
                 {
-                    publicKeyToken = CodeGeneratorBase.GetPublicKeyToken(this.KeyPair);
+                    publicKeyToken = CodeGenerator.GetPublicKeyToken(this.KeyPair);
                     this.strongNameFlags = StrongNameFlags.PublicKey;
                     this.assemblyDef.AddAssemblyFlags(AssemblyAttributeFlags.PublicKey);
                     // The key's bit length is read from offset 24 of the key blob and turned into
@@ -2595,7 +2593,7 @@ namespace Ӕ
                 this.assemblyDef.SetVersionInfo(this.AssemblyVersion[0], this.AssemblyVersion[1], this.AssemblyVersion[2], this.AssemblyVersion[3], this.KeyPair, this.strongNameFlags, this.Culture);
                 // On Mono the image is marked signed in the CLR header whenever a key pair is
                 // present and delay signing is off.
-                if (CodeGeneratorBase.IsMono() && (!this.DelaySign && (this.KeyPair != null)))
+                if (CodeGenerator.IsMono() && (!this.DelaySign && (this.KeyPair != null)))
                 {
                     this.corFlags |= CorHeaderFlags.StrongNameSigned;
                 }
@@ -2637,7 +2635,7 @@ namespace Ӕ
                 }
             }
         }
-        internal sealed override bool AreTypesEqual(TypeSymbol left, TypeSymbol right)
+        internal sealed override bool AreTypesEqual(TypeReference left, TypeReference right)
         {
             if ((left == null) || (right == null))
             {

@@ -14,11 +14,11 @@ namespace Ӕ {
     /// mLastOp records the last operation that can be folded, and every other emit resets it to
     /// None.
     /// </summary>
-    internal class MethodDefinitionNode : IMethodNode, IMethodDefinitionNode, IStackBuilder, IResolvedNode {
+    internal class MethodDefinitionNode : IReference, IMethodBuilder, IStackBuilder, IResolvedNode {
         internal PER.MethodDef Method;
         private AssemblyGenerator mNodes;
         private Meta.CilWriter mCilWriter;
-        private IEmitContext mContext;
+        private EmitContext mContext;
         private List<GenericParamNode> mGenericParams;
         /// <summary>
         /// Holds the last comparison or unary operation emitted by EmitOperation. EmitBranch uses
@@ -39,13 +39,13 @@ namespace Ӕ {
             mNodes = aNodes;
             Method = aMethodDef;
         }
-        #region IMethodDefinitionNode Members
+        #region IMethodBuilder Members
         public void EmitBranchTarget(IResourceWriter aDocument) {
             if (aDocument != null) {
                 Method.SetDocument(((DocumentNode)aDocument).Document);
             }
         }
-        public void EmitTypeToken(Sym.IBuildInfo aInfo) {
+        public void EmitTypeToken(Core.IBuildInfo aInfo) {
             if (aInfo != null) {
                 Method.AddMetaData(AssemblyGenerator.GetNamespace(aInfo));
             }
@@ -55,7 +55,7 @@ namespace Ӕ {
         /// The list is created on first use. Indexes handed to GetGenericParameter follow the order
         /// of these calls.
         /// </summary>
-        public IGenericParameterNode AddGenericParameter(string aName) {
+        public IGenericParamBuilder AddGenericParameter(string aName) {
             if (mGenericParams == null) {
                 mGenericParams = new List<GenericParamNode>(2);
             }
@@ -68,7 +68,7 @@ namespace Ӕ {
         /// Returns null when no generic parameter was ever added. Otherwise an index out of range
         /// throws.
         /// </summary>
-        public IGenericParameterNode GetGenericParameter(int aIndex) {
+        public IGenericParamBuilder GetGenericParameter(int aIndex) {
             if (mGenericParams == null) {
                 return null;
             }
@@ -81,22 +81,22 @@ namespace Ӕ {
         /// Clears the low four attribute bits, which hold the member access value, before setting
         /// the new one. Any visibility not listed becomes Public.
         /// </summary>
-        public void SetVisibility(Sym.MethodVisibility aVis) {
+        public void SetVisibility(Sym.MemberVisibility aVis) {
             int flags = (int)Method.GetAttributes() & ~0xF;
             switch (aVis) {
-                case Sym.MethodVisibility.Private:
+                case Sym.MemberVisibility.Private:
                     flags |= (int)Meta.MethodDefFlags.Private;
                     break;
-                case Sym.MethodVisibility.Family:
+                case Sym.MemberVisibility.Family:
                     flags |= (int)Meta.MethodDefFlags.Family;
                     break;
-                case Sym.MethodVisibility.Assembly:
+                case Sym.MemberVisibility.Assembly:
                     flags |= (int)Meta.MethodDefFlags.Assembly;
                     break;
-                case Sym.MethodVisibility.FamilyOrAssembly:
+                case Sym.MemberVisibility.FamilyOrAssembly:
                     flags |= (int)Meta.MethodDefFlags.FamORAssem;
                     break;
-                case Sym.MethodVisibility.FamilyAndAssembly:
+                case Sym.MemberVisibility.FamilyAndAssembly:
                     flags |= (int)Meta.MethodDefFlags.FamANDAssem;
                     break;
                 default:
@@ -143,7 +143,7 @@ namespace Ӕ {
                 case SpecialMethodType.Cctor:
                     Method.Name = ".cctor";
                     Method.SetAttributes(Method.GetAttributes() | Meta.MethodDefFlags.SpecialName | Meta.MethodDefFlags.RTSpecialName);
-                    SetVisibility(Sym.MethodVisibility.Private);
+                    SetVisibility(Sym.MemberVisibility.Private);
                     return;
                 case SpecialMethodType.Ctor:
                     Method.Name = ".ctor";
@@ -194,7 +194,7 @@ namespace Ӕ {
                 mLocals[i] = new LocalNode(mNodes, mLocalTypes[i]);
             }
         }
-        public ILocalNode GetLocalAt(int aIndex) {
+        public ILocalBuilder GetLocalAt(int aIndex) {
             return mLocals[aIndex];
         }
         /// <summary>
@@ -204,7 +204,7 @@ namespace Ӕ {
         public void CommitLocals() {
             Method.AddLocals(mLocalTypes);
         }
-        public void SetReturnType(IAstType aType) {
+        public void SetReturnType(ITypeScope aType) {
             if (aType == null) {
                 Method.SetReturnType(Meta.PrimitiveType.Void);
                 return;
@@ -242,7 +242,7 @@ namespace Ӕ {
             }
             Method.SetParams(wpParams, true);
         }
-        public IParameterNode GetParamAt(int aIndex) {
+        public IParameterBuilder GetParamAt(int aIndex) {
             return mParams[aIndex];
         }
         /// <summary>
@@ -257,7 +257,7 @@ namespace Ӕ {
         public void SetMaxStack(int aMaxStack) {
             Method.SetMaxStack(aMaxStack);
         }
-        public void BeginCode(IEmitContext aContext) {
+        public void BeginCode(EmitContext aContext) {
             mContext = aContext;
             mCilWriter = Method.CreateInstructions();
         }
@@ -265,7 +265,7 @@ namespace Ӕ {
         /// Resolves each type argument into its own slot, so the order of aTypes is preserved in
         /// the instance.
         /// </summary>
-        public IMethodNode MakeGeneric(IAstType[] aTypes) {
+        public IReference MakeGeneric(ITypeScope[] aTypes) {
             Meta.TypeSignature[] types = new Meta.TypeSignature[aTypes.Length];
             for (int i = aTypes.Length - 1; i >= 0; i--) {
                 types[i] = AssemblyGenerator.ResolveType(aTypes[i], true);
@@ -397,11 +397,11 @@ namespace Ӕ {
                 mCilWriter.Line((uint)aStartLine, (uint)aStartColumn, (uint)aEndLine, (uint)aEndColumn, ((DocumentNode)aDocument).Document);
             }
         }
-        public void EmitLoadType(IAstType aType) {
+        public void EmitLoadType(ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.TypeInst(Meta.ILTypeCode.box, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
-        public void EmitUnbox(IAstType aType, bool aAny) {
+        public void EmitUnbox(ITypeScope aType, bool aAny) {
             mLastOp = Operation.None;
             if (aAny) {
                 mCilWriter.TypeInst(Meta.ILTypeCode.unbox_any, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
@@ -585,11 +585,11 @@ namespace Ӕ {
             }
             return aType;
         }
-        public void EmitIsInst(IAstType aType) {
+        public void EmitIsInst(ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.TypeInst(Meta.ILTypeCode.isinst, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
-        public void EmitCastClass(IAstType aType) {
+        public void EmitCastClass(ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.TypeInst(Meta.ILTypeCode.castclass, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
@@ -638,7 +638,7 @@ namespace Ӕ {
                     return;
             }
         }
-        public void EmitGenericHelperCall(Sym.TypeSymbol aType) {
+        public void EmitGenericHelperCall(Sym.TypeReference aType) {
             mLastOp = Operation.None;
             Sym.GenericInstance instance = aType as Sym.GenericInstance;
             mNodes.EnsureGenericHelper();
@@ -894,11 +894,11 @@ namespace Ӕ {
             mCilWriter.Inst(Meta.ILCode.endfinally);
             mCilWriter.EndFinallyBlock((Meta.TryBlock)aTryBlock);
         }
-        public void BeginCatch(object aTryBlock, IAstType aType) {
+        public void BeginCatch(object aTryBlock, ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.StartBlock();
         }
-        public void EndCatch(object aTryBlock, IAstType aType) {
+        public void EndCatch(object aTryBlock, ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.EndCatchBlock(AssemblyGenerator.ResolveType(aType, false) as PER.MetaDataItem, (Meta.TryBlock)aTryBlock);
         }
@@ -936,7 +936,7 @@ namespace Ӕ {
         /// it falls through to the 4-byte form. Value types without a primitive code are loaded
         /// with ldobj, and other types as references.
         /// </summary>
-        public void EmitLoadIndirect(IAstType aType) {
+        public void EmitLoadIndirect(ITypeScope aType) {
             mLastOp = Operation.None;
             if (aType.GetTypeCode() == 203) {
                 aType = aType.GetUnderlyingType();
@@ -986,17 +986,17 @@ namespace Ӕ {
                     return;
             }
         }
-        public void EmitRefAnyVal(IAstType aType) {
+        public void EmitRefAnyVal(ITypeScope aType) {
             mCilWriter.TypeInst(Meta.ILTypeCode.refanyval, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
-        public void EmitMkRefAny(IAstType aType) {
+        public void EmitMkRefAny(ITypeScope aType) {
             mCilWriter.TypeInst(Meta.ILTypeCode.mkrefany, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
         /// <summary>
         /// Mirrors EmitLoadIndirect. Stores ignore signedness, so signed and unsigned codes of the
         /// same width share one instruction.
         /// </summary>
-        public void EmitStoreIndirect(IAstType aType) {
+        public void EmitStoreIndirect(ITypeScope aType) {
             mLastOp = Operation.None;
             if (aType.GetTypeCode() == 203) {
                 aType = aType.GetUnderlyingType();
@@ -1044,7 +1044,7 @@ namespace Ӕ {
         /// The paired AdjustStack calls record the one-slot peak from ldtoken before the call
         /// consumes it.
         /// </summary>
-        public void EmitTypeOf(IAstType aType) {
+        public void EmitTypeOf(ITypeScope aType) {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
@@ -1056,7 +1056,7 @@ namespace Ӕ {
         /// The two-argument form is needed when the method belongs to a generic type. The result is
         /// cast because the helper returns the base method type.
         /// </summary>
-        public void EmitMethodOf(IAstType aType, IMethodNode aMethod) {
+        public void EmitMethodOf(ITypeScope aType, IReference aMethod) {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
@@ -1071,7 +1071,7 @@ namespace Ӕ {
         /// <summary>
         /// Same as EmitMethodOf, but cast to the constructor type.
         /// </summary>
-        public void EmitConstructorOf(IAstType aType, IMethodNode aMethod) {
+        public void EmitConstructorOf(ITypeScope aType, IReference aMethod) {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
@@ -1087,7 +1087,7 @@ namespace Ӕ {
         /// Same pattern for fields. No cast follows, since the helper already returns the field
         /// type.
         /// </summary>
-        public void EmitFieldOf(IAstType aType, IFieldNode aField) {
+        public void EmitFieldOf(ITypeScope aType, IMemberReference aField) {
             mLastOp = Operation.None;
             mContext.AdjustStack(1);
             mContext.AdjustStack(-1);
@@ -1098,11 +1098,11 @@ namespace Ӕ {
             }
             mCilWriter.MethInst(Meta.ILMethodRefCode.call, helper);
         }
-        public void EmitSizeOf(IAstType aType) {
+        public void EmitSizeOf(ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.TypeInst(Meta.ILTypeCode.@sizeof, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
-        public void EmitCall(RefKind aKind, IMethodNode aMethod) {
+        public void EmitCall(RefKind aKind, IReference aMethod) {
             mLastOp = Operation.None;
             switch (aKind) {
                 default:
@@ -1121,15 +1121,15 @@ namespace Ӕ {
         /// <summary>
         /// The constrained prefix must come directly before the callvirt it modifies.
         /// </summary>
-        public void EmitConstrainedCall(IAstType aType, IMethodNode aMethod) {
+        public void EmitConstrainedCall(ITypeScope aType, IReference aMethod) {
             mCilWriter.TypeInst(Meta.ILTypeCode.constrained, AssemblyGenerator.ResolveType(aType, true));
             mCilWriter.MethInst(Meta.ILMethodRefCode.callvirt, (aMethod as IResolvedNode).GetResolution() as Meta.AttributeConstructorRef);
         }
-        public void EmitInitObj(IAstType aType) {
+        public void EmitInitObj(ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.TypeInst(Meta.ILTypeCode.initobj, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
-        public void EmitNewArray(IAstType aType) {
+        public void EmitNewArray(ITypeScope aType) {
             mLastOp = Operation.None;
             mCilWriter.TypeInst(Meta.ILTypeCode.newarr, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
         }
@@ -1138,7 +1138,7 @@ namespace Ӕ {
         /// by ldobj. A generic parameter instead uses ldelem with the type token, since its layout
         /// is not fixed here.
         /// </summary>
-        public void EmitLoadElement(IAstType aType, bool aAddress) {
+        public void EmitLoadElement(ITypeScope aType, bool aAddress) {
             mLastOp = Operation.None;
             if (aAddress) {
                 mCilWriter.TypeInst(Meta.ILTypeCode.ldelema, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
@@ -1201,7 +1201,7 @@ namespace Ӕ {
         /// Same mapping as EmitLoadElement. A value-type element is stored with stobj using the
         /// resolved type.
         /// </summary>
-        public void EmitStoreElement(IAstType aType) {
+        public void EmitStoreElement(ITypeScope aType) {
             mLastOp = Operation.None;
             if (aType.GetTypeCode() == 203) {
                 aType = aType.GetUnderlyingType();
@@ -1249,7 +1249,7 @@ namespace Ӕ {
         /// For a virtual target the instance is duplicated, because ldvirtftn consumes one copy and
         /// the delegate constructor still needs the other.
         /// </summary>
-        public void EmitLoadFunction(IMethodNode aMethod, bool aVirtual) {
+        public void EmitLoadFunction(IReference aMethod, bool aVirtual) {
             mLastOp = Operation.None;
             if (aVirtual) {
                 mCilWriter.Inst(Meta.ILCode.dup);
@@ -1262,7 +1262,7 @@ namespace Ӕ {
         /// dup keeps the new array on the stack after the initializing call consumes one copy
         /// together with the field token.
         /// </summary>
-        public void EmitInitializeArray(IAstType aType, object aField) {
+        public void EmitInitializeArray(ITypeScope aType, object aField) {
             mLastOp = Operation.None;
             mCilWriter.Inst(Meta.ILCode.dup);
             mContext.AdjustStack(1);
@@ -1270,7 +1270,7 @@ namespace Ӕ {
             mCilWriter.MethInst(Meta.ILMethodRefCode.call, mNodes.GetAttributeTypeRef(mNodes.InitializeArrayMethod()));
             mContext.AdjustStack(-3);
         }
-        public void EmitLoadField(IFieldNode aField, bool aAddress) {
+        public void EmitLoadField(IMemberReference aField, bool aAddress) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
             if (aAddress) {
@@ -1279,7 +1279,7 @@ namespace Ӕ {
             }
             mCilWriter.FieldInst(Meta.ILFieldCode.ldfld, field);
         }
-        public void EmitLoadStaticField(IFieldNode aField, bool aAddress) {
+        public void EmitLoadStaticField(IMemberReference aField, bool aAddress) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
             if (aAddress) {
@@ -1288,12 +1288,12 @@ namespace Ӕ {
             }
             mCilWriter.FieldInst(Meta.ILFieldCode.ldsfld, field);
         }
-        public void EmitStoreField(IFieldNode aField) {
+        public void EmitStoreField(IMemberReference aField) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
             mCilWriter.FieldInst(Meta.ILFieldCode.stfld, field);
         }
-        public void EmitStoreStaticField(IFieldNode aField) {
+        public void EmitStoreStaticField(IMemberReference aField) {
             mLastOp = Operation.None;
             Meta.FieldRef field = (aField as IResolvedNode).GetResolution() as Meta.FieldRef;
             mCilWriter.FieldInst(Meta.ILFieldCode.stsfld, field);
@@ -1315,7 +1315,7 @@ namespace Ӕ {
         /// field is converted to an unmanaged pointer. When there is no definition or no field,
         /// nothing is emitted.
         /// </summary>
-        public void EmitFixedBufferAddress(Sym.TypeSymbol aType) {
+        public void EmitFixedBufferAddress(Sym.TypeReference aType) {
             mLastOp = Operation.None;
             if (aType.Payload == null) {
                 mNodes.ResolveType(aType, true);
