@@ -19,6 +19,13 @@ namespace Build {
   using App.Codegen;
   using Project.References;
   using CompilerStrings = BranoMex.Prirara.Compiler.Properties.Resources;
+  using Compilation;
+  using Compiler;
+  using ڄ;
+  using ᅂ;
+  using Metadata;
+  using BranoMex.Prirara.Compiler;
+  using AbstractOutput = BranoMex.Prirara.Output.AbstractOutput;
 
   public class ProjectCompiler : IReferenceFinder
   {
@@ -32,7 +39,7 @@ namespace Build {
     private string fOutputPath;
     private string fAssemblyVersion;
     private bool fHasTranslations;
-    private IStatusView StatusView;
+    private IVisitable StatusView;
     private IPriraraProject fProject;
 
     private Hashtable fXmlCache = new Hashtable();
@@ -249,7 +256,7 @@ namespace Build {
     {
       // Produces text such as "Unit1.pas(12) | Error | (CE48) text". The log form replaces every
       // '|' with ':'.
-      return message.Position.FileName + "(" + message.Position.Line.ToString(NumberFormatInfo.InvariantInfo) + ") | " +
+      return message.SourceInfo.FileName + "(" + message.SourceInfo.StartLine.ToString(NumberFormatInfo.InvariantInfo) + ") | " +
         message.ErrorType() + " | (" + message.Code() + ") " + message.ShortMessageToString();
     }
 
@@ -358,7 +365,7 @@ namespace Build {
           clean = clean.Remove(cnt, 1);
       if (clean == "")
         clean = replace;
-      if (Keywords.IsReservedWord(clean))
+      if (Scanning.Scanner.IsReservedWord(clean))
         return "&" + clean;
       else
         return clean;
@@ -531,7 +538,7 @@ namespace Build {
 
     private void ReportMessage(CompilerMessage cm)
     {
-      Messages.AddMessage(cm);
+      Messages.Add(cm);
       DisplayMessage(cm);
     }
 
@@ -750,6 +757,12 @@ namespace Build {
       }
     }
 
+    // A doc comment's include (CompilerProject.Options) is the nodes its path selects in its file.
+    string IReferenceFinder.ResolveInclude(string fileName, string path)
+    {
+      return SelectXmlNodes(fileName, path);
+    }
+
     /// <summary>
     /// The output counts as built only when it exists and is strictly newer than all of these: the
     /// project file, every reference, the icon, every included project file and this compiler's
@@ -894,7 +907,7 @@ namespace Build {
     /// <summary>
     /// StatusView is only set for this call and cleared afterwards, even when the build throws.
     /// </summary>
-    public bool BuildProjectWithLogger(IPriraraProject project, IStatusView view, Boolean stopOnFirstError)
+    public bool BuildProjectWithLogger(IPriraraProject project, IVisitable view, Boolean stopOnFirstError)
     {
       StatusView = view;
       try
@@ -1078,7 +1091,7 @@ namespace Build {
       project.EmitDebugSymbols = fProject.Options.AllowLegacyCreate;
       project.Settings = fPathAliases;
       project.AbortOnRejection = config.TreatWarningsAsErrors;
-      project.ShowWarnings = config.ShowWarnings;
+      project.ShowWarnings = config.WarnOnCaseMismatch;
       project.Options = this;
       project.Context = fContext;
       project.ReportErrors = false;
@@ -1101,7 +1114,7 @@ namespace Build {
       project.EmitAssemblyInfo = fProject.Options.AllowLegacyWith;
       project.AddDefines(fProject.Options.DefaultUses.Replace(";", ","));
       project.HasExtension = config.CodeFlowAnalysis;
-      project.TargetTypeName = config.TargetTypeName;
+      project.TargetTypeName = config.FutureHelperClassName;
       project.UseExtensionHost = config.UseExtensionHost;
       project.TraceEnabled = true;
       if (config.DebugClass != null && config.DebugClass != "")
@@ -1191,8 +1204,8 @@ namespace Build {
       }
       catch
       {
-        ErrorInfo versionError = new ErrorInfo();
-        versionError.ErrorKind = ErrorCode.GenCustomError;
+        global::ErrorMessage versionError = new global::ErrorMessage();
+        versionError.ErrorCode = ErrorCode.GenCustomError;
         versionError.Text = CompilerStrings.GenUnableToParseProjectVersion;
         ReportMessage(versionError);
         return false;
@@ -1203,8 +1216,8 @@ namespace Build {
       }
       catch
       {
-        ErrorInfo fileVersionError = new ErrorInfo();
-        fileVersionError.ErrorKind = ErrorCode.GenCustomError;
+        global::ErrorMessage fileVersionError = new global::ErrorMessage();
+        fileVersionError.ErrorCode = ErrorCode.GenCustomError;
         fileVersionError.Text = CompilerStrings.GenUnableToParseFileVersion;
         ReportMessage(fileVersionError);
         return false;
@@ -1269,7 +1282,7 @@ namespace Build {
         compilerProject.Resolver = importer;
         // Compiler messages reach the status view as they arrive. ResolveInclude serves include
         // files from the files gathered in memory.
-        compilerProject.MessageReceived += new ErrorHandler(DisplayMessage);
+        compilerProject.MessageReceived += new MessageHandler(DisplayMessage);
         compilerProject.ResolveReference += new ResolveTypeHandler(ResolveInclude);
         bool success = false;
         string regAsm = "";
@@ -1527,8 +1540,8 @@ namespace Build {
             }
             else
             {
-              ErrorInfo internalError = new ErrorInfo();
-              internalError.ErrorKind = ErrorCode.GenInternalError;
+              global::ErrorMessage internalError = new global::ErrorMessage();
+              internalError.ErrorCode = ErrorCode.GenInternalError;
               internalError.Text = "IECW";
               ReportMessage(internalError);
             }
@@ -1541,7 +1554,7 @@ namespace Build {
           // The compiler's own messages are copied into fMessages before the project is disposed,
           // so they survive it. The resource AppDomain is released here on every path.
           for (int i = 0; i < compilerProject.GetMessageCount(); i++)
-            fMessages.AddMessage(compilerProject.GetMessage(i));
+            fMessages.Add(compilerProject.GetMessage(i));
           compilerProject.Dispose();
           if (fContext.ResourceDomain != null)
           {
