@@ -29,7 +29,7 @@ namespace ڄ
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
-    public class SourcePosition
+    public partial class SourcePosition
     {
         public int Line;
         public int Column;
@@ -47,6 +47,8 @@ namespace ڄ
             Line = other.Line;
             Column = other.Column;
             File = other.File;
+            EndLine = other.EndLine;
+            EndColumn = other.EndColumn;
         }
     }
 
@@ -256,8 +258,10 @@ namespace ڄ
     }
 
     /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
-    public class FieldSymbol : MemberDefinition
+    public class FieldSymbol : MemberDefinition, SymbolOwner
     {
+        MemberKind SymbolOwner.Accessibility { get { return this is ConstantSymbol ? MemberKind.Constant : MemberKind.Field; } }
+
         public TypeReference FieldType { get; set; }
 
         /// <summary>A readonly field: assignable only in its own type's constructors.</summary>
