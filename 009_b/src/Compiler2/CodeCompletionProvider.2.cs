@@ -26,7 +26,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                 // External declarations and declarations with no resolved scope cannot list
                 // inherited members, so completion is aborted instead of showing an empty list.
                 if ((Context.Link.Node as DeclarationNode).IsExternal || Context.Scope == null) throw new CompletionException("");
-                MemberList members = new MemberList();
+                MethodList members = new MethodList();
                 // Members are gathered with LookupFlags.Inherited so base-type and interface
                 // members appear as candidates.
                 CollectMembers(Context.Scope, members, LookupFlags.Inherited, true, false);

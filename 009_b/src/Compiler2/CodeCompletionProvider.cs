@@ -298,7 +298,7 @@ namespace a
 						}
 						if (attributeType != null)
 						{
-							ڄ.MemberList constructors = new ڄ.MemberList();
+							ڄ.MethodList constructors = new ڄ.MethodList();
 							attributeType.GetConstructors(SymbolContext.GetAccessLevel(context.Scope, context.Document, attributeType), constructors);
 							AddOverloadHints(attributeType, context, null, null, context.CurrentLink.Next.Node, constructors, false);
 							return context.ParameterHints;
@@ -371,7 +371,7 @@ namespace a
 		}
 		public string GetDelegateSignature(SymbolContext context, ڄ.TypeReference delegateType)
 		{
-			ڄ.MemberList methods = new ڄ.MemberList();
+			ڄ.MethodList methods = new ڄ.MethodList();
 			// A delegate's signature is taken from its first INVOKE method. With no INVOKE method
 			// the result is null.
 			delegateType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, delegateType), "INVOKE", methods);
@@ -562,7 +562,7 @@ namespace a
 			}
 			return text;
 		}
-		public void RefreshFromEvent(object sender, b.ParseEventArgs e) => RefreshDocument((b.CodeDocument)sender, e.Tree, true);
+		public void RefreshFromEvent(object sender, b.CompilationUnitEventArgs e) => AddDocument((b.CodeDocument)sender, e.CompilationUnit, true);
 		public ڄ.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
 		{
 			ڄ.Symbol result = null;
@@ -745,7 +745,7 @@ namespace a
 					if (!implementation.IsHidden && !interfaceType.IsInterface) return false;
 					return true;
 				}
-				ڄ.MemberList methods = new ڄ.MemberList();
+				ڄ.MethodList methods = new ڄ.MethodList();
 				type.GetMethods(access, key, methods);
 				for (int i = methods.Count - 1; i >= 0; i--)
 				{
@@ -824,7 +824,7 @@ namespace a
 		/// </summary>
 		public string GetDelegateParameters(ڄ.TypeReference type)
 		{
-			ڄ.MemberList methods = new ڄ.MemberList();
+			ڄ.MethodList methods = new ڄ.MethodList();
 			Lock();
 			ڄ.Member invoke;
 			ڄ.Parameter parameter;
@@ -913,7 +913,7 @@ namespace a
 				if (delegateType != null)
 				{
 					ڄ.TypeReference type = FindType(ڄ.SymbolHelper.ToKey(typeName));
-					ڄ.MemberList methods = new ڄ.MemberList();
+					ڄ.MethodList methods = new ڄ.MethodList();
 					delegateType.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
 					if (methods.Count > 0)
 					{

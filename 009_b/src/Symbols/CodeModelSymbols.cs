@@ -50,6 +50,14 @@ namespace ڄ
   {
   }
 
+  /// <summary>
+  /// What an element tells about one of its signatures (GetSignatureInfo); the code model's
+  /// source methods hand out an empty one.
+  /// </summary>
+  public struct SignatureInfo
+  {
+  }
+
   /// <summary>An event of a type (EventSymbol): its owner and the delegate type it carries.</summary>
   public interface IEventSymbol
   {

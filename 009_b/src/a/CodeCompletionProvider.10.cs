@@ -93,7 +93,7 @@ namespace a {
         /// <summary>
         /// Looks up in lookupScope with no member, and returns no result to the caller.
         /// </summary>
-        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.SymbolUse use, ڄ.ArgumentSet arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
+        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.MethodList use, ڄ.ArgumentList arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
 
         /// <summary>
         /// Renders a type as source text. In order: an integer range as "low .. high", an array as

@@ -358,7 +358,7 @@ namespace a
           if ((context.Current.Node as IndexerDeclaration).HasParameters || context.Scope == null)
             throw new CompletionAbortedException("");
 
-          MemberList members = new MemberList();
+          MethodList members = new MethodList();
           List<PropertyAccessors> properties = new List<PropertyAccessors>();
           CollectMembers(context.Scope, members, LookupFlags.Virtual, true, false);
 

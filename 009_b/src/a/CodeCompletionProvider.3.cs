@@ -47,7 +47,7 @@ namespace a
     /// walked first, so a derived member that matches an inherited signature can remove or replace
     /// the earlier entry. Interface types return at once and add nothing.
     /// </summary>
-    public void GetAllMembers(TypeReference type, MemberList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly = false)
+    public void GetAllMembers(TypeReference type, MethodList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly = false)
     {
       MemberEntry[] entries = null;
       BeginAccess();
@@ -129,7 +129,7 @@ namespace a
 
         // This list is reused for each interface and cleared before each one, so members from one
         // interface do not carry into the next.
-        MemberList abstractMembers = new MemberList();
+        MethodList abstractMembers = new MethodList();
         if (includeInterfaces)
         {
           TypeReference[] interfaces = type.Interfaces;
@@ -177,7 +177,7 @@ namespace a
     /// Starts from the parent's visible constructors, then removes each one whose signature matches
     /// one of this type's own constructors. Nothing from this type is added to result.
     /// </summary>
-    public void GetInheritedConstructors(TypeReference type, MemberList result)
+    public void GetInheritedConstructors(TypeReference type, MethodList result)
     {
       BeginAccess();
       try
@@ -185,7 +185,7 @@ namespace a
         if (type.IsInterface) return;
         if (type.ParentType != null)
           type.ParentType.GetConstructors(type.ParentType.IsExternal ? Visibility.ExternallyVisible : Visibility.AssemblyVisible, result);
-        MemberList ownConstructors = new MemberList();
+        MethodList ownConstructors = new MethodList();
         type.GetConstructors(Visibility.All, ownConstructors);
         bool defaultSeen = false;
         for (int i = 0; i < ownConstructors.Count; i++)

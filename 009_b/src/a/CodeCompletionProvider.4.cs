@@ -97,7 +97,7 @@ namespace a
 
 				if (type != null)
 				{
-					MemberList eventProcs = new MemberList();
+					MethodList eventProcs = new MethodList();
 					// Event procedures are looked up without regard to case (MatchMode.Ignore),
 					// and only the first match is used.
 					type.GetEventProcs(AccessLevel.None, NameHelper.Parse(eventName), MatchMode.Ignore, eventProcs);

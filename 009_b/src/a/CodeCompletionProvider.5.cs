@@ -340,8 +340,8 @@ namespace a
 		internal ExpressionValue CallQueryMethod(SymbolContext context, ExpressionValue source, string methodName, string displayName, TypeReference[] genericArguments, ExpressionValue[] arguments)
 		{
 			var sourceType = GetValueType(null, source); if (sourceType == null) return null;
-			var methods = new MemberList();
-			var argumentSet = new ArgumentSet();
+			var methods = new MethodList();
+			var argumentSet = new ArgumentList();
 			// A null argument array counts as zero arguments; last becomes -1 and the loop does
 			// not run.
 			for (int index = 0, last = (arguments == null ? 0 : arguments.Length) - 1; index <= last; index++) argumentSet.AddArgument().Value = arguments[index];

@@ -27,7 +27,7 @@ namespace a
                 identifierText = (node as Identifier).Token.Text;
                 identifierKey = Utilities.Normalize(identifierText);
 
-                MemberList members = null;
+                MethodList members = null;
                 // Locals are scanned from the last entry to the first, so a later declaration
                 // shadows an earlier one with the same name. A local or parameter match returns at
                 // once. Member matches are only collected, so every overload in the list is seen.
@@ -58,7 +58,7 @@ namespace a
                     {
                         // Created lazily, so a null list afterwards means no member of that name
                         // was found at all.
-                        if (members == null) members = new MemberList();
+                        if (members == null) members = new MethodList();
                         members.AddItem(member);
                     }
                 }
@@ -74,7 +74,7 @@ namespace a
                     if (context.First.Node == nameNode && members.Count > 0) context.ResultContext = members.ItemAt(0);
                     if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as ParameterizedNode, members, false);
 
-                    var arguments = new ArgumentSet();
+                    var arguments = new ArgumentList();
                     var parameters = node as ParameterizedNode;
                     if (parameters != null)
                     {
@@ -352,7 +352,7 @@ namespace a
                 var symbolTable = context.Document != null ? context.Document.GetSymbolTable(true) : null;
                 if (symbolTable != null)
                 {
-                    var members = new MemberList();
+                    var members = new MethodList();
                     // Extension methods are tried only after no real member matched, and they are
                     // matched on the starting type.
                     context.Document.GetSymbolTable(true).FindExtensionMethods(originalType, identifierKey, members);
@@ -363,7 +363,7 @@ namespace a
                     var parameters = node.NextSibling(true) as ParameterizedNode;
                     if (members.Count > 0)
                     {
-                        var arguments = new ArgumentSet();
+                        var arguments = new ArgumentList();
                         // The receiver is passed as the first argument, ahead of the explicit
                         // arguments.
                         arguments.AddArgument().Value = previousResult;
@@ -423,7 +423,7 @@ namespace a
 
                 if (type != null && type.IsDelegate)
                 {
-                    var members = new MemberList();
+                    var members = new MethodList();
                     // Calling a delegate resolves to the result type of its single Invoke method.
                     // Zero or several candidates is a failure.
                     type.GetMethods(SearchFlags.None, "INVOKE", members);

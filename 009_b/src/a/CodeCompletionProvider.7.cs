@@ -68,8 +68,8 @@ namespace a
 					// node further on.
 					SyntaxNode nextNode = node;
 					if (nextNode.NodeType == MessageCode.Keyword) nextNode = node.NextSibling(true);
-					ArgumentSet args = new ArgumentSet();
-					MemberList members = new MemberList();
+					ArgumentList args = new ArgumentList();
+					MethodList members = new MethodList();
 					target.GetProperties(access, name, false, members);
 					if (context.HoverTarget.Node == startNode && members.Count > 0)
 					{
@@ -122,7 +122,7 @@ namespace a
 				if (target.HasEvent(access, name))
 				{
 					SyntaxNode nextNode = node.NextSibling(true);
-					MemberList members = new MemberList();
+					MethodList members = new MethodList();
 					// An event followed by an argument list is a raise: its raise procedures are
 					// matched against the arguments and the result is the raise method's return
 					// type.
@@ -131,7 +131,7 @@ namespace a
 						node = node.NextSibling(true);
 						target.GetEventProcs(access, name, EventProcKind.Raise, members);
 						if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
-						ArgumentSet args = new ArgumentSet();
+						ArgumentList args = new ArgumentList();
 						ArgumentListNode argumentList = node as ArgumentListNode;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
@@ -186,8 +186,8 @@ namespace a
 				if (target.HasMethod(access, name))
 				{
 					node = node.NextSibling(true);
-					ArgumentSet args = new ArgumentSet();
-					MemberList members = new MemberList();
+					ArgumentList args = new ArgumentList();
+					MethodList members = new MethodList();
 					target.GetMethods(access, name, members);
 					if (context.HoverTarget.Node == startNode && members.Count > 0)
 					{
@@ -351,9 +351,9 @@ namespace a
 			{
 				// Skip the "new" keyword so node points at the constructor argument list.
 				if (node is KeywordNode) node = node.NextSibling(true);
-				ArgumentSet args = new ArgumentSet();
+				ArgumentList args = new ArgumentList();
 				bool completionHandled = false;
-				MemberList members = new MemberList();
+				MethodList members = new MethodList();
 				target.GetConstructors(access, members);
 				if (context.HoverTarget.Node == startNode && members.Count > 0)
 				{
@@ -480,8 +480,8 @@ namespace a
 			if (target.HasStaticProperty(access, name, ref hasParameters))
 			{
 				SyntaxNode nextNode = node.NextSibling(true);
-				ArgumentSet args = new ArgumentSet();
-				MemberList members = new MemberList();
+				ArgumentList args = new ArgumentList();
+				MethodList members = new MethodList();
 				target.GetStaticProperties(access, name, false, members);
 				if (context.HoverTarget.Node == startNode && members.Count > 0)
 				{
@@ -526,13 +526,13 @@ namespace a
 			if (target.HasStaticEvent(access, name))
 			{
 				SyntaxNode nextNode = node.NextSibling(true);
-				MemberList members = new MemberList();
+				MethodList members = new MethodList();
 				if (nextNode != null && nextNode.NodeType == MessageCode.ArgumentList)
 				{
 					node = node.NextSibling(true);
 					target.GetStaticEventProcs(access, name, EventProcKind.Raise, members);
 					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
-					ArgumentSet args = new ArgumentSet();
+					ArgumentList args = new ArgumentList();
 					ArgumentListNode argumentList = node as ArgumentListNode;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
@@ -586,8 +586,8 @@ namespace a
 			if (target.HasStaticMethod(access, name))
 			{
 				node = node.NextSibling(true);
-				ArgumentSet args = new ArgumentSet();
-				MemberList members = new MemberList();
+				ArgumentList args = new ArgumentList();
+				MethodList members = new MethodList();
 				target.GetStaticMethods(access, name, members);
 				if (context.HoverTarget.Node == startNode && members.Count > 0)
 				{

@@ -264,7 +264,7 @@ namespace a
             {
                 // Fallback to operator overloads. Both arguments are passed either as plain type
                 // items (when nullable) or as the original operand items.
-                ڄ.ArgumentSet arguments = new ڄ.ArgumentSet();
+                ڄ.ArgumentList arguments = new ڄ.ArgumentList();
                 if (nullable)
                 {
                     arguments.ݯ().ո = new 䋺(leftType);
@@ -281,7 +281,7 @@ namespace a
                 {
                     arguments.ݯ().ո = right;
                 }
-                ڄ.ᄖ operators = new ڄ.ᄖ();
+                ڄ.MethodList operators = new ڄ.MethodList();
                 if ((leftType != null) && (rightType != null))
                 {
                     // The left operand's operators are searched first; the right operand's are
@@ -317,7 +317,7 @@ namespace a
                 result = new 䋺(resultType);
                 return result;
             }
-            result = new 䋻(Resources.ᰁ(base.գ(null, left) + " " + ڄ.چ.__nb3f89edde108fa1399c19cb8(op) + " " + base.գ(null, right)));
+            result = new 䋻(Resources.ᰁ(base.գ(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.գ(null, right)));
             return result;
         }
 
@@ -353,7 +353,7 @@ namespace a
         /// same as earlier ones. When typeArgs is given, only members with that many generic
         /// parameters are considered.
         /// </summary>
-        internal void AddMethodHints(ڄ.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.㽽 typeArgs, [DefaultParameterValue(null)] IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.ᄖ members, [DefaultParameterValue(false)] bool isExtension)
+        internal void AddMethodHints(ڄ.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.㽽 typeArgs, [DefaultParameterValue(null)] IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, [DefaultParameterValue(false)] bool isExtension)
         {
             if (!䀤(context, typeArgs, genericArgs, node))
             {
@@ -456,7 +456,7 @@ namespace a
                     sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
                     sb.Append(": ");
                     sb.Append(FormatContextTypeName(context, base.ᇤ(type, genericArgs, parameter.ৼ)));
-                    ڄ.چ initializer = parameter.ሎ;
+                    ڄ.ConstantValue initializer = parameter.ሎ;
                     if (initializer != null)
                     {
                         sb.Append(" := ");
@@ -498,13 +498,13 @@ namespace a
         /// normalised first, and a field is preferred over a property. Returns null when the type
         /// is null or nothing matches; when several properties remain, the first one is used.
         /// </summary>
-        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.ᄔ visibility, string name)
+        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.AccessLevel visibility, string name)
         {
             ڄ.TypeReference result = default(ڄ.TypeReference);
             if (type == null) return result;
             name = ڄ.ڇ.ڣ(name);
             if (type.HasVar(visibility, name)) return ((ڄ.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
-            ڄ.ᄖ values = new ڄ.ᄖ();
+            ڄ.MethodList values = new ڄ.MethodList();
             type.GetProperties(visibility, name, true, values);
             for (int i = values.Count - 1; i >= 0; i--)
             {
@@ -518,7 +518,7 @@ namespace a
         /// Offers "Name := " items for visible properties, only inside a member-access or
         /// get-message node.
         /// </summary>
-        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.ᄔ visibility, IDEListItemCollection items)
+        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.AccessLevel visibility, IDEListItemCollection items)
         {
             if (context.ᅶ == null)
             {

@@ -26,7 +26,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         bool result;
         LocalVariable single;
         LocalVariable[] locals = null;
-        MemberList invokeMethods = new MemberList();
+        MethodList invokeMethods = new MethodList();
         // The Invoke lookup passes the name in upper case, so the shown code relies on member
         // names being matched without regard to case.
         delegateType.GetMethods(MemberAccess.All, "INVOKE", invokeMethods);
@@ -325,7 +325,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         else hasSymbols = false;
         if (hasSymbols)
         {
-            MemberList members = new MemberList();
+            MethodList members = new MethodList();
             context.Document.GetSymbolTable(true).FindMembers(type, members);
             for (int i = 0; i < members.Count; i++)
             {

@@ -234,7 +234,7 @@ namespace a {
       if (!mayBeUI && MustScanInTodayCacheMode)
         RebuildAssemblies();
     }
-    private static string RelativePathToValue(ڄ.چ s) {
+    private static string RelativePathToValue(ڄ.ConstantValue s) {
       string Result;
       switch (s.ڎ) {
       case 1:

@@ -33,7 +33,7 @@ namespace a
 
                     if (eventType != null)
                     {
-                        MemberList methods = new MemberList();
+                        MethodList methods = new MethodList();
                         // Looks up the delegate's Invoke method, including private members; if
                         // nothing matches, the property returns null.
                         eventType.GetMethods(AccessLevel.Private, "INVOKE", methods);

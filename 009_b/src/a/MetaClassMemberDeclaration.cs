@@ -97,8 +97,8 @@ namespace a {
     public TypeReference DeclaringType {
       get { return dummyMetaClass; }
     }
-    public Accessors Visibility {
-      get { return Accessors.Public; }
+    public AccessLevel Visibility {
+      get { return AccessLevel.Public; }
     }
     public int GenericArity {
       get { return 0; }

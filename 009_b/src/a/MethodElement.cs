@@ -32,7 +32,7 @@ namespace a
       index = ڄ.NameHelper.GetHashKey(nameKey);
     }
     
-    private GenericParameterElement[] genericParameters;
+    private GenericParameter[] genericParameters;
     private int index;
     private CodeCompletionProvider provider;
     private ڄ.TypeReference declaringType;
@@ -40,7 +40,7 @@ namespace a
     private object tag;
     private string nameKey;
     private ParameterElement[] parameters;
-    private TypeReferenceElement returnType;
+    private ResultParameter returnType;
     private b.CodeDocument document;
     private b.MethodDeclaration implementation;
     
@@ -228,7 +228,7 @@ namespace a
       }
     }
     
-    public ڄ.ITypedElement ReturnType
+    public ڄ.IParameter ReturnType
     {
       get
       {
@@ -240,7 +240,7 @@ namespace a
         }
         if ((returnType == null))
         {
-          returnType = new TypeReferenceElement(node.Header.ReturnType, this.Document, this, declaringType, provider);
+          returnType = new ResultParameter(node.Header.ReturnType, this.Document, this, declaringType, provider);
         }
         return returnType;
       }
@@ -412,11 +412,11 @@ namespace a
       if ((genericParameters == null))
       {
         created = true;
-        System.Collections.Generic.List<GenericParameterElement> list = new System.Collections.Generic.List<GenericParameterElement>();
+        System.Collections.Generic.List<GenericParameter> list = new System.Collections.Generic.List<GenericParameter>();
         last = (GenericParameterCount - 1);
         for (i = 0; (i <= last); i++)
         {
-          GenericParameterElement parameter = new GenericParameterElement(this, declaringType.Module, i);
+          GenericParameter parameter = new GenericParameter(this, declaringType.Module, i);
           // Relies on GenericArgs being non-null whenever GenericParameterCount is above zero.
           string parameterName = node.Header.GenericArgs.Items[i];
           ((ڄ.TypeReference)(parameter)).SetName(parameterName, ((string)(null)));
@@ -432,7 +432,7 @@ namespace a
               && (genericParameters != null)))
       {
         System.Collections.Generic.List<b.ConstraintNode> constraints = node.Header.WhereClause.Constraints;
-        foreach (GenericParameterElement parameter in genericParameters)
+        foreach (GenericParameter parameter in genericParameters)
         {
           if ((constraints != null))
           {

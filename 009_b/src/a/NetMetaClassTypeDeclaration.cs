@@ -18,13 +18,13 @@ namespace a {
     /// the parent's members are read on first use rather than at construction.
     /// </summary>
     private void init() {
-      MemberInfoArray minfos;
-      MemberInfo[] mems = null;
+      MethodList minfos;
+      MemberEntry[] mems = null;
       if (ms == null) {
         ms = new NetManyDeclarations(this, this.Provider as CodeCompletionProvider);
       }
       if (_methodsArray == null) {
-        minfos = new MemberInfoArray();
+        minfos = new MethodList();
         parentType.GetConstructors(AccessLevel.Public, minfos);
         // One NetMethodInfo per public constructor; with no public constructors the array is empty
         // and "new" lists nothing, though HasMethod still reports it.
@@ -53,27 +53,27 @@ namespace a {
       this.parentType = t;
       SetName("MetaClass", "METACLASS");
     }
-    public override void GetMembers(ref MemberInfo[] minfos) {
+    public override void GetMembers(ref MemberEntry[] minfos) {
       init();
       // Slot 0 is "Instance", then the constructors, then the static methods. For example, 2
       // constructors and 3 static methods give 1 + 2 + 3 = 6 entries.
-      minfos = new MemberInfo[1 + _methodsArray.Length + fk.Count];
-      MemberInfo info = new MemberInfo("Instance", MemberTypes.Property, Accessors.Public, true, ms);
+      minfos = new MemberEntry[1 + _methodsArray.Length + fk.Count];
+      MemberEntry info = new MemberEntry("Instance", MemberTypes.Property, AccessLevel.Public, true, ms);
       minfos[0] = info;
       int y = 1;
       for (int x = 0; x < _methodsArray.Length; x++) {
         // Every constructor is listed under the same name "new", so overloads share one name.
-        minfos[y] = new MemberInfo("new", MemberTypes.Method, Accessors.Public, false, _methodsArray[x]);
+        minfos[y] = new MemberEntry("new", MemberTypes.Method, AccessLevel.Public, false, _methodsArray[x]);
         y++;
       }
       for (int x = 0; x < fk.Count; x++) {
         Member cinfo = fk[x];
-        info = new MemberInfo(((INamedElement)cinfo).Name, MemberTypes.Method, ((IMemberDeclaration)cinfo).Visibility, false, (IMemberDeclaration)cinfo);
+        info = new MemberEntry(((INamedElement)cinfo).Name, MemberTypes.Method, ((IMemberDeclaration)cinfo).Visibility, false, (IMemberDeclaration)cinfo);
         minfos[y] = info;
         y++;
       }
     }
-    public override void GetStaticProperties(AccessLevel mt, string Name, bool exactName, MemberInfoArray mia) {
+    public override void GetStaticProperties(AccessLevel mt, string Name, bool exactName, MethodList mia) {
       // Names are compared in upper case, so callers are expected to pass the upper-cased member
       // ID.
       if (Name == "INSTANCE") {
@@ -82,7 +82,7 @@ namespace a {
         if (!exactName) mia.Add(ms.OtherDeclaration);
       }
     }
-    public override void GetProperties(AccessLevel mt, string Name, bool exactName, MemberInfoArray mia) {
+    public override void GetProperties(AccessLevel mt, string Name, bool exactName, MethodList mia) {
     }
     public override bool HasStaticProperty(AccessLevel mt, string Name, ref bool ambig) {
       if (Name == "INSTANCE") {
@@ -92,7 +92,7 @@ namespace a {
         return false;
       }
     }
-    public override void GetMethods(AccessLevel mt, string Name, MemberInfoArray mia) {
+    public override void GetMethods(AccessLevel mt, string Name, MethodList mia) {
       // Constructors are matched through the upper-case ID "NEW"; any other name is looked up
       // among the forwarded static methods.
       if (Name == "NEW") {
@@ -122,7 +122,7 @@ namespace a {
     public override bool HasProperty(AccessLevel mt, string Name, ref bool ambig) {
       return false;
     }
-    public override CompilerDirective GetGenericType(int index) {
+    public override TypeReference GetGenericType(int index) {
       return parentType.GetGenericType(index);
     }
     public override TypeReference IsMetaClassFor {
@@ -131,8 +131,8 @@ namespace a {
     public override TypeReference NestedIn {
         get {return  parentType; }
     }
-    public override Accessors NestedAccess {
-        get { return Accessors.Public; }
+    public override AccessLevel NestedAccess {
+        get { return AccessLevel.Public; }
     }
     public override int GenericArity {
         get { return parentType.GenericArity; }
@@ -144,9 +144,9 @@ namespace a {
     public override bool IsExported {
         get { return true; }
     }
-    public override TypeDeclarationKind Kind {
+    public override TypeKind Kind {
       // The metaclass view reports itself as a delegate kind.
-      get { return TypeDeclarationKind.Delegate; }
+      get { return TypeKind.Delegate; }
     }
   }
 }

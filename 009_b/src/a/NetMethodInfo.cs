@@ -138,8 +138,8 @@ namespace a {
     public TypeReference DeclaringType {
       get { return owner; }
     }
-    public Accessors Visibility {
-      get { return Accessors.Public; }
+    public AccessLevel Visibility {
+      get { return AccessLevel.Public; }
     }
     public int GenericArity {
       get { return 0; }

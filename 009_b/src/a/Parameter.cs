@@ -275,7 +275,7 @@ namespace a
             get { return EditorBrowsableState.Always; }
         }
 
-        public IDESymbol Owner
+        public ڄ.Member Owner
         {
             get { return fOwnerMethod; }
         }

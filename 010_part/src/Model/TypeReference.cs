@@ -23,6 +23,9 @@ namespace ڄ
 
         /// <summary>A forward-declared type not resolved yet.</summary>
         Reference,
+
+        /// <summary>A delegate type (the code model's metaclass view reports itself so).</summary>
+        Delegate,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -119,7 +122,7 @@ namespace ڄ
     /// <summary>
     /// One member of a type as GetMembers lists it.
     /// </summary>
-    public struct MemberEntry
+    public partial struct MemberEntry
     {
         public MemberEntry(MemberDefinition member)
         {
@@ -134,7 +137,7 @@ namespace ڄ
     /// TypeReference that the files use. Every kind answers the whole surface; members that do not
     /// apply to a kind answer null, 0 or false, and the kinds override what they hold.
     /// </summary>
-    public abstract class TypeReference : SymbolOwner
+    public abstract partial class TypeReference : SymbolOwner
     {
         private readonly object sourceElement;
         private readonly OverloadResolver resolver;
