@@ -8,7 +8,7 @@ namespace a {
 		/// the same name on an interface, and an error on an earlier interface stops later ones
 		/// from being tried.
 		/// </summary>
-		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ڄ.ResolvedValue result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentListNode argumentList) {
+		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ExpressionValue result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
 			ڄ.LookupOutcome outcome = LookupInType(context, ref result, isStatic, type, name, ref node, argumentList);
 			switch (outcome) {
 				case ڄ.LookupOutcome.Found:
@@ -42,11 +42,11 @@ namespace a {
 		/// no intrinsic, Error when arguments fail to resolve or their count is outside the allowed
 		/// range, and Found with the result type and the node after the call otherwise.
 		/// </summary>
-		internal ڄ.LookupOutcome ResolveIntrinsic(SymbolContext context, ref ڄ.ResolvedValue result, string name, ref b.SyntaxNode node, b.ArgumentListNode argumentList) {
+		internal ڄ.LookupOutcome ResolveIntrinsic(SymbolContext context, ref ExpressionValue result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
 			// The hash is compared before the string so most names are rejected with an integer
 			// test; both must match, so a hash collision alone never selects an intrinsic.
 			int hash = ڄ.NameHash.Compute(name);
-			ڄ.ResolvedValue[] arguments = null;
+			ExpressionValue[] arguments = null;
 			b.UnitsNode unitsNode;
 			b.ParameterSignature[] parameterList;
 			if (hash == ᅂ.IntrinsicNames.UnquoteHash && name == ᅂ.IntrinsicNames.Unquote) {
@@ -54,7 +54,7 @@ namespace a {
 				// then comes after it rather than next to the name. The argument list is looked up
 				// past the units node only when the caller passed none.
 				unitsNode = node.NextSibling(true) as b.UnitsNode;
-				if (argumentList == null && unitsNode != null) argumentList = unitsNode.NextSibling(true) as b.ArgumentListNode;
+				if (argumentList == null && unitsNode != null) argumentList = unitsNode.NextSibling(true) as b.ArgumentList;
 				// Signatures are only gathered when the caller asks for them for this argument
 				// list; resolution of the result type happens either way.
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {

@@ -6,7 +6,7 @@ namespace a {
 		/// and the argument count, so "List" with one argument is looked up as "List`1". Returns
 		/// null when the name is null, the type is not found, or any argument cannot be resolved.
 		/// </summary>
-		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentList genericArguments)
+		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
         {
             EnterCall();
             try

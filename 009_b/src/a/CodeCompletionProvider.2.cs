@@ -146,7 +146,7 @@ namespace a
           case b.MessageCode.㽽:
             // A generic parameter list adds a backtick arity suffix. Two units give "`2". The
             // invariant format keeps the digits culture-independent.
-            int count = ((b.㽽) child).Units.Count;
+            int count = ((b.GenericArgumentsNode) child).Units.Count;
             text = text + "`" + count.ToString(NumberFormatInfo.InvariantInfo);
             break;
           case b.MessageCode.ᄝ:

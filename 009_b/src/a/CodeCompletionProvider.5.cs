@@ -341,7 +341,7 @@ namespace a
 		{
 			var sourceType = GetValueType(null, source); if (sourceType == null) return null;
 			var methods = new MethodList();
-			var argumentSet = new ArgumentList();
+			var argumentSet = new ڄ.ArgumentList();
 			// A null argument array counts as zero arguments; last becomes -1 and the loop does
 			// not run.
 			for (int index = 0, last = (arguments == null ? 0 : arguments.Length) - 1; index <= last; index++) argumentSet.AddArgument().Value = arguments[index];

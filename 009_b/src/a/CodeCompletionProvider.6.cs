@@ -14,16 +14,16 @@ namespace a
         /// in previousResult. The node is passed by ref and comes back just past whatever this call
         /// consumed, so the caller can move on to the next segment.
         /// </summary>
-        internal EvalResult ProcessSyntaxNode(SymbolContext context, ParseNode expression, EvalResult previousResult, ref SyntaxNode node)
+        internal ExpressionValue ProcessSyntaxNode(SymbolContext context, ParseNode expression, ExpressionValue previousResult, ref SyntaxNode node)
         {
-            EvalResult result;
+            ExpressionValue result;
             string identifierText;
             string identifierKey;
             TypeReference type;
 
             if (previousResult == null)
             {
-                if (node.NodeType != MessageCode.Identifier) return new Failure(node);
+                if (node.NodeType != MessageCode.Identifier) return new ErrorValue(node);
                 identifierText = (node as Identifier).Token.Text;
                 identifierKey = Utilities.Normalize(identifierText);
 
@@ -36,7 +36,7 @@ namespace a
                     var local = context.Locals[i] as LocalVariable;
                     if (local != null && local.UpperName == identifierKey)
                     {
-                        if (local.Type == null) result = new Failure(Resources.VariableHasNoType(local.Name));
+                        if (local.Type == null) result = new ErrorValue(Resources.VariableHasNoType(local.Name));
                         else result = new Success(local.Type);
                         if (context.First.Node == node) context.ResultContext = local;
                         node = node.NextSibling(true);
@@ -46,7 +46,7 @@ namespace a
                     var parameter = context.Locals[i] as Parameter;
                     if (parameter != null && Utilities.Normalize(parameter.Name) == identifierKey)
                     {
-                        if (parameter.Type == null) result = new Failure(Resources.ParameterHasNoType(parameter.Name));
+                        if (parameter.Type == null) result = new ErrorValue(Resources.ParameterHasNoType(parameter.Name));
                         else result = new Success(parameter.Type);
                         if (context.First.Node == node) context.ResultContext = parameter;
                         node = node.NextSibling(true);
@@ -74,7 +74,7 @@ namespace a
                     if (context.First.Node == nameNode && members.Count > 0) context.ResultContext = members.ItemAt(0);
                     if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as ParameterizedNode, members, false);
 
-                    var arguments = new ArgumentList();
+                    var arguments = new ڄ.ArgumentList();
                     var parameters = node as ParameterizedNode;
                     if (parameters != null)
                     {
@@ -83,7 +83,7 @@ namespace a
                             var value = GetValueFromNode(context, parameters.Labels[i].Expression);
                             // If any argument cannot be evaluated, the whole call fails, and the
                             // error is reported at that argument.
-                            if (value == null || value.ValueKind == ItemKind.Invalid) return new Failure((SyntaxNode)parameters.Labels[i].Expression);
+                            if (value == null || value.ValueKind == ItemKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
                             arguments.AddArgument().Value = value;
                         }
                         node = node.NextSibling(true);
@@ -93,7 +93,7 @@ namespace a
                     // FindBestMatch narrows members in place. Zero members left means no overload
                     // fits, and the first member left is taken as the chosen one.
                     FindBestMatch((Binder)null, "", matchContext, context.Scope, members, arguments);
-                    if (members.Count == 0) return new Failure(Resources.NoOverloadMatches(nameNode.GetString(false)));
+                    if (members.Count == 0) return new ErrorValue(Resources.NoOverloadMatches(nameNode.GetString(false)));
                     if (context.First.Node == nameNode) context.ResultContext = members.ItemAt(0);
                     return new Success(((Method)members.ItemAt(0)).Result.Type);
                 }
@@ -105,7 +105,7 @@ namespace a
                     // current method.
                     if (context.ResultType != null) type = context.ResultType;
                     else type = ((Method)context.Member).Result.Type;
-                    if (type == null) result = new Failure(Resources.ResultHasNoType);
+                    if (type == null) result = new ErrorValue(Resources.ResultHasNoType);
                     else result = new Success(type);
                     if (context.First.Node == node) context.ResultContext = context.Member;
                     node = node.NextSibling(true);
@@ -129,7 +129,7 @@ namespace a
                 {
                     switch (SearchSingleNamespace(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
                     {
-                        case LookupOutcome.Failed: return new Failure(node);
+                        case LookupOutcome.Failed: return new ErrorValue(node);
                         case LookupOutcome.Found: return previousResult;
                     }
                     type = type.ParentType;
@@ -146,7 +146,7 @@ namespace a
                     {
                         switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
                         {
-                            case LookupOutcome.Failed: return new Failure(node);
+                            case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
                         }
                     }
@@ -158,7 +158,7 @@ namespace a
                     {
                         switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
                         {
-                            case LookupOutcome.Failed: return new Failure(node);
+                            case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
                         }
                     }
@@ -187,13 +187,13 @@ namespace a
                         // A namespace on its own is not a value. It must be followed by a member
                         // qualification, or the identifier is reported as unknown.
                         if (node == null || (node.NodeType != MessageCode.MemberQualification &&
-                             node.NodeType != MessageCode.MemberQualificationBlockStart)) return new Failure(Resources.UnknownIdentifier(identifierText));
+                             node.NodeType != MessageCode.MemberQualificationBlockStart)) return new ErrorValue(Resources.UnknownIdentifier(identifierText));
 
                         nextNode = node.NextSibling(true);
                         if (context.First != null && node == context.First.Node) context.ResultNamespace = new NamespaceScope(identifierKey);
                         node = nextNode;
 
-                        if (node == null) return new Failure(Resources.UnknownIdentifier(identifierText));
+                        if (node == null) return new ErrorValue(Resources.UnknownIdentifier(identifierText));
                         nextNode = node.NextSibling(true);
                         if (node is Identifier)
                         {
@@ -203,18 +203,18 @@ namespace a
                             {
                                 nextNode = node.NextSibling(true);
                                 if (ResolveIntrinsic(context, ref previousResult, Utilities.Normalize(node.Token.Text), ref node, nextNode as ParameterizedNode) == LookupOutcome.Found) return previousResult;
-                                if (previousResult is Failure) return previousResult;
-                                return new Failure(node);
+                                if (previousResult is ErrorValue) return previousResult;
+                                return new ErrorValue(node);
                             }
                         }
-                        else return new Failure(Resources.UnknownIdentifier(identifierText));
+                        else return new ErrorValue(Resources.UnknownIdentifier(identifierText));
 
                         type = GetOrAddUnit(identifierKey, false);
                         if (type != null)
                         {
                             switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
                             {
-                                case LookupOutcome.Failed: return new Failure(node);
+                                case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
                             }
                         }
@@ -224,7 +224,7 @@ namespace a
                         {
                             switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
                             {
-                                case LookupOutcome.Failed: return new Failure(node);
+                                case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
                             }
                         }
@@ -270,7 +270,7 @@ namespace a
                                         tempElements[i] = FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode);
                                         if (tempElements[i] == null)
                                         {
-                                            result = new Failure((SyntaxNode)genericInstance.Units[i].TypeNode);
+                                            result = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);
                                             node = node.NextSibling(true);
                                             return result;
                                         }
@@ -302,14 +302,14 @@ namespace a
                         switch (ResolveIntrinsic(context, ref previousResult, identifierKey, ref node, nextNode as ParameterizedNode))
                         {
                             case LookupOutcome.Failed:
-                                // A Failure already produced by the intrinsic lookup carries a
+                                // An ErrorValue already produced by the intrinsic lookup carries a
                                 // more specific message, so it is returned as it is.
-                                if (previousResult is Failure) return previousResult;
-                                return new Failure(node);
+                                if (previousResult is ErrorValue) return previousResult;
+                                return new ErrorValue(node);
                             case LookupOutcome.Found:
                                 return previousResult;
                             default:
-                                return new Failure(Resources.UnknownIdentifier(identifierText));
+                                return new ErrorValue(Resources.UnknownIdentifier(identifierText));
                         }
                     }
                 }
@@ -332,7 +332,7 @@ namespace a
                 {
                     switch (CheckSearchLists(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
                     {
-                        case LookupOutcome.Failed: return new Failure(node);
+                        case LookupOutcome.Failed: return new ErrorValue(node);
                         case LookupOutcome.Found: return previousResult;
                     }
                 }
@@ -342,7 +342,7 @@ namespace a
                     {
                         switch (SearchSingleNamespace(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
                         {
-                            case LookupOutcome.Failed: return new Failure(node);
+                            case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
                         }
                         type = type.ParentType;
@@ -363,20 +363,20 @@ namespace a
                     var parameters = node.NextSibling(true) as ParameterizedNode;
                     if (members.Count > 0)
                     {
-                        var arguments = new ArgumentList();
+                        var arguments = new ڄ.ArgumentList();
                         // The receiver is passed as the first argument, ahead of the explicit
                         // arguments.
                         arguments.AddArgument().Value = previousResult;
                         if (genericInstance != null)
                         {
                             var genericArguments = new List<TypeReference>();
-                            EvalResult failure = null;
+                            ExpressionValue failure = null;
                             for (var i = 0; i < genericInstance.Units.Count; i++)
                             {
                                 genericArguments.Add(FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
-                                // The loop goes on after a failure, so the Failure returned is the
+                                // The loop goes on after a failure, so the ErrorValue returned is the
                                 // one for the last type argument that did not resolve.
-                                if (genericArguments[i] == null) failure = new Failure((SyntaxNode)genericInstance.Units[i].TypeNode);
+                                if (genericArguments[i] == null) failure = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);
                             }
                             if (failure != null) return failure;
                             if (context.Overloads != null) CollectOverloads(originalType, context, genericInstance, genericArguments, parameters, members, true);
@@ -390,7 +390,7 @@ namespace a
                             for (var i = 0; i < parameters.Labels.Count; i++)
                             {
                                 var value = GetValueFromNode(context, parameters.Labels[i].Expression);
-                                if (value == null || value.ValueKind == ItemKind.Invalid) return new Failure((SyntaxNode)parameters.Labels[i].Expression);
+                                if (value == null || value.ValueKind == ItemKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
                                 arguments.AddArgument().Value = value;
                             }
                         }
@@ -409,8 +409,8 @@ namespace a
                     }
                 }
 
-                if (previousResult is ClassReference) result = new Failure(Resources.IsNotAClassMember(Utilities.GetTypeName((previousResult as ClassReference).ReferencedType), identifierText));
-                else result = new Failure(Resources.IsNotAMember(Utilities.GetTypeName(base.GetTypeOf((DisplayContext)null, previousResult)), identifierText));
+                if (previousResult is ClassReference) result = new ErrorValue(Resources.IsNotAClassMember(Utilities.GetTypeName((previousResult as ClassReference).ReferencedType), identifierText));
+                else result = new ErrorValue(Resources.IsNotAMember(Utilities.GetTypeName(base.GetTypeOf((DisplayContext)null, previousResult)), identifierText));
             }
             else if (node.NodeType == MessageCode.ParensValue)
             {
@@ -428,7 +428,7 @@ namespace a
                     // Zero or several candidates is a failure.
                     type.GetMethods(SearchFlags.None, "INVOKE", members);
                     node = node.NextSibling(true);
-                    if (members.Count != 1) return new Failure(node);
+                    if (members.Count != 1) return new ErrorValue(node);
                     type = base.ResolveMethodResultType(type, ((Method)members.ItemAt(0)).Result.Type);
                     return new Success(type);
                 }
@@ -441,7 +441,7 @@ namespace a
                     node = node.NextSibling(true);
                     return result;
                 }
-                result = new Failure(node);
+                result = new ErrorValue(node);
             }
             else if (node.NodeType == MessageCode.BracketedValue)
             {
@@ -469,7 +469,7 @@ namespace a
                         typeDefaultProperty = Utilities.Normalize(typeDefaultProperty);
                         if (type.IsInterface || type is CompilerDirective)
                         {
-                            if (CheckSearchLists(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null) == LookupOutcome.Failed) return new Failure(node);
+                            if (CheckSearchLists(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null) == LookupOutcome.Failed) return new ErrorValue(node);
                             return previousResult;
                         }
 
@@ -477,7 +477,7 @@ namespace a
                         {
                             switch (SearchSingleNamespace(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null))
                             {
-                                case LookupOutcome.Failed: return new Failure(node);
+                                case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
                             }
                             type = type.ParentType;
@@ -485,9 +485,9 @@ namespace a
                         return previousResult;
                     }
                 }
-                result = new Failure(node);
+                result = new ErrorValue(node);
             }
-            else result = new Failure(node);
+            else result = new ErrorValue(node);
             return result;
         }
     }

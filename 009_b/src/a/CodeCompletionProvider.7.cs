@@ -14,7 +14,7 @@ namespace a
 		/// argument lists; on Failed, result holds an ErrorValue; NotFound leaves result untouched
 		/// so the caller can try other lookups.
 		/// </summary>
-		internal LookupOutcome DetectType(SymbolContext context, ref ResolvedValue result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, ArgumentListNode arguments)
+		internal LookupOutcome DetectType(SymbolContext context, ref ExpressionValue result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, b.ArgumentList arguments)
 		{
 			if (target == null) return LookupOutcome.NotFound;
 			// Unwrap wrapper types before lookup so members are searched on the element or first
@@ -68,7 +68,7 @@ namespace a
 					// node further on.
 					SyntaxNode nextNode = node;
 					if (nextNode.NodeType == MessageCode.Keyword) nextNode = node.NextSibling(true);
-					ArgumentList args = new ArgumentList();
+					ڄ.ArgumentList args = new ڄ.ArgumentList();
 					MethodList members = new MethodList();
 					target.GetProperties(access, name, false, members);
 					if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -130,9 +130,9 @@ namespace a
 					{
 						node = node.NextSibling(true);
 						target.GetEventProcs(access, name, EventProcKind.Raise, members);
-						if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
-						ArgumentList args = new ArgumentList();
-						ArgumentListNode argumentList = node as ArgumentListNode;
+						if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+						ڄ.ArgumentList args = new ڄ.ArgumentList();
+						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
@@ -186,7 +186,7 @@ namespace a
 				if (target.HasMethod(access, name))
 				{
 					node = node.NextSibling(true);
-					ArgumentList args = new ArgumentList();
+					ڄ.ArgumentList args = new ڄ.ArgumentList();
 					MethodList members = new MethodList();
 					target.GetMethods(access, name, members);
 					if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -200,7 +200,7 @@ namespace a
 					if (node is GenericArgumentsNode)
 					{
 						List<TypeReference> typeArgs = new List<TypeReference>();
-						ResolvedValue typeError = null;
+						ExpressionValue typeError = null;
 						GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 						for (int i = 0; i < genericArgs.Units.Count; i++)
 						{
@@ -212,16 +212,16 @@ namespace a
 							result = typeError;
 							return LookupOutcome.Failed;
 						}
-						if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as ArgumentListNode, members, false);
+						if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
 						args.GenericArguments = typeArgs;
 						node = node.NextSibling(true);
 					}
-					else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
+					else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
 					// A method without an argument list is still matched, with an empty argument
 					// set, so parameterless overloads resolve.
-					if (node is ArgumentListNode)
+					if (node is b.ArgumentList)
 					{
-						ArgumentListNode argumentList = node as ArgumentListNode;
+						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
@@ -351,7 +351,7 @@ namespace a
 			{
 				// Skip the "new" keyword so node points at the constructor argument list.
 				if (node is KeywordNode) node = node.NextSibling(true);
-				ArgumentList args = new ArgumentList();
+				ڄ.ArgumentList args = new ڄ.ArgumentList();
 				bool completionHandled = false;
 				MethodList members = new MethodList();
 				target.GetConstructors(access, members);
@@ -360,11 +360,11 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
-				if (node is ArgumentListNode)
+				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+				if (node is b.ArgumentList)
 				{
 					bool hasError = false;
-					ArgumentListNode argumentList = node as ArgumentListNode;
+					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						// A label with a Value is a named argument: its name part must be a
@@ -480,7 +480,7 @@ namespace a
 			if (target.HasStaticProperty(access, name, ref hasParameters))
 			{
 				SyntaxNode nextNode = node.NextSibling(true);
-				ArgumentList args = new ArgumentList();
+				ڄ.ArgumentList args = new ڄ.ArgumentList();
 				MethodList members = new MethodList();
 				target.GetStaticProperties(access, name, false, members);
 				if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -531,9 +531,9 @@ namespace a
 				{
 					node = node.NextSibling(true);
 					target.GetStaticEventProcs(access, name, EventProcKind.Raise, members);
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
-					ArgumentList args = new ArgumentList();
-					ArgumentListNode argumentList = node as ArgumentListNode;
+					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+					ڄ.ArgumentList args = new ڄ.ArgumentList();
+					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
@@ -586,7 +586,7 @@ namespace a
 			if (target.HasStaticMethod(access, name))
 			{
 				node = node.NextSibling(true);
-				ArgumentList args = new ArgumentList();
+				ڄ.ArgumentList args = new ڄ.ArgumentList();
 				MethodList members = new MethodList();
 				target.GetStaticMethods(access, name, members);
 				if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -597,7 +597,7 @@ namespace a
 				if (node is GenericArgumentsNode)
 				{
 					List<TypeReference> typeArgs = new List<TypeReference>();
-					ResolvedValue typeError = null;
+					ExpressionValue typeError = null;
 					GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 					for (int i = 0; i < genericArgs.Units.Count; i++)
 					{
@@ -609,14 +609,14 @@ namespace a
 						result = typeError;
 						return LookupOutcome.Failed;
 					}
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as ArgumentListNode, members, false);
+					if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
 					args.GenericArguments = typeArgs;
 					node = node.NextSibling(true);
 				}
-				else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as ArgumentListNode, members, false);
-				if (node is ArgumentListNode)
+				else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+				if (node is b.ArgumentList)
 				{
-					ArgumentListNode argumentList = node as ArgumentListNode;
+					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = EvaluateExpression(context, argumentList.Labels[i].Expression);

@@ -353,7 +353,7 @@ namespace a
         /// same as earlier ones. When typeArgs is given, only members with that many generic
         /// parameters are considered.
         /// </summary>
-        internal void AddMethodHints(ڄ.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.㽽 typeArgs, [DefaultParameterValue(null)] IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, [DefaultParameterValue(false)] bool isExtension)
+        internal void AddMethodHints(ڄ.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.GenericArgumentsNode typeArgs, [DefaultParameterValue(null)] IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, [DefaultParameterValue(false)] bool isExtension)
         {
             if (!䀤(context, typeArgs, genericArgs, node))
             {

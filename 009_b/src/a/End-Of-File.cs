@@ -11,7 +11,7 @@ namespace a {
   /// first request and then cached.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class ConstantReference : ISymbolSource, IConstantSymbol {
+  public class ConstantReference : ISymbolSource, ڄ.IConstant {
     private int fNameHash;
     private String fShortName;
     private CodeCompletionProvider fProvider;
@@ -21,7 +21,7 @@ namespace a {
     private TypeReference fResolvedType;
     private SymbolContext fContext;
     private b.CodeDocument fDocument;
-    private ISymbolValue fConvertedReference;
+    private ExpressionValue fConvertedReference;
     /// <summary>
     /// One flag guards both ResolvedValue and EnsureResolvedType. Re-entry through a constant that
     /// refers back to itself gets null instead of recursing forever.
@@ -56,7 +56,7 @@ namespace a {
       }
     }
 
-    public ISymbolValue ResolvedValue {
+    public ExpressionValue ResolvedValue {
       get {
         // A nested request made while resolution is already under way returns null, and nothing is
         // cached for it.

@@ -262,13 +262,13 @@ namespace a {
       return l_builder.ToString();
     }
 
-    private Boolean EvaluateLabels(CaseElement aElement, ref EvaluatedValue aError, ref EvaluatedValue[] aValues, SymbolContext aContext) {
+    private Boolean EvaluateLabels(CaseElement aElement, ref ExpressionValue aError, ref ExpressionValue[] aValues, SymbolContext aContext) {
       if (aElement == null) {
         aError = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MissingCaseLabels);
         return false;
       }
 
-      aValues = new EvaluatedValue[aElement.Labels.Count];
+      aValues = new ExpressionValue[aElement.Labels.Count];
       for (var i = 0; i < aElement.Labels.Count; i++) {
         aValues[i] = Evaluate(aContext, aElement.Labels[i].Expression);
         // Stops at the first label that fails. aError may then be null if Evaluate returned null.
