@@ -6,10 +6,10 @@ namespace b {
   /// AnonymousClassMember, and lookups scan the member array linearly.
   /// </summary>
   public class AnonymousClass : ڄ.TypeReference, a.ISourceElement {
-    private AnonymousTypeNode node;
+    private AnonymousTypeExpression node;
     private AnonymousClassMember[] members;
 
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousTypeNode typeNode)
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousTypeExpression typeNode)
       : base (context.Document, provider)  {
       this.node = typeNode;
       AnonymousClass self = this;
@@ -102,7 +102,7 @@ namespace b {
       return false;
     }
 
-    public override bool HasVar(ڄ.ScopeInfo scope, string name) {
+    public override bool HasVar(ڄ.AccessLevel scope, string name) {
       return this.GetVar(scope, name) != null;
     }
 
@@ -110,7 +110,7 @@ namespace b {
     /// Compares the hash first as a cheap filter, then the normalized name; name is compared
     /// against UpperName as passed, so callers should pass it already normalized.
     /// </summary>
-    public override ڄ.IVariable GetVar(ڄ.ScopeInfo scope, string name) {
+    public override ڄ.IVariable GetVar(ڄ.AccessLevel scope, string name) {
       int nameHash = ڄ.NameUtils.HashName(name);
       ڄ.IVariable result = default(ڄ.IVariable);
       int last = this.members.Length - 1;

@@ -7,7 +7,7 @@ namespace b {
   /// A single member of an anonymous class, exposed to completion as a public instance field.
   /// </summary>
   public class AnonymousClassMember : a.ISourceElement, a.IIndexedElement, ڄ.IVariable  {
-    private AnonymousMemberNode node;
+    private AnonymousTypeMember node;
     private string upperName;
     private int hash;
     private string name;
@@ -18,13 +18,13 @@ namespace b {
     /// <summary>
     /// An explicit DeclaredType takes precedence over the type inferred from the value expression.
     /// </summary>
-    public AnonymousClassMember(a.CodeCompletionProvider provider, a.SymbolContext context, AnonymousClass ownerType, AnonymousMemberNode memberNode) {
+    public AnonymousClassMember(a.CodeCompletionProvider provider, a.SymbolContext context, AnonymousClass ownerType, AnonymousTypeMember memberNode) {
       declaringType = ownerType;
       node = memberNode;
-      ڄ.ExpressionInfo valueInfo = provider.InferExpressionType(context, memberNode.Value);
+      ڄ.ExpressionInfo valueInfo = provider.InferExpressionType(context, memberNode.Expression);
       memberType = provider.GetExpressionType((ڄ.DisplayContext)null, valueInfo);
-      if (memberNode.DeclaredType != null) {
-        memberType = provider.ResolveTypeReference((ڄ.Member)context.Member, context.Scope, context.Document, memberNode.DeclaredType);
+      if (memberNode.TypeNode != null) {
+        memberType = provider.ResolveTypeReference((ڄ.Member)context.Member, context.Scope, context.Document, memberNode.TypeNode);
       }
       // Without an explicit name, the name comes from the rightmost identifier in the value, so
       // for a.b.c the member is called c.
@@ -32,7 +32,7 @@ namespace b {
         name = memberNode.Name.LastIdentifier;
       }
       else {
-        SyntaxNode current = memberNode.Value;
+        SyntaxNode current = memberNode.Expression;
         // Walks to the last child at each level and steps back over non-code nodes such as
         // whitespace, until a leaf or null is reached.
         while (true) {

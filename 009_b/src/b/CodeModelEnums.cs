@@ -291,6 +291,8 @@ namespace b {
     EnsureSection = 359,
     // The bracketed bounds of "new T[n, m]" (b.ArrayBounds).
     ArrayBounds = 360,
+    // The "forward;" after a method header (b.ForwardNode).
+    Forward = 361,
   }
 
   /// <summary>
@@ -744,15 +746,20 @@ namespace b {
     Value1 = Constructor,
     Finalizer = 2,
     Value2 = Finalizer,
-    Value3 = 3,
-    Value4 = 4,
-    Value5 = 5,
+    // MethodHeaderNode reads method, function, procedure and operator into 3 to 6: an indexer's
+    // read accessor may be a method or function (the set 24 = {3, 4}), its write accessor a
+    // method or procedure (40 = {3, 5}).
+    Method = 3,
+    Value3 = Method,
+    Function = 4,
+    Value4 = Function,
+    Procedure = 5,
+    Value5 = Procedure,
+    Operator = 6,
+    Value6 = Operator,
     Value128 = 128,
     // Names the callers use; their numbers are not known, so they follow the last one.
     Any = 129,
-    Function = 130,
-    Method = 131,
-    Procedure = 132,
   }
 
   internal enum MatchResult {

@@ -39,10 +39,10 @@ namespace b
 		/// Parses straight away from the given tokens, so the node is complete once it is
 		/// constructed.
 		/// </summary>
-		public EnumValueNode(TokenList parser, ᅈ tokens)
+		public EnumValueNode(TokenList parser, AttributeSectionCollection tokens)
 		{
 			this.Initialize(parser, false);
-			gp.AddRange(tokens);
+			attributes.AddRange(tokens);
 			this.DoParse();
 		}
 		

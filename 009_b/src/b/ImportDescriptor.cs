@@ -12,9 +12,9 @@ namespace b
 		
 		private Operator image;
 		
-		private 㻘 source;
+		private KeywordSignatureKind source;
 		
-		private 㻤 flags = default(㻤);
+		private KeywordKind flags = default(KeywordKind);
 		
 		/// <summary>
 		/// Starts as an empty collection so readers can enumerate Entries without a null check,
@@ -49,7 +49,7 @@ namespace b
 			}
 		}
 		
-		public 㻘 Source
+		public KeywordSignatureKind Source
 		{
 			get
 			{
@@ -61,7 +61,7 @@ namespace b
 			}
 		}
 		
-		public 㻤 Flags
+		public KeywordKind Flags
 		{
 			get
 			{

@@ -36,25 +36,6 @@ namespace b
     Yield,
   }
 
-  /// <summary>One keyword of the table: its kinds, operator, signature kind and hint strings.</summary>
-  public sealed class KeywordEntry
-  {
-    public KeywordEntry(string name, KeywordKind kind, Operator image, KeywordSignatureKind signatureKind, string[] hints)
-    {
-      Name = name;
-      Kind = kind;
-      Image = image;
-      SignatureKind = signatureKind;
-      Hints = hints;
-    }
-
-    public string Name { get; private set; }
-    public KeywordKind Kind { get; private set; }
-    public Operator Image { get; private set; }
-    public KeywordSignatureKind SignatureKind { get; private set; }
-    public string[] Hints { get; private set; }
-  }
-
   /// <summary>
   /// The language's keywords, by name. The words are entered in upper case; lookups ignore case,
   /// as the language does, so an identifier spelled like a keyword in any case is found (and is
@@ -62,11 +43,21 @@ namespace b
   /// </summary>
   public class KeywordTable
   {
-    private readonly Dictionary<string, KeywordEntry> entries = new Dictionary<string, KeywordEntry>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, ImportDescriptor> entries = new Dictionary<string, ImportDescriptor>(StringComparer.OrdinalIgnoreCase);
 
+    /// <summary>
+    /// Enters a keyword as an ImportDescriptor: its kinds are the Flags, its signature kind the
+    /// Source, its hint strings the Entries.
+    /// </summary>
     public void Add(string name, KeywordKind kind, Operator image, KeywordSignatureKind signatureKind, string[] hints)
     {
-      entries[name] = new KeywordEntry(name, kind, image, signatureKind, hints);
+      ImportDescriptor entry = new ImportDescriptor();
+      entry.Name = name;
+      entry.Flags = kind;
+      entry.Image = image;
+      entry.Source = signatureKind;
+      entry.Entries.AddRange(hints);
+      entries[name] = entry;
     }
 
     public bool ContainsKey(string name)

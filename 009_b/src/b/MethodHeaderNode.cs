@@ -10,7 +10,7 @@ namespace b
 	{
 		private SemicolonNode terminator;
 		
-		private ᄚ forward;
+		private ForwardNode forward;
 		
 		private TypeNameNode name;
 		
@@ -18,7 +18,7 @@ namespace b
 		
 		private IReturnReference returnType;
 		
-		private ᄨ kind;
+		private MethodKind kind;
 		
 		private bool isClassMember;
 		/// <summary>
@@ -34,27 +34,27 @@ namespace b
 			switch (this.ᅡ().Token.ᅨ)
 			{
 				case ځ.ڂ.constructor:
-					kind = ᄨ.Value1;
+					kind = MethodKind.Value1;
 					break;
 				
 				case ځ.ڂ.finalizer:
-					kind = ᄨ.Value2;
+					kind = MethodKind.Value2;
 					break;
 				
 				case ځ.ڂ.method:
-					kind = ᄨ.Value3;
+					kind = MethodKind.Value3;
 					break;
 				
 				case ځ.ڂ.procedure:
-					kind = ᄨ.䇞;
+					kind = MethodKind.Procedure;
 					break;
 				
 				case ځ.ڂ.function:
-					kind = ᄨ.䇟;
+					kind = MethodKind.Function;
 					break;
 				
 				case ځ.ڂ.@operator:
-					kind = ᄨ.Value6;
+					kind = MethodKind.Value6;
 					break;
 			}
 			// For a constructor or finalizer, a semicolon straight after the keyword means an
@@ -88,7 +88,7 @@ namespace b
 				if (hasName && 㻴.㽑() == ځ.ڂ.colon)
 				{
 					this.㼐(new 㽷(㻴, 㻴.abq));
-					ᅈ tokens = this.㼅();
+					AttributeSectionCollection tokens = this.ParseAttributes();
 					returnType = new IReturnReference(㻴, tokens);
 					this.ݯ(returnType);
 				}
@@ -129,7 +129,7 @@ namespace b
 				if (㻴.㽑() == ځ.ڂ.colon)
 				{
 					this.㼐(new 㽷(㻴, 㻴.abq));
-					this.㼅();
+					this.ParseAttributes();
 					returnType = new IReturnReference(㻴);
 					this.ݯ(returnType);
 				}
@@ -147,7 +147,7 @@ namespace b
 				// semicolon.
 				if (㻴.㽑() == ځ.ڂ.forward)
 				{
-					forward = new ᄚ(㻴);
+					forward = new ForwardNode(㻴);
 					this.ݯ(forward);
 				}
 			}
@@ -197,19 +197,19 @@ namespace b
 			kindMatches = false;
 			if (other.Kind == kind)
 				kindMatches = true;
-			else if (other.Kind == ᄨ.Value3)
+			else if (other.Kind == MethodKind.Value3)
 			{
-				if ((Kind == ᄨ.䇞 && other.ReturnType == null) || (Kind == ᄨ.䇟 && other.ReturnType != null))
+				if ((Kind == MethodKind.Procedure && other.ReturnType == null) || (Kind == MethodKind.Function && other.ReturnType != null))
 					kindMatches = true;
 			}
-			else if (other.Kind == ᄨ.䇞)
+			else if (other.Kind == MethodKind.Procedure)
 			{
-				if (Kind == ᄨ.Value3 && returnType == null)
+				if (Kind == MethodKind.Value3 && returnType == null)
 					kindMatches = true;
 			}
-			else if (other.Kind == ᄨ.䇟)
+			else if (other.Kind == MethodKind.Function)
 			{
-				if (Kind == ᄨ.Value3 && returnType != null)
+				if (Kind == MethodKind.Value3 && returnType != null)
 					kindMatches = true;
 			}
 			// An absent parameter list counts the same as an empty one. Otherwise the counts must
@@ -277,27 +277,27 @@ namespace b
 				result.Append("class ");
 			switch (kind)
 			{
-				case ᄨ.Value1:
+				case MethodKind.Value1:
 					result.Append("constructor");
 					break;
 				
-				case ᄨ.Value2:
+				case MethodKind.Value2:
 					result.Append("finalizer");
 					break;
 				
-				case ᄨ.Value3:
+				case MethodKind.Value3:
 					result.Append("method");
 					break;
 				
-				case ᄨ.䇞:
+				case MethodKind.Procedure:
 					result.Append("procedure");
 					break;
 				
-				case ᄨ.䇟:
+				case MethodKind.Function:
 					result.Append("function");
 					break;
 				
-				case ᄨ.Value6:
+				case MethodKind.Value6:
 					result.Append("operator");
 					break;
 			}
@@ -324,27 +324,27 @@ namespace b
 				result.Append("class ");
 			switch (kind)
 			{
-				case ᄨ.Value1:
+				case MethodKind.Value1:
 					result.Append("constructor");
 					break;
 				
-				case ᄨ.Value2:
+				case MethodKind.Value2:
 					result.Append("finalizer");
 					break;
 				
-				case ᄨ.Value3:
+				case MethodKind.Value3:
 					result.Append("method");
 					break;
 				
-				case ᄨ.䇞:
+				case MethodKind.Procedure:
 					result.Append("procedure");
 					break;
 				
-				case ᄨ.䇟:
+				case MethodKind.Function:
 					result.Append("function");
 					break;
 				
-				case ᄨ.Value6:
+				case MethodKind.Value6:
 					result.Append("operator");
 					break;
 			}
@@ -388,7 +388,7 @@ namespace b
 		/// <summary>
 		/// Generic arguments belong to the name, so this is null when there is no name.
 		/// </summary>
-		public 㾍 GenericArgs
+		public TypeParameterList GenericArgs
 		{
 			get
 			{
@@ -396,7 +396,7 @@ namespace b
 			}
 		}
 		
-		public ᄚ Forward
+		public ForwardNode Forward
 		{
 			get
 			{
@@ -424,7 +424,7 @@ namespace b
 			}
 		}
 		
-		public ᄨ Kind
+		public MethodKind Kind
 		{
 			get
 			{

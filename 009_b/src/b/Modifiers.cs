@@ -517,6 +517,11 @@ namespace b {
       get {return fIsClass;}
     }
 
+    /// <summary>Written without "class": the anonymous type is a value type.</summary>
+    public bool IsStruct {
+      get {return !fIsClass;}
+    }
+
     public AnonymousTypeExpression(TokenList aStart) : base(aStart) {}
 
     public override bool IsKeywordContainer {

@@ -14,9 +14,9 @@ namespace b
 		
 		private string replacementText = "";
 		
-		protected 㾍 pendingGenericArgs;
+		protected TypeParameterList pendingGenericArgs;
 		
-		protected 㾍 genericArgs;
+		protected TypeParameterList genericArgs;
 		/// <summary>
 		/// Cached on first use; an empty result is computed again on every call.
 		/// </summary>
@@ -53,8 +53,8 @@ namespace b
 			bool isConstructorName = false;
 			if (ᅭ is MethodHeaderNode)
 			{
-				ᄨ kind = ((MethodHeaderNode)ᅭ).Kind;
-				isConstructorName = kind == ᄨ.Value1 || kind == ᄨ.Value2;
+				MethodKind kind = ((MethodHeaderNode)ᅭ).Kind;
+				isConstructorName = kind == MethodKind.Value1 || kind == MethodKind.Value2;
 			}
 			if (isConstructorName && FindDescendantOfKind(MessageCode.ᄝ) == null)
 				partCount++;
@@ -86,7 +86,7 @@ namespace b
 				switch (state)
 				{
 					case 䇠.ᵾ:
-						pendingGenericArgs = new 㾍(㻴);
+						pendingGenericArgs = new TypeParameterList(㻴);
 						this.ݯ(pendingGenericArgs);
 						// A double colon acts as a separator only when bit 2 of Ԏ is clear.
 						if (㻴.㽑() == ځ.ڂ.double_colon && 0 == ((int)㻴.Ԏ & 2))
@@ -137,7 +137,7 @@ namespace b
 						{
 							if (㻴.㽑() == ځ.ڂ.less_than)
 							{
-								genericArgs = new 㾍(㻴);
+								genericArgs = new TypeParameterList(㻴);
 								this.ݯ(genericArgs);
 							}
 							// After generic arguments, a name part followed by a dot clears
@@ -229,12 +229,12 @@ namespace b
 			{
 				if (child is ᄭ || child is 㽵)
 					result.Append(child.ToString());
-				else if (child is 㾍)
+				else if (child is TypeParameterList)
 				{
 					if (includeGenericArgs)
 						result.Append(child.ToString());
 					else
-						result.Append(((㾍)child).sw);
+						result.Append(((TypeParameterList)child).sw);
 				}
 				else if (includeGenericArgs)
 					result.Append(child.ToString());
@@ -295,8 +295,8 @@ namespace b
 			bool isConstructorName = false;
 			if (ᅭ is MethodHeaderNode)
 			{
-				ᄨ kind = ((MethodHeaderNode)ᅭ).Kind;
-				isConstructorName = kind == ᄨ.Value1 || kind == ᄨ.Value2;
+				MethodKind kind = ((MethodHeaderNode)ᅭ).Kind;
+				isConstructorName = kind == MethodKind.Value1 || kind == MethodKind.Value2;
 			}
 			if (isConstructorName && FindDescendantOfKind(MessageCode.ᄝ) == null)
 				partCount++;
@@ -308,10 +308,10 @@ namespace b
 					break;
 				if (this[index] is ᄭ || this[index] is 㽵)
 					result.Append(this[index].ToString());
-				else if (this[index] is 㾍 && !object.ReferenceEquals(genericArgs, this[index]))
+				else if (this[index] is TypeParameterList && !object.ReferenceEquals(genericArgs, this[index]))
 				{
 					result.Append('`');
-					result.Append(((㾍)this[index]).ሄ.Count);
+					result.Append(((TypeParameterList)this[index]).ሄ.Count);
 				}
 				index++;
 			}
@@ -357,7 +357,7 @@ namespace b
 			return result.ToString();
 		}
 		
-		public 㾍 GenericArguments
+		public TypeParameterList GenericArguments
 		{
 			get
 			{
