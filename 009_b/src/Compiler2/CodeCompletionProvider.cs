@@ -673,7 +673,7 @@ namespace a
 			}
 			return result;
 		}
-		public string BuildSignatureKey(ڄ.Signature signature)
+		public string BuildSignatureKey(ڄ.MethodSymbol signature)
 		{
 			Lock();
 			try
@@ -681,15 +681,15 @@ namespace a
 				StringBuilder key = new StringBuilder();
 				for (int i = 0; i < signature.ParameterCount; i++)
 				{
-					ڄ.Parameter parameter = signature.GetParameter(i);
-					ڄ.ParameterModifier modifier = parameter.Modifier;
-					if (modifier == ڄ.ParameterModifier.Out)
+					ڄ.ParameterSymbol parameter = signature.GetParameter(i);
+					ڄ.ParameterMode modifier = parameter.Modifier;
+					if (modifier == ڄ.ParameterMode.Out)
 					{
 						key.Append('@');
 					}
 					else
 					{
-						if (modifier == ڄ.ParameterModifier.Var)
+						if (modifier == ڄ.ParameterMode.Var)
 						{
 							key.Append('#');
 						}
@@ -789,9 +789,9 @@ namespace a
 				ڄ.Symbol symbol = GetSymbolAt(document, node);
 				ڄ.TypeReference type = null;
 				string name = null;
-				if (symbol is ڄ.TypeMember)
+				if (symbol is ڄ.MemberDefinition)
 				{
-					type = ((ڄ.TypeMember)symbol).DeclaringType;
+					type = ((ڄ.MemberDefinition)symbol).DeclaringType;
 					name = symbol.Name;
 				}
 				else if (symbol is ڄ.TypeReference)
@@ -827,7 +827,7 @@ namespace a
 			ڄ.MethodList methods = new ڄ.MethodList();
 			Lock();
 			ڄ.Member invoke;
-			ڄ.Parameter parameter;
+			ڄ.ParameterSymbol parameter;
 			ڄ.TypeReference parameterType;
 			string result;
 			try
@@ -844,13 +844,13 @@ namespace a
 					invoke = methods.GetMember(0);
 					StringBuilder builder = new StringBuilder();
 					builder.Append('(');
-					for (int i = 0; i < ((ڄ.Signature)invoke).ParameterCount; i++)
+					for (int i = 0; i < ((ڄ.MethodSymbol)invoke).ParameterCount; i++)
 					{
 						if (i > 0)
 						{
 							builder.Append("; ");
 						}
-						parameter = ((ڄ.Signature)invoke).GetParameter(i);
+						parameter = ((ڄ.MethodSymbol)invoke).GetParameter(i);
 						builder.Append(parameter.Name);
 						builder.Append(": ");
 						parameterType = parameter.Type;
@@ -894,7 +894,7 @@ namespace a
 				for (int i = 0; i < context.Candidates.Count; i++)
 				{
 					OverloadCandidate candidate = context.Candidates[i] as OverloadCandidate;
-					if (candidate != null) context.Overloads.Add((ڄ.TypeMember)candidate);
+					if (candidate != null) context.Overloads.Add((ڄ.MemberDefinition)candidate);
 				}
 			}
 		}

@@ -106,9 +106,9 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         this.document = document;
     }
 
-    public IAttribute GetAttributeAt(int position)
+    public ڄ.IAttributeInfo GetAttributeAt(int position)
     {
-        return default(IAttribute);
+        return default(ڄ.IAttributeInfo);
     }
 
     public bool IsParamArray
@@ -224,11 +224,11 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public ElementOrigin Origin
+    public ڄ.Category Origin
     {
         get
         {
-            return ElementOrigin.Parameter;
+            return ڄ.Category.Parameter;
         }
     }
 

@@ -1,8 +1,8 @@
 namespace a {
   using b;
-  using Types;
+  using ڄ;
 
-  public partial class DeferredOrdinalType : OrdinalTypeBase {
+  public partial class DeferredOrdinalType : IntegerSubrangeType {
     /// <summary>
     /// Low, High and SubType each resolve on first read, so a caller never sees bounds from before
     /// resolution; later reads skip Resolve once isResolved is set.
@@ -37,7 +37,7 @@ namespace a {
     }
   }
 
-  public partial class ExpressionTypeLink : TypeLinkBase {
+  public partial class ExpressionTypeLink : TypeLinkDefinition {
     /// <summary>
     /// The setter is empty, so assigning a link type here has no effect on this link.
     /// </summary>

@@ -12,7 +12,7 @@ namespace a {
     private System.DateTime LastFleCacheHScanDate;
     private ᅗ.ᅖ ProjFilesCache;
     private bool MustScanInTodayCacheMode;
-    private ڄ.ᅑ assemblyLoader;
+    private Loading.AssemblyLoader assemblyLoader;
     private List<string> PriraraCacheAssemblyFileList;
     private List<string> PriraraCacheFileList;
     private string currentUnitName;

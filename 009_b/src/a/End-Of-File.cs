@@ -209,6 +209,36 @@ namespace a {
     public bool IsEmittable {
       get { return true; }
     }
+
+    // A constant as the code model's IVariable reads it, under the names this class gives the
+    // same facts.
+    TypeReference IVariable.DeclaringType {
+      get { return DeclaringCodeType; }
+    }
+    string IVariable.UpperName {
+      get { return ShortName; }
+    }
+    Category IVariable.MemberKind {
+      get { return Kind; }
+    }
+    Visibility IVariable.Visibility {
+      get { return b.KeywordRegistry.ToVisibility(fTypedNode.Visibility); }
+    }
+    bool IVariable.IsStatic {
+      get { return IsStaticMember; }
+    }
+    bool IVariable.IsVirtual {
+      get { return false; }
+    }
+    bool IVariable.IsAbstract {
+      get { return false; }
+    }
+    bool IVariable.IsHidden {
+      get { return false; }
+    }
+    bool IVariable.IsMember {
+      get { return true; }
+    }
   }
 
 

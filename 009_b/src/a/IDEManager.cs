@@ -39,7 +39,7 @@ namespace a {
         l_doc.ScheduleLoad(1000);
     }
 
-    public AssemblyLoader Settings {
+    public Loading.AssemblyLoader Settings {
       get { return assemblyLoader; }
     }
 
@@ -121,7 +121,7 @@ namespace a {
       if (knownTypes.ContainsKey(aFullName))
         return;
 
-      var l_link = new TypeLinkBase(null, this);
+      var l_link = new TypeLinkDefinition(null, this);
       l_link.LinkTypeNo = aLinkType;
       l_link.SetNames(aName, aFullName);
       l_link.IsAlias = true;

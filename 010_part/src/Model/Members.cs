@@ -71,7 +71,7 @@ namespace ڄ
     }
 
     /// <summary>A member of a type (method, field, property, event).</summary>
-    public abstract class MemberDefinition
+    public abstract partial class MemberDefinition
     {
         private readonly List<CustomAttribute> attributes = new List<CustomAttribute>();
 

@@ -104,7 +104,7 @@ namespace ڄ
     }
 
     /// <summary>An ordinal subrange (Low..High) of an integer type.</summary>
-    public class IntegerSubrangeType : TypeReference
+    public partial class IntegerSubrangeType : TypeReference
     {
         private TypeReference ordinalType;
 

@@ -1,5 +1,5 @@
 namespace ڄ {
-    public class TypeLinkDefinition : TypeReference {
+    public partial class TypeLinkDefinition : TypeReference {
         private bool isPublic;
 
         protected TypeReference linkType;

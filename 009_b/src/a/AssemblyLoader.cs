@@ -1,0 +1,44 @@
+namespace Loading
+{
+  using System.Collections.Generic;
+  using System.Reflection;
+
+  /// <summary>
+  /// What the completion provider reads the referenced assemblies through: it loads them, knows
+  /// the namespaces they declare (keyed in upper case, as the provider keys names) and hands their
+  /// types to a completion list. A host may pass its own to the provider's constructor; without
+  /// one the provider makes a DefaultAssemblyLoader.
+  /// </summary>
+  public abstract class AssemblyLoader
+  {
+    /// <summary>Forgets every loaded assembly and namespace.</summary>
+    public abstract void Clear();
+
+    /// <summary>
+    /// Loads the assembly at path (only its exported types when onlyExportedTypes is set) and
+    /// gives its name; a path that cannot be read throws.
+    /// </summary>
+    public abstract AssemblyName Load(string path, bool onlyExportedTypes, object context);
+
+    /// <summary>Whether a loaded assembly declares the namespace (upper-case key).</summary>
+    public abstract bool ធ(string upperName);
+
+    /// <summary>
+    /// Adds to names the keys of the known namespaces that start with prefix (upper-case), from
+    /// the character index start on.
+    /// </summary>
+    public abstract void Ր(string prefix, int start, List<string> names);
+
+    /// <summary>The namespace as it is spelled in its assembly, for an upper-case key.</summary>
+    public abstract string វ(string upperName);
+
+    /// <summary>Hands every loaded type (or only those of namespace, when given) to add.</summary>
+    public abstract void ឝ(ڄ.ឞ add, string @namespace);
+  }
+}
+
+namespace ڄ
+{
+  /// <summary>Takes one type name for a completion list (IDEManager's AddCompletionItem).</summary>
+  public delegate void ឞ(string name, string fullName, string suffix, a.CompletionKind kind, TypeReference type, object data);
+}

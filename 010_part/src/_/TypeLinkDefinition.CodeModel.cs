@@ -1,0 +1,7 @@
+namespace ڄ {
+    // What the IDE code model (009) sets on a type link: whether its target is known (a link
+    // made over an expression is linked at once).
+    public partial class TypeLinkDefinition {
+        public bool IsLinked { get; set; }
+    }
+}
