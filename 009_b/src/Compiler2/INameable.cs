@@ -4,7 +4,7 @@ namespace a {
 /// <summary>
 /// Value result that stands for a type reference rather than an instance value.
 /// </summary>
-public class TypeValue : ExpressionValue {
+public class TypeValue : ڄ.ExpressionNode {
     private TypeReference type;
     public TypeValue(TypeReference type)
     {
@@ -23,11 +23,11 @@ public class TypeValue : ExpressionValue {
         }
     }
 
-    public override ItemKind ValueKind
+    public override ڄ.ValueKind ValueKind
     {
         get
         {
-            return ItemKind.TypeReference;
+            return ڄ.ValueKind.TypeReference;
         }
     }
 } // endclass TypeValue
@@ -35,7 +35,7 @@ public class TypeValue : ExpressionValue {
 /// <summary>
 /// Value result marking an expression that could not be evaluated.
 /// </summary>
-public class ErrorValue : ExpressionValue {
+public class ErrorValue : ڄ.ExpressionNode {
     private string message;
     public ErrorValue(b.SyntaxNode node)
     {
@@ -54,11 +54,11 @@ public class ErrorValue : ExpressionValue {
         this.message = message;
     }
 
-    public override ItemKind ValueKind
+    public override ڄ.ValueKind ValueKind
     {
         get
         {
-            return ItemKind.Error;
+            return ڄ.ValueKind.Error;
         }
     }
 

@@ -15,39 +15,6 @@ namespace ڄ
   }
 
   /// <summary>
-  /// What a resolved item stands for: a type (the ty* kinds), a method group, an expression
-  /// form, an attribute or annotation value; Unresolved, Invalid and Error when it is none.
-  /// </summary>
-  public enum ItemKind
-  {
-    Invalid,
-    AnnotationName,
-    AnnotationValue,
-    Anonymous,
-    AttributeValue,
-    CallableSelectorExpression,
-    ClassReference,
-    ConversionExpression,
-    Error,
-    Event,
-    Expression,
-    ExpressionValue,
-    ExtendedTypeExpression,
-    ImplicitSelectorExpression,
-    InheritedExpression,
-    Method,
-    MethodGroup,
-    Nil,
-    Type,
-    TypeReference,
-    Unresolved,
-    tyAnonymousMethod,
-    tyError,
-    tyMetaType,
-    tyNull,
-  }
-
-  /// <summary>
   /// The kind of member a completion or hint entry shows.
   /// </summary>
   public enum Category

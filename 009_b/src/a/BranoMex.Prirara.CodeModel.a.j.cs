@@ -8,7 +8,7 @@ namespace a {
 		/// the same name on an interface, and an error on an earlier interface stops later ones
 		/// from being tried.
 		/// </summary>
-		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ExpressionValue result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
+		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ڄ.ExpressionNode result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
 			ڄ.LookupOutcome outcome = LookupInType(context, ref result, isStatic, type, name, ref node, argumentList);
 			switch (outcome) {
 				case ڄ.LookupOutcome.Found:
@@ -42,11 +42,11 @@ namespace a {
 		/// no intrinsic, Error when arguments fail to resolve or their count is outside the allowed
 		/// range, and Found with the result type and the node after the call otherwise.
 		/// </summary>
-		internal ڄ.LookupOutcome ResolveIntrinsic(SymbolContext context, ref ExpressionValue result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
+		internal ڄ.LookupOutcome ResolveIntrinsic(SymbolContext context, ref ڄ.ExpressionNode result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
 			// The hash is compared before the string so most names are rejected with an integer
 			// test; both must match, so a hash collision alone never selects an intrinsic.
 			int hash = ڄ.NameHash.Compute(name);
-			ExpressionValue[] arguments = null;
+			ڄ.ExpressionNode[] arguments = null;
 			b.UnitsNode unitsNode;
 			b.ParameterSignature[] parameterList;
 			if (hash == ᅂ.IntrinsicNames.UnquoteHash && name == ᅂ.IntrinsicNames.Unquote) {

@@ -182,16 +182,16 @@ namespace a {
 	                ڄ.ResolvedSymbol symbol = ResolveSymbol(context, node);
 	                if (symbol == null) return result;
 	                switch (symbol.ValueKind) {
-	                    case ڄ.ItemKind.Type:
+	                    case ڄ.ValueKind.Type:
 	                        if (expectedType != null && expectedType.IsMetaClassFor != null) result = expectedType;
 	                        break;
-	                    case ڄ.ItemKind.Expression:
+	                    case ڄ.ValueKind.Expression:
 	                        if (expectedType != null && expectedType.IsArray) result = expectedType;
 	                        break;
-	                    case ڄ.ItemKind.Method:
+	                    case ڄ.ValueKind.Method:
 	                        if (expectedType != null) result = expectedType;
 	                        break;
-	                    case ڄ.ItemKind.Event:
+	                    case ڄ.ValueKind.Event:
 	                        result = (symbol as TypedSymbol).Type;
 	                        break;
 	                    default:

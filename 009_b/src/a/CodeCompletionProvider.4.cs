@@ -39,7 +39,7 @@ namespace a
 					DelegateMatch match = this.FindValidDelegateMethod(context, anonymousMethod, null, null, delegateType);
 
 					if (match != null)
-						if (match.Invocation.Count == 2 && match.Invocation.get_Args(1).Value != null && match.Invocation.get_Args(1).Value.ValueKind == ItemKind.Anonymous)
+						if (match.Invocation.Count == 2 && match.Invocation.get_Args(1).Value != null && match.Invocation.get_Args(1).Value.ValueKind == ڄ.ValueKind.Anonymous)
 						{
 							Member method = (match.Invocation.get_Args(1).Value as AnonymousMethodValue).Method;
 
@@ -377,7 +377,7 @@ namespace a
 
 		protected override Boolean IsAnonymous(ExpressionNode value)
 		{
-			if (value.ValueKind == ItemKind.ImplicitSelectorExpression)
+			if (value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression)
 				return true;
 
 			return base.IsAnonymous(value);
@@ -385,7 +385,7 @@ namespace a
 
 		protected override TypeReference GetAnonymousValueType(ResolutionContext context, ExpressionNode value)
 		{
-			if (value.ValueKind == ItemKind.ImplicitSelectorExpression)
+			if (value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression)
 				return (value as ImplicitSelectorValue).AnonymousType;
 
 			return base.GetAnonymousValueType(context, value);
@@ -393,7 +393,7 @@ namespace a
 
 		protected override TypeReference GetExtendedTypeNo(DisplayContext typeContext, ExpressionNode value)
 		{
-			if (value.ValueKind == ItemKind.ExtendedTypeExpression)
+			if (value.ValueKind == ڄ.ValueKind.ExtendedTypeExpression)
 				return (value as ExtendedTypeValue).Type;
 
 			return null;
@@ -417,7 +417,7 @@ namespace a
 				if (paramType == null || argument.Value == null)
 					return false;
 
-				if (argument.Value.ValueKind == ItemKind.Anonymous)
+				if (argument.Value.ValueKind == ڄ.ValueKind.Anonymous)
 				{
 					// An anonymous method fits a plain Delegate or MulticastDelegate parameter
 					// without a signature check.
@@ -432,7 +432,7 @@ namespace a
 
 					return false;
 				}
-				else if (argument.Value.ValueKind == ItemKind.AttributeValue)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.AttributeValue)
 				{
 					if (paramType.IsMetaClassFor != null)
 					{
@@ -442,17 +442,17 @@ namespace a
 							return true;
 					}
 				}
-				else if (argument.Value.ValueKind == ItemKind.MethodGroup && paramType.IsDelegate)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.MethodGroup && paramType.IsDelegate)
 				{
 					if (OverloadResolver.GetDelegateParamCount(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
 						return true;
 				}
-				else if (argument.Value.ValueKind == ItemKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
 				{
 					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 				}
-				else if (argument.Value.ValueKind == ItemKind.ImplicitSelectorExpression && paramType.IsDelegate)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && paramType.IsDelegate)
 				{
 					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
 
@@ -466,12 +466,12 @@ namespace a
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, parameter.Type, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 					}
 				}
-				else if (argument.Value.ValueKind == ItemKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
 				{
 					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == 1)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
-				else if (argument.Value.ValueKind == ItemKind.CallableSelectorExpression && paramType.IsDelegate)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && paramType.IsDelegate)
 				{
 					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
 
@@ -481,7 +481,7 @@ namespace a
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
 
-				if (argument.Value.ValueKind == ItemKind.ConversionExpression)
+				if (argument.Value.ValueKind == ڄ.ValueKind.ConversionExpression)
 				{
 					// The result of CheckConversion is inverted here, so a conversion counts as
 					// compatible when that check returns false.
@@ -490,13 +490,13 @@ namespace a
 				}
 				else
 				{
-					if (paramType.IsNullable && argument.Value.ValueKind == ItemKind.Nil)
+					if (paramType.IsNullable && argument.Value.ValueKind == ڄ.ValueKind.Nil)
 						return true;
 
 					// Untyped nil and bare inherited are skipped unless the parameter is a value
 					// type other than type codes 15 and 16, because they have no type to test.
 					if ((paramType.IsValueType && paramType.TypeCode != 15 && paramType.TypeCode != 16)
-						|| !((argument.Value.ValueKind == ItemKind.Nil && (argument.Value as NilValue).TargetType == null) || (argument.Value.ValueKind == ItemKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
+						|| !((argument.Value.ValueKind == ڄ.ValueKind.Nil && (argument.Value as NilValue).TargetType == null) || (argument.Value.ValueKind == ڄ.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
 					{
 						var argType = context.Provider.GetValueType(context.TypeContext, argument.Value);
 

@@ -14,9 +14,9 @@ namespace a
         /// in previousResult. The node is passed by ref and comes back just past whatever this call
         /// consumed, so the caller can move on to the next segment.
         /// </summary>
-        internal ExpressionValue ProcessSyntaxNode(SymbolContext context, ParseNode expression, ExpressionValue previousResult, ref SyntaxNode node)
+        internal ڄ.ExpressionNode ProcessSyntaxNode(SymbolContext context, ParseNode expression, ڄ.ExpressionNode previousResult, ref SyntaxNode node)
         {
-            ExpressionValue result;
+            ڄ.ExpressionNode result;
             string identifierText;
             string identifierKey;
             TypeReference type;
@@ -83,7 +83,7 @@ namespace a
                             var value = GetValueFromNode(context, parameters.Labels[i].Expression);
                             // If any argument cannot be evaluated, the whole call fails, and the
                             // error is reported at that argument.
-                            if (value == null || value.ValueKind == ItemKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
+                            if (value == null || value.ValueKind == ڄ.ValueKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
                             arguments.AddArgument().Value = value;
                         }
                         node = node.NextSibling(true);
@@ -317,7 +317,7 @@ namespace a
 
             // From here on, a segment is applied to the previous result. A class reference exposes
             // its referenced type, and any other value exposes its type.
-            var isClassReference = previousResult.ValueKind == ItemKind.ClassReference;
+            var isClassReference = previousResult.ValueKind == ڄ.ValueKind.ClassReference;
             type = !isClassReference ? base.GetTypeOf((DisplayContext)null, previousResult) : (previousResult as ClassReference).ReferencedType;
             // The type is walked up to the root by the ancestor search, so the starting type is
             // kept for the extension method lookup.
@@ -370,7 +370,7 @@ namespace a
                         if (genericInstance != null)
                         {
                             var genericArguments = new List<TypeReference>();
-                            ExpressionValue failure = null;
+                            ڄ.ExpressionNode failure = null;
                             for (var i = 0; i < genericInstance.Units.Count; i++)
                             {
                                 genericArguments.Add(FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
@@ -390,7 +390,7 @@ namespace a
                             for (var i = 0; i < parameters.Labels.Count; i++)
                             {
                                 var value = GetValueFromNode(context, parameters.Labels[i].Expression);
-                                if (value == null || value.ValueKind == ItemKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
+                                if (value == null || value.ValueKind == ڄ.ValueKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
                                 arguments.AddArgument().Value = value;
                             }
                         }
@@ -435,7 +435,7 @@ namespace a
 
                 // Applying parentheses to a class reference yields an instance of the referenced
                 // type.
-                if (previousResult.ValueKind == ItemKind.ClassReference)
+                if (previousResult.ValueKind == ڄ.ValueKind.ClassReference)
                 {
                     result = new Success((previousResult as ClassReference).ReferencedType);
                     node = node.NextSibling(true);

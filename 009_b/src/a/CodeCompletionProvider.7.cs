@@ -14,7 +14,7 @@ namespace a
 		/// argument lists; on Failed, result holds an ErrorValue; NotFound leaves result untouched
 		/// so the caller can try other lookups.
 		/// </summary>
-		internal LookupOutcome DetectType(SymbolContext context, ref ExpressionValue result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, b.ArgumentList arguments)
+		internal LookupOutcome DetectType(SymbolContext context, ref ڄ.ExpressionNode result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, b.ArgumentList arguments)
 		{
 			if (target == null) return LookupOutcome.NotFound;
 			// Unwrap wrapper types before lookup so members are searched on the element or first
@@ -200,7 +200,7 @@ namespace a
 					if (node is GenericArgumentsNode)
 					{
 						List<TypeReference> typeArgs = new List<TypeReference>();
-						ExpressionValue typeError = null;
+						ڄ.ExpressionNode typeError = null;
 						GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 						for (int i = 0; i < genericArgs.Units.Count; i++)
 						{
@@ -597,7 +597,7 @@ namespace a
 				if (node is GenericArgumentsNode)
 				{
 					List<TypeReference> typeArgs = new List<TypeReference>();
-					ExpressionValue typeError = null;
+					ڄ.ExpressionNode typeError = null;
 					GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 					for (int i = 0; i < genericArgs.Units.Count; i++)
 					{

@@ -49,11 +49,11 @@ namespace a
             // A null literal takes the type of the other operand, so an expression like "x = nil"
             // is compared as two values of one type. Only one side is adopted; if both sides are
             // null literals, both types stay null.
-            if (((rightType == null) && (right != null)) && (right.ValueKind == ڄ.ItemKind.tyNull))
+            if (((rightType == null) && (right != null)) && (right.ValueKind == ڄ.ValueKind.tyNull))
             {
                 rightType = leftType;
             }
-            else if (((leftType == null) && (left != null)) && (left.ValueKind == ڄ.ItemKind.tyNull))
+            else if (((leftType == null) && (left != null)) && (left.ValueKind == ڄ.ValueKind.tyNull))
             {
                 leftType = rightType;
             }
@@ -245,7 +245,7 @@ namespace a
                         }
                         // When the right operand is an error item, the type carried inside it is
                         // used so completion can continue.
-                        if (right.ValueKind == ڄ.ItemKind.tyError)
+                        if (right.ValueKind == ڄ.ValueKind.tyError)
                         {
                             return new 䋺((right as ڄ.__n34bedc56cb42c70739a6d09e).ԛ);
                         }
@@ -329,7 +329,7 @@ namespace a
         internal ڄ.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
         {
             ڄ.ExpressionNode result = 䀹(context, node);
-            if (((result != null) && (result.ValueKind == ڄ.ItemKind.tyAnonymousMethod)) && (context.䊽 != null))
+            if (((result != null) && (result.ValueKind == ڄ.ValueKind.tyAnonymousMethod)) && (context.䊽 != null))
             {
                 ResolveAnonymousMethod(context, context.䊽, null, result as 䌻, null);
                 if (context.䊻 != null) return context.䊻;
@@ -340,7 +340,7 @@ namespace a
             }
             else if ((context.䊷 == null) || (context.䊷.NodeType != b.MessageCode.ntParameters))
             {
-                if ((result != null) && (result.ValueKind != ڄ.ItemKind.tyMetaType))
+                if ((result != null) && (result.ValueKind != ڄ.ValueKind.tyMetaType))
                 {
                     result = null;
                 }
@@ -604,7 +604,7 @@ namespace a
             }
             this.䀬(context, node, true);
             ڄ.ExpressionNode bodyResult = this.䀹(context, method.䌦.ᅳ);
-            if ((bodyResult == null) || (bodyResult.ValueKind == ڄ.ItemKind.tyMetaType))
+            if ((bodyResult == null) || (bodyResult.ValueKind == ڄ.ValueKind.tyMetaType))
             {
                 this.䀬(context, method.䌦.ᅳ, false);
                 for (int j = locals.Length - 1; j >= 0; j--)

@@ -33,12 +33,12 @@ namespace a {
     private bool ignoreCase;
     private bool allowNested;
     private bool stateFlag2;
-    public const ڄ.ItemKind CustomItemKind1 = (ڄ.ItemKind)65536;
-    public const ڄ.ItemKind CustomItemKind2 = (ڄ.ItemKind)65537;
-    public const ڄ.ItemKind CustomItemKind3 = (ڄ.ItemKind)65538;
-    public const ڄ.ItemKind CustomItemKind4 = (ڄ.ItemKind)65539;
-    public const ڄ.ItemKind CustomItemKind5 = (ڄ.ItemKind)65540;
-    public const ڄ.ItemKind CustomItemKind6 = (ڄ.ItemKind)65541;
+    public const ڄ.ValueKind CustomItemKind1 = (ڄ.ValueKind)65536;
+    public const ڄ.ValueKind CustomItemKind2 = (ڄ.ValueKind)65537;
+    public const ڄ.ValueKind CustomItemKind3 = (ڄ.ValueKind)65538;
+    public const ڄ.ValueKind CustomItemKind4 = (ڄ.ValueKind)65539;
+    public const ڄ.ValueKind CustomItemKind5 = (ڄ.ValueKind)65540;
+    public const ڄ.ValueKind CustomItemKind6 = (ڄ.ValueKind)65541;
     #endregion
     /// <summary> Fixes relative include paths. Takes the pth and processes any directive
     ///   to go up in the folder tree (like : C:\test\..\myApp turns to C:\myApp

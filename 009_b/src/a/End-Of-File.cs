@@ -21,7 +21,7 @@ namespace a {
     private TypeReference fResolvedType;
     private SymbolContext fContext;
     private b.CodeDocument fDocument;
-    private ExpressionValue fConvertedReference;
+    private ڄ.ExpressionNode fConvertedReference;
     /// <summary>
     /// One flag guards both ResolvedValue and EnsureResolvedType. Re-entry through a constant that
     /// refers back to itself gets null instead of recursing forever.
@@ -56,7 +56,7 @@ namespace a {
       }
     }
 
-    public ExpressionValue ResolvedValue {
+    public ڄ.ExpressionNode ResolvedValue {
       get {
         // A nested request made while resolution is already under way returns null, and nothing is
         // cached for it.
@@ -271,7 +271,7 @@ namespace a {
     private TypeReferenceSymbol fReference;
     private String fName;
     private String fText;
-    private ExpressionValue fValue;
+    private ڄ.ExpressionNode fValue;
     private bool fIsNamed = false;
 
     public AnnotationArgument()  {
@@ -293,7 +293,7 @@ namespace a {
       set {fText = value;}
     }
     
-    public ExpressionValue Value {
+    public ڄ.ExpressionNode Value {
       get {return fValue;}
       set {fValue = value;}
     }

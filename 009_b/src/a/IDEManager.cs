@@ -220,7 +220,7 @@ namespace a {
       return l_name;
     }
 
-    private String GetMethodDocId(Member aMember) {
+    internal String GetMethodDocId(Member aMember) {
       var l_count = aMember.ParameterCount;
       var l_builder = new StringBuilder();
       l_builder.AppendFormat("M:{0}.{1}", KeywordRegistry.GetNamespaceQualifiedName(aMember.DeclaringType), aMember.Name);
@@ -244,7 +244,7 @@ namespace a {
       return l_builder.ToString();
     }
 
-    private String GetPropertyDocId(ڄ.IProperty aProperty) {
+    internal String GetPropertyDocId(ڄ.IProperty aProperty) {
       var l_builder = new StringBuilder();
       l_builder.AppendFormat("P:{0}.{1}", KeywordRegistry.GetNamespaceQualifiedName(aProperty.DeclaringType), aProperty.Name);
       if (aProperty.ParameterCount > 0) {
@@ -262,13 +262,13 @@ namespace a {
       return l_builder.ToString();
     }
 
-    private Boolean EvaluateLabels(CaseElement aElement, ref ExpressionValue aError, ref ExpressionValue[] aValues, SymbolContext aContext) {
+    private Boolean EvaluateLabels(CaseElement aElement, ref ڄ.ExpressionNode aError, ref ڄ.ExpressionNode[] aValues, SymbolContext aContext) {
       if (aElement == null) {
         aError = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MissingCaseLabels);
         return false;
       }
 
-      aValues = new ExpressionValue[aElement.Labels.Count];
+      aValues = new ڄ.ExpressionNode[aElement.Labels.Count];
       for (var i = 0; i < aElement.Labels.Count; i++) {
         aValues[i] = Evaluate(aContext, aElement.Labels[i].Expression);
         // Stops at the first label that fails. aError may then be null if Evaluate returned null.

@@ -9,7 +9,7 @@ namespace a {
   /// Value reference that names an annotation.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class CodeAnnotationReference : ExpressionValue {
+  public class CodeAnnotationReference : ڄ.ExpressionNode {
     private String fAnnotationName;
 
     public CodeAnnotationReference(String aAnnotationName)  {
@@ -21,7 +21,7 @@ namespace a {
       set {fAnnotationName = value;}
     }
 
-    public override ItemKind ValueKind { get { return ItemKind.AnnotationName; }}
+    public override ڄ.ValueKind ValueKind { get { return ڄ.ValueKind.AnnotationName; }}
   }
 
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
@@ -43,7 +43,7 @@ namespace a {
   /// node name and type name stay unset until assigned.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class CodeReferenceForAnnotationOfNodeValue : ExpressionValue {
+  public class CodeReferenceForAnnotationOfNodeValue : ڄ.ExpressionNode {
     private AnnotationArgument fAnnotationReference;
     private b.ParseNode fReferencesParseScope;
     private AnnotationTarget fTarget;
@@ -55,7 +55,7 @@ namespace a {
       fReferencesParseScope = aReferencesParseScope;
     }
 
-    public override ItemKind ValueKind { get { return ItemKind.AnnotationValue; }}
+    public override ڄ.ValueKind ValueKind { get { return ڄ.ValueKind.AnnotationValue; }}
 
     public AnnotationArgument AnnotationReference {
       get {return fAnnotationReference;}
@@ -88,7 +88,7 @@ namespace a {
   /// computed here.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class ExpressionValueReference : ExpressionValue {
+  public class ExpressionValueReference : ڄ.ExpressionNode {
     private TypeReference fResolvedType;
     private ڄ.ExpressionNode fExpression;
 
@@ -96,7 +96,7 @@ namespace a {
       fExpression = aExpression;
     }
 
-    public override ItemKind ValueKind { get { return ItemKind.ExpressionValue; }}
+    public override ڄ.ValueKind ValueKind { get { return ڄ.ValueKind.ExpressionValue; }}
 
     public TypeReference ResolvedType {
       get {return fResolvedType;}

@@ -15,6 +15,14 @@ namespace ڄ
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
         Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
         EventAccess, Indexer,
+
+        // The kinds the IDE code model (009) gives its evaluated values (it names this enum
+        // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
+        Invalid, AnnotationName, AnnotationValue, Anonymous, AttributeValue,
+        CallableSelectorExpression, ClassReference, ConversionExpression, Error, Event, Expression,
+        ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
+        Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
+        tyMetaType, tyNull,
     }
 
     public enum CallKind
