@@ -6,7 +6,7 @@ namespace a {
 		/// and the argument count, so "List" with one argument is looked up as "List`1". Returns
 		/// null when the name is null, the type is not found, or any argument cannot be resolved.
 		/// </summary>
-		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentList genericArguments)
+		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
         {
             EnterCall();
             try
@@ -93,7 +93,7 @@ namespace a {
         /// <summary>
         /// Looks up in lookupScope with no member, and returns no result to the caller.
         /// </summary>
-        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.SymbolUse use, ڄ.ArgumentSet arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
+        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.MethodList use, ڄ.ArgumentList arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
 
         /// <summary>
         /// Renders a type as source text. In order: an integer range as "low .. high", an array as

@@ -134,7 +134,7 @@ namespace a
             Describe(context.Scope.GetTypeParameter(i))), false);
 
         MethodHeaderNode header = context.Current.Outer.Node as MethodHeaderNode;
-        GenericArgumentList genericArgs = header != null ? header.GenericArgs : null;
+        GenericArgumentsNode genericArgs = header != null ? header.GenericArgs : null;
         if (genericArgs != null)
         {
           for (int i = 0; i < header.GenericArgs.Arguments.Count; i++)
@@ -358,7 +358,7 @@ namespace a
           if ((context.Current.Node as IndexerDeclaration).HasParameters || context.Scope == null)
             throw new CompletionAbortedException("");
 
-          MemberList members = new MemberList();
+          MethodList members = new MethodList();
           List<PropertyAccessors> properties = new List<PropertyAccessors>();
           CollectMembers(context.Scope, members, LookupFlags.Virtual, true, false);
 
