@@ -293,6 +293,8 @@ namespace b {
     ArrayBounds = 360,
     // The "forward;" after a method header (b.ForwardNode).
     Forward = 361,
+    // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).
+    GenericArgument = 362,
   }
 
   /// <summary>

@@ -40,5 +40,11 @@ namespace b
         {
             get { return m_Scope; }
         }
+
+        /// <summary>
+        /// The entries that declaring the member inserts: the member itself first, then what it
+        /// needs beside it (a property's getter and setter).
+        /// </summary>
+        internal abstract Configuration.ParseOptions[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider provider);
     }
 }

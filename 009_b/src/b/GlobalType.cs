@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Semantics;
-
 namespace b
 {
   /// <summary>
@@ -34,21 +32,21 @@ namespace b
     /// Fills the array in the order methods, variables, constants; each offset advances by the
     /// previous list's count, so with 2 methods and 3 variables the constants start at index 5.
     /// </summary>
-    public override void GetMembers(ref MemberInfo[] aMembers)
+    public override void GetMembers(ref ڄ.MemberEntry[] aMembers)
     {
-      aMembers = new MemberInfo[md.Count + mc.Count + mb.Count];
+      aMembers = new ڄ.MemberEntry[md.Count + mc.Count + mb.Count];
 
       int i0 = 0;
       for (int i = 0; i < md.Count; i++)
-        aMembers[i0 + i] = new MemberInfo(md[i].Name, MemberCategory.Value1, MemberVisibility.Value5, true, md[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(md[i].Name, MemberCategory.Value1, MemberVisibility.Value5, true, md[i]);
 
       i0 = i0 + md.Count;
       for (int i = 0; i < mb.Count; i++)
-        aMembers[i0 + i] = new MemberInfo(mb[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mb[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(mb[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mb[i]);
 
       i0 = i0 + mb.Count;
       for (int i = 0; i < mc.Count; i++)
-        aMembers[i0 + i] = new MemberInfo(mc[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mc[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(mc[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mc[i]);
     }
 
     /// <summary>
@@ -256,7 +254,7 @@ namespace b
     public override bool IsPublic { get { return true; } }
     public override bool IsSealed { get { return true; } }
 
-    public override Kind Kind { get { return Kind.Class; } }
+    public override ڄ.TypeKind Kind { get { return ڄ.TypeKind.Regular; } }
     public override bool IsStatic { get { return true; } }
 
     #endregion

@@ -7,12 +7,12 @@ namespace b
 public abstract class MemberCodeProvider : CompletionItem
 {
 
-    protected Ast.Declaration declaration;
+    protected DisplayNodeBase declaration;
 
     /// <summary>
     /// Returns the metadata entries for the member called name.
     /// </summary>
-    public abstract b.MetadataEntry[] GetMemberCode(string name);
+    public abstract Configuration.ParseOptions[] GetMemberCode(string name);
 
     internal static string NormalizeTypeName(string name)
     {
@@ -35,7 +35,7 @@ public abstract class MemberCodeProvider : CompletionItem
     {
     }
 
-    public Ast.Declaration Declaration
+    public DisplayNodeBase Declaration
     {
         get => declaration;
     }

@@ -3,7 +3,7 @@ using BranoMex.Prirara.CodeModel;
 namespace b {
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     public class MemberHint : CompletionItem {
-        private MemberReference member;
+        private ڄ.MemberEntry member;
         private OverloadResolver provider;
         private string memberId;
         private TypeReference ownerType;
@@ -117,7 +117,7 @@ namespace b {
             return description;
         }
 
-        public MemberHint(TypeReference ownerType, MemberReference member, string className) {
+        public MemberHint(TypeReference ownerType, ڄ.MemberEntry member, string className) {
             // memberId and DisplayText start empty, so members whose kind has no case below (for
             // example fields) keep empty text and get no description.
             this.memberId = "";
@@ -397,6 +397,6 @@ namespace b {
             } return entries;
         }
 
-        public MemberReference Symbol {get{ return member;}}
+        public ڄ.MemberEntry Symbol {get{ return member;}}
     }
 }

@@ -15,13 +15,13 @@ namespace b
     /// </summary>
     public class MemberInfo : MemberCodeProvider
     {
-        private CodeEntity entity;
+        private ڄ.MemberEntry entity;
         private CodeCompletionProvider provider;
         private TypeReference contextType;
         private bool forceStatic;
         private string description;
 
-        public MemberInfo(TypeReference contextType, CodeEntity entity, TypeReference ownerType, CodeCompletionProvider provider, bool forceStatic = false)
+        public MemberInfo(TypeReference contextType, ڄ.MemberEntry entity, TypeReference ownerType, CodeCompletionProvider provider, bool forceStatic = false)
         {
             this.contextType = contextType;
             OwnerType = ownerType;
@@ -81,7 +81,7 @@ namespace b
             }
         }
 
-        public CodeEntity Source => entity;
+        public ڄ.MemberEntry Source => entity;
 
         /// <summary>
         /// Builds the tooltip once and caches it in description; later calls return the cached text
@@ -192,7 +192,7 @@ namespace b
                     description = sb.ToString();
                     break;
                 case MemberType.PropertyValue:
-                    var pv = (PropertyValue)entity.Symbol;
+                    var pv = (ڄ.IProperty)entity.Symbol;
                     sb = new StringBuilder();
                     var nameinfoSb = new StringBuilder();
                     nameinfoSb.AppendFormat("P:{0}.{1}", OwnerType.Name, entity.Name);
@@ -342,7 +342,7 @@ namespace b
         /// <summary>
         /// Same key format as the method overload but with the "P:" prefix, for indexed properties.
         /// </summary>
-        public static string GetClassName(TypeReference ownerType, PropertyValue pv, OverloadResolver provider)
+        public static string GetClassName(TypeReference ownerType, ڄ.IProperty pv, OverloadResolver provider)
         {
             var sb = new StringBuilder();
             sb.AppendFormat("P:{0}.{1}", ownerType.Name, pv.Name);
@@ -628,7 +628,7 @@ namespace b
                     result[0].VirtualName = vName.ToString();
                     break;
                 case MemberType.PropertyValue:
-                    var tpv = (PropertyValue)entity.Symbol;
+                    var tpv = (ڄ.IProperty)entity.Symbol;
                     declText = new StringBuilder();
                     var getName = new StringBuilder();
                     var getVName = new StringBuilder();

@@ -42,7 +42,7 @@ namespace b
         /// Count of type Integer with read and write, this yields three entries: Count, the getter,
         /// and SetCount.
         /// </summary>
-        internal override b.MetadataEntry[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider serviceProvider)
+        internal override Configuration.ParseOptions[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider serviceProvider)
         {
 
             System.Text.StringBuilder data = new System.Text.StringBuilder();
@@ -191,16 +191,16 @@ namespace b
                 ++count;
             }
 
-            b.MetadataEntry[] result = new b.MetadataEntry[count];
+            Configuration.ParseOptions[] result = new Configuration.ParseOptions[count];
 
-            result[0] = new b.MetadataEntry();
+            result[0] = new Configuration.ParseOptions();
 
             if (hasRead)
                 switch (readAccess)
                 {
                     case PropertyAccess.Field:
                         data.AppendFormat(CultureInfo.InvariantCulture, " read f{0}", m_Name.LastIdentifier);
-                        result[access] = new b.MetadataEntry();
+                        result[access] = new Configuration.ParseOptions();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "f{0}", m_Name.LastIdentifier);
                         result[access].DisplayImage = b.EntryKind.Field;
                         result[access].DisplayScope = ScopeKind.Member;
@@ -211,7 +211,7 @@ namespace b
 
                     case PropertyAccess.Method:
                         data.AppendFormat(" read Get{0}", m_Name.LastIdentifier);
-                        result[access] = new b.MetadataEntry();
+                        result[access] = new Configuration.ParseOptions();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "Get{0}", m_Name.LastIdentifier);
                         result[access].DisplayImage = b.EntryKind.Method;
                         result[access].DisplayScope = ScopeKind.Member;
@@ -238,7 +238,7 @@ namespace b
 
                     case PropertyAccess.Method:
                         data.AppendFormat(" write Set{0}", m_Name.LastIdentifier);
-                        result[assign] = new b.MetadataEntry();
+                        result[assign] = new Configuration.ParseOptions();
                         result[assign].Label = String.Format(CultureInfo.InvariantCulture, "Set{0}", m_Name.LastIdentifier);
                         result[assign].DisplayImage = b.EntryKind.Method;
                         result[assign].DisplayScope = ScopeKind.Member;
