@@ -130,15 +130,15 @@ namespace b
             return fFullName.Substring(index + 1);
         }
 
-        private AttributeArgumentCollection fAttributes = new AttributeArgumentCollection();
+        private ArgumentCollection fAttributes = new ArgumentCollection();
 
         public CustomAttributeInfo()
         {
         }
 
-        public CustomAttributeInfo(string fullName, string name, string assembly, AttributeArgument[] arguments)
+        public CustomAttributeInfo(string fullName, string name, string assembly, Argument[] arguments)
         {
-            fAttributes = new AttributeArgumentCollection();
+            fAttributes = new ArgumentCollection();
             fFullName = fullName;
             fName = name;
             fAssembly = assembly;
@@ -192,7 +192,7 @@ namespace b
             set { fNamedArguments = value; }
         }
 
-        public AttributeArgumentCollection Attributes
+        public ArgumentCollection Attributes
         {
             get { return fAttributes; }
             set { fAttributes = value; }

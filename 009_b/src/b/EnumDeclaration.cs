@@ -25,7 +25,7 @@ namespace b {
       this.AddChild(assignment);
       if (modifiers != null) {
         this.Modifiers = modifiers;
-        this.Modifiers.IsAttached = true;
+        this.Modifiers.IsTypeModifier = true;
         this.AddChild(modifiers);
       }
       // Parsing runs inside the constructor, so the name, generic parameters and modifiers must be

@@ -14,7 +14,7 @@ namespace b {
       return DeclarationKind.Value4;
     }
 
-    public EnumDeclarationNode(TokenList scanner, AttributeSectionCollection attributeList, QualifiedName name, ParameterList genericParameters, SyntaxNode visibility, TokenList modifiers) {
+    public EnumDeclarationNode(TokenList scanner, AttributeSectionCollection attributeList, QualifiedName name, ParameterList genericParameters, SyntaxNode visibility, ModifierNode modifiers) {
       values = new StringCollection();
       isFlags = false;
       Initialize(scanner, false);

@@ -1042,7 +1042,7 @@ namespace b
   }
 
   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-  public sealed class OperatorNode : SymbolNode
+  public sealed class OperatorNode : TokenNode
   {
     #region Constructors
 

@@ -1,7 +1,7 @@
 namespace b
 {
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public class KeywordExpression1 : KeywordExpressionBase
+	public class KeywordExpression1 : ParseNode
 	{
 		protected override void DoParse() => Consume(new KeywordNode(Reader, Reader.CurrentToken));
 		public KeywordExpression1(TokenList reader) : base(reader) { }
@@ -11,7 +11,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public class KeywordExpression2 : KeywordExpressionBase
+	public class KeywordExpression2 : ParseNode
 	{
 		protected override void DoParse() => Consume(new KeywordNode(Reader, Reader.CurrentToken));
 		public KeywordExpression2(TokenList reader) : base(reader) { }

@@ -14,7 +14,7 @@ namespace b {
       this.AddChild(assignment);
       if (modifiers != null) {
         this.Modifiers = modifiers;
-        this.Modifiers.IsAttached = true;
+        this.Modifiers.IsTypeModifier = true;
         this.AddChild(modifiers);
       }
       // The scanner must already be positioned after the assignment token.

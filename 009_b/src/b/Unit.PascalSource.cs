@@ -93,7 +93,7 @@ namespace b
             }
             if (Scanner.CurrentToken() == Tokens.TokenKind.Colon)
             {
-                AddToken(new SymbolNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new TokenNode(Scanner, Scanner.CurrentTokenInfo));
                 // Attributes between the colon and the result type belong to the return value, so
                 // they go to IReturnReference and not to the type's own attribute list.
                 attributeList = ParseAttributes();
@@ -186,7 +186,7 @@ namespace a
         private int _nameHash;
         private string _upperName;
         private DelegateMethodKind _kind;
-        private ParsedResult _result;
+        private a.ResultParameter _result;
         private ڄ.IParameter[] _parameters;
         private b.ParsedDelegateType _declaration;
         private b.CodeDocument _document;
@@ -262,12 +262,12 @@ namespace a
                     // Invoke returns the declared result type, which may be absent for a
                     // procedure. BeginInvoke builds its result from a null element.
                     if (_kind == DelegateMethodKind.Invoke)
-                        _result = new ParsedResult(_declaration.Element, _document, this, _owner, _provider);
+                        _result = new a.ResultParameter(_declaration.Element, _document, this, _owner, _provider);
                     else
                     {
                         list.Add(new SyntheticParameter(this, "callback", _provider.FindType("SYSTEM.ASYNCCALLBACK")));
                         list.Add(new SyntheticParameter(this, "asyncState", _provider.FindType("SYSTEM.OBJECT")));
-                        _result = new ParsedResult(null, _document, this, _owner, _provider);
+                        _result = new a.ResultParameter(null, _document, this, _owner, _provider);
                     }
                     _parameters = list.ToArray();
                     break;
@@ -288,7 +288,7 @@ namespace a
                     {
                         new SyntheticParameter(this, "asyncResult", _provider.FindType("SYSTEM.IASYNCRESULT"))
                     };
-                    _result = new ParsedResult(_declaration.Element, _document, this, _owner, _provider);
+                    _result = new a.ResultParameter(_declaration.Element, _document, this, _owner, _provider);
                     break;
             }
         }
@@ -936,7 +936,7 @@ namespace a
         private AccessorMethod _constAccessor;
         private AccessorMethod _readAccessor;
         private a.ParameterElement[] _parameters;
-        private ParsedResult _result;
+        private a.ResultParameter _result;
         private CodeCompletionProvider _provider;
         private TypeReference _owner;
         private b.PropertyDeclaration _node;
@@ -950,7 +950,7 @@ namespace a
                 if (_result != null && _result.IsInvalid) _result = null;
                 // The result type comes from the property node's Element, and the result is
                 // rebuilt only when the cached one reports invalid.
-                if (_result == null) _result = new ParsedResult(DisplayNode.Element, _document, null, _owner, _provider);
+                if (_result == null) _result = new a.ResultParameter(DisplayNode.Element, _document, null, _owner, _provider);
                 return _result;
             }
         }
