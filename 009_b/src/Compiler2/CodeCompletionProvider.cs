@@ -298,7 +298,7 @@ namespace a
 						}
 						if (attributeType != null)
 						{
-							ڄ.MemberList constructors = new ڄ.MemberList();
+							ڄ.MethodList constructors = new ڄ.MethodList();
 							attributeType.GetConstructors(SymbolContext.GetAccessLevel(context.Scope, context.Document, attributeType), constructors);
 							AddOverloadHints(attributeType, context, null, null, context.CurrentLink.Next.Node, constructors, false);
 							return context.ParameterHints;
@@ -371,7 +371,7 @@ namespace a
 		}
 		public string GetDelegateSignature(SymbolContext context, ڄ.TypeReference delegateType)
 		{
-			ڄ.MemberList methods = new ڄ.MemberList();
+			ڄ.MethodList methods = new ڄ.MethodList();
 			// A delegate's signature is taken from its first INVOKE method. With no INVOKE method
 			// the result is null.
 			delegateType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, delegateType), "INVOKE", methods);
@@ -562,7 +562,7 @@ namespace a
 			}
 			return text;
 		}
-		public void RefreshFromEvent(object sender, b.ParseEventArgs e) => RefreshDocument((b.CodeDocument)sender, e.Tree, true);
+		public void RefreshFromEvent(object sender, b.CompilationUnitEventArgs e) => AddDocument((b.CodeDocument)sender, e.CompilationUnit, true);
 		public ڄ.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
 		{
 			ڄ.Symbol result = null;
@@ -673,7 +673,7 @@ namespace a
 			}
 			return result;
 		}
-		public string BuildSignatureKey(ڄ.Signature signature)
+		public string BuildSignatureKey(ڄ.MethodSymbol signature)
 		{
 			Lock();
 			try
@@ -681,15 +681,15 @@ namespace a
 				StringBuilder key = new StringBuilder();
 				for (int i = 0; i < signature.ParameterCount; i++)
 				{
-					ڄ.Parameter parameter = signature.GetParameter(i);
-					ڄ.ParameterModifier modifier = parameter.Modifier;
-					if (modifier == ڄ.ParameterModifier.Out)
+					ڄ.ParameterSymbol parameter = signature.GetParameter(i);
+					ڄ.ParameterMode modifier = parameter.Modifier;
+					if (modifier == ڄ.ParameterMode.Out)
 					{
 						key.Append('@');
 					}
 					else
 					{
-						if (modifier == ڄ.ParameterModifier.Var)
+						if (modifier == ڄ.ParameterMode.Var)
 						{
 							key.Append('#');
 						}
@@ -745,7 +745,7 @@ namespace a
 					if (!implementation.IsHidden && !interfaceType.IsInterface) return false;
 					return true;
 				}
-				ڄ.MemberList methods = new ڄ.MemberList();
+				ڄ.MethodList methods = new ڄ.MethodList();
 				type.GetMethods(access, key, methods);
 				for (int i = methods.Count - 1; i >= 0; i--)
 				{
@@ -789,9 +789,9 @@ namespace a
 				ڄ.Symbol symbol = GetSymbolAt(document, node);
 				ڄ.TypeReference type = null;
 				string name = null;
-				if (symbol is ڄ.TypeMember)
+				if (symbol is ڄ.MemberDefinition)
 				{
-					type = ((ڄ.TypeMember)symbol).DeclaringType;
+					type = ((ڄ.MemberDefinition)symbol).DeclaringType;
 					name = symbol.Name;
 				}
 				else if (symbol is ڄ.TypeReference)
@@ -824,10 +824,10 @@ namespace a
 		/// </summary>
 		public string GetDelegateParameters(ڄ.TypeReference type)
 		{
-			ڄ.MemberList methods = new ڄ.MemberList();
+			ڄ.MethodList methods = new ڄ.MethodList();
 			Lock();
 			ڄ.Member invoke;
-			ڄ.Parameter parameter;
+			ڄ.ParameterSymbol parameter;
 			ڄ.TypeReference parameterType;
 			string result;
 			try
@@ -844,13 +844,13 @@ namespace a
 					invoke = methods.GetMember(0);
 					StringBuilder builder = new StringBuilder();
 					builder.Append('(');
-					for (int i = 0; i < ((ڄ.Signature)invoke).ParameterCount; i++)
+					for (int i = 0; i < ((ڄ.MethodSymbol)invoke).ParameterCount; i++)
 					{
 						if (i > 0)
 						{
 							builder.Append("; ");
 						}
-						parameter = ((ڄ.Signature)invoke).GetParameter(i);
+						parameter = ((ڄ.MethodSymbol)invoke).GetParameter(i);
 						builder.Append(parameter.Name);
 						builder.Append(": ");
 						parameterType = parameter.Type;
@@ -894,7 +894,7 @@ namespace a
 				for (int i = 0; i < context.Candidates.Count; i++)
 				{
 					OverloadCandidate candidate = context.Candidates[i] as OverloadCandidate;
-					if (candidate != null) context.Overloads.Add((ڄ.TypeMember)candidate);
+					if (candidate != null) context.Overloads.Add((ڄ.MemberDefinition)candidate);
 				}
 			}
 		}
@@ -913,7 +913,7 @@ namespace a
 				if (delegateType != null)
 				{
 					ڄ.TypeReference type = FindType(ڄ.SymbolHelper.ToKey(typeName));
-					ڄ.MemberList methods = new ڄ.MemberList();
+					ڄ.MethodList methods = new ڄ.MethodList();
 					delegateType.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
 					if (methods.Count > 0)
 					{

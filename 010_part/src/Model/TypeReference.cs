@@ -26,6 +26,9 @@ namespace ڄ
 
         /// <summary>The dynamic type (late-bound calls, shown as "dynamic").</summary>
         Dynamic,
+
+        /// <summary>A delegate type (the code model's metaclass view reports itself so).</summary>
+        Delegate,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -148,7 +151,7 @@ namespace ڄ
     /// <summary>
     /// One member of a type as GetMembers lists it.
     /// </summary>
-    public struct MemberEntry
+    public partial struct MemberEntry
     {
         public MemberEntry(MemberDefinition member)
         {
