@@ -782,9 +782,15 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
         NotImplemented("TypeBaseClass.RemoveMember");
     }
 
-    public MetadataEntry GetEntry(int index)
+    public ڄ.CustomAttribute GetEntry(int index)
     {
         return symbol.GetEntry(index);
+    }
+
+    public int Length {
+        get {
+            return symbol.Length;
+        }
     }
 
     protected TypeSymbol Symbol {

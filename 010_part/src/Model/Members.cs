@@ -84,7 +84,7 @@ namespace ڄ
     }
 
     /// <summary>A custom attribute applied to a type or member: its type and constant arguments.</summary>
-    public class CustomAttribute
+    public partial class CustomAttribute
     {
         private readonly TypeReference attributeType;
         private readonly List<ExpressionNode> arguments = new List<ExpressionNode>();

@@ -19,7 +19,8 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Forwards to the indexed member, so this cast assumes every event here also implements
   /// IIndexedMember.
   /// </summary>
-  public SemanticModel.MemberEntry GetEntry(int index) => ((SemanticModel.IIndexedMember)eventMember).GetEntry(index);
+  public ڄ.CustomAttribute GetEntry(int index) => ((SemanticModel.IIndexedMember)eventMember).GetEntry(index);
+  public int Length => ((SemanticModel.IIndexedMember)eventMember).Length;
   public CodeEventElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 

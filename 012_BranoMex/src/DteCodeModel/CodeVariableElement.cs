@@ -17,7 +17,8 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public void RemoveParameter(object element) {
   }
 
-  public SemanticModel.MemberEntry GetEntry(int index) => ((SemanticModel.IIndexedMember)self).GetEntry(index);
+  public ڄ.CustomAttribute GetEntry(int index) => ((SemanticModel.IIndexedMember)self).GetEntry(index);
+  public int Length => ((SemanticModel.IIndexedMember)self).Length;
   public CodeVariableElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 

@@ -6,13 +6,3 @@
 public class ห
 {
 }
-
-namespace ڄ
-{
-	/// <summary>
-	/// One entry (attribute) of a member, returned by App.Lookup.IIndexedLookup.GetEntry.
-	/// </summary>
-	public class ᄾ
-	{
-	}
-}

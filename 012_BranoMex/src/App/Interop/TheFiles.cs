@@ -154,7 +154,7 @@ namespace App.Lookup {
 	}
 
 	public interface IIndexedLookup {
-		ڄ.ᄾ GetEntry(int index);
+		ڄ.CustomAttribute GetEntry(int index);
 
 		int Length {
 			get;

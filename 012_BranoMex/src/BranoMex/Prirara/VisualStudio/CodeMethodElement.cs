@@ -253,9 +253,17 @@ internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFuncti
     /// Forwards the lookup to the method key; the cast throws when that key is not an
     /// IIndexedElement.
     /// </summary>
-    public ElementEntry GetEntry(int aIndex)
+    public ڄ.CustomAttribute GetEntry(int aIndex)
     {
         return ((IIndexedElement)m_Method).GetEntry(aIndex);
+    }
+
+    public int Length
+    {
+        get
+        {
+            return ((IIndexedElement)m_Method).Length;
+        }
     }
     public vsCMOverrideKind OverrideKind
     {

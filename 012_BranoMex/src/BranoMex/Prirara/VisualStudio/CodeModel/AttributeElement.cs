@@ -14,7 +14,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 	/// and from the attribute type when there is not.
 	/// </summary>
 	public class AttributeElement  : CodeElementItem, DTE.CodeAttribute {
-		BranoMex.Prirara.CodeModel.ParameterAttribute theAttribute;
+		ڄ.CustomAttribute theAttribute;
 
 		void SetTarget( string value ) { external( "set_Target" ); }
 		/// <summary>
@@ -30,10 +30,10 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		/// </summary>
 		string GetValue() {
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
-			for( int i = 0, m = theAttribute.ParamValuesCount - 1; i <= m; i++ ) {
+			for( int i = 0, m = theAttribute.ArgumentCount - 1; i <= m; i++ ) {
 				if( i > 0 )
 					sb.Append( ", " );
-				var pv = theAttribute.GetParamValue( i );
+				var pv = theAttribute.GetArgument( i );
 				var needQuotes = ( pv is ConstantValue ) && ( ( (ConstantValue)pv ).Value.Value is string );
 				if( needQuotes )
 					sb.Append( '\'' );
@@ -44,7 +44,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			for( int i = 0, m = theAttribute.NamedParamValuesCount - 1; i <= m; i++ ) {
 				// The first named value needs a separator too when positional values came before
 				// it.
-				if( i > 0 || theAttribute.ParamValuesCount > 0 )
+				if( i > 0 || theAttribute.ArgumentCount > 0 )
 					sb.Append( ", " );
 				var pv = theAttribute.GetNamedParamValue( i );
 				sb.Append( theAttribute.GetNamedParamName( i ) );
@@ -82,7 +82,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		protected override void SetName( string value ) { external( "set_Name" ); }
 		protected override string GetFullName() { return TypeUtil.GetFullName( theAttribute.GetAttributeType() ); }
 
-		public AttributeElement( ProjectNode pp, object p, BranoMex.Prirara.CodeModel.ParameterAttribute aAttribute ) : base( pp, p ) { theAttribute = aAttribute; }
+		public AttributeElement( ProjectNode pp, object p, ڄ.CustomAttribute aAttribute ) : base( pp, p ) { theAttribute = aAttribute; }
 
 		public void Delete() { external( "Delete" ); }
 		#region CodeAttribute Members
