@@ -26,3 +26,8 @@ global using ElementsBase = CodeElementCollection;
 global using CodeElementsBase = CodeElementCollection;
 // The base of every element (Model, Parent, DTE); the model's cache holds it:
 global using BaseElement = CodeObject;
+// The type the code model's elements wrap (TypeBaseClass's symbol, a namespace's or container's
+// item, a type reference's declaration) is the compiler's type:
+global using TypeSymbol = ڄ.TypeReference;
+global using INamespaceOrPseudoNamespace = ڄ.TypeReference;
+global using ITypeDeclaration = ڄ.TypeReference;

@@ -697,7 +697,7 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
     {
         // This strips the namespace plus its dot. For example, "N.Outer.Inner" in namespace "N"
         // gives "Outer.Inner".
-        string result = symbol.QualifiedName;
+        string result = symbol.FullName;
         if (symbol.Namespace.Length>0 && result.StartsWith(symbol.Namespace)) {
             result=result.Substring(symbol.Namespace.Length+1);
         }
@@ -784,12 +784,12 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
 
     public ڄ.CustomAttribute GetEntry(int index)
     {
-        return symbol.GetEntry(index);
+        return symbol.GetScope(index);
     }
 
     public int Length {
         get {
-            return symbol.Length;
+            return symbol.CustomAttributeCount;
         }
     }
 

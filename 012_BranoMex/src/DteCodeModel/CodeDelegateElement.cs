@@ -12,7 +12,7 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
     return default;
   }
 
-  public CodeDelegateElement(ICodeModelBase codeModel, object element, SemanticModel.TypeDefinition scope) : base(codeModel, element, scope) {
+  public CodeDelegateElement(ICodeModelBase codeModel, object element, ڄ.TypeReference scope) : base(codeModel, element, scope) {
   }
 
   public override EnvDTE.vsCMElement Kind => EnvDTE.vsCMElement.vsCMElementDelegate;
@@ -53,7 +53,7 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
     EnvDTE.CodeElement temp;
     // ParentType is reported as the base class; the cast to CodeClass assumes the created element
     // implements it.
-    SemanticModel.TypeDefinition base_type = this.Symbol.ParentType;
+    ڄ.TypeReference base_type = this.Symbol.ParentType;
     if (base_type != null) {
       temp = CodeTypeElement.CreateElementFor(base_type, Model, false, null);
       result = (EnvDTE.CodeClass)temp;

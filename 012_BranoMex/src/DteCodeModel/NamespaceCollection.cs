@@ -11,8 +11,8 @@ public class NamespaceCollection : CodeElements {
   private global::System.Collections.Generic.Dictionary<string, AmbigiousNameCodeElement> cache;
   public NamespaceCollection(ICodeModelBase codeModel, object element) : base(codeModel, element) {
     cache = new global::System.Collections.Generic.Dictionary<string, AmbigiousNameCodeElement>(global::System.StringComparer.InvariantCultureIgnoreCase);
-    global::System.Collections.Generic.List<SemanticModel.TypeDefinition> types = ((DocumentCodeModel)codeModel).DocData.Types;
-    if (types != null) foreach (SemanticModel.TypeDefinition type in types) {
+    global::System.Collections.Generic.List<ڄ.TypeReference> types = ((DocumentCodeModel)codeModel).DocData.Types;
+    if (types != null) foreach (ڄ.TypeReference type in types) {
         if (!cache.ContainsKey(type.Namespace)) cache.Add(type.Namespace, new AmbigiousNameCodeElement(codeModel, element, type.Namespace, true));
       }
   }

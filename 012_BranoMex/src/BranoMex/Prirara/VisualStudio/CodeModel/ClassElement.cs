@@ -109,7 +109,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 				case DTE80.vsCMDataTypeKind.vsCMDataTypeKindPartial:
 					// The name is captured before the edit, because Symbol is stale once the text
 					// changes.
-					string fullName = TypeUtil.GetNameText( Symbol.QualifiedName );
+					string fullName = TypeUtil.GetNameText( Symbol.FullName );
 					InsertText( "partial " );
 					// Reading ParsedUnit forces a reparse so that Types reflects the inserted
 					// keyword.
@@ -118,7 +118,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 					var types = ( (DocumentCodeModel)Model ).DocData.Types;
 					if( types != null )
 						foreach( var item in types ) {
-							if( TypeUtil.GetNameText( item.QualifiedName ) == fullName ) { Symbol = item; break; }
+							if( TypeUtil.GetNameText( item.FullName ) == fullName ) { Symbol = item; break; }
 						}
 					// If the type cannot be found again after the edit, this throws and leaves
 					// Symbol null.
@@ -145,14 +145,14 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 						break;
 					case DTE80.vsCMClassKind.vsCMClassKindPartialClass:
 						// Same reparse and relocate sequence as SetDataTypeKind.
-						string fullName = TypeUtil.GetNameText( Symbol.QualifiedName );
+						string fullName = TypeUtil.GetNameText( Symbol.FullName );
 						InsertText( "partial " );
 						_ = ( (DocumentCodeModel)Model ).DocData.ParsedUnit;
 						Symbol = null;
 						var types = ( (DocumentCodeModel)Model ).DocData.Types;
 						if( types != null )
 							foreach( var item in types ) {
-								if( TypeUtil.GetNameText( item.QualifiedName ) == fullName ) { Symbol = item; break; }
+								if( TypeUtil.GetNameText( item.FullName ) == fullName ) { Symbol = item; break; }
 							}
 						if( Symbol == null )
 							throw new Exception( BranoMex.Prirara.VisualStudio.Properties.Resources.strNew_type_not_found_after_adding_partial );
@@ -302,7 +302,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			// Forces a reparse, then finds the new type by its nested name, Outer/Name. Returns
 			// null if it is not found.
 			_ = ( (DocumentCodeModel)Model ).DocData.ParsedUnit;
-			string searchedName = Symbol.QualifiedName + "/" + Name;
+			string searchedName = Symbol.FullName + "/" + Name;
 			var types = ( (DocumentCodeModel)Model ).DocData.Types;
 			if( types != null )
 				foreach( var item in types ) {
