@@ -8,12 +8,12 @@ namespace DteCodeModel;
 /// and "foo" become one entry.
 /// </summary>
 public class NamespaceCollection : CodeElements {
-  private global::System.Collections.Generic.Dictionary<string, AmbigiousNameCodeElement> cache;
+  private global::System.Collections.Generic.Dictionary<string, NamespaceElement> cache;
   public NamespaceCollection(ICodeModelBase codeModel, object element) : base(codeModel, element) {
-    cache = new global::System.Collections.Generic.Dictionary<string, AmbigiousNameCodeElement>(global::System.StringComparer.InvariantCultureIgnoreCase);
+    cache = new global::System.Collections.Generic.Dictionary<string, NamespaceElement>(global::System.StringComparer.InvariantCultureIgnoreCase);
     global::System.Collections.Generic.List<ڄ.TypeReference> types = ((DocumentCodeModel)codeModel).DocData.Types;
     if (types != null) foreach (ڄ.TypeReference type in types) {
-        if (!cache.ContainsKey(type.Namespace)) cache.Add(type.Namespace, new AmbigiousNameCodeElement(codeModel, element, type.Namespace, true));
+        if (!cache.ContainsKey(type.Namespace)) cache.Add(type.Namespace, new NamespaceElement(codeModel, element, type.Namespace, true));
       }
   }
 

@@ -40,9 +40,9 @@ namespace ۍ {
             codeBlocks = new CodeBlockEnumerator(tree);
         }
 
-        private ڄ.ڎ GetEventArgumentType(string className, string eventName) {
+        private ڄ.TypeReference GetEventArgumentType(string className, string eventName) {
             eventName = ڇ.ڣ(eventName);
-            ڎ classElement = owner.Session.Services.ᆊ(ڇ.ڣ(className));
+            ڄ.TypeReference classElement = owner.Session.Services.ᆊ(ڇ.ڣ(className));
 
             if (classElement != null) {
                 ᄖ handlers = new ᄖ();
@@ -277,7 +277,7 @@ namespace ۍ {
                     return 0;
                 }
 
-                ڎ eventType = owner.Session.Services.ݙ(objectTypeName, eventName);
+                ڄ.TypeReference eventType = owner.Session.Services.ݙ(objectTypeName, eventName);
                 string shortClassName = className;
                 int dot = shortClassName.LastIndexOf('.');
                 // Keeps only the text after the last dot, so A.B.Form1 becomes Form1.

@@ -757,26 +757,26 @@ namespace App.Interop
                                     listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
                                 {
                                     TextPosition tNow = BufferUtil2.Cursor.ࢫ;
-                                    ڄ.ڎ item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.ڇ.ڣ(listItem.ᆶ));
+                                    ڄ.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.ڇ.ڣ(listItem.ᆶ));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
                                     // the dot after it. For example, "A.B.Foo" in namespace "A.B"
                                     // gives "Foo".
                                     string overloadContext = item.ᆷ.Substring(fullNameSpace.Length + 1);
-                                    ڄ.ڎ item1 = item;
+                                    ڄ.TypeReference item1 = item;
                                     
                                     // Generic types first collect all of their type parameters, so
                                     // that the inserted text is built from the closed form.
                                     if (item.ᆸ != 0)
                                     {
-                                        List<ڄ.ڎ> allParams = new List<ڄ.ڎ>();
+                                        List<ڄ.TypeReference> allParams = new List<ڄ.TypeReference>();
                                         for (int r = 0; r < item.ᆸ; r++)
-                                            allParams.Add((ڄ.ڎ)item.ᆹ(r));
+                                            allParams.Add((ڄ.TypeReference)item.ᆹ(r));
                                         item1 = ((ڄ.ჸ)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
                                     }
                                 
                                     Metadata.__nb4cdecca51c8680c56681033 il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    ڄ.ڎ lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.ElementKey)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.ڇ.ڣ(overloadContext));
+                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.ElementKey)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.ڇ.ڣ(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.

@@ -20,7 +20,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 		private string fFileName;
 		private IVsCodeWindow fWin;
 		private Colorizer fColorizer;
-		private DropdownBarClient fDropdownBar;
+		private PriraraNavigationBar fDropdownBar;
 		private IVsHiddenTextSession fHiddenTextSession;
 		private BufferTaskProvider fTaskProvider;
 		private bool isdirty = true;
@@ -449,7 +449,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 			fFilters.Clear();
 			((IVsDropdownBarManager)fWin).RemoveDropdownBar();
 			if (fDropdownBar != null)
-				fDropdownBar.Detach();
+				fDropdownBar.Disconnect();
 			ActiveData = null;
 			fWin = null;
 
@@ -523,7 +523,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 			IVsDropdownBarManager vDropdownManager = (IVsDropdownBarManager)fWin;
 
 			// Relies on AddAndStoreBuffer above having put the primary view's filter at index 0.
-			fDropdownBar = new DropdownBarClient(this.fWin, fFilters[0].TextBuffer.Host.Editor);
+			fDropdownBar = new PriraraNavigationBar(this.fWin, fFilters[0].TextBuffer.Host.Editor);
 			vDropdownManager.AddDropdownBar(2, fDropdownBar);
 
 			ServiceProvider serviceProvider = new ServiceProvider((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)fWin);
