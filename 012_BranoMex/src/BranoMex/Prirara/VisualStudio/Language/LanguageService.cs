@@ -257,7 +257,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 
         public int GetServiceHandle(Guid id, out int loValue) {
             loValue = 0;
-            if (id == typeof(MonoReferencePage).GUID && BuildSettings.ClassNameFormatter.ᆬ) {
+            if (id == typeof(MonoReferencePage).GUID && global::Build.ProjectCompiler.IsMono) {
                 loValue = MonoReferencePage.GetInstanceHandle().ToInt32();
                 return VSConstants.S_OK;
             }

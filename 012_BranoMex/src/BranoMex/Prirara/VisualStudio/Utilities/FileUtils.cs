@@ -504,15 +504,15 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
         {
             string expanded = originalFile;
             if (frameworkDirectory != null)
-                expanded = BuildSettings.ClassNameFormatter.ReplaceIgnoreCase(expanded, "$(framework)", frameworkDirectory);
-            expanded = BuildSettings.ClassNameFormatter.ReplaceIgnoreCase(expanded, "$(monoframework)", FileUtils.m_MonoFrameworkPath);
-            expanded = BuildSettings.ClassNameFormatter.ReplaceIgnoreCase(expanded, "$(mono)", FileUtils.m_MonoDir);
-            expanded = BuildSettings.ClassNameFormatter.ReplaceIgnoreCase(expanded, "{monoframework}", FileUtils.m_MonoFrameworkPath);
-            expanded = BuildSettings.ClassNameFormatter.ReplaceIgnoreCase(expanded, "{mono}", FileUtils.m_MonoDir);
+                expanded = global::Build.ProjectCompiler.ReplaceIgnoreCase(expanded, "$(framework)", frameworkDirectory);
+            expanded = global::Build.ProjectCompiler.ReplaceIgnoreCase(expanded, "$(monoframework)", FileUtils.m_MonoFrameworkPath);
+            expanded = global::Build.ProjectCompiler.ReplaceIgnoreCase(expanded, "$(mono)", FileUtils.m_MonoDir);
+            expanded = global::Build.ProjectCompiler.ReplaceIgnoreCase(expanded, "{monoframework}", FileUtils.m_MonoFrameworkPath);
+            expanded = global::Build.ProjectCompiler.ReplaceIgnoreCase(expanded, "{mono}", FileUtils.m_MonoDir);
             // An empty project file leaves "$(project)" unexpanded. It then falls to the
             // environment-variable pass below.
             if (projectFile != "")
-                expanded = BuildSettings.ClassNameFormatter.ReplaceIgnoreCase(expanded, "$(project)", Path.GetDirectoryName(projectFile));
+                expanded = global::Build.ProjectCompiler.ReplaceIgnoreCase(expanded, "$(project)", Path.GetDirectoryName(projectFile));
             // Any "$(name)" left after the known macros is taken as an environment variable name.
             // The lazy match stops at the first ")".
             MatchCollection aux = Regex.Matches(expanded, @"\$\((?<var>.+?)\)");
@@ -621,7 +621,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
                 }
             }
 
-            if (ismonoProject && !BuildSettings.ClassNameFormatter.XPlatMonoIsInstalled)
+            if (ismonoProject && !global::Build.ProjectCompiler.IsMono)
                 MessageBox.Show(BranoMex.Prirara.VisualStudio.Properties.Resources.strMonoProjectWithoutMono,
                     BranoMex.Prirara.VisualStudio.Properties.Resources.strMono_Not_Installed, MessageBoxButtons.OK,
                     MessageBoxIcon.Warning);
@@ -1287,7 +1287,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 
         public string NameToNamespace(string specifiedValue)
         {
-            return BuildSettings.ClassNameFormatter.ToDelphiName(specifiedValue, "UnknownNamespace");
+            return global::Build.ProjectCompiler.ToIdentifier(specifiedValue, "UnknownNamespace");
         }
 	}
 }

@@ -69,7 +69,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 
         if (className == "")
         {
-          string newClassName = BuildSettings.ClassNameFormatter.ToClassName(Path.GetFileNameWithoutExtension(dest), "ClassName");
+          string newClassName = global::Build.ProjectCompiler.ToIdentifier(Path.GetFileNameWithoutExtension(dest), "ClassName");
           template = template.Replace("%CLASSNAME%", newClassName);
         }
         else
@@ -119,7 +119,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 
           // Only the part before the first dot of the derived class name is used as the class name
           // for the sub-file.
-          string ns = BuildSettings.ClassNameFormatter.ToClassName(Path.GetFileNameWithoutExtension(dest2), "ClassName");
+          string ns = global::Build.ProjectCompiler.ToIdentifier(Path.GetFileNameWithoutExtension(dest2), "ClassName");
           pos = ns.IndexOf('.');
           if (pos >= 0)
             ns = ns.Substring(0, pos);
@@ -287,7 +287,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 
         if (className == "")
         {
-          string newClassName = BuildSettings.ClassNameFormatter.ToClassName(Path.GetFileNameWithoutExtension(dest), "ClassName");
+          string newClassName = global::Build.ProjectCompiler.ToIdentifier(Path.GetFileNameWithoutExtension(dest), "ClassName");
           template = template.Replace("%CLASSNAME%", newClassName);
         }
         else
@@ -326,7 +326,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
       string projectName = Path.GetFileNameWithoutExtension(dest);
       sb.Replace("%PROJECTNAME%", projectName);
 
-      string namespaceName = BuildSettings.ClassNameFormatter.ToClassName(projectName, "UnknownNamespace");
+      string namespaceName = global::Build.ProjectCompiler.ToIdentifier(projectName, "UnknownNamespace");
       sb.Replace("%NAMESPACE%", namespaceName);
 
       sb.Replace("%SERVERPATH%", serverPath);

@@ -21,7 +21,6 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
   using BranoMex.Prirara.Project;
   using SyntaxTree;
   using Metadata;
-  using BuildSettings;
   using BuildNotifier;
   using App.Interop;
   
@@ -689,9 +688,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         lXProj.Options.AllowLegacyWith = false;
         lXProj.Options.NoRequireOutParam = false;
 
-        var lCompiler = new ClassNameFormatter();
-        lCompiler.mOutputPath = lXProj.GetActiveConfiguration().OutputPath;
-        lRes = lCompiler.Build(lXProj, null, false);
+        var lCompiler = new global::Build.ProjectCompiler();
+        lCompiler.OutputPath = lXProj.GetActiveConfiguration().OutputPath;
+        lRes = lCompiler.BuildProjectWithLogger(lXProj, null, false);
         lCompiler = null;
         lXProj = null;
       }
@@ -1173,7 +1172,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
 
     public string ConvertFileNameToIdentifier(string filename)
     {
-      return ClassNameFormatter.MangleIdentifier(filename, "");
+      return global::Build.ProjectCompiler.ToIdentifier(filename, "");
     }
 
     public void GetGeneratorInformation(string aGenerator, out bool aIsSingleFileGenerator, out bool aIsAmbientGenerator, out bool aIsGenerator, out Guid aCLSID)
@@ -1364,7 +1363,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
 
     public bool MonoIsPresent()
     {
-      return ClassNameFormatter.IsMonoPresent;
+      return global::Build.ProjectCompiler.IsMono;
     }
   }
 }
