@@ -31,3 +31,9 @@ global using BaseElement = CodeObject;
 global using TypeSymbol = ڄ.TypeReference;
 global using INamespaceOrPseudoNamespace = ڄ.TypeReference;
 global using ITypeDeclaration = ڄ.TypeReference;
+// A source file of the code model (the "syntax document" the editor, the project and the file
+// code model hold) is 009's b.CodeDocument; the project's model that owns the documents and
+// resolves their names (the "MonoPathProvider", created with the project file's name and no
+// loader) is 009's a.CodeCompletionProvider:
+global using ItemKind = b.CodeDocument;
+global using MonoPathProvider = a.CodeCompletionProvider;

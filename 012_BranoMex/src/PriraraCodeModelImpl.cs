@@ -55,7 +55,7 @@ public partial class CodeModelImpl: ICodeContainer {
         }
     }
 
-    internal virtual Metadata.MonoPathProvider MetadataModel {
+    internal virtual global::a.CodeCompletionProvider MetadataModel {
         get {
             return null;
         }
@@ -709,7 +709,7 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
     }
 
     protected override string GetXmlDoc() {
-        return Metadata.MonoPathProvider.GetDocumentation(symbol);
+        return global::a.CodeCompletionProvider.GetDocumentation(symbol);
     }
 
     protected SyntaxTree.ContainerNode GetNodeRange()

@@ -34,7 +34,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
     #region Properties
 
-    protected SyntaxTree.ItemKind Hierarchy
+    protected global::b.CodeDocument Hierarchy
     {
         get { return CompilationEnvironment; }
     }
@@ -71,7 +71,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     /// SetNodeInterface(null) undoes both, so every instance must eventually be detached that way
     /// or the environment keeps a reference to it.
     /// </summary>
-    public SingleFileGenerator( ProjectInfo projinfo, string fn, SyntaxTree.ItemKind ce)
+    public SingleFileGenerator( ProjectInfo projinfo, string fn, global::b.CodeDocument ce)
     {
         m_filename = fn;
         m_projectInfo = projinfo;

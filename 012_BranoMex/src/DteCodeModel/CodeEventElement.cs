@@ -102,5 +102,5 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
     return result;
   }
 
-  protected override string GetXmlDoc() => Metadata.MonoPathProvider.GetDocumentation(eventMember);
+  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(eventMember);
 }

@@ -61,5 +61,5 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
 
   protected override string GetName() => ((SemanticModel.INamedElement)self).Name;
   protected override void SetName(string value) => NotImplemented("VariableElement.SetName");
-  protected override string GetXmlDoc() => Metadata.MonoPathProvider.GetDocumentation(self);
+  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(self);
 }

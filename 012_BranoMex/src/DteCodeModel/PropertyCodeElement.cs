@@ -87,7 +87,7 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
 
   protected override string GetName() => ((SemanticModel.INamedElement)this.self).Name;
   protected override void SetName(string value) => NotImplemented("PropertyElement.SetName");
-  protected override string GetXmlDoc() => Metadata.MonoPathProvider.GetDocumentation(this.self);
+  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(this.self);
 }
 
 /// <summary>

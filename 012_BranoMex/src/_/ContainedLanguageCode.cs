@@ -536,7 +536,7 @@ namespace ۍ {
             return (primary == lines);
         }
 
-        public SyntaxTree.ItemKind SourceBuffer {
+        public global::b.CodeDocument SourceBuffer {
             get {
                 return afs;
             }

@@ -108,7 +108,7 @@ namespace ۍ {
             }
         }
 
-        public Metadata.MonoPathProvider Services {
+        public global::a.CodeCompletionProvider Services {
             get
             {
                 return ags;

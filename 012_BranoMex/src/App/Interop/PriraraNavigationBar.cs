@@ -26,7 +26,7 @@ namespace App.Interop
         /// types and combo 1 for members; every callback returns S_OK even when it fails, so the
         /// bar never raises an error.
         /// </summary>
-        public PriraraNavigationBar(IVsCodeWindow aCodeWin, SyntaxTree.ItemKind aLanguage)
+        public PriraraNavigationBar(IVsCodeWindow aCodeWin, global::b.CodeDocument aLanguage)
         {
             FCodeWindow = aCodeWin;
             FCodeWindow.GetPrimaryView(out FViewAdapter);

@@ -48,8 +48,8 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 
         static FileUtils()
         {
-            m_MonoFrameworkPath = Metadata.MonoPathProvider.XPlatFrameworkDir();
-            m_MonoDir = Metadata.MonoPathProvider.XPlatMonoDir();
+            m_MonoFrameworkPath = global::a.CodeCompletionProvider.XPlatFrameworkDir();
+            m_MonoDir = global::a.CodeCompletionProvider.XPlatMonoDir();
 
 			// Reads the related-file rules once per process from the language's project registry
 			// subtree. The static constructor throws if the key or any RelationType value is
