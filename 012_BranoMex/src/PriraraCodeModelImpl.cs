@@ -55,7 +55,7 @@ public partial class CodeModelImpl: ICodeContainer {
         }
     }
 
-    internal virtual Metadata.MonoPathProvider MetadataModel {
+    internal virtual global::a.CodeCompletionProvider MetadataModel {
         get {
             return null;
         }
@@ -697,7 +697,7 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
     {
         // This strips the namespace plus its dot. For example, "N.Outer.Inner" in namespace "N"
         // gives "Outer.Inner".
-        string result = symbol.QualifiedName;
+        string result = symbol.FullName;
         if (symbol.Namespace.Length>0 && result.StartsWith(symbol.Namespace)) {
             result=result.Substring(symbol.Namespace.Length+1);
         }
@@ -709,7 +709,7 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
     }
 
     protected override string GetXmlDoc() {
-        return Metadata.MonoPathProvider.GetDocumentation(symbol);
+        return global::a.CodeCompletionProvider.GetDocumentation(symbol);
     }
 
     protected SyntaxTree.ContainerNode GetNodeRange()
@@ -782,9 +782,15 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
         NotImplemented("TypeBaseClass.RemoveMember");
     }
 
-    public MetadataEntry GetEntry(int index)
+    public ڄ.CustomAttribute GetEntry(int index)
     {
-        return symbol.GetEntry(index);
+        return symbol.GetScope(index);
+    }
+
+    public int Length {
+        get {
+            return symbol.CustomAttributeCount;
+        }
     }
 
     protected TypeSymbol Symbol {
