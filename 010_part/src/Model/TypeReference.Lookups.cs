@@ -52,12 +52,12 @@ namespace ڄ
         /// Adds the read accessors (write: the write accessors) of the instance properties called
         /// name (upper-case) of this type and its parents.
         /// </summary>
-        public void GetProperties(AccessLevel access, string name, bool write, MethodList methods)
+        public virtual void GetProperties(AccessLevel access, string name, bool write, MethodList methods)
         {
             CollectAccessors(MemberKind.Property, false, name, write ? EventProcKind.Remove : EventProcKind.Add, methods);
         }
 
-        public void GetStaticProperties(AccessLevel access, string name, bool write, MethodList methods)
+        public virtual void GetStaticProperties(AccessLevel access, string name, bool write, MethodList methods)
         {
             CollectAccessors(MemberKind.Property, true, name, write ? EventProcKind.Remove : EventProcKind.Add, methods);
         }
