@@ -1812,7 +1812,7 @@ namespace AspectBinding
                 position.StartColumn = location.StartCol;
                 position.StartRow = location.StartRow;
                 position.EndColumn = location.EndCol;
-                position.EndRow = location.EndRow;
+                position.EndLine = location.EndRow;
             }
             else
                 position.Assign(CurrentPosition);
@@ -1830,7 +1830,7 @@ namespace AspectBinding
                 position.StartColumn = location.StartCol;
                 position.StartRow = location.StartRow;
                 position.EndColumn = location.EndCol;
-                position.EndRow = location.EndRow;
+                position.EndLine = location.EndRow;
             }
             else
                 position.Assign(CurrentPosition);
@@ -1847,7 +1847,7 @@ namespace AspectBinding
                 position.StartColumn = location.StartCol;
                 position.StartRow = location.StartRow;
                 position.EndColumn = location.EndCol;
-                position.EndRow = location.EndRow;
+                position.EndLine = location.EndRow;
             }
             else
                 position.Assign(CurrentPosition);

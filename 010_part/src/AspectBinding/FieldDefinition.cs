@@ -197,7 +197,7 @@ namespace AspectBinding
         {
             get
             {
-                return base.field.Position.EndRow;
+                return base.field.Position.EndLine;
             }
         }
 

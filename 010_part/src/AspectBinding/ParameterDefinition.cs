@@ -106,7 +106,7 @@ namespace AspectBinding {
     
     public new int EndRow {
       get {
-        return ((CodeModel.SymbolDefinition)(Symbol)).Position.EndRow;
+        return ((CodeModel.SymbolDefinition)(Symbol)).Position.EndLine;
       }
     }
     

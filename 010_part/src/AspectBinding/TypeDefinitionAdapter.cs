@@ -133,7 +133,7 @@ namespace AspectBinding {
 		/// </summary>
 		public void RemoveAttribute(int index) { if (definition.CustomAttributes == null) definition.CustomAttributes = new ڄ.AttributeList(); definition.CustomAttributes.RemoveAt(index); }
 		public int EndCol { get { return definition.Location.EndColumn; } }
-		public int EndRow { get { return definition.Location.EndRow; } }
+		public int EndRow { get { return definition.Location.EndLine; } }
 		public string File { get { return definition.Location.FileName; } }
 		public int StartCol { get { return definition.Location.StartColumn; } }
 		public int StartRow { get { return definition.Location.StartRow; } }

@@ -1,12 +1,15 @@
 namespace ڄ
 {
     /// <summary>
-    /// The span a position covers, as the aspect host reports it to plug-ins (IPosition) and takes
-    /// it back from them (CompilerHost.EmitError): the start is Line/Column, the end its own pair.
+    /// The end of a place that covers a stretch of source (a declaration with its initializer, a
+    /// contract): the parsers' spans (DeclarationParser's SourceSpan, ParseHelpers' SourceRange) are
+    /// SourcePositions that Engine.MarkEnd ends. 0 while no end is set. The aspect host reports the
+    /// span to plug-ins (IPosition) and takes it back from them (CompilerHost.EmitError) with the
+    /// start as StartRow/StartColumn (= Line/Column).
     /// </summary>
     public partial class SourcePosition
     {
-        public int EndRow;
+        public int EndLine;
         public int EndColumn;
 
         public int StartRow { get { return Line; } set { Line = value; } }
