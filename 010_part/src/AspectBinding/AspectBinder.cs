@@ -150,7 +150,7 @@ namespace AspectBinding
 					switch (lMember.ElementKind)
 					{
 						case MemberKind.Constant :
-							FieldSymbol lConstant = lClass.GetConst(AccessLevel.All, lMember.Name);
+							FieldSymbol lConstant = lClass.GetConst(TypeFindMethodsMask.All, lMember.Name);
 							if ((lConstant == null) || (!OverloadResolver.Compare(((FieldSymbol)lMember).FieldType, lConstant.FieldType, false, null, false)))
 							{
 								Host.ReportError(location, OpCode.AspectRequiresConstant, lMember.Digest);
@@ -161,9 +161,9 @@ namespace AspectBinding
 							FieldSymbol lField;
 
 							if (((FieldSymbol)lMember).IsStatic)
-								lField = lClass.GetStaticVar(AccessLevel.All, lMember.Name);
+								lField = lClass.GetStaticVar(TypeFindMethodsMask.All, lMember.Name);
 							else
-								lField = lClass.GetVar(AccessLevel.All, lMember.Name);
+								lField = lClass.GetVar(TypeFindMethodsMask.All, lMember.Name);
 
 							if ((lField == null) || (!OverloadResolver.Compare(((FieldSymbol)lMember).FieldType, lField.FieldType, false, null, false)))
 							{

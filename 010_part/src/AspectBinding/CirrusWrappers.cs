@@ -202,7 +202,7 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			// The cast yields null when the wrapped field does not implement IConstant.
-			return Host.WrapField(this.Symbol.GetConst(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name))) as IConstant;
+			return Host.WrapField(this.Symbol.GetConst(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name))) as IConstant;
 		}
 
 		public IMethod[] GetConstructors() {
@@ -234,7 +234,7 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			return Host.WrapField(this.Symbol.GetVar(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name)));
+			return Host.WrapField(this.Symbol.GetVar(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name)));
 		}
 
 		/// <summary>
@@ -343,7 +343,7 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			return Host.WrapField(this.Symbol.GetStaticVar(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name)));
+			return Host.WrapField(this.Symbol.GetStaticVar(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name)));
 		}
 
 		public IMethod[] GetStaticMethods(string name) {
@@ -466,7 +466,7 @@ namespace AspectBinding
 		public IType EnumUnderlyingType {
 			get {
 				if (!Symbol.IsEnum) return null;
-				ڄ.FieldSymbol valueField = Symbol.GetVar(ڄ.AccessLevel.All, "VALUE__");
+				ڄ.FieldSymbol valueField = Symbol.GetVar(ڄ.TypeFindMethodsMask.All, "VALUE__");
 				return valueField == null ? null : Host.WrapType(valueField.FieldType);
 			}
 		}

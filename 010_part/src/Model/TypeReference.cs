@@ -234,14 +234,14 @@ namespace ڄ
         /// <summary>The type that stands for this one: a generic instance's definition, else the type itself.</summary>
         public TypeReference CanonicalType { get { return GenInstType ?? this; } }
         public virtual TypeReference SubType { get { return null; } }
-        public virtual bool IsValueType { get { return false; } }
-        public virtual bool IsInterface { get { return false; } }
+        public virtual bool IsValueType { get { return declaredValueType; } set { declaredValueType = value; } }
+        public virtual bool IsInterface { get { return declaredInterface; } set { declaredInterface = value; } }
         public virtual bool IsEnum { get { return false; } }
         public virtual bool IsDelegate { get { return false; } }
         public virtual bool IsDynamic { get { return false; } }
         public virtual bool IsErrorDynamic { get { return false; } }
         public virtual bool IsReference { get { return !IsValueType; } }
-        public virtual bool IsPublic { get { return true; } }
+        public virtual bool IsPublic { get { return !declaredNotPublic; } set { declaredNotPublic = !value; } }
         public virtual bool IsNullable { get { return false; } }
         public virtual bool IsFuture { get { return false; } }
         public virtual bool IsSequence { get { return false; } }
@@ -465,7 +465,7 @@ namespace ڄ
         }
 
         /// <summary>Whether no type can derive from this one: value types (enums too) always; a declared class when it says so.</summary>
-        public virtual bool IsSealed { get { return IsValueType; } }
+        public virtual bool IsSealed { get { return declaredSealed || IsValueType; } set { declaredSealed = value; } }
 
         /// <summary>A static class: it holds static members only and has no instances.</summary>
         public virtual bool IsStatic { get { return false; } }
