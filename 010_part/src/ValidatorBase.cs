@@ -747,8 +747,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		stream.Write(bytes, 0, bytes.Length);
 		// The body is built separately so its byte length can be written as a prefix before it.
 		MemoryStream body = new MemoryStream();
-		Helpers.WriteCompressedLength(body, aspect.Arguments.Count);
-		if (!this.WriteAttributes(aspect.Arguments, body)) {
+		Helpers.WriteCompressedLength(body, aspect.NamedArguments.Count);
+		if (!this.WriteAttributes(aspect.NamedArguments, body)) {
 			return false;
 		}
 		Helpers.WriteCompressedLength(stream, (int)body.Length);

@@ -48,13 +48,13 @@ namespace AspectBinding
 		{
 			TypeReference lAspectType = aspect.ImplementationType;
 			if (lAspectType == null)
-				lAspectType = aspect.Reference.Type;
+				lAspectType = aspect.Type;
 
 			// Both the decorator check and the type check must pass. On failure the diagnostic
 			// names the aspect type and IBaseAspect, joined by "|", and the build is marked fatal.
 			if ((!DecoratorsAvailable) || (!Host.ArrayOfTypeType.IsCompatibleWith(lAspectType, null)))
 			{
-				Host.AddDiagnostic(aspect.Location, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(lAspectType) + "|BranoMex.Prirara.Cirrus.IBaseAspect");
+				Host.AddDiagnostic(aspect, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(lAspectType) + "|BranoMex.Prirara.Cirrus.IBaseAspect");
 				Host.HasFatalError = true;
 				return null;
 			}
@@ -65,7 +65,7 @@ namespace AspectBinding
 				for (int i = 0; i < aspect.ArgumentCount; i++)
 					lArgs[i] = this.CreateValue(aspect.Arguments[i].Expression);
 
-				AttributeApplier result = new AttributeApplier(this, aspect.Location, lAspectType, lArgs);
+				AttributeApplier result = new AttributeApplier(this, aspect, lAspectType, lArgs);
 
 				if (lAspectType.CachedAttributeInfo is OverloadResolver.AttributeInfo)
 					result.Info = (OverloadResolver.AttributeInfo)lAspectType.CachedAttributeInfo;
@@ -83,20 +83,20 @@ namespace AspectBinding
 				}
 
 				// With no metadata there is nothing to validate, and the aspect is applied as is.
-				if ((result.Info != null) && (!ValidateAspectTarget(result.Info, target, aspect.Location)))
+				if ((result.Info != null) && (!ValidateAspectTarget(result.Info, target, aspect)))
 					return null;
 
 				// Named arguments are evaluated only after validation passes. Any non-constant
 				// value throws, and the catch below turns that into an aspect error.
 				for (int i = 0; i < aspect.NamedArguments.Count; i++)
-					result.SetAttributeNamedParameter(aspect.NamedArguments[i].Name, this.CreateValue(aspect.NamedArguments[i].Value));
+					result.SetAttributeNamedParameter(aspect.NamedArguments[i].RawName, this.CreateValue(aspect.NamedArguments[i].Value));
 				return result;
 			}
 			catch (Exception ex)
 			{
 				// Any failure here, including a non-constant argument, is reported as a fatal
 				// aspect error, and the caller gets null.
-				Host.ReportError(aspect.Location, OpCode.ExceptionDuringAspect, ex.Message);
+				Host.ReportError(aspect, OpCode.ExceptionDuringAspect, ex.Message);
 				Host.HasFatalError = true;
 				return null;
 			}

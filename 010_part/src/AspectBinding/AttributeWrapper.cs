@@ -11,11 +11,11 @@ namespace AspectBinding
 	{
 		private ڄ.AspectDeclaration declaration;
 
-		private CodeModel.AttributeTarget target;
+		private CodeModel.ModelElement target;
 
 		private ڄ.DisplayContext displayContext;
 
-		public AttributeWrapper(CompilerHost host, ڄ.DisplayContext displayContext, ڄ.AspectDeclaration declaration, CodeModel.AttributeTarget target)
+		public AttributeWrapper(CompilerHost host, ڄ.DisplayContext displayContext, ڄ.AspectDeclaration declaration, CodeModel.ModelElement target)
 			: base(host)
 		{
 			this.target = target;
@@ -31,7 +31,7 @@ namespace AspectBinding
 				// reported; afterwards the constructor's declaring type wins.
 				if (declaration.Constructor == null)
 				{
-					return Host.WrapType(declaration.AttributeType);
+					return Host.WrapType(declaration.Type);
 				}
 				return Host.WrapType(declaration.Constructor.DeclaringType);
 			}
@@ -40,7 +40,7 @@ namespace AspectBinding
 				// Clear the resolved constructor first, or the getter would keep reporting its
 				// declaring type instead of the newly assigned type.
 				declaration.Constructor = null;
-				declaration.AttributeType = CompilerHost.UnwrapType(value);
+				declaration.Type = CompilerHost.UnwrapType(value);
 			}
 		}
 
@@ -60,7 +60,7 @@ namespace AspectBinding
 		{
 			ScopeContext scope = Host.GetScope((ڄ.ClassSymbol)null);
 			// Resolution failure does not throw; it only marks the compilation as having errors.
-			if (!Host.Context.ResolveAttribute(scope.aFile as Session, scope, declaration, target))
+			if (!Host.Context.ApplyAttribute(scope.aFile as Session, scope, declaration, target as ڄ.SymbolOwner))
 			{
 				Host.Context.HasErrors = true;
 			}

@@ -275,7 +275,7 @@ namespace ڄ
     /// The arguments of a call, the explicit or inferred generic arguments, and, after overload
     /// resolution, the parameter each argument was bound to.
     /// </summary>
-    public class ArgumentList
+    public partial class ArgumentList
     {
         private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
 
@@ -290,9 +290,12 @@ namespace ڄ
         /// <summary>The parameter each argument is bound to, as the validator reads it (the same as ParameterIndices).</summary>
         public int[] Order { get { return ParameterIndices; } set { ParameterIndices = value; } }
 
-        public void Add(ExpressionNode expression, string name, ParameterMode passing)
+        /// <summary>Appends an argument bound to a parameter of the given type (null while unbound).</summary>
+        public void Add(ExpressionNode expression, TypeReference type, ParameterMode passing)
         {
-            items.Add(new ArgumentSlot(expression, name, passing));
+            ArgumentSlot slot = new ArgumentSlot(expression, null, passing);
+            slot.Type = type;
+            items.Add(slot);
         }
 
         /// <summary>Appends a positional slot with no expression yet and returns it for the caller to fill.</summary>

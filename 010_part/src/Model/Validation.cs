@@ -100,7 +100,7 @@ namespace ڄ
     }
 
     /// <summary>One named argument of an attribute (a field or a property set by name).</summary>
-    public class NamedArgument
+    public partial class NamedArgument
     {
         /// <summary>True for a field set by name, false for a property.</summary>
         public bool IsField { get; set; }
@@ -110,7 +110,7 @@ namespace ڄ
         public ExpressionNode Value { get; set; }
     }
 
-    public class NamedArgumentList
+    public partial class NamedArgumentList
     {
         private readonly System.Collections.Generic.List<NamedArgument> items = new System.Collections.Generic.List<NamedArgument>();
 
@@ -122,10 +122,12 @@ namespace ڄ
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
     public partial class AspectDeclaration : SourceLocation
     {
-        private readonly NamedArgumentList arguments = new NamedArgumentList();
+        private readonly NamedArgumentList namedArguments = new NamedArgumentList();
 
         /// <summary>The attribute constructor the aspect is applied with.</summary>
         public MethodSymbol Constructor { get; set; }
-        public NamedArgumentList Arguments { get { return arguments; } }
+
+        /// <summary>The fields and properties the attribute sets by name.</summary>
+        public NamedArgumentList NamedArguments { get { return namedArguments; } }
     }
 }
