@@ -93,7 +93,7 @@ namespace AspectBinding
 			argument.Value = Host.BuildValue(displayContext, null, value);
 			// The argument is added before its name is set, keeping both the raw name and its
 			// normalized form for lookup.
-			argument.Initialize(name, ڄ.Helpers.ToUpperFast(name));
+			argument.SetNames(name, ڄ.Helpers.ToUpperFast(name));
 		}
 
 		public bool GetNamedParameterIsProperty(int index)

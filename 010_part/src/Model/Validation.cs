@@ -8,6 +8,12 @@ namespace ڄ
         None,
         Resolved,
         Error,
+        // the parsers' names: a rule that does not apply (NotFound, an intrinsic NotHandled), one
+        // that built its node (Handled), one that reported an error (Failed)
+        NotFound = None,
+        NotHandled = None,
+        Handled = Resolved,
+        Failed = Error,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
@@ -38,7 +44,7 @@ namespace ڄ
     }
 
     /// <summary>A method declared in source, with its body, parameters and locals.</summary>
-    public class MethodDefinition : MethodSymbol, DisplayContext
+    public partial class MethodDefinition : MethodSymbol, DisplayContext
     {
         private readonly ItemList parameterList = new ItemList(null);
         private readonly ItemList locals = new ItemList(null);
@@ -122,12 +128,18 @@ namespace ڄ
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
     public partial class AspectDeclaration : SourceLocation
     {
+        private readonly ArgumentList arguments = new ArgumentList();
         private readonly NamedArgumentList namedArguments = new NamedArgumentList();
 
         /// <summary>The attribute constructor the aspect is applied with.</summary>
         public MethodSymbol Constructor { get; set; }
 
-        /// <summary>The fields and properties the attribute sets by name.</summary>
+        /// <summary>The constructor's arguments, in order.</summary>
+        public ArgumentList Arguments { get { return arguments; } }
+        public int ArgumentCount { get { return arguments.Count; } }
+
+        /// <summary>The fields and properties set by name.</summary>
         public NamedArgumentList NamedArguments { get { return namedArguments; } }
+        public int NamedArgumentCount { get { return namedArguments.Count; } }
     }
 }
