@@ -55,7 +55,7 @@ namespace CodeModel
     /// The kind of a statement element (NodeBase.cs names it ElementKind2, after its node classes).
     /// Where the files name one kind twice, the second name is an alias: a begin block is a Block
     /// (BlockNode2), a for loop a ConditionalNode, a for-in/for-each loop a NegatedConditional, a
-    /// while loop a StateExpression, a repeat loop a WrappedOperand, a with a StatementBlock.
+    /// while loop a StateExpression, a repeat loop a WrappedOperand, a with a StatementBlock, a return a ReferenceTemp.
     /// </summary>
     public enum NodeKind2
     {
@@ -73,7 +73,6 @@ namespace CodeModel
         Except,
         Exit,
         Return,
-        ReferenceTemp,
         /// <summary>A try statement (PairNode).</summary>
         PairNode,
         /// <summary>The except part of a try (Symbol2).</summary>
@@ -93,6 +92,7 @@ namespace CodeModel
         WrappedOperand = Repeat,
         ConditionalNode = For,
         NegatedConditional = ForIn,
+        ReferenceTemp = Return,
     }
 }
 
