@@ -315,7 +315,7 @@ namespace ڄ
         public FieldSymbol Field { get { return Member; } set { Member = value; } }
     }
 
-    public class UnaryNode : TypedNode
+    public partial class UnaryNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Unary; } }
         public ExpressionNode Operand { get; set; }

@@ -44,6 +44,12 @@ namespace ڄ
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
         LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
+
+        // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
+        // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
+        Assigned, NotAssigned, Cast, Convert, InterfaceCast,
+        Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
+        ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
     }
 
     public enum GenericVariance

@@ -12,22 +12,22 @@ namespace ᅂ {
     /// rewritten tree or a runtime-built node. It returns false on a reported error, and a null
     /// expression counts as success.
     /// </summary>
-    internal static bool ResolveExpression(CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression, ڄ.TypeSymbol expectedType) {
+    internal static bool ResolveExpression(CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression, ڄ.TypeReference expectedType) {
       if (expression == null) {
         return true;
       }
       ڄ.ExpressionNode current;
-      ڄ.TypeSymbol type;
+      ڄ.TypeReference type;
       ڄ.ConstantValue constant;
       int memberCount, i, elementCount, j;
       ڄ.UnaryNode unary;
       ExpressionBuilder builder, unaryBuilder;
       bool lifted;
       ڄ.BinaryNode binary;
-      ڄ.TypeSymbol rightType;
+      ڄ.TypeReference rightType;
       ڄ.BinaryNode flagsTest;
       ڄ.UnaryNode check;
-      ڄ.TypeSymbol leftOperandType, rightOperandType;
+      ڄ.TypeReference leftOperandType, rightOperandType;
       ڄ.ExpressionNode leftInvoke;
       bool isDynamic;
       ڄ.ExpressionNode rightInvoke;
@@ -98,19 +98,19 @@ namespace ᅂ {
               return true;
             }
             switch (unary.Operator) {
-              case ڄ.UnaryOperator.Assigned:
+              case ڄ.OperatorKind.Assigned:
                 break;
-              case ڄ.UnaryOperator.AddressOf:
+              case ڄ.OperatorKind.AddressOf:
                 break;
-              case ڄ.UnaryOperator.Cast:
-              case ڄ.UnaryOperator.As:
+              case ڄ.OperatorKind.Cast:
+              case ڄ.OperatorKind.As:
                 builder = project.GetDynamicResolver();
                 if (builder == null) {
                   return false;
                 }
                 // The last argument is true only for As, which marks a conversion that does not
                 // throw.
-                expression = builder.BuildConvertExpression(scope, unary.Operand, unary.ActualType, unary.Operator == ڄ.UnaryOperator.As);
+                expression = builder.BuildConvertExpression(scope, unary.Operand, unary.Type, unary.Operator == ڄ.OperatorKind.As);
                 return !(expression == null);
               default:
                 unaryBuilder = project.GetDynamicResolver();
@@ -123,7 +123,7 @@ namespace ᅂ {
           }
           // Unary operators go to the binder first. The hand-written handling below runs only when
           // no operator is found.
-          switch (project.BindUnaryOperator(scope, unary.ActualType, unary.Operand, ref current, unary.Operator)) {
+          switch (project.BindUnaryOperator(scope, unary.Type, unary.Operand, ref current, unary.Operator)) {
             case ڄ.ResolveResult.Resolved: // Operator found, all good
               expression = current;
               break;
@@ -134,15 +134,15 @@ namespace ᅂ {
               // A nullable operand lifts the operation: the operator works on the underlying type,
               // and the result is made nullable again after the switch. Assigned and AddressOf are
               // not lifted.
-              if (type != null && type.IsNullable && unary.Operator != ڄ.UnaryOperator.Assigned && unary.Operator != ڄ.UnaryOperator.AddressOf) {
+              if (type != null && type.IsNullable && unary.Operator != ڄ.OperatorKind.Assigned && unary.Operator != ڄ.OperatorKind.AddressOf) {
                 lifted = true;
                 unary.IsLifted = true;
                 type = type.GetGenInstParam(0);
               }
               switch (unary.Operator) {
-                case ڄ.UnaryOperator.Plus:
+                case ڄ.OperatorKind.Plus:
                   if (type != null) {
-                    switch (type.KindCode) {
+                    switch (type.TypeCode) {
                       case 3:
                       case 5:
                       case 7:
@@ -152,10 +152,10 @@ namespace ᅂ {
                         // A constant operand replaces the unary node. It keeps the node in
                         // Expression so it can re-evaluate itself later.
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
-                          ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
+                          ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                           expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
                         }
-                        unary.ActualType = type;
+                        unary.Type = type;
                         unary.IsLifted = lifted;
                         break;
                       default:
@@ -167,31 +167,31 @@ namespace ᅂ {
                     return false;
                   }
                   break;
-                case ڄ.UnaryOperator.Assigned:
+                case ڄ.OperatorKind.Assigned:
                   // Assigned always yields CharType, and the Not built for nil comparisons uses
                   // CharType too. An operand with no type is reported against Object.
                   if (type != null) {
-                    unary.ActualType = project.CharType;
+                    unary.Type = project.CharType;
                   } else {
                     project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Object");
                     return false;
                   }
                   break;
-                case ڄ.UnaryOperator.Negate:
+                case ڄ.OperatorKind.Negate:
                   if (type != null) {
-                    switch (type.KindCode) {
+                    switch (type.TypeCode) {
                       // Before negating a constant of kind 4, its value is widened: to Int16 when
                       // it fits kind 3, otherwise to Int64. The negated value then has room in its
                       // new type.
                       case 4:
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
-                          ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
-                          if (((ڄ.ConstantExpression)unary.Operand).Value.CanConvertTo(3)) {
-                            TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, project.Int16Type);
+                          ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
+                          if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(3)) {
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int16Type);
                           } else {
-                            TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, project.Int64Type);
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int64Type);
                           }
-                          ((ڄ.ConstantExpression)unary.Operand).Value.Negate(((ڄ.ConstantExpression)unary.Operand).Value);
+                          ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                           expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
                         }
                         break;
@@ -199,13 +199,13 @@ namespace ᅂ {
                       // Int32ValueType.
                       case 6:
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
-                          ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
-                          if (((ڄ.ConstantExpression)unary.Operand).Value.CanConvertTo(5)) {
-                            TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, project.Int64Type);
+                          ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
+                          if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(5)) {
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int64Type);
                           } else {
-                            TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, project.Int32ValueType);
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int32ValueType);
                           }
-                          ((ڄ.ConstantExpression)unary.Operand).Value.Negate(((ڄ.ConstantExpression)unary.Operand).Value);
+                          ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                           expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
                         }
                         break;
@@ -214,13 +214,13 @@ namespace ᅂ {
                       case 8:
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           if (!lifted) {
-                            ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
-                            if (((ڄ.ConstantExpression)unary.Operand).Value.CanConvertTo(7)) {
-                              TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, project.Int32ValueType);
+                            ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
+                            if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(7)) {
+                              TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int32ValueType);
                             } else {
-                              TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, project.UInt64Type);
+                              TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.UInt64Type);
                             }
-                            ((ڄ.ConstantExpression)unary.Operand).Value.Negate(((ڄ.ConstantExpression)unary.Operand).Value);
+                            ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                             expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
                           }
                         }
@@ -231,12 +231,12 @@ namespace ᅂ {
                       case 10:
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           if (!lifted) {
-                            ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
-                            if (!TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, project.UInt64Type)) {
+                            ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
+                            if (!TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.UInt64Type)) {
                               project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Number");
                               project.HasFatalError = true;
                             }
-                            ((ڄ.ConstantExpression)unary.Operand).Value.Negate(((ڄ.ConstantExpression)unary.Operand).Value);
+                            ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                             expression = unary.Operand;
                           }
                         }
@@ -251,12 +251,12 @@ namespace ᅂ {
                       case 12:
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           if (!lifted) {
-                            ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
-                            ((ڄ.ConstantExpression)unary.Operand).Value.Negate(((ڄ.ConstantExpression)unary.Operand).Value);
+                            ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
+                            ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                             expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
                           }
                         }
-                        unary.ActualType = type;
+                        unary.Type = type;
                         break;
                       default:
                         project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
@@ -267,16 +267,16 @@ namespace ᅂ {
                     return false;
                   }
                   break;
-                case ڄ.UnaryOperator.Cast:
+                case ڄ.OperatorKind.Cast:
                   // A forward type reference in a cast is resolved first. An unknown name reports
                   // EcUnknownType.
-                  if (unary.ActualType is ڄ.ForwardTypeSymbol) {
-                    type = project.ResolveTypeReference(scope, (ڄ.ForwardTypeSymbol)unary.ActualType);
+                  if (unary.Type is ڄ.ForwardTypeSymbol) {
+                    type = project.ResolveTypeReference(scope, (ڄ.ForwardTypeSymbol)unary.Type);
                     if (type == null) {
-                      project.ReportError(unary.Position, OpCode.EcUnknownType, ((ڄ.ForwardTypeSymbol)unary.ActualType).Name);
+                      project.ReportError(unary.Position, OpCode.EcUnknownType, ((ڄ.ForwardTypeSymbol)unary.Type).Name);
                       return false;
                     }
-                    unary.ActualType = type;
+                    unary.Type = type;
                   } else if (type == null) {
                     // An untyped operand is allowed only for array literals, anonymous methods and
                     // nil. Any other untyped operand is reported as void and fails.
@@ -284,25 +284,25 @@ namespace ᅂ {
                       // An array literal cast to a non-set must target a one-dimensional array
                       // that can take the literal's elements. The literal then takes the cast type
                       // as its element type and replaces the cast.
-                      if (unary.ActualType.IsSet <= 0) {
+                      if (unary.Type.IsSet <= 0) {
                         //it's not a set, so it must be an array
-                        if (!unary.ActualType.IsArray) {
+                        if (!unary.Type.IsArray) {
                           project.AddDiagnostic(unary, ڄ.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COOpenArrayNonArrayType);
                           return false;
-                        } else if (unary.ActualType.ArrayDim != 1) {
+                        } else if (unary.Type.ArrayDim != 1) {
                           project.AddDiagnostic(unary, ڄ.ErrorCode.GenTypeMismatch, "");
                           return false;
-                        } else if (!project.CanPassArguments(scope.CallContext, (ڄ.ArrayExpression)unary.Operand, unary.ActualType, null)) {
+                        } else if (!project.CanPassArguments(scope.CallContext, (ڄ.ArrayExpression)unary.Operand, unary.Type, null)) {
                           project.AddDiagnostic(unary, ڄ.ErrorCode.GenTypeMismatch, "");
                           return false;
                         }
                       }
-                      ((ڄ.ArrayExpression)unary.Operand).ElementType = unary.ActualType;
+                      ((ڄ.ArrayExpression)unary.Operand).ElementType = unary.Type;
                       expression = unary.Operand;
                       return true;
                     } else if (unary.Operand.ValueKind == ڄ.ValueKind.AnonymousMethod) {
                       expression = unary.Operand;
-                      if (!ExpressionHelper.ConvertAnonymousMethod(project, scope, unary.ActualType, ref expression)) {
+                      if (!ExpressionHelper.ConvertAnonymousMethod(project, scope, unary.Type, ref expression)) {
                         return false;
                       }
                       if (expression.ValueKind != ڄ.ValueKind.MethodReference) {
@@ -312,17 +312,17 @@ namespace ᅂ {
                     } else if (unary.Operand.ValueKind == ڄ.ValueKind.Nil) {
                       // A cast nil becomes a typed nil literal. A non-nullable value type is
                       // rejected, except kinds 15 and 16; generic parameters are skipped.
-                      if (!(unary.ActualType is ڄ.GenericParameterSymbol)) {
+                      if (!(unary.Type is ڄ.GenericParameterSymbol)) {
                         expression = unary.Operand;
                         ((ڄ.LiteralNode)expression).Kind = ڄ.LiteralKind.Typed;
-                        ((ڄ.LiteralNode)expression).TargetType = unary.ActualType;
-                        if (unary.ActualType == null) {
-                          project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.ActualType));
+                        ((ڄ.LiteralNode)expression).TargetType = unary.Type;
+                        if (unary.Type == null) {
+                          project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.Type));
                           return false;
                         }
-                        if (unary.ActualType.KindCode != 15 && unary.ActualType.KindCode != 16) {
-                          if (unary.ActualType.IsValueType && !unary.ActualType.IsNullable) {
-                            project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.ActualType));
+                        if (unary.Type.TypeCode != 15 && unary.Type.TypeCode != 16) {
+                          if (unary.Type.IsValueType && !unary.Type.IsNullable) {
+                            project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.Type));
                             return false;
                           }
                         }
@@ -336,13 +336,13 @@ namespace ᅂ {
                   // is still accepted for an integral constant cast to kind 15 or 16, or for a
                   // cast to kind 18; anything else reports an invalid cast.
                   if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
-                    if (TryConvertConstant(((ڄ.ConstantExpression)unary.Operand).Value, unary.ActualType)) {
-                      ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
+                    if (TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, unary.Type)) {
+                      ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                       expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
                     } else {
-                      if (!((unary.ActualType.KindCode == 15 || unary.ActualType.KindCode == 16) && ((ڄ.ConstantExpression)unary.Operand).Value.IsIntegral)) {
+                      if (!((unary.Type.TypeCode == 15 || unary.Type.TypeCode == 16) && ((CodeModel.ConstantInitializer)unary.Operand).Value.IsIntegral)) {
                         // or if destination type is variant, the cast is valid.
-                        if (unary.ActualType == null || unary.ActualType.KindCode != 18) {
+                        if (unary.Type == null || unary.Type.TypeCode != 18) {
                           project.ReportError(unary.Position, OpCode.EcInvalidCast, "");
                           return false;
                         }
@@ -350,16 +350,16 @@ namespace ᅂ {
                     }
                   }
                   break;
-                case ڄ.UnaryOperator.Not:
+                case ڄ.OperatorKind.Not:
                   if (type != null) {
-                    if (ڄ.Helpers.IsNumericKind(type.KindCode) || type.KindCode == 1 || type.IsEnum) {
+                    if (ڄ.Helpers.IsNumericKind(type.TypeCode) || type.TypeCode == 1 || type.IsEnum) {
                       if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                         // Before complementing an integral constant that is not an integer kind
                         // code, it moves to the type of the next kind code when its value fits
                         // there. The result is then typed by that wider kind, not the original
                         // one.
-                        if (ڄ.Helpers.IsIntegralKind(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode) && !ڄ.Helpers.IsIntegerKindCode(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode) && ((ڄ.ConstantExpression)unary.Operand).Value.CanConvertTo(((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode + 1)) {
-                          switch (((ڄ.ConstantExpression)unary.Operand).Value.ActualType.KindCode + 1) {
+                        if (ڄ.Helpers.IsIntegerKind(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && !ڄ.Helpers.IsIntegerKindCode(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && ((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode + 1)) {
+                          switch (((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode + 1) {
                             case 4: type = project.Int32Type; break;
                             case 6: type = project.UInt16Type; break;
                             case 8: type = project.UInt32Type; break;
@@ -373,16 +373,16 @@ namespace ᅂ {
                               break;
                           }
                           constant = new ڄ.ConstantValue(type);
-                          constant.AssignFrom(((ڄ.ConstantExpression)unary.Operand).Value);
-                          ((ڄ.ConstantExpression)unary.Operand).Value = constant;
+                          constant.AssignValue(((CodeModel.ConstantInitializer)unary.Operand).Value);
+                          ((CodeModel.ConstantInitializer)unary.Operand).Value = constant;
                         }
-                        ((ڄ.ConstantExpression)unary.Operand).Value.Complement(((ڄ.ConstantExpression)unary.Operand).Value);
-                        ((ڄ.ConstantExpression)unary.Operand).Expression = expression;
-                        expression = (ڄ.ConstantExpression)unary.Operand;
+                        ((CodeModel.ConstantInitializer)unary.Operand).Value.Not(((CodeModel.ConstantInitializer)unary.Operand).Value);
+                        ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
+                        expression = (CodeModel.ConstantInitializer)unary.Operand;
                         // The constant is detached from the unary node once it replaces it.
                         unary.Operand = null;
                       }
-                      unary.ActualType = type;
+                      unary.Type = type;
                       break;
                     }
                   }
@@ -391,8 +391,8 @@ namespace ᅂ {
                   return false;
               }
               // A lifted result of a non-nullable value type is wrapped back into a nullable type.
-              if (unary.IsLifted && unary.ActualType != null && !unary.ActualType.IsNullable && unary.ActualType.IsValueType) {
-                unary.ActualType = new ڄ.NullableType(project, project.NullableTypeMarker, unary.ActualType);
+              if (unary.IsLifted && unary.Type != null && !unary.Type.IsNullable && unary.Type.IsValueType) {
+                unary.Type = new ڄ.NullableType(project, project.NullableTypeMarker, unary.Type);
               }
               break;
           }
@@ -414,20 +414,20 @@ namespace ᅂ {
           // operands on either side, and Divide wraps an integral left operand in a cast to
           // Double.
           if (type != null && project.CheckOverflow) {
-            if (binary.Operator == ڄ.BinaryOperator.IntDivide || binary.Operator == ڄ.BinaryOperator.Divide) {
-              if (binary.Operator == ڄ.BinaryOperator.IntDivide) {
-                if (ڄ.Helpers.IsFloatKind(type.KindCode)) {
+            if (binary.Operator == ڄ.OperatorKind.IntDivide || binary.Operator == ڄ.OperatorKind.Divide) {
+              if (binary.Operator == ڄ.OperatorKind.IntDivide) {
+                if (ڄ.Helpers.IsFloatKind(type.TypeCode)) {
                   project.AddDiagnostic(binary.Left, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(type) + "|Integer");
                   project.HasFatalError = true;
                 }
                 rightType = project.GetArgumentType(scope.CallContext, binary.Right);
-                if (rightType != null && ڄ.Helpers.IsFloatKind(rightType.KindCode)) {
+                if (rightType != null && ڄ.Helpers.IsFloatKind(rightType.TypeCode)) {
                   project.AddDiagnostic(binary.Right, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(rightType) + "|Integer");
                   project.HasFatalError = true;
                 }
               } else {
-                if (ڄ.Helpers.IsIntegralKind(type.KindCode)) {
-                  binary.Left = new ڄ.UnaryNode(binary.Left, project.DoubleType, ڄ.UnaryOperator.Cast);
+                if (ڄ.Helpers.IsIntegerKind(type.TypeCode)) {
+                  binary.Left = new ڄ.UnaryNode(binary.Left, project.DoubleType, ڄ.OperatorKind.Cast);
                   binary.Left.Position.CopyFrom(((ڄ.UnaryNode)binary.Left).Operand);
                 }
               }
@@ -436,35 +436,35 @@ namespace ᅂ {
           // An enum-flags "in" test is rewritten as "(left and right) <> 0": the operator is
           // changed to And in place, wrapped in a NotEqual node against a zero constant of the
           // same enum type, and the new tree is handed to CallBinder for resolution.
-          if (type != null && type.KindCode == 203 && binary.Operator == ڄ.BinaryOperator.In && type.IsEnumFlags) {
-            binary.Operator = ڄ.BinaryOperator.And;
+          if (type != null && type.TypeCode == 203 && binary.Operator == ڄ.OperatorKind.In && type.IsEnumFlags) {
+            binary.Operator = ڄ.OperatorKind.And;
             flagsTest = new ڄ.BinaryNode();
-            flagsTest.Operator = ڄ.BinaryOperator.NotEqual;
+            flagsTest.Operator = ڄ.OperatorKind.NotEqual;
             flagsTest.Left = binary;
             flagsTest.Position.CopyFrom(binary.Position);
-            flagsTest.Right = new ڄ.ConstantExpression();
-            flagsTest.ActualType = project.CharType;
-            binary.ActualType = type;
-            ((ڄ.ConstantExpression)flagsTest.Right).Value = new ڄ.ConstantValue(type);
-            ((ڄ.ConstantExpression)flagsTest.Right).Position.CopyFrom(binary.Position);
-            ((ڄ.ConstantExpression)flagsTest.Right).Value.Int64Value = 0L;
+            flagsTest.Right = new CodeModel.ConstantInitializer();
+            flagsTest.Type = project.CharType;
+            binary.Type = type;
+            ((CodeModel.ConstantInitializer)flagsTest.Right).Value = new ڄ.ConstantValue(type);
+            ((CodeModel.ConstantInitializer)flagsTest.Right).Position.CopyFrom(binary.Position);
+            ((CodeModel.ConstantInitializer)flagsTest.Right).Value.AsInt64 = 0L;
             expression = flagsTest;
             return CallBinder.ResolveNode(project, scope, expression);
           }
           // Comparing a nullable with nil becomes an Assigned check, and "= nil" also gets a Not
           // on top. The result returns early because it needs no operator binding.
           if (type != null && type.IsNullable && binary.Right.ValueKind == ڄ.ValueKind.Nil) {
-            if (binary.Operator == ڄ.BinaryOperator.Equal || binary.Operator == ڄ.BinaryOperator.NotEqual) {
+            if (binary.Operator == ڄ.OperatorKind.Equal || binary.Operator == ڄ.OperatorKind.NotEqual) {
               check = new ڄ.UnaryNode();
-              check.ActualType = project.CharType;
-              check.Operator = ڄ.UnaryOperator.Assigned;
+              check.Type = project.CharType;
+              check.Operator = ڄ.OperatorKind.Assigned;
               check.Operand = binary.Left;
               check.Position.CopyFrom(binary.Position);
               expression = check;
-              if (binary.Operator != ڄ.BinaryOperator.NotEqual) {
+              if (binary.Operator != ڄ.OperatorKind.NotEqual) {
                 check = new ڄ.UnaryNode();
-                check.ActualType = project.CharType;
-                check.Operator = ڄ.UnaryOperator.Not;
+                check.Type = project.CharType;
+                check.Operator = ڄ.OperatorKind.Not;
                 check.Operand = expression;
                 check.Position.CopyFrom(binary.Position);
                 expression = check;
@@ -475,45 +475,45 @@ namespace ᅂ {
           // Constant operands are coerced to a shared type before binding. Or, Xor, And, the
           // shifts and every operator ordered after Is are left alone.
           if (binary.Left.ValueKind == ڄ.ValueKind.Constant || binary.Right.ValueKind == ڄ.ValueKind.Constant) {
-            if (binary.Operator != ڄ.BinaryOperator.Or
-              && binary.Operator != ڄ.BinaryOperator.Xor
-              && binary.Operator != ڄ.BinaryOperator.And
-              && binary.Operator != ڄ.BinaryOperator.ShiftLeft
-              && binary.Operator != ڄ.BinaryOperator.ShiftRight
-              && binary.Operator <= ڄ.BinaryOperator.Is
+            if (binary.Operator != ڄ.OperatorKind.Or
+              && binary.Operator != ڄ.OperatorKind.Xor
+              && binary.Operator != ڄ.OperatorKind.And
+              && binary.Operator != ڄ.OperatorKind.ShiftLeft
+              && binary.Operator != ڄ.OperatorKind.ShiftRight
+              && binary.Operator <= ڄ.OperatorKind.Is
               ) {
               if (binary.Left.ValueKind == ڄ.ValueKind.Constant && binary.Right.ValueKind == ڄ.ValueKind.Constant) {
                 // When both sides are constant, the common type is tried first. If a non-integer
                 // common type cannot hold both values, the next kind code up is used instead,
                 // provided either value fits there.
-                type = project.GetCommonType(((ڄ.ConstantExpression)binary.Left).Value.ActualType, ((ڄ.ConstantExpression)binary.Right).Value.ActualType);
-                if (type != null && !ڄ.Helpers.IsIntegerKindCode(type.KindCode)) {
-                  if (!(((ڄ.ConstantExpression)binary.Left).Value.CanConvertTo(type.KindCode) && ((ڄ.ConstantExpression)binary.Right).Value.CanConvertTo(type.KindCode))) {
-                    if (((ڄ.ConstantExpression)binary.Left).Value.CanConvertTo(type.KindCode + 1) || ((ڄ.ConstantExpression)binary.Right).Value.CanConvertTo(type.KindCode + 1)) {
-                      type = project.GetPrimitiveType((byte)(type.KindCode + 1));
+                type = project.GetCommonType(((CodeModel.ConstantInitializer)binary.Left).Value.DeclaredType, ((CodeModel.ConstantInitializer)binary.Right).Value.DeclaredType);
+                if (type != null && !ڄ.Helpers.IsIntegerKindCode(type.TypeCode)) {
+                  if (!(((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode) && ((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode))) {
+                    if (((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode + 1) || ((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode + 1)) {
+                      type = project.GetPrimitiveType((byte)(type.TypeCode + 1));
                     }
                   }
                 }
                 // Each side is re-typed only when its type differs from the chosen type. A value
                 // that cannot convert reports a mismatch that names both operand types and the
                 // operator symbol.
-                if (type != null && ((ڄ.ConstantExpression)binary.Left).Value.ActualType != type) {
-                  if (!((ڄ.ConstantExpression)binary.Left).Value.CanConvertTo(type.KindCode)) {
+                if (type != null && ((CodeModel.ConstantInitializer)binary.Left).Value.DeclaredType != type) {
+                  if (!((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode)) {
                     project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + ڄ.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
                     return false;
                   }
                   constant = new ڄ.ConstantValue(type);
-                  constant.AssignFrom(((ڄ.ConstantExpression)binary.Left).Value);
-                  ((ڄ.ConstantExpression)binary.Left).Value = constant;
+                  constant.AssignValue(((CodeModel.ConstantInitializer)binary.Left).Value);
+                  ((CodeModel.ConstantInitializer)binary.Left).Value = constant;
                 }
-                if (type != null && ((ڄ.ConstantExpression)binary.Right).Value.ActualType != type) {
-                  if (!((ڄ.ConstantExpression)binary.Right).Value.CanConvertTo(type.KindCode)) {
+                if (type != null && ((CodeModel.ConstantInitializer)binary.Right).Value.DeclaredType != type) {
+                  if (!((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode)) {
                     project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + ڄ.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
                     return false;
                   }
                   constant = new ڄ.ConstantValue(type);
-                  constant.AssignFrom(((ڄ.ConstantExpression)binary.Right).Value);
-                  ((ڄ.ConstantExpression)binary.Right).Value = constant;
+                  constant.AssignValue(((CodeModel.ConstantInitializer)binary.Right).Value);
+                  ((CodeModel.ConstantInitializer)binary.Right).Value = constant;
                 }
               } else if (binary.Left.ValueKind == ڄ.ValueKind.Constant) {
                 type = project.GetArgumentType(scope.CallContext, binary.Right);
@@ -521,23 +521,23 @@ namespace ᅂ {
                 // Only one side is constant here. The constant is narrowed to the other side's
                 // integral type, and only when its own kind code is lower and the value fits;
                 // otherwise it is left unchanged.
-                if (type != null && ڄ.Helpers.IsIntegralKind(type.KindCode) && leftOperandType != null && ڄ.Helpers.IsIntegralKind(leftOperandType.KindCode) && leftOperandType.KindCode < type.KindCode) {
+                if (type != null && ڄ.Helpers.IsIntegerKind(type.TypeCode) && leftOperandType != null && ڄ.Helpers.IsIntegerKind(leftOperandType.TypeCode) && leftOperandType.TypeCode < type.TypeCode) {
                   //try narrowing down first argument to coerce its type.
-                  if (((ڄ.ConstantExpression)binary.Left).Value.CanConvertTo(type.KindCode)) {
+                  if (((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode)) {
                     constant = new ڄ.ConstantValue(type);
-                    constant.AssignFrom(((ڄ.ConstantExpression)binary.Left).Value);
-                    ((ڄ.ConstantExpression)binary.Left).Value = constant;
+                    constant.AssignValue(((CodeModel.ConstantInitializer)binary.Left).Value);
+                    ((CodeModel.ConstantInitializer)binary.Left).Value = constant;
                   }
                 }
               } else {
                 type = project.GetArgumentType(scope.CallContext, binary.Left);
                 rightOperandType = project.GetArgumentType(scope.CallContext, binary.Right);
-                if (type != null && ڄ.Helpers.IsIntegralKind(type.KindCode) && rightOperandType != null && ڄ.Helpers.IsIntegralKind(rightOperandType.KindCode) && rightOperandType.KindCode < type.KindCode) {
+                if (type != null && ڄ.Helpers.IsIntegerKind(type.TypeCode) && rightOperandType != null && ڄ.Helpers.IsIntegerKind(rightOperandType.TypeCode) && rightOperandType.TypeCode < type.TypeCode) {
                   //try narrowing down second argument to coerce its type.
-                  if (((ڄ.ConstantExpression)binary.Right).Value.CanConvertTo(type.KindCode)) {
+                  if (((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode)) {
                     constant = new ڄ.ConstantValue(type);
-                    constant.AssignFrom(((ڄ.ConstantExpression)binary.Right).Value);
-                    ((ڄ.ConstantExpression)binary.Right).Value = constant;
+                    constant.AssignValue(((CodeModel.ConstantInitializer)binary.Right).Value);
+                    ((CodeModel.ConstantInitializer)binary.Right).Value = constant;
                   }
                 }
               }
@@ -585,19 +585,19 @@ namespace ᅂ {
           // operation. A missing dynamic resolver fails the expression.
           if (isDynamic) {
             switch (binary.Operator) {
-              case ڄ.BinaryOperator.Is:
-              case ڄ.BinaryOperator.In:
-              case ڄ.BinaryOperator.IsNot:
-              case ڄ.BinaryOperator.NotIn:
+              case ڄ.OperatorKind.Is:
+              case ڄ.OperatorKind.In:
+              case ڄ.OperatorKind.IsNot:
+              case ڄ.OperatorKind.NotIn:
                 break;
-              case ڄ.BinaryOperator.As:
+              case ڄ.OperatorKind.As:
                 convertBuilder = project.GetDynamicResolver();
                 if (convertBuilder == null) {
                   return false;
                 }
                 // The As target type is taken from the right operand, which must be a
                 // LocalVariableExpression here, or the cast throws.
-                expression = convertBuilder.BuildConvertExpression(scope, binary.Left, ((ڄ.LocalVariableExpression)binary.Right).ActualType, false);
+                expression = convertBuilder.BuildConvertExpression(scope, binary.Left, ((ڄ.LocalVariableExpression)binary.Right).Type, false);
                 return !(expression == null);
               default:
                 binaryBuilder = project.GetDynamicResolver();
@@ -612,27 +612,27 @@ namespace ᅂ {
           // When the resolved result type is kind 13 and an operand is kind 2, that operand is
           // wrapped in a cast to CommonNumericType. The cast is resolved again, so a constant
           // operand is converted by the Cast branch.
-          if (binary.Operator == ڄ.BinaryOperator.Add) {
+          if (binary.Operator == ڄ.OperatorKind.Add) {
             if (type != null) {
-              if (type.KindCode == 13) {
-                if (project.GetArgumentType(scope.CallContext, binary.Left).KindCode == 2) {
+              if (type.TypeCode == 13) {
+                if (project.GetArgumentType(scope.CallContext, binary.Left).TypeCode == 2) {
                   //adjust for fails in original operator resolution
                   current = new ڄ.UnaryNode();
                   current.Position.CopyFrom(binary.Left.Position);
-                  ((ڄ.UnaryNode)current).Operator = ڄ.UnaryOperator.Cast;
-                  ((ڄ.UnaryNode)current).ActualType = project.CommonNumericType;
+                  ((ڄ.UnaryNode)current).Operator = ڄ.OperatorKind.Cast;
+                  ((ڄ.UnaryNode)current).Type = project.CommonNumericType;
                   ((ڄ.UnaryNode)current).Operand = binary.Left;
                   if (!ResolveExpression(project, scope, ref current, null)) {
                     return false;
                   }
                   binary.Left = current;
                 }
-                if (project.GetArgumentType(scope.CallContext, binary.Right).KindCode == 2) {
+                if (project.GetArgumentType(scope.CallContext, binary.Right).TypeCode == 2) {
                   //adjust for fails in original operator resolution
                   current = new ڄ.UnaryNode();
                   current.Position.CopyFrom(binary.Right.Position);
-                  ((ڄ.UnaryNode)current).Operator = ڄ.UnaryOperator.Cast;
-                  ((ڄ.UnaryNode)current).ActualType = project.CommonNumericType;
+                  ((ڄ.UnaryNode)current).Operator = ڄ.OperatorKind.Cast;
+                  ((ڄ.UnaryNode)current).Type = project.CommonNumericType;
                   ((ڄ.UnaryNode)current).Operand = binary.Right;
                   if (!ResolveExpression(project, scope, ref current, null)) {
                     return false;
@@ -645,14 +645,14 @@ namespace ᅂ {
           current = binary;
           // Adding two constants of kind 13 is folded here, before operator binding runs. The left
           // value is copied into a fresh constant and then the right value is added to it.
-          if (binary.Operator == ڄ.BinaryOperator.Add && type != null && type.KindCode == 13 && binary.Left.ValueKind == ڄ.ValueKind.Constant && binary.Right.ValueKind == ڄ.ValueKind.Constant) {
-            current = new ڄ.ConstantExpression();
+          if (binary.Operator == ڄ.OperatorKind.Add && type != null && type.TypeCode == 13 && binary.Left.ValueKind == ڄ.ValueKind.Constant && binary.Right.ValueKind == ڄ.ValueKind.Constant) {
+            current = new CodeModel.ConstantInitializer();
             current.Position.CopyFrom(binary.Position);
-            ((ڄ.ConstantExpression)current).Value = new ڄ.ConstantValue();
-            ((ڄ.ConstantExpression)current).Value.ActualType = type;
+            ((CodeModel.ConstantInitializer)current).Value = new ڄ.ConstantValue();
+            ((CodeModel.ConstantInitializer)current).Value.DeclaredType = type;
             expression = current;
-            ((ڄ.ConstantExpression)current).Value.CopyFrom(((ڄ.ConstantExpression)binary.Left).Value);
-            ((ڄ.ConstantExpression)current).Value.Add(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+            ((CodeModel.ConstantInitializer)current).Value.CopyFrom(((CodeModel.ConstantInitializer)binary.Left).Value);
+            ((CodeModel.ConstantInitializer)current).Value.Add(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
           } else {
             // A Resolved result replaces the node and returns at once. Only Unresolved goes on to
             // fold constants or type the node by hand, and any other result is treated as success.
@@ -674,73 +674,73 @@ namespace ᅂ {
               project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + ڄ.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
               return false;
             }
-            binary.ActualType = type;
+            binary.Type = type;
             if (binary.Left.ValueKind == ڄ.ValueKind.Constant && binary.Right.ValueKind == ڄ.ValueKind.Constant) {
-              current = new ڄ.ConstantExpression();
+              current = new CodeModel.ConstantInitializer();
               current.Position.CopyFrom(binary.Position);
-              ((ڄ.ConstantExpression)current).Value = new ڄ.ConstantValue();
-              ((ڄ.ConstantExpression)current).Value.ActualType = type;
-              ((ڄ.ConstantExpression)current).Expression = expression;
+              ((CodeModel.ConstantInitializer)current).Value = new ڄ.ConstantValue();
+              ((CodeModel.ConstantInitializer)current).Value.DeclaredType = type;
+              ((CodeModel.ConstantInitializer)current).Expression = expression;
               expression = current;
               // Arithmetic and bitwise operators ordered before Less start from a copy of the left
               // value and combine the right value into it. Comparisons only set BoolValue.
-              if (binary.Operator < ڄ.BinaryOperator.Less) {
-                ((ڄ.ConstantExpression)current).Value.AssignFrom(((ڄ.ConstantExpression)binary.Left).Value);
+              if (binary.Operator < ڄ.OperatorKind.Less) {
+                ((CodeModel.ConstantInitializer)current).Value.AssignValue(((CodeModel.ConstantInitializer)binary.Left).Value);
               }
               // Folding errors become diagnostics. An OverflowException reports a math overflow,
               // and any other exception reports a general math error; both fail the expression.
               try {
                 switch (binary.Operator) {
-                  case ڄ.BinaryOperator.Add:
-                    ((ڄ.ConstantExpression)current).Value.Add(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.Add:
+                    ((CodeModel.ConstantInitializer)current).Value.Add(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.Subtract:
-                    ((ڄ.ConstantExpression)current).Value.Subtract(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.Subtract:
+                    ((CodeModel.ConstantInitializer)current).Value.Subtract(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.Multiply:
-                    ((ڄ.ConstantExpression)current).Value.Multiply(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.Multiply:
+                    ((CodeModel.ConstantInitializer)current).Value.Multiply(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.IntDivide:
-                    ((ڄ.ConstantExpression)current).Value.IntDivide(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.IntDivide:
+                    ((CodeModel.ConstantInitializer)current).Value.IntDivide(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.Divide:
-                    ((ڄ.ConstantExpression)current).Value.Divide(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.Divide:
+                    ((CodeModel.ConstantInitializer)current).Value.Divide(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.Modulo:
-                    ((ڄ.ConstantExpression)current).Value.Modulo(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.Modulo:
+                    ((CodeModel.ConstantInitializer)current).Value.Modulo(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.ShiftLeft:
-                    ((ڄ.ConstantExpression)current).Value.ShiftLeft(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.ShiftLeft:
+                    ((CodeModel.ConstantInitializer)current).Value.ShiftLeft(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.ShiftRight:
-                    ((ڄ.ConstantExpression)current).Value.ShiftRight(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.ShiftRight:
+                    ((CodeModel.ConstantInitializer)current).Value.ShiftRight(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.And:
-                    ((ڄ.ConstantExpression)current).Value.And(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.And:
+                    ((CodeModel.ConstantInitializer)current).Value.And(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.Or:
-                    ((ڄ.ConstantExpression)current).Value.Or(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.Or:
+                    ((CodeModel.ConstantInitializer)current).Value.Or(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.Xor:
-                    ((ڄ.ConstantExpression)current).Value.Xor(((ڄ.ConstantExpression)binary.Right).Value, ((ڄ.ConstantExpression)current).Value);
+                  case ڄ.OperatorKind.Xor:
+                    ((CodeModel.ConstantInitializer)current).Value.Xor(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.BinaryOperator.Less:
-                    ((ڄ.ConstantExpression)current).Value.BoolValue = ((ڄ.ConstantExpression)binary.Left).Value.IsLessThan(((ڄ.ConstantExpression)binary.Right).Value);
+                  case ڄ.OperatorKind.Less:
+                    ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsLess(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.BinaryOperator.Greater:
-                    ((ڄ.ConstantExpression)current).Value.BoolValue = ((ڄ.ConstantExpression)binary.Left).Value.IsGreaterThan(((ڄ.ConstantExpression)binary.Right).Value);
+                  case ڄ.OperatorKind.Greater:
+                    ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsGreater(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.BinaryOperator.Equal:
-                    ((ڄ.ConstantExpression)current).Value.BoolValue = ((ڄ.ConstantExpression)binary.Left).Value.IsEqual(((ڄ.ConstantExpression)binary.Right).Value);
+                  case ڄ.OperatorKind.Equal:
+                    ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.BinaryOperator.NotEqual:
-                    ((ڄ.ConstantExpression)current).Value.BoolValue = ((ڄ.ConstantExpression)binary.Left).Value.IsNotEqual(((ڄ.ConstantExpression)binary.Right).Value);
+                  case ڄ.OperatorKind.NotEqual:
+                    ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsNotEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.BinaryOperator.GreaterOrEqual:
-                    ((ڄ.ConstantExpression)current).Value.BoolValue = ((ڄ.ConstantExpression)binary.Left).Value.IsGreaterOrEqual(((ڄ.ConstantExpression)binary.Right).Value);
+                  case ڄ.OperatorKind.GreaterOrEqual:
+                    ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsGreaterOrEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.BinaryOperator.LessOrEqual:
-                    ((ڄ.ConstantExpression)current).Value.BoolValue = ((ڄ.ConstantExpression)binary.Left).Value.IsLessOrEqual(((ڄ.ConstantExpression)binary.Right).Value);
+                  case ڄ.OperatorKind.LessOrEqual:
+                    ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsLessOrEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
                   default:
                     project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatch, "");
@@ -761,11 +761,11 @@ namespace ᅂ {
               // Boolean And and Or with identical operand types become conditionals: "a and b" is
               // "if a then b else false", and "a or b" is "if a then true else b". The right side
               // is then evaluated only when needed. The original node is kept on the conditional.
-              if (binary.Operator == ڄ.BinaryOperator.And || binary.Operator == ڄ.BinaryOperator.Or) {
+              if (binary.Operator == ڄ.OperatorKind.And || binary.Operator == ڄ.OperatorKind.Or) {
                 // type is not null-checked before KindCode is read, so a null left type throws
                 // here.
-                if (type.KindCode == 1 && project.GetArgumentType(scope.CallContext, binary.Right) == type) {
-                  if (binary.Operator == ڄ.BinaryOperator.And) {
+                if (type.TypeCode == 1 && project.GetArgumentType(scope.CallContext, binary.Right) == type) {
+                  if (binary.Operator == ڄ.OperatorKind.And) {
                     current = new ڄ.ConditionalExpression(binary.Left, (ڄ.ExpressionNode)project.CreateBooleanConstant(binary.Position, false), binary.Right, project.CharType);
                     current.Position.CopyFrom(binary.Position);
                     ((ڄ.ConditionalExpression)current).OriginalExpression = binary;
@@ -795,42 +795,42 @@ namespace ᅂ {
     /// so writing the new field cannot corrupt the source. Returns false when no rule applies, and
     /// in that case value is left as it was.
     /// </summary>
-    internal static bool TryConvertConstant(ڄ.ConstantValue value, ڄ.TypeSymbol targetType) {
+    internal static bool TryConvertConstant(ڄ.ConstantValue value, ڄ.TypeReference targetType) {
       ڄ.ConstantValue original = new ڄ.ConstantValue();
       original.CopyFrom(value);
 
       // Integral, kind 203 and kind 1 sources move between these kinds by reading the field for
       // the target kind from the snapshot. Targets with no case keep only the new ActualType.
-      if (ڄ.Helpers.IsIntegralKind(targetType.KindCode) || targetType.KindCode == 203 || targetType.KindCode == 1) {
-        if (value.IsIntegral || value.KindCode == 203 || value.KindCode == 1) {
-          value.ActualType = targetType;
-          switch (targetType.KindCode) {
+      if (ڄ.Helpers.IsIntegerKind(targetType.TypeCode) || targetType.TypeCode == 203 || targetType.TypeCode == 1) {
+        if (value.IsIntegral || value.Kind == 203 || value.Kind == 1) {
+          value.DeclaredType = targetType;
+          switch (targetType.TypeCode) {
             case 4:
-              value.ByteValue = original.ByteValue;
+              value.AsByte = original.AsByte;
               break;
             case 3:
-              value.SByteValue = original.SByteValue;
+              value.AsSByte = original.AsSByte;
               break;
             case 6:
-              value.UInt16Value = original.UInt16Value;
+              value.AsUInt16 = original.AsUInt16;
               break;
             case 5:
-              value.Int16Value = original.Int16Value;
+              value.AsInt16 = original.AsInt16;
               break;
             case 8:
-              value.UInt32Value = original.UInt32Value;
+              value.AsUInt32 = original.AsUInt32;
               break;
             case 7:
-              value.Int32Value = original.Int32Value;
+              value.AsInt32 = original.AsInt32;
               break;
             case 10:
-              value.UInt64Value = original.UInt64Value;
+              value.AsUInt64 = original.AsUInt64;
               break;
             case 9:
-              value.Int64Value = original.Int64Value;
+              value.AsInt64 = original.AsInt64;
               break;
             case 203:
-              value.Int64Value = original.Int64Value;
+              value.AsInt64 = original.AsInt64;
               break;
           }
           return true;
@@ -838,68 +838,68 @@ namespace ᅂ {
       }
       // Any numeric source converts to a float kind: kind 12 reads DoubleValue and kind 11 reads
       // SingleValue.
-      if (ڄ.Helpers.IsFloatKind(targetType.KindCode) && ڄ.Helpers.IsNumericKind(value.KindCode)) {
-        value.ActualType = targetType;
-        switch (targetType.KindCode) {
+      if (ڄ.Helpers.IsFloatKind(targetType.TypeCode) && ڄ.Helpers.IsNumericKind(value.Kind)) {
+        value.DeclaredType = targetType;
+        switch (targetType.TypeCode) {
           case 12:
-            value.DoubleValue = original.DoubleValue;
+            value.AsDouble = original.AsDouble;
             break;
           case 11:
-            value.SingleValue = original.SingleValue;
+            value.AsSingle = original.AsSingle;
             break;
         }
         return true;
       }
       // The same kind needs no change.
-      if (targetType.KindCode == value.KindCode) {
+      if (targetType.TypeCode == value.Kind) {
         return true;
       }
-      if (targetType.IsEnum || ڄ.Helpers.IsIntegralKind(targetType.KindCode)) {
+      if (targetType.IsEnum || ڄ.Helpers.IsIntegerKind(targetType.TypeCode)) {
         // A kind 2 source converts to an enum or integral target by casting CharValue to the
         // target's field type.
-        if (value.KindCode == 2) {
-          value.ActualType = targetType;
-          switch (targetType.KindCode) {
+        if (value.Kind == 2) {
+          value.DeclaredType = targetType;
+          switch (targetType.TypeCode) {
             case 4:
-              value.ByteValue = (byte)original.CharValue;
+              value.AsByte = (byte)original.AsChar;
               break;
             case 3:
-              value.SByteValue = (sbyte)original.CharValue;
+              value.AsSByte = (sbyte)original.AsChar;
               break;
             case 6:
-              value.UInt16Value = original.CharValue;
+              value.AsUInt16 = original.AsChar;
               break;
             case 5:
-              value.Int16Value = (short)original.CharValue;
+              value.AsInt16 = (short)original.AsChar;
               break;
             case 8:
-              value.UInt32Value = original.CharValue;
+              value.AsUInt32 = original.AsChar;
               break;
             case 7:
-              value.Int32Value = original.CharValue;
+              value.AsInt32 = original.AsChar;
               break;
             case 10:
-              value.UInt64Value = original.CharValue;
+              value.AsUInt64 = original.AsChar;
               break;
             case 9:
-              value.Int64Value = original.CharValue;
+              value.AsInt64 = original.AsChar;
               break;
           }
           return true;
         }
       }
       // Integral or enum values become kind 2 through their Int32Value.
-      if (targetType.KindCode == 2) {
-        if (ڄ.Helpers.IsIntegralKind(value.KindCode) || value.ActualType != null && value.ActualType.IsEnum) {
-          value.ActualType = targetType;
-          value.CharValue = (char)original.Int32Value;
+      if (targetType.TypeCode == 2) {
+        if (ڄ.Helpers.IsIntegerKind(value.Kind) || value.DeclaredType != null && value.DeclaredType.IsEnum) {
+          value.DeclaredType = targetType;
+          value.AsChar = (char)original.AsInt32;
           return true;
         }
       }
       // A kind 2 value converts to kind 13 as a one-character string.
-      if (targetType.KindCode == 13 && value.KindCode == 2) {
-        value.ActualType = targetType;
-        value.StringValue = original.CharValue.ToString();
+      if (targetType.TypeCode == 13 && value.Kind == 2) {
+        value.DeclaredType = targetType;
+        value.AsString = original.AsChar.ToString();
         return true;
       }
       return false;
