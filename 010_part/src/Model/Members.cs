@@ -163,6 +163,8 @@ namespace ڄ
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
     public class ContextInfo
     {
+        /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
+        public Build.AppDomainHolder ResourceDomain { get; set; }
     }
 
     public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember

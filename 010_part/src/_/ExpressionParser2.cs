@@ -5,6 +5,7 @@ namespace ᅂ
     using Tokens;
     using CodeModel;
     using Core;
+    using Prirara.Parsing;
     using Metadata;
 
     internal static class ExpressionParser2

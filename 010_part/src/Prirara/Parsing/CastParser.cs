@@ -6,6 +6,7 @@ namespace Prirara.Parsing {
     using Metadata;
     using ᅂ;
     using Prirara.Compiler;
+    using CodeModel;
 
     internal static class CastParser {
 
@@ -69,7 +70,7 @@ namespace Prirara.Parsing {
                     ascending = false;
                 }
                 StringExpression call = new StringExpression();
-                call.Location.CopyFrom(key.Location);
+                call.Position.CopyFrom(key.Position);
                 call.Expression = state.Result;
                 state.Result = call;
                 if (first) {
@@ -92,16 +93,16 @@ namespace Prirara.Parsing {
                     call.Format = "THENBYDESCENDING";
                 }
                 LambdaExpression lambda = new LambdaExpression();
-                lambda.Location.CopyFrom(key.Location);
+                lambda.Position.CopyFrom(key.Position);
                 call.Argument = lambda;
                 lambda.IsAsync = false;
                 lambda.Parameters = new ArgumentList();
                 TypeSymbol parameter = new TypeSymbol(false, true, true);
                 parameter.IsPublic = true;
-                parameter.Location.CopyFrom(key.Location);
+                parameter.Position.CopyFrom(key.Position);
                 parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
                 parameter.Origin = new ReferenceTemp(null, key);
-                parameter.Origin.Location.CopyFrom(key.Location);
+                parameter.Origin.Position.CopyFrom(key.Position);
                 lambda.Parameters.Add().Value = parameter;
                 // A comma continues the key list. Any other token ends the clause and is left for
                 // the body loop.
@@ -234,7 +235,7 @@ namespace Prirara.Parsing {
 
         private static bool ParseDistinct(ScopeContext context, QueryState state) {
             StringExpression call = new StringExpression();
-            context.Parser.Scanner.StoreLocation(call.Location);
+            context.Parser.Scanner.StoreLocation(call.Position);
             context.Parser.Scanner.Next();
             call.Expression = state.Result;
             call.Text = "Distinct";
@@ -245,7 +246,7 @@ namespace Prirara.Parsing {
 
         private static bool ParseReverse(ScopeContext context, QueryState state) {
             StringExpression call = new StringExpression();
-            context.Parser.Scanner.StoreLocation(call.Location);
+            context.Parser.Scanner.StoreLocation(call.Position);
             context.Parser.Scanner.Next();
             call.Expression = state.Result;
             call.Text = "Reverse";
@@ -271,17 +272,17 @@ namespace Prirara.Parsing {
                 return false;
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(argument.Location);
+            call.Position.CopyFrom(argument.Position);
             call.Expression = state.Result;
             TypeSymbol parameter;
             if (isWhile) {
                 call.Text = "TakeWhile";
                 call.Format = "TAKEWHILE";
                 parameter = new TypeSymbol(false, true, true);
-                parameter.Location.CopyFrom(argument.Location);
+                parameter.Position.CopyFrom(argument.Position);
                 parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
                 parameter.Origin = new ReferenceTemp(null, argument);
-                parameter.Origin.Location.CopyFrom(argument.Location);
+                parameter.Origin.Position.CopyFrom(argument.Position);
                 // In the while form the argument is replaced by a parameter symbol that carries
                 // the condition as its origin. Without this the predicate would not see the range
                 // variable.
@@ -293,7 +294,7 @@ namespace Prirara.Parsing {
             }
             state.Result = call;
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(argument.Location);
+            lambda.Position.CopyFrom(argument.Position);
             call.Argument = lambda;
             lambda.Parameters = new ArgumentList();
             lambda.Parameters.Add().Value = argument;
@@ -317,17 +318,17 @@ namespace Prirara.Parsing {
                 return false;
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(argument.Location);
+            call.Position.CopyFrom(argument.Position);
             call.Expression = state.Result;
             TypeSymbol parameter;
             if (isWhile) {
                 call.Text = "SkipWhile";
                 call.Format = "SKIPWHILE";
                 parameter = new TypeSymbol(false, true, true);
-                parameter.Location.CopyFrom(argument.Location);
+                parameter.Position.CopyFrom(argument.Position);
                 parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
                 parameter.Origin = new ReferenceTemp(null, argument);
-                parameter.Origin.Location.CopyFrom(argument.Location);
+                parameter.Origin.Position.CopyFrom(argument.Position);
                 argument = parameter;
             }
             else {
@@ -336,7 +337,7 @@ namespace Prirara.Parsing {
             }
             state.Result = call;
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(argument.Location);
+            lambda.Position.CopyFrom(argument.Position);
             call.Argument = lambda;
             lambda.Parameters = new ArgumentList();
             lambda.Parameters.Add().Value = argument;
@@ -402,7 +403,7 @@ namespace Prirara.Parsing {
                 }
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(source.Location);
+            call.Position.CopyFrom(source.Position);
             call.Expression = state.Result;
             state.Result = call;
             if (intoName == null) {
@@ -414,26 +415,26 @@ namespace Prirara.Parsing {
                 call.Format = "GROUPJOIN";
             }
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(source.Location);
+            lambda.Position.CopyFrom(source.Position);
             call.Argument = lambda;
             lambda.Parameters = new ArgumentList();
             lambda.Parameters.Add().Value = source;
             TypeSymbol parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(source.Location);
+            parameter.Position.CopyFrom(source.Position);
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             parameter.Origin = new ReferenceTemp(null, outerKeySelector);
-            parameter.Origin.Location.CopyFrom(outerKeySelector.Location);
+            parameter.Origin.Position.CopyFrom(outerKeySelector.Position);
             lambda.Parameters.Add().Value = parameter;
             parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(source.Location);
+            parameter.Position.CopyFrom(source.Position);
             // The inner variable is positional, because it is in scope only in the inner key
             // selector, not in the outer one.
             parameter.MemberList.Add(innerName, innerKey, null, MemberMode.Positional);
             parameter.Origin = new ReferenceTemp(null, innerKeySelector);
-            parameter.Origin.Location.CopyFrom(innerKeySelector.Location);
+            parameter.Origin.Position.CopyFrom(innerKeySelector.Position);
             lambda.Parameters.Add().Value = parameter;
             parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(source.Location);
+            parameter.Position.CopyFrom(source.Position);
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             if (intoName == null) {
                 parameter.MemberList.Add(innerName, innerKey, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
@@ -447,8 +448,8 @@ namespace Prirara.Parsing {
             if (resultSelector == null) {
                 LambdaBlock block = new LambdaBlock();
                 parameter.Origin = new ReferenceTemp(null, block);
-                parameter.Origin.Location.CopyFrom(source.Location);
-                block.Location.CopyFrom(source.Location);
+                parameter.Origin.Position.CopyFrom(source.Position);
+                block.Position.CopyFrom(source.Position);
                 LambdaClause[] clauses = new LambdaClause[2];
                 clauses[0] = new LambdaClause();
                 clauses[1] = new LambdaClause();
@@ -456,9 +457,9 @@ namespace Prirara.Parsing {
                 // it stay reachable through nesting.
                 clauses[0].IsTransparent = state.IsTransparent;
                 clauses[0].Value = new ConstantNode(parameter, 0);
-                clauses[0].Value.Location.CopyFrom(source.Location);
+                clauses[0].Value.Position.CopyFrom(source.Position);
                 clauses[1].Value = new ConstantNode(parameter, 1);
-                clauses[1].Value.Location.CopyFrom(source.Location);
+                clauses[1].Value.Position.CopyFrom(source.Position);
                 block.Site = new CallSite(clauses);
                 if (!IntroduceTransparentIdentifier(context, state)) {
                     return false;
@@ -466,7 +467,7 @@ namespace Prirara.Parsing {
             }
             else {
                 parameter.Origin = new ReferenceTemp(null, resultSelector);
-                parameter.Origin.Location.CopyFrom(source.Location);
+                parameter.Origin.Position.CopyFrom(source.Position);
             }
             return true;
         }
@@ -492,29 +493,29 @@ namespace Prirara.Parsing {
                 return false;
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(value.Location);
+            call.Position.CopyFrom(value.Position);
             call.Expression = state.Result;
             call.Text = "Select";
             call.Format = "SELECT";
             state.Result = call;
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(value.Location);
+            lambda.Position.CopyFrom(value.Position);
             call.Argument = lambda;
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(value.Location);
+            parameter.Position.CopyFrom(value.Position);
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             lambda.Parameters.Add().Value = parameter;
             LambdaBlock block = new LambdaBlock();
             parameter.Origin = new ReferenceTemp(null, block);
-            parameter.Origin.Location.CopyFrom(value.Location);
-            block.Location.CopyFrom(value.Location);
+            parameter.Origin.Position.CopyFrom(value.Position);
+            block.Position.CopyFrom(value.Position);
             LambdaClause[] clauses = new LambdaClause[2];
             clauses[0] = new LambdaClause();
             clauses[1] = new LambdaClause();
             clauses[0].IsTransparent = state.IsTransparent;
             clauses[0].Value = new ConstantNode(parameter, 0);
-            clauses[0].Value.Location.CopyFrom(value.Location);
+            clauses[0].Value.Position.CopyFrom(value.Position);
             // The second member is named after the with variable, so later clauses can refer to it
             // by that name.
             clauses[1].Key = key;
@@ -562,7 +563,7 @@ namespace Prirara.Parsing {
             if (castType != null) {
                 cast = new StringExpression();
                 cast.Expression = source;
-                cast.Location.CopyFrom(source.Location);
+                cast.Position.CopyFrom(source.Position);
                 cast.Text = "Cast";
                 cast.Format = "CAST";
                 cast.Argument = new LambdaExpression();
@@ -572,16 +573,16 @@ namespace Prirara.Parsing {
                 source = cast;
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(source.Location);
+            call.Position.CopyFrom(source.Position);
             call.Expression = state.Result;
             call.Text = "SelectMany";
             call.Format = "SELECTMANY";
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(source.Location);
+            lambda.Position.CopyFrom(source.Position);
             call.Argument = lambda;
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(source.Location);
+            parameter.Position.CopyFrom(source.Position);
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             lambda.Parameters.Add().Value = parameter;
             // state.Result is set before the selector is parsed. Any early return after this point
@@ -589,9 +590,9 @@ namespace Prirara.Parsing {
             // anyway.
             state.Result = call;
             parameter.Origin = new ReferenceTemp(null, source);
-            parameter.Origin.Location.CopyFrom(source);
+            parameter.Origin.Position.CopyFrom(source);
             parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(source.Location);
+            parameter.Position.CopyFrom(source.Position);
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             parameter.MemberList.Add(name, key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             lambda.Parameters.Add().Value = parameter;
@@ -602,21 +603,21 @@ namespace Prirara.Parsing {
                     return false;
                 }
                 parameter.Origin = new ReferenceTemp(null, selector);
-                parameter.Origin.Location.CopyFrom(selector);
+                parameter.Origin.Position.CopyFrom(selector);
             }
             else {
                 LambdaBlock block = new LambdaBlock();
-                block.Location.CopyFrom(source.Location);
+                block.Position.CopyFrom(source.Position);
                 LambdaClause[] clauses = new LambdaClause[2];
                 clauses[0] = new LambdaClause();
                 clauses[1] = new LambdaClause();
                 clauses[0].IsTransparent = state.IsTransparent;
                 clauses[0].Value = new ConstantNode(parameter, 0);
                 clauses[1].Value = new ConstantNode(parameter, 1);
-                clauses[0].Value.Location.CopyFrom(source.Location);
-                clauses[1].Value.Location.CopyFrom(source.Location);
+                clauses[0].Value.Position.CopyFrom(source.Position);
+                clauses[1].Value.Position.CopyFrom(source.Position);
                 parameter.Origin = new ReferenceTemp(null, block);
-                parameter.Origin.Location.CopyFrom(block);
+                parameter.Origin.Position.CopyFrom(block);
                 block.Site = new CallSite(clauses);
                 if (!IntroduceTransparentIdentifier(context, state)) {
                     return false;
@@ -640,21 +641,21 @@ namespace Prirara.Parsing {
                 return false;
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(condition.Location);
+            call.Position.CopyFrom(condition.Position);
             call.Expression = state.Result;
             state.Result = call;
             call.Text = "Where";
             call.Format = "WHERE";
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(condition.Location);
+            lambda.Position.CopyFrom(condition.Position);
             call.Argument = lambda;
             lambda.IsAsync = false;
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(condition.Location);
+            parameter.Position.CopyFrom(condition.Position);
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             parameter.Origin = new ReferenceTemp(null, condition);
-            parameter.Origin.Location.CopyFrom(condition);
+            parameter.Origin.Position.CopyFrom(condition);
             lambda.Parameters.Add().Value = parameter;
             return true;
         }
@@ -703,31 +704,31 @@ namespace Prirara.Parsing {
                 context.Parser.Scanner.Next();
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(keySelector.Location);
+            call.Position.CopyFrom(keySelector.Position);
             call.Expression = state.Result;
             state.Result = call;
             call.Text = "GroupBy";
             call.Format = "GROUPBY";
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(keySelector.Location);
+            lambda.Position.CopyFrom(keySelector.Position);
             call.Argument = lambda;
             lambda.IsAsync = false;
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(keySelector.Location);
+            parameter.Position.CopyFrom(keySelector.Position);
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             parameter.Origin = new ReferenceTemp(null, keySelector);
-            parameter.Origin.Location.CopyFrom(keySelector.Location);
+            parameter.Origin.Position.CopyFrom(keySelector.Position);
             lambda.Parameters.Add().Value = parameter;
             if (element != null) {
                 // An element that is just the range variable itself adds no element selector. In
                 // that case GroupBy is called with the key lambda only.
                 if (element.ValueKind != ValueKind.Identifier || ((StringExpression)element).Format != state.Key || ((StringExpression)element).Argument != null || ((StringExpression)element).Expression != null) {
                     parameter = new TypeSymbol(false, true, true);
-                    parameter.Location.CopyFrom(keySelector.Location);
+                    parameter.Position.CopyFrom(keySelector.Position);
                     parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
                     parameter.Origin = new ReferenceTemp(null, element);
-                    parameter.Origin.Location.CopyFrom(keySelector.Location);
+                    parameter.Origin.Position.CopyFrom(keySelector.Position);
                     lambda.Parameters.Add().Value = parameter;
                 }
             }
@@ -754,23 +755,23 @@ namespace Prirara.Parsing {
                 return false;
             }
             StringExpression call = new StringExpression();
-            call.Location.CopyFrom(selector.Location);
+            call.Position.CopyFrom(selector.Position);
             call.Expression = state.Result;
             state.Result = call;
             call.Text = "Select";
             call.Format = "SELECT";
             LambdaExpression lambda = new LambdaExpression();
-            lambda.Location.CopyFrom(selector.Location);
+            lambda.Position.CopyFrom(selector.Position);
             call.Argument = lambda;
             lambda.IsAsync = false;
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
-            parameter.Location.CopyFrom(selector.Location);
+            parameter.Position.CopyFrom(selector.Position);
             // Only Select and OrderBy mark their parameter public.
             parameter.IsPublic = true;
             parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
             parameter.Origin = new ReferenceTemp(null, selector);
-            parameter.Origin.Location.CopyFrom(selector);
+            parameter.Origin.Position.CopyFrom(selector);
             lambda.Parameters.Add().Value = parameter;
             if (context.Parser.Scanner.Token == TokenKind.Into) {
                 context.Parser.Scanner.Next();
@@ -821,7 +822,7 @@ namespace Prirara.Parsing {
             if (castType != null) {
                 cast = new StringExpression();
                 cast.Expression = source;
-                cast.Location.CopyFrom(source.Location);
+                cast.Position.CopyFrom(source.Position);
                 cast.Text = "Cast";
                 cast.Format = "CAST";
                 cast.Argument = new LambdaExpression();
