@@ -33,6 +33,21 @@ namespace BranoMex.Prirara.PERWAPI
         TrackDebugData = 0x10000,
     }
 
+    /// <summary>
+    /// The runtime a PE file targets (the metadata version the importer reads from mscorlib). The
+    /// values follow the callers' checks: from Version2 on, security attributes are written in
+    /// attribute form; from Version4 on, dynamic types are enabled.
+    /// </summary>
+    public enum NetVersion
+    {
+        Version1 = 0,
+        Version11 = 1,
+        Version2 = 3,
+        Version3 = 4,
+        Version35 = 5,
+        Version4 = 6,
+    }
+
     public enum StrongNameFlags
     {
         None = 0,
@@ -123,6 +138,11 @@ namespace BranoMex.Prirara.PERWAPI
         {
             this.Module.RuntimeVersion = version;
             this.Module.Runtime = version.StartsWith("v4", StringComparison.Ordinal) ? TargetRuntime.Net_4_0 : TargetRuntime.Net_2_0;
+        }
+
+        public void SetRuntimeVersion(NetVersion version)
+        {
+            this.SetRuntimeVersion(version >= NetVersion.Version4 ? "v4.0.30319" : version >= NetVersion.Version2 ? "v2.0.50727" : "v1.1.4322");
         }
 
         public void SetIsDll(bool isDll)

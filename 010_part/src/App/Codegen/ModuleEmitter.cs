@@ -1,0 +1,83 @@
+namespace App.Codegen
+{
+    using System;
+    using ڄ;
+
+    /// <summary>
+    /// Drives one back end for a compiled project: the build selects the back end by name, passes
+    /// it the compilation parameters, and after the project has compiled (Finished) the emitter
+    /// starts the output; Generate writes it.
+    /// </summary>
+    internal class ModuleEmitter : IDisposable
+    {
+        public ModuleEmitter(ValidatorBase project, ContextInfo host)
+        {
+            this.Project = project;
+            this.Host = host;
+        }
+
+        public ValidatorBase Project { get; private set; }
+        public ContextInfo Host { get; private set; }
+        public CodeGenerator Generator { get; private set; }
+
+        public bool IsLibrary { get; set; }
+        public bool IsDebug { get; set; }
+        public bool EmitLineInfo { get; set; }
+        public string MainTypeName { get; set; }
+        public string OutputName { get; set; }
+        /// <summary>Set by the back end when something it reported stops the output.</summary>
+        public bool HasErrors { get; set; }
+
+        /// <summary>Selects the back end registered under the name ("DotNet").</summary>
+        public void SelectGenerator(string name)
+        {
+            this.Generator = CodeGenerator.Create(name);
+        }
+
+        /// <summary>Lets the back end register its own types before the sources are compiled.</summary>
+        public void Initialize()
+        {
+            this.Generator.AddInternalTypes(this.Project);
+        }
+
+        public void SetCompilationParameter(string name, object value)
+        {
+            this.Generator.SetCompilationParameter(name, value);
+        }
+
+        /// <summary>Hooked to the project's Finished event: starts the output once the project compiled.</summary>
+        public void OnCompileFinished(object sender)
+        {
+            if (!this.Generator.Begin(this))
+            {
+                this.HasErrors = true;
+            }
+        }
+
+        /// <summary>The back end's handle of a type; the first request creates it.</summary>
+        public ITypeScope GetTypeRef(TypeReference type)
+        {
+            ITypeScope result = type.Payload as ITypeScope;
+            if (result == null)
+            {
+                result = this.Generator.GetTypeRef(type);
+            }
+            return result;
+        }
+
+        /// <summary>Writes the output; false when errors were reported.</summary>
+        public bool Generate()
+        {
+            return !this.HasErrors && this.Generator.Generate();
+        }
+
+        public void Dispose()
+        {
+            IDisposable generator = this.Generator as IDisposable;
+            if (generator != null)
+            {
+                generator.Dispose();
+            }
+        }
+    }
+}
