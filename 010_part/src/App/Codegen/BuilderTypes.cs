@@ -99,20 +99,6 @@ public enum TypeLayout : int {
   Explicit,
 }
 
-public enum CallConvention : int {
-  Default,
-  VarArg,
-}
-
-/// <summary>The labels of a switch, in case order starting at 0.</summary>
-public sealed class SwitchTable {
-  public SwitchTable(object[] labels) {
-    Labels = labels;
-  }
-
-  public object[] Labels { get; private set; }
-}
-
 /// <summary>A field, or another member that an instruction takes as a token.</summary>
 public interface IMemberReference {
 }

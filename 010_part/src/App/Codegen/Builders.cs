@@ -102,30 +102,30 @@ public interface IFieldBuilder : IMemberReference {
 /// </summary>
 public interface IMethodBuilder : IReference, IStackBuilder {
   void SetVisibility(ڄ.MemberVisibility visibility);
-  void SetStatic(bool value);
-  void SetSpecialName(bool value);
-  void SetVirtual(bool value);
-  void SetCallingConvention(CallConvention convention);
-  void SetFlags(ڄ.MethodFlags flags);
+  void MarkSpecialName(bool value);
+  void MarkRTSpecialName(bool value);
+  void MarkFinal(bool value);
+  void SetSpecialName(SpecialMethodType kind);
+  void SetMethodFlags(ڄ.MethodFlags flags);
   /// <summary>
   /// Sets how many parameters the method has; GetParameter indexes are expected to be below this
   /// count.
   /// </summary>
-  void SetParameterCount(int count);
-  void MarkAbstract();
-  IParameterBuilder GetParameter(int index);
+  void AddParams(int count);
+  void Complete();
+  IParameterBuilder GetParamAt(int index);
   void SetReturnType(ITypeScope type);
   void SetImplementation(ImplementationKind kind);
   /// <summary>
   /// Starts the body; SetMaxStack, DeclareLocal and emitting go after this.
   /// </summary>
-  void BeginBody();
+  void CommitLocals();
   void SetMaxStack(int size);
-  ILocalBuilder DeclareLocal(int index);
-  object GetBody();
-  void SetLocalCount(int count);
-  void SetContext(EmitContext context);
-  IGenericParamBuilder DefineGenericParameter(string name);
+  ILocalBuilder GetLocalAt(int index);
+  object GetCilWriter();
+  void AddLocals(int count);
+  void BeginCode(EmitContext context);
+  IGenericParamBuilder AddGenericParameter(string name);
   IGenericParamBuilder GetGenericParameter(int index);
   void EmitTypeToken(Core.IBuildInfo info);
   void EmitBranchTarget(IResourceWriter writer);
@@ -143,74 +143,74 @@ public interface IStackBuilder {
   /// matched by one PopCodeGen.
   /// </summary>
   object PopCodeGen();
-  void EmitLoadArgument(int index, bool address);
-  void EmitStoreArgument(int index);
+  void EmitLoadArg(int index, bool address);
+  void EmitStoreArg(int index);
   void EmitLoadLocal(int index, bool address);
   void EmitLdcI4(int value);
-  void Emit(Operation code);
+  void EmitOperation(Operation code);
   void EmitNull();
   void EmitBoolean(bool value);
   /// <summary>
   /// Overloaded for int and uint, as is EmitLong for long and ulong, so a literal's C# type picks
   /// the overload. For example, 5u calls the uint version.
   /// </summary>
-  void EmitInteger(int value);
-  void EmitLong(long value);
-  void EmitInteger(uint value);
-  void EmitLong(ulong value);
+  void EmitInt32(int value);
+  void EmitInt64(long value);
+  void EmitInt32(uint value);
+  void EmitInt64(ulong value);
   void EmitString(string value);
   void EmitDouble(double value);
   void EmitSingle(float value);
   void EmitChar(char value);
-  void EmitSwitch(SwitchTable table);
-  void EmitReference(RefKind kind, IReference target);
+  void EmitConvert(ConversionTarget target);
+  void EmitCall(RefKind kind, IReference target);
   void EmitConstrainedCall(ITypeScope type, IReference target);
-  void EmitScoped(ScopeKind kind, object value);
+  void EmitBranch(ScopeKind kind, object label);
   void EmitLoadType(ITypeScope type);
-  void EmitBox(ITypeScope type, bool unbox);
+  void EmitUnbox(ITypeScope type, bool any);
   void EmitCastClass(ITypeScope type);
-  void EmitIsInstance(ITypeScope type);
-  void EmitUnbox(ITypeScope type);
-  void EmitUnboxAny(ITypeScope type);
+  void EmitIsInst(ITypeScope type);
+  void EmitLoadIndirect(ITypeScope type);
+  void EmitRefAnyVal(ITypeScope type);
   void EmitNewArray(ITypeScope type);
-  void EmitLoadElement(ITypeScope type);
+  void EmitMkRefAny(ITypeScope type);
   void EmitStoreElement(ITypeScope type);
-  void EmitNewObject(ITypeScope type);
-  void EmitLoadIndirect(ITypeScope type, bool address);
+  void EmitTypeOf(ITypeScope type);
+  void EmitLoadElement(ITypeScope type, bool address);
   void EmitStoreIndirect(ITypeScope type);
-  void EmitConstant(ITypeScope type, object value);
+  void EmitInitializeArray(ITypeScope type, object field);
   void EmitSizeOf(ITypeScope type);
-  void EmitCallStatic(ITypeScope type, IReference target);
-  void EmitCallConstructor(ITypeScope type, IReference target);
-  void EmitMemberToken(ITypeScope type, IMemberReference member);
-  void EmitCall(IReference method, bool isVirtual);
-  void EmitInitObject(ITypeScope type);
+  void EmitMethodOf(ITypeScope type, IReference target);
+  void EmitConstructorOf(ITypeScope type, IReference target);
+  void EmitFieldOf(ITypeScope type, IMemberReference field);
+  void EmitLoadFunction(IReference method, bool isVirtual);
+  void EmitInitObj(ITypeScope type);
   void EmitLoadField(IMemberReference field, bool address);
   void EmitLoadStaticField(IMemberReference field, bool address);
   void EmitStoreField(IMemberReference field);
   void EmitStoreStaticField(IMemberReference field);
-  void BeginSpan(ڄ.SourcePosition span);
-  void EndSpan(ڄ.SourcePosition span);
+  void EmitGenericHelperCall(ڄ.TypeReference type);
+  void EmitFixedBufferAddress(ڄ.TypeReference type);
   void EmitArgList(object[] args);
-  void EmitReturn();
+  void OpenScope();
   /// <summary>
-  /// The returned object is opaque; pass it unchanged to MarkLabel, EmitBranch or EmitLeave.
+  /// Closes the try part; the returned block is what BeginFinally, BeginCatch and the filter calls take.
   /// </summary>
-  object DefineLabel();
-  void MarkLabel(object label);
-  void EmitBranch(object label);
-  void EmitBranchIfTrue(object label, ITypeScope type);
-  void EmitBranchIfFalse(object label, ITypeScope type);
-  void EmitLeave(object label);
+  object EndTry();
+  void EndFinally(object block);
+  void BeginFilter(object block);
+  void BeginCatch(object block, ITypeScope type);
+  void EndCatch(object block, ITypeScope type);
+  void BeginFilterHandler(object block);
   /// <summary>
-  /// The object returned here is the block passed to BeginFinally or BeginCatch; EndTry closes it.
+  /// Returns the filter's start label, which EndFilterHandler takes.
   /// </summary>
-  object BeginTry(object label);
+  object EndFilter(object block);
   void BeginFinally(object block);
-  void BeginCatch(object block, object label);
-  void EndTry();
+  void EndFilterHandler(object block, object filterLabel);
+  void BeginTry();
   void EmitDebugLocal(int index, string name);
-  void EmitDuplicate();
+  void CloseScope();
   /// <summary>
   /// Positions are given as start and end line and column pairs, plus the document writer they
   /// belong to.
