@@ -58,9 +58,9 @@ namespace AspectBinding
 
 		public void ResolveMembers()
 		{
-			Frontend.ScopeContext scope = Host.GetScope((ڄ.ClassSymbol)null);
+			ScopeContext scope = Host.GetScope((ڄ.ClassSymbol)null);
 			// Resolution failure does not throw; it only marks the compilation as having errors.
-			if (!Host.Context.ResolveAttribute(scope.aFile as Frontend.Session, scope, declaration, target))
+			if (!Host.Context.ResolveAttribute(scope.aFile as Session, scope, declaration, target))
 			{
 				Host.Context.HasErrors = true;
 			}
@@ -109,12 +109,12 @@ namespace AspectBinding
 
 		public BranoMex.Prirara.Cirrus.Values.Value GetNamedParameterValue(int index)
 		{
-			return Host.WrapValue(declaration.NamedArguments[index].Value);
+			return Host.ToCirrusValue(declaration.NamedArguments[index].Value);
 		}
 
 		public BranoMex.Prirara.Cirrus.Values.Value GetParameter(int index)
 		{
-			return Host.WrapValue(declaration.Arguments[index].Value);
+			return Host.ToCirrusValue(declaration.Arguments[index].Value);
 		}
 
 		public BranoMex.Prirara.Cirrus.IMethod Constructor

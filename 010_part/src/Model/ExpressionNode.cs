@@ -15,6 +15,14 @@ namespace ڄ
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
         Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
         EventAccess, Indexer,
+
+        // The kinds the IDE code model (009) gives its evaluated values (it names this enum
+        // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
+        Invalid, AnnotationName, AnnotationValue, Anonymous, AttributeValue,
+        CallableSelectorExpression, ClassReference, ConversionExpression, Error, Event, Expression,
+        ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
+        Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
+        tyMetaType, tyNull,
     }
 
     public enum CallKind
@@ -258,7 +266,7 @@ namespace ڄ
     }
 
     /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
-    public class FieldSymbol : MemberDefinition, SymbolOwner
+    public partial class FieldSymbol : MemberDefinition, SymbolOwner
     {
         MemberKind SymbolOwner.Accessibility { get { return this is ConstantSymbol ? MemberKind.Constant : MemberKind.Field; } }
 
@@ -307,7 +315,7 @@ namespace ڄ
         public FieldSymbol Field { get { return Member; } set { Member = value; } }
     }
 
-    public class UnaryNode : TypedNode
+    public partial class UnaryNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Unary; } }
         public ExpressionNode Operand { get; set; }

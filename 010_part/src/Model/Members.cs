@@ -85,7 +85,7 @@ namespace ڄ
     }
 
     /// <summary>A custom attribute applied to a type or member: its type and constant arguments.</summary>
-    public class CustomAttribute
+    public partial class CustomAttribute
     {
         private readonly TypeReference attributeType;
         private readonly List<ExpressionNode> arguments = new List<ExpressionNode>();
@@ -163,6 +163,8 @@ namespace ڄ
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
     public class ContextInfo
     {
+        /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
+        public Build.AppDomainHolder ResourceDomain { get; set; }
     }
 
     public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember
