@@ -1115,7 +1115,7 @@ namespace Build {
       project.AddDefines(fProject.Options.DefaultUses.Replace(";", ","));
       project.HasExtension = config.CodeFlowAnalysis;
       project.TargetTypeName = config.FutureHelperClassName;
-      project.UseExtensionHost = config.UseExtensionHost;
+      project.UseExtensionHost = config.RequireExplicitLocalInitialization;
       project.TraceEnabled = true;
       if (config.DebugClass != null && config.DebugClass != "")
         project.AssertClassName = config.DebugClass;
