@@ -91,7 +91,7 @@ internal static class DeclarationParser
         // is allowed, because the owner is always the parent method's class.
         if (parentMethod != null)
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
             {
                 return false;
             }
@@ -271,7 +271,7 @@ internal static class DeclarationParser
                 }
                 else
                 {
-                    context.Host.ReportError(context.Unit, OpCode.EcIdentifierExpected, "");
+                    context.Host.ReportError(context.Unit, OpCode.IdentifierExpected, "");
                     return false;
                 }
                 // The name ends at the first segment that is not followed by a dot.
@@ -300,7 +300,7 @@ internal static class DeclarationParser
         // further down.
         if (names[0] == null && methodKind != MethodKind2.Finalizer && methodKind != MethodKind2.Constructor)
         {
-            context.Host.ReportError(context.Unit, OpCode.EcInvalidMethodName, "");
+            context.Host.ReportError(context.Unit, OpCode.InvalidMethodName, "");
             return false;
         }
         if (methodKind == MethodKind2.Operator)
@@ -383,14 +383,14 @@ internal static class DeclarationParser
                     names = new string[] { "op_In", "OP_IN" };
                     break;
                 default:
-                    context.Host.ReportError(context.Unit, OpCode.EcOperatorInvalidName, names[0]);
+                    context.Host.ReportError(context.Unit, OpCode.OperatorInvalidName, names[0]);
                     return false;
             }
             // Operators must be declared as class methods. A missing class modifier is reported,
             // but the method is still treated as static so the signature matches its declaration.
             if (!isStatic)
             {
-                context.Host.ReportError(context.Unit, OpCode.EcOperatorMustBeClass, "");
+                context.Host.ReportError(context.Unit, OpCode.OperatorMustBeClass, "");
                 hasErrors = true;
                 context.Host.HasFatalError = true;
             }
@@ -459,7 +459,7 @@ internal static class DeclarationParser
         // are rejected and then end parsing below.
         if (ownerType != null && !(ownerType is ClassSymbol))
         {
-            context.Host.ReportError(context.Unit, OpCode.EcMethodMustBeImplementedInTheSameFile, "");
+            context.Host.ReportError(context.Unit, OpCode.MethodMustBeImplementedInTheSameFile, "");
             hasErrors = true;
             context.Host.HasFatalError = true;
             ownerType = null;
@@ -470,7 +470,7 @@ internal static class DeclarationParser
             // is reported but then replaced, so later matching still works.
             if (names[1] != null && names[1] != "FINALIZE" && names[1] != "~")
             {
-                context.Host.ReportError(context.Unit, OpCode.EcInvalidFinalizerName, names[0]);
+                context.Host.ReportError(context.Unit, OpCode.InvalidFinalizerName, names[0]);
                 context.Host.HasFatalError = true;
             }
             names[0] = "~";
@@ -596,7 +596,7 @@ internal static class DeclarationParser
                 if (context.Unit.Tokenizer.Token == TokenKind.Empty)
                 {
                     context.Unit.Tokenizer.Next();
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
                     }
@@ -627,7 +627,7 @@ internal static class DeclarationParser
                 if (context.Unit.Tokenizer.Token == TokenKind.Empty)
                 {
                     context.Unit.Tokenizer.Next();
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
                     }
@@ -657,13 +657,13 @@ internal static class DeclarationParser
                     switch (methodKind)
                     {
                         case MethodKind2.Constructor:
-                            context.Host.ReportError(context.Unit, OpCode.EcNoMatchingConstructorDeclaration, ownerClass.Name);
+                            context.Host.ReportError(context.Unit, OpCode.NoMatchingConstructorDeclaration, ownerClass.Name);
                             break;
                         case MethodKind2.Finalizer:
-                            context.Host.ReportError(context.Unit, OpCode.EcNoMatchingFinalizerDeclaration, ownerClass.Name);
+                            context.Host.ReportError(context.Unit, OpCode.NoMatchingFinalizerDeclaration, ownerClass.Name);
                             break;
                         default:
-                            context.Host.ReportError(context.Unit, OpCode.EcNoMatchingMethodDeclaration, ownerClass.Name + "." + names[0]);
+                            context.Host.ReportError(context.Unit, OpCode.NoMatchingMethodDeclaration, ownerClass.Name + "." + names[0]);
                             break;
                     }
                     context.Host.HasFatalError = true;
@@ -757,11 +757,11 @@ internal static class DeclarationParser
                                 context.Host.HasFatalError = true;
                                 if (method.Implementation != null)
                                 {
-                                    context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                    context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                                 }
                                 else
                                 {
-                                    context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                    context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                                 }
                             }
                         }
@@ -770,11 +770,11 @@ internal static class DeclarationParser
                             context.Host.HasFatalError = true;
                             if (method.Implementation != null)
                             {
-                                context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                             }
                             else
                             {
-                                context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                             }
                         }
                     }
@@ -809,7 +809,7 @@ internal static class DeclarationParser
             // An implementation must be in the same file as its declaration.
             if (method.Unit != context.Unit)
             {
-                context.Host.ReportError(context.Unit, OpCode.EcMethodMustBeImplementedInTheSameFile, "");
+                context.Host.ReportError(context.Unit, OpCode.MethodMustBeImplementedInTheSameFile, "");
                 context.Host.HasFatalError = true;
             }
         }
@@ -837,7 +837,7 @@ internal static class DeclarationParser
         if (context.Unit.Tokenizer.ContextToken == TokenKind.External)
         {
             context.Unit.Tokenizer.Next();
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 context.Host.HasFatalError = true;
             }
@@ -1102,7 +1102,7 @@ internal static class DeclarationParser
         List<SourceLocation> locations = new List<SourceLocation>();
         do
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 return false;
@@ -1121,7 +1121,7 @@ internal static class DeclarationParser
             {
                 multiple = true;
                 context.Unit.Tokenizer.Next();
-                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                 {
                     ParseHelpers.SkipOptionalBoundary(context);
                     context.Host.HasFatalError = true;
@@ -1182,7 +1182,7 @@ internal static class DeclarationParser
                 ParseHelpers.SkipToMemberBoundary(context);
                 return false;
             }
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 context.Host.HasFatalError = true;
@@ -1213,7 +1213,7 @@ internal static class DeclarationParser
                         context.Host.ReportError(context.Unit, OpCode.PinnedRequiresPointer, "");
                         context.Host.HasFatalError = true;
                     }
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {
                         ParseHelpers.SkipOptionalBoundary(context);
                         context.Host.HasFatalError = true;
@@ -1326,7 +1326,7 @@ internal static class DeclarationParser
         List<SourceLocation> locations = new List<SourceLocation>();
         locations.Add(span);
         context.Unit.Tokenizer.Next();
-        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
         {
             ParseHelpers.SkipOptionalBoundary(context);
             return;
@@ -1338,7 +1338,7 @@ internal static class DeclarationParser
         {
             multiple = true;
             context.Unit.Tokenizer.Next();
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 context.Host.HasFatalError = true;
@@ -1416,7 +1416,7 @@ internal static class DeclarationParser
         // can be the last statement.
         if (context.Unit.Tokenizer.Token != TokenKind.Until && context.Unit.Tokenizer.Token != TokenKind.Finally && context.Unit.Tokenizer.Token != TokenKind.Else && context.Unit.Tokenizer.Token != TokenKind.End && context.Unit.Tokenizer.Token != TokenKind.Except)
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 context.Host.HasFatalError = true;
@@ -1433,7 +1433,7 @@ internal static class DeclarationParser
                     context.Host.ReportError(context.Unit, OpCode.PinnedRequiresPointer, "");
                     context.Host.HasFatalError = true;
                 }
-                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                 {
                     ParseHelpers.SkipOptionalBoundary(context);
                     context.Host.HasFatalError = true;
@@ -1566,7 +1566,7 @@ internal static class DeclarationParser
                         modifier = ParameterModifier.Out;
                         context.Unit.Tokenizer.Next();
                     }
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                     {
                         hasErrors = true;
                         if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
@@ -1583,7 +1583,7 @@ internal static class DeclarationParser
                     {
                         multiple = true;
                         context.Unit.Tokenizer.Next();
-                        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                         {
                             hasErrors = true;
                             if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
@@ -1722,7 +1722,7 @@ internal static class DeclarationParser
         // Methods must end the signature with one.
         if (!isProperty || context.Unit.Tokenizer.Token == TokenKind.Semicolon)
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 hasErrors = true;
                 if (!ParseHelpers.SkipToMemberBoundary(context))
@@ -1842,7 +1842,7 @@ internal static class DeclarationParser
             context.Unit.Tokenizer.MarkEnd(span);
             contracts.Add(condition, message, span);
             // Each condition must end with a semicolon.
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 return false;
             }
@@ -1865,7 +1865,7 @@ internal static class DeclarationParser
             context.Unit.Tokenizer.Next();
             while (true)
             {
-                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                 {
                     return false;
                 }

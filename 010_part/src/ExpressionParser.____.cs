@@ -99,7 +99,7 @@ internal static class ResolutionRules {
                 } else if (scope.Session.Lexer.Token == TokenKind.Identifier && (scope.CurrentType == null || !MemberResolver2.CheckMemberNameConflict(scope, scope.Session.Lexer.Text, scope.Session.Lexer.UpperText, scope.CurrentType, scope.Session))) {
                     scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, scope.Session.Lexer.Text);
                 } else {
-                    scope.Host.ReportError(scope.Session, OpCode.EcSyntaxError, "");
+                    scope.Host.ReportError(scope.Session, OpCode.SyntaxError, "");
                 }
             }
             return null;
@@ -485,7 +485,7 @@ internal static class ResolutionRules {
         }
         // Only the parenthesized future form consumes a closing parenthesis.
         if (expectCloseParen) {
-            if (!scope.Host.CheckUnitFeature(scope.Session, TokenKind.CloseParen, OpCode.EcCloseParenthesisExpected)) {
+            if (!scope.Host.CheckUnitFeature(scope.Session, TokenKind.CloseParen, OpCode.CloseRoundExpected)) {
                 return ResolveResult.Failed;
             }
             scope.Session.Lexer.Next();
@@ -526,7 +526,7 @@ internal static class ResolutionRules {
                 return ResolveResult.Failed;
             }
             if (scope.Session.Lexer.Token != TokenKind.Begin) {
-                scope.Host.ReportError(scope.Session, OpCode.EcBeginExpected, "");
+                scope.Host.ReportError(scope.Session, OpCode.BeginExpected, "");
                 return ResolveResult.Failed;
             }
         }
@@ -671,7 +671,7 @@ internal static class ResolutionRules {
 		// Unmanaged pointer types outside unsafe methods are reported as fatal, but parsing
 		// continues so later errors can still be found.
 		if (type.IsUnmanagedPtr && scope.CurrentMember != null && !((MethodDefinition)scope.CurrentMember).IsUnsafe) {
-			scope.Host.ReportError(scope.Session, OpCode.EcUnsafeCodeNotAllowed, "");
+			scope.Host.ReportError(scope.Session, OpCode.UnsafeCodeNotAllowed, "");
 			scope.Host.HasFatalError = true;
 		}
 		scope.Session.Lexer.Next();
@@ -680,7 +680,7 @@ internal static class ResolutionRules {
 			return ResolveResult.Failed;
 		}
 		if (scope.Session.Lexer.Token != TokenKind.CloseParen) {
-			scope.Host.ReportError(scope.Session, OpCode.EcCloseParenthesisExpected, "");
+			scope.Host.ReportError(scope.Session, OpCode.CloseRoundExpected, "");
 			return ResolveResult.Failed;
 		}
 		scope.Session.Lexer.Next();
@@ -743,7 +743,7 @@ internal static class ResolutionRules {
 			// "Type(args)" here is a cast and takes exactly one argument. For example, "array of
 			// Integer(a, b)" is a fatal error.
 			if (arguments.Count != 1) {
-				scope.Host.ReportError(scope.Session, OpCode.EcInvalidNumberOfParameters, "1");
+				scope.Host.ReportError(scope.Session, OpCode.InvalidNumberOfParameters, "1");
 				scope.Host.HasFatalError = true;
 				return ResolveResult.Failed;
 			}
@@ -800,7 +800,7 @@ internal static class ResolutionRules {
 			member.Format = ".";
 		}
 		else {
-			scope.Host.ReportError(scope.Session, OpCode.EcIdentifierExpected, "");
+			scope.Host.ReportError(scope.Session, OpCode.IdentifierExpected, "");
 			return ResolveResult.Failed;
 		}
 		scope.Session.Lexer.Next();
@@ -996,7 +996,7 @@ internal static class ResolutionRules {
         }
         // Result is only valid where the current member is a method.
         if (!(scope.CurrentMember is MethodDefinition)) {
-            scope.Host.ReportError(scope.Session, OpCode.EcMethodDoesNotHaveAResult, "");
+            scope.Host.ReportError(scope.Session, OpCode.MethodDoesNotHaveAResult, "");
             return ResolveResult.Failed;
         }
         ((MethodDefinition)scope.CurrentMember).UsesResult = true;
@@ -1177,7 +1177,7 @@ internal static class ResolutionRules {
                 scope.Session.Lexer.Next();
                 expression = scope.Host.ExpandReference(scope.CurrentMember as MethodDefinition, parent, reference, false);
                 if (expression == null) {
-                    scope.Host.ReportError(scope.Session, OpCode.EcVariableExpected, "");
+                    scope.Host.ReportError(scope.Session, OpCode.VariableExpected, "");
                     return ResolveResult.Failed;
                 }
                 return ResolveResult.Resolved;
@@ -1195,7 +1195,7 @@ internal static class ResolutionRules {
                 scope.Session.Lexer.Next();
                 expression = scope.Host.ExpandReference((MethodDefinition)scope.CurrentMember, parent, argument, false);
                 if (expression == null) {
-                    scope.Host.ReportError(scope.Session, OpCode.EcVariableExpected, "");
+                    scope.Host.ReportError(scope.Session, OpCode.VariableExpected, "");
                     return ResolveResult.Failed;
                 }
                 return ResolveResult.Resolved;
@@ -1310,11 +1310,11 @@ internal static class ResolutionRules {
 		// Both checks report fatal errors but still build the indexer node, so parsing can
 		// continue.
 		if (type is BoundedArray && !scope.Host.RequiresValidation(scope.CurrentMember as MethodDefinition, expression, true)) {
-			scope.Host.ReportError(scope.Session, OpCode.EcVariableExpected, "");
+			scope.Host.ReportError(scope.Session, OpCode.VariableExpected, "");
 			scope.Host.HasFatalError = true;
 		}
 		if (scope.Host.IsArrayLike(type) && !scope.CurrentMember.IsUnsafe) {
-			scope.Host.ReportError(scope.Session, OpCode.EcUnsafeCodeNotAllowed, "");
+			scope.Host.ReportError(scope.Session, OpCode.UnsafeCodeNotAllowed, "");
 			scope.Host.HasFatalError = true;
 		}
 		ArgumentsNode indexer = new ArgumentsNode();
@@ -1398,7 +1398,7 @@ internal static class ResolutionRules {
 	/// </summary>
 	internal static ResolveResult ParseAddressOf(ScopeContext scope, ref ExpressionNode expression) {
 		if (!scope.CurrentMember.IsUnsafe) {
-			scope.Host.ReportError(scope.Session, OpCode.EcUnsafeCodeNotAllowed, "");
+			scope.Host.ReportError(scope.Session, OpCode.UnsafeCodeNotAllowed, "");
 			scope.Host.HasFatalError = true;
 		}
 		if (!CallBinder.EnsureResolved(scope.Host, scope, expression)) {
@@ -1429,7 +1429,7 @@ internal static class ResolutionRules {
 			TypeReference staticType = ((LocalVariableExpression)expression).Type;
 			scope.Session.Lexer.Next();
 			if (scope.Session.Lexer.Token != TokenKind.Identifier && scope.Session.Lexer.Token != TokenKind.Constructor) {
-				scope.Host.ReportError(scope.Session, OpCode.EcIdentifierExpected, "");
+				scope.Host.ReportError(scope.Session, OpCode.IdentifierExpected, "");
 				return ResolveResult.Failed;
 			}
 			if (scope.Session.Lexer.Token == TokenKind.Constructor) {
@@ -1468,7 +1468,7 @@ internal static class ResolutionRules {
 		}
 		scope.Session.Lexer.Next();
 		if (scope.Session.Lexer.Token != TokenKind.Identifier) {
-			scope.Host.ReportError(scope.Session, OpCode.EcIdentifierExpected, "");
+			scope.Host.ReportError(scope.Session, OpCode.IdentifierExpected, "");
 			return ResolveResult.Failed;
 		}
 		if (nilSafe && type != null) {
@@ -1488,7 +1488,7 @@ internal static class ResolutionRules {
 					target.ResultType = type;
 				}
 				if (type is GenericParameterSymbol && !type.HasIsValueTypeConstraint && !type.HasIsReferenceConstraint) {
-					scope.Host.ReportError(scope.Session, OpCode.EcValueTypeOrReferenceConstraintExpected, "");
+					scope.Host.ReportError(scope.Session, OpCode.ValueTypeOrReferenceConstraintExpected, "");
 					scope.Host.HasFatalError = true;
 				}
 				scope.Session.Lexer.MarkStart(target.Position);
@@ -1555,7 +1555,7 @@ internal static class ResolutionRules {
 				}
 				if (type is GenericParameterSymbol && !type.HasIsValueTypeConstraint) {
 					if (!type.HasIsReferenceConstraint) {
-						scope.Host.ReportError(expression, OpCode.EcValueTypeOrReferenceConstraintExpected, "");
+						scope.Host.ReportError(expression, OpCode.ValueTypeOrReferenceConstraintExpected, "");
 						return ResolveResult.Failed;
 					}
 				}
@@ -1654,7 +1654,7 @@ internal static class ResolutionRules {
 				if (genericArguments.Count == 1 && genericArguments[0] is GenericArity) {
 					type = TypeResolver.LookupTypeInContext(scope, null, upperName + "`" + ((GenericArity)genericArguments[0]).Arity.ToString(), position);
 					if (type == null) {
-						scope.Host.ReportError(scope.Session, OpCode.EcNoOverloadWithTheseGenericParameters, "");
+						scope.Host.ReportError(scope.Session, OpCode.NoOverloadWithTheseGenericParameters, "");
 						return ResolveResult.Failed;
 					}
 					expression = new LocalVariableExpression();
@@ -1666,7 +1666,7 @@ internal static class ResolutionRules {
 				// looked up as "List`1" and then instantiated with its arguments.
 				type = TypeResolver.LookupTypeInContext(scope, name + "`" + genericArguments.Count, upperName + "`" + genericArguments.Count, position);
 				if (type == null) {
-					scope.Host.ReportError(scope.Session, OpCode.EcNoOverloadWithTheseGenericParameters, "");
+					scope.Host.ReportError(scope.Session, OpCode.NoOverloadWithTheseGenericParameters, "");
 					return ResolveResult.Failed;
 				}
 				type = GenericBinder.Instantiate(scope.Session, scope.Session, type, genericArguments);
@@ -1800,7 +1800,7 @@ internal static class ResolutionRules {
 			// arity 2 looks up "Dict`2".
 			genericType = TypeResolver.LookupTypeByName(scope, name + "`" + ((GenericArity)genericArguments[0]).Arity.ToString(NumberFormatInfo.InvariantInfo), upperName + "`" + ((GenericArity)genericArguments[0]).Arity.ToString(NumberFormatInfo.InvariantInfo), position);
 			if (genericType == null) {
-				scope.Host.ReportError(scope.Session, OpCode.EcNoOverloadWithTheseGenericParameters, "");
+				scope.Host.ReportError(scope.Session, OpCode.NoOverloadWithTheseGenericParameters, "");
 				return ResolveResult.Failed;
 			}
 			expression = new LocalVariableExpression();
@@ -1859,7 +1859,7 @@ internal static class ResolutionRules {
 		if (scope.Session.Lexer.Token == TokenKind.Dot) {
 			scope.Session.Lexer.Next();
 			if (scope.Session.Lexer.Token != TokenKind.Identifier) {
-				scope.Host.ReportError(scope.Session, OpCode.EcIdentifierExpected, "");
+				scope.Host.ReportError(scope.Session, OpCode.IdentifierExpected, "");
 				return ResolveResult.Failed;
 			}
 			name = scope.Session.Lexer.Text;

@@ -242,7 +242,7 @@ internal static class TypeParser
             }
             // After a missing semicolon, the parser tries to resynchronise at the next member
             // boundary before giving up, so a single error doesn't end the whole type section.
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected) && !ParseHelpers.SkipToMemberBoundary(context))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected) && !ParseHelpers.SkipToMemberBoundary(context))
             {
                 return false;
             }
@@ -348,22 +348,22 @@ internal static class TypeParser
         {
             if (isSealed)
             {
-                context.Host.ReportError(context.Unit, OpCode.SealedOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplySealed, "");
                 context.Host.HasFatalError = true;
             }
             if (isStatic)
             {
-                context.Host.ReportError(context.Unit, OpCode.StaticOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyStatic, "");
                 context.Host.HasFatalError = true;
             }
             if (isAbstract)
             {
-                context.Host.ReportError(context.Unit, OpCode.AbstractOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyAbstract, "");
                 context.Host.HasFatalError = true;
             }
             if (isPartial)
             {
-                context.Host.ReportError(context.Unit, OpCode.PartialOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyPartial, "");
                 context.Host.HasFatalError = true;
             }
             if (isExtension && context.Unit.Tokenizer.Token != TokenKind.Record)
@@ -381,12 +381,12 @@ internal static class TypeParser
             {
                 if (!context.Unit.IsInterfaceSection)
                 {
-                    context.Host.ReportError(context.Unit, OpCode.PartialRequiresInterfaceSection, "");
+                    context.Host.ReportError(context.Unit, OpCode.PartialTypesOnlyAllowedInInterface, "");
                     context.Host.HasFatalError = true;
                 }
                 if (!(existingType is ClassSymbol))
                 {
-                    context.Host.ReportError(context.Unit, OpCode.PartialOnlyForClasses, "");
+                    context.Host.ReportError(context.Unit, OpCode.CannotApplyPartial, "");
                     context.Host.HasFatalError = true;
                 }
                 else
@@ -759,7 +759,7 @@ internal static class TypeParser
                         else
                         {
                             context.Host.HasFatalError = true;
-                            context.Host.ReportError(context.Unit, OpCode.SealedOnlyForClasses, "");
+                            context.Host.ReportError(context.Unit, OpCode.CannotApplySealed, "");
                         }
                     }
                 }
@@ -1976,22 +1976,22 @@ internal static class TypeParser
         {
             if (isSealed)
             {
-                context.Host.ReportError(context.Unit, OpCode.SealedOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplySealed, "");
                 context.Host.HasFatalError = true;
             }
             if (isStatic)
             {
-                context.Host.ReportError(context.Unit, OpCode.StaticOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyStatic, "");
                 context.Host.HasFatalError = true;
             }
             if (isAbstract)
             {
-                context.Host.ReportError(context.Unit, OpCode.AbstractOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyAbstract, "");
                 context.Host.HasFatalError = true;
             }
             if (isPartial)
             {
-                context.Host.ReportError(context.Unit, OpCode.PartialOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyPartial, "");
                 context.Host.HasFatalError = true;
             }
         }
@@ -2104,7 +2104,7 @@ internal static class TypeParser
                 if (isPartial && context.Unit.IsInterfaceSection == false)
                 {
                     context.Host.HasFatalError = true;
-                    context.Host.ReportError(context.Unit, OpCode.PartialRequiresInterfaceSection, "");
+                    context.Host.ReportError(context.Unit, OpCode.PartialTypesOnlyAllowedInInterface, "");
                 }
                 classType.Visibility = visibility;
                 classType.Unit = outerContext.Unit;
@@ -2147,7 +2147,7 @@ internal static class TypeParser
                 enumType.IsFlags = true;
             }
             context.Unit.Tokenizer.Next();
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.OpenParen, OpCode.OpenParenExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.OpenParen, OpCode.OpenRoundExpected))
             {
                 return null;
             }

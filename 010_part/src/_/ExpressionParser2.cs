@@ -53,7 +53,7 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Of)
             {
-                context.Host.ReportError(context.Source, OpCode.Value14, "");
+                context.Host.ReportError(context.Source, OpCode.OfExpected, "");
                 ParseHelpers.SkipNestedBlock(context, 1);
                 return null;
             }
@@ -114,7 +114,7 @@ namespace ᅂ
                 // A missing colon after the labels returns null without skipping.
                 if (context.Source.Tokenizer.Token != TokenKind.Colon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value8, "");
+                    context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -181,7 +181,7 @@ namespace ᅂ
                                 {
                                     // A missing semicolon skips to the member boundary and
                                     // consumes one semicolon there, and then the loop continues.
-                                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                                     ParseHelpers.SkipToMemberBoundary(context);
                                     if (context.Source.Tokenizer.Token == TokenKind.Semicolon)
                                     {
@@ -192,7 +192,7 @@ namespace ᅂ
                             // Reaching end of file before end abandons the case.
                             if (context.Source.Tokenizer.Token == TokenKind.EndOfFile)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value24, "");
+                                context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                                 return null;
                             }
                         }
@@ -291,17 +291,17 @@ namespace ᅂ
                             {
                                 if (parent == null || !(parent is ScopeBlock2))
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value107, "");
+                                    context.Host.ReportError(expression.Range, OpCode.MethodMustBeImplementedInTheSameFile, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (((ScopeBlock2)parent).Owner != null)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value108, "");
+                                    context.Host.ReportError(expression.Range, OpCode.InvalidMethodName, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (context.Member.DeclaringType.IsValueType && call.IsImplicitSelf)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value259, "");
+                                    context.Host.ReportError(expression.Range, OpCode.EventsNotAllowedInReadonlyClasses, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else
@@ -350,7 +350,7 @@ namespace ᅂ
                     {
                         if (expression.ValueKind == ValueKind.Identifier || expression.IsConstantExpression)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value195, ExpressionFormatter.Format(context, expression));
+                            context.Host.ReportError(context.Source, OpCode.IteratorCannotHaveVarOrOutParameters, ExpressionFormatter.Format(context, expression));
                         }
                         else if (expression.ValueKind == ValueKind.Binary)
                         {
@@ -358,20 +358,20 @@ namespace ᅂ
                             // operand has a file position, otherwise at the current token.
                             if (((BinaryNode)expression).Operand.Range.File != null)
                             {
-                                context.Host.ReportError(((BinaryNode)expression).Operand.Range, OpCode.Value140, "");
+                                context.Host.ReportError(((BinaryNode)expression).Operand.Range, OpCode.TooManyFlagsInEnum, "");
                             }
                             else
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value140, "");
+                                context.Host.ReportError(context.Source, OpCode.TooManyFlagsInEnum, "");
                             }
                         }
                         else if (expression.ValueKind == ValueKind.TypeRef)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value212, "");
+                            context.Host.ReportError(context.Source, OpCode.Error215, "");
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value20, "");
+                            context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                         }
                     }
                     return null;
@@ -432,7 +432,7 @@ namespace ᅂ
             // A missing then returns null without skipping, leaving recovery to the caller.
             if (context.Source.Tokenizer.Token != TokenKind.Then)
             {
-                context.Host.ReportError(context.Source, OpCode.Value23, "");
+                context.Host.ReportError(context.Source, OpCode.ThenExpected, "");
                 return null;
             }
             context.Source.Tokenizer.SetMiddle(node.Range);
@@ -641,7 +641,7 @@ namespace ᅂ
                     case TokenKind.Type:
                     case TokenKind.Constructor:
                     case TokenKind.Operator:
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Identifier:
                     case TokenKind.OpenParen:
@@ -735,12 +735,12 @@ namespace ᅂ
                         // code. Any other stray else gets the generic unexpected-token error.
                         if (block != null && block.Count > 0 && block[block.Count - 1] is ExprNodeC && ((ExprNodeC)block[block.Count - 1]).ElseBranch == null)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value183, "");
+                            context.Host.ReportError(context.Source, OpCode.ReadonlyOnShortPropertiesOnly, "");
                             context.Host.HasErrors = true;
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             context.Host.HasErrors = true;
                         }
                         // Recovery depends on the context. Single-statement bodies skip to the
@@ -765,7 +765,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             done = true;
                         }
                         break;
@@ -828,7 +828,7 @@ namespace ᅂ
                                 break;
                             }
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Try:
                         statement = ParseSwitchBlock(context, block);
@@ -867,7 +867,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         if (IsSingleStatement(context))
                         {
                             uint offset = context.Source.Tokenizer.Offset;
@@ -889,7 +889,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipUntilToken(context, TokenKind.End);
                         break;
                     case TokenKind.Repeat:
@@ -1055,7 +1055,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             return null;
                         }
                         break;
@@ -1074,7 +1074,7 @@ namespace ᅂ
                 // a semicolon just consumed).
                 if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Ensure && !separatorOptional)
                 {
-                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     // The message is moved to the previous token, so a missing semicolon is
                     // reported at the end of the preceding statement rather than at the following
                     // token.
@@ -1100,12 +1100,12 @@ namespace ᅂ
                 context.Source.Tokenizer.AtEnd = true;
                 if (context.Context == ContextKind.MainBlock && context.Source.Tokenizer.Token != TokenKind.Period)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value12, "");
+                    context.Host.ReportError(context.Source, OpCode.EndPeriodExpected, "");
                     return null;
                 }
                 if (context.Context == ContextKind.MethodBody && context.Source.Tokenizer.Token != TokenKind.Semicolon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.SetMiddle(((MethodDefinition)context.Member).EndLocation);
@@ -1138,7 +1138,7 @@ namespace ᅂ
             else if (((MethodDefinition)context.Member).Iterator == null)
             {
                 context.Host.HasErrors = true;
-                context.Host.ReportError(context.Source, OpCode.Value200, "");
+                context.Host.ReportError(context.Source, OpCode.ArrayExpected, "");
             }
             else
             {
@@ -1226,13 +1226,13 @@ namespace ᅂ
                     // without skipping.
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1258,13 +1258,13 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1317,7 +1317,7 @@ namespace ᅂ
             // if none is found.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     return null;
@@ -1412,7 +1412,7 @@ namespace ᅂ
                         {
                             if (!declaredType.IsUnmanagedPtr)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value127, "");
+                                context.Host.ReportError(context.Source, OpCode.CannotApplyUnsafe, "");
                                 context.Host.HasErrors = true;
                             }
                             pinned = true;
@@ -1420,7 +1420,7 @@ namespace ᅂ
                         }
                         if (context.Source.Tokenizer.Token != TokenKind.Assign)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value54, "");
+                            context.Host.ReportError(context.Source, OpCode.Error139, "");
                             if (ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                             {
                                 break;
@@ -1447,7 +1447,7 @@ namespace ᅂ
                 // An unnamed with item is an error unless Host.EmitAssemblyInfo is set.
                 if (name == null && !context.Host.EmitAssemblyInfo && keyword == TokenKind.With)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value144, "");
+                    context.Host.ReportError(context.Source, OpCode.GreaterExpected, "");
                     context.Host.HasErrors = true;
                 }
                 item.Name = name;
@@ -1467,7 +1467,7 @@ namespace ᅂ
                 {
                     if (!failed)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value20, "");
+                        context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                     }
                     context.Host.HasErrors = true;
                     failed = true;
@@ -1539,7 +1539,7 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     ParseHelpers.SkipNestedBlock(context, 0);
@@ -1669,7 +1669,7 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.Do)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value8, "");
+                        context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                         return null;
                     }
                     context.Source.Tokenizer.Next();
@@ -1687,7 +1687,7 @@ namespace ᅂ
                     {
                         if (context.Source.Tokenizer.Token != TokenKind.Semicolon)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value3, "");
+                            context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                             return null;
                         }
                         context.Source.Tokenizer.Next();
@@ -1707,7 +1707,7 @@ namespace ᅂ
                             CatchClauseNode other = node[i];
                             if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                 return null;
                             }
                         }
@@ -1729,7 +1729,7 @@ namespace ᅂ
                                 CatchClauseNode other = node[j];
                                 if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                                 {
-                                    context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                    context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                     return null;
                                 }
                             }
@@ -1791,7 +1791,7 @@ namespace ᅂ
             // UnknownType, so the loop is still parsed.
             if (context.Host.FutureBaseType.IsCompatibleWith(elementType, null))
             {
-                context.Host.ReportError(context.Source, OpCode.Value229, "");
+                context.Host.ReportError(context.Source, OpCode.StaticClassCannotHaveAncestors, "");
                 elementType = context.Host.UnknownType;
                 context.Host.HasErrors = true;
                 return true;
@@ -1858,7 +1858,7 @@ namespace ᅂ
                 }
                 if (label.HasIndex)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value244, "");
+                    context.Host.ReportError(context.Source, OpCode.Error247, "");
                     context.Host.HasErrors = true;
                 }
                 TypeReference elementType = context.Host.GetArgumentType(context.Member, eachLoop.Guard);
@@ -1907,7 +1907,7 @@ namespace ᅂ
                     // A parallel loop requires an identifier.
                     if (isParallel)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2015,7 +2015,7 @@ namespace ᅂ
                     {
                         context.Source.Tokenizer.Next();
                         context.Source.Tokenizer.SavePosition();
-                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.Value2))
+                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.IdentifierExpected))
                         {
                             return null;
                         }
@@ -2052,7 +2052,7 @@ namespace ᅂ
                     // left.
                     if (isEach || isMatching)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value71, "");
+                        context.Host.ReportError(context.Source, OpCode.InvariantsCanOnlyAccessPrivateFields, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2127,7 +2127,7 @@ namespace ᅂ
                     }
                     else
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value21, "");
+                        context.Host.ReportError(context.Source, OpCode.ToExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2167,7 +2167,7 @@ namespace ᅂ
                             loop.Result = step;
                             if (((ConstantNode)step).Value.IntValue < 1)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value169, "");
+                                context.Host.ReportError(context.Source, OpCode.GenericParametersNotExpected, "");
                                 context.Host.HasErrors = true;
                             }
                         }
@@ -2192,7 +2192,7 @@ namespace ᅂ
             // Every form must reach do here; a missing do abandons the loop.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 ParseHelpers.SkipToMemberBoundary(context);
                 return null;
             }

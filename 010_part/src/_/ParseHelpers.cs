@@ -67,7 +67,7 @@ namespace ᅂ {
           }
         } else {
           string[] names = ParseQualifiedName(context, false);
-          if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected)) {
+          if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected)) {
             if (!SkipToMemberBoundary(context)) {
               return false;
             }
@@ -417,7 +417,7 @@ namespace ᅂ {
           context.Unit.UsesLocations.Add(name, location);
         context.Unit.Namespaces.Add(name);
         if (context.Unit.Tokenizer.Token == TokenKind.Semicolon) break;
-        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Comma, OpCode.SemicolonExpected)) {
+        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Comma, OpCode.SemiColonExpected)) {
           return false;
         }
         context.Unit.Tokenizer.Next();
@@ -590,7 +590,7 @@ namespace ᅂ {
             if (context.Unit.Tokenizer.Token == TokenKind.Comma) {
               context.Unit.Tokenizer.Next();
             } else {
-              context.Host.ReportError(context.Unit, OpCode.GreaterThanExpected, "");
+              context.Host.ReportError(context.Unit, OpCode.GreaterExpected, "");
               SkipOptionalBoundary(context);
               return;
             }
@@ -644,7 +644,7 @@ namespace ᅂ {
         }
         context.Unit.CurrentClass = classSymbol;
       }
-      if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected)) {
+      if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected)) {
         SkipOptionalBoundary(context);
         return;
       }
@@ -701,7 +701,7 @@ namespace ᅂ {
         if (context.Unit.Tokenizer.Token == TokenKind.GreaterThan) {
           context.Unit.Tokenizer.Next();
         } else {
-          context.Host.ReportError(context.Unit, OpCode.GreaterThanExpected, "");
+          context.Host.ReportError(context.Unit, OpCode.GreaterExpected, "");
           context.Host.HasFatalError = true;
           return null;
         }
@@ -721,7 +721,7 @@ namespace ᅂ {
       if (context.Unit.Tokenizer.Token == TokenKind.GreaterThan) {
         context.Unit.Tokenizer.Next();
       } else {
-        context.Host.ReportError(context.Unit, OpCode.GreaterThanExpected, "");
+        context.Host.ReportError(context.Unit, OpCode.GreaterExpected, "");
         context.Host.HasFatalError = true;
         return null;
       }
@@ -1302,7 +1302,7 @@ namespace ᅂ {
           context.Unit.Tokenizer.Next();
           break;
         } else if (context.Unit.Tokenizer.Token != TokenKind.Comma) {
-          context.Host.ReportError(context.Unit, OpCode.CloseParenExpected, "");
+          context.Host.ReportError(context.Unit, OpCode.CloseRoundExpected, "");
           return false;
         }
         context.Unit.Tokenizer.Next();

@@ -61,14 +61,14 @@ namespace ᅂ
           // report the generic-overload error.
           if (typeArguments.Count != 1)
           {
-            context.Host.AddError(context.Source, OpCode.EcNoOverloadWithTheseGenericParameters, "");
+            context.Host.AddError(context.Source, OpCode.NoOverloadWithTheseGenericParameters, "");
             return ڄ.ResolveResult.Failed;
           }
           unquote.TypeArgument = typeArguments[0];
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -79,7 +79,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -97,7 +97,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         if (!ExpressionParser.ParseDelimitedExpressionList(context, false, coalesce.Items))
@@ -108,7 +108,7 @@ namespace ᅂ
         // delimited list itself parsed.
         if (coalesce.Items.Count < 2)
         {
-          context.Host.AddError(context.Source, OpCode.EcInvalidNumberOfParameters, "2+");
+          context.Host.AddError(context.Source, OpCode.InvalidNumberOfParameters, "2+");
           return ڄ.ResolveResult.Failed;
         }
         // result is assigned before ResolveCoalesce runs, so on Failed the caller still receives
@@ -129,7 +129,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -172,7 +172,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         // The operand must be a nullable type: either one flagged IsNullable, or a generic
@@ -223,7 +223,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -245,7 +245,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
@@ -259,7 +259,7 @@ namespace ᅂ
         // writes back into it.
         if (!context.Host.RequiresValidation(context.CurrentMember as ڄ.MethodDefinition, operand, true))
         {
-          context.Host.AddError(context.Source, OpCode.EcVariableExpected, "");
+          context.Host.AddError(context.Source, OpCode.VariableExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         // The expansion is built before the ')' is consumed. BuildDisposeAndNil extends the
@@ -303,7 +303,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -317,7 +317,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         // Unlike valueOrDefault, ord calls ResolveExpression without ResolveValueRef first.
@@ -361,7 +361,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -372,7 +372,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -397,7 +397,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -411,7 +411,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -478,7 +478,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -492,7 +492,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildFutureCheck(context, operand);
@@ -508,7 +508,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -522,7 +522,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         // assigned() is built through BuildTypeCast, and length() through BuildCollectionSource.
@@ -540,7 +540,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -554,7 +554,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildCollectionSource(context, operand);
@@ -570,7 +570,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -584,7 +584,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildLowBound(context, operand);
@@ -600,7 +600,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -614,7 +614,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildHighBound(context, operand);
@@ -630,7 +630,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
@@ -659,7 +659,7 @@ namespace ᅂ
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
-          context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+          context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
         // The closing bracket is consumed only after the operand resolves. On null the lexer stays
@@ -746,7 +746,7 @@ namespace ᅂ
     /// </summary>
     internal static ڄ.ExpressionNode ResolveDefault(ScopeContext context)
     {
-      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.OpenRound, OpCode.EcOpenRoundExpected))
+      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.OpenRound, OpCode.OpenRoundExpected))
       {
         return null;
       }
@@ -756,7 +756,7 @@ namespace ᅂ
       {
         return null;
       }
-      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.CloseRound, OpCode.EcCloseRoundExpected))
+      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.CloseRound, OpCode.CloseRoundExpected))
       {
         return null;
       }
@@ -861,7 +861,7 @@ namespace ᅂ
       }
       if (arguments.Count != 2 && arguments.Count != 3)
       {
-        context.Host.AddError(context.Source, OpCode.EcInvalidNumberOfParameters, "2/3");
+        context.Host.AddError(context.Source, OpCode.InvalidNumberOfParameters, "2/3");
         return null;
       }
       ڄ.ConditionalExpression conditional = new ڄ.ConditionalExpression();
@@ -987,7 +987,7 @@ namespace ᅂ
       context.Source.Lexer.Next();
       if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
       {
-        context.Host.AddError(context.Source, OpCode.EcOpenRoundExpected, "");
+        context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
         return null;
       }
       ڄ.AssignNode assignment = new ڄ.AssignNode((CodeModel.ElementBase2)null);
@@ -1023,7 +1023,7 @@ namespace ᅂ
       }
       if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
       {
-        context.Host.AddError(context.Source, OpCode.EcCloseRoundExpected, "");
+        context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
         return null;
       }
       // A tracked value cannot be modified. The error message names the target's formatted source
@@ -1035,7 +1035,7 @@ namespace ᅂ
       }
       if (!context.Host.RequiresValidation(context.CurrentMember as ڄ.MethodDefinition, target, true))
       {
-        context.Host.AddError(context.Source, OpCode.EcVariableExpected, "");
+        context.Host.AddError(context.Source, OpCode.VariableExpected, "");
         return null;
       }
       type = context.Host.GetArgumentType(context.CurrentMember, target);

@@ -484,7 +484,7 @@ namespace Prirara.Parsing {
             string key = context.Parser.Scanner.IdentifierKey;
             string name = context.Parser.Scanner.Identifier;
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.Assign, OpCode.AssignExpected)) {
+            if (!context.Host.Expect(context.Parser, TokenKind.Assign, OpCode.AssignmentExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
