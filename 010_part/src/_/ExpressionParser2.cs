@@ -291,17 +291,17 @@ namespace ᅂ
                             {
                                 if (parent == null || !(parent is ScopeBlock2))
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.MethodMustBeImplementedInTheSameFile, "");
+                                    context.Host.ReportError(expression.Range, OpCode.Value107, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (((ScopeBlock2)parent).Owner != null)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.InvalidMethodName, "");
+                                    context.Host.ReportError(expression.Range, OpCode.Value108, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (context.Member.DeclaringType.IsValueType && call.IsImplicitSelf)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.EventsNotAllowedInReadonlyClasses, "");
+                                    context.Host.ReportError(expression.Range, OpCode.Value259, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else
@@ -350,7 +350,7 @@ namespace ᅂ
                     {
                         if (expression.ValueKind == ValueKind.Identifier || expression.IsConstantExpression)
                         {
-                            context.Host.ReportError(context.Source, OpCode.IteratorCannotHaveVarOrOutParameters, ExpressionFormatter.Format(context, expression));
+                            context.Host.ReportError(context.Source, OpCode.Value195, ExpressionFormatter.Format(context, expression));
                         }
                         else if (expression.ValueKind == ValueKind.Binary)
                         {
@@ -358,16 +358,16 @@ namespace ᅂ
                             // operand has a file position, otherwise at the current token.
                             if (((BinaryNode)expression).Operand.Range.File != null)
                             {
-                                context.Host.ReportError(((BinaryNode)expression).Operand.Range, OpCode.TooManyFlagsInEnum, "");
+                                context.Host.ReportError(((BinaryNode)expression).Operand.Range, OpCode.Value140, "");
                             }
                             else
                             {
-                                context.Host.ReportError(context.Source, OpCode.TooManyFlagsInEnum, "");
+                                context.Host.ReportError(context.Source, OpCode.Value140, "");
                             }
                         }
                         else if (expression.ValueKind == ValueKind.TypeRef)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Error215, "");
+                            context.Host.ReportError(context.Source, OpCode.Value212, "");
                         }
                         else
                         {
@@ -735,7 +735,7 @@ namespace ᅂ
                         // code. Any other stray else gets the generic unexpected-token error.
                         if (block != null && block.Count > 0 && block[block.Count - 1] is ExprNodeC && ((ExprNodeC)block[block.Count - 1]).ElseBranch == null)
                         {
-                            context.Host.ReportError(context.Source, OpCode.ReadonlyOnShortPropertiesOnly, "");
+                            context.Host.ReportError(context.Source, OpCode.Value183, "");
                             context.Host.HasErrors = true;
                         }
                         else
@@ -1138,7 +1138,7 @@ namespace ᅂ
             else if (((MethodDefinition)context.Member).Iterator == null)
             {
                 context.Host.HasErrors = true;
-                context.Host.ReportError(context.Source, OpCode.ArrayExpected, "");
+                context.Host.ReportError(context.Source, OpCode.Value200, "");
             }
             else
             {
@@ -1412,7 +1412,7 @@ namespace ᅂ
                         {
                             if (!declaredType.IsUnmanagedPtr)
                             {
-                                context.Host.ReportError(context.Source, OpCode.CannotApplyUnsafe, "");
+                                context.Host.ReportError(context.Source, OpCode.Value127, "");
                                 context.Host.HasErrors = true;
                             }
                             pinned = true;
@@ -1420,7 +1420,7 @@ namespace ᅂ
                         }
                         if (context.Source.Tokenizer.Token != TokenKind.Assign)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Error139, "");
+                            context.Host.ReportError(context.Source, OpCode.Value54, "");
                             if (ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                             {
                                 break;
@@ -1447,7 +1447,7 @@ namespace ᅂ
                 // An unnamed with item is an error unless Host.EmitAssemblyInfo is set.
                 if (name == null && !context.Host.EmitAssemblyInfo && keyword == TokenKind.With)
                 {
-                    context.Host.ReportError(context.Source, OpCode.GreaterExpected, "");
+                    context.Host.ReportError(context.Source, OpCode.Value144, "");
                     context.Host.HasErrors = true;
                 }
                 item.Name = name;
@@ -1791,7 +1791,7 @@ namespace ᅂ
             // UnknownType, so the loop is still parsed.
             if (context.Host.FutureBaseType.IsCompatibleWith(elementType, null))
             {
-                context.Host.ReportError(context.Source, OpCode.StaticClassCannotHaveAncestors, "");
+                context.Host.ReportError(context.Source, OpCode.Value229, "");
                 elementType = context.Host.UnknownType;
                 context.Host.HasErrors = true;
                 return true;
@@ -1858,7 +1858,7 @@ namespace ᅂ
                 }
                 if (label.HasIndex)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Error247, "");
+                    context.Host.ReportError(context.Source, OpCode.Value244, "");
                     context.Host.HasErrors = true;
                 }
                 TypeReference elementType = context.Host.GetArgumentType(context.Member, eachLoop.Guard);
@@ -2052,7 +2052,7 @@ namespace ᅂ
                     // left.
                     if (isEach || isMatching)
                     {
-                        context.Host.ReportError(context.Source, OpCode.InvariantsCanOnlyAccessPrivateFields, "");
+                        context.Host.ReportError(context.Source, OpCode.Value71, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2167,7 +2167,7 @@ namespace ᅂ
                             loop.Result = step;
                             if (((ConstantNode)step).Value.IntValue < 1)
                             {
-                                context.Host.ReportError(context.Source, OpCode.GenericParametersNotExpected, "");
+                                context.Host.ReportError(context.Source, OpCode.Value169, "");
                                 context.Host.HasErrors = true;
                             }
                         }
