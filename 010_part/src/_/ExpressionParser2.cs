@@ -5,6 +5,7 @@ namespace ᅂ
     using Tokens;
     using CodeModel;
     using Core;
+    using Prirara.Parsing;
     using Metadata;
 
     internal static class ExpressionParser2
@@ -52,7 +53,7 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Of)
             {
-                context.Host.ReportError(context.Source, OpCode.Value14, "");
+                context.Host.ReportError(context.Source, OpCode.OfExpected, "");
                 ParseHelpers.SkipNestedBlock(context, 1);
                 return null;
             }
@@ -113,7 +114,7 @@ namespace ᅂ
                 // A missing colon after the labels returns null without skipping.
                 if (context.Source.Tokenizer.Token != TokenKind.Colon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value8, "");
+                    context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -180,7 +181,7 @@ namespace ᅂ
                                 {
                                     // A missing semicolon skips to the member boundary and
                                     // consumes one semicolon there, and then the loop continues.
-                                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                                     ParseHelpers.SkipToMemberBoundary(context);
                                     if (context.Source.Tokenizer.Token == TokenKind.Semicolon)
                                     {
@@ -191,7 +192,7 @@ namespace ᅂ
                             // Reaching end of file before end abandons the case.
                             if (context.Source.Tokenizer.Token == TokenKind.EndOfFile)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value24, "");
+                                context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                                 return null;
                             }
                         }
@@ -370,7 +371,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value20, "");
+                            context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                         }
                     }
                     return null;
@@ -431,7 +432,7 @@ namespace ᅂ
             // A missing then returns null without skipping, leaving recovery to the caller.
             if (context.Source.Tokenizer.Token != TokenKind.Then)
             {
-                context.Host.ReportError(context.Source, OpCode.Value23, "");
+                context.Host.ReportError(context.Source, OpCode.ThenExpected, "");
                 return null;
             }
             context.Source.Tokenizer.SetMiddle(node.Range);
@@ -640,7 +641,7 @@ namespace ᅂ
                     case TokenKind.Type:
                     case TokenKind.Constructor:
                     case TokenKind.Operator:
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Identifier:
                     case TokenKind.OpenParen:
@@ -739,7 +740,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             context.Host.HasErrors = true;
                         }
                         // Recovery depends on the context. Single-statement bodies skip to the
@@ -764,7 +765,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             done = true;
                         }
                         break;
@@ -827,7 +828,7 @@ namespace ᅂ
                                 break;
                             }
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Try:
                         statement = ParseSwitchBlock(context, block);
@@ -866,7 +867,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         if (IsSingleStatement(context))
                         {
                             uint offset = context.Source.Tokenizer.Offset;
@@ -888,7 +889,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipUntilToken(context, TokenKind.End);
                         break;
                     case TokenKind.Repeat:
@@ -1054,7 +1055,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             return null;
                         }
                         break;
@@ -1073,7 +1074,7 @@ namespace ᅂ
                 // a semicolon just consumed).
                 if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Ensure && !separatorOptional)
                 {
-                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     // The message is moved to the previous token, so a missing semicolon is
                     // reported at the end of the preceding statement rather than at the following
                     // token.
@@ -1099,12 +1100,12 @@ namespace ᅂ
                 context.Source.Tokenizer.AtEnd = true;
                 if (context.Context == ContextKind.MainBlock && context.Source.Tokenizer.Token != TokenKind.Period)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value12, "");
+                    context.Host.ReportError(context.Source, OpCode.EndPeriodExpected, "");
                     return null;
                 }
                 if (context.Context == ContextKind.MethodBody && context.Source.Tokenizer.Token != TokenKind.Semicolon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.SetMiddle(((MethodDefinition)context.Member).EndLocation);
@@ -1225,13 +1226,13 @@ namespace ᅂ
                     // without skipping.
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1257,13 +1258,13 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1316,7 +1317,7 @@ namespace ᅂ
             // if none is found.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     return null;
@@ -1466,7 +1467,7 @@ namespace ᅂ
                 {
                     if (!failed)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value20, "");
+                        context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                     }
                     context.Host.HasErrors = true;
                     failed = true;
@@ -1538,7 +1539,7 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     ParseHelpers.SkipNestedBlock(context, 0);
@@ -1668,7 +1669,7 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.Do)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value8, "");
+                        context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                         return null;
                     }
                     context.Source.Tokenizer.Next();
@@ -1686,7 +1687,7 @@ namespace ᅂ
                     {
                         if (context.Source.Tokenizer.Token != TokenKind.Semicolon)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value3, "");
+                            context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                             return null;
                         }
                         context.Source.Tokenizer.Next();
@@ -1706,7 +1707,7 @@ namespace ᅂ
                             CatchClauseNode other = node[i];
                             if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                 return null;
                             }
                         }
@@ -1728,7 +1729,7 @@ namespace ᅂ
                                 CatchClauseNode other = node[j];
                                 if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                                 {
-                                    context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                    context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                     return null;
                                 }
                             }
@@ -1906,7 +1907,7 @@ namespace ᅂ
                     // A parallel loop requires an identifier.
                     if (isParallel)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2014,7 +2015,7 @@ namespace ᅂ
                     {
                         context.Source.Tokenizer.Next();
                         context.Source.Tokenizer.SavePosition();
-                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.Value2))
+                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.IdentifierExpected))
                         {
                             return null;
                         }
@@ -2126,7 +2127,7 @@ namespace ᅂ
                     }
                     else
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value21, "");
+                        context.Host.ReportError(context.Source, OpCode.ToExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2191,7 +2192,7 @@ namespace ᅂ
             // Every form must reach do here; a missing do abandons the loop.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 ParseHelpers.SkipToMemberBoundary(context);
                 return null;
             }
