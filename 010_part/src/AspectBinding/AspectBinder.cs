@@ -286,7 +286,7 @@ namespace AspectBinding
 		private void CreateRunner()
 		{
 			if (Host.Context.HostDomain == null)
-				Host.Context.HostDomain = new AppDomainHolder();
+				Host.Context.HostDomain = new Build.AppDomainHolder();
 
 			Type lType = typeof (BranoMex.Prirara.Cirrus.Implementation.Runner);
 			runner = (BranoMex.Prirara.Cirrus.Implementation.Runner)Host.Context.HostDomain.Domain.CreateInstanceAndUnwrap(

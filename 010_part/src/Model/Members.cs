@@ -165,6 +165,9 @@ namespace ڄ
     {
         /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
         public Build.AppDomainHolder ResourceDomain { get; set; }
+
+        /// <summary>The domain the aspects of the build run in, shared by every aspect binder of the context.</summary>
+        public Build.AppDomainHolder HostDomain { get; set; }
     }
 
     public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember
