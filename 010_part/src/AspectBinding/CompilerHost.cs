@@ -352,7 +352,7 @@ namespace AspectBinding
                         // Both integer division and ordinary division map to the single Div
                         // operator, so the distinction is not carried across.
                         case ڄ.OperatorKind.IntegerDivide:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Div);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Divide);
                         case ڄ.OperatorKind.Equal:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Equal);
                         case ڄ.OperatorKind.Greater:
@@ -364,7 +364,7 @@ namespace AspectBinding
                         case ڄ.OperatorKind.Implies:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Implies);
                         case ڄ.OperatorKind.Divide:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Div);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Divide);
                         case ڄ.OperatorKind.NotIn:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotIn);
                         case ڄ.OperatorKind.Is:
@@ -374,9 +374,9 @@ namespace AspectBinding
                         case ڄ.OperatorKind.LessOrEqual:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.LessOrEqual);
                         case ڄ.OperatorKind.Modulo:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Mod);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Modulus);
                         case ڄ.OperatorKind.Multiply:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Mul);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Multiply);
                         case ڄ.OperatorKind.NotEqual:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotEqual);
                         case ڄ.OperatorKind.In:
@@ -384,11 +384,11 @@ namespace AspectBinding
                         case ڄ.OperatorKind.Or:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Or);
                         case ڄ.OperatorKind.Subtract:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Sub);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Subtract);
                         case ڄ.OperatorKind.ShiftLeft:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Shl);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.ShiftLeft);
                         case ڄ.OperatorKind.ShiftRight:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Shr);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.ShiftRight);
                         default:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Xor);
                     }
@@ -574,7 +574,7 @@ namespace AspectBinding
                         if (call.Method != null && call.Method.DeclaringType.IsDelegate || (call.SelfType != null && call.SelfType.IsDelegate && parameters.Length == 2))
                         {
                             // invoke constructor case -> first param into self.
-                            if (parameters[1].Kind == ValueKind.ProcPointer && parameters[0].Kind != ValueKind.Nil)
+                            if (parameters[1].Kind == ValueKind.ProcPtr && parameters[0].Kind != ValueKind.Nil)
                                 ((ProcPtrValue)parameters[1]).Self = parameters[0];
                             parameters = new Value[] { parameters[1] };
                         }
@@ -635,8 +635,8 @@ namespace AspectBinding
             ڄ.ExpressionNode result;
             switch (value.Kind)
             {
-                case ValueKind.NamedLocal:
-                    string name1 = ڄ.Helpers.Normalize(((NamedLocalValue)value).Name);
+                case ValueKind.NamedLocalValue:
+                    string name1 = ڄ.Helpers.NormalizeTypeName(((NamedLocalValue)value).Name);
                     // The search goes from the innermost enclosing node outward, so an inner
                     // declaration shadows an outer one with the same normalized name.
                     for (CodeModel.ElementBase2 currItem0 = element; currItem0 != null; currItem0 = currItem0.Parent)
@@ -715,7 +715,7 @@ namespace AspectBinding
                     result = new ڄ.LocalVariableExpression(null, UnwrapType(((TypeValue)value).Type));
                     break;
 
-                case ValueKind.Local:
+                case ValueKind.LocalVar:
                     // The local index has to fall within the method's local list. For example,
                     // with 3 locals only 0 to 2 are accepted.
                     if (!(displayContext is ڄ.MethodDefinition) || ((LocalValue)value).LocalNo < 0 || ((LocalValue)value).LocalNo >= ((ڄ.MethodDefinition)displayContext).Locals.Count)
@@ -723,7 +723,7 @@ namespace AspectBinding
                     result = new ڄ.ConstantHandle(((LocalValue)value).LocalNo);
                     break;
 
-                case ValueKind.BeginLocal:
+                case ValueKind.BeginLocalVar:
                     ڄ.ExpressionNode beginItemValue = null;
                     for (CodeModel.ElementBase2 value0 = element; value0 != null; value0 = value0.Parent)
                         if (value0.Data is BeginStatement)
@@ -743,7 +743,7 @@ namespace AspectBinding
                     result = beginItemValue;
                     break;
 
-                case ValueKind.ExceptLocal:
+                case ValueKind.ExceptLocalVar:
                     ڄ.ExpressionNode exceptItemValue = null;
                     for (CodeModel.ElementBase2 value1 = element; value1 != null; value1 = value1.Parent)
                         if (value1.Data == ((ExceptLocalValue)value).Statement)
@@ -756,7 +756,7 @@ namespace AspectBinding
                     result = exceptItemValue;
                     break;
 
-                case ValueKind.UsingLocal:
+                case ValueKind.UsingLocalVar:
                     ڄ.ExpressionNode usingItemValue = null;
                     for (CodeModel.ElementBase2 value2 = element; value2 != null; value2 = value2.Parent)
                         if (value2.Data == ((UsingLocalValue)value).Statement)
@@ -771,7 +771,7 @@ namespace AspectBinding
                     result = usingItemValue;
                     break;
 
-                case ValueKind.LockingLocal:
+                case ValueKind.LockingLocalVar:
                     ڄ.ExpressionNode lockingItemValue = null;
                     for (CodeModel.ElementBase2 value3 = element; value3 != null; value3 = value3.Parent)
                         if (value3.Data == ((LockingLocalValue)value).Statement)
@@ -784,7 +784,7 @@ namespace AspectBinding
                     result = lockingItemValue;
                     break;
 
-                case ValueKind.WithLocal:
+                case ValueKind.WithLocalVar:
                     for (CodeModel.ElementBase2 value4 = element; value4 != null; value4 = value4.Parent)
                         if (value4.Kind == CodeModel.NodeKind2.With)
                         {
@@ -798,7 +798,7 @@ namespace AspectBinding
                         }
                     throw new CirrusException(Resources.FormatResource05(((WithLocalValue)value).Item.Name));
 
-                case ValueKind.ForLocal:
+                case ValueKind.ForLocalVar:
                     ڄ.ExpressionNode forItemValue = null;
                     for (CodeModel.ElementBase2 value5 = element; value5 != null; value5 = value5.Parent)
                         if (value5.Data == ((ForLocalValue)value).Statement)
@@ -811,7 +811,7 @@ namespace AspectBinding
                     result = forItemValue;
                     break;
 
-                case ValueKind.ForInLocal:
+                case ValueKind.ForInLocalVar:
                     ڄ.ExpressionNode forInItemValue = null;
                     for (CodeModel.ElementBase2 value6 = element; value6 != null; value6 = value6.Parent)
                         if (value6.Data == ((ForInLocalValue)value).Statement)
@@ -826,7 +826,7 @@ namespace AspectBinding
                     result = forInItemValue;
                     break;
 
-                case ValueKind.Param:
+                case ValueKind.ParamVar:
                     // The parameter number must fall inside the context's signature. With no
                     // context at all, any parameter number is rejected.
                     if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= displayContext.Signature.Count)
@@ -940,11 +940,11 @@ namespace AspectBinding
                     result = new Prirara.Compiler.ReturnExpression(UnwrapType(((SizeOfValue)value).Type));
                     break;
 
-                case ValueKind.Static:
+                case ValueKind.StaticVar:
                     result = new ڄ.FieldAccessExpression(((MemberBase)((StaticValue)value).Field).field, UnwrapType(((StaticValue)value).Type));
                     break;
 
-                case ValueKind.Field:
+                case ValueKind.FieldVar:
                     result = new ڄ.ParamRefNode(((MemberBase)((FieldValue)value).Field).field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
                     break;
 
@@ -985,7 +985,7 @@ namespace AspectBinding
                     result = result2;
                     break;
 
-                case ValueKind.Binary:
+                case ValueKind.BinValueOp:
                     ڄ.OperatorKind op;
                     switch (((BinaryValue)value).Operator)
                     {
@@ -997,7 +997,7 @@ namespace AspectBinding
                             break;
                         // Div always becomes integer division, so the reverse mapping does not
                         // restore a plain Divide.
-                        case BinaryOperator.Div:
+                        case BinaryOperator.Divide:
                             op = ڄ.OperatorKind.IntegerDivide;
                             break;
                         case BinaryOperator.Equal:
@@ -1018,10 +1018,10 @@ namespace AspectBinding
                         case BinaryOperator.LessOrEqual:
                             op = ڄ.OperatorKind.LessOrEqual;
                             break;
-                        case BinaryOperator.Mod:
+                        case BinaryOperator.Modulus:
                             op = ڄ.OperatorKind.Modulo;
                             break;
-                        case BinaryOperator.Mul:
+                        case BinaryOperator.Multiply:
                             op = ڄ.OperatorKind.Multiply;
                             break;
                         case BinaryOperator.NotEqual:
@@ -1030,13 +1030,13 @@ namespace AspectBinding
                         case BinaryOperator.Or:
                             op = ڄ.OperatorKind.Or;
                             break;
-                        case BinaryOperator.Shl:
+                        case BinaryOperator.ShiftLeft:
                             op = ڄ.OperatorKind.ShiftLeft;
                             break;
-                        case BinaryOperator.Shr:
+                        case BinaryOperator.ShiftRight:
                             op = ڄ.OperatorKind.ShiftRight;
                             break;
-                        case BinaryOperator.Sub:
+                        case BinaryOperator.Subtract:
                             op = ڄ.OperatorKind.Subtract;
                             break;
                         case BinaryOperator.In:
@@ -1071,7 +1071,7 @@ namespace AspectBinding
                     result = binResult;
                     break;
 
-                case ValueKind.Unary:
+                case ValueKind.UnValueOp:
                     ڄ.OperatorKind opk;
                     switch (((UnaryValue)value).Operator)
                     {
@@ -1117,12 +1117,12 @@ namespace AspectBinding
                     result = arrayValue;
                     break;
 
-                case ValueKind.ProcPointer:
+                case ValueKind.ProcPtr:
                     ڄ.MethodCallNode procPointer = new ڄ.MethodCallNode();
                     if (((ProcPtrValue)value).Method != null)
                         procPointer.Method = ((MethodAdapter)((ProcPtrValue)value).Method).Method;
                     else
-                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.Helpers.Normalize(((ProcPtrValue)value).Name));
+                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.Helpers.NormalizeTypeName(((ProcPtrValue)value).Name));
                     procPointer.Self = BuildValue(displayContext, element, ((ProcPtrValue)value).Self);
                     // A nil receiver is dropped so that the pointer is treated as unbound.
                     if (procPointer.Self != null && procPointer.Self.ValueKind == ڄ.ValueKind.Nil)
@@ -1266,7 +1266,7 @@ namespace AspectBinding
                                 if (procResult.Method.MethodKind == ڄ.MethodKind2.Constructor)
                                     parentType.GetConstructors(filter, candidates);
                                 else
-                                    parentType.GetMethods(filter, procResult.Method.NormalizedName, candidates);
+                                    parentType.GetMethods(filter, procResult.Method.UpperName, candidates);
                                 Context.FilterByTypeArguments(null, procResult.Method.DeclaringType.SelfType, candidates, procResult.Method, null);
                                 if (candidates.Count != 0)
                                     procResult.Method = candidates.GetItem(0);
@@ -1300,7 +1300,7 @@ namespace AspectBinding
             CodeModel.ElementBase2 element;
             switch (statement.Kind)
             {
-                case StatementKind.Placeholder:
+                case StatementKind.PlaceHolder:
                     element = placeholder;
                     break;
                 case StatementKind.Begin:
@@ -1371,7 +1371,7 @@ namespace AspectBinding
             cbIn1.Position.Assign(currentPosition);
             cbIn1.Type = UnwrapType(statement.Type);
             cbIn1.Name = statement.Name;
-            cbIn1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cbIn1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             fiiItem.Body = cbIn1;
 
             fiiItem.IsNegated = statement.Matching;
@@ -1395,7 +1395,7 @@ namespace AspectBinding
                 cbIn1.Position.Assign(currentPosition);
                 cbIn1.Type = UnwrapType(statement.IndexType);
                 cbIn1.Name = statement.IndexName;
-                cbIn1.NormalizedName = ڄ.Helpers.Normalize(statement.IndexName);
+                cbIn1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.IndexName);
                 fiiItem.Tail = cbIn1;
 
                 fiiItem.Alternative = new ڄ.ExpressionWrapper(cbIn1); // loop-local index variable
@@ -1413,7 +1413,7 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             forItem.Body = cb1;
             forItem.Right = new ڄ.ExpressionWrapper(cb1); // loop-local iterator variable
 
@@ -1456,7 +1456,7 @@ namespace AspectBinding
                 cb1.Position.Assign(currentPosition);
                 cb1.Type = UnwrapType(item.Type);
                 cb1.Name = item.Name;
-                cb1.NormalizedName = ڄ.Helpers.Normalize(item.Name);
+                cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(item.Name);
                 cb1.Data = item;
                 ڄ.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
                 if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
@@ -1522,7 +1522,7 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
             if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
@@ -1544,7 +1544,7 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
             if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
@@ -1590,7 +1590,7 @@ namespace AspectBinding
                         // to the handler body through ExceptionVariable.
                         exceptItem.ExceptionVariable = new ڄ.ExpressionWrapper(name);
                         name.Name = statement.Except[i].Name;
-                        name.NormalizedName = ڄ.Helpers.Normalize(name.Name);
+                        name.NormalizedName = ڄ.Helpers.NormalizeTypeName(name.Name);
                         name.Type = exceptItem.ExceptionType;
                     }
                     exceptItem.Code = BuildStatement(exceptItem, displayContext, statement.Except[i].Body, placeholder);
@@ -1731,7 +1731,7 @@ namespace AspectBinding
                     beginItemValue.Declaration.Variable = new CodeModel.ArgumentItem();
                     beginItemValue.Declaration.Variable.Type = beginItemValue.DeclaredType;
                     beginItemValue.Declaration.Variable.Name = beginItemValue.Name;
-                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.Helpers.Normalize(beginItemValue.Name);
+                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.Helpers.NormalizeTypeName(beginItemValue.Name);
                 }
             }
             for (int i = 0; i < statement.Count; i++)
@@ -1741,7 +1741,7 @@ namespace AspectBinding
                 {
                     // A placeholder with no replacement is skipped. Any other statement that
                     // builds to null makes the whole block null.
-                    if (statement[i] != null && statement[i].Kind == StatementKind.Placeholder)
+                    if (statement[i] != null && statement[i].Kind == StatementKind.PlaceHolder)
                         continue;
                     else
                         return null;
@@ -1881,7 +1881,7 @@ namespace AspectBinding
             // project so that later lookups recognise it.
             if (!"".Equals(@namespace))
             {
-                string normalizedNamespace = ڄ.Helpers.Normalize(@namespace);
+                string normalizedNamespace = ڄ.Helpers.NormalizeTypeName(@namespace);
                 if (!Context.ProjectsByNamespace.ContainsKey(normalizedNamespace))
                     Context.ProjectsByNamespace.Add(normalizedNamespace, Context);
                 base0.SetNames(@namespace + "." + name, null);
@@ -2066,7 +2066,7 @@ namespace AspectBinding
 
             // Lookups use normalized names. The project's own types are checked before the
             // resolver's referenced types.
-            fullName = ڄ.Helpers.Normalize(fullName);
+            fullName = ڄ.Helpers.NormalizeTypeName(fullName);
             ڄ.TypeReference type;
             if (!Context.typesByName.TryGetValue(fullName, out type))
                 type = Context.Resolver.FindType(fullName);

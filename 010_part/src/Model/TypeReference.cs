@@ -44,6 +44,7 @@ namespace ڄ
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
         LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
+        Implies,
 
         // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
         // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
