@@ -317,7 +317,7 @@ namespace Prirara.Compiler
 	/// </summary>
 	public partial class ConstantExpression : SourceLocation, ICodeNode, INamedElement
 	{
-		private IMemberRef OwnerValue;
+		private MemberDefinition OwnerValue;
 		private ConstantExpression NextValue;
 		private MethodSymbol ContainerValue;
 		private TypeReference ValueTypeValue;
@@ -343,7 +343,7 @@ namespace Prirara.Compiler
 		public ConstantValue Target { get { return TargetValue; } set { TargetValue = value; } }
 		public ExpressionNode Operand { get { return OperandValue; } set { OperandValue = value; } }
 		public SourcePosition Span { get { return SpanValue; } }
-		public IMemberRef Owner { get { return OwnerValue; } set { OwnerValue = value; } }
+		public MemberDefinition Owner { get { return OwnerValue; } set { OwnerValue = value; } }
 		public MethodSymbol Container { get { return ContainerValue; } set { ContainerValue = value; } }
 		/// <summary>
 		/// Writes to Tag are discarded and reads always give null.
