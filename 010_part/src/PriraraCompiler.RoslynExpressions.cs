@@ -5,6 +5,8 @@ using Metadata;
 using Prirara.Compiler;
 using ڄ;
 using ᅂ;
+using ConstantValue = Prirara.Compiler.ConstantValue;
+using LocalVariableExpression = ڄ.LocalVariableExpression;
 
 /// <summary>
 /// Binds one name part at a time against the declaring type chain and builds the bound node that

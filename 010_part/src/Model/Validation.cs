@@ -14,6 +14,8 @@ namespace ڄ
         NotHandled = None,
         Handled = Resolved,
         Failed = Error,
+        // the member resolvers' name for a member bound (MemberResolver3: Found, else NotFound)
+        Found = Resolved,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
