@@ -15,6 +15,8 @@ namespace ڄ
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
         Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
         EventAccess, Indexer,
+        // x in [a, b] (Prirara.Compiler.MemberAccessExpression: Target, Member)
+        In,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -133,14 +135,14 @@ namespace ڄ
     }
 
     /// <summary>An inline array or set constructor [a, b, c..d].</summary>
-    public class ArrayExpression : TypedNode
+    public partial class ArrayExpression : TypedNode
     {
         private readonly List<ExpressionNode> items = new List<ExpressionNode>();
 
         public override ValueKind ValueKind { get { return ValueKind.InlineArray; } }
         public bool IsSetConstructor { get; set; }
         public int Count { get { return items.Count; } }
-        public ExpressionNode this[int index] { get { return items[index]; } }
+        public ExpressionNode this[int index] { get { return items[index]; } set { items[index] = value; } }
         public void Add(ExpressionNode item) { items.Add(item); }
         public void AddRange(IEnumerable<ExpressionNode> range) { items.AddRange(range); }
     }
@@ -166,7 +168,7 @@ namespace ڄ
     }
 
     /// <summary>The target of an assignment expression, with its declared (inline var) type.</summary>
-    public class AssignmentTarget : ExpressionNode
+    public partial class AssignmentTarget : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Assignment; } }
         public ExpressionNode Target { get; set; }
@@ -176,7 +178,7 @@ namespace ڄ
     }
 
     /// <summary>nil, or an empty instance placeholder; LiteralType is set once it is typed.</summary>
-    public class LiteralNode : ExpressionNode
+    public partial class LiteralNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Nil; } }
         public TypeReference LiteralType { get; set; }
@@ -257,7 +259,7 @@ namespace ڄ
         public void Add(ExpressionNode index) { indexes.Add(index); }
     }
 
-    public class ConditionalExpression : TypedNode
+    public partial class ConditionalExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Conditional; } }
         public ExpressionNode Condition { get; set; }

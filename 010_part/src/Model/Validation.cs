@@ -14,6 +14,8 @@ namespace ڄ
         NotHandled = None,
         Handled = Resolved,
         Failed = Error,
+        // ExpressionResolver2's name for an operator the binder did not find (resolved by hand)
+        Unresolved = None,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);

@@ -1,5 +1,6 @@
 namespace ᅂ {
   using System;
+  using Metadata;
   using System.Diagnostics;
 
   internal class ExpressionResolver2 {
@@ -34,30 +35,30 @@ namespace ᅂ {
       ExpressionBuilder convertBuilder;
       ExpressionBuilder binaryBuilder;
       switch (expression.ValueKind) {
-        case ڄ.ValueKind.MemberAccess:
+        case ڄ.ValueKind.In:
           // Sub-expressions that fail set HasFatalError but do not stop the loop, so later members
           // still get resolved and reported.
-          for (memberCount = ((ڄ.MemberAccessExpression)expression).Member.Count, i = 0; i < memberCount; i++) {
-            current = ((ڄ.MemberAccessExpression)expression).Member[i];
+          for (memberCount = ((Prirara.Compiler.MemberAccessExpression)expression).Member.Count, i = 0; i < memberCount; i++) {
+            current = ((Prirara.Compiler.MemberAccessExpression)expression).Member[i];
             if (ResolveExpression(project, scope, ref current, expectedType)) {
-              ((ڄ.MemberAccessExpression)expression).Member[i] = current;
+              ((Prirara.Compiler.MemberAccessExpression)expression).Member[i] = current;
             } else {
               project.HasFatalError = true;
             }
           }
           break;
-        case ڄ.ValueKind.BinaryExpression:
+        case ڄ.ValueKind.Range:
           current = ((ڄ.BinaryExpression)expression).Left;
           if (current != null && !ResolveExpression(project, scope, ref current, expectedType)) {
             project.HasFatalError = true;
           } else {
             ((ڄ.BinaryExpression)expression).Left = current;
           }
-          current = ((ڄ.BinaryExpression)expression).Left;
+          current = ((ڄ.BinaryExpression)expression).Right;
           if (current != null && !ResolveExpression(project, scope, ref current, expectedType)) {
             project.HasFatalError = true;
           } else {
-            ((ڄ.BinaryExpression)expression).Left = current;
+            ((ڄ.BinaryExpression)expression).Right = current;
           }
           break;
         case ڄ.ValueKind.Assignment:
@@ -69,7 +70,7 @@ namespace ᅂ {
           }
           ((ڄ.AssignmentTarget)expression).Expression = current;
           break;
-        case ڄ.ValueKind.ArrayLiteral:
+        case ڄ.ValueKind.InlineArray:
           for (elementCount = ((ڄ.ArrayExpression)expression).Count, j = 0; j < elementCount; j++) {
             current = ((ڄ.ArrayExpression)expression)[j];
             // Array elements are resolved against the array's element type, not the outer
@@ -81,7 +82,7 @@ namespace ᅂ {
             }
           }
           break;
-        case ڄ.ValueKind.UnaryOperation:
+        case ڄ.ValueKind.Unary:
           unary = (ڄ.UnaryNode)expression;
           current = unary.Operand;
           if (!ResolveExpression(project, scope, ref current, null)) {
@@ -270,17 +271,17 @@ namespace ᅂ {
                 case ڄ.OperatorKind.Cast:
                   // A forward type reference in a cast is resolved first. An unknown name reports
                   // EcUnknownType.
-                  if (unary.Type is ڄ.ForwardTypeSymbol) {
-                    type = project.ResolveTypeReference(scope, (ڄ.ForwardTypeSymbol)unary.Type);
+                  if (unary.Type is BranoMex.Prirara.Compiler.ForwardTypeSymbol) {
+                    type = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)unary.Type);
                     if (type == null) {
-                      project.ReportError(unary.Position, OpCode.EcUnknownType, ((ڄ.ForwardTypeSymbol)unary.Type).Name);
+                      project.ReportError(unary.Position, OpCode.EcUnknownType, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)unary.Type).Name);
                       return false;
                     }
                     unary.Type = type;
                   } else if (type == null) {
                     // An untyped operand is allowed only for array literals, anonymous methods and
                     // nil. Any other untyped operand is reported as void and fails.
-                    if (unary.Operand.ValueKind == ڄ.ValueKind.ArrayLiteral) {
+                    if (unary.Operand.ValueKind == ڄ.ValueKind.InlineArray) {
                       // An array literal cast to a non-set must target a one-dimensional array
                       // that can take the literal's elements. The literal then takes the cast type
                       // as its element type and replaces the cast.
@@ -305,7 +306,7 @@ namespace ᅂ {
                       if (!ExpressionHelper.ConvertAnonymousMethod(project, scope, unary.Type, ref expression)) {
                         return false;
                       }
-                      if (expression.ValueKind != ڄ.ValueKind.MethodReference) {
+                      if (expression.ValueKind != ڄ.ValueKind.MethodAddress) {
                         project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COAnyType);
                         return false;
                       }
@@ -315,7 +316,7 @@ namespace ᅂ {
                       if (!(unary.Type is ڄ.GenericParameterSymbol)) {
                         expression = unary.Operand;
                         ((ڄ.LiteralNode)expression).Kind = ڄ.LiteralKind.Typed;
-                        ((ڄ.LiteralNode)expression).TargetType = unary.Type;
+                        ((ڄ.LiteralNode)expression).LiteralType = unary.Type;
                         if (unary.Type == null) {
                           project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.Type));
                           return false;
@@ -397,7 +398,7 @@ namespace ᅂ {
               break;
           }
           break;
-        case ڄ.ValueKind.BinaryOperation:
+        case ڄ.ValueKind.Binary:
           binary = (ڄ.BinaryNode)expression;
           current = binary.Left;
           if (!ResolveExpression(project, scope, ref current, null)) {

@@ -292,7 +292,7 @@ namespace Prirara.Compiler
 		}
 		public ExpressionNode Target { get { return TargetValue; } set { TargetValue = value; } }
 		public ArrayExpression Member { get { return MemberValue; } set { MemberValue = value; } }
-		public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
+		public override ValueKind ValueKind { get { return ValueKind.In; } }
 	}
 	public sealed class NullExpression : ExpressionNode
 	{

@@ -1,0 +1,72 @@
+namespace ڄ
+{
+    /// <summary>What a nil literal stands for once it is typed or used by the code generator.</summary>
+    public enum LiteralKind
+    {
+        NilReference,
+        NilPointer,
+        Pointer,
+        /// <summary>A nil cast to a type (LiteralType).</summary>
+        Typed,
+    }
+
+    public partial class LiteralNode
+    {
+        public LiteralKind Kind { get; set; }
+    }
+
+    public partial class ArrayExpression
+    {
+        /// <summary>The element type a cast gives the array's items (resolved against it).</summary>
+        public TypeReference ElementType { get; set; }
+    }
+
+    /// <summary>A wrapped receiver (x?.): Expression is the value it wraps.</summary>
+    public partial class AssignmentTarget
+    {
+        public AssignmentTarget()
+        {
+        }
+
+        public AssignmentTarget(ExpressionNode expression)
+        {
+            Expression = expression;
+        }
+
+        public ExpressionNode Expression { get; set; }
+    }
+
+    public partial class ConditionalExpression
+    {
+        public ConditionalExpression()
+        {
+        }
+
+        /// <summary>
+        /// if condition then whenTrue else whenFalse, typed type; the resolver passes the else branch
+        /// before the then branch ("a and b" is (a, false, b), "a or b" is (a, b, true)).
+        /// </summary>
+        public ConditionalExpression(ExpressionNode condition, ExpressionNode whenFalse, ExpressionNode whenTrue, TypeReference type)
+        {
+            Condition = condition;
+            WhenFalse = whenFalse;
+            WhenTrue = whenTrue;
+            Type = type;
+        }
+
+        /// <summary>The node this conditional was rewritten from (a boolean and/or).</summary>
+        public ExpressionNode OriginalExpression { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class SourcePosition
+    {
+        /// <summary>Takes the place of node (a null node leaves this position as it is).</summary>
+        public void CopyFrom(ExpressionNode node)
+        {
+            if (node != null) Assign(node.Position);
+        }
+    }
+}
