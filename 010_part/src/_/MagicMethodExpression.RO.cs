@@ -14,7 +14,7 @@ namespace ᅂ
         {
         }
 
-        internal static ڄ.ExpressionNode BuildTypeCast(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        internal static ڄ.ExpressionNode BuildTypeCast(ScopeContext context, ڄ.ExpressionNode expression)
         {
             // Future-typed arguments are first bound through a delegate invoke, so the assigned
             // test checks the produced value rather than the future itself; a null bind makes the
@@ -38,13 +38,13 @@ namespace ᅂ
             }
             ڄ.UnaryNode unary = new ڄ.UnaryNode();
             unary.Position.Assign(expression.Position);
-            unary.Operator = ڄ.UnaryOperator.IsAssigned;
+            unary.Operator = ڄ.OperatorKind.IsAssigned;
             unary.Operand = expression;
             unary.Type = context.Host.CharType;
             return unary;
         }
 
-        internal static ڄ.ExpressionNode BuildFutureCheck(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        internal static ڄ.ExpressionNode BuildFutureCheck(ScopeContext context, ڄ.ExpressionNode expression)
         {
             ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
             // This intrinsic accepts only future types; anything else, including an unresolved
@@ -56,7 +56,7 @@ namespace ᅂ
             }
             ڄ.UnaryNode unary = new ڄ.UnaryNode();
             unary.Position.Assign(expression.Position);
-            unary.Operator = ڄ.UnaryOperator.IsAssigned;
+            unary.Operator = ڄ.OperatorKind.IsAssigned;
             unary.Operand = expression;
             unary.Type = context.Host.CharType;
             return unary;
@@ -66,36 +66,36 @@ namespace ᅂ
         /// Builds "source assigned ? expression : 0", so a missing source yields zero instead of
         /// evaluating the expression.
         /// </summary>
-        internal static ڄ.ExpressionNode BuildCopyCall(ᅂ.ScopeContext context, ڄ.ExpressionNode expression, ڄ.ExpressionNode source)
+        internal static ڄ.ExpressionNode BuildCopyCall(ScopeContext context, ڄ.ExpressionNode expression, ڄ.ExpressionNode source)
         {
             ڄ.ConditionalExpression result = new ڄ.ConditionalExpression();
-            result.TrueValue = expression;
-            result.FalseValue = new ڄ.ConstantNode();
-            ((ڄ.ConstantNode) result.FalseValue).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
-            ((ڄ.ConstantNode) result.FalseValue).Value.Int32Value = 0;
-            result.ResultType = context.Host.Int32ValueType;
+            result.WhenTrue = expression;
+            result.WhenFalse = new CodeModel.ConstantInitializer();
+            ((CodeModel.ConstantInitializer) result.WhenFalse).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+            ((CodeModel.ConstantInitializer) result.WhenFalse).Value.AsInt32 = 0;
+            result.Type = context.Host.Int32ValueType;
             result.Condition = new ڄ.UnaryNode();
             ((ڄ.UnaryNode) result.Condition).Operand = source;
-            ((ڄ.UnaryNode) result.Condition).Operator = ڄ.UnaryOperator.IsAssigned;
+            ((ڄ.UnaryNode) result.Condition).Operator = ڄ.OperatorKind.IsAssigned;
             ((ڄ.UnaryNode) result.Condition).Type = context.Host.GetPrimitiveType(1);
             // The condition and the false constant are created without positions, so they all take
             // the expression's position so that diagnostics point at the call.
             result.Position.Assign(expression.Position);
-            result.FalseValue.Position.Assign(expression.Position);
+            result.WhenFalse.Position.Assign(expression.Position);
             result.Condition.Position.Assign(expression.Position);
             return result;
         }
 
-        internal static ڄ.ExpressionNode BuildCollectionSource(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        internal static ڄ.ExpressionNode BuildCollectionSource(ScopeContext context, ڄ.ExpressionNode expression)
         {
-            ڄ.CastExpression cast;
+            Prirara.Compiler.CastExpression cast;
             ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
             // Values with primitive code 13 are accepted directly; other values must be arrays,
             // subtypes of the anonymous object type, or compatible with the lazy value type or a
             // generic instance of the task base type.
-            if ((type != null) && (type.PrimitiveCode == 13))
+            if ((type != null) && (type.TypeCode == 13))
             {
-                cast = new ڄ.CastExpression();
+                cast = new Prirara.Compiler.CastExpression();
                 cast.Operand = expression;
                 cast.Position.Assign(expression.Position);
             }
@@ -110,7 +110,7 @@ namespace ᅂ
                     context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|String/Array/ICollection");
                     return null;
                 }
-                cast = new ڄ.CastExpression();
+                cast = new Prirara.Compiler.CastExpression();
                 cast.Operand = expression;
                 cast.Position.Assign(expression.Position);
             }
@@ -123,11 +123,11 @@ namespace ᅂ
             return cast;
         }
 
-        internal static ڄ.ExpressionNode BuildLowBound(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        internal static ڄ.ExpressionNode BuildLowBound(ScopeContext context, ڄ.ExpressionNode expression)
         {
             long low;
             ڄ.TypeReference valueType;
-            ڄ.ConstantNode result = null;
+            CodeModel.ConstantInitializer result = null;
             ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
             // When the argument names a type rather than a value, the bound comes from that type
             // itself instead of from the value's type.
@@ -142,14 +142,14 @@ namespace ᅂ
             if ((type != null) && type.IsIntegerRange)
             {
                 low = type.Low;
-                valueType = ((ڄ.IntegerSubrangeType) type).BaseType;
+                valueType = ((ڄ.IntegerSubrangeType) type).OrdinalType;
             }
-            else if ((type != null) && ڄ.Helpers.IsIntegerType(type.PrimitiveCode))
+            else if ((type != null) && ڄ.Helpers.IsIntegerKind(type.TypeCode))
             {
                 valueType = type;
                 // Each integer primitive code maps to the minimum of that integer type; codes that
                 // are not listed keep the low of 0 set above.
-                switch (type.PrimitiveCode)
+                switch (type.TypeCode)
                 {
                     case 4:
                         low = 0L;
@@ -184,7 +184,7 @@ namespace ᅂ
                         break;
                 }
             }
-            else if ((type != null) && (type.PrimitiveCode == 203))
+            else if ((type != null) && (type.TypeCode == 203))
             {
                 low = type.Low;
                 valueType = type;
@@ -220,7 +220,7 @@ namespace ᅂ
                     }
                 }
             }
-            result = new ڄ.ConstantNode();
+            result = new CodeModel.ConstantInitializer();
             // With no value type chosen, which is the array path, the constant falls back to
             // primitive code 7.
             if (valueType != null)
@@ -233,12 +233,12 @@ namespace ᅂ
             }
             // The bound is always written through the 64-bit slot, whatever the constant's type
             // is.
-            result.Value.Int64Value = low;
+            result.Value.AsInt64 = low;
             result.Position.Assign(expression.Position);
             return result;
         }
 
-        internal static ڄ.ExpressionNode BuildHighBound(ᅂ.ScopeContext context, ڄ.ExpressionNode expression)
+        internal static ڄ.ExpressionNode BuildHighBound(ScopeContext context, ڄ.ExpressionNode expression)
         {
             int lowBound;
             ڄ.ExpressionNode result = null;
@@ -251,59 +251,59 @@ namespace ᅂ
             {
                 // A subrange without a base type falls back to the 32-bit value type for its
                 // constant.
-                result = new ڄ.ConstantNode();
-                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue((((ڄ.IntegerSubrangeType) type).BaseType != null) ? ((ڄ.IntegerSubrangeType) type).BaseType : context.Host.Int32ValueType);
-                ((ڄ.ConstantNode) result).Value.Int64Value = type.High;
-                ((ڄ.ConstantNode) result).Position.Assign(expression.Position);
+                result = new CodeModel.ConstantInitializer();
+                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue((((ڄ.IntegerSubrangeType) type).OrdinalType != null) ? ((ڄ.IntegerSubrangeType) type).OrdinalType : context.Host.Int32ValueType);
+                ((CodeModel.ConstantInitializer) result).Value.AsInt64 = type.High;
+                ((CodeModel.ConstantInitializer) result).Position.Assign(expression.Position);
             }
-            else if ((type != null) && ڄ.Helpers.IsIntegerType(type.PrimitiveCode))
+            else if ((type != null) && ڄ.Helpers.IsIntegerKind(type.TypeCode))
             {
-                result = new ڄ.ConstantNode();
-                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue(type);
-                ((ڄ.ConstantNode) result).Position.Assign(expression.Position);
+                result = new CodeModel.ConstantInitializer();
+                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue(type);
+                ((CodeModel.ConstantInitializer) result).Position.Assign(expression.Position);
                 // Each code writes its maximum through the slot of matching width; codes that are
                 // not listed leave the constant with its default value.
-                switch (type.PrimitiveCode)
+                switch (type.TypeCode)
                 {
                     case 4:
-                        ((ڄ.ConstantNode) result).Value.ByteValue = 0xff;
+                        ((CodeModel.ConstantInitializer) result).Value.AsByte = 0xff;
                         break;
 
                     case 3:
-                        ((ڄ.ConstantNode) result).Value.SByteValue = 0x7f;
+                        ((CodeModel.ConstantInitializer) result).Value.AsSByte = 0x7f;
                         break;
 
                     case 5:
-                        ((ڄ.ConstantNode) result).Value.Int16Value = 0x7fff;
+                        ((CodeModel.ConstantInitializer) result).Value.AsInt16 = 0x7fff;
                         break;
 
                     case 6:
-                        ((ڄ.ConstantNode) result).Value.UInt16Value = 0xffff;
+                        ((CodeModel.ConstantInitializer) result).Value.AsUInt16 = 0xffff;
                         break;
 
                     case 7:
-                        ((ڄ.ConstantNode) result).Value.Int32Value = 0x7fffffff;
+                        ((CodeModel.ConstantInitializer) result).Value.AsInt32 = 0x7fffffff;
                         break;
 
                     case 8:
-                        ((ڄ.ConstantNode) result).Value.UInt32Value = 0xffffffff;
+                        ((CodeModel.ConstantInitializer) result).Value.AsUInt32 = 0xffffffff;
                         break;
 
                     case 9:
-                        ((ڄ.ConstantNode) result).Value.Int64Value = 0x7fffffffffffffffL;
+                        ((CodeModel.ConstantInitializer) result).Value.AsInt64 = 0x7fffffffffffffffL;
                         break;
 
                     case 10:
-                        ((ڄ.ConstantNode) result).Value.UInt64Value = 0xffffffffffffffffL;
+                        ((CodeModel.ConstantInitializer) result).Value.AsUInt64 = 0xffffffffffffffffL;
                         break;
                 }
             }
-            else if ((type != null) && (type.PrimitiveCode == 203))
+            else if ((type != null) && (type.TypeCode == 203))
             {
-                result = new ڄ.ConstantNode();
-                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue(type);
-                ((ڄ.ConstantNode) result).Value.Int64Value = type.High;
-                ((ڄ.ConstantNode) result).Position.Assign(expression.Position);
+                result = new CodeModel.ConstantInitializer();
+                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue(type);
+                ((CodeModel.ConstantInitializer) result).Value.AsInt64 = type.High;
+                ((CodeModel.ConstantInitializer) result).Position.Assign(expression.Position);
             }
             else
             {
@@ -325,10 +325,10 @@ namespace ᅂ
                 result = new ڄ.BinaryNode();
                 ((ڄ.BinaryNode) result).Left = expression;
                 ((ڄ.BinaryNode) result).Position.Assign(expression.Position);
-                ((ڄ.BinaryNode) result).Operator = ڄ.BinaryOperator.Subtract;
-                ((ڄ.BinaryNode) result).Right = new ڄ.ConstantNode();
-                ((ڄ.ConstantNode) ((ڄ.BinaryNode) result).Right).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
-                ((ڄ.ConstantNode) ((ڄ.BinaryNode) result).Right).Value.Int32Value = 1;
+                ((ڄ.BinaryNode) result).Operator = ڄ.OperatorKind.Subtract;
+                ((ڄ.BinaryNode) result).Right = new CodeModel.ConstantInitializer();
+                ((CodeModel.ConstantInitializer) ((ڄ.BinaryNode) result).Right).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+                ((CodeModel.ConstantInitializer) ((ڄ.BinaryNode) result).Right).Value.AsInt32 = 1;
                 // Dynamic arrays always start at index 0, so their declared bounds are not
                 // consulted.
                 if (type.Kind == ڄ.TypeKind.DynamicArray)
@@ -353,7 +353,7 @@ namespace ᅂ
                         lowBound = lowBounds[0];
                     }
                 }
-                ((ڄ.ConstantNode) ((ڄ.BinaryNode) result).Right).Value.Int32Value -= lowBound;
+                ((CodeModel.ConstantInitializer) ((ڄ.BinaryNode) result).Right).Value.AsInt32 -= lowBound;
                 // Resolution may replace the node, so it is passed by ref and the returned result
                 // is whatever it leaves behind.
                 if (!ᅂ.ExpressionBinder.ResolveValueRef(context.Host, context, ref result))
@@ -369,12 +369,12 @@ namespace ᅂ
         /// holding their byte size. For example, codes 9 and 10 give 8 and code 0 gives 0. Every
         /// other type becomes a node that carries the type for later resolution.
         /// </summary>
-        internal static ڄ.ExpressionNode BuildDefaultValue(ᅂ.ScopeContext context, ڄ.TypeReference type, ڄ.SourcePosition position)
+        internal static ڄ.ExpressionNode BuildDefaultValue(ScopeContext context, ڄ.TypeReference type, ڄ.SourcePosition position)
         {
             int size;
             ڄ.ExpressionNode result;
             size = -1;
-            switch (type.PrimitiveCode)
+            switch (type.TypeCode)
             {
                 case 0:
                     size = 0;
@@ -412,19 +412,19 @@ namespace ᅂ
             }
             if (size != -1)
             {
-                result = new ڄ.ConstantNode();
+                result = new CodeModel.ConstantInitializer();
                 result.Position.Assign(position);
-                ((ڄ.ConstantNode) result).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
-                ((ڄ.ConstantNode) result).Value.Int32Value = size;
+                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+                ((CodeModel.ConstantInitializer) result).Value.AsInt32 = size;
                 return result;
             }
-            result = new ڄ.ReturnExpression();
+            result = new Prirara.Compiler.ReturnExpression();
             result.Position.Assign(position);
-            ((ڄ.ReturnExpression) result).Type = type;
+            ((Prirara.Compiler.ReturnExpression) result).Type = type;
             return result;
         }
 
-        internal static ڄ.ResolveResult ResolveIntrinsicCall(CompilerProject project, ᅂ.ScopeContext context, ref ڄ.ExpressionNode expression, string name, ڄ.ArrayExpression2 genericArguments, ڄ.LambdaExpression parameters)
+        internal static ڄ.ResolveResult ResolveIntrinsicCall(CompilerProject project, ScopeContext context, ref ڄ.ExpressionNode expression, string name, Prirara.Compiler.ArrayExpression2 genericArguments, Prirara.Compiler.LambdaExpression parameters)
         {
             int id;
             // The hash is compared first as a cheap filter; each branch below also compares the
@@ -446,12 +446,12 @@ namespace ᅂ
                 // parameter; that parameter is wrapped together with the optional type.
                 if ((genericArguments != null) && (genericArguments.Elements.Count != 1))
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = new ڄ.TypeOfExpression(parameters.Parameters[0].Value, (genericArguments != null) ? ((ڄ.TypeReference) genericArguments.Elements[0]) : null);
@@ -462,19 +462,19 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 // An empty list and a single argument are reported separately: the first as a
                 // missing identifier, the second as needing "2+" parameters.
                 if ((parameters == null) || (parameters.Parameters.Count == 0))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.IdentifierExpected, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.IdentifierExpected, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if (parameters.Parameters.Count < 2)
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.InvalidNumberOfParameters, "2+");
+                    project.ReportError(parameters.Position, Metadata.OpCode.InvalidNumberOfParameters, "2+");
                     return ڄ.ResolveResult.Failed;
                 }
                 ڄ.CompositeValue composite;
@@ -490,7 +490,7 @@ namespace ᅂ
                     {
                         return ڄ.ResolveResult.Failed;
                     }
-                    composite.Items.Add(item, null, ڄ.ItemKind.Positional);
+                    composite.Items.Add(item, null, ڄ.ParameterMode.Positional);
                 }
                 // The combined items are checked as one initializer, which is where their types
                 // must agree.
@@ -505,17 +505,17 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count == 0))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.IdentifierExpected, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.IdentifierExpected, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if (parameters.Parameters.Count > 1)
                 {
-                    project.ReportError(parameters.Parameters[1].Value.Position, ᅂ.OpCode.IdentifierExpected, "");
+                    project.ReportError(parameters.Parameters[1].Value.Position, Metadata.OpCode.IdentifierExpected, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 // A type name yields that referenced type. Self yields the declaring type of the
@@ -523,45 +523,45 @@ namespace ᅂ
                 // yields its type. Anything else is an error.
                 if ((parameters.Parameters[0].Value != null) && (ڄ.ValueKind.TypeName == parameters.Parameters[0].Value.ValueKind))
                 {
-                    expression = new ڄ.ParameterExpression();
+                    expression = new Prirara.Compiler.ParameterExpression();
                     expression.Position.Assign(parameters.Position);
-                    ((ڄ.ParameterExpression) expression).Type = ((ڄ.TypeNameExpression) parameters.Parameters[0].Value).ReferencedType;
+                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((ڄ.TypeNameExpression) parameters.Parameters[0].Value).ReferencedType;
                     return ڄ.ResolveResult.Handled;
                 }
                 if (ڄ.ValueKind.Self == parameters.Parameters[0].Value.ValueKind)
                 {
-                    expression = new ڄ.ParameterExpression();
+                    expression = new Prirara.Compiler.ParameterExpression();
                     expression.Position.Assign(parameters.Position);
                     if (context.Method != null)
                     {
-                        ((ڄ.ParameterExpression) expression).Type = context.Method.DeclaringType;
+                        ((Prirara.Compiler.ParameterExpression) expression).Type = context.Method.DeclaringType;
                     }
                     else
                     {
-                        ((ڄ.ParameterExpression) expression).Type = context.CurrentType;
+                        ((Prirara.Compiler.ParameterExpression) expression).Type = context.CurrentType;
                     }
                     return ڄ.ResolveResult.Handled;
                 }
                 if (ڄ.ValueKind.Type == parameters.Parameters[0].Value.ValueKind)
                 {
-                    expression = new ڄ.ParameterExpression();
+                    expression = new Prirara.Compiler.ParameterExpression();
                     expression.Position.Assign(parameters.Position);
-                    ((ڄ.ParameterExpression) expression).Type = ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type;
+                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type;
                     return ڄ.ResolveResult.Handled;
                 }
-                project.ReportError(parameters.Parameters[0].Value.Position, ᅂ.OpCode.TypeOrExpressionExpected, "");
+                project.ReportError(parameters.Parameters[0].Value.Position, Metadata.OpCode.TypeOrExpressionExpected, "");
                 return ڄ.ResolveResult.Failed;
             }
             if ((id == SpecialFunctions.ValueOrDefaultId) && (name == SpecialFunctions.ValueOrDefaultName))
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || ((parameters.Parameters.Count != 1) && (parameters.Parameters.Count != 2)))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 ڄ.ExpressionNode defaultValue;
@@ -588,9 +588,9 @@ namespace ᅂ
                     project.AddDiagnostic(parameters.Parameters[0].Value, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(nullableType) + "|Nullable type");
                     return ڄ.ResolveResult.Failed;
                 }
-                if ((defaultValue != null) && !project.IsAssignable(((ڄ.NullableType) nullableType).GenericArguments[0], context.Host.GetArgumentType(context.Method, defaultValue)))
+                if ((defaultValue != null) && !project.IsAssignable(((ڄ.NullableType) nullableType).TypeArguments[0], context.Host.GetArgumentType(context.Method, defaultValue)))
                 {
-                    project.AddDiagnostic(defaultValue, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.Method, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType) nullableType).GenericArguments[0]));
+                    project.AddDiagnostic(defaultValue, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.Method, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType) nullableType).TypeArguments[0]));
                     return ڄ.ResolveResult.Failed;
                 }
                 // The call is built as an instance call on the nullable value, with both the
@@ -617,17 +617,17 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = new ڄ.UnaryNode();
                 expression.Position.Assign(parameters.Position);
-                ((ڄ.UnaryNode) expression).Operator = ڄ.UnaryOperator.Convert;
+                ((ڄ.UnaryNode) expression).Operator = ڄ.OperatorKind.Convert;
                 ڄ.TypeReference operandType;
                 operandType = context.Host.GetArgumentType(context.Method, parameters.Parameters[0].Value);
                 // Enums convert to their underlying type, or to the 32-bit value type when none is
@@ -643,7 +643,7 @@ namespace ᅂ
                 }
                 else
                 {
-                    if ((operandType != null) && (operandType.PrimitiveCode == 2))
+                    if ((operandType != null) && (operandType.TypeCode == 2))
                     {
                         ((ڄ.UnaryNode) expression).Type = project.Int64Type;
                     }
@@ -659,12 +659,12 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 // Size-of accepts only a type, not a value. For non-value types, an error is
@@ -677,7 +677,7 @@ namespace ᅂ
                 }
                 if (!((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.IsValueType && ((context.Method != null) && !context.Method.IsUnsafe))
                 {
-                    project.ReportError(parameters, ᅂ.OpCode.UnsafeCodeRequired, "");
+                    project.ReportError(parameters, Metadata.OpCode.UnsafeCodeRequired, "");
                     project.HasFatalError = true;
                 }
                 // The node is still built after the unsafe error, so resolution reports Handled
@@ -689,17 +689,17 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = new ڄ.UnaryNode();
                 expression.Position.Assign(parameters.Position);
-                ((ڄ.UnaryNode) expression).Operator = ڄ.UnaryOperator.Convert;
+                ((ڄ.UnaryNode) expression).Operator = ڄ.OperatorKind.Convert;
                 ((ڄ.UnaryNode) expression).Type = project.GetPrimitiveType(2);
                 ((ڄ.UnaryNode) expression).Operand = parameters.Parameters[0].Value;
                 return ڄ.ResolveResult.Handled;
@@ -708,12 +708,12 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if (ڄ.ValueKind.Type != parameters.Parameters[0].Value.ValueKind)
@@ -724,7 +724,7 @@ namespace ᅂ
                 // The listed primitive codes get a typed constant holding the type's default.
                 // Other value types get a nullable-style default node, and reference types get a
                 // literal node.
-                switch (((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.PrimitiveCode)
+                switch (((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.TypeCode)
                 {
                     case 1:
                     case 2:
@@ -740,8 +740,8 @@ namespace ᅂ
                     case 12:
                     case 15:
                     case 0x10:
-                        expression = new ڄ.ConstantNode();
-                        ((ڄ.ConstantNode) expression).Value = new ڄ.ConstantValue(((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type);
+                        expression = new CodeModel.ConstantInitializer();
+                        ((CodeModel.ConstantInitializer) expression).Value = new ڄ.ConstantValue(((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type);
                         break;
 
                     case 13:
@@ -764,22 +764,22 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 // The false branch is optional; with only two parameters it is left unset for the
                 // conditional resolver to handle.
                 if ((parameters == null) || ((parameters.Parameters.Count != 2) && (parameters.Parameters.Count != 3)))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = new ڄ.ConditionalExpression();
                 ((ڄ.ConditionalExpression) expression).Condition = parameters.Parameters[0].Value;
-                ((ڄ.ConditionalExpression) expression).TrueValue = parameters.Parameters[1].Value;
+                ((ڄ.ConditionalExpression) expression).WhenTrue = parameters.Parameters[1].Value;
                 if (parameters.Parameters.Count > 2)
                 {
-                    ((ڄ.ConditionalExpression) expression).FalseValue = parameters.Parameters[2].Value;
+                    ((ڄ.ConditionalExpression) expression).WhenFalse = parameters.Parameters[2].Value;
                 }
                 // The resolver may replace the conditional node, so it is passed by ref.
                 if (!ᅂ.ExpressionBinder.ResolveConditional(project, context, 0, ref expression))
@@ -792,12 +792,12 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = ᅂ.IntrinsicResolver.BuildTypeCast(context, parameters.Parameters[0].Value);
@@ -811,12 +811,12 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = ᅂ.IntrinsicResolver.BuildFutureCheck(context, parameters.Parameters[0].Value);
@@ -830,12 +830,12 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 // Length is exactly the cast node built for collection sources, already resolved.
@@ -850,12 +850,12 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = ᅂ.IntrinsicResolver.BuildLowBound(context, parameters.Parameters[0].Value);
@@ -869,12 +869,12 @@ namespace ᅂ
             {
                 if (genericArguments != null)
                 {
-                    project.ReportError(genericArguments.Position, ᅂ.OpCode.NoOverloadWithTheseGenericParameters, "");
+                    project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
-                    project.ReportError(parameters.Position, ᅂ.OpCode.ParameterCountMismatch, "");
+                    project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
                     return ڄ.ResolveResult.Failed;
                 }
                 expression = ᅂ.IntrinsicResolver.BuildHighBound(context, parameters.Parameters[0].Value);
