@@ -70,3 +70,27 @@ namespace ڄ
         }
     }
 }
+
+namespace ڄ
+{
+    /// <summary>
+    /// unquote&lt;T&gt;(expression): the expression tree spliced in (Expression; the converter names
+    /// it Operand), with the optional type (Type).
+    /// </summary>
+    public partial class TypeOfExpression
+    {
+        public TypeOfExpression()
+        {
+        }
+
+        public TypeOfExpression(ExpressionNode expression, TypeReference type)
+        {
+            Expression = expression;
+            Type = type;
+        }
+
+        public ExpressionNode Expression { get; set; }
+
+        public ExpressionNode Operand { get { return Expression; } set { Expression = value; } }
+    }
+}

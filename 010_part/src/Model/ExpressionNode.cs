@@ -162,7 +162,7 @@ namespace ڄ
         public ExpressionNode Inner { get; set; }
     }
 
-    public class TypeOfExpression : TypedNode
+    public partial class TypeOfExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.TypeOf; } }
     }

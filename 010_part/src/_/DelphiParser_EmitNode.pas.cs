@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using ڄ;
+using CodeModel;
+using Metadata;
 
 namespace ᅂ {
     /// <summary>
@@ -8,10 +10,10 @@ namespace ᅂ {
     /// reported, and callers pass that null upward unchanged.
     /// </summary>
     internal class ExpressionConverter {
-        public static ExpressionNode CompileDelegateInvoke(CompilerProject project, ScopeContext scope, TypeRef delegateType, TypeSymbol lambda, TypeRef genericOwner, IList<TypeRef> genericParameters) {
+        public static ExpressionNode CompileDelegateInvoke(CompilerProject project, ScopeContext scope, TypeReference delegateType, TypeSymbol lambda, TypeReference genericOwner, IList<TypeReference> genericParameters) {
             // Falls back to scope.DefaultSelfType when no method is active, but the next check
             // still rejects a missing CurrentMethod, so the fallback never gets past it.
-            TypeRef selfType = scope.CurrentMethod != null ? scope.CurrentMethod.SelfType : scope.DefaultSelfType;
+            TypeReference selfType = scope.CurrentMethod != null ? scope.CurrentMethod.SelfType : scope.DefaultSelfType;
             if (selfType == null || scope.CurrentMethod == null || project.ReferenceBaseType == null) {
                 project.AddDiagnostic(lambda, ErrorCode.ExpressionTreeNotSupported, "");
                 return null;
@@ -29,7 +31,7 @@ namespace ᅂ {
             // The delegate is instantiated once here. Each Invoke parameter type is then
             // instantiated against it, so generic delegate parameters are closed before they are
             // declared.
-            TypeRef instantiatedDelegate = project.InstantiateType(genericOwner, genericParameters, delegateType);
+            TypeReference instantiatedDelegate = project.InstantiateType(genericOwner, genericParameters, delegateType);
             int i;
             // Lambda parameters are matched to Invoke parameters by position. A lambda with more
             // members than Invoke has parameters would index past the end of Invoke's list.
@@ -60,7 +62,7 @@ namespace ᅂ {
         /// reported it. The arguments are added before the null check finishes, but the partly
         /// filled call is then thrown away.
         /// </summary>
-        private static CallNode CreateExpressionCall(ScopeContext scope, string methodName, string upperName, IList<TypeRef> genericArguments, ExpressionNode source, params ExpressionNode[] arguments) {
+        private static CallNode CreateExpressionCall(ScopeContext scope, string methodName, string upperName, IList<TypeReference> genericArguments, ExpressionNode source, params ExpressionNode[] arguments) {
             CallNode call = new CallNode();
             for (int i = 0; i < arguments.Length; i++) {
                 if (arguments[i] == null) {
@@ -72,7 +74,7 @@ namespace ᅂ {
             call.Kind = CallKind.Static;
             call.SetMethodName(methodName, upperName);
             if (genericArguments != null) {
-                call.Arguments.GenericArguments = new List<TypeRef>(genericArguments);
+                call.Arguments.GenericArguments = new List<TypeReference>(genericArguments);
             }
             call.TargetType = scope.Host.StringBuilderType;
             // The instance is a typed placeholder positioned at the source, so the binder has a
@@ -98,7 +100,7 @@ namespace ᅂ {
         /// to constants as an explicit type argument so that the tree node gets the declared type
         /// rather than the literal's own type.
         /// </summary>
-        private static ExpressionNode ConvertExpression(CompilerProject project, ScopeContext scope, TypeRef delegateType, TypeRef expectedType, ExpressionNode expression, TypeRef genericOwner, IList<TypeRef> genericParameters) {
+        private static ExpressionNode ConvertExpression(CompilerProject project, ScopeContext scope, TypeReference delegateType, TypeReference expectedType, ExpressionNode expression, TypeReference genericOwner, IList<TypeReference> genericParameters) {
             // Subtrees that need no translation become a single Constant node, so their value is
             // captured as a whole.
             if (!RequiresTranslation(expression)) {
@@ -108,7 +110,7 @@ namespace ᅂ {
                     return expression;
                 }
                 if ((expression != null) && (expectedType != null)) {
-                    return CreateExpressionCall(scope, "Constant", "CONSTANT", null, expression, expression, new ParameterExpression(expectedType));
+                    return CreateExpressionCall(scope, "Constant", "CONSTANT", null, expression, expression, new Prirara.Compiler.ParameterExpression(expectedType));
                 }
                 else {
                     return CreateExpressionCall(scope, "Constant", "CONSTANT", null, expression, expression);
@@ -125,12 +127,12 @@ namespace ᅂ {
                     }
                     return ((TypeOfExpression)expression).Operand;
 
-                case ValueKind.Lambda:
+                case ValueKind.AnonymousMethod:
                     return CompileDelegateInvoke(project, scope, delegateType, (TypeSymbol)expression, genericOwner, genericParameters);
 
-                case ValueKind.LambdaParameter:
+                case ValueKind.ParameterReference:
                     TypeSymbol owner = ((ConstantNode)expression).Owner;
-                    SymbolDefinition parameter = owner.MemberList[((ConstantNode)expression).Index];
+                    SymbolDefinition parameter = owner.MemberList[((ConstantNode)expression).ParameterIndex];
                     // A parameter referenced before it was declared gets its own local here.
                     // DeclareLambdaParameter later finds this same local through Tag, so both
                     // paths share one variable.
@@ -157,7 +159,7 @@ namespace ᅂ {
                     }
                     return indexed;
 
-                case ValueKind.Coalesce:
+                case ValueKind.CollectionLiteral:
                     // Coalesce chains are folded right to left. For a ?? b ?? c this gives
                     // Coalesce(a, Coalesce(b, c)), so the last item is the innermost. At least one
                     // item is assumed to be present.
@@ -167,13 +169,13 @@ namespace ᅂ {
                     }
                     return coalesced;
 
-                case ValueKind.MemberReference:
+                case ValueKind.MemberAccess:
                     return CreateExpressionCall(scope, "Field", "FIELD", null, expression,
                         ConvertExpression(project, scope, null, null, ((ParamRefNode)expression).Instance, genericOwner, genericParameters),
-                        new AssignmentExpression(project.GetArgumentType(scope.CurrentMethod, ((ParamRefNode)expression).Instance), ((ParamRefNode)expression).Member));
+                        new Prirara.Compiler.AssignmentExpression(project.GetArgumentType(scope.CurrentMethod, ((ParamRefNode)expression).Instance), ((ParamRefNode)expression).Member));
 
-                case ValueKind.ByReference:
-                    return ConvertExpression(project, scope, delegateType, expectedType, ((ByRefArgument)expression).Value, genericOwner, genericParameters);
+                case ValueKind.OutArgument:
+                    return ConvertExpression(project, scope, delegateType, expectedType, ((ByRefArgument)expression).Inner, genericOwner, genericParameters);
 
                 case ValueKind.Conditional: {
                     ConditionalExpression conditional = (ConditionalExpression)expression;
@@ -184,57 +186,57 @@ namespace ᅂ {
                     }
                     return CreateExpressionCall(scope, "Condition", "CONDITION", null, expression,
                         ConvertExpression(project, scope, delegateType, project.CharType, conditional.Condition, genericOwner, genericParameters),
-                        ConvertExpression(project, scope, delegateType, conditional.Type, conditional.TrueValue, genericOwner, genericParameters),
-                        ConvertExpression(project, scope, delegateType, conditional.Type, conditional.FalseValue, genericOwner, genericParameters));
+                        ConvertExpression(project, scope, delegateType, conditional.Type, conditional.WhenTrue, genericOwner, genericParameters),
+                        ConvertExpression(project, scope, delegateType, conditional.Type, conditional.WhenFalse, genericOwner, genericParameters));
                 }
 
                 case ValueKind.Binary: {
                     BinaryNode binary = (BinaryNode)expression;
                     // Integer result types, and type code 203, choose the bitwise factory methods
                     // for And/Or. Every other type gets the short-circuiting AndAlso/OrElse.
-                    bool isBitwise = binary.ResultType != null && (Helpers.IsIntegerTypeCode(binary.ResultType.TypeCode) || binary.ResultType.TypeCode == 203);
+                    bool isBitwise = binary.Type != null && (Helpers.IsIntegerKind(binary.Type.TypeCode) || binary.Type.TypeCode == 203);
                     bool isComparison = false;
                     string methodName, upperName;
                     switch (binary.Operator) {
-                        case BinaryOperator.Add:
+                        case OperatorKind.Add:
                             methodName = "Add";
                             upperName = "ADD";
                             break;
 
-                        case BinaryOperator.Subtract:
+                        case OperatorKind.Subtract:
                             methodName = "Subtract";
                             upperName = "SUBTRACT";
                             break;
 
-                        case BinaryOperator.Multiply:
+                        case OperatorKind.Multiply:
                             methodName = "Multiply";
                             upperName = "MULTIPLY";
                             break;
 
-                        case BinaryOperator.Divide:
+                        case OperatorKind.Divide:
                         // Integer division and real division both map to the same Divide node, and
                         // the operand types decide which one runs.
-                        case BinaryOperator.IntegerDivide:
+                        case OperatorKind.IntegerDivide:
                             methodName = "Divide";
                             upperName = "DIVIDE";
                             break;
 
-                        case BinaryOperator.Modulo:
+                        case OperatorKind.Modulo:
                             methodName = "Modulo";
                             upperName = "MODULO";
                             break;
 
-                        case BinaryOperator.ShiftLeft:
+                        case OperatorKind.ShiftLeft:
                             methodName = "LeftShift";
                             upperName = "LEFTSHIFT";
                             break;
 
-                        case BinaryOperator.ShiftRight:
+                        case OperatorKind.ShiftRight:
                             methodName = "RightShift";
                             upperName = "RIGHTSHIFT";
                             break;
 
-                        case BinaryOperator.And:
+                        case OperatorKind.And:
                             if (isBitwise) {
                                 // The display name differs from the usual casing, but binding goes
                                 // by upperName, so only the "Not found" message would show it.
@@ -247,7 +249,7 @@ namespace ᅂ {
                             }
                             break;
 
-                        case BinaryOperator.Or:
+                        case OperatorKind.Or:
                             if (isBitwise) {
                                 methodName = "Or";
                                 upperName = "OR";
@@ -258,64 +260,64 @@ namespace ᅂ {
                             }
                             break;
 
-                        case BinaryOperator.Xor:
+                        case OperatorKind.Xor:
                             methodName = "ExclusiveOr";
                             upperName = "EXCLUSIVEOR";
                             break;
 
-                        case BinaryOperator.GreaterOrEqual:
+                        case OperatorKind.GreaterOrEqual:
                             methodName = "GreaterThanOrEqual";
                             upperName = "GREATERTHANOREQUAL";
                             isComparison = true;
                             break;
 
-                        case BinaryOperator.LessOrEqual:
+                        case OperatorKind.LessOrEqual:
                             methodName = "LessThanOrEqual";
                             upperName = "LESSTHANOREQUAL";
                             isComparison = true;
                             break;
 
-                        case BinaryOperator.Greater:
+                        case OperatorKind.Greater:
                             methodName = "GreaterThan";
                             upperName = "GREATERTHAN";
                             isComparison = true;
                             break;
 
-                        case BinaryOperator.Less:
+                        case OperatorKind.Less:
                             methodName = "LessThan";
                             upperName = "LESSTHAN";
                             isComparison = true;
                             break;
 
-                        case BinaryOperator.Equal:
+                        case OperatorKind.Equal:
                             methodName = "Equal";
                             upperName = "EQUAL";
                             isComparison = true;
                             break;
 
-                        case BinaryOperator.NotEqual:
+                        case OperatorKind.NotEqual:
                             methodName = "NotEqual";
                             upperName = "NOTEQUAL";
                             isComparison = true;
                             break;
 
-                        case BinaryOperator.Is:
+                        case OperatorKind.Is:
                             return CreateExpressionCall(scope, "TypeIs", "TYPEIS", null, expression,
                                 ConvertExpression(project, scope, delegateType, null, binary.Left, genericOwner, genericParameters),
-                                new ParameterExpression(((LocalVariableExpression)binary.Right).ResultType));
+                                new Prirara.Compiler.ParameterExpression(((LocalVariableExpression)binary.Right).Type));
 
-                        case BinaryOperator.As:
+                        case OperatorKind.As:
                             return CreateExpressionCall(scope, "TypeAs", "TYPEAS", null, expression,
                                 ConvertExpression(project, scope, delegateType, null, binary.Left, genericOwner, genericParameters),
-                                new ParameterExpression(((LocalVariableExpression)binary.Right).ResultType));
+                                new Prirara.Compiler.ParameterExpression(((LocalVariableExpression)binary.Right).Type));
 
                         default:
                             project.ReportError(expression, OpCode.UnsupportedExpression, "");
                             return null;
                     }
                     if (isComparison) {
-                        TypeRef leftType = project.GetArgumentType(scope.CurrentMethod, binary.Left);
-                        TypeRef rightType = project.GetArgumentType(scope.CurrentMethod, binary.Right);
+                        TypeReference leftType = project.GetArgumentType(scope.CurrentMethod, binary.Left);
+                        TypeReference rightType = project.GetArgumentType(scope.CurrentMethod, binary.Right);
                         // When only one side has a type, it is copied to the other, so a typeless
                         // operand such as nil still compares against a typed one.
                         if (rightType == null) {
@@ -329,14 +331,14 @@ namespace ᅂ {
                             // nullability is put back afterwards. For int? compared with long the
                             // common type is long, so the left side becomes a Convert to long? and
                             // the right side is left alone.
-                            TypeRef commonType = project.FindCommonSuperType(leftType.IsNullable ? leftType.GetGenInstParam(0) : leftType, rightType.IsNullable ? rightType.GetGenInstParam(0) : rightType);
+                            TypeReference commonType = project.FindCommonSuperType(leftType.IsNullable ? leftType.GetGenInstParam(0) : leftType, rightType.IsNullable ? rightType.GetGenInstParam(0) : rightType);
                             if (commonType != null) {
                                 if (!OverloadResolver.AreSameType(commonType, leftType.IsNullable ? leftType.GetGenInstParam(0) : leftType, false)) {
-                                    binary.Left = new UnaryNode(binary.Left, commonType, UnaryOperator.Convert);
+                                    binary.Left = new UnaryNode(binary.Left, commonType, OperatorKind.Convert);
                                     leftType = leftType.IsNullable ? new NullableType(project, project.NullableTypeMarker, commonType) : commonType;
                                 }
                                 if (!OverloadResolver.AreSameType(commonType, rightType.IsNullable ? rightType.GetGenInstParam(0) : rightType, false)) {
-                                    binary.Right = new UnaryNode(binary.Right, commonType, UnaryOperator.Convert);
+                                    binary.Right = new UnaryNode(binary.Right, commonType, OperatorKind.Convert);
                                     rightType = rightType.IsNullable ? new NullableType(project, project.NullableTypeMarker, commonType) : commonType;
                                 }
                             }
@@ -346,11 +348,11 @@ namespace ᅂ {
                             if (leftType.IsNullable != rightType.IsNullable) {
                                 if (leftType.IsNullable) {
                                     rightType = leftType;
-                                    binary.Right = new UnaryNode(binary.Right, leftType, UnaryOperator.Convert);
+                                    binary.Right = new UnaryNode(binary.Right, leftType, OperatorKind.Convert);
                                 }
                                 else {
                                     leftType = rightType;
-                                    binary.Left = new UnaryNode(binary.Left, rightType, UnaryOperator.Convert);
+                                    binary.Left = new UnaryNode(binary.Left, rightType, OperatorKind.Convert);
                                 }
                             }
                         }
@@ -361,42 +363,42 @@ namespace ᅂ {
                     // Arithmetic operands are both converted with the result type as their
                     // expected type, so literals on either side take that type.
                     return CreateExpressionCall(scope, methodName, upperName, null, expression,
-                        ConvertExpression(project, scope, delegateType, binary.ResultType, binary.Left, genericOwner, genericParameters),
-                        ConvertExpression(project, scope, delegateType, binary.ResultType, binary.Right, genericOwner, genericParameters));
+                        ConvertExpression(project, scope, delegateType, binary.Type, binary.Left, genericOwner, genericParameters),
+                        ConvertExpression(project, scope, delegateType, binary.Type, binary.Right, genericOwner, genericParameters));
                 }
 
                 case ValueKind.Unary: {
                     UnaryNode unary = (UnaryNode)expression;
                     switch (unary.Operator) {
-                        case UnaryOperator.Convert:
-                        case UnaryOperator.ImplicitConvert:
+                        case OperatorKind.Convert:
+                        case OperatorKind.ImplicitConvert:
                             // Value-type targets need a Convert node. Reference targets use
                             // TypeAs, which yields null instead of throwing on a mismatch.
-                            if (unary.ResultType != null && unary.ResultType.IsValueType) {
+                            if (unary.Type != null && unary.Type.IsValueType) {
                                 return CreateExpressionCall(scope, "Convert", "CONVERT", null, expression,
                                     ConvertExpression(project, scope, delegateType, null, unary.Operand, genericOwner, genericParameters),
-                                    new ParameterExpression(unary.ResultType));
+                                    new Prirara.Compiler.ParameterExpression(unary.Type));
                             }
                             return CreateExpressionCall(scope, "TypeAs", "TYPEAS", null, expression,
                                 ConvertExpression(project, scope, delegateType, null, unary.Operand, genericOwner, genericParameters),
-                                new ParameterExpression(unary.ResultType));
+                                new Prirara.Compiler.ParameterExpression(unary.Type));
 
-                        case UnaryOperator.IsAssigned:
+                        case OperatorKind.IsAssigned:
                             // Assigned(x) is expressed as x != nil. The nil literal is typed after
                             // the operand so the comparison has matching types.
                             return CreateExpressionCall(scope, "NotEqual", "NOTEQUAL", null, expression,
                                 ConvertExpression(project, scope, delegateType, null, unary.Operand, genericOwner, genericParameters),
                                 ConvertExpression(project, scope, delegateType, project.GetArgumentType(scope.CurrentMethod, unary.Operand), new LiteralNode(), genericOwner, genericParameters));
 
-                        case UnaryOperator.Negate:
+                        case OperatorKind.Negate:
                             return CreateExpressionCall(scope, "Negate", "NEGATE", null, expression,
                                 ConvertExpression(project, scope, delegateType, project.GetArgumentType(scope.CurrentMethod, unary.Operand), unary.Operand, genericOwner, genericParameters));
 
-                        case UnaryOperator.Not:
+                        case OperatorKind.Not:
                             return CreateExpressionCall(scope, "Not", "NOT", null, expression,
                                 ConvertExpression(project, scope, delegateType, project.GetArgumentType(scope.CurrentMethod, unary.Operand), unary.Operand, genericOwner, genericParameters));
 
-                        case UnaryOperator.Plus:
+                        case OperatorKind.Plus:
                             // Unary plus adds no node. Only its operand is converted.
                             return ConvertExpression(project, scope, delegateType, project.GetArgumentType(scope.CurrentMethod, unary.Operand), unary.Operand, genericOwner, genericParameters);
 
@@ -417,7 +419,7 @@ namespace ᅂ {
                     // array type and not the callee's parameter types.
                     arguments.Type = project.StringBuilderType.GetAsSimpleArray();
                     CallSite anonymousSite = null;
-                    TypeRef callType = call.Method.DeclaringType;
+                    TypeReference callType = call.Method.DeclaringType;
                     // Construction of an anonymous type carries its call site, so each constructor
                     // argument can be paired with the getter of the matching property.
                     if (callType.Kind == 0 && callType is AnonymousType) {
@@ -453,14 +455,14 @@ namespace ᅂ {
                             if (named.ValueType == null) {
                                 named.ValueType = project.ResolveDeclaringType(named.ValueType, named.DeclaringScope);
                             }
-                            members.Add(new CallExpression(named.DeclaringScope as MethodSymbol, named.ValueType, (IList<TypeRef>)null));
+                            members.Add(new Prirara.Compiler.CallExpression(named.DeclaringScope as MethodSymbol, named.ValueType, (IList<TypeReference>)null));
                             // An implicit conversion is applied before tree conversion, so the
                             // value already has the target type when its node is built.
-                            ExpressionNode value = ApplyImplicitConversion(project, scope, delegateType, project.InstantiateType(named.ValueType, (IList<TypeRef>)null, ((MethodSymbol)named.DeclaringScope).GetParameter(0).Type), genericOwner, named.Value, genericParameters);
+                            ExpressionNode value = ApplyImplicitConversion(project, scope, delegateType, project.InstantiateType(named.ValueType, (IList<TypeReference>)null, ((MethodSymbol)named.DeclaringScope).GetParameter(0).Type), genericOwner, named.Value, genericParameters);
                             if (value == null) {
                                 return null;
                             }
-                            value = ConvertExpression(project, scope, delegateType, project.InstantiateType(named.ValueType, (IList<TypeRef>)null, ((MethodSymbol)named.DeclaringScope).GetParameter(0).Type), value, genericOwner, genericParameters);
+                            value = ConvertExpression(project, scope, delegateType, project.InstantiateType(named.ValueType, (IList<TypeReference>)null, ((MethodSymbol)named.DeclaringScope).GetParameter(0).Type), value, genericOwner, genericParameters);
                             if (value == null) {
                                 return null;
                             }
@@ -480,7 +482,7 @@ namespace ᅂ {
                         if (anonymousSite != null) {
                             // This assumes the anonymous type's members are in the same order as
                             // the constructor arguments.
-                            members.Add(new CallExpression((MethodSymbol)anonymousSite.Members[i].Property.Getter, callType, (IList<TypeRef>)null));
+                            members.Add(new Prirara.Compiler.CallExpression((MethodSymbol)anonymousSite.Members[i].Property.Getter, callType, (IList<TypeReference>)null));
                         }
                     }
                     switch (call.Kind) {
@@ -488,12 +490,12 @@ namespace ᅂ {
                             // Three New overloads exist here: type only, with arguments, and with
                             // arguments plus members.
                             if (arguments.Count == 0 && members == null) {
-                                return CreateExpressionCall(scope, "New", "NEW", null, expression, new IndexExpression(call.TargetType, call.Method));
+                                return CreateExpressionCall(scope, "New", "NEW", null, expression, new Prirara.Compiler.IndexExpression(call.TargetType, call.Method));
                             }
                             if (members != null) {
-                                return CreateExpressionCall(scope, "New", "NEW", null, expression, new IndexExpression(call.TargetType, call.Method), arguments, members);
+                                return CreateExpressionCall(scope, "New", "NEW", null, expression, new Prirara.Compiler.IndexExpression(call.TargetType, call.Method), arguments, members);
                             }
-                            return CreateExpressionCall(scope, "New", "NEW", null, expression, new IndexExpression(call.TargetType, call.Method), arguments);
+                            return CreateExpressionCall(scope, "New", "NEW", null, expression, new Prirara.Compiler.IndexExpression(call.TargetType, call.Method), arguments);
 
                         case CallKind.Static:
                         case CallKind.Instance:
@@ -505,7 +507,7 @@ namespace ᅂ {
                             if (call.Arguments.Count <= 0 && (call.Kind == CallKind.PropertyGet || call.Method.IsSpecialName && call.Method.Name.StartsWith("get_"))) {
                                 return CreateExpressionCall(scope, "Property", "PROPERTY", null, expression,
                                     ConvertExpression(project, scope, delegateType, null, call.Instance, genericOwner, genericParameters),
-                                    new CallExpression(call.Method, callType, (IList<TypeRef>)null));
+                                    new Prirara.Compiler.CallExpression(call.Method, callType, (IList<TypeReference>)null));
                             }
                             ExpressionNode converted;
                             // User-defined operator methods are mapped back to operator nodes that
@@ -517,9 +519,9 @@ namespace ᅂ {
                             // A missing instance or a type-expression instance marks a static
                             // call, which takes no instance argument.
                             if (call.Instance == null || call.Instance.ValueKind == ValueKind.TypeExpression) {
-                                TypeRef staticType = null;
+                                TypeReference staticType = null;
                                 if (call.Instance != null) {
-                                    staticType = ((LocalVariableExpression)call.Instance).ResultType;
+                                    staticType = ((LocalVariableExpression)call.Instance).Type;
                                 }
                                 if (staticType == null) {
                                     staticType = call.TargetType;
@@ -531,9 +533,9 @@ namespace ᅂ {
                                 // scope, so an inherited method binds on the type that declares
                                 // it.
                                 staticType = project.ResolveDeclaringType(staticType, (MemberSymbol)call.Method);
-                                return CreateExpressionCall(scope, "Call", "CALL", null, expression, new CallExpression(call.Method, staticType, call.Arguments.GenericArguments), arguments);
+                                return CreateExpressionCall(scope, "Call", "CALL", null, expression, new Prirara.Compiler.CallExpression(call.Method, staticType, call.Arguments.GenericArguments), arguments);
                             }
-                            TypeRef instanceType = null;
+                            TypeReference instanceType = null;
                             if (call.Instance != null) {
                                 instanceType = project.GetArgumentType(scope.CurrentMethod, call.Instance);
                             }
@@ -549,11 +551,11 @@ namespace ᅂ {
                             if (arguments.Count == 0) {
                                 return CreateExpressionCall(scope, "Call", "CALL", null, expression,
                                     ConvertExpression(project, scope, delegateType, null, call.Instance, genericOwner, genericParameters),
-                                    new CallExpression(call.Method, instanceType, call.Arguments.GenericArguments));
+                                    new Prirara.Compiler.CallExpression(call.Method, instanceType, call.Arguments.GenericArguments));
                             }
                             return CreateExpressionCall(scope, "Call", "CALL", null, expression,
                                 ConvertExpression(project, scope, delegateType, null, call.Instance, genericOwner, genericParameters),
-                                new CallExpression(call.Method, instanceType, call.Arguments.GenericArguments),
+                                new Prirara.Compiler.CallExpression(call.Method, instanceType, call.Arguments.GenericArguments),
                                 arguments);
 
                         default:
@@ -562,7 +564,7 @@ namespace ᅂ {
                     }
                 }
 
-                case ValueKind.NewArray: {
+                case ValueKind.InlineArray: {
                     ArrayExpression elements = new ArrayExpression();
                     elements.Type = project.StringBuilderType.GetAsSimpleArray();
                     for (int i = 0; i < ((ArrayExpression)expression).Count; i++) {
@@ -570,7 +572,7 @@ namespace ᅂ {
                         // is not caught here because it is nested inside the array.
                         elements.Add(ConvertExpression(project, scope, delegateType, null, ((ArrayExpression)expression)[i], genericOwner, genericParameters));
                     }
-                    return CreateExpressionCall(scope, "NewArrayInit", "NEWARRAYINIT", null, expression, new ParameterExpression(((ArrayExpression)expression).Type), elements);
+                    return CreateExpressionCall(scope, "NewArrayInit", "NEWARRAYINIT", null, expression, new Prirara.Compiler.ParameterExpression(((ArrayExpression)expression).Type), elements);
                 }
 
                 default:
@@ -584,7 +586,7 @@ namespace ᅂ {
         /// in the order the factory overload expects: operands, then any extra flag or type, then
         /// the method itself.
         /// </summary>
-        private static bool TryConvertOperatorCall(CompilerProject project, ScopeContext scope, TypeRef delegateType, TypeRef expectedType, CallNode call, TypeRef genericOwner, IList<TypeRef> genericParameters, ArrayExpression arguments, out ExpressionNode result) {
+        private static bool TryConvertOperatorCall(CompilerProject project, ScopeContext scope, TypeReference delegateType, TypeReference expectedType, CallNode call, TypeReference genericOwner, IList<TypeReference> genericParameters, ArrayExpression arguments, out ExpressionNode result) {
             string methodName, upperName;
             switch (call.Method.UpperName) {
                 case "OP_ADDITION":
@@ -642,37 +644,37 @@ namespace ᅂ {
                     upperName = "GREATERTHANOREQUAL";
                     // The comparison overloads that take a method also take a lift-to-null flag.
                     // This one passes false.
-                    arguments.Add(new ConstantExpression(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.CharType, false));
                     break;
 
                 case "OP_LESSTHANOREQUAL":
                     methodName = "LessThanOrEqual";
                     upperName = "LESSTHANOREQUAL";
-                    arguments.Add(new ConstantExpression(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.CharType, false));
                     break;
 
                 case "OP_GREATERTHAN":
                     methodName = "GreaterThan";
                     upperName = "GREATERTHAN";
-                    arguments.Add(new ConstantExpression(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.CharType, false));
                     break;
 
                 case "OP_LESSTHAN":
                     methodName = "LessThan";
                     upperName = "LESSTHAN";
-                    arguments.Add(new ConstantExpression(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.CharType, false));
                     break;
 
                 case "OP_EQUALITY":
                     methodName = "Equal";
                     upperName = "EQUAL";
-                    arguments.Add(new ConstantExpression(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.CharType, false));
                     break;
 
                 case "OP_INEQUALITY":
                     methodName = "NotEqual";
                     upperName = "NOTEQUAL";
-                    arguments.Add(new ConstantExpression(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.CharType, false));
                     break;
 
                 case "OP_UNARYPLUS":
@@ -697,7 +699,7 @@ namespace ᅂ {
                     upperName = "CONVERT";
                     // The conversion target is the call's return type, instantiated on the target
                     // type's generic arguments.
-                    arguments.Add(new ParameterExpression(project.InstantiateType(call.TargetType, call.Arguments.GenericArguments, call.ReturnType)));
+                    arguments.Add(new Prirara.Compiler.ParameterExpression(project.InstantiateType(call.TargetType, call.Arguments.GenericArguments, call.ReturnType)));
                     break;
 
                 default:
@@ -705,7 +707,7 @@ namespace ᅂ {
                     return false;
 
             }
-            arguments.Add(new CallExpression(call.Method, call.TargetType, call.Arguments.GenericArguments));
+            arguments.Add(new Prirara.Compiler.CallExpression(call.Method, call.TargetType, call.Arguments.GenericArguments));
             result = CreateExpressionCall(scope, methodName, upperName, null, call, arguments.Items.ToArray());
             return true;
         }
@@ -715,11 +717,11 @@ namespace ᅂ {
         /// type. nil and untyped values pass through unchanged. Any ResolveResult other than Failed
         /// or Converted also keeps the original expression.
         /// </summary>
-        private static ExpressionNode ApplyImplicitConversion(CompilerProject project, ScopeContext scope, TypeRef delegateType, TypeRef expectedType, TypeRef genericOwner, ExpressionNode expression, IList<TypeRef> genericParameters) {
+        private static ExpressionNode ApplyImplicitConversion(CompilerProject project, ScopeContext scope, TypeReference delegateType, TypeReference expectedType, TypeReference genericOwner, ExpressionNode expression, IList<TypeReference> genericParameters) {
             if (expression.ValueKind != ValueKind.Nil) {
-                TypeRef actualType = project.GetArgumentType(scope.CurrentMethod, expression);
+                TypeReference actualType = project.GetArgumentType(scope.CurrentMethod, expression);
                 if (!project.IsAssignable(expectedType, actualType, null, false) && (expectedType != null) && (actualType != null)) {
-                    switch (project.BindUnaryOperator(scope, expectedType, expression, ref expression, UnaryOperator.Convert)) {
+                    switch (project.BindUnaryOperator(scope, expectedType, expression, ref expression, OperatorKind.Convert)) {
                         case ResolveResult.Failed:
                             return null;
 
@@ -755,11 +757,11 @@ namespace ᅂ {
                 case ValueKind.Default:
                     return false;
 
-                case ValueKind.MemberReference:
+                case ValueKind.MemberAccess:
                     return RequiresTranslation(((ParamRefNode)expression).Instance);
 
                 case ValueKind.Conditional:
-                    return (RequiresTranslation(((ConditionalExpression)expression).Condition)) || (RequiresTranslation(((ConditionalExpression)expression).TrueValue) || RequiresTranslation(((ConditionalExpression)expression).FalseValue));
+                    return (RequiresTranslation(((ConditionalExpression)expression).Condition)) || (RequiresTranslation(((ConditionalExpression)expression).WhenTrue) || RequiresTranslation(((ConditionalExpression)expression).WhenFalse));
 
                 case ValueKind.Binary:
                     return (RequiresTranslation(((BinaryNode)expression).Left)) || (RequiresTranslation(((BinaryNode)expression).Right));
@@ -796,7 +798,7 @@ namespace ᅂ {
                     }
                     return false;
 
-                case ValueKind.NewArray:
+                case ValueKind.InlineArray:
                     for (int m = 0; m < ((ArrayExpression)expression).Count; m++) {
                         if (RequiresTranslation(((ArrayExpression)expression)[m])) {
                             return true;
@@ -810,7 +812,7 @@ namespace ᅂ {
             }
         }
 
-        private static ExpressionNode ConvertLambdaBody(CompilerProject project, ScopeContext scope, TypeRef delegateType, TypeSymbol lambda, TypeRef genericOwner, IList<TypeRef> genericParameters, ArrayExpression parameters, MethodSymbol invokeMethod) {
+        private static ExpressionNode ConvertLambdaBody(CompilerProject project, ScopeContext scope, TypeReference delegateType, TypeSymbol lambda, TypeReference genericOwner, IList<TypeReference> genericParameters, ArrayExpression parameters, MethodSymbol invokeMethod) {
             // Only an expression-bodied lambda is supported, meaning its origin is a single return
             // with a value.
             if ((lambda.Origin == null) || (lambda.Origin.Kind != NodeKind2.Return) || (((ReferenceTemp)lambda.Origin).Value == null)) {
@@ -823,8 +825,8 @@ namespace ᅂ {
             parameters.Type = project.ReferenceBaseType.GetAsSimpleArray();
             CallNode result;
             ExpressionNode convertedBody = ConvertExpression(project, scope, delegateType, null, body, genericOwner, genericParameters);
-            TypeRef bodyType = project.GetArgumentType(scope.CurrentMethod, body);
-            TypeRef returnType = project.InstantiateType(delegateType, invokeMethod.ReturnParameter.Type);
+            TypeReference bodyType = project.GetArgumentType(scope.CurrentMethod, body);
+            TypeReference returnType = project.InstantiateType(delegateType, invokeMethod.ReturnParameter.Type);
             if (bodyType != null && returnType != null) {
                 // The result of this compatibility check is discarded, so a mismatch between the
                 // body type and the return type is not reported here.
@@ -833,10 +835,10 @@ namespace ᅂ {
             // A single parameter is passed on its own and not as an array, which picks the other
             // Lambda overload.
             if (parameters.Count == 1) {
-                result = CreateExpressionCall(scope, "Lambda", "LAMBDA", new TypeRef[] { delegateType }, lambda, convertedBody, parameters[0]);
+                result = CreateExpressionCall(scope, "Lambda", "LAMBDA", new TypeReference[] { delegateType }, lambda, convertedBody, parameters[0]);
             }
             else {
-                result = CreateExpressionCall(scope, "Lambda", "LAMBDA", new TypeRef[] { delegateType }, lambda, convertedBody, parameters);
+                result = CreateExpressionCall(scope, "Lambda", "LAMBDA", new TypeReference[] { delegateType }, lambda, convertedBody, parameters);
             }
             if (result == null) {
                 return null;
@@ -853,7 +855,7 @@ namespace ᅂ {
         /// node, then appends that local to the parameter list. The order of calls gives the order
         /// of the parameters.
         /// </summary>
-        private static bool DeclareLambdaParameter(CompilerProject project, ScopeContext scope, TypeRef parameterType, TypeSymbol lambda, SymbolDefinition parameter, ArrayExpression parameters) {
+        private static bool DeclareLambdaParameter(CompilerProject project, ScopeContext scope, TypeReference parameterType, TypeSymbol lambda, SymbolDefinition parameter, ArrayExpression parameters) {
             if (scope.Mode == null) {
                 project.AddDiagnostic(lambda, ErrorCode.ExpressionTreeNotSupported, "");
                 return false;
@@ -891,7 +893,7 @@ namespace ᅂ {
             assignment.Target = local.Declaration;
             // The parameter's source name becomes the node's name, so the tree shows the same
             // identifiers as the source.
-            assignment.Value = CreateExpressionCall(scope, "Parameter", "PARAMETER", null, lambda, new ParameterExpression(parameter.Type), new ConstantExpression(project.CommonNumericType, parameter.SourceName));
+            assignment.Value = CreateExpressionCall(scope, "Parameter", "PARAMETER", null, lambda, new Prirara.Compiler.ParameterExpression(parameter.Type), new ConstantInitializer(project.CommonNumericType, parameter.SourceName));
             if (assignment.Value == null || parameter.Type == null) {
                 project.AddDiagnostic(lambda, ErrorCode.ExpressionTreeNotSupported, "");
                 return false;
