@@ -16,6 +16,8 @@ namespace ڄ
         Failed = Error,
         // the member resolvers' name for a member bound (MemberResolver3: Found, else NotFound)
         Found = Resolved,
+        // ExpressionResolver2's name for an operator the binder did not find (resolved by hand)
+        Unresolved = None,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
