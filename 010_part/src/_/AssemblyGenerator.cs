@@ -13,6 +13,8 @@ namespace Ӕ
     using System.Security.Permissions;
     using System.Text;
     using ڄ;
+    using Metadata;
+    using ModifiedType = ڄ.ModifiedType;
     using App.Codegen;
     using ዡ;
     using BranoMex.Prirara.PERWAPI;
@@ -65,7 +67,7 @@ namespace Ӕ
         /// The Namespace object is created once and stored in the build info payload, so later
         /// calls return the same instance.
         /// </summary>
-        internal static Namespace GetNamespace(IBuildInfo info)
+        internal static Namespace GetNamespace(Core.IBuildInfo info)
         {
             if (info == null)
             {
@@ -272,7 +274,7 @@ namespace Ӕ
         }
         public AttributeConstructorRef GetAttributeTypeRef(MethodSymbol method)
         {
-            return (((MethodReferenceHandle)this.Emitter.GetMethodRef(method)).GetResolution() as AttributeConstructorRef);
+            return (((IResolvedNode)this.Emitter.GetMethodRef(method)).GetResolution() as AttributeConstructorRef);
         }
         public override IResourceWriter NewSourceFile()
         {
@@ -318,7 +320,7 @@ namespace Ӕ
             PermissionEntry entry;
             int namedIndex;
             NamedArgument named;
-            ConstantExpression constant;
+            CodeModel.ConstantInitializer constant;
             int writeIndex;
             IPermissionSource permissionSet;
             ConstantKind kind;
@@ -328,20 +330,20 @@ namespace Ӕ
                 attribute = (AspectDeclaration) attributes[index];
                 try
                 {
-                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((ConstantExpression) attribute.Arguments[0].Expression).Value.Type != this.Validator.ValueTypeBaseType))
+                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.Type != this.Validator.ValueTypeBaseType))
                     {
-                        this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityArgument, "");
+                        this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                         this.Emitter.HasErrors = true;
                     }
                     else
                     {
-                        action = (SecurityAction) ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsInt32;
+                        action = (SecurityAction) ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsInt32;
                         type = attribute.Constructor.DeclaringType;
                         // Security attribute types must come from another module. One declared in
                         // the module being compiled cannot be instantiated here.
                         if (type.Module == "")
                         {
-                            this.Validator.AddDiagnostic(attribute, ErrorCode.SecurityAttributeInSameModule, "");
+                            this.Validator.AddDiagnostic(attribute, OpCode.SecurityAttributeInSameModule, "");
                             this.Emitter.HasErrors = true;
                         }
                         else
@@ -378,7 +380,7 @@ namespace Ӕ
                             }
                             if (!validTarget)
                             {
-                                this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityActionTarget, "");
+                                this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityActionTarget, "");
                                 this.Emitter.HasErrors = true;
                                 continue;
                             }
@@ -423,12 +425,12 @@ namespace Ӕ
                                     named = attribute.NamedArguments[namedIndex];
                                     if (named.Value.ValueKind != ValueKind.Constant)
                                     {
-                                        this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityArgument, "");
+                                        this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                                         this.Emitter.HasErrors = true;
                                     }
                                     else
                                     {
-                                        constant = (ConstantExpression) named.Value;
+                                        constant = (CodeModel.ConstantInitializer) named.Value;
                                         switch (constant.Value.TypeCode)
                                         {
                                             case 0xcb:
@@ -500,7 +502,7 @@ namespace Ӕ
                                                 break;
 
                                             default:
-                                                this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityArgument, "");
+                                                this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                                                 this.Emitter.HasErrors = true;
                                                 break;
                                         }
@@ -512,7 +514,7 @@ namespace Ӕ
                 }
                 catch (Exception exception)
                 {
-                    this.Validator.AddDiagnostic(attribute, ErrorCode.SecurityAttributeFailed, exception.Message + "(" + exception.GetType().ToString() + ")");
+                    this.Validator.AddDiagnostic(attribute, OpCode.SecurityAttributeFailed, exception.Message + "(" + exception.GetType().ToString() + ")");
                     this.Emitter.HasErrors = true;
                 }
             }
@@ -569,7 +571,7 @@ namespace Ӕ
                     if (!this.exportAttributeType.ErrorReported)
                     {
                         this.exportAttributeType.ErrorReported = true;
-                        this.Validator.AddDiagnostic(owner as SourceLocation, ErrorCode.ExportNotAllowed, "");
+                        this.Validator.AddDiagnostic(owner as SourceLocation, OpCode.ExportNotAllowed, "");
                     }
                     attribute = null;
                     return true;
@@ -580,20 +582,20 @@ namespace Ӕ
                     if (!this.exportAttributeType.ErrorReported)
                     {
                         this.exportAttributeType.ErrorReported = true;
-                        this.Validator.AddDiagnostic(owner as SourceLocation, ErrorCode.ExportRequiresLibrary, "");
+                        this.Validator.AddDiagnostic(owner as SourceLocation, OpCode.ExportRequiresLibrary, "");
                     }
                     attribute = null;
                     return true;
                 }
                 // Export stubs are machine specific. Only x86 and x64 are accepted, and the export
                 // table machine type follows the platform.
-                if ((this.Platform == DotNetMode.AnyCPU) || (this.Platform == DotNetMode.ia64))
+                if ((this.Platform == DotNetMode.anycpu) || (this.Platform == DotNetMode.ia64))
                 {
                     this.Emitter.HasErrors = true;
                     if (!this.exportAttributeType.ErrorReported)
                     {
                         this.exportAttributeType.ErrorReported = true;
-                        this.Validator.AddDiagnostic(owner as SourceLocation, ErrorCode.ExportRequiresPlatform, "");
+                        this.Validator.AddDiagnostic(owner as SourceLocation, OpCode.ExportRequiresPlatform, "");
                     }
                     attribute = null;
                     return true;
@@ -603,31 +605,31 @@ namespace Ӕ
                 CallingConvention convention = CallingConvention.Winapi;
                 if (!method.IsStatic)
                 {
-                    this.Validator.AddDiagnostic(method, ErrorCode.ExportRequiresStatic, null);
+                    this.Validator.AddDiagnostic(method, OpCode.ExportRequiresStatic, null);
                     this.Emitter.HasErrors = true;
                     attribute = null;
                     return true;
                 }
                 if ((method.GenericParameterCount > 0) || (method.Owner.GenericParameterCount > 0))
                 {
-                    this.Validator.AddDiagnostic(method, ErrorCode.ExportGenericNotAllowed, null);
+                    this.Validator.AddDiagnostic(method, OpCode.ExportGenericNotAllowed, null);
                     this.Emitter.HasErrors = true;
                     attribute = null;
                     return true;
                 }
                 // The first argument, if it is a string constant, overrides the export name.
                 // Otherwise the method name is used.
-                if ((attribute.Arguments.Count >= 1) && ((attribute.Arguments[0].Expression is ConstantExpression) && (((ConstantExpression) attribute.Arguments[0].Expression).Value.TypeCode == 13)))
+                if ((attribute.Arguments.Count >= 1) && ((attribute.Arguments[0].Expression is CodeModel.ConstantInitializer) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.TypeCode == 13)))
                 {
-                    exportName = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                    exportName = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                 }
-                if ((attribute.Arguments.Count >= 2) && (attribute.Arguments[1].Expression is ConstantExpression))
+                if ((attribute.Arguments.Count >= 2) && (attribute.Arguments[1].Expression is CodeModel.ConstantInitializer))
                 {
                     // The second argument may be an enum constant (type code 0xcb) or an integer.
                     // Any other value keeps Winapi.
-                    if ((((ConstantExpression) attribute.Arguments[1].Expression).Value.TypeCode == 0xcb) || ((ConstantExpression) attribute.Arguments[1].Expression).Value.IsIntegral)
+                    if ((((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.TypeCode == 0xcb) || ((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.IsIntegral)
                     {
-                        convention = (CallingConvention) ((ConstantExpression) attribute.Arguments[1].Expression).Value.AsInt32;
+                        convention = (CallingConvention) ((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.AsInt32;
                     }
                 }
                 if (this.exportTable == null)
@@ -652,7 +654,7 @@ namespace Ӕ
                     // that uses a name gets the diagnostic and is not exported.
                     if (string.CompareOrdinal(this.exportTable[index].Name, exportName) == 0)
                     {
-                        this.Validator.AddDiagnostic(method, ErrorCode.DuplicateExportName, exportName);
+                        this.Validator.AddDiagnostic(method, OpCode.DuplicateExportName, exportName);
                         this.Emitter.HasErrors = true;
                         attribute = null;
                         return true;
@@ -693,9 +695,9 @@ namespace Ӕ
         }
         public override bool GenerateAttribute(object owner, object target, AspectDeclaration attribute)
         {
-            if (target is MethodReferenceHandle)
+            if (target is IResolvedNode)
             {
-                target = ((MethodReferenceHandle) target).GetResolution();
+                target = ((IResolvedNode) target).GetResolution();
             }
             byte[] blob = this.Validator.EncodeToBytes(attribute.Constructor, attribute.Arguments, attribute.NamedArguments);
             if (blob == null)
@@ -712,9 +714,9 @@ namespace Ӕ
         public override bool GenerateAttributes(object owner, object target, AttributeList attributes)
         {
             object original = target;
-            if (target is MethodReferenceHandle)
+            if (target is IResolvedNode)
             {
-                target = ((MethodReferenceHandle) target).GetResolution();
+                target = ((IResolvedNode) target).GetResolution();
             }
             bool hasDebuggable = false;
             ArrayList securityAttributes = new ArrayList();
@@ -760,40 +762,40 @@ namespace Ӕ
                         {
                             if ((hash == CopyrightAttributeHash) && (type.UpperFullName == CopyrightAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.copyright = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.copyright = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == DescriptionAttributeHash) && (type.UpperFullName == DescriptionAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.description = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.description = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == FileVersionAttributeHash) && (type.UpperFullName == FileVersionAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.fileVersionText = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.fileVersionText = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == CompanyAttributeHash) && (type.UpperFullName == CompanyAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.company = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.company = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == ProductAttributeHash) && (type.UpperFullName == ProductAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.product = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.product = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == TrademarkAttributeHash) && (type.UpperFullName == TrademarkAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.trademark = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.trademark = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == TitleAttributeHash) && (type.UpperFullName == TitleAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.title = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.title = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == FieldOffsetAttributeHash) && (type.UpperFullName == FieldOffsetAttributeName) && (target is FieldDefBuilder))
                             {
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
-                                ((FieldDefBuilder) target).SetOffset(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsUInt32);
+                                ((FieldDefBuilder) target).SetOffset(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsUInt32);
                                 attribute = null;
                             }
                             else if ((hash == MethodImplAttributeHash) && (type.UpperFullName == MethodImplAttributeName) && (target is MethodDef))
@@ -806,14 +808,14 @@ namespace Ӕ
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
-                                ((MethodDef) target).SetImplFlags((MethodImplFlags) ((int) (((ConstantExpression) attribute.Arguments[0].Expression).Value.AsUInt32 & 0xFFFFFFFC) | (int) ((MethodDef) target).GetImplFlags()));
+                                ((MethodDef) target).SetImplFlags((MethodImplFlags) ((int) (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsUInt32 & 0xFFFFFFFC) | (int) ((MethodDef) target).GetImplFlags()));
                                 for (int namedIndex = 0; namedIndex < attribute.NamedArgumentCount; namedIndex++)
                                 {
-                                    if ((attribute.NamedArguments[namedIndex].Name == "METHODCODETYPE") && ((attribute.NamedArguments[namedIndex].Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) attribute.NamedArguments[namedIndex].Value).Value.TypeCode == 0xcb)))
+                                    if ((attribute.NamedArguments[namedIndex].Name == "METHODCODETYPE") && ((attribute.NamedArguments[namedIndex].Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.NamedArguments[namedIndex].Value).Value.TypeCode == 0xcb)))
                                     {
-                                        MethodCodeType codeType = (MethodCodeType) ((ConstantExpression) attribute.NamedArguments[namedIndex].Value).Value.AsInt32;
+                                        MethodCodeType codeType = (MethodCodeType) ((CodeModel.ConstantInitializer) attribute.NamedArguments[namedIndex].Value).Value.AsInt32;
                                         switch (codeType)
                                         {
                                             case MethodCodeType.Native:
@@ -846,11 +848,11 @@ namespace Ӕ
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
                                 else
                                 {
-                                    uint layout = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsUInt32;
+                                    uint layout = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsUInt32;
                                     // These are LayoutKind values: 0 Sequential, 2 Explicit, 3
                                     // Auto. Other values leave the layout unchanged.
                                     switch (layout)
@@ -870,14 +872,14 @@ namespace Ӕ
                                     size = 0;
                                     pack = 0;
                                     named = attribute.NamedArguments.Find("SIZE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        size = ((ConstantExpression) named.Value).Value.AsUInt32;
+                                        size = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
                                     named = attribute.NamedArguments.Find("PACK");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        pack = ((ConstantExpression) named.Value).Value.AsUInt32;
+                                        pack = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
                                     // A class layout row is written only when Size or Pack is
                                     // non-zero.
@@ -888,7 +890,7 @@ namespace Ӕ
                                     named = attribute.NamedArguments.Find("CHARSET");
                                     if ((named != null) && (named.Value.ValueKind == ValueKind.Constant))
                                     {
-                                        if (Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode) || (((ConstantExpression) named.Value).Value.Type.TypeCode == 0xcb))
+                                        if (Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode) || (((CodeModel.ConstantInitializer) named.Value).Value.Type.TypeCode == 0xcb))
                                         {
                                             typeFlags = ((ClassDefBuilder) target).GetFlags();
                                             // Both charset bits are cleared first, so the default
@@ -902,7 +904,7 @@ namespace Ӕ
                                             {
                                                 typeFlags ^= TypeDefFlags.UnicodeClass;
                                             }
-                                            switch (((ConstantExpression) named.Value).Value.AsUInt32)
+                                            switch (((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32)
                                             {
                                                 case 4:
                                                     typeFlags |= TypeDefFlags.AutoClass;
@@ -923,62 +925,62 @@ namespace Ӕ
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
                                 else
                                 {
                                     // Known native types are reused. Unknown values are truncated
                                     // to a byte and wrapped as a new spec.
-                                    nativeType = NativeTypeSpec.Find(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsInt16);
+                                    nativeType = NativeTypeSpec.Find(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsInt16);
                                     if (nativeType == null)
                                     {
-                                        nativeType = new NativeTypeSpec((byte) ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsInt16);
+                                        nativeType = new NativeTypeSpec((byte) ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsInt16);
                                     }
                                     marshalSpec = new SafeArrayMarshalSpec((MetaDataElement) target, nativeType);
                                     named = attribute.NamedArguments.Find("ARRAYSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xcb)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xcb)))
                                     {
-                                        marshalSpec.ArraySubType = (VariantKind) ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.ArraySubType = (VariantKind) ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("MARSHALCOOKIE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 13)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 13)))
                                     {
-                                        marshalSpec.MarshalCookie = ((ConstantExpression) named.Value).Value.AsString;
+                                        marshalSpec.MarshalCookie = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                     }
                                     // MarshalTypeRef (a type value) takes precedence over the
                                     // MarshalType string.
                                     named = attribute.NamedArguments.Find("MARSHALTYPEREF");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xc9)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xc9)))
                                     {
-                                        marshalSpec.MarshalType = ((ConstantExpression) named.Value).Value.AsAnsiString;
+                                        marshalSpec.MarshalType = ((CodeModel.ConstantInitializer) named.Value).Value.AsAnsiString;
                                     }
                                     else
                                     {
                                         named = attribute.NamedArguments.Find("MARSHALTYPE");
-                                        if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 13)))
+                                        if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 13)))
                                         {
-                                            marshalSpec.MarshalType = ((ConstantExpression) named.Value).Value.AsString;
+                                            marshalSpec.MarshalType = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                         }
                                     }
                                     named = attribute.NamedArguments.Find("SAFEARRAYSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xcb)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xcb)))
                                     {
-                                        marshalSpec.SafeArraySubType = (NativeTypeKind) ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.SafeArraySubType = (NativeTypeKind) ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SAFEARRAYUSERDEFINEDSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xc9)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xc9)))
                                     {
-                                        marshalSpec.SafeArrayUserDefinedSubType = ((ConstantExpression) named.Value).Value.AsAnsiString;
+                                        marshalSpec.SafeArrayUserDefinedSubType = ((CodeModel.ConstantInitializer) named.Value).Value.AsAnsiString;
                                     }
                                     named = attribute.NamedArguments.Find("SIZECONST");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        marshalSpec.SizeConst = ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.SizeConst = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SIZEPARAMINDEX");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        marshalSpec.SizeParamIndex = ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.SizeParamIndex = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     if (target is FieldDefBuilder)
                                     {
@@ -997,30 +999,30 @@ namespace Ӕ
                                 // The attribute is used only when none was given.
                                 if ((this.KeyFile == null) || (this.KeyFile == ""))
                                 {
-                                    this.KeyFile = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                    this.KeyFile = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                                 }
                             }
                             else if ((hash == DelaySignAttributeHash) && ((type.UpperFullName == DelaySignAttributeName) && (target is AssemblyBuilder)))
                             {
-                                this.DelaySign = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsBoolean;
+                                this.DelaySign = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsBoolean;
                             }
                             else if ((hash == KeyNameAttributeHash) && ((type.UpperFullName == KeyNameAttributeName) && (target is AssemblyBuilder)))
                             {
                                 if ((this.KeyName == null) || (this.KeyName == ""))
                                 {
-                                    this.KeyName = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                    this.KeyName = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                                 }
                             }
                             else if ((hash == VersionAttributeHash) && ((type.UpperFullName == VersionAttributeName) && (target is AssemblyBuilder)))
                             {
                                 try
                                 {
-                                    this.AssemblyVersion = Helpers.ParseVersion(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
+                                    this.AssemblyVersion = Helpers.ParseVersion(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString);
                                 }
                                 catch
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidValue, "Invalid version string");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidValue, "Invalid version string");
                                 }
                                 attribute = null;
                             }
@@ -1053,44 +1055,44 @@ namespace Ӕ
                             {
                                 if (!((MethodDefinition) owner).IsExternal)
                                 {
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.DllImportRequiresExternal, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.DllImportRequiresExternal, "");
                                 }
-                                import = new DllImportAttribute(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
+                                import = new DllImportAttribute(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString);
                                 named = attribute.NamedArguments.Find("BESTFITMAPPING");
                                 if (named != null)
                                 {
-                                    import.BestFitMapping = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.BestFitMapping = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("CALLINGCONVENTION");
                                 if (named != null)
                                 {
-                                    import.CallingConvention = (CallingConvention) ((ConstantExpression) named.Value).Value.AsUInt32;
+                                    import.CallingConvention = (CallingConvention) ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                 }
                                 named = attribute.NamedArguments.Find("CHARSET");
                                 if (named != null)
                                 {
-                                    import.CharSet = (CharSet) ((ConstantExpression) named.Value).Value.AsUInt32;
+                                    import.CharSet = (CharSet) ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                 }
                                 named = attribute.NamedArguments.Find("BESTFITMAPPING");
                                 if (named != null)
                                 {
-                                    import.BestFitMapping = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.BestFitMapping = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("ENTRYPOINT");
                                 if (named != null)
                                 {
-                                    import.EntryPoint = ((ConstantExpression) named.Value).Value.AsString;
+                                    import.EntryPoint = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                 }
                                 named = attribute.NamedArguments.Find("EXACTSPELLING");
                                 if (named != null)
                                 {
-                                    import.ExactSpelling = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.ExactSpelling = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("PRESERVESIG");
                                 // PreserveSig defaults to true when it is not given.
                                 if (named != null)
                                 {
-                                    import.PreserveSig = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.PreserveSig = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 else
                                 {
@@ -1099,12 +1101,12 @@ namespace Ӕ
                                 named = attribute.NamedArguments.Find("SETLASTERROR");
                                 if (named != null)
                                 {
-                                    import.SetLastError = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.SetLastError = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("THROWONUNMAPPABLECHAR");
                                 if (named != null)
                                 {
-                                    import.ThrowOnUnmappableChar = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.ThrowOnUnmappableChar = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 // Without an EntryPoint, the imported function name is the method
                                 // name.
@@ -1170,22 +1172,22 @@ namespace Ӕ
                             {
                                 hasDebuggable = true;
                             }
-                            else if (((hash == GuidAttributeHash) && (type.UpperFullName == GuidAttributeName)) && ((attribute.Arguments.Count == 1) && ((attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant) && (((ConstantExpression) attribute.Arguments[0].Expression).Value.TypeCode == 13))))
+                            else if (((hash == GuidAttributeHash) && (type.UpperFullName == GuidAttributeName)) && ((attribute.Arguments.Count == 1) && ((attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.TypeCode == 13))))
                             {
                                 try
                                 {
-                                    new Guid(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
+                                    new Guid(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString);
                                     // The value is first checked by the Guid constructor, which
                                     // throws on bad text. Surrounding braces are then removed, so
                                     // "{…}" is stored without them.
-                                    if (((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString.StartsWith("{"))
+                                    if (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString.StartsWith("{"))
                                     {
-                                        ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString.Substring(1, ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString.Length - 2);
+                                        ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString.Substring(1, ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString.Length - 2);
                                     }
                                 }
                                 catch
                                 {
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidGuid, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidGuid, "");
                                     this.Emitter.HasErrors = true;
                                 }
                             }
@@ -1244,7 +1246,7 @@ namespace Ӕ
             if (array.ElementType == null)
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, "<unknown type>");
+                this.Validator.AddDiagnostic(array, OpCode.InvalidFixedBuffer, "<unknown type>");
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
             int suffix;
@@ -1283,7 +1285,7 @@ namespace Ӕ
             if (elementSize == 0)
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, Helpers.GetDisplayTypeName(array.ElementType));
+                this.Validator.AddDiagnostic(array, OpCode.InvalidFixedBuffer, Helpers.GetDisplayTypeName(array.ElementType));
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
             // The element count is the product of all dimension lengths, so a 4×3 array has 12
@@ -1296,7 +1298,7 @@ namespace Ӕ
             if (length <= 0)
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, "<invalid dims>");
+                this.Validator.AddDiagnostic(array, OpCode.InvalidFixedBuffer, "<invalid dims>");
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
             ItemRecord declaration = (ItemRecord) array.Declaration;
@@ -1310,13 +1312,13 @@ namespace Ӕ
                 suffix++;
             }
             buffer = (TypeDefinitionHandle) buffer.AddNestedType(baseName + suffix.ToString(NumberFormatInfo.InvariantInfo));
-            buffer.SetVisibility(Visibility.Public, true);
+            buffer.SetVisibility(MemberVisibility.Public, true);
             buffer.SetCategory(TypeCategory.Record);
             buffer.SetSealed(true);
             buffer.SetLayout(TypeLayout.Sequential);
             buffer.Definition.SetLayout(1, elementSize * length);
-            IFieldDefinition field = buffer.AddField("FixedElementField", false);
-            field.SetVisibility(Visibility.Public);
+            IFieldBuilder field = buffer.AddField("FixedElementField", false);
+            field.SetVisibility(MemberVisibility.Public);
             field.SetFieldType(this.Emitter.GetTypeRef(array.ElementType));
             return buffer;
         }
@@ -1386,7 +1388,7 @@ namespace Ӕ
                     // and an error is reported.
                     if (((CustomModifiedType) signature).GetModifierClass() == null)
                     {
-                        this.Validator.AddDiagnostic(type, ErrorCode.InvalidAttributeArgument, "");
+                        this.Validator.AddDiagnostic(type, OpCode.InvalidAttributeArgument, "");
                         this.Emitter.HasErrors = true;
                         return null;
                     }
@@ -1400,11 +1402,11 @@ namespace Ӕ
                     if (((GenericParameterSymbol) type).OwnerMethod != null)
                     {
                         methodRef = this.Emitter.GetMethodRef(((GenericParameterSymbol) type).OwnerMethod);
-                        if (methodRef is MethodDefinitionHandle)
+                        if (methodRef is MethodDefinitionNode)
                         {
                             // Method generic parameters come from the owning method's definition
                             // or signature. Type generic parameters come from the owning type.
-                            signature = ((MethodDefinitionHandle) methodRef).Definition.GetGenericParameter(((GenericParameterSymbol) type).ParameterNo);
+                            signature = ((MethodDefinitionNode) methodRef).Method.GetGenericParameter(((GenericParameterSymbol) type).ParameterNo);
                         }
                         else
                         {
@@ -1502,8 +1504,8 @@ namespace Ӕ
                     type.Payload = result;
                     return result;
 
-                case TypeKind.DynamicArray:
-                case TypeKind.StaticArray:
+                case TypeKind.Array:
+                case TypeKind.MultiDimArray:
                 {
                     if (type is BoundedArray)
                     {
@@ -1554,13 +1556,13 @@ namespace Ӕ
                     type.Payload = result;
                     return result;
                 }
-                case TypeKind.Reference:
+                case TypeKind.ByRef:
                     signature = new ByRefSignature(this.ResolveType(type.SubType, true));
                     result = new TypeReferenceHandle(this, signature, type);
                     type.Payload = result;
                     return result;
 
-                case TypeKind.Any:
+                case TypeKind.Dynamic:
                     return this.GetTypeRef(this.Validator.UnknownType);
 
                 default:
@@ -1779,7 +1781,7 @@ namespace Ӕ
             }
             catch
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.CannotCreateOutputFile, this.Emitter.OutputName);
+                this.Validator.AddDiagnostic(null, OpCode.CannotCreateOutputFile, this.Emitter.OutputName);
                 return false;
             }
             if (!this.PrepareAssembly(name))
@@ -1815,7 +1817,7 @@ namespace Ӕ
             }
             catch
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.CannotDeleteSymbolFile, "");
+                this.Validator.AddDiagnostic(null, OpCode.CannotDeleteSymbolFile, "");
                 this.Emitter.HasErrors = true;
             }
             if (this.emitSymbols)
@@ -1842,7 +1844,7 @@ namespace Ӕ
                 // is marked as failed.
                 if (!SymbolWriterCheck.IsAvailable())
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.SymbolWriterUnavailable, SymbolWriterCheck.GetErrorMessage());
+                    this.Validator.AddDiagnostic(null, OpCode.SymbolWriterUnavailable, SymbolWriterCheck.GetErrorMessage());
                     this.Emitter.HasErrors = true;
                     this.emitSymbols = false;
                 }
@@ -2037,7 +2039,7 @@ namespace Ӕ
             }
             catch
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.InvalidIconFile, "");
+                this.Validator.AddDiagnostic(null, OpCode.InvalidIconFile, "");
                 this.Emitter.HasErrors = true;
             }
         }
@@ -2156,7 +2158,7 @@ namespace Ӕ
             {
                 if (!File.Exists(fileName))
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.ResourceFileNotFound, fileName);
+                    this.Validator.AddDiagnostic(null, OpCode.ResourceFileNotFound, fileName);
                     this.Emitter.HasErrors = true;
                 }
                 else
@@ -2175,7 +2177,7 @@ namespace Ӕ
             catch
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(null, ErrorCode.InvalidResourceFile, fileName);
+                this.Validator.AddDiagnostic(null, OpCode.InvalidResourceFile, fileName);
             }
         }
         private void AddWin32Resource(string type, string name, int language, byte[] data)
@@ -2187,7 +2189,7 @@ namespace Ӕ
             Win32ResourceNode languageNode = FindResourceNode((Win32ResourceDirectory) node, "\0" + language.ToString(NumberFormatInfo.InvariantInfo), false);
             if (languageNode != null)
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.DuplicateResource, FormatResourceName(type) + "\\" + FormatResourceName(name) + "\\" + language.ToString(NumberFormatInfo.InvariantInfo));
+                this.Validator.AddDiagnostic(null, OpCode.DuplicateResource, FormatResourceName(type) + "\\" + FormatResourceName(name) + "\\" + language.ToString(NumberFormatInfo.InvariantInfo));
                 this.Emitter.HasErrors = true;
             }
             else
@@ -2290,7 +2292,7 @@ namespace Ӕ
                 {
                     // COM write failures are reported with their HRESULT in hex. Other exceptions
                     // without a COM inner exception propagate.
-                    this.Validator.AddDiagnostic(null, ErrorCode.WriteFailed, exception.ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception.Message);
+                    this.Validator.AddDiagnostic(null, OpCode.WriteFailed, exception.ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception.Message);
                     this.Emitter.HasErrors = true;
                     return;
                 }
@@ -2298,7 +2300,7 @@ namespace Ӕ
                 {
                     if (exception2.InnerException is COMException)
                     {
-                        this.Validator.AddDiagnostic(null, ErrorCode.WriteFailed, ((COMException) exception2.InnerException).ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception2.Message);
+                        this.Validator.AddDiagnostic(null, OpCode.WriteFailed, ((COMException) exception2.InnerException).ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception2.Message);
                         this.Emitter.HasErrors = true;
                         return;
                     }
@@ -2328,14 +2330,14 @@ namespace Ӕ
                                 }
                                 catch
                                 {
-                                    this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                    this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                     this.Emitter.HasErrors = true;
                                     return;
                                 }
                             }
                             else
                             {
-                                this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                 this.Emitter.HasErrors = true;
                                 return;
                             }
@@ -2349,7 +2351,7 @@ namespace Ӕ
                         }
                         catch
                         {
-                            this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                            this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                             this.Emitter.HasErrors = true;
                         }
                     }
@@ -2445,14 +2447,14 @@ namespace Ӕ
                                     }
                                     catch
                                     {
-                                        this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                        this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                         this.Emitter.HasErrors = true;
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                    this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                     this.Emitter.HasErrors = true;
                                     break;
                                 }
@@ -2466,7 +2468,7 @@ namespace Ӕ
                             }
                             catch
                             {
-                                this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                 this.Emitter.HasErrors = true;
                                 break;
                             }
@@ -2475,7 +2477,7 @@ namespace Ӕ
                 }
                 catch
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.CannotCreateOutputFile, satelliteName);
+                    this.Validator.AddDiagnostic(null, OpCode.CannotCreateOutputFile, satelliteName);
                     this.Emitter.HasErrors = true;
                     // On any failure, the remaining languages are not processed.
                     break;
@@ -2524,13 +2526,13 @@ namespace Ӕ
                             }
                             catch
                             {
-                                this.Validator.AddDiagnostic(null, ErrorCode.KeyLoadFailed, "");
+                                this.Validator.AddDiagnostic(null, OpCode.KeyLoadFailed, "");
                                 this.Emitter.HasErrors = true;
                             }
                         }
                         else
                         {
-                            this.Validator.AddDiagnostic(null, ErrorCode.KeyLoadFailed, "");
+                            this.Validator.AddDiagnostic(null, OpCode.KeyLoadFailed, "");
                             this.Emitter.HasErrors = true;
                         }
                     }
@@ -2543,7 +2545,7 @@ namespace Ӕ
                     }
                     catch
                     {
-                        this.Validator.AddDiagnostic(null, ErrorCode.KeyLoadFailed, "");
+                        this.Validator.AddDiagnostic(null, OpCode.KeyLoadFailed, "");
                         this.Emitter.HasErrors = true;
                     }
                 }
@@ -2566,7 +2568,7 @@ namespace Ӕ
                     if (this.hasUnsignedReferences)
                     {
                         this.Emitter.HasErrors = true;
-                        this.Validator.AddDiagnostic(null, ErrorCode.UnsignedReference, "");
+                        this.Validator.AddDiagnostic(null, OpCode.UnsignedReference, "");
                     }
                 }
                 else
@@ -2699,11 +2701,11 @@ namespace Ӕ
                         }
                         return true;
 
-                    case TypeKind.DynamicArray:
-                    case TypeKind.StaticArray:
+                    case TypeKind.Array:
+                    case TypeKind.MultiDimArray:
                         if ((left.ArrayDim == right.ArrayDim) && this.AreTypesEqual(left.SubType, right.SubType))
                         {
-                            if ((left.Kind == TypeKind.StaticArray) != (right.Kind == TypeKind.StaticArray))
+                            if ((left.Kind == TypeKind.MultiDimArray) != (right.Kind == TypeKind.MultiDimArray))
                             {
                                 return false;
                             }
@@ -2714,7 +2716,7 @@ namespace Ӕ
                         return false;
 
                     case TypeKind.Pointer:
-                    case TypeKind.Reference:
+                    case TypeKind.ByRef:
                         return this.AreTypesEqual(left.SubType, right.SubType);
                 }
             }
@@ -2752,7 +2754,7 @@ namespace Ӕ
                 this.isVolatileType = this.ResolveType(this.Validator.Resolver.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.ISVOLATILE"), false) as MetaDataItem;
                 if (this.isVolatileType == null)
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.TypeNotFound, "System.Runtime.compilerServices.IsVolatile");
+                    this.Validator.AddDiagnostic(null, OpCode.TypeNotFound, "System.Runtime.compilerServices.IsVolatile");
                     this.Emitter.HasErrors = true;
                 }
             }

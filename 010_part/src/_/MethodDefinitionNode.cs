@@ -42,7 +42,7 @@ namespace Ӕ {
         #region IMethodBuilder Members
         public void EmitBranchTarget(IResourceWriter aDocument) {
             if (aDocument != null) {
-                Method.SetDocument(((DocumentNode)aDocument).Document);
+                Method.SetDocument(((SourceDocument)aDocument).Document);
             }
         }
         public void EmitTypeToken(Core.IBuildInfo aInfo) {
@@ -394,7 +394,7 @@ namespace Ӕ {
         public void MarkSequencePoint(int aStartLine, int aStartColumn, int aEndLine, int aEndColumn, IResourceWriter aDocument) {
             mLastOp = Operation.None;
             if (mNodes.emitSymbols) {
-                mCilWriter.Line((uint)aStartLine, (uint)aStartColumn, (uint)aEndLine, (uint)aEndColumn, ((DocumentNode)aDocument).Document);
+                mCilWriter.Line((uint)aStartLine, (uint)aStartColumn, (uint)aEndLine, (uint)aEndColumn, ((SourceDocument)aDocument).Document);
             }
         }
         public void EmitLoadType(ITypeScope aType) {
@@ -1320,7 +1320,7 @@ namespace Ӕ {
             if (aType.Payload == null) {
                 mNodes.ResolveType(aType, true);
             }
-            Meta.ClassDef definition = (aType.Payload as TypeDefinitionInfo).Definition;
+            Meta.ClassDef definition = (aType.Payload as TypeDefinitionHandle).Definition;
             if (definition == null || definition.GetFields() == null) {
                 return;
             }
