@@ -10,7 +10,7 @@ using ᅂ;
 /// Scope used for name resolution, bound to one Session. Cached instances are shared, so their
 /// RuleSet and Mode setters do nothing once isCached is set.
 /// </summary>
-public class ScopeContext: ResolutionContext
+public class ScopeContext: ResolutionContext, TypeScope
 {
     private Session session;
     private bool isCached;
@@ -40,7 +40,7 @@ public class ScopeContext: ResolutionContext
     public ScopeContext Derive()
     {
         // Copies this scope's type and member into a new child scope that is not cached.
-        return Derive(CurrentType, CurrentMember);
+        return Derive(CurrentType, ContextReference);
     }
 
     public ScopeContext Derive(TypeReference type)
@@ -67,7 +67,7 @@ public class ScopeContext: ResolutionContext
     {
         // Reuse only applies to cached scopes whose type and member are the very same references.
         // Any other scope falls back to a lookup through its own session.
-        if (context.isCached && context.CurrentType == type && context.CurrentMember == member)
+        if (context.isCached && context.CurrentType == type && context.ContextReference == member)
         {
             return context;
         }
@@ -79,7 +79,7 @@ public class ScopeContext: ResolutionContext
     {
         // Also requires this scope's file to be the given session, so a scope cached for another
         // file is never returned.
-        if (context.isCached && context.CurrentType == type && context.CurrentMember == member && context.aFile == session)
+        if (context.isCached && context.CurrentType == type && context.ContextReference == member && context.aFile == session)
         {
             return context;
         }
@@ -114,17 +114,17 @@ public class ScopeContext: ResolutionContext
 
                 return (ScopeContext) ((MethodDefinition) member).parentType;
             }
-            else if (member is PropertyDefinition)
+            else if (member is Prirara.Compiler.PropertyDefinition)
             {
-                if (((PropertyDefinition) member).parentType == null)
+                if (((Prirara.Compiler.PropertyDefinition) member).parentType == null)
                 {
-                    ((PropertyDefinition) member).parentType = new ScopeContext(session.RootScope, session.host, type, member);
+                    ((Prirara.Compiler.PropertyDefinition) member).parentType = new ScopeContext(session.RootScope, session.host, type, member);
                 }
 
-                return (ScopeContext) ((PropertyDefinition) member).parentType;
+                return (ScopeContext) ((Prirara.Compiler.PropertyDefinition) member).parentType;
             }
         }
-        else if (member == null && type != null && type.Session == session && type.Kind == TypeKind.Class)
+        else if (member == null && type != null && type.Session == session && type.Kind == TypeKind.Regular)
         {
             ((ClassSymbol) type).parentType = new ScopeContext(session.RootScope, session.host, type, null);
             return (ScopeContext) ((ClassSymbol) type).parentType;
@@ -167,7 +167,7 @@ public class ScopeContext: ResolutionContext
     {
         get
         {
-            return base.Outer as ScopeContext;
+            return base.Parent as ScopeContext;
         }
     }
 
@@ -180,6 +180,13 @@ public class ScopeContext: ResolutionContext
             return session;
         }
     }
+
+
+    // The session as the parsers name it (context.Unit, context.Source, context.Parser, scope.ݩ).
+    public Session Unit { get { return session; } }
+    public Session Source { get { return session; } }
+    public Session Parser { get { return session; } }
+    public Session ݩ { get { return session; } }
 
 
     public override object
@@ -259,6 +266,12 @@ public class ScopeContext: ResolutionContext
         }
     }
 
+    /// <summary>A type by its upper-case full name, as the project knows it.</summary>
+    public TypeReference FindType(string name)
+    {
+        return host.FindType(name);
+    }
+
     internal static ScopeContext Create(CompilerProject project)
     {
         return new ScopeContext(null, project, null, null);
@@ -309,7 +322,7 @@ public class Session : SourceLocation, IBuildInfo
         engine.Opening += new Engine.OpenHandler(host.TryResolveReference);
         engine.Binding += new Engine.BindHandler(host.GetSetting);
         engine.DebugInfo = project.EmitDebugSymbols;
-        engine.Defines = project.Conditionals;
+        engine.Defines = project.UserDefines;
         engine.EventRaised += OnEngineEvent;
         candidates = new System.Collections.Generic.List<TypeReference>();
 
@@ -388,74 +401,74 @@ public class Session : SourceLocation, IBuildInfo
         }
         else if (current == EngineEventKind.InvalidDirective)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidDirective, "");
+            host.AddDiagnostic(this, OpCode.InvalidDirective, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidExpression)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidExpression, "");
+            host.AddDiagnostic(this, OpCode.InvalidExpression, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidSymbol)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidSymbol, "");
+            host.AddDiagnostic(this, OpCode.InvalidSymbol, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.UnknownDirective)
         {
-            host.AddDiagnostic(this, ErrorCode.UnknownDirective, "");
+            host.AddDiagnostic(this, OpCode.UnknownDirective, "");
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.Message)
         {
-            host.AddRejection(this, MessageId.UserMessage, text);
+            host.AddRejection(this, OpCode.UserMessage, text);
         }
         else if (current == EngineEventKind.Error)
         {
-            host.AddDiagnostic(this, ErrorCode.UserError, text);
+            host.AddDiagnostic(this, OpCode.UserError, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.Warning)
         {
-            host.AddWarning(this, NodeKind.UserWarning, text);
+            host.AddWarning(this, ElementType.EwGenericWarning, text);
         }
         else if (current == EngineEventKind.Hint)
         {
-            host.AddNote(this, SlotKind.UserHint, text);
+            host.AddNote(this, SignatureFlags.UserHint, text);
         }
         else if (current == EngineEventKind.CustomError)
         {
-            host.AddDiagnostic(this, ErrorCode.CustomError, text);
+            host.AddDiagnostic(this, OpCode.CustomError, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.IncludeNotFound)
         {
-            host.AddDiagnostic(this, ErrorCode.IncludeNotFound, text);
+            host.AddDiagnostic(this, OpCode.IncludeNotFound, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.RecursiveInclude)
         {
-            host.AddDiagnostic(this, ErrorCode.RecursiveInclude, null);
+            host.AddDiagnostic(this, OpCode.RecursiveInclude, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidInclude)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidInclude, null);
+            host.AddDiagnostic(this, OpCode.InvalidInclude, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.UnsafeNotAllowed)
         {
-            host.AddDiagnostic(this, ErrorCode.UnsafeNotAllowed, null);
+            host.AddDiagnostic(this, OpCode.UnsafeNotAllowed, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.UnterminatedString)
         {
-            host.AddDiagnostic(this, ErrorCode.UnterminatedString, null);
+            host.AddDiagnostic(this, OpCode.UnterminatedString, null);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.InvalidSetting)
         {
-            host.AddDiagnostic(this, ErrorCode.InvalidSetting, text);
+            host.AddDiagnostic(this, OpCode.InvalidSetting, text);
             host.HasFatalError = true;
         }
         else if (current == EngineEventKind.None)
@@ -466,6 +479,16 @@ public class Session : SourceLocation, IBuildInfo
             host.ReportError(this, OpCode.UnknownEvent, "");
         }
     }
+
+
+    // The unit's engine as the parsers name it; DeferResolve (ݩ.edd) is set while a query is
+    // parsed, whose names are resolved once the whole expression stands.
+    public Engine Tokenizer { get { return engine; } }
+    public Engine Lexer { get { return engine; } }
+    public Engine Scanner { get { return engine; } }
+    public Engine ӱ { get { return engine; } }
+    public bool DeferResolve { get; set; }
+    public bool edd { get { return DeferResolve; } set { DeferResolve = value; } }
 
 
     public LineMap
