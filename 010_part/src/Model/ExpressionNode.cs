@@ -287,6 +287,9 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
+        Family = Protected,
+        FamilyOrAssembly = 4,
+        FamilyAndAssembly = 5,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
