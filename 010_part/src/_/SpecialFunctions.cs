@@ -329,7 +329,7 @@ namespace ᅂ
         ڄ.UnaryNode ordNode = new ڄ.UnaryNode();
         result = ordNode;
         context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)ordNode.Range);
-        ordNode.Operator = ڄ.UnaryOperator.Convert;
+        ordNode.Operator = ڄ.OperatorKind.Convert;
         ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         // An enum converts to its base type, falling back to Int32 when none is recorded. TypeCode
         // 2 widens to Int64, and every other operand converts to primitive type 8.
@@ -418,7 +418,7 @@ namespace ᅂ
         ڄ.UnaryNode chrNode = new ڄ.UnaryNode();
         result = chrNode;
         context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)chrNode.Range);
-        chrNode.Operator = ڄ.UnaryOperator.Convert;
+        chrNode.Operator = ڄ.OperatorKind.Convert;
         // chr converts its operand to primitive type 2, with no type check on the operand.
         chrNode.Type = context.Host.GetPrimitiveType(2);
         chrNode.Operand = operand;
@@ -689,7 +689,7 @@ namespace ᅂ
       }
       if (call.Arguments.Count == 1)
       {
-        ڄ.ConstantExpression message = new ڄ.ConstantExpression();
+        CodeModel.ConstantInitializer message = new CodeModel.ConstantInitializer();
         message.Range.CopyFrom(call.Range);
         // The message constant uses type code 13, the code the second-argument check below
         // requires.
@@ -780,7 +780,7 @@ namespace ᅂ
       case 12:
       case 15:
       case 16:
-        ڄ.ConstantExpression constant = new ڄ.ConstantExpression();
+        CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
         constant.Value = new ڄ.ConstantValue(type);
         value = constant;
         break;
@@ -822,7 +822,7 @@ namespace ᅂ
       isDisposable.Range.CopyFrom(value.Range);
       isDisposable.Left = value;
       isDisposable.Right = new ڄ.LocalVariableExpression(value.Range, context.Host.NullableBaseType);
-      isDisposable.Operator = ڄ.BinaryOperator.Is;
+      isDisposable.Operator = ڄ.OperatorKind.Is;
       ڄ.AssignNode disposeStatement = new ڄ.AssignNode((CodeModel.ElementBase2)disposeCheck);
       disposeCheck.ThenStatement = disposeStatement;
       ڄ.CallNode disposeCall = new ڄ.CallNode();
@@ -830,7 +830,7 @@ namespace ᅂ
       ڄ.UnaryNode castNode = new ڄ.UnaryNode();
       disposeCall.Instance = castNode;
       castNode.Type = disposeCall.TargetType;
-      castNode.Operator = ڄ.UnaryOperator.Convert;
+      castNode.Operator = ڄ.OperatorKind.Convert;
       castNode.Operand = value;
       ڄ.MethodList methods = new ڄ.MethodList();
       disposeCall.TargetType.GetMethods(ڄ.MethodFilter.Instance, "DISPOSE", methods);
@@ -1051,7 +1051,7 @@ namespace ᅂ
       context.Source.Lexer.Next();
       if (amount == null)
       {
-        ڄ.ConstantExpression one = new ڄ.ConstantExpression();
+        CodeModel.ConstantInitializer one = new CodeModel.ConstantInitializer();
         // A pointer's default step is an Int32 1. Other types use a 1 typed as the target itself,
         // so no conversion is needed.
         if (type.IsUnmanagedPtr)
@@ -1076,7 +1076,7 @@ namespace ᅂ
         scaled.Left = amount;
         scaled.Right = IntrinsicResolver.BuildDefaultValue(context, type.SubType, context.Source.Range);
         scaled.Type = context.Host.GetArgumentType(context.CurrentMember, scaled.Right);
-        scaled.Operator = ڄ.BinaryOperator.Multiply;
+        scaled.Operator = ڄ.OperatorKind.Multiply;
         amount = scaled;
         if (!ValueResolver.ResolveValueRef(context.Host, context, ref amount))
         {
@@ -1090,11 +1090,11 @@ namespace ᅂ
       operation.Right = amount;
       if (increment)
       {
-        operation.Operator = ڄ.BinaryOperator.Add;
+        operation.Operator = ڄ.OperatorKind.Add;
       }
       else
       {
-        operation.Operator = ڄ.BinaryOperator.Subtract;
+        operation.Operator = ڄ.OperatorKind.Subtract;
       }
       operation.Type = type;
       ڄ.ExpressionNode operationValue = operation;
