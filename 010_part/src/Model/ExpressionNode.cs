@@ -59,6 +59,10 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
+            StartOffset = other.StartOffset;
+            EndOffset = other.EndOffset;
+            MiddleLine = other.MiddleLine;
+            MiddleColumn = other.MiddleColumn;
         }
     }
 

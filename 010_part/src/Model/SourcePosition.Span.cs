@@ -14,5 +14,31 @@ namespace ڄ
 
         public int StartRow { get { return Line; } set { Line = value; } }
         public int StartColumn { get { return Column; } set { Column = value; } }
+
+        // The statement parsers' view of a node's place (node.Range): start and end with their
+        // offsets in the source, and the place of the token that splits the node's head from its
+        // body (Engine.SetMiddle: the "of" of a case, the "." or ";" after a body's "end").
+        public int StartLine { get { return Line; } set { Line = value; } }
+        public int StartOffset;
+        public int EndOffset;
+        public int MiddleLine;
+        public int MiddleColumn;
+
+        /// <summary>Takes the start (file, line, column, offset) of other.</summary>
+        public void CopyStartFrom(SourcePosition other)
+        {
+            File = other.File;
+            Line = other.Line;
+            Column = other.Column;
+            StartOffset = other.StartOffset;
+        }
+
+        /// <summary>Takes the end of other.</summary>
+        public void CopyEndFrom(SourcePosition other)
+        {
+            EndLine = other.EndLine;
+            EndColumn = other.EndColumn;
+            EndOffset = other.EndOffset;
+        }
     }
 }

@@ -114,6 +114,7 @@ namespace ڄ
             position.File = scanner.FileName;
             position.Line = scanner.StartLine;
             position.Column = scanner.StartColumn;
+            position.StartOffset = scanner.StartOffset;
         }
 
         public void SetStart(SourcePosition position) { MarkStart(position); }
@@ -127,9 +128,17 @@ namespace ڄ
         {
             position.EndLine = previousEnd[0];
             position.EndColumn = previousEnd[1];
+            position.EndOffset = previousEnd[2];
         }
 
         public void SetEnd(SourcePosition position) { MarkEnd(position); }
+
+        /// <summary>Marks the current token as the place that splits the node's head from its body.</summary>
+        public void SetMiddle(SourcePosition position)
+        {
+            position.MiddleLine = scanner.StartLine;
+            position.MiddleColumn = scanner.StartColumn;
+        }
 
         /// <summary>The place of the current token, as a new position.</summary>
         public SourcePosition GetCursor()
@@ -149,6 +158,7 @@ namespace ڄ
                 SourcePosition position = GetCursor();
                 position.EndLine = scanner.EndLine;
                 position.EndColumn = scanner.EndColumn;
+                position.EndOffset = scanner.EndOffset;
                 return position;
             }
         }

@@ -28,7 +28,7 @@ namespace ᅂ
         {
             ExprNodeF node = new ExprNodeF(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             ScopeContext bodyContext = context.Derive();
@@ -57,7 +57,7 @@ namespace ᅂ
                 ParseHelpers.SkipNestedBlock(context, 1);
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             do
             {
@@ -216,7 +216,7 @@ namespace ᅂ
         {
             AssignNode node = new AssignNode(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             // Validation runs before the null check, so it also sees a null expression. A false
             // result abandons the statement.
@@ -243,7 +243,7 @@ namespace ᅂ
                         if (expression.ValueKind == ValueKind.Lambda)
                         {
                             node.Value = expression;
-                            context.Source.Tokenizer.SetEnd(node.Range);
+                            context.Source.Tokenizer.SetEnd(node.Position);
                             return node;
                         }
                         type = context.Host.GetArgumentType(context.Member, expression);
@@ -253,7 +253,7 @@ namespace ᅂ
                             if (expression != null)
                             {
                                 node.Value = expression;
-                                context.Source.Tokenizer.SetEnd(node.Range);
+                                context.Source.Tokenizer.SetEnd(node.Position);
                                 return node;
                             }
                         }
@@ -291,17 +291,17 @@ namespace ᅂ
                             {
                                 if (parent == null || !(parent is ScopeBlock2))
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value107, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value107, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (((ScopeBlock2)parent).Owner != null)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value108, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value108, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (context.Member.DeclaringType.IsValueType && call.IsImplicitSelf)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value259, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value259, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else
@@ -338,7 +338,7 @@ namespace ᅂ
                         {
                             node.Value = expression;
                         }
-                        context.Source.Tokenizer.SetEnd(node.Range);
+                        context.Source.Tokenizer.SetEnd(node.Position);
                         return node;
                     }
                     // A non-pure call is judged by its inner expression when choosing the error.
@@ -356,9 +356,9 @@ namespace ᅂ
                         {
                             // For a binary expression the error points at its operand when that
                             // operand has a file position, otherwise at the current token.
-                            if (((BinaryNode)expression).Operand.Range.File != null)
+                            if (((BinaryNode)expression).Operand.Position.File != null)
                             {
-                                context.Host.ReportError(((BinaryNode)expression).Operand.Range, OpCode.Value140, "");
+                                context.Host.ReportError(((BinaryNode)expression).Operand.Position, OpCode.Value140, "");
                             }
                             else
                             {
@@ -376,7 +376,7 @@ namespace ᅂ
                     }
                     return null;
                 }
-                context.Source.Tokenizer.SetEnd(node.Range);
+                context.Source.Tokenizer.SetEnd(node.Position);
                 return node;
             }
             return null;
@@ -390,7 +390,7 @@ namespace ᅂ
         {
             ExprNodeC node = new ExprNodeC(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             // On a bad condition, tokens up to then are skipped and then consumed, but null is
@@ -411,7 +411,7 @@ namespace ᅂ
             if (!context.Source.SuppressErrors && type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(node.Value.Range);
+                call.Position.CopyStartFrom(node.Value.Position);
                 call.Target = node.Value;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueOrDefaultMethod();
@@ -435,7 +435,7 @@ namespace ᅂ
                 context.Host.ReportError(context.Source, OpCode.ThenExpected, "");
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext branchContext = context.Derive();
             branchContext.Context = ContextKind.IfBranch;
@@ -467,15 +467,15 @@ namespace ᅂ
         {
             WrappedOperand node = new WrappedOperand(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             ExpressionNode condition = new ConstantNode();
             // The condition's range starts at the introducing keyword, which is consumed only
             // after SetMiddle.
-            context.Source.Tokenizer.SetStart(condition.Range);
+            context.Source.Tokenizer.SetStart(condition.Position);
             (condition as ConstantNode).Value = new ConstantValue(context.Host.CharType);
             (condition as ConstantNode).Value.IsLiteral = true;
             node.Value = condition;
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.IfBranch;
@@ -501,7 +501,7 @@ namespace ᅂ
         {
             ExprNodeD node = new ExprNodeD(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             if (context.Source.Tokenizer.Token == TokenKind.Identifier || context.Source.Tokenizer.Token == TokenKind.Self || context.Source.Tokenizer.Token == TokenKind.New || context.Source.Tokenizer.Token == TokenKind.Typeof)
             {
@@ -513,11 +513,11 @@ namespace ᅂ
                 if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).Index == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.CommonNumericType))
                 {
                     // RaiseValue is only reported; the expression is still stored.
-                    context.Host.ReportIssue(node.Range, ElementType.RaiseValue, "");
+                    context.Host.ReportIssue(node.Position, ElementType.RaiseValue, "");
                 }
                 node.Exception = value;
             }
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             return node;
         }
 
@@ -529,7 +529,7 @@ namespace ᅂ
         {
             StateExpression node = new StateExpression(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.RepeatBody;
@@ -546,7 +546,7 @@ namespace ᅂ
             if (type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(condition.Range);
+                call.Position.CopyStartFrom(condition.Position);
                 call.Target = condition;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueMethod();
@@ -620,7 +620,7 @@ namespace ᅂ
                 block = new BlockNode2(parent);
             }
             context.Mode = block;
-            context.Source.Tokenizer.SetStart(block.Range);
+            context.Source.Tokenizer.SetStart(block.Position);
             // These contexts start on their opening keyword and consume it here. Every other
             // context is entered after the caller has already consumed its introducing keyword.
             if (context.Context == ContextKind.MethodBody || context.Context == ContextKind.MainBlock || context.Context == ContextKind.Block)
@@ -948,7 +948,7 @@ namespace ᅂ
                     case TokenKind.Exit:
                         statement = new ReferenceTemp(block);
                         statement.Comments = context.Source.Tokenizer.TakeComments();
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         // A value follows exit only when the next token cannot end a statement.
@@ -969,7 +969,7 @@ namespace ᅂ
                                     context.Host.HasErrors = true;
                                 }
                                 ((ReferenceTemp)statement).Value = value;
-                                statement.Range.CopyEndFrom(value);
+                                statement.Position.CopyEndFrom(value);
                             }
                         }
                         if (IsSingleStatement(context))
@@ -1009,7 +1009,7 @@ namespace ᅂ
                         // break is represented by an ArrayCreationNode and continue by a
                         // ParenthesizedNode. Neither takes an operand.
                         statement = new ArrayCreationNode(block);
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         if (IsSingleStatement(context))
@@ -1019,7 +1019,7 @@ namespace ᅂ
                         break;
                     case TokenKind.Continue:
                         statement = new ParenthesizedNode(block);
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         if (IsSingleStatement(context))
@@ -1063,10 +1063,10 @@ namespace ᅂ
                 // Only line and column move back to the end of Hint; StartOffset keeps its value.
                 // Hint is cleared after every iteration, so it affects at most the first statement
                 // parsed after it was set.
-                if (context.Hint != null && statement != null && statement.Range.StartOffset > context.Hint.Range.EndOffset)
+                if (context.Hint != null && statement != null && statement.Position.StartOffset > context.Hint.Position.EndOffset)
                 {
-                    statement.Range.StartLine = context.Hint.Range.EndLine;
-                    statement.Range.StartColumn = context.Hint.Range.EndColumn;
+                    statement.Position.StartLine = context.Hint.Position.EndLine;
+                    statement.Position.StartColumn = context.Hint.Position.EndColumn;
                 }
                 context.Hint = null;
                 // After each statement the next token must be a separator or a token that closes
@@ -1115,7 +1115,7 @@ namespace ᅂ
             {
                 // A nested block's range ends where its last statement ends. A null last entry
                 // leaves the end unchanged.
-                block.Range.CopyEndFrom(block[block.Count - 1].Range);
+                block.Position.CopyEndFrom(block[block.Count - 1].Position);
             }
             return block;
         }
@@ -1128,7 +1128,7 @@ namespace ᅂ
         {
             YieldNode node = new YieldNode(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode value = ExpressionParser.ParseFullExpression(context);
             if (value == null)
@@ -1192,7 +1192,7 @@ namespace ᅂ
         internal static PairNode ParseSwitchBlock(ScopeContext context, ElementBase2 parent)
         {
             PairNode node = new PairNode(parent);
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext blockContext = context.Derive();
             blockContext.Context = ContextKind.TryBody;
@@ -1282,7 +1282,7 @@ namespace ᅂ
         {
             WrappedOperand node = new WrappedOperand(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             if (condition == null && !ParseHelpers.SkipUntilToken(context, TokenKind.Do))
@@ -1296,7 +1296,7 @@ namespace ᅂ
             if (type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(node.Value.Range);
+                call.Position.CopyStartFrom(node.Value.Position);
                 call.Target = node.Value;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueMethod();
@@ -1325,7 +1325,7 @@ namespace ᅂ
             }
             context.Source.Tokenizer.Next();
             // The node's range ends after do, so it covers only the header, not the body.
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.LoopBody;
             node.Statements = ParseExpressionList(node, bodyContext);
@@ -1359,7 +1359,7 @@ namespace ᅂ
                 node.Mode = AccessMode.Empty;
             }
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.LoopBody;
@@ -1472,7 +1472,7 @@ namespace ᅂ
                     context.Host.HasErrors = true;
                     failed = true;
                 }
-                context.Source.Tokenizer.SetStart(item.Range);
+                context.Source.Tokenizer.SetStart(item.Position);
                 // Type references are not coerced. With no declared type, CoerceExpression
                 // receives a null type.
                 if (value.ValueKind != ValueKind.TypeRef && !context.Host.CoerceExpression(context, declaredType, ref value))
@@ -1516,7 +1516,7 @@ namespace ᅂ
                     }
                 }
                 value = new ExpressionWrapper();
-                value.Range.CopyStartFrom(item.Range);
+                value.Position.CopyStartFrom(item.Position);
                 ((ExpressionWrapper)value).Value = item;
                 // Named items and unnamed with items become visible in the body. Unnamed with
                 // items are registered under a null display name, and only named ones are checked
@@ -1547,7 +1547,7 @@ namespace ᅂ
                 }
             }
             context.Source.Tokenizer.Next();
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             node.Statements = ParseExpressionList(node, bodyContext);
             if (node.Statements == null)
             {
@@ -1570,10 +1570,10 @@ namespace ᅂ
         internal static Symbol2 ParseCatchClauses(ScopeContext context, PairNode owner)
         {
             Symbol2 node = new Symbol2(owner);
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             // The Symbol2 range spans just the except keyword.
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             CatchClauseNode clause;
             if (context.Source.Tokenizer.Token == TokenKind.On)
             {
@@ -1636,10 +1636,10 @@ namespace ᅂ
                         // The exception variable is read-only.
                         item.IsReadOnly = true;
                         item.Type = commonType;
-                        context.Source.Tokenizer.SetStart(item.Range);
+                        context.Source.Tokenizer.SetStart(item.Position);
                         item.Value = variable;
                         variable.Value = item;
-                        variable.Range.CopyStartFrom(item.Range);
+                        variable.Position.CopyStartFrom(item.Position);
                         item.Name = name;
                         item.DisplayName = displayName;
                     }
@@ -1699,7 +1699,7 @@ namespace ᅂ
                         clause = node.Add();
                         body.Parent = clause;
                         clause.ExceptionType = commonType;
-                        clause.Range.CopyStartFrom(span);
+                        clause.Position.CopyStartFrom(span);
                         clause.Variable = variable;
                         clause.Value = condition;
                         for (int i = 0; i < node.Count; i++)
@@ -1720,7 +1720,7 @@ namespace ᅂ
                             clause = node.Add();
                             body.Parent = clause;
                             clause.ExceptionType = types[i];
-                            clause.Range.CopyStartFrom(span);
+                            clause.Position.CopyStartFrom(span);
                             clause.Variable = variable;
                             clause.Value = condition;
                             clause.Statements = body;
@@ -1742,8 +1742,8 @@ namespace ᅂ
                 clause = node.Add();
                 clause.Variable = null;
                 clause.ExceptionType = context.Host.UnknownType;
-                clause.Range.CopyStartFrom(node.Range);
-                clause.Range.CopyEndFrom(node.Range);
+                clause.Position.CopyStartFrom(node.Position);
+                clause.Position.CopyEndFrom(node.Position);
                 // Without on, the body uses the except context itself rather than a derived one.
                 clause.Statements = ParseExpressionList(clause, context);
                 if (clause.Statements == null)
@@ -1844,10 +1844,10 @@ namespace ᅂ
             if (context.Source.Tokenizer.Token == TokenKind.From && isEach && !isMatching)
             {
                 variable = new ArgumentItem();
-                context.Source.Tokenizer.SetStart(variable.Range);
+                context.Source.Tokenizer.SetStart(variable.Position);
                 NegatedConditional eachLoop = new NegatedConditional(parent);
                 loop = eachLoop;
-                eachLoop.Range.CopyStartFrom(start);
+                eachLoop.Position.CopyStartFrom(start);
                 eachLoop.Body = variable;
                 eachLoop.Comments = context.Source.Tokenizer.TakeComments();
                 CastParser.LabelInfo label;
@@ -1877,7 +1877,7 @@ namespace ᅂ
                 variable.Name = label.Name;
                 variable.DisplayName = label.DisplayName;
                 variableExpression = new ExpressionWrapper();
-                context.Source.Tokenizer.SetStart(variableExpression.Range);
+                context.Source.Tokenizer.SetStart(variableExpression.Position);
                 ((ExpressionWrapper)variableExpression).Value = variable;
                 eachLoop.Right = variableExpression;
                 ParseHelpers.CheckDuplicateMember(variable.Name, variable.DisplayName, context, context.Source, true);
@@ -1922,7 +1922,7 @@ namespace ᅂ
                     }
                     variable.Name = name;
                     variable.DisplayName = displayName;
-                    context.Source.Tokenizer.SetStart(variable.Range);
+                    context.Source.Tokenizer.SetStart(variable.Position);
                     if (context.Source.Tokenizer.Token == TokenKind.Colon)
                     {
                         context.Source.Tokenizer.Next();
@@ -1963,7 +1963,7 @@ namespace ᅂ
                 else
                 {
                     variableExpression = new ExpressionWrapper();
-                    context.Source.Tokenizer.SetStart(variableExpression.Range);
+                    context.Source.Tokenizer.SetStart(variableExpression.Position);
                     ((ExpressionWrapper)variableExpression).Value = variable;
                     // The new variable is duplicate-checked here but registered only in the body's
                     // context. It is not visible in the collection, the bounds or the step.
@@ -2022,7 +2022,7 @@ namespace ᅂ
                         ArgumentItem index = new ArgumentItem();
                         index.Name = context.Source.Tokenizer.TokenText;
                         index.DisplayName = context.Source.Tokenizer.TokenName;
-                        context.Source.Tokenizer.SetStart(index.Range);
+                        context.Source.Tokenizer.SetStart(index.Position);
                         context.Source.Tokenizer.Next();
                         if (context.Source.Tokenizer.Token == TokenKind.Colon)
                         {
@@ -2041,7 +2041,7 @@ namespace ᅂ
                         eachLoop.Tail = index;
                         eachLoop.Alternative = new ExpressionWrapper();
                         ((ExpressionWrapper)eachLoop.Alternative).Value = index;
-                        context.Source.Tokenizer.SetStart(eachLoop.Alternative.Range);
+                        context.Source.Tokenizer.SetStart(eachLoop.Alternative.Position);
                         ParseHelpers.CheckDuplicateMember(index.Name, index.DisplayName, context, context.Source, true);
                         indexName = new NamedValue(index.DisplayName, eachLoop.Alternative);
                     }
@@ -2141,7 +2141,7 @@ namespace ᅂ
                     loop.Left = endValue;
                 }
                 loop.Right = variableExpression;
-                loop.Range.CopyStartFrom(start);
+                loop.Position.CopyStartFrom(start);
                 loop.Body = variable;
                 if (context.Source.Tokenizer.KeywordToken == TokenKind.Step)
                 {
@@ -2196,7 +2196,7 @@ namespace ᅂ
                 ParseHelpers.SkipToMemberBoundary(context);
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(loop.Range);
+            context.Source.Tokenizer.SetMiddle(loop.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             // Loop and index variables are added only to the body's context.

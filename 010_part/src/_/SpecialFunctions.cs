@@ -195,7 +195,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         ڄ.CallNode valueCall = new ڄ.CallNode();
         result = valueCall;
-        valueCall.Range.CopyFrom(operand.Range);
+        valueCall.Position.CopyFrom(operand.Position);
         valueCall.Kind = ڄ.CallKind.Named;
         // NameUpper and Name must stay in step, because binding looks the method up by the
         // upper-case form.
@@ -328,7 +328,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         ڄ.UnaryNode ordNode = new ڄ.UnaryNode();
         result = ordNode;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)ordNode.Range);
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)ordNode.Position);
         ordNode.Operator = ڄ.OperatorKind.Convert;
         ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         // An enum converts to its base type, falling back to Int32 when none is recorded. TypeCode
@@ -385,7 +385,7 @@ namespace ᅂ
         }
         // The node is built by BuildDefaultValue over the parsed type, spanning the current source
         // range.
-        result = IntrinsicResolver.BuildDefaultValue(context, sizeType, context.Source.Range);
+        result = IntrinsicResolver.BuildDefaultValue(context, sizeType, context.Source.Lines);
         return ڄ.ResolveResult.Handled;
       }
       if (hash == ChrId && name == ChrName)
@@ -417,7 +417,7 @@ namespace ᅂ
         context.Source.Lexer.Next();
         ڄ.UnaryNode chrNode = new ڄ.UnaryNode();
         result = chrNode;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)chrNode.Range);
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)chrNode.Position);
         chrNode.Operator = ڄ.OperatorKind.Convert;
         // chr converts its operand to primitive type 2, with no type check on the operand.
         chrNode.Type = context.Host.GetPrimitiveType(2);
@@ -681,7 +681,7 @@ namespace ᅂ
     internal static ڄ.ExpressionNode ResolveAssert(ScopeContext context)
     {
       ڄ.CallNode call = new ڄ.CallNode();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Range);
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Position);
       // The delimited list parser starts at '(' and consumes the whole bracketed list.
       if (!ExpressionParser.ParseDelimitedExpressionList(context, false, call.Arguments))
       {
@@ -690,7 +690,7 @@ namespace ᅂ
       if (call.Arguments.Count == 1)
       {
         CodeModel.ConstantInitializer message = new CodeModel.ConstantInitializer();
-        message.Range.CopyFrom(call.Range);
+        message.Position.CopyFrom(call.Position);
         // The message constant uses type code 13, the code the second-argument check below
         // requires.
         message.Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(13));
@@ -699,19 +699,19 @@ namespace ᅂ
       }
       else if (call.Arguments.Count != 2)
       {
-        context.Host.AddError(call.Range, OpCode.EcWrongNumberOfAssertParameters, "");
+        context.Host.AddError(call.Position, OpCode.EcWrongNumberOfAssertParameters, "");
         return null;
       }
       // The condition must have type code 1 and the message type code 13. Each type is looked up
       // twice, so both calls must agree.
       if (context.Host.GetArgumentType(context.CurrentMember, call.Arguments[0].Value) == null || context.Host.GetArgumentType(context.CurrentMember, call.Arguments[0].Value).TypeCode != 1)
       {
-        context.Host.AddDiagnostic(call.Arguments[0].Value.Range, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[0].Value) + "|boolean");
+        context.Host.AddDiagnostic(call.Arguments[0].Value.Position, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[0].Value) + "|boolean");
         return null;
       }
       if (context.Host.GetArgumentType(context.CurrentMember, call.Arguments[1].Value) == null || context.Host.GetArgumentType(context.CurrentMember, call.Arguments[1].Value).TypeCode != 13)
       {
-        context.Host.AddDiagnostic(call.Arguments[1].Value.Range, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[1].Value) + "|string");
+        context.Host.AddDiagnostic(call.Arguments[1].Value.Position, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[1].Value) + "|string");
         return null;
       }
       if (!CallBinder.ResolveExpression(context.Host, context, call.Arguments[0].Value))
@@ -797,7 +797,7 @@ namespace ᅂ
         }
         break;
       }
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)value.Range);
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)value.Position);
       return value;
     }
     /// <summary>
@@ -809,19 +809,19 @@ namespace ᅂ
     internal static ڄ.ExpressionNode BuildDisposeAndNil(ScopeContext context, ڄ.ExpressionNode value, ڄ.SourceLocation location)
     {
       ڄ.BlockNode2 block = new ڄ.BlockNode2((CodeModel.ElementBase2)null);
-      block.Range.CopyFrom(value.Range);
+      block.Position.CopyFrom(value.Position);
       ڄ.ExprNodeC disposeCheck = new ڄ.ExprNodeC(block);
-      disposeCheck.Range.CopyFrom(value.Range);
+      disposeCheck.Position.CopyFrom(value.Position);
       // The shared value's range is widened only after the block and check have copied the
       // narrower range.
-      value.Range.ExtendTo(location);
+      value.Position.ExtendTo(location);
       block.Add(disposeCheck);
       ڄ.BinaryNode isDisposable = new ڄ.BinaryNode();
       disposeCheck.Condition = isDisposable;
       isDisposable.Type = context.Host.CharType;
-      isDisposable.Range.CopyFrom(value.Range);
+      isDisposable.Position.CopyFrom(value.Position);
       isDisposable.Left = value;
-      isDisposable.Right = new ڄ.LocalVariableExpression(value.Range, context.Host.NullableBaseType);
+      isDisposable.Right = new ڄ.LocalVariableExpression(value.Position, context.Host.NullableBaseType);
       isDisposable.Operator = ڄ.OperatorKind.Is;
       ڄ.AssignNode disposeStatement = new ڄ.AssignNode((CodeModel.ElementBase2)disposeCheck);
       disposeCheck.ThenStatement = disposeStatement;
@@ -845,7 +845,7 @@ namespace ᅂ
       block.Add(nilAssignment);
       ڄ.BlockNode wrapper = new ڄ.BlockNode();
       wrapper.Body = block;
-      wrapper.Range.CopyFrom(value.Range);
+      wrapper.Position.CopyFrom(value.Position);
       return wrapper;
     }
     /// <summary>
@@ -865,12 +865,12 @@ namespace ᅂ
         return null;
       }
       ڄ.ConditionalExpression conditional = new ڄ.ConditionalExpression();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)conditional.Range);
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)conditional.Position);
       ڄ.TypeReference type = context.Host.GetArgumentType(context.CurrentMember, arguments[0].Value);
       if (type != null && type.IsNullable)
       {
         ڄ.CallNode valueCall = new ڄ.CallNode();
-        valueCall.Range.CopyFrom(arguments[0].Value.Range);
+        valueCall.Position.CopyFrom(arguments[0].Value.Position);
         valueCall.Instance = arguments[0].Value;
         valueCall.TargetType = type;
         valueCall.Method = ((ڄ.NullableType)type).GetValueMethod();
@@ -918,7 +918,7 @@ namespace ᅂ
       {
         ڄ.ParameterExpression typeReference = new ڄ.ParameterExpression();
         typeExpression = typeReference;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeReference.Range);
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeReference.Position);
         // The cast assumes a Type-kind operand is always a LocalVariableExpression.
         typeReference.Type = ((ڄ.LocalVariableExpression)operand).Type;
       }
@@ -931,7 +931,7 @@ namespace ᅂ
         ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         if (operandType == null)
         {
-          context.Host.AddDiagnostic(operand.Range, ڄ.ErrorCode.GenTypeMismatch, "");
+          context.Host.AddDiagnostic(operand.Position, ڄ.ErrorCode.GenTypeMismatch, "");
           return null;
         }
         ڄ.MethodList methods = new ڄ.MethodList();
@@ -948,12 +948,12 @@ namespace ᅂ
         }
         if (methods.Count == 0)
         {
-          context.Host.AddDiagnostic(operand.Range, ڄ.ErrorCode.GenTypeMismatch, "");
+          context.Host.AddDiagnostic(operand.Position, ڄ.ErrorCode.GenTypeMismatch, "");
           return null;
         }
         ڄ.CallNode call;
         typeExpression = call = new ڄ.CallNode();
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeExpression.Range);
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeExpression.Position);
         if (operand.ValueKind == ڄ.ValueKind.ClassReference)
         {
           call.Expression = new ڄ.ParameterExpression();
@@ -964,7 +964,7 @@ namespace ᅂ
         if (operand.ValueKind == ڄ.ValueKind.ClassReference && operandType.IsMetaClassFor != null)
         {
           call = new ڄ.CallNode();
-          context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Range);
+          context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Position);
           call.Instance = typeExpression;
           call.SetName("DeclaringType", "DECLARINGTYPE");
           call.Kind = ڄ.CallKind.Property;
@@ -993,7 +993,7 @@ namespace ᅂ
       ڄ.AssignNode assignment = new ڄ.AssignNode((CodeModel.ElementBase2)null);
       // Start position is captured on '(' so the assignment's range begins at the bracket.
       assignment.StartPosition = context.Source.Lexer.GetPosition();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)assignment.Range);
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)assignment.Position);
       context.Source.Lexer.Next();
       ڄ.ExpressionNode target = ExpressionParser.ParseFullExpression(context);
       if (target == null)
@@ -1063,7 +1063,7 @@ namespace ᅂ
           one.Value = new ڄ.ConstantValue(type);
         }
         one.Value.IntValue = 1;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)one.Range);
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)one.Position);
         amount = one;
       }
       // Pointer steps are scaled by BuildDefaultValue of the pointee type. For example, inc(p, 3)
@@ -1072,9 +1072,9 @@ namespace ᅂ
       if (type.IsUnmanagedPtr && type.SubType.TypeCode != 0)
       {
         ڄ.BinaryNode scaled = new ڄ.BinaryNode();
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)scaled.Range);
+        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)scaled.Position);
         scaled.Left = amount;
-        scaled.Right = IntrinsicResolver.BuildDefaultValue(context, type.SubType, context.Source.Range);
+        scaled.Right = IntrinsicResolver.BuildDefaultValue(context, type.SubType, context.Source.Lines);
         scaled.Type = context.Host.GetArgumentType(context.CurrentMember, scaled.Right);
         scaled.Operator = ڄ.OperatorKind.Multiply;
         amount = scaled;
@@ -1085,7 +1085,7 @@ namespace ᅂ
       }
       assignment.Target = target;
       ڄ.BinaryNode operation = new ڄ.BinaryNode();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)operation.Range);
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)operation.Position);
       operation.Left = assignment.Target;
       operation.Right = amount;
       if (increment)
@@ -1105,7 +1105,7 @@ namespace ᅂ
       }
       assignment.Value = operationValue;
       ڄ.BlockNode block = new ڄ.BlockNode();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)block.Range);
+      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)block.Position);
       block.Body = assignment;
       return block;
     }
