@@ -19,7 +19,7 @@ namespace AspectBinding
         private Dictionary<CodeModel.ModelElement, TypeWrapperBase> wrappers; // element mapping
         private ScopeContext currentScope;
         private ڄ.SourceLocation currentPosition;
-        private Scanning.Scanner typeParser;
+        private ڄ.Engine typeParser;
 
         ///////////////////////////////////////////////////////////////////////
         // ctor
@@ -2089,12 +2089,12 @@ namespace AspectBinding
         {
             if (this.typeParser == null)
             {
-                this.typeParser = new Scanning.Scanner();
-                this.typeParser.ReturnDirectives = false;
-                this.typeParser.RaiseErrors = false;
+                this.typeParser = new ڄ.Engine();
+                this.typeParser.ParseDirectives = false;
+                this.typeParser.ReportErrors = false;
                 this.typeParser.AllowUnicode = false;
-                this.typeParser.AllowExtensions = false;
-                this.typeParser.TrackPositions = false;
+                this.typeParser.AllowExtendedSyntax = false;
+                this.typeParser.IsTracking = false;
             }
             this.typeParser.Source = typeName;
             this.typeParser.Start();
@@ -2110,7 +2110,7 @@ namespace AspectBinding
                     if (typeParser.Token != Tokens.TokenKind.Number)
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     int id;
-                    if (!int.TryParse(typeParser.TokenText, out id))
+                    if (!int.TryParse(typeParser.Key, out id))
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     // Type parameter references are 1-based. For example, 1 selects generic
                     // parameter 0, and out-of-range ordinals throw.
@@ -2122,7 +2122,7 @@ namespace AspectBinding
                     if (typeParser.Token != Tokens.TokenKind.Number)
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
 
-                    if (!int.TryParse(typeParser.TokenText, out id))
+                    if (!int.TryParse(typeParser.Key, out id))
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     if (id < 1 || id > method.GenericParameterCount)
                         throw new IndexOutOfRangeException();
@@ -2141,15 +2141,15 @@ namespace AspectBinding
                     // Array of, sequence of and parallel or queryable sequence of are recognised
                     // only with a following of. Otherwise the identifier is read as an ordinary
                     // type name.
-                    if (typeParser.NextToken == Tokens.TokenKind.Array)
-                        if (typeParser.LookAheadIs(Tokens.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Array)
+                        if (typeParser.Peek(Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
                             typeParser.Next();
                             return ParseTypeName(type, method).GetAsSimpleArray();
                         }
-                    if (typeParser.NextToken == Tokens.TokenKind.Sequence)
-                        if (typeParser.LookAheadIs(Tokens.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Sequence)
+                        if (typeParser.Peek(Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
                             typeParser.Next();
@@ -2157,11 +2157,11 @@ namespace AspectBinding
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Collections.Generic.IEnumerable<T>"));
                             return Context.InstantiateGeneric(Context.ArrayValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
-                    if (typeParser.NextToken == Tokens.TokenKind.Parallel)
-                        if (typeParser.LookAheadIs(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Parallel)
+                        if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
-                            if (typeParser.NextToken == Tokens.TokenKind.Sequence)
+                            if (typeParser.SoftToken == Tokens.TokenKind.Sequence)
                                 typeParser.Next();
                             if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
@@ -2170,11 +2170,11 @@ namespace AspectBinding
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Parallel.IParallelEnumerable<T>"));
                             return Context.InstantiateGeneric(Context.DelegateValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
-                    if (typeParser.NextToken == Tokens.TokenKind.Queryable)
-                        if (typeParser.LookAheadIs(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Queryable)
+                        if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
-                            if (typeParser.NextToken == Tokens.TokenKind.Sequence)
+                            if (typeParser.SoftToken == Tokens.TokenKind.Sequence)
                                 typeParser.Next();
                             if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
@@ -2188,16 +2188,16 @@ namespace AspectBinding
                     ڄ.TypeReference result;
                     while (true)
                     {
-                        string part = typeParser.TokenText;
+                        string part = typeParser.Key;
                         if (fullName == "")
                         {
                             fullName = part;
-                            displayName = typeParser.TokenText;
+                            displayName = typeParser.Key;
                         }
                         else
                         {
                             fullName = fullName + "." + part;
-                            displayName = displayName + "." + typeParser.TokenText;
+                            displayName = displayName + "." + typeParser.Key;
                         }
                         // Dotted parts are joined until the name is no longer a known namespace.
                         // At that point the joined name is taken as the type.
@@ -2253,8 +2253,8 @@ namespace AspectBinding
                         typeParser.Next();
                         if (typeParser.Token != Tokens.TokenKind.Identifier)
                             throw new CirrusException(Resources.EcIdentifierExpected);
-                        fullName = typeParser.TokenText;
-                        displayName = typeParser.TokenText;
+                        fullName = typeParser.Key;
+                        displayName = typeParser.Key;
                         typeParser.Next();
                         List<ڄ.TypeReference> nestedArguments = null;
                         if (typeParser.Token == Tokens.TokenKind.LessThan)
