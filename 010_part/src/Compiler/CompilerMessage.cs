@@ -94,7 +94,7 @@ public abstract class CompilerMessage
             if (this.position.File != null)
             {
                 this.sourceInfo.FileName = this.position.File;
-                this.sourceInfo.StartOffset = this.position.Offset;
+                this.sourceInfo.StartOffset = this.position.StartOffset;
                 this.sourceInfo.StartLine = this.position.Line;
                 this.sourceInfo.StartColumn = this.position.Column;
                 if (this.position.EndLine > 0)

@@ -26,6 +26,9 @@ namespace ڄ
 
         /// <summary>The dynamic type (late-bound calls, shown as "dynamic").</summary>
         Dynamic,
+
+        /// <summary>A delegate type (the code model's metaclass view reports itself so).</summary>
+        Delegate,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -41,6 +44,13 @@ namespace ڄ
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
         LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
+        Implies,
+
+        // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
+        // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
+        Assigned, NotAssigned, Cast, Convert, InterfaceCast,
+        Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
+        ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
     }
 
     public enum GenericVariance
@@ -148,7 +158,7 @@ namespace ڄ
     /// <summary>
     /// One member of a type as GetMembers lists it.
     /// </summary>
-    public struct MemberEntry
+    public partial struct MemberEntry
     {
         public MemberEntry(MemberDefinition member)
         {
@@ -231,14 +241,14 @@ namespace ڄ
         /// <summary>The type that stands for this one: a generic instance's definition, else the type itself.</summary>
         public TypeReference CanonicalType { get { return GenInstType ?? this; } }
         public virtual TypeReference SubType { get { return null; } }
-        public virtual bool IsValueType { get { return false; } }
-        public virtual bool IsInterface { get { return false; } }
+        public virtual bool IsValueType { get { return declaredValueType; } set { declaredValueType = value; } }
+        public virtual bool IsInterface { get { return declaredInterface; } set { declaredInterface = value; } }
         public virtual bool IsEnum { get { return false; } }
         public virtual bool IsDelegate { get { return false; } }
         public virtual bool IsDynamic { get { return false; } }
         public virtual bool IsErrorDynamic { get { return false; } }
         public virtual bool IsReference { get { return !IsValueType; } }
-        public virtual bool IsPublic { get { return true; } }
+        public virtual bool IsPublic { get { return !declaredNotPublic; } set { declaredNotPublic = !value; } }
         public virtual bool IsNullable { get { return false; } }
         public virtual bool IsFuture { get { return false; } }
         public virtual bool IsSequence { get { return false; } }
@@ -462,7 +472,7 @@ namespace ڄ
         }
 
         /// <summary>Whether no type can derive from this one: value types (enums too) always; a declared class when it says so.</summary>
-        public virtual bool IsSealed { get { return IsValueType; } }
+        public virtual bool IsSealed { get { return declaredSealed || IsValueType; } set { declaredSealed = value; } }
 
         /// <summary>A static class: it holds static members only and has no instances.</summary>
         public virtual bool IsStatic { get { return false; } }

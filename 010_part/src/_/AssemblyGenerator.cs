@@ -13,14 +13,14 @@ namespace Ӕ
     using System.Security.Permissions;
     using System.Text;
     using ڄ;
-    using ᅕ;
+    using Metadata;
+    using ModifiedType = ڄ.ModifiedType;
     using App.Codegen;
     using ዡ;
-    using Ӗ;
     using BranoMex.Prirara.PERWAPI;
     using BranoMex.Prirara.Project;
 
-    internal class AssemblyGenerator : CodeGeneratorBase, IDisposable
+    internal class AssemblyGenerator : CodeGenerator, IDisposable
     {
         internal bool emitSymbols;
         private bool hasUnsignedReferences;
@@ -67,7 +67,7 @@ namespace Ӕ
         /// The Namespace object is created once and stored in the build info payload, so later
         /// calls return the same instance.
         /// </summary>
-        internal static Namespace GetNamespace(IBuildInfo info)
+        internal static Namespace GetNamespace(Core.IBuildInfo info)
         {
             if (info == null)
             {
@@ -180,7 +180,7 @@ namespace Ӕ
             result = owner.AddNestedClass(TypeDefFlags.NestedPublic | TypeDefFlags.Abstract | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
             return result;
         }
-        internal TypeSignature ResolveType(TypeSymbol type, bool useFallback)
+        internal TypeSignature ResolveType(TypeReference type, bool useFallback)
         {
             return ResolveType(this.Emitter.GetTypeRef(type), useFallback);
         }
@@ -188,7 +188,7 @@ namespace Ӕ
         /// Returns the definition for types declared in this module. For referenced types, it
         /// returns the reference signature, or a primitive when the fallback applies.
         /// </summary>
-        internal static TypeSignature ResolveType(ITypeRef type, bool useFallback)
+        internal static TypeSignature ResolveType(ITypeScope type, bool useFallback)
         {
             TypeReferenceHandle reference = type as TypeReferenceHandle;
             if (reference == null)
@@ -274,7 +274,7 @@ namespace Ӕ
         }
         public AttributeConstructorRef GetAttributeTypeRef(MethodSymbol method)
         {
-            return (((MethodReferenceHandle)this.Emitter.GetMethodRef(method)).GetResolution() as AttributeConstructorRef);
+            return (((IResolvedNode)this.Emitter.GetMethodRef(method)).GetResolution() as AttributeConstructorRef);
         }
         public override IResourceWriter NewSourceFile()
         {
@@ -282,7 +282,7 @@ namespace Ӕ
         }
         private void AddDebuggableAttribute(MetaDataElement target)
         {
-            TypeSymbol type = this.Validator.RecordBaseType;
+            TypeReference type = this.Validator.RecordBaseType;
             MethodList constructors = new MethodList();
             type.GetConstructors(Helpers.BuildRelationFlags(false, false), constructors);
             // Only a constructor taking exactly two bool parameters fits the fixed blob below. If
@@ -313,14 +313,14 @@ namespace Ӕ
             int index;
             AspectDeclaration attribute;
             SecurityAction action;
-            TypeSymbol type;
+            TypeReference type;
             IPermissionSource set;
             int setIndex;
             TypeSignature signature;
             PermissionEntry entry;
             int namedIndex;
             NamedArgument named;
-            ConstantExpression constant;
+            CodeModel.ConstantInitializer constant;
             int writeIndex;
             IPermissionSource permissionSet;
             ConstantKind kind;
@@ -330,20 +330,20 @@ namespace Ӕ
                 attribute = (AspectDeclaration) attributes[index];
                 try
                 {
-                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((ConstantExpression) attribute.Arguments[0].Expression).Value.Type != this.Validator.ValueTypeBaseType))
+                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.Type != this.Validator.ValueTypeBaseType))
                     {
-                        this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityArgument, "");
+                        this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                         this.Emitter.HasErrors = true;
                     }
                     else
                     {
-                        action = (SecurityAction) ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsInt32;
+                        action = (SecurityAction) ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsInt32;
                         type = attribute.Constructor.DeclaringType;
                         // Security attribute types must come from another module. One declared in
                         // the module being compiled cannot be instantiated here.
                         if (type.Module == "")
                         {
-                            this.Validator.AddDiagnostic(attribute, ErrorCode.SecurityAttributeInSameModule, "");
+                            this.Validator.AddDiagnostic(attribute, OpCode.SecurityAttributeInSameModule, "");
                             this.Emitter.HasErrors = true;
                         }
                         else
@@ -380,7 +380,7 @@ namespace Ӕ
                             }
                             if (!validTarget)
                             {
-                                this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityActionTarget, "");
+                                this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityActionTarget, "");
                                 this.Emitter.HasErrors = true;
                                 continue;
                             }
@@ -425,12 +425,12 @@ namespace Ӕ
                                     named = attribute.NamedArguments[namedIndex];
                                     if (named.Value.ValueKind != ValueKind.Constant)
                                     {
-                                        this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityArgument, "");
+                                        this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                                         this.Emitter.HasErrors = true;
                                     }
                                     else
                                     {
-                                        constant = (ConstantExpression) named.Value;
+                                        constant = (CodeModel.ConstantInitializer) named.Value;
                                         switch (constant.Value.TypeCode)
                                         {
                                             case 0xcb:
@@ -502,7 +502,7 @@ namespace Ӕ
                                                 break;
 
                                             default:
-                                                this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidSecurityArgument, "");
+                                                this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                                                 this.Emitter.HasErrors = true;
                                                 break;
                                         }
@@ -514,7 +514,7 @@ namespace Ӕ
                 }
                 catch (Exception exception)
                 {
-                    this.Validator.AddDiagnostic(attribute, ErrorCode.SecurityAttributeFailed, exception.Message + "(" + exception.GetType().ToString() + ")");
+                    this.Validator.AddDiagnostic(attribute, OpCode.SecurityAttributeFailed, exception.Message + "(" + exception.GetType().ToString() + ")");
                     this.Emitter.HasErrors = true;
                 }
             }
@@ -559,7 +559,7 @@ namespace Ӕ
             this.exportAttributeType = new ExportAttributeType(null, validator, validator.ExceptionBaseType, validator.Resolver.FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
             validator.RegisterType(this.exportAttributeType);
         }
-        protected virtual bool ProcessCompilerAttribute(object owner, TypeSymbol type, object target, ref AspectDeclaration attribute)
+        protected virtual bool ProcessCompilerAttribute(object owner, TypeReference type, object target, ref AspectDeclaration attribute)
         {
             if (type == this.exportAttributeType)
             {
@@ -571,7 +571,7 @@ namespace Ӕ
                     if (!this.exportAttributeType.ErrorReported)
                     {
                         this.exportAttributeType.ErrorReported = true;
-                        this.Validator.AddDiagnostic(owner as SourceLocation, ErrorCode.ExportNotAllowed, "");
+                        this.Validator.AddDiagnostic(owner as SourceLocation, OpCode.ExportNotAllowed, "");
                     }
                     attribute = null;
                     return true;
@@ -582,20 +582,20 @@ namespace Ӕ
                     if (!this.exportAttributeType.ErrorReported)
                     {
                         this.exportAttributeType.ErrorReported = true;
-                        this.Validator.AddDiagnostic(owner as SourceLocation, ErrorCode.ExportRequiresLibrary, "");
+                        this.Validator.AddDiagnostic(owner as SourceLocation, OpCode.ExportRequiresLibrary, "");
                     }
                     attribute = null;
                     return true;
                 }
                 // Export stubs are machine specific. Only x86 and x64 are accepted, and the export
                 // table machine type follows the platform.
-                if ((this.Platform == DotNetMode.AnyCPU) || (this.Platform == DotNetMode.ia64))
+                if ((this.Platform == DotNetMode.anycpu) || (this.Platform == DotNetMode.ia64))
                 {
                     this.Emitter.HasErrors = true;
                     if (!this.exportAttributeType.ErrorReported)
                     {
                         this.exportAttributeType.ErrorReported = true;
-                        this.Validator.AddDiagnostic(owner as SourceLocation, ErrorCode.ExportRequiresPlatform, "");
+                        this.Validator.AddDiagnostic(owner as SourceLocation, OpCode.ExportRequiresPlatform, "");
                     }
                     attribute = null;
                     return true;
@@ -605,31 +605,31 @@ namespace Ӕ
                 CallingConvention convention = CallingConvention.Winapi;
                 if (!method.IsStatic)
                 {
-                    this.Validator.AddDiagnostic(method, ErrorCode.ExportRequiresStatic, null);
+                    this.Validator.AddDiagnostic(method, OpCode.ExportRequiresStatic, null);
                     this.Emitter.HasErrors = true;
                     attribute = null;
                     return true;
                 }
                 if ((method.GenericParameterCount > 0) || (method.Owner.GenericParameterCount > 0))
                 {
-                    this.Validator.AddDiagnostic(method, ErrorCode.ExportGenericNotAllowed, null);
+                    this.Validator.AddDiagnostic(method, OpCode.ExportGenericNotAllowed, null);
                     this.Emitter.HasErrors = true;
                     attribute = null;
                     return true;
                 }
                 // The first argument, if it is a string constant, overrides the export name.
                 // Otherwise the method name is used.
-                if ((attribute.Arguments.Count >= 1) && ((attribute.Arguments[0].Expression is ConstantExpression) && (((ConstantExpression) attribute.Arguments[0].Expression).Value.TypeCode == 13)))
+                if ((attribute.Arguments.Count >= 1) && ((attribute.Arguments[0].Expression is CodeModel.ConstantInitializer) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.TypeCode == 13)))
                 {
-                    exportName = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                    exportName = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                 }
-                if ((attribute.Arguments.Count >= 2) && (attribute.Arguments[1].Expression is ConstantExpression))
+                if ((attribute.Arguments.Count >= 2) && (attribute.Arguments[1].Expression is CodeModel.ConstantInitializer))
                 {
                     // The second argument may be an enum constant (type code 0xcb) or an integer.
                     // Any other value keeps Winapi.
-                    if ((((ConstantExpression) attribute.Arguments[1].Expression).Value.TypeCode == 0xcb) || ((ConstantExpression) attribute.Arguments[1].Expression).Value.IsIntegral)
+                    if ((((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.TypeCode == 0xcb) || ((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.IsIntegral)
                     {
-                        convention = (CallingConvention) ((ConstantExpression) attribute.Arguments[1].Expression).Value.AsInt32;
+                        convention = (CallingConvention) ((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.AsInt32;
                     }
                 }
                 if (this.exportTable == null)
@@ -654,7 +654,7 @@ namespace Ӕ
                     // that uses a name gets the diagnostic and is not exported.
                     if (string.CompareOrdinal(this.exportTable[index].Name, exportName) == 0)
                     {
-                        this.Validator.AddDiagnostic(method, ErrorCode.DuplicateExportName, exportName);
+                        this.Validator.AddDiagnostic(method, OpCode.DuplicateExportName, exportName);
                         this.Emitter.HasErrors = true;
                         attribute = null;
                         return true;
@@ -695,9 +695,9 @@ namespace Ӕ
         }
         public override bool GenerateAttribute(object owner, object target, AspectDeclaration attribute)
         {
-            if (target is MethodReferenceHandle)
+            if (target is IResolvedNode)
             {
-                target = ((MethodReferenceHandle) target).GetResolution();
+                target = ((IResolvedNode) target).GetResolution();
             }
             byte[] blob = this.Validator.EncodeToBytes(attribute.Constructor, attribute.Arguments, attribute.NamedArguments);
             if (blob == null)
@@ -714,9 +714,9 @@ namespace Ӕ
         public override bool GenerateAttributes(object owner, object target, AttributeList attributes)
         {
             object original = target;
-            if (target is MethodReferenceHandle)
+            if (target is IResolvedNode)
             {
-                target = ((MethodReferenceHandle) target).GetResolution();
+                target = ((IResolvedNode) target).GetResolution();
             }
             bool hasDebuggable = false;
             ArrayList securityAttributes = new ArrayList();
@@ -728,7 +728,7 @@ namespace Ӕ
                     AspectDeclaration attribute = attributes[index];
                     if (!attribute.IsAspect() && (attribute.Constructor != null))
                     {
-                        TypeSymbol type = attribute.Constructor.DeclaringType;
+                        TypeReference type = attribute.Constructor.DeclaringType;
                         int hash = Helpers.GetStringHash(type.UpperFullName);
                         uint size, pack;
                         TypeDefFlags typeFlags;
@@ -762,40 +762,40 @@ namespace Ӕ
                         {
                             if ((hash == CopyrightAttributeHash) && (type.UpperFullName == CopyrightAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.copyright = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.copyright = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == DescriptionAttributeHash) && (type.UpperFullName == DescriptionAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.description = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.description = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == FileVersionAttributeHash) && (type.UpperFullName == FileVersionAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.fileVersionText = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.fileVersionText = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == CompanyAttributeHash) && (type.UpperFullName == CompanyAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.company = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.company = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == ProductAttributeHash) && (type.UpperFullName == ProductAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.product = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.product = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == TrademarkAttributeHash) && (type.UpperFullName == TrademarkAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.trademark = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.trademark = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == TitleAttributeHash) && (type.UpperFullName == TitleAttributeName) && (target is AssemblyBuilder) && (attribute.Arguments.Count == 1) && (attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant))
                             {
-                                this.title = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                this.title = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                             }
                             else if ((hash == FieldOffsetAttributeHash) && (type.UpperFullName == FieldOffsetAttributeName) && (target is FieldDefBuilder))
                             {
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
-                                ((FieldDefBuilder) target).SetOffset(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsUInt32);
+                                ((FieldDefBuilder) target).SetOffset(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsUInt32);
                                 attribute = null;
                             }
                             else if ((hash == MethodImplAttributeHash) && (type.UpperFullName == MethodImplAttributeName) && (target is MethodDef))
@@ -808,14 +808,14 @@ namespace Ӕ
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
-                                ((MethodDef) target).SetImplFlags((MethodImplFlags) ((int) (((ConstantExpression) attribute.Arguments[0].Expression).Value.AsUInt32 & 0xFFFFFFFC) | (int) ((MethodDef) target).GetImplFlags()));
+                                ((MethodDef) target).SetImplFlags((MethodImplFlags) ((int) (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsUInt32 & 0xFFFFFFFC) | (int) ((MethodDef) target).GetImplFlags()));
                                 for (int namedIndex = 0; namedIndex < attribute.NamedArgumentCount; namedIndex++)
                                 {
-                                    if ((attribute.NamedArguments[namedIndex].Name == "METHODCODETYPE") && ((attribute.NamedArguments[namedIndex].Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) attribute.NamedArguments[namedIndex].Value).Value.TypeCode == 0xcb)))
+                                    if ((attribute.NamedArguments[namedIndex].Name == "METHODCODETYPE") && ((attribute.NamedArguments[namedIndex].Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.NamedArguments[namedIndex].Value).Value.TypeCode == 0xcb)))
                                     {
-                                        MethodCodeType codeType = (MethodCodeType) ((ConstantExpression) attribute.NamedArguments[namedIndex].Value).Value.AsInt32;
+                                        MethodCodeType codeType = (MethodCodeType) ((CodeModel.ConstantInitializer) attribute.NamedArguments[namedIndex].Value).Value.AsInt32;
                                         switch (codeType)
                                         {
                                             case MethodCodeType.Native:
@@ -848,38 +848,38 @@ namespace Ӕ
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
                                 else
                                 {
-                                    uint layout = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsUInt32;
+                                    uint layout = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsUInt32;
                                     // These are LayoutKind values: 0 Sequential, 2 Explicit, 3
                                     // Auto. Other values leave the layout unchanged.
                                     switch (layout)
                                     {
                                         case 3:
-                                            ((ITypeDefinition) original).SetLayout(TypeLayout.Auto);
+                                            ((ITypeBuilder) original).SetLayout(TypeLayout.Auto);
                                             break;
 
                                         case 2:
-                                            ((ITypeDefinition) original).SetLayout(TypeLayout.Explicit);
+                                            ((ITypeBuilder) original).SetLayout(TypeLayout.Explicit);
                                             break;
 
                                         case 0:
-                                            ((ITypeDefinition) original).SetLayout(TypeLayout.Sequential);
+                                            ((ITypeBuilder) original).SetLayout(TypeLayout.Sequential);
                                             break;
                                     }
                                     size = 0;
                                     pack = 0;
                                     named = attribute.NamedArguments.Find("SIZE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        size = ((ConstantExpression) named.Value).Value.AsUInt32;
+                                        size = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
                                     named = attribute.NamedArguments.Find("PACK");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        pack = ((ConstantExpression) named.Value).Value.AsUInt32;
+                                        pack = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
                                     // A class layout row is written only when Size or Pack is
                                     // non-zero.
@@ -890,7 +890,7 @@ namespace Ӕ
                                     named = attribute.NamedArguments.Find("CHARSET");
                                     if ((named != null) && (named.Value.ValueKind == ValueKind.Constant))
                                     {
-                                        if (Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode) || (((ConstantExpression) named.Value).Value.Type.TypeCode == 0xcb))
+                                        if (Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode) || (((CodeModel.ConstantInitializer) named.Value).Value.Type.TypeCode == 0xcb))
                                         {
                                             typeFlags = ((ClassDefBuilder) target).GetFlags();
                                             // Both charset bits are cleared first, so the default
@@ -904,7 +904,7 @@ namespace Ӕ
                                             {
                                                 typeFlags ^= TypeDefFlags.UnicodeClass;
                                             }
-                                            switch (((ConstantExpression) named.Value).Value.AsUInt32)
+                                            switch (((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32)
                                             {
                                                 case 4:
                                                     typeFlags |= TypeDefFlags.AutoClass;
@@ -925,62 +925,62 @@ namespace Ӕ
                                 if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant))
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidAttributeArgument, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidAttributeArgument, "");
                                 }
                                 else
                                 {
                                     // Known native types are reused. Unknown values are truncated
                                     // to a byte and wrapped as a new spec.
-                                    nativeType = NativeTypeSpec.Find(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsInt16);
+                                    nativeType = NativeTypeSpec.Find(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsInt16);
                                     if (nativeType == null)
                                     {
-                                        nativeType = new NativeTypeSpec((byte) ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsInt16);
+                                        nativeType = new NativeTypeSpec((byte) ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsInt16);
                                     }
                                     marshalSpec = new SafeArrayMarshalSpec((MetaDataElement) target, nativeType);
                                     named = attribute.NamedArguments.Find("ARRAYSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xcb)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xcb)))
                                     {
-                                        marshalSpec.ArraySubType = (VariantKind) ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.ArraySubType = (VariantKind) ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("MARSHALCOOKIE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 13)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 13)))
                                     {
-                                        marshalSpec.MarshalCookie = ((ConstantExpression) named.Value).Value.AsString;
+                                        marshalSpec.MarshalCookie = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                     }
                                     // MarshalTypeRef (a type value) takes precedence over the
                                     // MarshalType string.
                                     named = attribute.NamedArguments.Find("MARSHALTYPEREF");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xc9)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xc9)))
                                     {
-                                        marshalSpec.MarshalType = ((ConstantExpression) named.Value).Value.AsAnsiString;
+                                        marshalSpec.MarshalType = ((CodeModel.ConstantInitializer) named.Value).Value.AsAnsiString;
                                     }
                                     else
                                     {
                                         named = attribute.NamedArguments.Find("MARSHALTYPE");
-                                        if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 13)))
+                                        if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 13)))
                                         {
-                                            marshalSpec.MarshalType = ((ConstantExpression) named.Value).Value.AsString;
+                                            marshalSpec.MarshalType = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                         }
                                     }
                                     named = attribute.NamedArguments.Find("SAFEARRAYSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xcb)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xcb)))
                                     {
-                                        marshalSpec.SafeArraySubType = (NativeTypeKind) ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.SafeArraySubType = (NativeTypeKind) ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SAFEARRAYUSERDEFINEDSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((ConstantExpression) named.Value).Value.TypeCode == 0xc9)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xc9)))
                                     {
-                                        marshalSpec.SafeArrayUserDefinedSubType = ((ConstantExpression) named.Value).Value.AsAnsiString;
+                                        marshalSpec.SafeArrayUserDefinedSubType = ((CodeModel.ConstantInitializer) named.Value).Value.AsAnsiString;
                                     }
                                     named = attribute.NamedArguments.Find("SIZECONST");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        marshalSpec.SizeConst = ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.SizeConst = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SIZEPARAMINDEX");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((ConstantExpression) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
-                                        marshalSpec.SizeParamIndex = ((ConstantExpression) named.Value).Value.AsInt32;
+                                        marshalSpec.SizeParamIndex = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     if (target is FieldDefBuilder)
                                     {
@@ -999,30 +999,30 @@ namespace Ӕ
                                 // The attribute is used only when none was given.
                                 if ((this.KeyFile == null) || (this.KeyFile == ""))
                                 {
-                                    this.KeyFile = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                    this.KeyFile = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                                 }
                             }
                             else if ((hash == DelaySignAttributeHash) && ((type.UpperFullName == DelaySignAttributeName) && (target is AssemblyBuilder)))
                             {
-                                this.DelaySign = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsBoolean;
+                                this.DelaySign = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsBoolean;
                             }
                             else if ((hash == KeyNameAttributeHash) && ((type.UpperFullName == KeyNameAttributeName) && (target is AssemblyBuilder)))
                             {
                                 if ((this.KeyName == null) || (this.KeyName == ""))
                                 {
-                                    this.KeyName = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString;
+                                    this.KeyName = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                                 }
                             }
                             else if ((hash == VersionAttributeHash) && ((type.UpperFullName == VersionAttributeName) && (target is AssemblyBuilder)))
                             {
                                 try
                                 {
-                                    this.AssemblyVersion = Helpers.ParseVersion(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
+                                    this.AssemblyVersion = Helpers.ParseVersion(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString);
                                 }
                                 catch
                                 {
                                     this.Emitter.HasErrors = true;
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidValue, "Invalid version string");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidValue, "Invalid version string");
                                 }
                                 attribute = null;
                             }
@@ -1055,44 +1055,44 @@ namespace Ӕ
                             {
                                 if (!((MethodDefinition) owner).IsExternal)
                                 {
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.DllImportRequiresExternal, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.DllImportRequiresExternal, "");
                                 }
-                                import = new DllImportAttribute(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
+                                import = new DllImportAttribute(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString);
                                 named = attribute.NamedArguments.Find("BESTFITMAPPING");
                                 if (named != null)
                                 {
-                                    import.BestFitMapping = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.BestFitMapping = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("CALLINGCONVENTION");
                                 if (named != null)
                                 {
-                                    import.CallingConvention = (CallingConvention) ((ConstantExpression) named.Value).Value.AsUInt32;
+                                    import.CallingConvention = (CallingConvention) ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                 }
                                 named = attribute.NamedArguments.Find("CHARSET");
                                 if (named != null)
                                 {
-                                    import.CharSet = (CharSet) ((ConstantExpression) named.Value).Value.AsUInt32;
+                                    import.CharSet = (CharSet) ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                 }
                                 named = attribute.NamedArguments.Find("BESTFITMAPPING");
                                 if (named != null)
                                 {
-                                    import.BestFitMapping = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.BestFitMapping = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("ENTRYPOINT");
                                 if (named != null)
                                 {
-                                    import.EntryPoint = ((ConstantExpression) named.Value).Value.AsString;
+                                    import.EntryPoint = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                 }
                                 named = attribute.NamedArguments.Find("EXACTSPELLING");
                                 if (named != null)
                                 {
-                                    import.ExactSpelling = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.ExactSpelling = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("PRESERVESIG");
                                 // PreserveSig defaults to true when it is not given.
                                 if (named != null)
                                 {
-                                    import.PreserveSig = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.PreserveSig = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 else
                                 {
@@ -1101,12 +1101,12 @@ namespace Ӕ
                                 named = attribute.NamedArguments.Find("SETLASTERROR");
                                 if (named != null)
                                 {
-                                    import.SetLastError = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.SetLastError = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 named = attribute.NamedArguments.Find("THROWONUNMAPPABLECHAR");
                                 if (named != null)
                                 {
-                                    import.ThrowOnUnmappableChar = ((ConstantExpression) named.Value).Value.AsBoolean;
+                                    import.ThrowOnUnmappableChar = ((CodeModel.ConstantInitializer) named.Value).Value.AsBoolean;
                                 }
                                 // Without an EntryPoint, the imported function name is the method
                                 // name.
@@ -1172,22 +1172,22 @@ namespace Ӕ
                             {
                                 hasDebuggable = true;
                             }
-                            else if (((hash == GuidAttributeHash) && (type.UpperFullName == GuidAttributeName)) && ((attribute.Arguments.Count == 1) && ((attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant) && (((ConstantExpression) attribute.Arguments[0].Expression).Value.TypeCode == 13))))
+                            else if (((hash == GuidAttributeHash) && (type.UpperFullName == GuidAttributeName)) && ((attribute.Arguments.Count == 1) && ((attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.TypeCode == 13))))
                             {
                                 try
                                 {
-                                    new Guid(((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString);
+                                    new Guid(((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString);
                                     // The value is first checked by the Guid constructor, which
                                     // throws on bad text. Surrounding braces are then removed, so
                                     // "{…}" is stored without them.
-                                    if (((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString.StartsWith("{"))
+                                    if (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString.StartsWith("{"))
                                     {
-                                        ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString = ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString.Substring(1, ((ConstantExpression) attribute.Arguments[0].Expression).Value.AsString.Length - 2);
+                                        ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString.Substring(1, ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString.Length - 2);
                                     }
                                 }
                                 catch
                                 {
-                                    this.Validator.AddDiagnostic(attribute, ErrorCode.InvalidGuid, "");
+                                    this.Validator.AddDiagnostic(attribute, OpCode.InvalidGuid, "");
                                     this.Emitter.HasErrors = true;
                                 }
                             }
@@ -1225,7 +1225,7 @@ namespace Ӕ
             this.FinishAttributes((attributes == null) ? null : attributes.Aspects, owner as SourceLocation);
             return true;
         }
-        public override ITypeDefinition CreateType(string name)
+        public override ITypeBuilder CreateType(string name)
         {
             int dot = name.LastIndexOf('.');
             string nameSpace;
@@ -1241,12 +1241,12 @@ namespace Ӕ
             ClassDefBuilder definition = this.peFile.AddClass(TypeDefFlags.StaticClass, nameSpace, name);
             return new TypeDefinitionHandle(this, definition, null);
         }
-        private ITypeRef CreateFixedBufferType(BoundedArray array)
+        private ITypeScope CreateFixedBufferType(BoundedArray array)
         {
             if (array.ElementType == null)
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, "<unknown type>");
+                this.Validator.AddDiagnostic(array, OpCode.InvalidFixedBuffer, "<unknown type>");
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
             int suffix;
@@ -1285,7 +1285,7 @@ namespace Ӕ
             if (elementSize == 0)
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, Helpers.GetDisplayTypeName(array.ElementType));
+                this.Validator.AddDiagnostic(array, OpCode.InvalidFixedBuffer, Helpers.GetDisplayTypeName(array.ElementType));
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
             // The element count is the product of all dimension lengths, so a 4×3 array has 12
@@ -1298,7 +1298,7 @@ namespace Ӕ
             if (length <= 0)
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(array, ErrorCode.InvalidFixedBuffer, "<invalid dims>");
+                this.Validator.AddDiagnostic(array, OpCode.InvalidFixedBuffer, "<invalid dims>");
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
             ItemRecord declaration = (ItemRecord) array.Declaration;
@@ -1312,20 +1312,20 @@ namespace Ӕ
                 suffix++;
             }
             buffer = (TypeDefinitionHandle) buffer.AddNestedType(baseName + suffix.ToString(NumberFormatInfo.InvariantInfo));
-            buffer.SetVisibility(Visibility.Public, true);
+            buffer.SetVisibility(MemberVisibility.Public, true);
             buffer.SetCategory(TypeCategory.Record);
             buffer.SetSealed(true);
             buffer.SetLayout(TypeLayout.Sequential);
             buffer.Definition.SetLayout(1, elementSize * length);
-            IFieldDefinition field = buffer.AddField("FixedElementField", false);
-            field.SetVisibility(Visibility.Public);
+            IFieldBuilder field = buffer.AddField("FixedElementField", false);
+            field.SetVisibility(MemberVisibility.Public);
             field.SetFieldType(this.Emitter.GetTypeRef(array.ElementType));
             return buffer;
         }
-        public override ITypeRef GetTypeRef(TypeSymbol type)
+        public override ITypeScope GetTypeRef(TypeReference type)
         {
             TypeSignature signature;
-            ITypeRef result;
+            ITypeScope result;
             int index;
             string name, nameSpace;
             AssemblyRefBuilder assemblyRef;
@@ -1351,7 +1351,7 @@ namespace Ӕ
                         if (assemblyRef == null)
                         {
                             AssemblyName assemblyName = new AssemblyName();
-                            CodeGeneratorBase.ParseAssemblyName(assemblyName, unresolved.Module);
+                            CodeGenerator.ParseAssemblyName(assemblyName, unresolved.Module);
                             assemblyRef = this.peFile.AddAssemblyRef(assemblyName.Name);
                             // A public key longer than 8 bytes is treated as a full key. Otherwise
                             // the 8-byte token is used if present.
@@ -1388,7 +1388,7 @@ namespace Ӕ
                     // and an error is reported.
                     if (((CustomModifiedType) signature).GetModifierClass() == null)
                     {
-                        this.Validator.AddDiagnostic(type, ErrorCode.InvalidAttributeArgument, "");
+                        this.Validator.AddDiagnostic(type, OpCode.InvalidAttributeArgument, "");
                         this.Emitter.HasErrors = true;
                         return null;
                     }
@@ -1402,11 +1402,11 @@ namespace Ӕ
                     if (((GenericParameterSymbol) type).OwnerMethod != null)
                     {
                         methodRef = this.Emitter.GetMethodRef(((GenericParameterSymbol) type).OwnerMethod);
-                        if (methodRef is MethodDefinitionHandle)
+                        if (methodRef is MethodDefinitionNode)
                         {
                             // Method generic parameters come from the owning method's definition
                             // or signature. Type generic parameters come from the owning type.
-                            signature = ((MethodDefinitionHandle) methodRef).Definition.GetGenericParameter(((GenericParameterSymbol) type).ParameterNo);
+                            signature = ((MethodDefinitionNode) methodRef).Method.GetGenericParameter(((GenericParameterSymbol) type).ParameterNo);
                         }
                         else
                         {
@@ -1455,7 +1455,7 @@ namespace Ӕ
                     }
                     if (type.IsNullable)
                     {
-                        TypeSymbol definition = ((NullableType) type).NullableDefinition;
+                        TypeReference definition = ((NullableType) type).NullableDefinition;
                         signature = this.ResolveType(definition, false);
                         if ((signature == null) || !(signature is MetaDataItem))
                         {
@@ -1504,8 +1504,8 @@ namespace Ӕ
                     type.Payload = result;
                     return result;
 
-                case TypeKind.DynamicArray:
-                case TypeKind.StaticArray:
+                case TypeKind.Array:
+                case TypeKind.MultiDimArray:
                 {
                     if (type is BoundedArray)
                     {
@@ -1536,7 +1536,7 @@ namespace Ӕ
                         type.Payload = result;
                         return result;
                     }
-                    if (((type.HighBounds != null) && (type.HighBounds.Length > 0)) || CodeGeneratorBase.HasNonZeroBounds(type.LowBounds))
+                    if (((type.HighBounds != null) && (type.HighBounds.Length > 0)) || CodeGenerator.HasNonZeroBounds(type.LowBounds))
                     {
                         if (((ArrayType) type).ReplacementType != null)
                         {
@@ -1556,13 +1556,13 @@ namespace Ӕ
                     type.Payload = result;
                     return result;
                 }
-                case TypeKind.Reference:
+                case TypeKind.ByRef:
                     signature = new ByRefSignature(this.ResolveType(type.SubType, true));
                     result = new TypeReferenceHandle(this, signature, type);
                     type.Payload = result;
                     return result;
 
-                case TypeKind.Any:
+                case TypeKind.Dynamic:
                     return this.GetTypeRef(this.Validator.UnknownType);
 
                 default:
@@ -1588,7 +1588,7 @@ namespace Ӕ
                     ValueTypeBuilder classRef;
                     // Nested types are reached through their resolved outer type. If the outer
                     // type cannot be resolved, this type yields null too.
-                    TypeSymbol nestedIn = type.NestedIn;
+                    TypeReference nestedIn = type.NestedIn;
                     if (nestedIn != null)
                     {
                         ValueTypeBuilder outer = this.ResolveType(nestedIn, false) as ValueTypeBuilder;
@@ -1654,7 +1654,7 @@ namespace Ӕ
             field.AddDataValue(new ByteArrayInitializer(data));
             return field;
         }
-        public override ITypeRef CreateTypeLink(string name, ITypeRef type)
+        public override ITypeScope CreateTypeLink(string name, ITypeScope type)
         {
             int dot = name.LastIndexOf('.');
             string nameSpace;
@@ -1756,7 +1756,7 @@ namespace Ӕ
         {
             // Mono uses the MDB switch and the Microsoft runtime uses the PDB switch to decide
             // whether symbols are written.
-            if (CodeGeneratorBase.IsMono())
+            if (CodeGenerator.IsMono())
             {
                 this.emitSymbols = this.debugMdb;
             }
@@ -1781,7 +1781,7 @@ namespace Ӕ
             }
             catch
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.CannotCreateOutputFile, this.Emitter.OutputName);
+                this.Validator.AddDiagnostic(null, OpCode.CannotCreateOutputFile, this.Emitter.OutputName);
                 return false;
             }
             if (!this.PrepareAssembly(name))
@@ -1817,13 +1817,13 @@ namespace Ӕ
             }
             catch
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.CannotDeleteSymbolFile, "");
+                this.Validator.AddDiagnostic(null, OpCode.CannotDeleteSymbolFile, "");
                 this.Emitter.HasErrors = true;
             }
             if (this.emitSymbols)
             {
                 string symbolFile = this.Emitter.OutputName;
-                if (!CodeGeneratorBase.IsMono())
+                if (!CodeGenerator.IsMono())
                 {
                     symbolFile = Path.ChangeExtension(this.Emitter.OutputName, "pdb");
                 }
@@ -1844,7 +1844,7 @@ namespace Ӕ
                 // is marked as failed.
                 if (!SymbolWriterCheck.IsAvailable())
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.SymbolWriterUnavailable, SymbolWriterCheck.GetErrorMessage());
+                    this.Validator.AddDiagnostic(null, OpCode.SymbolWriterUnavailable, SymbolWriterCheck.GetErrorMessage());
                     this.Emitter.HasErrors = true;
                     this.emitSymbols = false;
                 }
@@ -2039,7 +2039,7 @@ namespace Ӕ
             }
             catch
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.InvalidIconFile, "");
+                this.Validator.AddDiagnostic(null, OpCode.InvalidIconFile, "");
                 this.Emitter.HasErrors = true;
             }
         }
@@ -2158,7 +2158,7 @@ namespace Ӕ
             {
                 if (!File.Exists(fileName))
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.ResourceFileNotFound, fileName);
+                    this.Validator.AddDiagnostic(null, OpCode.ResourceFileNotFound, fileName);
                     this.Emitter.HasErrors = true;
                 }
                 else
@@ -2177,7 +2177,7 @@ namespace Ӕ
             catch
             {
                 this.Emitter.HasErrors = true;
-                this.Validator.AddDiagnostic(null, ErrorCode.InvalidResourceFile, fileName);
+                this.Validator.AddDiagnostic(null, OpCode.InvalidResourceFile, fileName);
             }
         }
         private void AddWin32Resource(string type, string name, int language, byte[] data)
@@ -2189,7 +2189,7 @@ namespace Ӕ
             Win32ResourceNode languageNode = FindResourceNode((Win32ResourceDirectory) node, "\0" + language.ToString(NumberFormatInfo.InvariantInfo), false);
             if (languageNode != null)
             {
-                this.Validator.AddDiagnostic(null, ErrorCode.DuplicateResource, FormatResourceName(type) + "\\" + FormatResourceName(name) + "\\" + language.ToString(NumberFormatInfo.InvariantInfo));
+                this.Validator.AddDiagnostic(null, OpCode.DuplicateResource, FormatResourceName(type) + "\\" + FormatResourceName(name) + "\\" + language.ToString(NumberFormatInfo.InvariantInfo));
                 this.Emitter.HasErrors = true;
             }
             else
@@ -2292,7 +2292,7 @@ namespace Ӕ
                 {
                     // COM write failures are reported with their HRESULT in hex. Other exceptions
                     // without a COM inner exception propagate.
-                    this.Validator.AddDiagnostic(null, ErrorCode.WriteFailed, exception.ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception.Message);
+                    this.Validator.AddDiagnostic(null, OpCode.WriteFailed, exception.ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception.Message);
                     this.Emitter.HasErrors = true;
                     return;
                 }
@@ -2300,7 +2300,7 @@ namespace Ӕ
                 {
                     if (exception2.InnerException is COMException)
                     {
-                        this.Validator.AddDiagnostic(null, ErrorCode.WriteFailed, ((COMException) exception2.InnerException).ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception2.Message);
+                        this.Validator.AddDiagnostic(null, OpCode.WriteFailed, ((COMException) exception2.InnerException).ErrorCode.ToString("x", NumberFormatInfo.InvariantInfo) + " " + exception2.Message);
                         this.Emitter.HasErrors = true;
                         return;
                     }
@@ -2330,14 +2330,14 @@ namespace Ӕ
                                 }
                                 catch
                                 {
-                                    this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                    this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                     this.Emitter.HasErrors = true;
                                     return;
                                 }
                             }
                             else
                             {
-                                this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                 this.Emitter.HasErrors = true;
                                 return;
                             }
@@ -2351,7 +2351,7 @@ namespace Ӕ
                         }
                         catch
                         {
-                            this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                            this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                             this.Emitter.HasErrors = true;
                         }
                     }
@@ -2447,14 +2447,14 @@ namespace Ӕ
                                     }
                                     catch
                                     {
-                                        this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                        this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                         this.Emitter.HasErrors = true;
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                    this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                     this.Emitter.HasErrors = true;
                                     break;
                                 }
@@ -2468,7 +2468,7 @@ namespace Ӕ
                             }
                             catch
                             {
-                                this.Validator.AddDiagnostic(null, ErrorCode.SigningFailed, "");
+                                this.Validator.AddDiagnostic(null, OpCode.SigningFailed, "");
                                 this.Emitter.HasErrors = true;
                                 break;
                             }
@@ -2477,7 +2477,7 @@ namespace Ӕ
                 }
                 catch
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.CannotCreateOutputFile, satelliteName);
+                    this.Validator.AddDiagnostic(null, OpCode.CannotCreateOutputFile, satelliteName);
                     this.Emitter.HasErrors = true;
                     // On any failure, the remaining languages are not processed.
                     break;
@@ -2526,13 +2526,13 @@ namespace Ӕ
                             }
                             catch
                             {
-                                this.Validator.AddDiagnostic(null, ErrorCode.KeyLoadFailed, "");
+                                this.Validator.AddDiagnostic(null, OpCode.KeyLoadFailed, "");
                                 this.Emitter.HasErrors = true;
                             }
                         }
                         else
                         {
-                            this.Validator.AddDiagnostic(null, ErrorCode.KeyLoadFailed, "");
+                            this.Validator.AddDiagnostic(null, OpCode.KeyLoadFailed, "");
                             this.Emitter.HasErrors = true;
                         }
                     }
@@ -2545,7 +2545,7 @@ namespace Ӕ
                     }
                     catch
                     {
-                        this.Validator.AddDiagnostic(null, ErrorCode.KeyLoadFailed, "");
+                        this.Validator.AddDiagnostic(null, OpCode.KeyLoadFailed, "");
                         this.Emitter.HasErrors = true;
                     }
                 }
@@ -2557,7 +2557,7 @@ namespace Ӕ
                 publicKeyToken = null;
                 if ((this.KeyPair != null) && (this.KeyPair.Length != 0))
                 {
-                    publicKeyToken = CodeGeneratorBase.GetPublicKeyToken(this.KeyPair);
+                    publicKeyToken = CodeGenerator.GetPublicKeyToken(this.KeyPair);
                     this.strongNameFlags = StrongNameFlags.PublicKey;
                     this.assemblyDef.AddAssemblyFlags(AssemblyAttributeFlags.PublicKey);
                     // The key's bit length is read from offset 24 of the key blob and turned into
@@ -2568,7 +2568,7 @@ namespace Ӕ
                     if (this.hasUnsignedReferences)
                     {
                         this.Emitter.HasErrors = true;
-                        this.Validator.AddDiagnostic(null, ErrorCode.UnsignedReference, "");
+                        this.Validator.AddDiagnostic(null, OpCode.UnsignedReference, "");
                     }
                 }
                 else
@@ -2595,7 +2595,7 @@ namespace Ӕ
                 this.assemblyDef.SetVersionInfo(this.AssemblyVersion[0], this.AssemblyVersion[1], this.AssemblyVersion[2], this.AssemblyVersion[3], this.KeyPair, this.strongNameFlags, this.Culture);
                 // On Mono the image is marked signed in the CLR header whenever a key pair is
                 // present and delay signing is off.
-                if (CodeGeneratorBase.IsMono() && (!this.DelaySign && (this.KeyPair != null)))
+                if (CodeGenerator.IsMono() && (!this.DelaySign && (this.KeyPair != null)))
                 {
                     this.corFlags |= CorHeaderFlags.StrongNameSigned;
                 }
@@ -2637,7 +2637,7 @@ namespace Ӕ
                 }
             }
         }
-        internal sealed override bool AreTypesEqual(TypeSymbol left, TypeSymbol right)
+        internal sealed override bool AreTypesEqual(TypeReference left, TypeReference right)
         {
             if ((left == null) || (right == null))
             {
@@ -2701,11 +2701,11 @@ namespace Ӕ
                         }
                         return true;
 
-                    case TypeKind.DynamicArray:
-                    case TypeKind.StaticArray:
+                    case TypeKind.Array:
+                    case TypeKind.MultiDimArray:
                         if ((left.ArrayDim == right.ArrayDim) && this.AreTypesEqual(left.SubType, right.SubType))
                         {
-                            if ((left.Kind == TypeKind.StaticArray) != (right.Kind == TypeKind.StaticArray))
+                            if ((left.Kind == TypeKind.MultiDimArray) != (right.Kind == TypeKind.MultiDimArray))
                             {
                                 return false;
                             }
@@ -2716,7 +2716,7 @@ namespace Ӕ
                         return false;
 
                     case TypeKind.Pointer:
-                    case TypeKind.Reference:
+                    case TypeKind.ByRef:
                         return this.AreTypesEqual(left.SubType, right.SubType);
                 }
             }
@@ -2754,7 +2754,7 @@ namespace Ӕ
                 this.isVolatileType = this.ResolveType(this.Validator.Resolver.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.ISVOLATILE"), false) as MetaDataItem;
                 if (this.isVolatileType == null)
                 {
-                    this.Validator.AddDiagnostic(null, ErrorCode.TypeNotFound, "System.Runtime.compilerServices.IsVolatile");
+                    this.Validator.AddDiagnostic(null, OpCode.TypeNotFound, "System.Runtime.compilerServices.IsVolatile");
                     this.Emitter.HasErrors = true;
                 }
             }

@@ -675,7 +675,7 @@ namespace ᅂ {
             }
             Session session;
             SourceFilesByName.TryGetValue(message.Position.File, out session);
-            if ((session == null) || session.ӱ.ehp(message.Position.Offset, message.Code()))
+            if ((session == null) || session.ӱ.ehp(message.Position.StartOffset, message.Code()))
                 base.AddMessage(message);
         }
 
@@ -1109,7 +1109,7 @@ namespace ᅂ {
                         reference.SetNames(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
                         if (resolved == null) {
-                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.Offset) && (attribute.Arguments.Count == 0)) {
+                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.StartOffset) && (attribute.Arguments.Count == 0)) {
                                 Prirara.Compiler.StringExpression first = null;
                                 Prirara.Compiler.StringExpression last = null;
                                 while (name.Contains("."
@@ -2608,7 +2608,7 @@ namespace ᅂ {
                             for (int j = parts.Length - 1; j >= 0; j--) {
                                 if (parts[j] == "")
                                     continue;
-                                if (((Session)attribute.Session).ӱ.eib(attribute.Position.Offset, parts[j])) {
+                                if (((Session)attribute.Session).ӱ.eib(attribute.Position.StartOffset, parts[j])) {
                                     defined = true;
                                     break;
                                 }

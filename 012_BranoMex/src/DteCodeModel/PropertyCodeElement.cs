@@ -23,7 +23,8 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public void RemoveParameter(object element) {
   }
 
-  public SemanticModel.MemberEntry GetEntry(int index) => ((SemanticModel.IIndexedMember)self).GetEntry(index);
+  public ڄ.CustomAttribute GetEntry(int index) => ((SemanticModel.IIndexedMember)self).GetEntry(index);
+  public int Length => ((SemanticModel.IIndexedMember)self).Length;
   public CodePropertyElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
@@ -86,7 +87,7 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
 
   protected override string GetName() => ((SemanticModel.INamedElement)this.self).Name;
   protected override void SetName(string value) => NotImplemented("PropertyElement.SetName");
-  protected override string GetXmlDoc() => Metadata.MonoPathProvider.GetDocumentation(this.self);
+  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(this.self);
 }
 
 /// <summary>
