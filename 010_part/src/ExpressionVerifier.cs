@@ -247,14 +247,14 @@ internal static class ExpressionVerifier
                     return true;
                 project.ReportError(node, OpCode.EcInheritedConstructorCallRequiredBeforeThisStatement, "");
                 return false;
-            case NodeKind2.While:
+            case NodeKind2.Repeat:
                 if (!CheckNode(project, ((StateExpression)node).Statement, owner, method))
                     return false;
                 if (CheckValue(project, ((StateExpression)node).Value, method, true))
                     return true;
                 project.ReportError(((StateExpression)node).Value, OpCode.EcInheritedConstructorCallRequiredBeforeThisStatement, "");
                 return false;
-            case NodeKind2.Repeat:
+            case NodeKind2.While:
                 if (!CheckNode(project, ((WrappedOperand)node).Statement, owner, method))
                     return false;
                 if (CheckValue(project, ((WrappedOperand)node).Value, method, true))

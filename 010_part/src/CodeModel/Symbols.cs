@@ -55,7 +55,7 @@ namespace CodeModel
     /// The kind of a statement element (NodeBase.cs names it ElementKind2, after its node classes).
     /// Where the files name one kind twice, the second name is an alias: a begin block is a Block
     /// (BlockNode2), a for loop a ConditionalNode, a for-in/for-each loop a NegatedConditional, a
-    /// while loop a StateExpression, a repeat loop a WrappedOperand, a with a StatementBlock, a return a ReferenceTemp.
+    /// repeat loop a StateExpression, a while loop a WrappedOperand, a with a StatementBlock, a return a ReferenceTemp.
     /// </summary>
     public enum NodeKind2
     {
@@ -88,8 +88,8 @@ namespace CodeModel
         ForEach = ForIn,
         ForEachLoop = ForIn,
         StatementBlock = With,
-        StateExpression = While,
-        WrappedOperand = Repeat,
+        StateExpression = Repeat,
+        WrappedOperand = While,
         ConditionalNode = For,
         NegatedConditional = ForIn,
         ReferenceTemp = Return,

@@ -8,6 +8,6 @@ namespace Compiler.Metadata
             get { return "modopt"; }
         }
 
-        public OptionalModifier(MetadataType modifierType, MetadataType elementType) : base(modifierType, elementType) { }
+        public OptionalModifier(Mono.Cecil.TypeReference modifierType, Mono.Cecil.TypeReference elementType) : base(modifierType, elementType) { }
     }
 }

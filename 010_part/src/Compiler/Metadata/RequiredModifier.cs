@@ -8,6 +8,6 @@ namespace Compiler.Metadata
             get { return "modreq"; }
         }
 
-        public RequiredModifier(MetadataType modifierType, MetadataType elementType) : base(modifierType, elementType) { }
+        public RequiredModifier(Mono.Cecil.TypeReference modifierType, Mono.Cecil.TypeReference elementType) : base(modifierType, elementType) { }
     }
 }
