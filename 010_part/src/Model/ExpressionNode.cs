@@ -59,6 +59,7 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
+            Offset = other.Offset;
         }
     }
 
@@ -124,7 +125,7 @@ namespace ڄ
     }
 
     /// <summary>A method named on a target (Target.MethodName), as in a delegate creation.</summary>
-    public class MethodCallNode : ExpressionNode
+    public partial class MethodCallNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.MethodAddress; } }
         public ExpressionNode Target { get; set; }

@@ -178,12 +178,12 @@ namespace ڄ
         private readonly OverloadResolver resolver;
         private string name;
         private string uniqueName;
-        private TypeReference parentType;
+        private TypeReference parentTypeValue;
         private TypeReference nestedIn;
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
         private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
-        private readonly List<CustomAttribute> customAttributes = new List<CustomAttribute>();
+        private AttributeList customAttributes = new AttributeList();
         private readonly List<MemberDefinition> members = new List<MemberDefinition>();
         private readonly List<ConversionOperator> conversions = new List<ConversionOperator>();
         private TypeReference simpleArray, pointer, byRef;
@@ -227,7 +227,7 @@ namespace ڄ
             }
         }
 
-        public virtual TypeReference ParentType { get { return parentType; } set { parentType = value; } }
+        public virtual TypeReference ParentType { get { return parentTypeValue; } set { parentTypeValue = value; } }
         public virtual TypeReference NestedIn { get { return nestedIn; } set { nestedIn = value; } }
         public virtual TypeReference[] Interfaces { get { return interfaces.ToArray(); } }
         public void AddInterface(TypeReference type) { interfaces.Add(type); }
