@@ -36,6 +36,10 @@ public enum RoutineKind : int {
   Value0 = 0,
   Value1 = 1,
   Value2 = 2,
+  // what TypeParser.ParseRoutineDeclaration declares
+  Class = Value0,
+  Record = Value1,
+  Interface = Value2,
 }
 
 /// <summary>
@@ -46,12 +50,21 @@ public enum RoutineState : int {
   Value1 = 1,
   Value2 = 2,
   Value0 = 0,
+  // a class type's forward state as TypeParser reads it: declared in full, or only forward as a
+  // class or as an interface
+  None = Value0,
+  ForwardClass = Value1,
+  ForwardInterface = Value2,
 }
 
 public enum InferenceMode : int {
   Value0 = 0,
   Value1 = 1,
   Value2 = 2,
+  // what ResolutionRules.ResolveExpression resolves a name as: anything, a value, a method reference
+  None = Value0,
+  Value = Value1,
+  MethodReference = Value2,
 }
 
 /// <summary>
