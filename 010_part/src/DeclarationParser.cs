@@ -572,7 +572,7 @@ internal static class DeclarationParser
                 method.Unit = context.Unit;
                 method.Span.CopyFrom(span);
                 method.IsStatic = parentMethod.IsStatic;
-                method.Visibility = Visibility.Private;
+                method.Visibility = MemberVisibility.Private;
                 method.MethodKind = MethodKind2.Normal;
                 method.Flags = MethodFlags.None;
                 method.SetName(names[0], names[1]);
@@ -618,7 +618,7 @@ internal static class DeclarationParser
                 // Only routines in the unit's default class can be instance methods; those in the
                 // global class are always static.
                 method.IsStatic = isStatic | ownerClass != context.Unit.DefaultClass;
-                method.Visibility = Visibility.Public;
+                method.Visibility = MemberVisibility.Public;
                 method.MethodKind = MethodKind2.Normal;
                 method.Flags = MethodFlags.None;
                 method.Unit = context.Unit;
@@ -644,7 +644,7 @@ internal static class DeclarationParser
                 }
                 method = ownerClass.CreateMethod();
                 method.IsStatic = true;
-                method.Visibility = Visibility.Public;
+                method.Visibility = MemberVisibility.Public;
                 method.MethodKind = MethodKind2.Normal;
                 method.Flags = MethodFlags.None;
                 method.Unit = context.Unit;
@@ -1024,7 +1024,7 @@ internal static class DeclarationParser
                     parsing = false;
                     break;
                 case TokenKind.Const:
-                    if (MemberParser.ParseMethod(methodContext, false, Visibility.Private, method.DeclaringClass, method) || ParseHelpers.SkipToMemberBoundary(context))
+                    if (MemberParser.ParseMethod(methodContext, false, MemberVisibility.Private, method.DeclaringClass, method) || ParseHelpers.SkipToMemberBoundary(context))
                     {
                         break;
                     }

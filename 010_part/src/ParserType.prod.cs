@@ -1448,7 +1448,7 @@ internal static class TypeParser
                 EntryView element = setType.AddElement();
                 context.Unit.Tokenizer.FillPosition(element.Position);
                 element.SetName(context.Unit.Tokenizer.Text, context.Unit.Tokenizer.UpperText);
-                element.Visibility = Visibility.Public;
+                element.Visibility = MemberVisibility.Public;
                 context.Unit.Tokenizer.Next();
                 if (context.Unit.Tokenizer.Token == TokenKind.Equal)
                 {
@@ -1817,7 +1817,7 @@ internal static class TypeParser
     internal static ClassSymbol ParseMethodDeclaration(ScopeContext context, string[] names, ClassSymbol declaringType, string[] nestedInName, SourcePosition nestedInPosition)
     {
         ScopeContext outerContext = context;
-        Visibility visibility = Visibility.None;
+        Visibility visibility = MemberVisibility.None;
         bool isExtension = false, isSealed = false, isAbstract = false, isStatic = false, isPartial = false;
         bool more;
         do
@@ -1884,9 +1884,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
-                            visibility = Visibility.Private;
+                            visibility = MemberVisibility.Private;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1898,9 +1898,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
-                            visibility = Visibility.Public;
+                            visibility = MemberVisibility.Public;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1912,9 +1912,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
-                            visibility = Visibility.Protected;
+                            visibility = MemberVisibility.Protected;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1926,7 +1926,7 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
                             context.Unit.Tokenizer.Next();
                             // After "assembly", the words "or protected" or "and protected" select
@@ -1941,7 +1941,7 @@ internal static class TypeParser
                                     return null;
                                 }
                                 context.Unit.Tokenizer.Next();
-                                visibility = Visibility.AssemblyOrProtected;
+                                visibility = MemberVisibility.AssemblyOrProtected;
                             }
                             else
                             {
@@ -1954,11 +1954,11 @@ internal static class TypeParser
                                         return null;
                                     }
                                     context.Unit.Tokenizer.Next();
-                                    visibility = Visibility.AssemblyAndProtected;
+                                    visibility = MemberVisibility.AssemblyAndProtected;
                                 }
                                 else
                                 {
-                                    visibility = Visibility.Assembly;
+                                    visibility = MemberVisibility.Assembly;
                                 }
                             }
                             more = true;
@@ -1968,9 +1968,9 @@ internal static class TypeParser
                 }
             }
         } while (more);
-        if (visibility == Visibility.None)
+        if (visibility == MemberVisibility.None)
         {
-            visibility = Visibility.Public;
+            visibility = MemberVisibility.Public;
         }
         if (context.Unit.Tokenizer.Token != TokenKind.Class)
         {
@@ -2182,7 +2182,7 @@ internal static class TypeParser
         valueField.SetName("value__", "VALUE__");
         valueField.Sig = context.Host.Int32ValueType;
         valueField.IsStatic = false;
-        valueField.Visibility = Visibility.Public;
+        valueField.Visibility = MemberVisibility.Public;
         valueField.Sealed = true;
         valueField.Virtual = true;
         AttributeList attributes = new AttributeList();
@@ -2227,7 +2227,7 @@ internal static class TypeParser
             entry.Sig = enumType;
             entry.Attributes = value;
             context.Unit.Tokenizer.FillPosition(entry.Position);
-            entry.Visibility = Visibility.Public;
+            entry.Visibility = MemberVisibility.Public;
             entry.IsStatic = true;
             // Attributes apply only to the element that follows them. A fresh list is started
             // whenever one has been used.
@@ -2306,7 +2306,7 @@ internal static class TypeParser
         {
             return null;
         }
-        MethodDefinition method = MemberParser.ParseMethodOrOperator(context, false, true, Visibility.Public, delegateType, null);
+        MethodDefinition method = MemberParser.ParseMethodOrOperator(context, false, true, MemberVisibility.Public, delegateType, null);
         if (method == null)
         {
             return null;
@@ -2316,7 +2316,7 @@ internal static class TypeParser
         method = delegateType.AddConstructor();
         context.Unit.Tokenizer.FillPosition(method.Position);
         method.Kind = MethodKind2.Constructor;
-        method.Visibility = Visibility.Public;
+        method.Visibility = MemberVisibility.Public;
         method.Body = new BlockNode2((ElementBase2)null);
         SymbolDefinition parameter = method.Signature.AddParameter();
         parameter.Initialize("object", "OBJECT");
@@ -2324,7 +2324,7 @@ internal static class TypeParser
         parameter = method.Signature.AddParameter();
         parameter.Initialize("method", "METHOD");
         parameter.Type = context.Host.IntPtrType;
-        method = CompilerProject.AddMethod(delegateType, "BeginInvoke", "BEGININVOKE", MethodKind2.Normal, false, Visibility.Public);
+        method = CompilerProject.AddMethod(delegateType, "BeginInvoke", "BEGININVOKE", MethodKind2.Normal, false, MemberVisibility.Public);
         method.Body = new BlockNode2((ElementBase2)null);
         // BeginInvoke copies the signature of the first method and then appends the callback and
         // state parameters, so that method must be added first. EndInvoke takes the IAsyncResult
@@ -2334,7 +2334,7 @@ internal static class TypeParser
         CompilerProject.AddParameter(method, "callback", "CALLBACK", TypeResolver.LookupTypeInContext(context, "System.AsyncCallback", "SYSTEM.ASYNCCALLBACK", null), ParameterKind.Positional);
         CompilerProject.AddParameter(method, "object", "OBJECT", context.Host.UnknownType, ParameterKind.Positional);
         method.IsUnsafe = true;
-        method = CompilerProject.AddMethod(delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Normal, false, Visibility.Public);
+        method = CompilerProject.AddMethod(delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Normal, false, MemberVisibility.Public);
         method.Body = new BlockNode2((ElementBase2)null);
         CompilerProject.AddParameter(method, "result", "RESULT", TypeResolver.LookupTypeInContext(context, "System.IAsyncResult", "SYSTEM.IASYNCRESULT", null), ParameterKind.Positional);
         method.Signature.ReturnType = delegateType.MethodAt(0).Signature.ReturnType;

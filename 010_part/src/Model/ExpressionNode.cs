@@ -301,6 +301,11 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
+        // the parsers' further values: no visibility written, "assembly and protected",
+        // "assembly or protected"
+        None,
+        AssemblyAndProtected,
+        AssemblyOrProtected,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
