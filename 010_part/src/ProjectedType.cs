@@ -1,15 +1,16 @@
 using System.Collections.Generic;
+using ڄ;
 
 /// <summary>
 /// A type reference projected from an underlying type.
 /// </summary>
-public class ProjectedType : NamespaceTypeRef
+public class ProjectedType : TypeLinkDefinition
 {
-	private TypeRef underlyingType;
-	private ContainerSymbol container;
+	private TypeReference underlyingType;
+	private ResolutionContext container;
 	private bool isComplete;
-	private TypeRef owner;
-	private List<TypeRef> members = new List<TypeRef>();
+	private TypeReference owner;
+	private List<TypeReference> members = new List<TypeReference>();
 
 	public ProjectedType( object source, OverloadResolver resolver )
 		: base( source, resolver )
@@ -21,18 +22,18 @@ public class ProjectedType : NamespaceTypeRef
 		get { return Name; }
 	}
 
-	public TypeRef UnderlyingType
+	public TypeReference UnderlyingType
 	{
 		get { return underlyingType; }
 		set { underlyingType = value; }
 	}
 
-	public List<TypeRef> Members
+	public List<TypeReference> Members
 	{
 		get { return members; }
 	}
 
-	public ContainerSymbol Container
+	public ResolutionContext Container
 	{
 		get { return container; }
 		set { container = value; }
@@ -44,7 +45,7 @@ public class ProjectedType : NamespaceTypeRef
 		set { isComplete = value; }
 	}
 
-	public TypeRef Owner
+	public TypeReference Owner
 	{
 		get { return owner; }
 		set { owner = value; }
