@@ -60,6 +60,10 @@ namespace ڄ
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
             Offset = other.Offset;
+            StartOffset = other.StartOffset;
+            EndOffset = other.EndOffset;
+            MiddleLine = other.MiddleLine;
+            MiddleColumn = other.MiddleColumn;
         }
     }
 
@@ -298,6 +302,11 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
+        // the parsers' further values: no visibility written, "assembly and protected",
+        // "assembly or protected"
+        None,
+        AssemblyAndProtected,
+        AssemblyOrProtected,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>

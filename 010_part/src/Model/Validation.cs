@@ -118,7 +118,7 @@ namespace ڄ
         public ExpressionNode Value { get; set; }
     }
 
-    public class NamedArgumentList
+    public partial class NamedArgumentList
     {
         private readonly System.Collections.Generic.List<NamedArgument> items = new System.Collections.Generic.List<NamedArgument>();
 

@@ -28,7 +28,7 @@ namespace ᅂ
         {
             ExprNodeF node = new ExprNodeF(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             ScopeContext bodyContext = context.Derive();
@@ -53,11 +53,11 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Of)
             {
-                context.Host.ReportError(context.Source, OpCode.Value14, "");
+                context.Host.ReportError(context.Source, OpCode.OfExpected, "");
                 ParseHelpers.SkipNestedBlock(context, 1);
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             do
             {
@@ -114,7 +114,7 @@ namespace ᅂ
                 // A missing colon after the labels returns null without skipping.
                 if (context.Source.Tokenizer.Token != TokenKind.Colon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value8, "");
+                    context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -181,7 +181,7 @@ namespace ᅂ
                                 {
                                     // A missing semicolon skips to the member boundary and
                                     // consumes one semicolon there, and then the loop continues.
-                                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                                     ParseHelpers.SkipToMemberBoundary(context);
                                     if (context.Source.Tokenizer.Token == TokenKind.Semicolon)
                                     {
@@ -192,7 +192,7 @@ namespace ᅂ
                             // Reaching end of file before end abandons the case.
                             if (context.Source.Tokenizer.Token == TokenKind.EndOfFile)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value24, "");
+                                context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                                 return null;
                             }
                         }
@@ -216,7 +216,7 @@ namespace ᅂ
         {
             AssignNode node = new AssignNode(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             // Validation runs before the null check, so it also sees a null expression. A false
             // result abandons the statement.
@@ -243,7 +243,7 @@ namespace ᅂ
                         if (expression.ValueKind == ValueKind.Lambda)
                         {
                             node.Value = expression;
-                            context.Source.Tokenizer.SetEnd(node.Range);
+                            context.Source.Tokenizer.SetEnd(node.Position);
                             return node;
                         }
                         type = context.Host.GetArgumentType(context.Member, expression);
@@ -253,7 +253,7 @@ namespace ᅂ
                             if (expression != null)
                             {
                                 node.Value = expression;
-                                context.Source.Tokenizer.SetEnd(node.Range);
+                                context.Source.Tokenizer.SetEnd(node.Position);
                                 return node;
                             }
                         }
@@ -291,17 +291,17 @@ namespace ᅂ
                             {
                                 if (parent == null || !(parent is ScopeBlock2))
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value107, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value107, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (((ScopeBlock2)parent).Owner != null)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value108, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value108, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (context.Member.DeclaringType.IsValueType && call.IsImplicitSelf)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value259, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value259, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else
@@ -338,7 +338,7 @@ namespace ᅂ
                         {
                             node.Value = expression;
                         }
-                        context.Source.Tokenizer.SetEnd(node.Range);
+                        context.Source.Tokenizer.SetEnd(node.Position);
                         return node;
                     }
                     // A non-pure call is judged by its inner expression when choosing the error.
@@ -356,9 +356,9 @@ namespace ᅂ
                         {
                             // For a binary expression the error points at its operand when that
                             // operand has a file position, otherwise at the current token.
-                            if (((BinaryNode)expression).Operand.Range.File != null)
+                            if (((BinaryNode)expression).Operand.Position.File != null)
                             {
-                                context.Host.ReportError(((BinaryNode)expression).Operand.Range, OpCode.Value140, "");
+                                context.Host.ReportError(((BinaryNode)expression).Operand.Position, OpCode.Value140, "");
                             }
                             else
                             {
@@ -371,12 +371,12 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value20, "");
+                            context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                         }
                     }
                     return null;
                 }
-                context.Source.Tokenizer.SetEnd(node.Range);
+                context.Source.Tokenizer.SetEnd(node.Position);
                 return node;
             }
             return null;
@@ -390,7 +390,7 @@ namespace ᅂ
         {
             ExprNodeC node = new ExprNodeC(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             // On a bad condition, tokens up to then are skipped and then consumed, but null is
@@ -411,7 +411,7 @@ namespace ᅂ
             if (!context.Source.SuppressErrors && type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(node.Value.Range);
+                call.Position.CopyStartFrom(node.Value.Position);
                 call.Target = node.Value;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueOrDefaultMethod();
@@ -432,10 +432,10 @@ namespace ᅂ
             // A missing then returns null without skipping, leaving recovery to the caller.
             if (context.Source.Tokenizer.Token != TokenKind.Then)
             {
-                context.Host.ReportError(context.Source, OpCode.Value23, "");
+                context.Host.ReportError(context.Source, OpCode.ThenExpected, "");
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext branchContext = context.Derive();
             branchContext.Context = ContextKind.IfBranch;
@@ -467,15 +467,15 @@ namespace ᅂ
         {
             WrappedOperand node = new WrappedOperand(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             ExpressionNode condition = new ConstantNode();
             // The condition's range starts at the introducing keyword, which is consumed only
             // after SetMiddle.
-            context.Source.Tokenizer.SetStart(condition.Range);
+            context.Source.Tokenizer.SetStart(condition.Position);
             (condition as ConstantNode).Value = new ConstantValue(context.Host.CharType);
             (condition as ConstantNode).Value.IsLiteral = true;
             node.Value = condition;
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.IfBranch;
@@ -501,7 +501,7 @@ namespace ᅂ
         {
             ExprNodeD node = new ExprNodeD(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             if (context.Source.Tokenizer.Token == TokenKind.Identifier || context.Source.Tokenizer.Token == TokenKind.Self || context.Source.Tokenizer.Token == TokenKind.New || context.Source.Tokenizer.Token == TokenKind.Typeof)
             {
@@ -513,11 +513,11 @@ namespace ᅂ
                 if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).Index == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.CommonNumericType))
                 {
                     // RaiseValue is only reported; the expression is still stored.
-                    context.Host.ReportIssue(node.Range, ElementType.RaiseValue, "");
+                    context.Host.ReportIssue(node.Position, ElementType.RaiseValue, "");
                 }
                 node.Exception = value;
             }
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             return node;
         }
 
@@ -529,7 +529,7 @@ namespace ᅂ
         {
             StateExpression node = new StateExpression(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.RepeatBody;
@@ -546,7 +546,7 @@ namespace ᅂ
             if (type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(condition.Range);
+                call.Position.CopyStartFrom(condition.Position);
                 call.Target = condition;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueMethod();
@@ -620,7 +620,7 @@ namespace ᅂ
                 block = new BlockNode2(parent);
             }
             context.Mode = block;
-            context.Source.Tokenizer.SetStart(block.Range);
+            context.Source.Tokenizer.SetStart(block.Position);
             // These contexts start on their opening keyword and consume it here. Every other
             // context is entered after the caller has already consumed its introducing keyword.
             if (context.Context == ContextKind.MethodBody || context.Context == ContextKind.MainBlock || context.Context == ContextKind.Block)
@@ -641,7 +641,7 @@ namespace ᅂ
                     case TokenKind.Type:
                     case TokenKind.Constructor:
                     case TokenKind.Operator:
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Identifier:
                     case TokenKind.OpenParen:
@@ -740,7 +740,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             context.Host.HasErrors = true;
                         }
                         // Recovery depends on the context. Single-statement bodies skip to the
@@ -765,7 +765,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             done = true;
                         }
                         break;
@@ -828,7 +828,7 @@ namespace ᅂ
                                 break;
                             }
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Try:
                         statement = ParseSwitchBlock(context, block);
@@ -867,7 +867,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         if (IsSingleStatement(context))
                         {
                             uint offset = context.Source.Tokenizer.Offset;
@@ -889,7 +889,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipUntilToken(context, TokenKind.End);
                         break;
                     case TokenKind.Repeat:
@@ -948,7 +948,7 @@ namespace ᅂ
                     case TokenKind.Exit:
                         statement = new ReferenceTemp(block);
                         statement.Comments = context.Source.Tokenizer.TakeComments();
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         // A value follows exit only when the next token cannot end a statement.
@@ -969,7 +969,7 @@ namespace ᅂ
                                     context.Host.HasErrors = true;
                                 }
                                 ((ReferenceTemp)statement).Value = value;
-                                statement.Range.CopyEndFrom(value);
+                                statement.Position.CopyEndFrom(value);
                             }
                         }
                         if (IsSingleStatement(context))
@@ -1009,7 +1009,7 @@ namespace ᅂ
                         // break is represented by an ArrayCreationNode and continue by a
                         // ParenthesizedNode. Neither takes an operand.
                         statement = new ArrayCreationNode(block);
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         if (IsSingleStatement(context))
@@ -1019,7 +1019,7 @@ namespace ᅂ
                         break;
                     case TokenKind.Continue:
                         statement = new ParenthesizedNode(block);
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         if (IsSingleStatement(context))
@@ -1055,7 +1055,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             return null;
                         }
                         break;
@@ -1063,10 +1063,10 @@ namespace ᅂ
                 // Only line and column move back to the end of Hint; StartOffset keeps its value.
                 // Hint is cleared after every iteration, so it affects at most the first statement
                 // parsed after it was set.
-                if (context.Hint != null && statement != null && statement.Range.StartOffset > context.Hint.Range.EndOffset)
+                if (context.Hint != null && statement != null && statement.Position.StartOffset > context.Hint.Position.EndOffset)
                 {
-                    statement.Range.StartLine = context.Hint.Range.EndLine;
-                    statement.Range.StartColumn = context.Hint.Range.EndColumn;
+                    statement.Position.StartLine = context.Hint.Position.EndLine;
+                    statement.Position.StartColumn = context.Hint.Position.EndColumn;
                 }
                 context.Hint = null;
                 // After each statement the next token must be a separator or a token that closes
@@ -1074,7 +1074,7 @@ namespace ᅂ
                 // a semicolon just consumed).
                 if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Ensure && !separatorOptional)
                 {
-                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     // The message is moved to the previous token, so a missing semicolon is
                     // reported at the end of the preceding statement rather than at the following
                     // token.
@@ -1100,12 +1100,12 @@ namespace ᅂ
                 context.Source.Tokenizer.AtEnd = true;
                 if (context.Context == ContextKind.MainBlock && context.Source.Tokenizer.Token != TokenKind.Period)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value12, "");
+                    context.Host.ReportError(context.Source, OpCode.EndPeriodExpected, "");
                     return null;
                 }
                 if (context.Context == ContextKind.MethodBody && context.Source.Tokenizer.Token != TokenKind.Semicolon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.SetMiddle(((MethodDefinition)context.Member).EndLocation);
@@ -1115,7 +1115,7 @@ namespace ᅂ
             {
                 // A nested block's range ends where its last statement ends. A null last entry
                 // leaves the end unchanged.
-                block.Range.CopyEndFrom(block[block.Count - 1].Range);
+                block.Position.CopyEndFrom(block[block.Count - 1].Position);
             }
             return block;
         }
@@ -1128,7 +1128,7 @@ namespace ᅂ
         {
             YieldNode node = new YieldNode(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode value = ExpressionParser.ParseFullExpression(context);
             if (value == null)
@@ -1192,7 +1192,7 @@ namespace ᅂ
         internal static PairNode ParseSwitchBlock(ScopeContext context, ElementBase2 parent)
         {
             PairNode node = new PairNode(parent);
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext blockContext = context.Derive();
             blockContext.Context = ContextKind.TryBody;
@@ -1226,13 +1226,13 @@ namespace ᅂ
                     // without skipping.
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1258,13 +1258,13 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1282,7 +1282,7 @@ namespace ᅂ
         {
             WrappedOperand node = new WrappedOperand(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             if (condition == null && !ParseHelpers.SkipUntilToken(context, TokenKind.Do))
@@ -1296,7 +1296,7 @@ namespace ᅂ
             if (type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(node.Value.Range);
+                call.Position.CopyStartFrom(node.Value.Position);
                 call.Target = node.Value;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueMethod();
@@ -1317,7 +1317,7 @@ namespace ᅂ
             // if none is found.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     return null;
@@ -1325,7 +1325,7 @@ namespace ᅂ
             }
             context.Source.Tokenizer.Next();
             // The node's range ends after do, so it covers only the header, not the body.
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.LoopBody;
             node.Statements = ParseExpressionList(node, bodyContext);
@@ -1359,7 +1359,7 @@ namespace ᅂ
                 node.Mode = AccessMode.Empty;
             }
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.LoopBody;
@@ -1467,12 +1467,12 @@ namespace ᅂ
                 {
                     if (!failed)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value20, "");
+                        context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                     }
                     context.Host.HasErrors = true;
                     failed = true;
                 }
-                context.Source.Tokenizer.SetStart(item.Range);
+                context.Source.Tokenizer.SetStart(item.Position);
                 // Type references are not coerced. With no declared type, CoerceExpression
                 // receives a null type.
                 if (value.ValueKind != ValueKind.TypeRef && !context.Host.CoerceExpression(context, declaredType, ref value))
@@ -1516,7 +1516,7 @@ namespace ᅂ
                     }
                 }
                 value = new ExpressionWrapper();
-                value.Range.CopyStartFrom(item.Range);
+                value.Position.CopyStartFrom(item.Position);
                 ((ExpressionWrapper)value).Value = item;
                 // Named items and unnamed with items become visible in the body. Unnamed with
                 // items are registered under a null display name, and only named ones are checked
@@ -1539,7 +1539,7 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     ParseHelpers.SkipNestedBlock(context, 0);
@@ -1547,7 +1547,7 @@ namespace ᅂ
                 }
             }
             context.Source.Tokenizer.Next();
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             node.Statements = ParseExpressionList(node, bodyContext);
             if (node.Statements == null)
             {
@@ -1570,10 +1570,10 @@ namespace ᅂ
         internal static Symbol2 ParseCatchClauses(ScopeContext context, PairNode owner)
         {
             Symbol2 node = new Symbol2(owner);
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             // The Symbol2 range spans just the except keyword.
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             CatchClauseNode clause;
             if (context.Source.Tokenizer.Token == TokenKind.On)
             {
@@ -1636,10 +1636,10 @@ namespace ᅂ
                         // The exception variable is read-only.
                         item.IsReadOnly = true;
                         item.Type = commonType;
-                        context.Source.Tokenizer.SetStart(item.Range);
+                        context.Source.Tokenizer.SetStart(item.Position);
                         item.Value = variable;
                         variable.Value = item;
-                        variable.Range.CopyStartFrom(item.Range);
+                        variable.Position.CopyStartFrom(item.Position);
                         item.Name = name;
                         item.DisplayName = displayName;
                     }
@@ -1669,7 +1669,7 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.Do)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value8, "");
+                        context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                         return null;
                     }
                     context.Source.Tokenizer.Next();
@@ -1687,7 +1687,7 @@ namespace ᅂ
                     {
                         if (context.Source.Tokenizer.Token != TokenKind.Semicolon)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value3, "");
+                            context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                             return null;
                         }
                         context.Source.Tokenizer.Next();
@@ -1699,7 +1699,7 @@ namespace ᅂ
                         clause = node.Add();
                         body.Parent = clause;
                         clause.ExceptionType = commonType;
-                        clause.Range.CopyStartFrom(span);
+                        clause.Position.CopyStartFrom(span);
                         clause.Variable = variable;
                         clause.Value = condition;
                         for (int i = 0; i < node.Count; i++)
@@ -1707,7 +1707,7 @@ namespace ᅂ
                             CatchClauseNode other = node[i];
                             if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                 return null;
                             }
                         }
@@ -1720,7 +1720,7 @@ namespace ᅂ
                             clause = node.Add();
                             body.Parent = clause;
                             clause.ExceptionType = types[i];
-                            clause.Range.CopyStartFrom(span);
+                            clause.Position.CopyStartFrom(span);
                             clause.Variable = variable;
                             clause.Value = condition;
                             clause.Statements = body;
@@ -1729,7 +1729,7 @@ namespace ᅂ
                                 CatchClauseNode other = node[j];
                                 if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                                 {
-                                    context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                    context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                     return null;
                                 }
                             }
@@ -1742,8 +1742,8 @@ namespace ᅂ
                 clause = node.Add();
                 clause.Variable = null;
                 clause.ExceptionType = context.Host.UnknownType;
-                clause.Range.CopyStartFrom(node.Range);
-                clause.Range.CopyEndFrom(node.Range);
+                clause.Position.CopyStartFrom(node.Position);
+                clause.Position.CopyEndFrom(node.Position);
                 // Without on, the body uses the except context itself rather than a derived one.
                 clause.Statements = ParseExpressionList(clause, context);
                 if (clause.Statements == null)
@@ -1844,10 +1844,10 @@ namespace ᅂ
             if (context.Source.Tokenizer.Token == TokenKind.From && isEach && !isMatching)
             {
                 variable = new ArgumentItem();
-                context.Source.Tokenizer.SetStart(variable.Range);
+                context.Source.Tokenizer.SetStart(variable.Position);
                 NegatedConditional eachLoop = new NegatedConditional(parent);
                 loop = eachLoop;
-                eachLoop.Range.CopyStartFrom(start);
+                eachLoop.Position.CopyStartFrom(start);
                 eachLoop.Body = variable;
                 eachLoop.Comments = context.Source.Tokenizer.TakeComments();
                 CastParser.LabelInfo label;
@@ -1877,7 +1877,7 @@ namespace ᅂ
                 variable.Name = label.Name;
                 variable.DisplayName = label.DisplayName;
                 variableExpression = new ExpressionWrapper();
-                context.Source.Tokenizer.SetStart(variableExpression.Range);
+                context.Source.Tokenizer.SetStart(variableExpression.Position);
                 ((ExpressionWrapper)variableExpression).Value = variable;
                 eachLoop.Right = variableExpression;
                 ParseHelpers.CheckDuplicateMember(variable.Name, variable.DisplayName, context, context.Source, true);
@@ -1907,7 +1907,7 @@ namespace ᅂ
                     // A parallel loop requires an identifier.
                     if (isParallel)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -1922,7 +1922,7 @@ namespace ᅂ
                     }
                     variable.Name = name;
                     variable.DisplayName = displayName;
-                    context.Source.Tokenizer.SetStart(variable.Range);
+                    context.Source.Tokenizer.SetStart(variable.Position);
                     if (context.Source.Tokenizer.Token == TokenKind.Colon)
                     {
                         context.Source.Tokenizer.Next();
@@ -1963,7 +1963,7 @@ namespace ᅂ
                 else
                 {
                     variableExpression = new ExpressionWrapper();
-                    context.Source.Tokenizer.SetStart(variableExpression.Range);
+                    context.Source.Tokenizer.SetStart(variableExpression.Position);
                     ((ExpressionWrapper)variableExpression).Value = variable;
                     // The new variable is duplicate-checked here but registered only in the body's
                     // context. It is not visible in the collection, the bounds or the step.
@@ -2015,14 +2015,14 @@ namespace ᅂ
                     {
                         context.Source.Tokenizer.Next();
                         context.Source.Tokenizer.SavePosition();
-                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.Value2))
+                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.IdentifierExpected))
                         {
                             return null;
                         }
                         ArgumentItem index = new ArgumentItem();
                         index.Name = context.Source.Tokenizer.TokenText;
                         index.DisplayName = context.Source.Tokenizer.TokenName;
-                        context.Source.Tokenizer.SetStart(index.Range);
+                        context.Source.Tokenizer.SetStart(index.Position);
                         context.Source.Tokenizer.Next();
                         if (context.Source.Tokenizer.Token == TokenKind.Colon)
                         {
@@ -2041,7 +2041,7 @@ namespace ᅂ
                         eachLoop.Tail = index;
                         eachLoop.Alternative = new ExpressionWrapper();
                         ((ExpressionWrapper)eachLoop.Alternative).Value = index;
-                        context.Source.Tokenizer.SetStart(eachLoop.Alternative.Range);
+                        context.Source.Tokenizer.SetStart(eachLoop.Alternative.Position);
                         ParseHelpers.CheckDuplicateMember(index.Name, index.DisplayName, context, context.Source, true);
                         indexName = new NamedValue(index.DisplayName, eachLoop.Alternative);
                     }
@@ -2127,7 +2127,7 @@ namespace ᅂ
                     }
                     else
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value21, "");
+                        context.Host.ReportError(context.Source, OpCode.ToExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2141,7 +2141,7 @@ namespace ᅂ
                     loop.Left = endValue;
                 }
                 loop.Right = variableExpression;
-                loop.Range.CopyStartFrom(start);
+                loop.Position.CopyStartFrom(start);
                 loop.Body = variable;
                 if (context.Source.Tokenizer.KeywordToken == TokenKind.Step)
                 {
@@ -2192,11 +2192,11 @@ namespace ᅂ
             // Every form must reach do here; a missing do abandons the loop.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 ParseHelpers.SkipToMemberBoundary(context);
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(loop.Range);
+            context.Source.Tokenizer.SetMiddle(loop.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             // Loop and index variables are added only to the body's context.
