@@ -301,9 +301,15 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
+        // the parsers' further values: no visibility written, "assembly and protected",
+        // "assembly or protected"
+        None,
+        AssemblyAndProtected,
+        AssemblyOrProtected,
+        // AspectBinding's names for the same values
         Family = Protected,
-        FamilyOrAssembly = 4,
-        FamilyAndAssembly = 5,
+        FamilyOrAssembly = AssemblyOrProtected,
+        FamilyAndAssembly = AssemblyAndProtected,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
