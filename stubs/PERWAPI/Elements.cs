@@ -61,7 +61,7 @@ namespace ዡ
     /// <summary>
     /// A type with a required or optional custom modifier.
     /// </summary>
-    public class ModifiedType : TypeSignature
+    public partial class ModifiedType : TypeSignature
     {
         private readonly TypeSignature type;
         private readonly BranoMex.Prirara.PERWAPI.MetaDataItem modifier;
@@ -99,7 +99,7 @@ namespace ዡ
     /// <summary>
     /// A method that code can call (definition or reference).
     /// </summary>
-    public abstract class AttributeConstructorRef : MetaDataMember
+    public abstract partial class AttributeConstructorRef : MetaDataMember
     {
         public abstract string MemberName { get; }
 
@@ -335,7 +335,7 @@ namespace BranoMex.Prirara.PERWAPI
     /// <summary>
     /// A named class (defined here or referenced from another assembly).
     /// </summary>
-    public abstract class MetaDataItem : ዡ.TypeSignature
+    public abstract partial class MetaDataItem : ዡ.TypeSignature
     {
         public string NameSpace;
         public string Name;

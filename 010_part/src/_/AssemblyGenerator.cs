@@ -200,7 +200,7 @@ namespace Ӕ
                 }
                 if (useFallback)
                 {
-                    return PrimitiveTypeSigs.Object;
+                    return PrimitiveType.Object;
                 }
                 return null;
             }
@@ -211,55 +211,55 @@ namespace Ӕ
                 switch (reference.Symbol.TypeCode)
                 {
                     case 0:
-                        return PrimitiveTypeSigs.Object;
+                        return PrimitiveType.Object;
 
                     case 1:
-                        return PrimitiveTypeSigs.Boolean;
+                        return PrimitiveType.Boolean;
 
                     case 2:
-                        return PrimitiveTypeSigs.Char;
+                        return PrimitiveType.Char;
 
                     case 4:
-                        return PrimitiveTypeSigs.Byte;
+                        return PrimitiveType.UInt8;
 
                     case 3:
-                        return PrimitiveTypeSigs.SByte;
+                        return PrimitiveType.Int8;
 
                     case 5:
-                        return PrimitiveTypeSigs.Int16;
+                        return PrimitiveType.Int16;
 
                     case 6:
-                        return PrimitiveTypeSigs.UInt16;
+                        return PrimitiveType.UInt16;
 
                     case 7:
-                        return PrimitiveTypeSigs.Int32;
+                        return PrimitiveType.Int32;
 
                     case 8:
-                        return PrimitiveTypeSigs.UInt32;
+                        return PrimitiveType.UInt32;
 
                     case 9:
-                        return PrimitiveTypeSigs.Int64;
+                        return PrimitiveType.Int64;
 
                     case 10:
-                        return PrimitiveTypeSigs.UInt64;
+                        return PrimitiveType.UInt64;
 
                     case 11:
-                        return PrimitiveTypeSigs.Float32;
+                        return PrimitiveType.Float32;
 
                     case 12:
-                        return PrimitiveTypeSigs.Float64;
+                        return PrimitiveType.Float64;
 
                     case 13:
-                        return PrimitiveTypeSigs.String;
+                        return PrimitiveType.String;
 
                     case 0x12:
-                        return PrimitiveTypeSigs.Void;
+                        return PrimitiveType.Void;
 
                     case 15:
-                        return PrimitiveTypeSigs.IntPtr;
+                        return PrimitiveType.IntPtr;
 
                     case 0x10:
-                        return PrimitiveTypeSigs.UIntPtr;
+                        return PrimitiveType.UIntPtr;
                 }
             }
             return reference.Signature;
@@ -685,7 +685,7 @@ namespace Ӕ
                 }
                 if (conventionType != null)
                 {
-                    ((MethodDef) target).SetReturnType(new CustomModifiedType(((MethodDef) target).GetReturnType(), ModifierKind.Optional, conventionType));
+                    ((MethodDef) target).SetReturnType(new ዡ.ModifiedType(((MethodDef) target).GetReturnType(), ModifierKind.Optional, conventionType));
                 }
                 // The export attribute is consumed here and never written as a custom attribute.
                 attribute = null;
@@ -1338,13 +1338,13 @@ namespace Ӕ
                         // An integer subrange is emitted as its base type with an optional
                         // modifier that points to the range marker class. This keeps the signature
                         // compatible with the plain base type.
-                        signature = new CustomModifiedType(this.ResolveType(((ModifiedType) type).ActualType, false), ModifierKind.Optional, this.GetRangeMarkerClass(type.Low, type.High));
+                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ActualType, false), ModifierKind.Optional, this.GetRangeMarkerClass(type.Low, type.High));
                     }
                     else
                     {
-                        signature = new CustomModifiedType(this.ResolveType(((ModifiedType) type).ActualType, false), (((ModifiedType) type).IsOptional ? ModifierKind.Optional : ModifierKind.Required), this.ResolveType(((ModifiedType) type).ModifierType, false) as MetaDataItem);
+                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ActualType, false), (((ModifiedType) type).IsOptional ? ModifierKind.Optional : ModifierKind.Required), this.ResolveType(((ModifiedType) type).ModifierType, false) as MetaDataItem);
                     }
-                    if ((((CustomModifiedType) signature).GetModifierClass() == null) && (((ModifiedType) type).ModifierType is UnresolvedTypeSymbol))
+                    if ((((ዡ.ModifiedType) signature).GetModifierClass() == null) && (((ModifiedType) type).ModifierType is UnresolvedTypeSymbol))
                     {
                         UnresolvedTypeSymbol unresolved = (UnresolvedTypeSymbol) ((ModifiedType) type).ModifierType;
                         assemblyRef = this.externalAssemblyRefs[unresolved.Module] as AssemblyRefBuilder;
@@ -1382,11 +1382,11 @@ namespace Ӕ
                         // modifiers are added as classes.
                         ValueTypeBuilder classRef = unresolved.IsOpenGeneric ? assemblyRef.AddValueClass(nameSpace, name) : assemblyRef.AddClass(nameSpace, name);
                         type.Payload = classRef;
-                        ((CustomModifiedType) signature).SetModifierClass(classRef);
+                        ((ዡ.ModifiedType) signature).SetModifierClass(classRef);
                     }
                     // If the modifier class still cannot be resolved, the type gets no reference
                     // and an error is reported.
-                    if (((CustomModifiedType) signature).GetModifierClass() == null)
+                    if (((ዡ.ModifiedType) signature).GetModifierClass() == null)
                     {
                         this.Validator.AddDiagnostic(type, OpCode.InvalidAttributeArgument, "");
                         this.Emitter.HasErrors = true;
@@ -1446,7 +1446,7 @@ namespace Ӕ
                             {
                                 return this.GetTypeRef(((FutureType) type).ElementType);
                             }
-                            signature = new CustomModifiedType(this.ResolveType(type.GenInstType, true), ModifierKind.Optional, this.GetMarkerClass("future$", true));
+                            signature = new ዡ.ModifiedType(this.ResolveType(type.GenInstType, true), ModifierKind.Optional, this.GetMarkerClass("future$", true));
                             result = new TypeReferenceHandle(this, signature, type);
                             type.Payload = result;
                             return result;
@@ -1488,7 +1488,7 @@ namespace Ӕ
                         {
                             return this.GetTypeRef(((FutureType) type).ElementType);
                         }
-                        signature = new CustomModifiedType(signature, ModifierKind.Optional, this.GetMarkerClass("future$", true));
+                        signature = new ዡ.ModifiedType(signature, ModifierKind.Optional, this.GetMarkerClass("future$", true));
                         result = new TypeReferenceHandle(this, signature, type);
                     }
                     else
@@ -1531,7 +1531,7 @@ namespace Ӕ
                         }
                         // A single-dimension array type is emitted as a plain vector tagged with
                         // an optional marker class that records its rank and bounds.
-                        signature = new CustomModifiedType(new VectorSignature(this.ResolveType(type.SubType, true)), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
+                        signature = new ዡ.ModifiedType(new VectorSignature(this.ResolveType(type.SubType, true)), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
                         result = new TypeReferenceHandle(this, signature, type);
                         type.Payload = result;
                         return result;
@@ -1546,7 +1546,7 @@ namespace Ӕ
                         // For arrays with non-zero or explicit bounds, the signature carries zero
                         // low bounds and no sizes. The real bounds are kept only in the marker
                         // class name.
-                        signature = new CustomModifiedType(new BoundArraySignature(this.ResolveType(type.SubType, true), (uint) type.ArrayDim, lowBounds, new int[0]), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
+                        signature = new ዡ.ModifiedType(new BoundArraySignature(this.ResolveType(type.SubType, true), (uint) type.ArrayDim, lowBounds, new int[0]), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
                         result = new TypeReferenceHandle(this, signature, type);
                         type.Payload = result;
                         return result;
@@ -1672,12 +1672,12 @@ namespace Ӕ
             // The private constructor just calls the first constructor of the base type. ldarg.0
             // is the only stack item, so the max stack is 1.
             MethodDef constructor = link.AddMethod(MethodDefFlags.Private | MethodDefFlags.HideBySig | MethodDefFlags.SpecialName | MethodDefFlags.RTSpecialName, MethodImplFlags.IL, ".ctor", this.ResolveType(this.Validator.VoidType, true), new ParameterTypeBuilder[0], false);
-            InstructionBuffer code = constructor.CreateCodeBuffer();
+            CilWriter code = constructor.CreateInstructions();
             MethodList baseConstructors = new MethodList();
             this.Validator.UnknownType.GetConstructors(RelationFlags.All, baseConstructors);
-            code.LoadArgument(0);
-            code.MethodInstruction(MethodOpcode.Call, this.GetAttributeTypeRef(baseConstructors.GetItem(0)));
-            code.Instruction(SimpleOpcode.Ret);
+            code.LoadArg(0);
+            code.MethInst(ILMethodRefCode.call, this.GetAttributeTypeRef(baseConstructors.GetItem(0)));
+            code.Inst(ILCode.ret);
             constructor.SetMaxStack(1);
             // The single public field "@Alias" carries the linked type in its signature.
             link.AddField(FieldDefFlags.Public, "@Alias", ResolveType(type, true));
@@ -1881,7 +1881,7 @@ namespace Ӕ
             }
             return true;
         }
-        internal static AttributeConstant CreateMarshalDescriptor(ConstantData value)
+        internal static AttributeConstant CreateMarshalDescriptor(ConstantValue value)
         {
             AttributeConstant result;
             int typeCode = value.TypeCode;

@@ -93,6 +93,12 @@ public enum ImplementationKind : int {
   Runtime,
 }
 
+/// <summary>What a defined type is: a class, or a record (a value type).</summary>
+public enum TypeCategory : int {
+  Class,
+  Record,
+}
+
 public enum TypeLayout : int {
   Auto,
   Sequential,

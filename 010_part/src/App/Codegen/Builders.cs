@@ -49,17 +49,17 @@ public interface IReference {
 public interface ITypeScope {
   IReference ResolveType(ڄ.MethodSymbol symbol);
   IMemberReference ResolveMember(ڄ.MemberDefinition symbol);
-  int GetRank();
+  int GetTypeCode();
   bool IsValueType();
-  ITypeScope GetElementType();
+  ITypeScope GetUnderlyingType();
 }
 
 public interface ITypeBuilder : ITypeScope {
   void SetLocation(ڄ.SourcePosition span);
-  IFieldBuilder DefineField(string name, bool isStatic);
+  IFieldBuilder AddField(string name, bool isStatic);
   IMethodBuilder DefineMethod(string name, bool isStatic);
   IEnumMemberBuilder DefineEnumMember(string name);
-  ITypeBuilder DefineNestedType(string name);
+  ITypeBuilder AddNestedType(string name);
   IPropertyBuilder DefineProperty(string name);
   IEventBuilder DefineEvent(string name);
   IGenericParamBuilder DefineGenericParameter(string name);
@@ -70,6 +70,7 @@ public interface ITypeBuilder : ITypeScope {
   IGenericParamBuilder GetGenericParameter(int index);
   void SetVisibility(ڄ.MemberVisibility visibility, bool nested);
   void SetSealed(bool value);
+  void SetCategory(TypeCategory category);
   void SetLayout(TypeLayout layout);
   void SetAbstract(bool value);
   void SetInterface(bool value);
@@ -91,7 +92,7 @@ public interface IFieldBuilder : IMemberReference {
   void SetStatic(bool value);
   void SetSpecialName(bool value);
   void SetLiteral(bool value);
-  void SetBaseType(ITypeScope type);
+  void SetFieldType(ITypeScope type);
   bool IsLiteral();
   void SetInitOnly(bool value);
 }
