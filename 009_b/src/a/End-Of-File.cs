@@ -11,7 +11,7 @@ namespace a {
   /// first request and then cached.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class ConstantReference : ISymbolSource, IConstantSymbol {
+  public class ConstantReference : ISymbolSource, ڄ.IConstant {
     private int fNameHash;
     private String fShortName;
     private CodeCompletionProvider fProvider;
@@ -21,7 +21,7 @@ namespace a {
     private TypeReference fResolvedType;
     private SymbolContext fContext;
     private b.CodeDocument fDocument;
-    private ISymbolValue fConvertedReference;
+    private ڄ.ExpressionNode fConvertedReference;
     /// <summary>
     /// One flag guards both ResolvedValue and EnsureResolvedType. Re-entry through a constant that
     /// refers back to itself gets null instead of recursing forever.
@@ -56,7 +56,7 @@ namespace a {
       }
     }
 
-    public ISymbolValue ResolvedValue {
+    public ڄ.ExpressionNode ResolvedValue {
       get {
         // A nested request made while resolution is already under way returns null, and nothing is
         // cached for it.
@@ -209,6 +209,36 @@ namespace a {
     public bool IsEmittable {
       get { return true; }
     }
+
+    // A constant as the code model's IVariable reads it, under the names this class gives the
+    // same facts.
+    TypeReference IVariable.DeclaringType {
+      get { return DeclaringCodeType; }
+    }
+    string IVariable.UpperName {
+      get { return ShortName; }
+    }
+    Category IVariable.MemberKind {
+      get { return Kind; }
+    }
+    Visibility IVariable.Visibility {
+      get { return b.KeywordRegistry.ToVisibility(fTypedNode.Visibility); }
+    }
+    bool IVariable.IsStatic {
+      get { return IsStaticMember; }
+    }
+    bool IVariable.IsVirtual {
+      get { return false; }
+    }
+    bool IVariable.IsAbstract {
+      get { return false; }
+    }
+    bool IVariable.IsHidden {
+      get { return false; }
+    }
+    bool IVariable.IsMember {
+      get { return true; }
+    }
   }
 
 
@@ -241,7 +271,7 @@ namespace a {
     private TypeReferenceSymbol fReference;
     private String fName;
     private String fText;
-    private ExpressionValue fValue;
+    private ڄ.ExpressionNode fValue;
     private bool fIsNamed = false;
 
     public AnnotationArgument()  {
@@ -263,7 +293,7 @@ namespace a {
       set {fText = value;}
     }
     
-    public ExpressionValue Value {
+    public ڄ.ExpressionNode Value {
       get {return fValue;}
       set {fValue = value;}
     }

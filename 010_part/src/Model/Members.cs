@@ -77,7 +77,7 @@ namespace ڄ
     /// <summary>A member of a type (method, field, property, event).</summary>
     public abstract partial class MemberDefinition
     {
-        private readonly List<CustomAttribute> attributes = new List<CustomAttribute>();
+        private AttributeList attributes = new AttributeList();
 
         public string Name { get; set; }
         public TypeReference DeclaringType { get; set; }
@@ -88,7 +88,7 @@ namespace ڄ
     }
 
     /// <summary>A custom attribute applied to a type or member: its type and constant arguments.</summary>
-    public class CustomAttribute
+    public partial class CustomAttribute
     {
         private readonly TypeReference attributeType;
         private readonly List<ExpressionNode> arguments = new List<ExpressionNode>();
@@ -166,6 +166,11 @@ namespace ڄ
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
     public class ContextInfo
     {
+        /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
+        public Build.AppDomainHolder ResourceDomain { get; set; }
+
+        /// <summary>The domain the aspects of the build run in, shared by every aspect binder of the context.</summary>
+        public Build.AppDomainHolder HostDomain { get; set; }
     }
 
     public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember
@@ -278,7 +283,7 @@ namespace ڄ
     /// The arguments of a call, the explicit or inferred generic arguments, and, after overload
     /// resolution, the parameter each argument was bound to.
     /// </summary>
-    public class ArgumentList
+    public partial class ArgumentList
     {
         private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
 
@@ -293,9 +298,12 @@ namespace ڄ
         /// <summary>The parameter each argument is bound to, as the validator reads it (the same as ParameterIndices).</summary>
         public int[] Order { get { return ParameterIndices; } set { ParameterIndices = value; } }
 
-        public void Add(ExpressionNode expression, string name, ParameterMode passing)
+        /// <summary>Appends an argument bound to a parameter of the given type (null while unbound).</summary>
+        public void Add(ExpressionNode expression, TypeReference type, ParameterMode passing)
         {
-            items.Add(new ArgumentSlot(expression, name, passing));
+            ArgumentSlot slot = new ArgumentSlot(expression, null, passing);
+            slot.Type = type;
+            items.Add(slot);
         }
 
         /// <summary>Appends a positional slot with no expression yet and returns it for the caller to fill.</summary>

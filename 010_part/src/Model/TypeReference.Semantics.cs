@@ -1,7 +1,7 @@
 namespace ڄ
 {
     /// <summary>Members of the type model that the semantic hub's files read (CompilerProject, the resolvers, the type elements).</summary>
-    public abstract partial class TypeReference
+    public abstract partial class TypeReference : SourceLocation
     {
         /// <summary>An enum declared as a set of flags (its values combine with "or"; "in" tests a flag).</summary>
         public virtual bool IsEnumFlags { get { return false; } }
@@ -13,6 +13,9 @@ namespace ڄ
 
         /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
         public object Session { get; set; }
+
+        /// <summary>The attributes declared on the type (the list GetScope/AddCustomAttribute read and fill).</summary>
+        public AttributeList Attributes { get { return customAttributes; } set { customAttributes = value ?? new AttributeList(); } }
 
         /// <summary>The metaclass of a class ("class of T"), once one is made for it.</summary>
         public virtual TypeReference MetaClass { get; set; }

@@ -14,6 +14,10 @@ namespace ڄ
         NotHandled = None,
         Handled = Resolved,
         Failed = Error,
+        // the member resolvers' name for a member bound (MemberResolver3: Found, else NotFound)
+        Found = Resolved,
+        // ExpressionResolver2's name for an operator the binder did not find (resolved by hand)
+        Unresolved = None,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
@@ -116,7 +120,7 @@ namespace ڄ
         public ExpressionNode Value { get; set; }
     }
 
-    public class NamedArgumentList
+    public partial class NamedArgumentList
     {
         private readonly System.Collections.Generic.List<NamedArgument> items = new System.Collections.Generic.List<NamedArgument>();
 

@@ -19,7 +19,8 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Forwards to the indexed member, so this cast assumes every event here also implements
   /// IIndexedMember.
   /// </summary>
-  public SemanticModel.MemberEntry GetEntry(int index) => ((SemanticModel.IIndexedMember)eventMember).GetEntry(index);
+  public ڄ.CustomAttribute GetEntry(int index) => ((SemanticModel.IIndexedMember)eventMember).GetEntry(index);
+  public int Length => ((SemanticModel.IIndexedMember)eventMember).Length;
   public CodeEventElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
@@ -101,5 +102,5 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
     return result;
   }
 
-  protected override string GetXmlDoc() => Metadata.MonoPathProvider.GetDocumentation(eventMember);
+  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(eventMember);
 }
