@@ -22,6 +22,10 @@ namespace ڄ
         Default,
         In,
         Value,
+        // a member of a query's anonymous range type (CastParser): an ordinary one, or a
+        // transparent identifier that carries the earlier range variables
+        Normal,
+        Transparent,
     }
 
     /// <summary>

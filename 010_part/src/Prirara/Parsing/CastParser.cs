@@ -100,7 +100,7 @@ namespace Prirara.Parsing {
                 TypeSymbol parameter = new TypeSymbol(false, true, true);
                 parameter.IsPublic = true;
                 parameter.Position.CopyFrom(key.Position);
-                parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+                parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
                 parameter.Origin = new ReferenceTemp(null, key);
                 parameter.Origin.Position.CopyFrom(key.Position);
                 lambda.Parameters.Add().Value = parameter;
@@ -280,7 +280,7 @@ namespace Prirara.Parsing {
                 call.Format = "TAKEWHILE";
                 parameter = new TypeSymbol(false, true, true);
                 parameter.Position.CopyFrom(argument.Position);
-                parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+                parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
                 parameter.Origin = new ReferenceTemp(null, argument);
                 parameter.Origin.Position.CopyFrom(argument.Position);
                 // In the while form the argument is replaced by a parameter symbol that carries
@@ -326,7 +326,7 @@ namespace Prirara.Parsing {
                 call.Format = "SKIPWHILE";
                 parameter = new TypeSymbol(false, true, true);
                 parameter.Position.CopyFrom(argument.Position);
-                parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+                parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
                 parameter.Origin = new ReferenceTemp(null, argument);
                 parameter.Origin.Position.CopyFrom(argument.Position);
                 argument = parameter;
@@ -421,7 +421,7 @@ namespace Prirara.Parsing {
             lambda.Parameters.Add().Value = source;
             TypeSymbol parameter = new TypeSymbol(false, true, true);
             parameter.Position.CopyFrom(source.Position);
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             parameter.Origin = new ReferenceTemp(null, outerKeySelector);
             parameter.Origin.Position.CopyFrom(outerKeySelector.Position);
             lambda.Parameters.Add().Value = parameter;
@@ -429,18 +429,18 @@ namespace Prirara.Parsing {
             parameter.Position.CopyFrom(source.Position);
             // The inner variable is positional, because it is in scope only in the inner key
             // selector, not in the outer one.
-            parameter.MemberList.Add(innerName, innerKey, null, MemberMode.Positional);
+            parameter.MemberList.AddItem(innerName, innerKey, null, ParameterMode.Positional);
             parameter.Origin = new ReferenceTemp(null, innerKeySelector);
             parameter.Origin.Position.CopyFrom(innerKeySelector.Position);
             lambda.Parameters.Add().Value = parameter;
             parameter = new TypeSymbol(false, true, true);
             parameter.Position.CopyFrom(source.Position);
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             if (intoName == null) {
-                parameter.MemberList.Add(innerName, innerKey, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+                parameter.MemberList.AddItem(innerName, innerKey, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             }
             else {
-                parameter.MemberList.Add(intoName, intoKey, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+                parameter.MemberList.AddItem(intoName, intoKey, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             }
             lambda.Parameters.Add().Value = parameter;
             // Without a select, both variables are packed into a two-member composite, and a fresh
@@ -504,7 +504,7 @@ namespace Prirara.Parsing {
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
             parameter.Position.CopyFrom(value.Position);
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             lambda.Parameters.Add().Value = parameter;
             LambdaBlock block = new LambdaBlock();
             parameter.Origin = new ReferenceTemp(null, block);
@@ -583,7 +583,7 @@ namespace Prirara.Parsing {
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
             parameter.Position.CopyFrom(source.Position);
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             lambda.Parameters.Add().Value = parameter;
             // state.Result is set before the selector is parsed. Any early return after this point
             // leaves a partially built call in the chain, but the false result aborts the query
@@ -593,8 +593,8 @@ namespace Prirara.Parsing {
             parameter.Origin.Position.CopyFrom(source);
             parameter = new TypeSymbol(false, true, true);
             parameter.Position.CopyFrom(source.Position);
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
-            parameter.MemberList.Add(name, key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
+            parameter.MemberList.AddItem(name, key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             lambda.Parameters.Add().Value = parameter;
             if (context.Parser.Scanner.Token == TokenKind.Select) {
                 context.Parser.Scanner.Next();
@@ -653,7 +653,7 @@ namespace Prirara.Parsing {
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
             parameter.Position.CopyFrom(condition.Position);
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             parameter.Origin = new ReferenceTemp(null, condition);
             parameter.Origin.Position.CopyFrom(condition);
             lambda.Parameters.Add().Value = parameter;
@@ -716,7 +716,7 @@ namespace Prirara.Parsing {
             lambda.Parameters = new ArgumentList();
             TypeSymbol parameter = new TypeSymbol(false, true, true);
             parameter.Position.CopyFrom(keySelector.Position);
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             parameter.Origin = new ReferenceTemp(null, keySelector);
             parameter.Origin.Position.CopyFrom(keySelector.Position);
             lambda.Parameters.Add().Value = parameter;
@@ -726,7 +726,7 @@ namespace Prirara.Parsing {
                 if (element.ValueKind != ValueKind.Identifier || ((StringExpression)element).Format != state.Key || ((StringExpression)element).Argument != null || ((StringExpression)element).Expression != null) {
                     parameter = new TypeSymbol(false, true, true);
                     parameter.Position.CopyFrom(keySelector.Position);
-                    parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+                    parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
                     parameter.Origin = new ReferenceTemp(null, element);
                     parameter.Origin.Position.CopyFrom(keySelector.Position);
                     lambda.Parameters.Add().Value = parameter;
@@ -769,7 +769,7 @@ namespace Prirara.Parsing {
             parameter.Position.CopyFrom(selector.Position);
             // Only Select and OrderBy mark their parameter public.
             parameter.IsPublic = true;
-            parameter.MemberList.Add(state.Name, state.Key, null, state.IsTransparent ? MemberMode.Transparent : MemberMode.Normal);
+            parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             parameter.Origin = new ReferenceTemp(null, selector);
             parameter.Origin.Position.CopyFrom(selector);
             lambda.Parameters.Add().Value = parameter;
