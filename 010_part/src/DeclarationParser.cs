@@ -1959,7 +1959,7 @@ internal static class DeclarationParser
             case TypeKind.GenericParameter:
                 // Index refers to the method's full generic list, inherited parameters first,
                 // which is why those were inserted at the front.
-                return method.GetGenericParameter(((FieldReference)type).Index);
+                return method.GetGenericParameter(((FieldReference)type).ParamNumber);
         }
         return type;
     }

@@ -1115,7 +1115,7 @@ internal static class ResolutionRules {
                 expression = new ConstantHandle();
                 scope.Session.Lexer.MarkStart(expression.Position);
                 string name = scope.Session.Lexer.Text;
-                ((ConstantHandle)expression).Index = i;
+                ((ConstantHandle)expression).LocalIndex = i;
                 scope.Session.Lexer.Next();
                 if (scope.Host.ShowWarnings) {
                     scope.Host.CheckFileNameCase(scope.Session, name, local);
@@ -1173,7 +1173,7 @@ internal static class ResolutionRules {
                 local.MarkUsed();
                 ExpressionNode reference = new ConstantHandle();
                 scope.Session.Lexer.MarkStart(reference.Position);
-                ((ConstantHandle)reference).Index = i;
+                ((ConstantHandle)reference).LocalIndex = i;
                 scope.Session.Lexer.Next();
                 expression = scope.Host.ExpandReference(scope.CurrentMember as MethodDefinition, parent, reference, false);
                 if (expression == null) {

@@ -271,7 +271,7 @@ namespace ᅂ
                     node.Value = value;
                     node.Target = expression;
                     // A self-assignment is only a notice; the assignment is kept.
-                    if (TypeHelpers.AreSameConstant(node.Value, node.Target))
+                    if (Helpers.AreSameConstant(node.Value, node.Target))
                     {
                         context.Host.ReportNotice(node, SignatureFlags.SelfAssignment, "");
                     }
@@ -423,7 +423,7 @@ namespace ᅂ
             if (!context.Source.SuppressErrors)
             {
                 // The mismatch text is the described type and Boolean, separated by '|'.
-                if (type == null || type.Index != 1)
+                if (type == null || type.TypeCode != 1)
                 {
                     context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
                     context.Host.HasErrors = true;
@@ -510,7 +510,7 @@ namespace ᅂ
                 {
                     return null;
                 }
-                if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).Index == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.CommonNumericType))
+                if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).TypeCode == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.CommonNumericType))
                 {
                     // RaiseValue is only reported; the expression is still stored.
                     context.Host.ReportIssue(node.Position, ElementType.RaiseValue, "");
@@ -557,7 +557,7 @@ namespace ᅂ
             }
             if (!context.Source.SuppressErrors)
             {
-                if (type == null || type.Index != 1)
+                if (type == null || type.TypeCode != 1)
                 {
                     context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, condition) + "|Boolean");
                     context.Host.HasErrors = true;
@@ -1175,7 +1175,7 @@ namespace ᅂ
                     }
                     // If the value is neither an element nor a sequence, a mismatch is reported,
                     // but Yielded is still set.
-                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, value) + "|" + TypeHelpers.GetDisplayTypeName(elementType));
+                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, value) + "|" + Helpers.GetDisplayTypeName(elementType));
                     context.Host.HasErrors = true;
                 }
                 node.Yielded = value;
@@ -1307,7 +1307,7 @@ namespace ᅂ
             }
             if (!context.Source.SuppressErrors)
             {
-                if (type == null || type.Index != 1)
+                if (type == null || type.TypeCode != 1)
                 {
                     context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
                     context.Host.HasErrors = true;
@@ -1796,7 +1796,7 @@ namespace ᅂ
                 context.Host.HasErrors = true;
                 return true;
             }
-            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, TypeHelpers.GetDisplayTypeName(elementType) + "|IEnumerable/IEnumerable<T>");
+            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(elementType) + "|IEnumerable/IEnumerable<T>");
             ParseHelpers.SkipToMemberBoundary(context);
             return false;
         }
@@ -2088,11 +2088,11 @@ namespace ᅂ
                             ParseHelpers.SkipToMemberBoundary(context);
                             return null;
                         }
-                        if (counterType.Index == 203)
+                        if (counterType.TypeCode == 203)
                         {
                             counterType = counterType.SubType;
                         }
-                        switch (counterType.Index)
+                        switch (counterType.TypeCode)
                         {
                             case 2:
                             case 3:
@@ -2159,7 +2159,7 @@ namespace ᅂ
                     {
                         if (!((ConstantNode)step).Value.IsIntegral)
                         {
-                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, TypeHelpers.GetDisplayTypeName(((ConstantNode)step).Value.Type) + "|Integer");
+                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(((ConstantNode)step).Value.Type) + "|Integer");
                             context.Host.HasErrors = true;
                         }
                         else
@@ -2179,9 +2179,9 @@ namespace ᅂ
                         TypeReference stepType = context.Host.GetArgumentType(context.Member, step);
                         if (!context.Source.SuppressErrors)
                         {
-                            if (stepType == null || !TypeHelpers.IsIntegerIndex(stepType.Index))
+                            if (stepType == null || !Helpers.IsIntegerKindCode(stepType.TypeCode))
                             {
-                                context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, TypeHelpers.GetDisplayTypeName(stepType) + "|Integer");
+                                context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(stepType) + "|Integer");
                                 context.Host.HasErrors = true;
                             }
                         }
