@@ -59,6 +59,7 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
+            Offset = other.Offset;
             StartOffset = other.StartOffset;
             EndOffset = other.EndOffset;
             MiddleLine = other.MiddleLine;
@@ -166,7 +167,7 @@ namespace ڄ
         public ExpressionNode Inner { get; set; }
     }
 
-    public class TypeOfExpression : TypedNode
+    public partial class TypeOfExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.TypeOf; } }
     }
