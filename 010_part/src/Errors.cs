@@ -15,7 +15,7 @@ public class ScopeContext: ResolutionContext, TypeScope
     private Session session;
     private bool isCached;
     private CompilerProject host;
-    private TypeSymbol ruleSet;
+    private CodeModel.TypeSymbol ruleSet;
     private SourceLocation hint;
     private BlockNode2 mode;
     private System.Collections.Generic.List<NamedValue> children = new System.Collections.Generic.List<NamedValue>();
@@ -199,7 +199,7 @@ public class ScopeContext: ResolutionContext, TypeScope
     }
 
 
-    public TypeSymbol
+    public CodeModel.TypeSymbol
         RuleSet
     {
         get

@@ -22,16 +22,12 @@ namespace ڄ
     public partial class ClassSymbol
     {
         private readonly List<Prirara.Compiler.ConstantExpression> implementsEntries = new List<Prirara.Compiler.ConstantExpression>();
-        private readonly SourcePosition location = new SourcePosition();
 
         /// <summary>The interface mappings (implements clauses) of the class.</summary>
         public List<Prirara.Compiler.ConstantExpression> ImplementsEntries { get { return implementsEntries; } }
 
-        /// <summary>The attributes written on the class; null until one is added.</summary>
-        public AttributeList CustomAttributes { get; set; }
-
-        /// <summary>Where the class is declared.</summary>
-        public SourcePosition Location { get { return location; } }
+        /// <summary>Where the class is declared (the same as Position).</summary>
+        public SourcePosition Location { get { return Position; } }
 
         /// <summary>Made by the compiler or an aspect rather than written in source.</summary>
         public bool IsGenerated { get; set; }

@@ -365,7 +365,7 @@ namespace ڄ
     }
 
     /// <summary>The value of parameter Index of the current member.</summary>
-    public class ArgumentLoad : ExpressionNode
+    public partial class ArgumentLoad : ExpressionNode
     {
         public ArgumentLoad()
         {
@@ -413,7 +413,7 @@ namespace ڄ
     }
 
     /// <summary>A type named where a value is expected (T.Method).</summary>
-    public class LocalVariableExpression : TypedNode
+    public partial class LocalVariableExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.TypeName; } }
     }

@@ -21,15 +21,8 @@ namespace ڄ
 {
     public partial class FieldSymbol
     {
-        private readonly SourcePosition position = new SourcePosition();
-
-        /// <summary>Where the field is declared.</summary>
-        public SourcePosition Position { get { return position; } }
 
         /// <summary>The value the field is initialised with where it is declared; null when it has none.</summary>
         public ExpressionNode InitialValue { get; set; }
-
-        /// <summary>The attributes written on the field; null until one is added.</summary>
-        public AttributeList CustomAttributes { get; set; }
     }
 }

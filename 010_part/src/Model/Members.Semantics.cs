@@ -36,8 +36,8 @@ namespace ڄ
         /// <summary>Where the member is declared.</summary>
         public SourcePosition Position { get { return position; } }
 
-        /// <summary>The attributes declared on the member (the list GetScope/AddAttribute read and fill).</summary>
-        public AttributeList Attributes { get { return attributes; } set { attributes = value ?? new AttributeList(); } }
+        /// <summary>The attributes declared on the member (the list GetScope/AddAttribute read and fill; AspectBinding may set a new one).</summary>
+        public AttributeList CustomAttributes { get { return attributes; } set { attributes = value ?? new AttributeList(); } }
 
         /// <summary>Sets the name; upperName is its upper-case key, which UpperName computes from the name.</summary>
         public void SetNames(string name, string upperName)
@@ -90,6 +90,30 @@ namespace ڄ
 
         /// <summary>What the aspects among the attributes ask for (interfaces or implementations for the members).</summary>
         public AspectBinding.AttributeFlags Flags { get; set; }
+    }
+
+    /// <summary>A type named as a value (the target of a static call or a constructor).</summary>
+    public partial class LocalVariableExpression
+    {
+        public LocalVariableExpression()
+        {
+        }
+
+        /// <summary>The type written at location.</summary>
+        public LocalVariableExpression(SourceLocation location, TypeReference type)
+        {
+            Position.Assign(location);
+            Type = type;
+        }
+    }
+
+    /// <summary>A load of the parameter at an index.</summary>
+    public partial class ArgumentLoad
+    {
+        public ArgumentLoad(int index) : this()
+        {
+            Index = index;
+        }
     }
 
     /// <summary>What the scope is resolving (set by the parsers as they enter a body or clause).</summary>

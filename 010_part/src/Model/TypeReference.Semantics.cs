@@ -14,27 +14,14 @@ namespace ڄ
         /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
         public object Session { get; set; }
 
-        /// <summary>The attributes declared on the type (the list GetScope/AddCustomAttribute read and fill).</summary>
-        public AttributeList Attributes { get { return customAttributes; } set { customAttributes = value ?? new AttributeList(); } }
+        /// <summary>The attributes declared on the type (the list GetScope/AddCustomAttribute read and fill; AspectBinding may set a new one).</summary>
+        public AttributeList CustomAttributes { get { return customAttributes; } set { customAttributes = value ?? new AttributeList(); } }
 
         /// <summary>The metaclass of a class ("class of T"), once one is made for it.</summary>
         public virtual TypeReference MetaClass { get; set; }
 
         /// <summary>A type read from a referenced assembly (not compiled from source).</summary>
         public virtual bool IsExternal { get { return false; } }
-
-        /// <summary>
-        /// The member called upperName that the type declares (and, unless declaredOnly, that its
-        /// parents declare); null when there is none. exclude is a member not to count.
-        /// </summary>
-        public MemberDefinition FindMember(string upperName, MemberDefinition exclude, CodeModel.LookupFlags flags, bool declaredOnly)
-        {
-            for (TypeReference type = this; type != null; type = declaredOnly ? null : type.ParentType)
-                foreach (MemberDefinition member in type.members)
-                    if (member != exclude && string.Equals(member.Name, upperName, System.StringComparison.OrdinalIgnoreCase))
-                        return member;
-            return null;
-        }
 
         /// <summary>
         /// Adds the abstract methods of the type and its parents that no descendant on the way

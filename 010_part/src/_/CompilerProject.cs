@@ -374,7 +374,7 @@ namespace ᅂ {
             SourceFiles.Add(session);
             SourceFilesByName.Add(fileName, session);
             if (IsCaseSensitive)
-                session.ӱ.jnj = true;
+                session.Tokenizer.jnj = true;
             return ParseHelpers.InitializeScope(session.RootScope, source);
         }
 
@@ -675,7 +675,7 @@ namespace ᅂ {
             }
             Session session;
             SourceFilesByName.TryGetValue(message.Position.File, out session);
-            if ((session == null) || session.ӱ.ehp(message.Position.StartOffset, message.Code()))
+            if ((session == null) || session.Tokenizer.ehp(message.Position.StartOffset, message.Code()))
                 base.AddMessage(message);
         }
 
@@ -712,7 +712,7 @@ namespace ᅂ {
 
         internal ڄ.ExpressionNode ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ExpressionNode value) {
             while (value.ValueKind == ڄ.ValueKind.ᘇ) {
-                CodeModel.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).ᙹ];
+                CodeModel.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).Index];
                 if (parameter.Resolution == null)
                     return value;
                 value = parameter.Resolution.ᙺ;
@@ -1000,7 +1000,7 @@ namespace ᅂ {
                     ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                     if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                         HasFatalError = true;
-                    if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
+                    if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                         TypesToEmit.Add(type);
                 }
             }
@@ -1014,7 +1014,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                     TypesToEmit.Add(type);
             }
             DeferredTypes.Clear();
@@ -1033,7 +1033,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
@@ -1082,7 +1082,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.Attributes))
+                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
@@ -1109,7 +1109,7 @@ namespace ᅂ {
                         reference.SetNames(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
                         if (resolved == null) {
-                            if (((type != null) && type.IsInterface) && scope.Session.ӱ.eic(reference.Position.StartOffset) && (attribute.Arguments.Count == 0)) {
+                            if (((type != null) && type.IsInterface) && scope.Session.Tokenizer.eic(reference.Position.StartOffset) && (attribute.Arguments.Count == 0)) {
                                 Prirara.Compiler.StringExpression first = null;
                                 Prirara.Compiler.StringExpression last = null;
                                 while (name.Contains("."
@@ -1142,11 +1142,11 @@ namespace ᅂ {
                                         last = tail;
                                     }
                                 }
-                                if (type.Attributes == null)
-                                    type.Attributes = new ڄ.AttributeList();
+                                if (type.CustomAttributes == null)
+                                    type.CustomAttributes = new ڄ.AttributeList();
                                 attributes.RemoveAt(i);
                                 i--;
-                                attribute = type.Attributes.Add();
+                                attribute = type.CustomAttributes.Add();
                                 attribute.Position.Assign(reference.Position);
                                 attribute.Type = TypeResolver.LookupTypeByName(scope, "System.Runtime.InteropServices.GuidAttribute"
                                     , "SYSTEM.RUNTIME.INTEROPSERVICES.GUIDATTRIBUTE", null);
@@ -1260,12 +1260,12 @@ namespace ᅂ {
         }
 
         internal static ڄ.MethodDefinition CreateMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool flag, ڄ.AccessLevel visibility) {
-            ڄ.MethodDefinition method = owner.ݞ();
+            ڄ.MethodDefinition method = owner.CreateMethod();
             method.SetNames(name, upperName);
             method.Position.Assign(owner.Position);
             method.MethodKind = kind;
-            method.ላ = flag;
-            method.ፂ = visibility;
+            method.IsStatic = flag;
+            method.Visibility = visibility;
             return method;
         }
 
@@ -1285,17 +1285,17 @@ namespace ᅂ {
             ScopeContext ownScope = reference.ކ as ScopeContext;
             if (ownScope != null)
                 scope = ownScope;
-            if (reference.ⲯ != null) {
-                if (reference.ⲯ.Kind == ڄ.TypeKind.Reference) {
-                    ڄ.TypeReference outer = ResolveTypeReference(scope, reference.ⲯ as BranoMex.Prirara.Compiler.ForwardTypeSymbol);
+            if (reference.Parent != null) {
+                if (reference.Parent.Kind == ڄ.TypeKind.Reference) {
+                    ڄ.TypeReference outer = ResolveTypeReference(scope, reference.Parent as BranoMex.Prirara.Compiler.ForwardTypeSymbol);
                     if (outer == null) {
-                        ReportError(reference.ⲯ.Position, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.ⲯ).Name);
+                        ReportError(reference.Parent.Position, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.Parent).Name);
                         HasFatalError = true;
                     }
-                    reference.ⲯ = outer;
-                } else if (!GenericBinder.Ⱚ(this, scope, reference.ⲯ))
+                    reference.Parent = outer;
+                } else if (!GenericBinder.Ⱚ(this, scope, reference.Parent))
                     return null;
-                else reference.ⲯ = ڄ.OverloadResolver.UnwrapLink(reference.ⲯ);
+                else reference.Parent = ڄ.OverloadResolver.UnwrapLink(reference.Parent);
             }
             if (depth > 15)
                 return null;
@@ -1305,11 +1305,11 @@ namespace ᅂ {
                 TypeValidator.ValidateTypeDefinition(this, reference.ކ.CurrentType as ڄ.ClassSymbol);
             }
             ڄ.TypeReference found;
-            if (reference.ⲯ != null) {
-                found = reference.ⲯ.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.ކ, reference.ⲯ, true), reference.UniqueName);
-                if ((found != null) && (reference.ⲯ != null) && (reference.ⲯ.Kind == ڄ.TypeKind.GenericInstance) && (found.Kind != ڄ.TypeKind.GenericInstance)) {
+            if (reference.Parent != null) {
+                found = reference.Parent.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.ކ, reference.Parent, true), reference.UniqueName);
+                if ((found != null) && (reference.Parent != null) && (reference.Parent.Kind == ڄ.TypeKind.GenericInstance) && (found.Kind != ڄ.TypeKind.GenericInstance)) {
                     ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
-                    instance.TypeArguments.AddRange(((ڄ.GenericInstance)reference.ⲯ).TypeArguments);
+                    instance.TypeArguments.AddRange(((ڄ.GenericInstance)reference.Parent).TypeArguments);
                     found = instance;
                 }
             } else {
@@ -1451,8 +1451,8 @@ namespace ᅂ {
                         creation.Position.Assign(argument.Value.Position);
                         creation.Self = new ڄ.LocalVariableExpression(null, ownerType);
                         creation.Kind = ڄ.CallKind.Constructor;
-                        creation.ᒜ = ownerType;
-                        creation.jji = ownerType;
+                        creation.ResolvedType = ownerType;
+                        creation.OwnerType = ownerType;
                         creation.Arguments.Add(argument.Value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                         argument.Value = creation;
                         if (!CallBinder.ⲝ((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
@@ -1569,8 +1569,8 @@ namespace ᅂ {
                             }
                             ڄ.CallNode call = new ڄ.CallNode();
                             call.Kind = ڄ.CallKind.Static;
-                            call.jji = classType.MetaClass;
-                            call.ᒜ = classType.MetaClass;
+                            call.OwnerType = classType.MetaClass;
+                            call.ResolvedType = classType.MetaClass;
                             ڄ.MethodList getters = new ڄ.MethodList();
                             classType.MetaClass.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "GET_INSTANCE"
                                 , getters);
@@ -2084,8 +2084,8 @@ namespace ᅂ {
             return result;
         }
 
-        protected internal bool CheckUnitFeature(Session session, ځ.ڂ feature, OpCode code) {
-            if ((session.ӱ.ڌ == feature) || (session.ӱ.jnt == feature))
+        protected internal bool CheckUnitFeature(Session session, Tokens.TokenKind feature, OpCode code) {
+            if ((session.Tokenizer.Token == feature) || (session.Tokenizer.SoftToken == feature))
                 return true;
             ReportError(session, code, "");
             HasFatalError = true;
@@ -2383,8 +2383,8 @@ namespace ᅂ {
         internal void AddCompilerGeneratedAttribute(ڄ.ClassSymbol type) {
             if (EnumeratorType == null)
                 return;
-            if (type.Attributes == null)
-                type.Attributes = new ڄ.AttributeList();
+            if (type.CustomAttributes == null)
+                type.CustomAttributes = new ڄ.AttributeList();
             ڄ.MethodList constructors = new ڄ.MethodList();
             EnumeratorType.GetConstructors(ڄ.TypeFindMethodsMask.None, constructors);
             for (int i = constructors.Count - 1; i >= 0; i--) {
@@ -2393,7 +2393,7 @@ namespace ᅂ {
             }
             if (constructors.Count == 0)
                 return;
-            ڄ.AspectDeclaration attribute = type.Attributes.Add();
+            ڄ.AspectDeclaration attribute = type.CustomAttributes.Add();
             attribute.Constructor = constructors.GetItem(0);
             attribute.Session = type.Session;
             attribute.Position.Assign(type.Position);
@@ -2608,7 +2608,7 @@ namespace ᅂ {
                             for (int j = parts.Length - 1; j >= 0; j--) {
                                 if (parts[j] == "")
                                     continue;
-                                if (((Session)attribute.Session).ӱ.eib(attribute.Position.StartOffset, parts[j])) {
+                                if (((Session)attribute.Session).Tokenizer.eib(attribute.Position.StartOffset, parts[j])) {
                                     defined = true;
                                     break;
                                 }
@@ -2633,17 +2633,17 @@ namespace ᅂ {
             if (aspectsOnly) {
                 if (member is ڄ.MemberDefinition) {
                     ڄ.ClassSymbol owner = ((ڄ.MemberDefinition)member).DeclaringType as ڄ.ClassSymbol;
-                    if ((owner != null) && (owner.Attributes != null) && ((owner.Attributes.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
+                    if ((owner != null) && (owner.CustomAttributes != null) && ((owner.CustomAttributes.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
                         if (attributes == null) {
                             attributes = new ڄ.AttributeList();
-                            ((ڄ.IMemberRef)member).Attributes = attributes;
+                            ((ڄ.IMemberRef)member).CustomAttributes = attributes;
                         }
-                        attributes.Flags |= owner.Attributes.Flags;
+                        attributes.Flags |= owner.CustomAttributes.Flags;
                     }
                 } else if ((member.Accessibility == ڄ.MemberKind.Type) && (Source != null) && ((Source.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
                     if (attributes == null) {
                         attributes = new ڄ.AttributeList();
-                        ((ڄ.ClassSymbol)member).Attributes = attributes;
+                        ((ڄ.ClassSymbol)member).CustomAttributes = attributes;
                     }
                     attributes.Flags |= Source.Flags;
                 }
@@ -2659,8 +2659,8 @@ namespace ᅂ {
                 creation.Kind = ڄ.CallKind.Constructor;
                 creation.Self = new ڄ.LocalVariableExpression(value.Position, targetType);
                 creation.Arguments.Add(value, null, ڄ.ParameterMode.Positional);
-                creation.jji = targetType;
-                creation.ᒜ = targetType;
+                creation.OwnerType = targetType;
+                creation.ResolvedType = targetType;
                 creation.Position.Assign(value.Position);
                 if (!CallBinder.ⲝ(this, scope, creation))
                     return false;
@@ -2689,8 +2689,8 @@ namespace ᅂ {
                     creation.Position.Assign(value.Position);
                     creation.Self = new ڄ.LocalVariableExpression(null, delegateType);
                     creation.Kind = ڄ.CallKind.Constructor;
-                    creation.ᒜ = delegateType;
-                    creation.jji = delegateType;
+                    creation.ResolvedType = delegateType;
+                    creation.OwnerType = delegateType;
                     creation.Arguments.Add(value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                     value = creation;
                     if (!CallBinder.ⲝ(this, scope, creation))
@@ -2779,7 +2779,7 @@ namespace ᅂ {
             }), ڄ.ParameterMode.Positional);
             call.Arguments.GenericArguments = new System.Collections.Generic.List<ڄ.TypeReference>();
             call.Arguments.GenericArguments.Add(elementType);
-            call.ᒜ = InstantiateInterface(ParallelEnumerableType, new ڄ.TypeReference[] {elementType
+            call.ResolvedType = InstantiateInterface(ParallelEnumerableType, new ڄ.TypeReference[] {elementType
             });
             value = call;
             return true;
@@ -2847,8 +2847,8 @@ namespace ᅂ {
                 call.Self = target;
                 call.Method = invoke;
                 call.Kind = ڄ.CallKind.Instance;
-                call.ᒜ = invoke.Result.Type;
-                call.jji = delegateType;
+                call.ResolvedType = invoke.Result.Type;
+                call.OwnerType = delegateType;
                 return call;
             }
         }

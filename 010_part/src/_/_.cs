@@ -102,11 +102,11 @@ namespace ᅂ
             // A new method on owner takes over the public signature, name, flags and declaring
             // context. The original definition is then rebuilt in place into the class's MoveNext
             // body.
-            MethodDefinition original = owner.ݞ();
+            MethodDefinition original = owner.CreateMethod();
             original.Parameters.Assign(method.Parameters);
             original.Position.Assign(method.Position);
             original.SetNames(method.Name, method.UpperName);
-            original.ᛎ = method.ᛎ;
+            original.Flags = method.Flags;
             original.ᛖ = method.ᛖ;
             original.Session = method.Session;
             original.ᛒ = true;
@@ -162,18 +162,18 @@ namespace ᅂ
                 }
                 closureType = project.InstantiateInterface(closureType, ConstructorTypes);
             }
-            ItemRecord selfField;
-            // When ላ is set, the instance is reached through a local expression and no @Self
+            FieldSymbol selfField;
+            // When IsStatic is set, the instance is reached through a local expression and no @Self
             // field, constructor parameter or self argument is created. Every later selfField !=
             // null test follows from this choice.
-            if (method.ላ)
+            if (method.IsStatic)
             {
                 selfField = null;
                 method.ClosureClass.Self = new LocalVariableExpression(method.Position, selfType);
             }
             else
             {
-                selfField = method.ClosureClass.ࢅ();
+                selfField = method.ClosureClass.CreateField();
                 selfField.Static = true;
                 selfField.Final = true;
                 selfField.Position.Assign(method.Position);
@@ -184,8 +184,8 @@ namespace ᅂ
                 ((ParamRefNode)method.ClosureClass.Self).Instance = new Prirara.Compiler.NullExpression();
                 ((ParamRefNode)method.ClosureClass.Self).Position.Assign(method.Position);
             }
-            method.ClosureClass.ᔩ = AccessLevel.Private;
-            MethodDefinition constructor = CompilerProject.ݞ(method.ClosureClass, ".ctor", ".CTOR", MethodKind2.Constructor, false, AccessLevel.Public);
+            method.ClosureClass.Visibility = AccessLevel.Private;
+            MethodDefinition constructor = CompilerProject.CreateMethod(method.ClosureClass, ".ctor", ".CTOR", MethodKind2.Constructor, false, AccessLevel.Public);
             constructor.Body = new ScopeBlock2(null);
             ExpressionVerifier.CheckObjectCreation(project, (BlockNode2)constructor.Body, method.ClosureClass, method);
             if (selfField != null)
@@ -204,29 +204,29 @@ namespace ᅂ
             }
             // Entries owned by the rewritten method are handed to the new outer method before the
             // definition turns into MoveNext, so they keep pointing at the public signature.
-            for (int i = owner.ᔯ.Count - 1; i >= 0; i -= 1)
+            for (int i = owner.ImplementsEntries.Count - 1; i >= 0; i -= 1)
             {
-                Prirara.Compiler.ConstantExpression entry = owner.ᔯ[i];
+                Prirara.Compiler.ConstantExpression entry = owner.ImplementsEntries[i];
                 if (entry.Owner == method)
                 {
                     entry.Owner = original;
                 }
             }
             // From here the definition becomes the class's MoveNext: it is moved into the closure,
-            // made non-ላ and given the CharType result, and its Attributes moves to the outer method.
-            original.ላ = method.ላ;
+            // made non-IsStatic and given the CharType result, and its Attributes moves to the outer method.
+            original.IsStatic = method.IsStatic;
             method.Scope = method.ClosureClass;
-            method.ላ = false;
+            method.IsStatic = false;
             original.ᛛ = method;
-            original.ፂ = method.ፂ;
+            original.Visibility = method.Visibility;
             original.Body = new BlockNode2(null);
             original.Body.Position.Assign(original.Position);
             original.ᛒ = true;
-            original.Attributes = method.Attributes;
-            method.Attributes = null;
-            method.ᛎ = (MethodFlags)1;
+            original.CustomAttributes = method.CustomAttributes;
+            method.CustomAttributes = null;
+            method.Flags = (MethodFlags)1;
             method.ᛕ = true;
-            method.ፂ = AccessLevel.Public;
+            method.Visibility = AccessLevel.Public;
             method.SetNames("MoveNext", "MOVENEXT");
             method.Parameters.ResultType = project.CharType;
             // Parameters are removed from the end so the indices still to be removed stay valid.
@@ -239,7 +239,7 @@ namespace ᅂ
             statement.Target = new DefaultValueNode();
             statement.jpa = new CallNode();
             ((CallNode)statement.jpa).Method = constructor;
-            ((CallNode)statement.jpa).jji = closureType;
+            ((CallNode)statement.jpa).OwnerType = closureType;
             ((CallNode)statement.jpa).Kind = (CallKind)2;
             // The outer body builds the class, passing a NullExpression in the self slot and then
             // each incoming argument by position.
@@ -251,7 +251,7 @@ namespace ᅂ
             {
                 ((CallNode)statement.jpa).Arguments.Add().Value = new ArgumentLoad(i);
             }
-            ((CallNode)statement.jpa).ᒜ = closureType;
+            ((CallNode)statement.jpa).ResolvedType = closureType;
             ((BlockNode2)original.Body).Add(statement);
             for (int i = 0; i < original.Parameters.Count; i += 1)
             {
@@ -262,10 +262,10 @@ namespace ᅂ
                     project.ReportError(original.Position, OpCode.Value198, "");
                     project.ᝂ = true;
                 }
-                ItemRecord parameterField = method.Scope.ࢅ();
+                FieldSymbol parameterField = method.Scope.CreateField();
                 parameterField.Final = true;
                 parameterField.Static = true;
-                parameterField.ፂ = AccessLevel.Private;
+                parameterField.Visibility = AccessLevel.Private;
                 parameterField.SetNames(original.Parameters[i].Name, original.Parameters[i].jru);
                 parameterField.Sig = ((OverloadResolver)project).InstantiateGenerics(selfType, null, original.Parameters[i].Type);
                 CompilerProject.AddParameter(constructor, parameterField.Name, parameterField.UpperName, parameterField.Sig, ParameterMode.Positional);
@@ -278,7 +278,7 @@ namespace ᅂ
                 // a self field, parameter 0 loads argument 1.
                 statement.jpa = new ArgumentLoad(i + (selfField == null ? 0 : 1));
             }
-            ItemRecord currentField = method.ClosureClass.ࢅ();
+            FieldSymbol currentField = method.ClosureClass.CreateField();
             currentField.Static = true;
             currentField.Final = true;
             currentField.Position.Assign(method.Position);
@@ -286,21 +286,21 @@ namespace ᅂ
             // members exist.
             currentField.Sig = project.InstantiateGenerics(selfType, elementType == null ? project.UnknownType : elementType);
             currentField.SetNames("@Current", "@CURRENT");
-            ItemRecord stateField = method.ClosureClass.ࢅ();
+            FieldSymbol stateField = method.ClosureClass.CreateField();
             stateField.Position.Assign(method.Position);
             stateField.Final = true;
             stateField.Static = true;
             stateField.Sig = project.Int32ValueType;
             stateField.SetNames("@State", "@STATE");
             MethodList foundMethods = new MethodList();
-            MethodDefinition getCurrent = CompilerProject.ݞ(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Normal, false, AccessLevel.Public);
-            getCurrent.ᛎ = (MethodFlags)1;
+            MethodDefinition getCurrent = CompilerProject.CreateMethod(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Normal, false, AccessLevel.Public);
+            getCurrent.Flags = (MethodFlags)1;
             getCurrent.ᛕ = true;
             getCurrent.ᛒ = true;
             getCurrent.Virtual = true;
             getCurrent.Body = new BlockNode2(null);
             getCurrent.Parameters.ResultType = project.UnknownType;
-            getCurrent.ፂ = AccessLevel.Public;
+            getCurrent.Visibility = AccessLevel.Public;
             statement = new AssignNode(getCurrent.Body);
             ((BlockNode2)getCurrent.Body).Add(statement);
             statement.Target = new DefaultValueNode();
@@ -314,11 +314,11 @@ namespace ᅂ
             implementation.Container = foundMethods.GetItem(0);
             foundMethods.Clear();
             implementation.Owner = getCurrent;
-            method.ClosureClass.ᔯ.Add(implementation);
+            method.ClosureClass.ImplementsEntries.Add(implementation);
             if (elementType != null)
             {
-                MethodDefinition getCurrentGeneric = CompilerProject.ݞ(method.ClosureClass, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Normal, false, AccessLevel.Public);
-                getCurrentGeneric.ᛎ = (MethodFlags)1;
+                MethodDefinition getCurrentGeneric = CompilerProject.CreateMethod(method.ClosureClass, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Normal, false, AccessLevel.Public);
+                getCurrentGeneric.Flags = (MethodFlags)1;
                 getCurrentGeneric.ᛕ = true;
                 getCurrentGeneric.ᛒ = true;
                 getCurrentGeneric.Body = new BlockNode2(null);
@@ -332,21 +332,21 @@ namespace ᅂ
                 implementation.Container = foundMethods.GetItem(0);
                 foundMethods.Clear();
                 implementation.Owner = getCurrentGeneric;
-                method.ClosureClass.ᔯ.Add(implementation);
+                method.ClosureClass.ImplementsEntries.Add(implementation);
             }
-            MethodDefinition dispose = CompilerProject.ݞ(method.ClosureClass, "Dispose", "DISPOSE", MethodKind2.Normal, false, AccessLevel.Public);
+            MethodDefinition dispose = CompilerProject.CreateMethod(method.ClosureClass, "Dispose", "DISPOSE", MethodKind2.Normal, false, AccessLevel.Public);
             dispose.ᛕ = true;
-            dispose.ᛎ = (MethodFlags)1;
+            dispose.Flags = (MethodFlags)1;
             dispose.Body = new BlockNode2(null);
             // Dispose gets an empty body, and NullableBaseType is added to the implemented list
             // here.
             method.ClosureClass.AddInterface(project.NullableBaseType);
-            MethodDefinition reset = CompilerProject.ݞ(method.ClosureClass, "Reset", "RESET", MethodKind2.Normal, false, AccessLevel.Public);
-            reset.ᛎ = (MethodFlags)1;
+            MethodDefinition reset = CompilerProject.CreateMethod(method.ClosureClass, "Reset", "RESET", MethodKind2.Normal, false, AccessLevel.Public);
+            reset.Flags = (MethodFlags)1;
             reset.ᛕ = true;
             reset.ᛒ = true;
             reset.Body = new BlockNode2(null);
-            reset.ፂ = AccessLevel.Public;
+            reset.Visibility = AccessLevel.Public;
             // Reset's body is a single expression that calls a constructor of
             // ParallelSequenceType, or of LazyBaseType when that is null, resolved in a scope
             // derived from owner.
@@ -357,12 +357,12 @@ namespace ᅂ
             ((CallNode)raise.jpl).Self = new LocalVariableExpression(null, project.ParallelSequenceType == null ? project.LazyBaseType : project.ParallelSequenceType);
             ScopeContext resetScope = ((Session)owner.Session).RootScope.Derive(owner, (DisplayContext)reset);
             FieldWiring.ⲡ(project, resetScope, (CallNode)raise.jpl);
-            MethodDefinition getEnumerator = CompilerProject.ݞ(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Normal, false, AccessLevel.Public);
-            getEnumerator.ᛎ = (MethodFlags)1;
+            MethodDefinition getEnumerator = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Normal, false, AccessLevel.Public);
+            getEnumerator.Flags = (MethodFlags)1;
             getEnumerator.ᛕ = true;
             getEnumerator.ᛒ = true;
             getEnumerator.Virtual = true;
-            getEnumerator.ፂ = AccessLevel.Public;
+            getEnumerator.Visibility = AccessLevel.Public;
             getEnumerator.Body = new BlockNode2(null);
             getEnumerator.Parameters.ResultType = project.EnumerableType;
             statement = new AssignNode(getEnumerator.Body);
@@ -384,7 +384,7 @@ namespace ᅂ
             ((ConditionalExpression)statement.jpa).jiz = new Prirara.Compiler.NullExpression();
             ((ConditionalExpression)statement.jpa).jiy = new CallNode();
             ((CallNode)((ConditionalExpression)statement.jpa).jiy).Method = constructor;
-            ((CallNode)((ConditionalExpression)statement.jpa).jiy).jji = method.ClosureClass.SelfType;
+            ((CallNode)((ConditionalExpression)statement.jpa).jiy).OwnerType = method.ClosureClass.SelfType;
             ((CallNode)((ConditionalExpression)statement.jpa).jiy).Kind = (CallKind)2;
             if (selfField != null)
             {
@@ -401,21 +401,21 @@ namespace ᅂ
                 argument.Field = method.ClosureClass.GetVar((TypeFindMethodsMask)2, original.Parameters[i].jru);
                 argument.Instance = new Prirara.Compiler.NullExpression();
             }
-            ((CallNode)((ConditionalExpression)statement.jpa).jiy).ᒜ = method.ClosureClass.SelfType;
+            ((CallNode)((ConditionalExpression)statement.jpa).jiy).ResolvedType = method.ClosureClass.SelfType;
             implementation = new ConstantExpression();
             project.FutureBaseType.GetMethods(TypeFindMethodsMask.None, "GETENUMERATOR", foundMethods);
             implementation.Container = foundMethods.GetItem(0);
             foundMethods.Clear();
             implementation.Owner = getEnumerator;
-            method.ClosureClass.ᔯ.Add(implementation);
+            method.ClosureClass.ImplementsEntries.Add(implementation);
             if (elementType != null)
             {
-                MethodDefinition getEnumeratorGeneric = CompilerProject.ݞ(method.ClosureClass, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Normal, false, AccessLevel.Public);
-                getEnumeratorGeneric.ᛎ = (MethodFlags)1;
+                MethodDefinition getEnumeratorGeneric = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Normal, false, AccessLevel.Public);
+                getEnumeratorGeneric.Flags = (MethodFlags)1;
                 getEnumeratorGeneric.ᛕ = true;
                 getEnumeratorGeneric.ᛒ = true;
                 getEnumeratorGeneric.Virtual = true;
-                getEnumeratorGeneric.ፂ = AccessLevel.Public;
+                getEnumeratorGeneric.Visibility = AccessLevel.Public;
                 getEnumeratorGeneric.Parameters.ResultType = genericEnumeratorType;
                 // GetEnumeratorGeneric shares GetEnumerator's body.
                 getEnumeratorGeneric.Body = getEnumerator.Body;
@@ -425,7 +425,7 @@ namespace ᅂ
                 implementation.Container = foundMethods.GetItem(0);
                 foundMethods.Clear();
                 implementation.Owner = getEnumeratorGeneric;
-                method.ClosureClass.ᔯ.Add(implementation);
+                method.ClosureClass.ImplementsEntries.Add(implementation);
             }
             // ᜪ points at @Current, the field the generated getters read.
             method.ClosureClass.ᜪ = new ParamRefNode();
@@ -447,19 +447,19 @@ namespace ᅂ
         /// Returns false when the method has no closure class (never rewritten, or its return type
         /// was rejected). Otherwise it adds a field under a name made unique within Scope.
         /// </summary>
-        public static bool AddHoistedField(CompilerProject project, MethodDefinition method, AttributeSpec variable)
+        public static bool AddHoistedField(CompilerProject project, MethodDefinition method, CodeModel.SymbolDefinition variable)
         {
             if (method.ClosureClass == null)
             {
                 return false;
             }
-            string name = ڇ.MakeUniqueName(method.Scope, variable.Name);
-            ItemRecord field = method.ClosureClass.ࢅ();
+            string name = Helpers.MakeUniqueName(method.Scope, variable.Name);
+            FieldSymbol field = method.ClosureClass.CreateField();
             field.Static = true;
             field.Final = true;
-            field.SetNames(name, ڇ.ڣ(name));
+            field.SetNames(name, Helpers.ToUpperFast(name));
             field.Sig = variable.ᜋ;
-            field.Attributes = variable.ᜊ;
+            field.CustomAttributes = variable.ᜊ;
             // A ᜈ variable reports an error and marks the project, but the field is kept and true
             // is still returned.
             if (variable.ᜈ)
