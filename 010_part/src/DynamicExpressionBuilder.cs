@@ -7,6 +7,10 @@ using System.Reflection;
 
 using BranoMex.Prirara;
 using BranoMex.Prirara.Cirrus;
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 
 /// <summary>
 /// Turns dynamic operations into constructor calls on the C# runtime binder types, found once by
@@ -220,7 +224,7 @@ public class DynamicExpressionBuilder
 		return true;
 	}
 
-	protected override ExpressionNode GetBinaryExpression(ScopeContext context, SourceLocation location, TypeReference leftType, TypeReference rightType, BinaryOperator op)
+	protected override ExpressionNode GetBinaryExpression(ScopeContext context, SourceLocation location, TypeReference leftType, TypeReference rightType, OperatorKind op)
 	{
 		// The reference has to be in place before the type lookups, or the binder types cannot be
 		// found.
@@ -232,89 +236,89 @@ public class DynamicExpressionBuilder
 		// These are the numeric values of the ExpressionType enum, emitted as constants typed as
 		// that enum.
 		int expressionType;
-		BinaryOperator kind;
+		OperatorKind kind;
 		kind = op;
 		switch (kind)
 		{
-			case BinaryOperator.Add:
+			case OperatorKind.Add:
 				{
 					expressionType = 0;
 					break;
 				}
-			case BinaryOperator.Subtract:
+			case OperatorKind.Subtract:
 				{
 					expressionType = 42;
 					break;
 				}
-			case BinaryOperator.Multiply:
+			case OperatorKind.Multiply:
 				{
 					expressionType = 26;
 					break;
 				}
-			case BinaryOperator.Divide:
+			case OperatorKind.Divide:
 			// Integer division uses the same expression kind as ordinary division; the runtime
 			// binder then picks the operation from the operand types.
-			case BinaryOperator.IntegerDivide:
+			case OperatorKind.IntegerDivide:
 				{
 					expressionType = 12;
 					break;
 				}
-			case BinaryOperator.Modulus:
+			case OperatorKind.Modulus:
 				{
 					expressionType = 25;
 					break;
 				}
-			case BinaryOperator.ShiftLeft:
+			case OperatorKind.ShiftLeft:
 				{
 					expressionType = 19;
 					break;
 				}
-			case BinaryOperator.ShiftRight:
+			case OperatorKind.ShiftRight:
 				{
 					expressionType = 41;
 					break;
 				}
-			case BinaryOperator.And:
+			case OperatorKind.And:
 				{
 					expressionType = 2;
 					break;
 				}
-			case BinaryOperator.Or:
+			case OperatorKind.Or:
 				{
 					expressionType = 36;
 					break;
 				}
-			case BinaryOperator.Xor:
+			case OperatorKind.Xor:
 				{
 					expressionType = 14;
 					break;
 				}
-			case BinaryOperator.GreaterOrEqual:
+			case OperatorKind.GreaterOrEqual:
 				{
 					expressionType = 16;
 					break;
 				}
-			case BinaryOperator.LessOrEqual:
+			case OperatorKind.LessOrEqual:
 				{
 					expressionType = 21;
 					break;
 				}
-			case BinaryOperator.Greater:
+			case OperatorKind.Greater:
 				{
 					expressionType = 15;
 					break;
 				}
-			case BinaryOperator.Less:
+			case OperatorKind.Less:
 				{
 					expressionType = 20;
 					break;
 				}
-			case BinaryOperator.Equal:
+			case OperatorKind.Equal:
 				{
 					expressionType = 13;
 					break;
 				}
-			case BinaryOperator.NotEqual:
+			case OperatorKind.NotEqual:
 				{
 					expressionType = 35;
 					break;
@@ -323,7 +327,7 @@ public class DynamicExpressionBuilder
 			// null result.
 			default:
 				{
-					context.Host.AddDiagnostic(location, ErrorCode.OperatorNotSupported, "");
+					context.Host.AddDiagnostic(location, OpCode.OperatorNotSupported, "");
 					return null;
 				}
 		}
@@ -337,7 +341,7 @@ public class DynamicExpressionBuilder
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
-	protected override ExpressionNode GetUnaryExpression(ScopeContext context, SourceLocation location, TypeReference operandType, UnaryOperator op)
+	protected override ExpressionNode GetUnaryExpression(ScopeContext context, SourceLocation location, TypeReference operandType, OperatorKind op)
 	{
 		this.EnsureCSharpReference(context.Host);
 		if (!this.LoadBinderTypes(context, location))
@@ -345,40 +349,40 @@ public class DynamicExpressionBuilder
 			return null;
 		}
 		int expressionType;
-		UnaryOperator kind;
+		OperatorKind kind;
 		kind = op;
 		// Unlike the binary case, these values are not shared with the standard ExpressionType
 		// numbering and stand for the binder's own unary kinds.
 		switch (kind)
 		{
-			case UnaryOperator.Minus:
+			case OperatorKind.Minus:
 				{
 					expressionType = 28;
 					break;
 				}
-			case UnaryOperator.Decrement:
+			case OperatorKind.Decrement:
 				{
 					expressionType = 78;
 					break;
 				}
-			case UnaryOperator.Increment:
+			case OperatorKind.Increment:
 				{
 					expressionType = 77;
 					break;
 				}
-			case UnaryOperator.Not:
+			case OperatorKind.Not:
 				{
 					expressionType = 82;
 					break;
 				}
-			case UnaryOperator.Plus:
+			case OperatorKind.Plus:
 				{
 					expressionType = 29;
 					break;
 				}
 			default:
 				{
-					context.Host.AddDiagnostic(location, ErrorCode.OperatorNotSupported, "");
+					context.Host.AddDiagnostic(location, OpCode.OperatorNotSupported, "");
 					return null;
 				}
 		}

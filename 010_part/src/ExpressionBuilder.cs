@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 
 /// <summary>
 /// Builds expressions for operations on dynamic values. Each one becomes a static
@@ -13,11 +17,11 @@ public abstract class ExpressionBuilder
   /// These are resolved once by EnsureCallSiteTypes and reused for every later expression built by
   /// this instance.
   /// </summary>
-  private TypeRef callSiteType;
-  private TypeRef callSiteBinderType;
-  private TypeRef genericCallSiteType;
+  private TypeReference callSiteType;
+  private TypeReference callSiteBinderType;
+  private TypeReference genericCallSiteType;
   private MethodSymbol createMethod;
-  private FieldRef targetField;
+  private FieldSymbol targetField;
 
   /// <summary>
   /// Returns the hidden per-method site class, creating it on first use. Returns null when the
@@ -45,7 +49,7 @@ public abstract class ExpressionBuilder
     while(true)
     {
       string candidate = upperName + index.ToString();
-      if(context.CurrentType.GetNestedClass(MemberFilter.All, candidate) == null && context.CurrentType.GetGenericNestedClass(MemberFilter.All, candidate) == null)
+      if(context.CurrentType.GetNestedClass(TypeFindMethodsMask.All, candidate) == null && context.CurrentType.GetGenericNestedClass(TypeFindMethodsMask.All, candidate) == null)
       {
         break;
       }
@@ -68,14 +72,14 @@ public abstract class ExpressionBuilder
     }
     else
     {
-      List<TypeRef> genericArguments = new List<TypeRef>();
+      List<TypeReference> genericArguments = new List<TypeReference>();
       for(int i = 0; i < method.DeclaringType.GenericParameterCount; i++)
       {
-        genericArguments.Add((TypeRef)method.DeclaringType.GetGenericParameter(i));
+        genericArguments.Add((TypeReference)method.DeclaringType.GetGenericParameter(i));
       }
       for(int i = 0; i < method.GenericParameterCount; i++)
       {
-        genericArguments.Add((TypeRef)method.GetGenericParameter(i));
+        genericArguments.Add((TypeReference)method.GetGenericParameter(i));
       }
       method.SiteContainer.Source = context.Host.InstantiateGeneric(method.SiteContainer.Scope, genericArguments);
     }
@@ -85,7 +89,7 @@ public abstract class ExpressionBuilder
     method.DeclaringType.NestedTypes.Add(method.SiteContainer.Scope);
     method.SiteContainer.Scope.IsExported = false;
     method.SiteContainer.Scope.DeclaringType = method.DeclaringType;
-    method.SiteContainer.Scope.Visibility = Visibility.Private;
+    method.SiteContainer.Scope.Visibility = AccessLevel.Private;
     method.SiteContainer.Scope.Ancestor = context.Host.UnknownType;
     method.SiteContainer.Scope.IsStatic = true;
     method.SiteContainer.Scope.IsCompilerGenerated = true;
@@ -96,17 +100,17 @@ public abstract class ExpressionBuilder
   /// One field per key. A stored field is reused only when its type matches siteType. On a mismatch
   /// a new field is made, and adding it under the same key throws from the dictionary.
   /// </summary>
-  protected FieldAccessExpression GetOrAddSiteField(MessageContext container, string key, TypeRef siteType)
+  protected FieldAccessExpression GetOrAddSiteField(MessageContext container, string key, TypeReference siteType)
   {
     FieldAccessExpression access;
     if(container.Messages.TryGetValue(key, out access) && OverloadResolver.SameType(access.Field.FieldType, siteType, false, null, false))
     {
       return access;
     }
-    ItemRecord field = container.Scope.AddField();
-    field.Visibility = Visibility.Public;
+    FieldSymbol field = container.Scope.AddField();
+    field.Visibility = MemberVisibility.Public;
     field.IsStatic = true;
-    field.Sig = siteType;
+    field.Type = siteType;
     // The name comes from the index of the field just added. For example, the third field gets
     // "<>p__Site2".
     field.SetNames(string.Concat((object)"<>p__Site", (object)(container.Scope.FieldCount - 1)), string.Concat((object)"<>P__SITE", (object)(container.Scope.FieldCount - 1)));
@@ -149,7 +153,7 @@ public abstract class ExpressionBuilder
         return false;
       }
       methods = new MethodList();
-      genericCallSiteType.GetStaticMethods(MemberFilter.Public, "CREATE", methods);
+      genericCallSiteType.GetStaticMethods(TypeFindMethodsMask.None, "CREATE", methods);
       // Keeps only the Create overloads that take one by-value CallSiteBinder parameter; the first
       // one left is used.
       for(int i = methods.Count - 1; i >= 0; i--)
@@ -165,7 +169,7 @@ public abstract class ExpressionBuilder
         return false;
       }
       createMethod = methods[0];
-      targetField = genericCallSiteType.GetVar(MemberFilter.Public, "TARGET");
+      targetField = genericCallSiteType.GetVar(TypeFindMethodsMask.None, "TARGET");
       if(targetField == null)
       {
         context.Host.ReportError(location, OpCode.MemberNotFound, "System.Runtime.CompilerServices.CallSite<T>.Target");
@@ -180,24 +184,24 @@ public abstract class ExpressionBuilder
     ;
   }
 
-  protected abstract Expression GetBinaryExpression(ScopeContext context, SourceLocation location, TypeRef leftType, TypeRef rightType, BinaryOperator op);
-  protected abstract Expression GetUnaryExpression(ScopeContext context, SourceLocation location, TypeRef operandType, UnaryOperator op);
-  protected abstract Expression GetCastExpression(ScopeContext context, SourceLocation location, TypeRef sourceType, TypeRef targetType, bool isExplicit);
-  protected abstract Expression PropGetPropertyExpression(ScopeContext context, SourceLocation location, TypeRef selfType, bool isStatic, string name, ArgumentSpec[] arguments);
-  protected abstract Expression PropSetPropertyExpression(ScopeContext context, SourceLocation location, TypeRef selfType, bool isStatic, string name, ArgumentSpec[] arguments, TypeRef valueType);
-  protected abstract Expression PropCallMemberExpression(ScopeContext context, SourceLocation location, TypeRef selfType, bool isStatic, string name, TypeRef[] genericArguments, ArgumentSpec[] arguments);
+  protected abstract ExpressionNode GetBinaryExpression(ScopeContext context, SourceLocation location, TypeReference leftType, TypeReference rightType, OperatorKind op);
+  protected abstract ExpressionNode GetUnaryExpression(ScopeContext context, SourceLocation location, TypeReference operandType, OperatorKind op);
+  protected abstract ExpressionNode GetCastExpression(ScopeContext context, SourceLocation location, TypeReference sourceType, TypeReference targetType, bool isExplicit);
+  protected abstract ExpressionNode PropGetPropertyExpression(ScopeContext context, SourceLocation location, TypeReference selfType, bool isStatic, string name, ArgumentSpec[] arguments);
+  protected abstract ExpressionNode PropSetPropertyExpression(ScopeContext context, SourceLocation location, TypeReference selfType, bool isStatic, string name, ArgumentSpec[] arguments, TypeReference valueType);
+  protected abstract ExpressionNode PropCallMemberExpression(ScopeContext context, SourceLocation location, TypeReference selfType, bool isStatic, string name, TypeReference[] genericArguments, ArgumentSpec[] arguments);
 
   /// <summary>
   /// Builds a dynamic binary operation. A dynamic operand is typed as the unknown type, and the
   /// delegate is Func&lt;CallSite, left, right, result&gt;.
   /// </summary>
-  public Expression BuildBinaryExpression(ScopeContext context, Expression left, Expression right, BinaryOperator op)
+  public ExpressionNode BuildBinaryExpression(ScopeContext context, ExpressionNode left, ExpressionNode right, OperatorKind op)
   {
-    TypeRef leftType = context.Host.GetArgumentType(context.Member, left);
-    TypeRef rightType = context.Host.GetArgumentType(context.Member, right);
+    TypeReference leftType = context.Host.GetArgumentType(context.Member, left);
+    TypeReference rightType = context.Host.GetArgumentType(context.Member, right);
     if(leftType == null || rightType == null)
     {
-      context.Host.AddDiagnostic(left, ErrorCode.OperatorNotApplicable, context.Host.ValueToString(left) + "|" + OperatorNames.OperatorSymbol(op) + "|" + context.Host.ValueToString(right));
+      context.Host.AddDiagnostic(left, OpCode.OperatorNotApplicable, context.Host.ValueToString(left) + "|" + OperatorNames.OperatorSymbol(op) + "|" + context.Host.ValueToString(right));
       return null;
     }
     if(leftType.IsDynamic)
@@ -212,7 +216,7 @@ public abstract class ExpressionBuilder
     {
       return null;
     }
-    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`4");
+    TypeReference funcType = context.Host.FindType("SYSTEM.FUNC`4");
     MethodList invokeMethods = new MethodList();
     if(funcType == null)
     {
@@ -220,7 +224,7 @@ public abstract class ExpressionBuilder
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    funcType.GetMethods(TypeFindMethodsMask.None, "INVOKE", invokeMethods);
     if(invokeMethods.Count != 1)
     {
       context.Host.ReportError(left, OpCode.TypeNotFound, "System.Func<T1,T2,T3,TResult>.Invoke");
@@ -229,13 +233,13 @@ public abstract class ExpressionBuilder
     }
     // This depends on the comparison operators lying next to each other between Equal and
     // GreaterOrEqual in the enum; they give a CharType result instead of the unknown type.
-    bool isComparison = (op >= BinaryOperator.Equal && op <= BinaryOperator.GreaterOrEqual);
-    funcType = context.Host.InstantiateGeneric(funcType, new TypeRef[4]
+    bool isComparison = (op >= OperatorKind.Equal && op <= OperatorKind.GreaterOrEqual);
+    funcType = context.Host.InstantiateGeneric(funcType, new TypeReference[4]
     {
       callSiteType, leftType, rightType, isComparison ? context.Host.CharType : context.Host.UnknownType
     });
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
     // The key holds the operator and both display type names, so the same operation on the same
     // types in one method shares one site field.
     StringBuilder key = new StringBuilder();
@@ -255,7 +259,7 @@ public abstract class ExpressionBuilder
     {
       return null;
     }
-    Expression binder = GetBinaryExpression(context, left, leftType, rightType, op);
+    ExpressionNode binder = GetBinaryExpression(context, left, leftType, rightType, op);
     if(binder == null)
     {
       return null;
@@ -264,12 +268,12 @@ public abstract class ExpressionBuilder
     call.InvokeKind = CallKind.Default;
     call.TargetType = siteType;
     call.Method = createMethod;
-    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.Arguments.Add(binder, null, ParameterMode.Positional);
     call.ResultType = siteType;
     ExprNodeC init = new ExprNodeC(null);
     // Lazy start: the Create call runs only while the site field is unassigned. Later evaluations
     // skip it and go straight to Target.
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(left.Span);
@@ -281,9 +285,9 @@ public abstract class ExpressionBuilder
     call.ResultType = isComparison ? context.Host.CharType : context.Host.ConstraintMarkerType;
     // The site itself must be the first delegate argument, as the Func signature built above
     // requires.
-    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
-    call.Arguments.Add(left, leftType, ArgumentMode.Positional);
-    call.Arguments.Add(right, rightType, ArgumentMode.Positional);
+    call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
+    call.Arguments.Add(left, leftType, ParameterMode.Positional);
+    call.Arguments.Add(right, rightType, ParameterMode.Positional);
     block.Value = call;
     return block;
   }
@@ -292,9 +296,9 @@ public abstract class ExpressionBuilder
   /// Same pattern for unary operators, with Func&lt;CallSite, operand, result&gt;. Unlike the
   /// binary form, a null operand type is not checked.
   /// </summary>
-  public Expression BuildUnaryExpression(ScopeContext context, Expression operand, UnaryOperator op)
+  public ExpressionNode BuildUnaryExpression(ScopeContext context, ExpressionNode operand, OperatorKind op)
   {
-    TypeRef operandType = context.Host.GetArgumentType(context.Member, operand);
+    TypeReference operandType = context.Host.GetArgumentType(context.Member, operand);
     if(operandType.IsDynamic)
     {
       operandType = context.Host.UnknownType;
@@ -303,7 +307,7 @@ public abstract class ExpressionBuilder
     {
       return null;
     }
-    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`3");
+    TypeReference funcType = context.Host.FindType("SYSTEM.FUNC`3");
     MethodList invokeMethods = new MethodList();
     if(funcType == null)
     {
@@ -311,18 +315,18 @@ public abstract class ExpressionBuilder
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    funcType.GetMethods(TypeFindMethodsMask.None, "INVOKE", invokeMethods);
     if(invokeMethods.Count != 1)
     {
       context.Host.ReportError(operand, OpCode.TypeNotFound, "System.Func<T1,T2,TResult>.Invoke");
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType = context.Host.InstantiateGeneric(funcType, new TypeRef[3] {
+    funcType = context.Host.InstantiateGeneric(funcType, new TypeReference[3] {
       callSiteType, operandType, context.Host.UnknownType
     });
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
     StringBuilder key = new StringBuilder();
     key.Append("Unary|");
     // The operator goes into the key as its enum number, not its symbol.
@@ -339,7 +343,7 @@ public abstract class ExpressionBuilder
     {
       return null;
     }
-    Expression binder = GetUnaryExpression(context, operand, operandType, op);
+    ExpressionNode binder = GetUnaryExpression(context, operand, operandType, op);
     if(binder == null)
     {
       return null;
@@ -348,10 +352,10 @@ public abstract class ExpressionBuilder
     call.InvokeKind = CallKind.Default;
     call.TargetType = siteType;
     call.Method = createMethod;
-    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.Arguments.Add(binder, null, ParameterMode.Positional);
     call.ResultType = siteType;
     ExprNodeC init = new ExprNodeC(null);
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(operand.Span);
@@ -361,8 +365,8 @@ public abstract class ExpressionBuilder
     call.Method = invokeMethod;
     call.TargetType = funcType;
     call.ResultType = context.Host.ConstraintMarkerType;
-    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
-    call.Arguments.Add(operand, operandType, ArgumentMode.Positional);
+    call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
+    call.Arguments.Add(operand, operandType, ParameterMode.Positional);
     block.Value = call;
     return block;
   }
@@ -372,9 +376,9 @@ public abstract class ExpressionBuilder
   /// the same operand type to different targets then share a key, and GetOrAddSiteField sees a type
   /// mismatch.
   /// </summary>
-  public Expression BuildConvertExpression(ScopeContext context, Expression operand, TypeRef targetType, bool isExplicit)
+  public ExpressionNode BuildConvertExpression(ScopeContext context, ExpressionNode operand, TypeReference targetType, bool isExplicit)
   {
-    TypeRef operandType = context.Host.GetArgumentType(context.Member, operand);
+    TypeReference operandType = context.Host.GetArgumentType(context.Member, operand);
     if(operandType.IsDynamic)
     {
       operandType = context.Host.UnknownType;
@@ -383,7 +387,7 @@ public abstract class ExpressionBuilder
     {
       return null;
     }
-    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`3");
+    TypeReference funcType = context.Host.FindType("SYSTEM.FUNC`3");
     MethodList invokeMethods = new MethodList();
     if(funcType == null)
     {
@@ -391,19 +395,19 @@ public abstract class ExpressionBuilder
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    funcType.GetMethods(TypeFindMethodsMask.None, "INVOKE", invokeMethods);
     if(invokeMethods.Count != 1)
     {
       context.Host.ReportError(operand, OpCode.TypeNotFound, "System.Func<T1,T2,TResult>.Invoke");
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType = context.Host.InstantiateGeneric(funcType, new TypeRef[3]
+    funcType = context.Host.InstantiateGeneric(funcType, new TypeReference[3]
     {
       callSiteType, operandType, targetType
     });
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
     StringBuilder key = new StringBuilder();
     key.Append("Convert|");
     key.Append(isExplicit);
@@ -419,7 +423,7 @@ public abstract class ExpressionBuilder
     {
       return null;
     }
-    Expression binder = GetCastExpression(context, operand, operandType, targetType, isExplicit);
+    ExpressionNode binder = GetCastExpression(context, operand, operandType, targetType, isExplicit);
     if(binder == null)
     {
       return null;
@@ -428,10 +432,10 @@ public abstract class ExpressionBuilder
     call.InvokeKind = CallKind.Default;
     call.TargetType = siteType;
     call.Method = createMethod;
-    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.Arguments.Add(binder, null, ParameterMode.Positional);
     call.ResultType = siteType;
     ExprNodeC init = new ExprNodeC(null);
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(operand.Span);
@@ -441,8 +445,8 @@ public abstract class ExpressionBuilder
     call.Method = invokeMethod;
     call.TargetType = funcType;
     call.ResultType = targetType;
-    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
-    call.Arguments.Add(operand, operandType, ArgumentMode.Positional);
+    call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
+    call.Arguments.Add(operand, operandType, ParameterMode.Positional);
     block.Value = call;
     return block;
   }
@@ -451,19 +455,19 @@ public abstract class ExpressionBuilder
   /// Builds a dynamic member call or property access. The delegate type list is the CallSite, then
   /// the receiver, then each argument, then the result, so its length picks the Func arity.
   /// </summary>
-  public Expression BuildCallExpression(ScopeContext context, CallNode source)
+  public ExpressionNode BuildCallExpression(ScopeContext context, CallNode source)
   {
-    List<TypeRef> types = new List<TypeRef>();
+    List<TypeReference> types = new List<TypeReference>();
     if(!EnsureCallSiteTypes(context, source))
     {
       return null;
     }
     types.Add(callSiteType);
-    TypeRef currentType = context.Host.GetArgumentType(context.Member, source.Self);
+    TypeReference currentType = context.Host.GetArgumentType(context.Member, source.Self);
     bool isStatic = false;
     // For a static call the receiver is a type reference. It is swapped for a parameter expression
     // of that type, and the delegate slot takes BooleanType.
-    if(source.Self.ValueKind == ValueKind.Type)
+    if(source.Self.ValueKind == ValueKind.TypeName)
     {
       currentType = context.Host.BooleanType;
       isStatic = true;
@@ -473,14 +477,14 @@ public abstract class ExpressionBuilder
     }
     if(currentType == null)
     {
-      context.Host.AddDiagnostic(source.Self ?? source, ErrorCode.TypeNotInferred, "");
+      context.Host.AddDiagnostic(source.Self ?? source, OpCode.TypeNotInferred, "");
       return null;
     }
     if(currentType.IsDynamic)
     {
       currentType = context.Host.UnknownType;
     }
-    TypeRef selfType = currentType;
+    TypeReference selfType = currentType;
     types.Add(currentType);
     StringBuilder key = new StringBuilder();
     key.Append("Call|");
@@ -496,7 +500,7 @@ public abstract class ExpressionBuilder
     }
     key.Append('|');
     List<ArgumentSpec> argumentSpecs = new List<ArgumentSpec>();
-    TypeRef valueType = null;
+    TypeReference valueType = null;
     int index;
     for(index = 0; index < source.Arguments.Count; index++)
     {
@@ -512,7 +516,7 @@ public abstract class ExpressionBuilder
         }
         else
         {
-          context.Host.AddDiagnostic(source.Arguments[index].Value, ErrorCode.TypeNotInferred, "");
+          context.Host.AddDiagnostic(source.Arguments[index].Value, OpCode.TypeNotInferred, "");
           return null;
         }
       }
@@ -536,7 +540,7 @@ public abstract class ExpressionBuilder
     types.Add(context.Host.UnknownType);
     // Arity example: a call with two arguments gives four types plus the result, so five in all,
     // which is Func`5.
-    TypeRef funcType = context.Host.FindType("SYSTEM.FUNC`" + types.Count);
+    TypeReference funcType = context.Host.FindType("SYSTEM.FUNC`" + types.Count);
     MethodList invokeMethods = new MethodList();
     if(funcType == null)
     {
@@ -544,7 +548,7 @@ public abstract class ExpressionBuilder
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType.GetMethods(MemberFilter.Public, "INVOKE", invokeMethods);
+    funcType.GetMethods(TypeFindMethodsMask.None, "INVOKE", invokeMethods);
     if(invokeMethods.Count != 1)
     {
       context.Host.ReportError(source, OpCode.TypeNotFound, "System.Func`" + types.Count + ".Invoke");
@@ -553,7 +557,7 @@ public abstract class ExpressionBuilder
     }
     funcType = context.Host.InstantiateGeneric(funcType, types);
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeRef siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeRef[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
     MessageContext container = GetSiteContainer(context);
     if(container == null)
     {
@@ -564,7 +568,7 @@ public abstract class ExpressionBuilder
     {
       return null;
     }
-    Expression binder;
+    ExpressionNode binder;
     switch(source.InvokeKind)
     {
       case CallKind.GetProperty:
@@ -585,10 +589,10 @@ public abstract class ExpressionBuilder
     call.InvokeKind = CallKind.Default;
     call.TargetType = siteType;
     call.Method = createMethod;
-    call.Arguments.Add(binder, null, ArgumentMode.Positional);
+    call.Arguments.Add(binder, null, ParameterMode.Positional);
     call.ResultType = siteType;
     ExprNodeC init = new ExprNodeC(null);
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, UnaryOperator.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(source.Span);
@@ -598,12 +602,12 @@ public abstract class ExpressionBuilder
     call.Method = invokeMethod;
     call.TargetType = funcType;
     call.ResultType = context.Host.ConstraintMarkerType;
-    call.Arguments.Add(siteField, callSiteType, ArgumentMode.Positional);
-    call.Arguments.Add(source.Self, selfType, ArgumentMode.Positional);
+    call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
+    call.Arguments.Add(source.Self, selfType, ParameterMode.Positional);
     for(int i = 0; i < source.Arguments.Count; i++)
     {
       // types holds the site and the receiver first, so argument i sits at index i + 2.
-      call.Arguments.Add(source.Arguments[i].Value, types[i + 2], ArgumentMode.Positional);
+      call.Arguments.Add(source.Arguments[i].Value, types[i + 2], ParameterMode.Positional);
     }
     block.Value = call;
     return block;

@@ -1,5 +1,9 @@
 using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara;
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 
 public abstract class ExpressionHelper
 {

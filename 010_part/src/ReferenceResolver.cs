@@ -1,17 +1,21 @@
 using System;
 using System.Collections.Generic;
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 
 internal class ResolutionState
 {
     private bool isResolved;
     
-    private TypeRef returnType;
+    private TypeReference returnType;
     
-    private TypeRef parameterType;
+    private TypeReference parameterType;
     
-    private TypeRef elementType;
+    private TypeReference elementType;
     
-    private TypeRef containerType;
+    private TypeReference containerType;
     
     private MethodSymbol methodSignature;
     
@@ -31,7 +35,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ReturnType
+    public TypeReference ReturnType
     {
         get
         {
@@ -43,7 +47,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ParameterType
+    public TypeReference ParameterType
     {
         get
         {
@@ -55,7 +59,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ElementType
+    public TypeReference ElementType
     {
         get
         {
@@ -67,7 +71,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ContainerType
+    public TypeReference ContainerType
     {
         get
         {
@@ -122,7 +126,7 @@ internal class ExpressionResolver
     {
     }
 
-    internal static ExpressionNode ResolveExpression(CompilerProject ascope, ScopeContext blockScope, ExpressionNode exp, TypeRef requireType)
+    internal static ExpressionNode ResolveExpression(CompilerProject ascope, ScopeContext blockScope, ExpressionNode exp, TypeReference requireType)
     {
         // Builds an anonymous method whose parameters and result type are copied from the target
         // delegate's INVOKE method, with its body being the single expression.
@@ -134,7 +138,7 @@ internal class ExpressionResolver
         scope.Kind = ContextKind.AnonymousMethod;
         scope.RuleSet = anonymousMethod;
         var methods = new MethodCollection();
-        requireType.GetMethods(MemberFilter.All, "INVOKE", methods);
+        requireType.GetMethods(TypeFindMethodsMask.All, "INVOKE", methods);
         var invokeMethod = methods.GetMethod(0);
         // Takes the first INVOKE overload, index 0, with no check that one exists.
         anonymousMethod.MemberList.ResultType = ((OverloadResolver)ascope).InstantiateType(requireType, null, invokeMethod.Result.Type);
@@ -159,12 +163,12 @@ internal class ExpressionResolver
         exp = anonymousMethod;
         return ResolveCall(ascope, blockScope, requireType, anonymousMethod, null, null);
     }
-    public static bool TryBindInvoke(CompilerProject ascope, ScopeContext blockScope, TypeRef contextType, TypeSymbol codeParameters, TypeRef containerType, System.Collections.Generic.IList<TypeRef> typeParameters)
+    public static bool TryBindInvoke(CompilerProject ascope, ScopeContext blockScope, TypeReference contextType, TypeSymbol codeParameters, TypeReference containerType, System.Collections.Generic.IList<TypeReference> typeParameters)
     {
         var declaringClass = (ClassSymbol)(blockScope.Method != null ? blockScope.Method.DeclaringType : blockScope.CurrentType);
         if (declaringClass is null || blockScope.Method is null)
         {
-            ascope.AddDiagnostic(codeParameters, ErrorCode.GenTypeMismatch, "");
+            ascope.AddDiagnostic(codeParameters, OpCode.GenTypeMismatch, "");
             return false;
         }
 
@@ -182,10 +186,10 @@ internal class ExpressionResolver
             return false;
         }
         var token = ascope.InstantiateType(containerType, typeParameters, contextType);
-        var savedTypes = default(TypeRef[]);
+        var savedTypes = default(TypeReference[]);
         if (!codeParameters.IsStaticClass && !codeParameters.IsAbstract)
         {
-            savedTypes = new TypeRef[invokeMethod.ParameterCount];
+            savedTypes = new TypeReference[invokeMethod.ParameterCount];
             for (int i = 0; i < invokeMethod.ParameterCount; i++)
             {
                 var parameter = codeParameters.MemberList[i];
@@ -249,7 +253,7 @@ internal class ExpressionResolver
 
         return !abort;
     }
-    public static ExpressionNode? ResolveCall(CompilerProject ascope, ScopeContext blockScope, TypeRef contextType, TypeSymbol codeParameters, TypeRef containerType, System.Collections.Generic.IList<TypeRef> typeParameters)
+    public static ExpressionNode? ResolveCall(CompilerProject ascope, ScopeContext blockScope, TypeReference contextType, TypeSymbol codeParameters, TypeReference containerType, System.Collections.Generic.IList<TypeReference> typeParameters)
     {
         // Hint is set only when empty, so an outer position given by the caller takes priority.
         if (blockScope.Hint is null) blockScope.Hint = codeParameters.Position;
@@ -258,7 +262,7 @@ internal class ExpressionResolver
         var declaringClass = (ClassSymbol)(blockScope.Method != null ? blockScope.Method.DeclaringType : blockScope.CurrentType);
         if (declaringClass is null || blockScope.Method is null)
         {
-            ascope.AddDiagnostic(codeParameters, ErrorCode.GenTypeMismatch, "");
+            ascope.AddDiagnostic(codeParameters, OpCode.GenTypeMismatch, "");
             return null;
         }
 
@@ -319,11 +323,11 @@ internal class TypeInferenceVisitor : ExpressionRewriter
 {
     private ScopeContext scope;
 
-    private TypeRef resultType;
+    private TypeReference resultType;
 
     private bool checkType;
 
-    public TypeRef? ResultType
+    public TypeReference? ResultType
     {
         get
         {
@@ -437,7 +441,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         // mismatch against Boolean.
         if (type == null || type.TypeKind != 1)
         {
-            this.scope.Host.AddDiagnostic(value, ErrorCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, value) + "|Boolean");
+            this.scope.Host.AddDiagnostic(value, OpCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, value) + "|Boolean");
             this.scope.Host.HasFatalError = true;
         }
         return value;
@@ -471,7 +475,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                     var initial = node.Declarations[i].Reference.Value.Value;
                     var original = this.ResolveValue(node.Declarations[i].Reference.Value.Value);
                     for (int j = 0; j < node.Count; j++)
-                        if (node[j].Kind == NodeKind.TAssignment && ((AssignNode)node[j]).Target == node.Declarations[i].Reference && ReferenceEquals(((AssignNode)node[j]).Source, initial))
+                        if (node[j].Kind == ElementType.TAssignment && ((AssignNode)node[j]).Target == node.Declarations[i].Reference && ReferenceEquals(((AssignNode)node[j]).Source, initial))
                         {
                             ((AssignNode)node[j]).Source = original;
                             break;
@@ -481,7 +485,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                     node.Declarations[i].Type = this.scope.Host.GetArgumentType(this.scope.Method, original);
                     if (node.Declarations[i].Type == null)
                     {
-                        this.scope.Host.AddDiagnostic(node.Declarations[i].Reference.Value.Value, ErrorCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, original) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COUnknownType);
+                        this.scope.Host.AddDiagnostic(node.Declarations[i].Reference.Value.Value, OpCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, original) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COUnknownType);
                         this.scope.Host.HasFatalError = true;
                     }
                     node.Declarations[i].Reference.Value.Type = node.Declarations[i].Type;
@@ -513,7 +517,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         var type = this.scope.Host.GetArgumentType(this.scope.Method, node.Right);
         if (type == null)
         {
-            this.scope.Host.AddDiagnostic(node.Condition, ErrorCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
+            this.scope.Host.AddDiagnostic(node.Condition, OpCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
             this.scope.Host.HasFatalError = true;
         }
         // Kind 203 is unwrapped to its SubType before the kind check.
@@ -535,7 +539,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             case 12: break;
             case 203: break;
             default:
-                this.scope.Host.AddDiagnostic(node.Right, ErrorCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
+                this.scope.Host.AddDiagnostic(node.Right, OpCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
                 this.scope.Host.HasFatalError = true;
                 break;
         }
@@ -546,7 +550,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             type = this.scope.Host.GetArgumentType(this.scope.Method, node.Result);
             if (type == null || Helpers.IsIntegerType(type.TypeKind) == false)
             {
-                this.scope.Host.AddDiagnostic(node.Result, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|Integer");
+                this.scope.Host.AddDiagnostic(node.Result, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|Integer");
                 this.scope.Host.HasFatalError = true;
             }
         }
@@ -569,7 +573,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         var type = this.scope.Host.GetArgumentType(this.scope.Method, node.Guard);
         if (type == null)
         {
-            this.scope.Host.AddDiagnostic(node.Guard, ErrorCode.GenTypeMismatch, "");
+            this.scope.Host.AddDiagnostic(node.Guard, OpCode.GenTypeMismatch, "");
             this.scope.Host.HasFatalError = true;
         }
         if (type.IsFuture)
@@ -598,7 +602,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             }
             else
             {
-                this.scope.Host.AddDiagnostic(node.Guard, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|IEnumerable/IEnumerable<T>");
+                this.scope.Host.AddDiagnostic(node.Guard, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|IEnumerable/IEnumerable<T>");
                 this.scope.Host.HasFatalError = true;
             }
         }

@@ -49,11 +49,14 @@ namespace ڄ
     /// <summary>What a method declared in source holds beyond its signature.</summary>
     public partial class MethodDefinition
     {
-        /// <summary>The method's statements.</summary>
-        public ExpressionNode Body { get; set; }
+        /// <summary>The method's statements (a block of statement nodes).</summary>
+        public CodeModel.ElementBase2 Body { get; set; }
 
         /// <summary>The scope the method's body resolves in, made once by ScopeContext.Resolve.</summary>
         internal TypeScope parentType;
+
+        /// <summary>The hidden class of the method's dynamic call sites; null until the first one is made.</summary>
+        public MessageContext SiteContainer { get; set; }
 
         /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
         public ClassSymbol ClosureClass { get; set; }
@@ -73,6 +76,7 @@ namespace ڄ
             if (position == null && location is TypeReference) position = ((TypeReference)location).Position;
             if (position == null && location is MemberDefinition) position = ((MemberDefinition)location).Position;
             if (position == null && location is AspectDeclaration) position = ((AspectDeclaration)location).Position;
+            if (position == null && location is CodeModel.ElementBase2) position = ((CodeModel.ElementBase2)location).Position;
             Assign(position);
         }
     }

@@ -2887,8 +2887,8 @@ namespace ᅂ {
                 RegisterType(type);
                 ڄ.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", ڄ.MethodKind2.Constructor, false, ڄ.AccessLevel.Private);
                 constructor.ᛒ = true;
-                constructor.Body = new ڄ.ScopeBlock2(null);
-                ExpressionVerifier.CheckObjectCreation(this, constructor.Body as ڄ.BlockNode2, type, constructor);
+                constructor.Body = new ScopeBlock2(null);
+                ExpressionVerifier.CheckObjectCreation(this, constructor.Body as BlockNode2, type, constructor);
                 AddCompilerGeneratedAttribute(type);
             }
             return type;

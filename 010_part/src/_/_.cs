@@ -174,10 +174,10 @@ namespace ᅂ
             else
             {
                 selfField = method.ClosureClass.CreateField();
-                selfField.Static = true;
+                selfField.IsStatic = true;
                 selfField.Final = true;
                 selfField.Position.Assign(method.Position);
-                selfField.Sig = selfType;
+                selfField.Type = selfType;
                 selfField.SetNames("@Self", "@SELF");
                 method.ClosureClass.Self = new ParamRefNode();
                 ((ParamRefNode)method.ClosureClass.Self).Field = selfField;
@@ -200,7 +200,7 @@ namespace ᅂ
                 selfAssignment.Target = new ParamRefNode();
                 ((ParamRefNode)selfAssignment.Target).Instance = new Prirara.Compiler.NullExpression();
                 ((ParamRefNode)selfAssignment.Target).Field = selfField;
-                selfAssignment.jpa = new ArgumentLoad(0);
+                selfAssignment.Value = new ArgumentLoad(0);
             }
             // Entries owned by the rewritten method are handed to the new outer method before the
             // definition turns into MoveNext, so they keep pointing at the public signature.
@@ -237,21 +237,21 @@ namespace ᅂ
             }
             AssignNode statement = new AssignNode(original.Body);
             statement.Target = new DefaultValueNode();
-            statement.jpa = new CallNode();
-            ((CallNode)statement.jpa).Method = constructor;
-            ((CallNode)statement.jpa).OwnerType = closureType;
-            ((CallNode)statement.jpa).Kind = (CallKind)2;
+            statement.Value = new CallNode();
+            ((CallNode)statement.Value).Method = constructor;
+            ((CallNode)statement.Value).OwnerType = closureType;
+            ((CallNode)statement.Value).Kind = (CallKind)2;
             // The outer body builds the class, passing a NullExpression in the self slot and then
             // each incoming argument by position.
             if (selfField != null)
             {
-                ((CallNode)statement.jpa).Arguments.Add().Value = new Prirara.Compiler.NullExpression();
+                ((CallNode)statement.Value).Arguments.Add().Value = new Prirara.Compiler.NullExpression();
             }
             for (int i = 0; i < original.Parameters.Count; i += 1)
             {
-                ((CallNode)statement.jpa).Arguments.Add().Value = new ArgumentLoad(i);
+                ((CallNode)statement.Value).Arguments.Add().Value = new ArgumentLoad(i);
             }
-            ((CallNode)statement.jpa).ResolvedType = closureType;
+            ((CallNode)statement.Value).ResolvedType = closureType;
             ((BlockNode2)original.Body).Add(statement);
             for (int i = 0; i < original.Parameters.Count; i += 1)
             {
@@ -264,11 +264,11 @@ namespace ᅂ
                 }
                 FieldSymbol parameterField = method.Scope.CreateField();
                 parameterField.Final = true;
-                parameterField.Static = true;
+                parameterField.IsStatic = true;
                 parameterField.Visibility = AccessLevel.Private;
                 parameterField.SetNames(original.Parameters[i].Name, original.Parameters[i].jru);
-                parameterField.Sig = ((OverloadResolver)project).InstantiateGenerics(selfType, null, original.Parameters[i].Type);
-                CompilerProject.AddParameter(constructor, parameterField.Name, parameterField.UpperName, parameterField.Sig, ParameterMode.Positional);
+                parameterField.Type = ((OverloadResolver)project).InstantiateGenerics(selfType, null, original.Parameters[i].Type);
+                CompilerProject.AddParameter(constructor, parameterField.Name, parameterField.UpperName, parameterField.Type, ParameterMode.Positional);
                 statement = new AssignNode(constructor.Body);
                 ((ScopeBlock2)constructor.Body).Add(statement);
                 statement.Target = new ParamRefNode();
@@ -276,21 +276,21 @@ namespace ᅂ
                 ((ParamRefNode)statement.Target).Field = parameterField;
                 // Constructor arguments are shifted by one when a self parameter comes first. With
                 // a self field, parameter 0 loads argument 1.
-                statement.jpa = new ArgumentLoad(i + (selfField == null ? 0 : 1));
+                statement.Value = new ArgumentLoad(i + (selfField == null ? 0 : 1));
             }
             FieldSymbol currentField = method.ClosureClass.CreateField();
-            currentField.Static = true;
+            currentField.IsStatic = true;
             currentField.Final = true;
             currentField.Position.Assign(method.Position);
             // Without an element type, @Current falls back to UnknownType and only the non-generic
             // members exist.
-            currentField.Sig = project.InstantiateGenerics(selfType, elementType == null ? project.UnknownType : elementType);
+            currentField.Type = project.InstantiateGenerics(selfType, elementType == null ? project.UnknownType : elementType);
             currentField.SetNames("@Current", "@CURRENT");
             FieldSymbol stateField = method.ClosureClass.CreateField();
             stateField.Position.Assign(method.Position);
             stateField.Final = true;
-            stateField.Static = true;
-            stateField.Sig = project.Int32ValueType;
+            stateField.IsStatic = true;
+            stateField.Type = project.Int32ValueType;
             stateField.SetNames("@State", "@STATE");
             MethodList foundMethods = new MethodList();
             MethodDefinition getCurrent = CompilerProject.CreateMethod(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Normal, false, AccessLevel.Public);
@@ -304,9 +304,9 @@ namespace ᅂ
             statement = new AssignNode(getCurrent.Body);
             ((BlockNode2)getCurrent.Body).Add(statement);
             statement.Target = new DefaultValueNode();
-            statement.jpa = new ParamRefNode();
-            ((ParamRefNode)statement.jpa).Field = currentField;
-            ((ParamRefNode)statement.jpa).Instance = new Prirara.Compiler.NullExpression();
+            statement.Value = new ParamRefNode();
+            ((ParamRefNode)statement.Value).Field = currentField;
+            ((ParamRefNode)statement.Value).Instance = new Prirara.Compiler.NullExpression();
             ConstantExpression implementation = new ConstantExpression();
             // GetItem(0) takes the first match by name. Clear is needed because foundMethods is reused
             // for every later lookup.
@@ -370,10 +370,10 @@ namespace ᅂ
             statement.Target = new DefaultValueNode();
             // GetEnumerator chooses between two branches by comparing @State against a constant.
             // The other branch builds a new instance from the stored self and parameter fields.
-            statement.jpa = new ConditionalExpression();
-            ((ConditionalExpression)statement.jpa).Type = method.ClosureClass.SelfType;
+            statement.Value = new ConditionalExpression();
+            ((ConditionalExpression)statement.Value).Type = method.ClosureClass.SelfType;
             BinaryNode condition = new BinaryNode();
-            ((ConditionalExpression)statement.jpa).ᜣ = condition;
+            ((ConditionalExpression)statement.Value).ᜣ = condition;
             condition.Type = project.CharType;
             condition.jjg = new ᅀ();
             ((ᅀ)condition.jjg).Value = new ConstantValue(project.Int32ValueType);
@@ -381,27 +381,27 @@ namespace ᅂ
             ((ParamRefNode)condition.jjf).Field = stateField;
             ((ParamRefNode)condition.jjf).Instance = new Prirara.Compiler.NullExpression();
             condition.jje = (ڃ)15;
-            ((ConditionalExpression)statement.jpa).jiz = new Prirara.Compiler.NullExpression();
-            ((ConditionalExpression)statement.jpa).jiy = new CallNode();
-            ((CallNode)((ConditionalExpression)statement.jpa).jiy).Method = constructor;
-            ((CallNode)((ConditionalExpression)statement.jpa).jiy).OwnerType = method.ClosureClass.SelfType;
-            ((CallNode)((ConditionalExpression)statement.jpa).jiy).Kind = (CallKind)2;
+            ((ConditionalExpression)statement.Value).jiz = new Prirara.Compiler.NullExpression();
+            ((ConditionalExpression)statement.Value).jiy = new CallNode();
+            ((CallNode)((ConditionalExpression)statement.Value).jiy).Method = constructor;
+            ((CallNode)((ConditionalExpression)statement.Value).jiy).OwnerType = method.ClosureClass.SelfType;
+            ((CallNode)((ConditionalExpression)statement.Value).jiy).Kind = (CallKind)2;
             if (selfField != null)
             {
-                ((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments.Add().Value = new ParamRefNode();
-                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments[0].Value).Instance = new Prirara.Compiler.NullExpression();
-                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments[0].Value).Field = selfField;
+                ((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments.Add().Value = new ParamRefNode();
+                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments[0].Value).Instance = new Prirara.Compiler.NullExpression();
+                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments[0].Value).Field = selfField;
             }
             for (int i = 0; i < original.Parameters.Count; i += 1)
             {
                 ParamRefNode argument = new ParamRefNode();
-                ((CallNode)((ConditionalExpression)statement.jpa).jiy).Arguments.Add().Value = argument;
+                ((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments.Add().Value = argument;
                 // Stored parameters are found by their jru name on the class, so the field names
                 // set at line 233 must stay unique there.
                 argument.Field = method.ClosureClass.GetVar((TypeFindMethodsMask)2, original.Parameters[i].jru);
                 argument.Instance = new Prirara.Compiler.NullExpression();
             }
-            ((CallNode)((ConditionalExpression)statement.jpa).jiy).ResolvedType = method.ClosureClass.SelfType;
+            ((CallNode)((ConditionalExpression)statement.Value).jiy).ResolvedType = method.ClosureClass.SelfType;
             implementation = new ConstantExpression();
             project.FutureBaseType.GetMethods(TypeFindMethodsMask.None, "GETENUMERATOR", foundMethods);
             implementation.Container = foundMethods.GetItem(0);
@@ -455,10 +455,10 @@ namespace ᅂ
             }
             string name = Helpers.MakeUniqueName(method.Scope, variable.Name);
             FieldSymbol field = method.ClosureClass.CreateField();
-            field.Static = true;
+            field.IsStatic = true;
             field.Final = true;
             field.SetNames(name, Helpers.ToUpperFast(name));
-            field.Sig = variable.ᜋ;
+            field.Type = variable.ᜋ;
             field.CustomAttributes = variable.ᜊ;
             // A ᜈ variable reports an error and marks the project, but the field is kept and true
             // is still returned.
