@@ -122,7 +122,11 @@ namespace CodeModel
 {
     using ڄ;
 
-    /// <summary>A local declared by a statement (a loop's iterator variable): its place, type and name.</summary>
+    /// <summary>
+    /// A local declared by a statement (a loop's iterator variable, a with item) or a temporary an
+    /// expression shares (the middle of a range test): its place, type and name, and the value it
+    /// holds, which an ExpressionWrapper reads; how that value is produced (MethodKind).
+    /// </summary>
     public class ArgumentItem
     {
         private readonly SourcePosition position = new SourcePosition();
@@ -130,5 +134,8 @@ namespace CodeModel
         public SourcePosition Position { get { return position; } }
         public TypeReference Type { get; set; }
         public string Name { get; set; }
+        public ExpressionNode Value { get; set; }
+        public bool IsReadOnly { get; set; }
+        public MethodKind MethodKind { get; set; }
     }
 }

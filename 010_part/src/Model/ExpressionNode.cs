@@ -224,12 +224,22 @@ namespace ڄ
     /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
     public class ExpressionWrapper : ExpressionNode
     {
+        public ExpressionWrapper()
+        {
+        }
+
+        /// <summary>A use of the statement-declared variable (or shared temporary) target.</summary>
+        public ExpressionWrapper(CodeModel.ArgumentItem target)
+        {
+            Target = target;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
-        public WrappedVariable Target { get; set; }
+        public CodeModel.ArgumentItem Target { get; set; }
 
         /// <summary>The wrapped variable as the validator and the parsers read it (the same as Target).</summary>
-        public WrappedVariable Value { get { return Target; } set { Target = value; } }
-        public WrappedVariable Inner { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Value { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Inner { get { return Target; } set { Target = value; } }
     }
 
     /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>
@@ -238,18 +248,6 @@ namespace ڄ
         Synchronous,
         Deferred,
         Async,
-    }
-
-    /// <summary>
-    /// The variable an ExpressionWrapper stands for: its type, its initial value, whether it may be
-    /// assigned and how its value is produced.
-    /// </summary>
-    public class WrappedVariable
-    {
-        public TypeReference Type { get; set; }
-        public ExpressionNode Value { get; set; }
-        public bool IsReadOnly { get; set; }
-        public MethodKind MethodKind { get; set; }
     }
 
     /// <summary>a[i, j].</summary>

@@ -296,7 +296,7 @@ namespace ᅂ {
                 project.HasFatalError = true;
                 return null;
             }
-            ڄ.ArgumentItem shared = new ڄ.ArgumentItem();
+            CodeModel.ArgumentItem shared = new CodeModel.ArgumentItem();
             shared.Position.Assign(location);
             shared.Value = middle;
             shared.Type = middleType;
@@ -313,7 +313,7 @@ namespace ᅂ {
                 case ڄ.ResolveResult.None:
                     return null;
                 default:
-                    combined.ᜣ = bound;
+                    combined.Condition = bound;
                     leftType = project.GetArgumentType(scope.ContextReference, bound);
                     if (leftType.TypeCode != 1) {
                         project.AddDiagnostic(left, OpCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
@@ -327,14 +327,14 @@ namespace ᅂ {
                         case ڄ.ResolveResult.None:
                             return null;
                         default:
-                            combined.jiz = bound;
+                            combined.WhenTrue = bound;
                             leftType = project.GetArgumentType(scope.ContextReference, bound);
                             if (leftType.TypeCode != 1) {
                                 project.AddDiagnostic(left, OpCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                                 project.HasFatalError = true;
                                 return null;
                             }
-                            combined.jiy = new CodeModel.ConstantInitializer(project.CharType, false);
+                            combined.WhenFalse = new CodeModel.ConstantInitializer(project.CharType, false);
                             combined.Type = project.CharType;
                             expression.Result = combined;
                             return expression;

@@ -373,7 +373,7 @@ namespace ᅂ
             statement.Value = new ConditionalExpression();
             ((ConditionalExpression)statement.Value).Type = method.ClosureClass.SelfType;
             BinaryNode condition = new BinaryNode();
-            ((ConditionalExpression)statement.Value).ᜣ = condition;
+            ((ConditionalExpression)statement.Value).Condition = condition;
             condition.Type = project.CharType;
             condition.jjg = new ᅀ();
             ((ᅀ)condition.jjg).Value = new ConstantValue(project.Int32ValueType);
@@ -381,27 +381,27 @@ namespace ᅂ
             ((ParamRefNode)condition.jjf).Field = stateField;
             ((ParamRefNode)condition.jjf).Instance = new Prirara.Compiler.NullExpression();
             condition.jje = (ڃ)15;
-            ((ConditionalExpression)statement.Value).jiz = new Prirara.Compiler.NullExpression();
-            ((ConditionalExpression)statement.Value).jiy = new CallNode();
-            ((CallNode)((ConditionalExpression)statement.Value).jiy).Method = constructor;
-            ((CallNode)((ConditionalExpression)statement.Value).jiy).OwnerType = method.ClosureClass.SelfType;
-            ((CallNode)((ConditionalExpression)statement.Value).jiy).Kind = (CallKind)2;
+            ((ConditionalExpression)statement.Value).WhenTrue = new Prirara.Compiler.NullExpression();
+            ((ConditionalExpression)statement.Value).WhenFalse = new CallNode();
+            ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Method = constructor;
+            ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).OwnerType = method.ClosureClass.SelfType;
+            ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Kind = (CallKind)2;
             if (selfField != null)
             {
-                ((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments.Add().Value = new ParamRefNode();
-                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments[0].Value).Instance = new Prirara.Compiler.NullExpression();
-                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments[0].Value).Field = selfField;
+                ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Arguments.Add().Value = new ParamRefNode();
+                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Arguments[0].Value).Instance = new Prirara.Compiler.NullExpression();
+                ((ParamRefNode)((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Arguments[0].Value).Field = selfField;
             }
             for (int i = 0; i < original.Parameters.Count; i += 1)
             {
                 ParamRefNode argument = new ParamRefNode();
-                ((CallNode)((ConditionalExpression)statement.Value).jiy).Arguments.Add().Value = argument;
+                ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Arguments.Add().Value = argument;
                 // Stored parameters are found by their jru name on the class, so the field names
                 // set at line 233 must stay unique there.
                 argument.Field = method.ClosureClass.GetVar((TypeFindMethodsMask)2, original.Parameters[i].jru);
                 argument.Instance = new Prirara.Compiler.NullExpression();
             }
-            ((CallNode)((ConditionalExpression)statement.Value).jiy).ResolvedType = method.ClosureClass.SelfType;
+            ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).ResolvedType = method.ClosureClass.SelfType;
             implementation = new ConstantExpression();
             project.FutureBaseType.GetMethods(TypeFindMethodsMask.None, "GETENUMERATOR", foundMethods);
             implementation.Container = foundMethods.GetItem(0);

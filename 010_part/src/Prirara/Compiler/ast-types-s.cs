@@ -193,14 +193,14 @@ namespace Prirara.Compiler
 		private ExpressionNode ConditionValue;
 		private ExpressionNode WhenTrueValue;
 		private ExpressionNode WhenFalseValue;
-		private TypeReference TrueTypeValue;
-		private TypeReference FalseTypeValue;
+		private OperatorKind TrueTypeValue;
+		private OperatorKind FalseTypeValue;
 		private ArgumentItem LocationValue;
 		private ExpressionNode ResultValue;
 		public ConditionalExpression2()
 		{
 		}
-		public ConditionalExpression2(ExpressionNode condition, ExpressionNode whenTrue, ExpressionNode whenFalse, TypeReference trueType, TypeReference falseType)
+		public ConditionalExpression2(ExpressionNode condition, ExpressionNode whenTrue, ExpressionNode whenFalse, OperatorKind trueType, OperatorKind falseType)
 		{
 			ConditionValue = condition;
 			WhenTrueValue = whenTrue;
@@ -212,8 +212,9 @@ namespace Prirara.Compiler
 		public ExpressionNode Condition { get { return ConditionValue; } set { ConditionValue = value; } }
 		public ExpressionNode WhenTrue { get { return WhenTrueValue; } set { WhenTrueValue = value; } }
 		public ExpressionNode WhenFalse { get { return WhenFalseValue; } set { WhenFalseValue = value; } }
-		public TypeReference TrueType { get { return TrueTypeValue; } set { TrueTypeValue = value; } }
-		public TypeReference FalseType { get { return FalseTypeValue; } set { FalseTypeValue = value; } }
+		/// <summary>The operators of a range test left op1 middle op2 right (the first and the second).</summary>
+		public OperatorKind TrueType { get { return TrueTypeValue; } set { TrueTypeValue = value; } }
+		public OperatorKind FalseType { get { return FalseTypeValue; } set { FalseTypeValue = value; } }
 		public ArgumentItem Location { get { return LocationValue; } set { LocationValue = value; } }
 		public ExpressionNode Result { get { return ResultValue; } set { ResultValue = value; } }
 	}
