@@ -8,6 +8,9 @@ namespace ڄ
         /// <summary>The name upper-cased, as lookups key it.</summary>
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The access the method is declared with.</summary>
+        public AccessLevel Visibility { get; set; }
+
         /// <summary>An accessor or operator method (get_/set_/add_/remove_/raise_/op_ names), not shown under its own name.</summary>
         public bool IsSpecialName { get; set; }
 

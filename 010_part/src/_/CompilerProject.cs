@@ -711,7 +711,7 @@ namespace ᅂ {
         }
 
         internal ڄ.ExpressionNode ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ExpressionNode value) {
-            while (value.ValueKind == ڄ.ValueKind.ᘇ) {
+            while (value.ValueKind == ڄ.ValueKind.Argument) {
                 CodeModel.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).Index];
                 if (parameter.Resolution == null)
                     return value;
@@ -1282,7 +1282,7 @@ namespace ᅂ {
         }
 
         internal ڄ.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference, int depth) {
-            ScopeContext ownScope = reference.ކ as ScopeContext;
+            ScopeContext ownScope = reference.Compiler as ScopeContext;
             if (ownScope != null)
                 scope = ownScope;
             if (reference.Parent != null) {
@@ -1301,12 +1301,12 @@ namespace ᅂ {
                 return null;
             if (scope == null)
                 return null;
-            if ((reference.ކ != null) && (reference.ކ.CurrentType != null)) {
-                TypeValidator.ValidateTypeDefinition(this, reference.ކ.CurrentType as ڄ.ClassSymbol);
+            if ((reference.Compiler != null) && (reference.Compiler.CurrentType != null)) {
+                TypeValidator.ValidateTypeDefinition(this, reference.Compiler.CurrentType as ڄ.ClassSymbol);
             }
             ڄ.TypeReference found;
             if (reference.Parent != null) {
-                found = reference.Parent.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.ކ, reference.Parent, true), reference.UniqueName);
+                found = reference.Parent.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.Compiler, reference.Parent, true), reference.UniqueName);
                 if ((found != null) && (reference.Parent != null) && (reference.Parent.Kind == ڄ.TypeKind.GenericInstance) && (found.Kind != ڄ.TypeKind.GenericInstance)) {
                     ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
                     instance.TypeArguments.AddRange(((ڄ.GenericInstance)reference.Parent).TypeArguments);
@@ -1561,8 +1561,8 @@ namespace ᅂ {
                             if (instanceField != null) {
                                 ڄ.FieldAccessExpression access = new ڄ.FieldAccessExpression();
                                 access.Type = classType.MetaClass;
-                                access.jja = instanceField;
-                                access.Type = instanceField.irf;
+                                access.Field = instanceField;
+                                access.Type = instanceField.FieldType;
                                 access.Position.Assign(argument.Value.Position);
                                 argument.Value = access;
                                 return true;
@@ -1605,18 +1605,18 @@ namespace ᅂ {
                         return false;
                     }
                 }
-                if (argument.Value.ValueKind == ڄ.ValueKind.ᘀ) {
+                if (argument.Value.ValueKind == ڄ.ValueKind.CollectionLiteral) {
                     if (!CanPassArguments(scope.ContextReference, (ڄ.ArrayExpression)argument.Value, targetType, genericArguments))
                         return false;
                 } else {
                     if (targetType.IsNullable && (argument.Value.ValueKind == ڄ.ValueKind.Nil))
                         return true;
                     if (scope.Kind == ڄ.ContextKind.AttributeArgument) {
-                        if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).jif == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0))) {
+                        if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0))) {
                             return !targetType.IsValueType && targetType != UnknownType;
                         }
                     }
-                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).jif == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0)))) {
+                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0)))) {
                         ڄ.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
                         if ((argumentType != null) && targetType.IsFuture && !argumentType.IsDelegate)
                             targetType = targetType.GetGenInstParam(0);
@@ -1693,7 +1693,7 @@ namespace ᅂ {
                 ڄ.ParameterSymbol parameter = method.GetParameter(arguments.Order[i]);
                 ڄ.ExpressionNode value = arguments[i].Value;
                 if (parameter.Modifier != ڄ.ParameterMode.Positional) {
-                    if (!RequiresValidation(scope.ContextReference as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.ᘄ) && (((ڄ.MethodDefinition)scope.ContextReference).ᛐ[((ڄ.ConstantHandle)value).jhw].ᜈ))) {
+                    if (!RequiresValidation(scope.ContextReference as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.Local) && (((ڄ.MethodDefinition)scope.ContextReference).Locals[((ڄ.ConstantHandle)value).LocalIndex].IsReadOnly))) {
                         ReportError(value.Position, OpCode.ᥗ, (i + 1).ToString());
                         HasFatalError = true;
                         return false;
@@ -1704,7 +1704,7 @@ namespace ᅂ {
                     if (paramsCount == 1) {
                         paramsParameter = parameter;
                         ڄ.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
-                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.ᘀ) || (value.ValueKind == ڄ.ValueKind.Nil)))
+                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.CollectionLiteral) || (value.ValueKind == ڄ.ValueKind.Nil)))
                             passedAsArray = true;
                     } else
                         passedAsArray = false;
@@ -1907,7 +1907,7 @@ namespace ᅂ {
                     leftType = AnonymousObjectType;
                 else leftType = rightType;
             }
-            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.ᘀ) && (((ڄ.ArrayExpression)right).Type == null) && (op == ڄ.OperatorKind.In)) {
+            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.CollectionLiteral) && (((ڄ.ArrayExpression)right).Type == null) && (op == ڄ.OperatorKind.In)) {
                 ((ڄ.ArrayExpression)right).Type = UnknownType.GetAsSimpleArray();
                 return CharType;
             }
@@ -2521,7 +2521,7 @@ namespace ᅂ {
                         attribute.NamedArguments[i].SetNames(field.Name, attribute.NamedArguments[i].UpperName);
                         attribute.NamedArguments[i].IsField = true;
                         try {
-                            ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, field.irf);
+                            ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, field.FieldType);
                             if (attribute.NamedArguments[i].Value == null)
                                 throw new System.Exception();
                         } catch  {
@@ -2667,7 +2667,7 @@ namespace ᅂ {
                 value = creation;
                 return true;
             }
-            if ((value == null || ((value.ValueKind != ڄ.ValueKind.ᘁ) && (value.ValueKind != ڄ.ValueKind.ᘀ) && !CallBinder.Ⲝ(this, scope, value))))
+            if ((value == null || ((value.ValueKind != ڄ.ValueKind.InlineArray) && (value.ValueKind != ڄ.ValueKind.CollectionLiteral) && !CallBinder.Ⲝ(this, scope, value))))
                 return false;
             if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
                 ڄ.MethodList methods = new ڄ.MethodList();
@@ -2718,7 +2718,7 @@ namespace ᅂ {
             }
             if ((value != null) && (value.ValueKind == ڄ.ValueKind.Nil) && (targetType != null)) {
                 if (targetType.IsNullable || !targetType.IsValueType) {
-                    ((ڄ.LiteralNode)value).jif = targetType;
+                    ((ڄ.LiteralNode)value).LiteralType = targetType;
                     return true;
                 }
             }
@@ -2788,27 +2788,27 @@ namespace ᅂ {
         internal bool ValidateInitializerItems(ScopeContext scope, ڄ.CompositeValue composite) {
             composite.Type = InferArrayElementType(scope.ContextReference, composite);
             if (composite.Type == null) {
-                AddDiagnostic(composite.jia[0].Value, OpCode.ᢤ, ""
+                AddDiagnostic(composite.Items[0].Value, OpCode.ᢤ, ""
                     );
                 return false;
             }
-            for (int i = 0; i < composite.jia.Count; i++) {
-                ڄ.ExpressionNode item = composite.jia[i].Value;
+            for (int i = 0; i < composite.Items.Count; i++) {
+                ڄ.ExpressionNode item = composite.Items[i].Value;
                 ڄ.TypeReference itemType = GetArgumentType(scope.ContextReference, item);
-                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.GenericParameter) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.ContextReference) && (((ڄ.CallNode)item).Kind == ڄ.CallKind.Constructor))))) {
-                    if (i + 1 < composite.jia.Count) {
-                        ReportNotice(composite.jia[i + 1].Value, SignatureFlags.IgnoredItems, ""
+                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.GenericParameter) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.Call) && (((ڄ.CallNode)item).Kind == ڄ.CallKind.Constructor))))) {
+                    if (i + 1 < composite.Items.Count) {
+                        ReportNotice(composite.Items[i + 1].Value, SignatureFlags.IgnoredItems, ""
                             );
-                        for (int j = composite.jia.Count - 1; j > i; j--) {
-                            composite.jia.RemoveAt(j);
+                        for (int j = composite.Items.Count - 1; j > i; j--) {
+                            composite.Items.RemoveAt(j);
                         }
                         break;
                     }
                 }
-                if (i == composite.jia.Count - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
+                if (i == composite.Items.Count - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
                     item = new ڄ.UnaryNode(item, composite.Type, ڄ.څ.Cast);
                     item.Position.Assign(item);
-                    composite.jia[i].Value = item;
+                    composite.Items[i].Value = item;
                     if (!CallBinder.Ⲝ(this, scope, item))
                         HasFatalError = true;
                 }
@@ -2821,14 +2821,14 @@ namespace ᅂ {
         }
 
         public static bool IsPureValue(ScopeContext scope, ڄ.ExpressionNode value) {
-            if (value.ValueKind == ڄ.ValueKind.Body) {
-                value = ((ڄ.BlockNode)value).ᚚ;
+            if (value.ValueKind == ڄ.ValueKind.Statement) {
+                value = ((ڄ.BlockNode)value).ResultExpression;
                 if (value == null)
                     return false;
             }
-            if (value.ValueKind == ڄ.ValueKind.ᘣ) return true;
-            if (value.ValueKind == ڄ.ValueKind.ContextReference) return (((ڄ.CallNode)value).ᙿ == null) || IsPureValue(scope, ((ڄ.CallNode)value).ᙿ);
-            if (value.ValueKind == ڄ.ValueKind.ᘉ) return IsPureValue(scope, ((ڄ.ByRefArgument)value).jjq);
+            if (value.ValueKind == ڄ.ValueKind.Constant) return true;
+            if (value.ValueKind == ڄ.ValueKind.Call) return (((ڄ.CallNode)value).Self == null) || IsPureValue(scope, ((ڄ.CallNode)value).Self);
+            if (value.ValueKind == ڄ.ValueKind.OutArgument) return IsPureValue(scope, ((ڄ.ByRefArgument)value).Inner);
             return false;
         }
 

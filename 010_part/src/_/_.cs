@@ -460,9 +460,9 @@ namespace ᅂ
             field.SetNames(name, Helpers.ToUpperFast(name));
             field.Type = variable.ᜋ;
             field.CustomAttributes = variable.ᜊ;
-            // A ᜈ variable reports an error and marks the project, but the field is kept and true
+            // A IsReadOnly variable reports an error and marks the project, but the field is kept and true
             // is still returned.
-            if (variable.ᜈ)
+            if (variable.IsReadOnly)
             {
                 project.ggm(variable.Position, OpCode.ᡔ, "");
                 project.ᝂ = true;

@@ -48,6 +48,9 @@ namespace BranoMex.Prirara.Compiler {
 			}
 		}
 
+		/// <summary>The scope the reference was written in, where it is resolved (TypeResolver.LookupTypeByName sets it).</summary>
+		public ResolutionContext Compiler { get; set; }
+
 		public bool IsMarked {
 			get {
 				return __IsMarked;
