@@ -288,7 +288,6 @@ namespace ڄ
     public class ConstantSymbol : FieldSymbol
     {
         /// <summary>The constant's declared type (the same as FieldType).</summary>
-        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
         public ConstantValue Value { get; set; }
     }
 

@@ -129,6 +129,22 @@ namespace ڄ
         public ContextKind Kind { get; set; }
     }
 
+    /// <summary>The field's type under the name the rewriters and constants read (the same as FieldType).</summary>
+    public partial class FieldSymbol
+    {
+        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
+    }
+
+    /// <summary>What a closure class (an iterator's or a method's captured variables) holds.</summary>
+    public partial class ClassSymbol
+    {
+        /// <summary>How the closure reaches the instance it was made for (the @Self field read through the closure).</summary>
+        public ExpressionNode Self { get; set; }
+
+        /// <summary>The @Current field the generated getters of an iterator read.</summary>
+        public ExpressionNode Current { get; set; }
+    }
+
     /// <summary>A named attribute argument under the names the attribute binder reads.</summary>
     public partial class NamedArgument
     {

@@ -715,7 +715,7 @@ namespace ᅂ {
                 CodeModel.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).Index];
                 if (parameter.Resolution == null)
                     return value;
-                value = parameter.Resolution.ᙺ;
+                value = parameter.Resolution.Target;
                 method = method.Parent;
             }
             return value;
@@ -763,7 +763,7 @@ namespace ᅂ {
             int first = GetLastExplicitIndex(method, reference.Declaration.Arguments) + 1;
             for (int i = first; i < method.Parameters.Count; i++) {
                 ڄ.MethodDefinition owner = method.Parent;
-                ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.Parameters[i].Resolution.ᙺ);
+                ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.Parameters[i].Resolution.Target);
                 value = ExpandReference(reference.Owner, owner, value, (method.Parameters[i].Modifier != ڄ.ParameterMode.Positional));
                 if (value == null) {
                     AddDiagnostic(reference.Declaration.Position, OpCode.InternalError, "C01"
@@ -1860,7 +1860,7 @@ namespace ᅂ {
             CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
             constant.Position.Assign(position);
             constant.Value = new ڄ.ConstantValue(CharType);
-            constant.Value.ڏ = value;
+            constant.Value.AsBoolean = value;
             return constant;
         }
 
@@ -1976,18 +1976,18 @@ namespace ᅂ {
                         if ((left.ValueKind == ڄ.ValueKind.Constant) || (right.ValueKind == ڄ.ValueKind.Constant)) {
                             if (op == ڄ.OperatorKind.And) {
                                 if (left.ValueKind == ڄ.ValueKind.Constant) {
-                                    if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
+                                    if (((CodeModel.ConstantInitializer)left).Value.AsByte != 0)
                                         ReportIssue(left, ElementType.ᦖ, "true and").Position.Assign(left.Position);
                                     else ReportIssue(left, ElementType.ᦉ, "false").Position.Assign(left.Position);
-                                } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
+                                } else if (((CodeModel.ConstantInitializer)right).Value.AsByte != 0)
                                     ReportIssue(left, ElementType.ᦖ, "and true").Position.Assign(right.Position);
                                 else ReportIssue(left, ElementType.ᦉ, "false").Position.Assign(right.Position);
                             } else if (op == ڄ.OperatorKind.Or) {
                                 if (left.ValueKind == ڄ.ValueKind.Constant) {
-                                    if (((CodeModel.ConstantInitializer)left).Value.ڐ != 0)
+                                    if (((CodeModel.ConstantInitializer)left).Value.AsByte != 0)
                                         ReportIssue(left, ElementType.ᦉ, "true").Position.Assign(left.Position);
                                     else ReportIssue(left, ElementType.ᦖ, "false or").Position.Assign(left.Position);
-                                } else if (((CodeModel.ConstantInitializer)right).Value.ڐ != 0)
+                                } else if (((CodeModel.ConstantInitializer)right).Value.AsByte != 0)
                                     ReportIssue(left, ElementType.ᦉ, "true").Position.Assign(right.Position);
                                 else ReportIssue(left, ElementType.ᦖ, "or false").Position.Assign(right.Position);
                             }

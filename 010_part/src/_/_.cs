@@ -266,7 +266,7 @@ namespace ᅂ
                 parameterField.Final = true;
                 parameterField.IsStatic = true;
                 parameterField.Visibility = AccessLevel.Private;
-                parameterField.SetNames(original.Parameters[i].Name, original.Parameters[i].jru);
+                parameterField.SetNames(original.Parameters[i].Name, original.Parameters[i].ResolvedFileName);
                 parameterField.Type = ((OverloadResolver)project).InstantiateGenerics(selfType, null, original.Parameters[i].Type);
                 CompilerProject.AddParameter(constructor, parameterField.Name, parameterField.UpperName, parameterField.Type, ParameterMode.Positional);
                 statement = new AssignNode(constructor.Body);
@@ -396,9 +396,9 @@ namespace ᅂ
             {
                 ParamRefNode argument = new ParamRefNode();
                 ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Arguments.Add().Value = argument;
-                // Stored parameters are found by their jru name on the class, so the field names
+                // Stored parameters are found by their ResolvedFileName name on the class, so the field names
                 // set at line 233 must stay unique there.
-                argument.Field = method.ClosureClass.GetVar((TypeFindMethodsMask)2, original.Parameters[i].jru);
+                argument.Field = method.ClosureClass.GetVar((TypeFindMethodsMask)2, original.Parameters[i].ResolvedFileName);
                 argument.Instance = new Prirara.Compiler.NullExpression();
             }
             ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).ResolvedType = method.ClosureClass.SelfType;
@@ -427,10 +427,10 @@ namespace ᅂ
                 implementation.Owner = getEnumeratorGeneric;
                 method.ClosureClass.ImplementsEntries.Add(implementation);
             }
-            // ᜪ points at @Current, the field the generated getters read.
-            method.ClosureClass.ᜪ = new ParamRefNode();
-            method.ClosureClass.ᜪ.Field = currentField;
-            method.ClosureClass.ᜪ.Instance = new Prirara.Compiler.NullExpression();
+            // Current points at @Current, the field the generated getters read.
+            method.ClosureClass.Current = new ParamRefNode();
+            method.ClosureClass.Current.Field = currentField;
+            method.ClosureClass.Current.Instance = new Prirara.Compiler.NullExpression();
             // Parameter and result types of the outer method are mapped through the closure's type
             // arguments only after the fields have taken the unmapped types.
             for (int i = 0; i < original.Parameters.Count; i += 1)
@@ -458,8 +458,8 @@ namespace ᅂ
             field.IsStatic = true;
             field.Final = true;
             field.SetNames(name, Helpers.ToUpperFast(name));
-            field.Type = variable.ᜋ;
-            field.CustomAttributes = variable.ᜊ;
+            field.Type = variable.Type;
+            field.CustomAttributes = variable.Scopes;
             // A IsReadOnly variable reports an error and marks the project, but the field is kept and true
             // is still returned.
             if (variable.IsReadOnly)
