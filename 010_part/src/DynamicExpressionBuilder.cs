@@ -337,7 +337,7 @@ public class DynamicExpressionBuilder
 		binderType = this.binaryOperationBinderType;
 		ExpressionNode[] arguments;
 		// One argument info per operand, left then right, each with no flags and a null name.
-		arguments = new ExpressionNode[] { new ConstantExpression(this.expressionTypeType, expressionType), new ConstantExpression(context.Host.BooleanType, false), new ConstantExpression(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }), ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
+		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.BooleanType, false), new ConstantInitializer(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }), ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -392,7 +392,7 @@ public class DynamicExpressionBuilder
 		binderType = this.unaryOperationBinderType;
 		ExpressionNode[] arguments;
 		// A unary operation carries a single argument info for its one operand.
-		arguments = new ExpressionNode[] { new ConstantExpression(this.expressionTypeType, expressionType), new ConstantExpression(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
+		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -409,7 +409,7 @@ public class DynamicExpressionBuilder
 		binderType = this.convertBinderType;
 		ExpressionNode[] arguments;
 		// Conversion kind 1 is used for an explicit cast and 0 for an implicit one.
-		arguments = new ExpressionNode[] { new ParameterExpression(targetType), new ConstantExpression(this.conversionKindType, isExplicit ? 1 : 0), new ConstantExpression(context.Host.BooleanType, false) };
+		arguments = new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(targetType), new ConstantInitializer(this.conversionKindType, isExplicit ? 1 : 0), new ConstantInitializer(context.Host.BooleanType, false) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -425,13 +425,13 @@ public class DynamicExpressionBuilder
 		ArrayExpression argumentInfos = new ArrayExpression() { Type = this.argumentInfoType.GetAsSimpleArray() };
 		// The first entry always describes the receiver; a static target gets flags 33 instead of
 		// 0.
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
 		if (arguments != null)
 		{
 			int index;
 			for (index = 0; index < arguments.Length; index++)
 			{
-				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 			}
 		}
 		// A null name means an indexer access, so the get-index binder is used and no member name
@@ -440,11 +440,11 @@ public class DynamicExpressionBuilder
 		{
 			// The caller context is the type that owns the current method, so the binder checks
 			// accessibility from there.
-			return ExpressionHelper.BuildCallExpression(context, this.getIndexBinderType, new ExpressionNode[] { new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.getIndexBinderType, new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 		else
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.getMemberBinderType, new ExpressionNode[] { new ConstantExpression(context.Host.StringType, name), new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.getMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.StringType, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 	}
 
@@ -456,24 +456,24 @@ public class DynamicExpressionBuilder
 			return null;
 		}
 		ArrayExpression argumentInfos = new ArrayExpression() { Type = this.argumentInfoType.GetAsSimpleArray() };
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
 		if (arguments != null)
 		{
 			int index;
 			for (index = 0; index < arguments.Length; index++)
 			{
-				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 			}
 		}
 		// A setter needs one more argument info at the end, for the value being assigned.
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 		if (name == null)
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.setIndexBinderType, new ExpressionNode[] { new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.setIndexBinderType, new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 		else
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.setMemberBinderType, new ExpressionNode[] { new ConstantExpression(context.Host.StringType, name), new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.setMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.StringType, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 	}
 
@@ -485,18 +485,18 @@ public class DynamicExpressionBuilder
 			return null;
 		}
 		ArrayExpression argumentInfos = new ArrayExpression() { Type = this.argumentInfoType.GetAsSimpleArray() };
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
 		int index;
 		// There is no null check on arguments here, unlike the property paths, so callers must
 		// always pass an array, even an empty one.
 		for (index = 0; index < arguments.Length; index++)
 		{
-			argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+			argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 		}
 		// Without a name the target itself is called as a delegate through the invoke binder.
 		if (name == null)
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.invokeBinderType, new ExpressionNode[] { new ConstantExpression(this.callFlagsType, 0), new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.invokeBinderType, new ExpressionNode[] { new ConstantInitializer(this.callFlagsType, 0), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 		else
 		{
@@ -509,14 +509,14 @@ public class DynamicExpressionBuilder
 				int typeIndex;
 				for (typeIndex = 0; typeIndex < typeArguments.Length; typeIndex++)
 				{
-					typeArgumentArray.Add(new ParameterExpression(typeArguments[typeIndex]));
+					typeArgumentArray.Add(new Prirara.Compiler.ParameterExpression(typeArguments[typeIndex]));
 				}
 			}
 			else
 			{
 				typeArgumentList = new LiteralNode();
 			}
-			return ExpressionHelper.BuildCallExpression(context, this.invokeMemberBinderType, new ExpressionNode[] { new ConstantExpression(this.callFlagsType, 0), new ConstantExpression(context.Host.StringType, name), new ParameterExpression(context.Method.Owner.SelfType), typeArgumentList, argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.invokeMemberBinderType, new ExpressionNode[] { new ConstantInitializer(this.callFlagsType, 0), new ConstantInitializer(context.Host.StringType, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), typeArgumentList, argumentInfos });
 		}
 	}
 }

@@ -81,18 +81,18 @@ public abstract class ExpressionBuilder
       {
         genericArguments.Add((TypeReference)method.GetGenericParameter(i));
       }
-      method.SiteContainer.Source = context.Host.InstantiateGeneric(method.SiteContainer.Scope, genericArguments);
+      method.SiteContainer.Source = context.Host.InstantiateInterface(method.SiteContainer.Scope, genericArguments);
     }
     // The name is set only after validation, with the suffix chosen above. The mixed-case and
     // upper-case names use the same suffix.
     method.SiteContainer.Scope.SetNames(name + index.ToString(), upperName + index.ToString());
     method.DeclaringType.NestedTypes.Add(method.SiteContainer.Scope);
     method.SiteContainer.Scope.IsExported = false;
-    method.SiteContainer.Scope.DeclaringType = method.DeclaringType;
+    method.SiteContainer.Scope.NestedIn = method.DeclaringType;
     method.SiteContainer.Scope.Visibility = AccessLevel.Private;
-    method.SiteContainer.Scope.Ancestor = context.Host.UnknownType;
+    method.SiteContainer.Scope.ParentType = context.Host.UnknownType;
     method.SiteContainer.Scope.IsStatic = true;
-    method.SiteContainer.Scope.IsCompilerGenerated = true;
+    method.SiteContainer.Scope.IsGenerated = true;
     return method.SiteContainer;
   }
 
@@ -103,11 +103,11 @@ public abstract class ExpressionBuilder
   protected FieldAccessExpression GetOrAddSiteField(MessageContext container, string key, TypeReference siteType)
   {
     FieldAccessExpression access;
-    if(container.Messages.TryGetValue(key, out access) && OverloadResolver.SameType(access.Field.FieldType, siteType, false, null, false))
+    if(container.Messages.TryGetValue(key, out access) && OverloadResolver.Compare(access.Field.FieldType, siteType, false, null, false))
     {
       return access;
     }
-    FieldSymbol field = container.Scope.AddField();
+    FieldSymbol field = container.Scope.CreateField();
     field.Visibility = MemberVisibility.Public;
     field.IsStatic = true;
     field.Type = siteType;
@@ -158,7 +158,7 @@ public abstract class ExpressionBuilder
       // one left is used.
       for(int i = methods.Count - 1; i >= 0; i--)
       {
-        if(methods[i].ParameterCount != 1 || !OverloadResolver.SameType(methods[i].GetParameter(0).Type, callSiteBinderType, true) || methods[i].GetParameter(0).Mode != ParameterMode.Value)
+        if(methods.GetItem(i).ParameterCount != 1 || !OverloadResolver.Compare(methods.GetItem(i).GetParameter(0).Type, callSiteBinderType, true) || methods.GetItem(i).GetParameter(0).Mode != ParameterMode.Value)
         {
           methods.RemoveAt(i);
         }
@@ -168,7 +168,7 @@ public abstract class ExpressionBuilder
         context.Host.ReportError(location, OpCode.MemberNotFound, "System.Runtime.CompilerServices.CallSite<T>.Create");
         return false;
       }
-      createMethod = methods[0];
+      createMethod = methods.GetItem(0);
       targetField = genericCallSiteType.GetVar(TypeFindMethodsMask.None, "TARGET");
       if(targetField == null)
       {
@@ -201,7 +201,7 @@ public abstract class ExpressionBuilder
     TypeReference rightType = context.Host.GetArgumentType(context.Member, right);
     if(leftType == null || rightType == null)
     {
-      context.Host.AddDiagnostic(left, OpCode.OperatorNotApplicable, context.Host.ValueToString(left) + "|" + OperatorNames.OperatorSymbol(op) + "|" + context.Host.ValueToString(right));
+      context.Host.AddDiagnostic(left, OpCode.OperatorNotApplicable, context.Host.ValueToString(left) + "|" + ConstantValue.OperatorSymbol(op) + "|" + context.Host.ValueToString(right));
       return null;
     }
     if(leftType.IsDynamic)
@@ -234,21 +234,21 @@ public abstract class ExpressionBuilder
     // This depends on the comparison operators lying next to each other between Equal and
     // GreaterOrEqual in the enum; they give a CharType result instead of the unknown type.
     bool isComparison = (op >= OperatorKind.Equal && op <= OperatorKind.GreaterOrEqual);
-    funcType = context.Host.InstantiateGeneric(funcType, new TypeReference[4]
+    funcType = context.Host.InstantiateInterface(funcType, new TypeReference[4]
     {
       callSiteType, leftType, rightType, isComparison ? context.Host.CharType : context.Host.UnknownType
     });
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateInterface(genericCallSiteType, new TypeReference[1] { funcType });
     // The key holds the operator and both display type names, so the same operation on the same
     // types in one method shares one site field.
     StringBuilder key = new StringBuilder();
     key.Append("Binary|");
-    key.Append(OperatorNames.OperatorSymbol(op));
+    key.Append(ConstantValue.OperatorSymbol(op));
     key.Append('|');
-    key.Append(TypeNames.GetDisplayTypeName(leftType));
+    key.Append(Helpers.GetDisplayTypeName(leftType));
     key.Append('|');
-    key.Append(TypeNames.GetDisplayTypeName(rightType));
+    key.Append(Helpers.GetDisplayTypeName(rightType));
     MessageContext container = GetSiteContainer(context);
     if(container == null)
     {
@@ -265,11 +265,11 @@ public abstract class ExpressionBuilder
       return null;
     }
     CallNode call = new CallNode();
-    call.InvokeKind = CallKind.Default;
-    call.TargetType = siteType;
+    call.Kind = CallKind.Normal;
+    call.OwnerType = siteType;
     call.Method = createMethod;
     call.Arguments.Add(binder, null, ParameterMode.Positional);
-    call.ResultType = siteType;
+    call.ResolvedType = siteType;
     ExprNodeC init = new ExprNodeC(null);
     // Lazy start: the Create call runs only while the site field is unassigned. Later evaluations
     // skip it and go straight to Target.
@@ -281,8 +281,8 @@ public abstract class ExpressionBuilder
     call = new CallNode();
     call.Self = new ParamRefNode(targetField, siteField);
     call.Method = invokeMethod;
-    call.TargetType = funcType;
-    call.ResultType = isComparison ? context.Host.CharType : context.Host.ConstraintMarkerType;
+    call.OwnerType = funcType;
+    call.ResolvedType = isComparison ? context.Host.CharType : context.Host.ConstraintMarkerType;
     // The site itself must be the first delegate argument, as the Func signature built above
     // requires.
     call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
@@ -322,17 +322,17 @@ public abstract class ExpressionBuilder
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType = context.Host.InstantiateGeneric(funcType, new TypeReference[3] {
+    funcType = context.Host.InstantiateInterface(funcType, new TypeReference[3] {
       callSiteType, operandType, context.Host.UnknownType
     });
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateInterface(genericCallSiteType, new TypeReference[1] { funcType });
     StringBuilder key = new StringBuilder();
     key.Append("Unary|");
     // The operator goes into the key as its enum number, not its symbol.
     key.Append((int)op);
     key.Append('|');
-    key.Append(TypeNames.GetDisplayTypeName(operandType));
+    key.Append(Helpers.GetDisplayTypeName(operandType));
     MessageContext container = GetSiteContainer(context);
     if(container == null)
     {
@@ -349,11 +349,11 @@ public abstract class ExpressionBuilder
       return null;
     }
     CallNode call = new CallNode();
-    call.InvokeKind = CallKind.Default;
-    call.TargetType = siteType;
+    call.Kind = CallKind.Normal;
+    call.OwnerType = siteType;
     call.Method = createMethod;
     call.Arguments.Add(binder, null, ParameterMode.Positional);
-    call.ResultType = siteType;
+    call.ResolvedType = siteType;
     ExprNodeC init = new ExprNodeC(null);
     init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
@@ -363,8 +363,8 @@ public abstract class ExpressionBuilder
     call = new CallNode();
     call.Self = new ParamRefNode(targetField, siteField);
     call.Method = invokeMethod;
-    call.TargetType = funcType;
-    call.ResultType = context.Host.ConstraintMarkerType;
+    call.OwnerType = funcType;
+    call.ResolvedType = context.Host.ConstraintMarkerType;
     call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
     call.Arguments.Add(operand, operandType, ParameterMode.Positional);
     block.Value = call;
@@ -402,17 +402,17 @@ public abstract class ExpressionBuilder
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType = context.Host.InstantiateGeneric(funcType, new TypeReference[3]
+    funcType = context.Host.InstantiateInterface(funcType, new TypeReference[3]
     {
       callSiteType, operandType, targetType
     });
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateInterface(genericCallSiteType, new TypeReference[1] { funcType });
     StringBuilder key = new StringBuilder();
     key.Append("Convert|");
     key.Append(isExplicit);
     key.Append('|');
-    key.Append(TypeNames.GetDisplayTypeName(operandType));
+    key.Append(Helpers.GetDisplayTypeName(operandType));
     MessageContext container = GetSiteContainer(context);
     if(container == null)
     {
@@ -429,11 +429,11 @@ public abstract class ExpressionBuilder
       return null;
     }
     CallNode call = new CallNode();
-    call.InvokeKind = CallKind.Default;
-    call.TargetType = siteType;
+    call.Kind = CallKind.Normal;
+    call.OwnerType = siteType;
     call.Method = createMethod;
     call.Arguments.Add(binder, null, ParameterMode.Positional);
-    call.ResultType = siteType;
+    call.ResolvedType = siteType;
     ExprNodeC init = new ExprNodeC(null);
     init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
@@ -443,8 +443,8 @@ public abstract class ExpressionBuilder
     call = new CallNode();
     call.Self = new ParamRefNode(targetField, siteField);
     call.Method = invokeMethod;
-    call.TargetType = funcType;
-    call.ResultType = targetType;
+    call.OwnerType = funcType;
+    call.ResolvedType = targetType;
     call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
     call.Arguments.Add(operand, operandType, ParameterMode.Positional);
     block.Value = call;
@@ -488,11 +488,11 @@ public abstract class ExpressionBuilder
     types.Add(currentType);
     StringBuilder key = new StringBuilder();
     key.Append("Call|");
-    key.Append((int)source.InvokeKind);
+    key.Append((int)source.Kind);
     key.Append('|');
     key.Append(isStatic);
     key.Append('|');
-    key.Append(TypeNames.GetDisplayTypeName(currentType));
+    key.Append(Helpers.GetDisplayTypeName(currentType));
     key.Append('|');
     if(source.MemberName != null)
     {
@@ -509,7 +509,7 @@ public abstract class ExpressionBuilder
       {
         // An untyped array literal becomes an array of the unknown type, and its node is updated
         // to match.
-        if(source.Arguments[index].Value.ValueKind == ValueKind.ArrayLiteral)
+        if(source.Arguments[index].Value.ValueKind == ValueKind.CollectionLiteral)
         {
           currentType = context.Host.UnknownType.GetAsSimpleArray();
           ((ArrayExpression)source.Arguments[index].Value).Type = currentType;
@@ -527,7 +527,7 @@ public abstract class ExpressionBuilder
       types.Add(currentType);
       // For a property set, the last argument is the value being assigned; it goes to the binder
       // on its own, not among the index arguments.
-      if(source.Arguments.Count - 1 == index && source.InvokeKind == CallKind.SetProperty)
+      if(source.Arguments.Count - 1 == index && source.Kind == CallKind.SetProperty)
       {
         valueType = currentType;
       }
@@ -535,7 +535,7 @@ public abstract class ExpressionBuilder
       {
         argumentSpecs.Add(new ArgumentSpec(currentType, source.Arguments[index].Name));
       }
-      key.Append(TypeNames.GetDisplayTypeName(currentType));
+      key.Append(Helpers.GetDisplayTypeName(currentType));
     }
     types.Add(context.Host.UnknownType);
     // Arity example: a call with two arguments gives four types plus the result, so five in all,
@@ -555,9 +555,9 @@ public abstract class ExpressionBuilder
       context.Host.HasFatalError = true;
       return null;
     }
-    funcType = context.Host.InstantiateGeneric(funcType, types);
+    funcType = context.Host.InstantiateInterface(funcType, types);
     MethodSymbol invokeMethod = invokeMethods[0];
-    TypeReference siteType = context.Host.InstantiateGeneric(genericCallSiteType, new TypeReference[1] { funcType });
+    TypeReference siteType = context.Host.InstantiateInterface(genericCallSiteType, new TypeReference[1] { funcType });
     MessageContext container = GetSiteContainer(context);
     if(container == null)
     {
@@ -569,7 +569,7 @@ public abstract class ExpressionBuilder
       return null;
     }
     ExpressionNode binder;
-    switch(source.InvokeKind)
+    switch(source.Kind)
     {
       case CallKind.GetProperty:
         binder = PropGetPropertyExpression(context, source, selfType, isStatic, source.MemberName, argumentSpecs.ToArray());
@@ -586,11 +586,11 @@ public abstract class ExpressionBuilder
       return null;
     }
     CallNode call = new CallNode();
-    call.InvokeKind = CallKind.Default;
-    call.TargetType = siteType;
+    call.Kind = CallKind.Normal;
+    call.OwnerType = siteType;
     call.Method = createMethod;
     call.Arguments.Add(binder, null, ParameterMode.Positional);
-    call.ResultType = siteType;
+    call.ResolvedType = siteType;
     ExprNodeC init = new ExprNodeC(null);
     init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
@@ -600,8 +600,8 @@ public abstract class ExpressionBuilder
     call = new CallNode();
     call.Self = new ParamRefNode(targetField, siteField);
     call.Method = invokeMethod;
-    call.TargetType = funcType;
-    call.ResultType = context.Host.ConstraintMarkerType;
+    call.OwnerType = funcType;
+    call.ResolvedType = context.Host.ConstraintMarkerType;
     call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
     call.Arguments.Add(source.Self, selfType, ParameterMode.Positional);
     for(int i = 0; i < source.Arguments.Count; i++)

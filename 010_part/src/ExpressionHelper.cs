@@ -19,14 +19,14 @@ public abstract class ExpressionHelper
     {
         CallNode call = new CallNode()
         {
-            Self = new LocalVariableExpression((Identifier)null, type),
-            TargetType = type,
+            Self = new LocalVariableExpression((SourceLocation)null, type),
+            OwnerType = type,
             Kind = CallKind.Constructor
         };
         // A null argument array binds as a call with no arguments.
         if (arguments != null) {
             for (int i = 0; i < arguments.Length; i++) {
-                call.Parameters.Add(arguments[i], (TypeReference)null, ParameterMode.Positional);
+                call.Arguments.Add(arguments[i], (TypeReference)null, ParameterMode.Positional);
             }
         }
         if (!CallBinder.Bind(context.Host, context, call))

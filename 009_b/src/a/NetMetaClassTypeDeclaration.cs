@@ -73,7 +73,7 @@ namespace a {
         y++;
       }
     }
-    public override void GetStaticProperties(AccessLevel mt, string Name, bool exactName, MethodList mia) {
+    public override void GetStaticProperties(ڄ.TypeFindMethodsMask mt, string Name, bool exactName, MethodList mia) {
       // Names are compared in upper case, so callers are expected to pass the upper-cased member
       // ID.
       if (Name == "INSTANCE") {
@@ -82,7 +82,7 @@ namespace a {
         if (!exactName) mia.Add(ms.OtherDeclaration);
       }
     }
-    public override void GetProperties(AccessLevel mt, string Name, bool exactName, MethodList mia) {
+    public override void GetProperties(ڄ.TypeFindMethodsMask mt, string Name, bool exactName, MethodList mia) {
     }
     public override bool HasStaticProperty(ڄ.TypeFindMethodsMask mt, string Name, ref bool ambig) {
       if (Name == "INSTANCE") {

@@ -222,7 +222,7 @@ namespace AspectBinding
 			ڄ.MethodList list = new ڄ.MethodList();
 			// Every accessor found is mapped back to its owning event. Unlike the property
 			// lookups, no deduplication happens here, so one event may appear once per accessor.
-			this.Symbol.GetEventProcs(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
+			this.Symbol.GetEventProcs(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
 			IEvent[] result = new IEvent[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapEvent(this.Symbol.GetEventForMethod(list.GetItem(i)));
@@ -281,7 +281,7 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			// The cast yields null when the wrapped result does not implement ITypeReference.
-			return Host.WrapType(this.Symbol.GetNestedClass(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name))) as ITypeReference;
+			return Host.WrapType(this.Symbol.GetNestedClass(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name))) as ITypeReference;
 		}
 
 		public ITypeReference GetNestedClass(int i) {
@@ -315,8 +315,8 @@ namespace AspectBinding
 			// Both passes of the lookup (false, then true) append to the same list. Several
 			// accessor methods can map back to one property, so wrapped results are deduplicated
 			// with List.Contains, which relies on the wrapper's equality.
-			this.Symbol.GetProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), false, list);
-			this.Symbol.GetProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), true, list);
+			this.Symbol.GetProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), false, list);
+			this.Symbol.GetProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), true, list);
 			System.Collections.Generic.List<IProperty> res = new List<IProperty>();
 			for (int i = 0; i < list.Count; i++) {
 				IProperty potential = Host.WrapProperty(this.Symbol.GetPropertyForMethod(list.GetItem(i)));
@@ -331,7 +331,7 @@ namespace AspectBinding
 			}
 			ڄ.MethodList list = new ڄ.MethodList();
 			// Same accessor-to-event mapping as GetEvents, for static events.
-			this.Symbol.GetStaticEventProcs(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
+			this.Symbol.GetStaticEventProcs(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
 			IEvent[] result = new IEvent[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapEvent( this.Symbol.GetEventForMethod(list.GetItem(i)));
@@ -365,8 +365,8 @@ namespace AspectBinding
 			}
 			ڄ.MethodList list = new ڄ.MethodList();
 			// Same two-pass lookup and deduplication as GetProperties, for static members.
-			this.Symbol.GetStaticProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), false, list);
-			this.Symbol.GetStaticProperties(ڄ.AccessLevel.Default, ڄ.Helpers.ToUpperFast(name), true, list);
+			this.Symbol.GetStaticProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), false, list);
+			this.Symbol.GetStaticProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), true, list);
 			System.Collections.Generic.List<IProperty> res = new List<IProperty>();
 			for (int i = 0; i < list.Count; i++) {
 				IProperty potential = Host.WrapProperty(this.Symbol.GetPropertyForMethod(list.GetItem(i)));

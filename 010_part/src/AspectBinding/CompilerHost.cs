@@ -2277,7 +2277,7 @@ namespace AspectBinding
                             }
                             fullName = fullName + "`" + nestedArguments.Count.ToString();
                         }
-                        ڄ.TypeReference nested = result.GetNestedClass(ڄ.AccessLevel.All, fullName);
+                        ڄ.TypeReference nested = result.GetNestedClass(ڄ.TypeFindMethodsMask.All, fullName);
                         if (nested == null)
                             throw new CirrusException(Resources.FormatOneArgMessage065(displayName));
                         if (result.Kind == ڄ.TypeKind.GenericInstance)

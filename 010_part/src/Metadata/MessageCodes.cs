@@ -356,6 +356,11 @@ public enum OpCode : int {
   InternalError = 344,
   IncompleteType = 345,
   RequiredTypesMissing = 346,
+  // The dynamic-call builders' (ExpressionBuilder, DynamicExpressionBuilder) checks.
+  MemberNotFound = 347,
+  OperatorNotApplicable = 348,
+  OperatorNotSupported = 349,
+  TypeNotInferred = 350,
 }
 
 /// <summary>

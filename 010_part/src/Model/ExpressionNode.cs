@@ -36,6 +36,10 @@ namespace ڄ
         DelegateConstruction,
         Direct,
         Lifted,
+
+        // A late-bound property read or write (ExpressionBuilder's dynamic calls).
+        GetProperty,
+        SetProperty,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -95,7 +99,7 @@ namespace ڄ
         public ExpressionNode Parent { get; set; }
     }
 
-    public class CallNode : ExpressionRef
+    public partial class CallNode : ExpressionRef
     {
         private readonly ArgumentList arguments;
 
@@ -194,7 +198,7 @@ namespace ڄ
         public AssignmentTarget Field { get; set; }
     }
 
-    public class BlockNode : ExpressionNode
+    public partial class BlockNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Statement; } }
         public ExpressionNode ResultExpression { get; set; }
@@ -310,14 +314,14 @@ namespace ڄ
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
-    public class FieldAccessExpression : TypedNode
+    public partial class FieldAccessExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.FieldAccess; } }
         public FieldSymbol Field { get; set; }
     }
 
     /// <summary>instance.member for a field of an instance.</summary>
-    public class ParamRefNode : ExpressionRef
+    public partial class ParamRefNode : ExpressionRef
     {
         public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
         public ExpressionNode Instance { get; set; }

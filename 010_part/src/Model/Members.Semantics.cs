@@ -145,6 +145,50 @@ namespace ڄ
         public ExpressionNode Current { get; set; }
     }
 
+    /// <summary>An expression with statements run before it (a lazily created call site).</summary>
+    public partial class BlockNode
+    {
+        /// <summary>The statement run before the value is read.</summary>
+        public CodeModel.ElementBase2 Prelude { get; set; }
+
+        /// <summary>The value the block gives (the same as ResultExpression).</summary>
+        public ExpressionNode Value { get { return ResultExpression; } set { ResultExpression = value; } }
+    }
+
+    public partial class ParamRefNode
+    {
+        public ParamRefNode()
+        {
+        }
+
+        /// <summary>instance.member.</summary>
+        public ParamRefNode(FieldSymbol member, ExpressionNode instance)
+        {
+            Member = member;
+            Instance = instance;
+        }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        public FieldAccessExpression()
+        {
+        }
+
+        /// <summary>The static field read through type (the field's owner, or its generic instance).</summary>
+        public FieldAccessExpression(FieldSymbol field, TypeReference type)
+        {
+            Field = field;
+            Type = type;
+        }
+    }
+
+    /// <summary>The member a late-bound call names (a dynamic property read or write, a method call).</summary>
+    public partial class CallNode
+    {
+        public string MemberName { get; set; }
+    }
+
     /// <summary>A named attribute argument under the names the attribute binder reads.</summary>
     public partial class NamedArgument
     {

@@ -30,7 +30,7 @@ namespace ڄ
         }
 
         /// <summary>The nested type called name (upper-case); null when there is none.</summary>
-        public TypeReference GetNestedClass(AccessLevel access, string name)
+        public TypeReference GetNestedClass(TypeFindMethodsMask relation, string name)
         {
             foreach (TypeReference type in nestedTypes)
             {
@@ -52,23 +52,23 @@ namespace ڄ
         /// Adds the read accessors (write: the write accessors) of the instance properties called
         /// name (upper-case) of this type and its parents.
         /// </summary>
-        public virtual void GetProperties(AccessLevel access, string name, bool write, MethodList methods)
+        public virtual void GetProperties(TypeFindMethodsMask relation, string name, bool write, MethodList methods)
         {
             CollectAccessors(MemberKind.Property, false, name, write ? EventProcKind.Remove : EventProcKind.Add, methods);
         }
 
-        public virtual void GetStaticProperties(AccessLevel access, string name, bool write, MethodList methods)
+        public virtual void GetStaticProperties(TypeFindMethodsMask relation, string name, bool write, MethodList methods)
         {
             CollectAccessors(MemberKind.Property, true, name, write ? EventProcKind.Remove : EventProcKind.Add, methods);
         }
 
         /// <summary>Adds the accessors of kind (every one for Unknown) of the instance events called name.</summary>
-        public void GetEventProcs(AccessLevel access, string name, EventProcKind kind, MethodList methods)
+        public void GetEventProcs(TypeFindMethodsMask relation, string name, EventProcKind kind, MethodList methods)
         {
             CollectAccessors(MemberKind.Event, false, name, kind, methods);
         }
 
-        public void GetStaticEventProcs(AccessLevel access, string name, EventProcKind kind, MethodList methods)
+        public void GetStaticEventProcs(TypeFindMethodsMask relation, string name, EventProcKind kind, MethodList methods)
         {
             CollectAccessors(MemberKind.Event, true, name, kind, methods);
         }

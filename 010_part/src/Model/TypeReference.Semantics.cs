@@ -1,5 +1,7 @@
 namespace ڄ
 {
+    using System.Collections.Generic;
+
     /// <summary>Members of the type model that the semantic hub's files read (CompilerProject, the resolvers, the type elements).</summary>
     public abstract partial class TypeReference : SourceLocation
     {
@@ -7,6 +9,8 @@ namespace ڄ
         public virtual bool IsEnumFlags { get { return false; } }
 
         private readonly SourcePosition position = new SourcePosition();
+        private bool isStaticType;
+        private bool? isExported;
 
         /// <summary>Where the type is declared (empty for a type read from an assembly).</summary>
         public SourcePosition Position { get { return position; } }
@@ -22,6 +26,26 @@ namespace ڄ
 
         /// <summary>A type read from a referenced assembly (not compiled from source).</summary>
         public virtual bool IsExternal { get { return false; } }
+
+        /// <summary>
+        /// The generic nested types called name (upper-case, without the `n arity suffix); null
+        /// when there is none.
+        /// </summary>
+        public TypeReference[] GetGenericNestedClass(TypeFindMethodsMask relation, string name)
+        {
+            List<TypeReference> found = null;
+            foreach (TypeReference type in NestedTypes)
+            {
+                string typeName = type.Name;
+                int tick = typeName == null ? -1 : typeName.IndexOf('`');
+                if (tick > 0 && string.Equals(typeName.Substring(0, tick), name, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    if (found == null) found = new List<TypeReference>();
+                    found.Add(type);
+                }
+            }
+            return found == null ? null : found.ToArray();
+        }
 
         /// <summary>
         /// Adds the abstract methods of the type and its parents that no descendant on the way

@@ -475,7 +475,7 @@ namespace ڄ
         public virtual bool IsSealed { get { return declaredSealed || IsValueType; } set { declaredSealed = value; } }
 
         /// <summary>A static class: it holds static members only and has no instances.</summary>
-        public virtual bool IsStatic { get { return false; } }
+        public virtual bool IsStatic { get { return isStaticType; } set { isStaticType = value; } }
 
         /// <summary>A type that source code cannot name or instantiate as an ordinary type (such as a unit's global-members holder).</summary>
         public virtual bool IsRestricted { get { return false; } }
@@ -484,7 +484,7 @@ namespace ڄ
         public virtual TypeReference IsMetaClassFor { get { return null; } }
 
         /// <summary>Whether the type is visible outside the assembly that declares it.</summary>
-        public virtual bool IsExported { get { return IsPublic; } }
+        public virtual bool IsExported { get { return isExported ?? IsPublic; } set { isExported = value; } }
 
         /// <summary>The access a nested type is declared with, checked against the access of whoever looks it up.</summary>
         public virtual AccessLevel NestedAccess { get { return IsPublic ? AccessLevel.Public : AccessLevel.Assembly; } }
