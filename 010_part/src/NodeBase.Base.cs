@@ -11,6 +11,12 @@ public abstract class NodeBase : ElementBase2
   protected NodeBase(ElementBase2 parent) : base(parent)
   {
   }
+
+  /// <summary>The statement the node runs: the loop or with body, the try block.</summary>
+  public ElementBase2 Statement { get; set; }
+
+  /// <summary>The same as Statement, as the parser names it.</summary>
+  public ElementBase2 Statements { get { return Statement; } set { Statement = value; } }
 }
 
 /// <summary>
@@ -19,6 +25,8 @@ public abstract class NodeBase : ElementBase2
 /// </summary>
 public class Symbol2 : ElementBase2
 {
+  private readonly List<ExceptItem> handlers = new List<ExceptItem>();
+
   public override NodeKind2 Kind
   {
     get { return NodeKind2.Symbol2; }
@@ -27,6 +35,75 @@ public class Symbol2 : ElementBase2
   public Symbol2(ElementBase2 parent) : base(parent)
   {
   }
+
+  /// <summary>The handlers in source order (on E: T do ...).</summary>
+  public int Count
+  {
+    get { return handlers.Count; }
+  }
+
+  public ExceptItem this[int index]
+  {
+    get { return handlers[index]; }
+    set { handlers[index] = value; }
+  }
+
+  /// <summary>Appends a new handler under this except part and returns it.</summary>
+  public ExceptItem Add()
+  {
+    ExceptItem handler = new ExceptItem(this);
+    handlers.Add(handler);
+    return handler;
+  }
+}
+
+/// <summary>
+/// One handler of an except part: the exception type it catches, the variable it binds (or null),
+/// its where condition (Value, or null) and its statement.
+/// </summary>
+public class ExceptItem : ElementBase2
+{
+  public ExceptItem(ElementBase2 parent) : base(parent)
+  {
+  }
+
+  public override NodeKind2 Kind
+  {
+    get { return NodeKind2.Except; }
+  }
+
+  public TypeReference ExceptionType { get; set; }
+  public ExpressionWrapper Variable { get; set; }
+  public ExpressionNode Value { get; set; }
+  public ElementBase2 Statement { get; set; }
+
+  /// <summary>The same as Statement, as the parser names it.</summary>
+  public ElementBase2 Statements { get { return Statement; } set { Statement = value; } }
+
+  /// <summary>The same as Variable, as the code model names it.</summary>
+  public ExpressionWrapper ExceptionVariable { get { return Variable; } set { Variable = value; } }
+}
+
+/// <summary>
+/// if Condition then ThenStatement else ElseStatement (either statement may be null).
+/// </summary>
+public class ExprNodeC : ElementBase2
+{
+  public ExprNodeC(ElementBase2 parent) : base(parent)
+  {
+  }
+
+  public override NodeKind2 Kind
+  {
+    get { return NodeKind2.If; }
+  }
+
+  public ExpressionNode Condition { get; set; }
+  public ElementBase2 ThenStatement { get; set; }
+  public ElementBase2 ElseStatement { get; set; }
+
+  /// <summary>The same as Condition, as the checks name it.</summary>
+  public ExpressionNode Value { get { return Condition; } set { Condition = value; } }
 }
 
 /// <summary>
@@ -124,4 +201,7 @@ public class ReferenceTemp : ElementBase2
   }
 
   public ExpressionNode Value { get; set; }
+
+  /// <summary>The same as Value, as the invariant rewriter names it.</summary>
+  public ExpressionNode ExitValue { get { return Value; } set { Value = value; } }
 }

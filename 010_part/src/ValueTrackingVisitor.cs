@@ -1,4 +1,9 @@
 using System.Collections.Generic;
+using ڄ;
+using CodeModel;
+using Prirara.Compiler;
+using ᅂ;
+using Metadata;
 
 internal class ValueTrackingVisitor : ExpressionRewriter
 {
@@ -24,7 +29,7 @@ internal class ValueTrackingVisitor : ExpressionRewriter
             for (int i = aRoot.Children.Count - 1; i >= 0; i--)
             {
                 var lTest = aRoot.Children[i];
-                if (lTest.Value.ValueKind == ValueKind.WithValue && ((ExpressionWrapper)lTest.Value).ParentList == lBody)
+                if (lTest.Value.ValueKind == ValueKind.Wrapped && ((ExpressionWrapper)lTest.Value).ParentList == lBody)
                 {
                     if (aRoot.RuleSet == null)
                         return null;
@@ -44,12 +49,12 @@ internal class ValueTrackingVisitor : ExpressionRewriter
     /// Turns a value from an outer scope into a field access on this scope's captured data,
     /// recording the capture once and marking the scopes in between.
     /// </summary>
-    private ValueBase HandleTypeBehindValue(ValueBase aValue)
+    private ExpressionNode HandleTypeBehindValue(ExpressionNode aValue)
     {
         ScopeEntry lClosest = null;
         switch (aValue.ValueKind)
         {
-            case ValueKind.WithValue:
+            case ValueKind.Wrapped:
                 {
                     lClosest = FindOutMostElement(fScope, (ExpressionWrapper)aValue);
                     // A with-value owned by the scope being analysed is not a capture and stays
@@ -59,7 +64,7 @@ internal class ValueTrackingVisitor : ExpressionRewriter
 
                 }
                 break;
-            case ValueKind.AnonymousParameterValue:
+            case ValueKind.ParameterReference:
                 lClosest = ((ConstantNode)aValue).Owner.ScopeData;
                 if (lClosest == fSymbol.ScopeData)
                     return aValue;
@@ -71,7 +76,7 @@ internal class ValueTrackingVisitor : ExpressionRewriter
         for (int i = fSymbol.ScopeData.Entries.Count - 1; i >= 0; i--)
         {
             var lTest = fSymbol.ScopeData.Entries[i];
-            if (ValueBase.AreEqual(lTest.Value, aValue))
+            if (ExpressionNode.AreEqual(lTest.Value, aValue))
             {
                 var lResult = new AnonymousFieldValue(lTest);
                 lResult.Deref.AddRange(aValue.Deref);
@@ -143,7 +148,7 @@ internal class ValueTrackingVisitor : ExpressionRewriter
     /// Adds aValue to the closure's member list at most once; a dead-end value only seals the list
     /// and adds no member.
     /// </summary>
-    private void AddReferences(ScopeList aClosure, ValueBase aValue)
+    private void AddReferences(ScopeList aClosure, ExpressionNode aValue)
     {
         if (aValue.ValueKind == ValueKind.AnonymousMethodDeadEnd)
         {
@@ -154,7 +159,7 @@ internal class ValueTrackingVisitor : ExpressionRewriter
             aClosure.Members = new List<DeclarationInfo>();
         for (int j = 0; j < aClosure.Members.Count; j++)
         {
-            if (ValueBase.AreEqual(aClosure.Members[j].Target, aValue))
+            if (ExpressionNode.AreEqual(aClosure.Members[j].Target, aValue))
                 return;
         }
         aClosure.Members.Add(new DeclarationInfo(aValue));
@@ -192,19 +197,19 @@ internal class ValueTrackingVisitor : ExpressionRewriter
         var result = base.VisitForIn(aForIn);
         return result;
     }
-    protected override ValueBase VisitSelfValue(NullExpression aValue)
+    protected override ExpressionNode VisitSelfValue(NullExpression aValue)
     {
         return HandleTypeBehindValue(aValue);
     }
-    protected override ValueBase VisitLocalValue(ConstantHandle aValue)
+    protected override ExpressionNode VisitLocalValue(ConstantHandle aValue)
     {
         return HandleTypeBehindValue(aValue);
     }
-    protected override ValueBase VisitParamValue(ArgumentLoad aValue)
+    protected override ExpressionNode VisitParamValue(ArgumentLoad aValue)
     {
         return HandleTypeBehindValue(aValue);
     }
-    protected override ValueBase VisitWithValue(ExpressionWrapper aValue)
+    protected override ExpressionNode VisitWithValue(ExpressionWrapper aValue)
     {
         return HandleTypeBehindValue(aValue);
     }
@@ -212,7 +217,7 @@ internal class ValueTrackingVisitor : ExpressionRewriter
     /// A result value is only valid inside a method; outside one this is a fatal error, but the
     /// base visit still runs.
     /// </summary>
-    protected override ValueBase VisitResultValue(DefaultValueNode aValue)
+    protected override ExpressionNode VisitResultValue(DefaultValueNode aValue)
     {
         if (fSymbol.MemberList.ParentMethod == null)
         {
@@ -224,7 +229,7 @@ internal class ValueTrackingVisitor : ExpressionRewriter
     /// <summary>
     /// Parameters of the anonymous method being analysed are its own and not captured.
     /// </summary>
-    protected override ValueBase VisitAnonymousParameterValue(ConstantNode aValue)
+    protected override ExpressionNode VisitAnonymousParameterValue(ConstantNode aValue)
     {
         if (fSymbol.IsOwnedBy(aValue))
             return base.VisitAnonymousParameterValue(aValue);
@@ -233,9 +238,9 @@ internal class ValueTrackingVisitor : ExpressionRewriter
     /// <summary>
     /// Taking the address of a method with inlined statements is a fatal error.
     /// </summary>
-    protected override ValueBase VisitProcPtrValue(MethodCallNode aValue)
+    protected override ExpressionNode VisitProcPtrValue(MethodCallNode aValue)
     {
-        if (aValue.AddressOfProcValue != null && aValue.AddressOfProcValue is MethodDefinition && ((MethodDefinition)aValue.AddressOfProcValue).InlinedStatements != null)
+        if (aValue.Method != null && aValue.Method is MethodDefinition && ((MethodDefinition)aValue.Method).InlinedStatements != null)
         {
             fCompiler.ReportError(aValue, OpCode.InlineNoPointer, "");
             fCompiler.HasFatalError = true;
@@ -244,9 +249,9 @@ internal class ValueTrackingVisitor : ExpressionRewriter
         return base.VisitProcPtrValue(aValue);
     }
 
-    protected override ValueBase VisitProcValue(CallNode aValue)
+    protected override ExpressionNode VisitProcValue(CallNode aValue)
     {
-        if (aValue.AddressOfProcValue != null && aValue.AddressOfProcValue is MethodDefinition && ((MethodDefinition)aValue.AddressOfProcValue).InlinedStatements != null)
+        if (aValue.Method != null && aValue.Method is MethodDefinition && ((MethodDefinition)aValue.Method).InlinedStatements != null)
         {
             fCompiler.ReportError(aValue, OpCode.InlineNoPointer, "");
             fCompiler.HasFatalError = true;

@@ -47,8 +47,37 @@ namespace CodeModel
     }
 
     /// <summary>An entry of a scope (ScopeEntry.Entries).</summary>
+    /// <summary>
+    /// One captured value of a closure scope (ScopeEntry.Entries): the value (Value) that the
+    /// scope's generated field holds.
+    /// </summary>
     public class ScopeItem
     {
+        public ScopeItem()
+        {
+        }
+
+        public ScopeItem(ExpressionNode value)
+        {
+            Value = value;
+        }
+
+        public ExpressionNode Value { get; set; }
+    }
+
+    /// <summary>
+    /// A captured value entered in a scope (Scope) whose field points to the scope that owns the
+    /// value (Heap; null when no owning scope was found).
+    /// </summary>
+    public class Pointer : ScopeItem
+    {
+        public Pointer(ScopeEntry scope, ExpressionNode value) : base(value)
+        {
+            Scope = scope;
+        }
+
+        public ScopeEntry Scope { get; private set; }
+        public ScopeEntry Heap { get; set; }
     }
 
     /// <summary>
@@ -123,7 +152,7 @@ namespace CodeModel
     using ڄ;
 
     /// <summary>A local declared by a statement (a loop's iterator variable): its place, type and name.</summary>
-    public class ArgumentItem
+    public partial class ArgumentItem
     {
         private readonly SourcePosition position = new SourcePosition();
 

@@ -94,3 +94,44 @@ namespace ڄ
         public ExpressionNode Operand { get { return Expression; } set { Expression = value; } }
     }
 }
+
+namespace ڄ
+{
+    using System.Collections.Generic;
+
+    public abstract partial class ExpressionNode
+    {
+        private List<ExpressionNode> deref;
+
+        /// <summary>
+        /// The dereference steps applied to this value where it is read (a captured value's access
+        /// keeps them when it is rewritten to the closure field).
+        /// </summary>
+        public List<ExpressionNode> Deref
+        {
+            get { return deref ?? (deref = new List<ExpressionNode>()); }
+        }
+
+        /// <summary>
+        /// True when both nodes name the same variable: the same local, parameter, self, result,
+        /// with variable or anonymous-method parameter (a captured value is entered once per scope).
+        /// </summary>
+        public static bool AreEqual(ExpressionNode left, ExpressionNode right)
+        {
+            if (ReferenceEquals(left, right)) return true;
+            if (left == null || right == null || left.GetType() != right.GetType()) return false;
+            switch (left)
+            {
+                case ConstantHandle local: return local.LocalIndex == ((ConstantHandle)right).LocalIndex;
+                case ArgumentLoad parameter: return parameter.Index == ((ArgumentLoad)right).Index;
+                case Prirara.Compiler.NullExpression _: return true;
+                case DefaultValueNode _: return true;
+                case ExpressionWrapper with: return with.Target != null && ReferenceEquals(with.Target, ((ExpressionWrapper)right).Target);
+                case ConstantNode lambdaParameter:
+                    ConstantNode other = (ConstantNode)right;
+                    return ReferenceEquals(lambdaParameter.Owner, other.Owner) && lambdaParameter.ParameterIndex == other.ParameterIndex;
+                default: return false;
+            }
+        }
+    }
+}

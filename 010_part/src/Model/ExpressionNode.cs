@@ -17,6 +17,8 @@ namespace ڄ
         EventAccess, Indexer,
         // x in [a, b] (Prirara.Compiler.MemberAccessExpression: Target, Member)
         In,
+        // the capture analysis' marker of a value that ends an anonymous method's closure chain
+        AnonymousMethodDeadEnd,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -70,7 +72,7 @@ namespace ڄ
     /// <summary>
     /// An expression of the compiler's model (callers also name it ᄿ).
     /// </summary>
-    public abstract class ExpressionNode : SourceLocation
+    public abstract partial class ExpressionNode : SourceLocation
     {
         private readonly SourcePosition position = new SourcePosition();
 
@@ -189,10 +191,20 @@ namespace ڄ
         public TypeReference LiteralType { get; set; }
     }
 
+    /// <summary>A captured value read through the closure's field for it (Field: the capture entry).</summary>
     public class AnonymousFieldValue : ExpressionNode
     {
+        public AnonymousFieldValue()
+        {
+        }
+
+        public AnonymousFieldValue(CodeModel.ScopeItem field)
+        {
+            Field = field;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.AnonymousField; } }
-        public AssignmentTarget Field { get; set; }
+        public CodeModel.ScopeItem Field { get; set; }
     }
 
     public class BlockNode : ExpressionNode
@@ -254,7 +266,7 @@ namespace ڄ
     }
 
     /// <summary>a[i, j].</summary>
-    public class ArgumentsNode : ExpressionNode
+    public partial class ArgumentsNode : ExpressionNode
     {
         private readonly List<ExpressionNode> indexes = new List<ExpressionNode>();
 
@@ -262,6 +274,7 @@ namespace ڄ
         public ExpressionNode ArrayOperand { get; set; }
         public int Count { get { return indexes.Count; } }
         public void Add(ExpressionNode index) { indexes.Add(index); }
+        public ExpressionNode this[int index] { get { return indexes[index]; } set { indexes[index] = value; } }
     }
 
     public partial class ConditionalExpression : TypedNode
