@@ -179,6 +179,9 @@ public class AssignNode : ElementBase2
 
   public ExpressionNode Target { get; set; }
   public ExpressionNode Value { get; set; }
+
+  /// <summary>The same as Value (the assigned value), as several files name it.</summary>
+  public ExpressionNode Source { get { return Value; } set { Value = value; } }
 }
 
 /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ڄ;
+using CodeModel;
+using Metadata;
 
 namespace ᅂ
 {
@@ -27,14 +29,14 @@ namespace ᅂ
       ScopeContext lScope = lSession.RootScope.Derive(aType, aMethod);
       lScope.Kind = ContextKind.Invariant;
 
-      ValueNode lValue = aClause.Condition;
+      ExpressionNode lValue = aClause.Condition;
       if (!ExpressionResolver.ResolveValueRef(aProject, lScope, ref lValue))
         return false;
 
       // A condition that folds to a boolean constant only draws a warning here; the clause is
       // still kept and checked at run time.
-      if (lValue.ValueKind == ValueKind.Constant && ((ConstantExpression)lValue).Value.TypeCode == 1)
-        aProject.AddWarning(lValue, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, ((ConstantExpression)lValue).Value.BoolValue.ToString());
+      if (lValue.ValueKind == ValueKind.Constant && ((ConstantInitializer)lValue).Value.Kind == 1)
+        aProject.AddWarning(lValue, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, ((ConstantInitializer)lValue).Value.AsBoolean.ToString());
 
       ExposureVisitor lVisitor = new ExposureVisitor();
       lVisitor.Project = aProject;
@@ -46,13 +48,13 @@ namespace ᅂ
       aClause.Condition = lValue;
 
       String lDescr;
-      TypeSymbol lType;
+      TypeReference lType;
       // Without a user message, the default text is the printed condition, prefixed by the kind of
       // invariant method it belongs to. For example, a private instance invariant prints as
       // "private invariant <expr>".
       if (aClause.Message == null)
       {
-        lDescr = "invariant " + ExpressionPrinter.ToText(lScope, lValue);
+        lDescr = "invariant " + Compiler.Printing.Printer.Format(lScope, lValue);
         if (aMethod == aType.PrivateInvariantMethod)
           lDescr = "private " + lDescr;
         if (aMethod == aType.StaticPrivateInvariantMethod)
@@ -61,10 +63,10 @@ namespace ᅂ
           lDescr = "public " + lDescr;
         if (aMethod == aType.StaticPublicInvariantMethod)
           lDescr = "static public " + lDescr;
-        aClause.Message = new ConstantExpression();
+        aClause.Message = new ConstantInitializer();
         aClause.Message.Position.Assign(aClause.Position);
-        ((ConstantExpression)aClause.Message).Value = new ConstantValue(aProject.CommonNumericType);
-        ((ConstantExpression)aClause.Message).Value.StringValue = lDescr;
+        ((ConstantInitializer)aClause.Message).Value = new ConstantValue(aProject.CommonNumericType);
+        ((ConstantInitializer)aClause.Message).Value.AsString = lDescr;
       }
       else
       {
@@ -101,7 +103,7 @@ namespace ᅂ
       if (aMethod == null && aClauses.Count == 0)
         return true;
 
-      ItemRecord lRunning = aType.NewField();
+      FieldSymbol lRunning = aType.NewField();
       lRunning.Static = true;
       lRunning.Final = true;
       lRunning.Position.Assign(aType.Position);
@@ -116,34 +118,34 @@ namespace ᅂ
       aMethod.Body = new BlockNode2((ElementBase2)null);
 
       ExprNodeC lCheck = new ExprNodeC(aMethod.Body);
-      lCheck.Document = ((Session)aType.Owner).Documents.GetDocument(aMethod.Position.FileName);
+      lCheck.Document = ((Session)aType.Owner).Documents.GetDocument(aMethod.Position.File);
       lCheck.Position.Assign(aMethod.Position);
       // A class-level flag is read through a static field access, while an instance flag is read
       // through the instance reference.
       if (lRunning.IsClassMember)
       {
         lCheck.Condition = new FieldAccessExpression();
-        ((FieldAccessExpression)lCheck.Condition).Member = lRunning;
+        ((FieldAccessExpression)lCheck.Condition).Field = lRunning;
       }
       else
       {
         lCheck.Condition = new ParamRefNode();
-        ((ParamRefNode)lCheck.Condition).Instance = new NullExpression();
+        ((ParamRefNode)lCheck.Condition).Instance = new Prirara.Compiler.NullExpression();
         ((ParamRefNode)lCheck.Condition).Member = lRunning;
       }
       // The conditional's then-branch is an exit, so a nested call returns at once while the flag
       // is set.
-      lCheck.Then = new ReferenceTemp((ElementBase2)lCheck);
+      lCheck.ThenStatement = new ReferenceTemp((ElementBase2)lCheck);
       ((BlockNode2)aMethod.Body).Add(lCheck);
 
       AssignNode lAssign = new AssignNode(aMethod.Body);
       if (aMethod.Owner != null)
-        lAssign.Document = ((Session)aMethod.Owner).Documents.GetDocument(lCheck.Condition.Position.FileName);
+        lAssign.Document = ((Session)aMethod.Owner).Documents.GetDocument(lCheck.Condition.Position.File);
       lAssign.Position.Assign(lCheck.Condition.Position);
       lAssign.Target = lCheck.Condition;
-      lAssign.Source = new ConstantExpression();
-      ((ConstantExpression)lAssign.Source).Value = new ConstantValue(lRunning.Sig);
-      ((ConstantExpression)lAssign.Source).Value.BoolValue = true;
+      lAssign.Source = new ConstantInitializer();
+      ((ConstantInitializer)lAssign.Source).Value = new ConstantValue(lRunning.Sig);
+      ((ConstantInitializer)lAssign.Source).Value.AsBoolean = true;
       ((BlockNode2)aMethod.Body).Add(lAssign);
 
       // The reset is the second half of this pair so that the flag goes back to false even when an
@@ -156,12 +158,12 @@ namespace ᅂ
 
       lAssign = new AssignNode((ElementBase2)lTry);
       if (aMethod.Owner != null)
-        lAssign.Document = ((Session)aMethod.Owner).Documents.GetDocument(lCheck.Condition.Position.FileName);
+        lAssign.Document = ((Session)aMethod.Owner).Documents.GetDocument(lCheck.Condition.Position.File);
       lAssign.Position.Assign(lCheck.Condition.Position);
       lAssign.Target = lCheck.Condition;
-      lAssign.Source = new ConstantExpression();
-      ((ConstantExpression)lAssign.Source).Value = new ConstantValue(lRunning.Sig);
-      ((ConstantExpression)lAssign.Source).Value.BoolValue = false;
+      lAssign.Source = new ConstantInitializer();
+      ((ConstantInitializer)lAssign.Source).Value = new ConstantValue(lRunning.Sig);
+      ((ConstantInitializer)lAssign.Source).Value.AsBoolean = false;
       lTry.Second = lAssign;
 
       ScopeContext lScope = ((Session)aType.Owner).RootScope.Derive(aType, aMethod);
@@ -172,7 +174,7 @@ namespace ᅂ
         CallNode lCall = new CallNode();
         lCall.Position.Assign(aClauses[i].Condition.Position);
         lCall.Kind = CallKind.Normal;
-        lCall.Parameters.Add().Value = aClauses[i].Condition;
+        lCall.Arguments.Add().Value = aClauses[i].Condition;
         // Each condition must be boolean (type code 1). The first one that is not aborts the whole
         // build, and clauses before it have already been added.
         if (aProject.GetArgumentType(lScope.Context, aClauses[i].Condition) == null || aProject.GetArgumentType(lScope.Context, aClauses[i].Condition).TypeCode != 1)
@@ -180,7 +182,7 @@ namespace ᅂ
           aProject.AddDiagnostic(aClauses[i].Condition, ErrorCode.TypeMismatchAssign, aProject.GetValueTypeName(lScope.Context, aClauses[i].Condition) + "|boolean");
           return false;
         }
-        lCall.Parameters.Add().Value = aClauses[i].Message;
+        lCall.Arguments.Add().Value = aClauses[i].Message;
         lCall.Method = aProject.GetEntryMethod();
         // If the project has no entry method, no assertion call is emitted, yet the flag and try
         // frame are still generated.
@@ -216,7 +218,7 @@ namespace ᅂ
         // Instance invariant methods of reference types get an implicit self; static ones take the
         // type's self type as a parameter instead.
         if (!aType.IsValueType)
-          aType.PrivateInvariantMethod.SelfExpression = new NullExpression();
+          aType.PrivateInvariantMethod.SelfExpression = new Prirara.Compiler.NullExpression();
       }
 
       if (aType.PublicInvariants.Count > 0)
@@ -227,7 +229,7 @@ namespace ᅂ
         aType.PublicInvariantMethod.Visibility = Visibility.Private;
         aType.PublicInvariantMethod.Position.Assign(aType.Position);
         if (!aType.IsValueType)
-          aType.PublicInvariantMethod.SelfExpression = new NullExpression();
+          aType.PublicInvariantMethod.SelfExpression = new Prirara.Compiler.NullExpression();
       }
 
       if (aType.StaticPrivateInvariants.Count > 0)
@@ -237,7 +239,7 @@ namespace ᅂ
         aType.StaticPrivateInvariantMethod.IsClassMember = true;
         aType.StaticPrivateInvariantMethod.Visibility = Visibility.Private;
         aType.StaticPrivateInvariantMethod.Position.Assign(aType.Position);
-        aType.StaticPrivateInvariantMethod.SelfExpression = new ParameterExpression(aType.SelfType);
+        aType.StaticPrivateInvariantMethod.SelfExpression = new Prirara.Compiler.ParameterExpression(aType.SelfType);
       }
 
       if (aType.StaticPublicInvariants.Count > 0)
@@ -247,7 +249,7 @@ namespace ᅂ
         aType.StaticPublicInvariantMethod.IsClassMember = true;
         aType.StaticPublicInvariantMethod.Visibility = Visibility.Private;
         aType.StaticPublicInvariantMethod.Position.Assign(aType.Position);
-        aType.StaticPublicInvariantMethod.SelfExpression = new ParameterExpression(aType.SelfType);
+        aType.StaticPublicInvariantMethod.SelfExpression = new Prirara.Compiler.ParameterExpression(aType.SelfType);
       }
 
       ContractClause lClause;
@@ -329,7 +331,7 @@ namespace ᅂ
     /// calls at a shared exit label. The generated invariant methods themselves are skipped so they
     /// do not check themselves.
     /// </summary>
-    internal static Boolean RewriteMethodInvariants(CompilerProject aProject, ScopeBase aScope, ClassSymbol aType, MethodDefinition aMethod)
+    internal static Boolean RewriteMethodInvariants(CompilerProject aProject, ResolutionContext aScope, ClassSymbol aType, MethodDefinition aMethod)
     {
       // Because && binds tighter than ||, the AssertEnabled test only applies to the public
       // instance invariant method comparison.
@@ -409,14 +411,14 @@ namespace ᅂ
           CallNode lCall = new CallNode();
           lCall.Position.Assign(aMethod.EndPosition);
           lCall.Method = aType.StaticPublicInvariantMethod;
-          lBlock.Add(new AssignNode(lBlock, (ValueNode)null, lCall));
+          lBlock.Add(new AssignNode(lBlock, (ExpressionNode)null, lCall));
         }
         if (aType.StaticPrivateInvariantMethod != null)
         {
           CallNode lCall = new CallNode();
           lCall.Position.Assign(aMethod.EndPosition);
           lCall.Method = aType.StaticPrivateInvariantMethod;
-          lBlock.Add(new AssignNode(lBlock, (ValueNode)null, lCall));
+          lBlock.Add(new AssignNode(lBlock, (ExpressionNode)null, lCall));
         }
       }
       else
@@ -427,8 +429,8 @@ namespace ᅂ
           lCall.Position.Assign(aMethod.EndPosition);
           lCall.Method = aType.PublicInvariantMethod;
           if (!aMethod.IsClassMember)
-            lCall.Self = new NullExpression();
-          lBlock.Add(new AssignNode(lBlock, (ValueNode)null, lCall));
+            lCall.Self = new Prirara.Compiler.NullExpression();
+          lBlock.Add(new AssignNode(lBlock, (ExpressionNode)null, lCall));
         }
         if (aType.PrivateInvariantMethod != null)
         {
@@ -436,8 +438,8 @@ namespace ᅂ
           lCall.Position.Assign(aMethod.EndPosition);
           lCall.Method = aType.PrivateInvariantMethod;
           if (!aMethod.IsClassMember)
-            lCall.Self = new NullExpression();
-          lBlock.Add(new AssignNode(lBlock, (ValueNode)null, lCall));
+            lCall.Self = new Prirara.Compiler.NullExpression();
+          lBlock.Add(new AssignNode(lBlock, (ExpressionNode)null, lCall));
         }
       }
 
@@ -449,20 +451,20 @@ namespace ᅂ
     /// Returns false at the first non-boolean condition; calls for earlier clauses stay in the
     /// block.
     /// </summary>
-    private static Boolean InsertAssertions(CompilerProject aProject, ScopeBase aScope, BlockNode2 aBlock, int aIndex, ContractClauseList aClauses)
+    private static Boolean InsertAssertions(CompilerProject aProject, ResolutionContext aScope, BlockNode2 aBlock, int aIndex, ContractClauseList aClauses)
     {
       for (int i = 0; i < aClauses.Count; i++)
       {
         CallNode lCall = new CallNode();
         lCall.Position.Assign(aClauses[i].Condition.Position);
         lCall.Kind = CallKind.Normal;
-        lCall.Parameters.Add().Value = aClauses[i].Condition;
+        lCall.Arguments.Add().Value = aClauses[i].Condition;
         if (aProject.GetArgumentType(aScope.Context, aClauses[i].Condition) == null || aProject.GetArgumentType(aScope.Context, aClauses[i].Condition).TypeCode != 1)
         {
           aProject.AddDiagnostic(aClauses[i].Condition, ErrorCode.TypeMismatchAssign, aProject.GetValueTypeName(aScope.Context, aClauses[i].Condition) + "|boolean");
           return false;
         }
-        lCall.Parameters.Add().Value = aClauses[i].Message;
+        lCall.Arguments.Add().Value = aClauses[i].Message;
         lCall.Method = aProject.GetEntryMethod();
         if (lCall.Method != null)
         {
@@ -523,14 +525,14 @@ namespace ᅂ
         }
       }
 
-      protected override ValueNode VisitFieldValue(ParamRefNode aValue)
+      protected override ExpressionNode VisitFieldValue(ParamRefNode aValue)
       {
-        TypeSymbol lType = fProject.GetArgumentType(fMethod, aValue.Instance);
+        TypeReference lType = fProject.GetArgumentType(fMethod, aValue.Instance);
         if (lType != null)
         {
-          if (OverloadResolver.IsCompatible(lType, fClassType, false, (IList<TypeSymbol>)null, false) || lType.Kind == TypeKind.GenericInstance && OverloadResolver.IsCompatible(lType.GenInstType, fClassType, false, (IList<TypeSymbol>)null, false))
+          if (OverloadResolver.Compare(lType, fClassType, false, (IList<TypeReference>)null, false) || lType.Kind == TypeKind.GenericInstance && OverloadResolver.Compare(((GenericInstance)lType).GenericType, fClassType, false, (IList<TypeReference>)null, false))
           {
-            if (aValue.Member.Visibility != Visibility.Private)
+            if (aValue.Member.Visibility != MemberVisibility.Private)
             {
               fProject.ReportError(aValue, OpCode.InvariantsCanOnlyAccessPrivateFields, aValue.Member.DisplayName);
               fProject.HasFatalError = true;
@@ -540,15 +542,15 @@ namespace ᅂ
         return base.VisitFieldValue(aValue);
       }
 
-      protected override ValueNode VisitStaticValue(FieldAccessExpression aValue)
+      protected override ExpressionNode VisitStaticValue(FieldAccessExpression aValue)
       {
-        if (aValue.OwnerType != null)
+        if (aValue.Type != null)
         {
-          if (OverloadResolver.IsCompatible(aValue.OwnerType, fClassType, false, (IList<TypeSymbol>)null, false) || aValue.OwnerType.Kind == TypeKind.GenericInstance && OverloadResolver.IsCompatible(aValue.OwnerType.GenInstType, fClassType, false, (IList<TypeSymbol>)null, false))
+          if (OverloadResolver.Compare(aValue.Type, fClassType, false, (IList<TypeReference>)null, false) || aValue.Type.Kind == TypeKind.GenericInstance && OverloadResolver.Compare(((GenericInstance)aValue.Type).GenericType, fClassType, false, (IList<TypeReference>)null, false))
           {
-            if (aValue.Member.Visibility != Visibility.Private)
+            if (aValue.Field.Visibility != MemberVisibility.Private)
             {
-              fProject.ReportError(aValue, OpCode.InvariantsCanOnlyAccessPrivateFields, aValue.Member.DisplayName);
+              fProject.ReportError(aValue, OpCode.InvariantsCanOnlyAccessPrivateFields, aValue.Field.DisplayName);
               fProject.HasFatalError = true;
             }
           }
