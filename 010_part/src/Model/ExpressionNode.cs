@@ -19,6 +19,12 @@ namespace ڄ
         In,
         // the capture analysis' marker of a value that ends an anonymous method's closure chain
         AnonymousMethodDeadEnd,
+        // Kinds of their own for the code model's nodes that shared another node's kind: a named
+        // constant (Prirara.Compiler.ConstantValue), methodof (CallExpression), fieldof
+        // (AssignmentExpression), a chained comparison a < b < c (ConditionalExpression2); the
+        // printer's parts of a member chain (inherited, new, new class).
+        NamedConstant, MethodOf, FieldOf, ChainedComparison, Inherited, New, NewClass,
+        Between = ChainedComparison,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -38,6 +44,12 @@ namespace ڄ
         DelegateConstruction,
         Direct,
         Lifted,
+        // a property or event accessor call, an extension method call (the files' other names
+        // for these are aliases)
+        PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
+        PropertySet = PropertySetter, SetProperty = PropertySetter,
+        ExtensionMethod = Extension,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -98,7 +110,7 @@ namespace ڄ
         public ExpressionNode Parent { get; set; }
     }
 
-    public class CallNode : ExpressionRef
+    public partial class CallNode : ExpressionRef
     {
         private readonly ArgumentList arguments;
 
@@ -213,7 +225,7 @@ namespace ڄ
         public ExpressionNode ResultExpression { get; set; }
     }
 
-    public class AssignOpNode : TypedNode
+    public partial class AssignOpNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.AssignOperator; } }
         public ExpressionNode Target { get; set; }
@@ -238,11 +250,14 @@ namespace ڄ
     public class ExpressionWrapper : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
-        public WrappedVariable Target { get; set; }
+        public CodeModel.ArgumentItem Target { get; set; }
 
         /// <summary>The wrapped variable as the validator and the parsers read it (the same as Target).</summary>
-        public WrappedVariable Value { get { return Target; } set { Target = value; } }
-        public WrappedVariable Inner { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Value { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Inner { get { return Target; } set { Target = value; } }
+
+        /// <summary>The same as Target, as the printer names it.</summary>
+        public CodeModel.ArgumentItem Variable { get { return Target; } set { Target = value; } }
     }
 
     /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>
@@ -253,17 +268,6 @@ namespace ڄ
         Async,
     }
 
-    /// <summary>
-    /// The variable an ExpressionWrapper stands for: its type, its initial value, whether it may be
-    /// assigned and how its value is produced.
-    /// </summary>
-    public class WrappedVariable
-    {
-        public TypeReference Type { get; set; }
-        public ExpressionNode Value { get; set; }
-        public bool IsReadOnly { get; set; }
-        public MethodKind MethodKind { get; set; }
-    }
 
     /// <summary>a[i, j].</summary>
     public partial class ArgumentsNode : ExpressionNode
@@ -416,7 +420,7 @@ namespace ڄ
     }
 
     /// <summary>new T[n].</summary>
-    public class ArrayAccessNode : TypedNode
+    public partial class ArrayAccessNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.NewArray; } }
         public ExpressionNode Length { get; set; }

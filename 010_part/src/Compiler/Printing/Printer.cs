@@ -1,7 +1,8 @@
 namespace Compiler.Printing {
   using System;
   using System.Text;
-  using Compiler.CodeModel;
+  using ڄ;
+  using CodeModel;
   using BranoMex.Prirara.Compiler.Properties;
 
   public class Printer {
@@ -17,15 +18,15 @@ namespace Compiler.Printing {
     /// and kinds not listed print COUnknown instead of throwing. context may be null; the local and
     /// parameter formatters then fall back to positional names.
     /// </summary>
-    public static String Format(Element context, Node value) {
+    public static String Format(ResolutionContext context, ExpressionNode value) {
       if (value == null) 
         return "null";
 
       switch (value.ValueKind) {
 
-        case ValueKind.Constant: return DisplayNames.GetDisplayTypeName(((ConstantValue)value).Type) + "." + ((ConstantValue)value).Name;
+        case ValueKind.NamedConstant: return Helpers.GetDisplayTypeName(((Prirara.Compiler.ConstantValue)value).Type) + "." + ((Prirara.Compiler.ConstantValue)value).Name;
 
-        case ValueKind.WithVariable: return FormatStringConstant(context, (ExpressionWrapper)value);
+        case ValueKind.Wrapped: return FormatStringConstant(context, (ExpressionWrapper)value);
 
         case ValueKind.Binary: return FormatBinary(context, (BinaryNode)value);
 
@@ -33,95 +34,95 @@ namespace Compiler.Printing {
 
         case ValueKind.NewArray: return FormatArrayCreation(context, (ArrayAccessNode)value);
 
-        case ValueKind.Literal: return FormatLiteral(context, (LiteralExpression)value);
+        case ValueKind.Constant: return FormatLiteral(context, (ConstantInitializer)value);
 
         case ValueKind.MemberAccess: return FormatMemberAccess(context, (ParamRefNode)value);
 
         case ValueKind.Conditional: return FormatConditional(context, (ConditionalExpression)value);
 
-        case ValueKind.LocalVariable: return FormatLocalVar(context, (ConstantHandle)value);
+        case ValueKind.Local: return FormatLocalVar(context, (ConstantHandle)value);
 
         case ValueKind.Nil: return FormatNil(context, (LiteralNode)value);
 
-        case ValueKind.Parameter: return FormatParamRef(context, (ArgumentLoad)value);
+        case ValueKind.Argument: return FormatParamRef(context, (ArgumentLoad)value);
 
-        case ValueKind.MethodReference: return FormatMethodRef(context, (MethodCallNode)value);
+        case ValueKind.MethodAddress: return FormatMethodRef(context, (MethodCallNode)value);
 
         case ValueKind.Call: return FormatCall(context, (CallNode)value);
 
-        case ValueKind.Self: return FormatSelf(context, (NullExpression)value);
+        case ValueKind.Self: return FormatSelf(context, (Prirara.Compiler.NullExpression)value);
 
-        case ValueKind.StaticMember: return FormatStaticMember(context, (FieldAccessExpression)value);
+        case ValueKind.FieldAccess: return FormatStaticMember(context, (FieldAccessExpression)value);
 
-        case ValueKind.Indexer: return FormatIndexed(context, (ArgumentsNode)value);
+        case ValueKind.ArrayIndex: return FormatIndexed(context, (ArgumentsNode)value);
 
         // Wrapper kinds print only their inner value, with no marker of their own.
-        case ValueKind.AssignmentTarget: return Format(context, ((AssignmentTarget)value).Expression);
+        case ValueKind.Assignment: return Format(context, ((AssignmentTarget)value).Expression);
 
-        case ValueKind.TypeName: return FormatTypeName(context, (LocalVariableExpression)value);
+        case ValueKind.TypeName: return FormatTypeName(context, (ڄ.LocalVariableExpression)value);
 
-        case ValueKind.TypeOf: return FormatTypeOf(context, (ParameterExpression)value);
+        case ValueKind.Parameter: return FormatTypeOf(context, (Prirara.Compiler.ParameterExpression)value);
 
-        case ValueKind.MethodOf: return FormatMethodOf(context, (CallExpression)value);
+        case ValueKind.MethodOf: return FormatMethodOf(context, (Prirara.Compiler.CallExpression)value);
 
-        case ValueKind.Length: return FormatLength(context, (CastExpression)value);
+        case ValueKind.Cast: return FormatLength(context, (Prirara.Compiler.CastExpression)value);
 
-        case ValueKind.In: return FormatIn(context, (MemberAccessExpression)value);
+        case ValueKind.In: return FormatIn(context, (Prirara.Compiler.MemberAccessExpression)value);
 
         case ValueKind.Result: return "Result";
 
-        case ValueKind.ArrayLiteral: return FormatArrayLiteral(context, (ArrayExpression)value);
+        case ValueKind.InlineArray: return FormatArrayLiteral(context, (ArrayExpression)value);
 
         case ValueKind.AnonymousField: return Format(context, ((AnonymousFieldValue)value).Field.Value);
 
-        case ValueKind.SizeOf: return "sizeOf(" + DisplayNames.GetDisplayTypeName(((ReturnExpression)value).Type) + ")";
+        case ValueKind.Return: return "sizeOf(" + Helpers.GetDisplayTypeName(((Prirara.Compiler.ReturnExpression)value).Type) + ")";
 
-        case ValueKind.Range: return FormatRange(context, (BinaryExpression)value);
+        case ValueKind.Range: return FormatRange(context, (ڄ.BinaryExpression)value);
 
-        case ValueKind.Default: return "default(" + DisplayNames.GetDisplayTypeName(((NullableExpr)value).Type) + ")";
+        case ValueKind.NullableValue: return "default(" + Helpers.GetDisplayTypeName(((NullableExpr)value).Type) + ")";
 
-        case ValueKind.ByRef: return Format(context, ((ByRefArgument)value).Value);
+        case ValueKind.OutArgument: return Format(context, ((ByRefArgument)value).Inner);
 
         case ValueKind.Statement: return Resources.COStatement;
 
-        case ValueKind.ElementAccess: return FormatElementAccess(context, (AssignOpNode)value);
+        case ValueKind.AssignOperator: return FormatElementAccess(context, (AssignOpNode)value);
 
         case ValueKind.AddressOf: return FormatAddressOf(context, (ConstNode)value);
 
         case ValueKind.Dereference: return FormatDereference(context, (AddressOfExpression)value);
 
-        case ValueKind.FieldOf: return FormatFieldOf(context, (AssignmentExpression)value);
+        case ValueKind.FieldOf: return FormatFieldOf(context, (Prirara.Compiler.AssignmentExpression)value);
 
-        case ValueKind.ConstructorOf: return FormatConstructorOf(context, (IndexExpression)value);
+        case ValueKind.Index: return FormatConstructorOf(context, (Prirara.Compiler.IndexExpression)value);
 
         case ValueKind.AnonymousMethod: return FormatAnonymousMethod(context, (TypeSymbol)value);
 
-        case ValueKind.LambdaParameter: return FormatLambdaParameter(context, (ConstantNode)value);
+        case ValueKind.ParameterReference: return FormatLambdaParameter(context, (ConstantNode)value);
 
-        case ValueKind.Coalesce: return FormatCoalesce(context, (CompositeValue)value);
+        case ValueKind.CollectionLiteral: return FormatCoalesce(context, (CompositeValue)value);
 
-        case ValueKind.Unquote: return FormatUnquote(context, (TypeOfExpression)value);
+        case ValueKind.TypeOf: return FormatUnquote(context, (TypeOfExpression)value);
 
-        case ValueKind.Identifier:
+        case ValueKind.String:
         case ValueKind.NewClass:
         case ValueKind.New:
-        case ValueKind.GenericArguments:
+        case ValueKind.Array:
         case ValueKind.Inherited:
-        case ValueKind.Arguments: return FormatChain(context, (TypedExpression)value);
+        case ValueKind.Lambda: return FormatChain(context, (Prirara.Compiler.TypedExpression)value);
 
-        case ValueKind.ChainedComparison: return FormatChainedComparison(context, (ConditionalExpression2)value);
+        case ValueKind.ChainedComparison: return FormatChainedComparison(context, (Prirara.Compiler.ConditionalExpression2)value);
 
         default: return Resources.COUnknown;
       }
     }
 
-    private static String FormatUnquote(Element context, TypeOfExpression node) {
+    private static String FormatUnquote(ResolutionContext context, TypeOfExpression node) {
       if (node.Type != null)
-        return "unquote<" + DisplayNames.GetDisplayTypeName(node.Type) + ">(" + Format(context, node.Expression) + ")";
+        return "unquote<" + Helpers.GetDisplayTypeName(node.Type) + ">(" + Format(context, node.Expression) + ")";
       return "unquote(" + Format(context, node.Expression) + ")";
     }
 
-    private static String FormatCoalesce(Element context, CompositeValue node) {
+    private static String FormatCoalesce(ResolutionContext context, CompositeValue node) {
       var lResult = new StringBuilder();
       lResult.Append("coalesce(");
       for (var i = 0; i < node.Items.Count; i++) {
@@ -133,19 +134,19 @@ namespace Compiler.Printing {
       return lResult.ToString();
     }
 
-    private static String FormatLambdaParameter(Element context, ConstantNode node) {
+    private static String FormatLambdaParameter(ResolutionContext context, ConstantNode node) {
       // A negative Index stands for the implicit result. Any other value must index
       // Owner.MemberList.
-      if (node.Index < 0)
+      if (node.ParameterIndex < 0)
         return "result";
-      return node.Owner.MemberList[node.Index].Name;
+      return node.Owner.MemberList[node.ParameterIndex].Name;
     }
 
     /// <summary>
     /// Prints only the signature, with " begin end" standing in for the body. A parameter without a
     /// Type still prints "name: ".
     /// </summary>
-    private static String FormatAnonymousMethod(Element context, TypeSymbol node) {
+    private static String FormatAnonymousMethod(ResolutionContext context, TypeSymbol node) {
       var lResult = new StringBuilder();
       lResult.Append("method (");
       for (var i = 0; i < node.MemberList.Count; i++) {
@@ -154,37 +155,37 @@ namespace Compiler.Printing {
         lResult.Append(node.MemberList[i].Name);
         lResult.Append(": ");
         if (node.MemberList[i].Type != null)
-          lResult.Append(DisplayNames.GetDisplayTypeName(node.MemberList[i].Type));
+          lResult.Append(Helpers.GetDisplayTypeName(node.MemberList[i].Type));
       }
       lResult.Append(")");
-      if (node.MemberList.ReturnType != null) {
+      if (node.MemberList.ResultType != null) {
         lResult.Append(": ");
-        lResult.Append(DisplayNames.GetDisplayTypeName(node.MemberList.ReturnType));
+        lResult.Append(Helpers.GetDisplayTypeName(node.MemberList.ResultType));
       }
       lResult.Append(" begin end");
       return lResult.ToString();
     }
 
-    private static String FormatDereference(Element context, AddressOfExpression node) {
+    private static String FormatDereference(ResolutionContext context, AddressOfExpression node) {
       return Format(context, node.Operand) + "^";
     }
 
-    private static String FormatAddressOf(Element context, ConstNode node) {
+    private static String FormatAddressOf(ResolutionContext context, ConstNode node) {
       return "@" + Format(context, node.Operand);
     }
 
-    private static String FormatElementAccess(Element context, AssignOpNode node) {
-      return Format(context, node.Array) + "[" + Format(context, node.Index) + "]";
+    private static String FormatElementAccess(ResolutionContext context, AssignOpNode node) {
+      return Format(context, node.Target) + "[" + Format(context, node.Value) + "]";
     }
 
-    private static String FormatRange(Element context, BinaryExpression node) {
+    private static String FormatRange(ResolutionContext context, ڄ.BinaryExpression node) {
       return Format(context, node.Left) + " .. " + Format(context, node.Right);
     }
 
-    private static String FormatChainedComparison(Element context, ConditionalExpression2 node) {
+    private static String FormatChainedComparison(ResolutionContext context, Prirara.Compiler.ConditionalExpression2 node) {
       return "(" + Format(context, node.Condition)
-        + " " + Operators.OperatorSymbol(node.TrueType) + " " + Format(context, node.WhenTrue)
-        + " " + Operators.OperatorSymbol(node.TrueType) + " " + Format(context, node.WhenFalse) + ")";
+        + " " + ConstantValue.OperatorSymbol(node.TrueType) + " " + Format(context, node.WhenTrue)
+        + " " + ConstantValue.OperatorSymbol(node.TrueType) + " " + Format(context, node.WhenFalse) + ")";
     }
 
     /// <summary>
@@ -193,7 +194,7 @@ namespace Compiler.Printing {
     /// no dot. Identifiers, generic arguments and printed argument lists set it. Example:
     /// Expression a, then Identifier Foo, then Arguments (1) gives "a.Foo(1)".
     /// </summary>
-    private static String FormatChain(Element context, TypedExpression node) {
+    private static String FormatChain(ResolutionContext context, Prirara.Compiler.TypedExpression node) {
       var lResult = new StringBuilder();
       var lNeedsDot = false;
       if (node.Expression != null) {
@@ -213,31 +214,31 @@ namespace Compiler.Printing {
             lResult.Append("new ");
             lNeedsDot = false;
             break;
-          case ValueKind.GenericArguments:
+          case ValueKind.Array:
             lResult.Append("<");
-            for (var i = 0; i < ((ArrayExpression2)node).Elements.Count; i++) {
+            for (var i = 0; i < ((Prirara.Compiler.ArrayExpression2)node).Elements.Count; i++) {
               if (i != 0)
                 lResult.Append(", ");
-              lResult.Append(DisplayNames.GetDisplayTypeName((TypeRef)((ArrayExpression2)node).Elements[i]));
+              lResult.Append(Helpers.GetDisplayTypeName((TypeReference)((Prirara.Compiler.ArrayExpression2)node).Elements[i]));
             }
             lResult.Append(">");
             lNeedsDot = true;
             break;
-          case ValueKind.Identifier:
+          case ValueKind.String:
             if (lNeedsDot)
               lResult.Append(".");
-            lResult.Append(((StringExpression)node).Text);
+            lResult.Append(((Prirara.Compiler.StringExpression)node).Text);
             lNeedsDot = true;
             break;
-          case ValueKind.Arguments:
+          case ValueKind.Lambda:
             // When Parameters is null, nothing is printed, not even "()", and lNeedsDot is left as
             // it was.
-            if (((LambdaExpression)node).Parameters != null) {
+            if (((Prirara.Compiler.LambdaExpression)node).Parameters != null) {
               lResult.Append("(");
-              for (var i = 0; i < ((LambdaExpression)node).Parameters.Count; i++) {
+              for (var i = 0; i < ((Prirara.Compiler.LambdaExpression)node).Parameters.Count; i++) {
                 if (i != 0)
                   lResult.Append(", ");
-                lResult.Append(Format(context, ((LambdaExpression)node).Parameters[i].Value));
+                lResult.Append(Format(context, ((Prirara.Compiler.LambdaExpression)node).Parameters[i].Value));
               }
               lResult.Append(")");
               lNeedsDot = true;
@@ -248,13 +249,13 @@ namespace Compiler.Printing {
           default:
             return Resources.COUnknown;
         }
-        // The walk stops at the first Next that is not a TypedExpression, including null.
-        node = node.Next as TypedExpression;
+        // The walk stops at the first Next that is not a Prirara.Compiler.TypedExpression, including null.
+        node = node.Next as Prirara.Compiler.TypedExpression;
       }
       return lResult.ToString();
     }
 
-    private static String FormatArrayLiteral(Element context, ArrayExpression node) {
+    private static String FormatArrayLiteral(ResolutionContext context, ArrayExpression node) {
 
       var lResult = "[";
       for (var i = 0; i < node.Count; i++) {
@@ -266,78 +267,78 @@ namespace Compiler.Printing {
       
     }
 
-    public static String FormatStringConstant(Element context, ExpressionWrapper node) {
+    public static String FormatStringConstant(ResolutionContext context, ExpressionWrapper node) {
       // A null or empty variable name falls back to COWithVariable.
       if (node.Variable != null && node.Variable.Name != null && node.Variable.Name != "")
         return node.Variable.Name;
       return Resources.COWithVariable;
     }
 
-    public static String FormatLength(Element context, CastExpression node) {
+    public static String FormatLength(ResolutionContext context, Prirara.Compiler.CastExpression node) {
       return "Length(" + Format(context, node.Operand) + ")";
     }
 
-    public static String FormatBinary(Element context, BinaryNode node) {
+    public static String FormatBinary(ResolutionContext context, BinaryNode node) {
       // Implicit operators print only the left operand. All other binaries are fully parenthesised
       // so nesting stays unambiguous, as in ((a + b) * c).
-      if (node.Operator == BinaryOperator.Implicit)
+      if (node.Operator == OperatorKind.Implicit)
         return Format(context, node.Left);
-      return "(" + Format(context, node.Left) + " " + Operators.OperatorSymbol(node.Operator) + " " + Format(context, node.Right) + ")";
+      return "(" + Format(context, node.Left) + " " + ConstantValue.OperatorSymbol(node.Operator) + " " + Format(context, node.Right) + ")";
     }
 
-    public static String FormatIn(Element context, MemberAccessExpression node) {
+    public static String FormatIn(ResolutionContext context, Prirara.Compiler.MemberAccessExpression node) {
       return "(" + Format(context, node.Target) + " in " + Format(context, node.Member) + ")";
     }
 
-    public static String FormatUnary(Element context, UnaryNode node) {
+    public static String FormatUnary(ResolutionContext context, UnaryNode node) {
       switch (node.Operator) 
       {
-        case UnaryOperator.Assigned:      return "assigned(" + Format(context, node.Operand) + ")";
-        case UnaryOperator.Cast:
+        case OperatorKind.Assigned:      return "assigned(" + Format(context, node.Operand) + ")";
+        case OperatorKind.Cast:
         // Cast and Conversion share the function-style form TypeName(x).
-        case UnaryOperator.Conversion:    return DisplayNames.GetDisplayTypeName(node.Type) + "(" + Format(context, node.Operand) + ")";
-        case UnaryOperator.Not:           return "not " + Format(context, node.Operand);
-        case UnaryOperator.UnaryMinus: return "- " + Format(context, node.Operand);
+        case OperatorKind.Convert:    return Helpers.GetDisplayTypeName(node.Type) + "(" + Format(context, node.Operand) + ")";
+        case OperatorKind.Not:           return "not " + Format(context, node.Operand);
+        case OperatorKind.UnaryMinus: return "- " + Format(context, node.Operand);
         default                     : return Resources.COUnknown;
       }
     }
 
-    public static String FormatLiteral(Element context, LiteralExpression node) {
+    public static String FormatLiteral(ResolutionContext context, ConstantInitializer node) {
       if (node.Value == null)
         return Resources.COUnknown;
 
       // This check runs before the Kind switch, so a value whose type index is 203 always prints
       // through Int64Value, whatever its Kind.
-      if (node.Value.Type != null && node.Value.Type.Index == 203)
+      if (node.Value.DeclaredType != null && node.Value.DeclaredType.TypeCode == 203)
       {
-        return node.Value.Int64Value.ToString();
+        return node.Value.AsInt64.ToString();
       }
       
       switch (node.Value.Kind) {
-        case 4  : return node.Value.ByteValue.ToString();
-        case 3  : return node.Value.SByteValue.ToString();
-        case 6  : return node.Value.UInt16Value.ToString();
-        case 5  : return node.Value.Int16Value.ToString();
-        case 8  : return node.Value.UInt32Value.ToString();
-        case 7  : return node.Value.Int32Value.ToString();
+        case 4  : return node.Value.AsByte.ToString();
+        case 3  : return node.Value.AsSByte.ToString();
+        case 6  : return node.Value.AsUInt16.ToString();
+        case 5  : return node.Value.AsInt16.ToString();
+        case 8  : return node.Value.AsUInt32.ToString();
+        case 7  : return node.Value.AsInt32.ToString();
         case 10 :
-        case 16 : return node.Value.UInt64Value.ToString();
+        case 16 : return node.Value.AsUInt64.ToString();
         case 9  :
-        case 15 : return node.Value.Int64Value.ToString();
+        case 15 : return node.Value.AsInt64.ToString();
         // Number ToString uses the current culture, so the decimal separator of Single and Double
         // output follows it.
-        case 11 : return node.Value.SingleValue.ToString();
-        case 12 : return node.Value.DoubleValue.ToString();
+        case 11 : return node.Value.AsSingle.ToString();
+        case 12 : return node.Value.AsDouble.ToString();
         // Embedded single quotes are doubled, so it's prints as 'it''s'.
-        case 13 : return "'" + node.Value.StringValue.Replace("'","''") + "'";
-        case 2  : return "'" + node.Value.CharValue.ToString() + "'";
-        case 1  : return node.Value.BooleanValue ? "true" : "false";
+        case 13 : return "'" + node.Value.AsString.Replace("'","''") + "'";
+        case 2  : return "'" + node.Value.AsChar.ToString() + "'";
+        case 1  : return node.Value.AsBoolean ? "true" : "false";
         default : return Resources.COUnknown;
       }
     }
 
-    public static String FormatArrayCreation(Element context, ArrayAccessNode node) {
-      var lResult = "new " + DisplayNames.GetDisplayTypeName(node.ElementType) + "[";
+    public static String FormatArrayCreation(ResolutionContext context, ArrayAccessNode node) {
+      var lResult = "new " + Helpers.GetDisplayTypeName(node.ElementType) + "[";
       // Dimensions are comma separated, as "new Integer[3, 4]".
       for (int i = 0; i < node.Dimensions.Count; i++) {
         lResult += Format(context, node.Dimensions[i].Value);
@@ -347,7 +348,7 @@ namespace Compiler.Printing {
       return lResult + "]";
     }
 
-    public static String FormatMemberAccess(Element context, ParamRefNode node) {
+    public static String FormatMemberAccess(ResolutionContext context, ParamRefNode node) {
 
       // Members accessed on self print without "self.", so self.Count prints as "Count".
       if (node.Instance.ValueKind == ValueKind.Self)
@@ -355,7 +356,7 @@ namespace Compiler.Printing {
        return Format(context, node.Instance)  + "."+ node.Member.Name  ;
     }
 
-    public static String FormatConditional(Element context, ConditionalExpression node) {
+    public static String FormatConditional(ResolutionContext context, ConditionalExpression node) {
       return "iif(" + Format(context, node.Condition) + "," + Format(context, node.WhenTrue) + "," + Format(context, node.WhenFalse) + ")";
     }
 
@@ -363,18 +364,18 @@ namespace Compiler.Printing {
     /// Without a context, locals print by position, as "LocalVar2". Otherwise context.Method must
     /// be a MethodDefinition, and Index must be valid in its Locals.
     /// </summary>
-    public static String FormatLocalVar(Element context, ConstantHandle node) {
+    public static String FormatLocalVar(ResolutionContext context, ConstantHandle node) {
       if (context == null)
       {
-        return "LocalVar" + node.Index.ToString();
+        return "LocalVar" + node.LocalIndex.ToString();
       }
       else
       {
-        return ((MethodDefinition)context.Method).Locals[node.Index].Name;
+        return ((MethodDefinition)context.Method).Locals[node.LocalIndex].Name;
       }
     }
 
-    public static String FormatNil(Element context, LiteralNode node) {
+    public static String FormatNil(ResolutionContext context, LiteralNode node) {
       return "nil";
     }
 
@@ -382,18 +383,18 @@ namespace Compiler.Printing {
     /// Without a context, parameters print by position, as "Param0". Otherwise Position must be
     /// valid in context.Method.Parameters.
     /// </summary>
-    public static String FormatParamRef(Element context, ArgumentLoad node) {
+    public static String FormatParamRef(ResolutionContext context, ArgumentLoad node) {
       if (context == null)
       {
-        return "Param" + node.Position.ToString();
+        return "Param" + node.Index.ToString();
       }
       else
       {
-        return context.Method.Parameters[node.Position].Name;
+        return context.Method.Parameters[node.Index].Name;
       }
     }
 
-    public static String FormatCall(Element context, CallNode node) {
+    public static String FormatCall(ResolutionContext context, CallNode node) {
       // When Expression is set, only that expression is printed and the call's own parts are
       // ignored.
       if (node.Expression != null)
@@ -411,11 +412,11 @@ namespace Compiler.Printing {
             } else {
               lResult = "new ";
               if (node.Method != null)
-                lResult += DisplayNames.GetDisplayTypeName(node.Method.Owner);
+                lResult += Helpers.GetDisplayTypeName(node.Method.DeclaringType);
               else if (node.InstanceType != null)
-                lResult += DisplayNames.GetDisplayTypeName(node.InstanceType);
+                lResult += Helpers.GetDisplayTypeName(node.InstanceType);
               else
-                lResult += Format(context, node.Target);
+                lResult += Format(context, node.Self);
             }
           }; break;
 
@@ -427,10 +428,10 @@ namespace Compiler.Printing {
             if (node.Method != null && node.Kind == CallKind.Extension && node.Arguments.Count > 0){
                 lIsPattern = true;
                 lResult = Format(context,(node.Arguments[0].Value));
-            } else if (node.Target != null) {
-              lResult = Format(context, node.Target);
+            } else if (node.Self != null) {
+              lResult = Format(context, node.Self);
             } else {
-              lResult = DisplayNames.GetDisplayTypeName(node.Method.Owner);
+              lResult = Helpers.GetDisplayTypeName(node.Method.DeclaringType);
             }
 
             lResult += ".";
@@ -493,14 +494,14 @@ namespace Compiler.Printing {
     /// method qualified by a type. That type is the method node's Type when set, otherwise the
     /// method's owner. Example: "new EventHandler(self.OnClick)".
     /// </summary>
-    private static String FormatDelegateConstructor(Element context, CallNode node) {
+    private static String FormatDelegateConstructor(ResolutionContext context, CallNode node) {
       var lResult = "new ";
       if (node.Method != null)
-        lResult += DisplayNames.GetDisplayTypeName(node.Method.Owner);
+        lResult += Helpers.GetDisplayTypeName(node.Method.DeclaringType);
       else if (node.InstanceType != null)
-        lResult += DisplayNames.GetDisplayTypeName(node.InstanceType);
+        lResult += Helpers.GetDisplayTypeName(node.InstanceType);
       else
-        lResult += Format(context,node.Target);
+        lResult += Format(context,node.Self);
 
       lResult += "(";
       
@@ -515,15 +516,15 @@ namespace Compiler.Printing {
 
       } else {
          if (lEventAccess.Method != null) {
-          if (lEventAccess.Type != null ) {
-            lResult += DisplayNames.GetDisplayTypeName(lEventAccess.Type);
+          if (lEventAccess.InstanceType != null ) {
+            lResult += Helpers.GetDisplayTypeName(lEventAccess.InstanceType);
           } else {
-            lResult += DisplayNames.GetDisplayTypeName( lEventAccess.Method.Owner);
+            lResult += Helpers.GetDisplayTypeName( lEventAccess.Method.DeclaringType);
           }
           lResult += "." + lEventAccess.Method.Name;
         } else {
     
-          lResult += DisplayNames.GetDisplayTypeName(lEventAccess.Type) + "." + lEventAccess.MethodName;
+          lResult += Helpers.GetDisplayTypeName(lEventAccess.InstanceType) + "." + lEventAccess.MethodName;
         }
 
       }
@@ -535,51 +536,51 @@ namespace Compiler.Printing {
     /// A resolved method prints through FormatMethod. An unresolved one prints only its name
     /// followed by "(...)".
     /// </summary>
-    public static String FormatMethodRef(Element context, MethodCallNode node) {
+    public static String FormatMethodRef(ResolutionContext context, MethodCallNode node) {
       if (node.Method != null) {
-        return "@"+DisplayNames.FormatMethod(node.Method);
+        return "@"+Helpers.FormatMethod(node.Method);
       }
 
       return "@"+node.MethodName+"(...)";
     }
-    public static String FormatSelf(Element context, NullExpression node) {
+    public static String FormatSelf(ResolutionContext context, Prirara.Compiler.NullExpression node) {
       return  "self";
     }
-    public static String FormatStaticMember(Element context, FieldAccessExpression node) {
+    public static String FormatStaticMember(ResolutionContext context, FieldAccessExpression node) {
       // The field name is left unqualified when its owner is the context's OwnerType or the
       // declaring type of the context's method. Otherwise it is prefixed with the owner type name.
       if (context != null)
       {
-        if (node.Field.Owner == context.OwnerType 
-          || (context.Method != null &&  node.Field.Owner == context.Method.DeclaringType))
+        if (node.Field.DeclaringType == context.CurrentType 
+          || (context.Method != null &&  node.Field.DeclaringType == context.Method.DeclaringType))
           return node.Field.Name;
       }
-      return DisplayNames.GetDisplayTypeName(node.Field.Owner) + "." + node.Field.Name;
+      return Helpers.GetDisplayTypeName(node.Field.DeclaringType) + "." + node.Field.Name;
     }
-    public static String FormatIndexed(Element context, ArgumentsNode node) {
-      var lResult = Format(context, node.Target);
+    public static String FormatIndexed(ResolutionContext context, ArgumentsNode node) {
+      var lResult = Format(context, node.ArrayOperand);
       // Each index gets its own brackets, as a[1][2], never a[1, 2].
       for (var i = 0; i < node.Count; i++)
         lResult += "[" + Format(context, node[i]) + "]";
       
       return lResult;
     }
-    public static String FormatTypeName(Element context, LocalVariableExpression node) {
-      return DisplayNames.GetDisplayTypeName(node.Type);
+    public static String FormatTypeName(ResolutionContext context, ڄ.LocalVariableExpression node) {
+      return Helpers.GetDisplayTypeName(node.Type);
     }
-    public static string FormatTypeOf(Element context, ParameterExpression node) {
-      return "typeof(" + DisplayNames.GetDisplayTypeName(node.Type ) + ")";
+    public static string FormatTypeOf(ResolutionContext context, Prirara.Compiler.ParameterExpression node) {
+      return "typeof(" + Helpers.GetDisplayTypeName(node.Type ) + ")";
     }
-    public static string FormatMethodOf(Element context, CallExpression node) {
-      return "methodOf(" + DisplayNames.FormatMethod(node.Callee,false) + ")";
+    public static string FormatMethodOf(ResolutionContext context, Prirara.Compiler.CallExpression node) {
+      return "methodOf(" + Helpers.FormatMethod(node.Callee,false) + ")";
     }
 
-    private static string FormatConstructorOf(Element context, IndexExpression node) {
-      return "constructorOf(" + DisplayNames.FormatMethod(node.Target,false) + ")";
+    private static string FormatConstructorOf(ResolutionContext context, Prirara.Compiler.IndexExpression node) {
+      return "constructorOf(" + Helpers.FormatMethod(node.Target,false) + ")";
     }
-    private static string FormatFieldOf(Element context, AssignmentExpression node) {
+    private static string FormatFieldOf(ResolutionContext context, Prirara.Compiler.AssignmentExpression node) {
       // The Target type is used when present; otherwise the field's own owner qualifies the name.
-      return "fieldOf(" + DisplayNames.GetDisplayTypeName(node.Target != null ? node.Target : node.Value.Owner) + "." +node.Value.Name+")";
+      return "fieldOf(" + Helpers.GetDisplayTypeName(node.Target != null ? node.Target : node.Value.DeclaringType) + "." +node.Value.Name+")";
     }
   }
 }

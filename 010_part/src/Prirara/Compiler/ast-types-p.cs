@@ -368,7 +368,7 @@ namespace Prirara.Compiler
 		private string NameValue;
 		private string QualifiedNameValue;
 		private MemberKind KindValue;
-		public override ValueKind ValueKind { get { return ValueKind.Constant; } }
+		public override ValueKind ValueKind { get { return ValueKind.NamedConstant; } }
 		public ConstantValue(TypeReference type, MemberKind kind, string name, string qualifiedName)
 		{
 			TypeValue = type;

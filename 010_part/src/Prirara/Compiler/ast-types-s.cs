@@ -193,14 +193,14 @@ namespace Prirara.Compiler
 		private ExpressionNode ConditionValue;
 		private ExpressionNode WhenTrueValue;
 		private ExpressionNode WhenFalseValue;
-		private TypeReference TrueTypeValue;
-		private TypeReference FalseTypeValue;
+		private OperatorKind TrueTypeValue;
+		private OperatorKind FalseTypeValue;
 		private ArgumentItem LocationValue;
 		private ExpressionNode ResultValue;
 		public ConditionalExpression2()
 		{
 		}
-		public ConditionalExpression2(ExpressionNode condition, ExpressionNode whenTrue, ExpressionNode whenFalse, TypeReference trueType, TypeReference falseType)
+		public ConditionalExpression2(ExpressionNode condition, ExpressionNode whenTrue, ExpressionNode whenFalse, OperatorKind trueType, OperatorKind falseType)
 		{
 			ConditionValue = condition;
 			WhenTrueValue = whenTrue;
@@ -208,19 +208,19 @@ namespace Prirara.Compiler
 			TrueTypeValue = trueType;
 			FalseTypeValue = falseType;
 		}
-		public override ValueKind ValueKind { get { return ValueKind.Conditional; } }
+		public override ValueKind ValueKind { get { return ValueKind.ChainedComparison; } }
 		public ExpressionNode Condition { get { return ConditionValue; } set { ConditionValue = value; } }
 		public ExpressionNode WhenTrue { get { return WhenTrueValue; } set { WhenTrueValue = value; } }
 		public ExpressionNode WhenFalse { get { return WhenFalseValue; } set { WhenFalseValue = value; } }
-		public TypeReference TrueType { get { return TrueTypeValue; } set { TrueTypeValue = value; } }
-		public TypeReference FalseType { get { return FalseTypeValue; } set { FalseTypeValue = value; } }
+		public OperatorKind TrueType { get { return TrueTypeValue; } set { TrueTypeValue = value; } }
+		public OperatorKind FalseType { get { return FalseTypeValue; } set { FalseTypeValue = value; } }
 		public ArgumentItem Location { get { return LocationValue; } set { LocationValue = value; } }
 		public ExpressionNode Result { get { return ResultValue; } set { ResultValue = value; } }
 	}
 	/// <summary>
 	/// Base for expressions that keep the source expression beside a converted form.
 	/// </summary>
-	public abstract class TypedExpression : ExpressionNode
+	public abstract partial class TypedExpression : ExpressionNode
 	{
 		private ExpressionNode ExpressionValue;
 		private ExpressionNode ConvertedValue;
@@ -300,7 +300,7 @@ namespace Prirara.Compiler
 		public NullExpression()
 		{
 		}
-		public override ValueKind ValueKind { get { return ValueKind.Null; } }
+		public override ValueKind ValueKind { get { return ValueKind.Self; } }
 	}
 	public sealed class LocalVariableExpression : ExpressionNode
 	{
@@ -338,7 +338,7 @@ namespace Prirara.Compiler
 		private MethodSymbol CalleeValue;
 		private TypeReference ReceiverValue;
 		private IList<TypeReference> ArgumentsValue;
-		public override ValueKind ValueKind { get { return ValueKind.Call; } }
+		public override ValueKind ValueKind { get { return ValueKind.MethodOf; } }
 		public CallExpression()
 		{
 		}
@@ -381,21 +381,21 @@ namespace Prirara.Compiler
 	public sealed class AssignmentExpression : ExpressionNode
 	{
 		private TypeReference TargetValue;
-		private IField ValueValue;
-		public override ValueKind ValueKind { get { return ValueKind.Assignment; } }
+		private FieldSymbol ValueValue;
+		public override ValueKind ValueKind { get { return ValueKind.FieldOf; } }
 		public AssignmentExpression()
 		{
 		}
 		/// <summary>
 		/// Argument order is target first, then the assigned field.
 		/// </summary>
-		public AssignmentExpression(TypeReference target, IField value)
+		public AssignmentExpression(TypeReference target, FieldSymbol value)
 		{
 			ValueValue = value;
 			TargetValue = target;
 		}
 		public TypeReference Target { get { return TargetValue; } set { TargetValue = value; } }
-		public IField Value { get { return ValueValue; } set { ValueValue = value; } }
+		public FieldSymbol Value { get { return ValueValue; } set { ValueValue = value; } }
 	}
 	public class ReturnExpression : ExpressionNode
 	{
