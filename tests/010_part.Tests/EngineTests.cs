@@ -23,4 +23,19 @@ public class EngineTests
         Assert.True(engine.IsDefined("x"));
         Assert.Equal(new List<EngineEventKind> { EngineEventKind.MissingEndIf }, events);
     }
+
+    [Fact]
+    public void SymbolsAreDefinedFromTheirDirectiveOnAndPeekDoesNotMoveTheReader()
+    {
+        var engine = new ڄ.Engine();
+        engine.Source = "a {$DEFINE X} b {$UNDEF X} c";
+        engine.Start();
+        Assert.Equal(TokenKind.Identifier, engine.Peek());
+        Assert.Equal("a", engine.Text);
+        while (engine.Token != TokenKind.EndOfFile)
+            engine.Next();
+        Assert.False(engine.IsDefined(0, "x"));
+        Assert.True(engine.IsDefined(engine.Source.IndexOf("b"), "x"));
+        Assert.False(engine.IsDefined(engine.Source.IndexOf("c"), "x"));
+    }
 }

@@ -10,6 +10,36 @@ namespace ڄ
     /// </summary>
     public partial class Engine
     {
+        // The defined symbols from each offset on where {$DEFINE} or {$UNDEF} changed them.
+        private readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string[]>> definesAt =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string[]>>();
+
+        private void RecordDefines(int offset)
+        {
+            // Reading ahead (Peek, SavePosition) passes directives again; only a later place is kept.
+            if (definesAt.Count > 0 && definesAt[definesAt.Count - 1].Key >= offset && offset > 0)
+                return;
+            definesAt.Add(new System.Collections.Generic.KeyValuePair<int, string[]>(offset, defines.ToArray()));
+        }
+
+        /// <summary>
+        /// Whether the symbol was defined at that offset of the source already read (a
+        /// [Conditional] attribute's symbol at the call, CODE_ANALYSIS at a declaration).
+        /// </summary>
+        public bool IsDefined(int offset, string name)
+        {
+            if (name == null)
+                return false;
+            string[] current = null;
+            foreach (System.Collections.Generic.KeyValuePair<int, string[]> entry in definesAt)
+            {
+                if (entry.Key > offset)
+                    break;
+                current = entry.Value;
+            }
+            return current != null && System.Array.IndexOf(current, name.ToUpperInvariant()) >= 0;
+        }
+
         // Line, column and offset just after the token before the current one.
         private int[] previousEnd = new int[] { 1, 1, 0 };
         private bool peeking;

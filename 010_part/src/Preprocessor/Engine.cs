@@ -55,6 +55,8 @@ namespace ڄ
             endReported = false;
             scanner.RaiseErrors = false;
             scanner.ReturnDirectives = true;
+            definesAt.Clear();
+            RecordDefines(0);
             scanner.Start();
             Skip();
         }
@@ -154,11 +156,14 @@ namespace ڄ
                     break;
                 case "DEFINE":
                     if (Active && symbol.Length > 0 && !defines.Contains(symbol))
+                    {
                         defines.Add(symbol);
+                        RecordDefines(scanner.EndOffset);
+                    }
                     break;
                 case "UNDEF":
-                    if (Active)
-                        defines.Remove(symbol);
+                    if (Active && defines.Remove(symbol))
+                        RecordDefines(scanner.EndOffset);
                     break;
             }
         }
