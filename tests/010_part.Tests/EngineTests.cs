@@ -32,6 +32,7 @@ public class EngineTests
         engine.Start();
         Assert.Equal(TokenKind.Identifier, engine.Peek());
         Assert.Equal("a", engine.Text);
+        Assert.False(engine.IsDefined("x"));
         while (engine.Token != TokenKind.EndOfFile)
             engine.Next();
         Assert.False(engine.IsDefined(0, "x"));

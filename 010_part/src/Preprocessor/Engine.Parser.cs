@@ -114,9 +114,16 @@ namespace ڄ
         public TokenKind PeekToken() { return Peek(); }
         public bool PeekTokenIn(params TokenKind[] kinds) { return Peek(kinds); }
 
+        // What RestorePosition puts back: the scanner, the open conditions, the previous token's end
+        // and the defined symbols (a directive read ahead must not stay in force).
+        private object[] CaptureState()
+        {
+            return new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd, defines.ToArray() };
+        }
+
         private TokenKind[] PeekKinds(int count)
         {
-            object state = new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd };
+            object state = CaptureState();
             object keep = saved;
             TokenKind[] kinds = new TokenKind[count];
             peeking = true;

@@ -70,7 +70,7 @@ namespace ڄ
 
         public void SavePosition()
         {
-            saved = new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd };
+            saved = CaptureState();
         }
 
         public void RestorePosition()
@@ -82,6 +82,7 @@ namespace ڄ
             for (int i = open.Length - 1; i >= 0; i--)
                 conditions.Push(open[i]);
             previousEnd = (int[])state[2];
+            defines = new List<string>((string[])state[3]);
         }
 
         /// <summary>Fills the line map with the current token's place (its end when end is set).</summary>
