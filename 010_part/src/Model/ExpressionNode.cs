@@ -302,11 +302,13 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
-        // the parsers' further values: no visibility written, "assembly and protected",
-        // "assembly or protected"
-        None,
-        AssemblyAndProtected,
-        AssemblyOrProtected,
+        Family = Protected,
+        FamilyOrAssembly = 4,
+        FamilyAndAssembly = 5,
+        // the parsers' names: "assembly or protected", "assembly and protected", no visibility written
+        AssemblyOrProtected = FamilyOrAssembly,
+        AssemblyAndProtected = FamilyAndAssembly,
+        None = 6,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
