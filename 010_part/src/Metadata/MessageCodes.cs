@@ -347,7 +347,7 @@ public enum OpCode : int {
   TypeNotFound = 336,
   UnsignedReference = 337,
   WriteFailed = 338,
-  // CompilerProject's lookups and checks (TypeNotFound is the one above).
+  // CompilerProject's lookups and checks.
   UnknownIdentifier = 339,
   MethodNotFound = 340,
   NoAccessibleMember = 341,

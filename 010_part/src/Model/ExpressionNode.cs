@@ -59,7 +59,6 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
-            Offset = other.Offset;
             StartOffset = other.StartOffset;
             EndOffset = other.EndOffset;
             MiddleLine = other.MiddleLine;
@@ -302,13 +301,15 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
+        // the parsers' further values: no visibility written, "assembly and protected",
+        // "assembly or protected"
+        None,
+        AssemblyAndProtected,
+        AssemblyOrProtected,
+        // AspectBinding's names for the same values
         Family = Protected,
-        FamilyOrAssembly = 4,
-        FamilyAndAssembly = 5,
-        // the parsers' names: "assembly or protected", "assembly and protected", no visibility written
-        AssemblyOrProtected = FamilyOrAssembly,
-        AssemblyAndProtected = FamilyAndAssembly,
-        None = 6,
+        FamilyOrAssembly = AssemblyOrProtected,
+        FamilyAndAssembly = AssemblyAndProtected,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>

@@ -60,13 +60,11 @@ namespace ڄ
     }
 
     /// <summary>
-    /// The offset in the file's text, which the preprocessor's queries take. A position is itself a
-    /// place messages point at, and takes over the place of a node, type, member or attribute.
+    /// A position is itself a place messages point at, and takes over the place of a node, type,
+    /// member or attribute.
     /// </summary>
     public partial class SourcePosition : SourceLocation
     {
-        public int Offset;
-
         /// <summary>Copies the position of location; a location with no position leaves this one as it is.</summary>
         public void Assign(SourceLocation location)
         {
