@@ -73,7 +73,6 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
-            Offset = other.Offset;
             StartOffset = other.StartOffset;
             EndOffset = other.EndOffset;
             MiddleLine = other.MiddleLine;
@@ -324,6 +323,10 @@ namespace ڄ
         None,
         AssemblyAndProtected,
         AssemblyOrProtected,
+        // AspectBinding's names for the same values
+        Family = Protected,
+        FamilyOrAssembly = AssemblyOrProtected,
+        FamilyAndAssembly = AssemblyAndProtected,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
@@ -379,7 +382,7 @@ namespace ڄ
     }
 
     /// <summary>The value of parameter Index of the current member.</summary>
-    public class ArgumentLoad : ExpressionNode
+    public partial class ArgumentLoad : ExpressionNode
     {
         public ArgumentLoad()
         {
@@ -427,7 +430,7 @@ namespace ڄ
     }
 
     /// <summary>A type named where a value is expected (T.Method).</summary>
-    public class LocalVariableExpression : TypedNode
+    public partial class LocalVariableExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.TypeName; } }
     }

@@ -29,15 +29,15 @@ namespace ڄ
         public object Session { get; set; }
     }
 
-    public abstract partial class MemberDefinition
+    public abstract partial class MemberDefinition : SourceLocation
     {
         private readonly SourcePosition position = new SourcePosition();
 
         /// <summary>Where the member is declared.</summary>
         public SourcePosition Position { get { return position; } }
 
-        /// <summary>The attributes declared on the member (the list GetScope/AddAttribute read and fill).</summary>
-        public AttributeList Attributes { get { return attributes; } set { attributes = value ?? new AttributeList(); } }
+        /// <summary>The attributes declared on the member (the list GetScope/AddAttribute read and fill; AspectBinding may set a new one).</summary>
+        public AttributeList CustomAttributes { get { return attributes; } set { attributes = value ?? new AttributeList(); } }
 
         /// <summary>Sets the name; upperName is its upper-case key, which UpperName computes from the name.</summary>
         public void SetNames(string name, string upperName)
@@ -59,10 +59,22 @@ namespace ڄ
         public ClassSymbol ClosureClass { get; set; }
     }
 
-    /// <summary>The offset in the file's text, which the preprocessor's queries take.</summary>
-    public partial class SourcePosition
+    /// <summary>
+    /// A position is itself a place messages point at, and takes over the place of a node, type,
+    /// member or attribute.
+    /// </summary>
+    public partial class SourcePosition : SourceLocation
     {
-        public int Offset;
+        /// <summary>Copies the position of location; a location with no position leaves this one as it is.</summary>
+        public void Assign(SourceLocation location)
+        {
+            SourcePosition position = location as SourcePosition;
+            if (position == null && location is ExpressionNode) position = ((ExpressionNode)location).Position;
+            if (position == null && location is TypeReference) position = ((TypeReference)location).Position;
+            if (position == null && location is MemberDefinition) position = ((MemberDefinition)location).Position;
+            if (position == null && location is AspectDeclaration) position = ((AspectDeclaration)location).Position;
+            Assign(position);
+        }
     }
 
     /// <summary>What a declaration's attribute list carries beside the attributes.</summary>
@@ -78,6 +90,30 @@ namespace ڄ
 
         /// <summary>What the aspects among the attributes ask for (interfaces or implementations for the members).</summary>
         public AspectBinding.AttributeFlags Flags { get; set; }
+    }
+
+    /// <summary>A type named as a value (the target of a static call or a constructor).</summary>
+    public partial class LocalVariableExpression
+    {
+        public LocalVariableExpression()
+        {
+        }
+
+        /// <summary>The type written at location.</summary>
+        public LocalVariableExpression(SourceLocation location, TypeReference type)
+        {
+            Position.Assign(location);
+            Type = type;
+        }
+    }
+
+    /// <summary>A load of the parameter at an index.</summary>
+    public partial class ArgumentLoad
+    {
+        public ArgumentLoad(int index) : this()
+        {
+            Index = index;
+        }
     }
 
     /// <summary>What the scope is resolving (set by the parsers as they enter a body or clause).</summary>

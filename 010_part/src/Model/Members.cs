@@ -22,6 +22,10 @@ namespace ڄ
         Default,
         In,
         Value,
+        // a member of a query's anonymous range type (CastParser): an ordinary one, or a
+        // transparent identifier that carries the earlier range variables
+        Normal,
+        Transparent,
     }
 
     /// <summary>
@@ -168,6 +172,9 @@ namespace ڄ
     {
         /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
         public Build.AppDomainHolder ResourceDomain { get; set; }
+
+        /// <summary>The domain the aspects of the build run in, shared by every aspect binder of the context.</summary>
+        public Build.AppDomainHolder HostDomain { get; set; }
     }
 
     public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember

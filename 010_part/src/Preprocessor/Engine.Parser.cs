@@ -10,6 +10,36 @@ namespace ڄ
     /// </summary>
     public partial class Engine
     {
+        // The defined symbols from each offset on where {$DEFINE} or {$UNDEF} changed them.
+        private readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string[]>> definesAt =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string[]>>();
+
+        private void RecordDefines(int offset)
+        {
+            // Reading ahead (Peek, SavePosition) passes directives again; only a later place is kept.
+            if (definesAt.Count > 0 && definesAt[definesAt.Count - 1].Key >= offset && offset > 0)
+                return;
+            definesAt.Add(new System.Collections.Generic.KeyValuePair<int, string[]>(offset, defines.ToArray()));
+        }
+
+        /// <summary>
+        /// Whether the symbol was defined at that offset of the source already read (a
+        /// [Conditional] attribute's symbol at the call, CODE_ANALYSIS at a declaration).
+        /// </summary>
+        public bool IsDefined(int offset, string name)
+        {
+            if (name == null)
+                return false;
+            string[] current = null;
+            foreach (System.Collections.Generic.KeyValuePair<int, string[]> entry in definesAt)
+            {
+                if (entry.Key > offset)
+                    break;
+                current = entry.Value;
+            }
+            return current != null && System.Array.IndexOf(current, name.ToUpperInvariant()) >= 0;
+        }
+
         // Line, column and offset just after the token before the current one.
         private int[] previousEnd = new int[] { 1, 1, 0 };
         private bool peeking;
@@ -84,9 +114,16 @@ namespace ڄ
         public TokenKind PeekToken() { return Peek(); }
         public bool PeekTokenIn(params TokenKind[] kinds) { return Peek(kinds); }
 
+        // What RestorePosition puts back: the scanner, the open conditions, the previous token's end
+        // and the defined symbols (a directive read ahead must not stay in force).
+        private object[] CaptureState()
+        {
+            return new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd, defines.ToArray() };
+        }
+
         private TokenKind[] PeekKinds(int count)
         {
-            object state = new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd };
+            object state = CaptureState();
             object keep = saved;
             TokenKind[] kinds = new TokenKind[count];
             peeking = true;
