@@ -248,6 +248,16 @@ namespace ڄ
     /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
     public class ExpressionWrapper : ExpressionNode
     {
+        public ExpressionWrapper()
+        {
+        }
+
+        /// <summary>A use of the statement-declared variable (or shared temporary) target.</summary>
+        public ExpressionWrapper(CodeModel.ArgumentItem target)
+        {
+            Target = target;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
         public CodeModel.ArgumentItem Target { get; set; }
 
@@ -307,7 +317,6 @@ namespace ڄ
     public class ConstantSymbol : FieldSymbol
     {
         /// <summary>The constant's declared type (the same as FieldType).</summary>
-        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
         public ConstantValue Value { get; set; }
     }
 

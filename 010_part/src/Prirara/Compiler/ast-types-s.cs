@@ -212,6 +212,7 @@ namespace Prirara.Compiler
 		public ExpressionNode Condition { get { return ConditionValue; } set { ConditionValue = value; } }
 		public ExpressionNode WhenTrue { get { return WhenTrueValue; } set { WhenTrueValue = value; } }
 		public ExpressionNode WhenFalse { get { return WhenFalseValue; } set { WhenFalseValue = value; } }
+		/// <summary>The operators of a range test left op1 middle op2 right (the first and the second).</summary>
 		public OperatorKind TrueType { get { return TrueTypeValue; } set { TrueTypeValue = value; } }
 		public OperatorKind FalseType { get { return FalseTypeValue; } set { FalseTypeValue = value; } }
 		public ArgumentItem Location { get { return LocationValue; } set { LocationValue = value; } }
