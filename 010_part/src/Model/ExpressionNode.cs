@@ -17,6 +17,14 @@ namespace ڄ
         EventAccess, Indexer,
         // x in [a, b] (Prirara.Compiler.MemberAccessExpression: Target, Member)
         In,
+        // the capture analysis' marker of a value that ends an anonymous method's closure chain
+        AnonymousMethodDeadEnd,
+        // Kinds of their own for the code model's nodes that shared another node's kind: a named
+        // constant (Prirara.Compiler.ConstantValue), methodof (CallExpression), fieldof
+        // (AssignmentExpression), a chained comparison a < b < c (ConditionalExpression2); the
+        // printer's parts of a member chain (inherited, new, new class).
+        NamedConstant, MethodOf, FieldOf, ChainedComparison, Inherited, New, NewClass,
+        Between = ChainedComparison,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -36,10 +44,12 @@ namespace ڄ
         DelegateConstruction,
         Direct,
         Lifted,
-
-        // A late-bound property read or write (ExpressionBuilder's dynamic calls).
-        GetProperty,
-        SetProperty,
+        // a property or event accessor call, an extension method call (the files' other names
+        // for these are aliases)
+        PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
+        PropertySet = PropertySetter, SetProperty = PropertySetter,
+        ExtensionMethod = Extension,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -73,7 +83,7 @@ namespace ڄ
     /// <summary>
     /// An expression of the compiler's model (callers also name it ᄿ).
     /// </summary>
-    public abstract class ExpressionNode : SourceLocation
+    public abstract partial class ExpressionNode : SourceLocation
     {
         private readonly SourcePosition position = new SourcePosition();
 
@@ -192,10 +202,20 @@ namespace ڄ
         public TypeReference LiteralType { get; set; }
     }
 
+    /// <summary>A captured value read through the closure's field for it (Field: the capture entry).</summary>
     public class AnonymousFieldValue : ExpressionNode
     {
+        public AnonymousFieldValue()
+        {
+        }
+
+        public AnonymousFieldValue(CodeModel.ScopeItem field)
+        {
+            Field = field;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.AnonymousField; } }
-        public AssignmentTarget Field { get; set; }
+        public CodeModel.ScopeItem Field { get; set; }
     }
 
     public partial class BlockNode : ExpressionNode
@@ -204,7 +224,7 @@ namespace ڄ
         public ExpressionNode ResultExpression { get; set; }
     }
 
-    public class AssignOpNode : TypedNode
+    public partial class AssignOpNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.AssignOperator; } }
         public ExpressionNode Target { get; set; }
@@ -244,6 +264,9 @@ namespace ڄ
         /// <summary>The wrapped variable as the validator and the parsers read it (the same as Target).</summary>
         public CodeModel.ArgumentItem Value { get { return Target; } set { Target = value; } }
         public CodeModel.ArgumentItem Inner { get { return Target; } set { Target = value; } }
+
+        /// <summary>The same as Target, as the printer names it.</summary>
+        public CodeModel.ArgumentItem Variable { get { return Target; } set { Target = value; } }
     }
 
     /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>
@@ -254,8 +277,9 @@ namespace ڄ
         Async,
     }
 
+
     /// <summary>a[i, j].</summary>
-    public class ArgumentsNode : ExpressionNode
+    public partial class ArgumentsNode : ExpressionNode
     {
         private readonly List<ExpressionNode> indexes = new List<ExpressionNode>();
 
@@ -263,6 +287,7 @@ namespace ڄ
         public ExpressionNode ArrayOperand { get; set; }
         public int Count { get { return indexes.Count; } }
         public void Add(ExpressionNode index) { indexes.Add(index); }
+        public ExpressionNode this[int index] { get { return indexes[index]; } set { indexes[index] = value; } }
     }
 
     public partial class ConditionalExpression : TypedNode
@@ -407,7 +432,7 @@ namespace ڄ
     }
 
     /// <summary>new T[n].</summary>
-    public class ArrayAccessNode : TypedNode
+    public partial class ArrayAccessNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.NewArray; } }
         public ExpressionNode Length { get; set; }

@@ -55,6 +55,8 @@ namespace ڄ
             endReported = false;
             scanner.RaiseErrors = false;
             scanner.ReturnDirectives = true;
+            definesAt.Clear();
+            RecordDefines(0);
             scanner.Start();
             Skip();
         }
@@ -68,7 +70,7 @@ namespace ڄ
 
         public void SavePosition()
         {
-            saved = new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd };
+            saved = CaptureState();
         }
 
         public void RestorePosition()
@@ -80,6 +82,7 @@ namespace ڄ
             for (int i = open.Length - 1; i >= 0; i--)
                 conditions.Push(open[i]);
             previousEnd = (int[])state[2];
+            defines = new List<string>((string[])state[3]);
         }
 
         /// <summary>Fills the line map with the current token's place (its end when end is set).</summary>
@@ -154,11 +157,14 @@ namespace ڄ
                     break;
                 case "DEFINE":
                     if (Active && symbol.Length > 0 && !defines.Contains(symbol))
+                    {
                         defines.Add(symbol);
+                        RecordDefines(scanner.EndOffset);
+                    }
                     break;
                 case "UNDEF":
-                    if (Active)
-                        defines.Remove(symbol);
+                    if (Active && defines.Remove(symbol))
+                        RecordDefines(scanner.EndOffset);
                     break;
             }
         }
