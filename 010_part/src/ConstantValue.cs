@@ -265,7 +265,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return Helpers.IsIntegerKindCode(kind);
+			return Helpers.IsSignedKind(kind);
 		}
 	}
 

@@ -548,7 +548,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         if (node.Result != null)
         {
             type = this.scope.Host.GetArgumentType(this.scope.Method, node.Result);
-            if (type == null || Helpers.IsIntegerType(type.TypeKind) == false)
+            if (type == null || Helpers.IsIntegerKind(type.TypeKind) == false)
             {
                 this.scope.Host.AddDiagnostic(node.Result, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|Integer");
                 this.scope.Host.HasFatalError = true;

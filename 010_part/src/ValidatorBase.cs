@@ -1234,7 +1234,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 				leftType = this.GetArgumentType(context, binary.Left);
 				rightType = this.GetArgumentType(context, binary.Right);
-				if (leftType == null || rightType == null || !Helpers.IsIntegerKindCode(leftType.TypeCode) || !Helpers.IsIntegerKindCode(rightType.TypeCode)) {
+				if (leftType == null || rightType == null || !Helpers.IsIntegerKind(leftType.TypeCode) || !Helpers.IsIntegerKind(rightType.TypeCode)) {
 					return value;
 				}
 				this.AddRejection(binary, OpCode.IntegerDivision, "");

@@ -872,12 +872,12 @@ namespace Ӕ
                                     size = 0;
                                     pack = 0;
                                     named = attribute.NamedArguments.Find("SIZE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
                                         size = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
                                     named = attribute.NamedArguments.Find("PACK");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
                                         pack = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
@@ -890,7 +890,7 @@ namespace Ӕ
                                     named = attribute.NamedArguments.Find("CHARSET");
                                     if ((named != null) && (named.Value.ValueKind == ValueKind.Constant))
                                     {
-                                        if (Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode) || (((CodeModel.ConstantInitializer) named.Value).Value.Type.TypeCode == 0xcb))
+                                        if (Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode) || (((CodeModel.ConstantInitializer) named.Value).Value.Type.TypeCode == 0xcb))
                                         {
                                             typeFlags = ((ClassDefBuilder) target).GetFlags();
                                             // Both charset bits are cleared first, so the default
@@ -973,12 +973,12 @@ namespace Ӕ
                                         marshalSpec.SafeArrayUserDefinedSubType = ((CodeModel.ConstantInitializer) named.Value).Value.AsAnsiString;
                                     }
                                     named = attribute.NamedArguments.Find("SIZECONST");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
                                         marshalSpec.SizeConst = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SIZEPARAMINDEX");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
                                     {
                                         marshalSpec.SizeParamIndex = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }

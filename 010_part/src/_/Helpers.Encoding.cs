@@ -48,6 +48,12 @@ namespace ڄ
 			return fullName != null && kindsByName.TryGetValue(fullName, out code) ? code : 0;
 		}
 
+		/// <summary>The signed integer kinds: SByte, Int16, Int32, Int64 and IntPtr.</summary>
+		public static bool IsSignedKind(int kind)
+		{
+			return kind == Int8Kind || kind == Int16Kind || kind == Int32Kind || kind == Int64Kind || kind == PointerKind;
+		}
+
 		/// <summary>The integer and float kinds, and Decimal (14).</summary>
 		public static bool IsNumericCode(int code)
 		{

@@ -184,7 +184,7 @@ namespace App.Codegen
                         if (item.ValueKind == ValueKind.Constant)
                         {
                             ConstantExpression constant = (ConstantExpression)item;
-                            if (constant.Value == null || constant.Value.Type == null || !Helpers.IsIntegerType(constant.Value.TypeCode) && constant.Value.TypeCode != 203 && constant.Value.TypeCode != 2)
+                            if (constant.Value == null || constant.Value.Type == null || !Helpers.IsIntegerKind(constant.Value.TypeCode) && constant.Value.TypeCode != 203 && constant.Value.TypeCode != 2)
                             {
                                 context.Validator.AddDiagnostic(location, ErrorCode.GenTypeMismatchAssign, String.Concat(Helpers.GetDisplayTypeName(constant.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
@@ -203,12 +203,12 @@ namespace App.Codegen
                         {
                             ConstantExpression low = (ConstantExpression)((BinaryExpression)item).Left;
                             ConstantExpression high = (ConstantExpression)((BinaryExpression)item).Right;
-                            if (!Helpers.IsIntegerType(low.Value.TypeCode) && low.Value.TypeCode != 203 && low.Value.TypeCode != 2)
+                            if (!Helpers.IsIntegerKind(low.Value.TypeCode) && low.Value.TypeCode != 203 && low.Value.TypeCode != 2)
                             {
                                 context.Validator.AddDiagnostic(low, ErrorCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(low.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
-                            if (!Helpers.IsIntegerType(high.Value.TypeCode) && high.Value.TypeCode != 203 && high.Value.TypeCode != 2)
+                            if (!Helpers.IsIntegerKind(high.Value.TypeCode) && high.Value.TypeCode != 203 && high.Value.TypeCode != 2)
                             {
                                 context.Validator.AddDiagnostic(high, ErrorCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(high.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
