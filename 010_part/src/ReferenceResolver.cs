@@ -141,11 +141,11 @@ internal class ExpressionResolver
         requireType.GetMethods(TypeFindMethodsMask.All, "INVOKE", methods);
         var invokeMethod = methods.GetMethod(0);
         // Takes the first INVOKE overload, index 0, with no check that one exists.
-        anonymousMethod.MemberList.ResultType = ((OverloadResolver)ascope).InstantiateType(requireType, null, invokeMethod.Result.Type);
+        anonymousMethod.MemberList.ResultType = ((OverloadResolver)ascope).InstantiateGenerics(requireType, null, invokeMethod.Result.Type);
         for (var i = 0; i < invokeMethod.ParameterCount; i++)
         {
             var parameter = invokeMethod.GetParameter(i);
-            anonymousMethod.MemberList.Add(parameter.Location, parameter.Name, ((OverloadResolver)ascope).InstantiateType(requireType, null, parameter.Type), parameter.Kind);
+            anonymousMethod.MemberList.Add(parameter.Location, parameter.Name, ((OverloadResolver)ascope).InstantiateGenerics(requireType, null, parameter.Type), parameter.Modifier);
         }
 
         if (ReferenceResolver.ResolveValueRef(ascope, scope, ref exp) == false) return null;
@@ -174,10 +174,10 @@ internal class ExpressionResolver
 
         // A generic instance compatible with StringBuilderType and having exactly one argument is
         // unwrapped to that argument before the Invoke method is looked up.
-        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.GenericArguments.Count == 1)
+        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
             contextType = contextType.GetGenInstParam(0);
 
-        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateType(containerType, typeParameters, contextType));
+        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateGenerics(containerType, typeParameters, contextType));
         // An abstract parameter list skips the count check: ResolveCall adds its parameters from
         // the Invoke method afterwards, so any count is accepted here.
         if (invokeMethod is null || invokeMethod.ParameterCount != codeParameters.MemberList.Count && !codeParameters.IsAbstract)
@@ -185,7 +185,7 @@ internal class ExpressionResolver
             ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
             return false;
         }
-        var token = ascope.InstantiateType(containerType, typeParameters, contextType);
+        var token = ascope.InstantiateGenerics(containerType, typeParameters, contextType);
         var savedTypes = default(TypeReference[]);
         if (!codeParameters.IsStaticClass && !codeParameters.IsAbstract)
         {
@@ -195,7 +195,7 @@ internal class ExpressionResolver
                 var parameter = codeParameters.MemberList[i];
                 // Unspecified counts as Positional, so a parameter written with no modifier
                 // matches a plain Invoke parameter, while any other kind must match exactly.
-                if (invokeMethod.GetParameter(i).Kind != (parameter.Kind == ParameterKind.Unspecified ? ParameterKind.Positional : parameter.Kind))
+                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default ? ParameterMode.Positional : parameter.Modifier))
                 {
                     ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return false;
@@ -203,16 +203,16 @@ internal class ExpressionResolver
                 // The declared types are saved here so they can be put back after the body has
                 // been checked; a parameter without a declared type only borrows the delegate's
                 // type for this one check.
-                savedTypes[i] = parameter.DeclaredType;
+                savedTypes[i] = parameter.Type;
                 // A parameter with no declared type takes the matching Invoke parameter type,
                 // instantiated against the target delegate.
-                if (parameter.DeclaredType is null) parameter.DeclaredType = ascope.InstantiateType(token, invokeMethod.GetParameter(i).Type);
+                if (parameter.Type is null) parameter.Type = ascope.InstantiateGenerics(token, invokeMethod.GetParameter(i).Type);
             }
         }
         if (codeParameters.IsNested && ResolveBody(ascope, blockScope, codeParameters) == false) return false;
 
         var resultType = codeParameters.MemberList.ResultType;
-        var resultToken = ((OverloadResolver)ascope).InstantiateType(ascope.InstantiateType(containerType, typeParameters, contextType), null, invokeMethod.Result.Type);
+        var resultToken = ((OverloadResolver)ascope).InstantiateGenerics(ascope.InstantiateGenerics(containerType, typeParameters, contextType), null, invokeMethod.Result.Type);
         ascope.CheckResultType(resultToken, resultType, typeParameters);
 
         // savedTypes is null when the parameter loop was skipped (static-class or abstract
@@ -222,7 +222,7 @@ internal class ExpressionResolver
             {
                 // Puts back the declared types, including null for parameters that had none, so a
                 // later bind against another delegate type starts from the same state.
-                codeParameters.MemberList[i].DeclaredType = savedTypes[i];
+                codeParameters.MemberList[i].Type = savedTypes[i];
             }
         return true;
     }
@@ -267,7 +267,7 @@ internal class ExpressionResolver
         }
 
         var unwrapped = false;
-        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.GenericArguments.Count == 1)
+        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
         {
             unwrapped = true;
             contextType = contextType.GetGenInstParam(0);
@@ -281,13 +281,13 @@ internal class ExpressionResolver
             return codeParameters;
         }
 
-        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateType(containerType, typeParameters, contextType));
+        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateGenerics(containerType, typeParameters, contextType));
         if (invokeMethod is null || invokeMethod.ParameterCount != codeParameters.MemberList.Count && !codeParameters.IsAbstract)
         {
             ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, "");
             return null;
         }
-        var token = ascope.InstantiateType(containerType, typeParameters, contextType);
+        var token = ascope.InstantiateGenerics(containerType, typeParameters, contextType);
 
         if (!codeParameters.IsStaticClass)
         {
@@ -297,18 +297,18 @@ internal class ExpressionResolver
                 // type, and the loop below then fills in that type.
                 for (int i = 0; i < invokeMethod.ParameterCount; i++)
                 {
-                    codeParameters.MemberList.Add(invokeMethod.GetParameter(i).Location, invokeMethod.GetParameter(i).Name, null, invokeMethod.GetParameter(i).Kind);
+                    codeParameters.MemberList.Add(invokeMethod.GetParameter(i).Location, invokeMethod.GetParameter(i).Name, null, invokeMethod.GetParameter(i).Modifier);
                 }
             }
             for (int i = 0; i < invokeMethod.ParameterCount; i++)
             {
                 var parameter = codeParameters.MemberList[i];
-                if (invokeMethod.GetParameter(i).Kind != (parameter.Kind == ParameterKind.Unspecified ? ParameterKind.Positional : parameter.Kind))
+                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default ? ParameterMode.Positional : parameter.Modifier))
                 {
                     ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return null;
                 }
-                if (parameter.DeclaredType is null) parameter.DeclaredType = ascope.InstantiateType(token, invokeMethod.GetParameter(i).Type);
+                if (parameter.Type is null) parameter.Type = ascope.InstantiateGenerics(token, invokeMethod.GetParameter(i).Type);
             }
         }
         // An unwrapped target is compiled as a delegate invoke; every other target is rewritten as
@@ -439,7 +439,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         }
         // After unwrapping, only TypeKind 1 is accepted as a condition; everything else reports a
         // mismatch against Boolean.
-        if (type == null || type.TypeKind != 1)
+        if (type == null || type.TypeCode != 1)
         {
             this.scope.Host.AddDiagnostic(value, OpCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, value) + "|Boolean");
             this.scope.Host.HasFatalError = true;
@@ -521,10 +521,10 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             this.scope.Host.HasFatalError = true;
         }
         // Kind 203 is unwrapped to its SubType before the kind check.
-        if (type.TypeKind == 203)
+        if (type.TypeCode == 203)
             type = type.SubType;
 
-        switch (type.TypeKind)
+        switch (type.TypeCode)
         {
             case 2: break;
             case 3: break;
@@ -548,7 +548,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         if (node.Result != null)
         {
             type = this.scope.Host.GetArgumentType(this.scope.Method, node.Result);
-            if (type == null || Helpers.IsIntegerKind(type.TypeKind) == false)
+            if (type == null || Helpers.IsIntegerKind(type.TypeCode) == false)
             {
                 this.scope.Host.AddDiagnostic(node.Result, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|Integer");
                 this.scope.Host.HasFatalError = true;
@@ -589,7 +589,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         }
         else
         {
-            var sequence = ((OverloadResolver)this.scope.Host).InstantiateType(type, null, this.scope.Host.FindGenericInstance(this.scope.Host.SequenceType, type)) as GenericInstance;
+            var sequence = ((OverloadResolver)this.scope.Host).InstantiateGenerics(type, null, this.scope.Host.FindGenericInstance(this.scope.Host.SequenceType, type)) as GenericInstance;
             if (sequence != null)
             {
                 type = sequence.GenericArguments[0];
@@ -628,7 +628,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         return node;
     }
 
-    public override ExceptItemNode VisitExceptItem(ExceptItemNode node)
+    public override ExceptItem VisitExceptItem(ExceptItem node)
     {
         var saved = this.scope;
         this.scope = this.scope.Derive();
