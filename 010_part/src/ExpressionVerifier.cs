@@ -1,3 +1,7 @@
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 using System.Collections.Generic;
 
 /// <summary>
@@ -10,7 +14,7 @@ internal static class ExpressionVerifier
     /// Returns false when the expression may not appear before the inherited constructor call;
     /// isRead is false when the value is only written, such as an assignment target.
     /// </summary>
-    internal static bool CheckValue(CompilerProject project, Expression value, MethodDefinition method, bool isRead)
+    internal static bool CheckValue(CompilerProject project, ExpressionNode value, MethodDefinition method, bool isRead)
     {
         if (value == null)
             return true;
@@ -391,7 +395,7 @@ internal static class ExpressionVerifier
     /// block into try/finally that calls Dispose. Does nothing when the block has no resolved
     /// expression.
     /// </summary>
-    public static void LowerSpecialCall(CompilerProject project, ScopeContext scope, StatementKind kind, StatementBlock block)
+    public static void LowerSpecialCall(CompilerProject project, ScopeContext scope, Tokens.TokenKind kind, StatementBlock block)
     {
         if (kind == StatementKind.Locking && block.Count > 0 && block[0].ResolvedType != null)
         {
@@ -490,7 +494,7 @@ internal static class ExpressionVerifier
             if (disposeMethods.GetAt(0).DeclaringType == disposableType)
             {
                 UnaryNode conversion = new UnaryNode();
-                ((CallNode)statement.Value).Target = new AssignmentTarget((Expression)conversion, disposableType);
+                ((CallNode)statement.Value).Target = new AssignmentTarget((ExpressionNode)conversion, disposableType);
                 ((CallNode)statement.Value).Kind = CallKind.Virtual;
                 conversion.Type = disposableType;
                 conversion.Position.CopyFrom(block.Position);

@@ -1,3 +1,7 @@
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 using System;
 using System.Collections.Generic;
 

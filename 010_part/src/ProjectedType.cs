@@ -1,3 +1,6 @@
+using ᅂ;
+using CodeModel;
+using Metadata;
 using System.Collections.Generic;
 using ڄ;
 

@@ -1,3 +1,7 @@
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,7 +95,7 @@ internal class TypeSynthesizer
 	/// Appends a by-name call on local slot 0, which holds the builder, and binds it at once. The
 	/// returned assignment has no target, so the caller can give it one if the result is needed.
 	/// </summary>
-	private static AssignNode AddBuilderCall( CompilerProject project, ScopeContext context, MethodDefinition method, string name, string upperName, ExpressionNode argument, TypeRef argumentType )
+	private static AssignNode AddBuilderCall( CompilerProject project, ScopeContext context, MethodDefinition method, string name, string upperName, ExpressionNode argument, TypeReference argumentType )
 	{
 		CallNode call = new CallNode();
 		call.UpperName = upperName;
@@ -154,7 +158,7 @@ internal class TypeSynthesizer
 			if ( name.StartsWith( "@p_" ) )
 				name = name.Substring( 3 );
 			AddAppendText( project, context, method, name + "=" );
-			AddBuilderCall( project, context, method, "Append", "APPEND", new ParamRefNode( field, new NullExpression() ), (TypeRef)null );
+			AddBuilderCall( project, context, method, "Append", "APPEND", new ParamRefNode( field, new NullExpression() ), (TypeReference)null );
 		}
 		AddAppendText( project, context, method, "}" );
 
@@ -264,7 +268,7 @@ internal class TypeSynthesizer
 	/// generic parameters in scope. It reuses or creates the nested type and returns a constructor
 	/// call, or null after a fatal error.
 	/// </summary>
-	internal static ExpressionNode CreateAnonymousType( ScopeContext context, CallSite callSite, SourceRange position )
+	internal static ExpressionNode CreateAnonymousType( ScopeContext context, CallSite callSite, SourcePosition position )
 	{
 		AnonymousType anonymousType = null;
 		ClassSymbol ownerType = context.CurrentMember.DeclaringType;
@@ -311,7 +315,7 @@ internal class TypeSynthesizer
 			}
 			else if ( clause.Type is ForwardTypeSymbol )
 			{
-				TypeRef resolved = context.Host.ResolveTypeReference( context, (ForwardTypeSymbol)clause.Type );
+				TypeReference resolved = context.Host.ResolveTypeReference( context, (ForwardTypeSymbol)clause.Type );
 				if ( resolved == null )
 				{
 					context.Host.HasFatalError = true;
@@ -456,7 +460,7 @@ internal class TypeSynthesizer
 	/// parameter modes, the substituted parameter types and the result type. The result is
 	/// instantiated over the owner's generic parameters when the type is generic.
 	/// </summary>
-	internal static TypeRef CreateDelegateType( CompilerProject project, ScopeContext context, TypeRef contextType, Signature signature, SourceRange position )
+	internal static TypeReference CreateDelegateType( CompilerProject project, ScopeContext context, TypeReference contextType, IParameterizedMember signature, SourcePosition position )
 	{
 		ClassSymbol ownerType = (ClassSymbol)(context.CurrentMember != null ? context.CurrentMember.DeclaringType : context.CurrentType);
 		StringBuilder key = new StringBuilder();
@@ -476,13 +480,13 @@ internal class TypeSynthesizer
 					key.Append( "*IN*" );
 					break;
 			}
-			key.Append( TypeNames.GetDisplayTypeName( context.Host.SubstituteType( contextType, (IList<TypeRef>)null, parameter.Type ) ) );
+			key.Append( TypeNames.GetDisplayTypeName( context.Host.SubstituteType( contextType, (IList<TypeReference>)null, parameter.Type ) ) );
 			key.Append( "|" );
 		}
 		// The doubled separator marks where the parameters end and the result begins, so a
 		// zero-parameter key reads "Delegate||" followed by the result.
 		key.Append( "|" );
-		key.Append( TypeNames.GetDisplayTypeName( context.Host.SubstituteType( contextType, (IList<TypeRef>)null, signature.Result.Type ) ) );
+		key.Append( TypeNames.GetDisplayTypeName( context.Host.SubstituteType( contextType, (IList<TypeReference>)null, signature.Result.Type ) ) );
 
 		DelegateKey delegateKey = new DelegateKey( key.ToString() );
 		AnonymousType delegateType = null;
@@ -524,10 +528,10 @@ internal class TypeSynthesizer
 			for ( int i = 0; i < signature.ParameterCount; i++ )
 			{
 				SignatureParameter parameter = signature.GetParameter( i );
-				CompilerProject.AddParameter( method, parameter.Name, parameter.Name, context.Host.SubstituteType( contextType, (IList<TypeRef>)null, parameter.Type ), parameter.Mode );
+				CompilerProject.AddParameter( method, parameter.Name, parameter.Name, context.Host.SubstituteType( contextType, (IList<TypeReference>)null, parameter.Type ), parameter.Mode );
 			}
 			if ( signature.Result.Type != null )
-				method.Signature.Result = context.Host.SubstituteType( contextType, (IList<TypeRef>)null, signature.Result.Type );
+				method.Signature.Result = context.Host.SubstituteType( contextType, (IList<TypeReference>)null, signature.Result.Type );
 
 			// Runtime delegates need a constructor that takes an object and a native method
 			// pointer.
@@ -568,7 +572,7 @@ internal class TypeSynthesizer
 
 		if ( delegateType.GenericParameterCount > 0 )
 		{
-			TypeRef[] arguments = new TypeRef[ownerType.GenericParameterCount];
+			TypeReference[] arguments = new TypeReference[ownerType.GenericParameterCount];
 			for ( int i = 0; i < arguments.Length; i++ )
 				arguments[i] = ownerType.GetGenericParameter( i );
 			return context.Host.MakeGenericType( delegateType, arguments );

@@ -1,3 +1,7 @@
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -13,7 +17,7 @@ internal class DocCommentResolver {
   /// Rewrites the doc text in place: on success it holds the resolved XML, on any reported problem
   /// it is set to null. Nothing is checked when the host is not case sensitive.
   /// </summary>
-  internal static void ResolveDocComment(ScopeContext context, ref string documentation, ElementScope accessedIn, SourceLocation position) {
+  internal static void ResolveDocComment(ScopeContext context, ref string documentation, SymbolOwner accessedIn, SourceLocation position) {
     if (!context.Host.IsCaseSensitive) return;
 
     bool first = true;
@@ -146,13 +150,13 @@ internal class DocCommentResolver {
                 case "typeparam":
                   var paramTypeNode = parser.ReadElement();
                   var nameType = paramTypeNode.GetValue("name");
-                  if (accessedIn is ProgramBasedType) {
+                  if (accessedIn is TypeReference) {
                     if ((nameType == null) || (nameType == "")) {
                       context.Host.ReportIssue(position, ElementType.DocInvalidReference, "typeparam|");
                       failed = true;
                       break;
                     }
-                    var m = (ProgramBasedType)accessedIn;
+                    var m = (TypeReference)accessedIn;
                     for (int i = 0; i < m.TypeParameterCount; i++) {
                       var p = m.TypeParameter(i);
                       // A match clears nameType, so an unmatched name is still set when the loop
@@ -210,17 +214,17 @@ internal class DocCommentResolver {
 
     if (!failed) {
       //check if all type and method params were documented
-      if (accessedIn is ProgramBasedType) {
+      if (accessedIn is TypeReference) {
         // Type parameters inherited from the enclosing type come first and are skipped, so only
         // the type's own parameters have to be documented. For example, with 1 outer and 3 total,
         // indexes 1 and 2 are checked.
-        var npt = ((ProgramBasedType)accessedIn).NestedIn != null ? ((ProgramBasedType)accessedIn).NestedIn.TypeParameterCount : 0;
-        for (int i = npt; i < ((ProgramBasedType)accessedIn).TypeParameterCount; i++) {
-          if (((ProgramBasedType)accessedIn).TypeParameter(i).Element == null) {
-            context.Host.AddRejection(position, MessageId.DocNotDocumented, CodeHelpers.GetDisplayTypeName((ProgramBasedType)accessedIn) + " parameter " + ((ProgramBasedType)accessedIn).TypeParameter(i).Name);
+        var npt = ((TypeReference)accessedIn).NestedIn != null ? ((TypeReference)accessedIn).NestedIn.TypeParameterCount : 0;
+        for (int i = npt; i < ((TypeReference)accessedIn).TypeParameterCount; i++) {
+          if (((TypeReference)accessedIn).TypeParameter(i).Element == null) {
+            context.Host.AddRejection(position, MessageId.DocNotDocumented, CodeHelpers.GetDisplayTypeName((TypeReference)accessedIn) + " parameter " + ((TypeReference)accessedIn).TypeParameter(i).Name);
             failed = true;
           }
-          else ((ProgramBasedType)accessedIn).TypeParameter(i).Element = null;
+          else ((TypeReference)accessedIn).TypeParameter(i).Element = null;
         }
       }
       else if (accessedIn is Method) {
@@ -249,14 +253,14 @@ internal class DocCommentResolver {
 
   #region Helpers
 
-  private static readonly ProgramBasedType[] NoParams = new ProgramBasedType[0];
+  private static readonly TypeReference[] NoParams = new TypeReference[0];
 
   /// <summary>
   /// Removes every overload whose parameter count or types differ from the list. It walks backwards
   /// so removals do not shift indexes still to be visited. With skipFirst one leading parameter is
   /// not counted, for example for indexed property accessors.
   /// </summary>
-  private static void FilterMethodList(MethodList val, ProgramBasedType[] parameters, Boolean skipFirst) {
+  private static void FilterMethodList(MethodList val, TypeReference[] parameters, Boolean skipFirst) {
     for (Int32 i = val.Count - 1; i >= 0; i--) {
       var item = val.Min(i);
       var pcount = item.ParameterCount - (skipFirst ? 1 : 0);
@@ -276,7 +280,7 @@ internal class DocCommentResolver {
     }
   }
 
-  private static String ResolveDocReference(ScopeContext context, ElementScope accessedIn, SourceLocation position, String _cref) {
+  private static String ResolveDocReference(ScopeContext context, SymbolOwner accessedIn, SourceLocation position, String _cref) {
     // A cref like "T:Name" already carries a kind prefix and is passed through untouched.
     if (_cref.Length > 2 && _cref[1] == ':') //prefix
     {
@@ -309,7 +313,7 @@ internal class DocCommentResolver {
       // Split() with no arguments breaks on whitespace, so parameter types are separated by
       // spaces, not commas. Any type that cannot be resolved fails the whole cref.
       var s = paramText.Trim().Split();
-      parameters = new ProgramBasedType[s.Length];
+      parameters = new TypeReference[s.Length];
       parameterIndex = 0;
       for (; parameterIndex < s.Length; parameterIndex++) {
         paramText = s[parameterIndex].Trim();
@@ -418,7 +422,7 @@ internal class DocCommentResolver {
   /// Reads Pascal-style type text: "array of T", "sequence of T", "future T" and "^T" unwrap
   /// recursively. A part that fails to resolve makes the whole result null.
   /// </summary>
-  private static ProgramBasedType GuessCanonicalPascalType(ScopeContext context, String prefix) {
+  private static TypeReference GuessCanonicalPascalType(ScopeContext context, String prefix) {
     prefix = prefix.Trim();
     var plain = CodeHelpers.UnqualifiedNameWithSpecialization(prefix);
     if (plain.StartsWith("array of ")) {

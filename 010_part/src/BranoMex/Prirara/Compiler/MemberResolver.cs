@@ -1,7 +1,11 @@
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 namespace BranoMex.Prirara.Compiler
 {
   using System.Collections.Generic;
-  using BranoMex.Prirara.Code;
+  using global::Prirara.Compiler;
 
   internal class MemberResolver
   {

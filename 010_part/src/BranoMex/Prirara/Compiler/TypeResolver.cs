@@ -1,3 +1,7 @@
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 using System;
 using System.Globalization;
 using System.Text;
@@ -12,7 +16,7 @@ internal static class TypeResolver {
   /// In a built session no lookup runs; a forward symbol holding the name is returned and left to
   /// resolve later.
   /// </summary>
-  internal static ProgramBasedType LookupTypeByName(ScopeContext context, String name, String localizedName, SourceLocation position) {
+  internal static TypeReference LookupTypeByName(ScopeContext context, String name, String localizedName, SourceLocation position) {
     if (context.Session.isBuilt) {
       var result = new ForwardTypeSymbol(context.Session, context.Host);
       if (position != null)
@@ -24,7 +28,7 @@ internal static class TypeResolver {
       return result;
     } 
       
-    ProgramBasedType result2 = LookupTypeInContext(context, name, localizedName, position);
+    TypeReference result2 = LookupTypeInContext(context, name, localizedName, position);
     // A dotted name that is not found whole is retried as an outer type followed by nested class
     // names.
     if (result2 != null || localizedName.IndexOf('.') == -1)
@@ -84,8 +88,8 @@ internal static class TypeResolver {
   /// types' type parameters and nested classes, then the session label namespace, then usings from
   /// last to first, then the bare name. The first match wins.
   /// </summary>
-  internal static ProgramBasedType LookupTypeInContext(ScopeContext context, String name, String localizedName, SourceLocation position) {
-    ProgramBasedType result;
+  internal static TypeReference LookupTypeInContext(ScopeContext context, String name, String localizedName, SourceLocation position) {
+    TypeReference result;
 
     if (context.Session.isBuilt) {
       var forward = new ForwardTypeSymbol(context.Session, context.Host);
@@ -95,7 +99,7 @@ internal static class TypeResolver {
       return forward;
     }
 
-    ProgramBasedType cType = context.CurrentType;
+    TypeReference cType = context.CurrentType;
     if (localizedName.IndexOf('.') == -1) {
       String tryName = localizedName;
       if (context.CurrentMember != null) {
@@ -160,7 +164,7 @@ internal static class TypeResolver {
             // A nested class of a generic type is instantiated with the enclosing type's
             // arguments, taken from the matching generic instance when one exists and otherwise
             // from the declaring type's own parameters.
-            ProgramBasedType ancestor = context.Host.FindAncestorInstance(cType, result.NestedIn);
+            TypeReference ancestor = context.Host.FindAncestorInstance(cType, result.NestedIn);
             if (result.TypeParameterCount > 0 && ancestor is GenericInstance)
               count = ancestor.GenInstParamCount;
             else
@@ -168,7 +172,7 @@ internal static class TypeResolver {
             // The nested type must have at least as many type parameters as the enclosing type
             // supplies; otherwise it is returned unchanged.
             if (count > 0 && result.TypeParameterCount >= count) {
-              var args = new ProgramBasedType[count];
+              var args = new TypeReference[count];
               if (ancestor.Kind == TypeKind.GenericInstance) {
                 for (int k = 0; k < count; k++)
                   args[k] = ancestor.GetGenInstParam(k);
@@ -334,11 +338,11 @@ internal static class TypeResolver {
   /// Returns null in a built session. A simple name is tried under the label and then under each
   /// using from last to first, before the bare name is tried as a last resort.
   /// </summary>
-  internal static ProgramBasedType[] FindTypeOverloads(ScopeContext context, String canonicalName) {
+  internal static TypeReference[] FindTypeOverloads(ScopeContext context, String canonicalName) {
     if (context.Session.isBuilt)
       return null;
     if (canonicalName.IndexOf('.') == -1) {
-      ProgramBasedType[] result;
+      TypeReference[] result;
       if (context.Session.label.Length == 0) {
         result = context.Host.Resolver.FindListOfAlternatesFor(canonicalName);
       } else {
