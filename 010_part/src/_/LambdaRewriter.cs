@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using ڄ;
+using CodeModel;
+using Metadata;
 
 namespace ᅂ
 {
 	internal class LambdaRewriter
 	{
-		internal static ᄿ RewriteLambda(CompilerProject project, ScopeContext context, ڎ targetType, TypeSymbol lambda, ڎ implicitSelfType, IList<ڎ> currentClosures)
+		internal static ExpressionNode RewriteLambda(CompilerProject project, ScopeContext context, TypeReference targetType, TypeSymbol lambda, TypeReference implicitSelfType, IList<TypeReference> currentClosures)
 		{
 			// The owner class comes from the current member's declaring class when there is a
 			// member, otherwise from the context class; no current member is reported as an error.
@@ -16,15 +18,15 @@ namespace ᅂ
 				project.AddDiagnostic(lambda, ErrorCode.ᢤ, "");
 				return null;
 			}
-			MethodSymbol invokeMethod = OverloadResolver.GetInvokeMethod(project.ᇤ(implicitSelfType, currentClosures, targetType));
+			MethodSymbol invokeMethod = OverloadResolver.GetInvokeMethod(project.InstantiateType(implicitSelfType, currentClosures, targetType));
 			// The delegate's Invoke method must exist and have as many parameters as the anonymous
 			// method.
-			if (invokeMethod == null || invokeMethod.ᇠ != lambda.MemberList.ሏ)
+			if (invokeMethod == null || invokeMethod.ParameterCount != lambda.MemberList.Count)
 			{
 				project.ReportError(lambda, OpCode.ᤄ, "");
 				return null;
 			}
-			ڎ delegateType = project.ᇤ(implicitSelfType, currentClosures, targetType);
+			TypeReference delegateType = project.InstantiateType(implicitSelfType, currentClosures, targetType);
 			lambda.Parent = context.RuleSet;
 			// The anonymous method's scope is attached to its enclosing anonymous method, or to
 			// the member when it is top level; Contains keeps repeated checks from adding it
@@ -69,14 +71,14 @@ namespace ᅂ
 			}
 			ScopeContext lambdaContext = context.Derive();
 			lambdaContext.RuleSet = lambda;
-			ڎ argumentType = null;
-			ᄿ body;
-			ڎ returnType;
-			if (lambda.Origin != null && lambda.Origin.Kind == NodeKind2.ᚵ && ((ReferenceTemp)lambda.Origin).jpi != null)
+			TypeReference argumentType = null;
+			ExpressionNode body;
+			TypeReference returnType;
+			if (lambda.Origin != null && lambda.Origin.Kind == NodeKind2.Return && ((ReferenceTemp)lambda.Origin).Value != null)
 			{
-				body = ((ReferenceTemp)lambda.Origin).jpi;
-				returnType = project.ᇤ(delegateType, invokeMethod.ᇥ.ৼ);
-				if (returnType != null && returnType.Kind != ᄙ.ᓶ)
+				body = ((ReferenceTemp)lambda.Origin).Value;
+				returnType = project.InstantiateType(delegateType, invokeMethod.Result.Type);
+				if (returnType != null && returnType.Kind != TypeKind.ᓶ)
 				{
 					if (!project.CoerceExpression(lambdaContext, returnType, ref body))
 					{
@@ -84,36 +86,36 @@ namespace ᅂ
 					}
 					if (body != null)
 					{
-						((ReferenceTemp)lambda.Origin).jpi = body;
+						((ReferenceTemp)lambda.Origin).Value = body;
 					}
 				}
 				argumentType = project.GetArgumentType(lambdaContext.ᒆ, body);
 			}
-			ᄿ coerced;
-			if (invokeMethod.ᇥ.ৼ != null && lambda.IsPublic)
+			ExpressionNode coerced;
+			if (invokeMethod.Result.Type != null && lambda.IsPublic)
 			{
 				// The result type is computed, then recomputed after inference runs so it reflects
 				// any types that inference settled.
-				lambda.MemberList.ᇥ = ((OverloadResolver)project).ᇤ(delegateType, (IList<ڎ>)null, invokeMethod.ᇥ.ৼ);
-				project.س(lambda.MemberList.ᇥ, argumentType, currentClosures);
-				lambda.MemberList.ᇥ = ((OverloadResolver)project).ᇤ(delegateType, (IList<ڎ>)null, invokeMethod.ᇥ.ৼ);
-				if (lambda.Origin != null && lambda.Origin.Kind == NodeKind2.ᚵ && ((ReferenceTemp)lambda.Origin).jpi != null)
+				lambda.MemberList.ResultType = ((OverloadResolver)project).InstantiateType(delegateType, (IList<TypeReference>)null, invokeMethod.Result.Type);
+				project.س(lambda.MemberList.ResultType, argumentType, currentClosures);
+				lambda.MemberList.ResultType = ((OverloadResolver)project).InstantiateType(delegateType, (IList<TypeReference>)null, invokeMethod.Result.Type);
+				if (lambda.Origin != null && lambda.Origin.Kind == NodeKind2.Return && ((ReferenceTemp)lambda.Origin).Value != null)
 				{
-					coerced = ((ReferenceTemp)lambda.Origin).jpi;
-					if (!project.CoerceExpression(lambdaContext, lambda.MemberList.ᇥ, ref coerced))
+					coerced = ((ReferenceTemp)lambda.Origin).Value;
+					if (!project.CoerceExpression(lambdaContext, lambda.MemberList.ResultType, ref coerced))
 					{
 						project.HasFatalError = true;
 					}
-					if ((object)coerced != (object)((ReferenceTemp)lambda.Origin).jpi)
+					if ((object)coerced != (object)((ReferenceTemp)lambda.Origin).Value)
 					{
-						((ReferenceTemp)lambda.Origin).jpi = coerced;
+						((ReferenceTemp)lambda.Origin).Value = coerced;
 						argumentType = project.GetArgumentType(lambdaContext.ᒆ, coerced);
 					}
 				}
 			}
-			if (argumentType != null && argumentType.IsFuture && (lambda.MemberList.ᇥ == null || !lambda.MemberList.ᇥ.IsDelegate) && lambda.Origin != null && lambda.Origin.Kind == NodeKind2.ᚵ && ((ReferenceTemp)lambda.Origin).jpi != null)
+			if (argumentType != null && argumentType.IsFuture && (lambda.MemberList.ResultType == null || !lambda.MemberList.ResultType.IsDelegate) && lambda.Origin != null && lambda.Origin.Kind == NodeKind2.Return && ((ReferenceTemp)lambda.Origin).Value != null)
 			{
-				((ReferenceTemp)lambda.Origin).jpi = project.BindDelegateInvoke(lambdaContext.ᒆ, ((ReferenceTemp)lambda.Origin).jpi, argumentType);
+				((ReferenceTemp)lambda.Origin).Value = project.BindDelegateInvoke(lambdaContext.ᒆ, ((ReferenceTemp)lambda.Origin).Value, argumentType);
 			}
 			ValueTrackingVisitor tracker = new ValueTrackingVisitor(lambda, project, lambdaContext);
 			tracker.Visit(lambda.Origin);
@@ -121,35 +123,35 @@ namespace ᅂ
 			return lambda;
 		}
 
-		private static ᄿ EmitDisplayClassInstance(CompilerProject project, ClassSymbol displayClass, ScopeContext context, MethodDefinition method, ScopeList scopes, CallNode constructorCall)
+		private static ExpressionNode EmitDisplayClassInstance(CompilerProject project, ClassSymbol displayClass, ScopeContext context, MethodDefinition method, ScopeList scopes, CallNode constructorCall)
 		{
 			ElementBase2 original;
 			// The body is wrapped in a block when it is not one already, so initializers can be
 			// inserted in front of the existing statements.
-			if (method.ᘊ == null || method.ᘊ.Kind != NodeKind2.ᚰ)
+			if (method.Body == null || method.Body.Kind != NodeKind2.Block)
 			{
-				original = method.ᘊ;
-				method.ᘊ = new BlockNode2((ElementBase2)null);
+				original = method.Body;
+				method.Body = new BlockNode2((ElementBase2)null);
 				if (original != null)
 				{
-					((BlockNode2)method.ᘊ).ݯ(original);
-					original.Parent = method.ᘊ;
-					method.ᘊ.ด.ጷ(original);
+					((BlockNode2)method.Body).Add(original);
+					original.Parent = method.Body;
+					method.Body.Position.Assign(original.Position);
 				}
 			}
-			AssignNode assignment = new AssignNode(method.ᘊ);
+			AssignNode assignment = new AssignNode(method.Body);
 			// The instance of the display class is held in a new local appended to the method; its
 			// slot is the last index at the time of the append.
-			AttributeSpec local = new AttributeSpec("@AnonymousLocals", "@ANONYMOUSLOCALS", constructorCall.ᒜ);
-			local.ด.ጷ(method.ด);
+			SymbolDefinition local = new SymbolDefinition("@AnonymousLocals", "@ANONYMOUSLOCALS", constructorCall.InstantiatedType);
+			local.Position.Assign(method.Position);
 			local.ଡ଼ = true;
 			local.ᜌ = true;
 			local.gcd();
 			method.ᛐ.Add(local);
-			assignment.ጙ = new ConstantHandle(method.ᛐ.Count - 1);
-			assignment.ጙ.ด.ጷ(method.ด);
-			scopes.Container = assignment.ጙ;
-			assignment.jpa = constructorCall;
+			assignment.Target = new ConstantHandle(method.ᛐ.Count - 1);
+			assignment.Target.Position.Assign(method.Position);
+			scopes.Container = assignment.Target;
+			assignment.Value = constructorCall;
 			if (constructorCall.jjh == null)
 			{
 				constructorCall.jjh = new NamedArgumentList();
@@ -157,55 +159,55 @@ namespace ᅂ
 			CapturedVariableRewriter rewriter = new CapturedVariableRewriter(scopes);
 			for (int i = 0; i < scopes.Members.Count; i++)
 			{
-				DeclarationInfo member = scopes.Members[i];
+				Prirara.Compiler.DeclarationInfo member = scopes.Members[i];
 				if (member != null)
 				{
 					ValueKind kind = member.Target.ValueKind;
-					if (kind == ValueKind.ᘇ || kind == ValueKind.Փ || kind == ValueKind.ᘚ)
+					if (kind == ValueKind.Argument || kind == ValueKind.Self || kind == ValueKind.ᘚ)
 					{
-						NamedArgument argument = constructorCall.jjh.ݯ();
+						NamedArgument argument = constructorCall.jjh.Add();
 						argument.DeclaringScope = member.Location;
 						argument.IsField = true;
 						argument.Value = member.Target;
-						argument.ด.ጷ(method.ด);
+						argument.Position.Assign(method.Position);
 					}
 					rewriter.AddCaptureMapping(member.Target, member.Location);
 				}
 			}
 			rewriter.RemoveHoistedLocals(project, context, method);
-			method.ᘊ = rewriter.Visit(method.ᘊ);
-			((ConstantHandle)scopes.Container).jhw = method.ᛐ.IndexOf(local);
+			method.Body = rewriter.Visit(method.Body);
+			((ConstantHandle)scopes.Container).LocalIndex = method.ᛐ.IndexOf(local);
 			ElementBase2 initializer = assignment;
 			// Captured arguments become field assignments that run right after the display class
 			// is constructed, and the argument list is then cleared so the constructor call itself
 			// takes no values.
 			if (constructorCall.jjh != null && constructorCall.jjh.ا > 0)
 			{
-				initializer = new BlockNode2(method.ᘊ);
+				initializer = new BlockNode2(method.Body);
 				assignment.Parent = initializer;
-				((BlockNode2)initializer).ݯ(assignment);
-				initializer.ด.ጷ(assignment.ด);
+				((BlockNode2)initializer).Add(assignment);
+				initializer.Position.Assign(assignment.Position);
 				for (int j = 0; j < constructorCall.jjh.ا; j++)
 				{
 					AssignNode fieldAssignment = new AssignNode(initializer);
-					fieldAssignment.ጙ = new ParamRefNode(constructorCall.jjh[j].DeclaringScope as ᄒ, scopes.Container);
-					fieldAssignment.jpa = constructorCall.jjh[j].Value;
-					((BlockNode2)initializer).ݯ(fieldAssignment);
+					fieldAssignment.Target = new ParamRefNode(constructorCall.jjh[j].DeclaringScope as FieldSymbol, scopes.Container);
+					fieldAssignment.Value = constructorCall.jjh[j].Value;
+					((BlockNode2)initializer).Add(fieldAssignment);
 				}
 				constructorCall.jjh.ݧ();
 			}
 			// For this method kind with an owner node, the initializer goes right after that node
 			// rather than first, so it runs after the owner statement; otherwise it is placed at
 			// the very start of the body.
-			if (method.ᇪ == MethodKind2.Ꮣ && method.ᘊ is ScopeBlock2 && ((ScopeBlock2)method.ᘊ).Owner != null)
+			if (method.ᇪ == MethodKind2.Ꮣ && method.Body is ScopeBlock2 && ((ScopeBlock2)method.Body).Owner != null)
 			{
-				((ScopeBlock2)method.ᘊ).InsertChild(initializer, 1 + ((ScopeBlock2)method.ᘊ).IndexOfChild(((ScopeBlock2)method.ᘊ).Owner));
+				((ScopeBlock2)method.Body).InsertChild(initializer, 1 + ((ScopeBlock2)method.Body).IndexOfChild(((ScopeBlock2)method.Body).Owner));
 			}
 			else
 			{
-				((BlockNode2)method.ᘊ).InsertChild(initializer, 0);
+				((BlockNode2)method.Body).InsertChild(initializer, 0);
 			}
-			return assignment.ጙ;
+			return assignment.Target;
 		}
 
 		internal static bool CreateDisplayClass(CompilerProject project, ScopeContext context, ClassSymbol ownerClass, MethodDefinition method, ScopeList scopes, out ClassSymbol displayClass)
@@ -215,25 +217,25 @@ namespace ᅂ
 			int index = 1;
 			string prefix = "<>C__DISPLAYCLASS";
 			string suffix = "";
-			if (method.ᆸ > 0)
+			if (method.GenericParameterCount > 0)
 			{
 				// Generic methods give the display class a backtick arity suffix, so a method with
 				// 2 type parameters yields a name ending in "`2".
-				suffix = "`" + method.ᆸ.ToString();
+				suffix = "`" + method.GenericParameterCount.ToString();
 			}
 			// Display class names are numbered in hex, skipping any already taken in the owner
 			// class, so a second closure host in the same class gets a fresh name, for example
 			// index 1 then 2.
-			while (ownerClass.GetNestedClass(ᄔ.ᔀ, prefix + index.ToString("x") + suffix) != null)
+			while (ownerClass.GetNestedClass(TypeFindMethodsMask.ᔀ, prefix + index.ToString("x") + suffix) != null)
 			{
 				index++;
 			}
 			displayClass.acq("<>c__DisplayClass" + index.ToString("x") + suffix, prefix + index.ToString("x") + suffix);
-			displayClass.ᔩ = ᄡ.ፄ;
+			displayClass.ᔩ = AccessLevel.ፄ;
 			displayClass.ᔬ = ownerClass;
 			project.AddCompilerGeneratedAttribute(displayClass);
 			displayClass.ᕂ = project.UnknownType;
-			ownerClass.ᔪ.Add((ڎ)displayClass);
+			ownerClass.ᔪ.Add((TypeReference)displayClass);
 			displayClass.ᔹ = true;
 			if (!TypeValidator.ValidateTypeDefinition(project, displayClass) || !TypeValidator.ValidateTypeHierarchy(project, displayClass) || !TypeValidator.ValidateTypeSemantics(project, displayClass))
 			{
@@ -242,15 +244,15 @@ namespace ᅂ
 			}
 			// The count of generic parameters the display class has before copying the method's
 			// ones; field types are shifted by this offset when they are mapped into the class.
-			int genericOffset = displayClass.ᆸ;
+			int genericOffset = displayClass.GenericParameterCount;
 			GenericParam parameter;
 			GenericParameterSymbol source;
-			if (method.ᆸ > 0)
+			if (method.GenericParameterCount > 0)
 			{
-				for (int i = 0; i < method.ᆸ; i++)
+				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
 					parameter = displayClass.ᕷ();
-					source = method.ᆹ(i);
+					source = method.GetGenericParameter(i);
 					parameter.acq(source.ᆷ, source.iwf);
 					parameter.ᖡ(source.EmptyPublicCtors);
 					parameter.ᖠ(source.IsReference);
@@ -262,51 +264,51 @@ namespace ᅂ
 				}
 			}
 			CallNode constructorCall = new CallNode();
-			if (displayClass.ᆸ > 0)
+			if (displayClass.GenericParameterCount > 0)
 			{
-				IList<ڎ> typeArguments = new List<ڎ>();
+				IList<TypeReference> typeArguments = new List<TypeReference>();
 				// Type arguments are the enclosing type's parameters followed by the method's,
 				// matching the order in which generic parameters were declared on the display
 				// class.
-				for (int i = 0; i < context.ᙓ.ᆸ; i++)
+				for (int i = 0; i < context.ᙓ.GenericParameterCount; i++)
 				{
-					typeArguments.Add((ڎ)context.ᙓ.ᆹ(i));
+					typeArguments.Add((TypeReference)context.ᙓ.GetGenericParameter(i));
 				}
-				for (int i = 0; i < ((context.ᒆ is MethodDefinition) ? ((MethodDefinition)context.ᒆ).ᆸ : 0); i++)
+				for (int i = 0; i < ((context.ᒆ is MethodDefinition) ? ((MethodDefinition)context.ᒆ).GenericParameterCount : 0); i++)
 				{
-					typeArguments.Add((ڎ)((MethodDefinition)context.ᒆ).ᆹ(i));
+					typeArguments.Add((TypeReference)((MethodDefinition)context.ᒆ).GetGenericParameter(i));
 				}
-				constructorCall.ᒜ = project.ᆺ(displayClass, typeArguments);
+				constructorCall.InstantiatedType = project.ᆺ(displayClass, typeArguments);
 			}
 			else
 			{
-				constructorCall.ᒜ = displayClass.SelfType;
+				constructorCall.InstantiatedType = displayClass.SelfType;
 			}
-			constructorCall.jjl = CallKind.Ꮔ;
-			constructorCall.jjm = displayClass.ᕼ(0);
-			constructorCall.jji = constructorCall.ᒜ;
-			constructorCall.ด.ጷ(method.ด);
+			constructorCall.Kind = CallKind.Ꮔ;
+			constructorCall.Method = displayClass.ᕼ(0);
+			constructorCall.jji = constructorCall.InstantiatedType;
+			constructorCall.Position.Assign(method.Position);
 			// Sealed or generic scope lists get an extra member here so the display class has a
 			// field for it as well.
 			if (scopes.IsSealed)
 			{
-				scopes.Members.Add(new DeclarationInfo((ᄿ)new NullExpression()));
+				scopes.Members.Add(new Prirara.Compiler.DeclarationInfo((ExpressionNode)new Prirara.Compiler.NullExpression()));
 			}
 			else if (scopes.IsGeneric)
 			{
-				scopes.Members.Add(new DeclarationInfo((ᄿ)new NullExpression()));
+				scopes.Members.Add(new Prirara.Compiler.DeclarationInfo((ExpressionNode)new Prirara.Compiler.NullExpression()));
 			}
 			for (int i = 0; i < scopes.Members.Count; i++)
 			{
-				DeclarationInfo member = scopes.Members[i];
-				ڎ fieldType = project.ApplyGenericOffset(genericOffset, member.Target.ValueKind == ValueKind.Փ ? ownerClass.SelfType : project.GetArgumentType(context.ᒆ, member.Target), displayClass, null);
+				Prirara.Compiler.DeclarationInfo member = scopes.Members[i];
+				TypeReference fieldType = project.ApplyGenericOffset(genericOffset, member.Target.ValueKind == ValueKind.Self ? ownerClass.SelfType : project.GetArgumentType(context.ᒆ, member.Target), displayClass, null);
 				if (fieldType == null)
 				{
 					project.AddDiagnostic(member.Target, ErrorCode.ᢤ, "");
 					return false;
 				}
-				ItemRecord field = displayClass.ࢅ();
-				field.ፂ = ᄡ.ፉ;
+				FieldSymbol field = displayClass.ࢅ();
+				field.ፂ = AccessLevel.ፉ;
 				field.Final = true;
 				field.Static = true;
 				field.Sig = fieldType;
@@ -317,25 +319,25 @@ namespace ᅂ
 				// name.
 				switch (member.Target.ValueKind)
 				{
-				case ValueKind.ᗼ:
+				case ValueKind.Wrapped:
 					// A with-value keeps its own name only if the owner class has no member of
 					// that name already; otherwise it falls back to a generated name.
-					if (((ExpressionWrapper)member.Target).ո.jit != null && ownerClass.ᖄ(((ExpressionWrapper)member.Target).ո.ᇒ, null, default(LookupFlags), false) == null)
+					if (((ExpressionWrapper)member.Target).Variable.jit != null && ownerClass.ᖄ(((ExpressionWrapper)member.Target).Variable.ᇒ, null, default(LookupFlags), false) == null)
 					{
-						field.apo(((ExpressionWrapper)member.Target).ո.jit, ((ExpressionWrapper)member.Target).ո.ᇒ);
+						field.apo(((ExpressionWrapper)member.Target).Variable.jit, ((ExpressionWrapper)member.Target).Variable.ᇒ);
 						continue;
 					}
 					break;
-				case ValueKind.ᘄ:
-					field.apo(((MethodDefinition)context.ᒆ).ᛐ[((ConstantHandle)member.Target).jhw].ጘ, ((MethodDefinition)context.ᒆ).ᛐ[((ConstantHandle)member.Target).jhw].jtb);
+				case ValueKind.Local:
+					field.apo(((MethodDefinition)context.ᒆ).ᛐ[((ConstantHandle)member.Target).LocalIndex].Name, ((MethodDefinition)context.ᒆ).ᛐ[((ConstantHandle)member.Target).LocalIndex].jtb);
 					continue;
-				case ValueKind.ᘇ:
-					field.apo(context.ᒆ.iri[((ArgumentLoad)member.Target).ᙹ].ጘ, context.ᒆ.iri[((ArgumentLoad)member.Target).ᙹ].jru);
+				case ValueKind.Argument:
+					field.apo(context.ᒆ.iri[((ArgumentLoad)member.Target).Index].Name, context.ᒆ.iri[((ArgumentLoad)member.Target).Index].jru);
 					continue;
-				case ValueKind.ᇥ:
+				case ValueKind.Result:
 					field.apo("@RESULT", "@Result");
 					continue;
-				case ValueKind.Փ:
+				case ValueKind.Self:
 					field.apo("@SELF", "@Self");
 					continue;
 				}
@@ -386,19 +388,19 @@ namespace ᅂ
 			{
 				index++;
 			}
-			MethodDefinition closureMethod = CompilerProject.ݞ(displayClass, "<" + context.ᒆ.ጘ + ">b__" + index.ToString("x"), prefix + index.ToString("x"), MethodKind2.Ꮥ, bindToSelf, ᄡ.ፉ);
-			closureMethod.ด.ጷ(scope.Symbol.ด);
-			ڎ closureType;
-			if (closureMethod.jan.ᆸ > 0)
+			MethodDefinition closureMethod = CompilerProject.ݞ(displayClass, "<" + context.ᒆ.Name + ">b__" + index.ToString("x"), prefix + index.ToString("x"), MethodKind2.Ꮥ, bindToSelf, AccessLevel.ፉ);
+			closureMethod.Position.Assign(scope.Symbol.Position);
+			TypeReference closureType;
+			if (closureMethod.jan.GenericParameterCount > 0)
 			{
-				IList<ڎ> typeArguments = new List<ڎ>();
-				for (int i = 0; i < ownerClass.ᆸ; i++)
+				IList<TypeReference> typeArguments = new List<TypeReference>();
+				for (int i = 0; i < ownerClass.GenericParameterCount; i++)
 				{
-					typeArguments.Add((ڎ)ownerClass.ᆹ(i));
+					typeArguments.Add((TypeReference)ownerClass.GetGenericParameter(i));
 				}
-				for (int i = 0; i < method.ᆸ; i++)
+				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
-					typeArguments.Add((ڎ)method.ᆹ(i));
+					typeArguments.Add((TypeReference)method.GetGenericParameter(i));
 				}
 				closureType = project.ᆺ(closureMethod.jan, typeArguments);
 			}
@@ -410,10 +412,10 @@ namespace ᅂ
 			// own generic parameters because no display class carries them.
 			if ((object)displayClass == (object)context.ᙓ)
 			{
-				for (int i = 0; i < method.ᆸ; i++)
+				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
 					GenericParam parameter = closureMethod.ᕷ();
-					GenericParameterSymbol source = ((MethodDefinition)context.ᒆ).ᆹ(i);
+					GenericParameterSymbol source = ((MethodDefinition)context.ᒆ).GetGenericParameter(i);
 					parameter.acq(source.ᆷ, source.iwf);
 					parameter.ᖡ(source.EmptyPublicCtors);
 					parameter.ᖠ(source.IsReference);
@@ -424,37 +426,37 @@ namespace ᅂ
 					parameter.ᒙ();
 				}
 			}
-			for (int i = 0; i < scope.Symbol.MemberList.ሏ; i++)
+			for (int i = 0; i < scope.Symbol.MemberList.Count; i++)
 			{
 				// Parameters of this kind are declared as plain positional parameters on the
 				// closure method; all others keep their kind.
-				if (scope.Symbol.MemberList[i].ᇣ == ᄣ.ፏ)
+				if (scope.Symbol.MemberList[i].ᇣ == ParameterMode.ፏ)
 				{
-					closureMethod.jsy.ᙧ(scope.Symbol.MemberList[i].ጘ, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].ԛ, ᄣ.Positional);
+					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, ParameterMode.Positional);
 				}
 				else
 				{
-					closureMethod.jsy.ᙧ(scope.Symbol.MemberList[i].ጘ, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].ԛ, scope.Symbol.MemberList[i].ᇣ);
+					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, scope.Symbol.MemberList[i].ᇣ);
 				}
 			}
-			closureMethod.jsy.ᇥ = scope.Symbol.MemberList.ᇥ;
+			closureMethod.Parameters.ResultType = scope.Symbol.MemberList.ResultType;
 			// Parameter and result types are shifted by the owner's generic parameter count and
 			// written back to the anonymous method, so both signatures keep agreeing.
-			if (context.ᒆ is MethodDefinition && ((MethodDefinition)context.ᒆ).ᆸ > 0 || (object)context.ᒆ.irh != (object)closureMethod.jan)
+			if (context.ᒆ is MethodDefinition && ((MethodDefinition)context.ᒆ).GenericParameterCount > 0 || (object)context.ᒆ.irh != (object)closureMethod.jan)
 			{
-				int offset = context.ᒆ.irh.ᆸ;
-				for (int i = 0; i < closureMethod.ᇠ; i++)
+				int offset = context.ᒆ.irh.GenericParameterCount;
+				for (int i = 0; i < closureMethod.ParameterCount; i++)
 				{
-					closureMethod.jsy[i].ԛ = project.ApplyGenericOffset(offset, scope.Symbol.MemberList[i].ԛ, displayClass, (object)displayClass == (object)context.ᙓ ? closureMethod : null);
-					scope.Symbol.MemberList[i].ԛ = closureMethod.jsy[i].ԛ;
+					closureMethod.Parameters[i].Type = project.ApplyGenericOffset(offset, scope.Symbol.MemberList[i].Type, displayClass, (object)displayClass == (object)context.ᙓ ? closureMethod : null);
+					scope.Symbol.MemberList[i].Type = closureMethod.Parameters[i].Type;
 				}
-				closureMethod.jsy.ᇥ = project.ApplyGenericOffset(offset, scope.Symbol.MemberList.ᇥ, displayClass, (object)displayClass == (object)context.ᙓ ? closureMethod : null);
-				scope.Symbol.MemberList.ᇥ = closureMethod.jsy.ᇥ;
+				closureMethod.Parameters.ResultType = project.ApplyGenericOffset(offset, scope.Symbol.MemberList.ResultType, displayClass, (object)displayClass == (object)context.ᙓ ? closureMethod : null);
+				scope.Symbol.MemberList.ResultType = closureMethod.Parameters.ResultType;
 			}
-			closureMethod.ᘊ = scope.Symbol.Origin;
+			closureMethod.Body = scope.Symbol.Origin;
 			closureMethod.ᙜ = scope.ChildScopes;
-			sg remapper = new sg(project, (object)displayClass != (object)ownerClass ? null : closureMethod, (object)displayClass == (object)context.ᙓ ? closureMethod.jan : displayClass, context.ᒆ.irh.ᆸ);
-			closureMethod.ᘊ = remapper.Visit(closureMethod.ᘊ);
+			sg remapper = new sg(project, (object)displayClass != (object)ownerClass ? null : closureMethod, (object)displayClass == (object)context.ᙓ ? closureMethod.jan : displayClass, context.ᒆ.irh.GenericParameterCount);
+			closureMethod.Body = remapper.Visit(closureMethod.Body);
 			// Nested anonymous methods are processed after this body is remapped, using this
 			// closure's host class as their owner.
 			if (closureMethod.ᙜ != null)
@@ -462,55 +464,55 @@ namespace ᅂ
 				CreateClosureMethods(project, context, displayClass, closureMethod);
 			}
 			CallNode constructorCall = new CallNode();
-			constructorCall.jjl = CallKind.Ꮔ;
+			constructorCall.Kind = CallKind.Ꮔ;
 			constructorCall.jji = scope.Symbol.DeclaringSymbol;
-			ᄖ constructors = new ᄖ();
-			constructorCall.jji.GetConstructors(ᄔ.ᔀ, constructors);
-			constructorCall.jjm = constructors.ᇑ(0);
-			constructorCall.ᒜ = constructorCall.jji;
-			constructorCall.ด.ጷ(scope.Symbol.ด);
+			MethodList constructors = new MethodList();
+			constructorCall.jji.GetConstructors(TypeFindMethodsMask.ᔀ, constructors);
+			constructorCall.Method = constructors.GetItem(0);
+			constructorCall.InstantiatedType = constructorCall.jji;
+			constructorCall.Position.Assign(scope.Symbol.Position);
 			// The first delegate constructor argument is the target object: a literal when bound
 			// to itself, a null when hosted on the owner class, and otherwise the display class
 			// instance.
 			if (bindToSelf)
 			{
-				constructorCall.jjn.ݯ((ᄿ)new LiteralNode(), project.UnknownType, ᄣ.Positional);
+				constructorCall.Arguments.Add((ExpressionNode)new LiteralNode(), project.UnknownType, ParameterMode.Positional);
 			}
 			else if ((object)ownerClass == (object)displayClass)
 			{
-				constructorCall.jjn.ݯ((ᄿ)new NullExpression(), project.UnknownType, ᄣ.Positional);
+				constructorCall.Arguments.Add((ExpressionNode)new Prirara.Compiler.NullExpression(), project.UnknownType, ParameterMode.Positional);
 			}
 			else
 			{
-				constructorCall.jjn.ݯ(method.ᙜ.Container, project.UnknownType, ᄣ.Positional);
+				constructorCall.Arguments.Add(method.ᙜ.Container, project.UnknownType, ParameterMode.Positional);
 			}
 			MethodCallNode methodReference = new MethodCallNode();
-			methodReference.jil = closureMethod;
+			methodReference.Method = closureMethod;
 			methodReference.jii = closureType;
-			if (methodReference.jil.ᆸ > 0)
+			if (methodReference.Method.GenericParameterCount > 0)
 			{
-				methodReference.ᗩ = new List<ڎ>();
-				for (int j = 0; j < method.ᆸ; j++)
+				methodReference.GenericArguments = new List<TypeReference>();
+				for (int j = 0; j < method.GenericParameterCount; j++)
 				{
-					methodReference.ᗩ.Add((ڎ)method.ᆹ(j));
+					methodReference.GenericArguments.Add((TypeReference)method.GetGenericParameter(j));
 				}
 			}
-			constructorCall.jjn.ݯ((ᄿ)methodReference, project.IntPtrType, ᄣ.Positional);
+			constructorCall.Arguments.Add((ExpressionNode)methodReference, project.IntPtrType, ParameterMode.Positional);
 			scope.Symbol.BaseType = constructorCall;
 			// A closure with no result type whose body is a bare expression is turned into an
 			// assignment statement, so the value is evaluated for its effects only.
-			if (closureMethod.jsy.ᇥ == null && closureMethod.ᘊ != null && closureMethod.ᘊ.Kind == NodeKind2.ᚵ && ((ReferenceTemp)closureMethod.ᘊ).jpi != null)
+			if (closureMethod.Parameters.ResultType == null && closureMethod.Body != null && closureMethod.Body.Kind == NodeKind2.Return && ((ReferenceTemp)closureMethod.Body).Value != null)
 			{
 				AssignNode statement = new AssignNode((ElementBase2)null);
-				statement.jpa = ((ReferenceTemp)closureMethod.ᘊ).jpi;
-				statement.ด.ጷ(closureMethod.ᘊ.ด);
-				closureMethod.ᘊ = statement;
+				statement.Value = ((ReferenceTemp)closureMethod.Body).Value;
+				statement.Position.Assign(closureMethod.Body.Position);
+				closureMethod.Body = statement;
 			}
 			// Each entry is resolved through the display class fields only after the closure
 			// method exists.
 			for (int j = 0; j < scope.Entries.Count; j++)
 			{
-				scope.Entries[j].ඨ = ResolveCapturedReference(project, context, scope, scope.Entries[j].ඨ);
+				scope.Entries[j].Value = ResolveCapturedReference(project, context, scope, scope.Entries[j].Value);
 			}
 			scope.Role = closureMethod;
 		}
@@ -520,22 +522,22 @@ namespace ᅂ
 		/// field reference for the first scope that captured the value; the instance chain follows
 		/// each generic scope's self field on the way out.
 		/// </summary>
-		private static ᄿ ResolveCapturedReference(CompilerProject project, ScopeContext context, ScopeEntry scope, ᄿ value)
+		private static ExpressionNode ResolveCapturedReference(CompilerProject project, ScopeContext context, ScopeEntry scope, ExpressionNode value)
 		{
-			ᄿ instance = new NullExpression();
+			ExpressionNode instance = new Prirara.Compiler.NullExpression();
 			ScopeEntry current = ((scope.Symbol.Parent != null) ? scope.Symbol.Parent.ScopeData : null);
 			while (true)
 			{
 				ScopeList scopes = ((current == null) ? context.ᒆ.ᙜ : current.ChildScopes);
 				if (scopes != null && scopes.Members != null)
 				{
-					if (value.ValueKind != ValueKind.Փ || !scopes.IsGeneric)
+					if (value.ValueKind != ValueKind.Self || !scopes.IsGeneric)
 					{
 						for (int i = 0; i < scopes.Members.Count; i++)
 						{
-							if (ᄿ.ᗶ(scopes.Members[i].Target, value))
+							if (ExpressionNode.ᗶ(scopes.Members[i].Target, value))
 							{
-								return new ParamRefNode((ᄒ)scopes.Members[i].Location, instance);
+								return new ParamRefNode((FieldSymbol)scopes.Members[i].Location, instance);
 							}
 						}
 					}
@@ -543,9 +545,9 @@ namespace ᅂ
 					{
 						for (int i = 0; i < scopes.Members.Count; i++)
 						{
-							if (scopes.Members[i].Target.ValueKind == ValueKind.Փ)
+							if (scopes.Members[i].Target.ValueKind == ValueKind.Self)
 							{
-								instance = new ParamRefNode((ᄒ)scopes.Members[i].Location, instance);
+								instance = new ParamRefNode((FieldSymbol)scopes.Members[i].Location, instance);
 								break;
 							}
 						}
@@ -564,23 +566,23 @@ namespace ᅂ
 		private class CapturedVariableRewriter : ExpressionRewriter
 		{
 			private ScopeList scopes;
-			private List<AttributeSpec> originalLocals;
-			private List<AttributeSpec> currentLocals;
-			private List<ᄿ> capturedValues = new List<ᄿ>();
-			private List<ᄒ> capturedFields = new List<ᄒ>();
+			private List<SymbolDefinition> originalLocals;
+			private List<SymbolDefinition> currentLocals;
+			private List<ExpressionNode> capturedValues = new List<ExpressionNode>();
+			private List<FieldSymbol> capturedFields = new List<FieldSymbol>();
 
 			public CapturedVariableRewriter(ScopeList scopes) : base(true)
 			{
 				this.scopes = scopes;
 			}
 
-			public void AddCaptureMapping(ᄿ value, ᄒ field)
+			public void AddCaptureMapping(ExpressionNode value, FieldSymbol field)
 			{
 				capturedValues.Add(value);
 				capturedFields.Add(field);
 			}
 
-			protected override ᄿ VisitAnonymousMethodValue(TypeSymbol node)
+			protected override ExpressionNode VisitAnonymousMethodValue(TypeSymbol node)
 			{
 				return node;
 			}
@@ -594,8 +596,8 @@ namespace ᅂ
 					int found = -1;
 					for (int j = capturedValues.Count - 1; j >= 0; j--)
 					{
-						ᄿ value = capturedValues[j];
-						if (value.ValueKind == ValueKind.ᘄ && ((ConstantHandle)value).jhw == i)
+						ExpressionNode value = capturedValues[j];
+						if (value.ValueKind == ValueKind.Local && ((ConstantHandle)value).LocalIndex == i)
 						{
 							found = j;
 							break;
@@ -603,13 +605,13 @@ namespace ᅂ
 					}
 					if (found != -1)
 					{
-						AttributeSpec local = method.ᛐ[i];
+						SymbolDefinition local = method.ᛐ[i];
 						// A snapshot of the locals list is taken once, before the first removal,
 						// so VisitLocalValue can later translate an old slot index into its
 						// position in the shortened list.
 						if (originalLocals == null)
 						{
-							originalLocals = new List<AttributeSpec>(method.ᛐ);
+							originalLocals = new List<SymbolDefinition>(method.ᛐ);
 							currentLocals = method.ᛐ;
 						}
 						// A hoisted local no longer needs its own slot; its value now lives in a
@@ -618,55 +620,55 @@ namespace ᅂ
 						method.ᛐ.RemoveAt(i);
 						if (local.ᜊ != null)
 						{
-							AssignNode assignment = new AssignNode(method.ᘊ);
-							assignment.ጙ = new ParamRefNode(capturedFields[found], scopes.Container);
-							assignment.ጙ.ด.ጷ(local.ด);
-							ᄿ initialValue = local.ᜊ;
+							AssignNode assignment = new AssignNode(method.Body);
+							assignment.Target = new ParamRefNode(capturedFields[found], scopes.Container);
+							assignment.Target.Position.Assign(local.Position);
+							ExpressionNode initialValue = local.ᜊ;
 							if (!project.CoerceExpression(context, local.ᜋ, ref initialValue))
 							{
 								project.HasFatalError = true;
 							}
 							else
 							{
-								assignment.jpa = initialValue;
-								((BlockNode2)method.ᘊ).InsertChild(assignment, 0);
+								assignment.Value = initialValue;
+								((BlockNode2)method.Body).InsertChild(assignment, 0);
 							}
 						}
 					}
 				}
 			}
 
-			private int FindCapture(ᄿ value)
+			private int FindCapture(ExpressionNode value)
 			{
 				for (int i = 0; i < capturedValues.Count; i++)
 				{
-					ᄿ captured = capturedValues[i];
+					ExpressionNode captured = capturedValues[i];
 					if (captured.ValueKind == value.ValueKind)
 					{
 						switch (captured.ValueKind)
 						{
-						case ValueKind.ᘄ:
-							if (((ConstantHandle)captured).jhw == ((ConstantHandle)value).jhw)
+						case ValueKind.Local:
+							if (((ConstantHandle)captured).LocalIndex == ((ConstantHandle)value).LocalIndex)
 							{
 								return i;
 							}
 							break;
-						case ValueKind.ᇥ:
+						case ValueKind.Result:
 							return i;
-						case ValueKind.ᘇ:
-							if (((ArgumentLoad)captured).ᙹ == ((ArgumentLoad)value).ᙹ)
+						case ValueKind.Argument:
+							if (((ArgumentLoad)captured).Index == ((ArgumentLoad)value).Index)
 							{
 								return i;
 							}
 							break;
-						case ValueKind.ᗼ:
-							if ((object)((ExpressionWrapper)captured).ո == (object)((ExpressionWrapper)value).ո)
+						case ValueKind.Wrapped:
+							if ((object)((ExpressionWrapper)captured).Variable == (object)((ExpressionWrapper)value).Variable)
 							{
 								return i;
 							}
 							break;
-						case ValueKind.ᘔ:
-							if ((object)((AnonymousFieldValue)captured).jig == (object)((AnonymousFieldValue)value).jig)
+						case ValueKind.AnonymousField:
+							if ((object)((AnonymousFieldValue)captured).Field == (object)((AnonymousFieldValue)value).Field)
 							{
 								return i;
 							}
@@ -681,8 +683,8 @@ namespace ᅂ
 			{
 				for (int i = 0; i < capturedValues.Count; i++)
 				{
-					ᄿ captured = capturedValues[i];
-					if (captured.ValueKind == ValueKind.ᗼ && (object)((ExpressionWrapper)captured).ո == (object)item)
+					ExpressionNode captured = capturedValues[i];
+					if (captured.ValueKind == ValueKind.Wrapped && (object)((ExpressionWrapper)captured).Variable == (object)item)
 					{
 						return i;
 					}
@@ -690,7 +692,7 @@ namespace ᅂ
 				return -1;
 			}
 
-			private ᄿ ReplaceCaptured(ᄿ value)
+			private ExpressionNode ReplaceCaptured(ExpressionNode value)
 			{
 				int found = FindCapture(value);
 				if (found == -1)
@@ -698,40 +700,40 @@ namespace ᅂ
 					return value;
 				}
 				ParamRefNode reference = new ParamRefNode(capturedFields[found], scopes.Container);
-				reference.ด.ጷ(value.ด);
+				reference.Position.Assign(value.Position);
 				return reference;
 			}
 
-			protected override ᄿ VisitLocalValue(ConstantHandle node)
+			protected override ExpressionNode VisitLocalValue(ConstantHandle node)
 			{
-				ᄿ result = ReplaceCaptured(node);
+				ExpressionNode result = ReplaceCaptured(node);
 				// When the local was not captured but the locals list was rewritten, the old slot
 				// number is mapped through the snapshot to the local's new position, so surviving
 				// locals keep referring to the same declaration after earlier slots were removed.
 				if ((object)result == (object)node && originalLocals != null)
 				{
-					result = new ConstantHandle(currentLocals.IndexOf(originalLocals[node.jhw]));
-					result.ด.ጷ(node.ด);
+					result = new ConstantHandle(currentLocals.IndexOf(originalLocals[node.LocalIndex]));
+					result.Position.Assign(node.Position);
 				}
 				return result;
 			}
 
-			protected override ᄿ VisitResultValue(DefaultValueNode node)
+			protected override ExpressionNode VisitResultValue(DefaultValueNode node)
 			{
 				return ReplaceCaptured(node);
 			}
 
-			protected override ᄿ VisitParamValue(ArgumentLoad node)
+			protected override ExpressionNode VisitParamValue(ArgumentLoad node)
 			{
 				return ReplaceCaptured(node);
 			}
 
-			protected override ᄿ VisitAnonymousFieldValue(AnonymousFieldValue node)
+			protected override ExpressionNode VisitAnonymousFieldValue(AnonymousFieldValue node)
 			{
 				return ReplaceCaptured(node);
 			}
 
-			protected override ᄿ VisitWithValue(ExpressionWrapper node)
+			protected override ExpressionNode VisitWithValue(ExpressionWrapper node)
 			{
 				return ReplaceCaptured(node);
 			}
@@ -744,7 +746,7 @@ namespace ᅂ
 					// so removal does not shift the remaining indexes.
 					for (int i = node.Ἲ.ا - 1; i >= 0; i--)
 					{
-						int found = FindCapture((ᄿ)node.Ἲ[i].jom);
+						int found = FindCapture((ExpressionNode)node.Ἲ[i].jom);
 						if (found != -1)
 						{
 							node.Ἲ.ᅫ(i);
@@ -761,22 +763,22 @@ namespace ᅂ
 					int found = FindCapture(node[i]);
 					if (found != -1)
 					{
-						node[i].jir = new ParamRefNode(capturedFields[found], scopes.Container);
-						node[i].jir.ด.ጷ(node.ด);
+						node[i].Value = new ParamRefNode(capturedFields[found], scopes.Container);
+						node[i].Value.Position.Assign(node.Position);
 					}
 				}
 				return base.VisitWith(node);
 			}
 
-			public override pu VisitExceptItem(pu node)
+			public override ExceptItem VisitExceptItem(ExceptItem node)
 			{
-				if (node.jpf != null)
+				if (node.Variable != null)
 				{
-					int found = FindCapture(node.jpf.ո);
+					int found = FindCapture(node.Variable.Variable);
 					if (found != -1)
 					{
-						node.jpf.ո.jir = new ParamRefNode(capturedFields[found], scopes.Container);
-						node.jpf.ո.jir.ด.ጷ(node.ด);
+						node.Variable.Variable.Value = new ParamRefNode(capturedFields[found], scopes.Container);
+						node.Variable.Variable.Value.Position.Assign(node.Position);
 					}
 				}
 				return base.VisitExceptItem(node);
@@ -787,8 +789,8 @@ namespace ᅂ
 				int found = FindCapture(node.Body);
 				if (found != -1)
 				{
-					node.Body.jir = new ParamRefNode(capturedFields[found], scopes.Container);
-					node.Body.jir.ด.ጷ(node.ด);
+					node.Body.Value = new ParamRefNode(capturedFields[found], scopes.Container);
+					node.Body.Value.Position.Assign(node.Position);
 				}
 				return base.VisitFor(node);
 			}
@@ -798,14 +800,14 @@ namespace ᅂ
 				int found = FindCapture(node.Body);
 				if (found != -1)
 				{
-					node.Body.jir = new ParamRefNode(capturedFields[found], scopes.Container);
-					node.Body.jir.ด.ጷ(node.ด);
+					node.Body.Value = new ParamRefNode(capturedFields[found], scopes.Container);
+					node.Body.Value.Position.Assign(node.Position);
 				}
 				found = FindCapture(node.Tail);
 				if (found != -1)
 				{
-					node.Tail.jir = new ParamRefNode(capturedFields[found], scopes.Container);
-					node.Tail.jir.ด.ጷ(node.ด);
+					node.Tail.Value = new ParamRefNode(capturedFields[found], scopes.Container);
+					node.Tail.Value.Position.Assign(node.Position);
 				}
 				return base.VisitForIn(node);
 			}
