@@ -218,7 +218,7 @@ namespace ዡ
     /// method is completed; as a parameter it takes custom attributes and marshalling info, which
     /// are written with it.
     /// </summary>
-    public class ParameterTypeBuilder : BranoMex.Prirara.PERWAPI.MetaDataElement
+    public partial class ParameterTypeBuilder : BranoMex.Prirara.PERWAPI.MetaDataElement
     {
         public LocalFlags Flags;
         public string Name;
@@ -255,6 +255,7 @@ namespace ዡ
         internal void WriteTo(ParameterDefinition parameter, ModuleDefinition module)
         {
             this.definition = parameter;
+            parameter.Attributes |= (ParameterAttributes) this.parameterFlags;
             if (this.marshal != null)
             {
                 parameter.MarshalInfo = this.marshal.ToMarshalInfo(module);

@@ -65,7 +65,7 @@ namespace BranoMex.Prirara.PERWAPI
     /// <summary>
     /// A source file named in the symbol file.
     /// </summary>
-    public class SourceFile
+    public partial class SourceFile
     {
         internal readonly Document Document;
 
@@ -98,7 +98,7 @@ namespace BranoMex.Prirara.PERWAPI
     /// <summary>
     /// The file being written: one assembly with one module.
     /// </summary>
-    public class PEFile
+    public partial class PEFile
     {
         internal readonly ModuleDefinition Module;
         internal readonly List<MethodDef> Methods = new List<MethodDef>();
@@ -352,7 +352,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class AssemblyRefBuilder
+    public partial class AssemblyRefBuilder
     {
         internal readonly AssemblyNameReference Reference;
         private readonly Dictionary<string, ValueTypeBuilder> classes = new Dictionary<string, ValueTypeBuilder>();
@@ -472,7 +472,7 @@ namespace BranoMex.Prirara.PERWAPI
     /// <summary>
     /// A class defined in the file being written.
     /// </summary>
-    public class ClassDefBuilder : ClassDef
+    public partial class ClassDefBuilder : ClassDef
     {
         /// <summary>
         /// The type attribute bit for declarative security (ECMA-335 II.23.1.15).
@@ -589,7 +589,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class FieldDefBuilder : FieldDef
+    public partial class FieldDefBuilder : FieldDef
     {
         internal FieldDefBuilder(FieldDefinition definition)
             : base(definition)
@@ -630,7 +630,7 @@ namespace BranoMex.Prirara.PERWAPI
     /// A method defined in the file being written. Its signature, locals and code are kept here
     /// and written into the Cecil method by Complete (or when the file is written).
     /// </summary>
-    public class MethodDef : AttributeConstructorRef
+    public partial class MethodDef : AttributeConstructorRef
     {
         /// <summary>
         /// The method attribute bit for declarative security (ECMA-335 II.23.1.10).
@@ -721,11 +721,6 @@ namespace BranoMex.Prirara.PERWAPI
             GenericParameter parameter = new GenericParameter(name, this.Definition);
             this.Definition.GenericParameters.Add(parameter);
             return new GenericParam(parameter);
-        }
-
-        public AttributeConstructorRef MakeGenericInstance(TypeSignature[] arguments)
-        {
-            return new MethodSpec(this, arguments);
         }
 
         public void SetReturnType(TypeSignature type)
@@ -864,46 +859,6 @@ namespace BranoMex.Prirara.PERWAPI
         internal override ModuleDefinition OwnerModule
         {
             get { return this.Definition.Module; }
-        }
-
-        /// <summary>
-        /// A generic method with its type arguments.
-        /// </summary>
-        private sealed class MethodSpec : AttributeConstructorRef
-        {
-            private readonly MethodDef method;
-            private readonly TypeSignature[] arguments;
-
-            internal MethodSpec(MethodDef method, TypeSignature[] arguments)
-            {
-                this.method = method;
-                this.arguments = arguments;
-            }
-
-            public override string MemberName
-            {
-                get { return this.method.MemberName; }
-            }
-
-            public override MetaDataElement GetParent()
-            {
-                return this.method.GetParent();
-            }
-
-            internal override MethodReference Resolve(ModuleDefinition module)
-            {
-                GenericInstanceMethod result = new GenericInstanceMethod(this.method.Resolve(module));
-                foreach (TypeSignature argument in this.arguments)
-                {
-                    result.GenericArguments.Add(argument.Resolve(module));
-                }
-                return result;
-            }
-
-            public override uint GetToken()
-            {
-                return 0;
-            }
         }
     }
 }

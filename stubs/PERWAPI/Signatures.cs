@@ -30,6 +30,50 @@ namespace ዡ
 
     public abstract partial class AttributeConstructorRef
     {
+        /// <summary>The generic method instantiated with the type arguments.</summary>
+        public AttributeConstructorRef MakeGenericInstance(TypeSignature[] arguments)
+        {
+            return new MethodSpec(this, arguments);
+        }
+
+        /// <summary>A generic method with its type arguments.</summary>
+        private sealed class MethodSpec : AttributeConstructorRef
+        {
+            private readonly AttributeConstructorRef method;
+            private readonly TypeSignature[] arguments;
+
+            internal MethodSpec(AttributeConstructorRef method, TypeSignature[] arguments)
+            {
+                this.method = method;
+                this.arguments = arguments;
+            }
+
+            public override string MemberName
+            {
+                get { return this.method.MemberName; }
+            }
+
+            public override BranoMex.Prirara.PERWAPI.MetaDataElement GetParent()
+            {
+                return this.method.GetParent();
+            }
+
+            internal override MethodReference Resolve(ModuleDefinition module)
+            {
+                GenericInstanceMethod result = new GenericInstanceMethod(this.method.Resolve(module));
+                foreach (TypeSignature argument in this.arguments)
+                {
+                    result.GenericArguments.Add(argument.Resolve(module));
+                }
+                return result;
+            }
+
+            public override uint GetToken()
+            {
+                return 0;
+            }
+        }
+
         /// <summary>The method's generic parameter at position (!!n).</summary>
         public TypeSignature GetGenericParameter(int position)
         {

@@ -356,6 +356,8 @@ public enum OpCode : int {
   InternalError = 344,
   IncompleteType = 345,
   RequiredTypesMissing = 346,
+  // The back end: Mono's symbol writer (Mono.CompilerServices.SymbolWriter) could not be loaded.
+  MonoSymbolWriterMissing = 347,
 }
 
 /// <summary>

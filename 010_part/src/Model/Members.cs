@@ -164,7 +164,7 @@ namespace ڄ
     }
 
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
-    public class ContextInfo
+    public partial class ContextInfo
     {
         /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
         public Build.AppDomainHolder ResourceDomain { get; set; }

@@ -147,7 +147,7 @@ namespace ڄ
         public override TypeReference SubType { get { return elementType; } }
     }
 
-    public class ArrayType : ArrayTypeBase
+    public partial class ArrayType : ArrayTypeBase
     {
         private readonly int dimensions;
         private int[] lowBounds, highBounds;
@@ -203,7 +203,7 @@ namespace ڄ
     }
 
     /// <summary>A type with a required or optional modifier (ModifierType) on SubType.</summary>
-    public class ModifiedType : TypeReference
+    public partial class ModifiedType : TypeReference
     {
         private readonly TypeReference actualType;
 
@@ -236,7 +236,7 @@ namespace ڄ
     }
 
     /// <summary>An instance of the future type (one value type).</summary>
-    public class FutureType : GenericInstance
+    public partial class FutureType : GenericInstance
     {
         public FutureType(OverloadResolver resolver, TypeReference genericType, TypeReference valueType)
             : base(null, resolver, genericType)

@@ -15,12 +15,13 @@ namespace Ӕ
     using ڄ;
     using Metadata;
     using ModifiedType = ڄ.ModifiedType;
+    using StrongNameKeys = Compiler.StrongNameKeys;
     using App.Codegen;
     using ዡ;
     using BranoMex.Prirara.PERWAPI;
     using BranoMex.Prirara.Project;
 
-    internal class AssemblyGenerator : CodeGenerator, IDisposable
+    internal partial class AssemblyGenerator : CodeGenerator, IDisposable
     {
         internal bool emitSymbols;
         private bool hasUnsignedReferences;
@@ -290,7 +291,7 @@ namespace Ӕ
             for (int index = constructors.Count - 1; index >= 0; index--)
             {
                 MethodSymbol constructor = constructors.GetItem(index);
-                if ((constructor.ParameterCount != 2) || (constructor.GetParameter(0).ParameterType.TypeCode != 1) || (constructor.GetParameter(1).ParameterType.TypeCode != 1))
+                if ((constructor.ParameterCount != 2) || (constructor.GetParameter(0).Type.TypeCode != 1) || (constructor.GetParameter(1).Type.TypeCode != 1))
                 {
                     constructors.RemoveAt(index);
                 }
@@ -330,7 +331,7 @@ namespace Ӕ
                 attribute = (AspectDeclaration) attributes[index];
                 try
                 {
-                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.Type != this.Validator.ValueTypeBaseType))
+                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.DeclaredType != this.Validator.ValueTypeBaseType))
                     {
                         this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                         this.Emitter.HasErrors = true;
@@ -431,7 +432,7 @@ namespace Ӕ
                                     else
                                     {
                                         constant = (CodeModel.ConstantInitializer) named.Value;
-                                        switch (constant.Value.TypeCode)
+                                        switch (constant.Value.Kind)
                                         {
                                             case 0xcb:
                                                 entry.SetProperty(named.RawName, constant.Value.AsInt64);
@@ -556,7 +557,7 @@ namespace Ӕ
             base.AddInternalTypes(validator);
             // Registers the compiler-only export attribute type. ProcessCompilerAttribute later
             // recognises it by reference identity.
-            this.exportAttributeType = new ExportAttributeType(null, validator, validator.ExceptionBaseType, validator.Resolver.FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
+            this.exportAttributeType = new ExportAttributeType(null, validator, validator.ExceptionBaseType, validator.FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
             validator.RegisterType(this.exportAttributeType);
         }
         protected virtual bool ProcessCompilerAttribute(object owner, TypeReference type, object target, ref AspectDeclaration attribute)
@@ -610,7 +611,7 @@ namespace Ӕ
                     attribute = null;
                     return true;
                 }
-                if ((method.GenericParameterCount > 0) || (method.Owner.GenericParameterCount > 0))
+                if ((method.GenericParameterCount > 0) || (method.DeclaringType.GenericParameterCount > 0))
                 {
                     this.Validator.AddDiagnostic(method, OpCode.ExportGenericNotAllowed, null);
                     this.Emitter.HasErrors = true;
@@ -619,7 +620,7 @@ namespace Ӕ
                 }
                 // The first argument, if it is a string constant, overrides the export name.
                 // Otherwise the method name is used.
-                if ((attribute.Arguments.Count >= 1) && ((attribute.Arguments[0].Expression is CodeModel.ConstantInitializer) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.TypeCode == 13)))
+                if ((attribute.Arguments.Count >= 1) && ((attribute.Arguments[0].Expression is CodeModel.ConstantInitializer) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.Kind == 13)))
                 {
                     exportName = ((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsString;
                 }
@@ -627,7 +628,7 @@ namespace Ӕ
                 {
                     // The second argument may be an enum constant (type code 0xcb) or an integer.
                     // Any other value keeps Winapi.
-                    if ((((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.TypeCode == 0xcb) || ((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.IsIntegral)
+                    if ((((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.Kind == 0xcb) || ((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.IsIntegral)
                     {
                         convention = (CallingConvention) ((CodeModel.ConstantInitializer) attribute.Arguments[1].Expression).Value.AsInt32;
                     }
@@ -668,19 +669,19 @@ namespace Ӕ
                 switch (convention)
                 {
                     case CallingConvention.Cdecl:
-                        conventionType = this.ResolveType(this.Emitter.Project.Resolver.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVCDECL"), false) as MetaDataItem;
+                        conventionType = this.ResolveType(this.Emitter.Project.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVCDECL"), false) as MetaDataItem;
                         break;
 
                     case CallingConvention.FastCall:
-                        conventionType = this.ResolveType(this.Emitter.Project.Resolver.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVFASTCALL"), false) as MetaDataItem;
+                        conventionType = this.ResolveType(this.Emitter.Project.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVFASTCALL"), false) as MetaDataItem;
                         break;
 
                     case CallingConvention.ThisCall:
-                        conventionType = this.ResolveType(this.Emitter.Project.Resolver.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVTHISCALL"), false) as MetaDataItem;
+                        conventionType = this.ResolveType(this.Emitter.Project.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVTHISCALL"), false) as MetaDataItem;
                         break;
 
                     default:
-                        conventionType = this.ResolveType(this.Emitter.Project.Resolver.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVSTDCALL"), false) as MetaDataItem;
+                        conventionType = this.ResolveType(this.Emitter.Project.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.CALLCONVSTDCALL"), false) as MetaDataItem;
                         break;
                 }
                 if (conventionType != null)
@@ -813,7 +814,7 @@ namespace Ӕ
                                 ((MethodDef) target).SetImplFlags((MethodImplFlags) ((int) (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.AsUInt32 & 0xFFFFFFFC) | (int) ((MethodDef) target).GetImplFlags()));
                                 for (int namedIndex = 0; namedIndex < attribute.NamedArgumentCount; namedIndex++)
                                 {
-                                    if ((attribute.NamedArguments[namedIndex].Name == "METHODCODETYPE") && ((attribute.NamedArguments[namedIndex].Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.NamedArguments[namedIndex].Value).Value.TypeCode == 0xcb)))
+                                    if ((attribute.NamedArguments[namedIndex].Name == "METHODCODETYPE") && ((attribute.NamedArguments[namedIndex].Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.NamedArguments[namedIndex].Value).Value.Kind == 0xcb)))
                                     {
                                         MethodCodeType codeType = (MethodCodeType) ((CodeModel.ConstantInitializer) attribute.NamedArguments[namedIndex].Value).Value.AsInt32;
                                         switch (codeType)
@@ -872,12 +873,12 @@ namespace Ӕ
                                     size = 0;
                                     pack = 0;
                                     named = attribute.NamedArguments.Find("SIZE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.Kind)))
                                     {
                                         size = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
                                     named = attribute.NamedArguments.Find("PACK");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.Kind)))
                                     {
                                         pack = ((CodeModel.ConstantInitializer) named.Value).Value.AsUInt32;
                                     }
@@ -890,7 +891,7 @@ namespace Ӕ
                                     named = attribute.NamedArguments.Find("CHARSET");
                                     if ((named != null) && (named.Value.ValueKind == ValueKind.Constant))
                                     {
-                                        if (Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode) || (((CodeModel.ConstantInitializer) named.Value).Value.Type.TypeCode == 0xcb))
+                                        if (Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.Kind) || (((CodeModel.ConstantInitializer) named.Value).Value.DeclaredType.TypeCode == 0xcb))
                                         {
                                             typeFlags = ((ClassDefBuilder) target).GetFlags();
                                             // Both charset bits are cleared first, so the default
@@ -938,47 +939,47 @@ namespace Ӕ
                                     }
                                     marshalSpec = new SafeArrayMarshalSpec((MetaDataElement) target, nativeType);
                                     named = attribute.NamedArguments.Find("ARRAYSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xcb)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.Kind == 0xcb)))
                                     {
                                         marshalSpec.ArraySubType = (VariantKind) ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("MARSHALCOOKIE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 13)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.Kind == 13)))
                                     {
                                         marshalSpec.MarshalCookie = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                     }
                                     // MarshalTypeRef (a type value) takes precedence over the
                                     // MarshalType string.
                                     named = attribute.NamedArguments.Find("MARSHALTYPEREF");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xc9)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.Kind == 0xc9)))
                                     {
                                         marshalSpec.MarshalType = ((CodeModel.ConstantInitializer) named.Value).Value.AsAnsiString;
                                     }
                                     else
                                     {
                                         named = attribute.NamedArguments.Find("MARSHALTYPE");
-                                        if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 13)))
+                                        if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.Kind == 13)))
                                         {
                                             marshalSpec.MarshalType = ((CodeModel.ConstantInitializer) named.Value).Value.AsString;
                                         }
                                     }
                                     named = attribute.NamedArguments.Find("SAFEARRAYSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xcb)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.Kind == 0xcb)))
                                     {
                                         marshalSpec.SafeArraySubType = (NativeTypeKind) ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SAFEARRAYUSERDEFINEDSUBTYPE");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.TypeCode == 0xc9)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) named.Value).Value.Kind == 0xc9)))
                                     {
                                         marshalSpec.SafeArrayUserDefinedSubType = ((CodeModel.ConstantInitializer) named.Value).Value.AsAnsiString;
                                     }
                                     named = attribute.NamedArguments.Find("SIZECONST");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.Kind)))
                                     {
                                         marshalSpec.SizeConst = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
                                     named = attribute.NamedArguments.Find("SIZEPARAMINDEX");
-                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerType(((CodeModel.ConstantInitializer) named.Value).Value.TypeCode)))
+                                    if ((named != null) && ((named.Value.ValueKind == ValueKind.Constant) && Helpers.IsIntegerKind(((CodeModel.ConstantInitializer) named.Value).Value.Kind)))
                                     {
                                         marshalSpec.SizeParamIndex = ((CodeModel.ConstantInitializer) named.Value).Value.AsInt32;
                                     }
@@ -1172,7 +1173,7 @@ namespace Ӕ
                             {
                                 hasDebuggable = true;
                             }
-                            else if (((hash == GuidAttributeHash) && (type.UpperFullName == GuidAttributeName)) && ((attribute.Arguments.Count == 1) && ((attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.TypeCode == 13))))
+                            else if (((hash == GuidAttributeHash) && (type.UpperFullName == GuidAttributeName)) && ((attribute.Arguments.Count == 1) && ((attribute.Arguments[0].Expression.ValueKind == ValueKind.Constant) && (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.Kind == 13))))
                             {
                                 try
                                 {
@@ -1301,8 +1302,8 @@ namespace Ӕ
                 this.Validator.AddDiagnostic(array, OpCode.InvalidFixedBuffer, "<invalid dims>");
                 return this.GetTypeRef(this.Validator.UInt32Type);
             }
-            ItemRecord declaration = (ItemRecord) array.Declaration;
-            TypeDefinitionHandle buffer = (TypeDefinitionHandle) declaration.Owner.Payload;
+            FieldSymbol declaration = (FieldSymbol) array.SourceElement;
+            TypeDefinitionHandle buffer = (TypeDefinitionHandle) declaration.DeclaringType.Payload;
             // The nested type is named "<field>e__FixedBuffer" plus the first free number. Its
             // size is elementSize × length; for example, 12 Int32 elements give 48 bytes.
             string baseName = "<" + declaration.Name + ">e__FixedBuffer";
@@ -1338,11 +1339,11 @@ namespace Ӕ
                         // An integer subrange is emitted as its base type with an optional
                         // modifier that points to the range marker class. This keeps the signature
                         // compatible with the plain base type.
-                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ActualType, false), ModifierKind.Optional, this.GetRangeMarkerClass(type.Low, type.High));
+                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ModActualType, false), ModifierKind.Optional, this.GetRangeMarkerClass(type.Low, type.High));
                     }
                     else
                     {
-                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ActualType, false), (((ModifiedType) type).IsOptional ? ModifierKind.Optional : ModifierKind.Required), this.ResolveType(((ModifiedType) type).ModifierType, false) as MetaDataItem);
+                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ModActualType, false), (((ModifiedType) type).IsOptional ? ModifierKind.Optional : ModifierKind.Required), this.ResolveType(((ModifiedType) type).ModifierType, false) as MetaDataItem);
                     }
                     if ((((ዡ.ModifiedType) signature).GetModifierClass() == null) && (((ModifiedType) type).ModifierType is UnresolvedTypeSymbol))
                     {
@@ -1398,7 +1399,7 @@ namespace Ӕ
                 }
                 case TypeKind.GenericParameter:
                 {
-                    IMethodRef methodRef;
+                    IReference methodRef;
                     if (((GenericParameterSymbol) type).OwnerMethod != null)
                     {
                         methodRef = this.Emitter.GetMethodRef(((GenericParameterSymbol) type).OwnerMethod);
@@ -1455,7 +1456,7 @@ namespace Ӕ
                     }
                     if (type.IsNullable)
                     {
-                        TypeReference definition = ((NullableType) type).NullableDefinition;
+                        TypeReference definition = ((NullableType) type).GenInstType;
                         signature = this.ResolveType(definition, false);
                         if ((signature == null) || !(signature is MetaDataItem))
                         {
@@ -1523,7 +1524,7 @@ namespace Ӕ
                             return result;
                         }
                     }
-                    if ((type is ArrayType) && !ArrayHelper.NeedsNestedArray(type))
+                    if ((type is ArrayType) && !CodeGenerator.NeedsNestedArray(type))
                     {
                         if (((ArrayType) type).ReplacementType != null)
                         {
@@ -1674,7 +1675,7 @@ namespace Ӕ
             MethodDef constructor = link.AddMethod(MethodDefFlags.Private | MethodDefFlags.HideBySig | MethodDefFlags.SpecialName | MethodDefFlags.RTSpecialName, MethodImplFlags.IL, ".ctor", this.ResolveType(this.Validator.VoidType, true), new ParameterTypeBuilder[0], false);
             CilWriter code = constructor.CreateInstructions();
             MethodList baseConstructors = new MethodList();
-            this.Validator.UnknownType.GetConstructors(RelationFlags.All, baseConstructors);
+            this.Validator.UnknownType.GetConstructors(TypeFindMethodsMask.All, baseConstructors);
             code.LoadArg(0);
             code.MethInst(ILMethodRefCode.call, this.GetAttributeTypeRef(baseConstructors.GetItem(0)));
             code.Inst(ILCode.ret);
@@ -1836,7 +1837,7 @@ namespace Ӕ
                     }
                     catch
                     {
-                        this.Validator.AddRejection(null, MessageId.MonoSymbolWriterMissing, "");
+                        this.Validator.AddRejection(null, OpCode.MonoSymbolWriterMissing, "");
                         this.emitSymbols = false;
                     }
                 }
@@ -1884,12 +1885,12 @@ namespace Ӕ
         internal static AttributeConstant CreateMarshalDescriptor(ConstantValue value)
         {
             AttributeConstant result;
-            int typeCode = value.TypeCode;
+            int typeCode = value.Kind;
             // Enum constants are encoded by their underlying type's code, so an enum with a byte
             // base is written as an unsigned byte.
-            if ((typeCode == 0xcb) && ((value.Type != null) && (value.Type.SubType != null)))
+            if ((typeCode == 0xcb) && ((value.DeclaredType != null) && (value.DeclaredType.SubType != null)))
             {
-                typeCode = value.Type.SubType.TypeCode;
+                typeCode = value.DeclaredType.SubType.TypeCode;
             }
             switch (typeCode)
             {
@@ -2097,7 +2098,7 @@ namespace Ӕ
                 {
                     // The AssemblyFileVersion text is used only when no explicit file version
                     // exists and it parses to non-zero. Parse errors are ignored.
-                    ushort[] parsed = Build.ProjectCompiler.ParseVersion(this.fileVersionText);
+                    ushort[] parsed = Helpers.ParseVersion(this.fileVersionText);
                     if (((parsed[0] != 0) || (parsed[1] != 0)) || ((parsed[2] != 0) || (parsed[3] != 0)))
                     {
                         this.FileVersion = parsed;
@@ -2751,7 +2752,7 @@ namespace Ӕ
             {
                 // The IsVolatile type is resolved once and cached. A missing type is reported each
                 // time the cache is still empty.
-                this.isVolatileType = this.ResolveType(this.Validator.Resolver.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.ISVOLATILE"), false) as MetaDataItem;
+                this.isVolatileType = this.ResolveType(this.Validator.FindType("SYSTEM.RUNTIME.COMPILERSERVICES.ISVOLATILE"), false) as MetaDataItem;
                 if (this.isVolatileType == null)
                 {
                     this.Validator.AddDiagnostic(null, OpCode.TypeNotFound, "System.Runtime.compilerServices.IsVolatile");

@@ -76,7 +76,7 @@ public enum ILCode : int {
   conv_u4 = 109,
   conv_u8 = 110,
   Value118 = 118,
-  Value122 = 122,
+  @throw = 122,
   Value130 = 130,
   Value131 = 131,
   Value132 = 132,
@@ -141,7 +141,7 @@ public enum ILCode : int {
   clt_un = 65029,
   Value65039 = 65039,
   endfilter = 65041,
-  Value65043 = 65043,
+  @volatile = 65043,
   Value65044 = 65044,
   Value65047 = 65047,
   Value65048 = 65048,
@@ -569,7 +569,7 @@ public enum ILTypeCode : int {
   ldtoken = 208,
   initobj = 65045,
   constrained = 65046,
-  Value65052 = 65052,
+  @sizeof = 65052,
 }
 
 public enum ILBranchCode : int {
@@ -623,7 +623,7 @@ public enum MethodDefFlags : int {
   Family = 4,
   FamORAssem = 5,
   Public = 6,
-  Value16 = 16,
+  Static = 16,
   Value22 = 22,
   Final = 32,
   Value54 = 54,

@@ -1066,7 +1066,7 @@ namespace Ӕ {
                 mCilWriter.TypeInst(Meta.ILTypeCode.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
             }
             mCilWriter.MethInst(Meta.ILMethodRefCode.call, helper);
-            mCilWriter.TypeInst(Meta.ILTypeCode.castclass, mNodes.ResolveType(mNodes.CoreTypes.MethodInfoType, true));
+            mCilWriter.TypeInst(Meta.ILTypeCode.castclass, mNodes.ResolveType(mNodes.Validator.FMethodInfoTypeDef, true));
         }
         /// <summary>
         /// Same as EmitMethodOf, but cast to the constructor type.
@@ -1081,7 +1081,7 @@ namespace Ӕ {
                 mCilWriter.TypeInst(Meta.ILTypeCode.ldtoken, StripModifiers(AssemblyGenerator.ResolveType(aType, true)));
             }
             mCilWriter.MethInst(Meta.ILMethodRefCode.call, helper);
-            mCilWriter.TypeInst(Meta.ILTypeCode.castclass, mNodes.ResolveType(mNodes.CoreTypes.ConstructorInfoType, true));
+            mCilWriter.TypeInst(Meta.ILTypeCode.castclass, mNodes.ResolveType(mNodes.Validator.FConstructorInfoTypeDef, true));
         }
         /// <summary>
         /// Same pattern for fields. No cast follows, since the helper already returns the field

@@ -127,5 +127,8 @@ public interface IPropertyBuilder {
 public interface IEventBuilder {
 }
 
+/// <summary>A custom attribute: its constructor and its encoded arguments.</summary>
 public interface ICustomAttribute {
+  IReference Constructor { get; }
+  byte[] Data { get; }
 }

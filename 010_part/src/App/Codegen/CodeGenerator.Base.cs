@@ -20,6 +20,7 @@ namespace App.Codegen
     {
         private static readonly Dictionary<string, CodeGeneratorFactory> factories = new Dictionary<string, CodeGeneratorFactory>(StringComparer.OrdinalIgnoreCase);
 
+
         public static void RegisterFactory(string name, CodeGeneratorFactory factory)
         {
             factories[name] = factory;
@@ -130,6 +131,9 @@ namespace App.Codegen
         public abstract IResourceWriter NewSourceFile();
         public abstract ITypeBuilder CreateType(string name);
         public abstract ITypeScope GetTypeRef(TypeReference type);
+        /// <summary>A reference to a method or field that is not defined in this output.</summary>
+        public abstract IReference GetMethodRef(MethodSymbol method);
+        public abstract IMemberReference GetFieldRef(MemberDefinition field);
         public abstract ITypeScope CreateTypeLink(string name, ITypeScope type);
         public abstract object CreateReadOnlyBlob(byte[] data);
         public abstract object GetAssembly();
@@ -155,6 +159,14 @@ namespace App.Codegen
         /// <summary>Releases what one Generate held; the base holds nothing past Generate.</summary>
         protected virtual void Cleanup()
         {
+        }
+
+        /// <summary>
+        /// True for arrays with more than one dimension or whose elements are themselves arrays.
+        /// </summary>
+        internal static bool NeedsNestedArray(TypeReference type)
+        {
+            return type.ArrayDim != 1 || type.SubType.IsArray;
         }
 
         public static bool IsMono()

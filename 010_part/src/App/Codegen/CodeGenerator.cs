@@ -124,13 +124,6 @@ namespace App.Codegen
             return true;
         }
 
-        /// <summary>
-        /// True for arrays with more than one dimension or whose elements are themselves arrays.
-        /// </summary>
-        internal static bool NeedsNestedArray(TypeSymbol type)
-        {
-            return type.ArrayDim != 1 || type.SubType.IsArray;
-        }
 
         internal static bool EmitSetLiteral(EmitContext context, ArrayExpression setValue)
         {

@@ -65,6 +65,29 @@ namespace App.Codegen
             return result;
         }
 
+        /// <summary>The back end's handle of a method: the one defined here, or a reference the first request makes.</summary>
+        public IReference GetMethodRef(MethodSymbol method)
+        {
+            IReference result = method.Payload as IReference;
+            if (result == null)
+            {
+                result = this.Generator.GetMethodRef(method);
+                method.Payload = result;
+            }
+            return result;
+        }
+
+        public IMemberReference GetFieldRef(MemberDefinition field)
+        {
+            IMemberReference result = field.Payload as IMemberReference;
+            if (result == null)
+            {
+                result = this.Generator.GetFieldRef(field);
+                field.Payload = result;
+            }
+            return result;
+        }
+
         /// <summary>Writes the output; false when errors were reported.</summary>
         public bool Generate()
         {
