@@ -356,11 +356,13 @@ public enum OpCode : int {
   InternalError = 344,
   IncompleteType = 345,
   RequiredTypesMissing = 346,
+  // The back end: Mono's symbol writer (Mono.CompilerServices.SymbolWriter) could not be loaded.
+  MonoSymbolWriterMissing = 347,
   // The dynamic-call builders' (ExpressionBuilder, DynamicExpressionBuilder) checks.
-  MemberNotFound = 347,
-  OperatorNotApplicable = 348,
-  OperatorNotSupported = 349,
-  TypeNotInferred = 350,
+  MemberNotFound = 348,
+  OperatorNotApplicable = 349,
+  OperatorNotSupported = 350,
+  TypeNotInferred = 351,
 }
 
 /// <summary>
