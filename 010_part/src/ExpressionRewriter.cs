@@ -184,6 +184,15 @@ public abstract class ExpressionRewriter : ValueVisitor
         VisitTry(tryStatement);
         return tryStatement;
       case ExceptItem handler: return VisitExceptItem(handler);
+      case ExprNodeD raise:
+        raise.Exception = VisitValue(raise.Exception);
+        return raise;
+      case ExprNodeF caseStatement:
+        VisitCase(caseStatement);
+        return caseStatement;
+      case BreakStatement breakStatement: return VisitBreak(breakStatement);
+      case ContinueStatement continueStatement: return VisitContinue(continueStatement);
+      case YieldStatement yieldStatement: return VisitYield(yieldStatement);
       default: return statement;
     }
   }
@@ -259,6 +268,39 @@ public abstract class ExpressionRewriter : ValueVisitor
     handler.Value = VisitValue(handler.Value);
     handler.Statement = Visit(handler.Statement);
     return handler;
+  }
+
+  public virtual ElementBase2 VisitBreak(BreakStatement statement)
+  {
+    return statement;
+  }
+
+  public virtual ElementBase2 VisitContinue(ContinueStatement statement)
+  {
+    return statement;
+  }
+
+  public virtual ElementBase2 VisitYield(YieldStatement statement)
+  {
+    statement.Value = VisitValue(statement.Value);
+    return statement;
+  }
+
+  /// <summary>A case statement: its selector, its labels, its branches and its else part.</summary>
+  private void VisitCase(ExprNodeF caseStatement)
+  {
+    caseStatement.Selector = VisitValue(caseStatement.Selector);
+    for (int i = 0; i < caseStatement.Count; i++)
+    {
+      CaseBranch branch = caseStatement[i];
+      for (int j = 0; j < branch.Count; j++)
+      {
+        branch[j].Low = VisitValue(branch[j].Low);
+        branch[j].High = VisitValue(branch[j].High);
+      }
+      branch.Body = Visit(branch.Body);
+    }
+    caseStatement.ElseStatement = Visit(caseStatement.ElseStatement);
   }
 
   /// <summary>A try statement: its block, its handlers and its finally blocks.</summary>

@@ -242,7 +242,7 @@ internal static class ExpressionVerifier
                     project.ReportError(node, OpCode.EcInheritedConstructorCallRequiredBeforeThisStatement, "");
                     return false;
                 }
-            case NodeKind2.ExpressionStatement:
+            case NodeKind2.Raise:
                 if (CheckValue(project, ((ExprNodeD)node).Expression, method, true))
                     return true;
                 project.ReportError(node, OpCode.EcInheritedConstructorCallRequiredBeforeThisStatement, "");

@@ -208,3 +208,149 @@ public class ReferenceTemp : ElementBase2
   /// <summary>The same as Value, as the invariant rewriter names it.</summary>
   public ExpressionNode ExitValue { get { return Value; } set { Value = value; } }
 }
+
+/// <summary>
+/// raise Exception (Exception is null in the bare form that re-raises).
+/// </summary>
+public class ExprNodeD : ElementBase2
+{
+  public ExprNodeD(ElementBase2 parent) : base(parent)
+  {
+  }
+
+  public override NodeKind2 Kind
+  {
+    get { return NodeKind2.Raise; }
+  }
+
+  public ExpressionNode Exception { get; set; }
+
+  /// <summary>The same as Exception, as the checks name it.</summary>
+  public ExpressionNode Expression { get { return Exception; } set { Exception = value; } }
+}
+
+/// <summary>
+/// case Selector of branches else ElseStatement end.
+/// </summary>
+public class ExprNodeF : ElementBase2
+{
+  private readonly List<CaseBranch> branches = new List<CaseBranch>();
+
+  public ExprNodeF(ElementBase2 parent) : base(parent)
+  {
+  }
+
+  public override NodeKind2 Kind
+  {
+    get { return NodeKind2.Case; }
+  }
+
+  public ExpressionNode Selector { get; set; }
+  public ElementBase2 ElseStatement { get; set; }
+
+  /// <summary>The same as Selector, as the parser names it.</summary>
+  public ExpressionNode Right { get { return Selector; } set { Selector = value; } }
+
+  /// <summary>The same as ElseStatement, as the parser names it.</summary>
+  public ElementBase2 ElseBlock { get { return ElseStatement; } set { ElseStatement = value; } }
+
+  public int Count
+  {
+    get { return branches.Count; }
+  }
+
+  public CaseBranch this[int index]
+  {
+    get { return branches[index]; }
+  }
+
+  /// <summary>Appends a new branch and returns it.</summary>
+  public CaseBranch Add()
+  {
+    CaseBranch branch = new CaseBranch();
+    branches.Add(branch);
+    return branch;
+  }
+}
+
+/// <summary>
+/// One branch of a case statement: its labels (a value, or a range Low..High) and its statement.
+/// </summary>
+public class CaseBranch
+{
+  private readonly List<CaseClause> clauses = new List<CaseClause>();
+
+  public ElementBase2 Body { get; set; }
+
+  public int Count
+  {
+    get { return clauses.Count; }
+  }
+
+  public CaseClause this[int index]
+  {
+    get { return clauses[index]; }
+  }
+
+  /// <summary>Appends a new label and returns it.</summary>
+  public CaseClause Add()
+  {
+    CaseClause clause = new CaseClause();
+    clauses.Add(clause);
+    return clause;
+  }
+}
+
+/// <summary>A case label: a value (Low) or a range Low..High.</summary>
+public class CaseClause
+{
+  public ExpressionNode Low { get; set; }
+  public ExpressionNode High { get; set; }
+
+  /// <summary>The same as Low, as the parser names it.</summary>
+  public ExpressionNode Lower { get { return Low; } set { Low = value; } }
+
+  /// <summary>The same as High, as the parser names it.</summary>
+  public ExpressionNode Upper { get { return High; } set { High = value; } }
+}
+
+/// <summary>break: leaves the innermost loop.</summary>
+public class BreakStatement : ElementBase2
+{
+  public BreakStatement(ElementBase2 parent) : base(parent)
+  {
+  }
+
+  public override NodeKind2 Kind
+  {
+    get { return NodeKind2.Break; }
+  }
+}
+
+/// <summary>continue: starts the innermost loop's next round.</summary>
+public class ContinueStatement : ElementBase2
+{
+  public ContinueStatement(ElementBase2 parent) : base(parent)
+  {
+  }
+
+  public override NodeKind2 Kind
+  {
+    get { return NodeKind2.Continue; }
+  }
+}
+
+/// <summary>yield Value: an iterator's next item.</summary>
+public class YieldStatement : ElementBase2
+{
+  public YieldStatement(ElementBase2 parent) : base(parent)
+  {
+  }
+
+  public override NodeKind2 Kind
+  {
+    get { return NodeKind2.Yield; }
+  }
+
+  public ExpressionNode Value { get; set; }
+}

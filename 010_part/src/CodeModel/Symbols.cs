@@ -110,6 +110,11 @@ namespace CodeModel
         ScopedContext,
         /// <summary>A label (LeafContext).</summary>
         LeafContext,
+        /// <summary>raise (ExprNodeD).</summary>
+        Raise,
+        Break,
+        Continue,
+        Yield,
         Begin = Block,
         WhileLoop = While,
         RepeatLoop = Repeat,
