@@ -218,7 +218,7 @@ namespace ڄ
         public CodeModel.ScopeItem Field { get; set; }
     }
 
-    public class BlockNode : ExpressionNode
+    public partial class BlockNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Statement; } }
         public ExpressionNode ResultExpression { get; set; }
@@ -339,14 +339,14 @@ namespace ڄ
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
-    public class FieldAccessExpression : TypedNode
+    public partial class FieldAccessExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.FieldAccess; } }
         public FieldSymbol Field { get; set; }
     }
 
     /// <summary>instance.member for a field of an instance.</summary>
-    public class ParamRefNode : ExpressionRef
+    public partial class ParamRefNode : ExpressionRef
     {
         public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
         public ExpressionNode Instance { get; set; }
