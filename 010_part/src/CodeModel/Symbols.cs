@@ -47,15 +47,44 @@ namespace CodeModel
     }
 
     /// <summary>An entry of a scope (ScopeEntry.Entries).</summary>
+    /// <summary>
+    /// One captured value of a closure scope (ScopeEntry.Entries): the value (Value) that the
+    /// scope's generated field holds.
+    /// </summary>
     public class ScopeItem
     {
+        public ScopeItem()
+        {
+        }
+
+        public ScopeItem(ExpressionNode value)
+        {
+            Value = value;
+        }
+
+        public ExpressionNode Value { get; set; }
+    }
+
+    /// <summary>
+    /// A captured value entered in a scope (Scope) whose field points to the scope that owns the
+    /// value (Heap; null when no owning scope was found).
+    /// </summary>
+    public class Pointer : ScopeItem
+    {
+        public Pointer(ScopeEntry scope, ExpressionNode value) : base(value)
+        {
+            Scope = scope;
+        }
+
+        public ScopeEntry Scope { get; private set; }
+        public ScopeEntry Heap { get; set; }
     }
 
     /// <summary>
     /// The kind of a statement element (NodeBase.cs names it ElementKind2, after its node classes).
     /// Where the files name one kind twice, the second name is an alias: a begin block is a Block
     /// (BlockNode2), a for loop a ConditionalNode, a for-in/for-each loop a NegatedConditional, a
-    /// while loop a StateExpression, a repeat loop a WrappedOperand, a with a StatementBlock, a return a ReferenceTemp.
+    /// repeat loop a StateExpression, a while loop a WrappedOperand, a with a StatementBlock, a return a ReferenceTemp.
     /// </summary>
     public enum NodeKind2
     {
@@ -88,8 +117,8 @@ namespace CodeModel
         ForEach = ForIn,
         ForEachLoop = ForIn,
         StatementBlock = With,
-        StateExpression = While,
-        WrappedOperand = Repeat,
+        StateExpression = Repeat,
+        WrappedOperand = While,
         ConditionalNode = For,
         NegatedConditional = ForIn,
         ReferenceTemp = Return,
@@ -122,7 +151,11 @@ namespace CodeModel
 {
     using ڄ;
 
-    /// <summary>A local declared by a statement (a loop's iterator variable): its place, type and name.</summary>
+    /// <summary>
+    /// A local declared by a statement (a loop's iterator variable, a with item) or a temporary an
+    /// expression shares (the middle of a range test): its place, type and name, and the value it
+    /// holds, which an ExpressionWrapper reads; how that value is produced (MethodKind).
+    /// </summary>
     public class ArgumentItem
     {
         private readonly SourcePosition position = new SourcePosition();
@@ -130,5 +163,8 @@ namespace CodeModel
         public SourcePosition Position { get { return position; } }
         public TypeReference Type { get; set; }
         public string Name { get; set; }
+        public ExpressionNode Value { get; set; }
+        public bool IsReadOnly { get; set; }
+        public MethodKind MethodKind { get; set; }
     }
 }

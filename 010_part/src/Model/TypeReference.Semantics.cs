@@ -1,5 +1,7 @@
 namespace ڄ
 {
+    using System.Collections.Generic;
+
     /// <summary>Members of the type model that the semantic hub's files read (CompilerProject, the resolvers, the type elements).</summary>
     public abstract partial class TypeReference : SourceLocation
     {
@@ -7,6 +9,8 @@ namespace ڄ
         public virtual bool IsEnumFlags { get { return false; } }
 
         private readonly SourcePosition position = new SourcePosition();
+        private bool isStaticType;
+        private bool? isExported;
 
         /// <summary>Where the type is declared (empty for a type read from an assembly).</summary>
         public SourcePosition Position { get { return position; } }
@@ -14,8 +18,8 @@ namespace ڄ
         /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
         public object Session { get; set; }
 
-        /// <summary>The attributes declared on the type (the list GetScope/AddCustomAttribute read and fill).</summary>
-        public AttributeList Attributes { get { return customAttributes; } set { customAttributes = value ?? new AttributeList(); } }
+        /// <summary>The attributes declared on the type (the list GetScope/AddCustomAttribute read and fill; AspectBinding may set a new one).</summary>
+        public AttributeList CustomAttributes { get { return customAttributes; } set { customAttributes = value ?? new AttributeList(); } }
 
         /// <summary>The metaclass of a class ("class of T"), once one is made for it.</summary>
         public virtual TypeReference MetaClass { get; set; }
@@ -24,16 +28,23 @@ namespace ڄ
         public virtual bool IsExternal { get { return false; } }
 
         /// <summary>
-        /// The member called upperName that the type declares (and, unless declaredOnly, that its
-        /// parents declare); null when there is none. exclude is a member not to count.
+        /// The generic nested types called name (upper-case, without the `n arity suffix); null
+        /// when there is none.
         /// </summary>
-        public MemberDefinition FindMember(string upperName, MemberDefinition exclude, CodeModel.LookupFlags flags, bool declaredOnly)
+        public TypeReference[] GetGenericNestedClass(TypeFindMethodsMask relation, string name)
         {
-            for (TypeReference type = this; type != null; type = declaredOnly ? null : type.ParentType)
-                foreach (MemberDefinition member in type.members)
-                    if (member != exclude && string.Equals(member.Name, upperName, System.StringComparison.OrdinalIgnoreCase))
-                        return member;
-            return null;
+            List<TypeReference> found = null;
+            foreach (TypeReference type in NestedTypes)
+            {
+                string typeName = type.Name;
+                int tick = typeName == null ? -1 : typeName.IndexOf('`');
+                if (tick > 0 && string.Equals(typeName.Substring(0, tick), name, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    if (found == null) found = new List<TypeReference>();
+                    found.Add(type);
+                }
+            }
+            return found == null ? null : found.ToArray();
         }
 
         /// <summary>
