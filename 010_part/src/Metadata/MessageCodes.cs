@@ -361,6 +361,8 @@ public enum OpCode : int {
   OperatorNotApplicable = 348,
   OperatorNotSupported = 349,
   TypeNotInferred = 350,
+  // The back end: Mono's symbol writer (Mono.CompilerServices.SymbolWriter) could not be loaded.
+  MonoSymbolWriterMissing = 351,
 }
 
 /// <summary>
