@@ -10,9 +10,9 @@ namespace ڄ
     {
         private readonly List<NamedArgument> namedArguments = new List<NamedArgument>();
 
-        public int NamedParamValuesCount { get { return namedArguments.Count; } }
-        public ExpressionNode GetNamedParamValue(int index) { return namedArguments[index].Value; }
-        public string GetNamedParamName(int index) { return namedArguments[index].RawName; }
+        public virtual int NamedParamValuesCount { get { return namedArguments.Count; } }
+        public virtual ExpressionNode GetNamedParamValue(int index) { return namedArguments[index].Value; }
+        public virtual string GetNamedParamName(int index) { return namedArguments[index].RawName; }
         public void AddNamedArgument(NamedArgument argument) { namedArguments.Add(argument); }
     }
 }

@@ -88,7 +88,7 @@ namespace ڄ
         public bool IsStatic { get; set; }
         public int AttributeCount { get { return attributes.Count; } }
         public CustomAttribute GetScope(int index) { return attributes[index]; }
-        public void AddAttribute(CustomAttribute attribute) { attributes.Add(attribute); }
+        public void AddAttribute(AspectDeclaration attribute) { attributes.Add(attribute); }
     }
 
     /// <summary>A custom attribute applied to a type or member: its type and constant arguments.</summary>
@@ -102,29 +102,34 @@ namespace ڄ
             this.attributeType = attributeType;
         }
 
-        public TypeReference GetAttributeType() { return attributeType; }
+        /// <summary>For an attribute declared in source (AspectDeclaration), which answers from its own parts.</summary>
+        protected CustomAttribute()
+        {
+        }
+
+        public virtual TypeReference GetAttributeType() { return attributeType; }
 
         /// <summary>The attribute's type as the symbols read it (the same as GetAttributeType()).</summary>
-        public TypeReference Type { get { return attributeType; } }
+        public TypeReference Type { get { return GetAttributeType(); } }
 
         /// <summary>The symbol the attribute stands for when its type is not resolved yet.</summary>
         public CodeModel.TypeSymbol Symbol { get; set; }
-        public int ArgumentCount { get { return arguments.Count; } }
-        public ExpressionNode GetArgument(int index) { return arguments[index]; }
+        public virtual int ArgumentCount { get { return arguments.Count; } }
+        public virtual ExpressionNode GetArgument(int index) { return arguments[index]; }
         public void AddArgument(ExpressionNode argument) { arguments.Add(argument); }
     }
 
     /// <summary>The custom attributes declared on an element.</summary>
     public partial class AttributeList
     {
-        private readonly List<CustomAttribute> items = new List<CustomAttribute>();
+        private readonly List<AspectDeclaration> items = new List<AspectDeclaration>();
 
         public int Count { get { return items.Count; } }
 
         /// <summary>The count as the parameter lists read it.</summary>
         public int Length { get { return items.Count; } }
-        public CustomAttribute this[int index] { get { return items[index]; } }
-        public void Add(CustomAttribute attribute) { items.Add(attribute); }
+        public AspectDeclaration this[int index] { get { return items[index]; } }
+        public void Add(AspectDeclaration attribute) { items.Add(attribute); }
         public void RemoveAt(int index) { items.RemoveAt(index); }
         public void Clear() { items.Clear(); }
     }

@@ -306,7 +306,7 @@ namespace ڄ
         // Attributes and members.
         public virtual int CustomAttributeCount { get { return customAttributes.Count; } }
         public virtual CustomAttribute GetScope(int index) { return customAttributes[index]; }
-        public void AddCustomAttribute(CustomAttribute attribute) { customAttributes.Add(attribute); }
+        public void AddCustomAttribute(AspectDeclaration attribute) { customAttributes.Add(attribute); }
 
         public void AddMember(MemberDefinition member)
         {

@@ -140,7 +140,7 @@ namespace ڄ
 
         /// <summary>The constructor's arguments, in order.</summary>
         public ArgumentList Arguments { get { return arguments; } }
-        public int ArgumentCount { get { return arguments.Count; } }
+        public override int ArgumentCount { get { return arguments.Count; } }
 
         /// <summary>The fields and properties set by name.</summary>
         public NamedArgumentList NamedArguments { get { return namedArguments; } }

@@ -21,6 +21,7 @@ namespace App.Codegen
         private static readonly Dictionary<string, CodeGeneratorFactory> factories = new Dictionary<string, CodeGeneratorFactory>(StringComparer.OrdinalIgnoreCase);
 
 
+
         public static void RegisterFactory(string name, CodeGeneratorFactory factory)
         {
             factories[name] = factory;
