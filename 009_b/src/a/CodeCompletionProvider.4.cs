@@ -30,18 +30,18 @@ namespace a
 					AnonymousMethodValue anonymousMethod = new AnonymousMethodValue();
 
 					TypeReference classType = this.ResolveTypeName(NameHelper.Parse(className));
-					TypeResolveContext context = new TypeResolveContext(this.㿧, this, classType, null);
+					ResolutionContext context = new ResolutionContext(this.㿧, this, classType, null);
 
 					anonymousMethod.SelfValue = new ExtendedTypeValue(classType);
 					anonymousMethod.MethodName = NameHelper.Parse(methodName);
 					anonymousMethod.DisplayName = NameHelper.Parse(methodName);
 
-					DelegateMatch match = this.FindValidDelegateMethod(context, anonymousMethod, null, null, delegateType);
+					CallNode match = this.FindValidDelegateMethod(context, anonymousMethod, null, null, delegateType);
 
 					if (match != null)
-						if (match.Invocation.Count == 2 && match.Invocation.get_Args(1).Value != null && match.Invocation.get_Args(1).Value.ValueKind == ڄ.ValueKind.Anonymous)
+						if (match.Arguments.Count == 2 && match.Arguments[1].Value != null && match.Arguments[1].Value.ValueKind == ڄ.ValueKind.Anonymous)
 						{
-							Member method = (match.Invocation.get_Args(1).Value as AnonymousMethodValue).Method;
+							Member method = (match.Arguments[1].Value as AnonymousMethodValue).Method;
 
 							if (method is CodeMethod)
 							{
@@ -496,7 +496,7 @@ namespace a
 					// Untyped nil and bare inherited are skipped unless the parameter is a value
 					// type other than type codes 15 and 16, because they have no type to test.
 					if ((paramType.IsValueType && paramType.TypeCode != 15 && paramType.TypeCode != 16)
-						|| !((argument.Value.ValueKind == ڄ.ValueKind.Nil && (argument.Value as NilValue).TargetType == null) || (argument.Value.ValueKind == ڄ.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
+						|| !((argument.Value.ValueKind == ڄ.ValueKind.Nil && (argument.Value as LiteralNode).LiteralType == null) || (argument.Value.ValueKind == ڄ.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
 					{
 						var argType = context.Provider.GetValueType(context.TypeContext, argument.Value);
 

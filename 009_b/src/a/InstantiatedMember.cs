@@ -45,15 +45,15 @@ namespace a {
     public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.Member baseMember) {
       this.declaringType = ownerType;
       this.member = baseMember;
-      this.returnParameter = new InstantiatedParameter(this.declaringType, ((ڄ.IMethod)this.member).ReturnParameter);
-      this.parameters = new InstantiatedParameter[((ڄ.IMethod)this.member).ParameterCount];
+      this.returnParameter = new InstantiatedParameter(this.declaringType, ((IMethod)this.member).ReturnParameter);
+      this.parameters = new InstantiatedParameter[((IMethod)this.member).ParameterCount];
       int i;
       int last = this.parameters.Length - 1;
       i = 0;
       if (i <= last) {
         last++;
         do  {
-          this.parameters[i] = new InstantiatedParameter(this.declaringType, ((ڄ.IMethod)this.member).GetParameter(i));
+          this.parameters[i] = new InstantiatedParameter(this.declaringType, ((IMethod)this.member).GetParameter(i));
           i++;
         } while (i != last);
       }
@@ -189,7 +189,7 @@ namespace a {
 
     public int ParameterCount {
       get {
-        return ((ڄ.IMethod)this.member).ParameterCount;
+        return ((IMethod)this.member).ParameterCount;
       }
     }
 

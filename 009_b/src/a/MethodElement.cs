@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ICodeElement, b.IOutdatable
+  public partial class MethodElement : ICodeElement, IMethod, b.IOutdatable
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -228,6 +228,12 @@ namespace a
       }
     }
     
+    // The result as IMethod names it.
+    ڄ.IParameter IMethod.ReturnParameter
+    {
+      get { return ReturnType; }
+    }
+
     public ڄ.IParameter ReturnType
     {
       get

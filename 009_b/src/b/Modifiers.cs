@@ -110,7 +110,7 @@ namespace b {
   /// cached.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class GenericNameSymbol : a.ISymbolSource, a.IIndexedSymbol, ISymbolReference {
+  public class GenericNameSymbol : a.ISymbolSource, a.IIndexedElement, ISymbolReference {
     private CodeDocument fDocument;
     private a.CodeCompletionProvider fProvider;
     private TypeReference fOwner;

@@ -1,0 +1,50 @@
+namespace BranoMex.Prirara.CodeModel.Queries
+{
+  using ڄ;
+
+  // What the completion provider evaluates a query expression with (EvaluateQuery): each clause
+  // becomes a call of the sequence method of its name on the range so far, its expressions
+  // passed as lambdas over the range variable.
+
+  /// <summary>
+  /// The range of a query: the variable's name as written (Identifier) and keyed (Name), the
+  /// value of the query so far, and whether that value is a composite of named ranges (IsNamed).
+  /// </summary>
+  public class QueryRange
+  {
+    public string Identifier { get; set; }
+    public string Name { get; set; }
+    public ExpressionNode Value { get; set; }
+    public bool IsNamed { get; set; }
+  }
+
+  /// <summary>What a query lambda stands for: a selector over the range, or a join's result selector.</summary>
+  public enum LambdaMode
+  {
+    Selector,
+    ResultSelector,
+  }
+
+  /// <summary>
+  /// A clause's expression passed to a sequence method as a lambda over the range variable;
+  /// a result selector names the range it joins (ResultName), a select its result (TypeName).
+  /// </summary>
+  public class LambdaValue : ExpressionNode
+  {
+    private readonly QueryRange range;
+    private readonly b.SyntaxNode body;
+
+    public LambdaValue(QueryRange range, b.SyntaxNode body)
+    {
+      this.range = range;
+      this.body = body;
+    }
+
+    public override ValueKind ValueKind { get { return ValueKind.Lambda; } }
+    public QueryRange Range { get { return range; } }
+    public b.SyntaxNode Body { get { return body; } }
+    public LambdaMode Mode { get; set; }
+    public string ResultName { get; set; }
+    public string TypeName { get; set; }
+  }
+}
