@@ -25,22 +25,22 @@ namespace a
 				context.Document = document;
 				if (context.Document == null)
 				{
-					throw new b.InvalidContextException("Invalid context");
+					throw new Parsing.InvalidContextException("Invalid context");
 				}
 				context.OriginalNode = node;
 				// Unless ignoreInvalid is set, a cursor inside a string or char literal (or a
 				// Value117 node) yields no completion at all.
 				if (!ignoreInvalid && node.NodeType == b.MessageCode.Value117)
 				{
-					throw new b.CompletionUnavailableException("");
+					throw new Parsing.CompletionUnavailableException("");
 				}
 				if (!ignoreInvalid && node.NodeType == b.MessageCode.StringLiteral)
 				{
-					throw new b.CompletionUnavailableException("");
+					throw new Parsing.CompletionUnavailableException("");
 				}
 				if (!ignoreInvalid && node.NodeType == b.MessageCode.CharLiteral)
 				{
-					throw new b.CompletionUnavailableException("");
+					throw new Parsing.CompletionUnavailableException("");
 				}
 				// A lone child is folded into its parent, except for parentheses, identifiers,
 				// argument separators and qualified names, which keep their own node so call and
@@ -231,7 +231,7 @@ namespace a
 				// empty, is rejected even after all the work above.
 				if (previous == null || previous.Node.NodeType != b.MessageCode.Value115)
 				{
-					throw new b.InvalidContextException("Invalid context");
+					throw new Parsing.InvalidContextException("Invalid context");
 				}
 				result = context;
 			}

@@ -75,7 +75,7 @@ namespace a
         case TokenKind.Value85:
           // These kinds abort completion through an exception rather than returning false, so the
           // outer loop does not try any enclosing link.
-          throw new UnsupportedCompletionException("");
+          throw new CompletionUnavailableException("");
         case TokenKind.Case:
           CompleteCaseStatement(context, items);
           return true;
@@ -187,7 +187,7 @@ namespace a
           TypeReference type = ResolveType(context, (context.Current.Node as Statement).Expression, null);
           if (type != null && type.IsEnum)
           {
-            MemberSymbol[] members = null;
+            MemberEntry[] members = null;
             // GetMembers fills the array by reference; a null array is treated as zero members, so
             // an enum without members still yields the type name, "end" and "else".
             type.GetMembers(ref members);
@@ -256,7 +256,7 @@ namespace a
           return AddDefaultCompletions(context, items);
         // This keyword position aborts completion entirely instead of letting outer links try.
         if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Value147)
-          throw new UnsupportedCompletionException("");
+          throw new CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Expression)
           return CollectCompletions(context, GetExpressionText(context, previous, true), items);
         // No return follows, so after "in" is added the checks below still run and may add more
@@ -271,7 +271,7 @@ namespace a
         // This symbol kind is checked before the general symbol branch below, which would
         // otherwise take it.
         if (previous.NodeType == MessageCode.Symbol && previous.Token.Kind == TokenKind.Value172)
-          throw new UnsupportedCompletionException("");
+          throw new CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Symbol
             || (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Value150))
         {
@@ -341,7 +341,7 @@ namespace a
         if (previous.NodeType == MessageCode.Expression)
           return CollectCompletions(context, "", items);
         if (previous.NodeType == MessageCode.Value173)
-          throw new UnsupportedCompletionException("");
+          throw new CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Value129 || previous.NodeType == MessageCode.Value137)
         {
           items.Add(new CompletionItem2(Operator.Keyword, "do", ""), false);
@@ -431,7 +431,7 @@ namespace a
           return AddDefaultCompletions(context, items);
         }
         // Any non-keyword before a simple statement aborts completion through an exception.
-        throw new UnsupportedCompletionException("");
+        throw new CompletionUnavailableException("");
       }
       return false;
     }
@@ -450,7 +450,7 @@ namespace a
           return CompleteStatement(context, items);
         }
         if (previous.NodeType == MessageCode.Value129)
-          throw new UnsupportedCompletionException("");
+          throw new CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Keyword)
         {
           // Directly after "repeat" the body starts, so "until" is still added together with the
@@ -488,7 +488,7 @@ namespace a
           return true;
         }
         if (context.Current.PreviousNodeType == MessageCode.Value137)
-          throw new UnsupportedCompletionException("");
+          throw new CompletionUnavailableException("");
         if (context.Current.PreviousNodeType == MessageCode.Identifier || context.Current.PreviousNodeType == MessageCode.Expression)
           return CollectCompletions(context, "", items);
         // After this node type, both "do" and "where" are possible next words.
@@ -758,7 +758,7 @@ namespace a
       }
       // Reached only when no link in the chain produced completions, including when the chain is
       // empty.
-      throw new CompletionException(Resources.NoCompletionContext);
+      throw new InvalidContextException(Resources.NoCompletionContext);
     }
 
     private bool AllDocumentsLoaded()
@@ -799,7 +799,7 @@ namespace a
     /// <summary>Constructor: creates a new instance of <see cref="CodeCompletionProvider"/>.</summary>
     public CodeCompletionProvider(System.String language, [System.Runtime.InteropServices.DefaultParameterValue(null)] AssemblyLoader loader)
     {
-      symbolCache = new Dictionary<string, SymbolEntry>();
+      symbolCache = new Dictionary<string, TypeReference>();
       initialized = false;
       knownTypes = new List<TypeReference>();
       allowUnqualified = true;
@@ -824,7 +824,7 @@ namespace a
       }
       else
         assemblyLoader = loader;
-      typeContext = new TypeContext(null, this, null, null);
+      typeContext = new ResolutionContext(null, this, null, null);
       parser = new TokenList();
       typeTable = new Hashtable();
       currentUnitName = GetMonoFrameworkDirectory();
