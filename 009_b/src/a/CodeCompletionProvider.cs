@@ -8,9 +8,7 @@ namespace a {
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
   public partial class CodeCompletionProvider : ڄ.OverloadResolver {
     #region Fields
-    private Dictionary<string, 䂸> FleCacheH;
     private System.DateTime LastFleCacheHScanDate;
-    private ᅗ.ᅖ ProjFilesCache;
     private bool MustScanInTodayCacheMode;
     private Loading.AssemblyLoader assemblyLoader;
     private List<string> PriraraCacheAssemblyFileList;
@@ -22,7 +20,6 @@ namespace a {
     private System.Collections.Hashtable FileNameContexts;
     private List<ڄ.TypeReference> _ScannedFileNames;
     private bool allowUnqualified;
-    private Ӕ.㴒 AddFileHooks;
     private bool RefreshingDocumentHierarchy;
     private System.Collections.Specialized.StringCollection ChildFilesToAdd;
     private string currentPath;
