@@ -5,7 +5,6 @@ namespace b {
   using System.Collections.Generic;
   using System.Globalization;
   using BranoMex.Prirara.Compiler.Properties;
-  using Semantics;
   using TokenKind = Tokens.TokenKind;
 
   /// <summary>
@@ -118,7 +117,7 @@ namespace b {
   /// A method body in a class block: header, directives, nested methods and var/const sections in
   /// any order, then optional require, ensure and begin blocks, in that fixed order.
   /// </summary>
-  public sealed class MethodImplementation : MethodNodeBase, IMethodNode {
+  public sealed class MethodImplementation : MethodNode, RoutineNode {
     private MethodHeaderNode header;
     private DeclarationList body;
     private EnsureBlock ensureSection;

@@ -295,6 +295,9 @@ namespace b {
     Forward = 361,
     // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).
     GenericArgument = 362,
+    // A var section and one of its declarations (b.VariableSection, b.LocalDeclaration).
+    VarSection = 363,
+    LocalDeclaration = 364,
   }
 
   /// <summary>

@@ -1,7 +1,6 @@
 namespace b {
   using System;
   using System.Collections.Generic;
-  using Contexts;
 
   /// <summary>
   /// Read and write access are held separately, so a property can differ in how it may be read and
@@ -55,7 +54,7 @@ namespace b {
     SourcePosition FindConstant(string name, bool exactMatch, ScopeKind scope, bool recursive);
     void Remove(SyntaxNode node);
     void SetFieldType(FieldNode field, string typeName);
-    void Attach(SyntaxNode node, CodeContext context);
+    void Attach(SyntaxNode node, SyntaxNode context);
     int MapLine(int line);
     void AddComment(string text);
     void AddImport(string namespaceName, string alias);
@@ -73,7 +72,15 @@ namespace b {
     event ItemEventHandler Changed;
   }
 
+  /// <summary>What an item event carries beyond its sender (the build source's Changed).</summary>
+  public class ItemEventArgs : EventArgs {
+  }
+
   public delegate void ItemEventHandler(object sender, ItemEventArgs e);
+
+  /// <summary>What a change event carries beyond its sender.</summary>
+  public class ChangeEventArgs : EventArgs {
+  }
 
   public delegate void ChangeEventHandler(object sender, ChangeEventArgs e);
 
@@ -81,7 +88,7 @@ namespace b {
   /// LinkState reports how far the link to Item has got, so check it before relying on Item.
   /// </summary>
   public interface ILinkedItem {
-    LinkTarget Item { get; }
+    SyntaxNode Item { get; }
     LinkState LinkState { get; }
   }
 
@@ -89,15 +96,15 @@ namespace b {
     MethodHeaderNode Header { get; }
     DeclarationList Declarations { get; }
     BlockNode Body { get; set; }
-    LocalsNode Locals { get; }
-    List<ParameterNode> Parameters { get; }
+    VariableSection Locals { get; }
+    List<Parameter> Parameters { get; }
     List<Clause> Clauses { get; }
     List<MethodDeclaration> NestedMethods { get; }
   }
 
   public interface IScopeRange {
     QualifiedName Start { get; }
-    ScopeNode End { get; }
+    NamedSymbol End { get; }
   }
 
   /// <summary>
@@ -105,25 +112,25 @@ namespace b {
   /// different providers.
   /// </summary>
   public interface ICodeFragment {
-    TypeSpecNode GetItem(int index);
+    IReturnReference GetItem(int index);
     string GetText(a.CodeCompletionProvider provider);
     int Count { get; }
     QualifiedName Code { get; }
     bool IsValid { get; }
     bool IsEmpty { get; }
-    ScopeNode Scope { get; }
-    ScopeInfo Info { get; }
+    NamedSymbol Scope { get; }
+    ڄ.AccessLevel Info { get; }
     bool HasErrors { get; }
   }
 
   public interface ITargetReference {
     bool Matches(string name);
-    TargetNode Target { get; }
-    TargetKind Kind { get; }
+    SyntaxNode Target { get; }
+    MessageCode Kind { get; }
   }
 
   public interface IMethodHeaderProvider {
-    bool IsApplicable(CodeContext context);
+    bool IsApplicable(SyntaxNode context);
     MethodHeaderNode Header { get; }
   }
 

@@ -4,7 +4,6 @@ namespace b {
     using System.Runtime.InteropServices;
     using System.Text;
     using ڄ;
-    using Imports;
 
     /// <summary>
     /// Sealed-style holder of static helpers; the only state is the keyword table built once by the
@@ -245,11 +244,11 @@ namespace b {
         /// prefixed with their namespace and a ".". For example, type B nested in A within
         /// namespace N gives "N.A/B".
         /// </summary>
-        public static string GetNamespaceQualifiedName(ImportedType type) {
+        public static string GetNamespaceQualifiedName(TypeReference type) {
             if (type == null) return "";
-            string s = ((ImportedMember)type).Name;
-            if (((ImportedMember)type).IsNested) s = GetNamespaceQualifiedName(type.DeclaringType) + "/" + s;
-            else s = ((ImportedMember)type).Namespace + "." + s;
+            string s = type.Name;
+            if (type.IsNested) s = GetNamespaceQualifiedName(type.DeclaringType) + "/" + s;
+            else s = type.Namespace + "." + s;
             return s;
         }
 
@@ -266,7 +265,7 @@ namespace b {
         /// An accessor that is absent does not count against the result. A property with neither
         /// read nor write method is therefore reported as static.
         /// </summary>
-        public static bool IsStaticProperty(PropertySymbol property) {
+        public static bool IsStaticProperty(IProperty property) {
             bool result = true;
             if (property.ReadMethod != null && !property.ReadMethod.IsStatic) return false;
             if (property.WriteMethod != null && !property.WriteMethod.IsStatic) return false;
@@ -288,7 +287,7 @@ namespace b {
         /// True only if every accessor that is present is virtual. A property with no accessors
         /// counts as virtual.
         /// </summary>
-        public static bool IsVirtualProperty(PropertySymbol property) {
+        public static bool IsVirtualProperty(IProperty property) {
             bool result = true;
             if (property.ReadMethod != null && !property.ReadMethod.IsVirtual) return false;
             if (property.WriteMethod != null && !property.WriteMethod.IsVirtual) return false;

@@ -115,14 +115,14 @@ namespace b {
     private a.CodeCompletionProvider fProvider;
     private TypeReference fOwner;
     private int fIndex;
-    private DottedName fTypedNode;
+    private LocalDeclaration fTypedNode;
     private int fNameHash;
     private String fShortName;
     private object fTag;
 
     public bool ComputeIsExternal() => false;
 
-    public GenericNameSymbol(DottedName aNode, int aIndex, TypeReference aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
+    public GenericNameSymbol(LocalDeclaration aNode, int aIndex, TypeReference aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
       fTypedNode = aNode;
       fIndex = aIndex;
       fOwner = aOwner;
@@ -144,7 +144,7 @@ namespace b {
       get => fTypedNode.GetSourceText();
     }
 
-    public ScopeNode Compilation {
+    public NamedSymbol Compilation {
       get => null;
     }
 

@@ -68,3 +68,18 @@ namespace Strings
     }
   }
 }
+
+namespace Support
+{
+  public static class LexUtilities
+  {
+    /// <summary>
+    /// The lower-case form of a name or keyword as written, which the parse tree compares
+    /// names in.
+    /// </summary>
+    public static string Utf8ToLower(string aText)
+    {
+      return aText == null ? null : aText.ToLowerInvariant();
+    }
+  }
+}
