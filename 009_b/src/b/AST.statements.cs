@@ -38,7 +38,7 @@ namespace b {
             Add(new Clause(Parser));
             break;
           case TokenKind.Uses:
-            UsesClause uses = new UsesClause(Parser);
+            TypeSection uses = new TypeSection(Parser);
             Add(uses);
             usesClauses.Add(uses);
             break;

@@ -36,13 +36,13 @@ namespace b {
         return;
       }
 
-      TypeName = new QualifiedName(Parser, QualifiedNameMode.Value0);
+      NameNode = new QualifiedName(Parser, QualifiedNameMode.Value0);
       if (Parser.NextToken() == TokenKind.LessThan) {
         GenericParameters = new ParameterList(Parser);
         Add(GenericParameters);
         // The simple name includes the generic parameter text, so differently parameterised types
         // keep distinct names.
-        simpleName = string.Concat(TypeName.LastIdentifier, GenericParameters.Text);
+        simpleName = string.Concat(NameNode.LastIdentifier, GenericParameters.Text);
       }
       if (Parser.NextToken() == TokenKind.Semicolon)
         AddChild(new SeparatorNode(Parser, Parser.LastToken));

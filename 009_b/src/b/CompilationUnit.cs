@@ -123,9 +123,9 @@ namespace b {
         /// <summary>
         /// Returns the first match in clause order; a null list counts as no match.
         /// </summary>
-        private static NamedSymbol FindInUses(List<UsesClause> clauses, string lowerName) {
+        private static NamedSymbol FindInUses(List<TypeSection> clauses, string lowerName) {
             if (clauses==null) return null;
-            foreach (UsesClause clause in clauses) {
+            foreach (TypeSection clause in clauses) {
                 NamedSymbol result=clause.FindSymbol(lowerName);
                 if (result!=null) {
                     return result;

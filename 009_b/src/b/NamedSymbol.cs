@@ -20,11 +20,72 @@ namespace b
         {
         }
 
+        protected AttributeSectionCollection attributes = new AttributeSectionCollection();
+        /// <summary>The name as the runtime knows it: generic types carry their arity ("TList`2").</summary>
+        protected string simpleName;
+        private QualifiedName fNameNode;
+        private ParameterList fGenericParameters;
+        private bool fIsGeneric;
+        private ModifierNode fModifiers;
+        private VisibilityNode fVisibilityClause;
+        private bool fHasVisibility;
+
         protected abstract DeclarationKind GetDeclarationType();
 
         public DeclarationKind DeclarationType
         {
             get { return GetDeclarationType(); }
+        }
+
+        /// <summary>The declared name.</summary>
+        public QualifiedName NameNode
+        {
+            get { return fNameNode; }
+            protected set { fNameNode = value; }
+        }
+
+        public string SimpleName
+        {
+            get { return simpleName; }
+        }
+
+        /// <summary>The generic parameters written after the name; null when there are none.</summary>
+        public ParameterList GenericParameters
+        {
+            get { return fGenericParameters; }
+            protected set { fGenericParameters = value; }
+        }
+
+        public bool IsGeneric
+        {
+            get { return fIsGeneric; }
+            protected set { fIsGeneric = value; }
+        }
+
+        /// <summary>The modifier keywords after "="; null when none are written.</summary>
+        public ModifierNode Modifiers
+        {
+            get { return fModifiers; }
+            protected set { fModifiers = value; }
+        }
+
+        /// <summary>The visibility keyword after "="; null when none is written.</summary>
+        public VisibilityNode VisibilityClause
+        {
+            get { return fVisibilityClause; }
+            protected set { fVisibilityClause = value; }
+        }
+
+        public bool HasVisibility
+        {
+            get { return fHasVisibility; }
+            protected set { fHasVisibility = value; }
+        }
+
+        /// <summary>The attribute sections written before the declaration.</summary>
+        public AttributeSectionCollection Attributes
+        {
+            get { return attributes; }
         }
     }
 

@@ -16,7 +16,7 @@ namespace b
         {
             Initialize(aParser, false);
             attributes.AddRange(aAttributes);
-            TypeName = aName;
+            NameNode = aName;
             if (aGenericParameters != null)
             {
                 GenericParameters = aGenericParameters;
@@ -24,14 +24,14 @@ namespace b
                 // The simple name carries the generic arity in the CLR form, for example "TList"
                 // with two type parameters gives "TList`2". The invariant number format keeps the
                 // digits the same under any culture.
-                simpleName = string.Concat(TypeName.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
             }
             AddChild(aName);
             if (aGenericParameters != null)
             {
                 GenericParameters = aGenericParameters;
                 AddChild(aGenericParameters);
-                simpleName = string.Concat(TypeName.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
             }
             if (aVisibility != null)
             {
@@ -42,8 +42,8 @@ namespace b
             AddChild(aEqualsToken);
             if (aModifier != null)
             {
-                Modifier = aModifier;
-                Modifier.IsTypeModifier = true;
+                Modifiers = aModifier;
+                Modifiers.IsTypeModifier = true;
                 AddChild(aModifier);
             }
             DoParse();
