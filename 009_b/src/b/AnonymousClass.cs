@@ -110,9 +110,9 @@ namespace b {
     /// Compares the hash first as a cheap filter, then the normalized name; name is compared
     /// against UpperName as passed, so callers should pass it already normalized.
     /// </summary>
-    public override ڄ.IVariable GetVar(ڄ.AccessLevel scope, string name) {
+    public override ڄ.FieldSymbol GetVar(ڄ.AccessLevel scope, string name) {
       int nameHash = ڄ.NameUtils.HashName(name);
-      ڄ.IVariable result = default(ڄ.IVariable);
+      ڄ.FieldSymbol result = default(ڄ.FieldSymbol);
       int last = this.members.Length - 1;
       int i;
       i = 0;

@@ -4,9 +4,10 @@ namespace b {
   using System.ComponentModel;
 
   /// <summary>
-  /// A single member of an anonymous class, exposed to completion as a public instance field.
+  /// A single member of an anonymous class, exposed to completion as a public instance field: a
+  /// field of the compiler's model, whose name, type and declaring type it sets.
   /// </summary>
-  public class AnonymousClassMember : a.ISourceElement, a.IIndexedElement, ڄ.IVariable  {
+  public class AnonymousClassMember : ڄ.FieldSymbol, a.ISourceElement, a.IIndexedElement, ڄ.IVariable  {
     private AnonymousTypeMember node;
     private string upperName;
     private int hash;
@@ -55,6 +56,7 @@ namespace b {
       // UpperName and its hash are set once here; GetVar in AnonymousClass matches on both.
       upperName = ڄ.NameUtils.NormalizeName(name);
       hash = ڄ.NameUtils.HashName(upperName);
+      SetField();
     }
 
     /// <summary>
@@ -67,6 +69,13 @@ namespace b {
       upperName = memberUpperName;
       hash = ڄ.NameUtils.HashName(upperName);
       memberType = type;
+      SetField();
+    }
+
+    private void SetField() {
+      base.Name = name;
+      base.DeclaringType = declaringType;
+      FieldType = memberType;
     }
 
     public bool IsExternal() {
