@@ -24,6 +24,9 @@ namespace ڄ
         /// <summary>A forward-declared type not resolved yet.</summary>
         Reference,
 
+        /// <summary>The dynamic type (late-bound calls, shown as "dynamic").</summary>
+        Dynamic,
+
         /// <summary>A delegate type (the code model's metaclass view reports itself so).</summary>
         Delegate,
     }
@@ -40,6 +43,7 @@ namespace ڄ
         In, Is, IsNot, As, Implicit, Explicit,
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
+        LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
     }
 
     public enum GenericVariance
@@ -50,14 +54,35 @@ namespace ڄ
     }
 
     /// <summary>
-    /// What a method lookup on a type collects.
+    /// The relation of the code doing a member lookup to the type looked in (callers also name it
+    /// ᄔ): Helpers.GetTypeRelation and BuildRelationFlags build it, the lookups take it, and
+    /// Helpers.IsAccessible checks a member's AccessLevel against it. None is no relation (what
+    /// any code sees); All is the type itself.
     /// </summary>
     [Flags]
     public enum TypeFindMethodsMask
     {
-        Instances = 1,
-        Statics = 2,
-        All = Instances | Statics,
+        None = 0,
+
+        /// <summary>A plain lookup of the members anyone sees (the same as None).</summary>
+        Instances = None,
+
+        /// <summary>Code inside the type itself (its private members).</summary>
+        SameType = 1,
+
+        /// <summary>Code of the class the type is the metaclass of.</summary>
+        MetaClass = 2,
+
+        /// <summary>Code of a descendant (protected members).</summary>
+        Inherited = 4,
+
+        /// <summary>Code of the same assembly (assembly members).</summary>
+        SameAssembly = 8,
+
+        /// <summary>Code of the same module; cleared for a type from a referenced assembly.</summary>
+        SameModule = 16,
+
+        All = SameType | MetaClass | Inherited | SameAssembly | SameModule,
     }
 
     /// <summary>
@@ -75,9 +100,13 @@ namespace ڄ
         List,
         None,
         Public,
+        Constant,
+        Attribute,
+        AttributeList,
+        Implements,
     }
 
-    /// <summary>The access a member is declared with, or that a lookup asks for.</summary>
+    /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>
     public enum AccessLevel
     {
         None,
@@ -180,14 +209,14 @@ namespace ڄ
         public virtual string UniqueName { get { return uniqueName; } }
 
         /// <summary>
-        /// The type's code for the built-in scalar types (see TypeHelper), found from its full
+        /// The type's code for the built-in scalar types (see Helpers.GetTypeCode), found from its full
         /// name; 0 for every other type.
         /// </summary>
         public virtual int TypeCode
         {
             get
             {
-                if (typeCode < 0) typeCode = TypeHelper.GetTypeCode(FullName);
+                if (typeCode < 0) typeCode = Helpers.GetTypeCode(FullName);
                 return typeCode;
             }
         }
@@ -294,8 +323,10 @@ namespace ڄ
         /// <summary>
         /// Adds the methods called name (upper-case, as the parser keys them) of this type and its
         /// parents to list; a method a subclass already added hides an equal signature further up.
+        /// Instance and static methods both count; the model keeps no access level on methods, so
+        /// the relation does not narrow the list.
         /// </summary>
-        public virtual void GetMethods(TypeFindMethodsMask mask, string name, MethodList list)
+        public virtual void GetMethods(TypeFindMethodsMask relation, string name, MethodList list)
         {
             for (TypeReference type = this; type != null; type = type.ParentType)
             {
@@ -304,29 +335,27 @@ namespace ڄ
                     MethodSymbol method = member as MethodSymbol;
                     if (method == null || method.IsConstructor || !string.Equals(method.Name, name, StringComparison.OrdinalIgnoreCase))
                         continue;
-                    if (method.IsStatic ? (mask & TypeFindMethodsMask.Statics) == 0 : (mask & TypeFindMethodsMask.Instances) == 0)
-                        continue;
                     if (!list.ContainsSignature(method)) list.Add(method);
                 }
             }
         }
 
         /// <summary>
-        /// Whether the type or a parent has an instance method called name (upper-case). The model
+        /// Whether the type or a parent has a method called name (upper-case). The model
         /// keeps no access level on methods, so every method counts for any access asked for.
         /// </summary>
-        public virtual bool HasMethod(AccessLevel access, string name)
+        public virtual bool HasMethod(TypeFindMethodsMask relation, string name)
         {
             MethodList list = new MethodList();
-            GetMethods(TypeFindMethodsMask.Instances, name, list);
+            GetMethods(TypeFindMethodsMask.None, name, list);
             return list.Count != 0;
         }
 
         /// <summary>Whether the type or a parent has a static method called name (upper-case).</summary>
-        public virtual bool HasStaticMethod(AccessLevel access, string name)
+        public virtual bool HasStaticMethod(TypeFindMethodsMask relation, string name)
         {
             MethodList list = new MethodList();
-            GetMethods(TypeFindMethodsMask.Statics, name, list);
+            GetStaticMethods(TypeFindMethodsMask.None, name, list);
             return list.Count != 0;
         }
 
@@ -334,13 +363,13 @@ namespace ڄ
         /// Whether the type or a parent has an instance property called name (upper-case);
         /// isIndexed tells whether the one found takes parameters.
         /// </summary>
-        public virtual bool HasProperty(AccessLevel access, string name, ref bool isIndexed)
+        public virtual bool HasProperty(TypeFindMethodsMask relation, string name, ref bool isIndexed)
         {
             return FindProperty(false, name, ref isIndexed);
         }
 
         /// <summary>Whether the type or a parent has a static property called name (upper-case).</summary>
-        public virtual bool HasStaticProperty(AccessLevel access, string name, ref bool isIndexed)
+        public virtual bool HasStaticProperty(TypeFindMethodsMask relation, string name, ref bool isIndexed)
         {
             return FindProperty(true, name, ref isIndexed);
         }
@@ -362,13 +391,13 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a field called name (upper-case).</summary>
-        public virtual bool HasVar(AccessLevel access, string name)
+        public virtual bool HasVar(TypeFindMethodsMask relation, string name)
         {
-            return GetVar(access, name) != null;
+            return GetVar(relation, name) != null;
         }
 
         /// <summary>The field called name (upper-case) of the type or a parent; null when there is none.</summary>
-        public virtual FieldSymbol GetVar(AccessLevel access, string name)
+        public virtual FieldSymbol GetVar(TypeFindMethodsMask relation, string name)
         {
             for (TypeReference type = this; type != null; type = type.ParentType)
                 foreach (MemberDefinition member in type.members)
@@ -380,32 +409,32 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a static field called name (upper-case).</summary>
-        public virtual bool HasStaticVar(AccessLevel access, string name)
+        public virtual bool HasStaticVar(TypeFindMethodsMask relation, string name)
         {
-            return GetStaticVar(access, name) != null;
+            return GetStaticVar(relation, name) != null;
         }
 
         /// <summary>The static field called name (upper-case) of the type or a parent; null when there is none.</summary>
-        public virtual FieldSymbol GetStaticVar(AccessLevel access, string name)
+        public virtual FieldSymbol GetStaticVar(TypeFindMethodsMask relation, string name)
         {
-            FieldSymbol field = GetVar(access, name);
+            FieldSymbol field = GetVar(relation, name);
             return field != null && field.IsStatic ? field : null;
         }
 
         /// <summary>Whether the type or a parent declares a constant called name (upper-case).</summary>
-        public virtual bool HasConst(AccessLevel access, string name)
+        public virtual bool HasConst(TypeFindMethodsMask relation, string name)
         {
-            return GetConst(access, name) != null;
+            return GetConst(relation, name) != null;
         }
 
         /// <summary>The constant called name (upper-case) of the type or a parent; null when there is none.</summary>
-        public virtual ConstantSymbol GetConst(AccessLevel access, string name)
+        public virtual ConstantSymbol GetConst(TypeFindMethodsMask relation, string name)
         {
-            return GetVar(access, name) as ConstantSymbol;
+            return GetVar(relation, name) as ConstantSymbol;
         }
 
         /// <summary>The constants this type itself declares (none when it has none).</summary>
-        public virtual ConstantSymbol[] GetConsts(AccessLevel access)
+        public virtual ConstantSymbol[] GetConsts(TypeFindMethodsMask relation)
         {
             List<ConstantSymbol> result = new List<ConstantSymbol>();
             foreach (MemberDefinition member in members)
@@ -414,21 +443,22 @@ namespace ڄ
         }
 
         /// <summary>Whether the type or a parent has a generic instance method called name (upper-case).</summary>
-        public virtual bool HasGenericMethod(AccessLevel access, string name)
+        public virtual bool HasGenericMethod(TypeFindMethodsMask relation, string name)
         {
-            return HasGenericMethod(TypeFindMethodsMask.Instances, name);
+            return HasGenericMethod(false, name);
         }
 
         /// <summary>Whether the type or a parent has a generic static method called name (upper-case).</summary>
-        public virtual bool HasStaticGenericMethod(AccessLevel access, string name)
+        public virtual bool HasStaticGenericMethod(TypeFindMethodsMask relation, string name)
         {
-            return HasGenericMethod(TypeFindMethodsMask.Statics, name);
+            return HasGenericMethod(true, name);
         }
 
-        private bool HasGenericMethod(TypeFindMethodsMask mask, string name)
+        private bool HasGenericMethod(bool staticsOnly, string name)
         {
             MethodList list = new MethodList();
-            GetMethods(mask, name, list);
+            if (staticsOnly) GetStaticMethods(TypeFindMethodsMask.None, name, list);
+            else GetMethods(TypeFindMethodsMask.None, name, list);
             for (int i = 0; i < list.Count; i++)
                 if (list.GetItem(i).GenericParameterCount > 0) return true;
             return false;
@@ -461,9 +491,13 @@ namespace ڄ
         /// <summary>The assembly the type comes from, as written after a type name in attribute blobs.</summary>
         public string FullModule { get; set; }
 
-        public void GetStaticMethods(TypeFindMethodsMask mask, string name, MethodList list)
+        /// <summary>The static methods among those GetMethods finds for the same relation.</summary>
+        public virtual void GetStaticMethods(TypeFindMethodsMask relation, string name, MethodList list)
         {
-            GetMethods(mask & TypeFindMethodsMask.Statics, name, list);
+            MethodList all = new MethodList();
+            GetMethods(relation, name, all);
+            for (int i = 0; i < all.Count; i++)
+                if (all.GetItem(i).IsStatic) list.Add(all.GetItem(i));
         }
 
         public virtual void GetConstructors(TypeFindMethodsMask mask, MethodList list)
