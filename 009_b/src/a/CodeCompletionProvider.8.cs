@@ -498,7 +498,7 @@ namespace a
         /// normalised first, and a field is preferred over a property. Returns null when the type
         /// is null or nothing matches; when several properties remain, the first one is used.
         /// </summary>
-        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.AccessLevel visibility, string name)
+        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, string name)
         {
             ڄ.TypeReference result = default(ڄ.TypeReference);
             if (type == null) return result;
@@ -518,7 +518,7 @@ namespace a
         /// Offers "Name := " items for visible properties, only inside a member-access or
         /// get-message node.
         /// </summary>
-        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.AccessLevel visibility, IDEListItemCollection items)
+        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, IDEListItemCollection items)
         {
             if (context.ᅶ == null)
             {

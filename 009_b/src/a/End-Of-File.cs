@@ -125,7 +125,7 @@ namespace a {
       get { return fDocument; }
     }
 
-    public b.ScopeNode Environment {
+    public b.NamedSymbol Environment {
       get => fTypedNode.Environment;
     }
 
@@ -310,12 +310,12 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class TypeReferenceSymbol : ISymbolSource, ISymbolReference {
-    private b.TypeReferenceNode fTypedNode;
+    private b.VariableDeclaration fTypedNode;
     private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
-    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.TypeReferenceNode aNode) {
+    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.VariableDeclaration aNode) {
       fRawName = aNode.TypeRef.GetString(false);
       fShortName = NameHelper.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
@@ -344,7 +344,7 @@ namespace a {
     }
     public b.SyntaxNode SourceNode {
       get {
-        b.TypeReferenceNode crap = fTypedNode;
+        b.VariableDeclaration crap = fTypedNode;
         if (crap != null) return crap.TypeRef; else return null;
       }
     }
@@ -428,12 +428,12 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class IdentifierSymbol : ISymbolSource, ISymbolReference {
-    private b.DottedName fTypedNode;
+    private b.LocalDeclaration fTypedNode;
     private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
-    public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.DottedName aNode, int aIndex) {
+    public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.LocalDeclaration aNode, int aIndex) {
       fRawName = aNode.Parts[aIndex].GetString(false);
       fShortName = NameHelper.StripGenericSuffix(fRawName);
       fTypedNode = aNode;

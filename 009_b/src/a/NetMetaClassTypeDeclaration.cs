@@ -25,7 +25,7 @@ namespace a {
       }
       if (_methodsArray == null) {
         minfos = new MethodList();
-        parentType.GetConstructors(AccessLevel.Public, minfos);
+        parentType.GetConstructors(TypeFindMethodsMask.None, minfos);
         // One NetMethodInfo per public constructor; with no public constructors the array is empty
         // and "new" lists nothing, though HasMethod still reports it.
         _methodsArray = new NetMethodInfo[minfos.Count];
@@ -92,7 +92,7 @@ namespace a {
         return false;
       }
     }
-    public override void GetMethods(AccessLevel mt, string Name, MethodList mia) {
+    public override void GetMethods(TypeFindMethodsMask mt, string Name, MethodList mia) {
       // Constructors are matched through the upper-case ID "NEW"; any other name is looked up
       // among the forwarded static methods.
       if (Name == "NEW") {
