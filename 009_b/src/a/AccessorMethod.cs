@@ -7,7 +7,6 @@ namespace a
     using b;
     using Tokens;
     using Compiler;
-    using Parser;
 
     /// <summary>
     /// Synthesized get/set or add/remove method for a source property or event. Exactly one of
@@ -63,7 +62,7 @@ namespace a
                     {
                         if (attribute.Arguments.Items.Count > 0)
                         {
-                            AttributeArgumentNode argument = attribute.Arguments.Items[0];
+                            Argument argument = attribute.Arguments.Items[0];
                             builder.AppendFormat("{0}|", KeywordRegistry.Unquote(argument.Value.GetString(false)));
                         }
                     }

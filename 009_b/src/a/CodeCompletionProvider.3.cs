@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using b;
 using ڄ;
 using AssemblyModel;
-using Interop;
 using Utilities;
 
 namespace a
@@ -385,7 +384,7 @@ namespace a
           {
             for (int k = 0; k < node.Arguments.Items.Count; k++)
             {
-              AttributeArgumentNode argument = node.Arguments.Items[k];
+              Argument argument = node.Arguments.Items[k];
               if (argument.Name != null)
               {
                 // If resolving a named argument throws, the argument is kept but its value type

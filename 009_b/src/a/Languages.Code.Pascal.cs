@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using BranoMex.Prirara.CodeModel;
 using b;
-using Semantics;
+using ڄ;
 using Tokens;
 using Loading;
 using Parsing;
