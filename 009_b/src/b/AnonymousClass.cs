@@ -102,7 +102,7 @@ namespace b {
       return false;
     }
 
-    public override bool HasVar(ڄ.AccessLevel scope, string name) {
+    public override bool HasVar(ڄ.TypeFindMethodsMask scope, string name) {
       return this.GetVar(scope, name) != null;
     }
 
@@ -110,7 +110,7 @@ namespace b {
     /// Compares the hash first as a cheap filter, then the normalized name; name is compared
     /// against UpperName as passed, so callers should pass it already normalized.
     /// </summary>
-    public override ڄ.FieldSymbol GetVar(ڄ.AccessLevel scope, string name) {
+    public override ڄ.FieldSymbol GetVar(ڄ.TypeFindMethodsMask scope, string name) {
       int nameHash = ڄ.NameUtils.HashName(name);
       ڄ.FieldSymbol result = default(ڄ.FieldSymbol);
       int last = this.members.Length - 1;
