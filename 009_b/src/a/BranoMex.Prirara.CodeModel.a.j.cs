@@ -157,10 +157,10 @@ namespace a {
 					return ڄ.LookupOutcome.Error;
 				}
 				node = argumentList.NextSibling(true);
-				// The cast goes through ArrayTypeWrapper to GenericTypeSymbol; the nullable check
+				// The cast goes through NullableType to GenericInstance; the nullable check
 				// above is what makes this type hold one type argument, and that first argument is
 				// the underlying value type returned to completion.
-				result = new TypedValue(((ڄ.GenericTypeSymbol)((object)valueType as ڄ.ArrayTypeWrapper)).TypeArguments[0]);
+				result = new TypedValue(((ڄ.GenericInstance)((object)valueType as ڄ.NullableType)).TypeArguments[0]);
 				return ڄ.LookupOutcome.Found;
 			}
 			if (hash == ᅂ.IntrinsicNames.CoalesceHash && name == ᅂ.IntrinsicNames.Coalesce) {

@@ -113,14 +113,14 @@ namespace a {
 	                    result = "array of "+FormatTypeName(document, implementation, type.SubType);
 	                else if (type.IsUnmanagedPtr)
 	                    result = "^"+FormatTypeName(document, implementation, type.SubType);
-	                else if (type is ڄ.GenericTypeSymbol) { int i; 
+	                else if (type is ڄ.GenericInstance) { int i; 
 	                    // The generic type's own name has its backtick suffix removed further
 	                    // down, so "List`1" with one Integer argument renders as "List<Integer>".
-	                    result = FormatTypeName(document, implementation, (type as ڄ.GenericTypeSymbol).GenericType)+"<";
-	                    var last = (type as ڄ.GenericTypeSymbol).TypeArguments.Count-1;
+	                    result = FormatTypeName(document, implementation, (type as ڄ.GenericInstance).GenericType)+"<";
+	                    var last = (type as ڄ.GenericInstance).TypeArguments.Count-1;
 	                    for (i = 0; i<=last; i++) {
 	                        if (i != 0) result+=",";
-	                        result += FormatTypeName(document, implementation, ((type as ڄ.GenericTypeSymbol).TypeArguments[i]));
+	                        result += FormatTypeName(document, implementation, ((type as ڄ.GenericInstance).TypeArguments[i]));
 	                    }
 	                    result += ">";                    
 	                } else if (type.NestedIn != null) {

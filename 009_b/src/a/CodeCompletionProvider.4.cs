@@ -447,9 +447,9 @@ namespace a
 					if (OverloadResolver.GetDelegateParamCount(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
 						return true;
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
-					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
+					if (OverloadResolver.GetDelegateParamCount((paramType as GenericInstance).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && paramType.IsDelegate)
@@ -466,9 +466,9 @@ namespace a
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, parameter.Type, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 					}
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
-					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == 1)
+					if (OverloadResolver.GetDelegateParamCount((paramType as GenericInstance).GenericArguments[0]) == 1)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && paramType.IsDelegate)

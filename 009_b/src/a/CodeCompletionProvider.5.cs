@@ -154,7 +154,7 @@ namespace a
 												// taking its single type argument; if none is found,
 												// Object is used.
 												elementType = FindGenericImplementation(GenericEnumerableType, elementType);
-												if (elementType is GenericTypeSymbol) elementType = (elementType as GenericTypeSymbol).TypeArguments[0];
+												if (elementType is GenericInstance) elementType = (elementType as GenericInstance).TypeArguments[0];
 												else elementType = null;
 											}
 											context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = elementType ?? ObjectType });

@@ -37,7 +37,7 @@ namespace a
                     if (local != null && local.UpperName == identifierKey)
                     {
                         if (local.Type == null) result = new ErrorValue(Resources.VariableHasNoType(local.Name));
-                        else result = new Success(local.Type);
+                        else result = new TypedValue(local.Type);
                         if (context.First.Node == node) context.ResultContext = local;
                         node = node.NextSibling(true);
                         return result;
@@ -47,7 +47,7 @@ namespace a
                     if (parameter != null && Utilities.Normalize(parameter.Name) == identifierKey)
                     {
                         if (parameter.Type == null) result = new ErrorValue(Resources.ParameterHasNoType(parameter.Name));
-                        else result = new Success(parameter.Type);
+                        else result = new TypedValue(parameter.Type);
                         if (context.First.Node == node) context.ResultContext = parameter;
                         node = node.NextSibling(true);
                         return result;
@@ -95,7 +95,7 @@ namespace a
                     FindBestMatch((Binder)null, "", matchContext, context.Scope, members, arguments);
                     if (members.Count == 0) return new ErrorValue(Resources.NoOverloadMatches(nameNode.GetString(false)));
                     if (context.First.Node == nameNode) context.ResultContext = members.ItemAt(0);
-                    return new Success(((Method)members.ItemAt(0)).Result.Type);
+                    return new TypedValue(((Method)members.ItemAt(0)).Result.Type);
                 }
 
                 var tokenKind = (node as Identifier).Token.Kind;
@@ -106,7 +106,7 @@ namespace a
                     if (context.ResultType != null) type = context.ResultType;
                     else type = ((Method)context.Member).Result.Type;
                     if (type == null) result = new ErrorValue(Resources.ResultHasNoType);
-                    else result = new Success(type);
+                    else result = new TypedValue(type);
                     if (context.First.Node == node) context.ResultContext = context.Member;
                     node = node.NextSibling(true);
                     return result;
@@ -117,7 +117,7 @@ namespace a
                     // Inside a static member, Self denotes the class itself, not an instance. So a
                     // class reference is returned instead of a value.
                     if (context.Member != null && ((TypedSymbol)context.Member).IsStatic) result = new ClassReference((TypeOwner)null, context.Scope);
-                    else result = new Success(context.Scope);
+                    else result = new TypedValue(context.Scope);
                     node = node.NextSibling(true);
                     return result;
                 }
@@ -404,7 +404,7 @@ namespace a
                             if (context.First.Node == node) context.ResultContext = members.ItemAt(0);
                             // Moves past the argument list as well, when there is one.
                             node = parameters == null ? node.NextSibling(true) : parameters.NextSibling(true);
-                            return new Success(base.ResolveMethodResultType(type, arguments.GenericArguments, ((Method)members.ItemAt(0)).Result.Type));
+                            return new TypedValue(base.ResolveMethodResultType(type, arguments.GenericArguments, ((Method)members.ItemAt(0)).Result.Type));
                         }
                     }
                 }
@@ -430,14 +430,14 @@ namespace a
                     node = node.NextSibling(true);
                     if (members.Count != 1) return new ErrorValue(node);
                     type = base.ResolveMethodResultType(type, ((Method)members.ItemAt(0)).Result.Type);
-                    return new Success(type);
+                    return new TypedValue(type);
                 }
 
                 // Applying parentheses to a class reference yields an instance of the referenced
                 // type.
                 if (previousResult.ValueKind == ڄ.ValueKind.ClassReference)
                 {
-                    result = new Success((previousResult as ClassReference).ReferencedType);
+                    result = new TypedValue((previousResult as ClassReference).ReferencedType);
                     node = node.NextSibling(true);
                     return result;
                 }
@@ -453,7 +453,7 @@ namespace a
                     {
                         GetValueFromNode(context, (node as ValueParams).Params[i] as ParseNode);
                     }
-                    result = new Success(type.SubType);
+                    result = new TypedValue(type.SubType);
                     node = node.NextSibling(true);
                     return result;
                 }

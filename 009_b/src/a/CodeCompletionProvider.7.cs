@@ -21,8 +21,8 @@ namespace a
 			// generic argument rather than on the wrapper. A generic parameter with no
 			// instantiation arguments becomes null and yields NotFound.
 			if (target is UnspecifiedType && target.SubType != null) target = target.SubType;
-			if (target is ArrayTypeWrapper) target = ((GenericTypeSymbol)(target as ArrayTypeWrapper)).TypeArguments[0];
-			if (target is GenericParameterType) if (target.GenInstParamCount == 0) target = null; else target = target.GetGenInstParam(0);
+			if (target is NullableType) target = ((GenericInstance)(target as NullableType)).TypeArguments[0];
+			if (target is FutureType) if (target.GenInstParamCount == 0) target = null; else target = target.GetGenInstParam(0);
 			if (target == null) return LookupOutcome.NotFound;
 
 			bool hasParameters = false;
@@ -278,9 +278,9 @@ namespace a
 					// instantiated) are prepended, so the nested candidate must declare owner plus
 					// explicit parameters. Example: Outer<T>.Inner<U> needs a candidate with 2
 					// generic parameters for typeArgs [T, U].
-					if (target is GenericTypeSymbol)
+					if (target is GenericInstance)
 					{
-						GenericTypeSymbol genericOwner = target as GenericTypeSymbol;
+						GenericInstance genericOwner = target as GenericInstance;
 						for (int i = 0; i < genericOwner.TypeArguments.Count; i++)
 							typeArgs.Insert(i, genericOwner.TypeArguments[i]);
 					}
@@ -322,12 +322,12 @@ namespace a
 				}
 				// A non-generic nested type inside a generic owner still inherits the owner's
 				// parameters, so it is built with those arguments alone.
-				if (target.GenericParamCount != 0 || target is GenericTypeSymbol)
+				if (target.GenericParamCount != 0 || target is GenericInstance)
 				{
 					List<TypeReference> typeArgs = new List<TypeReference>();
-					if (target is GenericTypeSymbol)
+					if (target is GenericInstance)
 					{
-						GenericTypeSymbol genericOwner = target as GenericTypeSymbol;
+						GenericInstance genericOwner = target as GenericInstance;
 						for (int i = 0; i < genericOwner.TypeArguments.Count; i++)
 							typeArgs.Add(genericOwner.TypeArguments[i]);
 					}

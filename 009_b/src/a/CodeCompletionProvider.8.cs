@@ -235,24 +235,24 @@ namespace a
 
                     case b.BinaryOperator.Is:
                     case b.BinaryOperator.IsNot:
-                        return new 䋺(this.Ꮶ);
+                        return new TypedValue(this.Ꮶ);
 
                     case b.BinaryOperator.As:
                         // An As with no right operand gives an error item instead of a type.
                         if (right == null)
                         {
-                            return new 䋻(Resources.ᯢ(right));
+                            return new ErrorValue(Resources.ᯢ(right));
                         }
                         // When the right operand is an error item, the type carried inside it is
                         // used so completion can continue.
                         if (right.ValueKind == ڄ.ValueKind.tyError)
                         {
-                            return new 䋺((right as ڄ.__n34bedc56cb42c70739a6d09e).ԛ);
+                            return new TypedValue((right as ڄ.__n34bedc56cb42c70739a6d09e).ԛ);
                         }
-                        return new 䋺(rightType);
+                        return new TypedValue(rightType);
 
                     case b.BinaryOperator.In:
-                        return new 䋺(this.Ꮶ);
+                        return new TypedValue(this.Ꮶ);
 
                     // Coalesce gives back the left operand unchanged, including any nullable
                     // wrapper that was removed earlier.
@@ -267,7 +267,7 @@ namespace a
                 ڄ.ArgumentList arguments = new ڄ.ArgumentList();
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new 䋺(leftType);
+                    arguments.ݯ().ո = new TypedValue(leftType);
                 }
                 else
                 {
@@ -275,7 +275,7 @@ namespace a
                 }
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new 䋺(rightType);
+                    arguments.ݯ().ո = new TypedValue(rightType);
                 }
                 else
                 {
@@ -311,13 +311,13 @@ namespace a
                 {
                     // A nullable result is rebuilt by wrapping the result type with ᏻ, the same
                     // way the operands were unwrapped.
-                    result = new 䋺(new ڄ.ArrayTypeWrapper(this, base.ᏻ, resultType));
+                    result = new TypedValue(new ڄ.NullableType(this, base.ᏻ, resultType));
                     return result;
                 }
-                result = new 䋺(resultType);
+                result = new TypedValue(resultType);
                 return result;
             }
-            result = new 䋻(Resources.ᰁ(base.գ(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.գ(null, right)));
+            result = new ErrorValue(Resources.ᰁ(base.գ(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.գ(null, right)));
             return result;
         }
 
@@ -567,9 +567,9 @@ namespace a
         /// </summary>
         internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, b.LambdaExpression method, IList<ڄ.TypeReference> genericArgs)
         {
-            if (((this.ᐃ != null) && this.ᐃ.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericTypeSymbol))
+            if (((this.ᐃ != null) && this.ᐃ.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericInstance))
             {
-                delegateType = (delegateType as ڄ.GenericTypeSymbol).ᔍ[0];
+                delegateType = (delegateType as ڄ.GenericInstance).ᔍ[0];
             }
             if (!delegateType.IsDelegate)
             {

@@ -19,7 +19,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     {
         // When a target type is set and fits the delegate type, a generic delegate type is
         // replaced by its first type argument before the delegate check.
-        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<TypeReference>)null) && delegateType is GenericTypeSymbol) delegateType = ((GenericTypeSymbol)delegateType).TypeArguments[0];
+        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<TypeReference>)null) && delegateType is GenericInstance) delegateType = ((GenericInstance)delegateType).TypeArguments[0];
         if (!delegateType.IsDelegate)
             return false;
         if (context == null) return false;
@@ -126,8 +126,8 @@ public partial class CodeCompletionProvider : OverloadResolver
         MemberEntry[] members = null;
         // An array wrapper lists the members of its element type, taken from the first type
         // argument.
-        if (type is ArrayTypeWrapper) type = ((GenericTypeSymbol)(type as ArrayTypeWrapper)).TypeArguments[0];
-        if (type is GenericParameterType) type = type.GetGenInstParam(0);
+        if (type is NullableType) type = ((GenericInstance)(type as NullableType)).TypeArguments[0];
+        if (type is FutureType) type = type.GetGenInstParam(0);
         while (type != null)
         {
             MemberAccess access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
@@ -197,7 +197,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                         {
                             name = name.Substring(0, name.IndexOf('`')) + "<";
                             int outerCount = type.GenericParameterCount;
-                            if (type is GenericTypeSymbol) outerCount = ((GenericTypeSymbol)type).TypeArguments.Count;
+                            if (type is GenericInstance) outerCount = ((GenericInstance)type).TypeArguments.Count;
                             int lastArgument = nestedType.GenericParameterCount - outerCount - 1;
                             for (int k = 0; k <= lastArgument; k++)
                             {

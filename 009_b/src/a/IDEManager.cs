@@ -141,17 +141,17 @@ namespace a {
         return "<unknown type>";
       if (aType is SequenceType)
         return "sequence of " + GetTypeName(((SequenceType)aType).ElementType);
-      if (aType is ArrayTypeWrapper)
-        return "nullable " + GetTypeName(((ArrayTypeWrapper)aType).ElementType);
-      if (aType is GenericParameterType)
-        return "future " + GetTypeName(((GenericParameterType)aType).ElementType);
+      if (aType is NullableType)
+        return "nullable " + GetTypeName(((NullableType)aType).ElementType);
+      if (aType is FutureType)
+        return "future " + GetTypeName(((FutureType)aType).ElementType);
       if (aType is UnspecifiedType)
         return "<untyped var>";
       if (aType is CompilerDirective)
         return aType.Name;
 
       String l_result;
-      var l_generic = aType as GenericTypeSymbol;
+      var l_generic = aType as GenericInstance;
       if (l_generic != null) {
         l_result = GetTypeName(l_generic.GenericType, false) + "<";
         for (var i = 0; i < l_generic.TypeArguments.Count; i++) {

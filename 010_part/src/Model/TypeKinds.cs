@@ -5,7 +5,7 @@ namespace ڄ
     /// <summary>
     /// An instance of a generic type: the definition (GenericType) and its type arguments.
     /// </summary>
-    public class GenericInstance : TypeReference
+    public partial class GenericInstance : TypeReference
     {
         private readonly TypeReference genericType;
         private readonly List<TypeReference> typeArguments = new List<TypeReference>();
