@@ -18,7 +18,7 @@ namespace a
 		public SymbolContext GetContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, [DefaultParameterValue(true)] bool skipToParent)
 		{
 			SymbolContext context = new SymbolContext();
-			Lock();
+			EnterLock();
 			SymbolContext result;
 			try
 			{
@@ -237,7 +237,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -247,7 +247,7 @@ namespace a
 		/// </summary>
 		public b.CustomAttributeCollection GetParameterHints(b.CodeDocument document, b.SourcePosition position)
 		{
-			Lock();
+			EnterLock();
 			b.CustomAttributeCollection result;
 			try
 			{
@@ -286,7 +286,7 @@ namespace a
 				{
 					// The attribute type is looked up first by its written name and then with
 					// ATTRIBUTE appended, which lets a short attribute name resolve. The return
-					// inside the try still runs Unlock through the finally.
+					// inside the try still runs ExitLock through the finally.
 					b.AttributeNode attribute = context.CurrentLink.Next.Next.Node as b.AttributeNode;
 					context.ParameterHints = new b.CustomAttributeCollection();
 					if (attribute != null)
@@ -336,7 +336,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -566,7 +566,7 @@ namespace a
 		public ڄ.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
 		{
 			ڄ.Symbol result = null;
-			Lock();
+			EnterLock();
 			try
 			{
 				SymbolContext context = GetContext(document, node, false, false);
@@ -669,13 +669,13 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
 		public string BuildSignatureKey(ڄ.MethodSymbol signature)
 		{
-			Lock();
+			EnterLock();
 			try
 			{
 				StringBuilder key = new StringBuilder();
@@ -723,7 +723,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 		}
 		/// <summary>
@@ -732,7 +732,7 @@ namespace a
 		/// </summary>
 		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member, ڄ.AccessLevel access, bool searchAll)
 		{
-			Lock();
+			EnterLock();
 			try
 			{
 				if (type == null) return false;
@@ -769,7 +769,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 		}
 		public bool IsImplemented(ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member)
@@ -781,7 +781,7 @@ namespace a
 		}
 		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)
 		{
-			Lock();
+			EnterLock();
 			string result;
 			try
 			{
@@ -814,7 +814,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -825,7 +825,7 @@ namespace a
 		public string GetDelegateParameters(ڄ.TypeReference type)
 		{
 			ڄ.MethodList methods = new ڄ.MethodList();
-			Lock();
+			EnterLock();
 			ڄ.Member invoke;
 			ڄ.ParameterSymbol parameter;
 			ڄ.TypeReference parameterType;
@@ -869,7 +869,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -904,7 +904,7 @@ namespace a
 		/// </summary>
 		public string[] GetCompatibleMethods(string typeName, string delegateUnit, string delegateTypeName)
 		{
-			Lock();
+			EnterLock();
 			string[] result;
 			try
 			{
@@ -935,7 +935,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}

@@ -4,13 +4,20 @@ namespace Loading
   using System.Reflection;
 
   /// <summary>
-  /// What the completion provider reads the referenced assemblies through: it loads them, knows
+  /// What the completion provider reads the referenced assemblies through (the type resolver of
+  /// the code model, as AssemblyImporter is the compiler's): it loads them, finds their types, knows
   /// the namespaces they declare (keyed in upper case, as the provider keys names) and hands their
   /// types to a completion list. A host may pass its own to the provider's constructor; without
   /// one the provider makes a DefaultAssemblyLoader.
   /// </summary>
-  public abstract class AssemblyLoader
+  public abstract class AssemblyLoader : ڄ.TypeResolver
   {
+    /// <summary>Finds a loaded type by its upper-case full name (ResolveType); null when there is none.</summary>
+    public ڄ.TypeReference ទ(string upperName)
+    {
+      return ResolveType(upperName);
+    }
+
     /// <summary>Forgets every loaded assembly and namespace.</summary>
     public abstract void Clear();
 

@@ -8,7 +8,7 @@ namespace a {
 		/// </summary>
 		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
         {
-            EnterCall();
+            EnterLock();
             try
             {
                 if (name == null)
@@ -52,7 +52,7 @@ namespace a {
                 return result;
             }
             finally {
-          		LeaveCall();
+          		ExitLock();
         	}
         }
 
@@ -68,13 +68,13 @@ namespace a {
 		/// cleaned name.
 		/// </summary>
 		public ڄ.TypeReference FindType(b.CodeDocument document, b.SourcePosition position, string name) {
-			EnterCall();
+			EnterLock();
 			try {
                 SymbolContext context = GetContext(document, position, false, true);
                 return FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.StringHelper.Clean(name));
         	}
 			finally {
-				LeaveCall();
+				ExitLock();
 			}
         }
 
@@ -82,12 +82,12 @@ namespace a {
         /// Starts the base-type walk with the given type as both the start and the current type.
         /// </summary>
         public void CompleteBaseTypes(SymbolContext context, ڄ.TypeReference baseType, bool isInterface, BranoMex.Prirara.CodeModel.IDEListItemCollection items, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool includeAll) {
-            EnterCall();
+            EnterLock();
             try {
                 CompleteBaseTypes(context, baseType, baseType, isInterface, items, includeAll);
             }
             finally {
-                LeaveCall();
+                ExitLock();
             }
         }
         /// <summary>
@@ -102,7 +102,7 @@ namespace a {
         /// null.
         /// </summary>
         public string FormatTypeName(b.CodeDocument document, bool implementation,  ڄ.TypeReference type) {
-        	EnterCall();
+        	EnterLock();
 	            string result;
 	            try {
 	                if (type == null)
@@ -155,7 +155,7 @@ namespace a {
 	                }
 	            }
 	            finally {
-		          	LeaveCall();
+		          	ExitLock();
 		        }
 	            return result;
         }
@@ -175,7 +175,7 @@ namespace a {
         /// </summary>
         public ڄ.TypeReference ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference expectedType) {
 	            ڄ.TypeReference result = default (ڄ.TypeReference);
-	            EnterCall();
+	            EnterLock();
 	            try {
 	                // The context must be parsed before the symbol is resolved.
 	                ParseContext(context);
@@ -200,7 +200,7 @@ namespace a {
 	                }
 	            }
 	            finally {
-		          	LeaveCall();
+		          	ExitLock();
 		        }
 	            return result;
         }

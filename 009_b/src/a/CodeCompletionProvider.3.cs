@@ -18,7 +18,7 @@ namespace a
 
     public void Clear()
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         㿬.Clear();
@@ -33,7 +33,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -49,11 +49,11 @@ namespace a
     public void GetAllMembers(TypeReference type, MethodList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly = false)
     {
       MemberEntry[] entries = null;
-      BeginAccess();
+      EnterLock();
       try
       {
-        // This early return still runs the finally block, so EndAccess always pairs with
-        // BeginAccess.
+        // This early return still runs the finally block, so ExitLock always pairs with
+        // EnterLock.
         if (type.IsInterface) return;
         if (type.ParentType != null)
           GetAllMembers(type.ParentType, result, flags, false, inheritedOnly);
@@ -168,7 +168,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -178,7 +178,7 @@ namespace a
     /// </summary>
     public void GetInheritedConstructors(TypeReference type, MethodList result)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         if (type.IsInterface) return;
@@ -208,7 +208,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -218,7 +218,7 @@ namespace a
 
     public void AddDocument(CodeDocument document, CompilationUnit unit, bool resolvePending = true)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         // A path already present keeps its first document object. The unit is still set on the
@@ -237,13 +237,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public void RemoveDocument(CodeDocument document)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         if (childScopes.ContainsKey(document.FilePath))
@@ -264,13 +264,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public void RenameDocument(string oldPath, string newPath)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         CodeDocument document;
@@ -282,7 +282,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -425,7 +425,7 @@ namespace a
     /// </summary>
     public void RebuildAssemblies()
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         if (GlobalTypes != null)
@@ -480,7 +480,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
       㿫 = false;
     }
@@ -523,7 +523,7 @@ namespace a
 
     public string FindAssemblyKey(string path)
     {
-      BeginAccess();
+      EnterLock();
       string result;
       try
       {
@@ -546,7 +546,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
       return result;
     }
@@ -557,7 +557,7 @@ namespace a
       {
         㿶 = true;
       }
-      BeginAccess();
+      EnterLock();
       AssemblyName result;
       try
       {
@@ -600,7 +600,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
       return result;
     }
@@ -609,7 +609,7 @@ namespace a
     {
       if (path.EndsWith("branomex.prirara.cirrus.dll", StringComparison.InvariantCultureIgnoreCase))
         㿶 = false;
-      BeginAccess();
+      EnterLock();
       try
       {
         path = ExpandPathVariables(path);
@@ -623,13 +623,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public bool IsAssemblyLoaded(string path)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         path = ExpandPathVariables(path);
@@ -637,13 +637,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public AssemblyName GetAssemblyName(string path)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         path = ExpandPathVariables(path);
@@ -654,7 +654,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
     #endregion
