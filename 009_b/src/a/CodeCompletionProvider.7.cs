@@ -76,7 +76,7 @@ namespace a
 						context.FoundSymbol = members.MemberAt(0);
 						context.FoundSymbolOwner = target;
 					}
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
 					// Indexer arguments are consumed only for properties with parameters; any
 					// argument that fails to evaluate stops the lookup as Failed with result
 					// holding that error.
@@ -130,7 +130,7 @@ namespace a
 					{
 						node = node.NextSibling(true);
 						target.GetEventProcs(access, name, EventProcKind.Raise, members);
-						if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+						if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 						ڄ.ArgumentList args = new ڄ.ArgumentList();
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
@@ -212,11 +212,11 @@ namespace a
 							result = typeError;
 							return LookupOutcome.Failed;
 						}
-						if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
+						if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
 						args.GenericArguments = typeArgs;
 						node = node.NextSibling(true);
 					}
-					else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+					else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 					// A method without an argument list is still matched, with an empty argument
 					// set, so parameterless overloads resolve.
 					if (node is b.ArgumentList)
@@ -360,7 +360,7 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+				if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 				if (node is b.ArgumentList)
 				{
 					bool hasError = false;
@@ -488,7 +488,7 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
+				if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
 				if (hasParameters && nextNode is IndexerArgumentsNode)
 				{
 					node = nextNode;
@@ -531,7 +531,7 @@ namespace a
 				{
 					node = node.NextSibling(true);
 					target.GetStaticEventProcs(access, name, EventProcKind.Raise, members);
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 					ڄ.ArgumentList args = new ڄ.ArgumentList();
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
@@ -609,11 +609,11 @@ namespace a
 						result = typeError;
 						return LookupOutcome.Failed;
 					}
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
 					args.GenericArguments = typeArgs;
 					node = node.NextSibling(true);
 				}
-				else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+				else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 				if (node is b.ArgumentList)
 				{
 					b.ArgumentList argumentList = node as b.ArgumentList;

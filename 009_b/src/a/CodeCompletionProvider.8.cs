@@ -427,7 +427,7 @@ namespace a
                 }
                 // The extension receiver is hidden from the hint, so parameters are shifted by
                 // one. For example, a three-parameter extension shows two.
-                b.ᄃ[] parameters = new b.ᄃ[member.ᇠ - (isExtension ? 1 : 0)];
+                b.ParameterSignature[] parameters = new b.ParameterSignature[member.ᇠ - (isExtension ? 1 : 0)];
                 for (int j = 0; j < parameters.Length; j++)
                 {
                     ڄ.ᄠ parameter = member.ᇡ(j + (isExtension ? 1 : 0));
@@ -462,7 +462,7 @@ namespace a
                         sb.Append(" := ");
                         sb.Append(this.䀃(initializer));
                     }
-                    parameters[j] = new b.ᄃ(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
+                    parameters[j] = new b.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
                 }
                 string caption = "";
                 if (member.ᇪ == ڄ.MemberKind.Constructor)
@@ -480,13 +480,13 @@ namespace a
                 {
                     caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
                 }
-                b.ᄁ item = new b.ᄁ(caption, ((member.ᇥ.ৼ != null) ? (" : " + FormatContextTypeName(context, base.ᇤ(type, genericArgs, member.ᇥ.ৼ))) : ""), this.䀒(member), parameters);
+                b.MethodSignature item = new b.MethodSignature(caption, ((member.ᇥ.ৼ != null) ? (" : " + FormatContextTypeName(context, base.ᇤ(type, genericArgs, member.ᇥ.ৼ))) : ""), this.䀒(member), parameters);
                 if (member.ᆸ > 0)
                 {
-                    item.䋧 = new List<b.䋬>();
+                    item.GenericParameters = new List<b.GenericParameterSignature>();
                     for (int k = 0; k < member.ᆸ; k++)
                     {
-                        item.䋧.Add(new b.䋬(member.ᆹ(k).ᆷ, this.䀒(member.ᆹ(k))));
+                        item.GenericParameters.Add(new b.GenericParameterSignature(member.ᆹ(k).ᆷ, this.䀒(member.ᆹ(k))));
                     }
                 }
                 context.䊿.ݯ(item);

@@ -50,7 +50,7 @@ namespace CompilerCore
   public class ImplicitSelectorValue : ExpressionNode
   {
     public override ValueKind ValueKind { get { return ValueKind.ImplicitSelectorExpression; } }
-    public MethodSignature Signature { get; set; }
+    public ڄ.MethodSignature Signature { get; set; }
     public TypeReference AnonymousType { get; set; }
   }
 

@@ -270,7 +270,7 @@ namespace a
       get
       {
         // Both modifiers must be present; either one alone reports false.
-        return (SourceNode.HasModifier(ځ.Modifier.Async) && SourceNode.HasModifier(ځ.Modifier.External));
+        return (SourceNode.HasModifier(Tokens.TokenKind.Async) && SourceNode.HasModifier(Tokens.TokenKind.External));
       }
     }
 
@@ -314,7 +314,7 @@ namespace a
         return result;
       }
       if (((node is b.MethodNode) 
-           && (((b.MethodNode)(node)).HasModifier(ځ.Modifier.External) == true)))
+           && (((b.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
       {
         return result;
       }
@@ -532,7 +532,7 @@ namespace a
     
     public bool IsIterator()
     {
-      return SourceNode.HasModifier(ځ.Modifier.Iterator);
+      return SourceNode.HasModifier(Tokens.TokenKind.Iterator);
     }
     
     public bool HasAttribute(string name)
@@ -560,7 +560,7 @@ namespace a
         return false;
       }
       if (((node is b.MethodNode) 
-           && (((b.MethodNode)(node)).HasModifier(ځ.Modifier.External) == true)))
+           && (((b.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
       {
         return false;
       }
@@ -603,8 +603,8 @@ namespace a
     {
       get
       {
-        if (((SourceNode.HasModifier(ځ.Modifier.Override) || SourceNode.HasModifier(ځ.Modifier.Virtual)) 
-              || (SourceNode.HasModifier(ځ.Modifier.Empty) || declaringType.IsInterface)))
+        if (((SourceNode.HasModifier(Tokens.TokenKind.Override) || SourceNode.HasModifier(Tokens.TokenKind.Virtual)) 
+              || (SourceNode.HasModifier(Tokens.TokenKind.Empty) || declaringType.IsInterface)))
         {
           return true;
         }
@@ -614,7 +614,7 @@ namespace a
     
     public bool IsVirtualSlot
     {
-      get { return SourceNode.HasModifier(ځ.Modifier.Virtual); }
+      get { return SourceNode.HasModifier(Tokens.TokenKind.Virtual); }
     }
     
     public bool IsExternal
@@ -658,14 +658,14 @@ namespace a
     
     public bool IsAbstractMember
     {
-      get { return SourceNode.HasModifier(ځ.Modifier.Abstract); }
+      get { return SourceNode.HasModifier(Tokens.TokenKind.Abstract); }
     }
     
     public bool HasNoBody
     {
       get
       {
-        if ((SourceNode.HasModifier(ځ.Modifier.Empty) || declaringType.IsInterface))
+        if ((SourceNode.HasModifier(Tokens.TokenKind.Empty) || declaringType.IsInterface))
         {
           return true;
         }

@@ -8,7 +8,7 @@ namespace a
     /// <summary>
     /// Mutable bag of state for one completion request.
     /// </summary>
-    public class SymbolContext
+    public partial class SymbolContext
     {
         private CompletionMode fKind;
         private SourcePosition fPosition;
@@ -221,7 +221,7 @@ namespace a
     /// Doubly linked node in the chain of syntax nodes around the caret; links are not kept
     /// consistent automatically.
     /// </summary>
-    public class ChainLink
+    public partial class ChainLink
     {
         private SyntaxNode fNode;
         private ChainLink fNext;
