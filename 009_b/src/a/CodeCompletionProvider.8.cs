@@ -67,34 +67,34 @@ namespace a
                     case b.BinaryOperator.Add:
                         // Adding an integer to an unmanaged pointer, or to a type of kind 203,
                         // keeps the left type. Pointer arithmetic does not widen to an integer.
-                        if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) || ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል)))
+                        if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.TypeCode)) || ((leftType.TypeCode == 203) && ڄ.ڇ.ڤ(rightType.TypeCode)))
                         {
                             resultType = leftType;
                         }
-                        else if (((leftType.ል == 203) && (rightType.ል == 203)) && ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                        else if (((leftType.TypeCode == 203) && (rightType.TypeCode == 203)) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        else if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             // Two integer operands get the common type chosen by the base class,
                             // rather than the left type.
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        else if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
                         {
                             // For two floating operands, the left type wins when the ڥ check holds
                             // on it; otherwise the right type is used.
-                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            if (ڄ.ڇ.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
                             }
                             resultType = rightType;
                         }
-                        else if ((leftType.ል == 13) || (leftType.ል == 2))
+                        else if ((leftType.TypeCode == 13) || (leftType.TypeCode == 2))
                         {
-                            if ((rightType.ል == 13) || (rightType.ል == 2))
+                            if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
                                 resultType = this.Ꮲ;
                             }
@@ -102,21 +102,21 @@ namespace a
                         break;
 
                     case b.BinaryOperator.Subtract:
-                        if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        if ((leftType.TypeCode == 203) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) && (op == b.BinaryOperator.Subtract))
+                        else if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        else if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        else if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
                         {
-                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            if (ڄ.ڇ.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                             }
@@ -130,15 +130,15 @@ namespace a
                     case b.BinaryOperator.Multiply:
                     case b.BinaryOperator.Divide:
                     case b.BinaryOperator.Modulus:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
                         // This is a separate if, not else-if. When both integer and floating tests
                         // hold, the floating result overwrites the integer one.
-                        if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
                         {
-                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            if (ڄ.ڇ.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -148,7 +148,7 @@ namespace a
                         break;
 
                     case b.BinaryOperator.IntegerDivide:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
@@ -158,7 +158,7 @@ namespace a
                     // count does not affect the result.
                     case b.BinaryOperator.ShiftLeft:
                     case b.BinaryOperator.ShiftRight:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
@@ -167,19 +167,19 @@ namespace a
                     case b.BinaryOperator.And:
                     case b.BinaryOperator.Or:
                     case b.BinaryOperator.Xor:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if ((leftType == rightType) && (leftType.ል == 203))
+                        else if ((leftType == rightType) && (leftType.TypeCode == 203))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        else if ((leftType.TypeCode == 203) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((rightType.ል == 203) && ڄ.ڇ.ڤ(leftType.ል))
+                        else if ((rightType.TypeCode == 203) && ڄ.ڇ.ڤ(leftType.TypeCode))
                         {
                             resultType = rightType;
                         }
@@ -193,29 +193,29 @@ namespace a
                     case b.BinaryOperator.Greater:
                     case b.BinaryOperator.LessOrEqual:
                     case b.BinaryOperator.GreaterOrEqual:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
                         {
                             // Ordering between integers is accepted when the two Ꮍ values match or
                             // the two Ꮎ values differ.
-                            if ((ڄ.ڇ.Ꮍ(leftType.ል) == ڄ.ڇ.Ꮍ(rightType.ል)) || (ڄ.ڇ.Ꮎ(leftType.ል) != ڄ.ڇ.Ꮎ(rightType.ል)))
+                            if ((ڄ.ڇ.Ꮍ(leftType.TypeCode) == ڄ.ڇ.Ꮍ(rightType.TypeCode)) || (ڄ.ڇ.Ꮎ(leftType.TypeCode) != ڄ.ڇ.Ꮎ(rightType.TypeCode)))
                             {
                                 resultType = this.Ꮶ;
                             }
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        else if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
                         {
                             resultType = this.Ꮶ;
                         }
-                        else if ((leftType.ል == 203) && (rightType.ል == 203))
+                        else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203))
                         {
-                            if (ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                            if (ڄ.OverloadResolver.Compare(leftType, rightType, false))
                             {
                                 resultType = this.Ꮶ;
                             }
                         }
-                        else if ((leftType.ል == 13) || (leftType.ል == 2))
+                        else if ((leftType.TypeCode == 13) || (leftType.TypeCode == 2))
                         {
-                            if ((rightType.ል == 13) || (rightType.ል == 2))
+                            if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
                                 resultType = this.Ꮶ;
                             }
@@ -225,9 +225,9 @@ namespace a
                     case b.BinaryOperator.Equal:
                     case b.BinaryOperator.NotEqual:
                         // Equality needs either side to be assignable to the other. It is refused
-                        // when either side is a CompilerDirective, and for two value types whose ል
+                        // when either side is a CompilerDirective, and for two value types whose TypeCode
                         // is -1.
-                        if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.ል == -1))))
+                        if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
                         {
                             resultType = this.Ꮶ;
                         }
@@ -291,7 +291,7 @@ namespace a
                     base.FindBestMatch(null, null, 㿰, leftType, operators, arguments);
                     if (operators.Count > 0)
                     {
-                        resultType = base.ᇤ(leftType, arguments.ᗩ, operators.ᇑ(0).ᇥ.ৼ);
+                        resultType = base.ᇤ(leftType, arguments.ᗩ, operators.GetItem(0).Result.Type);
                     }
                     else
                     {
@@ -300,7 +300,7 @@ namespace a
                         base.FindBestMatch(null, null, 㿰, rightType, operators, arguments);
                         if (operators.Count > 0)
                         {
-                            resultType = base.ᇤ(rightType, arguments.ᗩ, operators.ᇑ(0).ᇥ.ৼ);
+                            resultType = base.ᇤ(rightType, arguments.ᗩ, operators.GetItem(0).Result.Type);
                         }
                     }
                 }
@@ -363,7 +363,7 @@ namespace a
             IList<ڄ.TypeReference> originalArgs = genericArgs;
             for (int i = 0; i < members.Count; i++)
             {
-                ڄ.Member member = members.ᇑ(i);
+                ڄ.Member member = members.GetItem(i);
                 if ((typeArgs != null) && (member.ᆸ != typeArgs.Units.Count))
                 {
                     continue;
@@ -375,9 +375,9 @@ namespace a
                 // kept.
                 for (int k = 0; k < i; k++)
                 {
-                    ڄ.Member other = members.ᇑ(k);
+                    ڄ.Member other = members.GetItem(k);
                     ڄ.TypeReference otherOwner = base.ᑷ(type, (ڄ.ᄐ)other);
-                    if (other.ᇠ != member.ᇠ)
+                    if (other.ParameterCount != member.ParameterCount)
                     {
                         continue;
                     }
@@ -385,13 +385,13 @@ namespace a
                     {
                         continue;
                     }
-                    if (!ڄ.OverloadResolver.ذ(base.ᇤ(owner, null, member.ᇥ.ৼ), base.ᇤ(otherOwner, null, other.ᇥ.ৼ), true))
+                    if (!ڄ.OverloadResolver.Compare(base.ᇤ(owner, null, member.Result.Type), base.ᇤ(otherOwner, null, other.Result.Type), true))
                     {
                         continue;
                     }
-                    for (int p = 0; p < member.ᇠ; p++)
+                    for (int p = 0; p < member.ParameterCount; p++)
                     {
-                        if ((member.ᇡ(p).ᇣ != other.ᇡ(p).ᇣ) || !ڄ.OverloadResolver.ذ(base.ᇤ(owner, null, member.ᇡ(p).ৼ), base.ᇤ(otherOwner, null, other.ᇡ(p).ৼ), true))
+                        if ((member.GetParameter(p).ᇣ != other.GetParameter(p).ᇣ) || !ڄ.OverloadResolver.Compare(base.ᇤ(owner, null, member.GetParameter(p).Type), base.ᇤ(otherOwner, null, other.GetParameter(p).Type), true))
                         {
                             other = null;
                             break;
@@ -413,24 +413,24 @@ namespace a
                 // For an extension method with no explicit generic arguments, they are inferred by
                 // matching the first parameter against the receiver type. Members that do not
                 // match are skipped.
-                if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ᇠ > 0))
+                if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ParameterCount > 0))
                 {
                     genericArgs = new List<ڄ.TypeReference>();
                     for (int k = 0; k < member.ᆸ; k++)
                     {
                         genericArgs.Add(null);
                     }
-                    if (!base.س(member.ᇡ(0).ৼ, type, genericArgs))
+                    if (!base.س(member.GetParameter(0).Type, type, genericArgs))
                     {
                         continue;
                     }
                 }
                 // The extension receiver is hidden from the hint, so parameters are shifted by
                 // one. For example, a three-parameter extension shows two.
-                b.ParameterSignature[] parameters = new b.ParameterSignature[member.ᇠ - (isExtension ? 1 : 0)];
+                b.ParameterSignature[] parameters = new b.ParameterSignature[member.ParameterCount - (isExtension ? 1 : 0)];
                 for (int j = 0; j < parameters.Length; j++)
                 {
-                    ڄ.ᄠ parameter = member.ᇡ(j + (isExtension ? 1 : 0));
+                    ڄ.ᄠ parameter = member.GetParameter(j + (isExtension ? 1 : 0));
                     sb.Length = 0;
                     if (parameter.ᇢ)
                     {
@@ -455,7 +455,7 @@ namespace a
                     }
                     sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
                     sb.Append(": ");
-                    sb.Append(FormatContextTypeName(context, base.ᇤ(type, genericArgs, parameter.ৼ)));
+                    sb.Append(FormatContextTypeName(context, base.ᇤ(type, genericArgs, parameter.Type)));
                     ڄ.ConstantValue initializer = parameter.ሎ;
                     if (initializer != null)
                     {
@@ -480,7 +480,7 @@ namespace a
                 {
                     caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
                 }
-                b.MethodSignature item = new b.MethodSignature(caption, ((member.ᇥ.ৼ != null) ? (" : " + FormatContextTypeName(context, base.ᇤ(type, genericArgs, member.ᇥ.ৼ))) : ""), this.䀒(member), parameters);
+                b.MethodSignature item = new b.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.ᇤ(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
                 if (member.ᆸ > 0)
                 {
                     item.GenericParameters = new List<b.GenericParameterSignature>();
@@ -508,10 +508,10 @@ namespace a
             type.GetProperties(visibility, name, true, values);
             for (int i = values.Count - 1; i >= 0; i--)
             {
-                if (values.ᇑ(i).ᇠ != 1) values.ᓬ(i);
+                if (values.GetItem(i).ParameterCount != 1) values.ᓬ(i);
             }
             if (values.Count == 0) return null;
-            return values.ᇑ(0).ᇡ(0).ৼ;
+            return values.GetItem(0).GetParameter(0).Type;
         }
 
         /// <summary>
@@ -580,7 +580,7 @@ namespace a
                 return false;
             }
             ڄ.Member invoke = ڄ.OverloadResolver.ᒛ(base.ᇤ(owner, genericArgs, delegateType));
-            if ((invoke == null) || (invoke.ᇠ != method.䌦.ᆗ.Count))
+            if ((invoke == null) || (invoke.ParameterCount != method.䌦.ᆗ.Count))
             {
                 return false;
             }
@@ -590,7 +590,7 @@ namespace a
             // this point removes them in reverse order, so later lookups do not see them.
             for (int i = 0; i < method.䌦.ᆗ.Count; i++)
             {
-                locals[i] = new 䎥(this, context, method.䌦.ᆗ[i].sb, base.ᇤ(resolvedDelegate, invoke.ᇡ(i).ৼ));
+                locals[i] = new 䎥(this, context, method.䌦.ᆗ[i].sb, base.ᇤ(resolvedDelegate, invoke.GetParameter(i).Type));
                 context.䊺.Add(locals[i]);
             }
             b.SyntaxNode node = null;
@@ -615,11 +615,11 @@ namespace a
             }
             ڄ.TypeReference targetType = base.ᇤ(owner, genericArgs, delegateType);
             ڄ.TypeReference genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
-            if (invoke.ᇥ.ৼ != null)
+            if (invoke.Result.Type != null)
             {
                 // Unifying the declared return type with the body result fills genericArgs in
                 // place, and the caller reads it from there.
-                base.س(base.ᇤ(targetType, null, invoke.ᇥ.ৼ), genericResult, genericArgs);
+                base.س(base.ᇤ(targetType, null, invoke.Result.Type), genericResult, genericArgs);
             }
             method.䌼 = genericResult;
             bool flag = true;

@@ -229,7 +229,7 @@ namespace ڄ
     }
 
     /// <summary>The overload candidates a lookup collected (callers also name it ᄖ).</summary>
-    public class MethodList
+    public partial class MethodList
     {
         private readonly List<MethodSymbol> items = new List<MethodSymbol>();
 

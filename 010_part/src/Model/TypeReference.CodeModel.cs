@@ -18,4 +18,17 @@ namespace ڄ
     public abstract partial class TypeReference : Symbol
     {
     }
+
+    // The candidates list under the names the code model's provider reads it by.
+    public partial class MethodList
+    {
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol GetMember(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol MemberAt(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol ItemAt(int index) { return GetItem(index); }
+    }
 }
