@@ -210,7 +210,7 @@ namespace a {
         /// bindings.
         /// </summary>
         public ڄ.TypeReference Instantiate(ڄ.TypeReference type, ڄ.TypeReference owner) {
-        	return base.InstantiateType(type, null, owner);
+        	return base.InstantiateGenerics(type, null, owner);
         }
 
         /// <summary>

@@ -666,7 +666,7 @@ namespace a
           if (parameter.ৼ != null)
           {
             builder.Append(": ");
-            string text1 = this.FormatContextTypeName(context, base.ᇤ(type, parameter.ৼ));
+            string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, parameter.ৼ));
             string text2;
             // Only the first segment of a dotted type name is tested against the keywords, but the
             // "&" is put before the whole name.
@@ -685,7 +685,7 @@ namespace a
       if (((ڄ.ᄢ) member).ᇥ.ৼ != null)
       {
         builder.Append(": ");
-        string text1 = this.FormatContextTypeName(context, base.ᇤ(type, ((ڄ.ᄢ) member).ᇥ.ৼ));
+        string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, ((ڄ.ᄢ) member).ᇥ.ৼ));
         string text2;
         if (text1.IndexOf('.') >= 0)
           text2 = text1.Substring(0, text1.IndexOf('.'));

@@ -52,7 +52,7 @@ namespace a
 					}
 					// The result is set before the null-type check, but that check replaces it
 					// with an error, so a typeless field never reports Found.
-					result = new TypeValue(InstantiateType(target, ((TypedSymbol)field).Type));
+					result = new TypeValue(InstantiateGenerics(target, ((TypedSymbol)field).Type));
 					node = node.NextSibling(true);
 					if (((TypedSymbol)field).Type == null)
 					{
@@ -113,7 +113,7 @@ namespace a
 					}
 					// The property type is taken from the accessor's result and instantiated
 					// against target so generic owners yield concrete types.
-					target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					node = node.NextSibling(true);
 					return LookupOutcome.Found;
@@ -156,7 +156,7 @@ namespace a
 							context.FoundSymbol = members.MemberAt(0);
 							context.FoundSymbolOwner = target;
 						}
-						target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+						target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 						result = new TypeValue(target);
 						return LookupOutcome.Found;
 					}
@@ -177,7 +177,7 @@ namespace a
 						EventSymbol eventSymbol = target.GetEventForMethod(members.MemberAt(0));
 						if (eventSymbol != null) context.FoundSymbol = eventSymbol;
 					}
-					target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
+					target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
 					result = new TypeValue(target);
 					node = node.NextSibling(true);
 					return LookupOutcome.Found;
@@ -248,7 +248,7 @@ namespace a
 					}
 					// The return type is instantiated with both the owner's and the explicit
 					// method generic arguments.
-					target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					return LookupOutcome.Found;
 				}
@@ -442,7 +442,7 @@ namespace a
 				}
 				// Same rule as instance fields: a typeless static field ends as Failed despite the
 				// result set just before.
-				result = new TypeValue(InstantiateType(target, ((TypedSymbol)field).Type));
+				result = new TypeValue(InstantiateGenerics(target, ((TypedSymbol)field).Type));
 				node = node.NextSibling(true);
 				if (((TypedSymbol)field).Type == null)
 				{
@@ -517,7 +517,7 @@ namespace a
 					PropertySymbol property = target.GetPropertyForMethod(members.MemberAt(0));
 					if (property != null) context.FoundSymbol = property;
 				}
-				target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+				target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 				result = new TypeValue(target);
 				node = node.NextSibling(true);
 				return LookupOutcome.Found;
@@ -557,7 +557,7 @@ namespace a
 						context.FoundSymbol = members.MemberAt(0);
 						context.FoundSymbolOwner = target;
 					}
-					target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					return LookupOutcome.Found;
 				}
@@ -577,7 +577,7 @@ namespace a
 				}
 				// Static event used as a value: typed by the handler parameter of its add
 				// procedure.
-				target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
+				target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
 				result = new TypeValue(target);
 				node = node.NextSibling(true);
 				return LookupOutcome.Found;
@@ -641,7 +641,7 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+				target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 				result = new TypeValue(target);
 				return LookupOutcome.Found;
 			}

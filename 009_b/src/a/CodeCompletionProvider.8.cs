@@ -291,7 +291,7 @@ namespace a
                     base.FindBestMatch(null, null, 㿰, leftType, operators, arguments);
                     if (operators.Count > 0)
                     {
-                        resultType = base.ᇤ(leftType, arguments.ᗩ, operators.GetItem(0).Result.Type);
+                        resultType = base.InstantiateGenerics(leftType, arguments.ᗩ, operators.GetItem(0).Result.Type);
                     }
                     else
                     {
@@ -300,7 +300,7 @@ namespace a
                         base.FindBestMatch(null, null, 㿰, rightType, operators, arguments);
                         if (operators.Count > 0)
                         {
-                            resultType = base.ᇤ(rightType, arguments.ᗩ, operators.GetItem(0).Result.Type);
+                            resultType = base.InstantiateGenerics(rightType, arguments.ᗩ, operators.GetItem(0).Result.Type);
                         }
                     }
                 }
@@ -385,13 +385,13 @@ namespace a
                     {
                         continue;
                     }
-                    if (!ڄ.OverloadResolver.Compare(base.ᇤ(owner, null, member.Result.Type), base.ᇤ(otherOwner, null, other.Result.Type), true))
+                    if (!ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.Result.Type), base.InstantiateGenerics(otherOwner, null, other.Result.Type), true))
                     {
                         continue;
                     }
                     for (int p = 0; p < member.ParameterCount; p++)
                     {
-                        if ((member.GetParameter(p).ᇣ != other.GetParameter(p).ᇣ) || !ڄ.OverloadResolver.Compare(base.ᇤ(owner, null, member.GetParameter(p).Type), base.ᇤ(otherOwner, null, other.GetParameter(p).Type), true))
+                        if ((member.GetParameter(p).ᇣ != other.GetParameter(p).ᇣ) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.GetParameter(p).Type), base.InstantiateGenerics(otherOwner, null, other.GetParameter(p).Type), true))
                         {
                             other = null;
                             break;
@@ -455,7 +455,7 @@ namespace a
                     }
                     sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
                     sb.Append(": ");
-                    sb.Append(FormatContextTypeName(context, base.ᇤ(type, genericArgs, parameter.Type)));
+                    sb.Append(FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, parameter.Type)));
                     ڄ.ConstantValue initializer = parameter.ሎ;
                     if (initializer != null)
                     {
@@ -480,7 +480,7 @@ namespace a
                 {
                     caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
                 }
-                b.MethodSignature item = new b.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.ᇤ(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
+                b.MethodSignature item = new b.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
                 if (member.ᆸ > 0)
                 {
                     item.GenericParameters = new List<b.GenericParameterSignature>();
@@ -579,18 +579,18 @@ namespace a
             {
                 return false;
             }
-            ڄ.Member invoke = ڄ.OverloadResolver.ᒛ(base.ᇤ(owner, genericArgs, delegateType));
+            ڄ.Member invoke = ڄ.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
             if ((invoke == null) || (invoke.ParameterCount != method.䌦.ᆗ.Count))
             {
                 return false;
             }
-            ڄ.TypeReference resolvedDelegate = base.ᇤ(owner, genericArgs, delegateType);
+            ڄ.TypeReference resolvedDelegate = base.InstantiateGenerics(owner, genericArgs, delegateType);
             䎥[] locals = new 䎥[method.䌦.ᆗ.Count];
             // Parameters are typed from Invoke and added as temporary locals. Every exit after
             // this point removes them in reverse order, so later lookups do not see them.
             for (int i = 0; i < method.䌦.ᆗ.Count; i++)
             {
-                locals[i] = new 䎥(this, context, method.䌦.ᆗ[i].sb, base.ᇤ(resolvedDelegate, invoke.GetParameter(i).Type));
+                locals[i] = new 䎥(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
                 context.䊺.Add(locals[i]);
             }
             b.SyntaxNode node = null;
@@ -613,13 +613,13 @@ namespace a
                 }
                 return false;
             }
-            ڄ.TypeReference targetType = base.ᇤ(owner, genericArgs, delegateType);
+            ڄ.TypeReference targetType = base.InstantiateGenerics(owner, genericArgs, delegateType);
             ڄ.TypeReference genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
             if (invoke.Result.Type != null)
             {
                 // Unifying the declared return type with the body result fills genericArgs in
                 // place, and the caller reads it from there.
-                base.س(base.ᇤ(targetType, null, invoke.Result.Type), genericResult, genericArgs);
+                base.س(base.InstantiateGenerics(targetType, null, invoke.Result.Type), genericResult, genericArgs);
             }
             method.䌼 = genericResult;
             bool flag = true;

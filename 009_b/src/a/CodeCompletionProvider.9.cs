@@ -42,13 +42,13 @@ public partial class CodeCompletionProvider : OverloadResolver
             // A named parameter list takes its names and types from the signature found in the
             // first Invoke parameter. If that does not resolve to a LambdaSignature, no locals are
             // declared.
-            signature = Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethod)invoke).GetParameter(0).Type)) as LambdaSignature;
+            signature = InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)) as LambdaSignature;
             if (signature != null)
             {
                 locals = new LocalVariable[signature.Members.Length];
                 for (i = 0; i < locals.Length; i++)
                 {
-                    locals[i] = new LocalVariable(this, context, signature.Members[i].Name, Resolve(contextType, typeArguments, Resolve(delegateType, signature.Members[i].Type)));
+                    locals[i] = new LocalVariable(this, context, signature.Members[i].Name, InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, signature.Members[i].Type)));
                     context.Locals.Add((IEntity)locals[i]);
                 }
             }
@@ -57,7 +57,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         {
             // An unnamed parameter list declares a single local typed from the first Invoke
             // parameter. This needs Invoke to have at least one parameter.
-            single = new LocalVariable(this, context, lambda.Parameters.Name, Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethod)invoke).GetParameter(0).Type)));
+            single = new LocalVariable(this, context, lambda.Parameters.Name, InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)));
             context.Locals.Add((IEntity)single);
             locals = new LocalVariable[] { single };
         }
@@ -75,7 +75,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         if (lambda.Kind == LambdaKind.TwoParameters)
         {
             string[] names = new string[] { lambda.Parameters.Name, lambda.SecondParameterName };
-            bodyResult = new TypeResult(new LambdaSignature(context, this, names, new TypeReference[] { Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethod)invoke).GetParameter(0).Type)), Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethod)invoke).GetParameter(1).Type)) }));
+            bodyResult = new TypeResult(new LambdaSignature(context, this, names, new TypeReference[] { InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)), InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(1).Type)) }));
         }
         else
         {
@@ -102,7 +102,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         // that name.
         if (typeNameLength > 0) bodyResult = CreateLambdaResult(context, lambda.Parameters, locals, lambda.TypeName, bodyResult);
         bodyType = GetResultType((DisplayContext)null, bodyResult);
-        returnType = Resolve(delegateType, ((IMethod)invoke).ReturnParameter.Type);
+        returnType = InstantiateGenerics(delegateType, ((IMethod)invoke).ReturnParameter.Type);
         // A nullable Boolean body is accepted where the delegate returns Boolean. Every other pair
         // goes through the normal assignability test.
         if (bodyType != null && bodyType.IsNullable && bodyType.GetGenInstParam(0) == BooleanType && returnType == BooleanType) result = true; else result = IsAssignable(returnType, bodyType, typeArguments);

@@ -255,7 +255,7 @@ namespace a {
           if (i > 0)
             l_builder.Append(',');
           // Parameter types are instantiated against the declaring type before naming.
-          l_builder.Append(GetTypeName(base.InstantiateType(aProperty.DeclaringType, l_param.ParameterType)));
+          l_builder.Append(GetTypeName(base.InstantiateGenerics(aProperty.DeclaringType, l_param.ParameterType)));
         }
         l_builder.Append(')');
       }

@@ -46,7 +46,7 @@ namespace a {
     /// </summary>
     public ڄ.TypeReference ResolvedType {
       get {
-        return this.declaringType.Owner.InstantiateType(this.declaringType, this.parameter.ResolvedType);
+        return this.declaringType.Owner.InstantiateGenerics(this.declaringType, this.parameter.ResolvedType);
       }
     }
 
