@@ -59,3 +59,23 @@ namespace AssemblyModel
     public TypeReference RefersTo { get; set; }
   }
 }
+
+namespace AssemblyModel
+{
+  using System.Reflection;
+
+  /// <summary>
+  /// A referenced assembly as the provider records it: its name (null when it could not be
+  /// loaded) and whether only its exported types were read (IsResolved).
+  /// </summary>
+  public class AssemblyEntry
+  {
+    public AssemblyEntry(AssemblyName assembly)
+    {
+      Assembly = assembly;
+    }
+
+    public AssemblyName Assembly { get; private set; }
+    public bool IsResolved { get; set; }
+  }
+}

@@ -91,9 +91,9 @@ namespace a {
             }
         }
         /// <summary>
-        /// Looks up in lookupScope with no member, and returns no result to the caller.
+        /// Looks up in MatchContext with no member, and returns no result to the caller.
         /// </summary>
-        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.MethodList use, ڄ.ArgumentList arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
+        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.MethodList use, ڄ.ArgumentList arguments) { FindBestMatch(null, name, MatchContext, expectedType, use, arguments); }
 
         /// <summary>
         /// Renders a type as source text. In order: an integer range as "low .. high", an array as

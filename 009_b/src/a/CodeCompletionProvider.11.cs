@@ -18,7 +18,7 @@ namespace a
       // A keyword just before the cursor cancels completion, because no attribute target or name
       // can follow it.
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Keyword)
-        throw new CompletionAbortedException("");
+        throw new Parsing.CompletionUnavailableException("");
 
       if (context.Current.Previous == null
           || context.Current.Previous.Node.NodeType == MessageCode.Comma
@@ -156,7 +156,7 @@ namespace a
         context.Current = context.Current.Previous;
         return CompleteAt(context, items);
       }
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteVisibility(SymbolContext context, IDEListItemCollection items)
@@ -228,7 +228,7 @@ namespace a
       // returns false, and otherwise completion is cancelled.
       if (context.Items.Count > 0)
         return false;
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteAttributeEnd(SymbolContext context, IDEListItemCollection items)
@@ -236,7 +236,7 @@ namespace a
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Bracket
           && context.Current.Previous.Node.Token.Type == TokenType.CloseBracket)
         return false;
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteParameters(SymbolContext context, IDEListItemCollection items)
@@ -271,7 +271,7 @@ namespace a
         context.Current = context.Current.Previous;
         return CompleteAt(context, items);
       }
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteNothing(SymbolContext context, IDEListItemCollection items) => false;
@@ -356,7 +356,7 @@ namespace a
           // Overridable properties are listed only for a declaration without parameters and with a
           // known scope; anything else cancels the whole completion.
           if ((context.Current.Node as IndexerDeclaration).HasParameters || context.Scope == null)
-            throw new CompletionAbortedException("");
+            throw new Parsing.CompletionUnavailableException("");
 
           MethodList members = new MethodList();
           List<PropertyAccessors> properties = new List<PropertyAccessors>();
@@ -414,9 +414,9 @@ namespace a
         }
 
         if (previous.NodeType == MessageCode.Value137)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Bracket)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Identifier)
           return CollectCompletions(context, GetTypeName(context, previous), items);
 
@@ -534,11 +534,11 @@ namespace a
       {
         SyntaxNode previous = context.Current.Previous.Node;
         if (previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Property)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Value137)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Bracket)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Identifier)
           return CollectCompletions(context, GetTypeName(context, previous), items);
 
@@ -615,7 +615,7 @@ namespace a
         // node is the assignment target.
         if (context.Current.Previous.Node.NodeType == MessageCode.Keyword
             || ReferenceEquals(context.Current.Previous.Node, (context.Current.Node as AssignmentNode).Target))
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (context.Current.Previous.Node.NodeType == MessageCode.Identifier)
           return CollectCompletions(context, GetExpressionText(context, context.Current.Previous.Node, true), items);
       }

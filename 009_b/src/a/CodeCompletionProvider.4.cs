@@ -30,7 +30,7 @@ namespace a
 					AnonymousMethodValue anonymousMethod = new AnonymousMethodValue();
 
 					TypeReference classType = this.ResolveTypeName(NameHelper.Parse(className));
-					ResolutionContext context = new ResolutionContext(this.㿧, this, classType, null);
+					ResolutionContext context = new ResolutionContext(MatchContext, this, classType, null);
 
 					anonymousMethod.SelfValue = new ExtendedTypeValue(classType);
 					anonymousMethod.MethodName = NameHelper.Parse(methodName);
@@ -134,7 +134,7 @@ namespace a
 			// invariant culture so the key never depends on the current locale.
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "E:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(member.MemberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -150,7 +150,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -166,7 +166,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -186,7 +186,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "F:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(memberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -202,7 +202,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "T:{0}", XmlDocIds.GetTypeId(type, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -220,7 +220,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "E:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(member.MemberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -236,7 +236,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -252,7 +252,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -270,7 +270,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "F:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(memberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -286,7 +286,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "T:{0}", XmlDocIds.GetTypeId(type, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -427,7 +427,7 @@ namespace a
 					if (OverloadResolver.IsSameType(paramType, base.MulticastDelegateType, false))
 						return true;
 
-					if (paramType != null && paramType.IsDelegate && this.FindValidDelegateMethod(this.㿧, argument.Value as AnonymousMethodValue, ownerType, genericArgs, paramType) != null)
+					if (paramType != null && paramType.IsDelegate && this.FindValidDelegateMethod(MatchContext, argument.Value as AnonymousMethodValue, ownerType, genericArgs, paramType) != null)
 						return true;
 
 					return false;

@@ -347,11 +347,11 @@ namespace a
 			for (int index = 0, last = (arguments == null ? 0 : arguments.Length) - 1; index <= last; index++) argumentSet.AddArgument().Value = arguments[index];
 			if ((genericArguments == null ? 0 : genericArguments.Length) > 0) argumentSet.GenericArguments = new List<TypeReference>(genericArguments);
 			sourceType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, sourceType), methodName, methods);
-			resolutionContext.Tag = context;
+			MatchContext.Tag = context;
 			// Extension methods are searched only when the type itself has no method of that name.
 			// The source is then inserted as the first argument, to act as the extension receiver.
 			if (methods.Count == 0 && context.Document?.GetSymbolTable(true) != null) { argumentSet.InsertArgument(0).Value = source; context.Document.GetSymbolTable(true).FindExtensionMethods(methodName, methods); }
-			FindBestMatch(null, displayName, resolutionContext, sourceType, methods, argumentSet);
+			FindBestMatch(null, displayName, MatchContext, sourceType, methods, argumentSet);
 			if (methods.Count == 0) return new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.ErrQueryMethodNotFound(displayName));
 			// The first remaining candidate after FindBestMatch is the one whose return type is
 			// used.

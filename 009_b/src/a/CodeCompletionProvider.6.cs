@@ -89,10 +89,10 @@ namespace a
                         node = node.NextSibling(true);
                     }
 
-                    matchContext.Owner = context;
+                    MatchContext.Owner = context;
                     // FindBestMatch narrows members in place. Zero members left means no overload
                     // fits, and the first member left is taken as the chosen one.
-                    FindBestMatch((Binder)null, "", matchContext, context.Scope, members, arguments);
+                    FindBestMatch((ڄ.SourceLocation)null, "", MatchContext, context.Scope, members, arguments);
                     if (members.Count == 0) return new ErrorValue(Resources.NoOverloadMatches(nameNode.GetString(false)));
                     if (context.First.Node == nameNode) context.ResultContext = members.ItemAt(0);
                     return new TypedValue(((Method)members.ItemAt(0)).Result.Type);
@@ -395,8 +395,8 @@ namespace a
                             }
                         }
 
-                        matchContext.Owner = context;
-                        FindBestMatch((Binder)null, identifierKey, matchContext, type, members, arguments);
+                        MatchContext.Owner = context;
+                        FindBestMatch((ڄ.SourceLocation)null, identifierKey, MatchContext, type, members, arguments);
                         // Only a unique match succeeds. No match, or an ambiguous one, falls
                         // through to the not-a-member error below.
                         if (members.Count == 1)

@@ -92,11 +92,11 @@ namespace a
 							args.AddArgument().Value = result;
 						}
 					}
-					bestMatchContext.State = context;
+					MatchContext.State = context;
 					// FindBestMatch narrows members in place to the overloads that fit args; an
 					// empty list afterwards means no overload matched. Hover data is set again
 					// here so it points at the chosen overload, not the first candidate.
-					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -144,8 +144,8 @@ namespace a
 							args.AddArgument().Value = result;
 						}
 						node = node.NextSibling(true);
-						bestMatchContext.State = context;
-						FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+						MatchContext.State = context;
+						FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 						if (members.Count == 0)
 						{
 							result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -164,7 +164,7 @@ namespace a
 					// the add procedure, i.e. the handler type. No overload matching is done here,
 					// so the first add procedure is used.
 					target.GetEventProcs(access, name, EventProcKind.Add, members);
-					bestMatchContext.State = context;
+					MatchContext.State = context;
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -234,8 +234,8 @@ namespace a
 						}
 						node = node.NextSibling(true);
 					}
-					bestMatchContext.State = context;
-					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					MatchContext.State = context;
+					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -411,8 +411,8 @@ namespace a
 					if (hasError) return LookupOutcome.Failed;
 					node = node.NextSibling(true);
 				}
-				bestMatchContext.State = context;
-				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				MatchContext.State = context;
+				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					// startNode may be null here when the constructor was reached through a "."
@@ -501,8 +501,8 @@ namespace a
 						args.AddArgument().Value = result;
 					}
 				}
-				bestMatchContext.State = context;
-				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				MatchContext.State = context;
+				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					// Unlike the other branches, the error text comes from node, which at this
@@ -545,8 +545,8 @@ namespace a
 						args.AddArgument().Value = result;
 					}
 					node = node.NextSibling(true);
-					bestMatchContext.State = context;
-					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					MatchContext.State = context;
+					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -562,7 +562,7 @@ namespace a
 					return LookupOutcome.Found;
 				}
 				target.GetStaticEventProcs(access, name, EventProcKind.Add, members);
-				bestMatchContext.State = context;
+				MatchContext.State = context;
 				if (members.Count == 0)
 				{
 					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -629,8 +629,8 @@ namespace a
 					}
 					node = node.NextSibling(true);
 				}
-				bestMatchContext.State = context;
-				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				MatchContext.State = context;
+				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));

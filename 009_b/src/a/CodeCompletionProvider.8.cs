@@ -287,8 +287,8 @@ namespace a
                     // The left operand's operators are searched first; the right operand's are
                     // searched only when no left overload survives matching.
                     leftType.GetBinOperators(op, operators);
-                    㿰.ݩ = context;
-                    base.FindBestMatch(null, null, 㿰, leftType, operators, arguments);
+                    MatchContext.ݩ = context;
+                    base.FindBestMatch(null, null, MatchContext, leftType, operators, arguments);
                     if (operators.Count > 0)
                     {
                         resultType = base.InstantiateGenerics(leftType, arguments.ᗩ, operators.GetItem(0).Result.Type);
@@ -296,8 +296,8 @@ namespace a
                     else
                     {
                         rightType.GetBinOperators(op, operators);
-                        㿰.ݩ = context;
-                        base.FindBestMatch(null, null, 㿰, rightType, operators, arguments);
+                        MatchContext.ݩ = context;
+                        base.FindBestMatch(null, null, MatchContext, rightType, operators, arguments);
                         if (operators.Count > 0)
                         {
                             resultType = base.InstantiateGenerics(rightType, arguments.ᗩ, operators.GetItem(0).Result.Type);
@@ -561,13 +561,13 @@ namespace a
 
         /// <summary>
         /// Infers an anonymous method's result from the delegate it is assigned to. A generic type
-        /// compatible with ᐃ is first unwrapped to its first argument. The method fails when the
+        /// compatible with TargetType is first unwrapped to its first argument. The method fails when the
         /// delegate is not a delegate type, the context is null, or the parameter count differs
         /// from Invoke.
         /// </summary>
         internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, b.LambdaExpression method, IList<ڄ.TypeReference> genericArgs)
         {
-            if (((this.ᐃ != null) && this.ᐃ.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericInstance))
+            if (((TargetType != null) && TargetType.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericInstance))
             {
                 delegateType = (delegateType as ڄ.GenericInstance).ᔍ[0];
             }
@@ -585,12 +585,12 @@ namespace a
                 return false;
             }
             ڄ.TypeReference resolvedDelegate = base.InstantiateGenerics(owner, genericArgs, delegateType);
-            䎥[] locals = new 䎥[method.䌦.ᆗ.Count];
+            LocalVariable[] locals = new LocalVariable[method.䌦.ᆗ.Count];
             // Parameters are typed from Invoke and added as temporary locals. Every exit after
             // this point removes them in reverse order, so later lookups do not see them.
             for (int i = 0; i < method.䌦.ᆗ.Count; i++)
             {
-                locals[i] = new 䎥(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
+                locals[i] = new LocalVariable(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
                 context.䊺.Add(locals[i]);
             }
             b.SyntaxNode node = null;

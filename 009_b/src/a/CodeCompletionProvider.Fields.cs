@@ -1,0 +1,82 @@
+namespace a
+{
+  using System;
+  using System.Collections;
+  using System.Collections.Generic;
+  using System.Collections.Specialized;
+  using AssemblyModel;
+  using b;
+  using ڄ;
+
+  // The provider's state its methods read and set that its first files do not declare (some
+  // under the obfuscated names the callers use).
+  public partial class CodeCompletionProvider
+  {
+    // Documents, units and types.
+    internal Dictionary<string, TypeReference> GlobalTypes = new Dictionary<string, TypeReference>();
+    private List<TypeReference> 㿯;                        // types collected from documents, waiting for their outer type
+    private List<TypeReference> 㿲 = new List<TypeReference>();   // source types kept across an assembly rebuild
+    private List<TypeReference> 㿱 = new List<TypeReference>();
+    private List<TypeReference> knownTypes;
+    private Dictionary<string, TypeReference> symbolCache;
+    private TypeReference 㿳;                              // the CALLINGCONVENTION enum symbol
+    private Hashtable typeTable;
+
+    // Referenced assemblies, by path.
+    private Dictionary<string, AssemblyEntry> ㇶ = new Dictionary<string, AssemblyEntry>();
+
+    // Recently chosen names per scope, and when expired scopes were last dropped.
+    private Dictionary<string, RecentItems> 㿩 = new Dictionary<string, RecentItems>();
+    private DateTime 㿪;
+
+    // The context overload resolution runs in (the request is put in it before each match).
+    private CompletionMatchContext resolutionContext;
+
+    // Settings and flags.
+    private StringCollection conditionalDefines = new StringCollection();
+    private StringCollection searchPaths;
+    private bool allLoaded;
+    private bool initialized;
+    private bool isModified;
+    private bool allowUnsafe;
+    private bool 㿶;
+    private bool 㿫;
+    private bool 㿷;                                       // load the XML documentation beside each assembly
+    private bool 㿮;
+    private string languageName;
+    private ResolutionContext typeContext;
+    private TokenList parser;
+    private List<string> keywords;
+    private List<string> directives;
+
+    /// <summary>The types found by name (the symbol cache).</summary>
+    internal Dictionary<string, TypeReference> TypeCache
+    {
+      get { return symbolCache; }
+    }
+
+    /// <summary>
+    /// The expression tree type (Expression`1): a lambda passed for it is checked against the
+    /// delegate it wraps.
+    /// </summary>
+    internal TypeReference ExpressionType
+    {
+      get { return FExpressionOfTypeDef; }
+    }
+
+    /// <summary>The same as ExpressionType.</summary>
+    internal TypeReference TargetType
+    {
+      get { return FExpressionOfTypeDef; }
+    }
+
+    private CompletionMatchContext MatchContext
+    {
+      get
+      {
+        if (resolutionContext == null) resolutionContext = new CompletionMatchContext(this);
+        return resolutionContext;
+      }
+    }
+  }
+}
