@@ -52,8 +52,8 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
             ParameterModifier result = ParameterModifier.None;
             if (declaration.Modifier != null)
             {
-                if (declaration.Modifier.Token.Kind == Token.DescriptionType.VarKeyword) result = ParameterModifier.Var;
-                else if (declaration.Modifier.Token.Kind == Token.DescriptionType.OutKeyword) result = ParameterModifier.Out;
+                if (declaration.Modifier.Token.Kind == Tokens.TokenKind.Var) result = ParameterModifier.Var;
+                else if (declaration.Modifier.Token.Kind == Tokens.TokenKind.Out) result = ParameterModifier.Out;
             }
             return result;
         }
@@ -117,7 +117,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         {
             // The paramarray attribute or the params modifier each mark a parameter array.
             if (declaration.Attributes.Find("paramarray") != null) return true;
-            return declaration.Modifier != null && declaration.Modifier.Token.Kind == Token.DescriptionType.ParamsKeyword;
+            return declaration.Modifier != null && declaration.Modifier.Token.Kind == Tokens.TokenKind.Params;
         }
     }
 

@@ -22,7 +22,7 @@ public sealed class Rule_NewExpression : ParseNode {
         AddChild(identifier);
         // The argument list is optional; Arguments stays null when no left parenthesis follows the
         // identifier.
-        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -79,19 +79,19 @@ public class Rule_IndexedElement : ParseNode {
         // The index identifier is parsed but never added as a child, so it reaches callers only
         // through Index.
         index = new Identifier(Parser);
-        if (Parser.CurrentToken() != Token.DescriptionType.LParen)
+        if (Parser.CurrentToken() != Tokens.TokenKind.OpenParen)
         {
             // On a missing parenthesis the method returns early, leaving Element null.
-            RaiseParserException(Token.DescriptionType.LParen, ParserMessagesResources.Value1);
+            RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
             return;
         }
         AddNodes(new DelimiterNode(Parser, Parser.NextToken));
         element = ParseNode.ParseExpression(Parser);
-        if (Parser.CurrentToken() != Token.DescriptionType.RParen)
+        if (Parser.CurrentToken() != Tokens.TokenKind.CloseParen)
         {
             // Element is already set when the closing parenthesis is missing, so callers can see a
             // partial node.
-            RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+            RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
             return;
         }
         AddNodes(new DelimiterNode(Parser, Parser.NextToken));
@@ -136,20 +136,20 @@ public sealed class Rule_NewArrayExpression : ParseNode {
         AddChild(new KeywordNode(Parser, Parser.NextToken));
         Parser.Enter(this);
         // Brackets stays null when no left bracket follows the keyword.
-        if (Parser.CurrentToken() == Token.DescriptionType.LBracket)
+        if (Parser.CurrentToken() == Tokens.TokenKind.OpenBracket)
         {
             brackets = new BracketNode(Parser);
             AddNodes(brackets);
         }
-        if (Parser.CurrentToken() == Token.DescriptionType.OfKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
         {
             // Without "of" parsing stops here, so Identifier and Arguments stay null.
-            RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
+            RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
             return;
         }
         identifier = new Identifier(Parser);
         AddChild(identifier);
-        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -212,22 +212,22 @@ public sealed class Rule_ModifierExpression : ParseNode {
     {
         // Modifier is set only on the static and partial paths; the generic keyword path leaves it
         // at the enum default.
-        if (Parser.CurrentToken() == Token.DescriptionType.StaticKeyword)
+        if (Parser.CurrentToken() == Tokens.TokenKind.Static)
         {
             AddNodes(new KeywordNode(Parser, Parser.NextToken));
             modifier = ModifierKind.Static;
             // After "static" the class keyword is required; after "partial" it is optional.
-            if (Parser.CurrentToken() == Token.DescriptionType.ClassKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
             {
-                RaiseParserException(Token.DescriptionType.ClassKeyword, ParserMessagesResources.Value1);
+                RaiseParserException(Tokens.TokenKind.Class, ParserMessagesResources.Value1);
                 return;
             }
         }
-        else if (Parser.CurrentToken() == Token.DescriptionType.PartialKeyword)
+        else if (Parser.CurrentToken() == Tokens.TokenKind.Partial)
         {
             AddNodes(new KeywordNode(Parser, Parser.NextToken));
             modifier = ModifierKind.Partial;
-            if (Parser.CurrentToken() == Token.DescriptionType.ClassKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddNodes(new KeywordNode(Parser, Parser.NextToken));
         }
         else
         {
@@ -236,14 +236,14 @@ public sealed class Rule_ModifierExpression : ParseNode {
             AddChild(new KeywordNode(Parser, Parser.NextToken));
             Parser.Enter(this);
         }
-        if (Parser.CurrentToken() == Token.DescriptionType.OfKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
         {
-            RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
+            RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
             return;
         }
         identifier = new Identifier(Parser);
         AddChild(identifier);
-        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -312,12 +312,12 @@ public class Rule_MemberAccess : ParseNode {
         AddChild(target);
         // For a bracket the member is an index node and no operator token is consumed, so Operator
         // stays null.
-        if (Parser.CurrentToken() == Token.DescriptionType.LBracket) member = new IndexNode(Parser); else
+        if (Parser.CurrentToken() == Tokens.TokenKind.OpenBracket) member = new IndexNode(Parser); else
         {
             // Colon counts as member access only when the NoColonAccess option bit is clear;
             // otherwise it falls to the generic operator branch.
-            if (Parser.CurrentToken() == Token.DescriptionType.Colon && (Parser.Options & ParserOptions.NoColonAccess) == 0) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
-            else if (Parser.CurrentToken() == Token.DescriptionType.Period) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
+            if (Parser.CurrentToken() == Tokens.TokenKind.Colon && (Parser.Options & ParserOptions.NoColonAccess) == 0) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
+            else if (Parser.CurrentToken() == Tokens.TokenKind.Dot) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
             else operatorNode = AddNodes(new OperatorNode(Parser, Parser.NextToken));
             member = new Designator(Parser);
         }

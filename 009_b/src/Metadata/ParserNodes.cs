@@ -21,7 +21,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
 
         AddChild(inner);
 
-        if (Parser.CurrentToken() == Token.DescriptionType.RParen) 
+        if (Parser.CurrentToken() == Tokens.TokenKind.CloseParen) 
         { 
             DelimiterNode rightParen = new DelimiterNode(Parser, Parser.NextToken);
 
@@ -32,7 +32,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
             star.Children.Add(rightParen);
             rightParen.Children.Add(star);
         }
-        else RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+        else RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
         
     }
 
@@ -70,27 +70,27 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
     private Identifier identifier;
     private bool firstIsNot;
 
-    private static bool IsStatementKeyword(Token.DescriptionType kind)
+    private static bool IsStatementKeyword(Tokens.TokenKind kind)
     {
         switch (kind)
         {
-            case Token.DescriptionType.BeginKeyword:
-            case Token.DescriptionType.BreakKeyword:
-            case Token.DescriptionType.CaseKeyword:
-            case Token.DescriptionType.ContinueKeyword:
-            case Token.DescriptionType.ExitKeyword:
-            case Token.DescriptionType.ForKeyword:
-            case Token.DescriptionType.IfKeyword:
-            case Token.DescriptionType.InheritedKeyword:
-            case Token.DescriptionType.LockingKeyword:
-            case Token.DescriptionType.LoopKeyword:
-            case Token.DescriptionType.RaiseKeyword:
-            case Token.DescriptionType.RepeatKeyword:
-            case Token.DescriptionType.TryKeyword:
-            case Token.DescriptionType.UsingKeyword:
-            case Token.DescriptionType.WhileKeyword:
-            case Token.DescriptionType.WithKeyword:
-            case Token.DescriptionType.YieldKeyword:
+            case Tokens.TokenKind.Begin:
+            case Tokens.TokenKind.Break:
+            case Tokens.TokenKind.Case:
+            case Tokens.TokenKind.Continue:
+            case Tokens.TokenKind.Exit:
+            case Tokens.TokenKind.For:
+            case Tokens.TokenKind.If:
+            case Tokens.TokenKind.Inherited:
+            case Tokens.TokenKind.Locking:
+            case Tokens.TokenKind.Loop:
+            case Tokens.TokenKind.Raise:
+            case Tokens.TokenKind.Repeat:
+            case Tokens.TokenKind.Try:
+            case Tokens.TokenKind.Using:
+            case Tokens.TokenKind.While:
+            case Tokens.TokenKind.With:
+            case Tokens.TokenKind.Yield:
                 return true;
             default:
                 return false;
@@ -101,7 +101,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
     {
         // The prefix flag must be read before the keyword is consumed, since consuming moves to
         // the next token.
-        firstIsNot = Parser.CurrentToken() == Token.DescriptionType.NotKeyword;
+        firstIsNot = Parser.CurrentToken() == Tokens.TokenKind.Not;
 
         AddChild(new KeywordNode(Parser, Parser.NextToken));
 
@@ -122,7 +122,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         // parsing ends.
         if (firstIsNot)
         {
-            if (Parser.CurrentToken() == Token.DescriptionType.NilKeyword)
+            if (Parser.CurrentToken() == Tokens.TokenKind.Nil)
             {
                 AddChild(new KeywordNode(Parser, Parser.NextToken));
 
@@ -147,7 +147,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         }
         else
         {
-            if (Parser.CurrentToken() != Token.DescriptionType.LParen)
+            if (Parser.CurrentToken() != Tokens.TokenKind.OpenParen)
             {
                 identifier = new Identifier(Parser);
 
@@ -156,9 +156,9 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
             // With the prefix, a parenthesised expression is required; otherwise it is parsed only
             // if present.
-            if (Parser.CurrentToken() == Token.DescriptionType.LParen || firstIsNot)
+            if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen || firstIsNot)
             {
-                if (Parser.CurrentToken() != Token.DescriptionType.LParen) {RaiseParserException(Token.DescriptionType.LParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentToken() != Tokens.TokenKind.OpenParen) {RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
 
                     return;}
 
@@ -168,7 +168,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
                 AddChild(firstExpression);
 
-                if (Parser.CurrentToken() != Token.DescriptionType.RParen) {RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentToken() != Tokens.TokenKind.CloseParen) {RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
 
                     return;}
 
