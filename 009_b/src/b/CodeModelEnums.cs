@@ -276,10 +276,12 @@ namespace b {
     ntMethodImpl = 346,
     ntParameters = 347,
     إ = 348,
-    ᄝ = 349,
-    ᄭ = 350,
+    // The method kind keyword of a header (MethodHeaderNode makes a KeywordNode).
+    ᄝ = Keyword,
+    // A name part and a dot of a TypeNameNode: Identifier and Symbol nodes, as in a QualifiedName.
+    ᄭ = Identifier,
     ᄲ = 351,
-    㽵 = 352,
+    㽵 = Symbol,
     㽼 = 353,
     㽽 = 354,
     㾈 = 355,

@@ -49,20 +49,20 @@ namespace b
 		protected override void DoParse()
 		{
 			gn = ScopeKind.グ;
-			if ((㻴.abq.ᇴ || 㻴.㽑() == ځ.ڂ.type_identifier))
+			if ((Reader.Current.IsKeyword || Reader.PeekKind() == Tokens.TokenKind.Identifier))
 			{
-				identifier = new QualifiedName(㻴, default(㿡));
-				this.ݯ(identifier);
+				identifier = new QualifiedName(Reader, QualifiedNameMode.Value0);
+				this.AddChild(identifier);
 				// An optional "= value" follows the name and is kept as Modifiers.
-				if ((㻴.㽑() == ځ.ڂ.equal))
+				if ((Reader.PeekKind() == Tokens.TokenKind.Equal))
 				{
-					this.㼐(new 㽸(㻴, 㻴.abq));
-					modifiers = ParseNode.䅥(㻴);
-					this.ݯ(modifiers);
+					this.AddAndAdvance(new TokenNode(Reader, Reader.Current));
+					modifiers = ParseNode.ParseExpression(Reader);
+					this.AddChild(modifiers);
 				}
 			}
 			else
-				this.㼊(new ځ.ڂ[] {ځ.ڂ.comma, ځ.ڂ.close_paren}, true);
+				this.ParseUntil(new Tokens.TokenKind[] {Tokens.TokenKind.Comma, Tokens.TokenKind.CloseParen}, true);
 		}
 		
 		public QualifiedName Identifier

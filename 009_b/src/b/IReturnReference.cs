@@ -52,6 +52,29 @@ namespace b
             Add(name);
         }
 
+        /// <summary>
+        /// The type as written, normalized: what a header compares when it matches by simple
+        /// names.
+        /// </summary>
+        public string GetKey(a.CodeCompletionProvider provider)
+        {
+            return ڄ.NameHelper.Normalize(GetString(false));
+        }
+
+        /// <summary>
+        /// The name of the type the provider resolves this to, normalized; the text as written
+        /// when it does not resolve (as a parameter's key is made).
+        /// </summary>
+        public string GetResolvedKey(a.CodeCompletionProvider provider)
+        {
+            ڄ.TypeReference symbol = provider.ResolveType(this);
+            if (symbol == null)
+                return GetKey(provider);
+            if (symbol is ڄ.GenericTypeSymbol)
+                symbol = symbol.SelfType;
+            return ڄ.NameHelper.Normalize(ڄ.OverloadResolver.GetTypeName(symbol));
+        }
+
         /// <summary>The type name; null for an array, set or pointer type.</summary>
         public QualifiedName Name
         {

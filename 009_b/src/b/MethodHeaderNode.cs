@@ -29,76 +29,76 @@ namespace b
 		protected override void DoParse()
 		{
 			bool hasName = false;
-			this.ݯ(new ᄝ(㻴, 㻴.abq));
-			㻴.ڍ(this);
-			switch (this.ᅡ().Token.ᅨ)
+			this.AddChild(new KeywordNode(Reader, Reader.Current));
+			Reader.Advance(this);
+			switch (this.GetFirstChild().Token.Kind)
 			{
-				case ځ.ڂ.constructor:
+				case Tokens.TokenKind.Constructor:
 					kind = MethodKind.Value1;
 					break;
 				
-				case ځ.ڂ.finalizer:
+				case Tokens.TokenKind.Finalizer:
 					kind = MethodKind.Value2;
 					break;
 				
-				case ځ.ڂ.method:
+				case Tokens.TokenKind.Method:
 					kind = MethodKind.Value3;
 					break;
 				
-				case ځ.ڂ.procedure:
+				case Tokens.TokenKind.Procedure:
 					kind = MethodKind.Procedure;
 					break;
 				
-				case ځ.ڂ.function:
+				case Tokens.TokenKind.Function:
 					kind = MethodKind.Function;
 					break;
 				
-				case ځ.ڂ.@operator:
+				case Tokens.TokenKind.Operator:
 					kind = MethodKind.Value6;
 					break;
 			}
 			// For a constructor or finalizer, a semicolon straight after the keyword means an
 			// unnamed header with nothing more to parse.
-			if ((this.ᅡ().Token.ᅨ == ځ.ڂ.constructor || this.ᅡ().Token.ᅨ == ځ.ڂ.finalizer))
+			if ((this.GetFirstChild().Token.Kind == Tokens.TokenKind.Constructor || this.GetFirstChild().Token.Kind == Tokens.TokenKind.Finalizer))
 			{
-				if (㻴.㽑() == ځ.ڂ.semicolon)
+				if (Reader.PeekKind() == Tokens.TokenKind.Semicolon)
 				{
-					this.㼐(new SemicolonNode(㻴, 㻴.abq));
+					this.AddAndAdvance(new SemicolonNode(Reader, Reader.Current));
 					return;
 				}
-				if (㻴.abq.ᇴ)
+				if (Reader.Current.IsKeyword)
 				{
-					name = new TypeNameNode(㻴);
-					this.ݯ(name);
+					name = new TypeNameNode(Reader);
+					this.AddChild(name);
 					hasName = true;
 				}
-				else if (㻴.㽑() == ځ.ڂ.unknown_identifier || 㻴.㽑() == ځ.ڂ.type_identifier)
+				else if (Reader.PeekKind() == Tokens.TokenKind.Identifier || Reader.PeekKind() == Tokens.TokenKind.Identifier)
 				{
-					name = new TypeNameNode(㻴);
-					this.㼐(name);
+					name = new TypeNameNode(Reader);
+					this.AddAndAdvance(name);
 					hasName = true;
 				}
-				if (㻴.㽑() == ځ.ڂ.open_paren)
+				if (Reader.PeekKind() == Tokens.TokenKind.OpenParen)
 				{
-					parameters = new ParameterList(㻴);
-					this.ݯ(parameters);
+					parameters = new ParameterList(Reader);
+					this.AddChild(parameters);
 				}
 				// Here a return type is parsed only after a name, so an unnamed constructor never
 				// takes one.
-				if (hasName && 㻴.㽑() == ځ.ڂ.colon)
+				if (hasName && Reader.PeekKind() == Tokens.TokenKind.Colon)
 				{
-					this.㼐(new 㽷(㻴, 㻴.abq));
+					this.AddAndAdvance(new ColonNode(Reader, Reader.Current));
 					AttributeSectionCollection tokens = this.ParseAttributes();
-					returnType = new IReturnReference(㻴, tokens);
-					this.ݯ(returnType);
+					returnType = new IReturnReference(Reader, tokens);
+					this.AddChild(returnType);
 				}
-				if (㻴.㽑() == ځ.ڂ.semicolon)
-					this.㼐(new SemicolonNode(㻴, 㻴.abq));
+				if (Reader.PeekKind() == Tokens.TokenKind.Semicolon)
+					this.AddAndAdvance(new SemicolonNode(Reader, Reader.Current));
 				else
 				{
 					// A missing semicolon reports an error and stops, so a forward marker is never
 					// looked for.
-					this.㼛(ځ.ڂ.semicolon, ᄈ.Value1);
+					this.ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
 					return;
 				}
 			}
@@ -106,49 +106,49 @@ namespace b
 			{
 				// Other kinds need a name; without one an error is reported and parsing stops,
 				// leaving parameters and return type null.
-				if (㻴.abq.ᇴ)
+				if (Reader.Current.IsKeyword)
 				{
-					name = new TypeNameNode(㻴);
-					this.ݯ(name);
+					name = new TypeNameNode(Reader);
+					this.AddChild(name);
 				}
-				else if (㻴.㽑() == ځ.ڂ.unknown_identifier || 㻴.㽑() == ځ.ڂ.type_identifier)
+				else if (Reader.PeekKind() == Tokens.TokenKind.Identifier || Reader.PeekKind() == Tokens.TokenKind.Identifier)
 				{
-					name = new TypeNameNode(㻴);
-					this.㼐(name);
+					name = new TypeNameNode(Reader);
+					this.AddAndAdvance(name);
 				}
 				else
 				{
-					this.㼛(ځ.ڂ.type_identifier, ᄈ.Value1);
+					this.ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1);
 					return;
 				}
-				if (㻴.㽑() == ځ.ڂ.open_paren)
+				if (Reader.PeekKind() == Tokens.TokenKind.OpenParen)
 				{
-					parameters = new ParameterList(㻴);
-					this.ݯ(parameters);
+					parameters = new ParameterList(Reader);
+					this.AddChild(parameters);
 				}
-				if (㻴.㽑() == ځ.ڂ.colon)
+				if (Reader.PeekKind() == Tokens.TokenKind.Colon)
 				{
-					this.㼐(new 㽷(㻴, 㻴.abq));
+					this.AddAndAdvance(new ColonNode(Reader, Reader.Current));
 					this.ParseAttributes();
-					returnType = new IReturnReference(㻴);
-					this.ݯ(returnType);
+					returnType = new IReturnReference(Reader);
+					this.AddChild(returnType);
 				}
-				if (㻴.㽑() == ځ.ڂ.semicolon)
+				if (Reader.PeekKind() == Tokens.TokenKind.Semicolon)
 				{
-					terminator = new SemicolonNode(㻴, 㻴.abq);
-					this.㼐(terminator);
+					terminator = new SemicolonNode(Reader, Reader.Current);
+					this.AddAndAdvance(terminator);
 				}
 				else
 				{
-					this.㼛(ځ.ڂ.semicolon, ᄈ.Value1);
+					this.ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
 					return;
 				}
 				// A forward marker is checked only after the terminator, so it must follow the
 				// semicolon.
-				if (㻴.㽑() == ځ.ڂ.forward)
+				if (Reader.PeekKind() == Tokens.TokenKind.Forward)
 				{
-					forward = new ForwardNode(㻴);
-					this.ݯ(forward);
+					forward = new ForwardNode(Reader);
+					this.AddChild(forward);
 				}
 			}
 		}
@@ -217,11 +217,11 @@ namespace b
 			// set.
 			try
 			{
-				parametersMatch = (parameters == null && (other.GenericParams == null || other.GenericParams.䆸() == 0))
-					|| (other.GenericParams == null && (parameters == null || parameters.䆸() == 0))
-					|| ((parameters != null && other.GenericParams != null && parameters.䆹() == other.GenericParams.䆹())
-						&& (parameters.䅛(provider) == other.GenericParams.䅛(provider)
-							|| (compareSimpleNames && parameters.䅚(provider) == other.GenericParams.䅚(provider))));
+				parametersMatch = (parameters == null && (other.GenericParams == null || other.GenericParams.GetCount() == 0))
+					|| (other.GenericParams == null && (parameters == null || parameters.GetCount() == 0))
+					|| ((parameters != null && other.GenericParams != null && parameters.GetNameCount() == other.GenericParams.GetNameCount())
+						&& (parameters.GetResolvedKey(provider) == other.GenericParams.GetResolvedKey(provider)
+							|| (compareSimpleNames && parameters.GetKey(provider) == other.GenericParams.GetKey(provider))));
 			}
 			catch (ParseException)
 			{
@@ -229,8 +229,8 @@ namespace b
 			}
 			returnTypeMatches = (returnType == null && other.ReturnType == null)
 				|| ((returnType != null && other.ReturnType != null)
-					&& (returnType.䅛(provider) == other.ReturnType.䅛(provider)
-						|| (compareSimpleNames && returnType.䅚(provider) == other.ReturnType.䅚(provider))));
+					&& (returnType.GetResolvedKey(provider) == other.ReturnType.GetResolvedKey(provider)
+						|| (compareSimpleNames && returnType.GetKey(provider) == other.ReturnType.GetKey(provider))));
 			if (kindMatches && parametersMatch && returnTypeMatches && other.IsClassMember == IsClassMember)
 				result = true;
 			return result;
@@ -245,7 +245,7 @@ namespace b
 			bool kindMatches, parametersMatch, returnTypeMatches;
 			bool result = false;
 			kindMatches = BranoMex.Prirara.CodeModel.MethodHeaderTypes.op_In(kind, kinds);
-			parametersMatch = (parameters == null && parameterText.Length == 0) || (parameters != null && parameters.䅚(provider) == parameterText);
+			parametersMatch = (parameters == null && parameterText.Length == 0) || (parameters != null && parameters.GetKey(provider) == parameterText);
 			returnTypeMatches = (returnType == null && otherReturnType == null) || (returnType != null && returnType.IsEqual(otherReturnType, provider));
 			if (kindMatches && parametersMatch && returnTypeMatches && isClassMember == isClass)
 				result = true;
@@ -259,8 +259,8 @@ namespace b
 		{
 			bool parametersMatch, returnTypeMatches;
 			bool result = false;
-			parametersMatch = (parameters == null && parameterText.Length == 0) || (parameters != null && parameters.䅚(provider) == parameterText);
-			returnTypeMatches = (returnType == null && returnTypeText.Length == 0) || (returnType != null && returnType.䅚(provider) == returnTypeText);
+			parametersMatch = (parameters == null && parameterText.Length == 0) || (parameters != null && parameters.GetKey(provider) == parameterText);
+			returnTypeMatches = (returnType == null && returnTypeText.Length == 0) || (returnType != null && returnType.GetKey(provider) == returnTypeText);
 			if (parametersMatch && returnTypeMatches && isClassMember == isClass)
 				result = true;
 			return result;
@@ -303,7 +303,7 @@ namespace b
 			}
 			result.Append("{0}");
 			// An empty parameter list is left out, so no "()" is written.
-			if (((parameters != null) && (!(parameters.ا == 0))))
+			if (((parameters != null) && (!(parameters.ChildCount == 0))))
 				this.parameters.CodeGen(0, result);
 			if (returnType != null)
 			{
@@ -349,8 +349,8 @@ namespace b
 					break;
 			}
 			result.Append("{0}");
-			if (((parameters != null) && (!(parameters.ا == 0))))
-				result.Append(this.parameters.䆷());
+			if (((parameters != null) && (!(parameters.ChildCount == 0))))
+				result.Append(this.parameters.GetSignature());
 			if (returnType != null)
 				result.AppendFormat(": {0}", returnType.ToString());
 			return result.ToString();

@@ -23,14 +23,14 @@ namespace b
 		private string GetNormalizedLeafName()
 		{
 			if ((normalizedLeafName.Length == 0))
-				this.normalizedLeafName = ڄ.ڇ.ᅰ(LeafName);
+				this.normalizedLeafName = Utilities.TextHelper.Normalize(LeafName);
 			return normalizedLeafName;
 		}
 		
 		private string GetNormalizedQualifier()
 		{
 			if ((normalizedQualifier.Length == 0))
-				this.normalizedQualifier = ڄ.ڇ.ᅰ(Qualifier);
+				this.normalizedQualifier = Utilities.TextHelper.Normalize(Qualifier);
 			return normalizedQualifier;
 		}
 		
@@ -45,54 +45,54 @@ namespace b
 			int partCount = 0;
 			foreach (SyntaxNode child in this)
 			{
-				if (child is ᄭ)
+				if (child is Identifier)
 					partCount++;
 			}
 			index = 0;
 			seen = 0;
 			bool isConstructorName = false;
-			if (ᅭ is MethodHeaderNode)
+			if (Parent is MethodHeaderNode)
 			{
-				MethodKind kind = ((MethodHeaderNode)ᅭ).Kind;
+				MethodKind kind = ((MethodHeaderNode)Parent).Kind;
 				isConstructorName = kind == MethodKind.Value1 || kind == MethodKind.Value2;
 			}
 			if (isConstructorName && FindDescendantOfKind(MessageCode.ᄝ) == null)
 				partCount++;
-			while (seen < partCount - 1 && index < ا)
+			while (seen < partCount - 1 && index < ChildCount)
 			{
-				if (this[index] is ᄭ)
+				if (this[index] is Identifier)
 					seen++;
-				if (this[index] is ᄭ || this[index] is 㽵)
+				if (this[index] is Identifier || this[index] is Symbol)
 					result.Append(this[index].ToString());
 				index++;
 			}
 			// Generic arguments that came before a separator are added to the qualifier.
 			if ((pendingGenericArgs != null))
-				result.Append(pendingGenericArgs.sw);
+				result.Append(pendingGenericArgs.GetString(false));
 			return result.ToString();
 		}
 		
 		/// <summary>
-		/// State machine: 㿤 reads one name part, ᵾ reads generic arguments after it, 㿣 reads a
-		/// separator. Parsing ends at the first token that continues none of them.
+		/// State machine: Part reads one name part, GenericArgs reads generic arguments after it,
+		/// Separator reads a separator. Parsing ends at the first token that continues none of them.
 		/// </summary>
 		protected override void DoParse()
 		{
-			䇠 state;
+			NameState state;
 			bool afterGenericArgs = false;
-			state = 䇠.㿤;
+			state = NameState.Part;
 			while (true)
 			{
 				switch (state)
 				{
-					case 䇠.ᵾ:
-						pendingGenericArgs = new TypeParameterList(㻴);
-						this.ݯ(pendingGenericArgs);
+					case NameState.GenericArgs:
+						pendingGenericArgs = new TypeParameterList(Reader);
+						this.AddChild(pendingGenericArgs);
 						// A double colon acts as a separator only when bit 2 of Ԏ is clear.
-						if (㻴.㽑() == ځ.ڂ.double_colon && 0 == ((int)㻴.Ԏ & 2))
-							this.㼐(new 㽵(㻴, 㻴.abq));
-						else if (㻴.㽑() == ځ.ڂ.dot)
-							this.㼐(new 㽵(㻴, 㻴.abq));
+						if (Reader.PeekKind() == Tokens.TokenKind.DoubleColon && 0 == ((int)Reader.Flags & 2))
+							this.AddAndAdvance(new Symbol(Reader, Reader.Current));
+						else if (Reader.PeekKind() == Tokens.TokenKind.Dot)
+							this.AddAndAdvance(new Symbol(Reader, Reader.Current));
 						else
 						{
 							// Generic arguments with no separator after them belong to the leaf
@@ -102,54 +102,54 @@ namespace b
 							return;
 						}
 						afterGenericArgs = true;
-						state = 䇠.㿤;
+						state = NameState.Part;
 						break;
 					
-					case 䇠.㿣:
-						if (㻴.㽑() == ځ.ڂ.double_colon && 0 == ((int)㻴.Ԏ & 2))
-							this.㼐(new 㽵(㻴, 㻴.abq));
-						else if (㻴.㽑() == ځ.ڂ.dot)
-							this.㼐(new 㽵(㻴, 㻴.abq));
+					case NameState.Separator:
+						if (Reader.PeekKind() == Tokens.TokenKind.DoubleColon && 0 == ((int)Reader.Flags & 2))
+							this.AddAndAdvance(new Symbol(Reader, Reader.Current));
+						else if (Reader.PeekKind() == Tokens.TokenKind.Dot)
+							this.AddAndAdvance(new Symbol(Reader, Reader.Current));
 						else
 							return;
-						state = 䇠.㿤;
+						state = NameState.Part;
 						break;
 					
-					case 䇠.㿤:
-						if (㻴.㽑() == ځ.ڂ.global_prefix)
+					case NameState.Part:
+						if (Reader.PeekKind() == Tokens.TokenKind.Global)
 						{
-							this.ݯ(new ᄸ(㻴, 㻴.abq));
-							㻴.ڍ(this);
+							this.AddChild(new KeywordNode(Reader, Reader.Current));
+							Reader.Advance(this);
 						}
-						else if (㻴.abq.ᇴ)
+						else if (Reader.Current.IsKeyword)
 						{
-							this.ݯ(new ᄭ(㻴, 㻴.abq));
-							㻴.ڍ(this);
+							this.AddChild(new Identifier(Reader, Reader.Current));
+							Reader.Advance(this);
 						}
-						else if (㻴.㽑() == ځ.ڂ.unknown_identifier || 㻴.㽑() == ځ.ڂ.type_identifier)
-							this.㼐(new ᄭ(㻴, 㻴.abq));
+						else if (Reader.PeekKind() == Tokens.TokenKind.Identifier || Reader.PeekKind() == Tokens.TokenKind.Identifier)
+							this.AddAndAdvance(new Identifier(Reader, Reader.Current));
 						else
 						{
-							this.㼙(ᄦ.㼹, Resources.ᨸ, ᄈ.Value2);
+							this.AttachNotification(MessageKind.Error, Resources.ᨸ, MessageSeverity.Value2);
 							return;
 						}
 						if (afterGenericArgs)
 						{
-							if (㻴.㽑() == ځ.ڂ.less_than)
+							if (Reader.PeekKind() == Tokens.TokenKind.LessThan)
 							{
-								genericArgs = new TypeParameterList(㻴);
-								this.ݯ(genericArgs);
+								genericArgs = new TypeParameterList(Reader);
+								this.AddChild(genericArgs);
 							}
 							// After generic arguments, a name part followed by a dot clears
 							// genericArgs, so only the last part keeps them.
-							if (㻴.㽑() != ځ.ڂ.dot)
+							if (Reader.PeekKind() != Tokens.TokenKind.Dot)
 								return;
 							genericArgs = null;
 						}
-						if (㻴.㽑() == ځ.ڂ.less_than)
-							state = 䇠.ᵾ;
+						if (Reader.PeekKind() == Tokens.TokenKind.LessThan)
+							state = NameState.GenericArgs;
 						else
-							state = 䇠.㿣;
+							state = NameState.Separator;
 						break;
 				}
 			}
@@ -159,10 +159,10 @@ namespace b
 		/// </summary>
 		public string GetLeafName([global::System.Runtime.InteropServices.DefaultParameterValue(true)] bool includeGenericArgs)
 		{
-			int index = ا - 1;
+			int index = ChildCount - 1;
 			while (true)
 			{
-				if ((((index < 0) || ((this[index] is ᄭ)))))
+				if ((((index < 0) || ((this[index] is Identifier)))))
 					break;
 				index--;
 			}
@@ -171,7 +171,7 @@ namespace b
 			{
 				result = this[index].ToString();
 				if ((((includeGenericArgs) && ((genericArgs != null)))))
-					result += genericArgs.sw;
+					result += genericArgs.GetString(false);
 			}
 			else
 				result = "";
@@ -188,16 +188,16 @@ namespace b
 			int partCount = 0;
 			foreach (SyntaxNode child in this)
 			{
-				if (child is ᄭ)
+				if (child is Identifier)
 					partCount++;
 			}
 			index = 0;
 			seen = 0;
 			while (true)
 			{
-				if ((((seen >= (partCount - 1)) || ((index >= ا)))))
+				if ((((seen >= (partCount - 1)) || ((index >= ChildCount)))))
 					break;
-				if ((this[index] is ᄭ))
+				if ((this[index] is Identifier))
 					seen++;
 				index++;
 			}
@@ -209,10 +209,10 @@ namespace b
 		
 		public SourcePosition GetLeafNameStart()
 		{
-			int index = ا - 1;
+			int index = ChildCount - 1;
 			while (true)
 			{
-				if ((((index < 0) || ((this[index] is ᄭ)))))
+				if ((((index < 0) || ((this[index] is Identifier)))))
 					break;
 				index--;
 			}
@@ -227,14 +227,14 @@ namespace b
 			StringBuilder result = new StringBuilder("");
 			foreach (SyntaxNode child in this)
 			{
-				if (child is ᄭ || child is 㽵)
+				if (child is Identifier || child is Symbol)
 					result.Append(child.ToString());
 				else if (child is TypeParameterList)
 				{
 					if (includeGenericArgs)
 						result.Append(child.ToString());
 					else
-						result.Append(((TypeParameterList)child).sw);
+						result.Append(((TypeParameterList)child).GetString(false));
 				}
 				else if (includeGenericArgs)
 					result.Append(child.ToString());
@@ -243,7 +243,7 @@ namespace b
 		}
 		
 		/// <summary>
-		/// Type names compare by 㻰 alone; when that differs, the result is false.
+		/// Type names compare by NormalizedText alone; when that differs, the result is false.
 		/// </summary>
 		public override bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
 		{
@@ -252,7 +252,7 @@ namespace b
 			bool result = default(bool);
 			if ((other is TypeNameNode))
 			{
-				if ((((TypeNameNode)(other)).㻰 == 㻰))
+				if ((((TypeNameNode)(other)).NormalizedText == NormalizedText))
 					return true;
 			}
 			else
@@ -268,7 +268,7 @@ namespace b
 			if ((replacementText.Length > 0))
 			{
 				builder.Append(replacementText);
-				if ((ᅢ() is ᄥ))
+				if ((NextSibling() is KeywordNode))
 					builder.Append(' ');
 			}
 			else
@@ -287,38 +287,38 @@ namespace b
 			int partCount = 0;
 			foreach (SyntaxNode child in this)
 			{
-				if (child is ᄭ)
+				if (child is Identifier)
 					partCount++;
 			}
 			index = 0;
 			seen = 0;
 			bool isConstructorName = false;
-			if (ᅭ is MethodHeaderNode)
+			if (Parent is MethodHeaderNode)
 			{
-				MethodKind kind = ((MethodHeaderNode)ᅭ).Kind;
+				MethodKind kind = ((MethodHeaderNode)Parent).Kind;
 				isConstructorName = kind == MethodKind.Value1 || kind == MethodKind.Value2;
 			}
 			if (isConstructorName && FindDescendantOfKind(MessageCode.ᄝ) == null)
 				partCount++;
-			while (index < ا)
+			while (index < ChildCount)
 			{
-				if (this[index] is ᄭ)
+				if (this[index] is Identifier)
 					seen++;
-				if (seen >= partCount - 1 && this[index].NextSibling(true) is ᄭ)
+				if (seen >= partCount - 1 && this[index].NextSibling(true) is Identifier)
 					break;
-				if (this[index] is ᄭ || this[index] is 㽵)
+				if (this[index] is Identifier || this[index] is Symbol)
 					result.Append(this[index].ToString());
 				else if (this[index] is TypeParameterList && !object.ReferenceEquals(genericArgs, this[index]))
 				{
 					result.Append('`');
-					result.Append(((TypeParameterList)this[index]).ሄ.Count);
+					result.Append(((TypeParameterList)this[index]).Units.Count);
 				}
 				index++;
 			}
 			if (isConstructorName && genericArgs != null)
 			{
 				result.Append('`');
-				result.Append(genericArgs.ሄ.Count);
+				result.Append(genericArgs.Units.Count);
 			}
 			return result.ToString();
 		}
@@ -334,29 +334,45 @@ namespace b
 			int partCount = 0;
 			foreach (SyntaxNode child in this)
 			{
-				if (child is ᄭ)
+				if (child is Identifier)
 					partCount++;
 			}
 			index = 0;
 			seen = 0;
 			while (true)
 			{
-				if ((((seen >= partCount) || ((index >= ا)))))
+				if ((((seen >= partCount) || ((index >= ChildCount)))))
 					break;
-				if ((this[index] is ᄭ))
+				if ((this[index] is Identifier))
 					seen++;
-				if (this[index] is ᄭ || this[index] is 㽵)
+				if (this[index] is Identifier || this[index] is Symbol)
 					result.Append(this[index].ToString());
 				index++;
 			}
 			if ((genericArgs != null))
 			{
 				result.Append('`');
-				result.Append(genericArgs.ሄ.Count);
+				result.Append(genericArgs.Units.Count);
 			}
 			return result.ToString();
 		}
 		
+		private enum NameState
+		{
+			Part,
+			GenericArgs,
+			Separator,
+		}
+
+		/// <summary>The whole name as written, in the normalized (lower-case) form names compare in.</summary>
+		public string NormalizedText
+		{
+			get
+			{
+				return Utilities.TextHelper.Normalize(GetString(false));
+			}
+		}
+
 		public TypeParameterList GenericArguments
 		{
 			get

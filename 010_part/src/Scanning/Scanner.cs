@@ -181,6 +181,7 @@ namespace Scanning
       { "OLD", TokenKind.Old },
       { "OVERRIDE", TokenKind.Override },
       { "REINTRODUCE", TokenKind.Reintroduce },
+      { "FORWARD", TokenKind.Forward },
       { "VIRTUAL", TokenKind.Virtual },
       { "STRICT", TokenKind.Strict },
       { "STDCALL", TokenKind.Stdcall },

@@ -241,6 +241,10 @@ namespace Tokens
     ByteKeyword,
     ContextKeyword,
     AccessHint,
+    /// <summary>forward (a method header whose body follows later; 009's MethodHeaderNode)</summary>
+    Forward,
+    /// <summary>:: (a name separator the code model's TypeNameNode reads; the scanner reads two colons)</summary>
+    DoubleColon,
 
     // the code model's (009) names for the kinds above
     None = Invalid,

@@ -7,7 +7,7 @@ namespace BranoMex.Prirara.TokenWrapper
   /// One token of a source as Tokenizer hands it to the editor: 0-based start and end (the end
   /// just after the token), its text and kind.
   /// </summary>
-  public class TokenItem
+  public partial class TokenItem
   {
     public int StartLine;
     public int StartColumn;
