@@ -57,7 +57,7 @@ namespace b {
             } else {
               // A "class" prefix not followed by a method keyword is still added to the tree, so
               // the token keeps its place for the editor while the error is logged on it.
-              prefix.Log(MessageKind.Error, Resources.MethodExpected, ErrorLevel.Value0);
+              prefix.AttachNotification(MessageKind.Error, Resources.MethodExpected, MessageSeverity.Value0);
               Add(prefix);
             }
             break;

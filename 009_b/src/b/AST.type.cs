@@ -32,7 +32,7 @@ namespace b {
         AddChild(new TokenNode(Parser, Parser.LastToken));
       else {
         // Missing "class" or ";" in the header aborts the block without reading members.
-        Expected(TokenKind.Class, ErrorLevel.Value1);
+        ReportExpected(TokenKind.Class, MessageSeverity.Value1);
         return;
       }
 
@@ -47,7 +47,7 @@ namespace b {
       if (Parser.NextToken() == TokenKind.Semicolon)
         AddChild(new SeparatorNode(Parser, Parser.LastToken));
       else {
-        Expected(TokenKind.Semicolon, ErrorLevel.Value1);
+        ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
         return;
       }
 
@@ -111,7 +111,7 @@ namespace b {
             if (Parser.NextToken() == TokenKind.Semicolon)
               AddChild(new SeparatorNode(Parser, Parser.LastToken));
             else {
-              Expected(TokenKind.Semicolon, ErrorLevel.Value1);
+              ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
               return;
             }
             finished = true;

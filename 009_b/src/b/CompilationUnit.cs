@@ -44,46 +44,46 @@ namespace b {
                         break;
                     }
                     MarkUnexpected();
-                    ParserMessage(MessageSeverity.Error, Resources.NamespaceExpected, ErrorFlags.None);
+                    AttachNotification(MessageKind.Error, Resources.NamespaceExpected, MessageSeverity.None);
                     fParser.ConsumeToken(this);
                 }
             }
             catch (IndexOutOfRangeException ex) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Error, Resources.InternalIndexError, this, ErrorFlags.Value1, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Error, Resources.InternalIndexError, this, MessageSeverity.Value1, ex));
             }
             catch (BadImageException ex) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Value2, FormatFailure(ex), this, ErrorFlags.None, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Value2, FormatFailure(ex), this, MessageSeverity.None, ex));
                 TerminateProcessing(true);
             }
             catch (AssemblyReadException ex_2) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Value1, FormatFailure(ex_2), this, ErrorFlags.None, ex_2));
+                AttachNotification(new CompilerMessage(MessageKind.Value1, FormatFailure(ex_2), this, MessageSeverity.None, ex_2));
                 TerminateProcessing(true);
             }
             catch (CacheVersionException ex_3) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Value3, FormatFailure(ex_3), this, ErrorFlags.None, ex_3));
+                AttachNotification(new CompilerMessage(MessageKind.Value3, FormatFailure(ex_3), this, MessageSeverity.None, ex_3));
                 TerminateProcessing(true);
             }
             catch (Exception ex_4) {
                 if (ex_4.InnerException is IndexOutOfRangeException) {
                     fHasFatalErrors=true;
-                    ParserMessage(new CompilerMessage(MessageSeverity.Error, Resources.InternalIndexError, this, ErrorFlags.Value1, ex_4));
+                    AttachNotification(new CompilerMessage(MessageKind.Error, Resources.InternalIndexError, this, MessageSeverity.Value1, ex_4));
                 }
                 else {
                     fHasFatalErrors=true;
                     TerminateProcessing(true);
-                    CompilerMessage message=new CompilerMessage(MessageSeverity.Value3, FormatFailure(ex_4), this, ErrorFlags.None, ex_4);
+                    CompilerMessage message=new CompilerMessage(MessageKind.Value3, FormatFailure(ex_4), this, MessageSeverity.None, ex_4);
                     // The message goes on the last parsed node when one exists, so it lands near
                     // where parsing stopped instead of at the unit start.
                     if (Count==0) {
-                        ParserMessage(message);
+                        AttachNotification(message);
                     }
                     else {
                         SyntaxNode node=GetLastNode();
-                        node.ParserMessage(message);
+                        node.AttachNotification(message);
                     }
                 }
             }

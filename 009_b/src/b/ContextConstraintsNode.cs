@@ -29,7 +29,7 @@ namespace b
 			}
 
 			if (Parser.PeekKind() != Tokens.TokenKind.In) {
-				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.In, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -165,7 +165,7 @@ namespace b
 			AddChild(modifiers);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.In) {
-				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.In, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -173,7 +173,7 @@ namespace b
 			AddChild(expression);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.On) {
-				AddExpectedError(Tokens.TokenKind.On, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.On, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -181,7 +181,7 @@ namespace b
 			AddChild(onExpression);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.EqualsKeyword) {
-				AddExpectedError(Tokens.TokenKind.EqualsKeyword, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.EqualsKeyword, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -253,7 +253,7 @@ namespace b
 			}
 
 			if (Parser.PeekKind() != Tokens.TokenKind.In) {
-				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.In, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -330,7 +330,7 @@ namespace b
 			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
 			// Without ':=' the clause ends with an error and Expression stays null.
 			if (Parser.PeekKind() != Tokens.TokenKind.Assign) {
-				AddExpectedError(Tokens.TokenKind.Assign, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.Assign, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new OperatorNode(Parser, Parser.Current));
@@ -368,7 +368,7 @@ namespace b
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			if (Parser.PeekKind() != Tokens.TokenKind.By) {
-				AddExpectedError(Tokens.TokenKind.By, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.By, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
@@ -501,7 +501,7 @@ namespace b
 				// The element-first form requires "by"; without it Expression stays null and into
 				// is not checked.
 				if (Parser.PeekKind() != Tokens.TokenKind.By) {
-					AddExpectedError(Tokens.TokenKind.By, ErrorPlacement.Value1);
+					ReportExpected(Tokens.TokenKind.By, MessageSeverity.Value1);
 					return;
 				}
 				AddToken(new KeywordNode(Parser, Parser.Current));

@@ -43,7 +43,7 @@ namespace b
                             {
                                 // Constants cannot take the class modifier. The prefix is kept in
                                 // the tree with an error attached.
-                                prefix.AddError(MessageCategory.Syntax, BranoMex.Prirara.Compiler.Properties.Resources.ModifierNotAllowed, ErrorSeverity.Value2);
+                                prefix.AttachNotification(MessageKind.Syntax, BranoMex.Prirara.Compiler.Properties.Resources.ModifierNotAllowed, MessageSeverity.Value2);
                                 Add(prefix);
                             }
                             Add(new Clause(parser));
@@ -75,24 +75,24 @@ namespace b
             catch (IndexOutOfRangeException ex)
             {
                 HasFatalError = true;
-                AddMessage(new ParseMessage(MessageCategory.Fatal, BranoMex.Prirara.Compiler.Properties.Resources.UnexpectedEndOfSource, this, ErrorSeverity.Value1, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Fatal, BranoMex.Prirara.Compiler.Properties.Resources.UnexpectedEndOfSource, this, MessageSeverity.Value1, ex));
             }
             catch (ParserException ex)
             {
                 HasFatalError = true;
-                AddMessage(new ParseMessage(MessageCategory.Parser, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Parser, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, MessageSeverity.Value0, ex));
                 SkipToken(true);
             }
             catch (LexerException ex)
             {
                 HasFatalError = true;
-                AddMessage(new ParseMessage(MessageCategory.Lexer, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Lexer, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, MessageSeverity.Value0, ex));
                 SkipToken(true);
             }
             catch (SemanticException ex)
             {
                 HasFatalError = true;
-                AddMessage(new ParseMessage(MessageCategory.Semantic, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Semantic, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, MessageSeverity.Value0, ex));
                 SkipToken(true);
             }
             catch (Exception ex)
@@ -102,13 +102,13 @@ namespace b
                 if (ex.InnerException is IndexOutOfRangeException)
                 {
                     HasFatalError = true;
-                    AddMessage(new ParseMessage(MessageCategory.Fatal, BranoMex.Prirara.Compiler.Properties.Resources.UnexpectedEndOfSource, this, ErrorSeverity.Value1, ex));
+                    AttachNotification(new CompilerMessage(MessageKind.Fatal, BranoMex.Prirara.Compiler.Properties.Resources.UnexpectedEndOfSource, this, MessageSeverity.Value1, ex));
                 }
                 else
                 {
                     HasFatalError = true;
                     SkipToken(true);
-                    GetRoot().AddMessage(new ParseMessage(MessageCategory.Fatal, string.Format(BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, ErrorSeverity.Value0, ex));
+                    GetRoot().AttachNotification(new CompilerMessage(MessageKind.Fatal, string.Format(BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, MessageSeverity.Value0, ex));
                 }
             }
         }

@@ -45,7 +45,7 @@ namespace b {
       } else if (Scanner.PeekToken() == TokenKind.Enum) AddNode(new KeywordNode(Scanner, Scanner.Position));
       // Without "(" no values are read and the declaration stays incomplete.
       if (Scanner.PeekToken() != TokenKind.OpenParenthesis) {
-        ReportExpected(TokenKind.OpenParenthesis, ErrorKind.Value1);
+        ReportExpected(TokenKind.OpenParenthesis, MessageSeverity.Value1);
         return;
       }
       ParenthesisNode open = new ParenthesisNode(Scanner, Scanner.Position);
@@ -64,7 +64,7 @@ namespace b {
         }
         if (first) first = false; else {
           if (Scanner.PeekToken() != TokenKind.Comma) {
-            ReportExpected(TokenKind.Comma, ErrorKind.Value1);
+            ReportExpected(TokenKind.Comma, MessageSeverity.Value1);
             return;
           }
           AddNode(new CommaNode(Scanner, Scanner.Position));
@@ -93,7 +93,7 @@ namespace b {
         Scanner.NextToken();
       }
       if (Scanner.PeekToken() != TokenKind.Semicolon) {
-        ReportExpected(TokenKind.Semicolon, ErrorKind.Value1);
+        ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
         return;
       }
       AddNode(new SemicolonNode(Scanner, Scanner.Position));

@@ -49,7 +49,7 @@ namespace b {
                     AddNode(fName);
                 }
                 else {
-                    ExpectToken(TokenKind.Identifier, ErrorFlags.Value1);
+                    ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
                     return;
                 }
                 if (fParser.CurrentToken() == TokenKind.Semicolon) {
@@ -85,14 +85,14 @@ namespace b {
                     AddNode(new KeywordSymbol(fParser, fParser.CurrentTokenInfo));
                 }
                 else {
-                    ExpectToken(TokenKind.End, ErrorFlags.Value1);
+                    ReportExpected(TokenKind.End, MessageSeverity.Value1);
                     return;
                 }
                 if (fParser.CurrentToken() == TokenKind.Dot) {
                     AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
                 }
                 else {
-                    ExpectToken(TokenKind.Dot, ErrorFlags.Value1);
+                    ReportExpected(TokenKind.Dot, MessageSeverity.Value1);
                     return;
                 }
             }
@@ -244,12 +244,12 @@ namespace b {
                         AddNode(new Identifier(fParser, fParser.CurrentTokenInfo));
                     }
                     else {
-                        ExpectToken(TokenKind.Identifier, ErrorFlags.Value1);
+                        ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
                         return;
                     }
                 }
                 catch {
-                    ParserMessage(MessageSeverity.Warning, Resources.InvalidQualifiedName, ErrorFlags.Value2);
+                    AttachNotification(MessageKind.Warning, Resources.InvalidQualifiedName, MessageSeverity.Value2);
                     return;
                 }
                 // This separator is only accepted when bit 2 of the parser options is clear.

@@ -39,7 +39,7 @@ namespace b
 					openBracket.Matches.AddChild(closeBracket);
 				} else {
 					// Returning here leaves IsComplete false, marking the list as unterminated.
-					AddExpectedError(Tokens.TokenKind.Greater, ErrorPlacement.Value1);
+					ReportExpected(Tokens.TokenKind.Greater, MessageSeverity.Value1);
 					return;
 				}
 			} else while(true) {
@@ -59,7 +59,7 @@ namespace b
 				// IsComplete false; for example "<T U>" reports an expected comma after T.
 				if (Parser.PeekKind() == Tokens.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
 				else {
-					AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
+					ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
 					return;
 				}
 			}
@@ -207,7 +207,7 @@ namespace b
 						// A semicolon or end keyword before ')' means the list was not closed;
 						// parsing stops with an error and no later groups are read.
 						if (kind == Tokens.TokenKind.Semicolon || kind == Tokens.TokenKind.End) {
-							AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
+							AttachNotification(MessageKind.Syntax, Resources.UnterminatedList, MessageSeverity.Value1);
 							return;
 						}
 
@@ -230,7 +230,7 @@ namespace b
 								else {
 									// Anything but ',' or ')' after an argument is an error and
 									// stops the whole list, including any later groups.
-									AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
+									ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
 									return;
 								}
 
@@ -279,7 +279,7 @@ namespace b
 			if (isVar || isOut) if (Parser.Current.IsKeyword || Parser.PeekKind() == Tokens.TokenKind.Identifier) {
 				expression = new Designator(Parser);
 				AddChild(expression);
-			} else AddError(ErrorCategory.Syntax, Resources.IdentifierExpected, ErrorPlacement.Value1);
+			} else AttachNotification(MessageKind.Syntax, Resources.IdentifierExpected, MessageSeverity.Value1);
 			else {
 				// The next token is peeked before the expression is parsed so that only a single
 				// token followed by an assign is read as a named argument; for "x := 5",
@@ -388,7 +388,7 @@ namespace b
 				while (!done && !Parser.AtEnd) {
 					Tokens.TokenKind kind = Parser.PeekKind();
 					if (kind == Tokens.TokenKind.Semicolon || kind == Tokens.TokenKind.End) {
-						AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
+						AttachNotification(MessageKind.Syntax, Resources.UnterminatedList, MessageSeverity.Value1);
 						Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
 						return;
 					}
@@ -424,7 +424,7 @@ namespace b
 							} else if (Parser.PeekKind() == Tokens.TokenKind.Comma) {
 								AddToken(new SeparatorNode(Parser, Parser.Current));
 							} else {
-								AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
+								ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
 								Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
 								return;
 							}

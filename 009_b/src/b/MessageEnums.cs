@@ -3,25 +3,40 @@ namespace b
   using System;
 
   /// <summary>
-  /// How serious a CompilerMessage is. ItemsCollection.GetHighestSeverity takes the largest
-  /// number as the most serious, so Warning and Error follow the numbered levels in that order.
+  /// How serious a CompilerMessage is; the parse nodes pass it with each report (the files name
+  /// it ErrorLevel, ErrorPlacement, ErrorSeverity, MessageLevel, ErrorPosition, ParseSeverity,
+  /// SyntaxError, ErrorLocation, ErrorFlags and ErrorKind too). ItemsCollection.GetHighestSeverity
+  /// takes the largest number as the most serious.
   /// </summary>
   public enum MessageSeverity
   {
     Value0 = 0,
+    None = Value0,
     Value1 = 1,
     Value2 = 2,
     Value3 = 3,
-    Warning = 4,
-    Error = 5,
   }
 
   /// <summary>
-  /// What a CompilerMessage reports; the nodes attach parse errors.
+  /// What a CompilerMessage reports (the files name it MessageCategory, DiagnosticKind,
+  /// ErrorCategory and ParseErrorKind too, and CompilationUnit MessageSeverity). Error and the
+  /// numbered kinds are those CompilationUnit reports (an index error, an unreadable image,
+  /// assembly or cache); the named ones follow, their numbers not known.
   /// </summary>
   public enum MessageKind
   {
     Error = 0,
+    Value1 = 1,
+    Value2 = 2,
+    Value3 = 3,
+    Warning,
+    Fatal,
+    Syntax,
+    Parser,
+    Lexer,
+    Semantic,
+    UnexpectedEndOfFile,
+    ExpressionExpected,
   }
 
   /// <summary>

@@ -63,7 +63,7 @@ namespace b {
         EnsureNode(new KeywordNode(Parser, Parser.Current));
       else {
         // Without a semicolon parsing stops here, and no following statement is attached.
-        ReportExpected(TokenType.Semicolon, SyntaxError.Value1);
+        ReportExpected(TokenType.Semicolon, MessageSeverity.Value1);
         return;
       }
       Add(new Statement(Parser));
@@ -486,7 +486,7 @@ namespace b {
         EnsureNode(open);
       }
       else {
-        ReportExpected(TokenType.OpenParen, SyntaxError.Value1);
+        ReportExpected(TokenType.OpenParen, MessageSeverity.Value1);
         return;
       }
       while (true) {
@@ -506,7 +506,7 @@ namespace b {
           EnsureNode(new CommaNode(Parser, Parser.Current));
         else {
           // A missing ")" is reported and the loop ends. The members parsed so far are still kept.
-          ReportExpected(TokenType.CloseParen, SyntaxError.Value1);
+          ReportExpected(TokenType.CloseParen, MessageSeverity.Value1);
           break;
         }
       }
@@ -555,7 +555,7 @@ namespace b {
           EnsureNode(fName);
         }
         else {
-          ReportExpected(TokenType.Identifier, SyntaxError.Value1);
+          ReportExpected(TokenType.Identifier, MessageSeverity.Value1);
           return;
         }
         if (Parser.CurrentKind() == TokenType.Colon) {
@@ -567,7 +567,7 @@ namespace b {
           EnsureNode(new SymbolToken(Parser, Parser.Current));
         else {
           // A named member without ":=" returns here with no expression, so Expression stays null.
-          ReportExpected(TokenType.Assign, SyntaxError.Value1);
+          ReportExpected(TokenType.Assign, MessageSeverity.Value1);
           return;
         }
       }

@@ -35,7 +35,7 @@ namespace b
                 {
                     // A missing comma leaves the list without a terminator, and Terminator stays
                     // null.
-                    AddExpectedError(Tokens.TokenKind.Comma, ErrorSeverity.Value1);
+                    ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
                     return;
                 }
             }

@@ -62,7 +62,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Of );
+        ReportExpected( Tokens.TokenKind.Of );
         return;
       }
       while( true )
@@ -71,7 +71,7 @@ namespace b
         {
           // A case block that hits end of input before "else" or "end" stops here, so the loop
           // cannot spin on a tokenizer that no longer advances.
-          ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+          AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
           return;
         }
         if( Parser.CurrentToken() == Tokens.TokenKind.Else || Parser.CurrentToken() == Tokens.TokenKind.End )
@@ -105,7 +105,7 @@ namespace b
           Consume( new ColonNode( Parser, Parser.Context ) );
         else
         {
-          ReportError( Tokens.TokenKind.Colon );
+          ReportExpected( Tokens.TokenKind.Colon );
           return;
         }
         // A bare semicolon after the colon records an empty branch, which keeps "1: ;" from being
@@ -152,7 +152,7 @@ namespace b
         caseKeyword.MatchingKeywords.Add( endKeyword );
       }
       else
-        ReportError( Tokens.TokenKind.End );
+        ReportExpected( Tokens.TokenKind.End );
     }
 
     protected void ParseFor()
@@ -202,7 +202,7 @@ namespace b
         }
         else
         {
-          ReportError( Tokens.TokenKind.Identifier );
+          ReportExpected( Tokens.TokenKind.Identifier );
           return;
         }
         variable = new VariableDeclaration();
@@ -232,7 +232,7 @@ namespace b
             Consume( new OperatorNode( Parser, Parser.Context ) );
           else
           {
-            ReportError( Tokens.TokenKind.To );
+            ReportExpected( Tokens.TokenKind.To );
             return;
           }
           expression = ParseNode.ParseExpression( Parser );
@@ -258,7 +258,7 @@ namespace b
               Consume( new OperatorNode( Parser, Parser.Context ) );
             else
             {
-              ReportError( Tokens.TokenKind.In );
+              ReportExpected( Tokens.TokenKind.In );
               return;
             }
             hasVariables = true;
@@ -290,7 +290,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
       // A missing body, as in "for ... do;", leaves Statements null instead of creating an empty
@@ -361,7 +361,7 @@ namespace b
           }
           else
           {
-            ReportError( Tokens.TokenKind.Identifier );
+            ReportExpected( Tokens.TokenKind.Identifier );
             return;
           }
           variable.TypeRef = name;
@@ -387,7 +387,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -410,7 +410,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Then );
+        ReportExpected( Tokens.TokenKind.Then );
         return;
       }
       Statement branch;
@@ -461,7 +461,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -498,7 +498,7 @@ namespace b
         // always reports end of file and not a generic error.
         if( Parser.AtEnd )
         {
-          ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+          AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
           return;
         }
         if( hasError )
@@ -529,7 +529,7 @@ namespace b
           case Tokens.TokenKind.Else:
           case Tokens.TokenKind.Except:
           case Tokens.TokenKind.Finally:
-            ReportError( Tokens.TokenKind.Until );
+            ReportExpected( Tokens.TokenKind.Until );
             return;
           default:
             Add( new Statement( Parser ) );
@@ -587,7 +587,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -609,7 +609,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
       if( !AtStatementEnd() )
@@ -662,7 +662,7 @@ namespace b
         MarkError( true );
         // The error reports SubtractAssign as the expected token, even though any of the three
         // operators would be accepted here.
-        ReportError( Tokens.TokenKind.SubtractAssign );
+        ReportExpected( Tokens.TokenKind.SubtractAssign );
         return;
       }
       expression = ParseNode.ParseExpression( Parser );
@@ -679,7 +679,7 @@ namespace b
     /// </summary>
     internal void ReportError( Tokens.TokenKind expected )
     {
-      ReportExpected( expected, ErrorPosition.Value0 );
+      ReportExpected( expected, MessageSeverity.Value0 );
       hasError = true;
     }
 
@@ -695,7 +695,7 @@ namespace b
     {
       if( Parser.AtEnd )
       {
-        ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+        AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
         return;
       }
       isEmpty = false;
@@ -834,7 +834,7 @@ namespace b
 
                 if( Parser.AtEnd )
                 {
-                  ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+                  AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
                   return;
                 }
                 switch( Parser.CurrentToken() )
@@ -856,7 +856,7 @@ namespace b
                   // "until" is left for the outer parser.
                   case Tokens.TokenKind.Until:
 
-                      ReportExpected( Tokens.TokenKind.End, ErrorPosition.Value1 );
+                      ReportExpected( Tokens.TokenKind.End, MessageSeverity.Value1 );
                     return;
 
                   default:
@@ -1251,7 +1251,7 @@ namespace b
             }
             else
             {
-              ReportError( ParseErrorKind.ExpressionExpected, BranoMex.Prirara.Compiler.Properties.Resources.ᨸ, ErrorPosition.Value2 );
+              AttachNotification( MessageKind.ExpressionExpected, BranoMex.Prirara.Compiler.Properties.Resources.ᨸ, MessageSeverity.Value2 );
               return;
             }
             state = DesignatorState.Suffix;

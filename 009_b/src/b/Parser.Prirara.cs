@@ -38,7 +38,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonNode(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
 			if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken));
 			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new Statement(Reader); Add(body); }
-			else AddMessage(DiagnosticKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.__n77adafa3c417606db17952aa, MessageLevel.Value1);
+			else AttachNotification(MessageKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.__n77adafa3c417606db17952aa, MessageSeverity.Value1);
 		}
 		public AnonymousMethodExpression(TokenList reader) : base(reader) { }
 
@@ -100,7 +100,7 @@ namespace b
 				// declaration can resume. closingParen then stays null.
 				if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
 				{
-					AddExpectedError(Tokens.TokenKind.CloseParen, MessageLevel.Value1);
+					ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
 					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.Value49, Tokens.TokenKind.Value51, Tokens.TokenKind.Value58, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
@@ -284,7 +284,7 @@ namespace b
 			QualifiedName name = new QualifiedName(Reader, 0);
 			// With no first name, the parameter stays empty with no type. Its keys are then "" and
 			// it adds nothing to the list keys.
-			if (name.IsMissing) { AddExpectedError(Tokens.TokenKind.Identifier, MessageLevel.Value1); return; }
+			if (name.IsMissing) { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
 			names.Add(name);
 			Add(name);
 			while (true)
@@ -576,7 +576,7 @@ namespace b
 				else break;
 			}
 			if (Reader.PeekKind() == Tokens.TokenKind.CloseBracket) { BracketNode closingBracket = new BracketNode(Reader, Reader.CurrentToken); Consume(closingBracket); closingBracket.Matches.Add(openingBracket); openingBracket.Matches.Add(closingBracket); }
-			else { AddExpectedError(Tokens.TokenKind.CloseBracket, MessageLevel.Value1); return; }
+			else { ReportExpected(Tokens.TokenKind.CloseBracket, MessageSeverity.Value1); return; }
 		}
 
 		public AttributeSection() { }
@@ -611,7 +611,7 @@ namespace b
 				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
-				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
+				else { ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1); return; }
 			}
 			if (Reader.PeekKind() == Tokens.TokenKind.Value178)
 			{
@@ -621,13 +621,13 @@ namespace b
 				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
-				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
+				else { ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1); return; }
 			}
 			// At a completion token the name is parsed even though it is not an identifier yet, so
 			// completion has a node to attach to.
 			if (Reader.CurrentToken.IsCompletionToken) { name = new QualifiedName(Reader, 0); Add(name); }
 			else if (Reader.PeekKind() == Tokens.TokenKind.Identifier) { name = new QualifiedName(Reader, 0); Consume(name); }
-			else { AddExpectedError(Tokens.TokenKind.Identifier, MessageLevel.Value1); return; }
+			else { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
 			if (Reader.PeekKind() == Tokens.TokenKind.OpenParen) { arguments = new AttributeArguments(Reader); Consume(arguments); }
 		}
 
@@ -678,7 +678,7 @@ namespace b
 							// Without a comma, the argument list must end with ")". Otherwise it
 							// reports an error and returns without a closing parenthesis linked.
 							if (Reader.PeekKind() == Tokens.TokenKind.CloseParen) { closingParen = new ParenthesisNode(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); }
-							else { AddExpectedError(Tokens.TokenKind.CloseParen, MessageLevel.Value1); return; }
+							else { ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1); return; }
 							done = true;
 							break;
 						}
@@ -802,8 +802,8 @@ namespace b
 			if (header.GenericParams != null && header.GenericParams.ClosingToken != null && header.GenericParams.GetStartPoint().Line != ((TokenNode)header.GenericParams.ClosingToken).GetStartPoint().Line) lastVisibleNode = header.Name; else lastVisibleNode = header;
 			// Each of these two keywords completes the declaration with a trailing ";" and no
 			// body. The method returns before locals or a body are looked for.
-			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
-			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1); return; }
 			// Nested methods, var sections and const clauses may appear in any order and any
 			// number of times. The loop continues until the next token starts none of them.
 			bool found; do
@@ -821,7 +821,7 @@ namespace b
 			// lastHiddenNode comes from the body, so it stays null when the begin block is
 			// missing.
 			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastNode; }
-			else AddExpectedError(Tokens.TokenKind.Begin, MessageLevel.Value1);
+			else ReportExpected(Tokens.TokenKind.Begin, MessageSeverity.Value1);
 		}
 		public bool HandlesToken(Tokens.TokenKind kind) => false;
 		/// <summary>

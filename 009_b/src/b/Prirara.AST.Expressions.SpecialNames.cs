@@ -232,7 +232,7 @@ namespace b
           default:
             lNode = new ParseNode(ahParser);
             lNode.AddChild(new UnknownTokenNode(ahParser, ahParser.Token));
-            lNode.ReportError(MessageSeverity.Error, BranoMex.Prirara.Compiler.Properties.Resources.ExpressionExpected, ErrorLocation.Value0);
+            lNode.AttachNotification(MessageKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.ExpressionExpected, MessageSeverity.Value0);
             break;
         }
       }
@@ -292,7 +292,7 @@ namespace b
           {
             var lNot = new TokenNode(ahParser, ahParser.Token);
             lNode.Add(lNot);
-            lNot.ReportExpected(Tokens.In, ErrorLocation.Value1);
+            lNot.ReportExpected(Tokens.In, MessageSeverity.Value1);
           }
         }
         else if (ahParser.Token.Kind == Tokens.Is)
@@ -396,7 +396,7 @@ namespace b
             }
             else
             {
-              ReportExpected(Tokens.Identifier, ErrorLocation.Value1);
+              ReportExpected(Tokens.Identifier, MessageSeverity.Value1);
               return;
             }
             if (Parser.TokenKind() == Tokens.Comma)
@@ -411,19 +411,19 @@ namespace b
                 lOpen.Partners.Add(lClose);
                 break;
               }
-              ReportExpected(Tokens.CloseRound, ErrorLocation.Value1);
+              ReportExpected(Tokens.CloseRound, MessageSeverity.Value1);
               return;
             }
           }
       }
       else if (Parser.TokenKind() != Tokens.Arrow)
       {
-        ReportExpected(Tokens.Identifier, ErrorLocation.Value1);
+        ReportExpected(Tokens.Identifier, MessageSeverity.Value1);
         return;
       }
       if (Parser.TokenKind() != Tokens.Arrow)
       {
-        ReportExpected(Tokens.Arrow, ErrorLocation.Value1);
+        ReportExpected(Tokens.Arrow, MessageSeverity.Value1);
         return;
       }
       AddChild(new TokenNode(Parser, Parser.Token));

@@ -292,7 +292,7 @@ namespace b
             }
             else
             {
-                AddExpectedError(Tokens.TokenKind.Identifier, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1);
                 return;
             }
 
@@ -319,7 +319,7 @@ namespace b
                         AddNext(new SemicolonNode(parser, parser.CurrentToken));
                     else
                     {
-                        AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
+                        ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                         return;
                     }
                 }
@@ -329,7 +329,7 @@ namespace b
                 AddNext(new ColonNode(parser, parser.CurrentToken));
             else
             {
-                AddExpectedError(Tokens.TokenKind.Colon, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1);
                 return;
             }
 
@@ -349,7 +349,7 @@ namespace b
             }
             else
             {
-                AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                 return;
             }
 

@@ -70,14 +70,14 @@ namespace b
                 AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
                 if (Scanner.CurrentToken() != Tokens.TokenKind.To)
                 {
-                    ReportExpected(Tokens.TokenKind.To, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.To, MessageSeverity.Value1);
                     return;
                 }
                 AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
                 token = Scanner.CurrentToken();
                 if (!(token == Tokens.TokenKind.Function || token == Tokens.TokenKind.Method || token == Tokens.TokenKind.Procedure || token == Tokens.TokenKind.Delegate))
                 {
-                    ReportExpected(Tokens.TokenKind.Method, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.Method, MessageSeverity.Value1);
                     return;
                 }
             }
@@ -109,7 +109,7 @@ namespace b
                     AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
                 else
                 {
-                    ReportExpected(Tokens.TokenKind.Object, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.Object, MessageSeverity.Value1);
                     Recover(true);
                     return;
                 }
@@ -128,7 +128,7 @@ namespace b
                 AddToken(new SeparatorNode(Scanner, Scanner.CurrentTokenInfo));
             else
             {
-                ReportExpected(Tokens.TokenKind.Semicolon, ErrorLevel.Value1);
+                ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                 Recover(true);
                 return;
             }

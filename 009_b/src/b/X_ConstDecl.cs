@@ -101,7 +101,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
@@ -114,7 +114,7 @@ namespace b
 				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
 			else
 			{
-				ReportExpected(TokenKind.Equal, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Equal, MessageSeverity.Value1);
 				return;
 			}
 			m_expr = ParseNode.Parse(Context);
@@ -126,7 +126,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			// Loaded constants are registered here. In the other path the constant is only added
@@ -383,7 +383,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			// Registration happens only after a full declaration ending in a semicolon. Any
@@ -422,7 +422,7 @@ namespace b
 		public void ExpectAndRecover(TokenKind kind)
 		{
 			SkipTo(m_recoveryTokens, false);
-			GetRoot().ReportExpected(kind, ErrorLevel.None);
+			GetRoot().ReportExpected(kind, MessageSeverity.None);
 		}
 
 		// Properties
@@ -491,7 +491,7 @@ namespace b
 				{
 					// A missing semicolon ends the whole section, because without a separator the
 					// start of the next invariant cannot be found.
-					ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 					break;
 				}
 			}
@@ -610,14 +610,14 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
 				AddAndAdvance(new ColonNode(Context, Context.CurrentToken));
 			else
 			{
-				ReportExpected(TokenKind.Colon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Colon, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
@@ -627,7 +627,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			// "delegate" and the add/remove pair exclude each other. Either add or remove may
@@ -639,7 +639,7 @@ namespace b
 					AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
 				else
 				{
-					ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 					return;
 				}
 			}
@@ -652,7 +652,7 @@ namespace b
 						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
 					else
 					{
-						ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 						return;
 					}
 				}
@@ -663,7 +663,7 @@ namespace b
 						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
 					else
 					{
-						ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 						return;
 					}
 				}
@@ -675,7 +675,7 @@ namespace b
 			{
 				m_raiseVisibility = AddAndAdvance(new VisibilityNode(Context)) as VisibilityNode;
 				if (Context.CurrentTokenKind() != TokenKind.Raise)
-					ReportExpected(TokenKind.Raise, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Raise, MessageSeverity.Value1);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Raise)
 			{
@@ -690,7 +690,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			RegisterMember(m_isLoading, MemberKind.Value2);
@@ -818,7 +818,7 @@ namespace b
 			if (missing != TokenKind.None)
 			{
 				SkipTo(new TokenKind[]{TokenKind.Method, TokenKind.Type, TokenKind.Var, TokenKind.Property, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator}, false);
-				GetRoot().ReportExpected(missing, ErrorLevel.None);
+				GetRoot().ReportExpected(missing, MessageSeverity.None);
 			}
 		}
 
