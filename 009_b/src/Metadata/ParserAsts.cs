@@ -17,7 +17,7 @@ public sealed class Rule_NewExpression : ParseNode {
         AddChild(new KeywordNode(Parser, Parser.NextToken));
         // The parser enters this node only after the keyword is added, so the keyword belongs to
         // the node before scoping begins.
-        Parser.Enter(this);
+        Parser.Advance(this);
         identifier = new Identifier(Parser);
         AddChild(identifier);
         // The argument list is optional; Arguments stays null when no left parenthesis follows the
@@ -134,7 +134,7 @@ public sealed class Rule_NewArrayExpression : ParseNode {
     protected override void DoParse()
     {
         AddChild(new KeywordNode(Parser, Parser.NextToken));
-        Parser.Enter(this);
+        Parser.Advance(this);
         // Brackets stays null when no left bracket follows the keyword.
         if (Parser.CurrentToken() == Tokens.TokenKind.OpenBracket)
         {
@@ -234,7 +234,7 @@ public sealed class Rule_ModifierExpression : ParseNode {
             // Only this path calls Parser.Enter, so static and partial forms are not entered as
             // scopes.
             AddChild(new KeywordNode(Parser, Parser.NextToken));
-            Parser.Enter(this);
+            Parser.Advance(this);
         }
         if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
         {
@@ -316,7 +316,7 @@ public class Rule_MemberAccess : ParseNode {
         {
             // Colon counts as member access only when the NoColonAccess option bit is clear;
             // otherwise it falls to the generic operator branch.
-            if (Parser.CurrentToken() == Tokens.TokenKind.Colon && (Parser.Options & ParserOptions.NoColonAccess) == 0) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
+            if (Parser.CurrentToken() == Tokens.TokenKind.Colon && (Parser.Flags & ParserState.DisableColon) == 0) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
             else if (Parser.CurrentToken() == Tokens.TokenKind.Dot) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
             else operatorNode = AddNodes(new OperatorNode(Parser, Parser.NextToken));
             member = new Designator(Parser);

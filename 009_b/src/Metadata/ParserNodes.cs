@@ -15,7 +15,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
 
         AddChild(star);
 
-        Parser.Enter(this);
+        Parser.Advance(this);
 
         inner = ParseNode.ParseExpression(Parser);
 
@@ -105,7 +105,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
         AddChild(new KeywordNode(Parser, Parser.NextToken));
 
-        Parser.Enter(this);
+        Parser.Advance(this);
 
         // A statement keyword right after the first keyword is parsed as a statement wrapper, and
         // the rule ends there.
@@ -126,7 +126,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
             {
                 AddChild(new KeywordNode(Parser, Parser.NextToken));
 
-                Parser.Enter(this);
+                Parser.Advance(this);
             }
             else
             {

@@ -16,9 +16,9 @@ namespace b {
     private SyntaxNode terminator;
 
     protected override void DoParse() {
-      this.DeclarationName = new TokenNode(Parser, Parser.LastToken);
+      this.DeclarationName = new TokenNode(Parser, Parser.Previous());
       Add(this.DeclarationName);
-      Parser.RegisterBackNode(this);
+      Parser.SetCurrentNode(this);
       this.Name = this[0];
 
       // The access hint is optional and only checked once, right after the section name.
@@ -48,8 +48,8 @@ namespace b {
           case TokenKind.Class:
             // A leading "class" keyword is kept as a prefix node and handed to the method
             // declaration so it can mark itself class-level.
-            SyntaxNode prefix = new TokenNode(Parser, Parser.LastToken);
-            Parser.RegisterBackNode(prefix);
+            SyntaxNode prefix = new TokenNode(Parser, Parser.Previous());
+            Parser.SetCurrentNode(prefix);
             TokenKind next = Parser.NextToken();
             if (next == TokenKind.Procedure || next == TokenKind.Function || next == TokenKind.Method
               || next == TokenKind.Constructor || next == TokenKind.Destructor || next == TokenKind.Operator) {
@@ -72,17 +72,17 @@ namespace b {
           case TokenKind.End:
             // Only peeks at the next token, so the dot is not consumed until it is confirmed to
             // close the section.
-            BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekToken();
+            BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekNext();
             if (following != null && following.Kind == TokenKind.Dot) {
-              closingKeyword = new TokenNode(Parser, Parser.LastToken);
+              closingKeyword = new TokenNode(Parser, Parser.Previous());
               Add(closingKeyword);
               // The section is registered again after the closing keyword so later back-references
               // resolve to this node rather than the keyword.
               ClosingNode = closingKeyword;
-              Parser.RegisterBackNode(this);
-              terminator = new TerminatorNode(Parser, Parser.LastToken);
+              Parser.SetCurrentNode(this);
+              terminator = new TerminatorNode(Parser, Parser.Previous());
               AddChild(terminator);
-              Parser.RegisterBackNode(terminator);
+              Parser.SetCurrentNode(terminator);
               last = true;
             } else
               ReportUnexpected(true);

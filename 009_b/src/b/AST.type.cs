@@ -26,10 +26,10 @@ namespace b {
     public ClassBlockNode(TokenList aParser) : base(aParser) { }
 
     protected override void DoParse() {
-      Add(new TokenNode(Parser, Parser.LastToken));
-      Parser.RegisterBackNode(this);
+      Add(new TokenNode(Parser, Parser.Previous()));
+      Parser.SetCurrentNode(this);
       if (Parser.NextToken() == TokenKind.Class)
-        AddChild(new TokenNode(Parser, Parser.LastToken));
+        AddChild(new TokenNode(Parser, Parser.Previous()));
       else {
         // Missing "class" or ";" in the header aborts the block without reading members.
         ReportExpected(TokenKind.Class, MessageSeverity.Value1);
@@ -45,7 +45,7 @@ namespace b {
         simpleName = string.Concat(NameNode.LastIdentifier, GenericParameters.Text);
       }
       if (Parser.NextToken() == TokenKind.Semicolon)
-        AddChild(new SeparatorNode(Parser, Parser.LastToken));
+        AddChild(new SeparatorNode(Parser, Parser.Previous()));
       else {
         ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
         return;
@@ -59,8 +59,8 @@ namespace b {
         SyntaxNode member;
         switch (Parser.NextToken()) {
           case TokenKind.Class:
-            prefix = new TokenNode(Parser, Parser.LastToken);
-            Parser.RegisterBackNode(prefix);
+            prefix = new TokenNode(Parser, Parser.Previous());
+            Parser.SetCurrentNode(prefix);
             // Skips the prefix reset at the end of the loop body so the prefix reaches the
             // following member.
             continue;
@@ -101,15 +101,15 @@ namespace b {
             break;
           case TokenKind.Default:
             AttachTokens(tokens);
-            closingKeyword = new TokenNode(Parser, Parser.LastToken);
+            closingKeyword = new TokenNode(Parser, Parser.Previous());
             Add(closingKeyword);
-            Parser.RegisterBackNode(this);
+            Parser.SetCurrentNode(this);
             // The closing token is added twice as two nodes, with the block registered as back
             // node after each.
-            Add(new TokenNode(Parser, Parser.LastToken));
-            Parser.RegisterBackNode(this);
+            Add(new TokenNode(Parser, Parser.Previous()));
+            Parser.SetCurrentNode(this);
             if (Parser.NextToken() == TokenKind.Semicolon)
-              AddChild(new SeparatorNode(Parser, Parser.LastToken));
+              AddChild(new SeparatorNode(Parser, Parser.Previous()));
             else {
               ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
               return;

@@ -45,7 +45,7 @@ namespace b {
                     }
                     MarkUnexpected();
                     AttachNotification(MessageKind.Error, Resources.NamespaceExpected, MessageSeverity.None);
-                    fParser.ConsumeToken(this);
+                    fParser.Advance(this);
                 }
             }
             catch (IndexOutOfRangeException ex) {

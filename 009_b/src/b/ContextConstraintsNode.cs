@@ -33,7 +33,7 @@ namespace b
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 
 			// Clauses are read only when the source expression parsed without errors, so a broken
@@ -169,7 +169,7 @@ namespace b
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.On) {
@@ -177,7 +177,7 @@ namespace b
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			onExpression = ParseNode.Parse(Parser);
+			onExpression = ParseNode.ParseExpression(Parser);
 			AddChild(onExpression);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.EqualsKeyword) {
@@ -185,7 +185,7 @@ namespace b
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			equalsExpression = ParseNode.Parse(Parser);
+			equalsExpression = ParseNode.ParseExpression(Parser);
 			AddChild(equalsExpression);
 
 			// The into part is optional; IntoName stays null when it is absent.
@@ -257,7 +257,7 @@ namespace b
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 		}
 
@@ -296,7 +296,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			interfaceType = ParseNode.Parse(Parser);
+			interfaceType = ParseNode.ParseExpression(Parser);
 			AddChild(interfaceType);
 		}
 
@@ -334,7 +334,7 @@ namespace b
 				return;
 			}
 			AddToken(new OperatorNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 		}
 
@@ -374,7 +374,7 @@ namespace b
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			while (true) {
 				OrderByItem item = new OrderByItem();
-				item.ParamType = ParseNode.Parse(Parser);
+				item.ParamType = ParseNode.ParseExpression(Parser);
 				AddChild(item.ParamType);
 				parameters.Add(item);
 				// Asc is consumed but leaves Descending false, the same as giving no direction.
@@ -441,7 +441,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			valueType = ParseNode.Parse(Parser);
+			valueType = ParseNode.ParseExpression(Parser);
 			AddChild(valueType);
 			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
@@ -487,16 +487,16 @@ namespace b
 			// In the "by" form Element stays null unless a select part follows.
 			if (Parser.PeekKind() == Tokens.TokenKind.By) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				expression = ParseNode.Parse(Parser);
+				expression = ParseNode.ParseExpression(Parser);
 				AddChild(expression);
 				if (Parser.PeekKind() == Tokens.TokenKind.Select) {
 					AddToken(new KeywordNode(Parser, Parser.Current));
-					element = ParseNode.Parse(Parser);
+					element = ParseNode.ParseExpression(Parser);
 					AddChild(element);
 				}
 			} else {
 				elementFirst = true;
-				element = ParseNode.Parse(Parser);
+				element = ParseNode.ParseExpression(Parser);
 				AddChild(element);
 				// The element-first form requires "by"; without it Expression stays null and into
 				// is not checked.
@@ -505,7 +505,7 @@ namespace b
 					return;
 				}
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				expression = ParseNode.Parse(Parser);
+				expression = ParseNode.ParseExpression(Parser);
 				AddChild(expression);
 			}
 
@@ -561,7 +561,7 @@ namespace b
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isConstant = true;
 			}
-			valueExpr = ParseNode.Parse(Parser);
+			valueExpr = ParseNode.ParseExpression(Parser);
 			AddChild(valueExpr);
 		}
 
@@ -601,7 +601,7 @@ namespace b
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isConstant = true;
 			}
-			typeName = ParseNode.Parse(Parser);
+			typeName = ParseNode.ParseExpression(Parser);
 			AddChild(typeName);
 		}
 

@@ -39,12 +39,12 @@ namespace b {
 
     protected override void DoParse() {
       // The "flags" or "enum" keyword is optional; only "flags" sets IsFlags.
-      if (Scanner.PeekToken() == TokenKind.Flags) {
+      if (Scanner.PeekNext() == TokenKind.Flags) {
         AddNode(new KeywordNode(Scanner, Scanner.Position));
         isFlags = true;
-      } else if (Scanner.PeekToken() == TokenKind.Enum) AddNode(new KeywordNode(Scanner, Scanner.Position));
+      } else if (Scanner.PeekNext() == TokenKind.Enum) AddNode(new KeywordNode(Scanner, Scanner.Position));
       // Without "(" no values are read and the declaration stays incomplete.
-      if (Scanner.PeekToken() != TokenKind.OpenParenthesis) {
+      if (Scanner.PeekNext() != TokenKind.OpenParenthesis) {
         ReportExpected(TokenKind.OpenParenthesis, MessageSeverity.Value1);
         return;
       }
@@ -54,7 +54,7 @@ namespace b {
       while (true) {
         // The closing parenthesis is checked first, so "()" gives an empty enum and a trailing
         // comma before ")" is accepted.
-        if (Scanner.PeekToken() == TokenKind.CloseParenthesis) {
+        if (Scanner.PeekNext() == TokenKind.CloseParenthesis) {
           ParenthesisNode close = new ParenthesisNode(Scanner, Scanner.Position);
           AddNode(close);
           // Links both parentheses to each other so the pair can be matched later.
@@ -63,7 +63,7 @@ namespace b {
           break;
         }
         if (first) first = false; else {
-          if (Scanner.PeekToken() != TokenKind.Comma) {
+          if (Scanner.PeekNext() != TokenKind.Comma) {
             ReportExpected(TokenKind.Comma, MessageSeverity.Value1);
             return;
           }
@@ -79,12 +79,12 @@ namespace b {
         children.Add(value);
         AddChild(value);
       }
-      if (Scanner.PeekToken() == TokenKind.Of) {
+      if (Scanner.PeekNext() == TokenKind.Of) {
         AddNode(new KeywordNode(Scanner, Scanner.Position));
         baseType = AddNode(new IReturnReference(Scanner)) as IReturnReference;
       }
       while (true) {
-        TokenKind token = Scanner.PeekToken();
+        TokenKind token = Scanner.PeekNext();
         // Comments and directives are skipped before the semicolon without creating nodes; the
         // non-short-circuit | makes no difference here.
         if (!(token == TokenKind.CommentBlock | token == TokenKind.CommentLine | token == TokenKind.Directive)) {
@@ -92,7 +92,7 @@ namespace b {
         }
         Scanner.NextToken();
       }
-      if (Scanner.PeekToken() != TokenKind.Semicolon) {
+      if (Scanner.PeekNext() != TokenKind.Semicolon) {
         ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
         return;
       }

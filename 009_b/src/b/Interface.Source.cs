@@ -36,12 +36,12 @@ namespace b {
         }
 
         protected override void DoParse() {
-            AddChild(new KeywordSymbol(fParser, fParser.CurrentTokenInfo));
-            fParser.ConsumeToken(this);
+            AddChild(new KeywordSymbol(fParser, fParser.Current));
+            fParser.Advance(this);
             if (fParser.CurrentToken() == TokenKind.Semicolon) {
                 // A ';' right after the keyword means the namespace has no name, so NameText
                 // returns "".
-                AddNode(new ForcedSymbol(fParser, fParser.CurrentTokenInfo));
+                AddNode(new ForcedSymbol(fParser, fParser.Current));
             }
             else {
                 if (fParser.CurrentToken() == TokenKind.Identifier) {
@@ -53,7 +53,7 @@ namespace b {
                     return;
                 }
                 if (fParser.CurrentToken() == TokenKind.Semicolon) {
-                    fLastVisibleNode=new ForcedSymbol(fParser, fParser.CurrentTokenInfo);
+                    fLastVisibleNode=new ForcedSymbol(fParser, fParser.Current);
                     AddNode(fLastVisibleNode);
                 }
                 else {
@@ -82,14 +82,14 @@ namespace b {
             while(true) {
                 JumpTo(TokenKind.End, false);
                 if (fParser.CurrentToken() == TokenKind.End) {
-                    AddNode(new KeywordSymbol(fParser, fParser.CurrentTokenInfo));
+                    AddNode(new KeywordSymbol(fParser, fParser.Current));
                 }
                 else {
                     ReportExpected(TokenKind.End, MessageSeverity.Value1);
                     return;
                 }
                 if (fParser.CurrentToken() == TokenKind.Dot) {
-                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                    AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else {
                     ReportExpected(TokenKind.Dot, MessageSeverity.Value1);
@@ -216,7 +216,7 @@ namespace b {
             return fLowerPrefix;
         }
 
-        public QualifiedName(TokenList parser, QualifiedNameMode mode) : base(parser, parser.CurrentTokenInfo) {
+        public QualifiedName(TokenList parser, QualifiedNameMode mode) : base(parser, parser.Current) {
             fIsTerminal=false;
             fParser=parser;
             fMode=mode;
@@ -228,20 +228,20 @@ namespace b {
                 try {
                     // In wildcard mode a '*' ends the name as its final part.
                     if (fMode == QualifiedNameMode.AllowWildcard && fParser.CurrentToken() == TokenKind.Asterisk) {
-                        AddChild(new Identifier(fParser, fParser.CurrentTokenInfo));
-                        fParser.ConsumeToken(this);
+                        AddChild(new Identifier(fParser, fParser.Current));
+                        fParser.Advance(this);
                         return;
                     }
                     if (fParser.CurrentToken() == TokenKind.Value112) {
-                        AddChild(new SpecialIdentifier(fParser, fParser.CurrentTokenInfo));
-                        fParser.ConsumeToken(this);
+                        AddChild(new SpecialIdentifier(fParser, fParser.Current));
+                        fParser.Advance(this);
                     }
-                    else if (fParser.CurrentTokenInfo.IsKeyword) {
-                        AddChild(new Identifier(fParser, fParser.CurrentTokenInfo));
-                        fParser.ConsumeToken(this);
+                    else if (fParser.Current.IsKeyword) {
+                        AddChild(new Identifier(fParser, fParser.Current));
+                        fParser.Advance(this);
                     }
                     else if (fParser.CurrentToken() == TokenKind.Value175 || fParser.CurrentToken() == TokenKind.Identifier) {
-                        AddNode(new Identifier(fParser, fParser.CurrentTokenInfo));
+                        AddNode(new Identifier(fParser, fParser.Current));
                     }
                     else {
                         ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
@@ -253,11 +253,11 @@ namespace b {
                     return;
                 }
                 // This separator is only accepted when bit 2 of the parser options is clear.
-                if (fParser.CurrentToken() == TokenKind.Value36 && ((int)fParser.Options & 2) == 0) {
-                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                if (fParser.CurrentToken() == TokenKind.Value36 && ((int)fParser.Flags & 2) == 0) {
+                    AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else if (fParser.CurrentToken() == TokenKind.Dot) {
-                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                    AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else {
                     return;

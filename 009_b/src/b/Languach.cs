@@ -285,14 +285,14 @@ namespace b
 				// token followed by an assign is read as a named argument; for "x := 5",
 				// Expression is x and NamedValue is 5.
 				bool named = Parser.PeekNextToken().Kind == Tokens.TokenKind.Assign;
-				expression = ParseNode.Parse(Parser);
+				expression = ParseNode.ParseExpression(Parser);
 				AddChild(expression);
 				// The assign is checked again after parsing, so NamedValue and AssignOperator stay
 				// null if the expression took in more tokens than expected.
 				if (named && Parser.PeekKind() == Tokens.TokenKind.Assign) {
 					assignOperator = new OperatorNode(Parser, Parser.Current);
 					AddToken(assignOperator);
-					namedValue = ParseNode.Parse(Parser);
+					namedValue = ParseNode.ParseExpression(Parser);
 					AddChild(namedValue);
 				}
 			}
@@ -373,7 +373,7 @@ namespace b
 			Parser.Next(this);
 			// The in-set-constructor flag is raised for the whole parse and must be cleared on
 			// every exit path, including both error returns, or later parsing would still see it.
-			Parser.Flags = Parser.Flags | ParserFlags.InSetConstructor;
+			Parser.Flags = Parser.Flags | ParserState.InSetConstructor;
 			state = SetParseState.Expression;
 			done = false;
 			BracketNode closeBracket;
@@ -389,17 +389,17 @@ namespace b
 					Tokens.TokenKind kind = Parser.PeekKind();
 					if (kind == Tokens.TokenKind.Semicolon || kind == Tokens.TokenKind.End) {
 						AttachNotification(MessageKind.Syntax, Resources.UnterminatedList, MessageSeverity.Value1);
-						Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+						Parser.Flags = Parser.Flags & ~ParserState.InSetConstructor;
 						return;
 					}
 
 					switch (state) {
 						case SetParseState.Expression:
-							ParseNode item = ParseNode.Parse(Parser);
+							ParseNode item = ParseNode.ParseExpression(Parser);
 							AddChild(item);
 							if (Parser.PeekKind() == Tokens.TokenKind.DotDot) {
 								AddToken(new OperatorNode(Parser, Parser.Current));
-								ParseNode upper = ParseNode.Parse(Parser);
+								ParseNode upper = ParseNode.ParseExpression(Parser);
 								AddChild(upper);
 								// The RangeNode is built without a parser and is not added as a
 								// child; only Items holds it, while the bounds themselves are
@@ -425,7 +425,7 @@ namespace b
 								AddToken(new SeparatorNode(Parser, Parser.Current));
 							} else {
 								ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
-								Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+								Parser.Flags = Parser.Flags & ~ParserState.InSetConstructor;
 								return;
 							}
 							state = SetParseState.Expression;
@@ -433,7 +433,7 @@ namespace b
 					}
 				}
 			}
-			Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+			Parser.Flags = Parser.Flags & ~ParserState.InSetConstructor;
 		}
 
 		public override string ToString() {

@@ -40,12 +40,21 @@ namespace b
   }
 
   /// <summary>
-  /// Flags of the parse in progress (TokenList.State), set and cleared around sections.
+  /// Flags of the parse in progress (TokenList.State and Flags; the nodes name them ParserFlags
+  /// and ParserOptions too), set and cleared around the parts they govern. Bit 2 keeps a "::"
+  /// from separating a name. DisableColon (DisallowColon, NoColonAccess) and DisableRange keep a
+  /// case label's ":" and ".." from being read into its expression; the numbers of the named
+  /// flags after InInvariants are not known.
   /// </summary>
   [Flags]
   public enum ParserState
   {
     None = 0,
     InInvariants = 1,
+    DisableColon = 4,
+    DisableRange = 8,
+    InSetConstructor = 16,
+    TypeOnly = 32,
+    DisallowGenerics = 64,
   }
 }

@@ -421,12 +421,12 @@ namespace b {
           EnsureNode(fTypeNode);
           Parser.SkipWhitespace(this);
           if (Parser.CurrentKind() == TokenType.OpenParen) {
-            ParserOptions options = Parser.Options;
+            ParserState options = Parser.Flags;
             // TypeOnly is cleared so the constructor arguments parse as expressions. The caller's
             // options are restored afterwards.
-            Parser.Options = Parser.Options & ~ParserOptions.TypeOnly;
+            Parser.Flags = Parser.Flags & ~ParserState.TypeOnly;
             fArgumentList = new ArgumentList(Parser);
-            Parser.Options = options;
+            Parser.Flags = options;
             Add(fArgumentList);
           }
         }

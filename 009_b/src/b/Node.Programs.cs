@@ -80,7 +80,7 @@ namespace b
         // Case labels are expressions separated by commas and ranges, so a colon or range here
         // must not be read as part of the label expression. Both flags are cleared again once the
         // label list ends, before the colon that starts the branch is expected.
-        Parser.Flags = Parser.Flags | ParserFlags.DisableColon | ParserFlags.DisableRange;
+        Parser.Flags = Parser.Flags | ParserState.DisableColon | ParserState.DisableRange;
         while( true )
         {
           if( hasError )
@@ -100,7 +100,7 @@ namespace b
         // The flags are cleared only on the normal path. If the loop breaks because hasError is
         // set, the code still falls through to here, so both flags are always restored before the
         // colon check.
-        Parser.Flags = Parser.Flags & ~(ParserFlags.DisableColon | ParserFlags.DisableRange);
+        Parser.Flags = Parser.Flags & ~(ParserState.DisableColon | ParserState.DisableRange);
         if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
           Consume( new ColonNode( Parser, Parser.Context ) );
         else
@@ -315,7 +315,7 @@ namespace b
       VariableDeclaration variable;
       // The lookahead finds whichever of "do" or ":=" comes first. If "do" comes first, there are
       // no bindings, so every item is an expression and IsExpressionList is set.
-      if( Parser.PeekToken( new Tokens.TokenKind[] { Tokens.TokenKind.Do, Tokens.TokenKind.Assign } ) == Tokens.TokenKind.Do )
+      if( Parser.PeekNext( new Tokens.TokenKind[] { Tokens.TokenKind.Do, Tokens.TokenKind.Assign } ) == Tokens.TokenKind.Do )
         while( true )
         {
           variable = new VariableDeclaration();
@@ -548,7 +548,7 @@ namespace b
       // A colon or ":=" right after the first token means "using x: T := e do", which is a
       // declaration. Any other token means the resource is a single expression, as in "using
       // CreateThing do".
-      Tokens.TokenKind next = Parser.PeekToken().Kind;
+      Tokens.TokenKind next = Parser.PeekNext().Kind;
       if( next == Tokens.TokenKind.Colon || next == Tokens.TokenKind.Assign )
       {
         variable = new VariableDeclaration();
@@ -1094,7 +1094,7 @@ namespace b
         int position;
         GenericArgumentsNode genericArguments;
         bool parsed;
-        ParserFlags flags;
+        ParserState flags;
         Tokens.TokenKind token;
         bool isString;
         bool isConstant;
@@ -1107,7 +1107,7 @@ namespace b
                 // Colons are re-enabled inside the argument list so that named or typed arguments
                 // still parse inside a case label. The caller's flags are restored afterwards.
                 flags = Parser.Flags;
-                Parser.Flags = Parser.Flags & ~ParserFlags.DisableColon;
+                Parser.Flags = Parser.Flags & ~ParserState.DisableColon;
                 Add( new InvocationNode( Parser ) );
                 Parser.Flags = flags;
 
@@ -1121,10 +1121,10 @@ namespace b
             }
             // The colon and range tokens act as member access only when the caller has not
             // disabled them. Case labels rely on this to stop at ":" and "..".
-            if( Parser.CurrentToken() == Tokens.TokenKind.Colon && 0 == (Parser.Flags & ParserFlags.DisableColon) )
+            if( Parser.CurrentToken() == Tokens.TokenKind.Colon && 0 == (Parser.Flags & ParserState.DisableColon) )
               Consume( new ColonNode( Parser, Parser.Context ) );
             else
-              if( Parser.CurrentToken() == Tokens.TokenKind.DotDot && 0 == (Parser.Flags & ParserFlags.DisableRange) )
+              if( Parser.CurrentToken() == Tokens.TokenKind.DotDot && 0 == (Parser.Flags & ParserState.DisableRange) )
               
                   Consume( new MemberAccessNode( Parser, Parser.Context ) );              
               else 
@@ -1220,7 +1220,7 @@ namespace b
                 if( genericArguments != null && genericArguments.IsValid )
                   Add( genericArguments );
                 flags = Parser.Flags;
-                Parser.Flags = Parser.Flags & ~ParserFlags.DisableColon;
+                Parser.Flags = Parser.Flags & ~ParserState.DisableColon;
                 Add( new InvocationNode( Parser ) );
                 Parser.Flags = flags;
                 while( true )

@@ -27,24 +27,24 @@ namespace b
     public static LambdaExpression TryParseLambda(TokenList ahParser)
     {
       // A bare arrow starts a parameterless lambda, so no lookahead is needed.
-      if (ahParser.TokenKind() == Tokens.Arrow)
+      if (ahParser.CurrentKind() == Tokens.Arrow)
         return new LambdaExpression(ahParser);
-      var lSaveStart = ahParser.TokenStart;
+      var lSaveStart = ahParser.Position;
       // Skip the opening token, which is either the open parenthesis or the first identifier, and
       // scan ahead only to decide whether a lambda follows. Every exit below resets TokenStart so
       // that either LambdaExpression or the caller parses again from the same starting token.
       ahParser.NextToken();
       // An empty list "()" counts as a lambda only when an arrow follows it. Otherwise the
       // position is restored and null tells the caller to parse a parenthesized expression.
-      if (ahParser.TokenKind() == Tokens.CloseRound)
+      if (ahParser.CurrentKind() == Tokens.CloseRound)
       {
         ahParser.NextToken();
-        if (ahParser.TokenKind() == Tokens.Arrow)
+        if (ahParser.CurrentKind() == Tokens.Arrow)
         {
-          ahParser.TokenStart = lSaveStart;
+          ahParser.Position = lSaveStart;
           return new LambdaExpression(ahParser);
         }
-        ahParser.TokenStart = lSaveStart;
+        ahParser.Position = lSaveStart;
         return null;
       }
       // Accept only "ident, ident, ... ) =>". For example, "(a, b) => a" becomes a lambda, while
@@ -54,7 +54,7 @@ namespace b
       {
         if (ahParser.IsEndOfFile || ahParser.Token.Kind != Tokens.Identifier)
         {
-          ahParser.TokenStart = lSaveStart;
+          ahParser.Position = lSaveStart;
           return null;
         }
         ahParser.NextToken();
@@ -63,17 +63,17 @@ namespace b
           ahParser.NextToken();
           if (!ahParser.IsEndOfFile && ahParser.Token.Kind == Tokens.Arrow)
           {
-            ahParser.TokenStart = lSaveStart;
+            ahParser.Position = lSaveStart;
             return new LambdaExpression(ahParser);
           }
-          ahParser.TokenStart = lSaveStart;
+          ahParser.Position = lSaveStart;
           return null;
         }
         if (!ahParser.IsEndOfFile && ahParser.Token.Kind == Tokens.Comma)
           ahParser.NextToken();
         else
         {
-          ahParser.TokenStart = lSaveStart;
+          ahParser.Position = lSaveStart;
           return null;
         }
       }
@@ -87,7 +87,7 @@ namespace b
     {
       ParseNode lNode = ParseFactor(ahParser);
       if (lNode == null) return null;
-      ahParser.SetCurrentExpression(lNode);
+      ahParser.SetCurrentNode(lNode);
       // The operator set must match the switch below. A token accepted here but missing from the
       // switch would map to Add.
       while (!ahParser.IsEndOfFile && IsMultiplyOperator(ahParser.Token.Kind))
@@ -138,7 +138,7 @@ namespace b
         lNode = new Designator(ahParser);
       else
       {
-        switch (ahParser.TokenKind())
+        switch (ahParser.CurrentKind())
         {
           case Tokens.IntegerLiteral:
           case Tokens.RealLiteral:
@@ -221,10 +221,10 @@ namespace b
             {
               // A colon is allowed inside parentheses even when the enclosing context forbids it.
               // The caller's options are restored afterwards so the change does not leak out.
-              var lSaveOptions = ahParser.Options;
-              ahParser.Options = ahParser.Options & ~ParserOptions.DisallowColon;
+              var lSaveOptions = ahParser.Flags;
+              ahParser.Flags = ahParser.Flags & ~ParserState.DisableColon;
               lNode = new ParenthesizedExpression(ahParser);
-              ahParser.Options = lSaveOptions;
+              ahParser.Flags = lSaveOptions;
             }
             break;
           // An unexpected token still produces a node that holds it, so the tree keeps covering
@@ -248,7 +248,7 @@ namespace b
     {
       ParseNode lNode = ParseTerm(ahParser);
       if (lNode == null) return null;
-      ahParser.SetCurrentExpression(lNode);
+      ahParser.SetCurrentNode(lNode);
       while (!ahParser.IsEndOfFile && IsAddOperator(ahParser.Token.Kind))
       {
         BinaryOperator lOperator;
@@ -279,7 +279,7 @@ namespace b
       BinaryOperator lOperator = default(BinaryOperator);
       ParseNode lNode = ParseSimpleExpression(ahParser);
       if (lNode == null) return null;
-      ahParser.SetCurrentExpression(lNode);
+      ahParser.SetCurrentNode(lNode);
       while (!ahParser.IsEndOfFile && IsRelationalOperator(ahParser.Token.Kind))
       {
         // "not" at this level is valid only as "not in". A lone "not" is kept as a token node so
@@ -305,7 +305,7 @@ namespace b
         }
         else
         {
-          switch (ahParser.TokenKind())
+          switch (ahParser.CurrentKind())
           {
             case Tokens.Equal: lOperator = BinaryOperator.Equal; break;
             case Tokens.NotEqual: lOperator = BinaryOperator.NotEqual; break;
@@ -342,10 +342,10 @@ namespace b
     {
       while (true)
       {
-        var lKind = ahParser.TokenKind();
+        var lKind = ahParser.CurrentKind();
         if (lKind == Tokens.Caret) aNode = new DereferenceExpression(ahParser, aNode);
-        if ((lKind == Tokens.Colon && (ahParser.Options & ParserOptions.DisallowColon) == 0)
-          || (lKind == Tokens.OpenGeneric && (ahParser.Options & ParserOptions.DisallowGenerics) == 0)
+        if ((lKind == Tokens.Colon && (ahParser.Flags & ParserState.DisableColon) == 0)
+          || (lKind == Tokens.OpenGeneric && (ahParser.Flags & ParserState.DisallowGenerics) == 0)
           || lKind == Tokens.Dot
           || lKind == Tokens.OpenSquare)
           aNode = new PostfixExpression(ahParser, aNode);
@@ -370,14 +370,14 @@ namespace b
     /// </summary>
     protected override void DoParse()
     {
-      if (Parser.TokenKind() == Tokens.Identifier)
+      if (Parser.CurrentKind() == Tokens.Identifier)
         Parameters.Add(AddChild(new QualifiedName(Parser, QualifiedNameOptions.None)) as QualifiedName);
-      else if (Parser.TokenKind() == Tokens.OpenRound)
+      else if (Parser.CurrentKind() == Tokens.OpenRound)
       {
         var lOpen = new BracketNode(Parser, Parser.Token);
         AddChild(lOpen);
         BracketNode lClose;
-        if (Parser.TokenKind() == Tokens.CloseRound)
+        if (Parser.CurrentKind() == Tokens.CloseRound)
         {
           lClose = new BracketNode(Parser, Parser.Token);
           AddChild(lClose);
@@ -388,7 +388,7 @@ namespace b
         else
           while (true)
           {
-            if (Parser.TokenKind() == Tokens.Identifier)
+            if (Parser.CurrentKind() == Tokens.Identifier)
             {
               var lName = new QualifiedName(Parser, QualifiedNameOptions.None);
               Parameters.Add(lName);
@@ -399,11 +399,11 @@ namespace b
               ReportExpected(Tokens.Identifier, MessageSeverity.Value1);
               return;
             }
-            if (Parser.TokenKind() == Tokens.Comma)
+            if (Parser.CurrentKind() == Tokens.Comma)
               AddChild(new SeparatorNode(Parser, Parser.Token));
             else
             {
-              if (Parser.TokenKind() == Tokens.CloseRound)
+              if (Parser.CurrentKind() == Tokens.CloseRound)
               {
                 lClose = new BracketNode(Parser, Parser.Token);
                 AddChild(lClose);
@@ -416,12 +416,12 @@ namespace b
             }
           }
       }
-      else if (Parser.TokenKind() != Tokens.Arrow)
+      else if (Parser.CurrentKind() != Tokens.Arrow)
       {
         ReportExpected(Tokens.Identifier, MessageSeverity.Value1);
         return;
       }
-      if (Parser.TokenKind() != Tokens.Arrow)
+      if (Parser.CurrentKind() != Tokens.Arrow)
       {
         ReportExpected(Tokens.Arrow, MessageSeverity.Value1);
         return;
@@ -430,7 +430,7 @@ namespace b
       // A body that starts with "begin" is parsed as a statement and stored in Trailer. Any other
       // body is an expression stored in Expression, so exactly one of the two is set after a
       // complete parse.
-      if (Parser.TokenKind() == Tokens.Begin)
+      if (Parser.CurrentKind() == Tokens.Begin)
         trailer = AddChild(new Statement(Parser)) as Statement;
       else
         expression = AddChild(ParseNode.ParseExpression(Parser)) as ParseNode;

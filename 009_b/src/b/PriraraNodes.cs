@@ -24,7 +24,7 @@ public sealed class KeywordTry : SyntaxNode
         // it.
         TryContent first = new TryContent(Parser, Parser.Last);
         Add(first);
-        Parser.MoveForward(this);
+        Parser.Advance(this);
 
         bool Done = false;
         while (!Done)
@@ -59,7 +59,7 @@ public sealed class KeywordTry : SyntaxNode
                             {
                                 endContent = new TryContent(Parser, Parser.Last);
                                 block.Add(endContent);
-                                Parser.MoveForward(block);
+                                Parser.Advance(block);
                             }
                             Done = true;
                         }
@@ -89,7 +89,7 @@ public sealed class KeywordTry : SyntaxNode
                             {
                                 endContent = new TryContent(Parser, Parser.Last);
                                 block.Add(endContent);
-                                Parser.MoveForward(block);
+                                Parser.Advance(block);
                             }
                             Done = true;
                         }
@@ -100,7 +100,7 @@ public sealed class KeywordTry : SyntaxNode
                     {
                         endContent = new TryContent(Parser, Parser.Last);
                         Add(endContent);
-                        Parser.MoveForward(this);
+                        Parser.Advance(this);
 
                         Done = true;
                         break;
@@ -206,7 +206,7 @@ public sealed class KeywordTryExcept : SyntaxNode
     protected override void DoParse()
     {
             Add(new TryContent(Parser, Parser.Last));
-            Parser.MoveForward(this);
+            Parser.Advance(this);
 
 			bool seenOn = false;
 			bool seenStatement = false;
@@ -296,7 +296,7 @@ public sealed class KeywordTryFinally : SyntaxNode
     protected override void DoParse()
     {
         Add(new TryContent(Parser, Parser.Last));
-        Parser.MoveForward(this);
+        Parser.Advance(this);
 
         while (true)
             switch (Parser.CurrentToken())

@@ -67,13 +67,13 @@ namespace b
             {
                 // AddToken moves the scanner forward, since the next check reads the token after
                 // "reference".
-                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new KeywordNode(Scanner, Scanner.Current));
                 if (Scanner.CurrentToken() != Tokens.TokenKind.To)
                 {
                     ReportExpected(Tokens.TokenKind.To, MessageSeverity.Value1);
                     return;
                 }
-                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new KeywordNode(Scanner, Scanner.Current));
                 token = Scanner.CurrentToken();
                 if (!(token == Tokens.TokenKind.Function || token == Tokens.TokenKind.Method || token == Tokens.TokenKind.Procedure || token == Tokens.TokenKind.Delegate))
                 {
@@ -84,7 +84,7 @@ namespace b
             // AddChild does not move the scanner, so the explicit NextToken below is needed before
             // the parameter list check. Without it the keyword itself would be tested as the open
             // paren.
-            AddChild(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+            AddChild(new KeywordNode(Scanner, Scanner.Current));
             Scanner.NextToken(this);
             if (Scanner.CurrentToken() == Tokens.TokenKind.OpenParen)
             {
@@ -93,7 +93,7 @@ namespace b
             }
             if (Scanner.CurrentToken() == Tokens.TokenKind.Colon)
             {
-                AddToken(new TokenNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new TokenNode(Scanner, Scanner.Current));
                 // Attributes between the colon and the result type belong to the return value, so
                 // they go to IReturnReference and not to the type's own attribute list.
                 attributeList = ParseAttributes();
@@ -104,9 +104,9 @@ namespace b
             // rest of the declaration is not parsed.
             if (Scanner.CurrentToken() == Tokens.TokenKind.Of)
             {
-                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new KeywordNode(Scanner, Scanner.Current));
                 if (Scanner.CurrentToken() == Tokens.TokenKind.Object)
-                    AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                    AddToken(new KeywordNode(Scanner, Scanner.Current));
                 else
                 {
                     ReportExpected(Tokens.TokenKind.Object, MessageSeverity.Value1);
@@ -125,7 +125,7 @@ namespace b
             // The semicolon is required. Without it the parser recovers, and a following
             // deprecated directive is not read.
             if (Scanner.CurrentToken() == Tokens.TokenKind.Semicolon)
-                AddToken(new SeparatorNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new SeparatorNode(Scanner, Scanner.Current));
             else
             {
                 ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);

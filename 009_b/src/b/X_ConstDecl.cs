@@ -117,7 +117,7 @@ namespace b
 				ReportExpected(TokenKind.Equal, MessageSeverity.Value1);
 				return;
 			}
-			m_expr = ParseNode.Parse(Context);
+			m_expr = ParseNode.ParseExpression(Context);
 			AddChild(m_expr);
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 			{
@@ -341,7 +341,7 @@ namespace b
 				// leave ReadExpression null while HasWrite and the read flag are still set.
 				if (kind != TokenKind.Write && kind != TokenKind.Semicolon && Array.IndexOf<TokenKind>(m_recoveryTokens, kind) == -1)
 				{
-					m_readExpr = ParseNode.Parse(Context);
+					m_readExpr = ParseNode.ParseExpression(Context);
 					AddChild(m_readExpr);
 				}
 				// A visibility word seen before "read" belongs to the read accessor. Clearing it
@@ -362,7 +362,7 @@ namespace b
 				kind = Context.CurrentTokenKind();
 				if (kind != TokenKind.Semicolon && Array.IndexOf<TokenKind>(m_recoveryTokens, kind) == -1)
 				{
-					m_writeExpr = ParseNode.Parse(Context);
+					m_writeExpr = ParseNode.ParseExpression(Context);
 					AddChild(m_writeExpr);
 				}
 				// This is the visibility found just before "write". If the read clause consumed
@@ -373,7 +373,7 @@ namespace b
 			if (Context.CurrentTokenKind() == TokenKind.Assign)
 			{
 				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
-				m_defaultValue = ParseNode.Parse(Context);
+				m_defaultValue = ParseNode.ParseExpression(Context);
 				AddChild(m_defaultValue);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -476,14 +476,14 @@ namespace b
 				// The flag is set only while one expression is parsed and cleared straight after,
 				// so later parsing is not affected by the invariants mode.
 				Context.Flags = Context.Flags | ParserState.InInvariants;
-				AddAndAdvance(ParseNode.Parse(Context));
+				AddAndAdvance(ParseNode.ParseExpression(Context));
 				Context.Flags = Context.Flags & ~ParserState.InInvariants;
 				// A colon after the expression introduces a second expression, the message for the
 				// invariant, and it is stored as an assignment-like node.
 				if (Context.CurrentTokenKind() == TokenKind.Colon)
 				{
 					AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
-					AddAndAdvance(ParseNode.Parse(Context));
+					AddAndAdvance(ParseNode.ParseExpression(Context));
 				}
 				if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 					AddAndAdvance(new SemicolonNode(Context, Context.CurrentToken));
