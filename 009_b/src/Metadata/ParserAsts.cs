@@ -14,7 +14,7 @@ public sealed class Rule_NewExpression : ParseNode {
     {
         // The leading keyword is consumed unchecked, so the caller must have already seen it as
         // the current token.
-        AddChild(new KeywordNode(Parser, Parser.NextToken));
+        AddChild(new KeywordNode(Parser, Parser.Current));
         // The parser enters this node only after the keyword is added, so the keyword belongs to
         // the node before scoping begins.
         Parser.Advance(this);
@@ -85,7 +85,7 @@ public class Rule_IndexedElement : ParseNode {
             RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
             return;
         }
-        AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+        AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
         element = ParseNode.ParseExpression(Parser);
         if (Parser.CurrentToken() != Tokens.TokenKind.CloseParen)
         {
@@ -94,7 +94,7 @@ public class Rule_IndexedElement : ParseNode {
             RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
             return;
         }
-        AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+        AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
     }
 
     public Identifier Index
@@ -133,15 +133,15 @@ public sealed class Rule_NewArrayExpression : ParseNode {
 
     protected override void DoParse()
     {
-        AddChild(new KeywordNode(Parser, Parser.NextToken));
+        AddChild(new KeywordNode(Parser, Parser.Current));
         Parser.Advance(this);
         // Brackets stays null when no left bracket follows the keyword.
         if (Parser.CurrentToken() == Tokens.TokenKind.OpenBracket)
         {
             brackets = new BracketNode(Parser);
-            AddNodes(brackets);
+            AddAndAdvance(brackets);
         }
-        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
             // Without "of" parsing stops here, so Identifier and Arguments stay null.
             RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
@@ -214,10 +214,10 @@ public sealed class Rule_ModifierExpression : ParseNode {
         // at the enum default.
         if (Parser.CurrentToken() == Tokens.TokenKind.Static)
         {
-            AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            AddAndAdvance(new KeywordNode(Parser, Parser.Current));
             modifier = ModifierKind.Static;
             // After "static" the class keyword is required; after "partial" it is optional.
-            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
             {
                 RaiseParserException(Tokens.TokenKind.Class, ParserMessagesResources.Value1);
                 return;
@@ -225,18 +225,18 @@ public sealed class Rule_ModifierExpression : ParseNode {
         }
         else if (Parser.CurrentToken() == Tokens.TokenKind.Partial)
         {
-            AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            AddAndAdvance(new KeywordNode(Parser, Parser.Current));
             modifier = ModifierKind.Partial;
-            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current));
         }
         else
         {
             // Only this path calls Parser.Enter, so static and partial forms are not entered as
             // scopes.
-            AddChild(new KeywordNode(Parser, Parser.NextToken));
+            AddChild(new KeywordNode(Parser, Parser.Current));
             Parser.Advance(this);
         }
-        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
             RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
             return;
@@ -316,9 +316,9 @@ public class Rule_MemberAccess : ParseNode {
         {
             // Colon counts as member access only when the NoColonAccess option bit is clear;
             // otherwise it falls to the generic operator branch.
-            if (Parser.CurrentToken() == Tokens.TokenKind.Colon && (Parser.Flags & ParserState.DisableColon) == 0) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
-            else if (Parser.CurrentToken() == Tokens.TokenKind.Dot) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
-            else operatorNode = AddNodes(new OperatorNode(Parser, Parser.NextToken));
+            if (Parser.CurrentToken() == Tokens.TokenKind.Colon && (Parser.Flags & ParserState.DisableColon) == 0) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
+            else if (Parser.CurrentToken() == Tokens.TokenKind.Dot) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
+            else operatorNode = AddAndAdvance(new OperatorNode(Parser, Parser.Current));
             member = new Designator(Parser);
         }
         AddChild(member);

@@ -11,7 +11,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
     {
 
         // Consumes the opening token unchecked, so the caller must already be positioned on it.
-        DelimiterNode star = new DelimiterNode(Parser, Parser.NextToken);
+        ParenthesisNode star = new ParenthesisNode(Parser, Parser.Current);
 
         AddChild(star);
 
@@ -23,9 +23,9 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
 
         if (Parser.CurrentToken() == Tokens.TokenKind.CloseParen) 
         { 
-            DelimiterNode rightParen = new DelimiterNode(Parser, Parser.NextToken);
+            ParenthesisNode rightParen = new ParenthesisNode(Parser, Parser.Current);
 
-            AddNodes(rightParen);
+            AddAndAdvance(rightParen);
 
             // Each parenthesis lists the other as a child so a matching brace can be found from
             // either side.
@@ -103,7 +103,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         // the next token.
         firstIsNot = Parser.CurrentToken() == Tokens.TokenKind.Not;
 
-        AddChild(new KeywordNode(Parser, Parser.NextToken));
+        AddChild(new KeywordNode(Parser, Parser.Current));
 
         Parser.Advance(this);
 
@@ -124,7 +124,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         {
             if (Parser.CurrentToken() == Tokens.TokenKind.Nil)
             {
-                AddChild(new KeywordNode(Parser, Parser.NextToken));
+                AddChild(new KeywordNode(Parser, Parser.Current));
 
                 Parser.Advance(this);
             }
@@ -162,7 +162,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
                     return;}
 
-                AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+                AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
 
                 firstExpression = ParseNode.ParseExpression(Parser);
 
@@ -172,7 +172,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
                     return;}
 
-                AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+                AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
             }
         }
     }

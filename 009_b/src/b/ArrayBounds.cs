@@ -30,8 +30,8 @@ namespace b
             }
             BracketNode close = new BracketNode(Context, Context.CurrentToken);
             AddAndAdvance(close);
-            open.Matches.AddChild(close);
-            close.Matches.AddChild(open);
+            open.Matches.Add(close);
+            close.Matches.Add(open);
         }
 
         public override MessageCode NodeType

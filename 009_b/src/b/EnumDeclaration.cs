@@ -66,8 +66,8 @@ namespace b {
           if (this.Scanner.PeekKind() == Tokens.TokenKind.CloseParen) {
             closeParen = new ParenthesisNode(this.Scanner, this.Scanner.CurrentToken);
             this.Consume(closeParen);
-            closeParen.MatchingNodes.AddChild(openParen);
-            openParen.MatchingNodes.AddChild(closeParen);
+            closeParen.Matches.AddChild(openParen);
+            openParen.Matches.AddChild(closeParen);
             break;
           }
           if (first) {

@@ -46,7 +46,7 @@ namespace b
 				unit = new TypeParameterNode(Parser);
 				// Each parameter is added both to Units and to the child nodes, so Units.Count
 				// equals the number of parameters parsed.
-				units.AddChild(unit);
+				units.Add(unit);
 				AddChild(unit);
 				if (Parser.PeekKind() == Tokens.TokenKind.Greater) {
 					closeBracket = new AngleBracketNode(Parser, Parser.Current);
@@ -194,8 +194,8 @@ namespace b
 				if (Parser.PeekKind() == Tokens.TokenKind.CloseParenthesis) {
 					closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
 					AddToken(closeParenthesis);
-					closeParenthesis.Matches.AddChild(openParenthesis);
-					openParenthesis.Matches.AddChild(closeParenthesis);
+					closeParenthesis.Matches.Add(openParenthesis);
+					openParenthesis.Matches.Add(closeParenthesis);
 				} else {
 					// The inner loop alternates between reading an argument and reading a
 					// separator, starting with an argument.
@@ -223,8 +223,8 @@ namespace b
 								if (Parser.PeekKind() == Tokens.TokenKind.CloseParenthesis) {
 									closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
 									AddToken(closeParenthesis);
-									closeParenthesis.Matches.AddChild(openParenthesis);
-									openParenthesis.Matches.AddChild(closeParenthesis);
+									closeParenthesis.Matches.Add(openParenthesis);
+									openParenthesis.Matches.Add(closeParenthesis);
 									done = true;
 								} else if (Parser.PeekKind() == Tokens.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
 								else {
@@ -380,8 +380,8 @@ namespace b
 			if (Parser.PeekKind() == Tokens.TokenKind.CloseBracket) {
 				closeBracket = new BracketNode(Parser, Parser.Current);
 				AddToken(closeBracket);
-				closeBracket.Matches.AddChild(openBracket);
-				openBracket.Matches.AddChild(closeBracket);
+				closeBracket.Matches.Add(openBracket);
+				openBracket.Matches.Add(closeBracket);
 			} else {
 				// AtEnd also stops the loop; in that case no closing bracket is recorded and no
 				// error is added here.
@@ -418,8 +418,8 @@ namespace b
 							if (Parser.PeekKind() == Tokens.TokenKind.CloseBracket) {
 								closeBracket = new BracketNode(Parser, Parser.Current);
 								AddToken(closeBracket);
-								closeBracket.Matches.AddChild(openBracket);
-								openBracket.Matches.AddChild(closeBracket);
+								closeBracket.Matches.Add(openBracket);
+								openBracket.Matches.Add(closeBracket);
 								done = true;
 							} else if (Parser.PeekKind() == Tokens.TokenKind.Comma) {
 								AddToken(new SeparatorNode(Parser, Parser.Current));

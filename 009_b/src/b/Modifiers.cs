@@ -30,21 +30,21 @@ namespace b {
         Parser.Advance(this);
         if (Parser.CurrentKind() == TokenType.Colon) {
           Parser.Position = pos;
-          fTypeName = EnsureNode(new QualifiedName(Parser, NameParseMode.Normal)) as QualifiedName;
+          fTypeName = AddAndAdvance(new QualifiedName(Parser, NameParseMode.Normal)) as QualifiedName;
         }
         else Parser.Position = pos;
       }
 
       if (Parser.CurrentKind() == TokenType.Colon)
-        EnsureNode(new ColonNode(Parser, Parser.Current));
+        AddAndAdvance(new ColonNode(Parser, Parser.Current));
 
       List<IReturnReference> erased = new List<IReturnReference>(2);
       while (true) {
         IReturnReference temp = new IReturnReference(Parser);
         erased.Add(temp);
-        EnsureNode(temp);
+        AddAndAdvance(temp);
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaNode(Parser, Parser.Current));
+          AddAndAdvance(new CommaNode(Parser, Parser.Current));
         else
           break;
       }
@@ -54,13 +54,13 @@ namespace b {
            (fTypeName != null)
         && (Parser.CurrentKind() == TokenType.Implements)
          ) {
-        EnsureNode(new KeywordNode(Parser, Parser.Current));
+        AddAndAdvance(new KeywordNode(Parser, Parser.Current));
         fImplementsSection = ParseNode.ParseExpression(Parser);
         Add(fImplementsSection);
       }
 
       if (Parser.CurrentKind() == TokenType.Semicolon)
-        EnsureNode(new KeywordNode(Parser, Parser.Current));
+        AddAndAdvance(new KeywordNode(Parser, Parser.Current));
       else {
         // Without a semicolon parsing stops here, and no following statement is attached.
         ReportExpected(TokenType.Semicolon, MessageSeverity.Value1);
@@ -355,7 +355,7 @@ namespace b {
         fDesignator = new Designator(Parser);
         Add(fDesignator);
         if (Parser.CurrentKind() == TokenType.Caret)
-          EnsureNode(new SymbolToken(Parser, Parser.Current));
+          AddAndAdvance(new SymbolToken(Parser, Parser.Current));
       }
     }
 
@@ -386,7 +386,7 @@ namespace b {
       // only when "of" follows it.
       if (Parser.CurrentKind() == TokenType.Class || Parser.CurrentKind() == TokenType.Record) {
         fMember = new AnonymousTypeExpression(Parser);
-        EnsureNode(fMember);
+        AddAndAdvance(fMember);
       }
       else if (Parser.CurrentKind() == TokenType.Sequence && Parser.LookAhead().Kind == TokenType.Of) {
         fMember = new SequenceType(Parser);
@@ -418,7 +418,7 @@ namespace b {
               || Parser.CurrentKind() == TokenType.Array
               || Parser.CurrentKind() == TokenType.Sequence) {
           fTypeNode = new IReturnReference(Parser);
-          EnsureNode(fTypeNode);
+          AddAndAdvance(fTypeNode);
           Parser.SkipWhitespace(this);
           if (Parser.CurrentKind() == TokenType.OpenParen) {
             ParserState options = Parser.Flags;
@@ -478,12 +478,12 @@ namespace b {
     protected override void DoParse() {
       List<AnonymousTypeMember> members = new List<AnonymousTypeMember>();
       fIsClass = Parser.CurrentKind() == TokenType.Class;
-      EnsureNode(new KeywordNode(Parser, Parser.Current));
+      AddAndAdvance(new KeywordNode(Parser, Parser.Current));
       BracketNode open;
       // Without "(" the node is left with Arguments null.
       if (Parser.CurrentKind() == TokenType.OpenParen) {
         open = new BracketNode(Parser, Parser.Current);
-        EnsureNode(open);
+        AddAndAdvance(open);
       }
       else {
         ReportExpected(TokenType.OpenParen, MessageSeverity.Value1);
@@ -492,18 +492,18 @@ namespace b {
       while (true) {
         AnonymousTypeMember member = new AnonymousTypeMember(Parser);
         members.Add(member);
-        EnsureNode(member);
+        AddAndAdvance(member);
         if (Parser.CurrentKind() == TokenType.CloseParen) {
           BracketNode close = new BracketNode(Parser, Parser.Current);
-          EnsureNode(close);
+          AddAndAdvance(close);
           // The brackets are linked both ways for matching, but only when the closing paren is
           // found.
-          close.MatchingTokens.Add(open);
-          open.MatchingTokens.Add(close);
+          close.Matches.Add(open);
+          open.Matches.Add(close);
           break;
         }
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaNode(Parser, Parser.Current));
+          AddAndAdvance(new CommaNode(Parser, Parser.Current));
         else {
           // A missing ")" is reported and the loop ends. The members parsed so far are still kept.
           ReportExpected(TokenType.CloseParen, MessageSeverity.Value1);
@@ -552,19 +552,19 @@ namespace b {
         Parser.Position = pos;
         if (Parser.CurrentKind() == TokenType.Identifier) {
           fName = new QualifiedName(Parser, NameParseMode.Normal);
-          EnsureNode(fName);
+          AddAndAdvance(fName);
         }
         else {
           ReportExpected(TokenType.Identifier, MessageSeverity.Value1);
           return;
         }
         if (Parser.CurrentKind() == TokenType.Colon) {
-          EnsureNode(new ColonNode(Parser, Parser.Current));
+          AddAndAdvance(new ColonNode(Parser, Parser.Current));
           fTypeNode = new IReturnReference(Parser);
-          EnsureNode(fTypeNode);
+          AddAndAdvance(fTypeNode);
         }
         if (Parser.CurrentKind() == TokenType.Assign)
-          EnsureNode(new SymbolToken(Parser, Parser.Current));
+          AddAndAdvance(new SymbolToken(Parser, Parser.Current));
         else {
           // A named member without ":=" returns here with no expression, so Expression stays null.
           ReportExpected(TokenType.Assign, MessageSeverity.Value1);
@@ -573,7 +573,7 @@ namespace b {
       }
       else Parser.Position = pos;
       fExpression = ParseNode.ParseExpression(Parser);
-      EnsureNode(fExpression);
+      AddAndAdvance(fExpression);
     }
 
     public AnonymousTypeMember() {}
@@ -613,7 +613,7 @@ namespace b {
 
     protected override void DoParse() {
       Add(fInner);
-      EnsureNode(new SymbolToken(Parser, Parser.Current));
+      AddAndAdvance(new SymbolToken(Parser, Parser.Current));
     }
 
     public ParseNode Inner {

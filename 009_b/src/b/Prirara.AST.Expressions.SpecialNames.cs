@@ -382,8 +382,8 @@ namespace b
           lClose = new BracketNode(Parser, Parser.Token);
           AddChild(lClose);
           // Brackets are linked in both directions so that either bracket can locate its partner.
-          lClose.Partners.Add(lOpen);
-          lOpen.Partners.Add(lClose);
+          lClose.Matches.Add(lOpen);
+          lOpen.Matches.Add(lClose);
         }
         else
           while (true)
@@ -407,8 +407,8 @@ namespace b
               {
                 lClose = new BracketNode(Parser, Parser.Token);
                 AddChild(lClose);
-                lClose.Partners.Add(lOpen);
-                lOpen.Partners.Add(lClose);
+                lClose.Matches.Add(lOpen);
+                lOpen.Matches.Add(lClose);
                 break;
               }
               ReportExpected(Tokens.CloseRound, MessageSeverity.Value1);

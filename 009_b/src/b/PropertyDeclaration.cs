@@ -311,8 +311,8 @@ namespace b
                     {
                         BracketNode closeBracket = new BracketNode(parser, parser.CurrentToken);
                         AddNext(closeBracket);
-                        closeBracket.Partners.Add(openBracket);
-                        openBracket.Partners.Add(closeBracket);
+                        closeBracket.Matches.Add(openBracket);
+                        openBracket.Matches.Add(closeBracket);
                         break;
                     }
                     if (parser.Peek() == Tokens.TokenKind.Semicolon)

@@ -133,3 +133,57 @@ namespace b
         }
     }
 }
+
+namespace b
+{
+    using BranoMex.Prirara.TokenWrapper;
+
+    /// <summary>A "," between the items of a list (arguments, type parameters, set items).</summary>
+    public sealed class SeparatorNode : TokenNode
+    {
+        public SeparatorNode()
+        {
+        }
+
+        public SeparatorNode(TokenList parser, TokenItem context) : base(parser, context)
+        {
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.ArgumentSeparator; }
+        }
+    }
+
+    /// <summary>
+    /// A "&lt;" or "&gt;" around a generic parameter list (TypeParameterList); the two list each
+    /// other in Matches, as parentheses and brackets do.
+    /// </summary>
+    public sealed class AngleBracketNode : TokenNode, IMatchingToken
+    {
+        private readonly NodeList matches = new NodeList();
+
+        public AngleBracketNode()
+        {
+        }
+
+        public AngleBracketNode(TokenList parser, TokenItem context) : base(parser, context)
+        {
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.AngleBracket; }
+        }
+
+        public NodeList Matches
+        {
+            get { return matches; }
+        }
+
+        public MatchKind MatchKind
+        {
+            get { return MatchKind.Value1; }
+        }
+    }
+}

@@ -302,8 +302,8 @@ namespace b
 						AddAndAdvance(close);
 						// The brackets are linked both ways so the editor can highlight the
 						// matching pair starting from either one.
-						close.MatchingNodes.AddChild(open);
-						open.MatchingNodes.AddChild(close);
+						close.Matches.AddChild(open);
+						open.Matches.AddChild(close);
 						break;
 					}
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -757,8 +757,8 @@ namespace b
 					{
 						end = new KeywordNode(Context, Context.CurrentToken);
 						AddAndAdvance(end);
-						end.MatchingNodes.AddChild(begin);
-						begin.MatchingNodes.AddChild(end);
+						end.MatchingKeywords.AddChild(begin);
+						begin.MatchingKeywords.AddChild(end);
 						if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 						{
 							m_endSemicolon = new SemicolonNode(Context, Context.CurrentToken);
@@ -776,8 +776,8 @@ namespace b
 					if (m_firstMember == null)
 						m_firstMember = end;
 					AddChild(end);
-					end.MatchingNodes.AddChild(begin);
-					begin.MatchingNodes.AddChild(end);
+					end.MatchingKeywords.AddChild(begin);
+					begin.MatchingKeywords.AddChild(end);
 					Context.NextToken(this);
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 					{
