@@ -15,11 +15,11 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// and testing that body's type against the delegate's Invoke return type. Every path that
     /// declares locals also removes them, so the context keeps its locals after the call.
     /// </summary>
-    internal bool IsLambdaCompatible(SymbolContext context, TypeReference delegateType, TypeReference contextType, LambdaNode lambda, IList<TypeReference> typeArguments)
+    internal bool IsLambdaCompatible(SymbolContext context, TypeReference delegateType, TypeReference contextType, b.LambdaExpression lambda, IList<TypeReference> typeArguments)
     {
         // When a target type is set and fits the delegate type, a generic delegate type is
         // replaced by its first type argument before the delegate check.
-        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<TypeReference>)null) && delegateType is GenericTypeSymbol) delegateType = ((GenericTypeSymbol)delegateType).TypeArguments[0];
+        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<TypeReference>)null) && delegateType is GenericInstance) delegateType = ((GenericInstance)delegateType).TypeArguments[0];
         if (!delegateType.IsDelegate)
             return false;
         if (context == null) return false;
@@ -126,8 +126,8 @@ public partial class CodeCompletionProvider : OverloadResolver
         MemberEntry[] members = null;
         // An array wrapper lists the members of its element type, taken from the first type
         // argument.
-        if (type is ArrayTypeWrapper) type = ((GenericTypeSymbol)(type as ArrayTypeWrapper)).TypeArguments[0];
-        if (type is GenericParameterType) type = type.GetGenInstParam(0);
+        if (type is NullableType) type = ((GenericInstance)(type as NullableType)).TypeArguments[0];
+        if (type is FutureType) type = type.GetGenInstParam(0);
         while (type != null)
         {
             MemberAccess access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
@@ -197,7 +197,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                         {
                             name = name.Substring(0, name.IndexOf('`')) + "<";
                             int outerCount = type.GenericParameterCount;
-                            if (type is GenericTypeSymbol) outerCount = ((GenericTypeSymbol)type).TypeArguments.Count;
+                            if (type is GenericInstance) outerCount = ((GenericInstance)type).TypeArguments.Count;
                             int lastArgument = nestedType.GenericParameterCount - outerCount - 1;
                             for (int k = 0; k <= lastArgument; k++)
                             {
@@ -238,7 +238,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// after one entry per local. On error or an unknown type, it stores the failure in
     /// parameters.Value and returns null.
     /// </summary>
-    internal ResolveResult CreateLambdaResult(SymbolContext context, LambdaParameterList parameters, LocalVariable[] locals, string typeName, ResolveResult bodyResult)
+    internal ResolveResult CreateLambdaResult(SymbolContext context, System.Collections.Generic.List<b.QualifiedName> parameters, LocalVariable[] locals, string typeName, ResolveResult bodyResult)
     {
         ResolveResult result = null;
         if (bodyResult == null || bodyResult.ValueKind == ResolveResultKind.Error)

@@ -25,7 +25,7 @@ namespace a {
       }
       if (_methodsArray == null) {
         minfos = new MethodList();
-        parentType.GetConstructors(AccessLevel.Public, minfos);
+        parentType.GetConstructors(TypeFindMethodsMask.None, minfos);
         // One NetMethodInfo per public constructor; with no public constructors the array is empty
         // and "new" lists nothing, though HasMethod still reports it.
         _methodsArray = new NetMethodInfo[minfos.Count];
@@ -84,7 +84,7 @@ namespace a {
     }
     public override void GetProperties(AccessLevel mt, string Name, bool exactName, MethodList mia) {
     }
-    public override bool HasStaticProperty(AccessLevel mt, string Name, ref bool ambig) {
+    public override bool HasStaticProperty(ڄ.TypeFindMethodsMask mt, string Name, ref bool ambig) {
       if (Name == "INSTANCE") {
         ambig = false;
         return true;
@@ -92,7 +92,7 @@ namespace a {
         return false;
       }
     }
-    public override void GetMethods(AccessLevel mt, string Name, MethodList mia) {
+    public override void GetMethods(TypeFindMethodsMask mt, string Name, MethodList mia) {
       // Constructors are matched through the upper-case ID "NEW"; any other name is looked up
       // among the forwarded static methods.
       if (Name == "NEW") {
@@ -108,7 +108,7 @@ namespace a {
         if (((INamedElement)ti).MemberID == Name) mia.Add(ti);
       }
     }
-    public override bool HasMethod(AccessLevel mt, string Name) {
+    public override bool HasMethod(ڄ.TypeFindMethodsMask mt, string Name) {
       // Answers true before init runs, so a class with no public constructors still reports a
       // "new" method.
       if (Name == "NEW") return true;
@@ -119,7 +119,7 @@ namespace a {
       }
       return false;
     }
-    public override bool HasProperty(AccessLevel mt, string Name, ref bool ambig) {
+    public override bool HasProperty(ڄ.TypeFindMethodsMask mt, string Name, ref bool ambig) {
       return false;
     }
     public override TypeReference GetGenericType(int index) {
