@@ -101,7 +101,7 @@ namespace b
 				if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
 				{
 					ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
-					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.Value49, Tokens.TokenKind.Value51, Tokens.TokenKind.Value58, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
+					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
 				Consume(new SemicolonNode(Reader, Reader.CurrentToken));
@@ -809,7 +809,7 @@ namespace b
 			bool found; do
 			{
 				found = false; Tokens.TokenKind kind = Reader.PeekKind();
-				if (kind == Tokens.TokenKind.Value51 || kind == Tokens.TokenKind.Value58 || kind == Tokens.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
+				if (kind == Tokens.TokenKind.Function || kind == Tokens.TokenKind.Procedure || kind == Tokens.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
 				else if (Reader.PeekKind() == Tokens.TokenKind.Var) { VariableDeclaration variable = new VariableDeclaration(Reader); Consume(variable); variables.Add(variable); found = true; }
 				else if (Reader.PeekKind() == Tokens.TokenKind.Const) { Clause clause = new Clause(Reader); Consume(clause); clauses.Add(clause); found = true; }
 			}

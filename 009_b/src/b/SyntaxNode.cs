@@ -385,21 +385,21 @@ namespace b
                 bool stop;
                 switch (kind)
                 {
-                    case TokenKind.Value48:
-                    case TokenKind.Value49:
+                    case TokenKind.Else:
+                    case TokenKind.End:
                     case TokenKind.For:
                     case TokenKind.If:
                     case TokenKind.Semicolon:
-                    case TokenKind.Value42:
-                    case TokenKind.Value67:
+                    case TokenKind.Begin:
+                    case TokenKind.Until:
                     case TokenKind.Value120:
                     case TokenKind.Repeat:
                     case TokenKind.Case:
                     case TokenKind.Value87:
-                    case TokenKind.Value71:
+                    case TokenKind.With:
                     case TokenKind.Value107:
                     case TokenKind.Value108:
-                    case TokenKind.Begin:
+                    case TokenKind.Value93:
                     case TokenKind.While:
                         stop = true;
                         break;
@@ -425,7 +425,7 @@ namespace b
         {
             switch (kind)
             {
-                case TokenKind.Value19:
+                case TokenKind.Equal:
                 case TokenKind.Value20:
                 case TokenKind.Value21:
                 case TokenKind.Value22:
@@ -437,15 +437,15 @@ namespace b
                 case TokenKind.Value28:
                 case TokenKind.Value82:
                 case TokenKind.Value83:
-                case TokenKind.Value41:
-                case TokenKind.Value57:
-                case TokenKind.Value72:
-                case TokenKind.Value54:
-                case TokenKind.Value45:
-                case TokenKind.Value62:
-                case TokenKind.Value63:
+                case TokenKind.And:
+                case TokenKind.Or:
+                case TokenKind.Xor:
+                case TokenKind.Mod:
+                case TokenKind.Div:
+                case TokenKind.Shl:
+                case TokenKind.Shr:
                 case TokenKind.Value154:
-                case TokenKind.Value53:
+                case TokenKind.In:
                     return true;
                 default:
                     return false;
@@ -558,7 +558,7 @@ namespace b
             else
             {
                 TokenKind kind = Reader.PeekKind();
-                result = (kind == TokenKind.Value48 | kind == TokenKind.Value49 | kind == TokenKind.Value67
+                result = (kind == TokenKind.Else | kind == TokenKind.End | kind == TokenKind.Until
                     | kind == TokenKind.Value87 | kind == TokenKind.Ensure | kind == TokenKind.Value120);
             }
             return result;
@@ -585,23 +585,23 @@ namespace b
         {
             switch (Reader.PeekKind())
             {
-                case TokenKind.Value48:
-                case TokenKind.Value49:
+                case TokenKind.Else:
+                case TokenKind.End:
                 case TokenKind.For:
                 case TokenKind.If:
                 case TokenKind.Semicolon:
-                case TokenKind.Value17:
-                case TokenKind.Value15:
-                case TokenKind.Value42:
-                case TokenKind.Value67:
+                case TokenKind.CloseBracket:
+                case TokenKind.CloseParen:
+                case TokenKind.Begin:
+                case TokenKind.Until:
                 case TokenKind.Value120:
                 case TokenKind.Repeat:
                 case TokenKind.Case:
                 case TokenKind.Value87:
-                case TokenKind.Value71:
+                case TokenKind.With:
                 case TokenKind.Value107:
                 case TokenKind.Value108:
-                case TokenKind.Begin:
+                case TokenKind.Value93:
                 case TokenKind.While:
                     return true;
                 default:
@@ -612,7 +612,7 @@ namespace b
         {
             switch (Reader.PeekKind())
             {
-                case TokenKind.Value19:
+                case TokenKind.Equal:
                 case TokenKind.Value20:
                 case TokenKind.Value21:
                 case TokenKind.Value22:
@@ -622,19 +622,19 @@ namespace b
                 case TokenKind.Value26:
                 case TokenKind.Value27:
                 case TokenKind.Value28:
-                case TokenKind.Value62:
-                case TokenKind.Value63:
-                case TokenKind.Value65:
-                case TokenKind.Value13:
-                case TokenKind.Value41:
+                case TokenKind.Shl:
+                case TokenKind.Shr:
+                case TokenKind.To:
+                case TokenKind.Colon:
+                case TokenKind.And:
                 case TokenKind.Value82:
-                case TokenKind.Value45:
-                case TokenKind.Value47:
-                case TokenKind.Value53:
+                case TokenKind.Div:
+                case TokenKind.Downto:
+                case TokenKind.In:
                 case TokenKind.Value83:
-                case TokenKind.Value54:
-                case TokenKind.Value57:
-                case TokenKind.Value72:
+                case TokenKind.Mod:
+                case TokenKind.Or:
+                case TokenKind.Xor:
                     return true;
                 default:
                     return false;
@@ -809,37 +809,37 @@ namespace b
             Errors.ErrorCode code = Errors.ErrorCode.Value123;
             switch (expected)
             {
-                case TokenKind.Value9:
+                case TokenKind.Identifier:
                     code = Errors.ErrorCode.Value2;
                     break;
                 case TokenKind.Semicolon:
                     code = Errors.ErrorCode.Value3;
                     break;
-                case TokenKind.Value11:
+                case TokenKind.Comma:
                     code = Errors.ErrorCode.Value18;
                     break;
                 case TokenKind.Value12:
                     message = Resources.Token12Expected;
                     break;
-                case TokenKind.Value13:
+                case TokenKind.Colon:
                     code = Errors.ErrorCode.Value8;
                     break;
-                case TokenKind.Value14:
+                case TokenKind.OpenParen:
                     code = Errors.ErrorCode.Value15;
                     break;
-                case TokenKind.Value15:
+                case TokenKind.CloseParen:
                     code = Errors.ErrorCode.Value10;
                     break;
                 case TokenKind.OpenBracket:
                     code = Errors.ErrorCode.Value205;
                     break;
-                case TokenKind.Value17:
+                case TokenKind.CloseBracket:
                     code = Errors.ErrorCode.Value13;
                     break;
                 case TokenKind.Value18:
                     code = Errors.ErrorCode.Value54;
                     break;
-                case TokenKind.Value19:
+                case TokenKind.Equal:
                     code = Errors.ErrorCode.Value7;
                     break;
                 case TokenKind.Value21:
@@ -851,7 +851,7 @@ namespace b
                 case TokenKind.Value40:
                     message = Resources.Token40Expected;
                     break;
-                case TokenKind.Value42:
+                case TokenKind.Begin:
                     code = Errors.ErrorCode.Value27;
                     break;
                 case TokenKind.Value169:
@@ -863,7 +863,7 @@ namespace b
                 case TokenKind.Value83:
                     code = Errors.ErrorCode.Value159;
                     break;
-                case TokenKind.Value53:
+                case TokenKind.In:
                     code = Errors.ErrorCode.Value71;
                     break;
                 case TokenKind.Value104:
@@ -872,7 +872,7 @@ namespace b
                 case TokenKind.Value75:
                     code = Errors.ErrorCode.Value213;
                     break;
-                case TokenKind.Value56:
+                case TokenKind.Of:
                     code = Errors.ErrorCode.Value14;
                     break;
                 case TokenKind.Value36:
@@ -884,19 +884,19 @@ namespace b
                 case TokenKind.Value100:
                     code = Errors.ErrorCode.Value225;
                     break;
-                case TokenKind.Value49:
+                case TokenKind.End:
                     code = Errors.ErrorCode.Value24;
                     break;
-                case TokenKind.Value46:
+                case TokenKind.Do:
                     code = Errors.ErrorCode.Value22;
                     break;
                 case TokenKind.Value80:
                     code = Errors.ErrorCode.Value51;
                     break;
-                case TokenKind.Value65:
+                case TokenKind.To:
                     code = Errors.ErrorCode.Value21;
                     break;
-                case TokenKind.Value64:
+                case TokenKind.Then:
                     code = Errors.ErrorCode.Value23;
                     break;
             }
@@ -1422,7 +1422,7 @@ namespace b
                     return result;
                 node = node.PrevSibling(true);
             }
-            if (fLocation.Kind == TokenKind.Value68)
+            if (fLocation.Kind == TokenKind.Uses)
                 return result;
             node = this;
             while (node != null)

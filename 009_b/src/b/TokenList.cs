@@ -411,7 +411,6 @@ namespace b
           case TokenKind.Comment:
           case TokenKind.LineBreak:
           case TokenKind.ExternalSourceDirective:
-          case TokenKind.LineComment:
             continue;
 
           default:
@@ -444,7 +443,6 @@ namespace b
             break;
 
           case TokenKind.Comment:
-          case TokenKind.LineComment:
             aNode.ParseComments();
             break;
 
