@@ -78,7 +78,7 @@ namespace b {
                     CompilerMessage message=new CompilerMessage(MessageKind.Value3, FormatFailure(ex_4), this, MessageSeverity.None, ex_4);
                     // The message goes on the last parsed node when one exists, so it lands near
                     // where parsing stopped instead of at the unit start.
-                    if (Count==0) {
+                    if (ChildCount==0) {
                         AttachNotification(message);
                     }
                     else {

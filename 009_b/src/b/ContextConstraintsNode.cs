@@ -18,7 +18,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			AddChild(modifiers);
 			// The optional ": T" form records an explicit element type as Name; without a colon
 			// Name stays null.
@@ -161,7 +161,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			AddChild(modifiers);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.In) {
@@ -191,7 +191,7 @@ namespace b
 			// The into part is optional; IntoName stays null when it is absent.
 			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				intoName = new QualifiedName(Parser, QualifiedNameMode.Value0);
 				AddChild(intoName);
 			}
 		}
@@ -244,7 +244,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			AddChild(modifiers);
 			if (Parser.PeekKind() == Tokens.TokenKind.Colon) {
 				AddToken(new ColonNode(Parser, Parser.Current));
@@ -327,7 +327,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			// Without ':=' the clause ends with an error and Expression stays null.
 			if (Parser.PeekKind() != Tokens.TokenKind.Assign) {
 				ReportExpected(Tokens.TokenKind.Assign, MessageSeverity.Value1);
@@ -445,7 +445,7 @@ namespace b
 			AddChild(valueType);
 			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				intoName = new QualifiedName(Parser, QualifiedNameMode.Value0);
 				AddChild(intoName);
 			}
 		}
@@ -511,7 +511,7 @@ namespace b
 
 			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				intoName = new QualifiedName(Parser, QualifiedNameMode.Value0);
 				AddChild(intoName);
 			}
 		}

@@ -47,6 +47,9 @@ namespace b
             get { return GetDisplayDescriptionEx(); }
         }
 
+        /// <summary>The type written after the declaration's name (a constant's, event's or indexer's); null when none is.</summary>
+        public SyntaxNode DataType { get; protected set; }
+
         /// <summary>The attribute sections written before the declaration.</summary>
         public AttributeSectionCollection Attributes
         {

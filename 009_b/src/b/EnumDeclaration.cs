@@ -66,8 +66,8 @@ namespace b {
           if (this.Scanner.PeekKind() == Tokens.TokenKind.CloseParen) {
             closeParen = new ParenthesisNode(this.Scanner, this.Scanner.CurrentToken);
             this.Consume(closeParen);
-            closeParen.Matches.AddChild(openParen);
-            openParen.Matches.AddChild(closeParen);
+            closeParen.Matches.Add(openParen);
+            openParen.Matches.Add(closeParen);
             break;
           }
           if (first) {

@@ -186,7 +186,7 @@ namespace b {
             int partCount=CountIdentifiers();
             int index=0;
             int partsSeen=0;
-            while (partsSeen<partCount-1 && index<Count) {
+            while (partsSeen<partCount-1 && index<ChildCount) {
                 if (this[index].NodeType == MessageCode.Identifier) partsSeen++;
                 MessageCode kind=this[index].NodeType;
                 if (kind == MessageCode.Symbol || kind == MessageCode.Identifier) text.Append(this[index].ToString());
@@ -196,7 +196,7 @@ namespace b {
         }
 
         protected string GetLastIdentifier() {
-            int index=Count-1;
+            int index=ChildCount-1;
             while (index>=0 && !(this[index] is Identifier)) {
                 index--;
             }
@@ -272,7 +272,7 @@ namespace b {
             int partCount=CountIdentifiers();
             int index=0;
             int partsSeen=0;
-            while (partsSeen<partCount-1 && index<Count) {
+            while (partsSeen<partCount-1 && index<ChildCount) {
                 if (this[index] is Identifier) partsSeen++;
                 index++;
             }
@@ -281,7 +281,7 @@ namespace b {
         }
 
         public SourcePosition GetLastIdentifierStartPoint() {
-            int index=Count-1;
+            int index=ChildCount-1;
             while (index>=0 && !(this[index] is Identifier)) {
                 index--;
             }
@@ -291,7 +291,7 @@ namespace b {
 
         public override string GetString(bool includeAll) {
             StringBuilder text=new StringBuilder("");
-            for (int index=0; index<Count; index++) {
+            for (int index=0; index<ChildCount; index++) {
                 if (includeAll || this[index].NodeType == MessageCode.Symbol || this[index].NodeType == MessageCode.Identifier) {
                     text.Append(this[index].GetString(includeAll));
                 }
@@ -396,9 +396,9 @@ namespace b {
         public override string GetString(bool includeAll) {
             string text=Token.Text;
             // With includeAll, child text such as trailing comments is added after the token text.
-            if (Count>0 && includeAll) {
+            if (ChildCount>0 && includeAll) {
                 StringBuilder builder=new StringBuilder(text);
-                for (int index=0; index<Count; index++) {
+                for (int index=0; index<ChildCount; index++) {
                     builder.Append(this[index].GetString(false));
                 }
                 text=builder.ToString();

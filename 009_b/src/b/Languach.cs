@@ -35,8 +35,8 @@ namespace b
 					AddToken(closeBracket);
 					// Each bracket records the other in Matches, so either end can find its
 					// partner.
-					closeBracket.Matches.AddChild(openBracket);
-					openBracket.Matches.AddChild(closeBracket);
+					closeBracket.Matches.Add(openBracket);
+					openBracket.Matches.Add(closeBracket);
 				} else {
 					// Returning here leaves IsComplete false, marking the list as unterminated.
 					ReportExpected(Tokens.TokenKind.Greater, MessageSeverity.Value1);
@@ -51,8 +51,8 @@ namespace b
 				if (Parser.PeekKind() == Tokens.TokenKind.Greater) {
 					closeBracket = new AngleBracketNode(Parser, Parser.Current);
 					AddToken(closeBracket);
-					closeBracket.Matches.AddChild(openBracket);
-					openBracket.Matches.AddChild(closeBracket);
+					closeBracket.Matches.Add(openBracket);
+					openBracket.Matches.Add(closeBracket);
 					break;
 				}
 				// Anything other than a comma or '>' after a parameter ends the parse with

@@ -351,7 +351,7 @@ namespace b {
       Parser.Advance(this);
       // A bare "inherited" at the end of a statement or block has no designator, and Designator
       // stays null.
-      if (!(AtStatementEnd() || AtBlockEnd())) {
+      if (!(IsAtStatementEnd() || AtBlockEnd())) {
         fDesignator = new Designator(Parser);
         Add(fDesignator);
         if (Parser.CurrentKind() == TokenType.Caret)

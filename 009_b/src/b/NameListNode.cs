@@ -19,7 +19,7 @@ namespace b
             names = new StringCollection();
             while (true)
             {
-                QualifiedName name = new QualifiedName(parser, NameKind.Namespace);
+                QualifiedName name = new QualifiedName(parser, QualifiedNameMode.AllowWildcard);
                 Add(name);
                 parser.SkipWhitespace(this);
                 names.Add(name.FullName);

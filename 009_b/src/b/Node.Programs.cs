@@ -116,7 +116,7 @@ namespace b
         {
           // When the branch statement is absent, for example just before "end", no child statement
           // is created, and SkipSeparator still consumes a following semicolon if there is one.
-          if( !AtStatementEnd() )
+          if( !IsAtStatementEnd() )
             Add( new Statement( Parser ) );
           SkipSeparator();
         }
@@ -295,7 +295,7 @@ namespace b
       }
       // A missing body, as in "for ... do;", leaves Statements null instead of creating an empty
       // child statement.
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -390,7 +390,7 @@ namespace b
         ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -414,7 +414,7 @@ namespace b
         return;
       }
       Statement branch;
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         branch = new Statement( Parser );
         Add( branch );
@@ -428,7 +428,7 @@ namespace b
         Consume( elseKeyword );
         elseKeyword.MatchingKeywords.Add( ifKeyword );
         ifKeyword.MatchingKeywords.Add( elseKeyword );
-        if( !AtStatementEnd() )
+        if( !IsAtStatementEnd() )
         {
           branch = new Statement( Parser );
           Add( branch );
@@ -442,7 +442,7 @@ namespace b
       keyword = Parser.CurrentToken();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -464,7 +464,7 @@ namespace b
         ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -479,7 +479,7 @@ namespace b
       Parser.Advance( this );
       // A raise with no operand ("raise;") is allowed. The operand is parsed only when a statement
       // body actually follows.
-      if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+      if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
       {
         expression = ParseNode.ParseExpression( Parser );
         Add( expression );
@@ -590,7 +590,7 @@ namespace b
         ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -612,7 +612,7 @@ namespace b
         ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -734,7 +734,7 @@ namespace b
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+            if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
           case Tokens.TokenKind.Yield:
@@ -743,7 +743,7 @@ namespace b
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+            if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
           case Tokens.TokenKind.Break:

@@ -371,7 +371,7 @@ namespace b
     protected override void DoParse()
     {
       if (Parser.CurrentKind() == Tokens.Identifier)
-        Parameters.Add(AddChild(new QualifiedName(Parser, QualifiedNameOptions.None)) as QualifiedName);
+        Parameters.Add(AddChild(new QualifiedName(Parser, QualifiedNameMode.Value0)) as QualifiedName);
       else if (Parser.CurrentKind() == Tokens.OpenRound)
       {
         var lOpen = new BracketNode(Parser, Parser.Token);
@@ -390,7 +390,7 @@ namespace b
           {
             if (Parser.CurrentKind() == Tokens.Identifier)
             {
-              var lName = new QualifiedName(Parser, QualifiedNameOptions.None);
+              var lName = new QualifiedName(Parser, QualifiedNameMode.Value0);
               Parameters.Add(lName);
               AddChild(lName);
             }

@@ -34,20 +34,20 @@ public sealed class KeywordTry : SyntaxNode
             // unconsumed.
             switch (Parser.CurrentToken())
             {
-                case KeywordToken.Except:
+                case Tokens.TokenKind.Except:
                     {
                         block = new KeywordTryExcept(Parser);
                         exceptContent = (TryContent)block.FirstChild();
                         Add(block);
                         seenExcept = true;
 
-                        if (Parser.CurrentToken() == KeywordToken.Finally)
+                        if (Parser.CurrentToken() == Tokens.TokenKind.Finally)
                         {
                             // A second 'finally' after one was already seen is skipped up to 'end'
                             // and reported; a first one just lets the loop go round again.
                             if (seenFinally)
                             {
-                                SkipToToken(KeywordToken.End, true);
+                                SkipToToken(Tokens.TokenKind.End, true);
                                 LastChild().ReportIssue(IssueKind.Syntax, "Extra 'finally' block", IssueSeverity.Warning);
                             }
                         }
@@ -55,7 +55,7 @@ public sealed class KeywordTry : SyntaxNode
                         {
                             // When the section ended on 'end', the closing marker belongs to the
                             // inner block, not to the try node.
-                            if (Parser.CurrentToken() == KeywordToken.End)
+                            if (Parser.CurrentToken() == Tokens.TokenKind.End)
                             {
                                 endContent = new TryContent(Parser, Parser.Last);
                                 block.Add(endContent);
@@ -66,26 +66,26 @@ public sealed class KeywordTry : SyntaxNode
 
                         break;
                     }
-                case KeywordToken.Finally:
+                case Tokens.TokenKind.Finally:
                     {
                         block = new KeywordTryFinally(Parser);
                         finallyContent = (TryContent)block.FirstChild();
                         Add(block);
                         seenFinally = true;
 
-                        if (Parser.CurrentToken() == KeywordToken.Except)
+                        if (Parser.CurrentToken() == Tokens.TokenKind.Except)
                         {
                             // Unlike the duplicate finally above, a duplicate except is reported
                             // as an error rather than a warning.
                             if (seenExcept)
                             {
-                                SkipToToken(KeywordToken.End, true);
+                                SkipToToken(Tokens.TokenKind.End, true);
                                 LastChild().ReportIssue(IssueKind.Syntax, "Extra 'except' block", IssueSeverity.Error);
                             }
                         }
                         else
                         {
-                            if (Parser.CurrentToken() == KeywordToken.End)
+                            if (Parser.CurrentToken() == Tokens.TokenKind.End)
                             {
                                 endContent = new TryContent(Parser, Parser.Last);
                                 block.Add(endContent);
@@ -96,7 +96,7 @@ public sealed class KeywordTry : SyntaxNode
 
                         break;
                     }
-                case KeywordToken.End:
+                case Tokens.TokenKind.End:
                     {
                         endContent = new TryContent(Parser, Parser.Last);
                         Add(endContent);
@@ -107,7 +107,7 @@ public sealed class KeywordTry : SyntaxNode
                     }
                 // Eof does not set Done, so the loop relies on EOFToken and the parser to leave
                 // the Eof token.
-                case KeywordToken.Eof:
+                case Tokens.TokenKind.Eof:
                     {
                         Add(new EOFToken(Parser));
                         break;
@@ -214,25 +214,25 @@ public sealed class KeywordTryExcept : SyntaxNode
 			while (true)
 				switch (Parser.CurrentToken())
 				{
-					case KeywordToken.Finally:
+					case Tokens.TokenKind.Finally:
 						return;
 
-					case KeywordToken.End:
+					case Tokens.TokenKind.End:
                         return;
 
-					case KeywordToken.Eof:
+					case Tokens.TokenKind.Eof:
 						Add(new EOFToken(Parser));
 						break;
 
 					default:
-						if (Parser.CurrentToken() == KeywordToken.On)
+						if (Parser.CurrentToken() == Tokens.TokenKind.On)
 						{
 							// An 'on' clause after a plain statement is reported and the rest of
 							// the section is skipped to 'end'.
 							if (seenStatement)
 							{
 								ReportIssue(IssueKind.Syntax, Resources.__n15f7bc604f70e3d49e8e055d, IssueSeverity.Error);
-								SkipToToken(KeywordToken.End, true);
+								SkipToToken(Tokens.TokenKind.End, true);
 							}
 							else
 							{
@@ -301,13 +301,13 @@ public sealed class KeywordTryFinally : SyntaxNode
         while (true)
             switch (Parser.CurrentToken())
             {
-                case KeywordToken.Except:
+                case Tokens.TokenKind.Except:
                     return;
 
-                case KeywordToken.End:
+                case Tokens.TokenKind.End:
                     return;
 
-                case KeywordToken.Eof:
+                case Tokens.TokenKind.Eof:
                     {
                         Add(new EOFToken(Parser));
                         break;

@@ -282,12 +282,12 @@ namespace b
             parser.SkipTrivia(this);
             if (parser.CurrentToken.IsIdentifier)
             {
-                m_Name = new QualifiedName(parser, NameKind.Identifier);
+                m_Name = new QualifiedName(parser, QualifiedNameMode.Default);
                 Add(m_Name);
             }
             else if (parser.Peek() == Tokens.TokenKind.Identifier)
             {
-                m_Name = new QualifiedName(parser, NameKind.Identifier);
+                m_Name = new QualifiedName(parser, QualifiedNameMode.Default);
                 AddNext(m_Name);
             }
             else

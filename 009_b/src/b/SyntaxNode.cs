@@ -298,7 +298,7 @@ namespace b
                     GetLastChild().Add(new ListNode(Reader, Reader.Current));
                     break;
                 case TokenCategory.Value3:
-                    GetLastChild().Add(new QualifiedName(Reader, QualifiedNameKind.Value0));
+                    GetLastChild().Add(new QualifiedName(Reader, QualifiedNameMode.Value0));
                     break;
                 case TokenCategory.Value1:
                     GetLastChild().Add(new KeywordNode(Reader, Reader.Current));
@@ -806,44 +806,44 @@ namespace b
         public void ReportExpected(TokenKind expected, MessageSeverity severity = MessageSeverity.Value1)
         {
             string message = Resources.UnexpectedToken;
-            Errors.ErrorCode code = Errors.ErrorCode.Value123;
+            Metadata.OpCode code = (Metadata.OpCode)123;
             switch (expected)
             {
                 case TokenKind.Identifier:
-                    code = Errors.ErrorCode.Value2;
+                    code = Metadata.OpCode.IdentifierExpected;
                     break;
                 case TokenKind.Semicolon:
-                    code = Errors.ErrorCode.Value3;
+                    code = Metadata.OpCode.SemiColonExpected;
                     break;
                 case TokenKind.Comma:
-                    code = Errors.ErrorCode.Value18;
+                    code = Metadata.OpCode.CommaExpected;
                     break;
                 case TokenKind.Value12:
                     message = Resources.Token12Expected;
                     break;
                 case TokenKind.Colon:
-                    code = Errors.ErrorCode.Value8;
+                    code = Metadata.OpCode.ColonExpected;
                     break;
                 case TokenKind.OpenParen:
-                    code = Errors.ErrorCode.Value15;
+                    code = Metadata.OpCode.OpenRoundExpected;
                     break;
                 case TokenKind.CloseParen:
-                    code = Errors.ErrorCode.Value10;
+                    code = Metadata.OpCode.CloseRoundExpected;
                     break;
                 case TokenKind.OpenBracket:
-                    code = Errors.ErrorCode.Value205;
+                    code = (Metadata.OpCode)205;
                     break;
                 case TokenKind.CloseBracket:
-                    code = Errors.ErrorCode.Value13;
+                    code = Metadata.OpCode.CloseBlockExpected;
                     break;
                 case TokenKind.Value18:
-                    code = Errors.ErrorCode.Value54;
+                    code = (Metadata.OpCode)54;
                     break;
                 case TokenKind.Equal:
-                    code = Errors.ErrorCode.Value7;
+                    code = Metadata.OpCode.IsEqualExpected;
                     break;
                 case TokenKind.Value21:
-                    code = Errors.ErrorCode.Value146;
+                    code = (Metadata.OpCode)146;
                     break;
                 case TokenKind.Value39:
                     message = Resources.Token39Expected;
@@ -852,58 +852,58 @@ namespace b
                     message = Resources.Token40Expected;
                     break;
                 case TokenKind.Begin:
-                    code = Errors.ErrorCode.Value27;
+                    code = Metadata.OpCode.BeginExpected;
                     break;
                 case TokenKind.Value169:
-                    code = Errors.ErrorCode.Value226;
+                    code = (Metadata.OpCode)226;
                     break;
                 case TokenKind.Value76:
-                    code = Errors.ErrorCode.Value160;
+                    code = (Metadata.OpCode)160;
                     break;
                 case TokenKind.Value83:
-                    code = Errors.ErrorCode.Value159;
+                    code = (Metadata.OpCode)159;
                     break;
                 case TokenKind.In:
-                    code = Errors.ErrorCode.Value71;
+                    code = (Metadata.OpCode)71;
                     break;
                 case TokenKind.Value104:
-                    code = Errors.ErrorCode.Value238;
+                    code = (Metadata.OpCode)238;
                     break;
                 case TokenKind.Value75:
-                    code = Errors.ErrorCode.Value213;
+                    code = (Metadata.OpCode)213;
                     break;
                 case TokenKind.Of:
-                    code = Errors.ErrorCode.Value14;
+                    code = Metadata.OpCode.OfExpected;
                     break;
                 case TokenKind.Value36:
-                    code = Errors.ErrorCode.Value93;
+                    code = (Metadata.OpCode)93;
                     break;
                 case TokenKind.Value157:
-                    code = Errors.ErrorCode.Value222;
+                    code = (Metadata.OpCode)222;
                     break;
                 case TokenKind.Value100:
-                    code = Errors.ErrorCode.Value225;
+                    code = (Metadata.OpCode)225;
                     break;
                 case TokenKind.End:
-                    code = Errors.ErrorCode.Value24;
+                    code = Metadata.OpCode.EndExpected;
                     break;
                 case TokenKind.Do:
-                    code = Errors.ErrorCode.Value22;
+                    code = Metadata.OpCode.DoExpected;
                     break;
                 case TokenKind.Value80:
-                    code = Errors.ErrorCode.Value51;
+                    code = (Metadata.OpCode)51;
                     break;
                 case TokenKind.To:
-                    code = Errors.ErrorCode.Value21;
+                    code = Metadata.OpCode.ToExpected;
                     break;
                 case TokenKind.Then:
-                    code = Errors.ErrorCode.Value23;
+                    code = Metadata.OpCode.ThenExpected;
                     break;
             }
-            // Value123 marks "no specific code". In that case the message stays a resource string,
+            // 123 marks "no specific code". In that case the message stays a resource string,
             // either the general unexpected-token text or a per-token one.
-            if (code != Errors.ErrorCode.Value123)
-                message = new Errors.ErrorMessage(code).ShortMessageToString();
+            if (code != (Metadata.OpCode)123)
+                message = new global::ErrorMessage(code).ShortMessageToString();
             AttachNotification(MessageKind.Error, message, severity);
         }
         /// <summary>

@@ -96,7 +96,7 @@ namespace b
 		{
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddAndAdvance(m_name);
 			}
 			else
@@ -273,11 +273,11 @@ namespace b
 			// on the following line.
 			if (Context.CurrentToken.IsFirstOnLine)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddChild(m_name);
 			}
 			else if (Context.CurrentTokenKind() == TokenKind.Identifier)
-				m_name = AddAndAdvance(new QualifiedName(Context, NameKind.Declaration)) as QualifiedName;
+				m_name = AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default)) as QualifiedName;
 			else
 			{
 				ExpectAndRecover(TokenKind.Identifier);
@@ -302,8 +302,8 @@ namespace b
 						AddAndAdvance(close);
 						// The brackets are linked both ways so the editor can highlight the
 						// matching pair starting from either one.
-						close.Matches.AddChild(open);
-						open.Matches.AddChild(close);
+						close.Matches.Add(open);
+						open.Matches.Add(close);
 						break;
 					}
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -605,7 +605,7 @@ namespace b
 			Context.NextToken(this);
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddAndAdvance(m_name);
 			}
 			else
@@ -636,7 +636,7 @@ namespace b
 			{
 				AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 				if (Context.CurrentTokenKind() == TokenKind.Identifier)
-					AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+					AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 				else
 				{
 					ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
@@ -649,7 +649,7 @@ namespace b
 				{
 					AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 					if (Context.CurrentTokenKind() == TokenKind.Identifier)
-						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+						AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 					else
 					{
 						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
@@ -660,7 +660,7 @@ namespace b
 				{
 					AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 					if (Context.CurrentTokenKind() == TokenKind.Identifier)
-						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+						AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 					else
 					{
 						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
@@ -681,7 +681,7 @@ namespace b
 			{
 				AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 				if (Context.CurrentTokenKind() == TokenKind.Identifier)
-					AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+					AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 			{
@@ -757,8 +757,8 @@ namespace b
 					{
 						end = new KeywordNode(Context, Context.CurrentToken);
 						AddAndAdvance(end);
-						end.MatchingKeywords.AddChild(begin);
-						begin.MatchingKeywords.AddChild(end);
+						end.MatchingKeywords.Add(begin);
+						begin.MatchingKeywords.Add(end);
 						if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 						{
 							m_endSemicolon = new SemicolonNode(Context, Context.CurrentToken);
@@ -776,8 +776,8 @@ namespace b
 					if (m_firstMember == null)
 						m_firstMember = end;
 					AddChild(end);
-					end.MatchingKeywords.AddChild(begin);
-					begin.MatchingKeywords.AddChild(end);
+					end.MatchingKeywords.Add(begin);
+					begin.MatchingKeywords.Add(end);
 					Context.NextToken(this);
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 					{
