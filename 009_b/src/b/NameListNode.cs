@@ -19,7 +19,7 @@ namespace b
             names = new StringCollection();
             while (true)
             {
-                QualifiedName name = new QualifiedName(parser, NameKind.Namespace);
+                QualifiedName name = new QualifiedName(parser, QualifiedNameMode.AllowWildcard);
                 Add(name);
                 parser.SkipWhitespace(this);
                 names.Add(name.FullName);
@@ -35,7 +35,7 @@ namespace b
                 {
                     // A missing comma leaves the list without a terminator, and Terminator stays
                     // null.
-                    AddExpectedError(Tokens.TokenKind.Comma, ErrorSeverity.Value1);
+                    ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
                     return;
                 }
             }

@@ -62,7 +62,7 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Of );
+        ReportExpected( Tokens.TokenKind.Of );
         return;
       }
       while( true )
@@ -71,7 +71,7 @@ namespace b
         {
           // A case block that hits end of input before "else" or "end" stops here, so the loop
           // cannot spin on a tokenizer that no longer advances.
-          ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+          AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
           return;
         }
         if( Parser.CurrentToken() == Tokens.TokenKind.Else || Parser.CurrentToken() == Tokens.TokenKind.End )
@@ -80,7 +80,7 @@ namespace b
         // Case labels are expressions separated by commas and ranges, so a colon or range here
         // must not be read as part of the label expression. Both flags are cleared again once the
         // label list ends, before the colon that starts the branch is expected.
-        Parser.Flags = Parser.Flags | ParserFlags.DisableColon | ParserFlags.DisableRange;
+        Parser.Flags = Parser.Flags | ParserState.DisableColon | ParserState.DisableRange;
         while( true )
         {
           if( hasError )
@@ -100,12 +100,12 @@ namespace b
         // The flags are cleared only on the normal path. If the loop breaks because hasError is
         // set, the code still falls through to here, so both flags are always restored before the
         // colon check.
-        Parser.Flags = Parser.Flags & ~(ParserFlags.DisableColon | ParserFlags.DisableRange);
+        Parser.Flags = Parser.Flags & ~(ParserState.DisableColon | ParserState.DisableRange);
         if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
           Consume( new ColonNode( Parser, Parser.Context ) );
         else
         {
-          ReportError( Tokens.TokenKind.Colon );
+          ReportExpected( Tokens.TokenKind.Colon );
           return;
         }
         // A bare semicolon after the colon records an empty branch, which keeps "1: ;" from being
@@ -116,7 +116,7 @@ namespace b
         {
           // When the branch statement is absent, for example just before "end", no child statement
           // is created, and SkipSeparator still consumes a following semicolon if there is one.
-          if( !AtStatementEnd() )
+          if( !IsAtStatementEnd() )
             Add( new Statement( Parser ) );
           SkipSeparator();
         }
@@ -152,7 +152,7 @@ namespace b
         caseKeyword.MatchingKeywords.Add( endKeyword );
       }
       else
-        ReportError( Tokens.TokenKind.End );
+        ReportExpected( Tokens.TokenKind.End );
     }
 
     protected void ParseFor()
@@ -202,7 +202,7 @@ namespace b
         }
         else
         {
-          ReportError( Tokens.TokenKind.Identifier );
+          ReportExpected( Tokens.TokenKind.Identifier );
           return;
         }
         variable = new VariableDeclaration();
@@ -232,7 +232,7 @@ namespace b
             Consume( new OperatorNode( Parser, Parser.Context ) );
           else
           {
-            ReportError( Tokens.TokenKind.To );
+            ReportExpected( Tokens.TokenKind.To );
             return;
           }
           expression = ParseNode.ParseExpression( Parser );
@@ -258,7 +258,7 @@ namespace b
               Consume( new OperatorNode( Parser, Parser.Context ) );
             else
             {
-              ReportError( Tokens.TokenKind.In );
+              ReportExpected( Tokens.TokenKind.In );
               return;
             }
             hasVariables = true;
@@ -290,12 +290,12 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
       // A missing body, as in "for ... do;", leaves Statements null instead of creating an empty
       // child statement.
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -315,7 +315,7 @@ namespace b
       VariableDeclaration variable;
       // The lookahead finds whichever of "do" or ":=" comes first. If "do" comes first, there are
       // no bindings, so every item is an expression and IsExpressionList is set.
-      if( Parser.PeekToken( new Tokens.TokenKind[] { Tokens.TokenKind.Do, Tokens.TokenKind.Assign } ) == Tokens.TokenKind.Do )
+      if( Parser.PeekNext( new Tokens.TokenKind[] { Tokens.TokenKind.Do, Tokens.TokenKind.Assign } ) == Tokens.TokenKind.Do )
         while( true )
         {
           variable = new VariableDeclaration();
@@ -361,7 +361,7 @@ namespace b
           }
           else
           {
-            ReportError( Tokens.TokenKind.Identifier );
+            ReportExpected( Tokens.TokenKind.Identifier );
             return;
           }
           variable.TypeRef = name;
@@ -387,10 +387,10 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -410,11 +410,11 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Then );
+        ReportExpected( Tokens.TokenKind.Then );
         return;
       }
       Statement branch;
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         branch = new Statement( Parser );
         Add( branch );
@@ -428,7 +428,7 @@ namespace b
         Consume( elseKeyword );
         elseKeyword.MatchingKeywords.Add( ifKeyword );
         ifKeyword.MatchingKeywords.Add( elseKeyword );
-        if( !AtStatementEnd() )
+        if( !IsAtStatementEnd() )
         {
           branch = new Statement( Parser );
           Add( branch );
@@ -442,7 +442,7 @@ namespace b
       keyword = Parser.CurrentToken();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -461,10 +461,10 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -479,7 +479,7 @@ namespace b
       Parser.Advance( this );
       // A raise with no operand ("raise;") is allowed. The operand is parsed only when a statement
       // body actually follows.
-      if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+      if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
       {
         expression = ParseNode.ParseExpression( Parser );
         Add( expression );
@@ -498,7 +498,7 @@ namespace b
         // always reports end of file and not a generic error.
         if( Parser.AtEnd )
         {
-          ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+          AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
           return;
         }
         if( hasError )
@@ -529,7 +529,7 @@ namespace b
           case Tokens.TokenKind.Else:
           case Tokens.TokenKind.Except:
           case Tokens.TokenKind.Finally:
-            ReportError( Tokens.TokenKind.Until );
+            ReportExpected( Tokens.TokenKind.Until );
             return;
           default:
             Add( new Statement( Parser ) );
@@ -548,7 +548,7 @@ namespace b
       // A colon or ":=" right after the first token means "using x: T := e do", which is a
       // declaration. Any other token means the resource is a single expression, as in "using
       // CreateThing do".
-      Tokens.TokenKind next = Parser.PeekToken().Kind;
+      Tokens.TokenKind next = Parser.PeekNext().Kind;
       if( next == Tokens.TokenKind.Colon || next == Tokens.TokenKind.Assign )
       {
         variable = new VariableDeclaration();
@@ -587,10 +587,10 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -609,10 +609,10 @@ namespace b
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
-        ReportError( Tokens.TokenKind.Do );
+        ReportExpected( Tokens.TokenKind.Do );
         return;
       }
-      if( !AtStatementEnd() )
+      if( !IsAtStatementEnd() )
       {
         Statement body = new Statement( Parser );
         Add( body );
@@ -662,7 +662,7 @@ namespace b
         MarkError( true );
         // The error reports SubtractAssign as the expected token, even though any of the three
         // operators would be accepted here.
-        ReportError( Tokens.TokenKind.SubtractAssign );
+        ReportExpected( Tokens.TokenKind.SubtractAssign );
         return;
       }
       expression = ParseNode.ParseExpression( Parser );
@@ -679,7 +679,7 @@ namespace b
     /// </summary>
     internal void ReportError( Tokens.TokenKind expected )
     {
-      ReportExpected( expected, ErrorPosition.Value0 );
+      ReportExpected( expected, MessageSeverity.Value0 );
       hasError = true;
     }
 
@@ -695,7 +695,7 @@ namespace b
     {
       if( Parser.AtEnd )
       {
-        ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+        AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
         return;
       }
       isEmpty = false;
@@ -734,7 +734,7 @@ namespace b
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+            if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
           case Tokens.TokenKind.Yield:
@@ -743,7 +743,7 @@ namespace b
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !AtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+            if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
           case Tokens.TokenKind.Break:
@@ -834,7 +834,7 @@ namespace b
 
                 if( Parser.AtEnd )
                 {
-                  ReportError( ParseErrorKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, ErrorPosition.Value1 );
+                  AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
                   return;
                 }
                 switch( Parser.CurrentToken() )
@@ -856,7 +856,7 @@ namespace b
                   // "until" is left for the outer parser.
                   case Tokens.TokenKind.Until:
 
-                      ReportExpected( Tokens.TokenKind.End, ErrorPosition.Value1 );
+                      ReportExpected( Tokens.TokenKind.End, MessageSeverity.Value1 );
                     return;
 
                   default:
@@ -1094,7 +1094,7 @@ namespace b
         int position;
         GenericArgumentsNode genericArguments;
         bool parsed;
-        ParserFlags flags;
+        ParserState flags;
         Tokens.TokenKind token;
         bool isString;
         bool isConstant;
@@ -1107,7 +1107,7 @@ namespace b
                 // Colons are re-enabled inside the argument list so that named or typed arguments
                 // still parse inside a case label. The caller's flags are restored afterwards.
                 flags = Parser.Flags;
-                Parser.Flags = Parser.Flags & ~ParserFlags.DisableColon;
+                Parser.Flags = Parser.Flags & ~ParserState.DisableColon;
                 Add( new InvocationNode( Parser ) );
                 Parser.Flags = flags;
 
@@ -1121,10 +1121,10 @@ namespace b
             }
             // The colon and range tokens act as member access only when the caller has not
             // disabled them. Case labels rely on this to stop at ":" and "..".
-            if( Parser.CurrentToken() == Tokens.TokenKind.Colon && 0 == (Parser.Flags & ParserFlags.DisableColon) )
+            if( Parser.CurrentToken() == Tokens.TokenKind.Colon && 0 == (Parser.Flags & ParserState.DisableColon) )
               Consume( new ColonNode( Parser, Parser.Context ) );
             else
-              if( Parser.CurrentToken() == Tokens.TokenKind.DotDot && 0 == (Parser.Flags & ParserFlags.DisableRange) )
+              if( Parser.CurrentToken() == Tokens.TokenKind.DotDot && 0 == (Parser.Flags & ParserState.DisableRange) )
               
                   Consume( new MemberAccessNode( Parser, Parser.Context ) );              
               else 
@@ -1220,7 +1220,7 @@ namespace b
                 if( genericArguments != null && genericArguments.IsValid )
                   Add( genericArguments );
                 flags = Parser.Flags;
-                Parser.Flags = Parser.Flags & ~ParserFlags.DisableColon;
+                Parser.Flags = Parser.Flags & ~ParserState.DisableColon;
                 Add( new InvocationNode( Parser ) );
                 Parser.Flags = flags;
                 while( true )
@@ -1251,7 +1251,7 @@ namespace b
             }
             else
             {
-              ReportError( ParseErrorKind.ExpressionExpected, BranoMex.Prirara.Compiler.Properties.Resources.ᨸ, ErrorPosition.Value2 );
+              AttachNotification( MessageKind.ExpressionExpected, BranoMex.Prirara.Compiler.Properties.Resources.ᨸ, MessageSeverity.Value2 );
               return;
             }
             state = DesignatorState.Suffix;

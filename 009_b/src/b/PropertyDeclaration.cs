@@ -282,17 +282,17 @@ namespace b
             parser.SkipTrivia(this);
             if (parser.CurrentToken.IsIdentifier)
             {
-                m_Name = new QualifiedName(parser, NameKind.Identifier);
+                m_Name = new QualifiedName(parser, QualifiedNameMode.Default);
                 Add(m_Name);
             }
             else if (parser.Peek() == Tokens.TokenKind.Identifier)
             {
-                m_Name = new QualifiedName(parser, NameKind.Identifier);
+                m_Name = new QualifiedName(parser, QualifiedNameMode.Default);
                 AddNext(m_Name);
             }
             else
             {
-                AddExpectedError(Tokens.TokenKind.Identifier, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1);
                 return;
             }
 
@@ -311,15 +311,15 @@ namespace b
                     {
                         BracketNode closeBracket = new BracketNode(parser, parser.CurrentToken);
                         AddNext(closeBracket);
-                        closeBracket.Partners.Add(openBracket);
-                        openBracket.Partners.Add(closeBracket);
+                        closeBracket.Matches.Add(openBracket);
+                        openBracket.Matches.Add(closeBracket);
                         break;
                     }
                     if (parser.Peek() == Tokens.TokenKind.Semicolon)
                         AddNext(new SemicolonNode(parser, parser.CurrentToken));
                     else
                     {
-                        AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
+                        ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                         return;
                     }
                 }
@@ -329,7 +329,7 @@ namespace b
                 AddNext(new ColonNode(parser, parser.CurrentToken));
             else
             {
-                AddExpectedError(Tokens.TokenKind.Colon, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1);
                 return;
             }
 
@@ -349,7 +349,7 @@ namespace b
             }
             else
             {
-                AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                 return;
             }
 

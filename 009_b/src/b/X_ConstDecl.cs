@@ -96,12 +96,12 @@ namespace b
 		{
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddAndAdvance(m_name);
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
@@ -114,10 +114,10 @@ namespace b
 				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
 			else
 			{
-				ReportExpected(TokenKind.Equal, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Equal, MessageSeverity.Value1);
 				return;
 			}
-			m_expr = ParseNode.Parse(Context);
+			m_expr = ParseNode.ParseExpression(Context);
 			AddChild(m_expr);
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 			{
@@ -126,7 +126,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			// Loaded constants are registered here. In the other path the constant is only added
@@ -273,11 +273,11 @@ namespace b
 			// on the following line.
 			if (Context.CurrentToken.IsFirstOnLine)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddChild(m_name);
 			}
 			else if (Context.CurrentTokenKind() == TokenKind.Identifier)
-				m_name = AddAndAdvance(new QualifiedName(Context, NameKind.Declaration)) as QualifiedName;
+				m_name = AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default)) as QualifiedName;
 			else
 			{
 				ExpectAndRecover(TokenKind.Identifier);
@@ -302,8 +302,8 @@ namespace b
 						AddAndAdvance(close);
 						// The brackets are linked both ways so the editor can highlight the
 						// matching pair starting from either one.
-						close.MatchingNodes.AddChild(open);
-						open.MatchingNodes.AddChild(close);
+						close.Matches.Add(open);
+						open.Matches.Add(close);
 						break;
 					}
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -341,7 +341,7 @@ namespace b
 				// leave ReadExpression null while HasWrite and the read flag are still set.
 				if (kind != TokenKind.Write && kind != TokenKind.Semicolon && Array.IndexOf<TokenKind>(m_recoveryTokens, kind) == -1)
 				{
-					m_readExpr = ParseNode.Parse(Context);
+					m_readExpr = ParseNode.ParseExpression(Context);
 					AddChild(m_readExpr);
 				}
 				// A visibility word seen before "read" belongs to the read accessor. Clearing it
@@ -362,7 +362,7 @@ namespace b
 				kind = Context.CurrentTokenKind();
 				if (kind != TokenKind.Semicolon && Array.IndexOf<TokenKind>(m_recoveryTokens, kind) == -1)
 				{
-					m_writeExpr = ParseNode.Parse(Context);
+					m_writeExpr = ParseNode.ParseExpression(Context);
 					AddChild(m_writeExpr);
 				}
 				// This is the visibility found just before "write". If the read clause consumed
@@ -373,7 +373,7 @@ namespace b
 			if (Context.CurrentTokenKind() == TokenKind.Assign)
 			{
 				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
-				m_defaultValue = ParseNode.Parse(Context);
+				m_defaultValue = ParseNode.ParseExpression(Context);
 				AddChild(m_defaultValue);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -383,7 +383,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			// Registration happens only after a full declaration ending in a semicolon. Any
@@ -422,7 +422,7 @@ namespace b
 		public void ExpectAndRecover(TokenKind kind)
 		{
 			SkipTo(m_recoveryTokens, false);
-			GetRoot().ReportExpected(kind, ErrorLevel.None);
+			GetRoot().ReportExpected(kind, MessageSeverity.None);
 		}
 
 		// Properties
@@ -476,14 +476,14 @@ namespace b
 				// The flag is set only while one expression is parsed and cleared straight after,
 				// so later parsing is not affected by the invariants mode.
 				Context.Flags = Context.Flags | ParserState.InInvariants;
-				AddAndAdvance(ParseNode.Parse(Context));
+				AddAndAdvance(ParseNode.ParseExpression(Context));
 				Context.Flags = Context.Flags & ~ParserState.InInvariants;
 				// A colon after the expression introduces a second expression, the message for the
 				// invariant, and it is stored as an assignment-like node.
 				if (Context.CurrentTokenKind() == TokenKind.Colon)
 				{
 					AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
-					AddAndAdvance(ParseNode.Parse(Context));
+					AddAndAdvance(ParseNode.ParseExpression(Context));
 				}
 				if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 					AddAndAdvance(new SemicolonNode(Context, Context.CurrentToken));
@@ -491,7 +491,7 @@ namespace b
 				{
 					// A missing semicolon ends the whole section, because without a separator the
 					// start of the next invariant cannot be found.
-					ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 					break;
 				}
 			}
@@ -605,19 +605,19 @@ namespace b
 			Context.NextToken(this);
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddAndAdvance(m_name);
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
 				AddAndAdvance(new ColonNode(Context, Context.CurrentToken));
 			else
 			{
-				ReportExpected(TokenKind.Colon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Colon, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
@@ -627,7 +627,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			// "delegate" and the add/remove pair exclude each other. Either add or remove may
@@ -636,10 +636,10 @@ namespace b
 			{
 				AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 				if (Context.CurrentTokenKind() == TokenKind.Identifier)
-					AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+					AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 				else
 				{
-					ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 					return;
 				}
 			}
@@ -649,10 +649,10 @@ namespace b
 				{
 					AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 					if (Context.CurrentTokenKind() == TokenKind.Identifier)
-						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+						AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 					else
 					{
-						ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 						return;
 					}
 				}
@@ -660,10 +660,10 @@ namespace b
 				{
 					AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 					if (Context.CurrentTokenKind() == TokenKind.Identifier)
-						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+						AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 					else
 					{
-						ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 						return;
 					}
 				}
@@ -675,13 +675,13 @@ namespace b
 			{
 				m_raiseVisibility = AddAndAdvance(new VisibilityNode(Context)) as VisibilityNode;
 				if (Context.CurrentTokenKind() != TokenKind.Raise)
-					ReportExpected(TokenKind.Raise, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Raise, MessageSeverity.Value1);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Raise)
 			{
 				AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 				if (Context.CurrentTokenKind() == TokenKind.Identifier)
-					AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+					AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 			{
@@ -690,7 +690,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			RegisterMember(m_isLoading, MemberKind.Value2);
@@ -757,8 +757,8 @@ namespace b
 					{
 						end = new KeywordNode(Context, Context.CurrentToken);
 						AddAndAdvance(end);
-						end.MatchingNodes.AddChild(begin);
-						begin.MatchingNodes.AddChild(end);
+						end.MatchingKeywords.Add(begin);
+						begin.MatchingKeywords.Add(end);
 						if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 						{
 							m_endSemicolon = new SemicolonNode(Context, Context.CurrentToken);
@@ -776,8 +776,8 @@ namespace b
 					if (m_firstMember == null)
 						m_firstMember = end;
 					AddChild(end);
-					end.MatchingNodes.AddChild(begin);
-					begin.MatchingNodes.AddChild(end);
+					end.MatchingKeywords.Add(begin);
+					begin.MatchingKeywords.Add(end);
 					Context.NextToken(this);
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 					{
@@ -818,7 +818,7 @@ namespace b
 			if (missing != TokenKind.None)
 			{
 				SkipTo(new TokenKind[]{TokenKind.Method, TokenKind.Type, TokenKind.Var, TokenKind.Property, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator}, false);
-				GetRoot().ReportExpected(missing, ErrorLevel.None);
+				GetRoot().ReportExpected(missing, MessageSeverity.None);
 			}
 		}
 
