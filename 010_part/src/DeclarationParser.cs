@@ -4,6 +4,9 @@ using BranoMex.Prirara.Compiler.Properties;
 using System;
 using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
+using Metadata;
+using CodeModel;
+using Core;
 
 /// <summary>
 /// This class provides partial support at parsing Prirara constructs.
@@ -45,7 +48,7 @@ internal static class DeclarationParser
                 signatureKind = 0;
                 break;
         }
-        SourceSpan span = new SourceSpan();
+        SourcePosition span = new SourcePosition();
         // The span starts at the introducing keyword, so a method created below reports its
         // position from the keyword rather than from the name.
         context.Unit.Tokenizer.MarkStart(span);
@@ -88,7 +91,7 @@ internal static class DeclarationParser
         // is allowed, because the owner is always the parent method's class.
         if (parentMethod != null)
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
             {
                 return false;
             }
@@ -268,7 +271,7 @@ internal static class DeclarationParser
                 }
                 else
                 {
-                    context.Host.ReportError(context.Unit, OpCode.EcIdentifierExpected, "");
+                    context.Host.ReportError(context.Unit, OpCode.IdentifierExpected, "");
                     return false;
                 }
                 // The name ends at the first segment that is not followed by a dot.
@@ -297,7 +300,7 @@ internal static class DeclarationParser
         // further down.
         if (names[0] == null && methodKind != MethodKind2.Finalizer && methodKind != MethodKind2.Constructor)
         {
-            context.Host.ReportError(context.Unit, OpCode.EcInvalidMethodName, "");
+            context.Host.ReportError(context.Unit, OpCode.InvalidMethodName, "");
             return false;
         }
         if (methodKind == MethodKind2.Operator)
@@ -380,14 +383,14 @@ internal static class DeclarationParser
                     names = new string[] { "op_In", "OP_IN" };
                     break;
                 default:
-                    context.Host.ReportError(context.Unit, OpCode.EcOperatorInvalidName, names[0]);
+                    context.Host.ReportError(context.Unit, OpCode.OperatorInvalidName, names[0]);
                     return false;
             }
             // Operators must be declared as class methods. A missing class modifier is reported,
             // but the method is still treated as static so the signature matches its declaration.
             if (!isStatic)
             {
-                context.Host.ReportError(context.Unit, OpCode.EcOperatorMustBeClass, "");
+                context.Host.ReportError(context.Unit, OpCode.OperatorMustBeClass, "");
                 hasErrors = true;
                 context.Host.HasFatalError = true;
             }
@@ -456,7 +459,7 @@ internal static class DeclarationParser
         // are rejected and then end parsing below.
         if (ownerType != null && !(ownerType is ClassSymbol))
         {
-            context.Host.ReportError(context.Unit, OpCode.EcMethodMustBeImplementedInTheSameFile, "");
+            context.Host.ReportError(context.Unit, OpCode.MethodMustBeImplementedInTheSameFile, "");
             hasErrors = true;
             context.Host.HasFatalError = true;
             ownerType = null;
@@ -467,7 +470,7 @@ internal static class DeclarationParser
             // is reported but then replaced, so later matching still works.
             if (names[1] != null && names[1] != "FINALIZE" && names[1] != "~")
             {
-                context.Host.ReportError(context.Unit, OpCode.EcInvalidFinalizerName, names[0]);
+                context.Host.ReportError(context.Unit, OpCode.InvalidFinalizerName, names[0]);
                 context.Host.HasFatalError = true;
             }
             names[0] = "~";
@@ -593,7 +596,7 @@ internal static class DeclarationParser
                 if (context.Unit.Tokenizer.Token == TokenKind.Empty)
                 {
                     context.Unit.Tokenizer.Next();
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
                     }
@@ -624,7 +627,7 @@ internal static class DeclarationParser
                 if (context.Unit.Tokenizer.Token == TokenKind.Empty)
                 {
                     context.Unit.Tokenizer.Next();
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
                     }
@@ -654,13 +657,13 @@ internal static class DeclarationParser
                     switch (methodKind)
                     {
                         case MethodKind2.Constructor:
-                            context.Host.ReportError(context.Unit, OpCode.EcNoMatchingConstructorDeclaration, ownerClass.Name);
+                            context.Host.ReportError(context.Unit, OpCode.NoMatchingConstructorDeclaration, ownerClass.Name);
                             break;
                         case MethodKind2.Finalizer:
-                            context.Host.ReportError(context.Unit, OpCode.EcNoMatchingFinalizerDeclaration, ownerClass.Name);
+                            context.Host.ReportError(context.Unit, OpCode.NoMatchingFinalizerDeclaration, ownerClass.Name);
                             break;
                         default:
-                            context.Host.ReportError(context.Unit, OpCode.EcNoMatchingMethodDeclaration, ownerClass.Name + "." + names[0]);
+                            context.Host.ReportError(context.Unit, OpCode.NoMatchingMethodDeclaration, ownerClass.Name + "." + names[0]);
                             break;
                     }
                     context.Host.HasFatalError = true;
@@ -722,11 +725,11 @@ internal static class DeclarationParser
                     context.Host.ReportError(parameters[i].Span, OpCode.ParameterModifierMismatch, (i + 1).ToString() + "|" + (parameters[i].IsConst ? "const" : CompilerProject.GetParameterModifierText(parameters[i].Modifier)) + "|" + (method.Parameters[i].IsConst ? "const" : CompilerProject.GetParameterModifierText(method.Parameters[i].Modifier)));
                     context.Host.HasFatalError = true;
                 }
-                if (parameters[i].Tag is Expression)
+                if (parameters[i].Tag is ExpressionNode)
                 {
                     // A default value written in the implementation is evaluated now, in the
                     // method's context, to be compared with the declared one.
-                    parameters[i].Initializer = GenericBinder.EvaluateDefault(context.Host, methodContext, (Expression)parameters[i].Tag);
+                    parameters[i].Initializer = GenericBinder.EvaluateDefault(context.Host, methodContext, (ExpressionNode)parameters[i].Tag);
                     if (parameters[i].Value == null)
                     {
                         context.Host.HasFatalError = true;
@@ -754,11 +757,11 @@ internal static class DeclarationParser
                                 context.Host.HasFatalError = true;
                                 if (method.Implementation != null)
                                 {
-                                    context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                    context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                                 }
                                 else
                                 {
-                                    context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                    context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                                 }
                             }
                         }
@@ -767,11 +770,11 @@ internal static class DeclarationParser
                             context.Host.HasFatalError = true;
                             if (method.Implementation != null)
                             {
-                                context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                context.Host.ReportError(method.Implementation.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                             }
                             else
                             {
-                                context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValueMismatch, "");
+                                context.Host.ReportError(method.Parameters[i].Span, OpCode.DefaultValuesAreNotEqual, "");
                             }
                         }
                     }
@@ -806,7 +809,7 @@ internal static class DeclarationParser
             // An implementation must be in the same file as its declaration.
             if (method.Unit != context.Unit)
             {
-                context.Host.ReportError(context.Unit, OpCode.EcMethodMustBeImplementedInTheSameFile, "");
+                context.Host.ReportError(context.Unit, OpCode.MethodMustBeImplementedInTheSameFile, "");
                 context.Host.HasFatalError = true;
             }
         }
@@ -834,7 +837,7 @@ internal static class DeclarationParser
         if (context.Unit.Tokenizer.ContextToken == TokenKind.External)
         {
             context.Unit.Tokenizer.Next();
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 context.Host.HasFatalError = true;
             }
@@ -1099,7 +1102,7 @@ internal static class DeclarationParser
         List<SourceLocation> locations = new List<SourceLocation>();
         do
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 return false;
@@ -1110,7 +1113,7 @@ internal static class DeclarationParser
             string names = context.Unit.Tokenizer.TokenText + "|";
             string upperNames = context.Unit.Tokenizer.TokenUpper + "|";
             locations.Clear();
-            SourceSpan span = new SourceSpan();
+            SourcePosition span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
             locations.Add(span);
             context.Unit.Tokenizer.Next();
@@ -1118,14 +1121,14 @@ internal static class DeclarationParser
             {
                 multiple = true;
                 context.Unit.Tokenizer.Next();
-                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                 {
                     ParseHelpers.SkipOptionalBoundary(context);
                     context.Host.HasFatalError = true;
                 }
                 else
                 {
-                    span = new SourceSpan();
+                    span = new SourcePosition();
                     context.Unit.Tokenizer.MarkStart(span);
                     locations.Add(span);
                     names = names + context.Unit.Tokenizer.TokenText + "|";
@@ -1151,7 +1154,7 @@ internal static class DeclarationParser
             {
                 type = null;
             }
-            Expression initializer = null;
+            ExpressionNode initializer = null;
             if (context.Unit.Tokenizer.Token == TokenKind.Assign || (context.Unit.Tokenizer.Token == TokenKind.Equal && context.Unit.Tokenizer.AllowsEqualAssign()))
             {
                 // Only a single name may have an initializer. The error is reported, but the
@@ -1179,7 +1182,7 @@ internal static class DeclarationParser
                 ParseHelpers.SkipToMemberBoundary(context);
                 return false;
             }
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 context.Host.HasFatalError = true;
@@ -1210,7 +1213,7 @@ internal static class DeclarationParser
                         context.Host.ReportError(context.Unit, OpCode.PinnedRequiresPointer, "");
                         context.Host.HasFatalError = true;
                     }
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {
                         ParseHelpers.SkipOptionalBoundary(context);
                         context.Host.HasFatalError = true;
@@ -1245,7 +1248,7 @@ internal static class DeclarationParser
                         // The field just added is the last one in the iterator class, so
                         // FieldCount - 1 refers to this local's field.
                         ParamRefNode fieldRef = new ParamRefNode((FieldDefinition)method.IteratorClass.GetField(method.IteratorClass.FieldCount - 1), new NullExpression());
-                        if (initializer != null && !CompilerProject.CoerceExpression(context, (Expression)fieldRef, ref initializer))
+                        if (initializer != null && !CompilerProject.CoerceExpression(context, (ExpressionNode)fieldRef, ref initializer))
                         {
                             context.Host.HasFatalError = true;
                         }
@@ -1285,7 +1288,7 @@ internal static class DeclarationParser
                         // The local is referenced by its index in Locals, so it must be added
                         // before the handle is created.
                         ConstantHandle handle = new ConstantHandle(method.Locals.Count - 1);
-                        if (initializer != null && !CompilerProject.CoerceExpression(context, (Expression)handle, ref initializer))
+                        if (initializer != null && !CompilerProject.CoerceExpression(context, (ExpressionNode)handle, ref initializer))
                         {
                             context.Host.HasFatalError = true;
                         }
@@ -1316,14 +1319,14 @@ internal static class DeclarationParser
         // Inline "var a, b: T := x" inside a block. Each name becomes a block symbol, and an
         // initializer becomes an assignment added to the block at that point.
         bool multiple = false;
-        SourceSpan span = new SourceSpan();
+        SourcePosition span = new SourcePosition();
         // The first span starts at the var keyword, not at the first name, so the first symbol's
         // span covers the whole declaration.
         context.Unit.Tokenizer.MarkStart(span);
         List<SourceLocation> locations = new List<SourceLocation>();
         locations.Add(span);
         context.Unit.Tokenizer.Next();
-        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
         {
             ParseHelpers.SkipOptionalBoundary(context);
             return;
@@ -1335,13 +1338,13 @@ internal static class DeclarationParser
         {
             multiple = true;
             context.Unit.Tokenizer.Next();
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 context.Host.HasFatalError = true;
                 return;
             }
-            span = new SourceSpan();
+            span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
             locations.Add(span);
             names = names + context.Unit.Tokenizer.TokenText + "|";
@@ -1360,7 +1363,7 @@ internal static class DeclarationParser
                 return;
             }
         }
-        Expression initializer = null;
+        ExpressionNode initializer = null;
         if (context.Unit.Tokenizer.Token == TokenKind.Assign || (context.Unit.Tokenizer.Token == TokenKind.Equal && context.Unit.Tokenizer.AllowsEqualAssign()))
         {
             if (multiple)
@@ -1413,7 +1416,7 @@ internal static class DeclarationParser
         // can be the last statement.
         if (context.Unit.Tokenizer.Token != TokenKind.Until && context.Unit.Tokenizer.Token != TokenKind.Finally && context.Unit.Tokenizer.Token != TokenKind.Else && context.Unit.Tokenizer.Token != TokenKind.End && context.Unit.Tokenizer.Token != TokenKind.Except)
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 ParseHelpers.SkipOptionalBoundary(context);
                 context.Host.HasFatalError = true;
@@ -1430,7 +1433,7 @@ internal static class DeclarationParser
                     context.Host.ReportError(context.Unit, OpCode.PinnedRequiresPointer, "");
                     context.Host.HasFatalError = true;
                 }
-                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                 {
                     ParseHelpers.SkipOptionalBoundary(context);
                     context.Host.HasFatalError = true;
@@ -1563,7 +1566,7 @@ internal static class DeclarationParser
                         modifier = ParameterModifier.Out;
                         context.Unit.Tokenizer.Next();
                     }
-                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                    if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                     {
                         hasErrors = true;
                         if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
@@ -1580,7 +1583,7 @@ internal static class DeclarationParser
                     {
                         multiple = true;
                         context.Unit.Tokenizer.Next();
-                        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                        if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                         {
                             hasErrors = true;
                             if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
@@ -1619,7 +1622,7 @@ internal static class DeclarationParser
                     }
                     // A default value is kept only as a parse tree in Tag. It is evaluated later
                     // against the method context.
-                    Expression defaultValue = null;
+                    ExpressionNode defaultValue = null;
                     if (context.Unit.Tokenizer.Token == TokenKind.Assign || (context.Unit.Tokenizer.Token == TokenKind.Equal && context.Unit.Tokenizer.AllowsEqualAssign()))
                     {
                         if (multiple)
@@ -1719,7 +1722,7 @@ internal static class DeclarationParser
         // Methods must end the signature with one.
         if (!isProperty || context.Unit.Tokenizer.Token == TokenKind.Semicolon)
         {
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 hasErrors = true;
                 if (!ParseHelpers.SkipToMemberBoundary(context))
@@ -1762,14 +1765,14 @@ internal static class DeclarationParser
                 case TokenKind.Require:
                     return true;
             }
-            SourceSpan span = new SourceSpan();
+            SourcePosition span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
             // The in-contract flag is added for the expression only. The saved value comes from
             // the outer context and is written to the derived context, which resets it to the
             // outer flags.
             ModifierFlags savedModifiers = context.Modifiers;
             contractContext.Modifiers = contractContext.Modifiers | ModifierFlags.InContract;
-            Expression condition = ExpressionParser.ParseFullExpression(contractContext);
+            ExpressionNode condition = ExpressionParser.ParseFullExpression(contractContext);
             contractContext.Modifiers = savedModifiers;
             if (condition == null)
             {
@@ -1792,7 +1795,7 @@ internal static class DeclarationParser
             {
                 context.Host.AddWarning(condition.Span, NodeKind.EchBooleanCalculationWillAlwaysEvaluateTo, ((ConstantNode)condition).Value.BooleanValue.ToString());
             }
-            Expression message = null;
+            ExpressionNode message = null;
             if (context.Unit.Tokenizer.Token == TokenKind.Colon)
             {
                 context.Unit.Tokenizer.Next();
@@ -1839,7 +1842,7 @@ internal static class DeclarationParser
             context.Unit.Tokenizer.MarkEnd(span);
             contracts.Add(condition, message, span);
             // Each condition must end with a semicolon.
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {
                 return false;
             }
@@ -1862,7 +1865,7 @@ internal static class DeclarationParser
             context.Unit.Tokenizer.Next();
             while (true)
             {
-                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.EcIdentifierExpected))
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                 {
                     return false;
                 }

@@ -15,6 +15,8 @@ namespace ڄ
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
         Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
         EventAccess, Indexer,
+        // x in [a, b] (Prirara.Compiler.MemberAccessExpression: Target, Member)
+        In,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -57,6 +59,10 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
+            StartOffset = other.StartOffset;
+            EndOffset = other.EndOffset;
+            MiddleLine = other.MiddleLine;
+            MiddleColumn = other.MiddleColumn;
         }
     }
 
@@ -122,7 +128,7 @@ namespace ڄ
     }
 
     /// <summary>A method named on a target (Target.MethodName), as in a delegate creation.</summary>
-    public class MethodCallNode : ExpressionNode
+    public partial class MethodCallNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.MethodAddress; } }
         public ExpressionNode Target { get; set; }
@@ -133,14 +139,14 @@ namespace ڄ
     }
 
     /// <summary>An inline array or set constructor [a, b, c..d].</summary>
-    public class ArrayExpression : TypedNode
+    public partial class ArrayExpression : TypedNode
     {
         private readonly List<ExpressionNode> items = new List<ExpressionNode>();
 
         public override ValueKind ValueKind { get { return ValueKind.InlineArray; } }
         public bool IsSetConstructor { get; set; }
         public int Count { get { return items.Count; } }
-        public ExpressionNode this[int index] { get { return items[index]; } }
+        public ExpressionNode this[int index] { get { return items[index]; } set { items[index] = value; } }
         public void Add(ExpressionNode item) { items.Add(item); }
         public void AddRange(IEnumerable<ExpressionNode> range) { items.AddRange(range); }
     }
@@ -160,13 +166,13 @@ namespace ڄ
         public ExpressionNode Inner { get; set; }
     }
 
-    public class TypeOfExpression : TypedNode
+    public partial class TypeOfExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.TypeOf; } }
     }
 
     /// <summary>The target of an assignment expression, with its declared (inline var) type.</summary>
-    public class AssignmentTarget : ExpressionNode
+    public partial class AssignmentTarget : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Assignment; } }
         public ExpressionNode Target { get; set; }
@@ -176,7 +182,7 @@ namespace ڄ
     }
 
     /// <summary>nil, or an empty instance placeholder; LiteralType is set once it is typed.</summary>
-    public class LiteralNode : ExpressionNode
+    public partial class LiteralNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Nil; } }
         public TypeReference LiteralType { get; set; }
@@ -257,7 +263,7 @@ namespace ڄ
         public void Add(ExpressionNode index) { indexes.Add(index); }
     }
 
-    public class ConditionalExpression : TypedNode
+    public partial class ConditionalExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Conditional; } }
         public ExpressionNode Condition { get; set; }
@@ -266,7 +272,7 @@ namespace ڄ
     }
 
     /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
-    public class FieldSymbol : MemberDefinition, SymbolOwner
+    public partial class FieldSymbol : MemberDefinition, SymbolOwner
     {
         MemberKind SymbolOwner.Accessibility { get { return this is ConstantSymbol ? MemberKind.Constant : MemberKind.Field; } }
 
@@ -295,6 +301,9 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
+        Family = Protected,
+        FamilyOrAssembly = 4,
+        FamilyAndAssembly = 5,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
@@ -315,7 +324,7 @@ namespace ڄ
         public FieldSymbol Field { get { return Member; } set { Member = value; } }
     }
 
-    public class UnaryNode : TypedNode
+    public partial class UnaryNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Unary; } }
         public ExpressionNode Operand { get; set; }

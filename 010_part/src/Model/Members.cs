@@ -39,6 +39,9 @@ namespace ڄ
     {
         bool IsStatic { get; }
         TypeReference SelfType { get; }
+
+        /// <summary>The type that declares the member (null for a context of no type).</summary>
+        TypeReference DeclaringType { get; }
         TypeReference GetParameterType(int index);
         TypeReference GetLocalType(int index);
         TypeReference GetResultType();
@@ -163,6 +166,11 @@ namespace ڄ
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
     public class ContextInfo
     {
+        /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
+        public Build.AppDomainHolder ResourceDomain { get; set; }
+
+        /// <summary>The domain the aspects of the build run in, shared by every aspect binder of the context.</summary>
+        public Build.AppDomainHolder HostDomain { get; set; }
     }
 
     public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember
@@ -275,7 +283,7 @@ namespace ڄ
     /// The arguments of a call, the explicit or inferred generic arguments, and, after overload
     /// resolution, the parameter each argument was bound to.
     /// </summary>
-    public class ArgumentList
+    public partial class ArgumentList
     {
         private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
 
@@ -290,9 +298,12 @@ namespace ڄ
         /// <summary>The parameter each argument is bound to, as the validator reads it (the same as ParameterIndices).</summary>
         public int[] Order { get { return ParameterIndices; } set { ParameterIndices = value; } }
 
-        public void Add(ExpressionNode expression, string name, ParameterMode passing)
+        /// <summary>Appends an argument bound to a parameter of the given type (null while unbound).</summary>
+        public void Add(ExpressionNode expression, TypeReference type, ParameterMode passing)
         {
-            items.Add(new ArgumentSlot(expression, name, passing));
+            ArgumentSlot slot = new ArgumentSlot(expression, null, passing);
+            slot.Type = type;
+            items.Add(slot);
         }
 
         /// <summary>Appends a positional slot with no expression yet and returns it for the caller to fill.</summary>
@@ -332,7 +343,7 @@ namespace ڄ
     /// <summary>
     /// The scope a name or call is resolved in (callers also name it บ and ScopeBase).
     /// </summary>
-    public class ResolutionContext
+    public partial class ResolutionContext
     {
         public ResolutionContext(ResolutionContext parent, OverloadResolver resolver, TypeReference currentType, DisplayContext contextReference)
         {

@@ -38,11 +38,13 @@ namespace ڄ
         }
 
         public string TokenName { get { return Text; } }
+        public string Identifier { get { return Text; } }
 
         /// <summary>The token's lookup key: the text in upper case (as written when CaseSensitive).</summary>
         public string Key { get { return CaseSensitive ? Text : Text.ToUpperInvariant(); } }
         public string TokenUpper { get { return Key; } }
         public string UpperText { get { return Key; } }
+        public string IdentifierKey { get { return Key; } }
 
         /// <summary>
         /// The token's keyword kind: a soft keyword's keyword kind, otherwise the token's own kind.
@@ -112,21 +114,31 @@ namespace ڄ
             position.File = scanner.FileName;
             position.Line = scanner.StartLine;
             position.Column = scanner.StartColumn;
+            position.StartOffset = scanner.StartOffset;
         }
 
         public void SetStart(SourcePosition position) { MarkStart(position); }
         public void FillPosition(SourcePosition position) { MarkStart(position); }
         public void FillStartPosition(SourcePosition position) { MarkStart(position); }
         public void MarkLocation(SourcePosition position) { MarkStart(position); }
+        public void StoreLocation(SourcePosition position) { MarkStart(position); }
 
         /// <summary>Ends the span at the end of the last token read (the one before the current).</summary>
         public void MarkEnd(SourcePosition position)
         {
             position.EndLine = previousEnd[0];
             position.EndColumn = previousEnd[1];
+            position.EndOffset = previousEnd[2];
         }
 
         public void SetEnd(SourcePosition position) { MarkEnd(position); }
+
+        /// <summary>Marks the current token as the place that splits the node's head from its body.</summary>
+        public void SetMiddle(SourcePosition position)
+        {
+            position.MiddleLine = scanner.StartLine;
+            position.MiddleColumn = scanner.StartColumn;
+        }
 
         /// <summary>The place of the current token, as a new position.</summary>
         public SourcePosition GetCursor()
@@ -146,6 +158,7 @@ namespace ڄ
                 SourcePosition position = GetCursor();
                 position.EndLine = scanner.EndLine;
                 position.EndColumn = scanner.EndColumn;
+                position.EndOffset = scanner.EndOffset;
                 return position;
             }
         }
