@@ -31,4 +31,66 @@ namespace ڄ
         /// <summary>The same as GetItem.</summary>
         public MethodSymbol ItemAt(int index) { return GetItem(index); }
     }
+
+    public abstract partial class TypeReference
+    {
+        /// <summary>The resolver the type belongs to, as the code model names it (the same as Resolver).</summary>
+        public OverloadResolver Provider { get { return Resolver; } }
+    }
+
+    // A call's arguments as the code model's provider fills them.
+    public partial class ArgumentList
+    {
+        /// <summary>The same as Add(): appends an empty positional slot and returns it.</summary>
+        public ArgumentSlot AddArgument() { return Add(); }
+
+        /// <summary>Inserts an empty positional slot at index (an extension method's receiver goes first) and returns it.</summary>
+        public ArgumentSlot InsertArgument(int index)
+        {
+            ArgumentSlot slot = new ArgumentSlot(null, null, ParameterMode.Positional);
+            items.Insert(index, slot);
+            return slot;
+        }
+    }
+
+    /// <summary>What a member entry GetMembers lists stands for.</summary>
+    public enum MemberEntryKind
+    {
+        None,
+        Member,
+        Method,
+        Field,
+        Property,
+        With,
+    }
+
+    // A member entry as the code model fills and reads it: a name, its kind, access and static
+    // flag, and the code model's member object it stands for (Target, also read as Symbol and
+    // Entity).
+    public partial struct MemberEntry
+    {
+        public MemberEntry(string name, System.Reflection.MemberTypes memberType, AccessLevel access, bool isStatic, object target)
+        {
+            Member = target as MemberDefinition;
+            Name = name;
+            MemberType = memberType;
+            Access = access;
+            IsStatic = isStatic;
+            Target = target;
+            Kind = MemberEntryKind.Member;
+        }
+
+        public string Name;
+        public System.Reflection.MemberTypes MemberType;
+        public AccessLevel Access;
+        public bool IsStatic;
+        public object Target;
+        public MemberEntryKind Kind;
+
+        /// <summary>The same as Target.</summary>
+        public object Symbol { get { return Target; } set { Target = value; } }
+
+        /// <summary>The same as Target.</summary>
+        public object Entity { get { return Target; } }
+    }
 }
