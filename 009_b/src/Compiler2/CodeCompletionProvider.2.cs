@@ -205,7 +205,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         }
         // An empty name skips the lookup, which leaves type null so no members are listed. The
         // method still returns true, which suppresses any other proposals.
-        TypeReference type = name.Length == 0 ? null : FindType(null, null, Context.Source, NameHelper.Normalize(name)) as TypeDefinition;
+        TypeReference type = name.Length == 0 ? null : FindType(null, null, Context.Source, ڄ.Helpers.ToUpperFast(name)) as TypeDefinition;
         if (type is TypeDefinition) {
             (type as TypeDefinition).GetMembers(ref members);
             var ParentType = (Context.Link.Node.Parent as MethodHeaderNode).Kind;
@@ -222,7 +222,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                     case MethodKind.Finalizer:
                         // A finalizer header matches only a method named FINALIZER, compared in
                         // normalized form.
-                        if (item.Kind != MemberKind.Method || NameHelper.Normalize(item.Name) != "FINALIZER") continue;
+                        if (item.Kind != MemberKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
                         break;
                     case MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods

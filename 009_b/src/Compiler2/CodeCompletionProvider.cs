@@ -190,7 +190,7 @@ namespace a
 							string fullName = typeName != null ? typeName.GetFullName() : null;
 							if (fullName != null)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.SymbolHelper.ToKey(fullName)) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast(fullName)) as UnitType;
 							}
 						}
 						else
@@ -198,7 +198,7 @@ namespace a
 							b.MethodKind kind = routine.Header.Kind;
 							if (kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.SymbolHelper.ToKey((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
 						}
 					}
@@ -291,10 +291,10 @@ namespace a
 					context.ParameterHints = new b.CustomAttributeCollection();
 					if (attribute != null)
 					{
-						ڄ.TypeReference attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)));
+						ڄ.TypeReference attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)));
 						if (attributeType == null)
 						{
-							attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)) + "ATTRIBUTE");
+							attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)) + "ATTRIBUTE");
 						}
 						if (attributeType != null)
 						{
@@ -912,7 +912,7 @@ namespace a
 				ڄ.TypeReference delegateType = LookupType(delegateUnit, delegateTypeName);
 				if (delegateType != null)
 				{
-					ڄ.TypeReference type = FindType(ڄ.SymbolHelper.ToKey(typeName));
+					ڄ.TypeReference type = FindType(ڄ.Helpers.ToUpperFast(typeName));
 					ڄ.MethodList methods = new ڄ.MethodList();
 					delegateType.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
 					if (methods.Count > 0)

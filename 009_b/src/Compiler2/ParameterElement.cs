@@ -212,7 +212,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     {
         get
         {
-            return Identifiers.GetHashKey(Name);
+            return ڄ.Helpers.GetStringHash(Name);
         }
     }
 

@@ -161,7 +161,7 @@ namespace a
             fProvider = provider;
             // Only the property constructor precomputes the hash; for event accessors Index stays
             // 0.
-            fIndex = TypeUtils.GetHash(Key);
+            fIndex = ڄ.Helpers.GetStringHash(Key);
         }
 
         public AccessorMethod(EventDeclaration eventNode, AccessorKind kind, SourceTypeBase owner, CodeCompletionProvider provider)
@@ -203,7 +203,7 @@ namespace a
         public string GetKey()
         {
             if (fKey == null)
-                fKey = TypeUtils.GetKey(Name);
+                fKey = ڄ.Helpers.ToUpperFast(Name);
 
             return fKey;
         }

@@ -45,7 +45,7 @@ namespace a {
 		internal ڄ.LookupOutcome ResolveIntrinsic(SymbolContext context, ref ڄ.ExpressionNode result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
 			// The hash is compared before the string so most names are rejected with an integer
 			// test; both must match, so a hash collision alone never selects an intrinsic.
-			int hash = ڄ.NameHash.Compute(name);
+			int hash = ڄ.Helpers.GetStringHash(name);
 			ڄ.ExpressionNode[] arguments = null;
 			b.UnitsNode unitsNode;
 			b.ParameterSignature[] parameterList;

@@ -34,7 +34,7 @@ namespace a
       {
         // With a previous node present, the name typed so far is upper-cased and used as the
         // lookup prefix, and the flag test below is never reached.
-        string name = StringUtils.ToUpper(GetTypeName(context, context.CursorNode));
+        string name = ڄ.Helpers.ToUpperFast(GetTypeName(context, context.CursorNode));
         return CollectCompletions(context, name, items);
       }
 
@@ -58,7 +58,7 @@ namespace a
       {
         // The attribute name is looked up first as written and then with the "ATTRIBUTE" suffix,
         // so both "Obsolete" and "ObsoleteAttribute" resolve to the same type.
-        string name = StringUtils.ToUpper((context.Current.Node.Parent as AttributeNode).Name.GetString(false));
+        string name = ڄ.Helpers.ToUpperFast((context.Current.Node.Parent as AttributeNode).Name.GetString(false));
         TypeReference type = FindType(null, context.Scope, context.Unit, name);
         if (type == null)
           type = FindType(null, context.Scope, context.Unit, name + "ATTRIBUTE");
@@ -569,7 +569,7 @@ namespace a
         {
           if (context.CursorNode.NodeType == MessageCode.BuiltinType)
           {
-            string name = StringUtils.ToUpper(context.CursorNode.GetString(false));
+            string name = ڄ.Helpers.ToUpperFast(context.CursorNode.GetString(false));
             if (name == "ARRAY" || name == "SEQUENCE")
               items.Add(new CompletionItem2(Operator.Keyword, "of", ""), false);
             else if (name == "QUERYABLE" || name == "PARALLEL")

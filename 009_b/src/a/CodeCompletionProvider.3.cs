@@ -369,7 +369,7 @@ namespace a
         {
           AttributeNode node = sections[i][j] as AttributeNode;
           if (node == null) continue;
-          string typeName = SymbolHelper.NormalizeName(node.Name.LastIdentifier);
+          string typeName = ڄ.Helpers.ToUpperFast(node.Name.LastIdentifier);
           TypeReference attributeType = FindType(null, null, document, typeName);
           // If the written name is not found, it is tried again with the ATTRIBUTE suffix. For
           // example "Obsolete" then becomes "OBSOLETEATTRIBUTE". Both forms are normalized names.
@@ -390,7 +390,7 @@ namespace a
                 // If resolving a named argument throws, the argument is kept but its value type
                 // has no RefersTo.
                 CodeAttributeArgument named = attribute.NamedArguments.AddNew();
-                named.SetName(argument.Name.GetString(false), SymbolHelper.NormalizeName(argument.Name.GetString(false)));
+                named.SetName(argument.Name.GetString(false), ڄ.Helpers.ToUpperFast(argument.Name.GetString(false)));
                 named.ValueType = new CodeTypeReference();
                 try
                 {

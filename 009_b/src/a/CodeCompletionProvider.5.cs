@@ -197,7 +197,7 @@ namespace a
 			if (query == null) return null;
 			var range = new QueryRange();
 			range.Identifier = query.Modifiers.Text;
-			range.Name = NameUtils.Normalize(range.Identifier);
+			range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
 			range.Value = EvaluateExpression(context, query.Expression);
 			if (range.Value == null) return null;
 			var lastNode = (b.SyntaxNode)null;
@@ -226,7 +226,7 @@ namespace a
 						var joined = new QueryRange();
 						joined.Value = source;
 						joined.Identifier = (clause as b.JoinClause).Modifiers.Text;
-						joined.Name = NameUtils.Normalize(joined.Identifier);
+						joined.Name = ڄ.Helpers.ToUpperFast(joined.Identifier);
 						// A join with an into name maps to GroupJoin, otherwise to Join. Both take
 						// the inner source, the outer and inner key selectors, and a result
 						// selector that names the joined range.
@@ -243,7 +243,7 @@ namespace a
 						// From starts a new unnamed range under the clause's own identifier.
 						range.IsNamed = false;
 						range.Identifier = (clause as b.FromClause).Modifiers.Text;
-						range.Name = NameUtils.Normalize(range.Identifier);
+						range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
 						lastNode = (clause as b.FromClause).Expression;
 						break;
 					case b.MessageCode.Value195:
@@ -272,7 +272,7 @@ namespace a
 						if ((clause as b.SelectClause).IntoName != null)
 						{
 							range.Identifier = (clause as b.SelectClause).IntoName.GetString(false);
-							range.Name = NameUtils.Normalize(range.Identifier);
+							range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
 					case b.MessageCode.Value199:
@@ -288,7 +288,7 @@ namespace a
 						if ((clause as b.GroupByClause).IntoName != null)
 						{
 							range.Identifier = (clause as b.GroupByClause).IntoName.Text;
-							range.Name = NameUtils.Normalize(range.Identifier);
+							range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
 					case b.MessageCode.Value200:

@@ -112,7 +112,7 @@ namespace a {
       // This runs after fTypedNode is assigned because RawName reads the declaration's name.
       // Moving it earlier would throw.
       fShortName = NameHelper.StripGenericSuffix(RawName);
-      fNameHash = NameHelper.ComputeNameHash(fShortName);
+      fNameHash = ڄ.Helpers.GetStringHash(fShortName);
       fContext = aContext;
       fDocument = aDocument;
     }
@@ -415,7 +415,7 @@ namespace a {
     /// The hash is recomputed on every call instead of being cached.
     /// </summary>
     public int NameHash {
-      get => NameHelper.ComputeNameHash(ShortName);
+      get => ڄ.Helpers.GetStringHash(ShortName);
     }
     public bool IsEmittable {
       get => true;
@@ -497,7 +497,7 @@ namespace a {
     }
 
     public int NameHash {
-      get => NameHelper.ComputeNameHash(ShortName);
+      get => ڄ.Helpers.GetStringHash(ShortName);
     }
     public TypeReference ValueType {
       get => fParent;

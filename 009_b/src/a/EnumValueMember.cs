@@ -38,8 +38,8 @@ namespace a {
     public EnumValueMember(b.EnumValueNode valueNode, SourceTypeBase ownerType) {
       this.node = valueNode;
       this.declaringType = ownerType;
-      this.upperName = ڄ.NameUtils.NormalizeName(this.RawName);
-      this.hash = ڄ.NameUtils.HashName(this.upperName);
+      this.upperName = ڄ.Helpers.ToUpperFast(this.RawName);
+      this.hash = ڄ.Helpers.GetStringHash(this.upperName);
     }
 
     public ڄ.SlotInfo GetMemberSlot(int slot) {

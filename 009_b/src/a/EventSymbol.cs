@@ -125,8 +125,8 @@ namespace a
             fProvider = provider;
             // Key and hash are fixed at construction from the name; a later rename of the node
             // does not update them.
-            fKey = TypeUtils.GetKey(Name);
-            fIndex = TypeUtils.GetHash(fKey);
+            fKey = ڄ.Helpers.ToUpperFast(Name);
+            fIndex = ڄ.Helpers.GetStringHash(fKey);
         }
 
         public IAttributeInfo GetAttributeAt(int index)

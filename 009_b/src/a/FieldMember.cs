@@ -53,8 +53,8 @@ namespace a {
       this.declaringType = ownerType;
       // Hash and normalized name are fixed at construction; renaming the node later does not
       // update them.
-      this.upperName = ڄ.NameUtils.NormalizeName(this.RawName);
-      this.hash = ڄ.NameUtils.HashName(this.upperName);
+      this.upperName = ڄ.Helpers.ToUpperFast(this.RawName);
+      this.hash = ڄ.Helpers.GetStringHash(this.upperName);
     }
 
     public ڄ.SlotInfo GetMemberSlot(int slot) {

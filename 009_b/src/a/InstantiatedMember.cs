@@ -73,7 +73,7 @@ namespace a {
     /// </summary>
     public string ResolveName() {
       if (this.overrideName != null) {
-        return ڄ.NameUtils.NormalizeName(this.overrideName);
+        return ڄ.Helpers.ToUpperFast(this.overrideName);
       }
       return ((ڄ.INamed)this.member).UpperName;
     }

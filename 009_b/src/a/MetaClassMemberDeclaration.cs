@@ -23,7 +23,7 @@ namespace a {
       this.dummyMetaClass = dummyMetaClass;
       this.provider = provider;
       // Every instance hashes the same ID "GETMETACLASS", so all share one Index.
-      index = Helper.GetHash(MemberID);
+      index = ڄ.Helpers.GetStringHash(MemberID);
     }
     public bool CheckOutdated() {
       return false;

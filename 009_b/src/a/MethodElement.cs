@@ -22,14 +22,14 @@ namespace a
       this.document = document;
       // The key is fixed at construction, so a later rename of the source node does not change
       // NormalizedName or Index.
-      this.nameKey = ڄ.NameHelper.Normalize(this.Name);
+      this.nameKey = ڄ.Helpers.ToUpperFast(this.Name);
       if ((nameKey == null))
       {
         // A method without a name (no header name and not a constructor or finalizer) still gets a
         // non-null key, so Index and NormalizedName never see null.
         this.nameKey = "\0";
       }
-      index = ڄ.NameHelper.GetHashKey(nameKey);
+      index = ڄ.Helpers.GetStringHash(nameKey);
     }
     
     private GenericParameter[] genericParameters;

@@ -60,7 +60,7 @@ namespace a {
       this.owner = owner;
       this.provider = provider;
       // The hash comes from the fixed ID "NEW", so every instance gets the same Index.
-      index = Helper.GetHash(MemberID);
+      index = ڄ.Helpers.GetStringHash(MemberID);
     }
     public IParameter GetParameter(int parameterIndex) {
       LoadParameters();

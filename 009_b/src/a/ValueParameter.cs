@@ -125,7 +125,7 @@ namespace a {
     /// </summary>
     public int NameHash {
       get {
-        return ڄ.NameUtils.HashName(this.UpperName);
+        return ڄ.Helpers.GetStringHash(this.UpperName);
       }
     }
 
