@@ -331,7 +331,7 @@ namespace a
 					}
 				}
 				// callLink is filled by FindCallLink and assumed non-null here.
-				EvaluateNode(context, callLink.Node as b.ParseNode);
+				ResolveExpressionType(context, callLink.Node as b.ParseNode);
 				result = context.ParameterHints;
 			}
 			finally
@@ -664,7 +664,7 @@ namespace a
 				{
 					return result;
 				}
-				EvaluateNode(context, current as b.ParseNode);
+				ResolveExpressionType(context, current as b.ParseNode);
 				result = context.ResolvedSymbol;
 			}
 			finally

@@ -149,7 +149,7 @@ namespace a {
 				// Only the first argument decides the result type; the optional default argument
 				// is counted but not inspected.
 				result = arguments[0];
-				ڄ.TypeReference valueType = base.GetValueType((ڄ.DisplayContext)null, result);
+				ڄ.TypeReference valueType = base.GetArgumentType((ڄ.DisplayContext)null, result);
 				// Any argument whose type is unknown or not nullable is reported as an error value
 				// rather than guessed, so completion does not carry on with a wrong type.
 				if (valueType == null || !valueType.IsNullable) {

@@ -408,7 +408,7 @@ namespace a
 				if (paramType is UnspecifiedType && (paramType as UnspecifiedType).Owner == this.ContextOwner)
 					return true;
 
-				if (OverloadResolver.TypesDiffer(base.GetValueType((DisplayContext)null, argument.Value), paramType, genericArgs))
+				if (OverloadResolver.AreDefinitelyDifferent(base.GetArgumentType((DisplayContext)null, argument.Value), paramType, genericArgs))
 					return false;
 			}
 			else
@@ -421,10 +421,10 @@ namespace a
 				{
 					// An anonymous method fits a plain Delegate or MulticastDelegate parameter
 					// without a signature check.
-					if (OverloadResolver.IsSameType(paramType, base.DelegateType, false))
+					if (OverloadResolver.Compare(paramType, base.DelegateType, false))
 						return true;
 
-					if (OverloadResolver.IsSameType(paramType, base.MulticastDelegateType, false))
+					if (OverloadResolver.Compare(paramType, base.MulticastDelegateType, false))
 						return true;
 
 					if (paramType != null && paramType.IsDelegate && this.FindValidDelegateMethod(MatchContext, argument.Value as AnonymousMethodValue, ownerType, genericArgs, paramType) != null)
@@ -444,17 +444,17 @@ namespace a
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.MethodGroup && paramType.IsDelegate)
 				{
-					if (OverloadResolver.GetDelegateParamCount(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
+					if (OverloadResolver.GetDelegateArity(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
 						return true;
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
-					if (OverloadResolver.GetDelegateParamCount((paramType as GenericInstance).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
+					if (OverloadResolver.GetDelegateArity((paramType as GenericInstance).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && paramType.IsDelegate)
 				{
-					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
+					var paramCount = OverloadResolver.GetDelegateArity(paramType);
 
 					if (paramCount == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 					{
@@ -468,12 +468,12 @@ namespace a
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
-					if (OverloadResolver.GetDelegateParamCount((paramType as GenericInstance).GenericArguments[0]) == 1)
+					if (OverloadResolver.GetDelegateArity((paramType as GenericInstance).GenericArguments[0]) == 1)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && paramType.IsDelegate)
 				{
-					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
+					var paramCount = OverloadResolver.GetDelegateArity(paramType);
 
 					// A callable property, field or delegate selector may fit a two-parameter
 					// delegate; every selector fits a one-parameter one.
@@ -498,7 +498,7 @@ namespace a
 					if ((paramType.IsValueType && paramType.TypeCode != 15 && paramType.TypeCode != 16)
 						|| !((argument.Value.ValueKind == ڄ.ValueKind.Nil && (argument.Value as LiteralNode).LiteralType == null) || (argument.Value.ValueKind == ڄ.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
 					{
-						var argType = context.Provider.GetValueType(context.TypeContext, argument.Value);
+						var argType = context.Provider.GetArgumentType(context.TypeContext, argument.Value);
 
 						// A future on only one side is unwrapped to its first generic argument so
 						// the two types compare directly, unless the other side is a delegate.

@@ -169,7 +169,7 @@ namespace a
 							// Without explicit loop variables, a foreach over a query whose range
 							// is not named exposes that range identifier as a variable of the
 							// query's result type.
-							var query = EvaluateExpression(context, (link.Node as b.Statement).Expression) as QueryValue;
+							var query = ResolveExpressionType(context, (link.Node as b.Statement).Expression) as QueryValue;
 							if (query != null && !query.Range.IsNamed)
 								context.Items.Add(new VariableItem(this, context, query.Range.Identifier, query.ResultType));
 						}
@@ -198,7 +198,7 @@ namespace a
 			var range = new QueryRange();
 			range.Identifier = query.Modifiers.Text;
 			range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
-			range.Value = EvaluateExpression(context, query.Expression);
+			range.Value = ResolveExpressionType(context, query.Expression);
 			if (range.Value == null) return null;
 			var lastNode = (b.SyntaxNode)null;
 			TypeReference resultType, castType;
@@ -221,7 +221,7 @@ namespace a
 				switch (((b.ParseNode)clause).NodeType)
 				{
 					case b.MessageCode.Value193:
-						var source = EvaluateExpression(context, (clause as b.JoinClause).Expression);
+						var source = ResolveExpressionType(context, (clause as b.JoinClause).Expression);
 						if (source == null || source.ValueKind == ڄ.ValueKind.Unresolved) { return source; }
 						var joined = new QueryRange();
 						joined.Value = source;
@@ -296,12 +296,12 @@ namespace a
 						// IsConstant picks the predicate form, SkipWhile, over the count form,
 						// Skip; the take clause follows the same rule.
 						if ((clause as b.SkipClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "SKIPWHILE", "SkipWhile", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.SkipClause).ValueExpr) });
-						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new ڄ.ExpressionNode[] { EvaluateExpression(context, (clause as b.SkipClause).ValueExpr) });
+						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new ڄ.ExpressionNode[] { ResolveExpressionType(context, (clause as b.SkipClause).ValueExpr) });
 						break;
 					case b.MessageCode.Value201:
 						lastNode = (clause as b.TakeClause).TypeName;
 						if ((clause as b.TakeClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "TAKEWHILE", "TakeWhile", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.TakeClause).TypeName) });
-						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new ڄ.ExpressionNode[] { EvaluateExpression(context, (clause as b.TakeClause).TypeName) });
+						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new ڄ.ExpressionNode[] { ResolveExpressionType(context, (clause as b.TakeClause).TypeName) });
 						break;
 					case b.MessageCode.Value202:
 						range.Value = CallQueryMethod(context, range.Value, "REVERSE", "Reverse", null, null);
@@ -324,7 +324,7 @@ namespace a
 			if (range.Value != null && range.Value.ValueKind == ڄ.ValueKind.Unresolved && lastNode != null && (object)context.CurrentLink.Node == (object)lastNode) return null;
 			else
 			{
-				resultType = GetValueType(null, range.Value);
+				resultType = GetArgumentType(null, range.Value);
 				// If the final type cannot be determined, the raw value is returned unwrapped
 				// rather than as a QueryValue.
 				if (resultType == null) return range.Value;
@@ -339,7 +339,7 @@ namespace a
 		/// </summary>
 		internal ڄ.ExpressionNode CallQueryMethod(SymbolContext context, ڄ.ExpressionNode source, string methodName, string displayName, TypeReference[] genericArguments, ڄ.ExpressionNode[] arguments)
 		{
-			var sourceType = GetValueType(null, source); if (sourceType == null) return null;
+			var sourceType = GetArgumentType(null, source); if (sourceType == null) return null;
 			var methods = new MethodList();
 			var argumentSet = new ڄ.ArgumentList();
 			// A null argument array counts as zero arguments; last becomes -1 and the loop does

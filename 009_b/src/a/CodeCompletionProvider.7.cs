@@ -86,7 +86,7 @@ namespace a
 						IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
 						for (int i = 0; i < indexer.Items.Count; i++)
 						{
-							result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+							result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 							if (result == null) result = new ErrorValue(indexer.Items[i]);
 							if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
 							args.AddArgument().Value = result;
@@ -135,7 +135,7 @@ namespace a
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
 							if (result == null || result.ValueKind == ResolvedValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
@@ -224,7 +224,7 @@ namespace a
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
 							if (result == null || result.ValueKind == ResolvedValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
@@ -379,11 +379,11 @@ namespace a
 								hasError = true;
 							}
 							if (argumentList.Labels[i].Contains(context.Caret.Node.GetStartPoint())) completionHandled = true;
-							result = EvaluateExpression(context, argumentList.Labels[i].Value);
+							result = ResolveExpressionType(context, argumentList.Labels[i].Value);
 						}
 						else
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
 							if (result == null || result.ValueKind == ResolvedValueKind.Error)
 							{
 								if (result == null) result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
@@ -495,7 +495,7 @@ namespace a
 					IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
 					for (int i = 0; i < indexer.Items.Count; i++)
 					{
-						result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+						result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 						if (result == null) result = new ErrorValue(indexer.Items[i]);
 						if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
 						args.AddArgument().Value = result;
@@ -536,7 +536,7 @@ namespace a
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
-						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
 						if (result == null || result.ValueKind == ResolvedValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
@@ -619,7 +619,7 @@ namespace a
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
-						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
+						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
 						if (result == null || result.ValueKind == ResolvedValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);

@@ -317,7 +317,7 @@ namespace a
                 result = new TypedValue(resultType);
                 return result;
             }
-            result = new ErrorValue(Resources.ᰁ(base.գ(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.գ(null, right)));
+            result = new ErrorValue(Resources.ᰁ(base.GetTypeName(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.GetTypeName(null, right)));
             return result;
         }
 

@@ -79,7 +79,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         }
         else
         {
-            bodyResult = ResolveExpression(context, lambda.Body);
+            bodyResult = ResolveExpressionType(context, lambda.Body);
             if (bodyResult == null || bodyResult.ValueKind == ResolveResultKind.Error)
             {
                 SetScope(context, lambda.Body, false);
@@ -101,7 +101,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         // With an explicit type name, the body result becomes a signature of the parameters plus
         // that name.
         if (typeNameLength > 0) bodyResult = CreateLambdaResult(context, lambda.Parameters, locals, lambda.TypeName, bodyResult);
-        bodyType = GetResultType((DisplayContext)null, bodyResult);
+        bodyType = GetArgumentType((DisplayContext)null, bodyResult);
         returnType = InstantiateGenerics(delegateType, ((IMethod)invoke).ReturnParameter.Type);
         // A nullable Boolean body is accepted where the delegate returns Boolean. Every other pair
         // goes through the normal assignability test.
@@ -246,7 +246,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             parameters.Value = bodyResult;
             return result;
         }
-        TypeReference resultType = GetResultType((DisplayContext)null, bodyResult);
+        TypeReference resultType = GetArgumentType((DisplayContext)null, bodyResult);
         if (resultType == null)
         {
             parameters.Value = new ErrorResult("Invalid type");
@@ -287,7 +287,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         SymbolInfo result = default(SymbolInfo);
         try
         {
-            ResolveResult resolved = ResolveExpression(context, node);
+            ResolveResult resolved = ResolveExpressionType(context, node);
             if (resolved is UnresolvedResult)
             {
                 // An unresolved result gives a SymbolInfo with Kind 0 rather than the default

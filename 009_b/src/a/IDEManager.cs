@@ -270,7 +270,7 @@ namespace a {
 
       aValues = new ڄ.ExpressionNode[aElement.Labels.Count];
       for (var i = 0; i < aElement.Labels.Count; i++) {
-        aValues[i] = Evaluate(aContext, aElement.Labels[i].Expression);
+        aValues[i] = ResolveExpressionType(aContext, aElement.Labels[i].Expression);
         // Stops at the first label that fails. aError may then be null if Evaluate returned null.
         if (aValues[i] == null || aValues[i].ValueKind == ValueKind.Error) {
           aError = aValues[i];
