@@ -142,7 +142,7 @@ namespace a
             if (fProperty != null)
             {
                 for (int i = 0; i < fProperty.ParameterCount; i++)
-                    parameters.Add(new SourceParameter(fProperty.GetParameter(i), fOwner.Document as CodeDocument, this, fOwner, fProvider));
+                    parameters.Add(new ParameterElement(fProperty.GetParameter(i), fOwner.Document as CodeDocument, this, fOwner, fProvider));
 
                 if (fKind == AccessorKind.Default)
                     parameters.Add(new ValueParameter(fOwner, this, fOwner.Document as CodeDocument, (DisplayNodeBase)fProperty, fProvider));

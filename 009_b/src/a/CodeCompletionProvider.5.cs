@@ -34,7 +34,7 @@ namespace a
 							for (i = 0, last = (link.Node as b.IndexerDeclaration).ParameterCount - 1; i <= last; i++)
 							{
 								declaration = (link.Node as b.IndexerDeclaration).GetParameter(i);
-								context.Items.Add(new ParameterItem(declaration, context.Document, i, context.Member, context.Scope, this));
+								context.Items.Add(new ParameterElement(declaration, context.Document, i, context.Member, context.Scope, this));
 							}
 						}
 						break;
@@ -45,7 +45,7 @@ namespace a
 							{
 								declaration = (link.Node as b.VariableStatement).Variables.GetItem(i);
 								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-									context.Items.Add(new ParameterItem(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
+									context.Items.Add(new ParameterElement(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
 								// DeclaredType is overwritten for every declaration, so after the
 								// loop it holds the type from the last one processed.
 								context.DeclaredType = ResolveType((Member)context.Member, context.Scope, context.Document, (link.Node as b.VariableStatement).TypeSpec);
@@ -59,7 +59,7 @@ namespace a
 							{
 								declaration = (link.Node as b.MethodDeclaration).Signature.Parameters.GetItem(i);
 								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-									context.Items.Add(new ParameterItem(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
+									context.Items.Add(new ParameterElement(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
 							}
 						}
 						if ((link.Node as b.MethodDeclaration).VarSections != null)
@@ -75,7 +75,7 @@ namespace a
 									// visible yet.
 									if (local.GetEndPoint(true) > end) break;
 									for (nameIndex = 0, nameLast = local.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-										context.Items.Add(new LocalVariableItem(this, context, local, nameIndex));
+										context.Items.Add(new IdentifierSymbol(this, context, local, nameIndex));
 								}
 							}
 						}
@@ -87,7 +87,7 @@ namespace a
 								foreach (b.ConstDeclaration constant in clause.Constants)
 								{
 									if (constant.GetEndPoint(true) > end) break;
-									context.Items.Add(new ConstantItem(constant, null, this, context, context.Document));
+									context.Items.Add(new ConstantReference(constant, null, this, context, context.Document));
 								}
 							}
 						}
@@ -98,7 +98,7 @@ namespace a
 							foreach (b.MethodDeclaration method in (link.Node as b.MethodDeclaration).NestedMethods)
 							{
 								if (method.GetStartPoint() > end) break;
-								context.Items.Add(new MethodItem(method, context.Scope, context.Document, this));
+								context.Items.Add(new MethodElement(method, context.Scope, context.Document, this));
 							}
 						}
 						break;
@@ -109,7 +109,7 @@ namespace a
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
 					case b.MessageCode.Block: case b.MessageCode.TryBlock: case b.MessageCode.ExceptBlock:
@@ -119,12 +119,12 @@ namespace a
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
 					case b.MessageCode.ExceptionHandler:
 						if ((link.Node as b.ExceptionHandler).Identifier != null)
-							context.Items.Add(new VariableItem(this, context, new b.LoopVariable { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
+							context.Items.Add(new TypeReferenceSymbol(this, context, new b.LoopVariable { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
 						break;
 					case b.MessageCode.Value169:
 						// A limit of Int32.MaxValue means no cursor node was given; loop variables
@@ -143,7 +143,7 @@ namespace a
 									{
 										// With two loop variables, the second is typed as Int32
 										// whenever no type is declared.
-										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = Int32Type });
+										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = Int32Type });
 										else
 										{
 											TypeReference elementType = GetExpressionType(context, (link.Node as b.Statement).Expression, null);
@@ -157,10 +157,10 @@ namespace a
 												if (elementType is GenericInstance) elementType = (elementType as GenericInstance).TypeArguments[0];
 												else elementType = null;
 											}
-											context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = elementType ?? ObjectType });
+											context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = elementType ?? ObjectType });
 										}
 									}
-									else context.Items.Add(new VariableItem(this, context, variable));
+									else context.Items.Add(new TypeReferenceSymbol(this, context, variable));
 								}
 							}
 						}
@@ -171,7 +171,7 @@ namespace a
 							// query's result type.
 							var query = ResolveExpressionType(context, (link.Node as b.Statement).Expression) as QueryValue;
 							if (query != null && !query.Range.IsNamed)
-								context.Items.Add(new VariableItem(this, context, query.Range.Identifier, query.ResultType));
+								context.Items.Add(new TypeReferenceSymbol(this, context, query.Range.Identifier, query.ResultType));
 						}
 						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
 						{
@@ -179,7 +179,7 @@ namespace a
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
 				}

@@ -308,7 +308,7 @@ namespace a {
         } else if (!aFullName.StartsWith(aReferenceSoFar, StringComparison.InvariantCulture) || aFullName.LastIndexOf('.') > lDot)
           return;
 
-        CompletionListItem l_item = null;
+        b.TyperefMessage l_item = null;
         if (aReferenceSoFar.Length == 0) {
           var l_dot = aName.LastIndexOf('.');
           if (l_dot != -1) {
@@ -326,19 +326,19 @@ namespace a {
 
         switch (aKind) {
           case CompletionKind.Class:
-            l_item = new CompletionListItem(Operator.Value0, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value0, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Enumeration:
-            l_item = new CompletionListItem(Operator.Value18, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value18, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Interface:
-            l_item = new CompletionListItem(Operator.Value48, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value48, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Record:
-            l_item = new CompletionListItem(Operator.Value108, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value108, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Namespace:
-            l_item = new CompletionListItem(Operator.Namespace, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Namespace, aName + aSuffix, owner, null);
             break;
         }
 
