@@ -261,7 +261,7 @@ namespace a {
                 return true;
             }
             if (context.CurrentNode.NodeType == b.MessageCode.Value137)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             // Offers the child scopes of other documents that match the typed prefix. The prefix
             // is removed from each name, and a name already in the list is skipped.
             string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
@@ -290,7 +290,7 @@ namespace a {
             // Completion at the section's name node is aborted rather than filled with section
             // keywords.
             if (context.CurrentNode == (context.Link.Node as b.DeclarationSectionNode).NameNode)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             if ((context.Link.Node as b.DeclarationSectionNode).Uses == null)
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "uses", ""), false);
             items.Add(new b.CompletionItem2(b.Operator.Keyword, "const", ""), false);
@@ -311,9 +311,9 @@ namespace a {
             b.NodeList modifiers = context.Link.Node as b.NodeList;
             // An empty modifier list aborts completion.
             if (modifiers.Count == 0)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value66)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             // Returning false leaves the choice to the caller's generic completion.
             if (context.CurrentNode.NodeType == b.MessageCode.Empty) {
                 return false;
@@ -395,7 +395,7 @@ namespace a {
 
         internal bool CompleteExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value69)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             items.NonExclusive = true;
             return false;
         }
@@ -416,7 +416,7 @@ namespace a {
                 return true;
             }
             if (context.CurrentNode.NodeType == b.MessageCode.Value137 || context.CurrentNode.NodeType == b.MessageCode.Identifier)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             bool result = default (bool);
             return result;
         }
@@ -426,7 +426,7 @@ namespace a {
             if (context.CurrentNode.NodeType == b.MessageCode.Empty)
                 return result;
             if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentToken.Token.Kind == Tokens.TokenKind.Value28)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             // With nothing typed, namespaces under the document's own namespace are offered as
             // well.
@@ -459,7 +459,7 @@ namespace a {
                 case b.MessageCode.Value5:
                 case b.MessageCode.Value6:
                 case b.MessageCode.Value137:
-                    throw new b.CompletionAbortException("c445d60");
+                    throw new Parsing.CompletionUnavailableException("c445d60");
                 case b.MessageCode.Value129:
                     return true;
                 case b.MessageCode.Value10: 
@@ -478,7 +478,7 @@ namespace a {
                     return result;
                 }
             }
-            throw new b.CompletionAbortException("c445d60");
+            throw new Parsing.CompletionUnavailableException("c445d60");
         }
 
         internal bool CompleteCall(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
@@ -583,7 +583,7 @@ namespace a {
                 case b.MessageCode.Literal: 
                 case b.MessageCode.Call: 
                 case b.MessageCode.ArrayIndex:
-                    throw new b.CompletionAbortException("c445d60");
+                    throw new Parsing.CompletionUnavailableException("c445d60");
             }
             result = CollectCompletions(context, GetNodeName(context, context.CurrentNode), items);
             return result;
@@ -603,7 +603,7 @@ namespace a {
             if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
                 return false;
             }
-            throw new b.CompletionAbortException("c445d60");
+            throw new Parsing.CompletionUnavailableException("c445d60");
         }
 
         internal bool CompleteStatementExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {

@@ -6,13 +6,14 @@ namespace a
   using b;
   using Tokens;
   using ڄ;
+  using TokenType = Tokens.TokenKind;
 
   public partial class CodeCompletionProvider : OverloadResolver
   {
     internal bool CompleteAttribute(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Bracket
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseBracket)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseBracket)
         return false;
 
       // A keyword just before the cursor cancels completion, because no attribute target or name
@@ -50,7 +51,7 @@ namespace a
     {
       SymbolMember[] members = null;
       if (context.Current.Previous.Node.NodeType == MessageCode.Parenthesis
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseParenthesis)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseParenthesis)
         return false;
 
       if (context.Current.Previous.Node.NodeType == MessageCode.Parenthesis
@@ -106,7 +107,7 @@ namespace a
           && (context.Current.Previous.Node.NodeType == MessageCode.Keyword
               || context.Current.Previous.Node.NodeType == MessageCode.Value173))
       {
-        if (context.Current.Previous.Node.Token.Type == TokenType.Has)
+        if (context.Current.Previous.Node.Token.Kind == TokenType.Has)
         {
           items.Add(new CompletionItem2(Operator.Keyword, "constructor", ""), false);
           return true;
@@ -172,7 +173,7 @@ namespace a
     internal bool CompleteAfterAttribute(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Bracket
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseBracket)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseBracket)
         return false;
 
       context.Current = context.Current.Previous;
@@ -234,7 +235,7 @@ namespace a
     internal bool CompleteAttributeEnd(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Bracket
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseBracket)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseBracket)
         return false;
       throw new Parsing.CompletionUnavailableException("");
     }
@@ -242,7 +243,7 @@ namespace a
     internal bool CompleteParameters(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Parenthesis
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseParenthesis)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseParenthesis)
         return false;
 
       if (context.Current.Previous != null
@@ -351,7 +352,7 @@ namespace a
       if (context.Current.Previous != null)
       {
         SyntaxNode previous = context.Current.Previous.Node;
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Property)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Property)
         {
           // Overridable properties are listed only for a declaration without parameters and with a
           // known scope; anything else cancels the whole completion.
@@ -444,9 +445,9 @@ namespace a
         ChainLink saved;
         // Matches the "read" keyword itself or a Value129 node placed right after it; in the
         // keyword case the previous node's items and the read targets are added too.
-        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Read)
+        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Read)
             || (previous.NodeType == MessageCode.Value129 && previous.PrevSibling(true) != null
-                && previous.PrevSibling(true).Token.Type == TokenType.Read))
+                && previous.PrevSibling(true).Token.Kind == TokenType.Read))
         {
           items.Add(new CompletionItem2(Operator.Keyword, "assembly", ""), false);
           items.Add(new CompletionItem2(Operator.Keyword, "public", ""), false);
@@ -472,9 +473,9 @@ namespace a
           return true;
         }
 
-        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Write)
+        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Write)
             || (previous.NodeType == MessageCode.Value129 && previous.PrevSibling(true) != null
-                && previous.PrevSibling(true).Token.Type == TokenType.Write))
+                && previous.PrevSibling(true).Token.Kind == TokenType.Write))
         {
           // Unlike the read case, Current is not moved back first, so CompleteAt runs on the
           // declaration node itself.
@@ -533,7 +534,7 @@ namespace a
       if (context.Current.Previous != null)
       {
         SyntaxNode previous = context.Current.Previous.Node;
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Property)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Property)
           throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Value137)
           throw new Parsing.CompletionUnavailableException("");
@@ -549,7 +550,7 @@ namespace a
           return true;
         }
 
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Read)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Read)
         {
           items.Add(new CompletionItem2(Operator.Keyword, "write", ""), false);
           return true;
@@ -585,7 +586,7 @@ namespace a
         }
       }
 
-      if (context.CursorNode.NodeType == MessageCode.QualifiedName && context.CursorNode.Token.Type == TokenType.Dot)
+      if (context.CursorNode.NodeType == MessageCode.QualifiedName && context.CursorNode.Token.Kind == TokenType.Dot)
       {
         SourcePosition start = context.CursorNode.GetStartPoint();
         SourcePosition cursor = context.CursorPosition;

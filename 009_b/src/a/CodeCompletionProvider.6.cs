@@ -25,7 +25,7 @@ namespace a
             {
                 if (node.NodeType != MessageCode.Identifier) return new ErrorValue(node);
                 identifierText = (node as Identifier).Token.Text;
-                identifierKey = Utilities.Normalize(identifierText);
+                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
 
                 MethodList members = null;
                 // Locals are scanned from the last entry to the first, so a later declaration
@@ -44,7 +44,7 @@ namespace a
                     }
 
                     var parameter = context.Locals[i] as Parameter;
-                    if (parameter != null && Utilities.Normalize(parameter.Name) == identifierKey)
+                    if (parameter != null && ڄ.Helpers.ToUpperFast(parameter.Name) == identifierKey)
                     {
                         if (parameter.Type == null) result = new ErrorValue(Resources.ParameterHasNoType(parameter.Name));
                         else result = new TypedValue(parameter.Type);
@@ -202,7 +202,7 @@ namespace a
                             if (identifierKey == "BRANOMEX.PRIRARA.SYSTEM")
                             {
                                 nextNode = node.NextSibling(true);
-                                if (ResolveIntrinsic(context, ref previousResult, Utilities.Normalize(node.Token.Text), ref node, nextNode as ParameterizedNode) == LookupOutcome.Found) return previousResult;
+                                if (ResolveIntrinsic(context, ref previousResult, ڄ.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as ParameterizedNode) == LookupOutcome.Found) return previousResult;
                                 if (previousResult is ErrorValue) return previousResult;
                                 return new ErrorValue(node);
                             }
@@ -232,7 +232,7 @@ namespace a
                         // Nothing matched inside this namespace, so the segment is appended and
                         // the longer path is checked as a namespace on the next pass.
                         identifierText = identifierText + "." + node.Token.Text;
-                        identifierKey = identifierKey + "." + Utilities.Normalize(node.Token.Text);
+                        identifierKey = identifierKey + "." + ڄ.Helpers.ToUpperFast(node.Token.Text);
                     }
                     else
                     {
@@ -325,7 +325,7 @@ namespace a
             if (node.NodeType == MessageCode.Identifier)
             {
                 identifierText = (node as Identifier).Token.Text;
-                identifierKey = Utilities.Normalize(identifierText);
+                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
                 // Interfaces, and types of this kind, are searched through the search lists rather
                 // than through the ParentType chain.
                 if (type != null && (type.IsInterface || type is CompilerDirective))
@@ -466,7 +466,7 @@ namespace a
                     var typeDefaultProperty = type.GetDefaultPropertyName();
                     if (typeDefaultProperty != null && typeDefaultProperty.Length > 0)
                     {
-                        typeDefaultProperty = Utilities.Normalize(typeDefaultProperty);
+                        typeDefaultProperty = ڄ.Helpers.ToUpperFast(typeDefaultProperty);
                         if (type.IsInterface || type is CompilerDirective)
                         {
                             if (CheckSearchLists(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null) == LookupOutcome.Failed) return new ErrorValue(node);

@@ -67,7 +67,7 @@ namespace a
                     case b.BinaryOperator.Add:
                         // Adding an integer to an unmanaged pointer, or to a type of kind 203,
                         // keeps the left type. Pointer arithmetic does not widen to an integer.
-                        if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.TypeCode)) || ((leftType.TypeCode == 203) && ڄ.ڇ.ڤ(rightType.TypeCode)))
+                        if ((leftType.IsUnmanagedPtr && ڄ.Helpers.ڤ(rightType.TypeCode)) || ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode)))
                         {
                             resultType = leftType;
                         }
@@ -75,17 +75,17 @@ namespace a
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        else if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             // Two integer operands get the common type chosen by the base class,
                             // rather than the left type.
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
+                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
                             // For two floating operands, the left type wins when the ڥ check holds
                             // on it; otherwise the right type is used.
-                            if (ڄ.ڇ.ڥ(leftType.TypeCode))
+                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -102,21 +102,21 @@ namespace a
                         break;
 
                     case b.BinaryOperator.Subtract:
-                        if ((leftType.TypeCode == 203) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        if ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
+                        else if ((leftType.IsUnmanagedPtr && ڄ.Helpers.ڤ(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        else if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
+                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
-                            if (ڄ.ڇ.ڥ(leftType.TypeCode))
+                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                             }
@@ -130,15 +130,15 @@ namespace a
                     case b.BinaryOperator.Multiply:
                     case b.BinaryOperator.Divide:
                     case b.BinaryOperator.Modulus:
-                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
                         // This is a separate if, not else-if. When both integer and floating tests
                         // hold, the floating result overwrites the integer one.
-                        if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
+                        if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
-                            if (ڄ.ڇ.ڥ(leftType.TypeCode))
+                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -148,7 +148,7 @@ namespace a
                         break;
 
                     case b.BinaryOperator.IntegerDivide:
-                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
@@ -158,7 +158,7 @@ namespace a
                     // count does not affect the result.
                     case b.BinaryOperator.ShiftLeft:
                     case b.BinaryOperator.ShiftRight:
-                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
@@ -167,7 +167,7 @@ namespace a
                     case b.BinaryOperator.And:
                     case b.BinaryOperator.Or:
                     case b.BinaryOperator.Xor:
-                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
@@ -175,11 +175,11 @@ namespace a
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.TypeCode == 203) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        else if ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((rightType.TypeCode == 203) && ڄ.ڇ.ڤ(leftType.TypeCode))
+                        else if ((rightType.TypeCode == 203) && ڄ.Helpers.ڤ(leftType.TypeCode))
                         {
                             resultType = rightType;
                         }
@@ -193,16 +193,16 @@ namespace a
                     case b.BinaryOperator.Greater:
                     case b.BinaryOperator.LessOrEqual:
                     case b.BinaryOperator.GreaterOrEqual:
-                        if (ڄ.ڇ.ڤ(leftType.TypeCode) && ڄ.ڇ.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             // Ordering between integers is accepted when the two Ꮍ values match or
                             // the two Ꮎ values differ.
-                            if ((ڄ.ڇ.Ꮍ(leftType.TypeCode) == ڄ.ڇ.Ꮍ(rightType.TypeCode)) || (ڄ.ڇ.Ꮎ(leftType.TypeCode) != ڄ.ڇ.Ꮎ(rightType.TypeCode)))
+                            if ((ڄ.Helpers.Ꮍ(leftType.TypeCode) == ڄ.Helpers.Ꮍ(rightType.TypeCode)) || (ڄ.Helpers.Ꮎ(leftType.TypeCode) != ڄ.Helpers.Ꮎ(rightType.TypeCode)))
                             {
                                 resultType = this.Ꮶ;
                             }
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.TypeCode) && ڄ.ڇ.ڦ(rightType.TypeCode))
+                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
                             resultType = this.Ꮶ;
                         }
@@ -467,7 +467,7 @@ namespace a
                 string caption = "";
                 if (member.ᇪ == ڄ.MemberKind.Constructor)
                 {
-                    caption = ڄ.ڇ.գ(type);
+                    caption = ڄ.Helpers.գ(type);
                 }
                 else if (node.NodeType == b.MessageCode.ntMethodImpl)
                 {
@@ -502,7 +502,7 @@ namespace a
         {
             ڄ.TypeReference result = default(ڄ.TypeReference);
             if (type == null) return result;
-            name = ڄ.ڇ.ڣ(name);
+            name = ڄ.Helpers.ڣ(name);
             if (type.HasVar(visibility, name)) return ((ڄ.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
             ڄ.MethodList values = new ڄ.MethodList();
             type.GetProperties(visibility, name, true, values);
@@ -537,14 +537,14 @@ namespace a
             int count = (members != null) ? members.Length : 0;
             for (int i = 0; i < count; i++)
             {
-                if (!ڄ.ڇ.Ꮗ(members[i].ሌ, visibility))
+                if (!ڄ.Helpers.Ꮗ(members[i].ሌ, visibility))
                 {
                     continue;
                 }
                 string name = members[i].__n0f13580e8ceb19f112cc8606;
                 // A property name that is a keyword is prefixed with "&" so the inserted text
                 // still parses as an identifier.
-                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(name)))
+                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(name)))
                 {
                     name = "&" + name;
                 }

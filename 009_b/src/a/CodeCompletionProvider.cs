@@ -83,9 +83,9 @@ namespace a {
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
       string tpe = p.ৼ.ᇭ().Trim();
-      string compFieldName = ڄ.ڇ.ᅰ(valueName);
-      string compFuncName = ڄ.ڇ.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ᅰ(valueName);
+      string compFuncName = ڄ.Helpers.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -161,9 +161,9 @@ namespace a {
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
       string tpe = p.ৼ.ᇭ().Trim();
-      string compFieldName = ڄ.ڇ.ᅰ(valueName);
-      string compFuncName = ڄ.ڇ.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ᅰ(valueName);
+      string compFuncName = ڄ.Helpers.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -323,7 +323,7 @@ namespace a {
       return Result;
     }
     protected void LoadSystemTypes() {
-      string prefix = ڄ.ڇ.__n98487298a64a135521f82915 + ".";
+      string prefix = ڄ.Helpers.__n98487298a64a135521f82915 + ".";
       string cirrusPrefix = "BranoMex.Prirara.System.";
       EnterLock();
       try {
