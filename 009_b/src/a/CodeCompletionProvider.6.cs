@@ -153,7 +153,7 @@ namespace a
 
                     // Each namespace is also searched through its "__GLOBAL" element, which holds
                     // the members declared at namespace level.
-                    type = FindElementByName(list[i] + ".__GLOBAL");
+                    type = FindType(list[i] + ".__GLOBAL");
                     if (type != null)
                     {
                         switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
@@ -219,7 +219,7 @@ namespace a
                             }
                         }
 
-                        type = FindElementByName(identifierKey + ".__GLOBAL");
+                        type = FindType(identifierKey + ".__GLOBAL");
                         if (type != null)
                         {
                             switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
@@ -245,7 +245,7 @@ namespace a
                             {
                                 // Generic types are looked up by name plus a backtick and arity.
                                 // Here the keyword's token text is appended in place of a count.
-                                type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Keyword.Token.Text);
+                                type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Keyword.Token.Text);
                                 if (type != null)
                                 {
                                     if (context.First.Node == node) context.ResultContext = type;
@@ -258,7 +258,7 @@ namespace a
                             {
                                 // The arity comes from the number of type arguments. For example,
                                 // a name with two arguments is looked up as "NAME`2".
-                                type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Units.Count);
+                                type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Units.Count);
                                 if (type != null)
                                 {
                                     var tempElements = new TypeReference[genericInstance.Units.Count];
@@ -267,7 +267,7 @@ namespace a
                                     // not is reported, and the generic type is not built.
                                     for (var i = 0; i < genericInstance.Units.Count; i++)
                                     {
-                                        tempElements[i] = FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode);
+                                        tempElements[i] = FindType((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode);
                                         if (tempElements[i] == null)
                                         {
                                             result = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);
@@ -290,7 +290,7 @@ namespace a
 
                         // If the name is not generic, a plain type lookup comes next, and
                         // intrinsics are the last resort.
-                        type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey);
+                        type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey);
                         if (type != null)
                         {
                             if (context.First.Node == node) context.ResultContext = type;
@@ -373,7 +373,7 @@ namespace a
                             ڄ.ExpressionNode failure = null;
                             for (var i = 0; i < genericInstance.Units.Count; i++)
                             {
-                                genericArguments.Add(FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
+                                genericArguments.Add(FindType((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
                                 // The loop goes on after a failure, so the ErrorValue returned is the
                                 // one for the last type argument that did not resolve.
                                 if (genericArguments[i] == null) failure = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);

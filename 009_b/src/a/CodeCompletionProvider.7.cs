@@ -88,7 +88,7 @@ namespace a
 						{
 							result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 							if (result == null) result = new ErrorValue(indexer.Items[i]);
-							if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+							if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
 							args.AddArgument().Value = result;
 						}
 					}
@@ -136,7 +136,7 @@ namespace a
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -225,7 +225,7 @@ namespace a
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -384,7 +384,7 @@ namespace a
 						else
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								if (result == null) result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								// When an argument fails to evaluate and the caret is inside the
@@ -497,7 +497,7 @@ namespace a
 					{
 						result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 						if (result == null) result = new ErrorValue(indexer.Items[i]);
-						if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+						if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
 						args.AddArgument().Value = result;
 					}
 				}
@@ -537,7 +537,7 @@ namespace a
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;
@@ -620,7 +620,7 @@ namespace a
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;

@@ -31,5 +31,14 @@ namespace a
         if (current == outer) return true;
       return false;
     }
+
+    /// <summary>
+    /// Registers the language's own name of a system type (WideChar for System.Char, ShortInt
+    /// for System.SByte...) as an alias of it, as the compiler does (RegisterTypeAlias).
+    /// </summary>
+    private void RegEquivalences(string displayName, string upperName, TypeReference target)
+    {
+      RegisterTypeAlias(upperName, displayName, target.UniqueName);
+    }
   }
 }

@@ -419,7 +419,7 @@ namespace a {
           if (base.FExpressionTypeDef != null) RegisterType(base.FExpressionTypeDef);
           base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.EXPRESSION`1");
           if (base.FExpressionOfTypeDef == null) base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1");
-          if (base.FExpressionOfTypeDef != null) base.RegOpenTypeAspect(base.FExpressionOfTypeDef);
+          if (base.FExpressionOfTypeDef != null) base.RegisterType(base.FExpressionOfTypeDef);
           base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION");
           if (base.FParameterExpressionTypeDef == null) base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION");
           if (base.FParameterExpressionTypeDef != null) RegisterType(base.FParameterExpressionTypeDef);
