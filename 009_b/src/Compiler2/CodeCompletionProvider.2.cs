@@ -25,7 +25,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             if (Context.Link.Inner.Node.NodeType == MessageCode.Token && Context.Link.InnerToken == TokenKind.Event) {
                 // External declarations and declarations with no resolved scope cannot list
                 // inherited members, so completion is aborted instead of showing an empty list.
-                if ((Context.Link.Node as DeclarationNode).IsExternal || Context.Scope == null) throw new CompletionException("");
+                if ((Context.Link.Node as DeclarationNode).IsExternal || Context.Scope == null) throw new Parsing.InvalidContextException("");
                 MethodList members = new MethodList();
                 // Members are gathered with LookupFlags.Inherited so base-type and interface
                 // members appear as candidates.
@@ -60,7 +60,7 @@ public partial class CodeCompletionProvider : OverloadResolver
 
             // Completing inside the declaration's own name makes no sense, so completion is
             // aborted.
-            if (Context.Link.Inner.Node == (Context.Link.Node as DeclarationNode).Name) throw new CompletionException("");
+            if (Context.Link.Inner.Node == (Context.Link.Node as DeclarationNode).Name) throw new Parsing.InvalidContextException("");
             // A Name child is completed as a symbol reference using the text already typed.
             if (Context.Link.Inner.Node.NodeType == MessageCode.Name) return CollectCompletions(Context, GetNodeText(Context, Context.Link.Inner.Node, true), Proposals);
             // From this point the list is non-exclusive, so the caller may merge in more
@@ -496,7 +496,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             return FinishNestableQueryExpression(Context, Proposals);
         }
         // Typing a name after "into" must not produce proposals, so completion is aborted.
-        if (Context.Link.InnerToken == TokenKind.Into) throw new CompletionException("");
+        if (Context.Link.InnerToken == TokenKind.Into) throw new Parsing.InvalidContextException("");
         return false;
     }
 

@@ -838,7 +838,7 @@ namespace a
 					return result;
 				}
 				result = "";
-				type.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
+				type.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", methods);
 				if (methods.Count > 0)
 				{
 					invoke = methods.GetMember(0);
@@ -914,13 +914,13 @@ namespace a
 				{
 					ڄ.TypeReference type = FindType(ڄ.Helpers.ToUpperFast(typeName));
 					ڄ.MethodList methods = new ڄ.MethodList();
-					delegateType.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
+					delegateType.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", methods);
 					if (methods.Count > 0)
 					{
 						string signature = BuildSignatureKey(methods.GetMember(0));
 						List<string> names = new List<string>();
 						methods.Clear();
-						type.GetMethods(ڄ.AccessLevel.All, "", methods);
+						type.GetMethods(ڄ.TypeFindMethodsMask.All, "", methods);
 						for (int i = 0; i < methods.Count; i++)
 						{
 							string candidate = BuildSignatureKey(methods.GetMember(i));

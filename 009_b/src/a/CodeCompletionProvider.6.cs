@@ -426,7 +426,7 @@ namespace a
                     var members = new MethodList();
                     // Calling a delegate resolves to the result type of its single Invoke method.
                     // Zero or several candidates is a failure.
-                    type.GetMethods(SearchFlags.None, "INVOKE", members);
+                    type.GetMethods(TypeFindMethodsMask.None, "INVOKE", members);
                     node = node.NextSibling(true);
                     if (members.Count != 1) return new ErrorValue(node);
                     type = base.ResolveMethodResultType(type, ((Method)members.ItemAt(0)).Result.Type);

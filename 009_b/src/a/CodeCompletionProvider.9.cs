@@ -29,7 +29,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         MethodList invokeMethods = new MethodList();
         // The Invoke lookup passes the name in upper case, so the shown code relies on member
         // names being matched without regard to case.
-        delegateType.GetMethods(MemberAccess.All, "INVOKE", invokeMethods);
+        delegateType.GetMethods(TypeFindMethodsMask.All, "INVOKE", invokeMethods);
         // Needs exactly one Invoke. An overloaded or missing Invoke rejects the lambda.
         if (invokeMethods.Count != 1) return false;
         Member invoke = invokeMethods.GetMember(0);
@@ -130,7 +130,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         if (type is FutureType) type = type.GetGenInstParam(0);
         while (type != null)
         {
-            MemberAccess access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
+            TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
             type.GetMembers(ref members);
             // An enum in instance mode also adds its static members, through a nested static call.
             if (type.IsEnum && !staticOnly) AddMembers(context, type, ownerType, true, items, sorted);
@@ -144,7 +144,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                 MemberEntry member = members[i];
                 // Skips empty entries and constructors.
                 if (member.Kind == MemberEntryKind.None || (member.Kind == MemberEntryKind.Method && (member.Entity as Member).IsConstructor)) continue;
-                if (!AccessRules.IsAccessible(member.Access, access)) continue;
+                if (!ڄ.Helpers.IsAccessible(member.Access, access)) continue;
                 if (member.IsStatic == staticOnly)
                 {
                     // Completion items are cached on the entity's Tag, so one entity is always
@@ -166,7 +166,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                     for (int i = 0; i < nestedTypes.Length; i++)
                     {
                         TypeReference nestedType = nestedTypes[i];
-                        if (!AccessRules.IsAccessible(nestedType.NestedAccess, access)) continue;
+                        if (!ڄ.Helpers.IsAccessible(nestedType.NestedAccess, access)) continue;
                         int visibilityOffset;
                         // Turns the nested access level into an offset from the public variant of
                         // each Operator kind. Levels 1 and 2 give 1, level 0 gives 3, levels 3 and

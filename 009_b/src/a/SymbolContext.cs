@@ -48,14 +48,14 @@ namespace a
             fDocument = other.fDocument;
         }
 
-        public static AccessLevel GetAccessLevel(TypeReference fromType, CodeDocument document, TypeReference targetType)
+        public static TypeFindMethodsMask GetAccessLevel(TypeReference fromType, CodeDocument document, TypeReference targetType)
         {
             // With no originating type, for example at file level, only public members are
             // reachable.
             if (fromType == null)
-                return AccessLevel.Public;
+                return TypeFindMethodsMask.None;
             else
-                return TypeUtils.GetAccessLevel(fromType, targetType, true);
+                return ڄ.Helpers.GetTypeRelation(fromType, targetType, true);
         }
 
         public static bool IsTypeAccessible(TypeReference fromType, CodeDocument document, TypeReference targetType)
@@ -68,7 +68,7 @@ namespace a
             {
                 if (!IsTypeAccessible(fromType, document, nestedIn))
                     return false;
-                if (!TypeUtils.IsAccessible(nestedIn.NestedAccess, GetAccessLevel(fromType, document, targetType)))
+                if (!ڄ.Helpers.IsAccessible(nestedIn.NestedAccess, GetAccessLevel(fromType, document, targetType)))
                     return false;
                 return true;
             }
