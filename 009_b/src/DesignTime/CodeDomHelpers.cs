@@ -22,7 +22,7 @@ namespace DesignTime
       return aText;
     }
 
-    internal static CodePrimitiveExpression CreatePrimitive(ConstantNode aNode)
+    internal static CodePrimitiveExpression CreatePrimitive(LiteralNode aNode)
     {
       CodePrimitiveExpression lResult;
       long lValue;
@@ -70,7 +70,7 @@ namespace DesignTime
       return lResult;
     }
 
-    internal static CodePrimitiveExpression CreateStringPrimitive(StringConstantNode aNode)
+    internal static CodePrimitiveExpression CreateStringPrimitive(StringNode aNode)
     {
       if (aNode.Token.Kind == TokenKind.StringLiteral)
         return new CodePrimitiveExpression(aNode.Token.ToString());

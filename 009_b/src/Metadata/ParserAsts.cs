@@ -22,7 +22,7 @@ public sealed class Rule_NewExpression : ParseNode {
         AddChild(identifier);
         // The argument list is optional; Arguments stays null when no left parenthesis follows the
         // identifier.
-        if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -79,7 +79,7 @@ public class Rule_IndexedElement : ParseNode {
         // The index identifier is parsed but never added as a child, so it reaches callers only
         // through Index.
         index = new Identifier(Parser);
-        if (Parser.CurrentToken() != Tokens.TokenKind.OpenParen)
+        if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen)
         {
             // On a missing parenthesis the method returns early, leaving Element null.
             RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
@@ -87,7 +87,7 @@ public class Rule_IndexedElement : ParseNode {
         }
         AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
         element = ParseNode.ParseExpression(Parser);
-        if (Parser.CurrentToken() != Tokens.TokenKind.CloseParen)
+        if (Parser.CurrentKind() != Tokens.TokenKind.CloseParen)
         {
             // Element is already set when the closing parenthesis is missing, so callers can see a
             // partial node.
@@ -136,12 +136,12 @@ public sealed class Rule_NewArrayExpression : ParseNode {
         AddChild(new KeywordNode(Parser, Parser.Current));
         Parser.Advance(this);
         // Brackets stays null when no left bracket follows the keyword.
-        if (Parser.CurrentToken() == Tokens.TokenKind.OpenBracket)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenBracket)
         {
             brackets = new BracketNode(Parser);
             AddAndAdvance(brackets);
         }
-        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
+        if (Parser.CurrentKind() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
             // Without "of" parsing stops here, so Identifier and Arguments stay null.
             RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
@@ -149,7 +149,7 @@ public sealed class Rule_NewArrayExpression : ParseNode {
         }
         identifier = new Identifier(Parser);
         AddChild(identifier);
-        if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -212,22 +212,22 @@ public sealed class Rule_ModifierExpression : ParseNode {
     {
         // Modifier is set only on the static and partial paths; the generic keyword path leaves it
         // at the enum default.
-        if (Parser.CurrentToken() == Tokens.TokenKind.Static)
+        if (Parser.CurrentKind() == Tokens.TokenKind.Static)
         {
             AddAndAdvance(new KeywordNode(Parser, Parser.Current));
             modifier = ModifierKind.Static;
             // After "static" the class keyword is required; after "partial" it is optional.
-            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
+            if (Parser.CurrentKind() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
             {
                 RaiseParserException(Tokens.TokenKind.Class, ParserMessagesResources.Value1);
                 return;
             }
         }
-        else if (Parser.CurrentToken() == Tokens.TokenKind.Partial)
+        else if (Parser.CurrentKind() == Tokens.TokenKind.Partial)
         {
             AddAndAdvance(new KeywordNode(Parser, Parser.Current));
             modifier = ModifierKind.Partial;
-            if (Parser.CurrentToken() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current));
+            if (Parser.CurrentKind() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current));
         }
         else
         {
@@ -236,14 +236,14 @@ public sealed class Rule_ModifierExpression : ParseNode {
             AddChild(new KeywordNode(Parser, Parser.Current));
             Parser.Advance(this);
         }
-        if (Parser.CurrentToken() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
+        if (Parser.CurrentKind() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
             RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
             return;
         }
         identifier = new Identifier(Parser);
         AddChild(identifier);
-        if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -312,12 +312,12 @@ public class Rule_MemberAccess : ParseNode {
         AddChild(target);
         // For a bracket the member is an index node and no operator token is consumed, so Operator
         // stays null.
-        if (Parser.CurrentToken() == Tokens.TokenKind.OpenBracket) member = new IndexNode(Parser); else
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenBracket) member = new ArrayBounds(Parser); else
         {
             // Colon counts as member access only when the NoColonAccess option bit is clear;
             // otherwise it falls to the generic operator branch.
-            if (Parser.CurrentToken() == Tokens.TokenKind.Colon && (Parser.Flags & ParserState.DisableColon) == 0) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
-            else if (Parser.CurrentToken() == Tokens.TokenKind.Dot) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
+            if (Parser.CurrentKind() == Tokens.TokenKind.Colon && (Parser.Flags & ParserState.DisableColon) == 0) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
+            else if (Parser.CurrentKind() == Tokens.TokenKind.Dot) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
             else operatorNode = AddAndAdvance(new OperatorNode(Parser, Parser.Current));
             member = new Designator(Parser);
         }

@@ -21,7 +21,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
 
         AddChild(inner);
 
-        if (Parser.CurrentToken() == Tokens.TokenKind.CloseParen) 
+        if (Parser.CurrentKind() == Tokens.TokenKind.CloseParen) 
         { 
             ParenthesisNode rightParen = new ParenthesisNode(Parser, Parser.Current);
 
@@ -101,7 +101,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
     {
         // The prefix flag must be read before the keyword is consumed, since consuming moves to
         // the next token.
-        firstIsNot = Parser.CurrentToken() == Tokens.TokenKind.Not;
+        firstIsNot = Parser.CurrentKind() == Tokens.TokenKind.Not;
 
         AddChild(new KeywordNode(Parser, Parser.Current));
 
@@ -109,7 +109,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
         // A statement keyword right after the first keyword is parsed as a statement wrapper, and
         // the rule ends there.
-        if (IsStatementKeyword(Parser.CurrentToken()))
+        if (IsStatementKeyword(Parser.CurrentKind()))
         {
             firstExpression = new Rule_DereferenceOp(Parser);
 
@@ -122,7 +122,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         // parsing ends.
         if (firstIsNot)
         {
-            if (Parser.CurrentToken() == Tokens.TokenKind.Nil)
+            if (Parser.CurrentKind() == Tokens.TokenKind.Nil)
             {
                 AddChild(new KeywordNode(Parser, Parser.Current));
 
@@ -139,7 +139,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         }
 
         // A statement keyword may also follow "not nil", so it is checked again here.
-        if (IsStatementKeyword(Parser.CurrentToken()))
+        if (IsStatementKeyword(Parser.CurrentKind()))
         {
             firstExpression = new Rule_DereferenceOp(Parser);
 
@@ -147,7 +147,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         }
         else
         {
-            if (Parser.CurrentToken() != Tokens.TokenKind.OpenParen)
+            if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen)
             {
                 identifier = new Identifier(Parser);
 
@@ -156,9 +156,9 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
             // With the prefix, a parenthesised expression is required; otherwise it is parsed only
             // if present.
-            if (Parser.CurrentToken() == Tokens.TokenKind.OpenParen || firstIsNot)
+            if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen || firstIsNot)
             {
-                if (Parser.CurrentToken() != Tokens.TokenKind.OpenParen) {RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen) {RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
 
                     return;}
 
@@ -168,7 +168,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
                 AddChild(firstExpression);
 
-                if (Parser.CurrentToken() != Tokens.TokenKind.CloseParen) {RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentKind() != Tokens.TokenKind.CloseParen) {RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
 
                     return;}
 

@@ -3,8 +3,9 @@ namespace b
     using TokenKind = Tokens.TokenKind;
 
     /// <summary>
-    /// The bounds of an array creation, "[n]" or "[n, m]": one expression a dimension between
-    /// brackets that are linked to each other for the editor.
+    /// The bracketed expressions after a name or an array creation, "[n]" or "[n, m]" (an index,
+    /// IndexerNode/IndexNode to the designator and member access, or the bounds of a new array):
+    /// one expression a dimension between brackets that are linked to each other for the editor.
     /// </summary>
     public sealed class ArrayBounds : SyntaxNode
     {
@@ -36,7 +37,7 @@ namespace b
 
         public override MessageCode NodeType
         {
-            get { return MessageCode.ArrayBounds; }
+            get { return MessageCode.ArrayIndex; }
         }
     }
 }

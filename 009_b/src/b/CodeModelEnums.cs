@@ -195,7 +195,8 @@ namespace b {
     Interface = 265,
     InterfaceDeclaration = 266,
     InvariantsSection = 267,
-    Invocation = 268,
+    // An invocation's argument list is a b.ArgumentList (Selector, Labels).
+    Invocation = ArgumentList,
     JoinClause = 269,
     Keyword = 270,
     KeywordExpression1 = 271,
@@ -291,8 +292,6 @@ namespace b {
     // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
     RequireSection = 358,
     EnsureSection = 359,
-    // The bracketed bounds of "new T[n, m]" (b.ArrayBounds).
-    ArrayBounds = 360,
     // The "forward;" after a method header (b.ForwardNode).
     Forward = 361,
     // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).

@@ -35,7 +35,7 @@ namespace b {
                     if (fParser.IsDone) {
                         break;
                     }
-                    token = fParser.CurrentToken();
+                    token = fParser.CurrentKind();
                     if ((token == TokenKind.Namespace) || (token == TokenKind.Unit)) {
                         fMainNamespace = new NamespaceDeclaration(fParser);
                         AddChild(fMainNamespace);

@@ -38,13 +38,13 @@ namespace b {
         protected override void DoParse() {
             AddChild(new KeywordSymbol(fParser, fParser.Current));
             fParser.Advance(this);
-            if (fParser.CurrentToken() == TokenKind.Semicolon) {
+            if (fParser.CurrentKind() == TokenKind.Semicolon) {
                 // A ';' right after the keyword means the namespace has no name, so NameText
                 // returns "".
                 AddNode(new ForcedSymbol(fParser, fParser.Current));
             }
             else {
-                if (fParser.CurrentToken() == TokenKind.Identifier) {
+                if (fParser.CurrentKind() == TokenKind.Identifier) {
                     fName=new QualifiedName(fParser, QualifiedNameMode.Default);
                     AddNode(fName);
                 }
@@ -52,7 +52,7 @@ namespace b {
                     ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
                     return;
                 }
-                if (fParser.CurrentToken() == TokenKind.Semicolon) {
+                if (fParser.CurrentKind() == TokenKind.Semicolon) {
                     fLastVisibleNode=new ForcedSymbol(fParser, fParser.Current);
                     AddNode(fLastVisibleNode);
                 }
@@ -61,7 +61,7 @@ namespace b {
                     JumpTo(TokenKind.Interface, false);
                 }
             }
-            if (fParser.CurrentToken() == TokenKind.Interface) {
+            if (fParser.CurrentKind() == TokenKind.Interface) {
                 fInterfaceSection=AddNode(new DeclarationSection(fParser)) as DeclarationSection;
             }
             else {
@@ -70,7 +70,7 @@ namespace b {
             if (fParser.IsDone) {
                 return;
             }
-            if (fParser.CurrentToken() == TokenKind.Implementation) {
+            if (fParser.CurrentKind() == TokenKind.Implementation) {
                 fImplementationSection=AddNode(new DeclarationSectionNode(fParser)) as DeclarationSectionNode;
                 // The implementation section's end node marks the last hidden node for this
                 // declaration.
@@ -81,14 +81,14 @@ namespace b {
             // and stops at the first missing token.
             while(true) {
                 JumpTo(TokenKind.End, false);
-                if (fParser.CurrentToken() == TokenKind.End) {
+                if (fParser.CurrentKind() == TokenKind.End) {
                     AddNode(new KeywordSymbol(fParser, fParser.Current));
                 }
                 else {
                     ReportExpected(TokenKind.End, MessageSeverity.Value1);
                     return;
                 }
-                if (fParser.CurrentToken() == TokenKind.Dot) {
+                if (fParser.CurrentKind() == TokenKind.Dot) {
                     AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else {
@@ -227,12 +227,12 @@ namespace b {
             while (true) {
                 try {
                     // In wildcard mode a '*' ends the name as its final part.
-                    if (fMode == QualifiedNameMode.AllowWildcard && fParser.CurrentToken() == TokenKind.Asterisk) {
+                    if (fMode == QualifiedNameMode.AllowWildcard && fParser.CurrentKind() == TokenKind.Asterisk) {
                         AddChild(new Identifier(fParser, fParser.Current));
                         fParser.Advance(this);
                         return;
                     }
-                    if (fParser.CurrentToken() == TokenKind.Value112) {
+                    if (fParser.CurrentKind() == TokenKind.Value112) {
                         AddChild(new SpecialIdentifier(fParser, fParser.Current));
                         fParser.Advance(this);
                     }
@@ -240,7 +240,7 @@ namespace b {
                         AddChild(new Identifier(fParser, fParser.Current));
                         fParser.Advance(this);
                     }
-                    else if (fParser.CurrentToken() == TokenKind.Value175 || fParser.CurrentToken() == TokenKind.Identifier) {
+                    else if (fParser.CurrentKind() == TokenKind.Value175 || fParser.CurrentKind() == TokenKind.Identifier) {
                         AddNode(new Identifier(fParser, fParser.Current));
                     }
                     else {
@@ -253,10 +253,10 @@ namespace b {
                     return;
                 }
                 // This separator is only accepted when bit 2 of the parser options is clear.
-                if (fParser.CurrentToken() == TokenKind.Value36 && ((int)fParser.Flags & 2) == 0) {
+                if (fParser.CurrentKind() == TokenKind.Value36 && ((int)fParser.Flags & 2) == 0) {
                     AddNode(new Symbol(fParser, fParser.Current));
                 }
-                else if (fParser.CurrentToken() == TokenKind.Dot) {
+                else if (fParser.CurrentKind() == TokenKind.Dot) {
                     AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else {

@@ -5,7 +5,7 @@ namespace b
   /// <summary>
   /// How serious a CompilerMessage is; the parse nodes pass it with each report (the files name
   /// it ErrorLevel, ErrorPlacement, ErrorSeverity, MessageLevel, ErrorPosition, ParseSeverity,
-  /// SyntaxError, ErrorLocation, ErrorFlags and ErrorKind too). ItemsCollection.GetHighestSeverity
+  /// SyntaxError, ErrorLocation, ErrorFlags, ErrorKind and IssueSeverity too). ItemsCollection.GetHighestSeverity
   /// takes the largest number as the most serious.
   /// </summary>
   public enum MessageSeverity
@@ -15,11 +15,14 @@ namespace b
     Value1 = 1,
     Value2 = 2,
     Value3 = 3,
+    // Named by the try statement's reports (IssueSeverity); their numbers are not known.
+    Warning = 4,
+    Error = 5,
   }
 
   /// <summary>
   /// What a CompilerMessage reports (the files name it MessageCategory, DiagnosticKind,
-  /// ErrorCategory and ParseErrorKind too, and CompilationUnit MessageSeverity). Error and the
+  /// ErrorCategory, ParseErrorKind and IssueKind too, and CompilationUnit MessageSeverity). Error and the
   /// numbered kinds are those CompilationUnit reports (an index error, an unreadable image,
   /// assembly or cache); the named ones follow, their numbers not known.
   /// </summary>

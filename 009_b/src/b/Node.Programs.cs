@@ -50,15 +50,15 @@ namespace b
 
     protected void ParseCase()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       KeywordNode caseKeyword = new KeywordNode( Parser, Parser.Context );
       Add( caseKeyword );
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokens.TokenKind.Type )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Type )
         Consume( new KeywordNode( Parser, Parser.Context ) );
-      if( Parser.CurrentToken() == Tokens.TokenKind.Of )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Of )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
@@ -74,7 +74,7 @@ namespace b
           AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
           return;
         }
-        if( Parser.CurrentToken() == Tokens.TokenKind.Else || Parser.CurrentToken() == Tokens.TokenKind.End )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Else || Parser.CurrentKind() == Tokens.TokenKind.End )
           break;
 
         // Case labels are expressions separated by commas and ranges, so a colon or range here
@@ -87,12 +87,12 @@ namespace b
             break;
 
           Add( ParseNode.ParseExpression( Parser ) );
-          if( Parser.CurrentToken() == Tokens.TokenKind.DotDot )
+          if( Parser.CurrentKind() == Tokens.TokenKind.DotDot )
           {
             Consume( new OperatorNode( Parser, Parser.Context ) );
             Add( ParseNode.ParseExpression( Parser ) );
           }
-          if( Parser.CurrentToken() == Tokens.TokenKind.Comma )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Comma )
             Consume( new CommaNode( Parser, Parser.Context ) );
           else
             break;
@@ -101,7 +101,7 @@ namespace b
         // set, the code still falls through to here, so both flags are always restored before the
         // colon check.
         Parser.Flags = Parser.Flags & ~(ParserState.DisableColon | ParserState.DisableRange);
-        if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Colon )
           Consume( new ColonNode( Parser, Parser.Context ) );
         else
         {
@@ -110,7 +110,7 @@ namespace b
         }
         // A bare semicolon after the colon records an empty branch, which keeps "1: ;" from being
         // read as a missing statement.
-        if( Parser.CurrentToken() == Tokens.TokenKind.Semicolon )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Semicolon )
           Consume( new EmptyStatementNode( Parser, Parser.Context ) );
         else
         {
@@ -121,15 +121,15 @@ namespace b
           SkipSeparator();
         }
       }
-      if( Parser.CurrentToken() == Tokens.TokenKind.Else )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Else )
       {
         Consume( new KeywordNode( Parser, Parser.Context ) );
         while( true )
         {
-          if( Parser.CurrentToken() == Tokens.TokenKind.End )
+          if( Parser.CurrentKind() == Tokens.TokenKind.End )
             break;
 
-          if( Parser.CurrentToken() == Tokens.TokenKind.Var )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Var )
             Add( new VarStatement( Parser ) );
           else
           {
@@ -142,7 +142,7 @@ namespace b
             break;
         }
       }
-      if( Parser.CurrentToken() == Tokens.TokenKind.End )
+      if( Parser.CurrentKind() == Tokens.TokenKind.End )
       {
         KeywordNode endKeyword = new KeywordNode( Parser, Parser.Context );
         Consume( endKeyword );
@@ -157,34 +157,34 @@ namespace b
 
     protected void ParseFor()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       bool isEach = false;
-      if( Parser.CurrentToken() == Tokens.TokenKind.Parallel )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Parallel )
       {
         Add( new KeywordNode( Parser, Parser.Context ) );
         Parser.Advance( this );
       }
-      else if( Parser.CurrentToken() == Tokens.TokenKind.Each )
+      else if( Parser.CurrentKind() == Tokens.TokenKind.Each )
       {
         // isEach is true only when Consume returns the keyword node. The "for each ... from" form
         // below depends on this flag.
         isEach = Consume( new KeywordNode( Parser, Parser.Context ) ) != null;
-        if( Parser.CurrentToken() == Tokens.TokenKind.Parallel )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Parallel )
         {
           Add( new KeywordNode( Parser, Parser.Context ) );
           Parser.Advance( this );
         }
-        if( Parser.CurrentToken() == Tokens.TokenKind.Matching )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Matching )
           Consume( new KeywordNode( Parser, Parser.Context ) );
       }
-      else if( Parser.CurrentToken() == Tokens.TokenKind.Matching )
+      else if( Parser.CurrentKind() == Tokens.TokenKind.Matching )
         Consume( new KeywordNode( Parser, Parser.Context ) );
 
       // In "for each from X", no loop variable is declared at all, so the collection expression is
       // parsed straight away and Variables stays empty.
-      if( isEach && Parser.CurrentToken() == Tokens.TokenKind.From )
+      if( isEach && Parser.CurrentKind() == Tokens.TokenKind.From )
       {
         collection = ParseNode.ParseExpression( Parser );
         Add( collection );
@@ -195,7 +195,7 @@ namespace b
         QualifiedName name;
         // In expression-only contexts any token is accepted as the loop variable name, which
         // matches how Designator treats names in that context.
-        if( Parser.CurrentToken() == Tokens.TokenKind.ContextKeyword || Parser.CurrentToken() == Tokens.TokenKind.Identifier || Parser.Context.IsExpressionOnly )
+        if( Parser.CurrentKind() == Tokens.TokenKind.ContextKeyword || Parser.CurrentKind() == Tokens.TokenKind.Identifier || Parser.Context.IsExpressionOnly )
         {
           name = new QualifiedName( Parser, QualifiedNameMode.Default );
           Consume( name );
@@ -213,7 +213,7 @@ namespace b
         // The loop variable's name is kept in TypeRef, not in a separate name field. VariableType
         // holds the declared type only when a colon follows.
         variable.TypeRef = name;
-        if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Colon )
         {
           Consume( new ColonNode( Parser, Parser.Context ) );
           hasVariables = true;
@@ -222,13 +222,13 @@ namespace b
         }
         // An assignment marks the numeric form "for i := a to b [step c]". Without it, the loop
         // must be an enumeration using "in" or "from".
-        if( Parser.CurrentToken() == Tokens.TokenKind.Assign )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Assign )
         {
           Consume( new OperatorNode( Parser, Parser.Context ) );
           variable.Initializer = ParseNode.ParseExpression( Parser );
           Add( variable.Initializer );
           // "downto" is accepted here, but the error names only "to" as the expected token.
-          if( Parser.CurrentToken() == Tokens.TokenKind.To || Parser.CurrentToken() == Tokens.TokenKind.Downto )
+          if( Parser.CurrentKind() == Tokens.TokenKind.To || Parser.CurrentKind() == Tokens.TokenKind.Downto )
             Consume( new OperatorNode( Parser, Parser.Context ) );
           else
           {
@@ -237,7 +237,7 @@ namespace b
           }
           expression = ParseNode.ParseExpression( Parser );
           Add( expression );
-          if( Parser.CurrentToken() == Tokens.TokenKind.Step )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Step )
           {
             Consume( new KeywordNode( Parser, Parser.Context ) );
             Add( ParseNode.ParseExpression( Parser ) );
@@ -247,14 +247,14 @@ namespace b
         {
           // This "from" branch does not add an OperatorNode for the keyword, unlike the "in"
           // branch. The keyword is left for ParseExpression to handle.
-          if( Parser.CurrentToken() == Tokens.TokenKind.From )
+          if( Parser.CurrentKind() == Tokens.TokenKind.From )
           {
             hasVariables = true;
             collection = ParseNode.ParseExpression( Parser );
           }
           else
           {
-            if( Parser.CurrentToken() == Tokens.TokenKind.In )
+            if( Parser.CurrentKind() == Tokens.TokenKind.In )
               Consume( new OperatorNode( Parser, Parser.Context ) );
             else
             {
@@ -267,7 +267,7 @@ namespace b
           Add( collection );
           // "index" declares a second variable, which counts the iteration. It is appended after
           // the loop variable, so Variables[1] is always the index when present.
-          if( Parser.CurrentToken() == Tokens.TokenKind.Index )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Index )
           {
             Consume( new OperatorNode( Parser, Parser.Context ) );
             variable = new VariableDeclaration();
@@ -277,7 +277,7 @@ namespace b
             variables.Add( variable );
             variable.TypeRef = new QualifiedName( Parser, QualifiedNameMode.Default );
             Add( variable.TypeRef );
-            if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
+            if( Parser.CurrentKind() == Tokens.TokenKind.Colon )
             {
               Consume( new ColonNode( Parser, Parser.Context ) );
               variable.VariableType = new IReturnReference( Parser );
@@ -286,7 +286,7 @@ namespace b
           }
         }
       }
-      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
@@ -309,7 +309,7 @@ namespace b
     /// </summary>
     protected void ParseFieldList()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       VariableDeclaration variable;
@@ -330,7 +330,7 @@ namespace b
           // looping over commas that never come.
           if( hasError )
             return;
-          if( Parser.CurrentToken() == Tokens.TokenKind.Comma )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Comma )
             Consume( new CommaNode( Parser, Parser.Context ) );
           else
             break;
@@ -349,12 +349,12 @@ namespace b
           variables.Add( variable );
           // "matching" may come before each binding name. The keyword is kept in the tree but not
           // recorded on the variable.
-          if( Parser.CurrentToken() == Tokens.TokenKind.Matching )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Matching )
             Consume( new KeywordNode( Parser, Parser.Context ) );
           QualifiedName name;
           // Unlike "for", this form accepts only a plain identifier, even in expression-only
           // contexts.
-          if( Parser.CurrentToken() == Tokens.TokenKind.Identifier )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Identifier )
           {
             name = new QualifiedName( Parser, QualifiedNameMode.Default );
             Consume( name );
@@ -365,25 +365,25 @@ namespace b
             return;
           }
           variable.TypeRef = name;
-          if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Colon )
           {
             Consume( new ColonNode( Parser, Parser.Context ) );
             hasVariables = true;
             variable.VariableType = new IReturnReference( Parser );
             Add( variable.VariableType );
           }
-          if( Parser.CurrentToken() == Tokens.TokenKind.Assign )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Assign )
           {
             Consume( new OperatorNode( Parser, Parser.Context ) );
             variable.Initializer = ParseNode.ParseExpression( Parser );
             Add( variable.Initializer );
           }
-          if( Parser.CurrentToken() == Tokens.TokenKind.Comma )
+          if( Parser.CurrentKind() == Tokens.TokenKind.Comma )
             Consume( new CommaNode( Parser, Parser.Context ) );
           else
             break;
         }
-      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
@@ -400,13 +400,13 @@ namespace b
 
     protected void ParseIf()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       KeywordNode ifKeyword = new KeywordNode( Parser, Parser.Context );
       Add( ifKeyword );
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokens.TokenKind.Then )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Then )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
@@ -422,7 +422,7 @@ namespace b
       }
       // An "else" is taken by the nearest "if" whose then-branch has just been parsed. Nested ifs
       // therefore bind "else" to the innermost one, and each pair is linked for keyword matching.
-      if( Parser.CurrentToken() == Tokens.TokenKind.Else )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Else )
       {
         KeywordNode elseKeyword = new KeywordNode( Parser, Parser.Context );
         Consume( elseKeyword );
@@ -439,7 +439,7 @@ namespace b
 
     protected void ParseAsync()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       if( !IsAtStatementEnd() )
@@ -452,12 +452,12 @@ namespace b
 
     protected void ParseWhile()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
@@ -474,12 +474,12 @@ namespace b
 
     protected void ParseRaise()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       // A raise with no operand ("raise;") is allowed. The operand is parsed only when a statement
       // body actually follows.
-      if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+      if( !IsAtStatementEnd() && Parser.CurrentKind() != Tokens.TokenKind.Semicolon )
       {
         expression = ParseNode.ParseExpression( Parser );
         Add( expression );
@@ -488,7 +488,7 @@ namespace b
 
     protected void ParseRepeat()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       KeywordNode repeatKeyword = new KeywordNode( Parser, Parser.Context );
       Add( repeatKeyword );
       Parser.Advance( this );
@@ -504,7 +504,7 @@ namespace b
         if( hasError )
           return;
 
-        Tokens.TokenKind token = Parser.CurrentToken();
+        Tokens.TokenKind token = Parser.CurrentKind();
         switch( token )
         {
           // "until" ends the loop body, and its condition is the last part of the statement, so
@@ -541,7 +541,7 @@ namespace b
 
     protected void ParseUsing()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       VariableDeclaration variable;
@@ -557,14 +557,14 @@ namespace b
 
         variables.Add( variable );
         variable.TypeRef = new QualifiedName( Parser, QualifiedNameMode.Default );
-        if( Parser.CurrentToken() == Tokens.TokenKind.Colon )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Colon )
         {
           Consume( new ColonNode( Parser, Parser.Context ) );
           hasVariables = true;
           variable.VariableType = new IReturnReference( Parser );
           Add( variable.VariableType );
         }
-        if( Parser.CurrentToken() == Tokens.TokenKind.Assign )
+        if( Parser.CurrentKind() == Tokens.TokenKind.Assign )
         {
           Consume( new OperatorNode( Parser, Parser.Context ) );
           hasVariables = true;
@@ -583,7 +583,7 @@ namespace b
         // child node.
         variable.Initializer = ParseNode.ParseExpression( Parser );
       }
-      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
@@ -600,12 +600,12 @@ namespace b
 
     protected void ParseLocking()
     {
-      keyword = Parser.CurrentToken();
+      keyword = Parser.CurrentKind();
       Add( new KeywordNode( Parser, Parser.Context ) );
       Parser.Advance( this );
       expression = ParseNode.ParseExpression( Parser );
       Add( expression );
-      if( Parser.CurrentToken() == Tokens.TokenKind.Do )
+      if( Parser.CurrentKind() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
       else
       {
@@ -628,7 +628,7 @@ namespace b
     {
       leftExpression = ParseNode.ParseExpression( Parser );
       Add( leftExpression );
-      Tokens.TokenKind terminator = Parser.CurrentToken();
+      Tokens.TokenKind terminator = Parser.CurrentKind();
       // If one of these tokens follows the expression, the statement ends with no assignment. This
       // covers the start of a next statement that has no separating semicolon.
       switch( terminator )
@@ -652,7 +652,7 @@ namespace b
         case Tokens.TokenKind.While:
           return;
       }
-      Tokens.TokenKind operatorToken = Parser.CurrentToken();
+      Tokens.TokenKind operatorToken = Parser.CurrentKind();
       // Only ":=", "+=" and "-=" count as assignment operators. Anything else marks the node as an
       // error and reports it.
       if( operatorToken == Tokens.TokenKind.Assign || operatorToken == Tokens.TokenKind.AddAssign || operatorToken == Tokens.TokenKind.SubtractAssign )
@@ -707,7 +707,7 @@ namespace b
       {
         bool finished;
         SyntaxNode keywordNode;
-        Tokens.TokenKind token = Parser.CurrentToken();
+        Tokens.TokenKind token = Parser.CurrentKind();
         switch( token )
         {
           case Tokens.TokenKind.Identifier:
@@ -734,7 +734,7 @@ namespace b
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+            if( !IsAtStatementEnd() && Parser.CurrentKind() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
           case Tokens.TokenKind.Yield:
@@ -743,13 +743,13 @@ namespace b
             keywordNode = new KeywordNode( Parser, Parser.Context );
             Add( keywordNode );
             Parser.Advance( this );
-            if( !IsAtStatementEnd() && Parser.CurrentToken() != Tokens.TokenKind.Semicolon )
+            if( !IsAtStatementEnd() && Parser.CurrentKind() != Tokens.TokenKind.Semicolon )
               Add( ParseNode.ParseExpression( Parser ) );
             return;
           case Tokens.TokenKind.Break:
           case Tokens.TokenKind.Continue:
 
-            keyword = Parser.CurrentToken();
+            keyword = Parser.CurrentKind();
             Add( new KeywordNode( Parser, Parser.Context ) );
             Parser.Advance( this );
             return;
@@ -771,7 +771,7 @@ namespace b
             return;
           case Tokens.TokenKind.Try:
 
-            keyword = Parser.CurrentToken();
+            keyword = Parser.CurrentKind();
             Add( new TryStatement( Parser ) );
             return;
           case Tokens.TokenKind.Async:
@@ -800,7 +800,7 @@ namespace b
             return;
           case Tokens.TokenKind.Var:
 
-            keyword = Parser.CurrentToken();
+            keyword = Parser.CurrentKind();
             Add( new VarStatement( Parser ) );
             return;
           // "end" and "until" belong to the enclosing block. Returning without consuming them
@@ -811,13 +811,13 @@ namespace b
             return;
           case Tokens.TokenKind.Begin:
 
-            keyword = Parser.CurrentToken();
+            keyword = Parser.CurrentKind();
             KeywordNode beginKeyword = new KeywordNode( Parser, Parser.Context );
             Consume( beginKeyword );
             KeywordNode endKeyword;
             // A "begin end" pair with nothing in between is handled separately, so the statement
             // loop never runs on an empty block.
-            if( Parser.CurrentToken() == Tokens.TokenKind.End )
+            if( Parser.CurrentKind() == Tokens.TokenKind.End )
             {
               endKeyword = new KeywordNode( Parser, Parser.Context );
               Consume( endKeyword );
@@ -837,7 +837,7 @@ namespace b
                   AttachNotification( MessageKind.UnexpectedEndOfFile, BranoMex.Prirara.Compiler.Properties.Resources.ᪧ, MessageSeverity.Value1 );
                   return;
                 }
-                switch( Parser.CurrentToken() )
+                switch( Parser.CurrentKind() )
                 {
                   case Tokens.TokenKind.End:
 
@@ -1079,6 +1079,12 @@ namespace b
   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
   public sealed class Designator : ParseNode
   {
+    private enum DesignatorState
+    {
+      Atom,
+      Suffix,
+    }
+
     /// <summary>
     /// Reads a designator as a state machine. Atom reads one literal, name or "inherited" with its
     /// optional generic arguments, call and indexers. Suffix then takes further calls, indexers, or
@@ -1102,33 +1108,33 @@ namespace b
         switch( state )
         {
           case DesignatorState.Suffix:
-            if( Parser.CurrentToken() == Tokens.TokenKind.OpenParenthesis )
+            if( Parser.CurrentKind() == Tokens.TokenKind.OpenParenthesis )
             {
                 // Colons are re-enabled inside the argument list so that named or typed arguments
                 // still parse inside a case label. The caller's flags are restored afterwards.
                 flags = Parser.Flags;
                 Parser.Flags = Parser.Flags & ~ParserState.DisableColon;
-                Add( new InvocationNode( Parser ) );
+                Add( new ArgumentList( Parser ) );
                 Parser.Flags = flags;
 
               continue;
             }
-            if( Parser.CurrentToken() == Tokens.TokenKind.OpenBracket )
+            if( Parser.CurrentKind() == Tokens.TokenKind.OpenBracket )
             {
-              Add( new IndexerNode( Parser ) );
+              Add( new ArrayBounds( Parser ) );
 
               continue;
             }
             // The colon and range tokens act as member access only when the caller has not
             // disabled them. Case labels rely on this to stop at ":" and "..".
-            if( Parser.CurrentToken() == Tokens.TokenKind.Colon && 0 == (Parser.Flags & ParserState.DisableColon) )
+            if( Parser.CurrentKind() == Tokens.TokenKind.Colon && 0 == (Parser.Flags & ParserState.DisableColon) )
               Consume( new ColonNode( Parser, Parser.Context ) );
             else
-              if( Parser.CurrentToken() == Tokens.TokenKind.DotDot && 0 == (Parser.Flags & ParserState.DisableRange) )
+              if( Parser.CurrentKind() == Tokens.TokenKind.DotDot && 0 == (Parser.Flags & ParserState.DisableRange) )
               
                   Consume( new MemberAccessNode( Parser, Parser.Context ) );              
               else 
-                if( Parser.CurrentToken() == Tokens.TokenKind.Dot )                
+                if( Parser.CurrentKind() == Tokens.TokenKind.Dot )                
                     Consume( new MemberAccessNode( Parser, Parser.Context ) );
                 else return;
             state = DesignatorState.Atom;
@@ -1140,7 +1146,7 @@ namespace b
             // can start an atom, and anything else is reported as a missing expression.
             if( Level == 0 )
             {
-              token = Parser.CurrentToken();
+              token = Parser.CurrentKind();
               isString = token == Tokens.TokenKind.StringLiteral || token == Tokens.TokenKind.CharLiteral;
             }
             else
@@ -1156,7 +1162,7 @@ namespace b
             {
               if( Level == 0 )
               {
-                token = Parser.CurrentToken();
+                token = Parser.CurrentKind();
                 isConstant = token == Tokens.TokenKind.IntegerLiteral || token == Tokens.TokenKind.HexLiteral
                   || token == Tokens.TokenKind.FloatLiteral || token == Tokens.TokenKind.CharCode
                   || token == Tokens.TokenKind.Nil || token == Tokens.TokenKind.True
@@ -1166,7 +1172,7 @@ namespace b
                 isConstant = false;
               if( isConstant )
               {
-                node = new ConstantNode( Parser, Parser.Context );
+                node = new LiteralNode( Parser, Parser.Context );
                 Add( node );
                 Parser.Advance( this );
                 parsed = true;
@@ -1177,13 +1183,13 @@ namespace b
                   isName = true;
                 else
                 {
-                  token = Parser.CurrentToken();
+                  token = Parser.CurrentKind();
                   isName = token == Tokens.TokenKind.Identifier || token == Tokens.TokenKind.Self
                     || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier;
                 }
                 if( isName )
                 {
-                  if( Parser.CurrentToken() == Tokens.TokenKind.Inherited )
+                  if( Parser.CurrentKind() == Tokens.TokenKind.Inherited )
                   {
                     node = new InheritedNode( Parser, Parser.Context );
                     Add( node );
@@ -1200,7 +1206,7 @@ namespace b
             }
             if( parsed )
             {
-              if( Parser.CurrentToken() == Tokens.TokenKind.LessThan )
+              if( Parser.CurrentKind() == Tokens.TokenKind.LessThan )
               {
                 // "<" may be a generic argument list or a less-than operator. The position is
                 // saved so that an invalid generic parse rewinds and leaves "<" for the expression
@@ -1215,34 +1221,34 @@ namespace b
               // A call directly after a name swallows any indexers that follow it, as in
               // "f(x)[0][1]". Literals never take a call here.
               if( ( node is NameNode || node is GenericNameNode ) &&
-                 Parser.CurrentToken() == Tokens.TokenKind.OpenParenthesis )
+                 Parser.CurrentKind() == Tokens.TokenKind.OpenParenthesis )
               {
                 if( genericArguments != null && genericArguments.IsValid )
                   Add( genericArguments );
                 flags = Parser.Flags;
                 Parser.Flags = Parser.Flags & ~ParserState.DisableColon;
-                Add( new InvocationNode( Parser ) );
+                Add( new ArgumentList( Parser ) );
                 Parser.Flags = flags;
                 while( true )
                 {
-                  if( Parser.CurrentToken() != Tokens.TokenKind.OpenBracket )
+                  if( Parser.CurrentKind() != Tokens.TokenKind.OpenBracket )
                   { break; }
-                  Add( new IndexerNode( Parser ) );
+                  Add( new ArrayBounds( Parser ) );
                 }
               }
               else
                 if( ( node is NameNode || node is InheritedNode || node is GenericNameNode ) &&
-                    Parser.CurrentToken() == Tokens.TokenKind.OpenBracket )
+                    Parser.CurrentKind() == Tokens.TokenKind.OpenBracket )
                 {
                   if( genericArguments != null && genericArguments.IsValid )
                     Add( genericArguments );
-                  Add( new IndexerNode( Parser ) );
+                  Add( new ArrayBounds( Parser ) );
                   
                   while( true )
                   {
-                    if( Parser.CurrentToken() != Tokens.TokenKind.OpenBracket )
+                    if( Parser.CurrentKind() != Tokens.TokenKind.OpenBracket )
                     { break; }
-                    Add( new IndexerNode( Parser ) );
+                    Add( new ArrayBounds( Parser ) );
                   }
                 }
                 else
@@ -1308,8 +1314,8 @@ namespace b
                 builder.Append( node.ToString() );
             }
             else
-              if( ( (InvocationNode) node ).Selector != null )
-                builder.Append( ( (InvocationNode) node ).Selector.GetString( false ) );
+              if( ( (ArgumentList) node ).Selector != null )
+                builder.Append( ( (ArgumentList) node ).Selector.GetString( false ) );
               else
               break;
           }

@@ -32,7 +32,7 @@ public sealed class KeywordTry : SyntaxNode
             // KeywordTryExcept and KeywordTryFinally return with the current token still on the
             // keyword that stopped them, so the checks below see 'finally', 'except' or 'end'
             // unconsumed.
-            switch (Parser.CurrentToken())
+            switch (Parser.CurrentKind())
             {
                 case Tokens.TokenKind.Except:
                     {
@@ -41,21 +41,21 @@ public sealed class KeywordTry : SyntaxNode
                         Add(block);
                         seenExcept = true;
 
-                        if (Parser.CurrentToken() == Tokens.TokenKind.Finally)
+                        if (Parser.CurrentKind() == Tokens.TokenKind.Finally)
                         {
                             // A second 'finally' after one was already seen is skipped up to 'end'
                             // and reported; a first one just lets the loop go round again.
                             if (seenFinally)
                             {
                                 SkipToToken(Tokens.TokenKind.End, true);
-                                LastChild().ReportIssue(IssueKind.Syntax, "Extra 'finally' block", IssueSeverity.Warning);
+                                LastChild().AttachNotification(MessageKind.Syntax, "Extra 'finally' block", MessageSeverity.Warning);
                             }
                         }
                         else
                         {
                             // When the section ended on 'end', the closing marker belongs to the
                             // inner block, not to the try node.
-                            if (Parser.CurrentToken() == Tokens.TokenKind.End)
+                            if (Parser.CurrentKind() == Tokens.TokenKind.End)
                             {
                                 endContent = new TryContent(Parser, Parser.Last);
                                 block.Add(endContent);
@@ -73,19 +73,19 @@ public sealed class KeywordTry : SyntaxNode
                         Add(block);
                         seenFinally = true;
 
-                        if (Parser.CurrentToken() == Tokens.TokenKind.Except)
+                        if (Parser.CurrentKind() == Tokens.TokenKind.Except)
                         {
                             // Unlike the duplicate finally above, a duplicate except is reported
                             // as an error rather than a warning.
                             if (seenExcept)
                             {
                                 SkipToToken(Tokens.TokenKind.End, true);
-                                LastChild().ReportIssue(IssueKind.Syntax, "Extra 'except' block", IssueSeverity.Error);
+                                LastChild().AttachNotification(MessageKind.Syntax, "Extra 'except' block", MessageSeverity.Error);
                             }
                         }
                         else
                         {
-                            if (Parser.CurrentToken() == Tokens.TokenKind.End)
+                            if (Parser.CurrentKind() == Tokens.TokenKind.End)
                             {
                                 endContent = new TryContent(Parser, Parser.Last);
                                 block.Add(endContent);
@@ -212,7 +212,7 @@ public sealed class KeywordTryExcept : SyntaxNode
 			bool seenStatement = false;
 
 			while (true)
-				switch (Parser.CurrentToken())
+				switch (Parser.CurrentKind())
 				{
 					case Tokens.TokenKind.Finally:
 						return;
@@ -225,13 +225,13 @@ public sealed class KeywordTryExcept : SyntaxNode
 						break;
 
 					default:
-						if (Parser.CurrentToken() == Tokens.TokenKind.On)
+						if (Parser.CurrentKind() == Tokens.TokenKind.On)
 						{
 							// An 'on' clause after a plain statement is reported and the rest of
 							// the section is skipped to 'end'.
 							if (seenStatement)
 							{
-								ReportIssue(IssueKind.Syntax, Resources.__n15f7bc604f70e3d49e8e055d, IssueSeverity.Error);
+								AttachNotification(MessageKind.Syntax, Resources.__n15f7bc604f70e3d49e8e055d, MessageSeverity.Error);
 								SkipToToken(Tokens.TokenKind.End, true);
 							}
 							else
@@ -245,7 +245,7 @@ public sealed class KeywordTryExcept : SyntaxNode
 						if (seenOn)
 						{
 							SkipStatement(true);
-							LastChild().ReportIssue(IssueKind.Syntax, Resources.__n55cb439adcc4f93b6e08bfc1, IssueSeverity.Error);
+							LastChild().AttachNotification(MessageKind.Syntax, Resources.__n55cb439adcc4f93b6e08bfc1, MessageSeverity.Error);
 						}
 						else
 						{
@@ -299,7 +299,7 @@ public sealed class KeywordTryFinally : SyntaxNode
         Parser.Advance(this);
 
         while (true)
-            switch (Parser.CurrentToken())
+            switch (Parser.CurrentKind())
             {
                 case Tokens.TokenKind.Except:
                     return;

@@ -63,18 +63,18 @@ namespace b
             // "reference to" must be followed by function, method, procedure or delegate. The loop
             // does not check this keyword when the prefix is absent, and takes whatever token is
             // current as the keyword.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Reference)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Reference)
             {
                 // AddToken moves the scanner forward, since the next check reads the token after
                 // "reference".
                 AddToken(new KeywordNode(Scanner, Scanner.Current));
-                if (Scanner.CurrentToken() != Tokens.TokenKind.To)
+                if (Scanner.CurrentKind() != Tokens.TokenKind.To)
                 {
                     ReportExpected(Tokens.TokenKind.To, MessageSeverity.Value1);
                     return;
                 }
                 AddToken(new KeywordNode(Scanner, Scanner.Current));
-                token = Scanner.CurrentToken();
+                token = Scanner.CurrentKind();
                 if (!(token == Tokens.TokenKind.Function || token == Tokens.TokenKind.Method || token == Tokens.TokenKind.Procedure || token == Tokens.TokenKind.Delegate))
                 {
                     ReportExpected(Tokens.TokenKind.Method, MessageSeverity.Value1);
@@ -86,12 +86,12 @@ namespace b
             // paren.
             AddChild(new KeywordNode(Scanner, Scanner.Current));
             Scanner.NextToken(this);
-            if (Scanner.CurrentToken() == Tokens.TokenKind.OpenParen)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.OpenParen)
             {
                 _inner = new ParameterList(Scanner);
                 AddChild(_inner);
             }
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Colon)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Colon)
             {
                 AddToken(new TokenNode(Scanner, Scanner.Current));
                 // Attributes between the colon and the result type belong to the return value, so
@@ -102,10 +102,10 @@ namespace b
             }
             // "of object" must be complete. A bare "of" reports an error and recovers, and the
             // rest of the declaration is not parsed.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Of)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Of)
             {
                 AddToken(new KeywordNode(Scanner, Scanner.Current));
-                if (Scanner.CurrentToken() == Tokens.TokenKind.Object)
+                if (Scanner.CurrentKind() == Tokens.TokenKind.Object)
                     AddToken(new KeywordNode(Scanner, Scanner.Current));
                 else
                 {
@@ -116,15 +116,15 @@ namespace b
             }
             // Stdcall, cdecl and safecall are skipped without creating nodes, so they leave no
             // trace in the tree and change nothing in the members built from it.
-            token = Scanner.CurrentToken();
+            token = Scanner.CurrentKind();
             while (token == Tokens.TokenKind.Stdcall || token == Tokens.TokenKind.Cdecl || token == Tokens.TokenKind.Safecall)
             {
                 Scanner.Skip();
-                token = Scanner.CurrentToken();
+                token = Scanner.CurrentKind();
             }
             // The semicolon is required. Without it the parser recovers, and a following
             // deprecated directive is not read.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Semicolon)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Semicolon)
                 AddToken(new SeparatorNode(Scanner, Scanner.Current));
             else
             {
@@ -133,7 +133,7 @@ namespace b
                 return;
             }
             // Deprecated is only recognised after the semicolon.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Deprecated)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Deprecated)
             {
                 Directive = new DirectiveNode(Scanner);
                 AddChild(Directive);
