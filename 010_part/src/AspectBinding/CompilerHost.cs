@@ -14,17 +14,17 @@ namespace AspectBinding
         ///////////////////////////////////////////////////////////////////////
         // Fields
 
-        internal Semantics.CompilerProject Context;
+        internal ᅂ.CompilerProject Context;
         private AttributeApplier scope;
         private Dictionary<CodeModel.ModelElement, TypeWrapperBase> wrappers; // element mapping
-        private Semantics.ScopeContext currentScope;
+        private ScopeContext currentScope;
         private ڄ.SourceLocation currentPosition;
-        private Parsing.Tokenizer typeParser;
+        private ڄ.Engine typeParser;
 
         ///////////////////////////////////////////////////////////////////////
         // ctor
 
-        public CompilerHost(Semantics.CompilerProject project)
+        public CompilerHost(ᅂ.CompilerProject project)
         {
             Context = project;
 
@@ -130,24 +130,25 @@ namespace AspectBinding
             {
                 switch (type.Kind)
                 {
-                    case ڄ.TypeKind.Simple:
-                        wrapper = new ElementBase(this, type);
+                    case ڄ.TypeKind.Regular:
+                        // A class declared in source gets the definition adapter, any other named
+                        // type the plain one.
+                        if (type is ڄ.ClassSymbol)
+                            wrapper = new TypeDefinitionAdapter(this, (ڄ.ClassSymbol)type);
+                        else
+                            wrapper = new ElementBase(this, type);
                         break;
                     case ڄ.TypeKind.GenericInstance:
                         wrapper = new GenericInstanceAdapter(this, type);
                         break;
                     case ڄ.TypeKind.GenericParameter:
-                    case ڄ.TypeKind.TypeGenericParameter:
-                    case ڄ.TypeKind.MethodGenericParameter:
+                    case ڄ.TypeKind.GenericFreeParameter:
                         // Generic parameter kinds get a richer adapter only when the symbol is an
                         // actual GenericParam. Otherwise the plain parameter adapter is used.
                         if (type is BranoMex.Prirara.Compiler.GenericParam)
                             wrapper = new GenericParameterAdapter(this, (BranoMex.Prirara.Compiler.GenericParam)type);
                         else
                             wrapper = new TypeParameterAdapter(this, type);
-                        break;
-                    case ڄ.TypeKind.Class:
-                        wrapper = new TypeDefinitionAdapter(this, (ڄ.ClassSymbol)type);
                         break;
                     case ڄ.TypeKind.Array:
                         wrapper = new ArrayTypeAdapter(this, type);
@@ -158,7 +159,7 @@ namespace AspectBinding
                     case ڄ.TypeKind.Pointer:
                         wrapper = new PointerTypeAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.Reference:
+                    case ڄ.TypeKind.ByRef:
                         wrapper = new ReferenceTypeAdapter(this, type);
                         break;
                     case ڄ.TypeKind.Modified:
@@ -210,11 +211,11 @@ namespace AspectBinding
             if (!wrappers.TryGetValue(field, out wrapper))
             {
                 if (field is ڄ.FieldSymbol)
-                    wrapper = new FieldAdapter(this, (ڄ.FieldSymbol)field);
+                    wrapper = new FieldDefinition(this, (ڄ.FieldSymbol)field);
                 else if (field.ElementKind == ڄ.MemberKind.Constant)
-                    wrapper = new ConstantFieldAdapter(this, field);
+                    wrapper = new ConstantDefinition(this, field);
                 else
-                    wrapper = new FieldSymbolAdapter(this, field);
+                    wrapper = new MemberBase(this, field);
                 wrappers.Add(field, wrapper);
             }
             return (IField)wrapper;
@@ -289,9 +290,9 @@ namespace AspectBinding
             if (!wrappers.TryGetValue(parameter, out wrapper))
             {
                 if (parameter is CodeModel.SymbolDefinition)
-                    wrapper = new ParameterDefinitionAdapter(this, (CodeModel.SymbolDefinition)parameter);
+                    wrapper = new ParameterDefinition(this, (CodeModel.SymbolDefinition)parameter);
                 else
-                    wrapper = new ParameterAdapter(this, parameter);
+                    wrapper = new ParameterReference(this, parameter);
                 wrappers.Add(parameter, wrapper);
             }
             return (IParameter)wrapper;
@@ -317,7 +318,7 @@ namespace AspectBinding
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(declaration, out wrapper))
             {
-                wrapper = new AttributeDefinitionAdapter(this, displayContext, declaration, owner);
+                wrapper = new AttributeWrapper(this, displayContext, declaration, owner);
                 wrappers.Add(declaration, wrapper);
             }
             return (IAttributeDefinition)wrapper;
@@ -351,7 +352,7 @@ namespace AspectBinding
                         // Both integer division and ordinary division map to the single Div
                         // operator, so the distinction is not carried across.
                         case ڄ.OperatorKind.IntegerDivide:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Div);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Divide);
                         case ڄ.OperatorKind.Equal:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Equal);
                         case ڄ.OperatorKind.Greater:
@@ -363,7 +364,7 @@ namespace AspectBinding
                         case ڄ.OperatorKind.Implies:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Implies);
                         case ڄ.OperatorKind.Divide:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Div);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Divide);
                         case ڄ.OperatorKind.NotIn:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotIn);
                         case ڄ.OperatorKind.Is:
@@ -373,9 +374,9 @@ namespace AspectBinding
                         case ڄ.OperatorKind.LessOrEqual:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.LessOrEqual);
                         case ڄ.OperatorKind.Modulo:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Mod);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Modulus);
                         case ڄ.OperatorKind.Multiply:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Mul);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Multiply);
                         case ڄ.OperatorKind.NotEqual:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotEqual);
                         case ڄ.OperatorKind.In:
@@ -383,11 +384,11 @@ namespace AspectBinding
                         case ڄ.OperatorKind.Or:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Or);
                         case ڄ.OperatorKind.Subtract:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Sub);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Subtract);
                         case ڄ.OperatorKind.ShiftLeft:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Shl);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.ShiftLeft);
                         case ڄ.OperatorKind.ShiftRight:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Shr);
+                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.ShiftRight);
                         default:
                             return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Xor);
                     }
@@ -573,7 +574,7 @@ namespace AspectBinding
                         if (call.Method != null && call.Method.DeclaringType.IsDelegate || (call.SelfType != null && call.SelfType.IsDelegate && parameters.Length == 2))
                         {
                             // invoke constructor case -> first param into self.
-                            if (parameters[1].Kind == ValueKind.ProcPointer && parameters[0].Kind != ValueKind.Nil)
+                            if (parameters[1].Kind == ValueKind.ProcPtr && parameters[0].Kind != ValueKind.Nil)
                                 ((ProcPtrValue)parameters[1]).Self = parameters[0];
                             parameters = new Value[] { parameters[1] };
                         }
@@ -606,7 +607,7 @@ namespace AspectBinding
                     return new SubArrayValue(ToCirrusValue(slice.Target), sliceParameters);
 
                 default:
-                    Context.ReportError(expression, Semantics.OpCode.ValueNotSupportedInAspect, "");
+                    Context.ReportError(expression, Metadata.OpCode.ValueNotSupportedInAspect, "");
                     // Marking the build fatal ensures compilation stops even though conversion
                     // goes on with an undefined value.
                     Context.HasFatalError = true;
@@ -634,8 +635,8 @@ namespace AspectBinding
             ڄ.ExpressionNode result;
             switch (value.Kind)
             {
-                case ValueKind.NamedLocal:
-                    string name1 = ڄ.Helpers.Normalize(((NamedLocalValue)value).Name);
+                case ValueKind.NamedLocalValue:
+                    string name1 = ڄ.Helpers.NormalizeTypeName(((NamedLocalValue)value).Name);
                     // The search goes from the innermost enclosing node outward, so an inner
                     // declaration shadows an outer one with the same normalized name.
                     for (CodeModel.ElementBase2 currItem0 = element; currItem0 != null; currItem0 = currItem0.Parent)
@@ -714,7 +715,7 @@ namespace AspectBinding
                     result = new ڄ.LocalVariableExpression(null, UnwrapType(((TypeValue)value).Type));
                     break;
 
-                case ValueKind.Local:
+                case ValueKind.LocalVar:
                     // The local index has to fall within the method's local list. For example,
                     // with 3 locals only 0 to 2 are accepted.
                     if (!(displayContext is ڄ.MethodDefinition) || ((LocalValue)value).LocalNo < 0 || ((LocalValue)value).LocalNo >= ((ڄ.MethodDefinition)displayContext).Locals.Count)
@@ -722,7 +723,7 @@ namespace AspectBinding
                     result = new ڄ.ConstantHandle(((LocalValue)value).LocalNo);
                     break;
 
-                case ValueKind.BeginLocal:
+                case ValueKind.BeginLocalVar:
                     ڄ.ExpressionNode beginItemValue = null;
                     for (CodeModel.ElementBase2 value0 = element; value0 != null; value0 = value0.Parent)
                         if (value0.Data is BeginStatement)
@@ -742,7 +743,7 @@ namespace AspectBinding
                     result = beginItemValue;
                     break;
 
-                case ValueKind.ExceptLocal:
+                case ValueKind.ExceptLocalVar:
                     ڄ.ExpressionNode exceptItemValue = null;
                     for (CodeModel.ElementBase2 value1 = element; value1 != null; value1 = value1.Parent)
                         if (value1.Data == ((ExceptLocalValue)value).Statement)
@@ -755,7 +756,7 @@ namespace AspectBinding
                     result = exceptItemValue;
                     break;
 
-                case ValueKind.UsingLocal:
+                case ValueKind.UsingLocalVar:
                     ڄ.ExpressionNode usingItemValue = null;
                     for (CodeModel.ElementBase2 value2 = element; value2 != null; value2 = value2.Parent)
                         if (value2.Data == ((UsingLocalValue)value).Statement)
@@ -770,7 +771,7 @@ namespace AspectBinding
                     result = usingItemValue;
                     break;
 
-                case ValueKind.LockingLocal:
+                case ValueKind.LockingLocalVar:
                     ڄ.ExpressionNode lockingItemValue = null;
                     for (CodeModel.ElementBase2 value3 = element; value3 != null; value3 = value3.Parent)
                         if (value3.Data == ((LockingLocalValue)value).Statement)
@@ -783,7 +784,7 @@ namespace AspectBinding
                     result = lockingItemValue;
                     break;
 
-                case ValueKind.WithLocal:
+                case ValueKind.WithLocalVar:
                     for (CodeModel.ElementBase2 value4 = element; value4 != null; value4 = value4.Parent)
                         if (value4.Kind == CodeModel.NodeKind2.With)
                         {
@@ -797,7 +798,7 @@ namespace AspectBinding
                         }
                     throw new CirrusException(Resources.FormatResource05(((WithLocalValue)value).Item.Name));
 
-                case ValueKind.ForLocal:
+                case ValueKind.ForLocalVar:
                     ڄ.ExpressionNode forItemValue = null;
                     for (CodeModel.ElementBase2 value5 = element; value5 != null; value5 = value5.Parent)
                         if (value5.Data == ((ForLocalValue)value).Statement)
@@ -810,7 +811,7 @@ namespace AspectBinding
                     result = forItemValue;
                     break;
 
-                case ValueKind.ForInLocal:
+                case ValueKind.ForInLocalVar:
                     ڄ.ExpressionNode forInItemValue = null;
                     for (CodeModel.ElementBase2 value6 = element; value6 != null; value6 = value6.Parent)
                         if (value6.Data == ((ForInLocalValue)value).Statement)
@@ -825,7 +826,7 @@ namespace AspectBinding
                     result = forInItemValue;
                     break;
 
-                case ValueKind.Param:
+                case ValueKind.ParamVar:
                     // The parameter number must fall inside the context's signature. With no
                     // context at all, any parameter number is rejected.
                     if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= displayContext.Signature.Count)
@@ -892,7 +893,7 @@ namespace AspectBinding
                         if (displayContext is ڄ.MethodDefinition)
                         {
                             if (!((ڄ.MethodDefinition)displayContext).IsStatic)
-                                result = Semantics.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new Prirara.Compiler.NullExpression());
+                                result = ᅂ.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new Prirara.Compiler.NullExpression());
                             else
                                 typeOf1.Type = ((ڄ.MethodDefinition)displayContext).OwnerType;
                         }
@@ -921,7 +922,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.FieldOf:
-                    result = new Prirara.Compiler.AssignmentExpression(UnwrapType(((FieldOfValue)value).Type), ((FieldSymbolAdapter)((FieldOfValue)value).Field).Field);
+                    result = new Prirara.Compiler.AssignmentExpression(UnwrapType(((FieldOfValue)value).Type), ((MemberBase)((FieldOfValue)value).Field).field);
                     break;
 
                 case ValueKind.Length:
@@ -930,7 +931,7 @@ namespace AspectBinding
                     Prirara.Compiler.CastExpression result0 = new Prirara.Compiler.CastExpression(length0, type1);
                     // Length values are checked right away. A failed check yields null instead of
                     // an exception.
-                    if (!Semantics.ExpressionChecker.Check(Context, GetScope(displayContext), result0))
+                    if (!ᅂ.CallBinder.Ⲝ(Context, GetScope(displayContext), result0))
                         return null;
                     result = result0;
                     break;
@@ -939,19 +940,19 @@ namespace AspectBinding
                     result = new Prirara.Compiler.ReturnExpression(UnwrapType(((SizeOfValue)value).Type));
                     break;
 
-                case ValueKind.Static:
-                    result = new ڄ.FieldAccessExpression(((FieldSymbolAdapter)((StaticValue)value).Field).Field, UnwrapType(((StaticValue)value).Type));
+                case ValueKind.StaticVar:
+                    result = new ڄ.FieldAccessExpression(((MemberBase)((StaticValue)value).Field).field, UnwrapType(((StaticValue)value).Type));
                     break;
 
-                case ValueKind.Field:
-                    result = new ڄ.ParamRefNode(((FieldSymbolAdapter)((FieldValue)value).Field).Field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
+                case ValueKind.FieldVar:
+                    result = new ڄ.ParamRefNode(((MemberBase)((FieldValue)value).Field).field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
                     break;
 
                 case ValueKind.IIf:
                     ڄ.ConditionalExpression result1 = new ڄ.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
                     // The conditional is checked in a scope resolved for the current context.
-                    currentScope = Semantics.ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
-                    Semantics.ExpressionChecker.Check(Context, currentScope, result1);
+                    currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
+                    ᅂ.CallBinder.Ⲝ(Context, currentScope, result1);
                     result = result1;
                     break;
 
@@ -984,7 +985,7 @@ namespace AspectBinding
                     result = result2;
                     break;
 
-                case ValueKind.Binary:
+                case ValueKind.BinValueOp:
                     ڄ.OperatorKind op;
                     switch (((BinaryValue)value).Operator)
                     {
@@ -996,7 +997,7 @@ namespace AspectBinding
                             break;
                         // Div always becomes integer division, so the reverse mapping does not
                         // restore a plain Divide.
-                        case BinaryOperator.Div:
+                        case BinaryOperator.Divide:
                             op = ڄ.OperatorKind.IntegerDivide;
                             break;
                         case BinaryOperator.Equal:
@@ -1017,10 +1018,10 @@ namespace AspectBinding
                         case BinaryOperator.LessOrEqual:
                             op = ڄ.OperatorKind.LessOrEqual;
                             break;
-                        case BinaryOperator.Mod:
+                        case BinaryOperator.Modulus:
                             op = ڄ.OperatorKind.Modulo;
                             break;
-                        case BinaryOperator.Mul:
+                        case BinaryOperator.Multiply:
                             op = ڄ.OperatorKind.Multiply;
                             break;
                         case BinaryOperator.NotEqual:
@@ -1029,13 +1030,13 @@ namespace AspectBinding
                         case BinaryOperator.Or:
                             op = ڄ.OperatorKind.Or;
                             break;
-                        case BinaryOperator.Shl:
+                        case BinaryOperator.ShiftLeft:
                             op = ڄ.OperatorKind.ShiftLeft;
                             break;
-                        case BinaryOperator.Shr:
+                        case BinaryOperator.ShiftRight:
                             op = ڄ.OperatorKind.ShiftRight;
                             break;
-                        case BinaryOperator.Sub:
+                        case BinaryOperator.Subtract:
                             op = ڄ.OperatorKind.Subtract;
                             break;
                         case BinaryOperator.In:
@@ -1062,7 +1063,7 @@ namespace AspectBinding
                     if (((BinaryValue)value).Right == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
                     // Resolution may replace the node through the ref argument, for example with
                     // an operator call. Failure is fatal for the build.
-                    if (!Semantics.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref binResult, null))
+                    if (!ᅂ.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref binResult, null))
                     {
                         Context.HasFatalError = true;
                         return null;
@@ -1070,7 +1071,7 @@ namespace AspectBinding
                     result = binResult;
                     break;
 
-                case ValueKind.Unary:
+                case ValueKind.UnValueOp:
                     ڄ.OperatorKind opk;
                     switch (((UnaryValue)value).Operator)
                     {
@@ -1099,7 +1100,7 @@ namespace AspectBinding
                     if (((UnaryValue)value).SubValue == null) throw new CirrusException(Resources.FormatResource03("null", "null"));
 
                     ڄ.ExpressionNode unResult = new ڄ.UnaryNode(BuildValue(displayContext, element, ((UnaryValue)value).SubValue), UnwrapType(((UnaryValue)value).Type), opk);
-                    if (!Semantics.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
+                    if (!ᅂ.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
                     {
                         Context.HasFatalError = true;
                         return null;
@@ -1116,12 +1117,12 @@ namespace AspectBinding
                     result = arrayValue;
                     break;
 
-                case ValueKind.ProcPointer:
+                case ValueKind.ProcPtr:
                     ڄ.MethodCallNode procPointer = new ڄ.MethodCallNode();
                     if (((ProcPtrValue)value).Method != null)
                         procPointer.Method = ((MethodAdapter)((ProcPtrValue)value).Method).Method;
                     else
-                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.Helpers.Normalize(((ProcPtrValue)value).Name));
+                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.Helpers.NormalizeTypeName(((ProcPtrValue)value).Name));
                     procPointer.Self = BuildValue(displayContext, element, ((ProcPtrValue)value).Self);
                     // A nil receiver is dropped so that the pointer is treated as unbound.
                     if (procPointer.Self != null && procPointer.Self.ValueKind == ڄ.ValueKind.Nil)
@@ -1189,10 +1190,10 @@ namespace AspectBinding
                     // overload checking.
                     if (type2 != null && type2.IsDelegate)
                     {
-                        if (!Semantics.ExpressionChecker.CheckDelegateCreation(Context, GetScope(displayContext), newProcCtorResult))
+                        if (!ᅂ.CallBinder.CheckDelegateCreation(Context, GetScope(displayContext), newProcCtorResult))
                             return null;
                     }
-                    else if (!Semantics.ExpressionChecker.CheckCall(Context, GetScope(displayContext), newProcCtorResult))
+                    else if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), newProcCtorResult))
                         return null;
                     result = newProcCtorResult;
                     break;
@@ -1265,14 +1266,14 @@ namespace AspectBinding
                                 if (procResult.Method.MethodKind == ڄ.MethodKind2.Constructor)
                                     parentType.GetConstructors(filter, candidates);
                                 else
-                                    parentType.GetMethods(filter, procResult.Method.NormalizedName, candidates);
+                                    parentType.GetMethods(filter, procResult.Method.UpperName, candidates);
                                 Context.FilterByTypeArguments(null, procResult.Method.DeclaringType.SelfType, candidates, procResult.Method, null);
                                 if (candidates.Count != 0)
                                     procResult.Method = candidates.GetItem(0);
                             }
                         }
                     }
-                    if (!Semantics.ExpressionChecker.CheckCall(Context, GetScope(displayContext), procResult))
+                    if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), procResult))
                         return null;
                     result = procResult;
                     break;
@@ -1299,7 +1300,7 @@ namespace AspectBinding
             CodeModel.ElementBase2 element;
             switch (statement.Kind)
             {
-                case StatementKind.Placeholder:
+                case StatementKind.PlaceHolder:
                     element = placeholder;
                     break;
                 case StatementKind.Begin:
@@ -1370,7 +1371,7 @@ namespace AspectBinding
             cbIn1.Position.Assign(currentPosition);
             cbIn1.Type = UnwrapType(statement.Type);
             cbIn1.Name = statement.Name;
-            cbIn1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cbIn1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             fiiItem.Body = cbIn1;
 
             fiiItem.IsNegated = statement.Matching;
@@ -1378,9 +1379,9 @@ namespace AspectBinding
             // The source is built with the loop node as parent, so it can already see locals of
             // enclosing statements.
             ڄ.ExpressionNode in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref in1))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, in1))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
 
             fiiItem.Guard = in1;
@@ -1394,7 +1395,7 @@ namespace AspectBinding
                 cbIn1.Position.Assign(currentPosition);
                 cbIn1.Type = UnwrapType(statement.IndexType);
                 cbIn1.Name = statement.IndexName;
-                cbIn1.NormalizedName = ڄ.Helpers.Normalize(statement.IndexName);
+                cbIn1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.IndexName);
                 fiiItem.Tail = cbIn1;
 
                 fiiItem.Alternative = new ڄ.ExpressionWrapper(cbIn1); // loop-local index variable
@@ -1412,28 +1413,28 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             forItem.Body = cb1;
             forItem.Right = new ڄ.ExpressionWrapper(cb1); // loop-local iterator variable
 
             ڄ.ExpressionNode start = BuildValue(displayContext, forItem, statement.Start);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref start))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, start))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
             forItem.Condition = start;
             ڄ.ExpressionNode end = BuildValue(displayContext, forItem, statement.End);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref end))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, end))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
             forItem.Left = end;
             if (statement.Step != null)
             {
                 ڄ.ExpressionNode step = BuildValue(displayContext, forItem, statement.Step);
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref step))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, step))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
                 forItem.Result = step;
             }
@@ -1455,12 +1456,12 @@ namespace AspectBinding
                 cb1.Position.Assign(currentPosition);
                 cb1.Type = UnwrapType(item.Type);
                 cb1.Name = item.Name;
-                cb1.NormalizedName = ڄ.Helpers.Normalize(item.Name);
+                cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(item.Name);
                 cb1.Data = item;
                 ڄ.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
                 cb1.Value = val;
                 withItem.Add(cb1);
@@ -1468,7 +1469,7 @@ namespace AspectBinding
             withItem.Code = BuildStatement(withItem, displayContext, statement.Body, placeholder);
             // Lowering runs after the body is built, because the body may refer to the with items
             // through their Data links.
-            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.With, withItem);
+            ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Tokens.TokenKind.With, withItem);
             for (int i = 0; i < statement.Items.Count; i++)
                 withItem[i].Data = null;
             return withItem;
@@ -1479,9 +1480,9 @@ namespace AspectBinding
             CodeModel.ExprNodeF caseItem = new CodeModel.ExprNodeF(parent);
             caseItem.Data = statement;
             ڄ.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
             caseItem.Selector = what;
             caseItem.Visibility = CodeModel.Visibility2.Both;
@@ -1497,9 +1498,9 @@ namespace AspectBinding
                 {
                     CodeModel.CaseLabel literal = item.Add();
                     what = BuildValue(displayContext, caseItem, ci.Values[j]);
-                    if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+                    if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
-                    if (!Semantics.ExpressionChecker.Check(Context, currentScope, what))
+                    if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
                     if (what != null && what.ValueKind == ڄ.ValueKind.Range)
                     {
@@ -1521,17 +1522,17 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             usingItem.Add(cb1);
 
             usingItem.Code = BuildStatement(usingItem, displayContext, statement.Body, placeholder);
-            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.Using, usingItem);
+            ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Tokens.TokenKind.Using, usingItem);
             return usingItem;
         }
 
@@ -1543,17 +1544,17 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.Normalize(statement.Name);
+            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, val))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             lockingItem.Add(cb1);
 
             lockingItem.Code = BuildStatement(lockingItem, displayContext, statement.Body, placeholder);
-            Semantics.ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Parsing.TokenKind.Locking, lockingItem);
+            ExpressionVerifier.LowerSpecialCall(Context, GetScope(displayContext), Tokens.TokenKind.Locking, lockingItem);
             return lockingItem;
         }
 
@@ -1576,9 +1577,9 @@ namespace AspectBinding
                 {
                     CodeModel.ExceptHandler exceptItem = tryItem.Symbol.Add();
                     ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
-                    if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                    if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
-                    if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+                    if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
                     exceptItem.Condition = condition;
                     exceptItem.ExceptionType = UnwrapType(statement.Except[i].Type);
@@ -1589,7 +1590,7 @@ namespace AspectBinding
                         // to the handler body through ExceptionVariable.
                         exceptItem.ExceptionVariable = new ڄ.ExpressionWrapper(name);
                         name.Name = statement.Except[i].Name;
-                        name.NormalizedName = ڄ.Helpers.Normalize(name.Name);
+                        name.NormalizedName = ڄ.Helpers.NormalizeTypeName(name.Name);
                         name.Type = exceptItem.ExceptionType;
                     }
                     exceptItem.Code = BuildStatement(exceptItem, displayContext, statement.Except[i].Body, placeholder);
@@ -1605,9 +1606,9 @@ namespace AspectBinding
             WrappedOperand whileItem = new WrappedOperand(parent);
             whileItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, whileItem, statement.Condition);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             whileItem.Value = condition;
             whileItem.Code = BuildStatement(whileItem, displayContext, statement.Body, placeholder);
@@ -1622,9 +1623,9 @@ namespace AspectBinding
             StateExpression repeatItem = new StateExpression(parent);
             repeatItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, repeatItem, statement.Condition);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             repeatItem.Value = condition;
             repeatItem.Code = BuildStatement(repeatItem, displayContext, statement.Body, placeholder);
@@ -1636,9 +1637,9 @@ namespace AspectBinding
             CodeModel.ExprNodeC ifItem = new CodeModel.ExprNodeC(parent);
             ifItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             ifItem.Condition = condition;
             ifItem.TrueCode = BuildStatement(ifItem, displayContext, statement.TrueCode, placeholder);
@@ -1655,9 +1656,9 @@ namespace AspectBinding
             ڄ.ExpressionNode exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
             if (exception != null)
             {
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, exception))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
                 // The raised value is coerced to the signature's result type.
                 if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
@@ -1673,16 +1674,16 @@ namespace AspectBinding
             assItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             ڄ.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, source))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
             assItem.Target = source;
 
             source = BuildValue(displayContext, assItem, statement.Source);
-            if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!Semantics.ExpressionChecker.Check(Context, currentScope, source))
+            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
             // The source is coerced to the target's type before it is stored, and a failed
             // coercion aborts the build.
@@ -1702,9 +1703,9 @@ namespace AspectBinding
             if (statement.ExitValue != null)
             {
                 ڄ.ExpressionNode exception = BuildValue(displayContext, exitItem, statement.ExitValue);
-                if (!Semantics.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
-                if (!Semantics.ExpressionChecker.Check(Context, currentScope, exception))
+                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
@@ -1730,7 +1731,7 @@ namespace AspectBinding
                     beginItemValue.Declaration.Variable = new CodeModel.ArgumentItem();
                     beginItemValue.Declaration.Variable.Type = beginItemValue.DeclaredType;
                     beginItemValue.Declaration.Variable.Name = beginItemValue.Name;
-                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.Helpers.Normalize(beginItemValue.Name);
+                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.Helpers.NormalizeTypeName(beginItemValue.Name);
                 }
             }
             for (int i = 0; i < statement.Count; i++)
@@ -1740,7 +1741,7 @@ namespace AspectBinding
                 {
                     // A placeholder with no replacement is skipped. Any other statement that
                     // builds to null makes the whole block null.
-                    if (statement[i] != null && statement[i].Kind == StatementKind.Placeholder)
+                    if (statement[i] != null && statement[i].Kind == StatementKind.PlaceHolder)
                         continue;
                     else
                         return null;
@@ -1755,15 +1756,15 @@ namespace AspectBinding
         /// Both overloads store the resolved scope in currentScope as a side effect. Later checks
         /// rely on that field.
         /// </summary>
-        internal Semantics.ScopeContext GetScope(ڄ.ClassSymbol type)
+        internal ScopeContext GetScope(ڄ.ClassSymbol type)
         {
-            currentScope = Semantics.ScopeContext.Resolve(Context, type, null);
+            currentScope = ScopeContext.Resolve(Context, type, null);
             return currentScope;
         }
 
-        private Semantics.ScopeContext GetScope(ڄ.DisplayContext displayContext)
+        private ScopeContext GetScope(ڄ.DisplayContext displayContext)
         {
-            currentScope = Semantics.ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
+            currentScope = ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
             return currentScope;
         }
 
@@ -1811,11 +1812,11 @@ namespace AspectBinding
                 position.StartColumn = location.StartCol;
                 position.StartRow = location.StartRow;
                 position.EndColumn = location.EndCol;
-                position.EndRow = location.EndRow;
+                position.EndLine = location.EndRow;
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportError(position, Semantics.OpCode.AspectError, message);
+            Context.ReportError(position, Metadata.OpCode.AspectError, message);
             Context.HasFatalError = true;
         }
 
@@ -1829,11 +1830,11 @@ namespace AspectBinding
                 position.StartColumn = location.StartCol;
                 position.StartRow = location.StartRow;
                 position.EndColumn = location.EndCol;
-                position.EndRow = location.EndRow;
+                position.EndLine = location.EndRow;
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportIssue(position, Semantics.ElementType.Warning, message);
+            Context.ReportIssue(position, Metadata.ElementType.Warning, message);
         }
 
         public void EmitHint(IPosition location, string message)
@@ -1846,11 +1847,11 @@ namespace AspectBinding
                 position.StartColumn = location.StartCol;
                 position.StartRow = location.StartRow;
                 position.EndColumn = location.EndCol;
-                position.EndRow = location.EndRow;
+                position.EndLine = location.EndRow;
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportNotice(position, Semantics.SignatureFlags.Hint, message);
+            Context.ReportNotice(position, Metadata.SignatureFlags.Hint, message);
         }
 
         public ITypeDefinition CreateTypeDefinition(String @namespace, String name, TypeDefKind kind)
@@ -1864,7 +1865,7 @@ namespace AspectBinding
             // and to the first project source file otherwise.
             if (currentPosition != null && currentPosition.Span.FileKey != null)
             {
-                Semantics.Session unit = null;
+                Session unit = null;
                 Context.SourceFilesByName.TryGetValue(currentPosition.Span.FileKey, out unit);
                 presentation = unit;
             }
@@ -1880,13 +1881,13 @@ namespace AspectBinding
             // project so that later lookups recognise it.
             if (!"".Equals(@namespace))
             {
-                string normalizedNamespace = ڄ.Helpers.Normalize(@namespace);
+                string normalizedNamespace = ڄ.Helpers.NormalizeTypeName(@namespace);
                 if (!Context.ProjectsByNamespace.ContainsKey(normalizedNamespace))
                     Context.ProjectsByNamespace.Add(normalizedNamespace, Context);
-                base0.SetName(@namespace + "." + name, null);
+                base0.SetNames(@namespace + "." + name, null);
             }
             else
-                base0.SetName(name, null);
+                base0.SetNames(name, null);
 
             // Registration throws when deferred types are not allowed at this stage, before any
             // kind-specific setup runs.
@@ -1896,27 +1897,27 @@ namespace AspectBinding
                 case TypeDefKind.Class:
                     base0.IsValueType = false;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.UnknownType;
+                    base0.ParentType = Context.UnknownType;
                     break;
                 case TypeDefKind.Sealed:
                     base0.IsSealed = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.UnknownType;
+                    base0.ParentType = Context.UnknownType;
                     break;
-                case TypeDefKind.Struct:
+                case TypeDefKind.ValueType:
                     base0.IsValueType = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.StringType;
+                    base0.ParentType = Context.StringType;
                     break;
                 case TypeDefKind.Interface:
                     base0.IsInterface = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.ConditionalAttributeType;
+                    base0.ParentType = Context.ConditionalAttributeType;
                     break;
                 case TypeDefKind.Enum:
                     base0.IsValueType = true;
                     base0.IsGenerated = true;
-                    base0.BaseType = Context.Resolver.FindType("SYSTEM.ENUM");
+                    base0.ParentType = Context.Resolver.FindType("SYSTEM.ENUM");
                     break;
                 default:
                     throw new CirrusException(Resources.FormatResource02(kind.ToString()));
@@ -1943,37 +1944,37 @@ namespace AspectBinding
             else
                 nested = new ڄ.ClassSymbol(null, Context);
 
-            nested.SetName(name, null);
+            nested.SetNames(name, null);
             // A nested type is not registered as deferred. It is reached through its enclosing
             // type's nested list, and nestedIn must be a TypeDefinitionAdapter.
-            nested.EnclosingType = ((TypeDefinitionAdapter)nestedIn).definition;
+            nested.NestedIn = ((TypeDefinitionAdapter)nestedIn).definition;
             ((TypeDefinitionAdapter)nestedIn).definition.NestedTypes.Add(nested);
             switch (kind)
             {
                 case TypeDefKind.Class:
                     nested.IsValueType = false;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.UnknownType;
+                    nested.ParentType = Context.UnknownType;
                     break;
                 case TypeDefKind.Sealed:
                     nested.IsSealed = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.UnknownType;
+                    nested.ParentType = Context.UnknownType;
                     break;
-                case TypeDefKind.Struct:
+                case TypeDefKind.ValueType:
                     nested.IsValueType = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.StringType;
+                    nested.ParentType = Context.StringType;
                     break;
                 case TypeDefKind.Interface:
                     nested.IsInterface = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.ConditionalAttributeType;
+                    nested.ParentType = Context.ConditionalAttributeType;
                     break;
                 case TypeDefKind.Enum:
                     nested.IsValueType = true;
                     nested.IsGenerated = true;
-                    nested.BaseType = Context.Resolver.FindType("SYSTEM.ENUM");
+                    nested.ParentType = Context.Resolver.FindType("SYSTEM.ENUM");
                     break;
                 default:
                     throw new CirrusException(Resources.FormatResource02(kind.ToString()));
@@ -2065,7 +2066,7 @@ namespace AspectBinding
 
             // Lookups use normalized names. The project's own types are checked before the
             // resolver's referenced types.
-            fullName = ڄ.Helpers.Normalize(fullName);
+            fullName = ڄ.Helpers.NormalizeTypeName(fullName);
             ڄ.TypeReference type;
             if (!Context.typesByName.TryGetValue(fullName, out type))
                 type = Context.Resolver.FindType(fullName);
@@ -2088,15 +2089,15 @@ namespace AspectBinding
         {
             if (this.typeParser == null)
             {
-                this.typeParser = new Parsing.Tokenizer();
+                this.typeParser = new ڄ.Engine();
                 this.typeParser.ParseDirectives = false;
                 this.typeParser.ReportErrors = false;
                 this.typeParser.AllowUnicode = false;
                 this.typeParser.AllowExtendedSyntax = false;
-                this.typeParser.TrackPositions = false;
+                this.typeParser.IsTracking = false;
             }
             this.typeParser.Source = typeName;
-            this.typeParser.Reset();
+            this.typeParser.Start();
             return WrapType(ParseTypeName(type, method));
         }
 
@@ -2104,51 +2105,51 @@ namespace AspectBinding
         {
             switch (typeParser.Token)
             {
-                case Parsing.TokenKind.TypeParameterRef:
+                case Tokens.TokenKind.TypeParameterRef:
                     typeParser.Next();
-                    if (typeParser.Token != Parsing.TokenKind.Number)
+                    if (typeParser.Token != Tokens.TokenKind.Number)
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     int id;
-                    if (!int.TryParse(typeParser.TokenKey, out id))
+                    if (!int.TryParse(typeParser.Key, out id))
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     // Type parameter references are 1-based. For example, 1 selects generic
                     // parameter 0, and out-of-range ordinals throw.
                     if (id < 1 || id > type.GenericParameterCount)
                         throw new IndexOutOfRangeException();
                     return type.GetGenericParameter(id - 1);
-                case Parsing.TokenKind.MethodTypeParameterRef:
+                case Tokens.TokenKind.MethodTypeParameterRef:
                     typeParser.Next();
-                    if (typeParser.Token != Parsing.TokenKind.Number)
+                    if (typeParser.Token != Tokens.TokenKind.Number)
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
 
-                    if (!int.TryParse(typeParser.TokenKey, out id))
+                    if (!int.TryParse(typeParser.Key, out id))
                         throw new CirrusException(Resources.EcOrdinalTypeExpected);
                     if (id < 1 || id > method.GenericParameterCount)
                         throw new IndexOutOfRangeException();
                     return method.GetGenericParameter(id - 1);
-                case Parsing.TokenKind.Caret:
+                case Tokens.TokenKind.Caret:
                     typeParser.Next();
                     ڄ.TypeReference pointee = ParseTypeName(type, method);
                     return pointee.GetAsUnmanagedPointer();
-                case Parsing.TokenKind.Nullable:
+                case Tokens.TokenKind.Nullable:
                     typeParser.Next();
                     ڄ.TypeReference underlying = ParseTypeName(type, method);
                     if (Context.NullableTypeMarker == null)
                         throw new CirrusException(Resources.FormatOneArgMessage065("System.Nullable<T>"));
                     return new ڄ.NullableType(Context, Context.NullableTypeMarker, underlying);
-                case Parsing.TokenKind.Identifier:
+                case Tokens.TokenKind.Identifier:
                     // Array of, sequence of and parallel or queryable sequence of are recognised
                     // only with a following of. Otherwise the identifier is read as an ordinary
                     // type name.
-                    if (typeParser.NextToken == Parsing.TokenKind.Array)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Array)
+                        if (typeParser.Peek(Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
                             typeParser.Next();
                             return ParseTypeName(type, method).GetAsSimpleArray();
                         }
-                    if (typeParser.NextToken == Parsing.TokenKind.Sequence)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Sequence)
+                        if (typeParser.Peek(Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
                             typeParser.Next();
@@ -2156,26 +2157,26 @@ namespace AspectBinding
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Collections.Generic.IEnumerable<T>"));
                             return Context.InstantiateGeneric(Context.ArrayValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
-                    if (typeParser.NextToken == Parsing.TokenKind.Parallel)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Parallel)
+                        if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
-                            if (typeParser.NextToken == Parsing.TokenKind.Sequence)
+                            if (typeParser.SoftToken == Tokens.TokenKind.Sequence)
                                 typeParser.Next();
-                            if (typeParser.Token != Parsing.TokenKind.Of)
+                            if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
                             typeParser.Next();
                             if (Context.DelegateValueType == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Parallel.IParallelEnumerable<T>"));
                             return Context.InstantiateGeneric(Context.DelegateValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
-                    if (typeParser.NextToken == Parsing.TokenKind.Queryable)
-                        if (typeParser.LookAheadIs(Parsing.TokenKind.Sequence, Parsing.TokenKind.Of))
+                    if (typeParser.SoftToken == Tokens.TokenKind.Queryable)
+                        if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
                         {
                             typeParser.Next();
-                            if (typeParser.NextToken == Parsing.TokenKind.Sequence)
+                            if (typeParser.SoftToken == Tokens.TokenKind.Sequence)
                                 typeParser.Next();
-                            if (typeParser.Token != Parsing.TokenKind.Of)
+                            if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
                             typeParser.Next();
                             if (Context.FutureValueType == null)
@@ -2187,16 +2188,16 @@ namespace AspectBinding
                     ڄ.TypeReference result;
                     while (true)
                     {
-                        string part = typeParser.TokenKey;
+                        string part = typeParser.Key;
                         if (fullName == "")
                         {
                             fullName = part;
-                            displayName = typeParser.TokenText;
+                            displayName = typeParser.Key;
                         }
                         else
                         {
                             fullName = fullName + "." + part;
-                            displayName = displayName + "." + typeParser.TokenText;
+                            displayName = displayName + "." + typeParser.Key;
                         }
                         // Dotted parts are joined until the name is no longer a known namespace.
                         // At that point the joined name is taken as the type.
@@ -2204,21 +2205,21 @@ namespace AspectBinding
                         {
                             typeParser.Next();
                             List<ڄ.TypeReference> genericArguments = null;
-                            if (typeParser.Token == Parsing.TokenKind.LessThan)
+                            if (typeParser.Token == Tokens.TokenKind.LessThan)
                             {
                                 genericArguments = new List<ڄ.TypeReference>();
                                 typeParser.Next();
                                 while (true)
                                 {
                                     genericArguments.Add(ParseTypeName(type, method));
-                                    if (typeParser.Token == Parsing.TokenKind.EndOfFile)
+                                    if (typeParser.Token == Tokens.TokenKind.EndOfFile)
                                         throw new CirrusException(Resources.EcTypeExpected);
-                                    if (typeParser.Token == Parsing.TokenKind.GreaterThan)
+                                    if (typeParser.Token == Tokens.TokenKind.GreaterThan)
                                     {
                                         typeParser.Next();
                                         break;
                                     }
-                                    else if (typeParser.Token != Parsing.TokenKind.Comma)
+                                    else if (typeParser.Token != Tokens.TokenKind.Comma)
                                         throw new CirrusException(Resources.CommaExpected);
                                     typeParser.Next();
                                 }
@@ -2238,39 +2239,39 @@ namespace AspectBinding
                         else
                         {
                             typeParser.Next();
-                            if (typeParser.Token == Parsing.TokenKind.Dot)
+                            if (typeParser.Token == Tokens.TokenKind.Dot)
                                 typeParser.Next();
                             else
                                 throw new CirrusException(Resources.EcTypeExpected);
-                            if (typeParser.Token != Parsing.TokenKind.Identifier)
+                            if (typeParser.Token != Tokens.TokenKind.Identifier)
                                 throw new CirrusException(Resources.EcSyntaxError);
                         }
                     }
                     // Later dotted parts name nested types within the resolved type.
-                    while (typeParser.Token == Parsing.TokenKind.Dot)
+                    while (typeParser.Token == Tokens.TokenKind.Dot)
                     {
                         typeParser.Next();
-                        if (typeParser.Token != Parsing.TokenKind.Identifier)
+                        if (typeParser.Token != Tokens.TokenKind.Identifier)
                             throw new CirrusException(Resources.EcIdentifierExpected);
-                        fullName = typeParser.TokenKey;
-                        displayName = typeParser.TokenText;
+                        fullName = typeParser.Key;
+                        displayName = typeParser.Key;
                         typeParser.Next();
                         List<ڄ.TypeReference> nestedArguments = null;
-                        if (typeParser.Token == Parsing.TokenKind.LessThan)
+                        if (typeParser.Token == Tokens.TokenKind.LessThan)
                         {
                             nestedArguments = new List<ڄ.TypeReference>();
                             typeParser.Next();
                             while (true)
                             {
                                 nestedArguments.Add(ParseTypeName(type, method));
-                                if (typeParser.Token == Parsing.TokenKind.EndOfFile)
+                                if (typeParser.Token == Tokens.TokenKind.EndOfFile)
                                     throw new CirrusException(Resources.EcTypeExpected);
-                                if (typeParser.Token == Parsing.TokenKind.GreaterThan)
+                                if (typeParser.Token == Tokens.TokenKind.GreaterThan)
                                 {
                                     typeParser.Next();
                                     break;
                                 }
-                                else if (typeParser.Token != Parsing.TokenKind.Comma)
+                                else if (typeParser.Token != Tokens.TokenKind.Comma)
                                     throw new CirrusException(Resources.CommaExpected);
                                 typeParser.Next();
                             }

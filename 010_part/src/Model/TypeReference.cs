@@ -44,6 +44,13 @@ namespace ڄ
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
         LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
+        Implies,
+
+        // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
+        // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
+        Assigned, NotAssigned, Cast, Convert, InterfaceCast,
+        Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
+        ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
     }
 
     public enum GenericVariance
@@ -172,7 +179,7 @@ namespace ڄ
         private readonly OverloadResolver resolver;
         private string name;
         private string uniqueName;
-        private TypeReference parentType;
+        private TypeReference parentTypeValue;
         private TypeReference nestedIn;
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
@@ -221,7 +228,7 @@ namespace ڄ
             }
         }
 
-        public virtual TypeReference ParentType { get { return parentType; } set { parentType = value; } }
+        public virtual TypeReference ParentType { get { return parentTypeValue; } set { parentTypeValue = value; } }
         public virtual TypeReference NestedIn { get { return nestedIn; } set { nestedIn = value; } }
         public virtual TypeReference[] Interfaces { get { return interfaces.ToArray(); } }
         public void AddInterface(TypeReference type) { interfaces.Add(type); }
@@ -234,14 +241,14 @@ namespace ڄ
         /// <summary>The type that stands for this one: a generic instance's definition, else the type itself.</summary>
         public TypeReference CanonicalType { get { return GenInstType ?? this; } }
         public virtual TypeReference SubType { get { return null; } }
-        public virtual bool IsValueType { get { return false; } }
-        public virtual bool IsInterface { get { return false; } }
+        public virtual bool IsValueType { get { return declaredValueType; } set { declaredValueType = value; } }
+        public virtual bool IsInterface { get { return declaredInterface; } set { declaredInterface = value; } }
         public virtual bool IsEnum { get { return false; } }
         public virtual bool IsDelegate { get { return false; } }
         public virtual bool IsDynamic { get { return false; } }
         public virtual bool IsErrorDynamic { get { return false; } }
         public virtual bool IsReference { get { return !IsValueType; } }
-        public virtual bool IsPublic { get { return true; } }
+        public virtual bool IsPublic { get { return !declaredNotPublic; } set { declaredNotPublic = !value; } }
         public virtual bool IsNullable { get { return false; } }
         public virtual bool IsFuture { get { return false; } }
         public virtual bool IsSequence { get { return false; } }
@@ -465,7 +472,7 @@ namespace ڄ
         }
 
         /// <summary>Whether no type can derive from this one: value types (enums too) always; a declared class when it says so.</summary>
-        public virtual bool IsSealed { get { return IsValueType; } }
+        public virtual bool IsSealed { get { return declaredSealed || IsValueType; } set { declaredSealed = value; } }
 
         /// <summary>A static class: it holds static members only and has no instances.</summary>
         public virtual bool IsStatic { get { return false; } }

@@ -8,6 +8,16 @@ namespace ڄ
         None,
         Resolved,
         Error,
+        // the parsers' names: a rule that does not apply (NotFound, an intrinsic NotHandled), one
+        // that built its node (Handled), one that reported an error (Failed)
+        NotFound = None,
+        NotHandled = None,
+        Handled = Resolved,
+        Failed = Error,
+        // the member resolvers' name for a member bound (MemberResolver3: Found, else NotFound)
+        Found = Resolved,
+        // ExpressionResolver2's name for an operator the binder did not find (resolved by hand)
+        Unresolved = None,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
@@ -38,7 +48,7 @@ namespace ڄ
     }
 
     /// <summary>A method declared in source, with its body, parameters and locals.</summary>
-    public class MethodDefinition : MethodSymbol, DisplayContext
+    public partial class MethodDefinition : MethodSymbol, DisplayContext
     {
         private readonly ItemList parameterList = new ItemList(null);
         private readonly ItemList locals = new ItemList(null);
@@ -100,7 +110,7 @@ namespace ڄ
     }
 
     /// <summary>One named argument of an attribute (a field or a property set by name).</summary>
-    public class NamedArgument
+    public partial class NamedArgument
     {
         /// <summary>True for a field set by name, false for a property.</summary>
         public bool IsField { get; set; }
@@ -110,7 +120,7 @@ namespace ڄ
         public ExpressionNode Value { get; set; }
     }
 
-    public class NamedArgumentList
+    public partial class NamedArgumentList
     {
         private readonly System.Collections.Generic.List<NamedArgument> items = new System.Collections.Generic.List<NamedArgument>();
 
@@ -122,10 +132,18 @@ namespace ڄ
     /// <summary>An attribute (aspect) applied in source: its constructor and arguments.</summary>
     public partial class AspectDeclaration : SourceLocation
     {
-        private readonly NamedArgumentList arguments = new NamedArgumentList();
+        private readonly ArgumentList arguments = new ArgumentList();
+        private readonly NamedArgumentList namedArguments = new NamedArgumentList();
 
         /// <summary>The attribute constructor the aspect is applied with.</summary>
         public MethodSymbol Constructor { get; set; }
-        public NamedArgumentList Arguments { get { return arguments; } }
+
+        /// <summary>The constructor's arguments, in order.</summary>
+        public ArgumentList Arguments { get { return arguments; } }
+        public int ArgumentCount { get { return arguments.Count; } }
+
+        /// <summary>The fields and properties set by name.</summary>
+        public NamedArgumentList NamedArguments { get { return namedArguments; } }
+        public int NamedArgumentCount { get { return namedArguments.Count; } }
     }
 }

@@ -66,6 +66,7 @@ namespace Prirara.Compiler
 		}
 		public bool IsExternal { get { return false; } }
 		public TypeReference SelfType { get { return null; } }
+		public TypeReference DeclaringType { get { return null; } }
 		public ItemList Declaration { get { return null; } }
 		string DisplayContext.ContextName { get { return null; } }
 		public string Title { get { return null; } }
@@ -292,7 +293,7 @@ namespace Prirara.Compiler
 		}
 		public ExpressionNode Target { get { return TargetValue; } set { TargetValue = value; } }
 		public ArrayExpression Member { get { return MemberValue; } set { MemberValue = value; } }
-		public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
+		public override ValueKind ValueKind { get { return ValueKind.In; } }
 	}
 	public sealed class NullExpression : ExpressionNode
 	{
