@@ -82,7 +82,7 @@ public class Rule_IndexedElement : ParseNode {
         if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen)
         {
             // On a missing parenthesis the method returns early, leaving Element null.
-            RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.OpenParen, MessageSeverity.Value1);
             return;
         }
         AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
@@ -91,7 +91,7 @@ public class Rule_IndexedElement : ParseNode {
         {
             // Element is already set when the closing parenthesis is missing, so callers can see a
             // partial node.
-            RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
             return;
         }
         AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
@@ -144,7 +144,7 @@ public sealed class Rule_NewArrayExpression : ParseNode {
         if (Parser.CurrentKind() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
             // Without "of" parsing stops here, so Identifier and Arguments stay null.
-            RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.Of, MessageSeverity.Value1);
             return;
         }
         identifier = new Identifier(Parser);
@@ -219,7 +219,7 @@ public sealed class Rule_ModifierExpression : ParseNode {
             // After "static" the class keyword is required; after "partial" it is optional.
             if (Parser.CurrentKind() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
             {
-                RaiseParserException(Tokens.TokenKind.Class, ParserMessagesResources.Value1);
+                ReportExpected(Tokens.TokenKind.Class, MessageSeverity.Value1);
                 return;
             }
         }
@@ -238,7 +238,7 @@ public sealed class Rule_ModifierExpression : ParseNode {
         }
         if (Parser.CurrentKind() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
-            RaiseParserException(Tokens.TokenKind.Of, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.Of, MessageSeverity.Value1);
             return;
         }
         identifier = new Identifier(Parser);

@@ -32,7 +32,7 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
             star.Children.Add(rightParen);
             rightParen.Children.Add(star);
         }
-        else RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
+        else ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
         
     }
 
@@ -158,7 +158,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
             // if present.
             if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen || firstIsNot)
             {
-                if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen) {RaiseParserException(Tokens.TokenKind.OpenParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen) {ReportExpected(Tokens.TokenKind.OpenParen, MessageSeverity.Value1);
 
                     return;}
 
@@ -168,7 +168,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
                 AddChild(firstExpression);
 
-                if (Parser.CurrentKind() != Tokens.TokenKind.CloseParen) {RaiseParserException(Tokens.TokenKind.CloseParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentKind() != Tokens.TokenKind.CloseParen) {ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
 
                     return;}
 

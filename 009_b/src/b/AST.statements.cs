@@ -29,7 +29,7 @@ namespace b {
       // The loop ends at end of input or when "end." is seen; an "end" without a following dot is
       // reported and parsing continues.
       bool last = false;
-      while (!Parser.EOF && !last) {
+      while (!Parser.AtEnd && !last) {
         // Comment tokens are gathered before each member so they stay attached to the section
         // rather than being dropped.
         tokenBuffer.AddRange(TakeCommentTokens());
@@ -145,7 +145,7 @@ namespace b {
     /// </summary>
     protected override bool GetExtendEnd() {
       bool result = false;
-      if (body != null && GetLastNode().GetEndLine(false) > body.GetEndLine(true))
+      if (body != null && GetLastChild().GetEndLine(false) > body.GetEndLine(true))
         result = true;
       return result;
     }

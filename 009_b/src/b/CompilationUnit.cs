@@ -19,7 +19,7 @@ namespace b {
 
         public CompilationUnit(TokenList parser) {
             fParser = parser;
-            fParser.AddComponent(this);
+            fParser.SetCurrentNode(this);
             // The node registers with the parser before parsing so that messages raised while
             // parsing can be attached to it.
             DoParse();
@@ -32,7 +32,7 @@ namespace b {
                 // Tokens before the first namespace or unit keyword are each flagged and consumed
                 // one at a time, so a bad prefix yields one error per token rather than aborting.
                 while(true) {
-                    if (fParser.IsDone) {
+                    if (fParser.AtEnd) {
                         break;
                     }
                     token = fParser.CurrentKind();
@@ -82,7 +82,7 @@ namespace b {
                         AttachNotification(message);
                     }
                     else {
-                        SyntaxNode node=GetLastNode();
+                        SyntaxNode node=GetLastChild();
                         node.AttachNotification(message);
                     }
                 }
@@ -234,7 +234,7 @@ namespace b {
         }
 
         private static bool HasLowerName(MethodNode method, string name) {
-            return method.Header!=null && method.Header.Name!=null && method.Header.Name.LowerName==name;
+            return method.Header!=null && method.Header.Name!=null && method.Header.Name.NormalizedLeafName==name;
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace b {
             MethodNode firstCandidate=null;
             bool isUnnamed=false;
             MethodHeaderNode header=implementation.Header;
-            string name=header.Name.LowerText;
+            string name=header.Name.NormalizedText;
             MethodKind kind=header.Kind;
             // Constructor and finalizer kinds count as unnamed unless their text ends in ".create"
             // or ".finalize"; unnamed ones are matched against declarations that have no name.
@@ -297,7 +297,7 @@ namespace b {
                 && !name.EndsWith(".create", StringComparison.InvariantCulture)
                 && !name.EndsWith(".finalize", StringComparison.InvariantCulture);
             if (!isSpecial) {
-                name=header.Name.LowerName;
+                name=header.Name.NormalizedLeafName;
             }
             else {
                 isUnnamed=true;
@@ -318,7 +318,7 @@ namespace b {
                         if (firstCandidate==null && isUnnamed) firstCandidate=candidate;
                         if (candidate.Header.Matches(header, provider, strict)) return candidate;
                     }
-                    else if (candidate.Header.Name.LowerText==name) {
+                    else if (candidate.Header.Name.NormalizedText==name) {
                         if (firstCandidate==null) firstCandidate=candidate;
                         if (candidate.Header.Matches(header, provider, strict)) return candidate;
                     }
@@ -352,11 +352,11 @@ namespace b {
                     name=ownerName;
                 }
                 else {
-                    name=String.Concat(ownerName, ".", declaration.Header.Name.LowerText);
+                    name=String.Concat(ownerName, ".", declaration.Header.Name.NormalizedText);
                 }
             }
             else {
-                name=declaration.Header.Name.LowerText;
+                name=declaration.Header.Name.NormalizedText;
             }
             MethodDeclaration result=fMainNamespace.ImplementationSection.FindMemberByName(declaration.Header, name, false, provider);
             if (result==null && retryLoose) result=fMainNamespace.ImplementationSection.FindMemberByName(declaration.Header, name, true, provider);

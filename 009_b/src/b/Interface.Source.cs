@@ -67,7 +67,7 @@ namespace b {
             else {
                 JumpTo(TokenKind.Implementation, false);
             }
-            if (fParser.IsDone) {
+            if (fParser.AtEnd) {
                 return;
             }
             if (fParser.CurrentKind() == TokenKind.Implementation) {
@@ -317,7 +317,7 @@ namespace b {
                 sb.Append(fDisplayText);
                 // A space after a trailing comment keeps the following code from joining the
                 // comment.
-                if (GetLastNode() is CommentNode) sb.Append(' ');
+                if (GetLastChild() is CommentNode) sb.Append(' ');
             }
             else {
                 string text=GetString(true);
@@ -412,8 +412,8 @@ namespace b {
 
         public override SourcePosition GetStartPoint() {
             SourcePosition position=new SourcePosition();
-            position.Line=Token.Line;
-            position.Column=Token.Column;
+            position.Line=Token.StartLine;
+            position.Column=Token.StartColumn;
             return position;
         }
     }

@@ -1222,7 +1222,7 @@ namespace b
                 {
                     MethodDeclaration method = (MethodDeclaration)child;
                     MethodHeaderNode header = method.Header;
-                    if ((header.Kind != MethodKind.Value1 && header.Name.ShortName == normalized)
+                    if ((header.Kind != MethodKind.Value1 && header.Name.NormalizedQualifier == normalized)
                         || (header.Name.Qualifiers.Length == 0 && header.Name.Identifier == normalized)
                         || (header.Kind == MethodKind.Value1 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".create"))
                         || (header.Kind == MethodKind.Value2 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".finalize")))
@@ -1311,7 +1311,7 @@ namespace b
             else
             {
                 if (method.Header.Name != null)
-                    name = method.Header.Name.ShortName;
+                    name = method.Header.Name.NormalizedQualifier;
                 if (name.Length == 0)
                     return null;
             }
