@@ -231,7 +231,7 @@ namespace b {
             switch (member.Kind) {
             case MemberKind.Event: eventMember = (ڄ.IEventSymbol)member.Definition;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
-                entries[0].Label = member.Name; entries[0].Kind = Configuration.Verbosity.Value1;
+                entries[0].Label = member.Name; entries[0].Verbosity = Configuration.Verbosity.Value1;
                 typeName = TypeNames.GetDisplayName(((TypedMember)eventMember).Type);
                 // Events are declared as "Name : Type; override;" and get no implementation body.
                 entries[0].Declaration = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} : {1}; override;", member.Name, typeName);
@@ -239,7 +239,7 @@ namespace b {
             case MemberKind.Field: field = (FieldMember)member.Definition;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name;
-                entries[0].Kind = Configuration.Verbosity.Field;
+                entries[0].Verbosity = Configuration.Verbosity.Field;
                 typeName = TypeNames.GetDisplayName(((TypedMember)field).Type);
                 entries[0].Declaration = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} : {1};", member.Name, typeName);
                 entries[0].Signature = ToIdTypeName(typeName); break;
@@ -269,7 +269,7 @@ namespace b {
                 if (returnType != null) {
                     typeName = TypeNames.GetDisplayName(returnType); declaration.AppendFormat(": {0}", typeName); implementation.AppendFormat(": {0}", typeName);
                     entries[0].ResultType = ToIdTypeName(typeName);
-                } declaration.Append("; override;"); entries[0].Kind = Configuration.Verbosity.Method; entries[0].Declaration = declaration.ToString(); entries[0].Signature = signature; implementation.Append(";\r\nbegin\r\nend;"); entries[0].Implementation = implementation.ToString(); break;
+                } declaration.Append("; override;"); entries[0].Verbosity = Configuration.Verbosity.Method; entries[0].Declaration = declaration.ToString(); entries[0].Signature = signature; implementation.Append(";\r\nbegin\r\nend;"); entries[0].Implementation = implementation.ToString(); break;
             case MemberKind.Property: PropertyMember property = (PropertyMember)member.Definition;
                 declaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterImplementation = new System.Text.StringBuilder(); System.Text.StringBuilder setterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder setterImplementation = new System.Text.StringBuilder(); signatureText = new System.Text.StringBuilder();
                 // If no options are set, reads default to a backing field and writes to a setter
@@ -350,8 +350,8 @@ namespace b {
                         };
                         entries[readIndex].Label = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                                                         "f{0}",
-                                                                        args); entries[readIndex].Kind = Configuration.Verbosity.Field;
-                        entries[readIndex].Visibility = ScopeKind.Private;
+                                                                        args); entries[readIndex].Verbosity = Configuration.Verbosity.Field;
+                        entries[readIndex].DefaultVisibility = ScopeKind.Private;
                         entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Signature = ToIdTypeName(TypeNames.GetDisplayName(((ParameterizedMember)property).ReturnParameter.Type));
                         break;
                     case PropertyAccess.Method: args = new object[1] {
@@ -362,8 +362,8 @@ namespace b {
                         };
                         entries[readIndex].Label = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                                         "Get{0}",
-                                                        args); entries[readIndex].Kind = Configuration.Verbosity.Method;
-                        entries[readIndex].Visibility = ScopeKind.Private;
+                                                        args); entries[readIndex].Verbosity = Configuration.Verbosity.Method;
+                        entries[readIndex].DefaultVisibility = ScopeKind.Private;
                         entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Implementation =
                                 getterImplementation.ToString(); entries[readIndex].Signature = signatureText.ToString();
                         entries[readIndex].ResultType = ToIdTypeName(TypeNames.GetDisplayName(((ParameterizedMember)property).ReturnParameter.Type));
@@ -382,8 +382,8 @@ namespace b {
                         };
                         entries[writeIndex].Label = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                                         "Set{0}",
-                                                        args); entries[writeIndex].Kind = Configuration.Verbosity.Method;
-                        entries[writeIndex].Visibility = ScopeKind.Private;
+                                                        args); entries[writeIndex].Verbosity = Configuration.Verbosity.Method;
+                        entries[writeIndex].DefaultVisibility = ScopeKind.Private;
                         entries[writeIndex].Declaration = setterDeclaration.ToString(); entries[writeIndex].Implementation = setterImplementation.ToString();
                                                         args = new object[1] {
                                                             resultTypeName
@@ -393,7 +393,7 @@ namespace b {
                         // 0 and the getter have already copied it.
                         signatureText.AppendFormat(System.Globalization.CultureInfo.InvariantCulture,
                                         "@{0}:", args); entries[writeIndex].Signature = signatureText.ToString(); break;
-                } declaration.Append("; override;"); entries[0].Label = member.Name; entries[0].Kind = Configuration.Verbosity.Property; entries[0].Declaration = declaration.ToString(); break;
+                } declaration.Append("; override;"); entries[0].Label = member.Name; entries[0].Verbosity = Configuration.Verbosity.Property; entries[0].Declaration = declaration.ToString(); break;
             } return entries;
         }
 

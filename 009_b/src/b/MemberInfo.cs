@@ -499,31 +499,31 @@ namespace b
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
                     result[0].Label = entity.Name;
-                    result[0].MemberType = Verbosity.Value1;
+                    result[0].Verbosity = Verbosity.Value1;
                     var type = TypeNames.GetSignature(provider.ResolveType(contextType, tev.Type));
 
-                    result[0].DeclText = string.Format(CultureInfo.InvariantCulture, "event {0} : {1};", entity.Name, type);
+                    result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "event {0} : {1};", entity.Name, type);
                     // LocalNames carries the type names the inserted declaration depends on.
-                    result[0].LocalNames = ExtractAndFilter(type);
-                    result[0].Position = KeywordRegistry.GetSortingPosition(tev.Visibility);
+                    result[0].Signature = ExtractAndFilter(type);
+                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tev.Visibility);
                     break;
                 case MemberType.Property:
                     var tprop = (CodeProperty)entity.Symbol;
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
                     result[0].Label = entity.Name;
-                    result[0].MemberType = Verbosity.Value2;
+                    result[0].Verbosity = Verbosity.Value2;
                     type = TypeNames.GetSignature(provider.ResolveType(contextType, tprop.Type));
-                    result[0].DeclText = string.Format(CultureInfo.InvariantCulture, "{0} : {1};", entity.Name, type);
-                    result[0].LocalNames = ExtractAndFilter(type);
-                    result[0].Position = KeywordRegistry.GetSortingPosition(tprop.Visibility);
+                    result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "{0} : {1};", entity.Name, type);
+                    result[0].Signature = ExtractAndFilter(type);
+                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tprop.Visibility);
                     break;
                 case MemberType.Method:
                 case MemberType.Constructor:
                     var tm = (Member)entity.Symbol;
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
-                    result[0].Position = KeywordRegistry.GetSortingPosition(tm.Visibility);
+                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tm.Visibility);
                     var pc = tm.ParameterCount;
                     var declText = new StringBuilder();
                     var vName = new StringBuilder();
@@ -617,15 +617,15 @@ namespace b
                         var restype = TypeNames.GetSignature(resl);
                         declText.AppendFormat(": {0}", restype);
                         vName.AppendFormat(": {0}", restype);
-                        result[0].EntryID = ExtractAndFilter(restype);
+                        result[0].ResultType = ExtractAndFilter(restype);
                     }
                     declText.Append(';');
-                    result[0].MemberType = Verbosity.Value3;
-                    result[0].DeclText = declText.ToString();
-                    result[0].LocalNames = localname;
+                    result[0].Verbosity = Verbosity.Value3;
+                    result[0].Declaration = declText.ToString();
+                    result[0].Signature = localname;
                     // The implementation stub is the header followed by an empty begin/end block.
                     vName.Append(";\r\nbegin\r\nend;");
-                    result[0].VirtualName = vName.ToString();
+                    result[0].Implementation = vName.ToString();
                     break;
                 case MemberType.PropertyValue:
                     var tpv = (ڄ.IProperty)entity.Symbol;
@@ -769,32 +769,32 @@ namespace b
                                 declText.AppendFormat(CultureInfo.InvariantCulture, " read f{0}", entity.Name);
                                 result[getterIndex] = new ParseOptions();
                                 result[getterIndex].Label = string.Format(CultureInfo.InvariantCulture, "f{0}", entity.Name);
-                                result[getterIndex].MemberType = Verbosity.Value2;
+                                result[getterIndex].Verbosity = Verbosity.Value2;
                                 // Generated accessor members always use ProtectedStatic placement,
                                 // whatever the property's own visibility.
-                                result[getterIndex].Position = ScopeKind.ProtectedStatic;
-                                result[getterIndex].DeclText = getName.ToString();
-                                result[getterIndex].LocalNames = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
+                                result[getterIndex].DefaultVisibility = ScopeKind.ProtectedStatic;
+                                result[getterIndex].Declaration = getName.ToString();
+                                result[getterIndex].Signature = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
                                 break;
                             case PropertyAccess.Method:
                                 declText.AppendFormat(CultureInfo.InvariantCulture, " read Get{0}", entity.Name);
                                 result[getterIndex] = new ParseOptions();
                                 result[getterIndex].Label = string.Format(CultureInfo.InvariantCulture, "Get{0}", entity.Name);
-                                result[getterIndex].MemberType = Verbosity.Value3;
-                                result[getterIndex].Position = ScopeKind.ProtectedStatic;
-                                result[getterIndex].DeclText = getName.ToString();
-                                result[getterIndex].VirtualName = getVName.ToString();
-                                result[getterIndex].LocalNames = paramNames.ToString();
-                                result[getterIndex].EntryID = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
+                                result[getterIndex].Verbosity = Verbosity.Value3;
+                                result[getterIndex].DefaultVisibility = ScopeKind.ProtectedStatic;
+                                result[getterIndex].Declaration = getName.ToString();
+                                result[getterIndex].Implementation = getVName.ToString();
+                                result[getterIndex].Signature = paramNames.ToString();
+                                result[getterIndex].ResultType = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
                                 break;
                         }
                     }
                     result[0].Label = entity.Name;
-                    result[0].MemberType = Verbosity.Value0;
-                    result[0].Position = KeywordRegistry.GetSortingPosition(tpv.Visibility);
-                    result[0].LocalNames = paramNames.ToString();
+                    result[0].Verbosity = Verbosity.Value0;
+                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tpv.Visibility);
+                    result[0].Signature = paramNames.ToString();
                     var restypename = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
-                    result[0].EntryID = restypename;
+                    result[0].ResultType = restypename;
                     if (hasSetter)
                     {
                         switch (setterMode)
@@ -806,20 +806,20 @@ namespace b
                                 declText.AppendFormat(CultureInfo.InvariantCulture, " write Set{0}", entity.Name);
                                 result[setterIndex] = new ParseOptions();
                                 result[setterIndex].Label = string.Format(CultureInfo.InvariantCulture, "Set{0}", entity.Name);
-                                result[setterIndex].MemberType = Verbosity.Value3;
-                                result[setterIndex].Position = ScopeKind.ProtectedStatic;
-                                result[setterIndex].DeclText = setName.ToString();
-                                result[setterIndex].VirtualName = setVName.ToString();
+                                result[setterIndex].Verbosity = Verbosity.Value3;
+                                result[setterIndex].DefaultVisibility = ScopeKind.ProtectedStatic;
+                                result[setterIndex].Declaration = setName.ToString();
+                                result[setterIndex].Implementation = setVName.ToString();
                                 // The setter's value parameter type is appended after the index
                                 // parameters; this happens after result[0].LocalNames was already
                                 // taken, so the property entry does not include it.
                                 paramNames.AppendFormat("@{0}:", restypename);
-                                result[setterIndex].LocalNames = paramNames.ToString();
+                                result[setterIndex].Signature = paramNames.ToString();
                                 break;
                         }
                     }
                     declText.Append(';');
-                    result[0].DeclText = declText.ToString();
+                    result[0].Declaration = declText.ToString();
                     break;
             }
             return result;

@@ -202,10 +202,10 @@ namespace b
                         data.AppendFormat(CultureInfo.InvariantCulture, " read f{0}", m_Name.LastIdentifier);
                         result[access] = new Configuration.ParseOptions();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "f{0}", m_Name.LastIdentifier);
-                        result[access].DisplayImage = b.EntryKind.Field;
-                        result[access].DisplayScope = ScopeKind.Member;
-                        result[access].DisplayLongText = implemented.ToString();
-                        result[access].DisplayLongDescription = m_ReturnType.GetString(serviceProvider);
+                        result[access].Verbosity = Configuration.Verbosity.Field;
+                        result[access].DefaultVisibility = ScopeKind.Member;
+                        result[access].Declaration = implemented.ToString();
+                        result[access].Signature = m_ReturnType.GetString(serviceProvider);
 
                         break;
 
@@ -213,20 +213,20 @@ namespace b
                         data.AppendFormat(" read Get{0}", m_Name.LastIdentifier);
                         result[access] = new Configuration.ParseOptions();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "Get{0}", m_Name.LastIdentifier);
-                        result[access].DisplayImage = b.EntryKind.Method;
-                        result[access].DisplayScope = ScopeKind.Member;
-                        result[access].DisplayLongText = implemented.ToString();
-                        result[access].DisplayDescriptionSelectableText = methods.ToString();
-                        result[access].DisplayLongDescription = dataForViewing.ToString();
-                        result[access].DisplayTypeDescription = m_ReturnType.GetString(serviceProvider);
+                        result[access].Verbosity = Configuration.Verbosity.Method;
+                        result[access].DefaultVisibility = ScopeKind.Member;
+                        result[access].Declaration = implemented.ToString();
+                        result[access].Implementation = methods.ToString();
+                        result[access].Signature = dataForViewing.ToString();
+                        result[access].ResultType = m_ReturnType.GetString(serviceProvider);
 
                         break;
                 }
 
             // Set before the write branch appends the value type, so the property entry never
             // shows the "@type:" suffix.
-            result[0].DisplayLongDescription = dataForViewing.ToString();
-            result[0].DisplayTypeDescription = m_ReturnType.GetString(serviceProvider);
+            result[0].Signature = dataForViewing.ToString();
+            result[0].ResultType = m_ReturnType.GetString(serviceProvider);
 
             if (hasWrite)
                 switch (writeAccess)
@@ -240,14 +240,14 @@ namespace b
                         data.AppendFormat(" write Set{0}", m_Name.LastIdentifier);
                         result[assign] = new Configuration.ParseOptions();
                         result[assign].Label = String.Format(CultureInfo.InvariantCulture, "Set{0}", m_Name.LastIdentifier);
-                        result[assign].DisplayImage = b.EntryKind.Method;
-                        result[assign].DisplayScope = ScopeKind.Member;
-                        result[assign].DisplayLongText = implementedForViewing.ToString();
-                        result[assign].DisplayDescriptionSelectableText = methodsForViewing.ToString();
+                        result[assign].Verbosity = Configuration.Verbosity.Method;
+                        result[assign].DefaultVisibility = ScopeKind.Member;
+                        result[assign].Declaration = implementedForViewing.ToString();
+                        result[assign].Implementation = methodsForViewing.ToString();
                         // This suffix is added after the getter entry has copied dataForViewing,
                         // so only the setter entry shows it.
                         dataForViewing.AppendFormat("@{0}:", m_ReturnType.GetString(serviceProvider));
-                        result[assign].DisplayLongDescription = dataForViewing.ToString();
+                        result[assign].Signature = dataForViewing.ToString();
 
                         break;
                 }
@@ -256,8 +256,8 @@ namespace b
             data.Append(';');
 
             result[0].Label = m_Name.LastIdentifier;
-            result[0].DisplayImage = b.EntryKind.Property;
-            result[0].DisplayLongText = data.ToString();
+            result[0].Verbosity = b.EntryKind.Property;
+            result[0].Declaration = data.ToString();
 
             return result;
         }

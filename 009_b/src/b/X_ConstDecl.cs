@@ -849,6 +849,14 @@ namespace Configuration
 		public string Category = "";
 		public string Description = "";
 		public string Comment = "";
+		/// <summary>The declaration to insert in the type (MemberInfo's DeclText).</summary>
+		public string Declaration = "";
+		/// <summary>The implementation to insert, a header with an empty body (MemberInfo's VirtualName).</summary>
+		public string Implementation = "";
+		/// <summary>The signature key the entry matches by, "@type:" per parameter (MemberInfo's LocalNames).</summary>
+		public string Signature = "";
+		/// <summary>The result type's name (MemberInfo's EntryID).</summary>
+		public string ResultType = "";
 
 		public ParseOptions()
 		{
