@@ -22,6 +22,10 @@ namespace ڄ
         Default,
         In,
         Value,
+        // a member of a query's anonymous range type (CastParser): an ordinary one, or a
+        // transparent identifier that carries the earlier range variables
+        Normal,
+        Transparent,
     }
 
     /// <summary>
@@ -77,7 +81,7 @@ namespace ڄ
     /// <summary>A member of a type (method, field, property, event).</summary>
     public abstract partial class MemberDefinition
     {
-        private readonly List<CustomAttribute> attributes = new List<CustomAttribute>();
+        private AttributeList attributes = new AttributeList();
 
         public string Name { get; set; }
         public TypeReference DeclaringType { get; set; }
