@@ -238,7 +238,7 @@ namespace a
                     {
                         // When the name is not a namespace, it may be a type, possibly a generic
                         // type with type arguments following it.
-                        var genericInstance = nextNode as GenericInstance;
+                        var genericInstance = nextNode as b.GenericArgumentsNode;
                         if (genericInstance != null)
                         {
                             if (genericInstance.Keyword != null)
@@ -356,7 +356,7 @@ namespace a
                     // Extension methods are tried only after no real member matched, and they are
                     // matched on the starting type.
                     context.Document.GetSymbolTable(true).FindExtensionMethods(originalType, identifierKey, members);
-                    var genericInstance = node.NextSibling(true) as GenericInstance;
+                    var genericInstance = node.NextSibling(true) as b.GenericArgumentsNode;
                     // Explicit type arguments come between the method name and its argument list,
                     // so the node steps over them first.
                     if (genericInstance != null) node = genericInstance;
