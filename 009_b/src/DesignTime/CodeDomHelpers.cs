@@ -22,7 +22,7 @@ namespace DesignTime
       return aText;
     }
 
-    internal static CodePrimitiveExpression CreatePrimitive(LiteralNode aNode)
+    internal static CodePrimitiveExpression CreatePrimitive(b.LiteralNode aNode)
     {
       CodePrimitiveExpression lResult;
       long lValue;
@@ -64,7 +64,7 @@ namespace DesignTime
           break;
 
         default:
-          throw new SyntaxNodeException(Resources.FormatInvalidConstant(aNode.Value), aNode);
+          throw new NodeSerializerException(Resources.FormatInvalidConstant(aNode.Value), aNode);
       }
 
       return lResult;
@@ -75,7 +75,7 @@ namespace DesignTime
       if (aNode.Token.Kind == TokenKind.StringLiteral)
         return new CodePrimitiveExpression(aNode.Token.ToString());
 
-      throw new SyntaxNodeException(Resources.StringConstantExpected, aNode);
+      throw new NodeSerializerException(Resources.StringConstantExpected, aNode);
     }
 
     internal static CodeTypeReference GetTypeReference(CodeExpression aExpression)
