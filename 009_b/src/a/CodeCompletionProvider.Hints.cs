@@ -40,5 +40,33 @@ namespace a
     {
       RegisterTypeAlias(upperName, displayName, target.UniqueName);
     }
+  
+    /// <summary>
+    /// The type a type reference node names, in a member's scope: a name is looked up as
+    /// FindType does; "array of T" gives an array of T and "^T" a pointer to T (a set type has no
+    /// type of its own in the model, so it gives null), with T resolved the same way.
+    /// </summary>
+    internal TypeReference ResolveType(Member member, TypeReference scope, CodeDocument document, IReturnReference node)
+    {
+      if (node == null) return null;
+      if (node.ElementType == null) return FindType(member, scope, document, node.Name, null);
+      TypeReference element = ResolveType(member, scope, document, node.ElementType);
+      if (element == null || node.Token == null) return null;
+      if (node.Token.Kind == Tokens.TokenKind.Array) return new ArrayType(this, element);
+      if (node.Token.Kind == Tokens.TokenKind.Caret) return new UnmanagedPointer(this, element);
+      return null;
+    }
+
+    /// <summary>The type a qualified name names, in a member's scope (FindType without generic arguments).</summary>
+    internal TypeReference ResolveType(Member member, TypeReference scope, CodeDocument document, QualifiedName name)
+    {
+      return FindType(member, scope, document, name, null);
+    }
+
+    /// <summary>The same as ResolveType, under the name GetSymbolAt uses.</summary>
+    public TypeReference FindType(Member member, TypeReference scope, CodeDocument document, IReturnReference node)
+    {
+      return ResolveType(member, scope, document, node);
+    }
   }
 }

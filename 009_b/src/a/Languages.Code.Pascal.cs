@@ -184,7 +184,7 @@ namespace a
         {
           // The selector expression is taken from the current statement node; a null result skips
           // the enum branch.
-          TypeReference type = ResolveType(context, (context.Current.Node as Statement).Expression, null);
+          TypeReference type = ResolveExpressionType(context, (context.Current.Node as Statement).Expression, null);
           if (type != null && type.IsEnum)
           {
             MemberEntry[] members = null;
