@@ -68,5 +68,27 @@ namespace a
     {
       return ResolveType(member, scope, document, node);
     }
+  
+    /// <summary>
+    /// Evaluates the arguments of a call's argument list, in order. A missing list gives false;
+    /// an argument that does not evaluate leaves its error (or an ErrorValue for its node) in
+    /// result and gives false.
+    /// </summary>
+    internal bool TryResolveArguments(b.ArgumentList argumentList, ref ExpressionNode result, ref ExpressionNode[] arguments, SymbolContext context)
+    {
+      if (argumentList == null) return false;
+      arguments = new ExpressionNode[argumentList.Labels.Count];
+      for (int i = 0; i < arguments.Length; i++)
+      {
+        ExpressionNode value = ResolveExpressionType(context, argumentList.Labels[i].Value);
+        if (value == null || value.ValueKind == ValueKind.Error)
+        {
+          result = value ?? new ErrorValue(argumentList.Labels[i]);
+          return false;
+        }
+        arguments[i] = value;
+      }
+      return true;
+    }
   }
 }
