@@ -16,7 +16,7 @@ namespace b {
         /// ToSignatureName.
         /// </summary>
         private string ToIdTypeName(string typeName) {
-            string result = TypeNames.ToSignatureName(typeName);
+            string result = Helpers.ToSignatureName(typeName);
             // The 9 in Substring is the length of "array of ". The check is ordinal, so "Array of"
             // keeps its text.
             if (result.StartsWith("array of ", System.StringComparison.Ordinal)) result = "$" + result.Substring(9);
@@ -108,7 +108,7 @@ namespace b {
         protected override string IntGetDescription() {
             if (description != null) return description;
             if (!(string.IsNullOrEmpty(memberId))) {
-                description = string.Format(System.Globalization.CultureInfo.InvariantCulture, "Override from {0}", TypeNames.GetDisplayName(ownerType));
+                description = string.Format(System.Globalization.CultureInfo.InvariantCulture, "Override from {0}", Helpers.GetDisplayTypeName(ownerType));
                 // A documentation summary is added only when one exists for the id. It goes on a
                 // new CRLF line under the "Override from" header.
                 string summary = a.CodeCompletionProvider.Documentation.GetSummary(memberId);
@@ -118,13 +118,13 @@ namespace b {
         }
 
         public MemberHint(TypeReference ownerType, ڄ.MemberEntry member, string className) {
-            // memberId and DisplayText start empty, so members whose kind has no case below (for
+            // memberId and DisplayName start empty, so members whose kind has no case below (for
             // example fields) keep empty text and get no description.
             this.memberId = "";
             this.ownerType = ownerType;
             this.provider = ownerType.Provider;
-            this.Glyph = Operator.None;
-            this.DisplayText = "";
+            this.Kind = Operator.None;
+            this.DisplayName = "";
             this.member = member;
             this.className = className;
             int count;
@@ -133,26 +133,26 @@ namespace b {
             System.Text.StringBuilder text;
             int first, index, last;
             Parameter parameter;
-            switch (member.Kind) {
-            case MemberKind.Event:
-                this.Glyph = Operator.Value30;
-                eventMember = (ڄ.IEventSymbol)member.Definition;
+            switch (member.MemberType) {
+            case System.Reflection.MemberTypes.Event:
+                this.Kind = Operator.Value30;
+                eventMember = (ڄ.IEventSymbol)member.Symbol;
                 // Event ids use the "E:" prefix followed by the owner type name and member name.
                 // The same id is used for the documentation lookup in IntGetDescription.
                 this.memberId = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                                 "E:{0}.{1}",
                                                 ownerType.Name,
                                                 member.Name);
-                this.DisplayText = string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                this.DisplayName = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                                 "{0} : {1}",
                                                 member.Name,
-                                                TypeNames.GetDisplayName(provider.ResolveInContext(ownerType,
+                                                Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType,
                                                     ((TypedMember)eventMember).Type)));
                 break;
-            case MemberKind.Method:
-            case MemberKind.Constructor:
-                this.Glyph = Operator.Method;
-                method = (Member)member.Definition;
+            case System.Reflection.MemberTypes.Method:
+            case System.Reflection.MemberTypes.Constructor:
+                this.Kind = Operator.Method;
+                method = (Member)member.Symbol;
                 count = ((ParameterizedMember)method).ParameterCount; text = new System.Text.StringBuilder();
                 text.AppendFormat("{0}", member.Name);
                 if (count > 0) {
@@ -162,7 +162,7 @@ namespace b {
                     // Parameters are shown as "name: Type", separated by ", ", with types resolved
                     // in the owner's context so that generic arguments appear as bound.
                     if (index <= last) do {
-                        parameter = ((ParameterizedMember)method).GetParameter(index); if (index > first) text.Append(", "); text.Append(((NamedMember)parameter).Name); text.Append(": "); text.Append(TypeNames.GetDisplayName(provider.ResolveInContext(ownerType, parameter.Type))); index++;
+                        parameter = ((ParameterizedMember)method).GetParameter(index); if (index > first) text.Append(", "); text.Append(((NamedMember)parameter).Name); text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, parameter.Type))); index++;
                     } while (index != last + 1);
                     text.Append(')');
                 }
@@ -170,14 +170,14 @@ namespace b {
                 // A null return type means the method returns nothing, so no ": Type" suffix is
                 // added.
                 if (returnType != null) {
-                    text.Append(": "); text.Append(TypeNames.GetDisplayName(provider.ResolveInContext(ownerType, returnType)));
+                    text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, returnType)));
                 }
-                this.memberId = MemberCompletion.GetMethodId(ownerType, method, provider);
-                this.DisplayText = text.ToString();
+                this.memberId = MemberInfo.GetMethodId(ownerType, method, provider);
+                this.DisplayName = text.ToString();
                 break;
-            case MemberKind.Property:
-                this.Glyph = Operator.Property;
-                PropertyMember property = (PropertyMember)member.Definition; text = new System.Text.StringBuilder();
+            case System.Reflection.MemberTypes.Property:
+                this.Kind = Operator.Property;
+                PropertyMember property = (PropertyMember)member.Symbol; text = new System.Text.StringBuilder();
                 // Property ids take the form "P:Owner.Name", with a "(T1,T2)" list only for
                 // indexed properties. Their types use GetTypeDisplayName, not the display names
                 // shown to the user.
@@ -191,26 +191,26 @@ namespace b {
                         parameter = ((ParameterizedMember)property).GetParameter(index); if (index > 0) {
                             text.Append(", "); id.Append(',');
                         }
-                        text.Append(TypeNames.GetDisplayName(provider.ResolveInContext(ownerType, parameter.Type))); id.Append(GetTypeDisplayName(provider.ResolveInContext(ownerType, parameter.Type),
+                        text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, parameter.Type))); id.Append(GetTypeDisplayName(provider.ResolveInContext(ownerType, parameter.Type),
                                                         true)); index++;
                     } while (index != last + 1);
                     text.Append(']'); id.Append(')');
                 }
 
-                text.Append(" : "); text.Append(TypeNames.GetDisplayName(provider.ResolveInContext(ownerType, ((ParameterizedMember)property).ReturnParameter.Type))); if (property.ReadMethod != null) text.Append(" read"); if (property.WriteMethod != null) text.Append(" write"); this.DisplayText = text.ToString(); this.memberId = id.ToString(); break;
+                text.Append(" : "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, ((ParameterizedMember)property).ReturnParameter.Type))); if (property.ReadMethod != null) text.Append(" read"); if (property.WriteMethod != null) text.Append(" write"); this.DisplayName = text.ToString(); this.memberId = id.ToString(); break;
             }
         }
 
         /// <summary>
         /// Only methods and constructors are compared by signature. Every other kind, and any item
-        /// that is not a MemberCompletion, never counts as a duplicate.
+        /// that is not a MemberInfo, never counts as a duplicate.
         /// </summary>
         public override bool IsDuplicateOf(CompletionItem other) {
             bool result = false;
-            if (!(other is MemberCompletion)) return result;
-            MemberCompletion item = (MemberCompletion)other;
-            if (item.Source.Kind == member.Kind && (member.Kind == MemberKind.Method || member.Kind == MemberKind.Constructor)) {
-                if (TypeNames.SameSignature(provider, (TypeReference)null, (Member)item.Source.Definition, (Member)member.Definition, true, false)) return true;
+            if (!(other is MemberInfo)) return result;
+            MemberInfo item = (MemberInfo)other;
+            if (item.Source.MemberType == member.MemberType && (member.MemberType == System.Reflection.MemberTypes.Method || member.MemberType == System.Reflection.MemberTypes.Constructor)) {
+                if (Helpers.IsIdenticalSignature(provider, (TypeReference)null, (Member)item.Source.Symbol, (Member)member.Symbol, true, false)) return true;
             }
             return result;
         }
@@ -228,26 +228,26 @@ namespace b {
             System.Text.StringBuilder declaration, implementation, parameters, signatureText;
             int index, last;
             Parameter parameter;
-            switch (member.Kind) {
-            case MemberKind.Event: eventMember = (ڄ.IEventSymbol)member.Definition;
+            switch (member.MemberType) {
+            case System.Reflection.MemberTypes.Event: eventMember = (ڄ.IEventSymbol)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name; entries[0].Verbosity = Configuration.Verbosity.Value1;
-                typeName = TypeNames.GetDisplayName(((TypedMember)eventMember).Type);
+                typeName = Helpers.GetDisplayTypeName(((TypedMember)eventMember).Type);
                 // Events are declared as "Name : Type; override;" and get no implementation body.
                 entries[0].Declaration = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} : {1}; override;", member.Name, typeName);
                 entries[0].Signature = ToIdTypeName(typeName); break;
-            case MemberKind.Field: field = (FieldMember)member.Definition;
+            case System.Reflection.MemberTypes.Field: field = (FieldMember)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name;
                 entries[0].Verbosity = Configuration.Verbosity.Field;
-                typeName = TypeNames.GetDisplayName(((TypedMember)field).Type);
+                typeName = Helpers.GetDisplayTypeName(((TypedMember)field).Type);
                 entries[0].Declaration = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} : {1};", member.Name, typeName);
                 entries[0].Signature = ToIdTypeName(typeName); break;
-            case MemberKind.Method:
-            case MemberKind.Constructor: method = (Member)member.Definition;
+            case System.Reflection.MemberTypes.Method:
+            case System.Reflection.MemberTypes.Constructor: method = (Member)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 count = ((ParameterizedMember)method).ParameterCount; declaration = new System.Text.StringBuilder();
-                implementation = new System.Text.StringBuilder(); if (member.Kind == MemberKind.Constructor) {
+                implementation = new System.Text.StringBuilder(); if (member.MemberType == System.Reflection.MemberTypes.Constructor) {
                     declaration.Append("constructor"); implementation.AppendFormat("constructor {0}", className);
                 } else { declaration.AppendFormat("{0}", member.Name); implementation.AppendFormat("method {0}.{1}", className, member.Name); }
                 entries[0].Label = member.Name;
@@ -260,17 +260,17 @@ namespace b {
                         parameter = ((ParameterizedMember)method).GetParameter(index); if (index > 0) parameters.Append("; "); switch (parameter.Modifier) {
                         case ParameterModifier.Var: parameters.Append("var "); break;
                         case ParameterModifier.Out: parameters.Append("out "); break;
-                        } typeName = TypeNames.GetDisplayName(parameter.Type); parameters.AppendFormat("{0}: {1}", ((NamedMember)parameter).Name, typeName); signatureText.AppendFormat("@{0}:", ToIdTypeName(typeName));
+                        } typeName = Helpers.GetDisplayTypeName(parameter.Type); parameters.AppendFormat("{0}: {1}", ((NamedMember)parameter).Name, typeName); signatureText.AppendFormat("@{0}:", ToIdTypeName(typeName));
                         index++;
                     } while (index != last + 1);
                     parameters.Append(')'); declaration.Append(parameters.ToString()); implementation.Append(parameters.ToString());
                     signature = signatureText.ToString();
                 } TypeReference returnType = ((ParameterizedMember)method).ReturnParameter.Type;
                 if (returnType != null) {
-                    typeName = TypeNames.GetDisplayName(returnType); declaration.AppendFormat(": {0}", typeName); implementation.AppendFormat(": {0}", typeName);
+                    typeName = Helpers.GetDisplayTypeName(returnType); declaration.AppendFormat(": {0}", typeName); implementation.AppendFormat(": {0}", typeName);
                     entries[0].ResultType = ToIdTypeName(typeName);
                 } declaration.Append("; override;"); entries[0].Verbosity = Configuration.Verbosity.Method; entries[0].Declaration = declaration.ToString(); entries[0].Signature = signature; implementation.Append(";\r\nbegin\r\nend;"); entries[0].Implementation = implementation.ToString(); break;
-            case MemberKind.Property: PropertyMember property = (PropertyMember)member.Definition;
+            case System.Reflection.MemberTypes.Property: PropertyMember property = (PropertyMember)member.Symbol;
                 declaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterImplementation = new System.Text.StringBuilder(); System.Text.StringBuilder setterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder setterImplementation = new System.Text.StringBuilder(); signatureText = new System.Text.StringBuilder();
                 // If no options are set, reads default to a backing field and writes to a setter
                 // method.
@@ -299,7 +299,7 @@ namespace b {
                         if (propertyIndex > 0) {
                             declaration.Append("; "); getterDeclaration.Append("; ");
                             getterImplementation.Append("; "); setterDeclaration.Append("; "); setterImplementation.Append("; ");
-                        } string parameterType = TypeNames.GetDisplayName(parameter.Type); args = new object[2] {
+                        } string parameterType = Helpers.GetDisplayTypeName(parameter.Type); args = new object[2] {
                             ((NamedMember)parameter).Name,
                                                      parameterType
                         };
@@ -313,7 +313,7 @@ namespace b {
                     // parameters, so a "; " separator is added after them.
                     getterImplementation.Append(')'); setterDeclaration.Append("; "); setterImplementation.Append("; ");
                 } args = new object[1] {
-                    TypeNames.GetDisplayName(((ParameterizedMember)property).ReturnParameter.Type)
+                    Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type)
                 }; typeName = string.Format(System.Globalization.CultureInfo.InvariantCulture, ": {0}", args); declaration.Append(typeName); args = new object[1] {
                     typeName
                 };
@@ -352,7 +352,7 @@ namespace b {
                                                                         "f{0}",
                                                                         args); entries[readIndex].Verbosity = Configuration.Verbosity.Field;
                         entries[readIndex].DefaultVisibility = ScopeKind.Private;
-                        entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Signature = ToIdTypeName(TypeNames.GetDisplayName(((ParameterizedMember)property).ReturnParameter.Type));
+                        entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Signature = ToIdTypeName(Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type));
                         break;
                     case PropertyAccess.Method: args = new object[1] {
                         member.Name
@@ -366,10 +366,10 @@ namespace b {
                         entries[readIndex].DefaultVisibility = ScopeKind.Private;
                         entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Implementation =
                                 getterImplementation.ToString(); entries[readIndex].Signature = signatureText.ToString();
-                        entries[readIndex].ResultType = ToIdTypeName(TypeNames.GetDisplayName(((ParameterizedMember)property).ReturnParameter.Type));
+                        entries[readIndex].ResultType = ToIdTypeName(Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type));
                         break;
                 }
-                entries[0].Signature = signatureText.ToString(); string resultTypeName = ToIdTypeName(TypeNames.GetDisplayName(((ParameterizedMember)property).ReturnParameter.Type)); entries[0].ResultType = resultTypeName; if (canWrite) switch (writeAccess) {
+                entries[0].Signature = signatureText.ToString(); string resultTypeName = ToIdTypeName(Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type)); entries[0].ResultType = resultTypeName; if (canWrite) switch (writeAccess) {
                     case PropertyAccess.Field: args = new object[1] {
                         member.Name
                     }; declaration.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, " write f{0}", args);

@@ -25,10 +25,10 @@ namespace b
         {
             this.contextType = contextType;
             OwnerType = ownerType;
-            // Glyph stays -1 for any member kind the switch below does not handle, such as a field
+            // Kind stays -1 for any member kind the switch below does not handle, such as a field
             // that is neither constant nor property.
-            Glyph = (Operator)(-1);
-            Text = entity.Name;
+            Kind = (Operator)(-1);
+            Name = entity.Name;
             this.entity = entity;
             this.provider = provider;
             this.forceStatic = forceStatic;
@@ -55,33 +55,36 @@ namespace b
             }
             switch (entity.MemberType)
             {
-                case MemberType.Event:
-                    Glyph = (Operator)(30 + positionAdjustment);
+                case System.Reflection.MemberTypes.Event:
+                    Kind = (Operator)(30 + positionAdjustment);
                     break;
-                case MemberType.Property:
-                    // A constant is reported as MemberType.Property but gets its own icon block
+                case System.Reflection.MemberTypes.Field:
+                    // A constant is reported as a field but gets its own icon block
                     // starting at 6.
                     if (entity.Symbol is CodeConstant)
-                        Glyph = (Operator)(6 + positionAdjustment);
+                        Kind = (Operator)(6 + positionAdjustment);
                     else
-                        Glyph = (Operator)(42 + positionAdjustment);
+                        Kind = (Operator)(42 + positionAdjustment);
                     break;
-                case MemberType.Method:
-                case MemberType.Constructor:
+                case System.Reflection.MemberTypes.Method:
+                case System.Reflection.MemberTypes.Constructor:
                     // forceStatic marks a static method shown as if it were an instance member of
                     // contextType, so it gets the extension method icon whatever its visibility.
                     if (forceStatic)
-                        Glyph = Operator.ExtensionMethod;
+                        Kind = Operator.ExtensionMethod;
                     else
-                        Glyph = (Operator)(72 + positionAdjustment);
+                        Kind = (Operator)(72 + positionAdjustment);
                     break;
-                case MemberType.PropertyValue:
-                    Glyph = (Operator)(102 + positionAdjustment);
+                case System.Reflection.MemberTypes.Property:
+                    Kind = (Operator)(102 + positionAdjustment);
                     break;
             }
         }
 
         public ڄ.MemberEntry Source => entity;
+
+        /// <summary>The type the listed member belongs to; the documentation keys name it.</summary>
+        public TypeReference OwnerType { get; private set; }
 
         /// <summary>
         /// Builds the tooltip once and caches it in description; later calls return the cached text
@@ -101,21 +104,21 @@ namespace b
             StringBuilder sb;
             switch (entity.MemberType)
             {
-                case MemberType.Event:
+                case System.Reflection.MemberTypes.Event:
                     var ev = (CodeEvent)entity.Symbol;
                     nameinfo = $"E:{OwnerType.Name}.{entity.Name}";
-                    description = $"{entity.Name} : {TypeNames.GetSignature(provider.ResolveType(contextType, ev.Type))}";
+                    description = $"{entity.Name} : {Helpers.GetDisplayTypeName(provider.ResolveType(contextType, ev.Type))}";
                     break;
-                case MemberType.Property:
+                case System.Reflection.MemberTypes.Field:
                     var pr = (CodeProperty)entity.Symbol;
                     var res = provider.ResolveType(contextType, pr.Type);
                     // Property entities use the "F:" prefix in the documentation lookup key, while
                     // indexed properties below use "P:".
                     nameinfo = $"F:{OwnerType.Name}.{entity.Name}";
-                    description = $"{entity.Name} : {TypeNames.GetSignature(res)}";
+                    description = $"{entity.Name} : {Helpers.GetDisplayTypeName(res)}";
                     break;
-                case MemberType.Method:
-                case MemberType.Constructor:
+                case System.Reflection.MemberTypes.Method:
+                case System.Reflection.MemberTypes.Constructor:
                     var m = (Member)entity.Symbol;
                     parametercount = m.ParameterCount;
                     sb = new StringBuilder();
@@ -167,10 +170,10 @@ namespace b
                             if (forceStatic == true && ourParams != null)
                             {
                                 var other = provider.ResolveType(contextType, ourParams, p.Type);
-                                sb.Append(TypeNames.GetSignature(other));
+                                sb.Append(Helpers.GetDisplayTypeName(other));
                             }
                             else
-                                sb.Append(TypeNames.GetSignature(provider.ResolveType(contextType, p.Type)));
+                                sb.Append(Helpers.GetDisplayTypeName(provider.ResolveType(contextType, p.Type)));
                         }
                         sb.Append(')');
                     }
@@ -181,17 +184,17 @@ namespace b
                         if (forceStatic == true && ourParams != null)
                         {
                             var other = provider.ResolveType(contextType, ourParams, resultType);
-                            sb.Append(TypeNames.GetSignature(other));
+                            sb.Append(Helpers.GetDisplayTypeName(other));
                         }
                         else
-                            sb.Append(TypeNames.GetSignature(provider.ResolveType(contextType, resultType)));
+                            sb.Append(Helpers.GetDisplayTypeName(provider.ResolveType(contextType, resultType)));
                     }
                     // The documentation key for methods is built from the declaring type's
                     // parameter types, not from the extension-style view printed above.
                     nameinfo = GetClassName(OwnerType, m, provider);
                     description = sb.ToString();
                     break;
-                case MemberType.PropertyValue:
+                case System.Reflection.MemberTypes.Property:
                     var pv = (ڄ.IProperty)entity.Symbol;
                     sb = new StringBuilder();
                     var nameinfoSb = new StringBuilder();
@@ -234,7 +237,7 @@ namespace b
                                     }
                                 sb.Append(p.Name);
                                 sb.Append(": ");
-                                sb.Append(TypeNames.GetSignature(provider.ResolveType(contextType, p.Type)));
+                                sb.Append(Helpers.GetDisplayTypeName(provider.ResolveType(contextType, p.Type)));
                                 nameinfoSb.Append(GetElreviaFileName(provider.ResolveType(contextType, p.Type), true));
                                 start++;
                             }
@@ -244,7 +247,7 @@ namespace b
                         nameinfoSb.Append(')');
                     }
                     sb.Append(" : ");
-                    sb.Append(TypeNames.GetSignature(provider.ResolveType(contextType, pv.Result.Type)));
+                    sb.Append(Helpers.GetDisplayTypeName(provider.ResolveType(contextType, pv.Result.Type)));
                     if (pv.Getter != null)
                         sb.Append(" read");
                     if (pv.Setter != null)
@@ -292,10 +295,10 @@ namespace b
             var info = (MemberInfo)other;
             if (info.Source.MemberType == entity.MemberType)
             {
-                if (entity.MemberType != MemberType.Method && entity.MemberType != MemberType.Constructor)
+                if (entity.MemberType != System.Reflection.MemberTypes.Method && entity.MemberType != System.Reflection.MemberTypes.Constructor)
                     return false;
 
-                if (TypeNames.IsIdenticalSignature(provider, null, (Member)info.Source.Symbol, (Member)entity.Symbol, true, false))
+                if (Helpers.IsIdenticalSignature(provider, null, (Member)info.Source.Symbol, (Member)entity.Symbol, true, false))
                     return true;
             }
             return result;
@@ -494,32 +497,32 @@ namespace b
             ParseOptions[] result = null;
             switch (entity.MemberType)
             {
-                case MemberType.Event:
+                case System.Reflection.MemberTypes.Event:
                     var tev = (CodeEvent)entity.Symbol;
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
                     result[0].Label = entity.Name;
                     result[0].Verbosity = Verbosity.Value1;
-                    var type = TypeNames.GetSignature(provider.ResolveType(contextType, tev.Type));
+                    var type = Helpers.GetDisplayTypeName(provider.ResolveType(contextType, tev.Type));
 
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "event {0} : {1};", entity.Name, type);
                     // LocalNames carries the type names the inserted declaration depends on.
                     result[0].Signature = ExtractAndFilter(type);
                     result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tev.Visibility);
                     break;
-                case MemberType.Property:
+                case System.Reflection.MemberTypes.Field:
                     var tprop = (CodeProperty)entity.Symbol;
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
                     result[0].Label = entity.Name;
                     result[0].Verbosity = Verbosity.Value2;
-                    type = TypeNames.GetSignature(provider.ResolveType(contextType, tprop.Type));
+                    type = Helpers.GetDisplayTypeName(provider.ResolveType(contextType, tprop.Type));
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "{0} : {1};", entity.Name, type);
                     result[0].Signature = ExtractAndFilter(type);
                     result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tprop.Visibility);
                     break;
-                case MemberType.Method:
-                case MemberType.Constructor:
+                case System.Reflection.MemberTypes.Method:
+                case System.Reflection.MemberTypes.Constructor:
                     var tm = (Member)entity.Symbol;
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
@@ -527,7 +530,7 @@ namespace b
                     var pc = tm.ParameterCount;
                     var declText = new StringBuilder();
                     var vName = new StringBuilder();
-                    if (entity.MemberType == MemberType.Constructor)
+                    if (entity.MemberType == System.Reflection.MemberTypes.Constructor)
                     {
                         declText.Append("constructor");
                         // A constructor is declared without a name, but its implementation header
@@ -594,7 +597,7 @@ namespace b
                                 }
                                 s1.Append(p.Name);
                                 s1.Append(": ");
-                                var ptype = TypeNames.GetSignature(provider.ResolveType(contextType, p.Type));
+                                var ptype = Helpers.GetDisplayTypeName(provider.ResolveType(contextType, p.Type));
                                 s1.Append(ptype);
                                 // Each parameter's type names are recorded as "@names:" in
                                 // parameter order.
@@ -614,7 +617,7 @@ namespace b
                     resl = provider.ResolveType(contextType, resl);
                     if (resl != null)
                     {
-                        var restype = TypeNames.GetSignature(resl);
+                        var restype = Helpers.GetDisplayTypeName(resl);
                         declText.AppendFormat(": {0}", restype);
                         vName.AppendFormat(": {0}", restype);
                         result[0].ResultType = ExtractAndFilter(restype);
@@ -627,7 +630,7 @@ namespace b
                     vName.Append(";\r\nbegin\r\nend;");
                     result[0].Implementation = vName.ToString();
                     break;
-                case MemberType.PropertyValue:
+                case System.Reflection.MemberTypes.Property:
                     var tpv = (ڄ.IProperty)entity.Symbol;
                     declText = new StringBuilder();
                     var getName = new StringBuilder();
@@ -707,7 +710,7 @@ namespace b
                                 }
                                 // Unlike the other stubs, index parameter types are rendered
                                 // without resolving them against contextType.
-                                var pType = TypeNames.GetSignature(p.Type);
+                                var pType = Helpers.GetDisplayTypeName(p.Type);
                                 var pName = string.Format(CultureInfo.InvariantCulture, "{0}: {1}", p.Name, pType);
                                 declText.Append(pName);
                                 getName.Append(pName);
@@ -727,7 +730,7 @@ namespace b
                         setVName.Append("; ");
                         setName.Append("; ");
                     }
-                    var retTypeText = string.Format(CultureInfo.InvariantCulture, ": {0}", TypeNames.GetSignature(tpv.Result.Type));
+                    var retTypeText = string.Format(CultureInfo.InvariantCulture, ": {0}", Helpers.GetDisplayTypeName(tpv.Result.Type));
                     declText.Append(retTypeText);
                     getName.AppendFormat(CultureInfo.InvariantCulture, "{0};", retTypeText);
                     if (getterMode == PropertyAccess.Method)
@@ -774,7 +777,7 @@ namespace b
                                 // whatever the property's own visibility.
                                 result[getterIndex].DefaultVisibility = ScopeKind.ProtectedStatic;
                                 result[getterIndex].Declaration = getName.ToString();
-                                result[getterIndex].Signature = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
+                                result[getterIndex].Signature = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
                                 break;
                             case PropertyAccess.Method:
                                 declText.AppendFormat(CultureInfo.InvariantCulture, " read Get{0}", entity.Name);
@@ -785,7 +788,7 @@ namespace b
                                 result[getterIndex].Declaration = getName.ToString();
                                 result[getterIndex].Implementation = getVName.ToString();
                                 result[getterIndex].Signature = paramNames.ToString();
-                                result[getterIndex].ResultType = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
+                                result[getterIndex].ResultType = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
                                 break;
                         }
                     }
@@ -793,7 +796,7 @@ namespace b
                     result[0].Verbosity = Verbosity.Value0;
                     result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tpv.Visibility);
                     result[0].Signature = paramNames.ToString();
-                    var restypename = ExtractAndFilter(TypeNames.GetSignature(tpv.Result.Type));
+                    var restypename = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
                     result[0].ResultType = restypename;
                     if (hasSetter)
                     {
