@@ -25,7 +25,7 @@ namespace a
             {
                 if (node.NodeType != MessageCode.Identifier) return new ErrorValue(node);
                 identifierText = (node as Identifier).Token.Text;
-                identifierKey = Utilities.Normalize(identifierText);
+                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
 
                 MethodList members = null;
                 // Locals are scanned from the last entry to the first, so a later declaration
@@ -44,7 +44,7 @@ namespace a
                     }
 
                     var parameter = context.Locals[i] as Parameter;
-                    if (parameter != null && Utilities.Normalize(parameter.Name) == identifierKey)
+                    if (parameter != null && ڄ.Helpers.ToUpperFast(parameter.Name) == identifierKey)
                     {
                         if (parameter.Type == null) result = new ErrorValue(Resources.ParameterHasNoType(parameter.Name));
                         else result = new TypedValue(parameter.Type);
@@ -153,7 +153,7 @@ namespace a
 
                     // Each namespace is also searched through its "__GLOBAL" element, which holds
                     // the members declared at namespace level.
-                    type = FindElementByName(list[i] + ".__GLOBAL");
+                    type = FindType(list[i] + ".__GLOBAL");
                     if (type != null)
                     {
                         switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
@@ -202,7 +202,7 @@ namespace a
                             if (identifierKey == "BRANOMEX.PRIRARA.SYSTEM")
                             {
                                 nextNode = node.NextSibling(true);
-                                if (ResolveIntrinsic(context, ref previousResult, Utilities.Normalize(node.Token.Text), ref node, nextNode as ParameterizedNode) == LookupOutcome.Found) return previousResult;
+                                if (ResolveIntrinsic(context, ref previousResult, ڄ.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as ParameterizedNode) == LookupOutcome.Found) return previousResult;
                                 if (previousResult is ErrorValue) return previousResult;
                                 return new ErrorValue(node);
                             }
@@ -219,7 +219,7 @@ namespace a
                             }
                         }
 
-                        type = FindElementByName(identifierKey + ".__GLOBAL");
+                        type = FindType(identifierKey + ".__GLOBAL");
                         if (type != null)
                         {
                             switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
@@ -232,7 +232,7 @@ namespace a
                         // Nothing matched inside this namespace, so the segment is appended and
                         // the longer path is checked as a namespace on the next pass.
                         identifierText = identifierText + "." + node.Token.Text;
-                        identifierKey = identifierKey + "." + Utilities.Normalize(node.Token.Text);
+                        identifierKey = identifierKey + "." + ڄ.Helpers.ToUpperFast(node.Token.Text);
                     }
                     else
                     {
@@ -245,7 +245,7 @@ namespace a
                             {
                                 // Generic types are looked up by name plus a backtick and arity.
                                 // Here the keyword's token text is appended in place of a count.
-                                type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Keyword.Token.Text);
+                                type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Keyword.Token.Text);
                                 if (type != null)
                                 {
                                     if (context.First.Node == node) context.ResultContext = type;
@@ -258,7 +258,7 @@ namespace a
                             {
                                 // The arity comes from the number of type arguments. For example,
                                 // a name with two arguments is looked up as "NAME`2".
-                                type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Units.Count);
+                                type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Units.Count);
                                 if (type != null)
                                 {
                                     var tempElements = new TypeReference[genericInstance.Units.Count];
@@ -267,7 +267,7 @@ namespace a
                                     // not is reported, and the generic type is not built.
                                     for (var i = 0; i < genericInstance.Units.Count; i++)
                                     {
-                                        tempElements[i] = FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode);
+                                        tempElements[i] = FindType((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode);
                                         if (tempElements[i] == null)
                                         {
                                             result = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);
@@ -290,7 +290,7 @@ namespace a
 
                         // If the name is not generic, a plain type lookup comes next, and
                         // intrinsics are the last resort.
-                        type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey);
+                        type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey);
                         if (type != null)
                         {
                             if (context.First.Node == node) context.ResultContext = type;
@@ -325,7 +325,7 @@ namespace a
             if (node.NodeType == MessageCode.Identifier)
             {
                 identifierText = (node as Identifier).Token.Text;
-                identifierKey = Utilities.Normalize(identifierText);
+                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
                 // Interfaces, and types of this kind, are searched through the search lists rather
                 // than through the ParentType chain.
                 if (type != null && (type.IsInterface || type is CompilerDirective))
@@ -373,7 +373,7 @@ namespace a
                             ڄ.ExpressionNode failure = null;
                             for (var i = 0; i < genericInstance.Units.Count; i++)
                             {
-                                genericArguments.Add(FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
+                                genericArguments.Add(FindType((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
                                 // The loop goes on after a failure, so the ErrorValue returned is the
                                 // one for the last type argument that did not resolve.
                                 if (genericArguments[i] == null) failure = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);
@@ -426,7 +426,7 @@ namespace a
                     var members = new MethodList();
                     // Calling a delegate resolves to the result type of its single Invoke method.
                     // Zero or several candidates is a failure.
-                    type.GetMethods(SearchFlags.None, "INVOKE", members);
+                    type.GetMethods(TypeFindMethodsMask.None, "INVOKE", members);
                     node = node.NextSibling(true);
                     if (members.Count != 1) return new ErrorValue(node);
                     type = base.ResolveMethodResultType(type, ((Method)members.ItemAt(0)).Result.Type);
@@ -466,7 +466,7 @@ namespace a
                     var typeDefaultProperty = type.GetDefaultPropertyName();
                     if (typeDefaultProperty != null && typeDefaultProperty.Length > 0)
                     {
-                        typeDefaultProperty = Utilities.Normalize(typeDefaultProperty);
+                        typeDefaultProperty = ڄ.Helpers.ToUpperFast(typeDefaultProperty);
                         if (type.IsInterface || type is CompilerDirective)
                         {
                             if (CheckSearchLists(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null) == LookupOutcome.Failed) return new ErrorValue(node);

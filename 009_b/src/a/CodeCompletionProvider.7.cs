@@ -86,9 +86,9 @@ namespace a
 						IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
 						for (int i = 0; i < indexer.Items.Count; i++)
 						{
-							result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+							result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 							if (result == null) result = new ErrorValue(indexer.Items[i]);
-							if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+							if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
 							args.AddArgument().Value = result;
 						}
 					}
@@ -135,8 +135,8 @@ namespace a
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -224,8 +224,8 @@ namespace a
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -379,12 +379,12 @@ namespace a
 								hasError = true;
 							}
 							if (argumentList.Labels[i].Contains(context.Caret.Node.GetStartPoint())) completionHandled = true;
-							result = EvaluateExpression(context, argumentList.Labels[i].Value);
+							result = ResolveExpressionType(context, argumentList.Labels[i].Value);
 						}
 						else
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								if (result == null) result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								// When an argument fails to evaluate and the caret is inside the
@@ -495,9 +495,9 @@ namespace a
 					IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
 					for (int i = 0; i < indexer.Items.Count; i++)
 					{
-						result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+						result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 						if (result == null) result = new ErrorValue(indexer.Items[i]);
-						if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+						if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
 						args.AddArgument().Value = result;
 					}
 				}
@@ -536,8 +536,8 @@ namespace a
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
-						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;
@@ -619,8 +619,8 @@ namespace a
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
-						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;

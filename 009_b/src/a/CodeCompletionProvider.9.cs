@@ -29,7 +29,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         MethodList invokeMethods = new MethodList();
         // The Invoke lookup passes the name in upper case, so the shown code relies on member
         // names being matched without regard to case.
-        delegateType.GetMethods(MemberAccess.All, "INVOKE", invokeMethods);
+        delegateType.GetMethods(TypeFindMethodsMask.All, "INVOKE", invokeMethods);
         // Needs exactly one Invoke. An overloaded or missing Invoke rejects the lambda.
         if (invokeMethods.Count != 1) return false;
         Member invoke = invokeMethods.GetMember(0);
@@ -79,7 +79,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         }
         else
         {
-            bodyResult = ResolveExpression(context, lambda.Body);
+            bodyResult = ResolveExpressionType(context, lambda.Body);
             if (bodyResult == null || bodyResult.ValueKind == ResolveResultKind.Error)
             {
                 SetScope(context, lambda.Body, false);
@@ -101,7 +101,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         // With an explicit type name, the body result becomes a signature of the parameters plus
         // that name.
         if (typeNameLength > 0) bodyResult = CreateLambdaResult(context, lambda.Parameters, locals, lambda.TypeName, bodyResult);
-        bodyType = GetResultType((DisplayContext)null, bodyResult);
+        bodyType = GetArgumentType((DisplayContext)null, bodyResult);
         returnType = InstantiateGenerics(delegateType, ((IMethod)invoke).ReturnParameter.Type);
         // A nullable Boolean body is accepted where the delegate returns Boolean. Every other pair
         // goes through the normal assignability test.
@@ -130,7 +130,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         if (type is FutureType) type = type.GetGenInstParam(0);
         while (type != null)
         {
-            MemberAccess access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
+            TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
             type.GetMembers(ref members);
             // An enum in instance mode also adds its static members, through a nested static call.
             if (type.IsEnum && !staticOnly) AddMembers(context, type, ownerType, true, items, sorted);
@@ -144,15 +144,15 @@ public partial class CodeCompletionProvider : OverloadResolver
                 MemberEntry member = members[i];
                 // Skips empty entries and constructors.
                 if (member.Kind == MemberEntryKind.None || (member.Kind == MemberEntryKind.Method && (member.Entity as Member).IsConstructor)) continue;
-                if (!AccessRules.IsAccessible(member.Access, access)) continue;
+                if (!ڄ.Helpers.IsAccessible(member.Access, access)) continue;
                 if (member.IsStatic == staticOnly)
                 {
                     // Completion items are cached on the entity's Tag, so one entity is always
                     // listed through the same item.
-                    MemberCompletionItem item = ((IEntity)member.Entity).Tag as MemberCompletionItem;
+                    b.MemberInfo item = ((IEntity)member.Entity).Tag as b.MemberInfo;
                     if (item == null)
                     {
-                        item = new MemberCompletionItem(ownerType, member, type, this, false);
+                        item = new b.MemberInfo(ownerType, member, type, this, false);
                         ((IEntity)member.Entity).Tag = item;
                     }
                     items.Add(item, sorted);
@@ -166,7 +166,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                     for (int i = 0; i < nestedTypes.Length; i++)
                     {
                         TypeReference nestedType = nestedTypes[i];
-                        if (!AccessRules.IsAccessible(nestedType.NestedAccess, access)) continue;
+                        if (!ڄ.Helpers.IsAccessible(nestedType.NestedAccess, access)) continue;
                         int visibilityOffset;
                         // Turns the nested access level into an offset from the public variant of
                         // each Operator kind. Levels 1 and 2 give 1, level 0 gives 3, levels 3 and
@@ -206,10 +206,10 @@ public partial class CodeCompletionProvider : OverloadResolver
                             }
                             name += ">";
                         }
-                        if (nestedType.IsEnum) items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.EnumPublic + visibilityOffset), name, this, nestedType), false);
-                        else if (nestedType.IsValueType) items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.RecordPublic + visibilityOffset), name, this, nestedType), false);
-                        else if (nestedType.IsInterface) items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.InterfacePublic + visibilityOffset), name, this, nestedType), false);
-                        else items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.ClassPublic + visibilityOffset), name, this, nestedType), false);
+                        if (nestedType.IsEnum) items.Add(new b.TyperefMessage((Operator)((int)Operator.EnumPublic + visibilityOffset), name, this, nestedType), false);
+                        else if (nestedType.IsValueType) items.Add(new b.TyperefMessage((Operator)((int)Operator.RecordPublic + visibilityOffset), name, this, nestedType), false);
+                        else if (nestedType.IsInterface) items.Add(new b.TyperefMessage((Operator)((int)Operator.InterfacePublic + visibilityOffset), name, this, nestedType), false);
+                        else items.Add(new b.TyperefMessage((Operator)((int)Operator.ClassPublic + visibilityOffset), name, this, nestedType), false);
                     }
                 }
                 // An enum's parent types are not walked in static mode.
@@ -246,7 +246,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             parameters.Value = bodyResult;
             return result;
         }
-        TypeReference resultType = GetResultType((DisplayContext)null, bodyResult);
+        TypeReference resultType = GetArgumentType((DisplayContext)null, bodyResult);
         if (resultType == null)
         {
             parameters.Value = new ErrorResult("Invalid type");
@@ -287,7 +287,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         SymbolInfo result = default(SymbolInfo);
         try
         {
-            ResolveResult resolved = ResolveExpression(context, node);
+            ResolveResult resolved = ResolveExpressionType(context, node);
             if (resolved is UnresolvedResult)
             {
                 // An unresolved result gives a SymbolInfo with Kind 0 rather than the default
@@ -331,7 +331,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             {
                 Member member = members.GetMember(i);
                 MemberEntry entry = new MemberEntry(((IEntity)member).Visibility, MemberEntryKind.Method, ((IMemberEntity)member).IsStatic, false, (IMemberEntity)member);
-                CompletionItem item = new MemberCompletionItem(type, entry, type, this, true);
+                CompletionItem item = new b.MemberInfo(type, entry, type, this, true);
                 CompletionItem existing = items.BinSearch(item);
                 if (existing == null) items.Add(item, true);
             }

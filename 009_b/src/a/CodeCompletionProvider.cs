@@ -83,9 +83,9 @@ namespace a {
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
       string tpe = p.ৼ.ᇭ().Trim();
-      string compFieldName = ڄ.ڇ.ᅰ(valueName);
-      string compFuncName = ڄ.ڇ.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ᅰ(valueName);
+      string compFuncName = ڄ.Helpers.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -161,9 +161,9 @@ namespace a {
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
       string tpe = p.ৼ.ᇭ().Trim();
-      string compFieldName = ڄ.ڇ.ᅰ(valueName);
-      string compFuncName = ڄ.ڇ.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ᅰ(valueName);
+      string compFuncName = ڄ.Helpers.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -323,7 +323,7 @@ namespace a {
       return Result;
     }
     protected void LoadSystemTypes() {
-      string prefix = ڄ.ڇ.__n98487298a64a135521f82915 + ".";
+      string prefix = ڄ.Helpers.__n98487298a64a135521f82915 + ".";
       string cirrusPrefix = "BranoMex.Prirara.System.";
       EnterLock();
       try {
@@ -419,7 +419,7 @@ namespace a {
           if (base.FExpressionTypeDef != null) RegisterType(base.FExpressionTypeDef);
           base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.EXPRESSION`1");
           if (base.FExpressionOfTypeDef == null) base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1");
-          if (base.FExpressionOfTypeDef != null) base.RegOpenTypeAspect(base.FExpressionOfTypeDef);
+          if (base.FExpressionOfTypeDef != null) base.RegisterType(base.FExpressionOfTypeDef);
           base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION");
           if (base.FParameterExpressionTypeDef == null) base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION");
           if (base.FParameterExpressionTypeDef != null) RegisterType(base.FParameterExpressionTypeDef);

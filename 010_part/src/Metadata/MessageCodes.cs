@@ -347,6 +347,15 @@ public enum OpCode : int {
   TypeNotFound = 336,
   UnsignedReference = 337,
   WriteFailed = 338,
+  // CompilerProject's lookups and checks.
+  UnknownIdentifier = 339,
+  MethodNotFound = 340,
+  NoAccessibleMember = 341,
+  UnknownNamespace = 342,
+  ClassNotFound = 343,
+  InternalError = 344,
+  IncompleteType = 345,
+  RequiredTypesMissing = 346,
 }
 
 /// <summary>
@@ -403,4 +412,8 @@ public enum SignatureFlags : int {
   ValueAssignedToItself = 7,
   // A {$HINT} directive's text.
   UserHint = 8,
+  // CompilerProject's notes on a failed overload match: the parameter that did not match, the
+  // candidates left out of the list.
+  ParameterMismatch = 9,
+  IgnoredItems = 10,
 }
