@@ -132,7 +132,7 @@ namespace b {
     /// "method " becomes "Foo".
     /// </summary>
     private string StripPrefix(string text, string[] prefixes) {
-      string lower = NameUtil.ToLower(text);
+      string lower = Support.LexUtilities.Utf8ToLower(text);
       for (int i = 0; i < prefixes.Length; i++) {
         if (lower.StartsWith(prefixes[i], StringComparison.InvariantCulture))
           return text.Substring(prefixes[i].Length);

@@ -61,7 +61,7 @@ namespace b {
       if (i <= last) {
         last++;
         do  {
-          this.members[i] = new AnonymousClassMember(this, names[i], ڄ.NameUtils.NormalizeName(names[i]), types[i]);
+          this.members[i] = new AnonymousClassMember(this, names[i], ڄ.Helpers.ToUpperFast(names[i]), types[i]);
           i++;
         } while (i != last);
       }
@@ -94,7 +94,7 @@ namespace b {
         count = 0;
       }
       // The new member always goes in the last slot, which is index 0 when baseClass is null.
-      target[count - 1] = new AnonymousClassMember(this, memberName, ڄ.NameUtils.NormalizeName(memberName), memberType);
+      target[count - 1] = new AnonymousClassMember(this, memberName, ڄ.Helpers.ToUpperFast(memberName), memberType);
       return;
     }
 
@@ -111,7 +111,7 @@ namespace b {
     /// against UpperName as passed, so callers should pass it already normalized.
     /// </summary>
     public override ڄ.FieldSymbol GetVar(ڄ.TypeFindMethodsMask scope, string name) {
-      int nameHash = ڄ.NameUtils.HashName(name);
+      int nameHash = ڄ.Helpers.GetStringHash(name);
       ڄ.FieldSymbol result = default(ڄ.FieldSymbol);
       int last = this.members.Length - 1;
       int i;

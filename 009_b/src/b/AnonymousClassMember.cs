@@ -54,8 +54,8 @@ namespace b {
         }
       }
       // UpperName and its hash are set once here; GetVar in AnonymousClass matches on both.
-      upperName = ڄ.NameUtils.NormalizeName(name);
-      hash = ڄ.NameUtils.HashName(upperName);
+      upperName = ڄ.Helpers.ToUpperFast(name);
+      hash = ڄ.Helpers.GetStringHash(upperName);
       SetField();
     }
 
@@ -67,7 +67,7 @@ namespace b {
       declaringType = ownerType;
       name = memberName;
       upperName = memberUpperName;
-      hash = ڄ.NameUtils.HashName(upperName);
+      hash = ڄ.Helpers.GetStringHash(upperName);
       memberType = type;
       SetField();
     }

@@ -46,7 +46,7 @@ namespace b {
       }
       else {
         // If the enum keyword is missing, parsing stops and ValueNames stays empty.
-        this.ExpectError(Tokens.TokenKind.Enum, MessageSeverity.Value1);
+        this.ReportExpected(Tokens.TokenKind.Enum, MessageSeverity.Value1);
         return;
       }
       ParenthesisNode openParen;
@@ -77,7 +77,7 @@ namespace b {
             this.Consume(new CommaNode(this.Scanner, this.Scanner.CurrentToken));
           }
           else {
-            this.ExpectError(Tokens.TokenKind.Comma, MessageSeverity.Value1);
+            this.ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
             return;
           }
           valueAttributes = this.ParseAttributes();
@@ -99,7 +99,7 @@ namespace b {
           this.underlyingType = this.Consume(new Identifier(this.Scanner)) as Identifier;
         }
         else {
-          this.ExpectError(Tokens.TokenKind.Identifier, MessageSeverity.Value1);
+          this.ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1);
           return;
         }
       }
@@ -112,7 +112,7 @@ namespace b {
         this.Scanner.Advance();
       }
       if (this.Scanner.PeekKind() != Tokens.TokenKind.Semicolon) {
-        this.ExpectError(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
+        this.ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
         return;
       }
       this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));

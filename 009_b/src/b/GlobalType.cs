@@ -101,7 +101,7 @@ namespace b
       a.IMethod method = null;
       MethodList mss = new MethodList();
       // Lookup takes the normalized header name; the header must have a name.
-      GetStaticMethods(ڄ.AccessLevel.Public, NameUtil.NormalizeName(header.Name.Text), mss);
+      GetStaticMethods(ڄ.AccessLevel.Public, ڄ.Helpers.ToUpperFast(header.Name.Text), mss);
       Member m;
 
       if (header.GenericArgs != null)
@@ -163,7 +163,7 @@ namespace b
     {
       // The hash is a quick filter; the normalized name is still compared to rule out collisions.
       // Searching backwards returns the most recently added match first.
-      int h = NameUtil.GetHash(aName);
+      int h = ڄ.Helpers.GetStringHash(aName);
 
       for (int i = mc.Count - 1; i >= 0; i--)
       {
@@ -182,7 +182,7 @@ namespace b
 
     public override void GetStaticMethods(ڄ.TypeFindMethodsMask aKind, string aName, MethodList ls)
     {
-      int hash = NameUtil.GetHash(aName);
+      int hash = ڄ.Helpers.GetStringHash(aName);
 
       for (int i = md.Count - 1; i >= 0; --i)
       {
@@ -195,7 +195,7 @@ namespace b
 
     public override ڄ.FieldSymbol GetStaticVar(ڄ.TypeFindMethodsMask aKind, string aName)
     {
-      int h = NameUtil.GetHash(aName);
+      int h = ڄ.Helpers.GetStringHash(aName);
 
       for (int i = mb.Count - 1; i >= 0; i--)
       {
@@ -213,7 +213,7 @@ namespace b
 
     public override bool HasStaticGenericMethod(ڄ.TypeFindMethodsMask aKind, string aName)
     {
-      int h = NameUtil.GetHash(aName);
+      int h = ڄ.Helpers.GetStringHash(aName);
       for (int i = md.Count - 1; i >= 0; i--)
       {
         a.IMethod m = md[i];
@@ -226,7 +226,7 @@ namespace b
 
     public override bool HasStaticMethod(ڄ.TypeFindMethodsMask aKind, string aName)
     {
-      int h = NameUtil.GetHash(aName);
+      int h = ڄ.Helpers.GetStringHash(aName);
 
       for (int i = md.Count - 1; i >= 0; i--)
       {

@@ -58,7 +58,7 @@ namespace b
         /// </summary>
         public string GetKey(a.CodeCompletionProvider provider)
         {
-            return ڄ.NameHelper.Normalize(GetString(false));
+            return ڄ.Helpers.ToUpperFast(GetString(false));
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace b
                 return GetKey(provider);
             if (symbol is ڄ.GenericTypeSymbol)
                 symbol = symbol.SelfType;
-            return ڄ.NameHelper.Normalize(ڄ.OverloadResolver.GetTypeName(symbol));
+            return ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
         }
 
         /// <summary>The type name; null for an array, set or pointer type.</summary>

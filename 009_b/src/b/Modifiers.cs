@@ -129,8 +129,8 @@ namespace b {
       fProvider = aProvider;
       fDocument = aDocument;
       // RawName reads fTypedNode and fIndex, so both must be assigned before this line.
-      fShortName = NameHelper.StripGenericSuffix(RawName);
-      fNameHash = NameHelper.ComputeNameHash(fShortName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(RawName);
+      fNameHash = ڄ.Helpers.GetStringHash(fShortName);
     }
 
     public TypeReference GetTypeArgument(int aIndex) {

@@ -365,12 +365,12 @@ namespace b
 					// When the type cannot be resolved, the written type text is used instead. The
 					// same type can then produce different keys depending on whether resolution
 					// succeeds.
-					if (symbol == null) typeName = ڄ.NameHelper.Normalize(typeSpec.GetString(false)); else
+					if (symbol == null) typeName = ڄ.Helpers.ToUpperFast(typeSpec.GetString(false)); else
 					{
 						// A generic type symbol is replaced by its SelfType before naming, so the
 						// key uses that type's name.
 						if (symbol is ڄ.GenericTypeSymbol) symbol = symbol.SelfType;
-						typeName = ڄ.NameHelper.Normalize(ڄ.OverloadResolver.GetTypeName(symbol));
+						typeName = ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
 					}
 				}
 				int index;
@@ -396,7 +396,7 @@ namespace b
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder("");
 				string typeName = "";
-				if (typeSpec != null) typeName = ڄ.NameHelper.Normalize(typeSpec.GetString(false));
+				if (typeSpec != null) typeName = ڄ.Helpers.ToUpperFast(typeSpec.GetString(false));
 				int index;
 				int last = names.Count - 1;
 				index = 0;
@@ -482,7 +482,7 @@ namespace b
 		/// </summary>
 		public AttributeNode FindAttribute(string name)
 		{
-			name = ڄ.NameHelper.Normalize(name); string alternateName;
+			name = ڄ.Helpers.ToUpperFast(name); string alternateName;
 			// The number 9 is the length of "attribute". The match against that literal relies on
 			// Normalize producing that spelling. A name that is exactly "attribute" yields an
 			// empty alternate name.
@@ -519,7 +519,7 @@ namespace b
 		/// </summary>
 		public AttributeNode[] FindAttributes(string name)
 		{
-			name = ڄ.NameHelper.Normalize(name);
+			name = ڄ.Helpers.ToUpperFast(name);
 			string alternateName;
 			if (name.EndsWith("attribute", System.StringComparison.InvariantCulture)) alternateName = name.Substring(0, name.Length - 9); else alternateName = name + "attribute";
 			string attributeName;

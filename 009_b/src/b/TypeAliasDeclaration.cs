@@ -32,7 +32,7 @@ namespace b {
         this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));
       }
       else {
-        this.ExpectError(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
+        this.ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
       }
       return;
     }

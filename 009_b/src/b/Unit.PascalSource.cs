@@ -348,7 +348,7 @@ namespace a
             _declaration = aDeclaration;
             // Index returns this hash of the upper name. It is computed once, after the switch has
             // set _upperName.
-            _nameHash = ڄ.SymbolHelper.Hash(_upperName);
+            _nameHash = ڄ.Helpers.GetStringHash(_upperName);
             _owner = aOwner;
             _provider = aOwner.Resolver as CodeCompletionProvider;
             _document = aDocument;
@@ -495,9 +495,9 @@ namespace a
         /// Normalized again on every call rather than cached, and NameHash hashes that result each
         /// time.
         /// </summary>
-        public string UpperName { get { return ڄ.SymbolHelper.Normalize(_name); } }
+        public string UpperName { get { return ڄ.Helpers.ToUpperFast(_name); } }
 
-        public int NameHash { get { return ڄ.SymbolHelper.Hash(UpperName); } }
+        public int NameHash { get { return ڄ.Helpers.GetStringHash(UpperName); } }
 
         public ڄ.TypeReference DeclaredType { get { return _parameterType; } }
 
@@ -557,7 +557,7 @@ namespace a
             _provider = aProvider;
             // UpperName returns a constant, so it can be hashed here before any other field is
             // needed.
-            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
         public ڄ.IParameter GetParameter(int aIndex) { return null; }
@@ -638,7 +638,7 @@ namespace a
         {
             get
             {
-                if (_upperName == null) _upperName = ڄ.SymbolHelper.Normalize(AccessorName);
+                if (_upperName == null) _upperName = ڄ.Helpers.ToUpperFast(AccessorName);
                 return _upperName;
             }
         }
@@ -664,7 +664,7 @@ namespace a
             _owner = aOwner;
             // Must come after _propertyName is set. UpperName builds the accessor name from it,
             // and the result is cached on this first call.
-            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
         public bool IsExtension() { return false; }
@@ -803,7 +803,7 @@ namespace a
 
         public ڄ.TypeReference ValueType { get { return _valueType; } }
 
-        public string Text { get { return ڄ.SymbolHelper.GetTypeName(ValueType, true, true); } }
+        public string Text { get { return ڄ.OverloadResolver.GetTypeName(ValueType, true, true); } }
 
         public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
 
@@ -871,7 +871,7 @@ namespace a
         {
             _owner = aOwner;
             _provider = aProvider;
-            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
         public ڄ.IParameter GetParameter(int aIndex) { return null; }
@@ -1037,8 +1037,8 @@ namespace a
             _provider = aProvider;
             // Name is read from the node here only. If the node's text changes later, UpperName
             // and Index keep the values computed now.
-            _upperName = ڄ.SymbolHelper.Normalize(Name);
-            _nameHash = ڄ.SymbolHelper.Hash(_upperName);
+            _upperName = ڄ.Helpers.ToUpperFast(Name);
+            _nameHash = ڄ.Helpers.GetStringHash(_upperName);
         }
 
         /// <summary>
