@@ -16,7 +16,7 @@ namespace b {
     private SyntaxNode terminator;
 
     protected override void DoParse() {
-      this.DeclarationName = new TokenNode(Parser, Parser.Previous());
+      this.DeclarationName = new TokenNode(Parser, Parser.LastToken);
       Add(this.DeclarationName);
       Parser.SetCurrentNode(this);
       this.Name = this[0];
@@ -48,7 +48,7 @@ namespace b {
           case TokenKind.Class:
             // A leading "class" keyword is kept as a prefix node and handed to the method
             // declaration so it can mark itself class-level.
-            SyntaxNode prefix = new TokenNode(Parser, Parser.Previous());
+            SyntaxNode prefix = new TokenNode(Parser, Parser.LastToken);
             Parser.SetCurrentNode(prefix);
             TokenKind next = Parser.NextToken();
             if (next == TokenKind.Procedure || next == TokenKind.Function || next == TokenKind.Method
@@ -74,13 +74,13 @@ namespace b {
             // close the section.
             BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekNext();
             if (following != null && following.Kind == TokenKind.Dot) {
-              closingKeyword = new TokenNode(Parser, Parser.Previous());
+              closingKeyword = new TokenNode(Parser, Parser.LastToken);
               Add(closingKeyword);
               // The section is registered again after the closing keyword so later back-references
               // resolve to this node rather than the keyword.
               ClosingNode = closingKeyword;
               Parser.SetCurrentNode(this);
-              terminator = new TerminatorNode(Parser, Parser.Previous());
+              terminator = new TerminatorNode(Parser, Parser.LastToken);
               AddChild(terminator);
               Parser.SetCurrentNode(terminator);
               last = true;

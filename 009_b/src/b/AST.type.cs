@@ -26,10 +26,10 @@ namespace b {
     public ClassBlockNode(TokenList aParser) : base(aParser) { }
 
     protected override void DoParse() {
-      Add(new TokenNode(Parser, Parser.Previous()));
+      Add(new TokenNode(Parser, Parser.LastToken));
       Parser.SetCurrentNode(this);
       if (Parser.NextToken() == TokenKind.Class)
-        AddChild(new TokenNode(Parser, Parser.Previous()));
+        AddChild(new TokenNode(Parser, Parser.LastToken));
       else {
         // Missing "class" or ";" in the header aborts the block without reading members.
         ReportExpected(TokenKind.Class, MessageSeverity.Value1);
@@ -45,7 +45,7 @@ namespace b {
         simpleName = string.Concat(NameNode.LastIdentifier, GenericParameters.Text);
       }
       if (Parser.NextToken() == TokenKind.Semicolon)
-        AddChild(new SeparatorNode(Parser, Parser.Previous()));
+        AddChild(new SeparatorNode(Parser, Parser.LastToken));
       else {
         ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
         return;
@@ -59,7 +59,7 @@ namespace b {
         SyntaxNode member;
         switch (Parser.NextToken()) {
           case TokenKind.Class:
-            prefix = new TokenNode(Parser, Parser.Previous());
+            prefix = new TokenNode(Parser, Parser.LastToken);
             Parser.SetCurrentNode(prefix);
             // Skips the prefix reset at the end of the loop body so the prefix reaches the
             // following member.
@@ -101,15 +101,15 @@ namespace b {
             break;
           case TokenKind.Default:
             AttachTokens(tokens);
-            closingKeyword = new TokenNode(Parser, Parser.Previous());
+            closingKeyword = new TokenNode(Parser, Parser.LastToken);
             Add(closingKeyword);
             Parser.SetCurrentNode(this);
             // The closing token is added twice as two nodes, with the block registered as back
             // node after each.
-            Add(new TokenNode(Parser, Parser.Previous()));
+            Add(new TokenNode(Parser, Parser.LastToken));
             Parser.SetCurrentNode(this);
             if (Parser.NextToken() == TokenKind.Semicolon)
-              AddChild(new SeparatorNode(Parser, Parser.Previous()));
+              AddChild(new SeparatorNode(Parser, Parser.LastToken));
             else {
               ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
               return;

@@ -39,23 +39,23 @@ namespace b {
 
     protected override void DoParse() {
       // The "flags" or "enum" keyword is optional; only "flags" sets IsFlags.
-      if (Scanner.PeekNext() == TokenKind.Flags) {
-        AddNode(new KeywordNode(Scanner, Scanner.Position));
+      if (Scanner.PeekKind() == TokenKind.Flags) {
+        AddNode(new KeywordNode(Scanner, Scanner.Current));
         isFlags = true;
-      } else if (Scanner.PeekNext() == TokenKind.Enum) AddNode(new KeywordNode(Scanner, Scanner.Position));
+      } else if (Scanner.PeekKind() == TokenKind.Enum) AddNode(new KeywordNode(Scanner, Scanner.Current));
       // Without "(" no values are read and the declaration stays incomplete.
-      if (Scanner.PeekNext() != TokenKind.OpenParenthesis) {
+      if (Scanner.PeekKind() != TokenKind.OpenParenthesis) {
         ReportExpected(TokenKind.OpenParenthesis, MessageSeverity.Value1);
         return;
       }
-      ParenthesisNode open = new ParenthesisNode(Scanner, Scanner.Position);
+      ParenthesisNode open = new ParenthesisNode(Scanner, Scanner.Current);
       AddNode(open);
       bool first = true;
       while (true) {
         // The closing parenthesis is checked first, so "()" gives an empty enum and a trailing
         // comma before ")" is accepted.
-        if (Scanner.PeekNext() == TokenKind.CloseParenthesis) {
-          ParenthesisNode close = new ParenthesisNode(Scanner, Scanner.Position);
+        if (Scanner.PeekKind() == TokenKind.CloseParenthesis) {
+          ParenthesisNode close = new ParenthesisNode(Scanner, Scanner.Current);
           AddNode(close);
           // Links both parentheses to each other so the pair can be matched later.
           close.Matches.Add(open);
@@ -63,11 +63,11 @@ namespace b {
           break;
         }
         if (first) first = false; else {
-          if (Scanner.PeekNext() != TokenKind.Comma) {
+          if (Scanner.PeekKind() != TokenKind.Comma) {
             ReportExpected(TokenKind.Comma, MessageSeverity.Value1);
             return;
           }
-          AddNode(new CommaNode(Scanner, Scanner.Position));
+          AddNode(new CommaNode(Scanner, Scanner.Current));
         }
         AttributeSectionCollection valueAttributes = ParseAttributes();
         EnumValueNode value = new EnumValueNode(Scanner, valueAttributes);
@@ -79,12 +79,12 @@ namespace b {
         children.Add(value);
         AddChild(value);
       }
-      if (Scanner.PeekNext() == TokenKind.Of) {
-        AddNode(new KeywordNode(Scanner, Scanner.Position));
+      if (Scanner.PeekKind() == TokenKind.Of) {
+        AddNode(new KeywordNode(Scanner, Scanner.Current));
         baseType = AddNode(new IReturnReference(Scanner)) as IReturnReference;
       }
       while (true) {
-        TokenKind token = Scanner.PeekNext();
+        TokenKind token = Scanner.PeekKind();
         // Comments and directives are skipped before the semicolon without creating nodes; the
         // non-short-circuit | makes no difference here.
         if (!(token == TokenKind.CommentBlock | token == TokenKind.CommentLine | token == TokenKind.Directive)) {
@@ -92,11 +92,11 @@ namespace b {
         }
         Scanner.NextToken();
       }
-      if (Scanner.PeekNext() != TokenKind.Semicolon) {
+      if (Scanner.PeekKind() != TokenKind.Semicolon) {
         ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
         return;
       }
-      AddNode(new SemicolonNode(Scanner, Scanner.Position));
+      AddNode(new SemicolonNode(Scanner, Scanner.Current));
     }
 
     public bool IsFlags {

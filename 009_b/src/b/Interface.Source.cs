@@ -36,12 +36,12 @@ namespace b {
         }
 
         protected override void DoParse() {
-            AddChild(new KeywordSymbol(fParser, fParser.Current));
+            AddChild(new KeywordNode(fParser, fParser.Current));
             fParser.Advance(this);
             if (fParser.CurrentKind() == TokenKind.Semicolon) {
                 // A ';' right after the keyword means the namespace has no name, so NameText
                 // returns "".
-                AddNode(new ForcedSymbol(fParser, fParser.Current));
+                AddNode(new SemicolonNode(fParser, fParser.Current));
             }
             else {
                 if (fParser.CurrentKind() == TokenKind.Identifier) {
@@ -53,19 +53,19 @@ namespace b {
                     return;
                 }
                 if (fParser.CurrentKind() == TokenKind.Semicolon) {
-                    fLastVisibleNode=new ForcedSymbol(fParser, fParser.Current);
+                    fLastVisibleNode=new SemicolonNode(fParser, fParser.Current);
                     AddNode(fLastVisibleNode);
                 }
                 else {
                     // On a missing ';' parsing skips ahead to 'interface' to recover.
-                    JumpTo(TokenKind.Interface, false);
+                    ParseUntil(TokenKind.Interface, false);
                 }
             }
             if (fParser.CurrentKind() == TokenKind.Interface) {
                 fInterfaceSection=AddNode(new DeclarationSection(fParser)) as DeclarationSection;
             }
             else {
-                JumpTo(TokenKind.Implementation, false);
+                ParseUntil(TokenKind.Implementation, false);
             }
             if (fParser.AtEnd) {
                 return;
@@ -74,15 +74,15 @@ namespace b {
                 fImplementationSection=AddNode(new DeclarationSectionNode(fParser)) as DeclarationSectionNode;
                 // The implementation section's end node marks the last hidden node for this
                 // declaration.
-                fLastHiddenNode=fImplementationSection.EndNode;
+                fLastHiddenNode=fImplementationSection.Terminator;
                 return;
             }
             // With no implementation section, parsing repeats looking for 'end' followed by '.'
             // and stops at the first missing token.
             while(true) {
-                JumpTo(TokenKind.End, false);
+                ParseUntil(TokenKind.End, false);
                 if (fParser.CurrentKind() == TokenKind.End) {
-                    AddNode(new KeywordSymbol(fParser, fParser.Current));
+                    AddNode(new KeywordNode(fParser, fParser.Current));
                 }
                 else {
                     ReportExpected(TokenKind.End, MessageSeverity.Value1);
@@ -240,7 +240,7 @@ namespace b {
                         AddChild(new Identifier(fParser, fParser.Current));
                         fParser.Advance(this);
                     }
-                    else if (fParser.CurrentKind() == TokenKind.Value175 || fParser.CurrentKind() == TokenKind.Identifier) {
+                    else if (fParser.CurrentKind() == TokenKind.EscapedIdentifier || fParser.CurrentKind() == TokenKind.Identifier) {
                         AddNode(new Identifier(fParser, fParser.Current));
                     }
                     else {
@@ -253,7 +253,7 @@ namespace b {
                     return;
                 }
                 // This separator is only accepted when bit 2 of the parser options is clear.
-                if (fParser.CurrentKind() == TokenKind.Value36 && ((int)fParser.Flags & 2) == 0) {
+                if (fParser.CurrentKind() == TokenKind.DoubleColon && ((int)fParser.Flags & 2) == 0) {
                     AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else if (fParser.CurrentKind() == TokenKind.Dot) {

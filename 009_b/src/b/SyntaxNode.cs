@@ -514,11 +514,13 @@ namespace b
             return AddAndSync(child);
         }
         /// <summary>
-        /// Appends a child without moving the reader and returns it (AddChild).
+        /// Appends a child and moves the reader past it when it stands for one token
+        /// (AddAndSync): the enum declaration adds its keyword and parenthesis nodes this way and
+        /// reads the next token after each.
         /// </summary>
         protected internal SyntaxNode AddNode(SyntaxNode child)
         {
-            return AddChild(child);
+            return AddAndSync(child);
         }
         /// <summary>
         /// Appends the node read next and moves the reader past it when it stands for one token

@@ -16,6 +16,7 @@ namespace b
     private StringCollection mDefines;
     private ParserState mState;
     private SyntaxNode mCurrentNode;
+    private BranoMex.Prirara.TokenWrapper.TokenItem mLastToken;
 
     public TokenList()
     {
@@ -573,9 +574,22 @@ namespace b
       get { return Current; }
     }
 
-    public BranoMex.Prirara.TokenWrapper.TokenItem NextToken()
+    /// <summary>
+    /// Reads the current token and moves past it and the trivia after it; gives the kind read
+    /// (None at the end), and keeps the token as LastToken. The declaration section and class
+    /// block parsers read their keywords this way.
+    /// </summary>
+    public TokenKind NextToken()
     {
-      return Next();
+      mLastToken = Current;
+      NextSignificant();
+      return mLastToken != null ? mLastToken.Kind : TokenKind.None;
+    }
+
+    /// <summary>The token NextToken read last; null before the first read.</summary>
+    public BranoMex.Prirara.TokenWrapper.TokenItem LastToken
+    {
+      get { return mLastToken; }
     }
 
     public BranoMex.Prirara.TokenWrapper.TokenItem NextToken(SyntaxNode aNode)
