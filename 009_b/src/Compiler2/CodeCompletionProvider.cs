@@ -730,7 +730,7 @@ namespace a
 		/// Checks an explicit interface mapping first, then same-named methods with a matching
 		/// signature and the same static-ness, then the base types.
 		/// </summary>
-		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member, ڄ.AccessLevel access, bool searchAll)
+		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member, ڄ.TypeFindMethodsMask access, bool searchAll)
 		{
 			EnterLock();
 			try
@@ -758,11 +758,11 @@ namespace a
 				}
 				if (type.ParentType != null)
 				{
-					ڄ.AccessLevel parentAccess = access;
+					ڄ.TypeFindMethodsMask parentAccess = access;
 					// With searchAll, base types are searched at default access instead of the
 					// caller's access level.
 					if (searchAll)
-						parentAccess = ڄ.AccessLevel.Default;
+						parentAccess = ڄ.TypeFindMethodsMask.None;
 					return IsImplemented(context, type.ParentType, interfaceType, member, parentAccess, searchAll);
 				}
 				return false;
@@ -777,7 +777,7 @@ namespace a
 			// The context is a collection of the interface and the type, used when comparing
 			// signatures.
 			ڄ.TypeReference context = new ڄ.SymbolCollection(this, new ڄ.TypeReference[] { interfaceType, type });
-			return IsImplemented(context, type, interfaceType, member, ڄ.AccessLevel.All, true);
+			return IsImplemented(context, type, interfaceType, member, ڄ.TypeFindMethodsMask.All, true);
 		}
 		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)
 		{

@@ -27,7 +27,7 @@ namespace a
 
 			bool hasParameters = false;
 			SyntaxNode startNode = node;
-			AccessLevel access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, target);
+			TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, target);
 			// A "new" keyword or a bare "." both map to the internal constructor name, which only
 			// the constructor branch below tests for, so ordinary member lookups for that name
 			// fall through to it.

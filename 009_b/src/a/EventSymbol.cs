@@ -36,7 +36,7 @@ namespace a
                         MethodList methods = new MethodList();
                         // Looks up the delegate's Invoke method, including private members; if
                         // nothing matches, the property returns null.
-                        eventType.GetMethods(AccessLevel.Private, "INVOKE", methods);
+                        eventType.GetMethods(TypeFindMethodsMask.SameType, "INVOKE", methods);
                         if (methods.Count > 0)
                         {
                             // Only the first match is used, wrapped with the event name so the
