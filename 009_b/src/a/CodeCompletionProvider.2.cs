@@ -355,13 +355,13 @@ namespace a
           if (candidate != null && candidate.䉝())
             continue;
           if (type.IsEnum)
-            item = new b.䎢(b.Operator.Value18, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value18, text, this, type);
           else if (type.IsValueType)
-            item = new b.䎢(b.Operator.Value108, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value108, text, this, type);
           else if (type.IsInterface)
-            item = new b.䎢(b.Operator.Value48, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value48, text, this, type);
           else
-            item = new b.䎢(b.Operator.Value0, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
           // The expected type becomes the default item at most once, and it is cleared so that it
           // is not added again after the loop.
           if (builder.aContext.䊽 != null && type == builder.aContext.䊽)
@@ -406,13 +406,13 @@ namespace a
         type = builder.aContext.䊽;
         text = this.FormatContextTypeName(builder.aContext, type);
         if (type.IsEnum)
-          item = new b.䎢(b.Operator.Value18, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value18, text, this, type);
         else if (type.IsValueType)
-          item = new b.䎢(b.Operator.Value108, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value108, text, this, type);
         else if (type.IsInterface)
-          item = new b.䎢(b.Operator.Value48, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value48, text, this, type);
         else
-          item = new b.䎢(b.Operator.Value0, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
         builder.aResult.Add(item, false);
         item.ᆭ = type;
         if (builder.aResult.DefaultItem == null)
@@ -429,7 +429,7 @@ namespace a
           for (int i = 0; i < builder.aContext.Scope.ᆸ; ++i)
           {
             type = builder.aContext.Scope.ᆹ(i);
-            builder.aResult.Add(new b.䎢(b.Operator.ᵾ, type.ᆷ, this, type), false);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.ᆷ, this, type), false);
           }
         }
         if (builder.aContext.Member != null && builder.aContext.Member.ᆸ > 0)
@@ -437,7 +437,7 @@ namespace a
           for (int i = 0; i < builder.aContext.Member.ᆸ; ++i)
           {
             type = builder.aContext.Member.ᆹ(i);
-            builder.aResult.Add(new b.䎢(b.Operator.ᵾ, type.ᆷ, this, type), false);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.ᆷ, this, type), false);
           }
         }
         else
@@ -489,13 +489,13 @@ namespace a
                   text += ">";
                 }
                 if (nested.IsEnum)
-                  builder.aResult.Add(new b.䎢(b.Operator.Value18, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value18, text, this, nested), false);
                 else if (nested.IsValueType)
-                  builder.aResult.Add(new b.䎢(b.Operator.Value108, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value108, text, this, nested), false);
                 else if (nested.IsInterface)
-                  builder.aResult.Add(new b.䎢(b.Operator.Value48, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value48, text, this, nested), false);
                 else
-                  builder.aResult.Add(new b.䎢(b.Operator.Value0, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value0, text, this, nested), false);
               }
             }
           }
@@ -628,28 +628,28 @@ namespace a
           text = "&" + text;
         builder.Append(text);
       }
-      if (((ڄ.ᄢ) member).ᇠ > 0)
+      if (((ڄ.MethodSymbol) member).ParameterCount > 0)
       {
         builder.Append('(');
-        for (int i = 0; i < ((ڄ.ᄢ) member).ᇠ; ++i)
+        for (int i = 0; i < ((ڄ.MethodSymbol) member).ParameterCount; ++i)
         {
           if (i != 0)
             builder.Append("; ");
-          ڄ.ᄠ parameter = ((ڄ.ᄢ) member).ᇡ(i);
+          ڄ.ParameterSymbol parameter = ((ڄ.MethodSymbol) member).GetParameter(i);
           text = ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
           if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text)))
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
-          while (i + 1 < ((ڄ.ᄢ) member).ᇠ && OverloadResolver.ذ(((ڄ.ᄢ) member).ᇡ(i + 1).ৼ, parameter.ৼ, true) && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇣ == parameter.ᇣ && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇢ == parameter.ᇢ)
+          while (i + 1 < ((ڄ.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((ڄ.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((ڄ.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((ڄ.MethodSymbol) member).GetParameter(i + 1).ᇢ == parameter.ᇢ)
           {
-            parameter = ((ڄ.ᄢ) member).ᇡ(++i);
+            parameter = ((ڄ.MethodSymbol) member).GetParameter(++i);
             if (b.KeywordRegistry.ᆽ.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))
               text += ", &" + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
             else
               text = text + ", " + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
           }
-          switch (parameter.ᇣ)
+          switch (parameter.Modifier)
           {
             case ڄ.ᄣ._var:
               builder.Append("var ");
@@ -663,10 +663,10 @@ namespace a
               break;
           }
           builder.Append(text);
-          if (parameter.ৼ != null)
+          if (parameter.Type != null)
           {
             builder.Append(": ");
-            string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, parameter.ৼ));
+            string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, parameter.Type));
             string text2;
             // Only the first segment of a dotted type name is tested against the keywords, but the
             // "&" is put before the whole name.
@@ -682,10 +682,10 @@ namespace a
         builder.Append(')');
       }
       // A return type is appended after the parameter list, even when there are no parameters.
-      if (((ڄ.ᄢ) member).ᇥ.ৼ != null)
+      if (((ڄ.MethodSymbol) member).Result.Type != null)
       {
         builder.Append(": ");
-        string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, ((ڄ.ᄢ) member).ᇥ.ৼ));
+        string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, ((ڄ.MethodSymbol) member).Result.Type));
         string text2;
         if (text1.IndexOf('.') >= 0)
           text2 = text1.Substring(0, text1.IndexOf('.'));

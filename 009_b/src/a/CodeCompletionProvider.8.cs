@@ -391,7 +391,7 @@ namespace a
                     }
                     for (int p = 0; p < member.ParameterCount; p++)
                     {
-                        if ((member.GetParameter(p).ᇣ != other.GetParameter(p).ᇣ) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.GetParameter(p).Type), base.InstantiateGenerics(otherOwner, null, other.GetParameter(p).Type), true))
+                        if ((member.GetParameter(p).Modifier != other.GetParameter(p).Modifier) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.GetParameter(p).Type), base.InstantiateGenerics(otherOwner, null, other.GetParameter(p).Type), true))
                         {
                             other = null;
                             break;
@@ -430,7 +430,7 @@ namespace a
                 b.ParameterSignature[] parameters = new b.ParameterSignature[member.ParameterCount - (isExtension ? 1 : 0)];
                 for (int j = 0; j < parameters.Length; j++)
                 {
-                    ڄ.ᄠ parameter = member.GetParameter(j + (isExtension ? 1 : 0));
+                    ڄ.ParameterSymbol parameter = member.GetParameter(j + (isExtension ? 1 : 0));
                     sb.Length = 0;
                     if (parameter.ᇢ)
                     {
@@ -438,7 +438,7 @@ namespace a
                     }
                     else
                     {
-                        switch (parameter.ᇣ)
+                        switch (parameter.Modifier)
                         {
                             case ڄ.ᄣ.ty_Variant:
                                 {

@@ -82,7 +82,7 @@ namespace a {
       valueName = "f" + fieldName;
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
-      string tpe = p.ৼ.ᇭ().Trim();
+      string tpe = p.Type.ᇭ().Trim();
       string compFieldName = ڄ.Helpers.ᅰ(valueName);
       string compFuncName = ڄ.Helpers.ᅰ(funcName);
       string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
@@ -160,7 +160,7 @@ namespace a {
       valueName = "f" + fieldName;
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
-      string tpe = p.ৼ.ᇭ().Trim();
+      string tpe = p.Type.ᇭ().Trim();
       string compFieldName = ڄ.Helpers.ᅰ(valueName);
       string compFuncName = ڄ.Helpers.ᅰ(funcName);
       string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
