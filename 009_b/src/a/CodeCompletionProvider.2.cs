@@ -321,7 +321,7 @@ namespace a
             continue;
           if (!SymbolContext.䋛(builder.aContext.Scope, builder.aContext.ݩ, type))
             continue;
-          text = type.ᆷ;
+          text = type.Name;
           if (builder.aReferenceSoFar.Length == 0)
           {
             int dot = text.LastIndexOf('.');
@@ -341,11 +341,11 @@ namespace a
           if (text.IndexOf('`') >= 0)
           {
             text = text.Substring(0, text.IndexOf('`')) + "<";
-            for (int i = 0; i < type.ᆸ; ++i)
+            for (int i = 0; i < type.GenericParameterCount; ++i)
             {
               if (i != 0)
                 text += ",";
-              text += ((TypeReference) type.ᆹ(i)).ᆷ;
+              text += ((TypeReference) type.GetGenericParameter(i)).Name;
             }
             text += ">";
           }
@@ -364,20 +364,20 @@ namespace a
             item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
           // The expected type becomes the default item at most once, and it is cleared so that it
           // is not added again after the loop.
-          if (builder.aContext.䊽 != null && type == builder.aContext.䊽)
+          if (builder.aContext.ExpectedType != null && type == builder.aContext.ExpectedType)
           {
             if (builder.aResult.DefaultItem == null)
               builder.aResult.DefaultItem = item;
-            builder.aContext.䊽 = null;
+            builder.aContext.ExpectedType = null;
           }
           if (qualifier != null)
           {
-            item.ᆶ = qualifier + "." + item.Name;
+            item.FullName = qualifier + "." + item.Name;
             item.Name = item.Name + " (" + qualifier + ")";
           }
           builder.aResult.Add(item, false);
-          item.ᆭ = type;
-          item.ᆮ = type.ᆷ;
+          item.Symbol = type;
+          item.InsertText = type.Name;
         }
       }
       if (attributeMode == default(䎠))
@@ -401,9 +401,9 @@ namespace a
       }
       // Here the expected type was not met in the registry loop, so it is added explicitly and
       // made the default if no default has been set yet.
-      if (builder.aContext.䊽 != null)
+      if (builder.aContext.ExpectedType != null)
       {
-        type = builder.aContext.䊽;
+        type = builder.aContext.ExpectedType;
         text = this.FormatContextTypeName(builder.aContext, type);
         if (type.IsEnum)
           item = new b.TyperefMessage(b.Operator.Value18, text, this, type);
@@ -414,7 +414,7 @@ namespace a
         else
           item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
         builder.aResult.Add(item, false);
-        item.ᆭ = type;
+        item.Symbol = type;
         if (builder.aResult.DefaultItem == null)
           builder.aResult.DefaultItem = item;
       }
@@ -424,20 +424,20 @@ namespace a
         current = builder.aContext.Scope;
         // With nothing typed, the generic parameters of the enclosing type and of the member are
         // offered. If no member generics exist, the method header's generic arguments are used.
-        if (builder.aContext.Scope != null && builder.aContext.Scope.ᆸ > 0)
+        if (builder.aContext.Scope != null && builder.aContext.Scope.GenericParameterCount > 0)
         {
-          for (int i = 0; i < builder.aContext.Scope.ᆸ; ++i)
+          for (int i = 0; i < builder.aContext.Scope.GenericParameterCount; ++i)
           {
-            type = builder.aContext.Scope.ᆹ(i);
-            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.ᆷ, this, type), false);
+            type = builder.aContext.Scope.GetGenericParameter(i);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.Name, this, type), false);
           }
         }
-        if (builder.aContext.Member != null && builder.aContext.Member.ᆸ > 0)
+        if (builder.aContext.Member != null && builder.aContext.Member.GenericParameterCount > 0)
         {
-          for (int i = 0; i < builder.aContext.Member.ᆸ; ++i)
+          for (int i = 0; i < builder.aContext.Member.GenericParameterCount; ++i)
           {
-            type = builder.aContext.Member.ᆹ(i);
-            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.ᆷ, this, type), false);
+            type = builder.aContext.Member.GetGenericParameter(i);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.Name, this, type), false);
           }
         }
         else
@@ -473,18 +473,18 @@ namespace a
             {
               if (ڄ.Helpers.Ꮗ(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
-                text = nested.ᆷ;
+                text = nested.Name;
                 if (text.IndexOf('`') >= 0)
                 {
                   text = text.Substring(0, text.IndexOf('`')) + "<";
                   // A nested type also carries its outer type's generic parameters, so only the
                   // ones past the outer count are listed. Three on the nested type and one on the
                   // outer type give two names.
-                  for (int i = 0; i < nested.ᆸ - current.ᆸ; ++i)
+                  for (int i = 0; i < nested.GenericParameterCount - current.GenericParameterCount; ++i)
                   {
                     if (i != 0)
                       text += ",";
-                    text += ((TypeReference) nested.ᆹ(current.ᆸ + i)).ᆷ;
+                    text += ((TypeReference) nested.GetGenericParameter(current.GenericParameterCount + i)).Name;
                   }
                   text += ">";
                 }

@@ -323,15 +323,15 @@ namespace a
 
         /// <summary>
         /// Resolves a node's type. An anonymous method is resolved against the expected delegate in
-        /// context.䊽, and a result stored in context.䊻 takes priority. Outside a parameter list,
+        /// context.ExpectedType, and a result stored in context.䊻 takes priority. Outside a parameter list,
         /// only meta-type results are kept; any other result becomes null.
         /// </summary>
         internal ڄ.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
         {
             ڄ.ExpressionNode result = 䀹(context, node);
-            if (((result != null) && (result.ValueKind == ڄ.ValueKind.tyAnonymousMethod)) && (context.䊽 != null))
+            if (((result != null) && (result.ValueKind == ڄ.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
             {
-                ResolveAnonymousMethod(context, context.䊽, null, result as b.LambdaExpression, null);
+                ResolveAnonymousMethod(context, context.ExpectedType, null, result as b.LambdaExpression, null);
                 if (context.䊻 != null) return context.䊻;
             }
             if (context.䊻 != null)
@@ -364,7 +364,7 @@ namespace a
             for (int i = 0; i < members.Count; i++)
             {
                 ڄ.Member member = members.GetItem(i);
-                if ((typeArgs != null) && (member.ᆸ != typeArgs.Units.Count))
+                if ((typeArgs != null) && (member.GenericParameterCount != typeArgs.Units.Count))
                 {
                     continue;
                 }
@@ -381,7 +381,7 @@ namespace a
                     {
                         continue;
                     }
-                    if ((typeArgs != null) && (other.ᆸ != typeArgs.Units.Count))
+                    if ((typeArgs != null) && (other.GenericParameterCount != typeArgs.Units.Count))
                     {
                         continue;
                     }
@@ -416,7 +416,7 @@ namespace a
                 if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ParameterCount > 0))
                 {
                     genericArgs = new List<ڄ.TypeReference>();
-                    for (int k = 0; k < member.ᆸ; k++)
+                    for (int k = 0; k < member.GenericParameterCount; k++)
                     {
                         genericArgs.Add(null);
                     }
@@ -481,12 +481,12 @@ namespace a
                     caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
                 }
                 b.MethodSignature item = new b.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
-                if (member.ᆸ > 0)
+                if (member.GenericParameterCount > 0)
                 {
                     item.GenericParameters = new List<b.GenericParameterSignature>();
-                    for (int k = 0; k < member.ᆸ; k++)
+                    for (int k = 0; k < member.GenericParameterCount; k++)
                     {
-                        item.GenericParameters.Add(new b.GenericParameterSignature(member.ᆹ(k).ᆷ, this.䀒(member.ᆹ(k))));
+                        item.GenericParameters.Add(new b.GenericParameterSignature(member.GetGenericParameter(k).Name, this.䀒(member.GetGenericParameter(k))));
                     }
                 }
                 context.䊿.ݯ(item);

@@ -114,18 +114,18 @@ namespace a {
       if (!hasField && !p.ᇂ) {
         fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.ፁ)
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
-        (fld as b.CompletionItem).ᆭ = p1;
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
+        (fld as b.CompletionItem).Symbol = p1;
         UL2.Add(fld, false);
         if (UL2.DefaultItem == null) UL2.DefaultItem = fld;
       }
       if (!hasIndexed) {
         m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
-        (m as b.CompletionItem).ᆭ = p1;
+        (m as b.CompletionItem).Symbol = p1;
         m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
-        (m2 as b.CompletionItem).ᆭ = p1;
+        (m2 as b.CompletionItem).Symbol = p1;
         if (p.ፁ)
           intfT = "class ";
         if (p.ᇂ) {
@@ -136,12 +136,12 @@ namespace a {
           }
           sb.Append(')');
           sF = sb.ToString();
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcName, sF, tpe, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, tpe, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcName, sF, tpe, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, tpe, cl);
         }
         else {
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
         }
         UL2.Add(m, false);
         UL2.Add(m2, false);
@@ -193,17 +193,17 @@ namespace a {
       if (!hasField && !p.ᇂ) {
         fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.ፁ)
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
-        (fld as b.CompletionItem).ᆭ = p1;
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
+        (fld as b.CompletionItem).Symbol = p1;
         UL2.Add(fld, false);
       }
       if (!HandleDefault) {
         m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
-        (m as b.CompletionItem).ᆭ = p1;
+        (m as b.CompletionItem).Symbol = p1;
         m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
-        (m2 as b.CompletionItem).ᆭ = p1;
+        (m2 as b.CompletionItem).Symbol = p1;
         if (p.ፁ)
           intfT = "class ";
         if (p.ᇂ) {
@@ -214,12 +214,12 @@ namespace a {
           }
           sb.AppendFormat("; value: {0})", tpe);
           sF = sb.ToString();
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcName, sF, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcName, sF, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, cl);
         }
         else {
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
         }
         UL2.Add(m, false);
         UL2.Add(m2, false);

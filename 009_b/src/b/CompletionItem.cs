@@ -7,7 +7,7 @@ namespace b
 	using BranoMex.Prirara.CodeModel;
 
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public abstract class CompletionItem : IComparable
+	public abstract partial class CompletionItem : IComparable
 	{
 		protected string name;
 		private string info;
