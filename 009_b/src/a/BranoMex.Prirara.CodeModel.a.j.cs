@@ -9,7 +9,7 @@ namespace a {
 		/// from being tried.
 		/// </summary>
 		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ڄ.ExpressionNode result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
-			ڄ.LookupOutcome outcome = LookupInType(context, ref result, isStatic, type, name, ref node, argumentList);
+			ڄ.LookupOutcome outcome = DetectType(context, ref result, isStatic, type, name, ref node, argumentList);
 			switch (outcome) {
 				case ڄ.LookupOutcome.Found:
 					return ڄ.LookupOutcome.Found;
@@ -24,7 +24,7 @@ namespace a {
 				count = 0;
 			}
 			for (int i = 0; i < count; i++) {
-				outcome = LookupInType(context, ref result, isStatic, interfaces[i], name, ref node, argumentList);
+				outcome = DetectType(context, ref result, isStatic, interfaces[i], name, ref node, argumentList);
 				switch (outcome) {
 					case ڄ.LookupOutcome.Found:
 						return ڄ.LookupOutcome.Found;

@@ -66,7 +66,7 @@ namespace a
 
         if (type != null)
         {
-          AccessLevel access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, type);
+          TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, type);
           type.GetMembers(ref members);
           if (members != null)
           {

@@ -72,10 +72,10 @@ namespace a
                     // Records the first candidate up front. After overload matching, this is
                     // replaced by the candidate that won.
                     if (context.First.Node == nameNode && members.Count > 0) context.ResultContext = members.ItemAt(0);
-                    if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as ParameterizedNode, members, false);
+                    if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as b.ArgumentList, members, false);
 
                     var arguments = new ڄ.ArgumentList();
-                    var parameters = node as ParameterizedNode;
+                    var parameters = node as b.ArgumentList;
                     if (parameters != null)
                     {
                         for (var i = 0; i < parameters.Labels.Count; i++)
@@ -127,7 +127,7 @@ namespace a
                 type = context.Scope;
                 while (type != null)
                 {
-                    switch (SearchSingleNamespace(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                    switch (LookupWithInterfaces(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                     {
                         case LookupOutcome.Failed: return new ErrorValue(node);
                         case LookupOutcome.Found: return previousResult;
@@ -144,7 +144,7 @@ namespace a
                     type = GetOrAddUnit(list[i], false);
                     if (type != null)
                     {
-                        switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -156,7 +156,7 @@ namespace a
                     type = FindType(list[i] + ".__GLOBAL");
                     if (type != null)
                     {
-                        switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -202,7 +202,7 @@ namespace a
                             if (identifierKey == "BRANOMEX.PRIRARA.SYSTEM")
                             {
                                 nextNode = node.NextSibling(true);
-                                if (ResolveIntrinsic(context, ref previousResult, ڄ.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as ParameterizedNode) == LookupOutcome.Found) return previousResult;
+                                if (ResolveIntrinsic(context, ref previousResult, ڄ.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as b.ArgumentList) == LookupOutcome.Found) return previousResult;
                                 if (previousResult is ErrorValue) return previousResult;
                                 return new ErrorValue(node);
                             }
@@ -212,7 +212,7 @@ namespace a
                         type = GetOrAddUnit(identifierKey, false);
                         if (type != null)
                         {
-                            switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
@@ -222,7 +222,7 @@ namespace a
                         type = FindType(identifierKey + ".__GLOBAL");
                         if (type != null)
                         {
-                            switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
@@ -299,7 +299,7 @@ namespace a
                             return result;
                         }
 
-                        switch (ResolveIntrinsic(context, ref previousResult, identifierKey, ref node, nextNode as ParameterizedNode))
+                        switch (ResolveIntrinsic(context, ref previousResult, identifierKey, ref node, nextNode as b.ArgumentList))
                         {
                             case LookupOutcome.Failed:
                                 // An ErrorValue already produced by the intrinsic lookup carries a
@@ -330,7 +330,7 @@ namespace a
                 // than through the ParentType chain.
                 if (type != null && (type.IsInterface || type is CompilerDirective))
                 {
-                    switch (CheckSearchLists(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                    switch (CheckSearchLists(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                     {
                         case LookupOutcome.Failed: return new ErrorValue(node);
                         case LookupOutcome.Found: return previousResult;
@@ -340,7 +340,7 @@ namespace a
                 {
                     while (type != null)
                     {
-                        switch (SearchSingleNamespace(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                        switch (LookupWithInterfaces(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -360,7 +360,7 @@ namespace a
                     // Explicit type arguments come between the method name and its argument list,
                     // so the node steps over them first.
                     if (genericInstance != null) node = genericInstance;
-                    var parameters = node.NextSibling(true) as ParameterizedNode;
+                    var parameters = node.NextSibling(true) as b.ArgumentList;
                     if (members.Count > 0)
                     {
                         var arguments = new ڄ.ArgumentList();
@@ -416,9 +416,9 @@ namespace a
             {
                 // The arguments are evaluated but their values are not used. This call only
                 // depends on the type of the callee.
-                for (var i = 0; i < (node as ParameterizedNode).Labels.Count; i++)
+                for (var i = 0; i < (node as b.ArgumentList).Labels.Count; i++)
                 {
-                    GetValueFromNode(context, (node as ParameterizedNode).Labels[i].Expression);
+                    GetValueFromNode(context, (node as b.ArgumentList).Labels[i].Expression);
                 }
 
                 if (type != null && type.IsDelegate)
@@ -475,7 +475,7 @@ namespace a
 
                         while (type != null)
                         {
-                            switch (SearchSingleNamespace(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null))
+                            switch (LookupWithInterfaces(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
