@@ -491,13 +491,13 @@ namespace a
     /// </summary>
     public string ExpandPathVariables(string path)
     {
-      path = StringUtils.ReplaceIgnoreCase(path, "$(framework)", ᆚ);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(framework)", ᆚ);
       if (!String.IsNullOrEmpty(ᇈ))
-        path = StringUtils.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ᇈ));
-      path = StringUtils.ReplaceIgnoreCase(path, "$(monoframework)", currentUnitName);
-      path = StringUtils.ReplaceIgnoreCase(path, "$(mono)", currentFileName);
-      path = StringUtils.ReplaceIgnoreCase(path, "{monoframework}", currentUnitName);
-      path = StringUtils.ReplaceIgnoreCase(path, "{mono}", currentFileName);
+        path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ᇈ));
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(monoframework)", currentUnitName);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(mono)", currentFileName);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "{monoframework}", currentUnitName);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "{mono}", currentFileName);
 
       MatchCollection matches = Regex.Matches(path, @"\$\((?<var>.+?)\)");
       // Matches are applied from last to first, so replacing a later match does not shift the

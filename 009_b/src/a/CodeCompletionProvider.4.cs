@@ -29,12 +29,12 @@ namespace a
 				{
 					AnonymousMethodValue anonymousMethod = new AnonymousMethodValue();
 
-					TypeReference classType = this.ResolveTypeName(NameHelper.Parse(className));
+					TypeReference classType = this.ResolveTypeName(ڄ.StringHelper.Clean(className));
 					ResolutionContext context = new ResolutionContext(MatchContext, this, classType, null);
 
 					anonymousMethod.SelfValue = new ExtendedTypeValue(classType);
-					anonymousMethod.MethodName = NameHelper.Parse(methodName);
-					anonymousMethod.DisplayName = NameHelper.Parse(methodName);
+					anonymousMethod.MethodName = ڄ.StringHelper.Clean(methodName);
+					anonymousMethod.DisplayName = ڄ.StringHelper.Clean(methodName);
 
 					CallNode match = this.FindValidDelegateMethod(context, anonymousMethod, null, null, delegateType);
 
@@ -93,14 +93,14 @@ namespace a
 			{
 				TypeReference result = null;
 
-				TypeReference type = this.ResolveTypeName(NameHelper.Parse(typeName));
+				TypeReference type = this.ResolveTypeName(ڄ.StringHelper.Clean(typeName));
 
 				if (type != null)
 				{
 					MethodList eventProcs = new MethodList();
 					// Event procedures are looked up without regard to case (MatchMode.Ignore),
 					// and only the first match is used.
-					type.GetEventProcs(AccessLevel.None, NameHelper.Parse(eventName), MatchMode.Ignore, eventProcs);
+					type.GetEventProcs(AccessLevel.None, ڄ.StringHelper.Clean(eventName), MatchMode.Ignore, eventProcs);
 
 					if (eventProcs.Count > 0)
 					{

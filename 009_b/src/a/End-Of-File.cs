@@ -111,7 +111,7 @@ namespace a {
       fProvider = aProvider;
       // This runs after fTypedNode is assigned because RawName reads the declaration's name.
       // Moving it earlier would throw.
-      fShortName = NameHelper.StripGenericSuffix(RawName);
+      fShortName = ڄ.StringHelper.StripGenericSuffix(RawName);
       fNameHash = ڄ.Helpers.GetStringHash(fShortName);
       fContext = aContext;
       fDocument = aDocument;
@@ -317,7 +317,7 @@ namespace a {
 
     public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.VariableDeclaration aNode) {
       fRawName = aNode.TypeRef.GetString(false);
-      fShortName = NameHelper.StripGenericSuffix(fRawName);
+      fShortName = ڄ.StringHelper.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The type is resolved once, in the constructor. With no explicit type the expression's type
       // is inferred instead.
@@ -329,7 +329,7 @@ namespace a {
     /// </summary>
     public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, String aName, TypeReference aParent) {
       fRawName = aName;
-      fShortName = NameHelper.StripGenericSuffix(aName);
+      fShortName = ڄ.StringHelper.StripGenericSuffix(aName);
       fParent = aParent;
     }
 
@@ -435,7 +435,7 @@ namespace a {
 
     public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.LocalDeclaration aNode, int aIndex) {
       fRawName = aNode.Parts[aIndex].GetString(false);
-      fShortName = NameHelper.StripGenericSuffix(fRawName);
+      fShortName = ڄ.StringHelper.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The context's Link is cleared during resolution so the dotted chain does not steer lookup
       // of the node's own type. It is restored afterwards, but not if resolution throws.
