@@ -350,6 +350,13 @@ namespace b {
             }
         }
 
+        /// <summary>The whole name in lower case, prefix and last part: what two names compare by.</summary>
+        public string LowerText {
+            get {
+                return GetLowerPrefix()+GetLowerName();
+            }
+        }
+
         public string DisplayText {
             get {
                 return fDisplayText;
