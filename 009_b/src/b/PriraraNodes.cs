@@ -5,7 +5,7 @@ using Tokens;
 
 /// <summary>
 /// Parses a try statement: the protected body, then any except and finally sections in either
-/// order, closed by end, and links the TryContent markers so each section can reach the others.
+/// order, closed by end, and links the keyword markers (their MatchingKeywords) so each section can reach the others.
 /// </summary>
 public sealed class KeywordTry : SyntaxNode
 {
@@ -13,16 +13,16 @@ public sealed class KeywordTry : SyntaxNode
     {
         var skipped = false;
 
-        TryContent exceptContent = null;
-        TryContent finallyContent = null;
-        TryContent endContent = null;
+        KeywordNode exceptContent = null;
+        KeywordNode finallyContent = null;
+        KeywordNode endContent = null;
         SyntaxNode block;
         bool seenExcept = false;
         bool seenFinally = false;
 
         // The first marker stands on the 'try' keyword itself; every later section links back to
         // it.
-        TryContent first = new TryContent(Parser, Parser.Last);
+        KeywordNode first = new KeywordNode(Parser, Parser.Current);
         Add(first);
         Parser.Advance(this);
 
@@ -37,7 +37,7 @@ public sealed class KeywordTry : SyntaxNode
                 case Tokens.TokenKind.Except:
                     {
                         block = new KeywordTryExcept(Parser);
-                        exceptContent = (TryContent)block.FirstChild();
+                        exceptContent = (KeywordNode)block.GetFirstChild();
                         Add(block);
                         seenExcept = true;
 
@@ -47,8 +47,8 @@ public sealed class KeywordTry : SyntaxNode
                             // and reported; a first one just lets the loop go round again.
                             if (seenFinally)
                             {
-                                SkipToToken(Tokens.TokenKind.End, true);
-                                LastChild().AttachNotification(MessageKind.Syntax, "Extra 'finally' block", MessageSeverity.Warning);
+                                ParseUntil(Tokens.TokenKind.End, true);
+                                GetLastChild().AttachNotification(MessageKind.Syntax, "Extra 'finally' block", MessageSeverity.Warning);
                             }
                         }
                         else
@@ -57,7 +57,7 @@ public sealed class KeywordTry : SyntaxNode
                             // inner block, not to the try node.
                             if (Parser.CurrentKind() == Tokens.TokenKind.End)
                             {
-                                endContent = new TryContent(Parser, Parser.Last);
+                                endContent = new KeywordNode(Parser, Parser.Current);
                                 block.Add(endContent);
                                 Parser.Advance(block);
                             }
@@ -69,7 +69,7 @@ public sealed class KeywordTry : SyntaxNode
                 case Tokens.TokenKind.Finally:
                     {
                         block = new KeywordTryFinally(Parser);
-                        finallyContent = (TryContent)block.FirstChild();
+                        finallyContent = (KeywordNode)block.GetFirstChild();
                         Add(block);
                         seenFinally = true;
 
@@ -79,15 +79,15 @@ public sealed class KeywordTry : SyntaxNode
                             // as an error rather than a warning.
                             if (seenExcept)
                             {
-                                SkipToToken(Tokens.TokenKind.End, true);
-                                LastChild().AttachNotification(MessageKind.Syntax, "Extra 'except' block", MessageSeverity.Error);
+                                ParseUntil(Tokens.TokenKind.End, true);
+                                GetLastChild().AttachNotification(MessageKind.Syntax, "Extra 'except' block", MessageSeverity.Error);
                             }
                         }
                         else
                         {
                             if (Parser.CurrentKind() == Tokens.TokenKind.End)
                             {
-                                endContent = new TryContent(Parser, Parser.Last);
+                                endContent = new KeywordNode(Parser, Parser.Current);
                                 block.Add(endContent);
                                 Parser.Advance(block);
                             }
@@ -98,7 +98,7 @@ public sealed class KeywordTry : SyntaxNode
                     }
                 case Tokens.TokenKind.End:
                     {
-                        endContent = new TryContent(Parser, Parser.Last);
+                        endContent = new KeywordNode(Parser, Parser.Current);
                         Add(endContent);
                         Parser.Advance(this);
 
@@ -107,19 +107,19 @@ public sealed class KeywordTry : SyntaxNode
                     }
                 // Eof does not set Done, so the loop relies on EOFToken and the parser to leave
                 // the Eof token.
-                case Tokens.TokenKind.Eof:
+                case Tokens.TokenKind.EndOfFile:
                     {
-                        Add(new EOFToken(Parser));
+                        Add(new TokenNode(Parser));
                         break;
                     }
                 default:
                     {
                         Add(new Statement(Parser));
-                        SkipSemicolon();
+                        SkipSeparator();
                         // Children always holds the first marker here, so this stops after the
                         // second plain statement if no except, finally or end has ended the loop
                         // first.
-                        if (Children.Count > 0)
+                        if (ChildCount > 0)
                         {
                             if (skipped)
                             {
@@ -138,30 +138,30 @@ public sealed class KeywordTry : SyntaxNode
         // to the first marker.
         if (endContent != null)
         {
-            first.Next.Add(endContent);
-            endContent.Next.Add(first);
+            first.MatchingKeywords.Add(endContent);
+            endContent.MatchingKeywords.Add(first);
         }
         if (finallyContent != null)
         {
-            finallyContent.Next.Add(first);
-            if (endContent != null) finallyContent.Next.Add(endContent);
-            first.Next.Add(finallyContent);
+            finallyContent.MatchingKeywords.Add(first);
+            if (endContent != null) finallyContent.MatchingKeywords.Add(endContent);
+            first.MatchingKeywords.Add(finallyContent);
             // This assumes an end marker was found; a finally section without a closing 'end'
             // leaves endContent null here.
-            endContent.Next.Add(finallyContent);
+            endContent.MatchingKeywords.Add(finallyContent);
         }
         if (exceptContent != null)
         {
-            exceptContent.Next.Add(first);
+            exceptContent.MatchingKeywords.Add(first);
             // A null endContent is added to the list here when the except section had no closing
             // 'end'.
-            exceptContent.Next.Add(endContent);
-            first.Next.Add(exceptContent);
-            endContent.Next.Add(exceptContent);
+            exceptContent.MatchingKeywords.Add(endContent);
+            first.MatchingKeywords.Add(exceptContent);
+            endContent.MatchingKeywords.Add(exceptContent);
             if (finallyContent != null)
             {
-                finallyContent.Next.Add(exceptContent);
-                exceptContent.Next.Add(finallyContent);
+                finallyContent.MatchingKeywords.Add(exceptContent);
+                exceptContent.MatchingKeywords.Add(finallyContent);
             }
         }
     }
@@ -205,7 +205,7 @@ public sealed class KeywordTryExcept : SyntaxNode
 {
     protected override void DoParse()
     {
-            Add(new TryContent(Parser, Parser.Last));
+            Add(new KeywordNode(Parser, Parser.Current));
             Parser.Advance(this);
 
 			bool seenOn = false;
@@ -220,8 +220,8 @@ public sealed class KeywordTryExcept : SyntaxNode
 					case Tokens.TokenKind.End:
                         return;
 
-					case Tokens.TokenKind.Eof:
-						Add(new EOFToken(Parser));
+					case Tokens.TokenKind.EndOfFile:
+						Add(new TokenNode(Parser));
 						break;
 
 					default:
@@ -232,25 +232,25 @@ public sealed class KeywordTryExcept : SyntaxNode
 							if (seenStatement)
 							{
 								AttachNotification(MessageKind.Syntax, Resources.__n15f7bc604f70e3d49e8e055d, MessageSeverity.Error);
-								SkipToToken(Tokens.TokenKind.End, true);
+								ParseUntil(Tokens.TokenKind.End, true);
 							}
 							else
 							{
-								Add(new ExceptOnClause(Parser));
-								SkipSemicolon();
+								Add(new ExceptionHandler(Parser));
+								SkipSeparator();
 								seenOn = true;
 							}
 						}
 						else
 						if (seenOn)
 						{
-							SkipStatement(true);
-							LastChild().AttachNotification(MessageKind.Syntax, Resources.__n55cb439adcc4f93b6e08bfc1, MessageSeverity.Error);
+							ParseUntilStatementEnd(true);
+							GetLastChild().AttachNotification(MessageKind.Syntax, Resources.__n55cb439adcc4f93b6e08bfc1, MessageSeverity.Error);
 						}
 						else
 						{
 							Add(new Statement(Parser));
-							SkipSemicolon();
+							SkipSeparator();
 							seenStatement = true;
 						}
 						break;
@@ -295,7 +295,7 @@ public sealed class KeywordTryFinally : SyntaxNode
 {
     protected override void DoParse()
     {
-        Add(new TryContent(Parser, Parser.Last));
+        Add(new KeywordNode(Parser, Parser.Current));
         Parser.Advance(this);
 
         while (true)
@@ -307,15 +307,15 @@ public sealed class KeywordTryFinally : SyntaxNode
                 case Tokens.TokenKind.End:
                     return;
 
-                case Tokens.TokenKind.Eof:
+                case Tokens.TokenKind.EndOfFile:
                     {
-                        Add(new EOFToken(Parser));
+                        Add(new TokenNode(Parser));
                         break;
                     }
                 default:
                     {
                         Add(new Statement(Parser));
-                        SkipSemicolon();
+                        SkipSeparator();
                         break;
                     }
             }

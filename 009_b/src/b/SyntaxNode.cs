@@ -583,6 +583,15 @@ namespace b
                 ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
             return true;
         }
+        /// <summary>
+        /// Takes the ";" after a statement when one follows (a statement list's separator); does
+        /// nothing otherwise.
+        /// </summary>
+        internal void SkipSeparator()
+        {
+            if (Reader.PeekKind() == TokenKind.Semicolon)
+                AddAndSync(new SemicolonNode(Reader, Reader.Current));
+        }
         internal bool IsAtStatementEnd()
         {
             switch (Reader.PeekKind())
