@@ -299,6 +299,8 @@ namespace b {
     // A var section and one of its declarations (b.VariableSection, b.LocalDeclaration).
     VarSection = 363,
     LocalDeclaration = 364,
+    // A var statement (b.LocalVarStatement).
+    LocalVarStatement = 365,
   }
 
   /// <summary>

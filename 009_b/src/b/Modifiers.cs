@@ -192,7 +192,7 @@ namespace b {
     }
 
     public String RawName {
-      get { return fTypedNode.Parts[fIndex].LastIdentifier; }
+      get { return fTypedNode.Names[fIndex].LastIdentifier; }
     }
 
     public bool IsStaticMember {

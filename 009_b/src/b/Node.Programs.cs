@@ -130,7 +130,7 @@ namespace b
             break;
 
           if( Parser.CurrentKind() == Tokens.TokenKind.Var )
-            Add( new VarStatement( Parser ) );
+            Add( new LocalVarStatement( Parser ) );
           else
           {
             Add( new Statement( Parser ) );
@@ -520,7 +520,7 @@ namespace b
             Add( expression );
             return;
           case Tokens.TokenKind.Var:
-            Add( new VarStatement( Parser ) );
+            Add( new LocalVarStatement( Parser ) );
             break;
           // These tokens close some enclosing block. Seeing one before "until" means the repeat is
           // unterminated, so the error is reported and the token is left in place for the outer
@@ -801,7 +801,7 @@ namespace b
           case Tokens.TokenKind.Var:
 
             keyword = Parser.CurrentKind();
-            Add( new VarStatement( Parser ) );
+            Add( new LocalVarStatement( Parser ) );
             return;
           // "end" and "until" belong to the enclosing block. Returning without consuming them
           // gives an empty node and lets the outer parser close its block.
@@ -849,7 +849,7 @@ namespace b
                     break;
                   case Tokens.TokenKind.Var:
 
-                      Add( new VarStatement( Parser ) );
+                      Add( new LocalVarStatement( Parser ) );
                     break;
                   // "until" inside begin/end means an enclosing "repeat" would close before this
                   // block does. The missing "end" is reported without setting hasError, and the

@@ -46,14 +46,14 @@ namespace b
     }
 
     /// <summary>
-    /// One declaration of a var section, "a, b: T := value": the names (Parts), the declared type
-    /// (Type, null when the type is left to the value) and the initial value (Expression, null
-    /// when none is written). Its names are the symbols completion lists (IdentifierSymbol,
-    /// GenericNameSymbol take one part each).
+    /// One declaration of a var section or statement, "a, b: T := value": the names, the declared
+    /// type (Type, null when the type is left to the value) and the initial value (Expression,
+    /// null when none is written). Its names are the symbols completion lists (IdentifierSymbol,
+    /// GenericNameSymbol take one name each).
     /// </summary>
     public sealed class LocalDeclaration : SyntaxNode
     {
-        private readonly List<QualifiedName> fParts = new List<QualifiedName>();
+        private readonly List<QualifiedName> fNames = new List<QualifiedName>();
         private IReturnReference fType;
         private ParseNode fExpression;
 
@@ -67,7 +67,7 @@ namespace b
             {
                 QualifiedName name = new QualifiedName(Reader, QualifiedNameMode.Value0);
                 AddChild(name);
-                fParts.Add(name);
+                fNames.Add(name);
                 if (Reader.PeekKind() != TokenKind.Comma)
                     break;
                 AddAndAdvance(new CommaNode(Reader, Reader.Current));
@@ -87,9 +87,9 @@ namespace b
         }
 
         /// <summary>The declared names in source order.</summary>
-        public List<QualifiedName> Parts
+        public List<QualifiedName> Names
         {
-            get { return fParts; }
+            get { return fNames; }
         }
 
         public IReturnReference Type
@@ -105,6 +105,36 @@ namespace b
         public override MessageCode NodeType
         {
             get { return MessageCode.LocalDeclaration; }
+        }
+    }
+
+    /// <summary>
+    /// A var statement in a statement list or class body, "var a, b: T := value": the keyword and
+    /// one LocalDeclaration. The list it stands in takes the ";" after it.
+    /// </summary>
+    public sealed class LocalVarStatement : SyntaxNode
+    {
+        private LocalDeclaration fDeclaration;
+
+        public LocalVarStatement(TokenList parser) : base(parser)
+        {
+        }
+
+        protected override void DoParse()
+        {
+            AddAndAdvance(new KeywordNode(Reader, Reader.Current));
+            fDeclaration = new LocalDeclaration(Reader);
+            AddChild(fDeclaration);
+        }
+
+        public LocalDeclaration Declaration
+        {
+            get { return fDeclaration; }
+        }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.LocalVarStatement; }
         }
     }
 }

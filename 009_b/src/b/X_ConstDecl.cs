@@ -789,7 +789,7 @@ namespace b
 					finished = true;
 					break;
 				case TokenKind.Var:
-					member = new VarStatement(Context);
+					member = new LocalVarStatement(Context);
 					if (m_firstMember == null)
 						m_firstMember = member;
 					m_lastMember = member;
