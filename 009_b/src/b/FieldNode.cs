@@ -9,7 +9,6 @@ namespace b
     public abstract class FieldNode : DisplayNodeBase
     {
         protected SyntaxNode m_ReturnType;
-        protected TokenList m_Modifiers;
         protected ScopeKind m_Scope;
         protected SemicolonNode m_Terminator;
 
@@ -29,11 +28,6 @@ namespace b
         public SyntaxNode FieldType
         {
             get { return m_ReturnType; }
-        }
-
-        public TokenList Modifiers
-        {
-            get { return m_Modifiers; }
         }
 
         public ScopeKind Scope

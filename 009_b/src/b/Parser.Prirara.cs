@@ -302,7 +302,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Assign)
 			{
 				hasInitializer = true;
-				Consume(new AssignToken(Reader, Reader.CurrentToken));
+				Consume(new OperatorNode(Reader, Reader.CurrentToken));
 				initializer = ParseNode.ParseExpression(Reader);
 				Add(initializer);
 			}
@@ -670,7 +670,7 @@ namespace b
 						// expression is parsed again from its start.
 						position = Reader.Position; argumentName = default;
 						if (Reader.CurrentToken.IsCompletionToken || Reader.PeekKind() == Tokens.TokenKind.Identifier) argumentName = new QualifiedName(Reader, 0);
-						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Add(new AssignToken(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
+						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Add(new OperatorNode(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
 						else { Reader.Position = position; value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(value)); }
 						if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaNode(Reader, Reader.CurrentToken));
 						else

@@ -47,7 +47,7 @@ namespace b
         /// <summary>
         /// Climbs the parent links. The topmost node must be a CompilationUnit, or the cast throws.
         /// </summary>
-        private CompilationUnit GetRoot()
+        protected internal CompilationUnit GetRoot()
         {
             SyntaxNode self = this;
             while (self.fParent != null)

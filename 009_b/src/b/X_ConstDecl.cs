@@ -111,7 +111,7 @@ namespace b
 				AddChild(DataType);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Equal)
-				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
+				AddAndAdvance(new OperatorNode(Context, Context.CurrentToken));
 			else
 			{
 				ReportExpected(TokenKind.Equal, MessageSeverity.Value1);
@@ -372,7 +372,7 @@ namespace b
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Assign)
 			{
-				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
+				AddAndAdvance(new OperatorNode(Context, Context.CurrentToken));
 				m_defaultValue = ParseNode.ParseExpression(Context);
 				AddChild(m_defaultValue);
 			}
@@ -421,7 +421,7 @@ namespace b
 		/// </summary>
 		public void ExpectAndRecover(TokenKind kind)
 		{
-			SkipTo(m_recoveryTokens, false);
+			ParseUntil(m_recoveryTokens, false);
 			GetRoot().ReportExpected(kind, MessageSeverity.None);
 		}
 
@@ -482,7 +482,7 @@ namespace b
 				// invariant, and it is stored as an assignment-like node.
 				if (Context.CurrentTokenKind() == TokenKind.Colon)
 				{
-					AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
+					AddAndAdvance(new OperatorNode(Context, Context.CurrentToken));
 					AddAndAdvance(ParseNode.ParseExpression(Context));
 				}
 				if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -749,10 +749,10 @@ namespace b
 				case TokenKind.Ensure:
 					// "ensure" ends the body. The ensure section is stored on the owning method,
 					// and the "end" that follows is matched against "begin" here.
-					m_owner.Ensure = new EnsureBlock(Context);
+					m_owner.EnsureSection = new EnsureBlock(Context);
 					if (m_firstMember == null)
-						m_firstMember = m_owner.Ensure;
-					AddChild(m_owner.Ensure);
+						m_firstMember = m_owner.EnsureSection;
+					AddChild(m_owner.EnsureSection);
 					if (Context.CurrentTokenKind() == TokenKind.End)
 					{
 						end = new KeywordNode(Context, Context.CurrentToken);
@@ -817,7 +817,7 @@ namespace b
 			// missing "end" or ";" produces a single error and not one for every following token.
 			if (missing != TokenKind.None)
 			{
-				SkipTo(new TokenKind[]{TokenKind.Method, TokenKind.Type, TokenKind.Var, TokenKind.Property, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator}, false);
+				ParseUntil(new TokenKind[]{TokenKind.Method, TokenKind.Type, TokenKind.Var, TokenKind.Property, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator}, false);
 				GetRoot().ReportExpected(missing, MessageSeverity.None);
 			}
 		}
