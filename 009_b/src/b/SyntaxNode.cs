@@ -47,7 +47,7 @@ namespace b
         /// <summary>
         /// Climbs the parent links. The topmost node must be a CompilationUnit, or the cast throws.
         /// </summary>
-        private CompilationUnit GetRoot()
+        protected internal CompilationUnit GetRoot()
         {
             SyntaxNode self = this;
             while (self.fParent != null)
@@ -582,6 +582,15 @@ namespace b
             else
                 ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
             return true;
+        }
+        /// <summary>
+        /// Takes the ";" after a statement when one follows (a statement list's separator); does
+        /// nothing otherwise.
+        /// </summary>
+        internal void SkipSeparator()
+        {
+            if (Reader.PeekKind() == TokenKind.Semicolon)
+                AddAndSync(new SemicolonNode(Reader, Reader.Current));
         }
         internal bool IsAtStatementEnd()
         {
