@@ -111,7 +111,7 @@ namespace a {
       fProvider = aProvider;
       // This runs after fTypedNode is assigned because RawName reads the declaration's name.
       // Moving it earlier would throw.
-      fShortName = ڄ.StringHelper.StripGenericSuffix(RawName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(RawName);
       fNameHash = ڄ.Helpers.GetStringHash(fShortName);
       fContext = aContext;
       fDocument = aDocument;
@@ -317,7 +317,7 @@ namespace a {
 
     public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.VariableDeclaration aNode) {
       fRawName = aNode.TypeRef.GetString(false);
-      fShortName = ڄ.StringHelper.StripGenericSuffix(fRawName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The type is resolved once, in the constructor. With no explicit type the expression's type
       // is inferred instead.
@@ -329,7 +329,7 @@ namespace a {
     /// </summary>
     public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, String aName, TypeReference aParent) {
       fRawName = aName;
-      fShortName = ڄ.StringHelper.StripGenericSuffix(aName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(aName);
       fParent = aParent;
     }
 
@@ -434,8 +434,8 @@ namespace a {
     private String fShortName;
 
     public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.LocalDeclaration aNode, int aIndex) {
-      fRawName = aNode.Parts[aIndex].GetString(false);
-      fShortName = ڄ.StringHelper.StripGenericSuffix(fRawName);
+      fRawName = aNode.Names[aIndex].GetString(false);
+      fShortName = ڄ.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The context's Link is cleared during resolution so the dotted chain does not steer lookup
       // of the node's own type. It is restored afterwards, but not if resolution throws.

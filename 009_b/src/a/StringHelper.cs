@@ -4,9 +4,8 @@ namespace ڄ
   using System.Text;
 
   /// <summary>
-  /// The code model's text helpers for names: the key a written name is looked up by (Clean),
-  /// a generic type name without its arity suffix, and a case-insensitive replace for path
-  /// variables.
+  /// The code model's text helpers for names: the key a written name is looked up by (Clean)
+  /// and a case-insensitive replace for path variables.
   /// </summary>
   public static class StringHelper
   {
@@ -22,14 +21,6 @@ namespace ڄ
       foreach (char c in name)
         if (c != '&' && !char.IsWhiteSpace(c)) builder.Append(c);
       return Helpers.ToUpperFast(builder.ToString());
-    }
-
-    /// <summary>A generic type's name without its arity suffix ("List`1" gives "List").</summary>
-    public static string StripGenericSuffix(string name)
-    {
-      if (name == null) return null;
-      int tick = name.IndexOf('`');
-      return tick < 0 ? name : name.Substring(0, tick);
     }
 
     /// <summary>Replaces every occurrence of oldValue, compared without regard to case, with newValue.</summary>
