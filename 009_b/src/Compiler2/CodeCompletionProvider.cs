@@ -18,29 +18,29 @@ namespace a
 		public SymbolContext GetContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, [DefaultParameterValue(true)] bool skipToParent)
 		{
 			SymbolContext context = new SymbolContext();
-			Lock();
+			EnterLock();
 			SymbolContext result;
 			try
 			{
 				context.Document = document;
 				if (context.Document == null)
 				{
-					throw new b.InvalidContextException("Invalid context");
+					throw new Parsing.InvalidContextException("Invalid context");
 				}
 				context.OriginalNode = node;
 				// Unless ignoreInvalid is set, a cursor inside a string or char literal (or a
 				// Value117 node) yields no completion at all.
 				if (!ignoreInvalid && node.NodeType == b.MessageCode.Value117)
 				{
-					throw new b.CompletionUnavailableException("");
+					throw new Parsing.CompletionUnavailableException("");
 				}
 				if (!ignoreInvalid && node.NodeType == b.MessageCode.StringLiteral)
 				{
-					throw new b.CompletionUnavailableException("");
+					throw new Parsing.CompletionUnavailableException("");
 				}
 				if (!ignoreInvalid && node.NodeType == b.MessageCode.CharLiteral)
 				{
-					throw new b.CompletionUnavailableException("");
+					throw new Parsing.CompletionUnavailableException("");
 				}
 				// A lone child is folded into its parent, except for parentheses, identifiers,
 				// argument separators and qualified names, which keep their own node so call and
@@ -190,7 +190,7 @@ namespace a
 							string fullName = typeName != null ? typeName.GetFullName() : null;
 							if (fullName != null)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.SymbolHelper.ToKey(fullName)) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast(fullName)) as UnitType;
 							}
 						}
 						else
@@ -198,7 +198,7 @@ namespace a
 							b.MethodKind kind = routine.Header.Kind;
 							if (kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.SymbolHelper.ToKey((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
 						}
 					}
@@ -231,13 +231,13 @@ namespace a
 				// empty, is rejected even after all the work above.
 				if (previous == null || previous.Node.NodeType != b.MessageCode.Value115)
 				{
-					throw new b.InvalidContextException("Invalid context");
+					throw new Parsing.InvalidContextException("Invalid context");
 				}
 				result = context;
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -247,7 +247,7 @@ namespace a
 		/// </summary>
 		public b.CustomAttributeCollection GetParameterHints(b.CodeDocument document, b.SourcePosition position)
 		{
-			Lock();
+			EnterLock();
 			b.CustomAttributeCollection result;
 			try
 			{
@@ -286,15 +286,15 @@ namespace a
 				{
 					// The attribute type is looked up first by its written name and then with
 					// ATTRIBUTE appended, which lets a short attribute name resolve. The return
-					// inside the try still runs Unlock through the finally.
+					// inside the try still runs ExitLock through the finally.
 					b.AttributeNode attribute = context.CurrentLink.Next.Next.Node as b.AttributeNode;
 					context.ParameterHints = new b.CustomAttributeCollection();
 					if (attribute != null)
 					{
-						ڄ.TypeReference attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)));
+						ڄ.TypeReference attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)));
 						if (attributeType == null)
 						{
-							attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.SymbolHelper.ToKey(attribute.Name.GetString(false)) + "ATTRIBUTE");
+							attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)) + "ATTRIBUTE");
 						}
 						if (attributeType != null)
 						{
@@ -331,12 +331,12 @@ namespace a
 					}
 				}
 				// callLink is filled by FindCallLink and assumed non-null here.
-				EvaluateNode(context, callLink.Node as b.ParseNode);
+				ResolveExpressionType(context, callLink.Node as b.ParseNode);
 				result = context.ParameterHints;
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -566,7 +566,7 @@ namespace a
 		public ڄ.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
 		{
 			ڄ.Symbol result = null;
-			Lock();
+			EnterLock();
 			try
 			{
 				SymbolContext context = GetContext(document, node, false, false);
@@ -664,18 +664,18 @@ namespace a
 				{
 					return result;
 				}
-				EvaluateNode(context, current as b.ParseNode);
+				ResolveExpressionType(context, current as b.ParseNode);
 				result = context.ResolvedSymbol;
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
 		public string BuildSignatureKey(ڄ.MethodSymbol signature)
 		{
-			Lock();
+			EnterLock();
 			try
 			{
 				StringBuilder key = new StringBuilder();
@@ -723,16 +723,16 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 		}
 		/// <summary>
 		/// Checks an explicit interface mapping first, then same-named methods with a matching
 		/// signature and the same static-ness, then the base types.
 		/// </summary>
-		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member, ڄ.AccessLevel access, bool searchAll)
+		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member, ڄ.TypeFindMethodsMask access, bool searchAll)
 		{
-			Lock();
+			EnterLock();
 			try
 			{
 				if (type == null) return false;
@@ -758,18 +758,18 @@ namespace a
 				}
 				if (type.ParentType != null)
 				{
-					ڄ.AccessLevel parentAccess = access;
+					ڄ.TypeFindMethodsMask parentAccess = access;
 					// With searchAll, base types are searched at default access instead of the
 					// caller's access level.
 					if (searchAll)
-						parentAccess = ڄ.AccessLevel.Default;
+						parentAccess = ڄ.TypeFindMethodsMask.None;
 					return IsImplemented(context, type.ParentType, interfaceType, member, parentAccess, searchAll);
 				}
 				return false;
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 		}
 		public bool IsImplemented(ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member)
@@ -777,11 +777,11 @@ namespace a
 			// The context is a collection of the interface and the type, used when comparing
 			// signatures.
 			ڄ.TypeReference context = new ڄ.SymbolCollection(this, new ڄ.TypeReference[] { interfaceType, type });
-			return IsImplemented(context, type, interfaceType, member, ڄ.AccessLevel.All, true);
+			return IsImplemented(context, type, interfaceType, member, ڄ.TypeFindMethodsMask.All, true);
 		}
 		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)
 		{
-			Lock();
+			EnterLock();
 			string result;
 			try
 			{
@@ -814,7 +814,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -825,7 +825,7 @@ namespace a
 		public string GetDelegateParameters(ڄ.TypeReference type)
 		{
 			ڄ.MethodList methods = new ڄ.MethodList();
-			Lock();
+			EnterLock();
 			ڄ.Member invoke;
 			ڄ.ParameterSymbol parameter;
 			ڄ.TypeReference parameterType;
@@ -838,7 +838,7 @@ namespace a
 					return result;
 				}
 				result = "";
-				type.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
+				type.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", methods);
 				if (methods.Count > 0)
 				{
 					invoke = methods.GetMember(0);
@@ -869,7 +869,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}
@@ -904,7 +904,7 @@ namespace a
 		/// </summary>
 		public string[] GetCompatibleMethods(string typeName, string delegateUnit, string delegateTypeName)
 		{
-			Lock();
+			EnterLock();
 			string[] result;
 			try
 			{
@@ -912,15 +912,15 @@ namespace a
 				ڄ.TypeReference delegateType = LookupType(delegateUnit, delegateTypeName);
 				if (delegateType != null)
 				{
-					ڄ.TypeReference type = FindType(ڄ.SymbolHelper.ToKey(typeName));
+					ڄ.TypeReference type = FindType(ڄ.Helpers.ToUpperFast(typeName));
 					ڄ.MethodList methods = new ڄ.MethodList();
-					delegateType.GetMethods(ڄ.AccessLevel.Default, "INVOKE", methods);
+					delegateType.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", methods);
 					if (methods.Count > 0)
 					{
 						string signature = BuildSignatureKey(methods.GetMember(0));
 						List<string> names = new List<string>();
 						methods.Clear();
-						type.GetMethods(ڄ.AccessLevel.All, "", methods);
+						type.GetMethods(ڄ.TypeFindMethodsMask.All, "", methods);
 						for (int i = 0; i < methods.Count; i++)
 						{
 							string candidate = BuildSignatureKey(methods.GetMember(i));
@@ -935,7 +935,7 @@ namespace a
 			}
 			finally
 			{
-				Unlock();
+				ExitLock();
 			}
 			return result;
 		}

@@ -9,7 +9,7 @@ namespace a {
 		/// from being tried.
 		/// </summary>
 		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ڄ.ExpressionNode result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
-			ڄ.LookupOutcome outcome = LookupInType(context, ref result, isStatic, type, name, ref node, argumentList);
+			ڄ.LookupOutcome outcome = DetectType(context, ref result, isStatic, type, name, ref node, argumentList);
 			switch (outcome) {
 				case ڄ.LookupOutcome.Found:
 					return ڄ.LookupOutcome.Found;
@@ -24,7 +24,7 @@ namespace a {
 				count = 0;
 			}
 			for (int i = 0; i < count; i++) {
-				outcome = LookupInType(context, ref result, isStatic, interfaces[i], name, ref node, argumentList);
+				outcome = DetectType(context, ref result, isStatic, interfaces[i], name, ref node, argumentList);
 				switch (outcome) {
 					case ڄ.LookupOutcome.Found:
 						return ڄ.LookupOutcome.Found;
@@ -45,7 +45,7 @@ namespace a {
 		internal ڄ.LookupOutcome ResolveIntrinsic(SymbolContext context, ref ڄ.ExpressionNode result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
 			// The hash is compared before the string so most names are rejected with an integer
 			// test; both must match, so a hash collision alone never selects an intrinsic.
-			int hash = ڄ.NameHash.Compute(name);
+			int hash = ڄ.Helpers.GetStringHash(name);
 			ڄ.ExpressionNode[] arguments = null;
 			b.UnitsNode unitsNode;
 			b.ParameterSignature[] parameterList;
@@ -149,7 +149,7 @@ namespace a {
 				// Only the first argument decides the result type; the optional default argument
 				// is counted but not inspected.
 				result = arguments[0];
-				ڄ.TypeReference valueType = base.GetValueType((ڄ.DisplayContext)null, result);
+				ڄ.TypeReference valueType = base.GetArgumentType((ڄ.DisplayContext)null, result);
 				// Any argument whose type is unknown or not nullable is reported as an error value
 				// rather than guessed, so completion does not carry on with a wrong type.
 				if (valueType == null || !valueType.IsNullable) {
@@ -157,10 +157,10 @@ namespace a {
 					return ڄ.LookupOutcome.Error;
 				}
 				node = argumentList.NextSibling(true);
-				// The cast goes through ArrayTypeWrapper to GenericTypeSymbol; the nullable check
+				// The cast goes through NullableType to GenericInstance; the nullable check
 				// above is what makes this type hold one type argument, and that first argument is
 				// the underlying value type returned to completion.
-				result = new TypedValue(((ڄ.GenericTypeSymbol)((object)valueType as ڄ.ArrayTypeWrapper)).TypeArguments[0]);
+				result = new TypedValue(((ڄ.GenericInstance)((object)valueType as ڄ.NullableType)).TypeArguments[0]);
 				return ڄ.LookupOutcome.Found;
 			}
 			if (hash == ᅂ.IntrinsicNames.CoalesceHash && name == ᅂ.IntrinsicNames.Coalesce) {

@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using b;
 using ڄ;
 using AssemblyModel;
-using Interop;
 using Utilities;
 
 namespace a
@@ -19,7 +18,7 @@ namespace a
 
     public void Clear()
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         㿬.Clear();
@@ -34,7 +33,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -50,11 +49,11 @@ namespace a
     public void GetAllMembers(TypeReference type, MethodList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly = false)
     {
       MemberEntry[] entries = null;
-      BeginAccess();
+      EnterLock();
       try
       {
-        // This early return still runs the finally block, so EndAccess always pairs with
-        // BeginAccess.
+        // This early return still runs the finally block, so ExitLock always pairs with
+        // EnterLock.
         if (type.IsInterface) return;
         if (type.ParentType != null)
           GetAllMembers(type.ParentType, result, flags, false, inheritedOnly);
@@ -169,7 +168,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -179,7 +178,7 @@ namespace a
     /// </summary>
     public void GetInheritedConstructors(TypeReference type, MethodList result)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         if (type.IsInterface) return;
@@ -209,7 +208,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -219,7 +218,7 @@ namespace a
 
     public void AddDocument(CodeDocument document, CompilationUnit unit, bool resolvePending = true)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         // A path already present keeps its first document object. The unit is still set on the
@@ -238,13 +237,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public void RemoveDocument(CodeDocument document)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         if (childScopes.ContainsKey(document.FilePath))
@@ -265,13 +264,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public void RenameDocument(string oldPath, string newPath)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         CodeDocument document;
@@ -283,7 +282,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
@@ -370,7 +369,7 @@ namespace a
         {
           AttributeNode node = sections[i][j] as AttributeNode;
           if (node == null) continue;
-          string typeName = SymbolHelper.NormalizeName(node.Name.LastIdentifier);
+          string typeName = ڄ.Helpers.ToUpperFast(node.Name.LastIdentifier);
           TypeReference attributeType = FindType(null, null, document, typeName);
           // If the written name is not found, it is tried again with the ATTRIBUTE suffix. For
           // example "Obsolete" then becomes "OBSOLETEATTRIBUTE". Both forms are normalized names.
@@ -385,13 +384,13 @@ namespace a
           {
             for (int k = 0; k < node.Arguments.Items.Count; k++)
             {
-              AttributeArgumentNode argument = node.Arguments.Items[k];
+              Argument argument = node.Arguments.Items[k];
               if (argument.Name != null)
               {
                 // If resolving a named argument throws, the argument is kept but its value type
                 // has no RefersTo.
                 CodeAttributeArgument named = attribute.NamedArguments.AddNew();
-                named.SetName(argument.Name.GetString(false), SymbolHelper.NormalizeName(argument.Name.GetString(false)));
+                named.SetName(argument.Name.GetString(false), ڄ.Helpers.ToUpperFast(argument.Name.GetString(false)));
                 named.ValueType = new CodeTypeReference();
                 try
                 {
@@ -426,7 +425,7 @@ namespace a
     /// </summary>
     public void RebuildAssemblies()
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         if (GlobalTypes != null)
@@ -481,7 +480,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
       㿫 = false;
     }
@@ -492,13 +491,13 @@ namespace a
     /// </summary>
     public string ExpandPathVariables(string path)
     {
-      path = StringUtils.ReplaceIgnoreCase(path, "$(framework)", ᆚ);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(framework)", ᆚ);
       if (!String.IsNullOrEmpty(ᇈ))
-        path = StringUtils.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ᇈ));
-      path = StringUtils.ReplaceIgnoreCase(path, "$(monoframework)", currentUnitName);
-      path = StringUtils.ReplaceIgnoreCase(path, "$(mono)", currentFileName);
-      path = StringUtils.ReplaceIgnoreCase(path, "{monoframework}", currentUnitName);
-      path = StringUtils.ReplaceIgnoreCase(path, "{mono}", currentFileName);
+        path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ᇈ));
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(monoframework)", currentUnitName);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(mono)", currentFileName);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "{monoframework}", currentUnitName);
+      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "{mono}", currentFileName);
 
       MatchCollection matches = Regex.Matches(path, @"\$\((?<var>.+?)\)");
       // Matches are applied from last to first, so replacing a later match does not shift the
@@ -524,7 +523,7 @@ namespace a
 
     public string FindAssemblyKey(string path)
     {
-      BeginAccess();
+      EnterLock();
       string result;
       try
       {
@@ -547,7 +546,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
       return result;
     }
@@ -558,7 +557,7 @@ namespace a
       {
         㿶 = true;
       }
-      BeginAccess();
+      EnterLock();
       AssemblyName result;
       try
       {
@@ -601,7 +600,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
       return result;
     }
@@ -610,7 +609,7 @@ namespace a
     {
       if (path.EndsWith("branomex.prirara.cirrus.dll", StringComparison.InvariantCultureIgnoreCase))
         㿶 = false;
-      BeginAccess();
+      EnterLock();
       try
       {
         path = ExpandPathVariables(path);
@@ -624,13 +623,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public bool IsAssemblyLoaded(string path)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         path = ExpandPathVariables(path);
@@ -638,13 +637,13 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
 
     public AssemblyName GetAssemblyName(string path)
     {
-      BeginAccess();
+      EnterLock();
       try
       {
         path = ExpandPathVariables(path);
@@ -655,7 +654,7 @@ namespace a
       }
       finally
       {
-        EndAccess();
+        ExitLock();
       }
     }
     #endregion

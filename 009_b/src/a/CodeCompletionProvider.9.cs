@@ -15,11 +15,11 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// and testing that body's type against the delegate's Invoke return type. Every path that
     /// declares locals also removes them, so the context keeps its locals after the call.
     /// </summary>
-    internal bool IsLambdaCompatible(SymbolContext context, TypeReference delegateType, TypeReference contextType, LambdaNode lambda, IList<TypeReference> typeArguments)
+    internal bool IsLambdaCompatible(SymbolContext context, TypeReference delegateType, TypeReference contextType, b.LambdaExpression lambda, IList<TypeReference> typeArguments)
     {
         // When a target type is set and fits the delegate type, a generic delegate type is
         // replaced by its first type argument before the delegate check.
-        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<TypeReference>)null) && delegateType is GenericTypeSymbol) delegateType = ((GenericTypeSymbol)delegateType).TypeArguments[0];
+        if (TargetType != null && TargetType.IsCompatibleWith(delegateType, (IList<TypeReference>)null) && delegateType is GenericInstance) delegateType = ((GenericInstance)delegateType).TypeArguments[0];
         if (!delegateType.IsDelegate)
             return false;
         if (context == null) return false;
@@ -29,7 +29,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         MethodList invokeMethods = new MethodList();
         // The Invoke lookup passes the name in upper case, so the shown code relies on member
         // names being matched without regard to case.
-        delegateType.GetMethods(MemberAccess.All, "INVOKE", invokeMethods);
+        delegateType.GetMethods(TypeFindMethodsMask.All, "INVOKE", invokeMethods);
         // Needs exactly one Invoke. An overloaded or missing Invoke rejects the lambda.
         if (invokeMethods.Count != 1) return false;
         Member invoke = invokeMethods.GetMember(0);
@@ -42,13 +42,13 @@ public partial class CodeCompletionProvider : OverloadResolver
             // A named parameter list takes its names and types from the signature found in the
             // first Invoke parameter. If that does not resolve to a LambdaSignature, no locals are
             // declared.
-            signature = Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(0).Type)) as LambdaSignature;
+            signature = InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)) as LambdaSignature;
             if (signature != null)
             {
                 locals = new LocalVariable[signature.Members.Length];
                 for (i = 0; i < locals.Length; i++)
                 {
-                    locals[i] = new LocalVariable(this, context, signature.Members[i].Name, Resolve(contextType, typeArguments, Resolve(delegateType, signature.Members[i].Type)));
+                    locals[i] = new LocalVariable(this, context, signature.Members[i].Name, InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, signature.Members[i].Type)));
                     context.Locals.Add((IEntity)locals[i]);
                 }
             }
@@ -57,7 +57,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         {
             // An unnamed parameter list declares a single local typed from the first Invoke
             // parameter. This needs Invoke to have at least one parameter.
-            single = new LocalVariable(this, context, lambda.Parameters.Name, Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(0).Type)));
+            single = new LocalVariable(this, context, lambda.Parameters.Name, InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)));
             context.Locals.Add((IEntity)single);
             locals = new LocalVariable[] { single };
         }
@@ -75,11 +75,11 @@ public partial class CodeCompletionProvider : OverloadResolver
         if (lambda.Kind == LambdaKind.TwoParameters)
         {
             string[] names = new string[] { lambda.Parameters.Name, lambda.SecondParameterName };
-            bodyResult = new TypeResult(new LambdaSignature(context, this, names, new TypeReference[] { Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(0).Type)), Resolve(contextType, typeArguments, Resolve(delegateType, ((IMethodSignature)invoke).GetParameter(1).Type)) }));
+            bodyResult = new TypeResult(new LambdaSignature(context, this, names, new TypeReference[] { InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)), InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(1).Type)) }));
         }
         else
         {
-            bodyResult = ResolveExpression(context, lambda.Body);
+            bodyResult = ResolveExpressionType(context, lambda.Body);
             if (bodyResult == null || bodyResult.ValueKind == ResolveResultKind.Error)
             {
                 SetScope(context, lambda.Body, false);
@@ -101,8 +101,8 @@ public partial class CodeCompletionProvider : OverloadResolver
         // With an explicit type name, the body result becomes a signature of the parameters plus
         // that name.
         if (typeNameLength > 0) bodyResult = CreateLambdaResult(context, lambda.Parameters, locals, lambda.TypeName, bodyResult);
-        bodyType = GetResultType((DisplayContext)null, bodyResult);
-        returnType = Resolve(delegateType, ((IMethodSignature)invoke).ReturnParameter.Type);
+        bodyType = GetArgumentType((DisplayContext)null, bodyResult);
+        returnType = InstantiateGenerics(delegateType, ((IMethod)invoke).ReturnParameter.Type);
         // A nullable Boolean body is accepted where the delegate returns Boolean. Every other pair
         // goes through the normal assignability test.
         if (bodyType != null && bodyType.IsNullable && bodyType.GetGenInstParam(0) == BooleanType && returnType == BooleanType) result = true; else result = IsAssignable(returnType, bodyType, typeArguments);
@@ -126,11 +126,11 @@ public partial class CodeCompletionProvider : OverloadResolver
         MemberEntry[] members = null;
         // An array wrapper lists the members of its element type, taken from the first type
         // argument.
-        if (type is ArrayTypeWrapper) type = ((GenericTypeSymbol)(type as ArrayTypeWrapper)).TypeArguments[0];
-        if (type is GenericParameterType) type = type.GetGenInstParam(0);
+        if (type is NullableType) type = ((GenericInstance)(type as NullableType)).TypeArguments[0];
+        if (type is FutureType) type = type.GetGenInstParam(0);
         while (type != null)
         {
-            MemberAccess access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
+            TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Document, type);
             type.GetMembers(ref members);
             // An enum in instance mode also adds its static members, through a nested static call.
             if (type.IsEnum && !staticOnly) AddMembers(context, type, ownerType, true, items, sorted);
@@ -144,15 +144,15 @@ public partial class CodeCompletionProvider : OverloadResolver
                 MemberEntry member = members[i];
                 // Skips empty entries and constructors.
                 if (member.Kind == MemberEntryKind.None || (member.Kind == MemberEntryKind.Method && (member.Entity as Member).IsConstructor)) continue;
-                if (!AccessRules.IsAccessible(member.Access, access)) continue;
+                if (!ڄ.Helpers.IsAccessible(member.Access, access)) continue;
                 if (member.IsStatic == staticOnly)
                 {
                     // Completion items are cached on the entity's Tag, so one entity is always
                     // listed through the same item.
-                    MemberCompletionItem item = ((IEntity)member.Entity).Tag as MemberCompletionItem;
+                    b.MemberInfo item = ((IEntity)member.Entity).Tag as b.MemberInfo;
                     if (item == null)
                     {
-                        item = new MemberCompletionItem(ownerType, member, type, this, false);
+                        item = new b.MemberInfo(ownerType, member, type, this, false);
                         ((IEntity)member.Entity).Tag = item;
                     }
                     items.Add(item, sorted);
@@ -166,7 +166,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                     for (int i = 0; i < nestedTypes.Length; i++)
                     {
                         TypeReference nestedType = nestedTypes[i];
-                        if (!AccessRules.IsAccessible(nestedType.NestedAccess, access)) continue;
+                        if (!ڄ.Helpers.IsAccessible(nestedType.NestedAccess, access)) continue;
                         int visibilityOffset;
                         // Turns the nested access level into an offset from the public variant of
                         // each Operator kind. Levels 1 and 2 give 1, level 0 gives 3, levels 3 and
@@ -197,7 +197,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                         {
                             name = name.Substring(0, name.IndexOf('`')) + "<";
                             int outerCount = type.GenericParameterCount;
-                            if (type is GenericTypeSymbol) outerCount = ((GenericTypeSymbol)type).TypeArguments.Count;
+                            if (type is GenericInstance) outerCount = ((GenericInstance)type).TypeArguments.Count;
                             int lastArgument = nestedType.GenericParameterCount - outerCount - 1;
                             for (int k = 0; k <= lastArgument; k++)
                             {
@@ -206,10 +206,10 @@ public partial class CodeCompletionProvider : OverloadResolver
                             }
                             name += ">";
                         }
-                        if (nestedType.IsEnum) items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.EnumPublic + visibilityOffset), name, this, nestedType), false);
-                        else if (nestedType.IsValueType) items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.RecordPublic + visibilityOffset), name, this, nestedType), false);
-                        else if (nestedType.IsInterface) items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.InterfacePublic + visibilityOffset), name, this, nestedType), false);
-                        else items.Add(new NestedTypeCompletionItem((Operator)((int)Operator.ClassPublic + visibilityOffset), name, this, nestedType), false);
+                        if (nestedType.IsEnum) items.Add(new b.TyperefMessage((Operator)((int)Operator.EnumPublic + visibilityOffset), name, this, nestedType), false);
+                        else if (nestedType.IsValueType) items.Add(new b.TyperefMessage((Operator)((int)Operator.RecordPublic + visibilityOffset), name, this, nestedType), false);
+                        else if (nestedType.IsInterface) items.Add(new b.TyperefMessage((Operator)((int)Operator.InterfacePublic + visibilityOffset), name, this, nestedType), false);
+                        else items.Add(new b.TyperefMessage((Operator)((int)Operator.ClassPublic + visibilityOffset), name, this, nestedType), false);
                     }
                 }
                 // An enum's parent types are not walked in static mode.
@@ -238,7 +238,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// after one entry per local. On error or an unknown type, it stores the failure in
     /// parameters.Value and returns null.
     /// </summary>
-    internal ResolveResult CreateLambdaResult(SymbolContext context, LambdaParameterList parameters, LocalVariable[] locals, string typeName, ResolveResult bodyResult)
+    internal ResolveResult CreateLambdaResult(SymbolContext context, System.Collections.Generic.List<b.QualifiedName> parameters, LocalVariable[] locals, string typeName, ResolveResult bodyResult)
     {
         ResolveResult result = null;
         if (bodyResult == null || bodyResult.ValueKind == ResolveResultKind.Error)
@@ -246,7 +246,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             parameters.Value = bodyResult;
             return result;
         }
-        TypeReference resultType = GetResultType((DisplayContext)null, bodyResult);
+        TypeReference resultType = GetArgumentType((DisplayContext)null, bodyResult);
         if (resultType == null)
         {
             parameters.Value = new ErrorResult("Invalid type");
@@ -287,7 +287,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         SymbolInfo result = default(SymbolInfo);
         try
         {
-            ResolveResult resolved = ResolveExpression(context, node);
+            ResolveResult resolved = ResolveExpressionType(context, node);
             if (resolved is UnresolvedResult)
             {
                 // An unresolved result gives a SymbolInfo with Kind 0 rather than the default
@@ -331,7 +331,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             {
                 Member member = members.GetMember(i);
                 MemberEntry entry = new MemberEntry(((IEntity)member).Visibility, MemberEntryKind.Method, ((IMemberEntity)member).IsStatic, false, (IMemberEntity)member);
-                CompletionItem item = new MemberCompletionItem(type, entry, type, this, true);
+                CompletionItem item = new b.MemberInfo(type, entry, type, this, true);
                 CompletionItem existing = items.BinSearch(item);
                 if (existing == null) items.Add(item, true);
             }
@@ -402,7 +402,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                             // This needs the member to be a method signature.
                             ICodeElement member = context.Member;
                             ParameterSymbol returnParameter;
-                            if (member != null) returnParameter = ((IMethodSignature)member).ReturnParameter; else
+                            if (member != null) returnParameter = ((IMethod)member).ReturnParameter; else
                             {
                                 returnParameter = null;
                             }

@@ -2,9 +2,6 @@ namespace ڄ
 {
     using System;
 
-    // The lookups the IDE code model (009) makes on a type: they take the access of the caller,
-    // as its overrides (GlobalType, NetMetaClassTypeDeclaration) declare them. The model keeps no
-    // access level on members, so every member counts for any access asked for.
     /// <summary>
     /// What the code model's symbol lookups give (GetSymbolAt): a type or a member of one, read by
     /// its name.
@@ -20,22 +17,80 @@ namespace ڄ
 
     public abstract partial class TypeReference : Symbol
     {
-        /// <summary>Adds the instance and static methods called name (upper-case) of this type and its parents.</summary>
-        public virtual void GetMethods(AccessLevel access, string name, MethodList list)
+    }
+
+    // The candidates list under the names the code model's provider reads it by.
+    public partial class MethodList
+    {
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol GetMember(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol MemberAt(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol ItemAt(int index) { return GetItem(index); }
+    }
+
+    public abstract partial class TypeReference
+    {
+        /// <summary>The resolver the type belongs to, as the code model names it (the same as Resolver).</summary>
+        public OverloadResolver Provider { get { return Resolver; } }
+    }
+
+    // A call's arguments as the code model's provider fills them.
+    public partial class ArgumentList
+    {
+        /// <summary>The same as Add(): appends an empty positional slot and returns it.</summary>
+        public ArgumentSlot AddArgument() { return Add(); }
+
+        /// <summary>Inserts an empty positional slot at index (an extension method's receiver goes first) and returns it.</summary>
+        public ArgumentSlot InsertArgument(int index)
         {
-            GetMethods(TypeFindMethodsMask.All, name, list);
+            ArgumentSlot slot = new ArgumentSlot(null, null, ParameterMode.Positional);
+            items.Insert(index, slot);
+            return slot;
+        }
+    }
+
+    /// <summary>What a member entry GetMembers lists stands for.</summary>
+    public enum MemberEntryKind
+    {
+        None,
+        Member,
+        Method,
+        Field,
+        Property,
+        With,
+    }
+
+    // A member entry as the code model fills and reads it: a name, its kind, access and static
+    // flag, and the code model's member object it stands for (Target, also read as Symbol and
+    // Entity).
+    public partial struct MemberEntry
+    {
+        public MemberEntry(string name, System.Reflection.MemberTypes memberType, AccessLevel access, bool isStatic, object target)
+        {
+            Member = target as MemberDefinition;
+            Name = name;
+            MemberType = memberType;
+            Access = access;
+            IsStatic = isStatic;
+            Target = target;
+            Kind = MemberEntryKind.Member;
         }
 
-        /// <summary>Adds the static methods called name (upper-case) of this type and its parents.</summary>
-        public virtual void GetStaticMethods(AccessLevel access, string name, MethodList list)
-        {
-            GetStaticMethods(TypeFindMethodsMask.All, name, list);
-        }
+        public string Name;
+        public System.Reflection.MemberTypes MemberType;
+        public AccessLevel Access;
+        public bool IsStatic;
+        public object Target;
+        public MemberEntryKind Kind;
 
-        /// <summary>Adds this type's constructors.</summary>
-        public virtual void GetConstructors(AccessLevel access, MethodList list)
-        {
-            GetConstructors(TypeFindMethodsMask.All, list);
-        }
+        /// <summary>The same as Target.</summary>
+        public object Symbol { get { return Target; } set { Target = value; } }
+
+        /// <summary>The same as Target.</summary>
+        public object Entity { get { return Target; } }
     }
 }
