@@ -387,6 +387,21 @@ namespace b {
             }
         }
 
+        private bool fHasFatalErrors;
+
+        /// <summary>Whether the parse stopped on an internal failure (its message is on the tree).</summary>
+        public bool HasFatalErrors {
+            get { return fHasFatalErrors; }
+        }
+
+        /// <summary>
+        /// Stops the parse after a failure: the reader is put past its last token, so no node
+        /// reads on.
+        /// </summary>
+        private void TerminateProcessing(bool terminate) {
+            if (terminate && !fParser.AtEnd) fParser.Position=fParser.Count;
+        }
+
         public override MessageCode NodeType {
             get {
                 return MessageCode.Value115;

@@ -113,6 +113,9 @@ namespace b
             }
         }
 
+        /// <summary>Whether the parse stopped on an internal failure (its message is on the node).</summary>
+        public bool HasFatalError { get; private set; }
+
         public override MessageCode NodeType
         {
             get

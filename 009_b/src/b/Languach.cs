@@ -163,6 +163,11 @@ namespace b
 	/// arguments from every group are collected into Labels in source order.
 	/// </summary>
 	public sealed class ArgumentList : SyntaxNode {
+		private enum ArgumentParseState {
+			Argument,
+			Separator,
+		}
+
 		private SyntaxNode selector;
 		private List<Argument> labels = new List<Argument>();
 
@@ -365,6 +370,11 @@ namespace b
 	/// Getter is the lower bound and Setter the upper bound.
 	/// </summary>
 	public class SetConstructor : ParseNode {
+		private enum SetParseState {
+			Expression,
+			Separator,
+		}
+
 		protected override void DoParse() {
 			SetParseState state;
 			bool done;

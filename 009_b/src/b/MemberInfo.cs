@@ -153,12 +153,12 @@ namespace b
                             if (p.Variadic)
                                 sb.Append("params ");
                             else
-                                switch (p.Flow)
+                                switch (p.Modifier)
                                 {
-                                    case ParamFlow.Var:
+                                    case ParameterModifier.Var:
                                         sb.Append("var ");
                                         break;
-                                    case ParamFlow.Out:
+                                    case ParameterModifier.Out:
                                         sb.Append("out ");
                                         break;
                                 }
@@ -226,12 +226,12 @@ namespace b
                                 if (p.Variadic)
                                     sb.Append("params ");
                                 else
-                                    switch (p.Flow)
+                                    switch (p.Modifier)
                                     {
-                                        case ParamFlow.Var:
+                                        case ParameterModifier.Var:
                                             sb.Append("var ");
                                             break;
-                                        case ParamFlow.Out:
+                                        case ParameterModifier.Out:
                                             sb.Append("out ");
                                             break;
                                     }
@@ -586,12 +586,12 @@ namespace b
                                     s1.Append("params ");
                                 // Unlike the tooltip, this is not an else branch, so a variadic
                                 // parameter with Var or Out flow would get both modifiers.
-                                switch (p.Flow)
+                                switch (p.Modifier)
                                 {
-                                    case ParamFlow.Var:
+                                    case ParameterModifier.Var:
                                         s1.Append("var ");
                                         break;
-                                    case ParamFlow.Out:
+                                    case ParameterModifier.Out:
                                         s1.Append("out ");
                                         break;
                                 }

@@ -584,6 +584,18 @@ namespace b
             return true;
         }
         /// <summary>
+        /// Passes over the current token, which starts nothing the node knows: with addNode it is
+        /// kept in the tree as an expression token (ParseToken), so the editor still shows it.
+        /// </summary>
+        internal void SkipToken(bool addNode)
+        {
+            if (Reader.AtEnd)
+                return;
+            if (addNode)
+                ParseToken();
+            Reader.Next(this);
+        }
+        /// <summary>
         /// Takes the ";" after a statement when one follows (a statement list's separator); does
         /// nothing otherwise.
         /// </summary>
