@@ -52,13 +52,13 @@ public abstract class BufferCommand {
         if (SettingsStore.UseSmartBegin) {
             int insertLine=-1;
             bool inCaseBranch=false;
-            SyntaxTree.SyntaxNode node=((SyntaxTree.SyntaxNode) buffer.Tree).Find(position, true);
+            global::b.SyntaxNode node=((global::b.SyntaxNode) buffer.Tree).Find(position, true);
             // An identifier whose grandparent is a local name takes its indentation from the start
             // of that expression, not from the caret line.
             if (node.Token.Code==TokenCode.Identifier && node.Parent.Parent.NodeType==SyntaxTree.NodeKind._LocalName) {
                 SyntaxTree.TextPosition startPoint;
                 if (((SyntaxTree.ParseNode) node.Parent.Parent).Operator==TokenCode.Dot) {
-                    SyntaxTree.SyntaxNode previous=node.Parent.PrevSibling(true);
+                    global::b.SyntaxNode previous=node.Parent.PrevSibling(true);
                     // After a colon or semicolon, a dotted name is treated as a case branch label.
                     // Indentation then starts from that separator.
                     switch(previous.Token.Code) {
@@ -75,7 +75,7 @@ public abstract class BufferCommand {
                 else {
                     startPoint=node.Parent.Parent.GetStartPoint();
                 }
-                SyntaxTree.SyntaxNode firstNode=((SyntaxTree.SyntaxNode) buffer.Tree).FindNodeAtLine(position.Line, false);
+                global::b.SyntaxNode firstNode=((global::b.SyntaxNode) buffer.Tree).FindNodeAtLine(position.Line, false);
                 // Indentation is taken from the start line only when the expression began on an
                 // earlier line. The node must also not be, or sit under, the first node of the
                 // caret line.
@@ -106,7 +106,7 @@ public abstract class BufferCommand {
             int firstStatementLine=-1;
             ToggleMode mode=ToggleMode.Disabled;
             int stopLine=-1;
-            SyntaxTree.SyntaxNode lineNode=null;
+            global::b.SyntaxNode lineNode=null;
             // This scans forward from the line below the caret. It collects statements at or left
             // of the target indent, and stops at the first non-statement line whose indent is at
             // or below it.
@@ -123,7 +123,7 @@ public abstract class BufferCommand {
 
                 lineNode=null;
                 if (lineText.Trim()!="") {
-                    lineNode=((SyntaxTree.SyntaxNode) buffer.Tree).FindNodeAtLine(i, true);
+                    lineNode=((global::b.SyntaxNode) buffer.Tree).FindNodeAtLine(i, true);
                 }
                 int lineIndent=buffer.GetIndent(i);
                 if (lineNode!=null && lineNode.NodeType==SyntaxTree.NodeKind._Statement && lineIndent<=indent) {

@@ -37,3 +37,8 @@ global using ITypeDeclaration = ڄ.TypeReference;
 // loader) is 009's a.CodeCompletionProvider:
 global using ItemKind = b.CodeDocument;
 global using MonoPathProvider = a.CodeCompletionProvider;
+// A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
+// GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a
+// b.MessageCode, which the editor code names NodeKind:
+global using SyntaxNode = b.SyntaxNode;
+global using NodeKind = b.MessageCode;

@@ -722,11 +722,11 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
 
     protected override TextPoint GetEndPoint()
     {
-        return ToTextPoint(((SyntaxTree.SyntaxNode) GetNodeRange()).GetEndPoint(true));
+        return ToTextPoint(((global::b.SyntaxNode) GetNodeRange()).GetEndPoint(true));
     }
 
     protected override TextPoint GetStartPoint() {
-        return ToTextPoint(((SyntaxTree.SyntaxNode) GetNodeRange()).GetStartPoint());
+        return ToTextPoint(((global::b.SyntaxNode) GetNodeRange()).GetStartPoint());
     }
 
     /// <summary>

@@ -341,7 +341,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
                             if ((((SyntaxTree.TypeAttribute)cn).Arguments != null) && (((SyntaxTree.TypeAttribute)cn).Arguments.Items.Count == 1))
                             {
                                 string type = ((SyntaxTree.TypeAttribute)cn).Name.GetString(false);
-                                string data = ((SyntaxTree.SyntaxNode)((SyntaxTree.TypeAttribute)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
+                                string data = ((global::b.SyntaxNode)((SyntaxTree.TypeAttribute)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
                                 if (type.ToLower()== "assemblyversion")
                                     prj.Properties.Item("AssemblyVersion").Value = data;
                             }

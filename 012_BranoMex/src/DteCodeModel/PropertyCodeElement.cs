@@ -75,13 +75,13 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public int NativeId => ((SemanticModel.IIndexedMember)self).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
-    if (this.self is Metadata.PropertyDeclaration) result = ToTextPoint(((SyntaxTree.SyntaxNode)((Metadata.PropertyDeclaration)this.self).Node).GetEndPoint(true));
+    if (this.self is Metadata.PropertyDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.PropertyDeclaration)this.self).Node).GetEndPoint(true));
     return result;
   }
 
   protected override EnvDTE.TextPoint GetStartPoint() {
     EnvDTE.TextPoint result = null;
-    if (this.self is Metadata.PropertyDeclaration) result = ToTextPoint(((SyntaxTree.SyntaxNode)((Metadata.PropertyDeclaration)this.self).Node).GetStartPoint());
+    if (this.self is Metadata.PropertyDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.PropertyDeclaration)this.self).Node).GetStartPoint());
     return result;
   }
 

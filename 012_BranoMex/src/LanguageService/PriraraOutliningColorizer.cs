@@ -92,7 +92,7 @@ namespace LanguageService
             int lState = 0;
             int I;
             string lLexeme = null;
-            SyntaxTree.SyntaxNode lCachedNode = null;
+            global::b.SyntaxNode lCachedNode = null;
             lLexeme = (Marshal.PtrToStringAuto(aText)).Substring(0, aLength);
             SyntaxTree.TextPosition lPosition = new SyntaxTree.TextPosition();
             // Attributes are zeroed first so that characters with no node, or a failed lookup, get
@@ -117,7 +117,7 @@ namespace LanguageService
                                 // The last node found is reused while it still contains the
                                 // column, which avoids a tree search for every character.
                                 if ((lCachedNode == null) || !lCachedNode.Contains(lPosition))
-                                    lCachedNode = ((SyntaxTree.SyntaxNode)lRoot).Find(lPosition, false);
+                                    lCachedNode = ((global::b.SyntaxNode)lRoot).Find(lPosition, false);
                                 if (lCachedNode != null)
                                     colorAttributes[k] = (uint)lCachedNode.Info.ColorAttribute;
                             }

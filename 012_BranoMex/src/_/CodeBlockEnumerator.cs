@@ -26,21 +26,21 @@ namespace ۍ {
         /// Walks the tree depth-first. A directive token's text begins with the decimal cookie, and
         /// the rest after the first space is ignored.
         /// </summary>
-        private void CollectBlocks(SyntaxTree.SyntaxNode node) {
+        private void CollectBlocks(global::b.SyntaxNode node) {
             Microsoft.VisualStudio.TextManager.Interop.TextSpanAndCookie block;
             TextSpanAndCookie empty = default(TextSpanAndCookie);
             block = empty;
 
             if ((node != null)) {
-                foreach (SyntaxTree.SyntaxNode child in node) {
+                foreach (global::b.SyntaxNode child in node) {
                     if (((child is SyntaxTree.TokenNode) && ((((SyntaxTree.TokenNode)(child)).ᆔ == SyntaxTree.TokenKind.Directive)))) {
                         SyntaxTree.TokenNode token = ((SyntaxTree.TokenNode)(child));
-                        string[] parts = ((SyntaxTree.SyntaxNode)(token)).ቍ.Split(new char[] {
+                        string[] parts = ((global::b.SyntaxNode)(token)).ቍ.Split(new char[] {
                                     ' '}, 2);
                         block.ulHTMLCookie = uint.Parse(parts[0]);
 
-                        ((SyntaxTree.SyntaxNode)(token)).ᇆ(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
-                        SyntaxTree.SyntaxNode blockEnd = ((SyntaxTree.ᅜ)(((SyntaxTree.SyntaxNode)(token)).ޚ)).ቐ;
+                        ((global::b.SyntaxNode)(token)).ᇆ(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
+                        global::b.SyntaxNode blockEnd = ((SyntaxTree.ᅜ)(((global::b.SyntaxNode)(token)).ޚ)).ቐ;
                         blockEnd.ᇆ(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
                         // The span starts on the line after the directive, at column 0, so the
                         // directive line itself is excluded.

@@ -87,7 +87,7 @@ namespace App.Interop
         /// Only comments that start with exactly "// " followed by a token become tasks. The
         /// three-character prefix is cut from the task text.
         /// </summary>
-        private void processNode(SyntaxTree.SyntaxNode n)
+        private void processNode(global::b.SyntaxNode n)
         {
             if (n.NodeType == SyntaxTree.NodeKind.Comment)
             {
@@ -109,7 +109,7 @@ namespace App.Interop
                 }
             }
             else if (n != null)
-                foreach (SyntaxTree.SyntaxNode cn in n)
+                foreach (global::b.SyntaxNode cn in n)
                     processNode(cn);
         }
         #endregion

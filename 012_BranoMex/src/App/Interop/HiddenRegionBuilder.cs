@@ -44,15 +44,15 @@ namespace App.Interop
             return lRegions;
         }
 
-        private void FillRegions(SyntaxTree.SyntaxNode aNode, IVsTextLines aTextLines)
+        private void FillRegions(global::b.SyntaxNode aNode, IVsTextLines aTextLines)
         {
             if (aNode != null)
             {
-                SyntaxTree.SyntaxNode lCurrent;
+                global::b.SyntaxNode lCurrent;
                 System.Collections.IEnumerator enumerator = aNode.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
-                    lCurrent = (SyntaxTree.SyntaxNode)enumerator.Current;
+                    lCurrent = (global::b.SyntaxNode)enumerator.Current;
                     // Only nodes without children, or whose child list state is below 2, are
                     // visited; this check also stops recursion into the other nodes.
                     if ((lCurrent.Children.Count <= 0) || ((int)lCurrent.Children.GetState() < 2))

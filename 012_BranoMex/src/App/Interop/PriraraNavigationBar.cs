@@ -231,7 +231,7 @@ namespace App.Interop
             {
                 try
                 {
-                    SyntaxTree.SyntaxNode lSelection = null;
+                    global::b.SyntaxNode lSelection = null;
                     ServiceProvider lSP = new ServiceProvider((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)FCodeWindow);
                     IVsTextManager lTextMgr = lSP.GetService(typeof(SVsTextManager)) as IVsTextManager;
                     switch (aCombo)
@@ -266,7 +266,7 @@ namespace App.Interop
                                 else
                                     lMemberNameToFind = lContainer.Name + "." + lNamedNode.Namespace.Parent.Name;
 
-                                SyntaxTree.ClassMemberNode lChildMember = ((SyntaxTree.SyntaxNode)lSelection.Type.ParentUnit.Root).FindMember(lNamedNode.Namespace,
+                                SyntaxTree.ClassMemberNode lChildMember = ((global::b.SyntaxNode)lSelection.Type.ParentUnit.Root).FindMember(lNamedNode.Namespace,
                                   lMemberNameToFind, false, FLanguage.FGeneralCompilerError);
                                 // If no matching member is found, navigation falls back to the
                                 // node that was originally selected.
@@ -292,9 +292,9 @@ namespace App.Interop
                         // implementation's first line rather than to the declaration.
                         if ((lSelection is SyntaxTree.ClassMemberNode) && (((SyntaxTree.ClassMemberNode)lSelection).Implementation != null))
                         {
-                            lEndLine = ((SyntaxTree.SyntaxNode)((SyntaxTree.ClassMemberNode)lSelection).Implementation).Info.StartLine;
+                            lEndLine = ((global::b.SyntaxNode)((SyntaxTree.ClassMemberNode)lSelection).Implementation).Info.StartLine;
                             lEndIdx = 0;
-                            lEndPoint = ((SyntaxTree.SyntaxNode)((SyntaxTree.ClassMemberNode)lSelection).Implementation).GetEndPoint();
+                            lEndPoint = ((global::b.SyntaxNode)((SyntaxTree.ClassMemberNode)lSelection).Implementation).GetEndPoint();
                         }
                         else
                         {
