@@ -42,3 +42,6 @@ global using MonoPathProvider = a.CodeCompletionProvider;
 // b.MessageCode, which the editor code names NodeKind:
 global using SyntaxNode = b.SyntaxNode;
 global using NodeKind = b.MessageCode;
+// The parsed file (a document's Tree, the root the editor searches and the code model's node
+// lookups start from) is 009's b.CompilationUnit:
+global using CodeFile = b.CompilationUnit;

@@ -322,7 +322,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     /// </summary>
     private void DoFireCodeModelChangeAssemblyInfo(SyntaxTree.CompilationResult result)
     {
-        SyntaxTree.CodeFile cmodel = result.File;
+        global::b.CompilationUnit cmodel = result.File;
         if ((cmodel != null) && (cmodel.TopNode != null))
         {
             IPriraraProjectNode projectNode = m_projectInfo.ProjectNode;

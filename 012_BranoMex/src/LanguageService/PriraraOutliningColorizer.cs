@@ -108,7 +108,7 @@ namespace LanguageService
                     lPosition.Line = I;
                     if (FLanguage.SourceBuffer != null)
                     {
-                        SyntaxTree.SourceUnit lRoot = FLanguage.SourceBuffer.RootNode;
+                        global::b.CompilationUnit lRoot = FLanguage.SourceBuffer.RootNode;
                         if (lRoot != null)
                         {
                             for (int k = 0; k < aLength; k++)

@@ -17,7 +17,7 @@ namespace App.Interop
     {
         private List<RegionEntry> FUncollapsedRegionsList;
 
-        public HiddenRegionBuilder(SyntaxTree.SourceUnit aGlobal, IVsTextLines aTextLines)
+        public HiddenRegionBuilder(global::b.CompilationUnit aGlobal, IVsTextLines aTextLines)
         {
             FUncollapsedRegionsList = new List<RegionEntry>();
             FillRegions(aGlobal, aTextLines);
