@@ -29,3 +29,11 @@ public partial class CodeModelImpl {
         return Find<T>(key);
     }
 }
+
+/// <summary>
+/// An element that holds others (the model, a namespace, a class or an interface): an element's
+/// Collection is its parent's ElementCollection.
+/// </summary>
+public interface ICodeContainer {
+    CodeElementCollection ElementCollection { get; }
+}

@@ -1,6 +1,7 @@
 #pragma warning disable 108
 
 namespace DteCodeModel;
+using BranoMex.Prirara.VisualStudio.CodeModel;
 
 /// <summary>
 /// Delegate element whose return type and parameters come from its Invoke method.

@@ -7,6 +7,7 @@ using BranoMex.Prirara.CodeModel;
 using Metadata;
 using SyntaxTree;
 using Design;
+using BranoMex.Prirara.VisualStudio.CodeModel;
 
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFunction, CodeFunction2, BranoMex.Prirara.VisualStudio.FileCodeModel.IPriraraMethodCodeElement

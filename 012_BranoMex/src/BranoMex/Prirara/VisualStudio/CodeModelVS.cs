@@ -57,6 +57,13 @@ public abstract class CodeContainerBase : CodeTypeElement, ICodeContainer
             return (CodeElementCollection)GetMembers();
         }
     }
+    public CodeElementCollection ElementCollection
+    {
+        get
+        {
+            return Members;
+        }
+    }
 }
 
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
