@@ -45,3 +45,6 @@ global using NodeKind = b.MessageCode;
 // The parsed file (a document's Tree, the root the editor searches and the code model's node
 // lookups start from) is 009's b.CompilationUnit:
 global using CodeFile = b.CompilationUnit;
+// One member of a type as the type lists it (TypeReference.GetMembers(ref ...) fills the array a
+// member collection reads) is ڄ.MemberEntry; a member element keeps it as its MemberInfo:
+global using IMemberElement = ڄ.MemberEntry;
