@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Semantics;
-
 namespace b
 {
   /// <summary>
@@ -34,21 +32,21 @@ namespace b
     /// Fills the array in the order methods, variables, constants; each offset advances by the
     /// previous list's count, so with 2 methods and 3 variables the constants start at index 5.
     /// </summary>
-    public override void GetMembers(ref MemberInfo[] aMembers)
+    public override void GetMembers(ref ڄ.MemberEntry[] aMembers)
     {
-      aMembers = new MemberInfo[md.Count + mc.Count + mb.Count];
+      aMembers = new ڄ.MemberEntry[md.Count + mc.Count + mb.Count];
 
       int i0 = 0;
       for (int i = 0; i < md.Count; i++)
-        aMembers[i0 + i] = new MemberInfo(md[i].Name, MemberCategory.Value1, MemberVisibility.Value5, true, md[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(md[i].Name, MemberCategory.Value1, MemberVisibility.Value5, true, md[i]);
 
       i0 = i0 + md.Count;
       for (int i = 0; i < mb.Count; i++)
-        aMembers[i0 + i] = new MemberInfo(mb[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mb[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(mb[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mb[i]);
 
       i0 = i0 + mb.Count;
       for (int i = 0; i < mc.Count; i++)
-        aMembers[i0 + i] = new MemberInfo(mc[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mc[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(mc[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mc[i]);
     }
 
     /// <summary>
@@ -161,7 +159,7 @@ namespace b
     }
 
     #region Get stuff
-    public override ڄ.ConstantSymbol GetConst(ڄ.AccessLevel aKind, string aName)
+    public override ڄ.ConstantSymbol GetConst(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       // The hash is a quick filter; the normalized name is still compared to rule out collisions.
       // Searching backwards returns the most recently added match first.
@@ -176,13 +174,13 @@ namespace b
       return null;
     }
 
-    public override ڄ.ConstantSymbol[] GetConsts(ڄ.AccessLevel aKind)
+    public override ڄ.ConstantSymbol[] GetConsts(ڄ.TypeFindMethodsMask aKind)
     {
       // Uses "as", so the result is null if the array's runtime type is not ConstantSymbol[].
       return mc.ToArray() as ڄ.ConstantSymbol[];
     }
 
-    public override void GetStaticMethods(ڄ.AccessLevel aKind, string aName, MethodList ls)
+    public override void GetStaticMethods(ڄ.TypeFindMethodsMask aKind, string aName, MethodList ls)
     {
       int hash = NameUtil.GetHash(aName);
 
@@ -195,7 +193,7 @@ namespace b
       }
     }
 
-    public override ڄ.FieldSymbol GetStaticVar(ڄ.AccessLevel aKind, string aName)
+    public override ڄ.FieldSymbol GetStaticVar(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       int h = NameUtil.GetHash(aName);
 
@@ -208,12 +206,12 @@ namespace b
       return null;
     }
 
-    public override bool HasConst(ڄ.AccessLevel aKind, string aName)
+    public override bool HasConst(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       return GetConst(aKind, aName) != null;
     }
 
-    public override bool HasStaticGenericMethod(ڄ.AccessLevel aKind, string aName)
+    public override bool HasStaticGenericMethod(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       int h = NameUtil.GetHash(aName);
       for (int i = md.Count - 1; i >= 0; i--)
@@ -226,7 +224,7 @@ namespace b
       return false;
     }
 
-    public override bool HasStaticMethod(ڄ.AccessLevel aKind, string aName)
+    public override bool HasStaticMethod(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       int h = NameUtil.GetHash(aName);
 
@@ -239,7 +237,7 @@ namespace b
       return false;
     }
 
-    public override bool HasStaticVar(ڄ.AccessLevel aKind, string aName)
+    public override bool HasStaticVar(ڄ.TypeFindMethodsMask aKind, string aName)
     {
       return GetStaticVar(aKind, aName) != null;
     }
@@ -256,7 +254,7 @@ namespace b
     public override bool IsPublic { get { return true; } }
     public override bool IsSealed { get { return true; } }
 
-    public override Kind Kind { get { return Kind.Class; } }
+    public override ڄ.TypeKind Kind { get { return ڄ.TypeKind.Regular; } }
     public override bool IsStatic { get { return true; } }
 
     #endregion

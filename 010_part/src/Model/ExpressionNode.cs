@@ -15,6 +15,14 @@ namespace ڄ
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
         Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
         EventAccess, Indexer,
+
+        // The kinds the IDE code model (009) gives its evaluated values (it names this enum
+        // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
+        Invalid, AnnotationName, AnnotationValue, Anonymous, AttributeValue,
+        CallableSelectorExpression, ClassReference, ConversionExpression, Error, Event, Expression,
+        ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
+        Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
+        tyMetaType, tyNull,
     }
 
     public enum CallKind
@@ -29,7 +37,7 @@ namespace ڄ
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
-    public class SourcePosition
+    public partial class SourcePosition
     {
         public int Line;
         public int Column;
@@ -47,6 +55,8 @@ namespace ڄ
             Line = other.Line;
             Column = other.Column;
             File = other.File;
+            EndLine = other.EndLine;
+            EndColumn = other.EndColumn;
         }
     }
 
@@ -256,8 +266,10 @@ namespace ڄ
     }
 
     /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
-    public class FieldSymbol : MemberDefinition
+    public class FieldSymbol : MemberDefinition, SymbolOwner
     {
+        MemberKind SymbolOwner.Accessibility { get { return this is ConstantSymbol ? MemberKind.Constant : MemberKind.Field; } }
+
         public TypeReference FieldType { get; set; }
 
         /// <summary>A readonly field: assignable only in its own type's constructors.</summary>
