@@ -27,10 +27,12 @@ global using CodeElementsBase = CodeElementCollection;
 // The base of every element (Model, Parent, DTE); the model's cache holds it:
 global using BaseElement = CodeObject;
 // The type the code model's elements wrap (TypeBaseClass's symbol, a namespace's or container's
-// item, a type reference's declaration) is the compiler's type:
+// item, a type reference's declaration) and the editor's MetaType (ParentType, Interfaces,
+// HasVar(access, name), what the resolver's FindType returns) is the compiler's type:
 global using TypeSymbol = ڄ.TypeReference;
 global using INamespaceOrPseudoNamespace = ڄ.TypeReference;
 global using ITypeDeclaration = ڄ.TypeReference;
+global using MetaType = ڄ.TypeReference;
 // A source file of the code model (the "syntax document" the editor, the project and the file
 // code model hold) is 009's b.CodeDocument; the project's model that owns the documents and
 // resolves their names (the "MonoPathProvider", created with the project file's name and no
