@@ -50,3 +50,7 @@ global using CodeFile = b.CompilationUnit;
 // One member of a type as the type lists it (TypeReference.GetMembers(ref ...) fills the array a
 // member collection reads) is ڄ.MemberEntry; a member element keeps it as its MemberInfo:
 global using IMemberElement = ڄ.MemberEntry;
+// A method as the code model's method, event and delegate elements hold it (its key in the
+// element cache, an event's add and remove methods, a delegate's Invoke with its Result) is
+// ڄ.MethodSymbol:
+global using ElementKey = ڄ.MethodSymbol;

@@ -21,14 +21,14 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
   private bool GetIsGeneric() => Symbol.GenericParameterCount > 0;
   public EnvDTE.CodeTypeRef Type {get => GetType(); set => SetType(value);}
   private void SetType(EnvDTE.CodeTypeRef value) => NotImplemented("DelegateElement.SetType");
-  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((SemanticModel.IParameterHost)FindInvokeMethod()).Result.Type);
+  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((ڄ.IParameterizedMember)FindInvokeMethod()).Result.Type);
   /// <summary>
   /// Takes the first Invoke method found; GetAt(0) on an empty list is not guarded, so a delegate
   /// without Invoke will fail here.
   /// </summary>
-  private SemanticModel.ElementKey FindInvokeMethod() {
-    SemanticModel.ElementKey result;
-    SemanticModel.MemberList temp = new SemanticModel.MemberList();
+  private ڄ.MethodSymbol FindInvokeMethod() {
+    ڄ.MethodSymbol result;
+    ڄ.MethodList temp = new ڄ.MethodList();
     this.Symbol.GetMethods(SemanticModel.MemberKind.Invoke, "INVOKE", temp);
     result = temp.GetAt(0);
     return result;

@@ -8,8 +8,8 @@ namespace DteCodeModel;
 /// so members that read eventMember rely on it having run first.
 /// </summary>
 public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.CodeEvent {
-  private SemanticModel.IEventMember eventMember;
-  protected override void Initialize() => eventMember = (SemanticModel.IEventMember)MemberInfo.Member;
+  private ڄ.IEvent eventMember;
+  protected override void Initialize() => eventMember = (ڄ.IEvent)MemberInfo.Member;
   public EnvDTE.CodeAttribute AddAttribute(string name, string value, object position) {
     NotImplemented("EventCodeElement.AddAttribute");
     return default;
@@ -19,15 +19,15 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Forwards to the indexed member, so this cast assumes every event here also implements
   /// IIndexedMember.
   /// </summary>
-  public ڄ.CustomAttribute GetEntry(int index) => ((SemanticModel.IIndexedMember)eventMember).GetEntry(index);
-  public int Length => ((SemanticModel.IIndexedMember)eventMember).Length;
+  public ڄ.CustomAttribute GetEntry(int index) => ((ڄ.MemberDefinition)eventMember).GetScope(index);
+  public int Length => ((ڄ.MemberDefinition)eventMember).AttributeCount;
   public CodeEventElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
   public CodeEventElement(ICodeModelBase codeModel, object element, SemanticModel.CodeModelElementKind kind) : base(codeModel, element, kind) {
   }
 
-  public override bool IsExternal => ((SemanticModel.IMember)eventMember).DeclaringType.IsExternal;
+  public override bool IsExternal => ((ڄ.MemberDefinition)eventMember).DeclaringType.IsExternal;
   public EnvDTE.CodeFunction Adder {get => GetAdder(); set => SetAdder(value);}
   private void SetAdder(EnvDTE.CodeFunction value) => NotImplemented("EventCodeElement.SetAdder");
   /// <summary>
@@ -35,7 +35,7 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// same object; a new one is stored in Model.Elements only on a miss.
   /// </summary>
   private EnvDTE.CodeFunction GetAdder() {
-    SemanticModel.ElementKey key = eventMember.AddMethod;
+    ڄ.MethodSymbol key = eventMember.AddMethod;
     EnvDTE.CodeFunction result = Model.Find<EnvDTE.CodeFunction>(key);
     if (result == null) {
       result = new CodeMethodElement(Model, this, key);
@@ -62,7 +62,7 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Same lookup-or-create pattern as GetAdder, keyed by the remove method.
   /// </summary>
   private EnvDTE.CodeFunction GetRemover() {
-    SemanticModel.ElementKey key = eventMember.RemoveMethod;
+    ڄ.MethodSymbol key = eventMember.RemoveMethod;
     EnvDTE.CodeFunction result = Model.Find<EnvDTE.CodeFunction>(key);
     if (result == null) {
       result = new CodeMethodElement(Model, this, key);
@@ -86,8 +86,8 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Reads the type from MemberInfo.Member rather than the cached field, so it works even before
   /// Initialize.
   /// </summary>
-  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((SemanticModel.IMember)MemberInfo.Member).MemberType);
-  public int NativeId => ((SemanticModel.IIndexedMember)eventMember).NativeId;
+  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((ڄ.MemberDefinition)MemberInfo.Member).MemberType);
+  public int NativeId => ((ڄ.MemberDefinition)eventMember).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     // Only source-declared events have a syntax node; for any other event both points stay null.

@@ -7,8 +7,8 @@ namespace DteCodeModel;
 /// while ConstKind reads the field's Constant flag.
 /// </summary>
 internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.CodeVariable, EnvDTE80.CodeVariable2 {
-  private SemanticModel.IField self;
-  protected override void Initialize() => self = (SemanticModel.IField)MemberInfo.Member;
+  private ڄ.FieldSymbol self;
+  protected override void Initialize() => self = (ڄ.FieldSymbol)MemberInfo.Member;
   /// <summary>
   /// Attribute and parameter editing is unsupported; these return null or do nothing.
   /// </summary>
@@ -17,8 +17,8 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public void RemoveParameter(object element) {
   }
 
-  public ڄ.CustomAttribute GetEntry(int index) => ((SemanticModel.IIndexedMember)self).GetEntry(index);
-  public int Length => ((SemanticModel.IIndexedMember)self).Length;
+  public ڄ.CustomAttribute GetEntry(int index) => ((ڄ.MemberDefinition)self).GetScope(index);
+  public int Length => ((ڄ.MemberDefinition)self).AttributeCount;
   public CodeVariableElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
@@ -45,7 +45,7 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
     else return EnvDTE80.vsCMConstKind.vsCMConstKindNone;
   }
 
-  public int NativeId => ((SemanticModel.IIndexedMember)self).NativeId;
+  public int NativeId => ((ڄ.MemberDefinition)self).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     // Fields not declared in source have no node, leaving the text points null.
@@ -59,7 +59,7 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
     return result;
   }
 
-  protected override string GetName() => ((SemanticModel.INamedElement)self).Name;
+  protected override string GetName() => ((ڄ.MemberDefinition)self).Name;
   protected override void SetName(string value) => NotImplemented("VariableElement.SetName");
   protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(self);
 }

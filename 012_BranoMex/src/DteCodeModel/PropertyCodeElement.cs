@@ -23,15 +23,15 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public void RemoveParameter(object element) {
   }
 
-  public ڄ.CustomAttribute GetEntry(int index) => ((SemanticModel.IIndexedMember)self).GetEntry(index);
-  public int Length => ((SemanticModel.IIndexedMember)self).Length;
+  public ڄ.CustomAttribute GetEntry(int index) => ((ڄ.MemberDefinition)self).GetScope(index);
+  public int Length => ((ڄ.MemberDefinition)self).AttributeCount;
   public CodePropertyElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
   public CodePropertyElement(ICodeModelBase codeModel, object element, SemanticModel.CodeModelElementKind kind) : base(codeModel, element, kind) {
   }
 
-  public override bool IsExternal => ((SemanticModel.IMember)self).DeclaringType.IsExternal;
+  public override bool IsExternal => ((ڄ.MemberDefinition)self).DeclaringType.IsExternal;
   public EnvDTE.CodeElements Attributes => GetAttributes();
   private EnvDTE.CodeElements GetAttributes() => new AttributeCollection(this.Model, this, this);
   public EnvDTE.vsCMFunction FunctionKind => EnvDTE.vsCMFunction.vsCMFunctionFunction;
@@ -70,9 +70,9 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   /// True when the declaring type's default property name equals this name, compared
   /// case-sensitively with ==.
   /// </summary>
-  private bool GetIsDefault() => ((SemanticModel.IMember)this.self).DeclaringType.GetDefaultPropertyName() == ((SemanticModel.INamedElement)this.self).Name;
+  private bool GetIsDefault() => ((ڄ.MemberDefinition)this.self).DeclaringType.GetDefaultPropertyName() == ((ڄ.MemberDefinition)this.self).Name;
   public override EnvDTE.vsCMElement Kind => EnvDTE.vsCMElement.vsCMElementProperty;
-  public int NativeId => ((SemanticModel.IIndexedMember)self).NativeId;
+  public int NativeId => ((ڄ.MemberDefinition)self).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     if (this.self is Metadata.PropertyDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.PropertyDeclaration)this.self).Node).GetEndPoint(true));
@@ -85,7 +85,7 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
     return result;
   }
 
-  protected override string GetName() => ((SemanticModel.INamedElement)this.self).Name;
+  protected override string GetName() => ((ڄ.MemberDefinition)this.self).Name;
   protected override void SetName(string value) => NotImplemented("PropertyElement.SetName");
   protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(this.self);
 }
@@ -99,7 +99,7 @@ public class ParameterCollection2 : CodeElements {
   public ParameterCollection2(ICodeModelBase codeModel, object parent, SemanticModel.IProperty property) : base(codeModel, parent) => this.property = property;
   protected override EnvDTE.CodeElement GetItem(int index) {
     EnvDTE.CodeElement result;
-    SemanticModel.IParameter parameter = ((SemanticModel.IParameterHost)this.property).GetParameter(index);
+    ڄ.ParameterSymbol parameter = ((ڄ.IParameterizedMember)this.property).GetParameter(index);
     result = Model.Find<EnvDTE.CodeElement>(parameter);
     if (result == null) {
       result = new ParameterElement(this.Model, this.Parent, parameter);
@@ -112,5 +112,5 @@ public class ParameterCollection2 : CodeElements {
   /// <summary>
   /// Count comes from the property itself, so it tracks the current semantic model.
   /// </summary>
-  public override int Count => ((SemanticModel.IParameterHost)this.property).ParameterCount;
+  public override int Count => ((ڄ.IParameterizedMember)this.property).ParameterCount;
 }

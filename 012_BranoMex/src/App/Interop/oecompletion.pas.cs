@@ -776,7 +776,7 @@ namespace App.Interop
                                     }
                                 
                                     Metadata.__nb4cdecca51c8680c56681033 il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.ElementKey)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.ڇ.ڣ(overloadContext));
+                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.ڇ.ڣ(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.

@@ -256,14 +256,14 @@ internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFuncti
     /// </summary>
     public ڄ.CustomAttribute GetEntry(int aIndex)
     {
-        return ((IIndexedElement)m_Method).GetEntry(aIndex);
+        return m_Method.GetScope(aIndex);
     }
 
     public int Length
     {
         get
         {
-            return ((IIndexedElement)m_Method).Length;
+            return m_Method.AttributeCount;
         }
     }
     public vsCMOverrideKind OverrideKind
