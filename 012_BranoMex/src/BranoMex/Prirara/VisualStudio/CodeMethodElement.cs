@@ -251,8 +251,7 @@ internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFuncti
     }
 
     /// <summary>
-    /// Forwards the lookup to the method key; the cast throws when that key is not an
-    /// IIndexedElement.
+    /// Forwards the lookup to the method's own attributes.
     /// </summary>
     public ڄ.CustomAttribute GetEntry(int aIndex)
     {
