@@ -54,3 +54,12 @@ global using IMemberElement = ڄ.MemberEntry;
 // element cache, an event's add and remove methods, a delegate's Invoke with its Result) is
 // ڄ.MethodSymbol:
 global using ElementKey = ڄ.MethodSymbol;
+// Completion: a list item (EditContext, what IDEListItemCollection holds) is 009's
+// b.CompletionItem, its kind (ჲ) b.Operator, the plain item made from kind, name and info (ჱ)
+// b.CompletionItem2, an item that gives member code (CodeListItem) b.MemberCodeProvider, and one
+// member's code to insert (ExecutionStep, what GetMemberCode returns) Configuration.ParseOptions:
+global using EditContext = b.CompletionItem;
+global using ჲ = b.Operator;
+global using ჱ = b.CompletionItem2;
+global using CodeListItem = b.MemberCodeProvider;
+global using ExecutionStep = Configuration.ParseOptions;

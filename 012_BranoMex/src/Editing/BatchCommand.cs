@@ -2,7 +2,7 @@ namespace Editing
 {
   using System;
   using BuildNotifier;
-  using Steps;
+  using Configuration;
   using SyntaxTree;
   using BranoMex.Prirara.VisualStudio.Utilities;
 

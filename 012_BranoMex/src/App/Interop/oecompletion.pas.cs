@@ -679,7 +679,7 @@ namespace App.Interop
                 else
                 {
                     ჲ itemClass;
-                    ჟ.ExecutionStep[] data;
+                    global::Configuration.ParseOptions[] data;
                     
                     switch (resultKind)
                     {
