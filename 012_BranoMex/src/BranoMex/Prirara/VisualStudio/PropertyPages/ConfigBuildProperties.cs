@@ -80,20 +80,20 @@ namespace BranoMex.Prirara.VisualStudio.PropertyPages
 			// anything.
 			binding = true;
 			try {
-				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.Any, Prirara.VisualStudio.Properties.Resources.strAny_CPU));
-				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.X86, "x86"));
-				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.X64, "x64"));
-				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.IA64, "ia64"));
+				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.anycpu, Prirara.VisualStudio.Properties.Resources.strAny_CPU));
+				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.x86, "x86"));
+				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.x64, "x64"));
+				cpuTypes.Add(new ComboEnum<DotNetMode>(DotNetMode.ia64, "ia64"));
 				// DataSource is set before ValueMember and DisplayMember, so both names must match
 				// ComboEnum's public Value and Name properties.
 				cbCpuType.DataSource = cpuTypes;
 				cbCpuType.ValueMember = "Value";
 				cbCpuType.DisplayMember = "Name";
 				
-				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.None, Prirara.VisualStudio.Properties.Resources.strNone));
-				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.Public, "Public"));
-				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.Protected, "Protected"));
-				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.Private, "Private"));
+				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.DontWarn, Prirara.VisualStudio.Properties.Resources.strNone));
+				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.WarningOnPublicMembers, "Public"));
+				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.WarningOnProtectedMembers, "Protected"));
+				xmlDocWarning.Add(new ComboEnum<XmlDocWarningLevel>(XmlDocWarningLevel.WarningOnPrivateMembers, "Private"));
 				cbXmlDocWarningLevel.DataSource = xmlDocWarning;
 				cbXmlDocWarningLevel.ValueMember = "Value";
 				cbXmlDocWarningLevel.DisplayMember = "Name";

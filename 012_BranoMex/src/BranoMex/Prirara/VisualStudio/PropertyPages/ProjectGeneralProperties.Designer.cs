@@ -135,9 +135,9 @@ namespace BranoMex.Prirara.VisualStudio.PropertyPages
             base.binding = true;
             try
             {
-                outputTypes.Add(new ComboEnum<BranoMex.Prirara.Project.ProjectType>(BranoMex.Prirara.Project.ProjectType.ConsoleApplication, BranoMex.Prirara.VisualStudio.Properties.Resources.strConsole_Application));
-                outputTypes.Add(new ComboEnum<BranoMex.Prirara.Project.ProjectType>(BranoMex.Prirara.Project.ProjectType.Windows, BranoMex.Prirara.VisualStudio.Properties.Resources.strWindows_Application));
-                outputTypes.Add(new ComboEnum<BranoMex.Prirara.Project.ProjectType>(BranoMex.Prirara.Project.ProjectType.ClassLibrary, BranoMex.Prirara.VisualStudio.Properties.Resources.strClass_Library));
+                outputTypes.Add(new ComboEnum<BranoMex.Prirara.Project.ProjectType>(BranoMex.Prirara.Project.ProjectType.Exe, BranoMex.Prirara.VisualStudio.Properties.Resources.strConsole_Application));
+                outputTypes.Add(new ComboEnum<BranoMex.Prirara.Project.ProjectType>(BranoMex.Prirara.Project.ProjectType.WinExe, BranoMex.Prirara.VisualStudio.Properties.Resources.strWindows_Application));
+                outputTypes.Add(new ComboEnum<BranoMex.Prirara.Project.ProjectType>(BranoMex.Prirara.Project.ProjectType.Library, BranoMex.Prirara.VisualStudio.Properties.Resources.strClass_Library));
                 cbOutputType.DataSource = outputTypes;
                 cbOutputType.ValueMember = "Value";
                 cbOutputType.DisplayMember = "Name";
