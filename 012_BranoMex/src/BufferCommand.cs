@@ -55,15 +55,15 @@ public abstract class BufferCommand {
             global::b.SyntaxNode node=((global::b.SyntaxNode) buffer.Tree).Find(position, true);
             // An identifier whose grandparent is a local name takes its indentation from the start
             // of that expression, not from the caret line.
-            if (node.Token.Code==TokenCode.Identifier && node.Parent.Parent.NodeType==SyntaxTree.NodeKind._LocalName) {
+            if (node.Token.Kind==TokenCode.Identifier && node.Parent.Parent.NodeType==global::b.MessageCode._LocalName) {
                 SyntaxTree.TextPosition startPoint;
-                if (((SyntaxTree.ParseNode) node.Parent.Parent).Operator==TokenCode.Dot) {
+                if (((global::b.ParseNode) node.Parent.Parent).Operator==TokenCode.Dot) {
                     global::b.SyntaxNode previous=node.Parent.PrevSibling(true);
                     // After a colon or semicolon, a dotted name is treated as a case branch label.
                     // Indentation then starts from that separator.
-                    switch(previous.Token.Code) {
+                    switch(previous.Token.Kind) {
                         case TokenCode.Colon:
-                        case TokenCode.SemiColon:
+                        case TokenCode.Semicolon:
                             inCaseBranch=true;
                             startPoint=previous.GetStartPoint();
                             break;
@@ -115,7 +115,7 @@ public abstract class BufferCommand {
                 // unless that line was a statement, so only a run of statements is tracked.
                 if (lineText.Trim()!="") {
                     lastLine=-1;
-                    if (lineNode==null || lineNode.NodeType!=SyntaxTree.NodeKind._Statement) {
+                    if (lineNode==null || lineNode.NodeType!=global::b.MessageCode._Statement) {
                         firstStatementLine=-1;
                     }
                 }
@@ -126,13 +126,13 @@ public abstract class BufferCommand {
                     lineNode=((global::b.SyntaxNode) buffer.Tree).FindNodeAtLine(i, true);
                 }
                 int lineIndent=buffer.GetIndent(i);
-                if (lineNode!=null && lineNode.NodeType==SyntaxTree.NodeKind._Statement && lineIndent<=indent) {
+                if (lineNode!=null && lineNode.NodeType==global::b.MessageCode._Statement && lineIndent<=indent) {
                     if (firstStatementLine==-1) {
                         firstStatementLine=i;
                     }
                     lastLine=i;
                 }
-                else if (lineText.Trim()=="" || (lineNode!=null && lineNode.NodeType==SyntaxTree.NodeKind._Statement)) {
+                else if (lineText.Trim()=="" || (lineNode!=null && lineNode.NodeType==global::b.MessageCode._Statement)) {
                     lastLine=i;
                 }
                 else {
@@ -253,7 +253,7 @@ public abstract class BufferCommand {
                     }
                     else {
                         if (context.Token.Type==BranoMex.Prirara.TokenWrapper.TokenType.Symbol) {
-                            if (context.Token.Code==TokenCode.SemiColon) {
+                            if (context.Token.Kind==TokenCode.Semicolon) {
                                 addSemicolon=false;
                             }
                             break;

@@ -5,7 +5,7 @@ using SyntaxTree;
 [StructLayout(LayoutKind.Auto, Pack = 0, CharSet = CharSet.Auto)]
 public class KeywordTokenRule : BufferCommand
 {
-   public KeywordTokenRule(Tokenizer.TokenType tokenKind, string keyword, string text, bool appendSemicolon, bool addNewLine)
+   public KeywordTokenRule(Tokens.TokenKind tokenKind, string keyword, string text, bool appendSemicolon, bool addNewLine)
    {
       TokenKind = tokenKind;
       BlockKeywords = new string[] { keyword };
@@ -13,7 +13,7 @@ public class KeywordTokenRule : BufferCommand
       AppendSemicolon = appendSemicolon;
       AddNewLine = addNewLine;
    }
-   public KeywordTokenRule(Tokenizer.TokenType tokenKind, string[] keywords, string text, bool appendSemicolon, bool addNewLine)
+   public KeywordTokenRule(Tokens.TokenKind tokenKind, string[] keywords, string text, bool appendSemicolon, bool addNewLine)
    {
       TokenKind = tokenKind;
       BlockKeywords = keywords;

@@ -369,7 +369,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
         try
         {
-            SyntaxTree.MarkerItem decl = (SyntaxTree.MarkerItem)result.FindDescendant(SyntaxTree.NodeKind.TypeDeclaration);
+            SyntaxTree.MarkerItem decl = (SyntaxTree.MarkerItem)result.FindDescendant(global::b.MessageCode.TypeDeclaration);
 
             var subType = FileSubType.Code;
 

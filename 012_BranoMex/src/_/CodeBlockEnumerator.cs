@@ -33,8 +33,8 @@ namespace ۍ {
 
             if ((node != null)) {
                 foreach (global::b.SyntaxNode child in node) {
-                    if (((child is SyntaxTree.TokenNode) && ((((SyntaxTree.TokenNode)(child)).ᆔ == SyntaxTree.TokenKind.Directive)))) {
-                        SyntaxTree.TokenNode token = ((SyntaxTree.TokenNode)(child));
+                    if (((child is global::b.TokenNode) && ((((global::b.TokenNode)(child)).ᆔ == SyntaxTree.TokenKind.Directive)))) {
+                        global::b.TokenNode token = ((global::b.TokenNode)(child));
                         string[] parts = ((global::b.SyntaxNode)(token)).ቍ.Split(new char[] {
                                     ' '}, 2);
                         block.ulHTMLCookie = uint.Parse(parts[0]);

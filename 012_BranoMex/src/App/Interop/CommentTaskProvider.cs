@@ -89,7 +89,7 @@ namespace App.Interop
         /// </summary>
         private void processNode(global::b.SyntaxNode n)
         {
-            if (n.NodeType == SyntaxTree.NodeKind.Comment)
+            if (n.NodeType == global::b.MessageCode.Comment)
             {
                 string sss = n.GetString(true).Trim();
                 foreach (var item in lCommentMatch.Keys)

@@ -63,15 +63,15 @@ namespace App.Interop
 
                         // Nested namespaces are skipped so that only the outermost namespace gets
                         // a region.
-                        if (lCurrent.NodeType == SyntaxTree.NodeKind.Namespace)
+                        if (lCurrent.NodeType == global::b.MessageCode.Namespace)
                             if (((SyntaxTree.NamespaceNode)lCurrent).HasParent)
                                 continue;
 
                         if (lCurrent.LastHiddenNode != null || lCurrent.NextVisibleNode != null)
                         {
                             lUnCollapsedRegion = new RegionEntry();
-                            if (lCurrent is SyntaxTree.TokenNode)
-                                if (((SyntaxTree.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region)
+                            if (lCurrent is global::b.TokenNode)
+                                if (((global::b.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region)
                                     lUnCollapsedRegion.StartsCollapsed = true;
 
                             //the collapsed region start at the end of the last visible node
@@ -134,23 +134,23 @@ namespace App.Interop
 
 
                             bool lCollapseByDefault = false;
-                            if ((lCurrent.NodeType == SyntaxTree.NodeKind.Token && ((SyntaxTree.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region && CollapseSettings.Regions)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.InterfaceSection && CollapseSettings.Interface)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.ImplementationSection && CollapseSettings.Implementation)
+                            if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region && CollapseSettings.Regions)
+                                || (lCurrent.NodeType == global::b.MessageCode.InterfaceSection && CollapseSettings.Interface)
+                                || (lCurrent.NodeType == global::b.MessageCode.ImplementationSection && CollapseSettings.Implementation)
                                 || (lCurrent is SyntaxTree.ContainerNode && CollapseSettings.Declarations)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.Require && CollapseSettings.RequireBlocks)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.Ensure && CollapseSettings.EnsureBlocks))
+                                || (lCurrent.NodeType == global::b.MessageCode.Require && CollapseSettings.RequireBlocks)
+                                || (lCurrent.NodeType == global::b.MessageCode.Ensure && CollapseSettings.EnsureBlocks))
                                 lCollapseByDefault = true;
                             else
                             {
                                 bool lIsConditional = false;
-                                if (lCurrent.NodeType == SyntaxTree.NodeKind.Token)
+                                if (lCurrent.NodeType == global::b.MessageCode.Token)
                                 {
-                                    SyntaxTree.TokenKind lKind = ((SyntaxTree.TokenNode)lCurrent).Kind;
+                                    SyntaxTree.TokenKind lKind = ((global::b.TokenNode)lCurrent).Kind;
                                     lIsConditional = (lKind == SyntaxTree.TokenKind.IfDef) || (lKind == SyntaxTree.TokenKind.IfNDef) || (lKind == SyntaxTree.TokenKind.If);
                                 }
 
-                                if (lIsConditional && lCurrent.NextSibling(false).NodeType == SyntaxTree.NodeKind.UndefinedBlock && CollapseSettings.UndefinedBlocks)
+                                if (lIsConditional && lCurrent.NextSibling(false).NodeType == global::b.MessageCode.UndefinedBlock && CollapseSettings.UndefinedBlocks)
                                     lCollapseByDefault = true;
                             }
 

@@ -670,7 +670,7 @@ public partial class BufferUtil : CodeEditorBase
 						FindMemberDeclaration(node, target);
 					else if (node is UsesClauseNode || node.IsInside(NodeKind.UsesClause))
 						GoToInterfaceUses(node, target);
-					else if (node.GetType() == typeof(SyntaxNode) && node.Token.Keyword == TokenId.Implementation)
+					else if (node.GetType() == typeof(SyntaxNode) && node.Token.Kind == TokenId.Implementation)
 						GoToInterfaceSection(node, target);
 				}
 			}
@@ -763,7 +763,7 @@ public partial class BufferUtil : CodeEditorBase
 						FindMethodImplementation(node, target);
 					else if (node is UsesClauseNode || node.IsInside(NodeKind.UsesClause))
 						GoToImplementationUses(node, target);
-					else if (node.GetType() == typeof(SyntaxNode) && node.Token.Keyword == TokenId.Interface)
+					else if (node.GetType() == typeof(SyntaxNode) && node.Token.Kind == TokenId.Interface)
 						GoToImplementationSection(node, target);
 				}
 			}
@@ -1636,7 +1636,7 @@ public partial class BufferUtil : CodeEditorBase
 			{
 				int matchLine;
 				TokenId keyword;
-				if (token.Token.Keyword == TokenId.LineEnd)
+				if (token.Token.Kind == TokenId.NewLine)
 				{
 					ParseContext next = tokenizer.Lines.TokenAt(scan.Line, scan.Column + 1);
 					bool closesBlock;
@@ -1644,7 +1644,7 @@ public partial class BufferUtil : CodeEditorBase
 					// indented one step less.
 					if (next != null && next.Token.Line == scan.Line && next.Token.Kind == TokenWrapper.TokenType.Keyword)
 					{
-						keyword = next.Token.Keyword;
+						keyword = next.Token.Kind;
 						closesBlock = keyword == TokenId.End || keyword == TokenId.Until || keyword == TokenId.Try || keyword == TokenId.Record || keyword == TokenId.Require || keyword == TokenId.Except;
 					}
 					else
@@ -1657,7 +1657,7 @@ public partial class BufferUtil : CodeEditorBase
 				}
 				// Pressing Enter straight after a doc comment line keeps the indent, so the "///"
 				// prefix added below lines up.
-				if (token.Token.Keyword == TokenId.DocComment && line - 1 == token.Token.Line)
+				if (token.Token.Kind == TokenId.DocComment && line - 1 == token.Token.Line)
 				{
 					action = Severity.Info;
 					break;
@@ -1677,7 +1677,7 @@ public partial class BufferUtil : CodeEditorBase
 					command.Execute(this, caret, ref targetLine, ref action, ref indent, ref handled, ref insertLine);
 					break;
 				}
-				keyword = token.Token.Keyword;
+				keyword = token.Token.Kind;
 				// A section or visibility keyword indents the next line, unless the keyword itself
 				// sits left of the current indent.
 				if (keyword == TokenId.Var || keyword == TokenId.Type || keyword == TokenId.Uses || (keyword >= TokenId.Private && keyword <= TokenId.Published) || keyword == TokenId.Method)
@@ -1687,7 +1687,7 @@ public partial class BufferUtil : CodeEditorBase
 					break;
 				}
 				TokenWrapper.TokenType kind = token.Token.Kind;
-				if (!(kind == TokenWrapper.TokenType.Whitespace || kind == TokenWrapper.TokenType.Comment || token.Token.Keyword == TokenId.LineEnd))
+				if (!(kind == TokenWrapper.TokenType.Whitespace || kind == TokenWrapper.TokenType.Comment || token.Token.Kind == TokenId.NewLine))
 					break;
 				scan.Line = token.Token.Line;
 				scan.Column = token.Token.Column;
@@ -1780,7 +1780,7 @@ public partial class BufferUtil : CodeEditorBase
 					string current = model.GetNameAt(targetLine);
 					// Inside a doc comment the new line is always prefixed, even if the line
 					// already has text. The caret moves 3 columns further to sit after the "///".
-					bool inDocComment = token != null && token.Token.Keyword == TokenId.DocComment;
+					bool inDocComment = token != null && token.Token.Kind == TokenId.DocComment;
 					if (current.Trim() == "" || inDocComment)
 						text = Indent(indent);
 					if (inDocComment)
@@ -2083,7 +2083,7 @@ public partial class BufferUtil : CodeEditorBase
 		if (sibling != null)
 		{
 			sibling = sibling.NextSibling(true);
-			if (sibling != null && sibling.Token.Keyword == TokenId.Assign)
+			if (sibling != null && sibling.Token.Kind == TokenId.Assign)
 			{
 				sibling = sibling.NextSibling(true);
 				if (sibling is ExpressionNode)
@@ -2296,7 +2296,7 @@ public partial class BufferUtil : CodeEditorBase
 		start = new TextPosition(0, 0);
 		end = new TextPosition(0, 0);
 		// An "end" keyword that closes a block selects just that keyword.
-		if (node.NodeType == NodeKind.Keyword && node.Token.Keyword == TokenId.End && node.Parent.NodeType == NodeKind.Block)
+		if (node.NodeType == NodeKind.Keyword && node.Token.Kind == TokenId.End && node.Parent.NodeType == NodeKind.Block)
 		{
 			start = node.GetStartPoint();
 			end = node.GetEndPoint(true);
@@ -2331,7 +2331,7 @@ public partial class BufferUtil : CodeEditorBase
 					{
 						start = statement.FirstChild().GetStartPoint();
 						SyntaxNode current = statement.FirstChild();
-						while (current != null && !(current is KeywordNode && current.Token.Keyword == terminator))
+						while (current != null && !(current is KeywordNode && current.Token.Kind == terminator))
 							current = current.NextSibling(true);
 						if (current != null)
 						{
@@ -2661,7 +2661,7 @@ public partial class BufferUtil : CodeEditorBase
 		for (int i = 0; i < node.ChildCount; i++)
 		{
 			SyntaxNode child = node.GetChild(i);
-			if (child.Token.Keyword == keyword)
+			if (child.Token.Kind == keyword)
 			{
 				RemoveNode(child);
 				// Removal stops after the first matching semicolon child. Matching non-semicolon
