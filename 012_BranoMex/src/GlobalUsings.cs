@@ -66,4 +66,5 @@ global using ExecutionStep = Configuration.ParseOptions;
 // A token's kind (a token item's Kind, which the editor code also reads as Code and Keyword; the
 // kind a buffer command or keyword rule reacts to) is the scanner's Tokens.TokenKind:
 global using TokenId = Tokens.TokenKind;
+global using Keyword = Tokens.TokenKind;
 global using TokenCode = Tokens.TokenKind;

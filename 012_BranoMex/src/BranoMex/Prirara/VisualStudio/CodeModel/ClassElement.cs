@@ -6,7 +6,7 @@ using System;
 using BranoMex.Prirara.CodeModel;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using BuildNotifier;
-using Lexer;
+using Tokens;
 using Metadata;
 using SyntaxTree;
 
@@ -78,16 +78,16 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 					// Sealed is removed before abstract is inserted, so the two modifiers never
 					// both end up in the text.
 					case DTE80.vsCMInheritanceKind.vsCMInheritanceKindAbstract:
-						RemoveKeyword( TokenKind.tkKeyword_Sealed );
+						RemoveKeyword( TokenKind.Sealed );
 						InsertText( "abstract " );
 						break;
 					case DTE80.vsCMInheritanceKind.vsCMInheritanceKindNone:
 					case DTE80.vsCMInheritanceKind.vsCMInheritanceKindNew:
-						RemoveKeyword( TokenKind.tkKeyword_Abstract );
-						RemoveKeyword( TokenKind.tkKeyword_Sealed );
+						RemoveKeyword( TokenKind.Abstract );
+						RemoveKeyword( TokenKind.Sealed );
 						break;
 					case DTE80.vsCMInheritanceKind.vsCMInheritanceKindSealed:
-						RemoveKeyword( TokenKind.tkKeyword_Abstract );
+						RemoveKeyword( TokenKind.Abstract );
 						InsertText( "sealed " );
 						break;
 				}
@@ -104,7 +104,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			if( value != GetDataTypeKind() )
 				switch( value ) {
 				case DTE80.vsCMDataTypeKind.vsCMDataTypeKindMain:
-					RemoveKeyword( TokenKind.tkKeyword_Partial );
+					RemoveKeyword( TokenKind.Partial );
 					break;
 				case DTE80.vsCMDataTypeKind.vsCMDataTypeKindPartial:
 					// The name is captured before the edit, because Symbol is stale once the text
@@ -141,7 +141,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			if( value != GetClassKind() )
 				switch( value ) {
 					case DTE80.vsCMClassKind.vsCMClassKindMainClass:
-						RemoveKeyword( TokenKind.tkKeyword_Partial );
+						RemoveKeyword( TokenKind.Partial );
 						break;
 					case DTE80.vsCMClassKind.vsCMClassKindPartialClass:
 						// Same reparse and relocate sequence as SetDataTypeKind.
