@@ -28,7 +28,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 
     [Guid("3991143c-c310-4777-9b44-74afbc9a407e")]
     [ComVisible(true)]
-    public class LanguageService : ILanguageService, IVsLanguageInfo, IVsLanguageContextProvider, IVsProvideUserContextForObject, IVsProvideColorableItems, IVsFormatFilterProvider, IVsLanguageDebugInfo {
+    public partial class LanguageService : ILanguageService, IVsLanguageInfo, IVsLanguageContextProvider, IVsProvideUserContextForObject, IVsProvideColorableItems, IVsFormatFilterProvider, IVsLanguageDebugInfo {
 
         /// <summary>
         /// Must stay equal to the Guid attribute on this class; both name the same language
@@ -58,24 +58,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
         private LanguageInterpreter fInterpreter;
         private static ServiceProvider fVSServiceProvider;
         private static LanguageService fInstance;
-        private static ServiceProvider fProvider;
-        private static System.Drawing.Font fDialogFont;
         private const int uid = 111;
-
-        /// <summary>
-        /// The font is fetched from the shell once and cached; later calls return the same Font
-        /// object.
-        /// </summary>
-        private static System.Drawing.Font LoadDialogFont() {
-            if (fDialogFont == null) {
-                var loIUIHostLocale = Package.GetGlobalService(typeof(IUIHostLocale)) as IUIHostLocale;
-                UIDLGLOGFONT[] logfonts = new UIDLGLOGFONT[1];
-                loIUIHostLocale.GetDialogFont(logfonts);
-                fDialogFont = System.Drawing.Font.FromLogFont(logfonts[0]);
-            }
-
-            return fDialogFont;
-        }
 
         /// <summary>
         /// Plug-ins registered earlier are initialized first, then assemblies listed under the
@@ -158,10 +141,6 @@ namespace BranoMex.Prirara.VisualStudio.Language {
             loVsShell.LoadPackageString(ref loPackageGuid, id, out lsReturn);
 
             return lsReturn;
-        }
-
-        public static void SetServiceProvider(Microsoft.VisualStudio.OLE.Interop.IServiceProvider loServiceProvider) {
-            fProvider = new ServiceProvider(loServiceProvider);
         }
 
         /// <summary>
@@ -519,30 +498,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
             return VSConstants.S_OK;
         }
 
-        public static void Setup(System.Windows.Forms.Control control) {
-            control.Font = DialogFont;
-            Setup(DialogFont, control.Controls);
-        }
-
-        /// <summary>
-        /// Walks the tree depth-first; each control keeps its own font style but takes the given
-        /// family and size.
-        /// </summary>
-        public static void Setup(System.Drawing.Font font, System.Windows.Forms.Control.ControlCollection items) {
-            if (items != null) {
-                foreach (System.Windows.Forms.Control item in items) {
-                    if (item.Controls != null)
-                        Setup(font, item.Controls);
-                    if (item.Font != font)
-                        item.Font = new System.Drawing.Font(font, item.Font.Style);
-                }
-            }
-        }
-
         public static LanguageService Instance { get { return fInstance; } }
 
-        public static ServiceProvider ShellServiceProvider { get { return fProvider; } }
-
-        public static System.Drawing.Font DialogFont { get { return LoadDialogFont(); } }
     }
 }
