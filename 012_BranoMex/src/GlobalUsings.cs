@@ -4,28 +4,12 @@ global using App.Interop;
 global using App.Lookup;
 global using App.Levels;
 global using BuildNotifier;
-global using Editing;
 global using ۍ;
 global using BranoMex.Prirara.VisualStudio;
 global using BranoMex.Prirara.VisualStudio.Language;
 global using BranoMex.Prirara.VisualStudio.Utilities;
 global using BranoMex.Prirara.VisualStudio.Properties;
 global using SyntaxTree;
-
-// The DTE code model names one class several ways; every name points at the fullest class.
-// The model (elements take it as their first constructor argument):
-global using ProjectNode = CodeModelImpl;
-global using OxyCodeElementManager = CodeModelImpl;
-global using ICodeModelBase = CodeModelImpl;
-global using CodeModelBase = CodeModelImpl;
-// The model of one file:
-global using FileCodeModelImpl = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
-global using DocumentCodeModel = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
-// The base of element collections (ctor(model, parent), GetItem(int), Count):
-global using ElementsBase = CodeElementCollection;
-global using CodeElementsBase = CodeElementCollection;
-// The base of every element (Model, Parent, DTE); the model's cache holds it:
-global using BaseElement = CodeObject;
 // The type the code model's elements wrap (TypeBaseClass's symbol, a namespace's or container's
 // item, a type reference's declaration) and the editor's MetaType (ParentType, Interfaces,
 // HasVar(access, name), what the resolver's FindType returns) is the compiler's type:
@@ -33,20 +17,10 @@ global using TypeSymbol = ڄ.TypeReference;
 global using INamespaceOrPseudoNamespace = ڄ.TypeReference;
 global using ITypeDeclaration = ڄ.TypeReference;
 global using MetaType = ڄ.TypeReference;
-// A source file of the code model (the "syntax document" the editor, the project and the file
-// code model hold) is 009's b.CodeDocument; the project's model that owns the documents and
-// resolves their names (the "MonoPathProvider", created with the project file's name and no
-// loader) is 009's a.CodeCompletionProvider:
-global using ItemKind = b.CodeDocument;
-global using MonoPathProvider = a.CodeCompletionProvider;
 // A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
 // GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a
 // b.MessageCode, which the editor code names NodeKind:
-global using SyntaxNode = b.SyntaxNode;
 global using NodeKind = b.MessageCode;
-// The parsed file (a document's Tree, the root the editor searches and the code model's node
-// lookups start from) is 009's b.CompilationUnit:
-global using CodeFile = b.CompilationUnit;
 // One member of a type as the type lists it (TypeReference.GetMembers(ref ...) fills the array a
 // member collection reads) is ڄ.MemberEntry; a member element keeps it as its MemberInfo:
 global using IMemberElement = ڄ.MemberEntry;
@@ -61,8 +35,6 @@ global using ElementKey = ڄ.MethodSymbol;
 global using EditContext = b.CompletionItem;
 global using ჲ = b.Operator;
 global using ჱ = b.CompletionItem2;
-global using CodeListItem = b.MemberCodeProvider;
-global using ExecutionStep = Configuration.ParseOptions;
 // A token's kind (a token item's Kind, which the editor code also reads as Code and Keyword; the
 // kind a buffer command or keyword rule reacts to) is the scanner's Tokens.TokenKind:
 global using TokenId = Tokens.TokenKind;

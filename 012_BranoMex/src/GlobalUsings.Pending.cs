@@ -1,0 +1,38 @@
+// The global usings whose targets do not compile yet (the part's left-out classes and 009's
+// closure); each moves to GlobalUsings.cs when its target is in the build.
+// The part's files use each other's namespaces without a using directive for them; these make
+// them visible in every file.
+global using Editing;
+// The DTE code model names one class several ways; every name points at the fullest class.
+// The model (elements take it as their first constructor argument):
+global using ProjectNode = CodeModelImpl;
+global using OxyCodeElementManager = CodeModelImpl;
+global using ICodeModelBase = CodeModelImpl;
+global using CodeModelBase = CodeModelImpl;
+// The model of one file:
+global using FileCodeModelImpl = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
+global using DocumentCodeModel = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
+// The base of element collections (ctor(model, parent), GetItem(int), Count):
+global using ElementsBase = CodeElementCollection;
+global using CodeElementsBase = CodeElementCollection;
+// The base of every element (Model, Parent, DTE); the model's cache holds it:
+global using BaseElement = CodeObject;
+// A source file of the code model (the "syntax document" the editor, the project and the file
+// code model hold) is 009's b.CodeDocument; the project's model that owns the documents and
+// resolves their names (the "MonoPathProvider", created with the project file's name and no
+// loader) is 009's a.CodeCompletionProvider:
+global using ItemKind = b.CodeDocument;
+global using MonoPathProvider = a.CodeCompletionProvider;
+// A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
+// GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a
+// b.MessageCode, which the editor code names NodeKind:
+global using SyntaxNode = b.SyntaxNode;
+// The parsed file (a document's Tree, the root the editor searches and the code model's node
+// lookups start from) is 009's b.CompilationUnit:
+global using CodeFile = b.CompilationUnit;
+// Completion: a list item (EditContext, what IDEListItemCollection holds) is 009's
+// b.CompletionItem, its kind (ჲ) b.Operator, the plain item made from kind, name and info (ჱ)
+// b.CompletionItem2, an item that gives member code (CodeListItem) b.MemberCodeProvider, and one
+// member's code to insert (ExecutionStep, what GetMemberCode returns) Configuration.ParseOptions:
+global using CodeListItem = b.MemberCodeProvider;
+global using ExecutionStep = Configuration.ParseOptions;
