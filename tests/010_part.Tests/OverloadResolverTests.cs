@@ -10,6 +10,10 @@ sealed class NamedType : TypeReference
     {
         SetNames(fullName, fullName.ToUpperInvariant());
     }
+
+    public override TypeKind Kind { get { return TypeKind.Regular; } }
+    public override string FullName { get { return NameWithCase; } }
+    public override bool HasMethodScope { get { return false; } }
 }
 
 /// <summary>A resolver whose parameter check is the type comparison (CompilerProject's override is not in yet).</summary>

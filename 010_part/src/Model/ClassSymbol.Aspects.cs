@@ -4,10 +4,6 @@ namespace ڄ
 
     public abstract partial class TypeReference
     {
-        // What a type declared in source (or made by an aspect) says of itself; the kinds that
-        // know better override the getters.
-        private bool declaredValueType, declaredInterface, declaredNotPublic, declaredSealed;
-
         /// <summary>The members declared in this type itself, in declaration order.</summary>
         protected List<MemberDefinition> DeclaredMembers { get { return members; } }
 

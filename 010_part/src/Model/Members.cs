@@ -202,9 +202,6 @@ namespace ڄ
             }
         }
 
-        /// <summary>Set on a conversion operator: what it converts from and to.</summary>
-        public ConversionOperator Conversion { get; set; }
-
         /// <summary>The result as the validator reads it (the same as Result).</summary>
         public ParameterSymbol ReturnValue { get { return Result; } }
 

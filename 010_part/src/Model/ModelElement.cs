@@ -14,7 +14,7 @@ namespace ڄ
 {
     public abstract partial class TypeReference : CodeModel.ModelElement
     {
-        MemberKind CodeModel.ModelElement.ElementKind { get { return MemberKind.Type; } }
+        MemberKind CodeModel.ModelElement.ElementKind { get { return Primitive; } }
 
         /// <summary>What OverloadResolver.ReadAttributes read from this type when it is an aspect (an AttributeInfo); null until read.</summary>
         public object CachedAttributeInfo { get; set; }

@@ -17,6 +17,7 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return TypeKind.GenericInstance; } }
+        public override bool HasMethodScope { get { return false; } }
         public TypeReference GenericType { get { return genericType; } }
         public List<TypeReference> TypeArguments { get { return typeArguments; } }
         public override TypeReference GenInstType { get { return genericType; } }
@@ -82,6 +83,8 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return TypeKind.GenericParameter; } }
+        public override string FullName { get { return NameWithCase; } }
+        public override bool HasMethodScope { get { return false; } }
         public TypeReference OwnerType { get { return ownerType; } }
         public MethodSymbol OwnerMethod { get { return ownerMethod; } }
         public int ParameterNo { get { return parameterNo; } }
@@ -90,6 +93,9 @@ namespace ڄ
 
         /// <summary>The class constraint, when one is given.</summary>
         public TypeReference ClassConstraint { get; set; }
+
+        /// <summary>The type the parameter wraps for lookups: its class constraint (TGenericParameter/GenericParam name it so).</summary>
+        public TypeReference Wrapped { get { return ClassConstraint; } set { ClassConstraint = value; } }
 
         public override TypeReference SubType { get { return ClassConstraint; } }
         public int ConstraintCount { get { return constraints.Count; } }
@@ -117,6 +123,7 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return TypeKind.Modified; } }
+        public override bool HasMethodScope { get { return false; } }
         public TypeReference OrdinalType { get { return ordinalType; } set { ordinalType = value; } }
         public override TypeReference SubType { get { return ordinalType; } }
         public long LowValue { get; set; }
@@ -145,6 +152,7 @@ namespace ڄ
 
         public TypeReference ElementType { get { return elementType; } }
         public override TypeReference SubType { get { return elementType; } }
+        public override bool HasMethodScope { get { return false; } }
     }
 
     public class ArrayType : ArrayTypeBase
@@ -178,6 +186,7 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return dimensions == 1 && lowBounds == null ? TypeKind.Array : TypeKind.MultiDimArray; } }
+        public override bool IsArray { get { return true; } }
 
         /// <summary>With bounds set, the number of bounds is the number of dimensions.</summary>
         public override int ArrayDim { get { return lowBounds != null ? lowBounds.Length : dimensions; } }
@@ -190,6 +199,8 @@ namespace ڄ
     public class UnmanagedPointer : ArrayTypeBase
     {
         public UnmanagedPointer(OverloadResolver resolver, TypeReference elementType) : base(resolver, elementType) { }
+        public UnmanagedPointer(TypeReference elementType, object sourceElement, OverloadResolver resolver) : base(sourceElement, resolver, elementType) { }
+        public override bool IsUnmanagedPtr { get { return true; } }
         public override TypeKind Kind { get { return TypeKind.Pointer; } }
         public override bool IsValueType { get { return true; } }
         public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "*"; } }
@@ -198,6 +209,7 @@ namespace ڄ
     public class ManagedPointer : ArrayTypeBase
     {
         public ManagedPointer(OverloadResolver resolver, TypeReference elementType) : base(resolver, elementType) { }
+        public ManagedPointer(object sourceElement, OverloadResolver resolver, TypeReference elementType) : base(sourceElement, resolver, elementType) { }
         public override TypeKind Kind { get { return TypeKind.ByRef; } }
         public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "&"; } }
     }
@@ -213,7 +225,11 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return TypeKind.Modified; } }
+        public override bool HasMethodScope { get { return false; } }
         public TypeReference ModifierType { get; set; }
+
+        /// <summary>A modifier that only marks the type nullable; assignability looks through it (TypeReference.IsAssignable).</summary>
+        public bool IsNullableModifier { get; set; }
         public override TypeReference SubType { get { return actualType; } }
         public override TypeReference ModModifierType { get { return ModifierType; } }
         public override TypeReference ModActualType { get { return actualType; } }

@@ -27,6 +27,8 @@ namespace ڄ
 			}
 		}
 		
+		public override bool HasMethodScope { get { return false; } }
+		
 		public CompositeType(OverloadResolver resolver) : base(null, resolver)
 		{
 			elements = new System.Collections.Generic.List<TypeReference>();

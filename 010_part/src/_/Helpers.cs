@@ -140,8 +140,8 @@ namespace ڄ
 					return FormatTypeName(((UnmanagedPointer)type).SubType) + "*";
 
 				default:
-					if (type.NestedIn != null) return FormatTypeName(type.NestedIn) + "." + type.Name;
-					return type.Name;
+					if (type.NestedIn != null) return FormatTypeName(type.NestedIn) + "." + type.NameWithCase;
+					return type.NameWithCase;
 			}
 		}
 
@@ -163,8 +163,8 @@ namespace ڄ
 		public static string GetFullTypeName(TypeReference type)
 		{
 			if (type == null) return "";
-			if (type.NestedIn != null) return GetFullTypeName(type.NestedIn) + "." + type.Name;
-			return type.Name;
+			if (type.NestedIn != null) return GetFullTypeName(type.NestedIn) + "." + type.NameWithCase;
+			return type.NameWithCase;
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace ڄ
 			switch (member.Accessibility)
 			{
 				case MemberKind.Type:
-					if (member is TypeLinkDefinition) return string.Format(CultureInfo.InvariantCulture, "T:{0}", ((TypeLinkDefinition)member).Name);
+					if (member is TypeLinkDefinition) return string.Format(CultureInfo.InvariantCulture, "T:{0}", ((TypeLinkDefinition)member).NameWithCase);
 					else return string.Format(CultureInfo.InvariantCulture, "T:{0}", GetFullTypeName((TypeReference)member));
 				case MemberKind.Field:
 				case MemberKind.Constant:
@@ -254,13 +254,13 @@ namespace ڄ
 					{
 						// Types whose name starts with "@ITERATOR_" are shown as their outer type
 						// plus the remaining name, and the method part is dropped. 10 is the
-						// length of "@ITERATOR_". The prefix is tested on UniqueName but cut from Name, so
+						// length of "@ITERATOR_". The prefix is tested on UniqueName but cut from NameWithCase, so
 						// both must start with it.
 						if (type.UniqueName.StartsWith("@ITERATOR_"))
 						{
 							sb.Append(GetDisplayTypeName(type.NestedIn));
 							sb.Append(".");
-							sb.Append(type.Name.Substring(10));
+							sb.Append(type.NameWithCase.Substring(10));
 							return sb.ToString();
 						}
 
@@ -405,7 +405,7 @@ namespace ڄ
 				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
 					if (i != 0) sb.Append(',');
-					sb.Append(method.GetGenericParameter(i).Name);
+					sb.Append(method.GetGenericParameter(i).NameWithCase);
 				}
 				sb.Append('>');
 			}
@@ -783,7 +783,7 @@ namespace ڄ
 					}
 
 				case TypeKind.GenericParameter:
-					return ((GenericParameterSymbol)type).Name;
+					return ((GenericParameterSymbol)type).NameWithCase;
 
 				case TypeKind.Pointer:
 					return "^" + GetDisplayTypeName(type.SubType);
@@ -813,12 +813,12 @@ namespace ڄ
 					if (type.NestedIn != null)
 					{
 						if (nestedSlash)
-							return GetDisplayTypeName(type.NestedIn) + "/" + type.Name;
+							return GetDisplayTypeName(type.NestedIn) + "/" + type.NameWithCase;
 						else
-							return GetDisplayTypeName(type.NestedIn) + "." + type.Name;
+							return GetDisplayTypeName(type.NestedIn) + "." + type.NameWithCase;
 					}
 
-					string typeName = type.Name;
+					string typeName = type.NameWithCase;
 					if (typeName == null) return "";
 					// The backtick arity suffix is removed. Generic parameter names are added only
 					// when withGenericParams is set.
@@ -831,7 +831,7 @@ namespace ڄ
 							for (int k = 0; k < type.GenericParameterCount; k++)
 							{
 								if (k != 0) typeName += ",";
-								typeName += type.GetGenericParameter(k).Name;
+								typeName += type.GetGenericParameter(k).NameWithCase;
 							}
 							typeName += ">";
 						}

@@ -1,4 +1,4 @@
-namespace BranoMex.Prirara.Compiler
+namespace ڄ
 {
     using System;
     using System.Collections;
@@ -11,11 +11,11 @@ namespace BranoMex.Prirara.Compiler
     /// nothing, and derived kinds override what they support. Conversion lists are computed once
     /// per instance and then kept.
     /// </summary>
-    public abstract class Class : SourceLocation, IIdMapping, IHasPos
+    public abstract partial class TypeReference : SourceLocation, IIdMapping, CodeModel.ModelElement
     {
         #region Fields
 
-        List<GenericInstance> fOrigReferences;
+        AttributeList fOrigReferences;
         Int32 fOrigQueryPos;
         Object fRoslynSymbol;
         Object fUITag;
@@ -24,13 +24,13 @@ namespace BranoMex.Prirara.Compiler
         String fNameWithCase;
         SourcePosition fPosition;
         OverloadResolver fModuleContext;
-        ConversionInfo[] fImplicitConversions;
-        ConversionInfo[] fExplicitConversions;
-        ConversionInfo[] fAllConversions;
+        ConversionOperator[] fImplicitConversions;
+        ConversionOperator[] fExplicitConversions;
+        ConversionOperator[] fAllConversions;
 
         #endregion
 
-        public abstract ClassKind Kind { get; }
+        public abstract TypeKind Kind { get; }
         public abstract String FullName { get; }
         public abstract Boolean HasMethodScope { get; }
 
@@ -40,14 +40,15 @@ namespace BranoMex.Prirara.Compiler
         /// Created on first read, so this never returns null. Callers add to the returned list
         /// directly.
         /// </summary>
-        public List<GenericInstance> CustomAttributes
+        public AttributeList CustomAttributes
         {
             get
             {
                 if (this.fOrigReferences == null)
-                    this.fOrigReferences = new List<GenericInstance>();
+                    this.fOrigReferences = new AttributeList();
                 return this.fOrigReferences;
             }
+            set { this.fOrigReferences = value; }
         }
 
         /// <summary>
@@ -57,7 +58,7 @@ namespace BranoMex.Prirara.Compiler
         {
             get
             {
-                return MemberKind.Id;
+                return MemberKind.Type;
             }
         }
 
@@ -119,12 +120,12 @@ namespace BranoMex.Prirara.Compiler
 
         #endregion
 
-        public virtual VarInfo GetPropertyField(BindingContext aBindingContext, String aName, Boolean aIsWrite)
+        public virtual FieldSymbol GetPropertyField(TypeFindMethodsMask aBindingContext, String aName, Boolean aIsWrite)
         {
             return null;
         }
 
-        public virtual VarInfo GetStaticPropertyField(BindingContext aBindingContext, String aName, Boolean aIsWrite)
+        public virtual FieldSymbol GetStaticPropertyField(TypeFindMethodsMask aBindingContext, String aName, Boolean aIsWrite)
         {
             return null;
         }
@@ -139,7 +140,7 @@ namespace BranoMex.Prirara.Compiler
         public void SetName(String aNameWithCase, String aName)
         {
             if (aName == null)
-                aName = Helpers.CaseInsensitiveId(aNameWithCase);
+                aName = Helpers.ToUpperFast(aNameWithCase);
             this.fNameWithCase = aNameWithCase;
             this.name = aName;
             this.nameHash = Helpers.GetStringHash(this.name);
@@ -159,7 +160,7 @@ namespace BranoMex.Prirara.Compiler
         {
             get
             {
-                Class lType = this;
+                TypeReference lType = this;
                 while (lType.NestedIn != null)
                     lType = lType.NestedIn;
                 Int32 lIndex = lType.NameWithCase.LastIndexOf(".", StringComparison.Ordinal);
@@ -171,7 +172,7 @@ namespace BranoMex.Prirara.Compiler
 
         public virtual Boolean LinkIsClassRef { get { return false; } }
         public virtual Boolean LinkIsInInterface { get { return false; } }
-        public virtual Class LinkTarget { get { return null; } }
+        public virtual TypeReference LinkTarget { get { return null; } }
 
         /// <summary>
         /// Same walk as Namespace, but over Name rather than NameWithCase, so the result follows
@@ -181,7 +182,7 @@ namespace BranoMex.Prirara.Compiler
         {
             get
             {
-                Class lType = this;
+                TypeReference lType = this;
                 while (lType.NestedIn != null)
                     lType = lType.NestedIn;
                 Int32 lIndex = lType.Name.LastIndexOf(".", StringComparison.Ordinal);
@@ -200,7 +201,7 @@ namespace BranoMex.Prirara.Compiler
         /// aSender is stored as RoslynSymbol. A fresh SourcePosition is created, so Position is
         /// never null after construction.
         /// </summary>
-        protected Class(Object aSender, OverloadResolver aModuleContext)
+        protected TypeReference(Object aSender, OverloadResolver aModuleContext)
         {
             // Index starts at -1 until a caller assigns it, so a new type never takes the Index
             // branch in SubType.
@@ -210,7 +211,7 @@ namespace BranoMex.Prirara.Compiler
             this.fPosition = new SourcePosition();
         }
 
-        public virtual Class[] GetNestedClasses()
+        public virtual TypeReference[] GetNestedClasses()
         {
             return null;
         }
@@ -218,15 +219,15 @@ namespace BranoMex.Prirara.Compiler
         public virtual Boolean IsNullable { get { return false; } }
         public virtual Boolean IsDynamic { get { return false; } }
         public virtual Boolean IsErrorDynamic { get { return false; } }
-        public virtual Class NestedIn { get { return null; } }
+        public virtual TypeReference NestedIn { get { return null; } set { } }
         public virtual AccessLevel NestedAccess { get { return AccessLevel.Public; } }
-        public virtual Int32[] LowBounds { get { return null; } }
-        public virtual Int32[] HighBounds { get { return null; } }
+        public virtual Int32[] LowBounds { get { return null; } set { } }
+        public virtual Int32[] HighBounds { get { return null; } set { } }
         public virtual Boolean IsIntegerRange { get { return false; } }
         public virtual Boolean IsSequence { get { return false; } }
         public virtual Boolean IsFuture { get { return false; } }
         public virtual String PropertyKey { get { return null; } }
-        public virtual Class SetType { get { return null; } }
+        public virtual TypeReference SetType { get { return null; } }
         public virtual Boolean IsUnresolved { get { return false; } }
 
         public virtual String GetDefaultPropertyName()
@@ -240,35 +241,35 @@ namespace BranoMex.Prirara.Compiler
         public virtual Int64 Low { get { return 0L; } }
         public virtual Int64 High { get { return -1L; } }
         public virtual Boolean IsEnumFlags { get { return false; } }
-        public virtual Class MetaClass { get { return null; } }
-        public virtual Class IsMetaClassFor { get { return null; } }
+        public virtual TypeReference MetaClass { get { return null; } }
+        public virtual TypeReference IsMetaClassFor { get { return null; } }
 
         /// <summary>
         /// Null when this is not an enum or has no field named VALUE__. Modified wrappers on the
         /// field type are peeled off, so the plain type is returned.
         /// </summary>
-        public Class EnumUnderlyingType
+        public TypeReference EnumUnderlyingType
         {
             get
             {
                 if (!this.IsEnum)
                     return null;
-                VarInfo lField = this.GetVar(BindingContext.Any, "VALUE__");
-                Class lType = lField == null ? null : lField.VarType;
-                while (lType != null && lType.Kind == ClassKind.Modified)
+                FieldSymbol lField = this.GetVar(TypeFindMethodsMask.All, "VALUE__");
+                TypeReference lType = lField == null ? null : lField.FieldType;
+                while (lType != null && lType.Kind == TypeKind.Modified)
                     lType = lType.ModActualType;
                 return lType;
             }
         }
 
-        public virtual Class[] Interfaces
+        public virtual TypeReference[] Interfaces
         {
             get { return EmptyInterfaces; }
         }
 
         public virtual Int32 IsSet { get { return -1; } }
 
-        public virtual MethodSymbol GetInterfaceImpl(Class aInterface, Class aImplementor, MethodSymbol aMethod)
+        public virtual MethodSymbol GetInterfaceImpl(TypeReference aInterface, TypeReference aImplementor, MethodSymbol aMethod)
         {
             return null;
         }
@@ -279,10 +280,10 @@ namespace BranoMex.Prirara.Compiler
         /// on the type at step d scores d + i + 1. One reached through another interface scores the
         /// interface count plus i plus that interface's own distance. No match gives 65536.
         /// </summary>
-        public static Int32 GetInheritanceDistance(OverloadResolver aResolver, Class aType, Class aTarget, IList<Class> aRestrictions)
+        public static Int32 GetInheritanceDistance(OverloadResolver aResolver, TypeReference aType, TypeReference aTarget, IList<TypeReference> aRestrictions)
         {
             Int32 lDistance = 0;
-            Class lCur = aType;
+            TypeReference lCur = aType;
             while (lCur != null)
             {
                 // An implicit conversion at this step ends the search before any interface or
@@ -292,12 +293,12 @@ namespace BranoMex.Prirara.Compiler
 
                 if (aTarget.IsInterface)
                 {
-                    Class[] lInterfaces = lCur.Interfaces;
+                    TypeReference[] lInterfaces = lCur.Interfaces;
                     for (int i = 0; i < (lInterfaces == null ? 0 : lInterfaces.Length); i++)
                     {
                         // For example, when the target is the third interface of the direct
                         // parent, the score is 1 + 2 + 1 = 4.
-                        if (OverloadResolver.TypesMatch(lInterfaces[i], aTarget, false, aRestrictions, false))
+                        if (OverloadResolver.Compare(lInterfaces[i], aTarget, false, aRestrictions, false))
                             return lDistance + i + 1;
                     }
                     // This second pass runs only after no interface matched directly, so a direct
@@ -309,7 +310,7 @@ namespace BranoMex.Prirara.Compiler
                     }
                 }
 
-                if (OverloadResolver.TypesMatch(lCur, aTarget, false, aRestrictions, false))
+                if (OverloadResolver.Compare(lCur, aTarget, false, aRestrictions, false))
                     return lDistance;
 
                 // Moving to the parent costs one. The loop ends at a type with no parent.
@@ -323,30 +324,30 @@ namespace BranoMex.Prirara.Compiler
         {
         }
 
-        public virtual void GetBinOperators(BinaryOperator aOperator, MethodList aResult)
+        public virtual void GetBinOperators(OperatorKind aOperator, MethodList aResult)
         {
         }
 
-        public virtual Class GetNestedClass(BindingContext aBindingContext, String aName)
-        {
-            return null;
-        }
-
-        public virtual Class[] GetGenericNestedClass(BindingContext aBindingContext, String aName)
+        public virtual TypeReference GetNestedClass(TypeFindMethodsMask aBindingContext, String aName)
         {
             return null;
         }
 
-        public virtual ConstInfo GetConst(BindingContext aBindingContext, String aName)
+        public virtual TypeReference[] GetGenericNestedClass(TypeFindMethodsMask aBindingContext, String aName)
         {
             return null;
         }
 
-        public virtual void GetConstructors(BindingContext aBindingContext, MethodList aResult)
+        public virtual ConstantSymbol GetConst(TypeFindMethodsMask aBindingContext, String aName)
+        {
+            return null;
+        }
+
+        public virtual void GetConstructors(TypeFindMethodsMask aBindingContext, MethodList aResult)
         {
         }
 
-        public virtual ConstInfo[] GetConsts(BindingContext aBindingContext)
+        public virtual ConstantSymbol[] GetConsts(TypeFindMethodsMask aBindingContext)
         {
             return null;
         }
@@ -356,25 +357,25 @@ namespace BranoMex.Prirara.Compiler
         /// any operator's parameter or result throws, an empty array is cached instead, so the
         /// failure is not retried.
         /// </summary>
-        public ConversionInfo[] GetImplicitConversions()
+        public ConversionOperator[] GetImplicitConversions()
         {
             if (this.fImplicitConversions != null)
                 return this.fImplicitConversions;
             MethodList lOperators = new MethodList();
-            this.GetUnOperators(UnaryOperator.Implicit, lOperators);
-            this.fImplicitConversions = new ConversionInfo[lOperators.Count];
+            this.GetUnOperators(OperatorKind.Implicit, lOperators);
+            this.fImplicitConversions = new ConversionOperator[lOperators.Count];
             try
             {
                 // Each entry maps the operator's first parameter type to its result type.
                 for (int i = lOperators.Count - 1; i >= 0; i--)
                 {
-                    this.fImplicitConversions[i].Source = lOperators.GetItem(i).GetParameter(0).ArgumentType;
-                    this.fImplicitConversions[i].Target = lOperators.GetItem(i).Result.ArgumentType;
+                    this.fImplicitConversions[i].Source = lOperators.GetItem(i).GetParameter(0).Type;
+                    this.fImplicitConversions[i].Target = lOperators.GetItem(i).Result.Type;
                 }
             }
             catch
             {
-                this.fImplicitConversions = new ConversionInfo[0];
+                this.fImplicitConversions = new ConversionOperator[0];
             }
             return this.fImplicitConversions;
         }
@@ -383,7 +384,7 @@ namespace BranoMex.Prirara.Compiler
         /// Uses two separate caches: explicit operators only, or explicit plus implicit. Explicit
         /// operators are requested first in the combined case.
         /// </summary>
-        public ConversionInfo[] GetConversions(Boolean aIncludeImplicit)
+        public ConversionOperator[] GetConversions(Boolean aIncludeImplicit)
         {
             if (aIncludeImplicit)
             {
@@ -394,11 +395,11 @@ namespace BranoMex.Prirara.Compiler
                 return this.fExplicitConversions;
 
             MethodList lOperators = new MethodList();
-            this.GetUnOperators(UnaryOperator.Explicit, lOperators);
+            this.GetUnOperators(OperatorKind.Explicit, lOperators);
             if (aIncludeImplicit)
-                this.GetUnOperators(UnaryOperator.Implicit, lOperators);
+                this.GetUnOperators(OperatorKind.Implicit, lOperators);
 
-            ConversionInfo[] lResult = new ConversionInfo[lOperators.Count];
+            ConversionOperator[] lResult = new ConversionOperator[lOperators.Count];
             // The cache is set before the entries are filled, and replaced by an empty array if
             // filling throws.
             if (aIncludeImplicit)
@@ -409,13 +410,13 @@ namespace BranoMex.Prirara.Compiler
             {
                 for (int i = lOperators.Count - 1; i >= 0; i--)
                 {
-                    lResult[i].Source = lOperators.GetItem(i).GetParameter(0).ArgumentType;
-                    lResult[i].Target = lOperators.GetItem(i).Result.ArgumentType;
+                    lResult[i].Source = lOperators.GetItem(i).GetParameter(0).Type;
+                    lResult[i].Target = lOperators.GetItem(i).Result.Type;
                 }
             }
             catch
             {
-                lResult = new ConversionInfo[0];
+                lResult = new ConversionOperator[0];
                 if (aIncludeImplicit)
                     this.fAllConversions = lResult;
                 else
@@ -424,60 +425,60 @@ namespace BranoMex.Prirara.Compiler
             return lResult;
         }
 
-        public virtual void GetEventProcs(BindingContext aBindingContext, String aName, EventAccessor aAccessor, MethodList aResult)
+        public virtual void GetEventProcs(TypeFindMethodsMask aBindingContext, String aName, EventProcKind aAccessor, MethodList aResult)
         {
         }
 
-        public virtual void GetStaticEventProcs(BindingContext aBindingContext, String aName, EventAccessor aAccessor, MethodList aResult)
+        public virtual void GetStaticEventProcs(TypeFindMethodsMask aBindingContext, String aName, EventProcKind aAccessor, MethodList aResult)
         {
         }
 
-        public virtual void GetMethods(BindingContext aBindingContext, String aName, MethodList aResult)
+        public virtual void GetMethods(TypeFindMethodsMask aBindingContext, String aName, MethodList aResult)
         {
         }
 
-        public virtual void GetMethodsWithAttribute(Class aAttribute, MethodList aResult)
+        public virtual void GetMethodsWithAttribute(TypeReference aAttribute, MethodList aResult)
         {
         }
 
-        public virtual void GetProperties(BindingContext aBindingContext, String aName, Boolean aIncludeIndexed, MethodList aResult)
+        public virtual void GetProperties(TypeFindMethodsMask aBindingContext, String aName, Boolean aIncludeIndexed, MethodList aResult)
         {
         }
 
-        public virtual void GetStaticMethods(BindingContext aBindingContext, String aName, MethodList aResult)
+        public virtual void GetStaticMethods(TypeFindMethodsMask aBindingContext, String aName, MethodList aResult)
         {
         }
 
-        public virtual void GetStaticProperties(BindingContext aBindingContext, String aName, Boolean aIncludeIndexed, MethodList aResult)
+        public virtual void GetStaticProperties(TypeFindMethodsMask aBindingContext, String aName, Boolean aIncludeIndexed, MethodList aResult)
         {
         }
 
-        public virtual VarInfo GetStaticVar(BindingContext aBindingContext, String aName)
-        {
-            return null;
-        }
-
-        public virtual void GetUnOperators(UnaryOperator aOperator, MethodList aResult)
-        {
-        }
-
-        public virtual VarInfo GetVar(BindingContext aBindingContext, String aName)
+        public virtual FieldSymbol GetStaticVar(TypeFindMethodsMask aBindingContext, String aName)
         {
             return null;
         }
 
-        public virtual Boolean HasConst(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasConstructor(BindingContext aBindingContext) { return false; }
-        public virtual Boolean HasEvent(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasStaticEvent(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasMethod(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasGenericMethod(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasStaticGenericMethod(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasProperty(BindingContext aBindingContext, String aName, ref Boolean aIsIndexed) { return false; }
-        public virtual Boolean HasStaticMethod(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasStaticProperty(BindingContext aBindingContext, String aName, ref Boolean aIsIndexed) { return false; }
-        public virtual Boolean HasStaticVar(BindingContext aBindingContext, String aName) { return false; }
-        public virtual Boolean HasVar(BindingContext aBindingContext, String aName) { return false; }
+        public virtual void GetUnOperators(OperatorKind aOperator, MethodList aResult)
+        {
+        }
+
+        public virtual FieldSymbol GetVar(TypeFindMethodsMask aBindingContext, String aName)
+        {
+            return null;
+        }
+
+        public virtual Boolean HasConst(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasConstructor(TypeFindMethodsMask aBindingContext) { return false; }
+        public virtual Boolean HasEvent(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasStaticEvent(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasMethod(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasGenericMethod(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasStaticGenericMethod(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasProperty(TypeFindMethodsMask aBindingContext, String aName, ref Boolean aIsIndexed) { return false; }
+        public virtual Boolean HasStaticMethod(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasStaticProperty(TypeFindMethodsMask aBindingContext, String aName, ref Boolean aIsIndexed) { return false; }
+        public virtual Boolean HasStaticVar(TypeFindMethodsMask aBindingContext, String aName) { return false; }
+        public virtual Boolean HasVar(TypeFindMethodsMask aBindingContext, String aName) { return false; }
 
         public virtual String Module { get { return ""; } }
         public virtual String FullModule { get { return ""; } }
@@ -487,19 +488,20 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// Returns the parent class of this class (the class this class inherits from).
         /// </summary>
-        public virtual Class ParentType
+        public virtual TypeReference ParentType
         {
             get
             {
                 return null;
             }
+            set { }
         }
 
         /// <summary>
         /// Only a type whose Index is 203 reports a SubType, the context's Int32ValueType. Every
         /// other type gives null unless overridden.
         /// </summary>
-        public virtual Class SubType
+        public virtual TypeReference SubType
         {
             get
             {
@@ -527,7 +529,7 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// If this class is wrapped with a modifier type, return the Class of that modifier type.
         /// </summary>
-        public virtual Class ModModifierType
+        public virtual TypeReference ModModifierType
         {
             get { return null; }
         }
@@ -535,7 +537,7 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// If this class is wrapped with a modifier type, return the Class of the type then wrapped.
         /// </summary>
-        public virtual Class ModActualType
+        public virtual TypeReference ModActualType
         {
             get { return null; }
         }
@@ -543,7 +545,7 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// If this class is a generic parameter type, return the class that owns this parameter
         /// </summary>
-        public virtual Class GenOwnerType
+        public virtual TypeReference GenOwnerType
         {
             get { return null; }
         }
@@ -572,12 +574,12 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// If this class is a generic class instance, return the generic class this instance belongs to.
         /// </summary>        
-        public virtual Class GenInstType
+        public virtual TypeReference GenInstType
         {
             get { return null; }
         }
 
-        public virtual Class GetGenInstParam(Int32 aIndex)
+        public virtual TypeReference GetGenInstParam(Int32 aIndex)
         {
             return null;
         }
@@ -635,34 +637,34 @@ namespace BranoMex.Prirara.Compiler
         /// whose Kind is Type are registered with the module context; the same rule applies to the
         /// pointer and array forms below.
         /// </summary>
-        public virtual Class GetAsByRef()
+        public virtual TypeReference GetAsByRef()
         {
-            Class lResult = new ByRefType(this.fRoslynSymbol, this.fModuleContext, this);
-            if (this.Kind == ClassKind.Type)
+            TypeReference lResult = new ManagedPointer(this.fRoslynSymbol, this.fModuleContext, this);
+            if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;
         }
 
-        public virtual Class GetAsUnmanagedPointer()
+        public virtual TypeReference GetAsUnmanagedPointer()
         {
-            Class lResult = new UnmanagedPointerType(this, this.fRoslynSymbol, this.fModuleContext);
-            if (this.Kind == ClassKind.Type)
+            TypeReference lResult = new UnmanagedPointer(this, this.fRoslynSymbol, this.fModuleContext);
+            if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;
         }
 
-        public virtual Class GetAsSimpleArray()
+        public virtual TypeReference GetAsSimpleArray()
         {
-            Class lResult = new ArrayTypeBase(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
-            if (this.Kind == ClassKind.Type)
+            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
+            if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;
         }
 
-        public virtual Class GetAsMultiDimArray()
+        public virtual TypeReference GetAsMultiDimArray()
         {
-            Class lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
-            if (this.Kind == ClassKind.Type)
+            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
+            if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;
         }
@@ -670,9 +672,9 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// Unlike the other forms, the inline array is registered whatever this type's Kind is.
         /// </summary>
-        public virtual Class GetAsInlineArray()
+        public virtual TypeReference GetAsInlineArray()
         {
-            Class lResult = new BoundedArray(this.fRoslynSymbol, this.ModuleContext, this);
+            TypeReference lResult = new BoundedArray(this.fRoslynSymbol, this.ModuleContext, this);
             this.fModuleContext.RegisterType(lResult);
             return lResult;
         }
@@ -689,7 +691,7 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// True when a value of aType can be assigned to this type. This type is the target side.
         /// </summary>
-        public virtual Boolean IsCompatibleWith(Class aType, IList<Class> aRestrictions)
+        public virtual Boolean IsCompatibleWith(TypeReference aType, IList<TypeReference> aRestrictions)
         {
             return IsAssignable(this, aType, aRestrictions);
         }
@@ -700,19 +702,19 @@ namespace BranoMex.Prirara.Compiler
         /// modifiers on RightClass are removed first. Other modifiers stay and are compared as they
         /// are.
         /// </summary>
-        public static Boolean IsAssignable(Class LeftClass, Class RightClass, IList<Class> aRestrictions)
+        public static Boolean IsAssignable(TypeReference LeftClass, TypeReference RightClass, IList<TypeReference> aRestrictions)
         {
-            Class lCur = RightClass;
-            while (lCur != null && lCur.Kind == ClassKind.Modified && ((ModifiedType)lCur).IsNullableModifier)
+            TypeReference lCur = RightClass;
+            while (lCur != null && lCur.Kind == TypeKind.Modified && ((ModifiedType)lCur).IsNullableModifier)
                 lCur = lCur.ModActualType;
 
             while (lCur != null)
             {
                 // A generic parameter matches either by itself or, recursively, through whatever
                 // it wraps.
-                if (lCur.Kind == ClassKind.GenParameter)
+                if (lCur.Kind == TypeKind.GenericParameter)
                 {
-                    if (OverloadResolver.TypesMatch(lCur, LeftClass, false, aRestrictions, false))
+                    if (OverloadResolver.Compare(lCur, LeftClass, false, aRestrictions, false))
                         return true;
                     if (IsAssignable(LeftClass, ((GenericParameterSymbol)lCur).Wrapped, aRestrictions))
                         return true;
@@ -722,23 +724,23 @@ namespace BranoMex.Prirara.Compiler
                 // its own interfaces through recursion.
                 if (LeftClass != null && LeftClass.IsInterface)
                 {
-                    Class[] lInterfaces = lCur.Interfaces;
+                    TypeReference[] lInterfaces = lCur.Interfaces;
                     for (int i = 0; i < (lInterfaces == null ? 0 : lInterfaces.Length); i++)
                     {
-                        if (OverloadResolver.TypesMatch(lInterfaces[i], LeftClass, false, aRestrictions, true))
+                        if (OverloadResolver.Compare(lInterfaces[i], LeftClass, false, aRestrictions, true))
                             return true;
                         if (IsAssignable(LeftClass, lInterfaces[i], aRestrictions))
                             return true;
                     }
                 }
 
-                if (OverloadResolver.TypesMatch(lCur, LeftClass, false, aRestrictions, true))
+                if (OverloadResolver.Compare(lCur, LeftClass, false, aRestrictions, true))
                     return true;
 
                 // Two generic parameters that both carry the reference constraint are assignable
                 // when the left one's SubType accepts the current type.
-                if (LeftClass.Kind == ClassKind.GenParameter && IsAssignable(LeftClass.SubType, lCur, aRestrictions)
-                    && lCur.Kind == ClassKind.GenParameter && lCur.HasIsReferenceConstraint && LeftClass.HasIsReferenceConstraint)
+                if (LeftClass.Kind == TypeKind.GenericParameter && IsAssignable(LeftClass.SubType, lCur, aRestrictions)
+                    && lCur.Kind == TypeKind.GenericParameter && lCur.HasIsReferenceConstraint && LeftClass.HasIsReferenceConstraint)
                     return true;
 
                 // Continue with the parent. Reaching a type without one means no match.
@@ -749,17 +751,17 @@ namespace BranoMex.Prirara.Compiler
 
         public virtual Boolean IsDelegate { get { return false; } }
         public virtual Boolean IsExternal { get { return false; } }
-        public virtual Boolean IsInterface { get { return false; } }
-        public virtual Boolean IsPublic { get { return true; } }
-        public virtual Boolean IsSealed { get { return false; } }
-        public virtual Boolean IsValueType { get { return false; } }
+        public virtual Boolean IsInterface { get { return false; } set { } }
+        public virtual Boolean IsPublic { get { return true; } set { } }
+        public virtual Boolean IsSealed { get { return false; } set { } }
+        public virtual Boolean IsValueType { get { return false; } set { } }
 
-        public virtual PropInfo GetPropInfo(BindingContext aBindingContext, String aName)
+        public virtual IProperty GetPropInfo(TypeFindMethodsMask aBindingContext, String aName)
         {
             return null;
         }
 
-        public virtual PropInfo GetStaticPropInfo(BindingContext aBindingContext, String aName)
+        public virtual IProperty GetStaticPropInfo(TypeFindMethodsMask aBindingContext, String aName)
         {
             return null;
         }
@@ -769,7 +771,7 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// The default reports no members by setting aResult to null rather than to an empty array.
         /// </summary>
-        public virtual void GetMembers(ref MemberInfo[] aResult)
+        public virtual void GetMembers(ref MemberEntry[] aResult)
         {
             aResult = null;
         }
@@ -797,10 +799,10 @@ namespace BranoMex.Prirara.Compiler
 
         #region Methods
 
-        public virtual PropInfo GetPropertyForMethod(MethodSymbol m) { return null; }
-        public virtual EventInfo GetEventForMethod(MethodSymbol m) { return null; }
+        public virtual IProperty GetPropertyForMethod(MethodSymbol m) { return null; }
+        public virtual IEvent GetEventForMethod(MethodSymbol m) { return null; }
 
-        public virtual Class CoClass
+        public virtual TypeReference CoClass
         {
             get
             {
@@ -808,12 +810,12 @@ namespace BranoMex.Prirara.Compiler
             }
         }
 
-        public virtual Class SelfType { get { return this; } }
+        public virtual TypeReference SelfType { get { return this; } }
         #endregion
 
         public virtual Int32 Rank { get { return 0; } }
 
-        public virtual TypeModifier GetModifierAt(Int32 aIndex)
+        public virtual ModifiedType GetModifierAt(Int32 aIndex)
         {
             return null;
         }
@@ -827,6 +829,6 @@ namespace BranoMex.Prirara.Compiler
         /// A shared zero-length array returned by the default Interfaces, so many types can hand
         /// back the same instance.
         /// </summary>
-        public static readonly Class[] EmptyInterfaces = new Class[0];
+        public static readonly TypeReference[] EmptyInterfaces = new TypeReference[0];
     }
 }
