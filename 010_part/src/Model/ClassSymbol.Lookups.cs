@@ -256,6 +256,26 @@ namespace ڄ
         }
 
         /// <summary>
+        /// The generic nested types called name (upper-case, without the `n arity suffix); null
+        /// when there is none.
+        /// </summary>
+        public override TypeReference[] GetGenericNestedClass(TypeFindMethodsMask relation, string name)
+        {
+            List<TypeReference> found = null;
+            foreach (TypeReference type in NestedTypes)
+            {
+                string typeName = type.Name;
+                int tick = typeName == null ? -1 : typeName.IndexOf('`');
+                if (tick > 0 && string.Equals(typeName.Substring(0, tick), name, StringComparison.OrdinalIgnoreCase))
+                {
+                    if (found == null) found = new List<TypeReference>();
+                    found.Add(type);
+                }
+            }
+            return found == null ? null : found.ToArray();
+        }
+
+        /// <summary>
         /// Adds the read accessors (write: the write accessors) of the instance properties called
         /// name (upper-case) of this type and its parents.
         /// </summary>

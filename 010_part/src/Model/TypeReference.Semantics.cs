@@ -3,6 +3,9 @@ namespace ڄ
     /// <summary>Members of the type model that the semantic hub's files read (CompilerProject, the resolvers, the type elements).</summary>
     public abstract partial class TypeReference : SourceLocation
     {
+        private bool isStaticType;
+        private bool? isExported;
+
         /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
         public object Session { get; set; }
     }

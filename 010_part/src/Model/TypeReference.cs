@@ -243,13 +243,13 @@ namespace ڄ
         }
 
         /// <summary>A static class: it holds static members only and has no instances.</summary>
-        public virtual bool IsStatic { get { return false; } }
+        public virtual bool IsStatic { get { return isStaticType; } set { isStaticType = value; } }
 
         /// <summary>A type that source code cannot name or instantiate as an ordinary type (such as a unit's global-members holder).</summary>
         public virtual bool IsRestricted { get { return false; } }
 
         /// <summary>Whether the type is visible outside the assembly that declares it.</summary>
-        public virtual bool IsExported { get { return IsPublic; } }
+        public virtual bool IsExported { get { return isExported ?? IsPublic; } set { isExported = value; } }
 
         /// <summary>Whether the type is the definition of a class (not a value type, interface, delegate or constructed type).</summary>
         public virtual bool IsClassDefinition
