@@ -114,6 +114,14 @@ public class BlockNode2 : ElementBase2
 {
   private readonly List<ElementBase2> items = new List<ElementBase2>();
   private readonly SourcePosition info = new SourcePosition();
+  private LocalDeclarationList locals = new LocalDeclarationList();
+
+  /// <summary>The locals the block declares (var statements inside it).</summary>
+  public LocalDeclarationList Locals
+  {
+    get { return locals; }
+    set { locals = value; }
+  }
 
   public BlockNode2(ElementBase2 parent) : base(parent)
   {
@@ -353,4 +361,27 @@ public class YieldStatement : ElementBase2
   }
 
   public ExpressionNode Value { get; set; }
+}
+
+/// <summary>
+/// A local a block declares: its name, its declared type and the wrapper expression that reads it
+/// (Declaration, whose Variable is the local itself).
+/// </summary>
+public class LocalDeclaration
+{
+  public string Name { get; set; }
+  public TypeReference DeclaredType { get; set; }
+  public ExpressionWrapper Declaration { get; set; }
+}
+
+/// <summary>The locals of a block in declaration order.</summary>
+public class LocalDeclarationList : List<LocalDeclaration>
+{
+  /// <summary>Appends a new local and returns it.</summary>
+  public LocalDeclaration Add()
+  {
+    LocalDeclaration local = new LocalDeclaration();
+    Add(local);
+    return local;
+  }
 }

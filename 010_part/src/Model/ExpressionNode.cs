@@ -267,6 +267,9 @@ namespace ڄ
 
         /// <summary>The same as Target, as the printer names it.</summary>
         public CodeModel.ArgumentItem Variable { get { return Target; } set { Target = value; } }
+
+        /// <summary>The same as Target, as the expression-tree converter names it.</summary>
+        public CodeModel.ArgumentItem Argument { get { return Target; } set { Target = value; } }
     }
 
     /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>

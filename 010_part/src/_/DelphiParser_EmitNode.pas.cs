@@ -26,7 +26,7 @@ namespace ᅂ {
                 project.ReportError(lambda, OpCode.MissingInvokeMethod, Helpers.GetDisplayTypeName(delegateType));
                 return null;
             }
-            MethodSymbol invokeMethod = methods.GetAt(0);
+            MethodSymbol invokeMethod = methods.GetItem(0);
             ArrayExpression parameters = new ArrayExpression();
             // The delegate is instantiated once here. Each Invoke parameter type is then
             // instantiated against it, so generic delegate parameters are closed before they are
@@ -137,7 +137,7 @@ namespace ᅂ {
                     // DeclareLambdaParameter later finds this same local through Tag, so both
                     // paths share one variable.
                     if (parameter.Tag == null) {
-                        Symbol local = scope.Mode.Locals.Add();
+                        LocalDeclaration local = scope.Mode.Locals.Add();
                         local.DeclaredType = project.ReferenceBaseType;
                         local.Declaration = new ExpressionWrapper();
                         local.Declaration.Argument = new ArgumentItem();
@@ -151,7 +151,7 @@ namespace ᅂ {
                     return (ExpressionNode)parameter.Tag;
 
                 case ValueKind.ArrayIndex:
-                    ExpressionNode indexed = ((ArgumentsNode)expression).Target;
+                    ExpressionNode indexed = ((ArgumentsNode)expression).ArrayOperand;
                     // Multi-index access is folded left into nested ArrayIndex calls. For a[i, j]
                     // this gives ArrayIndex(ArrayIndex(a, i), j), one level for each index.
                     for (int i = 0; i < ((ArgumentsNode)expression).Count; i++) {
@@ -788,7 +788,7 @@ namespace ᅂ {
                     return false;
 
                 case ValueKind.ArrayIndex:
-                    if (RequiresTranslation(((ArgumentsNode)expression).Target)) {
+                    if (RequiresTranslation(((ArgumentsNode)expression).ArrayOperand)) {
                         return true;
                     }
                     for (int k = 0; k < ((ArgumentsNode)expression).Count; k++) {
@@ -826,7 +826,7 @@ namespace ᅂ {
             CallNode result;
             ExpressionNode convertedBody = ConvertExpression(project, scope, delegateType, null, body, genericOwner, genericParameters);
             TypeReference bodyType = project.GetArgumentType(scope.CurrentMethod, body);
-            TypeReference returnType = project.InstantiateType(delegateType, invokeMethod.ReturnParameter.Type);
+            TypeReference returnType = project.InstantiateType(delegateType, invokeMethod.ReturnValue.Type);
             if (bodyType != null && returnType != null) {
                 // The result of this compatibility check is discarded, so a mismatch between the
                 // body type and the return type is not reported here.
@@ -863,7 +863,7 @@ namespace ᅂ {
             if (parameter.Type == null) {
                 parameter.Type = parameterType;
             }
-            Symbol local = null;
+            LocalDeclaration local = null;
             int i;
             // Parameters already given a local during body conversion reuse it. Otherwise a new
             // one is made here with the same shape.

@@ -740,16 +740,16 @@ namespace ᅂ
 
 			public override ElementBase2 VisitBegin(BlockNode2 node)
 			{
-				if (node.Ἲ != null)
+				if (node.Locals != null)
 				{
 					// Declarations of captured variables are removed from the block, back to front
 					// so removal does not shift the remaining indexes.
-					for (int i = node.Ἲ.ا - 1; i >= 0; i--)
+					for (int i = node.Locals.ا - 1; i >= 0; i--)
 					{
-						int found = FindCapture((ExpressionNode)node.Ἲ[i].jom);
+						int found = FindCapture((ExpressionNode)node.Locals[i].Declaration);
 						if (found != -1)
 						{
-							node.Ἲ.ᅫ(i);
+							node.Locals.RemoveAt(i);
 						}
 					}
 				}
