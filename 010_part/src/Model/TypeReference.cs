@@ -235,7 +235,7 @@ namespace ڄ
         // Attributes and members.
         public virtual int CustomAttributeCount { get { return CustomAttributes.Count; } }
         public virtual CustomAttribute GetScope(int index) { return CustomAttributes[index]; }
-        public void AddCustomAttribute(CustomAttribute attribute) { CustomAttributes.Add(attribute); }
+        public void AddCustomAttribute(AspectDeclaration attribute) { CustomAttributes.Add(attribute); }
 
         public void AddMember(MemberDefinition member)
         {
