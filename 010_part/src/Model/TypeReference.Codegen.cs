@@ -8,9 +8,6 @@ namespace ڄ
 
         /// <summary>The full name as an upper-case key (the names the back end compares attribute types with).</summary>
         public string UpperFullName { get { return Helpers.ToUpperFast(FullName); } }
-
-        /// <summary>The assembly the type comes from ("" for a type of this module).</summary>
-        public virtual string Module { get { return FullModule ?? ""; } }
     }
 
     public partial class ModifiedType

@@ -17,6 +17,10 @@ namespace ڄ
             SetNames(fullName, Helpers.ToUpperFast(fullName));
         }
 
+        public override TypeKind Kind { get { return TypeKind.Regular; } }
+        public override string FullName { get { return NameWithCase; } }
+        public override bool HasMethodScope { get { return false; } }
+
         /// <summary>The display name of the assembly the type is in.</summary>
         public override string Module { get { return module; } }
 
