@@ -272,12 +272,3 @@ public abstract class ExpressionRewriter : ValueVisitor
     tryStatement.Second = Visit(tryStatement.Second);
   }
 }
-
-namespace CodeModel
-{
-  /// <summary>The value a with item names (the with statement walks it).</summary>
-  public partial class ArgumentItem
-  {
-    public ExpressionNode Value { get; set; }
-  }
-}
