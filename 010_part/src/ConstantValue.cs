@@ -40,7 +40,8 @@ public class ConstantValue
 				TypeReference savedType = typeInfo;
 				this.Kind = 203;
 				typeInfo = savedType;
-				AsInt64 = Convert.ToInt64(data);
+				// Changing the kind resets data, so the value assigned is converted.
+				AsInt64 = Convert.ToInt64(value);
 				return;
 			}
 			// null maps to kind 0. Any other value takes the kind of its runtime type code.

@@ -41,7 +41,7 @@ namespace ڄ
     /// Finds types by name for the validator (AssemblyImporter does it over the referenced
     /// assemblies).
     /// </summary>
-    public abstract class TypeResolver
+    public abstract partial class TypeResolver
     {
         /// <summary>Finds a type by its upper-case full name; null when there is none.</summary>
         public abstract TypeReference ResolveType(string name);

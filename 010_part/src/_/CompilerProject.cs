@@ -813,7 +813,7 @@ namespace ᅂ {
         internal bool IsKnownNamespace(string name) {
             if (ProjectsByNamespace.ContainsKey(name))
                 return true;
-            return Resolver.ធ(name);
+            return Resolver.IsKnownNamespace(name);
         }
 
         internal bool ExpandWildcardNamespaces(Session session) {

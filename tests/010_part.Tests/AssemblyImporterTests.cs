@@ -1,0 +1,43 @@
+using System;
+using Xunit;
+using ڄ;
+
+public class AssemblyImporterTests
+{
+    [Fact]
+    public void ImportsAGenericFrameworkTypeWithItsMembers()
+    {
+        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(new OverloadResolver());
+        Assert.Equal("mscorlib", importer.LoadAssembly(typeof(object).Assembly.Location, false, null).Name);
+        Assert.True(importer.IsKnownNamespace("SYSTEM.COLLECTIONS"));
+
+        TypeReference list = importer.ResolveType("SYSTEM.COLLECTIONS.GENERIC.LIST`1");
+        Assert.True(list.IsExternal);
+        Assert.Equal("System.Object", list.ParentType.FullName);
+        MethodList add = new MethodList();
+        list.GetMethods(TypeFindMethodsMask.None, "ADD", add);
+        Assert.Equal(1, add.Count);
+        Assert.Same(list.GetGenericParameter(0), add.GetItem(0).GetParameter(0).Type);
+        bool indexed = false;
+        Assert.True(list.HasProperty(TypeFindMethodsMask.None, "COUNT", ref indexed));
+
+        TypeReference day = importer.ResolveType("SYSTEM.DAYOFWEEK");
+        Assert.True(day.IsEnum);
+        Assert.Equal(1L, day.GetConst(TypeFindMethodsMask.None, "MONDAY").Value.AsInt64);
+    }
+
+    [Fact]
+    public void InternalTypesAreUsableOnlyFromAFriendAssembly()
+    {
+        string self = typeof(AssemblyImporterTests).Assembly.Location;
+        ᅂ.AssemblyImporter plain = new ᅂ.AssemblyImporter(new OverloadResolver());
+        plain.LoadAssembly(self, false, null);
+        Assert.NotNull(plain.ResolveType("NAMEDTYPE"));
+        Assert.Null(plain.FindCanonicalUserType("NAMEDTYPE"));
+        Assert.NotNull(plain.FindCanonicalUserType("ASSEMBLYIMPORTERTESTS"));
+
+        ᅂ.AssemblyImporter friend = new ᅂ.AssemblyImporter(new OverloadResolver());
+        friend.LoadAssembly(self, true, null);
+        Assert.NotNull(friend.FindCanonicalUserType("NAMEDTYPE"));
+    }
+}
