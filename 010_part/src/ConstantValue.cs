@@ -266,7 +266,7 @@ public class ConstantValue
 	{
 		get
 		{
-			return Helpers.IsIntegerKindCode(kind);
+			return Helpers.IsSignedKind(kind);
 		}
 	}
 

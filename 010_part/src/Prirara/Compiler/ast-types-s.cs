@@ -208,7 +208,7 @@ namespace Prirara.Compiler
 			TrueTypeValue = trueType;
 			FalseTypeValue = falseType;
 		}
-		public override ValueKind ValueKind { get { return ValueKind.Conditional; } }
+		public override ValueKind ValueKind { get { return ValueKind.ChainedComparison; } }
 		public ExpressionNode Condition { get { return ConditionValue; } set { ConditionValue = value; } }
 		public ExpressionNode WhenTrue { get { return WhenTrueValue; } set { WhenTrueValue = value; } }
 		public ExpressionNode WhenFalse { get { return WhenFalseValue; } set { WhenFalseValue = value; } }
@@ -221,7 +221,7 @@ namespace Prirara.Compiler
 	/// <summary>
 	/// Base for expressions that keep the source expression beside a converted form.
 	/// </summary>
-	public abstract class TypedExpression : ExpressionNode
+	public abstract partial class TypedExpression : ExpressionNode
 	{
 		private ExpressionNode ExpressionValue;
 		private ExpressionNode ConvertedValue;
@@ -301,7 +301,7 @@ namespace Prirara.Compiler
 		public NullExpression()
 		{
 		}
-		public override ValueKind ValueKind { get { return ValueKind.Null; } }
+		public override ValueKind ValueKind { get { return ValueKind.Self; } }
 	}
 	public sealed class LocalVariableExpression : ExpressionNode
 	{
@@ -339,7 +339,7 @@ namespace Prirara.Compiler
 		private MethodSymbol CalleeValue;
 		private TypeReference ReceiverValue;
 		private IList<TypeReference> ArgumentsValue;
-		public override ValueKind ValueKind { get { return ValueKind.Call; } }
+		public override ValueKind ValueKind { get { return ValueKind.MethodOf; } }
 		public CallExpression()
 		{
 		}
@@ -382,21 +382,21 @@ namespace Prirara.Compiler
 	public sealed class AssignmentExpression : ExpressionNode
 	{
 		private TypeReference TargetValue;
-		private IField ValueValue;
-		public override ValueKind ValueKind { get { return ValueKind.Assignment; } }
+		private FieldSymbol ValueValue;
+		public override ValueKind ValueKind { get { return ValueKind.FieldOf; } }
 		public AssignmentExpression()
 		{
 		}
 		/// <summary>
 		/// Argument order is target first, then the assigned field.
 		/// </summary>
-		public AssignmentExpression(TypeReference target, IField value)
+		public AssignmentExpression(TypeReference target, FieldSymbol value)
 		{
 			ValueValue = value;
 			TargetValue = target;
 		}
 		public TypeReference Target { get { return TargetValue; } set { TargetValue = value; } }
-		public IField Value { get { return ValueValue; } set { ValueValue = value; } }
+		public FieldSymbol Value { get { return ValueValue; } set { ValueValue = value; } }
 	}
 	public class ReturnExpression : ExpressionNode
 	{
