@@ -92,9 +92,9 @@ internal static class ResolutionRules {
                     if (type != null) {
                         // The message arguments are joined with '|': display type name, member
                         // text, then the dotted source text. For example, "TFoo|Bar|x.Bar".
-                        scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, Helpers.GetDisplayTypeName(type) + "|" + scope.Session.Lexer.Text + "|" + ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
+                        scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, Helpers.GetDisplayTypeName(type) + "|" + scope.Session.Lexer.Text + "|" + global::Compiler.Printing.Printer.Format(scope, expression) + "." + scope.Session.Lexer.Text);
                     } else {
-                        scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
+                        scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, global::Compiler.Printing.Printer.Format(scope, expression) + "." + scope.Session.Lexer.Text);
                     }
                 } else if (scope.Session.Lexer.Token == TokenKind.Identifier && (scope.CurrentType == null || !MemberResolver2.CheckMemberNameConflict(scope, scope.Session.Lexer.Text, scope.Session.Lexer.UpperText, scope.CurrentType, scope.Session))) {
                     scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, scope.Session.Lexer.Text);
@@ -1525,10 +1525,10 @@ internal static class ResolutionRules {
 				}
 				if (status != ResolveResult.Resolved) {
 					if (type != null) {
-						scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, Helpers.GetDisplayTypeName(type) + "|" + name + "|" + ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
+						scope.Host.ReportError(scope.Session, OpCode.EcUnknownMemberInType, Helpers.GetDisplayTypeName(type) + "|" + name + "|" + global::Compiler.Printing.Printer.Format(scope, expression) + "." + scope.Session.Lexer.Text);
 					}
 					else {
-						scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, ExpressionFormatter.Format(scope, expression) + "." + scope.Session.Lexer.Text);
+						scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, global::Compiler.Printing.Printer.Format(scope, expression) + "." + scope.Session.Lexer.Text);
 					}
 				}
 			}

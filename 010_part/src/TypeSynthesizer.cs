@@ -298,7 +298,7 @@ internal class TypeSynthesizer
 					// report further errors after this one.
 					upperName = "@invalidvar" + i.ToString();
 					name = upperName;
-					context.Host.ReportError( clause.Value, OpCode.InvalidMemberName, ExpressionFormatter.Format( context, clause.Value ) );
+					context.Host.ReportError( clause.Value, OpCode.InvalidMemberName, global::Compiler.Printing.Printer.Format( context, clause.Value ) );
 				}
 				clause.UpperName = upperName;
 				clause.Name = name;

@@ -350,7 +350,7 @@ namespace ᅂ
                     {
                         if (expression.ValueKind == ValueKind.Identifier || expression.IsConstantExpression)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value195, ExpressionFormatter.Format(context, expression));
+                            context.Host.ReportError(context.Source, OpCode.Value195, global::Compiler.Printing.Printer.Format(context, expression));
                         }
                         else if (expression.ValueKind == ValueKind.Binary)
                         {

@@ -694,7 +694,7 @@ namespace ᅂ
         // The message constant uses type code 13, the code the second-argument check below
         // requires.
         message.Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(13));
-        message.Value.StringValue = ExpressionFormatter.Format(context, call.Arguments[0].Value);
+        message.Value.StringValue = global::Compiler.Printing.Printer.Format(context, call.Arguments[0].Value);
         call.Arguments.Add().Value = message;
       }
       else if (call.Arguments.Count != 2)
@@ -1030,7 +1030,7 @@ namespace ᅂ
       // text.
       if (ڄ.ValidatorBase.IsTrackedValue(context.CurrentMember as ڄ.MethodDefinition, target))
       {
-        context.Host.AddError(context.Source, OpCode.EcCannotModifyTrackedValue, ExpressionFormatter.Format(context, target));
+        context.Host.AddError(context.Source, OpCode.EcCannotModifyTrackedValue, global::Compiler.Printing.Printer.Format(context, target));
         return null;
       }
       if (!context.Host.RequiresValidation(context.CurrentMember as ڄ.MethodDefinition, target, true))
