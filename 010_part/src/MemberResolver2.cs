@@ -449,7 +449,7 @@ internal static class MemberResolver2
               instanceCall.OwnerType = metaClass;
               instanceCall.Kind = CallKind.PropertyGet;
               instanceCall.SetName("Instance", "INSTANCE");
-              if (!FieldWiring.Bind(context.Host, context, instanceCall))
+              if (!CallBinder.Bind(context.Host, context, instanceCall))
                 return ResolveResult.Failed;
             }
           }
@@ -907,7 +907,7 @@ internal static class MemberResolver2
         instanceCall.SetName("Instance", "INSTANCE");
         instanceCall.Kind = CallKind.PropertyGet;
         instanceCall.Type = type;
-        if (!FieldWiring.Bind(context.Host, context, instanceCall))
+        if (!CallBinder.Bind(context.Host, context, instanceCall))
           return ResolveResult.Failed;
         NamedArgumentList metaNamedArguments = null;
         if (!ExpressionParser.ParseNamedArgumentList(context, call.Arguments, ref metaNamedArguments))
@@ -917,7 +917,7 @@ internal static class MemberResolver2
         call.SetName("New", "NEW");
         // The type is left unknown until binding sets it from the New overload that is chosen.
         call.Type = context.Host.UnknownType;
-        if (!FieldWiring.Bind(context.Host, context, call))
+        if (!CallBinder.Bind(context.Host, context, call))
           return ResolveResult.Failed;
         UnaryNode typeCast = new UnaryNode();
         context.Source.Tokenizer.SetLocation(typeCast.Location);

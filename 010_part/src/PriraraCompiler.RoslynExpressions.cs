@@ -108,9 +108,9 @@ internal class MemberResolver3
 				// The property declaration may not be resolved yet. EnsureProperty is given the
 				// open class symbol, including when aType is an instance of a generic class.
 				if (aType is ClassSymbol)
-					Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
+					ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
 				else if (aType is GenericInstance && ((GenericInstance)aType).GenericType is ClassSymbol)
-					Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
+					ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
 				// For properties, only an IsAsync list (used here for bracketed index arguments)
 				// counts as arguments. A parenthesised list is dropped so it is not taken as a
 				// call. The method branch below does the reverse.
@@ -451,9 +451,9 @@ internal class MemberResolver3
 				return ResolveResult.Found;
 			}
 			if (aType is ClassSymbol)
-				Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
+				ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)aType, aPart.Format);
 			else if (aType is GenericInstance && ((GenericInstance)aType).GenericType is ClassSymbol)
-				Ɐ.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
+				ValueResolver.EnsureProperty(aProject, aScope, (ClassSymbol)((GenericInstance)aType).GenericType, aPart.Format);
 			if (aArguments != null && !aArguments.IsAsync)
 				aArguments = null;
 			if (aPart.Next == null && aArguments == null && (aScope.Kind == ContextKind.StaticMethodReference || aScope.Kind == ContextKind.MethodReference)) {
@@ -589,7 +589,7 @@ internal class MemberResolver3
 	{
 		if (aTarget == null) {
 			aTarget = aNode.Expression;
-			if (aTarget != null && !Ɐ.ResolveValueRef(aProject, aScope, ref aTarget))
+			if (aTarget != null && !ValueResolver.ResolveValueRef(aProject, aScope, ref aTarget))
 				return false;
 		}
 		Boolean lStaticOnly;
@@ -785,7 +785,7 @@ internal class MemberResolver3
 							TypeReference lWithType = lScopeEntry.MemberList[0].Type;
 							if (lWithType is GenericInstance)
 								lWithType = lWithType.GenInstType;
-							aTarget = Ɐ.ResolveAnonymousMember(new ConstantNode(lScopeEntry, 0), lScopeEntry.MemberList[0].Type, lWithType as AnonymousType, lName.Format);
+							aTarget = ValueResolver.ResolveAnonymousMember(new ConstantNode(lScopeEntry, 0), lScopeEntry.MemberList[0].Type, lWithType as AnonymousType, lName.Format);
 							if (aTarget != null) {
 								aTarget.Position.Assign(aNode.Position);
 								aNode = aNode.Next as TypedExpression;
@@ -1080,8 +1080,8 @@ internal class MemberResolver3
 						aScope.Kind = ContextKind.InstanceBody;
 					AssignmentTarget lAssignment = (AssignmentTarget)aTarget;
 					ExpressionNode lAssignedValue = lAssignment.Value;
-					Ɐ.PrepareAssignment(aProject, aScope, ref lAssignedValue);
-					if (!Ɐ.ResolveValueRef(aProject, aScope, ref lAssignedValue))
+					ValueResolver.PrepareAssignment(aProject, aScope, ref lAssignedValue);
+					if (!ValueResolver.ResolveValueRef(aProject, aScope, ref lAssignedValue))
 						return false;
 					if (!CallBinder.Bind(aProject, aScope, lAssignedValue))
 						return false;
@@ -1218,7 +1218,7 @@ internal class MemberResolver3
 					else
 						lType = aProject.GetArgumentType(aScope.Method, aTarget);
 					if (lType is AnonymousType && ((AnonymousType)lType).Fields != null) {
-						ExpressionNode lAnonymousMember = Ɐ.ResolveAnonymousMember(aTarget, lType, lType as AnonymousType, ((StringExpression)aNode).Format);
+						ExpressionNode lAnonymousMember = ValueResolver.ResolveAnonymousMember(aTarget, lType, lType as AnonymousType, ((StringExpression)aNode).Format);
 						if (lAnonymousMember != null) {
 							aTarget = lAnonymousMember;
 							aNode = aNode.Next as TypedExpression;
@@ -1326,7 +1326,7 @@ internal class MemberResolver3
 						lTypeCast.Operand = lArguments.Parameters[0].Expression;
 						aTarget = lTypeCast;
 						aNode = lArguments.Next as TypedExpression;
-						Ɐ.ResolveConversion(aProject, aScope, ref aTarget);
+						ValueResolver.ResolveConversion(aProject, aScope, ref aTarget);
 						return true;
 					}
 					// Calling a delegate value directly is rewritten to a call of its Invoke

@@ -931,7 +931,7 @@ namespace AspectBinding
                     Prirara.Compiler.CastExpression result0 = new Prirara.Compiler.CastExpression(length0, type1);
                     // Length values are checked right away. A failed check yields null instead of
                     // an exception.
-                    if (!ᅂ.CallBinder.Ⲝ(Context, GetScope(displayContext), result0))
+                    if (!ᅂ.CallBinder.Check(Context, GetScope(displayContext), result0))
                         return null;
                     result = result0;
                     break;
@@ -952,7 +952,7 @@ namespace AspectBinding
                     ڄ.ConditionalExpression result1 = new ڄ.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
                     // The conditional is checked in a scope resolved for the current context.
                     currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
-                    ᅂ.CallBinder.Ⲝ(Context, currentScope, result1);
+                    ᅂ.CallBinder.Check(Context, currentScope, result1);
                     result = result1;
                     break;
 
@@ -1379,9 +1379,9 @@ namespace AspectBinding
             // The source is built with the loop node as parent, so it can already see locals of
             // enclosing statements.
             ڄ.ExpressionNode in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref in1))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, in1))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
 
             fiiItem.Guard = in1;
@@ -1418,23 +1418,23 @@ namespace AspectBinding
             forItem.Right = new ڄ.ExpressionWrapper(cb1); // loop-local iterator variable
 
             ڄ.ExpressionNode start = BuildValue(displayContext, forItem, statement.Start);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref start))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, start))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
             forItem.Condition = start;
             ڄ.ExpressionNode end = BuildValue(displayContext, forItem, statement.End);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref end))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, end))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
             forItem.Left = end;
             if (statement.Step != null)
             {
                 ڄ.ExpressionNode step = BuildValue(displayContext, forItem, statement.Step);
-                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref step))
+                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
-                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, step))
+                if (!ᅂ.CallBinder.Check(Context, currentScope, step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
                 forItem.Result = step;
             }
@@ -1459,9 +1459,9 @@ namespace AspectBinding
                 cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(item.Name);
                 cb1.Data = item;
                 ڄ.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
-                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
+                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
-                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
+                if (!ᅂ.CallBinder.Check(Context, currentScope, val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
                 cb1.Value = val;
                 withItem.Add(cb1);
@@ -1480,9 +1480,9 @@ namespace AspectBinding
             CodeModel.ExprNodeF caseItem = new CodeModel.ExprNodeF(parent);
             caseItem.Data = statement;
             ڄ.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref what))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, what))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
             caseItem.Selector = what;
             caseItem.Visibility = CodeModel.Visibility2.Both;
@@ -1498,9 +1498,9 @@ namespace AspectBinding
                 {
                     CodeModel.CaseLabel literal = item.Add();
                     what = BuildValue(displayContext, caseItem, ci.Values[j]);
-                    if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref what))
+                    if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
-                    if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, what))
+                    if (!ᅂ.CallBinder.Check(Context, currentScope, what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
                     if (what != null && what.ValueKind == ڄ.ValueKind.Range)
                     {
@@ -1524,9 +1524,9 @@ namespace AspectBinding
             cb1.Name = statement.Name;
             cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             usingItem.Add(cb1);
@@ -1546,9 +1546,9 @@ namespace AspectBinding
             cb1.Name = statement.Name;
             cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
             ڄ.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, val))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             lockingItem.Add(cb1);
@@ -1577,9 +1577,9 @@ namespace AspectBinding
                 {
                     CodeModel.ExceptHandler exceptItem = tryItem.Symbol.Add();
                     ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
-                    if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                    if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
-                    if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
+                    if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
                     exceptItem.Condition = condition;
                     exceptItem.ExceptionType = UnwrapType(statement.Except[i].Type);
@@ -1606,9 +1606,9 @@ namespace AspectBinding
             WrappedOperand whileItem = new WrappedOperand(parent);
             whileItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, whileItem, statement.Condition);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             whileItem.Value = condition;
             whileItem.Code = BuildStatement(whileItem, displayContext, statement.Body, placeholder);
@@ -1623,9 +1623,9 @@ namespace AspectBinding
             StateExpression repeatItem = new StateExpression(parent);
             repeatItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, repeatItem, statement.Condition);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             repeatItem.Value = condition;
             repeatItem.Code = BuildStatement(repeatItem, displayContext, statement.Body, placeholder);
@@ -1637,9 +1637,9 @@ namespace AspectBinding
             CodeModel.ExprNodeC ifItem = new CodeModel.ExprNodeC(parent);
             ifItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, condition))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             ifItem.Condition = condition;
             ifItem.TrueCode = BuildStatement(ifItem, displayContext, statement.TrueCode, placeholder);
@@ -1656,9 +1656,9 @@ namespace AspectBinding
             ڄ.ExpressionNode exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
             if (exception != null)
             {
-                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
-                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, exception))
+                if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
                 // The raised value is coerced to the signature's result type.
                 if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
@@ -1674,16 +1674,16 @@ namespace AspectBinding
             assItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             ڄ.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, source))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
             assItem.Target = source;
 
             source = BuildValue(displayContext, assItem, statement.Source);
-            if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, source))
+            if (!ᅂ.CallBinder.Check(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
             // The source is coerced to the target's type before it is stored, and a failed
             // coercion aborts the build.
@@ -1703,9 +1703,9 @@ namespace AspectBinding
             if (statement.ExitValue != null)
             {
                 ڄ.ExpressionNode exception = BuildValue(displayContext, exitItem, statement.ExitValue);
-                if (!ᅂ.Ɐ.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
-                if (!ᅂ.CallBinder.Ⲝ(Context, currentScope, exception))
+                if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));

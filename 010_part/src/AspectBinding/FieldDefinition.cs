@@ -81,10 +81,10 @@ namespace AspectBinding
                 ڄ.ExpressionNode resolved = Host.BuildValue(null, null, value);
                 // The owner is cast directly, so an owner that is not a ڄ.ClassSymbol throws
                 // InvalidCastException here.
-                if (!ᅂ.Ɐ.ResolveValueRef(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), ref resolved)) {
+                if (!ᅂ.ValueResolver.ResolveValueRef(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), ref resolved)) {
                     throw new CirrusException(Resources.FormatResource04(value));
                 }
-                if (!ᅂ.CallBinder.Ⲝ(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), resolved)) {
+                if (!ᅂ.CallBinder.Check(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), resolved)) {
                     throw new CirrusException(Resources.FormatResource04(value));
                 }
                 base.field.InitialValue = resolved;

@@ -286,13 +286,13 @@ namespace ᅂ {
                 expression.WhenFalse = right;
                 expression.TrueType = leftOperator;
                 expression.FalseType = rightOperator;
-                if (!CallBinder.Ⲝ(project, scope, expression)) {
+                if (!CallBinder.Check(project, scope, expression)) {
                     project.HasFatalError = true;
                     return null;
                 }
                 return expression;
             }
-            if (!CallBinder.Ⲝ(project, scope, middle)) {
+            if (!CallBinder.Check(project, scope, middle)) {
                 project.HasFatalError = true;
                 return null;
             }
@@ -1455,7 +1455,7 @@ namespace ᅂ {
                         creation.OwnerType = ownerType;
                         creation.Arguments.Add(argument.Value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                         argument.Value = creation;
-                        if (!CallBinder.ⲝ((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
+                        if (!CallBinder.CheckDelegateCreation((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
                             return false;
                     }
                 } else {
@@ -2662,12 +2662,12 @@ namespace ᅂ {
                 creation.OwnerType = targetType;
                 creation.ResolvedType = targetType;
                 creation.Position.Assign(value.Position);
-                if (!CallBinder.ⲝ(this, scope, creation))
+                if (!CallBinder.CheckDelegateCreation(this, scope, creation))
                     return false;
                 value = creation;
                 return true;
             }
-            if ((value == null || ((value.ValueKind != ڄ.ValueKind.InlineArray) && (value.ValueKind != ڄ.ValueKind.CollectionLiteral) && !CallBinder.Ⲝ(this, scope, value))))
+            if ((value == null || ((value.ValueKind != ڄ.ValueKind.InlineArray) && (value.ValueKind != ڄ.ValueKind.CollectionLiteral) && !CallBinder.Check(this, scope, value))))
                 return false;
             if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
                 ڄ.MethodList methods = new ڄ.MethodList();
@@ -2693,7 +2693,7 @@ namespace ᅂ {
                     creation.OwnerType = delegateType;
                     creation.Arguments.Add(value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                     value = creation;
-                    if (!CallBinder.ⲝ(this, scope, creation))
+                    if (!CallBinder.CheckDelegateCreation(this, scope, creation))
                         return false;
                 }
                 return true;
@@ -2809,7 +2809,7 @@ namespace ᅂ {
                     item = new ڄ.UnaryNode(item, composite.Type, ڄ.څ.Cast);
                     item.Position.Assign(item);
                     composite.Items[i].Value = item;
-                    if (!CallBinder.Ⲝ(this, scope, item))
+                    if (!CallBinder.Check(this, scope, item))
                         HasFatalError = true;
                 }
             }

@@ -12,7 +12,7 @@ namespace ᅂ
       var Result = ParseBinaryExpression(scope);
       if (!scope.ݩ.edd)
       {
-        if (!CallBinder.Ⲝ(scope.Host,scope,Result) || !Ɐ.ResolveValueRef(scope.Host,scope,ref Result))
+        if (!CallBinder.Check(scope.Host,scope,Result) || !ValueResolver.ResolveValueRef(scope.Host,scope,ref Result))
         {
           return null;
         }
@@ -35,7 +35,7 @@ namespace ᅂ
 
       while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)22) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)24) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)21) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)19) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)20) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)53) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)55) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)83) || (scope.ݩ.ӱ.jnt == (ځ.ڂ)154))
       {
-        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        if (!CallBinder.Check(scope.Host,scope,Result))
         {
           return null;
         }
@@ -162,7 +162,7 @@ namespace ᅂ
           return null;
         }
 
-        if (!CallBinder.Ⲝ(scope.Host,scope,on2))
+        if (!CallBinder.Check(scope.Host,scope,on2))
         {
           return null;
         }
@@ -174,12 +174,12 @@ namespace ᅂ
         {
           if (!scope.ݩ.edd)
           {
-            if (!Ɐ.ResolveValueRef(scope.Host,scope,ref Result))
+            if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref Result))
             {
               return null;
             }
 
-            if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+            if (!CallBinder.Check(scope.Host,scope,Result))
             {
               return null;
             }
@@ -187,12 +187,12 @@ namespace ᅂ
 
           if (!scope.ݩ.edd)
           {
-            if (!Ɐ.ResolveValueRef(scope.Host,scope,ref on2))
+            if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref on2))
             {
               return null;
             }
 
-            if (!CallBinder.Ⲝ(scope.Host,scope,on2))
+            if (!CallBinder.Check(scope.Host,scope,on2))
             {
               return null;
             }
@@ -202,12 +202,12 @@ namespace ᅂ
           on2.ด.ጷ(Result.ด);
           if (!scope.ݩ.edd)
           {
-            if (!Ɐ.ResolveValueRef(scope.Host,scope,ref on2))
+            if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref on2))
             {
               return null;
             }
 
-            if (!CallBinder.Ⲝ(scope.Host,scope,on2))
+            if (!CallBinder.Check(scope.Host,scope,on2))
             {
               return null;
             }
@@ -307,7 +307,7 @@ namespace ᅂ
 
       while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)25) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)26) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)57) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)72))
       {
-        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        if (!CallBinder.Check(scope.Host,scope,Result))
         {
           return null;
         }
@@ -387,7 +387,7 @@ namespace ᅂ
 
       while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)28) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)27) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)45) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)54) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)41) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)62) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)63) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)82))
       {
-        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        if (!CallBinder.Check(scope.Host,scope,Result))
         {
           return null;
         }
@@ -680,12 +680,12 @@ namespace ᅂ
       }
       else if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)12) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)13))
       {
-        if (!CallBinder.Ⲝ(scope.Host,scope,Result))
+        if (!CallBinder.Check(scope.Host,scope,Result))
         {
           return null;
         }
 
-        if (!Ɐ.ResolveValueRef(scope.Host,scope,ref Result))
+        if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref Result))
         {
           return null;
         }
@@ -711,7 +711,7 @@ namespace ᅂ
         return null;
       }
 
-      if (!CallBinder.Ⲝ(scope.Host,scope,value))
+      if (!CallBinder.Check(scope.Host,scope,value))
       {
         return null;
       }
@@ -872,7 +872,7 @@ namespace ᅂ
         ((ڄ.CallNode)target).jjk = true;
       }
 
-      if (!CallBinder.Ⲝ(scope.Host,scope,target))
+      if (!CallBinder.Check(scope.Host,scope,target))
       {
         return null;
       }
@@ -1572,7 +1572,7 @@ namespace ᅂ
         call.jjl = (ڄ.CallKind)2;
         call.dno("","");
         call.ᒜ = type;
-        if (!CallBinder.ⲡ(scope.Host,scope,call))
+        if (!CallBinder.CheckCall(scope.Host,scope,call))
         {
           return null;
         }
@@ -1646,7 +1646,7 @@ namespace ᅂ
           ((ڄ.CallNode)call.ᜨ).dno("Instance","INSTANCE");
           ((ڄ.CallNode)call.ᜨ).jjl = (ڄ.CallKind)6;
           ((ڄ.CallNode)call.ᜨ).ᒜ = type;
-          if (!CallBinder.ⲡ(scope.Host,scope,(ڄ.CallNode)call.ᜨ))
+          if (!CallBinder.CheckCall(scope.Host,scope,(ڄ.CallNode)call.ᜨ))
           {
             return null;
           }
@@ -1654,7 +1654,7 @@ namespace ᅂ
           call.jjl = (ڄ.CallKind)0;
           call.dno("New","NEW");
           call.ᒜ = scope.Host.UnknownType;
-          if (!CallBinder.ⲡ(scope.Host,scope,call))
+          if (!CallBinder.CheckCall(scope.Host,scope,call))
           {
             return null;
           }
@@ -1674,7 +1674,7 @@ namespace ᅂ
         call.dno("","");
         call.ᒜ = type;
         call.jji = type;
-        if (CallBinder.ⲡ(scope.Host,scope,call))
+        if (CallBinder.CheckCall(scope.Host,scope,call))
         {
           if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
           {

@@ -220,7 +220,7 @@ namespace ᅂ
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             // Validation runs before the null check, so it also sees a null expression. A false
             // result abandons the statement.
-            if (!FieldWiring.Validate(context.Host, context, expression))
+            if (!CallBinder.Validate(context.Host, context, expression))
             {
                 return null;
             }
@@ -1953,7 +1953,7 @@ namespace ᅂ
                 if (name == null)
                 {
                     variableExpression = ResolutionRules.ResolveExpression(context, null, InferenceMode.None);
-                    if (variableExpression == null || !FieldWiring.Validate(context.Host, context, variableExpression))
+                    if (variableExpression == null || !CallBinder.Validate(context.Host, context, variableExpression))
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;

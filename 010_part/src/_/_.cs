@@ -356,7 +356,7 @@ namespace ᅂ
             ((CallNode)raise.jpl).Kind = (CallKind)2;
             ((CallNode)raise.jpl).Self = new LocalVariableExpression(null, project.ParallelSequenceType == null ? project.LazyBaseType : project.ParallelSequenceType);
             ScopeContext resetScope = ((Session)owner.Session).RootScope.Derive(owner, (DisplayContext)reset);
-            FieldWiring.ⲡ(project, resetScope, (CallNode)raise.jpl);
+            CallBinder.CheckCall(project, resetScope, (CallNode)raise.jpl);
             MethodDefinition getEnumerator = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Normal, false, AccessLevel.Public);
             getEnumerator.Flags = (MethodFlags)1;
             getEnumerator.ᛕ = true;
