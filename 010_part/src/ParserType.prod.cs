@@ -1150,7 +1150,7 @@ internal static class TypeParser
                                     // generic instance.
                                     if (result is GenericInstance)
                                     {
-                                        if (!GenericBinder.ValidateConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
+                                        if (!GenericBinder.CheckConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
                                         {
                                             return null;
                                         }
@@ -1260,7 +1260,7 @@ internal static class TypeParser
                                         }
                                         if (result is GenericInstance)
                                         {
-                                            if (!GenericBinder.ValidateConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
+                                            if (!GenericBinder.CheckConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
                                             {
                                                 return null;
                                             }

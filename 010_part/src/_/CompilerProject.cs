@@ -990,10 +990,10 @@ namespace ᅂ {
                     global::ProjectedType projected = (global::ProjectedType)type;
                     if (projected.IsComplete)
                         continue;
-                    if (!GenericBinder.Ⰶ((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
+                    if (!GenericBinder.CheckConstraints((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
                         HasFatalError = true;
                 } else if ((type.Kind == ڄ.TypeKind.Modified) && type.IsIntegerRange) {
-                    if (!GenericBinder.Ⱛ(this, scope, (ڄ.IntegerSubrangeType)type))
+                    if (!GenericBinder.BindSubrange(this, scope, (ڄ.IntegerSubrangeType)type))
                         HasFatalError = true;
                 }
                 if (type.Session != null && type.Kind == ڄ.TypeKind.Regular) {
@@ -1069,7 +1069,7 @@ namespace ᅂ {
                     continue;
                 if (type.Session == null)
                     continue;
-                if (!GenericBinder.Ⱑ(this, scope, (ڄ.ClassSymbol)type, false))
+                if (!GenericBinder.ValidateGenericClass(this, scope, (ڄ.ClassSymbol)type, false))
                     HasFatalError = true;
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
@@ -1086,7 +1086,7 @@ namespace ᅂ {
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
-                if (!GenericBinder.Ⱑ(this, scope, classType, false))
+                if (!GenericBinder.ValidateGenericClass(this, scope, classType, false))
                     HasFatalError = true;
             }
             DeferredTypes = null;
@@ -2563,7 +2563,7 @@ namespace ᅂ {
                         ڄ.TypeReference attributeType = ڄ.Helpers.ResolveOwnerType(attribute);
                         if (attributeType == null)
                             return false;
-                        if (attributeType.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱑ(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
+                        if (attributeType.Kind == ڄ.TypeKind.Regular && !GenericBinder.ValidateGenericClass(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
                             HasFatalError = true;
                         {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;

@@ -1366,13 +1366,13 @@ namespace ᅂ
             return null;
           }
 
-          var generic = GenericBinder.Ⰵ(scope.ݩ,scope.ݩ,type,typeArgs);
+          var generic = GenericBinder.Instantiate(scope.ݩ,scope.ݩ,type,typeArgs);
           if (generic == null)
           {
             return null;
           }
 
-          if (!GenericBinder.Ⰶ(scope.ݩ,scope.ݩ,null,scope.ᙓ,generic as ڄ.GenericInstance,type,typeArgs))
+          if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,generic as ڄ.GenericInstance,type,typeArgs))
           {
             return null;
           }
@@ -1455,13 +1455,13 @@ namespace ᅂ
               return null;
             }
 
-            nested = GenericBinder.Ⰵ(scope.ݩ,scope.ݩ,nested,nestedArgs.ToArray());
+            nested = GenericBinder.Instantiate(scope.ݩ,scope.ݩ,nested,nestedArgs.ToArray());
             if (nested == null)
             {
               return null;
             }
 
-            if (!GenericBinder.Ⰶ(scope.ݩ,scope.ݩ,null,scope.ᙓ,(ڄ.GenericInstance)nested,((ڄ.GenericInstance)nested).ᇳ,((ڄ.GenericInstance)nested).ᔍ))
+            if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,(ڄ.GenericInstance)nested,((ڄ.GenericInstance)nested).ᇳ,((ڄ.GenericInstance)nested).ᔍ))
             {
               return null;
             }
