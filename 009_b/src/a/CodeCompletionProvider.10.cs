@@ -8,7 +8,7 @@ namespace a {
 		/// </summary>
 		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
         {
-            EnterCall();
+            EnterLock();
             try
             {
                 if (name == null)
@@ -52,7 +52,7 @@ namespace a {
                 return result;
             }
             finally {
-          		LeaveCall();
+          		ExitLock();
         	}
         }
 
@@ -68,13 +68,13 @@ namespace a {
 		/// cleaned name.
 		/// </summary>
 		public ڄ.TypeReference FindType(b.CodeDocument document, b.SourcePosition position, string name) {
-			EnterCall();
+			EnterLock();
 			try {
                 SymbolContext context = GetContext(document, position, false, true);
                 return FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.StringHelper.Clean(name));
         	}
 			finally {
-				LeaveCall();
+				ExitLock();
 			}
         }
 
@@ -82,18 +82,18 @@ namespace a {
         /// Starts the base-type walk with the given type as both the start and the current type.
         /// </summary>
         public void CompleteBaseTypes(SymbolContext context, ڄ.TypeReference baseType, bool isInterface, BranoMex.Prirara.CodeModel.IDEListItemCollection items, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool includeAll) {
-            EnterCall();
+            EnterLock();
             try {
                 CompleteBaseTypes(context, baseType, baseType, isInterface, items, includeAll);
             }
             finally {
-                LeaveCall();
+                ExitLock();
             }
         }
         /// <summary>
-        /// Looks up in lookupScope with no member, and returns no result to the caller.
+        /// Looks up in MatchContext with no member, and returns no result to the caller.
         /// </summary>
-        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.MethodList use, ڄ.ArgumentList arguments) { FindBestMatch(null, name, lookupScope, expectedType, use, arguments); }
+        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.MethodList use, ڄ.ArgumentList arguments) { FindBestMatch(null, name, MatchContext, expectedType, use, arguments); }
 
         /// <summary>
         /// Renders a type as source text. In order: an integer range as "low .. high", an array as
@@ -102,7 +102,7 @@ namespace a {
         /// null.
         /// </summary>
         public string FormatTypeName(b.CodeDocument document, bool implementation,  ڄ.TypeReference type) {
-        	EnterCall();
+        	EnterLock();
 	            string result;
 	            try {
 	                if (type == null)
@@ -113,14 +113,14 @@ namespace a {
 	                    result = "array of "+FormatTypeName(document, implementation, type.SubType);
 	                else if (type.IsUnmanagedPtr)
 	                    result = "^"+FormatTypeName(document, implementation, type.SubType);
-	                else if (type is ڄ.GenericTypeSymbol) { int i; 
+	                else if (type is ڄ.GenericInstance) { int i; 
 	                    // The generic type's own name has its backtick suffix removed further
 	                    // down, so "List`1" with one Integer argument renders as "List<Integer>".
-	                    result = FormatTypeName(document, implementation, (type as ڄ.GenericTypeSymbol).GenericType)+"<";
-	                    var last = (type as ڄ.GenericTypeSymbol).TypeArguments.Count-1;
+	                    result = FormatTypeName(document, implementation, (type as ڄ.GenericInstance).GenericType)+"<";
+	                    var last = (type as ڄ.GenericInstance).TypeArguments.Count-1;
 	                    for (i = 0; i<=last; i++) {
 	                        if (i != 0) result+=",";
-	                        result += FormatTypeName(document, implementation, ((type as ڄ.GenericTypeSymbol).TypeArguments[i]));
+	                        result += FormatTypeName(document, implementation, ((type as ڄ.GenericInstance).TypeArguments[i]));
 	                    }
 	                    result += ">";                    
 	                } else if (type.NestedIn != null) {
@@ -155,7 +155,7 @@ namespace a {
 	                }
 	            }
 	            finally {
-		          	LeaveCall();
+		          	ExitLock();
 		        }
 	            return result;
         }
@@ -175,7 +175,7 @@ namespace a {
         /// </summary>
         public ڄ.TypeReference ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference expectedType) {
 	            ڄ.TypeReference result = default (ڄ.TypeReference);
-	            EnterCall();
+	            EnterLock();
 	            try {
 	                // The context must be parsed before the symbol is resolved.
 	                ParseContext(context);
@@ -200,7 +200,7 @@ namespace a {
 	                }
 	            }
 	            finally {
-		          	LeaveCall();
+		          	ExitLock();
 		        }
 	            return result;
         }
@@ -210,7 +210,7 @@ namespace a {
         /// bindings.
         /// </summary>
         public ڄ.TypeReference Instantiate(ڄ.TypeReference type, ڄ.TypeReference owner) {
-        	return base.InstantiateType(type, null, owner);
+        	return base.InstantiateGenerics(type, null, owner);
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace a {
                 return true;
             }
             if (context.CurrentNode.NodeType == b.MessageCode.Value137)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             // Offers the child scopes of other documents that match the typed prefix. The prefix
             // is removed from each name, and a name already in the list is skipped.
             string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
@@ -290,7 +290,7 @@ namespace a {
             // Completion at the section's name node is aborted rather than filled with section
             // keywords.
             if (context.CurrentNode == (context.Link.Node as b.DeclarationSectionNode).NameNode)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             if ((context.Link.Node as b.DeclarationSectionNode).Uses == null)
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "uses", ""), false);
             items.Add(new b.CompletionItem2(b.Operator.Keyword, "const", ""), false);
@@ -311,9 +311,9 @@ namespace a {
             b.NodeList modifiers = context.Link.Node as b.NodeList;
             // An empty modifier list aborts completion.
             if (modifiers.Count == 0)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value66)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             // Returning false leaves the choice to the caller's generic completion.
             if (context.CurrentNode.NodeType == b.MessageCode.Empty) {
                 return false;
@@ -395,7 +395,7 @@ namespace a {
 
         internal bool CompleteExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value69)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             items.NonExclusive = true;
             return false;
         }
@@ -416,7 +416,7 @@ namespace a {
                 return true;
             }
             if (context.CurrentNode.NodeType == b.MessageCode.Value137 || context.CurrentNode.NodeType == b.MessageCode.Identifier)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             bool result = default (bool);
             return result;
         }
@@ -426,7 +426,7 @@ namespace a {
             if (context.CurrentNode.NodeType == b.MessageCode.Empty)
                 return result;
             if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentToken.Token.Kind == Tokens.TokenKind.Value28)
-                throw new b.CompletionAbortException("c445d60");
+                throw new Parsing.CompletionUnavailableException("c445d60");
             string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             // With nothing typed, namespaces under the document's own namespace are offered as
             // well.
@@ -459,7 +459,7 @@ namespace a {
                 case b.MessageCode.Value5:
                 case b.MessageCode.Value6:
                 case b.MessageCode.Value137:
-                    throw new b.CompletionAbortException("c445d60");
+                    throw new Parsing.CompletionUnavailableException("c445d60");
                 case b.MessageCode.Value129:
                     return true;
                 case b.MessageCode.Value10: 
@@ -478,7 +478,7 @@ namespace a {
                     return result;
                 }
             }
-            throw new b.CompletionAbortException("c445d60");
+            throw new Parsing.CompletionUnavailableException("c445d60");
         }
 
         internal bool CompleteCall(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
@@ -583,7 +583,7 @@ namespace a {
                 case b.MessageCode.Literal: 
                 case b.MessageCode.Call: 
                 case b.MessageCode.ArrayIndex:
-                    throw new b.CompletionAbortException("c445d60");
+                    throw new Parsing.CompletionUnavailableException("c445d60");
             }
             result = CollectCompletions(context, GetNodeName(context, context.CurrentNode), items);
             return result;
@@ -603,7 +603,7 @@ namespace a {
             if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
                 return false;
             }
-            throw new b.CompletionAbortException("c445d60");
+            throw new Parsing.CompletionUnavailableException("c445d60");
         }
 
         internal bool CompleteStatementExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {

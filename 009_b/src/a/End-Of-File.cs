@@ -111,8 +111,8 @@ namespace a {
       fProvider = aProvider;
       // This runs after fTypedNode is assigned because RawName reads the declaration's name.
       // Moving it earlier would throw.
-      fShortName = NameHelper.StripGenericSuffix(RawName);
-      fNameHash = NameHelper.ComputeNameHash(fShortName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(RawName);
+      fNameHash = ڄ.Helpers.GetStringHash(fShortName);
       fContext = aContext;
       fDocument = aDocument;
     }
@@ -125,7 +125,7 @@ namespace a {
       get { return fDocument; }
     }
 
-    public b.ScopeNode Environment {
+    public b.NamedSymbol Environment {
       get => fTypedNode.Environment;
     }
 
@@ -310,14 +310,14 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class TypeReferenceSymbol : ISymbolSource, ISymbolReference {
-    private b.TypeReferenceNode fTypedNode;
+    private b.VariableDeclaration fTypedNode;
     private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
-    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.TypeReferenceNode aNode) {
+    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.VariableDeclaration aNode) {
       fRawName = aNode.TypeRef.GetString(false);
-      fShortName = NameHelper.StripGenericSuffix(fRawName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The type is resolved once, in the constructor. With no explicit type the expression's type
       // is inferred instead.
@@ -329,7 +329,7 @@ namespace a {
     /// </summary>
     public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, String aName, TypeReference aParent) {
       fRawName = aName;
-      fShortName = NameHelper.StripGenericSuffix(aName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(aName);
       fParent = aParent;
     }
 
@@ -344,7 +344,7 @@ namespace a {
     }
     public b.SyntaxNode SourceNode {
       get {
-        b.TypeReferenceNode crap = fTypedNode;
+        b.VariableDeclaration crap = fTypedNode;
         if (crap != null) return crap.TypeRef; else return null;
       }
     }
@@ -415,7 +415,7 @@ namespace a {
     /// The hash is recomputed on every call instead of being cached.
     /// </summary>
     public int NameHash {
-      get => NameHelper.ComputeNameHash(ShortName);
+      get => ڄ.Helpers.GetStringHash(ShortName);
     }
     public bool IsEmittable {
       get => true;
@@ -428,14 +428,14 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class IdentifierSymbol : ISymbolSource, ISymbolReference {
-    private b.DottedName fTypedNode;
+    private b.LocalDeclaration fTypedNode;
     private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
-    public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.DottedName aNode, int aIndex) {
-      fRawName = aNode.Parts[aIndex].GetString(false);
-      fShortName = NameHelper.StripGenericSuffix(fRawName);
+    public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.LocalDeclaration aNode, int aIndex) {
+      fRawName = aNode.Names[aIndex].GetString(false);
+      fShortName = ڄ.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The context's Link is cleared during resolution so the dotted chain does not steer lookup
       // of the node's own type. It is restored afterwards, but not if resolution throws.
@@ -497,7 +497,7 @@ namespace a {
     }
 
     public int NameHash {
-      get => NameHelper.ComputeNameHash(ShortName);
+      get => ڄ.Helpers.GetStringHash(ShortName);
     }
     public TypeReference ValueType {
       get => fParent;

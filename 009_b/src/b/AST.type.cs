@@ -27,27 +27,27 @@ namespace b {
 
     protected override void DoParse() {
       Add(new TokenNode(Parser, Parser.LastToken));
-      Parser.RegisterBackNode(this);
+      Parser.SetCurrentNode(this);
       if (Parser.NextToken() == TokenKind.Class)
         AddChild(new TokenNode(Parser, Parser.LastToken));
       else {
         // Missing "class" or ";" in the header aborts the block without reading members.
-        Expected(TokenKind.Class, ErrorLevel.Value1);
+        ReportExpected(TokenKind.Class, MessageSeverity.Value1);
         return;
       }
 
-      TypeName = new QualifiedName(Parser, QualifiedNameMode.Value0);
+      NameNode = new QualifiedName(Parser, QualifiedNameMode.Value0);
       if (Parser.NextToken() == TokenKind.LessThan) {
         GenericParameters = new ParameterList(Parser);
         Add(GenericParameters);
         // The simple name includes the generic parameter text, so differently parameterised types
         // keep distinct names.
-        simpleName = string.Concat(TypeName.LastIdentifier, GenericParameters.Text);
+        simpleName = string.Concat(NameNode.LastIdentifier, GenericParameters.Text);
       }
       if (Parser.NextToken() == TokenKind.Semicolon)
         AddChild(new SeparatorNode(Parser, Parser.LastToken));
       else {
-        Expected(TokenKind.Semicolon, ErrorLevel.Value1);
+        ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
         return;
       }
 
@@ -60,7 +60,7 @@ namespace b {
         switch (Parser.NextToken()) {
           case TokenKind.Class:
             prefix = new TokenNode(Parser, Parser.LastToken);
-            Parser.RegisterBackNode(prefix);
+            Parser.SetCurrentNode(prefix);
             // Skips the prefix reset at the end of the loop body so the prefix reaches the
             // following member.
             continue;
@@ -103,15 +103,15 @@ namespace b {
             AttachTokens(tokens);
             closingKeyword = new TokenNode(Parser, Parser.LastToken);
             Add(closingKeyword);
-            Parser.RegisterBackNode(this);
+            Parser.SetCurrentNode(this);
             // The closing token is added twice as two nodes, with the block registered as back
             // node after each.
             Add(new TokenNode(Parser, Parser.LastToken));
-            Parser.RegisterBackNode(this);
+            Parser.SetCurrentNode(this);
             if (Parser.NextToken() == TokenKind.Semicolon)
               AddChild(new SeparatorNode(Parser, Parser.LastToken));
             else {
-              Expected(TokenKind.Semicolon, ErrorLevel.Value1);
+              ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
               return;
             }
             finished = true;

@@ -195,7 +195,8 @@ namespace b {
     Interface = 265,
     InterfaceDeclaration = 266,
     InvariantsSection = 267,
-    Invocation = 268,
+    // An invocation's argument list is a b.ArgumentList (Selector, Labels).
+    Invocation = ArgumentList,
     JoinClause = 269,
     Keyword = 270,
     KeywordExpression1 = 271,
@@ -276,10 +277,12 @@ namespace b {
     ntMethodImpl = 346,
     ntParameters = 347,
     إ = 348,
-    ᄝ = 349,
-    ᄭ = 350,
+    // The method kind keyword of a header (MethodHeaderNode makes a KeywordNode).
+    ᄝ = Keyword,
+    // A name part and a dot of a TypeNameNode: Identifier and Symbol nodes, as in a QualifiedName.
+    ᄭ = Identifier,
     ᄲ = 351,
-    㽵 = 352,
+    㽵 = Symbol,
     㽼 = 353,
     㽽 = 354,
     㾈 = 355,
@@ -289,12 +292,15 @@ namespace b {
     // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
     RequireSection = 358,
     EnsureSection = 359,
-    // The bracketed bounds of "new T[n, m]" (b.ArrayBounds).
-    ArrayBounds = 360,
     // The "forward;" after a method header (b.ForwardNode).
     Forward = 361,
     // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).
     GenericArgument = 362,
+    // A var section and one of its declarations (b.VariableSection, b.LocalDeclaration).
+    VarSection = 363,
+    LocalDeclaration = 364,
+    // A var statement (b.LocalVarStatement).
+    LocalVarStatement = 365,
   }
 
   /// <summary>

@@ -36,63 +36,63 @@ namespace b {
         }
 
         protected override void DoParse() {
-            AddChild(new KeywordSymbol(fParser, fParser.CurrentTokenInfo));
-            fParser.ConsumeToken(this);
-            if (fParser.CurrentToken() == TokenKind.Semicolon) {
+            AddChild(new KeywordNode(fParser, fParser.Current));
+            fParser.Advance(this);
+            if (fParser.CurrentKind() == TokenKind.Semicolon) {
                 // A ';' right after the keyword means the namespace has no name, so NameText
                 // returns "".
-                AddNode(new ForcedSymbol(fParser, fParser.CurrentTokenInfo));
+                AddNode(new SemicolonNode(fParser, fParser.Current));
             }
             else {
-                if (fParser.CurrentToken() == TokenKind.Identifier) {
+                if (fParser.CurrentKind() == TokenKind.Identifier) {
                     fName=new QualifiedName(fParser, QualifiedNameMode.Default);
                     AddNode(fName);
                 }
                 else {
-                    ExpectToken(TokenKind.Identifier, ErrorFlags.Value1);
+                    ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
                     return;
                 }
-                if (fParser.CurrentToken() == TokenKind.Semicolon) {
-                    fLastVisibleNode=new ForcedSymbol(fParser, fParser.CurrentTokenInfo);
+                if (fParser.CurrentKind() == TokenKind.Semicolon) {
+                    fLastVisibleNode=new SemicolonNode(fParser, fParser.Current);
                     AddNode(fLastVisibleNode);
                 }
                 else {
                     // On a missing ';' parsing skips ahead to 'interface' to recover.
-                    JumpTo(TokenKind.Interface, false);
+                    ParseUntil(TokenKind.Interface, false);
                 }
             }
-            if (fParser.CurrentToken() == TokenKind.Interface) {
+            if (fParser.CurrentKind() == TokenKind.Interface) {
                 fInterfaceSection=AddNode(new DeclarationSection(fParser)) as DeclarationSection;
             }
             else {
-                JumpTo(TokenKind.Implementation, false);
+                ParseUntil(TokenKind.Implementation, false);
             }
-            if (fParser.IsDone) {
+            if (fParser.AtEnd) {
                 return;
             }
-            if (fParser.CurrentToken() == TokenKind.Implementation) {
+            if (fParser.CurrentKind() == TokenKind.Implementation) {
                 fImplementationSection=AddNode(new DeclarationSectionNode(fParser)) as DeclarationSectionNode;
                 // The implementation section's end node marks the last hidden node for this
                 // declaration.
-                fLastHiddenNode=fImplementationSection.EndNode;
+                fLastHiddenNode=fImplementationSection.Terminator;
                 return;
             }
             // With no implementation section, parsing repeats looking for 'end' followed by '.'
             // and stops at the first missing token.
             while(true) {
-                JumpTo(TokenKind.End, false);
-                if (fParser.CurrentToken() == TokenKind.End) {
-                    AddNode(new KeywordSymbol(fParser, fParser.CurrentTokenInfo));
+                ParseUntil(TokenKind.End, false);
+                if (fParser.CurrentKind() == TokenKind.End) {
+                    AddNode(new KeywordNode(fParser, fParser.Current));
                 }
                 else {
-                    ExpectToken(TokenKind.End, ErrorFlags.Value1);
+                    ReportExpected(TokenKind.End, MessageSeverity.Value1);
                     return;
                 }
-                if (fParser.CurrentToken() == TokenKind.Dot) {
-                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                if (fParser.CurrentKind() == TokenKind.Dot) {
+                    AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else {
-                    ExpectToken(TokenKind.Dot, ErrorFlags.Value1);
+                    ReportExpected(TokenKind.Dot, MessageSeverity.Value1);
                     return;
                 }
             }
@@ -186,7 +186,7 @@ namespace b {
             int partCount=CountIdentifiers();
             int index=0;
             int partsSeen=0;
-            while (partsSeen<partCount-1 && index<Count) {
+            while (partsSeen<partCount-1 && index<ChildCount) {
                 if (this[index].NodeType == MessageCode.Identifier) partsSeen++;
                 MessageCode kind=this[index].NodeType;
                 if (kind == MessageCode.Symbol || kind == MessageCode.Identifier) text.Append(this[index].ToString());
@@ -196,7 +196,7 @@ namespace b {
         }
 
         protected string GetLastIdentifier() {
-            int index=Count-1;
+            int index=ChildCount-1;
             while (index>=0 && !(this[index] is Identifier)) {
                 index--;
             }
@@ -216,7 +216,7 @@ namespace b {
             return fLowerPrefix;
         }
 
-        public QualifiedName(TokenList parser, QualifiedNameMode mode) : base(parser, parser.CurrentTokenInfo) {
+        public QualifiedName(TokenList parser, QualifiedNameMode mode) : base(parser, parser.Current) {
             fIsTerminal=false;
             fParser=parser;
             fMode=mode;
@@ -227,37 +227,37 @@ namespace b {
             while (true) {
                 try {
                     // In wildcard mode a '*' ends the name as its final part.
-                    if (fMode == QualifiedNameMode.AllowWildcard && fParser.CurrentToken() == TokenKind.Asterisk) {
-                        AddChild(new Identifier(fParser, fParser.CurrentTokenInfo));
-                        fParser.ConsumeToken(this);
+                    if (fMode == QualifiedNameMode.AllowWildcard && fParser.CurrentKind() == TokenKind.Asterisk) {
+                        AddChild(new Identifier(fParser, fParser.Current));
+                        fParser.Advance(this);
                         return;
                     }
-                    if (fParser.CurrentToken() == TokenKind.Value112) {
-                        AddChild(new SpecialIdentifier(fParser, fParser.CurrentTokenInfo));
-                        fParser.ConsumeToken(this);
+                    if (fParser.CurrentKind() == TokenKind.Value112) {
+                        AddChild(new SpecialIdentifier(fParser, fParser.Current));
+                        fParser.Advance(this);
                     }
-                    else if (fParser.CurrentTokenInfo.IsKeyword) {
-                        AddChild(new Identifier(fParser, fParser.CurrentTokenInfo));
-                        fParser.ConsumeToken(this);
+                    else if (fParser.Current.IsKeyword) {
+                        AddChild(new Identifier(fParser, fParser.Current));
+                        fParser.Advance(this);
                     }
-                    else if (fParser.CurrentToken() == TokenKind.Value175 || fParser.CurrentToken() == TokenKind.Identifier) {
-                        AddNode(new Identifier(fParser, fParser.CurrentTokenInfo));
+                    else if (fParser.CurrentKind() == TokenKind.EscapedIdentifier || fParser.CurrentKind() == TokenKind.Identifier) {
+                        AddNode(new Identifier(fParser, fParser.Current));
                     }
                     else {
-                        ExpectToken(TokenKind.Identifier, ErrorFlags.Value1);
+                        ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
                         return;
                     }
                 }
                 catch {
-                    ParserMessage(MessageSeverity.Warning, Resources.InvalidQualifiedName, ErrorFlags.Value2);
+                    AttachNotification(MessageKind.Warning, Resources.InvalidQualifiedName, MessageSeverity.Value2);
                     return;
                 }
                 // This separator is only accepted when bit 2 of the parser options is clear.
-                if (fParser.CurrentToken() == TokenKind.Value36 && ((int)fParser.Options & 2) == 0) {
-                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                if (fParser.CurrentKind() == TokenKind.DoubleColon && ((int)fParser.Flags & 2) == 0) {
+                    AddNode(new Symbol(fParser, fParser.Current));
                 }
-                else if (fParser.CurrentToken() == TokenKind.Dot) {
-                    AddNode(new Symbol(fParser, fParser.CurrentTokenInfo));
+                else if (fParser.CurrentKind() == TokenKind.Dot) {
+                    AddNode(new Symbol(fParser, fParser.Current));
                 }
                 else {
                     return;
@@ -272,7 +272,7 @@ namespace b {
             int partCount=CountIdentifiers();
             int index=0;
             int partsSeen=0;
-            while (partsSeen<partCount-1 && index<Count) {
+            while (partsSeen<partCount-1 && index<ChildCount) {
                 if (this[index] is Identifier) partsSeen++;
                 index++;
             }
@@ -281,7 +281,7 @@ namespace b {
         }
 
         public SourcePosition GetLastIdentifierStartPoint() {
-            int index=Count-1;
+            int index=ChildCount-1;
             while (index>=0 && !(this[index] is Identifier)) {
                 index--;
             }
@@ -291,7 +291,7 @@ namespace b {
 
         public override string GetString(bool includeAll) {
             StringBuilder text=new StringBuilder("");
-            for (int index=0; index<Count; index++) {
+            for (int index=0; index<ChildCount; index++) {
                 if (includeAll || this[index].NodeType == MessageCode.Symbol || this[index].NodeType == MessageCode.Identifier) {
                     text.Append(this[index].GetString(includeAll));
                 }
@@ -317,7 +317,7 @@ namespace b {
                 sb.Append(fDisplayText);
                 // A space after a trailing comment keeps the following code from joining the
                 // comment.
-                if (GetLastNode() is CommentNode) sb.Append(' ');
+                if (GetLastChild() is CommentNode) sb.Append(' ');
             }
             else {
                 string text=GetString(true);
@@ -347,6 +347,13 @@ namespace b {
         public string LowerName {
             get {
                 return GetLowerName();
+            }
+        }
+
+        /// <summary>The whole name in lower case, prefix and last part: what two names compare by.</summary>
+        public string LowerText {
+            get {
+                return GetLowerPrefix()+GetLowerName();
             }
         }
 
@@ -396,9 +403,9 @@ namespace b {
         public override string GetString(bool includeAll) {
             string text=Token.Text;
             // With includeAll, child text such as trailing comments is added after the token text.
-            if (Count>0 && includeAll) {
+            if (ChildCount>0 && includeAll) {
                 StringBuilder builder=new StringBuilder(text);
-                for (int index=0; index<Count; index++) {
+                for (int index=0; index<ChildCount; index++) {
                     builder.Append(this[index].GetString(false));
                 }
                 text=builder.ToString();
@@ -412,8 +419,8 @@ namespace b {
 
         public override SourcePosition GetStartPoint() {
             SourcePosition position=new SourcePosition();
-            position.Line=Token.Line;
-            position.Column=Token.Column;
+            position.Line=Token.StartLine;
+            position.Column=Token.StartColumn;
             return position;
         }
     }

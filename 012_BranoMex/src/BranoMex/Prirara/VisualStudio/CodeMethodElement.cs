@@ -7,6 +7,7 @@ using BranoMex.Prirara.CodeModel;
 using Metadata;
 using SyntaxTree;
 using Design;
+using BranoMex.Prirara.VisualStudio.CodeModel;
 
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFunction, CodeFunction2, BranoMex.Prirara.VisualStudio.FileCodeModel.IPriraraMethodCodeElement
@@ -250,19 +251,18 @@ internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFuncti
     }
 
     /// <summary>
-    /// Forwards the lookup to the method key; the cast throws when that key is not an
-    /// IIndexedElement.
+    /// Forwards the lookup to the method's own attributes.
     /// </summary>
     public ڄ.CustomAttribute GetEntry(int aIndex)
     {
-        return ((IIndexedElement)m_Method).GetEntry(aIndex);
+        return m_Method.GetScope(aIndex);
     }
 
     public int Length
     {
         get
         {
-            return ((IIndexedElement)m_Method).Length;
+            return m_Method.AttributeCount;
         }
     }
     public vsCMOverrideKind OverrideKind
