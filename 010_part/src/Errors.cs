@@ -503,6 +503,15 @@ public class Session : SourceLocation, IBuildInfo
     }
 
 
+    string IBuildInfo.DisplayName
+    {
+        get
+        {
+            return title;
+        }
+    }
+
+
     string IBuildInfo.Identifier
     {
         get

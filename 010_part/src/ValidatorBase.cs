@@ -633,7 +633,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		}
 	}
 	
-	public byte[] EncodeToBytes(MethodSignature signature, ArgumentList arguments, NamedArgumentList namedArguments) {
+	public byte[] EncodeToBytes(MethodSymbol signature, ArgumentList arguments, NamedArgumentList namedArguments) {
 		MemoryStream stream = new MemoryStream();
 		// Custom attribute blobs begin with prolog 0x0001, written little-endian as 01 00.
 		stream.WriteByte((byte)1);
@@ -652,7 +652,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 				if (position == -1) {
 					value = new ConstantInitializer();
-					((ConstantInitializer)value).Value = signature.GetParameter(i).Value;
+					((ConstantInitializer)value).Value = ((ConstantInitializer)signature.GetParameter(i).DefaultValue).Value;
 				} else {
 					value = arguments[position].Value;
 				}

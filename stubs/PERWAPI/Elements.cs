@@ -64,7 +64,7 @@ namespace ዡ
     public partial class ModifiedType : TypeSignature
     {
         private readonly TypeSignature type;
-        private readonly BranoMex.Prirara.PERWAPI.MetaDataItem modifier;
+        private BranoMex.Prirara.PERWAPI.MetaDataItem modifier;
         private readonly bool required;
 
         public ModifiedType(TypeSignature type, BranoMex.Prirara.PERWAPI.MetaDataItem modifier, bool required)

@@ -21,6 +21,12 @@ namespace ዡ
         {
         }
 
+        /// <summary>Sets the modifier class once it has been resolved.</summary>
+        public void SetModifierClass(BranoMex.Prirara.PERWAPI.MetaDataItem modifier)
+        {
+            this.modifier = modifier;
+        }
+
         /// <summary>The modifier class; null when it could not be resolved.</summary>
         public BranoMex.Prirara.PERWAPI.MetaDataItem GetModifierClass()
         {

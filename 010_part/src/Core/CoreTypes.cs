@@ -12,6 +12,8 @@ using ڄ;
 /// </summary>
 public interface IBuildInfo {
   string Identifier { get; }
+  /// <summary>The name the item is shown under (a unit's namespace as written).</summary>
+  string DisplayName { get; }
   string[] Tokens { get; }
   object Payload { get; set; }
 }

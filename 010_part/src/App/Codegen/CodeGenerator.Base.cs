@@ -20,6 +20,10 @@ namespace App.Codegen
     {
         private static readonly Dictionary<string, CodeGeneratorFactory> factories = new Dictionary<string, CodeGeneratorFactory>(StringComparer.OrdinalIgnoreCase);
 
+        static CodeGenerator()
+        {
+            RegisterFactory("DotNet", new AssemblyGeneratorFactory());
+        }
 
 
         public static void RegisterFactory(string name, CodeGeneratorFactory factory)
@@ -149,6 +153,14 @@ namespace App.Codegen
             this.OutputPublicKeyToken = publicKeyToken;
             this.OutputPublicKey = publicKey;
             this.OutputFileName = fileName;
+        }
+
+        /// <summary>
+        /// Takes the aspects of an element once its plain attributes are written. Aspects act while
+        /// the project compiles and are not written into the output, so the base keeps nothing.
+        /// </summary>
+        protected virtual void FinishAttributes(List<AspectDeclaration> aspects, SourceLocation location)
+        {
         }
 
         /// <summary>A hook before the output file is made (as OnGenerate/OnAfterStart are); false stops the build.</summary>
