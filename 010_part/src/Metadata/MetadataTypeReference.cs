@@ -10,7 +10,7 @@ namespace Metadata
     /// generic parameters) and members are filled in by the importer right after it is made;
     /// the custom attributes are read on first use.
     /// </summary>
-    public class MetadataTypeReference : TypeReference
+    public class MetadataTypeReference : ClassSymbol
     {
         private readonly ᅂ.AssemblyImporter importer;
         private readonly Cecil.TypeDefinition definition;
@@ -40,6 +40,7 @@ namespace Metadata
         public bool IsFriend { get { return friend; } }
 
         public override bool IsExternal { get { return true; } }
+        public override string FullModule { get { return definition == null ? "" : definition.Module.Assembly.Name.FullName; } }
         public override bool IsEnum { get { return definition != null && definition.BaseType != null && IsNamed(definition.BaseType, "System.Enum"); } }
 
         public override bool IsDelegate
@@ -98,7 +99,7 @@ namespace Metadata
             if (attributesRead) return;
             attributesRead = true;
             if (definition != null && definition.HasCustomAttributes)
-                foreach (CustomAttribute attribute in importer.ReadAttributes(definition.CustomAttributes, this))
+                foreach (AspectDeclaration attribute in importer.ReadAttributes(definition.CustomAttributes, this))
                     AddCustomAttribute(attribute);
         }
 

@@ -709,6 +709,10 @@ namespace Ӕ
             : base(sourceElement, resolver)
         {
         }
+
+        public override TypeKind Kind { get { return TypeKind.Regular; } }
+        public override string FullName { get { return NameWithCase; } }
+        public override bool HasMethodScope { get { return false; } }
     }
 
     /// <summary>

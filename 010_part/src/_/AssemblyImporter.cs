@@ -212,18 +212,23 @@ namespace ᅂ
         }
 
         /// <summary>The custom attributes of a type or member as the model keeps them (unreadable ones are left out).</summary>
-        public List<CustomAttribute> ReadAttributes(IList<Cecil.CustomAttribute> attributes, TypeReference ownerType)
+        public List<AspectDeclaration> ReadAttributes(IList<Cecil.CustomAttribute> attributes, TypeReference ownerType)
         {
-            List<CustomAttribute> result = new List<CustomAttribute>();
+            List<AspectDeclaration> result = new List<AspectDeclaration>();
             foreach (Cecil.CustomAttribute attribute in attributes)
             {
-                CustomAttribute converted = new CustomAttribute(Convert(attribute.AttributeType, ownerType, null));
+                // An element's attribute list holds AspectDeclarations, which answer as CustomAttributes.
+                AspectDeclaration converted = new AspectDeclaration();
+                converted.Type = Convert(attribute.AttributeType, ownerType, null);
                 try
                 {
                     // Reading the blob resolves the enum types of the arguments, which may live in
                     // an assembly that is not referenced.
                     foreach (Cecil.CustomAttributeArgument argument in attribute.ConstructorArguments)
-                        converted.AddArgument(AssemblyImporterValues.MakeConstant(Convert(argument.Type, ownerType, null), argument.Value));
+                    {
+                        TypeReference argumentType = Convert(argument.Type, ownerType, null);
+                        converted.Arguments.Add(AssemblyImporterValues.MakeConstant(argumentType, argument.Value), argumentType, ParameterMode.Positional);
+                    }
                 }
                 catch (Exception)
                 {
@@ -308,7 +313,6 @@ namespace ᅂ
             LoadedAssembly owner = FindLoaded(definition.Module.Assembly.Name.Name);
             type = new MetadataTypeReference(this, definition, owner != null && owner.Friend, project);
             type.SetNames(DisplayNameOf(definition), KeyOf(definition));
-            type.FullModule = definition.Module.Assembly.Name.FullName;
             types.Add(definition, type);
             pending.Enqueue(type);
             return type;
@@ -428,12 +432,10 @@ namespace ᅂ
                 {
                     symbol.MethodKind = MethodKind2.Operator;
                     symbol.OperatorKind = kind;
-                    if ((kind == OperatorKind.Implicit || kind == OperatorKind.Explicit) && method.Parameters.Count == 1)
-                        symbol.Conversion = new ConversionOperator(symbol, Convert(method.Parameters[0].ParameterType, type, symbol), Convert(method.ReturnType, type, symbol), kind == OperatorKind.Explicit);
                 }
             }
             if (method.HasCustomAttributes)
-                foreach (CustomAttribute attribute in ReadAttributes(method.CustomAttributes, type))
+                foreach (AspectDeclaration attribute in ReadAttributes(method.CustomAttributes, type))
                     symbol.AddAttribute(attribute);
             return symbol;
         }
