@@ -16,6 +16,9 @@ namespace ڄ
 
         /// <summary>A method declared abstract: a descendant has to implement it.</summary>
         public bool IsAbstract { get; set; }
+
+        /// <summary>A method is a method scope: its generic parameters belong to it (GenericParam.HasMethodScope).</summary>
+        public bool HasMethodScope { get { return true; } }
     }
 
     /// <summary>An attribute applied in source: the attribute type, when it is known without its constructor.</summary>
@@ -208,6 +211,15 @@ namespace ڄ
     public partial class MethodCallNode
     {
         public ExpressionNode Self { get { return Target; } set { Target = value; } }
+    }
+
+    public partial class MethodList
+    {
+        /// <summary>The candidate at index (the same as GetItem).</summary>
+        public MethodSymbol this[int index] { get { return GetItem(index); } }
+
+        /// <summary>The same as Add.</summary>
+        public void Append(MethodSymbol method) { Add(method); }
     }
 }
 

@@ -8,5 +8,8 @@ namespace ڄ
 
         /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
         public object Session { get; set; }
+
+        /// <summary>Whether the type is a class (not an interface, record or value type); a metaclass's class is marked so.</summary>
+        public virtual bool IsClass { get; set; }
     }
 }

@@ -1,8 +1,21 @@
-namespace TypeSystem;
+namespace ڄ;
 
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+// The model's names for what this file calls by its own.
+using TypeSymbol = TypeReference;
+using MemberList = MethodList;
+using AccessContext = TypeFindMethodsMask;
+using EventAccessorKind = EventProcKind;
+using BinaryOperator = OperatorKind;
+using UnaryOperator = OperatorKind;
+using NestedAccessLevel = AccessLevel;
+using TypeModifier = ModifiedType;
+using PropertySymbol = IProperty;
+using EventSymbol = IEvent;
+using MemberSymbol = MemberEntry;
+using TypeNameFormatter = Helpers;
 
 /// <summary>
 /// Type symbol for a generic parameter. Lookups go first to the non-interface constraint held in

@@ -379,23 +379,27 @@ namespace ᅂ
 
         private GenericParameterSymbol MakeGenericParameter(Cecil.GenericParameter parameter, TypeReference ownerType, MethodSymbol ownerMethod, int index)
         {
-            GenericParameterSymbol result = new GenericParameterSymbol(parameter, project, ownerType, ownerMethod, index);
+            BranoMex.Prirara.Compiler.GenericParam result = new BranoMex.Prirara.Compiler.GenericParam(ownerType, ownerMethod, parameter, project);
             result.SetNames(parameter.Name, parameter.Name.ToUpperInvariant());
-            if (parameter.IsCovariant) result.Variance = GenericVariance.Covariant;
-            else if (parameter.IsContravariant) result.Variance = GenericVariance.Contravariant;
-            result.IsReferenceConstraint = parameter.HasReferenceTypeConstraint;
+            result.SetParameterNo(index);
+            if (parameter.IsCovariant) result.SetVariance(GenericVariance.Covariant);
+            else if (parameter.IsContravariant) result.SetVariance(GenericVariance.Contravariant);
+            result.SetIsReference(parameter.HasReferenceTypeConstraint);
+            result.SetEmptyPublicCtors(parameter.HasDefaultConstructorConstraint);
             return result;
         }
 
+        // Every constraint but System.ValueType (the struct constraint) is kept; ComputeConstraints
+        // then takes the class constraint apart from the interfaces.
         private void AddConstraints(Cecil.GenericParameter parameter, GenericParameterSymbol symbol, TypeReference ownerType, MethodSymbol ownerMethod)
         {
+            BranoMex.Prirara.Compiler.GenericParam target = (BranoMex.Prirara.Compiler.GenericParam)symbol;
             foreach (Cecil.GenericParameterConstraint constraint in parameter.Constraints)
             {
                 TypeReference type = Convert(constraint.ConstraintType, ownerType, ownerMethod);
-                if (type == null) continue;
-                if (type.IsInterface || type.Kind == TypeKind.GenericParameter) symbol.AddConstraint(type);
-                else if (!MetadataTypeReference.IsNamed(constraint.ConstraintType, "System.ValueType")) symbol.ClassConstraint = type;
+                if (type != null && !MetadataTypeReference.IsNamed(constraint.ConstraintType, "System.ValueType")) target.AddConstraint(type);
             }
+            target.ComputeConstraints();
         }
 
         private MethodSymbol MakeMethod(Cecil.MethodDefinition method, MetadataTypeReference type)

@@ -510,6 +510,11 @@ namespace ڄ
             get { return "Variant"; }
         }
 
+        public override bool HasMethodScope
+        {
+            get { return false; }
+        }
+
         public override bool IsDynamic
         {
             get { return true; }

@@ -1,5 +1,8 @@
 namespace BranoMex.Prirara.Compiler
 {
+    using ڄ;
+    using Class = ڄ.TypeReference;
+
     /// <summary>
     /// A generic parameter whose owner is either a type or a method. Constraints are kept in the
     /// order they are added, and index-based access follows that order.
@@ -137,7 +140,7 @@ namespace BranoMex.Prirara.Compiler
         public bool HasConstraint(Class aRestriction)
         {
             foreach (var lConstraint in this.fConstraints)
-                if (OverloadResolver.TypesMatch(aRestriction, lConstraint, false))
+                if (OverloadResolver.Compare(aRestriction, lConstraint, false))
                     return true;
             return false;
         }
