@@ -10,10 +10,9 @@ namespace Ӕ
     // The handles AssemblyGenerator gives out for the elements of the file it writes; each wraps
     // the PERWAPI element and answers the back-end interfaces of App/Codegen/Builders.cs.
 
-    /// <summary>A handle that stands for one metadata member of the output (method or field).</summary>
-    internal interface IResolvedNode
+    /// <summary>A handle that stands for one metadata member of the output (method or field): GetResolution is IResolutionProvider's.</summary>
+    internal interface IResolvedNode : IResolutionProvider
     {
-        MetaDataMember GetResolution();
     }
 
     /// <summary>A type of a signature that is not defined here (referenced, array, pointer, instance, ...).</summary>

@@ -5,6 +5,6 @@ namespace Ӕ
   /// </summary>
   internal interface IResolutionProvider
   {
-    ዡ.㒮 GetResolution();
+    ዡ.MetaDataMember GetResolution();
   }
 }
