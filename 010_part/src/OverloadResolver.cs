@@ -2969,6 +2969,10 @@ public partial class OverloadResolver
 	{
 		AmbiguousMatch,
 		NoMatchingMethod,
-		NoMatchingConstructor
+		NoMatchingConstructor,
+		// CompilerProject's names for them.
+		Ambiguous = AmbiguousMatch,
+		NoMatch = NoMatchingMethod,
+		NotFound = NoMatchingConstructor
 	}
 }

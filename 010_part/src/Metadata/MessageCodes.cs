@@ -363,6 +363,25 @@ public enum OpCode : int {
   OperatorNotApplicable = 349,
   OperatorNotSupported = 350,
   TypeNotInferred = 351,
+  // CompilerProject's checks: the type mismatches (the ecg family's TypeMismatch/TypeMismatchAssign)
+  // and three whose message is not known (a Tuple base type used as an attribute, the message
+  // cap reached, a read-only variable hoisted into an iterator's class).
+  GenTypeMismatch = 352,
+  GenTypeMismatchAssign = 353,
+  ᠼ = 354,
+  ᢣ = 355,
+  ᡔ = 356,
+  // CompilerProject's names for codes above (the call shows which: a future type's missing
+  // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
+  // argument, a var argument that is no variable, a named attribute argument of the wrong
+  // type, System.Linq.ParallelQuery missing, "Type|Boolean" expected).
+  ᠾ = FutureMethodMissing,
+  ᡯ = GenericsNotSupported,
+  ᡫ = GenericParameterCouldNotBeInfered,
+  ᥗ = VariableExpectedForParameter,
+  ᢤ = InvalidAttributeArgument,
+  ᤝ = ParallelRequiresPFX,
+  ᢥ = GenTypeMismatch,
 }
 
 /// <summary>
@@ -403,6 +422,14 @@ public enum ElementType : int {
   EwClsCompliantEnumHasNonClsCompliantType = 31,
   EwClsTypeGenericConstraintNotClsCompliant = 32,
   EwClsTypeHasMemberWithSameName = 33,
+  // The callers' names for the warnings above (CompilerProject: an operand that is not needed
+  // ("true and"), a calculation that always gives "true"/"false", a file/type name case
+  // mismatch, a queryable sequence passed as a plain one; MemberResolver2: an obsolete member).
+  ᦖ = EwIsNotNeeded,
+  ᦉ = EwCalculationAlwaysEvaluatesTo,
+  ᦋ = EwCaseMismatch,
+  ᦢ = EwQueryableDowncastedToSequence,
+  Deprecated = EwIsObsolete,
 }
 
 /// <summary>

@@ -146,6 +146,32 @@ namespace ڄ
 
         /// <summary>The @Current field the generated getters of an iterator read.</summary>
         public ExpressionNode Current { get; set; }
+
+        /// <summary>Whether the class is so far only declared forward (as a class or an interface); None once declared in full.</summary>
+        public Core.RoutineState ForwardState { get; set; }
+
+        /// <summary>
+        /// Appends a new generic parameter owned by this type (numbered by the caller) and returns it.
+        /// </summary>
+        public BranoMex.Prirara.Compiler.GenericParam AddGenericParameter()
+        {
+            BranoMex.Prirara.Compiler.GenericParam parameter = new BranoMex.Prirara.Compiler.GenericParam(this, null, null, Resolver);
+            AddGenericParameter(parameter);
+            return parameter;
+        }
+    }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>
+        /// Appends a new generic parameter owned by this method (numbered by the caller) and returns it.
+        /// </summary>
+        public BranoMex.Prirara.Compiler.GenericParam AddGenericParameter()
+        {
+            BranoMex.Prirara.Compiler.GenericParam parameter = new BranoMex.Prirara.Compiler.GenericParam(null, this, null, DeclaringType == null ? null : DeclaringType.Resolver);
+            AddGenericParameter(parameter);
+            return parameter;
+        }
     }
 
     /// <summary>An expression with statements run before it (a lazily created call site).</summary>

@@ -374,7 +374,7 @@ namespace ᅂ {
             SourceFiles.Add(session);
             SourceFilesByName.Add(fileName, session);
             if (IsCaseSensitive)
-                session.Tokenizer.jnj = true;
+                session.Tokenizer.CaseSensitive = true;
             return ParseHelpers.InitializeScope(session.RootScope, source);
         }
 
@@ -515,7 +515,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -530,7 +530,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -545,7 +545,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).ᓙ() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Type == CharType))
+                    if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Type == CharType))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -864,7 +864,7 @@ namespace ᅂ {
 
         internal void ApplyGenericConstraints(ڄ.ClassSymbol type, ڄ.GenericInstance instance) {
             for (int count = type.GenericParameterCount, i = 0; i < count; i++) {
-                BranoMex.Prirara.Compiler.GenericParam parameter = type.GetGenericParameter(i);
+                BranoMex.Prirara.Compiler.GenericParam parameter = (BranoMex.Prirara.Compiler.GenericParam)type.GetGenericParameter(i);
                 ڄ.GenericParameterSymbol source = null;
                 for (int j = instance.TypeArguments.Count - 1; j >= 0; j--) {
                     if (ڄ.OverloadResolver.Compare(instance.TypeArguments[j], parameter, false)) {
@@ -898,12 +898,12 @@ namespace ᅂ {
                         if (!present) {
                             if (constraint.IsInterface)
                                 parameter.AddConstraint(constraint);
-                            else if (parameter.ClassConstraint == null)
+                            else if (parameter.Wrapped == null)
                                 parameter.AddConstraint(constraint);
-                            else if (parameter.ClassConstraint.IsCompatibleWith(constraint, null)) {
+                            else if (parameter.Wrapped.IsCompatibleWith(constraint, null)) {
                                 for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
                                     if (parameter.GetConstraint(k).IsInterface == false) {
-                                        parameter.ᖣ(k, constraint);
+                                        parameter.SetConstraintAt(k, constraint);
                                         break;
                                     }
                                 }
@@ -1125,7 +1125,7 @@ namespace ᅂ {
                                         first = part;
                                         last = part;
                                     } else {
-                                        last.ڍ = part;
+                                        last.Next = part;
                                         last = part;
                                     }
                                 }
@@ -1138,7 +1138,7 @@ namespace ᅂ {
                                         first = tail;
                                         last = tail;
                                     } else {
-                                        last.ڍ = tail;
+                                        last.Next = tail;
                                         last = tail;
                                     }
                                 }
@@ -1845,7 +1845,7 @@ namespace ᅂ {
                 );
             defines.Add("PRISM30"
                 );
-            if ((!ݐ.ExecutionGuard.Overridden && (System.Type.GetType("System.MonoType") != null)))
+            if ((!BranoMex.Prirara.Compiler.ExecutionGuard.Overridden && (System.Type.GetType("System.MonoType") != null)))
                 defines.Add("MONO"
                     );
             else defines.Add("DOTNET"
@@ -1925,7 +1925,7 @@ namespace ᅂ {
                         result = leftType;
                     else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
                         result = leftType;
-                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.ل))
+                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
                     else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) {
                         if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
@@ -2420,8 +2420,8 @@ namespace ᅂ {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind != ڄ.TypeKind.Regular)
                     continue;
-                if (((ڄ.ClassSymbol)type).ᔸ != Core.RoutineState.Value0) {
-                    ((ڄ.ClassSymbol)type).ᔸ = Core.RoutineState.Value0;
+                if (((ڄ.ClassSymbol)type).ForwardState != Core.RoutineState.Value0) {
+                    ((ڄ.ClassSymbol)type).ForwardState = Core.RoutineState.Value0;
                     ReportError(type.Position, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
@@ -2432,7 +2432,7 @@ namespace ᅂ {
             }
             if (!ResolveMemberSignatures())
                 HasFatalError = true;
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ឦ> entry in ResultCache) {
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ResultEntry> entry in ResultCache) {
                 for (ڄ.ឦ comment = entry.Value; comment != null; comment = comment.ڍ) {
                     Session session = SourceFilesByName[comment.Position.File];
                     string text = comment.Value;
@@ -2608,7 +2608,7 @@ namespace ᅂ {
                             for (int j = parts.Length - 1; j >= 0; j--) {
                                 if (parts[j] == "")
                                     continue;
-                                if (((Session)attribute.Session).Tokenizer.eib(attribute.Position.StartOffset, parts[j])) {
+                                if (((Session)attribute.Session).Tokenizer.IsDefined(attribute.Position.StartOffset, parts[j])) {
                                     defined = true;
                                     break;
                                 }
@@ -2881,8 +2881,8 @@ namespace ᅂ {
             if (type == null) {
                 type = new ڄ.ClassSymbol(session, this);
                 type.ParentType = UnknownType;
-                type.ᔹ = true;
-                type.ᔻ = false;
+                type.IsSealed = true;
+                type.IsPublic = false;
                 type.SetNames("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");
                 RegisterType(type);
                 ڄ.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", ڄ.MethodKind2.Constructor, false, ڄ.AccessLevel.Private);
@@ -2901,7 +2901,7 @@ namespace ᅂ {
                 parameter.SetNames(source.Name, source.UniqueName);
                 parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
                 parameter.SetIsReference(source.IsReference);
-                parameter.ᖢ(source.Variance);
+                parameter.SetVariance(source.Variance);
                 for (int j = 0; j < source.ConstraintCount; j++) {
                     parameter.AddConstraint(source.GetConstraint(j));
                 }

@@ -1,4 +1,5 @@
 using ڄ;
+using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 
 namespace ᅂ
 {
@@ -59,7 +60,7 @@ namespace ᅂ
             {
                 for (index = 0; index < method.GenericParameterCount; index += 1)
                 {
-                    genericParam = method.GetGenericParameter(index);
+                    genericParam = (GenericParam)method.GetGenericParameter(index);
                     method.ClosureClass.AddGenericParameter(genericParam);
                 }
             }
@@ -117,7 +118,7 @@ namespace ᅂ
             {
                 for (int i = 0; i < method.GenericParameterCount; i += 1)
                 {
-                    GenericParam source = method.GetGenericParameter(i);
+                    GenericParam source = (GenericParam)method.GetGenericParameter(i);
                     GenericParam target = original.AddGenericParameter();
                     target.SetParameterNo(i);
                     target.SetEmptyPublicCtors(source.EmptyPublicCtors);
