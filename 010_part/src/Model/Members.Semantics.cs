@@ -50,6 +50,9 @@ namespace ڄ
         {
             Name = name;
         }
+
+        /// <summary>The source file (a Session) the member is declared in; null for a member read from an assembly.</summary>
+        public object Session { get; set; }
     }
 
     /// <summary>What a method declared in source holds beyond its signature.</summary>
@@ -66,6 +69,18 @@ namespace ڄ
 
         /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
         public ClassSymbol ClosureClass { get; set; }
+
+        /// <summary>Declared virtual (the iterator class's generated interface implementations are).</summary>
+        public bool Virtual { get; set; }
+
+        /// <summary>For the public method an iterator is rewritten from: the class's MoveNext that holds its body.</summary>
+        public MethodDefinition IteratorBody { get; set; }
+
+        // Two marks the iterator rewriter sets or copies on the methods it generates (_/_.cs) and that
+        // no code reads: ᛒ is set on the methods whose body it builds already bound, ᛖ copied
+        // from the iterator method to its public replacement.
+        public bool ᛒ { get; set; }
+        public object ᛖ { get; set; }
     }
 
     /// <summary>
@@ -136,6 +151,9 @@ namespace ڄ
     public partial class FieldSymbol
     {
         public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
+
+        /// <summary>The name upper-cased, as lookups key it.</summary>
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
     }
 
     /// <summary>What a closure class (an iterator's or a method's captured variables) holds.</summary>
@@ -145,7 +163,7 @@ namespace ڄ
         public ExpressionNode Self { get; set; }
 
         /// <summary>The @Current field the generated getters of an iterator read.</summary>
-        public ExpressionNode Current { get; set; }
+        public ParamRefNode Current { get; set; }
 
         /// <summary>Whether the class is so far only declared forward (as a class or an interface); None once declared in full.</summary>
         public Core.RoutineState ForwardState { get; set; }
@@ -163,6 +181,9 @@ namespace ڄ
 
     public partial class MethodSymbol
     {
+        /// <summary>Drops the method's generic parameters (the iterator rewriter moves them to the method it makes).</summary>
+        public void ClearGenericParameters() { genericParameters.Clear(); }
+
         /// <summary>
         /// Appends a new generic parameter owned by this method (numbered by the caller) and returns it.
         /// </summary>

@@ -86,7 +86,7 @@ namespace ڄ
 
         public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
         public bool IsExternal { get { return false; } }
-        public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } }
+        public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
         public bool IsGenericContext { get { return GenericParameterCount > 0; } }
 
         public TypeReference GetGenericArgument(int index)

@@ -1270,7 +1270,7 @@ namespace ᅂ {
         }
 
         internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode modifier) {
-            CodeModel.SymbolDefinition parameter = method.Parameters.ᙧ();
+            CodeModel.SymbolDefinition parameter = method.Parameters.AddItem();
             parameter.Initialize(name, upperName);
             parameter.Position.Assign(method.Position);
             parameter.Type = type;
@@ -1587,7 +1587,7 @@ namespace ᅂ {
                     if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod))
                         return true;
                     if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod)) {
-                        if (((CodeModel.TypeSymbol)argument.Value).MemberList.Count != 0 || ((CodeModel.TypeSymbol)argument.Value).MemberList.Result != null)
+                        if (((CodeModel.TypeSymbol)argument.Value).MemberList.Count != 0 || ((CodeModel.TypeSymbol)argument.Value).MemberList.ResultType != null)
                             return false;
                         return true;
                     } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {

@@ -1,4 +1,6 @@
 using ڄ;
+using Metadata;
+using ConstantExpression = Prirara.Compiler.ConstantExpression;
 using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 
 namespace ᅂ
@@ -36,7 +38,7 @@ namespace ᅂ
             // is reported here.
             if (!OverloadResolver.Compare(resultType, project.FutureBaseType, false) && (project.SequenceType != null) && !OverloadResolver.Compare(resultType, project.SequenceType, false) && !OverloadResolver.Compare(resultType, project.EnumerableType, false) && (project.QueryableSequenceType != null) && !OverloadResolver.Compare(resultType, project.QueryableSequenceType, false))
             {
-                project.ReportError(method.Position, OpCode.Value199, "");
+                project.ReportError(method.Position, OpCode.IteratorMustReturnType, "");
                 // Clearing ClosureClass after the error makes AddHoistedField return false for this method,
                 // so no fields get hoisted into a class that was abandoned.
                 method.ClosureClass = null;
@@ -71,7 +73,7 @@ namespace ᅂ
                 method.ClosureClass.SetNames((("@Iterator_" + method.Name) + "`") + method.ClosureClass.GenericParameterCount.ToString(), (("@ITERATOR_" + method.UpperName) + "`") + method.ClosureClass.GenericParameterCount.ToString());
                 if (!TypeValidator.ValidateTypeParameters(project, ((Session)owner.Session).RootScope, (ClassSymbol)method.ClosureClass))
                 {
-                    project.ᝂ = true;
+                    project.HasFatalError = true;
                 }
             }
             else
@@ -99,12 +101,12 @@ namespace ᅂ
                 }
                 suffix += 1;
             }
-            owner.ᔪ.Add((TypeReference)method.ClosureClass);
+            owner.NestedTypes.Add((TypeReference)method.ClosureClass);
             // A new method on owner takes over the public signature, name, flags and declaring
             // context. The original definition is then rebuilt in place into the class's MoveNext
             // body.
             MethodDefinition original = owner.CreateMethod();
-            original.Parameters.Assign(method.Parameters);
+            original.Parameters.CopyFrom(method.Parameters);
             original.Position.Assign(method.Position);
             original.SetNames(method.Name, method.UpperName);
             original.Flags = method.Flags;
@@ -130,7 +132,7 @@ namespace ᅂ
                     }
                     target.ComputeConstraints();
                 }
-                method.gbv();
+                method.ClearGenericParameters();
             }
             TypeReference selfType = owner;
             // The owner's type arguments are filled from the closure class's leading generic
@@ -218,7 +220,7 @@ namespace ᅂ
             original.IsStatic = method.IsStatic;
             method.Scope = method.ClosureClass;
             method.IsStatic = false;
-            original.ᛛ = method;
+            original.IteratorBody = method;
             original.Visibility = method.Visibility;
             original.Body = new BlockNode2(null);
             original.Body.Position.Assign(original.Position);
@@ -226,7 +228,7 @@ namespace ᅂ
             original.CustomAttributes = method.CustomAttributes;
             method.CustomAttributes = null;
             method.Flags = (MethodFlags)1;
-            method.ᛕ = true;
+            method.IsFinal = true;
             method.Visibility = AccessLevel.Public;
             method.SetNames("MoveNext", "MOVENEXT");
             method.Parameters.ResultType = project.CharType;
@@ -234,7 +236,7 @@ namespace ᅂ
             // Their values now come from fields.
             for (int i = method.Parameters.Count - 1; i >= 0; i -= 1)
             {
-                method.Parameters.ᙩ(i);
+                method.Parameters.RemoveItem(i);
             }
             AssignNode statement = new AssignNode(original.Body);
             statement.Target = new DefaultValueNode();
@@ -260,13 +262,13 @@ namespace ᅂ
                 // field and constructor parameter are still created so processing can go on.
                 if ((int)(original.Parameters[i].Modifier) != 0)
                 {
-                    project.ReportError(original.Position, OpCode.Value198, "");
-                    project.ᝂ = true;
+                    project.ReportError(original.Position, OpCode.IteratorCannotHaveVarOrOutParameters, "");
+                    project.HasFatalError = true;
                 }
                 FieldSymbol parameterField = method.Scope.CreateField();
                 parameterField.Final = true;
                 parameterField.IsStatic = true;
-                parameterField.Visibility = AccessLevel.Private;
+                parameterField.Visibility = MemberVisibility.Private;
                 parameterField.SetNames(original.Parameters[i].Name, original.Parameters[i].ResolvedFileName);
                 parameterField.Type = ((OverloadResolver)project).InstantiateGenerics(selfType, null, original.Parameters[i].Type);
                 CompilerProject.AddParameter(constructor, parameterField.Name, parameterField.UpperName, parameterField.Type, ParameterMode.Positional);
@@ -296,7 +298,7 @@ namespace ᅂ
             MethodList foundMethods = new MethodList();
             MethodDefinition getCurrent = CompilerProject.CreateMethod(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Normal, false, AccessLevel.Public);
             getCurrent.Flags = (MethodFlags)1;
-            getCurrent.ᛕ = true;
+            getCurrent.IsFinal = true;
             getCurrent.ᛒ = true;
             getCurrent.Virtual = true;
             getCurrent.Body = new BlockNode2(null);
@@ -320,7 +322,7 @@ namespace ᅂ
             {
                 MethodDefinition getCurrentGeneric = CompilerProject.CreateMethod(method.ClosureClass, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Normal, false, AccessLevel.Public);
                 getCurrentGeneric.Flags = (MethodFlags)1;
-                getCurrentGeneric.ᛕ = true;
+                getCurrentGeneric.IsFinal = true;
                 getCurrentGeneric.ᛒ = true;
                 getCurrentGeneric.Body = new BlockNode2(null);
                 getCurrentGeneric.Parameters.ResultType = project.InstantiateGenerics(selfType, elementType);
@@ -336,7 +338,7 @@ namespace ᅂ
                 method.ClosureClass.ImplementsEntries.Add(implementation);
             }
             MethodDefinition dispose = CompilerProject.CreateMethod(method.ClosureClass, "Dispose", "DISPOSE", MethodKind2.Normal, false, AccessLevel.Public);
-            dispose.ᛕ = true;
+            dispose.IsFinal = true;
             dispose.Flags = (MethodFlags)1;
             dispose.Body = new BlockNode2(null);
             // Dispose gets an empty body, and NullableBaseType is added to the implemented list
@@ -344,7 +346,7 @@ namespace ᅂ
             method.ClosureClass.AddInterface(project.NullableBaseType);
             MethodDefinition reset = CompilerProject.CreateMethod(method.ClosureClass, "Reset", "RESET", MethodKind2.Normal, false, AccessLevel.Public);
             reset.Flags = (MethodFlags)1;
-            reset.ᛕ = true;
+            reset.IsFinal = true;
             reset.ᛒ = true;
             reset.Body = new BlockNode2(null);
             reset.Visibility = AccessLevel.Public;
@@ -353,14 +355,14 @@ namespace ᅂ
             // derived from owner.
             ExprNodeD raise = new ExprNodeD(reset.Body);
             ((BlockNode2)reset.Body).Add(raise);
-            raise.jpl = new CallNode();
-            ((CallNode)raise.jpl).Kind = (CallKind)2;
-            ((CallNode)raise.jpl).Self = new LocalVariableExpression(null, project.ParallelSequenceType == null ? project.LazyBaseType : project.ParallelSequenceType);
+            raise.Exception = new CallNode();
+            ((CallNode)raise.Exception).Kind = (CallKind)2;
+            ((CallNode)raise.Exception).Self = new LocalVariableExpression(null, project.ParallelSequenceType == null ? project.LazyBaseType : project.ParallelSequenceType);
             ScopeContext resetScope = ((Session)owner.Session).RootScope.Derive(owner, (DisplayContext)reset);
-            CallBinder.CheckCall(project, resetScope, (CallNode)raise.jpl);
+            CallBinder.CheckCall(project, resetScope, (CallNode)raise.Exception);
             MethodDefinition getEnumerator = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Normal, false, AccessLevel.Public);
             getEnumerator.Flags = (MethodFlags)1;
-            getEnumerator.ᛕ = true;
+            getEnumerator.IsFinal = true;
             getEnumerator.ᛒ = true;
             getEnumerator.Virtual = true;
             getEnumerator.Visibility = AccessLevel.Public;
@@ -376,12 +378,12 @@ namespace ᅂ
             BinaryNode condition = new BinaryNode();
             ((ConditionalExpression)statement.Value).Condition = condition;
             condition.Type = project.CharType;
-            condition.jjg = new ᅀ();
-            ((ᅀ)condition.jjg).Value = new ConstantValue(project.Int32ValueType);
-            condition.jjf = new ParamRefNode();
-            ((ParamRefNode)condition.jjf).Field = stateField;
-            ((ParamRefNode)condition.jjf).Instance = new Prirara.Compiler.NullExpression();
-            condition.jje = (ڃ)15;
+            condition.Right = new CodeModel.ConstantInitializer();
+            ((CodeModel.ConstantInitializer)condition.Right).Value = new ConstantValue(project.Int32ValueType);
+            condition.Left = new ParamRefNode();
+            ((ParamRefNode)condition.Left).Field = stateField;
+            ((ParamRefNode)condition.Left).Instance = new Prirara.Compiler.NullExpression();
+            condition.Operator = OperatorKind.Equal;
             ((ConditionalExpression)statement.Value).WhenTrue = new Prirara.Compiler.NullExpression();
             ((ConditionalExpression)statement.Value).WhenFalse = new CallNode();
             ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).Method = constructor;
@@ -413,7 +415,7 @@ namespace ᅂ
             {
                 MethodDefinition getEnumeratorGeneric = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Normal, false, AccessLevel.Public);
                 getEnumeratorGeneric.Flags = (MethodFlags)1;
-                getEnumeratorGeneric.ᛕ = true;
+                getEnumeratorGeneric.IsFinal = true;
                 getEnumeratorGeneric.ᛒ = true;
                 getEnumeratorGeneric.Virtual = true;
                 getEnumeratorGeneric.Visibility = AccessLevel.Public;
@@ -465,8 +467,8 @@ namespace ᅂ
             // is still returned.
             if (variable.IsReadOnly)
             {
-                project.ggm(variable.Position, OpCode.ᡔ, "");
-                project.ᝂ = true;
+                project.ReportError(variable.Position, OpCode.ᡔ, "");
+                project.HasFatalError = true;
             }
             return true;
         }
