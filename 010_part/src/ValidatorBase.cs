@@ -174,8 +174,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		}
 	}
 	
-	private Dictionary<string, ResultEntry> resultCache = new Dictionary<string, ResultEntry>();
-	public Dictionary<string, ResultEntry> ResultCache {
+	private Dictionary<string, NamespaceDocumentation> resultCache = new Dictionary<string, NamespaceDocumentation>();
+	public Dictionary<string, NamespaceDocumentation> ResultCache {
 		get {
 			return this.resultCache;
 		}

@@ -53,6 +53,9 @@ namespace ڄ
 
         /// <summary>The source file (a Session) the member is declared in; null for a member read from an assembly.</summary>
         public object Session { get; set; }
+
+        /// <summary>The name as declared (the same as Name; a type's Name is its upper-case key).</summary>
+        public string NameWithCase { get { return Name; } }
     }
 
     /// <summary>What a method declared in source holds beyond its signature.</summary>

@@ -134,6 +134,9 @@ namespace ڄ
     public interface SymbolOwner
     {
         MemberKind Accessibility { get; }
+
+        /// <summary>The name as declared (a type's Name is its upper-case key).</summary>
+        string NameWithCase { get; }
     }
 
     /// <summary>

@@ -32,9 +32,20 @@ namespace ڄ
         None = 0,
     }
 
-    /// <summary>A cached outcome of a resolution, keyed by name in ValidatorBase.ResultCache.</summary>
-    public class ResultEntry
+    /// <summary>
+    /// The documentation comment written before a unit's namespace header, kept in
+    /// ValidatorBase.ResultCache under the namespace's key; the comments of several files for one
+    /// namespace form a chain (Next). The parser makes them, CompilerProject resolves their
+    /// cross-references once all members are known.
+    /// </summary>
+    public class NamespaceDocumentation
     {
+        private readonly SourcePosition location = new SourcePosition();
+
+        public SourcePosition Location { get { return location; } }
+        public string NamespaceName { get; set; }
+        public string Text { get; set; }
+        public NamespaceDocumentation Next { get; set; }
     }
 
     /// <summary>

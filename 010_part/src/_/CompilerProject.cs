@@ -612,7 +612,7 @@ namespace ᅂ {
         [System.Diagnostics.Conditional("PRIRARA30"
             )]
         public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, ڄ.SymbolOwner member) {
-            CheckFileNameCase(location, fileName, member.Name);
+            CheckFileNameCase(location, fileName, member.NameWithCase);
         }
 
         [System.Diagnostics.Conditional("PRIRARA30"
@@ -654,12 +654,11 @@ namespace ᅂ {
                 int errorCount = 0;
                 for (int i = 0; i < Messages.Count; i++) {
                     CompilerMessage existing = (CompilerMessage)Messages[i];
-                    if (existing is ڄ.kl || existing is ErrorMessage)
+                    if (existing is ErrorMessage)
                         errorCount++;
                 }
                 if (errorCount > 5000) {
-                    ڄ.kl overflow = new ڄ.kl();
-                    overflow.ಳ = OpCode.ᢣ;
+                    ErrorMessage overflow = new ErrorMessage(OpCode.ᢣ);
                     AddMessage(overflow);
                     throw new TooManyMessagesException();
                 }
@@ -2432,12 +2431,12 @@ namespace ᅂ {
             }
             if (!ResolveMemberSignatures())
                 HasFatalError = true;
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.ResultEntry> entry in ResultCache) {
-                for (ڄ.ឦ comment = entry.Value; comment != null; comment = comment.ڍ) {
-                    Session session = SourceFilesByName[comment.Position.File];
-                    string text = comment.Value;
-                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.Position);
-                    comment.Value = text;
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.NamespaceDocumentation> entry in ResultCache) {
+                for (ڄ.NamespaceDocumentation comment = entry.Value; comment != null; comment = comment.Next) {
+                    Session session = SourceFilesByName[comment.Location.File];
+                    string text = comment.Text;
+                    DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.Location);
+                    comment.Text = text;
                 }
             }
             return true;
@@ -2806,7 +2805,7 @@ namespace ᅂ {
                     }
                 }
                 if (i == composite.Items.Count - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
-                    item = new ڄ.UnaryNode(item, composite.Type, ڄ.څ.Cast);
+                    item = new ڄ.UnaryNode(item, composite.Type, ڄ.OperatorKind.Cast);
                     item.Position.Assign(item);
                     composite.Items[i].Value = item;
                     if (!CallBinder.Check(this, scope, item))
