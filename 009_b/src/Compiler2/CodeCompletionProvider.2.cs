@@ -25,7 +25,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             if (Context.Link.Inner.Node.NodeType == MessageCode.Token && Context.Link.InnerToken == TokenKind.Event) {
                 // External declarations and declarations with no resolved scope cannot list
                 // inherited members, so completion is aborted instead of showing an empty list.
-                if ((Context.Link.Node as DeclarationNode).IsExternal || Context.Scope == null) throw new CompletionException("");
+                if ((Context.Link.Node as DeclarationNode).IsExternal || Context.Scope == null) throw new Parsing.InvalidContextException("");
                 MethodList members = new MethodList();
                 // Members are gathered with LookupFlags.Inherited so base-type and interface
                 // members appear as candidates.
@@ -60,7 +60,7 @@ public partial class CodeCompletionProvider : OverloadResolver
 
             // Completing inside the declaration's own name makes no sense, so completion is
             // aborted.
-            if (Context.Link.Inner.Node == (Context.Link.Node as DeclarationNode).Name) throw new CompletionException("");
+            if (Context.Link.Inner.Node == (Context.Link.Node as DeclarationNode).Name) throw new Parsing.InvalidContextException("");
             // A Name child is completed as a symbol reference using the text already typed.
             if (Context.Link.Inner.Node.NodeType == MessageCode.Name) return CollectCompletions(Context, GetNodeText(Context, Context.Link.Inner.Node, true), Proposals);
             // From this point the list is non-exclusive, so the caller may merge in more
@@ -205,7 +205,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         }
         // An empty name skips the lookup, which leaves type null so no members are listed. The
         // method still returns true, which suppresses any other proposals.
-        TypeReference type = name.Length == 0 ? null : FindType(null, null, Context.Source, NameHelper.Normalize(name)) as TypeDefinition;
+        TypeReference type = name.Length == 0 ? null : FindType(null, null, Context.Source, ڄ.Helpers.ToUpperFast(name)) as TypeDefinition;
         if (type is TypeDefinition) {
             (type as TypeDefinition).GetMembers(ref members);
             var ParentType = (Context.Link.Node.Parent as MethodHeaderNode).Kind;
@@ -222,7 +222,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                     case MethodKind.Finalizer:
                         // A finalizer header matches only a method named FINALIZER, compared in
                         // normalized form.
-                        if (item.Kind != MemberKind.Method || NameHelper.Normalize(item.Name) != "FINALIZER") continue;
+                        if (item.Kind != MemberKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
                         break;
                     case MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods
@@ -496,7 +496,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             return FinishNestableQueryExpression(Context, Proposals);
         }
         // Typing a name after "into" must not produce proposals, so completion is aborted.
-        if (Context.Link.InnerToken == TokenKind.Into) throw new CompletionException("");
+        if (Context.Link.InnerToken == TokenKind.Into) throw new Parsing.InvalidContextException("");
         return false;
     }
 

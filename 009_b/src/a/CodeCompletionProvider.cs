@@ -8,9 +8,7 @@ namespace a {
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
   public partial class CodeCompletionProvider : ڄ.OverloadResolver {
     #region Fields
-    private Dictionary<string, 䂸> FleCacheH;
     private System.DateTime LastFleCacheHScanDate;
-    private ᅗ.ᅖ ProjFilesCache;
     private bool MustScanInTodayCacheMode;
     private Loading.AssemblyLoader assemblyLoader;
     private List<string> PriraraCacheAssemblyFileList;
@@ -22,7 +20,6 @@ namespace a {
     private System.Collections.Hashtable FileNameContexts;
     private List<ڄ.TypeReference> _ScannedFileNames;
     private bool allowUnqualified;
-    private Ӕ.㴒 AddFileHooks;
     private bool RefreshingDocumentHierarchy;
     private System.Collections.Specialized.StringCollection ChildFilesToAdd;
     private string currentPath;
@@ -85,10 +82,10 @@ namespace a {
       valueName = "f" + fieldName;
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
-      string tpe = p.ৼ.ᇭ().Trim();
-      string compFieldName = ڄ.ڇ.ᅰ(valueName);
-      string compFuncName = ڄ.ڇ.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      string tpe = p.Type.ᇭ().Trim();
+      string compFieldName = ڄ.Helpers.ᅰ(valueName);
+      string compFuncName = ڄ.Helpers.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -117,18 +114,18 @@ namespace a {
       if (!hasField && !p.ᇂ) {
         fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.ፁ)
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
-        (fld as b.CompletionItem).ᆭ = p1;
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
+        (fld as b.CompletionItem).Symbol = p1;
         UL2.Add(fld, false);
         if (UL2.DefaultItem == null) UL2.DefaultItem = fld;
       }
       if (!hasIndexed) {
         m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
-        (m as b.CompletionItem).ᆭ = p1;
+        (m as b.CompletionItem).Symbol = p1;
         m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
-        (m2 as b.CompletionItem).ᆭ = p1;
+        (m2 as b.CompletionItem).Symbol = p1;
         if (p.ፁ)
           intfT = "class ";
         if (p.ᇂ) {
@@ -139,12 +136,12 @@ namespace a {
           }
           sb.Append(')');
           sF = sb.ToString();
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcName, sF, tpe, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, tpe, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcName, sF, tpe, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2}: {3};|{0}method {4}.{1}{2}: {3};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, tpe, cl);
         }
         else {
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}: {2};|{0}method {3}.{1}: {2};\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
         }
         UL2.Add(m, false);
         UL2.Add(m2, false);
@@ -163,10 +160,10 @@ namespace a {
       valueName = "f" + fieldName;
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
-      string tpe = p.ৼ.ᇭ().Trim();
-      string compFieldName = ڄ.ڇ.ᅰ(valueName);
-      string compFuncName = ڄ.ڇ.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.ڇ.ᅰ(funcNameWoIs);
+      string tpe = p.Type.ᇭ().Trim();
+      string compFieldName = ڄ.Helpers.ᅰ(valueName);
+      string compFuncName = ڄ.Helpers.ᅰ(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -196,17 +193,17 @@ namespace a {
       if (!hasField && !p.ᇂ) {
         fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.ፁ)
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
-          fld.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
-        (fld as b.CompletionItem).ᆭ = p1;
+          fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
+        (fld as b.CompletionItem).Symbol = p1;
         UL2.Add(fld, false);
       }
       if (!HandleDefault) {
         m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
-        (m as b.CompletionItem).ᆭ = p1;
+        (m as b.CompletionItem).Symbol = p1;
         m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
-        (m2 as b.CompletionItem).ᆭ = p1;
+        (m2 as b.CompletionItem).Symbol = p1;
         if (p.ፁ)
           intfT = "class ";
         if (p.ᇂ) {
@@ -217,12 +214,12 @@ namespace a {
           }
           sb.AppendFormat("; value: {0})", tpe);
           sF = sb.ToString();
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcName, sF, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcName, sF, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}{2};|{0}method {3}.{1}{2};\r\nbegin\r\nend;", intfT, funcNameWoIs, sF, cl);
         }
         else {
-          m.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
-          m2.ᆮ = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
+          m.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcName, tpe, cl);
+          m2.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}method {1}(value: {2});|{0}method {3}.{1}(value: {2});\r\nbegin\r\nend;", intfT, funcNameWoIs, tpe, cl);
         }
         UL2.Add(m, false);
         UL2.Add(m2, false);
@@ -326,132 +323,132 @@ namespace a {
       return Result;
     }
     protected void LoadSystemTypes() {
-      string prefix = ڄ.ڇ.__n98487298a64a135521f82915 + ".";
+      string prefix = ڄ.Helpers.__n98487298a64a135521f82915 + ".";
       string cirrusPrefix = "BranoMex.Prirara.System.";
-      enterILLock();
+      EnterLock();
       try {
         try {
           base.FByteTypeDef = Settings.ទ("SYSTEM.BYTE");
-          RegBaseAspect(base.FByteTypeDef);
+          RegisterType(base.FByteTypeDef);
           base.FBooleanTypeDef = Settings.ទ("SYSTEM.BOOLEAN");
-          RegBaseAspect(base.FBooleanTypeDef);
+          RegisterType(base.FBooleanTypeDef);
           base.FCharTypeDef = Settings.ទ("SYSTEM.CHAR");
-          RegBaseAspect(base.FCharTypeDef);
+          RegisterType(base.FCharTypeDef);
           base.FStringTypeDef = Settings.ទ("SYSTEM.STRING");
-          RegBaseAspect(base.FStringTypeDef);
+          RegisterType(base.FStringTypeDef);
           base.FSByteTypeDef = Settings.ទ("SYSTEM.SBYTE");
-          RegBaseAspect(base.FSByteTypeDef);
+          RegisterType(base.FSByteTypeDef);
           base.FInt16TypeDef = Settings.ទ("SYSTEM.INT16");
-          RegBaseAspect(base.FInt16TypeDef);
+          RegisterType(base.FInt16TypeDef);
           base.FUInt16TypeDef = Settings.ទ("SYSTEM.UINT16");
-          RegBaseAspect(base.FUInt16TypeDef);
+          RegisterType(base.FUInt16TypeDef);
           base.FInt32TypeDef = Settings.ទ("SYSTEM.INT32");
-          RegBaseAspect(base.FInt32TypeDef);
+          RegisterType(base.FInt32TypeDef);
           base.FUInt32TypeDef = Settings.ទ("SYSTEM.UINT32");
-          RegBaseAspect(base.FUInt32TypeDef);
+          RegisterType(base.FUInt32TypeDef);
           base.FInt64TypeDef = Settings.ទ("SYSTEM.INT64");
-          RegBaseAspect(base.FInt64TypeDef);
+          RegisterType(base.FInt64TypeDef);
           base.FUInt64TypeDef = Settings.ទ("SYSTEM.UINT64");
-          RegBaseAspect(base.FUInt64TypeDef);
+          RegisterType(base.FUInt64TypeDef);
           base.FSingleTypeDef = Settings.ទ("SYSTEM.SINGLE");
-          RegBaseAspect(base.FSingleTypeDef);
+          RegisterType(base.FSingleTypeDef);
           base.FDoubleTypeDef = Settings.ទ("SYSTEM.DOUBLE");
-          RegBaseAspect(base.FDoubleTypeDef);
+          RegisterType(base.FDoubleTypeDef);
           base.FIntPtrTypeDef = Settings.ទ("SYSTEM.INTPTR");
-          RegBaseAspect(base.FIntPtrTypeDef);
+          RegisterType(base.FIntPtrTypeDef);
           base.FUIntPtrTypeDef = Settings.ទ("");
-          RegBaseAspect(base.FUIntPtrTypeDef);
+          RegisterType(base.FUIntPtrTypeDef);
           base.FObjectTypeDef = Settings.ទ("SYSTEM.OBJECT");
-          RegBaseAspect(base.FObjectTypeDef);
+          RegisterType(base.FObjectTypeDef);
           base.FNullableTypeDef = Settings.ទ("SYSTEM.NULLABLE`1");
-          if (base.FNullableTypeDef != null) RegBaseAspect(base.FNullableTypeDef);
+          if (base.FNullableTypeDef != null) RegisterType(base.FNullableTypeDef);
           base.FActivatorTypeDef = Settings.ទ("SYSTEM.ACTIVATOR");
-          RegBaseAspect(base.FActivatorTypeDef);
+          RegisterType(base.FActivatorTypeDef);
           base.FTArrayTypeDef = Settings.ទ("SYSTEM.ARRAY");
-          RegBaseAspect(base.FTArrayTypeDef);
+          RegisterType(base.FTArrayTypeDef);
           base.FFlagsAttributeTypeDef = Settings.ទ("SYSTEM.FLAGSATTRIBUTE");
-          RegBaseAspect(base.FFlagsAttributeTypeDef);
+          RegisterType(base.FFlagsAttributeTypeDef);
           base.FDefaultMemberTypeDef = Settings.ទ("SYSTEM.REFLECTION.DEFAULTMEMBERATTRIBUTE");
-          RegBaseAspect(base.FDefaultMemberTypeDef);
+          RegisterType(base.FDefaultMemberTypeDef);
           base.FObsoleteTypeDef = Settings.ទ("SYSTEM.OBSOLETEATTRIBUTE");
-          RegBaseAspect(base.FObsoleteTypeDef);
+          RegisterType(base.FObsoleteTypeDef);
           base.FConditionalTypeDef = Settings.ទ("SYSTEM.DIAGNOSTICS.CONDITIONALATTRIBUTE");
-          RegBaseAspect(base.FConditionalTypeDef);
+          RegisterType(base.FConditionalTypeDef);
           base.FAttributeTypeDef = Settings.ទ("SYSTEM.ATTRIBUTE");
-          RegBaseAspect(base.FAttributeTypeDef);
+          RegisterType(base.FAttributeTypeDef);
           base.FSecurityAttributeTypeDef = Settings.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYATTRIBUTE");
-          if (base.FSecurityAttributeTypeDef != null) RegBaseAspect(base.FSecurityAttributeTypeDef);
+          if (base.FSecurityAttributeTypeDef != null) RegisterType(base.FSecurityAttributeTypeDef);
           base.FDebuggableAttributeTypeDef = Settings.ទ("SYSTEM.DIAGNOSTICS.DEBUGGABLEATTRIBUTE");
           base.FSecurityActionTypeDef = Settings.ទ("SYSTEM.SECURITY.PERMISSIONS.SECURITYACTION");
-          if (base.FSecurityActionTypeDef != null) RegBaseAspect(base.FSecurityActionTypeDef);
+          if (base.FSecurityActionTypeDef != null) RegisterType(base.FSecurityActionTypeDef);
           base.FAttributeUsageAttributeTypeDef = Settings.ទ("SYSTEM.ATTRIBUTEUSAGEATTRIBUTE");
-          RegBaseAspect(base.FAttributeUsageAttributeTypeDef);
+          RegisterType(base.FAttributeUsageAttributeTypeDef);
           base.FValueTypeDef = Settings.ទ("SYSTEM.VALUETYPE");
-          RegBaseAspect(base.FValueTypeDef);
+          RegisterType(base.FValueTypeDef);
           base.FTypeTypeDef = Settings.ទ("SYSTEM.TYPE");
-          RegBaseAspect(base.FTypeTypeDef);
+          RegisterType(base.FTypeTypeDef);
           base.FVoidType = Settings.ទ("SYSTEM.VOID");
-          RegBaseAspect(base.FVoidType);
+          RegisterType(base.FVoidType);
           base.FIEnumerableTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.IENUMERABLE");
-          RegBaseAspect(base.FIEnumerableTypeDef);
+          RegisterType(base.FIEnumerableTypeDef);
           base.FIEnumerableOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERABLE`1");
-          if (base.FIEnumerableOfTypeDef != null) RegBaseAspect(base.FIEnumerableOfTypeDef);
+          if (base.FIEnumerableOfTypeDef != null) RegisterType(base.FIEnumerableOfTypeDef);
           base.FIListOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.ILIST`1");
-          if (base.FIListOfTypeDef != null) RegBaseAspect(base.FIListOfTypeDef);
+          if (base.FIListOfTypeDef != null) RegisterType(base.FIListOfTypeDef);
           base.FICollectionOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.ICOLLECTION`1");
-          if (base.FICollectionOfTypeDef != null) RegBaseAspect(base.FICollectionOfTypeDef);
+          if (base.FICollectionOfTypeDef != null) RegisterType(base.FICollectionOfTypeDef);
           base.FIEnumeratorTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.IENUMERATOR");
-          RegBaseAspect(base.FIEnumeratorTypeDef);
+          RegisterType(base.FIEnumeratorTypeDef);
           base.FIEnumeratorOfTypeDef = Settings.ទ("SYSTEM.COLLECTIONS.GENERIC.IENUMERATOR`1");
-          if (base.FIEnumeratorOfTypeDef != null) RegBaseAspect(base.FIEnumeratorOfTypeDef);
+          if (base.FIEnumeratorOfTypeDef != null) RegisterType(base.FIEnumeratorOfTypeDef);
           base.FNotImplementedException = Settings.ទ("SYSTEM.NOTIMPLEMENTEDEXCEPTION");
-          if (base.FNotImplementedException != null) RegBaseAspect(base.FNotImplementedException);
+          if (base.FNotImplementedException != null) RegisterType(base.FNotImplementedException);
           base.FExceptionTypeDef = Settings.ទ("SYSTEM.EXCEPTION");
           base.FIDisposableTypeDef = Settings.ទ("SYSTEM.IDISPOSABLE");
-          RegBaseAspect(base.FIDisposableTypeDef);
+          RegisterType(base.FIDisposableTypeDef);
           base.FExtensionAttributeDef = Settings.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.EXTENSIONATTRIBUTE");
-          if (base.FExtensionAttributeDef != null) RegBaseAspect(base.FExtensionAttributeDef);
+          if (base.FExtensionAttributeDef != null) RegisterType(base.FExtensionAttributeDef);
           base.FCompilerGeneratedAttributeDef = Settings.ទ("SYSTEM.RUNTIME.COMPILERSERVICES.COMPILERGENERATEDATTRIBUTE");
-          if (base.FCompilerGeneratedAttributeDef != null) RegBaseAspect(base.FCompilerGeneratedAttributeDef);
+          if (base.FCompilerGeneratedAttributeDef != null) RegisterType(base.FCompilerGeneratedAttributeDef);
           base.FStringBuilderTypeDef = Settings.ទ("SYSTEM.TEXT.STRINGBUILDER");
-          RegBaseAspect(base.FStringBuilderTypeDef);
+          RegisterType(base.FStringBuilderTypeDef);
           base.FMethodInfoTypeDef = Settings.ទ("SYSTEM.REFLECTION.METHODINFO");
-          RegBaseAspect(base.FMethodInfoTypeDef);
+          RegisterType(base.FMethodInfoTypeDef);
           base.FExpressionTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.EXPRESSION");
           if (base.FExpressionTypeDef == null) base.FExpressionTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION");
-          if (base.FExpressionTypeDef != null) RegBaseAspect(base.FExpressionTypeDef);
+          if (base.FExpressionTypeDef != null) RegisterType(base.FExpressionTypeDef);
           base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.EXPRESSION`1");
           if (base.FExpressionOfTypeDef == null) base.FExpressionOfTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1");
-          if (base.FExpressionOfTypeDef != null) base.RegOpenTypeAspect(base.FExpressionOfTypeDef);
+          if (base.FExpressionOfTypeDef != null) base.RegisterType(base.FExpressionOfTypeDef);
           base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION");
           if (base.FParameterExpressionTypeDef == null) base.FParameterExpressionTypeDef = Settings.ទ("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION");
-          if (base.FParameterExpressionTypeDef != null) RegBaseAspect(base.FParameterExpressionTypeDef);
+          if (base.FParameterExpressionTypeDef != null) RegisterType(base.FParameterExpressionTypeDef);
           base.FFieldInfoTypeDef = Settings.ទ("SYSTEM.REFLECTION.FIELDINFO");
-          RegBaseAspect(base.FFieldInfoTypeDef);
+          RegisterType(base.FFieldInfoTypeDef);
           base.FConstructorInfoTypeDef = Settings.ទ("SYSTEM.REFLECTION.CONSTRUCTORINFO");
-          RegBaseAspect(base.FConstructorInfoTypeDef);
+          RegisterType(base.FConstructorInfoTypeDef);
           base.FParamArrayAttributeTypeDef = Settings.ទ("SYSTEM.PARAMARRAYATTRIBUTE");
-          RegBaseAspect(base.FParamArrayAttributeTypeDef);
+          RegisterType(base.FParamArrayAttributeTypeDef);
           base.FMarshalByRefObjTypeDef = Settings.ទ("SYSTEM.MARSHALBYREFOBJECT");
-          if (base.FMarshalByRefObjTypeDef != null) RegBaseAspect(base.FMarshalByRefObjTypeDef);
+          if (base.FMarshalByRefObjTypeDef != null) RegisterType(base.FMarshalByRefObjTypeDef);
           base.FMulticastDelegateTypeDef = Settings.ទ("SYSTEM.MULTICASTDELEGATE");
-          RegBaseAspect(base.FMulticastDelegateTypeDef);
+          RegisterType(base.FMulticastDelegateTypeDef);
           base.FDelegateTypeDef = Settings.ទ("SYSTEM.DELEGATE");
-          RegBaseAspect(base.FDelegateTypeDef);
+          RegisterType(base.FDelegateTypeDef);
           base.FFuncGenDelegateTypeDef = Settings.ទ("SYSTEM.FUNC`1");
-          if (base.FFuncGenDelegateTypeDef != null) RegBaseAspect(base.FFuncGenDelegateTypeDef);
+          if (base.FFuncGenDelegateTypeDef != null) RegisterType(base.FFuncGenDelegateTypeDef);
           base.FActionDelegateTypeDef = Settings.ទ("SYSTEM.ACTION");
-          if (base.FActionDelegateTypeDef != null) RegBaseAspect(base.FActionDelegateTypeDef);
+          if (base.FActionDelegateTypeDef != null) RegisterType(base.FActionDelegateTypeDef);
           base.IParallelEnumerable = Settings.ទ("SYSTEM.LINQ.IPARALLELENUMERABLE`1");
-          if (base.IParallelEnumerable != null) RegBaseAspect(base.IParallelEnumerable);
+          if (base.IParallelEnumerable != null) RegisterType(base.IParallelEnumerable);
           base.IQueryable = Settings.ទ("SYSTEM.LINQ.IQUERYABLE`1");
-          if (base.IQueryable != null) RegBaseAspect(base.IQueryable);
+          if (base.IQueryable != null) RegisterType(base.IQueryable);
           base.FLinqQueryableClass = Settings.ទ("SYSTEM.LINQ.QUERYABLE");
-          if (base.FLinqQueryableClass != null) RegBaseAspect(base.FLinqQueryableClass);
+          if (base.FLinqQueryableClass != null) RegisterType(base.FLinqQueryableClass);
           base.FLinqEnumerableClass = Settings.ទ("SYSTEM.LINQ.ENUMERABLE");
-          if (base.FLinqEnumerableClass != null) RegBaseAspect(base.FLinqEnumerableClass);
+          if (base.FLinqEnumerableClass != null) RegisterType(base.FLinqEnumerableClass);
           base.FLinqParallelEnumerableClass = Settings.ទ("SYSTEM.LINQ.PARALLELENUMERABLE");
-          if (base.FLinqParallelEnumerableClass != null) RegBaseAspect(base.FLinqParallelEnumerableClass);
+          if (base.FLinqParallelEnumerableClass != null) RegisterType(base.FLinqParallelEnumerableClass);
           base.FBaseAspectType = Settings.ទ("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT");
           RegEquivalences(cirrusPrefix + "WideChar", prefix + "WIDECHAR", base.FCharTypeDef);
           RegEquivalences(cirrusPrefix + "WideString", prefix + "WIDESTRING", base.FStringTypeDef);
@@ -469,7 +466,7 @@ namespace a {
           if (base.FVoidType != null) RegEquivalences(cirrusPrefix + "Pointer", prefix + "POINTER", base.FVoidType.GetAsUnmanagedPointer());
         }
         finally {
-          leaveILLock();
+          ExitLock();
         }
       }
       catch {

@@ -30,21 +30,21 @@ namespace b {
         Parser.Advance(this);
         if (Parser.CurrentKind() == TokenType.Colon) {
           Parser.Position = pos;
-          fTypeName = EnsureNode(new QualifiedName(Parser, NameParseMode.Normal)) as QualifiedName;
+          fTypeName = AddAndAdvance(new QualifiedName(Parser, NameParseMode.Normal)) as QualifiedName;
         }
         else Parser.Position = pos;
       }
 
       if (Parser.CurrentKind() == TokenType.Colon)
-        EnsureNode(new ColonNode(Parser, Parser.Current));
+        AddAndAdvance(new ColonNode(Parser, Parser.Current));
 
       List<IReturnReference> erased = new List<IReturnReference>(2);
       while (true) {
         IReturnReference temp = new IReturnReference(Parser);
         erased.Add(temp);
-        EnsureNode(temp);
+        AddAndAdvance(temp);
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaNode(Parser, Parser.Current));
+          AddAndAdvance(new CommaNode(Parser, Parser.Current));
         else
           break;
       }
@@ -54,16 +54,16 @@ namespace b {
            (fTypeName != null)
         && (Parser.CurrentKind() == TokenType.Implements)
          ) {
-        EnsureNode(new KeywordNode(Parser, Parser.Current));
+        AddAndAdvance(new KeywordNode(Parser, Parser.Current));
         fImplementsSection = ParseNode.ParseExpression(Parser);
         Add(fImplementsSection);
       }
 
       if (Parser.CurrentKind() == TokenType.Semicolon)
-        EnsureNode(new KeywordNode(Parser, Parser.Current));
+        AddAndAdvance(new KeywordNode(Parser, Parser.Current));
       else {
         // Without a semicolon parsing stops here, and no following statement is attached.
-        ReportExpected(TokenType.Semicolon, SyntaxError.Value1);
+        ReportExpected(TokenType.Semicolon, MessageSeverity.Value1);
         return;
       }
       Add(new Statement(Parser));
@@ -110,27 +110,27 @@ namespace b {
   /// cached.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class GenericNameSymbol : a.ISymbolSource, a.IIndexedSymbol, ISymbolReference {
+  public class GenericNameSymbol : a.ISymbolSource, a.IIndexedElement, ISymbolReference {
     private CodeDocument fDocument;
     private a.CodeCompletionProvider fProvider;
     private TypeReference fOwner;
     private int fIndex;
-    private DottedName fTypedNode;
+    private LocalDeclaration fTypedNode;
     private int fNameHash;
     private String fShortName;
     private object fTag;
 
     public bool ComputeIsExternal() => false;
 
-    public GenericNameSymbol(DottedName aNode, int aIndex, TypeReference aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
+    public GenericNameSymbol(LocalDeclaration aNode, int aIndex, TypeReference aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
       fTypedNode = aNode;
       fIndex = aIndex;
       fOwner = aOwner;
       fProvider = aProvider;
       fDocument = aDocument;
       // RawName reads fTypedNode and fIndex, so both must be assigned before this line.
-      fShortName = NameHelper.StripGenericSuffix(RawName);
-      fNameHash = NameHelper.ComputeNameHash(fShortName);
+      fShortName = ڄ.Helpers.StripGenericSuffix(RawName);
+      fNameHash = ڄ.Helpers.GetStringHash(fShortName);
     }
 
     public TypeReference GetTypeArgument(int aIndex) {
@@ -144,7 +144,7 @@ namespace b {
       get => fTypedNode.GetSourceText();
     }
 
-    public ScopeNode Compilation {
+    public NamedSymbol Compilation {
       get => null;
     }
 
@@ -192,7 +192,7 @@ namespace b {
     }
 
     public String RawName {
-      get { return fTypedNode.Parts[fIndex].LastIdentifier; }
+      get { return fTypedNode.Names[fIndex].LastIdentifier; }
     }
 
     public bool IsStaticMember {
@@ -351,11 +351,11 @@ namespace b {
       Parser.Advance(this);
       // A bare "inherited" at the end of a statement or block has no designator, and Designator
       // stays null.
-      if (!(AtStatementEnd() || AtBlockEnd())) {
+      if (!(IsAtStatementEnd() || AtBlockEnd())) {
         fDesignator = new Designator(Parser);
         Add(fDesignator);
         if (Parser.CurrentKind() == TokenType.Caret)
-          EnsureNode(new SymbolToken(Parser, Parser.Current));
+          AddAndAdvance(new SymbolToken(Parser, Parser.Current));
       }
     }
 
@@ -386,7 +386,7 @@ namespace b {
       // only when "of" follows it.
       if (Parser.CurrentKind() == TokenType.Class || Parser.CurrentKind() == TokenType.Record) {
         fMember = new AnonymousTypeExpression(Parser);
-        EnsureNode(fMember);
+        AddAndAdvance(fMember);
       }
       else if (Parser.CurrentKind() == TokenType.Sequence && Parser.LookAhead().Kind == TokenType.Of) {
         fMember = new SequenceType(Parser);
@@ -418,15 +418,15 @@ namespace b {
               || Parser.CurrentKind() == TokenType.Array
               || Parser.CurrentKind() == TokenType.Sequence) {
           fTypeNode = new IReturnReference(Parser);
-          EnsureNode(fTypeNode);
+          AddAndAdvance(fTypeNode);
           Parser.SkipWhitespace(this);
           if (Parser.CurrentKind() == TokenType.OpenParen) {
-            ParserOptions options = Parser.Options;
+            ParserState options = Parser.Flags;
             // TypeOnly is cleared so the constructor arguments parse as expressions. The caller's
             // options are restored afterwards.
-            Parser.Options = Parser.Options & ~ParserOptions.TypeOnly;
+            Parser.Flags = Parser.Flags & ~ParserState.TypeOnly;
             fArgumentList = new ArgumentList(Parser);
-            Parser.Options = options;
+            Parser.Flags = options;
             Add(fArgumentList);
           }
         }
@@ -478,35 +478,35 @@ namespace b {
     protected override void DoParse() {
       List<AnonymousTypeMember> members = new List<AnonymousTypeMember>();
       fIsClass = Parser.CurrentKind() == TokenType.Class;
-      EnsureNode(new KeywordNode(Parser, Parser.Current));
+      AddAndAdvance(new KeywordNode(Parser, Parser.Current));
       BracketNode open;
       // Without "(" the node is left with Arguments null.
       if (Parser.CurrentKind() == TokenType.OpenParen) {
         open = new BracketNode(Parser, Parser.Current);
-        EnsureNode(open);
+        AddAndAdvance(open);
       }
       else {
-        ReportExpected(TokenType.OpenParen, SyntaxError.Value1);
+        ReportExpected(TokenType.OpenParen, MessageSeverity.Value1);
         return;
       }
       while (true) {
         AnonymousTypeMember member = new AnonymousTypeMember(Parser);
         members.Add(member);
-        EnsureNode(member);
+        AddAndAdvance(member);
         if (Parser.CurrentKind() == TokenType.CloseParen) {
           BracketNode close = new BracketNode(Parser, Parser.Current);
-          EnsureNode(close);
+          AddAndAdvance(close);
           // The brackets are linked both ways for matching, but only when the closing paren is
           // found.
-          close.MatchingTokens.Add(open);
-          open.MatchingTokens.Add(close);
+          close.Matches.Add(open);
+          open.Matches.Add(close);
           break;
         }
         if (Parser.CurrentKind() == TokenType.Comma)
-          EnsureNode(new CommaNode(Parser, Parser.Current));
+          AddAndAdvance(new CommaNode(Parser, Parser.Current));
         else {
           // A missing ")" is reported and the loop ends. The members parsed so far are still kept.
-          ReportExpected(TokenType.CloseParen, SyntaxError.Value1);
+          ReportExpected(TokenType.CloseParen, MessageSeverity.Value1);
           break;
         }
       }
@@ -552,28 +552,28 @@ namespace b {
         Parser.Position = pos;
         if (Parser.CurrentKind() == TokenType.Identifier) {
           fName = new QualifiedName(Parser, NameParseMode.Normal);
-          EnsureNode(fName);
+          AddAndAdvance(fName);
         }
         else {
-          ReportExpected(TokenType.Identifier, SyntaxError.Value1);
+          ReportExpected(TokenType.Identifier, MessageSeverity.Value1);
           return;
         }
         if (Parser.CurrentKind() == TokenType.Colon) {
-          EnsureNode(new ColonNode(Parser, Parser.Current));
+          AddAndAdvance(new ColonNode(Parser, Parser.Current));
           fTypeNode = new IReturnReference(Parser);
-          EnsureNode(fTypeNode);
+          AddAndAdvance(fTypeNode);
         }
         if (Parser.CurrentKind() == TokenType.Assign)
-          EnsureNode(new SymbolToken(Parser, Parser.Current));
+          AddAndAdvance(new SymbolToken(Parser, Parser.Current));
         else {
           // A named member without ":=" returns here with no expression, so Expression stays null.
-          ReportExpected(TokenType.Assign, SyntaxError.Value1);
+          ReportExpected(TokenType.Assign, MessageSeverity.Value1);
           return;
         }
       }
       else Parser.Position = pos;
       fExpression = ParseNode.ParseExpression(Parser);
-      EnsureNode(fExpression);
+      AddAndAdvance(fExpression);
     }
 
     public AnonymousTypeMember() {}
@@ -613,7 +613,7 @@ namespace b {
 
     protected override void DoParse() {
       Add(fInner);
-      EnsureNode(new SymbolToken(Parser, Parser.Current));
+      AddAndAdvance(new SymbolToken(Parser, Parser.Current));
     }
 
     public ParseNode Inner {

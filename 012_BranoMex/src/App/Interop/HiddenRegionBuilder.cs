@@ -17,7 +17,7 @@ namespace App.Interop
     {
         private List<RegionEntry> FUncollapsedRegionsList;
 
-        public HiddenRegionBuilder(SyntaxTree.SourceUnit aGlobal, IVsTextLines aTextLines)
+        public HiddenRegionBuilder(global::b.CompilationUnit aGlobal, IVsTextLines aTextLines)
         {
             FUncollapsedRegionsList = new List<RegionEntry>();
             FillRegions(aGlobal, aTextLines);
@@ -44,15 +44,15 @@ namespace App.Interop
             return lRegions;
         }
 
-        private void FillRegions(SyntaxTree.SyntaxNode aNode, IVsTextLines aTextLines)
+        private void FillRegions(global::b.SyntaxNode aNode, IVsTextLines aTextLines)
         {
             if (aNode != null)
             {
-                SyntaxTree.SyntaxNode lCurrent;
+                global::b.SyntaxNode lCurrent;
                 System.Collections.IEnumerator enumerator = aNode.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
-                    lCurrent = (SyntaxTree.SyntaxNode)enumerator.Current;
+                    lCurrent = (global::b.SyntaxNode)enumerator.Current;
                     // Only nodes without children, or whose child list state is below 2, are
                     // visited; this check also stops recursion into the other nodes.
                     if ((lCurrent.Children.Count <= 0) || ((int)lCurrent.Children.GetState() < 2))
@@ -63,15 +63,15 @@ namespace App.Interop
 
                         // Nested namespaces are skipped so that only the outermost namespace gets
                         // a region.
-                        if (lCurrent.NodeType == SyntaxTree.NodeKind.Namespace)
+                        if (lCurrent.NodeType == global::b.MessageCode.Namespace)
                             if (((SyntaxTree.NamespaceNode)lCurrent).HasParent)
                                 continue;
 
                         if (lCurrent.LastHiddenNode != null || lCurrent.NextVisibleNode != null)
                         {
                             lUnCollapsedRegion = new RegionEntry();
-                            if (lCurrent is SyntaxTree.TokenNode)
-                                if (((SyntaxTree.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region)
+                            if (lCurrent is global::b.TokenNode)
+                                if (((global::b.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region)
                                     lUnCollapsedRegion.StartsCollapsed = true;
 
                             //the collapsed region start at the end of the last visible node
@@ -134,23 +134,23 @@ namespace App.Interop
 
 
                             bool lCollapseByDefault = false;
-                            if ((lCurrent.NodeType == SyntaxTree.NodeKind.Token && ((SyntaxTree.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region && CollapseSettings.Regions)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.InterfaceSection && CollapseSettings.Interface)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.ImplementationSection && CollapseSettings.Implementation)
+                            if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region && CollapseSettings.Regions)
+                                || (lCurrent.NodeType == global::b.MessageCode.InterfaceSection && CollapseSettings.Interface)
+                                || (lCurrent.NodeType == global::b.MessageCode.ImplementationSection && CollapseSettings.Implementation)
                                 || (lCurrent is SyntaxTree.ContainerNode && CollapseSettings.Declarations)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.Require && CollapseSettings.RequireBlocks)
-                                || (lCurrent.NodeType == SyntaxTree.NodeKind.Ensure && CollapseSettings.EnsureBlocks))
+                                || (lCurrent.NodeType == global::b.MessageCode.Require && CollapseSettings.RequireBlocks)
+                                || (lCurrent.NodeType == global::b.MessageCode.Ensure && CollapseSettings.EnsureBlocks))
                                 lCollapseByDefault = true;
                             else
                             {
                                 bool lIsConditional = false;
-                                if (lCurrent.NodeType == SyntaxTree.NodeKind.Token)
+                                if (lCurrent.NodeType == global::b.MessageCode.Token)
                                 {
-                                    SyntaxTree.TokenKind lKind = ((SyntaxTree.TokenNode)lCurrent).Kind;
+                                    SyntaxTree.TokenKind lKind = ((global::b.TokenNode)lCurrent).Kind;
                                     lIsConditional = (lKind == SyntaxTree.TokenKind.IfDef) || (lKind == SyntaxTree.TokenKind.IfNDef) || (lKind == SyntaxTree.TokenKind.If);
                                 }
 
-                                if (lIsConditional && lCurrent.NextSibling(false).NodeType == SyntaxTree.NodeKind.UndefinedBlock && CollapseSettings.UndefinedBlocks)
+                                if (lIsConditional && lCurrent.NextSibling(false).NodeType == global::b.MessageCode.UndefinedBlock && CollapseSettings.UndefinedBlocks)
                                     lCollapseByDefault = true;
                             }
 
