@@ -57,7 +57,7 @@ public class OverloadResolverTests
     {
         TypeReference list = Type("System.Collections.Generic.List`1");
         MethodSymbol method = new MethodSymbol { Name = "Sum" };
-        GenericParameterSymbol t = new GenericParameterSymbol(null, resolver, null, method, 0);
+        GenericParameterSymbol t = new BranoMex.Prirara.Compiler.GenericParam(null, method, null, resolver);
         method.AddGenericParameter(t);
         TypeReference int32 = Type("System.Int32"), str = Type("System.String");
 
@@ -94,7 +94,7 @@ public class OverloadResolverTests
         MethodSymbol ofInt = new MethodSymbol { Name = "F" }, ofString = new MethodSymbol { Name = "F" }, id = new MethodSymbol { Name = "Id" };
         ofInt.AddParameter(new ParameterSymbol("a", int32));
         ofString.AddParameter(new ParameterSymbol("a", str));
-        GenericParameterSymbol t = new GenericParameterSymbol(null, r, null, id, 0);
+        GenericParameterSymbol t = new BranoMex.Prirara.Compiler.GenericParam(null, id, null, r);
         id.AddGenericParameter(t);
         id.AddParameter(new ParameterSymbol("x", t));
         for (int call = 0; call < 2; call++)

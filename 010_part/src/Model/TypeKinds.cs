@@ -66,49 +66,6 @@ namespace ڄ
         }
     }
 
-    /// <summary>A generic parameter of a type or of a method.</summary>
-    public class GenericParameterSymbol : TypeReference
-    {
-        private readonly TypeReference ownerType;
-        private readonly MethodSymbol ownerMethod;
-        private readonly int parameterNo;
-        private readonly List<TypeReference> constraints = new List<TypeReference>();
-
-        public GenericParameterSymbol(object sourceElement, OverloadResolver resolver, TypeReference ownerType, MethodSymbol ownerMethod, int parameterNo)
-            : base(sourceElement, resolver)
-        {
-            this.ownerType = ownerType;
-            this.ownerMethod = ownerMethod;
-            this.parameterNo = parameterNo;
-        }
-
-        public override TypeKind Kind { get { return TypeKind.GenericParameter; } }
-        public override string FullName { get { return NameWithCase; } }
-        public override bool HasMethodScope { get { return false; } }
-        public TypeReference OwnerType { get { return ownerType; } }
-        public MethodSymbol OwnerMethod { get { return ownerMethod; } }
-        public int ParameterNo { get { return parameterNo; } }
-        public GenericVariance Variance { get; set; }
-        public bool IsReferenceConstraint { get; set; }
-
-        /// <summary>The class constraint, when one is given.</summary>
-        public TypeReference ClassConstraint { get; set; }
-
-        /// <summary>The type the parameter wraps for lookups: its class constraint (TGenericParameter/GenericParam name it so).</summary>
-        public TypeReference Wrapped { get { return ClassConstraint; } set { ClassConstraint = value; } }
-
-        public override TypeReference SubType { get { return ClassConstraint; } }
-        public int ConstraintCount { get { return constraints.Count; } }
-        public TypeReference GetConstraint(int index) { return constraints[index]; }
-        public void AddConstraint(TypeReference type) { constraints.Add(type); }
-
-        public override TypeReference GenOwnerType { get { return ownerType; } }
-        public override MethodSymbol GenOwnerMethod { get { return ownerMethod; } }
-        public override int GenParameterNo { get { return parameterNo; } }
-        public override GenericVariance GenParameterVariance { get { return Variance; } }
-        public override bool HasIsReferenceConstraint { get { return IsReferenceConstraint; } }
-    }
-
     /// <summary>An ordinal subrange (Low..High) of an integer type.</summary>
     public partial class IntegerSubrangeType : TypeReference
     {

@@ -1,4 +1,4 @@
-namespace TypeSystem;
+namespace ڄ;
 
 using System;
 using System.Collections.Generic;
@@ -10,9 +10,9 @@ using System.Globalization;
 /// </summary>
 public abstract class GenericParameterSymbol : TypeForwarder
 {
-    private TypeSymbol[] interfaces = TypeSymbol.EmptyInterfaces;
+    private TypeReference[] interfaces = TypeReference.EmptyInterfaces;
 
-    public abstract TypeSymbol OwnerType { get; }
+    public abstract TypeReference OwnerType { get; }
     public abstract MethodSymbol OwnerMethod { get; }
     public abstract int ParameterNo { get; }
     public abstract bool EmptyPublicCtors { get; }
@@ -21,7 +21,7 @@ public abstract class GenericParameterSymbol : TypeForwarder
 
     public abstract GenericVariance Variance { get; }
 
-    public abstract TypeSymbol GetConstraint(int index);
+    public abstract TypeReference GetConstraint(int index);
 
     public override TypeKind Kind
     {
@@ -68,7 +68,7 @@ public abstract class GenericParameterSymbol : TypeForwarder
         get { return (object)SubType == (object)ModuleContext.StringType; } 
     }
     
-    public override TypeSymbol GenOwnerType
+    public override TypeReference GenOwnerType
     {
         get { return OwnerType; }
     }
@@ -83,21 +83,21 @@ public abstract class GenericParameterSymbol : TypeForwarder
         get { return ParameterNo; }
     }
     
-    public override bool HasConstructor(AccessContext context)
+    public override bool HasConstructor(TypeFindMethodsMask context)
     {
         return EmptyPublicCtors;
     }
 
-    public override bool IsCompatibleWith(TypeSymbol type, IList<TypeSymbol> visited)
+    public override bool IsCompatibleWith(TypeReference type, IList<TypeReference> visited)
     {
-        return TypeSymbol.IsAssignable(this, type, visited);
+        return TypeReference.IsAssignable(this, type, visited);
     }
 
     /// <summary>
     /// Only a parameter with a constructor constraint exposes a constructor. It is a single
     /// parameterless ConstructorRef, created once and appended on every call.
     /// </summary>
-    public override void GetConstructors(AccessContext context, MemberList result)
+    public override void GetConstructors(TypeFindMethodsMask context, MethodList result)
     {
         if (!EmptyPublicCtors)
             return;
@@ -105,7 +105,7 @@ public abstract class GenericParameterSymbol : TypeForwarder
         if (defaultConstructor == null)
             defaultConstructor = new ConstructorRef(0, this, ModuleContext, ConstructorFlags.None);
 
-        result.Append(defaultConstructor);
+        result.Add(defaultConstructor);
     }
 
     /// <summary>
@@ -116,7 +116,7 @@ public abstract class GenericParameterSymbol : TypeForwarder
     {
         get {
             if (OwnerMethod == null)
-            	return "!" + ParameterNo.ToString(NumberFormatInfo.InvariantInfo) + "(" + TypeNameFormatter.GetDisplayTypeName(OwnerType) + ")";
+            	return "!" + ParameterNo.ToString(NumberFormatInfo.InvariantInfo) + "(" + Helpers.GetDisplayTypeName(OwnerType) + ")";
 
             return "!!" + ParameterNo.ToString(NumberFormatInfo.InvariantInfo);
         }
@@ -128,11 +128,11 @@ public abstract class GenericParameterSymbol : TypeForwarder
     /// </summary>
     public void ComputeConstraints()
     {
-        List<TypeSymbol> constraints = new List<TypeSymbol>(ConstraintCount);
+        List<TypeReference> constraints = new List<TypeReference>(ConstraintCount);
 
         for (int i = 0; i < ConstraintCount; i++)
         {
-            TypeSymbol constraint = GetConstraint(i);
+            TypeReference constraint = GetConstraint(i);
 
             // Null constraints are skipped and interfaces are collected. Any other constraint
             // becomes Wrapped, and if there are several, the last one wins.
@@ -163,19 +163,19 @@ public abstract class GenericParameterSymbol : TypeForwarder
         else constraintKind = 0;
     }
 
-    public override TypeSymbol[] Interfaces { get { return interfaces; } }
+    public override TypeReference[] Interfaces { get { return interfaces; } }
 
     /// <summary>
     /// This lookup order is shared by events, methods and properties. Interfaces are tried in
     /// declaration order only while the result is empty. The first one that adds anything stops the
     /// search, so later interfaces are never merged in.
     /// </summary>
-    public override void GetEventProcs(AccessContext context, String name, EventAccessorKind kind, MemberList result)
+    public override void GetEventProcs(TypeFindMethodsMask context, String name, EventProcKind kind, MethodList result)
     {
         if (SubType != null)
             SubType.GetEventProcs(context, name, kind, result);
 
-        foreach (TypeSymbol item in interfaces)
+        foreach (TypeReference item in interfaces)
         {
             if (result.Count != 0)
                 return;
@@ -185,12 +185,12 @@ public abstract class GenericParameterSymbol : TypeForwarder
         }
     }
 
-    public override void GetMethods(AccessContext context, String name, MemberList result)
+    public override void GetMethods(TypeFindMethodsMask context, String name, MethodList result)
     {
         if (SubType != null)
             SubType.GetMethods(context, name, result);
 
-        foreach (TypeSymbol item in interfaces)
+        foreach (TypeReference item in interfaces)
         {
             if (result.Count != 0)
                 return;
@@ -200,12 +200,12 @@ public abstract class GenericParameterSymbol : TypeForwarder
         }
     }
 
-    public override void GetProperties(AccessContext context, String name, Boolean includeIndexed, MemberList result)
+    public override void GetProperties(TypeFindMethodsMask context, String name, Boolean includeIndexed, MethodList result)
     {
         if (SubType != null)
             SubType.GetProperties(context, name, includeIndexed, result);
 
-        foreach (TypeSymbol item in interfaces)
+        foreach (TypeReference item in interfaces)
         {
             if (result.Count != 0)
                 return;
@@ -222,26 +222,26 @@ public abstract class GenericParameterSymbol : TypeForwarder
 /// Delegating type symbol that forwards each query to Wrapped. With Wrapped null, each query
 /// returns an empty answer: null, false, 0, "", the empty interface array, or nothing appended.
 /// </summary>
-public abstract class TypeForwarder : TypeSymbol
+public abstract class TypeForwarder : TypeReference
 {
-    private TypeSymbol wrapped;
+    private TypeReference wrapped;
 
     /// <summary>
     /// Wrapped, WrappedAlias and the read-only SubType all expose the same field.
     /// </summary>
-    public TypeSymbol Wrapped
+    public TypeReference Wrapped
     {
         get { return wrapped; }
         set { wrapped = value; }
     }
 
-    protected internal TypeForwarder(object owner, OverloadResolver resolver, TypeSymbol target)
+    protected internal TypeForwarder(object owner, OverloadResolver resolver, TypeReference target)
         : base(owner, resolver)
     {
         wrapped = target;
     }
 
-    public override void GetMembers(ref MemberSymbol[] members)
+    public override void GetMembers(ref MemberEntry[] members)
     {
         if (wrapped == null)
             return;
@@ -249,7 +249,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetMembers(ref members);
     }
 
-    public override PropertySymbol GetPropertyForMethod(MethodSymbol method)
+    public override IProperty GetPropertyForMethod(MethodSymbol method)
     {
         if (wrapped == null)
             return null;
@@ -257,7 +257,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetPropertyForMethod(method);
     }
 
-    public override EventSymbol GetEventForMethod(MethodSymbol method)
+    public override IEvent GetEventForMethod(MethodSymbol method)
     {
         if (wrapped == null)
             return null;
@@ -265,7 +265,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetEventForMethod(method);
     }
 
-    public override void GetAbstractMethods(MemberList result)
+    public override void GetAbstractMethods(MethodList result)
     {
         if (wrapped == null)
             return;
@@ -273,12 +273,12 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetAbstractMethods(result);
     }
 
-    public override NestedAccessLevel NestedAccess
+    public override AccessLevel NestedAccess
     {
-        get { return wrapped == null ? NestedAccessLevel.None : wrapped.NestedAccess; }
+        get { return wrapped == null ? AccessLevel.None : wrapped.NestedAccess; }
     }
 
-    public override TypeSymbol NestedIn
+    public override TypeReference NestedIn
     {
         get { return wrapped == null ? null : wrapped.NestedIn; }
     }
@@ -286,7 +286,7 @@ public abstract class TypeForwarder : TypeSymbol
     /// <summary>
     /// Returns null rather than an empty array when nothing is wrapped.
     /// </summary>
-    public override TypeSymbol[] GetNestedClasses()
+    public override TypeReference[] GetNestedClasses()
     {
         return wrapped == null ? null : wrapped.GetNestedClasses();
     }
@@ -302,7 +302,7 @@ public abstract class TypeForwarder : TypeSymbol
         }
     }
 
-    public override TypeModifier GetModifierAt(int index)
+    public override ModifiedType GetModifierAt(int index)
     {
         if (wrapped != null)
             return wrapped.GetModifierAt(index);
@@ -310,7 +310,7 @@ public abstract class TypeForwarder : TypeSymbol
         return null;
     }
 
-    public override TypeSymbol GetAsByRef()
+    public override TypeReference GetAsByRef()
     {
         return base.GetAsByRef();
     }
@@ -318,7 +318,7 @@ public abstract class TypeForwarder : TypeSymbol
     /// <summary>
     /// SubType returns the same field, so this check also guards the call through wrapped.
     /// </summary>
-    public override TypeSymbol[] GetGenericNestedClass(AccessContext context, String name)
+    public override TypeReference[] GetGenericNestedClass(TypeFindMethodsMask context, String name)
     {
         if (SubType == null)
             return null;
@@ -326,7 +326,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetGenericNestedClass(context, name);
     }
 
-    public override bool HasGenericMethod(AccessContext context, String name)
+    public override bool HasGenericMethod(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -334,7 +334,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasGenericMethod(context, name);
     }
 
-    public override bool HasStaticGenericMethod(AccessContext context, String name)
+    public override bool HasStaticGenericMethod(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -342,12 +342,12 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasStaticGenericMethod(context, name);
     }
 
-    public override TypeSymbol GetAsSimpleArray()
+    public override TypeReference GetAsSimpleArray()
     {
         return base.GetAsSimpleArray();
     }
 
-    public override void GetBinOperators(BinaryOperator op, MemberList result)
+    public override void GetBinOperators(OperatorKind op, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -355,7 +355,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetBinOperators(op, result);
     }
 
-    public override ConstantSymbol GetConst(AccessContext context, String name)
+    public override ConstantSymbol GetConst(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return null;
@@ -363,7 +363,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetConst(context, name);
     }
 
-    public override void GetConstructors(AccessContext context, MemberList result)
+    public override void GetConstructors(TypeFindMethodsMask context, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -371,7 +371,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetConstructors(context, result);
     }
 
-    public override void GetEventProcs(AccessContext context, String name, EventAccessorKind kind, MemberList result)
+    public override void GetEventProcs(TypeFindMethodsMask context, String name, EventProcKind kind, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -379,7 +379,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetEventProcs(context, name, kind, result);
     }
 
-    public override void GetStaticEventProcs(AccessContext context, String name, EventAccessorKind kind, MemberList result)
+    public override void GetStaticEventProcs(TypeFindMethodsMask context, String name, EventProcKind kind, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -392,14 +392,14 @@ public abstract class TypeForwarder : TypeSymbol
         get { return wrapped == null ? "" : wrapped.FullName; }
     }
 
-    public override TypeSymbol[] Interfaces
+    public override TypeReference[] Interfaces
     {
         // A null target yields the shared EmptyInterfaces array, not null, so callers can
         // enumerate it directly.
-        get { return wrapped == null ? TypeSymbol.EmptyInterfaces : wrapped.Interfaces; }
+        get { return wrapped == null ? TypeReference.EmptyInterfaces : wrapped.Interfaces; }
     }
 
-    public override void GetMethods(AccessContext context, String name, MemberList result)
+    public override void GetMethods(TypeFindMethodsMask context, String name, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -412,12 +412,12 @@ public abstract class TypeForwarder : TypeSymbol
         get { return wrapped == null ? "" : wrapped.Module; }
     }
 
-    public override TypeSymbol ParentType
+    public override TypeReference ParentType
     {
         get { return wrapped == null ? null : wrapped.ParentType; }
     }
 
-    public override void GetProperties(AccessContext context, String name, Boolean includeIndexed, MemberList result)
+    public override void GetProperties(TypeFindMethodsMask context, String name, Boolean includeIndexed, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -425,7 +425,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetProperties(context, name, includeIndexed, result);
     }
 
-    public override PropertySymbol GetPropInfo(AccessContext context, String name)
+    public override IProperty GetPropInfo(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return null;
@@ -433,7 +433,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetPropInfo(context, name);
     }
 
-    public override PropertySymbol GetStaticPropInfo(AccessContext context, String name)
+    public override IProperty GetStaticPropInfo(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return null;
@@ -441,7 +441,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetStaticPropInfo(context, name);
     }
 
-    public override void GetStaticMethods(AccessContext context, String name, MemberList result)
+    public override void GetStaticMethods(TypeFindMethodsMask context, String name, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -449,7 +449,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetStaticMethods(context, name, result);
     }
 
-    public override void GetStaticProperties(AccessContext context, String name, Boolean includeIndexed, MemberList result)
+    public override void GetStaticProperties(TypeFindMethodsMask context, String name, Boolean includeIndexed, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -457,7 +457,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetStaticProperties(context, name, includeIndexed, result);
     }
 
-    public override FieldSymbol GetPropertyField(AccessContext context, String name, Boolean isWrite)
+    public override FieldSymbol GetPropertyField(TypeFindMethodsMask context, String name, Boolean isWrite)
     {
         if (wrapped == null)
             return null;
@@ -465,7 +465,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetPropertyField(context, name, isWrite);
     }
 
-    public override FieldSymbol GetStaticPropertyField(AccessContext context, String name, Boolean isWrite)
+    public override FieldSymbol GetStaticPropertyField(TypeFindMethodsMask context, String name, Boolean isWrite)
     {
         if (wrapped == null)
             return null;
@@ -473,7 +473,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetStaticPropertyField(context, name, isWrite);
     }
 
-    public override FieldSymbol GetStaticVar(AccessContext context, String name)
+    public override FieldSymbol GetStaticVar(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return null;
@@ -481,18 +481,18 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetStaticVar(context, name);
     }
 
-    public override TypeSymbol SubType
+    public override TypeReference SubType
     {
         get { return wrapped; }
     }
 
-    public TypeSymbol WrappedAlias
+    public TypeReference WrappedAlias
     {
     	get { return wrapped; } 
     	set { wrapped = value; }
     }
 
-    public override void GetUnOperators(UnaryOperator op, MemberList result)
+    public override void GetUnOperators(OperatorKind op, MethodList result)
     {
         if (wrapped == null)
             return;
@@ -500,7 +500,7 @@ public abstract class TypeForwarder : TypeSymbol
         wrapped.GetUnOperators(op, result);
     }
 
-    public override FieldSymbol GetVar(AccessContext context, String name)
+    public override FieldSymbol GetVar(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return null;
@@ -508,7 +508,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.GetVar(context, name);
     }
 
-    public override Boolean HasConst(AccessContext context, String name)
+    public override Boolean HasConst(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -516,7 +516,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasConst(context, name);
     }
 
-    public override bool HasConstructor(AccessContext context)
+    public override bool HasConstructor(TypeFindMethodsMask context)
     {
         if (wrapped == null)
             return false;
@@ -524,7 +524,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasConstructor(context);
     }
 
-    public override bool HasEvent(AccessContext context, String name)
+    public override bool HasEvent(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -532,7 +532,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasEvent(context, name);
     }
 
-    public override bool HasStaticEvent(AccessContext context, String name)
+    public override bool HasStaticEvent(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -540,7 +540,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasStaticEvent(context, name);
     }
 
-    public override bool HasMethod(AccessContext context, String name)
+    public override bool HasMethod(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -548,7 +548,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasMethod(context, name);
     }
 
-    public override bool HasProperty(AccessContext context, String name, ref bool isIndexed)
+    public override bool HasProperty(TypeFindMethodsMask context, String name, ref bool isIndexed)
     {
         if (wrapped == null)
             return false;
@@ -556,7 +556,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasProperty(context, name, ref isIndexed);
     }
 
-    public override bool HasStaticMethod(AccessContext context, String name)
+    public override bool HasStaticMethod(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -564,7 +564,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasStaticMethod(context, name);
     }
 
-    public override bool HasStaticProperty(AccessContext context, String name, ref bool isIndexed)
+    public override bool HasStaticProperty(TypeFindMethodsMask context, String name, ref bool isIndexed)
     {
         if (wrapped == null)
             return false;
@@ -572,7 +572,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasStaticProperty(context, name, ref isIndexed);
     }
 
-    public override bool HasStaticVar(AccessContext context, String name)
+    public override bool HasStaticVar(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -580,7 +580,7 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasStaticVar(context, name);
     }
 
-    public override bool HasVar(AccessContext context, String name)
+    public override bool HasVar(TypeFindMethodsMask context, String name)
     {
         if (wrapped == null)
             return false;
@@ -588,9 +588,9 @@ public abstract class TypeForwarder : TypeSymbol
         return wrapped.HasVar(context, name);
     }
 
-    public override bool IsClass
+    public override bool IsClassDefinition
     {
-        get { return wrapped == null ? false : wrapped.IsClass; }
+        get { return wrapped == null ? false : wrapped.IsClassDefinition; }
     }
 
     public override bool IsArray
@@ -598,7 +598,7 @@ public abstract class TypeForwarder : TypeSymbol
         get { return wrapped == null ? false : wrapped.IsArray; }
     }
 
-    public override bool IsCompatibleWith(TypeSymbol type, IList<TypeSymbol> visited)
+    public override bool IsCompatibleWith(TypeReference type, IList<TypeReference> visited)
     {
         if (wrapped == null)
             return false;
@@ -644,7 +644,7 @@ public abstract class TypeForwarder : TypeSymbol
     	return wrapped.GetDefaultPropertyName();
     }
 
-    public override TypeSymbol CoClass
+    public override TypeReference CoClass
     {
     	get { return wrapped == null ? null : wrapped.CoClass; } 
     }

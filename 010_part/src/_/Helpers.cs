@@ -944,7 +944,7 @@ namespace ڄ
 			if (target != null && target.Kind == 0) target = target.SelfType;
 			else if (target.Kind == TypeKind.GenericParameter)
 			{
-				target = ((GenericParameterSymbol)target).ClassConstraint;
+				target = ((GenericParameterSymbol)target).Wrapped;
 				if (target == null)
 					return TypeFindMethodsMask.None;
 			}

@@ -1,20 +1,22 @@
 namespace BranoMex.Prirara.Compiler
 {
+    using ڄ;
+
     /// <summary>
     /// A generic parameter whose owner is either a type or a method. Constraints are kept in the
     /// order they are added, and index-based access follows that order.
     /// </summary>
     public class GenericParam : GenericParameterSymbol
     {
-        private Class fOwnerType;
+        private TypeReference fOwnerType;
         private MethodSymbol fOwnerMethod;
         private int fParameterNo;
         private bool fReference;
         private bool fEmptyPublicCtors;
         private GenericVariance fVariance;
-        private System.Collections.Generic.List<Class> fConstraints = new System.Collections.Generic.List<Class>();
+        private System.Collections.Generic.List<TypeReference> fConstraints = new System.Collections.Generic.List<TypeReference>();
 
-        public GenericParam(Class aType, MethodSymbol aMethod, object aSender, OverloadResolver aContext)
+        public GenericParam(TypeReference aType, MethodSymbol aMethod, object aSender, OverloadResolver aContext)
             : base(aSender, aContext)
         {
             this.fOwnerType = aType;
@@ -41,7 +43,7 @@ namespace BranoMex.Prirara.Compiler
                 return this.fOwnerType.HasMethodScope;
             }
         }
-        public override Class OwnerType { get { return this.fOwnerType; } }
+        public override TypeReference OwnerType { get { return this.fOwnerType; } }
         public override MethodSymbol OwnerMethod { get { return this.fOwnerMethod; } }
         /// <summary>
         /// Each SetOwner clears the other owner, so after either call only one owner is held.
@@ -51,7 +53,7 @@ namespace BranoMex.Prirara.Compiler
             this.fOwnerType = null;
             this.fOwnerMethod = aMethod;
         }
-        public void SetOwner(Class aType)
+        public void SetOwner(TypeReference aType)
         {
             this.fOwnerMethod = null;
             this.fOwnerType = aType;
@@ -93,17 +95,17 @@ namespace BranoMex.Prirara.Compiler
         /// Throws ArgumentOutOfRangeException for an index outside 0 to ConstraintCount - 1, as
         /// List indexing does.
         /// </summary>
-        public override Class GetConstraint(int index)
+        public override TypeReference GetConstraint(int index)
         {
             return this.fConstraints[index];
         }
 
-        public void SetConstraintAt(int index, Class aBaseType)
+        public void SetConstraintAt(int index, TypeReference aBaseType)
         {
             this.fConstraints[index] = aBaseType;
         }
 
-        public void AddConstraint(Class aBaseType)
+        public void AddConstraint(TypeReference aBaseType)
         {
             this.fConstraints.Add(aBaseType);
         }
@@ -116,7 +118,7 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// Removes only the first matching entry. A type that is absent is ignored.
         /// </summary>
-        public void RemoveConstraint(Class aTypeToRemove)
+        public void RemoveConstraint(TypeReference aTypeToRemove)
         {
             this.fConstraints.Remove(aTypeToRemove);
         }
@@ -134,10 +136,10 @@ namespace BranoMex.Prirara.Compiler
         /// False when there are no constraints. Otherwise true if any constraint matches
         /// aRestriction.
         /// </summary>
-        public bool HasConstraint(Class aRestriction)
+        public bool HasConstraint(TypeReference aRestriction)
         {
             foreach (var lConstraint in this.fConstraints)
-                if (OverloadResolver.TypesMatch(aRestriction, lConstraint, false))
+                if (OverloadResolver.Compare(aRestriction, lConstraint, false))
                     return true;
             return false;
         }
