@@ -146,12 +146,11 @@ namespace ڄ
             Type = type;
         }
 
-        protected ParameterSymbol()
-        {
-        }
+        /// <summary>The parameter's name (ParamName; SetNames sets it with the type's name as written).</summary>
+        public string Name { get { return ParamName; } set { SetNames(value, TypeName); } }
 
-        public string Name { get; set; }
-        public virtual TypeReference Type { get; set; }
+        /// <summary>The declared type (the same as ArgumentType).</summary>
+        public virtual TypeReference Type { get { return ArgumentType; } set { ArgumentType = value; } }
 
         /// <summary>The declared type as the validator reads it (the same as Type).</summary>
         public TypeReference ParentScope { get { return Type; } }

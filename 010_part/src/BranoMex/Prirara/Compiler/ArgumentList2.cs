@@ -2,8 +2,9 @@ namespace BranoMex.Prirara.Compiler
 {
     using System;
     using System.Collections.Generic;
+    using ڄ;
 
-    public class ArgumentList2 : List<SecurityAttribute>
+    public class ArgumentList2 : List<ParameterSymbol>
     {
         public ArgumentList2()
         {
@@ -12,9 +13,9 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>
         /// Appends a blank entry and returns it for the caller to fill in.
         /// </summary>
-        public SecurityAttribute AddNew()
+        public ParameterSymbol AddNew()
         {
-            SecurityAttribute lResult = new SecurityAttribute();
+            ParameterSymbol lResult = new ParameterSymbol();
             this.Add(lResult);
             return lResult;
         }

@@ -1,15 +1,15 @@
-namespace BranoMex.Prirara.Compiler
+namespace ڄ
 {
     using System;
 
     /// <summary>
     /// One parameter entry: its names, its resolved type, and its by-reference and optional flags.
     /// </summary>
-    public class SecurityAttribute : SourceLocation
+    public partial class ParameterSymbol : SourceLocation
     {
         private String fParamName;
         private String fTypeName;
-        private Class fArgumentType;
+        private TypeReference fArgumentType;
         private Boolean fIsByRef;
         private Boolean fIsOptional;
         /// <summary>
@@ -17,7 +17,7 @@ namespace BranoMex.Prirara.Compiler
         /// </summary>
         private SourcePosition fPosition = new SourcePosition();
 
-        public SecurityAttribute()
+        public ParameterSymbol()
         {
         }
 
@@ -45,7 +45,7 @@ namespace BranoMex.Prirara.Compiler
             this.fParamName = aParamName;
         }
 
-        public Class ArgumentType
+        public TypeReference ArgumentType
         {
             get { return this.fArgumentType; }
             set { this.fArgumentType = value; }
