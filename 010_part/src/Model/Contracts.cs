@@ -16,8 +16,17 @@ namespace ڄ
     }
 
     /// <summary>The clauses of one contract section, in source order.</summary>
-    public class ContractClauseList : List<ContractClause>
+    public class ContractList : List<ContractClause>
     {
+        /// <summary>Appends a clause: its condition, its message and its place in the source.</summary>
+        public void Add(ExpressionNode condition, ExpressionNode message, SourcePosition span)
+        {
+            ContractClause clause = new ContractClause();
+            clause.Condition = condition;
+            clause.Message = message;
+            clause.Position.Assign(span);
+            Add(clause);
+        }
     }
 }
 
@@ -29,17 +38,26 @@ namespace ڄ
     /// A method's contract: its require and ensure clauses (null when it has none) and the old
     /// values its ensure clauses read (each a local assigned on entry: Target := Value).
     /// </summary>
-    public class MethodContract
+    public class MethodContracts
     {
-        public ContractClauseList Requires { get; set; }
-        public ContractClauseList Ensures { get; set; }
+        public ContractList Requires { get; set; }
+        public ContractList Ensures { get; set; }
         public List<AssignNode> OldValues { get; set; }
+
+        /// <summary>The same as Requires, as the parser names it.</summary>
+        public ContractList Preconditions { get { return Requires; } set { Requires = value; } }
+
+        /// <summary>The same as Ensures, as the parser names it.</summary>
+        public ContractList Postconditions { get { return Ensures; } set { Ensures = value; } }
     }
 
     public partial class MethodDefinition
     {
         /// <summary>The method's require/ensure contract, or null.</summary>
-        public MethodContract Contract { get; set; }
+        public MethodContracts Contract { get; set; }
+
+        /// <summary>The same as Contract, as the parser names it.</summary>
+        public MethodContracts Contracts { get { return Contract; } set { Contract = value; } }
     }
 
     /// <summary>
@@ -48,15 +66,15 @@ namespace ڄ
     /// </summary>
     public partial class ClassSymbol
     {
-        private readonly ContractClauseList privateInvariants = new ContractClauseList();
-        private readonly ContractClauseList publicInvariants = new ContractClauseList();
-        private readonly ContractClauseList staticPrivateInvariants = new ContractClauseList();
-        private readonly ContractClauseList staticPublicInvariants = new ContractClauseList();
+        private readonly ContractList privateInvariants = new ContractList();
+        private readonly ContractList publicInvariants = new ContractList();
+        private readonly ContractList staticPrivateInvariants = new ContractList();
+        private readonly ContractList staticPublicInvariants = new ContractList();
 
-        public ContractClauseList PrivateInvariants { get { return privateInvariants; } }
-        public ContractClauseList PublicInvariants { get { return publicInvariants; } }
-        public ContractClauseList StaticPrivateInvariants { get { return staticPrivateInvariants; } }
-        public ContractClauseList StaticPublicInvariants { get { return staticPublicInvariants; } }
+        public ContractList PrivateInvariants { get { return privateInvariants; } }
+        public ContractList PublicInvariants { get { return publicInvariants; } }
+        public ContractList StaticPrivateInvariants { get { return staticPrivateInvariants; } }
+        public ContractList StaticPublicInvariants { get { return staticPublicInvariants; } }
 
         public MethodDefinition PrivateInvariantMethod { get; set; }
         public MethodDefinition PublicInvariantMethod { get; set; }

@@ -95,7 +95,7 @@ namespace ᅂ
     /// final "&lt;name&gt;Running" flag keeps the checks from re-entering themselves when a check
     /// calls a member that would in turn run the invariants again.
     /// </summary>
-    internal static Boolean BuildRunMethod(CompilerProject aProject, ClassSymbol aType, ContractClauseList aClauses, MethodDefinition aMethod)
+    internal static Boolean BuildRunMethod(CompilerProject aProject, ClassSymbol aType, ContractList aClauses, MethodDefinition aMethod)
     {
       // Nothing needs to be built when there is neither a method nor any clause. A null method
       // with clauses still falls through and dereferences aMethod, so callers must pass a method
@@ -451,7 +451,7 @@ namespace ᅂ
     /// Returns false at the first non-boolean condition; calls for earlier clauses stay in the
     /// block.
     /// </summary>
-    private static Boolean InsertAssertions(CompilerProject aProject, ResolutionContext aScope, BlockNode2 aBlock, int aIndex, ContractClauseList aClauses)
+    private static Boolean InsertAssertions(CompilerProject aProject, ResolutionContext aScope, BlockNode2 aBlock, int aIndex, ContractList aClauses)
     {
       for (int i = 0; i < aClauses.Count; i++)
       {
