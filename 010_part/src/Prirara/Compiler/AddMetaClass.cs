@@ -324,19 +324,3 @@ namespace Prirara.Compiler
 		}
 	}
 }
-
-namespace Prirara.CodeModel
-{
-	/// <summary>
-	/// A block that also records the element that owns it.
-	/// </summary>
-	public class ScopeBlock2 : BlockNode2
-	{
-		private ElementBase2 owner;
-		public ElementBase2 Owner { get { return owner; } set { owner = value; } }
-		public ScopeBlock2(ElementBase2 parent) : base(parent)
-		{ }
-		public ScopeBlock2(ElementBase2 parent, SourceLocation location) : this(parent)
-		{ this.Position.Assign(location); }
-	}
-}
