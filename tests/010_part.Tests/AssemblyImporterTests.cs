@@ -24,6 +24,15 @@ public class AssemblyImporterTests
         TypeReference day = importer.ResolveType("SYSTEM.DAYOFWEEK");
         Assert.True(day.IsEnum);
         Assert.Equal(1L, day.GetConst(TypeFindMethodsMask.None, "MONDAY").Value.AsInt64);
+
+        // The attribute readers (OverloadResolver.ReadAttributes) take the arguments as constants.
+        TypeReference obsolete = importer.ResolveType("SYSTEM.OBSOLETEATTRIBUTE");
+        CustomAttribute usage = null;
+        for (int i = 0; i < obsolete.CustomAttributeCount; i++)
+            if (obsolete.GetScope(i).GetAttributeType().FullName == "System.AttributeUsageAttribute") usage = obsolete.GetScope(i);
+        Assert.Equal((long)(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Constructor | AttributeTargets.Method
+            | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Interface | AttributeTargets.Delegate),
+            ((CodeModel.ConstantInitializer)usage.GetArgument(0)).Value.AsInt64);
     }
 
     [Fact]

@@ -98,7 +98,7 @@ namespace Metadata
             if (attributesRead) return;
             attributesRead = true;
             if (definition != null && definition.HasCustomAttributes)
-                foreach (CustomAttribute attribute in importer.ReadAttributes(definition.CustomAttributes, this))
+                foreach (AspectDeclaration attribute in importer.ReadAttributes(definition.CustomAttributes, this))
                     AddCustomAttribute(attribute);
         }
 

@@ -211,19 +211,26 @@ namespace ᅂ
             return Drain(Convert(type, ownerType, ownerMethod));
         }
 
-        /// <summary>The custom attributes of a type or member as the model keeps them (unreadable ones are left out).</summary>
-        public List<CustomAttribute> ReadAttributes(IList<Cecil.CustomAttribute> attributes, TypeReference ownerType)
+        /// <summary>
+        /// The custom attributes of a type or member as the model keeps them (its attribute lists
+        /// hold AspectDeclarations: the type and the constant arguments); unreadable ones are left out.
+        /// </summary>
+        public List<AspectDeclaration> ReadAttributes(IList<Cecil.CustomAttribute> attributes, TypeReference ownerType)
         {
-            List<CustomAttribute> result = new List<CustomAttribute>();
+            List<AspectDeclaration> result = new List<AspectDeclaration>();
             foreach (Cecil.CustomAttribute attribute in attributes)
             {
-                CustomAttribute converted = new CustomAttribute(Convert(attribute.AttributeType, ownerType, null));
+                AspectDeclaration converted = new AspectDeclaration();
+                converted.Type = Convert(attribute.AttributeType, ownerType, null);
                 try
                 {
                     // Reading the blob resolves the enum types of the arguments, which may live in
                     // an assembly that is not referenced.
                     foreach (Cecil.CustomAttributeArgument argument in attribute.ConstructorArguments)
-                        converted.AddArgument(AssemblyImporterValues.MakeConstant(Convert(argument.Type, ownerType, null), argument.Value));
+                    {
+                        TypeReference type = Convert(argument.Type, ownerType, null);
+                        converted.Arguments.Add(AssemblyImporterValues.MakeConstant(type, argument.Value), type, ParameterMode.Positional);
+                    }
                 }
                 catch (Exception)
                 {
@@ -433,7 +440,7 @@ namespace ᅂ
                 }
             }
             if (method.HasCustomAttributes)
-                foreach (CustomAttribute attribute in ReadAttributes(method.CustomAttributes, type))
+                foreach (AspectDeclaration attribute in ReadAttributes(method.CustomAttributes, type))
                     symbol.AddAttribute(attribute);
             return symbol;
         }
