@@ -30,14 +30,7 @@ namespace Loading
     /// <summary>Whether a loaded assembly declares the namespace (upper-case key).</summary>
     public abstract bool ធ(string upperName);
 
-    /// <summary>
-    /// Adds to names the keys of the known namespaces that start with prefix (upper-case), from
-    /// the character index start on.
-    /// </summary>
-    public abstract void Ր(string prefix, int start, List<string> names);
-
-    /// <summary>The namespace as it is spelled in its assembly, for an upper-case key.</summary>
-    public abstract string វ(string upperName);
+    // Ր (the namespaces below a prefix) and វ (a namespace's spelling) are ڄ.TypeResolver's.
 
     /// <summary>Hands every loaded type (or only those of namespace, when given) to add.</summary>
     public abstract void ឝ(ڄ.ឞ add, string @namespace);

@@ -37,8 +37,9 @@ namespace ڄ
         public abstract bool IsKnownNamespace(string name);
 
         /// <summary>
-        /// Inserts the namespaces below name (upper-case) that the loaded assemblies declare into
-        /// list at index (a uses clause's "name.*"); true when there was one.
+        /// Inserts the known namespaces (upper-case keys) that are name or below it (every one for
+        /// an empty name) into list at index, leaving out those list holds: a uses clause's
+        /// "name.*", the completion list's namespaces under a prefix. True when there was one.
         /// </summary>
         public abstract bool Ր(string name, int index, List<string> list);
 

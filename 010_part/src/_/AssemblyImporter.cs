@@ -29,8 +29,8 @@ namespace ᅂ
         private readonly Dictionary<string, Declared> declared = new Dictionary<string, Declared>();
         private readonly Dictionary<string, List<Declared>> byBaseName = new Dictionary<string, List<Declared>>();
 
-        // Namespaces that declare types, and every namespace of them and above, by upper-case name.
-        private readonly Dictionary<string, string> typeNamespaces = new Dictionary<string, string>();
+        // The namespaces that declare types and every namespace above them ("MICROSOFT" for
+        // Microsoft.Win32), by upper-case name, with their spelling.
         private readonly Dictionary<string, string> allNamespaces = new Dictionary<string, string>();
 
         private readonly Dictionary<Cecil.TypeDefinition, MetadataTypeReference> types = new Dictionary<Cecil.TypeDefinition, MetadataTypeReference>();
@@ -186,9 +186,9 @@ namespace ᅂ
         public override bool Ր(string name, int index, List<string> list)
         {
             bool found = false;
-            foreach (string key in typeNamespaces.Keys)
+            foreach (string key in allNamespaces.Keys)
             {
-                if (key != name && !key.StartsWith(name + ".", StringComparison.Ordinal)) continue;
+                if (name.Length > 0 && key != name && !key.StartsWith(name + ".", StringComparison.Ordinal)) continue;
                 if (!list.Contains(key)) list.Insert(index, key);
                 found = true;
             }
@@ -536,7 +536,6 @@ namespace ᅂ
             if (!type.IsNested && type.Namespace.Length > 0)
             {
                 string spelled = type.Namespace;
-                if (!typeNamespaces.ContainsKey(spelled.ToUpperInvariant())) typeNamespaces.Add(spelled.ToUpperInvariant(), spelled);
                 for (int dot = spelled.Length; dot > 0; dot = spelled.LastIndexOf('.', dot - 1))
                 {
                     string part = spelled.Substring(0, dot);
