@@ -7,7 +7,6 @@ namespace a
     using b;
     using Tokens;
     using Compiler;
-    using Parser;
 
     /// <summary>
     /// Synthesized get/set or add/remove method for a source property or event. Exactly one of
@@ -63,7 +62,7 @@ namespace a
                     {
                         if (attribute.Arguments.Items.Count > 0)
                         {
-                            AttributeArgumentNode argument = attribute.Arguments.Items[0];
+                            Argument argument = attribute.Arguments.Items[0];
                             builder.AppendFormat("{0}|", KeywordRegistry.Unquote(argument.Value.GetString(false)));
                         }
                     }
@@ -143,7 +142,7 @@ namespace a
             if (fProperty != null)
             {
                 for (int i = 0; i < fProperty.ParameterCount; i++)
-                    parameters.Add(new SourceParameter(fProperty.GetParameter(i), fOwner.Document as CodeDocument, this, fOwner, fProvider));
+                    parameters.Add(new ParameterElement(fProperty.GetParameter(i), fOwner.Document as CodeDocument, this, fOwner, fProvider));
 
                 if (fKind == AccessorKind.Default)
                     parameters.Add(new ValueParameter(fOwner, this, fOwner.Document as CodeDocument, (DisplayNodeBase)fProperty, fProvider));
@@ -162,7 +161,7 @@ namespace a
             fProvider = provider;
             // Only the property constructor precomputes the hash; for event accessors Index stays
             // 0.
-            fIndex = TypeUtils.GetHash(Key);
+            fIndex = ڄ.Helpers.GetStringHash(Key);
         }
 
         public AccessorMethod(EventDeclaration eventNode, AccessorKind kind, SourceTypeBase owner, CodeCompletionProvider provider)
@@ -204,7 +203,7 @@ namespace a
         public string GetKey()
         {
             if (fKey == null)
-                fKey = TypeUtils.GetKey(Name);
+                fKey = ڄ.Helpers.ToUpperFast(Name);
 
             return fKey;
         }

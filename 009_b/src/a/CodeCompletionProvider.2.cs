@@ -262,7 +262,7 @@ namespace a
       if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(b.MessageCode.ᄲ))
         attributeMode = 䎠.䎡;
       builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == b.MessageCode.Value109;
-      builder.aReferenceSoFar = ڄ.ڇ.ڣ(builder.aReferenceSoFar);
+      builder.aReferenceSoFar = ڄ.Helpers.ڣ(builder.aReferenceSoFar);
       builder.lDot = builder.aReferenceSoFar.Length;
       string parentName = null;
       // With nothing typed and a current namespace set, the children of the current namespace are
@@ -321,7 +321,7 @@ namespace a
             continue;
           if (!SymbolContext.䋛(builder.aContext.Scope, builder.aContext.ݩ, type))
             continue;
-          text = type.ᆷ;
+          text = type.Name;
           if (builder.aReferenceSoFar.Length == 0)
           {
             int dot = text.LastIndexOf('.');
@@ -341,11 +341,11 @@ namespace a
           if (text.IndexOf('`') >= 0)
           {
             text = text.Substring(0, text.IndexOf('`')) + "<";
-            for (int i = 0; i < type.ᆸ; ++i)
+            for (int i = 0; i < type.GenericParameterCount; ++i)
             {
               if (i != 0)
                 text += ",";
-              text += ((TypeReference) type.ᆹ(i)).ᆷ;
+              text += ((TypeReference) type.GetGenericParameter(i)).Name;
             }
             text += ">";
           }
@@ -355,29 +355,29 @@ namespace a
           if (candidate != null && candidate.䉝())
             continue;
           if (type.IsEnum)
-            item = new b.䎢(b.Operator.Value18, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value18, text, this, type);
           else if (type.IsValueType)
-            item = new b.䎢(b.Operator.Value108, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value108, text, this, type);
           else if (type.IsInterface)
-            item = new b.䎢(b.Operator.Value48, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value48, text, this, type);
           else
-            item = new b.䎢(b.Operator.Value0, text, this, type);
+            item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
           // The expected type becomes the default item at most once, and it is cleared so that it
           // is not added again after the loop.
-          if (builder.aContext.䊽 != null && type == builder.aContext.䊽)
+          if (builder.aContext.ExpectedType != null && type == builder.aContext.ExpectedType)
           {
             if (builder.aResult.DefaultItem == null)
               builder.aResult.DefaultItem = item;
-            builder.aContext.䊽 = null;
+            builder.aContext.ExpectedType = null;
           }
           if (qualifier != null)
           {
-            item.ᆶ = qualifier + "." + item.Name;
+            item.FullName = qualifier + "." + item.Name;
             item.Name = item.Name + " (" + qualifier + ")";
           }
           builder.aResult.Add(item, false);
-          item.ᆭ = type;
-          item.ᆮ = type.ᆷ;
+          item.Symbol = type;
+          item.InsertText = type.Name;
         }
       }
       if (attributeMode == default(䎠))
@@ -401,20 +401,20 @@ namespace a
       }
       // Here the expected type was not met in the registry loop, so it is added explicitly and
       // made the default if no default has been set yet.
-      if (builder.aContext.䊽 != null)
+      if (builder.aContext.ExpectedType != null)
       {
-        type = builder.aContext.䊽;
+        type = builder.aContext.ExpectedType;
         text = this.FormatContextTypeName(builder.aContext, type);
         if (type.IsEnum)
-          item = new b.䎢(b.Operator.Value18, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value18, text, this, type);
         else if (type.IsValueType)
-          item = new b.䎢(b.Operator.Value108, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value108, text, this, type);
         else if (type.IsInterface)
-          item = new b.䎢(b.Operator.Value48, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value48, text, this, type);
         else
-          item = new b.䎢(b.Operator.Value0, text, this, type);
+          item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
         builder.aResult.Add(item, false);
-        item.ᆭ = type;
+        item.Symbol = type;
         if (builder.aResult.DefaultItem == null)
           builder.aResult.DefaultItem = item;
       }
@@ -424,20 +424,20 @@ namespace a
         current = builder.aContext.Scope;
         // With nothing typed, the generic parameters of the enclosing type and of the member are
         // offered. If no member generics exist, the method header's generic arguments are used.
-        if (builder.aContext.Scope != null && builder.aContext.Scope.ᆸ > 0)
+        if (builder.aContext.Scope != null && builder.aContext.Scope.GenericParameterCount > 0)
         {
-          for (int i = 0; i < builder.aContext.Scope.ᆸ; ++i)
+          for (int i = 0; i < builder.aContext.Scope.GenericParameterCount; ++i)
           {
-            type = builder.aContext.Scope.ᆹ(i);
-            builder.aResult.Add(new b.䎢(b.Operator.ᵾ, type.ᆷ, this, type), false);
+            type = builder.aContext.Scope.GetGenericParameter(i);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.Name, this, type), false);
           }
         }
-        if (builder.aContext.Member != null && builder.aContext.Member.ᆸ > 0)
+        if (builder.aContext.Member != null && builder.aContext.Member.GenericParameterCount > 0)
         {
-          for (int i = 0; i < builder.aContext.Member.ᆸ; ++i)
+          for (int i = 0; i < builder.aContext.Member.GenericParameterCount; ++i)
           {
-            type = builder.aContext.Member.ᆹ(i);
-            builder.aResult.Add(new b.䎢(b.Operator.ᵾ, type.ᆷ, this, type), false);
+            type = builder.aContext.Member.GetGenericParameter(i);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.Name, this, type), false);
           }
         }
         else
@@ -471,31 +471,31 @@ namespace a
           {
             foreach (TypeReference nested in nestedTypes)
             {
-              if (ڄ.ڇ.Ꮗ(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
+              if (ڄ.Helpers.Ꮗ(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
-                text = nested.ᆷ;
+                text = nested.Name;
                 if (text.IndexOf('`') >= 0)
                 {
                   text = text.Substring(0, text.IndexOf('`')) + "<";
                   // A nested type also carries its outer type's generic parameters, so only the
                   // ones past the outer count are listed. Three on the nested type and one on the
                   // outer type give two names.
-                  for (int i = 0; i < nested.ᆸ - current.ᆸ; ++i)
+                  for (int i = 0; i < nested.GenericParameterCount - current.GenericParameterCount; ++i)
                   {
                     if (i != 0)
                       text += ",";
-                    text += ((TypeReference) nested.ᆹ(current.ᆸ + i)).ᆷ;
+                    text += ((TypeReference) nested.GetGenericParameter(current.GenericParameterCount + i)).Name;
                   }
                   text += ">";
                 }
                 if (nested.IsEnum)
-                  builder.aResult.Add(new b.䎢(b.Operator.Value18, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value18, text, this, nested), false);
                 else if (nested.IsValueType)
-                  builder.aResult.Add(new b.䎢(b.Operator.Value108, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value108, text, this, nested), false);
                 else if (nested.IsInterface)
-                  builder.aResult.Add(new b.䎢(b.Operator.Value48, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value48, text, this, nested), false);
                 else
-                  builder.aResult.Add(new b.䎢(b.Operator.Value0, text, this, nested), false);
+                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value0, text, this, nested), false);
               }
             }
           }
@@ -600,7 +600,7 @@ namespace a
     public List<TypeReference> GetTypesInNamespace(string namespaceName)
     {
       List<TypeReference> types;
-      string text = ڄ.ڇ.ڣ(namespaceName);
+      string text = ڄ.Helpers.ڣ(namespaceName);
       types = new List<TypeReference>();
       // This enumeration takes no lock, so callers must hold it while the registry may change.
       if (this.ᐟ != null)
@@ -624,32 +624,32 @@ namespace a
         text = ((ڄ.ᄓ) member).__n0f13580e8ceb19f112cc8606;
         // A name that matches a keyword, compared in normalised form, is escaped with "&" so the
         // signature stays parseable.
-        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text)))
+        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text)))
           text = "&" + text;
         builder.Append(text);
       }
-      if (((ڄ.ᄢ) member).ᇠ > 0)
+      if (((ڄ.MethodSymbol) member).ParameterCount > 0)
       {
         builder.Append('(');
-        for (int i = 0; i < ((ڄ.ᄢ) member).ᇠ; ++i)
+        for (int i = 0; i < ((ڄ.MethodSymbol) member).ParameterCount; ++i)
         {
           if (i != 0)
             builder.Append("; ");
-          ڄ.ᄠ parameter = ((ڄ.ᄢ) member).ᇡ(i);
+          ڄ.ParameterSymbol parameter = ((ڄ.MethodSymbol) member).GetParameter(i);
           text = ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
-          if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text)))
+          if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text)))
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
-          while (i + 1 < ((ڄ.ᄢ) member).ᇠ && OverloadResolver.ذ(((ڄ.ᄢ) member).ᇡ(i + 1).ৼ, parameter.ৼ, true) && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇣ == parameter.ᇣ && ((ڄ.ᄢ) member).ᇡ(i + 1).ᇢ == parameter.ᇢ)
+          while (i + 1 < ((ڄ.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((ڄ.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((ڄ.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((ڄ.MethodSymbol) member).GetParameter(i + 1).ᇢ == parameter.ᇢ)
           {
-            parameter = ((ڄ.ᄢ) member).ᇡ(++i);
+            parameter = ((ڄ.MethodSymbol) member).GetParameter(++i);
             if (b.KeywordRegistry.ᆽ.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))
               text += ", &" + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
             else
               text = text + ", " + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
           }
-          switch (parameter.ᇣ)
+          switch (parameter.Modifier)
           {
             case ڄ.ᄣ._var:
               builder.Append("var ");
@@ -663,10 +663,10 @@ namespace a
               break;
           }
           builder.Append(text);
-          if (parameter.ৼ != null)
+          if (parameter.Type != null)
           {
             builder.Append(": ");
-            string text1 = this.FormatContextTypeName(context, base.ᇤ(type, parameter.ৼ));
+            string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, parameter.Type));
             string text2;
             // Only the first segment of a dotted type name is tested against the keywords, but the
             // "&" is put before the whole name.
@@ -674,7 +674,7 @@ namespace a
               text2 = text1.Substring(0, text1.IndexOf('.'));
             else
               text2 = text1;
-            if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text2)))
+            if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text2)))
               text1 = "&" + text1;
             builder.Append(text1);
           }
@@ -682,16 +682,16 @@ namespace a
         builder.Append(')');
       }
       // A return type is appended after the parameter list, even when there are no parameters.
-      if (((ڄ.ᄢ) member).ᇥ.ৼ != null)
+      if (((ڄ.MethodSymbol) member).Result.Type != null)
       {
         builder.Append(": ");
-        string text1 = this.FormatContextTypeName(context, base.ᇤ(type, ((ڄ.ᄢ) member).ᇥ.ৼ));
+        string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, ((ڄ.MethodSymbol) member).Result.Type));
         string text2;
         if (text1.IndexOf('.') >= 0)
           text2 = text1.Substring(0, text1.IndexOf('.'));
         else
           text2 = text1;
-        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(text2)))
+        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text2)))
           text1 = "&" + text1;
         builder.Append(text1);
       }

@@ -34,7 +34,7 @@ namespace a
 							for (i = 0, last = (link.Node as b.IndexerDeclaration).ParameterCount - 1; i <= last; i++)
 							{
 								declaration = (link.Node as b.IndexerDeclaration).GetParameter(i);
-								context.Items.Add(new ParameterItem(declaration, context.Document, i, context.Member, context.Scope, this));
+								context.Items.Add(new ParameterElement(declaration, context.Document, i, context.Member, context.Scope, this));
 							}
 						}
 						break;
@@ -45,7 +45,7 @@ namespace a
 							{
 								declaration = (link.Node as b.VariableStatement).Variables.GetItem(i);
 								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-									context.Items.Add(new ParameterItem(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
+									context.Items.Add(new ParameterElement(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
 								// DeclaredType is overwritten for every declaration, so after the
 								// loop it holds the type from the last one processed.
 								context.DeclaredType = ResolveType((Member)context.Member, context.Scope, context.Document, (link.Node as b.VariableStatement).TypeSpec);
@@ -59,7 +59,7 @@ namespace a
 							{
 								declaration = (link.Node as b.MethodDeclaration).Signature.Parameters.GetItem(i);
 								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-									context.Items.Add(new ParameterItem(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
+									context.Items.Add(new ParameterElement(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
 							}
 						}
 						if ((link.Node as b.MethodDeclaration).VarSections != null)
@@ -75,7 +75,7 @@ namespace a
 									// visible yet.
 									if (local.GetEndPoint(true) > end) break;
 									for (nameIndex = 0, nameLast = local.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-										context.Items.Add(new LocalVariableItem(this, context, local, nameIndex));
+										context.Items.Add(new IdentifierSymbol(this, context, local, nameIndex));
 								}
 							}
 						}
@@ -87,7 +87,7 @@ namespace a
 								foreach (b.ConstDeclaration constant in clause.Constants)
 								{
 									if (constant.GetEndPoint(true) > end) break;
-									context.Items.Add(new ConstantItem(constant, null, this, context, context.Document));
+									context.Items.Add(new ConstantReference(constant, null, this, context, context.Document));
 								}
 							}
 						}
@@ -98,7 +98,7 @@ namespace a
 							foreach (b.MethodDeclaration method in (link.Node as b.MethodDeclaration).NestedMethods)
 							{
 								if (method.GetStartPoint() > end) break;
-								context.Items.Add(new MethodItem(method, context.Scope, context.Document, this));
+								context.Items.Add(new MethodElement(method, context.Scope, context.Document, this));
 							}
 						}
 						break;
@@ -109,7 +109,7 @@ namespace a
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
 					case b.MessageCode.Block: case b.MessageCode.TryBlock: case b.MessageCode.ExceptBlock:
@@ -119,12 +119,12 @@ namespace a
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
 					case b.MessageCode.ExceptionHandler:
 						if ((link.Node as b.ExceptionHandler).Identifier != null)
-							context.Items.Add(new VariableItem(this, context, new b.LoopVariable { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
+							context.Items.Add(new TypeReferenceSymbol(this, context, new b.LoopVariable { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
 						break;
 					case b.MessageCode.Value169:
 						// A limit of Int32.MaxValue means no cursor node was given; loop variables
@@ -143,7 +143,7 @@ namespace a
 									{
 										// With two loop variables, the second is typed as Int32
 										// whenever no type is declared.
-										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = Int32Type });
+										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = Int32Type });
 										else
 										{
 											TypeReference elementType = GetExpressionType(context, (link.Node as b.Statement).Expression, null);
@@ -154,13 +154,13 @@ namespace a
 												// taking its single type argument; if none is found,
 												// Object is used.
 												elementType = FindGenericImplementation(GenericEnumerableType, elementType);
-												if (elementType is GenericTypeSymbol) elementType = (elementType as GenericTypeSymbol).TypeArguments[0];
+												if (elementType is GenericInstance) elementType = (elementType as GenericInstance).TypeArguments[0];
 												else elementType = null;
 											}
-											context.Items.Add(new VariableItem(this, context, variable) { ResolvedType = elementType ?? ObjectType });
+											context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = elementType ?? ObjectType });
 										}
 									}
-									else context.Items.Add(new VariableItem(this, context, variable));
+									else context.Items.Add(new TypeReferenceSymbol(this, context, variable));
 								}
 							}
 						}
@@ -169,9 +169,9 @@ namespace a
 							// Without explicit loop variables, a foreach over a query whose range
 							// is not named exposes that range identifier as a variable of the
 							// query's result type.
-							var query = EvaluateExpression(context, (link.Node as b.Statement).Expression) as QueryValue;
+							var query = ResolveExpressionType(context, (link.Node as b.Statement).Expression) as QueryValue;
 							if (query != null && !query.Range.IsNamed)
-								context.Items.Add(new VariableItem(this, context, query.Range.Identifier, query.ResultType));
+								context.Items.Add(new TypeReferenceSymbol(this, context, query.Range.Identifier, query.ResultType));
 						}
 						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
 						{
@@ -179,7 +179,7 @@ namespace a
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
-								context.Items.Add(new LocalVariableItem(this, context, statement.Declaration, nameIndex));
+								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
 				}
@@ -197,8 +197,8 @@ namespace a
 			if (query == null) return null;
 			var range = new QueryRange();
 			range.Identifier = query.Modifiers.Text;
-			range.Name = NameUtils.Normalize(range.Identifier);
-			range.Value = EvaluateExpression(context, query.Expression);
+			range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
+			range.Value = ResolveExpressionType(context, query.Expression);
 			if (range.Value == null) return null;
 			var lastNode = (b.SyntaxNode)null;
 			TypeReference resultType, castType;
@@ -221,12 +221,12 @@ namespace a
 				switch (((b.ParseNode)clause).NodeType)
 				{
 					case b.MessageCode.Value193:
-						var source = EvaluateExpression(context, (clause as b.JoinClause).Expression);
+						var source = ResolveExpressionType(context, (clause as b.JoinClause).Expression);
 						if (source == null || source.ValueKind == ڄ.ValueKind.Unresolved) { return source; }
 						var joined = new QueryRange();
 						joined.Value = source;
 						joined.Identifier = (clause as b.JoinClause).Modifiers.Text;
-						joined.Name = NameUtils.Normalize(joined.Identifier);
+						joined.Name = ڄ.Helpers.ToUpperFast(joined.Identifier);
 						// A join with an into name maps to GroupJoin, otherwise to Join. Both take
 						// the inner source, the outer and inner key selectors, and a result
 						// selector that names the joined range.
@@ -243,7 +243,7 @@ namespace a
 						// From starts a new unnamed range under the clause's own identifier.
 						range.IsNamed = false;
 						range.Identifier = (clause as b.FromClause).Modifiers.Text;
-						range.Name = NameUtils.Normalize(range.Identifier);
+						range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
 						lastNode = (clause as b.FromClause).Expression;
 						break;
 					case b.MessageCode.Value195:
@@ -272,7 +272,7 @@ namespace a
 						if ((clause as b.SelectClause).IntoName != null)
 						{
 							range.Identifier = (clause as b.SelectClause).IntoName.GetString(false);
-							range.Name = NameUtils.Normalize(range.Identifier);
+							range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
 					case b.MessageCode.Value199:
@@ -288,7 +288,7 @@ namespace a
 						if ((clause as b.GroupByClause).IntoName != null)
 						{
 							range.Identifier = (clause as b.GroupByClause).IntoName.Text;
-							range.Name = NameUtils.Normalize(range.Identifier);
+							range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
 					case b.MessageCode.Value200:
@@ -296,12 +296,12 @@ namespace a
 						// IsConstant picks the predicate form, SkipWhile, over the count form,
 						// Skip; the take clause follows the same rule.
 						if ((clause as b.SkipClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "SKIPWHILE", "SkipWhile", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.SkipClause).ValueExpr) });
-						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new ڄ.ExpressionNode[] { EvaluateExpression(context, (clause as b.SkipClause).ValueExpr) });
+						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new ڄ.ExpressionNode[] { ResolveExpressionType(context, (clause as b.SkipClause).ValueExpr) });
 						break;
 					case b.MessageCode.Value201:
 						lastNode = (clause as b.TakeClause).TypeName;
 						if ((clause as b.TakeClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "TAKEWHILE", "TakeWhile", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.TakeClause).TypeName) });
-						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new ڄ.ExpressionNode[] { EvaluateExpression(context, (clause as b.TakeClause).TypeName) });
+						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new ڄ.ExpressionNode[] { ResolveExpressionType(context, (clause as b.TakeClause).TypeName) });
 						break;
 					case b.MessageCode.Value202:
 						range.Value = CallQueryMethod(context, range.Value, "REVERSE", "Reverse", null, null);
@@ -324,7 +324,7 @@ namespace a
 			if (range.Value != null && range.Value.ValueKind == ڄ.ValueKind.Unresolved && lastNode != null && (object)context.CurrentLink.Node == (object)lastNode) return null;
 			else
 			{
-				resultType = GetValueType(null, range.Value);
+				resultType = GetArgumentType(null, range.Value);
 				// If the final type cannot be determined, the raw value is returned unwrapped
 				// rather than as a QueryValue.
 				if (resultType == null) return range.Value;
@@ -339,7 +339,7 @@ namespace a
 		/// </summary>
 		internal ڄ.ExpressionNode CallQueryMethod(SymbolContext context, ڄ.ExpressionNode source, string methodName, string displayName, TypeReference[] genericArguments, ڄ.ExpressionNode[] arguments)
 		{
-			var sourceType = GetValueType(null, source); if (sourceType == null) return null;
+			var sourceType = GetArgumentType(null, source); if (sourceType == null) return null;
 			var methods = new MethodList();
 			var argumentSet = new ڄ.ArgumentList();
 			// A null argument array counts as zero arguments; last becomes -1 and the loop does
@@ -347,11 +347,11 @@ namespace a
 			for (int index = 0, last = (arguments == null ? 0 : arguments.Length) - 1; index <= last; index++) argumentSet.AddArgument().Value = arguments[index];
 			if ((genericArguments == null ? 0 : genericArguments.Length) > 0) argumentSet.GenericArguments = new List<TypeReference>(genericArguments);
 			sourceType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, sourceType), methodName, methods);
-			resolutionContext.Tag = context;
+			MatchContext.Tag = context;
 			// Extension methods are searched only when the type itself has no method of that name.
 			// The source is then inserted as the first argument, to act as the extension receiver.
 			if (methods.Count == 0 && context.Document?.GetSymbolTable(true) != null) { argumentSet.InsertArgument(0).Value = source; context.Document.GetSymbolTable(true).FindExtensionMethods(methodName, methods); }
-			FindBestMatch(null, displayName, resolutionContext, sourceType, methods, argumentSet);
+			FindBestMatch(null, displayName, MatchContext, sourceType, methods, argumentSet);
 			if (methods.Count == 0) return new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.ErrQueryMethodNotFound(displayName));
 			// The first remaining candidate after FindBestMatch is the one whose return type is
 			// used.

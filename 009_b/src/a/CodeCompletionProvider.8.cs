@@ -67,34 +67,34 @@ namespace a
                     case b.BinaryOperator.Add:
                         // Adding an integer to an unmanaged pointer, or to a type of kind 203,
                         // keeps the left type. Pointer arithmetic does not widen to an integer.
-                        if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) || ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል)))
+                        if ((leftType.IsUnmanagedPtr && ڄ.Helpers.ڤ(rightType.TypeCode)) || ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode)))
                         {
                             resultType = leftType;
                         }
-                        else if (((leftType.ል == 203) && (rightType.ል == 203)) && ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                        else if (((leftType.TypeCode == 203) && (rightType.TypeCode == 203)) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        else if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             // Two integer operands get the common type chosen by the base class,
                             // rather than the left type.
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
                             // For two floating operands, the left type wins when the ڥ check holds
                             // on it; otherwise the right type is used.
-                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
                             }
                             resultType = rightType;
                         }
-                        else if ((leftType.ል == 13) || (leftType.ል == 2))
+                        else if ((leftType.TypeCode == 13) || (leftType.TypeCode == 2))
                         {
-                            if ((rightType.ል == 13) || (rightType.ል == 2))
+                            if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
                                 resultType = this.Ꮲ;
                             }
@@ -102,21 +102,21 @@ namespace a
                         break;
 
                     case b.BinaryOperator.Subtract:
-                        if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        if ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.IsUnmanagedPtr && ڄ.ڇ.ڤ(rightType.ል)) && (op == b.BinaryOperator.Subtract))
+                        else if ((leftType.IsUnmanagedPtr && ڄ.Helpers.ڤ(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        else if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
-                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                             }
@@ -130,15 +130,15 @@ namespace a
                     case b.BinaryOperator.Multiply:
                     case b.BinaryOperator.Divide:
                     case b.BinaryOperator.Modulus:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
                         // This is a separate if, not else-if. When both integer and floating tests
                         // hold, the floating result overwrites the integer one.
-                        if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
-                            if (ڄ.ڇ.ڥ(leftType.ል))
+                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -148,7 +148,7 @@ namespace a
                         break;
 
                     case b.BinaryOperator.IntegerDivide:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
@@ -158,7 +158,7 @@ namespace a
                     // count does not affect the result.
                     case b.BinaryOperator.ShiftLeft:
                     case b.BinaryOperator.ShiftRight:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
@@ -167,19 +167,19 @@ namespace a
                     case b.BinaryOperator.And:
                     case b.BinaryOperator.Or:
                     case b.BinaryOperator.Xor:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if ((leftType == rightType) && (leftType.ል == 203))
+                        else if ((leftType == rightType) && (leftType.TypeCode == 203))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.ል == 203) && ڄ.ڇ.ڤ(rightType.ል))
+                        else if ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((rightType.ል == 203) && ڄ.ڇ.ڤ(leftType.ል))
+                        else if ((rightType.TypeCode == 203) && ڄ.Helpers.ڤ(leftType.TypeCode))
                         {
                             resultType = rightType;
                         }
@@ -193,29 +193,29 @@ namespace a
                     case b.BinaryOperator.Greater:
                     case b.BinaryOperator.LessOrEqual:
                     case b.BinaryOperator.GreaterOrEqual:
-                        if (ڄ.ڇ.ڤ(leftType.ል) && ڄ.ڇ.ڤ(rightType.ል))
+                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
                         {
                             // Ordering between integers is accepted when the two Ꮍ values match or
                             // the two Ꮎ values differ.
-                            if ((ڄ.ڇ.Ꮍ(leftType.ል) == ڄ.ڇ.Ꮍ(rightType.ል)) || (ڄ.ڇ.Ꮎ(leftType.ል) != ڄ.ڇ.Ꮎ(rightType.ል)))
+                            if ((ڄ.Helpers.Ꮍ(leftType.TypeCode) == ڄ.Helpers.Ꮍ(rightType.TypeCode)) || (ڄ.Helpers.Ꮎ(leftType.TypeCode) != ڄ.Helpers.Ꮎ(rightType.TypeCode)))
                             {
                                 resultType = this.Ꮶ;
                             }
                         }
-                        else if (ڄ.ڇ.ڦ(leftType.ል) && ڄ.ڇ.ڦ(rightType.ል))
+                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
                         {
                             resultType = this.Ꮶ;
                         }
-                        else if ((leftType.ል == 203) && (rightType.ል == 203))
+                        else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203))
                         {
-                            if (ڄ.OverloadResolver.ذ(leftType, rightType, false))
+                            if (ڄ.OverloadResolver.Compare(leftType, rightType, false))
                             {
                                 resultType = this.Ꮶ;
                             }
                         }
-                        else if ((leftType.ል == 13) || (leftType.ል == 2))
+                        else if ((leftType.TypeCode == 13) || (leftType.TypeCode == 2))
                         {
-                            if ((rightType.ል == 13) || (rightType.ል == 2))
+                            if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
                                 resultType = this.Ꮶ;
                             }
@@ -225,9 +225,9 @@ namespace a
                     case b.BinaryOperator.Equal:
                     case b.BinaryOperator.NotEqual:
                         // Equality needs either side to be assignable to the other. It is refused
-                        // when either side is a CompilerDirective, and for two value types whose ል
+                        // when either side is a CompilerDirective, and for two value types whose TypeCode
                         // is -1.
-                        if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.ል == -1))))
+                        if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
                         {
                             resultType = this.Ꮶ;
                         }
@@ -235,24 +235,24 @@ namespace a
 
                     case b.BinaryOperator.Is:
                     case b.BinaryOperator.IsNot:
-                        return new 䋺(this.Ꮶ);
+                        return new TypedValue(this.Ꮶ);
 
                     case b.BinaryOperator.As:
                         // An As with no right operand gives an error item instead of a type.
                         if (right == null)
                         {
-                            return new 䋻(Resources.ᯢ(right));
+                            return new ErrorValue(Resources.ᯢ(right));
                         }
                         // When the right operand is an error item, the type carried inside it is
                         // used so completion can continue.
                         if (right.ValueKind == ڄ.ValueKind.tyError)
                         {
-                            return new 䋺((right as ڄ.__n34bedc56cb42c70739a6d09e).ԛ);
+                            return new TypedValue((right as ڄ.__n34bedc56cb42c70739a6d09e).ԛ);
                         }
-                        return new 䋺(rightType);
+                        return new TypedValue(rightType);
 
                     case b.BinaryOperator.In:
-                        return new 䋺(this.Ꮶ);
+                        return new TypedValue(this.Ꮶ);
 
                     // Coalesce gives back the left operand unchanged, including any nullable
                     // wrapper that was removed earlier.
@@ -267,7 +267,7 @@ namespace a
                 ڄ.ArgumentList arguments = new ڄ.ArgumentList();
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new 䋺(leftType);
+                    arguments.ݯ().ո = new TypedValue(leftType);
                 }
                 else
                 {
@@ -275,7 +275,7 @@ namespace a
                 }
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new 䋺(rightType);
+                    arguments.ݯ().ո = new TypedValue(rightType);
                 }
                 else
                 {
@@ -287,20 +287,20 @@ namespace a
                     // The left operand's operators are searched first; the right operand's are
                     // searched only when no left overload survives matching.
                     leftType.GetBinOperators(op, operators);
-                    㿰.ݩ = context;
-                    base.FindBestMatch(null, null, 㿰, leftType, operators, arguments);
+                    MatchContext.ݩ = context;
+                    base.FindBestMatch(null, null, MatchContext, leftType, operators, arguments);
                     if (operators.Count > 0)
                     {
-                        resultType = base.ᇤ(leftType, arguments.ᗩ, operators.ᇑ(0).ᇥ.ৼ);
+                        resultType = base.InstantiateGenerics(leftType, arguments.ᗩ, operators.GetItem(0).Result.Type);
                     }
                     else
                     {
                         rightType.GetBinOperators(op, operators);
-                        㿰.ݩ = context;
-                        base.FindBestMatch(null, null, 㿰, rightType, operators, arguments);
+                        MatchContext.ݩ = context;
+                        base.FindBestMatch(null, null, MatchContext, rightType, operators, arguments);
                         if (operators.Count > 0)
                         {
-                            resultType = base.ᇤ(rightType, arguments.ᗩ, operators.ᇑ(0).ᇥ.ৼ);
+                            resultType = base.InstantiateGenerics(rightType, arguments.ᗩ, operators.GetItem(0).Result.Type);
                         }
                     }
                 }
@@ -311,27 +311,27 @@ namespace a
                 {
                     // A nullable result is rebuilt by wrapping the result type with ᏻ, the same
                     // way the operands were unwrapped.
-                    result = new 䋺(new ڄ.ArrayTypeWrapper(this, base.ᏻ, resultType));
+                    result = new TypedValue(new ڄ.NullableType(this, base.ᏻ, resultType));
                     return result;
                 }
-                result = new 䋺(resultType);
+                result = new TypedValue(resultType);
                 return result;
             }
-            result = new 䋻(Resources.ᰁ(base.գ(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.գ(null, right)));
+            result = new ErrorValue(Resources.ᰁ(base.GetTypeName(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.GetTypeName(null, right)));
             return result;
         }
 
         /// <summary>
         /// Resolves a node's type. An anonymous method is resolved against the expected delegate in
-        /// context.䊽, and a result stored in context.䊻 takes priority. Outside a parameter list,
+        /// context.ExpectedType, and a result stored in context.䊻 takes priority. Outside a parameter list,
         /// only meta-type results are kept; any other result becomes null.
         /// </summary>
         internal ڄ.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
         {
             ڄ.ExpressionNode result = 䀹(context, node);
-            if (((result != null) && (result.ValueKind == ڄ.ValueKind.tyAnonymousMethod)) && (context.䊽 != null))
+            if (((result != null) && (result.ValueKind == ڄ.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
             {
-                ResolveAnonymousMethod(context, context.䊽, null, result as 䌻, null);
+                ResolveAnonymousMethod(context, context.ExpectedType, null, result as b.LambdaExpression, null);
                 if (context.䊻 != null) return context.䊻;
             }
             if (context.䊻 != null)
@@ -363,8 +363,8 @@ namespace a
             IList<ڄ.TypeReference> originalArgs = genericArgs;
             for (int i = 0; i < members.Count; i++)
             {
-                ڄ.Member member = members.ᇑ(i);
-                if ((typeArgs != null) && (member.ᆸ != typeArgs.Units.Count))
+                ڄ.Member member = members.GetItem(i);
+                if ((typeArgs != null) && (member.GenericParameterCount != typeArgs.Units.Count))
                 {
                     continue;
                 }
@@ -375,23 +375,23 @@ namespace a
                 // kept.
                 for (int k = 0; k < i; k++)
                 {
-                    ڄ.Member other = members.ᇑ(k);
+                    ڄ.Member other = members.GetItem(k);
                     ڄ.TypeReference otherOwner = base.ᑷ(type, (ڄ.ᄐ)other);
-                    if (other.ᇠ != member.ᇠ)
+                    if (other.ParameterCount != member.ParameterCount)
                     {
                         continue;
                     }
-                    if ((typeArgs != null) && (other.ᆸ != typeArgs.Units.Count))
+                    if ((typeArgs != null) && (other.GenericParameterCount != typeArgs.Units.Count))
                     {
                         continue;
                     }
-                    if (!ڄ.OverloadResolver.ذ(base.ᇤ(owner, null, member.ᇥ.ৼ), base.ᇤ(otherOwner, null, other.ᇥ.ৼ), true))
+                    if (!ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.Result.Type), base.InstantiateGenerics(otherOwner, null, other.Result.Type), true))
                     {
                         continue;
                     }
-                    for (int p = 0; p < member.ᇠ; p++)
+                    for (int p = 0; p < member.ParameterCount; p++)
                     {
-                        if ((member.ᇡ(p).ᇣ != other.ᇡ(p).ᇣ) || !ڄ.OverloadResolver.ذ(base.ᇤ(owner, null, member.ᇡ(p).ৼ), base.ᇤ(otherOwner, null, other.ᇡ(p).ৼ), true))
+                        if ((member.GetParameter(p).Modifier != other.GetParameter(p).Modifier) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.GetParameter(p).Type), base.InstantiateGenerics(otherOwner, null, other.GetParameter(p).Type), true))
                         {
                             other = null;
                             break;
@@ -413,24 +413,24 @@ namespace a
                 // For an extension method with no explicit generic arguments, they are inferred by
                 // matching the first parameter against the receiver type. Members that do not
                 // match are skipped.
-                if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ᇠ > 0))
+                if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ParameterCount > 0))
                 {
                     genericArgs = new List<ڄ.TypeReference>();
-                    for (int k = 0; k < member.ᆸ; k++)
+                    for (int k = 0; k < member.GenericParameterCount; k++)
                     {
                         genericArgs.Add(null);
                     }
-                    if (!base.س(member.ᇡ(0).ৼ, type, genericArgs))
+                    if (!base.س(member.GetParameter(0).Type, type, genericArgs))
                     {
                         continue;
                     }
                 }
                 // The extension receiver is hidden from the hint, so parameters are shifted by
                 // one. For example, a three-parameter extension shows two.
-                b.ᄃ[] parameters = new b.ᄃ[member.ᇠ - (isExtension ? 1 : 0)];
+                b.ParameterSignature[] parameters = new b.ParameterSignature[member.ParameterCount - (isExtension ? 1 : 0)];
                 for (int j = 0; j < parameters.Length; j++)
                 {
-                    ڄ.ᄠ parameter = member.ᇡ(j + (isExtension ? 1 : 0));
+                    ڄ.ParameterSymbol parameter = member.GetParameter(j + (isExtension ? 1 : 0));
                     sb.Length = 0;
                     if (parameter.ᇢ)
                     {
@@ -438,7 +438,7 @@ namespace a
                     }
                     else
                     {
-                        switch (parameter.ᇣ)
+                        switch (parameter.Modifier)
                         {
                             case ڄ.ᄣ.ty_Variant:
                                 {
@@ -455,19 +455,19 @@ namespace a
                     }
                     sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
                     sb.Append(": ");
-                    sb.Append(FormatContextTypeName(context, base.ᇤ(type, genericArgs, parameter.ৼ)));
+                    sb.Append(FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, parameter.Type)));
                     ڄ.ConstantValue initializer = parameter.ሎ;
                     if (initializer != null)
                     {
                         sb.Append(" := ");
                         sb.Append(this.䀃(initializer));
                     }
-                    parameters[j] = new b.ᄃ(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
+                    parameters[j] = new b.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
                 }
                 string caption = "";
                 if (member.ᇪ == ڄ.MemberKind.Constructor)
                 {
-                    caption = ڄ.ڇ.գ(type);
+                    caption = ڄ.Helpers.գ(type);
                 }
                 else if (node.NodeType == b.MessageCode.ntMethodImpl)
                 {
@@ -480,13 +480,13 @@ namespace a
                 {
                     caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
                 }
-                b.ᄁ item = new b.ᄁ(caption, ((member.ᇥ.ৼ != null) ? (" : " + FormatContextTypeName(context, base.ᇤ(type, genericArgs, member.ᇥ.ৼ))) : ""), this.䀒(member), parameters);
-                if (member.ᆸ > 0)
+                b.MethodSignature item = new b.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
+                if (member.GenericParameterCount > 0)
                 {
-                    item.䋧 = new List<b.䋬>();
-                    for (int k = 0; k < member.ᆸ; k++)
+                    item.GenericParameters = new List<b.GenericParameterSignature>();
+                    for (int k = 0; k < member.GenericParameterCount; k++)
                     {
-                        item.䋧.Add(new b.䋬(member.ᆹ(k).ᆷ, this.䀒(member.ᆹ(k))));
+                        item.GenericParameters.Add(new b.GenericParameterSignature(member.GetGenericParameter(k).Name, this.䀒(member.GetGenericParameter(k))));
                     }
                 }
                 context.䊿.ݯ(item);
@@ -498,27 +498,27 @@ namespace a
         /// normalised first, and a field is preferred over a property. Returns null when the type
         /// is null or nothing matches; when several properties remain, the first one is used.
         /// </summary>
-        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.AccessLevel visibility, string name)
+        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, string name)
         {
             ڄ.TypeReference result = default(ڄ.TypeReference);
             if (type == null) return result;
-            name = ڄ.ڇ.ڣ(name);
+            name = ڄ.Helpers.ڣ(name);
             if (type.HasVar(visibility, name)) return ((ڄ.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
             ڄ.MethodList values = new ڄ.MethodList();
             type.GetProperties(visibility, name, true, values);
             for (int i = values.Count - 1; i >= 0; i--)
             {
-                if (values.ᇑ(i).ᇠ != 1) values.ᓬ(i);
+                if (values.GetItem(i).ParameterCount != 1) values.ᓬ(i);
             }
             if (values.Count == 0) return null;
-            return values.ᇑ(0).ᇡ(0).ৼ;
+            return values.GetItem(0).GetParameter(0).Type;
         }
 
         /// <summary>
         /// Offers "Name := " items for visible properties, only inside a member-access or
         /// get-message node.
         /// </summary>
-        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.AccessLevel visibility, IDEListItemCollection items)
+        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, IDEListItemCollection items)
         {
             if (context.ᅶ == null)
             {
@@ -537,14 +537,14 @@ namespace a
             int count = (members != null) ? members.Length : 0;
             for (int i = 0; i < count; i++)
             {
-                if (!ڄ.ڇ.Ꮗ(members[i].ሌ, visibility))
+                if (!ڄ.Helpers.Ꮗ(members[i].ሌ, visibility))
                 {
                     continue;
                 }
                 string name = members[i].__n0f13580e8ceb19f112cc8606;
                 // A property name that is a keyword is prefixed with "&" so the inserted text
                 // still parses as an identifier.
-                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.ڇ.ڣ(name)))
+                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(name)))
                 {
                     name = "&" + name;
                 }
@@ -561,15 +561,15 @@ namespace a
 
         /// <summary>
         /// Infers an anonymous method's result from the delegate it is assigned to. A generic type
-        /// compatible with ᐃ is first unwrapped to its first argument. The method fails when the
+        /// compatible with TargetType is first unwrapped to its first argument. The method fails when the
         /// delegate is not a delegate type, the context is null, or the parameter count differs
         /// from Invoke.
         /// </summary>
-        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, 䌻 method, IList<ڄ.TypeReference> genericArgs)
+        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, b.LambdaExpression method, IList<ڄ.TypeReference> genericArgs)
         {
-            if (((this.ᐃ != null) && this.ᐃ.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericTypeSymbol))
+            if (((TargetType != null) && TargetType.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericInstance))
             {
-                delegateType = (delegateType as ڄ.GenericTypeSymbol).ᔍ[0];
+                delegateType = (delegateType as ڄ.GenericInstance).ᔍ[0];
             }
             if (!delegateType.IsDelegate)
             {
@@ -579,18 +579,18 @@ namespace a
             {
                 return false;
             }
-            ڄ.Member invoke = ڄ.OverloadResolver.ᒛ(base.ᇤ(owner, genericArgs, delegateType));
-            if ((invoke == null) || (invoke.ᇠ != method.䌦.ᆗ.Count))
+            ڄ.Member invoke = ڄ.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
+            if ((invoke == null) || (invoke.ParameterCount != method.䌦.ᆗ.Count))
             {
                 return false;
             }
-            ڄ.TypeReference resolvedDelegate = base.ᇤ(owner, genericArgs, delegateType);
-            䎥[] locals = new 䎥[method.䌦.ᆗ.Count];
+            ڄ.TypeReference resolvedDelegate = base.InstantiateGenerics(owner, genericArgs, delegateType);
+            LocalVariable[] locals = new LocalVariable[method.䌦.ᆗ.Count];
             // Parameters are typed from Invoke and added as temporary locals. Every exit after
             // this point removes them in reverse order, so later lookups do not see them.
             for (int i = 0; i < method.䌦.ᆗ.Count; i++)
             {
-                locals[i] = new 䎥(this, context, method.䌦.ᆗ[i].sb, base.ᇤ(resolvedDelegate, invoke.ᇡ(i).ৼ));
+                locals[i] = new LocalVariable(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
                 context.䊺.Add(locals[i]);
             }
             b.SyntaxNode node = null;
@@ -613,13 +613,13 @@ namespace a
                 }
                 return false;
             }
-            ڄ.TypeReference targetType = base.ᇤ(owner, genericArgs, delegateType);
+            ڄ.TypeReference targetType = base.InstantiateGenerics(owner, genericArgs, delegateType);
             ڄ.TypeReference genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
-            if (invoke.ᇥ.ৼ != null)
+            if (invoke.Result.Type != null)
             {
                 // Unifying the declared return type with the body result fills genericArgs in
                 // place, and the caller reads it from there.
-                base.س(base.ᇤ(targetType, null, invoke.ᇥ.ৼ), genericResult, genericArgs);
+                base.س(base.InstantiateGenerics(targetType, null, invoke.Result.Type), genericResult, genericArgs);
             }
             method.䌼 = genericResult;
             bool flag = true;

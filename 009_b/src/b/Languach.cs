@@ -35,31 +35,31 @@ namespace b
 					AddToken(closeBracket);
 					// Each bracket records the other in Matches, so either end can find its
 					// partner.
-					closeBracket.Matches.AddChild(openBracket);
-					openBracket.Matches.AddChild(closeBracket);
+					closeBracket.Matches.Add(openBracket);
+					openBracket.Matches.Add(closeBracket);
 				} else {
 					// Returning here leaves IsComplete false, marking the list as unterminated.
-					AddExpectedError(Tokens.TokenKind.Greater, ErrorPlacement.Value1);
+					ReportExpected(Tokens.TokenKind.Greater, MessageSeverity.Value1);
 					return;
 				}
 			} else while(true) {
 				unit = new TypeParameterNode(Parser);
 				// Each parameter is added both to Units and to the child nodes, so Units.Count
 				// equals the number of parameters parsed.
-				units.AddChild(unit);
+				units.Add(unit);
 				AddChild(unit);
 				if (Parser.PeekKind() == Tokens.TokenKind.Greater) {
 					closeBracket = new AngleBracketNode(Parser, Parser.Current);
 					AddToken(closeBracket);
-					closeBracket.Matches.AddChild(openBracket);
-					openBracket.Matches.AddChild(closeBracket);
+					closeBracket.Matches.Add(openBracket);
+					openBracket.Matches.Add(closeBracket);
 					break;
 				}
 				// Anything other than a comma or '>' after a parameter ends the parse with
 				// IsComplete false; for example "<T U>" reports an expected comma after T.
 				if (Parser.PeekKind() == Tokens.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
 				else {
-					AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
+					ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
 					return;
 				}
 			}
@@ -163,6 +163,11 @@ namespace b
 	/// arguments from every group are collected into Labels in source order.
 	/// </summary>
 	public sealed class ArgumentList : SyntaxNode {
+		private enum ArgumentParseState {
+			Argument,
+			Separator,
+		}
+
 		private SyntaxNode selector;
 		private List<Argument> labels = new List<Argument>();
 
@@ -194,8 +199,8 @@ namespace b
 				if (Parser.PeekKind() == Tokens.TokenKind.CloseParenthesis) {
 					closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
 					AddToken(closeParenthesis);
-					closeParenthesis.Matches.AddChild(openParenthesis);
-					openParenthesis.Matches.AddChild(closeParenthesis);
+					closeParenthesis.Matches.Add(openParenthesis);
+					openParenthesis.Matches.Add(closeParenthesis);
 				} else {
 					// The inner loop alternates between reading an argument and reading a
 					// separator, starting with an argument.
@@ -207,7 +212,7 @@ namespace b
 						// A semicolon or end keyword before ')' means the list was not closed;
 						// parsing stops with an error and no later groups are read.
 						if (kind == Tokens.TokenKind.Semicolon || kind == Tokens.TokenKind.End) {
-							AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
+							AttachNotification(MessageKind.Syntax, Resources.UnterminatedList, MessageSeverity.Value1);
 							return;
 						}
 
@@ -223,14 +228,14 @@ namespace b
 								if (Parser.PeekKind() == Tokens.TokenKind.CloseParenthesis) {
 									closeParenthesis = new ParenthesisNode(Parser, Parser.Current);
 									AddToken(closeParenthesis);
-									closeParenthesis.Matches.AddChild(openParenthesis);
-									openParenthesis.Matches.AddChild(closeParenthesis);
+									closeParenthesis.Matches.Add(openParenthesis);
+									openParenthesis.Matches.Add(closeParenthesis);
 									done = true;
 								} else if (Parser.PeekKind() == Tokens.TokenKind.Comma) AddToken(new SeparatorNode(Parser, Parser.Current));
 								else {
 									// Anything but ',' or ')' after an argument is an error and
 									// stops the whole list, including any later groups.
-									AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
+									ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
 									return;
 								}
 
@@ -279,20 +284,20 @@ namespace b
 			if (isVar || isOut) if (Parser.Current.IsKeyword || Parser.PeekKind() == Tokens.TokenKind.Identifier) {
 				expression = new Designator(Parser);
 				AddChild(expression);
-			} else AddError(ErrorCategory.Syntax, Resources.IdentifierExpected, ErrorPlacement.Value1);
+			} else AttachNotification(MessageKind.Syntax, Resources.IdentifierExpected, MessageSeverity.Value1);
 			else {
 				// The next token is peeked before the expression is parsed so that only a single
 				// token followed by an assign is read as a named argument; for "x := 5",
 				// Expression is x and NamedValue is 5.
-				bool named = Parser.PeekNextToken().Kind == Tokens.TokenKind.Assign;
-				expression = ParseNode.Parse(Parser);
+				bool named = Parser.PeekNext().Kind == Tokens.TokenKind.Assign;
+				expression = ParseNode.ParseExpression(Parser);
 				AddChild(expression);
 				// The assign is checked again after parsing, so NamedValue and AssignOperator stay
 				// null if the expression took in more tokens than expected.
 				if (named && Parser.PeekKind() == Tokens.TokenKind.Assign) {
 					assignOperator = new OperatorNode(Parser, Parser.Current);
 					AddToken(assignOperator);
-					namedValue = ParseNode.Parse(Parser);
+					namedValue = ParseNode.ParseExpression(Parser);
 					AddChild(namedValue);
 				}
 			}
@@ -365,6 +370,11 @@ namespace b
 	/// Getter is the lower bound and Setter the upper bound.
 	/// </summary>
 	public class SetConstructor : ParseNode {
+		private enum SetParseState {
+			Expression,
+			Separator,
+		}
+
 		protected override void DoParse() {
 			SetParseState state;
 			bool done;
@@ -373,33 +383,33 @@ namespace b
 			Parser.Next(this);
 			// The in-set-constructor flag is raised for the whole parse and must be cleared on
 			// every exit path, including both error returns, or later parsing would still see it.
-			Parser.Flags = Parser.Flags | ParserFlags.InSetConstructor;
+			Parser.Flags = Parser.Flags | ParserState.InSetConstructor;
 			state = SetParseState.Expression;
 			done = false;
 			BracketNode closeBracket;
 			if (Parser.PeekKind() == Tokens.TokenKind.CloseBracket) {
 				closeBracket = new BracketNode(Parser, Parser.Current);
 				AddToken(closeBracket);
-				closeBracket.Matches.AddChild(openBracket);
-				openBracket.Matches.AddChild(closeBracket);
+				closeBracket.Matches.Add(openBracket);
+				openBracket.Matches.Add(closeBracket);
 			} else {
 				// AtEnd also stops the loop; in that case no closing bracket is recorded and no
 				// error is added here.
 				while (!done && !Parser.AtEnd) {
 					Tokens.TokenKind kind = Parser.PeekKind();
 					if (kind == Tokens.TokenKind.Semicolon || kind == Tokens.TokenKind.End) {
-						AddError(ErrorCategory.Syntax, Resources.UnterminatedList, ErrorPlacement.Value1);
-						Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+						AttachNotification(MessageKind.Syntax, Resources.UnterminatedList, MessageSeverity.Value1);
+						Parser.Flags = Parser.Flags & ~ParserState.InSetConstructor;
 						return;
 					}
 
 					switch (state) {
 						case SetParseState.Expression:
-							ParseNode item = ParseNode.Parse(Parser);
+							ParseNode item = ParseNode.ParseExpression(Parser);
 							AddChild(item);
 							if (Parser.PeekKind() == Tokens.TokenKind.DotDot) {
 								AddToken(new OperatorNode(Parser, Parser.Current));
-								ParseNode upper = ParseNode.Parse(Parser);
+								ParseNode upper = ParseNode.ParseExpression(Parser);
 								AddChild(upper);
 								// The RangeNode is built without a parser and is not added as a
 								// child; only Items holds it, while the bounds themselves are
@@ -418,14 +428,14 @@ namespace b
 							if (Parser.PeekKind() == Tokens.TokenKind.CloseBracket) {
 								closeBracket = new BracketNode(Parser, Parser.Current);
 								AddToken(closeBracket);
-								closeBracket.Matches.AddChild(openBracket);
-								openBracket.Matches.AddChild(closeBracket);
+								closeBracket.Matches.Add(openBracket);
+								openBracket.Matches.Add(closeBracket);
 								done = true;
 							} else if (Parser.PeekKind() == Tokens.TokenKind.Comma) {
 								AddToken(new SeparatorNode(Parser, Parser.Current));
 							} else {
-								AddExpectedError(Tokens.TokenKind.Comma, ErrorPlacement.Value1);
-								Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+								ReportExpected(Tokens.TokenKind.Comma, MessageSeverity.Value1);
+								Parser.Flags = Parser.Flags & ~ParserState.InSetConstructor;
 								return;
 							}
 							state = SetParseState.Expression;
@@ -433,7 +443,7 @@ namespace b
 					}
 				}
 			}
-			Parser.Flags = Parser.Flags & ~ParserFlags.InSetConstructor;
+			Parser.Flags = Parser.Flags & ~ParserState.InSetConstructor;
 		}
 
 		public override string ToString() {

@@ -202,10 +202,10 @@ namespace b
                         data.AppendFormat(CultureInfo.InvariantCulture, " read f{0}", m_Name.LastIdentifier);
                         result[access] = new Configuration.ParseOptions();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "f{0}", m_Name.LastIdentifier);
-                        result[access].DisplayImage = b.EntryKind.Field;
-                        result[access].DisplayScope = ScopeKind.Member;
-                        result[access].DisplayLongText = implemented.ToString();
-                        result[access].DisplayLongDescription = m_ReturnType.GetString(serviceProvider);
+                        result[access].Verbosity = Configuration.Verbosity.Field;
+                        result[access].DefaultVisibility = ScopeKind.Member;
+                        result[access].Declaration = implemented.ToString();
+                        result[access].Signature = m_ReturnType.GetString(serviceProvider);
 
                         break;
 
@@ -213,20 +213,20 @@ namespace b
                         data.AppendFormat(" read Get{0}", m_Name.LastIdentifier);
                         result[access] = new Configuration.ParseOptions();
                         result[access].Label = String.Format(CultureInfo.InvariantCulture, "Get{0}", m_Name.LastIdentifier);
-                        result[access].DisplayImage = b.EntryKind.Method;
-                        result[access].DisplayScope = ScopeKind.Member;
-                        result[access].DisplayLongText = implemented.ToString();
-                        result[access].DisplayDescriptionSelectableText = methods.ToString();
-                        result[access].DisplayLongDescription = dataForViewing.ToString();
-                        result[access].DisplayTypeDescription = m_ReturnType.GetString(serviceProvider);
+                        result[access].Verbosity = Configuration.Verbosity.Method;
+                        result[access].DefaultVisibility = ScopeKind.Member;
+                        result[access].Declaration = implemented.ToString();
+                        result[access].Implementation = methods.ToString();
+                        result[access].Signature = dataForViewing.ToString();
+                        result[access].ResultType = m_ReturnType.GetString(serviceProvider);
 
                         break;
                 }
 
             // Set before the write branch appends the value type, so the property entry never
             // shows the "@type:" suffix.
-            result[0].DisplayLongDescription = dataForViewing.ToString();
-            result[0].DisplayTypeDescription = m_ReturnType.GetString(serviceProvider);
+            result[0].Signature = dataForViewing.ToString();
+            result[0].ResultType = m_ReturnType.GetString(serviceProvider);
 
             if (hasWrite)
                 switch (writeAccess)
@@ -240,14 +240,14 @@ namespace b
                         data.AppendFormat(" write Set{0}", m_Name.LastIdentifier);
                         result[assign] = new Configuration.ParseOptions();
                         result[assign].Label = String.Format(CultureInfo.InvariantCulture, "Set{0}", m_Name.LastIdentifier);
-                        result[assign].DisplayImage = b.EntryKind.Method;
-                        result[assign].DisplayScope = ScopeKind.Member;
-                        result[assign].DisplayLongText = implementedForViewing.ToString();
-                        result[assign].DisplayDescriptionSelectableText = methodsForViewing.ToString();
+                        result[assign].Verbosity = Configuration.Verbosity.Method;
+                        result[assign].DefaultVisibility = ScopeKind.Member;
+                        result[assign].Declaration = implementedForViewing.ToString();
+                        result[assign].Implementation = methodsForViewing.ToString();
                         // This suffix is added after the getter entry has copied dataForViewing,
                         // so only the setter entry shows it.
                         dataForViewing.AppendFormat("@{0}:", m_ReturnType.GetString(serviceProvider));
-                        result[assign].DisplayLongDescription = dataForViewing.ToString();
+                        result[assign].Signature = dataForViewing.ToString();
 
                         break;
                 }
@@ -256,8 +256,8 @@ namespace b
             data.Append(';');
 
             result[0].Label = m_Name.LastIdentifier;
-            result[0].DisplayImage = b.EntryKind.Property;
-            result[0].DisplayLongText = data.ToString();
+            result[0].Verbosity = b.EntryKind.Property;
+            result[0].Declaration = data.ToString();
 
             return result;
         }
@@ -282,17 +282,17 @@ namespace b
             parser.SkipTrivia(this);
             if (parser.CurrentToken.IsIdentifier)
             {
-                m_Name = new QualifiedName(parser, NameKind.Identifier);
+                m_Name = new QualifiedName(parser, QualifiedNameMode.Default);
                 Add(m_Name);
             }
             else if (parser.Peek() == Tokens.TokenKind.Identifier)
             {
-                m_Name = new QualifiedName(parser, NameKind.Identifier);
+                m_Name = new QualifiedName(parser, QualifiedNameMode.Default);
                 AddNext(m_Name);
             }
             else
             {
-                AddExpectedError(Tokens.TokenKind.Identifier, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1);
                 return;
             }
 
@@ -311,15 +311,15 @@ namespace b
                     {
                         BracketNode closeBracket = new BracketNode(parser, parser.CurrentToken);
                         AddNext(closeBracket);
-                        closeBracket.Partners.Add(openBracket);
-                        openBracket.Partners.Add(closeBracket);
+                        closeBracket.Matches.Add(openBracket);
+                        openBracket.Matches.Add(closeBracket);
                         break;
                     }
                     if (parser.Peek() == Tokens.TokenKind.Semicolon)
                         AddNext(new SemicolonNode(parser, parser.CurrentToken));
                     else
                     {
-                        AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
+                        ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                         return;
                     }
                 }
@@ -329,7 +329,7 @@ namespace b
                 AddNext(new ColonNode(parser, parser.CurrentToken));
             else
             {
-                AddExpectedError(Tokens.TokenKind.Colon, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1);
                 return;
             }
 
@@ -349,7 +349,7 @@ namespace b
             }
             else
             {
-                AddExpectedError(Tokens.TokenKind.Semicolon, ErrorSeverity.Value1);
+                ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                 return;
             }
 

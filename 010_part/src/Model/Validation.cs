@@ -41,7 +41,7 @@ namespace ڄ
     /// Finds types by name for the validator (AssemblyImporter does it over the referenced
     /// assemblies).
     /// </summary>
-    public abstract class TypeResolver
+    public abstract partial class TypeResolver
     {
         /// <summary>Finds a type by its upper-case full name; null when there is none.</summary>
         public abstract TypeReference ResolveType(string name);
@@ -140,7 +140,7 @@ namespace ڄ
 
         /// <summary>The constructor's arguments, in order.</summary>
         public ArgumentList Arguments { get { return arguments; } }
-        public int ArgumentCount { get { return arguments.Count; } }
+        public override int ArgumentCount { get { return arguments.Count; } }
 
         /// <summary>The fields and properties set by name.</summary>
         public NamedArgumentList NamedArguments { get { return namedArguments; } }
