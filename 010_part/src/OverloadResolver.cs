@@ -7,7 +7,7 @@ using CodeModel;
 namespace ڄ;
 
 
-public class OverloadResolver
+public partial class OverloadResolver
 {
 	private TypeReference int32Type;
 	private TypeReference int16Type;

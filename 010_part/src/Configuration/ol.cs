@@ -110,14 +110,14 @@ public class Entry
 		bool isEnabled;
 		bool isVisible;
 
-		ڄ.ด categoryCode;
+		ڄ.SourcePosition categoryCode;
 
 
 		public Entry(bool isEnabled, bool isVisible)
 		{
 			this.isEnabled = isEnabled;
 			this.isVisible = isVisible;
-			categoryCode = new ڄ.ด();
+			categoryCode = new ڄ.SourcePosition();
 		}
 
 		public bool IsEnabled
@@ -144,7 +144,7 @@ public class Entry
 
 		}
 
-		public ڄ.ด Source
+		public ڄ.SourcePosition Source
 		{
 			get
 			{
@@ -284,14 +284,14 @@ namespace ڄ
 			compiler = resolver;
 		}
 
-		void saveMetas(ᄖ traceMetas)
+		void saveMetas(MethodList traceMetas)
 		{
 			// Walks backwards, so symbols land in each name's list in reverse order of the found
 			// collection.
 			for (int i = traceMetas.Count - 1; i >= 0; i--)
 			{
-				MethodSymbol symbol = traceMetas.ᇑ(i);
-				string name = symbol.ᇒ;
+				MethodSymbol symbol = traceMetas.GetItem(i);
+				string name = symbol.UpperName;
 
 				List<MethodSymbol> list;
 				// Groups symbols by name; repeated indexing of the same type appends duplicates
@@ -309,43 +309,43 @@ namespace ڄ
 			}
 		}
 
-		public void IndexType(ڎ type)
+		public void IndexType(TypeReference type)
 		{
-			ᄖ found = new ᄖ();
+			MethodList found = new MethodList();
 
 			type.GetMethodsWithAttribute(compiler.DisposableType, found);
 			saveMetas(found);
 		}
 
-		public void IndexTypes(IList<ڎ> types)
+		public void IndexTypes(IList<TypeReference> types)
 		{
 			// One shared collection gathers the methods of all types, so saveMetas runs once for
 			// the whole batch.
-			ᄖ found = new ᄖ();
+			MethodList found = new MethodList();
 			for (int i = types.Count - 1; i >= 0; i--)
 			{
-				ڎ type = types[i];
+				TypeReference type = types[i];
 				type.GetMethodsWithAttribute(compiler.DisposableType, found);
 			}
 			saveMetas(found);
 		}
 
 		/// <summary>
-		/// Shared empty array passed to every س call, so no new array is allocated per check.
+		/// Shared empty array passed to every IsAssignable call, so no new array is allocated per check.
 		/// </summary>
-		public static readonly ڎ[] EmptyTypes = new ڎ[0];
+		public static readonly TypeReference[] EmptyTypes = new TypeReference[0];
 
-		public void CollectByName(string name, ᄖ matching)
+		public void CollectByName(string name, MethodList matching)
 		{
 			if (metaInfos.ContainsKey(name))
 			{
 				List<MethodSymbol> all = metaInfos[name];
 				for (int i = all.Count - 1; i >= 0; i--)
-					matching.ݯ(all[i]);
+					matching.Add(all[i]);
 			}
 		}
 
-		public void CollectByNameFromType(ڎ type, string name, ᄖ matching)
+		public void CollectByNameFromType(TypeReference type, string name, MethodList matching)
 		{
 			if (metaInfos.ContainsKey(name))
 			{
@@ -355,20 +355,20 @@ namespace ڄ
 					MethodSymbol symbol = all[i];
 
 					// Symbols where ᇠ is zero are skipped, so ᇡ(0) is only read when ᇠ is nonzero.
-					if (symbol.ᇠ != 0)
+					if (symbol.ParameterCount != 0)
 					{
-						ڎ owner = symbol.ᇡ(0).ৼ;
+						TypeReference owner = symbol.GetParameter(0).Type;
 
-						// A null owner is never passed to س; the type check uses an empty
+						// A null owner is never passed to IsAssignable; the type check uses an empty
 						// type-argument array.
-						if (owner != null  &&  compiler.س(owner, type, EmptyTypes))
-							matching.ݯ(symbol);
+						if (owner != null  &&  compiler.IsAssignable(owner, type, EmptyTypes))
+							matching.Add(symbol);
 					}
 				}
 			}
 		}
 
-		public void CollectFromType(ڎ type, ᄖ matching)
+		public void CollectFromType(TypeReference type, MethodList matching)
 		{
 			foreach (KeyValuePair<string, List<MethodSymbol>> pair in metaInfos)
 			{
@@ -382,12 +382,12 @@ namespace ڄ
 
 					MethodSymbol symbol = all[i];
 
-					if (symbol.ᇠ != 0)
+					if (symbol.ParameterCount != 0)
 					{
-						ڎ owner = symbol.ᇡ(0).ৼ;
+						TypeReference owner = symbol.GetParameter(0).Type;
 
-						if (owner != null  &&  compiler.س(owner, type, EmptyTypes))
-							matching.ݯ(symbol);
+						if (owner != null  &&  compiler.IsAssignable(owner, type, EmptyTypes))
+							matching.Add(symbol);
 
 					}
 				}

@@ -37,3 +37,30 @@ namespace ڄ
         public Ӕ.AppDomainHolder SecurityDomain { get; set; }
     }
 }
+
+namespace ڄ
+{
+    public partial class TypeReference
+    {
+        /// <summary>Adds the methods of this type that carry the attribute (extension methods, for the extension attribute).</summary>
+        public virtual void GetMethodsWithAttribute(TypeReference attribute, MethodList result)
+        {
+            foreach (MemberDefinition member in members)
+            {
+                MethodSymbol method = member as MethodSymbol;
+                if (method == null)
+                {
+                    continue;
+                }
+                for (int i = 0; i < method.AttributeCount; i++)
+                {
+                    if (method.GetScope(i).GetAttributeType() == attribute)
+                    {
+                        result.Add(method);
+                        break;
+                    }
+                }
+            }
+        }
+    }
+}

@@ -3,6 +3,8 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using App.Semantics;
+using ڄ;
+using TypeSymbol = ڄ.TypeReference;
 namespace App.Codegen
 {
     internal partial class CodeEmitter
@@ -442,7 +444,7 @@ namespace App.Codegen
             {
                 call.Kind = CallKind.Direct;
             }
-            MetadataRef methodRef = context.Module.GetMethodRef(call.SelfType as GenericInstance, method);
+            IReference methodRef = context.Module.GetMethodRef(call.SelfType as GenericInstance, method);
             if (methodRef == null)
             {
                 context.Resolver.ReportError(call, ErrorCode.UnknownMember, method.ToString());
@@ -688,7 +690,7 @@ namespace App.Codegen
     }
     internal class GenericContext
     {
-        public MetadataRef gen;
+        public IReference gen;
         public System.Collections.Generic.IList<TypeSymbol> TypeArguments;
         public GenericContext() { }
     }
