@@ -1,6 +1,7 @@
 namespace BranoMex.Prirara.Compiler
 {
     using System;
+    using ڄ;
 
     /// <summary>
     /// One parameter entry: its names, its resolved type, and its by-reference and optional flags.
@@ -9,7 +10,7 @@ namespace BranoMex.Prirara.Compiler
     {
         private String fParamName;
         private String fTypeName;
-        private Class fArgumentType;
+        private TypeReference fArgumentType;
         private Boolean fIsByRef;
         private Boolean fIsOptional;
         /// <summary>
@@ -45,7 +46,7 @@ namespace BranoMex.Prirara.Compiler
             this.fParamName = aParamName;
         }
 
-        public Class ArgumentType
+        public TypeReference ArgumentType
         {
             get { return this.fArgumentType; }
             set { this.fArgumentType = value; }
