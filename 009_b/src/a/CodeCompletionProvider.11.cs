@@ -6,19 +6,20 @@ namespace a
   using b;
   using Tokens;
   using ڄ;
+  using TokenType = Tokens.TokenKind;
 
   public partial class CodeCompletionProvider : OverloadResolver
   {
     internal bool CompleteAttribute(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Bracket
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseBracket)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseBracket)
         return false;
 
       // A keyword just before the cursor cancels completion, because no attribute target or name
       // can follow it.
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Keyword)
-        throw new CompletionAbortedException("");
+        throw new Parsing.CompletionUnavailableException("");
 
       if (context.Current.Previous == null
           || context.Current.Previous.Node.NodeType == MessageCode.Comma
@@ -34,7 +35,7 @@ namespace a
       {
         // With a previous node present, the name typed so far is upper-cased and used as the
         // lookup prefix, and the flag test below is never reached.
-        string name = StringUtils.ToUpper(GetTypeName(context, context.CursorNode));
+        string name = ڄ.Helpers.ToUpperFast(GetTypeName(context, context.CursorNode));
         return CollectCompletions(context, name, items);
       }
 
@@ -50,7 +51,7 @@ namespace a
     {
       SymbolMember[] members = null;
       if (context.Current.Previous.Node.NodeType == MessageCode.Parenthesis
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseParenthesis)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseParenthesis)
         return false;
 
       if (context.Current.Previous.Node.NodeType == MessageCode.Parenthesis
@@ -58,14 +59,14 @@ namespace a
       {
         // The attribute name is looked up first as written and then with the "ATTRIBUTE" suffix,
         // so both "Obsolete" and "ObsoleteAttribute" resolve to the same type.
-        string name = StringUtils.ToUpper((context.Current.Node.Parent as AttributeNode).Name.GetString(false));
+        string name = ڄ.Helpers.ToUpperFast((context.Current.Node.Parent as AttributeNode).Name.GetString(false));
         TypeReference type = FindType(null, context.Scope, context.Unit, name);
         if (type == null)
           type = FindType(null, context.Scope, context.Unit, name + "ATTRIBUTE");
 
         if (type != null)
         {
-          AccessLevel access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, type);
+          TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, type);
           type.GetMembers(ref members);
           if (members != null)
           {
@@ -106,7 +107,7 @@ namespace a
           && (context.Current.Previous.Node.NodeType == MessageCode.Keyword
               || context.Current.Previous.Node.NodeType == MessageCode.Value173))
       {
-        if (context.Current.Previous.Node.Token.Type == TokenType.Has)
+        if (context.Current.Previous.Node.Token.Kind == TokenType.Has)
         {
           items.Add(new CompletionItem2(Operator.Keyword, "constructor", ""), false);
           return true;
@@ -156,7 +157,7 @@ namespace a
         context.Current = context.Current.Previous;
         return CompleteAt(context, items);
       }
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteVisibility(SymbolContext context, IDEListItemCollection items)
@@ -172,7 +173,7 @@ namespace a
     internal bool CompleteAfterAttribute(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Bracket
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseBracket)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseBracket)
         return false;
 
       context.Current = context.Current.Previous;
@@ -228,21 +229,21 @@ namespace a
       // returns false, and otherwise completion is cancelled.
       if (context.Items.Count > 0)
         return false;
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteAttributeEnd(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Bracket
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseBracket)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseBracket)
         return false;
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteParameters(SymbolContext context, IDEListItemCollection items)
     {
       if (context.Current.Previous != null && context.Current.Previous.Node.NodeType == MessageCode.Parenthesis
-          && context.Current.Previous.Node.Token.Type == TokenType.CloseParenthesis)
+          && context.Current.Previous.Node.Token.Kind == TokenType.CloseParenthesis)
         return false;
 
       if (context.Current.Previous != null
@@ -271,7 +272,7 @@ namespace a
         context.Current = context.Current.Previous;
         return CompleteAt(context, items);
       }
-      throw new CompletionAbortedException("");
+      throw new Parsing.CompletionUnavailableException("");
     }
 
     internal bool CompleteNothing(SymbolContext context, IDEListItemCollection items) => false;
@@ -351,12 +352,12 @@ namespace a
       if (context.Current.Previous != null)
       {
         SyntaxNode previous = context.Current.Previous.Node;
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Property)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Property)
         {
           // Overridable properties are listed only for a declaration without parameters and with a
           // known scope; anything else cancels the whole completion.
           if ((context.Current.Node as IndexerDeclaration).HasParameters || context.Scope == null)
-            throw new CompletionAbortedException("");
+            throw new Parsing.CompletionUnavailableException("");
 
           MethodList members = new MethodList();
           List<PropertyAccessors> properties = new List<PropertyAccessors>();
@@ -414,9 +415,9 @@ namespace a
         }
 
         if (previous.NodeType == MessageCode.Value137)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Bracket)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Identifier)
           return CollectCompletions(context, GetTypeName(context, previous), items);
 
@@ -444,9 +445,9 @@ namespace a
         ChainLink saved;
         // Matches the "read" keyword itself or a Value129 node placed right after it; in the
         // keyword case the previous node's items and the read targets are added too.
-        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Read)
+        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Read)
             || (previous.NodeType == MessageCode.Value129 && previous.PrevSibling(true) != null
-                && previous.PrevSibling(true).Token.Type == TokenType.Read))
+                && previous.PrevSibling(true).Token.Kind == TokenType.Read))
         {
           items.Add(new CompletionItem2(Operator.Keyword, "assembly", ""), false);
           items.Add(new CompletionItem2(Operator.Keyword, "public", ""), false);
@@ -472,9 +473,9 @@ namespace a
           return true;
         }
 
-        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Write)
+        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Write)
             || (previous.NodeType == MessageCode.Value129 && previous.PrevSibling(true) != null
-                && previous.PrevSibling(true).Token.Type == TokenType.Write))
+                && previous.PrevSibling(true).Token.Kind == TokenType.Write))
         {
           // Unlike the read case, Current is not moved back first, so CompleteAt runs on the
           // declaration node itself.
@@ -533,12 +534,12 @@ namespace a
       if (context.Current.Previous != null)
       {
         SyntaxNode previous = context.Current.Previous.Node;
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Property)
-          throw new CompletionAbortedException("");
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Property)
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Value137)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Bracket)
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (previous.NodeType == MessageCode.Identifier)
           return CollectCompletions(context, GetTypeName(context, previous), items);
 
@@ -549,7 +550,7 @@ namespace a
           return true;
         }
 
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Type == TokenType.Read)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenType.Read)
         {
           items.Add(new CompletionItem2(Operator.Keyword, "write", ""), false);
           return true;
@@ -569,7 +570,7 @@ namespace a
         {
           if (context.CursorNode.NodeType == MessageCode.BuiltinType)
           {
-            string name = StringUtils.ToUpper(context.CursorNode.GetString(false));
+            string name = ڄ.Helpers.ToUpperFast(context.CursorNode.GetString(false));
             if (name == "ARRAY" || name == "SEQUENCE")
               items.Add(new CompletionItem2(Operator.Keyword, "of", ""), false);
             else if (name == "QUERYABLE" || name == "PARALLEL")
@@ -585,7 +586,7 @@ namespace a
         }
       }
 
-      if (context.CursorNode.NodeType == MessageCode.QualifiedName && context.CursorNode.Token.Type == TokenType.Dot)
+      if (context.CursorNode.NodeType == MessageCode.QualifiedName && context.CursorNode.Token.Kind == TokenType.Dot)
       {
         SourcePosition start = context.CursorNode.GetStartPoint();
         SourcePosition cursor = context.CursorPosition;
@@ -615,7 +616,7 @@ namespace a
         // node is the assignment target.
         if (context.Current.Previous.Node.NodeType == MessageCode.Keyword
             || ReferenceEquals(context.Current.Previous.Node, (context.Current.Node as AssignmentNode).Target))
-          throw new CompletionAbortedException("");
+          throw new Parsing.CompletionUnavailableException("");
         if (context.Current.Previous.Node.NodeType == MessageCode.Identifier)
           return CollectCompletions(context, GetExpressionText(context, context.Current.Previous.Node, true), items);
       }

@@ -29,19 +29,19 @@ namespace a
 				{
 					AnonymousMethodValue anonymousMethod = new AnonymousMethodValue();
 
-					TypeReference classType = this.ResolveTypeName(NameHelper.Parse(className));
-					TypeResolveContext context = new TypeResolveContext(this.㿧, this, classType, null);
+					TypeReference classType = this.ResolveTypeName(ڄ.StringHelper.Clean(className));
+					ResolutionContext context = new ResolutionContext(MatchContext, this, classType, null);
 
 					anonymousMethod.SelfValue = new ExtendedTypeValue(classType);
-					anonymousMethod.MethodName = NameHelper.Parse(methodName);
-					anonymousMethod.DisplayName = NameHelper.Parse(methodName);
+					anonymousMethod.MethodName = ڄ.StringHelper.Clean(methodName);
+					anonymousMethod.DisplayName = ڄ.StringHelper.Clean(methodName);
 
-					DelegateMatch match = this.FindValidDelegateMethod(context, anonymousMethod, null, null, delegateType);
+					CallNode match = this.FindValidDelegateMethod(context, anonymousMethod, null, null, delegateType);
 
 					if (match != null)
-						if (match.Invocation.Count == 2 && match.Invocation.get_Args(1).Value != null && match.Invocation.get_Args(1).Value.ValueKind == ڄ.ValueKind.Anonymous)
+						if (match.Arguments.Count == 2 && match.Arguments[1].Value != null && match.Arguments[1].Value.ValueKind == ڄ.ValueKind.Anonymous)
 						{
-							Member method = (match.Invocation.get_Args(1).Value as AnonymousMethodValue).Method;
+							Member method = (match.Arguments[1].Value as AnonymousMethodValue).Method;
 
 							if (method is CodeMethod)
 							{
@@ -93,14 +93,14 @@ namespace a
 			{
 				TypeReference result = null;
 
-				TypeReference type = this.ResolveTypeName(NameHelper.Parse(typeName));
+				TypeReference type = this.ResolveTypeName(ڄ.StringHelper.Clean(typeName));
 
 				if (type != null)
 				{
 					MethodList eventProcs = new MethodList();
 					// Event procedures are looked up without regard to case (MatchMode.Ignore),
 					// and only the first match is used.
-					type.GetEventProcs(AccessLevel.None, NameHelper.Parse(eventName), MatchMode.Ignore, eventProcs);
+					type.GetEventProcs(AccessLevel.None, ڄ.StringHelper.Clean(eventName), MatchMode.Ignore, eventProcs);
 
 					if (eventProcs.Count > 0)
 					{
@@ -134,7 +134,7 @@ namespace a
 			// invariant culture so the key never depends on the current locale.
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "E:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(member.MemberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -150,7 +150,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -166,7 +166,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -186,7 +186,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "F:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(memberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -202,7 +202,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "T:{0}", XmlDocIds.GetTypeId(type, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.GetSummary(false);
 
@@ -220,7 +220,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "E:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(member.MemberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -236,7 +236,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -252,7 +252,7 @@ namespace a
 
 			var id = XmlDocIds.GetMemberId(member.DeclaringType, member, (CodeCompletionProvider)member.DeclaringType.Provider);
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -270,7 +270,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "F:{0}.{1}", member.DeclaringType.FullName, XmlDocIds.GetTypeId(memberType, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -286,7 +286,7 @@ namespace a
 
 			var id = String.Format(System.Globalization.CultureInfo.InvariantCulture, "T:{0}", XmlDocIds.GetTypeId(type, true));
 
-			var entry = 㿥[id];
+			var entry = docCache[id];
 			if (entry != null)
 				result = entry.Remarks;
 
@@ -408,7 +408,7 @@ namespace a
 				if (paramType is UnspecifiedType && (paramType as UnspecifiedType).Owner == this.ContextOwner)
 					return true;
 
-				if (OverloadResolver.TypesDiffer(base.GetValueType((DisplayContext)null, argument.Value), paramType, genericArgs))
+				if (OverloadResolver.AreDefinitelyDifferent(base.GetArgumentType((DisplayContext)null, argument.Value), paramType, genericArgs))
 					return false;
 			}
 			else
@@ -421,13 +421,13 @@ namespace a
 				{
 					// An anonymous method fits a plain Delegate or MulticastDelegate parameter
 					// without a signature check.
-					if (OverloadResolver.IsSameType(paramType, base.DelegateType, false))
+					if (OverloadResolver.Compare(paramType, base.DelegateType, false))
 						return true;
 
-					if (OverloadResolver.IsSameType(paramType, base.MulticastDelegateType, false))
+					if (OverloadResolver.Compare(paramType, base.MulticastDelegateType, false))
 						return true;
 
-					if (paramType != null && paramType.IsDelegate && this.FindValidDelegateMethod(this.㿧, argument.Value as AnonymousMethodValue, ownerType, genericArgs, paramType) != null)
+					if (paramType != null && paramType.IsDelegate && this.FindValidDelegateMethod(MatchContext, argument.Value as AnonymousMethodValue, ownerType, genericArgs, paramType) != null)
 						return true;
 
 					return false;
@@ -444,17 +444,17 @@ namespace a
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.MethodGroup && paramType.IsDelegate)
 				{
-					if (OverloadResolver.GetDelegateParamCount(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
+					if (OverloadResolver.GetDelegateArity(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
 						return true;
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
-					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
+					if (OverloadResolver.GetDelegateArity((paramType as GenericInstance).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && paramType.IsDelegate)
 				{
-					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
+					var paramCount = OverloadResolver.GetDelegateArity(paramType);
 
 					if (paramCount == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 					{
@@ -466,14 +466,14 @@ namespace a
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, parameter.Type, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 					}
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericTypeSymbol && (paramType as GenericTypeSymbol).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
-					if (OverloadResolver.GetDelegateParamCount((paramType as GenericTypeSymbol).GenericArguments[0]) == 1)
+					if (OverloadResolver.GetDelegateArity((paramType as GenericInstance).GenericArguments[0]) == 1)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
 				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && paramType.IsDelegate)
 				{
-					var paramCount = OverloadResolver.GetDelegateParamCount(paramType);
+					var paramCount = OverloadResolver.GetDelegateArity(paramType);
 
 					// A callable property, field or delegate selector may fit a two-parameter
 					// delegate; every selector fits a one-parameter one.
@@ -496,9 +496,9 @@ namespace a
 					// Untyped nil and bare inherited are skipped unless the parameter is a value
 					// type other than type codes 15 and 16, because they have no type to test.
 					if ((paramType.IsValueType && paramType.TypeCode != 15 && paramType.TypeCode != 16)
-						|| !((argument.Value.ValueKind == ڄ.ValueKind.Nil && (argument.Value as NilValue).TargetType == null) || (argument.Value.ValueKind == ڄ.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
+						|| !((argument.Value.ValueKind == ڄ.ValueKind.Nil && (argument.Value as LiteralNode).LiteralType == null) || (argument.Value.ValueKind == ڄ.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
 					{
-						var argType = context.Provider.GetValueType(context.TypeContext, argument.Value);
+						var argType = context.Provider.GetArgumentType(context.TypeContext, argument.Value);
 
 						// A future on only one side is unwrapped to its first generic argument so
 						// the two types compare directly, unless the other side is a delegate.

@@ -25,7 +25,7 @@ namespace a
             {
                 if (node.NodeType != MessageCode.Identifier) return new ErrorValue(node);
                 identifierText = (node as Identifier).Token.Text;
-                identifierKey = Utilities.Normalize(identifierText);
+                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
 
                 MethodList members = null;
                 // Locals are scanned from the last entry to the first, so a later declaration
@@ -37,17 +37,17 @@ namespace a
                     if (local != null && local.UpperName == identifierKey)
                     {
                         if (local.Type == null) result = new ErrorValue(Resources.VariableHasNoType(local.Name));
-                        else result = new Success(local.Type);
+                        else result = new TypedValue(local.Type);
                         if (context.First.Node == node) context.ResultContext = local;
                         node = node.NextSibling(true);
                         return result;
                     }
 
                     var parameter = context.Locals[i] as Parameter;
-                    if (parameter != null && Utilities.Normalize(parameter.Name) == identifierKey)
+                    if (parameter != null && ڄ.Helpers.ToUpperFast(parameter.Name) == identifierKey)
                     {
                         if (parameter.Type == null) result = new ErrorValue(Resources.ParameterHasNoType(parameter.Name));
-                        else result = new Success(parameter.Type);
+                        else result = new TypedValue(parameter.Type);
                         if (context.First.Node == node) context.ResultContext = parameter;
                         node = node.NextSibling(true);
                         return result;
@@ -72,10 +72,10 @@ namespace a
                     // Records the first candidate up front. After overload matching, this is
                     // replaced by the candidate that won.
                     if (context.First.Node == nameNode && members.Count > 0) context.ResultContext = members.ItemAt(0);
-                    if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as ParameterizedNode, members, false);
+                    if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as b.ArgumentList, members, false);
 
                     var arguments = new ڄ.ArgumentList();
-                    var parameters = node as ParameterizedNode;
+                    var parameters = node as b.ArgumentList;
                     if (parameters != null)
                     {
                         for (var i = 0; i < parameters.Labels.Count; i++)
@@ -89,13 +89,13 @@ namespace a
                         node = node.NextSibling(true);
                     }
 
-                    matchContext.Owner = context;
+                    MatchContext.Owner = context;
                     // FindBestMatch narrows members in place. Zero members left means no overload
                     // fits, and the first member left is taken as the chosen one.
-                    FindBestMatch((Binder)null, "", matchContext, context.Scope, members, arguments);
+                    FindBestMatch((ڄ.SourceLocation)null, "", MatchContext, context.Scope, members, arguments);
                     if (members.Count == 0) return new ErrorValue(Resources.NoOverloadMatches(nameNode.GetString(false)));
                     if (context.First.Node == nameNode) context.ResultContext = members.ItemAt(0);
-                    return new Success(((Method)members.ItemAt(0)).Result.Type);
+                    return new TypedValue(((Method)members.ItemAt(0)).Result.Type);
                 }
 
                 var tokenKind = (node as Identifier).Token.Kind;
@@ -106,7 +106,7 @@ namespace a
                     if (context.ResultType != null) type = context.ResultType;
                     else type = ((Method)context.Member).Result.Type;
                     if (type == null) result = new ErrorValue(Resources.ResultHasNoType);
-                    else result = new Success(type);
+                    else result = new TypedValue(type);
                     if (context.First.Node == node) context.ResultContext = context.Member;
                     node = node.NextSibling(true);
                     return result;
@@ -117,7 +117,7 @@ namespace a
                     // Inside a static member, Self denotes the class itself, not an instance. So a
                     // class reference is returned instead of a value.
                     if (context.Member != null && ((TypedSymbol)context.Member).IsStatic) result = new ClassReference((TypeOwner)null, context.Scope);
-                    else result = new Success(context.Scope);
+                    else result = new TypedValue(context.Scope);
                     node = node.NextSibling(true);
                     return result;
                 }
@@ -127,7 +127,7 @@ namespace a
                 type = context.Scope;
                 while (type != null)
                 {
-                    switch (SearchSingleNamespace(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                    switch (LookupWithInterfaces(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                     {
                         case LookupOutcome.Failed: return new ErrorValue(node);
                         case LookupOutcome.Found: return previousResult;
@@ -144,7 +144,7 @@ namespace a
                     type = GetOrAddUnit(list[i], false);
                     if (type != null)
                     {
-                        switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -153,10 +153,10 @@ namespace a
 
                     // Each namespace is also searched through its "__GLOBAL" element, which holds
                     // the members declared at namespace level.
-                    type = FindElementByName(list[i] + ".__GLOBAL");
+                    type = FindType(list[i] + ".__GLOBAL");
                     if (type != null)
                     {
-                        switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -202,7 +202,7 @@ namespace a
                             if (identifierKey == "BRANOMEX.PRIRARA.SYSTEM")
                             {
                                 nextNode = node.NextSibling(true);
-                                if (ResolveIntrinsic(context, ref previousResult, Utilities.Normalize(node.Token.Text), ref node, nextNode as ParameterizedNode) == LookupOutcome.Found) return previousResult;
+                                if (ResolveIntrinsic(context, ref previousResult, ڄ.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as b.ArgumentList) == LookupOutcome.Found) return previousResult;
                                 if (previousResult is ErrorValue) return previousResult;
                                 return new ErrorValue(node);
                             }
@@ -212,17 +212,17 @@ namespace a
                         type = GetOrAddUnit(identifierKey, false);
                         if (type != null)
                         {
-                            switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
                             }
                         }
 
-                        type = FindElementByName(identifierKey + ".__GLOBAL");
+                        type = FindType(identifierKey + ".__GLOBAL");
                         if (type != null)
                         {
-                            switch (SearchSingleNamespace(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
@@ -232,20 +232,20 @@ namespace a
                         // Nothing matched inside this namespace, so the segment is appended and
                         // the longer path is checked as a namespace on the next pass.
                         identifierText = identifierText + "." + node.Token.Text;
-                        identifierKey = identifierKey + "." + Utilities.Normalize(node.Token.Text);
+                        identifierKey = identifierKey + "." + ڄ.Helpers.ToUpperFast(node.Token.Text);
                     }
                     else
                     {
                         // When the name is not a namespace, it may be a type, possibly a generic
                         // type with type arguments following it.
-                        var genericInstance = nextNode as GenericInstance;
+                        var genericInstance = nextNode as b.GenericArgumentsNode;
                         if (genericInstance != null)
                         {
                             if (genericInstance.Keyword != null)
                             {
                                 // Generic types are looked up by name plus a backtick and arity.
                                 // Here the keyword's token text is appended in place of a count.
-                                type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Keyword.Token.Text);
+                                type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Keyword.Token.Text);
                                 if (type != null)
                                 {
                                     if (context.First.Node == node) context.ResultContext = type;
@@ -258,7 +258,7 @@ namespace a
                             {
                                 // The arity comes from the number of type arguments. For example,
                                 // a name with two arguments is looked up as "NAME`2".
-                                type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Units.Count);
+                                type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey + "`" + genericInstance.Units.Count);
                                 if (type != null)
                                 {
                                     var tempElements = new TypeReference[genericInstance.Units.Count];
@@ -267,7 +267,7 @@ namespace a
                                     // not is reported, and the generic type is not built.
                                     for (var i = 0; i < genericInstance.Units.Count; i++)
                                     {
-                                        tempElements[i] = FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode);
+                                        tempElements[i] = FindType((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode);
                                         if (tempElements[i] == null)
                                         {
                                             result = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);
@@ -290,7 +290,7 @@ namespace a
 
                         // If the name is not generic, a plain type lookup comes next, and
                         // intrinsics are the last resort.
-                        type = FindElementByName((Member)context.Member, context.Scope, context.Document, identifierKey);
+                        type = FindType((Member)context.Member, context.Scope, context.Document, identifierKey);
                         if (type != null)
                         {
                             if (context.First.Node == node) context.ResultContext = type;
@@ -299,7 +299,7 @@ namespace a
                             return result;
                         }
 
-                        switch (ResolveIntrinsic(context, ref previousResult, identifierKey, ref node, nextNode as ParameterizedNode))
+                        switch (ResolveIntrinsic(context, ref previousResult, identifierKey, ref node, nextNode as b.ArgumentList))
                         {
                             case LookupOutcome.Failed:
                                 // An ErrorValue already produced by the intrinsic lookup carries a
@@ -325,12 +325,12 @@ namespace a
             if (node.NodeType == MessageCode.Identifier)
             {
                 identifierText = (node as Identifier).Token.Text;
-                identifierKey = Utilities.Normalize(identifierText);
+                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
                 // Interfaces, and types of this kind, are searched through the search lists rather
                 // than through the ParentType chain.
                 if (type != null && (type.IsInterface || type is CompilerDirective))
                 {
-                    switch (CheckSearchLists(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                    switch (CheckSearchLists(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                     {
                         case LookupOutcome.Failed: return new ErrorValue(node);
                         case LookupOutcome.Found: return previousResult;
@@ -340,7 +340,7 @@ namespace a
                 {
                     while (type != null)
                     {
-                        switch (SearchSingleNamespace(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParameterizedNode))
+                        switch (LookupWithInterfaces(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -356,11 +356,11 @@ namespace a
                     // Extension methods are tried only after no real member matched, and they are
                     // matched on the starting type.
                     context.Document.GetSymbolTable(true).FindExtensionMethods(originalType, identifierKey, members);
-                    var genericInstance = node.NextSibling(true) as GenericInstance;
+                    var genericInstance = node.NextSibling(true) as b.GenericArgumentsNode;
                     // Explicit type arguments come between the method name and its argument list,
                     // so the node steps over them first.
                     if (genericInstance != null) node = genericInstance;
-                    var parameters = node.NextSibling(true) as ParameterizedNode;
+                    var parameters = node.NextSibling(true) as b.ArgumentList;
                     if (members.Count > 0)
                     {
                         var arguments = new ڄ.ArgumentList();
@@ -373,7 +373,7 @@ namespace a
                             ڄ.ExpressionNode failure = null;
                             for (var i = 0; i < genericInstance.Units.Count; i++)
                             {
-                                genericArguments.Add(FindElementByName((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
+                                genericArguments.Add(FindType((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
                                 // The loop goes on after a failure, so the ErrorValue returned is the
                                 // one for the last type argument that did not resolve.
                                 if (genericArguments[i] == null) failure = new ErrorValue((SyntaxNode)genericInstance.Units[i].TypeNode);
@@ -395,8 +395,8 @@ namespace a
                             }
                         }
 
-                        matchContext.Owner = context;
-                        FindBestMatch((Binder)null, identifierKey, matchContext, type, members, arguments);
+                        MatchContext.Owner = context;
+                        FindBestMatch((ڄ.SourceLocation)null, identifierKey, MatchContext, type, members, arguments);
                         // Only a unique match succeeds. No match, or an ambiguous one, falls
                         // through to the not-a-member error below.
                         if (members.Count == 1)
@@ -404,7 +404,7 @@ namespace a
                             if (context.First.Node == node) context.ResultContext = members.ItemAt(0);
                             // Moves past the argument list as well, when there is one.
                             node = parameters == null ? node.NextSibling(true) : parameters.NextSibling(true);
-                            return new Success(base.ResolveMethodResultType(type, arguments.GenericArguments, ((Method)members.ItemAt(0)).Result.Type));
+                            return new TypedValue(base.ResolveMethodResultType(type, arguments.GenericArguments, ((Method)members.ItemAt(0)).Result.Type));
                         }
                     }
                 }
@@ -416,9 +416,9 @@ namespace a
             {
                 // The arguments are evaluated but their values are not used. This call only
                 // depends on the type of the callee.
-                for (var i = 0; i < (node as ParameterizedNode).Labels.Count; i++)
+                for (var i = 0; i < (node as b.ArgumentList).Labels.Count; i++)
                 {
-                    GetValueFromNode(context, (node as ParameterizedNode).Labels[i].Expression);
+                    GetValueFromNode(context, (node as b.ArgumentList).Labels[i].Expression);
                 }
 
                 if (type != null && type.IsDelegate)
@@ -426,18 +426,18 @@ namespace a
                     var members = new MethodList();
                     // Calling a delegate resolves to the result type of its single Invoke method.
                     // Zero or several candidates is a failure.
-                    type.GetMethods(SearchFlags.None, "INVOKE", members);
+                    type.GetMethods(TypeFindMethodsMask.None, "INVOKE", members);
                     node = node.NextSibling(true);
                     if (members.Count != 1) return new ErrorValue(node);
                     type = base.ResolveMethodResultType(type, ((Method)members.ItemAt(0)).Result.Type);
-                    return new Success(type);
+                    return new TypedValue(type);
                 }
 
                 // Applying parentheses to a class reference yields an instance of the referenced
                 // type.
                 if (previousResult.ValueKind == ڄ.ValueKind.ClassReference)
                 {
-                    result = new Success((previousResult as ClassReference).ReferencedType);
+                    result = new TypedValue((previousResult as ClassReference).ReferencedType);
                     node = node.NextSibling(true);
                     return result;
                 }
@@ -453,7 +453,7 @@ namespace a
                     {
                         GetValueFromNode(context, (node as ValueParams).Params[i] as ParseNode);
                     }
-                    result = new Success(type.SubType);
+                    result = new TypedValue(type.SubType);
                     node = node.NextSibling(true);
                     return result;
                 }
@@ -466,7 +466,7 @@ namespace a
                     var typeDefaultProperty = type.GetDefaultPropertyName();
                     if (typeDefaultProperty != null && typeDefaultProperty.Length > 0)
                     {
-                        typeDefaultProperty = Utilities.Normalize(typeDefaultProperty);
+                        typeDefaultProperty = ڄ.Helpers.ToUpperFast(typeDefaultProperty);
                         if (type.IsInterface || type is CompilerDirective)
                         {
                             if (CheckSearchLists(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null) == LookupOutcome.Failed) return new ErrorValue(node);
@@ -475,7 +475,7 @@ namespace a
 
                         while (type != null)
                         {
-                            switch (SearchSingleNamespace(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null))
+                            switch (LookupWithInterfaces(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;

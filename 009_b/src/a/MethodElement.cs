@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ICodeElement, b.IOutdatable
+  public partial class MethodElement : ICodeElement, IMethod, b.IOutdatable
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -22,14 +22,14 @@ namespace a
       this.document = document;
       // The key is fixed at construction, so a later rename of the source node does not change
       // NormalizedName or Index.
-      this.nameKey = ڄ.NameHelper.Normalize(this.Name);
+      this.nameKey = ڄ.Helpers.ToUpperFast(this.Name);
       if ((nameKey == null))
       {
         // A method without a name (no header name and not a constructor or finalizer) still gets a
         // non-null key, so Index and NormalizedName never see null.
         this.nameKey = "\0";
       }
-      index = ڄ.NameHelper.GetHashKey(nameKey);
+      index = ڄ.Helpers.GetStringHash(nameKey);
     }
     
     private GenericParameter[] genericParameters;
@@ -228,6 +228,12 @@ namespace a
       }
     }
     
+    // The result as IMethod names it.
+    ڄ.IParameter IMethod.ReturnParameter
+    {
+      get { return ReturnType; }
+    }
+
     public ڄ.IParameter ReturnType
     {
       get
@@ -264,7 +270,7 @@ namespace a
       get
       {
         // Both modifiers must be present; either one alone reports false.
-        return (SourceNode.HasModifier(ځ.Modifier.Async) && SourceNode.HasModifier(ځ.Modifier.External));
+        return (SourceNode.HasModifier(Tokens.TokenKind.Async) && SourceNode.HasModifier(Tokens.TokenKind.External));
       }
     }
 
@@ -308,7 +314,7 @@ namespace a
         return result;
       }
       if (((node is b.MethodNode) 
-           && (((b.MethodNode)(node)).HasModifier(ځ.Modifier.External) == true)))
+           && (((b.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
       {
         return result;
       }
@@ -526,7 +532,7 @@ namespace a
     
     public bool IsIterator()
     {
-      return SourceNode.HasModifier(ځ.Modifier.Iterator);
+      return SourceNode.HasModifier(Tokens.TokenKind.Iterator);
     }
     
     public bool HasAttribute(string name)
@@ -554,7 +560,7 @@ namespace a
         return false;
       }
       if (((node is b.MethodNode) 
-           && (((b.MethodNode)(node)).HasModifier(ځ.Modifier.External) == true)))
+           && (((b.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
       {
         return false;
       }
@@ -597,8 +603,8 @@ namespace a
     {
       get
       {
-        if (((SourceNode.HasModifier(ځ.Modifier.Override) || SourceNode.HasModifier(ځ.Modifier.Virtual)) 
-              || (SourceNode.HasModifier(ځ.Modifier.Empty) || declaringType.IsInterface)))
+        if (((SourceNode.HasModifier(Tokens.TokenKind.Override) || SourceNode.HasModifier(Tokens.TokenKind.Virtual)) 
+              || (SourceNode.HasModifier(Tokens.TokenKind.Empty) || declaringType.IsInterface)))
         {
           return true;
         }
@@ -608,7 +614,7 @@ namespace a
     
     public bool IsVirtualSlot
     {
-      get { return SourceNode.HasModifier(ځ.Modifier.Virtual); }
+      get { return SourceNode.HasModifier(Tokens.TokenKind.Virtual); }
     }
     
     public bool IsExternal
@@ -652,14 +658,14 @@ namespace a
     
     public bool IsAbstractMember
     {
-      get { return SourceNode.HasModifier(ځ.Modifier.Abstract); }
+      get { return SourceNode.HasModifier(Tokens.TokenKind.Abstract); }
     }
     
     public bool HasNoBody
     {
       get
       {
-        if ((SourceNode.HasModifier(ځ.Modifier.Empty) || declaringType.IsInterface))
+        if ((SourceNode.HasModifier(Tokens.TokenKind.Empty) || declaringType.IsInterface))
         {
           return true;
         }

@@ -5,7 +5,6 @@ namespace b {
   using System.Collections.Generic;
   using System.Globalization;
   using BranoMex.Prirara.Compiler.Properties;
-  using Semantics;
   using TokenKind = Tokens.TokenKind;
 
   /// <summary>
@@ -19,7 +18,7 @@ namespace b {
     protected override void DoParse() {
       this.DeclarationName = new TokenNode(Parser, Parser.LastToken);
       Add(this.DeclarationName);
-      Parser.RegisterBackNode(this);
+      Parser.SetCurrentNode(this);
       this.Name = this[0];
 
       // The access hint is optional and only checked once, right after the section name.
@@ -30,7 +29,7 @@ namespace b {
       // The loop ends at end of input or when "end." is seen; an "end" without a following dot is
       // reported and parsing continues.
       bool last = false;
-      while (!Parser.EOF && !last) {
+      while (!Parser.AtEnd && !last) {
         // Comment tokens are gathered before each member so they stay attached to the section
         // rather than being dropped.
         tokenBuffer.AddRange(TakeCommentTokens());
@@ -39,7 +38,7 @@ namespace b {
             Add(new Clause(Parser));
             break;
           case TokenKind.Uses:
-            UsesClause uses = new UsesClause(Parser);
+            TypeSection uses = new TypeSection(Parser);
             Add(uses);
             usesClauses.Add(uses);
             break;
@@ -50,7 +49,7 @@ namespace b {
             // A leading "class" keyword is kept as a prefix node and handed to the method
             // declaration so it can mark itself class-level.
             SyntaxNode prefix = new TokenNode(Parser, Parser.LastToken);
-            Parser.RegisterBackNode(prefix);
+            Parser.SetCurrentNode(prefix);
             TokenKind next = Parser.NextToken();
             if (next == TokenKind.Procedure || next == TokenKind.Function || next == TokenKind.Method
               || next == TokenKind.Constructor || next == TokenKind.Destructor || next == TokenKind.Operator) {
@@ -58,7 +57,7 @@ namespace b {
             } else {
               // A "class" prefix not followed by a method keyword is still added to the tree, so
               // the token keeps its place for the editor while the error is logged on it.
-              prefix.Log(MessageKind.Error, Resources.MethodExpected, ErrorLevel.Value0);
+              prefix.AttachNotification(MessageKind.Error, Resources.MethodExpected, MessageSeverity.Value0);
               Add(prefix);
             }
             break;
@@ -73,17 +72,17 @@ namespace b {
           case TokenKind.End:
             // Only peeks at the next token, so the dot is not consumed until it is confirmed to
             // close the section.
-            BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekToken();
+            BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekNext();
             if (following != null && following.Kind == TokenKind.Dot) {
               closingKeyword = new TokenNode(Parser, Parser.LastToken);
               Add(closingKeyword);
               // The section is registered again after the closing keyword so later back-references
               // resolve to this node rather than the keyword.
               ClosingNode = closingKeyword;
-              Parser.RegisterBackNode(this);
+              Parser.SetCurrentNode(this);
               terminator = new TerminatorNode(Parser, Parser.LastToken);
               AddChild(terminator);
-              Parser.RegisterBackNode(terminator);
+              Parser.SetCurrentNode(terminator);
               last = true;
             } else
               ReportUnexpected(true);
@@ -118,7 +117,7 @@ namespace b {
   /// A method body in a class block: header, directives, nested methods and var/const sections in
   /// any order, then optional require, ensure and begin blocks, in that fixed order.
   /// </summary>
-  public sealed class MethodImplementation : MethodNodeBase, IMethodNode {
+  public sealed class MethodImplementation : MethodNode, RoutineNode {
     private MethodHeaderNode header;
     private DeclarationList body;
     private EnsureBlock ensureSection;
@@ -133,7 +132,7 @@ namespace b {
     /// "method " becomes "Foo".
     /// </summary>
     private string StripPrefix(string text, string[] prefixes) {
-      string lower = NameUtil.ToLower(text);
+      string lower = Support.LexUtilities.Utf8ToLower(text);
       for (int i = 0; i < prefixes.Length; i++) {
         if (lower.StartsWith(prefixes[i], StringComparison.InvariantCulture))
           return text.Substring(prefixes[i].Length);
@@ -146,7 +145,7 @@ namespace b {
     /// </summary>
     protected override bool GetExtendEnd() {
       bool result = false;
-      if (body != null && GetLastNode().GetEndLine(false) > body.GetEndLine(true))
+      if (body != null && GetLastChild().GetEndLine(false) > body.GetEndLine(true))
         result = true;
       return result;
     }

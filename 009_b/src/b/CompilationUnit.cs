@@ -19,7 +19,7 @@ namespace b {
 
         public CompilationUnit(TokenList parser) {
             fParser = parser;
-            fParser.AddComponent(this);
+            fParser.SetCurrentNode(this);
             // The node registers with the parser before parsing so that messages raised while
             // parsing can be attached to it.
             DoParse();
@@ -32,10 +32,10 @@ namespace b {
                 // Tokens before the first namespace or unit keyword are each flagged and consumed
                 // one at a time, so a bad prefix yields one error per token rather than aborting.
                 while(true) {
-                    if (fParser.IsDone) {
+                    if (fParser.AtEnd) {
                         break;
                     }
-                    token = fParser.CurrentToken();
+                    token = fParser.CurrentKind();
                     if ((token == TokenKind.Namespace) || (token == TokenKind.Unit)) {
                         fMainNamespace = new NamespaceDeclaration(fParser);
                         AddChild(fMainNamespace);
@@ -44,46 +44,46 @@ namespace b {
                         break;
                     }
                     MarkUnexpected();
-                    ParserMessage(MessageSeverity.Error, Resources.NamespaceExpected, ErrorFlags.None);
-                    fParser.ConsumeToken(this);
+                    AttachNotification(MessageKind.Error, Resources.NamespaceExpected, MessageSeverity.None);
+                    fParser.Advance(this);
                 }
             }
             catch (IndexOutOfRangeException ex) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Error, Resources.InternalIndexError, this, ErrorFlags.Value1, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Error, Resources.InternalIndexError, this, MessageSeverity.Value1, ex));
             }
             catch (BadImageException ex) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Value2, FormatFailure(ex), this, ErrorFlags.None, ex));
+                AttachNotification(new CompilerMessage(MessageKind.Value2, FormatFailure(ex), this, MessageSeverity.None, ex));
                 TerminateProcessing(true);
             }
             catch (AssemblyReadException ex_2) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Value1, FormatFailure(ex_2), this, ErrorFlags.None, ex_2));
+                AttachNotification(new CompilerMessage(MessageKind.Value1, FormatFailure(ex_2), this, MessageSeverity.None, ex_2));
                 TerminateProcessing(true);
             }
             catch (CacheVersionException ex_3) {
                 fHasFatalErrors=true;
-                ParserMessage(new CompilerMessage(MessageSeverity.Value3, FormatFailure(ex_3), this, ErrorFlags.None, ex_3));
+                AttachNotification(new CompilerMessage(MessageKind.Value3, FormatFailure(ex_3), this, MessageSeverity.None, ex_3));
                 TerminateProcessing(true);
             }
             catch (Exception ex_4) {
                 if (ex_4.InnerException is IndexOutOfRangeException) {
                     fHasFatalErrors=true;
-                    ParserMessage(new CompilerMessage(MessageSeverity.Error, Resources.InternalIndexError, this, ErrorFlags.Value1, ex_4));
+                    AttachNotification(new CompilerMessage(MessageKind.Error, Resources.InternalIndexError, this, MessageSeverity.Value1, ex_4));
                 }
                 else {
                     fHasFatalErrors=true;
                     TerminateProcessing(true);
-                    CompilerMessage message=new CompilerMessage(MessageSeverity.Value3, FormatFailure(ex_4), this, ErrorFlags.None, ex_4);
+                    CompilerMessage message=new CompilerMessage(MessageKind.Value3, FormatFailure(ex_4), this, MessageSeverity.None, ex_4);
                     // The message goes on the last parsed node when one exists, so it lands near
                     // where parsing stopped instead of at the unit start.
-                    if (Count==0) {
-                        ParserMessage(message);
+                    if (ChildCount==0) {
+                        AttachNotification(message);
                     }
                     else {
-                        SyntaxNode node=GetLastNode();
-                        node.ParserMessage(message);
+                        SyntaxNode node=GetLastChild();
+                        node.AttachNotification(message);
                     }
                 }
             }
@@ -123,9 +123,9 @@ namespace b {
         /// <summary>
         /// Returns the first match in clause order; a null list counts as no match.
         /// </summary>
-        private static NamedSymbol FindInUses(List<UsesClause> clauses, string lowerName) {
+        private static NamedSymbol FindInUses(List<TypeSection> clauses, string lowerName) {
             if (clauses==null) return null;
-            foreach (UsesClause clause in clauses) {
+            foreach (TypeSection clause in clauses) {
                 NamedSymbol result=clause.FindSymbol(lowerName);
                 if (result!=null) {
                     return result;
@@ -234,7 +234,7 @@ namespace b {
         }
 
         private static bool HasLowerName(MethodNode method, string name) {
-            return method.Header!=null && method.Header.Name!=null && method.Header.Name.LowerName==name;
+            return method.Header!=null && method.Header.Name!=null && method.Header.Name.NormalizedLeafName==name;
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace b {
             MethodNode firstCandidate=null;
             bool isUnnamed=false;
             MethodHeaderNode header=implementation.Header;
-            string name=header.Name.LowerText;
+            string name=header.Name.NormalizedText;
             MethodKind kind=header.Kind;
             // Constructor and finalizer kinds count as unnamed unless their text ends in ".create"
             // or ".finalize"; unnamed ones are matched against declarations that have no name.
@@ -297,7 +297,7 @@ namespace b {
                 && !name.EndsWith(".create", StringComparison.InvariantCulture)
                 && !name.EndsWith(".finalize", StringComparison.InvariantCulture);
             if (!isSpecial) {
-                name=header.Name.LowerName;
+                name=header.Name.NormalizedLeafName;
             }
             else {
                 isUnnamed=true;
@@ -318,7 +318,7 @@ namespace b {
                         if (firstCandidate==null && isUnnamed) firstCandidate=candidate;
                         if (candidate.Header.Matches(header, provider, strict)) return candidate;
                     }
-                    else if (candidate.Header.Name.LowerText==name) {
+                    else if (candidate.Header.Name.NormalizedText==name) {
                         if (firstCandidate==null) firstCandidate=candidate;
                         if (candidate.Header.Matches(header, provider, strict)) return candidate;
                     }
@@ -352,11 +352,11 @@ namespace b {
                     name=ownerName;
                 }
                 else {
-                    name=String.Concat(ownerName, ".", declaration.Header.Name.LowerText);
+                    name=String.Concat(ownerName, ".", declaration.Header.Name.NormalizedText);
                 }
             }
             else {
-                name=declaration.Header.Name.LowerText;
+                name=declaration.Header.Name.NormalizedText;
             }
             MethodDeclaration result=fMainNamespace.ImplementationSection.FindMemberByName(declaration.Header, name, false, provider);
             if (result==null && retryLoose) result=fMainNamespace.ImplementationSection.FindMemberByName(declaration.Header, name, true, provider);
@@ -385,6 +385,21 @@ namespace b {
             set {
                 this.fUnitOptions = value;
             }
+        }
+
+        private bool fHasFatalErrors;
+
+        /// <summary>Whether the parse stopped on an internal failure (its message is on the tree).</summary>
+        public bool HasFatalErrors {
+            get { return fHasFatalErrors; }
+        }
+
+        /// <summary>
+        /// Stops the parse after a failure: the reader is put past its last token, so no node
+        /// reads on.
+        /// </summary>
+        private void TerminateProcessing(bool terminate) {
+            if (terminate && !fParser.AtEnd) fParser.Position=fParser.Count;
         }
 
         public override MessageCode NodeType {
