@@ -60,6 +60,15 @@ public enum Operation : int {
   Assigned,
 }
 
+/// <summary>What a condition is known to be before it runs (a boolean constant decides it).</summary>
+public enum AccessKind : int {
+  Unknown,
+  AlwaysTrue,
+  AlwaysFalse,
+  Always = AlwaysTrue,
+  Never = AlwaysFalse,
+}
+
 /// <summary>The primitive a conv instruction converts the top of the stack to.</summary>
 public enum ConversionTarget : int {
   None,

@@ -4,12 +4,13 @@ using BranoMex.Prirara.Compiler.Properties;
 
 namespace App.Codegen
 {
+    using ڄ;
     internal partial class VariantManipulator
     {
         internal static bool EmitBinaryOperation(EmitContext self, BinaryNode node)
         {
             AccessKind lvalue, rvalue;
-            if (node.Operator == BinaryOperatorType.BooleanAnd)
+            if (node.Operator == OperatorKind.BooleanAnd)
             {
                 // Operands that are known constants let and/or be reduced to one operand at
                 // compile time. For and: a false left, or a true right, yields the left side's
@@ -31,7 +32,7 @@ namespace App.Codegen
                     return EmitNode(self, node.RightExpression, EmitMode.Value);
                 }
             }
-            else if (node.Operator == BinaryOperatorType.BooleanOr)
+            else if (node.Operator == OperatorKind.BooleanOr)
             {
                 lvalue = EvaluateConstant(node.LeftExpression);
                 rvalue = EvaluateConstant(node.RightExpression);
@@ -52,8 +53,8 @@ namespace App.Codegen
                 }
             }
 
-            TypeNode lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
-            TypeNode righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
+            TypeReference lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
+            TypeReference righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
 
             // A bare type operand, as used by is, is not and as, has no argument type, so the type
             // it names is used instead.
@@ -76,7 +77,7 @@ namespace App.Codegen
             // other operand's wider kind. For example, a constant on the left with a lower kind
             // code than the right becomes a constant of the right's type, so no runtime conversion
             // is needed. Shifts are excluded because the count keeps its own type.
-            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != BinaryOperatorType.LeftShift) && (node.Operator != BinaryOperatorType.RightShift))
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
             {
                 if (node.LeftExpression.ValueKind == ValueKind.Constant && righttemp.KindCode > lefttemp.KindCode)
                 {
@@ -110,13 +111,13 @@ namespace App.Codegen
                 // stack until line 432 completes it.
                 if (lefttemp.IsNullable || righttemp.IsNullable)
                 {
-                    if ((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual))
+                    if ((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual))
                     {
                         // Equality and inequality with a nullable operand are handled entirely by
                         // EmitLiftedOperator, which never takes the join-label path.
-                        return EmitLiftedOperator(self, node.LeftExpression, node.RightExpression, lefttemp, righttemp, node.Operator == BinaryOperatorType.Equal);
+                        return EmitLiftedOperator(self, node.LeftExpression, node.RightExpression, lefttemp, righttemp, node.Operator == OperatorKind.Equal);
                     }
-                    if ((node.Operator == BinaryOperatorType.BooleanOr) || (node.Operator == BinaryOperatorType.BooleanAnd))
+                    if ((node.Operator == OperatorKind.BooleanOr) || (node.Operator == OperatorKind.BooleanAnd))
                     {
                         // Lifted logic is used only when the result type is a nullable whose type
                         // argument has kind code 1. Otherwise the generic nullable path below
@@ -137,7 +138,7 @@ namespace App.Codegen
             if (!EmitNode(self, node.LeftExpression, EmitMode.Value)) return false;
 
             // For an assignment only the left operand is emitted, and the stack is not adjusted.
-            if (node.Operator == BinaryOperatorType.Assign)
+            if (node.Operator == OperatorKind.Assign)
                 return true;
 
             // Left operand is nullable. It is stored in a fresh local and its HasValue is checked.
@@ -165,14 +166,14 @@ namespace App.Codegen
             // Remembers the right type before it is unwrapped. The unwrapped type is used only for
             // the widening test below, and line 161 restores it so the null check after the right
             // operand is emitted still sees the nullable type.
-            TypeNode temprighttemp = righttemp;
+            TypeReference temprighttemp = righttemp;
             if (righttemp != null && righttemp.IsNullable)
                 righttemp = righttemp.GetGenInstParam(0);
 
             // When an equality operand is a generic parameter with a reference constraint, a type
             // load is emitted after it. The same load is emitted for a value-type left operand
             // compared against nil.
-            if (((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual)) && lefttemp != null && lefttemp.Kind == TypeKind.GenericParameter && lefttemp.HasIsReferenceConstraint)
+            if (((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual)) && lefttemp != null && lefttemp.Kind == TypeKind.GenericParameter && lefttemp.HasIsReferenceConstraint)
             {
                 self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
             }
@@ -186,7 +187,7 @@ namespace App.Codegen
 
             // Runtime widening of the left operand to the right's wider numeric kind. It uses the
             // same shift and pointer exclusions as the constant widening above.
-            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && (righttemp.KindCode > lefttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != BinaryOperatorType.LeftShift) && (node.Operator != BinaryOperatorType.RightShift))
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && (righttemp.KindCode > lefttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
             {
                 EmitNumericConversion(self, lefttemp, righttemp);
                 lefttemp = righttemp;
@@ -194,7 +195,7 @@ namespace App.Codegen
 
             righttemp = temprighttemp;
 
-            if ((node.Operator != BinaryOperatorType.Is) && (node.Operator != BinaryOperatorType.IsNot) && (node.Operator != BinaryOperatorType.As))
+            if ((node.Operator != OperatorKind.Is) && (node.Operator != OperatorKind.IsNot) && (node.Operator != OperatorKind.As))
             {
                 if (!EmitNode(self, node.RightExpression, EmitMode.Value)) return false;
 
@@ -220,7 +221,7 @@ namespace App.Codegen
                     self.Scope.ReleaseLocal(rightlocal);
                 }
 
-                if (((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual)) && righttemp != null && righttemp.HasIsReferenceConstraint)
+                if (((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual)) && righttemp != null && righttemp.HasIsReferenceConstraint)
                 {
                     self.Builder.EmitLoadType(self.Module.GetTypeReference(righttemp));
                 }
@@ -253,7 +254,7 @@ namespace App.Codegen
             // the comparison becomes a call to a one-argument COMPARETO whose int result is tested
             // against a constant. For example, >= becomes "result > -1" and <= becomes "result <
             // 1"; equality and inequality test against 0.
-            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 13) && (lefttemp.KindCode == 13) && (node.Operator >= BinaryOperatorType.GreaterOrEqual) && (node.Operator <= BinaryOperatorType.NotEqual))
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 13) && (lefttemp.KindCode == 13) && (node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.NotEqual))
             {
                 var methods = new MethodList();
                 ((lefttemp.KindCode == 13) ? lefttemp : righttemp).GetMethods(TypeCodes.BuildRelationFlags(false, false), "COMPARETO", methods);
@@ -277,7 +278,7 @@ namespace App.Codegen
                 // an internal error.
                 if (methods.Count == 0)
                 {
-                    self.Resolver.AddDiagnostic(node, ErrorCode.InternalError, "Y03");
+                    self.Resolver.AddDiagnostic(node, OpCode.InternalError, "Y03");
                     return false;
                 }
 
@@ -287,27 +288,27 @@ namespace App.Codegen
 
                 switch (node.Operator)
                 {
-                    case BinaryOperatorType.GreaterOrEqual:
+                    case OperatorKind.GreaterOrEqual:
                         self.Builder.EmitInteger(-1);
                         self.Builder.Emit(StackOp.Cgt);
                         break;
-                    case BinaryOperatorType.LessOrEqual:
+                    case OperatorKind.LessOrEqual:
                         self.Builder.EmitInteger(1);
                         self.Builder.Emit(StackOp.Clt);
                         break;
-                    case BinaryOperatorType.Greater:
+                    case OperatorKind.Greater:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Cgt);
                         break;
-                    case BinaryOperatorType.Less:
+                    case OperatorKind.Less:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Clt);
                         break;
-                    case BinaryOperatorType.Equal:
+                    case OperatorKind.Equal:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Ceq);
                         break;
-                    case BinaryOperatorType.NotEqual:
+                    case OperatorKind.NotEqual:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Cne);
                         break;
@@ -321,7 +322,7 @@ namespace App.Codegen
             // The shift count is converted to the type of Int32ValueType unless it already has
             // kind code 7. Otherwise the narrower right operand is widened to the left operand's
             // kind.
-            if ((node.Operator == BinaryOperatorType.RightShift) || (node.Operator == BinaryOperatorType.LeftShift))
+            if ((node.Operator == OperatorKind.RightShift) || (node.Operator == OperatorKind.LeftShift))
             {
                 if (righttemp != null && righttemp.KindCode != 7)
                     EmitNumericConversion(self, null, self.Resolver.Int32ValueType);
@@ -338,7 +339,7 @@ namespace App.Codegen
             {
                 if (!lefttemp.IsUnmanagedPtr || !TypeCodes.IsOrdinalCode(righttemp.KindCode))
                 {
-                    self.Resolver.AddDiagnostic(node, ErrorCode.IncompatibleOperands, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + OperatorNames.OperatorSymbol(node.Operator) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
+                    self.Resolver.AddDiagnostic(node, OpCode.IncompatibleOperands, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + OperatorNames.OperatorSymbol(node.Operator) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
                     self.Module.HasErrors = true;
                 }
             }
@@ -357,66 +358,66 @@ namespace App.Codegen
                     rstr = true;
             }
 
-            if ((node.Operator >= BinaryOperatorType.GreaterOrEqual) && (node.Operator <= BinaryOperatorType.Less) && (lefttemp != null) && (righttemp != null))
+            if ((node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.Less) && (lefttemp != null) && (righttemp != null))
                 lstr = TypeCodes.IsIntegerKindCode(lefttemp.KindCode) && TypeCodes.IsIntegerKindCode(righttemp.KindCode);
 
             switch (node.Operator)
             {
-                case BinaryOperatorType.Equal:
+                case OperatorKind.Equal:
                     self.Builder.Emit(StackOp.Ceq);
                     break;
-                case BinaryOperatorType.NotEqual:
+                case OperatorKind.NotEqual:
                     self.Builder.Emit(StackOp.Cne);
                     break;
-                case BinaryOperatorType.Greater:
+                case OperatorKind.Greater:
                     self.Builder.Emit(lstr ? StackOp.CgtInteger : StackOp.Cgt);
                     break;
-                case BinaryOperatorType.Less:
+                case OperatorKind.Less:
                     self.Builder.Emit(lstr ? StackOp.CltInteger : StackOp.Clt);
                     break;
-                case BinaryOperatorType.GreaterOrEqual:
+                case OperatorKind.GreaterOrEqual:
                     self.Builder.Emit(lstr ? StackOp.CgeInteger : StackOp.Cge);
                     break;
-                case BinaryOperatorType.LessOrEqual:
+                case OperatorKind.LessOrEqual:
                     self.Builder.Emit(lstr ? StackOp.CleInteger : StackOp.Cle);
                     break;
-                case BinaryOperatorType.Addition:
+                case OperatorKind.Addition:
                     self.Builder.Emit(rstr ? StackOp.AddUnsigned : lstr ? StackOp.AddInteger : StackOp.Add);
                     break;
-                case BinaryOperatorType.Subtraction:
+                case OperatorKind.Subtraction:
                     self.Builder.Emit(rstr ? StackOp.SubUnsigned : lstr ? StackOp.SubInteger : StackOp.Sub);
                     break;
-                case BinaryOperatorType.Multiplication:
+                case OperatorKind.Multiplication:
                     self.Builder.Emit(rstr ? StackOp.MulUnsigned : lstr ? StackOp.MulInteger : StackOp.Mul);
                     break;
-                case BinaryOperatorType.Division:
+                case OperatorKind.Division:
                 // Division and integer division emit the same instruction; the operand kinds alone
                 // decide its form.
-                case BinaryOperatorType.IntegerDivision:
+                case OperatorKind.IntegerDivision:
                     self.Builder.Emit(rstr ? StackOp.DivUnsigned : lstr ? StackOp.DivInteger : StackOp.Div);
                     break;
-                case BinaryOperatorType.Modulus:
+                case OperatorKind.Modulus:
                     self.Builder.Emit(lstr ? StackOp.RemInteger : StackOp.Rem);
                     break;
-                case BinaryOperatorType.BooleanAnd:
+                case OperatorKind.BooleanAnd:
                     self.Builder.Emit(StackOp.And);
                     break;
-                case BinaryOperatorType.BooleanOr:
+                case OperatorKind.BooleanOr:
                     self.Builder.Emit(StackOp.Or);
                     break;
-                case BinaryOperatorType.BooleanXor:
+                case OperatorKind.BooleanXor:
                     self.Builder.Emit(StackOp.Xor);
                     break;
-                case BinaryOperatorType.LeftShift:
+                case OperatorKind.LeftShift:
                     self.Builder.Emit(StackOp.Shl);
                     break;
-                case BinaryOperatorType.RightShift:
+                case OperatorKind.RightShift:
                     self.Builder.Emit(TypeCodes.IsIntegerKindCode(node.ExpressionType.KindCode) ? StackOp.ShrInteger : StackOp.Shr);
                     break;
-                case BinaryOperatorType.Is:
+                case OperatorKind.Is:
                     if (node.RightExpression.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.RightExpression, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
                     // The pair of adjustments has a net effect of zero on the tracked stack depth.
@@ -427,10 +428,10 @@ namespace App.Codegen
                     self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
                     self.Builder.Emit(StackOp.NotNull);
                     break;
-                case BinaryOperatorType.IsNot:
+                case OperatorKind.IsNot:
                     if (node.RightExpression.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.RightExpression, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
                     self.AdjustStack(1);
@@ -438,10 +439,10 @@ namespace App.Codegen
                     self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
                     self.Builder.Emit(StackOp.IsNull);
                     break;
-                case BinaryOperatorType.As:
+                case OperatorKind.As:
                     if (node.RightExpression.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.RightExpression, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
                     righttemp = ((LocalVariableExpression)node.RightExpression).ExpressionType;
@@ -484,7 +485,7 @@ namespace App.Codegen
                                         break;
                                     }
                                 }
-                                self.Resolver.AddDiagnostic(node, ErrorCode.TypeMismatchAssign, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
+                                self.Resolver.AddDiagnostic(node, OpCode.TypeMismatchAssign, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
                                 return false;
                             }
                         }
@@ -497,7 +498,7 @@ namespace App.Codegen
                     }
                     break;
                 default:
-                    self.Resolver.AddDiagnostic(node, ErrorCode.InternalError, "D08");
+                    self.Resolver.AddDiagnostic(node, OpCode.InternalError, "D08");
                     return false;
             }
 
@@ -515,7 +516,7 @@ namespace App.Codegen
 
             // Is, is not and as replace one value with one result. Every other operator consumes
             // two operands and leaves one.
-            if ((node.Operator != BinaryOperatorType.Is) && (node.Operator != BinaryOperatorType.IsNot) && (node.Operator != BinaryOperatorType.As))
+            if ((node.Operator != OperatorKind.Is) && (node.Operator != OperatorKind.IsNot) && (node.Operator != OperatorKind.As))
                 self.AdjustStack(-1);
 
             return true;
@@ -528,7 +529,7 @@ namespace App.Codegen
         /// result only when the other side cannot decide it. Every path ends at endlabel with the
         /// result local's value loaded.
         /// </summary>
-        private static bool EmitLiftedLogical(EmitContext self, Expression node1, Expression node2, BinaryOperatorType optype, TypeNode rtype, bool leftNullable, bool rightNullable)
+        private static bool EmitLiftedLogical(EmitContext self, ExpressionNode node1, ExpressionNode node2, OperatorKind optype, TypeReference rtype, bool leftNullable, bool rightNullable)
         {
             object endlabel = self.Builder.GetCodeGen();
             int local = self.Scope.AddLocal(rtype);
@@ -549,7 +550,7 @@ namespace App.Codegen
                 object shortlabel = self.Builder.GetCodeGen();
                 // For and, a false left jumps to shortlabel, which reloads the stored left value
                 // as the result. For or, a true left does the same.
-                if (optype == BinaryOperatorType.BooleanAnd)
+                if (optype == OperatorKind.BooleanAnd)
                     self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
                 else
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
@@ -580,7 +581,7 @@ namespace App.Codegen
                     self.Builder.EmitLdcI4(local);
                     self.AdjustStack(-1);
                     self.Builder.EmitLoadLocal(local, true);
-                    self.Builder.EmitBoolean(optype == BinaryOperatorType.BooleanAnd);
+                    self.Builder.EmitBoolean(optype == OperatorKind.BooleanAnd);
                     self.AdjustStack(2);
                     self.AdjustStack(-2);
                     EmitLoadValueForTrue(self, rtype);
@@ -591,7 +592,7 @@ namespace App.Codegen
                     self.AdjustStack(-1);
                 }
                 shortlabel = self.Builder.GetCodeGen();
-                if (optype == BinaryOperatorType.BooleanAnd)
+                if (optype == OperatorKind.BooleanAnd)
                     self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
                 else
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
@@ -604,7 +605,7 @@ namespace App.Codegen
                 if (!rightNullable)
                 {
                     self.Builder.EmitLoadLocal(local, true);
-                    self.Builder.EmitBoolean(optype != BinaryOperatorType.BooleanAnd);
+                    self.Builder.EmitBoolean(optype != OperatorKind.BooleanAnd);
                     self.AdjustStack(2);
                     self.AdjustStack(-2);
                     EmitDefaultConstructorCall(self, rtype);
@@ -617,7 +618,7 @@ namespace App.Codegen
                 if (!EmitNode(self, node1, EmitMode.Value)) return false;
                 self.AdjustStack(-1);
                 object shortlabel = self.Builder.GetCodeGen();
-                if (optype == BinaryOperatorType.BooleanAnd)
+                if (optype == OperatorKind.BooleanAnd)
                     self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
                 else
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
@@ -627,7 +628,7 @@ namespace App.Codegen
                 self.Builder.EmitBranch(ScopeKind.Always, endlabel);
                 self.Builder.SetCodeGen(shortlabel);
                 self.Builder.EmitLoadLocal(local, true);
-                self.Builder.EmitBoolean(optype != BinaryOperatorType.BooleanAnd);
+                self.Builder.EmitBoolean(optype != OperatorKind.BooleanAnd);
                 EmitDefaultConstructorCall(self, rtype);
                 self.Builder.EmitLoadLocal(local, false);
             }
@@ -641,7 +642,7 @@ namespace App.Codegen
         /// on HasValue, the result compares the underlying values; otherwise it is the negation of
         /// equ. A non-nullable operand counts as always having a value.
         /// </summary>
-        private static bool EmitLiftedOperator(EmitContext self, Expression node1, Expression node2, TypeNode ptype1, TypeNode ptype2, bool @equ)
+        private static bool EmitLiftedOperator(EmitContext self, ExpressionNode node1, ExpressionNode node2, TypeReference ptype1, TypeReference ptype2, bool @equ)
         {
             int local1 = -1, local2 = -1;
 
@@ -672,19 +673,19 @@ namespace App.Codegen
             self.Resolver.NullableTypeMarker.GetMethods(LookupFlags.Default, "GET_HASVALUE", meths);
             bool failed = false;
 
-            Expression left;
+            ExpressionNode left;
             if (local1 != -1)
-                left = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new Expression[0]);
+                left = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new ExpressionNode[0]);
             else
                 left = new ConstantExpression(self.Resolver.CharType, true);
 
-            Expression right;
+            ExpressionNode right;
             if (local2 != -1)
-                right = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new Expression[0]);
+                right = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new ExpressionNode[0]);
             else
                 right = new ConstantExpression(self.Resolver.CharType, true);
 
-            var conditional = new ConditionalExpression(ResolveBinaryOperator(self, self.Resolver.CharType, self.Resolver.CharType, left, right, BinaryOperatorType.Equal, ref failed), null, null, self.Resolver.CharType);
+            var conditional = new ConditionalExpression(ResolveBinaryOperator(self, self.Resolver.CharType, self.Resolver.CharType, left, right, OperatorKind.Equal, ref failed), null, null, self.Resolver.CharType);
             conditional.WhenFalse = new ConstantExpression(self.Resolver.CharType, !@equ);
 
             meths.Clear();
@@ -695,10 +696,10 @@ namespace App.Codegen
                     meths.RemoveMethod(i);
 
             if (local1 != -1)
-                node1 = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new Expression[0]);
+                node1 = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new ExpressionNode[0]);
 
             if (local2 != -1)
-                node2 = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new Expression[0]);
+                node2 = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new ExpressionNode[0]);
 
             // Converts the underlying values to the wider numeric kind before comparing. For
             // example, with kind codes 5 and 8, the first operand is converted to the second's
@@ -716,7 +717,7 @@ namespace App.Codegen
                 }
             }
 
-            conditional.WhenTrue = ResolveBinaryOperator(self, type1, type2, node1, node2, @equ ? BinaryOperatorType.Equal : BinaryOperatorType.NotEqual, ref failed);
+            conditional.WhenTrue = ResolveBinaryOperator(self, type1, type2, node1, node2, @equ ? OperatorKind.Equal : OperatorKind.NotEqual, ref failed);
             if (failed)
                 return false;
 
@@ -739,14 +740,14 @@ namespace App.Codegen
         /// exist. The call is virtual when the method is. GenericInstance is the type used to
         /// reference the method.
         /// </summary>
-        private static void EmitLoadHasValue(EmitContext self, TypeNode type)
+        private static void EmitLoadHasValue(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GET_HASVALUE", methods);
             self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
         }
 
-        private static void EmitLoadValueOrDefault(EmitContext self, TypeNode type)
+        private static void EmitLoadValueOrDefault(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
@@ -760,7 +761,7 @@ namespace App.Codegen
         /// Selects the one-argument GetValueOrDefault, so the value pushed before the call is used
         /// as the fallback.
         /// </summary>
-        private static void EmitLoadValueForTrue(EmitContext self, TypeNode type)
+        private static void EmitLoadValueForTrue(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
@@ -775,7 +776,7 @@ namespace App.Codegen
         /// that storage in place. EmitConstructorNew instead creates a new object with the same
         /// constructor.
         /// </summary>
-        private static void EmitDefaultConstructorCall(EmitContext self, TypeNode type)
+        private static void EmitDefaultConstructorCall(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetConstructors(LookupFlags.Default, methods);
@@ -785,7 +786,7 @@ namespace App.Codegen
             self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
         }
 
-        private static void EmitConstructorNew(EmitContext self, TypeNode type)
+        private static void EmitConstructorNew(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetConstructors(LookupFlags.Default, methods);

@@ -1,5 +1,6 @@
 namespace App.Codegen
 {
+    using ڄ;
     using System;
     using System.Collections.Generic;
     using System.Globalization;
@@ -29,7 +30,7 @@ namespace App.Codegen
                 for (i = 0; i < methods.Count; i++)
                 {
                     method = methods.GetMethod(i);
-                    if (method.ParameterCount == 1 && OverloadResolver.IsAssignable(method.GetParameter(0).Type, (TypeSymbol)value.Type.SubType.GetItem(0), false, null, false))
+                    if (method.ParameterCount == 1 && OverloadResolver.IsAssignable(method.GetParameter(0).Type, (TypeReference)value.Type.SubType.GetItem(0), false, null, false))
                     {
                         nullableConstructor = context.Host.ResolveMember(value.Type as GenericInstance, method);
                         break;
@@ -37,7 +38,7 @@ namespace App.Codegen
                 }
             }
             object endLabel = context.Builder.GetCodeGen();
-            Expression part;
+            ExpressionNode part;
             // Every part except the last may jump to endLabel; the last is emitted unconditionally
             // below.
             for (int index = 0; index < value.Parts.Count - 1; index++)
@@ -47,7 +48,7 @@ namespace App.Codegen
                 {
                     return false;
                 }
-                TypeSymbol partType = context.Validator.GetArgumentType(context.Locals, part);
+                TypeReference partType = context.Validator.GetArgumentType(context.Locals, part);
                 if (!partType.IsNullable)
                 {
                     if (!EmitTypeConversion(context, context.Validator.GetArgumentType(context.Locals, part), value.Type, part.ValueKind == ValueKind.Constant))
@@ -130,7 +131,7 @@ namespace App.Codegen
             int constantCount = 0;
             bool allConstant = true;
             int i;
-            Expression element;
+            ExpressionNode element;
             for (i = 0; i < setValue.Count; i++)
             {
                 element = setValue[i];
@@ -172,14 +173,14 @@ namespace App.Codegen
                 {
                     for (int index = 0; index < setValue.Count; index++)
                     {
-                        Expression item = setValue[index];
+                        ExpressionNode item = setValue[index];
                         location = item;
                         if (item.ValueKind == ValueKind.Constant)
                         {
                             ConstantExpression constant = (ConstantExpression)item;
                             if (constant.Value == null || constant.Value.Type == null || !Helpers.IsIntegerKind(constant.Value.TypeCode) && constant.Value.TypeCode != 203 && constant.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(location, ErrorCode.GenTypeMismatchAssign, String.Concat(Helpers.GetDisplayTypeName(constant.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Validator.AddDiagnostic(location, OpCode.GenTypeMismatchAssign, String.Concat(Helpers.GetDisplayTypeName(constant.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             long bit = constant.Value.Int64Value;
@@ -187,7 +188,7 @@ namespace App.Codegen
                             // IsSet 2 allows bits 0 to 127.
                             if (bit < 0L || bit >= setValue.Type.IsSet * 64)
                             {
-                                context.Validator.AddDiagnostic(location, ErrorCode.GenTypeMismatch, "");
+                                context.Validator.AddDiagnostic(location, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
                             bits.Set((int)bit);
@@ -198,24 +199,24 @@ namespace App.Codegen
                             ConstantExpression high = (ConstantExpression)((BinaryExpression)item).Right;
                             if (!Helpers.IsIntegerKind(low.Value.TypeCode) && low.Value.TypeCode != 203 && low.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(low, ErrorCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(low.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Validator.AddDiagnostic(low, OpCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(low.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             if (!Helpers.IsIntegerKind(high.Value.TypeCode) && high.Value.TypeCode != 203 && high.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(high, ErrorCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(high.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Validator.AddDiagnostic(high, OpCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(high.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             long lowBit = low.Value.Int64Value;
                             long highBit = high.Value.Int64Value;
                             if (lowBit < 0L || lowBit >= setValue.Type.IsSet * 64)
                             {
-                                context.Validator.AddDiagnostic(low, ErrorCode.GenTypeMismatch, "");
+                                context.Validator.AddDiagnostic(low, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
                             if (highBit < 0L || highBit >= setValue.Type.IsSet * 64)
                             {
-                                context.Validator.AddDiagnostic(high, ErrorCode.GenTypeMismatch, "");
+                                context.Validator.AddDiagnostic(high, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
                             // Both ends of the range have already been checked to lie inside the
@@ -237,7 +238,7 @@ namespace App.Codegen
                     }
                     if (constructors.Count == 0)
                     {
-                        context.Validator.AddDiagnostic(setValue, ErrorCode.GenTypeMismatch, "");
+                        context.Validator.AddDiagnostic(setValue, OpCode.GenTypeMismatch, "");
                         return false;
                     }
                     // Each 64-bit word of the mask becomes one constant in the array passed to the
@@ -277,7 +278,7 @@ namespace App.Codegen
                     {
                         location = setValue;
                     }
-                    context.Validator.AddDiagnostic(location, ErrorCode.GenTypeMismatch, "");
+                    context.Validator.AddDiagnostic(location, OpCode.GenTypeMismatch, "");
                     return false;
                 }
             }
@@ -307,9 +308,9 @@ namespace App.Codegen
                 }
                 for (int index = 0; index < setValue.Count; index++)
                 {
-                    Expression item = setValue[index];
+                    ExpressionNode item = setValue[index];
                     MemberList setMethods = new MemberList();
-                    TypeSymbol itemType;
+                    TypeReference itemType;
                     if (item.ValueKind == ValueKind.Range)
                     {
                         BinaryExpression range = (BinaryExpression)item;
@@ -355,7 +356,7 @@ namespace App.Codegen
         internal static bool CollectArrayElements(EmitContext context, int[] lengths, int[] lowBounds, int[] indices, IList<LocalMap> elements, int dimension, ArrayExpression array)
         {
             int i;
-            Expression element;
+            ExpressionNode element;
             int count = array.Count;
             // A length of -1 accepts any count; otherwise the literal must match the declared
             // length exactly.
@@ -366,7 +367,7 @@ namespace App.Codegen
                 if (context != null)
                 {
                     context.Host.HasErrors = true;
-                    context.Validator.AddDiagnostic(array, ErrorCode.GenArrayLengthMismatch, String.Concat(new string[]
+                    context.Validator.AddDiagnostic(array, OpCode.GenArrayLengthMismatch, String.Concat(new string[]
                     {
                 (dimension + 1).ToString(NumberFormatInfo.InvariantInfo),
                 "|",
@@ -399,7 +400,7 @@ namespace App.Codegen
                         if (context != null)
                         {
                             context.Host.HasErrors = true;
-                            context.Validator.AddDiagnostic(element, ErrorCode.GenArrayExpected, "");
+                            context.Validator.AddDiagnostic(element, OpCode.GenArrayExpected, "");
                         }
                         return false;
                     }
@@ -414,7 +415,7 @@ namespace App.Codegen
 
         internal static bool EmitArrayValue(EmitContext context, ArrayExpression array)
         {
-            TypeSymbol type = array.Type;
+            TypeReference type = array.Type;
             if (type.Kind == TypeKind.StaticArray)
             {
                 ArrayType arrayType = (ArrayType)type;
@@ -573,7 +574,7 @@ namespace App.Codegen
             {
                 return false;
             }
-            TypeSymbol elementType = array.Type.SubType;
+            TypeReference elementType = array.Type.SubType;
             if (elementType.TypeCode == 203)
             {
                 if (!context.Host.Platform.Supports(LinkKind.EnumBlob))
@@ -611,7 +612,7 @@ namespace App.Codegen
                 case 11:
                 case 12:
                     {
-                        List<Expression> items;
+                        List<ExpressionNode> items;
                         if (array.Type.Kind == TypeKind.StaticArray)
                         {
                             int[] lowBounds = ((ArrayType)array.Type).LowBounds;
@@ -641,7 +642,7 @@ namespace App.Codegen
                             {
                                 return false;
                             }
-                            items = new List<Expression>(elements.Count);
+                            items = new List<ExpressionNode>(elements.Count);
                             for (int e = 0; e < elements.Count; e++)
                             {
                                 items.Add(elements[e].Signature);

@@ -1,5 +1,6 @@
 namespace App.Codegen
 {
+    using ڄ;
     using App.Semantics;
 
     internal partial class Emitter
@@ -8,12 +9,12 @@ namespace App.Codegen
         {
             // The operand's type is resolved against the method's owner so generic parameters are
             // substituted before any type test below.
-            TypeRef lValType = ctx.Resolver.ResolveInContext((TypeRef)ctx.Method.Owner, ctx.Resolver.GetArgumentType(ctx.Method, el.Operand));
-            TypeRef resultType = el.Type;
+            TypeReference lValType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Method.Owner, ctx.Resolver.GetArgumentType(ctx.Method, el.Operand));
+            TypeReference resultType = el.Type;
 
             // User-defined conversion operators are tried first for non-lifted casts; only NoMatch
             // falls through to the built-in cast handling.
-            if (el.Operator == UnaryOperator.ExplicitCast && !el.Lifted)
+            if (el.Operator == OperatorKind.ExplicitCast && !el.Lifted)
             {
                 switch (EmitUserConversion(ctx, lValType, resultType, el.Operand))
                 {
@@ -32,13 +33,13 @@ namespace App.Codegen
             if (el.Operand != null && el.Operand.ValueKind == ValueKind.Unary && OverloadResolver.SameType(el.Type, ((UnaryNode)el.Operand).Type, false))
             {
                 UnaryNode inner = (UnaryNode)el.Operand;
-                if ((el.Operator == UnaryOperator.Not && inner.Operator == UnaryOperator.Not) || (el.Operator == UnaryOperator.Negate && inner.Operator == UnaryOperator.Not))
+                if ((el.Operator == OperatorKind.Not && inner.Operator == OperatorKind.Not) || (el.Operator == OperatorKind.Negate && inner.Operator == OperatorKind.Not))
                     return EmitNode(ctx, inner.Operand, EmitMode.Value);
             }
 
             // For a nullable operand, Assigned becomes a HasValue test; a value-type nullable is
             // loaded by address because HasValue is read through the address.
-            if (lValType != null && lValType.IsNullable && el.Operator == UnaryOperator.Assigned)
+            if (lValType != null && lValType.IsNullable && el.Operator == OperatorKind.Assigned)
             {
                 if (lValType.IsValueType)
                     EmitNode(ctx, el.Operand, EmitMode.Address);
@@ -46,7 +47,7 @@ namespace App.Codegen
                     EmitNode(ctx, el.Operand, EmitMode.Value);
                 ctx.Builder.EmitHasValue(lValType);
             }
-            else if (lValType == null || !lValType.IsValueType || lValType.Kind == TypeKind.Enum || lValType.TypeCode == 15 || lValType.TypeCode == 16 || el.Operator != UnaryOperator.Assigned)
+            else if (lValType == null || !lValType.IsValueType || lValType.Kind == TypeKind.Enum || lValType.TypeCode == 15 || lValType.TypeCode == 16 || el.Operator != OperatorKind.Assigned)
             {
                 // Lifted form: the operand is stored in a temp; if it has no value, control
                 // branches to exit, leaving the temp, not yet written by this method, as the
@@ -64,7 +65,7 @@ namespace App.Codegen
 
                     // The temp uses the unresolved argument type, which is still the nullable
                     // type, so HasValue and GetValueOrDefault are called on the wrapper.
-                    TypeRef tempLValType = ctx.Resolver.GetArgumentType(ctx.Method, el.Operand);
+                    TypeReference tempLValType = ctx.Resolver.GetArgumentType(ctx.Method, el.Operand);
                     resultSTO = ctx.Method.AllocTemp(tempLValType);
                     if (!EmitNode(ctx, el.Operand, EmitMode.Value))
                         return false;
@@ -95,7 +96,7 @@ namespace App.Codegen
 
             switch (el.Operator)
             {
-                case UnaryOperator.Assigned:
+                case OperatorKind.Assigned:
                     // For type codes 15 and 16, Assigned compares the value with zero converted to
                     // Single or Double.
                     if (lValType != null && (lValType.TypeCode == 15 || lValType.TypeCode == 16))
@@ -119,7 +120,7 @@ namespace App.Codegen
                     if (lValType != null && !lValType.IsNullable)
                         ctx.Builder.Emit(StackOp.CheckNotNull);
                     break;
-                case UnaryOperator.Not:
+                case OperatorKind.Not:
                     // Not is logical for type code 1 or a nullable of it, bitwise for anything
                     // else.
                     if (el.Type.TypeCode == 1 || (el.Type.IsNullable && el.Type.GetGenInstParam(0).TypeCode == 1))
@@ -127,10 +128,10 @@ namespace App.Codegen
                     else
                         ctx.Builder.Emit(StackOp.BitwiseNot);
                     break;
-                case UnaryOperator.Negate:
+                case OperatorKind.Negate:
                     ctx.Builder.Emit(StackOp.Negate);
                     break;
-                case UnaryOperator.ExplicitCast:
+                case OperatorKind.ExplicitCast:
                     // Identity casts and reference-to-reference casts where the types are
                     // compatible emit nothing.
                     if (OverloadResolver.SameType(resultType, lValType, false)
@@ -155,7 +156,7 @@ namespace App.Codegen
                         {
                             if (EmitNumericConversion(ctx, lValType, resultType))
                                 break;
-                            ctx.Resolver.ReportError(el, ErrorCode.InvalidTypecast, Helpers.GetDisplayTypeName(lValType) + "|" + Helpers.GetDisplayTypeName(resultType));
+                            ctx.Resolver.ReportError(el, OpCode.InvalidTypecast, Helpers.GetDisplayTypeName(lValType) + "|" + Helpers.GetDisplayTypeName(resultType));
                             return false;
                         }
 
@@ -194,7 +195,7 @@ namespace App.Codegen
                             break;
                         }
 
-                        ctx.Resolver.ReportError(el, ErrorCode.InvalidTypecast, Helpers.GetDisplayTypeName(lValType) + "|" + Helpers.GetDisplayTypeName(resultType));
+                        ctx.Resolver.ReportError(el, OpCode.InvalidTypecast, Helpers.GetDisplayTypeName(lValType) + "|" + Helpers.GetDisplayTypeName(resultType));
                         return false;
                     }
 
@@ -221,10 +222,10 @@ namespace App.Codegen
                         break;
                     ctx.Builder.EmitCastClass(ctx.Types.Import(resultType));
                     break;
-                case UnaryOperator.Plus:
+                case OperatorKind.Plus:
                     break;
                 default:
-                    ctx.Resolver.ReportError(el, ErrorCode.InternalError, "D09");
+                    ctx.Resolver.ReportError(el, OpCode.InternalError, "D09");
                     return false;
             }
 
@@ -248,7 +249,7 @@ namespace App.Codegen
             return true;
         }
 
-        internal static ResolveResult TryConversionOperators(EmitContext ctx, TypeRef owner, MethodList list, TypeRef lType, TypeRef rType, Node el)
+        internal static ResolveResult TryConversionOperators(EmitContext ctx, TypeReference owner, MethodList list, TypeReference lType, TypeReference rType, ExpressionNode el)
         {
             // Walks backwards so RemoveAt does not shift entries still to be checked. Only
             // operators taking exactly lType and returning exactly rType are kept.
@@ -286,16 +287,16 @@ namespace App.Codegen
         /// the source and target. The first stage with any match decides, and a failed emit stops
         /// the search.
         /// </summary>
-        internal static ResolveResult EmitUserConversion(EmitContext ctx, TypeRef lType, TypeRef rType, Node el)
+        internal static ResolveResult EmitUserConversion(EmitContext ctx, TypeReference lType, TypeReference rType, ExpressionNode el)
         {
             if (lType == null || rType == null)
                 return ResolveResult.NoMatch;
 
-            lType = ctx.Resolver.ResolveInContext((TypeRef)ctx.Method.Owner, lType);
-            rType = ctx.Resolver.ResolveInContext((TypeRef)ctx.Method.Owner, rType);
+            lType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Method.Owner, lType);
+            rType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Method.Owner, rType);
 
             MethodList list = new MethodList();
-            lType.GetUnOperators(UnaryOperator.ExplicitCast, list);
+            lType.GetUnOperators(OperatorKind.ExplicitCast, list);
 
             ResolveResult e1 = TryConversionOperators(ctx, lType, list, lType, rType, el);
             if (e1 != ResolveResult.NoMatch)
@@ -303,24 +304,24 @@ namespace App.Codegen
 
             // The list is reused; the earlier pass emptied it, since any survivor would have
             // returned.
-            rType.GetUnOperators(UnaryOperator.ExplicitCast, list);
+            rType.GetUnOperators(OperatorKind.ExplicitCast, list);
 
             e1 = TryConversionOperators(ctx, rType, list, lType, rType, el);
             if (e1 != ResolveResult.NoMatch)
                 return e1;
 
-            lType.GetUnOperators(UnaryOperator.ImplicitCast, list);
+            lType.GetUnOperators(OperatorKind.ImplicitCast, list);
 
             e1 = TryConversionOperators(ctx, lType, list, lType, rType, el);
             if (e1 != ResolveResult.NoMatch)
                 return e1;
 
-            rType.GetUnOperators(UnaryOperator.ImplicitCast, list);
+            rType.GetUnOperators(OperatorKind.ImplicitCast, list);
 
             return TryConversionOperators(ctx, rType, list, lType, rType, el);
         }
 
-        private static AccessKind GetConstantAccessKind(Node element)
+        private static AccessKind GetConstantAccessKind(ExpressionNode element)
         {
             // Returns Always or Never only for a constant of type code 1; everything else is
             // Unknown.

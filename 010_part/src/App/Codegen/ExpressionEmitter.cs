@@ -1,48 +1,49 @@
 namespace App.Codegen;
+using ڄ;
 
 using System;
 using Sem = App.Semantics;
 
 internal partial class ExpressionEmitter
 {
-  private static Sem.CallNode CreateCall(EmitContext context, Sem.TypeSymbol owner, Sem.MethodSymbol method, Sem.Node self, params Sem.Node[] arguments)
+  private static CallNode CreateCall(EmitContext context, TypeReference owner, MethodSymbol method, ExpressionNode self, params ExpressionNode[] arguments)
   {
-    var call = new Sem.CallNode();
+    var call = new CallNode();
     call.Method = method;
     call.OwnerType = owner;
     call.Self = self;
     if (arguments != null)
       for (var i = 0; i < arguments.Length; i++)
-        call.Arguments.Add(arguments[i], ((Sem.OverloadResolver)context.Resolver).InstantiateType(owner, null, method.GetParameter(i).Type), Sem.ArgumentMode.Positional);
+        call.Arguments.Add(arguments[i], ((OverloadResolver)context.Resolver).InstantiateType(owner, null, method.GetParameter(i).Type), ArgumentMode.Positional);
     // Static non-virtual methods get a direct call. All others are dispatched virtually.
-    call.Kind = (method.IsStatic && !method.IsVirtual ? Sem.CallKind.Direct : Sem.CallKind.Virtual);
-    call.ResultType = ((Sem.OverloadResolver)context.Resolver).InstantiateType(owner, null, call.Method.ReturnParameter.Type);
+    call.Kind = (method.IsStatic && !method.IsVirtual ? CallKind.Direct : CallKind.Virtual);
+    call.ResultType = ((OverloadResolver)context.Resolver).InstantiateType(owner, null, call.Method.ReturnParameter.Type);
     return call;
   }
 
-  private static Sem.Node ResolveBinaryOperator(EmitContext context, Sem.TypeSymbol leftType, Sem.TypeSymbol rightType, Sem.Node left, Sem.Node right, Sem.BinaryOperator op, ref bool handled)
+  private static ExpressionNode ResolveBinaryOperator(EmitContext context, TypeReference leftType, TypeReference rightType, ExpressionNode left, ExpressionNode right, OperatorKind op, ref bool handled)
   {
     // When both operands share this type code, comparing with a constant true folds away: true ==
     // x becomes x, true != x becomes not x, and true against true returns the left constant.
     if (leftType == rightType && leftType.TypeCode == 1)
     {
-      if (op == Sem.BinaryOperator.NotEqual || op == Sem.BinaryOperator.Equal)
+      if (op == OperatorKind.NotEqual || op == OperatorKind.Equal)
       {
-        if (left.ValueKind == Sem.ValueKind.Constant && ((Sem.ConstantNode)left).Value.IsTrue)
+        if (left.ValueKind == ValueKind.Constant && ((ConstantNode)left).Value.IsTrue)
         {
-          if (right.ValueKind == Sem.ValueKind.Constant && ((Sem.ConstantNode)right).Value.IsTrue)
+          if (right.ValueKind == ValueKind.Constant && ((ConstantNode)right).Value.IsTrue)
             return left;
-          else if (op == Sem.BinaryOperator.Equal)
+          else if (op == OperatorKind.Equal)
             return right;
           else
-            return new Sem.UnaryNode(right, leftType, Sem.UnaryOperator.Not);
+            return new UnaryNode(right, leftType, OperatorKind.Not);
         }
-        else if (right.ValueKind == Sem.ValueKind.Constant && ((Sem.ConstantNode)right).Value.IsTrue)
+        else if (right.ValueKind == ValueKind.Constant && ((ConstantNode)right).Value.IsTrue)
         {
-          if (op == Sem.BinaryOperator.Equal)
+          if (op == OperatorKind.Equal)
             return left;
           else
-            return new Sem.UnaryNode(left, leftType, Sem.UnaryOperator.Not);
+            return new UnaryNode(left, leftType, OperatorKind.Not);
         }
       }
     }
@@ -51,7 +52,7 @@ internal partial class ExpressionEmitter
     // plain binary node.
     if (leftType.TypeCode == -1 || rightType.TypeCode == -1)
     {
-      var methods = new Sem.MethodList();
+      var methods = new MethodList();
 
       // Only candidates with exactly two by-value parameters whose instantiated types match the
       // operand types exactly are kept. The left type's operators are tried before the right
@@ -61,7 +62,7 @@ internal partial class ExpressionEmitter
       // shifts into slot i.
       for (int i = 0; i < methods.Count; ) {
         var method = methods.GetItem(i);
-        if (method.ParameterCount != 2 || method.GetParameter(0).Modifier != Sem.ParameterModifier.None || method.GetParameter(1).Modifier != Sem.ParameterModifier.None || !Sem.OverloadResolver.IsSameType(((Sem.OverloadResolver) context.Resolver).InstantiateType(leftType, null, method.GetParameter(0).Type), leftType, false) || !Sem.OverloadResolver.IsSameType(((Sem.OverloadResolver) context.Resolver).InstantiateType(leftType, null, method.GetParameter(1).Type), rightType, false))
+        if (method.ParameterCount != 2 || method.GetParameter(0).Modifier != ParameterModifier.None || method.GetParameter(1).Modifier != ParameterModifier.None || !OverloadResolver.IsSameType(((OverloadResolver) context.Resolver).InstantiateType(leftType, null, method.GetParameter(0).Type), leftType, false) || !OverloadResolver.IsSameType(((OverloadResolver) context.Resolver).InstantiateType(leftType, null, method.GetParameter(1).Type), rightType, false))
           methods.RemoveAt(i);
         else
           i++;
@@ -74,7 +75,7 @@ internal partial class ExpressionEmitter
       rightType.GetBinOperators(op, methods);
       for (int i = 0; i < methods.Count; ) {
         var method = methods.GetItem(i);
-        if (method.ParameterCount != 2 || method.GetParameter(0).Modifier != Sem.ParameterModifier.None || method.GetParameter(1).Modifier != Sem.ParameterModifier.None || !Sem.OverloadResolver.IsSameType(((Sem.OverloadResolver) context.Resolver).InstantiateType(rightType, null, method.GetParameter(0).Type), leftType, false) || !Sem.OverloadResolver.IsSameType(((Sem.OverloadResolver) context.Resolver).InstantiateType(rightType, null, method.GetParameter(1).Type), rightType, false))
+        if (method.ParameterCount != 2 || method.GetParameter(0).Modifier != ParameterModifier.None || method.GetParameter(1).Modifier != ParameterModifier.None || !OverloadResolver.IsSameType(((OverloadResolver) context.Resolver).InstantiateType(rightType, null, method.GetParameter(0).Type), leftType, false) || !OverloadResolver.IsSameType(((OverloadResolver) context.Resolver).InstantiateType(rightType, null, method.GetParameter(1).Type), rightType, false))
           methods.RemoveAt(i);
         else
           i++;
@@ -84,10 +85,10 @@ internal partial class ExpressionEmitter
 
       // With no matching operator, an instance EQUALS taking the right operand's exact type is
       // called on the left operand.
-      leftType.GetMethods(Sem.TypeUtils.GetTypeRelation(context.Scope.OwnerType, leftType, false), "EQUALS", methods);
+      leftType.GetMethods(TypeUtils.GetTypeRelation(context.Scope.OwnerType, leftType, false), "EQUALS", methods);
       for (int i = 0, count = methods.Count; i < count; i++) {
         var method = methods.GetItem(i);
-        if (method.ParameterCount == 1 && Sem.OverloadResolver.IsSameType(((Sem.OverloadResolver) context.Resolver).InstantiateType(leftType, null, method.GetParameter(0).Type), rightType, false))
+        if (method.ParameterCount == 1 && OverloadResolver.IsSameType(((OverloadResolver) context.Resolver).InstantiateType(leftType, null, method.GetParameter(0).Type), rightType, false))
           return CreateCall(context, leftType, method, left, right);
       }
 
@@ -103,10 +104,10 @@ internal partial class ExpressionEmitter
       return CreateCall(context, leftType, methods.GetItem(0), left, right);
     }
 
-    return new Sem.BinaryNode(left, right, context.Resolver.CharType, op);
+    return new BinaryNode(left, right, context.Resolver.CharType, op);
   }
 
-  internal static Boolean CheckOperandPair(EmitContext context, Sem.Node value, Sem.Node target)
+  internal static Boolean CheckOperandPair(EmitContext context, ExpressionNode value, ExpressionNode target)
   {
     if (!PrepareNode(context, target, EmitMode.StoreAddress))
       return false;
@@ -119,46 +120,46 @@ internal partial class ExpressionEmitter
     return true;
   }
 
-  internal static Boolean EmitImplicitConversion(EmitContext context, Sem.Node value, Sem.Node target)
+  internal static Boolean EmitImplicitConversion(EmitContext context, ExpressionNode value, ExpressionNode target)
   {
     if (!PrepareOperand(context, target, ref value))
       return false;
 
-    if (Sem.TypeUtils.AreSameConstant(target, value))
+    if (TypeUtils.AreSameConstant(target, value))
       return true;
 
-    if (value.ValueKind == Sem.ValueKind.Call)
-      if (((Sem.CallNode) value).Method.IsOmitted)
+    if (value.ValueKind == ValueKind.Call)
+      if (((CallNode) value).Method.IsOmitted)
         return true;
       else if (!PrepareNode(context, target, EmitMode.Store))
         return false;
-      else if (!EmitCall(context, (Sem.CallNode)value))
+      else if (!EmitCall(context, (CallNode)value))
         return false;
-      else if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == Sem.ValueKind.Constant))
+      else if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == ValueKind.Constant))
         return false;
       else
         EmitNode(context, target, EmitMode.Store);
     else 
-      if (!IsSameLocation(value, target) && value.ValueKind == Sem.ValueKind.Binary || value.ValueKind == Sem.ValueKind.Unary)
-      if (value.ValueKind == Sem.ValueKind.Binary)
+      if (!IsSameLocation(value, target) && value.ValueKind == ValueKind.Binary || value.ValueKind == ValueKind.Unary)
+      if (value.ValueKind == ValueKind.Binary)
         if (!PrepareNode(context, target, EmitMode.Store))
           return false;
-        else if (!EmitBinaryOperation(context, (Sem.BinaryNode)value) || !EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == Sem.ValueKind.Constant))
+        else if (!EmitBinaryOperation(context, (BinaryNode)value) || !EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == ValueKind.Constant))
           return false;
         else
           EmitNode(context, target, EmitMode.Store);
       else
         if (!PrepareNode(context, target, EmitMode.Store))
           return false;
-        else if (!EmitUnaryOperation(context, (Sem.UnaryNode)value) || !EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == Sem.ValueKind.Constant))
+        else if (!EmitUnaryOperation(context, (UnaryNode)value) || !EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == ValueKind.Constant))
           return false;
         else
           EmitNode(context, target, EmitMode.Store);
     else
-      if (value.ValueKind == Sem.ValueKind.Binary && !IsSameLocation(((Sem.BinaryNode) value).Right, target))
+      if (value.ValueKind == ValueKind.Binary && !IsSameLocation(((BinaryNode) value).Right, target))
       if (!PrepareNode(context, target, EmitMode.Store))
         return false;
-      else if (!EmitBinaryOperation(context, (Sem.BinaryNode)value) || !EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == Sem.ValueKind.Constant))
+      else if (!EmitBinaryOperation(context, (BinaryNode)value) || !EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == ValueKind.Constant))
         return false;
       else
         EmitNode(context, target, EmitMode.Store);
@@ -171,7 +172,7 @@ internal partial class ExpressionEmitter
         return false;
       if (!EmitNode(context, value, EmitMode.Load))
         return false;
-      if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == Sem.ValueKind.Constant))
+      if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, value), context.Resolver.GetArgumentType(context.Scope, target), value.ValueKind == ValueKind.Constant))
         return false;
       if (!EmitNode(context, target, EmitMode.Store))
         return false;
@@ -180,7 +181,7 @@ internal partial class ExpressionEmitter
     return true;
   }
 
-  internal static bool EmitTypeConversion(EmitContext context, Sem.TypeSymbol source, Sem.TypeSymbol target, Boolean isConstant)
+  internal static bool EmitTypeConversion(EmitContext context, TypeReference source, TypeReference target, Boolean isConstant)
   {
     if (source == null || target == null)
       return true;
@@ -188,19 +189,19 @@ internal partial class ExpressionEmitter
     // information is still visible. Constants skip it because the conversion of constants already
     // handles them.
     if (context.CheckRanges && !isConstant && target.IsIntegerRange) 
-      EmitIntegerRangeCheck(context, source, (Sem.IntegerSubrangeType)target);
+      EmitIntegerRangeCheck(context, source, (IntegerSubrangeType)target);
 
-    while (source.Kind == Sem.TypeKind.Modified)
-      source = ((Sem.ModifiedType)source).ModActualType;
-    while (target.Kind == Sem.TypeKind.Modified)
-      target = ((Sem.ModifiedType)target).ModActualType;
+    while (source.Kind == TypeKind.Modified)
+      source = ((ModifiedType)source).ModActualType;
+    while (target.Kind == TypeKind.Modified)
+      target = ((ModifiedType)target).ModActualType;
 
     if (source.IsDynamic)
       source = source.Resolver.UnknownType;
     if (target.IsDynamic)
       target = source.Resolver.UnknownType;
 
-    if (!Sem.OverloadResolver.IsSameType(source, target, false) && !EmitBuiltinConversion(context, source, target))
+    if (!OverloadResolver.IsSameType(source, target, false) && !EmitBuiltinConversion(context, source, target))
     {
       if (source.TypeCode == 2 && target.TypeCode == 13)
       {
@@ -211,11 +212,11 @@ internal partial class ExpressionEmitter
       else
         if (context.Resolver.HasImplicitConversion(target, source))
       {
-        var owner = default(Sem.TypeSymbol);
-        var operators = new Sem.MethodList();
-        source.GetUnOperators(Sem.UnaryOperator.Implicit, operators);
+        var owner = default(TypeReference);
+        var operators = new MethodList();
+        source.GetUnOperators(OperatorKind.Implicit, operators);
         var sourceCount = operators.Count;
-        target.GetUnOperators(Sem.UnaryOperator.Implicit, operators);
+        target.GetUnOperators(OperatorKind.Implicit, operators);
 
         // Walking backwards keeps RemoveAt from shifting unvisited entries. Indexes below
         // sourceCount came from the source type, so they are instantiated against it; the rest
@@ -224,7 +225,7 @@ internal partial class ExpressionEmitter
         {
           var method = operators.GetItem(i);
           var declaringType = i < sourceCount ? source : target;
-          if (!Sem.OverloadResolver.IsSameType(context.Resolver.InstantiateType(declaringType, method.ReturnParameter.Type), target, false) || !Sem.OverloadResolver.IsSameType(context.Resolver.InstantiateType(declaringType, method.GetParameter(0).Type), source, false))
+          if (!OverloadResolver.IsSameType(context.Resolver.InstantiateType(declaringType, method.ReturnParameter.Type), target, false) || !OverloadResolver.IsSameType(context.Resolver.InstantiateType(declaringType, method.GetParameter(0).Type), source, false))
             operators.RemoveAt(i);
           else
             owner = declaringType;
@@ -232,19 +233,19 @@ internal partial class ExpressionEmitter
         // When several operators match, the first remaining one is called. owner holds the
         // declaring type of the last match kept.
         if (operators.Count > 0)
-          context.Builder.EmitMethodCall(RefKind.Call, context.Module.GetMethodRef(owner as Sem.GenericInstance, operators.GetItem(0)));
+          context.Builder.EmitMethodCall(RefKind.Call, context.Module.GetMethodRef(owner as GenericInstance, operators.GetItem(0)));
       }
       else
         if (source.IsValueType)
       {
         context.Builder.EmitLoadType(context.Module.GetTypeRef(source));
-        if (target.IsValueType && target.Kind == Sem.TypeKind.Interface)
+        if (target.IsValueType && target.Kind == TypeKind.Interface)
           context.Builder.EmitCastValue(context.Module.GetTypeRef(target), true);
       }
       else
         if (!target.IsCompatibleWith(source, null) && !source.IsUnmanagedPtr) {
         // A nil source needs no cast to a class target.
-        if (source.Kind != Sem.TypeKind.Nil || target.Kind != Sem.TypeKind.Class)
+        if (source.Kind != TypeKind.Nil || target.Kind != TypeKind.Class)
           context.Builder.EmitCastClass(context.Module.GetTypeRef(target));
       }
     }
@@ -252,7 +253,7 @@ internal partial class ExpressionEmitter
     return true;
   }
 
-  private static void EmitIntegerRangeCheck(EmitContext context, Sem.TypeSymbol source, Sem.IntegerSubrangeType target)
+  private static void EmitIntegerRangeCheck(EmitContext context, TypeReference source, IntegerSubrangeType target)
   {
     // A full-range subrange never needs a check, and neither does a source subrange already inside
     // the target bounds.
@@ -261,7 +262,7 @@ internal partial class ExpressionEmitter
 
     if (source.IsIntegerRange)
     {
-      if (Sem.OverloadResolver.IsSameType(source, target, false, null, false))
+      if (OverloadResolver.IsSameType(source, target, false, null, false))
         return;
 
       if (source.Low >= target.Low && source.High <= target.High)
@@ -299,9 +300,9 @@ internal partial class ExpressionEmitter
 
     context.HasJumps = true;
 
-    var constructors = new Sem.MethodList();
-    context.Resolver.ArrayOfStringType.GetConstructors(Sem.Visibility.Public, constructors);
-    var constructor = default(Sem.MethodSymbol);
+    var constructors = new MethodList();
+    context.Resolver.ArrayOfStringType.GetConstructors(Visibility.Public, constructors);
+    var constructor = default(MethodSymbol);
     for (var i = 0; i < constructors.Count; i++)
       if (constructors.GetItem(i).ParameterCount == 0)
       {
@@ -311,7 +312,7 @@ internal partial class ExpressionEmitter
 
     if (constructor != null)
       for (var i = 0; i < constructors.Count; i++)
-        if (constructors.GetItem(i).ParameterCount == 1 && Sem.OverloadResolver.IsSameType(constructors.GetItem(i).GetParameter(0).Type, context.Resolver.CommonNumericType, false, null, false))
+        if (constructors.GetItem(i).ParameterCount == 1 && OverloadResolver.IsSameType(constructors.GetItem(i).GetParameter(0).Type, context.Resolver.CommonNumericType, false, null, false))
         {
           constructor = constructors.GetItem(i);
           break;
@@ -335,16 +336,16 @@ internal partial class ExpressionEmitter
     context.AdjustStack(-1);
   }
 
-  internal static Boolean EmitAssignment(EmitContext context, Sem.ConditionalExpression2 expression)
+  internal static Boolean EmitAssignment(EmitContext context, ConditionalExpression expression)
     {
-      Sem.BinaryNode comparison;
+      BinaryNode comparison;
       // Without a Result this is a chained comparison, a op1 b op2 c. The middle operand goes into
       // a temporary unless it is already a local, parameter or field, so it is evaluated only
       // once.
       if (expression.Result == null)
       {
-        Sem.Node temp;
-        if (expression.WhenTrue.ValueKind != Sem.ValueKind.Local && expression.WhenTrue.ValueKind != Sem.ValueKind.Parameter && expression.WhenTrue.ValueKind != Sem.ValueKind.Field)
+        ExpressionNode temp;
+        if (expression.WhenTrue.ValueKind != ValueKind.Local && expression.WhenTrue.ValueKind != ValueKind.Parameter && expression.WhenTrue.ValueKind != ValueKind.Field)
         {
           temp = context.Module.DeclareTemp(context, "", context.Resolver.GetArgumentType(context.Scope, expression.WhenTrue), false);
           temp.Position.Assign(expression.WhenTrue.Position);
@@ -354,7 +355,7 @@ internal partial class ExpressionEmitter
         else
           temp = expression.WhenTrue;
 
-        comparison = new Sem.BinaryNode();
+        comparison = new BinaryNode();
         comparison.Type = context.Resolver.CharType;
         comparison.Position.Assign(expression.Condition.Position);
         comparison.Left = expression.Condition;
@@ -386,16 +387,16 @@ internal partial class ExpressionEmitter
 
         // The temporary is released only when it was declared above, never when the middle operand
         // was itself a variable.
-        if (expression.WhenTrue.ValueKind != Sem.ValueKind.Local && expression.WhenTrue.ValueKind != Sem.ValueKind.Parameter && expression.WhenTrue.ValueKind != Sem.ValueKind.Field)
+        if (expression.WhenTrue.ValueKind != ValueKind.Local && expression.WhenTrue.ValueKind != ValueKind.Parameter && expression.WhenTrue.ValueKind != ValueKind.Field)
           ModuleEmitter.ReleaseTemp(context, temp);
         context.AdjustStack(+1);
         return true;
       }
 
-      Sem.Node value;
+      ExpressionNode value;
       // The location is evaluated once into a temporary, and bound to it, so every reference
       // inside Result reads the same value.
-      if (expression.Location.Member.ValueKind != Sem.ValueKind.Parameter && expression.Location.Member.ValueKind != Sem.ValueKind.Field && expression.Location.Member.ValueKind != Sem.ValueKind.Local)
+      if (expression.Location.Member.ValueKind != ValueKind.Parameter && expression.Location.Member.ValueKind != ValueKind.Field && expression.Location.Member.ValueKind != ValueKind.Local)
       {
         value = context.Module.DeclareTemp(context, "", expression.Location.Type, false);
         value.Position.Assign(expression.Location.Member.Position);
@@ -410,13 +411,13 @@ internal partial class ExpressionEmitter
       if (!EmitNode(context, expression.Result, EmitMode.Load))
         return false;
 
-      if (expression.Location.Member.ValueKind != Sem.ValueKind.Parameter && expression.Location.Member.ValueKind != Sem.ValueKind.Field && expression.Location.Member.ValueKind != Sem.ValueKind.Local)
+      if (expression.Location.Member.ValueKind != ValueKind.Parameter && expression.Location.Member.ValueKind != ValueKind.Field && expression.Location.Member.ValueKind != ValueKind.Local)
         ModuleEmitter.ReleaseTemp(context, value);
 
       return true;
     }
 
-    internal static Boolean EmitConditionalPair(EmitContext context, Sem.ConditionalExpression expression)
+    internal static Boolean EmitConditionalPair(EmitContext context, ConditionalExpression expression)
     {
       // ct is the target of the false branch and cf is the join point, despite the names.
       var ct = context.Builder.GetCodeGen();
@@ -443,7 +444,7 @@ internal partial class ExpressionEmitter
       if (!EmitNode(context, expression.WhenTrue, EmitMode.Load))
         return false;
 
-      if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, expression.WhenTrue), expression.Type, expression.WhenTrue.ValueKind == Sem.ValueKind.Constant))
+      if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, expression.WhenTrue), expression.Type, expression.WhenTrue.ValueKind == ValueKind.Constant))
         return false;
 
       // Only one arm's value reaches the join, so the stack depth counted for the true arm is
@@ -454,7 +455,7 @@ internal partial class ExpressionEmitter
       ConvertConstant(context, expression.Type, expression.WhenFalse);
       if (!EmitNode(context, expression.WhenFalse, EmitMode.Load))
         return false;
-      if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, expression.WhenFalse), expression.Type, expression.WhenFalse.ValueKind == Sem.ValueKind.Constant))
+      if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, expression.WhenFalse), expression.Type, expression.WhenFalse.ValueKind == ValueKind.Constant))
         return false;
       context.Builder.SetCodeGen(cf);
       return true;
@@ -464,29 +465,29 @@ internal partial class ExpressionEmitter
     /// Membership test: each list entry becomes its own test, and the tests are combined with Or.
     /// expression must hold at least one entry.
     /// </summary>
-    internal static Sem.Node EmitElementAddress(EmitContext context, Sem.Node value, Sem.ArrayExpression expression)
+    internal static ExpressionNode EmitElementAddress(EmitContext context, ExpressionNode value, ArrayExpression expression)
     {
       var result = EmitSingleIndex(context, value, expression[0]);
       for (var i = 1; i < expression.Count; i++)
-        result = NodeFactory.CreateBinary(context, result, EmitSingleIndex(context, value, expression[i]), Sem.BinaryOperator.Or, true);
+        result = NodeFactory.CreateBinary(context, result, EmitSingleIndex(context, value, expression[i]), OperatorKind.Or, true);
       return result;
     }
 
-    internal static Sem.Node EmitSingleIndex(EmitContext context, Sem.Node value, Sem.Node index)
+    internal static ExpressionNode EmitSingleIndex(EmitContext context, ExpressionNode value, ExpressionNode index)
     {
-      Sem.Node result;
+      ExpressionNode result;
       // A range entry tests low <= value <= high. Any other entry tests equality.
-      if (index != null && index.ValueKind == Sem.ValueKind.Range)
+      if (index != null && index.ValueKind == ValueKind.Range)
         result = NodeFactory.CreateBinary(context,
-          NodeFactory.CreateBinary(context, value, ((Sem.BinaryExpression) index).Left, Sem.BinaryOperator.GreaterOrEqual, false),
-          NodeFactory.CreateBinary(context, value, ((Sem.BinaryExpression) index).Right, Sem.BinaryOperator.LessOrEqual, false),
-          Sem.BinaryOperator.And, true);
+          NodeFactory.CreateBinary(context, value, ((BinaryExpression) index).Left, OperatorKind.GreaterOrEqual, false),
+          NodeFactory.CreateBinary(context, value, ((BinaryExpression) index).Right, OperatorKind.LessOrEqual, false),
+          OperatorKind.And, true);
       else
-        result = NodeFactory.CreateBinary(context, value, index, Sem.BinaryOperator.Equal, false);
+        result = NodeFactory.CreateBinary(context, value, index, OperatorKind.Equal, false);
       return result;
     }
 
-    internal static Boolean EmitArrayElementAddress(EmitContext context, Sem.BoundedArray array, Sem.ArgumentsNode indexes)
+    internal static Boolean EmitArrayElementAddress(EmitContext context, BoundedArray array, ArgumentsNode indexes)
     {
       context.Builder.EmitArrayStart(array);
       var elementSize = 0;
@@ -518,7 +519,7 @@ internal partial class ExpressionEmitter
           elementSize = 8;
           break;
         default:
-          context.Resolver.ReportError(indexes, Sem.ErrorCode.InvalidArrayIndex, "");
+          context.Resolver.ReportError(indexes, OpCode.InvalidArrayIndex, "");
           return false;
       }
 
@@ -530,7 +531,7 @@ internal partial class ExpressionEmitter
 
       for (var i = 0; i < indexes.Count; i++)
       {
-        var constant = indexes[i] as Sem.ConstantNode;
+        var constant = indexes[i] as ConstantNode;
         if (constant != null && constant.Value.IsInteger)
         {
           offset = offset + constant.Value.IntValue - array.LowBounds[i];
@@ -569,13 +570,13 @@ internal partial class ExpressionEmitter
       for (var i = firstVariable; i < indexes.Count; i++)
       {
         var index = indexes[i];
-        if (index != null && index.ValueKind == Sem.ValueKind.Constant && ((Sem.ConstantNode)index).Value.IsInteger)
+        if (index != null && index.ValueKind == ValueKind.Constant && ((ConstantNode)index).Value.IsInteger)
         {
           var emitted = false;
-          if (((Sem.ConstantNode)index).Value.IntValue - array.LowBounds[i] != 0)
+          if (((ConstantNode)index).Value.IntValue - array.LowBounds[i] != 0)
           {
             emitted = true;
-            ((IStackBuilder)context.Builder).EmitInt(((Sem.ConstantNode)index).Value.IntValue - array.LowBounds[i]);
+            ((IStackBuilder)context.Builder).EmitInt(((ConstantNode)index).Value.IntValue - array.LowBounds[i]);
             context.Builder.EmitConversion(NumericConversion.ToNativeInt);
           }
           // Each term is scaled by the next dimension length times the element size. The last
@@ -598,9 +599,9 @@ internal partial class ExpressionEmitter
         else
         {
           var indexType = context.Resolver.GetArgumentType(context.Scope, index);
-          if (!Sem.TypeUtils.IsIntegerTypeCode(indexType.TypeCode))
+          if (!TypeUtils.IsIntegerTypeCode(indexType.TypeCode))
           {
-            context.Resolver.ReportError(index, Sem.ErrorCode.InvalidArrayIndex, "");
+            context.Resolver.ReportError(index, OpCode.InvalidArrayIndex, "");
             return false;
           }
           if (!PrepareNode(context, index, EmitMode.Load))

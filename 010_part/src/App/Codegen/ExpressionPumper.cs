@@ -15,17 +15,17 @@ namespace App.Codegen
         /// out of the switch share the depth update at the end, while cases that return handle the
         /// depth themselves.
         /// </summary>
-        internal static Boolean EmitNode(EmitContext context, ᄿ node, EmitMode mode)
+        internal static Boolean EmitNode(EmitContext context, ExpressionNode node, EmitMode mode)
         {
             // A null node is reported as an internal error rather than thrown. The diagnostic
             // receives the null node itself, so no source position is available.
             if (node == null)
             {
-                context.jto.ggm(node, ErrorCode.GenInternalError, "D03");
+                context.jto.ggm(node, OpCode.GenInternalError, "D03");
                 return false;
             }
 
-            ڎ type;
+            TypeReference type;
             ConstantHandle local;
             int index;
             // When an address is wanted but the node cannot supply one in place, the value is
@@ -39,7 +39,7 @@ namespace App.Codegen
                 // a void-to-any mismatch.
                 if (type == null)
                 {
-                    context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                    context.jto.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                     return false;
                 }
                 local = new ConstantHandle();
@@ -58,12 +58,12 @@ namespace App.Codegen
             switch (node.ValueKind)
             {
                 case ValueKind.ᘣ:
-                    context.jto.ggm(node, ErrorCode.EcgUnquotingNotSupportedHere, "");
+                    context.jto.ggm(node, OpCode.EcgUnquotingNotSupportedHere, "");
                     return false;
                 case ValueKind.ᘊ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The block's statements are emitted first, and its result expression is
@@ -75,10 +75,10 @@ namespace App.Codegen
                 case ValueKind.ᗾ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
-                        return EmitAssignment(context, (ConditionalExpression2)node);
+                        return EmitAssignment(context, (ConditionalExpression)node);
                     }
 
                 case ValueKind.ᘑ:{
@@ -86,12 +86,12 @@ namespace App.Codegen
                         // pinned first.
                         if (((ConstNode)node).jip)
                         {
-                            context.jto.ggm(node, ErrorCode.GenAddressOfMustBePinned, "");
+                            context.jto.ggm(node, OpCode.GenAddressOfMustBePinned, "");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The inner operand is emitted in address mode. If it cannot give an
@@ -168,7 +168,7 @@ namespace App.Codegen
                 case ValueKind.ᘆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The temporary gets the node's type and is loaded by address. The
@@ -193,12 +193,12 @@ namespace App.Codegen
                         // is reported as an internal error.
                         if (arrayExpr.ጀ == null)
                         {
-                            context.jto.ggm(node, ErrorCode.GenInternalError, "A01");
+                            context.jto.ggm(node, OpCode.GenInternalError, "A01");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         if (! (arrayExpr.ጀ is Int32))
@@ -250,7 +250,7 @@ namespace App.Codegen
                         if (!ㆺ(context, ((CastExpression)node).Operand, EmitMode.get_value) || !EmitNode(context, ((CastExpression)node).Operand, EmitMode.get_value))
                             return false;
 
-                        ڎ operandType = context.jto.GetArgumentType(context.ᒆ, ((CastExpression)node).Operand);
+                        TypeReference operandType = context.jto.GetArgumentType(context.ᒆ, ((CastExpression)node).Operand);
                         // A value-type operand is never null, so it is converted directly. The
                         // type is loaded only when it differs from the cast's declared type.
                         if (operandType != null && operandType.IsValueType)
@@ -297,7 +297,7 @@ namespace App.Codegen
                             if (mode == EmitMode.set_indirect)
                             {
                                 context.ㄚ.ゴ(context.jtn.ա(call.ո.ৼ));
-                                if (!EmitNode(context, (ᄿ)call.ո.ጀ, EmitMode.set_value))
+                                if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.set_value))
                                     return false;
                             }
                             else
@@ -305,7 +305,7 @@ namespace App.Codegen
                                     context.ㄚ.サ(context.jtn.ա(call.ո.ৼ));
                                 else
                                 {
-                                    if (!EmitNode(context, (ᄿ)call.ո.ጀ, EmitMode.get_value))
+                                    if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.get_value))
                                         return false;
 
                                     // Get modes load through the element type. Only value modes
@@ -316,7 +316,7 @@ namespace App.Codegen
                                 }
                         }
                         else
-                            if (!EmitNode(context, (ᄿ)call.ո.ጀ, mode))
+                            if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, mode))
                                 return false;
 
                         return true;
@@ -327,7 +327,7 @@ namespace App.Codegen
                             context.ㄚ.セ(context.jtn.ա(((ParameterExpression)node).ԛ));
                         else
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -345,7 +345,7 @@ namespace App.Codegen
                             // refers to it. This is reported with the callee's name.
                             if (method == null)
                             {
-                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
+                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
                                 return false;
                             }
 
@@ -362,7 +362,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -381,7 +381,7 @@ namespace App.Codegen
                             field = context.jtn.ᕻ(owner, ((AssignmentExpression)node).Value);
                             if (field == null)
                             {
-                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
+                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
                                 return false;
                             }
 
@@ -389,7 +389,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -403,7 +403,7 @@ namespace App.Codegen
                             method = context.jtn.ᕼ(((IndexExpression)node).Target);
                             if (method == null)
                             {
-                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
+                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
                                 return false;
                             }
 
@@ -416,7 +416,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -428,7 +428,7 @@ namespace App.Codegen
                             return EmitConditionalPair(context, (ConditionalExpression)node);
                         else
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                     }
@@ -437,7 +437,7 @@ namespace App.Codegen
                         // Only single-index access is supported here.
                         if (((ArrayAccessNode)node).ሄ.ا != 1)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -450,7 +450,7 @@ namespace App.Codegen
                             // element address is computed.
                             if (!context.jto.س(context.jto.Int32ValueType, context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո)))
                             {
-                                context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
+                                context.jto.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
                                 return false;
                             }
 
@@ -464,7 +464,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -479,14 +479,14 @@ namespace App.Codegen
                             // as a type mismatch.
                             if (((MethodCallNode)node).jil == null)
                             {
-                                context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                                context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
 
                             method = context.jtn.ᕼ(((MethodCallNode)node).jii as GenericInstance, ((MethodCallNode)node).jil);
                             if (method == null)
                             {
-                                context.jto.ggm(node, ErrorCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).jil.ToString());
+                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).jil.ToString());
                                 return false;
                             }
 
@@ -499,7 +499,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -529,7 +529,7 @@ namespace App.Codegen
                                 }
                                 else
                                 {
-                                    context.jto.ggm(node, ErrorCode.GenCannotAssignToReadonlyVariable, "self");
+                                    context.jto.ggm(node, OpCode.GenCannotAssignToReadonlyVariable, "self");
                                     return false;
                                 }
 
@@ -543,7 +543,7 @@ namespace App.Codegen
                 case ValueKind.ᗻ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -554,7 +554,7 @@ namespace App.Codegen
                 case ValueKind.ᘅ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -573,7 +573,7 @@ namespace App.Codegen
                 case ValueKind.ᗽ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -586,7 +586,7 @@ namespace App.Codegen
                 case ValueKind.ጞ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -599,7 +599,7 @@ namespace App.Codegen
                 case ValueKind.ᒆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -612,14 +612,14 @@ namespace App.Codegen
                 case ValueKind.ඨ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         // A failure here is only reported. The case still breaks out and counts
                         // one push.
                         if (!ᚚ(context, (ᅀ)node))
-                            context.jto.ggm(node, ErrorCode.GenInternalError, "D02");
+                            context.jto.ggm(node, OpCode.GenInternalError, "D02");
 
                         break;
                     }
@@ -636,7 +636,7 @@ namespace App.Codegen
                         if (field == null)
                         {
                             // The diagnostic is reported at node.ด rather than at the node.
-                            context.jto.ggm(node.ด, ErrorCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
+                            context.jto.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
                             return false;
                         }
 
@@ -691,7 +691,7 @@ namespace App.Codegen
                         と target = context.jtn.ᕻ(targetType, member.jtq);
                         if (target == null)
                         {
-                            context.jto.ggm(node.ด, ErrorCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
+                            context.jto.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
                             return false;
                         }
 
@@ -745,7 +745,7 @@ namespace App.Codegen
                         }
 
                         int[] boundsExpr;
-                        ڎ indexType;
+                        TypeReference indexType;
                         int[] bounds;
                         // Nested multi-dimensional arrays are accessed through the array type's
                         // generated get, set and address methods.
@@ -758,7 +758,7 @@ namespace App.Codegen
                                 // diagnostic reports the expected count.
                                 if (boundsExpr.Length != arrayAccess.ا)
                                 {
-                                    context.jto.ggm(arrayAccess, ErrorCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
+                                    context.jto.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
                                     return false;
                                 }
 
@@ -773,7 +773,7 @@ namespace App.Codegen
                                     // kind whose code is 1 or 2.
                                     if (indexType == null || !ڇ.ڤ(indexType.ል) && indexType.ል != 2 && !indexType.IsEnum && indexType.ል != 1)
                                     {
-                                        context.jto.ggm(arrayAccess[index], ErrorCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                        context.jto.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                         return false;
                                     }
 
@@ -833,7 +833,7 @@ namespace App.Codegen
                                 // Single-dimension access requires exactly one index.
                                 if (arrayAccess.ا != 1)
                                 {
-                                    context.jto.ggm(arrayAccess, ErrorCode.EcgWrongNumberOfIndices, "1");
+                                    context.jto.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
                                     return false;
                                 }
 
@@ -844,7 +844,7 @@ namespace App.Codegen
                                 type = context.jto.GetArgumentType(context.ᒆ, arrayAccess[0]);
                                 if (type == null || !ڇ.ڤ(type.ል) && type.ል != 1 && !type.IsEnum && type.ል != 2)
                                 {
-                                    context.jto.ggm(arrayAccess[0], ErrorCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
+                                    context.jto.ggm(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
                                     return false;
                                 }
 
@@ -879,7 +879,7 @@ namespace App.Codegen
                             type = context.jto.GetArgumentType(context.ᒆ, arrayAccess.jiw);
                             if (type == null)
                             {
-                                context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                                context.jto.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                                 return false;
                             }
 
@@ -902,20 +902,20 @@ namespace App.Codegen
                 case ValueKind.ᘍ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         type = context.jto.GetArgumentType(context.ᒆ, ((MemberAccessExpression)node).Target);
                         if (type == null)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            context.jto.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                             return false;
                         }
 
                         // A target that is already a constant handle, or wraps one, is addressed
                         // directly. Any other target is first copied into a temporary.
-                        if (((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᘄ || ((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᗼ && ((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ is ᄿ && ((ᄿ)((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ).ValueKind == ValueKind.ᘄ)
+                        if (((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᘄ || ((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᗼ && ((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ is ExpressionNode && ((ExpressionNode)((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ).ValueKind == ValueKind.ᘄ)
                             local = null;
                         else
                         {
@@ -998,7 +998,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ৼ:{
-                        context.jto.ggm(node, ErrorCode.GenTypeMismatch, Resources.COTypeIdentifier);
+                        context.jto.ggm(node, OpCode.GenTypeMismatch, Resources.COTypeIdentifier);
                         return false;
                     }
 
@@ -1031,14 +1031,14 @@ namespace App.Codegen
                             return true;
                         }
 
-                        context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                        context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                         return false;
                     }
 
                 case ValueKind.ᘢ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, ErrorCode.GenTypeMismatch, "");
+                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -1046,7 +1046,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘙ:{
-                        return EmitNode(context, ((TypeSymbol)node).BaseType, mode);
+                        return EmitNode(context, ((TypeReference)node).BaseType, mode);
                     }
 
                 case ValueKind.ᘔ:{
@@ -1054,7 +1054,7 @@ namespace App.Codegen
                     }
 
                 default:
-                    context.jto.ggm(node, ErrorCode.GenInternalError, "D03");
+                    context.jto.ggm(node, OpCode.GenInternalError, "D03");
                     return false;
             }
             // Shared depth update for cases that break out: a store takes one value off the stack,

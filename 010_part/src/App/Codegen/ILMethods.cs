@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using App.Semantics;
 using ڄ;
-using TypeSymbol = ڄ.TypeReference;
 namespace App.Codegen
 {
     internal partial class CodeEmitter
@@ -20,7 +19,7 @@ namespace App.Codegen
             int[] upperBounds = null;
             if (call.Method == null)
             {
-                context.Resolver.ReportError(call, ErrorCode.InternalError, "nullproc");
+                context.Resolver.ReportError(call, OpCode.InternalError, "nullproc");
                 return false;
             }
             object endLabel = null;
@@ -144,14 +143,14 @@ namespace App.Codegen
                     context.AdjustStack(1);
                 }
             }
-            TypeSymbol selfType = null;
+            TypeReference selfType = null;
             int temp;
             if (call.Self != null)
             {
                 selfType = context.Resolver.GetArgumentType(context.Scope, call.Self);
                 if (selfType == null)
                 {
-                    context.Resolver.ReportError(call, ErrorCode.InternalError, "0004");
+                    context.Resolver.ReportError(call, OpCode.InternalError, "0004");
                     return false;
                 }
                 // A receiver whose type is a generic parameter is passed by address, and a
@@ -282,7 +281,7 @@ namespace App.Codegen
                     // error.
                     if (!EmitDefaultParameter(context, call.Method.GetParameter(index).DefaultValue))
                     {
-                        context.Resolver.ReportError(call, ErrorCode.InternalError, "pd1");
+                        context.Resolver.ReportError(call, OpCode.InternalError, "pd1");
                         return false;
                     }
                     context.AdjustStack(1);
@@ -324,8 +323,8 @@ namespace App.Codegen
                                 ((LiteralNode)argument.Expression).Kind = LiteralKind.NilReference;
                             }
                         }
-                        TypeSymbol argumentType = context.Resolver.GetArgumentType(context.Scope, argument.Expression);
-                        TypeSymbol parameterType = context.Resolver.InstantiateType(call.SelfType, call.Method.GetParameter(index).Type);
+                        TypeReference argumentType = context.Resolver.GetArgumentType(context.Scope, argument.Expression);
+                        TypeReference parameterType = context.Resolver.InstantiateType(call.SelfType, call.Method.GetParameter(index).Type);
                         // A conversion node is inserted only when the argument converts to the
                         // parameter explicitly but not implicitly. If insertion fails, the module
                         // is marked as erroneous, but emission continues with the argument type
@@ -447,7 +446,7 @@ namespace App.Codegen
             IReference methodRef = context.Module.GetMethodRef(call.SelfType as GenericInstance, method);
             if (methodRef == null)
             {
-                context.Resolver.ReportError(call, ErrorCode.UnknownMember, method.ToString());
+                context.Resolver.ReportError(call, OpCode.UnknownMember, method.ToString());
                 return false;
             }
             // Explicit generic arguments turn the method reference into an instantiated generic
@@ -532,7 +531,7 @@ namespace App.Codegen
                         UnaryNode writeBack = new UnaryNode();
                         writeBack.ExpressionType = context.Resolver.GetArgumentType(context.Scope, ((ByRefArgument)byRefSlot.Expression).Inner);
                         writeBack.Operand = ((ByRefArgument)byRefSlot.Expression).TempHandle;
-                        writeBack.Operator = UnaryOperator.Dereference;
+                        writeBack.Operator = OperatorKind.Dereference;
                         if (!EmitImplicitConversion(context, writeBack, ((ByRefArgument)byRefSlot.Expression).Inner))
                         {
                             return false;
@@ -547,7 +546,7 @@ namespace App.Codegen
             {
                 context.AdjustStack(-upperBounds.Length);
             }
-            TypeSymbol returnType = method.Result.Type;
+            TypeReference returnType = method.Result.Type;
             // The result is cast when the declared return type is neither identical to nor
             // compatible with the expected type, but only for Default-kind methods whose return
             // type is not generic. A lifted nullable result is compared and cast by its underlying
@@ -594,7 +593,7 @@ namespace App.Codegen
                     {
                         context.Module.HasErrors = true;
                     }
-                    TypeSymbol memberType;
+                    TypeReference memberType;
                     if (namedArgument.DeclaringScope is FieldSymbol)
                     {
                         memberType = namedArgument.DeclaringScope.MemberType;
@@ -608,7 +607,7 @@ namespace App.Codegen
                     memberType = context.Resolver.InstantiateType(call.SelfType, call.Arguments.GenericArguments, memberType);
                     if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, namedArgument.Value), memberType, namedArgument.Value.ValueKind == ValueKind.Constant))
                     {
-                        context.Resolver.ReportError(namedArgument, ErrorCode.IncompatibleTypes, context.Resolver.GetDisplayName(context.Scope, namedArgument.Value) + "|" + TypeFormatter.GetDisplayTypeName(memberType));
+                        context.Resolver.ReportError(namedArgument, OpCode.IncompatibleTypes, context.Resolver.GetDisplayName(context.Scope, namedArgument.Value) + "|" + TypeFormatter.GetDisplayTypeName(memberType));
                         context.Module.HasErrors = true;
                     }
                     if (namedArgument.DeclaringScope is FieldSymbol)
@@ -616,7 +615,7 @@ namespace App.Codegen
                         FieldRef fieldRef = context.Module.GetFieldRef(namedArgument.ValueType, (FieldSymbol)namedArgument.DeclaringScope);
                         if (fieldRef == null)
                         {
-                            context.Resolver.ReportError(namedArgument.Location, ErrorCode.UnknownMember, ((FieldSymbol)namedArgument.DeclaringScope).ToString());
+                            context.Resolver.ReportError(namedArgument.Location, OpCode.UnknownMember, ((FieldSymbol)namedArgument.DeclaringScope).ToString());
                             return false;
                         }
                         context.Builder.EmitStoreField(fieldRef);
@@ -658,7 +657,7 @@ namespace App.Codegen
             }
             return true;
         }
-        internal static void EmitTypeLoad(EmitContext context, TypeSymbol type)
+        internal static void EmitTypeLoad(EmitContext context, TypeReference type)
         {
             context.Builder.EmitTypeToken(context.Module.GetTypeRef(type));
         }
@@ -691,7 +690,7 @@ namespace App.Codegen
     internal class GenericContext
     {
         public IReference gen;
-        public System.Collections.Generic.IList<TypeSymbol> TypeArguments;
+        public System.Collections.Generic.IList<TypeReference> TypeArguments;
         public GenericContext() { }
     }
     internal class LocalMap

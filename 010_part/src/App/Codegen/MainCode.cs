@@ -1,22 +1,23 @@
 using System;
 
-namespace App.Codegen {internal partial class CodeGenHelpers{
+namespace App.Codegen {
+    using ڄ;internal partial class CodeGenHelpers{
 		/// <summary>
 		/// Sets up the labels for one conditional assignment. It links a chained target to the one
 		/// before it, then attaches a ConversionInfo to the target unless it already has one. It
 		/// always returns true.
 		/// </summary>
-		internal static bool BeginConditionalAssignment(EmitContext context, CodeModel.ExpressionRef expression, bool isResolved)
+		internal static bool BeginConditionalAssignment(EmitContext context, ExpressionRef expression, bool isResolved)
 		{
-			CodeModel.AssignmentTarget target = expression.Target as CodeModel.AssignmentTarget;
+			AssignmentTarget target = expression.Target as AssignmentTarget;
 			// When the source of this target is itself an assignment target, that inner target
 			// records this one as Previous. A later call on the inner target then copies Receiver,
 			// Member and IsResolved from this target's info.
-			if (target != null && target.Source is CodeModel.ExpressionRef)
+			if (target != null && target.Source is ExpressionRef)
 			{
-				CodeModel.ExpressionRef source = (CodeModel.ExpressionRef)target.Source;
-				if (source.Target != null && source.Target.ValueKind == CodeModel.ValueKind.AssignmentTarget)
-					((CodeModel.AssignmentTarget)source.Target).Previous = target;
+				ExpressionRef source = (ExpressionRef)target.Source;
+				if (source.Target != null && source.Target.ValueKind == ValueKind.AssignmentTarget)
+					((AssignmentTarget)source.Target).Previous = target;
 			}
 			if (target != null)
 			{
@@ -49,7 +50,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 		/// null. The value is left on the stack for the Tag path to discard or replace. Requires
 		/// BeginConditionalAssignment to have set target.Data first.
 		/// </summary>
-		internal static bool EmitNullCheck(EmitContext context, CodeModel.AssignmentTarget target)
+		internal static bool EmitNullCheck(EmitContext context, AssignmentTarget target)
 		{
 			ConversionInfo info = target.Data as ConversionInfo;
 			// Reserves a stack slot for the duplicate or the temp address pushed below.
@@ -60,19 +61,19 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 				// A value-type receiver is tested through Nullable HasValue. A generic parameter
 				// with a reference constraint skips this block and uses the dup test below
 				// instead.
-				if ((target.ExprType.Kind != CodeModel.TypeKind.GenericParameter) || !target.ExprType.HasIsReferenceConstraint)
+				if ((target.ExprType.Kind != TypeKind.GenericParameter) || !target.ExprType.HasIsReferenceConstraint)
 				{
 					// A plain value type is wrapped as Nullable of itself, so the same HasValue
 					// and Value getters apply to both cases.
-					CodeModel.GenericInstance nullableType = ((target.ExprType.IsNullable) ? ((CodeModel.GenericInstance)target.ExprType) : new CodeModel.NullableType(context.Resolver, context.Resolver.NullableTypeMarker, target.ExprType));
+					GenericInstance nullableType = ((target.ExprType.IsNullable) ? ((GenericInstance)target.ExprType) : new NullableType(context.Resolver, context.Resolver.NullableTypeMarker, target.ExprType));
 
 					// The receiver is stored in a temp so that its address can be loaded for the
 					// instance calls to get_HasValue and get_Value.
 					int temp = context.Method.AllocateTemp(nullableType);
 					context.Emitter.StoreLocal(temp);
 					context.Emitter.LoadLocal(temp, true);
-					CodeModel.MethodList methods = new CodeModel.MethodList();
-					nullableType.GetMethods(CodeModel.LookupFlags.All, "GET_HASVALUE", methods);
+					MethodList methods = new MethodList();
+					nullableType.GetMethods(LookupFlags.All, "GET_HASVALUE", methods);
 					context.Emitter.EmitCall(RefKind.Direct, context.Tokens.GetMethodToken(nullableType, methods.GetMethod(0)));
 					context.Emitter.EmitBranch(ScopeKind.IfFalse, info.Tag);
 					context.HasPendingBranch = true;
@@ -80,7 +81,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 					// GET_VALUE.
 					methods.Clear();
 					context.Emitter.LoadLocal(temp, true);
-					nullableType.GetMethods(CodeModel.LookupFlags.All, "GET_VALUE", methods);
+					nullableType.GetMethods(LookupFlags.All, "GET_VALUE", methods);
 					context.Emitter.EmitCall(RefKind.Direct, context.Tokens.GetMethodToken(nullableType, methods.GetMethod(0)));
 					// Only a value is left on the stack, and it is never tagged, so the temp can
 					// be released right away.
@@ -94,7 +95,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			context.Emitter.Emit(SimpleOpCode.Dup);
 
 			// A generic parameter has to be boxed before the branch tests it against null.
-			if (target.ExprType.Kind == CodeModel.TypeKind.GenericParameter)
+			if (target.ExprType.Kind == TypeKind.GenericParameter)
 				context.Emitter.EmitBox(context.Tokens.GetTypeToken(target.ExprType));
 
 			context.Emitter.EmitBranch(ScopeKind.IfFalse, info.Tag);
@@ -107,15 +108,15 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 		/// info.Argument. The null path at info.Tag discards the receiver and loads a default. A
 		/// chained target jumps on to the outer Receiver label.
 		/// </summary>
-		internal static bool EndConditionalAssignment(EmitContext context, CodeModel.ExpressionRef expression, bool keepValue)
+		internal static bool EndConditionalAssignment(EmitContext context, ExpressionRef expression, bool keepValue)
 		{
-			CodeModel.AssignmentTarget target = expression.Target as CodeModel.AssignmentTarget;
+			AssignmentTarget target = expression.Target as AssignmentTarget;
 			if (target != null)
 			{
 				ConversionInfo info = target.Data as ConversionInfo;
 				if (info != null)
 				{
-					CodeModel.TypeRef resultType = context.Resolver.GetArgumentType(context.Method, expression as CodeModel.Expression);
+					TypeReference resultType = context.Resolver.GetArgumentType(context.Method, expression as ExpressionNode);
 					if (resultType == null)
 					{
 						// Without a result type nothing is produced, so the null path only has to
@@ -131,19 +132,19 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 					}
 					else
 					{
-						CodeModel.TypeRef innerType = resultType;
-						CodeModel.Expression savedTarget = expression.Target;
+						TypeReference innerType = resultType;
+						ExpressionNode savedTarget = expression.Target;
 						// For a call node the type without the null-safe wrapping is its ExprType.
 						// Otherwise Target is cleared for a moment so the resolver returns the
 						// inner type, and then it is restored.
-						if (expression is CodeModel.CallNode)
+						if (expression is CallNode)
 						{
-							innerType = ((CodeModel.CallNode)expression).ExprType;
+							innerType = ((CallNode)expression).ExprType;
 						}
 						else
 						{
 							expression.Target = null;
-							innerType = context.Resolver.GetArgumentType(context.Method, expression as CodeModel.Expression);
+							innerType = context.Resolver.GetArgumentType(context.Method, expression as ExpressionNode);
 							expression.Target = savedTarget;
 						}
 						// If the result is nullable but the inner value is not, the value is
@@ -151,14 +152,14 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 						// generic T.
 						if (resultType.IsNullable && !innerType.IsNullable)
 						{
-							CodeModel.MethodList operators = new CodeModel.MethodList();
-							resultType.GetStaticMethods(CodeModel.LookupFlags.All, "OP_IMPLICIT", operators);
+							MethodList operators = new MethodList();
+							resultType.GetStaticMethods(LookupFlags.All, "OP_IMPLICIT", operators);
 							for (int index = operators.Count - 1; index >= 0; index--)
 							{
-								if (operators.GetMethod(index).ParameterCount != 1 || operators.GetMethod(index).GetParameter(0).Type.Kind != CodeModel.TypeKind.GenericParameter)
+								if (operators.GetMethod(index).ParameterCount != 1 || operators.GetMethod(index).GetParameter(0).Type.Kind != TypeKind.GenericParameter)
 									operators.RemoveMethod(index);
 							}
-							context.Emitter.EmitCall(RefKind.Direct, context.Tokens.GetMethodToken(resultType as CodeModel.GenericInstance, operators.GetMethod(0)));
+							context.Emitter.EmitCall(RefKind.Direct, context.Tokens.GetMethodToken(resultType as GenericInstance, operators.GetMethod(0)));
 						}
 						// The round trip through a temp leaves the value loaded by address, as the
 						// caller expects when it keeps the value.
@@ -174,13 +175,13 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 						context.Emitter.MarkLabel(info.Tag);
 						// This mirrors EmitNullCheck. The dup path left the receiver on the stack,
 						// and the HasValue path did not.
-						if (!target.ExprType.IsValueType || (target.ExprType.Kind == CodeModel.TypeKind.GenericParameter && target.ExprType.HasIsReferenceConstraint))
+						if (!target.ExprType.IsValueType || (target.ExprType.Kind == TypeKind.GenericParameter && target.ExprType.HasIsReferenceConstraint))
 							context.Emitter.Emit(SimpleOpCode.Pop);
 
 						// The type of Member decides what the null path yields: a zero-initialised
 						// Nullable for nullable types, null otherwise. When Member has no type,
 						// nothing is loaded.
-						resultType = context.Resolver.GetArgumentType(context.Method, info.Member as CodeModel.Expression);
+						resultType = context.Resolver.GetArgumentType(context.Method, info.Member as ExpressionNode);
 						if (resultType != null)
 						{
 							if (resultType.IsNullable)
@@ -217,33 +218,33 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 		/// equal to reference. Any other node kind ends the search with false. A null expression
 		/// returns false.
 		/// </summary>
-		internal static bool ContainsReference(CodeModel.Expression expression, CodeModel.Expression reference)
+		internal static bool ContainsReference(ExpressionNode expression, ExpressionNode reference)
 		{
 			if (expression == null)
 				return false;
 
-			if (expression.ValueKind == CodeModel.ValueKind.Unary)
+			if (expression.ValueKind == ValueKind.Unary)
 			{
-				if (ContainsReference(((CodeModel.UnaryNode)expression).Operand, reference))
+				if (ContainsReference(((UnaryNode)expression).Operand, reference))
 					return true;
 			}
 			else
 			{
-				if (expression.ValueKind == CodeModel.ValueKind.Binary)
+				if (expression.ValueKind == ValueKind.Binary)
 				{
-					if (ContainsReference(((CodeModel.BinaryNode)expression).Left, reference) || ContainsReference(((CodeModel.BinaryNode)expression).Right, reference))
+					if (ContainsReference(((BinaryNode)expression).Left, reference) || ContainsReference(((BinaryNode)expression).Right, reference))
 						return true;
 				}
-				else if (expression.ValueKind == CodeModel.ValueKind.LocalRef || expression.ValueKind == CodeModel.ValueKind.ParamRef || expression.ValueKind == CodeModel.ValueKind.FieldRef)
+				else if (expression.ValueKind == ValueKind.LocalRef || expression.ValueKind == ValueKind.ParamRef || expression.ValueKind == ValueKind.FieldRef)
 				{
-					if (CodeModel.SymbolHelper.AreSameConstant(expression, reference))
+					if (SymbolHelper.AreSameConstant(expression, reference))
 						return true;
 				}
-				else if (expression.ValueKind == CodeModel.ValueKind.Call)
+				else if (expression.ValueKind == ValueKind.Call)
 				{
-					for (int i = 0; i < ((CodeModel.CallNode)expression).Arguments.ItemCount; i++)
+					for (int i = 0; i < ((CallNode)expression).Arguments.ItemCount; i++)
 					{
-						if (ContainsReference(((CodeModel.CallNode)expression).Arguments[i].Value, reference))
+						if (ContainsReference(((CallNode)expression).Arguments[i].Value, reference))
 							return true;
 					}
 				}
@@ -255,68 +256,68 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 		/// retyped node. It returns false after an error has been reported, or when either side is
 		/// null.
 		/// </summary>
-		internal static bool CheckAssignment(EmitContext context, CodeModel.Expression target, ref CodeModel.Expression value)
+		internal static bool CheckAssignment(EmitContext context, ExpressionNode target, ref ExpressionNode value)
 		{
 			if (target == null || value == null)
 				return false;
 
-			if (target.ValueKind == CodeModel.ValueKind.Wrapper)
+			if (target.ValueKind == ValueKind.Wrapper)
 			{
-				return CheckAssignment(context, (CodeModel.Expression)((CodeModel.ExpressionWrapper)target).Inner.Data, ref value);
+				return CheckAssignment(context, (ExpressionNode)((ExpressionWrapper)target).Inner.Data, ref value);
 			}
-			CodeModel.TypeRef targetType = context.Resolver.GetArgumentType(context.Method, target);
-			CodeModel.TypeRef valueType = context.Resolver.GetArgumentType(context.Method, value);
+			TypeReference targetType = context.Resolver.GetArgumentType(context.Method, target);
+			TypeReference valueType = context.Resolver.GetArgumentType(context.Method, value);
 			// Modifier wrappers are stripped down to the actual type, but integer-range types are
 			// kept so that their range still applies.
-			while (targetType != null && targetType.Kind == CodeModel.TypeKind.Modified && !targetType.IsIntegerRange)
+			while (targetType != null && targetType.Kind == TypeKind.Modified && !targetType.IsIntegerRange)
 			{
-				targetType = ((CodeModel.ModifiedType)targetType).ModActualType;
+				targetType = ((ModifiedType)targetType).ModActualType;
 			}
-			while (valueType != null && valueType.Kind == CodeModel.TypeKind.Modified && !valueType.IsIntegerRange)
+			while (valueType != null && valueType.Kind == TypeKind.Modified && !valueType.IsIntegerRange)
 			{
-				valueType = ((CodeModel.ModifiedType)valueType).ModActualType;
+				valueType = ((ModifiedType)valueType).ModActualType;
 			}
-			if (target.ValueKind == CodeModel.ValueKind.LocalRef)
+			if (target.ValueKind == ValueKind.LocalRef)
 			{
-				CodeModel.AttributeSpec local = context.Method.Locals[((CodeModel.ConstantHandle)target).Index];
+				AttributeSpec local = context.Method.Locals[((ConstantHandle)target).Index];
 				// A pinned local may be assigned only once. A constant value is marked so it is
 				// not folded, which keeps the pin on a real value.
 				if (local.IsPinned)
 				{
-					if (value.ValueKind == CodeModel.ValueKind.Const)
-						((CodeModel.ConstNode)value).CanFold = false;
+					if (value.ValueKind == ValueKind.Const)
+						((ConstNode)value).CanFold = false;
 					if (local.IsAssigned)
 					{
-						context.Resolver.ReportError(target, CodeModel.ErrorCode.GenPinnedVariableCanOnlyBeSetOnce, "");
+						context.Resolver.ReportError(target, OpCode.GenPinnedVariableCanOnlyBeSetOnce, "");
 						return false;
 					}
 					local.IsAssigned = true;
 				}
 			}
 			// Nil assigned to a nullable becomes an empty Nullable expression of the target type.
-			if (targetType != null && targetType.IsNullable && value.ValueKind == CodeModel.ValueKind.Nil)
+			if (targetType != null && targetType.IsNullable && value.ValueKind == ValueKind.Nil)
 			{
-				CodeModel.NullableExpr nullValue = new CodeModel.NullableExpr(targetType);
+				NullableExpr nullValue = new NullableExpr(targetType);
 				nullValue.Location.CopyFrom(value.Location);
 				value = nullValue;
 				return true;
 			}
-			if (value.ValueKind == CodeModel.ValueKind.ArrayLiteral)
+			if (value.ValueKind == ValueKind.ArrayLiteral)
 			{
 				if (targetType == null)
 				{
-					context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COInlineArray + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COUnknownType);
+					context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COInlineArray + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COUnknownType);
 					return false;
 				}
 				// A set target accepts the literal directly when its elements can be passed, and
 				// the literal is retyped. Any other target goes through ResolveArrayLiteral.
-				if (targetType.IsSet > 0 && (context.Resolver.CanPassArguments(context.Method, (CodeModel.ArrayExpression)value, targetType, null)))
+				if (targetType.IsSet > 0 && (context.Resolver.CanPassArguments(context.Method, (ArrayExpression)value, targetType, null)))
 				{
-					((CodeModel.ArrayExpression)value).Type = targetType;
+					((ArrayExpression)value).Type = targetType;
 				}
 				else
 				{
-					value = ResolveArrayLiteral(context, targetType, (CodeModel.ArrayExpression)value);
+					value = ResolveArrayLiteral(context, targetType, (ArrayExpression)value);
 					if (value == null)
 					{
 						return false;
@@ -330,98 +331,98 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 				// Everything else is reported as a mismatch.
 				if (targetType == null || valueType == null)
 				{
-					if (value.ValueKind == CodeModel.ValueKind.NewArray && targetType != null && !targetType.IsValueType)
+					if (value.ValueKind == ValueKind.NewArray && targetType != null && !targetType.IsValueType)
 					{
 						if (!targetType.IsArray)
 						{
-							context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 							return false;
 						}
-						if (targetType != null && targetType.Kind == CodeModel.TypeKind.StaticArray)
+						if (targetType != null && targetType.Kind == TypeKind.StaticArray)
 						{
 							// For a static array, the number of bounds given in the new-array has
 							// to equal LowBounds.Length minus HighBounds.Length.
-							if (((CodeModel.ArrayAccessNode)value).Bounds.ItemCount == ((CodeModel.ArrayType)targetType).LowBounds.Length - ((CodeModel.ArrayType)targetType).HighBounds.Length)
+							if (((ArrayAccessNode)value).Bounds.ItemCount == ((ArrayType)targetType).LowBounds.Length - ((ArrayType)targetType).HighBounds.Length)
 							{
-								if ((CodeModel.OverloadResolver.TypesMatch(targetType.SubType, ((CodeModel.ArrayAccessNode)value).Type.SubType, false)))
+								if ((OverloadResolver.TypesMatch(targetType.SubType, ((ArrayAccessNode)value).Type.SubType, false)))
 								{
 									return true;
 								}
-								context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, "new " + CodeModel.SymbolHelper.GetDisplayTypeName(((CodeModel.ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+								context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, "new " + SymbolHelper.GetDisplayTypeName(((ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 								return false;
 							}
-							context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 							return false;
 						}
-						if (((CodeModel.ArrayAccessNode)value).Bounds.ItemCount == targetType.ArrayDim)
+						if (((ArrayAccessNode)value).Bounds.ItemCount == targetType.ArrayDim)
 						{
-							if ((CodeModel.OverloadResolver.TypesMatch(targetType.SubType, ((CodeModel.ArrayAccessNode)value).Type, false)))
+							if ((OverloadResolver.TypesMatch(targetType.SubType, ((ArrayAccessNode)value).Type, false)))
 							{
 								return true;
 							}
-							context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, "new " + CodeModel.SymbolHelper.GetDisplayTypeName(((CodeModel.ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, "new " + SymbolHelper.GetDisplayTypeName(((ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 							return false;
 						}
-						context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+						context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 						return false;
 					}
-					if (value.ValueKind == CodeModel.ValueKind.Nil && targetType != null)
+					if (value.ValueKind == ValueKind.Nil && targetType != null)
 					{
 						// Type codes 15 and 16 are the same codes that EmitNumericConversion maps
 						// to conv.i and conv.u. Here, together with reference types, they accept
 						// nil.
-						if (!targetType.IsValueType || targetType.TypeCode == 16 || targetType.TypeCode == 15 || (targetType.Kind == CodeModel.TypeKind.GenericParameter && targetType.HasIsReferenceConstraint))
+						if (!targetType.IsValueType || targetType.TypeCode == 16 || targetType.TypeCode == 15 || (targetType.Kind == TypeKind.GenericParameter && targetType.HasIsReferenceConstraint))
 						{
-							if (targetType.Kind == CodeModel.TypeKind.GenericParameter)
+							if (targetType.Kind == TypeKind.GenericParameter)
 							{
-								CodeModel.NullableExpr nullValue = new CodeModel.NullableExpr(targetType);
+								NullableExpr nullValue = new NullableExpr(targetType);
 								nullValue.Location.CopyFrom(value.Location);
 								value = nullValue;
 							}
 							else if (targetType.IsUnmanagedPtr || targetType.IsValueType)
 							{
-								((CodeModel.LiteralNode)value).Type = CodeModel.LiteralKind.NilPointer;
+								((LiteralNode)value).Type = LiteralKind.NilPointer;
 							}
 							else
 							{
-								((CodeModel.LiteralNode)value).Type = CodeModel.LiteralKind.NilReference;
+								((LiteralNode)value).Type = LiteralKind.NilReference;
 							}
 							return true;
 						}
 					}
-					if (target.ValueKind == CodeModel.ValueKind.Nil && valueType != null)
+					if (target.ValueKind == ValueKind.Nil && valueType != null)
 					{
 						if (!valueType.IsValueType || valueType.TypeCode == 16 || valueType.TypeCode == 15)
 						{
 							if (valueType.IsUnmanagedPtr || valueType.IsValueType)
 							{
-								if (valueType.Kind != CodeModel.TypeKind.GenericParameter)
+								if (valueType.Kind != TypeKind.GenericParameter)
 								{
-									((CodeModel.LiteralNode)target).Type = CodeModel.LiteralKind.NilPointer;
+									((LiteralNode)target).Type = LiteralKind.NilPointer;
 								}
 								else
 								{
-									((CodeModel.LiteralNode)target).Type = CodeModel.LiteralKind.NilReference;
+									((LiteralNode)target).Type = LiteralKind.NilReference;
 								}
 							}
 							else
 							{
-								((CodeModel.LiteralNode)target).Type = CodeModel.LiteralKind.NilReference;
+								((LiteralNode)target).Type = LiteralKind.NilReference;
 							}
 							return true;
 						}
 					}
-					if (value.ValueKind == CodeModel.ValueKind.TypeReference && targetType != null && (targetType.IsMetaClassFor != null))
+					if (value.ValueKind == ValueKind.TypeReference && targetType != null && (targetType.IsMetaClassFor != null))
 					{
 						// A type reference assigned to a meta-class variable becomes a read of the
 						// meta-class INSTANCE field. If that field is missing, this falls through
 						// to the generic mismatch error.
-						valueType = ((CodeModel.LocalVariableExpression)value).ResolvedType;
+						valueType = ((LocalVariableExpression)value).ResolvedType;
 						if (valueType != null && valueType.MetaClass != null && targetType.IsCompatibleWith(valueType.MetaClass, null))
 						{
-							CodeModel.FieldAccessExpression fieldAccess = new CodeModel.FieldAccessExpression();
+							FieldAccessExpression fieldAccess = new FieldAccessExpression();
 							fieldAccess.Type = valueType.MetaClass;
-							fieldAccess.Field = valueType.MetaClass.GetVar(CodeModel.LookupFlags.All, "INSTANCE");
+							fieldAccess.Field = valueType.MetaClass.GetVar(LookupFlags.All, "INSTANCE");
 							if (fieldAccess.Field != null)
 							{
 								fieldAccess.Type = fieldAccess.Field.FieldType;
@@ -432,14 +433,14 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 						}
 						else
 						{
-							context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, CodeModel.SymbolHelper.GetDisplayTypeName(valueType) + "|" + CodeModel.SymbolHelper.GetDisplayTypeName(targetType.IsMetaClassFor));
+							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, SymbolHelper.GetDisplayTypeName(valueType) + "|" + SymbolHelper.GetDisplayTypeName(targetType.IsMetaClassFor));
 							return false;
 						}
 					}
-					context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+					context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 					return false;
 				}
-				if (targetType != null && targetType.IsSet > 0 && value.ValueKind == CodeModel.ValueKind.ArrayLiteral)
+				if (targetType != null && targetType.IsSet > 0 && value.ValueKind == ValueKind.ArrayLiteral)
 				{
 					return true;
 				}
@@ -468,7 +469,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 		/// to the array of its element type, and a parallel target is converted back afterwards.
 		/// Nested literals are resolved recursively. Returns null once an error has been reported.
 		/// </summary>
-		internal static CodeModel.Expression ResolveArrayLiteral(EmitContext context, CodeModel.TypeRef targetType, CodeModel.ArrayExpression array)
+		internal static ExpressionNode ResolveArrayLiteral(EmitContext context, TypeReference targetType, ArrayExpression array)
 		{
 			bool isParallel = false;
 			if (targetType != null && context.Resolver.SequenceType != null && targetType.GenInstType == context.Resolver.SequenceType)
@@ -482,7 +483,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			}
 			if (!targetType.IsArray && !context.Resolver.IsCompatible(targetType, context.Resolver.AnonymousObjectType))
 			{
-				context.Resolver.ReportError(array, CodeModel.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COInlineArray + "|" + CodeModel.SymbolHelper.GetDisplayTypeName(targetType));
+				context.Resolver.ReportError(array, OpCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COInlineArray + "|" + SymbolHelper.GetDisplayTypeName(targetType));
 				return null;
 			}
 			if (!targetType.IsArray)
@@ -494,15 +495,15 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 				array.Type = targetType;
 			}
 			bool succeeded = true;
-			if (targetType.Kind != CodeModel.TypeKind.StaticArray)
+			if (targetType.Kind != TypeKind.StaticArray)
 			{
 				for (int i = 0; i < array.ItemCount; i++)
 				{
-					if (array[i].ValueKind == CodeModel.ValueKind.ArrayLiteral)
+					if (array[i].ValueKind == ValueKind.ArrayLiteral)
 					{
 						// Only a dynamic array passes its element type down to nested literals.
 						// Other targets pass the unknown type.
-						array[i] = ResolveArrayLiteral(context, (targetType.Kind == CodeModel.TypeKind.DynamicArray) ? ((CodeModel.ArrayTypeBase)targetType).ElementType : context.Resolver.UnknownType, (CodeModel.ArrayExpression)array[i]);
+						array[i] = ResolveArrayLiteral(context, (targetType.Kind == TypeKind.DynamicArray) ? ((ArrayTypeBase)targetType).ElementType : context.Resolver.UnknownType, (ArrayExpression)array[i]);
 						if (array[i] == null)
 						{
 							succeeded = false;
@@ -512,9 +513,9 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 					{
 						// Nil is allowed as an element only when the element type is not a value
 						// type.
-						if (array[i].ValueKind != CodeModel.ValueKind.Nil || array.Type.SubType.IsValueType)
+						if (array[i].ValueKind != ValueKind.Nil || array.Type.SubType.IsValueType)
 						{
-							context.Resolver.ReportError(array[i], CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, array[i]) + "|" + CodeModel.SymbolHelper.GetDisplayTypeName(array.Type.SubType));
+							context.Resolver.ReportError(array[i], OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, array[i]) + "|" + SymbolHelper.GetDisplayTypeName(array.Type.SubType));
 							return null;
 						}
 					}
@@ -522,7 +523,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			}
 			if (succeeded && isParallel)
 			{
-				CodeModel.Expression result = array;
+				ExpressionNode result = array;
 				if (!(context.Resolver.ApplyConversion(context.Method, ref result, targetType.SubType)))
 				{
 					return null;
@@ -535,11 +536,11 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			}
 			return array;
 		}
-		internal static CodeModel.Expression CreateOperatorCall(CodeModel.OverloadResolver resolver, CodeModel.MethodDefinition method, CodeModel.MethodSymbol operatorMethod, CodeModel.Expression value, CodeModel.TypeRef ownerType)
+		internal static ExpressionNode CreateOperatorCall(OverloadResolver resolver, MethodDefinition method, MethodSymbol operatorMethod, ExpressionNode value, TypeReference ownerType)
 		{
-			CodeModel.CallNode call = new CodeModel.CallNode();
+			CallNode call = new CallNode();
 			call.Location.CopyFrom(value.Location);
-			CodeModel.ArgumentSlot argument = call.Arguments.AddNew();
+			ArgumentSlot argument = call.Arguments.AddNew();
 			call.Method = operatorMethod;
 			call.InstanceType = ownerType;
 			if (call.Method == null)
@@ -553,19 +554,19 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			call.ExprType = resolver.InstantiateType(ownerType, null, call.Method.Result.Type);
 			return call;
 		}
-		internal static bool ConvertForAssignment(EmitContext context, CodeModel.Expression target, ref CodeModel.Expression value, CodeModel.TypeRef targetType, CodeModel.TypeRef valueType)
+		internal static bool ConvertForAssignment(EmitContext context, ExpressionNode target, ref ExpressionNode value, TypeReference targetType, TypeReference valueType)
 		{
 			if (targetType == null || valueType == null)
 			{
-				context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 				return false;
 			}
 			// Type code 1 paired with a nullable of code 1 is converted by calling the
 			// parameterless GetValueOrDefault.
 			if (targetType.TypeCode == 1 && valueType.IsNullable && valueType.GetGenInstParam(0).TypeCode == 1)
 			{
-				CodeModel.MethodList methods = new CodeModel.MethodList();
-				context.Resolver.NullableTypeMarker.GetMethods(CodeModel.LookupFlags.All, "GETVALUEORDEFAULT", methods);
+				MethodList methods = new MethodList();
+				context.Resolver.NullableTypeMarker.GetMethods(LookupFlags.All, "GETVALUEORDEFAULT", methods);
 				for (int index = methods.Count - 1; index >= 0; index--)
 				{
 					if (methods.GetMethod(index).ParameterCount != 0)
@@ -573,19 +574,19 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 						methods.RemoveMethod(index);
 					}
 				}
-				CodeModel.CallNode call = new CodeModel.CallNode();
+				CallNode call = new CallNode();
 				call.Location.CopyFrom(value);
 				call.Instance = value;
 				call.InstanceType = valueType;
 				call.ExprType = targetType;
-				call.CallType = CodeModel.CallKind.Normal;
+				call.CallType = CallKind.Normal;
 				call.Method = methods.GetMethod(0);
 				value = call;
 				return true;
 			}
 			if (valueType.IsFuture && !targetType.IsFuture && !targetType.IsDelegate)
 			{
-				if (targetType.Kind != CodeModel.TypeKind.GenericInstance || !targetType.GenInstType.IsDelegate)
+				if (targetType.Kind != TypeKind.GenericInstance || !targetType.GenInstType.IsDelegate)
 				{
 					value = context.Resolver.UnwrapFuture(context.Method, value, valueType);
 					if (value == null)
@@ -595,7 +596,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 					valueType = context.Resolver.GetArgumentType(context.Method, value);
 					if (valueType == null)
 					{
-						context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+						context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 						return false;
 					}
 					return true;
@@ -603,7 +604,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			}
 			if (targetType.IsNullable && valueType.IsNullable && context.Resolver.IsCompatible(targetType.GetGenInstParam(0), valueType.GetGenInstParam(0), null))
 			{
-				CodeModel.UnaryNode lifted = new CodeModel.UnaryNode();
+				UnaryNode lifted = new UnaryNode();
 				lifted.ResolvedType = targetType;
 				lifted.IsLifted = true;
 				lifted.Operand = value;
@@ -611,10 +612,10 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 				value = lifted;
 				return true;
 			}
-			CodeModel.MethodList operators = new CodeModel.MethodList();
-			targetType.GetUnOperators(CodeModel.UnaryOperatorKind.Implicit, operators);
+			MethodList operators = new MethodList();
+			targetType.GetUnOperators(UnaryOperatorKind.Implicit, operators);
 			int targetOperatorCount = operators.Count;
-			valueType.GetUnOperators(CodeModel.UnaryOperatorKind.Implicit, operators);
+			valueType.GetUnOperators(UnaryOperatorKind.Implicit, operators);
 			// The operators of the target come first in the list, and the operators of the value
 			// come after targetOperatorCount. The index tells which type owns each operator. A
 			// cost of -1 means the operator is unusable. A negative conversion cost is clamped to
@@ -623,9 +624,9 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			bool found = false;
 			for (int index = operators.Count - 1; index >= 0; index--)
 			{
-				CodeModel.MethodSymbol operatorMethod = operators.GetMethod(index);
-				CodeModel.TypeRef ownerType = ((index >= targetOperatorCount) ? valueType : targetType);
-				if (CodeModel.OverloadResolver.TypesMatch(context.Resolver.InstantiateType(ownerType, null, operatorMethod.Result.Type), targetType, false))
+				MethodSymbol operatorMethod = operators.GetMethod(index);
+				TypeReference ownerType = ((index >= targetOperatorCount) ? valueType : targetType);
+				if (OverloadResolver.TypesMatch(context.Resolver.InstantiateType(ownerType, null, operatorMethod.Result.Type), targetType, false))
 				{
 					if ((context.Resolver.IsCompatible(context.Resolver.InstantiateType(ownerType, null, operatorMethod.GetParameter(0).Type), valueType)))
 					{
@@ -660,7 +661,7 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 						bestCost = costs[i];
 					}
 				}
-				CodeModel.Expression converted = CreateOperatorCall(context.Resolver, context.Method, operators.GetMethod(bestIndex), value, (bestIndex >= targetOperatorCount) ? valueType : targetType);
+				ExpressionNode converted = CreateOperatorCall(context.Resolver, context.Method, operators.GetMethod(bestIndex), value, (bestIndex >= targetOperatorCount) ? valueType : targetType);
 				if (converted == null)
 				{
 					return false;
@@ -671,21 +672,21 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			// The error code tells whether an explicit conversion would have worked.
 			if (context.Resolver.HasCompatibleConversion(targetType, valueType, false))
 			{
-				context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssignExplicitExists, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssignExplicitExists, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 			}
 			else
 			{
-				context.Resolver.ReportError(value, CodeModel.ErrorCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
 			}
 			return false;
 		}
-		internal static bool ConvertCharConstant(EmitContext context, CodeModel.TypeRef targetType, CodeModel.Expression value)
+		internal static bool ConvertCharConstant(EmitContext context, TypeReference targetType, ExpressionNode value)
 		{
-			if (value.ValueKind == CodeModel.ValueKind.ByRef)
+			if (value.ValueKind == ValueKind.ByRef)
 			{
-				return ConvertCharConstant(context, targetType, ((CodeModel.ByRefArgument)value).Inner);
+				return ConvertCharConstant(context, targetType, ((ByRefArgument)value).Inner);
 			}
-			if (value.ValueKind != CodeModel.ValueKind.Constant)
+			if (value.ValueKind != ValueKind.Constant)
 			{
 				return false;
 			}
@@ -695,11 +696,11 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 			}
 			// A character constant assigned to type code 13 is rewritten as a one-character
 			// string.
-			if (targetType.TypeCode == 13 && ((CodeModel.ConstantValueNode)value).Value.Kind == 2)
+			if (targetType.TypeCode == 13 && ((ConstantValueNode)value).Value.Kind == 2)
 			{
-				char character = ((CodeModel.ConstantValueNode)value).Value.CharValue;
-				((CodeModel.ConstantValueNode)value).Value.ResolvedType = context.Resolver.CommonNumericType;
-				((CodeModel.ConstantValueNode)value).Value.StringValue = new string(character, 1);
+				char character = ((ConstantValueNode)value).Value.CharValue;
+				((ConstantValueNode)value).Value.ResolvedType = context.Resolver.CommonNumericType;
+				((ConstantValueNode)value).Value.StringValue = new string(character, 1);
 				return true;
 			}
 			return false;
@@ -709,10 +710,10 @@ namespace App.Codegen {internal partial class CodeGenHelpers{
 		/// integer-like or no opcode applies, so the caller can fall back. Type code 203 is
 		/// resolved through its SubType first.
 		/// </summary>
-		private static bool EmitNumericConversion(EmitContext context, CodeModel.TypeRef sourceType, CodeModel.TypeRef targetType)
+		private static bool EmitNumericConversion(EmitContext context, TypeReference sourceType, TypeReference targetType)
 		{
 			if (sourceType != null &&
-				!CodeModel.SymbolHelper.IsIntegerTypeCode(sourceType.TypeCode) &&
+				!SymbolHelper.IsIntegerTypeCode(sourceType.TypeCode) &&
 				sourceType.TypeCode != 203 &&
 				sourceType.TypeCode != 15 &&
 				sourceType.TypeCode != 16 &&
