@@ -161,7 +161,7 @@ namespace CodeModel
     /// expression shares (the middle of a range test): its place, type and name, and the value it
     /// holds, which an ExpressionWrapper reads; how that value is produced (MethodKind).
     /// </summary>
-    public class ArgumentItem
+    public partial class ArgumentItem
     {
         private readonly SourcePosition position = new SourcePosition();
 

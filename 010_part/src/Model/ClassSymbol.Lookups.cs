@@ -237,6 +237,27 @@ namespace ڄ
             return false;
         }
 
+        /// <summary>Adds the methods of this type that carry the attribute (extension methods, for the extension attribute).</summary>
+        public override void GetMethodsWithAttribute(TypeReference attribute, MethodList result)
+        {
+            foreach (MemberDefinition member in DeclaredMembers)
+            {
+                MethodSymbol method = member as MethodSymbol;
+                if (method == null)
+                {
+                    continue;
+                }
+                for (int i = 0; i < method.AttributeCount; i++)
+                {
+                    if (method.GetScope(i).GetAttributeType() == attribute)
+                    {
+                        result.Add(method);
+                        break;
+                    }
+                }
+            }
+        }
+
         public override TypeReference[] GetNestedClasses()
         {
             return NestedTypes.ToArray();

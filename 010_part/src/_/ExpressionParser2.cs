@@ -220,7 +220,7 @@ namespace ᅂ
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             // Validation runs before the null check, so it also sees a null expression. A false
             // result abandons the statement.
-            if (!FieldWiring.Validate(context.Host, context, expression))
+            if (!CallBinder.Validate(context.Host, context, expression))
             {
                 return null;
             }
@@ -350,7 +350,7 @@ namespace ᅂ
                     {
                         if (expression.ValueKind == ValueKind.Identifier || expression.IsConstantExpression)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value195, ExpressionFormatter.Format(context, expression));
+                            context.Host.ReportError(context.Source, OpCode.Value195, global::Compiler.Printing.Printer.Format(context, expression));
                         }
                         else if (expression.ValueKind == ValueKind.Binary)
                         {
@@ -1953,7 +1953,7 @@ namespace ᅂ
                 if (name == null)
                 {
                     variableExpression = ResolutionRules.ResolveExpression(context, null, InferenceMode.None);
-                    if (variableExpression == null || !FieldWiring.Validate(context.Host, context, variableExpression))
+                    if (variableExpression == null || !CallBinder.Validate(context.Host, context, variableExpression))
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;

@@ -1,6 +1,7 @@
 namespace ڄ
 {
     using System;
+    using ڄ;
 
     /// <summary>
     /// One parameter entry: its names, its resolved type, and its by-reference and optional flags.
