@@ -106,7 +106,7 @@ public class SourceMethodOverloadTests
         }
 
         // The validator decides compatibility; here an argument fits a parameter of its own type.
-        protected override bool IsCompatibleParameter(ResolutionContext context, TypeReference ownerType, System.Collections.Generic.IList<TypeReference> genericArgs, ArgumentSlot arg, ParameterSymbol parameter, TypeReference paramType)
+        protected internal override bool IsCompatibleParameter(ResolutionContext context, TypeReference ownerType, System.Collections.Generic.IList<TypeReference> genericArgs, ArgumentSlot arg, ParameterSymbol parameter, TypeReference paramType)
         {
             return Compare(paramType, GetArgumentType(null, arg.Value), false);
         }

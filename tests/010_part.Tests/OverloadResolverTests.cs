@@ -15,7 +15,7 @@ sealed class NamedType : TypeReference
 /// <summary>A resolver whose parameter check is the type comparison (CompilerProject's override is not in yet).</summary>
 sealed class ComparingResolver : OverloadResolver
 {
-    protected override bool IsCompatibleParameter(ResolutionContext Context, TypeReference OwnerType, IList<TypeReference> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, TypeReference paramType)
+    protected internal override bool IsCompatibleParameter(ResolutionContext Context, TypeReference OwnerType, IList<TypeReference> GenericArgs, ArgumentSlot Arg, ParameterSymbol ParamGI, TypeReference paramType)
     {
         return Compare(GetArgumentType(null, Arg.Expression), paramType, false, GenericArgs, false);
     }
