@@ -16,89 +16,89 @@ namespace App.Codegen
                 // compile time. For and: a false left, or a true right, yields the left side's
                 // value. A false right, or a true left, yields the right side's value. Only the
                 // side that decides the result is emitted.
-                lvalue = EvaluateConstant(node.LeftExpression);
-                rvalue = EvaluateConstant(node.RightExpression);
+                lvalue = EvaluateConstant(node.Left);
+                rvalue = EvaluateConstant(node.Right);
 
                 if (lvalue == AccessKind.AlwaysFalse || rvalue == AccessKind.AlwaysTrue)
                 {
                     if (lvalue == AccessKind.AlwaysFalse)
-                        self.Resolver.AddWarning(node.LeftExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
-                    return EmitNode(self, node.LeftExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Left, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
+                    return EmitNode(self, node.Left, EmitMode.Value);
                 }
                 if (rvalue == AccessKind.AlwaysFalse || lvalue == AccessKind.AlwaysTrue)
                 {
                     if (rvalue == AccessKind.AlwaysFalse)
-                        self.Resolver.AddWarning(node.RightExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
-                    return EmitNode(self, node.RightExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Right, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
+                    return EmitNode(self, node.Right, EmitMode.Value);
                 }
             }
             else if (node.Operator == OperatorKind.BooleanOr)
             {
-                lvalue = EvaluateConstant(node.LeftExpression);
-                rvalue = EvaluateConstant(node.RightExpression);
+                lvalue = EvaluateConstant(node.Left);
+                rvalue = EvaluateConstant(node.Right);
 
                 // The mirror of the and case. For or: a true left, or a false right, yields the
                 // left side's value. A true right, or a false left, yields the right side's value.
                 if (lvalue == AccessKind.AlwaysTrue || rvalue == AccessKind.AlwaysFalse)
                 {
                     if (lvalue == AccessKind.AlwaysTrue)
-                        self.Resolver.AddWarning(node.LeftExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
-                    return EmitNode(self, node.LeftExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Left, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
+                    return EmitNode(self, node.Left, EmitMode.Value);
                 }
                 if (rvalue == AccessKind.AlwaysTrue || lvalue == AccessKind.AlwaysFalse)
                 {
                     if (rvalue == AccessKind.AlwaysTrue)
-                        self.Resolver.AddWarning(node.RightExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
-                    return EmitNode(self, node.RightExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Right, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
+                    return EmitNode(self, node.Right, EmitMode.Value);
                 }
             }
 
-            TypeReference lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
-            TypeReference righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
+            TypeReference lefttemp = self.Resolver.GetArgumentType(self.Scope, node.Left);
+            TypeReference righttemp = self.Resolver.GetArgumentType(self.Scope, node.Right);
 
             // A bare type operand, as used by is, is not and as, has no argument type, so the type
             // it names is used instead.
-            if (righttemp == null && node.RightExpression.ValueKind == ValueKind.Type)
-                righttemp = ((LocalVariableExpression)node.RightExpression).ExpressionType;
+            if (righttemp == null && node.Right.ValueKind == ValueKind.Type)
+                righttemp = ((LocalVariableExpression)node.Right).ExpressionType;
 
             // Applying the other side's type as the expected type can change an operand's resolved
             // type, so that type is queried again afterwards. Right informs left first, then left
             // informs right.
-            if ((righttemp != null) && (ApplyExpectedType(self, righttemp, node.LeftExpression)))
+            if ((righttemp != null) && (ApplyExpectedType(self, righttemp, node.Left)))
             {
-                lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
+                lefttemp = self.Resolver.GetArgumentType(self.Scope, node.Left);
             }
-            if ((lefttemp != null) && (ApplyExpectedType(self, lefttemp, node.RightExpression)))
+            if ((lefttemp != null) && (ApplyExpectedType(self, lefttemp, node.Right)))
             {
-                righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
+                righttemp = self.Resolver.GetArgumentType(self.Scope, node.Right);
             }
 
             // Widens a constant operand at compile time by replacing it with a constant of the
             // other operand's wider kind. For example, a constant on the left with a lower kind
             // code than the right becomes a constant of the right's type, so no runtime conversion
             // is needed. Shifts are excluded because the count keeps its own type.
-            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.TypeCode) && TypeCodes.IsNumericCode(righttemp.TypeCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
             {
-                if (node.LeftExpression.ValueKind == ValueKind.Constant && righttemp.KindCode > lefttemp.KindCode)
+                if (node.Left.ValueKind == ValueKind.Constant && righttemp.TypeCode > lefttemp.TypeCode)
                 {
                     var constant = new ConstantExpression(righttemp);
-                    constant.Position.CopyFrom(node.LeftExpression);
-                    constant.Value.Assign(((ConstantExpression)node.LeftExpression).Value);
-                    node.LeftExpression = constant;
+                    constant.Position.CopyFrom(node.Left);
+                    constant.Value.Assign(((ConstantExpression)node.Left).Value);
+                    node.Left = constant;
                     lefttemp = righttemp;
                 }
-                else if (node.RightExpression.ValueKind == ValueKind.Constant && righttemp.KindCode < lefttemp.KindCode)
+                else if (node.Right.ValueKind == ValueKind.Constant && righttemp.TypeCode < lefttemp.TypeCode)
                 {
                     var constant = new ConstantExpression(lefttemp);
-                    constant.Position.CopyFrom(node.RightExpression);
-                    constant.Value.Assign(((ConstantExpression)node.RightExpression).Value);
-                    node.RightExpression = constant;
+                    constant.Position.CopyFrom(node.Right);
+                    constant.Value.Assign(((ConstantExpression)node.Right).Value);
+                    node.Right = constant;
                     righttemp = lefttemp;
                 }
             }
 
             // A type operand takes no part in the value checks below, so its type is cleared here.
-            if (node.RightExpression.ValueKind == ValueKind.Type)
+            if (node.Right.ValueKind == ValueKind.Type)
                 righttemp = null;
 
             object errlabel = null;
@@ -115,16 +115,16 @@ namespace App.Codegen
                     {
                         // Equality and inequality with a nullable operand are handled entirely by
                         // EmitLiftedOperator, which never takes the join-label path.
-                        return EmitLiftedOperator(self, node.LeftExpression, node.RightExpression, lefttemp, righttemp, node.Operator == OperatorKind.Equal);
+                        return EmitLiftedOperator(self, node.Left, node.Right, lefttemp, righttemp, node.Operator == OperatorKind.Equal);
                     }
                     if ((node.Operator == OperatorKind.BooleanOr) || (node.Operator == OperatorKind.BooleanAnd))
                     {
                         // Lifted logic is used only when the result type is a nullable whose type
                         // argument has kind code 1. Otherwise the generic nullable path below
                         // applies.
-                        if ((node.ExpressionType != null) && (node.ExpressionType.IsNullable) && (node.ExpressionType.GetGenInstParam(0).KindCode == 1))
+                        if ((node.ExpressionType != null) && (node.ExpressionType.IsNullable) && (node.ExpressionType.GetGenInstParam(0).TypeCode == 1))
                         {
-                            return EmitLiftedLogical(self, node.LeftExpression, node.RightExpression, node.Operator, node.ExpressionType, lefttemp.IsNullable, righttemp.IsNullable);
+                            return EmitLiftedLogical(self, node.Left, node.Right, node.Operator, node.ExpressionType, lefttemp.IsNullable, righttemp.IsNullable);
                         }
                     }
 
@@ -135,7 +135,7 @@ namespace App.Codegen
                 }
             }
 
-            if (!EmitNode(self, node.LeftExpression, EmitMode.Value)) return false;
+            if (!EmitNode(self, node.Left, EmitMode.Value)) return false;
 
             // For an assignment only the left operand is emitted, and the stack is not adjusted.
             if (node.Operator == OperatorKind.Assign)
@@ -152,9 +152,9 @@ namespace App.Codegen
                 self.Builder.EmitLoadLocal(leftlocal, true);
                 EmitLoadHasValue(self, lefttemp);
                 object leftlabel = self.Builder.GetCodeGen();
-                self.HasBranch = true;
+                self.HasBranches = true;
                 self.Builder.EmitBranch(ScopeKind.IfTrue, leftlabel);
-                self.Builder.EmitInitObject(self.Module.GetTypeReference(node.ExpressionType));
+                self.Builder.EmitInitObject(self.Module.GetTypeRef(node.ExpressionType));
                 self.Builder.EmitBranch(ScopeKind.Always, errlabel);
                 self.Builder.SetCodeGen(leftlabel);
                 self.Builder.EmitLoadLocal(leftlocal, true);
@@ -175,19 +175,19 @@ namespace App.Codegen
             // compared against nil.
             if (((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual)) && lefttemp != null && lefttemp.Kind == TypeKind.GenericParameter && lefttemp.HasIsReferenceConstraint)
             {
-                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+                self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
             }
-            else if ((lefttemp != null) && lefttemp.IsValueType && (node.RightExpression.ValueKind == ValueKind.Nil))
+            else if ((lefttemp != null) && lefttemp.IsValueType && (node.Right.ValueKind == ValueKind.Nil))
             {
-                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+                self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
             }
 
-            if ((lefttemp != null) && (righttemp != null) && (lefttemp.KindCode == 2) && (righttemp.KindCode == 13))
+            if ((lefttemp != null) && (righttemp != null) && (lefttemp.TypeCode == 2) && (righttemp.TypeCode == 13))
                 self.Builder.Emit(StackOp.ConvertToString);
 
             // Runtime widening of the left operand to the right's wider numeric kind. It uses the
             // same shift and pointer exclusions as the constant widening above.
-            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && (righttemp.KindCode > lefttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.TypeCode) && TypeCodes.IsNumericCode(righttemp.TypeCode) && (righttemp.TypeCode > lefttemp.TypeCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
             {
                 EmitNumericConversion(self, lefttemp, righttemp);
                 lefttemp = righttemp;
@@ -197,7 +197,7 @@ namespace App.Codegen
 
             if ((node.Operator != OperatorKind.Is) && (node.Operator != OperatorKind.IsNot) && (node.Operator != OperatorKind.As))
             {
-                if (!EmitNode(self, node.RightExpression, EmitMode.Value)) return false;
+                if (!EmitNode(self, node.Right, EmitMode.Value)) return false;
 
                 if (errlabel != null && righttemp != null && righttemp.IsNullable)
                 {
@@ -206,13 +206,13 @@ namespace App.Codegen
                     self.Builder.EmitLoadLocal(rightlocal, true);
                     EmitLoadHasValue(self, righttemp);
                     object rightlabel = self.Builder.GetCodeGen();
-                    self.HasBranch = true;
+                    self.HasBranches = true;
                     self.Builder.EmitBranch(ScopeKind.IfTrue, rightlabel);
                     // The left operand is already on the stack at this point. Popping it keeps the
                     // stack depth at the join label the same as on the left-null path, which jumps
                     // there before the right operand is emitted.
                     self.Builder.Emit(StackOp.Pop);
-                    self.Builder.EmitInitObject(self.Module.GetTypeReference(node.ExpressionType));
+                    self.Builder.EmitInitObject(self.Module.GetTypeRef(node.ExpressionType));
                     self.Builder.EmitBranch(ScopeKind.Always, errlabel);
                     self.Builder.SetCodeGen(rightlabel);
                     self.Builder.EmitLoadLocal(rightlocal, true);
@@ -223,9 +223,9 @@ namespace App.Codegen
 
                 if (((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual)) && righttemp != null && righttemp.HasIsReferenceConstraint)
                 {
-                    self.Builder.EmitLoadType(self.Module.GetTypeReference(righttemp));
+                    self.Builder.EmitLoadType(self.Module.GetTypeRef(righttemp));
                 }
-                else if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 2) && (lefttemp.KindCode == 13))
+                else if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode == 2) && (lefttemp.TypeCode == 13))
                 {
                     self.Builder.Emit(StackOp.ConvertToString);
                 }
@@ -239,11 +239,11 @@ namespace App.Codegen
 
             // Mixed kinds where one side has kind code 13 only produce a warning. Code generation
             // continues.
-            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode != lefttemp.KindCode))
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode != lefttemp.TypeCode))
             {
-                if ((righttemp.KindCode == 13) || (lefttemp.KindCode == 13))
+                if ((righttemp.TypeCode == 13) || (lefttemp.TypeCode == 13))
                 {
-                    if (righttemp.KindCode == 13)
+                    if (righttemp.TypeCode == 13)
                         self.Resolver.AddWarning(node, NodeKind.RefCompareStringLeftSide, "string");
                     else
                         self.Resolver.AddWarning(node, NodeKind.RefCompareStringRightSide, "string");
@@ -254,23 +254,23 @@ namespace App.Codegen
             // the comparison becomes a call to a one-argument COMPARETO whose int result is tested
             // against a constant. For example, >= becomes "result > -1" and <= becomes "result <
             // 1"; equality and inequality test against 0.
-            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 13) && (lefttemp.KindCode == 13) && (node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.NotEqual))
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode == 13) && (lefttemp.TypeCode == 13) && (node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.NotEqual))
             {
                 var methods = new MethodList();
-                ((lefttemp.KindCode == 13) ? lefttemp : righttemp).GetMethods(TypeCodes.BuildRelationFlags(false, false), "COMPARETO", methods);
+                ((lefttemp.TypeCode == 13) ? lefttemp : righttemp).GetMethods(TypeCodes.BuildRelationFlags(false, false), "COMPARETO", methods);
 
                 // Walks backwards so RemoveMethod does not shift the indices still to be visited.
                 // Only overloads taking exactly one parameter of kind code 13 are kept.
                 for (int i = methods.Count - 1; i >= 0; i--)
                 {
-                    var method = methods.GetMethod(i);
+                    var method = methods.GetItem(i);
                     if (method.ParameterCount != 1)
                     {
-                        methods.RemoveMethod(i);
+                        methods.RemoveAt(i);
                     }
-                    else if (method.GetParameter(0).Type.KindCode != 13)
+                    else if (method.GetParameter(0).Type.TypeCode != 13)
                     {
-                        methods.RemoveMethod(i);
+                        methods.RemoveAt(i);
                     }
                 }
 
@@ -284,7 +284,7 @@ namespace App.Codegen
 
                 // The first overload left in the list is always used, so any other matches are
                 // ignored.
-                self.Builder.EmitCall(RefKind.Call, self.Module.GetMethodReference(methods.GetMethod(0)));
+                self.Builder.EmitCall(RefKind.Call, self.Module.GetMethodRef(methods.GetItem(0)));
 
                 switch (node.Operator)
                 {
@@ -324,10 +324,10 @@ namespace App.Codegen
             // kind.
             if ((node.Operator == OperatorKind.RightShift) || (node.Operator == OperatorKind.LeftShift))
             {
-                if (righttemp != null && righttemp.KindCode != 7)
+                if (righttemp != null && righttemp.TypeCode != 7)
                     EmitNumericConversion(self, null, self.Resolver.Int32ValueType);
             }
-            else if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && (righttemp.KindCode < lefttemp.KindCode))
+            else if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.TypeCode) && (righttemp.TypeCode < lefttemp.TypeCode))
             {
                 EmitNumericConversion(self, righttemp, lefttemp);
             }
@@ -337,7 +337,7 @@ namespace App.Codegen
             // and the module is flagged, but emission continues.
             if (lefttemp != null && righttemp != null && (lefttemp.IsValueType != righttemp.IsValueType))
             {
-                if (!lefttemp.IsUnmanagedPtr || !TypeCodes.IsOrdinalCode(righttemp.KindCode))
+                if (!lefttemp.IsUnmanagedPtr || !TypeCodes.IsOrdinalCode(righttemp.TypeCode))
                 {
                     self.Resolver.AddDiagnostic(node, OpCode.IncompatibleOperands, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + OperatorNames.OperatorSymbol(node.Operator) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
                     self.Module.HasErrors = true;
@@ -351,15 +351,15 @@ namespace App.Codegen
             bool lstr = false, rstr = false;
             if (node.ExpressionType != null)
             {
-                if (TypeCodes.IsIntegerKindCode(node.ExpressionType.KindCode))
+                if (TypeCodes.IsIntegerKindCode(node.ExpressionType.TypeCode))
                     lstr = true;
 
-                if (TypeCodes.IsUnsignedCode(node.ExpressionType.KindCode))
+                if (TypeCodes.IsUnsignedCode(node.ExpressionType.TypeCode))
                     rstr = true;
             }
 
             if ((node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.Less) && (lefttemp != null) && (righttemp != null))
-                lstr = TypeCodes.IsIntegerKindCode(lefttemp.KindCode) && TypeCodes.IsIntegerKindCode(righttemp.KindCode);
+                lstr = TypeCodes.IsIntegerKindCode(lefttemp.TypeCode) && TypeCodes.IsIntegerKindCode(righttemp.TypeCode);
 
             switch (node.Operator)
             {
@@ -412,40 +412,40 @@ namespace App.Codegen
                     self.Builder.Emit(StackOp.Shl);
                     break;
                 case OperatorKind.RightShift:
-                    self.Builder.Emit(TypeCodes.IsIntegerKindCode(node.ExpressionType.KindCode) ? StackOp.ShrInteger : StackOp.Shr);
+                    self.Builder.Emit(TypeCodes.IsIntegerKindCode(node.ExpressionType.TypeCode) ? StackOp.ShrInteger : StackOp.Shr);
                     break;
                 case OperatorKind.Is:
-                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                    if (node.Right.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.Right, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.Right) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
                     // The pair of adjustments has a net effect of zero on the tracked stack depth.
                     self.AdjustStack(1);
                     self.AdjustStack(-1);
                     if (lefttemp != null && lefttemp.IsValueType)
-                        self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
-                    self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
+                        self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
+                    self.Builder.EmitIsInstance(self.Module.GetTypeRef(((LocalVariableExpression)node.Right).ExpressionType));
                     self.Builder.Emit(StackOp.NotNull);
                     break;
                 case OperatorKind.IsNot:
-                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                    if (node.Right.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.Right, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.Right) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
                     self.AdjustStack(1);
                     self.AdjustStack(-1);
-                    self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
+                    self.Builder.EmitIsInstance(self.Module.GetTypeRef(((LocalVariableExpression)node.Right).ExpressionType));
                     self.Builder.Emit(StackOp.IsNull);
                     break;
                 case OperatorKind.As:
-                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                    if (node.Right.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.Right, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.Right) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
-                    righttemp = ((LocalVariableExpression)node.RightExpression).ExpressionType;
+                    righttemp = ((LocalVariableExpression)node.Right).ExpressionType;
                     // When the operand type is already assignable to the target, as emits nothing.
                     // The value simply passes through.
                     if (!OverloadResolver.IsAssignable(righttemp, lefttemp, false))
@@ -455,15 +455,15 @@ namespace App.Codegen
                             // A left operand of kind code 18 is unboxed to the value-type target.
                             // A generic-parameter target uses the unbox form selected by the true
                             // flag.
-                            if (lefttemp.KindCode == 18)
+                            if (lefttemp.TypeCode == 18)
                             {
                                 if (righttemp != null && righttemp.Kind == TypeKind.GenericParameter)
                                 {
-                                    self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), true);
+                                    self.Builder.EmitUnbox(self.Module.GetTypeRef(righttemp), true);
                                 }
                                 else
                                 {
-                                    self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), false);
+                                    self.Builder.EmitUnbox(self.Module.GetTypeRef(righttemp), false);
                                     EmitTypeLoad(self, righttemp);
                                 }
                             }
@@ -480,8 +480,8 @@ namespace App.Codegen
                                 {
                                     if (lefttemp.Kind == TypeKind.GenericParameter || !lefttemp.IsValueType)
                                     {
-                                        self.Builder.EmitCastClass(self.Module.GetTypeReference(righttemp));
-                                        self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), true);
+                                        self.Builder.EmitCastClass(self.Module.GetTypeRef(righttemp));
+                                        self.Builder.EmitUnbox(self.Module.GetTypeRef(righttemp), true);
                                         break;
                                     }
                                 }
@@ -492,8 +492,8 @@ namespace App.Codegen
                         else
                         {
                             if (lefttemp.IsValueType)
-                                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
-                            self.Builder.EmitCastClass(self.Module.GetTypeReference(righttemp));
+                                self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
+                            self.Builder.EmitCastClass(self.Module.GetTypeRef(righttemp));
                         }
                     }
                     break;
@@ -544,7 +544,7 @@ namespace App.Codegen
                 EmitLoadHasValue(self, rtype);
                 object nulllabel = self.Builder.GetCodeGen();
                 self.Builder.EmitBranch(ScopeKind.IfFalse, nulllabel);
-                self.HasBranch = true;
+                self.HasBranches = true;
                 self.Builder.EmitLoadLocal(local, true);
                 EmitLoadValueOrDefault(self, rtype);
                 object shortlabel = self.Builder.GetCodeGen();
@@ -597,8 +597,8 @@ namespace App.Codegen
                 else
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
                 self.Builder.EmitLoadLocal(local, true);
-                self.HasBranch = true;
-                self.Builder.EmitInitObject(self.Module.GetTypeReference(rtype));
+                self.HasBranches = true;
+                self.Builder.EmitInitObject(self.Module.GetTypeRef(rtype));
                 self.Builder.EmitLoadLocal(local, false);
                 self.Builder.EmitBranch(ScopeKind.Always, endlabel);
                 self.Builder.SetCodeGen(shortlabel);
@@ -624,7 +624,7 @@ namespace App.Codegen
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
                 if (!EmitNode(self, node2, EmitMode.Value)) return false;
                 self.AdjustStack(-1);
-                self.HasBranch = true;
+                self.HasBranches = true;
                 self.Builder.EmitBranch(ScopeKind.Always, endlabel);
                 self.Builder.SetCodeGen(shortlabel);
                 self.Builder.EmitLoadLocal(local, true);
@@ -675,13 +675,13 @@ namespace App.Codegen
 
             ExpressionNode left;
             if (local1 != -1)
-                left = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new ExpressionNode[0]);
+                left = BuildMethodCall(self, ptype1, meths.GetItem(0), new ConstantHandle(local1), new ExpressionNode[0]);
             else
                 left = new ConstantExpression(self.Resolver.CharType, true);
 
             ExpressionNode right;
             if (local2 != -1)
-                right = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new ExpressionNode[0]);
+                right = BuildMethodCall(self, ptype2, meths.GetItem(0), new ConstantHandle(local2), new ExpressionNode[0]);
             else
                 right = new ConstantExpression(self.Resolver.CharType, true);
 
@@ -692,26 +692,26 @@ namespace App.Codegen
             self.Resolver.NullableTypeMarker.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", meths);
             // Keeps only the parameterless GetValueOrDefault, as in EmitLoadValueOrDefault.
             for (int i = meths.Count - 1; i >= 0; i--)
-                if (meths.GetMethod(i).ParameterCount != 0)
-                    meths.RemoveMethod(i);
+                if (meths.GetItem(i).ParameterCount != 0)
+                    meths.RemoveAt(i);
 
             if (local1 != -1)
-                node1 = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new ExpressionNode[0]);
+                node1 = BuildMethodCall(self, ptype1, meths.GetItem(0), new ConstantHandle(local1), new ExpressionNode[0]);
 
             if (local2 != -1)
-                node2 = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new ExpressionNode[0]);
+                node2 = BuildMethodCall(self, ptype2, meths.GetItem(0), new ConstantHandle(local2), new ExpressionNode[0]);
 
             // Converts the underlying values to the wider numeric kind before comparing. For
             // example, with kind codes 5 and 8, the first operand is converted to the second's
             // type.
-            if (TypeCodes.IsNumericCode(type1.KindCode) && TypeCodes.IsNumericCode(type2.KindCode))
+            if (TypeCodes.IsNumericCode(type1.TypeCode) && TypeCodes.IsNumericCode(type2.TypeCode))
             {
-                if (type2.KindCode > type1.KindCode)
+                if (type2.TypeCode > type1.TypeCode)
                 {
                     node1 = new UnaryNode(node1, type2, UnaryKind.Convert);
                     type1 = type2;
                 }
-                else if (type1.KindCode > type2.KindCode)
+                else if (type1.TypeCode > type2.TypeCode)
                 {
                     node2 = new UnaryNode(node2, type1, UnaryKind.Convert);
                 }
@@ -744,7 +744,7 @@ namespace App.Codegen
         {
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GET_HASVALUE", methods);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
         private static void EmitLoadValueOrDefault(EmitContext self, TypeReference type)
@@ -752,9 +752,9 @@ namespace App.Codegen
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 0)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 0)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
         /// <summary>
@@ -766,9 +766,9 @@ namespace App.Codegen
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 1)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 1)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
         /// <summary>
@@ -781,9 +781,9 @@ namespace App.Codegen
             var methods = new MethodList();
             type.GetConstructors(LookupFlags.Default, methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 1)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 1)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
         private static void EmitConstructorNew(EmitContext self, TypeReference type)
@@ -791,9 +791,9 @@ namespace App.Codegen
             var methods = new MethodList();
             type.GetConstructors(LookupFlags.Default, methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 1)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(RefKind.NewObject, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 1)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(RefKind.NewObject, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
     }
 }

@@ -29,10 +29,10 @@ namespace App.Codegen
                 value.Type.GetConstructors(MemberFilter.Public, methods);
                 for (i = 0; i < methods.Count; i++)
                 {
-                    method = methods.GetMethod(i);
+                    method = methods.GetItem(i);
                     if (method.ParameterCount == 1 && OverloadResolver.IsAssignable(method.GetParameter(0).Type, (TypeReference)value.Type.SubType.GetItem(0), false, null, false))
                     {
-                        nullableConstructor = context.Host.ResolveMember(value.Type as GenericInstance, method);
+                        nullableConstructor = context.Module.ResolveMember(value.Type as GenericInstance, method);
                         break;
                     }
                 }
@@ -48,10 +48,10 @@ namespace App.Codegen
                 {
                     return false;
                 }
-                TypeReference partType = context.Validator.GetArgumentType(context.Locals, part);
+                TypeReference partType = context.Resolver.GetArgumentType(context.Locals, part);
                 if (!partType.IsNullable)
                 {
-                    if (!EmitTypeConversion(context, context.Validator.GetArgumentType(context.Locals, part), value.Type, part.ValueKind == ValueKind.Constant))
+                    if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Locals, part), value.Type, part.ValueKind == ValueKind.Constant))
                     {
                         return false;
                     }
@@ -79,7 +79,7 @@ namespace App.Codegen
                     partType.GetMethods(MemberFilter.Public, "GET_HASVALUE", methods);
                     context.Builder.EmitLdcI4(local);
                     context.Builder.EmitLoadLocal(local, true);
-                    context.Builder.EmitMember(RefKind.Call, context.Host.ResolveMember(partType as GenericInstance, methods.GetMethod(0)));
+                    context.Builder.EmitMember(RefKind.Call, context.Module.ResolveMember(partType as GenericInstance, methods.GetItem(0)));
                     context.AdjustStack(1);
                     context.AdjustStack(-2);
                     object nextLabel = context.Builder.GetCodeGen();
@@ -93,7 +93,7 @@ namespace App.Codegen
                     else
                     {
                         context.Builder.EmitLoadLocal(local, true);
-                        context.Builder.EmitMember(RefKind.Call, context.Host.ResolveMember(partType as GenericInstance, ((NullableType)partType).GetValueMethod()));
+                        context.Builder.EmitMember(RefKind.Call, context.Module.ResolveMember(partType as GenericInstance, ((NullableType)partType).GetValueMethod()));
                         if (value.Type.IsNullable)
                         {
                             if (!EmitTypeConversion(context, partType.GetGenInstParam(0), value.Type.GetGenInstParam(0), false))
@@ -116,7 +116,7 @@ namespace App.Codegen
                 }
             }
             part = value.Parts[value.Parts.Count - 1].Value;
-            if (!PrepareNode(context, part, EmitMode.Value) || !EmitNode(context, part, EmitMode.Value) || !EmitTypeConversion(context, context.Validator.GetArgumentType(context.Locals, part), value.Type, part.ValueKind == ValueKind.Constant))
+            if (!PrepareNode(context, part, EmitMode.Value) || !EmitNode(context, part, EmitMode.Value) || !EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Locals, part), value.Type, part.ValueKind == ValueKind.Constant))
             {
                 return false;
             }
@@ -180,7 +180,7 @@ namespace App.Codegen
                             ConstantExpression constant = (ConstantExpression)item;
                             if (constant.Value == null || constant.Value.Type == null || !Helpers.IsIntegerKind(constant.Value.TypeCode) && constant.Value.TypeCode != 203 && constant.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(location, OpCode.GenTypeMismatchAssign, String.Concat(Helpers.GetDisplayTypeName(constant.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Resolver.AddDiagnostic(location, OpCode.GenTypeMismatchAssign, String.Concat(Helpers.GetDisplayTypeName(constant.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             long bit = constant.Value.Int64Value;
@@ -188,7 +188,7 @@ namespace App.Codegen
                             // IsSet 2 allows bits 0 to 127.
                             if (bit < 0L || bit >= setValue.Type.IsSet * 64)
                             {
-                                context.Validator.AddDiagnostic(location, OpCode.GenTypeMismatch, "");
+                                context.Resolver.AddDiagnostic(location, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
                             bits.Set((int)bit);
@@ -199,24 +199,24 @@ namespace App.Codegen
                             ConstantExpression high = (ConstantExpression)((BinaryExpression)item).Right;
                             if (!Helpers.IsIntegerKind(low.Value.TypeCode) && low.Value.TypeCode != 203 && low.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(low, OpCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(low.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Resolver.AddDiagnostic(low, OpCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(low.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             if (!Helpers.IsIntegerKind(high.Value.TypeCode) && high.Value.TypeCode != 203 && high.Value.TypeCode != 2)
                             {
-                                context.Validator.AddDiagnostic(high, OpCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(high.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
+                                context.Resolver.AddDiagnostic(high, OpCode.GenTypeMismatch, String.Concat(Helpers.GetDisplayTypeName(high.Value.Type), "|", BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType));
                                 return false;
                             }
                             long lowBit = low.Value.Int64Value;
                             long highBit = high.Value.Int64Value;
                             if (lowBit < 0L || lowBit >= setValue.Type.IsSet * 64)
                             {
-                                context.Validator.AddDiagnostic(low, OpCode.GenTypeMismatch, "");
+                                context.Resolver.AddDiagnostic(low, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
                             if (highBit < 0L || highBit >= setValue.Type.IsSet * 64)
                             {
-                                context.Validator.AddDiagnostic(high, OpCode.GenTypeMismatch, "");
+                                context.Resolver.AddDiagnostic(high, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
                             // Both ends of the range have already been checked to lie inside the
@@ -230,7 +230,7 @@ namespace App.Codegen
                     // been checked yet.
                     for (int c = constructors.Count - 1; c >= 0; c--)
                     {
-                        MethodSymbol candidate = constructors.GetMethod(c);
+                        MethodSymbol candidate = constructors.GetItem(c);
                         if (candidate.ParameterCount != 1 || !candidate.GetParameter(0).Type.IsArray || candidate.GetParameter(0).Type.SubType.TypeCode != 10)
                         {
                             constructors.RemoveAt(c);
@@ -238,20 +238,20 @@ namespace App.Codegen
                     }
                     if (constructors.Count == 0)
                     {
-                        context.Validator.AddDiagnostic(setValue, OpCode.GenTypeMismatch, "");
+                        context.Resolver.AddDiagnostic(setValue, OpCode.GenTypeMismatch, "");
                         return false;
                     }
                     // Each 64-bit word of the mask becomes one constant in the array passed to the
                     // constructor.
                     ulong[] words = bits.ToArray();
-                    MethodSymbol setConstructor = constructors.GetMethod(0);
+                    MethodSymbol setConstructor = constructors.GetItem(0);
                     ArrayExpression wordArray = new ArrayExpression();
                     wordArray.Position.CopyFrom(setValue.Position);
                     wordArray.Type = setConstructor.GetParameter(0).Type;
                     for (int w = 0; w < words.Length; w++)
                     {
                         ConstantExpression word = new ConstantExpression();
-                        word.Value = new ConstantValue(context.Validator.SingleType);
+                        word.Value = new ConstantValue(context.Resolver.SingleType);
                         word.Value.UInt64Value = words[w];
                         wordArray.Add(word);
                     }
@@ -278,7 +278,7 @@ namespace App.Codegen
                     {
                         location = setValue;
                     }
-                    context.Validator.AddDiagnostic(location, OpCode.GenTypeMismatch, "");
+                    context.Resolver.AddDiagnostic(location, OpCode.GenTypeMismatch, "");
                     return false;
                 }
             }
@@ -295,7 +295,7 @@ namespace App.Codegen
                     // in a fresh local.
                     local = context.Locals.Allocate(setValue.Type);
                     context.Builder.EmitLoadLocal(local, true);
-                    context.Builder.EmitInitObject(context.Host.ResolveType(setValue.Type));
+                    context.Builder.EmitInitObject(context.Module.GetTypeRef(setValue.Type));
                     setValue.Storage = local;
                 }
                 ConstantHandle localHandle = new ConstantHandle(local);
@@ -319,21 +319,21 @@ namespace App.Codegen
                             // A range takes the set's address plus two converted bounds, which is
                             // why the stack drops by three after the call.
                             EmitNode(context, localHandle, EmitMode.Address);
-                            itemType = context.Validator.GetArgumentType(context.Locals, range.Left);
+                            itemType = context.Resolver.GetArgumentType(context.Locals, range.Left);
                             EmitNode(context, range.Left, EmitMode.Normal);
                             EmitTypeConversion(context, itemType, setValue.Type.SetType, range.Left.ValueKind == ValueKind.Constant);
-                            itemType = context.Validator.GetArgumentType(context.Locals, range.Right);
+                            itemType = context.Resolver.GetArgumentType(context.Locals, range.Right);
                             EmitNode(context, range.Right, EmitMode.Normal);
                             EmitTypeConversion(context, itemType, setValue.Type.SetType, range.Right.ValueKind == ValueKind.Constant);
                             setMethods.Clear();
                             setValue.Type.GetMethods(MemberFilter.Public, "SETRANGE", setMethods);
-                            context.Builder.EmitMember(RefKind.Call, context.Host.ResolveMember(setMethods.GetMethod(0)));
+                            context.Builder.EmitMember(RefKind.Call, context.Module.ResolveMember(setMethods.GetItem(0)));
                             context.AdjustStack(-3);
                         }
                     }
                     else if (!allConstant || item.ValueKind != ValueKind.Constant)
                     {
-                        itemType = context.Validator.GetArgumentType(context.Locals, item);
+                        itemType = context.Resolver.GetArgumentType(context.Locals, item);
                         EmitNode(context, localHandle, EmitMode.Address);
                         EmitNode(context, item, EmitMode.Normal);
                         // A single element takes the set's address plus one value, so the stack
@@ -341,7 +341,7 @@ namespace App.Codegen
                         EmitTypeConversion(context, itemType, setValue.Type.SetType, true);
                         setMethods.Clear();
                         setValue.Type.GetMethods(MemberFilter.Public, "SET", setMethods);
-                        context.Builder.EmitMember(RefKind.Call, context.Host.ResolveMember(setMethods.GetMethod(0)));
+                        context.Builder.EmitMember(RefKind.Call, context.Module.ResolveMember(setMethods.GetItem(0)));
                         context.AdjustStack(-2);
                     }
                 }
@@ -366,8 +366,8 @@ namespace App.Codegen
                 // value.
                 if (context != null)
                 {
-                    context.Host.HasErrors = true;
-                    context.Validator.AddDiagnostic(array, OpCode.GenArrayLengthMismatch, String.Concat(new string[]
+                    context.Module.HasErrors = true;
+                    context.Resolver.AddDiagnostic(array, OpCode.GenArrayLengthMismatch, String.Concat(new string[]
                     {
                 (dimension + 1).ToString(NumberFormatInfo.InvariantInfo),
                 "|",
@@ -399,8 +399,8 @@ namespace App.Codegen
                     {
                         if (context != null)
                         {
-                            context.Host.HasErrors = true;
-                            context.Validator.AddDiagnostic(element, OpCode.GenArrayExpected, "");
+                            context.Module.HasErrors = true;
+                            context.Resolver.AddDiagnostic(element, OpCode.GenArrayExpected, "");
                         }
                         return false;
                     }
@@ -456,13 +456,13 @@ namespace App.Codegen
                     }
                     if (!NeedsNestedArray(type))
                     {
-                        context.Builder.EmitNewArray(context.Host.ResolveType(type.SubType));
+                        context.Builder.EmitNewArray(context.Module.GetTypeRef(type.SubType));
                     }
                     else
                     {
                         // Arrays with several dimensions or array elements are built through the
                         // type's constructor instead of a plain new-array instruction.
-                        context.Builder.EmitMember(RefKind.NewObject, context.Host.ResolveMember(arrayType.Constructor));
+                        context.Builder.EmitMember(RefKind.NewObject, context.Module.ResolveMember(arrayType.Constructor));
                     }
                     // The new array is stored into the local that array.Storage names before any
                     // elements are written through it.
@@ -473,7 +473,7 @@ namespace App.Codegen
                 target.Position.CopyFrom(array.Position);
                 for (int d = 0; d < lengths.Length; d++)
                 {
-                    target.Add(new ConstantExpression(context.Validator.Int32ValueType, 0));
+                    target.Add(new ConstantExpression(context.Resolver.Int32ValueType, 0));
                 }
                 target.Target = new ConstantHandle((int)array.Storage);
                 for (int e = 0; e < elements.Count; e++)
@@ -493,7 +493,7 @@ namespace App.Codegen
             {
                 ((IStackBuilder)context.Builder).PushInt32(array.Count);
                 context.AdjustStack(1);
-                context.Builder.EmitNewArray(context.Host.ResolveType(type.SubType));
+                context.Builder.EmitNewArray(context.Module.GetTypeRef(type.SubType));
                 context.Builder.EmitLdcI4((int)array.Storage);
                 context.AdjustStack(-1);
                 ArgumentsNode target = new ArgumentsNode();
@@ -502,7 +502,7 @@ namespace App.Codegen
                 // every store.
                 target.Target = new ConstantHandle();
                 ((ConstantHandle)target.Target).Index = (int)array.Storage;
-                target.Add(new ConstantExpression(context.Validator.Int32ValueType, 0));
+                target.Add(new ConstantExpression(context.Resolver.Int32ValueType, 0));
                 for (int i = 0; i < array.Count; i++)
                 {
                     // Integral zero constants into numeric arrays are skipped, since a newly
@@ -577,7 +577,7 @@ namespace App.Codegen
             TypeReference elementType = array.Type.SubType;
             if (elementType.TypeCode == 203)
             {
-                if (!context.Host.Platform.Supports(LinkKind.EnumBlob))
+                if (!context.Module.Platform.Supports(LinkKind.EnumBlob))
                 {
                     return false;
                 }
@@ -586,7 +586,7 @@ namespace App.Codegen
                 elementType = elementType.SubType;
                 // Static arrays of this element kind need a second platform capability on top of
                 // the plain one.
-                if (array.Type.Kind == TypeKind.StaticArray && !context.Host.Platform.Supports(LinkKind.StaticArrayEnumBlob))
+                if (array.Type.Kind == TypeKind.StaticArray && !context.Module.Platform.Supports(LinkKind.StaticArrayEnumBlob))
                 {
                     return false;
                 }
@@ -719,7 +719,7 @@ namespace App.Codegen
                         // Only reached once every item has been serialised; the blob replaces the
                         // element list as the array's storage, so the caller emits no per-element
                         // stores.
-                        array.Storage = context.Host.Platform.CreateReadOnlyBlob(stream.ToArray());
+                        array.Storage = context.Module.Platform.CreateReadOnlyBlob(stream.ToArray());
                         return true;
                     }
             }

@@ -7,6 +7,21 @@ namespace App.Codegen;
 public partial class EmitContext {
   public IStackBuilder Builder { get; set; }
 
+  /// <summary>The project the method belongs to: its validator answers types, conversions and messages.</summary>
+  public ڄ.ValidatorBase Resolver { get; set; }
+
+  /// <summary>The module's emitter: the back end's handles of types, methods and fields.</summary>
+  internal ModuleEmitter Module { get; set; }
+
+  /// <summary>The method whose body is emitted (its locals and temporaries).</summary>
+  public ڄ.MethodDefinition Scope { get; set; }
+
+  /// <summary>A branch has been emitted into the body.</summary>
+  public bool HasBranches { get; set; }
+
+  /// <summary>Range checks are emitted ({$R+}).</summary>
+  public bool CheckRanges { get; set; }
+
   /// <summary>Arithmetic is emitted in its overflow-checking form ({$Q+}).</summary>
   public bool CheckOverflow { get; set; }
 

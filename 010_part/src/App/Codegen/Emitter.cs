@@ -9,7 +9,7 @@ namespace App.Codegen
         {
             // The operand's type is resolved against the method's owner so generic parameters are
             // substituted before any type test below.
-            TypeReference lValType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Method.Owner, ctx.Resolver.GetArgumentType(ctx.Method, el.Operand));
+            TypeReference lValType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Scope.Owner, ctx.Resolver.GetArgumentType(ctx.Scope, el.Operand));
             TypeReference resultType = el.Type;
 
             // User-defined conversion operators are tried first for non-lifted casts; only NoMatch
@@ -65,8 +65,8 @@ namespace App.Codegen
 
                     // The temp uses the unresolved argument type, which is still the nullable
                     // type, so HasValue and GetValueOrDefault are called on the wrapper.
-                    TypeReference tempLValType = ctx.Resolver.GetArgumentType(ctx.Method, el.Operand);
-                    resultSTO = ctx.Method.AllocTemp(tempLValType);
+                    TypeReference tempLValType = ctx.Resolver.GetArgumentType(ctx.Scope, el.Operand);
+                    resultSTO = ctx.Scope.AllocTemp(tempLValType);
                     if (!EmitNode(ctx, el.Operand, EmitMode.Value))
                         return false;
                     ctx.Builder.EmitLdcI4(resultSTO);
@@ -115,7 +115,7 @@ namespace App.Codegen
                     {
                         if (lValType.Kind != TypeKind.Enum)
                             break;
-                        ctx.Builder.EmitLoadType(ctx.Types.Import(lValType));
+                        ctx.Builder.EmitLoadType(ctx.Module.GetTypeRef(lValType));
                     }
                     if (lValType != null && !lValType.IsNullable)
                         ctx.Builder.Emit(StackOp.CheckNotNull);
@@ -166,8 +166,8 @@ namespace App.Codegen
                             && (resultType.Kind == TypeKind.Enum || (resultType.Kind == TypeKind.GenericInstance && OverloadResolver.SameType(resultType.GenInstType, ctx.Resolver.NullableTypeMarker, false)))
                             && (lValType == null || !lValType.IsValueType))
                         {
-                            ctx.Builder.EmitCastClass(ctx.Types.Import(resultType));
-                            ctx.Builder.EmitUnbox(ctx.Types.Import(resultType), true);
+                            ctx.Builder.EmitCastClass(ctx.Module.GetTypeRef(resultType));
+                            ctx.Builder.EmitUnbox(ctx.Module.GetTypeRef(resultType), true);
                             break;
                         }
 
@@ -177,10 +177,10 @@ namespace App.Codegen
                         {
                             if (resultType.Kind == TypeKind.Enum)
                             {
-                                ctx.Builder.EmitUnbox(ctx.Types.Import(resultType), true);
+                                ctx.Builder.EmitUnbox(ctx.Module.GetTypeRef(resultType), true);
                                 break;
                             }
-                            ctx.Builder.EmitUnbox(ctx.Types.Import(resultType), false);
+                            ctx.Builder.EmitUnbox(ctx.Module.GetTypeRef(resultType), false);
                             EmitTypeLoad(ctx, resultType);
                             break;
                         }
@@ -189,9 +189,9 @@ namespace App.Codegen
                         // unboxed.
                         if (resultType != null && lValType != null && resultType.Kind == TypeKind.Enum && lValType.Kind == TypeKind.Enum)
                         {
-                            ctx.Builder.EmitLoadType(ctx.Types.Import(lValType));
-                            ctx.Builder.EmitConvertTo(ctx.Types.Import(resultType));
-                            ctx.Builder.EmitUnbox(ctx.Types.Import(resultType), true);
+                            ctx.Builder.EmitLoadType(ctx.Module.GetTypeRef(lValType));
+                            ctx.Builder.EmitConvertTo(ctx.Module.GetTypeRef(resultType));
+                            ctx.Builder.EmitUnbox(ctx.Module.GetTypeRef(resultType), true);
                             break;
                         }
 
@@ -210,17 +210,17 @@ namespace App.Codegen
                     // type code 18 or already compatible.
                     if (lValType != null && lValType.IsValueType)
                     {
-                        ctx.Builder.EmitLoadType(ctx.Types.Import(lValType));
+                        ctx.Builder.EmitLoadType(ctx.Module.GetTypeRef(lValType));
                         if (resultType.TypeCode == 18 || lValType.IsCompatibleWith(resultType, null))
                             break;
-                        ctx.Builder.EmitCastClass(ctx.Types.Import(resultType));
+                        ctx.Builder.EmitCastClass(ctx.Module.GetTypeRef(resultType));
                         break;
                     }
 
                     // A null literal needs no castclass.
                     if (el.Operand.ValueKind == ValueKind.Null)
                         break;
-                    ctx.Builder.EmitCastClass(ctx.Types.Import(resultType));
+                    ctx.Builder.EmitCastClass(ctx.Module.GetTypeRef(resultType));
                     break;
                 case OperatorKind.Plus:
                     break;
@@ -243,7 +243,7 @@ namespace App.Codegen
                 ctx.Builder.SetCodeGen(exit);
                 if (resultSTO != -1)
                     ctx.Builder.EmitLoadLocal(resultSTO, false);
-                ctx.Method.FreeTemp(resultSTO);
+                ctx.Scope.FreeTemp(resultSTO);
             }
 
             return true;
@@ -292,8 +292,8 @@ namespace App.Codegen
             if (lType == null || rType == null)
                 return ResolveResult.NoMatch;
 
-            lType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Method.Owner, lType);
-            rType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Method.Owner, rType);
+            lType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Scope.Owner, lType);
+            rType = ctx.Resolver.ResolveInContext((TypeReference)ctx.Scope.Owner, rType);
 
             MethodList list = new MethodList();
             lType.GetUnOperators(OperatorKind.ExplicitCast, list);

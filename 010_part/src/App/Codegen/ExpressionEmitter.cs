@@ -298,7 +298,7 @@ internal partial class ExpressionEmitter
       ((IStackBuilder)context.Builder).EmitInt((uint)(target.High - target.Low));
     context.Builder.EmitJump(ScopeKind.IfLessOrEqualUnsigned, inRange);
 
-    context.HasJumps = true;
+    context.HasBranches = true;
 
     var constructors = new MethodList();
     context.Resolver.ArrayOfStringType.GetConstructors(Visibility.Public, constructors);
@@ -369,7 +369,7 @@ internal partial class ExpressionEmitter
         // If the first comparison fails, the second is skipped and false is pushed instead, so
         // both paths leave one boolean.
         context.Builder.EmitJump(ScopeKind.IfFalse, falseLabel);
-        context.HasJumps = true;
+        context.HasBranches = true;
         context.AdjustStack(-1);
         comparison.Position.Assign(expression.Condition.Position);
         // The same comparison node is reused: the temporary becomes the left side for the second
@@ -437,7 +437,7 @@ internal partial class ExpressionEmitter
         return false;
 
       context.Builder.EmitJump(ScopeKind.IfFalse, ct);
-      context.HasJumps = true;
+      context.HasBranches = true;
       context.AdjustStack(-1);
 
       ConvertConstant(context, expression.Type, expression.WhenTrue);

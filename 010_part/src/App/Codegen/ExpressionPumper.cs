@@ -21,7 +21,7 @@ namespace App.Codegen
             // receives the null node itself, so no source position is available.
             if (node == null)
             {
-                context.jto.ggm(node, OpCode.GenInternalError, "D03");
+                context.Resolver.ggm(node, OpCode.GenInternalError, "D03");
                 return false;
             }
 
@@ -30,40 +30,40 @@ namespace App.Codegen
             int index;
             // When an address is wanted but the node cannot supply one in place, the value is
             // computed into a fresh temporary and the temporary's address is pushed instead.
-            if (mode == EmitMode.get_or_address && !context.jto.ᝧ(context.ᒆ, node, false))
+            if (mode == EmitMode.get_or_address && !context.Resolver.ᝧ(context.Scope, node, false))
             {
                 // The argument type is unwrapped first so that the temporary is declared with the
                 // underlying type.
-                type = OverloadResolver.UnwrapLink(context.jto.GetArgumentType(context.ᒆ, node));
+                type = OverloadResolver.UnwrapLink(context.Resolver.GetArgumentType(context.Scope, node));
                 // With no type there is nothing to declare a temporary of, so this is reported as
                 // a void-to-any mismatch.
                 if (type == null)
                 {
-                    context.jto.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                    context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                     return false;
                 }
                 local = new ConstantHandle();
-                local.jhw = context.ᒆ.ᜁ(type);
+                local.jhw = context.Scope.ᜁ(type);
                 // If the conversion fails, the temporary is not released on this path.
                 if (!EmitImplicitConversion(context, node, local))
                     return false;
                 // The temporary is released immediately after its address is loaded. The slot may
                 // therefore be reused by later code while that address is still on the stack.
-                context.ㄚ.ゟ(local.jhw, true);
-                context.ᒆ.ᜂ(local.jhw);
+                context.Builder.ゟ(local.jhw, true);
+                context.Scope.ᜂ(local.jhw);
                 // This one push accounts for the address loaded just above.
-                context.ㄪ(1);
+                context.AdjustStack(1);
                 return true;
             }
             switch (node.ValueKind)
             {
                 case ValueKind.ᘣ:
-                    context.jto.ggm(node, OpCode.EcgUnquotingNotSupportedHere, "");
+                    context.Resolver.ggm(node, OpCode.EcgUnquotingNotSupportedHere, "");
                     return false;
                 case ValueKind.ᘊ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The block's statements are emitted first, and its result expression is
@@ -75,7 +75,7 @@ namespace App.Codegen
                 case ValueKind.ᗾ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         return EmitAssignment(context, (ConditionalExpression)node);
@@ -86,12 +86,12 @@ namespace App.Codegen
                         // pinned first.
                         if (((ConstNode)node).jip)
                         {
-                            context.jto.ggm(node, OpCode.GenAddressOfMustBePinned, "");
+                            context.Resolver.ggm(node, OpCode.GenAddressOfMustBePinned, "");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The inner operand is emitted in address mode. If it cannot give an
@@ -101,7 +101,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘒ:{
-                        type = context.jto.GetArgumentType(context.ᒆ, node);
+                        type = context.Resolver.GetArgumentType(context.Scope, node);
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                         {
                             // In get modes the operand is emitted as a value and then dereferenced
@@ -110,7 +110,7 @@ namespace App.Codegen
                             if (!EmitNode(context, ((AddressOfExpression)node).jiq, EmitMode.get_value))
                                 return false;
 
-                            context.ㄚ.ゲ(context.jtn.ա(type));
+                            context.Builder.ゲ(context.Module.ա(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -122,15 +122,15 @@ namespace App.Codegen
                             {
                                 // For a store, the address and the value are both taken off the
                                 // stack, so the depth drops by 2.
-                                context.ㄪ(-2);
-                                context.ㄚ.サ(context.jtn.ա(type));
+                                context.AdjustStack(-2);
+                                context.Builder.サ(context.Module.ա(type));
                             }
 
                         return true;
                     }
 
                 case ValueKind.ᘐ:{
-                        type = context.jto.GetArgumentType(context.ᒆ, node);
+                        type = context.Resolver.GetArgumentType(context.Scope, node);
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                         {
                             // The ㆺ pre-pass runs on both operands before either is emitted. The
@@ -141,9 +141,9 @@ namespace App.Codegen
 
                             // The two operands are combined into one address. The depth drops by 1
                             // because two stack entries become one.
-                            context.ㄚ.Ԧ(ベ.ݯ);
-                            context.ㄪ(-1);
-                            context.ㄚ.ゲ(context.jtn.ա(type));
+                            context.Builder.Ԧ(ベ.ݯ);
+                            context.AdjustStack(-1);
+                            context.Builder.ゲ(context.Module.ա(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -151,15 +151,15 @@ namespace App.Codegen
                                 if (!ㆺ(context, ((AssignOpNode)node).ភ, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).ភ, EmitMode.get_value))
                                     return false;
 
-                                context.ㄚ.Ԧ(ベ.ݯ);
-                                context.ㄪ(-1);
+                                context.Builder.Ԧ(ベ.ݯ);
+                                context.AdjustStack(-1);
                             }
                             else
                             {
                                 // A store consumes the address and the value, so the depth drops
                                 // by 2.
-                                context.ㄪ(-2);
-                                context.ㄚ.サ(context.jtn.ա(type));
+                                context.AdjustStack(-2);
+                                context.Builder.サ(context.Module.ա(type));
                             }
 
                         return true;
@@ -168,21 +168,21 @@ namespace App.Codegen
                 case ValueKind.ᘆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The temporary gets the node's type and is loaded by address. The
                         // instruction emitted through ザ works on that address. The temporary is
                         // then loaded as a value and released.
-                        index = context.ᒆ.ᜁ(((NullableExpr)node).ո);
+                        index = context.Scope.ᜁ(((NullableExpr)node).ո);
                         // The +1 and -1 record the address pushed and then consumed. The value
                         // pushed afterwards is counted in the shared update after the switch.
-                        context.ㄪ(1);
-                        context.ㄚ.ゟ(index, true);
-                        context.ㄚ.ザ(context.jtn.ա(((NullableExpr)node).ո));
-                        context.ㄪ(-1);
-                        context.ㄚ.ゟ(index, false);
-                        context.ᒆ.ᜂ(index);
+                        context.AdjustStack(1);
+                        context.Builder.ゟ(index, true);
+                        context.Builder.ザ(context.Module.ա(((NullableExpr)node).ո));
+                        context.AdjustStack(-1);
+                        context.Builder.ゟ(index, false);
+                        context.Scope.ᜂ(index);
                         break;
                     }
 
@@ -193,12 +193,12 @@ namespace App.Codegen
                         // is reported as an internal error.
                         if (arrayExpr.ጀ == null)
                         {
-                            context.jto.ggm(node, OpCode.GenInternalError, "A01");
+                            context.Resolver.ggm(node, OpCode.GenInternalError, "A01");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         if (! (arrayExpr.ጀ is Int32))
@@ -210,35 +210,35 @@ namespace App.Codegen
                             {
                                 // Every dimension length is pushed, so the depth rises by the
                                 // rank.
-                                context.ㄪ(arrayExpr.jiv.Length);
+                                context.AdjustStack(arrayExpr.jiv.Length);
                                 index = 0;
                                 for (; index < arrayExpr.jiv.Length; index++)
-                                    ((IStackBuilder)context.ㄚ).ィ(arrayExpr.jiv[index]);
+                                    ((IStackBuilder)context.Builder).ィ(arrayExpr.jiv[index]);
 
-                                context.ㄚ.オ(RefKind.NewObject, context.jtn.ᕼ(((ArrayType)arrayExpr.ৼ).ᘁ));
+                                context.Builder.オ(RefKind.NewObject, context.Module.ᕼ(((ArrayType)arrayExpr.ৼ).ᘁ));
                                 // The constructor pops all the lengths and pushes one array, a net
                                 // change of 1 - rank. For example, with rank 3 the depth rises by
                                 // 3 and then falls by 2.
-                                context.ㄪ(1 - arrayExpr.jiv.Length);
+                                context.AdjustStack(1 - arrayExpr.jiv.Length);
                             }
                             else
                             {
-                                ((IStackBuilder)context.ㄚ).ィ(arrayExpr.ا);
-                                context.ㄪ(1);
-                                context.ㄚ.シ(context.jtn.ա(arrayExpr.ৼ.SubType));
+                                ((IStackBuilder)context.Builder).ィ(arrayExpr.ا);
+                                context.AdjustStack(1);
+                                context.Builder.シ(context.Module.ա(arrayExpr.ৼ.SubType));
                             }
                             // The following ズ call presumably consumes the array and leaves the
                             // result, so this +1 is paired with that use.
-                            context.ㄪ(1);
-                            context.ㄚ.ズ(context.jtn.ա(arrayExpr.ৼ), arrayExpr.ጀ);
+                            context.AdjustStack(1);
+                            context.Builder.ズ(context.Module.ա(arrayExpr.ৼ), arrayExpr.ጀ);
                         }
                         else
                         {
                             // ጀ already holds a local index here, so the value is loaded from that
                             // local. The local is then released, and ጀ is cleared so that a second
                             // emission cannot reuse the released slot.
-                            context.ㄚ.ゟ((Int32)arrayExpr.ጀ, false);
-                            context.ᒆ.ᜂ((Int32)arrayExpr.ጀ);
+                            context.Builder.ゟ((Int32)arrayExpr.ጀ, false);
+                            context.Scope.ᜂ((Int32)arrayExpr.ጀ);
                             arrayExpr.ጀ = null;
                         }
 
@@ -250,39 +250,39 @@ namespace App.Codegen
                         if (!ㆺ(context, ((CastExpression)node).Operand, EmitMode.get_value) || !EmitNode(context, ((CastExpression)node).Operand, EmitMode.get_value))
                             return false;
 
-                        TypeReference operandType = context.jto.GetArgumentType(context.ᒆ, ((CastExpression)node).Operand);
+                        TypeReference operandType = context.Resolver.GetArgumentType(context.Scope, ((CastExpression)node).Operand);
                         // A value-type operand is never null, so it is converted directly. The
                         // type is loaded only when it differs from the cast's declared type.
                         if (operandType != null && operandType.IsValueType)
                         {
                             if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.ᇞ) != operandType)
-                                context.ㄚ.EmitLoadType(context.jtn.ա(operandType));
+                                context.Builder.EmitLoadType(context.Module.ա(operandType));
 
-                            context.ㄚ.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.jtn.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                         }
                         else
                         {
                             // For reference operands, the value is duplicated so that one copy can
                             // be tested for null. The +1 and -1 cover the duplicate until the
                             // branch consumes it.
-                            context.ㄪ(1);
-                            context.ㄚ.Ԧ(ベ.Dup);
-                            object nullLabel = context.ㄚ.GetCodeGen();
-                            object endLabel = context.ㄚ.GetCodeGen();
-                            context.ㄪ(-1);
+                            context.AdjustStack(1);
+                            context.Builder.Ԧ(ベ.Dup);
+                            object nullLabel = context.Builder.GetCodeGen();
+                            object endLabel = context.Builder.GetCodeGen();
+                            context.AdjustStack(-1);
                             // A null operand jumps to nullLabel, where the duplicate is popped and
                             // 0 is pushed, so the cast call is skipped for null.
-                            context.ㄚ.キ(ScopeKind.ㄅ, nullLabel);
+                            context.Builder.キ(ScopeKind.ㄅ, nullLabel);
                             // This flag is set whenever the null-guarded cast sequence is emitted.
                             context.ㄕ = true;
-                            context.ㄚ.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.jtn.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                             // The non-null path jumps over the null handler to endLabel, so both
                             // paths leave exactly one value on the stack.
-                            context.ㄚ.キ(ScopeKind.キ, endLabel);
-                            context.ㄚ.SetCodeGen(nullLabel);
-                            context.ㄚ.Ԧ(ベ.Pop);
-                            ((IStackBuilder)context.ㄚ).ィ(0);
-                            context.ㄚ.SetCodeGen(endLabel);
+                            context.Builder.キ(ScopeKind.キ, endLabel);
+                            context.Builder.SetCodeGen(nullLabel);
+                            context.Builder.Ԧ(ベ.Pop);
+                            ((IStackBuilder)context.Builder).ィ(0);
+                            context.Builder.SetCodeGen(endLabel);
                         }
 
                         return true;
@@ -296,13 +296,13 @@ namespace App.Codegen
                             // element type. The inner expression is then stored in set_value mode.
                             if (mode == EmitMode.set_indirect)
                             {
-                                context.ㄚ.ゴ(context.jtn.ա(call.ո.ৼ));
+                                context.Builder.ゴ(context.Module.ա(call.ո.ৼ));
                                 if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.set_value))
                                     return false;
                             }
                             else
                                 if (mode == EmitMode.set_value)
-                                    context.ㄚ.サ(context.jtn.ա(call.ո.ৼ));
+                                    context.Builder.サ(context.Module.ա(call.ո.ৼ));
                                 else
                                 {
                                     if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.get_value))
@@ -310,9 +310,9 @@ namespace App.Codegen
 
                                     // Get modes load through the element type. Only value modes
                                     // also dereference, and address mode keeps the reference.
-                                    context.ㄚ.コ(context.jtn.ա(call.ո.ৼ));
+                                    context.Builder.コ(context.Module.ա(call.ո.ৼ));
                                     if (mode != EmitMode.get_or_address)
-                                        context.ㄚ.ゲ(context.jtn.ա(call.ո.ৼ));
+                                        context.Builder.ゲ(context.Module.ա(call.ո.ৼ));
                                 }
                         }
                         else
@@ -324,10 +324,10 @@ namespace App.Codegen
 
                 case ValueKind.ᘏ:{
                         if (mode == EmitMode.get_value)
-                            context.ㄚ.セ(context.jtn.ա(((ParameterExpression)node).ԛ));
+                            context.Builder.セ(context.Module.ա(((ParameterExpression)node).ԛ));
                         else
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -339,30 +339,30 @@ namespace App.Codegen
                         っ method;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.jto.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee);
-                            method = context.jtn.ᕼ(owner, ((CallExpression)node).Callee);
+                            owner = context.Resolver.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee);
+                            method = context.Module.ᕼ(owner, ((CallExpression)node).Callee);
                             // A missing method means the element was removed while something still
                             // refers to it. This is reported with the callee's name.
                             if (method == null)
                             {
-                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
+                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
                                 return false;
                             }
 
                             if (((CallExpression)node).Arguments != null && ((CallExpression)node).Arguments.Count > 0)
-                                method = context.jtn.た(method, ((CallExpression)node).Arguments);
+                                method = context.Module.た(method, ((CallExpression)node).Arguments);
 
                             // The +2 and -2 cancel out, so only the shared +1 after the switch
                             // changes the depth.
-                            context.ㄪ(2);
-                            context.ㄪ(-2);
+                            context.AdjustStack(2);
+                            context.AdjustStack(-2);
                             // When no owning generic instance is found, the callee's own declaring
                             // type is used.
-                            context.ㄚ.ゼ(context.jtn.ա(owner == null ? ((CallExpression)node).Callee.ᇞ : owner), method);
+                            context.Builder.ゼ(context.Module.ա(owner == null ? ((CallExpression)node).Callee.ᇞ : owner), method);
                         }
                         else
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -374,22 +374,22 @@ namespace App.Codegen
                         と field;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.jto.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value);
+                            owner = context.Resolver.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value);
                             // The +2 and -2 pair cancel out, the same as in the method case above.
-                            context.ㄪ(2);
-                            context.ㄪ(-2);
-                            field = context.jtn.ᕻ(owner, ((AssignmentExpression)node).Value);
+                            context.AdjustStack(2);
+                            context.AdjustStack(-2);
+                            field = context.Module.ᕻ(owner, ((AssignmentExpression)node).Value);
                             if (field == null)
                             {
-                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
+                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
                                 return false;
                             }
 
-                            context.ㄚ.ゾ(context.jtn.ա(owner == null ? ((AssignmentExpression)node).Value.ᇞ : owner), field);
+                            context.Builder.ゾ(context.Module.ա(owner == null ? ((AssignmentExpression)node).Value.ᇞ : owner), field);
                         }
                         else
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -400,23 +400,23 @@ namespace App.Codegen
                         っ method;
                         if (mode == EmitMode.get_value)
                         {
-                            method = context.jtn.ᕼ(((IndexExpression)node).Target);
+                            method = context.Module.ᕼ(((IndexExpression)node).Target);
                             if (method == null)
                             {
-                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
+                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
                                 return false;
                             }
 
                             // When no explicit index type is given, the target's declaring type is
                             // used.
-                            context.ㄚ.ソ(context.jtn.ա(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.ᇞ : ((IndexExpression)node).Index), method);
+                            context.Builder.ソ(context.Module.ա(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.ᇞ : ((IndexExpression)node).Index), method);
                             // This +1 and -1 pair leaves the depth unchanged.
-                            context.ㄪ(1);
-                            context.ㄪ(-1);
+                            context.AdjustStack(1);
+                            context.AdjustStack(-1);
                         }
                         else
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -428,7 +428,7 @@ namespace App.Codegen
                             return EmitConditionalPair(context, (ConditionalExpression)node);
                         else
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                     }
@@ -437,7 +437,7 @@ namespace App.Codegen
                         // Only single-index access is supported here.
                         if (((ArrayAccessNode)node).ሄ.ا != 1)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -448,23 +448,23 @@ namespace App.Codegen
 
                             // The index must be assignable to Int32. It is converted before the
                             // element address is computed.
-                            if (!context.jto.س(context.jto.Int32ValueType, context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո)))
+                            if (!context.Resolver.س(context.Resolver.Int32ValueType, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)))
                             {
-                                context.jto.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
+                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
                                 return false;
                             }
 
-                            if (!EmitTypeConversion(context, context.jto.GetArgumentType(context.ᒆ, ((ArrayAccessNode)node).ሄ[0].ո), context.jto.Int32ValueType, false))
+                            if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո), context.Resolver.Int32ValueType, false))
                                 return false;
 
                             // The index is consumed here. The result replaces the base value, and
                             // that result is counted by the shared +1.
-                            context.ㄪ(-1);
-                            context.ㄚ.シ(context.jtn.ա(((ArrayAccessNode)node).ৼ.SubType));
+                            context.AdjustStack(-1);
+                            context.Builder.シ(context.Module.ա(((ArrayAccessNode)node).ৼ.SubType));
                         }
                         else
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -479,27 +479,27 @@ namespace App.Codegen
                             // as a type mismatch.
                             if (((MethodCallNode)node).jil == null)
                             {
-                                context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                                context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
 
-                            method = context.jtn.ᕼ(((MethodCallNode)node).jii as GenericInstance, ((MethodCallNode)node).jil);
+                            method = context.Module.ᕼ(((MethodCallNode)node).jii as GenericInstance, ((MethodCallNode)node).jil);
                             if (method == null)
                             {
-                                context.jto.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).jil.ToString());
+                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).jil.ToString());
                                 return false;
                             }
 
                             if (((MethodCallNode)node).ᗩ != null && ((MethodCallNode)node).ᗩ.Count > 0)
-                                method = context.jtn.た(method, ((MethodCallNode)node).ᗩ);
+                                method = context.Module.た(method, ((MethodCallNode)node).ᗩ);
 
                             // The second argument is true only when the target method has the ሗ
                             // flag.
-                            context.ㄚ.タ(method, ((MethodCallNode)node).jil != null && ((MethodCallNode)node).jil.ሗ);
+                            context.Builder.タ(method, ((MethodCallNode)node).jil != null && ((MethodCallNode)node).jil.ሗ);
                         }
                         else
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -511,25 +511,25 @@ namespace App.Codegen
                         {
                             // Argument 0 is self. For a value type it holds an address, so get
                             // modes dereference it and address mode keeps it as is.
-                            context.ㄚ.EmitLoadArgument(0, false);
-                            if (context.ᒆ.jan.IsValueType)
-                                context.ㄚ.ゲ(context.jtn.ա(context.ᒆ.jan.SelfType));
+                            context.Builder.EmitLoadArgument(0, false);
+                            if (context.Scope.jan.IsValueType)
+                                context.Builder.ゲ(context.Module.ա(context.Scope.jan.SelfType));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.ㄚ.EmitLoadArgument(0, false);
+                                context.Builder.EmitLoadArgument(0, false);
                             else
-                                if (context.ᒆ.jan.IsValueType)
+                                if (context.Scope.jan.IsValueType)
                                 {
                                     // A store to self is allowed only when self is a value type.
                                     // The store goes through the address, and the shared -1 covers
                                     // the second stack entry.
-                                    context.ㄪ(-1);
-                                    context.ㄚ.サ(context.jtn.ա(context.ᒆ.jan.SelfType));
+                                    context.AdjustStack(-1);
+                                    context.Builder.サ(context.Module.ա(context.Scope.jan.SelfType));
                                 }
                                 else
                                 {
-                                    context.jto.ggm(node, OpCode.GenCannotAssignToReadonlyVariable, "self");
+                                    context.Resolver.ggm(node, OpCode.GenCannotAssignToReadonlyVariable, "self");
                                     return false;
                                 }
 
@@ -543,29 +543,29 @@ namespace App.Codegen
                 case ValueKind.ᗻ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
-                        context.ㄚ.チ(context.jtn.ա(((ReturnExpression)node).ԛ));
+                        context.Builder.チ(context.Module.ա(((ReturnExpression)node).ԛ));
                         break;
                     }
 
                 case ValueKind.ᘅ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         // A pointer literal is pushed as the integer 0 and then converted with ォ.
                         if (((LiteralNode)node).ৼ == LiteralKind.Pointer)
                         {
-                            ((IStackBuilder)context.ㄚ).ィ(0);
-                            context.ㄚ.ォ(ヵ.ヾ);
+                            ((IStackBuilder)context.Builder).ィ(0);
+                            context.Builder.ォ(ヵ.ヾ);
                         }
                         else
-                            context.ㄚ.ァ();
+                            context.Builder.ァ();
 
                         break;
                     }
@@ -573,7 +573,7 @@ namespace App.Codegen
                 case ValueKind.ᗽ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -586,7 +586,7 @@ namespace App.Codegen
                 case ValueKind.ጞ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -599,7 +599,7 @@ namespace App.Codegen
                 case ValueKind.ᒆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -612,14 +612,14 @@ namespace App.Codegen
                 case ValueKind.ඨ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         // A failure here is only reported. The case still breaks out and counts
                         // one push.
                         if (!ᚚ(context, (ᅀ)node))
-                            context.jto.ggm(node, OpCode.GenInternalError, "D02");
+                            context.Resolver.ggm(node, OpCode.GenInternalError, "D02");
 
                         break;
                     }
@@ -628,32 +628,32 @@ namespace App.Codegen
                         // For volatile fields, the Volatile prefix must come immediately before
                         // the field access.
                         if (((FieldAccessExpression)node).jja.ᖱ)
-                            context.ㄚ.Ԧ(ベ.Volatile);
+                            context.Builder.Ԧ(ベ.Volatile);
 
                         // The field is resolved before the mode is checked, so a removed field is
                         // reported in every mode.
-                        と field = context.jtn.ᕻ(((FieldAccessExpression)node).ৼ, ((FieldAccessExpression)node).jja);
+                        と field = context.Module.ᕻ(((FieldAccessExpression)node).ৼ, ((FieldAccessExpression)node).jja);
                         if (field == null)
                         {
                             // The diagnostic is reported at node.ด rather than at the node.
-                            context.jto.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
+                            context.Resolver.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
                             return false;
                         }
 
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                            context.ㄚ.ッ(field, false);
+                            context.Builder.ッ(field, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.ㄚ.ッ(field, true);
+                                context.Builder.ッ(field, true);
                             else
-                                context.ㄚ.ヅ(field);
+                                context.Builder.ヅ(field);
 
                         break;
                     }
 
                 case ValueKind.ᘂ:{
                         var member = (ParamRefNode)node;
-                        var targetType = context.jto.GetArgumentType(context.ᒆ, member.jtr);
+                        var targetType = context.Resolver.GetArgumentType(context.Scope, member.jtr);
                         // A store expects the receiver to be on the stack already. In get modes
                         // the receiver is emitted here.
                         if (mode != EmitMode.set_value)
@@ -672,7 +672,7 @@ namespace App.Codegen
                                 if (!EmitNode(context, member.jtr, EmitMode.get_value))
                                     return false;
 
-                                context.ㄚ.EmitLoadType(context.jtn.ա(targetType));
+                                context.Builder.EmitLoadType(context.Module.ա(targetType));
                             }
                             else
                                 if (targetType != null && targetType.IsValueType)
@@ -687,30 +687,30 @@ namespace App.Codegen
 
                         // The +1 here is offset by the -2 after the access, together with the
                         // shared update at the end.
-                        context.ㄪ(1);
-                        と target = context.jtn.ᕻ(targetType, member.jtq);
+                        context.AdjustStack(1);
+                        と target = context.Module.ᕻ(targetType, member.jtq);
                         if (target == null)
                         {
-                            context.jto.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
+                            context.Resolver.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
                             return false;
                         }
 
                         // The volatile prefix is emitted only after target resolution succeeds, so
                         // a failed lookup does not leave a dangling prefix.
                         if (member.jtq.ᖱ)
-                            context.ㄚ.Ԧ(ベ.Volatile);
+                            context.Builder.Ԧ(ベ.Volatile);
 
                         // When the parent is an assignment target of kind ᘟ, the field is loaded
                         // as a value regardless of mode.
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value || ((ExpressionRef)node).Փ != null && ((ExpressionRef)node).Փ.ValueKind == ValueKind.ᘟ)
-                            context.ㄚ.ヂ(target, false);
+                            context.Builder.ヂ(target, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.ㄚ.ヂ(target, true);
+                                context.Builder.ヂ(target, true);
                             else
-                                context.ㄚ.ツ(target);
+                                context.Builder.ツ(target);
 
-                        context.ㄪ(-2);
+                        context.AdjustStack(-2);
                         if (mode != EmitMode.set_value)
                             if (!ㅿ(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
                                 return false;
@@ -720,7 +720,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘌ:{
                         var arrayAccess = (ArgumentsNode)node;
-                        type = context.jto.GetArgumentType(context.ᒆ, arrayAccess.jiw);
+                        type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.jiw);
                         // Bounded arrays compute the element address through a separate helper.
                         // Get-value modes then dereference it.
                         if (type is BoundedArray)
@@ -729,8 +729,8 @@ namespace App.Codegen
                             {
                                 // A store into a bounded-array element consumes the address and
                                 // the value.
-                                context.ㄪ(-2);
-                                context.ㄚ.サ(context.jtn.ա(context.jto.GetArgumentType(context.ᒆ, node)));
+                                context.AdjustStack(-2);
+                                context.Builder.サ(context.Module.ա(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
                             else
                             {
@@ -738,7 +738,7 @@ namespace App.Codegen
                                     return false;
 
                                 if (mode != EmitMode.get_or_address)
-                                    context.ㄚ.ゲ(context.jtn.ա(context.jto.GetArgumentType(context.ᒆ, node)));
+                                    context.Builder.ゲ(context.Module.ա(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
 
                             return true;
@@ -758,7 +758,7 @@ namespace App.Codegen
                                 // diagnostic reports the expected count.
                                 if (boundsExpr.Length != arrayAccess.ا)
                                 {
-                                    context.jto.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
+                                    context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
                                     return false;
                                 }
 
@@ -768,12 +768,12 @@ namespace App.Codegen
                                 index = 0;
                                 for (; index < arrayAccess.ا; index++)
                                 {
-                                    indexType = context.jto.GetArgumentType(context.ᒆ, arrayAccess[index]);
+                                    indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
                                     // Each index must be ordinal: an integer kind, an enum, or a
                                     // kind whose code is 1 or 2.
                                     if (indexType == null || !ڇ.ڤ(indexType.ል) && indexType.ል != 2 && !indexType.IsEnum && indexType.ል != 1)
                                     {
-                                        context.jto.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                        context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                         return false;
                                     }
 
@@ -783,17 +783,17 @@ namespace App.Codegen
                                     // Indices whose kind code is not 7 are converted with ォ before
                                     // use.
                                     if (indexType.ል != 7)
-                                        context.ㄚ.ォ(ヵ.ヶ);
+                                        context.Builder.ォ(ヵ.ヶ);
 
                                     // Non-zero low bounds are subtracted, so the index is
                                     // zero-based. For example, with a low bound of 5, an index of
                                     // 7 becomes 2.
                                     if (boundsExpr[index] != 0)
                                     {
-                                        context.ㄪ(1);
-                                        ((IStackBuilder)context.ㄚ).ィ(boundsExpr[index]);
-                                        context.ㄪ(-1);
-                                        context.ㄚ.Ԧ(ベ.Sub);
+                                        context.AdjustStack(1);
+                                        ((IStackBuilder)context.Builder).ィ(boundsExpr[index]);
+                                        context.AdjustStack(-1);
+                                        context.Builder.Ԧ(ベ.Sub);
                                     }
                                 }
                             }
@@ -801,24 +801,24 @@ namespace App.Codegen
                             switch (mode)
                             {
                                 case EmitMode.set_value :
-                                    context.ㄚ.オ(RefKind.ᑹ, context.jtn.ᕼ(((ArrayType)type).jgj));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgj));
                                     // The array and all the indices are consumed. The value
                                     // pushed, or for a store the value consumed, is settled by the
                                     // shared update.
-                                    context.ㄪ(-(arrayAccess.ا + 1));
+                                    context.AdjustStack(-(arrayAccess.ا + 1));
 
                                     break;
 
                                 case EmitMode.get_default :
                                 case EmitMode.get_value :
-                                    context.ㄚ.オ(RefKind.ᑹ, context.jtn.ᕼ(((ArrayType)type).jgh));
-                                    context.ㄪ(-(arrayAccess.ا + 1));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgh));
+                                    context.AdjustStack(-(arrayAccess.ا + 1));
 
                                     break;
 
                                 case EmitMode.get_or_address :
-                                    context.ㄚ.オ(RefKind.ᑹ, context.jtn.ᕼ(((ArrayType)type).jgi));
-                                    context.ㄪ(-(arrayAccess.ا + 1));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgi));
+                                    context.AdjustStack(-(arrayAccess.ا + 1));
 
                                     break;
 
@@ -833,7 +833,7 @@ namespace App.Codegen
                                 // Single-dimension access requires exactly one index.
                                 if (arrayAccess.ا != 1)
                                 {
-                                    context.jto.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
+                                    context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
                                     return false;
                                 }
 
@@ -841,10 +841,10 @@ namespace App.Codegen
                                     return false;
 
                                 bounds = type.LowBounds;
-                                type = context.jto.GetArgumentType(context.ᒆ, arrayAccess[0]);
+                                type = context.Resolver.GetArgumentType(context.Scope, arrayAccess[0]);
                                 if (type == null || !ڇ.ڤ(type.ል) && type.ል != 1 && !type.IsEnum && type.ል != 2)
                                 {
-                                    context.jto.ggm(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
+                                    context.Resolver.ggm(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
                                     return false;
                                 }
 
@@ -853,8 +853,8 @@ namespace App.Codegen
                                 // bound of 5 pushes 2.
                                 if (bounds != null && bounds.Length > 0 && bounds[0] != 0 && arrayAccess[0].ValueKind == ValueKind.ඨ)
                                 {
-                                    ((IStackBuilder)context.ㄚ).ィ(((ᅀ)arrayAccess[0]).Value.ڔ - bounds[0]);
-                                    context.ㄪ(1);
+                                    ((IStackBuilder)context.Builder).ィ(((ᅀ)arrayAccess[0]).Value.ڔ - bounds[0]);
+                                    context.AdjustStack(1);
                                 }
                                 else
                                 {
@@ -862,38 +862,38 @@ namespace App.Codegen
                                         return false;
 
                                     if (type.ል != 7)
-                                        context.ㄚ.ォ(ヵ.ヶ);
+                                        context.Builder.ォ(ヵ.ヶ);
 
                                     if (bounds != null && bounds.Length > 0 && bounds[0] != 0)
                                     {
-                                        ((IStackBuilder)context.ㄚ).ィ(bounds[0]);
-                                        context.ㄚ.Ԧ(ベ.Sub);
-                                        context.ㄪ(1);
-                                        context.ㄪ(-1);
+                                        ((IStackBuilder)context.Builder).ィ(bounds[0]);
+                                        context.Builder.Ԧ(ベ.Sub);
+                                        context.AdjustStack(1);
+                                        context.AdjustStack(-1);
                                     }
                                 }
                             }
 
                             // The array type is read again because the type variable was
                             // overwritten with the index type above.
-                            type = context.jto.GetArgumentType(context.ᒆ, arrayAccess.jiw);
+                            type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.jiw);
                             if (type == null)
                             {
-                                context.jto.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                                 return false;
                             }
 
                             // The array and the index are consumed. A load pushes one element
                             // through the shared +1, and a store takes one more through the shared
                             // -1.
-                            context.ㄪ(-2);
+                            context.AdjustStack(-2);
                             if (mode == EmitMode.get_or_address)
-                                context.ㄚ.ジ(context.jtn.ա(type.SubType), true);
+                                context.Builder.ジ(context.Module.ա(type.SubType), true);
                             else
                                 if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                                    context.ㄚ.ジ(context.jtn.ա(type.SubType), false);
+                                    context.Builder.ジ(context.Module.ա(type.SubType), false);
                                 else
-                                    context.ㄚ.ス(context.jtn.ա(type.SubType));
+                                    context.Builder.ス(context.Module.ա(type.SubType));
                         }
 
                         break;
@@ -902,14 +902,14 @@ namespace App.Codegen
                 case ValueKind.ᘍ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
-                        type = context.jto.GetArgumentType(context.ᒆ, ((MemberAccessExpression)node).Target);
+                        type = context.Resolver.GetArgumentType(context.Scope, ((MemberAccessExpression)node).Target);
                         if (type == null)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                             return false;
                         }
 
@@ -919,7 +919,7 @@ namespace App.Codegen
                             local = null;
                         else
                         {
-                            local = new ConstantHandle(context.ᒆ.ᜁ(type));
+                            local = new ConstantHandle(context.Scope.ᜁ(type));
                             local.ด.ጷ(node.ด);
                             // The result of the conversion is not checked here.
                             EmitImplicitConversion(context, ((MemberAccessExpression)node).Target, local);
@@ -931,12 +931,12 @@ namespace App.Codegen
 
                         // A failure here only sets a flag on jtn. The case still returns true.
                         if (!EmitNode(context, stmt, EmitMode.get_value))
-                            context.jtn.〤 = true;
+                            context.Module.〤 = true;
 
                         // The temporary is released only after the element has been emitted,
                         // because stmt refers to it.
                         if (local != null)
-                            context.ᒆ.ᜂ(local.jhw);
+                            context.Scope.ᜂ(local.jhw);
 
                         return true;
                     }
@@ -947,12 +947,12 @@ namespace App.Codegen
 
                 case ValueKind.ᘄ:{
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                            context.ㄚ.ゟ(((ConstantHandle)node).jhw, false);
+                            context.Builder.ゟ(((ConstantHandle)node).jhw, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.ㄚ.ゟ(((ConstantHandle)node).jhw, true);
+                                context.Builder.ゟ(((ConstantHandle)node).jhw, true);
                             else
-                                context.ㄚ.EmitLdcI4(((ConstantHandle)node).jhw);
+                                context.Builder.EmitLdcI4(((ConstantHandle)node).jhw);
 
                         break;
                     }
@@ -961,44 +961,44 @@ namespace App.Codegen
                         index = ((ArgumentLoad)node).ᙹ;
                         // When ላ is false, the index is shifted by one because slot 0 is taken by
                         // self.
-                        if (!context.ᒆ.ላ)
+                        if (!context.Scope.ላ)
                             index++;
 
                         // Non-positional parameters hold an address, so get modes dereference it
                         // and stores go through it.
-                        var outerParameter = !(context.ᒆ.jsy[((ArgumentLoad)node).ᙹ].ᇣ == ᄣ.Positional);
+                        var outerParameter = !(context.Scope.jsy[((ArgumentLoad)node).ᙹ].ᇣ == ᄣ.Positional);
                         if (outerParameter)
                         {
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                             {
-                                context.ㄚ.EmitLoadArgument(index, false);
-                                context.ㄚ.ゲ(context.jtn.ա(context.ᒆ.jsy[((ArgumentLoad)node).ᙹ].ԛ));
+                                context.Builder.EmitLoadArgument(index, false);
+                                context.Builder.ゲ(context.Module.ա(context.Scope.jsy[((ArgumentLoad)node).ᙹ].ԛ));
                             }
                             else
                                 if (mode == EmitMode.get_or_address)
-                                    context.ㄚ.EmitLoadArgument(index, false);
+                                    context.Builder.EmitLoadArgument(index, false);
                                 else
                                 {
                                     // An indirect store consumes the address, and the shared -1
                                     // consumes the value.
-                                    context.ㄪ(-1);
-                                    context.ㄚ.サ(context.jtn.ա(context.ᒆ.jsy[((ArgumentLoad)node).ᙹ].ԛ));
+                                    context.AdjustStack(-1);
+                                    context.Builder.サ(context.Module.ա(context.Scope.jsy[((ArgumentLoad)node).ᙹ].ԛ));
                                 }
                         }
                         else
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                                context.ㄚ.EmitLoadArgument(index, false);
+                                context.Builder.EmitLoadArgument(index, false);
                             else
                                 if (mode == EmitMode.get_or_address)
-                                    context.ㄚ.EmitLoadArgument(index, true);
+                                    context.Builder.EmitLoadArgument(index, true);
                                 else
-                                    context.ㄚ.ゞ(index);
+                                    context.Builder.ゞ(index);
 
                         break;
                     }
 
                 case ValueKind.ৼ:{
-                        context.jto.ggm(node, OpCode.GenTypeMismatch, Resources.COTypeIdentifier);
+                        context.Resolver.ggm(node, OpCode.GenTypeMismatch, Resources.COTypeIdentifier);
                         return false;
                     }
 
@@ -1020,8 +1020,8 @@ namespace App.Codegen
                         {
                             // These lookups are made only for their effect on the type
                             // information. Their results are not used.
-                            context.jto.GetArgumentType(context.ᒆ, ((AssignmentTarget)node).jid);
-                            context.jto.GetArgumentType(context.ᒆ, node);
+                            context.Resolver.GetArgumentType(context.Scope, ((AssignmentTarget)node).jid);
+                            context.Resolver.GetArgumentType(context.Scope, node);
                             if (!EmitNode(context, ((AssignmentTarget)node).jid, mode))
                                 return false;
 
@@ -1031,14 +1031,14 @@ namespace App.Codegen
                             return true;
                         }
 
-                        context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                        context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                         return false;
                     }
 
                 case ValueKind.ᘢ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.jto.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -1054,15 +1054,15 @@ namespace App.Codegen
                     }
 
                 default:
-                    context.jto.ggm(node, OpCode.GenInternalError, "D03");
+                    context.Resolver.ggm(node, OpCode.GenInternalError, "D03");
                     return false;
             }
             // Shared depth update for cases that break out: a store takes one value off the stack,
             // and a load pushes one.
             if (mode == EmitMode.set_value)
-                context.ㄪ(-1);
+                context.AdjustStack(-1);
             else
-                context.ㄪ(1);
+                context.AdjustStack(1);
 
             return true;
         }

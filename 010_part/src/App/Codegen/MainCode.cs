@@ -29,7 +29,7 @@ namespace App.Codegen {
 				{
 					if (target.Previous != null && target.Previous.Data is ConversionInfo)
 					{
-						info = new ConversionInfo(((ConversionInfo)target.Previous.Data).Receiver, context.Emitter.DefineLabel(), context.Emitter.DefineLabel(), ((ConversionInfo)target.Previous.Data).Member);
+						info = new ConversionInfo(((ConversionInfo)target.Previous.Data).Receiver, context.Builder.DefineLabel(), context.Builder.DefineLabel(), ((ConversionInfo)target.Previous.Data).Member);
 						info.IsResolved = ((ConversionInfo)target.Previous.Data).IsResolved;
 					}
 					else
@@ -37,7 +37,7 @@ namespace App.Codegen {
 						// The first target in a chain has no Receiver label. Member is the whole
 						// expression, and EndConditionalAssignment later reads its type to pick
 						// the value loaded when the receiver is null.
-						info = new ConversionInfo(null, context.Emitter.DefineLabel(), context.Emitter.DefineLabel(), expression);
+						info = new ConversionInfo(null, context.Builder.DefineLabel(), context.Builder.DefineLabel(), expression);
 						info.IsResolved = isResolved;
 					}
 					target.Data = info;
@@ -69,36 +69,36 @@ namespace App.Codegen {
 
 					// The receiver is stored in a temp so that its address can be loaded for the
 					// instance calls to get_HasValue and get_Value.
-					int temp = context.Method.AllocateTemp(nullableType);
-					context.Emitter.StoreLocal(temp);
-					context.Emitter.LoadLocal(temp, true);
+					int temp = context.Scope.AllocateTemp(nullableType);
+					context.Builder.StoreLocal(temp);
+					context.Builder.LoadLocal(temp, true);
 					MethodList methods = new MethodList();
 					nullableType.GetMethods(LookupFlags.All, "GET_HASVALUE", methods);
-					context.Emitter.EmitCall(RefKind.Direct, context.Tokens.GetMethodToken(nullableType, methods.GetMethod(0)));
-					context.Emitter.EmitBranch(ScopeKind.IfFalse, info.Tag);
+					context.Builder.EmitCall(RefKind.Direct, context.Module.GetMethodRef(nullableType, methods.GetItem(0)));
+					context.Builder.EmitBranch(ScopeKind.IfFalse, info.Tag);
 					context.HasPendingBranch = true;
 					// The method list is reused, so it has to be cleared before the lookup for
 					// GET_VALUE.
 					methods.Clear();
-					context.Emitter.LoadLocal(temp, true);
+					context.Builder.LoadLocal(temp, true);
 					nullableType.GetMethods(LookupFlags.All, "GET_VALUE", methods);
-					context.Emitter.EmitCall(RefKind.Direct, context.Tokens.GetMethodToken(nullableType, methods.GetMethod(0)));
+					context.Builder.EmitCall(RefKind.Direct, context.Module.GetMethodRef(nullableType, methods.GetItem(0)));
 					// Only a value is left on the stack, and it is never tagged, so the temp can
 					// be released right away.
-					context.Method.ReleaseTemp(temp);
+					context.Scope.ReleaseTemp(temp);
 					return true;
 				}
 			}
 
 			// The dup keeps the receiver for the member access while the copy is used by the
 			// branch test.
-			context.Emitter.Emit(SimpleOpCode.Dup);
+			context.Builder.Emit(SimpleOpCode.Dup);
 
 			// A generic parameter has to be boxed before the branch tests it against null.
 			if (target.ExprType.Kind == TypeKind.GenericParameter)
-				context.Emitter.EmitBox(context.Tokens.GetTypeToken(target.ExprType));
+				context.Builder.EmitBox(context.Module.GetTypeToken(target.ExprType));
 
-			context.Emitter.EmitBranch(ScopeKind.IfFalse, info.Tag);
+			context.Builder.EmitBranch(ScopeKind.IfFalse, info.Tag);
 			context.HasPendingBranch = true;
 			context.AdjustStack(-1);
 			return true;
@@ -116,19 +116,19 @@ namespace App.Codegen {
 				ConversionInfo info = target.Data as ConversionInfo;
 				if (info != null)
 				{
-					TypeReference resultType = context.Resolver.GetArgumentType(context.Method, expression as ExpressionNode);
+					TypeReference resultType = context.Resolver.GetArgumentType(context.Scope, expression as ExpressionNode);
 					if (resultType == null)
 					{
 						// Without a result type nothing is produced, so the null path only has to
 						// pop the receiver left by the dup test.
-						context.Emitter.EmitBranch(ScopeKind.Always, info.Argument);
-						context.Emitter.MarkLabel(info.Tag);
+						context.Builder.EmitBranch(ScopeKind.Always, info.Argument);
+						context.Builder.MarkLabel(info.Tag);
 						// A value-type receiver was consumed by the HasValue path, so only a
 						// reference receiver is left to pop.
 						if (!target.ExprType.IsValueType)
-							context.Emitter.Emit(SimpleOpCode.Pop);
+							context.Builder.Emit(SimpleOpCode.Pop);
 
-						context.Emitter.MarkLabel(info.Argument);
+						context.Builder.MarkLabel(info.Argument);
 					}
 					else
 					{
@@ -144,7 +144,7 @@ namespace App.Codegen {
 						else
 						{
 							expression.Target = null;
-							innerType = context.Resolver.GetArgumentType(context.Method, expression as ExpressionNode);
+							innerType = context.Resolver.GetArgumentType(context.Scope, expression as ExpressionNode);
 							expression.Target = savedTarget;
 						}
 						// If the result is nullable but the inner value is not, the value is
@@ -156,58 +156,58 @@ namespace App.Codegen {
 							resultType.GetStaticMethods(LookupFlags.All, "OP_IMPLICIT", operators);
 							for (int index = operators.Count - 1; index >= 0; index--)
 							{
-								if (operators.GetMethod(index).ParameterCount != 1 || operators.GetMethod(index).GetParameter(0).Type.Kind != TypeKind.GenericParameter)
-									operators.RemoveMethod(index);
+								if (operators.GetItem(index).ParameterCount != 1 || operators.GetItem(index).GetParameter(0).Type.Kind != TypeKind.GenericParameter)
+									operators.RemoveAt(index);
 							}
-							context.Emitter.EmitCall(RefKind.Direct, context.Tokens.GetMethodToken(resultType as GenericInstance, operators.GetMethod(0)));
+							context.Builder.EmitCall(RefKind.Direct, context.Module.GetMethodRef(resultType as GenericInstance, operators.GetItem(0)));
 						}
 						// The round trip through a temp leaves the value loaded by address, as the
 						// caller expects when it keeps the value.
 						if (keepValue)
 						{
-							int valueTemp = context.Method.AllocateTemp(resultType);
-							context.Emitter.StoreLocal(valueTemp);
-							context.Emitter.LoadLocal(valueTemp, true);
-							context.Method.ReleaseTemp(valueTemp);
+							int valueTemp = context.Scope.AllocateTemp(resultType);
+							context.Builder.StoreLocal(valueTemp);
+							context.Builder.LoadLocal(valueTemp, true);
+							context.Scope.ReleaseTemp(valueTemp);
 						}
 
-						context.Emitter.EmitBranch(ScopeKind.Always, info.Argument);
-						context.Emitter.MarkLabel(info.Tag);
+						context.Builder.EmitBranch(ScopeKind.Always, info.Argument);
+						context.Builder.MarkLabel(info.Tag);
 						// This mirrors EmitNullCheck. The dup path left the receiver on the stack,
 						// and the HasValue path did not.
 						if (!target.ExprType.IsValueType || (target.ExprType.Kind == TypeKind.GenericParameter && target.ExprType.HasIsReferenceConstraint))
-							context.Emitter.Emit(SimpleOpCode.Pop);
+							context.Builder.Emit(SimpleOpCode.Pop);
 
 						// The type of Member decides what the null path yields: a zero-initialised
 						// Nullable for nullable types, null otherwise. When Member has no type,
 						// nothing is loaded.
-						resultType = context.Resolver.GetArgumentType(context.Method, info.Member as ExpressionNode);
+						resultType = context.Resolver.GetArgumentType(context.Scope, info.Member as ExpressionNode);
 						if (resultType != null)
 						{
 							if (resultType.IsNullable)
 							{
-								int defaultTemp = context.Method.AllocateTemp(resultType);
+								int defaultTemp = context.Scope.AllocateTemp(resultType);
 								context.AdjustStack(1);
-								context.Emitter.LoadLocal(defaultTemp, true);
-								context.Emitter.EmitInitObj(context.Tokens.GetTypeToken(resultType));
+								context.Builder.LoadLocal(defaultTemp, true);
+								context.Builder.EmitInitObj(context.Module.GetTypeToken(resultType));
 								context.AdjustStack(-1);
 								// Loaded by address when the value is kept or the expression is
 								// resolved, and by value otherwise.
-								context.Emitter.LoadLocal(defaultTemp, keepValue || info.IsResolved);
-								context.Method.ReleaseTemp(defaultTemp);
+								context.Builder.LoadLocal(defaultTemp, keepValue || info.IsResolved);
+								context.Scope.ReleaseTemp(defaultTemp);
 							}
 							else
 							{
-								context.Emitter.EmitLoadNull();
+								context.Builder.EmitLoadNull();
 							}
 						}
 
 						if (target.Previous != null && target.Previous.Data is ConversionInfo)
 						{
-							context.Emitter.EmitBranch(ScopeKind.Always, info.Receiver);
+							context.Builder.EmitBranch(ScopeKind.Always, info.Receiver);
 						}
 
-						context.Emitter.MarkLabel(info.Argument);
+						context.Builder.MarkLabel(info.Argument);
 					}
 				}
 			}
@@ -265,8 +265,8 @@ namespace App.Codegen {
 			{
 				return CheckAssignment(context, (ExpressionNode)((ExpressionWrapper)target).Inner.Data, ref value);
 			}
-			TypeReference targetType = context.Resolver.GetArgumentType(context.Method, target);
-			TypeReference valueType = context.Resolver.GetArgumentType(context.Method, value);
+			TypeReference targetType = context.Resolver.GetArgumentType(context.Scope, target);
+			TypeReference valueType = context.Resolver.GetArgumentType(context.Scope, value);
 			// Modifier wrappers are stripped down to the actual type, but integer-range types are
 			// kept so that their range still applies.
 			while (targetType != null && targetType.Kind == TypeKind.Modified && !targetType.IsIntegerRange)
@@ -279,7 +279,7 @@ namespace App.Codegen {
 			}
 			if (target.ValueKind == ValueKind.LocalRef)
 			{
-				AttributeSpec local = context.Method.Locals[((ConstantHandle)target).Index];
+				AttributeSpec local = context.Scope.Locals[((ConstantHandle)target).Index];
 				// A pinned local may be assigned only once. A constant value is marked so it is
 				// not folded, which keeps the pin on a real value.
 				if (local.IsPinned)
@@ -311,7 +311,7 @@ namespace App.Codegen {
 				}
 				// A set target accepts the literal directly when its elements can be passed, and
 				// the literal is retyped. Any other target goes through ResolveArrayLiteral.
-				if (targetType.IsSet > 0 && (context.Resolver.CanPassArguments(context.Method, (ArrayExpression)value, targetType, null)))
+				if (targetType.IsSet > 0 && (context.Resolver.CanPassArguments(context.Scope, (ArrayExpression)value, targetType, null)))
 				{
 					((ArrayExpression)value).Type = targetType;
 				}
@@ -335,7 +335,7 @@ namespace App.Codegen {
 					{
 						if (!targetType.IsArray)
 						{
-							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 							return false;
 						}
 						if (targetType != null && targetType.Kind == TypeKind.StaticArray)
@@ -348,10 +348,10 @@ namespace App.Codegen {
 								{
 									return true;
 								}
-								context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, "new " + SymbolHelper.GetDisplayTypeName(((ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+								context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, "new " + SymbolHelper.GetDisplayTypeName(((ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 								return false;
 							}
-							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 							return false;
 						}
 						if (((ArrayAccessNode)value).Bounds.ItemCount == targetType.ArrayDim)
@@ -360,10 +360,10 @@ namespace App.Codegen {
 							{
 								return true;
 							}
-							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, "new " + SymbolHelper.GetDisplayTypeName(((ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+							context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, "new " + SymbolHelper.GetDisplayTypeName(((ArrayAccessNode)value).Type.SubType) + "[...]|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 							return false;
 						}
-						context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+						context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 						return false;
 					}
 					if (value.ValueKind == ValueKind.Nil && targetType != null)
@@ -437,7 +437,7 @@ namespace App.Codegen {
 							return false;
 						}
 					}
-					context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+					context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 					return false;
 				}
 				if (targetType != null && targetType.IsSet > 0 && value.ValueKind == ValueKind.ArrayLiteral)
@@ -448,7 +448,7 @@ namespace App.Codegen {
 				// compatibility check that follows applies to enums.
 				if (!targetType.IsEnum && !valueType.IsEnum)
 				{
-					value = context.Resolver.ApplyImplicitConversion(context.Method, value, targetType);
+					value = context.Resolver.ApplyImplicitConversion(context.Scope, value, targetType);
 				}
 				if (value == null)
 				{
@@ -509,13 +509,13 @@ namespace App.Codegen {
 							succeeded = false;
 						}
 					}
-					if (!((context.Resolver.IsCompatible(array.Type.SubType, context.Resolver.GetArgumentType(context.Method, array[i])))))
+					if (!((context.Resolver.IsCompatible(array.Type.SubType, context.Resolver.GetArgumentType(context.Scope, array[i])))))
 					{
 						// Nil is allowed as an element only when the element type is not a value
 						// type.
 						if (array[i].ValueKind != ValueKind.Nil || array.Type.SubType.IsValueType)
 						{
-							context.Resolver.ReportError(array[i], OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, array[i]) + "|" + SymbolHelper.GetDisplayTypeName(array.Type.SubType));
+							context.Resolver.ReportError(array[i], OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, array[i]) + "|" + SymbolHelper.GetDisplayTypeName(array.Type.SubType));
 							return null;
 						}
 					}
@@ -524,7 +524,7 @@ namespace App.Codegen {
 			if (succeeded && isParallel)
 			{
 				ExpressionNode result = array;
-				if (!(context.Resolver.ApplyConversion(context.Method, ref result, targetType.SubType)))
+				if (!(context.Resolver.ApplyConversion(context.Scope, ref result, targetType.SubType)))
 				{
 					return null;
 				}
@@ -558,7 +558,7 @@ namespace App.Codegen {
 		{
 			if (targetType == null || valueType == null)
 			{
-				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 				return false;
 			}
 			// Type code 1 paired with a nullable of code 1 is converted by calling the
@@ -569,9 +569,9 @@ namespace App.Codegen {
 				context.Resolver.NullableTypeMarker.GetMethods(LookupFlags.All, "GETVALUEORDEFAULT", methods);
 				for (int index = methods.Count - 1; index >= 0; index--)
 				{
-					if (methods.GetMethod(index).ParameterCount != 0)
+					if (methods.GetItem(index).ParameterCount != 0)
 					{
-						methods.RemoveMethod(index);
+						methods.RemoveAt(index);
 					}
 				}
 				CallNode call = new CallNode();
@@ -580,7 +580,7 @@ namespace App.Codegen {
 				call.InstanceType = valueType;
 				call.ExprType = targetType;
 				call.CallType = CallKind.Normal;
-				call.Method = methods.GetMethod(0);
+				call.Method = methods.GetItem(0);
 				value = call;
 				return true;
 			}
@@ -588,15 +588,15 @@ namespace App.Codegen {
 			{
 				if (targetType.Kind != TypeKind.GenericInstance || !targetType.GenInstType.IsDelegate)
 				{
-					value = context.Resolver.UnwrapFuture(context.Method, value, valueType);
+					value = context.Resolver.UnwrapFuture(context.Scope, value, valueType);
 					if (value == null)
 					{
 						return false;
 					}
-					valueType = context.Resolver.GetArgumentType(context.Method, value);
+					valueType = context.Resolver.GetArgumentType(context.Scope, value);
 					if (valueType == null)
 					{
-						context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+						context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 						return false;
 					}
 					return true;
@@ -624,7 +624,7 @@ namespace App.Codegen {
 			bool found = false;
 			for (int index = operators.Count - 1; index >= 0; index--)
 			{
-				MethodSymbol operatorMethod = operators.GetMethod(index);
+				MethodSymbol operatorMethod = operators.GetItem(index);
 				TypeReference ownerType = ((index >= targetOperatorCount) ? valueType : targetType);
 				if (OverloadResolver.TypesMatch(context.Resolver.InstantiateType(ownerType, null, operatorMethod.Result.Type), targetType, false))
 				{
@@ -661,7 +661,7 @@ namespace App.Codegen {
 						bestCost = costs[i];
 					}
 				}
-				ExpressionNode converted = CreateOperatorCall(context.Resolver, context.Method, operators.GetMethod(bestIndex), value, (bestIndex >= targetOperatorCount) ? valueType : targetType);
+				ExpressionNode converted = CreateOperatorCall(context.Resolver, context.Scope, operators.GetItem(bestIndex), value, (bestIndex >= targetOperatorCount) ? valueType : targetType);
 				if (converted == null)
 				{
 					return false;
@@ -672,11 +672,11 @@ namespace App.Codegen {
 			// The error code tells whether an explicit conversion would have worked.
 			if (context.Resolver.HasCompatibleConversion(targetType, valueType, false))
 			{
-				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssignExplicitExists, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssignExplicitExists, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 			}
 			else
 			{
-				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Method, value) + "|" + context.Resolver.GetExpressionTypeName(context.Method, target));
+				context.Resolver.ReportError(value, OpCode.GenTypeMismatchAssign, context.Resolver.GetExpressionTypeName(context.Scope, value) + "|" + context.Resolver.GetExpressionTypeName(context.Scope, target));
 			}
 			return false;
 		}
@@ -729,44 +729,44 @@ namespace App.Codegen {
 			switch (targetType.TypeCode)
 			{
 				case 12:
-					context.Emitter.EmitConvert(ConvOpCode.ConvR8);
+					context.Builder.EmitConvert(ConvOpCode.ConvR8);
 					break;
 				case 11:
-					context.Emitter.EmitConvert(ConvOpCode.ConvR4);
+					context.Builder.EmitConvert(ConvOpCode.ConvR4);
 					break;
 				case 3:
 				case 1:
-					context.Emitter.EmitConvert(ConvOpCode.ConvI1);
+					context.Builder.EmitConvert(ConvOpCode.ConvI1);
 					break;
 				case 4:
-					context.Emitter.EmitConvert(ConvOpCode.ConvU1);
+					context.Builder.EmitConvert(ConvOpCode.ConvU1);
 					break;
 				case 5:
-					context.Emitter.EmitConvert(ConvOpCode.ConvI2);
+					context.Builder.EmitConvert(ConvOpCode.ConvI2);
 					break;
 				case 2:
-					context.Emitter.EmitConvert(ConvOpCode.ConvChar);
+					context.Builder.EmitConvert(ConvOpCode.ConvChar);
 					break;
 				case 6:
-					context.Emitter.EmitConvert(ConvOpCode.ConvU2);
+					context.Builder.EmitConvert(ConvOpCode.ConvU2);
 					break;
 				case 7:
-					context.Emitter.EmitConvert(ConvOpCode.ConvI4);
+					context.Builder.EmitConvert(ConvOpCode.ConvI4);
 					break;
 				case 8:
-					context.Emitter.EmitConvert(ConvOpCode.ConvU4);
+					context.Builder.EmitConvert(ConvOpCode.ConvU4);
 					break;
 				case 9:
-					context.Emitter.EmitConvert(ConvOpCode.ConvI8);
+					context.Builder.EmitConvert(ConvOpCode.ConvI8);
 					break;
 				case 10:
-					context.Emitter.EmitConvert(ConvOpCode.ConvU8);
+					context.Builder.EmitConvert(ConvOpCode.ConvU8);
 					break;
 				case 15:
-					context.Emitter.EmitConvert(ConvOpCode.ConvI);
+					context.Builder.EmitConvert(ConvOpCode.ConvI);
 					break;
 				case 16:
-					context.Emitter.EmitConvert(ConvOpCode.ConvU);
+					context.Builder.EmitConvert(ConvOpCode.ConvU);
 					break;
 				case 13:
 				case 14:
@@ -775,7 +775,7 @@ namespace App.Codegen {
 					// Reached only if SubType is again 203, in which case conv.i4 is used.
 					if (targetType.TypeCode == 203)
 					{
-						context.Emitter.EmitConvert(ConvOpCode.ConvI4);
+						context.Builder.EmitConvert(ConvOpCode.ConvI4);
 						break;
 					}
 					return false;
