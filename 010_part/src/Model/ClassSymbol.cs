@@ -1,6 +1,6 @@
 namespace ڄ
 {
-    /// <summary>A class, record or interface declared in source (callers also read it as a member's DeclaringType).</summary>
+    /// <summary>A class, record or interface that holds its own members: declared in source, made by an aspect or the back end, or read from an assembly (Metadata.MetadataTypeReference); callers also read it as a member's DeclaringType.</summary>
     public partial class ClassSymbol : TypeReference
     {
         public ClassSymbol(object sourceElement, OverloadResolver resolver) : base(sourceElement, resolver)
