@@ -30,6 +30,10 @@ namespace ڄ
         public override string FullName { get { return NameWithCase; } }
         public override bool HasMethodScope { get { return false; } }
         public override TypeReference[] Interfaces { get { return DeclaredInterfaces.ToArray(); } }
+
+        // Class.cs's names of the generic parameters AddGenericParameter gave the type.
+        public override int GenParametersCount { get { return GenericParameterCount; } }
+        public override GenericParameterSymbol GetGenParameter(int paramNo) { return GetGenericParameter(paramNo); }
         public override AccessLevel NestedAccess { get { return IsPublic ? AccessLevel.Public : AccessLevel.Assembly; } }
 
         /// <summary>Fills result with this type's own members (null when it has none).</summary>
