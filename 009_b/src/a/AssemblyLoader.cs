@@ -27,13 +27,10 @@ namespace Loading
     /// </summary>
     public abstract AssemblyName Load(string path, bool onlyExportedTypes, object context);
 
-    /// <summary>Whether a loaded assembly declares the namespace (upper-case key): IsKnownNamespace.</summary>
-    public bool ធ(string upperName)
-    {
-      return IsKnownNamespace(upperName);
-    }
+    /// <summary>Whether a loaded assembly declares the namespace (upper-case key).</summary>
+    public abstract bool ធ(string upperName);
 
-    // The namespaces below a prefix (Ր) and a namespace's spelling (វ) are ڄ.TypeResolver's.
+    // Ր (the namespaces below a prefix) and វ (a namespace's spelling) are ڄ.TypeResolver's.
 
     /// <summary>Hands every loaded type (or only those of namespace, when given) to add.</summary>
     public abstract void ឝ(ڄ.ឞ add, string @namespace);

@@ -331,7 +331,7 @@ namespace ڄ
 		}
 
 		/// <summary>
-		/// Shared empty array passed to every س call, so no new array is allocated per check.
+		/// Shared empty array passed to every IsAssignable call, so no new array is allocated per check.
 		/// </summary>
 		public static readonly TypeReference[] EmptyTypes = new TypeReference[0];
 
@@ -359,7 +359,7 @@ namespace ڄ
 					{
 						TypeReference owner = symbol.GetParameter(0).Type;
 
-						// A null owner is never passed to س; the type check uses an empty
+						// A null owner is never passed to IsAssignable; the type check uses an empty
 						// type-argument array.
 						if (owner != null  &&  compiler.IsAssignable(owner, type, EmptyTypes))
 							matching.Add(symbol);

@@ -40,7 +40,10 @@ namespace Metadata
         public bool IsFriend { get { return friend; } }
 
         public override bool IsExternal { get { return true; } }
+
+        /// <summary>The display name of the assembly that declares the type.</summary>
         public override string FullModule { get { return definition == null ? "" : definition.Module.Assembly.Name.FullName; } }
+        public override string Module { get { return FullModule; } }
         public override bool IsEnum { get { return definition != null && definition.BaseType != null && IsNamed(definition.BaseType, "System.Enum"); } }
 
         public override bool IsDelegate

@@ -30,6 +30,10 @@ namespace ڄ
         public override string FullName { get { return NameWithCase; } }
         public override bool HasMethodScope { get { return false; } }
         public override TypeReference[] Interfaces { get { return DeclaredInterfaces.ToArray(); } }
+
+        // Class.cs's names of the generic parameters AddGenericParameter gave the type.
+        public override int GenParametersCount { get { return GenericParameterCount; } }
+        public override GenericParameterSymbol GetGenParameter(int paramNo) { return GetGenericParameter(paramNo); }
         public override AccessLevel NestedAccess { get { return IsPublic ? AccessLevel.Public : AccessLevel.Assembly; } }
 
         /// <summary>Fills result with this type's own members (null when it has none).</summary>
@@ -235,6 +239,27 @@ namespace ڄ
                 if (string.Equals(list.GetItem(i).Name, method.Name, StringComparison.OrdinalIgnoreCase) && list.GetItem(i).HasSameSignature(method))
                     return true;
             return false;
+        }
+
+        /// <summary>Adds the methods of this type that carry the attribute (extension methods, for the extension attribute).</summary>
+        public override void GetMethodsWithAttribute(TypeReference attribute, MethodList result)
+        {
+            foreach (MemberDefinition member in DeclaredMembers)
+            {
+                MethodSymbol method = member as MethodSymbol;
+                if (method == null)
+                {
+                    continue;
+                }
+                for (int i = 0; i < method.AttributeCount; i++)
+                {
+                    if (method.GetScope(i).GetAttributeType() == attribute)
+                    {
+                        result.Add(method);
+                        break;
+                    }
+                }
+            }
         }
 
         public override TypeReference[] GetNestedClasses()

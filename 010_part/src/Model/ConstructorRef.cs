@@ -1,6 +1,6 @@
 namespace ڄ
 {
-    /// <summary>Options of a constructor the model makes on demand.</summary>
+    /// <summary>How a constructor that no declaration holds was made (GenericParameterSymbol's new() constructor: None).</summary>
     [System.Flags]
     public enum ConstructorFlags
     {
@@ -8,25 +8,22 @@ namespace ڄ
     }
 
     /// <summary>
-    /// A constructor the compiler makes on demand rather than reads from a declaration: a generic
-    /// parameter's parameterless public constructor under the new() constraint
-    /// (GenericParameterSymbol.GetConstructors makes it with no parameters).
+    /// A constructor the compiler stands in for without a declaration: a generic parameter with the
+    /// constructor constraint answers GetConstructors with one of these. Its parameters are the
+    /// method's own list (none is added, so parameterCount is 0 at every call there is).
     /// </summary>
     public class ConstructorRef : MethodSymbol
     {
         public ConstructorRef(int parameterCount, TypeReference declaringType, OverloadResolver resolver, ConstructorFlags flags)
         {
+            DeclaringType = declaringType;
+            Resolver = resolver;
+            Flags = flags;
             Name = ".ctor";
             MethodKind = MethodKind2.Constructor;
-            DeclaringType = declaringType;
-            Visibility = AccessLevel.Public;
-            ParameterCountDeclared = parameterCount;
-            ConstructorFlags = flags;
         }
 
-        /// <summary>The number of parameters the constructor was made for.</summary>
-        public int ParameterCountDeclared { get; private set; }
-
-        public ConstructorFlags ConstructorFlags { get; private set; }
+        public OverloadResolver Resolver { get; private set; }
+        public ConstructorFlags Flags { get; private set; }
     }
 }

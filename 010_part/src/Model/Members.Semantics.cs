@@ -16,9 +16,6 @@ namespace ڄ
 
         /// <summary>A method declared abstract: a descendant has to implement it.</summary>
         public bool IsAbstract { get; set; }
-
-        /// <summary>A method is a method scope: its generic parameters belong to it (GenericParam.HasMethodScope).</summary>
-        public bool HasMethodScope { get { return true; } }
     }
 
     /// <summary>An attribute applied in source: the attribute type, when it is known without its constructor.</summary>

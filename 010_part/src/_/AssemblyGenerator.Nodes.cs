@@ -702,7 +702,7 @@ namespace Ӕ
     /// An attribute type the compiler itself defines and consumes (the back end's
     /// ProcessCompilerAttribute handles it instead of writing it).
     /// </summary>
-    internal abstract class CompilerAttributeType : TypeReference
+    internal abstract class CompilerAttributeType : ClassSymbol
     {
         protected CompilerAttributeType(object sourceElement, OverloadResolver resolver)
             : base(sourceElement, resolver)

@@ -29,8 +29,8 @@ namespace ᅂ
         private readonly Dictionary<string, Declared> declared = new Dictionary<string, Declared>();
         private readonly Dictionary<string, List<Declared>> byBaseName = new Dictionary<string, List<Declared>>();
 
-        // Namespaces that declare types, and every namespace of them and above, by upper-case name.
-        private readonly Dictionary<string, string> typeNamespaces = new Dictionary<string, string>();
+        // The namespaces that declare types and every namespace above them ("MICROSOFT" for
+        // Microsoft.Win32), by upper-case name, with their spelling.
         private readonly Dictionary<string, string> allNamespaces = new Dictionary<string, string>();
 
         private readonly Dictionary<Cecil.TypeDefinition, MetadataTypeReference> types = new Dictionary<Cecil.TypeDefinition, MetadataTypeReference>();
@@ -186,9 +186,9 @@ namespace ᅂ
         public override bool Ր(string name, int index, List<string> list)
         {
             bool found = false;
-            foreach (string key in typeNamespaces.Keys)
+            foreach (string key in allNamespaces.Keys)
             {
-                if (key != name && !key.StartsWith(name + ".", StringComparison.Ordinal)) continue;
+                if (name.Length > 0 && key != name && !key.StartsWith(name + ".", StringComparison.Ordinal)) continue;
                 if (!list.Contains(key)) list.Insert(index, key);
                 found = true;
             }
@@ -211,13 +211,15 @@ namespace ᅂ
             return Drain(Convert(type, ownerType, ownerMethod));
         }
 
-        /// <summary>The custom attributes of a type or member as the model keeps them (unreadable ones are left out).</summary>
+        /// <summary>
+        /// The custom attributes of a type or member as the model keeps them (its attribute lists
+        /// hold AspectDeclarations: the type and the constant arguments); unreadable ones are left out.
+        /// </summary>
         public List<AspectDeclaration> ReadAttributes(IList<Cecil.CustomAttribute> attributes, TypeReference ownerType)
         {
             List<AspectDeclaration> result = new List<AspectDeclaration>();
             foreach (Cecil.CustomAttribute attribute in attributes)
             {
-                // An element's attribute list holds AspectDeclarations, which answer as CustomAttributes.
                 AspectDeclaration converted = new AspectDeclaration();
                 converted.Type = Convert(attribute.AttributeType, ownerType, null);
                 try
@@ -226,8 +228,8 @@ namespace ᅂ
                     // an assembly that is not referenced.
                     foreach (Cecil.CustomAttributeArgument argument in attribute.ConstructorArguments)
                     {
-                        TypeReference argumentType = Convert(argument.Type, ownerType, null);
-                        converted.Arguments.Add(AssemblyImporterValues.MakeConstant(argumentType, argument.Value), argumentType, ParameterMode.Positional);
+                        TypeReference type = Convert(argument.Type, ownerType, null);
+                        converted.Arguments.Add(AssemblyImporterValues.MakeConstant(type, argument.Value), type, ParameterMode.Positional);
                     }
                 }
                 catch (Exception)
@@ -380,8 +382,8 @@ namespace ᅂ
         private GenericParameterSymbol MakeGenericParameter(Cecil.GenericParameter parameter, TypeReference ownerType, MethodSymbol ownerMethod, int index)
         {
             BranoMex.Prirara.Compiler.GenericParam result = new BranoMex.Prirara.Compiler.GenericParam(ownerType, ownerMethod, parameter, project);
-            result.SetNames(parameter.Name, parameter.Name.ToUpperInvariant());
             result.SetParameterNo(index);
+            result.SetNames(parameter.Name, parameter.Name.ToUpperInvariant());
             if (parameter.IsCovariant) result.SetVariance(GenericVariance.Covariant);
             else if (parameter.IsContravariant) result.SetVariance(GenericVariance.Contravariant);
             result.SetIsReference(parameter.HasReferenceTypeConstraint);
@@ -389,17 +391,16 @@ namespace ᅂ
             return result;
         }
 
-        // Every constraint but System.ValueType (the struct constraint) is kept; ComputeConstraints
-        // then takes the class constraint apart from the interfaces.
         private void AddConstraints(Cecil.GenericParameter parameter, GenericParameterSymbol symbol, TypeReference ownerType, MethodSymbol ownerMethod)
         {
-            BranoMex.Prirara.Compiler.GenericParam target = (BranoMex.Prirara.Compiler.GenericParam)symbol;
             foreach (Cecil.GenericParameterConstraint constraint in parameter.Constraints)
             {
                 TypeReference type = Convert(constraint.ConstraintType, ownerType, ownerMethod);
-                if (type != null && !MetadataTypeReference.IsNamed(constraint.ConstraintType, "System.ValueType")) target.AddConstraint(type);
+                if (type == null) continue;
+                if (!MetadataTypeReference.IsNamed(constraint.ConstraintType, "System.ValueType")) ((BranoMex.Prirara.Compiler.GenericParam)symbol).AddConstraint(type);
             }
-            target.ComputeConstraints();
+            // Interfaces become Interfaces, a class constraint becomes Wrapped.
+            symbol.ComputeConstraints();
         }
 
         private MethodSymbol MakeMethod(Cecil.MethodDefinition method, MetadataTypeReference type)
@@ -535,7 +536,6 @@ namespace ᅂ
             if (!type.IsNested && type.Namespace.Length > 0)
             {
                 string spelled = type.Namespace;
-                if (!typeNamespaces.ContainsKey(spelled.ToUpperInvariant())) typeNamespaces.Add(spelled.ToUpperInvariant(), spelled);
                 for (int dot = spelled.Length; dot > 0; dot = spelled.LastIndexOf('.', dot - 1))
                 {
                     string part = spelled.Substring(0, dot);

@@ -4,100 +4,101 @@ using BranoMex.Prirara.Compiler.Properties;
 
 namespace App.Codegen
 {
+    using ڄ;
     internal partial class VariantManipulator
     {
         internal static bool EmitBinaryOperation(EmitContext self, BinaryNode node)
         {
             AccessKind lvalue, rvalue;
-            if (node.Operator == BinaryOperatorType.BooleanAnd)
+            if (node.Operator == OperatorKind.BooleanAnd)
             {
                 // Operands that are known constants let and/or be reduced to one operand at
                 // compile time. For and: a false left, or a true right, yields the left side's
                 // value. A false right, or a true left, yields the right side's value. Only the
                 // side that decides the result is emitted.
-                lvalue = EvaluateConstant(node.LeftExpression);
-                rvalue = EvaluateConstant(node.RightExpression);
+                lvalue = EvaluateConstant(node.Left);
+                rvalue = EvaluateConstant(node.Right);
 
                 if (lvalue == AccessKind.AlwaysFalse || rvalue == AccessKind.AlwaysTrue)
                 {
                     if (lvalue == AccessKind.AlwaysFalse)
-                        self.Resolver.AddWarning(node.LeftExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
-                    return EmitNode(self, node.LeftExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Left, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
+                    return EmitNode(self, node.Left, EmitMode.Value);
                 }
                 if (rvalue == AccessKind.AlwaysFalse || lvalue == AccessKind.AlwaysTrue)
                 {
                     if (rvalue == AccessKind.AlwaysFalse)
-                        self.Resolver.AddWarning(node.RightExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
-                    return EmitNode(self, node.RightExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Right, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.FalseString);
+                    return EmitNode(self, node.Right, EmitMode.Value);
                 }
             }
-            else if (node.Operator == BinaryOperatorType.BooleanOr)
+            else if (node.Operator == OperatorKind.BooleanOr)
             {
-                lvalue = EvaluateConstant(node.LeftExpression);
-                rvalue = EvaluateConstant(node.RightExpression);
+                lvalue = EvaluateConstant(node.Left);
+                rvalue = EvaluateConstant(node.Right);
 
                 // The mirror of the and case. For or: a true left, or a false right, yields the
                 // left side's value. A true right, or a false left, yields the right side's value.
                 if (lvalue == AccessKind.AlwaysTrue || rvalue == AccessKind.AlwaysFalse)
                 {
                     if (lvalue == AccessKind.AlwaysTrue)
-                        self.Resolver.AddWarning(node.LeftExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
-                    return EmitNode(self, node.LeftExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Left, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
+                    return EmitNode(self, node.Left, EmitMode.Value);
                 }
                 if (rvalue == AccessKind.AlwaysTrue || lvalue == AccessKind.AlwaysFalse)
                 {
                     if (rvalue == AccessKind.AlwaysTrue)
-                        self.Resolver.AddWarning(node.RightExpression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
-                    return EmitNode(self, node.RightExpression, EmitMode.Value);
+                        self.Resolver.AddWarning(node.Right, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, Boolean.TrueString);
+                    return EmitNode(self, node.Right, EmitMode.Value);
                 }
             }
 
-            TypeNode lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
-            TypeNode righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
+            TypeReference lefttemp = self.Resolver.GetArgumentType(self.Scope, node.Left);
+            TypeReference righttemp = self.Resolver.GetArgumentType(self.Scope, node.Right);
 
             // A bare type operand, as used by is, is not and as, has no argument type, so the type
             // it names is used instead.
-            if (righttemp == null && node.RightExpression.ValueKind == ValueKind.Type)
-                righttemp = ((LocalVariableExpression)node.RightExpression).ExpressionType;
+            if (righttemp == null && node.Right.ValueKind == ValueKind.Type)
+                righttemp = ((LocalVariableExpression)node.Right).ExpressionType;
 
             // Applying the other side's type as the expected type can change an operand's resolved
             // type, so that type is queried again afterwards. Right informs left first, then left
             // informs right.
-            if ((righttemp != null) && (ApplyExpectedType(self, righttemp, node.LeftExpression)))
+            if ((righttemp != null) && (ApplyExpectedType(self, righttemp, node.Left)))
             {
-                lefttemp = self.Resolver.GetArgumentType(self.Scope, node.LeftExpression);
+                lefttemp = self.Resolver.GetArgumentType(self.Scope, node.Left);
             }
-            if ((lefttemp != null) && (ApplyExpectedType(self, lefttemp, node.RightExpression)))
+            if ((lefttemp != null) && (ApplyExpectedType(self, lefttemp, node.Right)))
             {
-                righttemp = self.Resolver.GetArgumentType(self.Scope, node.RightExpression);
+                righttemp = self.Resolver.GetArgumentType(self.Scope, node.Right);
             }
 
             // Widens a constant operand at compile time by replacing it with a constant of the
             // other operand's wider kind. For example, a constant on the left with a lower kind
             // code than the right becomes a constant of the right's type, so no runtime conversion
             // is needed. Shifts are excluded because the count keeps its own type.
-            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != BinaryOperatorType.LeftShift) && (node.Operator != BinaryOperatorType.RightShift))
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.TypeCode) && TypeCodes.IsNumericCode(righttemp.TypeCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
             {
-                if (node.LeftExpression.ValueKind == ValueKind.Constant && righttemp.KindCode > lefttemp.KindCode)
+                if (node.Left.ValueKind == ValueKind.Constant && righttemp.TypeCode > lefttemp.TypeCode)
                 {
                     var constant = new ConstantExpression(righttemp);
-                    constant.Position.CopyFrom(node.LeftExpression);
-                    constant.Value.Assign(((ConstantExpression)node.LeftExpression).Value);
-                    node.LeftExpression = constant;
+                    constant.Position.CopyFrom(node.Left);
+                    constant.Value.Assign(((ConstantExpression)node.Left).Value);
+                    node.Left = constant;
                     lefttemp = righttemp;
                 }
-                else if (node.RightExpression.ValueKind == ValueKind.Constant && righttemp.KindCode < lefttemp.KindCode)
+                else if (node.Right.ValueKind == ValueKind.Constant && righttemp.TypeCode < lefttemp.TypeCode)
                 {
                     var constant = new ConstantExpression(lefttemp);
-                    constant.Position.CopyFrom(node.RightExpression);
-                    constant.Value.Assign(((ConstantExpression)node.RightExpression).Value);
-                    node.RightExpression = constant;
+                    constant.Position.CopyFrom(node.Right);
+                    constant.Value.Assign(((ConstantExpression)node.Right).Value);
+                    node.Right = constant;
                     righttemp = lefttemp;
                 }
             }
 
             // A type operand takes no part in the value checks below, so its type is cleared here.
-            if (node.RightExpression.ValueKind == ValueKind.Type)
+            if (node.Right.ValueKind == ValueKind.Type)
                 righttemp = null;
 
             object errlabel = null;
@@ -110,20 +111,20 @@ namespace App.Codegen
                 // stack until line 432 completes it.
                 if (lefttemp.IsNullable || righttemp.IsNullable)
                 {
-                    if ((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual))
+                    if ((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual))
                     {
                         // Equality and inequality with a nullable operand are handled entirely by
                         // EmitLiftedOperator, which never takes the join-label path.
-                        return EmitLiftedOperator(self, node.LeftExpression, node.RightExpression, lefttemp, righttemp, node.Operator == BinaryOperatorType.Equal);
+                        return EmitLiftedOperator(self, node.Left, node.Right, lefttemp, righttemp, node.Operator == OperatorKind.Equal);
                     }
-                    if ((node.Operator == BinaryOperatorType.BooleanOr) || (node.Operator == BinaryOperatorType.BooleanAnd))
+                    if ((node.Operator == OperatorKind.BooleanOr) || (node.Operator == OperatorKind.BooleanAnd))
                     {
                         // Lifted logic is used only when the result type is a nullable whose type
                         // argument has kind code 1. Otherwise the generic nullable path below
                         // applies.
-                        if ((node.ExpressionType != null) && (node.ExpressionType.IsNullable) && (node.ExpressionType.GetGenInstParam(0).KindCode == 1))
+                        if ((node.ExpressionType != null) && (node.ExpressionType.IsNullable) && (node.ExpressionType.GetGenInstParam(0).TypeCode == 1))
                         {
-                            return EmitLiftedLogical(self, node.LeftExpression, node.RightExpression, node.Operator, node.ExpressionType, lefttemp.IsNullable, righttemp.IsNullable);
+                            return EmitLiftedLogical(self, node.Left, node.Right, node.Operator, node.ExpressionType, lefttemp.IsNullable, righttemp.IsNullable);
                         }
                     }
 
@@ -134,10 +135,10 @@ namespace App.Codegen
                 }
             }
 
-            if (!EmitNode(self, node.LeftExpression, EmitMode.Value)) return false;
+            if (!EmitNode(self, node.Left, EmitMode.Value)) return false;
 
             // For an assignment only the left operand is emitted, and the stack is not adjusted.
-            if (node.Operator == BinaryOperatorType.Assign)
+            if (node.Operator == OperatorKind.Assign)
                 return true;
 
             // Left operand is nullable. It is stored in a fresh local and its HasValue is checked.
@@ -151,9 +152,9 @@ namespace App.Codegen
                 self.Builder.EmitLoadLocal(leftlocal, true);
                 EmitLoadHasValue(self, lefttemp);
                 object leftlabel = self.Builder.GetCodeGen();
-                self.HasBranch = true;
+                self.HasBranches = true;
                 self.Builder.EmitBranch(ScopeKind.IfTrue, leftlabel);
-                self.Builder.EmitInitObject(self.Module.GetTypeReference(node.ExpressionType));
+                self.Builder.EmitInitObject(self.Module.GetTypeRef(node.ExpressionType));
                 self.Builder.EmitBranch(ScopeKind.Always, errlabel);
                 self.Builder.SetCodeGen(leftlabel);
                 self.Builder.EmitLoadLocal(leftlocal, true);
@@ -165,28 +166,28 @@ namespace App.Codegen
             // Remembers the right type before it is unwrapped. The unwrapped type is used only for
             // the widening test below, and line 161 restores it so the null check after the right
             // operand is emitted still sees the nullable type.
-            TypeNode temprighttemp = righttemp;
+            TypeReference temprighttemp = righttemp;
             if (righttemp != null && righttemp.IsNullable)
                 righttemp = righttemp.GetGenInstParam(0);
 
             // When an equality operand is a generic parameter with a reference constraint, a type
             // load is emitted after it. The same load is emitted for a value-type left operand
             // compared against nil.
-            if (((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual)) && lefttemp != null && lefttemp.Kind == TypeKind.GenericParameter && lefttemp.HasIsReferenceConstraint)
+            if (((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual)) && lefttemp != null && lefttemp.Kind == TypeKind.GenericParameter && lefttemp.HasIsReferenceConstraint)
             {
-                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+                self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
             }
-            else if ((lefttemp != null) && lefttemp.IsValueType && (node.RightExpression.ValueKind == ValueKind.Nil))
+            else if ((lefttemp != null) && lefttemp.IsValueType && (node.Right.ValueKind == ValueKind.Nil))
             {
-                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
+                self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
             }
 
-            if ((lefttemp != null) && (righttemp != null) && (lefttemp.KindCode == 2) && (righttemp.KindCode == 13))
+            if ((lefttemp != null) && (righttemp != null) && (lefttemp.TypeCode == 2) && (righttemp.TypeCode == 13))
                 self.Builder.Emit(StackOp.ConvertToString);
 
             // Runtime widening of the left operand to the right's wider numeric kind. It uses the
             // same shift and pointer exclusions as the constant widening above.
-            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && TypeCodes.IsNumericCode(righttemp.KindCode) && (righttemp.KindCode > lefttemp.KindCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != BinaryOperatorType.LeftShift) && (node.Operator != BinaryOperatorType.RightShift))
+            if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.TypeCode) && TypeCodes.IsNumericCode(righttemp.TypeCode) && (righttemp.TypeCode > lefttemp.TypeCode) && !lefttemp.IsUnmanagedPtr && (node.Operator != OperatorKind.LeftShift) && (node.Operator != OperatorKind.RightShift))
             {
                 EmitNumericConversion(self, lefttemp, righttemp);
                 lefttemp = righttemp;
@@ -194,9 +195,9 @@ namespace App.Codegen
 
             righttemp = temprighttemp;
 
-            if ((node.Operator != BinaryOperatorType.Is) && (node.Operator != BinaryOperatorType.IsNot) && (node.Operator != BinaryOperatorType.As))
+            if ((node.Operator != OperatorKind.Is) && (node.Operator != OperatorKind.IsNot) && (node.Operator != OperatorKind.As))
             {
-                if (!EmitNode(self, node.RightExpression, EmitMode.Value)) return false;
+                if (!EmitNode(self, node.Right, EmitMode.Value)) return false;
 
                 if (errlabel != null && righttemp != null && righttemp.IsNullable)
                 {
@@ -205,13 +206,13 @@ namespace App.Codegen
                     self.Builder.EmitLoadLocal(rightlocal, true);
                     EmitLoadHasValue(self, righttemp);
                     object rightlabel = self.Builder.GetCodeGen();
-                    self.HasBranch = true;
+                    self.HasBranches = true;
                     self.Builder.EmitBranch(ScopeKind.IfTrue, rightlabel);
                     // The left operand is already on the stack at this point. Popping it keeps the
                     // stack depth at the join label the same as on the left-null path, which jumps
                     // there before the right operand is emitted.
                     self.Builder.Emit(StackOp.Pop);
-                    self.Builder.EmitInitObject(self.Module.GetTypeReference(node.ExpressionType));
+                    self.Builder.EmitInitObject(self.Module.GetTypeRef(node.ExpressionType));
                     self.Builder.EmitBranch(ScopeKind.Always, errlabel);
                     self.Builder.SetCodeGen(rightlabel);
                     self.Builder.EmitLoadLocal(rightlocal, true);
@@ -220,11 +221,11 @@ namespace App.Codegen
                     self.Scope.ReleaseLocal(rightlocal);
                 }
 
-                if (((node.Operator == BinaryOperatorType.Equal) || (node.Operator == BinaryOperatorType.NotEqual)) && righttemp != null && righttemp.HasIsReferenceConstraint)
+                if (((node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual)) && righttemp != null && righttemp.HasIsReferenceConstraint)
                 {
-                    self.Builder.EmitLoadType(self.Module.GetTypeReference(righttemp));
+                    self.Builder.EmitLoadType(self.Module.GetTypeRef(righttemp));
                 }
-                else if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 2) && (lefttemp.KindCode == 13))
+                else if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode == 2) && (lefttemp.TypeCode == 13))
                 {
                     self.Builder.Emit(StackOp.ConvertToString);
                 }
@@ -238,11 +239,11 @@ namespace App.Codegen
 
             // Mixed kinds where one side has kind code 13 only produce a warning. Code generation
             // continues.
-            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode != lefttemp.KindCode))
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode != lefttemp.TypeCode))
             {
-                if ((righttemp.KindCode == 13) || (lefttemp.KindCode == 13))
+                if ((righttemp.TypeCode == 13) || (lefttemp.TypeCode == 13))
                 {
-                    if (righttemp.KindCode == 13)
+                    if (righttemp.TypeCode == 13)
                         self.Resolver.AddWarning(node, NodeKind.RefCompareStringLeftSide, "string");
                     else
                         self.Resolver.AddWarning(node, NodeKind.RefCompareStringRightSide, "string");
@@ -253,23 +254,23 @@ namespace App.Codegen
             // the comparison becomes a call to a one-argument COMPARETO whose int result is tested
             // against a constant. For example, >= becomes "result > -1" and <= becomes "result <
             // 1"; equality and inequality test against 0.
-            if ((lefttemp != null) && (righttemp != null) && (righttemp.KindCode == 13) && (lefttemp.KindCode == 13) && (node.Operator >= BinaryOperatorType.GreaterOrEqual) && (node.Operator <= BinaryOperatorType.NotEqual))
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode == 13) && (lefttemp.TypeCode == 13) && (node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.NotEqual))
             {
                 var methods = new MethodList();
-                ((lefttemp.KindCode == 13) ? lefttemp : righttemp).GetMethods(TypeCodes.BuildRelationFlags(false, false), "COMPARETO", methods);
+                ((lefttemp.TypeCode == 13) ? lefttemp : righttemp).GetMethods(TypeCodes.BuildRelationFlags(false, false), "COMPARETO", methods);
 
                 // Walks backwards so RemoveMethod does not shift the indices still to be visited.
                 // Only overloads taking exactly one parameter of kind code 13 are kept.
                 for (int i = methods.Count - 1; i >= 0; i--)
                 {
-                    var method = methods.GetMethod(i);
+                    var method = methods.GetItem(i);
                     if (method.ParameterCount != 1)
                     {
-                        methods.RemoveMethod(i);
+                        methods.RemoveAt(i);
                     }
-                    else if (method.GetParameter(0).Type.KindCode != 13)
+                    else if (method.GetParameter(0).Type.TypeCode != 13)
                     {
-                        methods.RemoveMethod(i);
+                        methods.RemoveAt(i);
                     }
                 }
 
@@ -277,37 +278,37 @@ namespace App.Codegen
                 // an internal error.
                 if (methods.Count == 0)
                 {
-                    self.Resolver.AddDiagnostic(node, ErrorCode.InternalError, "Y03");
+                    self.Resolver.AddDiagnostic(node, OpCode.InternalError, "Y03");
                     return false;
                 }
 
                 // The first overload left in the list is always used, so any other matches are
                 // ignored.
-                self.Builder.EmitCall(RefKind.Call, self.Module.GetMethodReference(methods.GetMethod(0)));
+                self.Builder.EmitCall(RefKind.Call, self.Module.GetMethodRef(methods.GetItem(0)));
 
                 switch (node.Operator)
                 {
-                    case BinaryOperatorType.GreaterOrEqual:
+                    case OperatorKind.GreaterOrEqual:
                         self.Builder.EmitInteger(-1);
                         self.Builder.Emit(StackOp.Cgt);
                         break;
-                    case BinaryOperatorType.LessOrEqual:
+                    case OperatorKind.LessOrEqual:
                         self.Builder.EmitInteger(1);
                         self.Builder.Emit(StackOp.Clt);
                         break;
-                    case BinaryOperatorType.Greater:
+                    case OperatorKind.Greater:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Cgt);
                         break;
-                    case BinaryOperatorType.Less:
+                    case OperatorKind.Less:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Clt);
                         break;
-                    case BinaryOperatorType.Equal:
+                    case OperatorKind.Equal:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Ceq);
                         break;
-                    case BinaryOperatorType.NotEqual:
+                    case OperatorKind.NotEqual:
                         self.Builder.EmitInteger(0);
                         self.Builder.Emit(StackOp.Cne);
                         break;
@@ -321,12 +322,12 @@ namespace App.Codegen
             // The shift count is converted to the type of Int32ValueType unless it already has
             // kind code 7. Otherwise the narrower right operand is widened to the left operand's
             // kind.
-            if ((node.Operator == BinaryOperatorType.RightShift) || (node.Operator == BinaryOperatorType.LeftShift))
+            if ((node.Operator == OperatorKind.RightShift) || (node.Operator == OperatorKind.LeftShift))
             {
-                if (righttemp != null && righttemp.KindCode != 7)
+                if (righttemp != null && righttemp.TypeCode != 7)
                     EmitNumericConversion(self, null, self.Resolver.Int32ValueType);
             }
-            else if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.KindCode) && (righttemp.KindCode < lefttemp.KindCode))
+            else if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.TypeCode) && (righttemp.TypeCode < lefttemp.TypeCode))
             {
                 EmitNumericConversion(self, righttemp, lefttemp);
             }
@@ -336,9 +337,9 @@ namespace App.Codegen
             // and the module is flagged, but emission continues.
             if (lefttemp != null && righttemp != null && (lefttemp.IsValueType != righttemp.IsValueType))
             {
-                if (!lefttemp.IsUnmanagedPtr || !TypeCodes.IsOrdinalCode(righttemp.KindCode))
+                if (!lefttemp.IsUnmanagedPtr || !TypeCodes.IsOrdinalCode(righttemp.TypeCode))
                 {
-                    self.Resolver.AddDiagnostic(node, ErrorCode.IncompatibleOperands, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + OperatorNames.OperatorSymbol(node.Operator) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
+                    self.Resolver.AddDiagnostic(node, OpCode.IncompatibleOperands, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + OperatorNames.OperatorSymbol(node.Operator) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
                     self.Module.HasErrors = true;
                 }
             }
@@ -350,101 +351,101 @@ namespace App.Codegen
             bool lstr = false, rstr = false;
             if (node.ExpressionType != null)
             {
-                if (TypeCodes.IsIntegerKindCode(node.ExpressionType.KindCode))
+                if (TypeCodes.IsIntegerKindCode(node.ExpressionType.TypeCode))
                     lstr = true;
 
-                if (TypeCodes.IsUnsignedCode(node.ExpressionType.KindCode))
+                if (TypeCodes.IsUnsignedCode(node.ExpressionType.TypeCode))
                     rstr = true;
             }
 
-            if ((node.Operator >= BinaryOperatorType.GreaterOrEqual) && (node.Operator <= BinaryOperatorType.Less) && (lefttemp != null) && (righttemp != null))
-                lstr = TypeCodes.IsIntegerKindCode(lefttemp.KindCode) && TypeCodes.IsIntegerKindCode(righttemp.KindCode);
+            if ((node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.Less) && (lefttemp != null) && (righttemp != null))
+                lstr = TypeCodes.IsIntegerKindCode(lefttemp.TypeCode) && TypeCodes.IsIntegerKindCode(righttemp.TypeCode);
 
             switch (node.Operator)
             {
-                case BinaryOperatorType.Equal:
+                case OperatorKind.Equal:
                     self.Builder.Emit(StackOp.Ceq);
                     break;
-                case BinaryOperatorType.NotEqual:
+                case OperatorKind.NotEqual:
                     self.Builder.Emit(StackOp.Cne);
                     break;
-                case BinaryOperatorType.Greater:
+                case OperatorKind.Greater:
                     self.Builder.Emit(lstr ? StackOp.CgtInteger : StackOp.Cgt);
                     break;
-                case BinaryOperatorType.Less:
+                case OperatorKind.Less:
                     self.Builder.Emit(lstr ? StackOp.CltInteger : StackOp.Clt);
                     break;
-                case BinaryOperatorType.GreaterOrEqual:
+                case OperatorKind.GreaterOrEqual:
                     self.Builder.Emit(lstr ? StackOp.CgeInteger : StackOp.Cge);
                     break;
-                case BinaryOperatorType.LessOrEqual:
+                case OperatorKind.LessOrEqual:
                     self.Builder.Emit(lstr ? StackOp.CleInteger : StackOp.Cle);
                     break;
-                case BinaryOperatorType.Addition:
+                case OperatorKind.Addition:
                     self.Builder.Emit(rstr ? StackOp.AddUnsigned : lstr ? StackOp.AddInteger : StackOp.Add);
                     break;
-                case BinaryOperatorType.Subtraction:
+                case OperatorKind.Subtraction:
                     self.Builder.Emit(rstr ? StackOp.SubUnsigned : lstr ? StackOp.SubInteger : StackOp.Sub);
                     break;
-                case BinaryOperatorType.Multiplication:
+                case OperatorKind.Multiplication:
                     self.Builder.Emit(rstr ? StackOp.MulUnsigned : lstr ? StackOp.MulInteger : StackOp.Mul);
                     break;
-                case BinaryOperatorType.Division:
+                case OperatorKind.Division:
                 // Division and integer division emit the same instruction; the operand kinds alone
                 // decide its form.
-                case BinaryOperatorType.IntegerDivision:
+                case OperatorKind.IntegerDivision:
                     self.Builder.Emit(rstr ? StackOp.DivUnsigned : lstr ? StackOp.DivInteger : StackOp.Div);
                     break;
-                case BinaryOperatorType.Modulus:
+                case OperatorKind.Modulus:
                     self.Builder.Emit(lstr ? StackOp.RemInteger : StackOp.Rem);
                     break;
-                case BinaryOperatorType.BooleanAnd:
+                case OperatorKind.BooleanAnd:
                     self.Builder.Emit(StackOp.And);
                     break;
-                case BinaryOperatorType.BooleanOr:
+                case OperatorKind.BooleanOr:
                     self.Builder.Emit(StackOp.Or);
                     break;
-                case BinaryOperatorType.BooleanXor:
+                case OperatorKind.BooleanXor:
                     self.Builder.Emit(StackOp.Xor);
                     break;
-                case BinaryOperatorType.LeftShift:
+                case OperatorKind.LeftShift:
                     self.Builder.Emit(StackOp.Shl);
                     break;
-                case BinaryOperatorType.RightShift:
-                    self.Builder.Emit(TypeCodes.IsIntegerKindCode(node.ExpressionType.KindCode) ? StackOp.ShrInteger : StackOp.Shr);
+                case OperatorKind.RightShift:
+                    self.Builder.Emit(TypeCodes.IsIntegerKindCode(node.ExpressionType.TypeCode) ? StackOp.ShrInteger : StackOp.Shr);
                     break;
-                case BinaryOperatorType.Is:
-                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                case OperatorKind.Is:
+                    if (node.Right.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.Right, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.Right) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
                     // The pair of adjustments has a net effect of zero on the tracked stack depth.
                     self.AdjustStack(1);
                     self.AdjustStack(-1);
                     if (lefttemp != null && lefttemp.IsValueType)
-                        self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
-                    self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
+                        self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
+                    self.Builder.EmitIsInstance(self.Module.GetTypeRef(((LocalVariableExpression)node.Right).ExpressionType));
                     self.Builder.Emit(StackOp.NotNull);
                     break;
-                case BinaryOperatorType.IsNot:
-                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                case OperatorKind.IsNot:
+                    if (node.Right.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.Right, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.Right) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
                     self.AdjustStack(1);
                     self.AdjustStack(-1);
-                    self.Builder.EmitIsInstance(self.Module.GetTypeReference(((LocalVariableExpression)node.RightExpression).ExpressionType));
+                    self.Builder.EmitIsInstance(self.Module.GetTypeRef(((LocalVariableExpression)node.Right).ExpressionType));
                     self.Builder.Emit(StackOp.IsNull);
                     break;
-                case BinaryOperatorType.As:
-                    if (node.RightExpression.ValueKind != ValueKind.Type)
+                case OperatorKind.As:
+                    if (node.Right.ValueKind != ValueKind.Type)
                     {
-                        self.Resolver.AddDiagnostic(node.RightExpression, ErrorCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.RightExpression) + "|" + Resources.COTypeIdentifier);
+                        self.Resolver.AddDiagnostic(node.Right, OpCode.TypeMismatchAssign, self.Resolver.GetDisplayTypeName(self.Scope, node.Right) + "|" + Resources.COTypeIdentifier);
                         return false;
                     }
-                    righttemp = ((LocalVariableExpression)node.RightExpression).ExpressionType;
+                    righttemp = ((LocalVariableExpression)node.Right).ExpressionType;
                     // When the operand type is already assignable to the target, as emits nothing.
                     // The value simply passes through.
                     if (!OverloadResolver.IsAssignable(righttemp, lefttemp, false))
@@ -454,15 +455,15 @@ namespace App.Codegen
                             // A left operand of kind code 18 is unboxed to the value-type target.
                             // A generic-parameter target uses the unbox form selected by the true
                             // flag.
-                            if (lefttemp.KindCode == 18)
+                            if (lefttemp.TypeCode == 18)
                             {
                                 if (righttemp != null && righttemp.Kind == TypeKind.GenericParameter)
                                 {
-                                    self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), true);
+                                    self.Builder.EmitUnbox(self.Module.GetTypeRef(righttemp), true);
                                 }
                                 else
                                 {
-                                    self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), false);
+                                    self.Builder.EmitUnbox(self.Module.GetTypeRef(righttemp), false);
                                     EmitTypeLoad(self, righttemp);
                                 }
                             }
@@ -479,25 +480,25 @@ namespace App.Codegen
                                 {
                                     if (lefttemp.Kind == TypeKind.GenericParameter || !lefttemp.IsValueType)
                                     {
-                                        self.Builder.EmitCastClass(self.Module.GetTypeReference(righttemp));
-                                        self.Builder.EmitUnbox(self.Module.GetTypeReference(righttemp), true);
+                                        self.Builder.EmitCastClass(self.Module.GetTypeRef(righttemp));
+                                        self.Builder.EmitUnbox(self.Module.GetTypeRef(righttemp), true);
                                         break;
                                     }
                                 }
-                                self.Resolver.AddDiagnostic(node, ErrorCode.TypeMismatchAssign, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
+                                self.Resolver.AddDiagnostic(node, OpCode.TypeMismatchAssign, TypeCodes.GetDisplayTypeName(lefttemp) + "|" + TypeCodes.GetDisplayTypeName(righttemp));
                                 return false;
                             }
                         }
                         else
                         {
                             if (lefttemp.IsValueType)
-                                self.Builder.EmitLoadType(self.Module.GetTypeReference(lefttemp));
-                            self.Builder.EmitCastClass(self.Module.GetTypeReference(righttemp));
+                                self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
+                            self.Builder.EmitCastClass(self.Module.GetTypeRef(righttemp));
                         }
                     }
                     break;
                 default:
-                    self.Resolver.AddDiagnostic(node, ErrorCode.InternalError, "D08");
+                    self.Resolver.AddDiagnostic(node, OpCode.InternalError, "D08");
                     return false;
             }
 
@@ -515,7 +516,7 @@ namespace App.Codegen
 
             // Is, is not and as replace one value with one result. Every other operator consumes
             // two operands and leaves one.
-            if ((node.Operator != BinaryOperatorType.Is) && (node.Operator != BinaryOperatorType.IsNot) && (node.Operator != BinaryOperatorType.As))
+            if ((node.Operator != OperatorKind.Is) && (node.Operator != OperatorKind.IsNot) && (node.Operator != OperatorKind.As))
                 self.AdjustStack(-1);
 
             return true;
@@ -528,7 +529,7 @@ namespace App.Codegen
         /// result only when the other side cannot decide it. Every path ends at endlabel with the
         /// result local's value loaded.
         /// </summary>
-        private static bool EmitLiftedLogical(EmitContext self, Expression node1, Expression node2, BinaryOperatorType optype, TypeNode rtype, bool leftNullable, bool rightNullable)
+        private static bool EmitLiftedLogical(EmitContext self, ExpressionNode node1, ExpressionNode node2, OperatorKind optype, TypeReference rtype, bool leftNullable, bool rightNullable)
         {
             object endlabel = self.Builder.GetCodeGen();
             int local = self.Scope.AddLocal(rtype);
@@ -543,13 +544,13 @@ namespace App.Codegen
                 EmitLoadHasValue(self, rtype);
                 object nulllabel = self.Builder.GetCodeGen();
                 self.Builder.EmitBranch(ScopeKind.IfFalse, nulllabel);
-                self.HasBranch = true;
+                self.HasBranches = true;
                 self.Builder.EmitLoadLocal(local, true);
                 EmitLoadValueOrDefault(self, rtype);
                 object shortlabel = self.Builder.GetCodeGen();
                 // For and, a false left jumps to shortlabel, which reloads the stored left value
                 // as the result. For or, a true left does the same.
-                if (optype == BinaryOperatorType.BooleanAnd)
+                if (optype == OperatorKind.BooleanAnd)
                     self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
                 else
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
@@ -580,7 +581,7 @@ namespace App.Codegen
                     self.Builder.EmitLdcI4(local);
                     self.AdjustStack(-1);
                     self.Builder.EmitLoadLocal(local, true);
-                    self.Builder.EmitBoolean(optype == BinaryOperatorType.BooleanAnd);
+                    self.Builder.EmitBoolean(optype == OperatorKind.BooleanAnd);
                     self.AdjustStack(2);
                     self.AdjustStack(-2);
                     EmitLoadValueForTrue(self, rtype);
@@ -591,20 +592,20 @@ namespace App.Codegen
                     self.AdjustStack(-1);
                 }
                 shortlabel = self.Builder.GetCodeGen();
-                if (optype == BinaryOperatorType.BooleanAnd)
+                if (optype == OperatorKind.BooleanAnd)
                     self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
                 else
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
                 self.Builder.EmitLoadLocal(local, true);
-                self.HasBranch = true;
-                self.Builder.EmitInitObject(self.Module.GetTypeReference(rtype));
+                self.HasBranches = true;
+                self.Builder.EmitInitObject(self.Module.GetTypeRef(rtype));
                 self.Builder.EmitLoadLocal(local, false);
                 self.Builder.EmitBranch(ScopeKind.Always, endlabel);
                 self.Builder.SetCodeGen(shortlabel);
                 if (!rightNullable)
                 {
                     self.Builder.EmitLoadLocal(local, true);
-                    self.Builder.EmitBoolean(optype != BinaryOperatorType.BooleanAnd);
+                    self.Builder.EmitBoolean(optype != OperatorKind.BooleanAnd);
                     self.AdjustStack(2);
                     self.AdjustStack(-2);
                     EmitDefaultConstructorCall(self, rtype);
@@ -617,17 +618,17 @@ namespace App.Codegen
                 if (!EmitNode(self, node1, EmitMode.Value)) return false;
                 self.AdjustStack(-1);
                 object shortlabel = self.Builder.GetCodeGen();
-                if (optype == BinaryOperatorType.BooleanAnd)
+                if (optype == OperatorKind.BooleanAnd)
                     self.Builder.EmitBranch(ScopeKind.IfFalse, shortlabel);
                 else
                     self.Builder.EmitBranch(ScopeKind.IfTrue, shortlabel);
                 if (!EmitNode(self, node2, EmitMode.Value)) return false;
                 self.AdjustStack(-1);
-                self.HasBranch = true;
+                self.HasBranches = true;
                 self.Builder.EmitBranch(ScopeKind.Always, endlabel);
                 self.Builder.SetCodeGen(shortlabel);
                 self.Builder.EmitLoadLocal(local, true);
-                self.Builder.EmitBoolean(optype != BinaryOperatorType.BooleanAnd);
+                self.Builder.EmitBoolean(optype != OperatorKind.BooleanAnd);
                 EmitDefaultConstructorCall(self, rtype);
                 self.Builder.EmitLoadLocal(local, false);
             }
@@ -641,7 +642,7 @@ namespace App.Codegen
         /// on HasValue, the result compares the underlying values; otherwise it is the negation of
         /// equ. A non-nullable operand counts as always having a value.
         /// </summary>
-        private static bool EmitLiftedOperator(EmitContext self, Expression node1, Expression node2, TypeNode ptype1, TypeNode ptype2, bool @equ)
+        private static bool EmitLiftedOperator(EmitContext self, ExpressionNode node1, ExpressionNode node2, TypeReference ptype1, TypeReference ptype2, bool @equ)
         {
             int local1 = -1, local2 = -1;
 
@@ -672,51 +673,51 @@ namespace App.Codegen
             self.Resolver.NullableTypeMarker.GetMethods(LookupFlags.Default, "GET_HASVALUE", meths);
             bool failed = false;
 
-            Expression left;
+            ExpressionNode left;
             if (local1 != -1)
-                left = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new Expression[0]);
+                left = BuildMethodCall(self, ptype1, meths.GetItem(0), new ConstantHandle(local1), new ExpressionNode[0]);
             else
                 left = new ConstantExpression(self.Resolver.CharType, true);
 
-            Expression right;
+            ExpressionNode right;
             if (local2 != -1)
-                right = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new Expression[0]);
+                right = BuildMethodCall(self, ptype2, meths.GetItem(0), new ConstantHandle(local2), new ExpressionNode[0]);
             else
                 right = new ConstantExpression(self.Resolver.CharType, true);
 
-            var conditional = new ConditionalExpression(ResolveBinaryOperator(self, self.Resolver.CharType, self.Resolver.CharType, left, right, BinaryOperatorType.Equal, ref failed), null, null, self.Resolver.CharType);
+            var conditional = new ConditionalExpression(ResolveBinaryOperator(self, self.Resolver.CharType, self.Resolver.CharType, left, right, OperatorKind.Equal, ref failed), null, null, self.Resolver.CharType);
             conditional.WhenFalse = new ConstantExpression(self.Resolver.CharType, !@equ);
 
             meths.Clear();
             self.Resolver.NullableTypeMarker.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", meths);
             // Keeps only the parameterless GetValueOrDefault, as in EmitLoadValueOrDefault.
             for (int i = meths.Count - 1; i >= 0; i--)
-                if (meths.GetMethod(i).ParameterCount != 0)
-                    meths.RemoveMethod(i);
+                if (meths.GetItem(i).ParameterCount != 0)
+                    meths.RemoveAt(i);
 
             if (local1 != -1)
-                node1 = BuildMethodCall(self, ptype1, meths.GetMethod(0), new ConstantHandle(local1), new Expression[0]);
+                node1 = BuildMethodCall(self, ptype1, meths.GetItem(0), new ConstantHandle(local1), new ExpressionNode[0]);
 
             if (local2 != -1)
-                node2 = BuildMethodCall(self, ptype2, meths.GetMethod(0), new ConstantHandle(local2), new Expression[0]);
+                node2 = BuildMethodCall(self, ptype2, meths.GetItem(0), new ConstantHandle(local2), new ExpressionNode[0]);
 
             // Converts the underlying values to the wider numeric kind before comparing. For
             // example, with kind codes 5 and 8, the first operand is converted to the second's
             // type.
-            if (TypeCodes.IsNumericCode(type1.KindCode) && TypeCodes.IsNumericCode(type2.KindCode))
+            if (TypeCodes.IsNumericCode(type1.TypeCode) && TypeCodes.IsNumericCode(type2.TypeCode))
             {
-                if (type2.KindCode > type1.KindCode)
+                if (type2.TypeCode > type1.TypeCode)
                 {
                     node1 = new UnaryNode(node1, type2, UnaryKind.Convert);
                     type1 = type2;
                 }
-                else if (type1.KindCode > type2.KindCode)
+                else if (type1.TypeCode > type2.TypeCode)
                 {
                     node2 = new UnaryNode(node2, type1, UnaryKind.Convert);
                 }
             }
 
-            conditional.WhenTrue = ResolveBinaryOperator(self, type1, type2, node1, node2, @equ ? BinaryOperatorType.Equal : BinaryOperatorType.NotEqual, ref failed);
+            conditional.WhenTrue = ResolveBinaryOperator(self, type1, type2, node1, node2, @equ ? OperatorKind.Equal : OperatorKind.NotEqual, ref failed);
             if (failed)
                 return false;
 
@@ -739,35 +740,35 @@ namespace App.Codegen
         /// exist. The call is virtual when the method is. GenericInstance is the type used to
         /// reference the method.
         /// </summary>
-        private static void EmitLoadHasValue(EmitContext self, TypeNode type)
+        private static void EmitLoadHasValue(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GET_HASVALUE", methods);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
-        private static void EmitLoadValueOrDefault(EmitContext self, TypeNode type)
+        private static void EmitLoadValueOrDefault(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 0)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 0)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
         /// <summary>
         /// Selects the one-argument GetValueOrDefault, so the value pushed before the call is used
         /// as the fallback.
         /// </summary>
-        private static void EmitLoadValueForTrue(EmitContext self, TypeNode type)
+        private static void EmitLoadValueForTrue(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 1)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 1)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
         /// <summary>
@@ -775,24 +776,24 @@ namespace App.Codegen
         /// that storage in place. EmitConstructorNew instead creates a new object with the same
         /// constructor.
         /// </summary>
-        private static void EmitDefaultConstructorCall(EmitContext self, TypeNode type)
+        private static void EmitDefaultConstructorCall(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetConstructors(LookupFlags.Default, methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 1)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(methods.GetMethod(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 1)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(methods.GetItem(0).IsVirtual ? RefKind.CallVirtual : RefKind.Call, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
 
-        private static void EmitConstructorNew(EmitContext self, TypeNode type)
+        private static void EmitConstructorNew(EmitContext self, TypeReference type)
         {
             var methods = new MethodList();
             type.GetConstructors(LookupFlags.Default, methods);
             for (int i = methods.Count - 1; i >= 0; i--)
-                if (methods.GetMethod(i).ParameterCount != 1)
-                    methods.RemoveMethod(i);
-            self.Builder.EmitCall(RefKind.NewObject, self.Module.GetMethodReference(type as GenericInstance, methods.GetMethod(0)));
+                if (methods.GetItem(i).ParameterCount != 1)
+                    methods.RemoveAt(i);
+            self.Builder.EmitCall(RefKind.NewObject, self.Module.GetMethodRef(type as GenericInstance, methods.GetItem(0)));
         }
     }
 }
