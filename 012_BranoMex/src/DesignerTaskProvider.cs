@@ -54,14 +54,14 @@ public class DesignerTaskProvider : TaskProviderBase
     // event.
     this.fDesignSurface.Loaded -= new LoadedEventHandler(this.DesignSurface_Loaded);
     this.fDesignSurface.Disposed -= new EventHandler(this.DesignSurface_Disposed);
-    this.Dispose();
+    this.Unregister();
   }
 
   private void DesignSurface_Loaded(object sender, LoadedEventArgs e)
   {
     // Each load replaces the previous list; clearing first stops errors from an earlier load from
     // piling up.
-    this.ClearTasks();
+    this.TasksClear();
     ICollection errors = e.Errors;
     if (errors != null)
     {
@@ -72,20 +72,20 @@ public class DesignerTaskProvider : TaskProviderBase
         {
           // Serializer errors carry a source position, so the task points at that line; other
           // errors get -1 positions and no file.
-          this.AddTask(new TaskItem(this, ErrorMarkerType, false, VSTASKPRIORITY.TP_NORMAL, serializerError.LinePragma.LineNumber, -1, serializerError.LinePragma.LineNumber, -1, serializerError.Message, false, serializerError.LinePragma.FileName, null, ErrorTaskCategory, 1, "prirara.codedom.error", "", true));
+          this.TaskAdd(new TaskItem(this, ErrorMarkerType, false, VSTASKPRIORITY.TP_NORMAL, serializerError.LinePragma.LineNumber, -1, serializerError.LinePragma.LineNumber, -1, serializerError.Message, false, serializerError.LinePragma.FileName, null, ErrorTaskCategory, 1, "prirara.codedom.error", "", true));
         }
         else if (error is Exception)
         {
           Exception exception = (Exception)error;
-          this.AddTask(new TaskItem(this, ErrorMarkerType, false, VSTASKPRIORITY.TP_NORMAL, -1, -1, -1, -1, exception.Message, false, "", null, ErrorTaskCategory, 1, "prirara.codedom.error", "", true));
+          this.TaskAdd(new TaskItem(this, ErrorMarkerType, false, VSTASKPRIORITY.TP_NORMAL, -1, -1, -1, -1, exception.Message, false, "", null, ErrorTaskCategory, 1, "prirara.codedom.error", "", true));
         }
         else
         {
-          this.AddTask(new TaskItem(this, ErrorMarkerType, false, VSTASKPRIORITY.TP_NORMAL, -1, -1, -1, -1, string.Format(Resources.strUnknown_error_01, error.GetType(), error.ToString()), false, "", null, ErrorTaskCategory, 1, "prirara.codedom.error", "", true));
+          this.TaskAdd(new TaskItem(this, ErrorMarkerType, false, VSTASKPRIORITY.TP_NORMAL, -1, -1, -1, -1, string.Format(Resources.strUnknown_error_01, error.GetType(), error.ToString()), false, "", null, ErrorTaskCategory, 1, "prirara.codedom.error", "", true));
         }
       }
     }
-    this.TasksChanged();
+    this.TasksRefresh();
   }
 
   /// <summary>

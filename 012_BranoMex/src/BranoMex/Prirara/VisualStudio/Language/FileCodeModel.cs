@@ -259,7 +259,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
                 // ProjectItems.Item(filePath) is looked up from the containing project. Both the
                 // project item and the parsed file entry must exist under that path.
                 EnvDTE.ProjectItem projectItem = currentProject.ProjectItems.Item(filePath);
-                result = new FileCodeModel(this.DocData.Project.Files[filePath], this.DTE, projectItem, DocumentHolder.GetTextLinesFor(filePath));
+                result = new FileCodeModel(this.DocData.Project.Files[filePath], this.DTE, projectItem, DocumentHolder.GetTextLinesHack(filePath));
                 this.mExtraCodeModels[filePath] = result;
             }
             return result;

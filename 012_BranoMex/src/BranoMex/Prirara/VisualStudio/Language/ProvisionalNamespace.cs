@@ -445,7 +445,7 @@ namespace App.Interop
       // When there is no buffer, the file is opened by name so that navigation also works for
       // documents that are closed.
       if (fBuffer == null && fFilename != null && fFilename != "")
-        fBuffer = DocumentHolder.OpenTextLines(fFilename);
+        fBuffer = DocumentHolder.GetTextLinesHack(fFilename);
       if (fBuffer != null)
       {
         Guid viewGuid = VSConstants.LOGVIEWID_TextView;
