@@ -7,6 +7,10 @@ using System.Reflection;
 
 using BranoMex.Prirara;
 using BranoMex.Prirara.Cirrus;
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 
 /// <summary>
 /// Turns dynamic operations into constructor calls on the C# runtime binder types, found once by
@@ -220,7 +224,7 @@ public class DynamicExpressionBuilder
 		return true;
 	}
 
-	protected override ExpressionNode GetBinaryExpression(ScopeContext context, SourceLocation location, TypeReference leftType, TypeReference rightType, BinaryOperator op)
+	protected override ExpressionNode GetBinaryExpression(ScopeContext context, SourceLocation location, TypeReference leftType, TypeReference rightType, OperatorKind op)
 	{
 		// The reference has to be in place before the type lookups, or the binder types cannot be
 		// found.
@@ -232,89 +236,89 @@ public class DynamicExpressionBuilder
 		// These are the numeric values of the ExpressionType enum, emitted as constants typed as
 		// that enum.
 		int expressionType;
-		BinaryOperator kind;
+		OperatorKind kind;
 		kind = op;
 		switch (kind)
 		{
-			case BinaryOperator.Add:
+			case OperatorKind.Add:
 				{
 					expressionType = 0;
 					break;
 				}
-			case BinaryOperator.Subtract:
+			case OperatorKind.Subtract:
 				{
 					expressionType = 42;
 					break;
 				}
-			case BinaryOperator.Multiply:
+			case OperatorKind.Multiply:
 				{
 					expressionType = 26;
 					break;
 				}
-			case BinaryOperator.Divide:
+			case OperatorKind.Divide:
 			// Integer division uses the same expression kind as ordinary division; the runtime
 			// binder then picks the operation from the operand types.
-			case BinaryOperator.IntegerDivide:
+			case OperatorKind.IntegerDivide:
 				{
 					expressionType = 12;
 					break;
 				}
-			case BinaryOperator.Modulus:
+			case OperatorKind.Modulus:
 				{
 					expressionType = 25;
 					break;
 				}
-			case BinaryOperator.ShiftLeft:
+			case OperatorKind.ShiftLeft:
 				{
 					expressionType = 19;
 					break;
 				}
-			case BinaryOperator.ShiftRight:
+			case OperatorKind.ShiftRight:
 				{
 					expressionType = 41;
 					break;
 				}
-			case BinaryOperator.And:
+			case OperatorKind.And:
 				{
 					expressionType = 2;
 					break;
 				}
-			case BinaryOperator.Or:
+			case OperatorKind.Or:
 				{
 					expressionType = 36;
 					break;
 				}
-			case BinaryOperator.Xor:
+			case OperatorKind.Xor:
 				{
 					expressionType = 14;
 					break;
 				}
-			case BinaryOperator.GreaterOrEqual:
+			case OperatorKind.GreaterOrEqual:
 				{
 					expressionType = 16;
 					break;
 				}
-			case BinaryOperator.LessOrEqual:
+			case OperatorKind.LessOrEqual:
 				{
 					expressionType = 21;
 					break;
 				}
-			case BinaryOperator.Greater:
+			case OperatorKind.Greater:
 				{
 					expressionType = 15;
 					break;
 				}
-			case BinaryOperator.Less:
+			case OperatorKind.Less:
 				{
 					expressionType = 20;
 					break;
 				}
-			case BinaryOperator.Equal:
+			case OperatorKind.Equal:
 				{
 					expressionType = 13;
 					break;
 				}
-			case BinaryOperator.NotEqual:
+			case OperatorKind.NotEqual:
 				{
 					expressionType = 35;
 					break;
@@ -323,7 +327,7 @@ public class DynamicExpressionBuilder
 			// null result.
 			default:
 				{
-					context.Host.AddDiagnostic(location, ErrorCode.OperatorNotSupported, "");
+					context.Host.AddDiagnostic(location, OpCode.OperatorNotSupported, "");
 					return null;
 				}
 		}
@@ -333,11 +337,11 @@ public class DynamicExpressionBuilder
 		binderType = this.binaryOperationBinderType;
 		ExpressionNode[] arguments;
 		// One argument info per operand, left then right, each with no flags and a null name.
-		arguments = new ExpressionNode[] { new ConstantExpression(this.expressionTypeType, expressionType), new ConstantExpression(context.Host.BooleanType, false), new ConstantExpression(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }), ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
+		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.BooleanType, false), new ConstantInitializer(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }), ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
-	protected override ExpressionNode GetUnaryExpression(ScopeContext context, SourceLocation location, TypeReference operandType, UnaryOperator op)
+	protected override ExpressionNode GetUnaryExpression(ScopeContext context, SourceLocation location, TypeReference operandType, OperatorKind op)
 	{
 		this.EnsureCSharpReference(context.Host);
 		if (!this.LoadBinderTypes(context, location))
@@ -345,40 +349,40 @@ public class DynamicExpressionBuilder
 			return null;
 		}
 		int expressionType;
-		UnaryOperator kind;
+		OperatorKind kind;
 		kind = op;
 		// Unlike the binary case, these values are not shared with the standard ExpressionType
 		// numbering and stand for the binder's own unary kinds.
 		switch (kind)
 		{
-			case UnaryOperator.Minus:
+			case OperatorKind.Minus:
 				{
 					expressionType = 28;
 					break;
 				}
-			case UnaryOperator.Decrement:
+			case OperatorKind.Decrement:
 				{
 					expressionType = 78;
 					break;
 				}
-			case UnaryOperator.Increment:
+			case OperatorKind.Increment:
 				{
 					expressionType = 77;
 					break;
 				}
-			case UnaryOperator.Not:
+			case OperatorKind.Not:
 				{
 					expressionType = 82;
 					break;
 				}
-			case UnaryOperator.Plus:
+			case OperatorKind.Plus:
 				{
 					expressionType = 29;
 					break;
 				}
 			default:
 				{
-					context.Host.AddDiagnostic(location, ErrorCode.OperatorNotSupported, "");
+					context.Host.AddDiagnostic(location, OpCode.OperatorNotSupported, "");
 					return null;
 				}
 		}
@@ -388,7 +392,7 @@ public class DynamicExpressionBuilder
 		binderType = this.unaryOperationBinderType;
 		ExpressionNode[] arguments;
 		// A unary operation carries a single argument info for its one operand.
-		arguments = new ExpressionNode[] { new ConstantExpression(this.expressionTypeType, expressionType), new ConstantExpression(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
+		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.BooleanType, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -405,7 +409,7 @@ public class DynamicExpressionBuilder
 		binderType = this.convertBinderType;
 		ExpressionNode[] arguments;
 		// Conversion kind 1 is used for an explicit cast and 0 for an implicit one.
-		arguments = new ExpressionNode[] { new ParameterExpression(targetType), new ConstantExpression(this.conversionKindType, isExplicit ? 1 : 0), new ConstantExpression(context.Host.BooleanType, false) };
+		arguments = new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(targetType), new ConstantInitializer(this.conversionKindType, isExplicit ? 1 : 0), new ConstantInitializer(context.Host.BooleanType, false) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -421,13 +425,13 @@ public class DynamicExpressionBuilder
 		ArrayExpression argumentInfos = new ArrayExpression() { Type = this.argumentInfoType.GetAsSimpleArray() };
 		// The first entry always describes the receiver; a static target gets flags 33 instead of
 		// 0.
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
 		if (arguments != null)
 		{
 			int index;
 			for (index = 0; index < arguments.Length; index++)
 			{
-				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 			}
 		}
 		// A null name means an indexer access, so the get-index binder is used and no member name
@@ -436,11 +440,11 @@ public class DynamicExpressionBuilder
 		{
 			// The caller context is the type that owns the current method, so the binder checks
 			// accessibility from there.
-			return ExpressionHelper.BuildCallExpression(context, this.getIndexBinderType, new ExpressionNode[] { new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.getIndexBinderType, new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 		else
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.getMemberBinderType, new ExpressionNode[] { new ConstantExpression(context.Host.StringType, name), new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.getMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.StringType, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 	}
 
@@ -452,24 +456,24 @@ public class DynamicExpressionBuilder
 			return null;
 		}
 		ArrayExpression argumentInfos = new ArrayExpression() { Type = this.argumentInfoType.GetAsSimpleArray() };
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
 		if (arguments != null)
 		{
 			int index;
 			for (index = 0; index < arguments.Length; index++)
 			{
-				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+				argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 			}
 		}
 		// A setter needs one more argument info at the end, for the value being assigned.
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 		if (name == null)
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.setIndexBinderType, new ExpressionNode[] { new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.setIndexBinderType, new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 		else
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.setMemberBinderType, new ExpressionNode[] { new ConstantExpression(context.Host.StringType, name), new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.setMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.StringType, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 	}
 
@@ -481,18 +485,18 @@ public class DynamicExpressionBuilder
 			return null;
 		}
 		ArrayExpression argumentInfos = new ArrayExpression() { Type = this.argumentInfoType.GetAsSimpleArray() };
-		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
+		argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, isStatic ? 33 : 0), new LiteralNode() }));
 		int index;
 		// There is no null check on arguments here, unlike the property paths, so callers must
 		// always pass an array, even an empty one.
 		for (index = 0; index < arguments.Length; index++)
 		{
-			argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantExpression(this.argumentInfoFlagsType, 0), new LiteralNode() }));
+			argumentInfos.Add(ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }));
 		}
 		// Without a name the target itself is called as a delegate through the invoke binder.
 		if (name == null)
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.invokeBinderType, new ExpressionNode[] { new ConstantExpression(this.callFlagsType, 0), new ParameterExpression(context.Method.Owner.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.invokeBinderType, new ExpressionNode[] { new ConstantInitializer(this.callFlagsType, 0), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 		else
 		{
@@ -505,14 +509,14 @@ public class DynamicExpressionBuilder
 				int typeIndex;
 				for (typeIndex = 0; typeIndex < typeArguments.Length; typeIndex++)
 				{
-					typeArgumentArray.Add(new ParameterExpression(typeArguments[typeIndex]));
+					typeArgumentArray.Add(new Prirara.Compiler.ParameterExpression(typeArguments[typeIndex]));
 				}
 			}
 			else
 			{
 				typeArgumentList = new LiteralNode();
 			}
-			return ExpressionHelper.BuildCallExpression(context, this.invokeMemberBinderType, new ExpressionNode[] { new ConstantExpression(this.callFlagsType, 0), new ConstantExpression(context.Host.StringType, name), new ParameterExpression(context.Method.Owner.SelfType), typeArgumentList, argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.invokeMemberBinderType, new ExpressionNode[] { new ConstantInitializer(this.callFlagsType, 0), new ConstantInitializer(context.Host.StringType, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), typeArgumentList, argumentInfos });
 		}
 	}
 }

@@ -7,6 +7,9 @@ using Core;
 using Prirara.Compiler;
 using ڄ;
 using ᅂ;
+using Metadata;
+using CodeModel;
+using BranoMex.Prirara.Compiler;
 
 internal static class TypeParser
 {
@@ -239,7 +242,7 @@ internal static class TypeParser
             }
             // After a missing semicolon, the parser tries to resynchronise at the next member
             // boundary before giving up, so a single error doesn't end the whole type section.
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonExpected) && !ParseHelpers.SkipToMemberBoundary(context))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected) && !ParseHelpers.SkipToMemberBoundary(context))
             {
                 return false;
             }
@@ -345,22 +348,22 @@ internal static class TypeParser
         {
             if (isSealed)
             {
-                context.Host.ReportError(context.Unit, OpCode.SealedOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplySealed, "");
                 context.Host.HasFatalError = true;
             }
             if (isStatic)
             {
-                context.Host.ReportError(context.Unit, OpCode.StaticOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyStatic, "");
                 context.Host.HasFatalError = true;
             }
             if (isAbstract)
             {
-                context.Host.ReportError(context.Unit, OpCode.AbstractOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyAbstract, "");
                 context.Host.HasFatalError = true;
             }
             if (isPartial)
             {
-                context.Host.ReportError(context.Unit, OpCode.PartialOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyPartial, "");
                 context.Host.HasFatalError = true;
             }
             if (isExtension && context.Unit.Tokenizer.Token != TokenKind.Record)
@@ -378,12 +381,12 @@ internal static class TypeParser
             {
                 if (!context.Unit.IsInterfaceSection)
                 {
-                    context.Host.ReportError(context.Unit, OpCode.PartialRequiresInterfaceSection, "");
+                    context.Host.ReportError(context.Unit, OpCode.PartialTypesOnlyAllowedInInterface, "");
                     context.Host.HasFatalError = true;
                 }
                 if (!(existingType is ClassSymbol))
                 {
-                    context.Host.ReportError(context.Unit, OpCode.PartialOnlyForClasses, "");
+                    context.Host.ReportError(context.Unit, OpCode.CannotApplyPartial, "");
                     context.Host.HasFatalError = true;
                 }
                 else
@@ -756,7 +759,7 @@ internal static class TypeParser
                         else
                         {
                             context.Host.HasFatalError = true;
-                            context.Host.ReportError(context.Unit, OpCode.SealedOnlyForClasses, "");
+                            context.Host.ReportError(context.Unit, OpCode.CannotApplySealed, "");
                         }
                     }
                 }
@@ -1147,7 +1150,7 @@ internal static class TypeParser
                                     // generic instance.
                                     if (result is GenericInstance)
                                     {
-                                        if (!GenericBinder.ValidateConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
+                                        if (!GenericBinder.CheckConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
                                         {
                                             return null;
                                         }
@@ -1257,7 +1260,7 @@ internal static class TypeParser
                                         }
                                         if (result is GenericInstance)
                                         {
-                                            if (!GenericBinder.ValidateConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
+                                            if (!GenericBinder.CheckConstraints(context.Unit, context.Unit, null, context.CurrentType, result as GenericInstance, (result as GenericInstance).GenericDefinition, (result as GenericInstance).TypeArguments))
                                             {
                                                 return null;
                                             }
@@ -1445,7 +1448,7 @@ internal static class TypeParser
                 EntryView element = setType.AddElement();
                 context.Unit.Tokenizer.FillPosition(element.Position);
                 element.SetName(context.Unit.Tokenizer.Text, context.Unit.Tokenizer.UpperText);
-                element.Visibility = Visibility.Public;
+                element.Visibility = MemberVisibility.Public;
                 context.Unit.Tokenizer.Next();
                 if (context.Unit.Tokenizer.Token == TokenKind.Equal)
                 {
@@ -1814,7 +1817,7 @@ internal static class TypeParser
     internal static ClassSymbol ParseMethodDeclaration(ScopeContext context, string[] names, ClassSymbol declaringType, string[] nestedInName, SourcePosition nestedInPosition)
     {
         ScopeContext outerContext = context;
-        Visibility visibility = Visibility.None;
+        Visibility visibility = MemberVisibility.None;
         bool isExtension = false, isSealed = false, isAbstract = false, isStatic = false, isPartial = false;
         bool more;
         do
@@ -1881,9 +1884,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
-                            visibility = Visibility.Private;
+                            visibility = MemberVisibility.Private;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1895,9 +1898,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
-                            visibility = Visibility.Public;
+                            visibility = MemberVisibility.Public;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1909,9 +1912,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
-                            visibility = Visibility.Protected;
+                            visibility = MemberVisibility.Protected;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1923,7 +1926,7 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == Visibility.None)
+                        if (visibility == MemberVisibility.None)
                         {
                             context.Unit.Tokenizer.Next();
                             // After "assembly", the words "or protected" or "and protected" select
@@ -1938,7 +1941,7 @@ internal static class TypeParser
                                     return null;
                                 }
                                 context.Unit.Tokenizer.Next();
-                                visibility = Visibility.AssemblyOrProtected;
+                                visibility = MemberVisibility.AssemblyOrProtected;
                             }
                             else
                             {
@@ -1951,11 +1954,11 @@ internal static class TypeParser
                                         return null;
                                     }
                                     context.Unit.Tokenizer.Next();
-                                    visibility = Visibility.AssemblyAndProtected;
+                                    visibility = MemberVisibility.AssemblyAndProtected;
                                 }
                                 else
                                 {
-                                    visibility = Visibility.Assembly;
+                                    visibility = MemberVisibility.Assembly;
                                 }
                             }
                             more = true;
@@ -1965,30 +1968,30 @@ internal static class TypeParser
                 }
             }
         } while (more);
-        if (visibility == Visibility.None)
+        if (visibility == MemberVisibility.None)
         {
-            visibility = Visibility.Public;
+            visibility = MemberVisibility.Public;
         }
         if (context.Unit.Tokenizer.Token != TokenKind.Class)
         {
             if (isSealed)
             {
-                context.Host.ReportError(context.Unit, OpCode.SealedOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplySealed, "");
                 context.Host.HasFatalError = true;
             }
             if (isStatic)
             {
-                context.Host.ReportError(context.Unit, OpCode.StaticOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyStatic, "");
                 context.Host.HasFatalError = true;
             }
             if (isAbstract)
             {
-                context.Host.ReportError(context.Unit, OpCode.AbstractOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyAbstract, "");
                 context.Host.HasFatalError = true;
             }
             if (isPartial)
             {
-                context.Host.ReportError(context.Unit, OpCode.PartialOnlyForClasses, "");
+                context.Host.ReportError(context.Unit, OpCode.CannotApplyPartial, "");
                 context.Host.HasFatalError = true;
             }
         }
@@ -2101,7 +2104,7 @@ internal static class TypeParser
                 if (isPartial && context.Unit.IsInterfaceSection == false)
                 {
                     context.Host.HasFatalError = true;
-                    context.Host.ReportError(context.Unit, OpCode.PartialRequiresInterfaceSection, "");
+                    context.Host.ReportError(context.Unit, OpCode.PartialTypesOnlyAllowedInInterface, "");
                 }
                 classType.Visibility = visibility;
                 classType.Unit = outerContext.Unit;
@@ -2144,7 +2147,7 @@ internal static class TypeParser
                 enumType.IsFlags = true;
             }
             context.Unit.Tokenizer.Next();
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.OpenParen, OpCode.OpenParenExpected))
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.OpenParen, OpCode.OpenRoundExpected))
             {
                 return null;
             }
@@ -2179,7 +2182,7 @@ internal static class TypeParser
         valueField.SetName("value__", "VALUE__");
         valueField.Sig = context.Host.Int32ValueType;
         valueField.IsStatic = false;
-        valueField.Visibility = Visibility.Public;
+        valueField.Visibility = MemberVisibility.Public;
         valueField.Sealed = true;
         valueField.Virtual = true;
         AttributeList attributes = new AttributeList();
@@ -2224,7 +2227,7 @@ internal static class TypeParser
             entry.Sig = enumType;
             entry.Attributes = value;
             context.Unit.Tokenizer.FillPosition(entry.Position);
-            entry.Visibility = Visibility.Public;
+            entry.Visibility = MemberVisibility.Public;
             entry.IsStatic = true;
             // Attributes apply only to the element that follows them. A fresh list is started
             // whenever one has been used.
@@ -2303,7 +2306,7 @@ internal static class TypeParser
         {
             return null;
         }
-        MethodDefinition method = MemberParser.ParseMethodOrOperator(context, false, true, Visibility.Public, delegateType, null);
+        MethodDefinition method = MemberParser.ParseMethodOrOperator(context, false, true, MemberVisibility.Public, delegateType, null);
         if (method == null)
         {
             return null;
@@ -2313,7 +2316,7 @@ internal static class TypeParser
         method = delegateType.AddConstructor();
         context.Unit.Tokenizer.FillPosition(method.Position);
         method.Kind = MethodKind2.Constructor;
-        method.Visibility = Visibility.Public;
+        method.Visibility = MemberVisibility.Public;
         method.Body = new BlockNode2((ElementBase2)null);
         SymbolDefinition parameter = method.Signature.AddParameter();
         parameter.Initialize("object", "OBJECT");
@@ -2321,7 +2324,7 @@ internal static class TypeParser
         parameter = method.Signature.AddParameter();
         parameter.Initialize("method", "METHOD");
         parameter.Type = context.Host.IntPtrType;
-        method = CompilerProject.AddMethod(delegateType, "BeginInvoke", "BEGININVOKE", MethodKind2.Normal, false, Visibility.Public);
+        method = CompilerProject.AddMethod(delegateType, "BeginInvoke", "BEGININVOKE", MethodKind2.Normal, false, MemberVisibility.Public);
         method.Body = new BlockNode2((ElementBase2)null);
         // BeginInvoke copies the signature of the first method and then appends the callback and
         // state parameters, so that method must be added first. EndInvoke takes the IAsyncResult
@@ -2331,7 +2334,7 @@ internal static class TypeParser
         CompilerProject.AddParameter(method, "callback", "CALLBACK", TypeResolver.LookupTypeInContext(context, "System.AsyncCallback", "SYSTEM.ASYNCCALLBACK", null), ParameterKind.Positional);
         CompilerProject.AddParameter(method, "object", "OBJECT", context.Host.UnknownType, ParameterKind.Positional);
         method.IsUnsafe = true;
-        method = CompilerProject.AddMethod(delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Normal, false, Visibility.Public);
+        method = CompilerProject.AddMethod(delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Normal, false, MemberVisibility.Public);
         method.Body = new BlockNode2((ElementBase2)null);
         CompilerProject.AddParameter(method, "result", "RESULT", TypeResolver.LookupTypeInContext(context, "System.IAsyncResult", "SYSTEM.IASYNCRESULT", null), ParameterKind.Positional);
         method.Signature.ReturnType = delegateType.MethodAt(0).Signature.ReturnType;

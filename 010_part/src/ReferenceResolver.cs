@@ -1,17 +1,21 @@
 using System;
 using System.Collections.Generic;
+using ڄ;
+using ᅂ;
+using CodeModel;
+using Metadata;
 
 internal class ResolutionState
 {
     private bool isResolved;
     
-    private TypeRef returnType;
+    private TypeReference returnType;
     
-    private TypeRef parameterType;
+    private TypeReference parameterType;
     
-    private TypeRef elementType;
+    private TypeReference elementType;
     
-    private TypeRef containerType;
+    private TypeReference containerType;
     
     private MethodSymbol methodSignature;
     
@@ -31,7 +35,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ReturnType
+    public TypeReference ReturnType
     {
         get
         {
@@ -43,7 +47,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ParameterType
+    public TypeReference ParameterType
     {
         get
         {
@@ -55,7 +59,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ElementType
+    public TypeReference ElementType
     {
         get
         {
@@ -67,7 +71,7 @@ internal class ResolutionState
         }
     }
     
-    public TypeRef ContainerType
+    public TypeReference ContainerType
     {
         get
         {
@@ -122,7 +126,7 @@ internal class ExpressionResolver
     {
     }
 
-    internal static ExpressionNode ResolveExpression(CompilerProject ascope, ScopeContext blockScope, ExpressionNode exp, TypeRef requireType)
+    internal static ExpressionNode ResolveExpression(CompilerProject ascope, ScopeContext blockScope, ExpressionNode exp, TypeReference requireType)
     {
         // Builds an anonymous method whose parameters and result type are copied from the target
         // delegate's INVOKE method, with its body being the single expression.
@@ -134,14 +138,14 @@ internal class ExpressionResolver
         scope.Kind = ContextKind.AnonymousMethod;
         scope.RuleSet = anonymousMethod;
         var methods = new MethodCollection();
-        requireType.GetMethods(MemberFilter.All, "INVOKE", methods);
+        requireType.GetMethods(TypeFindMethodsMask.All, "INVOKE", methods);
         var invokeMethod = methods.GetMethod(0);
         // Takes the first INVOKE overload, index 0, with no check that one exists.
-        anonymousMethod.MemberList.ResultType = ((OverloadResolver)ascope).InstantiateType(requireType, null, invokeMethod.Result.Type);
+        anonymousMethod.MemberList.ResultType = ((OverloadResolver)ascope).InstantiateGenerics(requireType, null, invokeMethod.Result.Type);
         for (var i = 0; i < invokeMethod.ParameterCount; i++)
         {
             var parameter = invokeMethod.GetParameter(i);
-            anonymousMethod.MemberList.Add(parameter.Location, parameter.Name, ((OverloadResolver)ascope).InstantiateType(requireType, null, parameter.Type), parameter.Kind);
+            anonymousMethod.MemberList.Add(parameter.Location, parameter.Name, ((OverloadResolver)ascope).InstantiateGenerics(requireType, null, parameter.Type), parameter.Modifier);
         }
 
         if (ReferenceResolver.ResolveValueRef(ascope, scope, ref exp) == false) return null;
@@ -159,21 +163,21 @@ internal class ExpressionResolver
         exp = anonymousMethod;
         return ResolveCall(ascope, blockScope, requireType, anonymousMethod, null, null);
     }
-    public static bool TryBindInvoke(CompilerProject ascope, ScopeContext blockScope, TypeRef contextType, TypeSymbol codeParameters, TypeRef containerType, System.Collections.Generic.IList<TypeRef> typeParameters)
+    public static bool TryBindInvoke(CompilerProject ascope, ScopeContext blockScope, TypeReference contextType, TypeSymbol codeParameters, TypeReference containerType, System.Collections.Generic.IList<TypeReference> typeParameters)
     {
         var declaringClass = (ClassSymbol)(blockScope.Method != null ? blockScope.Method.DeclaringType : blockScope.CurrentType);
         if (declaringClass is null || blockScope.Method is null)
         {
-            ascope.AddDiagnostic(codeParameters, ErrorCode.GenTypeMismatch, "");
+            ascope.AddDiagnostic(codeParameters, OpCode.GenTypeMismatch, "");
             return false;
         }
 
         // A generic instance compatible with StringBuilderType and having exactly one argument is
         // unwrapped to that argument before the Invoke method is looked up.
-        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.GenericArguments.Count == 1)
+        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
             contextType = contextType.GetGenInstParam(0);
 
-        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateType(containerType, typeParameters, contextType));
+        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateGenerics(containerType, typeParameters, contextType));
         // An abstract parameter list skips the count check: ResolveCall adds its parameters from
         // the Invoke method afterwards, so any count is accepted here.
         if (invokeMethod is null || invokeMethod.ParameterCount != codeParameters.MemberList.Count && !codeParameters.IsAbstract)
@@ -181,17 +185,17 @@ internal class ExpressionResolver
             ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
             return false;
         }
-        var token = ascope.InstantiateType(containerType, typeParameters, contextType);
-        var savedTypes = default(TypeRef[]);
+        var token = ascope.InstantiateGenerics(containerType, typeParameters, contextType);
+        var savedTypes = default(TypeReference[]);
         if (!codeParameters.IsStaticClass && !codeParameters.IsAbstract)
         {
-            savedTypes = new TypeRef[invokeMethod.ParameterCount];
+            savedTypes = new TypeReference[invokeMethod.ParameterCount];
             for (int i = 0; i < invokeMethod.ParameterCount; i++)
             {
                 var parameter = codeParameters.MemberList[i];
                 // Unspecified counts as Positional, so a parameter written with no modifier
                 // matches a plain Invoke parameter, while any other kind must match exactly.
-                if (invokeMethod.GetParameter(i).Kind != (parameter.Kind == ParameterKind.Unspecified ? ParameterKind.Positional : parameter.Kind))
+                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default ? ParameterMode.Positional : parameter.Modifier))
                 {
                     ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return false;
@@ -199,16 +203,16 @@ internal class ExpressionResolver
                 // The declared types are saved here so they can be put back after the body has
                 // been checked; a parameter without a declared type only borrows the delegate's
                 // type for this one check.
-                savedTypes[i] = parameter.DeclaredType;
+                savedTypes[i] = parameter.Type;
                 // A parameter with no declared type takes the matching Invoke parameter type,
                 // instantiated against the target delegate.
-                if (parameter.DeclaredType is null) parameter.DeclaredType = ascope.InstantiateType(token, invokeMethod.GetParameter(i).Type);
+                if (parameter.Type is null) parameter.Type = ascope.InstantiateGenerics(token, invokeMethod.GetParameter(i).Type);
             }
         }
         if (codeParameters.IsNested && ResolveBody(ascope, blockScope, codeParameters) == false) return false;
 
         var resultType = codeParameters.MemberList.ResultType;
-        var resultToken = ((OverloadResolver)ascope).InstantiateType(ascope.InstantiateType(containerType, typeParameters, contextType), null, invokeMethod.Result.Type);
+        var resultToken = ((OverloadResolver)ascope).InstantiateGenerics(ascope.InstantiateGenerics(containerType, typeParameters, contextType), null, invokeMethod.Result.Type);
         ascope.CheckResultType(resultToken, resultType, typeParameters);
 
         // savedTypes is null when the parameter loop was skipped (static-class or abstract
@@ -218,7 +222,7 @@ internal class ExpressionResolver
             {
                 // Puts back the declared types, including null for parameters that had none, so a
                 // later bind against another delegate type starts from the same state.
-                codeParameters.MemberList[i].DeclaredType = savedTypes[i];
+                codeParameters.MemberList[i].Type = savedTypes[i];
             }
         return true;
     }
@@ -249,7 +253,7 @@ internal class ExpressionResolver
 
         return !abort;
     }
-    public static ExpressionNode? ResolveCall(CompilerProject ascope, ScopeContext blockScope, TypeRef contextType, TypeSymbol codeParameters, TypeRef containerType, System.Collections.Generic.IList<TypeRef> typeParameters)
+    public static ExpressionNode? ResolveCall(CompilerProject ascope, ScopeContext blockScope, TypeReference contextType, TypeSymbol codeParameters, TypeReference containerType, System.Collections.Generic.IList<TypeReference> typeParameters)
     {
         // Hint is set only when empty, so an outer position given by the caller takes priority.
         if (blockScope.Hint is null) blockScope.Hint = codeParameters.Position;
@@ -258,12 +262,12 @@ internal class ExpressionResolver
         var declaringClass = (ClassSymbol)(blockScope.Method != null ? blockScope.Method.DeclaringType : blockScope.CurrentType);
         if (declaringClass is null || blockScope.Method is null)
         {
-            ascope.AddDiagnostic(codeParameters, ErrorCode.GenTypeMismatch, "");
+            ascope.AddDiagnostic(codeParameters, OpCode.GenTypeMismatch, "");
             return null;
         }
 
         var unwrapped = false;
-        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.GenericArguments.Count == 1)
+        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
         {
             unwrapped = true;
             contextType = contextType.GetGenInstParam(0);
@@ -277,13 +281,13 @@ internal class ExpressionResolver
             return codeParameters;
         }
 
-        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateType(containerType, typeParameters, contextType));
+        var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateGenerics(containerType, typeParameters, contextType));
         if (invokeMethod is null || invokeMethod.ParameterCount != codeParameters.MemberList.Count && !codeParameters.IsAbstract)
         {
             ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, "");
             return null;
         }
-        var token = ascope.InstantiateType(containerType, typeParameters, contextType);
+        var token = ascope.InstantiateGenerics(containerType, typeParameters, contextType);
 
         if (!codeParameters.IsStaticClass)
         {
@@ -293,18 +297,18 @@ internal class ExpressionResolver
                 // type, and the loop below then fills in that type.
                 for (int i = 0; i < invokeMethod.ParameterCount; i++)
                 {
-                    codeParameters.MemberList.Add(invokeMethod.GetParameter(i).Location, invokeMethod.GetParameter(i).Name, null, invokeMethod.GetParameter(i).Kind);
+                    codeParameters.MemberList.Add(invokeMethod.GetParameter(i).Location, invokeMethod.GetParameter(i).Name, null, invokeMethod.GetParameter(i).Modifier);
                 }
             }
             for (int i = 0; i < invokeMethod.ParameterCount; i++)
             {
                 var parameter = codeParameters.MemberList[i];
-                if (invokeMethod.GetParameter(i).Kind != (parameter.Kind == ParameterKind.Unspecified ? ParameterKind.Positional : parameter.Kind))
+                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default ? ParameterMode.Positional : parameter.Modifier))
                 {
                     ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return null;
                 }
-                if (parameter.DeclaredType is null) parameter.DeclaredType = ascope.InstantiateType(token, invokeMethod.GetParameter(i).Type);
+                if (parameter.Type is null) parameter.Type = ascope.InstantiateGenerics(token, invokeMethod.GetParameter(i).Type);
             }
         }
         // An unwrapped target is compiled as a delegate invoke; every other target is rewritten as
@@ -319,11 +323,11 @@ internal class TypeInferenceVisitor : ExpressionRewriter
 {
     private ScopeContext scope;
 
-    private TypeRef resultType;
+    private TypeReference resultType;
 
     private bool checkType;
 
-    public TypeRef? ResultType
+    public TypeReference? ResultType
     {
         get
         {
@@ -435,9 +439,9 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         }
         // After unwrapping, only TypeKind 1 is accepted as a condition; everything else reports a
         // mismatch against Boolean.
-        if (type == null || type.TypeKind != 1)
+        if (type == null || type.TypeCode != 1)
         {
-            this.scope.Host.AddDiagnostic(value, ErrorCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, value) + "|Boolean");
+            this.scope.Host.AddDiagnostic(value, OpCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, value) + "|Boolean");
             this.scope.Host.HasFatalError = true;
         }
         return value;
@@ -471,7 +475,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                     var initial = node.Declarations[i].Reference.Value.Value;
                     var original = this.ResolveValue(node.Declarations[i].Reference.Value.Value);
                     for (int j = 0; j < node.Count; j++)
-                        if (node[j].Kind == NodeKind.TAssignment && ((AssignNode)node[j]).Target == node.Declarations[i].Reference && ReferenceEquals(((AssignNode)node[j]).Source, initial))
+                        if (node[j].Kind == ElementType.TAssignment && ((AssignNode)node[j]).Target == node.Declarations[i].Reference && ReferenceEquals(((AssignNode)node[j]).Source, initial))
                         {
                             ((AssignNode)node[j]).Source = original;
                             break;
@@ -481,7 +485,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                     node.Declarations[i].Type = this.scope.Host.GetArgumentType(this.scope.Method, original);
                     if (node.Declarations[i].Type == null)
                     {
-                        this.scope.Host.AddDiagnostic(node.Declarations[i].Reference.Value.Value, ErrorCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, original) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COUnknownType);
+                        this.scope.Host.AddDiagnostic(node.Declarations[i].Reference.Value.Value, OpCode.GenTypeMismatchAssign, this.scope.Host.GetExpressionTypeName(this.scope.Method, original) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COUnknownType);
                         this.scope.Host.HasFatalError = true;
                     }
                     node.Declarations[i].Reference.Value.Type = node.Declarations[i].Type;
@@ -513,14 +517,14 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         var type = this.scope.Host.GetArgumentType(this.scope.Method, node.Right);
         if (type == null)
         {
-            this.scope.Host.AddDiagnostic(node.Condition, ErrorCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
+            this.scope.Host.AddDiagnostic(node.Condition, OpCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
             this.scope.Host.HasFatalError = true;
         }
         // Kind 203 is unwrapped to its SubType before the kind check.
-        if (type.TypeKind == 203)
+        if (type.TypeCode == 203)
             type = type.SubType;
 
-        switch (type.TypeKind)
+        switch (type.TypeCode)
         {
             case 2: break;
             case 3: break;
@@ -535,7 +539,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             case 12: break;
             case 203: break;
             default:
-                this.scope.Host.AddDiagnostic(node.Right, ErrorCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
+                this.scope.Host.AddDiagnostic(node.Right, OpCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
                 this.scope.Host.HasFatalError = true;
                 break;
         }
@@ -544,9 +548,9 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         if (node.Result != null)
         {
             type = this.scope.Host.GetArgumentType(this.scope.Method, node.Result);
-            if (type == null || Helpers.IsIntegerType(type.TypeKind) == false)
+            if (type == null || Helpers.IsIntegerKind(type.TypeCode) == false)
             {
-                this.scope.Host.AddDiagnostic(node.Result, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|Integer");
+                this.scope.Host.AddDiagnostic(node.Result, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|Integer");
                 this.scope.Host.HasFatalError = true;
             }
         }
@@ -569,7 +573,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         var type = this.scope.Host.GetArgumentType(this.scope.Method, node.Guard);
         if (type == null)
         {
-            this.scope.Host.AddDiagnostic(node.Guard, ErrorCode.GenTypeMismatch, "");
+            this.scope.Host.AddDiagnostic(node.Guard, OpCode.GenTypeMismatch, "");
             this.scope.Host.HasFatalError = true;
         }
         if (type.IsFuture)
@@ -585,7 +589,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         }
         else
         {
-            var sequence = ((OverloadResolver)this.scope.Host).InstantiateType(type, null, this.scope.Host.FindGenericInstance(this.scope.Host.SequenceType, type)) as GenericInstance;
+            var sequence = ((OverloadResolver)this.scope.Host).InstantiateGenerics(type, null, this.scope.Host.FindGenericInstance(this.scope.Host.SequenceType, type)) as GenericInstance;
             if (sequence != null)
             {
                 type = sequence.GenericArguments[0];
@@ -598,7 +602,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             }
             else
             {
-                this.scope.Host.AddDiagnostic(node.Guard, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|IEnumerable/IEnumerable<T>");
+                this.scope.Host.AddDiagnostic(node.Guard, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|IEnumerable/IEnumerable<T>");
                 this.scope.Host.HasFatalError = true;
             }
         }
@@ -624,7 +628,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         return node;
     }
 
-    public override ExceptItemNode VisitExceptItem(ExceptItemNode node)
+    public override ExceptItem VisitExceptItem(ExceptItem node)
     {
         var saved = this.scope;
         this.scope = this.scope.Derive();

@@ -747,8 +747,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		stream.Write(bytes, 0, bytes.Length);
 		// The body is built separately so its byte length can be written as a prefix before it.
 		MemoryStream body = new MemoryStream();
-		Helpers.WriteCompressedLength(body, aspect.Arguments.Count);
-		if (!this.WriteAttributes(aspect.Arguments, body)) {
+		Helpers.WriteCompressedLength(body, aspect.NamedArguments.Count);
+		if (!this.WriteAttributes(aspect.NamedArguments, body)) {
 			return false;
 		}
 		Helpers.WriteCompressedLength(stream, (int)body.Length);
@@ -1234,7 +1234,7 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 				}
 				leftType = this.GetArgumentType(context, binary.Left);
 				rightType = this.GetArgumentType(context, binary.Right);
-				if (leftType == null || rightType == null || !Helpers.IsIntegerKindCode(leftType.TypeCode) || !Helpers.IsIntegerKindCode(rightType.TypeCode)) {
+				if (leftType == null || rightType == null || !Helpers.IsIntegerKind(leftType.TypeCode) || !Helpers.IsIntegerKind(rightType.TypeCode)) {
 					return value;
 				}
 				this.AddRejection(binary, OpCode.IntegerDivision, "");

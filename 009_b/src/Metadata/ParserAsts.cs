@@ -14,15 +14,15 @@ public sealed class Rule_NewExpression : ParseNode {
     {
         // The leading keyword is consumed unchecked, so the caller must have already seen it as
         // the current token.
-        AddChild(new KeywordNode(Parser, Parser.NextToken));
+        AddChild(new KeywordNode(Parser, Parser.Current));
         // The parser enters this node only after the keyword is added, so the keyword belongs to
         // the node before scoping begins.
-        Parser.Enter(this);
+        Parser.Advance(this);
         identifier = new Identifier(Parser);
         AddChild(identifier);
         // The argument list is optional; Arguments stays null when no left parenthesis follows the
         // identifier.
-        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -79,22 +79,22 @@ public class Rule_IndexedElement : ParseNode {
         // The index identifier is parsed but never added as a child, so it reaches callers only
         // through Index.
         index = new Identifier(Parser);
-        if (Parser.CurrentToken() != Token.DescriptionType.LParen)
+        if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen)
         {
             // On a missing parenthesis the method returns early, leaving Element null.
-            RaiseParserException(Token.DescriptionType.LParen, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.OpenParen, MessageSeverity.Value1);
             return;
         }
-        AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+        AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
         element = ParseNode.ParseExpression(Parser);
-        if (Parser.CurrentToken() != Token.DescriptionType.RParen)
+        if (Parser.CurrentKind() != Tokens.TokenKind.CloseParen)
         {
             // Element is already set when the closing parenthesis is missing, so callers can see a
             // partial node.
-            RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
             return;
         }
-        AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+        AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
     }
 
     public Identifier Index
@@ -133,23 +133,23 @@ public sealed class Rule_NewArrayExpression : ParseNode {
 
     protected override void DoParse()
     {
-        AddChild(new KeywordNode(Parser, Parser.NextToken));
-        Parser.Enter(this);
+        AddChild(new KeywordNode(Parser, Parser.Current));
+        Parser.Advance(this);
         // Brackets stays null when no left bracket follows the keyword.
-        if (Parser.CurrentToken() == Token.DescriptionType.LBracket)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenBracket)
         {
             brackets = new BracketNode(Parser);
-            AddNodes(brackets);
+            AddAndAdvance(brackets);
         }
-        if (Parser.CurrentToken() == Token.DescriptionType.OfKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        if (Parser.CurrentKind() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
             // Without "of" parsing stops here, so Identifier and Arguments stay null.
-            RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.Of, MessageSeverity.Value1);
             return;
         }
         identifier = new Identifier(Parser);
         AddChild(identifier);
-        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -212,38 +212,38 @@ public sealed class Rule_ModifierExpression : ParseNode {
     {
         // Modifier is set only on the static and partial paths; the generic keyword path leaves it
         // at the enum default.
-        if (Parser.CurrentToken() == Token.DescriptionType.StaticKeyword)
+        if (Parser.CurrentKind() == Tokens.TokenKind.Static)
         {
-            AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            AddAndAdvance(new KeywordNode(Parser, Parser.Current));
             modifier = ModifierKind.Static;
             // After "static" the class keyword is required; after "partial" it is optional.
-            if (Parser.CurrentToken() == Token.DescriptionType.ClassKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+            if (Parser.CurrentKind() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
             {
-                RaiseParserException(Token.DescriptionType.ClassKeyword, ParserMessagesResources.Value1);
+                ReportExpected(Tokens.TokenKind.Class, MessageSeverity.Value1);
                 return;
             }
         }
-        else if (Parser.CurrentToken() == Token.DescriptionType.PartialKeyword)
+        else if (Parser.CurrentKind() == Tokens.TokenKind.Partial)
         {
-            AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            AddAndAdvance(new KeywordNode(Parser, Parser.Current));
             modifier = ModifierKind.Partial;
-            if (Parser.CurrentToken() == Token.DescriptionType.ClassKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken));
+            if (Parser.CurrentKind() == Tokens.TokenKind.Class) AddAndAdvance(new KeywordNode(Parser, Parser.Current));
         }
         else
         {
             // Only this path calls Parser.Enter, so static and partial forms are not entered as
             // scopes.
-            AddChild(new KeywordNode(Parser, Parser.NextToken));
-            Parser.Enter(this);
+            AddChild(new KeywordNode(Parser, Parser.Current));
+            Parser.Advance(this);
         }
-        if (Parser.CurrentToken() == Token.DescriptionType.OfKeyword) AddNodes(new KeywordNode(Parser, Parser.NextToken)); else
+        if (Parser.CurrentKind() == Tokens.TokenKind.Of) AddAndAdvance(new KeywordNode(Parser, Parser.Current)); else
         {
-            RaiseParserException(Token.DescriptionType.OfKeyword, ParserMessagesResources.Value1);
+            ReportExpected(Tokens.TokenKind.Of, MessageSeverity.Value1);
             return;
         }
         identifier = new Identifier(Parser);
         AddChild(identifier);
-        if (Parser.CurrentToken() == Token.DescriptionType.LParen)
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen)
         {
             arguments = new ArgumentList(Parser);
             AddChild(arguments);
@@ -312,13 +312,13 @@ public class Rule_MemberAccess : ParseNode {
         AddChild(target);
         // For a bracket the member is an index node and no operator token is consumed, so Operator
         // stays null.
-        if (Parser.CurrentToken() == Token.DescriptionType.LBracket) member = new IndexNode(Parser); else
+        if (Parser.CurrentKind() == Tokens.TokenKind.OpenBracket) member = new ArrayBounds(Parser); else
         {
             // Colon counts as member access only when the NoColonAccess option bit is clear;
             // otherwise it falls to the generic operator branch.
-            if (Parser.CurrentToken() == Token.DescriptionType.Colon && (Parser.Options & ParserOptions.NoColonAccess) == 0) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
-            else if (Parser.CurrentToken() == Token.DescriptionType.Period) operatorNode = AddNodes(new MemberAccessNode(Parser, Parser.NextToken));
-            else operatorNode = AddNodes(new OperatorNode(Parser, Parser.NextToken));
+            if (Parser.CurrentKind() == Tokens.TokenKind.Colon && (Parser.Flags & ParserState.DisableColon) == 0) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
+            else if (Parser.CurrentKind() == Tokens.TokenKind.Dot) operatorNode = AddAndAdvance(new MemberAccessNode(Parser, Parser.Current));
+            else operatorNode = AddAndAdvance(new OperatorNode(Parser, Parser.Current));
             member = new Designator(Parser);
         }
         AddChild(member);

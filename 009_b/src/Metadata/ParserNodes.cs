@@ -11,28 +11,28 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
     {
 
         // Consumes the opening token unchecked, so the caller must already be positioned on it.
-        DelimiterNode star = new DelimiterNode(Parser, Parser.NextToken);
+        ParenthesisNode star = new ParenthesisNode(Parser, Parser.Current);
 
         AddChild(star);
 
-        Parser.Enter(this);
+        Parser.Advance(this);
 
         inner = ParseNode.ParseExpression(Parser);
 
         AddChild(inner);
 
-        if (Parser.CurrentToken() == Token.DescriptionType.RParen) 
+        if (Parser.CurrentKind() == Tokens.TokenKind.CloseParen) 
         { 
-            DelimiterNode rightParen = new DelimiterNode(Parser, Parser.NextToken);
+            ParenthesisNode rightParen = new ParenthesisNode(Parser, Parser.Current);
 
-            AddNodes(rightParen);
+            AddAndAdvance(rightParen);
 
             // Each parenthesis lists the other as a child so a matching brace can be found from
             // either side.
             star.Children.Add(rightParen);
             rightParen.Children.Add(star);
         }
-        else RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+        else ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
         
     }
 
@@ -70,27 +70,27 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
     private Identifier identifier;
     private bool firstIsNot;
 
-    private static bool IsStatementKeyword(Token.DescriptionType kind)
+    private static bool IsStatementKeyword(Tokens.TokenKind kind)
     {
         switch (kind)
         {
-            case Token.DescriptionType.BeginKeyword:
-            case Token.DescriptionType.BreakKeyword:
-            case Token.DescriptionType.CaseKeyword:
-            case Token.DescriptionType.ContinueKeyword:
-            case Token.DescriptionType.ExitKeyword:
-            case Token.DescriptionType.ForKeyword:
-            case Token.DescriptionType.IfKeyword:
-            case Token.DescriptionType.InheritedKeyword:
-            case Token.DescriptionType.LockingKeyword:
-            case Token.DescriptionType.LoopKeyword:
-            case Token.DescriptionType.RaiseKeyword:
-            case Token.DescriptionType.RepeatKeyword:
-            case Token.DescriptionType.TryKeyword:
-            case Token.DescriptionType.UsingKeyword:
-            case Token.DescriptionType.WhileKeyword:
-            case Token.DescriptionType.WithKeyword:
-            case Token.DescriptionType.YieldKeyword:
+            case Tokens.TokenKind.Begin:
+            case Tokens.TokenKind.Break:
+            case Tokens.TokenKind.Case:
+            case Tokens.TokenKind.Continue:
+            case Tokens.TokenKind.Exit:
+            case Tokens.TokenKind.For:
+            case Tokens.TokenKind.If:
+            case Tokens.TokenKind.Inherited:
+            case Tokens.TokenKind.Locking:
+            case Tokens.TokenKind.Loop:
+            case Tokens.TokenKind.Raise:
+            case Tokens.TokenKind.Repeat:
+            case Tokens.TokenKind.Try:
+            case Tokens.TokenKind.Using:
+            case Tokens.TokenKind.While:
+            case Tokens.TokenKind.With:
+            case Tokens.TokenKind.Yield:
                 return true;
             default:
                 return false;
@@ -101,15 +101,15 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
     {
         // The prefix flag must be read before the keyword is consumed, since consuming moves to
         // the next token.
-        firstIsNot = Parser.CurrentToken() == Token.DescriptionType.NotKeyword;
+        firstIsNot = Parser.CurrentKind() == Tokens.TokenKind.Not;
 
-        AddChild(new KeywordNode(Parser, Parser.NextToken));
+        AddChild(new KeywordNode(Parser, Parser.Current));
 
-        Parser.Enter(this);
+        Parser.Advance(this);
 
         // A statement keyword right after the first keyword is parsed as a statement wrapper, and
         // the rule ends there.
-        if (IsStatementKeyword(Parser.CurrentToken()))
+        if (IsStatementKeyword(Parser.CurrentKind()))
         {
             firstExpression = new Rule_DereferenceOp(Parser);
 
@@ -122,11 +122,11 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         // parsing ends.
         if (firstIsNot)
         {
-            if (Parser.CurrentToken() == Token.DescriptionType.NilKeyword)
+            if (Parser.CurrentKind() == Tokens.TokenKind.Nil)
             {
-                AddChild(new KeywordNode(Parser, Parser.NextToken));
+                AddChild(new KeywordNode(Parser, Parser.Current));
 
-                Parser.Enter(this);
+                Parser.Advance(this);
             }
             else
             {
@@ -139,7 +139,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         }
 
         // A statement keyword may also follow "not nil", so it is checked again here.
-        if (IsStatementKeyword(Parser.CurrentToken()))
+        if (IsStatementKeyword(Parser.CurrentKind()))
         {
             firstExpression = new Rule_DereferenceOp(Parser);
 
@@ -147,7 +147,7 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
         }
         else
         {
-            if (Parser.CurrentToken() != Token.DescriptionType.LParen)
+            if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen)
             {
                 identifier = new Identifier(Parser);
 
@@ -156,23 +156,23 @@ public sealed class Rule_NilCoalescingOp : ParseNode {
 
             // With the prefix, a parenthesised expression is required; otherwise it is parsed only
             // if present.
-            if (Parser.CurrentToken() == Token.DescriptionType.LParen || firstIsNot)
+            if (Parser.CurrentKind() == Tokens.TokenKind.OpenParen || firstIsNot)
             {
-                if (Parser.CurrentToken() != Token.DescriptionType.LParen) {RaiseParserException(Token.DescriptionType.LParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentKind() != Tokens.TokenKind.OpenParen) {ReportExpected(Tokens.TokenKind.OpenParen, MessageSeverity.Value1);
 
                     return;}
 
-                AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+                AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
 
                 firstExpression = ParseNode.ParseExpression(Parser);
 
                 AddChild(firstExpression);
 
-                if (Parser.CurrentToken() != Token.DescriptionType.RParen) {RaiseParserException(Token.DescriptionType.RParen, ParserMessagesResources.Value1);
+                if (Parser.CurrentKind() != Tokens.TokenKind.CloseParen) {ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
 
                     return;}
 
-                AddNodes(new DelimiterNode(Parser, Parser.NextToken));
+                AddAndAdvance(new ParenthesisNode(Parser, Parser.Current));
             }
         }
     }

@@ -21,13 +21,13 @@ namespace a
 			// generic argument rather than on the wrapper. A generic parameter with no
 			// instantiation arguments becomes null and yields NotFound.
 			if (target is UnspecifiedType && target.SubType != null) target = target.SubType;
-			if (target is ArrayTypeWrapper) target = ((GenericTypeSymbol)(target as ArrayTypeWrapper)).TypeArguments[0];
-			if (target is GenericParameterType) if (target.GenInstParamCount == 0) target = null; else target = target.GetGenInstParam(0);
+			if (target is NullableType) target = ((GenericInstance)(target as NullableType)).TypeArguments[0];
+			if (target is FutureType) if (target.GenInstParamCount == 0) target = null; else target = target.GetGenInstParam(0);
 			if (target == null) return LookupOutcome.NotFound;
 
 			bool hasParameters = false;
 			SyntaxNode startNode = node;
-			AccessLevel access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, target);
+			TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Unit, target);
 			// A "new" keyword or a bare "." both map to the internal constructor name, which only
 			// the constructor branch below tests for, so ordinary member lookups for that name
 			// fall through to it.
@@ -52,7 +52,7 @@ namespace a
 					}
 					// The result is set before the null-type check, but that check replaces it
 					// with an error, so a typeless field never reports Found.
-					result = new TypeValue(InstantiateType(target, ((TypedSymbol)field).Type));
+					result = new TypeValue(InstantiateGenerics(target, ((TypedSymbol)field).Type));
 					node = node.NextSibling(true);
 					if (((TypedSymbol)field).Type == null)
 					{
@@ -76,7 +76,7 @@ namespace a
 						context.FoundSymbol = members.MemberAt(0);
 						context.FoundSymbolOwner = target;
 					}
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
 					// Indexer arguments are consumed only for properties with parameters; any
 					// argument that fails to evaluate stops the lookup as Failed with result
 					// holding that error.
@@ -86,17 +86,17 @@ namespace a
 						IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
 						for (int i = 0; i < indexer.Items.Count; i++)
 						{
-							result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+							result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 							if (result == null) result = new ErrorValue(indexer.Items[i]);
-							if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+							if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
 							args.AddArgument().Value = result;
 						}
 					}
-					bestMatchContext.State = context;
+					MatchContext.State = context;
 					// FindBestMatch narrows members in place to the overloads that fit args; an
 					// empty list afterwards means no overload matched. Hover data is set again
 					// here so it points at the chosen overload, not the first candidate.
-					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -113,7 +113,7 @@ namespace a
 					}
 					// The property type is taken from the accessor's result and instantiated
 					// against target so generic owners yield concrete types.
-					target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					node = node.NextSibling(true);
 					return LookupOutcome.Found;
@@ -130,13 +130,13 @@ namespace a
 					{
 						node = node.NextSibling(true);
 						target.GetEventProcs(access, name, EventProcKind.Raise, members);
-						if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+						if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 						ڄ.ArgumentList args = new ڄ.ArgumentList();
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -144,8 +144,8 @@ namespace a
 							args.AddArgument().Value = result;
 						}
 						node = node.NextSibling(true);
-						bestMatchContext.State = context;
-						FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+						MatchContext.State = context;
+						FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 						if (members.Count == 0)
 						{
 							result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -156,7 +156,7 @@ namespace a
 							context.FoundSymbol = members.MemberAt(0);
 							context.FoundSymbolOwner = target;
 						}
-						target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+						target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 						result = new TypeValue(target);
 						return LookupOutcome.Found;
 					}
@@ -164,7 +164,7 @@ namespace a
 					// the add procedure, i.e. the handler type. No overload matching is done here,
 					// so the first add procedure is used.
 					target.GetEventProcs(access, name, EventProcKind.Add, members);
-					bestMatchContext.State = context;
+					MatchContext.State = context;
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -177,7 +177,7 @@ namespace a
 						EventSymbol eventSymbol = target.GetEventForMethod(members.MemberAt(0));
 						if (eventSymbol != null) context.FoundSymbol = eventSymbol;
 					}
-					target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
+					target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
 					result = new TypeValue(target);
 					node = node.NextSibling(true);
 					return LookupOutcome.Found;
@@ -212,11 +212,11 @@ namespace a
 							result = typeError;
 							return LookupOutcome.Failed;
 						}
-						if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
+						if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
 						args.GenericArguments = typeArgs;
 						node = node.NextSibling(true);
 					}
-					else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+					else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 					// A method without an argument list is still matched, with an empty argument
 					// set, so parameterless overloads resolve.
 					if (node is b.ArgumentList)
@@ -224,8 +224,8 @@ namespace a
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -234,8 +234,8 @@ namespace a
 						}
 						node = node.NextSibling(true);
 					}
-					bestMatchContext.State = context;
-					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					MatchContext.State = context;
+					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -248,7 +248,7 @@ namespace a
 					}
 					// The return type is instantiated with both the owner's and the explicit
 					// method generic arguments.
-					target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					return LookupOutcome.Found;
 				}
@@ -278,9 +278,9 @@ namespace a
 					// instantiated) are prepended, so the nested candidate must declare owner plus
 					// explicit parameters. Example: Outer<T>.Inner<U> needs a candidate with 2
 					// generic parameters for typeArgs [T, U].
-					if (target is GenericTypeSymbol)
+					if (target is GenericInstance)
 					{
-						GenericTypeSymbol genericOwner = target as GenericTypeSymbol;
+						GenericInstance genericOwner = target as GenericInstance;
 						for (int i = 0; i < genericOwner.TypeArguments.Count; i++)
 							typeArgs.Insert(i, genericOwner.TypeArguments[i]);
 					}
@@ -322,12 +322,12 @@ namespace a
 				}
 				// A non-generic nested type inside a generic owner still inherits the owner's
 				// parameters, so it is built with those arguments alone.
-				if (target.GenericParamCount != 0 || target is GenericTypeSymbol)
+				if (target.GenericParamCount != 0 || target is GenericInstance)
 				{
 					List<TypeReference> typeArgs = new List<TypeReference>();
-					if (target is GenericTypeSymbol)
+					if (target is GenericInstance)
 					{
-						GenericTypeSymbol genericOwner = target as GenericTypeSymbol;
+						GenericInstance genericOwner = target as GenericInstance;
 						for (int i = 0; i < genericOwner.TypeArguments.Count; i++)
 							typeArgs.Add(genericOwner.TypeArguments[i]);
 					}
@@ -360,7 +360,7 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+				if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 				if (node is b.ArgumentList)
 				{
 					bool hasError = false;
@@ -379,12 +379,12 @@ namespace a
 								hasError = true;
 							}
 							if (argumentList.Labels[i].Contains(context.Caret.Node.GetStartPoint())) completionHandled = true;
-							result = EvaluateExpression(context, argumentList.Labels[i].Value);
+							result = ResolveExpressionType(context, argumentList.Labels[i].Value);
 						}
 						else
 						{
-							result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ResolvedValueKind.Error)
+							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 							{
 								if (result == null) result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								// When an argument fails to evaluate and the caret is inside the
@@ -411,8 +411,8 @@ namespace a
 					if (hasError) return LookupOutcome.Failed;
 					node = node.NextSibling(true);
 				}
-				bestMatchContext.State = context;
-				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				MatchContext.State = context;
+				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					// startNode may be null here when the constructor was reached through a "."
@@ -442,7 +442,7 @@ namespace a
 				}
 				// Same rule as instance fields: a typeless static field ends as Failed despite the
 				// result set just before.
-				result = new TypeValue(InstantiateType(target, ((TypedSymbol)field).Type));
+				result = new TypeValue(InstantiateGenerics(target, ((TypedSymbol)field).Type));
 				node = node.NextSibling(true);
 				if (((TypedSymbol)field).Type == null)
 				{
@@ -488,21 +488,21 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
+				if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, nextNode as IndexerArgumentsNode, members, false);
 				if (hasParameters && nextNode is IndexerArgumentsNode)
 				{
 					node = nextNode;
 					IndexerArgumentsNode indexer = nextNode as IndexerArgumentsNode;
 					for (int i = 0; i < indexer.Items.Count; i++)
 					{
-						result = EvaluateExpression(context, indexer.Items[i] as ParseNode);
+						result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 						if (result == null) result = new ErrorValue(indexer.Items[i]);
-						if (result.ValueKind == ResolvedValueKind.Error) return LookupOutcome.Failed;
+						if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
 						args.AddArgument().Value = result;
 					}
 				}
-				bestMatchContext.State = context;
-				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				MatchContext.State = context;
+				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					// Unlike the other branches, the error text comes from node, which at this
@@ -517,7 +517,7 @@ namespace a
 					PropertySymbol property = target.GetPropertyForMethod(members.MemberAt(0));
 					if (property != null) context.FoundSymbol = property;
 				}
-				target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+				target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 				result = new TypeValue(target);
 				node = node.NextSibling(true);
 				return LookupOutcome.Found;
@@ -531,13 +531,13 @@ namespace a
 				{
 					node = node.NextSibling(true);
 					target.GetStaticEventProcs(access, name, EventProcKind.Raise, members);
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 					ڄ.ArgumentList args = new ڄ.ArgumentList();
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
-						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;
@@ -545,8 +545,8 @@ namespace a
 						args.AddArgument().Value = result;
 					}
 					node = node.NextSibling(true);
-					bestMatchContext.State = context;
-					FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+					MatchContext.State = context;
+					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -557,12 +557,12 @@ namespace a
 						context.FoundSymbol = members.MemberAt(0);
 						context.FoundSymbolOwner = target;
 					}
-					target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+					target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 					result = new TypeValue(target);
 					return LookupOutcome.Found;
 				}
 				target.GetStaticEventProcs(access, name, EventProcKind.Add, members);
-				bestMatchContext.State = context;
+				MatchContext.State = context;
 				if (members.Count == 0)
 				{
 					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -577,7 +577,7 @@ namespace a
 				}
 				// Static event used as a value: typed by the handler parameter of its add
 				// procedure.
-				target = InstantiateType(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
+				target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
 				result = new TypeValue(target);
 				node = node.NextSibling(true);
 				return LookupOutcome.Found;
@@ -609,18 +609,18 @@ namespace a
 						result = typeError;
 						return LookupOutcome.Failed;
 					}
-					if (context.ParameterInfo != null) CollectParameterInfo(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
 					args.GenericArguments = typeArgs;
 					node = node.NextSibling(true);
 				}
-				else if (context.ParameterInfo != null) CollectParameterInfo(target, context, null, null, node as b.ArgumentList, members, false);
+				else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
 				if (node is b.ArgumentList)
 				{
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
-						result = EvaluateExpression(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ResolvedValueKind.Error)
+						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
+						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;
@@ -629,8 +629,8 @@ namespace a
 					}
 					node = node.NextSibling(true);
 				}
-				bestMatchContext.State = context;
-				FindBestMatch((Binder)null, name, (MatchContext)bestMatchContext, target, members, args);
+				MatchContext.State = context;
+				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -641,7 +641,7 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				target = InstantiateType(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
+				target = InstantiateGenerics(target, (IList<TypeReference>)args.GenericArguments, ((MethodSymbol)members.MemberAt(0)).Result.Type);
 				result = new TypeValue(target);
 				return LookupOutcome.Found;
 			}

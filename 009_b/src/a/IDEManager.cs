@@ -141,17 +141,17 @@ namespace a {
         return "<unknown type>";
       if (aType is SequenceType)
         return "sequence of " + GetTypeName(((SequenceType)aType).ElementType);
-      if (aType is ArrayTypeWrapper)
-        return "nullable " + GetTypeName(((ArrayTypeWrapper)aType).ElementType);
-      if (aType is GenericParameterType)
-        return "future " + GetTypeName(((GenericParameterType)aType).ElementType);
+      if (aType is NullableType)
+        return "nullable " + GetTypeName(((NullableType)aType).ElementType);
+      if (aType is FutureType)
+        return "future " + GetTypeName(((FutureType)aType).ElementType);
       if (aType is UnspecifiedType)
         return "<untyped var>";
       if (aType is CompilerDirective)
         return aType.Name;
 
       String l_result;
-      var l_generic = aType as GenericTypeSymbol;
+      var l_generic = aType as GenericInstance;
       if (l_generic != null) {
         l_result = GetTypeName(l_generic.GenericType, false) + "<";
         for (var i = 0; i < l_generic.TypeArguments.Count; i++) {
@@ -255,7 +255,7 @@ namespace a {
           if (i > 0)
             l_builder.Append(',');
           // Parameter types are instantiated against the declaring type before naming.
-          l_builder.Append(GetTypeName(base.InstantiateType(aProperty.DeclaringType, l_param.ParameterType)));
+          l_builder.Append(GetTypeName(base.InstantiateGenerics(aProperty.DeclaringType, l_param.ParameterType)));
         }
         l_builder.Append(')');
       }
@@ -270,7 +270,7 @@ namespace a {
 
       aValues = new ڄ.ExpressionNode[aElement.Labels.Count];
       for (var i = 0; i < aElement.Labels.Count; i++) {
-        aValues[i] = Evaluate(aContext, aElement.Labels[i].Expression);
+        aValues[i] = ResolveExpressionType(aContext, aElement.Labels[i].Expression);
         // Stops at the first label that fails. aError may then be null if Evaluate returned null.
         if (aValues[i] == null || aValues[i].ValueKind == ValueKind.Error) {
           aError = aValues[i];
@@ -308,7 +308,7 @@ namespace a {
         } else if (!aFullName.StartsWith(aReferenceSoFar, StringComparison.InvariantCulture) || aFullName.LastIndexOf('.') > lDot)
           return;
 
-        CompletionListItem l_item = null;
+        b.TyperefMessage l_item = null;
         if (aReferenceSoFar.Length == 0) {
           var l_dot = aName.LastIndexOf('.');
           if (l_dot != -1) {
@@ -326,19 +326,19 @@ namespace a {
 
         switch (aKind) {
           case CompletionKind.Class:
-            l_item = new CompletionListItem(Operator.Value0, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value0, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Enumeration:
-            l_item = new CompletionListItem(Operator.Value18, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value18, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Interface:
-            l_item = new CompletionListItem(Operator.Value48, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value48, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Record:
-            l_item = new CompletionListItem(Operator.Value108, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Value108, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Namespace:
-            l_item = new CompletionListItem(Operator.Namespace, aName + aSuffix, owner, null);
+            l_item = new b.TyperefMessage(Operator.Namespace, aName + aSuffix, owner, null);
             break;
         }
 

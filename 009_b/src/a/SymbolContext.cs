@@ -8,7 +8,7 @@ namespace a
     /// <summary>
     /// Mutable bag of state for one completion request.
     /// </summary>
-    public class SymbolContext
+    public partial class SymbolContext
     {
         private CompletionMode fKind;
         private SourcePosition fPosition;
@@ -48,14 +48,14 @@ namespace a
             fDocument = other.fDocument;
         }
 
-        public static AccessLevel GetAccessLevel(TypeReference fromType, CodeDocument document, TypeReference targetType)
+        public static TypeFindMethodsMask GetAccessLevel(TypeReference fromType, CodeDocument document, TypeReference targetType)
         {
             // With no originating type, for example at file level, only public members are
             // reachable.
             if (fromType == null)
-                return AccessLevel.Public;
+                return TypeFindMethodsMask.None;
             else
-                return TypeUtils.GetAccessLevel(fromType, targetType, true);
+                return ڄ.Helpers.GetTypeRelation(fromType, targetType, true);
         }
 
         public static bool IsTypeAccessible(TypeReference fromType, CodeDocument document, TypeReference targetType)
@@ -68,7 +68,7 @@ namespace a
             {
                 if (!IsTypeAccessible(fromType, document, nestedIn))
                     return false;
-                if (!TypeUtils.IsAccessible(nestedIn.NestedAccess, GetAccessLevel(fromType, document, targetType)))
+                if (!ڄ.Helpers.IsAccessible(nestedIn.NestedAccess, GetAccessLevel(fromType, document, targetType)))
                     return false;
                 return true;
             }
@@ -221,7 +221,7 @@ namespace a
     /// Doubly linked node in the chain of syntax nodes around the caret; links are not kept
     /// consistent automatically.
     /// </summary>
-    public class ChainLink
+    public partial class ChainLink
     {
         private SyntaxNode fNode;
         private ChainLink fNext;

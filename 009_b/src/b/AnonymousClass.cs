@@ -61,7 +61,7 @@ namespace b {
       if (i <= last) {
         last++;
         do  {
-          this.members[i] = new AnonymousClassMember(this, names[i], ڄ.NameUtils.NormalizeName(names[i]), types[i]);
+          this.members[i] = new AnonymousClassMember(this, names[i], ڄ.Helpers.ToUpperFast(names[i]), types[i]);
           i++;
         } while (i != last);
       }
@@ -94,7 +94,7 @@ namespace b {
         count = 0;
       }
       // The new member always goes in the last slot, which is index 0 when baseClass is null.
-      target[count - 1] = new AnonymousClassMember(this, memberName, ڄ.NameUtils.NormalizeName(memberName), memberType);
+      target[count - 1] = new AnonymousClassMember(this, memberName, ڄ.Helpers.ToUpperFast(memberName), memberType);
       return;
     }
 
@@ -102,7 +102,7 @@ namespace b {
       return false;
     }
 
-    public override bool HasVar(ڄ.AccessLevel scope, string name) {
+    public override bool HasVar(ڄ.TypeFindMethodsMask scope, string name) {
       return this.GetVar(scope, name) != null;
     }
 
@@ -110,9 +110,9 @@ namespace b {
     /// Compares the hash first as a cheap filter, then the normalized name; name is compared
     /// against UpperName as passed, so callers should pass it already normalized.
     /// </summary>
-    public override ڄ.IVariable GetVar(ڄ.AccessLevel scope, string name) {
-      int nameHash = ڄ.NameUtils.HashName(name);
-      ڄ.IVariable result = default(ڄ.IVariable);
+    public override ڄ.FieldSymbol GetVar(ڄ.TypeFindMethodsMask scope, string name) {
+      int nameHash = ڄ.Helpers.GetStringHash(name);
+      ڄ.FieldSymbol result = default(ڄ.FieldSymbol);
       int last = this.members.Length - 1;
       int i;
       i = 0;

@@ -18,7 +18,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			AddChild(modifiers);
 			// The optional ": T" form records an explicit element type as Name; without a colon
 			// Name stays null.
@@ -29,11 +29,11 @@ namespace b
 			}
 
 			if (Parser.PeekKind() != Tokens.TokenKind.In) {
-				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.In, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 
 			// Clauses are read only when the source expression parsed without errors, so a broken
@@ -161,37 +161,37 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			AddChild(modifiers);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.In) {
-				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.In, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.On) {
-				AddExpectedError(Tokens.TokenKind.On, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.On, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			onExpression = ParseNode.Parse(Parser);
+			onExpression = ParseNode.ParseExpression(Parser);
 			AddChild(onExpression);
 
 			if (Parser.PeekKind() != Tokens.TokenKind.EqualsKeyword) {
-				AddExpectedError(Tokens.TokenKind.EqualsKeyword, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.EqualsKeyword, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			equalsExpression = ParseNode.Parse(Parser);
+			equalsExpression = ParseNode.ParseExpression(Parser);
 			AddChild(equalsExpression);
 
 			// The into part is optional; IntoName stays null when it is absent.
 			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				intoName = new QualifiedName(Parser, QualifiedNameMode.Value0);
 				AddChild(intoName);
 			}
 		}
@@ -244,7 +244,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			AddChild(modifiers);
 			if (Parser.PeekKind() == Tokens.TokenKind.Colon) {
 				AddToken(new ColonNode(Parser, Parser.Current));
@@ -253,11 +253,11 @@ namespace b
 			}
 
 			if (Parser.PeekKind() != Tokens.TokenKind.In) {
-				AddExpectedError(Tokens.TokenKind.In, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.In, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 		}
 
@@ -296,7 +296,7 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			interfaceType = ParseNode.Parse(Parser);
+			interfaceType = ParseNode.ParseExpression(Parser);
 			AddChild(interfaceType);
 		}
 
@@ -327,14 +327,14 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			modifiers = new QualifiedName(Parser, QualifiedNameOptions.None);
+			modifiers = new QualifiedName(Parser, QualifiedNameMode.Value0);
 			// Without ':=' the clause ends with an error and Expression stays null.
 			if (Parser.PeekKind() != Tokens.TokenKind.Assign) {
-				AddExpectedError(Tokens.TokenKind.Assign, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.Assign, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new OperatorNode(Parser, Parser.Current));
-			expression = ParseNode.Parse(Parser);
+			expression = ParseNode.ParseExpression(Parser);
 			AddChild(expression);
 		}
 
@@ -368,13 +368,13 @@ namespace b
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			if (Parser.PeekKind() != Tokens.TokenKind.By) {
-				AddExpectedError(Tokens.TokenKind.By, ErrorPlacement.Value1);
+				ReportExpected(Tokens.TokenKind.By, MessageSeverity.Value1);
 				return;
 			}
 			AddToken(new KeywordNode(Parser, Parser.Current));
 			while (true) {
 				OrderByItem item = new OrderByItem();
-				item.ParamType = ParseNode.Parse(Parser);
+				item.ParamType = ParseNode.ParseExpression(Parser);
 				AddChild(item.ParamType);
 				parameters.Add(item);
 				// Asc is consumed but leaves Descending false, the same as giving no direction.
@@ -441,11 +441,11 @@ namespace b
 
 		protected override void DoParse() {
 			AddToken(new KeywordNode(Parser, Parser.Current));
-			valueType = ParseNode.Parse(Parser);
+			valueType = ParseNode.ParseExpression(Parser);
 			AddChild(valueType);
 			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				intoName = new QualifiedName(Parser, QualifiedNameMode.Value0);
 				AddChild(intoName);
 			}
 		}
@@ -487,31 +487,31 @@ namespace b
 			// In the "by" form Element stays null unless a select part follows.
 			if (Parser.PeekKind() == Tokens.TokenKind.By) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				expression = ParseNode.Parse(Parser);
+				expression = ParseNode.ParseExpression(Parser);
 				AddChild(expression);
 				if (Parser.PeekKind() == Tokens.TokenKind.Select) {
 					AddToken(new KeywordNode(Parser, Parser.Current));
-					element = ParseNode.Parse(Parser);
+					element = ParseNode.ParseExpression(Parser);
 					AddChild(element);
 				}
 			} else {
 				elementFirst = true;
-				element = ParseNode.Parse(Parser);
+				element = ParseNode.ParseExpression(Parser);
 				AddChild(element);
 				// The element-first form requires "by"; without it Expression stays null and into
 				// is not checked.
 				if (Parser.PeekKind() != Tokens.TokenKind.By) {
-					AddExpectedError(Tokens.TokenKind.By, ErrorPlacement.Value1);
+					ReportExpected(Tokens.TokenKind.By, MessageSeverity.Value1);
 					return;
 				}
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				expression = ParseNode.Parse(Parser);
+				expression = ParseNode.ParseExpression(Parser);
 				AddChild(expression);
 			}
 
 			if (Parser.PeekKind() == Tokens.TokenKind.Into) {
 				AddToken(new KeywordNode(Parser, Parser.Current));
-				intoName = new QualifiedName(Parser, QualifiedNameOptions.None);
+				intoName = new QualifiedName(Parser, QualifiedNameMode.Value0);
 				AddChild(intoName);
 			}
 		}
@@ -561,7 +561,7 @@ namespace b
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isConstant = true;
 			}
-			valueExpr = ParseNode.Parse(Parser);
+			valueExpr = ParseNode.ParseExpression(Parser);
 			AddChild(valueExpr);
 		}
 
@@ -601,7 +601,7 @@ namespace b
 				AddToken(new KeywordNode(Parser, Parser.Current));
 				isConstant = true;
 			}
-			typeName = ParseNode.Parse(Parser);
+			typeName = ParseNode.ParseExpression(Parser);
 			AddChild(typeName);
 		}
 

@@ -38,7 +38,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Colon) { Consume(new ColonNode(Reader, Reader.CurrentToken)); typeSpec = new IReturnReference(Reader); Add(typeSpec); }
 			if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken));
 			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new Statement(Reader); Add(body); }
-			else AddMessage(DiagnosticKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.__n77adafa3c417606db17952aa, MessageLevel.Value1);
+			else AttachNotification(MessageKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.__n77adafa3c417606db17952aa, MessageSeverity.Value1);
 		}
 		public AnonymousMethodExpression(TokenList reader) : base(reader) { }
 
@@ -100,8 +100,8 @@ namespace b
 				// declaration can resume. closingParen then stays null.
 				if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
 				{
-					AddExpectedError(Tokens.TokenKind.CloseParen, MessageLevel.Value1);
-					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.Value49, Tokens.TokenKind.Value51, Tokens.TokenKind.Value58, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
+					ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
+					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
 				Consume(new SemicolonNode(Reader, Reader.CurrentToken));
@@ -284,7 +284,7 @@ namespace b
 			QualifiedName name = new QualifiedName(Reader, 0);
 			// With no first name, the parameter stays empty with no type. Its keys are then "" and
 			// it adds nothing to the list keys.
-			if (name.IsMissing) { AddExpectedError(Tokens.TokenKind.Identifier, MessageLevel.Value1); return; }
+			if (name.IsMissing) { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
 			names.Add(name);
 			Add(name);
 			while (true)
@@ -302,7 +302,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Assign)
 			{
 				hasInitializer = true;
-				Consume(new AssignToken(Reader, Reader.CurrentToken));
+				Consume(new OperatorNode(Reader, Reader.CurrentToken));
 				initializer = ParseNode.ParseExpression(Reader);
 				Add(initializer);
 			}
@@ -365,12 +365,12 @@ namespace b
 					// When the type cannot be resolved, the written type text is used instead. The
 					// same type can then produce different keys depending on whether resolution
 					// succeeds.
-					if (symbol == null) typeName = ڄ.NameHelper.Normalize(typeSpec.GetString(false)); else
+					if (symbol == null) typeName = ڄ.Helpers.ToUpperFast(typeSpec.GetString(false)); else
 					{
 						// A generic type symbol is replaced by its SelfType before naming, so the
 						// key uses that type's name.
 						if (symbol is ڄ.GenericTypeSymbol) symbol = symbol.SelfType;
-						typeName = ڄ.NameHelper.Normalize(ڄ.OverloadResolver.GetTypeName(symbol));
+						typeName = ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
 					}
 				}
 				int index;
@@ -396,7 +396,7 @@ namespace b
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder("");
 				string typeName = "";
-				if (typeSpec != null) typeName = ڄ.NameHelper.Normalize(typeSpec.GetString(false));
+				if (typeSpec != null) typeName = ڄ.Helpers.ToUpperFast(typeSpec.GetString(false));
 				int index;
 				int last = names.Count - 1;
 				index = 0;
@@ -482,7 +482,7 @@ namespace b
 		/// </summary>
 		public AttributeNode FindAttribute(string name)
 		{
-			name = ڄ.NameHelper.Normalize(name); string alternateName;
+			name = ڄ.Helpers.ToUpperFast(name); string alternateName;
 			// The number 9 is the length of "attribute". The match against that literal relies on
 			// Normalize producing that spelling. A name that is exactly "attribute" yields an
 			// empty alternate name.
@@ -519,7 +519,7 @@ namespace b
 		/// </summary>
 		public AttributeNode[] FindAttributes(string name)
 		{
-			name = ڄ.NameHelper.Normalize(name);
+			name = ڄ.Helpers.ToUpperFast(name);
 			string alternateName;
 			if (name.EndsWith("attribute", System.StringComparison.InvariantCulture)) alternateName = name.Substring(0, name.Length - 9); else alternateName = name + "attribute";
 			string attributeName;
@@ -576,7 +576,7 @@ namespace b
 				else break;
 			}
 			if (Reader.PeekKind() == Tokens.TokenKind.CloseBracket) { BracketNode closingBracket = new BracketNode(Reader, Reader.CurrentToken); Consume(closingBracket); closingBracket.Matches.Add(openingBracket); openingBracket.Matches.Add(closingBracket); }
-			else { AddExpectedError(Tokens.TokenKind.CloseBracket, MessageLevel.Value1); return; }
+			else { ReportExpected(Tokens.TokenKind.CloseBracket, MessageSeverity.Value1); return; }
 		}
 
 		public AttributeSection() { }
@@ -611,7 +611,7 @@ namespace b
 				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
-				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
+				else { ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1); return; }
 			}
 			if (Reader.PeekKind() == Tokens.TokenKind.Value178)
 			{
@@ -621,13 +621,13 @@ namespace b
 				Add(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
-				else { AddExpectedError(Tokens.TokenKind.Colon, MessageLevel.Value1); return; }
+				else { ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1); return; }
 			}
 			// At a completion token the name is parsed even though it is not an identifier yet, so
 			// completion has a node to attach to.
 			if (Reader.CurrentToken.IsCompletionToken) { name = new QualifiedName(Reader, 0); Add(name); }
 			else if (Reader.PeekKind() == Tokens.TokenKind.Identifier) { name = new QualifiedName(Reader, 0); Consume(name); }
-			else { AddExpectedError(Tokens.TokenKind.Identifier, MessageLevel.Value1); return; }
+			else { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
 			if (Reader.PeekKind() == Tokens.TokenKind.OpenParen) { arguments = new AttributeArguments(Reader); Consume(arguments); }
 		}
 
@@ -670,7 +670,7 @@ namespace b
 						// expression is parsed again from its start.
 						position = Reader.Position; argumentName = default;
 						if (Reader.CurrentToken.IsCompletionToken || Reader.PeekKind() == Tokens.TokenKind.Identifier) argumentName = new QualifiedName(Reader, 0);
-						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Add(new AssignToken(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
+						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Add(new OperatorNode(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
 						else { Reader.Position = position; value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(value)); }
 						if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaNode(Reader, Reader.CurrentToken));
 						else
@@ -678,7 +678,7 @@ namespace b
 							// Without a comma, the argument list must end with ")". Otherwise it
 							// reports an error and returns without a closing parenthesis linked.
 							if (Reader.PeekKind() == Tokens.TokenKind.CloseParen) { closingParen = new ParenthesisNode(Reader, Reader.CurrentToken); Consume(closingParen); closingParen.Matches.Add(openingParen); openingParen.Matches.Add(closingParen); }
-							else { AddExpectedError(Tokens.TokenKind.CloseParen, MessageLevel.Value1); return; }
+							else { ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1); return; }
 							done = true;
 							break;
 						}
@@ -802,14 +802,14 @@ namespace b
 			if (header.GenericParams != null && header.GenericParams.ClosingToken != null && header.GenericParams.GetStartPoint().Line != ((TokenNode)header.GenericParams.ClosingToken).GetStartPoint().Line) lastVisibleNode = header.Name; else lastVisibleNode = header;
 			// Each of these two keywords completes the declaration with a trailing ";" and no
 			// body. The method returns before locals or a body are looked for.
-			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
-			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else AddExpectedError(Tokens.TokenKind.Semicolon, MessageLevel.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value88) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1); return; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Value124) { Consume(new KeywordNode(Reader, Reader.CurrentToken)); if (Reader.PeekKind() == Tokens.TokenKind.Semicolon) Consume(new SemicolonNode(Reader, Reader.CurrentToken)); else ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1); return; }
 			// Nested methods, var sections and const clauses may appear in any order and any
 			// number of times. The loop continues until the next token starts none of them.
 			bool found; do
 			{
 				found = false; Tokens.TokenKind kind = Reader.PeekKind();
-				if (kind == Tokens.TokenKind.Value51 || kind == Tokens.TokenKind.Value58 || kind == Tokens.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
+				if (kind == Tokens.TokenKind.Function || kind == Tokens.TokenKind.Procedure || kind == Tokens.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
 				else if (Reader.PeekKind() == Tokens.TokenKind.Var) { VariableDeclaration variable = new VariableDeclaration(Reader); Consume(variable); variables.Add(variable); found = true; }
 				else if (Reader.PeekKind() == Tokens.TokenKind.Const) { Clause clause = new Clause(Reader); Consume(clause); clauses.Add(clause); found = true; }
 			}
@@ -821,7 +821,7 @@ namespace b
 			// lastHiddenNode comes from the body, so it stays null when the begin block is
 			// missing.
 			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastNode; }
-			else AddExpectedError(Tokens.TokenKind.Begin, MessageLevel.Value1);
+			else ReportExpected(Tokens.TokenKind.Begin, MessageSeverity.Value1);
 		}
 		public bool HandlesToken(Tokens.TokenKind kind) => false;
 		/// <summary>

@@ -47,7 +47,7 @@ namespace b
         /// <summary>
         /// Climbs the parent links. The topmost node must be a CompilationUnit, or the cast throws.
         /// </summary>
-        private CompilationUnit GetRoot()
+        protected internal CompilationUnit GetRoot()
         {
             SyntaxNode self = this;
             while (self.fParent != null)
@@ -298,7 +298,7 @@ namespace b
                     GetLastChild().Add(new ListNode(Reader, Reader.Current));
                     break;
                 case TokenCategory.Value3:
-                    GetLastChild().Add(new QualifiedName(Reader, QualifiedNameKind.Value0));
+                    GetLastChild().Add(new QualifiedName(Reader, QualifiedNameMode.Value0));
                     break;
                 case TokenCategory.Value1:
                     GetLastChild().Add(new KeywordNode(Reader, Reader.Current));
@@ -385,21 +385,21 @@ namespace b
                 bool stop;
                 switch (kind)
                 {
-                    case TokenKind.Value48:
-                    case TokenKind.Value49:
+                    case TokenKind.Else:
+                    case TokenKind.End:
                     case TokenKind.For:
                     case TokenKind.If:
                     case TokenKind.Semicolon:
-                    case TokenKind.Value42:
-                    case TokenKind.Value67:
+                    case TokenKind.Begin:
+                    case TokenKind.Until:
                     case TokenKind.Value120:
                     case TokenKind.Repeat:
                     case TokenKind.Case:
                     case TokenKind.Value87:
-                    case TokenKind.Value71:
+                    case TokenKind.With:
                     case TokenKind.Value107:
                     case TokenKind.Value108:
-                    case TokenKind.Begin:
+                    case TokenKind.Value93:
                     case TokenKind.While:
                         stop = true;
                         break;
@@ -425,7 +425,7 @@ namespace b
         {
             switch (kind)
             {
-                case TokenKind.Value19:
+                case TokenKind.Equal:
                 case TokenKind.Value20:
                 case TokenKind.Value21:
                 case TokenKind.Value22:
@@ -437,15 +437,15 @@ namespace b
                 case TokenKind.Value28:
                 case TokenKind.Value82:
                 case TokenKind.Value83:
-                case TokenKind.Value41:
-                case TokenKind.Value57:
-                case TokenKind.Value72:
-                case TokenKind.Value54:
-                case TokenKind.Value45:
-                case TokenKind.Value62:
-                case TokenKind.Value63:
+                case TokenKind.And:
+                case TokenKind.Or:
+                case TokenKind.Xor:
+                case TokenKind.Mod:
+                case TokenKind.Div:
+                case TokenKind.Shl:
+                case TokenKind.Shr:
                 case TokenKind.Value154:
-                case TokenKind.Value53:
+                case TokenKind.In:
                     return true;
                 default:
                     return false;
@@ -514,11 +514,13 @@ namespace b
             return AddAndSync(child);
         }
         /// <summary>
-        /// Appends a child without moving the reader and returns it (AddChild).
+        /// Appends a child and moves the reader past it when it stands for one token
+        /// (AddAndSync): the enum declaration adds its keyword and parenthesis nodes this way and
+        /// reads the next token after each.
         /// </summary>
         protected internal SyntaxNode AddNode(SyntaxNode child)
         {
-            return AddChild(child);
+            return AddAndSync(child);
         }
         /// <summary>
         /// Appends the node read next and moves the reader past it when it stands for one token
@@ -558,7 +560,7 @@ namespace b
             else
             {
                 TokenKind kind = Reader.PeekKind();
-                result = (kind == TokenKind.Value48 | kind == TokenKind.Value49 | kind == TokenKind.Value67
+                result = (kind == TokenKind.Else | kind == TokenKind.End | kind == TokenKind.Until
                     | kind == TokenKind.Value87 | kind == TokenKind.Ensure | kind == TokenKind.Value120);
             }
             return result;
@@ -581,27 +583,48 @@ namespace b
                 ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
             return true;
         }
+        /// <summary>
+        /// Passes over the current token, which starts nothing the node knows: with addNode it is
+        /// kept in the tree as an expression token (ParseToken), so the editor still shows it.
+        /// </summary>
+        internal void SkipToken(bool addNode)
+        {
+            if (Reader.AtEnd)
+                return;
+            if (addNode)
+                ParseToken();
+            Reader.Next(this);
+        }
+        /// <summary>
+        /// Takes the ";" after a statement when one follows (a statement list's separator); does
+        /// nothing otherwise.
+        /// </summary>
+        internal void SkipSeparator()
+        {
+            if (Reader.PeekKind() == TokenKind.Semicolon)
+                AddAndSync(new SemicolonNode(Reader, Reader.Current));
+        }
         internal bool IsAtStatementEnd()
         {
             switch (Reader.PeekKind())
             {
-                case TokenKind.Value48:
-                case TokenKind.Value49:
+                case TokenKind.Else:
+                case TokenKind.End:
                 case TokenKind.For:
                 case TokenKind.If:
                 case TokenKind.Semicolon:
-                case TokenKind.Value17:
-                case TokenKind.Value15:
-                case TokenKind.Value42:
-                case TokenKind.Value67:
+                case TokenKind.CloseBracket:
+                case TokenKind.CloseParen:
+                case TokenKind.Begin:
+                case TokenKind.Until:
                 case TokenKind.Value120:
                 case TokenKind.Repeat:
                 case TokenKind.Case:
                 case TokenKind.Value87:
-                case TokenKind.Value71:
+                case TokenKind.With:
                 case TokenKind.Value107:
                 case TokenKind.Value108:
-                case TokenKind.Begin:
+                case TokenKind.Value93:
                 case TokenKind.While:
                     return true;
                 default:
@@ -612,7 +635,7 @@ namespace b
         {
             switch (Reader.PeekKind())
             {
-                case TokenKind.Value19:
+                case TokenKind.Equal:
                 case TokenKind.Value20:
                 case TokenKind.Value21:
                 case TokenKind.Value22:
@@ -622,19 +645,19 @@ namespace b
                 case TokenKind.Value26:
                 case TokenKind.Value27:
                 case TokenKind.Value28:
-                case TokenKind.Value62:
-                case TokenKind.Value63:
-                case TokenKind.Value65:
-                case TokenKind.Value13:
-                case TokenKind.Value41:
+                case TokenKind.Shl:
+                case TokenKind.Shr:
+                case TokenKind.To:
+                case TokenKind.Colon:
+                case TokenKind.And:
                 case TokenKind.Value82:
-                case TokenKind.Value45:
-                case TokenKind.Value47:
-                case TokenKind.Value53:
+                case TokenKind.Div:
+                case TokenKind.Downto:
+                case TokenKind.In:
                 case TokenKind.Value83:
-                case TokenKind.Value54:
-                case TokenKind.Value57:
-                case TokenKind.Value72:
+                case TokenKind.Mod:
+                case TokenKind.Or:
+                case TokenKind.Xor:
                     return true;
                 default:
                     return false;
@@ -806,44 +829,44 @@ namespace b
         public void ReportExpected(TokenKind expected, MessageSeverity severity = MessageSeverity.Value1)
         {
             string message = Resources.UnexpectedToken;
-            Errors.ErrorCode code = Errors.ErrorCode.Value123;
+            Metadata.OpCode code = (Metadata.OpCode)123;
             switch (expected)
             {
-                case TokenKind.Value9:
-                    code = Errors.ErrorCode.Value2;
+                case TokenKind.Identifier:
+                    code = Metadata.OpCode.IdentifierExpected;
                     break;
                 case TokenKind.Semicolon:
-                    code = Errors.ErrorCode.Value3;
+                    code = Metadata.OpCode.SemiColonExpected;
                     break;
-                case TokenKind.Value11:
-                    code = Errors.ErrorCode.Value18;
+                case TokenKind.Comma:
+                    code = Metadata.OpCode.CommaExpected;
                     break;
                 case TokenKind.Value12:
                     message = Resources.Token12Expected;
                     break;
-                case TokenKind.Value13:
-                    code = Errors.ErrorCode.Value8;
+                case TokenKind.Colon:
+                    code = Metadata.OpCode.ColonExpected;
                     break;
-                case TokenKind.Value14:
-                    code = Errors.ErrorCode.Value15;
+                case TokenKind.OpenParen:
+                    code = Metadata.OpCode.OpenRoundExpected;
                     break;
-                case TokenKind.Value15:
-                    code = Errors.ErrorCode.Value10;
+                case TokenKind.CloseParen:
+                    code = Metadata.OpCode.CloseRoundExpected;
                     break;
                 case TokenKind.OpenBracket:
-                    code = Errors.ErrorCode.Value205;
+                    code = (Metadata.OpCode)205;
                     break;
-                case TokenKind.Value17:
-                    code = Errors.ErrorCode.Value13;
+                case TokenKind.CloseBracket:
+                    code = Metadata.OpCode.CloseBlockExpected;
                     break;
                 case TokenKind.Value18:
-                    code = Errors.ErrorCode.Value54;
+                    code = (Metadata.OpCode)54;
                     break;
-                case TokenKind.Value19:
-                    code = Errors.ErrorCode.Value7;
+                case TokenKind.Equal:
+                    code = Metadata.OpCode.IsEqualExpected;
                     break;
                 case TokenKind.Value21:
-                    code = Errors.ErrorCode.Value146;
+                    code = (Metadata.OpCode)146;
                     break;
                 case TokenKind.Value39:
                     message = Resources.Token39Expected;
@@ -851,59 +874,59 @@ namespace b
                 case TokenKind.Value40:
                     message = Resources.Token40Expected;
                     break;
-                case TokenKind.Value42:
-                    code = Errors.ErrorCode.Value27;
+                case TokenKind.Begin:
+                    code = Metadata.OpCode.BeginExpected;
                     break;
                 case TokenKind.Value169:
-                    code = Errors.ErrorCode.Value226;
+                    code = (Metadata.OpCode)226;
                     break;
                 case TokenKind.Value76:
-                    code = Errors.ErrorCode.Value160;
+                    code = (Metadata.OpCode)160;
                     break;
                 case TokenKind.Value83:
-                    code = Errors.ErrorCode.Value159;
+                    code = (Metadata.OpCode)159;
                     break;
-                case TokenKind.Value53:
-                    code = Errors.ErrorCode.Value71;
+                case TokenKind.In:
+                    code = (Metadata.OpCode)71;
                     break;
                 case TokenKind.Value104:
-                    code = Errors.ErrorCode.Value238;
+                    code = (Metadata.OpCode)238;
                     break;
                 case TokenKind.Value75:
-                    code = Errors.ErrorCode.Value213;
+                    code = (Metadata.OpCode)213;
                     break;
-                case TokenKind.Value56:
-                    code = Errors.ErrorCode.Value14;
+                case TokenKind.Of:
+                    code = Metadata.OpCode.OfExpected;
                     break;
                 case TokenKind.Value36:
-                    code = Errors.ErrorCode.Value93;
+                    code = (Metadata.OpCode)93;
                     break;
                 case TokenKind.Value157:
-                    code = Errors.ErrorCode.Value222;
+                    code = (Metadata.OpCode)222;
                     break;
                 case TokenKind.Value100:
-                    code = Errors.ErrorCode.Value225;
+                    code = (Metadata.OpCode)225;
                     break;
-                case TokenKind.Value49:
-                    code = Errors.ErrorCode.Value24;
+                case TokenKind.End:
+                    code = Metadata.OpCode.EndExpected;
                     break;
-                case TokenKind.Value46:
-                    code = Errors.ErrorCode.Value22;
+                case TokenKind.Do:
+                    code = Metadata.OpCode.DoExpected;
                     break;
                 case TokenKind.Value80:
-                    code = Errors.ErrorCode.Value51;
+                    code = (Metadata.OpCode)51;
                     break;
-                case TokenKind.Value65:
-                    code = Errors.ErrorCode.Value21;
+                case TokenKind.To:
+                    code = Metadata.OpCode.ToExpected;
                     break;
-                case TokenKind.Value64:
-                    code = Errors.ErrorCode.Value23;
+                case TokenKind.Then:
+                    code = Metadata.OpCode.ThenExpected;
                     break;
             }
-            // Value123 marks "no specific code". In that case the message stays a resource string,
+            // 123 marks "no specific code". In that case the message stays a resource string,
             // either the general unexpected-token text or a per-token one.
-            if (code != Errors.ErrorCode.Value123)
-                message = new Errors.ErrorMessage(code).ShortMessageToString();
+            if (code != (Metadata.OpCode)123)
+                message = new global::ErrorMessage(code).ShortMessageToString();
             AttachNotification(MessageKind.Error, message, severity);
         }
         /// <summary>
@@ -1222,7 +1245,7 @@ namespace b
                 {
                     MethodDeclaration method = (MethodDeclaration)child;
                     MethodHeaderNode header = method.Header;
-                    if ((header.Kind != MethodKind.Value1 && header.Name.ShortName == normalized)
+                    if ((header.Kind != MethodKind.Value1 && header.Name.NormalizedQualifier == normalized)
                         || (header.Name.Qualifiers.Length == 0 && header.Name.Identifier == normalized)
                         || (header.Kind == MethodKind.Value1 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".create"))
                         || (header.Kind == MethodKind.Value2 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".finalize")))
@@ -1311,7 +1334,7 @@ namespace b
             else
             {
                 if (method.Header.Name != null)
-                    name = method.Header.Name.ShortName;
+                    name = method.Header.Name.NormalizedQualifier;
                 if (name.Length == 0)
                     return null;
             }
@@ -1422,7 +1445,7 @@ namespace b
                     return result;
                 node = node.PrevSibling(true);
             }
-            if (fLocation.Kind == TokenKind.Value68)
+            if (fLocation.Kind == TokenKind.Uses)
                 return result;
             node = this;
             while (node != null)

@@ -16,7 +16,7 @@ namespace b
         {
             Initialize(aParser, false);
             attributes.AddRange(aAttributes);
-            TypeName = aName;
+            NameNode = aName;
             if (aGenericParameters != null)
             {
                 GenericParameters = aGenericParameters;
@@ -24,14 +24,14 @@ namespace b
                 // The simple name carries the generic arity in the CLR form, for example "TList"
                 // with two type parameters gives "TList`2". The invariant number format keeps the
                 // digits the same under any culture.
-                simpleName = string.Concat(TypeName.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
             }
             AddChild(aName);
             if (aGenericParameters != null)
             {
                 GenericParameters = aGenericParameters;
                 AddChild(aGenericParameters);
-                simpleName = string.Concat(TypeName.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
             }
             if (aVisibility != null)
             {
@@ -42,8 +42,8 @@ namespace b
             AddChild(aEqualsToken);
             if (aModifier != null)
             {
-                Modifier = aModifier;
-                Modifier.IsTypeModifier = true;
+                Modifiers = aModifier;
+                Modifiers.IsTypeModifier = true;
                 AddChild(aModifier);
             }
             DoParse();
@@ -63,37 +63,37 @@ namespace b
             // "reference to" must be followed by function, method, procedure or delegate. The loop
             // does not check this keyword when the prefix is absent, and takes whatever token is
             // current as the keyword.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Reference)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Reference)
             {
                 // AddToken moves the scanner forward, since the next check reads the token after
                 // "reference".
-                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
-                if (Scanner.CurrentToken() != Tokens.TokenKind.To)
+                AddToken(new KeywordNode(Scanner, Scanner.Current));
+                if (Scanner.CurrentKind() != Tokens.TokenKind.To)
                 {
-                    ReportExpected(Tokens.TokenKind.To, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.To, MessageSeverity.Value1);
                     return;
                 }
-                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
-                token = Scanner.CurrentToken();
+                AddToken(new KeywordNode(Scanner, Scanner.Current));
+                token = Scanner.CurrentKind();
                 if (!(token == Tokens.TokenKind.Function || token == Tokens.TokenKind.Method || token == Tokens.TokenKind.Procedure || token == Tokens.TokenKind.Delegate))
                 {
-                    ReportExpected(Tokens.TokenKind.Method, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.Method, MessageSeverity.Value1);
                     return;
                 }
             }
             // AddChild does not move the scanner, so the explicit NextToken below is needed before
             // the parameter list check. Without it the keyword itself would be tested as the open
             // paren.
-            AddChild(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+            AddChild(new KeywordNode(Scanner, Scanner.Current));
             Scanner.NextToken(this);
-            if (Scanner.CurrentToken() == Tokens.TokenKind.OpenParen)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.OpenParen)
             {
                 _inner = new ParameterList(Scanner);
                 AddChild(_inner);
             }
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Colon)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Colon)
             {
-                AddToken(new TokenNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new TokenNode(Scanner, Scanner.Current));
                 // Attributes between the colon and the result type belong to the return value, so
                 // they go to IReturnReference and not to the type's own attribute list.
                 attributeList = ParseAttributes();
@@ -102,38 +102,38 @@ namespace b
             }
             // "of object" must be complete. A bare "of" reports an error and recovers, and the
             // rest of the declaration is not parsed.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Of)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Of)
             {
-                AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
-                if (Scanner.CurrentToken() == Tokens.TokenKind.Object)
-                    AddToken(new KeywordNode(Scanner, Scanner.CurrentTokenInfo));
+                AddToken(new KeywordNode(Scanner, Scanner.Current));
+                if (Scanner.CurrentKind() == Tokens.TokenKind.Object)
+                    AddToken(new KeywordNode(Scanner, Scanner.Current));
                 else
                 {
-                    ReportExpected(Tokens.TokenKind.Object, ErrorLevel.Value1);
+                    ReportExpected(Tokens.TokenKind.Object, MessageSeverity.Value1);
                     Recover(true);
                     return;
                 }
             }
             // Stdcall, cdecl and safecall are skipped without creating nodes, so they leave no
             // trace in the tree and change nothing in the members built from it.
-            token = Scanner.CurrentToken();
+            token = Scanner.CurrentKind();
             while (token == Tokens.TokenKind.Stdcall || token == Tokens.TokenKind.Cdecl || token == Tokens.TokenKind.Safecall)
             {
                 Scanner.Skip();
-                token = Scanner.CurrentToken();
+                token = Scanner.CurrentKind();
             }
             // The semicolon is required. Without it the parser recovers, and a following
             // deprecated directive is not read.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Semicolon)
-                AddToken(new SeparatorNode(Scanner, Scanner.CurrentTokenInfo));
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Semicolon)
+                AddToken(new SeparatorNode(Scanner, Scanner.Current));
             else
             {
-                ReportExpected(Tokens.TokenKind.Semicolon, ErrorLevel.Value1);
+                ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
                 Recover(true);
                 return;
             }
             // Deprecated is only recognised after the semicolon.
-            if (Scanner.CurrentToken() == Tokens.TokenKind.Deprecated)
+            if (Scanner.CurrentKind() == Tokens.TokenKind.Deprecated)
             {
                 Directive = new DirectiveNode(Scanner);
                 AddChild(Directive);
@@ -348,7 +348,7 @@ namespace a
             _declaration = aDeclaration;
             // Index returns this hash of the upper name. It is computed once, after the switch has
             // set _upperName.
-            _nameHash = ڄ.SymbolHelper.Hash(_upperName);
+            _nameHash = ڄ.Helpers.GetStringHash(_upperName);
             _owner = aOwner;
             _provider = aOwner.Resolver as CodeCompletionProvider;
             _document = aDocument;
@@ -495,9 +495,9 @@ namespace a
         /// Normalized again on every call rather than cached, and NameHash hashes that result each
         /// time.
         /// </summary>
-        public string UpperName { get { return ڄ.SymbolHelper.Normalize(_name); } }
+        public string UpperName { get { return ڄ.Helpers.ToUpperFast(_name); } }
 
-        public int NameHash { get { return ڄ.SymbolHelper.Hash(UpperName); } }
+        public int NameHash { get { return ڄ.Helpers.GetStringHash(UpperName); } }
 
         public ڄ.TypeReference DeclaredType { get { return _parameterType; } }
 
@@ -557,7 +557,7 @@ namespace a
             _provider = aProvider;
             // UpperName returns a constant, so it can be hashed here before any other field is
             // needed.
-            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
         public ڄ.IParameter GetParameter(int aIndex) { return null; }
@@ -638,7 +638,7 @@ namespace a
         {
             get
             {
-                if (_upperName == null) _upperName = ڄ.SymbolHelper.Normalize(AccessorName);
+                if (_upperName == null) _upperName = ڄ.Helpers.ToUpperFast(AccessorName);
                 return _upperName;
             }
         }
@@ -664,7 +664,7 @@ namespace a
             _owner = aOwner;
             // Must come after _propertyName is set. UpperName builds the accessor name from it,
             // and the result is cached on this first call.
-            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
         public bool IsExtension() { return false; }
@@ -803,7 +803,7 @@ namespace a
 
         public ڄ.TypeReference ValueType { get { return _valueType; } }
 
-        public string Text { get { return ڄ.SymbolHelper.GetTypeName(ValueType, true, true); } }
+        public string Text { get { return ڄ.OverloadResolver.GetTypeName(ValueType, true, true); } }
 
         public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
 
@@ -871,7 +871,7 @@ namespace a
         {
             _owner = aOwner;
             _provider = aProvider;
-            _nameHash = ڄ.SymbolHelper.Hash(UpperName);
+            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
         public ڄ.IParameter GetParameter(int aIndex) { return null; }
@@ -1037,8 +1037,8 @@ namespace a
             _provider = aProvider;
             // Name is read from the node here only. If the node's text changes later, UpperName
             // and Index keep the values computed now.
-            _upperName = ڄ.SymbolHelper.Normalize(Name);
-            _nameHash = ڄ.SymbolHelper.Hash(_upperName);
+            _upperName = ڄ.Helpers.ToUpperFast(Name);
+            _nameHash = ڄ.Helpers.GetStringHash(_upperName);
         }
 
         /// <summary>

@@ -96,12 +96,12 @@ namespace b
 		{
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddAndAdvance(m_name);
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
@@ -111,13 +111,13 @@ namespace b
 				AddChild(DataType);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Equal)
-				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
+				AddAndAdvance(new OperatorNode(Context, Context.CurrentToken));
 			else
 			{
-				ReportExpected(TokenKind.Equal, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Equal, MessageSeverity.Value1);
 				return;
 			}
-			m_expr = ParseNode.Parse(Context);
+			m_expr = ParseNode.ParseExpression(Context);
 			AddChild(m_expr);
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 			{
@@ -126,7 +126,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			// Loaded constants are registered here. In the other path the constant is only added
@@ -273,11 +273,11 @@ namespace b
 			// on the following line.
 			if (Context.CurrentToken.IsFirstOnLine)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddChild(m_name);
 			}
 			else if (Context.CurrentTokenKind() == TokenKind.Identifier)
-				m_name = AddAndAdvance(new QualifiedName(Context, NameKind.Declaration)) as QualifiedName;
+				m_name = AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default)) as QualifiedName;
 			else
 			{
 				ExpectAndRecover(TokenKind.Identifier);
@@ -302,8 +302,8 @@ namespace b
 						AddAndAdvance(close);
 						// The brackets are linked both ways so the editor can highlight the
 						// matching pair starting from either one.
-						close.MatchingNodes.AddChild(open);
-						open.MatchingNodes.AddChild(close);
+						close.Matches.Add(open);
+						open.Matches.Add(close);
 						break;
 					}
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -341,7 +341,7 @@ namespace b
 				// leave ReadExpression null while HasWrite and the read flag are still set.
 				if (kind != TokenKind.Write && kind != TokenKind.Semicolon && Array.IndexOf<TokenKind>(m_recoveryTokens, kind) == -1)
 				{
-					m_readExpr = ParseNode.Parse(Context);
+					m_readExpr = ParseNode.ParseExpression(Context);
 					AddChild(m_readExpr);
 				}
 				// A visibility word seen before "read" belongs to the read accessor. Clearing it
@@ -362,7 +362,7 @@ namespace b
 				kind = Context.CurrentTokenKind();
 				if (kind != TokenKind.Semicolon && Array.IndexOf<TokenKind>(m_recoveryTokens, kind) == -1)
 				{
-					m_writeExpr = ParseNode.Parse(Context);
+					m_writeExpr = ParseNode.ParseExpression(Context);
 					AddChild(m_writeExpr);
 				}
 				// This is the visibility found just before "write". If the read clause consumed
@@ -372,8 +372,8 @@ namespace b
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Assign)
 			{
-				AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
-				m_defaultValue = ParseNode.Parse(Context);
+				AddAndAdvance(new OperatorNode(Context, Context.CurrentToken));
+				m_defaultValue = ParseNode.ParseExpression(Context);
 				AddChild(m_defaultValue);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
@@ -383,7 +383,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			// Registration happens only after a full declaration ending in a semicolon. Any
@@ -421,8 +421,8 @@ namespace b
 		/// </summary>
 		public void ExpectAndRecover(TokenKind kind)
 		{
-			SkipTo(m_recoveryTokens, false);
-			GetRoot().ReportExpected(kind, ErrorLevel.None);
+			ParseUntil(m_recoveryTokens, false);
+			GetRoot().ReportExpected(kind, MessageSeverity.None);
 		}
 
 		// Properties
@@ -476,14 +476,14 @@ namespace b
 				// The flag is set only while one expression is parsed and cleared straight after,
 				// so later parsing is not affected by the invariants mode.
 				Context.Flags = Context.Flags | ParserState.InInvariants;
-				AddAndAdvance(ParseNode.Parse(Context));
+				AddAndAdvance(ParseNode.ParseExpression(Context));
 				Context.Flags = Context.Flags & ~ParserState.InInvariants;
 				// A colon after the expression introduces a second expression, the message for the
 				// invariant, and it is stored as an assignment-like node.
 				if (Context.CurrentTokenKind() == TokenKind.Colon)
 				{
-					AddAndAdvance(new AssignmentNode(Context, Context.CurrentToken));
-					AddAndAdvance(ParseNode.Parse(Context));
+					AddAndAdvance(new OperatorNode(Context, Context.CurrentToken));
+					AddAndAdvance(ParseNode.ParseExpression(Context));
 				}
 				if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 					AddAndAdvance(new SemicolonNode(Context, Context.CurrentToken));
@@ -491,7 +491,7 @@ namespace b
 				{
 					// A missing semicolon ends the whole section, because without a separator the
 					// start of the next invariant cannot be found.
-					ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 					break;
 				}
 			}
@@ -605,19 +605,19 @@ namespace b
 			Context.NextToken(this);
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				m_name = new QualifiedName(Context, NameKind.Declaration);
+				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddAndAdvance(m_name);
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
 				AddAndAdvance(new ColonNode(Context, Context.CurrentToken));
 			else
 			{
-				ReportExpected(TokenKind.Colon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Colon, MessageSeverity.Value1);
 				return;
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
@@ -627,7 +627,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 				return;
 			}
 			// "delegate" and the add/remove pair exclude each other. Either add or remove may
@@ -636,10 +636,10 @@ namespace b
 			{
 				AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 				if (Context.CurrentTokenKind() == TokenKind.Identifier)
-					AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+					AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 				else
 				{
-					ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 					return;
 				}
 			}
@@ -649,10 +649,10 @@ namespace b
 				{
 					AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 					if (Context.CurrentTokenKind() == TokenKind.Identifier)
-						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+						AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 					else
 					{
-						ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 						return;
 					}
 				}
@@ -660,10 +660,10 @@ namespace b
 				{
 					AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 					if (Context.CurrentTokenKind() == TokenKind.Identifier)
-						AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+						AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 					else
 					{
-						ReportExpected(TokenKind.Identifier, ErrorLevel.Value1);
+						ReportExpected(TokenKind.Identifier, MessageSeverity.Value1);
 						return;
 					}
 				}
@@ -675,13 +675,13 @@ namespace b
 			{
 				m_raiseVisibility = AddAndAdvance(new VisibilityNode(Context)) as VisibilityNode;
 				if (Context.CurrentTokenKind() != TokenKind.Raise)
-					ReportExpected(TokenKind.Raise, ErrorLevel.Value1);
+					ReportExpected(TokenKind.Raise, MessageSeverity.Value1);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Raise)
 			{
 				AddAndAdvance(new KeywordNode(Context, Context.CurrentToken));
 				if (Context.CurrentTokenKind() == TokenKind.Identifier)
-					AddAndAdvance(new QualifiedName(Context, NameKind.Declaration));
+					AddAndAdvance(new QualifiedName(Context, QualifiedNameMode.Default));
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 			{
@@ -690,7 +690,7 @@ namespace b
 			}
 			else
 			{
-				ReportExpected(TokenKind.Semicolon, ErrorLevel.Value1);
+				ReportExpected(TokenKind.Semicolon, MessageSeverity.Value1);
 				return;
 			}
 			RegisterMember(m_isLoading, MemberKind.Value2);
@@ -749,16 +749,16 @@ namespace b
 				case TokenKind.Ensure:
 					// "ensure" ends the body. The ensure section is stored on the owning method,
 					// and the "end" that follows is matched against "begin" here.
-					m_owner.Ensure = new EnsureBlock(Context);
+					m_owner.EnsureSection = new EnsureBlock(Context);
 					if (m_firstMember == null)
-						m_firstMember = m_owner.Ensure;
-					AddChild(m_owner.Ensure);
+						m_firstMember = m_owner.EnsureSection;
+					AddChild(m_owner.EnsureSection);
 					if (Context.CurrentTokenKind() == TokenKind.End)
 					{
 						end = new KeywordNode(Context, Context.CurrentToken);
 						AddAndAdvance(end);
-						end.MatchingNodes.AddChild(begin);
-						begin.MatchingNodes.AddChild(end);
+						end.MatchingKeywords.Add(begin);
+						begin.MatchingKeywords.Add(end);
 						if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 						{
 							m_endSemicolon = new SemicolonNode(Context, Context.CurrentToken);
@@ -776,8 +776,8 @@ namespace b
 					if (m_firstMember == null)
 						m_firstMember = end;
 					AddChild(end);
-					end.MatchingNodes.AddChild(begin);
-					begin.MatchingNodes.AddChild(end);
+					end.MatchingKeywords.Add(begin);
+					begin.MatchingKeywords.Add(end);
 					Context.NextToken(this);
 					if (Context.CurrentTokenKind() == TokenKind.Semicolon)
 					{
@@ -789,7 +789,7 @@ namespace b
 					finished = true;
 					break;
 				case TokenKind.Var:
-					member = new VarStatement(Context);
+					member = new LocalVarStatement(Context);
 					if (m_firstMember == null)
 						m_firstMember = member;
 					m_lastMember = member;
@@ -817,8 +817,8 @@ namespace b
 			// missing "end" or ";" produces a single error and not one for every following token.
 			if (missing != TokenKind.None)
 			{
-				SkipTo(new TokenKind[]{TokenKind.Method, TokenKind.Type, TokenKind.Var, TokenKind.Property, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator}, false);
-				GetRoot().ReportExpected(missing, ErrorLevel.None);
+				ParseUntil(new TokenKind[]{TokenKind.Method, TokenKind.Type, TokenKind.Var, TokenKind.Property, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator}, false);
+				GetRoot().ReportExpected(missing, MessageSeverity.None);
 			}
 		}
 
@@ -849,6 +849,14 @@ namespace Configuration
 		public string Category = "";
 		public string Description = "";
 		public string Comment = "";
+		/// <summary>The declaration to insert in the type (MemberInfo's DeclText).</summary>
+		public string Declaration = "";
+		/// <summary>The implementation to insert, a header with an empty body (MemberInfo's VirtualName).</summary>
+		public string Implementation = "";
+		/// <summary>The signature key the entry matches by, "@type:" per parameter (MemberInfo's LocalNames).</summary>
+		public string Signature = "";
+		/// <summary>The result type's name (MemberInfo's EntryID).</summary>
+		public string ResultType = "";
 
 		public ParseOptions()
 		{

@@ -15,6 +15,16 @@ namespace ڄ
         NullableValue, FuncValue, PointerValue, ConvertibleValue,
         Array, String, Lambda, Cast, Null, LocalVariable, Parameter, Index, Return,
         EventAccess, Indexer,
+        // x in [a, b] (Prirara.Compiler.MemberAccessExpression: Target, Member)
+        In,
+        // the capture analysis' marker of a value that ends an anonymous method's closure chain
+        AnonymousMethodDeadEnd,
+        // Kinds of their own for the code model's nodes that shared another node's kind: a named
+        // constant (Prirara.Compiler.ConstantValue), methodof (CallExpression), fieldof
+        // (AssignmentExpression), a chained comparison a < b < c (ConditionalExpression2); the
+        // printer's parts of a member chain (inherited, new, new class).
+        NamedConstant, MethodOf, FieldOf, ChainedComparison, Inherited, New, NewClass,
+        Between = ChainedComparison,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -34,6 +44,12 @@ namespace ڄ
         DelegateConstruction,
         Direct,
         Lifted,
+        // a property or event accessor call, an extension method call (the files' other names
+        // for these are aliases)
+        PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
+        PropertySet = PropertySetter, SetProperty = PropertySetter,
+        ExtensionMethod = Extension,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -57,13 +73,17 @@ namespace ڄ
             File = other.File;
             EndLine = other.EndLine;
             EndColumn = other.EndColumn;
+            StartOffset = other.StartOffset;
+            EndOffset = other.EndOffset;
+            MiddleLine = other.MiddleLine;
+            MiddleColumn = other.MiddleColumn;
         }
     }
 
     /// <summary>
     /// An expression of the compiler's model (callers also name it ᄿ).
     /// </summary>
-    public abstract class ExpressionNode : SourceLocation
+    public abstract partial class ExpressionNode : SourceLocation
     {
         private readonly SourcePosition position = new SourcePosition();
 
@@ -89,7 +109,7 @@ namespace ڄ
         public ExpressionNode Parent { get; set; }
     }
 
-    public class CallNode : ExpressionRef
+    public partial class CallNode : ExpressionRef
     {
         private readonly ArgumentList arguments;
 
@@ -122,7 +142,7 @@ namespace ڄ
     }
 
     /// <summary>A method named on a target (Target.MethodName), as in a delegate creation.</summary>
-    public class MethodCallNode : ExpressionNode
+    public partial class MethodCallNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.MethodAddress; } }
         public ExpressionNode Target { get; set; }
@@ -133,14 +153,14 @@ namespace ڄ
     }
 
     /// <summary>An inline array or set constructor [a, b, c..d].</summary>
-    public class ArrayExpression : TypedNode
+    public partial class ArrayExpression : TypedNode
     {
         private readonly List<ExpressionNode> items = new List<ExpressionNode>();
 
         public override ValueKind ValueKind { get { return ValueKind.InlineArray; } }
         public bool IsSetConstructor { get; set; }
         public int Count { get { return items.Count; } }
-        public ExpressionNode this[int index] { get { return items[index]; } }
+        public ExpressionNode this[int index] { get { return items[index]; } set { items[index] = value; } }
         public void Add(ExpressionNode item) { items.Add(item); }
         public void AddRange(IEnumerable<ExpressionNode> range) { items.AddRange(range); }
     }
@@ -160,13 +180,13 @@ namespace ڄ
         public ExpressionNode Inner { get; set; }
     }
 
-    public class TypeOfExpression : TypedNode
+    public partial class TypeOfExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.TypeOf; } }
     }
 
     /// <summary>The target of an assignment expression, with its declared (inline var) type.</summary>
-    public class AssignmentTarget : ExpressionNode
+    public partial class AssignmentTarget : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Assignment; } }
         public ExpressionNode Target { get; set; }
@@ -176,25 +196,35 @@ namespace ڄ
     }
 
     /// <summary>nil, or an empty instance placeholder; LiteralType is set once it is typed.</summary>
-    public class LiteralNode : ExpressionNode
+    public partial class LiteralNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Nil; } }
         public TypeReference LiteralType { get; set; }
     }
 
+    /// <summary>A captured value read through the closure's field for it (Field: the capture entry).</summary>
     public class AnonymousFieldValue : ExpressionNode
     {
+        public AnonymousFieldValue()
+        {
+        }
+
+        public AnonymousFieldValue(CodeModel.ScopeItem field)
+        {
+            Field = field;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.AnonymousField; } }
-        public AssignmentTarget Field { get; set; }
+        public CodeModel.ScopeItem Field { get; set; }
     }
 
-    public class BlockNode : ExpressionNode
+    public partial class BlockNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Statement; } }
         public ExpressionNode ResultExpression { get; set; }
     }
 
-    public class AssignOpNode : TypedNode
+    public partial class AssignOpNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.AssignOperator; } }
         public ExpressionNode Target { get; set; }
@@ -218,12 +248,25 @@ namespace ڄ
     /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
     public class ExpressionWrapper : ExpressionNode
     {
+        public ExpressionWrapper()
+        {
+        }
+
+        /// <summary>A use of the statement-declared variable (or shared temporary) target.</summary>
+        public ExpressionWrapper(CodeModel.ArgumentItem target)
+        {
+            Target = target;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
-        public WrappedVariable Target { get; set; }
+        public CodeModel.ArgumentItem Target { get; set; }
 
         /// <summary>The wrapped variable as the validator and the parsers read it (the same as Target).</summary>
-        public WrappedVariable Value { get { return Target; } set { Target = value; } }
-        public WrappedVariable Inner { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Value { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Inner { get { return Target; } set { Target = value; } }
+
+        /// <summary>The same as Target, as the printer names it.</summary>
+        public CodeModel.ArgumentItem Variable { get { return Target; } set { Target = value; } }
     }
 
     /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>
@@ -234,20 +277,9 @@ namespace ڄ
         Async,
     }
 
-    /// <summary>
-    /// The variable an ExpressionWrapper stands for: its type, its initial value, whether it may be
-    /// assigned and how its value is produced.
-    /// </summary>
-    public class WrappedVariable
-    {
-        public TypeReference Type { get; set; }
-        public ExpressionNode Value { get; set; }
-        public bool IsReadOnly { get; set; }
-        public MethodKind MethodKind { get; set; }
-    }
 
     /// <summary>a[i, j].</summary>
-    public class ArgumentsNode : ExpressionNode
+    public partial class ArgumentsNode : ExpressionNode
     {
         private readonly List<ExpressionNode> indexes = new List<ExpressionNode>();
 
@@ -255,9 +287,10 @@ namespace ڄ
         public ExpressionNode ArrayOperand { get; set; }
         public int Count { get { return indexes.Count; } }
         public void Add(ExpressionNode index) { indexes.Add(index); }
+        public ExpressionNode this[int index] { get { return indexes[index]; } set { indexes[index] = value; } }
     }
 
-    public class ConditionalExpression : TypedNode
+    public partial class ConditionalExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Conditional; } }
         public ExpressionNode Condition { get; set; }
@@ -266,7 +299,7 @@ namespace ڄ
     }
 
     /// <summary>A field of a field symbol; FieldType may name generic parameters of its owner.</summary>
-    public class FieldSymbol : MemberDefinition, SymbolOwner
+    public partial class FieldSymbol : MemberDefinition, SymbolOwner
     {
         MemberKind SymbolOwner.Accessibility { get { return this is ConstantSymbol ? MemberKind.Constant : MemberKind.Field; } }
 
@@ -284,7 +317,6 @@ namespace ڄ
     public class ConstantSymbol : FieldSymbol
     {
         /// <summary>The constant's declared type (the same as FieldType).</summary>
-        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
         public ConstantValue Value { get; set; }
     }
 
@@ -295,17 +327,26 @@ namespace ڄ
         Protected,
         Assembly,
         Public,
+        // the parsers' further values: no visibility written, "assembly and protected",
+        // "assembly or protected"
+        None,
+        AssemblyAndProtected,
+        AssemblyOrProtected,
+        // AspectBinding's names for the same values
+        Family = Protected,
+        FamilyOrAssembly = AssemblyOrProtected,
+        FamilyAndAssembly = AssemblyAndProtected,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
-    public class FieldAccessExpression : TypedNode
+    public partial class FieldAccessExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.FieldAccess; } }
         public FieldSymbol Field { get; set; }
     }
 
     /// <summary>instance.member for a field of an instance.</summary>
-    public class ParamRefNode : ExpressionRef
+    public partial class ParamRefNode : ExpressionRef
     {
         public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
         public ExpressionNode Instance { get; set; }
@@ -315,7 +356,7 @@ namespace ڄ
         public FieldSymbol Field { get { return Member; } set { Member = value; } }
     }
 
-    public class UnaryNode : TypedNode
+    public partial class UnaryNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Unary; } }
         public ExpressionNode Operand { get; set; }
@@ -350,7 +391,7 @@ namespace ڄ
     }
 
     /// <summary>The value of parameter Index of the current member.</summary>
-    public class ArgumentLoad : ExpressionNode
+    public partial class ArgumentLoad : ExpressionNode
     {
         public ArgumentLoad()
         {
@@ -391,14 +432,14 @@ namespace ڄ
     }
 
     /// <summary>new T[n].</summary>
-    public class ArrayAccessNode : TypedNode
+    public partial class ArrayAccessNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.NewArray; } }
         public ExpressionNode Length { get; set; }
     }
 
     /// <summary>A type named where a value is expected (T.Method).</summary>
-    public class LocalVariableExpression : TypedNode
+    public partial class LocalVariableExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.TypeName; } }
     }

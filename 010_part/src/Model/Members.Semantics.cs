@@ -8,6 +8,9 @@ namespace ڄ
         /// <summary>The name upper-cased, as lookups key it.</summary>
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The access the method is declared with.</summary>
+        public AccessLevel Visibility { get; set; }
+
         /// <summary>An accessor or operator method (get_/set_/add_/remove_/raise_/op_ names), not shown under its own name.</summary>
         public bool IsSpecialName { get; set; }
 
@@ -18,7 +21,193 @@ namespace ڄ
     /// <summary>An attribute applied in source: the attribute type, when it is known without its constructor.</summary>
     public partial class AspectDeclaration
     {
+        private readonly SourcePosition position = new SourcePosition();
+
         public TypeReference Type { get; set; }
+
+        /// <summary>Where the attribute is written.</summary>
+        public SourcePosition Position { get { return position; } }
+
+        /// <summary>The source file (a Session) the attribute is written in.</summary>
+        public object Session { get; set; }
+    }
+
+    public abstract partial class MemberDefinition : SourceLocation
+    {
+        private readonly SourcePosition position = new SourcePosition();
+
+        /// <summary>Where the member is declared.</summary>
+        public SourcePosition Position { get { return position; } }
+
+        /// <summary>The attributes declared on the member (the list GetScope/AddAttribute read and fill; AspectBinding may set a new one).</summary>
+        public AttributeList CustomAttributes { get { return attributes; } set { attributes = value ?? new AttributeList(); } }
+
+        /// <summary>Sets the name; upperName is its upper-case key, which UpperName computes from the name.</summary>
+        public void SetNames(string name, string upperName)
+        {
+            Name = name;
+        }
+    }
+
+    /// <summary>What a method declared in source holds beyond its signature.</summary>
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's statements (a block of statement nodes).</summary>
+        public CodeModel.ElementBase2 Body { get; set; }
+
+        /// <summary>The scope the method's body resolves in, made once by ScopeContext.Resolve.</summary>
+        internal TypeScope parentType;
+
+        /// <summary>The hidden class of the method's dynamic call sites; null until the first one is made.</summary>
+        public MessageContext SiteContainer { get; set; }
+
+        /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
+        public ClassSymbol ClosureClass { get; set; }
+    }
+
+    /// <summary>
+    /// A position is itself a place messages point at, and takes over the place of a node, type,
+    /// member or attribute.
+    /// </summary>
+    public partial class SourcePosition : SourceLocation
+    {
+        /// <summary>Copies the position of location; a location with no position leaves this one as it is.</summary>
+        public void Assign(SourceLocation location)
+        {
+            SourcePosition position = location as SourcePosition;
+            if (position == null && location is ExpressionNode) position = ((ExpressionNode)location).Position;
+            if (position == null && location is TypeReference) position = ((TypeReference)location).Position;
+            if (position == null && location is MemberDefinition) position = ((MemberDefinition)location).Position;
+            if (position == null && location is AspectDeclaration) position = ((AspectDeclaration)location).Position;
+            if (position == null && location is CodeModel.ElementBase2) position = ((CodeModel.ElementBase2)location).Position;
+            Assign(position);
+        }
+    }
+
+    /// <summary>What a declaration's attribute list carries beside the attributes.</summary>
+    public partial class AttributeList
+    {
+        private readonly SourcePosition position = new SourcePosition();
+
+        /// <summary>The documentation comment written before the declaration; null when there is none.</summary>
+        public string DocComment { get; set; }
+
+        /// <summary>Where the documentation comment stands.</summary>
+        public SourcePosition Position { get { return position; } }
+
+        /// <summary>What the aspects among the attributes ask for (interfaces or implementations for the members).</summary>
+        public AspectBinding.AttributeFlags Flags { get; set; }
+    }
+
+    /// <summary>A type named as a value (the target of a static call or a constructor).</summary>
+    public partial class LocalVariableExpression
+    {
+        public LocalVariableExpression()
+        {
+        }
+
+        /// <summary>The type written at location.</summary>
+        public LocalVariableExpression(SourceLocation location, TypeReference type)
+        {
+            Position.Assign(location);
+            Type = type;
+        }
+    }
+
+    /// <summary>A load of the parameter at an index.</summary>
+    public partial class ArgumentLoad
+    {
+        public ArgumentLoad(int index) : this()
+        {
+            Index = index;
+        }
+    }
+
+    /// <summary>What the scope is resolving (set by the parsers as they enter a body or clause).</summary>
+    public partial class ResolutionContext
+    {
+        public ContextKind Kind { get; set; }
+    }
+
+    /// <summary>The field's type under the name the rewriters and constants read (the same as FieldType).</summary>
+    public partial class FieldSymbol
+    {
+        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
+    }
+
+    /// <summary>What a closure class (an iterator's or a method's captured variables) holds.</summary>
+    public partial class ClassSymbol
+    {
+        /// <summary>How the closure reaches the instance it was made for (the @Self field read through the closure).</summary>
+        public ExpressionNode Self { get; set; }
+
+        /// <summary>The @Current field the generated getters of an iterator read.</summary>
+        public ExpressionNode Current { get; set; }
+    }
+
+    /// <summary>An expression with statements run before it (a lazily created call site).</summary>
+    public partial class BlockNode
+    {
+        /// <summary>The statement run before the value is read.</summary>
+        public CodeModel.ElementBase2 Prelude { get; set; }
+
+        /// <summary>The value the block gives (the same as ResultExpression).</summary>
+        public ExpressionNode Value { get { return ResultExpression; } set { ResultExpression = value; } }
+    }
+
+    public partial class ParamRefNode
+    {
+        public ParamRefNode()
+        {
+        }
+
+        /// <summary>instance.member.</summary>
+        public ParamRefNode(FieldSymbol member, ExpressionNode instance)
+        {
+            Member = member;
+            Instance = instance;
+        }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        public FieldAccessExpression()
+        {
+        }
+
+        /// <summary>The static field read through type (the field's owner, or its generic instance).</summary>
+        public FieldAccessExpression(FieldSymbol field, TypeReference type)
+        {
+            Field = field;
+            Type = type;
+        }
+    }
+
+    /// <summary>The member a late-bound call names (a dynamic property read or write, a method call).</summary>
+    public partial class CallNode
+    {
+        public string MemberName { get; set; }
+    }
+
+    /// <summary>A named attribute argument under the names the attribute binder reads.</summary>
+    public partial class NamedArgument
+    {
+        /// <summary>The member's name (the same as RawName).</summary>
+        public string Name { get { return RawName; } }
+
+        public string UpperName { get { return Helpers.ToUpperFast(RawName); } }
+
+        /// <summary>Sets the name to the member's own, once the field or property is found.</summary>
+        public void SetNames(string name, string upperName)
+        {
+            RawName = name;
+        }
+    }
+
+    /// <summary>The target a method is named on, as the call nodes name it (the same as Target).</summary>
+    public partial class MethodCallNode
+    {
+        public ExpressionNode Self { get { return Target; } set { Target = value; } }
     }
 }
 

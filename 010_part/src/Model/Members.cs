@@ -22,6 +22,10 @@ namespace ڄ
         Default,
         In,
         Value,
+        // a member of a query's anonymous range type (CastParser): an ordinary one, or a
+        // transparent identifier that carries the earlier range variables
+        Normal,
+        Transparent,
     }
 
     /// <summary>
@@ -39,6 +43,9 @@ namespace ڄ
     {
         bool IsStatic { get; }
         TypeReference SelfType { get; }
+
+        /// <summary>The type that declares the member (null for a context of no type).</summary>
+        TypeReference DeclaringType { get; }
         TypeReference GetParameterType(int index);
         TypeReference GetLocalType(int index);
         TypeReference GetResultType();
@@ -74,14 +81,14 @@ namespace ڄ
     /// <summary>A member of a type (method, field, property, event).</summary>
     public abstract partial class MemberDefinition
     {
-        private readonly List<CustomAttribute> attributes = new List<CustomAttribute>();
+        private AttributeList attributes = new AttributeList();
 
         public string Name { get; set; }
         public TypeReference DeclaringType { get; set; }
         public bool IsStatic { get; set; }
         public int AttributeCount { get { return attributes.Count; } }
         public CustomAttribute GetScope(int index) { return attributes[index]; }
-        public void AddAttribute(CustomAttribute attribute) { attributes.Add(attribute); }
+        public void AddAttribute(AspectDeclaration attribute) { attributes.Add(attribute); }
     }
 
     /// <summary>A custom attribute applied to a type or member: its type and constant arguments.</summary>
@@ -95,29 +102,34 @@ namespace ڄ
             this.attributeType = attributeType;
         }
 
-        public TypeReference GetAttributeType() { return attributeType; }
+        /// <summary>For an attribute declared in source (AspectDeclaration), which answers from its own parts.</summary>
+        protected CustomAttribute()
+        {
+        }
+
+        public virtual TypeReference GetAttributeType() { return attributeType; }
 
         /// <summary>The attribute's type as the symbols read it (the same as GetAttributeType()).</summary>
-        public TypeReference Type { get { return attributeType; } }
+        public TypeReference Type { get { return GetAttributeType(); } }
 
         /// <summary>The symbol the attribute stands for when its type is not resolved yet.</summary>
         public CodeModel.TypeSymbol Symbol { get; set; }
-        public int ArgumentCount { get { return arguments.Count; } }
-        public ExpressionNode GetArgument(int index) { return arguments[index]; }
+        public virtual int ArgumentCount { get { return arguments.Count; } }
+        public virtual ExpressionNode GetArgument(int index) { return arguments[index]; }
         public void AddArgument(ExpressionNode argument) { arguments.Add(argument); }
     }
 
     /// <summary>The custom attributes declared on an element.</summary>
     public partial class AttributeList
     {
-        private readonly List<CustomAttribute> items = new List<CustomAttribute>();
+        private readonly List<AspectDeclaration> items = new List<AspectDeclaration>();
 
         public int Count { get { return items.Count; } }
 
         /// <summary>The count as the parameter lists read it.</summary>
         public int Length { get { return items.Count; } }
-        public CustomAttribute this[int index] { get { return items[index]; } }
-        public void Add(CustomAttribute attribute) { items.Add(attribute); }
+        public AspectDeclaration this[int index] { get { return items[index]; } }
+        public void Add(AspectDeclaration attribute) { items.Add(attribute); }
         public void RemoveAt(int index) { items.RemoveAt(index); }
         public void Clear() { items.Clear(); }
     }
@@ -161,8 +173,13 @@ namespace ڄ
     }
 
     /// <summary>The context code is compiled in (passed from the build to the emitter).</summary>
-    public class ContextInfo
+    public partial class ContextInfo
     {
+        /// <summary>The domain the build converts resources and compiles licences in; BuildProject disposes it.</summary>
+        public Build.AppDomainHolder ResourceDomain { get; set; }
+
+        /// <summary>The domain the aspects of the build run in, shared by every aspect binder of the context.</summary>
+        public Build.AppDomainHolder HostDomain { get; set; }
     }
 
     public partial class MethodSymbol : MemberDefinition, SymbolOwner, IParameterizedMember
@@ -229,7 +246,7 @@ namespace ڄ
     }
 
     /// <summary>The overload candidates a lookup collected (callers also name it ᄖ).</summary>
-    public class MethodList
+    public partial class MethodList
     {
         private readonly List<MethodSymbol> items = new List<MethodSymbol>();
 
@@ -275,7 +292,7 @@ namespace ڄ
     /// The arguments of a call, the explicit or inferred generic arguments, and, after overload
     /// resolution, the parameter each argument was bound to.
     /// </summary>
-    public class ArgumentList
+    public partial class ArgumentList
     {
         private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
 
@@ -290,9 +307,12 @@ namespace ڄ
         /// <summary>The parameter each argument is bound to, as the validator reads it (the same as ParameterIndices).</summary>
         public int[] Order { get { return ParameterIndices; } set { ParameterIndices = value; } }
 
-        public void Add(ExpressionNode expression, string name, ParameterMode passing)
+        /// <summary>Appends an argument bound to a parameter of the given type (null while unbound).</summary>
+        public void Add(ExpressionNode expression, TypeReference type, ParameterMode passing)
         {
-            items.Add(new ArgumentSlot(expression, name, passing));
+            ArgumentSlot slot = new ArgumentSlot(expression, null, passing);
+            slot.Type = type;
+            items.Add(slot);
         }
 
         /// <summary>Appends a positional slot with no expression yet and returns it for the caller to fill.</summary>
@@ -332,7 +352,7 @@ namespace ڄ
     /// <summary>
     /// The scope a name or call is resolved in (callers also name it บ and ScopeBase).
     /// </summary>
-    public class ResolutionContext
+    public partial class ResolutionContext
     {
         public ResolutionContext(ResolutionContext parent, OverloadResolver resolver, TypeReference currentType, DisplayContext contextReference)
         {

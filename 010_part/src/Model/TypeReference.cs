@@ -44,6 +44,13 @@ namespace ڄ
         NotIn, Coalesce,
         IntegerDivide = IntDivide, Modulus = Modulo,
         LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
+        Implies,
+
+        // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
+        // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
+        Assigned, NotAssigned, Cast, Convert, InterfaceCast,
+        Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
+        ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
     }
 
     public enum GenericVariance
@@ -172,12 +179,12 @@ namespace ڄ
         private readonly OverloadResolver resolver;
         private string name;
         private string uniqueName;
-        private TypeReference parentType;
+        private TypeReference parentTypeValue;
         private TypeReference nestedIn;
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
         private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
-        private readonly List<CustomAttribute> customAttributes = new List<CustomAttribute>();
+        private AttributeList customAttributes = new AttributeList();
         private readonly List<MemberDefinition> members = new List<MemberDefinition>();
         private readonly List<ConversionOperator> conversions = new List<ConversionOperator>();
         private TypeReference simpleArray, pointer, byRef;
@@ -221,7 +228,7 @@ namespace ڄ
             }
         }
 
-        public virtual TypeReference ParentType { get { return parentType; } set { parentType = value; } }
+        public virtual TypeReference ParentType { get { return parentTypeValue; } set { parentTypeValue = value; } }
         public virtual TypeReference NestedIn { get { return nestedIn; } set { nestedIn = value; } }
         public virtual TypeReference[] Interfaces { get { return interfaces.ToArray(); } }
         public void AddInterface(TypeReference type) { interfaces.Add(type); }
@@ -234,14 +241,14 @@ namespace ڄ
         /// <summary>The type that stands for this one: a generic instance's definition, else the type itself.</summary>
         public TypeReference CanonicalType { get { return GenInstType ?? this; } }
         public virtual TypeReference SubType { get { return null; } }
-        public virtual bool IsValueType { get { return false; } }
-        public virtual bool IsInterface { get { return false; } }
+        public virtual bool IsValueType { get { return declaredValueType; } set { declaredValueType = value; } }
+        public virtual bool IsInterface { get { return declaredInterface; } set { declaredInterface = value; } }
         public virtual bool IsEnum { get { return false; } }
         public virtual bool IsDelegate { get { return false; } }
         public virtual bool IsDynamic { get { return false; } }
         public virtual bool IsErrorDynamic { get { return false; } }
         public virtual bool IsReference { get { return !IsValueType; } }
-        public virtual bool IsPublic { get { return true; } }
+        public virtual bool IsPublic { get { return !declaredNotPublic; } set { declaredNotPublic = !value; } }
         public virtual bool IsNullable { get { return false; } }
         public virtual bool IsFuture { get { return false; } }
         public virtual bool IsSequence { get { return false; } }
@@ -299,7 +306,7 @@ namespace ڄ
         // Attributes and members.
         public virtual int CustomAttributeCount { get { return customAttributes.Count; } }
         public virtual CustomAttribute GetScope(int index) { return customAttributes[index]; }
-        public void AddCustomAttribute(CustomAttribute attribute) { customAttributes.Add(attribute); }
+        public void AddCustomAttribute(AspectDeclaration attribute) { customAttributes.Add(attribute); }
 
         public void AddMember(MemberDefinition member)
         {
@@ -465,10 +472,10 @@ namespace ڄ
         }
 
         /// <summary>Whether no type can derive from this one: value types (enums too) always; a declared class when it says so.</summary>
-        public virtual bool IsSealed { get { return IsValueType; } }
+        public virtual bool IsSealed { get { return declaredSealed || IsValueType; } set { declaredSealed = value; } }
 
         /// <summary>A static class: it holds static members only and has no instances.</summary>
-        public virtual bool IsStatic { get { return false; } }
+        public virtual bool IsStatic { get { return isStaticType; } set { isStaticType = value; } }
 
         /// <summary>A type that source code cannot name or instantiate as an ordinary type (such as a unit's global-members holder).</summary>
         public virtual bool IsRestricted { get { return false; } }
@@ -477,7 +484,7 @@ namespace ڄ
         public virtual TypeReference IsMetaClassFor { get { return null; } }
 
         /// <summary>Whether the type is visible outside the assembly that declares it.</summary>
-        public virtual bool IsExported { get { return IsPublic; } }
+        public virtual bool IsExported { get { return isExported ?? IsPublic; } set { isExported = value; } }
 
         /// <summary>The access a nested type is declared with, checked against the access of whoever looks it up.</summary>
         public virtual AccessLevel NestedAccess { get { return IsPublic ? AccessLevel.Public : AccessLevel.Assembly; } }

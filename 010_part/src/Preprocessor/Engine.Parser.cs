@@ -10,6 +10,36 @@ namespace ڄ
     /// </summary>
     public partial class Engine
     {
+        // The defined symbols from each offset on where {$DEFINE} or {$UNDEF} changed them.
+        private readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string[]>> definesAt =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string[]>>();
+
+        private void RecordDefines(int offset)
+        {
+            // Reading ahead (Peek, SavePosition) passes directives again; only a later place is kept.
+            if (definesAt.Count > 0 && definesAt[definesAt.Count - 1].Key >= offset && offset > 0)
+                return;
+            definesAt.Add(new System.Collections.Generic.KeyValuePair<int, string[]>(offset, defines.ToArray()));
+        }
+
+        /// <summary>
+        /// Whether the symbol was defined at that offset of the source already read (a
+        /// [Conditional] attribute's symbol at the call, CODE_ANALYSIS at a declaration).
+        /// </summary>
+        public bool IsDefined(int offset, string name)
+        {
+            if (name == null)
+                return false;
+            string[] current = null;
+            foreach (System.Collections.Generic.KeyValuePair<int, string[]> entry in definesAt)
+            {
+                if (entry.Key > offset)
+                    break;
+                current = entry.Value;
+            }
+            return current != null && System.Array.IndexOf(current, name.ToUpperInvariant()) >= 0;
+        }
+
         // Line, column and offset just after the token before the current one.
         private int[] previousEnd = new int[] { 1, 1, 0 };
         private bool peeking;
@@ -38,11 +68,13 @@ namespace ڄ
         }
 
         public string TokenName { get { return Text; } }
+        public string Identifier { get { return Text; } }
 
         /// <summary>The token's lookup key: the text in upper case (as written when CaseSensitive).</summary>
         public string Key { get { return CaseSensitive ? Text : Text.ToUpperInvariant(); } }
         public string TokenUpper { get { return Key; } }
         public string UpperText { get { return Key; } }
+        public string IdentifierKey { get { return Key; } }
 
         /// <summary>
         /// The token's keyword kind: a soft keyword's keyword kind, otherwise the token's own kind.
@@ -82,9 +114,16 @@ namespace ڄ
         public TokenKind PeekToken() { return Peek(); }
         public bool PeekTokenIn(params TokenKind[] kinds) { return Peek(kinds); }
 
+        // What RestorePosition puts back: the scanner, the open conditions, the previous token's end
+        // and the defined symbols (a directive read ahead must not stay in force).
+        private object[] CaptureState()
+        {
+            return new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd, defines.ToArray() };
+        }
+
         private TokenKind[] PeekKinds(int count)
         {
-            object state = new object[] { scanner.SaveState(), conditions.ToArray(), previousEnd };
+            object state = CaptureState();
             object keep = saved;
             TokenKind[] kinds = new TokenKind[count];
             peeking = true;
@@ -112,21 +151,31 @@ namespace ڄ
             position.File = scanner.FileName;
             position.Line = scanner.StartLine;
             position.Column = scanner.StartColumn;
+            position.StartOffset = scanner.StartOffset;
         }
 
         public void SetStart(SourcePosition position) { MarkStart(position); }
         public void FillPosition(SourcePosition position) { MarkStart(position); }
         public void FillStartPosition(SourcePosition position) { MarkStart(position); }
         public void MarkLocation(SourcePosition position) { MarkStart(position); }
+        public void StoreLocation(SourcePosition position) { MarkStart(position); }
 
         /// <summary>Ends the span at the end of the last token read (the one before the current).</summary>
         public void MarkEnd(SourcePosition position)
         {
             position.EndLine = previousEnd[0];
             position.EndColumn = previousEnd[1];
+            position.EndOffset = previousEnd[2];
         }
 
         public void SetEnd(SourcePosition position) { MarkEnd(position); }
+
+        /// <summary>Marks the current token as the place that splits the node's head from its body.</summary>
+        public void SetMiddle(SourcePosition position)
+        {
+            position.MiddleLine = scanner.StartLine;
+            position.MiddleColumn = scanner.StartColumn;
+        }
 
         /// <summary>The place of the current token, as a new position.</summary>
         public SourcePosition GetCursor()
@@ -146,6 +195,7 @@ namespace ڄ
                 SourcePosition position = GetCursor();
                 position.EndLine = scanner.EndLine;
                 position.EndColumn = scanner.EndColumn;
+                position.EndOffset = scanner.EndOffset;
                 return position;
             }
         }

@@ -5,6 +5,8 @@ namespace ᅂ
     using Tokens;
     using CodeModel;
     using Core;
+    using Prirara.Parsing;
+    using Metadata;
 
     internal static class ExpressionParser2
     {
@@ -26,7 +28,7 @@ namespace ᅂ
         {
             ExprNodeF node = new ExprNodeF(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             ScopeContext bodyContext = context.Derive();
@@ -51,11 +53,11 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Of)
             {
-                context.Host.ReportError(context.Source, OpCode.Value14, "");
+                context.Host.ReportError(context.Source, OpCode.OfExpected, "");
                 ParseHelpers.SkipNestedBlock(context, 1);
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             do
             {
@@ -112,7 +114,7 @@ namespace ᅂ
                 // A missing colon after the labels returns null without skipping.
                 if (context.Source.Tokenizer.Token != TokenKind.Colon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value8, "");
+                    context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -179,7 +181,7 @@ namespace ᅂ
                                 {
                                     // A missing semicolon skips to the member boundary and
                                     // consumes one semicolon there, and then the loop continues.
-                                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                                     ParseHelpers.SkipToMemberBoundary(context);
                                     if (context.Source.Tokenizer.Token == TokenKind.Semicolon)
                                     {
@@ -190,7 +192,7 @@ namespace ᅂ
                             // Reaching end of file before end abandons the case.
                             if (context.Source.Tokenizer.Token == TokenKind.EndOfFile)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value24, "");
+                                context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                                 return null;
                             }
                         }
@@ -214,11 +216,11 @@ namespace ᅂ
         {
             AssignNode node = new AssignNode(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             ExpressionNode expression = ExpressionParser.ParseFullExpression(context);
             // Validation runs before the null check, so it also sees a null expression. A false
             // result abandons the statement.
-            if (!FieldWiring.Validate(context.Host, context, expression))
+            if (!CallBinder.Validate(context.Host, context, expression))
             {
                 return null;
             }
@@ -241,7 +243,7 @@ namespace ᅂ
                         if (expression.ValueKind == ValueKind.Lambda)
                         {
                             node.Value = expression;
-                            context.Source.Tokenizer.SetEnd(node.Range);
+                            context.Source.Tokenizer.SetEnd(node.Position);
                             return node;
                         }
                         type = context.Host.GetArgumentType(context.Member, expression);
@@ -251,7 +253,7 @@ namespace ᅂ
                             if (expression != null)
                             {
                                 node.Value = expression;
-                                context.Source.Tokenizer.SetEnd(node.Range);
+                                context.Source.Tokenizer.SetEnd(node.Position);
                                 return node;
                             }
                         }
@@ -269,7 +271,7 @@ namespace ᅂ
                     node.Value = value;
                     node.Target = expression;
                     // A self-assignment is only a notice; the assignment is kept.
-                    if (TypeHelpers.AreSameConstant(node.Value, node.Target))
+                    if (Helpers.AreSameConstant(node.Value, node.Target))
                     {
                         context.Host.ReportNotice(node, SignatureFlags.SelfAssignment, "");
                     }
@@ -289,17 +291,17 @@ namespace ᅂ
                             {
                                 if (parent == null || !(parent is ScopeBlock2))
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value107, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value107, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (((ScopeBlock2)parent).Owner != null)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value108, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value108, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else if (context.Member.DeclaringType.IsValueType && call.IsImplicitSelf)
                                 {
-                                    context.Host.ReportError(expression.Range, OpCode.Value259, "");
+                                    context.Host.ReportError(expression.Position, OpCode.Value259, "");
                                     context.Host.HasErrors = true;
                                 }
                                 else
@@ -336,7 +338,7 @@ namespace ᅂ
                         {
                             node.Value = expression;
                         }
-                        context.Source.Tokenizer.SetEnd(node.Range);
+                        context.Source.Tokenizer.SetEnd(node.Position);
                         return node;
                     }
                     // A non-pure call is judged by its inner expression when choosing the error.
@@ -348,15 +350,15 @@ namespace ᅂ
                     {
                         if (expression.ValueKind == ValueKind.Identifier || expression.IsConstantExpression)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value195, ExpressionFormatter.Format(context, expression));
+                            context.Host.ReportError(context.Source, OpCode.Value195, global::Compiler.Printing.Printer.Format(context, expression));
                         }
                         else if (expression.ValueKind == ValueKind.Binary)
                         {
                             // For a binary expression the error points at its operand when that
                             // operand has a file position, otherwise at the current token.
-                            if (((BinaryNode)expression).Operand.Range.File != null)
+                            if (((BinaryNode)expression).Operand.Position.File != null)
                             {
-                                context.Host.ReportError(((BinaryNode)expression).Operand.Range, OpCode.Value140, "");
+                                context.Host.ReportError(((BinaryNode)expression).Operand.Position, OpCode.Value140, "");
                             }
                             else
                             {
@@ -369,12 +371,12 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value20, "");
+                            context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                         }
                     }
                     return null;
                 }
-                context.Source.Tokenizer.SetEnd(node.Range);
+                context.Source.Tokenizer.SetEnd(node.Position);
                 return node;
             }
             return null;
@@ -388,7 +390,7 @@ namespace ᅂ
         {
             ExprNodeC node = new ExprNodeC(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             // On a bad condition, tokens up to then are skipped and then consumed, but null is
@@ -409,7 +411,7 @@ namespace ᅂ
             if (!context.Source.SuppressErrors && type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(node.Value.Range);
+                call.Position.CopyStartFrom(node.Value.Position);
                 call.Target = node.Value;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueOrDefaultMethod();
@@ -421,7 +423,7 @@ namespace ᅂ
             if (!context.Source.SuppressErrors)
             {
                 // The mismatch text is the described type and Boolean, separated by '|'.
-                if (type == null || type.Index != 1)
+                if (type == null || type.TypeCode != 1)
                 {
                     context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
                     context.Host.HasErrors = true;
@@ -430,10 +432,10 @@ namespace ᅂ
             // A missing then returns null without skipping, leaving recovery to the caller.
             if (context.Source.Tokenizer.Token != TokenKind.Then)
             {
-                context.Host.ReportError(context.Source, OpCode.Value23, "");
+                context.Host.ReportError(context.Source, OpCode.ThenExpected, "");
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext branchContext = context.Derive();
             branchContext.Context = ContextKind.IfBranch;
@@ -465,15 +467,15 @@ namespace ᅂ
         {
             WrappedOperand node = new WrappedOperand(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             ExpressionNode condition = new ConstantNode();
             // The condition's range starts at the introducing keyword, which is consumed only
             // after SetMiddle.
-            context.Source.Tokenizer.SetStart(condition.Range);
+            context.Source.Tokenizer.SetStart(condition.Position);
             (condition as ConstantNode).Value = new ConstantValue(context.Host.CharType);
             (condition as ConstantNode).Value.IsLiteral = true;
             node.Value = condition;
-            context.Source.Tokenizer.SetMiddle(node.Range);
+            context.Source.Tokenizer.SetMiddle(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.IfBranch;
@@ -499,7 +501,7 @@ namespace ᅂ
         {
             ExprNodeD node = new ExprNodeD(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             if (context.Source.Tokenizer.Token == TokenKind.Identifier || context.Source.Tokenizer.Token == TokenKind.Self || context.Source.Tokenizer.Token == TokenKind.New || context.Source.Tokenizer.Token == TokenKind.Typeof)
             {
@@ -508,14 +510,14 @@ namespace ᅂ
                 {
                     return null;
                 }
-                if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).Index == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.CommonNumericType))
+                if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).TypeCode == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.CommonNumericType))
                 {
                     // RaiseValue is only reported; the expression is still stored.
-                    context.Host.ReportIssue(node.Range, ElementType.RaiseValue, "");
+                    context.Host.ReportIssue(node.Position, ElementType.RaiseValue, "");
                 }
                 node.Exception = value;
             }
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             return node;
         }
 
@@ -527,7 +529,7 @@ namespace ᅂ
         {
             StateExpression node = new StateExpression(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.RepeatBody;
@@ -544,7 +546,7 @@ namespace ᅂ
             if (type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(condition.Range);
+                call.Position.CopyStartFrom(condition.Position);
                 call.Target = condition;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueMethod();
@@ -555,7 +557,7 @@ namespace ᅂ
             }
             if (!context.Source.SuppressErrors)
             {
-                if (type == null || type.Index != 1)
+                if (type == null || type.TypeCode != 1)
                 {
                     context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, condition) + "|Boolean");
                     context.Host.HasErrors = true;
@@ -618,7 +620,7 @@ namespace ᅂ
                 block = new BlockNode2(parent);
             }
             context.Mode = block;
-            context.Source.Tokenizer.SetStart(block.Range);
+            context.Source.Tokenizer.SetStart(block.Position);
             // These contexts start on their opening keyword and consume it here. Every other
             // context is entered after the caller has already consumed its introducing keyword.
             if (context.Context == ContextKind.MethodBody || context.Context == ContextKind.MainBlock || context.Context == ContextKind.Block)
@@ -639,7 +641,7 @@ namespace ᅂ
                     case TokenKind.Type:
                     case TokenKind.Constructor:
                     case TokenKind.Operator:
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Identifier:
                     case TokenKind.OpenParen:
@@ -738,7 +740,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             context.Host.HasErrors = true;
                         }
                         // Recovery depends on the context. Single-statement bodies skip to the
@@ -763,7 +765,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             done = true;
                         }
                         break;
@@ -826,7 +828,7 @@ namespace ᅂ
                                 break;
                             }
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     case TokenKind.Try:
                         statement = ParseSwitchBlock(context, block);
@@ -865,7 +867,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         if (IsSingleStatement(context))
                         {
                             uint offset = context.Source.Tokenizer.Offset;
@@ -887,7 +889,7 @@ namespace ᅂ
                             done = true;
                             break;
                         }
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipUntilToken(context, TokenKind.End);
                         break;
                     case TokenKind.Repeat:
@@ -946,7 +948,7 @@ namespace ᅂ
                     case TokenKind.Exit:
                         statement = new ReferenceTemp(block);
                         statement.Comments = context.Source.Tokenizer.TakeComments();
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         // A value follows exit only when the next token cannot end a statement.
@@ -967,7 +969,7 @@ namespace ᅂ
                                     context.Host.HasErrors = true;
                                 }
                                 ((ReferenceTemp)statement).Value = value;
-                                statement.Range.CopyEndFrom(value);
+                                statement.Position.CopyEndFrom(value);
                             }
                         }
                         if (IsSingleStatement(context))
@@ -1007,7 +1009,7 @@ namespace ᅂ
                         // break is represented by an ArrayCreationNode and continue by a
                         // ParenthesizedNode. Neither takes an operand.
                         statement = new ArrayCreationNode(block);
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         if (IsSingleStatement(context))
@@ -1017,7 +1019,7 @@ namespace ᅂ
                         break;
                     case TokenKind.Continue:
                         statement = new ParenthesizedNode(block);
-                        context.Source.Tokenizer.SetStart(statement.Range);
+                        context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();
                         if (IsSingleStatement(context))
@@ -1053,7 +1055,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value2, "");
+                            context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                             return null;
                         }
                         break;
@@ -1061,10 +1063,10 @@ namespace ᅂ
                 // Only line and column move back to the end of Hint; StartOffset keeps its value.
                 // Hint is cleared after every iteration, so it affects at most the first statement
                 // parsed after it was set.
-                if (context.Hint != null && statement != null && statement.Range.StartOffset > context.Hint.Range.EndOffset)
+                if (context.Hint != null && statement != null && statement.Position.StartOffset > context.Hint.Position.EndOffset)
                 {
-                    statement.Range.StartLine = context.Hint.Range.EndLine;
-                    statement.Range.StartColumn = context.Hint.Range.EndColumn;
+                    statement.Position.StartLine = context.Hint.Position.EndLine;
+                    statement.Position.StartColumn = context.Hint.Position.EndColumn;
                 }
                 context.Hint = null;
                 // After each statement the next token must be a separator or a token that closes
@@ -1072,7 +1074,7 @@ namespace ᅂ
                 // a semicolon just consumed).
                 if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Ensure && !separatorOptional)
                 {
-                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     // The message is moved to the previous token, so a missing semicolon is
                     // reported at the end of the preceding statement rather than at the following
                     // token.
@@ -1098,12 +1100,12 @@ namespace ᅂ
                 context.Source.Tokenizer.AtEnd = true;
                 if (context.Context == ContextKind.MainBlock && context.Source.Tokenizer.Token != TokenKind.Period)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value12, "");
+                    context.Host.ReportError(context.Source, OpCode.EndPeriodExpected, "");
                     return null;
                 }
                 if (context.Context == ContextKind.MethodBody && context.Source.Tokenizer.Token != TokenKind.Semicolon)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value3, "");
+                    context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.SetMiddle(((MethodDefinition)context.Member).EndLocation);
@@ -1113,7 +1115,7 @@ namespace ᅂ
             {
                 // A nested block's range ends where its last statement ends. A null last entry
                 // leaves the end unchanged.
-                block.Range.CopyEndFrom(block[block.Count - 1].Range);
+                block.Position.CopyEndFrom(block[block.Count - 1].Position);
             }
             return block;
         }
@@ -1126,7 +1128,7 @@ namespace ᅂ
         {
             YieldNode node = new YieldNode(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode value = ExpressionParser.ParseFullExpression(context);
             if (value == null)
@@ -1173,7 +1175,7 @@ namespace ᅂ
                     }
                     // If the value is neither an element nor a sequence, a mismatch is reported,
                     // but Yielded is still set.
-                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, value) + "|" + TypeHelpers.GetDisplayTypeName(elementType));
+                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, value) + "|" + Helpers.GetDisplayTypeName(elementType));
                     context.Host.HasErrors = true;
                 }
                 node.Yielded = value;
@@ -1190,7 +1192,7 @@ namespace ᅂ
         internal static PairNode ParseSwitchBlock(ScopeContext context, ElementBase2 parent)
         {
             PairNode node = new PairNode(parent);
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext blockContext = context.Derive();
             blockContext.Context = ContextKind.TryBody;
@@ -1224,13 +1226,13 @@ namespace ᅂ
                     // without skipping.
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1256,13 +1258,13 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.End)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value24, "");
+                        context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                         return null;
                     }
                 }
                 else if (context.Source.Tokenizer.Token != TokenKind.End)
                 {
-                    context.Host.ReportError(context.Source, OpCode.Value24, "");
+                    context.Host.ReportError(context.Source, OpCode.EndExpected, "");
                     return null;
                 }
                 context.Source.Tokenizer.Next();
@@ -1280,7 +1282,7 @@ namespace ᅂ
         {
             WrappedOperand node = new WrappedOperand(parent);
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ExpressionNode condition = ExpressionParser.ParseFullExpression(context);
             if (condition == null && !ParseHelpers.SkipUntilToken(context, TokenKind.Do))
@@ -1294,7 +1296,7 @@ namespace ᅂ
             if (type != null && type.IsNullable)
             {
                 CallNode call = new CallNode();
-                call.Range.CopyStartFrom(node.Value.Range);
+                call.Position.CopyStartFrom(node.Value.Position);
                 call.Target = node.Value;
                 call.TargetType = type;
                 call.Method = ((NullableType)type).GetValueMethod();
@@ -1305,7 +1307,7 @@ namespace ᅂ
             }
             if (!context.Source.SuppressErrors)
             {
-                if (type == null || type.Index != 1)
+                if (type == null || type.TypeCode != 1)
                 {
                     context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
                     context.Host.HasErrors = true;
@@ -1315,7 +1317,7 @@ namespace ᅂ
             // if none is found.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     return null;
@@ -1323,7 +1325,7 @@ namespace ᅂ
             }
             context.Source.Tokenizer.Next();
             // The node's range ends after do, so it covers only the header, not the body.
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.LoopBody;
             node.Statements = ParseExpressionList(node, bodyContext);
@@ -1357,7 +1359,7 @@ namespace ᅂ
                 node.Mode = AccessMode.Empty;
             }
             node.Comments = context.Source.Tokenizer.TakeComments();
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             bodyContext.Context = ContextKind.LoopBody;
@@ -1465,12 +1467,12 @@ namespace ᅂ
                 {
                     if (!failed)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value20, "");
+                        context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
                     }
                     context.Host.HasErrors = true;
                     failed = true;
                 }
-                context.Source.Tokenizer.SetStart(item.Range);
+                context.Source.Tokenizer.SetStart(item.Position);
                 // Type references are not coerced. With no declared type, CoerceExpression
                 // receives a null type.
                 if (value.ValueKind != ValueKind.TypeRef && !context.Host.CoerceExpression(context, declaredType, ref value))
@@ -1514,7 +1516,7 @@ namespace ᅂ
                     }
                 }
                 value = new ExpressionWrapper();
-                value.Range.CopyStartFrom(item.Range);
+                value.Position.CopyStartFrom(item.Position);
                 ((ExpressionWrapper)value).Value = item;
                 // Named items and unnamed with items become visible in the body. Unnamed with
                 // items are registered under a null display name, and only named ones are checked
@@ -1537,7 +1539,7 @@ namespace ᅂ
             }
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 if (!ParseHelpers.SkipUntilToken(context, TokenKind.Do))
                 {
                     ParseHelpers.SkipNestedBlock(context, 0);
@@ -1545,7 +1547,7 @@ namespace ᅂ
                 }
             }
             context.Source.Tokenizer.Next();
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             node.Statements = ParseExpressionList(node, bodyContext);
             if (node.Statements == null)
             {
@@ -1568,14 +1570,14 @@ namespace ᅂ
         internal static Symbol2 ParseCatchClauses(ScopeContext context, PairNode owner)
         {
             Symbol2 node = new Symbol2(owner);
-            context.Source.Tokenizer.SetStart(node.Range);
+            context.Source.Tokenizer.SetStart(node.Position);
             context.Source.Tokenizer.Next();
             // The Symbol2 range spans just the except keyword.
-            context.Source.Tokenizer.SetEnd(node.Range);
+            context.Source.Tokenizer.SetEnd(node.Position);
             CatchClauseNode clause;
             if (context.Source.Tokenizer.Token == TokenKind.On)
             {
-                SourceSpan span = new SourceSpan();
+                SourcePosition span = new SourcePosition();
                 while (context.Source.Tokenizer.Token == TokenKind.On)
                 {
                     context.Source.Tokenizer.SetStart(span);
@@ -1634,10 +1636,10 @@ namespace ᅂ
                         // The exception variable is read-only.
                         item.IsReadOnly = true;
                         item.Type = commonType;
-                        context.Source.Tokenizer.SetStart(item.Range);
+                        context.Source.Tokenizer.SetStart(item.Position);
                         item.Value = variable;
                         variable.Value = item;
-                        variable.Range.CopyStartFrom(item.Range);
+                        variable.Position.CopyStartFrom(item.Position);
                         item.Name = name;
                         item.DisplayName = displayName;
                     }
@@ -1667,7 +1669,7 @@ namespace ᅂ
                     }
                     if (context.Source.Tokenizer.Token != TokenKind.Do)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value8, "");
+                        context.Host.ReportError(context.Source, OpCode.ColonExpected, "");
                         return null;
                     }
                     context.Source.Tokenizer.Next();
@@ -1685,7 +1687,7 @@ namespace ᅂ
                     {
                         if (context.Source.Tokenizer.Token != TokenKind.Semicolon)
                         {
-                            context.Host.ReportError(context.Source, OpCode.Value3, "");
+                            context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                             return null;
                         }
                         context.Source.Tokenizer.Next();
@@ -1697,7 +1699,7 @@ namespace ᅂ
                         clause = node.Add();
                         body.Parent = clause;
                         clause.ExceptionType = commonType;
-                        clause.Range.CopyStartFrom(span);
+                        clause.Position.CopyStartFrom(span);
                         clause.Variable = variable;
                         clause.Value = condition;
                         for (int i = 0; i < node.Count; i++)
@@ -1705,7 +1707,7 @@ namespace ᅂ
                             CatchClauseNode other = node[i];
                             if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                             {
-                                context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                 return null;
                             }
                         }
@@ -1718,7 +1720,7 @@ namespace ᅂ
                             clause = node.Add();
                             body.Parent = clause;
                             clause.ExceptionType = types[i];
-                            clause.Range.CopyStartFrom(span);
+                            clause.Position.CopyStartFrom(span);
                             clause.Variable = variable;
                             clause.Value = condition;
                             clause.Statements = body;
@@ -1727,7 +1729,7 @@ namespace ᅂ
                                 CatchClauseNode other = node[j];
                                 if (clause != other && other.ExceptionType == clause.ExceptionType && other.Value == clause.Value)
                                 {
-                                    context.Host.ReportError(context.Source, OpCode.Value36, "");
+                                    context.Host.ReportError(context.Source, OpCode.DuplicateExceptType, "");
                                     return null;
                                 }
                             }
@@ -1740,8 +1742,8 @@ namespace ᅂ
                 clause = node.Add();
                 clause.Variable = null;
                 clause.ExceptionType = context.Host.UnknownType;
-                clause.Range.CopyStartFrom(node.Range);
-                clause.Range.CopyEndFrom(node.Range);
+                clause.Position.CopyStartFrom(node.Position);
+                clause.Position.CopyEndFrom(node.Position);
                 // Without on, the body uses the except context itself rather than a derived one.
                 clause.Statements = ParseExpressionList(clause, context);
                 if (clause.Statements == null)
@@ -1794,7 +1796,7 @@ namespace ᅂ
                 context.Host.HasErrors = true;
                 return true;
             }
-            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, TypeHelpers.GetDisplayTypeName(elementType) + "|IEnumerable/IEnumerable<T>");
+            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(elementType) + "|IEnumerable/IEnumerable<T>");
             ParseHelpers.SkipToMemberBoundary(context);
             return false;
         }
@@ -1809,7 +1811,7 @@ namespace ᅂ
             bool isEach = false;
             bool isMatching = false;
             bool isParallel = false;
-            SourceSpan start = new SourceSpan();
+            SourcePosition start = new SourcePosition();
             context.Source.Tokenizer.SetStart(start);
             context.Source.Tokenizer.Next();
             if (context.Source.Tokenizer.KeywordToken == TokenKind.Parallel)
@@ -1842,10 +1844,10 @@ namespace ᅂ
             if (context.Source.Tokenizer.Token == TokenKind.From && isEach && !isMatching)
             {
                 variable = new ArgumentItem();
-                context.Source.Tokenizer.SetStart(variable.Range);
+                context.Source.Tokenizer.SetStart(variable.Position);
                 NegatedConditional eachLoop = new NegatedConditional(parent);
                 loop = eachLoop;
-                eachLoop.Range.CopyStartFrom(start);
+                eachLoop.Position.CopyStartFrom(start);
                 eachLoop.Body = variable;
                 eachLoop.Comments = context.Source.Tokenizer.TakeComments();
                 CastParser.LabelInfo label;
@@ -1875,7 +1877,7 @@ namespace ᅂ
                 variable.Name = label.Name;
                 variable.DisplayName = label.DisplayName;
                 variableExpression = new ExpressionWrapper();
-                context.Source.Tokenizer.SetStart(variableExpression.Range);
+                context.Source.Tokenizer.SetStart(variableExpression.Position);
                 ((ExpressionWrapper)variableExpression).Value = variable;
                 eachLoop.Right = variableExpression;
                 ParseHelpers.CheckDuplicateMember(variable.Name, variable.DisplayName, context, context.Source, true);
@@ -1905,7 +1907,7 @@ namespace ᅂ
                     // A parallel loop requires an identifier.
                     if (isParallel)
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value2, "");
+                        context.Host.ReportError(context.Source, OpCode.IdentifierExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -1920,7 +1922,7 @@ namespace ᅂ
                     }
                     variable.Name = name;
                     variable.DisplayName = displayName;
-                    context.Source.Tokenizer.SetStart(variable.Range);
+                    context.Source.Tokenizer.SetStart(variable.Position);
                     if (context.Source.Tokenizer.Token == TokenKind.Colon)
                     {
                         context.Source.Tokenizer.Next();
@@ -1951,7 +1953,7 @@ namespace ᅂ
                 if (name == null)
                 {
                     variableExpression = ResolutionRules.ResolveExpression(context, null, InferenceMode.None);
-                    if (variableExpression == null || !FieldWiring.Validate(context.Host, context, variableExpression))
+                    if (variableExpression == null || !CallBinder.Validate(context.Host, context, variableExpression))
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
@@ -1961,7 +1963,7 @@ namespace ᅂ
                 else
                 {
                     variableExpression = new ExpressionWrapper();
-                    context.Source.Tokenizer.SetStart(variableExpression.Range);
+                    context.Source.Tokenizer.SetStart(variableExpression.Position);
                     ((ExpressionWrapper)variableExpression).Value = variable;
                     // The new variable is duplicate-checked here but registered only in the body's
                     // context. It is not visible in the collection, the bounds or the step.
@@ -2013,14 +2015,14 @@ namespace ᅂ
                     {
                         context.Source.Tokenizer.Next();
                         context.Source.Tokenizer.SavePosition();
-                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.Value2))
+                        if (!context.Host.CheckUnitFeature(context.Source, TokenKind.Identifier, OpCode.IdentifierExpected))
                         {
                             return null;
                         }
                         ArgumentItem index = new ArgumentItem();
                         index.Name = context.Source.Tokenizer.TokenText;
                         index.DisplayName = context.Source.Tokenizer.TokenName;
-                        context.Source.Tokenizer.SetStart(index.Range);
+                        context.Source.Tokenizer.SetStart(index.Position);
                         context.Source.Tokenizer.Next();
                         if (context.Source.Tokenizer.Token == TokenKind.Colon)
                         {
@@ -2039,7 +2041,7 @@ namespace ᅂ
                         eachLoop.Tail = index;
                         eachLoop.Alternative = new ExpressionWrapper();
                         ((ExpressionWrapper)eachLoop.Alternative).Value = index;
-                        context.Source.Tokenizer.SetStart(eachLoop.Alternative.Range);
+                        context.Source.Tokenizer.SetStart(eachLoop.Alternative.Position);
                         ParseHelpers.CheckDuplicateMember(index.Name, index.DisplayName, context, context.Source, true);
                         indexName = new NamedValue(index.DisplayName, eachLoop.Alternative);
                     }
@@ -2086,11 +2088,11 @@ namespace ᅂ
                             ParseHelpers.SkipToMemberBoundary(context);
                             return null;
                         }
-                        if (counterType.Index == 203)
+                        if (counterType.TypeCode == 203)
                         {
                             counterType = counterType.SubType;
                         }
-                        switch (counterType.Index)
+                        switch (counterType.TypeCode)
                         {
                             case 2:
                             case 3:
@@ -2125,7 +2127,7 @@ namespace ᅂ
                     }
                     else
                     {
-                        context.Host.ReportError(context.Source, OpCode.Value21, "");
+                        context.Host.ReportError(context.Source, OpCode.ToExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2139,7 +2141,7 @@ namespace ᅂ
                     loop.Left = endValue;
                 }
                 loop.Right = variableExpression;
-                loop.Range.CopyStartFrom(start);
+                loop.Position.CopyStartFrom(start);
                 loop.Body = variable;
                 if (context.Source.Tokenizer.KeywordToken == TokenKind.Step)
                 {
@@ -2157,7 +2159,7 @@ namespace ᅂ
                     {
                         if (!((ConstantNode)step).Value.IsIntegral)
                         {
-                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, TypeHelpers.GetDisplayTypeName(((ConstantNode)step).Value.Type) + "|Integer");
+                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(((ConstantNode)step).Value.Type) + "|Integer");
                             context.Host.HasErrors = true;
                         }
                         else
@@ -2177,9 +2179,9 @@ namespace ᅂ
                         TypeReference stepType = context.Host.GetArgumentType(context.Member, step);
                         if (!context.Source.SuppressErrors)
                         {
-                            if (stepType == null || !TypeHelpers.IsIntegerIndex(stepType.Index))
+                            if (stepType == null || !Helpers.IsIntegerKindCode(stepType.TypeCode))
                             {
-                                context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, TypeHelpers.GetDisplayTypeName(stepType) + "|Integer");
+                                context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(stepType) + "|Integer");
                                 context.Host.HasErrors = true;
                             }
                         }
@@ -2190,11 +2192,11 @@ namespace ᅂ
             // Every form must reach do here; a missing do abandons the loop.
             if (context.Source.Tokenizer.Token != TokenKind.Do)
             {
-                context.Host.ReportError(context.Source, OpCode.Value22, "");
+                context.Host.ReportError(context.Source, OpCode.DoExpected, "");
                 ParseHelpers.SkipToMemberBoundary(context);
                 return null;
             }
-            context.Source.Tokenizer.SetMiddle(loop.Range);
+            context.Source.Tokenizer.SetMiddle(loop.Position);
             context.Source.Tokenizer.Next();
             ScopeContext bodyContext = context.Derive();
             // Loop and index variables are added only to the body's context.

@@ -93,24 +93,16 @@ public enum ImplementationKind : int {
   Runtime,
 }
 
+/// <summary>What a defined type is: a class, or a record (a value type).</summary>
+public enum TypeCategory : int {
+  Class,
+  Record,
+}
+
 public enum TypeLayout : int {
   Auto,
   Sequential,
   Explicit,
-}
-
-public enum CallConvention : int {
-  Default,
-  VarArg,
-}
-
-/// <summary>The labels of a switch, in case order starting at 0.</summary>
-public sealed class SwitchTable {
-  public SwitchTable(object[] labels) {
-    Labels = labels;
-  }
-
-  public object[] Labels { get; private set; }
 }
 
 /// <summary>A field, or another member that an instruction takes as a token.</summary>
@@ -135,5 +127,8 @@ public interface IPropertyBuilder {
 public interface IEventBuilder {
 }
 
+/// <summary>A custom attribute: its constructor and its encoded arguments.</summary>
 public interface ICustomAttribute {
+  IReference Constructor { get; }
+  byte[] Data { get; }
 }
