@@ -16,6 +16,14 @@ namespace ڄ
 
         /// <summary>The name called while Method is not resolved.</summary>
         public string MethodName { get; set; }
+
+        /// <summary>The call's named arguments (an attribute's or an object initializer's), or null.</summary>
+        public NamedArgumentList NamedArguments { get; set; }
+    }
+
+    public partial class NamedArgumentList
+    {
+        public void Clear() { items.Clear(); }
     }
 
     /// <summary>new T[d1, d2]: the element type and one slot per dimension.</summary>

@@ -147,14 +147,14 @@ namespace ᅂ
 			local.ଡ଼ = true;
 			local.ᜌ = true;
 			local.gcd();
-			method.ᛐ.Add(local);
-			assignment.Target = new ConstantHandle(method.ᛐ.Count - 1);
+			method.Locals.Add(local);
+			assignment.Target = new ConstantHandle(method.Locals.Count - 1);
 			assignment.Target.Position.Assign(method.Position);
 			scopes.Container = assignment.Target;
 			assignment.Value = constructorCall;
-			if (constructorCall.jjh == null)
+			if (constructorCall.NamedArguments == null)
 			{
-				constructorCall.jjh = new NamedArgumentList();
+				constructorCall.NamedArguments = new NamedArgumentList();
 			}
 			CapturedVariableRewriter rewriter = new CapturedVariableRewriter(scopes);
 			for (int i = 0; i < scopes.Members.Count; i++)
@@ -165,7 +165,7 @@ namespace ᅂ
 					ValueKind kind = member.Target.ValueKind;
 					if (kind == ValueKind.Argument || kind == ValueKind.Self || kind == ValueKind.ᘚ)
 					{
-						NamedArgument argument = constructorCall.jjh.Add();
+						NamedArgument argument = constructorCall.NamedArguments.Add();
 						argument.DeclaringScope = member.Location;
 						argument.IsField = true;
 						argument.Value = member.Target;
@@ -176,30 +176,30 @@ namespace ᅂ
 			}
 			rewriter.RemoveHoistedLocals(project, context, method);
 			method.Body = rewriter.Visit(method.Body);
-			((ConstantHandle)scopes.Container).LocalIndex = method.ᛐ.IndexOf(local);
+			((ConstantHandle)scopes.Container).LocalIndex = method.Locals.IndexOf(local);
 			ElementBase2 initializer = assignment;
 			// Captured arguments become field assignments that run right after the display class
 			// is constructed, and the argument list is then cleared so the constructor call itself
 			// takes no values.
-			if (constructorCall.jjh != null && constructorCall.jjh.ا > 0)
+			if (constructorCall.NamedArguments != null && constructorCall.NamedArguments.Count > 0)
 			{
 				initializer = new BlockNode2(method.Body);
 				assignment.Parent = initializer;
 				((BlockNode2)initializer).Add(assignment);
 				initializer.Position.Assign(assignment.Position);
-				for (int j = 0; j < constructorCall.jjh.ا; j++)
+				for (int j = 0; j < constructorCall.NamedArguments.Count; j++)
 				{
 					AssignNode fieldAssignment = new AssignNode(initializer);
-					fieldAssignment.Target = new ParamRefNode(constructorCall.jjh[j].DeclaringScope as FieldSymbol, scopes.Container);
-					fieldAssignment.Value = constructorCall.jjh[j].Value;
+					fieldAssignment.Target = new ParamRefNode(constructorCall.NamedArguments[j].DeclaringScope as FieldSymbol, scopes.Container);
+					fieldAssignment.Value = constructorCall.NamedArguments[j].Value;
 					((BlockNode2)initializer).Add(fieldAssignment);
 				}
-				constructorCall.jjh.ݧ();
+				constructorCall.NamedArguments.Clear();
 			}
 			// For this method kind with an owner node, the initializer goes right after that node
 			// rather than first, so it runs after the owner statement; otherwise it is placed at
 			// the very start of the body.
-			if (method.ᇪ == MethodKind2.Ꮣ && method.Body is ScopeBlock2 && ((ScopeBlock2)method.Body).Owner != null)
+			if (method.MethodKind == MethodKind2.Constructor && method.Body is ScopeBlock2 && ((ScopeBlock2)method.Body).Owner != null)
 			{
 				((ScopeBlock2)method.Body).InsertChild(initializer, 1 + ((ScopeBlock2)method.Body).IndexOfChild(((ScopeBlock2)method.Body).Owner));
 			}
@@ -286,7 +286,7 @@ namespace ᅂ
 			}
 			constructorCall.Kind = CallKind.Ꮔ;
 			constructorCall.Method = displayClass.ᕼ(0);
-			constructorCall.jji = constructorCall.InstantiatedType;
+			constructorCall.OwnerType = constructorCall.InstantiatedType;
 			constructorCall.Position.Assign(method.Position);
 			// Sealed or generic scope lists get an extra member here so the display class has a
 			// field for it as well.
@@ -329,7 +329,7 @@ namespace ᅂ
 					}
 					break;
 				case ValueKind.Local:
-					field.apo(((MethodDefinition)context.ᒆ).ᛐ[((ConstantHandle)member.Target).LocalIndex].Name, ((MethodDefinition)context.ᒆ).ᛐ[((ConstantHandle)member.Target).LocalIndex].jtb);
+					field.apo(((MethodDefinition)context.ᒆ).Locals[((ConstantHandle)member.Target).LocalIndex].Name, ((MethodDefinition)context.ᒆ).Locals[((ConstantHandle)member.Target).LocalIndex].jtb);
 					continue;
 				case ValueKind.Argument:
 					field.apo(context.ᒆ.iri[((ArgumentLoad)member.Target).Index].Name, context.ᒆ.iri[((ArgumentLoad)member.Target).Index].jru);
@@ -430,13 +430,13 @@ namespace ᅂ
 			{
 				// Parameters of this kind are declared as plain positional parameters on the
 				// closure method; all others keep their kind.
-				if (scope.Symbol.MemberList[i].ᇣ == ParameterMode.ፏ)
+				if (scope.Symbol.MemberList[i].Modifier == ParameterMode.ፏ)
 				{
 					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, ParameterMode.Positional);
 				}
 				else
 				{
-					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, scope.Symbol.MemberList[i].ᇣ);
+					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, scope.Symbol.MemberList[i].Modifier);
 				}
 			}
 			closureMethod.Parameters.ResultType = scope.Symbol.MemberList.ResultType;
@@ -465,11 +465,11 @@ namespace ᅂ
 			}
 			CallNode constructorCall = new CallNode();
 			constructorCall.Kind = CallKind.Ꮔ;
-			constructorCall.jji = scope.Symbol.DeclaringSymbol;
+			constructorCall.OwnerType = scope.Symbol.DeclaringSymbol;
 			MethodList constructors = new MethodList();
-			constructorCall.jji.GetConstructors(TypeFindMethodsMask.ᔀ, constructors);
+			constructorCall.OwnerType.GetConstructors(TypeFindMethodsMask.ᔀ, constructors);
 			constructorCall.Method = constructors.GetItem(0);
-			constructorCall.InstantiatedType = constructorCall.jji;
+			constructorCall.InstantiatedType = constructorCall.OwnerType;
 			constructorCall.Position.Assign(scope.Symbol.Position);
 			// The first delegate constructor argument is the target object: a literal when bound
 			// to itself, a null when hosted on the owner class, and otherwise the display class
@@ -488,7 +488,7 @@ namespace ᅂ
 			}
 			MethodCallNode methodReference = new MethodCallNode();
 			methodReference.Method = closureMethod;
-			methodReference.jii = closureType;
+			methodReference.InstanceType = closureType;
 			if (methodReference.Method.GenericParameterCount > 0)
 			{
 				methodReference.GenericArguments = new List<TypeReference>();
@@ -535,7 +535,7 @@ namespace ᅂ
 					{
 						for (int i = 0; i < scopes.Members.Count; i++)
 						{
-							if (ExpressionNode.ᗶ(scopes.Members[i].Target, value))
+							if (ExpressionNode.AreEqual(scopes.Members[i].Target, value))
 							{
 								return new ParamRefNode((FieldSymbol)scopes.Members[i].Location, instance);
 							}
@@ -591,7 +591,7 @@ namespace ᅂ
 			{
 				// Slots are walked from the highest index down so that RemoveAt does not shift the
 				// indexes of slots still to be checked.
-				for (int i = method.ᛐ.Count - 1; i >= 0; i--)
+				for (int i = method.Locals.Count - 1; i >= 0; i--)
 				{
 					int found = -1;
 					for (int j = capturedValues.Count - 1; j >= 0; j--)
@@ -605,26 +605,26 @@ namespace ᅂ
 					}
 					if (found != -1)
 					{
-						SymbolDefinition local = method.ᛐ[i];
+						SymbolDefinition local = method.Locals[i];
 						// A snapshot of the locals list is taken once, before the first removal,
 						// so VisitLocalValue can later translate an old slot index into its
 						// position in the shortened list.
 						if (originalLocals == null)
 						{
-							originalLocals = new List<SymbolDefinition>(method.ᛐ);
-							currentLocals = method.ᛐ;
+							originalLocals = new List<SymbolDefinition>(method.Locals);
+							currentLocals = method.Locals;
 						}
 						// A hoisted local no longer needs its own slot; its value now lives in a
 						// display class field, and any initializer is moved into an assignment to
 						// that field at the start of the body.
-						method.ᛐ.RemoveAt(i);
-						if (local.ᜊ != null)
+						method.Locals.RemoveAt(i);
+						if (local.DefaultValue != null)
 						{
 							AssignNode assignment = new AssignNode(method.Body);
 							assignment.Target = new ParamRefNode(capturedFields[found], scopes.Container);
 							assignment.Target.Position.Assign(local.Position);
-							ExpressionNode initialValue = local.ᜊ;
-							if (!project.CoerceExpression(context, local.ᜋ, ref initialValue))
+							ExpressionNode initialValue = local.DefaultValue;
+							if (!project.CoerceExpression(context, local.Type, ref initialValue))
 							{
 								project.HasFatalError = true;
 							}
@@ -744,7 +744,7 @@ namespace ᅂ
 				{
 					// Declarations of captured variables are removed from the block, back to front
 					// so removal does not shift the remaining indexes.
-					for (int i = node.Locals.ا - 1; i >= 0; i--)
+					for (int i = node.Locals.Count - 1; i >= 0; i--)
 					{
 						int found = FindCapture((ExpressionNode)node.Locals[i].Declaration);
 						if (found != -1)
@@ -758,7 +758,7 @@ namespace ᅂ
 
 			public override ElementBase2 VisitWith(StatementBlock node)
 			{
-				for (int i = 0; i < node.ا; i++)
+				for (int i = 0; i < node.Count; i++)
 				{
 					int found = FindCapture(node[i]);
 					if (found != -1)
