@@ -1,5 +1,7 @@
 namespace ڄ
 {
+    using System.Collections.Generic;
+
     /// <summary>The method whose body a scope resolves (null outside a method).</summary>
     public partial class ResolutionContext
     {
@@ -14,8 +16,23 @@ namespace ڄ
         /// <summary>The type a constructor call creates (the same as InstantiatedType).</summary>
         public TypeReference InstanceType { get { return InstantiatedType; } set { InstantiatedType = value; } }
 
-        /// <summary>The name called while Method is not resolved.</summary>
-        public string MethodName { get; set; }
+        /// <summary>The name called while Method is not resolved (the same as MemberName).</summary>
+        public string MethodName { get { return MemberName; } set { MemberName = value; } }
+
+        /// <summary>Sets the called name (the upper-case key is computed from it where needed).</summary>
+        public void SetMethodName(string name, string upperName)
+        {
+            MemberName = name;
+        }
+
+        /// <summary>The type whose method is called, as the converter names it (the same as OwnerType).</summary>
+        public TypeReference TargetType { get { return OwnerType; } set { OwnerType = value; } }
+
+        /// <summary>The type the call yields, as the converter names it (the same as ResolvedType).</summary>
+        public TypeReference ReturnType { get { return ResolvedType; } set { ResolvedType = value; } }
+
+        /// <summary>The node the call was built from (the same as Expression).</summary>
+        public ExpressionNode SourceNode { get { return Expression; } set { Expression = value; } }
 
         /// <summary>The call's named arguments (an attribute's or an object initializer's), or null.</summary>
         public NamedArgumentList NamedArguments { get; set; }
@@ -24,6 +41,22 @@ namespace ڄ
     public partial class NamedArgumentList
     {
         public void Clear() { items.Clear(); }
+    }
+
+    /// <summary>What a named argument sets: the property setter or field (DeclaringScope) and its type.</summary>
+    public partial class NamedArgument
+    {
+        private readonly SourcePosition position = new SourcePosition();
+
+        public SymbolOwner DeclaringScope { get; set; }
+        public TypeReference ValueType { get; set; }
+        public SourcePosition Position { get { return position; } }
+    }
+
+    public partial class ArrayExpression
+    {
+        /// <summary>The items in order (the list itself).</summary>
+        public List<ExpressionNode> Items { get { return items; } }
     }
 
     /// <summary>new T[d1, d2]: the element type and one slot per dimension.</summary>
