@@ -13,5 +13,44 @@ namespace BranoMex.Prirara.TokenWrapper
     {
       get { return Type == TokenType.Keyword; }
     }
+
+    // Where the token lies against a place in the source (line and column as the token counts
+    // them; its end is the place just after it). The code model finds the node at the caret with
+    // these.
+
+    /// <summary>Whether the place is inside the token: at or after its start and before its end.</summary>
+    public bool Contains(int line, int column)
+    {
+      return StartsBefore(line, column) && Compare(EndLine, EndColumn, line, column) > 0;
+    }
+
+    /// <summary>Whether the token ends at or before the place.</summary>
+    public bool IsBefore(int line, int column)
+    {
+      return Compare(EndLine, EndColumn, line, column) <= 0;
+    }
+
+    /// <summary>Whether the token starts after the place.</summary>
+    public bool IsAfter(int line, int column)
+    {
+      return Compare(StartLine, StartColumn, line, column) > 0;
+    }
+
+    /// <summary>Whether the token starts at or before the place.</summary>
+    public bool StartsBefore(int line, int column)
+    {
+      return Compare(StartLine, StartColumn, line, column) <= 0;
+    }
+
+    /// <summary>Whether the token ends at or after the place.</summary>
+    public bool EndsAfter(int line, int column)
+    {
+      return Compare(EndLine, EndColumn, line, column) >= 0;
+    }
+
+    private static int Compare(int line, int column, int otherLine, int otherColumn)
+    {
+      return line != otherLine ? line.CompareTo(otherLine) : column.CompareTo(otherColumn);
+    }
   }
 }
