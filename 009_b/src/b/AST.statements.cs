@@ -153,7 +153,7 @@ namespace b {
     protected override string GetDisplayText() {
       string result;
       if (header.Name != null)
-        result = header.Name.Text;
+        result = header.Name.GetString(false);
       else {
         switch (header.Kind) {
           case MethodKind.Value1:
@@ -197,7 +197,7 @@ namespace b {
       if (header.Name == null)
         return string.Format(CultureInfo.InvariantCulture, header.GetDescriptionFormat(), "");
       else
-        return StripPrefix(string.Format(CultureInfo.InvariantCulture, header.GetDescriptionFormat(), " " + header.Name.Text),
+        return StripPrefix(string.Format(CultureInfo.InvariantCulture, header.GetDescriptionFormat(), " " + header.Name.GetString(false)),
           new string[] { "method ", "procedure ", "function " });
     }
 

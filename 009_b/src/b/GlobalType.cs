@@ -38,15 +38,15 @@ namespace b
 
       int i0 = 0;
       for (int i = 0; i < md.Count; i++)
-        aMembers[i0 + i] = new ڄ.MemberEntry(md[i].Name, MemberCategory.Value1, MemberVisibility.Value5, true, md[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(md[i].Name, System.Reflection.MemberTypes.Method, ڄ.AccessLevel.Public, true, md[i]);
 
       i0 = i0 + md.Count;
       for (int i = 0; i < mb.Count; i++)
-        aMembers[i0 + i] = new ڄ.MemberEntry(mb[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mb[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(mb[i].Name, System.Reflection.MemberTypes.Field, ڄ.AccessLevel.Public, true, mb[i]);
 
       i0 = i0 + mb.Count;
       for (int i = 0; i < mc.Count; i++)
-        aMembers[i0 + i] = new ڄ.MemberEntry(mc[i].RawName, MemberCategory.Value4, MemberVisibility.Value5, true, mc[i]);
+        aMembers[i0 + i] = new ڄ.MemberEntry(mc[i].RawName, System.Reflection.MemberTypes.Field, ڄ.AccessLevel.Public, true, mc[i]);
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ namespace b
 
     public void AddVariable(IProperty prop)
     {
-      if (string.IsNullOrEmpty(prop.RawName))
+      if (string.IsNullOrEmpty(prop.Name))
         return;
 
       mb.Add(prop);
@@ -101,16 +101,16 @@ namespace b
       a.IMethod method = null;
       MethodList mss = new MethodList();
       // Lookup takes the normalized header name; the header must have a name.
-      GetStaticMethods(ڄ.AccessLevel.Public, ڄ.Helpers.ToUpperFast(header.Name.Text), mss);
+      GetStaticMethods(ڄ.AccessLevel.Public, ڄ.Helpers.ToUpperFast(header.Name.GetString(false)), mss);
       Member m;
 
       if (header.GenericArgs != null)
       {
         // Generic argument directives are put on the document only for the duration of this lookup
         // and cleared before returning.
-        document.Directives = new CompilerDirective[header.GenericArgs.Items.Count];
+        document.Directives = new CompilerDirective[header.GenericArgs.Units.Count];
         for (int i = 0; i < document.Directives.Length; ++i)
-          document.Directives[i] = new GenericArgumentDirective(provider, i, header.GenericArgs.Items[i]);
+          document.Directives[i] = new GenericArgumentDirective(provider, i, header.GenericArgs.Units[i]);
       }
 
       for (int i = 0; i < mss.Count; ++i)
@@ -121,7 +121,7 @@ namespace b
           foreach (GenericArgumentDirective directive in document.Directives)
             directive.OwnerMethod = m;
 
-        if ((header.GenericArgs != null ? header.GenericArgs.Items.Count : 0) != m.GenericParameterCount)
+        if ((header.GenericArgs != null ? header.GenericArgs.Units.Count : 0) != m.GenericParameterCount)
           continue;
 
         // Rejects a candidate when one side has parameters and the other has none.

@@ -831,7 +831,7 @@ namespace b
 		public string GetName()
 		{
 			string result;
-			if (header.Name != null) result = header.Name.Text;
+			if (header.Name != null) result = header.Name.GetString(false);
 			else switch (header.Kind)
 				{
 					case MethodKind.Value1: result = "constructor"; break;
@@ -854,7 +854,7 @@ namespace b
 				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), "");
 			}
 			else
-				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), " " + header.Name.Text);
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), " " + header.Name.GetString(false));
 		}
 
 		public string GetDescription() => GetDisplayText();

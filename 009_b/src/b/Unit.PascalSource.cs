@@ -962,7 +962,7 @@ namespace a
                 if (_readAccessor != null && _readAccessor.IsInvalid) _readAccessor = null;
                 // The condition reduces to IsEmpty or not CanWrite. When it is false the accessor
                 // stays null, and the property reports no read accessor.
-                if (_readAccessor == null && (_node.IsEmpty || !(_node.CanWrite || _node.IsEmpty)))
+                if (_readAccessor == null && (_node.IsEmpty || !(_node.HasWrite || _node.IsEmpty)))
                     _readAccessor = new AccessorMethod(_node, AccessorMode.Active, _owner, _provider);
                 return _readAccessor;
             }
@@ -975,7 +975,7 @@ namespace a
                 if (_constAccessor != null && _constAccessor.IsInvalid) _constAccessor = null;
                 // The condition reduces to CanWrite or not IsEmpty. When it is false the accessor
                 // stays null. A property that is neither empty nor writable gets both accessors.
-                if (_constAccessor == null && (_node.CanWrite || !(_node.CanWrite || _node.IsEmpty)))
+                if (_constAccessor == null && (_node.HasWrite || !(_node.HasWrite || _node.IsEmpty)))
                     _constAccessor = new AccessorMethod(_node, AccessorMode.Inactive, _owner, _provider);
                 return _constAccessor;
             }
@@ -1095,7 +1095,7 @@ namespace a
 
         public bool IsClassMember { get { return IsStatic; } }
 
-        public bool CanWrite { get { return _node.CanWrite; } }
+        public bool CanWrite { get { return _node.HasWrite; } }
 
         /// <summary>
         /// Readability follows the node's IsEmpty flag, the same flag that decides whether a read
