@@ -14,7 +14,7 @@ namespace b {
       this.node = typeNode;
       AnonymousClass self = this;
       // A null Arguments array yields an empty member array rather than an exception.
-      AnonymousMemberNode[] memberNodes = typeNode.Arguments;
+      AnonymousTypeMember[] memberNodes = typeNode.Arguments;
       int count;
       if (memberNodes != null) {
         count = memberNodes.Length;

@@ -36,7 +36,7 @@ namespace b
             owner.AddChild(ParseNode.ParseExpression(context));
             if (context.CurrentTokenKind() == TokenKind.Colon)
             {
-                owner.AddAndAdvance(new AssignmentNode(context, context.CurrentToken));
+                owner.AddAndAdvance(new OperatorNode(context, context.CurrentToken));
                 owner.AddChild(ParseNode.ParseExpression(context));
             }
             if (context.CurrentTokenKind() != TokenKind.Semicolon)

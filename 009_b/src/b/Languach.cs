@@ -540,7 +540,7 @@ namespace b
 
 	public sealed class LiteralNode : TokenNode {
 		public string GetValue() {
-			if (Token is LiteralToken) return ((LiteralToken)Token).Value; else return Token.Text;
+			if (Token is LiteralNode) return ((LiteralNode)Token).Value; else return Token.Text;
 		}
 
 		public LiteralNode() {

@@ -30,7 +30,7 @@ namespace b {
         Parser.Advance(this);
         if (Parser.CurrentKind() == TokenType.Colon) {
           Parser.Position = pos;
-          fTypeName = AddAndAdvance(new QualifiedName(Parser, NameParseMode.Normal)) as QualifiedName;
+          fTypeName = AddAndAdvance(new QualifiedName(Parser, QualifiedNameMode.Default)) as QualifiedName;
         }
         else Parser.Position = pos;
       }
@@ -234,10 +234,10 @@ namespace b {
     private TokenType fTokenKind;
 
     protected override void DoParse() {
-      SyntaxNode op = new SymbolToken(Parser, Parser.Current);
+      SyntaxNode op = new OperatorNode(Parser, Parser.Current);
       Add(op);
       Parser.Advance(this);
-      fTokenKind = (op as SymbolToken).Token.Kind;
+      fTokenKind = (op as OperatorNode).Token.Kind;
       // Not and At bind to a single factor, while Minus and Plus take a whole term. Any other
       // operator takes a full expression.
       if (fTokenKind == TokenType.Not || fTokenKind == TokenType.At)
@@ -277,12 +277,12 @@ namespace b {
 
     protected override void DoParse() {
       Add(fLeft);
-      Add(new SymbolToken(Parser, Parser.Current));
+      Add(new OperatorNode(Parser, Parser.Current));
       Parser.Advance(this);
       // Two-token operators (not in, is not) consume their second token before the right operand
       // is parsed.
       if (fOperatorKind == BinaryOperator.NotIn || fOperatorKind == BinaryOperator.IsNot) {
-        Add(new SymbolToken(Parser, Parser.Current));
+        Add(new OperatorNode(Parser, Parser.Current));
         Parser.Advance(this);
       }
       // The right operand is parsed at the precedence level that fits the operator. Additive
@@ -355,7 +355,7 @@ namespace b {
         fDesignator = new Designator(Parser);
         Add(fDesignator);
         if (Parser.CurrentKind() == TokenType.Caret)
-          AddAndAdvance(new SymbolToken(Parser, Parser.Current));
+          AddAndAdvance(new OperatorNode(Parser, Parser.Current));
       }
     }
 
@@ -551,7 +551,7 @@ namespace b {
       if (next == TokenType.Colon || next == TokenType.Assign) {
         Parser.Position = pos;
         if (Parser.CurrentKind() == TokenType.Identifier) {
-          fName = new QualifiedName(Parser, NameParseMode.Normal);
+          fName = new QualifiedName(Parser, QualifiedNameMode.Default);
           AddAndAdvance(fName);
         }
         else {
@@ -564,7 +564,7 @@ namespace b {
           AddAndAdvance(fTypeNode);
         }
         if (Parser.CurrentKind() == TokenType.Assign)
-          AddAndAdvance(new SymbolToken(Parser, Parser.Current));
+          AddAndAdvance(new OperatorNode(Parser, Parser.Current));
         else {
           // A named member without ":=" returns here with no expression, so Expression stays null.
           ReportExpected(TokenType.Assign, MessageSeverity.Value1);
@@ -613,7 +613,7 @@ namespace b {
 
     protected override void DoParse() {
       Add(fInner);
-      AddAndAdvance(new SymbolToken(Parser, Parser.Current));
+      AddAndAdvance(new OperatorNode(Parser, Parser.Current));
     }
 
     public ParseNode Inner {

@@ -772,7 +772,7 @@ namespace b
           case Tokens.TokenKind.Try:
 
             keyword = Parser.CurrentKind();
-            Add( new TryStatement( Parser ) );
+            Add( new KeywordTry( Parser ) );
             return;
           case Tokens.TokenKind.Async:
 

@@ -177,13 +177,13 @@ namespace b
           case Tokens.Self:
           case Tokens.Inherited:
           case Tokens.Nil:
-            lNode = new KeywordExpression(ahParser);
+            lNode = new KeywordExpression1(ahParser);
             break;
           case Tokens.Case:
             lNode = new CaseExpression(ahParser);
             break;
           case Tokens.OpenSquare:
-            lNode = new ArrayLiteral(ahParser);
+            lNode = new SetConstructor(ahParser);
             break;
           case Tokens.Identifier:
           case Tokens.String:
@@ -199,14 +199,14 @@ namespace b
             // designators.
             if (ahParser.Token.Kind == Tokens.Array
               && (ahParser.PeekNext().Kind == Tokens.OpenSquare || ahParser.PeekNext().Kind == Tokens.Of))
-              lNode = new ArrayTypeExpression(ahParser);
+              lNode = new Rule_NewArrayExpression(ahParser);
             else if (ahParser.Token.Kind == Tokens.Parallel && ahParser.PeekNext().Kind == Tokens.Sequence)
-              lNode = new SequenceTypeExpression(ahParser);
+              lNode = new Rule_ModifierExpression(ahParser);
             else if (ahParser.Token.Kind == Tokens.Queryable
               && (ahParser.PeekNext().Kind == Tokens.Of || ahParser.PeekNext().Kind == Tokens.Sequence))
-              lNode = new SequenceTypeExpression(ahParser);
+              lNode = new Rule_ModifierExpression(ahParser);
             else if (ahParser.Token.Kind == Tokens.Sequence && ahParser.PeekNext().Kind == Tokens.Of)
-              lNode = new SequenceTypeExpression(ahParser);
+              lNode = new Rule_ModifierExpression(ahParser);
             else if (ahParser.PeekNext().Kind == Tokens.Arrow && ahParser.Token.Kind == Tokens.Identifier)
               lNode = new LambdaExpression(ahParser);
             else
@@ -223,7 +223,7 @@ namespace b
               // The caller's options are restored afterwards so the change does not leak out.
               var lSaveOptions = ahParser.Flags;
               ahParser.Flags = ahParser.Flags & ~ParserState.DisableColon;
-              lNode = new ParenthesizedExpression(ahParser);
+              lNode = new Rule_ParenthesizedExpression(ahParser);
               ahParser.Flags = lSaveOptions;
             }
             break;
