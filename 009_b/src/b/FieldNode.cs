@@ -35,6 +35,9 @@ namespace b
             get { return m_Scope; }
         }
 
+        /// <summary>How many names the declaration has; they are its first children.</summary>
+        public int NameCount { get; protected set; }
+
         /// <summary>
         /// The entries that declaring the member inserts: the member itself first, then what it
         /// needs beside it (a property's getter and setter).
