@@ -18,6 +18,12 @@ namespace Loading
       return ResolveType(upperName);
     }
 
+    /// <summary>The same as ResolveType, as the provider's name lookup calls it.</summary>
+    public ڄ.TypeReference LookupType(string upperName)
+    {
+      return ResolveType(upperName);
+    }
+
     /// <summary>Forgets every loaded assembly and namespace.</summary>
     public abstract void Clear();
 

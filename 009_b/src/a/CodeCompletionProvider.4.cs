@@ -29,7 +29,7 @@ namespace a
 				{
 					AnonymousMethodValue anonymousMethod = new AnonymousMethodValue();
 
-					TypeReference classType = this.ResolveTypeName(ڄ.StringHelper.Clean(className));
+					TypeReference classType = this.FindType(ڄ.StringHelper.Clean(className));
 					ResolutionContext context = new ResolutionContext(MatchContext, this, classType, null);
 
 					anonymousMethod.SelfValue = new ExtendedTypeValue(classType);
@@ -93,7 +93,7 @@ namespace a
 			{
 				TypeReference result = null;
 
-				TypeReference type = this.ResolveTypeName(ڄ.StringHelper.Clean(typeName));
+				TypeReference type = this.FindType(ڄ.StringHelper.Clean(typeName));
 
 				if (type != null)
 				{

@@ -90,5 +90,11 @@ namespace a
       }
       return true;
     }
+  
+    /// <summary>The type a name stands for where member, scope and document are (FindTypeByName's search).</summary>
+    public TypeReference FindType(Member member, TypeReference scope, CodeDocument document, string name)
+    {
+      return FindTypeByName(member, scope, document, name);
+    }
   }
 }
