@@ -262,7 +262,7 @@ namespace a
       if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(b.MessageCode.ᄲ))
         attributeMode = 䎠.䎡;
       builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == b.MessageCode.Value109;
-      builder.aReferenceSoFar = ڄ.Helpers.ڣ(builder.aReferenceSoFar);
+      builder.aReferenceSoFar = ڄ.Helpers.ToUpperFast(builder.aReferenceSoFar);
       builder.lDot = builder.aReferenceSoFar.Length;
       string parentName = null;
       // With nothing typed and a current namespace set, the children of the current namespace are
@@ -600,7 +600,7 @@ namespace a
     public List<TypeReference> GetTypesInNamespace(string namespaceName)
     {
       List<TypeReference> types;
-      string text = ڄ.Helpers.ڣ(namespaceName);
+      string text = ڄ.Helpers.ToUpperFast(namespaceName);
       types = new List<TypeReference>();
       // This enumeration takes no lock, so callers must hold it while the registry may change.
       if (this.ᐟ != null)
@@ -624,7 +624,7 @@ namespace a
         text = ((ڄ.ᄓ) member).__n0f13580e8ceb19f112cc8606;
         // A name that matches a keyword, compared in normalised form, is escaped with "&" so the
         // signature stays parseable.
-        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text)))
+        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
           text = "&" + text;
         builder.Append(text);
       }
@@ -637,7 +637,7 @@ namespace a
             builder.Append("; ");
           ڄ.ParameterSymbol parameter = ((ڄ.MethodSymbol) member).GetParameter(i);
           text = ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
-          if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text)))
+          if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
@@ -674,7 +674,7 @@ namespace a
               text2 = text1.Substring(0, text1.IndexOf('.'));
             else
               text2 = text1;
-            if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text2)))
+            if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
               text1 = "&" + text1;
             builder.Append(text1);
           }
@@ -691,7 +691,7 @@ namespace a
           text2 = text1.Substring(0, text1.IndexOf('.'));
         else
           text2 = text1;
-        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(text2)))
+        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
           text1 = "&" + text1;
         builder.Append(text1);
       }

@@ -67,7 +67,7 @@ namespace a
                     case b.BinaryOperator.Add:
                         // Adding an integer to an unmanaged pointer, or to a type of kind 203,
                         // keeps the left type. Pointer arithmetic does not widen to an integer.
-                        if ((leftType.IsUnmanagedPtr && ڄ.Helpers.ڤ(rightType.TypeCode)) || ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode)))
+                        if ((leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)) || ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)))
                         {
                             resultType = leftType;
                         }
@@ -75,13 +75,13 @@ namespace a
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             // Two integer operands get the common type chosen by the base class,
                             // rather than the left type.
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
                             // For two floating operands, the left type wins when the ڥ check holds
                             // on it; otherwise the right type is used.
@@ -102,19 +102,19 @@ namespace a
                         break;
 
                     case b.BinaryOperator.Subtract:
-                        if ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.IsUnmanagedPtr && ڄ.Helpers.ڤ(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
+                        else if ((leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
-                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
                             if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
@@ -130,13 +130,13 @@ namespace a
                     case b.BinaryOperator.Multiply:
                     case b.BinaryOperator.Divide:
                     case b.BinaryOperator.Modulus:
-                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
                         // This is a separate if, not else-if. When both integer and floating tests
                         // hold, the floating result overwrites the integer one.
-                        if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
+                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
                             if (ڄ.Helpers.ڥ(leftType.TypeCode))
                             {
@@ -148,7 +148,7 @@ namespace a
                         break;
 
                     case b.BinaryOperator.IntegerDivide:
-                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
@@ -158,7 +158,7 @@ namespace a
                     // count does not affect the result.
                     case b.BinaryOperator.ShiftLeft:
                     case b.BinaryOperator.ShiftRight:
-                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
@@ -167,7 +167,7 @@ namespace a
                     case b.BinaryOperator.And:
                     case b.BinaryOperator.Or:
                     case b.BinaryOperator.Xor:
-                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.ᑰ(leftType, rightType);
                         }
@@ -175,11 +175,11 @@ namespace a
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.TypeCode == 203) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        else if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((rightType.TypeCode == 203) && ڄ.Helpers.ڤ(leftType.TypeCode))
+                        else if ((rightType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(leftType.TypeCode))
                         {
                             resultType = rightType;
                         }
@@ -193,7 +193,7 @@ namespace a
                     case b.BinaryOperator.Greater:
                     case b.BinaryOperator.LessOrEqual:
                     case b.BinaryOperator.GreaterOrEqual:
-                        if (ڄ.Helpers.ڤ(leftType.TypeCode) && ڄ.Helpers.ڤ(rightType.TypeCode))
+                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             // Ordering between integers is accepted when the two Ꮍ values match or
                             // the two Ꮎ values differ.
@@ -202,7 +202,7 @@ namespace a
                                 resultType = this.Ꮶ;
                             }
                         }
-                        else if (ڄ.Helpers.ڦ(leftType.TypeCode) && ڄ.Helpers.ڦ(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
                             resultType = this.Ꮶ;
                         }
@@ -502,7 +502,7 @@ namespace a
         {
             ڄ.TypeReference result = default(ڄ.TypeReference);
             if (type == null) return result;
-            name = ڄ.Helpers.ڣ(name);
+            name = ڄ.Helpers.ToUpperFast(name);
             if (type.HasVar(visibility, name)) return ((ڄ.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
             ڄ.MethodList values = new ڄ.MethodList();
             type.GetProperties(visibility, name, true, values);
@@ -544,7 +544,7 @@ namespace a
                 string name = members[i].__n0f13580e8ceb19f112cc8606;
                 // A property name that is a keyword is prefixed with "&" so the inserted text
                 // still parses as an identifier.
-                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ڣ(name)))
+                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(name)))
                 {
                     name = "&" + name;
                 }
