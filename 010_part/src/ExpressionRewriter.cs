@@ -184,6 +184,15 @@ public abstract class ExpressionRewriter : ValueVisitor
         VisitTry(tryStatement);
         return tryStatement;
       case ExceptItem handler: return VisitExceptItem(handler);
+      case ExprNodeD raise:
+        raise.Exception = VisitValue(raise.Exception);
+        return raise;
+      case ExprNodeF caseStatement:
+        VisitCase(caseStatement);
+        return caseStatement;
+      case BreakStatement breakStatement: return VisitBreak(breakStatement);
+      case ContinueStatement continueStatement: return VisitContinue(continueStatement);
+      case YieldStatement yieldStatement: return VisitYield(yieldStatement);
       default: return statement;
     }
   }
@@ -261,6 +270,39 @@ public abstract class ExpressionRewriter : ValueVisitor
     return handler;
   }
 
+  public virtual ElementBase2 VisitBreak(BreakStatement statement)
+  {
+    return statement;
+  }
+
+  public virtual ElementBase2 VisitContinue(ContinueStatement statement)
+  {
+    return statement;
+  }
+
+  public virtual ElementBase2 VisitYield(YieldStatement statement)
+  {
+    statement.Value = VisitValue(statement.Value);
+    return statement;
+  }
+
+  /// <summary>A case statement: its selector, its labels, its branches and its else part.</summary>
+  private void VisitCase(ExprNodeF caseStatement)
+  {
+    caseStatement.Selector = VisitValue(caseStatement.Selector);
+    for (int i = 0; i < caseStatement.Count; i++)
+    {
+      CaseBranch branch = caseStatement[i];
+      for (int j = 0; j < branch.Count; j++)
+      {
+        branch[j].Low = VisitValue(branch[j].Low);
+        branch[j].High = VisitValue(branch[j].High);
+      }
+      branch.Body = Visit(branch.Body);
+    }
+    caseStatement.ElseStatement = Visit(caseStatement.ElseStatement);
+  }
+
   /// <summary>A try statement: its block, its handlers and its finally blocks.</summary>
   private void VisitTry(PairNode tryStatement)
   {
@@ -270,14 +312,5 @@ public abstract class ExpressionRewriter : ValueVisitor
         tryStatement.Symbol[i] = VisitExceptItem(tryStatement.Symbol[i]);
     tryStatement.First = Visit(tryStatement.First);
     tryStatement.Second = Visit(tryStatement.Second);
-  }
-}
-
-namespace CodeModel
-{
-  /// <summary>The value a with item names (the with statement walks it).</summary>
-  public partial class ArgumentItem
-  {
-    public ExpressionNode Value { get; set; }
   }
 }

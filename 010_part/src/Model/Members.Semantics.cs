@@ -8,6 +8,9 @@ namespace ڄ
         /// <summary>The name upper-cased, as lookups key it.</summary>
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The access the method is declared with.</summary>
+        public AccessLevel Visibility { get; set; }
+
         /// <summary>An accessor or operator method (get_/set_/add_/remove_/raise_/op_ names), not shown under its own name.</summary>
         public bool IsSpecialName { get; set; }
 
@@ -49,11 +52,14 @@ namespace ڄ
     /// <summary>What a method declared in source holds beyond its signature.</summary>
     public partial class MethodDefinition
     {
-        /// <summary>The method's statements.</summary>
-        public ExpressionNode Body { get; set; }
+        /// <summary>The method's statements (a block of statement nodes).</summary>
+        public CodeModel.ElementBase2 Body { get; set; }
 
         /// <summary>The scope the method's body resolves in, made once by ScopeContext.Resolve.</summary>
         internal TypeScope parentType;
+
+        /// <summary>The hidden class of the method's dynamic call sites; null until the first one is made.</summary>
+        public MessageContext SiteContainer { get; set; }
 
         /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
         public ClassSymbol ClosureClass { get; set; }
@@ -73,6 +79,7 @@ namespace ڄ
             if (position == null && location is TypeReference) position = ((TypeReference)location).Position;
             if (position == null && location is MemberDefinition) position = ((MemberDefinition)location).Position;
             if (position == null && location is AspectDeclaration) position = ((AspectDeclaration)location).Position;
+            if (position == null && location is CodeModel.ElementBase2) position = ((CodeModel.ElementBase2)location).Position;
             Assign(position);
         }
     }
@@ -120,6 +127,66 @@ namespace ڄ
     public partial class ResolutionContext
     {
         public ContextKind Kind { get; set; }
+    }
+
+    /// <summary>The field's type under the name the rewriters and constants read (the same as FieldType).</summary>
+    public partial class FieldSymbol
+    {
+        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
+    }
+
+    /// <summary>What a closure class (an iterator's or a method's captured variables) holds.</summary>
+    public partial class ClassSymbol
+    {
+        /// <summary>How the closure reaches the instance it was made for (the @Self field read through the closure).</summary>
+        public ExpressionNode Self { get; set; }
+
+        /// <summary>The @Current field the generated getters of an iterator read.</summary>
+        public ExpressionNode Current { get; set; }
+    }
+
+    /// <summary>An expression with statements run before it (a lazily created call site).</summary>
+    public partial class BlockNode
+    {
+        /// <summary>The statement run before the value is read.</summary>
+        public CodeModel.ElementBase2 Prelude { get; set; }
+
+        /// <summary>The value the block gives (the same as ResultExpression).</summary>
+        public ExpressionNode Value { get { return ResultExpression; } set { ResultExpression = value; } }
+    }
+
+    public partial class ParamRefNode
+    {
+        public ParamRefNode()
+        {
+        }
+
+        /// <summary>instance.member.</summary>
+        public ParamRefNode(FieldSymbol member, ExpressionNode instance)
+        {
+            Member = member;
+            Instance = instance;
+        }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        public FieldAccessExpression()
+        {
+        }
+
+        /// <summary>The static field read through type (the field's owner, or its generic instance).</summary>
+        public FieldAccessExpression(FieldSymbol field, TypeReference type)
+        {
+            Field = field;
+            Type = type;
+        }
+    }
+
+    /// <summary>The member a late-bound call names (a dynamic property read or write, a method call).</summary>
+    public partial class CallNode
+    {
+        public string MemberName { get; set; }
     }
 
     /// <summary>A named attribute argument under the names the attribute binder reads.</summary>
