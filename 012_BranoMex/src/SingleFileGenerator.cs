@@ -322,7 +322,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     /// </summary>
     private void DoFireCodeModelChangeAssemblyInfo(SyntaxTree.CompilationResult result)
     {
-        SyntaxTree.CodeFile cmodel = result.File;
+        global::b.CompilationUnit cmodel = result.File;
         if ((cmodel != null) && (cmodel.TopNode != null))
         {
             IPriraraProjectNode projectNode = m_projectInfo.ProjectNode;
@@ -341,7 +341,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
                             if ((((SyntaxTree.TypeAttribute)cn).Arguments != null) && (((SyntaxTree.TypeAttribute)cn).Arguments.Items.Count == 1))
                             {
                                 string type = ((SyntaxTree.TypeAttribute)cn).Name.GetString(false);
-                                string data = ((SyntaxTree.SyntaxNode)((SyntaxTree.TypeAttribute)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
+                                string data = ((global::b.SyntaxNode)((SyntaxTree.TypeAttribute)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
                                 if (type.ToLower()== "assemblyversion")
                                     prj.Properties.Item("AssemblyVersion").Value = data;
                             }
@@ -369,7 +369,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
         try
         {
-            SyntaxTree.MarkerItem decl = (SyntaxTree.MarkerItem)result.FindDescendant(SyntaxTree.NodeKind.TypeDeclaration);
+            SyntaxTree.MarkerItem decl = (SyntaxTree.MarkerItem)result.FindDescendant(global::b.MessageCode.TypeDeclaration);
 
             var subType = FileSubType.Code;
 

@@ -19,6 +19,12 @@ namespace ڄ
         In,
         // the capture analysis' marker of a value that ends an anonymous method's closure chain
         AnonymousMethodDeadEnd,
+        // Kinds of their own for the code model's nodes that shared another node's kind: a named
+        // constant (Prirara.Compiler.ConstantValue), methodof (CallExpression), fieldof
+        // (AssignmentExpression), a chained comparison a < b < c (ConditionalExpression2); the
+        // printer's parts of a member chain (inherited, new, new class).
+        NamedConstant, MethodOf, FieldOf, ChainedComparison, Inherited, New, NewClass,
+        Between = ChainedComparison,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -38,6 +44,12 @@ namespace ڄ
         DelegateConstruction,
         Direct,
         Lifted,
+        // a property or event accessor call, an extension method call (the files' other names
+        // for these are aliases)
+        PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
+        PropertySet = PropertySetter, SetProperty = PropertySetter,
+        ExtensionMethod = Extension,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -97,7 +109,7 @@ namespace ڄ
         public ExpressionNode Parent { get; set; }
     }
 
-    public class CallNode : ExpressionRef
+    public partial class CallNode : ExpressionRef
     {
         private readonly ArgumentList arguments;
 
@@ -206,13 +218,13 @@ namespace ڄ
         public CodeModel.ScopeItem Field { get; set; }
     }
 
-    public class BlockNode : ExpressionNode
+    public partial class BlockNode : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Statement; } }
         public ExpressionNode ResultExpression { get; set; }
     }
 
-    public class AssignOpNode : TypedNode
+    public partial class AssignOpNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.AssignOperator; } }
         public ExpressionNode Target { get; set; }
@@ -236,12 +248,25 @@ namespace ڄ
     /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
     public class ExpressionWrapper : ExpressionNode
     {
+        public ExpressionWrapper()
+        {
+        }
+
+        /// <summary>A use of the statement-declared variable (or shared temporary) target.</summary>
+        public ExpressionWrapper(CodeModel.ArgumentItem target)
+        {
+            Target = target;
+        }
+
         public override ValueKind ValueKind { get { return ValueKind.Wrapped; } }
-        public WrappedVariable Target { get; set; }
+        public CodeModel.ArgumentItem Target { get; set; }
 
         /// <summary>The wrapped variable as the validator and the parsers read it (the same as Target).</summary>
-        public WrappedVariable Value { get { return Target; } set { Target = value; } }
-        public WrappedVariable Inner { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Value { get { return Target; } set { Target = value; } }
+        public CodeModel.ArgumentItem Inner { get { return Target; } set { Target = value; } }
+
+        /// <summary>The same as Target, as the printer names it.</summary>
+        public CodeModel.ArgumentItem Variable { get { return Target; } set { Target = value; } }
     }
 
     /// <summary>How a wrapped variable's value is produced: at once, on first use, or as a task.</summary>
@@ -252,17 +277,6 @@ namespace ڄ
         Async,
     }
 
-    /// <summary>
-    /// The variable an ExpressionWrapper stands for: its type, its initial value, whether it may be
-    /// assigned and how its value is produced.
-    /// </summary>
-    public class WrappedVariable
-    {
-        public TypeReference Type { get; set; }
-        public ExpressionNode Value { get; set; }
-        public bool IsReadOnly { get; set; }
-        public MethodKind MethodKind { get; set; }
-    }
 
     /// <summary>a[i, j].</summary>
     public partial class ArgumentsNode : ExpressionNode
@@ -303,7 +317,6 @@ namespace ڄ
     public class ConstantSymbol : FieldSymbol
     {
         /// <summary>The constant's declared type (the same as FieldType).</summary>
-        public TypeReference Type { get { return FieldType; } set { FieldType = value; } }
         public ConstantValue Value { get; set; }
     }
 
@@ -326,14 +339,14 @@ namespace ڄ
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
-    public class FieldAccessExpression : TypedNode
+    public partial class FieldAccessExpression : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.FieldAccess; } }
         public FieldSymbol Field { get; set; }
     }
 
     /// <summary>instance.member for a field of an instance.</summary>
-    public class ParamRefNode : ExpressionRef
+    public partial class ParamRefNode : ExpressionRef
     {
         public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
         public ExpressionNode Instance { get; set; }
@@ -419,7 +432,7 @@ namespace ڄ
     }
 
     /// <summary>new T[n].</summary>
-    public class ArrayAccessNode : TypedNode
+    public partial class ArrayAccessNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.NewArray; } }
         public ExpressionNode Length { get; set; }
