@@ -40,7 +40,7 @@ namespace b
       var lDirective = new DirectiveToken(this, aToken);
       Int32 lIndex;
 
-      switch (lDirective.DirectiveKind)
+      switch (lDirective.Kind)
       {
         case ElementKind.Else:
         {
@@ -55,7 +55,7 @@ namespace b
           if (lIndex > -1)
           {
             ((DirectiveToken)this[lIndex]).ElseIndex = Count;
-            lDirective.OpenIndex = lIndex;
+            lDirective.StartIndex = lIndex;
           }
           break;
         }
@@ -76,17 +76,17 @@ namespace b
 
             lOpening.EndIndex = Count;
 
-            if (lOpening.DirectiveKind == ElementKind.Else)
+            if (lOpening.Kind == ElementKind.Else)
             {
-              lDirective.OpenIndex = lOpening.OpenIndex;
+              lDirective.StartIndex = lOpening.StartIndex;
               lDirective.ElseIndex = lIndex;
 
-              if (lOpening.OpenIndex != -1)
-                ((DirectiveToken)this[lOpening.OpenIndex]).EndIndex = Count;
+              if (lOpening.StartIndex != -1)
+                ((DirectiveToken)this[lOpening.StartIndex]).EndIndex = Count;
             }
             else
             {
-              lDirective.OpenIndex = lIndex;
+              lDirective.StartIndex = lIndex;
 
               if (lOpening.ElseIndex == -1)
                 lOpening.ElseIndex = -2;
@@ -108,7 +108,7 @@ namespace b
           if (lIndex > -1)
           {
             ((DirectiveToken)this[lIndex]).EndIndex = Count;
-            lDirective.OpenIndex = lIndex;
+            lDirective.StartIndex = lIndex;
           }
           break;
         }
@@ -126,7 +126,7 @@ namespace b
           if (lIndex > -1)
           {
             ((DirectiveToken)this[lIndex]).EndIndex = Count;
-            lDirective.OpenIndex = lIndex;
+            lDirective.StartIndex = lIndex;
           }
           break;
         }
@@ -141,7 +141,7 @@ namespace b
       {
         var lDirective = this[i] as DirectiveToken;
 
-        if (lDirective != null && Array.IndexOf(aKinds, lDirective.DirectiveKind) >= 0)
+        if (lDirective != null && Array.IndexOf(aKinds, lDirective.Kind) >= 0)
           return i;
       }
 
@@ -258,7 +258,7 @@ namespace b
       for (var i = 0; i < aLines.Count; i++)
         for (var j = 0; j < aLines[i].Count; j++)
         {
-          var lToken = aLines[i][j].Token;
+          var lToken = aLines[i][j].Context;
 
           if (lToken != lLastToken && lToken.Kind != TokenKind.None)
           {
