@@ -29,8 +29,8 @@ public sealed class Rule_ParenthesizedExpression : ParseNode {
 
             // Each parenthesis lists the other as a child so a matching brace can be found from
             // either side.
-            star.Children.Add(rightParen);
-            rightParen.Children.Add(star);
+            star.Matches.Add(rightParen);
+            rightParen.Matches.Add(star);
         }
         else ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
         

@@ -7,7 +7,7 @@ namespace b
     /// IndexerNode/IndexNode to the designator and member access, or the bounds of a new array):
     /// one expression a dimension between brackets that are linked to each other for the editor.
     /// </summary>
-    public sealed class ArrayBounds : SyntaxNode
+    public sealed class ArrayBounds : ParseNode
     {
         public ArrayBounds(TokenList parser) : base(parser)
         {

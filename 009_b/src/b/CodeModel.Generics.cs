@@ -19,7 +19,7 @@ public class PropertyCompletionItem : CompletionItem
 
 	public PropertyCompletionItem(Operator aContext, string aName, SyntaxNode aReadMethod) : base()
 	{
-		Context = aContext;
+		Kind = aContext;
 		Name = aName;
 		mReadMethod = aReadMethod;
 	}

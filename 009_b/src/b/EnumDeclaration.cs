@@ -109,7 +109,7 @@ namespace b {
         if (!(kind == Tokens.TokenKind.Platform | kind == Tokens.TokenKind.Deprecated | kind == Tokens.TokenKind.Library)) {
           break;
         }
-        this.Scanner.Advance();
+        this.Scanner.Advance(this);
       }
       if (this.Scanner.PeekKind() != Tokens.TokenKind.Semicolon) {
         this.ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);

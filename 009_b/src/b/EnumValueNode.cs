@@ -48,7 +48,7 @@ namespace b
 		
 		protected override void DoParse()
 		{
-			gn = ScopeKind.グ;
+			Visibility = ScopeKind.グ;
 			if ((Reader.Current.IsKeyword || Reader.PeekKind() == Tokens.TokenKind.Identifier))
 			{
 				identifier = new QualifiedName(Reader, QualifiedNameMode.Value0);

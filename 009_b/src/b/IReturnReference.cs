@@ -70,7 +70,7 @@ namespace b
             ڄ.TypeReference symbol = provider.ResolveType(this);
             if (symbol == null)
                 return GetKey(provider);
-            if (symbol is ڄ.GenericTypeSymbol)
+            if (symbol is ڄ.GenericInstance)
                 symbol = symbol.SelfType;
             return ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
         }

@@ -540,7 +540,7 @@ namespace b
 
 	public sealed class LiteralNode : TokenNode {
 		public string GetValue() {
-			if (Token is LiteralNode) return ((LiteralNode)Token).Value; else return Token.Text;
+			if (Token is StringLiteralToken) return ((StringLiteralToken)Token).Value; else return Token.Text;
 		}
 
 		public LiteralNode() {
@@ -564,16 +564,14 @@ namespace b
 		private string GetFullName() {
 			// The name is the source text followed by a backquote and the parameter count; for
 			// example "List" with one parameter gives "List`1".
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}`{1}", BaseName.SourceText, typeParameters.Units.Count);
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}`{1}", BaseName.GetString(false), typeParameters.Units.Count);
 		}
 
 		/// <summary>
 		/// Wraps an existing name and its parameter list; the name's parser and token are reused,
 		/// so the node reports the base name's position.
 		/// </summary>
-		public GenericTypeName(SyntaxNode node, TypeParameterList parameters) {
-			Parser = node.Parser;
-			Token = node.Token;
+		public GenericTypeName(SyntaxNode node, TypeParameterList parameters) : base(node.Reader, node.Token) {
 			AddChild(node);
 			AddChild(parameters);
 			baseName = node;

@@ -16,7 +16,7 @@ public abstract class MemberCodeProvider : CompletionItem
 
     internal static string NormalizeTypeName(string name)
     {
-        string typeName = Ast.TypeNames.Normalize(name);
+        string typeName = Utilities.TextHelper.Normalize(name);
         // The prefix "array of " is 9 characters, so "array of Integer" becomes "$Integer"; the
         // check runs on the normalized name, and ordinal matching keeps it culture-independent.
         if (typeName.StartsWith("array of ", System.StringComparison.Ordinal)) typeName = "$" + typeName.Substring(9);

@@ -22,7 +22,7 @@ namespace b
                 QualifiedName name = new QualifiedName(parser, QualifiedNameMode.AllowWildcard);
                 Add(name);
                 parser.SkipWhitespace(this);
-                names.Add(name.FullName);
+                names.Add(name.GetString(false));
                 if (parser.Peek() == Tokens.TokenKind.Semicolon)
                 {
                     terminator = new SemicolonNode(parser, parser.CurrentToken);

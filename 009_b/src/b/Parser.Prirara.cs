@@ -705,6 +705,12 @@ namespace b
 
 		public int Add(Argument argument) => List.Add(argument);
 
+		/// <summary>Adds the arguments in their order (an attribute's, as metadata gives them).</summary>
+		public void AddRange(Argument[] arguments)
+		{
+			if (arguments != null) foreach (Argument argument in arguments) Add(argument);
+		}
+
 		public int IndexOf(Argument argument)
 		{
 			int result = -1;

@@ -10,7 +10,7 @@ namespace b
     /// </summary>
     public class UpdateQueue
     {
-        protected static Thread m_UpdateThread;
+        protected static System.Threading.Thread m_UpdateThread;
         protected static AutoResetEvent m_Event;
         protected static bool m_Done = false;
         protected static int refCount;
@@ -267,7 +267,7 @@ namespace b
             refCount++;
             if (m_UpdateThread == null)
             {
-                m_UpdateThread = new Thread(new ThreadStart(UpdateText));
+                m_UpdateThread = new System.Threading.Thread(new ThreadStart(UpdateText));
                 m_UpdateThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
                 m_Event = new AutoResetEvent(false);
                 m_UpdateThread.Priority = ThreadPriority.BelowNormal;
