@@ -157,7 +157,7 @@ namespace b
                 if (Reader.PeekKind() == TokenKind.Comment)
                     Add(new ListNode(Reader, Reader.Current));
                 else if (Reader.PeekKind() == TokenKind.DocComment)
-                    Add(new DocCommentNode(Reader, Reader.Current));
+                    Add(new CommentNode(Reader, Reader.Current));
                 else
                     break;
                 Reader.Next();
@@ -211,7 +211,7 @@ namespace b
             {
                 if (directive.EndIndex < 0)
                     directive.EndIndex = Reader.Count;
-                Add(new InactiveRegion(Reader, Reader.Source, directive.EndIndex));
+                Add(new SkippedNode(Reader, Reader.Position - 1, directive.EndIndex));
                 // The closing #endif is added as its own block and consumed, so the caller resumes
                 // on the next real token.
                 if (!Reader.AtEnd && Reader.Current is DirectiveToken && ((DirectiveToken)Reader.Current).Kind == ElementKind.EndIf)
@@ -222,7 +222,7 @@ namespace b
             }
             else
             {
-                Add(new InactiveRegion(Reader, Reader.Source, directive.ElseIndex));
+                Add(new SkippedNode(Reader, Reader.Position - 1, directive.ElseIndex));
                 // Only the #else marker is consumed here. The active else branch that follows is
                 // parsed normally by the caller.
                 if (Reader.Current is DirectiveToken && ((DirectiveToken)Reader.Current).Kind == ElementKind.Else)
@@ -262,7 +262,7 @@ namespace b
                     Reader.Next();
                     // Value5 skips straight to EndIndex without the -1 fallback that
                     // ParseInactiveRegion uses.
-                    Add(new InactiveRegion(Reader, Reader.Source, directive.EndIndex));
+                    Add(new SkippedNode(Reader, Reader.Position - 1, directive.EndIndex));
                     if (Reader.Current is DirectiveToken && ((DirectiveToken)Reader.Current).Kind == ElementKind.EndIf)
                         Add(new DirectiveBlock((DirectiveToken)Reader.Current));
                     // The reader advances even when the current token is not the expected #endif.
@@ -284,14 +284,14 @@ namespace b
             }
         }
         /// <summary>
-        /// Appends the current token to the trailing ExpressionNode, starting a new one when the
+        /// Appends the current token to the trailing TokenExpressionNode, starting a new one when the
         /// last child is not an expression. Consecutive tokens therefore group into one expression.
         /// Token categories not listed below add nothing, and the reader is not advanced here.
         /// </summary>
         internal void ParseToken()
         {
             if (GetLastChild() == null || GetLastChild().NodeType != MessageCode.Expression)
-                Add(new ExpressionNode(Reader, Reader.Current));
+                Add(new TokenExpressionNode(Reader, Reader.Current));
             switch (Reader.Current.Category)
             {
                 case TokenCategory.Value2:
@@ -304,13 +304,13 @@ namespace b
                     GetLastChild().Add(new KeywordNode(Reader, Reader.Current));
                     break;
                 case TokenCategory.Value5:
-                    GetLastChild().Add(new OperatorToken(Reader, Reader.Current));
+                    GetLastChild().Add(new OperatorNode(Reader, Reader.Current));
                     break;
                 case TokenCategory.Value6:
-                    GetLastChild().Add(new NumberToken(Reader, Reader.Current));
+                    GetLastChild().Add(new LiteralNode(Reader, Reader.Current));
                     break;
                 case TokenCategory.Value4:
-                    GetLastChild().Add(new StringToken(Reader, Reader.Current));
+                    GetLastChild().Add(new StringNode(Reader, Reader.Current));
                     break;
                 case TokenCategory.Value0:
                     GetLastChild().Add(new WhitespaceNode(Reader, Reader.Current));
@@ -1246,7 +1246,7 @@ namespace b
                     MethodDeclaration method = (MethodDeclaration)child;
                     MethodHeaderNode header = method.Header;
                     if ((header.Kind != MethodKind.Value1 && header.Name.NormalizedQualifier == normalized)
-                        || (header.Name.Qualifiers.Length == 0 && header.Name.Identifier == normalized)
+                        || (header.Name.Qualifier.Length == 0 && header.Name.NormalizedLeafName == normalized)
                         || (header.Kind == MethodKind.Value1 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".create"))
                         || (header.Kind == MethodKind.Value2 && (header.Name.NormalizedText == normalized || header.Name.NormalizedText == normalized + ".finalize")))
                         result.Add(method);
@@ -1294,8 +1294,8 @@ namespace b
                     {
                         ParameterList ownParams = method.Header.GenericParams;
                         if ((kind == MethodKind.Any || method.Header.Kind == kind)
-                            && ((genericParams == null && (ownParams == null || ownParams.ToSignature(provider).Length == 0))
-                                || (genericParams != null && ownParams != null && genericParams.ToSignature(provider) == ownParams.ToSignature(provider))))
+                            && ((genericParams == null && (ownParams == null || ownParams.GetResolvedKey(provider).Length == 0))
+                                || (genericParams != null && ownParams != null && genericParams.GetResolvedKey(provider) == ownParams.GetResolvedKey(provider))))
                             return method;
                     }
                 }
