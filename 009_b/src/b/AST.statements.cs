@@ -80,7 +80,7 @@ namespace b {
               // resolve to this node rather than the keyword.
               ClosingNode = closingKeyword;
               Parser.SetCurrentNode(this);
-              terminator = new TerminatorNode(Parser, Parser.LastToken);
+              terminator = new TokenNode(Parser, Parser.LastToken);
               AddChild(terminator);
               Parser.SetCurrentNode(terminator);
               last = true;
@@ -93,7 +93,7 @@ namespace b {
           default:
             // Unrecognised tokens are skipped up to the next keyword that can start a member or
             // close the section; "default" is not in this list.
-            Sync(new TokenKind[] { TokenKind.Const, TokenKind.Uses, TokenKind.Var, TokenKind.Class, TokenKind.Procedure, TokenKind.Function,
+            ParseUntil(new TokenKind[] { TokenKind.Const, TokenKind.Uses, TokenKind.Var, TokenKind.Class, TokenKind.Procedure, TokenKind.Function,
               TokenKind.Method, TokenKind.Constructor, TokenKind.Destructor, TokenKind.Operator, TokenKind.End }, false);
             break;
         }
@@ -172,7 +172,7 @@ namespace b {
 
     protected override Operator GetDisplayImage() {
       Operator result = default(Operator);
-      switch (Scope) {
+      switch (Visibility) {
         case ScopeKind.Value5:
           result = Operator.Value72;
           break;
@@ -195,9 +195,9 @@ namespace b {
       // With no name the format gets an empty string; otherwise the name is passed with a leading
       // space, and the keyword prefix is then stripped.
       if (header.Name == null)
-        return string.Format(CultureInfo.InvariantCulture, header.GetDescriptionFormat(), "");
+        return string.Format(CultureInfo.InvariantCulture, header.GetHeaderFormat(), "");
       else
-        return StripPrefix(string.Format(CultureInfo.InvariantCulture, header.GetDescriptionFormat(), " " + header.Name.GetString(false)),
+        return StripPrefix(string.Format(CultureInfo.InvariantCulture, header.GetHeaderFormat(), " " + header.Name.GetString(false)),
           new string[] { "method ", "procedure ", "function " });
     }
 
@@ -213,18 +213,18 @@ namespace b {
       constantSections = new List<Clause>();
       nestedMethods = new List<MethodDeclaration>();
       Initialize(aParser, false);
-      LeadingTokens.AddRange(aTokens);
+      Modifiers.AddRange(aTokens);
       if (aPrefix != null) {
         Add(aPrefix);
         // A "class" prefix always makes the method class-level, whatever its header says.
-        IsClassLevel = true;
+        IsClassMember = true;
       }
       DoParse();
       // Virtual takes precedence when both virtual and override modifiers are present.
       if (HasModifier(TokenKind.Virtual))
-        Scope = ScopeKind.Virtual;
+        Visibility = ScopeKind.Virtual;
       else if (HasModifier(TokenKind.Override))
-        Scope = ScopeKind.Value2;
+        Visibility = ScopeKind.Value2;
     }
 
     protected override void DoParse() {
@@ -232,7 +232,7 @@ namespace b {
       // The result type is read before the header is added, straight from the parsed header.
       ResultType = header.ReturnType;
       if (header.Kind == MethodKind.Value1)
-        IsClassLevel = true;
+        IsClassMember = true;
       Add(header);
       ParseDirectives(false, DirectiveFlags.Calling | DirectiveFlags.Value2);
 

@@ -55,7 +55,7 @@ namespace b {
       // A "class" prefix applies only to the very next member; it is reset after every member.
       SyntaxNode prefix = null;
       while (!finished) {
-        TokenBuffer tokens = TakeCommentTokens();
+        TokenList tokens = TakeCommentTokens();
         SyntaxNode member;
         switch (Parser.NextToken()) {
           case TokenKind.Class:

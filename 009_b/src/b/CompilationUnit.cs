@@ -43,7 +43,7 @@ namespace b {
                         // unread by this loop.
                         break;
                     }
-                    MarkUnexpected();
+                    ParseToken();
                     AttachNotification(MessageKind.Error, Resources.NamespaceExpected, MessageSeverity.None);
                     fParser.Advance(this);
                 }

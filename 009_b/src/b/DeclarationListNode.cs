@@ -27,7 +27,7 @@ namespace b
             {
                 while (!parser.Finished)
                 {
-                    TokenList tokens = NextToken();
+                    TokenList tokens = TakeCommentTokens();
                     Tokens.TokenKind token = parser.Peek();
                     switch (token)
                     {
@@ -38,7 +38,7 @@ namespace b
                             parser.SkipTrivia(prefix);
                             continue;
                         case Tokens.TokenKind.Const:
-                            AddTokens(tokens);
+                            AttachTokens(tokens);
                             if (prefix != null)
                             {
                                 // Constants cannot take the class modifier. The prefix is kept in
@@ -49,7 +49,7 @@ namespace b
                             Add(new Clause(parser));
                             break;
                         case Tokens.TokenKind.Var:
-                            AddTokens(tokens);
+                            AttachTokens(tokens);
                             Add(new FieldListNode(parser, prefix, false));
                             break;
                         case Tokens.TokenKind.Method:

@@ -29,7 +29,7 @@ namespace b
             while (!parser.Finished && !done)
             {
                 // Tokens between declarations are buffered on the section.
-                tokenBuffer.AddRange(NextToken());
+                tokenBuffer.AddRange(TakeCommentTokens());
                 Tokens.TokenKind token = parser.Peek();
                 switch (token)
                 {
@@ -60,7 +60,7 @@ namespace b
                         {
                             // Unrecognized tokens are skipped up to the next declaration keyword
                             // or "implementation", so that the parse can resynchronize.
-                            AddTokenSkip(new Tokens.TokenKind[]{Tokens.TokenKind.Const, Tokens.TokenKind.Type, Tokens.TokenKind.Var, Tokens.TokenKind.Method, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Implementation}, false);
+                            ParseUntil(new Tokens.TokenKind[]{Tokens.TokenKind.Const, Tokens.TokenKind.Type, Tokens.TokenKind.Var, Tokens.TokenKind.Method, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Implementation}, false);
                         }
                         break;
                 }

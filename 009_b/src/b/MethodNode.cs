@@ -8,7 +8,6 @@ namespace b
     public class MethodNode : DisplayNodeBase, RoutineNode
     {
         private MethodHeaderNode header;
-        private TokenList modifiers;
 
         public MethodNode()
         {
@@ -20,7 +19,7 @@ namespace b
 
         public MethodNode(TokenList parser, TokenList modifiers) : base(parser)
         {
-            this.modifiers = modifiers;
+            m_Modifiers = modifiers;
         }
 
         protected override void DoParse()
@@ -34,11 +33,8 @@ namespace b
             get { return header; }
         }
 
-        /// <summary>The tokens of the modifiers written before the method (class, static, ...).</summary>
-        public TokenList Modifiers
-        {
-            get { return modifiers; }
-        }
+        /// <summary>The result type its header gives; null for a procedure.</summary>
+        public IReturnReference ResultType { get; protected set; }
 
         /// <summary>The method's name as written, without its class qualifier.</summary>
         public string Name

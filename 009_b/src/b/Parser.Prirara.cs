@@ -101,7 +101,7 @@ namespace b
 				if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
 				{
 					ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
-					ParseUntil(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
+					ParseUntil(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Method, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
 				Consume(new SemicolonNode(Reader, Reader.CurrentToken));
@@ -781,7 +781,7 @@ namespace b
 		private DeclarationList body;
 		private EnsureBlock ensureSection;
 		private RequireBlock requireSection;
-		private System.Collections.Generic.List<VariableDeclaration> variables = new System.Collections.Generic.List<VariableDeclaration>();
+		private System.Collections.Generic.List<VariableSection> variables = new System.Collections.Generic.List<VariableSection>();
 		private System.Collections.Generic.List<Clause> clauses = new System.Collections.Generic.List<Clause>();
 		private System.Collections.Generic.List<MethodDeclaration> nestedMethods = new System.Collections.Generic.List<MethodDeclaration>();
 
@@ -815,8 +815,8 @@ namespace b
 			bool found; do
 			{
 				found = false; Tokens.TokenKind kind = Reader.PeekKind();
-				if (kind == Tokens.TokenKind.Function || kind == Tokens.TokenKind.Procedure || kind == Tokens.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
-				else if (Reader.PeekKind() == Tokens.TokenKind.Var) { VariableDeclaration variable = new VariableDeclaration(Reader); Consume(variable); variables.Add(variable); found = true; }
+				if (kind == Tokens.TokenKind.Function || kind == Tokens.TokenKind.Procedure || kind == Tokens.TokenKind.Method) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
+				else if (Reader.PeekKind() == Tokens.TokenKind.Var) { VariableSection variable = new VariableSection(Reader); Consume(variable); variables.Add(variable); found = true; }
 				else if (Reader.PeekKind() == Tokens.TokenKind.Const) { Clause clause = new Clause(Reader); Consume(clause); clauses.Add(clause); found = true; }
 			}
 			while (found);
@@ -869,7 +869,7 @@ namespace b
 		public DeclarationList Body { get => body; }
 		public EnsureBlock EnsureSection { get => ensureSection; set => ensureSection = value; }
 		public RequireBlock RequireSection { get => requireSection; }
-		public System.Collections.Generic.List<VariableDeclaration> Variables { get => variables; }
+		public System.Collections.Generic.List<VariableSection> Variables { get => variables; }
 		public System.Collections.Generic.List<Clause> Clauses { get => clauses; }
 		public System.Collections.Generic.List<MethodDeclaration> NestedMethods { get => nestedMethods; }
 		public override MessageCode NodeType => MessageCode.Value158;

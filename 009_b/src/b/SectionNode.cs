@@ -52,6 +52,26 @@ namespace b
             }
         }
 
+        /// <summary>The node of the section's keyword.</summary>
+        public SyntaxNode DeclarationName { get; protected set; }
+
+        /// <summary>The section's name node (its keyword, for a section that names none).</summary>
+        public SyntaxNode Name { get; protected set; }
+
+        /// <summary>The names after the keyword (an access hint or uses list): the NameList.</summary>
+        public NameListNode AccessHint
+        {
+            get { return nameList; }
+            protected set { nameList = value; }
+        }
+
+        /// <summary>The node that closes the section ("end"), its last visible node.</summary>
+        public SyntaxNode ClosingNode
+        {
+            get { return lastVisibleNode; }
+            protected set { lastVisibleNode = value; }
+        }
+
         public TokenList TokenBuffer
         {
             get

@@ -584,6 +584,41 @@ namespace b
             return true;
         }
         /// <summary>
+        /// Takes the comments before the next member off the reader (whitespace between them is
+        /// passed over), so the member that follows can keep them as its leading tokens (its
+        /// documentation) or the node can attach them (AttachTokens).
+        /// </summary>
+        internal TokenList TakeCommentTokens()
+        {
+            TokenList tokens = new TokenList();
+            while (!Reader.AtEnd)
+            {
+                TokenKind kind = Reader.PeekKind();
+                if (kind == TokenKind.Comment || kind == TokenKind.DocComment)
+                    tokens.Add(Reader.Current);
+                else if (kind != TokenKind.Whitespace && kind != TokenKind.NewLine)
+                    break;
+                Reader.Next();
+            }
+            return tokens;
+        }
+        /// <summary>Adds comment tokens taken before a member as this node's comment nodes.</summary>
+        internal void AttachTokens(TokenList tokens)
+        {
+            foreach (BranoMex.Prirara.TokenWrapper.TokenItem token in tokens)
+                Add(new CommentNode(Reader, token));
+        }
+        /// <summary>
+        /// Reports the current token as one the node does not expect; with skip it is then passed
+        /// over and kept in the tree (SkipToken).
+        /// </summary>
+        internal void ReportUnexpected(bool skip)
+        {
+            AttachNotification(MessageKind.Error, Resources.UnexpectedToken, MessageSeverity.Value1);
+            if (skip)
+                SkipToken(true);
+        }
+        /// <summary>
         /// Passes over the current token, which starts nothing the node knows: with addNode it is
         /// kept in the tree as an expression token (ParseToken), so the editor still shows it.
         /// </summary>
