@@ -222,13 +222,13 @@ namespace b {
         /// not get the nesting walk.
         /// </summary>
         public static string GetNestedTypeName(TypeReference type) {
-            if (type is GenericTypeSymbol) return GenericTypeNames.GetName(type);
+            if (type is ڄ.GenericInstance) return GenericTypeNames.GetName(type);
             StringBuilder sb = new StringBuilder();
             while (type != null) {
                 string s = type.Name;
                 // Array names come from their element type plus "[]". The recursion gives the
                 // element type its full nested path, so an array of Inner gives "Outer/Inner[]".
-                if (type is ArrayTypeSymbol) s = GetNestedTypeName(((ArrayTypeSymbol)type).ElementType) + "[]";
+                if (type is ڄ.ArrayType) s = GetNestedTypeName(((ڄ.ArrayType)type).ElementType) + "[]";
                 // Each enclosing type is prepended, so the walk up NestedIn yields the outermost
                 // name at the front.
                 if (sb.Length == 0) sb.Append(s);
@@ -257,7 +257,7 @@ namespace b {
         /// declared generic parameter count.
         /// </summary>
         public static int GetGenericArgumentCount(TypeReference type) {
-            if (type is GenericTypeSymbol) return (type as GenericTypeSymbol).TypeArguments.Count;
+            if (type is ڄ.GenericInstance) return (type as ڄ.GenericInstance).TypeArguments.Count;
             else return type.GenericParameterCount;
         }
 

@@ -30,21 +30,21 @@ namespace b {
         private static string GetTypeDisplayName(TypeReference type, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool withGenericParameters) {
             if (type == null) return "<unknown type>";
             if (type is SequenceType) return "sequence of " + GetTypeDisplayName((type as SequenceType).ElementType, true);
-            if (type is ArrayTypeWrapper) return "nullable " + GetTypeDisplayName((type as ArrayTypeWrapper).ElementType, true);
+            if (type is ڄ.NullableType) return "nullable " + GetTypeDisplayName((type as ڄ.NullableType).ElementType, true);
             if (type is UnspecifiedType) return "<untyped var>";
             if (type is CompilerDirective) return ((TypeReference)(type as CompilerDirective)).TypeName;
             string name;
-            if (type is GenericTypeSymbol) {
+            if (type is ڄ.GenericInstance) {
                 // The generic definition is named without its own parameter list, because the
                 // actual type arguments are added here. This gives "List<String>" and not
                 // "List<T><String>".
-                string result = GetTypeDisplayName((type as GenericTypeSymbol).GenericType, false) + "<";
-                int index = 0, last = (type as GenericTypeSymbol).TypeArguments.Count - 1;
+                string result = GetTypeDisplayName((type as ڄ.GenericInstance).GenericType, false) + "<";
+                int index = 0, last = (type as ڄ.GenericInstance).TypeArguments.Count - 1;
                 // Guarded do-while: with no type arguments the body is skipped and only "<>" is
                 // produced.
                 if (index <= last) do {
                     if (index != 0) result = result + ",";
-                    result = result + GetTypeDisplayName((type as GenericTypeSymbol).TypeArguments[index],
+                    result = result + GetTypeDisplayName((type as ڄ.GenericInstance).TypeArguments[index],
                                     true);
                     index++;
                 } while (index != last + 1);
@@ -55,7 +55,7 @@ namespace b {
             if (type.IsArray) {
                 // Bounded arrays list each dimension as "low..high". If HighBounds is shorter than
                 // LowBounds, the missing upper bound is left blank, e.g. "Integer[0.., 1..5]".
-                if (type is BoundedArrayType) {
+                if (type is BoundedArray) {
                     int[] lowBounds = type.LowBounds, highBounds = type.HighBounds;
                     string result = GetTypeDisplayName(type.SubType, true) + "[";
                     int last = lowBounds.Length - 1;

@@ -387,26 +387,26 @@ namespace b
                 return BranoMex.Prirara.Compiler.Properties.Resources.NullPascalName;
             if (t is SequenceType)
                 return "sequence of " + GetElreviaFileName((t as SequenceType).ElementType);
-            if (t is ArrayTypeWrapper)
-                return "nullable " + GetElreviaFileName((t as ArrayTypeWrapper).ElementType);
+            if (t is ڄ.NullableType)
+                return "nullable " + GetElreviaFileName((t as ڄ.NullableType).ElementType);
             if (t is UnspecifiedType)
                 return BranoMex.Prirara.Compiler.Properties.Resources.AnonymousType;
             if (t is CompilerDirective)
                 return ((TypeReference)(t as CompilerDirective)).Name;
 
-            if (t is GenericTypeSymbol) {
+            if (t is ڄ.GenericInstance) {
                 // The generic definition is rendered with showGenerics false so that its own
                 // parameter list is dropped and replaced by the actual arguments, for example
                 // "List<Int32>".
-                var name = GetElreviaFileName(((t as GenericTypeSymbol).GenericType), false) + "<";
-                var i = (t as GenericTypeSymbol).GenericArguments.Count - 1;
+                var name = GetElreviaFileName(((t as ڄ.GenericInstance).GenericType), false) + "<";
+                var i = (t as ڄ.GenericInstance).GenericArguments.Count - 1;
                 var j = 0;
                 if (j <= i) {
                     i++;
                     do {
                         if (j != 0)
                             name += ",";
-                        name += GetElreviaFileName((t as GenericTypeSymbol).GenericArguments[j], true);
+                        name += GetElreviaFileName((t as ڄ.GenericInstance).GenericArguments[j], true);
                         j++;
                     }
                     while (j != i);
@@ -421,7 +421,7 @@ namespace b
             {
                 // Bounded arrays list every dimension as "low..high". A dimension with no matching
                 // high bound prints "low.." only, for example "Int32[0..9, 1..]".
-                if (t is ArrayTypeReference) {
+                if (t is BoundedArray) {
                     var low = t.LowBounds;
                     var high = t.HighBounds;
                     var name = GetElreviaFileName(t.SubType) + "[";

@@ -389,11 +389,11 @@ namespace b {
         AddAndAdvance(fMember);
       }
       else if (Parser.CurrentKind() == TokenType.Sequence && Parser.LookAhead().Kind == TokenType.Of) {
-        fMember = new SequenceType(Parser);
+        fMember = new Rule_ModifierExpression(Parser);
         Add(fMember);
       }
       else if (Parser.CurrentKind() == TokenType.Set || Parser.CurrentKind() == TokenType.Method) {
-        fMember = new SetType(Parser);
+        fMember = new Rule_ModifierExpression(Parser);
         Add(fMember);
       }
       else if (Parser.CurrentKind() == TokenType.Future) {
@@ -410,7 +410,7 @@ namespace b {
         }
         else isArray = false;
         if (isArray) {
-          fMember = new ArrayType(Parser);
+          fMember = new Rule_NewArrayExpression(Parser);
           Add(fMember);
         }
         else if (Parser.Current.IsIdentifier

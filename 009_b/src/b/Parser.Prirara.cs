@@ -369,7 +369,7 @@ namespace b
 					{
 						// A generic type symbol is replaced by its SelfType before naming, so the
 						// key uses that type's name.
-						if (symbol is ڄ.GenericTypeSymbol) symbol = symbol.SelfType;
+						if (symbol is ڄ.GenericInstance) symbol = symbol.SelfType;
 						typeName = ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
 					}
 				}
