@@ -37,10 +37,10 @@ namespace b {
         // Walks to the last child at each level and steps back over non-code nodes such as
         // whitespace, until a leaf or null is reached.
         while (true) {
-          if (current == null || current.Count <= 0) {
+          if (current == null || current.ChildCount <= 0) {
             break;
           }
-          current = current[current.Count - 1];
+          current = current[current.ChildCount - 1];
           if (!current.IsCodeNode) {
             current = current.PrevSibling(true);
           }

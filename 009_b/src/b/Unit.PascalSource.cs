@@ -24,14 +24,14 @@ namespace b
                 // The simple name carries the generic arity in the CLR form, for example "TList"
                 // with two type parameters gives "TList`2". The invariant number format keeps the
                 // digits the same under any culture.
-                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.GetCount().ToString(NumberFormatInfo.InvariantInfo));
             }
             AddChild(aName);
             if (aGenericParameters != null)
             {
                 GenericParameters = aGenericParameters;
                 AddChild(aGenericParameters);
-                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.GetCount().ToString(NumberFormatInfo.InvariantInfo));
             }
             if (aVisibility != null)
             {
@@ -110,7 +110,7 @@ namespace b
                 else
                 {
                     ReportExpected(Tokens.TokenKind.Object, MessageSeverity.Value1);
-                    Recover(true);
+                    ParseUntil(Tokens.TokenKind.Semicolon, true);
                     return;
                 }
             }
@@ -119,7 +119,7 @@ namespace b
             token = Scanner.CurrentKind();
             while (token == Tokens.TokenKind.Stdcall || token == Tokens.TokenKind.Cdecl || token == Tokens.TokenKind.Safecall)
             {
-                Scanner.Skip();
+                Scanner.Next();
                 token = Scanner.CurrentKind();
             }
             // The semicolon is required. Without it the parser recovers, and a following
@@ -129,7 +129,7 @@ namespace b
             else
             {
                 ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
-                Recover(true);
+                ParseUntil(Tokens.TokenKind.Semicolon, true);
                 return;
             }
             // Deprecated is only recognised after the semicolon.
@@ -995,10 +995,10 @@ namespace a
                 // that does not would turn the "as" result into null, and the Attributes call
                 // would throw.
                 b.AttributeNode attribute = ((object)_node as b.DisplayNodeBase).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
-                if (attribute != null && attribute.Arguments.Items.Count >= 1)
+                if (attribute != null && attribute.Arguments.ArgumentList.Count >= 1)
                 {
-                    b.ParseNode value = attribute.Arguments.Items[0].Value;
-                    if (value.Count > 0 && value[0] is b.QualifiedName)
+                    b.ParseNode value = attribute.Arguments.ArgumentList[0].Value;
+                    if (value.ChildCount > 0 && value[0] is b.QualifiedName)
                     {
                         string text = value[0].GetString(false).Trim();
                         try
