@@ -894,7 +894,7 @@ namespace b
                 case TokenKind.CloseBracket:
                     code = Metadata.OpCode.CloseBlockExpected;
                     break;
-                case TokenKind.Value18:
+                case TokenKind.Assign:
                     code = (Metadata.OpCode)54;
                     break;
                 case TokenKind.Equal:
@@ -933,7 +933,7 @@ namespace b
                 case TokenKind.Of:
                     code = Metadata.OpCode.OfExpected;
                     break;
-                case TokenKind.Value36:
+                case TokenKind.DoubleColon:
                     code = (Metadata.OpCode)93;
                     break;
                 case TokenKind.Value157:
