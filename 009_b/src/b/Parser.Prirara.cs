@@ -284,7 +284,7 @@ namespace b
 			QualifiedName name = new QualifiedName(Reader, 0);
 			// With no first name, the parameter stays empty with no type. Its keys are then "" and
 			// it adds nothing to the list keys.
-			if (name.IsMissing) { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
+			if (name.ChildCount == 0) { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
 			names.Add(name);
 			Add(name);
 			while (true)
@@ -325,7 +325,7 @@ namespace b
 					// The colon is written as ": " so the type separates from the names. Every
 					// other child is written by its raw Text.
 					if (node.Token.Kind == Tokens.TokenKind.Colon) { result.Append(": "); continue; }
-					result.Append(node.Text);
+					result.Append(node.GetString(false));
 				}
 			}
 			return result.ToString();
@@ -505,7 +505,7 @@ namespace b
 					{
 						AttributeNode attribute = child as AttributeNode;
 						if (attribute == null) continue;
-						result = attribute; attributeName = result.Name.NormalizedName;
+						result = attribute; attributeName = result.Name.LowerText;
 						if (attributeName == name || attributeName == alternateName) return result;
 					}
 				}
@@ -539,7 +539,7 @@ namespace b
 					{
 						AttributeNode attribute = child as AttributeNode;
 						if (attribute == null) continue;
-						attributeName = attribute.Name.NormalizedName;
+						attributeName = attribute.Name.LowerText;
 						if (attributeName == name || attributeName == alternateName)
 						{
 							// The list is created only on the first match, so the null check below
@@ -796,7 +796,7 @@ namespace b
 			Initialize(reader, false);
 			if (prefix != null) Add(prefix);
 			DoParse();
-			if (prefix != null) header.HasPrefix = true;
+			if (prefix != null) header.IsClassMember = true;
 		}
 
 		protected override void DoParse()
@@ -826,7 +826,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Ensure) ensureSection = Consume(new EnsureBlock(Reader)) as EnsureBlock;
 			// lastHiddenNode comes from the body, so it stays null when the begin block is
 			// missing.
-			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastNode; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastMember; }
 			else ReportExpected(Tokens.TokenKind.Begin, MessageSeverity.Value1);
 		}
 		public bool HandlesToken(Tokens.TokenKind kind) => false;
@@ -857,10 +857,10 @@ namespace b
 		{
 			if (header.Name == null)
 			{
-				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), "");
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetHeaderFormat(), "");
 			}
 			else
-				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), " " + header.Name.GetString(false));
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetHeaderFormat(), " " + header.Name.GetString(false));
 		}
 
 		public string GetDescription() => GetDisplayText();
