@@ -101,7 +101,7 @@ namespace b
 				if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
 				{
 					ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
-					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
+					ParseUntil(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
 				Consume(new SemicolonNode(Reader, Reader.CurrentToken));
@@ -831,7 +831,7 @@ namespace b
 		public string GetName()
 		{
 			string result;
-			if (header.Name != null) result = header.Name.Text;
+			if (header.Name != null) result = header.Name.GetString(false);
 			else switch (header.Kind)
 				{
 					case MethodKind.Value1: result = "constructor"; break;
@@ -854,7 +854,7 @@ namespace b
 				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), "");
 			}
 			else
-				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), " " + header.Name.Text);
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), " " + header.Name.GetString(false));
 		}
 
 		public string GetDescription() => GetDisplayText();
