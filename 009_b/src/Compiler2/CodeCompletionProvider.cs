@@ -190,7 +190,7 @@ namespace a
 							string fullName = typeName != null ? typeName.GetFullName() : null;
 							if (fullName != null)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast(fullName)) as UnitType;
+								context.Scope = FindType((ڄ.MethodSymbol)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast(fullName)) as UnitType;
 							}
 						}
 						else
@@ -198,7 +198,7 @@ namespace a
 							b.MethodKind kind = routine.Header.Kind;
 							if (kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2)
 							{
-								context.Scope = FindType((ڄ.Member)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+								context.Scope = FindType((ڄ.MethodSymbol)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
 						}
 					}
@@ -291,10 +291,10 @@ namespace a
 					context.ParameterHints = new b.CustomAttributeCollection();
 					if (attribute != null)
 					{
-						ڄ.TypeReference attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)));
+						ڄ.TypeReference attributeType = FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)));
 						if (attributeType == null)
 						{
-							attributeType = FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)) + "ATTRIBUTE");
+							attributeType = FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)) + "ATTRIBUTE");
 						}
 						if (attributeType != null)
 						{
@@ -592,12 +592,12 @@ namespace a
 					}
 					if (parent.Parent.NodeType == b.MessageCode.Value173)
 					{
-						return FindType((ڄ.Member)context.Member, context.Scope, context.Document, (b.IReturnReference)parent.Parent);
+						return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)parent.Parent);
 					}
 				}
 				if (node is b.IReturnReference)
 				{
-					return FindType((ڄ.Member)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
+					return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
 				}
 				ResolutionContext(context);
 				context.CurrentLink = context.FirstLink;
@@ -730,14 +730,14 @@ namespace a
 		/// Checks an explicit interface mapping first, then same-named methods with a matching
 		/// signature and the same static-ness, then the base types.
 		/// </summary>
-		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member, ڄ.TypeFindMethodsMask access, bool searchAll)
+		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.MethodSymbol member, ڄ.TypeFindMethodsMask access, bool searchAll)
 		{
 			EnterLock();
 			try
 			{
 				if (type == null) return false;
 				string key = member.Key;
-				ڄ.Member implementation = type.GetInterfaceImpl(interfaceType, type, member);
+				ڄ.MethodSymbol implementation = type.GetInterfaceImpl(interfaceType, type, member);
 				if (implementation != null)
 				{
 					// A mapped member that is not hidden counts only when interfaceType is really
@@ -772,7 +772,7 @@ namespace a
 				ExitLock();
 			}
 		}
-		public bool IsImplemented(ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.Member member)
+		public bool IsImplemented(ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.MethodSymbol member)
 		{
 			// The context is a collection of the interface and the type, used when comparing
 			// signatures.
@@ -826,7 +826,7 @@ namespace a
 		{
 			ڄ.MethodList methods = new ڄ.MethodList();
 			EnterLock();
-			ڄ.Member invoke;
+			ڄ.MethodSymbol invoke;
 			ڄ.ParameterSymbol parameter;
 			ڄ.TypeReference parameterType;
 			string result;

@@ -8,7 +8,10 @@ using System.ComponentModel;
 /// Code-completion element for one name of a parameter declaration. Type and default value are
 /// resolved on first use and cached.
 /// </summary>
-public class ParameterElement : IOutdatable, IParameter, ICodeNode {
+public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement, ICodeNode {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ParameterType; } }
+
     private CodeCompletionProvider provider;
     private b.Parameter declaration;
     private TypeReference parameterType;
@@ -200,7 +203,7 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
         }
     }
 
-    public string Name
+    public override string Name
     {
         get
         {
@@ -273,8 +276,8 @@ public class ParameterElement : IOutdatable, IParameter, ICodeNode {
     }
 
     // IParameter under this element's names: the modifier is Kind, the name hash NameKey.
-    ParameterModifier IParameter.Modifier { get { return Kind; } }
-    int IParameter.NameHash { get { return NameKey; } }
-    string IParameter.UpperName { get { return Name.ToUpperInvariant(); } }
+    ParameterModifier IParameterElement.Modifier { get { return Kind; } }
+    int IParameterElement.NameHash { get { return NameKey; } }
+    string IParameterElement.UpperName { get { return Name.ToUpperInvariant(); } }
 }
 }

@@ -23,8 +23,11 @@ namespace ڄ
   {
   }
 
-  /// <summary>A member of a type: method, accessor, property or metadata member.</summary>
-  public interface Member : IParameterOwner
+  /// <summary>
+  /// What the code model's method elements (a.ICodeElement) tell beyond the compiler's method
+  /// (MethodSymbol, which the first commit's code names Member: every element is one).
+  /// </summary>
+  public interface IMemberElement : IParameterOwner
   {
     object Tag { get; }
     EditorBrowsableState BrowsableState { get; }

@@ -33,8 +33,11 @@ namespace ڄ
     All,
   }
 
-  /// <summary>A parameter of a member (source, metadata or synthetic).</summary>
-  public interface IParameter
+  /// <summary>
+  /// What the code model's parameter elements tell beyond the compiler's parameter
+  /// (ParameterSymbol, which the first commit's code names IParameter: every element is one).
+  /// </summary>
+  public interface IParameterElement
   {
     object Tag { get; }
     ParameterModifier Modifier { get; }

@@ -12,7 +12,7 @@ namespace a
     /// Synthesized get/set or add/remove method for a source property or event. Exactly one of
     /// fProperty and fEvent is set, depending on the constructor used.
     /// </summary>
-    public class AccessorMethod : ICodeElement, IOutdatable
+    public class AccessorMethod : MethodSymbol, ICodeElement, IOutdatable
     {
         private int fIndex;
         private CodeCompletionProvider fProvider;
@@ -25,7 +25,7 @@ namespace a
         private IParameter[] fParameters;
         private ResultParameter fResult;
 
-        public int ParameterCount
+        public override int ParameterCount
         {
             get
             {
@@ -300,7 +300,7 @@ namespace a
             get { return MemberKind.Normal; }
         }
 
-        public string Name
+        public override string Name
         {
             get { return BuildName(); }
         }
@@ -316,12 +316,12 @@ namespace a
             get { return Definition.HasModifier(TokenKind.Virtual) || Definition.HasModifier(TokenKind.Abstract) || Definition.HasModifier(TokenKind.Override); }
         }
 
-        public bool IsAbstract
+        public override bool IsAbstract
         {
             get { return Definition.HasModifier(TokenKind.Abstract); }
         }
 
-        public bool IsStatic
+        public override bool IsStatic
         {
             get { return Definition.IsStatic; }
         }
@@ -331,7 +331,7 @@ namespace a
             get { return true; }
         }
 
-        public bool IsSpecialName
+        public override bool IsSpecialName
         {
             get { return Definition.HasModifier(TokenKind.Reintroduce); }
         }
@@ -341,7 +341,7 @@ namespace a
             get { return Definition.HasModifier(TokenKind.Override); }
         }
 
-        public int GenericParameterCount
+        public override int GenericParameterCount
         {
             get { return 0; }
         }
@@ -381,7 +381,7 @@ namespace a
             get { return fIndex; }
         }
 
-        public TypeReference DeclaringType
+        public override TypeReference DeclaringType
         {
             get { return fOwner; }
         }

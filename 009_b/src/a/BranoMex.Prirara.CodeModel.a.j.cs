@@ -69,7 +69,7 @@ namespace a {
 				// With exactly one unit, its text is resolved as a type name in the current
 				// member, scope and module; with zero or several units the result carries a null
 				// type.
-				if (unitsNode != null && unitsNode.Units.Count == 1) result = new TypedValue(FindType((ڄ.Member)context.Member, context.Scope, context.Module, unitsNode.Units[0].Text)); else result = new TypedValue(null);
+				if (unitsNode != null && unitsNode.Units.Count == 1) result = new TypedValue(FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Module, unitsNode.Units[0].Text)); else result = new TypedValue(null);
 				// The node is moved past the argument list so the caller carries on resolving from
 				// whatever follows the call. Every branch that returns Found does the same.
 				node = argumentList.NextSibling(true);

@@ -6,7 +6,7 @@ namespace a {
 		/// and the argument count, so "List" with one argument is looked up as "List`1". Returns
 		/// null when the name is null, the type is not found, or any argument cannot be resolved.
 		/// </summary>
-		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.Member member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
+		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.MethodSymbol member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
         {
             EnterLock();
             try
@@ -71,7 +71,7 @@ namespace a {
 			EnterLock();
 			try {
                 SymbolContext context = GetContext(document, position, false, true);
-                return FindType((ڄ.Member)context.Member, context.Scope, context.Document, ڄ.StringHelper.Clean(name));
+                return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, ڄ.StringHelper.Clean(name));
         	}
 			finally {
 				ExitLock();

@@ -456,7 +456,7 @@ namespace a
       {
         if (builder.aReferenceSoFar.EndsWith(".", StringComparison.Ordinal))
           builder.aReferenceSoFar = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.Length - 1);
-        current = this.ᆊ((ڄ.Member) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
+        current = this.ᆊ((ڄ.MethodSymbol) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
       }
       // Nested types are gathered from the base chain (ParentType) of each outer type, moving
       // outwards through NestedIn.
@@ -615,7 +615,7 @@ namespace a
       return types;
     }
 
-    public string FormatMemberSignature(SymbolContext context, TypeReference type, ڄ.Member member, bool includeName = false)
+    public string FormatMemberSignature(SymbolContext context, TypeReference type, ڄ.MethodSymbol member, bool includeName = false)
     {
       StringBuilder builder = new StringBuilder();
       string text;

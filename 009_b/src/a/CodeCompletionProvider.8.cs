@@ -363,7 +363,7 @@ namespace a
             IList<ڄ.TypeReference> originalArgs = genericArgs;
             for (int i = 0; i < members.Count; i++)
             {
-                ڄ.Member member = members.GetItem(i);
+                ڄ.MethodSymbol member = members.GetItem(i);
                 if ((typeArgs != null) && (member.GenericParameterCount != typeArgs.Units.Count))
                 {
                     continue;
@@ -375,7 +375,7 @@ namespace a
                 // kept.
                 for (int k = 0; k < i; k++)
                 {
-                    ڄ.Member other = members.GetItem(k);
+                    ڄ.MethodSymbol other = members.GetItem(k);
                     ڄ.TypeReference otherOwner = base.ᑷ(type, (ڄ.ᄐ)other);
                     if (other.ParameterCount != member.ParameterCount)
                     {
@@ -579,7 +579,7 @@ namespace a
             {
                 return false;
             }
-            ڄ.Member invoke = ڄ.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
+            ڄ.MethodSymbol invoke = ڄ.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
             if ((invoke == null) || (invoke.ParameterCount != method.䌦.ᆗ.Count))
             {
                 return false;

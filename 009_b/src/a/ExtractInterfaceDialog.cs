@@ -1,5 +1,5 @@
 namespace a {
-    public interface ICodeElement : INodeElement, Member {
+    public interface ICodeElement : INodeElement, IMemberElement {
         bool CanRename();
         bool CanDelete();
         bool CanMove();

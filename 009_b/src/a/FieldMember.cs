@@ -87,7 +87,7 @@ namespace a {
       get {
         // Resolved without a member context, against the declaring type's document, on every
         // access.
-        return this.provider.ResolveTypeReference((ڄ.Member)null, (ڄ.TypeReference)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
+        return this.provider.ResolveTypeReference((ڄ.MethodSymbol)null, (ڄ.TypeReference)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
       }
     }
 

@@ -6,11 +6,11 @@ namespace a
   /// upper-case name), its generic parameter count and its result, as GlobalType keys its methods
   /// and InstantiatedMember copies them.
   /// </summary>
-  public interface IMethod : ڄ.Member
+  public interface IMethod : ICodeElement
   {
     int Index { get; }
     string NormalizedName { get; }
     int GenericParameterCount { get; }
-    ڄ.IParameter ReturnParameter { get; }
+    ڄ.ParameterSymbol ReturnParameter { get; }
   }
 }

@@ -5,9 +5,9 @@ namespace a {
   /// Wraps a method of a generic type so that its parameter and return types are instantiated for
   /// declaringType; every other query is passed through to the wrapped member.
   /// </summary>
-  class InstantiatedMember : ICodeElement, ISourceElement, ڄ.Member {
+  class InstantiatedMember : ڄ.MethodSymbol, ICodeElement, ISourceElement {
     private ڄ.TypeReference declaringType;
-    private ڄ.Member member;
+    private ڄ.MethodSymbol member;
     private string overrideName;
     private InstantiatedParameter[] parameters;
     private InstantiatedParameter returnParameter;
@@ -42,7 +42,7 @@ namespace a {
     /// baseMember must implement IMethod; the casts throw otherwise. Parameters are wrapped once
     /// here, in the same order.
     /// </summary>
-    public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.Member baseMember) {
+    public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.MethodSymbol baseMember) {
       this.declaringType = ownerType;
       this.member = baseMember;
       this.returnParameter = new InstantiatedParameter(this.declaringType, ((IMethod)this.member).ReturnParameter);
@@ -63,7 +63,7 @@ namespace a {
     /// <summary>
     /// Returns the wrapper, not the original parameter; an out-of-range index throws.
     /// </summary>
-    public ڄ.IParameter GetParameter(int index) {
+    public ڄ.ParameterSymbol GetParameter(int index) {
       return this.parameters[index];
     }
 
@@ -181,13 +181,13 @@ namespace a {
       }
     }
 
-    public ڄ.IParameter ReturnParameter {
+    public ڄ.ParameterSymbol ReturnParameter {
       get {
         return this.returnParameter;
       }
     }
 
-    public int ParameterCount {
+    public override int ParameterCount {
       get {
         return ((IMethod)this.member).ParameterCount;
       }
@@ -211,7 +211,7 @@ namespace a {
       }
     }
 
-    public bool IsStatic {
+    public override bool IsStatic {
       get {
         return ((ڄ.TypeReference)this.member).IsStatic;
       }
@@ -235,7 +235,7 @@ namespace a {
       }
     }
 
-    public ڄ.TypeReference DeclaringType {
+    public override ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
@@ -268,7 +268,7 @@ namespace a {
     /// <summary>
     /// Reported as not abstract whatever the wrapped member says.
     /// </summary>
-    public bool IsAbstract {
+    public override bool IsAbstract {
       get {
         return false;
       }

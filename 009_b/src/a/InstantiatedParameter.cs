@@ -4,12 +4,15 @@ namespace a {
   /// <summary>
   /// Wraps a parameter so that its type is instantiated against the declaring generic type.
   /// </summary>
-  class InstantiatedParameter : ڄ.IParameter {
+  class InstantiatedParameter : ڄ.ParameterSymbol, ڄ.IParameterElement {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ResolvedType; } }
+
     private ڄ.TypeReference declaringType;
-    private ڄ.IParameter parameter;
+    private ڄ.ParameterSymbol parameter;
     private object tag;
 
-    public InstantiatedParameter(ڄ.TypeReference ownerType, ڄ.IParameter baseParameter) {
+    public InstantiatedParameter(ڄ.TypeReference ownerType, ڄ.ParameterSymbol baseParameter) {
       this.declaringType = ownerType;
       this.parameter = baseParameter;
     }

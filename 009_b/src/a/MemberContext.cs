@@ -7,9 +7,9 @@ namespace a {
   class MemberContext {
     private ICodeElement element;
     private ڄ.TypeReference declaringType;
-    private ڄ.Member member;
+    private ڄ.MethodSymbol member;
 
-    public MemberContext(ICodeElement codeElement, ڄ.TypeReference ownerType, ڄ.Member contextMember) {
+    public MemberContext(ICodeElement codeElement, ڄ.TypeReference ownerType, ڄ.MethodSymbol contextMember) {
       this.element = codeElement;
       this.declaringType = ownerType;
       this.member = contextMember;
@@ -33,7 +33,7 @@ namespace a {
       }
     }
 
-    public ڄ.Member Member {
+    public ڄ.MethodSymbol Member {
       get {
         return this.member;
       }

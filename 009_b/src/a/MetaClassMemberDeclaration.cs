@@ -8,7 +8,7 @@ namespace a {
   /// Synthetic "GetMetaClass" member whose result type is the metaclass of the type it was built
   /// for.
   /// </summary>
-  public class MetaClassMemberDeclaration : ICodeElement, IOutdatable {
+  public class MetaClassMemberDeclaration : MethodSymbol, ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
     private TypeReference dummyMetaClass;
@@ -68,7 +68,7 @@ namespace a {
     public string Signature {
       get { return null; }
     }
-    public int ParameterCount {
+    public override int ParameterCount {
       get { return 0; }
     }
     public ڄ.MemberKind DeclarationKind {
@@ -80,7 +80,7 @@ namespace a {
     public bool IsWritable {
       get { return false; }
     }
-    public bool IsStatic {
+    public override bool IsStatic {
       get { return false; }
     }
     public bool IsPrivate {
@@ -94,10 +94,10 @@ namespace a {
     public bool IsOverride {
       get { return false; }
     }
-    public TypeReference DeclaringType {
+    public override TypeReference DeclaringType {
       get { return dummyMetaClass; }
     }
-    public AccessLevel Visibility {
+    public override AccessLevel Visibility {
       get { return AccessLevel.Public; }
     }
     public int GenericArity {
@@ -109,7 +109,7 @@ namespace a {
     public EditorBrowsableState BrowsableState {
       get { return EditorBrowsableState.Always; }
     }
-    public bool IsAbstract {
+    public override bool IsAbstract {
       get { return false; }
     }
     public b.MethodDeclaration Scope {
@@ -118,7 +118,7 @@ namespace a {
     public int Index {
       get { return index; }
     }
-    public string Name {
+    public override string Name {
       get { return "GetMetaClass"; }
     }
     public string MemberID {

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ICodeElement, IMethod, b.IOutdatable
+  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -123,7 +123,7 @@ namespace a
       }
     }
     
-    public int ParameterCount
+    public override int ParameterCount
     {
       get
       {
@@ -165,7 +165,7 @@ namespace a
       }
     }
     
-    public string Name
+    public override string Name
     {
       get
       {
@@ -192,7 +192,7 @@ namespace a
       }
     }
     
-    public int GenericParameterCount
+    public override int GenericParameterCount
     {
       get
       {
@@ -229,12 +229,12 @@ namespace a
     }
     
     // The result as IMethod names it.
-    ڄ.IParameter IMethod.ReturnParameter
+    ڄ.ParameterSymbol IMethod.ReturnParameter
     {
       get { return ReturnType; }
     }
 
-    public ڄ.IParameter ReturnType
+    public ڄ.ParameterSymbol ReturnType
     {
       get
       {
@@ -466,10 +466,10 @@ namespace a
       }
     }
     
-    public ڄ.IParameter GetParameter(int parameterIndex)
+    public ڄ.ParameterSymbol GetParameter(int parameterIndex)
     {
       EnsureParameters();
-      ڄ.IParameter result = default(ڄ.IParameter);
+      ڄ.ParameterSymbol result = default(ڄ.ParameterSymbol);
       if ((parameters != null))
       {
         // No bounds check: an index outside 0..ParameterCount-1 throws, but with no parameters
@@ -640,7 +640,7 @@ namespace a
       }
     }
     
-    public bool IsSpecialName
+    public override bool IsSpecialName
     {
       get
       {
@@ -676,7 +676,7 @@ namespace a
       }
     }
     
-    public ڄ.TypeReference DeclaringType
+    public override ڄ.TypeReference DeclaringType
     {
       get { return declaringType; }
     }

@@ -8,15 +8,18 @@ namespace a {
   /// Result slot of a method for completion, carrying only a type; it has no name and never becomes
   /// outdated.
   /// </summary>
-  public class MethodResult : IOutdatable, IParameter {
+  public class MethodResult : ParameterSymbol, IOutdatable, IParameterElement {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ParameterType; } }
+
     private TypeReference type;
     private object tag;
-    private ڄ.Member owner;
+    private ڄ.MethodSymbol owner;
 
     bool IOutdatable.CheckOutdated() {
       return false;
     }
-    public MethodResult(TypeReference type, ڄ.Member owner) {
+    public MethodResult(TypeReference type, ڄ.MethodSymbol owner) {
       this.type = type;
       this.owner = owner;
     }
@@ -50,7 +53,7 @@ namespace a {
     public EditorBrowsableState BrowsableState {
       get { return EditorBrowsableState.Always; }
     }
-    public ڄ.Member Owner {
+    public ڄ.MethodSymbol Owner {
       get { return owner; }
     }
     public Category MemberKind {
@@ -65,7 +68,7 @@ namespace a {
     public string DocID {
       get { return ""; }
     }
-    public virtual string Name {
+    public override string Name {
       get { return ""; }
     }
     public virtual string MemberID {
@@ -79,6 +82,6 @@ namespace a {
     }
 
     // The upper-case name is MemberID here.
-    string IParameter.UpperName { get { return MemberID; } }
+    string IParameterElement.UpperName { get { return MemberID; } }
   }
 }

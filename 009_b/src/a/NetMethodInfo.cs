@@ -10,7 +10,7 @@ namespace a {
   /// Completion entry for one constructor, shown on the metaclass as "new"; name and ID are fixed
   /// and do not come from the wrapped member.
   /// </summary>
-  public class NetMethodInfo : ICodeElement, IOutdatable {
+  public class NetMethodInfo : MethodSymbol, ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
     private TypeReference owner;
@@ -32,7 +32,7 @@ namespace a {
     bool IOutdatable.CheckOutdated() {
       return false;
     }
-    public int ParameterCount {
+    public override int ParameterCount {
       get {
         LoadParameters();
         if (parameters == null) return 0; else return parameters.Length;
@@ -123,7 +123,7 @@ namespace a {
     public bool IsWritable {
       get { return Node.HasModifier(TokenKind.Virtual); }
     }
-    public bool IsStatic {
+    public override bool IsStatic {
       get { return false; }
     }
     public bool IsPrivate {
@@ -135,10 +135,10 @@ namespace a {
     public bool IsOverride {
       get { return Node.HasModifier(TokenKind.Override); }
     }
-    public TypeReference DeclaringType {
+    public override TypeReference DeclaringType {
       get { return owner; }
     }
-    public AccessLevel Visibility {
+    public override AccessLevel Visibility {
       get { return AccessLevel.Public; }
     }
     public int GenericArity {
@@ -150,7 +150,7 @@ namespace a {
     public EditorBrowsableState BrowsableState {
       get { return EditorBrowsableState.Always; }
     }
-    public bool IsAbstract {
+    public override bool IsAbstract {
       get { return false; }
     }
     public b.MethodDeclaration Scope {
@@ -159,7 +159,7 @@ namespace a {
     public int Index {
       get { return index; }
     }
-    public string Name {
+    public override string Name {
       get { return "new"; }
     }
     public string MemberID {

@@ -180,8 +180,11 @@ namespace a
     /// <summary>
     /// The return slot of a member; it has a type only when built with a return reference.
     /// </summary>
-    public class ResultParameter : IOutdatable, IParameter
+    public class ResultParameter : ParameterSymbol, IOutdatable, IParameterElement
     {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ResolvedType; } }
+
         private TypeReference fResolvedType;
         private CodeCompletionProvider fProvider;
         private IReturnReference fReturnType;
@@ -275,7 +278,7 @@ namespace a
             get { return EditorBrowsableState.Always; }
         }
 
-        public ڄ.Member Owner
+        public ڄ.MethodSymbol Owner
         {
             get { return fOwnerMethod; }
         }
@@ -322,7 +325,7 @@ namespace a
         }
 
         // The upper-case name is Key here, the name hash Index.
-        string IParameter.UpperName { get { return Key; } }
-        int IParameter.NameHash { get { return Index; } }
+        string IParameterElement.UpperName { get { return Key; } }
+        int IParameterElement.NameHash { get { return Index; } }
     }
 }

@@ -23,7 +23,7 @@ namespace a
         private ChainLink fCurrent;
         private ChainLink fTail;
         private List<CompletionItem> fItems;
-        private List<ڄ.Member> fSymbols;
+        private List<ڄ.MethodSymbol> fSymbols;
         private TypeReference fExpectedType;
         private string fPrefix;
         private CustomAttributeCollection fAttributes;
@@ -156,7 +156,7 @@ namespace a
             set { fKind = value; }
         }
 
-        public List<ڄ.Member> Symbols
+        public List<ڄ.MethodSymbol> Symbols
         {
             get { return fSymbols; }
             set { fSymbols = value; }

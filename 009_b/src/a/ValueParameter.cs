@@ -4,10 +4,13 @@ namespace a {
   /// Implicit "value" parameter of a property setter, whose type is taken from the property's
   /// declared type.
   /// </summary>
-  public class ValueParameter : ISourceElement, ڄ.IParameter {
+  public class ValueParameter : ڄ.ParameterSymbol, ISourceElement, ڄ.IParameterElement {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ResolvedType; } }
+
     private CodeCompletionProvider provider;
     private SourceTypeBase declaringType;
-    private ڄ.Member member;
+    private ڄ.MethodSymbol member;
     private b.DisplayNodeBase propertyNode;
     private b.CodeDocument document;
     private object tag;
@@ -16,7 +19,7 @@ namespace a {
       return false;
     }
 
-    public ValueParameter(SourceTypeBase ownerType, ڄ.Member ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
+    public ValueParameter(SourceTypeBase ownerType, ڄ.MethodSymbol ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
       this.document = ownerDocument;
       this.propertyNode = node;
       this.declaringType = ownerType;

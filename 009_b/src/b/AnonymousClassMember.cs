@@ -25,7 +25,7 @@ namespace b {
       ڄ.ExpressionInfo valueInfo = provider.InferExpressionType(context, memberNode.Expression);
       memberType = provider.GetExpressionType((ڄ.DisplayContext)null, valueInfo);
       if (memberNode.TypeNode != null) {
-        memberType = provider.ResolveTypeReference((ڄ.Member)context.Member, context.Scope, context.Document, memberNode.TypeNode);
+        memberType = provider.ResolveTypeReference((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, memberNode.TypeNode);
       }
       // Without an explicit name, the name comes from the rightmost identifier in the value, so
       // for a.b.c the member is called c.

@@ -187,7 +187,7 @@ namespace a
         private string _upperName;
         private DelegateMethodKind _kind;
         private a.ResultParameter _result;
-        private ڄ.IParameter[] _parameters;
+        private ڄ.ParameterSymbol[] _parameters;
         private b.ParsedDelegateType _declaration;
         private b.CodeDocument _document;
 
@@ -201,7 +201,7 @@ namespace a
             }
         }
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -242,7 +242,7 @@ namespace a
                 // appends callback and asyncState and has no declared result.
                 case DelegateMethodKind.Invoke:
                 case DelegateMethodKind.BeginInvoke:
-                    List<ڄ.IParameter> list = new List<ڄ.IParameter>();
+                    List<ڄ.ParameterSymbol> list = new List<ڄ.ParameterSymbol>();
                     b.ParsedDelegateType declaration = _declaration;
                     b.ParameterList inner = declaration != null ? declaration.Inner : null;
                     if (inner != null)
@@ -274,7 +274,7 @@ namespace a
                 // The constructor takes the target object and a native code pointer, in that
                 // order, and has no result.
                 case DelegateMethodKind.Method:
-                    _parameters = new ڄ.IParameter[]
+                    _parameters = new ڄ.ParameterSymbol[]
                     {
                         new SyntheticParameter(this, "self", _provider.ObjectType),
                         new SyntheticParameter(this, "proc", _provider.IntPtrType)
@@ -284,7 +284,7 @@ namespace a
                 // EndInvoke takes only the async result and returns the same type as Invoke, so
                 // both read the declared Element.
                 case DelegateMethodKind.EndInvoke:
-                    _parameters = new ڄ.IParameter[]
+                    _parameters = new ڄ.ParameterSymbol[]
                     {
                         new SyntheticParameter(this, "asyncResult", _provider.FindType("SYSTEM.IASYNCRESULT"))
                     };
@@ -307,7 +307,7 @@ namespace a
         /// The index must lie in 0 to ParameterCount - 1. There is no range check, so an index
         /// outside that range makes the array throw.
         /// </summary>
-        public ڄ.IParameter GetParameter(int aIndex)
+        public ڄ.ParameterSymbol GetParameter(int aIndex)
         {
             EnsureParameters();
             return _parameters[aIndex];
@@ -379,7 +379,7 @@ namespace a
         {
             get
             {
-                ڄ.IParameter result = Result;
+                ڄ.ParameterSymbol result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }
@@ -450,8 +450,11 @@ namespace a
     /// A parameter that no source text declares, such as self, proc, callback, asyncState or
     /// asyncResult. It has no modifier, no default value and no attributes.
     /// </summary>
-    public class SyntheticParameter : ڄ.IParameter
+    public class SyntheticParameter : ڄ.ParameterSymbol, ڄ.IParameterElement
     {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ParameterType; } }
+
         private ڄ.TypeReference _parameterType;
         private string _name;
         private object _tag;
@@ -489,7 +492,7 @@ namespace a
 
         public ڄ.Category Access { get { return ڄ.Category.Parameter; } }
 
-        public string Name { get { return _name; } }
+        public override string Name { get { return _name; } }
 
         /// <summary>
         /// Normalized again on every call rather than cached, and NameHash hashes that result each
@@ -525,7 +528,7 @@ namespace a
         /// Built lazily, and rebuilt if the cached getter reports invalid. PropertyGetter never
         /// reports invalid, so in practice the first getter is kept.
         /// </summary>
-        public ڄ.Member ReadAccessor
+        public ڄ.MethodSymbol ReadAccessor
         {
             get
             {
@@ -537,7 +540,7 @@ namespace a
             }
         }
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -560,7 +563,7 @@ namespace a
             _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
@@ -572,7 +575,7 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public ڄ.Member ConstAccessor { get { return null; } }
+        public ڄ.MethodSymbol ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return false; } }
 
@@ -643,7 +646,7 @@ namespace a
             }
         }
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -669,7 +672,7 @@ namespace a
 
         public bool IsExtension() { return false; }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
@@ -768,8 +771,11 @@ namespace a
     /// Describes a result value as an unnamed parameter: empty name, hash 0, position 0. It is
     /// never invalid.
     /// </summary>
-    public class ResultInfo : IOutdatable, ڄ.IParameter
+    public class ResultInfo : ڄ.ParameterSymbol, IOutdatable, ڄ.IParameterElement
     {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ValueType; } }
+
         private ڄ.TypeReference _valueType;
         private object _tag;
         private ڄ.IParameterOwner _owner;
@@ -821,7 +827,7 @@ namespace a
 
         public string Documentation { get { return ""; } }
 
-        public string Name { get { return ""; } }
+        public override string Name { get { return ""; } }
 
         public string UpperName { get { return ""; } }
 
@@ -843,7 +849,7 @@ namespace a
         private ڄ.TypeReference _owner;
         private object _tag;
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -853,7 +859,7 @@ namespace a
             }
         }
 
-        public ڄ.Member ReadAccessor
+        public ڄ.MethodSymbol ReadAccessor
         {
             get
             {
@@ -874,7 +880,7 @@ namespace a
             _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
@@ -886,7 +892,7 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public ڄ.Member ConstAccessor { get { return null; } }
+        public ڄ.MethodSymbol ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return true; } }
 
@@ -943,7 +949,7 @@ namespace a
         private b.CodeDocument _document;
         private object _tag;
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -955,7 +961,7 @@ namespace a
             }
         }
 
-        public ڄ.Member ReadAccessor
+        public ڄ.MethodSymbol ReadAccessor
         {
             get
             {
@@ -968,7 +974,7 @@ namespace a
             }
         }
 
-        public ڄ.Member ConstAccessor
+        public ڄ.MethodSymbol ConstAccessor
         {
             get
             {
@@ -1045,7 +1051,7 @@ namespace a
         /// If any cached parameter has become invalid, the whole array is dropped and rebuilt from
         /// the node. The index must be below ParameterCount, or the array throws.
         /// </summary>
-        public ڄ.IParameter GetParameter(int aIndex)
+        public ڄ.ParameterSymbol GetParameter(int aIndex)
         {
             if (_parameters != null)
             {
@@ -1134,7 +1140,7 @@ namespace a
 
         public bool HasModifier(string aName) { return false; }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public bool IsExtension() { return false; }
 
@@ -1154,13 +1160,13 @@ namespace a
 
         public string Name { get { return ""; } }
 
-        public ڄ.IParameter Result { get { return null; } }
+        public ڄ.ParameterSymbol Result { get { return null; } }
 
         public ڄ.TypeReference ReturnType
         {
             get
             {
-                ڄ.IParameter result = Result;
+                ڄ.ParameterSymbol result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }

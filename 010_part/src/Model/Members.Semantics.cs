@@ -9,13 +9,13 @@ namespace ڄ
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
         /// <summary>The access the method is declared with.</summary>
-        public AccessLevel Visibility { get; set; }
+        public virtual AccessLevel Visibility { get; set; }
 
         /// <summary>An accessor or operator method (get_/set_/add_/remove_/raise_/op_ names), not shown under its own name.</summary>
-        public bool IsSpecialName { get; set; }
+        public virtual bool IsSpecialName { get; set; }
 
         /// <summary>A method declared abstract: a descendant has to implement it.</summary>
-        public bool IsAbstract { get; set; }
+        public virtual bool IsAbstract { get; set; }
     }
 
     /// <summary>An attribute applied in source: the attribute type, when it is known without its constructor.</summary>

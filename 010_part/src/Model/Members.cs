@@ -83,9 +83,9 @@ namespace ڄ
     {
         private AttributeList attributes = new AttributeList();
 
-        public string Name { get; set; }
-        public TypeReference DeclaringType { get; set; }
-        public bool IsStatic { get; set; }
+        public virtual string Name { get; set; }
+        public virtual TypeReference DeclaringType { get; set; }
+        public virtual bool IsStatic { get; set; }
         public int AttributeCount { get { return attributes.Count; } }
         public CustomAttribute GetScope(int index) { return attributes[index]; }
         public void AddAttribute(AspectDeclaration attribute) { attributes.Add(attribute); }
@@ -150,7 +150,7 @@ namespace ڄ
         {
         }
 
-        public string Name { get; set; }
+        public virtual string Name { get; set; }
         public virtual TypeReference Type { get; set; }
 
         /// <summary>The declared type as the validator reads it (the same as Type).</summary>
@@ -195,7 +195,7 @@ namespace ڄ
         MemberKind SymbolOwner.Accessibility { get { return MemberKind.Method; } }
 
         /// <summary>The result; its Type is null for a procedure.</summary>
-        public ParameterSymbol Result { get; set; }
+        public virtual ParameterSymbol Result { get; set; }
 
         /// <summary>The name without generic or overload decoration.</summary>
         public string BaseName
@@ -228,7 +228,7 @@ namespace ڄ
             }
         }
 
-        public int GenericParameterCount { get { return genericParameters.Count; } }
+        public virtual int GenericParameterCount { get { return genericParameters.Count; } }
         public GenericParameterSymbol GetGenericParameter(int index)
         {
             return index >= 0 && index < genericParameters.Count ? genericParameters[index] : null;
