@@ -279,7 +279,7 @@ namespace b {
                     // Indexed properties cannot be backed by a field, so both accessors are forced
                     // to methods.
                     readAccess = PropertyAccess.Method; writeAccess = PropertyAccess.Method;
-                } bool useAutoProperty = false; if (NodeContext.Options != null) useAutoProperty = NodeContext.Options.UseAutoProperties; if (((ParameterizedMember)property).ParameterCount == 0 && useAutoProperty && canRead && canWrite) {
+                } bool useAutoProperty = false; if (NodeContext.Options != null) useAutoProperty = NodeContext.Options.IsEnabled; if (((ParameterizedMember)property).ParameterCount == 0 && useAutoProperty && canRead && canWrite) {
                     canRead = false; canWrite = false;
                 } switch (readAccess) {
                 case PropertyAccess.Field:  getterDeclaration.AppendFormat("f{0}", member.Name); break;

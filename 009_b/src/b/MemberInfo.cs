@@ -155,10 +155,10 @@ namespace b
                             else
                                 switch (p.Modifier)
                                 {
-                                    case ParameterModifier.Var:
+                                    case ParameterMode.Var:
                                         sb.Append("var ");
                                         break;
-                                    case ParameterModifier.Out:
+                                    case ParameterMode.Out:
                                         sb.Append("out ");
                                         break;
                                 }
@@ -228,10 +228,10 @@ namespace b
                                 else
                                     switch (p.Modifier)
                                     {
-                                        case ParameterModifier.Var:
+                                        case ParameterMode.Var:
                                             sb.Append("var ");
                                             break;
-                                        case ParameterModifier.Out:
+                                        case ParameterMode.Out:
                                             sb.Append("out ");
                                             break;
                                     }
@@ -588,10 +588,10 @@ namespace b
                                 // parameter with Var or Out flow would get both modifiers.
                                 switch (p.Modifier)
                                 {
-                                    case ParameterModifier.Var:
+                                    case ParameterMode.Var:
                                         s1.Append("var ");
                                         break;
-                                    case ParameterModifier.Out:
+                                    case ParameterMode.Out:
                                         s1.Append("out ");
                                         break;
                                 }
@@ -646,11 +646,11 @@ namespace b
                     // options say otherwise.
                     var getterMode = PropertyAccess.Field;
                     if (NodeContext.Options != null)
-                        getterMode = NodeContext.Options.GetterAccess;
+                        getterMode = NodeContext.Options.ReadAccess;
 
                     var setterMode = PropertyAccess.Method;
                     if (NodeContext.Options != null)
-                        setterMode = NodeContext.Options.SetterAccess;
+                        setterMode = NodeContext.Options.WriteAccess;
                     if (tpv.ParameterCount > 0)
                     {
                         // Indexed properties can only be accessed through methods, since a field
@@ -658,7 +658,7 @@ namespace b
                         getterMode = PropertyAccess.Method;
                         setterMode = PropertyAccess.Method;
                     }
-                    var optimized = NodeContext.Options != null ? NodeContext.Options.PreferAutoProperties : false;
+                    var optimized = NodeContext.Options != null ? NodeContext.Options.IsEnabled : false;
                     // With auto properties preferred, a plain read/write property is emitted with
                     // no accessors and no extra members.
                     if (tpv.ParameterCount == 0 && optimized && hasGetter && hasSetter)
