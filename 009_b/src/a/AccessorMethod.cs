@@ -305,7 +305,7 @@ namespace a
             get { return BuildName(); }
         }
 
-        public string Key
+        public override string Key
         {
             get { return GetKey(); }
         }
@@ -366,7 +366,7 @@ namespace a
             get { return null; }
         }
 
-        public bool IsHidden
+        public override bool IsHidden
         {
             get { return false; }
         }

@@ -465,7 +465,7 @@ namespace a
                     parameters[j] = new b.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
                 }
                 string caption = "";
-                if (member.ᇪ == ڄ.MemberKind.Constructor)
+                if (member.Kind == ڄ.MethodKind2.Constructor)
                 {
                     caption = ڄ.Helpers.գ(type);
                 }

@@ -15,15 +15,15 @@ namespace a {
     private object tag;
 
     public bool IsOperator() {
-      return this.Kind == ڄ.MemberKind.Operator;
+      return this.Kind == ڄ.MethodKind2.Operator;
     }
 
     public bool IsDestructor() {
-      return this.Kind == ڄ.MemberKind.Destructor;
+      return this.Kind == ڄ.MethodKind2.Finalizer;
     }
 
     public bool IsConstructor() {
-      return this.Kind == ڄ.MemberKind.Constructor;
+      return this.Kind == ڄ.MethodKind2.Constructor;
     }
 
     public bool IsSymbolDefined(string name) {
@@ -117,7 +117,7 @@ namespace a {
       }
     }
 
-    public bool HasBody {
+    public override bool HasBody {
       get {
         return this.member.HasBody;
       }
@@ -166,7 +166,7 @@ namespace a {
       }
     }
 
-    public string Signature {
+    public override string Signature {
       get {
         return this.member.Signature;
       }
@@ -193,19 +193,19 @@ namespace a {
       }
     }
 
-    public ڄ.MemberKind Kind {
+    public override ڄ.MethodKind2 Kind {
       get {
         return this.member.Kind;
       }
     }
 
-    public bool IsReadOnly {
+    public override bool IsReadOnly {
       get {
         return this.member.IsReadOnly;
       }
     }
 
-    public bool IsWritable {
+    public override bool IsWritable {
       get {
         return this.member.IsWritable;
       }
@@ -217,19 +217,19 @@ namespace a {
       }
     }
 
-    public bool IsPrivate {
+    public override bool IsPrivate {
       get {
         return this.member.IsPrivate;
       }
     }
 
-    public bool IsPublic {
+    public override bool IsPublic {
       get {
         return this.member.IsPublic;
       }
     }
 
-    public bool IsSealed {
+    public override bool IsSealed {
       get {
         return this.member.IsSealed;
       }
@@ -247,7 +247,7 @@ namespace a {
       }
     }
 
-    public int DirectiveCount {
+    public override int DirectiveCount {
       get {
         return this.member.DirectiveCount;
       }
@@ -259,7 +259,7 @@ namespace a {
       }
     }
 
-    public int Length {
+    public override int Length {
       get {
         return this.member.Length;
       }
@@ -301,7 +301,7 @@ namespace a {
     /// <summary>
     /// Mirrors IsStatic, so static members are hidden.
     /// </summary>
-    public bool IsHidden {
+    public override bool IsHidden {
       get {
         return ((ڄ.TypeReference)this.member).IsStatic;
       }

@@ -65,7 +65,7 @@ namespace a {
     public ObsoleteAttribute ObsoleteInfo {
       get { return null; }
     }
-    public string Signature {
+    public override string Signature {
       get { return null; }
     }
     public override int ParameterCount {
@@ -74,19 +74,19 @@ namespace a {
     public ڄ.MemberKind DeclarationKind {
       get { return ڄ.MemberKind.None; }
     }
-    public bool IsReadOnly {
+    public override bool IsReadOnly {
       get { return true; }
     }
-    public bool IsWritable {
+    public override bool IsWritable {
       get { return false; }
     }
     public override bool IsStatic {
       get { return false; }
     }
-    public bool IsPrivate {
+    public override bool IsPrivate {
       get { return false; }
     }
-    public bool IsPublic {
+    public override bool IsPublic {
       // Reports not public even though Visibility is Public; IsPublic and Visibility are separate
       // inputs.
       get { return false; }
@@ -103,7 +103,7 @@ namespace a {
     public int GenericArity {
       get { return 0; }
     }
-    public int Length {
+    public override int Length {
       get { return 0; }
     }
     public EditorBrowsableState BrowsableState {
@@ -124,13 +124,13 @@ namespace a {
     public string MemberID {
       get { return "GETMETACLASS"; }
     }
-    public bool IsHidden {
+    public override bool IsHidden {
       get { return false; }
     }
     public Category MemberKind {
       get { return Category.Method; }
     }
-    public bool HasBody {
+    public override bool HasBody {
       get { return false; }
     }
     public TypeReference ExprType {

@@ -139,7 +139,7 @@ namespace a
       }
     }
     
-    public ڄ.MemberKind Kind
+    public override ڄ.MethodKind2 Kind
     {
       get
       {
@@ -147,19 +147,19 @@ namespace a
         {
           case b.RoutineKind.Value1:
             {
-              return ڄ.MemberKind.Constructor;
+              return ڄ.MethodKind2.Constructor;
             }
           case b.RoutineKind.Value2:
             {
-              return ڄ.MemberKind.Finalizer;
+              return ڄ.MethodKind2.Finalizer;
             }
           case b.RoutineKind.Value6:
             {
-              return ڄ.MemberKind.Operator;
+              return ڄ.MethodKind2.Operator;
             }
           default:
             {
-              return ڄ.MemberKind.Method;
+              return ڄ.MethodKind2.Normal;
             }
         }
       }
@@ -599,7 +599,7 @@ namespace a
       set { tag = value; }
     }
     
-    public bool IsHidden
+    public override bool IsHidden
     {
       get
       {

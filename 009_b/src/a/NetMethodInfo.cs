@@ -107,7 +107,7 @@ namespace a {
     public ObsoleteAttribute ObsoleteInfo {
       get { return null; }
     }
-    public string Signature {
+    public override string Signature {
       get { return null; }
     }
     public object Tag {
@@ -117,19 +117,19 @@ namespace a {
     public ڄ.MemberKind DeclarationKind {
       get { return ڄ.MemberKind.None; }
     }
-    public bool IsReadOnly {
+    public override bool IsReadOnly {
       get { return Node.HasModifier(TokenKind.Abstract) || Node.HasModifier(TokenKind.Virtual) || Node.HasModifier(TokenKind.Override); }
     }
-    public bool IsWritable {
+    public override bool IsWritable {
       get { return Node.HasModifier(TokenKind.Virtual); }
     }
     public override bool IsStatic {
       get { return false; }
     }
-    public bool IsPrivate {
+    public override bool IsPrivate {
       get { return false; }
     }
-    public bool IsPublic {
+    public override bool IsPublic {
       get { return Node.HasModifier(TokenKind.Public); }
     }
     public bool IsOverride {
@@ -144,7 +144,7 @@ namespace a {
     public int GenericArity {
       get { return 0; }
     }
-    public int Length {
+    public override int Length {
       get { return member.Length; }
     }
     public EditorBrowsableState BrowsableState {
@@ -165,14 +165,14 @@ namespace a {
     public string MemberID {
       get { return "NEW"; }
     }
-    public bool IsHidden {
+    public override bool IsHidden {
       // IsStatic is always false, so constructor entries are never hidden.
       get { return IsStatic; }
     }
     public Category MemberKind {
       get { return Category.Method; }
     }
-    public bool HasBody {
+    public override bool HasBody {
       get { return false; }
     }
     public TypeReference ExprType {
