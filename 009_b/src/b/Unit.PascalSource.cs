@@ -177,7 +177,7 @@ namespace a
     /// constructor (kind Method). Parameters and result are worked out from the parsed declaration
     /// on first use.
     /// </summary>
-    public class DelegateMethod : ICodeElement, IOutdatable
+    public class DelegateMethod : ڄ.MethodSymbol, ICodeElement, IOutdatable
     {
         private CodeCompletionProvider _provider;
         private ڄ.TypeReference _owner;
@@ -191,7 +191,7 @@ namespace a
         private b.ParsedDelegateType _declaration;
         private b.CodeDocument _document;
 
-        public int ParameterCount
+        public override int ParameterCount
         {
             get
             {
@@ -201,7 +201,7 @@ namespace a
             }
         }
 
-        public ڄ.ParameterSymbol Result
+        public override ڄ.ParameterSymbol Result
         {
             get
             {
@@ -307,7 +307,7 @@ namespace a
         /// The index must lie in 0 to ParameterCount - 1. There is no range check, so an index
         /// outside that range makes the array throw.
         /// </summary>
-        public ڄ.ParameterSymbol GetParameter(int aIndex)
+        public override ڄ.ParameterSymbol GetParameter(int aIndex)
         {
             EnsureParameters();
             return _parameters[aIndex];
@@ -386,13 +386,13 @@ namespace a
 
         public bool IsClassMember { get { return false; } }
 
-        public bool IsStatic { get { return false; } }
+        public override bool IsStatic { get { return false; } }
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
         public string Conditionals { get { return null; } }
 
-        public ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public override ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         /// <summary>
         /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
@@ -409,9 +409,9 @@ namespace a
 
         public bool IsInvokable { get { return false; } }
 
-        public bool IsAbstract { get { return false; } }
+        public override bool IsAbstract { get { return false; } }
 
-        public bool IsSpecialName { get { return false; } }
+        public override bool IsSpecialName { get { return false; } }
 
         public bool IsExternal { get { return false; } }
 
@@ -431,7 +431,7 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
-        public int GenericParameterCount { get { return 0; } }
+        public override int GenericParameterCount { get { return 0; } }
 
         public bool IsVisible { get { return true; } }
 
@@ -621,7 +621,7 @@ namespace a
     /// The read accessor created for a built-in property, named "get_" plus the property name. It
     /// has no parameters and no source node.
     /// </summary>
-    public class PropertyGetter : ICodeElement, IOutdatable
+    public class PropertyGetter : ڄ.MethodSymbol, ICodeElement, IOutdatable
     {
         private int _nameHash;
         private ڄ.TypeReference _owner;
@@ -646,7 +646,7 @@ namespace a
             }
         }
 
-        public ڄ.ParameterSymbol Result
+        public override ڄ.ParameterSymbol Result
         {
             get
             {
@@ -672,7 +672,7 @@ namespace a
 
         public bool IsExtension() { return false; }
 
-        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
+        public override ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
@@ -700,7 +700,7 @@ namespace a
             set { _tag = value; }
         }
 
-        public int ParameterCount { get { return 0; } }
+        public override int ParameterCount { get { return 0; } }
 
         public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
 
@@ -710,17 +710,17 @@ namespace a
         /// </summary>
         public bool IsAccessibleOutside { get { return _isAbstract; } }
 
-        public bool IsAbstract { get { return _isAbstract; } }
+        public override bool IsAbstract { get { return _isAbstract; } }
 
-        public bool IsStatic { get { return _isStatic; } }
+        public override bool IsStatic { get { return _isStatic; } }
 
         public bool IsInvokable { get { return true; } }
 
-        public bool IsSpecialName { get { return false; } }
+        public override bool IsSpecialName { get { return false; } }
 
         public bool IsExternal { get { return false; } }
 
-        public ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public override ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
@@ -752,7 +752,7 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
-        public int GenericParameterCount { get { return 0; } }
+        public override int GenericParameterCount { get { return 0; } }
 
         public bool IsVisible { get { return true; } }
 
@@ -1130,7 +1130,7 @@ namespace a
     /// A shared placeholder method with no name, parameters, result or owner. It can be returned in
     /// place of null.
     /// </summary>
-    public class EmptyMethod : ICodeElement, IOutdatable
+    public class EmptyMethod : ڄ.MethodSymbol, ICodeElement, IOutdatable
     {
         public bool IsVirtual() { return false; }
 
@@ -1140,7 +1140,7 @@ namespace a
 
         public bool HasModifier(string aName) { return false; }
 
-        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
+        public override ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public bool IsExtension() { return false; }
 
@@ -1158,9 +1158,9 @@ namespace a
 
         public int Index { get { return 0; } }
 
-        public string Name { get { return ""; } }
+        public override string Name { get { return ""; } }
 
-        public ڄ.ParameterSymbol Result { get { return null; } }
+        public override ڄ.ParameterSymbol Result { get { return null; } }
 
         public ڄ.TypeReference ReturnType
         {
@@ -1187,21 +1187,21 @@ namespace a
             set { }
         }
 
-        public int ParameterCount { get { return 0; } }
+        public override int ParameterCount { get { return 0; } }
 
-        public ڄ.TypeReference DeclaringType { get { return null; } }
+        public override ڄ.TypeReference DeclaringType { get { return null; } }
 
         public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
 
         public bool IsAccessibleOutside { get { return false; } }
 
-        public bool IsStatic { get { return false; } }
+        public override bool IsStatic { get { return false; } }
 
         public bool IsInvokable { get { return false; } }
 
-        public bool IsAbstract { get { return false; } }
+        public override bool IsAbstract { get { return false; } }
 
-        public bool IsSpecialName { get { return false; } }
+        public override bool IsSpecialName { get { return false; } }
 
         public bool IsExternal { get { return false; } }
 
