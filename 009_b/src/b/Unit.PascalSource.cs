@@ -24,14 +24,14 @@ namespace b
                 // The simple name carries the generic arity in the CLR form, for example "TList"
                 // with two type parameters gives "TList`2". The invariant number format keeps the
                 // digits the same under any culture.
-                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.GetCount().ToString(NumberFormatInfo.InvariantInfo));
             }
             AddChild(aName);
             if (aGenericParameters != null)
             {
                 GenericParameters = aGenericParameters;
                 AddChild(aGenericParameters);
-                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.Parameters.Count.ToString(NumberFormatInfo.InvariantInfo));
+                simpleName = string.Concat(NameNode.LastIdentifier, "`", aGenericParameters.GetCount().ToString(NumberFormatInfo.InvariantInfo));
             }
             if (aVisibility != null)
             {
@@ -110,7 +110,7 @@ namespace b
                 else
                 {
                     ReportExpected(Tokens.TokenKind.Object, MessageSeverity.Value1);
-                    Recover(true);
+                    ParseUntil(Tokens.TokenKind.Semicolon, true);
                     return;
                 }
             }
@@ -119,7 +119,7 @@ namespace b
             token = Scanner.CurrentKind();
             while (token == Tokens.TokenKind.Stdcall || token == Tokens.TokenKind.Cdecl || token == Tokens.TokenKind.Safecall)
             {
-                Scanner.Skip();
+                Scanner.Next();
                 token = Scanner.CurrentKind();
             }
             // The semicolon is required. Without it the parser recovers, and a following
@@ -129,7 +129,7 @@ namespace b
             else
             {
                 ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
-                Recover(true);
+                ParseUntil(Tokens.TokenKind.Semicolon, true);
                 return;
             }
             // Deprecated is only recognised after the semicolon.
@@ -177,7 +177,7 @@ namespace a
     /// constructor (kind Method). Parameters and result are worked out from the parsed declaration
     /// on first use.
     /// </summary>
-    public class DelegateMethod : ICodeElement, IOutdatable
+    public class DelegateMethod : ڄ.MethodSymbol, ICodeElement, IOutdatable
     {
         private CodeCompletionProvider _provider;
         private ڄ.TypeReference _owner;
@@ -187,11 +187,11 @@ namespace a
         private string _upperName;
         private DelegateMethodKind _kind;
         private a.ResultParameter _result;
-        private ڄ.IParameter[] _parameters;
+        private ڄ.ParameterSymbol[] _parameters;
         private b.ParsedDelegateType _declaration;
         private b.CodeDocument _document;
 
-        public int ParameterCount
+        public override int ParameterCount
         {
             get
             {
@@ -201,7 +201,7 @@ namespace a
             }
         }
 
-        public ڄ.IParameter Result
+        public override ڄ.ParameterSymbol Result
         {
             get
             {
@@ -242,7 +242,7 @@ namespace a
                 // appends callback and asyncState and has no declared result.
                 case DelegateMethodKind.Invoke:
                 case DelegateMethodKind.BeginInvoke:
-                    List<ڄ.IParameter> list = new List<ڄ.IParameter>();
+                    List<ڄ.ParameterSymbol> list = new List<ڄ.ParameterSymbol>();
                     b.ParsedDelegateType declaration = _declaration;
                     b.ParameterList inner = declaration != null ? declaration.Inner : null;
                     if (inner != null)
@@ -274,7 +274,7 @@ namespace a
                 // The constructor takes the target object and a native code pointer, in that
                 // order, and has no result.
                 case DelegateMethodKind.Method:
-                    _parameters = new ڄ.IParameter[]
+                    _parameters = new ڄ.ParameterSymbol[]
                     {
                         new SyntheticParameter(this, "self", _provider.ObjectType),
                         new SyntheticParameter(this, "proc", _provider.IntPtrType)
@@ -284,7 +284,7 @@ namespace a
                 // EndInvoke takes only the async result and returns the same type as Invoke, so
                 // both read the declared Element.
                 case DelegateMethodKind.EndInvoke:
-                    _parameters = new ڄ.IParameter[]
+                    _parameters = new ڄ.ParameterSymbol[]
                     {
                         new SyntheticParameter(this, "asyncResult", _provider.FindType("SYSTEM.IASYNCRESULT"))
                     };
@@ -307,7 +307,7 @@ namespace a
         /// The index must lie in 0 to ParameterCount - 1. There is no range check, so an index
         /// outside that range makes the array throw.
         /// </summary>
-        public ڄ.IParameter GetParameter(int aIndex)
+        public override ڄ.ParameterSymbol GetParameter(int aIndex)
         {
             EnsureParameters();
             return _parameters[aIndex];
@@ -379,20 +379,20 @@ namespace a
         {
             get
             {
-                ڄ.IParameter result = Result;
+                ڄ.ParameterSymbol result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }
 
         public bool IsClassMember { get { return false; } }
 
-        public bool IsStatic { get { return false; } }
+        public override bool IsStatic { get { return false; } }
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
         public string Conditionals { get { return null; } }
 
-        public ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public override ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         /// <summary>
         /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
@@ -409,9 +409,9 @@ namespace a
 
         public bool IsInvokable { get { return false; } }
 
-        public bool IsAbstract { get { return false; } }
+        public override bool IsAbstract { get { return false; } }
 
-        public bool IsSpecialName { get { return false; } }
+        public override bool IsSpecialName { get { return false; } }
 
         public bool IsExternal { get { return false; } }
 
@@ -431,7 +431,7 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
-        public int GenericParameterCount { get { return 0; } }
+        public override int GenericParameterCount { get { return 0; } }
 
         public bool IsVisible { get { return true; } }
 
@@ -450,8 +450,11 @@ namespace a
     /// A parameter that no source text declares, such as self, proc, callback, asyncState or
     /// asyncResult. It has no modifier, no default value and no attributes.
     /// </summary>
-    public class SyntheticParameter : ڄ.IParameter
+    public class SyntheticParameter : ڄ.ParameterSymbol, ڄ.IParameterElement
     {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ParameterType; } }
+
         private ڄ.TypeReference _parameterType;
         private string _name;
         private object _tag;
@@ -489,7 +492,7 @@ namespace a
 
         public ڄ.Category Access { get { return ڄ.Category.Parameter; } }
 
-        public string Name { get { return _name; } }
+        public override string Name { get { return _name; } }
 
         /// <summary>
         /// Normalized again on every call rather than cached, and NameHash hashes that result each
@@ -525,7 +528,7 @@ namespace a
         /// Built lazily, and rebuilt if the cached getter reports invalid. PropertyGetter never
         /// reports invalid, so in practice the first getter is kept.
         /// </summary>
-        public ڄ.Member ReadAccessor
+        public ڄ.MethodSymbol ReadAccessor
         {
             get
             {
@@ -537,7 +540,7 @@ namespace a
             }
         }
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -560,7 +563,7 @@ namespace a
             _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
@@ -572,7 +575,7 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public ڄ.Member ConstAccessor { get { return null; } }
+        public ڄ.MethodSymbol ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return false; } }
 
@@ -618,7 +621,7 @@ namespace a
     /// The read accessor created for a built-in property, named "get_" plus the property name. It
     /// has no parameters and no source node.
     /// </summary>
-    public class PropertyGetter : ICodeElement, IOutdatable
+    public class PropertyGetter : ڄ.MethodSymbol, ICodeElement, IOutdatable
     {
         private int _nameHash;
         private ڄ.TypeReference _owner;
@@ -643,7 +646,7 @@ namespace a
             }
         }
 
-        public ڄ.IParameter Result
+        public override ڄ.ParameterSymbol Result
         {
             get
             {
@@ -669,7 +672,7 @@ namespace a
 
         public bool IsExtension() { return false; }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public override ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
@@ -697,7 +700,7 @@ namespace a
             set { _tag = value; }
         }
 
-        public int ParameterCount { get { return 0; } }
+        public override int ParameterCount { get { return 0; } }
 
         public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
 
@@ -707,17 +710,17 @@ namespace a
         /// </summary>
         public bool IsAccessibleOutside { get { return _isAbstract; } }
 
-        public bool IsAbstract { get { return _isAbstract; } }
+        public override bool IsAbstract { get { return _isAbstract; } }
 
-        public bool IsStatic { get { return _isStatic; } }
+        public override bool IsStatic { get { return _isStatic; } }
 
         public bool IsInvokable { get { return true; } }
 
-        public bool IsSpecialName { get { return false; } }
+        public override bool IsSpecialName { get { return false; } }
 
         public bool IsExternal { get { return false; } }
 
-        public ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public override ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
 
@@ -749,7 +752,7 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
 
-        public int GenericParameterCount { get { return 0; } }
+        public override int GenericParameterCount { get { return 0; } }
 
         public bool IsVisible { get { return true; } }
 
@@ -768,8 +771,11 @@ namespace a
     /// Describes a result value as an unnamed parameter: empty name, hash 0, position 0. It is
     /// never invalid.
     /// </summary>
-    public class ResultInfo : IOutdatable, ڄ.IParameter
+    public class ResultInfo : ڄ.ParameterSymbol, IOutdatable, ڄ.IParameterElement
     {
+    // The declared type as the compiler's parameter reads it.
+    public override ڄ.TypeReference Type { get { return ValueType; } }
+
         private ڄ.TypeReference _valueType;
         private object _tag;
         private ڄ.IParameterOwner _owner;
@@ -821,7 +827,7 @@ namespace a
 
         public string Documentation { get { return ""; } }
 
-        public string Name { get { return ""; } }
+        public override string Name { get { return ""; } }
 
         public string UpperName { get { return ""; } }
 
@@ -843,7 +849,7 @@ namespace a
         private ڄ.TypeReference _owner;
         private object _tag;
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -853,7 +859,7 @@ namespace a
             }
         }
 
-        public ڄ.Member ReadAccessor
+        public ڄ.MethodSymbol ReadAccessor
         {
             get
             {
@@ -874,7 +880,7 @@ namespace a
             _nameHash = ڄ.Helpers.GetStringHash(UpperName);
         }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
 
@@ -886,7 +892,7 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public ڄ.Member ConstAccessor { get { return null; } }
+        public ڄ.MethodSymbol ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return true; } }
 
@@ -943,7 +949,7 @@ namespace a
         private b.CodeDocument _document;
         private object _tag;
 
-        public ڄ.IParameter Result
+        public ڄ.ParameterSymbol Result
         {
             get
             {
@@ -955,27 +961,27 @@ namespace a
             }
         }
 
-        public ڄ.Member ReadAccessor
+        public ڄ.MethodSymbol ReadAccessor
         {
             get
             {
                 if (_readAccessor != null && _readAccessor.IsInvalid) _readAccessor = null;
                 // The condition reduces to IsEmpty or not CanWrite. When it is false the accessor
                 // stays null, and the property reports no read accessor.
-                if (_readAccessor == null && (_node.IsEmpty || !(_node.CanWrite || _node.IsEmpty)))
+                if (_readAccessor == null && (_node.IsEmpty || !(_node.HasWrite || _node.IsEmpty)))
                     _readAccessor = new AccessorMethod(_node, AccessorMode.Active, _owner, _provider);
                 return _readAccessor;
             }
         }
 
-        public ڄ.Member ConstAccessor
+        public ڄ.MethodSymbol ConstAccessor
         {
             get
             {
                 if (_constAccessor != null && _constAccessor.IsInvalid) _constAccessor = null;
                 // The condition reduces to CanWrite or not IsEmpty. When it is false the accessor
                 // stays null. A property that is neither empty nor writable gets both accessors.
-                if (_constAccessor == null && (_node.CanWrite || !(_node.CanWrite || _node.IsEmpty)))
+                if (_constAccessor == null && (_node.HasWrite || !(_node.HasWrite || _node.IsEmpty)))
                     _constAccessor = new AccessorMethod(_node, AccessorMode.Inactive, _owner, _provider);
                 return _constAccessor;
             }
@@ -995,10 +1001,10 @@ namespace a
                 // that does not would turn the "as" result into null, and the Attributes call
                 // would throw.
                 b.AttributeNode attribute = ((object)_node as b.DisplayNodeBase).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
-                if (attribute != null && attribute.Arguments.Items.Count >= 1)
+                if (attribute != null && attribute.Arguments.ArgumentList.Count >= 1)
                 {
-                    b.ParseNode value = attribute.Arguments.Items[0].Value;
-                    if (value.Count > 0 && value[0] is b.QualifiedName)
+                    b.ParseNode value = attribute.Arguments.ArgumentList[0].Value;
+                    if (value.ChildCount > 0 && value[0] is b.QualifiedName)
                     {
                         string text = value[0].GetString(false).Trim();
                         try
@@ -1045,7 +1051,7 @@ namespace a
         /// If any cached parameter has become invalid, the whole array is dropped and rebuilt from
         /// the node. The index must be below ParameterCount, or the array throws.
         /// </summary>
-        public ڄ.IParameter GetParameter(int aIndex)
+        public ڄ.ParameterSymbol GetParameter(int aIndex)
         {
             if (_parameters != null)
             {
@@ -1095,7 +1101,7 @@ namespace a
 
         public bool IsClassMember { get { return IsStatic; } }
 
-        public bool CanWrite { get { return _node.CanWrite; } }
+        public bool CanWrite { get { return _node.HasWrite; } }
 
         /// <summary>
         /// Readability follows the node's IsEmpty flag, the same flag that decides whether a read
@@ -1124,7 +1130,7 @@ namespace a
     /// A shared placeholder method with no name, parameters, result or owner. It can be returned in
     /// place of null.
     /// </summary>
-    public class EmptyMethod : ICodeElement, IOutdatable
+    public class EmptyMethod : ڄ.MethodSymbol, ICodeElement, IOutdatable
     {
         public bool IsVirtual() { return false; }
 
@@ -1134,7 +1140,7 @@ namespace a
 
         public bool HasModifier(string aName) { return false; }
 
-        public ڄ.IParameter GetParameter(int aIndex) { return null; }
+        public override ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public bool IsExtension() { return false; }
 
@@ -1152,15 +1158,15 @@ namespace a
 
         public int Index { get { return 0; } }
 
-        public string Name { get { return ""; } }
+        public override string Name { get { return ""; } }
 
-        public ڄ.IParameter Result { get { return null; } }
+        public override ڄ.ParameterSymbol Result { get { return null; } }
 
         public ڄ.TypeReference ReturnType
         {
             get
             {
-                ڄ.IParameter result = Result;
+                ڄ.ParameterSymbol result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }
@@ -1181,21 +1187,21 @@ namespace a
             set { }
         }
 
-        public int ParameterCount { get { return 0; } }
+        public override int ParameterCount { get { return 0; } }
 
-        public ڄ.TypeReference DeclaringType { get { return null; } }
+        public override ڄ.TypeReference DeclaringType { get { return null; } }
 
         public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
 
         public bool IsAccessibleOutside { get { return false; } }
 
-        public bool IsStatic { get { return false; } }
+        public override bool IsStatic { get { return false; } }
 
         public bool IsInvokable { get { return false; } }
 
-        public bool IsAbstract { get { return false; } }
+        public override bool IsAbstract { get { return false; } }
 
-        public bool IsSpecialName { get { return false; } }
+        public override bool IsSpecialName { get { return false; } }
 
         public bool IsExternal { get { return false; } }
 
