@@ -8,7 +8,7 @@ namespace a {
   /// Synthetic "GetMetaClass" member whose result type is the metaclass of the type it was built
   /// for.
   /// </summary>
-  public class MetaClassMemberDeclaration : ICodeElement, IOutdatable {
+  public class MetaClassMemberDeclaration : MethodSymbol, ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
     private TypeReference dummyMetaClass;
@@ -65,28 +65,28 @@ namespace a {
     public ObsoleteAttribute ObsoleteInfo {
       get { return null; }
     }
-    public string Signature {
+    public override string Signature {
       get { return null; }
     }
-    public int ParameterCount {
+    public override int ParameterCount {
       get { return 0; }
     }
     public ڄ.MemberKind DeclarationKind {
       get { return ڄ.MemberKind.None; }
     }
-    public bool IsReadOnly {
+    public override bool IsReadOnly {
       get { return true; }
     }
-    public bool IsWritable {
+    public override bool IsWritable {
       get { return false; }
     }
-    public bool IsStatic {
+    public override bool IsStatic {
       get { return false; }
     }
-    public bool IsPrivate {
+    public override bool IsPrivate {
       get { return false; }
     }
-    public bool IsPublic {
+    public override bool IsPublic {
       // Reports not public even though Visibility is Public; IsPublic and Visibility are separate
       // inputs.
       get { return false; }
@@ -94,22 +94,22 @@ namespace a {
     public bool IsOverride {
       get { return false; }
     }
-    public TypeReference DeclaringType {
+    public override TypeReference DeclaringType {
       get { return dummyMetaClass; }
     }
-    public AccessLevel Visibility {
+    public override AccessLevel Visibility {
       get { return AccessLevel.Public; }
     }
     public int GenericArity {
       get { return 0; }
     }
-    public int Length {
+    public override int Length {
       get { return 0; }
     }
     public EditorBrowsableState BrowsableState {
       get { return EditorBrowsableState.Always; }
     }
-    public bool IsAbstract {
+    public override bool IsAbstract {
       get { return false; }
     }
     public b.MethodDeclaration Scope {
@@ -118,19 +118,19 @@ namespace a {
     public int Index {
       get { return index; }
     }
-    public string Name {
+    public override string Name {
       get { return "GetMetaClass"; }
     }
     public string MemberID {
       get { return "GETMETACLASS"; }
     }
-    public bool IsHidden {
+    public override bool IsHidden {
       get { return false; }
     }
     public Category MemberKind {
       get { return Category.Method; }
     }
-    public bool HasBody {
+    public override bool HasBody {
       get { return false; }
     }
     public TypeReference ExprType {

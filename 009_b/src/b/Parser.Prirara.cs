@@ -101,7 +101,7 @@ namespace b
 				if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
 				{
 					ReportExpected(Tokens.TokenKind.CloseParen, MessageSeverity.Value1);
-					SkipTo(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Value103, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
+					ParseUntil(new Tokens.TokenKind[] { Tokens.TokenKind.CloseParen, Tokens.TokenKind.Begin, Tokens.TokenKind.Method, Tokens.TokenKind.End, Tokens.TokenKind.Function, Tokens.TokenKind.Procedure, Tokens.TokenKind.Value76, Tokens.TokenKind.Value114 }, false);
 					return;
 				}
 				Consume(new SemicolonNode(Reader, Reader.CurrentToken));
@@ -284,7 +284,7 @@ namespace b
 			QualifiedName name = new QualifiedName(Reader, 0);
 			// With no first name, the parameter stays empty with no type. Its keys are then "" and
 			// it adds nothing to the list keys.
-			if (name.IsMissing) { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
+			if (name.ChildCount == 0) { ReportExpected(Tokens.TokenKind.Identifier, MessageSeverity.Value1); return; }
 			names.Add(name);
 			Add(name);
 			while (true)
@@ -325,7 +325,7 @@ namespace b
 					// The colon is written as ": " so the type separates from the names. Every
 					// other child is written by its raw Text.
 					if (node.Token.Kind == Tokens.TokenKind.Colon) { result.Append(": "); continue; }
-					result.Append(node.Text);
+					result.Append(node.GetString(false));
 				}
 			}
 			return result.ToString();
@@ -369,7 +369,7 @@ namespace b
 					{
 						// A generic type symbol is replaced by its SelfType before naming, so the
 						// key uses that type's name.
-						if (symbol is ڄ.GenericTypeSymbol) symbol = symbol.SelfType;
+						if (symbol is ڄ.GenericInstance) symbol = symbol.SelfType;
 						typeName = ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
 					}
 				}
@@ -505,7 +505,7 @@ namespace b
 					{
 						AttributeNode attribute = child as AttributeNode;
 						if (attribute == null) continue;
-						result = attribute; attributeName = result.Name.NormalizedName;
+						result = attribute; attributeName = result.Name.LowerText;
 						if (attributeName == name || attributeName == alternateName) return result;
 					}
 				}
@@ -539,7 +539,7 @@ namespace b
 					{
 						AttributeNode attribute = child as AttributeNode;
 						if (attribute == null) continue;
-						attributeName = attribute.Name.NormalizedName;
+						attributeName = attribute.Name.LowerText;
 						if (attributeName == name || attributeName == alternateName)
 						{
 							// The list is created only on the first match, so the null check below
@@ -705,6 +705,12 @@ namespace b
 
 		public int Add(Argument argument) => List.Add(argument);
 
+		/// <summary>Adds the arguments in their order (an attribute's, as metadata gives them).</summary>
+		public void AddRange(Argument[] arguments)
+		{
+			if (arguments != null) foreach (Argument argument in arguments) Add(argument);
+		}
+
 		public int IndexOf(Argument argument)
 		{
 			int result = -1;
@@ -775,7 +781,7 @@ namespace b
 		private DeclarationList body;
 		private EnsureBlock ensureSection;
 		private RequireBlock requireSection;
-		private System.Collections.Generic.List<VariableDeclaration> variables = new System.Collections.Generic.List<VariableDeclaration>();
+		private System.Collections.Generic.List<VariableSection> variables = new System.Collections.Generic.List<VariableSection>();
 		private System.Collections.Generic.List<Clause> clauses = new System.Collections.Generic.List<Clause>();
 		private System.Collections.Generic.List<MethodDeclaration> nestedMethods = new System.Collections.Generic.List<MethodDeclaration>();
 
@@ -790,7 +796,7 @@ namespace b
 			Initialize(reader, false);
 			if (prefix != null) Add(prefix);
 			DoParse();
-			if (prefix != null) header.HasPrefix = true;
+			if (prefix != null) header.IsClassMember = true;
 		}
 
 		protected override void DoParse()
@@ -809,8 +815,8 @@ namespace b
 			bool found; do
 			{
 				found = false; Tokens.TokenKind kind = Reader.PeekKind();
-				if (kind == Tokens.TokenKind.Function || kind == Tokens.TokenKind.Procedure || kind == Tokens.TokenKind.Value103) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
-				else if (Reader.PeekKind() == Tokens.TokenKind.Var) { VariableDeclaration variable = new VariableDeclaration(Reader); Consume(variable); variables.Add(variable); found = true; }
+				if (kind == Tokens.TokenKind.Function || kind == Tokens.TokenKind.Procedure || kind == Tokens.TokenKind.Method) { MethodDeclaration nestedMethod = new MethodDeclaration(Reader); Consume(nestedMethod); nestedMethods.Add(nestedMethod); found = true; }
+				else if (Reader.PeekKind() == Tokens.TokenKind.Var) { VariableSection variable = new VariableSection(Reader); Consume(variable); variables.Add(variable); found = true; }
 				else if (Reader.PeekKind() == Tokens.TokenKind.Const) { Clause clause = new Clause(Reader); Consume(clause); clauses.Add(clause); found = true; }
 			}
 			while (found);
@@ -820,7 +826,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Ensure) ensureSection = Consume(new EnsureBlock(Reader)) as EnsureBlock;
 			// lastHiddenNode comes from the body, so it stays null when the begin block is
 			// missing.
-			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastNode; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastMember; }
 			else ReportExpected(Tokens.TokenKind.Begin, MessageSeverity.Value1);
 		}
 		public bool HandlesToken(Tokens.TokenKind kind) => false;
@@ -831,7 +837,7 @@ namespace b
 		public string GetName()
 		{
 			string result;
-			if (header.Name != null) result = header.Name.Text;
+			if (header.Name != null) result = header.Name.GetString(false);
 			else switch (header.Kind)
 				{
 					case MethodKind.Value1: result = "constructor"; break;
@@ -851,10 +857,10 @@ namespace b
 		{
 			if (header.Name == null)
 			{
-				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), "");
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetHeaderFormat(), "");
 			}
 			else
-				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetSignature(), " " + header.Name.Text);
+				return string.Format(System.Globalization.CultureInfo.InvariantCulture, header.GetHeaderFormat(), " " + header.Name.GetString(false));
 		}
 
 		public string GetDescription() => GetDisplayText();
@@ -863,7 +869,7 @@ namespace b
 		public DeclarationList Body { get => body; }
 		public EnsureBlock EnsureSection { get => ensureSection; set => ensureSection = value; }
 		public RequireBlock RequireSection { get => requireSection; }
-		public System.Collections.Generic.List<VariableDeclaration> Variables { get => variables; }
+		public System.Collections.Generic.List<VariableSection> Variables { get => variables; }
 		public System.Collections.Generic.List<Clause> Clauses { get => clauses; }
 		public System.Collections.Generic.List<MethodDeclaration> NestedMethods { get => nestedMethods; }
 		public override MessageCode NodeType => MessageCode.Value158;
