@@ -1,0 +1,30 @@
+namespace ڄ
+{
+    /// <summary>
+    /// What the type parser records on a declared type for the binder (TypeValidator): the
+    /// "nested in" target named in the header (display name, upper-case name) and its position,
+    /// and the abstract modifier.
+    /// </summary>
+    public partial class ClassSymbol
+    {
+        /// <summary>The target type's names ([0] as written, [1] upper case) until ResolveNestedTarget attaches the type; null when there is none.</summary>
+        public string[] NestedInName { get; set; }
+
+        public SourcePosition NestedInPosition { get; set; }
+
+        /// <summary>Set for a class declared abstract.</summary>
+        public bool AbstractFlag { get; set; }
+
+        /// <summary>Whether the class is abstract (AbstractFlag).</summary>
+        public bool IsAbstract { get { return AbstractFlag; } }
+
+        /// <summary>The type this one is nested in, as the parser and TypeSynthesizer set it (NestedIn).</summary>
+        public TypeReference DeclaringType { get { return NestedIn; } set { NestedIn = value; } }
+    }
+
+    public abstract partial class TypeReference
+    {
+        /// <summary>Replaces the interface at index (a forward reference by the type it names).</summary>
+        public void SetInterface(int index, TypeReference type) { interfaces[index] = type; }
+    }
+}

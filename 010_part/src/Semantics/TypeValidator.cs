@@ -1,0 +1,321 @@
+namespace ᅂ
+{
+    using System.Collections.Generic;
+    using Metadata;
+    using ڄ;
+
+    /// <summary>
+    /// The checks a declared type goes through between parsing and code generation, in the order
+    /// CompilerProject.ResolveTypes runs them: its "nested in" target (ResolveNestedTarget), its
+    /// header — ancestor and interfaces bound, defaults filled in (ValidateTypeDefinition) —, its
+    /// place in the hierarchy (ValidateTypeHierarchy), its members against what it inherits and
+    /// implements (ValidateTypeSemantics), then the member signatures (ValidateTypeBodies).
+    /// Each reports through the project and answers false after an error.
+    /// </summary>
+    internal static class TypeValidator
+    {
+        // Types whose header ValidateTypeDefinition has bound.
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<TypeReference, object> defined = new System.Runtime.CompilerServices.ConditionalWeakTable<TypeReference, object>();
+
+        /// <summary>
+        /// Attaches a type declared "nested in" a name to the type of that name. A type without
+        /// such a name, or whose target is found, is Resolved (a top-level one is registered with
+        /// its unit); a target not found yet is None until final, when it is reported as an Error.
+        /// </summary>
+        internal static ResolveResult ResolveNestedTarget(CompilerProject project, ScopeContext scope, ClassSymbol type, bool final)
+        {
+            if (type.NestedInName == null)
+            {
+                if (type.DeclaringType == null)
+                    project.RegisterType(type);
+                return ResolveResult.Resolved;
+            }
+            TypeReference target = OverloadResolver.UnwrapLink(project.FindTypeByName(type.NestedInName[1]));
+            if (target == null)
+            {
+                if (!final)
+                    return ResolveResult.None;
+                project.ReportError(type.NestedInPosition ?? (SourceLocation)type, OpCode.TypeNotFound, type.NestedInName[0]);
+                return ResolveResult.Error;
+            }
+            ClassSymbol outer = target as ClassSymbol;
+            if (outer == null || outer.Kind != TypeKind.Regular)
+            {
+                project.ReportError(type.NestedInPosition ?? (SourceLocation)type, OpCode.ClassRecordOrInterfaceExpected, type.NestedInName[0]);
+                return ResolveResult.Error;
+            }
+            if (outer.Session == null)
+            {
+                project.ReportError(type.NestedInPosition ?? (SourceLocation)type, OpCode.NestedClassHasToBeInTheSameAssembly, type.NestedInName[0]);
+                return ResolveResult.Error;
+            }
+            type.NestedInName = null;
+            type.DeclaringType = outer;
+            outer.NestedTypes.Add(type);
+            project.UnresolvedTypes.Add(type);
+            return ResolveResult.Resolved;
+        }
+
+        /// <summary>
+        /// Binds a declared type's header once: an ancestor or interface still standing as a
+        /// forward reference is resolved in the type's own scope, and a class without an ancestor
+        /// gets System.Object (a record System.ValueType). Unknown names are reported.
+        /// </summary>
+        internal static bool ValidateTypeDefinition(CompilerProject project, ClassSymbol type)
+        {
+            if (type == null)
+                return true;
+            object done;
+            if (defined.TryGetValue(type, out done))
+                return true;
+            defined.Add(type, type);
+            ScopeContext scope = ScopeContext.Resolve(type.Session as Session, ScopeContext.Create(project), type, null);
+            bool result = true;
+            TypeReference parent = type.ParentType;
+            if (parent != null && parent.Kind == TypeKind.Reference)
+            {
+                parent = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)parent);
+                if (parent == null)
+                {
+                    project.ReportError(type.ParentType, OpCode.TypeNotFound, type.ParentType.Name);
+                    result = false;
+                }
+                type.ParentType = parent;
+            }
+            if (type.ParentType == null && !type.IsInterface && !OverloadResolver.Compare(type, project.UnknownType, false))
+                type.ParentType = type.IsValueType ? project.StringType : project.UnknownType;
+            TypeReference[] interfaces = type.Interfaces;
+            for (int i = 0; interfaces != null && i < interfaces.Length; i++)
+            {
+                if (interfaces[i] == null || interfaces[i].Kind != TypeKind.Reference)
+                    continue;
+                TypeReference resolved = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)interfaces[i]);
+                if (resolved == null)
+                {
+                    project.ReportError(interfaces[i], OpCode.TypeNotFound, interfaces[i].Name);
+                    result = false;
+                    continue;
+                }
+                type.SetInterface(i, resolved);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Checks a type's place in the hierarchy: no type among its own ancestors, an ancestor that
+        /// is a class and not sealed (an interface's ancestors and implemented types are interfaces),
+        /// no ancestor for a static class, each interface implemented once.
+        /// </summary>
+        internal static bool ValidateTypeHierarchy(CompilerProject project, ClassSymbol type)
+        {
+            if (!ValidateTypeDefinition(project, type))
+                return false;
+            bool result = true;
+            TypeReference parent = OverloadResolver.UnwrapLink(type.ParentType);
+            for (TypeReference ancestor = parent; ancestor != null; ancestor = OverloadResolver.UnwrapLink(ancestor.ParentType))
+            {
+                if (ancestor == type)
+                {
+                    project.ReportError(type, OpCode.RecursivelyUsedType, type.NameWithCase);
+                    type.ParentType = project.UnknownType;
+                    return false;
+                }
+            }
+            if (parent != null && !type.IsInterface)
+            {
+                if (parent.IsInterface)
+                {
+                    project.ReportError(type, OpCode.ClassRecordOrInterfaceExpected, parent.NameWithCase);
+                    result = false;
+                }
+                else if (parent.IsSealed && !type.IsValueType && !type.IsDelegate)
+                {
+                    project.ReportError(type, OpCode.CannotApplySealed, parent.NameWithCase);
+                    result = false;
+                }
+                if (type.IsStatic && !OverloadResolver.Compare(parent, project.UnknownType, false))
+                {
+                    project.ReportError(type, OpCode.StaticClassCannotHaveAncestors, type.NameWithCase);
+                    result = false;
+                }
+            }
+            TypeReference[] interfaces = type.Interfaces;
+            for (int i = 0; interfaces != null && i < interfaces.Length; i++)
+            {
+                TypeReference item = OverloadResolver.UnwrapLink(interfaces[i]);
+                if (item == null)
+                    continue;
+                if (!item.IsInterface)
+                {
+                    project.ReportError(type, OpCode.InterfaceExpected, item.NameWithCase);
+                    result = false;
+                    continue;
+                }
+                for (int j = 0; j < i; j++)
+                {
+                    if (OverloadResolver.Compare(OverloadResolver.UnwrapLink(interfaces[j]), item, false))
+                    {
+                        project.ReportError(type, OpCode.DuplicateImplements, item.NameWithCase);
+                        result = false;
+                        break;
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Checks a type's members against what it inherits and implements: a class that is not
+        /// abstract leaves no abstract method unimplemented, and each method of an implemented
+        /// interface has a public method of the same name and signature (warnings where the class
+        /// is abstract).
+        /// </summary>
+        internal static bool ValidateTypeSemantics(CompilerProject project, ClassSymbol type)
+        {
+            if (type.IsInterface || type.IsDelegate)
+                return true;
+            bool result = true;
+            if (!type.IsAbstract)
+            {
+                MethodList abstractMethods = new MethodList();
+                type.GetAbstractMethods(abstractMethods);
+                for (int i = 0; i < abstractMethods.Count; i++)
+                {
+                    MethodSymbol method = abstractMethods.GetItem(i);
+                    project.ReportError(type, OpCode.MethodNotImplemented, method.DeclaringType.NameWithCase + "." + method.Name);
+                    result = false;
+                }
+            }
+            List<TypeReference> interfaces = new List<TypeReference>();
+            CollectInterfaces(type, interfaces);
+            MethodList required = new MethodList();
+            MethodList found = new MethodList();
+            for (int i = 0; i < interfaces.Count; i++)
+            {
+                required.Clear();
+                interfaces[i].GetMethods(TypeFindMethodsMask.None, null, required);
+                for (int j = 0; j < required.Count; j++)
+                {
+                    MethodSymbol method = required.GetItem(j);
+                    found.Clear();
+                    type.GetMethods(TypeFindMethodsMask.All, method.Name, found);
+                    bool implemented = false;
+                    for (int k = 0; k < found.Count && !implemented; k++)
+                        implemented = !found.GetItem(k).IsAbstract && found.GetItem(k).HasSameSignature(method);
+                    if (implemented)
+                        continue;
+                    if (type.IsAbstract)
+                        project.AddWarning(type, ElementType.EwNonAbstractClassDoesNotImplementMethod, interfaces[i].NameWithCase + "." + method.Name);
+                    else
+                    {
+                        project.ReportError(type, OpCode.MethodNotImplemented, interfaces[i].NameWithCase + "." + method.Name);
+                        result = false;
+                    }
+                }
+            }
+            return result;
+        }
+
+        private static void CollectInterfaces(TypeReference type, List<TypeReference> result)
+        {
+            TypeReference[] interfaces = type.Interfaces;
+            for (int i = 0; interfaces != null && i < interfaces.Length; i++)
+            {
+                TypeReference item = OverloadResolver.UnwrapLink(interfaces[i]);
+                if (item == null || result.Contains(item))
+                    continue;
+                result.Add(item);
+                CollectInterfaces(item, result);
+            }
+        }
+
+        /// <summary>
+        /// Binds the member signatures of a type (and its nested types): each method's parameter and
+        /// result types and each field's type still standing as forward references are resolved in
+        /// the type's scope; a member that cannot be resolved yet is recorded in references for the
+        /// project's later passes.
+        /// </summary>
+        internal static bool ValidateTypeBodies(CompilerProject project, List<Prirara.Compiler.ResolvedReference> references, ScopeContext scope, ClassSymbol type)
+        {
+            bool result = ValidateTypeDefinition(project, type);
+            ScopeContext typeScope = ScopeContext.Resolve(type.Session == null ? scope.Session : type.Session as Session, scope, type, null);
+            for (int i = 0; i < type.MethodCount; i++)
+            {
+                MethodDefinition method = type.GetMethod(i);
+                for (int j = 0; j < method.ParameterCount; j++)
+                {
+                    ParameterSymbol parameter = method.GetParameter(j);
+                    TypeReference resolved;
+                    if (!BindSignatureType(project, typeScope, parameter.Type, out resolved))
+                        result = false;
+                    else if (resolved != null)
+                        parameter.Type = resolved;
+                }
+                if (method.Result != null)
+                {
+                    TypeReference resolved;
+                    if (!BindSignatureType(project, typeScope, method.Result.Type, out resolved))
+                        result = false;
+                    else if (resolved != null)
+                        method.Result.Type = resolved;
+                }
+            }
+            for (int i = 0; i < type.FieldCount; i++)
+            {
+                FieldSymbol field = type.GetField(i);
+                TypeReference resolved;
+                if (!BindSignatureType(project, typeScope, field.Type, out resolved))
+                    result = false;
+                else if (resolved != null)
+                    field.Type = resolved;
+            }
+            for (int i = 0; i < type.NestedTypes.Count; i++)
+            {
+                ClassSymbol nested = type.NestedTypes[i] as ClassSymbol;
+                if (nested != null && nested.Kind == TypeKind.Regular && !ValidateTypeBodies(project, references, typeScope, nested))
+                    result = false;
+            }
+            return result;
+        }
+
+        // Resolves a signature's type when it is a forward reference; resolved stays null otherwise.
+        private static bool BindSignatureType(CompilerProject project, ScopeContext scope, TypeReference type, out TypeReference resolved)
+        {
+            resolved = null;
+            if (type == null || type.Kind != TypeKind.Reference)
+                return true;
+            resolved = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)type);
+            if (resolved != null)
+                return true;
+            project.ReportError(type, OpCode.TypeNotFound, type.Name);
+            return false;
+        }
+
+        /// <summary>
+        /// Checks the generic parameters a generated class (an iterator's or closure's) copied from
+        /// its owner: each constraint is bound and the parameter's constraint set computed, and the
+        /// class's header and hierarchy are validated.
+        /// </summary>
+        internal static bool ValidateTypeParameters(CompilerProject project, ScopeContext scope, ClassSymbol type)
+        {
+            bool result = true;
+            for (int i = 0; i < type.GenericParameterCount; i++)
+            {
+                BranoMex.Prirara.Compiler.GenericParam parameter = type.GetGenericParameter(i) as BranoMex.Prirara.Compiler.GenericParam;
+                if (parameter == null)
+                    continue;
+                for (int c = 0; c < parameter.ConstraintCount; c++)
+                {
+                    TypeReference constraint = parameter.GetConstraint(c);
+                    TypeReference resolved;
+                    if (!BindSignatureType(project, scope, constraint, out resolved))
+                        result = false;
+                    else if (resolved != null)
+                        parameter.SetConstraintAt(c, resolved);
+                }
+                parameter.ComputeConstraints();
+            }
+            return ValidateTypeHierarchy(project, type) && result;
+        }
+    }
+}
