@@ -90,4 +90,25 @@ namespace ڄ
 
         public CallSite Site { get; set; }
     }
+
+    /// <summary>
+    /// A deferred value (future / async): Body is evaluated when the future is read. The parser
+    /// builds it in built mode; ValueResolver.CreateProcCallValue builds it with Type, the future
+    /// type, and DeclaredType, the value's type.
+    /// </summary>
+    public class ClosureExpression : TypedNode
+    {
+        public ClosureExpression(ExpressionNode body)
+        {
+            Body = body;
+        }
+
+        public override ValueKind ValueKind { get { return ValueKind.Lambda; } }
+
+        public ExpressionNode Body { get; set; }
+
+        public bool IsAsync { get; set; }
+
+        public TypeReference DeclaredType { get; set; }
+    }
 }

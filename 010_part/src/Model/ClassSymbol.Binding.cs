@@ -28,3 +28,14 @@ namespace ڄ
         public void SetInterface(int index, TypeReference type) { interfaces[index] = type; }
     }
 }
+
+namespace ڄ
+{
+    public partial class IntegerSubrangeType
+    {
+        /// <summary>The bounds as the parser reads them; GenericBinder.BindSubrange evaluates them into LowValue/HighValue.</summary>
+        public ExpressionNode LowConstant { get; set; }
+
+        public ExpressionNode HighConstant { get; set; }
+    }
+}

@@ -63,7 +63,7 @@ namespace ᅂ
         /// </summary>
         internal static bool ValidateTypeDefinition(CompilerProject project, ClassSymbol type)
         {
-            if (type == null)
+            if (type == null || type.Session == null)
                 return true;
             object done;
             if (defined.TryGetValue(type, out done))
@@ -298,6 +298,13 @@ namespace ᅂ
         /// </summary>
         internal static bool ValidateTypeParameters(CompilerProject project, ScopeContext scope, ClassSymbol type)
         {
+            bool result = BindGenericParameters(project, scope, type);
+            return ValidateTypeHierarchy(project, type) && result;
+        }
+
+        /// <summary>Binds the constraints of a type's generic parameters and computes each parameter's constraint set.</summary>
+        internal static bool BindGenericParameters(CompilerProject project, ScopeContext scope, ClassSymbol type)
+        {
             bool result = true;
             for (int i = 0; i < type.GenericParameterCount; i++)
             {
@@ -315,7 +322,7 @@ namespace ᅂ
                 }
                 parameter.ComputeConstraints();
             }
-            return ValidateTypeHierarchy(project, type) && result;
+            return result;
         }
     }
 }

@@ -1,0 +1,214 @@
+namespace ᅂ
+{
+    using Metadata;
+    using ڄ;
+
+    /// <summary>
+    /// Checks a resolved expression before it is used (the hub, the rewriters and the aspect host
+    /// call it after ValueResolver): calls get their method bound by overload resolution when they
+    /// have none yet and their arguments checked against its parameters, delegate creations get
+    /// the method that matches the delegate's Invoke, conditions must be boolean. Errors are
+    /// reported through the project; each answers false after one.
+    /// </summary>
+    internal static class CallBinder
+    {
+        /// <summary>Checks an expression and the expressions inside it.</summary>
+        internal static bool Check(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            if (expression == null)
+                return true;
+            switch (expression.ValueKind)
+            {
+                case ValueKind.Call:
+                    return CheckCall(project, scope, (CallNode)expression);
+                case ValueKind.Parenthesized:
+                    return Check(project, scope, ((ParenthesizedNode)expression).Inner);
+                case ValueKind.Unary:
+                    return Check(project, scope, ((UnaryNode)expression).Operand);
+                case ValueKind.Binary:
+                    {
+                        BinaryNode binary = (BinaryNode)expression;
+                        bool left = Check(project, scope, binary.Left);
+                        return Check(project, scope, binary.Right) && left;
+                    }
+                case ValueKind.Conditional:
+                    {
+                        ConditionalExpression conditional = (ConditionalExpression)expression;
+                        bool result = CheckCondition(project, scope, conditional.Condition);
+                        result &= Check(project, scope, conditional.WhenTrue);
+                        return Check(project, scope, conditional.WhenFalse) && result;
+                    }
+                case ValueKind.ChainedComparison:
+                    {
+                        Prirara.Compiler.ConditionalExpression2 chain = (Prirara.Compiler.ConditionalExpression2)expression;
+                        bool result = Check(project, scope, chain.Condition);
+                        result &= Check(project, scope, chain.WhenTrue);
+                        return Check(project, scope, chain.WhenFalse) && result;
+                    }
+                default:
+                    return true;
+            }
+        }
+
+        // A condition is checked and must be boolean.
+        private static bool CheckCondition(CompilerProject project, ScopeContext scope, ExpressionNode condition)
+        {
+            if (!Check(project, scope, condition))
+                return false;
+            TypeReference type = project.GetArgumentType(scope.ContextReference, condition);
+            if (type == null || OverloadResolver.Compare(type, project.BooleanType, false))
+                return true;
+            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.BooleanType));
+            return false;
+        }
+
+        /// <summary>
+        /// Checks a call: its instance and arguments; without a method yet, the overloads of its
+        /// name (the constructors for a constructor call) in its owner type are narrowed to the
+        /// best match; then the argument count, the var/out arguments (which must be assignable)
+        /// and an abstract method called directly. The call's type becomes the method's result.
+        /// </summary>
+        internal static bool CheckCall(CompilerProject project, ScopeContext scope, CallNode call)
+        {
+            bool result = Check(project, scope, call.Self);
+            for (int i = 0; i < call.Arguments.Count; i++)
+                result &= Check(project, scope, call.Arguments[i].Value);
+            if (!result)
+                return false;
+            if (call.Method == null)
+            {
+                TypeReference owner = call.OwnerType ?? project.GetArgumentType(scope.ContextReference, call.Self);
+                if (owner == null)
+                {
+                    project.ReportError(call, OpCode.CallExpected, call.MethodName ?? "");
+                    return false;
+                }
+                MethodList candidates = new MethodList();
+                TypeFindMethodsMask relation = Helpers.GetTypeRelation(scope.ContextReference, owner, call.Self == null || call.Self.ValueKind == ValueKind.Self);
+                string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName;
+                if (call.Kind == CallKind.Constructor)
+                    owner.GetConstructors(relation, candidates);
+                else
+                {
+                    owner.GetMethods(relation, call.MethodName, candidates);
+                    owner.GetStaticMethods(relation, call.MethodName, candidates);
+                }
+                if (candidates.Count == 0)
+                {
+                    project.ReportError(call, call.Kind == CallKind.Constructor ? OpCode.NoOverloadedConstructorWithTheseParameters : OpCode.NoOverloadedWithTheseParameters, name);
+                    return false;
+                }
+                project.FindBestMatch(call, name, scope, owner, candidates, call.Arguments);
+                if (candidates.Count != 1)
+                    return false;
+                call.Method = candidates.GetItem(0);
+            }
+            MethodSymbol method = call.Method;
+            int parameterCount = method.ParameterCount;
+            bool hasParams = parameterCount > 0 && method.GetParameter(parameterCount - 1).IsParams;
+            if (call.Arguments.Count > parameterCount && !hasParams)
+            {
+                project.ReportError(call, OpCode.InvalidNumberOfParameters, method.Name);
+                return false;
+            }
+            for (int i = 0; i < call.Arguments.Count && i < parameterCount; i++)
+            {
+                ParameterSymbol parameter = method.GetParameter(i);
+                if (parameter.Modifier != ParameterMode.Var && parameter.Modifier != ParameterMode.Out)
+                    continue;
+                if (!IsAssignable(call.Arguments[i].Value))
+                {
+                    project.ReportError(call.Arguments[i].Value ?? (SourceLocation)call, OpCode.VariableExpectedForParameter, parameter.Name);
+                    result = false;
+                }
+            }
+            if (method.IsAbstract && call.Kind == CallKind.Direct)
+            {
+                project.ReportError(call, OpCode.CannotCallAbstractMethod, method.Name);
+                result = false;
+            }
+            if (call.ResolvedType == null && method.Result != null)
+                call.ResolvedType = method.Result.Type;
+            return result;
+        }
+
+        // What may stand for a var or out parameter: a variable, a field, an element, a dereferenced
+        // pointer, or a node marked assignable.
+        private static bool IsAssignable(ExpressionNode value)
+        {
+            if (value == null)
+                return false;
+            if (value.IsAssignable)
+                return true;
+            switch (value.ValueKind)
+            {
+                case ValueKind.Local:
+                case ValueKind.LocalVariable:
+                case ValueKind.Argument:
+                case ValueKind.OutArgument:
+                case ValueKind.Parameter:
+                case ValueKind.ParameterReference:
+                case ValueKind.Result:
+                case ValueKind.FieldAccess:
+                case ValueKind.ArrayIndex:
+                case ValueKind.Index:
+                case ValueKind.Dereference:
+                case ValueKind.Wrapped:
+                    return true;
+                case ValueKind.Parenthesized:
+                    return IsAssignable(((ParenthesizedNode)value).Inner);
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Checks the creation of a delegate: its argument, a method reference, is bound to the
+        /// overload that matches the delegate's Invoke (the creation then holds the instance and
+        /// the method, as FindValidDelegateMethod builds them); a delegate value of a compatible
+        /// type is taken as it is.
+        /// </summary>
+        internal static bool CheckDelegateCreation(CompilerProject project, ScopeContext scope, CallNode creation)
+        {
+            TypeReference delegateType = OverloadResolver.UnwrapLink(creation.ResolvedType ?? creation.OwnerType);
+            if (delegateType == null || !delegateType.IsDelegate)
+            {
+                project.ReportError(creation, OpCode.DelegateExpected, delegateType == null ? "" : Helpers.GetDisplayTypeName(delegateType));
+                return false;
+            }
+            if (creation.Arguments.Count != 1)
+            {
+                project.ReportError(creation, OpCode.InvalidNumberOfParameters, Helpers.GetDisplayTypeName(delegateType));
+                return false;
+            }
+            ExpressionNode argument = creation.Arguments[0].Value;
+            if (argument != null && argument.ValueKind == ValueKind.MethodAddress)
+            {
+                MethodCallNode reference = (MethodCallNode)argument;
+                if (reference.Target == null)
+                    reference.Target = new LiteralNode();
+                CallNode bound = project.FindValidDelegateMethod(scope, reference, null, reference.GenericArguments, delegateType);
+                if (bound == null)
+                {
+                    project.ReportError(creation, OpCode.NoOverloadedWithTheseParameters, reference.MethodName ?? "");
+                    return false;
+                }
+                creation.Method = bound.Method;
+                creation.Kind = bound.Kind;
+                creation.ResolvedType = bound.ResolvedType;
+                creation.InstantiatedType = bound.InstantiatedType;
+                creation.Arguments.Clear();
+                for (int i = 0; i < bound.Arguments.Count; i++)
+                    creation.Arguments.Add(bound.Arguments[i].Value, bound.Arguments[i].Type, bound.Arguments[i].Passing);
+                return true;
+            }
+            if (!Check(project, scope, argument))
+                return false;
+            TypeReference argumentType = project.GetArgumentType(scope.ContextReference, argument);
+            if (argumentType != null && argumentType.IsDelegate && project.IsCompatibleWith(delegateType, argumentType))
+                return true;
+            project.ReportError(creation, OpCode.NewExpectedDelegate, Helpers.GetDisplayTypeName(delegateType));
+            return false;
+        }
+    }
+}

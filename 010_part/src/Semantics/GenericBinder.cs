@@ -1,0 +1,227 @@
+namespace ᅂ
+{
+    using System.Collections.Generic;
+    using Metadata;
+    using ڄ;
+
+    /// <summary>
+    /// Binds generic types and the types built from them: instances of a generic definition with
+    /// their arguments checked against the parameters' constraints (Instantiate, CheckConstraints),
+    /// a declared generic class's parameters and the instances it inherits or implements
+    /// (ValidateGenericClass), a declared type's header before it is used (Ⱚ), and the bounds of
+    /// a subrange (BindSubrange). Errors go through the project; each answers false after one.
+    /// </summary>
+    internal static class GenericBinder
+    {
+        /// <summary>
+        /// Makes sure a type the project declares is bound before it is used: a class's header
+        /// (TypeValidator.ValidateTypeDefinition) and its generic parameters' constraints; a
+        /// generic instance's definition and arguments.
+        /// </summary>
+        internal static bool Ⱚ(CompilerProject project, ScopeContext scope, TypeReference type)
+        {
+            type = OverloadResolver.UnwrapLink(type);
+            if (type == null)
+                return true;
+            if (type.Kind == TypeKind.GenericInstance)
+            {
+                GenericInstance instance = (GenericInstance)type;
+                bool bound = Ⱚ(project, scope, instance.GenericType);
+                for (int i = 0; i < instance.TypeArguments.Count; i++)
+                    bound &= Ⱚ(project, scope, instance.TypeArguments[i]);
+                return bound;
+            }
+            ClassSymbol declared = type as ClassSymbol;
+            if (declared == null || type.Kind != TypeKind.Regular || declared.Session == null)
+                return true;
+            if (!TypeValidator.ValidateTypeDefinition(project, declared))
+                return false;
+            ScopeContext typeScope = ScopeContext.Resolve(declared.Session as Session, scope, declared, null);
+            return TypeValidator.BindGenericParameters(project, typeScope, declared);
+        }
+
+        /// <summary>
+        /// The instance of genericType for the arguments (one instance per argument list), or null
+        /// after reporting a type that is not generic or an argument count that does not match.
+        /// </summary>
+        internal static TypeReference Instantiate(Session session, SourceLocation location, TypeReference genericType, IList<TypeReference> arguments)
+        {
+            CompilerProject project = session.host;
+            genericType = OverloadResolver.UnwrapLink(genericType);
+            if (genericType == null)
+                return null;
+            if (genericType.GenericParameterCount == 0)
+            {
+                project.ReportError(location, OpCode.GenericParametersNotExpected, genericType.NameWithCase);
+                return null;
+            }
+            if (genericType.GenericParameterCount != arguments.Count)
+            {
+                project.ReportError(location, OpCode.GenericParameterMismatch, genericType.NameWithCase);
+                return null;
+            }
+            for (int i = 0; i < arguments.Count; i++)
+            {
+                if (arguments[i] == null)
+                    return null;
+            }
+            return project.InstantiateInterface(genericType, arguments);
+        }
+
+        /// <summary>
+        /// Checks each argument of an instance of genericType against the constraints of its
+        /// parameter: a reference type for "class", a value type for "record", a public
+        /// parameterless constructor for "constructor", and every constraint type (with the
+        /// instance's arguments put in) among the argument's ancestors or interfaces.
+        /// </summary>
+        internal static bool CheckConstraints(Session session, SourceLocation location, ScopeContext scope, TypeReference currentType, GenericInstance instance, TypeReference genericType, IList<TypeReference> arguments)
+        {
+            CompilerProject project = session != null ? session.host : scope.Host;
+            genericType = OverloadResolver.UnwrapLink(genericType);
+            if (genericType == null || arguments == null)
+                return true;
+            bool result = true;
+            int count = System.Math.Min(genericType.GenericParameterCount, arguments.Count);
+            for (int i = 0; i < count; i++)
+            {
+                GenericParameterSymbol parameter = genericType.GetGenericParameter(i);
+                TypeReference argument = OverloadResolver.UnwrapLink(arguments[i]);
+                if (parameter == null || argument == null)
+                    continue;
+                if (!SatisfiesConstraints(project, parameter, argument, instance))
+                {
+                    project.ReportError(location, OpCode.GenericParameterDoesntValidateOnConstaintsFor, argument.NameWithCase + "|" + parameter.NameWithCase);
+                    result = false;
+                }
+            }
+            return result;
+        }
+
+        private static bool SatisfiesConstraints(CompilerProject project, GenericParameterSymbol parameter, TypeReference argument, GenericInstance instance)
+        {
+            GenericParameterSymbol open = argument as GenericParameterSymbol;
+            if (parameter.IsReference)
+            {
+                if (open != null ? !open.IsReference : argument.IsValueType)
+                    return false;
+            }
+            if (parameter.EmptyPublicCtors && !argument.IsValueType && (open == null || !open.EmptyPublicCtors))
+            {
+                if (open != null || argument.IsInterface || !HasParameterlessConstructor(argument))
+                    return false;
+            }
+            for (int c = 0; c < parameter.ConstraintCount; c++)
+            {
+                TypeReference constraint = OverloadResolver.UnwrapLink(parameter.GetConstraint(c));
+                if (constraint == null)
+                    continue;
+                if (instance != null)
+                    constraint = project.InstantiateGenerics(instance, constraint);
+                if (constraint != null && !OverloadResolver.Compare(argument, constraint, true) && !argument.IsCompatibleWith(constraint, null))
+                    return false;
+            }
+            return true;
+        }
+
+        private static bool HasParameterlessConstructor(TypeReference type)
+        {
+            MethodList constructors = new MethodList();
+            type.GetConstructors(TypeFindMethodsMask.None, constructors);
+            for (int i = 0; i < constructors.Count; i++)
+            {
+                if (constructors.GetItem(i).ParameterCount == 0)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Checks a declared generic class: variance only on the parameters of an interface or
+        /// delegate, and the arguments of the generic instances it inherits from or implements
+        /// against their definitions' constraints. With aspectsOnly the class is an aspect's
+        /// type and only its own parameters are checked.
+        /// </summary>
+        internal static bool ValidateGenericClass(CompilerProject project, ScopeContext scope, ClassSymbol type, bool aspectsOnly)
+        {
+            bool result = true;
+            for (int i = 0; i < type.GenericParameterCount; i++)
+            {
+                GenericParameterSymbol parameter = type.GetGenericParameter(i);
+                if (parameter != null && parameter.Variance != GenericVariance.None && !type.IsInterface && !type.IsDelegate)
+                {
+                    project.ReportError(type, OpCode.GenericVarianceOnlyAllowedOnDelegatesAndInterfaces, parameter.NameWithCase);
+                    result = false;
+                }
+            }
+            if (aspectsOnly)
+                return result;
+            Session session = type.Session as Session;
+            result &= CheckInstance(project, session, scope, type, type.ParentType);
+            TypeReference[] interfaces = type.Interfaces;
+            for (int i = 0; interfaces != null && i < interfaces.Length; i++)
+                result &= CheckInstance(project, session, scope, type, interfaces[i]);
+            return result;
+        }
+
+        private static bool CheckInstance(CompilerProject project, Session session, ScopeContext scope, ClassSymbol type, TypeReference used)
+        {
+            GenericInstance instance = OverloadResolver.UnwrapLink(used) as GenericInstance;
+            if (instance == null)
+                return true;
+            if (session == null)
+                return CheckConstraints(null, type, scope, type, instance, instance.GenericType, instance.TypeArguments);
+            return CheckConstraints(session, type, scope, type, instance, instance.GenericType, instance.TypeArguments);
+        }
+
+        /// <summary>
+        /// Evaluates the bounds of a subrange: both are resolved to constants of one ordinal type,
+        /// which becomes the subrange's type, and the low bound may not exceed the high one.
+        /// </summary>
+        internal static bool BindSubrange(CompilerProject project, ScopeContext scope, IntegerSubrangeType subrange)
+        {
+            if (subrange.LowConstant == null || subrange.HighConstant == null)
+                return true;
+            ExpressionNode low = subrange.LowConstant;
+            ExpressionNode high = subrange.HighConstant;
+            if (!ValueResolver.ResolveValueRef(project, scope, ref low) || !ValueResolver.ResolveValueRef(project, scope, ref high))
+                return false;
+            CodeModel.ConstantInitializer lowConstant = low as CodeModel.ConstantInitializer;
+            CodeModel.ConstantInitializer highConstant = high as CodeModel.ConstantInitializer;
+            if (lowConstant == null || lowConstant.Value == null)
+            {
+                project.ReportError(low, OpCode.ConstantExpected, "");
+                return false;
+            }
+            if (highConstant == null || highConstant.Value == null)
+            {
+                project.ReportError(high, OpCode.ConstantExpected, "");
+                return false;
+            }
+            TypeReference lowType = project.GetArgumentType(scope.ContextReference, low);
+            TypeReference highType = project.GetArgumentType(scope.ContextReference, high);
+            if (lowType == null || highType == null || !Helpers.IsIntegerKind(lowType.TypeCode) && !lowType.IsEnum && lowType.TypeCode != 2)
+            {
+                project.ReportError(low, OpCode.OrdinalTypeExpected, "");
+                return false;
+            }
+            if (!OverloadResolver.Compare(lowType, highType, false) && !(Helpers.IsIntegerKind(lowType.TypeCode) && Helpers.IsIntegerKind(highType.TypeCode)))
+            {
+                project.ReportError(high, OpCode.OrdinalTypeExpected, "");
+                return false;
+            }
+            long lowValue = lowConstant.Value.AsInt64;
+            long highValue = highConstant.Value.AsInt64;
+            if (lowValue > highValue)
+            {
+                project.ReportError(low, OpCode.InvalidEnumRangeHighLowReversed, "");
+                return false;
+            }
+            subrange.LowConstant = low;
+            subrange.HighConstant = high;
+            subrange.OrdinalType = lowType;
+            subrange.LowValue = lowValue;
+            subrange.HighValue = highValue;
+            return true;
+        }
+    }
+}
