@@ -565,13 +565,13 @@ internal static class MemberResolver2
           }
           if (context.Host.ShowWarnings)
             context.Host.CheckFileNameCase(context.Source, name, genericReference.Type);
-          genericReference.Type = ClosureHelper.Instantiate(context.Source, context.Source, genericReference.Type, typeArguments.ToArray());
+          genericReference.Type = GenericBinder.Instantiate(context.Source, context.Source, genericReference.Type, typeArguments.ToArray());
           if (genericReference.Type == null)
             return ResolveResult.Failed;
           GenericInstance instance = (GenericInstance)genericReference.Type;
           // Constraints are checked after instantiation, so wrong type arguments are reported here
           // and not left for later.
-          if (!ClosureHelper.ValidateConstraints(context.Source, context.Source, null, context.CurrentType, instance, instance.GenericType, instance.TypeArguments))
+          if (!GenericBinder.CheckConstraints(context.Source, context.Source, null, context.CurrentType, instance, instance.GenericType, instance.TypeArguments))
             return ResolveResult.Failed;
           return ResolveResult.Found;
         }

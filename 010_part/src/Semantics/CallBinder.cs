@@ -210,5 +210,37 @@ namespace ᅂ
             project.ReportError(creation, OpCode.NewExpectedDelegate, Helpers.GetDisplayTypeName(delegateType));
             return false;
         }
+    
+        // The names other callers give these checks.
+
+        /// <summary>Check, as TypeSynthesizer names it.</summary>
+        internal static bool Validate(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>Check, as ReferenceResolver names it.</summary>
+        internal static bool CheckExpression(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>Check, as the operator resolver names it for a tree it rewrote.</summary>
+        internal static bool ResolveNode(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>Check, as the code that builds calls and values by name names it.</summary>
+        internal static bool Bind(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>CheckCall, as TypeSynthesizer names it for the calls it builds by name.</summary>
+        internal static bool ResolveCall(CompilerProject project, ScopeContext scope, CallNode call)
+        {
+            return CheckCall(project, scope, call);
+        }
     }
 }

@@ -88,7 +88,7 @@ namespace ᅂ
                 TypeReference argument = OverloadResolver.UnwrapLink(arguments[i]);
                 if (parameter == null || argument == null)
                     continue;
-                if (!SatisfiesConstraints(project, parameter, argument, instance))
+                if (!SatisfiesConstraints(project, parameter, argument, instance, null))
                 {
                     project.ReportError(location, OpCode.GenericParameterDoesntValidateOnConstaintsFor, argument.NameWithCase + "|" + parameter.NameWithCase);
                     result = false;
@@ -97,7 +97,44 @@ namespace ᅂ
             return result;
         }
 
-        private static bool SatisfiesConstraints(CompilerProject project, GenericParameterSymbol parameter, TypeReference argument, GenericInstance instance)
+        /// <summary>
+        /// Checks one generic argument of a method call against its parameter's constraints (the
+        /// call's other arguments put in for the method's parameters the constraints name).
+        /// </summary>
+        internal static bool Ⰼ(CompilerProject project, SourceLocation location, TypeReference currentType, IList<TypeReference> arguments, GenericParameterSymbol parameter, TypeReference argument, int depth)
+        {
+            argument = OverloadResolver.UnwrapLink(argument);
+            if (parameter == null || argument == null)
+                return true;
+            if (SatisfiesConstraints(project, parameter, argument, null, arguments, depth))
+                return true;
+            project.ReportError(location, OpCode.GenericParameterDoesntValidateOnConstaintsFor, argument.NameWithCase + "|" + parameter.NameWithCase);
+            return false;
+        }
+
+        // Puts the method's generic arguments in for the method's parameters a constraint names.
+        private static TypeReference PutInMethodArguments(CompilerProject project, TypeReference type, IList<TypeReference> arguments, int depth)
+        {
+            GenericParameterSymbol parameter = type as GenericParameterSymbol;
+            if (parameter != null)
+                return parameter.OwnerMethod != null && parameter.ParameterNo >= 0 && parameter.ParameterNo < arguments.Count ? arguments[parameter.ParameterNo] : type;
+            GenericInstance instance = type as GenericInstance;
+            if (instance == null || depth > MaxDepth)
+                return type;
+            List<TypeReference> mapped = new List<TypeReference>();
+            bool changed = false;
+            for (int i = 0; i < instance.TypeArguments.Count; i++)
+            {
+                TypeReference item = PutInMethodArguments(project, instance.TypeArguments[i], arguments, depth + 1);
+                changed |= item != instance.TypeArguments[i];
+                mapped.Add(item);
+            }
+            return changed ? project.InstantiateInterface(instance.GenericType, mapped) : type;
+        }
+
+        private const int MaxDepth = 16;
+
+        private static bool SatisfiesConstraints(CompilerProject project, GenericParameterSymbol parameter, TypeReference argument, GenericInstance instance, IList<TypeReference> methodArguments, int depth = 0)
         {
             GenericParameterSymbol open = argument as GenericParameterSymbol;
             if (parameter.IsReference)
@@ -117,6 +154,8 @@ namespace ᅂ
                     continue;
                 if (instance != null)
                     constraint = project.InstantiateGenerics(instance, constraint);
+                if (methodArguments != null && constraint != null)
+                    constraint = PutInMethodArguments(project, constraint, methodArguments, depth);
                 if (constraint != null && !OverloadResolver.Compare(argument, constraint, true) && !argument.IsCompatibleWith(constraint, null))
                     return false;
             }
@@ -171,6 +210,30 @@ namespace ᅂ
             if (session == null)
                 return CheckConstraints(null, type, scope, type, instance, instance.GenericType, instance.TypeArguments);
             return CheckConstraints(session, type, scope, type, instance, instance.GenericType, instance.TypeArguments);
+        }
+
+        /// <summary>
+        /// Gives a class generated inside a generic type (an iterator's or closure's class, nested
+        /// in NestedIn) the generic parameters of that type, in their order, with their
+        /// constraints, so the generated code can name them.
+        /// </summary>
+        internal static void Ⱅ(CompilerProject project, ClassSymbol type)
+        {
+            TypeReference owner = type.NestedIn;
+            if (owner == null)
+                return;
+            for (int i = 0; i < owner.GenericParameterCount; i++)
+            {
+                GenericParameterSymbol source = owner.GetGenericParameter(i);
+                BranoMex.Prirara.Compiler.GenericParam parameter = type.AddGenericParameter();
+                parameter.SetNames(source.Name, source.UniqueName);
+                parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
+                parameter.SetIsReference(source.IsReference);
+                parameter.SetVariance(source.Variance);
+                for (int j = 0; j < source.ConstraintCount; j++)
+                    parameter.AddConstraint(source.GetConstraint(j));
+                parameter.ComputeConstraints();
+            }
         }
 
         /// <summary>

@@ -103,5 +103,54 @@ namespace ᅂ
             closure.DeclaredType = valueType;
             return closure;
         }
+    
+        /// <summary>
+        /// The name a value gives the anonymous-type member it initializes: a field's, a
+        /// parameter's or a local's name, or the property a getter call reads; false for any other
+        /// value.
+        /// </summary>
+        internal static bool TryGetMemberName(CompilerProject project, ScopeContext scope, ExpressionNode value, out string upperName, out string name)
+        {
+            name = null;
+            switch (value == null ? ValueKind.Invalid : value.ValueKind)
+            {
+                case ValueKind.Parenthesized:
+                    return TryGetMemberName(project, scope, ((ParenthesizedNode)value).Inner, out upperName, out name);
+                case ValueKind.FieldAccess:
+                    name = ((FieldAccessExpression)value).Field.Name;
+                    break;
+                case ValueKind.MemberAccess:
+                    name = ((ParamRefNode)value).Member.Name;
+                    break;
+                case ValueKind.Argument:
+                    {
+                        MethodSymbol method = scope.CurrentMember as MethodSymbol;
+                        int index = ((ArgumentLoad)value).Index;
+                        if (method != null && index >= 0 && index < method.ParameterCount)
+                            name = method.GetParameter(index).Name;
+                        break;
+                    }
+                case ValueKind.Local:
+                    {
+                        MethodDefinition method = scope.CurrentMember as MethodDefinition;
+                        int index = ((ConstantHandle)value).LocalIndex;
+                        if (method != null && index >= 0 && index < method.Locals.Count)
+                            name = method.Locals[index].Name;
+                        break;
+                    }
+                case ValueKind.Call:
+                    {
+                        CallNode call = (CallNode)value;
+                        if (call.Arguments.Count != 0 || call.Kind != CallKind.PropertyGetter)
+                            break;
+                        name = call.MethodName ?? (call.Method == null ? null : call.Method.Name);
+                        if (name != null && name.StartsWith("get_", System.StringComparison.OrdinalIgnoreCase))
+                            name = name.Substring(4);
+                        break;
+                    }
+            }
+            upperName = name == null ? null : Helpers.ToUpperFast(name);
+            return name != null;
+        }
     }
 }

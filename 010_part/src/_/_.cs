@@ -53,10 +53,10 @@ namespace ᅂ
             }
             project.AddCompilerGeneratedAttribute(method.ClosureClass);
             method.ClosureClass.NestedIn = owner;
-            ClosureHelper.Ⱅ(project, method.ClosureClass);
+            GenericBinder.Ⱅ(project, method.ClosureClass);
             int index;
             GenericParam genericParam;
-            // The method's own generic parameters are appended after whatever ClosureHelper.Ⱅ
+            // The method's own generic parameters are appended after whatever GenericBinder.Ⱅ
             // already placed on the class. Lines 118 and 128 depend on this order.
             if (method.GenericParameterCount > 0)
             {
