@@ -39,3 +39,22 @@ namespace ڄ
         public ExpressionNode HighConstant { get; set; }
     }
 }
+
+namespace ڄ
+{
+    using System.Collections.Generic;
+
+    public partial class ArrayType
+    {
+        /// <summary>
+        /// The bound expressions as the parser reads them, low/high per dimension (a null high bound
+        /// leaves the dimension open); GenericBinder.BindArray evaluates them into LowBounds/HighBounds
+        /// in Container, the scope they were parsed in.
+        /// </summary>
+        public List<ExpressionNode> Bounds { get { return bounds ?? (bounds = new List<ExpressionNode>()); } }
+
+        private List<ExpressionNode> bounds;
+
+        public ResolutionContext Container { get; set; }
+    }
+}

@@ -242,5 +242,23 @@ namespace ᅂ
         {
             return CheckCall(project, scope, call);
         }
+    
+        /// <summary>Check, as the expression parser names it before it reads an expression's type.</summary>
+        internal static bool EnsureResolved(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>Check, as the declaration parser names it for a resolved condition or message.</summary>
+        internal static bool BindExpression(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>Binds a call whose result is used: the checked call, or null after an error.</summary>
+        internal static ExpressionNode BindCall(CompilerProject project, ScopeContext scope, ExpressionNode call)
+        {
+            return Check(project, scope, call) ? call : null;
+        }
     }
 }

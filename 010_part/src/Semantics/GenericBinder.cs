@@ -286,5 +286,128 @@ namespace ᅂ
             subrange.HighValue = highValue;
             return true;
         }
+    
+        /// <summary>
+        /// Binds the type a wrapper type (sequence of, nullable, future) is built on: a forward
+        /// reference is resolved in the scope and the type bound as Ⱚ does.
+        /// </summary>
+        private static bool BindWrapped(CompilerProject project, ScopeContext scope, GenericInstance wrapper)
+        {
+            if (wrapper == null)
+                return true;
+            List<TypeReference> arguments = wrapper.TypeArguments;
+            for (int i = 0; i < arguments.Count; i++)
+            {
+                TypeReference argument = arguments[i];
+                if (argument != null && argument.Kind == TypeKind.Reference)
+                {
+                    TypeReference resolved = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)argument);
+                    if (resolved == null)
+                    {
+                        project.ReportError(argument, OpCode.TypeNotFound, argument.Name);
+                        return false;
+                    }
+                    arguments[i] = resolved;
+                }
+                if (!Ⱚ(project, scope, arguments[i]))
+                    return false;
+            }
+            return true;
+        }
+
+        internal static bool BindSequence(CompilerProject project, ScopeContext scope, SequenceType sequence)
+        {
+            return BindWrapped(project, scope, sequence);
+        }
+
+        internal static bool BindNullable(CompilerProject project, ScopeContext scope, NullableType nullable)
+        {
+            return BindWrapped(project, scope, nullable);
+        }
+
+        internal static bool BindFuture(CompilerProject project, ScopeContext scope, FutureType future)
+        {
+            return BindWrapped(project, scope, future);
+        }
+
+        /// <summary>
+        /// Evaluates an array type's bounds (low/high pairs) into LowBounds/HighBounds: each must be
+        /// an integer constant, the high bound not below the low one; an inline array needs every
+        /// bound and a low bound of zero or more. An open dimension gets a high bound below its low.
+        /// </summary>
+        internal static bool BindArray(CompilerProject project, ScopeContext scope, ArrayType arrayType)
+        {
+            List<ExpressionNode> bounds = arrayType.Bounds;
+            bool inline = arrayType is BoundedArray;
+            int dimensions = bounds.Count / 2;
+            int[] lowBounds = new int[dimensions];
+            int[] highBounds = new int[dimensions];
+            ScopeContext boundsScope = arrayType.Container as ScopeContext ?? scope;
+            for (int i = 0; i < dimensions; i++)
+            {
+                long low, high;
+                if (!EvaluateBound(project, boundsScope, bounds[2 * i], out low))
+                    return false;
+                if (bounds[2 * i + 1] == null)
+                {
+                    if (inline)
+                    {
+                        project.ReportError(bounds[2 * i], OpCode.InlineArrayNeedToHaveAllTheirBoundsDefined, "");
+                        return false;
+                    }
+                    high = low - 1;
+                }
+                else
+                {
+                    if (!EvaluateBound(project, boundsScope, bounds[2 * i + 1], out high))
+                        return false;
+                    if (high < low)
+                    {
+                        project.ReportError(bounds[2 * i + 1], OpCode.InvalidArrayRange, "");
+                        return false;
+                    }
+                }
+                if (inline && low < 0)
+                {
+                    project.ReportError(bounds[2 * i], OpCode.LowBoundHasToBeGreaterOrEqualToZero, "");
+                    return false;
+                }
+                lowBounds[i] = (int)low;
+                highBounds[i] = (int)high;
+            }
+            arrayType.LowBounds = lowBounds;
+            arrayType.HighBounds = highBounds;
+            return true;
+        }
+
+        private static bool EvaluateBound(CompilerProject project, ScopeContext scope, ExpressionNode bound, out long value)
+        {
+            value = 0;
+            if (!ValueResolver.ResolveValueRef(project, scope, ref bound))
+                return false;
+            CodeModel.ConstantInitializer constant = bound as CodeModel.ConstantInitializer;
+            TypeReference type = project.GetArgumentType(scope.ContextReference, bound);
+            if (constant == null || constant.Value == null || type == null || !Helpers.IsIntegerKind(type.TypeCode))
+            {
+                project.ReportError(bound, OpCode.InvalidArrayRangeLow, "");
+                return false;
+            }
+            value = constant.Value.AsInt64;
+            return true;
+        }
+
+        /// <summary>
+        /// Evaluates a parameter's default value written in the implementation: resolved and
+        /// checked in the method's scope, it must be a constant; null after a reported error.
+        /// </summary>
+        internal static CodeModel.ConstantInitializer EvaluateDefault(CompilerProject project, ScopeContext scope, ExpressionNode value)
+        {
+            if (!ValueResolver.ResolveValueRef(project, scope, ref value) || !CallBinder.Check(project, scope, value))
+                return null;
+            CodeModel.ConstantInitializer constant = value as CodeModel.ConstantInitializer;
+            if (constant == null)
+                project.ReportError(value, OpCode.ConstantExpected, "");
+            return constant;
+        }
     }
 }

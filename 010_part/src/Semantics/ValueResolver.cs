@@ -152,5 +152,41 @@ namespace ᅂ
             upperName = name == null ? null : Helpers.ToUpperFast(name);
             return name != null;
         }
+    
+        /// <summary>Whether a call stands for a procedure (its method gives no result), so it is not bound as a value.</summary>
+        internal static bool IsProcedureCall(CompilerProject project, ScopeContext scope, CallNode call)
+        {
+            MethodSymbol method = call.Method;
+            if (method == null)
+                return false;
+            if (call.Kind == CallKind.Constructor || method.MethodKind == MethodKind2.Constructor)
+                return false;
+            TypeReference result = method.Result == null ? null : method.Result.Type;
+            return result == null || OverloadResolver.Compare(result, project.VoidType, false);
+        }
+
+        /// <summary>
+        /// Resolves a type cast (a TypeCast unary node): its operand is resolved and checked, and
+        /// a cast between types with neither a conversion nor a relation between them is reported.
+        /// </summary>
+        internal static bool ResolveTypeCast(CompilerProject project, ScopeContext scope, ref ExpressionNode expression)
+        {
+            UnaryNode cast = expression as UnaryNode;
+            if (cast == null)
+                return ResolveValueRef(project, scope, ref expression);
+            ExpressionNode operand = cast.Operand;
+            if (!ResolveValueRef(project, scope, ref operand) || !CallBinder.Check(project, scope, operand))
+                return false;
+            cast.Operand = operand;
+            TypeReference source = project.GetArgumentType(scope.ContextReference, operand);
+            TypeReference target = cast.Type;
+            if (source == null || target == null)
+                return true;
+            if (project.IsCompatibleWith(target, source) || project.IsCompatibleWith(source, target) || project.HasCompatibleConversion(source, target, true)
+                || source.IsInterface || target.IsInterface || Helpers.IsIntegerKind(source.TypeCode) && Helpers.IsIntegerKind(target.TypeCode))
+                return true;
+            project.ReportError(expression, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(source) + "|" + Helpers.GetDisplayTypeName(target));
+            return false;
+        }
     }
 }
