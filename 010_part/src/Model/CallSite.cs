@@ -103,7 +103,7 @@ namespace ڄ
             Body = body;
         }
 
-        public override ValueKind ValueKind { get { return ValueKind.Lambda; } }
+        public override ValueKind ValueKind { get { return ValueKind.Future; } }
 
         public ExpressionNode Body { get; set; }
 

@@ -33,6 +33,9 @@ namespace ڄ
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
         Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
+
+        // a future's deferred value (ClosureExpression)
+        Future,
     }
 
     public enum CallKind

@@ -260,5 +260,82 @@ namespace ᅂ
         {
             return Check(project, scope, call) ? call : null;
         }
+    
+        /// <summary>Check, as the intrinsic functions name it for an operand they read.</summary>
+        internal static bool ResolveExpression(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>
+        /// Resolves and checks the arguments of a call in place; with methodReferences, a method
+        /// reference stays as it is (a delegate's constructor takes it unbound).
+        /// </summary>
+        internal static bool BindArguments(CompilerProject project, ScopeContext scope, ArgumentList arguments, bool methodReferences)
+        {
+            if (arguments == null)
+                return true;
+            bool result = true;
+            for (int i = 0; i < arguments.Count; i++)
+            {
+                ExpressionNode value = arguments[i].Value;
+                if (methodReferences && value != null && value.ValueKind == ValueKind.MethodAddress)
+                    continue;
+                if (!ValueResolver.ResolveWithExpectedType(project, scope, arguments[i].Type, ref value) || !Check(project, scope, value))
+                {
+                    result = false;
+                    continue;
+                }
+                arguments[i].Value = value;
+            }
+            return result;
+        }
+
+        /// <summary>Resolves the generic arguments written after a name (types still standing as forward references) in place.</summary>
+        internal static bool BindGenericArguments(CompilerProject project, ScopeContext scope, Prirara.Compiler.ArrayExpression2 arguments)
+        {
+            if (arguments == null)
+                return true;
+            bool result = true;
+            for (int i = 0; i < arguments.Elements.Count; i++)
+            {
+                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = arguments.Elements[i] as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+                if (reference == null)
+                    continue;
+                TypeReference resolved = project.ResolveTypeReference(scope, reference);
+                if (resolved == null)
+                {
+                    project.ReportError(reference, OpCode.TypeNotFound, reference.Name);
+                    result = false;
+                    continue;
+                }
+                arguments.Elements[i] = resolved;
+            }
+            return result;
+        }
+
+        /// <summary>BindGenericArguments, as the intrinsic functions name it.</summary>
+        internal static bool ResolveGenericArguments(CompilerProject project, ScopeContext scope, Prirara.Compiler.ArrayExpression2 arguments)
+        {
+            return BindGenericArguments(project, scope, arguments);
+        }
+
+        /// <summary>BindArguments over a call's parenthesized argument list, as the intrinsic functions name it.</summary>
+        internal static bool ResolveParameters(CompilerProject project, ScopeContext scope, Prirara.Compiler.LambdaExpression parameters, bool methodReferences)
+        {
+            return parameters == null || BindArguments(project, scope, parameters.Parameters, methodReferences);
+        }
+
+        /// <summary>Makes call the construction of type (a constructor call on it) and binds it.</summary>
+        internal static bool BindConstructor(CompilerProject project, ScopeContext scope, CallNode call, TypeReference type)
+        {
+            call.Kind = CallKind.Constructor;
+            call.OwnerType = type;
+            call.ResolvedType = type;
+            call.InstantiatedType = type;
+            if (type != null && type.IsDelegate)
+                return CheckDelegateCreation(project, scope, call);
+            return CheckCall(project, scope, call);
+        }
     }
 }

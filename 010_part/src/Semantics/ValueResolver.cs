@@ -188,5 +188,76 @@ namespace ᅂ
             project.ReportError(expression, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(source) + "|" + Helpers.GetDisplayTypeName(target));
             return false;
         }
+    
+        /// <summary>ResolveTypeCast, as the member-chain resolver names it for a cast it built.</summary>
+        internal static bool ResolveConversion(CompilerProject project, ScopeContext scope, ref ExpressionNode expression)
+        {
+            return ResolveTypeCast(project, scope, ref expression);
+        }
+
+        /// <summary>
+        /// Prepares an assigned value before it is resolved: an anonymous-type creation becomes the
+        /// construction of its generated type (left as it is after an error, which is reported).
+        /// </summary>
+        internal static void PrepareAssignment(CompilerProject project, ScopeContext scope, ref ExpressionNode value)
+        {
+            LambdaBlock block = value as LambdaBlock;
+            if (block == null)
+                return;
+            ExpressionNode created = TypeSynthesizer.CreateAnonymousType(scope, block.Site, block.Position);
+            if (created != null)
+                value = created;
+        }
+
+        /// <summary>
+        /// Makes sure a property named in a member chain is usable before it is looked up: the
+        /// declaring class's header is bound and the property's type, when still a forward
+        /// reference, resolved in the class's scope.
+        /// </summary>
+        internal static void EnsureProperty(CompilerProject project, ScopeContext scope, ClassSymbol type, string name)
+        {
+            if (!TypeValidator.ValidateTypeDefinition(project, type))
+                return;
+            ScopeContext typeScope = type.Session == null ? scope : ScopeContext.Resolve(type.Session as Session, scope, type, null);
+            for (int i = 0; i < type.PropertyCount; i++)
+            {
+                Prirara.Compiler.PropertyDefinition property = type.GetProperty(i);
+                if (!string.Equals(property.Name, name, System.StringComparison.OrdinalIgnoreCase))
+                    continue;
+                TypeReference propertyType = property.Parameters.ResultType;
+                if (propertyType != null && propertyType.Kind == TypeKind.Reference)
+                {
+                    TypeReference resolved = project.ResolveTypeReference(typeScope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)propertyType);
+                    if (resolved == null)
+                        project.ReportError(propertyType, OpCode.TypeNotFound, propertyType.Name);
+                    else
+                        property.Parameters.ResultType = resolved;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The member of an anonymous type named name, read from instance: the field that holds it
+        /// (the generated fields carry a three-character prefix before the member's name); null
+        /// when the type has no such member.
+        /// </summary>
+        internal static ExpressionNode ResolveAnonymousMember(ExpressionNode instance, TypeReference instanceType, AnonymousType type, string name)
+        {
+            if (type == null || name == null)
+                return null;
+            for (int i = 0; i < type.FieldCount; i++)
+            {
+                FieldSymbol field = type.GetField(i);
+                if (field.Name == null || field.Name.Length <= 3 || !string.Equals(field.Name.Substring(3), name, System.StringComparison.OrdinalIgnoreCase))
+                    continue;
+                ParamRefNode access = new ParamRefNode();
+                access.Instance = instance;
+                access.Member = field;
+                if (instance != null)
+                    access.Position.Assign(instance.Position);
+                return access;
+            }
+            return null;
+        }
     }
 }
