@@ -267,8 +267,8 @@ namespace b {
         /// </summary>
         public static bool IsStaticProperty(IProperty property) {
             bool result = true;
-            if (property.ReadMethod != null && !property.ReadMethod.IsStatic) return false;
-            if (property.WriteMethod != null && !property.WriteMethod.IsStatic) return false;
+            if (property.ReadAccessor != null && !property.ReadAccessor.IsStatic) return false;
+            if (property.ConstAccessor != null && !property.ConstAccessor.IsStatic) return false;
             return result;
         }
 
@@ -289,8 +289,8 @@ namespace b {
         /// </summary>
         public static bool IsVirtualProperty(IProperty property) {
             bool result = true;
-            if (property.ReadMethod != null && !property.ReadMethod.IsVirtual) return false;
-            if (property.WriteMethod != null && !property.WriteMethod.IsVirtual) return false;
+            if (property.ReadAccessor != null && !property.ReadAccessor.IsVirtual) return false;
+            if (property.ConstAccessor != null && !property.ConstAccessor.IsVirtual) return false;
             return result;
         }
 

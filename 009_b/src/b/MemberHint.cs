@@ -32,7 +32,7 @@ namespace b {
             if (type is SequenceType) return "sequence of " + GetTypeDisplayName((type as SequenceType).ElementType, true);
             if (type is ڄ.NullableType) return "nullable " + GetTypeDisplayName((type as ڄ.NullableType).ElementType, true);
             if (type is UnspecifiedType) return "<untyped var>";
-            if (type is CompilerDirective) return ((TypeReference)(type as CompilerDirective)).TypeName;
+            if (type is CompilerDirective) return ((TypeReference)(type as CompilerDirective)).Name;
             string name;
             if (type is ڄ.GenericInstance) {
                 // The generic definition is named without its own parameter list, because the
@@ -74,8 +74,8 @@ namespace b {
             // By-reference types share the "^" prefix with unmanaged pointers. The two cannot be
             // told apart in this text.
             if (type.IsByRef) return "^" + GetTypeDisplayName(type.SubType, true);
-            if (type.NestedIn != null) return GetTypeDisplayName(type.NestedIn, true) + "." + type.TypeName;
-            name = type.TypeName;
+            if (type.NestedIn != null) return GetTypeDisplayName(type.NestedIn, true) + "." + type.Name;
+            name = type.Name;
             // A type with no name gives an empty string, so callers never see null from this
             // method.
             if (name == null) return "";
@@ -89,7 +89,7 @@ namespace b {
                     int index = 0, last = type.GenericParameterCount - 1;
                     if (index <= last) do {
                         if (index != 0) name = name + ",";
-                        name = name + ((TypeReference)type.GetGenericParameter(index)).TypeName;
+                        name = name + ((TypeReference)type.GetGenericParameter(index)).Name;
                         index++;
                     } while (index != last + 1);
                     name = name + ">";
@@ -132,7 +132,7 @@ namespace b {
             Member method;
             System.Text.StringBuilder text;
             int first, index, last;
-            Parameter parameter;
+            IParameter parameter;
             switch (member.MemberType) {
             case System.Reflection.MemberTypes.Event:
                 this.Kind = Operator.Value30;
@@ -147,13 +147,13 @@ namespace b {
                                                 "{0} : {1}",
                                                 member.Name,
                                                 Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType,
-                                                    ((TypedMember)eventMember).Type)));
+                                                    eventMember.MemberType)));
                 break;
             case System.Reflection.MemberTypes.Method:
             case System.Reflection.MemberTypes.Constructor:
                 this.Kind = Operator.Method;
                 method = (Member)member.Symbol;
-                count = ((ParameterizedMember)method).ParameterCount; text = new System.Text.StringBuilder();
+                count = method.ParameterCount; text = new System.Text.StringBuilder();
                 text.AppendFormat("{0}", member.Name);
                 if (count > 0) {
                     text.Append('(');
@@ -162,11 +162,11 @@ namespace b {
                     // Parameters are shown as "name: Type", separated by ", ", with types resolved
                     // in the owner's context so that generic arguments appear as bound.
                     if (index <= last) do {
-                        parameter = ((ParameterizedMember)method).GetParameter(index); if (index > first) text.Append(", "); text.Append(((NamedMember)parameter).Name); text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, parameter.Type))); index++;
+                        parameter = method.GetParameter(index); if (index > first) text.Append(", "); text.Append(parameter.Name); text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, parameter.Type))); index++;
                     } while (index != last + 1);
                     text.Append(')');
                 }
-                TypeReference returnType = ((ParameterizedMember)method).ReturnParameter.Type;
+                TypeReference returnType = method.Result.Type;
                 // A null return type means the method returns nothing, so no ": Type" suffix is
                 // added.
                 if (returnType != null) {
@@ -177,18 +177,18 @@ namespace b {
                 break;
             case System.Reflection.MemberTypes.Property:
                 this.Kind = Operator.Property;
-                PropertyMember property = (PropertyMember)member.Symbol; text = new System.Text.StringBuilder();
+                ڄ.IProperty property = (ڄ.IProperty)member.Symbol; text = new System.Text.StringBuilder();
                 // Property ids take the form "P:Owner.Name", with a "(T1,T2)" list only for
                 // indexed properties. Their types use GetTypeDisplayName, not the display names
                 // shown to the user.
                 System.Text.StringBuilder id = new System.Text.StringBuilder(); id.AppendFormat("P:{0}.{1}", ownerType.Name, member.Name);
                 text.Append(member.Name);
-                if (((ParameterizedMember)property).ParameterCount > 0) {
+                if (property.ParameterCount > 0) {
                     id.Append('('); text.Append('[');
-                    last = ((ParameterizedMember)property).ParameterCount - 1;
+                    last = property.ParameterCount - 1;
                     index = 0;
                     if (index <= last) do {
-                        parameter = ((ParameterizedMember)property).GetParameter(index); if (index > 0) {
+                        parameter = property.GetParameter(index); if (index > 0) {
                             text.Append(", "); id.Append(',');
                         }
                         text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, parameter.Type))); id.Append(GetTypeDisplayName(provider.ResolveInContext(ownerType, parameter.Type),
@@ -197,7 +197,7 @@ namespace b {
                     text.Append(']'); id.Append(')');
                 }
 
-                text.Append(" : "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, ((ParameterizedMember)property).ReturnParameter.Type))); if (property.ReadMethod != null) text.Append(" read"); if (property.WriteMethod != null) text.Append(" write"); this.DisplayName = text.ToString(); this.memberId = id.ToString(); break;
+                text.Append(" : "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, property.Result.Type))); if (property.ReadAccessor != null) text.Append(" read"); if (property.ConstAccessor != null) text.Append(" write"); this.DisplayName = text.ToString(); this.memberId = id.ToString(); break;
             }
         }
 
@@ -223,30 +223,30 @@ namespace b {
             int count; string signature = ""; Configuration.ParseOptions[] entries = default;
             ڄ.IEventSymbol eventMember; string typeName;
             object[] args;
-            FieldMember field;
+            a.FieldMember field;
             Member method;
             System.Text.StringBuilder declaration, implementation, parameters, signatureText;
             int index, last;
-            Parameter parameter;
+            IParameter parameter;
             switch (member.MemberType) {
             case System.Reflection.MemberTypes.Event: eventMember = (ڄ.IEventSymbol)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name; entries[0].Verbosity = Configuration.Verbosity.Value1;
-                typeName = Helpers.GetDisplayTypeName(((TypedMember)eventMember).Type);
+                typeName = Helpers.GetDisplayTypeName(eventMember.MemberType);
                 // Events are declared as "Name : Type; override;" and get no implementation body.
                 entries[0].Declaration = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} : {1}; override;", member.Name, typeName);
                 entries[0].Signature = ToIdTypeName(typeName); break;
-            case System.Reflection.MemberTypes.Field: field = (FieldMember)member.Symbol;
+            case System.Reflection.MemberTypes.Field: field = (a.FieldMember)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name;
                 entries[0].Verbosity = Configuration.Verbosity.Field;
-                typeName = Helpers.GetDisplayTypeName(((TypedMember)field).Type);
+                typeName = Helpers.GetDisplayTypeName(field.ResolvedType);
                 entries[0].Declaration = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} : {1};", member.Name, typeName);
                 entries[0].Signature = ToIdTypeName(typeName); break;
             case System.Reflection.MemberTypes.Method:
             case System.Reflection.MemberTypes.Constructor: method = (Member)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
-                count = ((ParameterizedMember)method).ParameterCount; declaration = new System.Text.StringBuilder();
+                count = method.ParameterCount; declaration = new System.Text.StringBuilder();
                 implementation = new System.Text.StringBuilder(); if (member.MemberType == System.Reflection.MemberTypes.Constructor) {
                     declaration.Append("constructor"); implementation.AppendFormat("constructor {0}", className);
                 } else { declaration.AppendFormat("{0}", member.Name); implementation.AppendFormat("method {0}.{1}", className, member.Name); }
@@ -257,29 +257,29 @@ namespace b {
                     if (index <= last) do {
                         // Parameters are joined with "; " in declarations, unlike the ", " used in
                         // display text. Only var and out get a modifier keyword.
-                        parameter = ((ParameterizedMember)method).GetParameter(index); if (index > 0) parameters.Append("; "); switch (parameter.Modifier) {
-                        case ParameterModifier.Var: parameters.Append("var "); break;
-                        case ParameterModifier.Out: parameters.Append("out "); break;
-                        } typeName = Helpers.GetDisplayTypeName(parameter.Type); parameters.AppendFormat("{0}: {1}", ((NamedMember)parameter).Name, typeName); signatureText.AppendFormat("@{0}:", ToIdTypeName(typeName));
+                        parameter = method.GetParameter(index); if (index > 0) parameters.Append("; "); switch (parameter.Modifier) {
+                        case ParameterMode.Var: parameters.Append("var "); break;
+                        case ParameterMode.Out: parameters.Append("out "); break;
+                        } typeName = Helpers.GetDisplayTypeName(parameter.Type); parameters.AppendFormat("{0}: {1}", parameter.Name, typeName); signatureText.AppendFormat("@{0}:", ToIdTypeName(typeName));
                         index++;
                     } while (index != last + 1);
                     parameters.Append(')'); declaration.Append(parameters.ToString()); implementation.Append(parameters.ToString());
                     signature = signatureText.ToString();
-                } TypeReference returnType = ((ParameterizedMember)method).ReturnParameter.Type;
+                } TypeReference returnType = method.Result.Type;
                 if (returnType != null) {
                     typeName = Helpers.GetDisplayTypeName(returnType); declaration.AppendFormat(": {0}", typeName); implementation.AppendFormat(": {0}", typeName);
                     entries[0].ResultType = ToIdTypeName(typeName);
                 } declaration.Append("; override;"); entries[0].Verbosity = Configuration.Verbosity.Method; entries[0].Declaration = declaration.ToString(); entries[0].Signature = signature; implementation.Append(";\r\nbegin\r\nend;"); entries[0].Implementation = implementation.ToString(); break;
-            case System.Reflection.MemberTypes.Property: PropertyMember property = (PropertyMember)member.Symbol;
+            case System.Reflection.MemberTypes.Property: ڄ.IProperty property = (ڄ.IProperty)member.Symbol;
                 declaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterImplementation = new System.Text.StringBuilder(); System.Text.StringBuilder setterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder setterImplementation = new System.Text.StringBuilder(); signatureText = new System.Text.StringBuilder();
                 // If no options are set, reads default to a backing field and writes to a setter
                 // method.
-                bool canRead = property.ReadMethod != null; bool canWrite = property.WriteMethod != null; declaration.Append(member.Name); PropertyAccess readAccess = PropertyAccess.Field; if (NodeContext.Options != null) readAccess = NodeContext.Options.ReadAccess; PropertyAccess writeAccess = PropertyAccess.Method; if (NodeContext.Options != null) writeAccess = NodeContext.Options.WriteAccess;
-                if (((ParameterizedMember)property).ParameterCount > 0) {
+                bool canRead = property.ReadAccessor != null; bool canWrite = property.ConstAccessor != null; declaration.Append(member.Name); PropertyAccess readAccess = PropertyAccess.Field; if (NodeContext.Options != null) readAccess = NodeContext.Options.ReadAccess; PropertyAccess writeAccess = PropertyAccess.Method; if (NodeContext.Options != null) writeAccess = NodeContext.Options.WriteAccess;
+                if (property.ParameterCount > 0) {
                     // Indexed properties cannot be backed by a field, so both accessors are forced
                     // to methods.
                     readAccess = PropertyAccess.Method; writeAccess = PropertyAccess.Method;
-                } bool useAutoProperty = false; if (NodeContext.Options != null) useAutoProperty = NodeContext.Options.IsEnabled; if (((ParameterizedMember)property).ParameterCount == 0 && useAutoProperty && canRead && canWrite) {
+                } bool useAutoProperty = false; if (NodeContext.Options != null) useAutoProperty = NodeContext.Options.IsEnabled; if (property.ParameterCount == 0 && useAutoProperty && canRead && canWrite) {
                     canRead = false; canWrite = false;
                 } switch (readAccess) {
                 case PropertyAccess.Field:  getterDeclaration.AppendFormat("f{0}", member.Name); break;
@@ -289,18 +289,18 @@ namespace b {
                 case PropertyAccess.Field: break;
                 case PropertyAccess.Method: setterDeclaration.AppendFormat("method Set{0}(", member.Name); setterImplementation.AppendFormat("method {0}.Set{1}(", className,
                                                 member.Name); break;
-                } if (((ParameterizedMember)property).ParameterCount > 0) {
+                } if (property.ParameterCount > 0) {
                     declaration.Append('['); getterDeclaration.Append('('); getterImplementation.Append('(');
                     int propertyIndex, propertyLast;
-                    propertyLast = ((ParameterizedMember)property).ParameterCount - 1;
+                    propertyLast = property.ParameterCount - 1;
                     propertyIndex = 0;
                     if (propertyIndex <= propertyLast) do {
-                        parameter = ((ParameterizedMember)property).GetParameter(propertyIndex);
+                        parameter = property.GetParameter(propertyIndex);
                         if (propertyIndex > 0) {
                             declaration.Append("; "); getterDeclaration.Append("; ");
                             getterImplementation.Append("; "); setterDeclaration.Append("; "); setterImplementation.Append("; ");
                         } string parameterType = Helpers.GetDisplayTypeName(parameter.Type); args = new object[2] {
-                            ((NamedMember)parameter).Name,
+                            parameter.Name,
                                                      parameterType
                         };
                         string parameterText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1}", args); declaration.Append(parameterText); getterDeclaration.Append(parameterText); getterImplementation.Append(parameterText); setterDeclaration.Append(parameterText); setterImplementation.Append(parameterText); args = new object[1] {
@@ -313,7 +313,7 @@ namespace b {
                     // parameters, so a "; " separator is added after them.
                     getterImplementation.Append(')'); setterDeclaration.Append("; "); setterImplementation.Append("; ");
                 } args = new object[1] {
-                    Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type)
+                    Helpers.GetDisplayTypeName(property.Result.Type)
                 }; typeName = string.Format(System.Globalization.CultureInfo.InvariantCulture, ": {0}", args); declaration.Append(typeName); args = new object[1] {
                     typeName
                 };
@@ -352,7 +352,7 @@ namespace b {
                                                                         "f{0}",
                                                                         args); entries[readIndex].Verbosity = Configuration.Verbosity.Field;
                         entries[readIndex].DefaultVisibility = ScopeKind.Private;
-                        entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Signature = ToIdTypeName(Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type));
+                        entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Signature = ToIdTypeName(Helpers.GetDisplayTypeName(property.Result.Type));
                         break;
                     case PropertyAccess.Method: args = new object[1] {
                         member.Name
@@ -366,10 +366,10 @@ namespace b {
                         entries[readIndex].DefaultVisibility = ScopeKind.Private;
                         entries[readIndex].Declaration = getterDeclaration.ToString(); entries[readIndex].Implementation =
                                 getterImplementation.ToString(); entries[readIndex].Signature = signatureText.ToString();
-                        entries[readIndex].ResultType = ToIdTypeName(Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type));
+                        entries[readIndex].ResultType = ToIdTypeName(Helpers.GetDisplayTypeName(property.Result.Type));
                         break;
                 }
-                entries[0].Signature = signatureText.ToString(); string resultTypeName = ToIdTypeName(Helpers.GetDisplayTypeName(((ParameterizedMember)property).ReturnParameter.Type)); entries[0].ResultType = resultTypeName; if (canWrite) switch (writeAccess) {
+                entries[0].Signature = signatureText.ToString(); string resultTypeName = ToIdTypeName(Helpers.GetDisplayTypeName(property.Result.Type)); entries[0].ResultType = resultTypeName; if (canWrite) switch (writeAccess) {
                     case PropertyAccess.Field: args = new object[1] {
                         member.Name
                     }; declaration.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, " write f{0}", args);
