@@ -247,7 +247,7 @@ namespace b {
         public static string GetNamespaceQualifiedName(TypeReference type) {
             if (type == null) return "";
             string s = type.Name;
-            if (type.IsNested) s = GetNamespaceQualifiedName(type.DeclaringType) + "/" + s;
+            if (type.NestedIn != null) s = GetNamespaceQualifiedName(type.NestedIn) + "/" + s;
             else s = type.Namespace + "." + s;
             return s;
         }

@@ -150,7 +150,7 @@ namespace b
                             var p = m.GetParameter(i);
                             if (i > start)
                                 sb.Append(", ");
-                            if (p.Variadic)
+                            if (p.IsParams)
                                 sb.Append("params ");
                             else
                                 switch (p.Modifier)
@@ -223,7 +223,7 @@ namespace b
                                     // space, unlike the displayed signature.
                                     nameinfoSb.Append(',');
                                 }
-                                if (p.Variadic)
+                                if (p.IsParams)
                                     sb.Append("params ");
                                 else
                                     switch (p.Modifier)
@@ -248,9 +248,9 @@ namespace b
                     }
                     sb.Append(" : ");
                     sb.Append(Helpers.GetDisplayTypeName(provider.ResolveType(contextType, pv.Result.Type)));
-                    if (pv.Getter != null)
+                    if (pv.ReadAccessor != null)
                         sb.Append(" read");
-                    if (pv.Setter != null)
+                    if (pv.ConstAccessor != null)
                         sb.Append(" write");
                     sb.Append(';');
                     description = sb.ToString();
@@ -508,7 +508,7 @@ namespace b
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "event {0} : {1};", entity.Name, type);
                     // LocalNames carries the type names the inserted declaration depends on.
                     result[0].Signature = ExtractAndFilter(type);
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tev.Visibility);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tev.Visibility);
                     break;
                 case System.Reflection.MemberTypes.Field:
                     var tprop = (CodeProperty)entity.Symbol;
@@ -519,14 +519,14 @@ namespace b
                     type = Helpers.GetDisplayTypeName(provider.ResolveType(contextType, tprop.Type));
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "{0} : {1};", entity.Name, type);
                     result[0].Signature = ExtractAndFilter(type);
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tprop.Visibility);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tprop.Visibility);
                     break;
                 case System.Reflection.MemberTypes.Method:
                 case System.Reflection.MemberTypes.Constructor:
                     var tm = (Member)entity.Symbol;
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tm.Visibility);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tm.Visibility);
                     var pc = tm.ParameterCount;
                     var declText = new StringBuilder();
                     var vName = new StringBuilder();
@@ -582,7 +582,7 @@ namespace b
                                 if (pIdx > 0)
                                     s1.Append("; ");
 
-                                if (p.Variadic)
+                                if (p.IsParams)
                                     s1.Append("params ");
                                 // Unlike the tooltip, this is not an else branch, so a variadic
                                 // parameter with Var or Out flow would get both modifiers.
@@ -638,8 +638,8 @@ namespace b
                     var setName = new StringBuilder();
                     var setVName = new StringBuilder();
                     var paramNames = new StringBuilder();
-                    var hasGetter = tpv.Getter != null;
-                    var hasSetter = tpv.Setter != null;
+                    var hasGetter = tpv.ReadAccessor != null;
+                    var hasSetter = tpv.ConstAccessor != null;
                     declText.Append("property ");
                     declText.Append(entity.Name);
                     // Getter defaults to a backing field and setter to a method unless editor
@@ -794,7 +794,7 @@ namespace b
                     }
                     result[0].Label = entity.Name;
                     result[0].Verbosity = Verbosity.Value0;
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tpv.Visibility);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tpv.Visibility);
                     result[0].Signature = paramNames.ToString();
                     var restypename = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
                     result[0].ResultType = restypename;
