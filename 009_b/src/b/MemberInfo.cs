@@ -507,7 +507,7 @@ namespace b
 
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "event {0} : {1};", entity.Name, type);
                     // LocalNames carries the type names the inserted declaration depends on.
-                    result[0].Signature = ExtractAndFilter(type);
+                    result[0].Signature = NormalizeTypeName(type);
                     result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tev.Visibility);
                     break;
                 case System.Reflection.MemberTypes.Field:
@@ -518,7 +518,7 @@ namespace b
                     result[0].Verbosity = Verbosity.Value2;
                     type = Helpers.GetDisplayTypeName(provider.ResolveType(contextType, tprop.Type));
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "{0} : {1};", entity.Name, type);
-                    result[0].Signature = ExtractAndFilter(type);
+                    result[0].Signature = NormalizeTypeName(type);
                     result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tprop.Visibility);
                     break;
                 case System.Reflection.MemberTypes.Method:
@@ -601,7 +601,7 @@ namespace b
                                 s1.Append(ptype);
                                 // Each parameter's type names are recorded as "@names:" in
                                 // parameter order.
-                                s2.AppendFormat("@{0}:", ExtractAndFilter(ptype));
+                                s2.AppendFormat("@{0}:", NormalizeTypeName(ptype));
                                 pIdx++;
                             }
                             while (pIdx != cnt);
@@ -620,7 +620,7 @@ namespace b
                         var restype = Helpers.GetDisplayTypeName(resl);
                         declText.AppendFormat(": {0}", restype);
                         vName.AppendFormat(": {0}", restype);
-                        result[0].ResultType = ExtractAndFilter(restype);
+                        result[0].ResultType = NormalizeTypeName(restype);
                     }
                     declText.Append(';');
                     result[0].Verbosity = Verbosity.Value3;
@@ -717,7 +717,7 @@ namespace b
                                 getVName.Append(pName);
                                 setName.Append(pName);
                                 setVName.Append(pName);
-                                paramNames.AppendFormat(CultureInfo.InvariantCulture, "@{0}:", ExtractAndFilter(pType));
+                                paramNames.AppendFormat(CultureInfo.InvariantCulture, "@{0}:", NormalizeTypeName(pType));
                                 idx++;
                             }
                             while (idx != cnt);
@@ -777,7 +777,7 @@ namespace b
                                 // whatever the property's own visibility.
                                 result[getterIndex].DefaultVisibility = ScopeKind.ProtectedStatic;
                                 result[getterIndex].Declaration = getName.ToString();
-                                result[getterIndex].Signature = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
+                                result[getterIndex].Signature = NormalizeTypeName(Helpers.GetDisplayTypeName(tpv.Result.Type));
                                 break;
                             case PropertyAccess.Method:
                                 declText.AppendFormat(CultureInfo.InvariantCulture, " read Get{0}", entity.Name);
@@ -788,7 +788,7 @@ namespace b
                                 result[getterIndex].Declaration = getName.ToString();
                                 result[getterIndex].Implementation = getVName.ToString();
                                 result[getterIndex].Signature = paramNames.ToString();
-                                result[getterIndex].ResultType = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
+                                result[getterIndex].ResultType = NormalizeTypeName(Helpers.GetDisplayTypeName(tpv.Result.Type));
                                 break;
                         }
                     }
@@ -796,7 +796,7 @@ namespace b
                     result[0].Verbosity = Verbosity.Value0;
                     result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tpv.Visibility);
                     result[0].Signature = paramNames.ToString();
-                    var restypename = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
+                    var restypename = NormalizeTypeName(Helpers.GetDisplayTypeName(tpv.Result.Type));
                     result[0].ResultType = restypename;
                     if (hasSetter)
                     {
