@@ -152,10 +152,10 @@ namespace b {
         /// </summary>
         public DisplayNodeBase FindReadAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
             // Anything other than exactly one designator, such as an expression, returns null.
-            if (indexer.ReadAccessor.Count!=1 || !(indexer.ReadAccessor[0] is Designator)) return null;
-            NamedSymbol owner=indexer.GetOwnerType();
+            if (indexer.ReadExpression.Count!=1 || !(indexer.ReadExpression[0] is Designator)) return null;
+            NamedSymbol owner=indexer.FindName();
             if (!IsAccessorOwner(owner)) return null;
-            string name=LexUtilities.Utf8ToLower(((Designator)indexer.ReadAccessor[0]).Text);
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.ReadExpression[0]).Text);
             foreach (object item in owner) {
                 DisplayNodeBase member=item as DisplayNodeBase;
                 if (member==null) continue;
@@ -173,7 +173,7 @@ namespace b {
                         signature.Append(':');
                         IReturnReference returnReference=null;
                         BranoMex.Prirara.CodeModel.MethodHeaderTypes flags=new BranoMex.Prirara.CodeModel.MethodHeaderTypes(new ulong[] { 24ul });
-                        if (method.Header.Matches(flags, signature.ToString(), returnReference, indexer.Modifiers, provider)) return member;
+                        if (method.Header.Matches(flags, signature.ToString(), returnReference, indexer.IsClassMember, provider)) return member;
                         break;
                     case MessageCode.Value114:
                     case MessageCode.Value113:
@@ -194,10 +194,10 @@ namespace b {
         /// and the indexer type is passed separately as the type to match.
         /// </summary>
         public DisplayNodeBase FindWriteAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
-            if (indexer.WriteAccessor.Count!=1 || !(indexer.WriteAccessor[0] is Designator)) return null;
-            NamedSymbol owner=indexer.GetOwnerType();
+            if (indexer.WriteExpression.Count!=1 || !(indexer.WriteExpression[0] is Designator)) return null;
+            NamedSymbol owner=indexer.FindName();
             if (!IsAccessorOwner(owner)) return null;
-            string name=LexUtilities.Utf8ToLower(((Designator)indexer.WriteAccessor[0]).Text);
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.WriteExpression[0]).Text);
             foreach (object item in owner) {
                 DisplayNodeBase member=item as DisplayNodeBase;
                 if (member==null) continue;
@@ -209,7 +209,7 @@ namespace b {
                         }
                         string signature=BuildParameterSignature(indexer, provider);
                         BranoMex.Prirara.CodeModel.MethodHeaderTypes flags=new BranoMex.Prirara.CodeModel.MethodHeaderTypes(new ulong[] { 40ul });
-                        if (method.Header.Matches(flags, signature, indexer.ReturnType, indexer.Modifiers, provider)) return member;
+                        if (method.Header.Matches(flags, signature, indexer.ReturnType, indexer.IsClassMember, provider)) return member;
                         break;
                     case MessageCode.Value114:
                     case MessageCode.Value113:
@@ -304,7 +304,7 @@ namespace b {
                 if (kind==MethodKind.Value1) name="constructor";
                 else name="finalizer";
             }
-            SyntaxNode owner=header.GetOwnerType();
+            SyntaxNode owner=header.FindName();
             // Without an owner type the method is treated as global and looked up in the interface
             // section.
             if (owner==null) owner=implementation.Root.Namespace.InterfaceSection;
@@ -341,7 +341,7 @@ namespace b {
             // Without an implementation section there is nothing to search.
             if (fMainNamespace==null || fMainNamespace.ImplementationSection==null) return null;
             string name;
-            NamedSymbol owner=declaration.GetOwnerType();
+            NamedSymbol owner=declaration.FindName();
             if (owner!=null) {
                 TypeKind kind=owner.Kind;
                 // Members of other owner kinds are never matched to implementations.
