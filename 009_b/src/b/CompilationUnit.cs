@@ -152,10 +152,10 @@ namespace b {
         /// </summary>
         public DisplayNodeBase FindReadAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
             // Anything other than exactly one designator, such as an expression, returns null.
-            if (indexer.ReadExpression.Count!=1 || !(indexer.ReadExpression[0] is Designator)) return null;
+            if (indexer.ReadExpression.ChildCount!=1 || !(indexer.ReadExpression[0] is Designator)) return null;
             NamedSymbol owner=indexer.FindName();
             if (!IsAccessorOwner(owner)) return null;
-            string name=LexUtilities.Utf8ToLower(((Designator)indexer.ReadExpression[0]).Text);
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.ReadExpression[0]).GetString(false));
             foreach (object item in owner) {
                 DisplayNodeBase member=item as DisplayNodeBase;
                 if (member==null) continue;
@@ -194,10 +194,10 @@ namespace b {
         /// and the indexer type is passed separately as the type to match.
         /// </summary>
         public DisplayNodeBase FindWriteAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
-            if (indexer.WriteExpression.Count!=1 || !(indexer.WriteExpression[0] is Designator)) return null;
+            if (indexer.WriteExpression.ChildCount!=1 || !(indexer.WriteExpression[0] is Designator)) return null;
             NamedSymbol owner=indexer.FindName();
             if (!IsAccessorOwner(owner)) return null;
-            string name=LexUtilities.Utf8ToLower(((Designator)indexer.WriteExpression[0]).Text);
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.WriteExpression[0]).GetString(false));
             foreach (object item in owner) {
                 DisplayNodeBase member=item as DisplayNodeBase;
                 if (member==null) continue;
@@ -229,8 +229,8 @@ namespace b {
         /// </summary>
         private static bool IsAccessorOwner(NamedSymbol owner) {
             if (owner==null) return false;
-            TypeKind kind=owner.Kind;
-            return kind==TypeKind.Value0 || kind==TypeKind.Value2;
+            DeclarationKind kind=owner.DeclarationType;
+            return kind==DeclarationKind.Value0 || kind==DeclarationKind.Value2;
         }
 
         private static bool HasLowerName(MethodNode method, string name) {
@@ -343,9 +343,9 @@ namespace b {
             string name;
             NamedSymbol owner=declaration.FindName();
             if (owner!=null) {
-                TypeKind kind=owner.Kind;
+                DeclarationKind kind=owner.DeclarationType;
                 // Members of other owner kinds are never matched to implementations.
-                if (!(kind==TypeKind.Value0 || kind==TypeKind.Value2)) return null;
+                if (!(kind==DeclarationKind.Value0 || kind==DeclarationKind.Value2)) return null;
                 string ownerName=LexUtilities.Utf8ToLower(owner.FullName);
                 if (declaration.Header.Name==null) {
                     // A declaration without a name is looked up by the owner name alone.

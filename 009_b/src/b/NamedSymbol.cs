@@ -44,6 +44,12 @@ namespace b
             protected set { fNameNode = value; }
         }
 
+        /// <summary>The declared name as written, with its qualifier.</summary>
+        public string FullName
+        {
+            get { return fNameNode == null ? "" : fNameNode.GetString(false); }
+        }
+
         public string SimpleName
         {
             get { return simpleName; }
