@@ -1083,7 +1083,7 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public bool IsStatic { get { return DisplayNode.IsStatic; } }
+        public bool IsStatic { get { return DisplayNode.IsClassMember; } }
 
         public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
@@ -1093,7 +1093,7 @@ namespace a
 
         public int Index { get { return _nameHash; } }
 
-        public string Name { get { return _node.Code.GetString(false); } }
+        public string Name { get { return _node.Identifier.GetString(false); } }
 
         public string UpperName { get { return _upperName; } }
 
@@ -1115,7 +1115,7 @@ namespace a
 
         public b.PropertyDeclaration Source { get { return _node; } }
 
-        public b.SyntaxNode Node { get { return _node.Code; } }
+        public b.SyntaxNode Node { get { return _node.Identifier; } }
 
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
