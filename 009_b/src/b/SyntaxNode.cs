@@ -392,13 +392,13 @@ namespace b
                     case TokenKind.Semicolon:
                     case TokenKind.Begin:
                     case TokenKind.Until:
-                    case TokenKind.Value120:
+                    case TokenKind.Finally:
                     case TokenKind.Repeat:
                     case TokenKind.Case:
-                    case TokenKind.Value87:
+                    case TokenKind.Except:
                     case TokenKind.With:
-                    case TokenKind.Value107:
-                    case TokenKind.Value108:
+                    case TokenKind.Locking:
+                    case TokenKind.Using:
                     case TokenKind.Value93:
                     case TokenKind.While:
                         stop = true;
@@ -561,7 +561,7 @@ namespace b
             {
                 TokenKind kind = Reader.PeekKind();
                 result = (kind == TokenKind.Else | kind == TokenKind.End | kind == TokenKind.Until
-                    | kind == TokenKind.Value87 | kind == TokenKind.Ensure | kind == TokenKind.Value120);
+                    | kind == TokenKind.Except | kind == TokenKind.Ensure | kind == TokenKind.Finally);
             }
             return result;
         }
@@ -652,13 +652,13 @@ namespace b
                 case TokenKind.CloseParen:
                 case TokenKind.Begin:
                 case TokenKind.Until:
-                case TokenKind.Value120:
+                case TokenKind.Finally:
                 case TokenKind.Repeat:
                 case TokenKind.Case:
-                case TokenKind.Value87:
+                case TokenKind.Except:
                 case TokenKind.With:
-                case TokenKind.Value107:
-                case TokenKind.Value108:
+                case TokenKind.Locking:
+                case TokenKind.Using:
                 case TokenKind.Value93:
                 case TokenKind.While:
                     return true;
