@@ -42,7 +42,7 @@ namespace b {
         Add(GenericParameters);
         // The simple name includes the generic parameter text, so differently parameterised types
         // keep distinct names.
-        simpleName = string.Concat(NameNode.LastIdentifier, GenericParameters.Text);
+        simpleName = string.Concat(NameNode.LastIdentifier, GenericParameters.GetString(false));
       }
       if (Parser.NextToken() == TokenKind.Semicolon)
         AddChild(new SeparatorNode(Parser, Parser.LastToken));

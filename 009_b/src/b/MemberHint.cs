@@ -172,7 +172,7 @@ namespace b {
                 if (returnType != null) {
                     text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, returnType)));
                 }
-                this.memberId = MemberInfo.GetMethodId(ownerType, method, provider);
+                this.memberId = MemberInfo.GetClassName(ownerType, method, provider);
                 this.DisplayName = text.ToString();
                 break;
             case System.Reflection.MemberTypes.Property:

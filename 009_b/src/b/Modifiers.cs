@@ -141,7 +141,7 @@ namespace b {
     }
 
     public String SourceText {
-      get => fTypedNode.GetSourceText();
+      get => fTypedNode.GetString(false);
     }
 
     public NamedSymbol Compilation {
@@ -351,7 +351,7 @@ namespace b {
       Parser.Advance(this);
       // A bare "inherited" at the end of a statement or block has no designator, and Designator
       // stays null.
-      if (!(IsAtStatementEnd() || AtBlockEnd())) {
+      if (!(IsAtStatementEnd() || IsAtSectionEnd())) {
         fDesignator = new Designator(Parser);
         Add(fDesignator);
         if (Parser.CurrentKind() == TokenType.Caret)
@@ -388,7 +388,7 @@ namespace b {
         fMember = new AnonymousTypeExpression(Parser);
         AddAndAdvance(fMember);
       }
-      else if (Parser.CurrentKind() == TokenType.Sequence && Parser.LookAhead().Kind == TokenType.Of) {
+      else if (Parser.CurrentKind() == TokenType.Sequence && Parser.PeekNext().Kind == TokenType.Of) {
         fMember = new Rule_ModifierExpression(Parser);
         Add(fMember);
       }
@@ -405,7 +405,7 @@ namespace b {
         // "array" counts as an array type only when followed by "[" or "of". Otherwise it falls
         // through and is parsed as a type name.
         if (Parser.CurrentKind() == TokenType.Array) {
-          TokenType next = Parser.LookAhead().Kind;
+          TokenType next = Parser.PeekNext().Kind;
           isArray = next == TokenType.OpenBracket || next == TokenType.Of;
         }
         else isArray = false;
@@ -431,7 +431,7 @@ namespace b {
           }
         }
         else {
-          ReportError(true);
+          ReportUnexpected(true);
           return;
         }
       }

@@ -14,6 +14,12 @@ namespace BranoMex.Prirara.TokenWrapper
       get { return Type == TokenType.Keyword; }
     }
 
+    /// <summary>Whether the token is a name (an identifier, escaped or not).</summary>
+    public bool IsIdentifier
+    {
+      get { return Kind == TokenKind.Identifier || Kind == TokenKind.EscapedIdentifier; }
+    }
+
     // Where the token lies against a place in the source (line and column as the token counts
     // them; its end is the place just after it). The code model finds the node at the caret with
     // these.
