@@ -559,8 +559,8 @@ namespace b
 		protected override string[] GetXmlDocNames()
 		{
 			string typeName = "";
-			if (EnclosingType != null)
-				typeName = EnclosingType.FullName;
+			if (FindName() != null)
+				typeName = FindName().FullName;
 			// The documentation id follows the XML documentation form "E:Type.Member". With no
 			// enclosing type it becomes "E:.Name".
 			return new string[]{string.Format(CultureInfo.InvariantCulture, "E:{0}.{1}", new object[]{typeName, Name})};
