@@ -217,23 +217,23 @@ public partial class CodeCompletionProvider : OverloadResolver
                 switch (ParentType)
                 {
                     case MethodKind.Constructor:
-                        if (item.Kind != MemberKind.Constructor) continue;
+                        if (item.Kind != MemberEntryKind.Constructor) continue;
                         break;
                     case MethodKind.Finalizer:
                         // A finalizer header matches only a method named FINALIZER, compared in
                         // normalized form.
-                        if (item.Kind != MemberKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
+                        if (item.Kind != MemberEntryKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
                         break;
                     case MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods
                         // with a return type, so the two kinds never match each other's members.
-                        if (item.Kind != MemberKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType != null) continue;
+                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType != null) continue;
                         break;
                     case MethodKind.Function:
-                        if (item.Kind != MemberKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType == null) continue;
+                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType == null) continue;
                         break;
                     case MethodKind.Method:
-                        if (item.Kind != MemberKind.Method) continue;
+                        if (item.Kind != MemberEntryKind.Method) continue;
                         break;
                 }
                 var mp = item.Symbol as MemberSymbol;

@@ -76,12 +76,12 @@ namespace a
               if (!StringUtils.IsVisible(members[i].Visibility, access))
                 continue;
 
-              MemberKind kind = members[i].Kind;
-              if (kind == MemberKind.Field || kind == MemberKind.Property)
+              MemberEntryKind kind = members[i].Kind;
+              if (kind == MemberEntryKind.Field || kind == MemberEntryKind.Property)
               {
                 // Fields and properties are the only members that can be set by name; the item
                 // kind tells the two apart.
-                Operator itemKind = members[i].Kind != MemberKind.Property ? Operator.Value102 : Operator.Value42;
+                Operator itemKind = members[i].Kind != MemberEntryKind.Property ? Operator.Value102 : Operator.Value42;
                 items.Add(new CompletionItem2(itemKind, members[i].Name, Describe(members[i].Signature)), false);
               }
             }

@@ -194,8 +194,8 @@ namespace a
             int count = members != null ? members.Length : 0;
             for (int i = 0; i < count; i++)
             {
-              // Only static members of kind Value4 are listed as case labels.
-              if (members[i].Kind == MemberKind.Value4 && members[i].IsStatic)
+              // Only static fields (an enum's values) are listed as case labels.
+              if (members[i].Kind == MemberEntryKind.Field && members[i].IsStatic)
               {
                 CompletionItem item = new CompletionItem2(Operator.Value42, members[i].Name, "");
                 // The insert text is qualified with the type name, e.g. a member Red of type Color
@@ -526,6 +526,227 @@ namespace a
       return true;
     }
 
+    /// <summary>
+    /// Completes at the current link (context.Current): the handler of its node's kind adds the
+    /// items and tells whether they decide the list.
+    /// </summary>
+    internal bool CompleteAt(SymbolContext context, IDEListItemCollection result)
+    {
+      MessageCode nodeType = context.Current.Node.NodeType;
+      bool handled;
+      switch (nodeType)
+      {
+        case MessageCode.Value101:
+        case MessageCode.Value102:
+          handled = CompleteValue101(context, result);
+          break;
+        case MessageCode.Value103:
+          handled = CompleteValue103(context, result);
+          break;
+        case MessageCode.Value104:
+          handled = CompleteValue104(context, result);
+          break;
+        case MessageCode.Value105:
+          handled = CompleteValue105(context, result);
+          break;
+        case MessageCode.Value106:
+          handled = CompleteValue106(context, result);
+          break;
+        case MessageCode.Value107:
+          handled = CompleteValue107(context, result);
+          break;
+        case MessageCode.Value109:
+        case MessageCode.Value110:
+          handled = CompleteValue109(context, result);
+          break;
+        case MessageCode.Value111:
+          handled = CompleteValue111(context, result);
+          break;
+        case MessageCode.Value112:
+        case MessageCode.Value144:
+        case MessageCode.Value166:
+          handled = CompleteValue112(context, result);
+          break;
+        case MessageCode.Value113:
+        case MessageCode.Value118:
+        case MessageCode.Value177:
+          handled = CompleteValue113(context, result);
+          break;
+        case MessageCode.Value114:
+        case MessageCode.Value178:
+          handled = CompleteValue114(context, result);
+          break;
+        case MessageCode.Value115:
+          handled = CompleteValue115(context, result);
+          break;
+        case MessageCode.Value119:
+          handled = CompleteValue119(context, result);
+          break;
+        case MessageCode.Value120:
+          handled = CompleteValue120(context, result);
+          break;
+        case MessageCode.Value121:
+          handled = CompleteValue121(context, result);
+          break;
+        case MessageCode.Value124:
+        case MessageCode.Value125:
+          handled = CompleteValue124(context, result);
+          break;
+        case MessageCode.Value127:
+          handled = CompleteValue127(context, result);
+          break;
+        case MessageCode.Value128:
+          handled = CompleteExceptBlock(context, result);
+          break;
+        case MessageCode.Value129:
+          handled = CompleteValue129(context, result);
+          break;
+        case MessageCode.Value130:
+          handled = CompleteFinallyBlock(context, result);
+          break;
+        case MessageCode.Value131:
+          handled = CompleteValue131(context, result);
+          break;
+        case MessageCode.Value132:
+        case MessageCode.Value133:
+          handled = CompleteValue132(context, result);
+          break;
+        case MessageCode.Value135:
+          handled = CompleteValue135(context, result);
+          break;
+        case MessageCode.Value136:
+          handled = CompleteValue136(context, result);
+          break;
+        case MessageCode.Value138:
+          handled = CompleteValue138(context, result);
+          break;
+        case MessageCode.Value139:
+          handled = CompleteValue139(context, result);
+          break;
+        case MessageCode.Value141:
+          handled = CompleteValue141(context, result);
+          break;
+        case MessageCode.Value142:
+        case MessageCode.Value158:
+          handled = CompleteValue142(context, result);
+          break;
+        case MessageCode.Value143:
+          handled = CompleteValue143(context, result);
+          break;
+        case MessageCode.Value145:
+          handled = CompleteValue145(context, result);
+          break;
+        case MessageCode.Value146:
+          handled = CompleteValue146(context, result);
+          break;
+        case MessageCode.Value147:
+          handled = CompleteValue147(context, result);
+          break;
+        case MessageCode.Value148:
+          handled = CompleteValue148(context, result);
+          break;
+        case MessageCode.Value149:
+          handled = CompleteValue149(context, result);
+          break;
+        case MessageCode.Value151:
+          handled = CompleteValue151(context, result);
+          break;
+        case MessageCode.Value152:
+          handled = CompleteValue152(context, result);
+          break;
+        case MessageCode.Value154:
+          handled = CompleteValue154(context, result);
+          break;
+        case MessageCode.Value156:
+          handled = CompleteValue156(context, result);
+          break;
+        case MessageCode.Value157:
+          handled = CompleteValue157(context, result);
+          break;
+        case MessageCode.Value159:
+          handled = CompleteValue159(context, result);
+          break;
+        case MessageCode.Value160:
+          handled = CompleteValue160(context, result);
+          break;
+        case MessageCode.Value162:
+          handled = CompleteValue162(context, result);
+          break;
+        case MessageCode.Value163:
+          handled = CompleteValue163(context, result);
+          break;
+        case MessageCode.Value165:
+          handled = CompleteValue165(context, result);
+          break;
+        case MessageCode.Value168:
+          handled = CompleteValue168(context, result);
+          break;
+        case MessageCode.Value169:
+          handled = CompleteStatement(context, result);
+          break;
+        case MessageCode.Value170:
+          handled = CompleteValue170(context, result);
+          break;
+        case MessageCode.Value171:
+          handled = CompleteTryBlock(context, result);
+          break;
+        case MessageCode.Value173:
+          handled = CompleteValue173(context, result);
+          break;
+        case MessageCode.Value174:
+          handled = CompleteValue174(context, result);
+          break;
+        case MessageCode.Value176:
+          handled = CompleteValue176(context, result);
+          break;
+        case MessageCode.Value192:
+          handled = CompleteValue192(context, result);
+          break;
+        case MessageCode.Value193:
+          handled = CompleteValue193(context, result);
+          break;
+        case MessageCode.Value194:
+          handled = CompleteValue194(context, result);
+          break;
+        case MessageCode.Value195:
+          handled = CompleteValue195(context, result);
+          break;
+        case MessageCode.Value196:
+          handled = CompleteValue196(context, result);
+          break;
+        case MessageCode.Value197:
+          handled = CompleteValue197(context, result);
+          break;
+        case MessageCode.Value198:
+          handled = CompleteValue198(context, result);
+          break;
+        case MessageCode.Value199:
+          handled = CompleteValue199(context, result);
+          break;
+        case MessageCode.Value200:
+          handled = CompleteValue200(context, result);
+          break;
+        case MessageCode.Value201:
+          handled = CompleteValue201(context, result);
+          break;
+        case MessageCode.Value202:
+          handled = CompleteValue202(context, result);
+          break;
+        case MessageCode.Value203:
+          handled = CompleteValue203(context, result);
+          break;
+        case MessageCode.Value205:
+          handled = CompleteValue205(context, result);
+          break;
+        default:
+          // Node types with no dedicated handler are skipped, except Special, which gets one
+          // more try before the walk continues outward.
+          handled = nodeType == MessageCode.Special && CompleteSpecial(context, result);
+          break;
+      }
+      return handled;
+    }
+
     public IDEListItemCollection GetCompletions(CodeDocument document, SourcePosition position)
     {
       SymbolContext context = BuildContext(document, position, false, true);
@@ -539,218 +760,7 @@ namespace a
         // Handlers read and may move context.Current, so it is reset to the link being tried on
         // every pass.
         context.Current = link;
-        MessageCode nodeType = link.Node.NodeType;
-        bool handled;
-        switch (nodeType)
-        {
-          case MessageCode.Value101:
-          case MessageCode.Value102:
-            handled = CompleteValue101(context, result);
-            break;
-          case MessageCode.Value103:
-            handled = CompleteValue103(context, result);
-            break;
-          case MessageCode.Value104:
-            handled = CompleteValue104(context, result);
-            break;
-          case MessageCode.Value105:
-            handled = CompleteValue105(context, result);
-            break;
-          case MessageCode.Value106:
-            handled = CompleteValue106(context, result);
-            break;
-          case MessageCode.Value107:
-            handled = CompleteValue107(context, result);
-            break;
-          case MessageCode.Value109:
-          case MessageCode.Value110:
-            handled = CompleteValue109(context, result);
-            break;
-          case MessageCode.Value111:
-            handled = CompleteValue111(context, result);
-            break;
-          case MessageCode.Value112:
-          case MessageCode.Value144:
-          case MessageCode.Value166:
-            handled = CompleteValue112(context, result);
-            break;
-          case MessageCode.Value113:
-          case MessageCode.Value118:
-          case MessageCode.Value177:
-            handled = CompleteValue113(context, result);
-            break;
-          case MessageCode.Value114:
-          case MessageCode.Value178:
-            handled = CompleteValue114(context, result);
-            break;
-          case MessageCode.Value115:
-            handled = CompleteValue115(context, result);
-            break;
-          case MessageCode.Value119:
-            handled = CompleteValue119(context, result);
-            break;
-          case MessageCode.Value120:
-            handled = CompleteValue120(context, result);
-            break;
-          case MessageCode.Value121:
-            handled = CompleteValue121(context, result);
-            break;
-          case MessageCode.Value124:
-          case MessageCode.Value125:
-            handled = CompleteValue124(context, result);
-            break;
-          case MessageCode.Value127:
-            handled = CompleteValue127(context, result);
-            break;
-          case MessageCode.Value128:
-            handled = CompleteExceptBlock(context, result);
-            break;
-          case MessageCode.Value129:
-            handled = CompleteValue129(context, result);
-            break;
-          case MessageCode.Value130:
-            handled = CompleteFinallyBlock(context, result);
-            break;
-          case MessageCode.Value131:
-            handled = CompleteValue131(context, result);
-            break;
-          case MessageCode.Value132:
-          case MessageCode.Value133:
-            handled = CompleteValue132(context, result);
-            break;
-          case MessageCode.Value135:
-            handled = CompleteValue135(context, result);
-            break;
-          case MessageCode.Value136:
-            handled = CompleteValue136(context, result);
-            break;
-          case MessageCode.Value138:
-            handled = CompleteValue138(context, result);
-            break;
-          case MessageCode.Value139:
-            handled = CompleteValue139(context, result);
-            break;
-          case MessageCode.Value141:
-            handled = CompleteValue141(context, result);
-            break;
-          case MessageCode.Value142:
-          case MessageCode.Value158:
-            handled = CompleteValue142(context, result);
-            break;
-          case MessageCode.Value143:
-            handled = CompleteValue143(context, result);
-            break;
-          case MessageCode.Value145:
-            handled = CompleteValue145(context, result);
-            break;
-          case MessageCode.Value146:
-            handled = CompleteValue146(context, result);
-            break;
-          case MessageCode.Value147:
-            handled = CompleteValue147(context, result);
-            break;
-          case MessageCode.Value148:
-            handled = CompleteValue148(context, result);
-            break;
-          case MessageCode.Value149:
-            handled = CompleteValue149(context, result);
-            break;
-          case MessageCode.Value151:
-            handled = CompleteValue151(context, result);
-            break;
-          case MessageCode.Value152:
-            handled = CompleteValue152(context, result);
-            break;
-          case MessageCode.Value154:
-            handled = CompleteValue154(context, result);
-            break;
-          case MessageCode.Value156:
-            handled = CompleteValue156(context, result);
-            break;
-          case MessageCode.Value157:
-            handled = CompleteValue157(context, result);
-            break;
-          case MessageCode.Value159:
-            handled = CompleteValue159(context, result);
-            break;
-          case MessageCode.Value160:
-            handled = CompleteValue160(context, result);
-            break;
-          case MessageCode.Value162:
-            handled = CompleteValue162(context, result);
-            break;
-          case MessageCode.Value163:
-            handled = CompleteValue163(context, result);
-            break;
-          case MessageCode.Value165:
-            handled = CompleteValue165(context, result);
-            break;
-          case MessageCode.Value168:
-            handled = CompleteValue168(context, result);
-            break;
-          case MessageCode.Value169:
-            handled = CompleteStatement(context, result);
-            break;
-          case MessageCode.Value170:
-            handled = CompleteValue170(context, result);
-            break;
-          case MessageCode.Value171:
-            handled = CompleteTryBlock(context, result);
-            break;
-          case MessageCode.Value173:
-            handled = CompleteValue173(context, result);
-            break;
-          case MessageCode.Value174:
-            handled = CompleteValue174(context, result);
-            break;
-          case MessageCode.Value176:
-            handled = CompleteValue176(context, result);
-            break;
-          case MessageCode.Value192:
-            handled = CompleteValue192(context, result);
-            break;
-          case MessageCode.Value193:
-            handled = CompleteValue193(context, result);
-            break;
-          case MessageCode.Value194:
-            handled = CompleteValue194(context, result);
-            break;
-          case MessageCode.Value195:
-            handled = CompleteValue195(context, result);
-            break;
-          case MessageCode.Value196:
-            handled = CompleteValue196(context, result);
-            break;
-          case MessageCode.Value197:
-            handled = CompleteValue197(context, result);
-            break;
-          case MessageCode.Value198:
-            handled = CompleteValue198(context, result);
-            break;
-          case MessageCode.Value199:
-            handled = CompleteValue199(context, result);
-            break;
-          case MessageCode.Value200:
-            handled = CompleteValue200(context, result);
-            break;
-          case MessageCode.Value201:
-            handled = CompleteValue201(context, result);
-            break;
-          case MessageCode.Value202:
-            handled = CompleteValue202(context, result);
-            break;
-          case MessageCode.Value203:
-            handled = CompleteValue203(context, result);
-            break;
-          case MessageCode.Value205:
-            handled = CompleteValue205(context, result);
-            break;
-          default:
-            // Node types with no dedicated handler are skipped, except Special, which gets one
-            // more try before the walk continues outward.
-            handled = nodeType == MessageCode.Special && CompleteSpecial(context, result);
-            break;
-        }
+        bool handled = CompleteAt(context, result);
         // A handler that returns false may already have added items to result; those items stay if
         // a later link succeeds.
         if (handled)

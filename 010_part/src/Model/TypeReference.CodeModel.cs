@@ -53,15 +53,20 @@ namespace ڄ
         }
     }
 
-    /// <summary>What a member entry GetMembers lists stands for.</summary>
+    /// <summary>
+    /// What a member entry GetMembers lists stands for: the kind of its member (the first commit's
+    /// code also reads it as MemberKind, and names a method entry Member too).
+    /// </summary>
     public enum MemberEntryKind
     {
         None,
-        Member,
         Method,
         Field,
         Property,
         With,
+        Constructor,
+        Event,
+        Member = Method,
     }
 
     // A member entry as the code model fills and reads it: a name, its kind, access and static
@@ -77,7 +82,21 @@ namespace ڄ
             Access = access;
             IsStatic = isStatic;
             Target = target;
-            Kind = MemberEntryKind.Member;
+            Kind = KindOf(memberType);
+        }
+
+        /// <summary>The entry kind of a member of the given reflection kind.</summary>
+        public static MemberEntryKind KindOf(System.Reflection.MemberTypes memberType)
+        {
+            switch (memberType)
+            {
+                case System.Reflection.MemberTypes.Method: return MemberEntryKind.Method;
+                case System.Reflection.MemberTypes.Constructor: return MemberEntryKind.Constructor;
+                case System.Reflection.MemberTypes.Field: return MemberEntryKind.Field;
+                case System.Reflection.MemberTypes.Property: return MemberEntryKind.Property;
+                case System.Reflection.MemberTypes.Event: return MemberEntryKind.Event;
+                default: return MemberEntryKind.None;
+            }
         }
 
         public string Name;
