@@ -216,23 +216,23 @@ public partial class CodeCompletionProvider : OverloadResolver
                 if (item.IsStatic != IsStatic) continue;
                 switch (ParentType)
                 {
-                    case MethodKind.Constructor:
+                    case b.MethodKind.Constructor:
                         if (item.Kind != MemberEntryKind.Constructor) continue;
                         break;
-                    case MethodKind.Finalizer:
+                    case b.MethodKind.Finalizer:
                         // A finalizer header matches only a method named FINALIZER, compared in
                         // normalized form.
                         if (item.Kind != MemberEntryKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
                         break;
-                    case MethodKind.Procedure:
+                    case b.MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods
                         // with a return type, so the two kinds never match each other's members.
                         if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType != null) continue;
                         break;
-                    case MethodKind.Function:
+                    case b.MethodKind.Function:
                         if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType == null) continue;
                         break;
-                    case MethodKind.Method:
+                    case b.MethodKind.Method:
                         if (item.Kind != MemberEntryKind.Method) continue;
                         break;
                 }

@@ -145,15 +145,15 @@ namespace a
       {
         switch (node.Header.Kind)
         {
-          case b.RoutineKind.Value1:
+          case b.MethodKind.Value1:
             {
               return ڄ.MethodKind2.Constructor;
             }
-          case b.RoutineKind.Value2:
+          case b.MethodKind.Value2:
             {
               return ڄ.MethodKind2.Finalizer;
             }
-          case b.RoutineKind.Value6:
+          case b.MethodKind.Value6:
             {
               return ڄ.MethodKind2.Operator;
             }
@@ -522,12 +522,12 @@ namespace a
     
     public bool IsConstructor()
     {
-      return (node.Header.Kind == b.RoutineKind.Value1);
+      return (node.Header.Kind == b.MethodKind.Value1);
     }
     
     public bool IsOperator()
     {
-      return (node.Header.Kind == b.RoutineKind.Value6);
+      return (node.Header.Kind == b.MethodKind.Value6);
     }
     
     public bool IsIterator()
@@ -544,7 +544,7 @@ namespace a
     
     public bool IsFinalizer()
     {
-      return (node.Header.Kind == b.RoutineKind.Value2);
+      return (node.Header.Kind == b.MethodKind.Value2);
     }
     
     public bool IsMissingImplementation()

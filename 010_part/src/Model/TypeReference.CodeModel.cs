@@ -36,6 +36,12 @@ namespace ڄ
     {
         /// <summary>The resolver the type belongs to, as the code model names it (the same as Resolver).</summary>
         public OverloadResolver Provider { get { return Resolver; } }
+
+        /// <summary>The same as GenericParameterCount.</summary>
+        public int GenericParamCount { get { return GenericParameterCount; } }
+
+        /// <summary>The same as GetGenericParameter.</summary>
+        public GenericParameterSymbol GetGenericParam(int index) { return GetGenericParameter(index); }
     }
 
     // A call's arguments as the code model's provider fills them.
