@@ -247,7 +247,7 @@ namespace b {
         public static string GetNamespaceQualifiedName(TypeReference type) {
             if (type == null) return "";
             string s = type.Name;
-            if (type.IsNested) s = GetNamespaceQualifiedName(type.DeclaringType) + "/" + s;
+            if (type.NestedIn != null) s = GetNamespaceQualifiedName(type.NestedIn) + "/" + s;
             else s = type.Namespace + "." + s;
             return s;
         }
@@ -267,8 +267,8 @@ namespace b {
         /// </summary>
         public static bool IsStaticProperty(IProperty property) {
             bool result = true;
-            if (property.ReadMethod != null && !property.ReadMethod.IsStatic) return false;
-            if (property.WriteMethod != null && !property.WriteMethod.IsStatic) return false;
+            if (property.ReadAccessor != null && !property.ReadAccessor.IsStatic) return false;
+            if (property.ConstAccessor != null && !property.ConstAccessor.IsStatic) return false;
             return result;
         }
 
@@ -289,8 +289,8 @@ namespace b {
         /// </summary>
         public static bool IsVirtualProperty(IProperty property) {
             bool result = true;
-            if (property.ReadMethod != null && !property.ReadMethod.IsVirtual) return false;
-            if (property.WriteMethod != null && !property.WriteMethod.IsVirtual) return false;
+            if (property.ReadAccessor != null && !property.ReadAccessor.IsVirtual) return false;
+            if (property.ConstAccessor != null && !property.ConstAccessor.IsVirtual) return false;
             return result;
         }
 

@@ -286,13 +286,13 @@ namespace ᅂ {
                 expression.WhenFalse = right;
                 expression.TrueType = leftOperator;
                 expression.FalseType = rightOperator;
-                if (!CallBinder.Ⲝ(project, scope, expression)) {
+                if (!CallBinder.Check(project, scope, expression)) {
                     project.HasFatalError = true;
                     return null;
                 }
                 return expression;
             }
-            if (!CallBinder.Ⲝ(project, scope, middle)) {
+            if (!CallBinder.Check(project, scope, middle)) {
                 project.HasFatalError = true;
                 return null;
             }
@@ -813,7 +813,7 @@ namespace ᅂ {
         internal bool IsKnownNamespace(string name) {
             if (ProjectsByNamespace.ContainsKey(name))
                 return true;
-            return Resolver.ធ(name);
+            return Resolver.IsKnownNamespace(name);
         }
 
         internal bool ExpandWildcardNamespaces(Session session) {
@@ -990,10 +990,10 @@ namespace ᅂ {
                     global::ProjectedType projected = (global::ProjectedType)type;
                     if (projected.IsComplete)
                         continue;
-                    if (!GenericBinder.Ⰶ((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
+                    if (!GenericBinder.CheckConstraints((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
                         HasFatalError = true;
                 } else if ((type.Kind == ڄ.TypeKind.Modified) && type.IsIntegerRange) {
-                    if (!GenericBinder.Ⱛ(this, scope, (ڄ.IntegerSubrangeType)type))
+                    if (!GenericBinder.BindSubrange(this, scope, (ڄ.IntegerSubrangeType)type))
                         HasFatalError = true;
                 }
                 if (type.Session != null && type.Kind == ڄ.TypeKind.Regular) {
@@ -1069,7 +1069,7 @@ namespace ᅂ {
                     continue;
                 if (type.Session == null)
                     continue;
-                if (!GenericBinder.Ⱑ(this, scope, (ڄ.ClassSymbol)type, false))
+                if (!GenericBinder.ValidateGenericClass(this, scope, (ڄ.ClassSymbol)type, false))
                     HasFatalError = true;
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
@@ -1086,7 +1086,7 @@ namespace ᅂ {
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
-                if (!GenericBinder.Ⱑ(this, scope, classType, false))
+                if (!GenericBinder.ValidateGenericClass(this, scope, classType, false))
                     HasFatalError = true;
             }
             DeferredTypes = null;
@@ -1455,7 +1455,7 @@ namespace ᅂ {
                         creation.OwnerType = ownerType;
                         creation.Arguments.Add(argument.Value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                         argument.Value = creation;
-                        if (!CallBinder.ⲝ((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
+                        if (!CallBinder.CheckDelegateCreation((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
                             return false;
                     }
                 } else {
@@ -2563,7 +2563,7 @@ namespace ᅂ {
                         ڄ.TypeReference attributeType = ڄ.Helpers.ResolveOwnerType(attribute);
                         if (attributeType == null)
                             return false;
-                        if (attributeType.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱑ(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
+                        if (attributeType.Kind == ڄ.TypeKind.Regular && !GenericBinder.ValidateGenericClass(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
                             HasFatalError = true;
                         {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
@@ -2662,12 +2662,12 @@ namespace ᅂ {
                 creation.OwnerType = targetType;
                 creation.ResolvedType = targetType;
                 creation.Position.Assign(value.Position);
-                if (!CallBinder.ⲝ(this, scope, creation))
+                if (!CallBinder.CheckDelegateCreation(this, scope, creation))
                     return false;
                 value = creation;
                 return true;
             }
-            if ((value == null || ((value.ValueKind != ڄ.ValueKind.InlineArray) && (value.ValueKind != ڄ.ValueKind.CollectionLiteral) && !CallBinder.Ⲝ(this, scope, value))))
+            if ((value == null || ((value.ValueKind != ڄ.ValueKind.InlineArray) && (value.ValueKind != ڄ.ValueKind.CollectionLiteral) && !CallBinder.Check(this, scope, value))))
                 return false;
             if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
                 ڄ.MethodList methods = new ڄ.MethodList();
@@ -2693,7 +2693,7 @@ namespace ᅂ {
                     creation.OwnerType = delegateType;
                     creation.Arguments.Add(value, FlagsAttributeType, ڄ.ParameterMode.Positional);
                     value = creation;
-                    if (!CallBinder.ⲝ(this, scope, creation))
+                    if (!CallBinder.CheckDelegateCreation(this, scope, creation))
                         return false;
                 }
                 return true;
@@ -2809,7 +2809,7 @@ namespace ᅂ {
                     item = new ڄ.UnaryNode(item, composite.Type, ڄ.څ.Cast);
                     item.Position.Assign(item);
                     composite.Items[i].Value = item;
-                    if (!CallBinder.Ⲝ(this, scope, item))
+                    if (!CallBinder.Check(this, scope, item))
                         HasFatalError = true;
                 }
             }
