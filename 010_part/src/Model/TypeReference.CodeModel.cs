@@ -36,6 +36,12 @@ namespace ڄ
     {
         /// <summary>The resolver the type belongs to, as the code model names it (the same as Resolver).</summary>
         public OverloadResolver Provider { get { return Resolver; } }
+
+        /// <summary>The same as GenericParameterCount.</summary>
+        public int GenericParamCount { get { return GenericParameterCount; } }
+
+        /// <summary>The same as GetGenericParameter.</summary>
+        public GenericParameterSymbol GetGenericParam(int index) { return GetGenericParameter(index); }
     }
 
     // A call's arguments as the code model's provider fills them.
@@ -53,15 +59,20 @@ namespace ڄ
         }
     }
 
-    /// <summary>What a member entry GetMembers lists stands for.</summary>
+    /// <summary>
+    /// What a member entry GetMembers lists stands for: the kind of its member (the first commit's
+    /// code also reads it as MemberKind, and names a method entry Member too).
+    /// </summary>
     public enum MemberEntryKind
     {
         None,
-        Member,
         Method,
         Field,
         Property,
         With,
+        Constructor,
+        Event,
+        Member = Method,
     }
 
     // A member entry as the code model fills and reads it: a name, its kind, access and static
@@ -77,7 +88,21 @@ namespace ڄ
             Access = access;
             IsStatic = isStatic;
             Target = target;
-            Kind = MemberEntryKind.Member;
+            Kind = KindOf(memberType);
+        }
+
+        /// <summary>The entry kind of a member of the given reflection kind.</summary>
+        public static MemberEntryKind KindOf(System.Reflection.MemberTypes memberType)
+        {
+            switch (memberType)
+            {
+                case System.Reflection.MemberTypes.Method: return MemberEntryKind.Method;
+                case System.Reflection.MemberTypes.Constructor: return MemberEntryKind.Constructor;
+                case System.Reflection.MemberTypes.Field: return MemberEntryKind.Field;
+                case System.Reflection.MemberTypes.Property: return MemberEntryKind.Property;
+                case System.Reflection.MemberTypes.Event: return MemberEntryKind.Event;
+                default: return MemberEntryKind.None;
+            }
         }
 
         public string Name;
