@@ -421,20 +421,23 @@ namespace b
                 Reader.Next(GetLastChild());
             }
         }
+        // The binary operators: "=" (19, the "=" ReportExpected pairs with IsEqualExpected), the nine
+        // other operator symbols 20-28 (which of them each number is the code does not show; as
+        // a set they are these) and the operator keywords.
         internal bool IsKeywordKind(TokenKind kind)
         {
             switch (kind)
             {
                 case TokenKind.Equal:
-                case TokenKind.Value20:
-                case TokenKind.Value21:
-                case TokenKind.Value22:
-                case TokenKind.Value23:
-                case TokenKind.Value24:
-                case TokenKind.Value25:
-                case TokenKind.Value26:
-                case TokenKind.Value27:
-                case TokenKind.Value28:
+                case TokenKind.NotEqual:
+                case TokenKind.LessThan:
+                case TokenKind.GreaterThan:
+                case TokenKind.LessOrEqual:
+                case TokenKind.GreaterOrEqual:
+                case TokenKind.Plus:
+                case TokenKind.Minus:
+                case TokenKind.Asterisk:
+                case TokenKind.Slash:
                 case TokenKind.Value82:
                 case TokenKind.Value83:
                 case TokenKind.And:
@@ -671,15 +674,15 @@ namespace b
             switch (Reader.PeekKind())
             {
                 case TokenKind.Equal:
-                case TokenKind.Value20:
-                case TokenKind.Value21:
-                case TokenKind.Value22:
-                case TokenKind.Value23:
-                case TokenKind.Value24:
-                case TokenKind.Value25:
-                case TokenKind.Value26:
-                case TokenKind.Value27:
-                case TokenKind.Value28:
+                case TokenKind.NotEqual:
+                case TokenKind.LessThan:
+                case TokenKind.GreaterThan:
+                case TokenKind.LessOrEqual:
+                case TokenKind.GreaterOrEqual:
+                case TokenKind.Plus:
+                case TokenKind.Minus:
+                case TokenKind.Asterisk:
+                case TokenKind.Slash:
                 case TokenKind.Shl:
                 case TokenKind.Shr:
                 case TokenKind.To:
