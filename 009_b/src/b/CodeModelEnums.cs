@@ -301,6 +301,11 @@ namespace b {
     LocalDeclaration = 364,
     // A var statement (b.LocalVarStatement).
     LocalVarStatement = 365,
+    // Expression forms (b/ExpressionNodes.cs).
+    CaseExpression = 366,
+    PointerTypeExpression = 367,
+    TypeOfExpression = 368,
+    SizeOfExpression = 369,
   }
 
   /// <summary>

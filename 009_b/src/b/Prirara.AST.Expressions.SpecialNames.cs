@@ -12,6 +12,11 @@ namespace b
     {
     }
 
+    /// <summary>For a node that takes an already parsed part before it reads on (a postfix form).</summary>
+    protected ParseNode()
+    {
+    }
+
     public override String ToString()
     {
       var lBuilder = new System.Text.StringBuilder("");
