@@ -139,11 +139,8 @@ namespace b {
       if (i <= last) {
         last++;
         do  {
-          entries[i].Visibility = ڄ.Visibility.Public;
-          entries[i].Member = this.members[i];
-          entries[i].Kind = ڄ.EntryKind.Field;
-          entries[i].Name = this.members[i].Label;
-          entries[i].IsHidden = false;
+          entries[i] = new ڄ.MemberEntry(this.members[i].Label, System.Reflection.MemberTypes.Field, ڄ.AccessLevel.Public, false, this.members[i]);
+          entries[i].Kind = ڄ.MemberEntryKind.Field;
           i++;
         } while (i != last);
       }
@@ -202,7 +199,7 @@ namespace b {
 
     public override ڄ.TypeKind Kind {
       get {
-        return ڄ.TypeKind.Class;
+        return ڄ.TypeKind.Regular;
       }
     }
   }

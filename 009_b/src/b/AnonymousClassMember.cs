@@ -95,7 +95,7 @@ namespace b {
 
     public string SourceText {
       get {
-        return ((node != null) ? node.GetText() : ((string)null));
+        return ((node != null) ? node.GetString(false) : ((string)null));
       }
     }
 

@@ -256,7 +256,7 @@ namespace b
             data.Append(';');
 
             result[0].Label = m_Name.LastIdentifier;
-            result[0].Verbosity = b.EntryKind.Property;
+            result[0].Verbosity = Configuration.Verbosity.Property;
             result[0].Declaration = data.ToString();
 
             return result;
