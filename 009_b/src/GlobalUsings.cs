@@ -9,5 +9,8 @@ global using IParameter = ڄ.ParameterSymbol;
 // A method header's kind (constructor, finalizer, method, function, procedure, operator) is the
 // parse tree's; 010's ڄ.MethodKind (how a wrapped value is produced) is another thing.
 global using MethodKind = b.MethodKind;
-// The methods the completion code casts its members to are the compiler's.
+// The methods the completion code casts its members to are the compiler's (it casts a member to
+// each of these to read its name, declaring type or parameters).
 global using MethodMember = ڄ.MethodSymbol;
+global using NamedMember = ڄ.MethodSymbol;
+global using TypeMember = ڄ.MethodSymbol;

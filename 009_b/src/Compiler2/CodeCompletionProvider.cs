@@ -57,7 +57,7 @@ namespace a
 				{
 					// Value9 tokens make the walk climb past the member access, and a keyword
 					// container above it as well. Any other token just moves to the parent.
-					if (node.Token.Kind == Tokens.TokenKind.Value9)
+					if (node.Token.Kind == Tokens.TokenKind.Identifier)
 					{
 						node = SkipNode(node);
 						if (node.IsKeywordContainer)
@@ -82,7 +82,7 @@ namespace a
 				}
 				else if (node.NodeType == b.MessageCode.Value137
 					|| node.NodeType == b.MessageCode.GenericName
-					|| (node.NodeType == b.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.Value41)
+					|| (node.NodeType == b.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.And)
 					|| node.NodeType == b.MessageCode.Value157)
 				{
 					node = SkipNode(node);

@@ -312,7 +312,7 @@ namespace a {
             // An empty modifier list aborts completion.
             if (modifiers.Count == 0)
                 throw new Parsing.CompletionUnavailableException("c445d60");
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value66)
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Type)
                 throw new Parsing.CompletionUnavailableException("c445d60");
             // Returning false leaves the choice to the caller's generic completion.
             if (context.CurrentNode.NodeType == b.MessageCode.Empty) {
@@ -394,7 +394,7 @@ namespace a {
         }
 
         internal bool CompleteExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value69)
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Var)
                 throw new Parsing.CompletionUnavailableException("c445d60");
             items.NonExclusive = true;
             return false;
@@ -405,7 +405,7 @@ namespace a {
                 items.Add(new b.CompletionItem2(b.Operator.Keyword, "in", ""), false);
                 return true;
             }
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == Tokens.TokenKind.Value53) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == Tokens.TokenKind.In) {
                 // After this keyword the scan starts from an empty prefix, so every visible symbol
                 // is offered.
                 CollectCompletions(context, "", items);
@@ -482,7 +482,7 @@ namespace a {
         }
 
         internal bool CompleteCall(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Call && context.CurrentNode.Token.Kind == Tokens.TokenKind.Value15) {
+            if (context.CurrentNode.NodeType == b.MessageCode.Call && context.CurrentNode.Token.Kind == Tokens.TokenKind.CloseParen) {
                 return false;
             }
             bool result = default (bool);

@@ -62,7 +62,7 @@ namespace a
         case TokenKind.While:
           CompleteWhileStatement(context, items);
           return true;
-        case TokenKind.Value71:
+        case TokenKind.With:
         case TokenKind.Value107:
         case TokenKind.Value108:
           CompleteWithStatement(context, items);
@@ -84,7 +84,7 @@ namespace a
           return true;
         case TokenKind.If:
           return CompleteIfStatement(context, items);
-        case TokenKind.Begin:
+        case TokenKind.Value93:
           CompleteBlockStatement(context, items);
           return true;
         case TokenKind.Value104:
@@ -101,7 +101,7 @@ namespace a
       // Returning false here makes GetCompletions move on to the next chain link instead of
       // offering statement keywords after this particular keyword.
       if (context.Current != null && context.Current.PreviousNodeType == MessageCode.Keyword
-          && context.Current.PreviousTokenKind == TokenKind.Value49)
+          && context.Current.PreviousTokenKind == TokenKind.End)
         return false;
       // Falls through to the enclosing chain link with an extra "end" suggestion, because a
       // statement kind not listed in the switch is treated as still open inside its parent block.
@@ -117,7 +117,7 @@ namespace a
     {
       // Same rule as in CompleteStatement: after this keyword kind the try block declines and the
       // walk goes outward.
-      if (context.Current.PreviousNodeType == MessageCode.Keyword && context.Current.PreviousTokenKind == TokenKind.Value49)
+      if (context.Current.PreviousNodeType == MessageCode.Keyword && context.Current.PreviousTokenKind == TokenKind.End)
         return false;
       CompleteStatement(context, items);
       // "finally" and "except" are appended after the statement completions, so they appear even
@@ -162,7 +162,7 @@ namespace a
             context.Current = context.Current.Previous;
             return AddDefaultCompletions(context, items);
           }
-          if (previous.Token.Kind == TokenKind.Value66)
+          if (previous.Token.Kind == TokenKind.Type)
           {
             items.Add(new CompletionItem2(Operator.Keyword, "of", ""), false);
             return true;
@@ -177,7 +177,7 @@ namespace a
         }
         // After a literal, symbol, identifier or this keyword the case label list is being
         // written, so the selector type is resolved to offer its values.
-        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Value56)
+        if ((previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Of)
             || previous.NodeType == MessageCode.Literal
             || previous.NodeType == MessageCode.Symbol
             || previous.NodeType == MessageCode.Identifier)
@@ -263,7 +263,7 @@ namespace a
         // items or throw.
         if (previous.NodeType == MessageCode.Value173 || previous.NodeType == MessageCode.Value137)
           items.Add(new CompletionItem2(Operator.Keyword, "in", ""), false);
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Value46)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Do)
         {
           context.Current = context.Current.Previous;
           return CompleteStatement(context, items);
@@ -290,14 +290,14 @@ namespace a
           previous = previous.PrevSibling(true);
           if (previous.NodeType != MessageCode.Keyword && previous.NodeType == MessageCode.Symbol)
           {
-            if (previous.Token.Kind == TokenKind.Value53)
+            if (previous.Token.Kind == TokenKind.In)
               items.Add(new CompletionItem2(Operator.Keyword, "index", ""), false);
             else if (previous.Token.Kind == TokenKind.Value18)
             {
               items.Add(new CompletionItem2(Operator.Keyword, "to", ""), false);
               items.Add(new CompletionItem2(Operator.Keyword, "downto", ""), false);
             }
-            else if (previous.Token.Kind == TokenKind.Value65 || previous.Token.Kind == TokenKind.Value47)
+            else if (previous.Token.Kind == TokenKind.To || previous.Token.Kind == TokenKind.Downto)
               items.Add(new CompletionItem2(Operator.Keyword, "step", ""), false);
           }
           // "do" is always offered after this node type, whatever the sibling check found.
@@ -326,7 +326,7 @@ namespace a
         {
           TokenKind kind = previous.Token.Kind;
           // These three kinds are the same ones that CompleteStatement routes to this method.
-          isOpening = kind == TokenKind.Value71 || kind == TokenKind.Value107 || kind == TokenKind.Value108;
+          isOpening = kind == TokenKind.With || kind == TokenKind.Value107 || kind == TokenKind.Value108;
         }
         if (isOpening)
         {
@@ -347,7 +347,7 @@ namespace a
           items.Add(new CompletionItem2(Operator.Keyword, "do", ""), false);
           return true;
         }
-        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Value46)
+        if (previous.NodeType == MessageCode.Keyword && previous.Token.Kind == TokenKind.Do)
         {
           context.Current = context.Current.Previous;
           return CompleteStatement(context, items);
@@ -474,7 +474,7 @@ namespace a
       {
         if (context.Current.PreviousNodeType == MessageCode.Keyword)
         {
-          if (context.Current.PreviousTokenKind == TokenKind.Value46)
+          if (context.Current.PreviousTokenKind == TokenKind.Do)
           {
             context.Current = context.Current.Previous;
             return CompleteStatement(context, items);
@@ -510,7 +510,7 @@ namespace a
     internal bool CompleteValue104(SymbolContext context, IDEListItemCollection items)
     {
       // Declines after token kind Value15 so an outer link can answer instead.
-      if (context.Current.PreviousTokenKind == TokenKind.Value15)
+      if (context.Current.PreviousTokenKind == TokenKind.CloseParen)
         return false;
       AddDefaultCompletions(context, items);
       items.NonExclusive = true;
