@@ -25,5 +25,38 @@ namespace a
             get { return fContainer; }
             set { fContainer = value; }
         }
+
+        /// <summary>What the type was read from (its CodeDocument); set from outside, as Container is.</summary>
+        public object Owner { get; set; }
+
+        /// <summary>The document the type is declared in (Owner, when that is a CodeDocument).</summary>
+        public CodeDocument Document
+        {
+            get { return Owner as CodeDocument; }
+        }
+
+        /// <summary>The same as IsExternal.</summary>
+        public bool External
+        {
+            get { return IsExternal; }
+        }
+
+        /// <summary>Whether the document the type was read from has been parsed again since.</summary>
+        public abstract bool IsOutdated
+        {
+            get;
+        }
+
+        /// <summary>The same as IsOutdated.</summary>
+        public bool IsInvalid
+        {
+            get { return IsOutdated; }
+        }
+
+        /// <summary>The documentation text written at the declaration.</summary>
+        public abstract string DocText
+        {
+            get;
+        }
     }
 }

@@ -1134,10 +1134,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString("msgCMNoCompletionContext", resourceCulture);
             }
         }
-        public static string NoMatchingOverload {
-            get {
-                return ResourceManagerInstance.GetString("msgCMNoMatchingOverload", resourceCulture);
-            }
+        /// <summary>The code model's message for a name no overload matches (the name filled in).</summary>
+        public static string NoMatchingOverload(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMNoMatchingOverload", resourceCulture), arg0);
         }
         public static string NoOverloadMatches {
             get {
@@ -1224,10 +1223,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString("msgCMUnexpectedEndOfSource", resourceCulture);
             }
         }
-        public static string UnknownIdentifier {
-            get {
-                return ResourceManagerInstance.GetString(CompilerMessageKeys.MsgCMUnknownIdentifier, resourceCulture);
-            }
+        /// <summary>The code model's message for an unknown identifier (the name filled in).</summary>
+        public static string UnknownIdentifier(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString(CompilerMessageKeys.MsgCMUnknownIdentifier, resourceCulture), arg0);
         }
         public static string UnknownNestedType {
             get {
