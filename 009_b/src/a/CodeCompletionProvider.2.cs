@@ -25,7 +25,7 @@ namespace a
         // A null key is ignored rather than passed on to Remove.
         if (key == null)
           return;
-        this.ᐟ.Remove(key);
+        this.typesByName.Remove(key);
       }
       finally
       {
@@ -50,10 +50,10 @@ namespace a
       {
         string key = type.__n0f13580e8ceb19f112cc8606;
         // Adding a key that already exists replaces the entry, so the last registered type wins.
-        if (this.ᐟ.ContainsKey(key))
-          this.ᐟ[key] = type;
+        if (this.typesByName.ContainsKey(key))
+          this.typesByName[key] = type;
         else
-          this.ᐟ.Add(key, type);
+          this.typesByName.Add(key, type);
       }
       finally
       {
@@ -66,8 +66,8 @@ namespace a
       string text = "";
       // When the node is the container kind itself, the walk starts from its last child so the
       // reference is read backwards from its end.
-      if (node != null && node.NodeType == b.MessageCode.Value137 && node.ا > 0)
-        node = node[node.ا - 1];
+      if (node != null && node.NodeType == b.MessageCode.Value137 && node.ChildCount > 0)
+        node = node[node.ChildCount - 1];
       for (; node != null; node = node.PrevSibling(true))
       {
         // Siblings that start after the cursor position are skipped, so only text typed before the
@@ -114,13 +114,13 @@ namespace a
       if (node == null)
         return "";
       string text = "";
-      for (int i = 0; i < node.ا; ++i)
+      for (int i = 0; i < node.ChildCount; ++i)
       {
         b.SyntaxNode child = node[i];
         switch (child.NodeType)
         {
           case b.MessageCode.Value137:
-            for (int k = 0; k < child.ا; ++k)
+            for (int k = 0; k < child.ChildCount; ++k)
             {
               switch (child[k].NodeType)
               {
@@ -291,9 +291,9 @@ namespace a
       string text;
       TypeReference type;
       b.CompletionItem item;
-      if (this.ᐟ != null)
+      if (this.typesByName != null)
       {
-        foreach (KeyValuePair<string, TypeReference> keyValuePair in this.ᐟ)
+        foreach (KeyValuePair<string, TypeReference> keyValuePair in this.typesByName)
         {
           text = keyValuePair.Key;
           string qualifier = null;
@@ -603,9 +603,9 @@ namespace a
       string text = ڄ.Helpers.ToUpperFast(namespaceName);
       types = new List<TypeReference>();
       // This enumeration takes no lock, so callers must hold it while the registry may change.
-      if (this.ᐟ != null)
+      if (this.typesByName != null)
       {
-        foreach (KeyValuePair<string, TypeReference> keyValuePair in this.ᐟ)
+        foreach (KeyValuePair<string, TypeReference> keyValuePair in this.typesByName)
         {
           TypeReference type = keyValuePair.Value;
           if (text == type.NamespaceUp)
@@ -624,7 +624,7 @@ namespace a
         text = ((ڄ.ᄓ) member).__n0f13580e8ceb19f112cc8606;
         // A name that matches a keyword, compared in normalised form, is escaped with "&" so the
         // signature stays parseable.
-        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
+        if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
           text = "&" + text;
         builder.Append(text);
       }
@@ -637,14 +637,14 @@ namespace a
             builder.Append("; ");
           ڄ.ParameterSymbol parameter = ((ڄ.MethodSymbol) member).GetParameter(i);
           text = ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
-          if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
+          if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
           while (i + 1 < ((ڄ.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((ڄ.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((ڄ.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((ڄ.MethodSymbol) member).GetParameter(i + 1).ᇢ == parameter.ᇢ)
           {
             parameter = ((ڄ.MethodSymbol) member).GetParameter(++i);
-            if (b.KeywordRegistry.ᆽ.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))
+            if (b.KeywordRegistry.Keywords.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))
               text += ", &" + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
             else
               text = text + ", " + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
@@ -674,7 +674,7 @@ namespace a
               text2 = text1.Substring(0, text1.IndexOf('.'));
             else
               text2 = text1;
-            if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
+            if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
               text1 = "&" + text1;
             builder.Append(text1);
           }
@@ -691,7 +691,7 @@ namespace a
           text2 = text1.Substring(0, text1.IndexOf('.'));
         else
           text2 = text1;
-        if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
+        if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
           text1 = "&" + text1;
         builder.Append(text1);
       }

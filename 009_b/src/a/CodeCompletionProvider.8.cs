@@ -79,7 +79,7 @@ namespace a
                         {
                             // Two integer operands get the common type chosen by the base class,
                             // rather than the left type.
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
@@ -112,7 +112,7 @@ namespace a
                         }
                         else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
@@ -132,7 +132,7 @@ namespace a
                     case b.BinaryOperator.Modulus:
                         if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         // This is a separate if, not else-if. When both integer and floating tests
                         // hold, the floating result overwrites the integer one.
@@ -150,7 +150,7 @@ namespace a
                     case b.BinaryOperator.IntegerDivide:
                         if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         break;
 
@@ -169,7 +169,7 @@ namespace a
                     case b.BinaryOperator.Xor:
                         if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         else if ((leftType == rightType) && (leftType.TypeCode == 203))
                         {
@@ -183,7 +183,7 @@ namespace a
                         {
                             resultType = rightType;
                         }
-                        else if ((leftType == this.Ꮶ) && (rightType == this.Ꮶ))
+                        else if ((leftType == this.BooleanType) && (rightType == this.BooleanType))
                         {
                             resultType = leftType;
                         }
@@ -199,25 +199,25 @@ namespace a
                             // the two Ꮎ values differ.
                             if ((ڄ.Helpers.Ꮍ(leftType.TypeCode) == ڄ.Helpers.Ꮍ(rightType.TypeCode)) || (ڄ.Helpers.Ꮎ(leftType.TypeCode) != ڄ.Helpers.Ꮎ(rightType.TypeCode)))
                             {
-                                resultType = this.Ꮶ;
+                                resultType = this.BooleanType;
                             }
                         }
                         else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
-                            resultType = this.Ꮶ;
+                            resultType = this.BooleanType;
                         }
                         else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203))
                         {
                             if (ڄ.OverloadResolver.Compare(leftType, rightType, false))
                             {
-                                resultType = this.Ꮶ;
+                                resultType = this.BooleanType;
                             }
                         }
                         else if ((leftType.TypeCode == 13) || (leftType.TypeCode == 2))
                         {
                             if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
-                                resultType = this.Ꮶ;
+                                resultType = this.BooleanType;
                             }
                         }
                         break;
@@ -229,13 +229,13 @@ namespace a
                         // is -1.
                         if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
                         {
-                            resultType = this.Ꮶ;
+                            resultType = this.BooleanType;
                         }
                         break;
 
                     case b.BinaryOperator.Is:
                     case b.BinaryOperator.IsNot:
-                        return new TypedValue(this.Ꮶ);
+                        return new TypedValue(this.BooleanType);
 
                     case b.BinaryOperator.As:
                         // An As with no right operand gives an error item instead of a type.
@@ -252,7 +252,7 @@ namespace a
                         return new TypedValue(rightType);
 
                     case b.BinaryOperator.In:
-                        return new TypedValue(this.Ꮶ);
+                        return new TypedValue(this.BooleanType);
 
                     // Coalesce gives back the left operand unchanged, including any nullable
                     // wrapper that was removed earlier.

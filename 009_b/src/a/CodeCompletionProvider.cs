@@ -83,9 +83,9 @@ namespace a {
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
       string tpe = p.Type.ᇭ().Trim();
-      string compFieldName = ڄ.Helpers.ᅰ(valueName);
-      string compFuncName = ڄ.Helpers.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ToLowerFast(valueName);
+      string compFuncName = ڄ.Helpers.ToLowerFast(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ToLowerFast(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -161,9 +161,9 @@ namespace a {
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
       string tpe = p.Type.ᇭ().Trim();
-      string compFieldName = ڄ.Helpers.ᅰ(valueName);
-      string compFuncName = ڄ.Helpers.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ToLowerFast(valueName);
+      string compFuncName = ڄ.Helpers.ToLowerFast(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ToLowerFast(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -489,8 +489,8 @@ namespace a {
         child = Node.PrevSibling(true);
         if (child == null) Node = Node.ᅭ;
         else {
-          while (child.ا != 0) {
-            Node = child[child.ا - 1];
+          while (child.ChildCount != 0) {
+            Node = child[child.ChildCount - 1];
             if (!Node.IsCodeNode) Node = Node.PrevSibling(true);
             if (Node == null) break;
             child = Node;

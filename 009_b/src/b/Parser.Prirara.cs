@@ -692,6 +692,9 @@ namespace b
 
 		public ArgumentCollection ArgumentList { get => argumentList; }
 
+		/// <summary>The same as ArgumentList (the code model's elements read an attribute's arguments as Items).</summary>
+		public ArgumentCollection Items { get => argumentList; }
+
 		public override MessageCode NodeType => MessageCode.AttributeArguments;
 	}
 
