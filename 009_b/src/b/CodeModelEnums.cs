@@ -306,6 +306,9 @@ namespace b {
     PointerTypeExpression = 367,
     TypeOfExpression = 368,
     SizeOfExpression = 369,
+    // The keyword-only query clauses (b.ReverseClause, b.DistinctClause).
+    ReverseClause = 370,
+    DistinctClause = 371,
   }
 
   /// <summary>

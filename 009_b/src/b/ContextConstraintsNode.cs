@@ -591,6 +591,42 @@ namespace b
 	/// Same structure as TakeClause: "skip n" or "skip while cond", with the expression stored in
 	/// TypeName.
 	/// </summary>
+	/// <summary>"reverse" in a query: the sequence so far in reverse order; the keyword only.</summary>
+	public class ReverseClause : QueryClause {
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+		}
+
+		public ReverseClause(TokenList parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.ReverseClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+	}
+
+	/// <summary>"distinct" in a query: the sequence so far without repeats; the keyword only.</summary>
+	public class DistinctClause : QueryClause {
+		protected override void DoParse() {
+			AddToken(new KeywordNode(Parser, Parser.Current));
+		}
+
+		public DistinctClause(TokenList parser) : base(parser) {
+		}
+
+		public override MessageCode NodeType {
+			get { return MessageCode.DistinctClause; }
+		}
+
+		public override bool IsKeywordContainer {
+			get { return true; }
+		}
+	}
+
 	public class SkipClause : QueryClause {
 		private ParseNode typeName;
 		private bool isConstant;

@@ -277,7 +277,7 @@ namespace b {
           SourcePosition start = node.GetStartPoint();
           if ((token.EndNode == null))
               return false;
-          return (StartsBefore(start) && token.EndNode.StartsAfter(start));
+          return (GetStartPoint() <= start && token.EndNode.GetStartPoint() > start);
       }
 
       public ElementKind Kind {
