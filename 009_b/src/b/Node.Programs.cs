@@ -659,7 +659,7 @@ namespace b
         Consume( new OperatorNode( Parser, Parser.Context ) );
       else
       {
-        MarkError( true );
+        hasError = true;
         // The error reports SubtractAssign as the expected token, even though any of the three
         // operators would be accepted here.
         ReportExpected( Tokens.TokenKind.SubtractAssign );
@@ -873,7 +873,7 @@ namespace b
 
             // An unknown first token only marks this node as an error. Nothing is consumed, so the
             // caller must still move past the token.
-            MarkError( true );
+            hasError = true;
             return;
         }
       }

@@ -22,8 +22,8 @@ namespace b
       var lBuilder = new System.Text.StringBuilder("");
       if (this != null)
         foreach (SyntaxNode el in this)
-          if (IsOperatorToken(el.Token.Kind))
-            lBuilder.AppendFormat(" {0} ", el.Token.Value);
+          if (IsKeywordKind(el.Token.Kind))
+            lBuilder.AppendFormat(" {0} ", el.Token.Text);
           else
             lBuilder.Append(el.ToString());
       return lBuilder.ToString();
@@ -236,7 +236,7 @@ namespace b
           // the source text while the error is reported.
           default:
             lNode = new ParseNode(ahParser);
-            lNode.AddChild(new UnknownTokenNode(ahParser, ahParser.Token));
+            lNode.AddChild(new TokenNode(ahParser, ahParser.Token));
             lNode.AttachNotification(MessageKind.Error, BranoMex.Prirara.Compiler.Properties.Resources.ExpressionExpected, MessageSeverity.Value0);
             break;
         }
