@@ -52,7 +52,7 @@ namespace b {
                 fHasFatalErrors=true;
                 AttachNotification(new CompilerMessage(MessageKind.Error, Resources.InternalIndexError, this, MessageSeverity.Value1, ex));
             }
-            catch (BadImageException ex) {
+            catch (BadImageFormatException ex) {
                 fHasFatalErrors=true;
                 AttachNotification(new CompilerMessage(MessageKind.Value2, FormatFailure(ex), this, MessageSeverity.None, ex));
                 TerminateProcessing(true);

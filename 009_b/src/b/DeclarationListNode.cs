@@ -21,7 +21,7 @@ namespace b
 
         protected override void DoParse()
         {
-            parser.BeginParse(this);
+            parser.SetCurrentNode(this);
             SyntaxNode prefix = null;
             try
             {
@@ -57,7 +57,7 @@ namespace b
                         case Tokens.TokenKind.Procedure:
                         case Tokens.TokenKind.Operator:
                         case Tokens.TokenKind.Constructor:
-                            Add(new MethodDeclaration(parser, tokens, prefix));
+                            Add(new MethodImplementation(parser, tokens, prefix));
                             break;
                         case Tokens.TokenKind.Property:
                             Add(new IndexerDeclaration(parser, tokens, prefix, false));
@@ -77,13 +77,13 @@ namespace b
                 HasFatalError = true;
                 AttachNotification(new CompilerMessage(MessageKind.Fatal, BranoMex.Prirara.Compiler.Properties.Resources.UnexpectedEndOfSource, this, MessageSeverity.Value1, ex));
             }
-            catch (ParserException ex)
+            catch (ParseException ex)
             {
                 HasFatalError = true;
                 AttachNotification(new CompilerMessage(MessageKind.Parser, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, MessageSeverity.Value0, ex));
                 SkipToken(true);
             }
-            catch (LexerException ex)
+            catch (Scanning.ScannerException ex)
             {
                 HasFatalError = true;
                 AttachNotification(new CompilerMessage(MessageKind.Lexer, string.Format(CultureInfo.InvariantCulture, BranoMex.Prirara.Compiler.Properties.Resources.InternalError, ex.Message, ex.StackTrace), this, MessageSeverity.Value0, ex));
