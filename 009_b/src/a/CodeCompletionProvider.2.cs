@@ -88,7 +88,7 @@ namespace a
             text = "." + text;
             break;
           case b.MessageCode.ᄭ:
-            text = node.Token.ޚ + text;
+            text = node.Token.Text + text;
             break;
           default:
             if (node.IsCodeNode)
@@ -105,7 +105,7 @@ namespace a
       if (searchUp)
       {
         // Climbs to the nearest enclosing declaration-like node, and returns "" if there is none.
-        for (; node != null; node = node.ᅭ)
+        for (; node != null; node = node.Parent)
         {
           if (node.NodeType == b.MessageCode.Value173 || node.NodeType == b.MessageCode.ᄲ || node.NodeType == b.MessageCode.㽼 || node.NodeType == b.MessageCode.㽽)
             break;
@@ -125,7 +125,7 @@ namespace a
               switch (child[k].NodeType)
               {
                 case b.MessageCode.ᄭ:
-                  text += child[k].Token.ޚ;
+                  text += child[k].Token.Text;
                   break;
                 case b.MessageCode.㽵:
                   text = text + ".";
@@ -138,7 +138,7 @@ namespace a
             }
             break;
           case b.MessageCode.ᄭ:
-            text += ((b.ᄭ) child).Token.ޚ;
+            text += ((b.ᄭ) child).Token.Text;
             break;
           case b.MessageCode.㽵:
             text = text + ".";
@@ -530,7 +530,7 @@ namespace a
           case b.MessageCode.Value158:
             return false;
         }
-        node = node.ᅭ;
+        node = node.Parent;
       }
       return false;
     }
@@ -641,7 +641,7 @@ namespace a
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
-          while (i + 1 < ((ڄ.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((ڄ.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((ڄ.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((ڄ.MethodSymbol) member).GetParameter(i + 1).ᇢ == parameter.ᇢ)
+          while (i + 1 < ((ڄ.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((ڄ.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((ڄ.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((ڄ.MethodSymbol) member).GetParameter(i + 1).IsParams == parameter.IsParams)
           {
             parameter = ((ڄ.MethodSymbol) member).GetParameter(++i);
             if (b.KeywordRegistry.Keywords.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))
@@ -658,7 +658,7 @@ namespace a
               builder.Append("out ");
               break;
             default:
-              if (parameter.ᇢ)
+              if (parameter.IsParams)
                 builder.Append("params ");
               break;
           }

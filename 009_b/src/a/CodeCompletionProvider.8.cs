@@ -227,7 +227,7 @@ namespace a
                         // Equality needs either side to be assignable to the other. It is refused
                         // when either side is a CompilerDirective, and for two value types whose TypeCode
                         // is -1.
-                        if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
+                        if ((base.IsCompatibleWith(rightType, leftType) || base.IsCompatibleWith(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
                         {
                             resultType = this.BooleanType;
                         }
@@ -420,7 +420,7 @@ namespace a
                     {
                         genericArgs.Add(null);
                     }
-                    if (!base.س(member.GetParameter(0).Type, type, genericArgs))
+                    if (!base.IsCompatibleWith(member.GetParameter(0).Type, type, genericArgs))
                     {
                         continue;
                     }
@@ -432,7 +432,7 @@ namespace a
                 {
                     ڄ.ParameterSymbol parameter = member.GetParameter(j + (isExtension ? 1 : 0));
                     sb.Length = 0;
-                    if (parameter.ᇢ)
+                    if (parameter.IsParams)
                     {
                         sb.Append("params ");
                     }
@@ -619,7 +619,7 @@ namespace a
             {
                 // Unifying the declared return type with the body result fills genericArgs in
                 // place, and the caller reads it from there.
-                base.س(base.InstantiateGenerics(targetType, null, invoke.Result.Type), genericResult, genericArgs);
+                base.IsCompatibleWith(base.InstantiateGenerics(targetType, null, invoke.Result.Type), genericResult, genericArgs);
             }
             method.䌼 = genericResult;
             bool flag = true;

@@ -238,14 +238,14 @@ namespace a {
         Result = s.ڏ ? "true" : "false";
         break;
       case 2:
-        char charValue = s.ڑ;
+        char charValue = s.AsChar;
 
         // the character must always represent a valid Prirara character constant
         // in order to handle #-tags this is what we need, just this
         if (charValue >= '(' & charValue <= 127 | charValue >= ' ' & charValue <= '&')
         // exclude the ASCII control tags and ' itself
-          Result = "'" + new string(s.ڑ, 1) + "'";
-        else Result = "#" + ((int)s.ڑ).ToString();
+          Result = "'" + new string(s.AsChar, 1) + "'";
+        else Result = "#" + ((int)s.AsChar).ToString();
         break;
       case 3:
         Result = s.ږ.ToString(NumberFormatInfo.InvariantInfo);
@@ -487,7 +487,7 @@ namespace a {
       b.SyntaxNode child;
       do {
         child = Node.PrevSibling(true);
-        if (child == null) Node = Node.ᅭ;
+        if (child == null) Node = Node.Parent;
         else {
           while (child.ChildCount != 0) {
             Node = child[child.ChildCount - 1];

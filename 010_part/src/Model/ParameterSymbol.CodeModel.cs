@@ -12,6 +12,9 @@ namespace ڄ
         /// <summary>The declared type once resolved (the same as Type).</summary>
         public TypeReference ResolvedType { get { return Type; } }
 
+        /// <summary>The declared type (the same as Type), as the property readers name it.</summary>
+        public TypeReference ValueType { get { return Type; } }
+
         public bool HasDefault { get { return DefaultValue != null; } }
     }
 }
