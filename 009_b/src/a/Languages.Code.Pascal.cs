@@ -63,8 +63,8 @@ namespace a
           CompleteWhileStatement(context, items);
           return true;
         case TokenKind.With:
-        case TokenKind.Value107:
-        case TokenKind.Value108:
+        case TokenKind.Locking:
+        case TokenKind.Using:
           CompleteWithStatement(context, items);
           return true;
         case TokenKind.Value73:
@@ -292,7 +292,7 @@ namespace a
           {
             if (previous.Token.Kind == TokenKind.In)
               items.Add(new CompletionItem2(Operator.Keyword, "index", ""), false);
-            else if (previous.Token.Kind == TokenKind.Value18)
+            else if (previous.Token.Kind == TokenKind.Assign)
             {
               items.Add(new CompletionItem2(Operator.Keyword, "to", ""), false);
               items.Add(new CompletionItem2(Operator.Keyword, "downto", ""), false);
@@ -326,7 +326,7 @@ namespace a
         {
           TokenKind kind = previous.Token.Kind;
           // These three kinds are the same ones that CompleteStatement routes to this method.
-          isOpening = kind == TokenKind.With || kind == TokenKind.Value107 || kind == TokenKind.Value108;
+          isOpening = kind == TokenKind.With || kind == TokenKind.Locking || kind == TokenKind.Using;
         }
         if (isOpening)
         {

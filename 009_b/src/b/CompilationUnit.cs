@@ -169,7 +169,7 @@ namespace b {
                         // type signature, then ':'.
                         StringBuilder signature=new StringBuilder(BuildParameterSignature(indexer, provider));
                         signature.Append('@');
-                        signature.Append(indexer.ReturnType.GetSignature(provider));
+                        signature.Append(indexer.ReturnType.GetKey(provider));
                         signature.Append(':');
                         IReturnReference returnReference=null;
                         BranoMex.Prirara.CodeModel.MethodHeaderTypes flags=new BranoMex.Prirara.CodeModel.MethodHeaderTypes(new ulong[] { 24ul });
@@ -244,7 +244,7 @@ namespace b {
         private static string BuildParameterSignature(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
             StringBuilder signature=new StringBuilder();
             for (int index=0; index<indexer.ParameterCount; index++) {
-                signature.Append(indexer.GetParameter(index).GetSignature(provider));
+                signature.Append(indexer.GetParameter(index).GetKey(provider));
             }
             return signature.ToString();
         }
@@ -271,7 +271,7 @@ namespace b {
         /// </summary>
         private static bool MatchesField(FieldNode field, string name, IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
             for (int index=0; index<field.NameCount; index++) {
-                if (field[index].LowerText==name && field.FieldType.IsEqual((SyntaxNode)indexer.ReturnType, provider)) return true;
+                if (field.GetName(index)!=null && field.GetName(index).LowerText==name && field.FieldType.IsEqual((SyntaxNode)indexer.ReturnType, provider)) return true;
             }
             return false;
         }

@@ -38,6 +38,12 @@ namespace b
         /// <summary>How many names the declaration has; they are its first children.</summary>
         public int NameCount { get; protected set; }
 
+        /// <summary>The name at the given place among the first NameCount children.</summary>
+        public QualifiedName GetName(int index)
+        {
+            return this[index] as QualifiedName;
+        }
+
         /// <summary>
         /// The entries that declaring the member inserts: the member itself first, then what it
         /// needs beside it (a property's getter and setter).

@@ -125,17 +125,17 @@ namespace b
           continue;
 
         // Rejects a candidate when one side has parameters and the other has none.
-        if (header.GenericParams == null != (((ڄ.MethodSignature)m).ParameterCount == 0))
+        if (header.GenericParams == null != (m.ParameterCount == 0))
           continue;
 
         if (header.GenericParams != null)
         {
-          if (((ڄ.MethodSignature)m).ParameterCount != header.GenericParams.GetCount()) continue;
+          if (m.ParameterCount != header.GenericParams.GetCount()) continue;
 
-          for (int k = 0; k < ((ڄ.MethodSignature)m).ParameterCount; k++)
+          for (int k = 0; k < m.ParameterCount; k++)
           {
             // Types are resolved against this global type; any mismatch discards the candidate.
-            if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.GenericParams.GetItem(k).Type), ((ڄ.MethodSignature)m).GetParameter(k).Type, true)) { m = null; break; }
+            if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.GenericParams.GetItem(k).TypeSpec), m.GetParameter(k).Type, true)) { m = null; break; }
           }
 
           if (m == null)
@@ -144,9 +144,9 @@ namespace b
 
         // Return types are compared only when either side declares one, so two procedures match
         // without a check.
-        if (header.ReturnType != null || ((ڄ.MethodSignature)m).Result.Type != null)
+        if (header.ReturnType != null || m.Result.Type != null)
         {
-          if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.ReturnType), ((ڄ.MethodSignature)m).Result.Type, true))
+          if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.ReturnType), m.Result.Type, true))
             continue;
         }
 

@@ -195,7 +195,7 @@ namespace b
         QualifiedName name;
         // In expression-only contexts any token is accepted as the loop variable name, which
         // matches how Designator treats names in that context.
-        if( Parser.CurrentKind() == Tokens.TokenKind.ContextKeyword || Parser.CurrentKind() == Tokens.TokenKind.Identifier || Parser.Context.IsExpressionOnly )
+        if( Parser.CurrentKind() == Tokens.TokenKind.ContextKeyword || Parser.CurrentKind() == Tokens.TokenKind.Identifier || Parser.IsExpressionOnly )
         {
           name = new QualifiedName( Parser, QualifiedNameMode.Default );
           Consume( name );
@@ -701,7 +701,7 @@ namespace b
       isEmpty = false;
       // In expression-only contexts no keyword statements are recognised. Every input is parsed as
       // an expression statement.
-      if( Parser.Context.IsExpressionOnly )
+      if( Parser.IsExpressionOnly )
         ParseExpressionStatement();
       else
       {
@@ -1095,6 +1095,8 @@ namespace b
     {
       DesignatorState state = DesignatorState.Atom;
       SyntaxNode node = null;
+      // The atom's place in the chain: 0 for the first one, one more after each ".", ":" or "..".
+      int level = 0;
       while( true )
       {
         int position;
@@ -1137,14 +1139,16 @@ namespace b
                 if( Parser.CurrentKind() == Tokens.TokenKind.Dot )                
                     Consume( new MemberAccessNode( Parser, Parser.Context ) );
                 else return;
+            level++;
             state = DesignatorState.Atom;
 
             break;
           case DesignatorState.Atom:
             parsed = false;
-            // Literals are recognised only at nesting Level 0. At deeper levels only name tokens
-            // can start an atom, and anything else is reported as a missing expression.
-            if( Level == 0 )
+            // Literals are recognised only as the first atom (level 0), as in "'abc'.Length". After
+            // a dot only name tokens can start an atom, and anything else is reported as a missing
+            // expression.
+            if( level == 0 )
             {
               token = Parser.CurrentKind();
               isString = token == Tokens.TokenKind.StringLiteral || token == Tokens.TokenKind.CharLiteral;
@@ -1160,7 +1164,7 @@ namespace b
             }
             else
             {
-              if( Level == 0 )
+              if( level == 0 )
               {
                 token = Parser.CurrentKind();
                 isConstant = token == Tokens.TokenKind.IntegerLiteral || token == Tokens.TokenKind.HexLiteral
@@ -1179,7 +1183,7 @@ namespace b
               }
               else
               {
-                if( Parser.Context.IsExpressionOnly )
+                if( Parser.IsExpressionOnly )
                   isName = true;
                 else
                 {

@@ -42,6 +42,16 @@ namespace b
         /// Count of type Integer with read and write, this yields three entries: Count, the getter,
         /// and SetCount.
         /// </summary>
+        /// <summary>
+        /// The declared type as a signature name: the resolved type's normalized name, the text as
+        /// written when it does not resolve.
+        /// </summary>
+        private string ReturnTypeKey(a.CodeCompletionProvider provider)
+        {
+            IReturnReference type = m_ReturnType as IReturnReference;
+            return type == null ? "" : type.GetResolvedKey(provider);
+        }
+
         internal override Configuration.ParseOptions[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider serviceProvider)
         {
 
@@ -146,7 +156,7 @@ namespace b
 
 
                     // The viewing text concatenates parameter strings with no separator.
-                    dataForViewing.Append(p.GetString(serviceProvider));
+                    dataForViewing.Append(p.GetResolvedKey(serviceProvider));
                 }
 
                 data.Append(']');
@@ -205,7 +215,7 @@ namespace b
                         result[access].Verbosity = Configuration.Verbosity.Field;
                         result[access].DefaultVisibility = ScopeKind.Member;
                         result[access].Declaration = implemented.ToString();
-                        result[access].Signature = m_ReturnType.GetString(serviceProvider);
+                        result[access].Signature = ReturnTypeKey(serviceProvider);
 
                         break;
 
@@ -218,7 +228,7 @@ namespace b
                         result[access].Declaration = implemented.ToString();
                         result[access].Implementation = methods.ToString();
                         result[access].Signature = dataForViewing.ToString();
-                        result[access].ResultType = m_ReturnType.GetString(serviceProvider);
+                        result[access].ResultType = ReturnTypeKey(serviceProvider);
 
                         break;
                 }
@@ -226,7 +236,7 @@ namespace b
             // Set before the write branch appends the value type, so the property entry never
             // shows the "@type:" suffix.
             result[0].Signature = dataForViewing.ToString();
-            result[0].ResultType = m_ReturnType.GetString(serviceProvider);
+            result[0].ResultType = ReturnTypeKey(serviceProvider);
 
             if (hasWrite)
                 switch (writeAccess)
@@ -246,7 +256,7 @@ namespace b
                         result[assign].Implementation = methodsForViewing.ToString();
                         // This suffix is added after the getter entry has copied dataForViewing,
                         // so only the setter entry shows it.
-                        dataForViewing.AppendFormat("@{0}:", m_ReturnType.GetString(serviceProvider));
+                        dataForViewing.AppendFormat("@{0}:", ReturnTypeKey(serviceProvider));
                         result[assign].Signature = dataForViewing.ToString();
 
                         break;
@@ -333,7 +343,7 @@ namespace b
                 return;
             }
 
-            m_ReturnType = new Identifier(parser);
+            m_ReturnType = new IReturnReference(parser);
             Add(m_ReturnType);
 
             // Read must come before write; a write followed by read would not be recognized.
@@ -374,7 +384,7 @@ namespace b
                 if (m_Parameters != null)
                 {
                     foreach (Parameter parameter in m_Parameters)
-                        sb.Append(parameter.GetString(provider));
+                        sb.Append(parameter.GetResolvedKey(provider));
                 }
 
                 m_ParameterString = sb.ToString();

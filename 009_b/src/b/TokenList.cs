@@ -602,6 +602,13 @@ namespace b
       SkipTrivia(aNode);
     }
 
+    /// <summary>
+    /// Set by a caller that reads a lone expression (a watch or an evaluated expression) rather
+    /// than a source file: every statement is read as an expression and any token may start a
+    /// name. Off by default.
+    /// </summary>
+    public bool IsExpressionOnly { get; set; }
+
     public ParserState Flags
     {
       get { return mState; }

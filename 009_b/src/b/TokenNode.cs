@@ -127,6 +127,25 @@ namespace b
         {
         }
 
+        /// <summary>
+        /// The scope the keyword names: private, protected, public or assembly; None for any
+        /// other word.
+        /// </summary>
+        public ScopeKind Scope
+        {
+            get
+            {
+                switch (Token == null ? Tokens.TokenKind.Identifier : Token.Kind)
+                {
+                    case Tokens.TokenKind.Private: return ScopeKind.Private;
+                    case Tokens.TokenKind.Protected: return ScopeKind.Protected;
+                    case Tokens.TokenKind.Public: return ScopeKind.Public;
+                    case Tokens.TokenKind.Assembly: return ScopeKind.Assembly;
+                    default: return ScopeKind.None;
+                }
+            }
+        }
+
         public override MessageCode NodeType
         {
             get { return MessageCode.Modifier; }

@@ -266,12 +266,13 @@ namespace b
 			// visibility section, "end" or a semicolon. They also stop the read and write clauses
 			// from parsing the next member as their expression.
 			m_recoveryTokens = new TokenKind[]{TokenKind.Method, TokenKind.Var, TokenKind.Property, TokenKind.Function, TokenKind.Event, TokenKind.End, TokenKind.Semicolon, TokenKind.Public, TokenKind.Private, TokenKind.Protected, TokenKind.Assembly, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator};
-			AddChild(new KeywordNode(Context, Context.CurrentToken));
+			BranoMex.Prirara.TokenWrapper.TokenItem keyword = Context.CurrentToken;
+			AddChild(new KeywordNode(Context, keyword));
 			Context.NextToken(this);
 			// When the next token starts a new line, the name is built without advancing. This
 			// keeps a half-typed "property" at the end of a line from swallowing the declaration
 			// on the following line.
-			if (Context.CurrentToken.IsFirstOnLine)
+			if (Context.CurrentToken != null && keyword != null && Context.CurrentToken.StartLine > keyword.EndLine)
 			{
 				m_name = new QualifiedName(Context, QualifiedNameMode.Default);
 				AddChild(m_name);
@@ -323,7 +324,7 @@ namespace b
 				ExpectAndRecover(TokenKind.Colon);
 				return;
 			}
-			DataType = new Identifier(Context);
+			DataType = new IReturnReference(Context);
 			AddChild(DataType);
 			TokenKind kind = Context.CurrentTokenKind();
 			// The range test relies on the token kinds from Private to Protected being declared
@@ -447,6 +448,24 @@ namespace b
 		public bool IsIndexed { get { return m_isIndexed; } }
 
 		public int ParameterCount { get { return m_parameters.Count; } }
+
+		/// <summary>Whether the declaration has an index parameter list in brackets.</summary>
+		public bool HasParameters { get { return m_isIndexed; } }
+
+		/// <summary>The type after the colon.</summary>
+		public IReturnReference ReturnType { get { return DataType as IReturnReference; } }
+
+		/// <summary>The type after the colon (as ReturnType).</summary>
+		public IReturnReference Type { get { return ReturnType; } }
+
+		/// <summary>The visibility written before "read"; null when none.</summary>
+		public VisibilityNode Getter { get { return m_readVisibility; } }
+
+		/// <summary>The visibility written before "write"; null when none.</summary>
+		public VisibilityNode Setter { get { return m_writeVisibility; } }
+
+		/// <summary>The declaration's own visibility (the section it is declared in).</summary>
+		public ScopeKind Scope { get { return Visibility; } }
 
 		public override MessageCode NodeType { get { return MessageCode.Value165; } }
 	}
