@@ -74,9 +74,9 @@ namespace a
             {
                 foreach (TypeReference item in fConstraints)
                 {
-                    // The comparison is by type identity through SameType, not by reference, so
+                    // The comparison is by type identity through Compare, not by reference, so
                     // two resolutions of the same type match.
-                    if (OverloadResolver.SameType(constraint, item, false))
+                    if (OverloadResolver.Compare(constraint, item, false))
                         return true;
                 }
             }
@@ -301,7 +301,7 @@ namespace a
         public string SourceText
         {
             // Throws if the result was built without a return reference.
-            get { return fReturnType.GetSourceText(); }
+            get { return fReturnType.GetString(false); }
         }
 
         public string DefaultValue

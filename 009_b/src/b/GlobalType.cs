@@ -101,7 +101,7 @@ namespace b
       a.IMethod method = null;
       MethodList mss = new MethodList();
       // Lookup takes the normalized header name; the header must have a name.
-      GetStaticMethods(ڄ.AccessLevel.Public, ڄ.Helpers.ToUpperFast(header.Name.GetString(false)), mss);
+      GetStaticMethods(ڄ.TypeFindMethodsMask.Instances, ڄ.Helpers.ToUpperFast(header.Name.GetString(false)), mss);
       Member m;
 
       if (header.GenericArgs != null)
@@ -110,7 +110,7 @@ namespace b
         // and cleared before returning.
         document.Directives = new CompilerDirective[header.GenericArgs.Units.Count];
         for (int i = 0; i < document.Directives.Length; ++i)
-          document.Directives[i] = new GenericArgumentDirective(provider, i, header.GenericArgs.Units[i]);
+          document.Directives[i] = new ProjectGenericDeclaration(provider, i, header.GenericArgs.Units[i].Name.GetString(false));
       }
 
       for (int i = 0; i < mss.Count; ++i)
@@ -118,8 +118,8 @@ namespace b
         m = mss.GetMember(i);
         // Only the first candidate becomes owner of the directives.
         if (i == 0 && document.Directives != null)
-          foreach (GenericArgumentDirective directive in document.Directives)
-            directive.OwnerMethod = m;
+          foreach (ProjectGenericDeclaration directive in document.Directives)
+            directive.SetOwnerMethod(m);
 
         if ((header.GenericArgs != null ? header.GenericArgs.Units.Count : 0) != m.GenericParameterCount)
           continue;
@@ -135,7 +135,7 @@ namespace b
           for (int k = 0; k < m.ParameterCount; k++)
           {
             // Types are resolved against this global type; any mismatch discards the candidate.
-            if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.GenericParams.GetItem(k).TypeSpec), m.GetParameter(k).Type, true)) { m = null; break; }
+            if (!OverloadResolver.Compare(provider.ResolveType(null, this, document, header.GenericParams.GetItem(k).TypeSpec), m.GetParameter(k).Type, true)) { m = null; break; }
           }
 
           if (m == null)
@@ -146,7 +146,7 @@ namespace b
         // without a check.
         if (header.ReturnType != null || m.Result.Type != null)
         {
-          if (!OverloadResolver.SameType(provider.ResolveType(null, this, document, header.ReturnType), m.Result.Type, true))
+          if (!OverloadResolver.Compare(provider.ResolveType(null, this, document, header.ReturnType), m.Result.Type, true))
             continue;
         }
 

@@ -14,7 +14,7 @@ namespace b {
       : base(null, pf) {
       this.parNo = number;
       // Stores the name together with its upper-cased form used for lookups.
-      SetNames(name, Helper.GetUpperName(name));
+      SetNames(name, Helpers.ToUpperFast(name));
     }
     public override TypeReference GetConstraint(int constraintNr) {
       return null;
