@@ -651,10 +651,10 @@ namespace a
           }
           switch (parameter.Modifier)
           {
-            case ڄ.ᄣ._var:
+            case ڄ.ParameterMode.Var:
               builder.Append("var ");
               break;
-            case ڄ.ᄣ._out:
+            case ڄ.ParameterMode.Out:
               builder.Append("out ");
               break;
             default:

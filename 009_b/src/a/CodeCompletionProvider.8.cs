@@ -440,13 +440,13 @@ namespace a
                     {
                         switch (parameter.Modifier)
                         {
-                            case ڄ.ᄣ.ty_Variant:
+                            case ڄ.ParameterMode.Var:
                                 {
                                     sb.Append("var ");
                                     break;
                                 }
 
-                            case ڄ.ᄣ.ty_Out:
+                            case ڄ.ParameterMode.Out:
                                 {
                                     sb.Append("out ");
                                     break;

@@ -25,5 +25,47 @@ namespace a
     {
       return GetQualifiedName(context, node, searchUp);
     }
+
+    /// <summary>The same as GetExpressionText (the name at a node, searching up).</summary>
+    internal string GetNodeName(SymbolContext context, b.SyntaxNode node)
+    {
+      return GetQualifiedName(context, node);
+    }
+
+    /// <summary>The context at a position of a document (GetSymbolContext).</summary>
+    internal SymbolContext BuildContext(b.CodeDocument document, b.SourcePosition position, bool includeMembers, bool resolveTypes)
+    {
+      return GetSymbolContext(document, position, includeMembers, resolveTypes);
+    }
+
+    /// <summary>The type a type reference node names in a member's scope (ResolveType).</summary>
+    internal ڄ.TypeReference ResolveTypeNode(ڄ.MethodSymbol member, ڄ.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
+    {
+      return ResolveType(member, scope, document, node);
+    }
+
+    /// <summary>The members of a type and its ancestors that the flags ask for (GetAllMembers).</summary>
+    internal void CollectMembers(ڄ.TypeReference type, ڄ.MethodList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly)
+    {
+      GetAllMembers(type, result, flags, includeInterfaces, inheritedOnly);
+    }
+
+    /// <summary>The overloads a call's arguments can match, as parameter hints (AddMethodHints).</summary>
+    internal void CollectOverloads(ڄ.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, bool isExtension)
+    {
+      AddMethodHints(type, context, typeArgs, genericArgs, node, members, isExtension);
+    }
+
+    /// <summary>The same as CollectOverloads.</summary>
+    internal void AddOverloadHints(ڄ.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, bool isExtension)
+    {
+      AddMethodHints(type, context, typeArgs, genericArgs, node, members, isExtension);
+    }
+
+    /// <summary>The type a type reference node names in a member's scope (ResolveType).</summary>
+    internal ڄ.TypeReference ResolveTypeReference(ڄ.MethodSymbol member, ڄ.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
+    {
+      return ResolveType(member, scope, document, node);
+    }
   }
 }

@@ -3,6 +3,7 @@ namespace a {
   using ڄ;
   using System;
   using System.Collections.Generic;
+  using System.Reflection;
 
   /// <summary>
   /// Synthetic type that presents a class's metaclass view: one "Instance" property, one "new"
