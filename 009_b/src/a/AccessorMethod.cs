@@ -105,7 +105,7 @@ namespace a
             }
         }
 
-        public IParameter Result
+        public override IParameter Result
         {
             get
             {
@@ -177,7 +177,7 @@ namespace a
             return false;
         }
 
-        public IParameter GetParameter(int index)
+        public override IParameter GetParameter(int index)
         {
             if (fParameters != null)
             {

@@ -63,7 +63,7 @@ namespace a {
     /// <summary>
     /// Returns the wrapper, not the original parameter; an out-of-range index throws.
     /// </summary>
-    public ڄ.ParameterSymbol GetParameter(int index) {
+    public override ڄ.ParameterSymbol GetParameter(int index) {
       return this.parameters[index];
     }
 
@@ -178,6 +178,13 @@ namespace a {
       }
       set {
         this.tag = value;
+      }
+    }
+
+    // The result as the compiler's method reads it (the same as ReturnParameter).
+    public override ڄ.ParameterSymbol Result {
+      get {
+        return this.returnParameter;
       }
     }
 

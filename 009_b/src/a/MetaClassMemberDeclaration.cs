@@ -14,7 +14,7 @@ namespace a {
     private TypeReference dummyMetaClass;
     private object tag;
 
-    public IParameter Result {
+    public override IParameter Result {
       // A new parameter object is built on each read, so results are not cached or compared by
       // identity.
       get { return new SimpleParameter(this, "Result", dummyMetaClass.MetaClass); }
@@ -28,7 +28,7 @@ namespace a {
     public bool CheckOutdated() {
       return false;
     }
-    public IParameter GetParameter(int parameterIndex) {
+    public override IParameter GetParameter(int parameterIndex) {
       return null;
     }
     public bool HasParamArray() {

@@ -234,6 +234,12 @@ namespace a
       get { return ReturnType; }
     }
 
+    // The result as the compiler's method reads it (the same as ReturnType).
+    public override ڄ.ParameterSymbol Result
+    {
+      get { return ReturnType; }
+    }
+
     public ڄ.ParameterSymbol ReturnType
     {
       get
@@ -466,7 +472,7 @@ namespace a
       }
     }
     
-    public ڄ.ParameterSymbol GetParameter(int parameterIndex)
+    public override ڄ.ParameterSymbol GetParameter(int parameterIndex)
     {
       EnsureParameters();
       ڄ.ParameterSymbol result = default(ڄ.ParameterSymbol);

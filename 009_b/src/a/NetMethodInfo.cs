@@ -19,7 +19,7 @@ namespace a {
     private SimpleParameter[] parameters;
     private MethodResult result;
 
-    public IParameter Result {
+    public override IParameter Result {
       get {
         // A cached result is dropped when outdated, although MethodResult as shown never reports
         // itself outdated.
@@ -62,7 +62,7 @@ namespace a {
       // The hash comes from the fixed ID "NEW", so every instance gets the same Index.
       index = ڄ.Helpers.GetStringHash(MemberID);
     }
-    public IParameter GetParameter(int parameterIndex) {
+    public override IParameter GetParameter(int parameterIndex) {
       LoadParameters();
       IParameter res = null;
       // With no parameters this returns null for any index instead of throwing; otherwise an

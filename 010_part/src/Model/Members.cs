@@ -191,7 +191,7 @@ namespace ڄ
 
         /// <summary>For an operator method: which class of operator it implements.</summary>
         public OperatorKind OperatorKind { get; set; }
-        public bool IsConstructor { get { return MethodKind == MethodKind2.Constructor || MethodKind == MethodKind2.ClassConstructor; } }
+        public bool IsConstructor { get { return Kind == MethodKind2.Constructor || Kind == MethodKind2.ClassConstructor; } }
         MemberKind SymbolOwner.Accessibility { get { return MemberKind.Method; } }
 
         /// <summary>The result; its Type is null for a procedure.</summary>
