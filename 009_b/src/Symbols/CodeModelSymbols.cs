@@ -6,14 +6,6 @@ namespace ڄ
   // The code model's symbol contracts that only the code model (009) names. Each holds the members
   // its implementing elements share; the compiler's own symbol model in this namespace lives in 010.
 
-  /// <summary>How a parameter is passed. Names the callers use; their numbers are not known.</summary>
-  public enum ParameterModifier
-  {
-    None,
-    Var,
-    Out,
-    In,
-  }
 
   /// <summary>A member's declared visibility. Names the callers use; their numbers are not known.</summary>
   public enum Visibility

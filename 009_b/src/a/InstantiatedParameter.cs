@@ -59,7 +59,7 @@ namespace a {
       }
     }
 
-    public ڄ.ParameterModifier Modifier {
+    public override ڄ.ParameterMode Modifier {
       get {
         return this.parameter.Modifier;
       }

@@ -44,7 +44,7 @@ namespace a {
       // The two true flags are passed on to the helper's type formatting unchanged.
       get { return Helper.TypeToString(ParameterType, true, true); }
     }
-    public ParameterModifier Modifier {
+    public override ParameterModifier Modifier {
       get { return ParameterModifier.None; }
     }
     public ConstantValue DefaultValue {

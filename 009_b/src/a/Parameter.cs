@@ -263,7 +263,7 @@ namespace a
             get { return TypeUtils.GetTypeName(ResolvedType); }
         }
 
-        public ParameterModifier Modifier
+        public override ParameterModifier Modifier
         {
             get { return ParameterModifier.In; }
         }

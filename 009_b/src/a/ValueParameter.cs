@@ -63,9 +63,9 @@ namespace a {
       }
     }
 
-    public ڄ.ParameterModifier Modifier {
+    public override ڄ.ParameterMode Modifier {
       get {
-        return ڄ.ParameterModifier.None;
+        return ڄ.ParameterMode.None;
       }
     }
 

@@ -484,7 +484,7 @@ namespace a
 
         public ڄ.TypeReference ParameterType { get { return _parameterType; } }
 
-        public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
+        public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
 
         public ڄ.IParameterOwner Owner { get { return _owner; } }
 
@@ -811,7 +811,7 @@ namespace a
 
         public string Text { get { return ڄ.OverloadResolver.GetTypeName(ValueType, true, true); } }
 
-        public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
+        public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
 
         public ڄ.IConstant ConstantValue { get { return null; } }
 

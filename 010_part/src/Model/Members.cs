@@ -26,6 +26,8 @@ namespace ڄ
         // transparent identifier that carries the earlier range variables
         Normal,
         Transparent,
+        // a parameter written with no modifier, as the code model (009) names it
+        None = Positional,
     }
 
     /// <summary>
@@ -159,7 +161,7 @@ namespace ڄ
 
         /// <summary>A parameter or local that may not be assigned (a const parameter, a captured read-only copy).</summary>
         public bool IsReadOnly { get; set; }
-        public ParameterMode Modifier { get; set; }
+        public virtual ParameterMode Modifier { get; set; }
 
         /// <summary>The passing mode as the parameter lists set it (the same value as Modifier).</summary>
         public ParameterMode Mode { get { return Modifier; } set { Modifier = value; } }
