@@ -75,14 +75,14 @@ namespace a {
       if (this.overrideName != null) {
         return ڄ.Helpers.ToUpperFast(this.overrideName);
       }
-      return ((ڄ.INamed)this.member).UpperName;
+      return this.member.UpperName;
     }
 
     public string ResolveDisplayName() {
       if (this.overrideName != null) {
         return this.overrideName;
       }
-      return ((ڄ.INamed)this.member).Name;
+      return this.member.Name;
     }
 
     public ڄ.CompilerDirective GetDirective(int index) {

@@ -82,7 +82,7 @@ namespace a {
     /// </summary>
     public string Documentation {
       get {
-        return ((ڄ.INamed)this.parameter).Name;
+        return this.parameter.Name;
       }
     }
 
@@ -92,15 +92,22 @@ namespace a {
       }
     }
 
+    // The wrapped parameter's name, as the compiler's parameter reads it.
+    public override string Name {
+      get {
+        return this.parameter.Name;
+      }
+    }
+
     public string UpperName {
       get {
-        return ((ڄ.INamed)this.parameter).UpperName;
+        return this.parameter.UpperName;
       }
     }
 
     public int NameHash {
       get {
-        return ((ڄ.INamed)this.parameter).NameHash;
+        return this.parameter.NameHash;
       }
     }
 

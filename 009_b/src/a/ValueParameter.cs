@@ -111,6 +111,13 @@ namespace a {
       }
     }
 
+    // The name as the compiler's parameter reads it (the same as ParameterName).
+    public override string Name {
+      get {
+        return ParameterName;
+      }
+    }
+
     public string ParameterName {
       get {
         return "value";

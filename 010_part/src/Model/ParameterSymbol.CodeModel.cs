@@ -15,6 +15,12 @@ namespace ڄ
         /// <summary>The declared type (the same as Type), as the property readers name it.</summary>
         public TypeReference ValueType { get { return Type; } }
 
+        /// <summary>The name upper-cased, as lookups key it.</summary>
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+
+        /// <summary>The hash of the upper-case name.</summary>
+        public int NameHash { get { return Helpers.GetStringHash(UpperName); } }
+
         public bool HasDefault { get { return DefaultValue != null; } }
     }
 }
