@@ -47,9 +47,9 @@ namespace a
 							{
 								DeclarationList declarations = (method as CodeMethod).Scope.Declarations;
 
-								if (declarations?.LastItem != null)
+								if (declarations?.LastMember != null)
 								{
-									position = declarations.LastItem.GetStartPoint();
+									position = declarations.LastMember.GetStartPoint();
 
 									SourcePosition firstPosition = declarations[0].GetStartPoint();
 									// When more than one line lies between the first and last

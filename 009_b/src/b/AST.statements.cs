@@ -117,7 +117,7 @@ namespace b {
   /// A method body in a class block: header, directives, nested methods and var/const sections in
   /// any order, then optional require, ensure and begin blocks, in that fixed order.
   /// </summary>
-  public sealed class MethodImplementation : MethodNode, RoutineNode {
+  public sealed class MethodImplementation : MethodNode, RoutineNode, IMethodBody {
     private MethodHeaderNode header;
     private DeclarationList body;
     private EnsureBlock ensureSection;
@@ -273,7 +273,6 @@ namespace b {
       if (Parser.NextToken() == TokenKind.Begin) {
         body = new DeclarationList(Parser, this);
         Add(body);
-        BodyStatements = body.Statements;
       }
     }
 

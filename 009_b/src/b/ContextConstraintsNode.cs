@@ -38,7 +38,7 @@ namespace b
 
 			// Clauses are read only when the source expression parsed without errors, so a broken
 			// source leaves FirstClause null.
-			if (expression.Errors.Count == 0) {
+			if (expression.Notifications.Count == 0) {
 				QueryClause clause = null;
 				while(true) {
 					// The previous clause is kept so that each new clause can be linked to it
@@ -99,7 +99,7 @@ namespace b
 
 					// A clause with errors stays in the chain, but no further clauses are read
 					// after it.
-					if (clause.Errors.Count != 0) return;
+					if (clause.Notifications.Count != 0) return;
 				}
 			}
 		}

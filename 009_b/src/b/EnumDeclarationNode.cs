@@ -7,6 +7,7 @@ namespace b {
   /// </summary>
   public sealed class EnumDeclarationNode : NamedSymbol {
     private StringCollection values;
+    private System.Collections.Generic.List<EnumValueNode> valueNodes = new System.Collections.Generic.List<EnumValueNode>();
     private IReturnReference baseType;
     private bool isFlags;
 
@@ -75,8 +76,9 @@ namespace b {
         // A value that has no identifier adds null, which keeps Values aligned with the value
         // nodes.
         values.Add(identifier != null ? identifier.ToString() : null);
-        // Adds the value both to the children list directly and through AddChild.
-        children.Add(value);
+        // The value goes both to the list of value nodes (ValueNodes[i] names Values[i]) and
+        // to the children.
+        valueNodes.Add(value);
         AddChild(value);
       }
       if (Scanner.PeekKind() == TokenKind.Of) {
@@ -104,6 +106,10 @@ namespace b {
     }
     public StringCollection Values {
       get { return values; }
+    }
+    /// <summary>The value nodes in order; Values holds their names.</summary>
+    public System.Collections.Generic.List<EnumValueNode> ValueNodes {
+      get { return valueNodes; }
     }
     public IReturnReference BaseType {
       get { return baseType; }

@@ -217,7 +217,6 @@ namespace b {
         }
 
         public QualifiedName(TokenList parser, QualifiedNameMode mode) : base(parser, parser.Current) {
-            fIsTerminal=false;
             fParser=parser;
             fMode=mode;
             DoParse();

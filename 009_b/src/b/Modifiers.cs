@@ -547,7 +547,8 @@ namespace b {
       int pos = Parser.Position;
       // Peeks one token ahead. A colon or ":=" after it marks a named member, and anything else
       // rewinds and parses the whole member as an expression.
-      TokenType next = Parser.AdvanceAndPeek().Kind;
+      BranoMex.Prirara.TokenWrapper.TokenItem nextToken = Parser.NextSignificant();
+      TokenType next = nextToken == null ? TokenType.None : nextToken.Kind;
       if (next == TokenType.Colon || next == TokenType.Assign) {
         Parser.Position = pos;
         if (Parser.CurrentKind() == TokenType.Identifier) {

@@ -772,7 +772,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode
+	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode, IMethodBody
 	{
 		/// <summary>
 		/// Reports an extended end when the last child ends on a later line than the body, which

@@ -10,4 +10,13 @@ namespace b
 
         string GetDocumentation();
     }
+
+    /// <summary>
+    /// A method with a body (MethodImplementation, MethodDeclaration): a body that ends in an
+    /// "ensure" block stores the block on it.
+    /// </summary>
+    public interface IMethodBody
+    {
+        EnsureBlock EnsureSection { get; set; }
+    }
 }

@@ -10,6 +10,9 @@ namespace b
         private ParameterList _inner;
         private IReturnReference _element;
 
+        /// <summary>The "deprecated" written after the declaration's ";"; null when none.</summary>
+        public KeywordNode Directive { get; private set; }
+
         protected override DeclarationKind GetDeclarationType() { return DeclarationKind.Type; }
 
         public ParsedDelegateType(TokenList aParser, AttributeSectionCollection aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, ParameterList aGenericParameters)
@@ -135,8 +138,8 @@ namespace b
             // Deprecated is only recognised after the semicolon.
             if (Scanner.CurrentKind() == Tokens.TokenKind.Deprecated)
             {
-                Directive = new DirectiveNode(Scanner);
-                AddChild(Directive);
+                Directive = new KeywordNode(Scanner, Scanner.Current);
+                AddToken(Directive);
             }
         }
 
@@ -1111,7 +1114,7 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
-        public b.AttributeSectionCollection Attributes { get { return _node.Scope; } }
+        public b.AttributeSectionCollection Attributes { get { return _node.Attributes; } }
 
         public b.PropertyDeclaration Source { get { return _node; } }
 

@@ -738,11 +738,11 @@ namespace b
 	public sealed class DeclarationList : SyntaxNode
 	{
 		private SyntaxNode m_lastMember;
-		private MethodImplementation m_owner;
+		private IMethodBody m_owner;
 		private SyntaxNode m_endSemicolon;
 		private SyntaxNode m_firstMember;
 
-		public DeclarationList(TokenList context, MethodImplementation owner)
+		public DeclarationList(TokenList context, IMethodBody owner)
 		{
 			Initialize(context, false);
 			m_owner = owner;

@@ -836,8 +836,6 @@ namespace b {
       /// indexes; both bounds are left out. For 5 and 9 it adds tokens 6, 7 and 8.
       /// </summary>
       public SkippedNode(TokenList tree, int startIndex, int endIndex): base(tree, tree.CurrentToken) {
-          // Skipped text is marked not significant.
-          Significant = false;
           for (int index = (startIndex + 1); index < endIndex; index++)
               AddToken(tree[index]);
           // The stream only moves to endIndex when the range is not empty or reversed, so a
