@@ -276,7 +276,7 @@ namespace b
 		protected override void DoParse()
 		{
 			Tokens.TokenKind kind = Reader.PeekKind();
-			if (kind == Tokens.TokenKind.Value170 || kind == Tokens.TokenKind.Value92 || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
+			if (kind == Tokens.TokenKind.Out || kind == Tokens.TokenKind.Params || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
 			{
 				modifier = new KeywordNode(Reader, Reader.CurrentToken);
 				Consume(modifier);
