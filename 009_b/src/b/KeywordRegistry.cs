@@ -177,6 +177,22 @@ namespace b {
         }
 
         /// <summary>
+        /// The symbol model's access level for a language scope, name for name; like
+        /// ToVisibility, unknown scopes (None included) fall back to Private.
+        /// </summary>
+        public static AccessLevel ToAccessLevel(ScopeKind scope) {
+            switch (scope) {
+                case ScopeKind.Assembly: return AccessLevel.Assembly;
+                case ScopeKind.AssemblyAndProtected: return AccessLevel.AssemblyAndProtected;
+                case ScopeKind.AssemblyOrProtected: return AccessLevel.AssemblyOrProtected;
+                case ScopeKind.Private: return AccessLevel.Private;
+                case ScopeKind.Protected: return AccessLevel.Protected;
+                case ScopeKind.Public: return AccessLevel.Public;
+                default: return AccessLevel.Private;
+            }
+        }
+
+        /// <summary>
         /// Inverse of ToVisibility, except that Visibility.None maps to ScopeKind.None, not
         /// Private. A round trip through ToVisibility therefore does not restore None. Unlisted
         /// values fall back to Private.
