@@ -162,7 +162,7 @@ namespace a {
 
     public System.ObsoleteAttribute ObsoleteInfo {
       get {
-        return ((ڄ.TypeReference)this.member).ObsoleteInfo;
+        return this.member is ڄ.IMemberElement ? ((ڄ.IMemberElement)this.member).ObsoleteInfo : null;
       }
     }
 
@@ -220,7 +220,7 @@ namespace a {
 
     public override bool IsStatic {
       get {
-        return ((ڄ.TypeReference)this.member).IsStatic;
+        return this.member.IsStatic;
       }
     }
 
@@ -262,7 +262,7 @@ namespace a {
 
     public System.ComponentModel.EditorBrowsableState BrowsableState {
       get {
-        return ((ڄ.TypeReference)this.member).BrowsableState;
+        return this.member is ڄ.IMemberElement ? ((ڄ.IMemberElement)this.member).BrowsableState : System.ComponentModel.EditorBrowsableState.Always;
       }
     }
 
@@ -310,7 +310,7 @@ namespace a {
     /// </summary>
     public override bool IsHidden {
       get {
-        return ((ڄ.TypeReference)this.member).IsStatic;
+        return this.member.IsStatic;
       }
     }
 

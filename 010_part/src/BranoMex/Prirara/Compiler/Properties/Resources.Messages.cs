@@ -994,10 +994,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString("msgCMErrBaseAspectsNotLoaded", resourceCulture);
             }
         }
-        public static string ErrQueryMethodNotFound {
-            get {
-                return ResourceManagerInstance.GetString("msgCMErrQueryMethodNotFound", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string ErrQueryMethodNotFound(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMErrQueryMethodNotFound", resourceCulture), arg0);
         }
         public static string ExpressionExpected {
             get {
@@ -1079,15 +1078,13 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString(CompilerMessageKeys.EcgInternalError, resourceCulture);
             }
         }
-        public static string IsNotAClassMember {
-            get {
-                return ResourceManagerInstance.GetString("msgCMIsNotAClassMember", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string IsNotAClassMember(object arg0, object arg1) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMIsNotAClassMember", resourceCulture), arg0, arg1);
         }
-        public static string IsNotAMember {
-            get {
-                return ResourceManagerInstance.GetString("msgCMIsNotAMember", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string IsNotAMember(object arg0, object arg1) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMIsNotAMember", resourceCulture), arg0, arg1);
         }
         public static string LengthHint {
             get {
@@ -1114,10 +1111,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString("msgCMLowValueHint", resourceCulture);
             }
         }
-        public static string MemberHasNoType {
-            get {
-                return ResourceManagerInstance.GetString("msgCMMemberHasNoType", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string MemberHasNoType(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMMemberHasNoType", resourceCulture), arg0);
         }
         public static string MissingCaseLabels {
             get {
@@ -1138,10 +1134,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
         public static string NoMatchingOverload(object arg0) {
             return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMNoMatchingOverload", resourceCulture), arg0);
         }
-        public static string NoOverloadMatches {
-            get {
-                return ResourceManagerInstance.GetString("msgCMNoOverloadMatches", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string NoOverloadMatches(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMNoOverloadMatches", resourceCulture), arg0);
         }
         public static string NullPascalName {
             get {
@@ -1178,10 +1173,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString("msgCMOrdinalTypeName", resourceCulture);
             }
         }
-        public static string ParameterHasNoType {
-            get {
-                return ResourceManagerInstance.GetString("msgCMParameterHasNoType", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string ParameterHasNoType(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMParameterHasNoType", resourceCulture), arg0);
         }
         public static string ResultHasNoType {
             get {
@@ -1227,10 +1221,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
         public static string UnknownIdentifier(object arg0) {
             return string.Format(resourceCulture, ResourceManagerInstance.GetString(CompilerMessageKeys.MsgCMUnknownIdentifier, resourceCulture), arg0);
         }
-        public static string UnknownNestedType {
-            get {
-                return ResourceManagerInstance.GetString("msgCMUnknownNestedType", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string UnknownNestedType(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMUnknownNestedType", resourceCulture), arg0);
         }
         public static string UnquoteHint {
             get {
@@ -1257,10 +1250,9 @@ namespace BranoMex.Prirara.Compiler.Properties {
                 return ResourceManagerInstance.GetString("msgCMValueOrDefaultHint", resourceCulture);
             }
         }
-        public static string VariableHasNoType {
-            get {
-                return ResourceManagerInstance.GetString("msgCMVariableHasNoType", resourceCulture);
-            }
+        /// <summary>The code model's message, with its parts filled in.</summary>
+        public static string VariableHasNoType(object arg0) {
+            return string.Format(resourceCulture, ResourceManagerInstance.GetString("msgCMVariableHasNoType", resourceCulture), arg0);
         }
     }
 }
