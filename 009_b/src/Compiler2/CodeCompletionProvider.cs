@@ -281,7 +281,7 @@ namespace a
 					context.CurrentLink = context.CurrentLink.Next;
 				}
 				context.ParameterHints = new b.CustomAttributeCollection();
-				ResolutionContext(context);
+				ResolveContext(context);
 				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == b.MessageCode.AttributeArguments)
 				{
 					// The attribute type is looked up first by its written name and then with
@@ -599,7 +599,7 @@ namespace a
 				{
 					return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
 				}
-				ResolutionContext(context);
+				ResolveContext(context);
 				context.CurrentLink = context.FirstLink;
 				current = context.CurrentLink.Node;
 				// Looks for the nearest enclosing Value173 or Value129 node. Reaching Value169,

@@ -267,19 +267,19 @@ namespace a
                 ڄ.ArgumentList arguments = new ڄ.ArgumentList();
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new TypedValue(leftType);
+                    arguments.Add().Value = new TypedValue(leftType);
                 }
                 else
                 {
-                    arguments.ݯ().ո = left;
+                    arguments.Add().Value = left;
                 }
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new TypedValue(rightType);
+                    arguments.Add().Value = new TypedValue(rightType);
                 }
                 else
                 {
-                    arguments.ݯ().ո = right;
+                    arguments.Add().Value = right;
                 }
                 ڄ.MethodList operators = new ڄ.MethodList();
                 if ((leftType != null) && (rightType != null))
@@ -591,7 +591,7 @@ namespace a
             for (int i = 0; i < method.䌦.ᆗ.Count; i++)
             {
                 locals[i] = new LocalVariable(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
-                context.䊺.Add(locals[i]);
+                context.Locals.Add(locals[i]);
             }
             b.SyntaxNode node = null;
             if (method.䌦.ᆗ.Count > 0)
@@ -609,7 +609,7 @@ namespace a
                 this.䀬(context, method.䌦.ᅳ, false);
                 for (int j = locals.Length - 1; j >= 0; j--)
                 {
-                    context.䊺.Remove(locals[j]);
+                    context.Locals.Remove(locals[j]);
                 }
                 return false;
             }
@@ -626,7 +626,7 @@ namespace a
             this.䀬(context, method.䌦.ᅳ, false);
             for (int k = locals.Length - 1; k >= 0; k--)
             {
-                context.䊺.Remove(locals[k]);
+                context.Locals.Remove(locals[k]);
             }
             return flag;
         }
