@@ -69,7 +69,7 @@ namespace a {
       }
       for (int x = 0; x < fk.Count; x++) {
         Member cinfo = fk[x];
-        info = new MemberEntry(((INamedElement)cinfo).Name, MemberTypes.Method, ((IMemberDeclaration)cinfo).Visibility, false, (IMemberDeclaration)cinfo);
+        info = new MemberEntry(cinfo.Name, MemberTypes.Method, cinfo.Visibility, false, cinfo);
         minfos[y] = info;
         y++;
       }
@@ -106,7 +106,7 @@ namespace a {
       init();
       for (int x = 0; x < fk.Count; x++) {
         Member ti = fk[x];
-        if (((INamedElement)ti).MemberID == Name) mia.Add(ti);
+        if (ti.UpperName == Name) mia.Add(ti);
       }
     }
     public override bool HasMethod(ڄ.TypeFindMethodsMask mt, string Name) {
@@ -116,7 +116,7 @@ namespace a {
       init();
       for (int x = 0; x < fk.Count; x++) {
         Member ti = fk[x];
-        if (((INamedElement)ti).MemberID == Name) return true;
+        if (ti.UpperName == Name) return true;
       }
       return false;
     }

@@ -49,7 +49,7 @@ namespace a {
         IMethod method = (IMethod)member;
         if (method.ParameterCount > 0) {
           for (int x = 0; x < method.ParameterCount; x++) {
-            list.Add(new SimpleParameter(this, ((INamedElement)method.GetParameter(x)).Name, method.GetParameter(x).ParameterType));
+            list.Add(new SimpleParameter(this, method.GetParameter(x).Name, method.GetParameter(x).ParameterType));
           }
         }
         if (list.Count > 0) parameters = list.ToArray();

@@ -21,6 +21,9 @@ namespace ڄ
         /// <summary>The hash of the upper-case name.</summary>
         public int NameHash { get { return Helpers.GetStringHash(UpperName); } }
 
+        /// <summary>How the parameter is passed (the same as Modifier).</summary>
+        public ParameterMode Direction { get { return Modifier; } }
+
         public bool HasDefault { get { return DefaultValue != null; } }
     }
 }

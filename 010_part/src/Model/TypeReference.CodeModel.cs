@@ -33,6 +33,9 @@ namespace ڄ
 
         /// <summary>The same as GetItem.</summary>
         public MethodSymbol Get(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol Item(int index) { return GetItem(index); }
     }
 
     public abstract partial class TypeReference
