@@ -118,7 +118,7 @@ namespace a {
 
     private void AddTypeAlias(String aName, String aFullName, TypeReference aLinkType) {
       // An alias is never registered over a full name that is already known.
-      if (knownTypes.ContainsKey(aFullName))
+      if (typesByName.ContainsKey(aFullName))
         return;
 
       var l_link = new TypeLinkDefinition(null, this);
@@ -522,7 +522,7 @@ namespace BranoMex.Prirara.CodeModel {
       var p = (String)apath;
 
       try {
-        Thread.Sleep(10);
+        System.Threading.Thread.Sleep(10);
 
         Monitor.Enter(this);
         try {
@@ -534,7 +534,7 @@ namespace BranoMex.Prirara.CodeModel {
         } finally {
           Monitor.Exit(this);
         }
-        Thread.Sleep(10);
+        System.Threading.Thread.Sleep(10);
       } catch {
       }
     }

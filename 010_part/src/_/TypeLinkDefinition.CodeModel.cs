@@ -3,5 +3,8 @@ namespace ڄ {
     // made over an expression is linked at once).
     public partial class TypeLinkDefinition {
         public bool IsLinked { get; set; }
+
+        /// <summary>Whether the link is a type alias (the provider's AddTypeAlias registers it under the alias's full name).</summary>
+        public bool IsAlias { get; set; }
     }
 }
