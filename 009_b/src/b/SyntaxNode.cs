@@ -28,6 +28,33 @@ namespace b
             get { return (fNodes != null ? fNodes.Count : 0); }
         }
 
+        /// <summary>The number of children (as ChildCount); this[i] reads them.</summary>
+        public int Count
+        {
+            get { return ChildCount; }
+        }
+
+        /// <summary>The children in order, read-only; empty for a leaf.</summary>
+        public System.Collections.Generic.IList<SyntaxNode> Children
+        {
+            get
+            {
+                return fNodes != null ? (System.Collections.Generic.IList<SyntaxNode>)fNodes.AsReadOnly() : new SyntaxNode[0];
+            }
+        }
+
+        /// <summary>The messages attached to the node (as Notifications); empty when it parsed cleanly.</summary>
+        public ItemsCollection Errors
+        {
+            get { return Notifications; }
+        }
+
+        /// <summary>The node's text as written, without the comments attached to it (GetString(false)).</summary>
+        public string GetSourceText()
+        {
+            return GetString(false);
+        }
+
         /// <summary>
         /// Follows the last child down to a leaf. A node without children returns its own token.
         /// </summary>
