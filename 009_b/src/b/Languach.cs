@@ -543,6 +543,11 @@ namespace b
 			if (Token is StringLiteralToken) return ((StringLiteralToken)Token).Value; else return Token.Text;
 		}
 
+		/// <summary>The literal's text (as GetValue()).</summary>
+		public string Value {
+			get { return GetValue(); }
+		}
+
 		public LiteralNode() {
 		}
 

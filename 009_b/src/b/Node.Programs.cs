@@ -1037,6 +1037,18 @@ namespace b
       }
     }
 
+    /// <summary>The declared type (as VariableType); null when none is written.</summary>
+    public IReturnReference Type
+    {
+      get { return variableType; }
+    }
+
+    /// <summary>The initial value (as Initializer); null when none is written.</summary>
+    public ParseNode Expression
+    {
+      get { return initializer; }
+    }
+
     #endregion
 
   }

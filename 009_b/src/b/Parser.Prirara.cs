@@ -874,6 +874,10 @@ namespace b
 		public RequireBlock RequireSection { get => requireSection; }
 		public System.Collections.Generic.List<VariableSection> Variables { get => variables; }
 		public System.Collections.Generic.List<Clause> Clauses { get => clauses; }
+		/// <summary>The var sections (as Variables).</summary>
+		public System.Collections.Generic.List<VariableSection> VarSections { get => variables; }
+		/// <summary>The const clauses (as Clauses).</summary>
+		public System.Collections.Generic.List<Clause> ConstSections { get => clauses; }
 		public System.Collections.Generic.List<MethodDeclaration> NestedMethods { get => nestedMethods; }
 		public override MessageCode NodeType => MessageCode.Value158;
 		public override SyntaxNode LastHiddenNode { get => lastHiddenNode; }
