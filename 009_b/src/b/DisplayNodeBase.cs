@@ -58,6 +58,9 @@ namespace b
         /// <summary>Whether the declaration is a class (static) member.</summary>
         public bool IsClassMember { get; set; }
 
+        /// <summary>Whether the member is a class (static) member (as IsClassMember).</summary>
+        public bool IsStatic { get { return IsClassMember; } }
+
         /// <summary>The ";" that ends the declaration; null while it is missing.</summary>
         public SyntaxNode Terminator { get; protected set; }
 
