@@ -26,11 +26,14 @@ namespace a
             set { fContainer = value; }
         }
 
-        /// <summary>What the type was read from (its CodeDocument); set from outside, as Container is.</summary>
-        public object Owner { get; set; }
+        /// <summary>What the type was read from (its CodeDocument): the source it was made over.</summary>
+        public object Owner
+        {
+            get { return SourceElement; }
+        }
 
         /// <summary>The document the type is declared in (Owner, when that is a CodeDocument).</summary>
-        public CodeDocument Document
+        public new CodeDocument Document
         {
             get { return Owner as CodeDocument; }
         }

@@ -43,6 +43,12 @@ namespace ڄ
         /// <summary>The resolver the type belongs to, as the code model names it (the same as Resolver).</summary>
         public OverloadResolver Provider { get { return Resolver; } }
 
+        /// <summary>
+        /// What a code-model type was read from (009 makes its types over their CodeDocument): the
+        /// same as SourceElement.
+        /// </summary>
+        public object Document { get { return SourceElement; } }
+
         /// <summary>The same as GenericParameterCount.</summary>
         public int GenericParamCount { get { return GenericParameterCount; } }
 
