@@ -5,6 +5,7 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+using ParameterExpression = Prirara.Compiler.ParameterExpression;
 
 /// <summary>
 /// Builds expressions for operations on dynamic values. Each one becomes a static
@@ -533,7 +534,7 @@ public abstract class ExpressionBuilder
       }
       else
       {
-        argumentSpecs.Add(new ArgumentSpec(currentType, source.Arguments[index].Name));
+        argumentSpecs.Add(new ArgumentSpec(currentType, source.Arguments[index].Mode));
       }
       key.Append(Helpers.GetDisplayTypeName(currentType));
     }

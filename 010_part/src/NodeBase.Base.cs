@@ -100,6 +100,9 @@ public class ExprNodeC : ElementBase2
 
   public ExpressionNode Condition { get; set; }
   public ElementBase2 ThenStatement { get; set; }
+
+  /// <summary>The same as ThenStatement, as the dynamic-call builders name it.</summary>
+  public ElementBase2 Statement { get { return ThenStatement; } set { ThenStatement = value; } }
   public ElementBase2 ElseStatement { get; set; }
 
   /// <summary>The same as Condition, as the checks name it.</summary>

@@ -19,6 +19,19 @@ namespace ڄ
     {
         /// <summary>The element type a cast gives the array's items (resolved against it).</summary>
         public TypeReference ElementType { get; set; }
+
+        public ArrayExpression()
+        {
+        }
+
+        /// <summary>An array literal of the given items (the dynamic-call builders pass the binder's arguments so).</summary>
+        public ArrayExpression(ExpressionNode[] items)
+        {
+            foreach (ExpressionNode item in items)
+            {
+                Add(item);
+            }
+        }
     }
 
     /// <summary>A wrapped receiver (x?.): Expression is the value it wraps.</summary>
