@@ -382,6 +382,8 @@ public enum OpCode : int {
   ᢤ = InvalidAttributeArgument,
   ᤝ = ParallelRequiresPFX,
   ᢥ = GenTypeMismatch,
+  // TypeResolver's name for the global members error.
+  GlobalsNotAllowed = GlobalMembersNotAllowed,
 }
 
 /// <summary>

@@ -29,6 +29,9 @@ namespace ڄ
 
         /// <summary>A delegate type (the code model's metaclass view reports itself so).</summary>
         Delegate,
+
+        /// <summary>TypeResolver's name for a plain declared type (the same as Regular).</summary>
+        Class = Regular,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
