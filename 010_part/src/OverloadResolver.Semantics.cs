@@ -16,4 +16,20 @@ public partial class OverloadResolver
 	{
 		return IsCompatibleWith(target, source, genericArguments, allowWidening);
 	}
+
+	// The resolvers' name for InstantiateGenerics (same overloads).
+	public TypeReference InstantiateType(TypeReference context, IList<TypeReference> arguments, TypeReference type)
+	{
+		return InstantiateGenerics(context, arguments, type);
+	}
+
+	public TypeReference InstantiateType(GenericInstance context, IList<TypeReference> arguments, TypeReference type)
+	{
+		return InstantiateGenerics(context, arguments, type);
+	}
+
+	public TypeReference InstantiateType(TypeReference context, TypeReference type)
+	{
+		return InstantiateGenerics(context, type);
+	}
 }
