@@ -2,6 +2,7 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+using Tokens;
 using System;
 using System.Collections.Generic;
 

@@ -384,6 +384,8 @@ public enum OpCode : int {
   ᢥ = GenTypeMismatch,
   // TypeResolver's name for the global members error.
   GlobalsNotAllowed = GlobalMembersNotAllowed,
+  // ExpressionVerifier's name (its message key).
+  EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
 }
 
 /// <summary>

@@ -93,6 +93,9 @@ namespace ڄ
         SameModule = 16,
 
         All = SameType | MetaClass | Inherited | SameAssembly | SameModule,
+
+        /// <summary>The same as All (Class.cs's BindingContext.Any; DocCommentResolver's lookups).</summary>
+        Any = All,
     }
 
     /// <summary>

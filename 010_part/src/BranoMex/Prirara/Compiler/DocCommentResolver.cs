@@ -2,6 +2,8 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+// This file's lookups name the relation they ask with MemberVisibility (the model's TypeFindMethodsMask).
+using MemberVisibility = ڄ.TypeFindMethodsMask;
 using System;
 using System.Collections.Generic;
 using System.Text;
