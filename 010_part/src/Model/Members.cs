@@ -148,12 +148,11 @@ namespace ڄ
             Type = type;
         }
 
-        protected ParameterSymbol()
-        {
-        }
+        /// <summary>The parameter's name (ParamName; SetNames sets it with the type's name as written).</summary>
+        public virtual string Name { get { return ParamName; } set { SetNames(value, TypeName); } }
 
-        public virtual string Name { get; set; }
-        public virtual TypeReference Type { get; set; }
+        /// <summary>The declared type (the same as ArgumentType).</summary>
+        public virtual TypeReference Type { get { return ArgumentType; } set { ArgumentType = value; } }
 
         /// <summary>The declared type as the validator reads it (the same as Type).</summary>
         public TypeReference ParentScope { get { return Type; } }
@@ -208,9 +207,6 @@ namespace ڄ
                 return i < 0 ? Name : Name.Substring(0, i);
             }
         }
-
-        /// <summary>Set on a conversion operator: what it converts from and to.</summary>
-        public ConversionOperator Conversion { get; set; }
 
         /// <summary>The result as the validator reads it (the same as Result).</summary>
         public ParameterSymbol ReturnValue { get { return Result; } }

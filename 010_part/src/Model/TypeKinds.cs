@@ -17,6 +17,7 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return TypeKind.GenericInstance; } }
+        public override bool HasMethodScope { get { return false; } }
         public TypeReference GenericType { get { return genericType; } }
         public List<TypeReference> TypeArguments { get { return typeArguments; } }
         public override TypeReference GenInstType { get { return genericType; } }
@@ -65,44 +66,6 @@ namespace ڄ
         }
     }
 
-    /// <summary>A generic parameter of a type or of a method.</summary>
-    public class GenericParameterSymbol : TypeReference
-    {
-        private readonly TypeReference ownerType;
-        private readonly MethodSymbol ownerMethod;
-        private readonly int parameterNo;
-        private readonly List<TypeReference> constraints = new List<TypeReference>();
-
-        public GenericParameterSymbol(object sourceElement, OverloadResolver resolver, TypeReference ownerType, MethodSymbol ownerMethod, int parameterNo)
-            : base(sourceElement, resolver)
-        {
-            this.ownerType = ownerType;
-            this.ownerMethod = ownerMethod;
-            this.parameterNo = parameterNo;
-        }
-
-        public override TypeKind Kind { get { return TypeKind.GenericParameter; } }
-        public TypeReference OwnerType { get { return ownerType; } }
-        public MethodSymbol OwnerMethod { get { return ownerMethod; } }
-        public int ParameterNo { get { return parameterNo; } }
-        public GenericVariance Variance { get; set; }
-        public bool IsReferenceConstraint { get; set; }
-
-        /// <summary>The class constraint, when one is given.</summary>
-        public TypeReference ClassConstraint { get; set; }
-
-        public override TypeReference SubType { get { return ClassConstraint; } }
-        public int ConstraintCount { get { return constraints.Count; } }
-        public TypeReference GetConstraint(int index) { return constraints[index]; }
-        public void AddConstraint(TypeReference type) { constraints.Add(type); }
-
-        public override TypeReference GenOwnerType { get { return ownerType; } }
-        public override MethodSymbol GenOwnerMethod { get { return ownerMethod; } }
-        public override int GenParameterNo { get { return parameterNo; } }
-        public override GenericVariance GenParameterVariance { get { return Variance; } }
-        public override bool HasIsReferenceConstraint { get { return IsReferenceConstraint; } }
-    }
-
     /// <summary>An ordinal subrange (Low..High) of an integer type.</summary>
     public partial class IntegerSubrangeType : TypeReference
     {
@@ -117,6 +80,7 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return TypeKind.Modified; } }
+        public override bool HasMethodScope { get { return false; } }
         public TypeReference OrdinalType { get { return ordinalType; } set { ordinalType = value; } }
         public override TypeReference SubType { get { return ordinalType; } }
         public long LowValue { get; set; }
@@ -145,6 +109,7 @@ namespace ڄ
 
         public TypeReference ElementType { get { return elementType; } }
         public override TypeReference SubType { get { return elementType; } }
+        public override bool HasMethodScope { get { return false; } }
     }
 
     public partial class ArrayType : ArrayTypeBase
@@ -178,6 +143,7 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return dimensions == 1 && lowBounds == null ? TypeKind.Array : TypeKind.MultiDimArray; } }
+        public override bool IsArray { get { return true; } }
 
         /// <summary>With bounds set, the number of bounds is the number of dimensions.</summary>
         public override int ArrayDim { get { return lowBounds != null ? lowBounds.Length : dimensions; } }
@@ -190,6 +156,8 @@ namespace ڄ
     public class UnmanagedPointer : ArrayTypeBase
     {
         public UnmanagedPointer(OverloadResolver resolver, TypeReference elementType) : base(resolver, elementType) { }
+        public UnmanagedPointer(TypeReference elementType, object sourceElement, OverloadResolver resolver) : base(sourceElement, resolver, elementType) { }
+        public override bool IsUnmanagedPtr { get { return true; } }
         public override TypeKind Kind { get { return TypeKind.Pointer; } }
         public override bool IsValueType { get { return true; } }
         public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "*"; } }
@@ -198,6 +166,7 @@ namespace ڄ
     public class ManagedPointer : ArrayTypeBase
     {
         public ManagedPointer(OverloadResolver resolver, TypeReference elementType) : base(resolver, elementType) { }
+        public ManagedPointer(object sourceElement, OverloadResolver resolver, TypeReference elementType) : base(sourceElement, resolver, elementType) { }
         public override TypeKind Kind { get { return TypeKind.ByRef; } }
         public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "&"; } }
     }
@@ -213,7 +182,11 @@ namespace ڄ
         }
 
         public override TypeKind Kind { get { return TypeKind.Modified; } }
+        public override bool HasMethodScope { get { return false; } }
         public TypeReference ModifierType { get; set; }
+
+        /// <summary>A modifier that only marks the type nullable; assignability looks through it (TypeReference.IsAssignable).</summary>
+        public bool IsNullableModifier { get; set; }
         public override TypeReference SubType { get { return actualType; } }
         public override TypeReference ModModifierType { get { return ModifierType; } }
         public override TypeReference ModActualType { get { return actualType; } }
