@@ -5,9 +5,9 @@ namespace a {
   /// Wraps a method of a generic type so that its parameter and return types are instantiated for
   /// declaringType; every other query is passed through to the wrapped member.
   /// </summary>
-  class InstantiatedMember : ICodeElement, ISourceElement, ڄ.Member {
+  class InstantiatedMember : ڄ.MethodSymbol, ICodeElement, ISourceElement {
     private ڄ.TypeReference declaringType;
-    private ڄ.Member member;
+    private ڄ.MethodSymbol member;
     private string overrideName;
     private InstantiatedParameter[] parameters;
     private InstantiatedParameter returnParameter;
@@ -15,15 +15,15 @@ namespace a {
     private object tag;
 
     public bool IsOperator() {
-      return this.Kind == ڄ.MemberKind.Operator;
+      return this.Kind == ڄ.MethodKind2.Operator;
     }
 
     public bool IsDestructor() {
-      return this.Kind == ڄ.MemberKind.Destructor;
+      return this.Kind == ڄ.MethodKind2.Finalizer;
     }
 
     public bool IsConstructor() {
-      return this.Kind == ڄ.MemberKind.Constructor;
+      return this.Kind == ڄ.MethodKind2.Constructor;
     }
 
     public bool IsSymbolDefined(string name) {
@@ -42,7 +42,7 @@ namespace a {
     /// baseMember must implement IMethod; the casts throw otherwise. Parameters are wrapped once
     /// here, in the same order.
     /// </summary>
-    public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.Member baseMember) {
+    public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.MethodSymbol baseMember) {
       this.declaringType = ownerType;
       this.member = baseMember;
       this.returnParameter = new InstantiatedParameter(this.declaringType, ((IMethod)this.member).ReturnParameter);
@@ -63,7 +63,7 @@ namespace a {
     /// <summary>
     /// Returns the wrapper, not the original parameter; an out-of-range index throws.
     /// </summary>
-    public ڄ.IParameter GetParameter(int index) {
+    public ڄ.ParameterSymbol GetParameter(int index) {
       return this.parameters[index];
     }
 
@@ -117,7 +117,7 @@ namespace a {
       }
     }
 
-    public bool HasBody {
+    public override bool HasBody {
       get {
         return this.member.HasBody;
       }
@@ -166,7 +166,7 @@ namespace a {
       }
     }
 
-    public string Signature {
+    public override string Signature {
       get {
         return this.member.Signature;
       }
@@ -181,61 +181,61 @@ namespace a {
       }
     }
 
-    public ڄ.IParameter ReturnParameter {
+    public ڄ.ParameterSymbol ReturnParameter {
       get {
         return this.returnParameter;
       }
     }
 
-    public int ParameterCount {
+    public override int ParameterCount {
       get {
         return ((IMethod)this.member).ParameterCount;
       }
     }
 
-    public ڄ.MemberKind Kind {
+    public override ڄ.MethodKind2 Kind {
       get {
         return this.member.Kind;
       }
     }
 
-    public bool IsReadOnly {
+    public override bool IsReadOnly {
       get {
         return this.member.IsReadOnly;
       }
     }
 
-    public bool IsWritable {
+    public override bool IsWritable {
       get {
         return this.member.IsWritable;
       }
     }
 
-    public bool IsStatic {
+    public override bool IsStatic {
       get {
         return ((ڄ.TypeReference)this.member).IsStatic;
       }
     }
 
-    public bool IsPrivate {
+    public override bool IsPrivate {
       get {
         return this.member.IsPrivate;
       }
     }
 
-    public bool IsPublic {
+    public override bool IsPublic {
       get {
         return this.member.IsPublic;
       }
     }
 
-    public bool IsSealed {
+    public override bool IsSealed {
       get {
         return this.member.IsSealed;
       }
     }
 
-    public ڄ.TypeReference DeclaringType {
+    public override ڄ.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
@@ -247,7 +247,7 @@ namespace a {
       }
     }
 
-    public int DirectiveCount {
+    public override int DirectiveCount {
       get {
         return this.member.DirectiveCount;
       }
@@ -259,7 +259,7 @@ namespace a {
       }
     }
 
-    public int Length {
+    public override int Length {
       get {
         return this.member.Length;
       }
@@ -268,7 +268,7 @@ namespace a {
     /// <summary>
     /// Reported as not abstract whatever the wrapped member says.
     /// </summary>
-    public bool IsAbstract {
+    public override bool IsAbstract {
       get {
         return false;
       }
@@ -301,7 +301,7 @@ namespace a {
     /// <summary>
     /// Mirrors IsStatic, so static members are hidden.
     /// </summary>
-    public bool IsHidden {
+    public override bool IsHidden {
       get {
         return ((ڄ.TypeReference)this.member).IsStatic;
       }

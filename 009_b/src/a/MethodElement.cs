@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ICodeElement, IMethod, b.IOutdatable
+  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -123,7 +123,7 @@ namespace a
       }
     }
     
-    public int ParameterCount
+    public override int ParameterCount
     {
       get
       {
@@ -139,7 +139,7 @@ namespace a
       }
     }
     
-    public ڄ.MemberKind Kind
+    public override ڄ.MethodKind2 Kind
     {
       get
       {
@@ -147,25 +147,25 @@ namespace a
         {
           case b.RoutineKind.Value1:
             {
-              return ڄ.MemberKind.Constructor;
+              return ڄ.MethodKind2.Constructor;
             }
           case b.RoutineKind.Value2:
             {
-              return ڄ.MemberKind.Finalizer;
+              return ڄ.MethodKind2.Finalizer;
             }
           case b.RoutineKind.Value6:
             {
-              return ڄ.MemberKind.Operator;
+              return ڄ.MethodKind2.Operator;
             }
           default:
             {
-              return ڄ.MemberKind.Method;
+              return ڄ.MethodKind2.Normal;
             }
         }
       }
     }
     
-    public string Name
+    public override string Name
     {
       get
       {
@@ -192,7 +192,7 @@ namespace a
       }
     }
     
-    public int GenericParameterCount
+    public override int GenericParameterCount
     {
       get
       {
@@ -229,12 +229,12 @@ namespace a
     }
     
     // The result as IMethod names it.
-    ڄ.IParameter IMethod.ReturnParameter
+    ڄ.ParameterSymbol IMethod.ReturnParameter
     {
       get { return ReturnType; }
     }
 
-    public ڄ.IParameter ReturnType
+    public ڄ.ParameterSymbol ReturnType
     {
       get
       {
@@ -466,10 +466,10 @@ namespace a
       }
     }
     
-    public ڄ.IParameter GetParameter(int parameterIndex)
+    public ڄ.ParameterSymbol GetParameter(int parameterIndex)
     {
       EnsureParameters();
-      ڄ.IParameter result = default(ڄ.IParameter);
+      ڄ.ParameterSymbol result = default(ڄ.ParameterSymbol);
       if ((parameters != null))
       {
         // No bounds check: an index outside 0..ParameterCount-1 throws, but with no parameters
@@ -599,7 +599,7 @@ namespace a
       set { tag = value; }
     }
     
-    public bool IsHidden
+    public override bool IsHidden
     {
       get
       {
@@ -640,7 +640,7 @@ namespace a
       }
     }
     
-    public bool IsSpecialName
+    public override bool IsSpecialName
     {
       get
       {
@@ -676,7 +676,7 @@ namespace a
       }
     }
     
-    public ڄ.TypeReference DeclaringType
+    public override ڄ.TypeReference DeclaringType
     {
       get { return declaringType; }
     }

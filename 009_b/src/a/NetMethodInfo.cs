@@ -10,7 +10,7 @@ namespace a {
   /// Completion entry for one constructor, shown on the metaclass as "new"; name and ID are fixed
   /// and do not come from the wrapped member.
   /// </summary>
-  public class NetMethodInfo : ICodeElement, IOutdatable {
+  public class NetMethodInfo : MethodSymbol, ICodeElement, IOutdatable {
     private int index;
     private CodeCompletionProvider provider;
     private TypeReference owner;
@@ -32,7 +32,7 @@ namespace a {
     bool IOutdatable.CheckOutdated() {
       return false;
     }
-    public int ParameterCount {
+    public override int ParameterCount {
       get {
         LoadParameters();
         if (parameters == null) return 0; else return parameters.Length;
@@ -107,7 +107,7 @@ namespace a {
     public ObsoleteAttribute ObsoleteInfo {
       get { return null; }
     }
-    public string Signature {
+    public override string Signature {
       get { return null; }
     }
     public object Tag {
@@ -117,40 +117,40 @@ namespace a {
     public ڄ.MemberKind DeclarationKind {
       get { return ڄ.MemberKind.None; }
     }
-    public bool IsReadOnly {
+    public override bool IsReadOnly {
       get { return Node.HasModifier(TokenKind.Abstract) || Node.HasModifier(TokenKind.Virtual) || Node.HasModifier(TokenKind.Override); }
     }
-    public bool IsWritable {
+    public override bool IsWritable {
       get { return Node.HasModifier(TokenKind.Virtual); }
     }
-    public bool IsStatic {
+    public override bool IsStatic {
       get { return false; }
     }
-    public bool IsPrivate {
+    public override bool IsPrivate {
       get { return false; }
     }
-    public bool IsPublic {
+    public override bool IsPublic {
       get { return Node.HasModifier(TokenKind.Public); }
     }
     public bool IsOverride {
       get { return Node.HasModifier(TokenKind.Override); }
     }
-    public TypeReference DeclaringType {
+    public override TypeReference DeclaringType {
       get { return owner; }
     }
-    public AccessLevel Visibility {
+    public override AccessLevel Visibility {
       get { return AccessLevel.Public; }
     }
     public int GenericArity {
       get { return 0; }
     }
-    public int Length {
+    public override int Length {
       get { return member.Length; }
     }
     public EditorBrowsableState BrowsableState {
       get { return EditorBrowsableState.Always; }
     }
-    public bool IsAbstract {
+    public override bool IsAbstract {
       get { return false; }
     }
     public b.MethodDeclaration Scope {
@@ -159,20 +159,20 @@ namespace a {
     public int Index {
       get { return index; }
     }
-    public string Name {
+    public override string Name {
       get { return "new"; }
     }
     public string MemberID {
       get { return "NEW"; }
     }
-    public bool IsHidden {
+    public override bool IsHidden {
       // IsStatic is always false, so constructor entries are never hidden.
       get { return IsStatic; }
     }
     public Category MemberKind {
       get { return Category.Method; }
     }
-    public bool HasBody {
+    public override bool HasBody {
       get { return false; }
     }
     public TypeReference ExprType {

@@ -25,7 +25,7 @@ namespace b {
       ڄ.ExpressionInfo valueInfo = provider.InferExpressionType(context, memberNode.Expression);
       memberType = provider.GetExpressionType((ڄ.DisplayContext)null, valueInfo);
       if (memberNode.TypeNode != null) {
-        memberType = provider.ResolveTypeReference((ڄ.Member)context.Member, context.Scope, context.Document, memberNode.TypeNode);
+        memberType = provider.ResolveTypeReference((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, memberNode.TypeNode);
       }
       // Without an explicit name, the name comes from the rightmost identifier in the value, so
       // for a.b.c the member is called c.
@@ -37,10 +37,10 @@ namespace b {
         // Walks to the last child at each level and steps back over non-code nodes such as
         // whitespace, until a leaf or null is reached.
         while (true) {
-          if (current == null || current.Count <= 0) {
+          if (current == null || current.ChildCount <= 0) {
             break;
           }
-          current = current[current.Count - 1];
+          current = current[current.ChildCount - 1];
           if (!current.IsCodeNode) {
             current = current.PrevSibling(true);
           }

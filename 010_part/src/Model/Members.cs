@@ -83,9 +83,9 @@ namespace ڄ
     {
         private AttributeList attributes = new AttributeList();
 
-        public string Name { get; set; }
-        public TypeReference DeclaringType { get; set; }
-        public bool IsStatic { get; set; }
+        public virtual string Name { get; set; }
+        public virtual TypeReference DeclaringType { get; set; }
+        public virtual bool IsStatic { get; set; }
         public int AttributeCount { get { return attributes.Count; } }
         public CustomAttribute GetScope(int index) { return attributes[index]; }
         public void AddAttribute(AspectDeclaration attribute) { attributes.Add(attribute); }
@@ -147,7 +147,7 @@ namespace ڄ
         }
 
         /// <summary>The parameter's name (ParamName; SetNames sets it with the type's name as written).</summary>
-        public string Name { get { return ParamName; } set { SetNames(value, TypeName); } }
+        public virtual string Name { get { return ParamName; } set { SetNames(value, TypeName); } }
 
         /// <summary>The declared type (the same as ArgumentType).</summary>
         public virtual TypeReference Type { get { return ArgumentType; } set { ArgumentType = value; } }
@@ -194,7 +194,7 @@ namespace ڄ
         MemberKind SymbolOwner.Accessibility { get { return MemberKind.Method; } }
 
         /// <summary>The result; its Type is null for a procedure.</summary>
-        public ParameterSymbol Result { get; set; }
+        public virtual ParameterSymbol Result { get; set; }
 
         /// <summary>The name without generic or overload decoration.</summary>
         public string BaseName
@@ -224,7 +224,7 @@ namespace ڄ
             }
         }
 
-        public int GenericParameterCount { get { return genericParameters.Count; } }
+        public virtual int GenericParameterCount { get { return genericParameters.Count; } }
         public GenericParameterSymbol GetGenericParameter(int index)
         {
             return index >= 0 && index < genericParameters.Count ? genericParameters[index] : null;
