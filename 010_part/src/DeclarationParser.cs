@@ -1405,7 +1405,7 @@ internal static class DeclarationParser
                 type = context.Host.GetArgumentType(owner, initializer);
                 if (initializer.ValueKind != ValueKind.Nil && type == null)
                 {
-                    context.Host.AddDiagnostic(context.Unit, ErrorCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(owner, initializer) + "|" + Resources.COUnknownType);
+                    context.Host.AddDiagnostic(context.Unit, OpCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(owner, initializer) + "|" + Resources.COUnknownType);
                     context.Host.HasFatalError = true;
                     type = new ErrorDynamicType(context.Host);
                 }
@@ -1497,7 +1497,7 @@ internal static class DeclarationParser
             // loop, and the remaining names are not declared.
             if (type == null && !context.Unit.AllowImplicitTypes)
             {
-                context.Host.AddDiagnostic(context.Unit, ErrorCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(owner, initializer) + "|" + Resources.COUnknownType);
+                context.Host.AddDiagnostic(context.Unit, OpCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(owner, initializer) + "|" + Resources.COUnknownType);
                 context.Host.HasFatalError = true;
                 ParseHelpers.SkipOptionalBoundary(context);
                 return;
@@ -1787,7 +1787,7 @@ internal static class DeclarationParser
             // type as Boolean.
             if (type == null || type.PrimitiveCode != 1)
             {
-                context.Host.AddDiagnostic(condition.Span, ErrorCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(context.Owner, condition) + "|Boolean");
+                context.Host.AddDiagnostic(condition.Span, OpCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(context.Owner, condition) + "|Boolean");
                 return false;
             }
             // A constant condition produces a warning that gives its fixed result.
@@ -1809,7 +1809,7 @@ internal static class DeclarationParser
                 // the expected type.
                 if (type == null || type.PrimitiveCode != 13)
                 {
-                    context.Host.AddDiagnostic(condition.Span, ErrorCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(context.Owner, message) + "|String");
+                    context.Host.AddDiagnostic(condition.Span, OpCode.GenTypeMismatchAssign, context.Host.DescribeExpressionType(context.Owner, message) + "|String");
                     return false;
                 }
             }

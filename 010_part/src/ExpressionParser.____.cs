@@ -689,15 +689,15 @@ internal static class ResolutionRules {
 			// an open array literal, and its elements must be assignable to the element type.
 			if (type.IsSet <= 0) {
 				if (!type.IsArray) {
-					scope.Host.AddDiagnostic(scope.Session, ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COOpenArrayNonArrayType);
+					scope.Host.AddDiagnostic(scope.Session, OpCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COOpenArrayNonArrayType);
 					return ResolveResult.Failed;
 				}
 				if (type.ArrayDim != 1) {
-					scope.Host.AddDiagnostic(scope.Session, ErrorCode.GenTypeMismatch, "");
+					scope.Host.AddDiagnostic(scope.Session, OpCode.GenTypeMismatch, "");
 					return ResolveResult.Failed;
 				}
 				if (!scope.Host.CanPassArguments(scope.CurrentMember, (ArrayExpression)operand, type, null)) {
-					scope.Host.AddDiagnostic(scope.Session, ErrorCode.GenTypeMismatch, "");
+					scope.Host.AddDiagnostic(scope.Session, OpCode.GenTypeMismatch, "");
 					return ResolveResult.Failed;
 				}
 			}
@@ -1332,7 +1332,7 @@ internal static class ResolutionRules {
 			}
 			indexer.Add(index);
 			if (indexer.Count > type.ArrayDim) {
-				scope.Host.AddDiagnostic(indexer.Position, ErrorCode.EcgWrongNumberOfIndices, type.ArrayDim.ToString(NumberFormatInfo.InvariantInfo));
+				scope.Host.AddDiagnostic(indexer.Position, OpCode.EcgWrongNumberOfIndices, type.ArrayDim.ToString(NumberFormatInfo.InvariantInfo));
 				return ResolveResult.Failed;
 			}
 		}
@@ -1380,7 +1380,7 @@ internal static class ResolutionRules {
 		type = scope.Host.GetArgumentType(scope.CurrentMember, access.Offset);
 		// The index must have an integer type; the scaled offset is typed as Int32.
 		if (!Helpers.IsIntegerKindCode(type.TypeCode)) {
-			scope.Host.AddDiagnostic(scope.Session, ErrorCode.GenTypeMismatchAssign, scope.Host.GetExpressionTypeName(scope.CurrentMember, access.Offset) + "|Integer");
+			scope.Host.AddDiagnostic(scope.Session, OpCode.GenTypeMismatchAssign, scope.Host.GetExpressionTypeName(scope.CurrentMember, access.Offset) + "|Integer");
 			return ResolveResult.Failed;
 		}
 		offset.Type = scope.Host.Int32ValueType;

@@ -693,7 +693,7 @@ internal static class TypeParser
             {
                 if (!context.Host.EnableDynamicTypes)
                 {
-                    context.Host.AddDiagnostic(context.Unit, ErrorCode.DynamicNotEnabled, "");
+                    context.Host.AddDiagnostic(context.Unit, OpCode.DynamicNotEnabled, "");
                     context.Host.HasFatalError = true;
                 }
                 context.Unit.Tokenizer.Next();

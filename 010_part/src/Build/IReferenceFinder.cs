@@ -1,12 +1,10 @@
 namespace Build
 {
   /// <summary>
-  /// What a compiling project asks of the build that runs it (CompilerProject.Options, set by
-  /// ProjectCompiler.GenerateAssembly): the XML a doc comment's &lt;include file="..." path="..."/&gt;
-  /// stands for (DocCommentResolver). Null when the file cannot be read, "" when nothing matches.
+  /// The build's name for ڄ.ValidationOptions (what CompilerProject.Options asks of the build that
+  /// runs it); ProjectCompiler implements it.
   /// </summary>
-  public interface IReferenceFinder
+  public interface IReferenceFinder : ڄ.ValidationOptions
   {
-    string ResolveInclude(string fileName, string path);
   }
 }

@@ -758,7 +758,7 @@ namespace Build {
     }
 
     // A doc comment's include (CompilerProject.Options) is the nodes its path selects in its file.
-    string IReferenceFinder.ResolveInclude(string fileName, string path)
+    string ValidationOptions.ResolveInclude(string fileName, string path)
     {
       return SelectXmlNodes(fileName, path);
     }
@@ -1031,7 +1031,7 @@ namespace Build {
           if (!File.Exists(fReferences[i].ReferenceName))
           {
             failed = true;
-            project.AddDiagnostic(null, ErrorCode.GenReferenceNotFound, fReferences[i].ReferenceName);
+            project.AddDiagnostic(null, OpCode.GenReferenceNotFound, fReferences[i].ReferenceName);
           }
           else
           {
@@ -1043,7 +1043,7 @@ namespace Build {
             if (fReferences[i].ReferenceName.EndsWith("mscorlib.dll", StringComparison.InvariantCultureIgnoreCase))
               hasMscorlib = true;
             else if ((loadedNames[i].Flags & AssemblyNameFlags.Retargetable) != 0 && !fReferences[i].IgnoreVersion)
-              project.AddRejection(null, MessageId.EcwReferenceShouldBeIgnoreVersion, loadedNames[i].Name);
+              project.AddRejection(null, OpCode.EcwReferenceShouldBeIgnoreVersion, loadedNames[i].Name);
           }
           // Checked after each reference so a locked guard stops the build between loads. It is
           // caught as GuardViolationException, reported as aborted, and the method returns at
@@ -1052,13 +1052,13 @@ namespace Build {
         }
         catch (GuardViolationException)
         {
-          project.AddDiagnostic(null, ErrorCode.GenCompilationAborted, "");
+          project.AddDiagnostic(null, OpCode.GenCompilationAborted, "");
           return false;
         }
         catch (Exception ex)
         {
           failed = true;
-          project.AddDiagnostic(null, ErrorCode.GenCannotLoadReference, fReferences[i].ReferenceName + " " + ex.Message);
+          project.AddDiagnostic(null, OpCode.GenCannotLoadReference, fReferences[i].ReferenceName + " " + ex.Message);
         }
       }
       try
@@ -1069,7 +1069,7 @@ namespace Build {
       catch
       {
         failed = true;
-        project.AddDiagnostic(null, ErrorCode.GenCannotLoadReference, Path.Combine(fFXFrameworkFolder, "mscorlib.dll"));
+        project.AddDiagnostic(null, OpCode.GenCannotLoadReference, Path.Combine(fFXFrameworkFolder, "mscorlib.dll"));
       }
       // All references are tried before giving up, so every missing or unloadable one is reported
       // in a single build.
@@ -1096,8 +1096,8 @@ namespace Build {
       project.Context = fContext;
       project.ReportErrors = false;
       project.AllowUnsafeCode = true;
-      project.ExtendedSyntax = fProject.Options.ExtendedSyntax;
-      project.CheckOverflow = fProject.Options.CheckOverflow;
+      project.CompatibilityMode = fProject.Options.DelphiCompatibility;
+      project.CheckOverflow = fProject.Options.DelphiDivide;
       project.IsCaseSensitive = config.UseXmlDoc;
       for (int i = 0; i < fSourceFiles.Count; i++)
       {
@@ -1143,12 +1143,12 @@ namespace Build {
         }
         catch
         {
-          project.AddDiagnostic(null, ErrorCode.GenCannotOpenFile, this.GetFullPath(fProject.Options.ApplicationIcon, !Path.IsPathRooted(fProject.Options.ApplicationIcon)));
+          project.AddDiagnostic(null, OpCode.GenCannotOpenFile, this.GetFullPath(fProject.Options.ApplicationIcon, !Path.IsPathRooted(fProject.Options.ApplicationIcon)));
           return false;
         }
       }
       emitter.IsLibrary = fProject.Options.ProjectType == ProjectType.Library;
-      emitter.IsDebug = fProject.Options.ProjectType == ProjectType.Exe;
+      emitter.IsDebug = fProject.Options.ProjectType == ProjectType.WinExe;
       emitter.EmitLineInfo = config.EmitLineInfo;
       emitter.SetCompilationParameter("XmlAllMembers", config.XmlAllMembers);
       emitter.SetCompilationParameter("UnmanagedResourceFiles", ToStringArray(fUnmanagedResources));
@@ -1205,7 +1205,7 @@ namespace Build {
       catch
       {
         global::ErrorMessage versionError = new global::ErrorMessage();
-        versionError.ErrorCode = ErrorCode.GenCustomError;
+        versionError.ErrorCode = OpCode.GenCustomError;
         versionError.Text = CompilerStrings.GenUnableToParseProjectVersion;
         ReportMessage(versionError);
         return false;
@@ -1217,7 +1217,7 @@ namespace Build {
       catch
       {
         global::ErrorMessage fileVersionError = new global::ErrorMessage();
-        fileVersionError.ErrorCode = ErrorCode.GenCustomError;
+        fileVersionError.ErrorCode = OpCode.GenCustomError;
         fileVersionError.Text = CompilerStrings.GenUnableToParseFileVersion;
         ReportMessage(fileVersionError);
         return false;
@@ -1541,7 +1541,7 @@ namespace Build {
             else
             {
               global::ErrorMessage internalError = new global::ErrorMessage();
-              internalError.ErrorCode = ErrorCode.GenInternalError;
+              internalError.ErrorCode = OpCode.GenInternalError;
               internalError.Text = "IECW";
               ReportMessage(internalError);
             }

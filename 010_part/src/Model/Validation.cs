@@ -25,11 +25,15 @@ namespace ڄ
     /// <summary>Raised when a validator has finished a compile (sender is the validator).</summary>
     public delegate void FinishedHandler(object sender);
 
-    /// <summary>What the validator checks beyond the language rules.</summary>
-    [System.Flags]
-    public enum ValidationOptions
+    /// <summary>
+    /// What a compiling project asks of the build that runs it (ValidatorBase.Options; ProjectCompiler
+    /// sets itself, its Build.IReferenceFinder): the XML a doc comment's &lt;include file="..."
+    /// path="..."/&gt; stands for (DocCommentResolver). Null when the file cannot be read, "" when
+    /// nothing matches.
+    /// </summary>
+    public interface ValidationOptions
     {
-        None = 0,
+        string ResolveInclude(string fileName, string path);
     }
 
     /// <summary>

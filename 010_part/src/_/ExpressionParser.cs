@@ -3,6 +3,7 @@ namespace ᅂ
   using System;
   using System.Collections.Generic;
   using ڄ;
+  using Metadata;
   using Prirara.Parsing;
 
   internal static class ExpressionParser

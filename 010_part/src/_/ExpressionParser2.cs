@@ -257,7 +257,7 @@ namespace ᅂ
                                 return node;
                             }
                         }
-                        context.Host.ReportCodedError(context.Source, ErrorCode.AssignmentExpected, "");
+                        context.Host.ReportCodedError(context.Source, OpCode.AssignmentExpected, "");
                         return null;
                     }
                     context.Source.Tokenizer.Next();
@@ -425,7 +425,7 @@ namespace ᅂ
                 // The mismatch text is the described type and Boolean, separated by '|'.
                 if (type == null || type.TypeCode != 1)
                 {
-                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
+                    context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
                     context.Host.HasErrors = true;
                 }
             }
@@ -559,7 +559,7 @@ namespace ᅂ
             {
                 if (type == null || type.TypeCode != 1)
                 {
-                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, condition) + "|Boolean");
+                    context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, condition) + "|Boolean");
                     context.Host.HasErrors = true;
                 }
             }
@@ -1175,7 +1175,7 @@ namespace ᅂ
                     }
                     // If the value is neither an element nor a sequence, a mismatch is reported,
                     // but Yielded is still set.
-                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, value) + "|" + Helpers.GetDisplayTypeName(elementType));
+                    context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, value) + "|" + Helpers.GetDisplayTypeName(elementType));
                     context.Host.HasErrors = true;
                 }
                 node.Yielded = value;
@@ -1309,7 +1309,7 @@ namespace ᅂ
             {
                 if (type == null || type.TypeCode != 1)
                 {
-                    context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
+                    context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, node.Value) + "|Boolean");
                     context.Host.HasErrors = true;
                 }
             }
@@ -1510,7 +1510,7 @@ namespace ᅂ
                         item.Type = context.Host.UnknownType;
                         if (!failed)
                         {
-                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, item.Value) + "|<any value>");
+                            context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, item.Value) + "|<any value>");
                         }
                         failed = true;
                     }
@@ -1663,7 +1663,7 @@ namespace ᅂ
                         }
                         if (context.Host.GetArgumentType(context.Member, condition) != context.Host.CharType)
                         {
-                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, context.Host.DescribeType(context.Member, condition) + "|Boolean");
+                            context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, condition) + "|Boolean");
                             return null;
                         }
                     }
@@ -1763,7 +1763,7 @@ namespace ᅂ
         {
             if (elementType == null)
             {
-                context.Host.ReportCodedError(context.Source, ErrorCode.NotEnumerable, "");
+                context.Host.ReportCodedError(context.Source, OpCode.NotEnumerable, "");
                 ParseHelpers.SkipToMemberBoundary(context);
                 return false;
             }
@@ -1796,7 +1796,7 @@ namespace ᅂ
                 context.Host.HasErrors = true;
                 return true;
             }
-            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(elementType) + "|IEnumerable/IEnumerable<T>");
+            context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, Helpers.GetDisplayTypeName(elementType) + "|IEnumerable/IEnumerable<T>");
             ParseHelpers.SkipToMemberBoundary(context);
             return false;
         }
@@ -2060,7 +2060,7 @@ namespace ᅂ
                     loop.Comments = context.Source.Tokenizer.TakeComments();
                     if (context.Source.Tokenizer.Token != TokenKind.Assign)
                     {
-                        context.Host.ReportCodedError(context.Source, ErrorCode.AssignmentExpected, "");
+                        context.Host.ReportCodedError(context.Source, OpCode.AssignmentExpected, "");
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
@@ -2084,7 +2084,7 @@ namespace ᅂ
                     {
                         if (counterType == null)
                         {
-                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, "Integer|" + context.Host.DescribeType(context.Member, variableExpression));
+                            context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, "Integer|" + context.Host.DescribeType(context.Member, variableExpression));
                             ParseHelpers.SkipToMemberBoundary(context);
                             return null;
                         }
@@ -2108,7 +2108,7 @@ namespace ᅂ
                             case 203:
                                 break;
                             default:
-                                context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, "Integer|" + context.Host.DescribeType(context.Member, variableExpression));
+                                context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, "Integer|" + context.Host.DescribeType(context.Member, variableExpression));
                                 ParseHelpers.SkipToMemberBoundary(context);
                                 return null;
                         }
@@ -2159,7 +2159,7 @@ namespace ᅂ
                     {
                         if (!((ConstantNode)step).Value.IsIntegral)
                         {
-                            context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(((ConstantNode)step).Value.Type) + "|Integer");
+                            context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, Helpers.GetDisplayTypeName(((ConstantNode)step).Value.Type) + "|Integer");
                             context.Host.HasErrors = true;
                         }
                         else
@@ -2181,7 +2181,7 @@ namespace ᅂ
                         {
                             if (stepType == null || !Helpers.IsIntegerKindCode(stepType.TypeCode))
                             {
-                                context.Host.ReportCodedError(context.Source, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(stepType) + "|Integer");
+                                context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, Helpers.GetDisplayTypeName(stepType) + "|Integer");
                                 context.Host.HasErrors = true;
                             }
                         }

@@ -174,7 +174,7 @@ namespace ᅂ {
         }
         return true;
       } catch (GuardViolationException) {
-        context.Host.AddDiagnostic(null, ErrorCode.GuardViolation, "");
+        context.Host.AddDiagnostic(null, OpCode.GuardViolation, "");
         return false;
       } catch (Exception ex) {
         // Once the message limit is reached, parsing stops silently rather than adding another
@@ -183,9 +183,9 @@ namespace ᅂ {
           return false;
         }
         if (FeatureFlags.Enabled) {
-          context.Host.AddDiagnostic(context.Unit, ErrorCode.InternalError, ex.ToString());
+          context.Host.AddDiagnostic(context.Unit, OpCode.InternalError, ex.ToString());
         } else {
-          context.Host.AddDiagnostic(context.Unit, ErrorCode.InternalError, "IECP");
+          context.Host.AddDiagnostic(context.Unit, OpCode.InternalError, "IECP");
         }
         return false;
       }
@@ -370,16 +370,16 @@ namespace ᅂ {
         }
         return true;
       } catch (GuardViolationException) {
-        context.Host.AddDiagnostic(null, ErrorCode.GuardViolation, "");
+        context.Host.AddDiagnostic(null, OpCode.GuardViolation, "");
         return false;
       } catch (Exception ex) {
         if (ex is CompilerProject.TooManyMessagesException) {
           return false;
         }
         if (FeatureFlags.Enabled) {
-          context.Host.AddDiagnostic(context.Unit, ErrorCode.InternalError, ex.ToString());
+          context.Host.AddDiagnostic(context.Unit, OpCode.InternalError, ex.ToString());
         } else {
-          context.Host.AddDiagnostic(context.Unit, ErrorCode.InternalError, "IECI");
+          context.Host.AddDiagnostic(context.Unit, OpCode.InternalError, "IECI");
         }
         return false;
       }

@@ -180,14 +180,14 @@ namespace ᅂ
         ڄ.TypeReference nullableType = context.Host.GetArgumentType(context.CurrentMember, operand);
         if (nullableType == null || !nullableType.IsNullable && (nullableType.Kind != ڄ.TypeKind.GenericInstance || !ڄ.OverloadResolver.IsSameType(nullableType.GenInstType, context.Host.NullableTypeMarker, false)))
         {
-          context.Host.AddDiagnostic(operand, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(nullableType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          context.Host.AddDiagnostic(operand, OpCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(nullableType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
           return ڄ.ResolveResult.Failed;
         }
         // The cast to NullableType assumes the check above succeeded through IsNullable. The
         // optional default must be assignable to the nullable's single type argument.
         if (defaultValue != null && !context.Host.IsAssignable(((ڄ.NullableType)nullableType).GenericParameters[0], context.Host.GetArgumentType(context.CurrentMember, defaultValue)))
         {
-          context.Host.AddDiagnostic(defaultValue, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.CurrentMember, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType)nullableType).GenericParameters[0]));
+          context.Host.AddDiagnostic(defaultValue, OpCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.CurrentMember, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType)nullableType).GenericParameters[0]));
           return ڄ.ResolveResult.Failed;
         }
         // The closing bracket is consumed only after both type checks pass. On any failure the
@@ -252,7 +252,7 @@ namespace ᅂ
         // Value types are rejected because the expansion assigns nil to the operand.
         if (operandType == null || operandType.IsValueType)
         {
-          context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(operandType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(operandType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
           return ڄ.ResolveResult.Failed;
         }
         // The operand must be an assignable location such as a variable, since the expansion
@@ -706,12 +706,12 @@ namespace ᅂ
       // twice, so both calls must agree.
       if (context.Host.GetArgumentType(context.CurrentMember, call.Arguments[0].Value) == null || context.Host.GetArgumentType(context.CurrentMember, call.Arguments[0].Value).TypeCode != 1)
       {
-        context.Host.AddDiagnostic(call.Arguments[0].Value.Position, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[0].Value) + "|boolean");
+        context.Host.AddDiagnostic(call.Arguments[0].Value.Position, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[0].Value) + "|boolean");
         return null;
       }
       if (context.Host.GetArgumentType(context.CurrentMember, call.Arguments[1].Value) == null || context.Host.GetArgumentType(context.CurrentMember, call.Arguments[1].Value).TypeCode != 13)
       {
-        context.Host.AddDiagnostic(call.Arguments[1].Value.Position, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[1].Value) + "|string");
+        context.Host.AddDiagnostic(call.Arguments[1].Value.Position, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, call.Arguments[1].Value) + "|string");
         return null;
       }
       if (!CallBinder.ResolveExpression(context.Host, context, call.Arguments[0].Value))
@@ -883,7 +883,7 @@ namespace ᅂ
       // the same statement keep running.
       if (type == null || type.TypeCode != 1)
       {
-        context.Host.AddDiagnostic(arguments[0].Value, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, arguments[0].Value) + "|Boolean");
+        context.Host.AddDiagnostic(arguments[0].Value, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, arguments[0].Value) + "|Boolean");
         context.Host.HasFatalError = true;
       }
       ڄ.ExpressionNode trueValue = arguments[1].Value;
@@ -931,7 +931,7 @@ namespace ᅂ
         ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         if (operandType == null)
         {
-          context.Host.AddDiagnostic(operand.Position, ڄ.ErrorCode.GenTypeMismatch, "");
+          context.Host.AddDiagnostic(operand.Position, OpCode.GenTypeMismatch, "");
           return null;
         }
         ڄ.MethodList methods = new ڄ.MethodList();
@@ -948,7 +948,7 @@ namespace ᅂ
         }
         if (methods.Count == 0)
         {
-          context.Host.AddDiagnostic(operand.Position, ڄ.ErrorCode.GenTypeMismatch, "");
+          context.Host.AddDiagnostic(operand.Position, OpCode.GenTypeMismatch, "");
           return null;
         }
         ڄ.CallNode call;
@@ -1013,7 +1013,7 @@ namespace ᅂ
         type = context.Host.GetArgumentType(context.CurrentMember, amount);
         if (type == null || !ڄ.Helpers.IsIntegerKindCode(type.TypeCode))
         {
-          context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, amount) + "|Integer");
+          context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, amount) + "|Integer");
           return null;
         }
       }
@@ -1045,7 +1045,7 @@ namespace ᅂ
       }
       if (type == null || !ڄ.Helpers.IsIntegerKindCode(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
       {
-        context.Host.AddDiagnostic(context.Source, ڄ.ErrorCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, target) + "|Integer");
+        context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, target) + "|Integer");
         return null;
       }
       context.Source.Lexer.Next();

@@ -60,6 +60,9 @@ namespace BranoMex.Prirara.Project
     RunPostBuild RunPostBuildEvent { get; set; }
     bool RegisterForComInterop { get; set; }
     bool GenerateXmlDocumentation { get; set; }
+    /// <summary>The compatibility page's Delphi options: Delphi syntax (CompilerProject.CompatibilityMode) and Delphi division rules (CompilerProject.CheckOverflow).</summary>
+    bool DelphiCompatibility { get; set; }
+    bool DelphiDivide { get; set; }
   }
 
   /// <summary>

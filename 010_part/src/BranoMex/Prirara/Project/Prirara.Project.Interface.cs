@@ -104,5 +104,7 @@ namespace BranoMex.Prirara.Project
     bool RunCodeAnalysis { get; set; }
     string RemoteDebugMachine { get; set; }
     bool RemoteDebugEnabled { get; set; }
+    /// <summary>Whether the output carries line information (ModuleEmitter.EmitLineInfo).</summary>
+    bool EmitLineInfo { get; set; }
   }
 }

@@ -47,6 +47,7 @@ namespace BranoMex.Prirara.Project {
     public const string RemoteDebugMachineKey = "RemoteDebugMachine";
     public const string RemoteDebugEnabledKey = "RemoteDebugEnabled";
     public const string OptimizeKey = "Optimize";
+    public const string EmitLineInfoKey = "EmitLineInfo";
 
     private const string ConditionalsKey = "Conditionals";
     private const string FrameworkFolderKey = "FrameworkFolder";
@@ -323,6 +324,11 @@ namespace BranoMex.Prirara.Project {
     public bool GenerateMDB {
       get { return XmlValueParser.ParseBool(properties[GenerateMdbKey], GenerateMDBDefault); }
       set { properties[GenerateMdbKey] = value.ToString(); }
+    }
+
+    public bool EmitLineInfo {
+      get { return XmlValueParser.ParseBool(properties[EmitLineInfoKey], false); }
+      set { properties[EmitLineInfoKey] = value.ToString(); }
     }
 
     public bool Optimize {

@@ -328,6 +328,18 @@ namespace BranoMex.Prirara.Project
       set { properties["RegisterForComInterop"] = value.ToString(); }
     }
 
+    public bool DelphiCompatibility
+    {
+      get { return XmlValueParser.ParseBool(properties["DelphiCompatibility"], false); }
+      set { properties["DelphiCompatibility"] = value.ToString(); }
+    }
+
+    public bool DelphiDivide
+    {
+      get { return XmlValueParser.ParseBool(properties["DelphiDivide"], false); }
+      set { properties["DelphiDivide"] = value.ToString(); }
+    }
+
     public bool GenerateXmlDocumentation
     {
       get { return XmlValueParser.ParseBool(properties["GenerateXmlDocumentation"], false); }
