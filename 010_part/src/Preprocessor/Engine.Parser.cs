@@ -208,5 +208,26 @@ namespace ڄ
             else if (node is CodeModel.ElementBase2)
                 MarkStart(((CodeModel.ElementBase2)node).Position);
         }
-    }
+    
+        // The names _/ExpressionParser.cs reads the engine under (scope.ݩ.ӱ.X).
+        public TokenKind ڌ { get { return Token; } }
+        public TokenKind jnt { get { return KeywordToken; } }
+        public string ڡ { get { return Text; } }
+        public string ڞ { get { return Key; } }
+        public void ڍ() { Next(); }
+        public void ں() { SavePosition(); }
+        public void ڻ() { RestorePosition(); }
+        public TokenKind ehx() { return Peek(); }
+        public bool ehx(params TokenKind[] kinds) { return Peek(kinds); }
+        public void ehw(SourcePosition position) { MarkStart(position); }
+
+        /// <summary>Sets a place (a node's position, or the node itself) to the current token.</summary>
+        public void ehu(SourceLocation place)
+        {
+            if (place is SourcePosition)
+                MarkStart((SourcePosition)place);
+            else
+                ApplyPosition(place);
+        }
+}
 }

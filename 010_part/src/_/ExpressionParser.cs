@@ -4,6 +4,7 @@ namespace ᅂ
   using System.Collections.Generic;
   using ڄ;
   using Metadata;
+  using Tokens;
   using Prirara.Parsing;
 
   internal static class ExpressionParser
@@ -34,7 +35,7 @@ namespace ᅂ
         return null;
       }
 
-      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)22) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)24) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)21) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)19) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)20) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)53) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)55) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)83) || (scope.ݩ.ӱ.jnt == (ځ.ڂ)154))
+      while ((scope.ݩ.ӱ.ڌ == TokenKind.GreaterOrEqual) || (scope.ݩ.ӱ.ڌ == TokenKind.LessOrEqual) || (scope.ݩ.ӱ.ڌ == TokenKind.GreaterThan) || (scope.ݩ.ӱ.ڌ == TokenKind.LessThan) || (scope.ݩ.ӱ.ڌ == TokenKind.Equal) || (scope.ݩ.ӱ.ڌ == TokenKind.NotEqual) || (scope.ݩ.ӱ.ڌ == TokenKind.In) || (scope.ݩ.ӱ.ڌ == TokenKind.Not) || (scope.ݩ.ӱ.ڌ == TokenKind.Is) || (scope.ݩ.ӱ.jnt == TokenKind.Implies))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
@@ -43,16 +44,16 @@ namespace ᅂ
 
         // Token 154 is tested on the secondary kind, so it takes precedence over whatever the
         // primary kind holds.
-        var opType = scope.ݩ.ӱ.jnt == (ځ.ڂ)154 ? (ځ.ڂ)154 : scope.ݩ.ӱ.ڌ;
+        var opType = scope.ݩ.ӱ.jnt == TokenKind.Implies ? TokenKind.Implies : scope.ݩ.ӱ.ڌ;
         var optionalOpType = false;
         // This token counts as a negation prefix only when the next token is the matching
         // operator; the position is saved first so that anything else rewinds and leaves the loop,
         // leaving the token for the caller.
-        if (opType == (ځ.ڂ)55)
+        if (opType == TokenKind.Not)
         {
           scope.ݩ.ӱ.ں();
           scope.ݩ.ӱ.ڍ();
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)53)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.In)
           {
             opType = scope.ݩ.ӱ.ڌ;
             optionalOpType = true;
@@ -68,7 +69,7 @@ namespace ᅂ
 
         // The same negation token after operator 83 switches that operator to its alternative node
         // kind instead of adding a unary node.
-        if ((opType == (ځ.ڂ)83) && (scope.ݩ.ӱ.ڌ == (ځ.ڂ)55))
+        if ((opType == TokenKind.Is) && (scope.ݩ.ӱ.ڌ == TokenKind.Not))
         {
           optionalOpType = true;
           scope.ݩ.ӱ.ڍ();
@@ -79,14 +80,14 @@ namespace ᅂ
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
         // this and other nodes are excluded from this path.
-        if ((opType == (ځ.ڂ)23) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is ڄ.ArrayExpression2) && !(Result is ڄ.ThisReference))
+        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is ڄ.ArrayExpression2) && !(Result is ڄ.ThisReference))
         {
           var nc = new ڄ.ArrayExpression2();
           GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = nc;
           scope.ݩ.ӱ.ehw(nc.ด);
           // The loop runs at least once because the element list starts empty, and after that only
           // while a comma follows the last element.
-          while (scope.ݩ.ӱ.ڌ == (ځ.ڂ)11 || nc.Elements.Count == 0)
+          while (scope.ݩ.ӱ.ڌ == TokenKind.Comma || nc.Elements.Count == 0)
           {
             if (nc.Elements.Count != 0)
             {
@@ -97,14 +98,14 @@ namespace ᅂ
             // separating token follows, the element is a simple type name and is parsed at
             // additive level so the closing token is not taken as a comparison; otherwise the full
             // binary level is used. The position is always rewound before parsing.
-            if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9)
+            if (scope.ݩ.ӱ.ڌ == TokenKind.Identifier)
             {
               scope.ݩ.ӱ.ں();
               scope.ݩ.ӱ.ڍ();
-              while (scope.ݩ.ӱ.ڌ == (ځ.ڂ)12)
+              while (scope.ݩ.ӱ.ڌ == TokenKind.Dot)
               {
                 scope.ݩ.ӱ.ڍ();
-                if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)9)
+                if (scope.ݩ.ӱ.ڌ != TokenKind.Identifier)
                 {
                   break;
                 }
@@ -112,7 +113,7 @@ namespace ᅂ
                 scope.ݩ.ӱ.ڍ();
               }
 
-              if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)21) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)11))
+              if ((scope.ݩ.ӱ.ڌ == TokenKind.GreaterThan) || (scope.ݩ.ӱ.ڌ == TokenKind.Comma))
               {
                 scope.ݩ.ӱ.ڻ();
                 on2 = ParseAdditiveExpression(scope);
@@ -138,7 +139,7 @@ namespace ᅂ
 
           // A type-argument list must end with its closing token, otherwise parsing stops with a
           // fatal error.
-          if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)21)
+          if (scope.ݩ.ӱ.ڌ != TokenKind.GreaterThan)
           {
             scope.Host.ReportError(scope.ݩ, OpCode.ᢝ, "");
             scope.Host.HasFatalError = true;
@@ -149,7 +150,7 @@ namespace ᅂ
           return Result;
         }
 
-        if (opType == (ځ.ڂ)83)
+        if (opType == TokenKind.Is)
         {
           on2 = ParseNativeTypeReference(scope);
         }
@@ -171,7 +172,7 @@ namespace ᅂ
         // Operator 154 becomes a conditional node with a fixed true-valued constant in the middle,
         // built from the left and right operands; each part is resolved and bound first, except in
         // the mode that skips resolution.
-        if (opType == (ځ.ڂ)154)
+        if (opType == TokenKind.Implies)
         {
           if (!scope.ݩ.edd)
           {
@@ -221,28 +222,28 @@ namespace ᅂ
           ڄ.OperatorKind connectType;
           switch (opType)
           {
-            case (ځ.ڂ)22:
+            case TokenKind.GreaterOrEqual:
               connectType = (ڄ.OperatorKind)11;
               break;
-            case (ځ.ڂ)24:
+            case TokenKind.LessOrEqual:
               connectType = (ڄ.OperatorKind)12;
               break;
-            case (ځ.ڂ)21:
+            case TokenKind.GreaterThan:
               connectType = (ڄ.OperatorKind)13;
               break;
-            case (ځ.ڂ)23:
+            case TokenKind.LessThan:
               connectType = (ڄ.OperatorKind)14;
               break;
-            case (ځ.ڂ)19:
+            case TokenKind.Equal:
               connectType = (ڄ.OperatorKind)15;
               break;
-            case (ځ.ڂ)20:
+            case TokenKind.NotEqual:
               connectType = (ڄ.OperatorKind)16;
               break;
-            case (ځ.ڂ)53:
+            case TokenKind.In:
               connectType = (ڄ.OperatorKind)19;
               break;
-            case (ځ.ڂ)83:
+            case TokenKind.Is:
               if (optionalOpType)
               {
                 connectType = (ڄ.OperatorKind)20;
@@ -306,7 +307,7 @@ namespace ᅂ
         return null;
       }
 
-      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)25) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)26) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)57) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)72))
+      while ((scope.ݩ.ӱ.ڌ == TokenKind.Plus) || (scope.ݩ.ӱ.ڌ == TokenKind.Minus) || (scope.ݩ.ӱ.ڌ == TokenKind.Or) || (scope.ݩ.ӱ.ڌ == TokenKind.Xor))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
@@ -327,16 +328,16 @@ namespace ᅂ
         ڄ.BinaryNode newOp;
         switch (opType)
         {
-          case (ځ.ڂ)25:
+          case TokenKind.Plus:
             connectType = (ڄ.OperatorKind)0;
             break;
-          case (ځ.ڂ)26:
+          case TokenKind.Minus:
             connectType = (ڄ.OperatorKind)1;
             break;
-          case (ځ.ڂ)57:
+          case TokenKind.Or:
             connectType = (ڄ.OperatorKind)9;
             break;
-          case (ځ.ڂ)72:
+          case TokenKind.Xor:
             connectType = (ڄ.OperatorKind)10;
             break;
           default:
@@ -386,7 +387,7 @@ namespace ᅂ
         return null;
       }
 
-      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)28) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)27) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)45) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)54) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)41) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)62) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)63) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)82))
+      while ((scope.ݩ.ӱ.ڌ == TokenKind.Slash) || (scope.ݩ.ӱ.ڌ == TokenKind.Asterisk) || (scope.ݩ.ӱ.ڌ == TokenKind.Div) || (scope.ݩ.ӱ.ڌ == TokenKind.Mod) || (scope.ݩ.ӱ.ڌ == TokenKind.And) || (scope.ݩ.ӱ.ڌ == TokenKind.Shl) || (scope.ݩ.ӱ.ڌ == TokenKind.Shr) || (scope.ݩ.ӱ.ڌ == TokenKind.As))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
@@ -397,7 +398,7 @@ namespace ᅂ
         scope.ݩ.ӱ.ڍ();
         ExpressionNode on;
         // The right side of operator 82 is a type reference, not a value.
-        if (opType == (ځ.ڂ)82)
+        if (opType == TokenKind.As)
         {
           on = ParseNativeTypeReference(scope);
         }
@@ -414,28 +415,28 @@ namespace ᅂ
         ڄ.OperatorKind connectType;
         switch (opType)
         {
-          case (ځ.ڂ)27:
+          case TokenKind.Asterisk:
             connectType = (ڄ.OperatorKind)4;
             break;
-          case (ځ.ڂ)28:
+          case TokenKind.Slash:
             connectType = (ڄ.OperatorKind)2;
             break;
-          case (ځ.ڂ)41:
+          case TokenKind.And:
             connectType = (ڄ.OperatorKind)8;
             break;
-          case (ځ.ڂ)45:
+          case TokenKind.Div:
             connectType = (ڄ.OperatorKind)3;
             break;
-          case (ځ.ڂ)54:
+          case TokenKind.Mod:
             connectType = (ڄ.OperatorKind)5;
             break;
-          case (ځ.ڂ)62:
+          case TokenKind.Shl:
             connectType = (ڄ.OperatorKind)6;
             break;
-          case (ځ.ڂ)63:
+          case TokenKind.Shr:
             connectType = (ڄ.OperatorKind)7;
             break;
-          case (ځ.ڂ)82:
+          case TokenKind.As:
             connectType = (ڄ.OperatorKind)18;
             break;
           default:
@@ -461,7 +462,7 @@ namespace ᅂ
       // token switches the context to 3 before parsing goes on.
       if (scope.ᓞ == (ڄ.ContextKind)14)
       {
-        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)9)
+        if (scope.ݩ.ӱ.ڌ != TokenKind.Identifier)
         {
           scope.ᓞ = (ڄ.ContextKind)3;
         }
@@ -470,18 +471,18 @@ namespace ᅂ
       ڄ.UnaryNode newOp;
       switch (scope.ݩ.ӱ.ڌ)
       {
-        case (ځ.ڂ)9:
-        case (ځ.ڂ)39:
-        case (ځ.ڂ)51:
-        case (ځ.ڂ)58:
-        case (ځ.ڂ)76:
-        case (ځ.ڂ)103:
-        case (ځ.ڂ)112:
-        case (ځ.ڂ)113:
-        case (ځ.ڂ)117:
-        case (ځ.ڂ)118:
-        case (ځ.ڂ)143:
-        case (ځ.ڂ)175:
+        case TokenKind.Identifier:
+        case TokenKind.Typeof:
+        case TokenKind.Function:
+        case TokenKind.Procedure:
+        case TokenKind.Constructor:
+        case TokenKind.Method:
+        case TokenKind.Self:
+        case TokenKind.Await:
+        case TokenKind.String:
+        case TokenKind.Object:
+        case TokenKind.Result:
+        case TokenKind.Create:
             Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
             if (Result == null)
             {
@@ -489,15 +490,15 @@ namespace ᅂ
             }
 
             break;
-        case (ځ.ڂ)119:
+        case TokenKind.From:
             Result = CastParser.ⶮ(scope);
             break;
-        case (ځ.ڂ)109:
+        case TokenKind.Old:
             scope.ݩ.ӱ.ڍ();
             // The operand is parsed first and then turned into a per-method cached constant slot.
             Result = ResolveConstantEntry(scope, ParseUnaryExpression(scope));
             break;
-        case (ځ.ڂ)77:
+        case TokenKind.Inherited:
             scope.ݩ.ӱ.ڍ();
             Result = ParseNewExpression(scope);
             if (Result == null)
@@ -506,7 +507,7 @@ namespace ᅂ
             }
 
             break;
-        case (ځ.ڂ)16:
+        case TokenKind.OpenBracket:
             Result = null;
             if (!ParseArgumentList(scope, ref Result))
             {
@@ -514,7 +515,7 @@ namespace ᅂ
             }
 
             break;
-        case (ځ.ڂ)55:
+        case TokenKind.Not:
             scope.ݩ.ӱ.ڍ();
             Result = ParseUnaryExpression(scope);
             if (Result == null)
@@ -528,7 +529,7 @@ namespace ᅂ
             newOp.jjc = Result;
             Result = newOp;
             break;
-        case (ځ.ڂ)26:
+        case TokenKind.Minus:
             scope.ݩ.ӱ.ڍ();
             // The prefix operators 26 and 25 take a whole multiplicative operand, not just a unary
             // one.
@@ -544,7 +545,7 @@ namespace ᅂ
             newOp.jjc = Result;
             Result = newOp;
             break;
-        case (ځ.ڂ)25:
+        case TokenKind.Plus:
             scope.ݩ.ӱ.ڍ();
             Result = ParseMultiplicativeExpression(scope);
             if (Result == null)
@@ -558,12 +559,12 @@ namespace ᅂ
             newOp.jjc = Result;
             Result = newOp;
             break;
-        case (ځ.ڂ)91:
+        case TokenKind.Nil:
             scope.ݩ.ӱ.ڍ();
             Result = new ڄ.LiteralNode();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
             break;
-        case (ځ.ڂ)34:
+        case TokenKind.At:
             scope.ݩ.ӱ.ڍ();
             Result = ParseBinaryExpression(scope);
             if (Result == null)
@@ -582,7 +583,7 @@ namespace ᅂ
             }
 
             break;
-        case (ځ.ڂ)14:
+        case TokenKind.OpenParen:
             Result = null;
             switch (ResolutionRules.ParseRecordInitializer(scope, ref Result))
             {
@@ -601,7 +602,7 @@ namespace ᅂ
                   return null;
                 }
 
-                if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)15)
+                if (scope.ݩ.ӱ.ڌ != TokenKind.CloseParen)
                 {
                   scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
                   return null;
@@ -612,27 +613,27 @@ namespace ᅂ
             }
 
             break;
-        case (ځ.ڂ)31:
-        case (ځ.ڂ)32:
+        case TokenKind.StringLiteral:
+        case TokenKind.CharLiteral:
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = ParseStringLiteral(scope);
             break;
-        case (ځ.ڂ)29:
-        case (ځ.ڂ)33:
-        case (ځ.ڂ)38:
+        case TokenKind.Number:
+        case TokenKind.HexLiteral:
+        case TokenKind.CharCode:
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.ݩ.ӱ.ڞ);
             scope.ݩ.ӱ.ڍ();
             break;
-        case (ځ.ڂ)30:
+        case TokenKind.RealLiteral:
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.ݩ.ӱ.ڞ);
             scope.ݩ.ӱ.ڍ();
             break;
-        case (ځ.ڂ)97:
+        case TokenKind.New:
             scope.ݩ.ӱ.ڍ();
             Result = ParseTypeReferenceOrDelegate(scope);
             if (Result == null)
@@ -641,14 +642,14 @@ namespace ᅂ
             }
 
             break;
-        case (ځ.ڂ)95:
+        case TokenKind.True:
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.CharType);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
             break;
-        case (ځ.ڂ)96:
+        case TokenKind.False:
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
@@ -656,7 +657,7 @@ namespace ᅂ
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
             break;
         default:
-            if (((scope.ݩ.ӱ.jnt == (ځ.ڂ)171) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)56)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)174) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)171)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)177) && scope.ݩ.ӱ.ehx((ځ.ڂ)171, (ځ.ڂ)56)) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)35) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)176) && scope.ݩ.ӱ.ehx((ځ.ڂ)56, (ځ.ڂ)16)))
+            if (((scope.ݩ.ӱ.jnt == TokenKind.Async) && (scope.ݩ.ӱ.ehx() == TokenKind.Of)) || ((scope.ݩ.ӱ.jnt == TokenKind.Parallel) && (scope.ݩ.ӱ.ehx() == TokenKind.Async)) || ((scope.ݩ.ӱ.jnt == TokenKind.Future) && scope.ݩ.ӱ.ehx(TokenKind.Async, TokenKind.Of)) || (scope.ݩ.ӱ.ڌ == TokenKind.Caret) || ((scope.ݩ.ӱ.jnt == TokenKind.Array) && scope.ݩ.ӱ.ehx(TokenKind.Of, TokenKind.OpenBracket)))
             {
               Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
               if (Result == null)
@@ -679,7 +680,7 @@ namespace ᅂ
       {
         Result = ParsePostfixOperators(scope,Result);
       }
-      else if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)12) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)13))
+      else if ((scope.ݩ.ӱ.ڌ == TokenKind.Dot) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket) || (scope.ݩ.ӱ.ڌ == TokenKind.Colon))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
@@ -763,7 +764,7 @@ namespace ᅂ
       {
         Result = new ڄ.ThisReference();
         scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-        if (!scope.Host.CheckUnitFeature(scope.ݩ,(ځ.ڂ)9,OpCode.ᢾ))
+        if (!scope.Host.CheckUnitFeature(scope.ݩ,TokenKind.Identifier,OpCode.ᢾ))
         {
           return null;
         }
@@ -804,9 +805,9 @@ namespace ᅂ
 
       // An identifier or a constructor keyword calls an inherited member; the keyword forms are
       // looked up under the reserved name that starts with the NUL character.
-      if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)9) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)175) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)76))
+      if ((scope.ݩ.ӱ.ڌ == TokenKind.Identifier) || (scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor))
       {
-        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == ڄ.ValueKind.ৼ),((scope.ݩ.ӱ.ڌ == (ځ.ڂ)175) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)76) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == (ځ.ڂ)175) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)76) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
+        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == ڄ.ValueKind.ৼ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
         {
           case (ڄ.ResolveResult)2:
             return null;
@@ -889,9 +890,9 @@ namespace ᅂ
       var quoted = false;
       var lastWasString = false;
       string part;
-      while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)31) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)32))
+      while ((scope.ݩ.ӱ.ڌ == TokenKind.StringLiteral) || (scope.ݩ.ӱ.ڌ == TokenKind.CharLiteral))
       {
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)31)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.StringLiteral)
         {
           if (lastWasString)
           {
@@ -915,7 +916,7 @@ namespace ᅂ
 
           text += part;
           scope.ݩ.ӱ.ڍ();
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)31)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.StringLiteral)
           {
             text += "'";
           }
@@ -997,7 +998,7 @@ namespace ᅂ
       scope.ݩ.ӱ.ڍ();
       result = new ڄ.ArrayExpression();
       scope.ݩ.ӱ.ehu((ڄ.SourceLocation)result.ด);
-      if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)17)
+      if (scope.ݩ.ӱ.ڌ != TokenKind.CloseBracket)
       {
         while (true)
         {
@@ -1008,7 +1009,7 @@ namespace ᅂ
           }
           // The token between two expressions forms a pair, and the list records that it holds
           // pairs.
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)36)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.DoubleColon)
           {
             scope.ݩ.ӱ.ڍ();
             item = new ڄ.BinaryExpression(item, ParseBinaryExpression(scope));
@@ -1019,12 +1020,12 @@ namespace ᅂ
             ((ڄ.ArrayExpression)result).ጮ = true;
           }
           ((ڄ.ArrayExpression)result).ݯ(item);
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)17)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.CloseBracket)
           {
             break;
           }
 
-          if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+          if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
           {
             scope.Host.ReportError(scope.ݩ,(OpCode)13,"");
             return false;
@@ -1058,9 +1059,9 @@ namespace ᅂ
       // Postfix loop: a member-access token is taken only while flag bit 1 of the modifier flags
       // is clear, so callers that clear that bit keep trailing tokens for postfix parsing, and a
       // type-argument token is taken only when a type-argument list can be skipped from here.
-      while ((Result != null) && (((scope.ݩ.ӱ.ڌ == (ځ.ڂ)13) && ((scope.ᙔ & (ڄ.ModifierFlags)1) == 0)) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)12) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)14) || ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)23) && ParseHelpers.SkipTypeArgumentList(scope,0))))
+      while ((Result != null) && (((scope.ݩ.ӱ.ڌ == TokenKind.Colon) && ((scope.ᙔ & (ڄ.ModifierFlags)1) == 0)) || (scope.ݩ.ӱ.ڌ == TokenKind.Dot) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen) || ((scope.ݩ.ӱ.ڌ == TokenKind.LessThan) && ParseHelpers.SkipTypeArgumentList(scope,0))))
       {
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
         {
           scope.ݩ.ӱ.ڍ();
           var elements = new ڄ.ArrayExpression2();
@@ -1079,7 +1080,7 @@ namespace ᅂ
           }
 
           scope.ݩ.ӱ.ehw(elements.ด);
-          while ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)11) || (elements.Elements.Count == 0))
+          while ((scope.ݩ.ӱ.ڌ == TokenKind.Comma) || (elements.Elements.Count == 0))
           {
             if (elements.Elements.Count != 0)
             {
@@ -1095,7 +1096,7 @@ namespace ᅂ
             elements.Elements.Add(on2);
           }
 
-          if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)21)
+          if (scope.ݩ.ӱ.ڌ != TokenKind.GreaterThan)
           {
             scope.Host.ReportError(scope.ݩ,OpCode.ᢝ,"");
             scope.Host.HasFatalError = true;
@@ -1104,7 +1105,7 @@ namespace ᅂ
 
           scope.ݩ.ӱ.ڍ();
         }
-        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16)
+        else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket)
         {
           var indexer = new ڄ.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
@@ -1129,7 +1130,7 @@ namespace ᅂ
 
           scope.ݩ.ӱ.ehw(indexer.ด);
         }
-        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)14)
+        else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen)
         {
           var call = new ڄ.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
@@ -1158,7 +1159,7 @@ namespace ᅂ
         }
         else
         {
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)13)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.Colon)
           {
             // A qualified-name resolution that succeeds replaces the head itself, so the loop
             // restarts from the new head without consuming a token here.
@@ -1200,7 +1201,7 @@ namespace ᅂ
 
     internal static ExpressionNode ParseObjectInitializer(ScopeContext scope,bool isAsync)
     {
-      if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)14)
+      if (scope.ݩ.ӱ.ڌ != TokenKind.OpenParen)
       {
         scope.Host.ReportError(scope.ݩ,OpCode.ᤕ,"");
         scope.Host.HasFatalError = true;
@@ -1213,13 +1214,13 @@ namespace ᅂ
       {
         var clause = new ڄ.LambdaClause();
         site.joq.Add(clause);
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.Identifier)
         {
           scope.ݩ.ӱ.ں();
           clause.jov = scope.ݩ.ӱ.ڞ;
           clause.ጘ = scope.ݩ.ӱ.ڡ;
           scope.ݩ.ӱ.ڍ();
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)13)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.Colon)
           {
             scope.ݩ.ӱ.ڍ();
             clause.ৼ = TypeParser.ParseTypeReference(scope,null,"","");
@@ -1229,7 +1230,7 @@ namespace ᅂ
               return null;
             }
 
-            if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)18)
+            if (scope.ݩ.ӱ.ڌ != TokenKind.Assign)
             {
               scope.Host.ReportError(scope.ݩ,(OpCode)54,"");
               scope.Host.HasFatalError = true;
@@ -1237,7 +1238,7 @@ namespace ᅂ
             }
             scope.ݩ.ӱ.ڍ();
           }
-          else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)18)
+          else if (scope.ݩ.ӱ.ڌ == TokenKind.Assign)
           {
             scope.ݩ.ӱ.ڍ();
           }
@@ -1256,13 +1257,13 @@ namespace ᅂ
         }
 
         clause.jow = Result;
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
         {
           scope.ݩ.ӱ.ڍ();
           break;
         }
 
-        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+        if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
         {
           scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
           scope.Host.HasFatalError = true;
@@ -1289,11 +1290,11 @@ namespace ᅂ
       ڄ.TypeReference type;
       // These keywords start an anonymous object initializer, but only inside a method; outside
       // one they fall through to type parsing.
-      if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)75) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)60))
+      if ((scope.ݩ.ӱ.ڌ == TokenKind.Class) || (scope.ݩ.ӱ.ڌ == TokenKind.Record))
       {
         if (scope.ᒆ != null)
         {
-          var isAsync = scope.ݩ.ӱ.ڌ == (ځ.ڂ)60;
+          var isAsync = scope.ݩ.ӱ.ڌ == TokenKind.Record;
           scope.ݩ.ӱ.ڍ();
 
           return ParseObjectInitializer(scope,isAsync);
@@ -1322,7 +1323,7 @@ namespace ᅂ
         return reference;
       }
 
-      if (((scope.ݩ.ӱ.jnt == (ځ.ڂ)176) && scope.ݩ.ӱ.ehx((ځ.ڂ)56,(ځ.ڂ)16)) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)117) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)35) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)118) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)174) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)171)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)177) && scope.ݩ.ӱ.ehx((ځ.ڂ)171,(ځ.ڂ)56)) || ((scope.ݩ.ӱ.jnt == (ځ.ڂ)171) && (scope.ݩ.ӱ.ehx() == (ځ.ڂ)56)))
+      if (((scope.ݩ.ӱ.jnt == TokenKind.Array) && scope.ݩ.ӱ.ehx(TokenKind.Of,TokenKind.OpenBracket)) || (scope.ݩ.ӱ.ڌ == TokenKind.String) || (scope.ݩ.ӱ.ڌ == TokenKind.Caret) || (scope.ݩ.ӱ.ڌ == TokenKind.Object) || ((scope.ݩ.ӱ.jnt == TokenKind.Parallel) && (scope.ݩ.ӱ.ehx() == TokenKind.Async)) || ((scope.ݩ.ӱ.jnt == TokenKind.Future) && scope.ݩ.ӱ.ehx(TokenKind.Async,TokenKind.Of)) || ((scope.ݩ.ӱ.jnt == TokenKind.Async) && (scope.ݩ.ӱ.ehx() == TokenKind.Of)))
       {
         type = TypeParser.ParseTypeReference(scope,null,"","");
         if (type == null)
@@ -1332,7 +1333,7 @@ namespace ᅂ
       }
       else
       {
-        if (!scope.Host.CheckUnitFeature(scope.ݩ,(ځ.ڂ)9,OpCode.ᢾ))
+        if (!scope.Host.CheckUnitFeature(scope.ݩ,TokenKind.Identifier,OpCode.ᢾ))
         {
           return null;
         }
@@ -1345,7 +1346,7 @@ namespace ᅂ
           return null;
         }
 
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
         {
           if (scope.ᓞ == (ڄ.ContextKind)14)
           {
@@ -1392,10 +1393,10 @@ namespace ᅂ
         }
 
         type = ڄ.OverloadResolver.UnwrapLink(type);
-        while (scope.ݩ.ӱ.ڌ == (ځ.ڂ)12)
+        while (scope.ݩ.ӱ.ڌ == TokenKind.Dot)
         {
           scope.ݩ.ӱ.ڍ();
-          if (!scope.Host.CheckUnitFeature(scope.ݩ,(ځ.ڂ)9,OpCode.ᢾ))
+          if (!scope.Host.CheckUnitFeature(scope.ݩ,TokenKind.Identifier,OpCode.ᢾ))
           {
             return null;
           }
@@ -1410,7 +1411,7 @@ namespace ᅂ
           }
           scope.ݩ.ӱ.ڍ();
           List<ڄ.TypeReference> nestedArgs = null;
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)23)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
           {
             nestedArgs = ParseHelpers.ParseTypeNameList(scope);
             if (nestedArgs == null)
@@ -1505,7 +1506,7 @@ namespace ᅂ
         }
       }
 
-      if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)16)
+      if (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket)
       {
         var arrayAccess = new ڄ.ArrayAccessNode();
         scope.ݩ.ӱ.ehu((ڄ.SourceLocation)arrayAccess.ด);
@@ -1532,7 +1533,7 @@ namespace ᅂ
       ڄ.NamedArgumentList namedArguments = null;
       if (type.IsDelegate)
       {
-        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)14)
+        if (scope.ݩ.ӱ.ڌ != TokenKind.OpenParen)
         {
           scope.Host.ReportError(scope.ݩ,OpCode.ᤕ,"");
           return null;
@@ -1544,7 +1545,7 @@ namespace ᅂ
         // previous context is restored before any failure returns.
         scope.ᓞ = (ڄ.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
         ExpressionNode target;
-        if ((scope.ݩ.ӱ.ڌ == (ځ.ڂ)112) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)143) || (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9))
+        if ((scope.ݩ.ӱ.ڌ == TokenKind.Self) || (scope.ݩ.ӱ.ڌ == TokenKind.Result) || (scope.ݩ.ӱ.ڌ == TokenKind.Identifier))
         {
           target = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)2);
         }
@@ -1560,7 +1561,7 @@ namespace ᅂ
         }
 
         call.jjn.ݯ().ո = target;
-        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)15)
+        if (scope.ݩ.ӱ.ڌ != TokenKind.CloseParen)
         {
           scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
           return null;
@@ -1694,16 +1695,16 @@ namespace ᅂ
 
     internal static bool ParseDelimitedExpressionList(ScopeContext scope,bool brackets,ڄ.ArgumentList arguments)
     {
-      ځ.ڂ openToken, closeToken;
+      TokenKind openToken, closeToken;
       if (brackets)
       {
-        openToken = (ځ.ڂ)16;
-        closeToken = (ځ.ڂ)17;
+        openToken = TokenKind.OpenBracket;
+        closeToken = TokenKind.CloseBracket;
       }
       else
       {
-        openToken = (ځ.ڂ)14;
-        closeToken = (ځ.ڂ)15;
+        openToken = TokenKind.OpenParen;
+        closeToken = TokenKind.CloseParen;
       }
 
       if (scope.ݩ.ӱ.ڌ == openToken)
@@ -1727,12 +1728,12 @@ namespace ᅂ
       for (;;)
       {
         var slot = arguments.ݯ();
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)92)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
         {
           slot.ᗲ = ڄ.ParameterMode.ፍ;
           scope.ݩ.ӱ.ڍ();
         }
-        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)69)
+        else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
         {
           slot.ᗲ = ڄ.ParameterMode.ፎ;
           scope.ݩ.ӱ.ڍ();
@@ -1751,7 +1752,7 @@ namespace ᅂ
           break;
         }
 
-        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+        if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
         {
           if (brackets)
           {
@@ -1775,10 +1776,10 @@ namespace ᅂ
 
     internal static bool ParseNamedArgumentList(ScopeContext scope,ڄ.ArgumentList arguments,ref ڄ.NamedArgumentList namedArguments)
     {
-      if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)14)
+      if (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen)
       {
         scope.ݩ.ӱ.ڍ();
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
         {
           scope.ݩ.ӱ.ڍ();
           return true;
@@ -1793,13 +1794,13 @@ namespace ᅂ
       for (;;)
       {
         ڄ.ArgumentSlot slot = null;
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)92)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
         {
           slot = arguments.ݯ();
           slot.ᗲ = ڄ.ParameterMode.ፍ;
           scope.ݩ.ӱ.ڍ();
         }
-        else if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)69)
+        else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
         {
           slot = arguments.ݯ();
           slot.ᗲ = ڄ.ParameterMode.ፎ;
@@ -1810,12 +1811,12 @@ namespace ᅂ
           // Lookahead for a name followed by a colon-like token; if none is found, the position is
           // rewound and the item is read as a positional argument.
           scope.ݩ.ӱ.ں();
-          if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)9)
+          if (scope.ݩ.ӱ.ڌ == TokenKind.Identifier)
           {
             var name = scope.ݩ.ӱ.ڡ;
             var text = scope.ݩ.ӱ.ڞ;
             scope.ݩ.ӱ.ڍ();
-            if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)18)
+            if (scope.ݩ.ӱ.ڌ != TokenKind.Assign)
             {
               scope.ݩ.ӱ.ڻ();
             }
@@ -1837,13 +1838,13 @@ namespace ᅂ
                 return false;
               }
 
-              if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+              if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
               {
                 scope.ݩ.ӱ.ڍ();
                 break;
               }
 
-              if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+              if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
               {
                 scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
                 return false;
@@ -1873,13 +1874,13 @@ namespace ᅂ
           return false;
         }
 
-        if (scope.ݩ.ӱ.ڌ == (ځ.ڂ)15)
+        if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
         {
           scope.ݩ.ӱ.ڍ();
           break;
         }
 
-        if (scope.ݩ.ӱ.ڌ != (ځ.ڂ)11)
+        if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
         {
           scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
           return false;
