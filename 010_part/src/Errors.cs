@@ -489,6 +489,26 @@ public class Session : SourceLocation, IBuildInfo
     public Engine ӱ { get { return engine; } }
     public bool DeferResolve { get; set; }
     public bool edd { get { return DeferResolve; } set { DeferResolve = value; } }
+    // The unit as the parsers name it (context.Unit / context.Source): its fields under their names.
+    public CompilerProject Project { get { return host; } }
+    public string FileName { get { return name; } }
+    public string NamespaceName { get { return title; } set { title = value; } }
+    public string NamespaceKey { get { return label; } set { label = value; } }
+    public string UpperNamespaceName { get { return label; } }
+    public System.Collections.Generic.List<string> Namespaces { get { return nameList; } }
+    public System.Collections.Hashtable UsesLocations { get { return indexTable; } }
+    public System.Collections.Generic.List<TypeReference> Types { get { return candidates; } }
+    public AttributeList PendingAttributes { get { return source; } set { source = value; } }
+    public ClassSymbol DefaultClass { get { return root; } set { root = value; } }
+    public ClassSymbol CurrentClass { get { return parentNode; } set { parentNode = value; } }
+    public AttributeIndex AttributeIndex { get { return sink; } set { sink = value; } }
+    public bool SystemNamespacesAdded { get { return isBuilt; } set { isBuilt = value; } }
+    public SourcePosition Position { get { return engine.GetCursor(); } }
+    public SourcePosition UsesLocation { get; } = new SourcePosition();
+    public bool IsInterfaceSection { get; set; }
+    public bool SuppressErrors { get; set; }
+    public bool AllowImplicitTypes { get; set; }
+    public bool IsOutlineParse { get; set; }
 
 
     public LineMap

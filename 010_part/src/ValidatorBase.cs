@@ -11,7 +11,7 @@ using CodeModel;
 
 namespace ڄ;
 
-public abstract class ValidatorBase: OverloadResolver, IDisposable {
+public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 	protected internal abstract void SetMessageTokPos(CompilerMessage message, SourceLocation location);
 	
 	internal abstract bool TryBindValue(MethodDefinition method, ref ExpressionNode value, TypeReference type);

@@ -49,7 +49,7 @@ namespace Prirara.Parsing {
         /// </summary>
         private static bool ParseOrderBy(ScopeContext context, QueryState state) {
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.By, OpCode.ByExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.By, OpCode.ByExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
@@ -353,13 +353,13 @@ namespace Prirara.Parsing {
         /// </summary>
         private static bool ParseJoin(ScopeContext context, QueryState state) {
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                 return false;
             }
             string innerKey = context.Parser.Scanner.IdentifierKey;
             string innerName = context.Parser.Scanner.Identifier;
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.In, OpCode.InExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.In, OpCode.InExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
@@ -367,7 +367,7 @@ namespace Prirara.Parsing {
             if (source == null) {
                 return false;
             }
-            if (!context.Host.Expect(context.Parser, TokenKind.On, OpCode.OnExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.On, OpCode.OnExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
@@ -375,7 +375,7 @@ namespace Prirara.Parsing {
             if (outerKeySelector == null) {
                 return false;
             }
-            if (!context.Host.Expect(context.Parser, TokenKind.Equals, OpCode.EqualsExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Equals, OpCode.EqualsExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
@@ -387,7 +387,7 @@ namespace Prirara.Parsing {
             string intoKey = null;
             if (context.Parser.Scanner.Token == TokenKind.Into) {
                 context.Parser.Scanner.Next();
-                if (!context.Host.Expect(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
+                if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                     return false;
                 }
                 intoName = context.Parser.Scanner.Identifier;
@@ -478,13 +478,13 @@ namespace Prirara.Parsing {
         /// </summary>
         private static bool ParseWith(ScopeContext context, QueryState state) {
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                 return false;
             }
             string key = context.Parser.Scanner.IdentifierKey;
             string name = context.Parser.Scanner.Identifier;
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.Assign, OpCode.AssignmentExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Assign, OpCode.AssignmentExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
@@ -535,7 +535,7 @@ namespace Prirara.Parsing {
         /// </summary>
         private static bool ParseFrom(ScopeContext context, QueryState state) {
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                 return false;
             }
             string key = context.Parser.Scanner.IdentifierKey;
@@ -549,7 +549,7 @@ namespace Prirara.Parsing {
                     return false;
                 }
             }
-            if (!context.Host.Expect(context.Parser, TokenKind.In, OpCode.InExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.In, OpCode.InExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
@@ -677,7 +677,7 @@ namespace Prirara.Parsing {
             else {
                 element = null;
             }
-            if (!context.Host.Expect(context.Parser, TokenKind.By, OpCode.ByExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.By, OpCode.ByExpected)) {
                 return false;
             }
             context.Parser.Scanner.Next();
@@ -696,7 +696,7 @@ namespace Prirara.Parsing {
             string intoKey = null;
             if (context.Parser.Scanner.Token == TokenKind.Into) {
                 context.Parser.Scanner.Next();
-                if (!context.Host.Expect(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
+                if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                     return false;
                 }
                 intoName = context.Parser.Scanner.Identifier;
@@ -775,7 +775,7 @@ namespace Prirara.Parsing {
             lambda.Parameters.Add().Value = parameter;
             if (context.Parser.Scanner.Token == TokenKind.Into) {
                 context.Parser.Scanner.Next();
-                if (!context.Host.Expect(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
+                if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                     return false;
                 }
                 state.Name = context.Parser.Scanner.Identifier;
@@ -796,7 +796,7 @@ namespace Prirara.Parsing {
         /// </summary>
         private static QueryState ParseFromClause(ScopeContext context) {
             context.Parser.Scanner.Next();
-            if (!context.Host.Expect(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                 return null;
             }
             string key = context.Parser.Scanner.IdentifierKey;
@@ -810,7 +810,7 @@ namespace Prirara.Parsing {
                     return null;
                 }
             }
-            if (!context.Host.Expect(context.Parser, TokenKind.In, OpCode.InExpected)) {
+            if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.In, OpCode.InExpected)) {
                 return null;
             }
             context.Parser.Scanner.Next();
