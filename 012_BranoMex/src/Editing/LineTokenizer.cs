@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using BranoMex.Prirara.TokenWrapper;
 using Design;
-using Lexer;
 using SyntaxTree;
 using Tokens;
 

@@ -3,7 +3,7 @@ using Tokens;
 
 namespace BranoMex.Prirara.TokenWrapper
 {
-  public class Tokenizer
+  public partial class Tokenizer
   {
     /// <summary>
     /// One scanner is reused across calls, so a single instance must not tokenize from two threads
