@@ -41,3 +41,5 @@ global using ჱ = b.CompletionItem2;
 global using TokenId = Tokens.TokenKind;
 global using Keyword = Tokens.TokenKind;
 global using TokenCode = Tokens.TokenKind;
+// A project reference's kind (ProjectInfo.RefType) is the project model's:
+global using ReferenceKind = global::Project.References.ReferenceKind;
