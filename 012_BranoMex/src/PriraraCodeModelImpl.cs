@@ -712,7 +712,7 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
         return global::a.CodeCompletionProvider.GetDocumentation(symbol);
     }
 
-    protected SyntaxTree.ContainerNode GetNodeRange()
+    protected ContainerNode GetNodeRange()
     {
         global::b.CompilationUnit tree=((FileCodeModelImpl) Model).DocData.Tree;
         // Source positions come from the first declaration of the type. This only works on a file

@@ -299,7 +299,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
         { }
     }
 
-    private void FireCodeModelChangeEvents(SyntaxTree.CompilationResult result)
+    private void FireCodeModelChangeEvents(CompilationResult result)
     {
         try
         {
@@ -320,7 +320,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     /// Copies a single-argument AssemblyVersion attribute from the namespace into the DTE project
     /// property. Single quotes are stripped from the literal, so 'x' becomes x.
     /// </summary>
-    private void DoFireCodeModelChangeAssemblyInfo(SyntaxTree.CompilationResult result)
+    private void DoFireCodeModelChangeAssemblyInfo(CompilationResult result)
     {
         global::b.CompilationUnit cmodel = result.File;
         if ((cmodel != null) && (cmodel.TopNode != null))
@@ -358,7 +358,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     /// Returns false, and queues this file in FileRegistry, when the project or node is not ready
     /// or the type cannot be resolved yet. Other exceptions are swallowed and count as done.
     /// </summary>
-    private bool DoFireCodeModelChange(SyntaxTree.CompilationResult result)
+    private bool DoFireCodeModelChange(CompilationResult result)
     {
         if (m_projectInfo.Project == null || m_projectInfo.Loading || !m_projectInfo.Project.Initialized || m_node == null || CompilationEnvironment == null)
         {
@@ -636,7 +636,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
                 return true;
             try
             {
-                SyntaxTree.CompilationResult oc = CompilationEnvironment.LatestCompileResult;
+                CompilationResult oc = CompilationEnvironment.LatestCompileResult;
                 if (oc != null && !(oc.Messages.Count > 0 && oc.Messages.ErrorCount() >= 1))
                     result = true;
             }
@@ -758,7 +758,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
         }
     }
 
-    public bool ProcessDocument(SyntaxTree.CompilationResult result)
+    public bool ProcessDocument(CompilationResult result)
     {
         FireCodeModelChangeEvents(result);
         return false;
@@ -767,7 +767,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     #endregion
 
     #region compileFinished
-    public void OnSettingsChanged(object sender, SyntaxTree.CompilationFinishedEventArgs ce)
+    public void OnSettingsChanged(object sender, CompilationFinishedEventArgs ce)
     {
         CommandRouter.SetParentsForCodeModel(m_commentTasks, ce.Result, true);
         CommandRouter.SetParentsForCodeModel(this, ce.Result, false);

@@ -64,7 +64,7 @@ namespace ۍ {
         }
 
         public CodeBlockEnumerator
-            (SyntaxTree.__nbde76b293f2c93f2959f0487 root) {
+            (__nbde76b293f2c93f2959f0487 root) {
             blocks = new System.Collections.Generic.List<Microsoft.VisualStudio.TextManager.Interop.TextSpanAndCookie>();
             position = 0;
             // A malformed directive aborts collection silently, leaving whatever blocks were

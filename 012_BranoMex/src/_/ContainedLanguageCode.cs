@@ -36,7 +36,7 @@ namespace ۍ {
                     System.IntPtr source,
                     int maxLength);
 
-        private void RebuildCodeBlocks(SyntaxTree.__nbde76b293f2c93f2959f0487 tree) {
+        private void RebuildCodeBlocks(__nbde76b293f2c93f2959f0487 tree) {
             codeBlocks = new CodeBlockEnumerator(tree);
         }
 
@@ -84,7 +84,7 @@ namespace ۍ {
             return result;
         }
 
-        protected void OnDocumentChanged(object sender, SyntaxTree.ᄄ e) {
+        protected void OnDocumentChanged(object sender, ᄄ e) {
             RebuildCodeBlocks(e.ݚ);
         }
 

@@ -356,6 +356,7 @@ namespace ۍ
         /// </summary>
         /// <param name="hierarchy">The hierarchy for this parse request</param>
         /// <returns>Always false</returns>
+        bool EditorBase.ProcessDocument(CompilationResult result) { return RefreshMarkers(result); }
         public bool RefreshMarkers(__nbde76b293f2c93f2959f0487 hierarchy)
         {
             bool result = false;

@@ -341,6 +341,7 @@ namespace App.Interop
         /// </summary>
         /// <param name="hierarchy">The code hierarchy of the completed parse</param>
         /// <returns>Always false</returns>
+        bool EditorBase.ProcessDocument(CompilationResult result) { return RefreshRequested(result); }
         public bool RefreshRequested(__nbde76b293f2c93f2959f0487 hierarchy)
         {
             bool result = false;

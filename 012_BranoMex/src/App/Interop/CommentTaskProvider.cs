@@ -130,7 +130,7 @@ namespace App.Interop
         /// Flags the existing tasks, re-adds the current ones, then removes the unflagged ones.
         /// Done() is called only when something changed.
         /// </summary>
-        public bool ProcessDocument(SyntaxTree.CompilationResult result)
+        public bool ProcessDocument(CompilationResult result)
         {
             m_gotTask = false;
             ResetTaskFlags();

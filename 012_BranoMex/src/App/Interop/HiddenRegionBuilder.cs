@@ -137,7 +137,7 @@ namespace App.Interop
                             if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region && CollapseSettings.Regions)
                                 || (lCurrent.NodeType == global::b.MessageCode.InterfaceSection && CollapseSettings.Interface)
                                 || (lCurrent.NodeType == global::b.MessageCode.ImplementationSection && CollapseSettings.Implementation)
-                                || (lCurrent is SyntaxTree.ContainerNode && CollapseSettings.Declarations)
+                                || (lCurrent is ContainerNode && CollapseSettings.Declarations)
                                 || (lCurrent.NodeType == global::b.MessageCode.Require && CollapseSettings.RequireBlocks)
                                 || (lCurrent.NodeType == global::b.MessageCode.Ensure && CollapseSettings.EnsureBlocks))
                                 lCollapseByDefault = true;

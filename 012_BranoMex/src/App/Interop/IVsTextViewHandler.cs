@@ -184,6 +184,7 @@ namespace App.Interop
         SessionChanged(this, new EventArgs());
     }
 
+    bool EditorBase.ProcessDocument(CompilationResult result) { return RefreshMethodTipAfterParse(result); }
     public bool RefreshMethodTipAfterParse(FileNode root)
     {
       bool result = false;

@@ -258,7 +258,7 @@ namespace App.Interop
                             {
                                 string lMemberNameToFind = "";
                                 SyntaxTree.NamedCodeNode lNamedNode = (SyntaxTree.NamedCodeNode)lSelection;
-                                SyntaxTree.ContainerNode lContainer = lSelection.GetContainer();
+                                ContainerNode lContainer = lSelection.GetContainer();
                                 // The member is looked up by its container name, qualified with
                                 // the parent namespace name when there is one.
                                 if (lNamedNode.Namespace.Parent == null)

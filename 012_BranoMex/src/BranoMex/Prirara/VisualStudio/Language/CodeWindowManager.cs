@@ -540,6 +540,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 			return VSConstants.S_OK;
 		}
 
+		bool EditorBase.ProcessDocument(CompilationResult result) { return ProcessActiveView(result); }
 		public bool ProcessActiveView(ParseResult aResult) {
 			bool Result = false;
 			IVsTextView vView;
