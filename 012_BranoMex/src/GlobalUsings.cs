@@ -43,3 +43,7 @@ global using Keyword = Tokens.TokenKind;
 global using TokenCode = Tokens.TokenKind;
 // A project reference's kind (ProjectInfo.RefType) is the project model's:
 global using ReferenceKind = global::Project.References.ReferenceKind;
+// The view a BufferUtil edits in (EditorView) is Editing.ITextNavigator, and where a go-to command
+// sends it (NavigationTarget) a SyntaxTree.TextSelection:
+global using EditorView = Editing.ITextNavigator;
+global using NavigationTarget = SyntaxTree.TextSelection;

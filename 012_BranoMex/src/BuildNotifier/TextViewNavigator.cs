@@ -9,7 +9,7 @@ using SyntaxTree;
 using Editing;
 
 namespace BuildNotifier {
-  public class TextViewNavigator : ITextNavigator {
+  public partial class TextViewNavigator : ITextNavigator {
     IVsTextView view;
     public TextViewNavigator(IVsTextView view) {
       this.view = view;
