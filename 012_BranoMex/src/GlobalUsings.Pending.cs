@@ -48,3 +48,8 @@ global using __nbde76b293f2c93f2959f0487 = b.CompilationUnit;
 global using ᄄ = b.CompilationUnitEventArgs;
 global using ParsedEventArgs = b.CompilationUnitEventArgs;
 global using CompilationFinishedEventArgs = b.CompilationUnitEventArgs;
+// A code document's notice that its code model was built (BuildNotifierForm's ProgressPayload):
+global using ProgressPayload = b.CompilationUnitEventArgs;
+// The designer's base classes (DesignerCore.DesignerDocDataBase, DocumentCommonDesigner,
+// CodeEditorBase), which Language's doc data classes and BufferUtil use without a using:
+global using DesignerCore;
