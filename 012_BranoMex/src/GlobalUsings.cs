@@ -47,3 +47,5 @@ global using ReferenceKind = global::Project.References.ReferenceKind;
 // sends it (NavigationTarget) a SyntaxTree.TextSelection:
 global using EditorView = Editing.ITextNavigator;
 global using NavigationTarget = SyntaxTree.TextSelection;
+// What a matching-pair highlight stands on (the code window manager's BraceMatchKind):
+global using BraceMatchKind = SyntaxTree.PairKind;

@@ -152,9 +152,9 @@ namespace ۍ
             // so every client sees them at creation.
             instances = new List<TextMarkerClient>();
             // Register our internal handlers
-            InstanceCreated += new ErrorCallback(ba.vh);
-            InstanceCreated += new ErrorCallback(bb.vq);
-            InstanceCreated += new ErrorCallback(bc.vz);
+            InstanceCreated += new ErrorCallback(SmartTags.AddParentConstraintAction.Register);
+            InstanceCreated += new ErrorCallback(SmartTags.ImplementAbstractAction.Register);
+            InstanceCreated += new ErrorCallback(SmartTags.ImplementInterfaceAction.Register);
         }
         /// <summary>
         /// Raises the marker event for every marker item of the set.
