@@ -263,6 +263,7 @@ namespace ڄ
     public partial class MethodList
     {
         /// <summary>The candidate at index (the same as GetItem).</summary>
+        [System.Runtime.CompilerServices.IndexerName("Candidate")]
         public MethodSymbol this[int index] { get { return GetItem(index); } }
 
         /// <summary>The same as Add.</summary>
