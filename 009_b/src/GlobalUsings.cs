@@ -6,3 +6,14 @@ global using ڄ;
 // ᄖ, hands out); the code model's method elements derive from it.
 global using Member = ڄ.MethodSymbol;
 global using IParameter = ڄ.ParameterSymbol;
+// How a parameter is passed (var, out, in or none) is the compiler's ParameterMode.
+global using ParameterModifier = ڄ.ParameterMode;
+global using CGParameterKind = ڄ.ParameterMode;
+// A method header's kind (constructor, finalizer, method, function, procedure, operator) is the
+// parse tree's; 010's ڄ.MethodKind (how a wrapped value is produced) is another thing.
+global using MethodKind = b.MethodKind;
+// The methods the completion code casts its members to are the compiler's (it casts a member to
+// each of these to read its name, declaring type or parameters).
+global using MethodMember = ڄ.MethodSymbol;
+global using NamedMember = ڄ.MethodSymbol;
+global using TypeMember = ڄ.MethodSymbol;

@@ -63,9 +63,9 @@ namespace a {
       }
     }
 
-    public ڄ.ParameterModifier Modifier {
+    public override ڄ.ParameterMode Modifier {
       get {
-        return ڄ.ParameterModifier.None;
+        return ڄ.ParameterMode.None;
       }
     }
 
@@ -108,6 +108,13 @@ namespace a {
     public string SourceText {
       get {
         return "";
+      }
+    }
+
+    // The name as the compiler's parameter reads it (the same as ParameterName).
+    public override string Name {
+      get {
+        return ParameterName;
       }
     }
 

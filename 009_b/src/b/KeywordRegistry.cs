@@ -177,6 +177,22 @@ namespace b {
         }
 
         /// <summary>
+        /// The symbol model's access level for a language scope, name for name; like
+        /// ToVisibility, unknown scopes (None included) fall back to Private.
+        /// </summary>
+        public static AccessLevel ToAccessLevel(ScopeKind scope) {
+            switch (scope) {
+                case ScopeKind.Assembly: return AccessLevel.Assembly;
+                case ScopeKind.AssemblyAndProtected: return AccessLevel.AssemblyAndProtected;
+                case ScopeKind.AssemblyOrProtected: return AccessLevel.AssemblyOrProtected;
+                case ScopeKind.Private: return AccessLevel.Private;
+                case ScopeKind.Protected: return AccessLevel.Protected;
+                case ScopeKind.Public: return AccessLevel.Public;
+                default: return AccessLevel.Private;
+            }
+        }
+
+        /// <summary>
         /// Inverse of ToVisibility, except that Visibility.None maps to ScopeKind.None, not
         /// Private. A round trip through ToVisibility therefore does not restore None. Unlisted
         /// values fall back to Private.
@@ -247,7 +263,7 @@ namespace b {
         public static string GetNamespaceQualifiedName(TypeReference type) {
             if (type == null) return "";
             string s = type.Name;
-            if (type.IsNested) s = GetNamespaceQualifiedName(type.DeclaringType) + "/" + s;
+            if (type.NestedIn != null) s = GetNamespaceQualifiedName(type.NestedIn) + "/" + s;
             else s = type.Namespace + "." + s;
             return s;
         }
@@ -267,8 +283,8 @@ namespace b {
         /// </summary>
         public static bool IsStaticProperty(IProperty property) {
             bool result = true;
-            if (property.ReadMethod != null && !property.ReadMethod.IsStatic) return false;
-            if (property.WriteMethod != null && !property.WriteMethod.IsStatic) return false;
+            if (property.ReadAccessor != null && !property.ReadAccessor.IsStatic) return false;
+            if (property.ConstAccessor != null && !property.ConstAccessor.IsStatic) return false;
             return result;
         }
 
@@ -289,8 +305,8 @@ namespace b {
         /// </summary>
         public static bool IsVirtualProperty(IProperty property) {
             bool result = true;
-            if (property.ReadMethod != null && !property.ReadMethod.IsVirtual) return false;
-            if (property.WriteMethod != null && !property.WriteMethod.IsVirtual) return false;
+            if (property.ReadAccessor != null && !property.ReadAccessor.IsVirtual) return false;
+            if (property.ConstAccessor != null && !property.ConstAccessor.IsVirtual) return false;
             return result;
         }
 

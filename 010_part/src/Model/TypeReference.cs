@@ -29,6 +29,9 @@ namespace ڄ
 
         /// <summary>A delegate type (the code model's metaclass view reports itself so).</summary>
         Delegate,
+
+        /// <summary>TypeResolver's name for a plain declared type (the same as Regular).</summary>
+        Class = Regular,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -90,6 +93,9 @@ namespace ڄ
         SameModule = 16,
 
         All = SameType | MetaClass | Inherited | SameAssembly | SameModule,
+
+        /// <summary>The same as All (Class.cs's BindingContext.Any; DocCommentResolver's lookups).</summary>
+        Any = All,
     }
 
     /// <summary>
