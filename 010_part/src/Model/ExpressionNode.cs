@@ -50,6 +50,8 @@ namespace ڄ
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
+        // a plain call on an instance (the resolvers' name)
+        Instance = Normal,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>

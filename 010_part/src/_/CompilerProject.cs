@@ -25,6 +25,8 @@ namespace ᅂ {
         internal ڄ.TypeReference ImplementationServicesType;
         internal ڄ.TypeReference AspectsType;
         internal ExpressionBuilder DynamicResolver;
+        // System.Reflection.MemberInfo, registered with the framework types (nothing reads it under this name yet).
+        internal ڄ.TypeReference ᄏ;
         private string targetTypeName;
         private bool showWarnings;
         private bool checkOverflow;
@@ -1611,11 +1613,11 @@ namespace ᅂ {
                     if (targetType.IsNullable && (argument.Value.ValueKind == ڄ.ValueKind.Nil))
                         return true;
                     if (scope.Kind == ڄ.ContextKind.AttributeArgument) {
-                        if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0))) {
+                        if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0))) {
                             return !targetType.IsValueType && targetType != UnknownType;
                         }
                     }
-                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.TypeReference == 0)))) {
+                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0)))) {
                         ڄ.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
                         if ((argumentType != null) && targetType.IsFuture && !argumentType.IsDelegate)
                             targetType = targetType.GetGenInstParam(0);
@@ -1738,7 +1740,7 @@ namespace ᅂ {
                 }
             } else if (!passedAsArray && (method.ParameterCount > 0) && (method.GetParameter((method.ParameterCount - 1)).IsParams)) {
                 paramsParameter = method.GetParameter(method.ParameterCount - 1);
-                if (paramsParameter.ሎ == null) {
+                if (paramsParameter.DefaultValue == null) {
                     ڄ.ArrayExpression array = new ڄ.ArrayExpression();
                     array.Type = paramsParameter.Type;
                     ڄ.ArgumentSlot slot = arguments.Add();
@@ -2363,7 +2365,7 @@ namespace ᅂ {
                 ArrayOfObjectType = Resolver.ResolveType("SYSTEM.CLSCOMPLIANTATTRIBUTE"
                     );
                 RegisterType(ArrayOfObjectType);
-                ConstraintBaseType = ᆊ("SYSTEM.RUNTIME.COMPILERSERVICES.DYNAMICATTRIBUTE"
+                ConstraintBaseType = FindType("SYSTEM.RUNTIME.COMPILERSERVICES.DYNAMICATTRIBUTE"
                     );
                 if (enableDynamicTypes)
                     ConstraintMarkerType = new ڄ.DynamicType(this);
@@ -2816,7 +2818,7 @@ namespace ᅂ {
         }
 
         public override string ValueToString(ڄ.ExpressionNode value) {
-            return ᅁ.ሑ(null, value);
+            return global::Compiler.Printing.Printer.Format(null, value);
         }
 
         public static bool IsPureValue(ScopeContext scope, ڄ.ExpressionNode value) {
