@@ -4,6 +4,10 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+// The value resolver under this file's name for it (the first commit's CompilerHost calls it
+// Semantics.ValueResolver), and the lookup's method list.
+using ReferenceResolver = ᅂ.ValueResolver;
+using MethodCollection = ڄ.MethodList;
 
 internal class ResolutionState
 {

@@ -2413,7 +2413,7 @@ namespace ᅂ {
             if (!ExpandSourceNamespaces())
                 HasFatalError = true;
             if (MainFile != null) {
-                GetAsyncAdapter(MainFile, SourceFilesByName[MainFile.Position.File]);
+                GetAsyncAdapter(MainFile, SourceFilesByName[((ڄ.SourcePosition)MainFile).File]);
             }
             if (!ResolveTypes())
                 HasFatalError = true;
