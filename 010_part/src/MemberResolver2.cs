@@ -2,6 +2,8 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+// This file's TypeSymbol is the model's type (not CodeModel.TypeSymbol).
+using TypeSymbol = ڄ.TypeReference;
 using Tokens;
 using System;
 using System.Collections.Generic;
