@@ -34,4 +34,42 @@ namespace ڄ
         /// <summary>The member being resolved (the same as CurrentMember).</summary>
         public DisplayContext CurrentMethod { get { return CurrentMember; } }
     }
+
+    public abstract partial class MemberDefinition
+    {
+        /// <summary>The name as written (the same as Name).</summary>
+        public string SourceName { get { return Name; } }
+    }
+
+    public partial class MethodList
+    {
+        /// <summary>The candidate at index (the same as GetItem; the resolvers' names).</summary>
+        public MethodSymbol Get(int index) { return GetItem(index); }
+        public MethodSymbol GetMethod(int index) { return GetItem(index); }
+        public MethodSymbol Min(int index) { return GetItem(index); }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>The call's result type (the same as ResolvedType).</summary>
+        public TypeReference Type { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>The variable's type (the same as Type).</summary>
+        public ڄ.TypeReference ResolvedType { get { return Type; } set { Type = value; } }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    public partial class ConstantExpression
+    {
+        /// <summary>Where the entry stands (the same as Span).</summary>
+        public ڄ.SourcePosition Location { get { return Span; } }
+    }
 }

@@ -5,6 +5,8 @@ namespace ڄ
     public enum MethodKind2
     {
         Normal,
+        /// <summary>The same as Normal (the resolvers' name).</summary>
+        Method = Normal,
         Constructor,
         ClassConstructor,
         Operator,
