@@ -43,8 +43,7 @@ namespace ڄ
 
     public partial class MethodList
     {
-        /// <summary>The candidate at index (the same as GetItem; the resolvers' names).</summary>
-        public MethodSymbol Get(int index) { return GetItem(index); }
+        /// <summary>The candidate at index (the same as GetItem; the resolvers' names; Get is in TypeReference.CodeModel.cs).</summary>
         public MethodSymbol GetMethod(int index) { return GetItem(index); }
         public MethodSymbol Min(int index) { return GetItem(index); }
     }
