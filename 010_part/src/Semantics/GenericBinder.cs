@@ -409,5 +409,74 @@ namespace ᅂ
                 project.ReportError(value, OpCode.ConstantExpected, "");
             return constant;
         }
+    
+        /// <summary>EvaluateDefault, as the member builder names it for a parameter's default.</summary>
+        internal static CodeModel.ConstantInitializer EvaluateConstant(CompilerProject project, ScopeContext scope, ExpressionNode value)
+        {
+            return EvaluateDefault(project, scope, value);
+        }
+
+        /// <summary>Ⱚ in the project's root scope, for a type built outside a unit (a meta class).</summary>
+        internal static bool Bind(CompilerProject project, TypeReference type)
+        {
+            return Ⱚ(project, ScopeContext.Create(project), type);
+        }
+
+        /// <summary>
+        /// Marks a type named in a published member's signature as exported, with the types it is
+        /// nested in, so they are emitted as visible as the member.
+        /// </summary>
+        internal static void MarkExported(ClassSymbol type)
+        {
+            for (TypeReference item = type; item != null; item = item.NestedIn)
+            {
+                if (item.Session == null)
+                    return;
+                item.IsExported = true;
+            }
+        }
+
+        /// <summary>
+        /// The change test a notifying property setter is wrapped in: target &lt;&gt; value, with the
+        /// operator bound; null when the two cannot be compared (the setter then stays unguarded).
+        /// </summary>
+        internal static ExpressionNode BuildChangeCondition(CompilerProject project, ScopeContext scope, ExpressionNode value, ExpressionNode target)
+        {
+            if (value == null || target == null)
+                return null;
+            ExpressionNode condition = new BinaryNode(target, value, project.BooleanType, OperatorKind.NotEqual);
+            condition.Position.Assign(target.Position);
+            bool reported = project.HasFatalError;
+            if (!ExpressionResolver2.ResolveExpression(project, scope, ref condition, project.BooleanType))
+            {
+                project.HasFatalError = reported;
+                return null;
+            }
+            return condition;
+        }
+
+        /// <summary>
+        /// The interface part of an explicit implementation's name: the interface's declaring
+        /// name (as written or upper case, as given), with the instance's type arguments in angle
+        /// brackets when the implemented interface is a generic instance.
+        /// </summary>
+        internal static string QualifyName(CompilerProject project, MethodSymbol method, TypeReference interfaceType, string declaringName)
+        {
+            GenericInstance instance = OverloadResolver.UnwrapLink(interfaceType) as GenericInstance;
+            if (instance == null || instance.TypeArguments.Count == 0)
+                return declaringName;
+            int tick = declaringName.IndexOf('`');
+            string name = tick >= 0 ? declaringName.Substring(0, tick) : declaringName;
+            bool upper = declaringName == Helpers.ToUpperFast(declaringName);
+            System.Text.StringBuilder result = new System.Text.StringBuilder(name).Append('<');
+            for (int i = 0; i < instance.TypeArguments.Count; i++)
+            {
+                if (i > 0)
+                    result.Append(',');
+                string argument = Helpers.GetDisplayTypeName(instance.TypeArguments[i]);
+                result.Append(upper ? Helpers.ToUpperFast(argument) : argument);
+            }
+            return result.Append('>').ToString();
+        }
     }
 }
