@@ -337,5 +337,32 @@ namespace ᅂ
                 return CheckDelegateCreation(project, scope, call);
             return CheckCall(project, scope, call);
         }
+    
+        /// <summary>
+        /// Binds "@x" (the expression parser's name): a method reference stays as it is (its
+        /// address is taken where a delegate or method pointer is expected); any other operand is
+        /// checked, must be assignable (a variable, field, element or dereference), and becomes
+        /// its address, typed as an unmanaged pointer to the operand's type. Null after an error.
+        /// </summary>
+        internal static ExpressionNode ⲗ(CompilerProject project, ScopeContext scope, ExpressionNode operand)
+        {
+            if (operand == null)
+                return null;
+            if (operand.ValueKind == ValueKind.MethodAddress)
+                return operand;
+            if (!Check(project, scope, operand))
+                return null;
+            if (!IsAssignable(operand))
+            {
+                project.ReportError(operand, OpCode.VariableExpected, "");
+                return null;
+            }
+            TypeReference type = project.GetArgumentType(scope.ContextReference, operand);
+            ConstNode address = new ConstNode();
+            address.Position.Assign(operand.Position);
+            address.Operand = operand;
+            address.Type = type == null ? null : type.GetAsUnmanagedPointer();
+            return address;
+        }
     }
 }
