@@ -324,5 +324,32 @@ namespace ᅂ
             }
             return result;
         }
+    
+        /// <summary>
+        /// Binds the constraints of a generic method's parameters (a forward reference resolved in
+        /// the method's scope) and computes each parameter's constraint set.
+        /// </summary>
+        internal static bool ValidateMethodParameters(CompilerProject project, ScopeContext scope, MethodSymbol method)
+        {
+            bool result = true;
+            for (int i = 0; i < method.GenericParameterCount; i++)
+            {
+                BranoMex.Prirara.Compiler.GenericParam parameter = method.GetGenericParameter(i) as BranoMex.Prirara.Compiler.GenericParam;
+                if (parameter == null)
+                    continue;
+                for (int c = 0; c < parameter.ConstraintCount; c++)
+                {
+                    TypeReference resolved;
+                    if (!BindSignatureType(project, scope, parameter.GetConstraint(c), out resolved))
+                        result = false;
+                    else if (resolved != null)
+                        parameter.SetConstraintAt(c, resolved);
+                }
+                parameter.ComputeConstraints();
+            }
+            if (!result)
+                project.HasFatalError = true;
+            return result;
+        }
     }
 }
