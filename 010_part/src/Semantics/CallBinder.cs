@@ -85,7 +85,7 @@ namespace ᅂ
                 }
                 MethodList candidates = new MethodList();
                 TypeFindMethodsMask relation = Helpers.GetTypeRelation(scope.ContextReference, owner, call.Self == null || call.Self.ValueKind == ValueKind.Self);
-                string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName;
+                string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName ?? "";
                 if (call.Kind == CallKind.Constructor)
                     owner.GetConstructors(relation, candidates);
                 else
@@ -111,9 +111,13 @@ namespace ᅂ
                 project.ReportError(call, OpCode.InvalidNumberOfParameters, method.Name);
                 return false;
             }
-            for (int i = 0; i < call.Arguments.Count && i < parameterCount; i++)
+            int[] order = call.Arguments.Order;
+            for (int i = 0; i < call.Arguments.Count; i++)
             {
-                ParameterSymbol parameter = method.GetParameter(i);
+                int index = order != null && i < order.Length ? order[i] : i;
+                if (index < 0 || index >= parameterCount)
+                    continue;
+                ParameterSymbol parameter = method.GetParameter(index);
                 if (parameter.Modifier != ParameterMode.Var && parameter.Modifier != ParameterMode.Out)
                     continue;
                 if (!IsAssignable(call.Arguments[i].Value))
@@ -185,8 +189,10 @@ namespace ᅂ
             if (argument != null && argument.ValueKind == ValueKind.MethodAddress)
             {
                 MethodCallNode reference = (MethodCallNode)argument;
+                // A reference written without an instance names a method of the current type (or
+                // the type of the method already bound to it).
                 if (reference.Target == null)
-                    reference.Target = new LiteralNode();
+                    reference.Target = new LocalVariableExpression(reference.Position, reference.Method != null ? reference.Method.DeclaringType : scope.CurrentType);
                 CallNode bound = project.FindValidDelegateMethod(scope, reference, null, reference.GenericArguments, delegateType);
                 if (bound == null)
                 {

@@ -18,18 +18,15 @@ namespace ᅂ
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<TypeReference, object> defined = new System.Runtime.CompilerServices.ConditionalWeakTable<TypeReference, object>();
 
         /// <summary>
-        /// Attaches a type declared "nested in" a name to the type of that name. A type without
-        /// such a name, or whose target is found, is Resolved (a top-level one is registered with
-        /// its unit); a target not found yet is None until final, when it is reported as an Error.
+        /// Attaches a type declared "nested in" a name to the type of that name (as a nested type
+        /// the parser met inside its declaring type: in NestedTypes and the unresolved list). A
+        /// type without such a name, or whose target is found, is Resolved; a target not found yet
+        /// is None until final, when it is reported as an Error.
         /// </summary>
         internal static ResolveResult ResolveNestedTarget(CompilerProject project, ScopeContext scope, ClassSymbol type, bool final)
         {
             if (type.NestedInName == null)
-            {
-                if (type.DeclaringType == null)
-                    project.RegisterType(type);
                 return ResolveResult.Resolved;
-            }
             TypeReference target = OverloadResolver.UnwrapLink(project.FindTypeByName(type.NestedInName[1]));
             if (target == null)
             {
@@ -82,7 +79,7 @@ namespace ᅂ
                 }
                 type.ParentType = parent;
             }
-            if (type.ParentType == null && !type.IsInterface && !OverloadResolver.Compare(type, project.UnknownType, false))
+            if (type.ParentType == null && !type.IsInterface && !type.IsEnum && !type.IsDelegate && !OverloadResolver.Compare(type, project.UnknownType, false))
                 type.ParentType = type.IsValueType ? project.StringType : project.UnknownType;
             TypeReference[] interfaces = type.Interfaces;
             for (int i = 0; interfaces != null && i < interfaces.Length; i++)
@@ -193,7 +190,8 @@ namespace ᅂ
             for (int i = 0; i < interfaces.Count; i++)
             {
                 required.Clear();
-                interfaces[i].GetMethods(TypeFindMethodsMask.None, null, required);
+                // An interface's methods are its abstract ones.
+                interfaces[i].GetAbstractMethods(required);
                 for (int j = 0; j < required.Count; j++)
                 {
                     MethodSymbol method = required.GetItem(j);
@@ -232,8 +230,8 @@ namespace ᅂ
         /// <summary>
         /// Binds the member signatures of a type (and its nested types): each method's parameter and
         /// result types and each field's type still standing as forward references are resolved in
-        /// the type's scope; a member that cannot be resolved yet is recorded in references for the
-        /// project's later passes.
+        /// the type's scope, an unknown name reported. (references is the list the project's later
+        /// pass, ProcessMemberChanges, works through; signature binding adds nothing to it.)
         /// </summary>
         internal static bool ValidateTypeBodies(CompilerProject project, List<Prirara.Compiler.ResolvedReference> references, ScopeContext scope, ClassSymbol type)
         {
