@@ -6,8 +6,13 @@ namespace ڄ
         private bool isStaticType;
         private bool? isExported;
 
-        /// <summary>The source file (a Session) the type is declared in; null for a type read from an assembly.</summary>
-        public object Session { get; set; }
+        /// <summary>
+        /// The source file (a Session) the type is declared in: set, or else the source element a
+        /// parsed type was made with (the parser passes its unit); null for a type read from an assembly.
+        /// </summary>
+        public object Session { get { return session ?? (RoslynSymbol as Core.IBuildInfo); } set { session = value; } }
+
+        private object session;
 
         private bool? isClass;
 
