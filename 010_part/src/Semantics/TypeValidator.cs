@@ -66,7 +66,7 @@ namespace ᅂ
             if (defined.TryGetValue(type, out done))
                 return true;
             defined.Add(type, type);
-            ScopeContext scope = ScopeContext.Resolve(type.Session as Session, ScopeContext.Create(project), type, null);
+            ScopeContext scope = ScopeContext.Resolve(project, type, null);
             bool result = true;
             TypeReference parent = type.ParentType;
             if (parent != null && parent.Kind == TypeKind.Reference)
