@@ -32,4 +32,16 @@ public partial class OverloadResolver
 	{
 		return InstantiateGenerics(context, type);
 	}
+
+	/// <summary>The resolvers' name for Compare (the same arguments).</summary>
+	public static bool TypesEqual(TypeReference left, TypeReference right, bool couldBeConstraint)
+	{
+		return Compare(left, right, couldBeConstraint);
+	}
+
+	/// <summary>The resolvers' name for InstantiateInterface (a generic type with its arguments).</summary>
+	public GenericInstance InstantiateGeneric(TypeReference genericType, IList<TypeReference> arguments)
+	{
+		return InstantiateInterface(genericType, arguments);
+	}
 }

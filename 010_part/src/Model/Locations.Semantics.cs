@@ -41,6 +41,12 @@ namespace ڄ
         public string SourceName { get { return Name; } }
     }
 
+    public partial class UnaryNode
+    {
+        /// <summary>The operator (the same as Operator).</summary>
+        public OperatorKind Kind { get { return Operator; } set { Operator = value; } }
+    }
+
     public partial class MethodList
     {
         /// <summary>The candidate at index (the same as GetItem; the resolvers' names).</summary>
