@@ -434,6 +434,12 @@ public enum ElementType : int {
   ᦋ = EwCaseMismatch,
   ᦢ = EwQueryableDowncastedToSequence,
   Deprecated = EwIsObsolete,
+  // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
+  // include without path, an include file that cannot be loaded.
+  DocInvalidReference = EwUnableToResolveXmlDocMember,
+  DocTagNotApplicable = EwTagNotApplicableHere,
+  DocEmptyInclude = EwEmptyIncludeStatement,
+  DocFileNotFound = EwCannotLoadIncludeFile,
 }
 
 /// <summary>

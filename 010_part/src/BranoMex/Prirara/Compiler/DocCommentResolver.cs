@@ -4,6 +4,9 @@ using CodeModel;
 using Metadata;
 // This file's lookups name the relation they ask with MemberVisibility (the model's TypeFindMethodsMask).
 using MemberVisibility = ڄ.TypeFindMethodsMask;
+// A documented method is the model's MethodDefinition; the comment reader's node kinds are Core's.
+using Method = ڄ.MethodDefinition;
+using Core;
 using System;
 using System.Collections.Generic;
 using System.Text;
