@@ -10,6 +10,7 @@ global using BranoMex.Prirara.VisualStudio.Language;
 global using BranoMex.Prirara.VisualStudio.Utilities;
 global using BranoMex.Prirara.VisualStudio.Properties;
 global using SyntaxTree;
+global using Design;
 // The type the code model's elements wrap (TypeBaseClass's symbol, a namespace's or container's
 // item, a type reference's declaration) and the editor's MetaType (ParentType, Interfaces,
 // HasVar(access, name), what the resolver's FindType returns) is the compiler's type:
@@ -40,3 +41,11 @@ global using ჱ = b.CompletionItem2;
 global using TokenId = Tokens.TokenKind;
 global using Keyword = Tokens.TokenKind;
 global using TokenCode = Tokens.TokenKind;
+// A project reference's kind (ProjectInfo.RefType) is the project model's:
+global using ReferenceKind = global::Project.References.ReferenceKind;
+// The view a BufferUtil edits in (EditorView) is Editing.ITextNavigator, and where a go-to command
+// sends it (NavigationTarget) a SyntaxTree.TextSelection:
+global using EditorView = Editing.ITextNavigator;
+global using NavigationTarget = SyntaxTree.TextSelection;
+// What a matching-pair highlight stands on (the code window manager's BraceMatchKind):
+global using BraceMatchKind = SyntaxTree.PairKind;

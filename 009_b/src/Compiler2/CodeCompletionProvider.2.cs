@@ -216,24 +216,24 @@ public partial class CodeCompletionProvider : OverloadResolver
                 if (item.IsStatic != IsStatic) continue;
                 switch (ParentType)
                 {
-                    case MethodKind.Constructor:
-                        if (item.Kind != MemberKind.Constructor) continue;
+                    case b.MethodKind.Constructor:
+                        if (item.Kind != MemberEntryKind.Constructor) continue;
                         break;
-                    case MethodKind.Finalizer:
+                    case b.MethodKind.Finalizer:
                         // A finalizer header matches only a method named FINALIZER, compared in
                         // normalized form.
-                        if (item.Kind != MemberKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
+                        if (item.Kind != MemberEntryKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
                         break;
-                    case MethodKind.Procedure:
+                    case b.MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods
                         // with a return type, so the two kinds never match each other's members.
-                        if (item.Kind != MemberKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType != null) continue;
+                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType != null) continue;
                         break;
-                    case MethodKind.Function:
-                        if (item.Kind != MemberKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType == null) continue;
+                    case b.MethodKind.Function:
+                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType == null) continue;
                         break;
-                    case MethodKind.Method:
-                        if (item.Kind != MemberKind.Method) continue;
+                    case b.MethodKind.Method:
+                        if (item.Kind != MemberEntryKind.Method) continue;
                         break;
                 }
                 var mp = item.Symbol as MemberSymbol;

@@ -79,7 +79,7 @@ namespace a
                         {
                             // Two integer operands get the common type chosen by the base class,
                             // rather than the left type.
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
@@ -112,7 +112,7 @@ namespace a
                         }
                         else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
@@ -132,7 +132,7 @@ namespace a
                     case b.BinaryOperator.Modulus:
                         if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         // This is a separate if, not else-if. When both integer and floating tests
                         // hold, the floating result overwrites the integer one.
@@ -150,7 +150,7 @@ namespace a
                     case b.BinaryOperator.IntegerDivide:
                         if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         break;
 
@@ -169,7 +169,7 @@ namespace a
                     case b.BinaryOperator.Xor:
                         if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            resultType = base.ᑰ(leftType, rightType);
+                            resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         else if ((leftType == rightType) && (leftType.TypeCode == 203))
                         {
@@ -183,7 +183,7 @@ namespace a
                         {
                             resultType = rightType;
                         }
-                        else if ((leftType == this.Ꮶ) && (rightType == this.Ꮶ))
+                        else if ((leftType == this.BooleanType) && (rightType == this.BooleanType))
                         {
                             resultType = leftType;
                         }
@@ -199,25 +199,25 @@ namespace a
                             // the two Ꮎ values differ.
                             if ((ڄ.Helpers.Ꮍ(leftType.TypeCode) == ڄ.Helpers.Ꮍ(rightType.TypeCode)) || (ڄ.Helpers.Ꮎ(leftType.TypeCode) != ڄ.Helpers.Ꮎ(rightType.TypeCode)))
                             {
-                                resultType = this.Ꮶ;
+                                resultType = this.BooleanType;
                             }
                         }
                         else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
                         {
-                            resultType = this.Ꮶ;
+                            resultType = this.BooleanType;
                         }
                         else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203))
                         {
                             if (ڄ.OverloadResolver.Compare(leftType, rightType, false))
                             {
-                                resultType = this.Ꮶ;
+                                resultType = this.BooleanType;
                             }
                         }
                         else if ((leftType.TypeCode == 13) || (leftType.TypeCode == 2))
                         {
                             if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
-                                resultType = this.Ꮶ;
+                                resultType = this.BooleanType;
                             }
                         }
                         break;
@@ -227,15 +227,15 @@ namespace a
                         // Equality needs either side to be assignable to the other. It is refused
                         // when either side is a CompilerDirective, and for two value types whose TypeCode
                         // is -1.
-                        if ((base.س(rightType, leftType) || base.س(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
+                        if ((base.IsCompatibleWith(rightType, leftType) || base.IsCompatibleWith(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
                         {
-                            resultType = this.Ꮶ;
+                            resultType = this.BooleanType;
                         }
                         break;
 
                     case b.BinaryOperator.Is:
                     case b.BinaryOperator.IsNot:
-                        return new TypedValue(this.Ꮶ);
+                        return new TypedValue(this.BooleanType);
 
                     case b.BinaryOperator.As:
                         // An As with no right operand gives an error item instead of a type.
@@ -252,7 +252,7 @@ namespace a
                         return new TypedValue(rightType);
 
                     case b.BinaryOperator.In:
-                        return new TypedValue(this.Ꮶ);
+                        return new TypedValue(this.BooleanType);
 
                     // Coalesce gives back the left operand unchanged, including any nullable
                     // wrapper that was removed earlier.
@@ -267,19 +267,19 @@ namespace a
                 ڄ.ArgumentList arguments = new ڄ.ArgumentList();
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new TypedValue(leftType);
+                    arguments.Add().Value = new TypedValue(leftType);
                 }
                 else
                 {
-                    arguments.ݯ().ո = left;
+                    arguments.Add().Value = left;
                 }
                 if (nullable)
                 {
-                    arguments.ݯ().ո = new TypedValue(rightType);
+                    arguments.Add().Value = new TypedValue(rightType);
                 }
                 else
                 {
-                    arguments.ݯ().ո = right;
+                    arguments.Add().Value = right;
                 }
                 ڄ.MethodList operators = new ڄ.MethodList();
                 if ((leftType != null) && (rightType != null))
@@ -420,7 +420,7 @@ namespace a
                     {
                         genericArgs.Add(null);
                     }
-                    if (!base.س(member.GetParameter(0).Type, type, genericArgs))
+                    if (!base.IsCompatibleWith(member.GetParameter(0).Type, type, genericArgs))
                     {
                         continue;
                     }
@@ -432,7 +432,7 @@ namespace a
                 {
                     ڄ.ParameterSymbol parameter = member.GetParameter(j + (isExtension ? 1 : 0));
                     sb.Length = 0;
-                    if (parameter.ᇢ)
+                    if (parameter.IsParams)
                     {
                         sb.Append("params ");
                     }
@@ -440,13 +440,13 @@ namespace a
                     {
                         switch (parameter.Modifier)
                         {
-                            case ڄ.ᄣ.ty_Variant:
+                            case ڄ.ParameterMode.Var:
                                 {
                                     sb.Append("var ");
                                     break;
                                 }
 
-                            case ڄ.ᄣ.ty_Out:
+                            case ڄ.ParameterMode.Out:
                                 {
                                     sb.Append("out ");
                                     break;
@@ -591,7 +591,7 @@ namespace a
             for (int i = 0; i < method.䌦.ᆗ.Count; i++)
             {
                 locals[i] = new LocalVariable(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
-                context.䊺.Add(locals[i]);
+                context.Locals.Add(locals[i]);
             }
             b.SyntaxNode node = null;
             if (method.䌦.ᆗ.Count > 0)
@@ -609,7 +609,7 @@ namespace a
                 this.䀬(context, method.䌦.ᅳ, false);
                 for (int j = locals.Length - 1; j >= 0; j--)
                 {
-                    context.䊺.Remove(locals[j]);
+                    context.Locals.Remove(locals[j]);
                 }
                 return false;
             }
@@ -619,14 +619,14 @@ namespace a
             {
                 // Unifying the declared return type with the body result fills genericArgs in
                 // place, and the caller reads it from there.
-                base.س(base.InstantiateGenerics(targetType, null, invoke.Result.Type), genericResult, genericArgs);
+                base.IsCompatibleWith(base.InstantiateGenerics(targetType, null, invoke.Result.Type), genericResult, genericArgs);
             }
             method.䌼 = genericResult;
             bool flag = true;
             this.䀬(context, method.䌦.ᅳ, false);
             for (int k = locals.Length - 1; k >= 0; k--)
             {
-                context.䊺.Remove(locals[k]);
+                context.Locals.Remove(locals[k]);
             }
             return flag;
         }

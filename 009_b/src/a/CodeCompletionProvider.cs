@@ -83,9 +83,9 @@ namespace a {
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
       string tpe = p.Type.ᇭ().Trim();
-      string compFieldName = ڄ.Helpers.ᅰ(valueName);
-      string compFuncName = ڄ.Helpers.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ToLowerFast(valueName);
+      string compFuncName = ڄ.Helpers.ToLowerFast(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ToLowerFast(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -161,9 +161,9 @@ namespace a {
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
       string tpe = p.Type.ᇭ().Trim();
-      string compFieldName = ڄ.Helpers.ᅰ(valueName);
-      string compFuncName = ڄ.Helpers.ᅰ(funcName);
-      string compFuncNameWoIs = ڄ.Helpers.ᅰ(funcNameWoIs);
+      string compFieldName = ڄ.Helpers.ToLowerFast(valueName);
+      string compFuncName = ڄ.Helpers.ToLowerFast(funcName);
+      string compFuncNameWoIs = ڄ.Helpers.ToLowerFast(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -238,14 +238,14 @@ namespace a {
         Result = s.ڏ ? "true" : "false";
         break;
       case 2:
-        char charValue = s.ڑ;
+        char charValue = s.AsChar;
 
         // the character must always represent a valid Prirara character constant
         // in order to handle #-tags this is what we need, just this
         if (charValue >= '(' & charValue <= 127 | charValue >= ' ' & charValue <= '&')
         // exclude the ASCII control tags and ' itself
-          Result = "'" + new string(s.ڑ, 1) + "'";
-        else Result = "#" + ((int)s.ڑ).ToString();
+          Result = "'" + new string(s.AsChar, 1) + "'";
+        else Result = "#" + ((int)s.AsChar).ToString();
         break;
       case 3:
         Result = s.ږ.ToString(NumberFormatInfo.InvariantInfo);
@@ -487,10 +487,10 @@ namespace a {
       b.SyntaxNode child;
       do {
         child = Node.PrevSibling(true);
-        if (child == null) Node = Node.ᅭ;
+        if (child == null) Node = Node.Parent;
         else {
-          while (child.ا != 0) {
-            Node = child[child.ا - 1];
+          while (child.ChildCount != 0) {
+            Node = child[child.ChildCount - 1];
             if (!Node.IsCodeNode) Node = Node.PrevSibling(true);
             if (Node == null) break;
             child = Node;

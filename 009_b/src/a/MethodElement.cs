@@ -145,15 +145,15 @@ namespace a
       {
         switch (node.Header.Kind)
         {
-          case b.RoutineKind.Value1:
+          case b.MethodKind.Value1:
             {
               return ڄ.MethodKind2.Constructor;
             }
-          case b.RoutineKind.Value2:
+          case b.MethodKind.Value2:
             {
               return ڄ.MethodKind2.Finalizer;
             }
-          case b.RoutineKind.Value6:
+          case b.MethodKind.Value6:
             {
               return ڄ.MethodKind2.Operator;
             }
@@ -230,6 +230,12 @@ namespace a
     
     // The result as IMethod names it.
     ڄ.ParameterSymbol IMethod.ReturnParameter
+    {
+      get { return ReturnType; }
+    }
+
+    // The result as the compiler's method reads it (the same as ReturnType).
+    public override ڄ.ParameterSymbol Result
     {
       get { return ReturnType; }
     }
@@ -466,7 +472,7 @@ namespace a
       }
     }
     
-    public ڄ.ParameterSymbol GetParameter(int parameterIndex)
+    public override ڄ.ParameterSymbol GetParameter(int parameterIndex)
     {
       EnsureParameters();
       ڄ.ParameterSymbol result = default(ڄ.ParameterSymbol);
@@ -522,12 +528,12 @@ namespace a
     
     public bool IsConstructor()
     {
-      return (node.Header.Kind == b.RoutineKind.Value1);
+      return (node.Header.Kind == b.MethodKind.Value1);
     }
     
     public bool IsOperator()
     {
-      return (node.Header.Kind == b.RoutineKind.Value6);
+      return (node.Header.Kind == b.MethodKind.Value6);
     }
     
     public bool IsIterator()
@@ -544,7 +550,7 @@ namespace a
     
     public bool IsFinalizer()
     {
-      return (node.Header.Kind == b.RoutineKind.Value2);
+      return (node.Header.Kind == b.MethodKind.Value2);
     }
     
     public bool IsMissingImplementation()

@@ -28,6 +28,33 @@ namespace b
             get { return (fNodes != null ? fNodes.Count : 0); }
         }
 
+        /// <summary>The number of children (as ChildCount); this[i] reads them.</summary>
+        public int Count
+        {
+            get { return ChildCount; }
+        }
+
+        /// <summary>The children in order, read-only; empty for a leaf.</summary>
+        public System.Collections.Generic.IList<SyntaxNode> Children
+        {
+            get
+            {
+                return fNodes != null ? (System.Collections.Generic.IList<SyntaxNode>)fNodes.AsReadOnly() : new SyntaxNode[0];
+            }
+        }
+
+        /// <summary>The messages attached to the node (as Notifications); empty when it parsed cleanly.</summary>
+        public ItemsCollection Errors
+        {
+            get { return Notifications; }
+        }
+
+        /// <summary>The node's text as written, without the comments attached to it (GetString(false)).</summary>
+        public string GetSourceText()
+        {
+            return GetString(false);
+        }
+
         /// <summary>
         /// Follows the last child down to a leaf. A node without children returns its own token.
         /// </summary>
@@ -392,13 +419,13 @@ namespace b
                     case TokenKind.Semicolon:
                     case TokenKind.Begin:
                     case TokenKind.Until:
-                    case TokenKind.Value120:
+                    case TokenKind.Finally:
                     case TokenKind.Repeat:
                     case TokenKind.Case:
-                    case TokenKind.Value87:
+                    case TokenKind.Except:
                     case TokenKind.With:
-                    case TokenKind.Value107:
-                    case TokenKind.Value108:
+                    case TokenKind.Locking:
+                    case TokenKind.Using:
                     case TokenKind.Value93:
                     case TokenKind.While:
                         stop = true;
@@ -421,20 +448,23 @@ namespace b
                 Reader.Next(GetLastChild());
             }
         }
+        // The binary operators: "=" (19, the "=" ReportExpected pairs with IsEqualExpected), the nine
+        // other operator symbols 20-28 (which of them each number is the code does not show; as
+        // a set they are these) and the operator keywords.
         internal bool IsKeywordKind(TokenKind kind)
         {
             switch (kind)
             {
                 case TokenKind.Equal:
-                case TokenKind.Value20:
-                case TokenKind.Value21:
-                case TokenKind.Value22:
-                case TokenKind.Value23:
-                case TokenKind.Value24:
-                case TokenKind.Value25:
-                case TokenKind.Value26:
-                case TokenKind.Value27:
-                case TokenKind.Value28:
+                case TokenKind.NotEqual:
+                case TokenKind.LessThan:
+                case TokenKind.GreaterThan:
+                case TokenKind.LessOrEqual:
+                case TokenKind.GreaterOrEqual:
+                case TokenKind.Plus:
+                case TokenKind.Minus:
+                case TokenKind.Asterisk:
+                case TokenKind.Slash:
                 case TokenKind.Value82:
                 case TokenKind.Value83:
                 case TokenKind.And:
@@ -561,7 +591,7 @@ namespace b
             {
                 TokenKind kind = Reader.PeekKind();
                 result = (kind == TokenKind.Else | kind == TokenKind.End | kind == TokenKind.Until
-                    | kind == TokenKind.Value87 | kind == TokenKind.Ensure | kind == TokenKind.Value120);
+                    | kind == TokenKind.Except | kind == TokenKind.Ensure | kind == TokenKind.Finally);
             }
             return result;
         }
@@ -652,13 +682,13 @@ namespace b
                 case TokenKind.CloseParen:
                 case TokenKind.Begin:
                 case TokenKind.Until:
-                case TokenKind.Value120:
+                case TokenKind.Finally:
                 case TokenKind.Repeat:
                 case TokenKind.Case:
-                case TokenKind.Value87:
+                case TokenKind.Except:
                 case TokenKind.With:
-                case TokenKind.Value107:
-                case TokenKind.Value108:
+                case TokenKind.Locking:
+                case TokenKind.Using:
                 case TokenKind.Value93:
                 case TokenKind.While:
                     return true;
@@ -671,15 +701,15 @@ namespace b
             switch (Reader.PeekKind())
             {
                 case TokenKind.Equal:
-                case TokenKind.Value20:
-                case TokenKind.Value21:
-                case TokenKind.Value22:
-                case TokenKind.Value23:
-                case TokenKind.Value24:
-                case TokenKind.Value25:
-                case TokenKind.Value26:
-                case TokenKind.Value27:
-                case TokenKind.Value28:
+                case TokenKind.NotEqual:
+                case TokenKind.LessThan:
+                case TokenKind.GreaterThan:
+                case TokenKind.LessOrEqual:
+                case TokenKind.GreaterOrEqual:
+                case TokenKind.Plus:
+                case TokenKind.Minus:
+                case TokenKind.Asterisk:
+                case TokenKind.Slash:
                 case TokenKind.Shl:
                 case TokenKind.Shr:
                 case TokenKind.To:

@@ -10,6 +10,9 @@ namespace b
         private ParameterList _inner;
         private IReturnReference _element;
 
+        /// <summary>The "deprecated" written after the declaration's ";"; null when none.</summary>
+        public KeywordNode Directive { get; private set; }
+
         protected override DeclarationKind GetDeclarationType() { return DeclarationKind.Type; }
 
         public ParsedDelegateType(TokenList aParser, AttributeSectionCollection aAttributes, QualifiedName aName, VisibilityNode aVisibility, SyntaxNode aEqualsToken, ModifierNode aModifier, ParameterList aGenericParameters)
@@ -135,8 +138,8 @@ namespace b
             // Deprecated is only recognised after the semicolon.
             if (Scanner.CurrentKind() == Tokens.TokenKind.Deprecated)
             {
-                Directive = new DirectiveNode(Scanner);
-                AddChild(Directive);
+                Directive = new KeywordNode(Scanner, Scanner.Current);
+                AddToken(Directive);
             }
         }
 
@@ -484,7 +487,7 @@ namespace a
 
         public ڄ.TypeReference ParameterType { get { return _parameterType; } }
 
-        public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
+        public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
 
         public ڄ.IParameterOwner Owner { get { return _owner; } }
 
@@ -811,7 +814,7 @@ namespace a
 
         public string Text { get { return ڄ.OverloadResolver.GetTypeName(ValueType, true, true); } }
 
-        public ڄ.ParameterModifier Modifier { get { return ڄ.ParameterModifier.None; } }
+        public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
 
         public ڄ.IConstant ConstantValue { get { return null; } }
 
@@ -1083,7 +1086,7 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public bool IsStatic { get { return DisplayNode.IsStatic; } }
+        public bool IsStatic { get { return DisplayNode.IsClassMember; } }
 
         public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
@@ -1093,7 +1096,7 @@ namespace a
 
         public int Index { get { return _nameHash; } }
 
-        public string Name { get { return _node.Code.GetString(false); } }
+        public string Name { get { return _node.Identifier.GetString(false); } }
 
         public string UpperName { get { return _upperName; } }
 
@@ -1111,11 +1114,11 @@ namespace a
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
-        public b.AttributeSectionCollection Attributes { get { return _node.Scope; } }
+        public b.AttributeSectionCollection Attributes { get { return _node.Attributes; } }
 
         public b.PropertyDeclaration Source { get { return _node; } }
 
-        public b.SyntaxNode Node { get { return _node.Code; } }
+        public b.SyntaxNode Node { get { return _node.Identifier; } }
 
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
