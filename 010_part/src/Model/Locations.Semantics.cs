@@ -50,7 +50,6 @@ namespace ڄ
     public partial class MethodList
     {
         /// <summary>The candidate at index (the same as GetItem; the resolvers' names).</summary>
-        public MethodSymbol Get(int index) { return GetItem(index); }
         public MethodSymbol GetMethod(int index) { return GetItem(index); }
         public MethodSymbol Min(int index) { return GetItem(index); }
     }
