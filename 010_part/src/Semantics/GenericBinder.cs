@@ -286,5 +286,197 @@ namespace ᅂ
             subrange.HighValue = highValue;
             return true;
         }
+    
+        /// <summary>
+        /// Binds the type a wrapper type (sequence of, nullable, future) is built on: a forward
+        /// reference is resolved in the scope and the type bound as Ⱚ does.
+        /// </summary>
+        private static bool BindWrapped(CompilerProject project, ScopeContext scope, GenericInstance wrapper)
+        {
+            if (wrapper == null)
+                return true;
+            List<TypeReference> arguments = wrapper.TypeArguments;
+            for (int i = 0; i < arguments.Count; i++)
+            {
+                TypeReference argument = arguments[i];
+                if (argument != null && argument.Kind == TypeKind.Reference)
+                {
+                    TypeReference resolved = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)argument);
+                    if (resolved == null)
+                    {
+                        project.ReportError(argument, OpCode.TypeNotFound, argument.Name);
+                        return false;
+                    }
+                    arguments[i] = resolved;
+                }
+                if (!Ⱚ(project, scope, arguments[i]))
+                    return false;
+            }
+            return true;
+        }
+
+        internal static bool BindSequence(CompilerProject project, ScopeContext scope, SequenceType sequence)
+        {
+            return BindWrapped(project, scope, sequence);
+        }
+
+        internal static bool BindNullable(CompilerProject project, ScopeContext scope, NullableType nullable)
+        {
+            return BindWrapped(project, scope, nullable);
+        }
+
+        internal static bool BindFuture(CompilerProject project, ScopeContext scope, FutureType future)
+        {
+            return BindWrapped(project, scope, future);
+        }
+
+        /// <summary>
+        /// Evaluates an array type's bounds (low/high pairs) into LowBounds/HighBounds: each must be
+        /// an integer constant, the high bound not below the low one; an inline array needs every
+        /// bound and a low bound of zero or more. An open dimension gets a high bound below its low.
+        /// </summary>
+        internal static bool BindArray(CompilerProject project, ScopeContext scope, ArrayType arrayType)
+        {
+            List<ExpressionNode> bounds = arrayType.Bounds;
+            bool inline = arrayType is BoundedArray;
+            int dimensions = bounds.Count / 2;
+            int[] lowBounds = new int[dimensions];
+            int[] highBounds = new int[dimensions];
+            ScopeContext boundsScope = arrayType.Container as ScopeContext ?? scope;
+            for (int i = 0; i < dimensions; i++)
+            {
+                long low, high;
+                if (!EvaluateBound(project, boundsScope, bounds[2 * i], out low))
+                    return false;
+                if (bounds[2 * i + 1] == null)
+                {
+                    if (inline)
+                    {
+                        project.ReportError(bounds[2 * i], OpCode.InlineArrayNeedToHaveAllTheirBoundsDefined, "");
+                        return false;
+                    }
+                    high = low - 1;
+                }
+                else
+                {
+                    if (!EvaluateBound(project, boundsScope, bounds[2 * i + 1], out high))
+                        return false;
+                    if (high < low)
+                    {
+                        project.ReportError(bounds[2 * i + 1], OpCode.InvalidArrayRange, "");
+                        return false;
+                    }
+                }
+                if (inline && low < 0)
+                {
+                    project.ReportError(bounds[2 * i], OpCode.LowBoundHasToBeGreaterOrEqualToZero, "");
+                    return false;
+                }
+                lowBounds[i] = (int)low;
+                highBounds[i] = (int)high;
+            }
+            arrayType.LowBounds = lowBounds;
+            arrayType.HighBounds = highBounds;
+            return true;
+        }
+
+        private static bool EvaluateBound(CompilerProject project, ScopeContext scope, ExpressionNode bound, out long value)
+        {
+            value = 0;
+            if (!ValueResolver.ResolveValueRef(project, scope, ref bound))
+                return false;
+            CodeModel.ConstantInitializer constant = bound as CodeModel.ConstantInitializer;
+            TypeReference type = project.GetArgumentType(scope.ContextReference, bound);
+            if (constant == null || constant.Value == null || type == null || !Helpers.IsIntegerKind(type.TypeCode))
+            {
+                project.ReportError(bound, OpCode.InvalidArrayRangeLow, "");
+                return false;
+            }
+            value = constant.Value.AsInt64;
+            return true;
+        }
+
+        /// <summary>
+        /// Evaluates a parameter's default value written in the implementation: resolved and
+        /// checked in the method's scope, it must be a constant; null after a reported error.
+        /// </summary>
+        internal static CodeModel.ConstantInitializer EvaluateDefault(CompilerProject project, ScopeContext scope, ExpressionNode value)
+        {
+            if (!ValueResolver.ResolveValueRef(project, scope, ref value) || !CallBinder.Check(project, scope, value))
+                return null;
+            CodeModel.ConstantInitializer constant = value as CodeModel.ConstantInitializer;
+            if (constant == null)
+                project.ReportError(value, OpCode.ConstantExpected, "");
+            return constant;
+        }
+    
+        /// <summary>EvaluateDefault, as the member builder names it for a parameter's default.</summary>
+        internal static CodeModel.ConstantInitializer EvaluateConstant(CompilerProject project, ScopeContext scope, ExpressionNode value)
+        {
+            return EvaluateDefault(project, scope, value);
+        }
+
+        /// <summary>Ⱚ in the project's root scope, for a type built outside a unit (a meta class).</summary>
+        internal static bool Bind(CompilerProject project, TypeReference type)
+        {
+            return Ⱚ(project, ScopeContext.Create(project), type);
+        }
+
+        /// <summary>
+        /// Marks a type named in a published member's signature as exported, with the types it is
+        /// nested in, so they are emitted as visible as the member.
+        /// </summary>
+        internal static void MarkExported(ClassSymbol type)
+        {
+            for (TypeReference item = type; item != null; item = item.NestedIn)
+            {
+                if (item.Session == null)
+                    return;
+                item.IsExported = true;
+            }
+        }
+
+        /// <summary>
+        /// The change test a notifying property setter is wrapped in: target &lt;&gt; value, with the
+        /// operator bound; null when the two cannot be compared (the setter then stays unguarded).
+        /// </summary>
+        internal static ExpressionNode BuildChangeCondition(CompilerProject project, ScopeContext scope, ExpressionNode value, ExpressionNode target)
+        {
+            if (value == null || target == null)
+                return null;
+            ExpressionNode condition = new BinaryNode(target, value, project.BooleanType, OperatorKind.NotEqual);
+            condition.Position.Assign(target.Position);
+            bool reported = project.HasFatalError;
+            if (!ExpressionResolver2.ResolveExpression(project, scope, ref condition, project.BooleanType))
+            {
+                project.HasFatalError = reported;
+                return null;
+            }
+            return condition;
+        }
+
+        /// <summary>
+        /// The interface part of an explicit implementation's name: the interface's declaring
+        /// name (as written or upper case, as given), with the instance's type arguments in angle
+        /// brackets when the implemented interface is a generic instance.
+        /// </summary>
+        internal static string QualifyName(CompilerProject project, MethodSymbol method, TypeReference interfaceType, string declaringName)
+        {
+            GenericInstance instance = OverloadResolver.UnwrapLink(interfaceType) as GenericInstance;
+            if (instance == null || instance.TypeArguments.Count == 0)
+                return declaringName;
+            int tick = declaringName.IndexOf('`');
+            string name = tick >= 0 ? declaringName.Substring(0, tick) : declaringName;
+            bool upper = declaringName == Helpers.ToUpperFast(declaringName);
+            System.Text.StringBuilder result = new System.Text.StringBuilder(name).Append('<');
+            for (int i = 0; i < instance.TypeArguments.Count; i++)
+            {
+                if (i > 0)
+                    result.Append(',');
+                string argument = Helpers.GetDisplayTypeName(instance.TypeArguments[i]);
+                result.Append(upper ? Helpers.ToUpperFast(argument) : argument);
+            }
+            return result.Append('>').ToString();
+        }
     }
 }
