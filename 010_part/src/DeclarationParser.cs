@@ -1,4 +1,5 @@
 using ڄ;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 using ᅂ;
 using BranoMex.Prirara.Compiler.Properties;
 using System;

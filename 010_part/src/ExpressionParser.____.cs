@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
 using Core;
 using ڄ;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 using ᅂ;
 using Metadata;
 using CodeModel;

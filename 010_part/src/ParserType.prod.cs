@@ -6,6 +6,7 @@ using TokenKind = Tokens.TokenKind;
 using Core;
 using Prirara.Compiler;
 using ڄ;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 using ᅂ;
 using Metadata;
 using CodeModel;

@@ -3,6 +3,7 @@ namespace ᅂ
   using System;
   using System.Collections.Generic;
   using ڄ;
+  using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
   using Metadata;
   using Tokens;
   using Prirara.Parsing;

@@ -5,6 +5,7 @@ namespace ᅂ {
   using System.Collections.Specialized;
   using AspectBinding;
   using ڄ;
+  using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
   using TokenKind = Tokens.TokenKind;
   using Core;
   using Metadata;

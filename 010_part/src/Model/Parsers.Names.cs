@@ -1,0 +1,56 @@
+namespace ڄ
+{
+    // The names the parsers (DeclarationParser, ParserType, ExpressionParser2, ExpressionParser.____,
+    // ParseHelpers, SpecialFunctions) read the model under; each forwards to the member the other
+    // files name.
+    public abstract partial class TypeReference
+    {
+        /// <summary>The unit (ᅂ's Session) the type is declared in (Session).</summary>
+        public object Unit { get { return Session; } set { Session = value; } }
+    }
+
+    public abstract partial class MemberDefinition
+    {
+        /// <summary>The unit (ᅂ's Session) the member is declared in (Session).</summary>
+        public object Unit { get { return Session; } set { Session = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's attribute list (CustomAttributes).</summary>
+        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
+
+        /// <summary>The class that declares the method (DeclaringType).</summary>
+        public ClassSymbol DeclaringClass { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
+
+        /// <summary>The method a nested method is declared in (Parent).</summary>
+        public MethodDefinition ParentMethod { get { return Parent; } set { Parent = value; } }
+
+        /// <summary>The method's local variables (Locals).</summary>
+        public ItemList LocalVariables { get { return Locals; } }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The type's attribute list (CustomAttributes).</summary>
+        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>The call's result type (ResolvedType).</summary>
+        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
+
+        /// <summary>The receiver (Self).</summary>
+        public ExpressionNode SelfExpression { get { return Self; } set { Self = value; } }
+    }
+
+    public partial class AttributeList
+    {
+        /// <summary>The declaration's doc comment (DocComment).</summary>
+        public string Documentation { get { return DocComment; } set { DocComment = value; } }
+
+        /// <summary>The declaration's doc comment (DocComment).</summary>
+        public string Text { get { return DocComment; } set { DocComment = value; } }
+    }
+}
