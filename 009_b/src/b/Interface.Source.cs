@@ -217,7 +217,6 @@ namespace b {
         }
 
         public QualifiedName(TokenList parser, QualifiedNameMode mode) : base(parser, parser.Current) {
-            fIsTerminal=false;
             fParser=parser;
             fMode=mode;
             DoParse();
@@ -347,6 +346,13 @@ namespace b {
         public string LowerName {
             get {
                 return GetLowerName();
+            }
+        }
+
+        /// <summary>The whole name as written (GetString(false)).</summary>
+        public string Text {
+            get {
+                return GetString(false);
             }
         }
 

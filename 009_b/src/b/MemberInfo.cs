@@ -150,7 +150,7 @@ namespace b
                             var p = m.GetParameter(i);
                             if (i > start)
                                 sb.Append(", ");
-                            if (p.Variadic)
+                            if (p.IsParams)
                                 sb.Append("params ");
                             else
                                 switch (p.Modifier)
@@ -223,7 +223,7 @@ namespace b
                                     // space, unlike the displayed signature.
                                     nameinfoSb.Append(',');
                                 }
-                                if (p.Variadic)
+                                if (p.IsParams)
                                     sb.Append("params ");
                                 else
                                     switch (p.Modifier)
@@ -248,9 +248,9 @@ namespace b
                     }
                     sb.Append(" : ");
                     sb.Append(Helpers.GetDisplayTypeName(provider.ResolveType(contextType, pv.Result.Type)));
-                    if (pv.Getter != null)
+                    if (pv.ReadAccessor != null)
                         sb.Append(" read");
-                    if (pv.Setter != null)
+                    if (pv.ConstAccessor != null)
                         sb.Append(" write");
                     sb.Append(';');
                     description = sb.ToString();
@@ -507,8 +507,8 @@ namespace b
 
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "event {0} : {1};", entity.Name, type);
                     // LocalNames carries the type names the inserted declaration depends on.
-                    result[0].Signature = ExtractAndFilter(type);
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tev.Visibility);
+                    result[0].Signature = NormalizeTypeName(type);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tev.Visibility);
                     break;
                 case System.Reflection.MemberTypes.Field:
                     var tprop = (CodeProperty)entity.Symbol;
@@ -518,15 +518,15 @@ namespace b
                     result[0].Verbosity = Verbosity.Value2;
                     type = Helpers.GetDisplayTypeName(provider.ResolveType(contextType, tprop.Type));
                     result[0].Declaration = string.Format(CultureInfo.InvariantCulture, "{0} : {1};", entity.Name, type);
-                    result[0].Signature = ExtractAndFilter(type);
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tprop.Visibility);
+                    result[0].Signature = NormalizeTypeName(type);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tprop.Visibility);
                     break;
                 case System.Reflection.MemberTypes.Method:
                 case System.Reflection.MemberTypes.Constructor:
                     var tm = (Member)entity.Symbol;
                     result = new ParseOptions[1];
                     result[0] = new ParseOptions();
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tm.Visibility);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tm.Visibility);
                     var pc = tm.ParameterCount;
                     var declText = new StringBuilder();
                     var vName = new StringBuilder();
@@ -582,7 +582,7 @@ namespace b
                                 if (pIdx > 0)
                                     s1.Append("; ");
 
-                                if (p.Variadic)
+                                if (p.IsParams)
                                     s1.Append("params ");
                                 // Unlike the tooltip, this is not an else branch, so a variadic
                                 // parameter with Var or Out flow would get both modifiers.
@@ -601,7 +601,7 @@ namespace b
                                 s1.Append(ptype);
                                 // Each parameter's type names are recorded as "@names:" in
                                 // parameter order.
-                                s2.AppendFormat("@{0}:", ExtractAndFilter(ptype));
+                                s2.AppendFormat("@{0}:", NormalizeTypeName(ptype));
                                 pIdx++;
                             }
                             while (pIdx != cnt);
@@ -620,7 +620,7 @@ namespace b
                         var restype = Helpers.GetDisplayTypeName(resl);
                         declText.AppendFormat(": {0}", restype);
                         vName.AppendFormat(": {0}", restype);
-                        result[0].ResultType = ExtractAndFilter(restype);
+                        result[0].ResultType = NormalizeTypeName(restype);
                     }
                     declText.Append(';');
                     result[0].Verbosity = Verbosity.Value3;
@@ -638,8 +638,8 @@ namespace b
                     var setName = new StringBuilder();
                     var setVName = new StringBuilder();
                     var paramNames = new StringBuilder();
-                    var hasGetter = tpv.Getter != null;
-                    var hasSetter = tpv.Setter != null;
+                    var hasGetter = tpv.ReadAccessor != null;
+                    var hasSetter = tpv.ConstAccessor != null;
                     declText.Append("property ");
                     declText.Append(entity.Name);
                     // Getter defaults to a backing field and setter to a method unless editor
@@ -717,7 +717,7 @@ namespace b
                                 getVName.Append(pName);
                                 setName.Append(pName);
                                 setVName.Append(pName);
-                                paramNames.AppendFormat(CultureInfo.InvariantCulture, "@{0}:", ExtractAndFilter(pType));
+                                paramNames.AppendFormat(CultureInfo.InvariantCulture, "@{0}:", NormalizeTypeName(pType));
                                 idx++;
                             }
                             while (idx != cnt);
@@ -777,7 +777,7 @@ namespace b
                                 // whatever the property's own visibility.
                                 result[getterIndex].DefaultVisibility = ScopeKind.ProtectedStatic;
                                 result[getterIndex].Declaration = getName.ToString();
-                                result[getterIndex].Signature = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
+                                result[getterIndex].Signature = NormalizeTypeName(Helpers.GetDisplayTypeName(tpv.Result.Type));
                                 break;
                             case PropertyAccess.Method:
                                 declText.AppendFormat(CultureInfo.InvariantCulture, " read Get{0}", entity.Name);
@@ -788,15 +788,15 @@ namespace b
                                 result[getterIndex].Declaration = getName.ToString();
                                 result[getterIndex].Implementation = getVName.ToString();
                                 result[getterIndex].Signature = paramNames.ToString();
-                                result[getterIndex].ResultType = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
+                                result[getterIndex].ResultType = NormalizeTypeName(Helpers.GetDisplayTypeName(tpv.Result.Type));
                                 break;
                         }
                     }
                     result[0].Label = entity.Name;
                     result[0].Verbosity = Verbosity.Value0;
-                    result[0].DefaultVisibility = KeywordRegistry.GetSortingPosition(tpv.Visibility);
+                    result[0].DefaultVisibility = KeywordRegistry.FromVisibility(tpv.Visibility);
                     result[0].Signature = paramNames.ToString();
-                    var restypename = ExtractAndFilter(Helpers.GetDisplayTypeName(tpv.Result.Type));
+                    var restypename = NormalizeTypeName(Helpers.GetDisplayTypeName(tpv.Result.Type));
                     result[0].ResultType = restypename;
                     if (hasSetter)
                     {

@@ -276,7 +276,7 @@ namespace b
 		protected override void DoParse()
 		{
 			Tokens.TokenKind kind = Reader.PeekKind();
-			if (kind == Tokens.TokenKind.Value170 || kind == Tokens.TokenKind.Value92 || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
+			if (kind == Tokens.TokenKind.Out || kind == Tokens.TokenKind.Params || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
 			{
 				modifier = new KeywordNode(Reader, Reader.CurrentToken);
 				Consume(modifier);
@@ -692,6 +692,9 @@ namespace b
 
 		public ArgumentCollection ArgumentList { get => argumentList; }
 
+		/// <summary>The same as ArgumentList (the code model's elements read an attribute's arguments as Items).</summary>
+		public ArgumentCollection Items { get => argumentList; }
+
 		public override MessageCode NodeType => MessageCode.AttributeArguments;
 	}
 
@@ -769,7 +772,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode
+	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode, IMethodBody
 	{
 		/// <summary>
 		/// Reports an extended end when the last child ends on a later line than the body, which
@@ -871,6 +874,10 @@ namespace b
 		public RequireBlock RequireSection { get => requireSection; }
 		public System.Collections.Generic.List<VariableSection> Variables { get => variables; }
 		public System.Collections.Generic.List<Clause> Clauses { get => clauses; }
+		/// <summary>The var sections (as Variables).</summary>
+		public System.Collections.Generic.List<VariableSection> VarSections { get => variables; }
+		/// <summary>The const clauses (as Clauses).</summary>
+		public System.Collections.Generic.List<Clause> ConstSections { get => clauses; }
 		public System.Collections.Generic.List<MethodDeclaration> NestedMethods { get => nestedMethods; }
 		public override MessageCode NodeType => MessageCode.Value158;
 		public override SyntaxNode LastHiddenNode { get => lastHiddenNode; }

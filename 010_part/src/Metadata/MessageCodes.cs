@@ -476,6 +476,10 @@ public enum OpCode : int {
   ᢤ = InvalidAttributeArgument,
   ᤝ = ParallelRequiresPFX,
   ᢥ = GenTypeMismatch,
+  // TypeResolver's name for the global members error.
+  GlobalsNotAllowed = GlobalMembersNotAllowed,
+  // ExpressionVerifier's name (its message key).
+  EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
 }
 
 /// <summary>

@@ -26,6 +26,8 @@ namespace ڄ
         // transparent identifier that carries the earlier range variables
         Normal,
         Transparent,
+        // a parameter written with no modifier, as the code model (009) names it
+        None = Positional,
     }
 
     /// <summary>
@@ -158,7 +160,7 @@ namespace ڄ
 
         /// <summary>A parameter or local that may not be assigned (a const parameter, a captured read-only copy).</summary>
         public bool IsReadOnly { get; set; }
-        public ParameterMode Modifier { get; set; }
+        public virtual ParameterMode Modifier { get; set; }
 
         /// <summary>The passing mode as the parameter lists set it (the same value as Modifier).</summary>
         public ParameterMode Mode { get { return Modifier; } set { Modifier = value; } }
@@ -190,7 +192,7 @@ namespace ڄ
 
         /// <summary>For an operator method: which class of operator it implements.</summary>
         public OperatorKind OperatorKind { get; set; }
-        public bool IsConstructor { get { return MethodKind == MethodKind2.Constructor || MethodKind == MethodKind2.ClassConstructor; } }
+        public bool IsConstructor { get { return Kind == MethodKind2.Constructor || Kind == MethodKind2.ClassConstructor; } }
         MemberKind SymbolOwner.Accessibility { get { return MemberKind.Method; } }
 
         /// <summary>The result; its Type is null for a procedure.</summary>
