@@ -38,9 +38,6 @@ namespace ڄ
 
     public partial class CallNode
     {
-        /// <summary>The call's result type (ResolvedType).</summary>
-        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
-
         /// <summary>The receiver (Self).</summary>
         public ExpressionNode SelfExpression { get { return Self; } set { Self = value; } }
     }
