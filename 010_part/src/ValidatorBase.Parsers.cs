@@ -28,6 +28,11 @@ public abstract partial class ValidatorBase
 	}
 
 	/// <summary>The display name of an expression's type (DescribeType).</summary>
+	public string DescribeExpressionType(DisplayContext member, ExpressionNode expression) {
+		return this.DescribeType(member, expression);
+	}
+
+	/// <summary>The display name of an expression's type (DescribeType).</summary>
 	public string GetExpressionTypeName(DisplayContext member, ExpressionNode expression) {
 		return this.DescribeType(member, expression);
 	}

@@ -129,7 +129,7 @@ namespace BranoMex.Prirara.Output.AbstractOutput {
     }
 }
 namespace CodeModel {
-    public sealed class SymbolDefinition : ParameterSymbol, SourceLocation, INamedSymbol, IMemberSymbol, IScope {
+    public sealed partial class SymbolDefinition : ParameterSymbol, SourceLocation, INamedSymbol, IMemberSymbol, IScope {
 
         private IAccessibleMember owner;
         internal AttributeList scopes;

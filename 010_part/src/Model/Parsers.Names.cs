@@ -50,4 +50,48 @@ namespace ڄ
         /// <summary>The declaration's doc comment (DocComment).</summary>
         public string Text { get { return DocComment; } set { DocComment = value; } }
     }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>Declared partial: its parts may stand in several units.</summary>
+        public bool IsPartial { get; set; }
+    }
+
+    public partial class AspectDeclaration
+    {
+        /// <summary>The attribute's place in the source (Position).</summary>
+        public SourcePosition Location { get { return Position; } }
+
+        /// <summary>The unit (ᅂ's Session) the attribute is written in (Session).</summary>
+        public object Unit { get { return Session; } set { Session = value; } }
+    }
+
+    public partial class ArgumentList
+    {
+        /// <summary>_/ExpressionParser.cs's name for Add().</summary>
+        public ArgumentSlot ݯ() { return Add(); }
+    }
+
+    public partial class ArgumentSlot
+    {
+        /// <summary>The argument's value (Value).</summary>
+        public ExpressionNode ո { get { return Value; } set { Value = value; } }
+
+        /// <summary>How the argument is passed (Mode).</summary>
+        public ParameterMode ᗲ { get { return Mode; } set { Mode = value; } }
+    }
+
+    public abstract partial class GenericParameterSymbol
+    {
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+    }
+}
+
+namespace CodeModel
+{
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>The declaration's place (Position).</summary>
+        public ڄ.SourcePosition Span { get { return Position; } }
+    }
 }

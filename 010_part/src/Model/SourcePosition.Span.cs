@@ -40,5 +40,9 @@ namespace ڄ
             EndColumn = other.EndColumn;
             EndOffset = other.EndOffset;
         }
+
+        // _/ExpressionParser.cs's names: ጷ copies a whole place (Assign), ጹ its start (CopyStartFrom).
+        public void ጷ(SourcePosition other) { Assign(other); }
+        public void ጹ(SourcePosition other) { CopyStartFrom(other); }
     }
 }

@@ -21,7 +21,7 @@ using TypeNameFormatter = Helpers;
 /// Type symbol for a generic parameter. Lookups go first to the non-interface constraint held in
 /// Wrapped, then to the interface constraints.
 /// </summary>
-public abstract class GenericParameterSymbol : TypeForwarder
+public abstract partial class GenericParameterSymbol : TypeForwarder
 {
     private TypeReference[] interfaces = TypeReference.EmptyInterfaces;
 
