@@ -52,4 +52,40 @@ namespace ڄ
         /// <summary>Names the called method (SetMethodName).</summary>
         public void dno(string name, string upperName) { SetMethodName(name, upperName); }
     }
+
+    public abstract partial class TypedNode
+    {
+        /// <summary>The node's type (Type).</summary>
+        public TypeReference ԛ { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class UnaryNode
+    {
+        /// <summary>The operator (Operator).</summary>
+        public OperatorKind jjb { get { return Operator; } set { Operator = value; } }
+
+        /// <summary>The operand (Operand).</summary>
+        public ExpressionNode jjc { get { return Operand; } set { Operand = value; } }
+    }
+
+    public partial class BinaryNode
+    {
+        /// <summary>The operator (Operator).</summary>
+        public OperatorKind jje { get { return Operator; } set { Operator = value; } }
+
+        /// <summary>The left operand (Left).</summary>
+        public ExpressionNode jjf { get { return Left; } set { Left = value; } }
+
+        /// <summary>The right operand (Right).</summary>
+        public ExpressionNode jjg { get { return Right; } set { Right = value; } }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    public abstract partial class TypedExpression
+    {
+        /// <summary>The next part of the chain (Next).</summary>
+        public ڄ.ExpressionNode ڍ { get { return Next; } set { Next = value; } }
+    }
 }

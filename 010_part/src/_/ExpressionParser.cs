@@ -290,7 +290,7 @@ namespace ᅂ
               var lnot = new ڄ.UnaryNode();
               scope.ݩ.ӱ.ehu((ڄ.SourceLocation)lnot.ด);
               lnot.jjc = Result;
-              lnot.jjb = (ڄ.څ)0;
+              lnot.jjb = ڄ.OperatorKind.Not;
               Result = lnot;
             }
           }
@@ -526,7 +526,7 @@ namespace ᅂ
 
             newOp = new ڄ.UnaryNode();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = (ڄ.څ)0;
+            newOp.jjb = ڄ.OperatorKind.Not;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -542,7 +542,7 @@ namespace ᅂ
 
             newOp = new ڄ.UnaryNode();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = (ڄ.څ)1;
+            newOp.jjb = ڄ.OperatorKind.Minus;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -556,7 +556,7 @@ namespace ᅂ
 
             newOp = new ڄ.UnaryNode();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = (ڄ.څ)5;
+            newOp.jjb = ڄ.OperatorKind.Plus;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -1665,7 +1665,7 @@ namespace ᅂ
           var metaCast = new ڄ.UnaryNode();
           scope.ݩ.ӱ.ehu((ڄ.SourceLocation)metaCast.ด);
           metaCast.ԛ = type.IsMetaClassFor;
-          metaCast.jjb = (ڄ.څ)2;
+          metaCast.jjb = ڄ.OperatorKind.Cast;
           metaCast.jjc = call;
           return metaCast;
         }
@@ -1681,7 +1681,7 @@ namespace ᅂ
         {
           if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
           {
-            var cast = new ڄ.UnaryNode((ڄ.ExpressionNode)call,requestedType,(ڄ.څ)2);
+            var cast = new ڄ.UnaryNode((ڄ.ExpressionNode)call,requestedType,ڄ.OperatorKind.Cast);
             cast.ด.ጷ(call.ด);
             return cast;
           }
