@@ -81,9 +81,9 @@ namespace ᅂ
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
         // this and other nodes are excluded from this path.
-        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is ڄ.ArrayExpression2) && !(Result is ڄ.ThisReference))
+        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is ڄ.ThisReference))
         {
-          var nc = new ڄ.ArrayExpression2();
+          var nc = new Prirara.Compiler.ArrayExpression2();
           GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = nc;
           scope.ݩ.ӱ.ehw(nc.ด);
           // The loop runs at least once because the element list starts empty, and after that only
@@ -484,7 +484,7 @@ namespace ᅂ
         case TokenKind.Object:
         case TokenKind.Result:
         case TokenKind.Create:
-            Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+            Result = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
             if (Result == null)
             {
               return null;
@@ -660,7 +660,7 @@ namespace ᅂ
         default:
             if (((scope.ݩ.ӱ.jnt == TokenKind.Async) && (scope.ݩ.ӱ.ehx() == TokenKind.Of)) || ((scope.ݩ.ӱ.jnt == TokenKind.Parallel) && (scope.ݩ.ӱ.ehx() == TokenKind.Async)) || ((scope.ݩ.ӱ.jnt == TokenKind.Future) && scope.ݩ.ӱ.ehx(TokenKind.Async, TokenKind.Of)) || (scope.ݩ.ӱ.ڌ == TokenKind.Caret) || ((scope.ݩ.ӱ.jnt == TokenKind.Array) && scope.ݩ.ӱ.ehx(TokenKind.Of, TokenKind.OpenBracket)))
             {
-              Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+              Result = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
               if (Result == null)
               {
                 return null;
@@ -693,7 +693,7 @@ namespace ᅂ
           return null;
         }
 
-        Result = ResolutionRules.ResolveExpression(scope,Result,(ڄ.InferenceMode)0);
+        Result = ResolutionRules.ResolveExpression(scope,Result,(Core.InferenceMode)0);
       }
 
       return Result;
@@ -800,7 +800,7 @@ namespace ᅂ
       }
       else
       {
-        target = new ڄ.NullExpression();
+        target = new Prirara.Compiler.NullExpression();
         scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
       }
 
@@ -1065,7 +1065,7 @@ namespace ᅂ
         if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
         {
           scope.ݩ.ӱ.ڍ();
-          var elements = new ڄ.ArrayExpression2();
+          var elements = new Prirara.Compiler.ArrayExpression2();
           // A typed expression gets the new node appended at the end of its chain; any other node
           // becomes the inner expression of the new node, which then becomes the head.
           if (Result is Prirara.Compiler.TypedExpression)
@@ -1108,7 +1108,7 @@ namespace ᅂ
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket)
         {
-          var indexer = new ڄ.LambdaExpression();
+          var indexer = new Prirara.Compiler.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
           {
             GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = indexer;
@@ -1133,7 +1133,7 @@ namespace ᅂ
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen)
         {
-          var call = new ڄ.LambdaExpression();
+          var call = new Prirara.Compiler.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
           {
             GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = call;
@@ -1175,7 +1175,7 @@ namespace ᅂ
           }
 
           scope.ݩ.ӱ.ڍ();
-          var member = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+          var member = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
           if (member == null)
           {
             return null;
@@ -1548,7 +1548,7 @@ namespace ᅂ
         ExpressionNode target;
         if ((scope.ݩ.ӱ.ڌ == TokenKind.Self) || (scope.ݩ.ӱ.ڌ == TokenKind.Result) || (scope.ݩ.ӱ.ڌ == TokenKind.Identifier))
         {
-          target = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)2);
+          target = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)2);
         }
         else
         {
