@@ -3,6 +3,7 @@ namespace ᅂ
   using System;
   using System.Collections.Generic;
   using ڄ;
+  using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
   using Metadata;
   using Tokens;
   using Prirara.Parsing;
@@ -80,9 +81,9 @@ namespace ᅂ
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
         // this and other nodes are excluded from this path.
-        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is ڄ.ArrayExpression2) && !(Result is ڄ.ThisReference))
+        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is ڄ.ThisReference))
         {
-          var nc = new ڄ.ArrayExpression2();
+          var nc = new Prirara.Compiler.ArrayExpression2();
           GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = nc;
           scope.ݩ.ӱ.ehw(nc.ด);
           // The loop runs at least once because the element list starts empty, and after that only
@@ -289,7 +290,7 @@ namespace ᅂ
               var lnot = new ڄ.UnaryNode();
               scope.ݩ.ӱ.ehu((ڄ.SourceLocation)lnot.ด);
               lnot.jjc = Result;
-              lnot.jjb = (ڄ.څ)0;
+              lnot.jjb = ڄ.OperatorKind.Not;
               Result = lnot;
             }
           }
@@ -483,7 +484,7 @@ namespace ᅂ
         case TokenKind.Object:
         case TokenKind.Result:
         case TokenKind.Create:
-            Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+            Result = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
             if (Result == null)
             {
               return null;
@@ -525,7 +526,7 @@ namespace ᅂ
 
             newOp = new ڄ.UnaryNode();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = (ڄ.څ)0;
+            newOp.jjb = ڄ.OperatorKind.Not;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -541,7 +542,7 @@ namespace ᅂ
 
             newOp = new ڄ.UnaryNode();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = (ڄ.څ)1;
+            newOp.jjb = ڄ.OperatorKind.Minus;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -555,7 +556,7 @@ namespace ᅂ
 
             newOp = new ڄ.UnaryNode();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = (ڄ.څ)5;
+            newOp.jjb = ڄ.OperatorKind.Plus;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -659,7 +660,7 @@ namespace ᅂ
         default:
             if (((scope.ݩ.ӱ.jnt == TokenKind.Async) && (scope.ݩ.ӱ.ehx() == TokenKind.Of)) || ((scope.ݩ.ӱ.jnt == TokenKind.Parallel) && (scope.ݩ.ӱ.ehx() == TokenKind.Async)) || ((scope.ݩ.ӱ.jnt == TokenKind.Future) && scope.ݩ.ӱ.ehx(TokenKind.Async, TokenKind.Of)) || (scope.ݩ.ӱ.ڌ == TokenKind.Caret) || ((scope.ݩ.ӱ.jnt == TokenKind.Array) && scope.ݩ.ӱ.ehx(TokenKind.Of, TokenKind.OpenBracket)))
             {
-              Result = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+              Result = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
               if (Result == null)
               {
                 return null;
@@ -692,7 +693,7 @@ namespace ᅂ
           return null;
         }
 
-        Result = ResolutionRules.ResolveExpression(scope,Result,(ڄ.InferenceMode)0);
+        Result = ResolutionRules.ResolveExpression(scope,Result,(Core.InferenceMode)0);
       }
 
       return Result;
@@ -799,7 +800,7 @@ namespace ᅂ
       }
       else
       {
-        target = new ڄ.NullExpression();
+        target = new Prirara.Compiler.NullExpression();
         scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
       }
 
@@ -1064,7 +1065,7 @@ namespace ᅂ
         if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
         {
           scope.ݩ.ӱ.ڍ();
-          var elements = new ڄ.ArrayExpression2();
+          var elements = new Prirara.Compiler.ArrayExpression2();
           // A typed expression gets the new node appended at the end of its chain; any other node
           // becomes the inner expression of the new node, which then becomes the head.
           if (Result is Prirara.Compiler.TypedExpression)
@@ -1107,7 +1108,7 @@ namespace ᅂ
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket)
         {
-          var indexer = new ڄ.LambdaExpression();
+          var indexer = new Prirara.Compiler.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
           {
             GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = indexer;
@@ -1132,7 +1133,7 @@ namespace ᅂ
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen)
         {
-          var call = new ڄ.LambdaExpression();
+          var call = new Prirara.Compiler.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
           {
             GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = call;
@@ -1174,7 +1175,7 @@ namespace ᅂ
           }
 
           scope.ݩ.ӱ.ڍ();
-          var member = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)0);
+          var member = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
           if (member == null)
           {
             return null;
@@ -1547,7 +1548,7 @@ namespace ᅂ
         ExpressionNode target;
         if ((scope.ݩ.ӱ.ڌ == TokenKind.Self) || (scope.ݩ.ӱ.ڌ == TokenKind.Result) || (scope.ݩ.ӱ.ڌ == TokenKind.Identifier))
         {
-          target = ResolutionRules.ResolveExpression(scope,null,(ڄ.InferenceMode)2);
+          target = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)2);
         }
         else
         {
@@ -1664,7 +1665,7 @@ namespace ᅂ
           var metaCast = new ڄ.UnaryNode();
           scope.ݩ.ӱ.ehu((ڄ.SourceLocation)metaCast.ด);
           metaCast.ԛ = type.IsMetaClassFor;
-          metaCast.jjb = (ڄ.څ)2;
+          metaCast.jjb = ڄ.OperatorKind.Cast;
           metaCast.jjc = call;
           return metaCast;
         }
@@ -1680,7 +1681,7 @@ namespace ᅂ
         {
           if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
           {
-            var cast = new ڄ.UnaryNode((ڄ.ExpressionNode)call,requestedType,(ڄ.څ)2);
+            var cast = new ڄ.UnaryNode((ڄ.ExpressionNode)call,requestedType,ڄ.OperatorKind.Cast);
             cast.ด.ጷ(call.ด);
             return cast;
           }
