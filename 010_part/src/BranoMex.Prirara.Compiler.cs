@@ -15,4 +15,10 @@ public class AnonymousType : ClassSymbol {
         get { return this.entry; }
         set { this.entry = value; }
     }
+
+    /// <summary>The cache entry (call site) the type was generated for (the same as Value).</summary>
+    public TypeCacheEntry Origin {
+        get { return this.entry; }
+        set { this.entry = value; }
+    }
 }

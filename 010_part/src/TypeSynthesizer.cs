@@ -6,6 +6,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+// A generated type's or member's access is the model's AccessLevel.
+using Visibility = ڄ.AccessLevel;
 
 /// <summary>
 /// Synthesizes the compiler generated anonymous types and delegate types.

@@ -169,6 +169,21 @@ namespace ڄ
         public Core.RoutineState ForwardState { get; set; }
 
         /// <summary>
+        /// The anonymous and delegate types generated for this class's code, keyed by their shape
+        /// (TypeSynthesizer's cache of TypeCacheEntry/CallSite); null until the first one is made.
+        /// </summary>
+        public System.Collections.Hashtable AnonymousTypes { get; set; }
+
+        /// <summary>The parent class (the same as ParentType).</summary>
+        public TypeReference BaseType { get { return ParentType; } set { ParentType = value; } }
+
+        /// <summary>A record (value type): the same as IsValueType.</summary>
+        public bool IsStruct { get { return IsValueType; } set { IsValueType = value; } }
+
+        /// <summary>A compiler-generated type that is not shown by name (anonymous and delegate types).</summary>
+        public bool IsHidden { get; set; }
+
+        /// <summary>
         /// Appends a new generic parameter owned by this type (numbered by the caller) and returns it.
         /// </summary>
         public BranoMex.Prirara.Compiler.GenericParam AddGenericParameter()

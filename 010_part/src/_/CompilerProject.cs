@@ -4,7 +4,7 @@ using Core;
 using Metadata;
 
 namespace ᅂ {
-    public class CompilerProject : ڄ.ValidatorBase {
+    public partial class CompilerProject : ڄ.ValidatorBase {
         internal const int MaxDepth = 300;
         internal bool IsLoaded;
         internal System.Collections.Generic.Dictionary<string, ScopeContext> ScopesByName = new System.Collections.Generic.Dictionary<string, ScopeContext>();
