@@ -19,3 +19,5 @@ global using MemberFilter = ڄ.TypeFindMethodsMask;
 global using TypeRelation = ڄ.TypeFindMethodsMask;
 global using UnaryKind = ڄ.OperatorKind;
 global using IParameterSymbol = ڄ.ParameterSymbol;
+// A typed constant literal (TypeSynthesizer's ValueLiteral) is CodeModel.ConstantInitializer.
+global using ValueLiteral = CodeModel.ConstantInitializer;

@@ -76,10 +76,12 @@ namespace ڄ
         /// <summary>For the public method an iterator is rewritten from: the class's MoveNext that holds its body.</summary>
         public MethodDefinition IteratorBody { get; set; }
 
-        // Two marks the iterator rewriter sets or copies on the methods it generates (_/_.cs) and that
-        // no code reads: ᛒ is set on the methods whose body it builds already bound, ᛖ copied
-        // from the iterator method to its public replacement.
-        public bool ᛒ { get; set; }
+        /// <summary>A method the compiler generates with its body already bound (TypeSynthesizer's members, the iterator rewriter's).</summary>
+        public bool IsSynthetic { get; set; }
+
+        // The iterator rewriter's (_/_.cs) names: ᛒ is IsSynthetic; ᛖ is copied from the iterator
+        // method to its public replacement and read nowhere.
+        public bool ᛒ { get { return IsSynthetic; } set { IsSynthetic = value; } }
         public object ᛖ { get; set; }
     }
 
@@ -154,6 +156,9 @@ namespace ڄ
 
         /// <summary>The name upper-cased, as lookups key it.</summary>
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+
+        /// <summary>The field's type (the same as FieldType; TypeSynthesizer's name).</summary>
+        public TypeReference Sig { get { return FieldType; } set { FieldType = value; } }
     }
 
     /// <summary>What a closure class (an iterator's or a method's captured variables) holds.</summary>
