@@ -1,5 +1,7 @@
 using ڄ;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+using AttributeSpec = CodeModel.SymbolDefinition;
+using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 using ᅂ;
 using BranoMex.Prirara.Compiler.Properties;
 using System;

@@ -93,5 +93,28 @@ namespace CodeModel
     {
         /// <summary>The declaration's place (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
+
+        /// <summary>A local or parameter the parsers declare (no owning member yet).</summary>
+        public SymbolDefinition() : this(null)
+        {
+        }
+
+        /// <summary>Names the symbol (Initialize: the name as written and its key).</summary>
+        public void SetName(string name, string upperName) { Initialize(name, upperName); }
+
+        /// <summary>The variable's declared type (Type).</summary>
+        public ڄ.TypeReference VariableType { get { return Type; } set { Type = value; } }
+
+        /// <summary>The variable is read somewhere (IsReferenced).</summary>
+        public bool IsUsed { get { return IsReferenced; } set { IsReferenced = value; } }
+
+        /// <summary>Declared const (a const parameter).</summary>
+        public bool IsConst { get; set; }
+
+        /// <summary>Declared pinned (a pinned local).</summary>
+        public bool IsPinned { get; set; }
+
+        /// <summary>Not reported when unused.</summary>
+        public bool IsIgnored { get; set; }
     }
 }

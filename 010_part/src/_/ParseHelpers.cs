@@ -6,6 +6,7 @@ namespace ᅂ {
   using AspectBinding;
   using ڄ;
   using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+  using AttributeSpec = CodeModel.SymbolDefinition;
   using TokenKind = Tokens.TokenKind;
   using Core;
   using Metadata;
