@@ -28,6 +28,15 @@ namespace ڄ
 
         /// <summary>The method's local variables (Locals).</summary>
         public ItemList LocalVariables { get { return Locals; } }
+
+        /// <summary>The method's place in the source (Position).</summary>
+        public SourcePosition Span { get { return Position; } }
+
+        /// <summary>The block the parser puts a method's field and variable initializers in, first in its body.</summary>
+        public global::BlockNode2 Initialization { get; set; }
+
+        /// <summary>Declared unsafe (may use pointers).</summary>
+        public bool IsUnsafe { get; set; }
     }
 
     public partial class ClassSymbol

@@ -1,6 +1,7 @@
 namespace ᅂ
 {
     using ڄ;
+    using ConstantNode = CodeModel.ConstantInitializer;
     using System.Collections.Generic;
     using Tokens;
     using CodeModel;
