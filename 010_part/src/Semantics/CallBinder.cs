@@ -50,15 +50,17 @@ namespace ᅂ
             }
         }
 
-        // A condition is checked and must be boolean.
+        // A condition is checked and must be boolean (the project's CharType is System.Boolean:
+        // InitializeSystemTypes' names do not match the types they hold, and callers go by what
+        // they hold).
         private static bool CheckCondition(CompilerProject project, ScopeContext scope, ExpressionNode condition)
         {
             if (!Check(project, scope, condition))
                 return false;
             TypeReference type = project.GetArgumentType(scope.ContextReference, condition);
-            if (type == null || OverloadResolver.Compare(type, project.BooleanType, false))
+            if (type == null || OverloadResolver.Compare(type, project.CharType, false))
                 return true;
-            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.BooleanType));
+            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.CharType));
             return false;
         }
 

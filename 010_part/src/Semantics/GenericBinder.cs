@@ -444,10 +444,11 @@ namespace ᅂ
         {
             if (value == null || target == null)
                 return null;
-            ExpressionNode condition = new BinaryNode(target, value, project.BooleanType, OperatorKind.NotEqual);
+            // CharType is the project's System.Boolean (see CallBinder.CheckCondition).
+            ExpressionNode condition = new BinaryNode(target, value, project.CharType, OperatorKind.NotEqual);
             condition.Position.Assign(target.Position);
             bool reported = project.HasFatalError;
-            if (!ExpressionResolver2.ResolveExpression(project, scope, ref condition, project.BooleanType))
+            if (!ExpressionResolver2.ResolveExpression(project, scope, ref condition, project.CharType))
             {
                 project.HasFatalError = reported;
                 return null;

@@ -80,7 +80,7 @@ namespace ᅂ
                 type.ParentType = parent;
             }
             if (type.ParentType == null && !type.IsInterface && !type.IsEnum && !type.IsDelegate && !OverloadResolver.Compare(type, project.UnknownType, false))
-                type.ParentType = type.IsValueType ? project.StringType : project.UnknownType;
+                type.ParentType = type.IsValueType ? project.StringType : project.UnknownType; // System.ValueType, System.Object (InitializeSystemTypes' slots)
             TypeReference[] interfaces = type.Interfaces;
             for (int i = 0; interfaces != null && i < interfaces.Length; i++)
             {

@@ -132,5 +132,30 @@ namespace ᅂ
             while (context.Unit.Tokenizer.Token == TokenKind.Identifier);
             return result;
         }
+    
+        /// <summary>
+        /// Parses what follows the "deprecated" hint of a declaration (the hint token already
+        /// read): an optional message, a constant string expression. The hint becomes a
+        /// System.ObsoleteAttribute in attributes, with the message as its argument when given.
+        /// </summary>
+        internal static bool ParseAttributes(ScopeContext context, AttributeList attributes)
+        {
+            AspectDeclaration obsolete = new AspectDeclaration();
+            context.Unit.Tokenizer.MarkStart(obsolete.Position);
+            // ArrayBaseType is the project's System.ObsoleteAttribute (InitializeSystemTypes).
+            obsolete.Type = context.Host.ArrayBaseType;
+            if (context.Unit.Tokenizer.Token == TokenKind.StringLiteral || context.Unit.Tokenizer.Token == TokenKind.CharLiteral)
+            {
+                ExpressionNode message = ExpressionParser.ParseFullExpression(context);
+                if (message == null)
+                {
+                    context.Host.HasFatalError = true;
+                    return false;
+                }
+                obsolete.Arguments.Add(message, context.Host.CommonNumericType, ParameterMode.Positional); // System.String's slot
+            }
+            attributes.Add(obsolete);
+            return true;
+        }
     }
 }
