@@ -259,5 +259,34 @@ namespace ᅂ
             }
             return null;
         }
+    
+        /// <summary>
+        /// Moves the anonymous methods written in an expression under the anonymous method the
+        /// expression becomes the body of (ReferenceResolver wraps an expression given for a
+        /// delegate that way): those that stood directly in the enclosing method now have the new
+        /// anonymous method as their parent, so their captures chain through it. Nested ones keep
+        /// their parents.
+        /// </summary>
+        internal sealed class AnonymousMethodReparenter : ValueVisitor
+        {
+            private readonly MethodDefinition method;
+            private readonly CodeModel.TypeSymbol target;
+
+            internal AnonymousMethodReparenter(MethodDefinition method, CodeModel.TypeSymbol target)
+            {
+                this.method = method;
+                this.target = target;
+            }
+
+            /// <summary>The method the expression stood in.</summary>
+            internal MethodDefinition Method { get { return method; } }
+
+            protected override ExpressionNode VisitAnonymousMethodValue(CodeModel.TypeSymbol value)
+            {
+                if (value != target && value.Parent == null)
+                    value.Parent = target;
+                return value;
+            }
+        }
     }
 }
