@@ -58,3 +58,17 @@ namespace ڄ
         public ResolutionContext Container { get; set; }
     }
 }
+
+namespace ڄ
+{
+    /// <summary>The generic parameters a "where" clause constrained (MemberParser.ParseTypeParameters).</summary>
+    public class GenericParameterList : System.Collections.Generic.List<GenericParameterSymbol>
+    {
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The parameters the declaration's "where" clause constrained; null without one.</summary>
+        public GenericParameterList GenericConstraints { get; set; }
+    }
+}

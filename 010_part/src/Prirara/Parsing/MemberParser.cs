@@ -157,5 +157,96 @@ namespace ᅂ
             attributes.Add(obsolete);
             return true;
         }
+    
+        /// <summary>
+        /// Parses a "where" clause (the "where" token current) for the generic parameters of type:
+        /// "T is SomeType" (a class or interface constraint), "T is class" (a reference type),
+        /// "T is record" (a value type), "T has constructor" (a public parameterless constructor),
+        /// separated by commas. Each constraint goes onto the parameter, whose constraint set is
+        /// then computed; the constrained parameters are listed in constraints. The clause's
+        /// closing ";" is left for the caller.
+        /// </summary>
+        internal static bool ParseTypeParameters(ScopeContext context, ClassSymbol type, GenericParameterList constraints)
+        {
+            context.Unit.Tokenizer.Next();
+            while (true)
+            {
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+                    return false;
+                BranoMex.Prirara.Compiler.GenericParam parameter = null;
+                for (int i = 0; i < type.GenericParameterCount && parameter == null; i++)
+                {
+                    GenericParameterSymbol item = type.GetGenericParameter(i);
+                    if (string.Equals(item.Name, context.Unit.Tokenizer.TokenUpper, System.StringComparison.OrdinalIgnoreCase))
+                        parameter = item as BranoMex.Prirara.Compiler.GenericParam;
+                }
+                if (parameter == null)
+                {
+                    context.Host.ReportError(context.Unit, OpCode.UnknownIdentifier, context.Unit.Tokenizer.TokenText);
+                    return false;
+                }
+                context.Unit.Tokenizer.Next();
+                if (context.Unit.Tokenizer.Token == TokenKind.Is)
+                {
+                    context.Unit.Tokenizer.Next();
+                    if (context.Unit.Tokenizer.Token == TokenKind.Class || context.Unit.Tokenizer.Token == TokenKind.Record)
+                    {
+                        bool reference = context.Unit.Tokenizer.Token == TokenKind.Class;
+                        // StringType is the project's System.ValueType (InitializeSystemTypes' slot).
+                        bool valueType = parameter.HasConstraint(context.Host.StringType);
+                        if (reference ? valueType : parameter.IsReference)
+                        {
+                            context.Host.ReportError(context.Unit, OpCode.ValueTypeOrReferenceConstraintExpected, parameter.NameWithCase);
+                            return false;
+                        }
+                        if (reference)
+                            parameter.SetIsReference(true);
+                        else if (!valueType)
+                            parameter.AddConstraint(context.Host.StringType);
+                        context.Unit.Tokenizer.Next();
+                    }
+                    else
+                    {
+                        TypeReference constraint = TypeParser.ParseTypeReference(context, null, "", "");
+                        if (constraint == null)
+                            return false;
+                        if (parameter.HasConstraint(constraint))
+                        {
+                            context.Host.ReportError(context.Unit, OpCode.DuplicateGenericConstraint, parameter.NameWithCase);
+                            return false;
+                        }
+                        parameter.AddConstraint(constraint);
+                    }
+                }
+                else if (context.Unit.Tokenizer.Token == TokenKind.Identifier && context.Unit.Tokenizer.TokenUpper == "HAS")
+                {
+                    context.Unit.Tokenizer.Next();
+                    if (context.Unit.Tokenizer.Token != TokenKind.Constructor)
+                    {
+                        context.Host.ReportError(context.Unit, OpCode.ConstructorExpected, "");
+                        return false;
+                    }
+                    parameter.SetEmptyPublicCtors(true);
+                    context.Unit.Tokenizer.Next();
+                }
+                else
+                {
+                    context.Host.ReportError(context.Unit, OpCode.IsExpected, "");
+                    return false;
+                }
+                if (!constraints.Contains(parameter))
+                    constraints.Add(parameter);
+                if (context.Unit.Tokenizer.Token != TokenKind.Comma)
+                    break;
+                context.Unit.Tokenizer.Next();
+            }
+            for (int i = 0; i < constraints.Count; i++)
+            {
+                BranoMex.Prirara.Compiler.GenericParam parameter = constraints[i] as BranoMex.Prirara.Compiler.GenericParam;
+                if (parameter != null)
+                    parameter.ComputeConstraints();
+            }
+            return true;
+        }
     }
 }
