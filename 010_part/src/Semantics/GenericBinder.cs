@@ -380,6 +380,7 @@ namespace ᅂ
             return true;
         }
 
+        // Evaluates an integer constant (an array bound, an enum element's value).
         private static bool EvaluateBound(CompilerProject project, ScopeContext scope, ExpressionNode bound, out long value)
         {
             value = 0;
@@ -478,6 +479,37 @@ namespace ᅂ
                 result.Append(upper ? Helpers.ToUpperFast(argument) : argument);
             }
             return result.Append('>').ToString();
+        }
+    
+        /// <summary>
+        /// Gives the elements of an enum their values: an element written with a value takes that
+        /// constant (an integer), one without takes the previous value plus one (the first 0).
+        /// Each value is stored in the element's Children typed as the enum.
+        /// </summary>
+        internal static bool BindEnum(CompilerProject project, ClassSymbol enumType)
+        {
+            ScopeContext scope = ScopeContext.Resolve(project, enumType, null);
+            bool result = true;
+            long next = 0;
+            foreach (EntryView element in enumType.Elements)
+            {
+                if (element.Attributes != null)
+                {
+                    ExpressionNode value = element.Attributes;
+                    long evaluated;
+                    if (!EvaluateBound(project, scope, value, out evaluated))
+                    {
+                        result = false;
+                        continue;
+                    }
+                    next = evaluated;
+                    element.Attributes = null;
+                }
+                element.Children = new ConstantValue(enumType);
+                element.Children.AsInt64 = next;
+                next++;
+            }
+            return result;
         }
     }
 }

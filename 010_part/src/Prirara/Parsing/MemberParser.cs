@@ -248,5 +248,86 @@ namespace ᅂ
             }
             return true;
         }
+    
+        /// <summary>
+        /// Parses a const section (the "const" token current; the first commit names this member
+        /// ParseMethod): entries "Name [: T] = value;" while the next token is an identifier. Each
+        /// becomes a static constant (an EntryView holding the value expression, evaluated later)
+        /// of method when one is given, else of declaringClass or the unit's global class, with
+        /// the visibility given. Returns false after a reported error.
+        /// </summary>
+        internal static bool ParseMethod(ScopeContext context, bool isStatic, MemberVisibility visibility, ClassSymbol declaringClass, MethodDefinition method)
+        {
+            ClassSymbol owner = declaringClass;
+            if (owner == null && method == null)
+            {
+                owner = BranoMex.Prirara.Compiler.TypeResolver.GetOrCreateGlobalClass(context, true);
+                if (owner == null)
+                    return false;
+            }
+            context.Unit.Tokenizer.Next();
+            do
+            {
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+                {
+                    ParseHelpers.SkipOptionalBoundary(context);
+                    return false;
+                }
+                SourcePosition span = new SourcePosition();
+                context.Unit.Tokenizer.MarkStart(span);
+                string name = context.Unit.Tokenizer.TokenText;
+                string upperName = context.Unit.Tokenizer.TokenUpper;
+                context.Unit.Tokenizer.Next();
+                TypeReference type = null;
+                if (context.Unit.Tokenizer.Token == TokenKind.Colon)
+                {
+                    context.Unit.Tokenizer.Next();
+                    type = TypeParser.ParseTypeReference(context, null, "", "");
+                    if (type == null)
+                    {
+                        ParseHelpers.SkipToMemberBoundary(context);
+                        return false;
+                    }
+                }
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Equal, OpCode.IsEqualExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                context.Unit.Tokenizer.Next();
+                ExpressionNode value = ExpressionParser.ParseFullExpression(context);
+                if (value == null)
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+                {
+                    ParseHelpers.SkipOptionalBoundary(context);
+                    return false;
+                }
+                context.Unit.Tokenizer.Next();
+                EntryView constant = new EntryView();
+                constant.SetNames(name, upperName);
+                constant.Position.Assign(span);
+                constant.Sig = type;
+                constant.Attributes = value;
+                constant.Visibility = visibility;
+                constant.IsStatic = true;
+                if (method != null)
+                {
+                    constant.DeclaringType = method.DeclaringType;
+                    method.Constants.Add(constant);
+                }
+                else
+                {
+                    ParseHelpers.CheckDuplicateMember(name, upperName, context, span, false);
+                    constant.DeclaringType = owner;
+                    owner.AddMember(constant);
+                }
+            }
+            while (context.Unit.Tokenizer.Token == TokenKind.Identifier);
+            return true;
+        }
     }
 }
