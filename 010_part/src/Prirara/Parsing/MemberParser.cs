@@ -329,5 +329,181 @@ namespace ᅂ
             while (context.Unit.Tokenizer.Token == TokenKind.Identifier);
             return true;
         }
+    
+        /// <summary>
+        /// Parses the declaration of a routine of a type or of the unit (no body): the keyword
+        /// (method, procedure, function, operator, constructor, finalizer; for a delegate its
+        /// signature, which becomes Invoke), the name, the routine's own generic parameters, the
+        /// parameter list and result, the ";", then the directives virtual, override, abstract,
+        /// final/sealed, reintroduce, static and empty, each followed by ";". The method is added
+        /// to declaringClass (or the unit's global class, as a static routine) with the
+        /// visibility and attributes given; null after a reported error.
+        /// </summary>
+        internal static MethodDefinition ParseMethodOrOperator(ScopeContext context, bool isStatic, bool isDelegate, MemberVisibility visibility, ClassSymbol declaringClass, AttributeList attributes)
+        {
+            ClassSymbol owner = declaringClass;
+            if (owner == null)
+            {
+                owner = BranoMex.Prirara.Compiler.TypeResolver.GetOrCreateGlobalClass(context, true);
+                if (owner == null)
+                    return null;
+                isStatic = true;
+            }
+            // The signature kind as DeclarationParser.ParseParameterList reads it: 0 no result,
+            // 1 a result required, 2 a result optional (an operator's too).
+            int signatureKind;
+            MethodKind2 methodKind = MethodKind2.Normal;
+            switch (context.Unit.Tokenizer.Token)
+            {
+                case TokenKind.Function:
+                    signatureKind = 1;
+                    break;
+                case TokenKind.Method:
+                case TokenKind.Delegate:
+                    signatureKind = 2;
+                    break;
+                case TokenKind.Operator:
+                    signatureKind = 2;
+                    methodKind = MethodKind2.Operator;
+                    break;
+                case TokenKind.Constructor:
+                    signatureKind = 0;
+                    methodKind = MethodKind2.Constructor;
+                    break;
+                case TokenKind.Finalizer:
+                case TokenKind.Destructor:
+                    signatureKind = 0;
+                    methodKind = MethodKind2.Finalizer;
+                    break;
+                default:
+                    signatureKind = isDelegate ? 2 : 0;
+                    break;
+            }
+            SourcePosition span = new SourcePosition();
+            context.Unit.Tokenizer.MarkStart(span);
+            if (!isDelegate || context.Unit.Tokenizer.Token == TokenKind.Delegate)
+                context.Unit.Tokenizer.Next();
+            string[] names = new string[2];
+            if (isDelegate)
+            {
+                names[0] = "Invoke";
+                names[1] = "INVOKE";
+            }
+            else if (methodKind == MethodKind2.Constructor && context.Unit.Tokenizer.Token != TokenKind.Identifier)
+            {
+                names[0] = ".ctor";
+                names[1] = ".CTOR";
+            }
+            else if (methodKind == MethodKind2.Finalizer && context.Unit.Tokenizer.Token != TokenKind.Identifier)
+            {
+                names[0] = "Finalize";
+                names[1] = CompilerProject.FinalizerName;
+            }
+            else
+            {
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return null;
+                }
+                names[0] = context.Unit.Tokenizer.TokenText;
+                names[1] = context.Unit.Tokenizer.TokenUpper;
+                context.Unit.Tokenizer.Next();
+            }
+            ClassContainer typeParameters = null;
+            if (context.Unit.Tokenizer.Token == TokenKind.Less && methodKind == MethodKind2.Normal && !isDelegate)
+            {
+                typeParameters = new ClassContainer();
+                if (!DeclarationParser.ParseTypeParameterList(context, typeParameters))
+                    return null;
+                typeParameters.Owner = owner;
+            }
+            ScopeContext signatureContext = context.Derive(owner, (DisplayContext)typeParameters);
+            bool hasErrors = false;
+            ItemList parameters = new ItemList(null);
+            if (!DeclarationParser.ParseParameterList(signatureContext, ref hasErrors, parameters, signatureKind))
+                return null;
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return null;
+            }
+            MethodDefinition method = owner.CreateMethod();
+            method.Span.CopyFrom(span);
+            method.IsStatic = isStatic;
+            method.Visibility = ToAccessLevel(visibility);
+            method.MethodKind = methodKind;
+            method.Flags = MethodFlags.None;
+            method.Unit = context.Unit;
+            method.SetName(names[0], names[1]);
+            method.Parameters.CopyFrom(parameters);
+            if (attributes != null)
+                method.Attributes = attributes;
+            if (typeParameters != null)
+            {
+                for (int i = 0; i < typeParameters.UpperNames.Count; i++)
+                {
+                    BranoMex.Prirara.Compiler.GenericParam typeParam = method.AddGenericParameter();
+                    typeParam.SetName(typeParameters.Names[i], typeParameters.UpperNames[i]);
+                    typeParam.ComputeConstraints();
+                }
+                method.Parameters.ResultType = DeclarationParser.SubstituteTypeParameters(method, method.Parameters.ResultType);
+                for (int i = 0; i < method.Parameters.Count; i++)
+                    method.Parameters[i].Type = DeclarationParser.SubstituteTypeParameters(method, method.Parameters[i].Type);
+            }
+            context.Unit.Tokenizer.Next();
+            // The directives, each ended by ";"; the first token that is none of them ends the
+            // declaration and is left for the caller.
+            while (true)
+            {
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.Virtual:
+                        method.Flags = MethodFlags.Virtual;
+                        break;
+                    case TokenKind.Override:
+                        method.Flags = MethodFlags.Override;
+                        break;
+                    case TokenKind.Abstract:
+                        method.Flags = MethodFlags.Abstract;
+                        method.IsAbstract = true;
+                        break;
+                    case TokenKind.Final:
+                    case TokenKind.Sealed:
+                        method.IsFinal = true;
+                        break;
+                    case TokenKind.Static:
+                        method.IsStatic = true;
+                        break;
+                    case TokenKind.Reintroduce:
+                    case TokenKind.Empty:
+                        break;
+                    default:
+                        return method;
+                }
+                context.Unit.Tokenizer.Next();
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return method;
+                }
+                context.Unit.Tokenizer.Next();
+            }
+        }
+    
+        // A declared visibility as a method's access level.
+        private static AccessLevel ToAccessLevel(MemberVisibility visibility)
+        {
+            switch (visibility)
+            {
+                case MemberVisibility.Private: return AccessLevel.Private;
+                case MemberVisibility.Protected: return AccessLevel.Protected;
+                case MemberVisibility.Assembly: return AccessLevel.Assembly;
+                case MemberVisibility.AssemblyAndProtected: return AccessLevel.AssemblyAndProtected;
+                case MemberVisibility.AssemblyOrProtected: return AccessLevel.AssemblyOrProtected;
+                case MemberVisibility.Public: return AccessLevel.Public;
+                default: return AccessLevel.Default;
+            }
+        }
     }
 }
