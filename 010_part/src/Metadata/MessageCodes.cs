@@ -480,6 +480,8 @@ public enum OpCode : int {
   GlobalsNotAllowed = GlobalMembersNotAllowed,
   // ExpressionVerifier's name (its message key).
   EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
+  // MemberResolver2's name for the error of an obsolete member used (its message follows the member).
+  Value85 = IsObsolete,
 }
 
 /// <summary>

@@ -51,6 +51,7 @@ namespace ڄ
     {
         /// <summary>The candidate at index (the same as GetItem; the resolvers' names; Get is in TypeReference.CodeModel.cs).</summary>
         public MethodSymbol GetMethod(int index) { return GetItem(index); }
+        public MethodSymbol GetAt(int index) { return GetItem(index); }
         public MethodSymbol Min(int index) { return GetItem(index); }
     }
 

@@ -8,6 +8,9 @@ namespace ڄ
         /// <summary>The name upper-cased, as lookups key it.</summary>
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The hash of UpperName (Helpers.GetStringHash), which lookups compare before the name.</summary>
+        public int NameHash { get { return Helpers.GetStringHash(UpperName); } }
+
         /// <summary>The access the method is declared with.</summary>
         public virtual AccessLevel Visibility { get; set; }
 
