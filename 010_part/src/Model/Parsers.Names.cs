@@ -98,6 +98,12 @@ namespace ڄ
 
 namespace CodeModel
 {
+    public partial class ArgumentItem
+    {
+        /// <summary>The item's name as the parsers register it (the name CheckDuplicateMember compares).</summary>
+        public string DisplayName { get; set; }
+    }
+
     public sealed partial class SymbolDefinition
     {
         /// <summary>The declaration's place (Position).</summary>
