@@ -221,6 +221,9 @@ public class ReferenceTemp : ElementBase2
 
   /// <summary>The same as Value, as the invariant rewriter names it.</summary>
   public ExpressionNode ExitValue { get { return Value; } set { Value = value; } }
+
+  /// <summary>The same as Value, as the type inference of a lambda (ReferenceResolver) names it.</summary>
+  public ExpressionNode ReturnValue { get { return Value; } set { Value = value; } }
 }
 
 /// <summary>

@@ -482,6 +482,8 @@ public enum OpCode : int {
   EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
   // MemberResolver2's name for the error of an obsolete member used (its message follows the member).
   Value85 = IsObsolete,
+  // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
+  ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
 }
 
 /// <summary>
