@@ -14,6 +14,12 @@ namespace ڄ
         public SourcePosition Location { get { return Position; } }
     }
 
+    public partial class ParameterSymbol
+    {
+        /// <summary>The same as Position.</summary>
+        public SourcePosition Location { get { return Position; } }
+    }
+
     public partial class Engine
     {
         /// <summary>Marks the current token's start in position (the same as MarkLocation).</summary>
