@@ -45,6 +45,21 @@ namespace ڄ
     {
         /// <summary>The name as written (the same as Name).</summary>
         public string SourceName { get { return Name; } }
+
+        /// <summary>The class that declares the member (DeclaringType as a ClassSymbol).</summary>
+        public ClassSymbol OwnerClass { get { return DeclaringType as ClassSymbol; } }
+    }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>Plain, virtual, abstract or override (the same as Flags; MemberResolver's name).</summary>
+        public MethodFlags Virtuality { get { return Flags; } set { Flags = value; } }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The class's interface mappings (the same list as ImplementsEntries).</summary>
+        public System.Collections.Generic.List<Prirara.Compiler.ConstantExpression> Implementations { get { return ImplementsEntries; } }
     }
 
     public partial class UnaryNode
@@ -84,6 +99,9 @@ namespace Prirara.Compiler
 {
     public partial class ConstantExpression
     {
+        /// <summary>For a property's or event's mapping: which accessor the mapped method is (None for a method).</summary>
+        public ڄ.AccessorKind AccessorKind { get; set; }
+
         /// <summary>Where the entry stands (the same as Span).</summary>
         public ڄ.SourcePosition Location { get { return Span; } }
     }
