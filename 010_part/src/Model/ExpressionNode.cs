@@ -53,8 +53,11 @@ namespace ڄ
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
-        // a plain call on an instance (the resolvers' name)
+        // a plain call on an instance (the resolvers' names)
         Instance = Normal,
+        Method = Normal,
+        // an event's raise accessor called (MemberResolver2: E(...) inside the declaring class with a custom raise)
+        EventRaise = Extension + 1,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
