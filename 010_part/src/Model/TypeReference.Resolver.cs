@@ -15,6 +15,9 @@ namespace ڄ
 
         /// <summary>The same as ParentType.</summary>
         public TypeReference Ancestor { get { return ParentType; } set { ParentType = value; } }
+
+        /// <summary>The upper-case key the type is looked up by (the same as Name).</summary>
+        public string NameKey { get { return Name; } }
     }
 
     public partial class MethodSymbol
@@ -24,6 +27,9 @@ namespace ڄ
 
         /// <summary>The same as GetGenericParameter(index).</summary>
         public GenericParameterSymbol TypeParameter(int index) { return GetGenericParameter(index); }
+
+        /// <summary>The access the method is declared with (the same as Visibility).</summary>
+        public AccessLevel Access { get { return Visibility; } set { Visibility = value; } }
     }
 
     public partial class ClassSymbol

@@ -2,6 +2,9 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+// This file's MemberVisibility is the lookup relation, its MemberAccess a member's access.
+using MemberVisibility = ڄ.TypeFindMethodsMask;
+using MemberAccess = ڄ.AccessLevel;
 using System;
 using System.Globalization;
 using System.Text;
