@@ -421,13 +421,11 @@ namespace ᅂ
             ScopeContext signatureContext = context.Derive(owner, (DisplayContext)typeParameters);
             bool hasErrors = false;
             ItemList parameters = new ItemList(null);
+            // ParseParameterList reads the result type and the ";" that ends the signature.
             if (!DeclarationParser.ParseParameterList(signatureContext, ref hasErrors, parameters, signatureKind))
                 return null;
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
-            {
-                ParseHelpers.SkipToMemberBoundary(context);
-                return null;
-            }
+            if (hasErrors)
+                context.Host.HasFatalError = true;
             MethodDefinition method = owner.CreateMethod();
             method.Span.CopyFrom(span);
             method.IsStatic = isStatic;
@@ -451,7 +449,6 @@ namespace ᅂ
                 for (int i = 0; i < method.Parameters.Count; i++)
                     method.Parameters[i].Type = DeclarationParser.SubstituteTypeParameters(method, method.Parameters[i].Type);
             }
-            context.Unit.Tokenizer.Next();
             // The directives, each ended by ";"; the first token that is none of them ends the
             // declaration and is left for the caller.
             while (true)
