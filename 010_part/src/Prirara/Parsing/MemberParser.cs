@@ -488,6 +488,104 @@ namespace ᅂ
             }
         }
     
+        /// <summary>
+        /// Parses a property declaration (the "property" token current): the name, parameters in
+        /// parentheses if any, ": Type", then "read" and "write" clauses — an accessor expression
+        /// each (kept as a ValueNode for MemberBuilder.BuildPropertyAccessor) or nothing (an
+        /// EmptyNode) —, ";", and the directives virtual, override, abstract. The property is added
+        /// to declaringClass, else to the unit's current class. Bracketed index parameters are not
+        /// read here.
+        /// </summary>
+        internal static bool ParseProperty(ScopeContext context, bool isStatic, MemberVisibility visibility, ClassSymbol declaringClass, AttributeList attributes)
+        {
+            ClassSymbol owner = declaringClass ?? context.Unit.CurrentClass;
+            SourcePosition span = new SourcePosition();
+            context.Unit.Tokenizer.MarkStart(span);
+            context.Unit.Tokenizer.Next();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            Prirara.Compiler.PropertyDefinition property = owner.CreateProperty();
+            property.SetName(context.Unit.Tokenizer.TokenText, context.Unit.Tokenizer.TokenUpper);
+            property.Position.Assign(span);
+            property.IsStatic = isStatic;
+            property.Accessibility = ToAccessLevel(visibility);
+            if (attributes != null)
+            {
+                for (int i = 0; i < attributes.Count; i++)
+                    property.AddAttribute(attributes[i]);
+            }
+            context.Unit.Tokenizer.Next();
+            // Kind 1 + 3: a property signature whose type is required; the ";" after it is read
+            // only when no read/write clause follows.
+            bool hasErrors = false;
+            if (!DeclarationParser.ParseParameterList(context, ref hasErrors, property.Parameters, 4))
+                return false;
+            bool accessors = false;
+            while (context.Unit.Tokenizer.Token == TokenKind.Read || context.Unit.Tokenizer.Token == TokenKind.Write)
+            {
+                bool isWrite = context.Unit.Tokenizer.Token == TokenKind.Write;
+                accessors = true;
+                context.Unit.Tokenizer.Next();
+                Prirara.Compiler.ElementBase accessor;
+                if (context.Unit.Tokenizer.Token == TokenKind.Semicolon || context.Unit.Tokenizer.Token == TokenKind.Write)
+                    accessor = new EmptyNode();
+                else
+                {
+                    ExpressionNode value = ExpressionParser.ParseFullExpression(context);
+                    if (value == null)
+                    {
+                        ParseHelpers.SkipToMemberBoundary(context);
+                        return false;
+                    }
+                    ValueNode node = new ValueNode();
+                    node.Value = value;
+                    accessor = node;
+                }
+                if (isWrite)
+                    property.ImplementedScope = accessor;
+                else
+                    property.DeclaringScope = accessor;
+            }
+            if (context.Unit.Tokenizer.Token == TokenKind.Semicolon)
+                context.Unit.Tokenizer.Next();
+            else if (accessors)
+            {
+                context.Host.ReportError(context.Unit, OpCode.SemiColonExpected, "");
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            while (true)
+            {
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.Virtual:
+                        property.IsVirtual = true;
+                        property.Attributes = MethodFlags.Virtual;
+                        break;
+                    case TokenKind.Override:
+                        property.IsOverride = true;
+                        property.Attributes = MethodFlags.Override;
+                        break;
+                    case TokenKind.Abstract:
+                        property.IsAbstract = true;
+                        property.Attributes = MethodFlags.Abstract;
+                        break;
+                    default:
+                        return !hasErrors;
+                }
+                context.Unit.Tokenizer.Next();
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                context.Unit.Tokenizer.Next();
+            }
+        }
+
         // A declared visibility as a method's access level.
         private static AccessLevel ToAccessLevel(MemberVisibility visibility)
         {
