@@ -79,6 +79,13 @@ namespace ᅂ
                 }
                 type.ParentType = parent;
             }
+            // The parser takes a class's first listed type as its ancestor; when that is an
+            // interface, the class implements it and has the default ancestor.
+            if (type.ParentType != null && type.ParentType.Kind != TypeKind.Reference && type.ParentType.IsInterface && !type.IsInterface)
+            {
+                type.AddInterface(type.ParentType);
+                type.ParentType = null;
+            }
             if (type.ParentType == null && !type.IsInterface && !type.IsEnum && !type.IsDelegate && !OverloadResolver.Compare(type, project.UnknownType, false))
                 type.ParentType = type.IsValueType ? project.StringType : project.UnknownType; // System.ValueType, System.Object (InitializeSystemTypes' slots)
             TypeReference[] interfaces = type.Interfaces;

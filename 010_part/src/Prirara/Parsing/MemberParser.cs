@@ -586,6 +586,125 @@ namespace ᅂ
             }
         }
 
+        /// <summary>
+        /// Parses the body of a class, record or interface declaration (after its keyword and
+        /// modifiers): the ancestor list in parentheses (the first type of a class or record is its
+        /// ancestor, the rest and all of an interface's are implemented interfaces), then the
+        /// members under visibility sections up to "end": fields (with or without "var"), const
+        /// sections, routines, properties, "class" (static) members and attributes. Events and
+        /// nested type sections are not read here. Returns the type, or null after an error that
+        /// stops the declaration.
+        /// </summary>
+        internal static ClassSymbol ParseType(ScopeContext context, Core.RoutineKind kind, bool isStatic, ClassSymbol type)
+        {
+            if (context.Unit.Tokenizer.Token == TokenKind.OpenParen)
+            {
+                context.Unit.Tokenizer.Next();
+                bool first = true;
+                while (true)
+                {
+                    TypeReference ancestor = TypeParser.ParseTypeReference(context, null, "", "");
+                    if (ancestor == null)
+                        return null;
+                    if (first && kind != Core.RoutineKind.Interface)
+                        type.ParentType = ancestor;
+                    else
+                        type.AddInterface(ancestor);
+                    first = false;
+                    if (context.Unit.Tokenizer.Token != TokenKind.Comma)
+                        break;
+                    context.Unit.Tokenizer.Next();
+                }
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.CloseParen, OpCode.CloseRoundExpected))
+                    return null;
+                context.Unit.Tokenizer.Next();
+            }
+            MemberVisibility visibility = MemberVisibility.Public;
+            while (true)
+            {
+                bool classMember = isStatic;
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.End:
+                        context.Unit.Tokenizer.Next();
+                        return type;
+                    case TokenKind.Private:
+                        visibility = MemberVisibility.Private;
+                        context.Unit.Tokenizer.Next();
+                        continue;
+                    case TokenKind.Protected:
+                        visibility = MemberVisibility.Protected;
+                        context.Unit.Tokenizer.Next();
+                        continue;
+                    case TokenKind.Public:
+                        visibility = MemberVisibility.Public;
+                        context.Unit.Tokenizer.Next();
+                        continue;
+                    case TokenKind.Assembly:
+                        context.Unit.Tokenizer.Next();
+                        visibility = MemberVisibility.Assembly;
+                        if (context.Unit.Tokenizer.Token == TokenKind.Or || context.Unit.Tokenizer.Token == TokenKind.And)
+                        {
+                            visibility = context.Unit.Tokenizer.Token == TokenKind.Or ? MemberVisibility.AssemblyOrProtected : MemberVisibility.AssemblyAndProtected;
+                            context.Unit.Tokenizer.Next();
+                            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Protected, OpCode.OrorAndProtectedExpected))
+                                return null;
+                            context.Unit.Tokenizer.Next();
+                        }
+                        continue;
+                    case TokenKind.OpenBracket:
+                    case TokenKind.DocComment:
+                        if (!ParseHelpers.TryParseAttributesIfPresent(context, false))
+                            context.Host.HasFatalError = true;
+                        continue;
+                    case TokenKind.Const:
+                        if (!ParseMethod(context, true, visibility, type, null))
+                            context.Host.HasFatalError = true;
+                        continue;
+                    case TokenKind.Class:
+                        context.Unit.Tokenizer.Next();
+                        classMember = true;
+                        break;
+                    case TokenKind.EndOfFile:
+                        context.Host.ReportError(context.Unit, OpCode.EndExpected, "");
+                        return null;
+                }
+                bool parsed;
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.Var:
+                        context.Unit.Tokenizer.Next();
+                        parsed = ParseFields(context, classMember, visibility, type);
+                        break;
+                    case TokenKind.Identifier:
+                        parsed = ParseFields(context, classMember, visibility, type);
+                        break;
+                    case TokenKind.Method:
+                    case TokenKind.Procedure:
+                    case TokenKind.Function:
+                    case TokenKind.Constructor:
+                    case TokenKind.Finalizer:
+                    case TokenKind.Destructor:
+                    case TokenKind.Operator:
+                        parsed = ParseMethodOrOperator(context, classMember, false, visibility, type, ParseHelpers.TakePendingAttributes(context)) != null;
+                        break;
+                    case TokenKind.Property:
+                        parsed = ParseProperty(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
+                        break;
+                    default:
+                        context.Host.ReportError(context.Unit, OpCode.UnexpectedToken, "");
+                        parsed = false;
+                        break;
+                }
+                if (!parsed)
+                {
+                    context.Host.HasFatalError = true;
+                    if (!ParseHelpers.SkipToMemberBoundary(context))
+                        return null;
+                }
+            }
+        }
+
         // A declared visibility as a method's access level.
         private static AccessLevel ToAccessLevel(MemberVisibility visibility)
         {
