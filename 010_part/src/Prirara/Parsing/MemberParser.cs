@@ -7,8 +7,9 @@ namespace ᅂ
 
     /// <summary>
     /// Parses the member declarations of a type or of a unit (whose members go to the unit's
-    /// global class). Of its parts the first commit calls, the var section (ParseFields) is
-    /// written here.
+    /// global class): a type's body, fields, const sections, routine declarations and their
+    /// directives, properties, a where clause, a "deprecated" hint. Events (ParseEvent, whose
+    /// add/remove/raise clauses go into syntax nodes MemberBuilder reads) are not written.
     /// </summary>
     internal static class MemberParser
     {
@@ -449,8 +450,17 @@ namespace ᅂ
                 for (int i = 0; i < method.Parameters.Count; i++)
                     method.Parameters[i].Type = DeclarationParser.SubstituteTypeParameters(method, method.Parameters[i].Type);
             }
-            // The directives, each ended by ";"; the first token that is none of them ends the
-            // declaration and is left for the caller.
+            ParseDirectives(context, method);
+            return method;
+        }
+
+        /// <summary>
+        /// Reads the directives after a routine's signature, each ended by ";": virtual, override,
+        /// abstract, final/sealed, static, reintroduce, empty. The first token that is none of
+        /// them is left for the caller. False after a missing ";" (reported).
+        /// </summary>
+        private static bool ParseDirectives(ScopeContext context, MethodDefinition method)
+        {
             while (true)
             {
                 switch (context.Unit.Tokenizer.Token)
@@ -476,18 +486,30 @@ namespace ᅂ
                     case TokenKind.Empty:
                         break;
                     default:
-                        return method;
+                        return true;
                 }
                 context.Unit.Tokenizer.Next();
                 if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                 {
                     ParseHelpers.SkipToMemberBoundary(context);
-                    return method;
+                    return false;
                 }
                 context.Unit.Tokenizer.Next();
             }
         }
-    
+
+        /// <summary>
+        /// Reads the directives after the signature of a global routine's implementation (the
+        /// declaration parser's call, for a routine of the unit's default class or a new global
+        /// one); a class routine is static.
+        /// </summary>
+        internal static bool ParseMemberModifiers(ScopeContext context, bool isStatic, ClassSymbol declaringClass, MethodDefinition method, bool isNew)
+        {
+            if (isStatic)
+                method.IsStatic = true;
+            return ParseDirectives(context, method);
+        }
+
         /// <summary>
         /// Parses a property declaration (the "property" token current): the name, parameters in
         /// parentheses if any, ": Type", then "read" and "write" clauses — an accessor expression
