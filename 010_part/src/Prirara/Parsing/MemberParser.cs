@@ -8,8 +8,7 @@ namespace ᅂ
     /// <summary>
     /// Parses the member declarations of a type or of a unit (whose members go to the unit's
     /// global class): a type's body, fields, const sections, routine declarations and their
-    /// directives, properties, a where clause, a "deprecated" hint. Events (ParseEvent, whose
-    /// add/remove/raise clauses go into syntax nodes MemberBuilder reads) are not written.
+    /// directives, properties, events, a where clause, a "deprecated" hint.
     /// </summary>
     internal static class MemberParser
     {
@@ -613,9 +612,9 @@ namespace ᅂ
         /// modifiers): the ancestor list in parentheses (the first type of a class or record is its
         /// ancestor, the rest and all of an interface's are implemented interfaces), then the
         /// members under visibility sections up to "end": fields (with or without "var"), const
-        /// sections, routines, properties, "class" (static) members and attributes. Events and
-        /// nested type sections are not read here. Returns the type, or null after an error that
-        /// stops the declaration.
+        /// sections, routines, properties, events, "class" (static) members and attributes (nested
+        /// type sections are not read here). Returns the type, or null after an error that stops
+        /// the declaration.
         /// </summary>
         internal static ClassSymbol ParseType(ScopeContext context, Core.RoutineKind kind, bool isStatic, ClassSymbol type)
         {
@@ -713,6 +712,9 @@ namespace ᅂ
                     case TokenKind.Property:
                         parsed = ParseProperty(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
                         break;
+                    case TokenKind.Event:
+                        parsed = ParseEvent(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
+                        break;
                     default:
                         context.Host.ReportError(context.Unit, OpCode.UnexpectedToken, "");
                         parsed = false;
@@ -724,6 +726,125 @@ namespace ᅂ
                     if (!ParseHelpers.SkipToMemberBoundary(context))
                         return null;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Parses an event declaration (the "event" token current): "Name: DelegateType", then
+        /// optionally "add M", "remove M" and "raise [M]" naming its accessor methods, ";", and
+        /// the directives virtual, override, abstract. Named accessors go into a DeclarationNode
+        /// (add: Name/Suffix/Children, remove: Alias/Path/Parameters, raise: Prefix/Text/
+        /// Attributes), a bare "raise" into a KindedNode, as MemberBuilder.BuildEventAccessors
+        /// reads them; without clauses the accessors are generated there.
+        /// </summary>
+        internal static bool ParseEvent(ScopeContext context, bool isStatic, MemberVisibility visibility, ClassSymbol declaringClass, AttributeList attributes)
+        {
+            ClassSymbol owner = declaringClass ?? context.Unit.CurrentClass;
+            SourcePosition span = new SourcePosition();
+            context.Unit.Tokenizer.MarkStart(span);
+            context.Unit.Tokenizer.Next();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            string name = context.Unit.Tokenizer.TokenText;
+            string upperName = context.Unit.Tokenizer.TokenUpper;
+            context.Unit.Tokenizer.Next();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Colon, OpCode.ColonExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            context.Unit.Tokenizer.Next();
+            TypeReference eventType = TypeParser.ParseTypeReference(context, null, "", "");
+            if (eventType == null)
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            Prirara.Compiler.EventDefinition @event = owner.CreateEvent();
+            @event.SetName(name, upperName);
+            @event.Position.Assign(span);
+            @event.IsStatic = isStatic;
+            @event.EventType = eventType;
+            if (attributes != null)
+            {
+                for (int i = 0; i < attributes.Count; i++)
+                    @event.AddAttribute(attributes[i]);
+            }
+            DeclarationNode accessors = null;
+            bool raise = false;
+            while (context.Unit.Tokenizer.Token == TokenKind.Add || context.Unit.Tokenizer.Token == TokenKind.Remove || context.Unit.Tokenizer.Token == TokenKind.Raise)
+            {
+                TokenKind clause = context.Unit.Tokenizer.Token;
+                context.Unit.Tokenizer.Next();
+                if (clause == TokenKind.Raise && context.Unit.Tokenizer.Token != TokenKind.Identifier)
+                {
+                    raise = true;
+                    continue;
+                }
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                if (accessors == null)
+                    accessors = new DeclarationNode();
+                switch (clause)
+                {
+                    case TokenKind.Add:
+                        accessors.Name = context.Unit.Tokenizer.TokenUpper;
+                        accessors.Suffix = context.Unit.Tokenizer.TokenText;
+                        context.Unit.Tokenizer.MarkStart(accessors.Children);
+                        break;
+                    case TokenKind.Remove:
+                        accessors.Alias = context.Unit.Tokenizer.TokenUpper;
+                        accessors.Path = context.Unit.Tokenizer.TokenText;
+                        context.Unit.Tokenizer.MarkStart(accessors.Parameters);
+                        break;
+                    default:
+                        accessors.Prefix = context.Unit.Tokenizer.TokenUpper;
+                        accessors.Text = context.Unit.Tokenizer.TokenText;
+                        context.Unit.Tokenizer.MarkStart(accessors.Attributes);
+                        break;
+                }
+                context.Unit.Tokenizer.Next();
+            }
+            if (accessors != null)
+                @event.EventBody = accessors;
+            else if (raise)
+                @event.EventBody = new KindedNode();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            context.Unit.Tokenizer.Next();
+            while (true)
+            {
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.Virtual:
+                        @event.Attributes = MethodFlags.Virtual;
+                        break;
+                    case TokenKind.Override:
+                        @event.IsOverride = true;
+                        @event.Attributes = MethodFlags.Override;
+                        break;
+                    case TokenKind.Abstract:
+                        @event.Attributes = MethodFlags.Abstract;
+                        break;
+                    default:
+                        return true;
+                }
+                context.Unit.Tokenizer.Next();
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                context.Unit.Tokenizer.Next();
             }
         }
 
