@@ -834,6 +834,16 @@ namespace b
 		}
 		public bool HandlesToken(Tokens.TokenKind kind) => false;
 		/// <summary>
+		/// A routine declared inside another takes no modifier list; the directive written after
+		/// its header (a keyword child of the declaration) is what this answers for.
+		/// </summary>
+		public bool HasModifier(Tokens.TokenKind kind)
+		{
+			for (int index = 0; index < ChildCount; index++)
+				if (this[index] is KeywordNode keyword && keyword.Token != null && keyword.Token.Kind == kind) return true;
+			return false;
+		}
+		/// <summary>
 		/// When there is no name, the text falls back to the method kind, for example
 		/// "constructor".
 		/// </summary>

@@ -8,6 +8,9 @@ namespace b
     {
         MethodHeaderNode Header { get; }
 
+        /// <summary>Whether a modifier or directive of this kind is written on the method.</summary>
+        bool HasModifier(Tokens.TokenKind kind);
+
         string GetDocumentation();
     }
 
