@@ -129,6 +129,27 @@ namespace b {
             }
         }
 
+        /// <summary>The namespace's name as written (as NameText).</summary>
+        public string Name {
+            get {
+                return GetNameText();
+            }
+        }
+
+        /// <summary>The interface section (as InterfaceSection).</summary>
+        public DeclarationSection Interface {
+            get {
+                return fInterfaceSection;
+            }
+        }
+
+        /// <summary>The implementation section (as ImplementationSection).</summary>
+        public DeclarationSectionNode Implementation {
+            get {
+                return fImplementationSection;
+            }
+        }
+
         public DeclarationSection InterfaceSection {
             get {
                 return fInterfaceSection;

@@ -93,7 +93,7 @@ namespace b {
       // entries.
       string[] asan = module.OutputName.Replace(';', ',').Split(',');
       capacity += asan.Length;
-      if ((project.Namespace != null)  && (project.Namespace.name != null))
+      if ((project.Namespace != null)  && (project.Namespace.LowerName != null))
         capacity++;
       bool gotMapImports = false;
       bool gotAssemNames = false;
