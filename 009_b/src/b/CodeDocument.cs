@@ -42,6 +42,18 @@ namespace b
             set { filePath = value; }
         }
 
+        /// <summary>The source file's path (as FilePath).</summary>
+        public string FileName
+        {
+            get { return filePath; }
+        }
+
+        /// <summary>The namespace the unit names (as Namespace).</summary>
+        public string NamespaceName
+        {
+            get { return Namespace; }
+        }
+
         /// <summary>The namespace the unit names, or "" before the first parse.</summary>
         public string Namespace
         {
