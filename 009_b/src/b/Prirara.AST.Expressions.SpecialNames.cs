@@ -451,6 +451,9 @@ namespace b
 
     public ParseNode Expression { get { return expression; } }
 
+    /// <summary>The lambda's expression body (as Expression); null for a statement body.</summary>
+    public ParseNode Body { get { return expression; } }
+
     public Statement Trailer { get { return trailer; } }
 
     public override MessageCode NodeType { get { return MessageCode.LambdaExpression; } }
