@@ -227,6 +227,16 @@ namespace b
 			set { equalsExpression = value; }
 		}
 
+		/// <summary>The outer key, after "on" (as OnExpression).</summary>
+		public ParseNode OuterKey {
+			get { return onExpression; }
+		}
+
+		/// <summary>The inner key, after "equals" (as EqualsExpression).</summary>
+		public ParseNode InnerKey {
+			get { return equalsExpression; }
+		}
+
 		public QualifiedName IntoName {
 			get { return intoName; }
 			set { intoName = value; }
@@ -429,6 +439,11 @@ namespace b
 			set { paramType = value; }
 		}
 
+		/// <summary>The expression ordered by (as ParamType).</summary>
+		public ParseNode Expression {
+			get { return paramType; }
+		}
+
 		public bool Descending {
 			get { return descending; }
 			set { descending = value; }
@@ -581,6 +596,11 @@ namespace b
 			set { valueExpr = value; }
 		}
 
+		/// <summary>The count or condition (as ValueExpr; the skip clause holds its own as TypeName).</summary>
+		public ParseNode TypeName {
+			get { return valueExpr; }
+		}
+
 		public bool IsConstant {
 			get { return isConstant; }
 			set { isConstant = value; }
@@ -655,6 +675,11 @@ namespace b
 		public ParseNode TypeName {
 			get { return typeName; }
 			set { typeName = value; }
+		}
+
+		/// <summary>The count or condition (as TypeName; the take clause holds its own as ValueExpr).</summary>
+		public ParseNode ValueExpr {
+			get { return typeName; }
 		}
 
 		public bool IsConstant {
