@@ -35,6 +35,12 @@ namespace b
             get { return m_Scope; }
         }
 
+        /// <summary>The declared type as a type reference node (FieldType); null until parsed.</summary>
+        public IReturnReference TypeNode
+        {
+            get { return m_ReturnType as IReturnReference; }
+        }
+
         /// <summary>How many names the declaration has; they are its first children.</summary>
         public int NameCount { get; protected set; }
 

@@ -370,13 +370,6 @@ namespace b {
             }
         }
 
-        /// <summary>The whole name as written (GetString(false)).</summary>
-        public string Text {
-            get {
-                return GetString(false);
-            }
-        }
-
         /// <summary>The whole name in lower case, prefix and last part: what two names compare by.</summary>
         public string LowerText {
             get {

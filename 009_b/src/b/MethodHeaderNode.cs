@@ -432,6 +432,9 @@ namespace b
 			}
 		}
 		
+		/// <summary>Whether the method is a class (static) method (as IsClassMember).</summary>
+		public bool IsStatic { get { return IsClassMember; } }
+
 		public bool IsClassMember
 		{
 			get

@@ -55,6 +55,18 @@ namespace b
             return GetString(false);
         }
 
+        /// <summary>The node's text as written (GetString(false)).</summary>
+        public string Text
+        {
+            get { return GetString(false); }
+        }
+
+        /// <summary>The node's text (GetString); with includeAll, the comments attached to it too.</summary>
+        public string GetText(bool includeAll = false)
+        {
+            return GetString(includeAll);
+        }
+
         /// <summary>
         /// Follows the last child down to a leaf. A node without children returns its own token.
         /// </summary>

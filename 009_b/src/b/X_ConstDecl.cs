@@ -107,7 +107,7 @@ namespace b
 			if (Context.CurrentTokenKind() == TokenKind.Colon)
 			{
 				AddAndAdvance(new ColonNode(Context, Context.CurrentToken));
-				DataType = new Identifier(Context);
+				DataType = new IReturnReference(Context);
 				AddChild(DataType);
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Equal)
@@ -139,6 +139,9 @@ namespace b
 		public QualifiedName Name { get { return m_name; } }
 
 		public ParseNode Value { get { return m_expr; } }
+
+		/// <summary>The type after the colon; null when the constant's type is not written.</summary>
+		public IReturnReference Type { get { return DataType as IReturnReference; } }
 
 		public override MessageCode NodeType { get { return MessageCode.Value118; } }
 	}
