@@ -8,9 +8,6 @@ namespace ڄ
 
         /// <summary>The full name as an upper-case key (the names the back end compares attribute types with).</summary>
         public string UpperFullName { get { return Helpers.ToUpperFast(FullName); } }
-
-        /// <summary>The assembly the type comes from ("" for a type of this module).</summary>
-        public virtual string Module { get { return FullModule ?? ""; } }
     }
 
     public partial class ModifiedType
@@ -35,32 +32,5 @@ namespace ڄ
     {
         /// <summary>The app domain the permission sets of security attributes are built in (made on first use).</summary>
         public Ӕ.AppDomainHolder SecurityDomain { get; set; }
-    }
-}
-
-namespace ڄ
-{
-    public partial class TypeReference
-    {
-        /// <summary>Adds the methods of this type that carry the attribute (extension methods, for the extension attribute).</summary>
-        public virtual void GetMethodsWithAttribute(TypeReference attribute, MethodList result)
-        {
-            foreach (MemberDefinition member in members)
-            {
-                MethodSymbol method = member as MethodSymbol;
-                if (method == null)
-                {
-                    continue;
-                }
-                for (int i = 0; i < method.AttributeCount; i++)
-                {
-                    if (method.GetScope(i).GetAttributeType() == attribute)
-                    {
-                        result.Add(method);
-                        break;
-                    }
-                }
-            }
-        }
     }
 }

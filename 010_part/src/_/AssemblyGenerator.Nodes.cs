@@ -10,10 +10,9 @@ namespace Ӕ
     // The handles AssemblyGenerator gives out for the elements of the file it writes; each wraps
     // the PERWAPI element and answers the back-end interfaces of App/Codegen/Builders.cs.
 
-    /// <summary>A handle that stands for one metadata member of the output (method or field).</summary>
-    internal interface IResolvedNode
+    /// <summary>A handle that stands for one metadata member of the output (method or field): GetResolution is IResolutionProvider's.</summary>
+    internal interface IResolvedNode : IResolutionProvider
     {
-        MetaDataMember GetResolution();
     }
 
     /// <summary>A type of a signature that is not defined here (referenced, array, pointer, instance, ...).</summary>
@@ -703,12 +702,16 @@ namespace Ӕ
     /// An attribute type the compiler itself defines and consumes (the back end's
     /// ProcessCompilerAttribute handles it instead of writing it).
     /// </summary>
-    internal abstract class CompilerAttributeType : TypeReference
+    internal abstract class CompilerAttributeType : ClassSymbol
     {
         protected CompilerAttributeType(object sourceElement, OverloadResolver resolver)
             : base(sourceElement, resolver)
         {
         }
+
+        public override TypeKind Kind { get { return TypeKind.Regular; } }
+        public override string FullName { get { return NameWithCase; } }
+        public override bool HasMethodScope { get { return false; } }
     }
 
     /// <summary>
