@@ -55,7 +55,7 @@ namespace a {
 
     public string FullName {
       get {
-        return ڄ.NameUtils.TypeToString(this.ResolvedType);
+        return ڄ.Helpers.GetDisplayTypeName(this.ResolvedType);
       }
     }
 

@@ -42,7 +42,7 @@ namespace a {
     }
     public string Text {
       // The two true flags are passed on to the helper's type formatting unchanged.
-      get { return Helper.TypeToString(ParameterType, true, true); }
+      get { return ڄ.Helpers.GetDisplayTypeName(ParameterType, true, true); }
     }
     public override ParameterModifier Modifier {
       get { return ParameterModifier.None; }

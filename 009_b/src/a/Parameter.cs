@@ -74,9 +74,9 @@ namespace a
             {
                 foreach (TypeReference item in fConstraints)
                 {
-                    // The comparison is by type identity through SameType, not by reference, so
+                    // The comparison is by type identity through Compare, not by reference, so
                     // two resolutions of the same type match.
-                    if (OverloadResolver.SameType(constraint, item, false))
+                    if (OverloadResolver.Compare(constraint, item, false))
                         return true;
                 }
             }
@@ -260,7 +260,7 @@ namespace a
 
         public string DisplayName
         {
-            get { return TypeUtils.GetTypeName(ResolvedType); }
+            get { return OverloadResolver.GetTypeName(ResolvedType); }
         }
 
         public override ParameterModifier Modifier
