@@ -17,3 +17,8 @@ global using MethodKind = b.MethodKind;
 global using MethodMember = ڄ.MethodSymbol;
 global using NamedMember = ڄ.MethodSymbol;
 global using TypeMember = ڄ.MethodSymbol;
+// A member entry of a type's GetMembers list.
+global using SymbolMember = ڄ.MemberEntry;
+// A member's declared visibility is the compiler's AccessLevel (which also carries the code
+// model's names for its levels).
+global using Visibility = ڄ.AccessLevel;

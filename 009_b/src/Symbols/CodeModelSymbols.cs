@@ -6,25 +6,6 @@ namespace ڄ
   // The code model's symbol contracts that only the code model (009) names. Each holds the members
   // its implementing elements share; the compiler's own symbol model in this namespace lives in 010.
 
-
-  /// <summary>A member's declared visibility. Names the callers use; their numbers are not known.</summary>
-  public enum Visibility
-  {
-    None,
-    Private,
-    Protected,
-    Assembly,
-    ProtectedAndAssembly,
-    ProtectedOrAssembly,
-    Family,
-    FamilyAndAssembly,
-    FamilyOrAssembly,
-    AssemblyVisible,
-    ExternallyVisible,
-    Public,
-    All,
-  }
-
   /// <summary>
   /// What the code model's parameter elements tell beyond the compiler's parameter
   /// (ParameterSymbol, which the first commit's code names IParameter: every element is one).

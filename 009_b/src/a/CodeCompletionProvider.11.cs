@@ -73,7 +73,7 @@ namespace a
             for (int i = 0; i < members.Length; i++)
             {
               // Only members visible from the current scope are offered as named arguments.
-              if (!StringUtils.IsVisible(members[i].Visibility, access))
+              if (!ڄ.Helpers.IsAccessible(members[i].Visibility, access))
                 continue;
 
               MemberEntryKind kind = members[i].Kind;

@@ -409,8 +409,8 @@ namespace a
                     }
                 }
 
-                if (previousResult is ClassReference) result = new ErrorValue(Resources.IsNotAClassMember(Utilities.GetTypeName((previousResult as ClassReference).ReferencedType), identifierText));
-                else result = new ErrorValue(Resources.IsNotAMember(Utilities.GetTypeName(base.GetTypeOf((DisplayContext)null, previousResult)), identifierText));
+                if (previousResult is ClassReference) result = new ErrorValue(Resources.IsNotAClassMember(OverloadResolver.GetTypeName((previousResult as ClassReference).ReferencedType), identifierText));
+                else result = new ErrorValue(Resources.IsNotAMember(OverloadResolver.GetTypeName(base.GetTypeOf((DisplayContext)null, previousResult)), identifierText));
             }
             else if (node.NodeType == MessageCode.ParensValue)
             {

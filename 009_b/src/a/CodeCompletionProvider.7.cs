@@ -302,7 +302,7 @@ namespace a
 					}
 					if (nestedType == null)
 					{
-						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.UnknownNestedType(string.Concat(TypeFormatter.GetTypeName(target), ".", startNode.GetString(false))));
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.UnknownNestedType(string.Concat(OverloadResolver.GetTypeName(target), ".", startNode.GetString(false))));
 						return LookupOutcome.Failed;
 					}
 					target = MakeGenericType(nestedType, (IList<TypeReference>)typeArgs);
@@ -317,7 +317,7 @@ namespace a
 				nestedType = target.GetNestedClass(access, name);
 				if (nestedType == null)
 				{
-					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.UnknownNestedType(string.Concat(TypeFormatter.GetTypeName(target), ".", startNode.GetString(false))));
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.UnknownNestedType(string.Concat(OverloadResolver.GetTypeName(target), ".", startNode.GetString(false))));
 					return LookupOutcome.Failed;
 				}
 				// A non-generic nested type inside a generic owner still inherits the owner's

@@ -89,9 +89,9 @@ namespace a {
       }
     }
 
-    public ڄ.Visibility Visibility {
+    public ڄ.AccessLevel Visibility {
       get {
-        return ڄ.Visibility.Public;
+        return ڄ.AccessLevel.Public;
       }
     }
 

@@ -103,7 +103,7 @@ namespace a {
       }
     }
 
-    public ڄ.Visibility Visibility {
+    public ڄ.AccessLevel Visibility {
       get {
         return b.KeywordRegistry.ToVisibility(this.node.VisibilityToken);
       }

@@ -248,7 +248,7 @@ namespace a {
       }
     }
 
-    public ڄ.Visibility Visibility {
+    public ڄ.AccessLevel Visibility {
       get {
         return ((ڄ.TypeReference)this.member).Visibility;
       }

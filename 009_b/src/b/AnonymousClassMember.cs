@@ -168,9 +168,9 @@ namespace b {
       }
     }
 
-    public ڄ.Visibility Visibility {
+    public ڄ.AccessLevel Visibility {
       get {
-        return ڄ.Visibility.Public;
+        return ڄ.AccessLevel.Public;
       }
     }
 

@@ -129,5 +129,8 @@ namespace ڄ
 
         /// <summary>The same as Target.</summary>
         public object Entity { get { return Target; } }
+
+        /// <summary>The access the member is declared with (the same as Access).</summary>
+        public AccessLevel Visibility { get { return Access; } }
     }
 }

@@ -126,6 +126,15 @@ namespace ڄ
         Public,
         Any,
         All,
+        // the names the code model (009) gives the same levels; AssemblyVisible and
+        // ExternallyVisible are what members of a source and of an imported type must reach
+        ProtectedAndAssembly = AssemblyAndProtected,
+        ProtectedOrAssembly = AssemblyOrProtected,
+        Family = Protected,
+        FamilyAndAssembly = AssemblyAndProtected,
+        FamilyOrAssembly = AssemblyOrProtected,
+        AssemblyVisible = Assembly,
+        ExternallyVisible = Public,
     }
 
     /// <summary>
