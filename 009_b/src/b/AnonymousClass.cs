@@ -147,6 +147,11 @@ namespace b {
       return;
     }
 
+    /// <summary>An anonymous class is a class, not a type declared in a method scope.</summary>
+    public override bool HasMethodScope {
+      get { return false; }
+    }
+
     public override string FullName {
       get {
         return "Anonymous Class";

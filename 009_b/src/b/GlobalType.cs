@@ -257,6 +257,9 @@ namespace b
     public override ڄ.TypeKind Kind { get { return ڄ.TypeKind.Regular; } }
     public override bool IsStatic { get { return true; } }
 
+    /// <summary>A unit's global type is a type of its own, not one declared in a method.</summary>
+    public override bool HasMethodScope { get { return false; } }
+
     #endregion
   }
 }
