@@ -1,0 +1,27 @@
+namespace a
+{
+  using System.Collections.Generic;
+  using ڄ;
+
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>
+    /// A member's type as seen from contextType (a generic instance's arguments put in for its
+    /// parameters): OverloadResolver.InstantiateGenerics under the name the member descriptions
+    /// (b.MemberInfo) use.
+    /// </summary>
+    internal TypeReference ResolveType(TypeReference contextType, TypeReference type)
+    {
+      return InstantiateGenerics(contextType, type);
+    }
+
+    /// <summary>
+    /// As ResolveType(contextType, type), with a generic method's inferred arguments put in for
+    /// its own parameters.
+    /// </summary>
+    internal TypeReference ResolveType(TypeReference contextType, IList<TypeReference> methodArguments, TypeReference type)
+    {
+      return InstantiateGenerics(contextType, methodArguments, type);
+    }
+  }
+}
