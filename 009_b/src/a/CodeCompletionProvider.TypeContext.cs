@@ -1,6 +1,7 @@
 namespace a
 {
   using System.Collections.Generic;
+  using b;
   using ڄ;
 
   public partial class CodeCompletionProvider
@@ -22,6 +23,15 @@ namespace a
     internal TypeReference ResolveType(TypeReference contextType, IList<TypeReference> methodArguments, TypeReference type)
     {
       return InstantiateGenerics(contextType, methodArguments, type);
+    }
+
+    /// <summary>
+    /// The type a type node names with no member, scope or document to look in (FindType's
+    /// defaults): what a parameter's resolved key is made from.
+    /// </summary>
+    internal TypeReference ResolveType(IReturnReference node)
+    {
+      return ResolveType(default(Member), default(TypeReference), default(CodeDocument), node);
     }
   }
 }
