@@ -332,7 +332,7 @@ namespace b
                         if (ot is CompilerDirective)
                             sb.AppendFormat("`{0}", ((CompilerDirective)ot).ParameterNo);
                         else
-                            sb.Append(GetElreviaFileName(provider.ResolveType(method.DeclaringType, oaps.Type), true));
+                            sb.Append(GetElreviaFileName(provider.InstantiateGenerics(method.DeclaringType, oaps.Type), true));
                         pIdx++;
                     }
                     while (pIdx != cnt);
@@ -366,7 +366,7 @@ namespace b
                         if (t is CompilerDirective)
                             sb.AppendFormat("`{0}", ((CompilerDirective)t).ParameterNo);
                         else
-                            sb.Append(GetElreviaFileName(provider.ResolveType(pv.DeclaringType, p.Type), true));
+                            sb.Append(GetElreviaFileName(provider.InstantiateGenerics(pv.DeclaringType, p.Type), true));
 
                         pIdx++;
                     }
