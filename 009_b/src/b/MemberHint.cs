@@ -146,7 +146,7 @@ namespace b {
                 this.DisplayName = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                                 "{0} : {1}",
                                                 member.Name,
-                                                Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType,
+                                                Helpers.GetDisplayTypeName(provider.InstantiateGenerics(ownerType,
                                                     eventMember.MemberType)));
                 break;
             case System.Reflection.MemberTypes.Method:
@@ -162,7 +162,7 @@ namespace b {
                     // Parameters are shown as "name: Type", separated by ", ", with types resolved
                     // in the owner's context so that generic arguments appear as bound.
                     if (index <= last) do {
-                        parameter = method.GetParameter(index); if (index > first) text.Append(", "); text.Append(parameter.Name); text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, parameter.Type))); index++;
+                        parameter = method.GetParameter(index); if (index > first) text.Append(", "); text.Append(parameter.Name); text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.InstantiateGenerics(ownerType, parameter.Type))); index++;
                     } while (index != last + 1);
                     text.Append(')');
                 }
@@ -170,7 +170,7 @@ namespace b {
                 // A null return type means the method returns nothing, so no ": Type" suffix is
                 // added.
                 if (returnType != null) {
-                    text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, returnType)));
+                    text.Append(": "); text.Append(Helpers.GetDisplayTypeName(provider.InstantiateGenerics(ownerType, returnType)));
                 }
                 this.memberId = MemberInfo.GetClassName(ownerType, method, provider);
                 this.DisplayName = text.ToString();
@@ -191,13 +191,13 @@ namespace b {
                         parameter = property.GetParameter(index); if (index > 0) {
                             text.Append(", "); id.Append(',');
                         }
-                        text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, parameter.Type))); id.Append(GetTypeDisplayName(provider.ResolveInContext(ownerType, parameter.Type),
+                        text.Append(Helpers.GetDisplayTypeName(provider.InstantiateGenerics(ownerType, parameter.Type))); id.Append(GetTypeDisplayName(provider.InstantiateGenerics(ownerType, parameter.Type),
                                                         true)); index++;
                     } while (index != last + 1);
                     text.Append(']'); id.Append(')');
                 }
 
-                text.Append(" : "); text.Append(Helpers.GetDisplayTypeName(provider.ResolveInContext(ownerType, property.Result.Type))); if (property.ReadAccessor != null) text.Append(" read"); if (property.ConstAccessor != null) text.Append(" write"); this.DisplayName = text.ToString(); this.memberId = id.ToString(); break;
+                text.Append(" : "); text.Append(Helpers.GetDisplayTypeName(provider.InstantiateGenerics(ownerType, property.Result.Type))); if (property.ReadAccessor != null) text.Append(" read"); if (property.ConstAccessor != null) text.Append(" write"); this.DisplayName = text.ToString(); this.memberId = id.ToString(); break;
             }
         }
 
