@@ -956,7 +956,7 @@ namespace a
         {
             get
             {
-                if (_result != null && _result.IsInvalid) _result = null;
+                if (_result != null && _result.IsOutdated) _result = null;
                 // The result type comes from the property node's Element, and the result is
                 // rebuilt only when the cached one reports invalid.
                 if (_result == null) _result = new a.ResultParameter(DisplayNode.Element, _document, null, _owner, _provider);
@@ -968,7 +968,7 @@ namespace a
         {
             get
             {
-                if (_readAccessor != null && _readAccessor.IsInvalid) _readAccessor = null;
+                if (_readAccessor != null && _readAccessor.IsOutdated) _readAccessor = null;
                 // The condition reduces to IsEmpty or not CanWrite. When it is false the accessor
                 // stays null, and the property reports no read accessor.
                 if (_readAccessor == null && (_node.IsEmpty || !(_node.HasWrite || _node.IsEmpty)))
@@ -981,7 +981,7 @@ namespace a
         {
             get
             {
-                if (_constAccessor != null && _constAccessor.IsInvalid) _constAccessor = null;
+                if (_constAccessor != null && _constAccessor.IsOutdated) _constAccessor = null;
                 // The condition reduces to CanWrite or not IsEmpty. When it is false the accessor
                 // stays null. A property that is neither empty nor writable gets both accessors.
                 if (_constAccessor == null && (_node.HasWrite || !(_node.HasWrite || _node.IsEmpty)))
