@@ -957,9 +957,9 @@ namespace a
             get
             {
                 if (_result != null && _result.IsOutdated) _result = null;
-                // The result type comes from the property node's Element, and the result is
+                // The result type comes from the property node's type (TypeNode), and the result is
                 // rebuilt only when the cached one reports invalid.
-                if (_result == null) _result = new a.ResultParameter(DisplayNode.Element, _document, null, _owner, _provider);
+                if (_result == null) _result = new a.ResultParameter(_node.TypeNode, _document, null, _owner, _provider);
                 return _result;
             }
         }
@@ -972,7 +972,7 @@ namespace a
                 // The condition reduces to IsEmpty or not CanWrite. When it is false the accessor
                 // stays null, and the property reports no read accessor.
                 if (_readAccessor == null && (_node.IsEmpty || !(_node.HasWrite || _node.IsEmpty)))
-                    _readAccessor = new AccessorMethod(_node, AccessorMode.Active, _owner, _provider);
+                    _readAccessor = new AccessorMethod(_node, a.AccessorKind.Active, _owner as a.SourceTypeBase, _provider);
                 return _readAccessor;
             }
         }
@@ -985,7 +985,7 @@ namespace a
                 // The condition reduces to CanWrite or not IsEmpty. When it is false the accessor
                 // stays null. A property that is neither empty nor writable gets both accessors.
                 if (_constAccessor == null && (_node.HasWrite || !(_node.HasWrite || _node.IsEmpty)))
-                    _constAccessor = new AccessorMethod(_node, AccessorMode.Inactive, _owner, _provider);
+                    _constAccessor = new AccessorMethod(_node, a.AccessorKind.Default, _owner as a.SourceTypeBase, _provider);
                 return _constAccessor;
             }
         }
