@@ -6,6 +6,18 @@ namespace a
 
   public partial class CodeCompletionProvider
   {
+    /// <summary>System.Object (set up as FObjectTypeDef).</summary>
+    internal TypeReference ObjectType
+    {
+      get { return FObjectTypeDef; }
+    }
+
+    /// <summary>System.Type (set up as FTypeTypeDef).</summary>
+    internal TypeReference SystemType
+    {
+      get { return FTypeTypeDef; }
+    }
+
     /// <summary>
     /// A member's type as seen from contextType (a generic instance's arguments put in for its
     /// parameters): OverloadResolver.InstantiateGenerics under the name the member descriptions
