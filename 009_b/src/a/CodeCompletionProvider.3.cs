@@ -183,9 +183,9 @@ namespace a
       {
         if (type.IsInterface) return;
         if (type.ParentType != null)
-          type.ParentType.GetConstructors(type.ParentType.IsExternal ? Visibility.ExternallyVisible : Visibility.AssemblyVisible, result);
+          type.ParentType.GetConstructors(type.ParentType.IsExternal ? TypeFindMethodsMask.None : TypeFindMethodsMask.SameAssembly, result);
         MethodList ownConstructors = new MethodList();
-        type.GetConstructors(Visibility.All, ownConstructors);
+        type.GetConstructors(TypeFindMethodsMask.All, ownConstructors);
         bool defaultSeen = false;
         for (int i = 0; i < ownConstructors.Count; i++)
         {

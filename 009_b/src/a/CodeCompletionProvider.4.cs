@@ -550,7 +550,7 @@ namespace a
 							return type.GetGenericParam(i);
 					}
 
-					var nested = type.GetNestedClass(AccessLevel.Default, name);
+					var nested = type.GetNestedClass(TypeFindMethodsMask.None, name);
 
 					if (nested != null)
 						return nested;

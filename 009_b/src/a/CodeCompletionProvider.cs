@@ -113,7 +113,7 @@ namespace a {
           cl = p1.ᇸ;
       if (!hasField && !p.ᇂ) {
         fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
-        if (p.ፁ)
+        if (p.IsClassMember)
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
@@ -126,7 +126,7 @@ namespace a {
         (m as b.CompletionItem).Symbol = p1;
         m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
         (m2 as b.CompletionItem).Symbol = p1;
-        if (p.ፁ)
+        if (p.IsClassMember)
           intfT = "class ";
         if (p.ᇂ) {
           sb.Append('(');
@@ -192,7 +192,7 @@ namespace a {
 
       if (!hasField && !p.ᇂ) {
         fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
-        if (p.ፁ)
+        if (p.IsClassMember)
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
@@ -204,7 +204,7 @@ namespace a {
         (m as b.CompletionItem).Symbol = p1;
         m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
         (m2 as b.CompletionItem).Symbol = p1;
-        if (p.ፁ)
+        if (p.IsClassMember)
           intfT = "class ";
         if (p.ᇂ) {
           sb.Append('(');
