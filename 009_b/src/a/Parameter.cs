@@ -301,7 +301,7 @@ namespace a
         public string SourceText
         {
             // Throws if the result was built without a return reference.
-            get { return fReturnType.GetSourceText(); }
+            get { return fReturnType.GetString(false); }
         }
 
         public string DefaultValue

@@ -38,7 +38,7 @@ namespace b
 
 			// Clauses are read only when the source expression parsed without errors, so a broken
 			// source leaves FirstClause null.
-			if (expression.Errors.Count == 0) {
+			if (expression.Notifications.Count == 0) {
 				QueryClause clause = null;
 				while(true) {
 					// The previous clause is kept so that each new clause can be linked to it
@@ -99,7 +99,7 @@ namespace b
 
 					// A clause with errors stays in the chain, but no further clauses are read
 					// after it.
-					if (clause.Errors.Count != 0) return;
+					if (clause.Notifications.Count != 0) return;
 				}
 			}
 		}
@@ -225,6 +225,16 @@ namespace b
 		public ParseNode EqualsExpression {
 			get { return equalsExpression; }
 			set { equalsExpression = value; }
+		}
+
+		/// <summary>The outer key, after "on" (as OnExpression).</summary>
+		public ParseNode OuterKey {
+			get { return onExpression; }
+		}
+
+		/// <summary>The inner key, after "equals" (as EqualsExpression).</summary>
+		public ParseNode InnerKey {
+			get { return equalsExpression; }
 		}
 
 		public QualifiedName IntoName {
@@ -429,6 +439,11 @@ namespace b
 			set { paramType = value; }
 		}
 
+		/// <summary>The expression ordered by (as ParamType).</summary>
+		public ParseNode Expression {
+			get { return paramType; }
+		}
+
 		public bool Descending {
 			get { return descending; }
 			set { descending = value; }
@@ -581,6 +596,11 @@ namespace b
 			set { valueExpr = value; }
 		}
 
+		/// <summary>The count or condition (as ValueExpr; the skip clause holds its own as TypeName).</summary>
+		public ParseNode TypeName {
+			get { return valueExpr; }
+		}
+
 		public bool IsConstant {
 			get { return isConstant; }
 			set { isConstant = value; }
@@ -655,6 +675,11 @@ namespace b
 		public ParseNode TypeName {
 			get { return typeName; }
 			set { typeName = value; }
+		}
+
+		/// <summary>The count or condition (as TypeName; the take clause holds its own as ValueExpr).</summary>
+		public ParseNode ValueExpr {
+			get { return typeName; }
 		}
 
 		public bool IsConstant {

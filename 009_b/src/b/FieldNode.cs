@@ -35,8 +35,20 @@ namespace b
             get { return m_Scope; }
         }
 
+        /// <summary>The declared type as a type reference node (FieldType); null until parsed.</summary>
+        public IReturnReference TypeNode
+        {
+            get { return m_ReturnType as IReturnReference; }
+        }
+
         /// <summary>How many names the declaration has; they are its first children.</summary>
         public int NameCount { get; protected set; }
+
+        /// <summary>The name at the given place among the first NameCount children.</summary>
+        public QualifiedName GetName(int index)
+        {
+            return this[index] as QualifiedName;
+        }
 
         /// <summary>
         /// The entries that declaring the member inserts: the member itself first, then what it

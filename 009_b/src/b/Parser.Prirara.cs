@@ -276,7 +276,7 @@ namespace b
 		protected override void DoParse()
 		{
 			Tokens.TokenKind kind = Reader.PeekKind();
-			if (kind == Tokens.TokenKind.Value170 || kind == Tokens.TokenKind.Value92 || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
+			if (kind == Tokens.TokenKind.Out || kind == Tokens.TokenKind.Params || kind == Tokens.TokenKind.Var || kind == Tokens.TokenKind.Const)
 			{
 				modifier = new KeywordNode(Reader, Reader.CurrentToken);
 				Consume(modifier);
@@ -772,7 +772,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode
+	public sealed class MethodDeclaration : SyntaxNode, IMemberNode, IDescribable, RoutineNode, IMethodBody
 	{
 		/// <summary>
 		/// Reports an extended end when the last child ends on a later line than the body, which
@@ -834,6 +834,16 @@ namespace b
 		}
 		public bool HandlesToken(Tokens.TokenKind kind) => false;
 		/// <summary>
+		/// A routine declared inside another takes no modifier list; the directive written after
+		/// its header (a keyword child of the declaration) is what this answers for.
+		/// </summary>
+		public bool HasModifier(Tokens.TokenKind kind)
+		{
+			for (int index = 0; index < ChildCount; index++)
+				if (this[index] is KeywordNode keyword && keyword.Token != null && keyword.Token.Kind == kind) return true;
+			return false;
+		}
+		/// <summary>
 		/// When there is no name, the text falls back to the method kind, for example
 		/// "constructor".
 		/// </summary>
@@ -874,6 +884,10 @@ namespace b
 		public RequireBlock RequireSection { get => requireSection; }
 		public System.Collections.Generic.List<VariableSection> Variables { get => variables; }
 		public System.Collections.Generic.List<Clause> Clauses { get => clauses; }
+		/// <summary>The var sections (as Variables).</summary>
+		public System.Collections.Generic.List<VariableSection> VarSections { get => variables; }
+		/// <summary>The const clauses (as Clauses).</summary>
+		public System.Collections.Generic.List<Clause> ConstSections { get => clauses; }
 		public System.Collections.Generic.List<MethodDeclaration> NestedMethods { get => nestedMethods; }
 		public override MessageCode NodeType => MessageCode.Value158;
 		public override SyntaxNode LastHiddenNode { get => lastHiddenNode; }

@@ -8,6 +8,18 @@ namespace b
     {
         MethodHeaderNode Header { get; }
 
+        /// <summary>Whether a modifier or directive of this kind is written on the method.</summary>
+        bool HasModifier(Tokens.TokenKind kind);
+
         string GetDocumentation();
+    }
+
+    /// <summary>
+    /// A method with a body (MethodImplementation, MethodDeclaration): a body that ends in an
+    /// "ensure" block stores the block on it.
+    /// </summary>
+    public interface IMethodBody
+    {
+        EnsureBlock EnsureSection { get; set; }
     }
 }

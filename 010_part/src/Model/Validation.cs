@@ -25,16 +25,31 @@ namespace ڄ
     /// <summary>Raised when a validator has finished a compile (sender is the validator).</summary>
     public delegate void FinishedHandler(object sender);
 
-    /// <summary>What the validator checks beyond the language rules.</summary>
-    [System.Flags]
-    public enum ValidationOptions
+    /// <summary>
+    /// What a compiling project asks of the build that runs it (ValidatorBase.Options; ProjectCompiler
+    /// sets itself, its Build.IReferenceFinder): the XML a doc comment's &lt;include file="..."
+    /// path="..."/&gt; stands for (DocCommentResolver). Null when the file cannot be read, "" when
+    /// nothing matches.
+    /// </summary>
+    public interface ValidationOptions
     {
-        None = 0,
+        string ResolveInclude(string fileName, string path);
     }
 
-    /// <summary>A cached outcome of a resolution, keyed by name in ValidatorBase.ResultCache.</summary>
-    public class ResultEntry
+    /// <summary>
+    /// The documentation comment written before a unit's namespace header, kept in
+    /// ValidatorBase.ResultCache under the namespace's key; the comments of several files for one
+    /// namespace form a chain (Next). The parser makes them, CompilerProject resolves their
+    /// cross-references once all members are known.
+    /// </summary>
+    public class NamespaceDocumentation
     {
+        private readonly SourcePosition location = new SourcePosition();
+
+        public SourcePosition Location { get { return location; } }
+        public string NamespaceName { get; set; }
+        public string Text { get; set; }
+        public NamespaceDocumentation Next { get; set; }
     }
 
     /// <summary>
@@ -86,7 +101,7 @@ namespace ڄ
 
         public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
         public bool IsExternal { get { return false; } }
-        public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } }
+        public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
         public bool IsGenericContext { get { return GenericParameterCount > 0; } }
 
         public TypeReference GetGenericArgument(int index)

@@ -315,7 +315,6 @@ namespace ᅂ
             LoadedAssembly owner = FindLoaded(definition.Module.Assembly.Name.Name);
             type = new MetadataTypeReference(this, definition, owner != null && owner.Friend, project);
             type.SetNames(DisplayNameOf(definition), KeyOf(definition));
-            type.FullModule = definition.Module.Assembly.Name.FullName;
             types.Add(definition, type);
             pending.Enqueue(type);
             return type;
@@ -382,11 +381,13 @@ namespace ᅂ
 
         private GenericParameterSymbol MakeGenericParameter(Cecil.GenericParameter parameter, TypeReference ownerType, MethodSymbol ownerMethod, int index)
         {
-            GenericParameterSymbol result = new GenericParameterSymbol(parameter, project, ownerType, ownerMethod, index);
+            BranoMex.Prirara.Compiler.GenericParam result = new BranoMex.Prirara.Compiler.GenericParam(ownerType, ownerMethod, parameter, project);
+            result.SetParameterNo(index);
             result.SetNames(parameter.Name, parameter.Name.ToUpperInvariant());
-            if (parameter.IsCovariant) result.Variance = GenericVariance.Covariant;
-            else if (parameter.IsContravariant) result.Variance = GenericVariance.Contravariant;
-            result.IsReferenceConstraint = parameter.HasReferenceTypeConstraint;
+            if (parameter.IsCovariant) result.SetVariance(GenericVariance.Covariant);
+            else if (parameter.IsContravariant) result.SetVariance(GenericVariance.Contravariant);
+            result.SetIsReference(parameter.HasReferenceTypeConstraint);
+            result.SetEmptyPublicCtors(parameter.HasDefaultConstructorConstraint);
             return result;
         }
 
@@ -396,9 +397,10 @@ namespace ᅂ
             {
                 TypeReference type = Convert(constraint.ConstraintType, ownerType, ownerMethod);
                 if (type == null) continue;
-                if (type.IsInterface || type.Kind == TypeKind.GenericParameter) symbol.AddConstraint(type);
-                else if (!MetadataTypeReference.IsNamed(constraint.ConstraintType, "System.ValueType")) symbol.ClassConstraint = type;
+                if (!MetadataTypeReference.IsNamed(constraint.ConstraintType, "System.ValueType")) ((BranoMex.Prirara.Compiler.GenericParam)symbol).AddConstraint(type);
             }
+            // Interfaces become Interfaces, a class constraint becomes Wrapped.
+            symbol.ComputeConstraints();
         }
 
         private MethodSymbol MakeMethod(Cecil.MethodDefinition method, MetadataTypeReference type)
@@ -435,8 +437,6 @@ namespace ᅂ
                 {
                     symbol.MethodKind = MethodKind2.Operator;
                     symbol.OperatorKind = kind;
-                    if ((kind == OperatorKind.Implicit || kind == OperatorKind.Explicit) && method.Parameters.Count == 1)
-                        symbol.Conversion = new ConversionOperator(symbol, Convert(method.Parameters[0].ParameterType, type, symbol), Convert(method.ReturnType, type, symbol), kind == OperatorKind.Explicit);
                 }
             }
             if (method.HasCustomAttributes)
