@@ -15,6 +15,28 @@ namespace ڄ
       get { return TypeKind.GenericParameter; }
     }
 
+    /// <summary>The parameter's key as the compiler's generic parameter writes it: !n(owner) or !!n.</summary>
+    public override string FullName
+    {
+      get
+      {
+        if (OwnerMethod == null)
+          return "!" + ParameterNo.ToString(System.Globalization.NumberFormatInfo.InvariantInfo) + "(" + Helpers.GetDisplayTypeName(OwnerType) + ")";
+        return "!!" + ParameterNo.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
+      }
+    }
+
+    /// <summary>As the compiler's generic parameter answers it: the owner type's, else the owner method's.</summary>
+    public override bool HasMethodScope
+    {
+      get
+      {
+        if (OwnerType == null)
+          return OwnerMethod != null && OwnerMethod.HasMethodScope;
+        return OwnerType.HasMethodScope;
+      }
+    }
+
     public abstract int ParameterNo { get; }
     public abstract TypeReference OwnerType { get; }
     public abstract Member OwnerMethod { get; }

@@ -138,6 +138,9 @@ namespace a {
     public override int GenericArity {
         get { return parentType.GenericArity; }
     }
+    public override bool HasMethodScope {
+      get { return false; }
+    }
     public override string FullName {
       // Relies on the parent's ToString, with "/MetaClass" appended to it.
       get { return parentType + "/MetaClass";}
