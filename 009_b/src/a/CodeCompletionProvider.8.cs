@@ -38,11 +38,11 @@ namespace a
             }
             // Modifier applications can be nested, so the wrapping is peeled off until the actual
             // type is reached.
-            while ((leftType != null) && (leftType.Kind == ڄ.ᄙ.ntModifierApplication))
+            while ((leftType != null) && (leftType.Kind == ڄ.TypeKind.Modified))
             {
                 leftType = leftType.ModActualType;
             }
-            while ((rightType != null) && (rightType.Kind == ڄ.ᄙ.ntModifierApplication))
+            while ((rightType != null) && (rightType.Kind == ڄ.TypeKind.Modified))
             {
                 rightType = rightType.ModActualType;
             }
@@ -81,11 +81,11 @@ namespace a
                             // rather than the left type.
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
-                        else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
                         {
-                            // For two floating operands, the left type wins when the ڥ check holds
-                            // on it; otherwise the right type is used.
-                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
+                            // For two numeric operands, the left type wins when it is a floating
+                            // type; otherwise the right type is used.
+                            if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -114,9 +114,9 @@ namespace a
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
-                        else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
                         {
-                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
+                            if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
                             {
                                 resultType = leftType;
                             }
@@ -136,9 +136,9 @@ namespace a
                         }
                         // This is a separate if, not else-if. When both integer and floating tests
                         // hold, the floating result overwrites the integer one.
-                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
+                        if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
                         {
-                            if (ڄ.Helpers.ڥ(leftType.TypeCode))
+                            if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -195,14 +195,14 @@ namespace a
                     case b.BinaryOperator.GreaterOrEqual:
                         if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
-                            // Ordering between integers is accepted when the two Ꮍ values match or
-                            // the two Ꮎ values differ.
-                            if ((ڄ.Helpers.Ꮍ(leftType.TypeCode) == ڄ.Helpers.Ꮍ(rightType.TypeCode)) || (ڄ.Helpers.Ꮎ(leftType.TypeCode) != ڄ.Helpers.Ꮎ(rightType.TypeCode)))
+                            // Ordering between integers is accepted when both are unsigned or both
+                            // signed, or when their size classes differ.
+                            if ((ڄ.Helpers.IsIntegerKindCode(leftType.TypeCode) == ڄ.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.Helpers.GetSizeClass(leftType.TypeCode) != ڄ.Helpers.GetSizeClass(rightType.TypeCode)))
                             {
                                 resultType = this.BooleanType;
                             }
                         }
-                        else if (ڄ.Helpers.IsFloatKind(leftType.TypeCode) && ڄ.Helpers.IsFloatKind(rightType.TypeCode))
+                        else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
                         {
                             resultType = this.BooleanType;
                         }
