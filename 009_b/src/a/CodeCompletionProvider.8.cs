@@ -134,8 +134,8 @@ namespace a
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
-                        // This is a separate if, not else-if. When both integer and floating tests
-                        // hold, the floating result overwrites the integer one.
+                        // This is a separate if, not else-if. Two integers also pass the numeric
+                        // test, and its result overwrites the integer one.
                         if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
                         {
                             if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
