@@ -56,21 +56,5 @@ namespace b {
     public override bool IsExported {
       get { return true; }
     }
-
-    /// <summary>
-    /// As a generic parameter symbol names itself: "!!n" once a method owns it, "!n()" before.
-    /// </summary>
-    public override string FullName {
-      get {
-        if (parentDecl == null)
-          return "!" + parNo.ToString(System.Globalization.NumberFormatInfo.InvariantInfo) + "()";
-        return "!!" + parNo.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
-      }
-    }
-
-    /// <summary>Its owner method's; false while it has none (as a generic parameter's).</summary>
-    public override bool HasMethodScope {
-      get { return parentDecl != null && parentDecl.HasMethodScope; }
-    }
   }
 }
