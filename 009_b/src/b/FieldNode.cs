@@ -41,6 +41,12 @@ namespace b
             get { return m_ReturnType as IReturnReference; }
         }
 
+        /// <summary>The declared type (as TypeNode).</summary>
+        public IReturnReference Type
+        {
+            get { return TypeNode; }
+        }
+
         /// <summary>How many names the declaration has; they are its first children.</summary>
         public int NameCount { get; protected set; }
 

@@ -82,6 +82,29 @@ namespace b
 			get { return units; }
 		}
 
+		/// <summary>The parameters' names in order, as written (a new list on each read).</summary>
+		public System.Collections.Generic.List<string> Items {
+			get {
+				System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+				if (units != null)
+					for (int index = 0; index < units.Count; index++)
+						names.Add(units[index].Name != null ? units[index].Name.GetString(false) : null);
+				return names;
+			}
+		}
+
+		/// <summary>
+		/// The place of the parameter with this name, compared without regard to case as names
+		/// are; -1 when there is none.
+		/// </summary>
+		public int IndexOf(string name) {
+			if (units == null || name == null) return -1;
+			string key = ڄ.Helpers.ToUpperFast(name);
+			for (int index = 0; index < units.Count; index++)
+				if (units[index].Name != null && ڄ.Helpers.ToUpperFast(units[index].Name.GetString(false)) == key) return index;
+			return -1;
+		}
+
 		public override MessageCode NodeType {
 			get { return MessageCode.TypeParameterList; }
 		}
