@@ -36,6 +36,16 @@ namespace b
             get { return host; }
         }
 
+        /// <summary>
+        /// The extension methods the document sees: the provider's project-wide table
+        /// (GlobalScope; a document keeps none of its own). Every caller passes true; null
+        /// without a provider.
+        /// </summary>
+        public a.SymbolTable GetSymbolTable(bool useProjectScope)
+        {
+            return host != null ? host.GlobalScope : null;
+        }
+
         public string FilePath
         {
             get { return filePath; }
