@@ -33,7 +33,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         // Needs exactly one Invoke. An overloaded or missing Invoke rejects the lambda.
         if (invokeMethods.Count != 1) return false;
         Member invoke = invokeMethods.GetMember(0);
-        ResolveResult bodyResult;
+        ExpressionNode bodyResult;
         TypeReference bodyType, returnType;
         LambdaSignature signature;
         int i;
@@ -75,12 +75,12 @@ public partial class CodeCompletionProvider : OverloadResolver
         if (lambda.Kind == LambdaKind.TwoParameters)
         {
             string[] names = new string[] { lambda.Parameters.Name, lambda.SecondParameterName };
-            bodyResult = new TypeResult(new LambdaSignature(context, this, names, new TypeReference[] { InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)), InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(1).Type)) }));
+            bodyResult = new TypeValue(new LambdaSignature(context, this, names, new TypeReference[] { InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(0).Type)), InstantiateGenerics(contextType, typeArguments, InstantiateGenerics(delegateType, ((IMethod)invoke).GetParameter(1).Type)) }));
         }
         else
         {
             bodyResult = ResolveExpressionType(context, lambda.Body);
-            if (bodyResult == null || bodyResult.ValueKind == ResolveResultKind.Error)
+            if (bodyResult == null || bodyResult.ValueKind == ValueKind.Error)
             {
                 SetScope(context, lambda.Body, false);
                 if (locals != null)
@@ -238,10 +238,10 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// after one entry per local. On error or an unknown type, it stores the failure in
     /// parameters.Value and returns null.
     /// </summary>
-    internal ResolveResult CreateLambdaResult(SymbolContext context, System.Collections.Generic.List<b.QualifiedName> parameters, LocalVariable[] locals, string typeName, ResolveResult bodyResult)
+    internal ExpressionNode CreateLambdaResult(SymbolContext context, System.Collections.Generic.List<b.QualifiedName> parameters, LocalVariable[] locals, string typeName, ExpressionNode bodyResult)
     {
-        ResolveResult result = null;
-        if (bodyResult == null || bodyResult.ValueKind == ResolveResultKind.Error)
+        ExpressionNode result = null;
+        if (bodyResult == null || bodyResult.ValueKind == ValueKind.Error)
         {
             parameters.Value = bodyResult;
             return result;
@@ -249,7 +249,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         TypeReference resultType = GetArgumentType((DisplayContext)null, bodyResult);
         if (resultType == null)
         {
-            parameters.Value = new ErrorResult("Invalid type");
+            parameters.Value = new ErrorValue("Invalid type");
             return result;
         }
         int count;
@@ -267,7 +267,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         names[names.Length - 1] = typeName;
         types[types.Length - 1] = resultType;
         LambdaSignature signature = new LambdaSignature(context, this, names, types);
-        return new TypeResult(signature);
+        return new TypeValue(signature);
     }
 
     /// <summary>
@@ -287,7 +287,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         SymbolInfo result = default(SymbolInfo);
         try
         {
-            ResolveResult resolved = ResolveExpressionType(context, node);
+            ExpressionNode resolved = ResolveExpressionType(context, node);
             if (resolved is UnresolvedResult)
             {
                 // An unresolved result gives a SymbolInfo with Kind 0 rather than the default
