@@ -532,26 +532,26 @@ namespace a
             {
                 return;
             }
-            ڄ.ᄎ[] members = null;
+            ڄ.MemberEntry[] members = null;
             type.GetMembers(ref members);
             int count = (members != null) ? members.Length : 0;
             for (int i = 0; i < count; i++)
             {
-                if (!ڄ.Helpers.Ꮗ(members[i].ሌ, visibility))
+                if (!ڄ.Helpers.IsAccessible(members[i].Access, visibility))
                 {
                     continue;
                 }
                 string name = members[i].__n0f13580e8ceb19f112cc8606;
                 // A property name that is a keyword is prefixed with "&" so the inserted text
                 // still parses as an identifier.
-                if (b.KeywordRegistry.ᆽ.ContainsKey(ڄ.Helpers.ToUpperFast(name)))
+                if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(name)))
                 {
                     name = "&" + name;
                 }
                 name = name + " := ";
                 if ((members[i].__n5c170a7018a7fcda34b16d5b == ڄ.ᄏ.Property) || (members[i].__n5c170a7018a7fcda34b16d5b == ڄ.ᄏ.Static_Property))
                 {
-                    items.Add(new b.ᄍ(type, members[i], type, this, false)
+                    items.Add(new b.MemberInfo(type, members[i], type, this, false)
                     {
                         ᆶ = name
                     }, false);
