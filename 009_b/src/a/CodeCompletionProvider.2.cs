@@ -138,7 +138,7 @@ namespace a
             }
             break;
           case b.MessageCode.ᄭ:
-            text += ((b.ᄭ) child).Token.Text;
+            text += ((b.Identifier) child).Token.Text;
             break;
           case b.MessageCode.㽵:
             text = text + ".";

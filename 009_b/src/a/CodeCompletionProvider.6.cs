@@ -95,7 +95,7 @@ namespace a
                     FindBestMatch((ڄ.SourceLocation)null, "", MatchContext, context.Scope, members, arguments);
                     if (members.Count == 0) return new ErrorValue(Resources.NoOverloadMatches(nameNode.GetString(false)));
                     if (context.First.Node == nameNode) context.ResultContext = members.ItemAt(0);
-                    return new TypedValue(((Method)members.ItemAt(0)).Result.Type);
+                    return new TypedValue(members.ItemAt(0).Result.Type);
                 }
 
                 var tokenKind = (node as Identifier).Token.Kind;
@@ -104,7 +104,7 @@ namespace a
                     // An explicit ResultType takes precedence over the declared result type of the
                     // current method.
                     if (context.ResultType != null) type = context.ResultType;
-                    else type = ((Method)context.Member).Result.Type;
+                    else type = ((MethodSymbol)context.Member).Result.Type;
                     if (type == null) result = new ErrorValue(Resources.ResultHasNoType);
                     else result = new TypedValue(type);
                     if (context.First.Node == node) context.ResultContext = context.Member;
@@ -404,7 +404,7 @@ namespace a
                             if (context.First.Node == node) context.ResultContext = members.ItemAt(0);
                             // Moves past the argument list as well, when there is one.
                             node = parameters == null ? node.NextSibling(true) : parameters.NextSibling(true);
-                            return new TypedValue(base.ResolveMethodResultType(type, arguments.GenericArguments, ((Method)members.ItemAt(0)).Result.Type));
+                            return new TypedValue(base.ResolveMethodResultType(type, arguments.GenericArguments, members.ItemAt(0).Result.Type));
                         }
                     }
                 }
@@ -429,7 +429,7 @@ namespace a
                     type.GetMethods(TypeFindMethodsMask.None, "INVOKE", members);
                     node = node.NextSibling(true);
                     if (members.Count != 1) return new ErrorValue(node);
-                    type = base.ResolveMethodResultType(type, ((Method)members.ItemAt(0)).Result.Type);
+                    type = base.ResolveMethodResultType(type, members.ItemAt(0).Result.Type);
                     return new TypedValue(type);
                 }
 

@@ -36,6 +36,9 @@ namespace ڄ
 
         /// <summary>The same as GetItem.</summary>
         public MethodSymbol Item(int index) { return GetItem(index); }
+
+        /// <summary>The same as Add.</summary>
+        public void AddItem(MethodSymbol method) { Add(method); }
     }
 
     public abstract partial class TypeReference
