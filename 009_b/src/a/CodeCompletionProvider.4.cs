@@ -108,7 +108,7 @@ namespace a
 
 						// The delegate type is taken from the first parameter of that procedure,
 						// so a procedure with no parameters is not handled here.
-						Parameter parameter = ((MethodMember)eventProc).GetParameter(0);
+						IParameter parameter = ((MethodMember)eventProc).GetParameter(0);
 						result = parameter.Type;
 					}
 				}

@@ -157,7 +157,7 @@ namespace a
 												if (elementType is GenericInstance) elementType = (elementType as GenericInstance).TypeArguments[0];
 												else elementType = null;
 											}
-											context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = elementType ?? ObjectType });
+											context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = elementType ?? ObjectBaseType });
 										}
 									}
 									else context.Items.Add(new TypeReferenceSymbol(this, context, variable));
