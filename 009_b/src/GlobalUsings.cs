@@ -22,5 +22,3 @@ global using SymbolMember = ڄ.MemberEntry;
 // A member's declared visibility is the compiler's AccessLevel (which also carries the code
 // model's names for its levels).
 global using Visibility = ڄ.AccessLevel;
-// A method of the code model with a body scope (the anonymous methods' too) is a code element.
-global using CodeMethod = a.ICodeElement;

@@ -1,3 +1,6 @@
+// A method of the code model with a body scope (the anonymous methods' too) is a code element.
+global using CodeMethod = a.ICodeElement;
+
 namespace a
 {
   using BranoMex.Prirara.CodeModel;
