@@ -367,9 +367,9 @@ namespace b
         /// </summary>
         internal void ParseUntil(TokenKind stopKind, bool inclusive = true)
         {
-            // Value8 is used only as a starting value for last. If stopKind is Value8, the loop
-            // returns before parsing anything.
-            TokenKind last = TokenKind.Value8;
+            // None (009's kind 8) is used only as a starting value for last: no token read yet.
+            // If stopKind is None, the loop returns before parsing anything.
+            TokenKind last = TokenKind.None;
             while (!Reader.AtEnd)
             {
                 if (stopKind == last)
@@ -393,7 +393,7 @@ namespace b
         /// </summary>
         internal void ParseUntil(TokenKind[] stopKinds, bool inclusive = true)
         {
-            TokenKind last = TokenKind.Value8;
+            TokenKind last = TokenKind.None;
             while (!Reader.AtEnd)
             {
                 if (Array.IndexOf(stopKinds, last) != -1)
