@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
 using Core;
 using ڄ;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+using AttributeSpec = CodeModel.SymbolDefinition;
 using ᅂ;
 using Metadata;
 using CodeModel;

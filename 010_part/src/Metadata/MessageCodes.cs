@@ -480,6 +480,10 @@ public enum OpCode : int {
   GlobalsNotAllowed = GlobalMembersNotAllowed,
   // ExpressionVerifier's name (its message key).
   EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
+  // MemberResolver2's name for the error of an obsolete member used (its message follows the member).
+  Value85 = IsObsolete,
+  // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
+  ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
 }
 
 /// <summary>
@@ -528,6 +532,12 @@ public enum ElementType : int {
   ᦋ = EwCaseMismatch,
   ᦢ = EwQueryableDowncastedToSequence,
   Deprecated = EwIsObsolete,
+  // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
+  // include without path, an include file that cannot be loaded.
+  DocInvalidReference = EwUnableToResolveXmlDocMember,
+  DocTagNotApplicable = EwTagNotApplicableHere,
+  DocEmptyInclude = EwEmptyIncludeStatement,
+  DocFileNotFound = EwCannotLoadIncludeFile,
 }
 
 /// <summary>

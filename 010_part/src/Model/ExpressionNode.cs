@@ -33,6 +33,9 @@ namespace ڄ
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
         Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
+
+        // a future's deferred value (ClosureExpression)
+        Future,
     }
 
     public enum CallKind
@@ -50,6 +53,11 @@ namespace ڄ
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
+        // a plain call on an instance (the resolvers' names)
+        Instance = Normal,
+        Method = Normal,
+        // an event's raise accessor called (MemberResolver2: E(...) inside the declaring class with a custom raise)
+        EventRaise = Extension + 1,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -98,7 +106,7 @@ namespace ڄ
     }
 
     /// <summary>An expression whose type is stored on the node.</summary>
-    public abstract class TypedNode : ExpressionNode
+    public abstract partial class TypedNode : ExpressionNode
     {
         public TypeReference Type { get; set; }
     }
@@ -365,7 +373,7 @@ namespace ڄ
         public ExpressionNode Operand { get; set; }
     }
 
-    public class BinaryNode : TypedNode
+    public partial class BinaryNode : TypedNode
     {
         public BinaryNode()
         {

@@ -5,6 +5,8 @@ namespace ڄ
     public enum MethodKind2
     {
         Normal,
+        /// <summary>The same as Normal (the resolvers' name).</summary>
+        Method = Normal,
         Constructor,
         ClassConstructor,
         Operator,
@@ -263,7 +265,7 @@ namespace ڄ
     }
 
     /// <summary>One argument of a call: its expression, name and passing mode.</summary>
-    public class ArgumentSlot
+    public partial class ArgumentSlot
     {
         public ArgumentSlot(ExpressionNode expression, string name, ParameterMode passing)
         {

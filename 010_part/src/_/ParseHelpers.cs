@@ -5,6 +5,8 @@ namespace ᅂ {
   using System.Collections.Specialized;
   using AspectBinding;
   using ڄ;
+  using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+  using AttributeSpec = CodeModel.SymbolDefinition;
   using TokenKind = Tokens.TokenKind;
   using Core;
   using Metadata;

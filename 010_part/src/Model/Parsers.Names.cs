@@ -1,0 +1,135 @@
+namespace ڄ
+{
+    // The names the parsers (DeclarationParser, ParserType, ExpressionParser2, ExpressionParser.____,
+    // ParseHelpers, SpecialFunctions) read the model under; each forwards to the member the other
+    // files name.
+    public abstract partial class TypeReference
+    {
+        /// <summary>The unit (ᅂ's Session) the type is declared in (Session).</summary>
+        public object Unit { get { return Session; } set { Session = value; } }
+    }
+
+    public abstract partial class MemberDefinition
+    {
+        /// <summary>The unit (ᅂ's Session) the member is declared in (Session).</summary>
+        public object Unit { get { return Session; } set { Session = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's attribute list (CustomAttributes).</summary>
+        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
+
+        /// <summary>The class that declares the method (DeclaringType).</summary>
+        public ClassSymbol DeclaringClass { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
+
+        /// <summary>The method a nested method is declared in (Parent).</summary>
+        public MethodDefinition ParentMethod { get { return Parent; } set { Parent = value; } }
+
+        /// <summary>The method's local variables (Locals).</summary>
+        public ItemList LocalVariables { get { return Locals; } }
+
+        /// <summary>The method's place in the source (Position).</summary>
+        public SourcePosition Span { get { return Position; } }
+
+        /// <summary>The block the parser puts a method's field and variable initializers in, first in its body.</summary>
+        public global::BlockNode2 Initialization { get; set; }
+
+        /// <summary>Declared unsafe (may use pointers).</summary>
+        public bool IsUnsafe { get; set; }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The type's attribute list (CustomAttributes).</summary>
+        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>The receiver (Self).</summary>
+        public ExpressionNode SelfExpression { get { return Self; } set { Self = value; } }
+    }
+
+    public partial class AttributeList
+    {
+        /// <summary>The declaration's doc comment (DocComment).</summary>
+        public string Documentation { get { return DocComment; } set { DocComment = value; } }
+
+        /// <summary>The declaration's doc comment (DocComment).</summary>
+        public string Text { get { return DocComment; } set { DocComment = value; } }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>Declared partial: its parts may stand in several units.</summary>
+        public bool IsPartial { get; set; }
+    }
+
+    public partial class AspectDeclaration
+    {
+        /// <summary>The attribute's place in the source (Position).</summary>
+        public SourcePosition Location { get { return Position; } }
+
+        /// <summary>The unit (ᅂ's Session) the attribute is written in (Session).</summary>
+        public object Unit { get { return Session; } set { Session = value; } }
+    }
+
+    public partial class ArgumentList
+    {
+        /// <summary>_/ExpressionParser.cs's name for Add().</summary>
+        public ArgumentSlot ݯ() { return Add(); }
+    }
+
+    public partial class ArgumentSlot
+    {
+        /// <summary>The argument's value (Value).</summary>
+        public ExpressionNode ո { get { return Value; } set { Value = value; } }
+
+        /// <summary>How the argument is passed (Mode).</summary>
+        public ParameterMode ᗲ { get { return Mode; } set { Mode = value; } }
+    }
+
+    public abstract partial class GenericParameterSymbol
+    {
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>The item's name as the parsers register it (the name CheckDuplicateMember compares).</summary>
+        public string DisplayName { get; set; }
+    }
+
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>The declaration's place (Position).</summary>
+        public ڄ.SourcePosition Span { get { return Position; } }
+
+        /// <summary>A local or parameter the parsers declare (no owning member yet).</summary>
+        public SymbolDefinition() : this(null)
+        {
+        }
+
+        /// <summary>Names the symbol (Initialize: the name as written and its key).</summary>
+        public void SetName(string name, string upperName) { Initialize(name, upperName); }
+
+        /// <summary>The variable's declared type (Type).</summary>
+        public ڄ.TypeReference VariableType { get { return Type; } set { Type = value; } }
+
+        /// <summary>The variable is read somewhere (IsReferenced).</summary>
+        public bool IsUsed { get { return IsReferenced; } set { IsReferenced = value; } }
+
+        /// <summary>Declared const (a const parameter).</summary>
+        public bool IsConst { get; set; }
+
+        /// <summary>Declared pinned (a pinned local).</summary>
+        public bool IsPinned { get; set; }
+
+        /// <summary>Not reported when unused.</summary>
+        public bool IsIgnored { get; set; }
+    }
+}
