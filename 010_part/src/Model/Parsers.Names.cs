@@ -123,6 +123,9 @@ namespace CodeModel
         /// <summary>The variable is read somewhere (IsReferenced).</summary>
         public bool IsUsed { get { return IsReferenced; } set { IsReferenced = value; } }
 
+        /// <summary>Marks the variable read (IsReferenced).</summary>
+        public void MarkUsed() { IsReferenced = true; }
+
         /// <summary>Declared const (a const parameter).</summary>
         public bool IsConst { get; set; }
 
@@ -131,5 +134,14 @@ namespace CodeModel
 
         /// <summary>Not reported when unused.</summary>
         public bool IsIgnored { get; set; }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    public sealed partial class StringExpression
+    {
+        /// <summary>The argument a query operator's call carries (CastParser: the lambda of Select, Where, OrderBy...).</summary>
+        public ڄ.ExpressionNode Argument { get; set; }
     }
 }

@@ -44,5 +44,21 @@ namespace ڄ
         // _/ExpressionParser.cs's names: ጷ copies a whole place (Assign), ጹ its start (CopyStartFrom).
         public void ጷ(SourcePosition other) { Assign(other); }
         public void ጹ(SourcePosition other) { CopyStartFrom(other); }
+
+        /// <summary>Takes the start of a node's, type's or member's place (ExpressionParser.____).</summary>
+        public void AssignStart(SourceLocation location)
+        {
+            SourcePosition place = new SourcePosition();
+            place.Assign(location);
+            CopyStartFrom(place);
+        }
+
+        /// <summary>Takes the end of a node's, type's or member's place.</summary>
+        public void AssignEnd(SourceLocation location)
+        {
+            SourcePosition place = new SourcePosition();
+            place.Assign(location);
+            CopyEndFrom(place);
+        }
     }
 }

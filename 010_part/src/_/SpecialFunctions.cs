@@ -808,9 +808,9 @@ namespace ᅂ
     /// </summary>
     internal static ڄ.ExpressionNode BuildDisposeAndNil(ScopeContext context, ڄ.ExpressionNode value, ڄ.SourceLocation location)
     {
-      ڄ.BlockNode2 block = new ڄ.BlockNode2((CodeModel.ElementBase2)null);
+      global::BlockNode2 block = new global::BlockNode2((CodeModel.ElementBase2)null);
       block.Position.CopyFrom(value.Position);
-      ڄ.ExprNodeC disposeCheck = new ڄ.ExprNodeC(block);
+      global::ExprNodeC disposeCheck = new global::ExprNodeC(block);
       disposeCheck.Position.CopyFrom(value.Position);
       // The shared value's range is widened only after the block and check have copied the
       // narrower range.
@@ -823,7 +823,7 @@ namespace ᅂ
       isDisposable.Left = value;
       isDisposable.Right = new ڄ.LocalVariableExpression(value.Position, context.Host.NullableBaseType);
       isDisposable.Operator = ڄ.OperatorKind.Is;
-      ڄ.AssignNode disposeStatement = new ڄ.AssignNode((CodeModel.ElementBase2)disposeCheck);
+      global::AssignNode disposeStatement = new global::AssignNode((CodeModel.ElementBase2)disposeCheck);
       disposeCheck.ThenStatement = disposeStatement;
       ڄ.CallNode disposeCall = new ڄ.CallNode();
       disposeCall.TargetType = ((ڄ.LocalVariableExpression)isDisposable.Right).Type;
@@ -839,7 +839,7 @@ namespace ᅂ
       disposeCall.Method = methods.Get(0);
       disposeCall.Kind = ڄ.CallKind.Resolved;
       disposeStatement.Value = disposeCall;
-      ڄ.AssignNode nilAssignment = new ڄ.AssignNode((CodeModel.ElementBase2)block);
+      global::AssignNode nilAssignment = new global::AssignNode((CodeModel.ElementBase2)block);
       nilAssignment.Value = new ڄ.LiteralNode();
       nilAssignment.Target = value;
       block.Add(nilAssignment);
@@ -916,7 +916,7 @@ namespace ᅂ
       ڄ.ExpressionNode typeExpression;
       if (operand.ValueKind == ڄ.ValueKind.Type)
       {
-        ڄ.ParameterExpression typeReference = new ڄ.ParameterExpression();
+        Prirara.Compiler.ParameterExpression typeReference = new Prirara.Compiler.ParameterExpression();
         typeExpression = typeReference;
         context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeReference.Position);
         // The cast assumes a Type-kind operand is always a LocalVariableExpression.
@@ -956,7 +956,7 @@ namespace ᅂ
         context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeExpression.Position);
         if (operand.ValueKind == ڄ.ValueKind.ClassReference)
         {
-          call.Expression = new ڄ.ParameterExpression();
+          call.Expression = new Prirara.Compiler.ParameterExpression();
         }
         call.Method = methods.Get(0);
         call.ResultType = context.Host.BooleanType;
@@ -990,7 +990,7 @@ namespace ᅂ
         context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
         return null;
       }
-      ڄ.AssignNode assignment = new ڄ.AssignNode((CodeModel.ElementBase2)null);
+      global::AssignNode assignment = new global::AssignNode((CodeModel.ElementBase2)null);
       // Start position is captured on '(' so the assignment's range begins at the bracket.
       assignment.StartPosition = context.Source.Lexer.GetPosition();
       context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)assignment.Position);

@@ -243,7 +243,7 @@ namespace Prirara.Compiler
 		public ArrayList Elements { get { return ElementsValue; } }
 		public override ValueKind ValueKind { get { return ValueKind.Array; } }
 	}
-	public sealed class StringExpression : TypedExpression
+	public sealed partial class StringExpression : TypedExpression
 	{
 		private string TextValue;
 		private string FormatValue;
