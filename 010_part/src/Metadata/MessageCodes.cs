@@ -480,6 +480,8 @@ public enum OpCode : int {
   GlobalsNotAllowed = GlobalMembersNotAllowed,
   // ExpressionVerifier's name (its message key).
   EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
+  // MemberResolver2's name for the error of an obsolete member used (its message follows the member).
+  Value85 = IsObsolete,
 }
 
 /// <summary>
@@ -528,6 +530,12 @@ public enum ElementType : int {
   ᦋ = EwCaseMismatch,
   ᦢ = EwQueryableDowncastedToSequence,
   Deprecated = EwIsObsolete,
+  // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
+  // include without path, an include file that cannot be loaded.
+  DocInvalidReference = EwUnableToResolveXmlDocMember,
+  DocTagNotApplicable = EwTagNotApplicableHere,
+  DocEmptyInclude = EwEmptyIncludeStatement,
+  DocFileNotFound = EwCannotLoadIncludeFile,
 }
 
 /// <summary>

@@ -33,6 +33,9 @@ namespace ڄ
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
         Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
+
+        // a future's deferred value (ClosureExpression)
+        Future,
     }
 
     public enum CallKind
@@ -50,6 +53,8 @@ namespace ڄ
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
+        // a plain call on an instance (the resolvers' name)
+        Instance = Normal,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
