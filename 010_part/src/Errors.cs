@@ -319,6 +319,7 @@ public class Session : SourceLocation, IBuildInfo
         // Engine settings are copied from the project once, here. Later project changes do not
         // reach an existing session.
         engine.AllowUnsafe = host.AllowUnsafeCode;
+        engine.DelphiCompatible = host.CompatibilityMode;
         engine.Opening += new Engine.OpenHandler(host.TryResolveReference);
         engine.Binding += new Engine.BindHandler(host.GetSetting);
         engine.DebugInfo = project.EmitDebugSymbols;
