@@ -60,6 +60,18 @@ namespace ڄ
         public string Text { get { return DocComment; } set { DocComment = value; } }
     }
 
+    public partial class AssignOpNode
+    {
+        /// <summary>The pointer an indexed pointer access reads through (Target).</summary>
+        public ExpressionNode Pointer { get { return Target; } set { Target = value; } }
+
+        /// <summary>The index added to the pointer (Value).</summary>
+        public ExpressionNode Offset { get { return Value; } set { Value = value; } }
+
+        /// <summary>The type the access reads (Type).</summary>
+        public TypeReference DeclaredType { get { return Type; } set { Type = value; } }
+    }
+
     public partial class ClassSymbol
     {
         /// <summary>Declared partial: its parts may stand in several units.</summary>
@@ -98,6 +110,12 @@ namespace ڄ
 
 namespace CodeModel
 {
+    public abstract partial class ElementBase2
+    {
+        /// <summary>The statement's place in the source (Position).</summary>
+        public ڄ.SourcePosition Span { get { return Position; } }
+    }
+
     public partial class ArgumentItem
     {
         /// <summary>The item's name as the parsers register it (the name CheckDuplicateMember compares).</summary>
@@ -143,5 +161,14 @@ namespace Prirara.Compiler
     {
         /// <summary>The argument a query operator's call carries (CastParser: the lambda of Select, Where, OrderBy...).</summary>
         public ڄ.ExpressionNode Argument { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ConstantValue
+    {
+        /// <summary>The value as a string (AsString).</summary>
+        public string StringValue { get { return AsString; } set { AsString = value; } }
     }
 }
