@@ -37,6 +37,12 @@ namespace ڄ
 
         /// <summary>Declared unsafe (may use pointers).</summary>
         public bool IsUnsafe { get; set; }
+
+        /// <summary>The method's generic parameter at index (GetGenericParameter).</summary>
+        public BranoMex.Prirara.Compiler.GenericParam GetTypeParameter(int index) { return GetGenericParameter(index) as BranoMex.Prirara.Compiler.GenericParam; }
+
+        /// <summary>Nested methods are declared in the method.</summary>
+        public bool HasNestedMethods { get; set; }
     }
 
     public partial class ClassSymbol
@@ -74,6 +80,8 @@ namespace ڄ
 
     public partial class ClassSymbol
     {
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+
         /// <summary>Declared partial: its parts may stand in several units.</summary>
         public bool IsPartial { get; set; }
     }
@@ -168,7 +176,16 @@ namespace ڄ
 {
     public partial class ConstantValue
     {
+        /// <summary>The value as a Boolean (AsBoolean).</summary>
+        public bool BooleanValue { get { return AsBoolean; } set { AsBoolean = value; } }
+
         /// <summary>The value as a string (AsString).</summary>
         public string StringValue { get { return AsString; } set { AsString = value; } }
     }
+}
+
+public sealed partial class ItemList
+{
+    /// <summary>A signature's result type (ResultType).</summary>
+    public ڄ.TypeReference ReturnType { get { return ResultType; } set { ResultType = value; } }
 }
