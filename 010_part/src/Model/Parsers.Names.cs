@@ -7,6 +7,15 @@ namespace ڄ
     {
         /// <summary>The unit (ᅂ's Session) the type is declared in (Session).</summary>
         public object Unit { get { return Session; } set { Session = value; } }
+
+        /// <summary>Declared public (IsPublic).</summary>
+        public bool DeclaredPublic { get { return IsPublic; } set { IsPublic = value; } }
+
+        /// <summary>Declared sealed (IsSealed).</summary>
+        public bool SealedFlag { get { return IsSealed; } set { IsSealed = value; } }
+
+        /// <summary>Declared in a unit's interface section.</summary>
+        public bool InInterfaceSection { get; set; }
     }
 
     public abstract partial class MemberDefinition
@@ -84,6 +93,9 @@ namespace ڄ
 
         /// <summary>Declared partial: its parts may stand in several units.</summary>
         public bool IsPartial { get; set; }
+
+        /// <summary>An extension class (its methods extend another type).</summary>
+        public bool IsExtension { get; set; }
     }
 
     public partial class AspectDeclaration
