@@ -789,7 +789,7 @@ internal static class ResolutionRules {
 		else if (expression != null) {
 			return ResolveResult.NotFound;
 		}
-		StringExpression member = new StringExpression();
+		Prirara.Compiler.StringExpression member = new Prirara.Compiler.StringExpression();
 		scope.Session.Lexer.MarkStart(member.Position);
 		if (scope.Session.Lexer.Token == TokenKind.Identifier) {
 			member.Text = scope.Session.Lexer.Text;
@@ -808,12 +808,12 @@ internal static class ResolutionRules {
 		scope.Session.Lexer.Next();
 		// Members of a typed expression are appended to the end of its link chain instead of
 		// nesting the expression.
-		if (expression == null || !(expression is TypedExpression)) {
+		if (expression == null || !(expression is Prirara.Compiler.TypedExpression)) {
 			member.Expression = expression;
 			expression = member;
 		}
 		else {
-			ExpressionParser.GetLastChainLink((TypedExpression)expression).NextLink = member;
+			ExpressionParser.GetLastChainLink((Prirara.Compiler.TypedExpression)expression).NextLink = member;
 		}
 		return ResolveResult.Resolved;
 	}

@@ -522,6 +522,8 @@ public enum ElementType : int {
   EwClsCompliantEnumHasNonClsCompliantType = 31,
   EwClsTypeGenericConstraintNotClsCompliant = 32,
   EwClsTypeHasMemberWithSameName = 33,
+  // CheckDuplicateMember's warning: a name declared again in an inner scope (ParseHelpers).
+  DuplicateIdentifier = 34,
   // The callers' names for the warnings above (CompilerProject: an operand that is not needed
   // ("true and"), a calculation that always gives "true"/"false", a file/type name case
   // mismatch, a queryable sequence passed as a plain one; MemberResolver2: an obsolete member).

@@ -75,6 +75,12 @@ namespace ڄ
         public string Text { get { return DocComment; } set { DocComment = value; } }
     }
 
+    public partial class GenericArity
+    {
+        /// <summary>The number of generic parameters (Value).</summary>
+        public int Arity { get { return Value; } }
+    }
+
     public partial class AssignOpNode
     {
         /// <summary>The pointer an indexed pointer access reads through (Target).</summary>

@@ -1,6 +1,6 @@
 namespace ڄ
 {
-  public class GenericArity : TypeReference
+  public partial class GenericArity : TypeReference
   {
     private int value;
     public int Value => value;

@@ -746,7 +746,7 @@ namespace ᅂ
     /// </summary>
     internal static ڄ.ExpressionNode ResolveDefault(ScopeContext context)
     {
-      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.OpenRound, OpCode.OpenRoundExpected))
+      if (!context.Host.CheckUnitFeature(context.Source, Tokens.TokenKind.OpenRound, OpCode.OpenRoundExpected))
       {
         return null;
       }
@@ -756,7 +756,7 @@ namespace ᅂ
       {
         return null;
       }
-      if (!context.Host.ExpectToken(context.Source, Tokens.TokenKind.CloseRound, OpCode.CloseRoundExpected))
+      if (!context.Host.CheckUnitFeature(context.Source, Tokens.TokenKind.CloseRound, OpCode.CloseRoundExpected))
       {
         return null;
       }
