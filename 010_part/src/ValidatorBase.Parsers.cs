@@ -37,6 +37,15 @@ public abstract partial class ValidatorBase
 		return this.DescribeType(member, expression);
 	}
 
+	/// <summary>Whether a value of type source may be used where target is expected (IsCompatibleWith).</summary>
+	public bool IsCompatible(TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags, bool allowWidening) {
+		return this.IsCompatibleWith(target, source, tags, allowWidening);
+	}
+
+	public bool IsCompatible(TypeReference target, TypeReference source, bool allowWidening) {
+		return this.IsCompatibleWith(target, source, null, allowWidening);
+	}
+
 	/// <summary>
 	/// The project is compiled for the editor: the parsers then record where each intrinsic
 	/// (ord, chr, assert, ...) is used (IntrinsicUsages).

@@ -52,6 +52,11 @@ namespace ڄ
 
         /// <summary>Nested methods are declared in the method.</summary>
         public bool HasNestedMethods { get; set; }
+
+        private readonly SourcePosition endLocation = new SourcePosition();
+
+        /// <summary>The place of the method body's end (the parser marks it at the closing end).</summary>
+        public SourcePosition EndLocation { get { return endLocation; } }
     }
 
     public partial class ClassSymbol
@@ -64,6 +69,9 @@ namespace ڄ
     {
         /// <summary>The receiver (Self).</summary>
         public ExpressionNode SelfExpression { get { return Self; } set { Self = value; } }
+
+        /// <summary>How the method is called (Kind).</summary>
+        public CallKind Call { get { return Kind; } set { Kind = value; } }
     }
 
     public partial class AttributeList
