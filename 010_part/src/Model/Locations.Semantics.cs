@@ -14,6 +14,12 @@ namespace ڄ
         public SourcePosition Location { get { return Position; } }
     }
 
+    public partial class ParameterSymbol
+    {
+        /// <summary>The same as Position.</summary>
+        public SourcePosition Location { get { return Position; } }
+    }
+
     public partial class Engine
     {
         /// <summary>Marks the current token's start in position (the same as MarkLocation).</summary>
@@ -39,6 +45,21 @@ namespace ڄ
     {
         /// <summary>The name as written (the same as Name).</summary>
         public string SourceName { get { return Name; } }
+
+        /// <summary>The class that declares the member (DeclaringType as a ClassSymbol).</summary>
+        public ClassSymbol OwnerClass { get { return DeclaringType as ClassSymbol; } }
+    }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>Plain, virtual, abstract or override (the same as Flags; MemberResolver's name).</summary>
+        public MethodFlags Virtuality { get { return Flags; } set { Flags = value; } }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The class's interface mappings (the same list as ImplementsEntries).</summary>
+        public System.Collections.Generic.List<Prirara.Compiler.ConstantExpression> Implementations { get { return ImplementsEntries; } }
     }
 
     public partial class UnaryNode
@@ -59,6 +80,9 @@ namespace ڄ
     {
         /// <summary>The call's result type (the same as ResolvedType).</summary>
         public TypeReference Type { get { return ResolvedType; } set { ResolvedType = value; } }
+
+        /// <summary>How the method is called (the same as Kind).</summary>
+        public CallKind CallKind { get { return Kind; } set { Kind = value; } }
     }
 }
 
@@ -75,6 +99,9 @@ namespace Prirara.Compiler
 {
     public partial class ConstantExpression
     {
+        /// <summary>For a property's or event's mapping: which accessor the mapped method is (None for a method).</summary>
+        public ڄ.AccessorKind AccessorKind { get; set; }
+
         /// <summary>Where the entry stands (the same as Span).</summary>
         public ڄ.SourcePosition Location { get { return Span; } }
     }
