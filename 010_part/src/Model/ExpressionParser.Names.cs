@@ -89,3 +89,56 @@ namespace Prirara.Compiler
         public ڄ.ExpressionNode ڍ { get { return Next; } set { Next = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ConstantValue
+    {
+        /// <summary>The value's kind code (Kind: 13 a string, 2 a char, ...).</summary>
+        public int ڎ { get { return Kind; } }
+
+        /// <summary>The value as a string (AsString).</summary>
+        public string ژ { get { return AsString; } set { AsString = value; } }
+
+        /// <summary>The value as a Boolean (AsBoolean).</summary>
+        public bool ڏ { get { return AsBoolean; } set { AsBoolean = value; } }
+    }
+
+    public abstract partial class TypeReference
+    {
+        /// <summary>The number of generic parameters (GenericParameterCount).</summary>
+        public int ᆸ { get { return GenericParameterCount; } }
+
+        /// <summary>The generic parameter at index (GetGenericParameter).</summary>
+        public GenericParameterSymbol ᆹ(int index) { return GetGenericParameter(index); }
+    }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>The method's name (Name) and its key (UpperName).</summary>
+        public string ጘ { get { return Name; } }
+        public string irj { get { return UpperName; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's kind (Kind).</summary>
+        public MethodKind2 ᇪ { get { return Kind; } set { Kind = value; } }
+
+        /// <summary>The method's parameters (Parameters).</summary>
+        public ItemList iri { get { return Parameters; } }
+    }
+
+    public partial class ArgumentLoad
+    {
+        /// <summary>The parameter's index (Index).</summary>
+        public int ᙹ { get { return Index; } set { Index = value; } }
+    }
+
+    public partial class ArgumentList
+    {
+        /// <summary>The number of arguments (Count).</summary>
+        public int ا { get { return Count; } }
+    }
+}
+

@@ -492,7 +492,7 @@ namespace ᅂ
 
             break;
         case TokenKind.From:
-            Result = CastParser.ⶮ(scope);
+            Result = CastParser.ParseQuery(scope);
             break;
         case TokenKind.Old:
             scope.ݩ.ӱ.ڍ();
@@ -742,7 +742,7 @@ namespace ᅂ
       var entry = new ڄ.ConstantCacheEntry();
       entry.jtm = value;
       entry.ᜥ = new ڄ.ConstantHandle(((ڄ.MethodDefinition)scope.ᒆ).ᜁ(scope.Host.GetArgumentType(scope.ᒆ,value)));
-      var nameAlt = ᅁ.ሑ(scope,value);
+      var nameAlt = global::Compiler.Printing.Printer.Format(scope,value);
 
       // Slots of that kind get paired lowercase and uppercase "old_" names taken from the value.
       if (entry.ᜥ.ValueKind == ڄ.ValueKind.ᘄ)
@@ -835,14 +835,14 @@ namespace ᅂ
         // The bare form forwards every parameter of the current method, in order and with its
         // passing mode, to the inherited method of the same name; methods of kind Ꮤ cannot do
         // this.
-        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.Ꮤ)
+        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.ClassConstructor)
         {
           scope.Host.ReportError(scope.ݩ,(OpCode)95,"");
           return null;
         }
 
         var call = new ڄ.CallNode();
-        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.Ꮣ)
+        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.Constructor)
         {
           call.jjl = (ڄ.CallKind)2;
         }
@@ -1731,12 +1731,12 @@ namespace ᅂ
         var slot = arguments.ݯ();
         if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
         {
-          slot.ᗲ = ڄ.ParameterMode.ፍ;
+          slot.ᗲ = ڄ.ParameterMode.Out;
           scope.ݩ.ӱ.ڍ();
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
         {
-          slot.ᗲ = ڄ.ParameterMode.ፎ;
+          slot.ᗲ = ڄ.ParameterMode.Var;
           scope.ݩ.ӱ.ڍ();
         }
 
@@ -1798,13 +1798,13 @@ namespace ᅂ
         if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = ڄ.ParameterMode.ፍ;
+          slot.ᗲ = ڄ.ParameterMode.Out;
           scope.ݩ.ӱ.ڍ();
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = ڄ.ParameterMode.ፎ;
+          slot.ᗲ = ڄ.ParameterMode.Var;
           scope.ݩ.ӱ.ڍ();
         }
         else
