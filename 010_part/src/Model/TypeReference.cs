@@ -51,6 +51,9 @@ namespace ڄ
         Assigned, NotAssigned, Cast, Convert, InterfaceCast,
         Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
         ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
+        // The back end's names (App/Codegen) for the binary operators.
+        Addition = Add, Subtraction = Subtract, Multiplication = Multiply, Division = Divide, IntegerDivision = IntDivide,
+        LeftShift = ShiftLeft, RightShift = ShiftRight, BooleanAnd = And, BooleanOr = Or, BooleanXor = Xor,
     }
 
     public enum GenericVariance
@@ -90,6 +93,9 @@ namespace ڄ
         SameModule = 16,
 
         All = SameType | MetaClass | Inherited | SameAssembly | SameModule,
+
+        /// <summary>The back end's names for a plain lookup (LookupFlags.Default, MemberFilter.Public).</summary>
+        Public = None, Default = None,
     }
 
     /// <summary>

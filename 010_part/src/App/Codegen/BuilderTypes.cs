@@ -58,6 +58,21 @@ public enum Operation : int {
   Not,
   Negate,
   Assigned,
+
+  // The codegen files' names (StackOp.X, ベ.X, SimpleOpCode.X, OpKind.X): the plain forms are the
+  // signed/float ones; the Integer forms are chosen where Helpers.IsIntegerKindCode (the unsigned
+  // kinds) holds, so they are the unsigned instructions.
+  Sub = Subtract, Mul = Multiply, Div = Divide, Rem = Remainder, Shl = ShiftLeft, Shr = ShiftRight,
+  AddInteger = AddUnsigned, SubInteger = SubtractUnsigned, MulInteger = MultiplyUnsigned,
+  DivInteger = DivideUnsigned, RemInteger = RemainderUnsigned, ShrInteger = ShiftRightUnsigned,
+  SubUnsigned = SubtractUnsigned, MulUnsigned = MultiplyUnsigned, DivUnsigned = DivideUnsigned,
+  Ceq = Equal, CompareEqual = Equal, Cne = NotEqual, Clt = Less, Cgt = Greater, Cle = LessOrEqual, Cge = GreaterOrEqual,
+  CltInteger = LessUnsigned, CgtInteger = GreaterUnsigned, CleInteger = LessOrEqualUnsigned, CgeInteger = GreaterOrEqualUnsigned,
+  NotNull = IsNotNull, BitwiseNot = Not, Duplicate = Dup,
+  // A Char (type code 2) made a String (13): new string(c, 1), the helper constructor call.
+  ConvertToString = NewHelperObject, ConvertToPointer = NewHelperObject, Convert = NewHelperObject,
+  // ExpressionPumper: the two operands of an address computation combined into one.
+  ݯ = Add,
 }
 
 /// <summary>What a condition is known to be before it runs (a boolean constant decides it).</summary>
@@ -86,6 +101,11 @@ public enum ConversionTarget : int {
   Double,
   IntPtr,
   UIntPtr,
+
+  // The codegen files' names (ConvOpCode.X, NumericConversion.X, ConversionKind.X).
+  ConvChar = Char, ConvI1 = SByte, ConvU1 = Byte, ConvI2 = Int16, ConvU2 = UInt16, ConvI4 = Int32, ConvU4 = UInt32,
+  ConvI8 = Int64, ConvU8 = UInt64, ConvR4 = Single, ConvR8 = Double, ConvI = IntPtr, ConvU = UIntPtr,
+  NativeInt = IntPtr, ToNativeInt = IntPtr,
 }
 
 /// <summary>A method whose name and flags the runtime fixes (.ctor, .cctor, Finalize).</summary>

@@ -5,7 +5,9 @@ using BranoMex.Prirara.Compiler.Properties;
 namespace App.Codegen
 {
     using ڄ;
-    internal partial class VariantManipulator
+    using OpCode = Metadata.OpCode;
+    using LookupFlags = ڄ.TypeFindMethodsMask;
+    internal partial class CodeGenerator
     {
         internal static bool EmitBinaryOperation(EmitContext self, BinaryNode node)
         {

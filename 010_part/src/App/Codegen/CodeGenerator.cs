@@ -1,6 +1,7 @@
 namespace App.Codegen
 {
     using ڄ;
+    using OpCode = Metadata.OpCode;
     using System;
     using System.Collections.Generic;
     using System.Globalization;

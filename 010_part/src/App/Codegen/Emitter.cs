@@ -1,9 +1,10 @@
 namespace App.Codegen
 {
     using ڄ;
+    using OpCode = Metadata.OpCode;
     using App.Semantics;
 
-    internal partial class Emitter
+    internal partial class CodeGenerator
     {
         internal static bool EmitUnaryNode(EmitContext ctx, UnaryNode el)
         {

@@ -1,10 +1,11 @@
 namespace App.Codegen;
 using ڄ;
+using OpCode = Metadata.OpCode;
 
 using System;
 using Sem = App.Semantics;
 
-internal partial class ExpressionEmitter
+internal partial class CodeGenerator
 {
   private static CallNode CreateCall(EmitContext context, TypeReference owner, MethodSymbol method, ExpressionNode self, params ExpressionNode[] arguments)
   {

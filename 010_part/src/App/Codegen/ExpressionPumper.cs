@@ -5,8 +5,9 @@ namespace App.Codegen
     using BranoMex.Prirara.Cirrus;
     using BranoMex.Prirara.Compiler.Properties;
     using ڄ;
+    using OpCode = Metadata.OpCode;
 
-    internal partial class ㅻ
+    internal partial class CodeGenerator
     {
         /// <summary>
         /// Emits one expression node in the requested mode and returns false after reporting a

@@ -4,9 +4,10 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using App.Semantics;
 using ڄ;
+using OpCode = Metadata.OpCode;
 namespace App.Codegen
 {
-    internal partial class CodeEmitter
+    internal partial class CodeGenerator
     {
         /// <summary>
         /// Emits one call node: receiver, arguments in parameter order, the call itself,

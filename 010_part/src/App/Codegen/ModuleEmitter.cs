@@ -88,6 +88,27 @@ namespace App.Codegen
             return result;
         }
 
+        /// <summary>A method as a member of the given (generic instance) type; with no owner, the method itself.</summary>
+        public IReference GetMethodRef(TypeReference owner, MethodSymbol method)
+        {
+            return owner == null ? this.GetMethodRef(method) : this.GetTypeRef(owner).ResolveType(method);
+        }
+
+        /// <summary>A field as a member of the given (generic instance) type; with no owner, the field itself.</summary>
+        public IMemberReference GetFieldRef(TypeReference owner, MemberDefinition field)
+        {
+            return owner == null ? this.GetFieldRef(field) : this.GetTypeRef(owner).ResolveMember(field);
+        }
+
+        // The codegen files' names for the three lookups.
+        public ITypeScope ա(TypeReference type) { return this.GetTypeRef(type); }
+        public ITypeScope GetTypeToken(TypeReference type) { return this.GetTypeRef(type); }
+        public IReference ᕼ(MethodSymbol method) { return this.GetMethodRef(method); }
+        public IReference ᕼ(TypeReference owner, MethodSymbol method) { return this.GetMethodRef(owner, method); }
+        public IReference ResolveMember(MethodSymbol method) { return this.GetMethodRef(method); }
+        public IReference ResolveMember(TypeReference owner, MethodSymbol method) { return this.GetMethodRef(owner, method); }
+        public IMemberReference ᕻ(TypeReference owner, MemberDefinition field) { return this.GetFieldRef(owner, field); }
+
         /// <summary>Writes the output; false when errors were reported.</summary>
         public bool Generate()
         {

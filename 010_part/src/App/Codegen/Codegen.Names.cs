@@ -1,0 +1,26 @@
+// The codegen files (App/Codegen/*) name the back end's and the model's kinds in their own
+// vocabularies; these aliases point each name at the one enum or class that holds the kind.
+// None of these names is declared anywhere else in the part.
+
+// The stack operations IStackBuilder.EmitOperation takes (Builders.cs calls them Operation).
+global using StackOp = App.Codegen.Operation;
+global using ベ = App.Codegen.Operation;
+global using SimpleOpCode = App.Codegen.Operation;
+global using OpKind = App.Codegen.Operation;
+
+// The primitive a conv instruction converts to (IStackBuilder.EmitConvert).
+global using ConvOpCode = App.Codegen.ConversionTarget;
+global using NumericConversion = App.Codegen.ConversionTarget;
+global using NumericKind = App.Codegen.ConversionTarget;
+global using ConversionKind = App.Codegen.ConversionTarget;
+global using ヵ = App.Codegen.ConversionTarget;
+
+// The type-kind tests and display names (ڄ.Helpers).
+global using TypeCodes = ڄ.Helpers;
+
+// The unary operators are the model's one operator enum.
+global using UnaryOperatorKind = ڄ.OperatorKind;
+global using UnaryKind = ڄ.OperatorKind;
+
+// The relation a member lookup is made from (TypeReference.GetMethods/GetConstructors).
+global using MemberFilter = ڄ.TypeFindMethodsMask;
