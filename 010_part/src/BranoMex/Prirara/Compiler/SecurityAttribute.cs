@@ -1,4 +1,4 @@
-namespace BranoMex.Prirara.Compiler
+namespace ڄ
 {
     using System;
     using ڄ;
@@ -6,7 +6,7 @@ namespace BranoMex.Prirara.Compiler
     /// <summary>
     /// One parameter entry: its names, its resolved type, and its by-reference and optional flags.
     /// </summary>
-    public class SecurityAttribute : SourceLocation
+    public partial class ParameterSymbol : SourceLocation
     {
         private String fParamName;
         private String fTypeName;
@@ -18,7 +18,7 @@ namespace BranoMex.Prirara.Compiler
         /// </summary>
         private SourcePosition fPosition = new SourcePosition();
 
-        public SecurityAttribute()
+        public ParameterSymbol()
         {
         }
 

@@ -1,0 +1,19 @@
+namespace ڄ;
+
+using System.Collections.Generic;
+
+// The assignability test under the name the hub's files call it by (the resolvers, the parsers'
+// checks): with two arguments the three-argument one (OverloadResolver.Codegen.cs) without
+// restrictions; with four, the resolver's IsCompatibleWith of the same shape.
+public partial class OverloadResolver
+{
+	public bool IsAssignable(TypeReference target, TypeReference source)
+	{
+		return IsAssignable(target, source, null);
+	}
+
+	public bool IsAssignable(TypeReference target, TypeReference source, IList<TypeReference> genericArguments, bool allowWidening)
+	{
+		return IsCompatibleWith(target, source, genericArguments, allowWidening);
+	}
+}
