@@ -12,3 +12,45 @@ public partial class OverloadResolver
 		return target.IsCompatibleWith(source, restrictions);
 	}
 }
+
+public partial class OverloadResolver
+{
+	// The codegen files' names for the type comparison (Compare) and for a member's type seen
+	// from its owner (InstantiateGenerics).
+	public static bool IsSameType(TypeReference left, TypeReference right, bool couldBeConstraint)
+	{
+		return Compare(left, right, couldBeConstraint);
+	}
+
+	public static bool SameType(TypeReference left, TypeReference right, bool couldBeConstraint)
+	{
+		return Compare(left, right, couldBeConstraint);
+	}
+
+	public TypeReference InstantiateType(TypeReference owner, IList<TypeReference> arguments, TypeReference type)
+	{
+		return InstantiateGenerics(owner as GenericInstance, arguments, type);
+	}
+
+	public TypeReference InstantiateType(TypeReference owner, TypeReference type)
+	{
+		return InstantiateGenerics(owner, type);
+	}
+
+	public TypeReference ResolveInContext(TypeReference owner, TypeReference type)
+	{
+		return InstantiateGenerics(owner, type);
+	}
+
+	/// <summary>The display name of an expression's type, for a message ("void" when it has none).</summary>
+	public string GetExpressionTypeName(DisplayContext scope, ExpressionNode value)
+	{
+		TypeReference type = GetArgumentType(scope, value);
+		return type == null ? BranoMex.Prirara.Compiler.Properties.Resources.COVoid : Helpers.GetDisplayTypeName(type);
+	}
+
+	public string GetDisplayTypeName(DisplayContext scope, ExpressionNode value)
+	{
+		return GetExpressionTypeName(scope, value);
+	}
+}

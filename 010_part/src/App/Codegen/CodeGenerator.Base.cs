@@ -52,7 +52,7 @@ namespace App.Codegen
         public ushort[] FileVersion { get; set; }
         public string OutputAssemblyName { get; set; } = "";
         public string Culture { get; set; } = "";
-        public List<BranoMex.Prirara.Output.AbstractOutput.Resource> Resources { get; set; } = new List<BranoMex.Prirara.Output.AbstractOutput.Resource>();
+        public List<BranoMex.Prirara.Output.AbstractOutput.Resource> ManagedResources { get; set; } = new List<BranoMex.Prirara.Output.AbstractOutput.Resource>();
         public string[] Win32ResourceFiles { get; set; }
         public byte[] IconData { get; set; }
         public DotNetMode Platform { get; set; }
@@ -111,7 +111,7 @@ namespace App.Codegen
                     this.Culture = (string)value ?? "";
                     break;
                 case "ManagedResources":
-                    this.Resources = new List<BranoMex.Prirara.Output.AbstractOutput.Resource>((IEnumerable<BranoMex.Prirara.Output.AbstractOutput.Resource>)value);
+                    this.ManagedResources = new List<BranoMex.Prirara.Output.AbstractOutput.Resource>((IEnumerable<BranoMex.Prirara.Output.AbstractOutput.Resource>)value);
                     break;
                 case "AssemblyKeyName":
                     this.KeyName = (string)value;

@@ -5,6 +5,7 @@ namespace App.Codegen
     using BranoMex.Prirara.Cirrus;
     using BranoMex.Prirara.Compiler.Properties;
     using ڄ;
+    using Prirara.Compiler;
     using OpCode = Metadata.OpCode;
 
     internal partial class CodeGenerator
