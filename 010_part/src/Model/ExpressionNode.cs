@@ -98,7 +98,7 @@ namespace ڄ
     }
 
     /// <summary>An expression whose type is stored on the node.</summary>
-    public abstract class TypedNode : ExpressionNode
+    public abstract partial class TypedNode : ExpressionNode
     {
         public TypeReference Type { get; set; }
     }

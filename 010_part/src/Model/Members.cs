@@ -261,7 +261,7 @@ namespace ڄ
     }
 
     /// <summary>One argument of a call: its expression, name and passing mode.</summary>
-    public class ArgumentSlot
+    public partial class ArgumentSlot
     {
         public ArgumentSlot(ExpressionNode expression, string name, ParameterMode passing)
         {

@@ -11,6 +11,7 @@ namespace ڄ
         // the parsers' names: a rule that does not apply (NotFound, an intrinsic NotHandled), one
         // that built its node (Handled), one that reported an error (Failed)
         NotFound = None,
+        NoMatch = None,
         NotHandled = None,
         Handled = Resolved,
         Failed = Error,

@@ -36,6 +36,9 @@ public enum RefKind : int {
   Call = 0,
   NewObject = 1,
   CallVirtual = 2,
+  // the codegen files' names
+  Direct = Call,
+  Virtual = CallVirtual,
 }
 
 public interface IReference {

@@ -24,3 +24,8 @@ global using UnaryKind = ڄ.OperatorKind;
 
 // The relation a member lookup is made from (TypeReference.GetMethods/GetConstructors).
 global using MemberFilter = ڄ.TypeFindMethodsMask;
+
+// The model's helper routines (as 010h2's SymbolHelpers/CodeHelpers) and its method list.
+global using SymbolHelper = ڄ.Helpers;
+global using ڇ = ڄ.Helpers;
+global using MemberList = ڄ.MethodList;

@@ -16,6 +16,9 @@ public partial class EmitContext {
   /// <summary>The method whose body is emitted (its locals and temporaries).</summary>
   public ڄ.MethodDefinition Scope { get; set; }
 
+  /// <summary>The method emitted, as the scope its locals and expression types are read in (the same as Scope).</summary>
+  public ڄ.MethodDefinition Locals { get { return Scope; } }
+
   /// <summary>A branch has been emitted into the body.</summary>
   public bool HasBranches { get; set; }
 

@@ -1,0 +1,38 @@
+namespace ڄ
+{
+    // The names the code generator (App/Codegen/*) reads the nodes' types under; each is the
+    // node's own member.
+
+    public partial class CallNode
+    {
+        /// <summary>The type the call yields (the same as ResolvedType).</summary>
+        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
+
+        /// <summary>The type whose method is called, whose instance a method reference is made on (the same as OwnerType).</summary>
+        public TypeReference SelfType { get { return OwnerType; } set { OwnerType = value; } }
+    }
+
+    public partial class TypedNode
+    {
+        /// <summary>The node's type (the same as Type).</summary>
+        public TypeReference ExpressionType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The assigned expression's type (the same as ResolvedType).</summary>
+        public TypeReference ExprType { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+
+    public partial class LiteralNode
+    {
+        /// <summary>What nil stands for: a nil reference or pointer (the same as Kind).</summary>
+        public LiteralKind Type { get { return Kind; } set { Kind = value; } }
+    }
+
+    public partial class ArgumentSlot
+    {
+        /// <summary>The bound parameter's type (the same as Type).</summary>
+        public TypeReference ParameterType { get { return Type; } set { Type = value; } }
+    }
+}
