@@ -406,7 +406,7 @@ namespace ڄ
     }
 
     /// <summary>The value of local LocalIndex of the current member.</summary>
-    public class ConstantHandle : ExpressionNode
+    public partial class ConstantHandle : ExpressionNode
     {
         public ConstantHandle()
         {

@@ -100,6 +100,16 @@ namespace App.Codegen
             return owner == null ? this.GetFieldRef(field) : this.GetTypeRef(owner).ResolveMember(field);
         }
 
+        /// <summary>Hands a temporary (a local read node) back to the emitted method's pool.</summary>
+        public static void ReleaseTemp(EmitContext context, ExpressionNode temp)
+        {
+            ConstantHandle local = temp as ConstantHandle;
+            if (local != null)
+            {
+                context.Scope.ReleaseTemp(local.LocalIndex);
+            }
+        }
+
         // The codegen files' names for the three lookups.
         public ITypeScope ա(TypeReference type) { return this.GetTypeRef(type); }
         public ITypeScope GetTypeToken(TypeReference type) { return this.GetTypeRef(type); }
