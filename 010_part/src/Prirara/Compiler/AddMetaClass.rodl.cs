@@ -2,7 +2,7 @@ namespace Prirara.Compiler
 {
 using System;
 using System.Collections.Generic;
-using Prirara.CodeModel;
+using ڄ;
 partial class MetaClassBuilder
 {
 
