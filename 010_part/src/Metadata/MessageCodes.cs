@@ -371,6 +371,24 @@ public enum OpCode : int {
   ᠼ = 354,
   ᢣ = 355,
   ᡔ = 356,
+  // The code generator's checks (App/Codegen): its internal error (D03...), the ecg family's
+  // mismatch names, and the faults only emitting finds.
+  GenElementWasRemovedButIsStillReference = 357,
+  UnknownMember = 358,
+  InvalidTypecast = 359,
+  InvalidArrayIndex = 360,
+  EcgWrongNumberOfIndices = 361,
+  EcgUnquotingNotSupportedHere = 362,
+  GenPinnedVariableCanOnlyBeSetOnce = 363,
+  GenCannotAssignToReadonlyVariable = 364,
+  GenArrayLengthMismatch = 365,
+  GenAddressOfMustBePinned = 366,
+  GenTypeMismatchAssignExplicitExists = 367,
+  IncompatibleTypes = 368,
+  IncompatibleOperands = 369,
+  GenInternalError = InternalError,
+  TypeMismatchAssign = GenTypeMismatchAssign,
+  GenArrayExpected = ArrayExpected,
   // CompilerProject's names for codes above (the call shows which: a future type's missing
   // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
   // argument, a var argument that is no variable, a named attribute argument of the wrong

@@ -36,3 +36,18 @@ namespace ڄ
         public TypeReference ParameterType { get { return Type; } set { Type = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ArrayExpression
+    {
+        /// <summary>The array's type, as the call binder sets it for an open-array argument (the same as Type).</summary>
+        public TypeReference ArrayType { get { return Type; } set { Type = value; } }
+
+        /// <summary>
+        /// Where the code generator keeps the built array or set while it fills it: the index of the
+        /// method's local (boxed int); null until the first emit declares it.
+        /// </summary>
+        public object Storage { get; set; }
+    }
+}
