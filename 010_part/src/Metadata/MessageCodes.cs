@@ -450,6 +450,11 @@ public enum ElementType : int {
   ᦋ = EwCaseMismatch,
   ᦢ = EwQueryableDowncastedToSequence,
   Deprecated = EwIsObsolete,
+  // The code generator's warnings (App/Codegen, NodeKind.X): a string compared by reference
+  // on the left or the right side, and its name for the always-true/false calculation.
+  RefCompareStringLeftSide = 34,
+  RefCompareStringRightSide = 35,
+  BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
 }
 
 /// <summary>

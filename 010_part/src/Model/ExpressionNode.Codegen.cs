@@ -10,6 +10,12 @@ namespace ڄ
 
         /// <summary>The type whose method is called, whose instance a method reference is made on (the same as OwnerType).</summary>
         public TypeReference SelfType { get { return OwnerType; } set { OwnerType = value; } }
+
+        /// <summary>The type that declares the operator or method called (the same as OwnerType).</summary>
+        public TypeReference DeclaringType { get { return OwnerType; } set { OwnerType = value; } }
+
+        /// <summary>The call's type (the same as ResolvedType).</summary>
+        public TypeReference ExprType { get { return ResolvedType; } set { ResolvedType = value; } }
     }
 
     public partial class TypedNode
@@ -34,6 +40,15 @@ namespace ڄ
     {
         /// <summary>The bound parameter's type (the same as Type).</summary>
         public TypeReference ParameterType { get { return Type; } set { Type = value; } }
+
+        /// <summary>The argument's expression (the same as Expression).</summary>
+        public ExpressionNode Node { get { return Expression; } set { Expression = value; } }
+    }
+
+    public partial class UnaryNode
+    {
+        /// <summary>Applies to a nullable operand's value (the same as IsLifted).</summary>
+        public bool Lifted { get { return IsLifted; } set { IsLifted = value; } }
     }
 }
 

@@ -44,6 +44,12 @@ namespace ڄ
         public int AddLocal(TypeReference type) { return AllocateTemp(type); }
         public void ReleaseLocal(int index) { ReleaseTemp(index); }
         public int ᜁ(TypeReference type) { return AllocateTemp(type); }
+        public int AllocTemp(TypeReference type) { return AllocateTemp(type); }
+        public int Allocate(TypeReference type) { return AllocateTemp(type); }
+        public void FreeTemp(int index) { ReleaseTemp(index); }
+
+        /// <summary>The type the method is declared in, as the code generator reads it (the same as DeclaringType).</summary>
+        public TypeReference Owner { get { return DeclaringType; } }
         public void ᜂ(int index) { ReleaseTemp(index); }
     }
 

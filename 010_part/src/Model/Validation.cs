@@ -12,6 +12,7 @@ namespace ڄ
         // that built its node (Handled), one that reported an error (Failed)
         NotFound = None,
         NoMatch = None,
+        Success = Resolved,
         NotHandled = None,
         Handled = Resolved,
         Failed = Error,

@@ -29,3 +29,6 @@ global using MemberFilter = ڄ.TypeFindMethodsMask;
 global using SymbolHelper = ڄ.Helpers;
 global using ڇ = ڄ.Helpers;
 global using MemberList = ڄ.MethodList;
+
+// The warnings the code generator adds (ValidatorBase.AddWarning takes Metadata.ElementType).
+global using NodeKind = Metadata.ElementType;
