@@ -66,3 +66,52 @@ namespace ڄ
         public object Storage { get; set; }
     }
 }
+
+namespace ڄ
+{
+    public partial class CompositeValue
+    {
+        /// <summary>The parts of the composite value (the same as Items).</summary>
+        public System.Collections.Generic.List<ArgumentSlot> Parts { get { return Items; } }
+    }
+
+    public partial class ConstantHandle
+    {
+        /// <summary>The local's index (the same as LocalIndex).</summary>
+        public int Index { get { return LocalIndex; } set { LocalIndex = value; } }
+    }
+
+    public partial class ArgumentList
+    {
+        public int ItemCount { get { return Count; } }
+
+        /// <summary>Adds an empty argument (the same as Add()).</summary>
+        public ArgumentSlot AddNew() { return Add(); }
+    }
+
+    public partial class LocalVariableExpression
+    {
+        /// <summary>The type named (the same as Type).</summary>
+        public TypeReference ResolvedType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class UnaryNode
+    {
+        /// <summary>The operation's type (the same as Type).</summary>
+        public TypeReference ResolvedType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class OverloadResolver
+    {
+        // The code generator's names for the static type comparison (Compare).
+        public static bool TypesMatch(TypeReference left, TypeReference right, bool couldBeConstraint)
+        {
+            return Compare(left, right, couldBeConstraint);
+        }
+
+        public static bool IsAssignableTo(TypeReference left, TypeReference right, bool couldBeConstraint)
+        {
+            return Compare(left, right, couldBeConstraint);
+        }
+    }
+}

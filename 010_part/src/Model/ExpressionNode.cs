@@ -47,6 +47,8 @@ namespace ڄ
         // a property or event accessor call, an extension method call (the files' other names
         // for these are aliases)
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        // the code generator's name for a constructor call that creates the object
+        NewObject = Constructor,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
@@ -166,7 +168,7 @@ namespace ڄ
     }
 
     /// <summary>A collection literal; its items are argument slots so they can be retyped.</summary>
-    public class CompositeValue : TypedNode
+    public partial class CompositeValue : TypedNode
     {
         private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
 

@@ -10,6 +10,8 @@ namespace ڄ
         Operator,
         Conversion,
         Finalizer,
+        // the code generator's name for a plain method
+        Default = Normal,
     }
 
     /// <summary>How a parameter is passed, or how an argument is given at a call.</summary>

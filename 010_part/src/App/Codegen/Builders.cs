@@ -14,6 +14,9 @@ public enum ScopeKind : int {
   UnlessGreater = 5,
   UnlessEqual = 6,
   UnlessNotEqual = 7,
+  // the codegen files' names
+  True = IfTrue,
+  False = IfFalse,
 }
 
 public enum LinkKind : int {

@@ -32,3 +32,7 @@ global using MemberList = ڄ.MethodList;
 
 // The warnings the code generator adds (ValidatorBase.AddWarning takes Metadata.ElementType).
 global using NodeKind = Metadata.ElementType;
+
+// A local of a method as the code generator reads it from MethodDefinition.Locals (010h: the
+// attribute-spec name is CodeModel.SymbolDefinition).
+global using AttributeSpec = CodeModel.SymbolDefinition;
