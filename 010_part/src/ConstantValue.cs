@@ -7,7 +7,7 @@ namespace ڄ;
 /// checks kind before it unboxes, so data and kind must always be changed together. Several codes
 /// share one storage type: 9, 15 and 203 box a long, and 10 and 16 box a ulong.
 /// </summary>
-public class ConstantValue
+public partial class ConstantValue
 {
 	private const string TypeMismatchMessage = "Type Mismatch";
 

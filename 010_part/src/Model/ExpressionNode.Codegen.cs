@@ -115,3 +115,12 @@ namespace ڄ
         }
     }
 }
+
+namespace ڄ
+{
+    public partial class MethodSymbol
+    {
+        /// <summary>The method's result (the same as Result).</summary>
+        public ParameterSymbol ReturnParameter { get { return Result; } }
+    }
+}

@@ -18,6 +18,8 @@ namespace ڄ
     public enum ParameterMode
     {
         Positional,
+        // no modifier (ParameterModifier.None in the code generator)
+        None = Positional,
         Named,
         Var,
         Out,

@@ -6,6 +6,7 @@ namespace App.Codegen
 {
     using ڄ;
     using OpCode = Metadata.OpCode;
+    using ConstantExpression = CodeModel.ConstantInitializer;
     using LookupFlags = ڄ.TypeFindMethodsMask;
     internal partial class CodeGenerator
     {

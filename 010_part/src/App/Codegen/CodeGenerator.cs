@@ -2,6 +2,7 @@ namespace App.Codegen
 {
     using ڄ;
     using OpCode = Metadata.OpCode;
+    using ConstantExpression = CodeModel.ConstantInitializer;
     using System;
     using System.Collections.Generic;
     using System.Globalization;

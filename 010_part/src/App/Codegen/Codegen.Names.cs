@@ -36,3 +36,6 @@ global using NodeKind = Metadata.ElementType;
 // A local of a method as the code generator reads it from MethodDefinition.Locals (010h: the
 // attribute-spec name is CodeModel.SymbolDefinition).
 global using AttributeSpec = CodeModel.SymbolDefinition;
+
+// How an argument is passed (ArgumentList.Add's mode).
+global using ArgumentMode = ڄ.ParameterMode;

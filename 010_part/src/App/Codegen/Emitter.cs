@@ -2,6 +2,7 @@ namespace App.Codegen
 {
     using ڄ;
     using OpCode = Metadata.OpCode;
+    using ConstantNode = CodeModel.ConstantInitializer;
     using App.Semantics;
 
     internal partial class CodeGenerator

@@ -1,6 +1,8 @@
 namespace App.Codegen;
 using ڄ;
 using OpCode = Metadata.OpCode;
+using ConstantNode = CodeModel.ConstantInitializer;
+using ParameterModifier = ڄ.ParameterMode;
 
 using System;
 using Sem = App.Semantics;
