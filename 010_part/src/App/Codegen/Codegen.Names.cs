@@ -39,3 +39,6 @@ global using AttributeSpec = CodeModel.SymbolDefinition;
 
 // How an argument is passed (ArgumentList.Add's mode).
 global using ArgumentMode = ڄ.ParameterMode;
+
+// The type kinds (010a: ᄙ = TypeKind).
+global using ᄙ = ڄ.TypeKind;

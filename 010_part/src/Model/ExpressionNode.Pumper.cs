@@ -1,0 +1,66 @@
+namespace ڄ
+{
+    // ExpressionPumper's (App/Codegen) names for members the model holds under its own names;
+    // each forwards to that member (the callers show which: the receiver a field is read from,
+    // the field, the declaring type of a member, a method's virtual flag, ...).
+
+    public abstract partial class ExpressionNode
+    {
+        /// <summary>The node's position, where a message about it is reported (the same as Position).</summary>
+        public SourcePosition ด { get { return Position; } }
+    }
+
+    public abstract partial class MemberDefinition
+    {
+        /// <summary>The type declaring the member (the same as DeclaringType).</summary>
+        public TypeReference ᇞ { get { return DeclaringType; } }
+    }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>Called virtually (the same as IsVirtual).</summary>
+        public bool ሗ { get { return IsVirtual; } }
+    }
+
+    public partial class ParamRefNode
+    {
+        /// <summary>The receiver the field is read from (the same as Instance).</summary>
+        public ExpressionNode jtr { get { return Instance; } set { Instance = value; } }
+
+        /// <summary>The field (the same as Member).</summary>
+        public FieldSymbol jtq { get { return Member; } set { Member = value; } }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        /// <summary>The static field (the same as Field).</summary>
+        public FieldSymbol jja { get { return Field; } set { Field = value; } }
+    }
+
+    public partial class TypedNode
+    {
+        /// <summary>The node's type (the same as Type).</summary>
+        public TypeReference ৼ { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class ArgumentLoad
+    {
+        /// <summary>The parameter's index (the same as Index).</summary>
+        public int ᙹ { get { return Index; } set { Index = value; } }
+    }
+
+    public partial class MethodCallNode
+    {
+        /// <summary>The method named (the same as Method).</summary>
+        public MethodSymbol jil { get { return Method; } set { Method = value; } }
+
+        /// <summary>The type the method is taken from (the same as InstanceType).</summary>
+        public TypeReference jii { get { return InstanceType; } set { InstanceType = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The type the method is declared in (the same as SelfType).</summary>
+        public TypeReference jan { get { return SelfType; } }
+    }
+}
