@@ -8,5 +8,22 @@ public partial class ConstantValue
 	public bool IsTrue { get { return AsBoolean; } }
 	public bool IsInteger { get { return IsIntegral; } }
 	public int IntValue { get { return AsInt32; } }
+	public int Int32Value { get { return AsInt32; } }
 	public long Int64Value { get { return AsInt64; } }
+}
+
+/// <summary>
+/// The code generator's names for a constant's kind code and type. They are extension properties
+/// because ConstantValue's own code reads System.TypeCode and System.Type under those names.
+/// </summary>
+public static class ConstantValueNames
+{
+	extension(ConstantValue value)
+	{
+		/// <summary>The kind code of the constant's type (the same as Kind).</summary>
+		public int TypeCode { get { return value.Kind; } }
+
+		/// <summary>The constant's type (the same as DeclaredType).</summary>
+		public TypeReference Type { get { return value.DeclaredType; } }
+	}
 }

@@ -64,3 +64,16 @@ namespace ڄ
         public TypeReference jan { get { return SelfType; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ArgumentsNode
+    {
+        /// <summary>The array indexed (the same as ArrayOperand; the code generator also calls it Target).</summary>
+        public ExpressionNode jiw { get { return ArrayOperand; } set { ArrayOperand = value; } }
+        public ExpressionNode Target { get { return ArrayOperand; } set { ArrayOperand = value; } }
+
+        /// <summary>The number of indexes (the same as Count).</summary>
+        public int ا { get { return Count; } }
+    }
+}
