@@ -77,3 +77,18 @@ namespace ڄ
         public int ا { get { return Count; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class TypeReference
+    {
+        /// <summary>The type's kind code (the same as TypeCode).</summary>
+        public int ል { get { return TypeCode; } }
+    }
+
+    public sealed partial class Helpers
+    {
+        /// <summary>An integer kind (the same as IsIntegerKind): ExpressionPumper's ordinal-index check.</summary>
+        public static bool ڤ(int kind) { return IsIntegerKind(kind); }
+    }
+}

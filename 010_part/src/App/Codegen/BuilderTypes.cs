@@ -106,6 +106,8 @@ public enum ConversionTarget : int {
   ConvChar = Char, ConvI1 = SByte, ConvU1 = Byte, ConvI2 = Int16, ConvU2 = UInt16, ConvI4 = Int32, ConvU4 = UInt32,
   ConvI8 = Int64, ConvU8 = UInt64, ConvR4 = Single, ConvR8 = Double, ConvI = IntPtr, ConvU = UIntPtr,
   NativeInt = IntPtr, ToNativeInt = IntPtr,
+  // ExpressionPumper: an array index of another kind than Int32 (kind code 7) made an Int32.
+  ヶ = Int32,
 }
 
 /// <summary>A method whose name and flags the runtime fixes (.ctor, .cctor, Finalize).</summary>

@@ -26,6 +26,7 @@ internal static class StackBuilderNames {
   public static void EmitInt(this IStackBuilder builder, uint value) { builder.EmitInt32(value); }
   public static void EmitInteger(this IStackBuilder builder, int value) { builder.EmitInt32(value); }
   public static void EmitLoadConstant(this IStackBuilder builder, int value) { builder.EmitInt32(value); }
+  public static void ィ(this IStackBuilder builder, int value) { builder.EmitInt32(value); }
   public static void PushInt32(this IStackBuilder builder, int value) { builder.EmitInt32(value); }
   public static void EmitLong(this IStackBuilder builder, long value) { builder.EmitInt64(value); }
   public static void EmitLong(this IStackBuilder builder, ulong value) { builder.EmitInt64(value); }
