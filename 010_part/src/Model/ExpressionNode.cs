@@ -33,6 +33,15 @@ namespace ڄ
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
         Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
+
+        // ExpressionPumper's (App/Codegen) case labels, each the kind of the node class its case
+        // casts to.
+        ᘊ = Statement, ᘑ = AddressOf, ᘒ = Dereference, ᘐ = AssignOperator, ᘆ = NullableValue,
+        ᘀ = InlineArray, ᗼ = Wrapped, ᘏ = Parameter, ᘖ = MethodOf, ᘗ = FieldOf, ᘘ = Index,
+        ᘁ = NewArray, ᘈ = MethodAddress, ᘉ = OutArgument, ᗻ = Return, ᘅ = Nil, ᗽ = Unary,
+        ጞ = Binary, ᒆ = Call, ᘋ = FieldAccess, ᘂ = MemberAccess, ᘌ = ArrayIndex, ᘍ = In,
+        ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
+        ᘔ = AnonymousField,
     }
 
     public enum CallKind
