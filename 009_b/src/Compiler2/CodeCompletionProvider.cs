@@ -57,7 +57,7 @@ namespace a
 				{
 					// Value9 tokens make the walk climb past the member access, and a keyword
 					// container above it as well. Any other token just moves to the parent.
-					if (node.Token.Kind == Tokens.TokenKind.Value9)
+					if (node.Token.Kind == Tokens.TokenKind.Identifier)
 					{
 						node = SkipNode(node);
 						if (node.IsKeywordContainer)
@@ -82,7 +82,7 @@ namespace a
 				}
 				else if (node.NodeType == b.MessageCode.Value137
 					|| node.NodeType == b.MessageCode.GenericName
-					|| (node.NodeType == b.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.Value41)
+					|| (node.NodeType == b.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.And)
 					|| node.NodeType == b.MessageCode.Value157)
 				{
 					node = SkipNode(node);
@@ -281,7 +281,7 @@ namespace a
 					context.CurrentLink = context.CurrentLink.Next;
 				}
 				context.ParameterHints = new b.CustomAttributeCollection();
-				ResolutionContext(context);
+				ResolveContext(context);
 				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == b.MessageCode.AttributeArguments)
 				{
 					// The attribute type is looked up first by its written name and then with
@@ -599,7 +599,7 @@ namespace a
 				{
 					return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
 				}
-				ResolutionContext(context);
+				ResolveContext(context);
 				context.CurrentLink = context.FirstLink;
 				current = context.CurrentLink.Node;
 				// Looks for the nearest enclosing Value173 or Value129 node. Reaching Value169,

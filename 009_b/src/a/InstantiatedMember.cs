@@ -63,7 +63,7 @@ namespace a {
     /// <summary>
     /// Returns the wrapper, not the original parameter; an out-of-range index throws.
     /// </summary>
-    public ڄ.ParameterSymbol GetParameter(int index) {
+    public override ڄ.ParameterSymbol GetParameter(int index) {
       return this.parameters[index];
     }
 
@@ -75,14 +75,14 @@ namespace a {
       if (this.overrideName != null) {
         return ڄ.Helpers.ToUpperFast(this.overrideName);
       }
-      return ((ڄ.INamed)this.member).UpperName;
+      return this.member.UpperName;
     }
 
     public string ResolveDisplayName() {
       if (this.overrideName != null) {
         return this.overrideName;
       }
-      return ((ڄ.INamed)this.member).Name;
+      return this.member.Name;
     }
 
     public ڄ.CompilerDirective GetDirective(int index) {
@@ -162,7 +162,7 @@ namespace a {
 
     public System.ObsoleteAttribute ObsoleteInfo {
       get {
-        return ((ڄ.TypeReference)this.member).ObsoleteInfo;
+        return this.member is ڄ.IMemberElement ? ((ڄ.IMemberElement)this.member).ObsoleteInfo : null;
       }
     }
 
@@ -178,6 +178,13 @@ namespace a {
       }
       set {
         this.tag = value;
+      }
+    }
+
+    // The result as the compiler's method reads it (the same as ReturnParameter).
+    public override ڄ.ParameterSymbol Result {
+      get {
+        return this.returnParameter;
       }
     }
 
@@ -213,7 +220,7 @@ namespace a {
 
     public override bool IsStatic {
       get {
-        return ((ڄ.TypeReference)this.member).IsStatic;
+        return this.member.IsStatic;
       }
     }
 
@@ -255,7 +262,7 @@ namespace a {
 
     public System.ComponentModel.EditorBrowsableState BrowsableState {
       get {
-        return ((ڄ.TypeReference)this.member).BrowsableState;
+        return this.member is ڄ.IMemberElement ? ((ڄ.IMemberElement)this.member).BrowsableState : System.ComponentModel.EditorBrowsableState.Always;
       }
     }
 
@@ -303,7 +310,7 @@ namespace a {
     /// </summary>
     public override bool IsHidden {
       get {
-        return ((ڄ.TypeReference)this.member).IsStatic;
+        return this.member.IsStatic;
       }
     }
 

@@ -52,7 +52,7 @@ namespace b {
                 fHasFatalErrors=true;
                 AttachNotification(new CompilerMessage(MessageKind.Error, Resources.InternalIndexError, this, MessageSeverity.Value1, ex));
             }
-            catch (BadImageException ex) {
+            catch (BadImageFormatException ex) {
                 fHasFatalErrors=true;
                 AttachNotification(new CompilerMessage(MessageKind.Value2, FormatFailure(ex), this, MessageSeverity.None, ex));
                 TerminateProcessing(true);
@@ -152,10 +152,10 @@ namespace b {
         /// </summary>
         public DisplayNodeBase FindReadAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
             // Anything other than exactly one designator, such as an expression, returns null.
-            if (indexer.ReadAccessor.Count!=1 || !(indexer.ReadAccessor[0] is Designator)) return null;
-            NamedSymbol owner=indexer.GetOwnerType();
+            if (indexer.ReadExpression.ChildCount!=1 || !(indexer.ReadExpression[0] is Designator)) return null;
+            NamedSymbol owner=indexer.FindName();
             if (!IsAccessorOwner(owner)) return null;
-            string name=LexUtilities.Utf8ToLower(((Designator)indexer.ReadAccessor[0]).Text);
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.ReadExpression[0]).GetString(false));
             foreach (object item in owner) {
                 DisplayNodeBase member=item as DisplayNodeBase;
                 if (member==null) continue;
@@ -169,11 +169,11 @@ namespace b {
                         // type signature, then ':'.
                         StringBuilder signature=new StringBuilder(BuildParameterSignature(indexer, provider));
                         signature.Append('@');
-                        signature.Append(indexer.ReturnType.GetSignature(provider));
+                        signature.Append(indexer.ReturnType.GetKey(provider));
                         signature.Append(':');
                         IReturnReference returnReference=null;
                         BranoMex.Prirara.CodeModel.MethodHeaderTypes flags=new BranoMex.Prirara.CodeModel.MethodHeaderTypes(new ulong[] { 24ul });
-                        if (method.Header.Matches(flags, signature.ToString(), returnReference, indexer.Modifiers, provider)) return member;
+                        if (method.Header.Matches(flags, signature.ToString(), returnReference, indexer.IsClassMember, provider)) return member;
                         break;
                     case MessageCode.Value114:
                     case MessageCode.Value113:
@@ -194,10 +194,10 @@ namespace b {
         /// and the indexer type is passed separately as the type to match.
         /// </summary>
         public DisplayNodeBase FindWriteAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
-            if (indexer.WriteAccessor.Count!=1 || !(indexer.WriteAccessor[0] is Designator)) return null;
-            NamedSymbol owner=indexer.GetOwnerType();
+            if (indexer.WriteExpression.ChildCount!=1 || !(indexer.WriteExpression[0] is Designator)) return null;
+            NamedSymbol owner=indexer.FindName();
             if (!IsAccessorOwner(owner)) return null;
-            string name=LexUtilities.Utf8ToLower(((Designator)indexer.WriteAccessor[0]).Text);
+            string name=LexUtilities.Utf8ToLower(((Designator)indexer.WriteExpression[0]).GetString(false));
             foreach (object item in owner) {
                 DisplayNodeBase member=item as DisplayNodeBase;
                 if (member==null) continue;
@@ -209,7 +209,7 @@ namespace b {
                         }
                         string signature=BuildParameterSignature(indexer, provider);
                         BranoMex.Prirara.CodeModel.MethodHeaderTypes flags=new BranoMex.Prirara.CodeModel.MethodHeaderTypes(new ulong[] { 40ul });
-                        if (method.Header.Matches(flags, signature, indexer.ReturnType, indexer.Modifiers, provider)) return member;
+                        if (method.Header.Matches(flags, signature, indexer.ReturnType, indexer.IsClassMember, provider)) return member;
                         break;
                     case MessageCode.Value114:
                     case MessageCode.Value113:
@@ -229,8 +229,8 @@ namespace b {
         /// </summary>
         private static bool IsAccessorOwner(NamedSymbol owner) {
             if (owner==null) return false;
-            TypeKind kind=owner.Kind;
-            return kind==TypeKind.Value0 || kind==TypeKind.Value2;
+            DeclarationKind kind=owner.DeclarationType;
+            return kind==DeclarationKind.Value0 || kind==DeclarationKind.Value2;
         }
 
         private static bool HasLowerName(MethodNode method, string name) {
@@ -244,7 +244,7 @@ namespace b {
         private static string BuildParameterSignature(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
             StringBuilder signature=new StringBuilder();
             for (int index=0; index<indexer.ParameterCount; index++) {
-                signature.Append(indexer.GetParameter(index).GetSignature(provider));
+                signature.Append(indexer.GetParameter(index).GetKey(provider));
             }
             return signature.ToString();
         }
@@ -271,7 +271,7 @@ namespace b {
         /// </summary>
         private static bool MatchesField(FieldNode field, string name, IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
             for (int index=0; index<field.NameCount; index++) {
-                if (field[index].LowerText==name && field.FieldType.IsEqual((SyntaxNode)indexer.ReturnType, provider)) return true;
+                if (field.GetName(index)!=null && field.GetName(index).LowerText==name && field.FieldType.IsEqual((SyntaxNode)indexer.ReturnType, provider)) return true;
             }
             return false;
         }
@@ -304,7 +304,7 @@ namespace b {
                 if (kind==MethodKind.Value1) name="constructor";
                 else name="finalizer";
             }
-            SyntaxNode owner=header.GetOwnerType();
+            SyntaxNode owner=header.FindName();
             // Without an owner type the method is treated as global and looked up in the interface
             // section.
             if (owner==null) owner=implementation.Root.Namespace.InterfaceSection;
@@ -341,11 +341,11 @@ namespace b {
             // Without an implementation section there is nothing to search.
             if (fMainNamespace==null || fMainNamespace.ImplementationSection==null) return null;
             string name;
-            NamedSymbol owner=declaration.GetOwnerType();
+            NamedSymbol owner=declaration.FindName();
             if (owner!=null) {
-                TypeKind kind=owner.Kind;
+                DeclarationKind kind=owner.DeclarationType;
                 // Members of other owner kinds are never matched to implementations.
-                if (!(kind==TypeKind.Value0 || kind==TypeKind.Value2)) return null;
+                if (!(kind==DeclarationKind.Value0 || kind==DeclarationKind.Value2)) return null;
                 string ownerName=LexUtilities.Utf8ToLower(owner.FullName);
                 if (declaration.Header.Name==null) {
                     // A declaration without a name is looked up by the owner name alone.

@@ -30,12 +30,30 @@ namespace ڄ
 
         /// <summary>The same as GetItem.</summary>
         public MethodSymbol ItemAt(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol Get(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol Item(int index) { return GetItem(index); }
     }
 
     public abstract partial class TypeReference
     {
         /// <summary>The resolver the type belongs to, as the code model names it (the same as Resolver).</summary>
         public OverloadResolver Provider { get { return Resolver; } }
+
+        /// <summary>
+        /// What a code-model type was read from (009 makes its types over their CodeDocument): the
+        /// same as SourceElement.
+        /// </summary>
+        public object Document { get { return SourceElement; } }
+
+        /// <summary>The same as GenericParameterCount.</summary>
+        public int GenericParamCount { get { return GenericParameterCount; } }
+
+        /// <summary>The same as GetGenericParameter.</summary>
+        public GenericParameterSymbol GetGenericParam(int index) { return GetGenericParameter(index); }
     }
 
     // A call's arguments as the code model's provider fills them.
@@ -53,15 +71,20 @@ namespace ڄ
         }
     }
 
-    /// <summary>What a member entry GetMembers lists stands for.</summary>
+    /// <summary>
+    /// What a member entry GetMembers lists stands for: the kind of its member (the first commit's
+    /// code also reads it as MemberKind, and names a method entry Member too).
+    /// </summary>
     public enum MemberEntryKind
     {
         None,
-        Member,
         Method,
         Field,
         Property,
         With,
+        Constructor,
+        Event,
+        Member = Method,
     }
 
     // A member entry as the code model fills and reads it: a name, its kind, access and static
@@ -77,7 +100,21 @@ namespace ڄ
             Access = access;
             IsStatic = isStatic;
             Target = target;
-            Kind = MemberEntryKind.Member;
+            Kind = KindOf(memberType);
+        }
+
+        /// <summary>The entry kind of a member of the given reflection kind.</summary>
+        public static MemberEntryKind KindOf(System.Reflection.MemberTypes memberType)
+        {
+            switch (memberType)
+            {
+                case System.Reflection.MemberTypes.Method: return MemberEntryKind.Method;
+                case System.Reflection.MemberTypes.Constructor: return MemberEntryKind.Constructor;
+                case System.Reflection.MemberTypes.Field: return MemberEntryKind.Field;
+                case System.Reflection.MemberTypes.Property: return MemberEntryKind.Property;
+                case System.Reflection.MemberTypes.Event: return MemberEntryKind.Event;
+                default: return MemberEntryKind.None;
+            }
         }
 
         public string Name;

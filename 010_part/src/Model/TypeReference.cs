@@ -97,6 +97,9 @@ namespace ڄ
 
         All = SameType | MetaClass | Inherited | SameAssembly | SameModule,
 
+        /// <summary>The same as All (Class.cs's BindingContext.Any; DocCommentResolver's lookups).</summary>
+        Any = All,
+
         /// <summary>The back end's names for a plain lookup (LookupFlags.Default, MemberFilter.Public).</summary>
         Public = None, Default = None,
     }
