@@ -27,16 +27,6 @@ public partial class OverloadResolver
 		return Compare(left, right, couldBeConstraint);
 	}
 
-	public TypeReference InstantiateType(TypeReference owner, IList<TypeReference> arguments, TypeReference type)
-	{
-		return InstantiateGenerics(owner as GenericInstance, arguments, type);
-	}
-
-	public TypeReference InstantiateType(TypeReference owner, TypeReference type)
-	{
-		return InstantiateGenerics(owner, type);
-	}
-
 	public TypeReference ResolveInContext(TypeReference owner, TypeReference type)
 	{
 		return InstantiateGenerics(owner, type);

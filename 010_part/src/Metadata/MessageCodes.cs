@@ -471,7 +471,6 @@ public enum OpCode : int {
   UnknownMember = 358,
   InvalidTypecast = 359,
   InvalidArrayIndex = 360,
-  EcgWrongNumberOfIndices = 361,
   EcgUnquotingNotSupportedHere = 362,
   GenPinnedVariableCanOnlyBeSetOnce = 363,
   GenCannotAssignToReadonlyVariable = 364,
@@ -480,7 +479,6 @@ public enum OpCode : int {
   GenTypeMismatchAssignExplicitExists = 367,
   IncompatibleTypes = 368,
   IncompatibleOperands = 369,
-  GenInternalError = InternalError,
   TypeMismatchAssign = GenTypeMismatchAssign,
   GenArrayExpected = ArrayExpected,
   // CompilerProject's names for codes above (the call shows which: a future type's missing

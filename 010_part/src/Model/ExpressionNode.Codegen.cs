@@ -5,9 +5,6 @@ namespace ڄ
 
     public partial class CallNode
     {
-        /// <summary>The type the call yields (the same as ResolvedType).</summary>
-        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
-
         /// <summary>The type whose method is called, whose instance a method reference is made on (the same as OwnerType).</summary>
         public TypeReference SelfType { get { return OwnerType; } set { OwnerType = value; } }
 

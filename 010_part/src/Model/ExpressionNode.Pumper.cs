@@ -4,12 +4,6 @@ namespace ڄ
     // each forwards to that member (the callers show which: the receiver a field is read from,
     // the field, the declaring type of a member, a method's virtual flag, ...).
 
-    public abstract partial class ExpressionNode
-    {
-        /// <summary>The node's position, where a message about it is reported (the same as Position).</summary>
-        public SourcePosition ด { get { return Position; } }
-    }
-
     public abstract partial class MemberDefinition
     {
         /// <summary>The type declaring the member (the same as DeclaringType).</summary>

@@ -18,8 +18,6 @@ namespace ڄ
     public enum ParameterMode
     {
         Positional,
-        // no modifier (ParameterModifier.None in the code generator)
-        None = Positional,
         Named,
         Var,
         Out,
