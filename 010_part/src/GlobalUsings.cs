@@ -10,3 +10,14 @@ global using UnaryOperator = ڄ.OperatorKind;
 global using BinaryOperator = ڄ.OperatorKind;
 global using NullExpression = Prirara.Compiler.NullExpression;
 global using ConditionalExpression2 = Prirara.Compiler.ConditionalExpression2;
+// The message codes (MessageId, ErrorCode = Metadata.OpCode, as the back end and the parsers
+// joined them), the lookup relation (MemberFilter, TypeRelation = ڄ.TypeFindMethodsMask), a
+// unary node's operator (UnaryKind = ڄ.OperatorKind) and a parameter (IParameterSymbol).
+global using MessageId = Metadata.OpCode;
+global using ErrorCode = Metadata.OpCode;
+global using MemberFilter = ڄ.TypeFindMethodsMask;
+global using TypeRelation = ڄ.TypeFindMethodsMask;
+global using UnaryKind = ڄ.OperatorKind;
+global using IParameterSymbol = ڄ.ParameterSymbol;
+// A typed constant literal (TypeSynthesizer's ValueLiteral) is CodeModel.ConstantInitializer.
+global using ValueLiteral = CodeModel.ConstantInitializer;

@@ -496,6 +496,8 @@ public enum OpCode : int {
   GlobalsNotAllowed = GlobalMembersNotAllowed,
   // ExpressionVerifier's name (its message key).
   EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
+  // MemberResolver2's name for the error of an obsolete member used (its message follows the member).
+  Value85 = IsObsolete,
 }
 
 /// <summary>
@@ -549,6 +551,12 @@ public enum ElementType : int {
   RefCompareStringLeftSide = 34,
   RefCompareStringRightSide = 35,
   BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
+  // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
+  // include without path, an include file that cannot be loaded.
+  DocInvalidReference = EwUnableToResolveXmlDocMember,
+  DocTagNotApplicable = EwTagNotApplicableHere,
+  DocEmptyInclude = EwEmptyIncludeStatement,
+  DocFileNotFound = EwCannotLoadIncludeFile,
 }
 
 /// <summary>

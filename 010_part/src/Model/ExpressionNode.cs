@@ -34,6 +34,8 @@ namespace ڄ
         Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
 
+        // a future's deferred value (ClosureExpression)
+        Future,
         // ExpressionPumper's (App/Codegen) case labels, each the kind of the node class its case
         // casts to.
         ᘊ = Statement, ᘑ = AddressOf, ᘒ = Dereference, ᘐ = AssignOperator, ᘆ = NullableValue,
@@ -61,6 +63,8 @@ namespace ڄ
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
+        // a plain call on an instance (the resolvers' name)
+        Instance = Normal,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -376,7 +380,7 @@ namespace ڄ
         public ExpressionNode Operand { get; set; }
     }
 
-    public class BinaryNode : TypedNode
+    public partial class BinaryNode : TypedNode
     {
         public BinaryNode()
         {

@@ -8,6 +8,9 @@ namespace ڄ
         /// <summary>The name upper-cased, as lookups key it.</summary>
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The hash of UpperName (Helpers.GetStringHash), which lookups compare before the name.</summary>
+        public int NameHash { get { return Helpers.GetStringHash(UpperName); } }
+
         /// <summary>The access the method is declared with.</summary>
         public virtual AccessLevel Visibility { get; set; }
 
@@ -76,10 +79,12 @@ namespace ڄ
         /// <summary>For the public method an iterator is rewritten from: the class's MoveNext that holds its body.</summary>
         public MethodDefinition IteratorBody { get; set; }
 
-        // Two marks the iterator rewriter sets or copies on the methods it generates (_/_.cs) and that
-        // no code reads: ᛒ is set on the methods whose body it builds already bound, ᛖ copied
-        // from the iterator method to its public replacement.
-        public bool ᛒ { get; set; }
+        /// <summary>A method the compiler generates with its body already bound (TypeSynthesizer's members, the iterator rewriter's).</summary>
+        public bool IsSynthetic { get; set; }
+
+        // The iterator rewriter's (_/_.cs) names: ᛒ is IsSynthetic; ᛖ is copied from the iterator
+        // method to its public replacement and read nowhere.
+        public bool ᛒ { get { return IsSynthetic; } set { IsSynthetic = value; } }
         public object ᛖ { get; set; }
     }
 
@@ -154,6 +159,9 @@ namespace ڄ
 
         /// <summary>The name upper-cased, as lookups key it.</summary>
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+
+        /// <summary>The field's type (the same as FieldType; TypeSynthesizer's name).</summary>
+        public TypeReference Sig { get { return FieldType; } set { FieldType = value; } }
     }
 
     /// <summary>What a closure class (an iterator's or a method's captured variables) holds.</summary>
@@ -167,6 +175,21 @@ namespace ڄ
 
         /// <summary>Whether the class is so far only declared forward (as a class or an interface); None once declared in full.</summary>
         public Core.RoutineState ForwardState { get; set; }
+
+        /// <summary>
+        /// The anonymous and delegate types generated for this class's code, keyed by their shape
+        /// (TypeSynthesizer's cache of TypeCacheEntry/CallSite); null until the first one is made.
+        /// </summary>
+        public System.Collections.Hashtable AnonymousTypes { get; set; }
+
+        /// <summary>The parent class (the same as ParentType).</summary>
+        public TypeReference BaseType { get { return ParentType; } set { ParentType = value; } }
+
+        /// <summary>A record (value type): the same as IsValueType.</summary>
+        public bool IsStruct { get { return IsValueType; } set { IsValueType = value; } }
+
+        /// <summary>A compiler-generated type that is not shown by name (anonymous and delegate types).</summary>
+        public bool IsHidden { get; set; }
 
         /// <summary>
         /// Appends a new generic parameter owned by this type (numbered by the caller) and returns it.

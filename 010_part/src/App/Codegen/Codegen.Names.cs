@@ -18,12 +18,9 @@ global using ヵ = App.Codegen.ConversionTarget;
 // The type-kind tests and display names (ڄ.Helpers).
 global using TypeCodes = ڄ.Helpers;
 
-// The unary operators are the model's one operator enum.
+// The unary operators are the model's one operator enum (GlobalUsings.cs has UnaryKind, and
+// MemberFilter = TypeFindMethodsMask).
 global using UnaryOperatorKind = ڄ.OperatorKind;
-global using UnaryKind = ڄ.OperatorKind;
-
-// The relation a member lookup is made from (TypeReference.GetMethods/GetConstructors).
-global using MemberFilter = ڄ.TypeFindMethodsMask;
 
 // The model's helper routines (as 010h2's SymbolHelpers/CodeHelpers) and its method list.
 global using SymbolHelper = ڄ.Helpers;
