@@ -8,7 +8,12 @@ public partial class ConstantValue
 	public bool IsTrue { get { return AsBoolean; } }
 	public bool IsInteger { get { return IsIntegral; } }
 	public int IntValue { get { return AsInt32; } }
-	public int Int32Value { get { return AsInt32; } }
+	public int Int32Value { get { return AsInt32; } set { AsInt32 = value; } }
+	public ulong UInt64Value { get { return AsUInt64; } set { AsUInt64 = value; } }
+	public char CharValue { get { return AsChar; } }
+
+	/// <summary>Takes over another constant's value (the same as AssignValue).</summary>
+	public void Assign(ConstantValue source) { AssignValue(source); }
 	public long Int64Value { get { return AsInt64; } }
 }
 

@@ -86,3 +86,12 @@ namespace ڄ
         public static bool ڤ(int kind) { return IsIntegerKind(kind); }
     }
 }
+
+namespace ڄ
+{
+    public partial class FieldSymbol
+    {
+        /// <summary>A volatile field, read and written with the volatile prefix (the same as IsVolatile).</summary>
+        public bool ᖱ { get { return IsVolatile; } }
+    }
+}

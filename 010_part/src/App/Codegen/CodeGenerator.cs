@@ -3,6 +3,8 @@ namespace App.Codegen
     using ڄ;
     using OpCode = Metadata.OpCode;
     using ConstantExpression = CodeModel.ConstantInitializer;
+    using MemberReference = App.Codegen.IReference;
+    using TypeKind = ڄ.TypeKind;
     using System;
     using System.Collections.Generic;
     using System.Globalization;

@@ -39,3 +39,7 @@ global using ArgumentMode = ڄ.ParameterMode;
 
 // The type kinds (010a: ᄙ = TypeKind).
 global using ᄙ = ڄ.TypeKind;
+
+// ExpressionPumper's names for the back end's method and field handles.
+global using っ = App.Codegen.IReference;
+global using と = App.Codegen.IMemberReference;

@@ -5,6 +5,7 @@ using System.Reflection.Emit;
 using App.Semantics;
 using ڄ;
 using OpCode = Metadata.OpCode;
+using FieldRef = App.Codegen.IMemberReference;
 namespace App.Codegen
 {
     internal partial class CodeGenerator
