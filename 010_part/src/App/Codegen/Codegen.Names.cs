@@ -43,3 +43,6 @@ global using ᄙ = ڄ.TypeKind;
 // ExpressionPumper's names for the back end's method and field handles.
 global using っ = App.Codegen.IReference;
 global using と = App.Codegen.IMemberReference;
+
+// The type tests and comparisons of ExpressionEmitter (AreSameConstant, GetTypeRelation).
+global using TypeUtils = ڄ.Helpers;

@@ -323,6 +323,12 @@ namespace App.Codegen
             return TryConversionOperators(ctx, rType, list, lType, rType, el);
         }
 
+        /// <summary>CodeGenerator.CodeEmitter.Binary.cs's name for GetConstantAccessKind.</summary>
+        private static AccessKind EvaluateConstant(ExpressionNode element)
+        {
+            return GetConstantAccessKind(element);
+        }
+
         private static AccessKind GetConstantAccessKind(ExpressionNode element)
         {
             // Returns Always or Never only for a constant of type code 1; everything else is

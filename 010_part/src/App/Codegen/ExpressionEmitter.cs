@@ -9,6 +9,18 @@ using Sem = App.Semantics;
 
 internal partial class CodeGenerator
 {
+  /// <summary>CodeGenerator.CodeEmitter.Binary.cs's name for CreateCall.</summary>
+  private static CallNode BuildMethodCall(EmitContext context, TypeReference owner, MethodSymbol method, ExpressionNode self, params ExpressionNode[] arguments)
+  {
+    return CreateCall(context, owner, method, self, arguments);
+  }
+
+  /// <summary>Both nodes name the same variable (Helpers.AreSameConstant).</summary>
+  private static bool IsSameLocation(ExpressionNode first, ExpressionNode second)
+  {
+    return Helpers.AreSameConstant(first, second);
+  }
+
   private static CallNode CreateCall(EmitContext context, TypeReference owner, MethodSymbol method, ExpressionNode self, params ExpressionNode[] arguments)
   {
     var call = new CallNode();
