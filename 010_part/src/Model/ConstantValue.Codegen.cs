@@ -11,6 +11,14 @@ public partial class ConstantValue
 	public int Int32Value { get { return AsInt32; } set { AsInt32 = value; } }
 	public ulong UInt64Value { get { return AsUInt64; } set { AsUInt64 = value; } }
 	public char CharValue { get { return AsChar; } }
+	public byte ByteValue { get { return AsByte; } set { AsByte = value; } }
+	public sbyte SByteValue { get { return AsSByte; } set { AsSByte = value; } }
+	public ushort UInt16Value { get { return AsUInt16; } set { AsUInt16 = value; } }
+	public short Int16Value { get { return AsInt16; } set { AsInt16 = value; } }
+	public uint UInt32Value { get { return AsUInt32; } set { AsUInt32 = value; } }
+	public float SingleValue { get { return AsSingle; } set { AsSingle = value; } }
+	public double DoubleValue { get { return AsDouble; } set { AsDouble = value; } }
+	public string StringValue { get { return AsString; } set { AsString = value; } }
 
 	/// <summary>Takes over another constant's value (the same as AssignValue).</summary>
 	public void Assign(ConstantValue source) { AssignValue(source); }
@@ -30,5 +38,6 @@ public static class ConstantValueNames
 
 		/// <summary>The constant's type (the same as DeclaredType).</summary>
 		public TypeReference Type { get { return value.DeclaredType; } }
+		public TypeReference ResolvedType { get { return value.DeclaredType; } }
 	}
 }

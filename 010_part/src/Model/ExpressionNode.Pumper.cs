@@ -95,3 +95,28 @@ namespace ڄ
         public bool ᖱ { get { return IsVolatile; } }
     }
 }
+
+namespace ڄ
+{
+    // The code generator's readable names for Helpers' kind tests and a few node members.
+    public sealed partial class Helpers
+    {
+        public static bool IsNumericTypeCode(int code) { return IsNumericCode(code); }
+        public static bool IsNumeric(int code) { return IsNumericCode(code); }
+        /// <summary>Every integer kind (as 010h joined the first commit's IsIntegerType callers).</summary>
+        public static bool IsIntegerTypeCode(int kind) { return IsIntegerKind(kind); }
+    }
+
+    public partial class ArrayExpression
+    {
+        public int ItemCount { get { return Items.Count; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        public void Release(int index) { ReleaseTemp(index); }
+
+        /// <summary>The type the method is declared in (the same as DeclaringType).</summary>
+        public TypeReference OwnerType { get { return DeclaringType; } }
+    }
+}

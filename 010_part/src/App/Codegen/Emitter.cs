@@ -7,6 +7,12 @@ namespace App.Codegen
 
     internal partial class CodeGenerator
     {
+        /// <summary>ExpressionEmitter.cs's name for EmitUnaryNode.</summary>
+        internal static bool EmitUnaryOperation(EmitContext ctx, UnaryNode el)
+        {
+            return EmitUnaryNode(ctx, el);
+        }
+
         internal static bool EmitUnaryNode(EmitContext ctx, UnaryNode el)
         {
             // The operand's type is resolved against the method's owner so generic parameters are
