@@ -7,7 +7,8 @@ public partial class ConstantValue
 	/// <summary>A Boolean constant that is true.</summary>
 	public bool IsTrue { get { return AsBoolean; } }
 	public bool IsInteger { get { return IsIntegral; } }
-	public int IntValue { get { return AsInt32; } }
+	public int IntValue { get { return AsInt32; } set { AsInt32 = value; } }
+	public ulong ULongValue { get { return AsUInt64; } set { AsUInt64 = value; } }
 	public int Int32Value { get { return AsInt32; } set { AsInt32 = value; } }
 	public ulong UInt64Value { get { return AsUInt64; } set { AsUInt64 = value; } }
 	public char CharValue { get { return AsChar; } }

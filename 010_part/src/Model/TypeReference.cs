@@ -57,6 +57,7 @@ namespace ڄ
         // The back end's names (App/Codegen) for the binary operators.
         Addition = Add, Subtraction = Subtract, Multiplication = Multiply, Division = Divide, IntegerDivision = IntDivide,
         LeftShift = ShiftLeft, RightShift = ShiftRight, BooleanAnd = And, BooleanOr = Or, BooleanXor = Xor,
+        Div = Divide,
     }
 
     public enum GenericVariance

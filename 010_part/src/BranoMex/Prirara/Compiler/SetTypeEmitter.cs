@@ -1,6 +1,13 @@
 namespace BranoMex.Prirara.Compiler
 {
     using System;
+    using ڄ;
+    using ᅂ;
+    using Metadata;
+    using TypeSymbol = ڄ.TypeReference;
+    using ConstantNode = CodeModel.ConstantInitializer;
+    using ElementBase2 = CodeModel.ElementBase2;
+    using Visibility = ڄ.AccessLevel;
 
     internal class SetTypeEmitter
     {
