@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using ڄ;
+using ᅂ;
+using Metadata;
+using CodeModel;
 
 internal static class MemberBuilder {
 

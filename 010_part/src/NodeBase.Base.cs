@@ -107,6 +107,9 @@ public class ExprNodeC : ElementBase2
   // ExpressionParser2's names for the two branches.
   public ElementBase2 ThenBranch { get { return ThenStatement; } set { ThenStatement = value; } }
   public ElementBase2 ElseBranch { get { return ElseStatement; } set { ElseStatement = value; } }
+  // FutureBridgeBuilder's names for them.
+  public ElementBase2 Then { get { return ThenStatement; } set { ThenStatement = value; } }
+  public ElementBase2 Else { get { return ElseStatement; } set { ElseStatement = value; } }
 
   /// <summary>The same as Condition, as the checks name it.</summary>
   public ExpressionNode Value { get { return Condition; } set { Condition = value; } }

@@ -59,7 +59,7 @@ namespace ڄ
         // for these are aliases)
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
         // the code generator's name for a constructor call that creates the object
-        NewObject = Constructor,
+        NewObject = Constructor, Create = Constructor,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,

@@ -1,8 +1,14 @@
 using System.Collections.Generic;
-using BranoMex.Prirara.Code;
+using ڄ;
+using ᅂ;
+using Metadata;
+using CodeModel;
 
 namespace BranoMex.Prirara.Compiler
 {
+  using ConstantExpression = CodeModel.ConstantInitializer;
+  using Expression = ڄ.ExpressionNode;
+  using MemberCollection = ڄ.MethodList;
   internal class FutureBridgeBuilder {
 
     private Session session;
