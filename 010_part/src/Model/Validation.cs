@@ -11,6 +11,8 @@ namespace ڄ
         // the parsers' names: a rule that does not apply (NotFound, an intrinsic NotHandled), one
         // that built its node (Handled), one that reported an error (Failed)
         NotFound = None,
+        NoMatch = None,
+        Success = Resolved,
         NotHandled = None,
         Handled = Resolved,
         Failed = Error,
