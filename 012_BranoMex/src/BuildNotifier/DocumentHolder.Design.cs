@@ -3,8 +3,10 @@ namespace BuildNotifier {
 
 	/// <summary>
 	/// The names IDesignModel gives DocumentHolder's members (the editing code reads them so):
-	/// Title is the file name, LineCount the line count, GetLineText a line's text. A document
-	/// holder tokenizes with no parser's settings (ParserManager null).
+	/// Title is the file name, LineCount the line count, GetLineText a line's text; Insert,
+	/// InsertText and ReplaceText replace a range's text (findText), DeleteText deletes it (Add),
+	/// IndentTo pads (PadToColumn), IsReady is IsInCodeWindow. A document holder tokenizes with no
+	/// parser's settings (ParserManager null).
 	/// </summary>
 	public partial class DocumentHolder {
 		public string Title {
@@ -21,6 +23,34 @@ namespace BuildNotifier {
 
 		public ParserManager ParserManager {
 			get { return null; }
+		}
+
+		public TextRange Insert( string text, TextRange range ) {
+			return findText( text, range );
+		}
+
+		public TextRange Insert( string text, TextPosition position ) {
+			return findText( text, position );
+		}
+
+		public void InsertText( string text, TextRange range ) {
+			findText( text, range );
+		}
+
+		public void ReplaceText( string text, TextRange range ) {
+			findText( text, range );
+		}
+
+		public void DeleteText( TextRange range ) {
+			Add( range );
+		}
+
+		public void IndentTo( TextPosition position, int column ) {
+			PadToColumn( position, column );
+		}
+
+		public bool IsReady {
+			get { return IsInCodeWindow; }
 		}
 	}
 }

@@ -32,6 +32,40 @@ namespace Design
 
 		IVsTextLines TextLines { get; }
 
+		/// <summary>The whole text.</summary>
+		string GetName();
+
+		string GetNameAt(int line);
+
+		/// <summary>Replaces the range's text (Insert, InsertText and ReplaceText are the same edit) and gives the range.</summary>
+		TextRange Insert(string text, TextRange range);
+
+		TextRange Insert(string text, TextPosition position);
+
+		void InsertText(string text, TextRange range);
+
+		void ReplaceText(string text, TextRange range);
+
+		/// <summary>Deletes the range's text (Add is the same edit).</summary>
+		void DeleteText(TextRange range);
+
+		void Add(TextRange range);
+
+		/// <summary>Pads the line with blanks from the position up to the column.</summary>
+		void IndentTo(TextPosition position, int column);
+
+		/// <summary>True while the editor keeps the buffer's parsed document in step (the file is open in a code window).</summary>
+		bool IsReady { get; }
+
+		/// <summary>Shows a status message.</summary>
+		void Rename(string text);
+
+		/// <summary>Shows a code element (a type or member of a reference) in its source or in the object browser.</summary>
+		void Attach(object element);
+
+		/// <summary>The value of a string constant of the project's resources.</summary>
+		string Resolve(string constantName);
+
 		/// <summary>Null when the buffer is tokenized on its own (without a parser's settings).</summary>
 		ParserManager ParserManager { get; }
 	}

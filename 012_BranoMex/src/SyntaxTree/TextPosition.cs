@@ -3,7 +3,7 @@ namespace SyntaxTree
 	/// <summary>
 	/// A line and column in a text buffer, zero-based as the editor counts them. The files name
 	/// the two numbers several ways: x and y are the fields (the caret position is read into them
-	/// by reference); Line/Column (LinePos), line/column and ݖ/ݓ are the same two numbers.
+	/// by reference); Line/Column (LinePos, lnCharIndex), line/column and ݖ/ݓ are the same two numbers.
 	/// </summary>
 	public struct TextPosition
 	{
@@ -23,5 +23,6 @@ namespace SyntaxTree
 		public int ݖ { get { return x; } set { x = value; } }
 		public int ݓ { get { return y; } set { y = value; } }
 		public int LinePos { get { return y; } set { y = value; } }
+		public int lnCharIndex { get { return y; } set { y = value; } }
 	}
 }

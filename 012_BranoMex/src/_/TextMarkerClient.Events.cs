@@ -7,5 +7,5 @@ namespace ۍ
     public delegate void ErrorCallback(TextMarkerClientEventArgs e);
 
     /// <summary>The caret moved in a code window (CodeWindowFilter.CaretMoved).</summary>
-    public delegate void FileChangedHandler(object sender, App.Interop.CaretPositionEventArgs e);
+    public delegate void FileChangedHandler(object sender, global::CaretPositionEventArgs e);
 }
