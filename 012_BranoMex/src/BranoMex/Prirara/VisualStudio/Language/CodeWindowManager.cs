@@ -16,7 +16,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 	using SyntaxTree;
 
 	[ComVisible(false)]
-	public class CodeWindowManager : EditorBase, IVsCodeWindowManager {
+	public partial class CodeWindowManager : EditorBase, IVsCodeWindowManager {
 		private string fFileName;
 		private IVsCodeWindow fWin;
 		private Colorizer fColorizer;
