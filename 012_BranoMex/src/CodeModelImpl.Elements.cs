@@ -28,6 +28,25 @@ public partial class CodeModelImpl {
     internal T FindElement<T>(object key) where T : class {
         return Find<T>(key);
     }
+
+    /// <summary>The file and project code models' name for NotImplemented.</summary>
+    internal void NotSupportedError(string feature) {
+        NotImplemented(feature);
+    }
+}
+
+/// <summary>
+/// The element classes' names for NotImplemented (a write or lookup the code model does not
+/// support): external and NotSupported.
+/// </summary>
+public partial class CodeObject {
+    internal void external(string feature) {
+        NotImplemented(feature);
+    }
+
+    internal void NotSupported(string feature) {
+        NotImplemented(feature);
+    }
 }
 
 /// <summary>

@@ -49,3 +49,19 @@ global using EditorView = Editing.ITextNavigator;
 global using NavigationTarget = SyntaxTree.TextSelection;
 // What a matching-pair highlight stands on (the code window manager's BraceMatchKind):
 global using BraceMatchKind = SyntaxTree.PairKind;
+// A method header's kind (constructor, finalizer, method, function, ...; BufferUtil reads it) is
+// the code model's b.MethodKind:
+global using MethodKind = b.MethodKind;
+// The editing code's names for the compiler's members (BufferUtil writes member headers from
+// them): a member (MetaMember) is ڄ.MemberDefinition, a parameter (MetaParameter) ڄ.ParameterSymbol
+// and its modifier (ParameterModifier: Var, Out) ڄ.ParameterMode, a member with parameters
+// (MetaParameterized) ڄ.IParameterizedMember; a type's member entry's kind (the code model's
+// MemberKind: Method, Constructor, Event, Field, Property) is ڄ.MemberEntryKind:
+global using MetaMember = ڄ.MemberDefinition;
+global using MetaParameter = ڄ.ParameterSymbol;
+global using ParameterModifier = ڄ.ParameterMode;
+global using MetaParameterized = ڄ.IParameterizedMember;
+global using MemberKind = ڄ.MemberEntryKind;
+// What one member's code to insert is (completion's ExecutionStep.Kind: Property, Event, Field,
+// Method) is the code model's Configuration.Verbosity:
+global using StepKind = Configuration.Verbosity;

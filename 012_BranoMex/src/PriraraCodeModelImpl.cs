@@ -125,7 +125,7 @@ public abstract class CodeElementCollection: CodeObject, CodeElements {
 }
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-public class CodeObject {
+public partial class CodeObject {
     public CodeObject(CodeModelImpl model, object parent)
     {
         this.parent = parent;
