@@ -88,7 +88,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		#region CodeAttribute Members
 
 		public override DTE.vsCMElement Kind {
-			get { return DTE.vsCMElement.vsCMElementAttribute; }
+			get { return EnvDTE.vsCMElement.vsCMElementAttribute; }
 		}
 
 		public string Value {

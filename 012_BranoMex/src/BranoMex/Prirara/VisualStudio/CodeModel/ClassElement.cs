@@ -187,24 +187,24 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			DTE.TextPoint resultPoint = null;
 			var nodes = GetNodeRange();
 			switch( Part ) {
-				case DTE.vsCMPart.vsCMPartAttributes:
-				case DTE.vsCMPart.vsCMPartAttributesWithDelimiter:
+				case EnvDTE.vsCMPart.vsCMPartAttributes:
+				case EnvDTE.vsCMPart.vsCMPartAttributesWithDelimiter:
 					// With no attributes, the fallback is the class's start point.
 					if( nodes.AttributeNodes.Count > 0 )
 						resultPoint = ToTextPoint( ( (SyntaxNode)nodes.AttributeNodes[ nodes.AttributeNodes.Count - 1 ] ).GetEndPoint( true ) );
 					else
 						resultPoint = GetStartPoint();
 					break;
-				case DTE.vsCMPart.vsCMPartHeader:
-				case DTE.vsCMPart.vsCMPartHeaderWithAttributes:
-				case DTE.vsCMPart.vsCMPartBody:
-				case DTE.vsCMPart.vsCMPartBodyWithDelimiter:
-				case DTE.vsCMPart.vsCMPartWhole:
-				case DTE.vsCMPart.vsCMPartWholeWithAttributes:
-				case DTE.vsCMPart.vsCMPartNavigate:
+				case EnvDTE.vsCMPart.vsCMPartHeader:
+				case EnvDTE.vsCMPart.vsCMPartHeaderWithAttributes:
+				case EnvDTE.vsCMPart.vsCMPartBody:
+				case EnvDTE.vsCMPart.vsCMPartBodyWithDelimiter:
+				case EnvDTE.vsCMPart.vsCMPartWhole:
+				case EnvDTE.vsCMPart.vsCMPartWholeWithAttributes:
+				case EnvDTE.vsCMPart.vsCMPartNavigate:
 					resultPoint = GetEndPoint();
 					break;
-				case DTE.vsCMPart.vsCMPartName:
+				case EnvDTE.vsCMPart.vsCMPartName:
 					resultPoint = ToTextPoint( ( (SyntaxNode)nodes.NameNode ).GetEndPoint( true ) );
 					break;
 			}
@@ -214,23 +214,23 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			DTE.TextPoint resultPoint = null;
 			var nodes = GetNodeRange();
 			switch( Part ) {
-				case DTE.vsCMPart.vsCMPartAttributes:
-				case DTE.vsCMPart.vsCMPartAttributesWithDelimiter:
+				case EnvDTE.vsCMPart.vsCMPartAttributes:
+				case EnvDTE.vsCMPart.vsCMPartAttributesWithDelimiter:
 					if( nodes.AttributeNodes.Count > 0 )
 						resultPoint = ToTextPoint( ( (SyntaxNode)nodes.AttributeNodes[ nodes.AttributeNodes.Count - 1 ] ).GetStartPoint() );
 					else
 						resultPoint = GetStartPoint();
 					break;
-				case DTE.vsCMPart.vsCMPartHeader:
-				case DTE.vsCMPart.vsCMPartHeaderWithAttributes:
-				case DTE.vsCMPart.vsCMPartBody:
-				case DTE.vsCMPart.vsCMPartBodyWithDelimiter:
-				case DTE.vsCMPart.vsCMPartWhole:
-				case DTE.vsCMPart.vsCMPartWholeWithAttributes:
-				case DTE.vsCMPart.vsCMPartNavigate:
+				case EnvDTE.vsCMPart.vsCMPartHeader:
+				case EnvDTE.vsCMPart.vsCMPartHeaderWithAttributes:
+				case EnvDTE.vsCMPart.vsCMPartBody:
+				case EnvDTE.vsCMPart.vsCMPartBodyWithDelimiter:
+				case EnvDTE.vsCMPart.vsCMPartWhole:
+				case EnvDTE.vsCMPart.vsCMPartWholeWithAttributes:
+				case EnvDTE.vsCMPart.vsCMPartNavigate:
 					resultPoint = GetStartPoint();
 					break;
-				case DTE.vsCMPart.vsCMPartName:
+				case EnvDTE.vsCMPart.vsCMPartName:
 					resultPoint = ToTextPoint( ( (SyntaxNode)nodes.NameNode ).GetStartPoint() );
 					break;
 			}
@@ -254,7 +254,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		public DTE.CodeClass AddClass( string Name, object Position, object Bases, object ImplementedInterfaces, DTE.vsCMAccess Access ) {
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			sb.AppendFormat("type\r\n\t{0} nested in {1} = ", Name, this.Name);
-			if( this.Access == DTE.vsCMAccess.vsCMAccessPublic )
+			if( this.Access == EnvDTE.vsCMAccess.vsCMAccessPublic )
 				sb.Append( "public " );
 			sb.Append( "class" );
 			if( Bases != null || ImplementedInterfaces != null ) {
@@ -326,7 +326,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		}
 
 		#region CodeClass2 Members
-		public override DTE.vsCMElement Kind { get { return DTE.vsCMElement.vsCMElementClass; } }
+		public override EnvDTE.vsCMElement Kind { get { return EnvDTE.vsCMElement.vsCMElementClass; } }
 
 		public DTE.CodeElements ImplementedInterfaces { get { return GetInterfaceBases(); } }
 		public bool IsAbstract { 

@@ -110,7 +110,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 
 		#region CodeElement members
 		public override DTE.vsCMElement Kind {
-			get { return DTE.vsCMElement.vsCMElementParameter; }
+			get { return EnvDTE.vsCMElement.vsCMElementParameter; }
 		}
 		#endregion
 

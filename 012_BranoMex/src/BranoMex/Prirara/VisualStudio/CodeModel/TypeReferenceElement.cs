@@ -28,27 +28,27 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
 			// 64 bit types exist only in vsCMTypeRef2, so they are cast into the older enum.
 			switch( type.ElementType )
 			{
-				case Prirara.CodeModel.ElementType.ElementType_void: return DTE.vsCMTypeRef.vsCMTypeRefVoid;
-				case Prirara.CodeModel.ElementType.ElementType_bool: return DTE.vsCMTypeRef.vsCMTypeRefBool;
+				case Prirara.CodeModel.ElementType.ElementType_void: return EnvDTE.vsCMTypeRef.vsCMTypeRefVoid;
+				case Prirara.CodeModel.ElementType.ElementType_bool: return EnvDTE.vsCMTypeRef.vsCMTypeRefBool;
 				case Prirara.CodeModel.ElementType.ElementType_int8: return (DTE.vsCMTypeRef)DTE80.vsCMTypeRef2.vsCMTypeRefSByte;
-				case Prirara.CodeModel.ElementType.ElementType_uint8: return DTE.vsCMTypeRef.vsCMTypeRefByte;
-				case Prirara.CodeModel.ElementType.ElementType_int16: return DTE.vsCMTypeRef.vsCMTypeRefShort;
+				case Prirara.CodeModel.ElementType.ElementType_uint8: return EnvDTE.vsCMTypeRef.vsCMTypeRefByte;
+				case Prirara.CodeModel.ElementType.ElementType_int16: return EnvDTE.vsCMTypeRef.vsCMTypeRefShort;
 				case Prirara.CodeModel.ElementType.ElementType_uint16: return (DTE.vsCMTypeRef)DTE80.vsCMTypeRef2.vsCMTypeRefUnsignedShort;
-				case Prirara.CodeModel.ElementType.ElementType_int32: return DTE.vsCMTypeRef.vsCMTypeRefInt;
+				case Prirara.CodeModel.ElementType.ElementType_int32: return EnvDTE.vsCMTypeRef.vsCMTypeRefInt;
 				case Prirara.CodeModel.ElementType.ElementType_uint32: return (DTE.vsCMTypeRef)DTE80.vsCMTypeRef2.vsCMTypeRefUnsignedInt;
-				case Prirara.CodeModel.ElementType.ElementType_int64: return DTE.vsCMTypeRef.vsCMTypeRefLong;
+				case Prirara.CodeModel.ElementType.ElementType_int64: return EnvDTE.vsCMTypeRef.vsCMTypeRefLong;
 				case Prirara.CodeModel.ElementType.ElementType_uint64: return (DTE.vsCMTypeRef)DTE80.vsCMTypeRef2.vsCMTypeRefUnsignedLong;
-				case Prirara.CodeModel.ElementType.ElementType_r4: return DTE.vsCMTypeRef.vsCMTypeRefFloat;
-				case Prirara.CodeModel.ElementType.ElementType_r8: return DTE.vsCMTypeRef.vsCMTypeRefDouble;
-				case Prirara.CodeModel.ElementType.ElementType_char: return DTE.vsCMTypeRef.vsCMTypeRefChar;
-				case Prirara.CodeModel.ElementType.ElementType_string: return DTE.vsCMTypeRef.vsCMTypeRefString;
-				case Prirara.CodeModel.ElementType.ElementType_object: return DTE.vsCMTypeRef.vsCMTypeRefObject;
+				case Prirara.CodeModel.ElementType.ElementType_r4: return EnvDTE.vsCMTypeRef.vsCMTypeRefFloat;
+				case Prirara.CodeModel.ElementType.ElementType_r8: return EnvDTE.vsCMTypeRef.vsCMTypeRefDouble;
+				case Prirara.CodeModel.ElementType.ElementType_char: return EnvDTE.vsCMTypeRef.vsCMTypeRefChar;
+				case Prirara.CodeModel.ElementType.ElementType_string: return EnvDTE.vsCMTypeRef.vsCMTypeRefString;
+				case Prirara.CodeModel.ElementType.ElementType_object: return EnvDTE.vsCMTypeRef.vsCMTypeRefObject;
 				// Non primitive types are checked for array first, then unmanaged pointer;
 				// anything else is Other.
 				default: {
-						if( type.IsArray ) return DTE.vsCMTypeRef.vsCMTypeRefArray;
-						if( type.IsUnmanagedPtr ) return DTE.vsCMTypeRef.vsCMTypeRefPointer;
-						return DTE.vsCMTypeRef.vsCMTypeRefOther;
+						if( type.IsArray ) return EnvDTE.vsCMTypeRef.vsCMTypeRefArray;
+						if( type.IsUnmanagedPtr ) return EnvDTE.vsCMTypeRef.vsCMTypeRefPointer;
+						return EnvDTE.vsCMTypeRef.vsCMTypeRefOther;
 					}
 			}
 		}
