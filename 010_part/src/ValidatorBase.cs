@@ -11,7 +11,7 @@ using CodeModel;
 
 namespace ڄ;
 
-public abstract class ValidatorBase: OverloadResolver, IDisposable {
+public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 	protected internal abstract void SetMessageTokPos(CompilerMessage message, SourceLocation location);
 	
 	internal abstract bool TryBindValue(MethodDefinition method, ref ExpressionNode value, TypeReference type);
@@ -174,8 +174,8 @@ public abstract class ValidatorBase: OverloadResolver, IDisposable {
 		}
 	}
 	
-	private Dictionary<string, ResultEntry> resultCache = new Dictionary<string, ResultEntry>();
-	public Dictionary<string, ResultEntry> ResultCache {
+	private Dictionary<string, NamespaceDocumentation> resultCache = new Dictionary<string, NamespaceDocumentation>();
+	public Dictionary<string, NamespaceDocumentation> ResultCache {
 		get {
 			return this.resultCache;
 		}

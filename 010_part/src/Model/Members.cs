@@ -26,6 +26,8 @@ namespace ڄ
         // transparent identifier that carries the earlier range variables
         Normal,
         Transparent,
+        // a parameter written with no modifier, as the code model (009) names it
+        None = Positional,
     }
 
     /// <summary>
@@ -146,12 +148,11 @@ namespace ڄ
             Type = type;
         }
 
-        protected ParameterSymbol()
-        {
-        }
+        /// <summary>The parameter's name (ParamName; SetNames sets it with the type's name as written).</summary>
+        public virtual string Name { get { return ParamName; } set { SetNames(value, TypeName); } }
 
-        public virtual string Name { get; set; }
-        public virtual TypeReference Type { get; set; }
+        /// <summary>The declared type (the same as ArgumentType).</summary>
+        public virtual TypeReference Type { get { return ArgumentType; } set { ArgumentType = value; } }
 
         /// <summary>The declared type as the validator reads it (the same as Type).</summary>
         public TypeReference ParentScope { get { return Type; } }
@@ -159,7 +160,7 @@ namespace ڄ
 
         /// <summary>A parameter or local that may not be assigned (a const parameter, a captured read-only copy).</summary>
         public bool IsReadOnly { get; set; }
-        public ParameterMode Modifier { get; set; }
+        public virtual ParameterMode Modifier { get; set; }
 
         /// <summary>The passing mode as the parameter lists set it (the same value as Modifier).</summary>
         public ParameterMode Mode { get { return Modifier; } set { Modifier = value; } }
@@ -191,7 +192,7 @@ namespace ڄ
 
         /// <summary>For an operator method: which class of operator it implements.</summary>
         public OperatorKind OperatorKind { get; set; }
-        public bool IsConstructor { get { return MethodKind == MethodKind2.Constructor || MethodKind == MethodKind2.ClassConstructor; } }
+        public bool IsConstructor { get { return Kind == MethodKind2.Constructor || Kind == MethodKind2.ClassConstructor; } }
         MemberKind SymbolOwner.Accessibility { get { return MemberKind.Method; } }
 
         /// <summary>The result; its Type is null for a procedure.</summary>
@@ -206,9 +207,6 @@ namespace ڄ
                 return i < 0 ? Name : Name.Substring(0, i);
             }
         }
-
-        /// <summary>Set on a conversion operator: what it converts from and to.</summary>
-        public ConversionOperator Conversion { get; set; }
 
         /// <summary>The result as the validator reads it (the same as Result).</summary>
         public ParameterSymbol ReturnValue { get { return Result; } }

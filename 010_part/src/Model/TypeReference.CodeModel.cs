@@ -33,12 +33,21 @@ namespace ڄ
 
         /// <summary>The same as GetItem.</summary>
         public MethodSymbol Get(int index) { return GetItem(index); }
+
+        /// <summary>The same as GetItem.</summary>
+        public MethodSymbol Item(int index) { return GetItem(index); }
     }
 
     public abstract partial class TypeReference
     {
         /// <summary>The resolver the type belongs to, as the code model names it (the same as Resolver).</summary>
         public OverloadResolver Provider { get { return Resolver; } }
+
+        /// <summary>
+        /// What a code-model type was read from (009 makes its types over their CodeDocument): the
+        /// same as SourceElement.
+        /// </summary>
+        public object Document { get { return SourceElement; } }
 
         /// <summary>The same as GenericParameterCount.</summary>
         public int GenericParamCount { get { return GenericParameterCount; } }
