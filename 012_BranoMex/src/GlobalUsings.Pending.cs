@@ -53,3 +53,8 @@ global using ProgressPayload = b.CompilationUnitEventArgs;
 // The designer's base classes (DesignerCore.DesignerDocDataBase, DocumentCommonDesigner,
 // CodeEditorBase), which Language's doc data classes and BufferUtil use without a using:
 global using DesignerCore;
+// A method's implementation in the source (ClassMemberNode: its Header and Body; what
+// CompilationUnit.FindImplementation gives) is 009's b.MethodDeclaration, and its declaration in
+// the class (NamedCodeNode: what FindDeclaration gives) b.MethodNode:
+global using ClassMemberNode = b.MethodDeclaration;
+global using NamedCodeNode = b.MethodNode;

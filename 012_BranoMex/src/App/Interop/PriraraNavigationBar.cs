@@ -253,11 +253,11 @@ namespace App.Interop
 
                     if (lSelection != null)
                     {
-                        if (lSelection is SyntaxTree.NamedCodeNode)
+                        if (lSelection is NamedCodeNode)
                             if (lSelection.Type.ParentUnit.Root != null)
                             {
                                 string lMemberNameToFind = "";
-                                SyntaxTree.NamedCodeNode lNamedNode = (SyntaxTree.NamedCodeNode)lSelection;
+                                NamedCodeNode lNamedNode = (NamedCodeNode)lSelection;
                                 ContainerNode lContainer = lSelection.GetContainer();
                                 // The member is looked up by its container name, qualified with
                                 // the parent namespace name when there is one.
