@@ -12,6 +12,7 @@ global using CodeModelBase = CodeModelImpl;
 // The model of one file:
 global using FileCodeModelImpl = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
 global using DocumentCodeModel = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
+global using OxyFileCodeModel = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
 // The base of element collections (ctor(model, parent), GetItem(int), Count):
 global using ElementsBase = CodeElementCollection;
 global using CodeElementsBase = CodeElementCollection;

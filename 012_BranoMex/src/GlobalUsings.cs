@@ -65,3 +65,12 @@ global using MemberKind = ڄ.MemberEntryKind;
 // What one member's code to insert is (completion's ExecutionStep.Kind: Property, Event, Field,
 // Method) is the code model's Configuration.Verbosity:
 global using StepKind = Configuration.Verbosity;
+// The code model's method element reads its method through the names of the compiler's model:
+// a member with a name (INamedElement) or an owner (IOwnedElement: Owner = DeclaringType) is
+// ڄ.MemberDefinition, a method with a result (IBlockElement: ReturnType = Result) ڄ.MethodSymbol,
+// a method list ڄ.MethodList and the lookup mask (AccessibilityKind) ڄ.TypeFindMethodsMask:
+global using INamedElement = ڄ.MemberDefinition;
+global using IOwnedElement = ڄ.MemberDefinition;
+global using IBlockElement = ڄ.MethodSymbol;
+global using MethodList = ڄ.MethodList;
+global using AccessibilityKind = ڄ.TypeFindMethodsMask;
