@@ -71,7 +71,7 @@ namespace App.Interop
                         {
                             lUnCollapsedRegion = new RegionEntry();
                             if (lCurrent is global::b.TokenNode)
-                                if (((global::b.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region)
+                                if (((global::b.TokenNode)lCurrent).Kind == Tokens.TokenKind.Region)
                                     lUnCollapsedRegion.StartsCollapsed = true;
 
                             //the collapsed region start at the end of the last visible node
@@ -134,7 +134,7 @@ namespace App.Interop
 
 
                             bool lCollapseByDefault = false;
-                            if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == SyntaxTree.TokenKind.Region && CollapseSettings.Regions)
+                            if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == Tokens.TokenKind.Region && CollapseSettings.Regions)
                                 || (lCurrent.NodeType == global::b.MessageCode.InterfaceSection && CollapseSettings.Interface)
                                 || (lCurrent.NodeType == global::b.MessageCode.ImplementationSection && CollapseSettings.Implementation)
                                 || (lCurrent is ContainerNode && CollapseSettings.Declarations)
@@ -146,8 +146,8 @@ namespace App.Interop
                                 bool lIsConditional = false;
                                 if (lCurrent.NodeType == global::b.MessageCode.Token)
                                 {
-                                    SyntaxTree.TokenKind lKind = ((global::b.TokenNode)lCurrent).Kind;
-                                    lIsConditional = (lKind == SyntaxTree.TokenKind.IfDef) || (lKind == SyntaxTree.TokenKind.IfNDef) || (lKind == SyntaxTree.TokenKind.If);
+                                    Tokens.TokenKind lKind = ((global::b.TokenNode)lCurrent).Kind;
+                                    lIsConditional = (lKind == Tokens.TokenKind.IfDef) || (lKind == Tokens.TokenKind.IfNDef) || (lKind == Tokens.TokenKind.If);
                                 }
 
                                 if (lIsConditional && lCurrent.NextSibling(false).NodeType == global::b.MessageCode.UndefinedBlock && CollapseSettings.UndefinedBlocks)
@@ -190,7 +190,7 @@ namespace App.Interop
                         {
                             lUnCollapsedRegion.Region.iType = 1;
                             lUnCollapsedRegion.Region.dwBehavior = 0;
-                            lUnCollapsedRegion.Region.dwClient = 1;
+                            lUnCollapsedRegion.Region.dwClient = (IntPtr)1;
                             FUncollapsedRegionsList.Add(lUnCollapsedRegion);
                         }
                         // lOnlyChildrenToCollapse is never changed from true, so children are

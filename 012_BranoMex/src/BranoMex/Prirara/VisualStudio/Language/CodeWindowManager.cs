@@ -104,7 +104,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 			vSpans[0].iStartLine = vSpans[0].iStartIndex = 0;
 			((SyntaxNode)ActiveData.Root).GetEndPosition(out vSpans[0].iEndLine, out vSpans[0].iEndIndex, true);
 			vResult = null;
-			aSession.EnumHiddenRegions(0, aFilter, vSpans, out vResult);
+			aSession.EnumHiddenRegions(0, (IntPtr)aFilter, vSpans, out vResult);
 			return vResult;
 		}
 
@@ -227,8 +227,8 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 								// dwClient above 0 flags a built region that has not been claimed
 								// yet. Clearing it prevents a second existing region with the same
 								// span from claiming it; that duplicate is invalidated instead.
-								if (vRegions[jj].dwClient > 0) {
-									vRegions[jj].dwClient = 0;
+								if ((long)vRegions[jj].dwClient > 0) {
+									vRegions[jj].dwClient = IntPtr.Zero;
 									vChangedCount--;
 									vFound = true;
 								} else vCurrentRegion.Invalidate(1);
@@ -248,7 +248,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 						int Count = 0;
 						for (int i = 0, ii = vRegions.Length; i != ii; i++) {
 							NewHiddenRegion oRegion = vRegions[i];
-							if (oRegion.dwClient == 1) {
+							if ((long)oRegion.dwClient == 1) {
 								// Regions added while editing start expanded, so new text does not
 								// collapse under the caret.
 								oRegion.dwState = (uint)HIDDEN_REGION_STATE.hrsExpanded;
