@@ -12,5 +12,18 @@ namespace App.Interop
         private BufferUtil BufferUtil2;
         private ItemKind document;
         private ContainerNode currentSymbol;
+
+        /// <summary>
+        /// What the list shown holds (resultKind), which decides what committing an item writes: the
+        /// overloadable operators (a signature built from the enclosing type), the members and
+        /// names at the caret, or the about entries. The build's ResultKind (TheFiles.cs) is
+        /// another thing of the same name; this one stands for the completion set's own.
+        /// </summary>
+        private enum ResultKind
+        {
+            Members,
+            Operators,
+            About,
+        }
     }
 }
