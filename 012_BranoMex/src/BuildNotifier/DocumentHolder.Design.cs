@@ -9,6 +9,9 @@ namespace BuildNotifier {
 	/// parser's settings (ParserManager null).
 	/// </summary>
 	public partial class DocumentHolder {
+		/// <summary>The file's code document in the project that lists it (or the no-project model).</summary>
+		private ItemKind projectDocuments;
+
 		public string Title {
 			get { return FileName; }
 		}

@@ -5,7 +5,7 @@ namespace ۍ {
     /// A span of a text buffer from a start position to an end position, laid out as the editor's
     /// TextSpan (DocumentHolder.ToTextSpan/FromTextSpan copy the four numbers). The start is kept in
     /// the carriageReturn fields and the end in the lineFeed fields; StartColumn is also named
-    /// StartPos and EndColumn EndPos.
+    /// StartPos (StartIndex) and EndColumn EndPos; Start and End are also startPoint and endPoint.
     /// </summary>
     public struct TextRange {
         public int carriageReturnLine;
@@ -30,6 +30,7 @@ namespace ۍ {
         public int EndColumn { get { return lineFeedIndex; } set { lineFeedIndex = value; } }
         public int StartPos { get { return carriageReturnIndex; } set { carriageReturnIndex = value; } }
         public int EndPos { get { return lineFeedIndex; } set { lineFeedIndex = value; } }
+        public int StartIndex { get { return carriageReturnIndex; } set { carriageReturnIndex = value; } }
 
         public TextPosition Start {
             get { return new TextPosition(carriageReturnLine, carriageReturnIndex); }
@@ -40,5 +41,8 @@ namespace ۍ {
             get { return new TextPosition(lineFeedLine, lineFeedIndex); }
             set { lineFeedLine = value.Line; lineFeedIndex = value.Column; }
         }
+
+        public TextPosition startPoint { get { return Start; } set { Start = value; } }
+        public TextPosition endPoint { get { return End; } set { End = value; } }
     }
 }
