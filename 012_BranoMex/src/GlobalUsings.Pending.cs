@@ -59,3 +59,5 @@ global using DesignerCore;
 // the class (NamedCodeNode: what FindDeclaration gives) b.MethodNode:
 global using ClassMemberNode = b.MethodDeclaration;
 global using NamedCodeNode = b.MethodNode;
+// A code document's Parsed event handler (the view filter and code window manager subscribe):
+global using ParsedEventHandler = System.EventHandler<b.CompilationUnitEventArgs>;

@@ -74,3 +74,6 @@ global using IOwnedElement = ڄ.MemberDefinition;
 global using IBlockElement = ڄ.MethodSymbol;
 global using MethodList = ڄ.MethodList;
 global using AccessibilityKind = ڄ.TypeFindMethodsMask;
+// The input dialog the view filter asks a new class name with (InputBox.Show) is
+// BuildNotifier.GenericInputForm:
+global using InputBox = BuildNotifier.GenericInputForm;

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace BuildNotifier
 {
-  class GenericInputForm : Form
+  partial class GenericInputForm : Form
   {
     private System.Windows.Forms.Label label3;
     private System.Windows.Forms.TextBox tbName;
