@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The element cache of the model under the names the element classes use: Elements and Members
-/// are ElementCache; Find and FindElement return the element cached for a key when it is of the
-/// asked type, else null.
+/// The element cache of the model under the names the element classes use: Elements, Members,
+/// CachedElements and ElementMap are ElementCache; Find, FindElement, GetCached, GetElement and
+/// LookupElement return the element cached for a key when it is of the asked type, else null.
 /// </summary>
 public partial class CodeModelImpl {
     internal Dictionary<object, CodeObject> Elements {
@@ -26,6 +26,30 @@ public partial class CodeModelImpl {
     }
 
     internal T FindElement<T>(object key) where T : class {
+        return Find<T>(key);
+    }
+
+    internal Dictionary<object, CodeObject> CachedElements {
+        get {
+            return elementCache;
+        }
+    }
+
+    internal Dictionary<object, CodeObject> ElementMap {
+        get {
+            return elementCache;
+        }
+    }
+
+    internal T GetCached<T>(object key) where T : class {
+        return Find<T>(key);
+    }
+
+    internal T GetElement<T>(object key) where T : class {
+        return Find<T>(key);
+    }
+
+    internal T LookupElement<T>(object key) where T : class {
         return Find<T>(key);
     }
 

@@ -18,6 +18,8 @@ global using ElementsBase = CodeElementCollection;
 global using CodeElementsBase = CodeElementCollection;
 // The base of every element (Model, Parent, DTE); the model's cache holds it:
 global using BaseElement = CodeObject;
+global using CodeModelObject = CodeObject;
+global using CodeModelItem = CodeObject;
 // A source file of the code model (the "syntax document" the editor, the project and the file
 // code model hold) is 009's b.CodeDocument; the project's model that owns the documents and
 // resolves their names (the "MonoPathProvider", created with the project file's name and no
