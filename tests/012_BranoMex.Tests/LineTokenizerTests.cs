@@ -35,6 +35,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			public TextRange Insert(string text, TextPosition position) => throw new NotSupportedException();
 			public void InsertText(string text, TextRange range) => throw new NotSupportedException();
 			public void ReplaceText(string text, TextRange range) => throw new NotSupportedException();
+			public void ReplaceText(string text, TextPosition position) => throw new NotSupportedException();
 			public void DeleteText(TextRange range) => throw new NotSupportedException();
 			public void Add(TextRange range) => throw new NotSupportedException();
 			public void IndentTo(TextPosition position, int column) => throw new NotSupportedException();

@@ -44,6 +44,10 @@ namespace BuildNotifier {
 			findText( text, range );
 		}
 
+		public void ReplaceText( string text, TextPosition position ) {
+			findText( text, position );
+		}
+
 		public void DeleteText( TextRange range ) {
 			Add( range );
 		}

@@ -46,6 +46,9 @@ namespace Design
 
 		void ReplaceText(string text, TextRange range);
 
+		/// <summary>Inserts the text at the position.</summary>
+		void ReplaceText(string text, TextPosition position);
+
 		/// <summary>Deletes the range's text (Add is the same edit).</summary>
 		void DeleteText(TextRange range);
 

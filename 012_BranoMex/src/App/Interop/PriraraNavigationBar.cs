@@ -266,7 +266,7 @@ namespace App.Interop
                                 else
                                     lMemberNameToFind = lContainer.Name + "." + lNamedNode.Namespace.Parent.Name;
 
-                                SyntaxTree.ClassMemberNode lChildMember = ((global::b.SyntaxNode)lSelection.Type.ParentUnit.Root).FindMember(lNamedNode.Namespace,
+                                ClassMemberNode lChildMember = ((global::b.SyntaxNode)lSelection.Type.ParentUnit.Root).FindMember(lNamedNode.Namespace,
                                   lMemberNameToFind, false, FLanguage.FGeneralCompilerError);
                                 // If no matching member is found, navigation falls back to the
                                 // node that was originally selected.
@@ -290,11 +290,11 @@ namespace App.Interop
 
                         // When the member has an implementation, the caret goes to column 0 of the
                         // implementation's first line rather than to the declaration.
-                        if ((lSelection is SyntaxTree.ClassMemberNode) && (((SyntaxTree.ClassMemberNode)lSelection).Implementation != null))
+                        if ((lSelection is ClassMemberNode) && (((ClassMemberNode)lSelection).Implementation != null))
                         {
-                            lEndLine = ((global::b.SyntaxNode)((SyntaxTree.ClassMemberNode)lSelection).Implementation).Info.StartLine;
+                            lEndLine = ((global::b.SyntaxNode)((ClassMemberNode)lSelection).Implementation).Info.StartLine;
                             lEndIdx = 0;
-                            lEndPoint = ((global::b.SyntaxNode)((SyntaxTree.ClassMemberNode)lSelection).Implementation).GetEndPoint();
+                            lEndPoint = ((global::b.SyntaxNode)((ClassMemberNode)lSelection).Implementation).GetEndPoint();
                         }
                         else
                         {

@@ -61,6 +61,12 @@ public partial class BufferUtil
 		RemoveNode(node);
 	}
 
+	/// <summary>A run of width blanks (Indent writes tabs where the options ask for them; this never does).</summary>
+	public static string Spaces(int width)
+	{
+		return new string(' ', width);
+	}
+
 	public int GetIndent(int line)
 	{
 		return GetIndentation(line);
