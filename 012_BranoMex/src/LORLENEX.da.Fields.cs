@@ -1,0 +1,7 @@
+using SyntaxTree;
+
+/// <summary>The field LORLENEX.da.cs reads and writes behind Kind: the item's code document.</summary>
+public partial class Item
+{
+	private ItemKind itemKind;
+}
