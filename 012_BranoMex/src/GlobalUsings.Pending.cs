@@ -63,3 +63,7 @@ global using ClassMemberNode = b.MethodDeclaration;
 global using NamedCodeNode = b.MethodNode;
 // A code document's Parsed event handler (the view filter and code window manager subscribe):
 global using ParsedEventHandler = System.EventHandler<b.CompilationUnitEventArgs>;
+// Where BufferUtil inserts a class body's members of one visibility (InsertionPoint) is the
+// body's ۍ.BlockPositions (made from the body node, the visibility and whether the members open a
+// section of their own; Reset, ShiftPositions, ShiftOnEdit/ShiftOnInsert, GetStartPoint/GetEndPoint):
+global using InsertionPoint = ۍ.BlockPositions;

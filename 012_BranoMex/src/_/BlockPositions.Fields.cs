@@ -12,5 +12,22 @@ namespace ۍ {
         private TextPosition endPosition;
         private TextPosition outerPosition;
         private TextPosition savedPosition;
+
+        // BufferUtil's names (it holds a class body's block positions as its insertion points):
+        // a section still to be written is IsMissing (Pending), the line whose indent the
+        // inserted code follows its Anchor (SavedPosition), and where another missing section
+        // goes beside this one its Position (OuterPosition, before the section's header).
+
+        public bool IsMissing {
+            get { return pending; }
+        }
+
+        public TextPosition Anchor {
+            get { return savedPosition; }
+        }
+
+        public TextPosition Position {
+            get { return outerPosition; }
+        }
     }
 }
