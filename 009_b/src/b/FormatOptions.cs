@@ -20,8 +20,8 @@ namespace b
             set { instance = value; }
         }
 
-        public bool UseTabs { get; set; }
+        public virtual bool UseTabs { get; set; }
 
-        public int IndentSize { get; set; }
+        public virtual int IndentSize { get; set; }
     }
 }

@@ -1,22 +1,36 @@
 namespace SyntaxTree
 {
+	using BranoMex.Prirara.VisualStudio.Language;
+
 	/// <summary>
 	/// The base of the editor's options (Language.EditorOptions, which reads each setting from the
 	/// "TextEditor" / "Prirara" options page): it is the format options the code model writes code
-	/// with (009's b.FormatOptions; the language service installs it as SettingsHolder.ᆪ). The
-	/// editing code reads the indent through the class as EditorOptions.ݔ (a handler's column past
-	/// the indent) and EditorOptions.LineBreakLength (a body's first statement column).
+	/// with (009's b.FormatOptions; the language service installs it as SettingsHolder.ᆪ), so the
+	/// code model indents as the editor is set (tabs when InsertTabs, else IndentSize blanks a
+	/// level). The editing code reads the indent through the class as EditorOptions.ݔ (a
+	/// handler's column past the indent) and EditorOptions.LineBreakLength (a body's first
+	/// statement column).
 	/// </summary>
 	public class EditorOptionsBase : b.FormatOptions
 	{
+		public override bool UseTabs
+		{
+			get { return EditorOptions.InsertTabs; }
+		}
+
+		public override int IndentSize
+		{
+			get { return EditorOptions.IndentSize; }
+		}
+
 		public static int ݔ
 		{
-			get { return b.FormatOptions.Instance.IndentSize; }
+			get { return EditorOptions.IndentSize; }
 		}
 
 		public static int LineBreakLength
 		{
-			get { return b.FormatOptions.Instance.IndentSize; }
+			get { return EditorOptions.IndentSize; }
 		}
 	}
 }
