@@ -52,12 +52,16 @@ global using BraceMatchKind = SyntaxTree.PairKind;
 // A method header's kind (constructor, finalizer, method, function, ...; BufferUtil reads it) is
 // the code model's b.MethodKind:
 global using MethodKind = b.MethodKind;
-// The editing code's names for the compiler's members (BufferUtil writes member headers from
-// them): a member (MetaMember) is ڄ.MemberDefinition, a parameter (MetaParameter) ڄ.ParameterSymbol
+// The editing code's names for the compiler's members (BufferUtil writes member headers and quick
+// info from them): what a name resolves to (MetaMember: a member, a type, a parameter; its Name)
+// is ڄ.Symbol, an event (MetaEvent) ڄ.IEvent, a field (MetaField) ڄ.FieldSymbol, a parameter
+// (MetaParameter) ڄ.ParameterSymbol
 // and its modifier (ParameterModifier: Var, Out) ڄ.ParameterMode, a member with parameters
 // (MetaParameterized) ڄ.IParameterizedMember; a type's member entry's kind (the code model's
 // MemberKind: Method, Constructor, Event, Field, Property) is ڄ.MemberEntryKind:
-global using MetaMember = ڄ.MemberDefinition;
+global using MetaMember = ڄ.Symbol;
+global using MetaEvent = ڄ.IEvent;
+global using MetaField = ڄ.FieldSymbol;
 global using MetaParameter = ڄ.ParameterSymbol;
 global using ParameterModifier = ڄ.ParameterMode;
 global using MetaParameterized = ڄ.IParameterizedMember;
