@@ -12,11 +12,14 @@ global using CodeModelBase = CodeModelImpl;
 // The model of one file:
 global using FileCodeModelImpl = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
 global using DocumentCodeModel = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
+global using OxyFileCodeModel = BranoMex.Prirara.VisualStudio.Language.FileCodeModel;
 // The base of element collections (ctor(model, parent), GetItem(int), Count):
 global using ElementsBase = CodeElementCollection;
 global using CodeElementsBase = CodeElementCollection;
 // The base of every element (Model, Parent, DTE); the model's cache holds it:
 global using BaseElement = CodeObject;
+global using CodeModelObject = CodeObject;
+global using CodeModelItem = CodeObject;
 // A source file of the code model (the "syntax document" the editor, the project and the file
 // code model hold) is 009's b.CodeDocument; the project's model that owns the documents and
 // resolves their names (the "MonoPathProvider", created with the project file's name and no
@@ -53,3 +56,14 @@ global using ProgressPayload = b.CompilationUnitEventArgs;
 // The designer's base classes (DesignerCore.DesignerDocDataBase, DocumentCommonDesigner,
 // CodeEditorBase), which Language's doc data classes and BufferUtil use without a using:
 global using DesignerCore;
+// A method's implementation in the source (ClassMemberNode: its Header and Body; what
+// CompilationUnit.FindImplementation gives) is 009's b.MethodDeclaration, and its declaration in
+// the class (NamedCodeNode: what FindDeclaration gives) b.MethodNode:
+global using ClassMemberNode = b.MethodDeclaration;
+global using NamedCodeNode = b.MethodNode;
+// A code document's Parsed event handler (the view filter and code window manager subscribe):
+global using ParsedEventHandler = System.EventHandler<b.CompilationUnitEventArgs>;
+// Where BufferUtil inserts a class body's members of one visibility (InsertionPoint) is the
+// body's ۍ.BlockPositions (made from the body node, the visibility and whether the members open a
+// section of their own; Reset, ShiftPositions, ShiftOnEdit/ShiftOnInsert, GetStartPoint/GetEndPoint):
+global using InsertionPoint = ۍ.BlockPositions;

@@ -3,10 +3,15 @@ namespace BuildNotifier {
 
 	/// <summary>
 	/// The names IDesignModel gives DocumentHolder's members (the editing code reads them so):
-	/// Title is the file name, LineCount the line count, GetLineText a line's text. A document
-	/// holder tokenizes with no parser's settings (ParserManager null).
+	/// Title is the file name, LineCount the line count, GetLineText a line's text; Insert,
+	/// InsertText and ReplaceText replace a range's text (findText), DeleteText deletes it (Add),
+	/// IndentTo pads (PadToColumn), IsReady is IsInCodeWindow. A document holder tokenizes with no
+	/// parser's settings (ParserManager null).
 	/// </summary>
 	public partial class DocumentHolder {
+		/// <summary>The file's code document in the project that lists it (or the no-project model).</summary>
+		private ItemKind projectDocuments;
+
 		public string Title {
 			get { return FileName; }
 		}
@@ -21,6 +26,38 @@ namespace BuildNotifier {
 
 		public ParserManager ParserManager {
 			get { return null; }
+		}
+
+		public TextRange Insert( string text, TextRange range ) {
+			return findText( text, range );
+		}
+
+		public TextRange Insert( string text, TextPosition position ) {
+			return findText( text, position );
+		}
+
+		public void InsertText( string text, TextRange range ) {
+			findText( text, range );
+		}
+
+		public void ReplaceText( string text, TextRange range ) {
+			findText( text, range );
+		}
+
+		public void ReplaceText( string text, TextPosition position ) {
+			findText( text, position );
+		}
+
+		public void DeleteText( TextRange range ) {
+			Add( range );
+		}
+
+		public void IndentTo( TextPosition position, int column ) {
+			PadToColumn( position, column );
+		}
+
+		public bool IsReady {
+			get { return IsInCodeWindow; }
 		}
 	}
 }
