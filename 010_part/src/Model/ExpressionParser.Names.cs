@@ -129,11 +129,6 @@ namespace ڄ
         public ItemList iri { get { return Parameters; } }
     }
 
-    public partial class ArgumentLoad
-    {
-        /// <summary>The parameter's index (Index).</summary>
-        public int ᙹ { get { return Index; } set { Index = value; } }
-    }
 
     public partial class ArgumentList
     {

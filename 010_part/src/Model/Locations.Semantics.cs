@@ -62,11 +62,6 @@ namespace ڄ
         public System.Collections.Generic.List<Prirara.Compiler.ConstantExpression> Implementations { get { return ImplementsEntries; } }
     }
 
-    public partial class ArgumentList
-    {
-        /// <summary>Appends an empty positional slot and returns it (the same as Add()).</summary>
-        public ArgumentSlot AddNew() { return Add(); }
-    }
 
     public partial class UnaryNode
     {

@@ -204,9 +204,6 @@ namespace ڄ
     {
         /// <summary>The value as a Boolean (AsBoolean).</summary>
         public bool BooleanValue { get { return AsBoolean; } set { AsBoolean = value; } }
-
-        /// <summary>The value as a string (AsString).</summary>
-        public string StringValue { get { return AsString; } set { AsString = value; } }
     }
 }
 
