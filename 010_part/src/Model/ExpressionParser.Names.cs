@@ -129,7 +129,6 @@ namespace ڄ
         public ItemList iri { get { return Parameters; } }
     }
 
-    // ArgumentLoad.ᙹ (= Index) is in ExpressionNode.Pumper.cs.
 
     public partial class ArgumentList
     {

@@ -62,6 +62,7 @@ namespace ڄ
         public System.Collections.Generic.List<Prirara.Compiler.ConstantExpression> Implementations { get { return ImplementsEntries; } }
     }
 
+
     public partial class UnaryNode
     {
         /// <summary>The operator (the same as Operator).</summary>

@@ -204,8 +204,6 @@ namespace ڄ
     {
         /// <summary>The value as a Boolean (AsBoolean).</summary>
         public bool BooleanValue { get { return AsBoolean; } set { AsBoolean = value; } }
-
-        // StringValue (= AsString) is in ConstantValue.Codegen.cs.
     }
 }
 
