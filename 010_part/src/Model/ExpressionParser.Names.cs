@@ -140,5 +140,16 @@ namespace ڄ
         /// <summary>The number of arguments (Count).</summary>
         public int ا { get { return Count; } }
     }
-}
 
+    public sealed partial class Helpers
+    {
+        /// <summary>A string literal's text without its quotes (Unquote).</summary>
+        public static string ڟ(string value) { return Unquote(value); }
+
+        /// <summary>A #n character literal's character (ParseCharLiteral).</summary>
+        public static char ڠ(string value) { return ParseCharLiteral(value); }
+
+        /// <summary>An integer literal's value (ParseIntegerLiteral).</summary>
+        public static long ڢ(string value, out bool exceedsInt32) { return ParseIntegerLiteral(value, out exceedsInt32); }
+    }
+}

@@ -213,7 +213,8 @@ namespace ڄ
         public TokenKind ڌ { get { return Token; } }
         public TokenKind jnt { get { return KeywordToken; } }
         public string ڡ { get { return Text; } }
-        public string ڞ { get { return Key; } }
+        // An identifier's key (Key); any other token's text as written (a string or number literal).
+        public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
         public void ڍ() { Next(); }
         public void ں() { SavePosition(); }
         public void ڻ() { RestorePosition(); }

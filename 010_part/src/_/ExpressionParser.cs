@@ -350,7 +350,7 @@ namespace ᅂ
         // constants, the right text is joined onto the left constant and no node is built. For
         // example, a constant "ab" followed by a constant "c" becomes one constant "abc". A left
         // character constant is retyped to the common type so that it can hold the joined text.
-        if ((connectType == (ڄ.OperatorKind)0) && (Result.ValueKind == ڄ.ValueKind.ඨ) && (on.ValueKind == ڄ.ValueKind.ඨ))
+        if ((connectType == (ڄ.OperatorKind)0) && (Result.ValueKind == ڄ.ValueKind.Constant) && (on.ValueKind == ڄ.ValueKind.Constant))
         {
           if (((CodeModel.ConstantInitializer)Result).Value.ڎ == 13 || ((CodeModel.ConstantInitializer)Result).Value.ڎ == 2)
           {
@@ -727,7 +727,7 @@ namespace ᅂ
       int i;
       // Only two value kinds are deduplicated against earlier entries; every other value always
       // gets a fresh slot.
-      if ((value.ValueKind == ڄ.ValueKind.ᘇ) || (value.ValueKind == ڄ.ValueKind.ᘄ))
+      if ((value.ValueKind == ڄ.ValueKind.Argument) || (value.ValueKind == ڄ.ValueKind.Local))
       {
         for (i = 0; i < ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj.Count; i++)
         {
@@ -745,7 +745,7 @@ namespace ᅂ
       var nameAlt = global::Compiler.Printing.Printer.Format(scope,value);
 
       // Slots of that kind get paired lowercase and uppercase "old_" names taken from the value.
-      if (entry.ᜥ.ValueKind == ڄ.ValueKind.ᘄ)
+      if (entry.ᜥ.ValueKind == ڄ.ValueKind.Local)
       {
         ((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)entry.ᜥ).jhw].gcc("old_"+nameAlt, "OLD_"+ڄ.Helpers.ToUpperSimple(nameAlt));
       }
@@ -808,7 +808,7 @@ namespace ᅂ
       // looked up under the reserved name that starts with the NUL character.
       if ((scope.ݩ.ӱ.ڌ == TokenKind.Identifier) || (scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor))
       {
-        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == ڄ.ValueKind.ৼ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
+        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == ڄ.ValueKind.TypeName),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
         {
           case (ڄ.ResolveResult)2:
             return null;
@@ -816,7 +816,7 @@ namespace ᅂ
             scope.Host.ReportError(scope.ݩ,(OpCode)9,scope.ݩ.ӱ.ڡ);
             return null;
           default:
-            if (target.ValueKind == ڄ.ValueKind.ᒆ)
+            if (target.ValueKind == ڄ.ValueKind.Call)
             {
               ((ڄ.CallNode)target).jjk = true;
               ((ڄ.CallNode)target).jjj = true;
@@ -870,7 +870,7 @@ namespace ᅂ
         target = call;
       }
 
-      if (target.ValueKind == ڄ.ValueKind.ᒆ)
+      if (target.ValueKind == ڄ.ValueKind.Call)
       {
         ((ڄ.CallNode)target).jjk = true;
       }
