@@ -102,6 +102,17 @@ namespace ڄ
 
         /// <summary>The value as a Boolean (AsBoolean).</summary>
         public bool ڏ { get { return AsBoolean; } set { AsBoolean = value; } }
+
+        // The literal parsers' setters (ParseStringLiteral, ParseIntegerLiteral, ParseDoubleLiteral).
+        public char ڑ { get { return AsChar; } set { AsChar = value; } }
+        public int ڔ { get { return AsInt32; } set { AsInt32 = value; } }
+        public uint ښ { get { return AsUInt32; } set { AsUInt32 = value; } }
+        public ulong ڛ { get { return AsUInt64; } set { AsUInt64 = value; } }
+        public long ڕ { get { return AsInt64; } set { AsInt64 = value; } }
+        public double ڒ { get { return AsDouble; } set { AsDouble = value; } }
+
+        /// <summary>The constant's type (DeclaredType).</summary>
+        public TypeReference ԛ { get { return DeclaredType; } set { DeclaredType = value; } }
     }
 
     public abstract partial class TypeReference
