@@ -129,6 +129,9 @@ namespace ڄ
         /// <summary>The method's name (Name) and its key (UpperName).</summary>
         public string ጘ { get { return Name; } }
         public string irj { get { return UpperName; } }
+
+        /// <summary>The number of parameters (ParameterCount).</summary>
+        public int ᇠ { get { return ParameterCount; } }
     }
 
     public partial class MethodDefinition
@@ -138,6 +141,12 @@ namespace ڄ
 
         /// <summary>The method's parameters (Parameters).</summary>
         public ItemList iri { get { return Parameters; } }
+    }
+
+    public partial class ParameterSymbol
+    {
+        /// <summary>How the parameter is passed (Modifier).</summary>
+        public ParameterMode ᇣ { get { return Modifier; } set { Modifier = value; } }
     }
 
     public partial class ArgumentLoad
@@ -163,4 +172,32 @@ namespace ڄ
         /// <summary>An integer literal's value (ParseIntegerLiteral).</summary>
         public static long ڢ(string value, out bool exceedsInt32) { return ParseIntegerLiteral(value, out exceedsInt32); }
     }
+
+    public partial class ArrayAccessNode
+    {
+        /// <summary>The array type created (Type) and the lengths given (Dimensions).</summary>
+        public TypeReference ৼ { get { return Type; } set { Type = value; } }
+        public ArgumentList ሄ { get { return Dimensions; } }
+    }
+
+    public partial class MethodList
+    {
+        /// <summary>The method at index (Get) and its removal (RemoveAt).</summary>
+        public MethodSymbol ᇑ(int index) { return Get(index); }
+        public void ᓬ(int index) { RemoveAt(index); }
+    }
+
+    public partial class GenericInstance
+    {
+        /// <summary>The generic type (GenericType) and its arguments (TypeArguments).</summary>
+        public TypeReference ᇳ { get { return GenericType; } }
+        public System.Collections.Generic.List<TypeReference> ᔍ { get { return TypeArguments; } }
+    }
+
+    public partial class NamedArgumentList
+    {
+        /// <summary>_/ExpressionParser.cs's name for Add().</summary>
+        public NamedArgument ݯ() { return Add(); }
+    }
 }
+
