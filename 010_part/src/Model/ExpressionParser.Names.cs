@@ -87,6 +87,9 @@ namespace Prirara.Compiler
     {
         /// <summary>The next part of the chain (Next).</summary>
         public ڄ.ExpressionNode ڍ { get { return Next; } set { Next = value; } }
+
+        /// <summary>The next part of the chain (Next: ExpressionParser.____'s name).</summary>
+        public ڄ.ExpressionNode NextLink { get { return Next; } set { Next = value; } }
     }
 }
 

@@ -72,6 +72,10 @@ namespace ڄ
 
         /// <summary>How the method is called (Kind).</summary>
         public CallKind Call { get { return Kind; } set { Kind = value; } }
+
+        /// <summary>The name called while Method is not resolved (MemberName) and its key.</summary>
+        public string Name { get { return MemberName; } set { MemberName = value; } }
+        public string UpperName { get; set; }
     }
 
     public partial class AttributeList
