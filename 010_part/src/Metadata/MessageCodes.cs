@@ -526,6 +526,11 @@ public enum ElementType : int {
   EwClsTypeHasMemberWithSameName = 33,
   // CheckDuplicateMember's warning: a name declared again in an inner scope (ParseHelpers).
   DuplicateIdentifier = 34,
+  // The parsers' other warnings: a member or a parameter named like an inherited member ("Foo|TBar.Foo"),
+  // and their name for text after the final end.
+  MemberHidesInherited = 35,
+  ParameterHidesMember = 36,
+  TextAfterEnd = EwCodeAfterFinalEndIgnored,
   // The callers' names for the warnings above (CompilerProject: an operand that is not needed
   // ("true and"), a calculation that always gives "true"/"false", a file/type name case
   // mismatch, a queryable sequence passed as a plain one; MemberResolver2: an obsolete member).

@@ -76,6 +76,7 @@ namespace ڄ
         /// <summary>The name called while Method is not resolved (MemberName) and its key.</summary>
         public string Name { get { return MemberName; } set { MemberName = value; } }
         public string UpperName { get; set; }
+        public string NameUpper { get { return UpperName; } set { UpperName = value; } }
     }
 
     public partial class AttributeList
