@@ -49,3 +49,35 @@ global using EditorView = Editing.ITextNavigator;
 global using NavigationTarget = SyntaxTree.TextSelection;
 // What a matching-pair highlight stands on (the code window manager's BraceMatchKind):
 global using BraceMatchKind = SyntaxTree.PairKind;
+// A method header's kind (constructor, finalizer, method, function, ...; BufferUtil reads it) is
+// the code model's b.MethodKind:
+global using MethodKind = b.MethodKind;
+// The editing code's names for the compiler's members (BufferUtil writes member headers and quick
+// info from them): what a name resolves to (MetaMember: a member, a type, a parameter; its Name)
+// is ڄ.Symbol, an event (MetaEvent) ڄ.IEvent, a field (MetaField) ڄ.FieldSymbol, a parameter
+// (MetaParameter) ڄ.ParameterSymbol
+// and its modifier (ParameterModifier: Var, Out) ڄ.ParameterMode, a member with parameters
+// (MetaParameterized) ڄ.IParameterizedMember; a type's member entry's kind (the code model's
+// MemberKind: Method, Constructor, Event, Field, Property) is ڄ.MemberEntryKind:
+global using MetaMember = ڄ.Symbol;
+global using MetaEvent = ڄ.IEvent;
+global using MetaField = ڄ.FieldSymbol;
+global using MetaParameter = ڄ.ParameterSymbol;
+global using ParameterModifier = ڄ.ParameterMode;
+global using MetaParameterized = ڄ.IParameterizedMember;
+global using MemberKind = ڄ.MemberEntryKind;
+// What one member's code to insert is (completion's ExecutionStep.Kind: Property, Event, Field,
+// Method) is the code model's Configuration.Verbosity:
+global using StepKind = Configuration.Verbosity;
+// The code model's method element reads its method through the names of the compiler's model:
+// a member with a name (INamedElement) or an owner (IOwnedElement: Owner = DeclaringType) is
+// ڄ.MemberDefinition, a method with a result (IBlockElement: ReturnType = Result) ڄ.MethodSymbol,
+// a method list ڄ.MethodList and the lookup mask (AccessibilityKind) ڄ.TypeFindMethodsMask:
+global using INamedElement = ڄ.MemberDefinition;
+global using IOwnedElement = ڄ.MemberDefinition;
+global using IBlockElement = ڄ.MethodSymbol;
+global using MethodList = ڄ.MethodList;
+global using AccessibilityKind = ڄ.TypeFindMethodsMask;
+// The input dialog the view filter asks a new class name with (InputBox.Show) is
+// BuildNotifier.GenericInputForm:
+global using InputBox = BuildNotifier.GenericInputForm;

@@ -152,12 +152,6 @@ namespace ڄ
         public ParameterMode ᇣ { get { return Modifier; } set { Modifier = value; } }
     }
 
-    public partial class ArgumentLoad
-    {
-        /// <summary>The parameter's index (Index).</summary>
-        public int ᙹ { get { return Index; } set { Index = value; } }
-    }
-
     public partial class ArgumentList
     {
         /// <summary>The number of arguments (Count).</summary>

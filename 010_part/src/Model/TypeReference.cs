@@ -54,6 +54,10 @@ namespace ڄ
         Assigned, NotAssigned, Cast, Convert, InterfaceCast,
         Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
         ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
+        // The back end's names (App/Codegen) for the binary operators.
+        Addition = Add, Subtraction = Subtract, Multiplication = Multiply, Division = Divide, IntegerDivision = IntDivide,
+        LeftShift = ShiftLeft, RightShift = ShiftRight, BooleanAnd = And, BooleanOr = Or, BooleanXor = Xor,
+        Div = Divide,
     }
 
     public enum GenericVariance
@@ -96,6 +100,9 @@ namespace ڄ
 
         /// <summary>The same as All (Class.cs's BindingContext.Any; DocCommentResolver's lookups).</summary>
         Any = All,
+
+        /// <summary>The back end's names for a plain lookup (LookupFlags.Default, MemberFilter.Public).</summary>
+        Public = None, Default = None,
     }
 
     /// <summary>
@@ -132,6 +139,15 @@ namespace ڄ
         Public,
         Any,
         All,
+        // the names the code model (009) gives the same levels; AssemblyVisible and
+        // ExternallyVisible are what members of a source and of an imported type must reach
+        ProtectedAndAssembly = AssemblyAndProtected,
+        ProtectedOrAssembly = AssemblyOrProtected,
+        Family = Protected,
+        FamilyAndAssembly = AssemblyAndProtected,
+        FamilyOrAssembly = AssemblyOrProtected,
+        AssemblyVisible = Assembly,
+        ExternallyVisible = Public,
     }
 
     /// <summary>

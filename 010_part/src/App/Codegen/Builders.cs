@@ -14,6 +14,9 @@ public enum ScopeKind : int {
   UnlessGreater = 5,
   UnlessEqual = 6,
   UnlessNotEqual = 7,
+  // the codegen files' names
+  True = IfTrue,
+  False = IfFalse,
 }
 
 public enum LinkKind : int {
@@ -36,6 +39,9 @@ public enum RefKind : int {
   Call = 0,
   NewObject = 1,
   CallVirtual = 2,
+  // the codegen files' names
+  Direct = Call,
+  Virtual = CallVirtual,
 }
 
 public interface IReference {

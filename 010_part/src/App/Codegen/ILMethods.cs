@@ -4,9 +4,11 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using App.Semantics;
 using ڄ;
+using OpCode = Metadata.OpCode;
+using FieldRef = App.Codegen.IMemberReference;
 namespace App.Codegen
 {
-    internal partial class CodeEmitter
+    internal partial class CodeGenerator
     {
         /// <summary>
         /// Emits one call node: receiver, arguments in parameter order, the call itself,
