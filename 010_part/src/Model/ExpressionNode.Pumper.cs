@@ -119,4 +119,10 @@ namespace ڄ
         /// <summary>The type the method is declared in (the same as DeclaringType).</summary>
         public TypeReference OwnerType { get { return DeclaringType; } }
     }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>The type the method is declared in (the same as DeclaringType).</summary>
+        public TypeReference Owner { get { return DeclaringType; } }
+    }
 }

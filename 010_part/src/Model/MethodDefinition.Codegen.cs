@@ -48,8 +48,6 @@ namespace ڄ
         public int Allocate(TypeReference type) { return AllocateTemp(type); }
         public void FreeTemp(int index) { ReleaseTemp(index); }
 
-        /// <summary>The type the method is declared in, as the code generator reads it (the same as DeclaringType).</summary>
-        public TypeReference Owner { get { return DeclaringType; } }
         public void ᜂ(int index) { ReleaseTemp(index); }
     }
 
