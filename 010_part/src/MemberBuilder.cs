@@ -4,6 +4,8 @@ using ڄ;
 using ᅂ;
 using Metadata;
 using CodeModel;
+using ParameterModifier = ڄ.ParameterMode;
+using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 
 internal static class MemberBuilder {
 

@@ -28,3 +28,19 @@ namespace ڄ
         public ParameterSymbol ResultParameter { get { return Result; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class FieldSymbol
+    {
+        /// <summary>A class (static) field (the same as IsStatic).</summary>
+        public bool Static { get { return IsStatic; } set { IsStatic = value; } }
+        public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>A class (static) method (the same as IsStatic).</summary>
+        public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
+    }
+}

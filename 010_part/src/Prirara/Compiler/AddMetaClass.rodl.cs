@@ -3,6 +3,10 @@ namespace Prirara.Compiler
 using System;
 using System.Collections.Generic;
 using ڄ;
+using ᅂ;
+using Metadata;
+using Visibility = ڄ.AccessLevel;
+using TypeSymbol = ڄ.TypeReference;
 partial class MetaClassBuilder
 {
 
