@@ -44,3 +44,37 @@ namespace ڄ
         public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ClassSymbol
+    {
+        /// <summary>A new field of the class (the same as CreateField).</summary>
+        public FieldSymbol AddField() { return CreateField(); }
+    }
+
+    public partial class ParameterSymbol
+    {
+        /// <summary>The parameter's type (the same as Type), as FieldSymbol.Sig is a field's.</summary>
+        public TypeReference Sig { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        /// <summary>The type that holds the static field (the same as Type).</summary>
+        public TypeReference OwnerType { get { return Type; } set { Type = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodSymbol
+    {
+        public int GenericCount { get { return GenericParameterCount; } }
+    }
+
+    public partial class TypeReference
+    {
+        public int GenericCount { get { return GenericParameterCount; } }
+    }
+}
