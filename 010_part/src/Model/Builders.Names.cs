@@ -78,3 +78,21 @@ namespace ڄ
         public int GenericCount { get { return GenericParameterCount; } }
     }
 }
+
+namespace BranoMex.Prirara.Compiler
+{
+    using ڄ;
+
+    /// <summary>SetTypeEmitter's names for a set type's bounds and element type.</summary>
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>The low bound expression (the same as StartLocation).</summary>
+        public ExpressionNode Min { get { return StartLocation; } set { StartLocation = value; } }
+
+        /// <summary>The high bound expression (the same as EndLocation).</summary>
+        public ExpressionNode Max { get { return EndLocation; } set { EndLocation = value; } }
+
+        /// <summary>The element type (the same as DeclaredType, which SetType reads).</summary>
+        public TypeReference ElementType { get { return DeclaredType; } set { DeclaredType = value; } }
+    }
+}
