@@ -9,6 +9,7 @@ namespace BranoMex.Prirara.Compiler
   using ConstantExpression = CodeModel.ConstantInitializer;
   using Expression = ڄ.ExpressionNode;
   using MemberCollection = ڄ.MethodList;
+  using MemberVisibility = ڄ.TypeFindMethodsMask;
   internal class FutureBridgeBuilder {
 
     private Session session;
