@@ -1,5 +1,11 @@
 using System;
 using System.Collections.Generic;
+using ڄ;
+using ᅂ;
+using Metadata;
+using CodeModel;
+using ParameterModifier = ڄ.ParameterMode;
+using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 
 internal static class MemberBuilder {
 

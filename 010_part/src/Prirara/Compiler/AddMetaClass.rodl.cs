@@ -2,7 +2,11 @@ namespace Prirara.Compiler
 {
 using System;
 using System.Collections.Generic;
-using Prirara.CodeModel;
+using ڄ;
+using ᅂ;
+using Metadata;
+using Visibility = ڄ.AccessLevel;
+using TypeSymbol = ڄ.TypeReference;
 partial class MetaClassBuilder
 {
 
