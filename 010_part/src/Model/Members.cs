@@ -32,6 +32,9 @@ namespace ڄ
         Transparent,
         // a parameter written with no modifier, as the code model (009) names it
         None = Positional,
+        // the place of a result (a function's or a property's read type), as the variance check
+        // (GenericBinder.CheckVariance) is told it
+        Result,
     }
 
     /// <summary>

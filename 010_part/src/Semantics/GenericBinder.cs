@@ -511,5 +511,63 @@ namespace ᅂ
             }
             return result;
         }
+    
+        /// <summary>
+        /// Checks a type used in a member's signature against the variance of the declaring
+        /// interface's or delegate's generic parameters: an "out" (covariant) parameter may stand
+        /// only where a value comes out (a result), an "in" (contravariant) one only where it goes
+        /// in (a by-value parameter); a var parameter is both. Inside a generic instance the place
+        /// keeps, flips or becomes both by the variance of the instance's own parameter.
+        /// </summary>
+        internal static bool CheckVariance(CompilerProject project, ScopeContext scope, MemberDefinition member, TypeReference type, ParameterMode position)
+        {
+            bool input = position != ParameterMode.Result;
+            bool output = position == ParameterMode.Result || position == ParameterMode.Var || position == ParameterMode.Out;
+            return CheckVariance(project, member, type, input, output, 0);
+        }
+
+        private static bool CheckVariance(CompilerProject project, MemberDefinition member, TypeReference type, bool input, bool output, int depth)
+        {
+            type = OverloadResolver.UnwrapLink(type);
+            if (type == null || depth > MaxDepth)
+                return true;
+            GenericParameterSymbol parameter = type as GenericParameterSymbol;
+            if (parameter != null)
+            {
+                if (parameter.OwnerType == null || parameter.OwnerType != member.DeclaringType)
+                    return true;
+                if (parameter.Variance == GenericVariance.Covariant && input)
+                {
+                    project.ReportError(member, OpCode.GenericOutParametersCanOnlyBeUsedOutInputParameters, parameter.NameWithCase);
+                    return false;
+                }
+                if (parameter.Variance == GenericVariance.Contravariant && output)
+                {
+                    project.ReportError(member, OpCode.GenericInParametersCanOnlyBeUsedInInputParameters, parameter.NameWithCase);
+                    return false;
+                }
+                return true;
+            }
+            GenericInstance instance = type as GenericInstance;
+            if (instance != null)
+            {
+                bool result = true;
+                for (int i = 0; i < instance.TypeArguments.Count; i++)
+                {
+                    GenericParameterSymbol own = instance.GenericType == null ? null : instance.GenericType.GetGenericParameter(i);
+                    GenericVariance variance = own == null ? GenericVariance.None : own.Variance;
+                    if (variance == GenericVariance.Covariant)
+                        result &= CheckVariance(project, member, instance.TypeArguments[i], input, output, depth + 1);
+                    else if (variance == GenericVariance.Contravariant)
+                        result &= CheckVariance(project, member, instance.TypeArguments[i], output, input, depth + 1);
+                    else
+                        result &= CheckVariance(project, member, instance.TypeArguments[i], input || output, input || output, depth + 1);
+                }
+                return result;
+            }
+            if (type.IsArray || type.Kind == TypeKind.ByRef || type.Kind == TypeKind.Pointer)
+                return CheckVariance(project, member, type.SubType, input, output, depth + 1);
+            return true;
+        }
     }
 }
