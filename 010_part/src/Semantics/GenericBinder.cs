@@ -569,5 +569,68 @@ namespace ᅂ
                 return CheckVariance(project, member, type.SubType, input, output, depth + 1);
             return true;
         }
+    
+        /// <summary>
+        /// Whether a type named in a member's signature is at least as visible as the member: a
+        /// public member of a public type may only name public types (a generic instance's
+        /// definition and arguments, an array's or pointer's element, each in turn); a member that
+        /// is not public outside its assembly may name anything of the project.
+        /// </summary>
+        internal static bool IsVisibleEnough(TypeReference type, IMemberRef member)
+        {
+            if (member == null || (member.Access != AccessLevel.Public && member.Access != AccessLevel.Protected && member.Access != AccessLevel.AssemblyOrProtected))
+                return true;
+            if (member.DeclaringType != null && !member.DeclaringType.IsPublic)
+                return true;
+            return IsPublicType(type, 0);
+        }
+
+        private static bool IsPublicType(TypeReference type, int depth)
+        {
+            type = OverloadResolver.UnwrapLink(type);
+            if (type == null || depth > MaxDepth || type is GenericParameterSymbol)
+                return true;
+            GenericInstance instance = type as GenericInstance;
+            if (instance != null)
+            {
+                if (!IsPublicType(instance.GenericType, depth + 1))
+                    return false;
+                for (int i = 0; i < instance.TypeArguments.Count; i++)
+                {
+                    if (!IsPublicType(instance.TypeArguments[i], depth + 1))
+                        return false;
+                }
+                return true;
+            }
+            if (type.IsArray || type.Kind == TypeKind.ByRef || type.Kind == TypeKind.Pointer)
+                return IsPublicType(type.SubType, depth + 1);
+            if (type.Session == null)
+                return true;
+            for (TypeReference item = type; item != null; item = item.NestedIn)
+            {
+                if (!item.IsPublic)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>A member stand-in carrying only a declaring type and an access level, for IsVisibleEnough.</summary>
+        internal static IMemberRef CreateVisibilityRef(TypeReference declaringType, AccessLevel access)
+        {
+            VisibilityRef reference = new VisibilityRef(declaringType as ClassSymbol);
+            reference.Access = access;
+            return reference;
+        }
+
+        private sealed class VisibilityRef : IMemberRef
+        {
+            internal VisibilityRef(ClassSymbol owner) : base(owner)
+            {
+            }
+
+            public override MemberKind Kind { get { return MemberKind.Method; } }
+
+            public override TypeReference ReturnType { get { return null; } }
+        }
     }
 }
