@@ -632,5 +632,28 @@ namespace ᅂ
 
             public override TypeReference ReturnType { get { return null; } }
         }
+    
+        /// <summary>
+        /// Readies the element type of a set ("set of T" where T is a declared enum) before the set
+        /// is laid out: the type is bound (Ⱚ) and, when some of its elements have no value yet,
+        /// its element values are given (BindEnum).
+        /// </summary>
+        internal static void SanitizeSetType(CompilerProject project, ScopeContext scope, ClassSymbol type)
+        {
+            if (!Ⱚ(project, scope, type))
+            {
+                project.HasFatalError = true;
+                return;
+            }
+            foreach (EntryView element in type.Elements)
+            {
+                if (element.Attributes != null || element.Children == null || element.Children.Kind == 0)
+                {
+                    if (!BindEnum(project, type))
+                        project.HasFatalError = true;
+                    return;
+                }
+            }
+        }
     }
 }
