@@ -81,9 +81,6 @@ namespace ڄ
     {
         /// <summary>The call's result type (the same as ResolvedType).</summary>
         public TypeReference Type { get { return ResolvedType; } set { ResolvedType = value; } }
-
-        /// <summary>How the method is called (the same as Kind).</summary>
-        public CallKind CallKind { get { return Kind; } set { Kind = value; } }
     }
 }
 
