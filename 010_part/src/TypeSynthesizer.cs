@@ -8,10 +8,9 @@ using System.Collections.Generic;
 using System.Text;
 // A generated type's or member's access is the model's AccessLevel.
 using Visibility = ڄ.AccessLevel;
-// The forward type reference, a generated property and a parameter entry as this file names them.
+// The forward type reference and a generated property as this file names them.
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
-using AttributeSpec = CodeModel.SymbolDefinition;
 
 /// <summary>
 /// Synthesizes the compiler generated anonymous types and delegate types.
