@@ -2,6 +2,9 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+// This file's operator enum is the model's OperatorKind.
+using UnaryOperator = ڄ.OperatorKind;
+using BinaryOperator = ڄ.OperatorKind;
 using System.Collections.Generic;
 
 /// <summary>

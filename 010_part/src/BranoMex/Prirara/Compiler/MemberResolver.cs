@@ -2,6 +2,8 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+// This file's operator enum is the model's OperatorKind.
+using UnaryOperator = ڄ.OperatorKind;
 // This file's TypeSymbol is the model's type (not CodeModel.TypeSymbol).
 using TypeSymbol = ڄ.TypeReference;
 namespace BranoMex.Prirara.Compiler
