@@ -658,6 +658,7 @@ namespace ᅂ
                         context.Unit.Tokenizer.Next();
                         continue;
                     case TokenKind.Public:
+                    case TokenKind.Published:
                         visibility = MemberVisibility.Public;
                         context.Unit.Tokenizer.Next();
                         continue;
@@ -675,8 +676,8 @@ namespace ᅂ
                         continue;
                     case TokenKind.OpenBracket:
                     case TokenKind.DocComment:
-                        if (!ParseHelpers.TryParseAttributesIfPresent(context, false))
-                            context.Host.HasFatalError = true;
+                        if (!ParseHelpers.TryParseAttributesIfPresent(context, false) && !SkipMember(context))
+                            return null;
                         continue;
                     case TokenKind.Const:
                         if (!ParseMethod(context, true, visibility, type, null))
@@ -716,17 +717,27 @@ namespace ᅂ
                         parsed = ParseEvent(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
                         break;
                     default:
+                        // The token is passed over first, so the skip below always moves on.
                         context.Host.ReportError(context.Unit, OpCode.UnexpectedToken, "");
+                        context.Unit.Tokenizer.Next();
                         parsed = false;
                         break;
                 }
-                if (!parsed)
-                {
-                    context.Host.HasFatalError = true;
-                    if (!ParseHelpers.SkipToMemberBoundary(context))
-                        return null;
-                }
+                if (!parsed && !SkipMember(context))
+                    return null;
             }
+        }
+
+        // After an error inside a type's body: skips to the member's end and past its ";", so the
+        // body's loop goes on with the next member; false at the end of the file.
+        private static bool SkipMember(ScopeContext context)
+        {
+            context.Host.HasFatalError = true;
+            if (!ParseHelpers.SkipToMemberBoundary(context))
+                return false;
+            if (context.Unit.Tokenizer.Token == TokenKind.Semicolon)
+                context.Unit.Tokenizer.Next();
+            return true;
         }
 
         /// <summary>
