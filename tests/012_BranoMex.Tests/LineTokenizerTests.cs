@@ -29,6 +29,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			public void Save() => throw new NotSupportedException();
 			public void Validate() => throw new NotSupportedException();
 			public IVsTextLines TextLines => throw new NotSupportedException();
+			public object ࢍ => throw new NotSupportedException();
+			public string TextBuffer => Title;
 			public string GetName() => throw new NotSupportedException();
 			public string GetNameAt(int line) => throw new NotSupportedException();
 			public TextRange Insert(string text, TextRange range) => throw new NotSupportedException();

@@ -5,7 +5,9 @@ namespace BuildNotifier {
 	/// The names IDesignModel gives DocumentHolder's members (the editing code reads them so):
 	/// Title is the file name, LineCount the line count, GetLineText a line's text; Insert,
 	/// InsertText and ReplaceText replace a range's text (findText), DeleteText deletes it (Add),
-	/// IndentTo pads (PadToColumn), IsReady is IsInCodeWindow. A document holder tokenizes with no
+	/// IndentTo pads (PadToColumn), IsReady is IsInCodeWindow, ࢍ the text buffer (Buffer),
+	/// TextBuffer the file name, and Item, ali, ParsedDocument and Editor the code document
+	/// (ProjectDocuments). A document holder tokenizes with no
 	/// parser's settings (ParserManager null).
 	/// </summary>
 	public partial class DocumentHolder {
@@ -54,6 +56,30 @@ namespace BuildNotifier {
 
 		public void IndentTo( TextPosition position, int column ) {
 			PadToColumn( position, column );
+		}
+
+		public object ࢍ {
+			get { return Buffer; }
+		}
+
+		public string TextBuffer {
+			get { return Title; }
+		}
+
+		public ItemKind Item {
+			get { return ProjectDocuments; }
+		}
+
+		public ItemKind ali {
+			get { return ProjectDocuments; }
+		}
+
+		public ItemKind ParsedDocument {
+			get { return ProjectDocuments; }
+		}
+
+		public ItemKind Editor {
+			get { return ProjectDocuments; }
 		}
 
 		public bool IsReady {

@@ -95,6 +95,12 @@ namespace SyntaxTree
 			}
 		}
 
+		/// <summary>The view filter's name for Attributes (it tests a column's colour type).</summary>
+		public uint[] Tokens
+		{
+			get { return Attributes; }
+		}
+
 		protected override void InsertItem(int index, ParseContext item)
 		{
 			base.InsertItem(index, item);
