@@ -39,5 +39,10 @@ namespace Editing
 		void PushNavigation();
 
 		void NavigateTo(TextSelection target);
+
+		/// <summary>Completion's names for the caret (Position) and the view (CodeView).</summary>
+		TextPosition ࢫ { get; }
+
+		object ࢬ { get; }
 	}
 }
