@@ -67,3 +67,14 @@ global using ParsedEventHandler = System.EventHandler<b.CompilationUnitEventArgs
 // body's ۍ.BlockPositions (made from the body node, the visibility and whether the members open a
 // section of their own; Reset, ShiftPositions, ShiftOnEdit/ShiftOnInsert, GetStartPoint/GetEndPoint):
 global using InsertionPoint = ۍ.BlockPositions;
+// More of 009's parse nodes under the editing code's names: a method header (MethodHeader: what a
+// method's declaration and implementation hold as Header) is b.MethodHeaderNode; a var section
+// (LocalVarSectionNode: what a method implementation's VarSections list holds; VarSectionNode: the
+// parent of variable declarations) b.VariableSection; an attribute, a member access and a call's
+// argument list b.AttributeNode, b.MemberAccessNode, b.ArgumentList:
+global using MethodHeader = b.MethodHeaderNode;
+global using LocalVarSectionNode = b.VariableSection;
+global using VarSectionNode = b.VariableSection;
+global using AttributeNode = b.AttributeNode;
+global using MemberAccessNode = b.MemberAccessNode;
+global using ArgumentListNode = b.ArgumentList;
