@@ -28,8 +28,22 @@ public abstract partial class ValidatorBase
 	}
 
 	/// <summary>The display name of an expression's type (DescribeType).</summary>
+	public string DescribeExpressionType(DisplayContext member, ExpressionNode expression) {
+		return this.DescribeType(member, expression);
+	}
+
+	/// <summary>The display name of an expression's type (DescribeType).</summary>
 	public string GetExpressionTypeName(DisplayContext member, ExpressionNode expression) {
 		return this.DescribeType(member, expression);
+	}
+
+	/// <summary>Whether a value of type source may be used where target is expected (IsCompatibleWith).</summary>
+	public bool IsCompatible(TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags, bool allowWidening) {
+		return this.IsCompatibleWith(target, source, tags, allowWidening);
+	}
+
+	public bool IsCompatible(TypeReference target, TypeReference source, bool allowWidening) {
+		return this.IsCompatibleWith(target, source, null, allowWidening);
 	}
 
 	/// <summary>

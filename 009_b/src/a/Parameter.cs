@@ -260,7 +260,7 @@ namespace a
 
         public string DisplayName
         {
-            get { return TypeUtils.GetTypeName(ResolvedType); }
+            get { return OverloadResolver.GetTypeName(ResolvedType); }
         }
 
         public override ParameterModifier Modifier

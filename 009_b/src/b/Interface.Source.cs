@@ -129,6 +129,27 @@ namespace b {
             }
         }
 
+        /// <summary>The namespace's name as written (as NameText).</summary>
+        public string Name {
+            get {
+                return GetNameText();
+            }
+        }
+
+        /// <summary>The interface section (as InterfaceSection).</summary>
+        public DeclarationSection Interface {
+            get {
+                return fInterfaceSection;
+            }
+        }
+
+        /// <summary>The implementation section (as ImplementationSection).</summary>
+        public DeclarationSectionNode Implementation {
+            get {
+                return fImplementationSection;
+            }
+        }
+
         public DeclarationSection InterfaceSection {
             get {
                 return fInterfaceSection;
@@ -346,13 +367,6 @@ namespace b {
         public string LowerName {
             get {
                 return GetLowerName();
-            }
-        }
-
-        /// <summary>The whole name as written (GetString(false)).</summary>
-        public string Text {
-            get {
-                return GetString(false);
             }
         }
 

@@ -129,7 +129,7 @@ namespace BranoMex.Prirara.Output.AbstractOutput {
     }
 }
 namespace CodeModel {
-    public sealed class SymbolDefinition : ParameterSymbol, SourceLocation, INamedSymbol, IMemberSymbol, IScope {
+    public sealed partial class SymbolDefinition : ParameterSymbol, SourceLocation, INamedSymbol, IMemberSymbol, IScope {
 
         private IAccessibleMember owner;
         internal AttributeList scopes;
@@ -401,7 +401,7 @@ namespace CodeModel {
             return node.Owner == this;
         }
 }
-    public abstract class ElementBase2 : SourceLocation {
+    public abstract partial class ElementBase2 : SourceLocation {
         private object data;
         private ElementBase2 parent;
         private SourcePosition position;

@@ -5,11 +5,15 @@ namespace ڄ
     public enum MethodKind2
     {
         Normal,
+        /// <summary>The same as Normal (the resolvers' name).</summary>
+        Method = Normal,
         Constructor,
         ClassConstructor,
         Operator,
         Conversion,
         Finalizer,
+        // the code generator's name for a plain method
+        Default = Normal,
     }
 
     /// <summary>How a parameter is passed, or how an argument is given at a call.</summary>
@@ -263,7 +267,7 @@ namespace ڄ
     }
 
     /// <summary>One argument of a call: its expression, name and passing mode.</summary>
-    public class ArgumentSlot
+    public partial class ArgumentSlot
     {
         public ArgumentSlot(ExpressionNode expression, string name, ParameterMode passing)
         {

@@ -5,7 +5,10 @@ using BranoMex.Prirara.Compiler.Properties;
 namespace App.Codegen
 {
     using ڄ;
-    internal partial class VariantManipulator
+    using OpCode = Metadata.OpCode;
+    using ConstantExpression = CodeModel.ConstantInitializer;
+    using LookupFlags = ڄ.TypeFindMethodsMask;
+    internal partial class CodeGenerator
     {
         internal static bool EmitBinaryOperation(EmitContext self, BinaryNode node)
         {

@@ -1,10 +1,18 @@
 namespace App.Codegen
 {
     using ڄ;
+    using OpCode = Metadata.OpCode;
+    using ConstantNode = CodeModel.ConstantInitializer;
     using App.Semantics;
 
-    internal partial class Emitter
+    internal partial class CodeGenerator
     {
+        /// <summary>ExpressionEmitter.cs's name for EmitUnaryNode.</summary>
+        internal static bool EmitUnaryOperation(EmitContext ctx, UnaryNode el)
+        {
+            return EmitUnaryNode(ctx, el);
+        }
+
         internal static bool EmitUnaryNode(EmitContext ctx, UnaryNode el)
         {
             // The operand's type is resolved against the method's owner so generic parameters are
@@ -319,6 +327,12 @@ namespace App.Codegen
             rType.GetUnOperators(OperatorKind.ImplicitCast, list);
 
             return TryConversionOperators(ctx, rType, list, lType, rType, el);
+        }
+
+        /// <summary>CodeGenerator.CodeEmitter.Binary.cs's name for GetConstantAccessKind.</summary>
+        private static AccessKind EvaluateConstant(ExpressionNode element)
+        {
+            return GetConstantAccessKind(element);
         }
 
         private static AccessKind GetConstantAccessKind(ExpressionNode element)
