@@ -78,3 +78,7 @@ global using VarSectionNode = b.VariableSection;
 global using AttributeNode = b.AttributeNode;
 global using MemberAccessNode = b.MemberAccessNode;
 global using ArgumentListNode = b.ArgumentList;
+// A unit's interface or implementation section (MarkerListHolder: what a unit's InterfaceSection
+// and ImplementationSection are cast to; its Uses, TypeSections and member implementations) is
+// 009's b.DeclarationSection:
+global using MarkerListHolder = b.DeclarationSection;
