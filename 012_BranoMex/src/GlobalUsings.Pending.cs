@@ -82,3 +82,8 @@ global using ArgumentListNode = b.ArgumentList;
 // and ImplementationSection are cast to; its Uses, TypeSections and member implementations) is
 // 009's b.DeclarationSection:
 global using MarkerListHolder = b.DeclarationSection;
+// A binary expression (BinaryNode: Left, Right; go-to reads both sides of "a.b") is 009's
+// b.BinaryExpression, and a string literal (StringLiteralNode; extract-constant takes it) b.StringNode
+// (009: BufferUtil also reads HasLeft/HasRight and the literal's GetValue()):
+global using BinaryNode = b.BinaryExpression;
+global using StringLiteralNode = b.StringNode;
