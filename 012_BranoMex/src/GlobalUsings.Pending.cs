@@ -87,3 +87,7 @@ global using MarkerListHolder = b.DeclarationSection;
 // (009: BufferUtil also reads HasLeft/HasRight and the literal's GetValue()):
 global using BinaryNode = b.BinaryExpression;
 global using StringLiteralNode = b.StringNode;
+// One declaration of a var section (VariableDeclarationNode: its section is its Parent; BufferUtil
+// removes names from it) is 009's b.LocalDeclaration (009: VariableSection.DeclarationCount is its
+// Declarations.Count):
+global using VariableDeclarationNode = b.LocalDeclaration;
