@@ -91,3 +91,6 @@ global using StringLiteralNode = b.StringNode;
 // removes names from it) is 009's b.LocalDeclaration (009: VariableSection.DeclarationCount is its
 // Declarations.Count):
 global using VariableDeclarationNode = b.LocalDeclaration;
+// The node a method tip starts from (MethodTipSession.ShowMethodTip's Node: a parsed file or the
+// resolver's result) is 009's b.SyntaxNode:
+global using Node = b.SyntaxNode;
