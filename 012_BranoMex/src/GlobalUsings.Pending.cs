@@ -94,3 +94,6 @@ global using VariableDeclarationNode = b.LocalDeclaration;
 // The node a method tip starts from (MethodTipSession.ShowMethodTip's Node: a parsed file or the
 // resolver's result) is 009's b.SyntaxNode:
 global using Node = b.SyntaxNode;
+// The DTE code model's element classes, which the other code model files name without a using:
+global using DteCodeModel;
+global using BranoMex.Prirara.VisualStudio.CodeModel;

@@ -24,7 +24,7 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   public CodeEventElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
-  public CodeEventElement(ICodeModelBase codeModel, object element, SemanticModel.CodeModelElementKind kind) : base(codeModel, element, kind) {
+  public CodeEventElement(ICodeModelBase codeModel, object element, IMemberElement kind) : base(codeModel, element, kind) {
   }
 
   public override bool IsExternal => ((ڄ.MemberDefinition)eventMember).DeclaringType.IsExternal;

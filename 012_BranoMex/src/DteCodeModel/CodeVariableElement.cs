@@ -22,7 +22,7 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public CodeVariableElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
-  public CodeVariableElement(ICodeModelBase codeModel, object element, SemanticModel.CodeModelElementKind kind) : base(codeModel, element, kind) {
+  public CodeVariableElement(ICodeModelBase codeModel, object element, IMemberElement kind) : base(codeModel, element, kind) {
   }
 
   public override EnvDTE.vsCMElement Kind => EnvDTE.vsCMElement.vsCMElementVariable;

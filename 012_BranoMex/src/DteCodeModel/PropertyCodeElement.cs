@@ -10,8 +10,8 @@ namespace DteCodeModel;
 /// </summary>
 internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.CodeProperty, EnvDTE80.CodeProperty2 {
   private ParameterCollection2 parameterCollection;
-  private SemanticModel.IProperty self;
-  protected override void Initialize() => self = (SemanticModel.IProperty)MemberInfo.Member;
+  private ڄ.IProperty self;
+  protected override void Initialize() => self = (ڄ.IProperty)MemberInfo.Member;
   public EnvDTE.CodeAttribute AddAttribute(string name, string value, object position) {
     return default;
   }
@@ -28,7 +28,7 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public CodePropertyElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
-  public CodePropertyElement(ICodeModelBase codeModel, object element, SemanticModel.CodeModelElementKind kind) : base(codeModel, element, kind) {
+  public CodePropertyElement(ICodeModelBase codeModel, object element, IMemberElement kind) : base(codeModel, element, kind) {
   }
 
   public override bool IsExternal => ((ڄ.MemberDefinition)self).DeclaringType.IsExternal;
@@ -95,8 +95,8 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
 /// each parameter maps to one element.
 /// </summary>
 public class ParameterCollection2 : CodeElements {
-  private SemanticModel.IProperty property;
-  public ParameterCollection2(ICodeModelBase codeModel, object parent, SemanticModel.IProperty property) : base(codeModel, parent) => this.property = property;
+  private ڄ.IProperty property;
+  public ParameterCollection2(ICodeModelBase codeModel, object parent, ڄ.IProperty property) : base(codeModel, parent) => this.property = property;
   protected override EnvDTE.CodeElement GetItem(int index) {
     EnvDTE.CodeElement result;
     ڄ.ParameterSymbol parameter = ((ڄ.IParameterizedMember)this.property).GetParameter(index);
