@@ -1,8 +1,15 @@
 namespace ڄ
 {
-    // The names 012's code model elements read a member by (IOwnedElement.Owner, IBlockElement.ReturnType).
+    // The names 012's code model elements read a member by (IOwnedElement.Owner, INamedElement.ShortName,
+    // IBlockElement.ReturnType).
     public abstract partial class MemberDefinition
     {
+        /// <summary>The member's name (Name), as the code model's method element shows it.</summary>
+        public string ShortName
+        {
+            get { return Name; }
+        }
+
         /// <summary>The type that declares the member (DeclaringType).</summary>
         public TypeReference Owner
         {
