@@ -10,7 +10,7 @@ using BuildNotifier;
 
 namespace BranoMex.Prirara.VisualStudio.Language
 {
-  public abstract class TaskProviderBase : IVsTaskProvider2, IVsTaskProvider3
+  public abstract partial class TaskProviderBase : IVsTaskProvider2, IVsTaskProvider3
   {
     /// <summary>
     /// This registry is shared by every provider in the process. Entries are added by the
