@@ -81,3 +81,8 @@ global using AccessibilityKind = ڄ.TypeFindMethodsMask;
 // The input dialog the view filter asks a new class name with (InputBox.Show) is
 // BuildNotifier.GenericInputForm:
 global using InputBox = BuildNotifier.GenericInputForm;
+// The code model's parameter collection reads its method's parameters through the model: a member
+// with parameters (IParametersProvider) is ڄ.IParameterizedMember, a parameter (Parameter, what a
+// parameter element wraps) ڄ.ParameterSymbol:
+global using IParametersProvider = ڄ.IParameterizedMember;
+global using Parameter = ڄ.ParameterSymbol;
