@@ -4,7 +4,7 @@ namespace BuildNotifier {
 	/// <summary>
 	/// The names IDesignModel gives DocumentHolder's members (the editing code reads them so):
 	/// Title is the file name, LineCount the line count, GetLineText a line's text; Insert,
-	/// InsertText and ReplaceText replace a range's text (findText), DeleteText deletes it (Add),
+	/// InsertText, ReplaceText and Replace replace a range's text (findText), DeleteText deletes it (Add),
 	/// IndentTo pads (PadToColumn), IsReady is IsInCodeWindow, ࢍ the text buffer (Buffer),
 	/// TextBuffer the file name, and Item, ali, ParsedDocument and Editor the code document
 	/// (ProjectDocuments). A document holder tokenizes with no
@@ -48,6 +48,10 @@ namespace BuildNotifier {
 
 		public void ReplaceText( string text, TextPosition position ) {
 			findText( text, position );
+		}
+
+		public void Replace( string text, TextRange range ) {
+			findText( text, range );
 		}
 
 		public void DeleteText( TextRange range ) {
