@@ -23,7 +23,8 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 	}
 
 	/// <summary>
-	/// A file node (SingleFileGenerator.SetNodeInterface).
+	/// A file node (SingleFileGenerator.SetNodeInterface). Refresh brings the node up to date with
+	/// the edited buffer (the code window manager calls it when the buffer has changes).
 	/// </summary>
 	[ComVisible(true)]
 	public interface IPriraraFileNode
@@ -32,6 +33,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 		string DesignerSubType { get; set; }
 		string DesignableClassName { get; set; }
 		void RunGenerator();
+		void Refresh();
 	}
 
 	/// <summary>
