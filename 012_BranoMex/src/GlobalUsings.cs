@@ -11,6 +11,7 @@ global using BranoMex.Prirara.VisualStudio.Utilities;
 global using BranoMex.Prirara.VisualStudio.Properties;
 global using SyntaxTree;
 global using Design;
+global using BranoMex.Prirara.Everwood;
 // The type the code model's elements wrap (TypeBaseClass's symbol, a namespace's or container's
 // item, a type reference's declaration) and the editor's MetaType (ParentType, Interfaces,
 // HasVar(access, name), what the resolver's FindType returns) is the compiler's type:
