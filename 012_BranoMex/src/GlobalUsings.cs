@@ -14,11 +14,13 @@ global using Design;
 global using BranoMex.Prirara.Everwood;
 // The type the code model's elements wrap (TypeBaseClass's symbol, a namespace's or container's
 // item, a type reference's declaration) and the editor's MetaType (ParentType, Interfaces,
-// HasVar(access, name), what the resolver's FindType returns) is the compiler's type:
+// HasVar(access, name), what the resolver's FindType returns; the document holder's TypeReference)
+// is the compiler's type:
 global using TypeSymbol = ڄ.TypeReference;
 global using INamespaceOrPseudoNamespace = ڄ.TypeReference;
 global using ITypeDeclaration = ڄ.TypeReference;
 global using MetaType = ڄ.TypeReference;
+global using TypeReference = ڄ.TypeReference;
 // A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
 // GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a
 // b.MessageCode, which the editor code names NodeKind:
