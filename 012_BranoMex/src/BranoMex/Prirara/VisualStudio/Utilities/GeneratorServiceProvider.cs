@@ -5,7 +5,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace BranoMex.Prirara.VisualStudio.Utilities
 {
-  public class GeneratorServiceProvider2005 : App.Levels.GeneratorServiceProvider, IVsBrowseObject
+  public partial class GeneratorServiceProvider2005 : App.Levels.GeneratorServiceProvider, IVsBrowseObject
   {
     #region IVsBrowseObject Members
 
