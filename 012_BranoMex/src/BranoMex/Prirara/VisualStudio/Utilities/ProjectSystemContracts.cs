@@ -30,7 +30,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 	public interface IPriraraFileNode
 	{
 		IVsHierarchy FileHierarchy { get; }
-		string DesignerSubType { get; set; }
+		BranoMex.Prirara.Project.FileSubType DesignerSubType { get; set; }
 		string DesignableClassName { get; set; }
 		void RunGenerator();
 		void Refresh();
