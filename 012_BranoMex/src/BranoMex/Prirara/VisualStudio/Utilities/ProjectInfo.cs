@@ -619,7 +619,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
       {
         var oInfo = mDesignTimeDelegates[aMoniker];
         if (oInfo == null)
-        	throw new Exception(String.Format(Properties.Resources.strInvalid_output_moniker_0, aMoniker));
+        	throw new Exception(String.Format(BranoMex.Prirara.VisualStudio.Properties.Resources.strInvalid_output_moniker_0, aMoniker));
         // The assembly name is the delegate's unique name plus the moniker's file name, for
         // example "Proj" and "Form1.pas" give "Proj.Form1.pas". The same string becomes the
         // codebase "Proj.Form1.pas.dll".
@@ -655,7 +655,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         lXProj.AddConfiguration().Name = "BDTO";
         lXProj.SetActiveConfiguration("BDTO");
 
-        IPriraraProjectFile lPiF = lXProj.AddNewFile();
+        IPriraraProjectFile lPiF = lXProj.AddFile();
         lPiF.Filename = aMoniker;
         lPiF.BuildAction = BuildAction.Compile;
         // Other generator outputs that are still in use are compiled alongside, so types they
@@ -663,7 +663,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         foreach (var lOtherDelegate in mDesignTimeDelegates.Values)
           if (lOtherDelegate != oInfo && lOtherDelegate.mUsed)
           {
-            lPiF = lXProj.AddNewFile();
+            lPiF = lXProj.AddFile();
             lPiF.Filename = lOtherDelegate.mFilePath;
             lPiF.BuildAction = BuildAction.Compile;
           }
