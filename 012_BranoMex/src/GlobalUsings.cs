@@ -89,3 +89,5 @@ global using InputBox = BuildNotifier.GenericInputForm;
 // parameter element wraps) ڄ.ParameterSymbol:
 global using IParametersProvider = ڄ.IParameterizedMember;
 global using Parameter = ڄ.ParameterSymbol;
+// ProjectInfo's name for the editor's name helpers:
+global using NameUtils = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;

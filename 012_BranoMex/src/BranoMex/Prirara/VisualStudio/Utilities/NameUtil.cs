@@ -12,6 +12,12 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
       return global::Utilities.TextHelper.Normalize(name);
     }
 
+    /// <summary>ProjectInfo's name for Normalize (NameUtils.NormalizeName).</summary>
+    public static string NormalizeName(string name)
+    {
+      return Normalize(name);
+    }
+
     public static string DisplayName(ڄ.TypeReference type)
     {
       return ڄ.Helpers.GetDisplayTypeName(type);
