@@ -53,6 +53,19 @@ public partial class CodeModelImpl {
         return Find<T>(key);
     }
 
+    /// <summary>
+    /// The code models of other files of the project, by normalized path (the constructor makes
+    /// the map; the file and project code models fill it as FindElement builds them and name it
+    /// mExtraCodeModels).
+    /// </summary>
+    protected Dictionary<string, FileCodeModelImpl> FileModels;
+
+    protected Dictionary<string, FileCodeModelImpl> mExtraCodeModels {
+        get {
+            return FileModels;
+        }
+    }
+
     /// <summary>The file and project code models' name for NotImplemented.</summary>
     internal void NotSupportedError(string feature) {
         NotImplemented(feature);

@@ -89,5 +89,6 @@ global using InputBox = BuildNotifier.GenericInputForm;
 // parameter element wraps) ڄ.ParameterSymbol:
 global using IParametersProvider = ڄ.IParameterizedMember;
 global using Parameter = ڄ.ParameterSymbol;
-// ProjectInfo's name for the editor's name helpers:
+// ProjectInfo's and the code models' names for the editor's name helpers:
 global using NameUtils = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;
+global using Names = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;

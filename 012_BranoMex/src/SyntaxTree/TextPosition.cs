@@ -3,7 +3,8 @@ namespace SyntaxTree
 	/// <summary>
 	/// A line and column in a text buffer, zero-based as the editor counts them. The files name
 	/// the two numbers several ways: x and y are the fields (the caret position is read into them
-	/// by reference); Line/Column (LinePos, lnCharIndex), line/column and ݖ/ݓ are the same two numbers.
+	/// by reference); Line/Column (LinePos, lnCharIndex), line/column and ݖ/ݓ are the same two
+	/// numbers. Positions compare by line, then column.
 	/// </summary>
 	public struct TextPosition
 	{
@@ -24,5 +25,45 @@ namespace SyntaxTree
 		public int ݓ { get { return y; } set { y = value; } }
 		public int LinePos { get { return y; } set { y = value; } }
 		public int lnCharIndex { get { return y; } set { y = value; } }
+
+		public static bool operator ==(TextPosition left, TextPosition right)
+		{
+			return left.x == right.x && left.y == right.y;
+		}
+
+		public static bool operator !=(TextPosition left, TextPosition right)
+		{
+			return !(left == right);
+		}
+
+		public static bool operator <(TextPosition left, TextPosition right)
+		{
+			return left.x < right.x || (left.x == right.x && left.y < right.y);
+		}
+
+		public static bool operator >(TextPosition left, TextPosition right)
+		{
+			return right < left;
+		}
+
+		public static bool operator <=(TextPosition left, TextPosition right)
+		{
+			return !(right < left);
+		}
+
+		public static bool operator >=(TextPosition left, TextPosition right)
+		{
+			return !(left < right);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is TextPosition && this == (TextPosition)obj;
+		}
+
+		public override int GetHashCode()
+		{
+			return (x << 16) ^ y;
+		}
 	}
 }
