@@ -26,3 +26,22 @@ namespace ڄ
         }
     }
 }
+
+namespace ڄ
+{
+    // The names 012's code model reads a type's member entry by.
+    public partial struct MemberEntry
+    {
+        /// <summary>Whether the member belongs to instances (not IsStatic).</summary>
+        public bool IsInstance
+        {
+            get { return !IsStatic; }
+        }
+
+        /// <summary>The member the entry stands for (Target).</summary>
+        public object OriginalItem
+        {
+            get { return Target; }
+        }
+    }
+}
