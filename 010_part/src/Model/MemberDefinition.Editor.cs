@@ -25,6 +25,15 @@ namespace ڄ
             get { return Result; }
         }
     }
+
+    public partial class ParameterSymbol
+    {
+        /// <summary>The parameter's type (Type), as 012's editor writes parameter lists from it.</summary>
+        public TypeReference DataType
+        {
+            get { return Type; }
+        }
+    }
 }
 
 namespace ڄ
