@@ -29,7 +29,7 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
   private ڄ.MethodSymbol FindInvokeMethod() {
     ڄ.MethodSymbol result;
     ڄ.MethodList temp = new ڄ.MethodList();
-    this.Symbol.GetMethods(SemanticModel.MemberKind.Invoke, "INVOKE", temp);
+    this.Symbol.GetMethods(ڄ.TypeFindMethodsMask.Instances, "INVOKE", temp);
     result = temp.GetAt(0);
     return result;
   }
