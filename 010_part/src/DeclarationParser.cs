@@ -1,7 +1,6 @@
 using ڄ;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 using ConstantNode = CodeModel.ConstantInitializer;
-using AttributeSpec = CodeModel.SymbolDefinition;
 using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 using ᅂ;
 using BranoMex.Prirara.Compiler.Properties;

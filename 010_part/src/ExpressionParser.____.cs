@@ -3,7 +3,6 @@ using TokenKind = Tokens.TokenKind;
 using Core;
 using ڄ;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
-using AttributeSpec = CodeModel.SymbolDefinition;
 using ᅂ;
 using Metadata;
 using CodeModel;
