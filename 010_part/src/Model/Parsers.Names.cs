@@ -153,6 +153,9 @@ namespace CodeModel
     {
         /// <summary>The statement's place in the source (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
+
+        /// <summary>The comments that precede the statement (the engine's TakeComments).</summary>
+        public System.Collections.Generic.List<string> Comments { get; set; }
     }
 
     public partial class ArgumentItem

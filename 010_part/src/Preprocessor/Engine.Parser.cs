@@ -209,6 +209,22 @@ namespace ڄ
                 MarkStart(((CodeModel.ElementBase2)node).Position);
         }
     
+        private readonly System.Collections.Generic.List<string> comments = new System.Collections.Generic.List<string>();
+
+        /// <summary>
+        /// Comments are read as tokens and kept (in source order) until a parser takes them for the
+        /// statement they precede; off by default, so the parsers see no comments.
+        /// </summary>
+        public bool KeepComments { get { return scanner.ReturnComments; } set { scanner.ReturnComments = value; } }
+
+        /// <summary>The comments read since the last call (empty unless KeepComments is on).</summary>
+        public System.Collections.Generic.List<string> TakeComments()
+        {
+            System.Collections.Generic.List<string> taken = new System.Collections.Generic.List<string>(comments);
+            comments.Clear();
+            return taken;
+        }
+
         // The names _/ExpressionParser.cs reads the engine under (scope.ݩ.ӱ.X).
         public TokenKind ڌ { get { return Token; } }
         public TokenKind jnt { get { return KeywordToken; } }

@@ -115,6 +115,12 @@ namespace ڄ
                     }
                     return;
                 }
+                else if (scanner.Token == TokenKind.Comment || scanner.Token == TokenKind.DocComment)
+                {
+                    // Only there while KeepComments is on: kept for the next statement (TakeComments).
+                    if (Active)
+                        comments.Add(scanner.TokenText);
+                }
                 else if (Active)
                     return;
                 scanner.Next();
