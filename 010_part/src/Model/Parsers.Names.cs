@@ -94,6 +94,26 @@ namespace ڄ
         public int Arity { get { return Value; } }
     }
 
+    public partial class GenericInstance
+    {
+        /// <summary>The generic type instantiated (GenericType).</summary>
+        public TypeReference GenericDefinition { get { return GenericType; } }
+        public TypeReference TargetType { get { return GenericType; } }
+    }
+
+    public partial class ConditionalExpression
+    {
+        /// <summary>The value when the condition is false (WhenFalse) and when it is true (WhenTrue).</summary>
+        public ExpressionNode FalseValue { get { return WhenFalse; } set { WhenFalse = value; } }
+        public ExpressionNode TrueValue { get { return WhenTrue; } set { WhenTrue = value; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The target's type (ResolvedType).</summary>
+        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+
     public partial class AssignOpNode
     {
         /// <summary>The pointer an indexed pointer access reads through (Target).</summary>
