@@ -366,7 +366,7 @@ namespace ᅂ
                                 context.Host.ReportError(context.Source, OpCode.Value140, "");
                             }
                         }
-                        else if (expression.ValueKind == ValueKind.TypeRef)
+                        else if (expression.ValueKind == ValueKind.TypeReference)
                         {
                             context.Host.ReportError(context.Source, OpCode.Value212, "");
                         }
@@ -1464,7 +1464,7 @@ namespace ᅂ
                 }
                 // A type reference as the value is accepted only for locking and with. failed
                 // stops a second report and later keeps lowering from running.
-                if (value.ValueKind == ValueKind.TypeRef && keyword != TokenKind.Locking && keyword != TokenKind.With)
+                if (value.ValueKind == ValueKind.TypeReference && keyword != TokenKind.Locking && keyword != TokenKind.With)
                 {
                     if (!failed)
                     {
@@ -1476,7 +1476,7 @@ namespace ᅂ
                 context.Source.Tokenizer.SetStart(item.Position);
                 // Type references are not coerced. With no declared type, CoerceExpression
                 // receives a null type.
-                if (value.ValueKind != ValueKind.TypeRef && !context.Host.CoerceExpression(context, declaredType, ref value))
+                if (value.ValueKind != ValueKind.TypeReference && !context.Host.CoerceExpression(context, declaredType, ref value))
                 {
                     failed = true;
                     context.Host.HasErrors = true;

@@ -220,7 +220,7 @@ namespace Prirara.Parsing {
             // A trailing Select whose lambda only returns its own single range variable unchanged
             // is an identity projection, so it is dropped and the source expression is returned
             // instead. For example, "from c in list select c" reduces to just "list".
-            if (state.Result.ValueKind == ValueKind.Identifier && (select = (StringExpression)state.Result).Format == "SELECT" && select.Argument != null && select.Expression != null && select.Argument.ValueKind == ValueKind.Lambda) {
+            if (state.Result.ValueKind == ValueKind.String && (select = (StringExpression)state.Result).Format == "SELECT" && select.Argument != null && select.Expression != null && select.Argument.ValueKind == ValueKind.Lambda) {
                 lambda = (LambdaExpression)select.Argument;
                 // All of these must hold for the drop: exactly one lambda parameter, an
                 // anonymous-type parameter whose origin is a ReferenceTemp, one member, and a
@@ -723,7 +723,7 @@ namespace Prirara.Parsing {
             if (element != null) {
                 // An element that is just the range variable itself adds no element selector. In
                 // that case GroupBy is called with the key lambda only.
-                if (element.ValueKind != ValueKind.Identifier || ((StringExpression)element).Format != state.Key || ((StringExpression)element).Argument != null || ((StringExpression)element).Expression != null) {
+                if (element.ValueKind != ValueKind.String || ((StringExpression)element).Format != state.Key || ((StringExpression)element).Argument != null || ((StringExpression)element).Expression != null) {
                     parameter = new TypeSymbol(false, true, true);
                     parameter.Position.CopyFrom(keySelector.Position);
                     parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
