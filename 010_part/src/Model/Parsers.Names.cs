@@ -34,9 +34,11 @@ namespace ڄ
 
         /// <summary>The method a nested method is declared in (Parent).</summary>
         public MethodDefinition ParentMethod { get { return Parent; } set { Parent = value; } }
+        public MethodDefinition Outer { get { return Parent; } }
 
         /// <summary>The method's local variables (Locals).</summary>
         public ItemList LocalVariables { get { return Locals; } }
+        public ItemList Variables { get { return Locals; } }
 
         /// <summary>The method's place in the source (Position).</summary>
         public SourcePosition Span { get { return Position; } }
@@ -202,6 +204,9 @@ namespace CodeModel
 
         /// <summary>The variable is read somewhere (IsReferenced).</summary>
         public bool IsUsed { get { return IsReferenced; } set { IsReferenced = value; } }
+
+        /// <summary>The symbol's key (ResolvedFileName: the resolved upper-case name).</summary>
+        public string NameKey { get { return ResolvedFileName; } }
 
         /// <summary>Marks the variable read (IsReferenced).</summary>
         public void MarkUsed() { IsReferenced = true; }

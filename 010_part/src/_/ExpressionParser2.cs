@@ -1851,8 +1851,8 @@ namespace ᅂ
                 eachLoop.Position.CopyStartFrom(start);
                 eachLoop.Body = variable;
                 eachLoop.Comments = context.Source.Tokenizer.TakeComments();
-                CastParser.LabelInfo label;
-                eachLoop.Guard = CastParser.ParseFromClause(context, out label);
+                CastParser.QueryState label;
+                eachLoop.Guard = CastParser.ParseQuery(context, out label);
                 if (eachLoop.Guard == null)
                 {
                     return null;

@@ -36,7 +36,7 @@ namespace Prirara.Parsing {
             context.Parser.DeferResolve = deferResolve;
             // If resolution fails the whole query yields null, even though the syntax tree was
             // built.
-            if (!context.Parser.DeferResolve && result != null && !Resolver.ResolveValueRef(context.Host, context, ref result)) {
+            if (!context.Parser.DeferResolve && result != null && !ValueResolver.ResolveValueRef(context.Host, context, ref result)) {
                 return null;
             }
             return result;
@@ -846,6 +846,8 @@ namespace Prirara.Parsing {
         /// </summary>
         internal class QueryState {
             public string Key;
+            // The range variable's key as ExpressionParser2 registers it (for each x in ...).
+            public string DisplayName { get { return Key; } }
             public string Name;
             public ExpressionNode Result;
             public bool IsTransparent;
