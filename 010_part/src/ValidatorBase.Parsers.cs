@@ -17,6 +17,11 @@ public abstract partial class ValidatorBase
 		return this.AddDiagnostic(location, code, text);
 	}
 
+	/// <summary>Reports an error at a place (AddDiagnostic; CastParser's and AttributeApplier's name).</summary>
+	public ErrorMessage Error(SourceLocation location, OpCode code, string text) {
+		return this.AddDiagnostic(location, code, text);
+	}
+
 	/// <summary>Reports an error at a place (AddDiagnostic).</summary>
 	public ErrorMessage ReportCodedError(SourceLocation location, OpCode code, string text) {
 		return this.AddDiagnostic(location, code, text);
