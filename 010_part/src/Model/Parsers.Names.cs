@@ -110,6 +110,12 @@ namespace ڄ
         public ExpressionNode TrueValue { get { return WhenTrue; } set { WhenTrue = value; } }
     }
 
+    public partial class TypeOfExpression
+    {
+        /// <summary>The type argument given in unquote&lt;T&gt;(...) (Type).</summary>
+        public TypeReference TypeArgument { get { return Type; } set { Type = value; } }
+    }
+
     public partial class AssignmentTarget
     {
         /// <summary>The target's type (ResolvedType).</summary>
@@ -175,6 +181,9 @@ namespace CodeModel
     {
         /// <summary>The statement's place in the source (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
+
+        /// <summary>The statement's start (the start of Position).</summary>
+        public ڄ.SourcePosition StartPosition { get { return Position; } set { Position.CopyStartFrom(value); } }
 
         /// <summary>The comments that precede the statement (the engine's TakeComments).</summary>
         public System.Collections.Generic.List<string> Comments { get; set; }

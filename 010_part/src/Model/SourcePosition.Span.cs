@@ -53,6 +53,9 @@ namespace ڄ
             CopyStartFrom(place);
         }
 
+        /// <summary>Widens the place to end where location ends (AssignEnd).</summary>
+        public void ExtendTo(SourceLocation location) { AssignEnd(location); }
+
         /// <summary>Takes the end of a node's, type's or member's place.</summary>
         public void AssignEnd(SourceLocation location)
         {
