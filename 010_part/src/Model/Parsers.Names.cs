@@ -16,6 +16,11 @@ namespace ڄ
 
         /// <summary>Declared in a unit's interface section.</summary>
         public bool InInterfaceSection { get; set; }
+
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+
+        /// <summary>The type's attribute list (CustomAttributes).</summary>
+        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
     }
 
     public abstract partial class MemberDefinition
@@ -61,11 +66,6 @@ namespace ڄ
         public SourcePosition EndLocation { get { return endLocation; } }
     }
 
-    public partial class ClassSymbol
-    {
-        /// <summary>The type's attribute list (CustomAttributes).</summary>
-        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
-    }
 
     public partial class CallNode
     {
@@ -136,8 +136,6 @@ namespace ڄ
 
     public partial class ClassSymbol
     {
-        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
-
         /// <summary>Declared partial: its parts may stand in several units.</summary>
         public bool IsPartial { get; set; }
 
@@ -253,4 +251,14 @@ public sealed partial class ItemList
 {
     /// <summary>A signature's result type (ResultType).</summary>
     public ڄ.TypeReference ReturnType { get { return ResultType; } set { ResultType = value; } }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    public partial class ForwardTypeSymbol
+    {
+        /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>
+        public ڄ.TypeReference OuterType { get { return Parent; } set { Parent = value; } }
+        public ڄ.ResolutionContext Container { get { return Compiler; } set { Compiler = value; } }
+    }
 }

@@ -2,7 +2,7 @@ namespace BranoMex.Prirara.Compiler {
 	using System.Windows.Forms;
 	using ڄ;
 
-	public class ForwardTypeSymbol : TypeReference {
+	public partial class ForwardTypeSymbol : TypeReference {
 		private IStatementElement __Target;
 		private TypeReference __Parent;
 		private bool __IsMarked;
