@@ -7,7 +7,7 @@ using ڄ;
 /// Parameter list of a signature. Items keep insertion order, and that order is what Matches
 /// compares.
 /// </summary>
-public sealed class ItemList : INamedEntity, IItemContainer, ISignature
+public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
 {
     private object tag;
     private List<SymbolDefinition> items;

@@ -96,3 +96,34 @@ namespace BranoMex.Prirara.Compiler
         public TypeReference ElementType { get { return DeclaredType; } set { DeclaredType = value; } }
     }
 }
+
+// ItemList and SymbolDefinition (global namespace / CodeModel): FutureBridgeBuilder's names.
+public sealed partial class ItemList
+{
+    /// <summary>FutureBridgeBuilder's name for AddItem(name, upperName, type, mode): a new local or parameter.</summary>
+    public CodeModel.SymbolDefinition Declare(string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode mode)
+    {
+        return AddItem(name, upperName, type, mode);
+    }
+
+    /// <summary>Adds a local made by the caller (a new item of the list with its names, type and mode).</summary>
+    public CodeModel.SymbolDefinition Add(CodeModel.SymbolDefinition item)
+    {
+        return AddItem(item.Name, item.ResolvedFileName, item.Type, item.Mode);
+    }
+}
+
+namespace CodeModel
+{
+    using ڄ;
+
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>A positional symbol of the given names and type, not yet in a list (ItemList.Add takes it).</summary>
+        public SymbolDefinition(string name, string upperName, TypeReference type) : this((IAccessibleMember)null)
+        {
+            Initialize(name, upperName);
+            Type = type;
+        }
+    }
+}
