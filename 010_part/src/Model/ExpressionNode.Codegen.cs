@@ -121,3 +121,23 @@ namespace ڄ
         public ParameterSymbol ReturnParameter { get { return Result; } }
     }
 }
+
+namespace ڄ
+{
+    /// <summary>
+    /// A wrapped receiver (x?.) as the code generator emits it (MainCode's Begin/EndConditionalAssignment):
+    /// the receiver it wraps, the enclosing wrapped receiver of a chain a?.b?.c, and the labels and
+    /// temporaries the emitter keeps on it while the chain is emitted.
+    /// </summary>
+    public partial class AssignmentTarget
+    {
+        /// <summary>The wrapped receiver (the same as Expression).</summary>
+        public ExpressionNode Source { get { return Expression; } set { Expression = value; } }
+
+        /// <summary>The outer wrapped receiver of a chain; its emitting state is shared.</summary>
+        public AssignmentTarget Previous { get; set; }
+
+        /// <summary>The emitter's state for this receiver (CodeGenerator.ConversionInfo); null until emitted.</summary>
+        public object Data { get; set; }
+    }
+}
