@@ -141,3 +141,18 @@ namespace ڄ
         public object Data { get; set; }
     }
 }
+
+namespace ڄ
+{
+    public partial class ByRefArgument
+    {
+        /// <summary>
+        /// The temporary (a local read node) the code generator passes in place of the argument when
+        /// it cannot be passed by reference in place; its value is written back after the call.
+        /// </summary>
+        public ExpressionNode TempHandle { get; set; }
+
+        /// <summary>The argument passed by reference (the same as Inner).</summary>
+        public ExpressionNode Value { get { return Inner; } set { Inner = value; } }
+    }
+}

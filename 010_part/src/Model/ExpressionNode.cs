@@ -432,7 +432,7 @@ namespace ڄ
         public int LocalIndex { get; set; }
     }
 
-    public class ByRefArgument : ExpressionNode
+    public partial class ByRefArgument : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.OutArgument; } }
         public ExpressionNode Inner { get; set; }
