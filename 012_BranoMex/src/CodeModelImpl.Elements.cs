@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The element cache of the model under the names the element classes use: Elements and Members
-/// are ElementCache; Find and FindElement return the element cached for a key when it is of the
-/// asked type, else null.
+/// The element cache of the model under the names the element classes use: Elements, Members,
+/// CachedElements and ElementMap are ElementCache; Find, FindElement, GetCached, GetElement and
+/// LookupElement return the element cached for a key when it is of the asked type, else null.
 /// </summary>
 public partial class CodeModelImpl {
     internal Dictionary<object, CodeObject> Elements {
@@ -27,6 +27,49 @@ public partial class CodeModelImpl {
 
     internal T FindElement<T>(object key) where T : class {
         return Find<T>(key);
+    }
+
+    internal Dictionary<object, CodeObject> CachedElements {
+        get {
+            return elementCache;
+        }
+    }
+
+    internal Dictionary<object, CodeObject> ElementMap {
+        get {
+            return elementCache;
+        }
+    }
+
+    internal T GetCached<T>(object key) where T : class {
+        return Find<T>(key);
+    }
+
+    internal T GetElement<T>(object key) where T : class {
+        return Find<T>(key);
+    }
+
+    internal T LookupElement<T>(object key) where T : class {
+        return Find<T>(key);
+    }
+
+    /// <summary>The file and project code models' name for NotImplemented.</summary>
+    internal void NotSupportedError(string feature) {
+        NotImplemented(feature);
+    }
+}
+
+/// <summary>
+/// The element classes' names for NotImplemented (a write or lookup the code model does not
+/// support): external and NotSupported.
+/// </summary>
+public partial class CodeObject {
+    internal void external(string feature) {
+        NotImplemented(feature);
+    }
+
+    internal void NotSupported(string feature) {
+        NotImplemented(feature);
     }
 }
 
