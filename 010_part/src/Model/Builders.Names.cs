@@ -16,12 +16,6 @@ namespace ڄ
         public MethodSymbol At(int index) { return GetItem(index); }
     }
 
-    public partial class CallNode
-    {
-        /// <summary>How the method is called (the same as Kind).</summary>
-        public CallKind CallKind { get { return Kind; } set { Kind = value; } }
-    }
-
     public partial class MethodSymbol
     {
         /// <summary>The method's result (the same as Result).</summary>
