@@ -87,6 +87,9 @@ namespace Prirara.Compiler
     {
         /// <summary>The next part of the chain (Next).</summary>
         public ڄ.ExpressionNode ڍ { get { return Next; } set { Next = value; } }
+
+        /// <summary>The next part of the chain (Next: ExpressionParser.____'s name).</summary>
+        public ڄ.ExpressionNode NextLink { get { return Next; } set { Next = value; } }
     }
 }
 
@@ -102,6 +105,17 @@ namespace ڄ
 
         /// <summary>The value as a Boolean (AsBoolean).</summary>
         public bool ڏ { get { return AsBoolean; } set { AsBoolean = value; } }
+
+        // The literal parsers' setters (ParseStringLiteral, ParseIntegerLiteral, ParseDoubleLiteral).
+        public char ڑ { get { return AsChar; } set { AsChar = value; } }
+        public int ڔ { get { return AsInt32; } set { AsInt32 = value; } }
+        public uint ښ { get { return AsUInt32; } set { AsUInt32 = value; } }
+        public ulong ڛ { get { return AsUInt64; } set { AsUInt64 = value; } }
+        public long ڕ { get { return AsInt64; } set { AsInt64 = value; } }
+        public double ڒ { get { return AsDouble; } set { AsDouble = value; } }
+
+        /// <summary>The constant's type (DeclaredType).</summary>
+        public TypeReference ԛ { get { return DeclaredType; } set { DeclaredType = value; } }
     }
 
     public abstract partial class TypeReference
@@ -118,6 +132,9 @@ namespace ڄ
         /// <summary>The method's name (Name) and its key (UpperName).</summary>
         public string ጘ { get { return Name; } }
         public string irj { get { return UpperName; } }
+
+        /// <summary>The number of parameters (ParameterCount).</summary>
+        public int ᇠ { get { return ParameterCount; } }
     }
 
     public partial class MethodDefinition
@@ -129,11 +146,55 @@ namespace ڄ
         public ItemList iri { get { return Parameters; } }
     }
 
+    public partial class ParameterSymbol
+    {
+        /// <summary>How the parameter is passed (Modifier).</summary>
+        public ParameterMode ᇣ { get { return Modifier; } set { Modifier = value; } }
+    }
 
     public partial class ArgumentList
     {
         /// <summary>The number of arguments (Count).</summary>
         public int ا { get { return Count; } }
+    }
+
+    public sealed partial class Helpers
+    {
+        /// <summary>A string literal's text without its quotes (Unquote).</summary>
+        public static string ڟ(string value) { return Unquote(value); }
+
+        /// <summary>A #n character literal's character (ParseCharLiteral).</summary>
+        public static char ڠ(string value) { return ParseCharLiteral(value); }
+
+        /// <summary>An integer literal's value (ParseIntegerLiteral).</summary>
+        public static long ڢ(string value, out bool exceedsInt32) { return ParseIntegerLiteral(value, out exceedsInt32); }
+    }
+
+    public partial class ArrayAccessNode
+    {
+        /// <summary>The array type created (Type) and the lengths given (Dimensions).</summary>
+        public TypeReference ৼ { get { return Type; } set { Type = value; } }
+        public ArgumentList ሄ { get { return Dimensions; } }
+    }
+
+    public partial class MethodList
+    {
+        /// <summary>The method at index (Get) and its removal (RemoveAt).</summary>
+        public MethodSymbol ᇑ(int index) { return Get(index); }
+        public void ᓬ(int index) { RemoveAt(index); }
+    }
+
+    public partial class GenericInstance
+    {
+        /// <summary>The generic type (GenericType) and its arguments (TypeArguments).</summary>
+        public TypeReference ᇳ { get { return GenericType; } }
+        public System.Collections.Generic.List<TypeReference> ᔍ { get { return TypeArguments; } }
+    }
+
+    public partial class NamedArgumentList
+    {
+        /// <summary>_/ExpressionParser.cs's name for Add().</summary>
+        public NamedArgument ݯ() { return Add(); }
     }
 }
 

@@ -7,8 +7,9 @@ namespace ᅂ
 
     /// <summary>
     /// Parses the member declarations of a type or of a unit (whose members go to the unit's
-    /// global class). Of its parts the first commit calls, the var section (ParseFields) is
-    /// written here.
+    /// global class): a type's body, fields, const sections, routine declarations and their
+    /// directives, properties, a where clause, a "deprecated" hint. Events (ParseEvent, whose
+    /// add/remove/raise clauses go into syntax nodes MemberBuilder reads) are not written.
     /// </summary>
     internal static class MemberParser
     {
@@ -421,13 +422,11 @@ namespace ᅂ
             ScopeContext signatureContext = context.Derive(owner, (DisplayContext)typeParameters);
             bool hasErrors = false;
             ItemList parameters = new ItemList(null);
+            // ParseParameterList reads the result type and the ";" that ends the signature.
             if (!DeclarationParser.ParseParameterList(signatureContext, ref hasErrors, parameters, signatureKind))
                 return null;
-            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
-            {
-                ParseHelpers.SkipToMemberBoundary(context);
-                return null;
-            }
+            if (hasErrors)
+                context.Host.HasFatalError = true;
             MethodDefinition method = owner.CreateMethod();
             method.Span.CopyFrom(span);
             method.IsStatic = isStatic;
@@ -451,9 +450,17 @@ namespace ᅂ
                 for (int i = 0; i < method.Parameters.Count; i++)
                     method.Parameters[i].Type = DeclarationParser.SubstituteTypeParameters(method, method.Parameters[i].Type);
             }
-            context.Unit.Tokenizer.Next();
-            // The directives, each ended by ";"; the first token that is none of them ends the
-            // declaration and is left for the caller.
+            ParseDirectives(context, method);
+            return method;
+        }
+
+        /// <summary>
+        /// Reads the directives after a routine's signature, each ended by ";": virtual, override,
+        /// abstract, final/sealed, static, reintroduce, empty. The first token that is none of
+        /// them is left for the caller. False after a missing ";" (reported).
+        /// </summary>
+        private static bool ParseDirectives(ScopeContext context, MethodDefinition method)
+        {
             while (true)
             {
                 switch (context.Unit.Tokenizer.Token)
@@ -479,18 +486,247 @@ namespace ᅂ
                     case TokenKind.Empty:
                         break;
                     default:
-                        return method;
+                        return true;
                 }
                 context.Unit.Tokenizer.Next();
                 if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                 {
                     ParseHelpers.SkipToMemberBoundary(context);
-                    return method;
+                    return false;
                 }
                 context.Unit.Tokenizer.Next();
             }
         }
-    
+
+        /// <summary>
+        /// Reads the directives after the signature of a global routine's implementation (the
+        /// declaration parser's call, for a routine of the unit's default class or a new global
+        /// one); a class routine is static.
+        /// </summary>
+        internal static bool ParseMemberModifiers(ScopeContext context, bool isStatic, ClassSymbol declaringClass, MethodDefinition method, bool isNew)
+        {
+            if (isStatic)
+                method.IsStatic = true;
+            return ParseDirectives(context, method);
+        }
+
+        /// <summary>
+        /// Parses a property declaration (the "property" token current): the name, parameters in
+        /// parentheses if any, ": Type", then "read" and "write" clauses — an accessor expression
+        /// each (kept as a ValueNode for MemberBuilder.BuildPropertyAccessor) or nothing (an
+        /// EmptyNode) —, ";", and the directives virtual, override, abstract. The property is added
+        /// to declaringClass, else to the unit's current class. Bracketed index parameters are not
+        /// read here.
+        /// </summary>
+        internal static bool ParseProperty(ScopeContext context, bool isStatic, MemberVisibility visibility, ClassSymbol declaringClass, AttributeList attributes)
+        {
+            ClassSymbol owner = declaringClass ?? context.Unit.CurrentClass;
+            SourcePosition span = new SourcePosition();
+            context.Unit.Tokenizer.MarkStart(span);
+            context.Unit.Tokenizer.Next();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            Prirara.Compiler.PropertyDefinition property = owner.CreateProperty();
+            property.SetName(context.Unit.Tokenizer.TokenText, context.Unit.Tokenizer.TokenUpper);
+            property.Position.Assign(span);
+            property.IsStatic = isStatic;
+            property.Accessibility = ToAccessLevel(visibility);
+            if (attributes != null)
+            {
+                for (int i = 0; i < attributes.Count; i++)
+                    property.AddAttribute(attributes[i]);
+            }
+            context.Unit.Tokenizer.Next();
+            // Kind 1 + 3: a property signature whose type is required; the ";" after it is read
+            // only when no read/write clause follows.
+            bool hasErrors = false;
+            if (!DeclarationParser.ParseParameterList(context, ref hasErrors, property.Parameters, 4))
+                return false;
+            bool accessors = false;
+            while (context.Unit.Tokenizer.Token == TokenKind.Read || context.Unit.Tokenizer.Token == TokenKind.Write)
+            {
+                bool isWrite = context.Unit.Tokenizer.Token == TokenKind.Write;
+                accessors = true;
+                context.Unit.Tokenizer.Next();
+                Prirara.Compiler.ElementBase accessor;
+                if (context.Unit.Tokenizer.Token == TokenKind.Semicolon || context.Unit.Tokenizer.Token == TokenKind.Write)
+                    accessor = new EmptyNode();
+                else
+                {
+                    ExpressionNode value = ExpressionParser.ParseFullExpression(context);
+                    if (value == null)
+                    {
+                        ParseHelpers.SkipToMemberBoundary(context);
+                        return false;
+                    }
+                    ValueNode node = new ValueNode();
+                    node.Value = value;
+                    accessor = node;
+                }
+                if (isWrite)
+                    property.ImplementedScope = accessor;
+                else
+                    property.DeclaringScope = accessor;
+            }
+            if (context.Unit.Tokenizer.Token == TokenKind.Semicolon)
+                context.Unit.Tokenizer.Next();
+            else if (accessors)
+            {
+                context.Host.ReportError(context.Unit, OpCode.SemiColonExpected, "");
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            while (true)
+            {
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.Virtual:
+                        property.IsVirtual = true;
+                        property.Attributes = MethodFlags.Virtual;
+                        break;
+                    case TokenKind.Override:
+                        property.IsOverride = true;
+                        property.Attributes = MethodFlags.Override;
+                        break;
+                    case TokenKind.Abstract:
+                        property.IsAbstract = true;
+                        property.Attributes = MethodFlags.Abstract;
+                        break;
+                    default:
+                        return !hasErrors;
+                }
+                context.Unit.Tokenizer.Next();
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                context.Unit.Tokenizer.Next();
+            }
+        }
+
+        /// <summary>
+        /// Parses the body of a class, record or interface declaration (after its keyword and
+        /// modifiers): the ancestor list in parentheses (the first type of a class or record is its
+        /// ancestor, the rest and all of an interface's are implemented interfaces), then the
+        /// members under visibility sections up to "end": fields (with or without "var"), const
+        /// sections, routines, properties, "class" (static) members and attributes. Events and
+        /// nested type sections are not read here. Returns the type, or null after an error that
+        /// stops the declaration.
+        /// </summary>
+        internal static ClassSymbol ParseType(ScopeContext context, Core.RoutineKind kind, bool isStatic, ClassSymbol type)
+        {
+            if (context.Unit.Tokenizer.Token == TokenKind.OpenParen)
+            {
+                context.Unit.Tokenizer.Next();
+                bool first = true;
+                while (true)
+                {
+                    TypeReference ancestor = TypeParser.ParseTypeReference(context, null, "", "");
+                    if (ancestor == null)
+                        return null;
+                    if (first && kind != Core.RoutineKind.Interface)
+                        type.ParentType = ancestor;
+                    else
+                        type.AddInterface(ancestor);
+                    first = false;
+                    if (context.Unit.Tokenizer.Token != TokenKind.Comma)
+                        break;
+                    context.Unit.Tokenizer.Next();
+                }
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.CloseParen, OpCode.CloseRoundExpected))
+                    return null;
+                context.Unit.Tokenizer.Next();
+            }
+            MemberVisibility visibility = MemberVisibility.Public;
+            while (true)
+            {
+                bool classMember = isStatic;
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.End:
+                        context.Unit.Tokenizer.Next();
+                        return type;
+                    case TokenKind.Private:
+                        visibility = MemberVisibility.Private;
+                        context.Unit.Tokenizer.Next();
+                        continue;
+                    case TokenKind.Protected:
+                        visibility = MemberVisibility.Protected;
+                        context.Unit.Tokenizer.Next();
+                        continue;
+                    case TokenKind.Public:
+                        visibility = MemberVisibility.Public;
+                        context.Unit.Tokenizer.Next();
+                        continue;
+                    case TokenKind.Assembly:
+                        context.Unit.Tokenizer.Next();
+                        visibility = MemberVisibility.Assembly;
+                        if (context.Unit.Tokenizer.Token == TokenKind.Or || context.Unit.Tokenizer.Token == TokenKind.And)
+                        {
+                            visibility = context.Unit.Tokenizer.Token == TokenKind.Or ? MemberVisibility.AssemblyOrProtected : MemberVisibility.AssemblyAndProtected;
+                            context.Unit.Tokenizer.Next();
+                            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Protected, OpCode.OrorAndProtectedExpected))
+                                return null;
+                            context.Unit.Tokenizer.Next();
+                        }
+                        continue;
+                    case TokenKind.OpenBracket:
+                    case TokenKind.DocComment:
+                        if (!ParseHelpers.TryParseAttributesIfPresent(context, false))
+                            context.Host.HasFatalError = true;
+                        continue;
+                    case TokenKind.Const:
+                        if (!ParseMethod(context, true, visibility, type, null))
+                            context.Host.HasFatalError = true;
+                        continue;
+                    case TokenKind.Class:
+                        context.Unit.Tokenizer.Next();
+                        classMember = true;
+                        break;
+                    case TokenKind.EndOfFile:
+                        context.Host.ReportError(context.Unit, OpCode.EndExpected, "");
+                        return null;
+                }
+                bool parsed;
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.Var:
+                        context.Unit.Tokenizer.Next();
+                        parsed = ParseFields(context, classMember, visibility, type);
+                        break;
+                    case TokenKind.Identifier:
+                        parsed = ParseFields(context, classMember, visibility, type);
+                        break;
+                    case TokenKind.Method:
+                    case TokenKind.Procedure:
+                    case TokenKind.Function:
+                    case TokenKind.Constructor:
+                    case TokenKind.Finalizer:
+                    case TokenKind.Destructor:
+                    case TokenKind.Operator:
+                        parsed = ParseMethodOrOperator(context, classMember, false, visibility, type, ParseHelpers.TakePendingAttributes(context)) != null;
+                        break;
+                    case TokenKind.Property:
+                        parsed = ParseProperty(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
+                        break;
+                    default:
+                        context.Host.ReportError(context.Unit, OpCode.UnexpectedToken, "");
+                        parsed = false;
+                        break;
+                }
+                if (!parsed)
+                {
+                    context.Host.HasFatalError = true;
+                    if (!ParseHelpers.SkipToMemberBoundary(context))
+                        return null;
+                }
+            }
+        }
+
         // A declared visibility as a method's access level.
         private static AccessLevel ToAccessLevel(MemberVisibility visibility)
         {
