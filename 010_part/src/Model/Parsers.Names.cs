@@ -94,6 +94,26 @@ namespace ڄ
         public int Arity { get { return Value; } }
     }
 
+    public partial class GenericInstance
+    {
+        /// <summary>The generic type instantiated (GenericType).</summary>
+        public TypeReference GenericDefinition { get { return GenericType; } }
+        public TypeReference TargetType { get { return GenericType; } }
+    }
+
+    public partial class ConditionalExpression
+    {
+        /// <summary>The value when the condition is false (WhenFalse) and when it is true (WhenTrue).</summary>
+        public ExpressionNode FalseValue { get { return WhenFalse; } set { WhenFalse = value; } }
+        public ExpressionNode TrueValue { get { return WhenTrue; } set { WhenTrue = value; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The target's type (ResolvedType).</summary>
+        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+
     public partial class AssignOpNode
     {
         /// <summary>The pointer an indexed pointer access reads through (Target).</summary>
@@ -153,6 +173,9 @@ namespace CodeModel
     {
         /// <summary>The statement's place in the source (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
+
+        /// <summary>The comments that precede the statement (the engine's TakeComments).</summary>
+        public System.Collections.Generic.List<string> Comments { get; set; }
     }
 
     public partial class ArgumentItem
