@@ -481,6 +481,11 @@ public enum OpCode : int {
   IncompatibleOperands = 369,
   TypeMismatchAssign = GenTypeMismatchAssign,
   GenArrayExpected = ArrayExpected,
+  // SetTypeEmitter's names: a set type too large, an ordinal element type needed, a set's low
+  // bound below zero.
+  SetTooLarge = TooManyElementsInSet,
+  OrdinalTypeRequired = OrdinalTypeExpected,
+  InvalidSetRange = LowBoundHasToBeGreaterOrEqualToZero,
   // CompilerProject's names for codes above (the call shows which: a future type's missing
   // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
   // argument, a var argument that is no variable, a named attribute argument of the wrong
