@@ -106,10 +106,11 @@ public sealed partial class ItemList
         return AddItem(name, upperName, type, mode);
     }
 
-    /// <summary>Adds a local made by the caller (a new item of the list with its names, type and mode).</summary>
+    /// <summary>Adds a local the caller made (SetTypeEmitter names it with Define afterwards).</summary>
     public CodeModel.SymbolDefinition Add(CodeModel.SymbolDefinition item)
     {
-        return AddItem(item.Name, item.ResolvedFileName, item.Type, item.Mode);
+        items.Add(item);
+        return item;
     }
 }
 
@@ -125,5 +126,23 @@ namespace CodeModel
             Initialize(name, upperName);
             Type = type;
         }
+
+        /// <summary>Names the symbol (the same as Initialize).</summary>
+        public void Define(string name, string upperName) { Initialize(name, upperName); }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's locals (the same as Locals).</summary>
+        public ItemList Variables { get { return Locals; } }
+    }
+
+    public partial class SourcePosition
+    {
+        /// <summary>The source file (the same as File).</summary>
+        public string FileName { get { return File; } set { File = value; } }
     }
 }

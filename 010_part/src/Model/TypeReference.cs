@@ -32,6 +32,8 @@ namespace ڄ
 
         /// <summary>TypeResolver's name for a plain declared type (the same as Regular).</summary>
         Class = Regular,
+        // the builders' names: a type not resolved yet, a type link
+        Unresolved = Reference, Link = TypeLink,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
