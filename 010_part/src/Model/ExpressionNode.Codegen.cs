@@ -121,3 +121,38 @@ namespace ڄ
         public ParameterSymbol ReturnParameter { get { return Result; } }
     }
 }
+
+namespace ڄ
+{
+    /// <summary>
+    /// A wrapped receiver (x?.) as the code generator emits it (MainCode's Begin/EndConditionalAssignment):
+    /// the receiver it wraps, the enclosing wrapped receiver of a chain a?.b?.c, and the labels and
+    /// temporaries the emitter keeps on it while the chain is emitted.
+    /// </summary>
+    public partial class AssignmentTarget
+    {
+        /// <summary>The wrapped receiver (the same as Expression).</summary>
+        public ExpressionNode Source { get { return Expression; } set { Expression = value; } }
+
+        /// <summary>The outer wrapped receiver of a chain; its emitting state is shared.</summary>
+        public AssignmentTarget Previous { get; set; }
+
+        /// <summary>The emitter's state for this receiver (CodeGenerator.ConversionInfo); null until emitted.</summary>
+        public object Data { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ByRefArgument
+    {
+        /// <summary>
+        /// The temporary (a local read node) the code generator passes in place of the argument when
+        /// it cannot be passed by reference in place; its value is written back after the call.
+        /// </summary>
+        public ExpressionNode TempHandle { get; set; }
+
+        /// <summary>The argument passed by reference (the same as Inner).</summary>
+        public ExpressionNode Value { get { return Inner; } set { Inner = value; } }
+    }
+}
