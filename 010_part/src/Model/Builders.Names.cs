@@ -134,11 +134,7 @@ namespace CodeModel
 
 namespace ڄ
 {
-    public partial class MethodDefinition
-    {
-        /// <summary>The method's locals (the same as Locals).</summary>
-        public ItemList Variables { get { return Locals; } }
-    }
+    // MethodDefinition.Variables (= Locals) is in Parsers.Names.cs.
 
     public partial class SourcePosition
     {
