@@ -96,3 +96,49 @@ namespace BranoMex.Prirara.Compiler
         public TypeReference ElementType { get { return DeclaredType; } set { DeclaredType = value; } }
     }
 }
+
+// ItemList and SymbolDefinition (global namespace / CodeModel): FutureBridgeBuilder's names.
+public sealed partial class ItemList
+{
+    /// <summary>FutureBridgeBuilder's name for AddItem(name, upperName, type, mode): a new local or parameter.</summary>
+    public CodeModel.SymbolDefinition Declare(string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode mode)
+    {
+        return AddItem(name, upperName, type, mode);
+    }
+
+    /// <summary>Adds a local the caller made (SetTypeEmitter names it with Define afterwards).</summary>
+    public CodeModel.SymbolDefinition Add(CodeModel.SymbolDefinition item)
+    {
+        items.Add(item);
+        return item;
+    }
+}
+
+namespace CodeModel
+{
+    using ڄ;
+
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>A positional symbol of the given names and type, not yet in a list (ItemList.Add takes it).</summary>
+        public SymbolDefinition(string name, string upperName, TypeReference type) : this((IAccessibleMember)null)
+        {
+            Initialize(name, upperName);
+            Type = type;
+        }
+
+        /// <summary>Names the symbol (the same as Initialize).</summary>
+        public void Define(string name, string upperName) { Initialize(name, upperName); }
+    }
+}
+
+namespace ڄ
+{
+    // MethodDefinition.Variables (= Locals) is in Parsers.Names.cs.
+
+    public partial class SourcePosition
+    {
+        /// <summary>The source file (the same as File).</summary>
+        public string FileName { get { return File; } set { File = value; } }
+    }
+}

@@ -81,6 +81,8 @@ namespace ڄ
     {
         /// <summary>The call's result type (the same as ResolvedType).</summary>
         public TypeReference Type { get { return ResolvedType; } set { ResolvedType = value; } }
+
+        // CallKind (the same as Kind) is in Builders.Names.cs.
     }
 }
 
