@@ -255,6 +255,13 @@ public sealed partial class ItemList
 
 namespace BranoMex.Prirara.Compiler
 {
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>A set type's bounds as written (StartLocation, EndLocation: the low and high expressions).</summary>
+        public ڄ.ExpressionNode LowExpression { get { return StartLocation; } set { StartLocation = value; } }
+        public ڄ.ExpressionNode HighExpression { get { return EndLocation; } set { EndLocation = value; } }
+    }
+
     public partial class ForwardTypeSymbol
     {
         /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>

@@ -2,7 +2,7 @@ namespace BranoMex.Prirara.Compiler {
 	using System;
 	using ڄ;
 
-	public class OrdinalTypeElement : ClassSymbol {
+	public partial class OrdinalTypeElement : ClassSymbol {
 		private TypeReference __DeclaredType;
 		private int __Ordinal;
 		private int __Size;
