@@ -90,6 +90,15 @@ namespace ڄ
         public string Text { get { return DocComment; } set { DocComment = value; } }
     }
 
+    public partial class EnumTypeElement
+    {
+        /// <summary>Declared flags (Ԏ, the only writer of IsEnumFlags).</summary>
+        public bool IsFlags { get { return Ԏ; } set { Ԏ = value; } }
+
+        /// <summary>The enum's value__ field, added to its members (CreateField).</summary>
+        public FieldSymbol AddValueField() { return CreateField(); }
+    }
+
     public partial class GenericArity
     {
         /// <summary>The number of generic parameters (Value).</summary>

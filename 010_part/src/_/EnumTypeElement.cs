@@ -1,6 +1,6 @@
 namespace ڄ
 {
-  public class EnumTypeElement : ClassSymbol
+  public partial class EnumTypeElement : ClassSymbol
   {
     private bool isFlags;
     public EnumTypeElement(object owner, ValidatorBase validator) : base(owner, validator)
