@@ -1818,7 +1818,7 @@ internal static class TypeParser
     internal static ClassSymbol ParseMethodDeclaration(ScopeContext context, string[] names, ClassSymbol declaringType, string[] nestedInName, SourcePosition nestedInPosition)
     {
         ScopeContext outerContext = context;
-        Visibility visibility = MemberVisibility.None;
+        MemberVisibility visibility = MemberVisibility.None;
         bool isExtension = false, isSealed = false, isAbstract = false, isStatic = false, isPartial = false;
         bool more;
         do

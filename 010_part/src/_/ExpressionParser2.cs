@@ -819,7 +819,7 @@ namespace ᅂ
                             {
                                 ((MethodDefinition)context.Member).Contracts = new ScopeTable();
                             }
-                            ((MethodDefinition)context.Member).Contracts.Postconditions = new ScopeInfo();
+                            ((MethodDefinition)context.Member).Contracts.Postconditions = new ContractList();
                             if (!DeclarationParser.ParseContractList(context, ((MethodDefinition)context.Member).Contracts.Postconditions, true))
                             {
                                 ParseHelpers.SkipUntilToken(context, TokenKind.End);
@@ -1075,7 +1075,7 @@ namespace ᅂ
                 // a semicolon just consumed).
                 if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Ensure && !separatorOptional)
                 {
-                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
+                    global::Compiler.CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     // The message is moved to the previous token, so a missing semicolon is
                     // reported at the end of the preceding statement rather than at the following
                     // token.
