@@ -202,8 +202,12 @@ namespace CodeModel
         public string DisplayName { get; set; }
     }
 
-    public sealed partial class SymbolDefinition
+    // A parameter carries attributes as a type or member does (CompilerProject.ValidateAttributes' owner).
+    public sealed partial class SymbolDefinition : ڄ.SymbolOwner
     {
+        /// <summary>The name as declared (SourceName).</summary>
+        public string NameWithCase { get { return SourceName; } }
+
         /// <summary>The declaration's place (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
 
