@@ -7,8 +7,8 @@ namespace ᅂ
 
     /// <summary>
     /// Parses the member declarations of a type or of a unit (whose members go to the unit's
-    /// global class). Of its parts the first commit calls, the var section (ParseFields) is
-    /// written here.
+    /// global class): a type's body, fields, const sections, routine declarations and their
+    /// directives, properties, events, a where clause, a "deprecated" hint.
     /// </summary>
     internal static class MemberParser
     {
@@ -449,8 +449,17 @@ namespace ᅂ
                 for (int i = 0; i < method.Parameters.Count; i++)
                     method.Parameters[i].Type = DeclarationParser.SubstituteTypeParameters(method, method.Parameters[i].Type);
             }
-            // The directives, each ended by ";"; the first token that is none of them ends the
-            // declaration and is left for the caller.
+            ParseDirectives(context, method);
+            return method;
+        }
+
+        /// <summary>
+        /// Reads the directives after a routine's signature, each ended by ";": virtual, override,
+        /// abstract, final/sealed, static, reintroduce, empty. The first token that is none of
+        /// them is left for the caller. False after a missing ";" (reported).
+        /// </summary>
+        private static bool ParseDirectives(ScopeContext context, MethodDefinition method)
+        {
             while (true)
             {
                 switch (context.Unit.Tokenizer.Token)
@@ -476,18 +485,30 @@ namespace ᅂ
                     case TokenKind.Empty:
                         break;
                     default:
-                        return method;
+                        return true;
                 }
                 context.Unit.Tokenizer.Next();
                 if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                 {
                     ParseHelpers.SkipToMemberBoundary(context);
-                    return method;
+                    return false;
                 }
                 context.Unit.Tokenizer.Next();
             }
         }
-    
+
+        /// <summary>
+        /// Reads the directives after the signature of a global routine's implementation (the
+        /// declaration parser's call, for a routine of the unit's default class or a new global
+        /// one); a class routine is static.
+        /// </summary>
+        internal static bool ParseMemberModifiers(ScopeContext context, bool isStatic, ClassSymbol declaringClass, MethodDefinition method, bool isNew)
+        {
+            if (isStatic)
+                method.IsStatic = true;
+            return ParseDirectives(context, method);
+        }
+
         /// <summary>
         /// Parses a property declaration (the "property" token current): the name, parameters in
         /// parentheses if any, ": Type", then "read" and "write" clauses — an accessor expression
@@ -591,9 +612,9 @@ namespace ᅂ
         /// modifiers): the ancestor list in parentheses (the first type of a class or record is its
         /// ancestor, the rest and all of an interface's are implemented interfaces), then the
         /// members under visibility sections up to "end": fields (with or without "var"), const
-        /// sections, routines, properties, "class" (static) members and attributes. Events and
-        /// nested type sections are not read here. Returns the type, or null after an error that
-        /// stops the declaration.
+        /// sections, routines, properties, events, "class" (static) members and attributes (nested
+        /// type sections are not read here). Returns the type, or null after an error that stops
+        /// the declaration.
         /// </summary>
         internal static ClassSymbol ParseType(ScopeContext context, Core.RoutineKind kind, bool isStatic, ClassSymbol type)
         {
@@ -691,6 +712,9 @@ namespace ᅂ
                     case TokenKind.Property:
                         parsed = ParseProperty(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
                         break;
+                    case TokenKind.Event:
+                        parsed = ParseEvent(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
+                        break;
                     default:
                         context.Host.ReportError(context.Unit, OpCode.UnexpectedToken, "");
                         parsed = false;
@@ -702,6 +726,125 @@ namespace ᅂ
                     if (!ParseHelpers.SkipToMemberBoundary(context))
                         return null;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Parses an event declaration (the "event" token current): "Name: DelegateType", then
+        /// optionally "add M", "remove M" and "raise [M]" naming its accessor methods, ";", and
+        /// the directives virtual, override, abstract. Named accessors go into a DeclarationNode
+        /// (add: Name/Suffix/Children, remove: Alias/Path/Parameters, raise: Prefix/Text/
+        /// Attributes), a bare "raise" into a KindedNode, as MemberBuilder.BuildEventAccessors
+        /// reads them; without clauses the accessors are generated there.
+        /// </summary>
+        internal static bool ParseEvent(ScopeContext context, bool isStatic, MemberVisibility visibility, ClassSymbol declaringClass, AttributeList attributes)
+        {
+            ClassSymbol owner = declaringClass ?? context.Unit.CurrentClass;
+            SourcePosition span = new SourcePosition();
+            context.Unit.Tokenizer.MarkStart(span);
+            context.Unit.Tokenizer.Next();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            string name = context.Unit.Tokenizer.TokenText;
+            string upperName = context.Unit.Tokenizer.TokenUpper;
+            context.Unit.Tokenizer.Next();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Colon, OpCode.ColonExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            context.Unit.Tokenizer.Next();
+            TypeReference eventType = TypeParser.ParseTypeReference(context, null, "", "");
+            if (eventType == null)
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            Prirara.Compiler.EventDefinition @event = owner.CreateEvent();
+            @event.SetName(name, upperName);
+            @event.Position.Assign(span);
+            @event.IsStatic = isStatic;
+            @event.EventType = eventType;
+            if (attributes != null)
+            {
+                for (int i = 0; i < attributes.Count; i++)
+                    @event.AddAttribute(attributes[i]);
+            }
+            DeclarationNode accessors = null;
+            bool raise = false;
+            while (context.Unit.Tokenizer.Token == TokenKind.Add || context.Unit.Tokenizer.Token == TokenKind.Remove || context.Unit.Tokenizer.Token == TokenKind.Raise)
+            {
+                TokenKind clause = context.Unit.Tokenizer.Token;
+                context.Unit.Tokenizer.Next();
+                if (clause == TokenKind.Raise && context.Unit.Tokenizer.Token != TokenKind.Identifier)
+                {
+                    raise = true;
+                    continue;
+                }
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                if (accessors == null)
+                    accessors = new DeclarationNode();
+                switch (clause)
+                {
+                    case TokenKind.Add:
+                        accessors.Name = context.Unit.Tokenizer.TokenUpper;
+                        accessors.Suffix = context.Unit.Tokenizer.TokenText;
+                        context.Unit.Tokenizer.MarkStart(accessors.Children);
+                        break;
+                    case TokenKind.Remove:
+                        accessors.Alias = context.Unit.Tokenizer.TokenUpper;
+                        accessors.Path = context.Unit.Tokenizer.TokenText;
+                        context.Unit.Tokenizer.MarkStart(accessors.Parameters);
+                        break;
+                    default:
+                        accessors.Prefix = context.Unit.Tokenizer.TokenUpper;
+                        accessors.Text = context.Unit.Tokenizer.TokenText;
+                        context.Unit.Tokenizer.MarkStart(accessors.Attributes);
+                        break;
+                }
+                context.Unit.Tokenizer.Next();
+            }
+            if (accessors != null)
+                @event.EventBody = accessors;
+            else if (raise)
+                @event.EventBody = new KindedNode();
+            if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+            {
+                ParseHelpers.SkipToMemberBoundary(context);
+                return false;
+            }
+            context.Unit.Tokenizer.Next();
+            while (true)
+            {
+                switch (context.Unit.Tokenizer.Token)
+                {
+                    case TokenKind.Virtual:
+                        @event.Attributes = MethodFlags.Virtual;
+                        break;
+                    case TokenKind.Override:
+                        @event.IsOverride = true;
+                        @event.Attributes = MethodFlags.Override;
+                        break;
+                    case TokenKind.Abstract:
+                        @event.Attributes = MethodFlags.Abstract;
+                        break;
+                    default:
+                        return true;
+                }
+                context.Unit.Tokenizer.Next();
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+                {
+                    ParseHelpers.SkipToMemberBoundary(context);
+                    return false;
+                }
+                context.Unit.Tokenizer.Next();
             }
         }
 
