@@ -267,6 +267,15 @@ public sealed partial class ItemList
 
 namespace BranoMex.Prirara.Compiler
 {
+    public partial class GenericParam
+    {
+        /// <summary>A new() constraint (SetEmptyPublicCtors).</summary>
+        public void SetHasDefaultConstructor(bool value) { SetEmptyPublicCtors(value); }
+
+        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints).</summary>
+        public void Complete() { ComputeConstraints(); }
+    }
+
     public partial class OrdinalTypeElement
     {
         /// <summary>A set type's bounds as written (StartLocation, EndLocation: the low and high expressions).</summary>

@@ -6,7 +6,7 @@ namespace BranoMex.Prirara.Compiler
     /// A generic parameter whose owner is either a type or a method. Constraints are kept in the
     /// order they are added, and index-based access follows that order.
     /// </summary>
-    public class GenericParam : GenericParameterSymbol
+    public partial class GenericParam : GenericParameterSymbol
     {
         private TypeReference fOwnerType;
         private MethodSymbol fOwnerMethod;
