@@ -7,7 +7,7 @@ namespace ڄ
     public partial class ParameterSymbol
     {
         /// <summary>The declared type (the same as Type).</summary>
-        public TypeReference ParameterType { get { return Type; } }
+        public TypeReference ParameterType { get { return Type; } set { Type = value; } }
 
         /// <summary>The declared type once resolved (the same as Type).</summary>
         public TypeReference ResolvedType { get { return Type; } }
