@@ -19,6 +19,9 @@ namespace ڄ
 
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The type's primitive kind code (TypeCode: 1 Boolean, 13 String, ...).</summary>
+        public int PrimitiveCode { get { return TypeCode; } }
+
         /// <summary>The type's attribute list (CustomAttributes).</summary>
         public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
     }
@@ -87,6 +90,10 @@ namespace ڄ
 
         /// <summary>The declaration's doc comment (DocComment).</summary>
         public string Text { get { return DocComment; } set { DocComment = value; } }
+
+        /// <summary>Where the doc comment stands (Position); set copies the other place.</summary>
+        public SourcePosition DocCommentLocation { get { return Position; } set { Position.Assign(value); } }
+        public SourcePosition DocumentationLocation { get { return Position; } set { Position.Assign(value); } }
     }
 
     public partial class EnumTypeElement
