@@ -53,6 +53,12 @@ namespace ڄ
             CopyStartFrom(place);
         }
 
+        /// <summary>Takes a node's, type's or member's place (Assign).</summary>
+        public void CopyFrom(SourceLocation location) { Assign(location); }
+
+        /// <summary>Takes the end of a node's, type's or member's place (AssignEnd).</summary>
+        public void CopyEndFrom(SourceLocation location) { AssignEnd(location); }
+
         /// <summary>Widens the place to end where location ends (AssignEnd).</summary>
         public void ExtendTo(SourceLocation location) { AssignEnd(location); }
 

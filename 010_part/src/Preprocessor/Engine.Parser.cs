@@ -238,6 +238,9 @@ namespace ڄ
         public bool ehx(params TokenKind[] kinds) { return Peek(kinds); }
         public void ehw(SourcePosition position) { MarkStart(position); }
 
+        /// <summary>Sets a node's place to the current token (ehu).</summary>
+        public void MarkStart(SourceLocation place) { ehu(place); }
+
         /// <summary>Sets a place (a node's position, or the node itself) to the current token.</summary>
         public void ehu(SourceLocation place)
         {
