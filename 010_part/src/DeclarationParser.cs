@@ -1,5 +1,6 @@
 using ڄ;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+using BinaryOperator = ڄ.OperatorKind;
 using ConstantNode = CodeModel.ConstantInitializer;
 using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 using ᅂ;

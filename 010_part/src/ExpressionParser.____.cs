@@ -3,6 +3,8 @@ using TokenKind = Tokens.TokenKind;
 using Core;
 using ڄ;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+using UnaryOperator = ڄ.OperatorKind;
+using BinaryOperator = ڄ.OperatorKind;
 using ᅂ;
 using Metadata;
 using CodeModel;

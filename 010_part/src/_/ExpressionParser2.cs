@@ -2,6 +2,7 @@ namespace ᅂ
 {
     using ڄ;
     using ConstantNode = CodeModel.ConstantInitializer;
+    using UnaryOperator = ڄ.OperatorKind;
     using System.Collections.Generic;
     using Tokens;
     using CodeModel;
