@@ -687,7 +687,7 @@ internal static class ResolutionRules {
 			return ResolveResult.Failed;
 		}
 		scope.Session.Lexer.Next();
-		if (operand.ValueKind == ValueKind.ArrayLiteral) {
+		if (operand.ValueKind == ValueKind.InlineArray) {
 			// Set types skip the array checks. Otherwise only one-dimensional array types accept
 			// an open array literal, and its elements must be assignable to the element type.
 			if (type.IsSet <= 0) {
@@ -1137,7 +1137,7 @@ internal static class ResolutionRules {
                     }
                     // Array-literal constants are accessed through their backing field. Other
                     // constants are copied into a fresh constant value.
-                    if (entry.Attributes != null && entry.Attributes.ValueKind == ValueKind.ArrayLiteral) {
+                    if (entry.Attributes != null && entry.Attributes.ValueKind == ValueKind.InlineArray) {
                         expression = new FieldAccessExpression();
                         scope.Session.Lexer.MarkStart(expression.Position);
                         ((FieldAccessExpression)expression).Field = entry.Parent;

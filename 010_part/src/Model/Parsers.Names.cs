@@ -125,6 +125,12 @@ namespace ڄ
         public ExpressionNode TrueValue { get { return WhenTrue; } set { WhenTrue = value; } }
     }
 
+    public partial class ArrayExpression
+    {
+        /// <summary>The type an open array literal is passed as (Type).</summary>
+        public TypeReference DeclaredType { get { return Type; } set { Type = value; } }
+    }
+
     public partial class TypeOfExpression
     {
         /// <summary>The type argument given in unquote&lt;T&gt;(...) (Type).</summary>
