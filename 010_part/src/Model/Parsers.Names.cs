@@ -19,6 +19,9 @@ namespace ڄ
 
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The type's primitive kind code (TypeCode: 1 Boolean, 13 String, ...).</summary>
+        public int PrimitiveCode { get { return TypeCode; } }
+
         /// <summary>The type's attribute list (CustomAttributes).</summary>
         public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
     }
@@ -43,7 +46,6 @@ namespace ڄ
 
         /// <summary>The method's local variables (Locals).</summary>
         public ItemList LocalVariables { get { return Locals; } }
-        public ItemList Variables { get { return Locals; } }
 
         /// <summary>The method's place in the source (Position).</summary>
         public SourcePosition Span { get { return Position; } }
@@ -88,6 +90,19 @@ namespace ڄ
 
         /// <summary>The declaration's doc comment (DocComment).</summary>
         public string Text { get { return DocComment; } set { DocComment = value; } }
+
+        /// <summary>Where the doc comment stands (Position); set copies the other place.</summary>
+        public SourcePosition DocCommentLocation { get { return Position; } set { Position.Assign(value); } }
+        public SourcePosition DocumentationLocation { get { return Position; } set { Position.Assign(value); } }
+    }
+
+    public partial class EnumTypeElement
+    {
+        /// <summary>Declared flags (Ԏ, the only writer of IsEnumFlags).</summary>
+        public bool IsFlags { get { return Ԏ; } set { Ԏ = value; } }
+
+        /// <summary>The enum's value__ field, added to its members (CreateField).</summary>
+        public FieldSymbol AddValueField() { return CreateField(); }
     }
 
     public partial class GenericArity
@@ -108,6 +123,12 @@ namespace ڄ
         /// <summary>The value when the condition is false (WhenFalse) and when it is true (WhenTrue).</summary>
         public ExpressionNode FalseValue { get { return WhenFalse; } set { WhenFalse = value; } }
         public ExpressionNode TrueValue { get { return WhenTrue; } set { WhenTrue = value; } }
+    }
+
+    public partial class ArrayExpression
+    {
+        /// <summary>The type an open array literal is passed as (Type).</summary>
+        public TypeReference DeclaredType { get { return Type; } set { Type = value; } }
     }
 
     public partial class TypeOfExpression
@@ -193,8 +214,12 @@ namespace CodeModel
         public string DisplayName { get; set; }
     }
 
-    public sealed partial class SymbolDefinition
+    // A parameter carries attributes as a type or member does (CompilerProject.ValidateAttributes' owner).
+    public sealed partial class SymbolDefinition : ڄ.SymbolOwner
     {
+        /// <summary>The name as declared (SourceName).</summary>
+        public string NameWithCase { get { return SourceName; } }
+
         /// <summary>The declaration's place (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
 
@@ -255,6 +280,22 @@ public sealed partial class ItemList
 
 namespace BranoMex.Prirara.Compiler
 {
+    public partial class GenericParam
+    {
+        /// <summary>A new() constraint (SetEmptyPublicCtors).</summary>
+        public void SetHasDefaultConstructor(bool value) { SetEmptyPublicCtors(value); }
+
+        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints).</summary>
+        public void Complete() { ComputeConstraints(); }
+    }
+
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>A set type's bounds as written (StartLocation, EndLocation: the low and high expressions).</summary>
+        public ڄ.ExpressionNode LowExpression { get { return StartLocation; } set { StartLocation = value; } }
+        public ڄ.ExpressionNode HighExpression { get { return EndLocation; } set { EndLocation = value; } }
+    }
+
     public partial class ForwardTypeSymbol
     {
         /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>
