@@ -486,6 +486,10 @@ public enum OpCode : int {
   SetTooLarge = TooManyElementsInSet,
   OrdinalTypeRequired = OrdinalTypeExpected,
   InvalidSetRange = LowBoundHasToBeGreaterOrEqualToZero,
+  // MemberBuilder's and MetaClassBuilder's names (the ecg family's).
+  EcVariableNotInitializedYet = VariableNotInitializedYet,
+  EcOperatorInvalidSignature = OperatorInvalidSignature,
+  NoMatchingOverload = NoOverloadedWithTheseParameters,
   // CompilerProject's names for codes above (the call shows which: a future type's missing
   // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
   // argument, a var argument that is no variable, a named attribute argument of the wrong

@@ -146,3 +146,12 @@ namespace ڄ
         public string FileName { get { return File; } set { File = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class TypeReference
+    {
+        /// <summary>The default (indexed) property's name (the same as GetDefaultPropertyName()).</summary>
+        public string DefaultPropertyName { get { return GetDefaultPropertyName(); } }
+    }
+}
