@@ -32,6 +32,12 @@ public partial class OverloadResolver
 		return InstantiateGenerics(owner, type);
 	}
 
+	/// <summary>FutureBridgeBuilder's name for InstantiateInterface (a generic type with its arguments).</summary>
+	public GenericInstance MakeGenericType(TypeReference genericType, IList<TypeReference> arguments)
+	{
+		return InstantiateInterface(genericType, arguments);
+	}
+
 	/// <summary>The display name of an expression's type, for a message ("void" when it has none).</summary>
 	public string GetExpressionTypeName(DisplayContext scope, ExpressionNode value)
 	{
