@@ -7,6 +7,17 @@ namespace App.Codegen {
 		/// before it, then attaches a ConversionInfo to the target unless it already has one. It
 		/// always returns true.
 		/// </summary>
+		// ExpressionPumper's names for the pre- and post-steps around a member access (x?.y).
+		internal static bool ㅼ(EmitContext context, ExpressionRef expression, bool isResolved)
+		{
+			return BeginConditionalAssignment(context, expression, isResolved);
+		}
+
+		internal static bool ㅿ(EmitContext context, ExpressionRef expression, bool keepValue)
+		{
+			return EndConditionalAssignment(context, expression, keepValue);
+		}
+
 		internal static bool BeginConditionalAssignment(EmitContext context, ExpressionRef expression, bool isResolved)
 		{
 			AssignmentTarget target = expression.Target as AssignmentTarget;
