@@ -58,4 +58,15 @@ internal static class StackBuilderNames {
   public static void ゲ(this IStackBuilder builder, ITypeScope type) { builder.EmitLoadIndirect(type); }
   public static void サ(this IStackBuilder builder, ITypeScope type) { builder.EmitStoreIndirect(type); }
   public static void ゴ(this IStackBuilder builder, ITypeScope type) { builder.EmitMkRefAny(type); }
+
+  // ExpressionPumper's field and array instructions (its member access, static field, new-array
+  // and element cases).
+  public static void ヂ(this IStackBuilder builder, IMemberReference field, bool address) { builder.EmitLoadField(field, address); }
+  public static void ツ(this IStackBuilder builder, IMemberReference field) { builder.EmitStoreField(field); }
+  public static void ッ(this IStackBuilder builder, IMemberReference field, bool address) { builder.EmitLoadStaticField(field, address); }
+  public static void ヅ(this IStackBuilder builder, IMemberReference field) { builder.EmitStoreStaticField(field); }
+  public static void シ(this IStackBuilder builder, ITypeScope type) { builder.EmitNewArray(type); }
+  public static void ジ(this IStackBuilder builder, ITypeScope type, bool address) { builder.EmitLoadElement(type, address); }
+  public static void ス(this IStackBuilder builder, ITypeScope type) { builder.EmitStoreElement(type); }
+  public static void ズ(this IStackBuilder builder, ITypeScope type, object field) { builder.EmitInitializeArray(type, field); }
 }
