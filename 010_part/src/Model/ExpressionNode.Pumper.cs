@@ -126,3 +126,12 @@ namespace ڄ
         public TypeReference Owner { get { return DeclaringType; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class NullableExpr
+    {
+        /// <summary>The nullable type (the same as Type).</summary>
+        public TypeReference ո { get { return Type; } set { Type = value; } }
+    }
+}

@@ -442,7 +442,7 @@ namespace ڄ
     }
 
     /// <summary>A null value of a nullable type.</summary>
-    public class NullableExpr : TypedNode
+    public partial class NullableExpr : TypedNode
     {
         public NullableExpr(TypeReference type)
         {

@@ -69,4 +69,13 @@ internal static class StackBuilderNames {
   public static void ジ(this IStackBuilder builder, ITypeScope type, bool address) { builder.EmitLoadElement(type, address); }
   public static void ス(this IStackBuilder builder, ITypeScope type) { builder.EmitStoreElement(type); }
   public static void ズ(this IStackBuilder builder, ITypeScope type, object field) { builder.EmitInitializeArray(type, field); }
+
+  // ExpressionPumper's typeof/methodof/fieldof/constructorof cases, a method's address and a
+  // nullable null made in a temporary.
+  public static void セ(this IStackBuilder builder, ITypeScope type) { builder.EmitTypeOf(type); }
+  public static void ゼ(this IStackBuilder builder, ITypeScope type, IReference method) { builder.EmitMethodOf(type, method); }
+  public static void ゾ(this IStackBuilder builder, ITypeScope type, IMemberReference field) { builder.EmitFieldOf(type, field); }
+  public static void ソ(this IStackBuilder builder, ITypeScope type, IReference constructor) { builder.EmitConstructorOf(type, constructor); }
+  public static void タ(this IStackBuilder builder, IReference method, bool isVirtual) { builder.EmitLoadFunction(method, isVirtual); }
+  public static void ザ(this IStackBuilder builder, ITypeScope type) { builder.EmitInitObj(type); }
 }
