@@ -135,3 +135,18 @@ namespace ڄ
         public TypeReference ո { get { return Type; } set { Type = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ConstNode
+    {
+        /// <summary>The operand whose address is taken (the same as Operand).</summary>
+        public ExpressionNode jio { get { return Operand; } set { Operand = value; } }
+    }
+
+    public partial class AddressOfExpression
+    {
+        /// <summary>The pointer dereferenced (the same as Operand).</summary>
+        public ExpressionNode jiq { get { return Operand; } set { Operand = value; } }
+    }
+}

@@ -250,14 +250,14 @@ namespace ڄ
     }
 
     /// <summary>@x: the pointer type is computed once and kept in Type.</summary>
-    public class ConstNode : TypedNode
+    public partial class ConstNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.AddressOf; } }
         public ExpressionNode Operand { get; set; }
     }
 
     /// <summary>x^.</summary>
-    public class AddressOfExpression : ExpressionNode
+    public partial class AddressOfExpression : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Dereference; } }
         public ExpressionNode Operand { get; set; }
