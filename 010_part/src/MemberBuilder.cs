@@ -5,6 +5,8 @@ using ᅂ;
 using Metadata;
 using CodeModel;
 using ParameterModifier = ڄ.ParameterMode;
+using BinaryOperator = ڄ.OperatorKind;
+using UnaryOperator = ڄ.OperatorKind;
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 
 internal static class MemberBuilder {

@@ -10,6 +10,8 @@ namespace BranoMex.Prirara.Compiler
   using Expression = ڄ.ExpressionNode;
   using MemberCollection = ڄ.MethodList;
   using MemberVisibility = ڄ.TypeFindMethodsMask;
+  using BinaryOperator = ڄ.OperatorKind;
+  using UnaryOperator = ڄ.OperatorKind;
   internal class FutureBridgeBuilder {
 
     private Session session;

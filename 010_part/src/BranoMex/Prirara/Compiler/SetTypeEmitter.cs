@@ -8,6 +8,8 @@ namespace BranoMex.Prirara.Compiler
     using ConstantNode = CodeModel.ConstantInitializer;
     using ElementBase2 = CodeModel.ElementBase2;
     using Visibility = ڄ.AccessLevel;
+    using BinaryOperator = ڄ.OperatorKind;
+    using UnaryOperator = ڄ.OperatorKind;
 
     internal class SetTypeEmitter
     {
