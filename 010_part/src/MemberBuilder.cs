@@ -7,6 +7,9 @@ using CodeModel;
 using ParameterModifier = ڄ.ParameterMode;
 using BinaryOperator = ڄ.OperatorKind;
 using UnaryOperator = ڄ.OperatorKind;
+using Visibility = ڄ.AccessLevel;
+using ConstantNode = CodeModel.ConstantInitializer;
+using MetaClassBuilder = Prirara.Compiler.MetaClassBuilder;
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 
 internal static class MemberBuilder {

@@ -490,6 +490,8 @@ public enum OpCode : int {
   EcVariableNotInitializedYet = VariableNotInitializedYet,
   EcOperatorInvalidSignature = OperatorInvalidSignature,
   NoMatchingOverload = NoOverloadedWithTheseParameters,
+  EcVariableExpected = VariableExpected,
+  EcIndexPropertiesMustHaveParameters = IndexPropertiesMustHaveParameters,
   // CompilerProject's names for codes above (the call shows which: a future type's missing
   // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
   // argument, a var argument that is no variable, a named attribute argument of the wrong

@@ -59,7 +59,7 @@ namespace ڄ
         // The back end's names (App/Codegen) for the binary operators.
         Addition = Add, Subtraction = Subtract, Multiplication = Multiply, Division = Divide, IntegerDivision = IntDivide,
         LeftShift = ShiftLeft, RightShift = ShiftRight, BooleanAnd = And, BooleanOr = Or, BooleanXor = Xor,
-        Div = Divide,
+        Div = Divide, BitwiseAnd = And, BitwiseOr = Or, BitwiseXor = Xor,
     }
 
     public enum GenericVariance
@@ -150,6 +150,8 @@ namespace ڄ
         FamilyOrAssembly = AssemblyOrProtected,
         AssemblyVisible = Assembly,
         ExternallyVisible = Public,
+        // MemberBuilder's name for no visibility written
+        Unspecified = None,
     }
 
     /// <summary>
