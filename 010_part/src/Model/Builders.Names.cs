@@ -134,7 +134,12 @@ namespace CodeModel
 
 namespace ڄ
 {
-    // MethodDefinition.Variables (= Locals) is in Parsers.Names.cs.
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's locals (the same as Locals; Parsers.Names.cs calls them LocalVariables).</summary>
+        public ItemList Variables { get { return Locals; } }
+    }
+
 
     public partial class SourcePosition
     {
