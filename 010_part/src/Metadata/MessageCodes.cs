@@ -568,8 +568,8 @@ public enum ElementType : int {
   Deprecated = EwIsObsolete,
   // The code generator's warnings (App/Codegen, NodeKind.X): a string compared by reference
   // on the left or the right side, and its name for the always-true/false calculation.
-  RefCompareStringLeftSide = 34,
-  RefCompareStringRightSide = 35,
+  RefCompareStringLeftSide = 37,
+  RefCompareStringRightSide = 38,
   BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
   // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
   // include without path, an include file that cannot be loaded.
