@@ -150,3 +150,27 @@ namespace ڄ
         public ExpressionNode jiq { get { return Operand; } set { Operand = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ExpressionWrapper
+    {
+        /// <summary>The wrapped variable (the same as Target).</summary>
+        public CodeModel.ArgumentItem ո { get { return Target; } set { Target = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>How the value is produced (the same as MethodKind).</summary>
+        public ڄ.MethodKind jis { get { return MethodKind; } set { MethodKind = value; } }
+
+        /// <summary>The variable's type (the same as Type).</summary>
+        public ڄ.TypeReference ৼ { get { return Type; } set { Type = value; } }
+
+        /// <summary>The value's expression (the same as Value).</summary>
+        public ڄ.ExpressionNode ጀ { get { return Value; } set { Value = value; } }
+    }
+}

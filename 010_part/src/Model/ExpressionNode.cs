@@ -264,7 +264,7 @@ namespace ڄ
     }
 
     /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
-    public class ExpressionWrapper : ExpressionNode
+    public partial class ExpressionWrapper : ExpressionNode
     {
         public ExpressionWrapper()
         {
