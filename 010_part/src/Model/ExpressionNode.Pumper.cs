@@ -174,3 +174,12 @@ namespace CodeModel
         public ڄ.ExpressionNode ጀ { get { return Value; } set { Value = value; } }
     }
 }
+
+namespace ڄ
+{
+    public abstract partial class ExpressionRef
+    {
+        /// <summary>The expression this one sits in (the same as Parent).</summary>
+        public ExpressionNode Փ { get { return Parent; } set { Parent = value; } }
+    }
+}

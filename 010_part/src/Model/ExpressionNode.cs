@@ -122,7 +122,7 @@ namespace ڄ
     }
 
     /// <summary>A node that sits inside a parent expression (a call or member access).</summary>
-    public abstract class ExpressionRef : ExpressionNode
+    public abstract partial class ExpressionRef : ExpressionNode
     {
         public ExpressionNode Parent { get; set; }
     }

@@ -41,6 +41,8 @@ public enum RefKind : int {
   CallVirtual = 2,
   // the codegen files' names
   Direct = Call,
+  // ExpressionPumper: an array's Get/Set/Address method, called on the instance
+  ᑹ = Call,
   Virtual = CallVirtual,
 }
 
