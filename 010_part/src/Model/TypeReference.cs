@@ -34,6 +34,9 @@ namespace ڄ
         Class = Regular,
         // the builders' names: a type not resolved yet, a type link
         Unresolved = Reference, Link = TypeLink,
+        // ExpressionPumper's: an array with bounds (its nested get/set/address methods), a generic
+        // parameter (a receiver of that type is boxed)
+        ᓵ = MultiDimArray, ᓶ = GenericParameter,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
