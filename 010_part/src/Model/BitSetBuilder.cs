@@ -11,7 +11,7 @@ namespace ڄ
     /// base of the data-flow state (FlowState joins the Words in place). The word array grows as
     /// bits are set; ordinals are 0 or more.
     /// </summary>
-    public class BitSetBuilder
+    public partial class BitSetBuilder
     {
         private ulong[] words;
 

@@ -156,3 +156,33 @@ namespace ڄ
         public ExpressionNode Value { get { return Inner; } set { Inner = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class BitSetBuilder
+    {
+        /// <summary>Includes every value from low to high (a set constructor's range a..b).</summary>
+        public void SetRange(int low, int high)
+        {
+            for (int value = low; value <= high; value++)
+            {
+                Include(value);
+            }
+        }
+
+        /// <summary>The set's 64-bit words, lowest first (the constants of a set's array constructor).</summary>
+        public ulong[] ToArray() { return (ulong[])Words.Clone(); }
+    }
+
+    public partial class GenericInstance
+    {
+        /// <summary>The type arguments (the same as TypeArguments).</summary>
+        public System.Collections.Generic.List<TypeReference> Arguments { get { return TypeArguments; } }
+    }
+
+    public partial class NamedArgument
+    {
+        /// <summary>The argument's place in the source (the same as Position).</summary>
+        public SourcePosition Location { get { return Position; } }
+    }
+}

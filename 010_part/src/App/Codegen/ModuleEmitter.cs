@@ -110,6 +110,17 @@ namespace App.Codegen
             }
         }
 
+        /// <summary>A generic method instantiated with the call's type arguments.</summary>
+        public IReference MakeGenericMethod(IReference method, System.Collections.Generic.IList<TypeReference> arguments)
+        {
+            ITypeScope[] types = new ITypeScope[arguments.Count];
+            for (int i = 0; i < types.Length; i++)
+            {
+                types[i] = this.GetTypeRef(arguments[i]);
+            }
+            return method.MakeGeneric(types);
+        }
+
         // The codegen files' names for the three lookups.
         public ITypeScope ա(TypeReference type) { return this.GetTypeRef(type); }
         public ITypeScope GetTypeToken(TypeReference type) { return this.GetTypeRef(type); }
