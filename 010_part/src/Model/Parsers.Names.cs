@@ -19,6 +19,9 @@ namespace ڄ
 
         public string UpperName { get { return Helpers.ToUpperFast(Name); } }
 
+        /// <summary>The type's primitive kind code (TypeCode: 1 Boolean, 13 String, ...).</summary>
+        public int PrimitiveCode { get { return TypeCode; } }
+
         /// <summary>The type's attribute list (CustomAttributes).</summary>
         public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
     }
@@ -87,6 +90,10 @@ namespace ڄ
 
         /// <summary>The declaration's doc comment (DocComment).</summary>
         public string Text { get { return DocComment; } set { DocComment = value; } }
+
+        /// <summary>Where the doc comment stands (Position); set copies the other place.</summary>
+        public SourcePosition DocCommentLocation { get { return Position; } set { Position.Assign(value); } }
+        public SourcePosition DocumentationLocation { get { return Position; } set { Position.Assign(value); } }
     }
 
     public partial class EnumTypeElement
@@ -116,6 +123,12 @@ namespace ڄ
         /// <summary>The value when the condition is false (WhenFalse) and when it is true (WhenTrue).</summary>
         public ExpressionNode FalseValue { get { return WhenFalse; } set { WhenFalse = value; } }
         public ExpressionNode TrueValue { get { return WhenTrue; } set { WhenTrue = value; } }
+    }
+
+    public partial class ArrayExpression
+    {
+        /// <summary>The type an open array literal is passed as (Type).</summary>
+        public TypeReference DeclaredType { get { return Type; } set { Type = value; } }
     }
 
     public partial class TypeOfExpression
@@ -267,6 +280,15 @@ public sealed partial class ItemList
 
 namespace BranoMex.Prirara.Compiler
 {
+    public partial class GenericParam
+    {
+        /// <summary>A new() constraint (SetEmptyPublicCtors).</summary>
+        public void SetHasDefaultConstructor(bool value) { SetEmptyPublicCtors(value); }
+
+        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints).</summary>
+        public void Complete() { ComputeConstraints(); }
+    }
+
     public partial class OrdinalTypeElement
     {
         /// <summary>A set type's bounds as written (StartLocation, EndLocation: the low and high expressions).</summary>
