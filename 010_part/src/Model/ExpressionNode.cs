@@ -122,7 +122,7 @@ namespace ڄ
     }
 
     /// <summary>A node that sits inside a parent expression (a call or member access).</summary>
-    public abstract class ExpressionRef : ExpressionNode
+    public abstract partial class ExpressionRef : ExpressionNode
     {
         public ExpressionNode Parent { get; set; }
     }
@@ -250,21 +250,21 @@ namespace ڄ
     }
 
     /// <summary>@x: the pointer type is computed once and kept in Type.</summary>
-    public class ConstNode : TypedNode
+    public partial class ConstNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.AddressOf; } }
         public ExpressionNode Operand { get; set; }
     }
 
     /// <summary>x^.</summary>
-    public class AddressOfExpression : ExpressionNode
+    public partial class AddressOfExpression : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Dereference; } }
         public ExpressionNode Operand { get; set; }
     }
 
     /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
-    public class ExpressionWrapper : ExpressionNode
+    public partial class ExpressionWrapper : ExpressionNode
     {
         public ExpressionWrapper()
         {
@@ -442,7 +442,7 @@ namespace ڄ
     }
 
     /// <summary>A null value of a nullable type.</summary>
-    public class NullableExpr : TypedNode
+    public partial class NullableExpr : TypedNode
     {
         public NullableExpr(TypeReference type)
         {

@@ -34,6 +34,9 @@ namespace ڄ
         Class = Regular,
         // the builders' names: a type not resolved yet, a type link
         Unresolved = Reference, Link = TypeLink,
+        // ExpressionPumper's: an array with bounds (its nested get/set/address methods), a generic
+        // parameter (a receiver of that type is boxed)
+        ᓵ = MultiDimArray, ᓶ = GenericParameter,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -59,7 +62,7 @@ namespace ڄ
         // The back end's names (App/Codegen) for the binary operators.
         Addition = Add, Subtraction = Subtract, Multiplication = Multiply, Division = Divide, IntegerDivision = IntDivide,
         LeftShift = ShiftLeft, RightShift = ShiftRight, BooleanAnd = And, BooleanOr = Or, BooleanXor = Xor,
-        Div = Divide,
+        Div = Divide, BitwiseAnd = And, BitwiseOr = Or, BitwiseXor = Xor,
     }
 
     public enum GenericVariance
@@ -150,6 +153,8 @@ namespace ڄ
         FamilyOrAssembly = AssemblyOrProtected,
         AssemblyVisible = Assembly,
         ExternallyVisible = Public,
+        // MemberBuilder's name for no visibility written
+        Unspecified = None,
     }
 
     /// <summary>
