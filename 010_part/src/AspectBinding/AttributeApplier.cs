@@ -15,6 +15,7 @@ using System.Xml.Serialization;
 using Metadata;
 using Prirara.Compiler;
 using ڄ;
+using ModuleScope = Mono.Cecil.ModuleDefinition; // an imported type's module (MetadataTypeReference.Reference.Scope)
 
 namespace AspectBinding
 {
@@ -70,9 +71,9 @@ namespace AspectBinding
 			BranoMex.Prirara.Cirrus.Implementation.Runner runner = OwnerValue.Runner;
 			// The assembly's path is recorded as loaded before the runner instantiates the
 			// attribute from it.
-			OwnerValue.Host.Project.LoadedAssemblies.Add(scope.Module.Assembly.Reader.Location.File.FullName);
+			OwnerValue.Host.LoadedAssemblies.Add(scope.FileName);
 			// The name is assembly-qualified, e.g. "Ns.MyAspect, " followed by the assembly name.
-			AttributeLinkedValue = runner.CreateAttribute(type.FullName + ", " + scope.Module.AssemblyName.ToString(), args);
+			AttributeLinkedValue = runner.CreateAttribute(type.FullName + ", " + scope.Assembly.Name.FullName, args);
 			// When the auto-generate decorator matches, every implementation flag set below also
 			// sets the matching interface flag. Fields have no implementation flag, so they are
 			// unaffected.
@@ -254,4 +255,13 @@ namespace AspectBinding
 			}
 		}
 	}
+}
+
+namespace ڄ
+{
+    public partial class AspectDeclaration
+    {
+        /// <summary>The aspect bound to this attribute (CompilerProject: AspectWeaver.BindAspect); only an AspectMarker keeps one.</summary>
+        public virtual AspectBinding.AttributeApplier Aspect { get { return null; } set { } }
+    }
 }

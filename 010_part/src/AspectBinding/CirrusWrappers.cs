@@ -6,9 +6,15 @@ using System.Windows.Forms;
 using BranoMex.Prirara.Cirrus;
 
 using BranoMex.Prirara.Cirrus.Values;
+using BranoMex.Prirara.Cirrus.Statements;
+using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
 namespace AspectBinding
 {
+	// 008's operator enums (the global aliases of these names are 010's OperatorKind)
+	using BinaryOperator = BranoMex.Prirara.Cirrus.Values.BinaryOperator;
+	using UnaryOperator = BranoMex.Prirara.Cirrus.Values.UnaryOperator;
+
 	/// <summary>
 	/// Deriving from MarshalByRefObject means a plugin in another AppDomain gets a proxy to this
 	/// wrapper rather than a serialized copy.
@@ -440,6 +446,30 @@ namespace AspectBinding
 				default: return Visibility.Public;
 			}
 		}
+
+		/// <summary>The model's access level for a plug-in visibility (the setters of the definition adapters).</summary>
+		public static ڄ.AccessLevel ToAccess(Visibility visibility) {
+			switch (visibility) {
+				case Visibility.Private: return ڄ.AccessLevel.Private;
+				case Visibility.Protected: return ڄ.AccessLevel.Protected;
+				case Visibility.Assembly: return ڄ.AccessLevel.Assembly;
+				case Visibility.AssemblyOrProtected: return ڄ.AccessLevel.AssemblyOrProtected;
+				case Visibility.AssemblyAndProtected: return ڄ.AccessLevel.AssemblyAndProtected;
+				default: return ڄ.AccessLevel.Public;
+			}
+		}
+
+		/// <summary>A field's visibility (FieldSymbol.Visibility).</summary>
+		public static Visibility FromAccess(ڄ.MemberVisibility access) {
+			switch (access) {
+				case ڄ.MemberVisibility.Private: return Visibility.Private;
+				case ڄ.MemberVisibility.Protected: return Visibility.Protected;
+				case ڄ.MemberVisibility.Assembly: return Visibility.Assembly;
+				case ڄ.MemberVisibility.AssemblyOrProtected: return Visibility.AssemblyOrProtected;
+				case ڄ.MemberVisibility.AssemblyAndProtected: return Visibility.AssemblyAndProtected;
+				default: return Visibility.Public;
+			}
+		}
 	}
 
 	/// <summary>
@@ -497,7 +527,7 @@ namespace AspectBinding
 		public virtual int AttributeCount { get { return Symbol.CustomAttributeCount; } }
 
 		public IAttribute GetAttribute(int index) {
-			return Host.WrapAttributeDefinition(null, Symbol.GetScope(index), Element);
+			return Host.WrapAttributeDefinition(null, (ڄ.AspectDeclaration)Symbol.GetScope(index), Element);
 		}
 
 		public IGenericParameterType GetGenericParameter(int index) {
@@ -711,5 +741,324 @@ namespace AspectBinding
 		public IMethod AddMethod { get { return Host.WrapMethod(@event.AddMethod); } }
 		public IMethod RemoveMethod { get { return Host.WrapMethod(@event.SetMethod); } }
 		public IMethod RaiseMethod { get { return Host.WrapMethod(@event.GetMethod); } }
+	}
+
+	// The adapters CompilerHost makes for the methods, properties and events declared in source
+	// (WrapMethod, WrapProperty, WrapEvent) and TypeDefinitionAdapter unwraps again
+	// (methodDefinition, propertyDefinition, eventDefinition). Every change is written straight
+	// into the wrapped member, as FieldDefinition does for fields.
+
+	/// <summary>The attribute list and place of a member declared in source, shared by the three adapters.</summary>
+	static class MemberDefinitionParts
+	{
+		static ڄ.AttributeList List(ڄ.MemberDefinition member) {
+			// Created on first use, as FieldDefinition does.
+			if (member.CustomAttributes == null) member.CustomAttributes = new ڄ.AttributeList();
+			return member.CustomAttributes;
+		}
+
+		public static IAttributeDefinition GetAttribute(CompilerHost host, ڄ.MemberDefinition member, int index) {
+			return host.WrapAttributeDefinition(null, List(member)[index], member);
+		}
+
+		public static IAttributeDefinition AddAttribute(CompilerHost host, ڄ.MemberDefinition member) {
+			return host.WrapAttributeDefinition(null, List(member).Add(), member);
+		}
+
+		public static IAttributeDefinition AddAttribute(CompilerHost host, ڄ.MemberDefinition member, IType type, Value[] values) {
+			IAttributeDefinition attribute = AddAttribute(host, member);
+			attribute.Type = type;
+			if (values != null)
+				for (int i = 0; i < values.Length; i++) attribute.AddParameter(values[i]);
+			return attribute;
+		}
+
+		public static void ClearAttributes(ڄ.MemberDefinition member) { List(member).Clear(); }
+		public static void RemoveAttribute(ڄ.MemberDefinition member, int index) { List(member).RemoveAt(index); }
+		public static int AttributeCount(ڄ.MemberDefinition member) { return member.CustomAttributes == null ? 0 : member.CustomAttributes.Count; }
+
+		public static void SetName(ڄ.MemberDefinition member, string name) { member.SetName(name, ڄ.Helpers.ToUpperFast(name)); }
+
+		/// <summary>Adds a parameter to a source parameter list and gives it the plug-in's mode (ParameterDefinition.Mode).</summary>
+		public static IParameterDefinition AddParameter(CompilerHost host, ItemList parameters, string name, ParameterModifier mode, IType type) {
+			CodeModel.SymbolDefinition parameter = parameters.AddItem(name, ڄ.Helpers.ToUpperFast(name), CompilerHost.UnwrapType(type), ڄ.ParameterMode.Positional);
+			IParameterDefinition result = host.WrapParameter(parameter) as IParameterDefinition;
+			result.Mode = mode;
+			return result;
+		}
+
+		/// <summary>The index of a source parameter or local by name (case-insensitive, as the language compares names); -1 when there is none.</summary>
+		public static int IndexOf(ItemList items, string name) {
+			for (int i = 0; i < items.Count; i++)
+				if (string.Equals(items[i].Name, name, StringComparison.OrdinalIgnoreCase)) return i;
+			return -1;
+		}
+
+		public static ITypeDefinition Owner(CompilerHost host, ڄ.MemberDefinition member) {
+			return host.WrapType(member.DeclaringType) as ITypeDefinition;
+		}
+	}
+
+	/// <summary>A method declared in source (or made by an aspect through TypeDefinitionAdapter.AddMethod).</summary>
+	class MethodDefinitionAdapter : MethodAdapter, IMethodDefinition
+	{
+		internal ڄ.MethodDefinition methodDefinition;
+
+		public MethodDefinitionAdapter(CompilerHost host, ڄ.MethodDefinition method) : base(host, method) { methodDefinition = method; }
+
+		public ElementKind ElementKind { get { return ElementKind.Method; } }
+
+		public IType GetContextType(string typeName) { return Host.GetType(methodDefinition.DeclaringType as ڄ.ClassSymbol, methodDefinition, typeName); }
+		public IType FindContextType(string typeName) { return Host.ResolveTypeName(methodDefinition.DeclaringType as ڄ.ClassSymbol, methodDefinition, typeName); }
+		public string GetOwnerTypeName() { return methodDefinition.DeclaringType.FullName; }
+
+		public new string Name { get { return methodDefinition.Name; } set { MemberDefinitionParts.SetName(methodDefinition, value); } }
+		public new bool Static { get { return methodDefinition.IsStatic; } set { methodDefinition.IsStatic = value; } }
+		public new Visibility Visibility { get { return CirrusVisibility.FromAccess(methodDefinition.Visibility); } set { methodDefinition.Visibility = CirrusVisibility.ToAccess(value); } }
+		public new ITypeDefinition Owner { get { return MemberDefinitionParts.Owner(Host, methodDefinition); } }
+
+		public new bool Final { get { return methodDefinition.IsFinal; } set { methodDefinition.IsFinal = value; } }
+		public new IType Result { get { return Host.WrapType(methodDefinition.Parameters.ResultType); } set { methodDefinition.Parameters.ResultType = CompilerHost.UnwrapType(value); } }
+		public new bool SpecialName { get { return methodDefinition.IsSpecialName; } set { methodDefinition.IsSpecialName = value; } }
+		public bool External { get { return methodDefinition.IsExternalMethod; } set { methodDefinition.IsExternalMethod = value; } }
+		public bool Empty { get { return methodDefinition.IsEmptyBody; } set { methodDefinition.IsEmptyBody = value; } }
+
+		public new VirtualMode Virtual {
+			get { return base.Virtual; }
+			set {
+				switch (value) {
+					case VirtualMode.Virtual: methodDefinition.Flags = ڄ.MethodFlags.Virtual; break;
+					case VirtualMode.Abstract: methodDefinition.Flags = ڄ.MethodFlags.Abstract; break;
+					case VirtualMode.Override: methodDefinition.Flags = ڄ.MethodFlags.Override; break;
+					default: methodDefinition.Flags = ڄ.MethodFlags.None; break;
+				}
+				methodDefinition.IsAbstract = value == VirtualMode.Abstract;
+			}
+		}
+
+		public IParameterDefinition AddParameter(string name, ParameterModifier mode, IType type) {
+			if (name == null) throw new ArgumentNullException("name");
+			return MemberDefinitionParts.AddParameter(Host, methodDefinition.Parameters, name, mode, type);
+		}
+
+		public void RemoveParameter(IParameterDefinition parameter) {
+			if (parameter == null) throw new ArgumentNullException("parameter");
+			for (int i = 0; i < methodDefinition.Parameters.Count; i++)
+				if (methodDefinition.Parameters[i] == ((ParameterReference)parameter).Symbol) { methodDefinition.Parameters.RemoveItem(i); return; }
+		}
+
+		public void RemoveParameter(int no) { methodDefinition.Parameters.RemoveItem(no); }
+
+		/// <summary>A local of the method by name; an unknown name is an error (as an unknown named local is in CompilerHost.BuildValue).</summary>
+		public Value GetLocal(string aName) {
+			int index = MemberDefinitionParts.IndexOf(methodDefinition.Locals, aName);
+			if (index < 0) throw new CirrusException(Resources.FormatResource05(aName));
+			return new LocalValue(index);
+		}
+
+		/// <summary>A local of the method by name, declared with the given type when the method has none of that name.</summary>
+		public Value GetLocal(string aName, IType aType) {
+			int index = MemberDefinitionParts.IndexOf(methodDefinition.Locals, aName);
+			if (index < 0) {
+				methodDefinition.Locals.AddItem(aName, ڄ.Helpers.ToUpperFast(aName), CompilerHost.UnwrapType(aType), ڄ.ParameterMode.Positional);
+				index = methodDefinition.Locals.Count - 1;
+			}
+			return new LocalValue(index);
+		}
+
+		public Value GetParameter(string aName) {
+			int index = MemberDefinitionParts.IndexOf(methodDefinition.Parameters, aName);
+			if (index < 0) throw new CirrusException(Resources.FormatResource05(aName));
+			return new ParamValue(index);
+		}
+
+		/// <summary>A parameter seen as the given type (a cast of its value).</summary>
+		public Value GetParameter(string aName, IType aType) { return new UnaryValue(GetParameter(aName), UnaryOperator.Cast, aType); }
+
+		/// <summary>Every parameter in order, as one array value.</summary>
+		public ArrayValue GetParameterArrayValue() {
+			Value[] items = new Value[methodDefinition.Parameters.Count];
+			for (int i = 0; i < items.Length; i++) items[i] = new ParamValue(i);
+			return new ArrayValue(items);
+		}
+
+		public Value GetResult() { return new ResultValue(); }
+		public Value GetResult(IType aType) { return new UnaryValue(new ResultValue(), UnaryOperator.Cast, aType); }
+
+		public void ReplaceMethodBody(Statement Code) { methodDefinition.Body = Host.BuildStatement(null, methodDefinition, Code, null); }
+
+		/// <summary>
+		/// Puts before and after around the current body (the placeholder of the statement built here):
+		/// in sequence (Never), after in a finally part (Always), or after in an except part that
+		/// raises the exception again (Exception).
+		/// </summary>
+		public void SurroundMethodBody(Statement before, Statement after, SurroundMethod callwhen) {
+			List<Statement> items = new List<Statement>();
+			if (before != null) items.Add(before);
+			if (after == null || callwhen == SurroundMethod.Never) {
+				items.Add(new PlaceHolderStatement());
+				if (after != null) items.Add(after);
+			}
+			else if (callwhen == SurroundMethod.Always)
+				items.Add(new TryStatement(new PlaceHolderStatement(), after));
+			else
+				items.Add(new TryStatement(new PlaceHolderStatement(), null, new ExceptStatement(new BeginStatement(after, new RaiseStatement()))));
+			CodeModel.ElementBase2 body = methodDefinition.Body;
+			methodDefinition.Body = Host.BuildStatement(null, methodDefinition, new BeginStatement(items.ToArray()), body);
+		}
+
+		/// <summary>
+		/// The body as code that builds it again (a statement delegate); null for a method without a
+		/// body. Turning a built body back into plug-in statements is not written yet.
+		/// </summary>
+		public Value MethodBodyToStatementAnonymous() {
+			if (methodDefinition.Body == null) return null;
+			throw new NotSupportedException("MethodBodyToStatementAnonymous");
+		}
+
+		public int EndCol { get { return methodDefinition.Position.EndColumn; } }
+		public int EndRow { get { return methodDefinition.Position.EndLine; } }
+		public string File { get { return methodDefinition.Position.File; } }
+		public int StartCol { get { return methodDefinition.Position.StartColumn; } }
+		public int StartRow { get { return methodDefinition.Position.StartRow; } }
+
+		public IAttributeDefinition GetAttribute(int no) { return MemberDefinitionParts.GetAttribute(Host, methodDefinition, no); }
+		IAttribute IAttributesProvider.GetAttribute(int no) { return GetAttribute(no); }
+		public IAttributeDefinition AddAttribute() { return MemberDefinitionParts.AddAttribute(Host, methodDefinition); }
+		public IAttributeDefinition AddAttribute(IType aType, params Value[] aValues) { return MemberDefinitionParts.AddAttribute(Host, methodDefinition, aType, aValues); }
+		public void ClearAttributes() { MemberDefinitionParts.ClearAttributes(methodDefinition); }
+		public void RemoveAttribute(int no) { MemberDefinitionParts.RemoveAttribute(methodDefinition, no); }
+		public int AttributeCount { get { return MemberDefinitionParts.AttributeCount(methodDefinition); } }
+	}
+
+	/// <summary>A property declared in source: its read method is ContainingType, its write method ExplicitOwner.</summary>
+	class PropertyAdapter : TypeWrapperBase, IPropertyDefinition
+	{
+		internal Prirara.Compiler.PropertyDefinition propertyDefinition;
+
+		public PropertyAdapter(CompilerHost host, Prirara.Compiler.PropertyDefinition property) : base(host) { propertyDefinition = property; }
+
+		public ElementKind ElementKind { get { return ElementKind.Property; } }
+		public IType GetContextType(string typeName) { return Host.GetType(propertyDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
+		public IType FindContextType(string typeName) { return Host.ResolveTypeName(propertyDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
+		public string GetOwnerTypeName() { return propertyDefinition.DeclaringType.FullName; }
+
+		public string Name { get { return propertyDefinition.Name; } set { MemberDefinitionParts.SetName(propertyDefinition, value); } }
+		public bool Static { get { return propertyDefinition.IsStatic; } set { propertyDefinition.IsStatic = value; } }
+		public Visibility Visibility { get { return CirrusVisibility.FromAccess(propertyDefinition.Accessibility); } set { propertyDefinition.Accessibility = CirrusVisibility.ToAccess(value); } }
+		public ITypeDefinition Owner { get { return MemberDefinitionParts.Owner(Host, propertyDefinition); } }
+		IType IMember.Owner { get { return Owner; } }
+
+		public IType Type { get { return Host.WrapType(propertyDefinition.Parameters.ResultType); } set { propertyDefinition.Parameters.ResultType = CompilerHost.UnwrapType(value); } }
+		public int ParameterCount { get { return propertyDefinition.ParameterCount; } }
+		public IParameterDefinition GetParameter(int no) { return Host.WrapParameter(propertyDefinition.Parameters[no]) as IParameterDefinition; }
+		IParameter IProperty.GetParameter(int no) { return GetParameter(no); }
+
+		public IParameterDefinition AddParameter(string name, ParameterModifier mode, IType type) {
+			if (name == null) throw new ArgumentNullException("name");
+			return MemberDefinitionParts.AddParameter(Host, propertyDefinition.Parameters, name, mode, type);
+		}
+
+		public void RemoveParameter(int no) { propertyDefinition.Parameters.RemoveItem(no); }
+
+		public IMethodDefinition ReadMethod {
+			get { return Host.WrapMethod(propertyDefinition.ContainingType) as IMethodDefinition; }
+			set { propertyDefinition.ContainingType = value == null ? null : ((MethodDefinitionAdapter)value).methodDefinition; }
+		}
+
+		public IMethodDefinition WriteMethod {
+			get { return Host.WrapMethod(propertyDefinition.ExplicitOwner) as IMethodDefinition; }
+			set { propertyDefinition.ExplicitOwner = value == null ? null : ((MethodDefinitionAdapter)value).methodDefinition; }
+		}
+
+		IMethod IProperty.ReadMethod { get { return ReadMethod; } }
+		IMethod IProperty.WriteMethod { get { return WriteMethod; } }
+
+		/// <summary>A property without a write method.</summary>
+		public bool ReadOnly {
+			get { return propertyDefinition.ExplicitOwner == null; }
+			set { if (value) propertyDefinition.ExplicitOwner = null; }
+		}
+
+		// The model keeps no read/write expression nor implicit backing field for a declared
+		// property apart from its accessor methods; these wait on the parser's property model.
+		public Value ReadExpression { get { throw new NotSupportedException("ReadExpression"); } set { throw new NotSupportedException("ReadExpression"); } }
+		public Value WriteExpression { get { throw new NotSupportedException("WriteExpression"); } set { throw new NotSupportedException("WriteExpression"); } }
+		public bool ImplicitField { get { throw new NotSupportedException("ImplicitField"); } set { throw new NotSupportedException("ImplicitField"); } }
+		public IFieldDefinition GetImplicitField() { throw new NotSupportedException("GetImplicitField"); }
+
+		public int EndCol { get { return propertyDefinition.Position.EndColumn; } }
+		public int EndRow { get { return propertyDefinition.Position.EndLine; } }
+		public string File { get { return propertyDefinition.Position.File; } }
+		public int StartCol { get { return propertyDefinition.Position.StartColumn; } }
+		public int StartRow { get { return propertyDefinition.Position.StartRow; } }
+
+		public IAttributeDefinition GetAttribute(int no) { return MemberDefinitionParts.GetAttribute(Host, propertyDefinition, no); }
+		IAttribute IAttributesProvider.GetAttribute(int no) { return GetAttribute(no); }
+		public IAttributeDefinition AddAttribute() { return MemberDefinitionParts.AddAttribute(Host, propertyDefinition); }
+		public IAttributeDefinition AddAttribute(IType aType, params Value[] aValues) { return MemberDefinitionParts.AddAttribute(Host, propertyDefinition, aType, aValues); }
+		public void ClearAttributes() { MemberDefinitionParts.ClearAttributes(propertyDefinition); }
+		public void RemoveAttribute(int no) { MemberDefinitionParts.RemoveAttribute(propertyDefinition, no); }
+		public int AttributeCount { get { return MemberDefinitionParts.AttributeCount(propertyDefinition); } }
+	}
+
+	/// <summary>An event declared in source: Getter is its add method, Adder its remove method, Setter its raise method (as MemberBuilder builds them).</summary>
+	class EventAdapter : TypeWrapperBase, IEventDefinition
+	{
+		internal Prirara.Compiler.EventDefinition eventDefinition;
+
+		public EventAdapter(CompilerHost host, Prirara.Compiler.EventDefinition @event) : base(host) { eventDefinition = @event; }
+
+		public ElementKind ElementKind { get { return ElementKind.Event; } }
+		public IType GetContextType(string typeName) { return Host.GetType(eventDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
+		public IType FindContextType(string typeName) { return Host.ResolveTypeName(eventDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
+		public string GetOwnerTypeName() { return eventDefinition.DeclaringType.FullName; }
+
+		public string Name { get { return eventDefinition.Name; } set { MemberDefinitionParts.SetName(eventDefinition, value); } }
+		public bool Static { get { return eventDefinition.IsStatic; } set { eventDefinition.IsStatic = value; } }
+		public Visibility Visibility { get { return CirrusVisibility.FromAccess(eventDefinition.Visibility); } set { eventDefinition.Visibility = CirrusVisibility.ToAccess(value); } }
+		public ITypeDefinition Owner { get { return MemberDefinitionParts.Owner(Host, eventDefinition); } }
+		IType IMember.Owner { get { return Owner; } }
+
+		public IType Type { get { return Host.WrapType(eventDefinition.EventType); } set { eventDefinition.EventType = CompilerHost.UnwrapType(value); } }
+
+		public IMethodDefinition AddMethod {
+			get { return Host.WrapMethod(eventDefinition.Getter) as IMethodDefinition; }
+			set { eventDefinition.Getter = value == null ? null : ((MethodDefinitionAdapter)value).methodDefinition; }
+		}
+
+		public IMethodDefinition RemoveMethod {
+			get { return Host.WrapMethod(eventDefinition.Adder) as IMethodDefinition; }
+			set { eventDefinition.Adder = value == null ? null : ((MethodDefinitionAdapter)value).methodDefinition; }
+		}
+
+		public IMethodDefinition RaiseMethod {
+			get { return Host.WrapMethod(eventDefinition.Setter) as IMethodDefinition; }
+			set { eventDefinition.Setter = value == null ? null : ((MethodDefinitionAdapter)value).methodDefinition; }
+		}
+
+		IMethod IEvent.AddMethod { get { return AddMethod; } }
+		IMethod IEvent.RemoveMethod { get { return RemoveMethod; } }
+		IMethod IEvent.RaiseMethod { get { return RaiseMethod; } }
+
+		// The model keeps no backing field for a declared event apart from its accessor methods;
+		// these wait on the parser's event model.
+		public bool ImplicitField { get { throw new NotSupportedException("ImplicitField"); } }
+		public IFieldDefinition GetImplicitField() { throw new NotSupportedException("GetImplicitField"); }
+		public void SetMember(IFieldDefinition field, bool aRaise) { throw new NotSupportedException("SetMember"); }
+
+		public int EndCol { get { return eventDefinition.Position.EndColumn; } }
+		public int EndRow { get { return eventDefinition.Position.EndLine; } }
+		public string File { get { return eventDefinition.Position.File; } }
+		public int StartCol { get { return eventDefinition.Position.StartColumn; } }
+		public int StartRow { get { return eventDefinition.Position.StartRow; } }
+
+		public IAttributeDefinition GetAttribute(int no) { return MemberDefinitionParts.GetAttribute(Host, eventDefinition, no); }
+		IAttribute IAttributesProvider.GetAttribute(int no) { return GetAttribute(no); }
+		public IAttributeDefinition AddAttribute() { return MemberDefinitionParts.AddAttribute(Host, eventDefinition); }
+		public IAttributeDefinition AddAttribute(IType aType, params Value[] aValues) { return MemberDefinitionParts.AddAttribute(Host, eventDefinition, aType, aValues); }
+		public void ClearAttributes() { MemberDefinitionParts.ClearAttributes(eventDefinition); }
+		public void RemoveAttribute(int no) { MemberDefinitionParts.RemoveAttribute(eventDefinition, no); }
+		public int AttributeCount { get { return MemberDefinitionParts.AttributeCount(eventDefinition); } }
 	}
 }

@@ -161,26 +161,26 @@ namespace AspectBinding
                 switch (value)
                 {
                     case Visibility.Public:
-                        base.field.Visibility = ڄ.AccessLevel.Public;
+                        base.field.Visibility = ڄ.MemberVisibility.Public;
                         return;
 
                     case Visibility.Assembly:
-                        base.field.Visibility = ڄ.AccessLevel.Assembly;
+                        base.field.Visibility = ڄ.MemberVisibility.Assembly;
                         return;
 
                     case Visibility.Protected:
-                        base.field.Visibility = ڄ.AccessLevel.Protected;
+                        base.field.Visibility = ڄ.MemberVisibility.Protected;
                         return;
 
                     case Visibility.Private:
-                        base.field.Visibility = ڄ.AccessLevel.Private;
+                        base.field.Visibility = ڄ.MemberVisibility.Private;
                         return;
 
                     case Visibility.AssemblyOrProtected:
-                        base.field.Visibility = ڄ.AccessLevel.AssemblyOrProtected;
+                        base.field.Visibility = ڄ.MemberVisibility.AssemblyOrProtected;
                         return;
                 }
-                base.field.Visibility = ڄ.AccessLevel.AssemblyAndProtected;
+                base.field.Visibility = ڄ.MemberVisibility.AssemblyAndProtected;
             }
         }
 

@@ -208,7 +208,7 @@ namespace Prirara.Compiler
 	/// Syntax node for an event. Its getter, setter and adder methods are linked back to it through
 	/// OwnerMember.
 	/// </summary>
-	public class EventDefinition : IMemberRef, ICodeNode, INamedElement, ITypeMember, IEvent
+	public partial class EventDefinition : IMemberRef, ICodeNode, INamedElement, ITypeMember, IEvent
 	{
 		private MethodDefinition GetterValue;
 		private MethodDefinition SetterValue;

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using Metadata;
+
+namespace ڄ;
+
+// What the aspect host (AspectBinding/AttributeApplier.cs) asks of the project it binds aspects for.
+public abstract partial class ValidatorBase
+{
+	private readonly List<string> loadedAssemblies = new List<string>();
+
+	/// <summary>Reports an error at a place (AddDiagnostic).</summary>
+	public ErrorMessage Error(SourceLocation location, OpCode code, string text) {
+		return this.AddDiagnostic(location, code, text);
+	}
+
+	/// <summary>An aspect failed with an exception: the compile stops (HasFatalError).</summary>
+	public bool Aborted {
+		get { return this.HasFatalError; }
+		set { this.HasFatalError = value; }
+	}
+
+	/// <summary>The files of the aspect assemblies loaded into the aspects' domain during this compile.</summary>
+	public List<string> LoadedAssemblies { get { return loadedAssemblies; } }
+}
