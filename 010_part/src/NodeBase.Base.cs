@@ -17,6 +17,9 @@ public abstract class NodeBase : ElementBase2
 
   /// <summary>The same as Statement, as the parser names it.</summary>
   public ElementBase2 Statements { get { return Statement; } set { Statement = value; } }
+
+  /// <summary>The same as Statement, as the aspect host (CompilerHost) names it.</summary>
+  public ElementBase2 Code { get { return Statement; } set { Statement = value; } }
 }
 
 /// <summary>
@@ -82,6 +85,10 @@ public class ExceptItem : ElementBase2
 
   /// <summary>The same as Variable, as the code model names it.</summary>
   public ExpressionWrapper ExceptionVariable { get { return Variable; } set { Variable = value; } }
+
+  /// <summary>Statement and Value as the aspect host (CompilerHost.BuildTry) names them.</summary>
+  public ElementBase2 Code { get { return Statement; } set { Statement = value; } }
+  public ExpressionNode Condition { get { return Value; } set { Value = value; } }
 }
 
 /// <summary>
@@ -107,6 +114,9 @@ public class ExprNodeC : ElementBase2
 
   /// <summary>The same as Condition, as the checks name it.</summary>
   public ExpressionNode Value { get { return Condition; } set { Condition = value; } }
+  /// <summary>The two branches as the aspect host (CompilerHost.BuildIf) names them.</summary>
+  public ElementBase2 TrueCode { get { return ThenStatement; } set { ThenStatement = value; } }
+  public ElementBase2 FalseCode { get { return ElseStatement; } set { ElseStatement = value; } }
 }
 
 /// <summary>
@@ -264,6 +274,8 @@ public class ExprNodeF : ElementBase2
 
   /// <summary>The same as ElseStatement, as the parser names it.</summary>
   public ElementBase2 ElseBlock { get { return ElseStatement; } set { ElseStatement = value; } }
+  /// <summary>The same as ElseStatement, as the aspect host (CompilerHost.BuildCase) names it.</summary>
+  public ElementBase2 ElseCode { get { return ElseStatement; } set { ElseStatement = value; } }
 
   public int Count
   {
@@ -292,6 +304,8 @@ public class CaseBranch
   private readonly List<CaseClause> clauses = new List<CaseClause>();
 
   public ElementBase2 Body { get; set; }
+  /// <summary>The same as Body, as the aspect host (CompilerHost.BuildCase) names it.</summary>
+  public ElementBase2 Code { get { return Body; } set { Body = value; } }
 
   public int Count
   {

@@ -227,13 +227,13 @@ namespace AspectBinding
                 return null;
 
             TypeWrapperBase wrapper;
-            if (!wrappers.TryGetValue(@event, out wrapper))
+            if (!wrappers.TryGetValue((CodeModel.ModelElement)@event, out wrapper))
             {
                 if (@event is Prirara.Compiler.EventDefinition)
                     wrapper = new EventAdapter(this, (Prirara.Compiler.EventDefinition)@event);
                 else
                     wrapper = new EventSymbolAdapter(this, @event);
-                wrappers.Add(@event, wrapper);
+                wrappers.Add((CodeModel.ModelElement)@event, wrapper);
             }
             return (IEvent)wrapper;
         }
@@ -270,13 +270,13 @@ namespace AspectBinding
         internal IProperty WrapProperty(ڄ.IProperty property)
         {
             TypeWrapperBase wrapper;
-            if (!wrappers.TryGetValue(property, out wrapper))
+            if (!wrappers.TryGetValue((CodeModel.ModelElement)property, out wrapper))
             {
                 if (property is Prirara.Compiler.PropertyDefinition)
                     wrapper = new PropertyAdapter(this, (Prirara.Compiler.PropertyDefinition)property);
                 else
                     wrapper = new PropertySymbolAdapter(this, property);
-                wrappers.Add(property, wrapper);
+                wrappers.Add((CodeModel.ModelElement)property, wrapper);
             }
             return (IProperty)wrapper;
         }
@@ -484,7 +484,7 @@ namespace AspectBinding
                     return arrayCtorCallValue;
 
                 case ڄ.ValueKind.Constant:
-                    return new DataValue(WrapType(((CodeModel.ConstantValueExpression)expression).Value.Type), ((CodeModel.ConstantValueExpression)expression).Value.Value);
+                    return new DataValue(WrapType(((CodeModel.ConstantInitializer)expression).Value.Type), ((CodeModel.ConstantInitializer)expression).Value.Value);
 
                 case ڄ.ValueKind.Nil:
                     return new NilValue();
@@ -643,13 +643,13 @@ namespace AspectBinding
                         switch (currItem0.Kind)
                         {
                             case CodeModel.NodeKind2.Begin:
-                                CodeModel.BlockNode2 currBeginItem = (CodeModel.BlockNode2)currItem0;
+                                global::BlockNode2 currBeginItem = (global::BlockNode2)currItem0;
                                 for (int i = 0; i < currBeginItem.Locals.Count; i++)
                                     if (currBeginItem.Locals[i].Declaration.Variable.NormalizedName == name1)
                                         return currBeginItem.Locals[i].Declaration;
                                 break;
                             case CodeModel.NodeKind2.Except:
-                                CodeModel.ExceptHandler currExceptItem = (CodeModel.ExceptHandler)currItem0;
+                                global::ExceptItem currExceptItem = (global::ExceptItem)currItem0;
                                 if (currExceptItem.ExceptionVariable != null && currExceptItem.ExceptionVariable.Variable.NormalizedName == name1)
                                     return currExceptItem.ExceptionVariable;
                                 break;
@@ -734,7 +734,7 @@ namespace AspectBinding
                             int num0 = ((BeginStatement)value0.Data).Locals.IndexOf(((BeginLocalValue)value).LocalNo);
                             if (num0 != -1)
                             {
-                                beginItemValue = ((CodeModel.BlockNode2)value0).Locals[num0].Declaration;
+                                beginItemValue = ((global::BlockNode2)value0).Locals[num0].Declaration;
                                 break;
                             }
                         }
@@ -748,7 +748,7 @@ namespace AspectBinding
                     for (CodeModel.ElementBase2 value1 = element; value1 != null; value1 = value1.Parent)
                         if (value1.Data == ((ExceptLocalValue)value).Statement)
                         {
-                            exceptItemValue = ((CodeModel.ExceptHandler)value1).ExceptionVariable;
+                            exceptItemValue = ((global::ExceptItem)value1).ExceptionVariable;
                             break;
                         }
                     if (exceptItemValue == null)
@@ -835,7 +835,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Result:
-                    result = new CodeModel.DefaultValueNode();
+                    result = new ڄ.DefaultValueNode();
                     break;
 
                 case ValueKind.Range:
@@ -957,26 +957,26 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Data:
-                    CodeModel.ConstantValueExpression result2;
+                    CodeModel.ConstantInitializer result2;
                     try
                     {
-                        result2 = new CodeModel.ConstantValueExpression();
-                        result2.Value = new CodeModel.ConstantData();
+                        result2 = new CodeModel.ConstantInitializer();
+                        result2.Value = new ڄ.ConstantValue();
                         // A typed constant takes the given type. An untyped one derives its
                         // primitive type from the stored value after the value is assigned, so
                         // these two assignments must stay in this order.
                         if (((DataValue)value).Type != null)
                         {
-                            result2.Value.Type = UnwrapType(((DataValue)value).Type);
+                            result2.Value.DeclaredType = UnwrapType(((DataValue)value).Type);
                             result2.Value.Value = ((DataValue)value).Value;
                         }
                         else
                         {
                             result2.Value.Value = ((DataValue)value).Value;
-                            result2.Value.Type = Context.GetPrimitiveType((byte)result2.Value.PrimitiveKind);
+                            result2.Value.DeclaredType = Context.GetPrimitiveType((byte)result2.Value.Kind);
                         }
                     }
-                    catch (CodeModel.InvalidConstantException)
+                    catch (ڄ.EvaluationException)
                     {
                         EmitError(Resources.ConstantExpected);
                         Context.HasFatalError = true;
@@ -1307,10 +1307,10 @@ namespace AspectBinding
                     element = BuildBegin(parent, displayContext, (BeginStatement)statement, placeholder);
                     break;
                 case StatementKind.Break:
-                    element = new CodeModel.BreakNode(parent);
+                    element = new global::BreakStatement(parent);
                     break;
                 case StatementKind.Continue:
-                    element = new CodeModel.ContinueNode(parent);
+                    element = new global::ContinueStatement(parent);
                     break;
                 case StatementKind.Exit:
                     element = BuildExit(parent, displayContext, (ExitStatement)statement);
@@ -1477,7 +1477,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildCase(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, CaseStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.ExprNodeF caseItem = new CodeModel.ExprNodeF(parent);
+            global::ExprNodeF caseItem = new global::ExprNodeF(parent);
             caseItem.Data = statement;
             ڄ.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
             if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
@@ -1491,12 +1491,12 @@ namespace AspectBinding
             caseItem.ElseCode = BuildStatement(caseItem, displayContext, statement.Else, placeholder);
             for (int i = 0; i < statement.Items.Count; i++)
             {
-                CodeModel.CaseBranch item = caseItem.Add();
+                global::CaseBranch item = caseItem.Add();
                 CaseItem ci = statement.Items[i];
                 item.Code = BuildStatement(caseItem, displayContext, ci.Body, placeholder);
                 for (int j = 0; j < ci.Values.Count; j++)
                 {
-                    CodeModel.CaseLabel literal = item.Add();
+                    global::CaseClause literal = item.Add();
                     what = BuildValue(displayContext, caseItem, ci.Values[j]);
                     if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
@@ -1572,10 +1572,10 @@ namespace AspectBinding
 
             if (statement.Except != null)
             {
-                tryItem.Symbol = new CodeModel.ExceptBlock(tryItem);
+                tryItem.Symbol = new global::Symbol2(tryItem);
                 for (int i = 0; i < statement.Except.Count; i++)
                 {
-                    CodeModel.ExceptHandler exceptItem = tryItem.Symbol.Add();
+                    global::ExceptItem exceptItem = tryItem.Symbol.Add();
                     ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
                     if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
@@ -1634,7 +1634,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildIf(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, IfStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.ExprNodeC ifItem = new CodeModel.ExprNodeC(parent);
+            global::ExprNodeC ifItem = new global::ExprNodeC(parent);
             ifItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
             if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
@@ -1649,7 +1649,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildRaise(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, RaiseStatement statement)
         {
-            CodeModel.ExprNodeD raiseItem = new CodeModel.ExprNodeD(parent);
+            global::ExprNodeD raiseItem = new global::ExprNodeD(parent);
             raiseItem.Data = statement;
             // A scope is resolved first, in case no earlier step has set one.
             if (currentScope == null) currentScope = GetScope(displayContext);
@@ -1670,7 +1670,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildAssignment(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, AssignmentStatement statement)
         {
-            CodeModel.AssignNode assItem = new CodeModel.AssignNode(parent);
+            global::AssignNode assItem = new global::AssignNode(parent);
             assItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             ڄ.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
@@ -1697,7 +1697,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildExit(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ExitStatement statement)
         {
-            CodeModel.ReferenceTemp exitItem = new CodeModel.ReferenceTemp(parent);
+            global::ReferenceTemp exitItem = new global::ReferenceTemp(parent);
             exitItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             if (statement.ExitValue != null)
@@ -1716,7 +1716,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildBegin(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, BeginStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.BlockNode2 beginItem = new CodeModel.BlockNode2(parent);
+            global::BlockNode2 beginItem = new global::BlockNode2(parent);
             beginItem.Data = statement;
             if (statement.Locals != null)
             {
@@ -1724,7 +1724,7 @@ namespace AspectBinding
                 {
                     // Locals are declared before the statements are built, so the statements can
                     // refer to them by name or index.
-                    CodeModel.Symbol beginItemValue = beginItem.Locals.Add();
+                    global::LocalDeclaration beginItemValue = beginItem.Locals.Add();
                     beginItemValue.Name = statement.Locals[i].Name;
                     beginItemValue.DeclaredType = UnwrapType(statement.Locals[i].Type);
                     beginItemValue.Declaration = new ڄ.ExpressionWrapper();

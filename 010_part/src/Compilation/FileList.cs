@@ -401,7 +401,7 @@ namespace CodeModel {
             return node.Owner == this;
         }
 }
-    public abstract class ElementBase2 : SourceLocation {
+    public abstract partial class ElementBase2 : SourceLocation {
         private object data;
         private ElementBase2 parent;
         private SourcePosition position;
