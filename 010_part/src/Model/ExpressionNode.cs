@@ -36,6 +36,14 @@ namespace ڄ
 
         // a future's deferred value (ClosureExpression)
         Future,
+        // ExpressionPumper's (App/Codegen) case labels, each the kind of the node class its case
+        // casts to.
+        ᘊ = Statement, ᘑ = AddressOf, ᘒ = Dereference, ᘐ = AssignOperator, ᘆ = NullableValue,
+        ᘀ = InlineArray, ᗼ = Wrapped, ᘏ = Parameter, ᘖ = MethodOf, ᘗ = FieldOf, ᘘ = Index,
+        ᘁ = NewArray, ᘈ = MethodAddress, ᘉ = OutArgument, ᗻ = Return, ᘅ = Nil, ᗽ = Unary,
+        ጞ = Binary, ᒆ = Call, ᘋ = FieldAccess, ᘂ = MemberAccess, ᘌ = ArrayIndex, ᘍ = In,
+        ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
+        ᘔ = AnonymousField,
     }
 
     public enum CallKind
@@ -50,6 +58,8 @@ namespace ڄ
         // a property or event accessor call, an extension method call (the files' other names
         // for these are aliases)
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        // the code generator's name for a constructor call that creates the object
+        NewObject = Constructor,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
@@ -171,7 +181,7 @@ namespace ڄ
     }
 
     /// <summary>A collection literal; its items are argument slots so they can be retyped.</summary>
-    public class CompositeValue : TypedNode
+    public partial class CompositeValue : TypedNode
     {
         private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
 
@@ -411,7 +421,7 @@ namespace ڄ
     }
 
     /// <summary>The value of local LocalIndex of the current member.</summary>
-    public class ConstantHandle : ExpressionNode
+    public partial class ConstantHandle : ExpressionNode
     {
         public ConstantHandle()
         {

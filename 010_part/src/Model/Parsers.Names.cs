@@ -28,6 +28,15 @@ namespace ڄ
 
         /// <summary>The method's local variables (Locals).</summary>
         public ItemList LocalVariables { get { return Locals; } }
+
+        /// <summary>The method's place in the source (Position).</summary>
+        public SourcePosition Span { get { return Position; } }
+
+        /// <summary>The block the parser puts a method's field and variable initializers in, first in its body.</summary>
+        public global::BlockNode2 Initialization { get; set; }
+
+        /// <summary>Declared unsafe (may use pointers).</summary>
+        public bool IsUnsafe { get; set; }
     }
 
     public partial class ClassSymbol
@@ -89,9 +98,50 @@ namespace ڄ
 
 namespace CodeModel
 {
+    public partial class ArgumentItem
+    {
+        /// <summary>The item's name as the parsers register it (the name CheckDuplicateMember compares).</summary>
+        public string DisplayName { get; set; }
+    }
+
     public sealed partial class SymbolDefinition
     {
         /// <summary>The declaration's place (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
+
+        /// <summary>A local or parameter the parsers declare (no owning member yet).</summary>
+        public SymbolDefinition() : this(null)
+        {
+        }
+
+        /// <summary>Names the symbol (Initialize: the name as written and its key).</summary>
+        public void SetName(string name, string upperName) { Initialize(name, upperName); }
+
+        /// <summary>The variable's declared type (Type).</summary>
+        public ڄ.TypeReference VariableType { get { return Type; } set { Type = value; } }
+
+        /// <summary>The variable is read somewhere (IsReferenced).</summary>
+        public bool IsUsed { get { return IsReferenced; } set { IsReferenced = value; } }
+
+        /// <summary>Marks the variable read (IsReferenced).</summary>
+        public void MarkUsed() { IsReferenced = true; }
+
+        /// <summary>Declared const (a const parameter).</summary>
+        public bool IsConst { get; set; }
+
+        /// <summary>Declared pinned (a pinned local).</summary>
+        public bool IsPinned { get; set; }
+
+        /// <summary>Not reported when unused.</summary>
+        public bool IsIgnored { get; set; }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    public sealed partial class StringExpression
+    {
+        /// <summary>The argument a query operator's call carries (CastParser: the lambda of Select, Where, OrderBy...).</summary>
+        public ڄ.ExpressionNode Argument { get; set; }
     }
 }

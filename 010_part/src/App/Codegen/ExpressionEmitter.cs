@@ -1,10 +1,13 @@
 namespace App.Codegen;
 using ڄ;
+using OpCode = Metadata.OpCode;
+using ConstantNode = CodeModel.ConstantInitializer;
+using ParameterModifier = ڄ.ParameterMode;
 
 using System;
 using Sem = App.Semantics;
 
-internal partial class ExpressionEmitter
+internal partial class CodeGenerator
 {
   private static CallNode CreateCall(EmitContext context, TypeReference owner, MethodSymbol method, ExpressionNode self, params ExpressionNode[] arguments)
   {
