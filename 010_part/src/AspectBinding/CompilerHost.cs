@@ -336,7 +336,7 @@ namespace AspectBinding
 
             switch (expression.ValueKind)
             {
-                case ڄ.ValueKind.SizeOf:
+                case ڄ.ValueKind.Return:
                     return new SizeOfValue(WrapType(((Prirara.Compiler.ReturnExpression)expression).Type));
 
                 case ڄ.ValueKind.Binary:
@@ -460,7 +460,7 @@ namespace AspectBinding
                 case ڄ.ValueKind.Range:
                     return new RangeValue(ToCirrusValue(((ڄ.BinaryExpression)expression).Left), ToCirrusValue(((ڄ.BinaryExpression)expression).Right));
 
-                case ڄ.ValueKind.ArrayLiteral:
+                case ڄ.ValueKind.InlineArray:
                     ArrayValue val = new ArrayValue();
                     int count = 0;
                     // The loop runs Count times while count walks upward from 0, so elements are
@@ -484,21 +484,21 @@ namespace AspectBinding
                     return arrayCtorCallValue;
 
                 case ڄ.ValueKind.Constant:
-                    return new DataValue(WrapType(((CodeModel.ConstantInitializer)expression).Value.Type), ((CodeModel.ConstantInitializer)expression).Value.Value);
+                    return new DataValue(WrapType(((CodeModel.ConstantInitializer)expression).Value.DeclaredType), ((CodeModel.ConstantInitializer)expression).Value.Value);
 
                 case ڄ.ValueKind.Nil:
                     return new NilValue();
 
-                case ڄ.ValueKind.Default:
+                case ڄ.ValueKind.NullableValue:
                     return new DefaultValue(WrapType(((ڄ.NullableExpr)expression).Type));
 
-                case ڄ.ValueKind.Parameter:
+                case ڄ.ValueKind.Argument:
                     return new ParamValue(((ڄ.ArgumentLoad)expression).ParameterIndex);
 
                 case ڄ.ValueKind.Local:
                     return new LocalValue(((ڄ.ConstantHandle)expression).LocalIndex);
 
-                case ڄ.ValueKind.ByRef:
+                case ڄ.ValueKind.OutArgument:
                     // By-ref wrappers have no counterpart in the value model, so only the inner
                     // expression is converted.
                     return ToCirrusValue(((ڄ.ByRefArgument)expression).Inner);
@@ -509,7 +509,7 @@ namespace AspectBinding
                 case ڄ.ValueKind.TypeOf:
                     return new TypeOfValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
 
-                case ڄ.ValueKind.IIf:
+                case ڄ.ValueKind.Conditional:
                     return new IIfValue(ToCirrusValue(((ڄ.ConditionalExpression)expression).Condition), ToCirrusValue(((ڄ.ConditionalExpression)expression).FirstValue), ToCirrusValue(((ڄ.ConditionalExpression)expression).SecondValue));
 
                 case ڄ.ValueKind.Result:
@@ -536,26 +536,26 @@ namespace AspectBinding
                 case ڄ.ValueKind.FieldOf:
                     return new FieldOfValue(WrapField(((Prirara.Compiler.AssignmentExpression)expression).Value), WrapType(((Prirara.Compiler.AssignmentExpression)expression).Target));
 
-                case ڄ.ValueKind.ConstructorOf:
+                case ڄ.ValueKind.Index:
                     return new ConstructorOfValue(WrapMethod(((Prirara.Compiler.IndexExpression)expression).Target), WrapType(((Prirara.Compiler.IndexExpression)expression).Index));
 
-                case ڄ.ValueKind.StaticField:
+                case ڄ.ValueKind.FieldAccess:
                     return new StaticValue(WrapType(((ڄ.FieldAccessExpression)expression).Type), WrapField(((ڄ.FieldAccessExpression)expression).Field));
 
-                case ڄ.ValueKind.FieldAccess:
+                case ڄ.ValueKind.MemberAccess:
                     return new FieldValue(ToCirrusValue(((ڄ.ParamRefNode)expression).Instance), WrapField(((ڄ.ParamRefNode)expression).Field));
 
-                case ڄ.ValueKind.Length:
+                case ڄ.ValueKind.Cast:
                     return new LengthValue(ToCirrusValue(((Prirara.Compiler.CastExpression)expression).Operand));
 
-                case ڄ.ValueKind.ProcPointer:
+                case ڄ.ValueKind.MethodAddress:
                     // A proc pointer with no instance, or a nil instance, is bound to its type
                     // instead. That gives a static method pointer over the wrapped SelfType.
                     if (((ڄ.MethodCallNode)expression).Self == null || ((ڄ.MethodCallNode)expression).Self.ValueKind == ڄ.ValueKind.Nil)
                         return new ProcPtrValue(new TypeValue(WrapType(((ڄ.MethodCallNode)expression).SelfType)), WrapMethod(((ڄ.MethodCallNode)expression).Method));
                     return new ProcPtrValue(ToCirrusValue(((ڄ.MethodCallNode)expression).Self), WrapMethod(((ڄ.MethodCallNode)expression).Method));
 
-                case ڄ.ValueKind.NotNil:
+                case ڄ.ValueKind.Assignment:
                     return new NotNilValue(ToCirrusValue(((ڄ.AssignmentTarget)expression).Operand));
 
                 case ڄ.ValueKind.Call:
@@ -591,7 +591,7 @@ namespace AspectBinding
                     }
                     return new ProcValue(ToCirrusValue(call.Self), WrapMethod(call.Method), genericParameters, call.IsInherited, parameters);
 
-                case ڄ.ValueKind.Coalesce:
+                case ڄ.ValueKind.CollectionLiteral:
                     ڄ.CompositeValue coalesce = (ڄ.CompositeValue)expression;
                     Value[] coalesceParameters = new Value[coalesce.Arguments.Count];
                     for (int i = 0; i < coalesce.Arguments.Count; i++)
@@ -599,7 +599,7 @@ namespace AspectBinding
 
                     return new CoalesceValue(coalesceParameters);
 
-                case ڄ.ValueKind.Slice:
+                case ڄ.ValueKind.ArrayIndex:
                     ڄ.ArgumentsNode slice = (ڄ.ArgumentsNode)expression;
                     Value[] sliceParameters = new Value[slice.Count];
                     for (int i = 0; i < slice.Count; i++)

@@ -60,6 +60,8 @@ namespace ڄ
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
         // the code generator's name for a constructor call that creates the object
         NewObject = Constructor,
+        // the aspect host's names (CompilerHost): an object creation, a plain call
+        ObjectInitializer = Constructor, Procedure = Normal,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,

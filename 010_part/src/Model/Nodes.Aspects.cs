@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace CodeModel
 {
     /// <summary>What the aspect host (AspectBinding/CompilerHost.cs) sets on the nodes it builds from plug-in statements.</summary>
@@ -14,5 +16,94 @@ namespace CodeModel
 
         /// <summary>The plug-in item the variable was built from (a with item), to find it again.</summary>
         public object Data { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    // The names the aspect host (AspectBinding/CompilerHost.cs: ToCirrusValue, BuildValue) reads and
+    // writes on the expression nodes, forwarding to the model's members.
+
+    public partial class CallNode
+    {
+        /// <summary>The call's arguments (Arguments), with its generic arguments.</summary>
+        public ArgumentList Parameters { get { return Arguments; } }
+
+        /// <summary>The kind of call (Kind).</summary>
+        public CallKind CallKind { get { return Kind; } set { Kind = value; } }
+
+        /// <summary>An inherited call (inherited X): the method is the parent type's, called without virtual dispatch.</summary>
+        public bool IsInherited { get; set; }
+
+        /// <summary>The call was written out (inherited X, X(...)), rather than implied.</summary>
+        public bool IsExplicitCall { get; set; }
+    }
+
+    public partial class CompositeValue
+    {
+        /// <summary>The operands (Items).</summary>
+        public List<ArgumentSlot> Arguments { get { return Items; } }
+    }
+
+    public partial class ArrayAccessNode
+    {
+        /// <summary>The dimension lengths of the new array (Dimensions).</summary>
+        public ArgumentList Arguments { get { return Dimensions; } }
+
+        /// <summary>The array type created (the node's Type).</summary>
+        public TypeReference ArrayType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class ArgumentLoad
+    {
+        public int ParameterIndex { get { return Index; } set { Index = value; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>A non-nil view of an expression, with the type it has once not nil.</summary>
+        public AssignmentTarget(ExpressionNode expression, TypeReference type) : this(expression)
+        {
+            ResolvedType = type;
+        }
+
+        public ExpressionNode Operand { get { return Expression; } set { Expression = value; } }
+    }
+
+    public partial class ConditionalExpression
+    {
+        public ExpressionNode FirstValue { get { return WhenTrue; } set { WhenTrue = value; } }
+        public ExpressionNode SecondValue { get { return WhenFalse; } set { WhenFalse = value; } }
+    }
+
+    public partial class BlockNode
+    {
+        /// <summary>The value the block leaves (Value) and the statement run before it (Prelude).</summary>
+        public ExpressionNode PushValue { get { return Value; } set { Value = value; } }
+        public CodeModel.ElementBase2 Statement { get { return Prelude; } set { Prelude = value; } }
+    }
+
+    public partial class MethodCallNode
+    {
+        /// <summary>The type the method is taken from (InstanceType).</summary>
+        public TypeReference SelfType { get { return InstanceType; } set { InstanceType = value; } }
+
+        /// <summary>Names the method to bind later (MethodName); the lookup key is derived from it.</summary>
+        public void SetName(string name, string key) { MethodName = name; }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The type that declares the method.</summary>
+        public TypeReference OwnerType { get { return DeclaringType; } }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    public partial class ConstantExpression
+    {
+        /// <summary>The mapping's modifier (Modifier), as the aspect host hashes it.</summary>
+        public ڄ.AccessorKind Modifiers { get { return Modifier; } }
     }
 }
