@@ -55,7 +55,7 @@ namespace AspectBinding
             // Types compare structurally, so two separately built instances of the same generic or
             // array type map to one key. Every other kind of element compares by reference.
             if (x.ElementKind == ڄ.MemberKind.Type && y.ElementKind == ڄ.MemberKind.Type)
-                return OverloadResolver.TypesEqual(x as ڄ.TypeReference, y as ڄ.TypeReference, false, null, false);
+                return ڄ.OverloadResolver.TypesEqual(x as ڄ.TypeReference, y as ڄ.TypeReference, false, null, false);
             else
                 return x == y;
         }
@@ -951,7 +951,7 @@ namespace AspectBinding
                 case ValueKind.IIf:
                     ڄ.ConditionalExpression result1 = new ڄ.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
                     // The conditional is checked in a scope resolved for the current context.
-                    currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
+                    currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.Scope : null, displayContext);
                     ᅂ.CallBinder.Check(Context, currentScope, result1);
                     result = result1;
                     break;
@@ -1260,7 +1260,7 @@ namespace AspectBinding
                             if (parentType != null && procResult.Self != null && procResult.Self.ValueKind == ڄ.ValueKind.Self)
                             {
                                 ڄ.MethodList candidates = new ڄ.MethodList();
-                                ڄ.AccessLevel filter = ڄ.AccessLevel.Inherited;
+                                ڄ.TypeFindMethodsMask filter = ڄ.TypeFindMethodsMask.Inherited;
                                 if (parentType.Kind == ڄ.TypeKind.Class)
                                     filter |= ڄ.AccessLevel.NonPublic;
                                 if (procResult.Method.MethodKind == ڄ.MethodKind2.Constructor)
@@ -1661,7 +1661,7 @@ namespace AspectBinding
                 if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
                 // The raised value is coerced to the signature's result type.
-                if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
+                if (!Context.CoerceExpression(currentScope, displayContext.GetResultType(), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
             }
             raiseItem.Exception = exception;
@@ -1707,7 +1707,7 @@ namespace AspectBinding
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
-                if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
+                if (!Context.CoerceExpression(currentScope, displayContext.GetResultType(), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 exitItem.Value = exception;
             }
@@ -1764,7 +1764,7 @@ namespace AspectBinding
 
         private ScopeContext GetScope(ڄ.DisplayContext displayContext)
         {
-            currentScope = ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
+            currentScope = ScopeContext.Resolve(Context, displayContext.Scope, displayContext);
             return currentScope;
         }
 
@@ -1834,7 +1834,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportIssue(position, Metadata.ElementType.Warning, message);
+            Context.ReportIssue(position, Metadata.ElementType.EwGenericWarning, message);
         }
 
         public void EmitHint(IPosition location, string message)
@@ -1851,7 +1851,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportNotice(position, Metadata.SignatureFlags.Hint, message);
+            Context.ReportNotice(position, Metadata.SignatureFlags.UserHint, message);
         }
 
         public ITypeDefinition CreateTypeDefinition(String @namespace, String name, TypeDefKind kind)

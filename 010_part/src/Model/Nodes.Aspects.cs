@@ -92,6 +92,12 @@ namespace ڄ
         public void SetName(string name, string key) { MethodName = name; }
     }
 
+    public partial class NamedArgument
+    {
+        /// <summary>Names the field or property the argument sets (SetNames), as CompilerHost.BuildValue does for a new object's named arguments.</summary>
+        public void Initialize(string name, string upperName) { SetNames(name, upperName); }
+    }
+
     public partial class MethodDefinition
     {
         /// <summary>The type that declares the method.</summary>
