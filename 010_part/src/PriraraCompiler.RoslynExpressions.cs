@@ -7,6 +7,10 @@ using ڄ;
 using ᅂ;
 using ConstantValue = Prirara.Compiler.ConstantValue;
 using LocalVariableExpression = ڄ.LocalVariableExpression;
+using SymbolUtil = ڄ.Helpers;
+using ISymbolRef = ڄ.SymbolOwner;
+using IConstantSymbol = ڄ.ConstantSymbol;
+using Visibility = ڄ.TypeFindMethodsMask;
 
 /// <summary>
 /// Binds one name part at a time against the declaring type chain and builds the bound node that
@@ -874,7 +878,7 @@ internal class MemberResolver3
 						}
 					}
 				}
-				else if (aScope.CurrentType != null && (aScope.CurrentType.GetNestedClass(Visibility.Self, lName.Format) != null || aScope.CurrentType.GetGenericNestedClass(Visibility.Self, lName.Format) != null)) {
+				else if (aScope.CurrentType != null && (aScope.CurrentType.GetNestedClass(Visibility.SameType, lName.Format) != null || aScope.CurrentType.GetGenericNestedClass(Visibility.SameType, lName.Format) != null)) {
 					ResolveResult lNestedResult = ResolveMember(aProject, true, aScope.CurrentType, ref aTarget, lName, out lNext, lName.Next as LambdaExpression, aScope);
 					if (lNestedResult == ResolveResult.Error)
 						return false;
