@@ -44,6 +44,8 @@ namespace ڄ
         ጞ = Binary, ᒆ = Call, ᘋ = FieldAccess, ᘂ = MemberAccess, ᘌ = ArrayIndex, ᘍ = In,
         ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
         ᘔ = AnonymousField,
+        // MemberResolver3's name for the kind of an AssignmentTarget
+        AssignmentTarget = Assignment,
     }
 
     public enum CallKind
@@ -62,6 +64,8 @@ namespace ڄ
         NewObject = Constructor,
         // the aspect host's names (CompilerHost): an object creation, a plain call
         ObjectInitializer = Constructor, Procedure = Normal,
+        // MemberResolver3's: a property read, a method call
+        Property = PropertyGetter, Method = Normal,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,

@@ -29,6 +29,9 @@ namespace ڄ
         /// <summary>The call's arguments (Arguments), with its generic arguments.</summary>
         public ArgumentList Parameters { get { return Arguments; } }
 
+        /// <summary>The name of the called member (MethodName), as MemberResolver3 names it.</summary>
+        public string Name { get { return MethodName; } }
+
         /// <summary>The kind of call (Kind).</summary>
         public CallKind CallKind { get { return Kind; } set { Kind = value; } }
 
@@ -37,6 +40,17 @@ namespace ڄ
 
         /// <summary>The call was written out (inherited X, X(...)), rather than implied.</summary>
         public bool IsExplicitCall { get; set; }
+    }
+
+    public partial class ParamRefNode
+    {
+        /// <summary>The instance the field is read on (Instance), as MemberResolver3 names it.</summary>
+        public ExpressionNode Target { get { return Instance; } set { Instance = value; } }
+    }
+
+    public partial class SourcePosition
+    {
+        public string FileName { get { return File; } }
     }
 
     public partial class CompositeValue
@@ -68,6 +82,9 @@ namespace ڄ
         }
 
         public ExpressionNode Operand { get { return Expression; } set { Expression = value; } }
+
+        /// <summary>The type of the non-nil value (ResolvedType), as MemberResolver3 names it.</summary>
+        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
     }
 
     public partial class ConditionalExpression
