@@ -11,6 +11,8 @@ using SymbolUtil = ڄ.Helpers;
 using ISymbolRef = ڄ.SymbolOwner;
 using IConstantSymbol = ڄ.ConstantSymbol;
 using Visibility = ڄ.TypeFindMethodsMask;
+using ConstantExpression = CodeModel.ConstantInitializer; // a named constant's value node (its Value a ڄ.ConstantValue)
+using Constant = ڄ.ConstantValue;
 
 /// <summary>
 /// Binds one name part at a time against the declaring type chain and builds the bound node that

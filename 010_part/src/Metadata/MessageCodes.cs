@@ -389,6 +389,8 @@ public enum OpCode : int {
   CloseBracketExpected = CloseBlockExpected,
   EcCloseBracketExpected = CloseBlockExpected,
   EqualExpected = IsEqualExpected,
+  // MemberResolver3's names: a type name expected, an identifier expected, an obsolete member or method marked as an error
+  TypeReferenceExpected = TypeExpected, ExpectedIdentifier = IdentifierExpected, ObsoleteError = IsObsolete, ObsoleteMethod = IsObsolete,
   DotDotExpected = TwoDotsExpected,
   EcUnknownIdentifier = UnknownIdentifier,
   TypeMismatch = GenTypeMismatch,
@@ -546,6 +548,8 @@ public enum ElementType : int {
   ᦋ = EwCaseMismatch,
   ᦢ = EwQueryableDowncastedToSequence,
   Deprecated = EwIsObsolete,
+  // MemberResolver3's names for an obsolete member and an obsolete method
+  Obsolete = EwIsObsolete, ObsoleteMethod = EwIsObsolete,
   // The code generator's warnings (App/Codegen, NodeKind.X): a string compared by reference
   // on the left or the right side, and its name for the always-true/false calculation.
   RefCompareStringLeftSide = 34,
