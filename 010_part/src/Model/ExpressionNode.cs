@@ -45,7 +45,7 @@ namespace ڄ
         ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
         ᘔ = AnonymousField,
         // MemberResolver3's name for the kind of an AssignmentTarget
-        AssignmentTarget = Assignment,
+        AssignmentTarget = Assignment, MethodReference = MethodAddress,
     }
 
     public enum CallKind

@@ -29,6 +29,9 @@ namespace ڄ
         /// <summary>The call's arguments (Arguments), with its generic arguments.</summary>
         public ArgumentList Parameters { get { return Arguments; } }
 
+        /// <summary>The named arguments of the call (NamedArguments), as MemberResolver3 names them.</summary>
+        public NamedArgumentList TypeParameters { get { return NamedArguments; } set { NamedArguments = value; } }
+
         /// <summary>The name of the called member (MethodName), as MemberResolver3 names it.</summary>
         public string Name { get { return MethodName; } }
 
@@ -104,6 +107,15 @@ namespace ڄ
     {
         /// <summary>The type the method is taken from (InstanceType).</summary>
         public TypeReference SelfType { get { return InstanceType; } set { InstanceType = value; } }
+
+        /// <summary>The type the implicit self of the reference belongs to (InstanceType), as MemberResolver3 names it.</summary>
+        public TypeReference DeclaringType { get { return InstanceType; } set { InstanceType = value; } }
+
+        /// <summary>The reference names a property, taken by its read accessor.</summary>
+        public bool IsProperty { get; set; }
+
+        /// <summary>An inherited method reference: bound to the ancestor's method without virtual dispatch.</summary>
+        public bool IsInherited { get; set; }
 
         /// <summary>Names the method to bind later (MethodName); the lookup key is derived from it.</summary>
         public void SetName(string name, string key) { MethodName = name; }

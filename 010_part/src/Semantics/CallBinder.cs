@@ -10,7 +10,7 @@ namespace ᅂ
     /// the method that matches the delegate's Invoke, conditions must be boolean. Errors are
     /// reported through the project; each answers false after one.
     /// </summary>
-    internal static class CallBinder
+    internal static partial class CallBinder
     {
         /// <summary>Checks an expression and the expressions inside it.</summary>
         internal static bool Check(CompilerProject project, ScopeContext scope, ExpressionNode expression)
@@ -369,6 +369,33 @@ namespace ᅂ
             address.Operand = operand;
             address.Type = type == null ? null : type.GetAsUnmanagedPointer();
             return address;
+        }
+    }
+
+    // The argument list of a name part (x.Name(a, b, Field := c) : Prirara.Compiler.LambdaExpression,
+    // positional Parameters and named Body), as MemberResolver3 binds it before the call is built.
+    internal static partial class CallBinder
+    {
+        /// <summary>Binds a name part's positional arguments (BindArguments) and checks its named argument values.</summary>
+        internal static bool BindArguments(CompilerProject project, ScopeContext scope, Prirara.Compiler.LambdaExpression arguments, bool methodReferences)
+        {
+            if (arguments == null)
+                return true;
+            bool result = BindArguments(project, scope, arguments.Parameters, methodReferences);
+            if (arguments.Body != null)
+                for (int i = 0; i < arguments.Body.Count; i++)
+                {
+                    ExpressionNode value = arguments.Body[i].Value;
+                    if (value == null)
+                        continue;
+                    if (!ValueResolver.ResolveValueRef(project, scope, ref value) || !Check(project, scope, value))
+                    {
+                        result = false;
+                        continue;
+                    }
+                    arguments.Body[i].Value = value;
+                }
+            return result;
         }
     }
 }
