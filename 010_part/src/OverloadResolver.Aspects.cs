@@ -10,4 +10,16 @@ public partial class OverloadResolver
 	{
 		return Compare(left, right, couldBeConstraint, tags, allowReversedVariance);
 	}
+
+	/// <summary>A type with the generic arguments of a call and of its receiver's type put in (InstantiateType), as the aspect host names it.</summary>
+	public TypeReference SubstituteGenericParameters(TypeReference context, IList<TypeReference> arguments, TypeReference type)
+	{
+		return InstantiateType(context, arguments, type);
+	}
+
+	/// <summary>The same as SubstituteGenericParameters, as MemberResolver3 names it.</summary>
+	public TypeReference SubstituteGenericArguments(TypeReference context, IList<TypeReference> arguments, TypeReference type)
+	{
+		return InstantiateType(context, arguments, type);
+	}
 }

@@ -2000,7 +2000,7 @@ namespace AspectBinding
             if (subType == null)
                 throw new ArgumentNullException("subtype");
 
-            ڄ.TypeReference array = new ڄ.ArrayTypeBase(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            ڄ.TypeReference array = new ڄ.ArrayType(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
             RegisterDeferredType(array);
             return WrapType(array) as ISimpleArrayType;
         }

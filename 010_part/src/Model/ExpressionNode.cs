@@ -407,7 +407,7 @@ namespace ڄ
     }
 
     /// <summary>a..b inside a set constructor.</summary>
-    public class BinaryExpression : ExpressionNode
+    public partial class BinaryExpression : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Range; } }
         public ExpressionNode Left { get; set; }

@@ -121,6 +121,24 @@ namespace ڄ
         public void SetName(string name, string key) { MethodName = name; }
     }
 
+    public partial class ModifiedType
+    {
+        /// <summary>The modifier type (ModifierType), as the aspect host names it.</summary>
+        public TypeReference Modifier { get { return ModifierType; } set { ModifierType = value; } }
+    }
+
+    public partial class BinaryExpression
+    {
+        public BinaryExpression() { }
+
+        /// <summary>A range left..right (the aspect host builds it from a plug-in range value).</summary>
+        public BinaryExpression(ExpressionNode left, ExpressionNode right)
+        {
+            Left = left;
+            Right = right;
+        }
+    }
+
     public partial class NamedArgument
     {
         /// <summary>Names the field or property the argument sets (SetNames), as CompilerHost.BuildValue does for a new object's named arguments.</summary>
