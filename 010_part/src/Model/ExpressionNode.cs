@@ -24,7 +24,6 @@ namespace ڄ
         // (AssignmentExpression), a chained comparison a < b < c (ConditionalExpression2); the
         // printer's parts of a member chain (inherited, new, new class).
         NamedConstant, MethodOf, FieldOf, ChainedComparison, Inherited, New, NewClass,
-        Between = ChainedComparison,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -46,6 +45,8 @@ namespace ڄ
         ᘔ = AnonymousField,
         // MemberResolver3's name for the kind of an AssignmentTarget
         AssignmentTarget = Assignment, MethodReference = MethodAddress,
+        // (an alias stands after the plain members: a member written after it would take its value + 1)
+        Between = ChainedComparison,
     }
 
     public enum CallKind

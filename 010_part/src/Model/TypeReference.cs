@@ -45,13 +45,14 @@ namespace ڄ
         And, Or, Xor, Equal, NotEqual, Less, LessOrEqual, Greater, GreaterOrEqual,
         In, Is, IsNot, As, Implicit, Explicit,
         NotIn, Coalesce,
-        IntegerDivide = IntDivide, Modulus = Modulo,
         LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
         Implies,
 
         // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
         // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
         Assigned, NotAssigned, Cast, Convert, InterfaceCast,
+        // aliases stand after the plain members: a member written after an alias takes the alias's value + 1
+        IntegerDivide = IntDivide, Modulus = Modulo,
         Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
         ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
         // The back end's names (App/Codegen) for the binary operators.
