@@ -36,10 +36,32 @@ namespace b
             get { return host; }
         }
 
+        /// <summary>
+        /// The extension methods the document sees: the provider's project-wide table
+        /// (GlobalScope; a document keeps none of its own). Every caller passes true; null
+        /// without a provider.
+        /// </summary>
+        public a.SymbolTable GetSymbolTable(bool useProjectScope)
+        {
+            return host != null ? host.GlobalScope : null;
+        }
+
         public string FilePath
         {
             get { return filePath; }
             set { filePath = value; }
+        }
+
+        /// <summary>The source file's path (as FilePath).</summary>
+        public string FileName
+        {
+            get { return filePath; }
+        }
+
+        /// <summary>The namespace the unit names (as Namespace).</summary>
+        public string NamespaceName
+        {
+            get { return Namespace; }
         }
 
         /// <summary>The namespace the unit names, or "" before the first parse.</summary>

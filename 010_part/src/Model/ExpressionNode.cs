@@ -62,16 +62,19 @@ namespace ڄ
         // for these are aliases)
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
         // the code generator's name for a constructor call that creates the object
-        NewObject = Constructor,
+        NewObject = Constructor, Create = Constructor,
         // the aspect host's names (CompilerHost): an object creation, a plain call
         ObjectInitializer = Constructor, Procedure = Normal,
         // MemberResolver3's: a property read, a method call
-        Property = PropertyGetter, Method = Normal,
+        Property = PropertyGetter,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
-        // a plain call on an instance (the resolvers' name)
+        // a plain call on an instance (the resolvers' names)
         Instance = Normal,
+        Method = Normal,
+        // an event's raise accessor called (MemberResolver2: E(...) inside the declaring class with a custom raise)
+        EventRaise = Extension + 1,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>

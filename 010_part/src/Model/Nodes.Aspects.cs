@@ -35,9 +35,6 @@ namespace ڄ
         /// <summary>The name of the called member (MethodName), as MemberResolver3 names it.</summary>
         public string Name { get { return MethodName; } }
 
-        /// <summary>The kind of call (Kind).</summary>
-        public CallKind CallKind { get { return Kind; } set { Kind = value; } }
-
         /// <summary>An inherited call (inherited X): the method is the parent type's, called without virtual dispatch.</summary>
         public bool IsInherited { get; set; }
 
@@ -145,11 +142,6 @@ namespace ڄ
         public void Initialize(string name, string upperName) { SetNames(name, upperName); }
     }
 
-    public partial class MethodDefinition
-    {
-        /// <summary>The type that declares the method.</summary>
-        public TypeReference OwnerType { get { return DeclaringType; } }
-    }
 }
 
 namespace Prirara.Compiler

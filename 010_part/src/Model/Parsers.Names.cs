@@ -7,6 +7,15 @@ namespace ڄ
     {
         /// <summary>The unit (ᅂ's Session) the type is declared in (Session).</summary>
         public object Unit { get { return Session; } set { Session = value; } }
+
+        /// <summary>Declared public (IsPublic).</summary>
+        public bool DeclaredPublic { get { return IsPublic; } set { IsPublic = value; } }
+
+        /// <summary>Declared sealed (IsSealed).</summary>
+        public bool SealedFlag { get { return IsSealed; } set { IsSealed = value; } }
+
+        /// <summary>Declared in a unit's interface section.</summary>
+        public bool InInterfaceSection { get; set; }
     }
 
     public abstract partial class MemberDefinition
@@ -37,6 +46,17 @@ namespace ڄ
 
         /// <summary>Declared unsafe (may use pointers).</summary>
         public bool IsUnsafe { get; set; }
+
+        /// <summary>The method's generic parameter at index (GetGenericParameter).</summary>
+        public BranoMex.Prirara.Compiler.GenericParam GetTypeParameter(int index) { return GetGenericParameter(index) as BranoMex.Prirara.Compiler.GenericParam; }
+
+        /// <summary>Nested methods are declared in the method.</summary>
+        public bool HasNestedMethods { get; set; }
+
+        private readonly SourcePosition endLocation = new SourcePosition();
+
+        /// <summary>The place of the method body's end (the parser marks it at the closing end).</summary>
+        public SourcePosition EndLocation { get { return endLocation; } }
     }
 
     public partial class ClassSymbol
@@ -49,6 +69,9 @@ namespace ڄ
     {
         /// <summary>The receiver (Self).</summary>
         public ExpressionNode SelfExpression { get { return Self; } set { Self = value; } }
+
+        /// <summary>How the method is called (Kind).</summary>
+        public CallKind Call { get { return Kind; } set { Kind = value; } }
     }
 
     public partial class AttributeList
@@ -60,10 +83,33 @@ namespace ڄ
         public string Text { get { return DocComment; } set { DocComment = value; } }
     }
 
+    public partial class GenericArity
+    {
+        /// <summary>The number of generic parameters (Value).</summary>
+        public int Arity { get { return Value; } }
+    }
+
+    public partial class AssignOpNode
+    {
+        /// <summary>The pointer an indexed pointer access reads through (Target).</summary>
+        public ExpressionNode Pointer { get { return Target; } set { Target = value; } }
+
+        /// <summary>The index added to the pointer (Value).</summary>
+        public ExpressionNode Offset { get { return Value; } set { Value = value; } }
+
+        /// <summary>The type the access reads (Type).</summary>
+        public TypeReference DeclaredType { get { return Type; } set { Type = value; } }
+    }
+
     public partial class ClassSymbol
     {
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+
         /// <summary>Declared partial: its parts may stand in several units.</summary>
         public bool IsPartial { get; set; }
+
+        /// <summary>An extension class (its methods extend another type).</summary>
+        public bool IsExtension { get; set; }
     }
 
     public partial class AspectDeclaration
@@ -98,6 +144,12 @@ namespace ڄ
 
 namespace CodeModel
 {
+    public abstract partial class ElementBase2
+    {
+        /// <summary>The statement's place in the source (Position).</summary>
+        public ڄ.SourcePosition Span { get { return Position; } }
+    }
+
     public partial class ArgumentItem
     {
         /// <summary>The item's name as the parsers register it (the name CheckDuplicateMember compares).</summary>
@@ -144,4 +196,19 @@ namespace Prirara.Compiler
         /// <summary>The argument a query operator's call carries (CastParser: the lambda of Select, Where, OrderBy...).</summary>
         public ڄ.ExpressionNode Argument { get; set; }
     }
+}
+
+namespace ڄ
+{
+    public partial class ConstantValue
+    {
+        /// <summary>The value as a Boolean (AsBoolean).</summary>
+        public bool BooleanValue { get { return AsBoolean; } set { AsBoolean = value; } }
+    }
+}
+
+public sealed partial class ItemList
+{
+    /// <summary>A signature's result type (ResultType).</summary>
+    public ڄ.TypeReference ReturnType { get { return ResultType; } set { ResultType = value; } }
 }

@@ -36,6 +36,9 @@ namespace ڄ
 
         /// <summary>The same as GetItem.</summary>
         public MethodSymbol Item(int index) { return GetItem(index); }
+
+        /// <summary>The same as Add.</summary>
+        public void AddItem(MethodSymbol method) { Add(method); }
     }
 
     public abstract partial class TypeReference
@@ -129,5 +132,8 @@ namespace ڄ
 
         /// <summary>The same as Target.</summary>
         public object Entity { get { return Target; } }
+
+        /// <summary>The access the member is declared with (the same as Access).</summary>
+        public AccessLevel Visibility { get { return Access; } }
     }
 }

@@ -58,6 +58,7 @@ namespace ڄ
         // The back end's names (App/Codegen) for the binary operators.
         Addition = Add, Subtraction = Subtract, Multiplication = Multiply, Division = Divide, IntegerDivision = IntDivide,
         LeftShift = ShiftLeft, RightShift = ShiftRight, BooleanAnd = And, BooleanOr = Or, BooleanXor = Xor,
+        Div = Divide,
     }
 
     public enum GenericVariance
@@ -139,6 +140,15 @@ namespace ڄ
         Public,
         Any,
         All,
+        // the names the code model (009) gives the same levels; AssemblyVisible and
+        // ExternallyVisible are what members of a source and of an imported type must reach
+        ProtectedAndAssembly = AssemblyAndProtected,
+        ProtectedOrAssembly = AssemblyOrProtected,
+        Family = Protected,
+        FamilyAndAssembly = AssemblyAndProtected,
+        FamilyOrAssembly = AssemblyOrProtected,
+        AssemblyVisible = Assembly,
+        ExternallyVisible = Public,
     }
 
     /// <summary>
