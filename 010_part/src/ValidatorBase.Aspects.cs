@@ -8,11 +8,6 @@ public abstract partial class ValidatorBase
 {
 	private readonly List<string> loadedAssemblies = new List<string>();
 
-	/// <summary>Reports an error at a place (AddDiagnostic).</summary>
-	public ErrorMessage Error(SourceLocation location, OpCode code, string text) {
-		return this.AddDiagnostic(location, code, text);
-	}
-
 	/// <summary>An aspect failed with an exception: the compile stops (HasFatalError).</summary>
 	public bool Aborted {
 		get { return this.HasFatalError; }

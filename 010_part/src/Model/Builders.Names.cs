@@ -134,12 +134,6 @@ namespace CodeModel
 
 namespace ڄ
 {
-    public partial class MethodDefinition
-    {
-        /// <summary>The method's locals (the same as Locals).</summary>
-        public ItemList Variables { get { return Locals; } }
-    }
-
     public partial class SourcePosition
     {
         /// <summary>The source file (the same as File).</summary>

@@ -32,9 +32,6 @@ namespace ڄ
         /// <summary>The named arguments of the call (NamedArguments), as MemberResolver3 names them.</summary>
         public NamedArgumentList TypeParameters { get { return NamedArguments; } set { NamedArguments = value; } }
 
-        /// <summary>The name of the called member (MethodName), as MemberResolver3 names it.</summary>
-        public string Name { get { return MethodName; } }
-
         /// <summary>An inherited call (inherited X): the method is the parent type's, called without virtual dispatch.</summary>
         public bool IsInherited { get; set; }
 
@@ -46,11 +43,6 @@ namespace ڄ
     {
         /// <summary>The instance the field is read on (Instance), as MemberResolver3 names it.</summary>
         public ExpressionNode Target { get { return Instance; } set { Instance = value; } }
-    }
-
-    public partial class SourcePosition
-    {
-        public string FileName { get { return File; } }
     }
 
     public partial class CompositeValue
@@ -82,9 +74,6 @@ namespace ڄ
         }
 
         public ExpressionNode Operand { get { return Expression; } set { Expression = value; } }
-
-        /// <summary>The type of the non-nil value (ResolvedType), as MemberResolver3 names it.</summary>
-        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
     }
 
     public partial class ConditionalExpression
