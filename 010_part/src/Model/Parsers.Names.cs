@@ -90,6 +90,15 @@ namespace ڄ
         public string Text { get { return DocComment; } set { DocComment = value; } }
     }
 
+    public partial class EnumTypeElement
+    {
+        /// <summary>Declared flags (Ԏ, the only writer of IsEnumFlags).</summary>
+        public bool IsFlags { get { return Ԏ; } set { Ԏ = value; } }
+
+        /// <summary>The enum's value__ field, added to its members (CreateField).</summary>
+        public FieldSymbol AddValueField() { return CreateField(); }
+    }
+
     public partial class GenericArity
     {
         /// <summary>The number of generic parameters (Value).</summary>
@@ -193,8 +202,12 @@ namespace CodeModel
         public string DisplayName { get; set; }
     }
 
-    public sealed partial class SymbolDefinition
+    // A parameter carries attributes as a type or member does (CompilerProject.ValidateAttributes' owner).
+    public sealed partial class SymbolDefinition : ڄ.SymbolOwner
     {
+        /// <summary>The name as declared (SourceName).</summary>
+        public string NameWithCase { get { return SourceName; } }
+
         /// <summary>The declaration's place (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
 
@@ -255,6 +268,13 @@ public sealed partial class ItemList
 
 namespace BranoMex.Prirara.Compiler
 {
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>A set type's bounds as written (StartLocation, EndLocation: the low and high expressions).</summary>
+        public ڄ.ExpressionNode LowExpression { get { return StartLocation; } set { StartLocation = value; } }
+        public ڄ.ExpressionNode HighExpression { get { return EndLocation; } set { EndLocation = value; } }
+    }
+
     public partial class ForwardTypeSymbol
     {
         /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>
