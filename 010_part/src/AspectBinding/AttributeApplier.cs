@@ -256,12 +256,3 @@ namespace AspectBinding
 		}
 	}
 }
-
-namespace ڄ
-{
-    public partial class AspectDeclaration
-    {
-        /// <summary>The aspect bound to this attribute (CompilerProject: AspectWeaver.BindAspect); only an AspectMarker keeps one.</summary>
-        public virtual AspectBinding.AttributeApplier Aspect { get { return null; } set { } }
-    }
-}
