@@ -851,7 +851,7 @@ internal class MemberResolver3
 					if (aScope.CurrentType != null && lStaticOnly) {
 						lType = aScope.CurrentType.IsMetaClassFor;
 						if (lType != null) {
-							if (lType.GenericParameterCount > 0 && lType.SelfType.Kind == TypeKind.Generic)
+							if (lType.GenericParameterCount > 0 && lType.SelfType.Kind == TypeKind.GenericInstance)
 								lType = aScope.Host.InstantiateGeneric(lType, ((GenericInstance)aScope.CurrentType.SelfType).TypeArguments);
 							aTarget = new NullExpression();
 							aTarget.Position.Assign(lName);
@@ -1281,7 +1281,7 @@ internal class MemberResolver3
 						StringExpression lDefaultProperty = new StringExpression();
 						lDefaultProperty.Position.Assign(aNode.Position);
 						lDefaultProperty.Text = lType.GetDefaultPropertyName();
-						lDefaultProperty.Format = SymbolUtil.UpperCase(lDefaultProperty.Text);
+						lDefaultProperty.Format = SymbolUtil.ToUpperFast(lDefaultProperty.Text);
 						lDefaultProperty.Next = lArguments;
 						switch (ResolveMember(aProject, lStaticOnly, lType, ref aTarget, lDefaultProperty, out lNext, lArguments, aScope)) {
 							case ResolveResult.Found:
@@ -1328,7 +1328,7 @@ internal class MemberResolver3
 						UnaryNode lTypeCast = new UnaryNode();
 						lTypeCast.Position.Assign(aTarget.Position);
 						lTypeCast.Type = ((LocalVariableExpression)aTarget).Type;
-						lTypeCast.Conversion = ConversionKind.Cast;
+						lTypeCast.Operator = OperatorKind.Cast;
 						lTypeCast.Operand = lArguments.Parameters[0].Expression;
 						aTarget = lTypeCast;
 						aNode = lArguments.Next as TypedExpression;

@@ -829,7 +829,7 @@ namespace AspectBinding
                 case ValueKind.ParamVar:
                     // The parameter number must fall inside the context's signature. With no
                     // context at all, any parameter number is rejected.
-                    if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= displayContext.Signature.Count)
+                    if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= ((ڄ.IParameterizedMember)displayContext).ParameterCount)
                         throw new CirrusException(Resources.FormatResource07(((ParamValue)value).ParamNo.ToString()));
                     result = new ڄ.ArgumentLoad(((ParamValue)value).ParamNo);
                     break;
