@@ -391,6 +391,7 @@ public enum OpCode : int {
   EqualExpected = IsEqualExpected,
   // MemberResolver3's names: a type name expected, an identifier expected, an obsolete member or method marked as an error
   TypeReferenceExpected = TypeExpected, ExpectedIdentifier = IdentifierExpected, ObsoleteError = IsObsolete, ObsoleteMethod = IsObsolete,
+  ConstraintRequired = ValueTypeOrReferenceConstraintExpected,
   DotDotExpected = TwoDotsExpected,
   EcUnknownIdentifier = UnknownIdentifier,
   TypeMismatch = GenTypeMismatch,

@@ -44,7 +44,7 @@ namespace ڄ
         ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
         ᘔ = AnonymousField,
         // MemberResolver3's name for the kind of an AssignmentTarget
-        AssignmentTarget = Assignment, MethodReference = MethodAddress,
+        AssignmentTarget = Assignment, MethodReference = MethodAddress, Name = String,
         // (an alias stands after the plain members: a member written after it would take its value + 1)
         Between = ChainedComparison,
     }
