@@ -378,6 +378,15 @@ namespace ᅂ
     // positional Parameters and named Body), as MemberResolver3 binds it before the call is built.
     internal static partial class CallBinder
     {
+        /// <summary>
+        /// Binds a call node the caller built (a property read, a method or constructor call): true
+        /// when it checks. BindCall(ExpressionNode) is the form whose result is used as a value.
+        /// </summary>
+        internal static bool BindCall(CompilerProject project, ScopeContext scope, CallNode call)
+        {
+            return Check(project, scope, call);
+        }
+
         /// <summary>Binds a name part's positional arguments (BindArguments) and checks its named argument values.</summary>
         internal static bool BindArguments(CompilerProject project, ScopeContext scope, Prirara.Compiler.LambdaExpression arguments, bool methodReferences)
         {
