@@ -22,4 +22,10 @@ public partial class OverloadResolver
 	{
 		return InstantiateType(context, arguments, type);
 	}
+
+	/// <summary>Whether a value of source can be assigned to target (IsCompatibleWith), as MemberResolver3 names it.</summary>
+	public bool IsAssignableTo(TypeReference target, TypeReference source, IList<TypeReference> genericArguments, bool allowWidening)
+	{
+		return IsCompatibleWith(target, source, genericArguments, allowWidening);
+	}
 }

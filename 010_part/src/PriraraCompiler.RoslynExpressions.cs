@@ -660,7 +660,7 @@ internal class MemberResolver3
 					lInheritedRef.Target = lSelfCast;
 					lSelfCast.Type = lType;
 					lSelfCast.Operand = new NullExpression();
-					lSelfCast.Conversion = ConversionKind.Cast;
+					lSelfCast.Operator = OperatorKind.Cast;
 				}
 				return true;
 			}
