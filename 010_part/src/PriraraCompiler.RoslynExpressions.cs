@@ -1067,7 +1067,7 @@ internal class MemberResolver3
 			CallNode lValueCall = new CallNode();
 			lValueCall.Kind = CallKind.Property;
 			lValueCall.DeclaringType = lType;
-			lValueCall.Method = ((NullableType)lType).GetValueProperty();
+			lValueCall.Method = ((NullableType)lType).GetValueMethod();
 			lValueCall.Target = aTarget;
 			lValueCall.Position.Assign(aTarget.Position);
 			lValueCall.ResultType = ((NullableType)lType).UnderlyingType;
