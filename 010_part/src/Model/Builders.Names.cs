@@ -134,6 +134,8 @@ namespace CodeModel
 
 namespace ڄ
 {
+    // MethodDefinition.Variables (= Locals) is in Parsers.Names.cs.
+
     public partial class SourcePosition
     {
         /// <summary>The source file (the same as File).</summary>
