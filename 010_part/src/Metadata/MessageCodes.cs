@@ -493,6 +493,8 @@ public enum OpCode : int {
   EcVariableNotInitializedYet = VariableNotInitializedYet,
   EcOperatorInvalidSignature = OperatorInvalidSignature,
   NoMatchingOverload = NoOverloadedWithTheseParameters,
+  EcVariableExpected = VariableExpected,
+  EcIndexPropertiesMustHaveParameters = IndexPropertiesMustHaveParameters,
   // CompilerProject's names for codes above (the call shows which: a future type's missing
   // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
   // argument, a var argument that is no variable, a named attribute argument of the wrong
@@ -571,8 +573,8 @@ public enum ElementType : int {
   Obsolete = EwIsObsolete, ObsoleteMethod = EwIsObsolete,
   // The code generator's warnings (App/Codegen, NodeKind.X): a string compared by reference
   // on the left or the right side, and its name for the always-true/false calculation.
-  RefCompareStringLeftSide = 34,
-  RefCompareStringRightSide = 35,
+  RefCompareStringLeftSide = 37,
+  RefCompareStringRightSide = 38,
   BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
   // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
   // include without path, an include file that cannot be loaded.
