@@ -47,8 +47,18 @@ namespace ڄ
 
     public partial class CompositeValue
     {
-        /// <summary>The operands (Items).</summary>
-        public List<ArgumentSlot> Arguments { get { return Items; } }
+        private ArgumentList arguments;
+
+        /// <summary>The operands (Items), as an argument list over the same slots (CompilerHost adds and reads them so).</summary>
+        public ArgumentList Arguments { get { return arguments ?? (arguments = new ArgumentList(Items)); } }
+    }
+
+    public partial class ArgumentList
+    {
+        public ArgumentList() { }
+
+        /// <summary>A list over slots kept elsewhere (CompositeValue.Items).</summary>
+        internal ArgumentList(List<ArgumentSlot> items) { this.items = items; }
     }
 
     public partial class ArrayAccessNode
