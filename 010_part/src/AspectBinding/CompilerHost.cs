@@ -1863,10 +1863,12 @@ namespace AspectBinding
             object presentation = null;
             // A new type is attached to the source file of the current position when it is known,
             // and to the first project source file otherwise.
-            if (currentPosition != null && currentPosition.Span.FileKey != null)
+            ڄ.SourcePosition currentSpan = new ڄ.SourcePosition();
+            if (currentPosition != null) currentSpan.Assign(currentPosition);
+            if (currentPosition != null && currentSpan.File != null)
             {
                 Session unit = null;
-                Context.SourceFilesByName.TryGetValue(currentPosition.Span.FileKey, out unit);
+                Context.SourceFilesByName.TryGetValue(currentSpan.File, out unit);
                 presentation = unit;
             }
             if (presentation == null)
