@@ -24,7 +24,6 @@ namespace ڄ
         // (AssignmentExpression), a chained comparison a < b < c (ConditionalExpression2); the
         // printer's parts of a member chain (inherited, new, new class).
         NamedConstant, MethodOf, FieldOf, ChainedComparison, Inherited, New, NewClass,
-        Between = ChainedComparison,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -44,6 +43,10 @@ namespace ڄ
         ጞ = Binary, ᒆ = Call, ᘋ = FieldAccess, ᘂ = MemberAccess, ᘌ = ArrayIndex, ᘍ = In,
         ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
         ᘔ = AnonymousField,
+        // MemberResolver3's name for the kind of an AssignmentTarget
+        AssignmentTarget = Assignment, MethodReference = MethodAddress, Name = String,
+        // (an alias stands after the plain members: a member written after it would take its value + 1)
+        Between = ChainedComparison,
     }
 
     public enum CallKind
@@ -60,6 +63,10 @@ namespace ڄ
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
         // the code generator's name for a constructor call that creates the object
         NewObject = Constructor, Create = Constructor,
+        // the aspect host's names (CompilerHost): an object creation, a plain call
+        ObjectInitializer = Constructor, Procedure = Normal,
+        // MemberResolver3's: a property read, a method call
+        Property = PropertyGetter,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
@@ -404,7 +411,7 @@ namespace ڄ
     }
 
     /// <summary>a..b inside a set constructor.</summary>
-    public class BinaryExpression : ExpressionNode
+    public partial class BinaryExpression : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Range; } }
         public ExpressionNode Left { get; set; }
