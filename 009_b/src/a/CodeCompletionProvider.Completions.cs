@@ -70,5 +70,20 @@ namespace a
     {
       return ResolveType(member, scope, document, node);
     }
+
+    /// <summary>
+    /// Completes an expression at the current link (Compiler2's name for CompleteAt): a handler that
+    /// moved Context.Link inward continues the completion there.
+    /// </summary>
+    internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteAt(context, items);
+    }
+
+    /// <summary>The node GetContext climbs to past a node that carries no context of its own: its parent.</summary>
+    internal b.SyntaxNode SkipNode(b.SyntaxNode node)
+    {
+      return node == null ? null : node.Parent;
+    }
   }
 }
