@@ -22,3 +22,5 @@ global using SymbolMember = ڄ.MemberEntry;
 // A member's declared visibility is the compiler's AccessLevel (which also carries the code
 // model's names for its levels).
 global using Visibility = ڄ.AccessLevel;
+// What a class reference (ڄ.ClassReference) was made in: a type or method that owns symbols.
+global using TypeOwner = ڄ.SymbolOwner;

@@ -9,7 +9,7 @@ namespace a
     /// Code-completion symbol for an event declared in source; its accessor and invoke members are
     /// built lazily and dropped once the owning type is outdated.
     /// </summary>
-    public class EventSymbol : IOutdatable, IEventSymbol
+    public class EventSymbol : IOutdatable, IEventSymbol, ڄ.TypedSymbol
     {
         private string fKey;
         private int fIndex;
@@ -153,6 +153,17 @@ namespace a
         public TypeReference ResolvedType
         {
             get { return fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, Declaration.TypeReference); }
+        }
+
+        // The event's delegate type and static flag under TypedSymbol's names.
+        TypeReference ڄ.TypedSymbol.Type
+        {
+            get { return ResolvedType; }
+        }
+
+        bool ڄ.TypedSymbol.IsStatic
+        {
+            get { return IsStaticMember; }
         }
 
         // The event's delegate type under IEventSymbol's name.
