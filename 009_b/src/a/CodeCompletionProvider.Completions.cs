@@ -1,5 +1,8 @@
 // A method of the code model with a body scope (the anonymous methods' too) is a code element.
 global using CodeMethod = a.ICodeElement;
+// A lambda's signature (its parameters' names and types, or the parameters plus a result) is an
+// anonymous class made over the names and types (b.AnonymousClass(context, provider, names, types)).
+global using LambdaSignature = b.AnonymousClass;
 
 namespace a
 {

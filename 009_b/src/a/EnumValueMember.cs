@@ -6,7 +6,7 @@ namespace a {
   /// <summary>
   /// An enum value exposed as a static constant whose type is the enum itself.
   /// </summary>
-  public class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant {
+  public class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant, SourceMember {
     private int hash;
     private string upperName;
     private SourceTypeBase declaringType;
@@ -140,6 +140,13 @@ namespace a {
     public bool IsHidden {
       get {
         return true;
+      }
+    }
+
+    /// <summary>The documentation written before the enum value.</summary>
+    public string DocText {
+      get {
+        return this.node.GetDocumentation();
       }
     }
 

@@ -9,7 +9,7 @@ namespace a
     /// Code-completion symbol for an event declared in source; its accessor and invoke members are
     /// built lazily and dropped once the owning type is outdated.
     /// </summary>
-    public class EventSymbol : IOutdatable, IEventSymbol, ڄ.TypedSymbol
+    public class EventSymbol : IOutdatable, IEventSymbol, ڄ.TypedSymbol, SourceMember
     {
         private string fKey;
         private int fIndex;
@@ -229,6 +229,12 @@ namespace a
         public AttributeSectionCollection Scope
         {
             get { return fNode.End; }
+        }
+
+        /// <summary>The documentation written before the event's declaration.</summary>
+        public string DocText
+        {
+            get { return ((SyntaxNode)fNode).GetDocumentation(); }
         }
 
         public SyntaxNode SourceNode

@@ -6,7 +6,7 @@ namespace a {
   /// A single name in a field declaration; a node with several names yields one FieldMember per
   /// name, selected by nameIndex.
   /// </summary>
-  public class FieldMember : ISourceElement, IIndexedElement, ڄ.IVariable {
+  public class FieldMember : ISourceElement, IIndexedElement, ڄ.IVariable, SourceMember {
     private int hash;
     private string upperName;
     private CodeCompletionProvider provider;
@@ -145,6 +145,13 @@ namespace a {
     public b.FieldNode Source {
       get {
         return this.node;
+      }
+    }
+
+    /// <summary>The documentation written before the field's declaration.</summary>
+    public string DocText {
+      get {
+        return this.node.GetDocumentation();
       }
     }
 

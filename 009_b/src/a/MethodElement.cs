@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable
+  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable, SourceMember
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -712,6 +712,12 @@ namespace a
       get { return IsExternal; }
     }
     
+    /// <summary>The documentation written before the method's declaration.</summary>
+    public string DocText
+    {
+      get { return SourceNode == null ? "" : SourceNode.GetDocumentation(); }
+    }
+
     public b.SyntaxNode DeclarationNode
     {
       get
