@@ -9,6 +9,7 @@ global using IParameter = ڄ.ParameterSymbol;
 // How a parameter is passed (var, out, in or none) is the compiler's ParameterMode.
 global using ParameterModifier = ڄ.ParameterMode;
 global using CGParameterKind = ڄ.ParameterMode;
+global using ParamMode = ڄ.ParameterMode;
 // A method header's kind (constructor, finalizer, method, function, procedure, operator) is the
 // parse tree's; 010's ڄ.MethodKind (how a wrapped value is produced) is another thing.
 global using MethodKind = b.MethodKind;

@@ -98,7 +98,7 @@ namespace a
 				context.ContextNode = node;
 				ChainLink previous = null;
 				b.NamedSymbol namedSymbol = null;
-				b.RoutineDeclaration routine = null;
+				b.RoutineNode routine = null;
 				// Links are built from the innermost node outward, so FirstLink is the node at the
 				// cursor and LastLink is the root.
 				while (node != null)
