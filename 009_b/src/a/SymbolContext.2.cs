@@ -163,6 +163,39 @@ namespace a
 
         /// <summary>The provider the request is answered by.</summary>
         public CodeCompletionProvider Provider { get; set; }
+
+        /// <summary>The chain of links, from the node at the cursor outward (the same as Head).</summary>
+        public ChainLink Chain
+        {
+            get { return Head; }
+        }
+
+        /// <summary>The document types are looked up from (the same as Document).</summary>
+        public CodeDocument Source
+        {
+            get { return Document; }
+        }
+
+        /// <summary>The same as Source.</summary>
+        public CodeDocument Module
+        {
+            get { return Document; }
+        }
+
+        /// <summary>Whether the cursor is in the implementation section (the same as InImplementation).</summary>
+        public bool IsImplementation
+        {
+            get { return InImplementation; }
+        }
+
+        /// <summary>
+        /// Whether the implementation section's uses clause is searched too: it is in the implementation
+        /// section (InImplementation).
+        /// </summary>
+        public bool IncludeImplementationUses
+        {
+            get { return InImplementation; }
+        }
     }
 
     public partial class ChainLink
