@@ -8,6 +8,8 @@ namespace a {
         b.NamedSymbol Owner { get; }
         int Index { get; }
         b.MethodDeclaration Scope { get; }
+        // Every code element is a method (ڄ.MethodSymbol), which answers this.
+        int GenericParameterCount { get; }
     }
 
     public interface INodeElement {

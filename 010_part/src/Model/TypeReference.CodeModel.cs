@@ -39,6 +39,12 @@ namespace ڄ
 
         /// <summary>The same as Add.</summary>
         public void AddItem(MethodSymbol method) { Add(method); }
+
+        /// <summary>The same as RemoveAt (the code model's and the expression parser's name).</summary>
+        public void RemoveItem(int index) { RemoveAt(index); }
+
+        /// <summary>The same as RemoveAt.</summary>
+        public void ᓬ(int index) { RemoveAt(index); }
     }
 
     public abstract partial class TypeReference
