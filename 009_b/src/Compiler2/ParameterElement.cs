@@ -185,6 +185,12 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
         }
     }
 
+    /// <summary>The same as IsInvalid (the method element drops its parameters when one is stale).</summary>
+    public bool IsStale
+    {
+        get { return IsInvalid; }
+    }
+
     public string Documentation
     {
         get

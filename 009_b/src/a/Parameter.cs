@@ -161,6 +161,12 @@ namespace a
             get { return GetSourceNode(); }
         }
 
+        /// <summary>The same as IsOutdated (the method element drops its stale generic parameters).</summary>
+        public bool IsStale
+        {
+            get { return IsOutdated; }
+        }
+
         public bool IsOutdated
         {
             get { return ((IOutdatable)this).CheckOutdated(); }
@@ -291,6 +297,12 @@ namespace a
         public SyntaxNode SourceNode
         {
             get { return fReturnType; }
+        }
+
+        /// <summary>The same as IsOutdated (the method element drops a stale cached result).</summary>
+        public bool IsStale
+        {
+            get { return IsOutdated; }
         }
 
         public bool IsOutdated
