@@ -104,6 +104,12 @@ public class ExprNodeC : ElementBase2
   /// <summary>The same as ThenStatement, as the dynamic-call builders name it.</summary>
   public ElementBase2 Statement { get { return ThenStatement; } set { ThenStatement = value; } }
   public ElementBase2 ElseStatement { get; set; }
+  // ExpressionParser2's names for the two branches.
+  public ElementBase2 ThenBranch { get { return ThenStatement; } set { ThenStatement = value; } }
+  public ElementBase2 ElseBranch { get { return ElseStatement; } set { ElseStatement = value; } }
+  // FutureBridgeBuilder's names for them.
+  public ElementBase2 Then { get { return ThenStatement; } set { ThenStatement = value; } }
+  public ElementBase2 Else { get { return ElseStatement; } set { ElseStatement = value; } }
 
   /// <summary>The same as Condition, as the checks name it.</summary>
   public ExpressionNode Value { get { return Condition; } set { Condition = value; } }
@@ -218,6 +224,9 @@ public class ReferenceTemp : ElementBase2
 
   /// <summary>The same as Value, as the invariant rewriter names it.</summary>
   public ExpressionNode ExitValue { get { return Value; } set { Value = value; } }
+
+  /// <summary>The same as Value, as the type inference of a lambda (ReferenceResolver) names it.</summary>
+  public ExpressionNode ReturnValue { get { return Value; } set { Value = value; } }
 }
 
 /// <summary>

@@ -465,6 +465,22 @@ public enum OpCode : int {
   ᠼ = 354,
   ᢣ = 355,
   ᡔ = 356,
+  // The code generator's checks (App/Codegen): its internal error (D03...), the ecg family's
+  // mismatch names, and the faults only emitting finds.
+  GenElementWasRemovedButIsStillReference = 357,
+  UnknownMember = 358,
+  InvalidTypecast = 359,
+  InvalidArrayIndex = 360,
+  EcgUnquotingNotSupportedHere = 362,
+  GenPinnedVariableCanOnlyBeSetOnce = 363,
+  GenCannotAssignToReadonlyVariable = 364,
+  GenArrayLengthMismatch = 365,
+  GenAddressOfMustBePinned = 366,
+  GenTypeMismatchAssignExplicitExists = 367,
+  IncompatibleTypes = 368,
+  IncompatibleOperands = 369,
+  TypeMismatchAssign = GenTypeMismatchAssign,
+  GenArrayExpected = ArrayExpected,
   // CompilerProject's names for codes above (the call shows which: a future type's missing
   // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
   // argument, a var argument that is no variable, a named attribute argument of the wrong
@@ -480,6 +496,10 @@ public enum OpCode : int {
   GlobalsNotAllowed = GlobalMembersNotAllowed,
   // ExpressionVerifier's name (its message key).
   EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
+  // MemberResolver2's name for the error of an obsolete member used (its message follows the member).
+  Value85 = IsObsolete,
+  // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
+  ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
 }
 
 /// <summary>
@@ -520,6 +540,8 @@ public enum ElementType : int {
   EwClsCompliantEnumHasNonClsCompliantType = 31,
   EwClsTypeGenericConstraintNotClsCompliant = 32,
   EwClsTypeHasMemberWithSameName = 33,
+  // CheckDuplicateMember's warning: a name declared again in an inner scope (ParseHelpers).
+  DuplicateIdentifier = 34,
   // The callers' names for the warnings above (CompilerProject: an operand that is not needed
   // ("true and"), a calculation that always gives "true"/"false", a file/type name case
   // mismatch, a queryable sequence passed as a plain one; MemberResolver2: an obsolete member).
@@ -528,6 +550,17 @@ public enum ElementType : int {
   ᦋ = EwCaseMismatch,
   ᦢ = EwQueryableDowncastedToSequence,
   Deprecated = EwIsObsolete,
+  // The code generator's warnings (App/Codegen, NodeKind.X): a string compared by reference
+  // on the left or the right side, and its name for the always-true/false calculation.
+  RefCompareStringLeftSide = 34,
+  RefCompareStringRightSide = 35,
+  BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
+  // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
+  // include without path, an include file that cannot be loaded.
+  DocInvalidReference = EwUnableToResolveXmlDocMember,
+  DocTagNotApplicable = EwTagNotApplicableHere,
+  DocEmptyInclude = EwEmptyIncludeStatement,
+  DocFileNotFound = EwCannotLoadIncludeFile,
 }
 
 /// <summary>

@@ -33,6 +33,17 @@ namespace ڄ
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
         Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
+
+        // a future's deferred value (ClosureExpression)
+        Future,
+        // ExpressionPumper's (App/Codegen) case labels, each the kind of the node class its case
+        // casts to.
+        ᘊ = Statement, ᘑ = AddressOf, ᘒ = Dereference, ᘐ = AssignOperator, ᘆ = NullableValue,
+        ᘀ = InlineArray, ᗼ = Wrapped, ᘏ = Parameter, ᘖ = MethodOf, ᘗ = FieldOf, ᘘ = Index,
+        ᘁ = NewArray, ᘈ = MethodAddress, ᘉ = OutArgument, ᗻ = Return, ᘅ = Nil, ᗽ = Unary,
+        ጞ = Binary, ᒆ = Call, ᘋ = FieldAccess, ᘂ = MemberAccess, ᘌ = ArrayIndex, ᘍ = In,
+        ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
+        ᘔ = AnonymousField,
     }
 
     public enum CallKind
@@ -47,9 +58,16 @@ namespace ڄ
         // a property or event accessor call, an extension method call (the files' other names
         // for these are aliases)
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        // the code generator's name for a constructor call that creates the object
+        NewObject = Constructor, Create = Constructor,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
+        // a plain call on an instance (the resolvers' names)
+        Instance = Normal,
+        Method = Normal,
+        // an event's raise accessor called (MemberResolver2: E(...) inside the declaring class with a custom raise)
+        EventRaise = Extension + 1,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -98,7 +116,7 @@ namespace ڄ
     }
 
     /// <summary>An expression whose type is stored on the node.</summary>
-    public abstract class TypedNode : ExpressionNode
+    public abstract partial class TypedNode : ExpressionNode
     {
         public TypeReference Type { get; set; }
     }
@@ -166,7 +184,7 @@ namespace ڄ
     }
 
     /// <summary>A collection literal; its items are argument slots so they can be retyped.</summary>
-    public class CompositeValue : TypedNode
+    public partial class CompositeValue : TypedNode
     {
         private readonly List<ArgumentSlot> items = new List<ArgumentSlot>();
 
@@ -365,7 +383,7 @@ namespace ڄ
         public ExpressionNode Operand { get; set; }
     }
 
-    public class BinaryNode : TypedNode
+    public partial class BinaryNode : TypedNode
     {
         public BinaryNode()
         {
@@ -406,7 +424,7 @@ namespace ڄ
     }
 
     /// <summary>The value of local LocalIndex of the current member.</summary>
-    public class ConstantHandle : ExpressionNode
+    public partial class ConstantHandle : ExpressionNode
     {
         public ConstantHandle()
         {

@@ -50,15 +50,17 @@ namespace ᅂ
             }
         }
 
-        // A condition is checked and must be boolean.
+        // A condition is checked and must be boolean (the project's CharType is System.Boolean:
+        // InitializeSystemTypes' names do not match the types they hold, and callers go by what
+        // they hold).
         private static bool CheckCondition(CompilerProject project, ScopeContext scope, ExpressionNode condition)
         {
             if (!Check(project, scope, condition))
                 return false;
             TypeReference type = project.GetArgumentType(scope.ContextReference, condition);
-            if (type == null || OverloadResolver.Compare(type, project.BooleanType, false))
+            if (type == null || OverloadResolver.Compare(type, project.CharType, false))
                 return true;
-            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.BooleanType));
+            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.CharType));
             return false;
         }
 
@@ -85,7 +87,7 @@ namespace ᅂ
                 }
                 MethodList candidates = new MethodList();
                 TypeFindMethodsMask relation = Helpers.GetTypeRelation(scope.ContextReference, owner, call.Self == null || call.Self.ValueKind == ValueKind.Self);
-                string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName;
+                string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName ?? "";
                 if (call.Kind == CallKind.Constructor)
                     owner.GetConstructors(relation, candidates);
                 else
@@ -111,9 +113,13 @@ namespace ᅂ
                 project.ReportError(call, OpCode.InvalidNumberOfParameters, method.Name);
                 return false;
             }
-            for (int i = 0; i < call.Arguments.Count && i < parameterCount; i++)
+            int[] order = call.Arguments.Order;
+            for (int i = 0; i < call.Arguments.Count; i++)
             {
-                ParameterSymbol parameter = method.GetParameter(i);
+                int index = order != null && i < order.Length ? order[i] : i;
+                if (index < 0 || index >= parameterCount)
+                    continue;
+                ParameterSymbol parameter = method.GetParameter(index);
                 if (parameter.Modifier != ParameterMode.Var && parameter.Modifier != ParameterMode.Out)
                     continue;
                 if (!IsAssignable(call.Arguments[i].Value))
@@ -185,8 +191,10 @@ namespace ᅂ
             if (argument != null && argument.ValueKind == ValueKind.MethodAddress)
             {
                 MethodCallNode reference = (MethodCallNode)argument;
+                // A reference written without an instance names a method of the current type (or
+                // the type of the method already bound to it).
                 if (reference.Target == null)
-                    reference.Target = new LiteralNode();
+                    reference.Target = new LocalVariableExpression(reference.Position, reference.Method != null ? reference.Method.DeclaringType : scope.CurrentType);
                 CallNode bound = project.FindValidDelegateMethod(scope, reference, null, reference.GenericArguments, delegateType);
                 if (bound == null)
                 {
@@ -241,6 +249,128 @@ namespace ᅂ
         internal static bool ResolveCall(CompilerProject project, ScopeContext scope, CallNode call)
         {
             return CheckCall(project, scope, call);
+        }
+    
+        /// <summary>Check, as the expression parser names it before it reads an expression's type.</summary>
+        internal static bool EnsureResolved(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>Check, as the declaration parser names it for a resolved condition or message.</summary>
+        internal static bool BindExpression(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>Binds a call whose result is used: the checked call, or null after an error.</summary>
+        internal static ExpressionNode BindCall(CompilerProject project, ScopeContext scope, ExpressionNode call)
+        {
+            return Check(project, scope, call) ? call : null;
+        }
+    
+        /// <summary>Check, as the intrinsic functions name it for an operand they read.</summary>
+        internal static bool ResolveExpression(CompilerProject project, ScopeContext scope, ExpressionNode expression)
+        {
+            return Check(project, scope, expression);
+        }
+
+        /// <summary>
+        /// Resolves and checks the arguments of a call in place; with methodReferences, a method
+        /// reference stays as it is (a delegate's constructor takes it unbound).
+        /// </summary>
+        internal static bool BindArguments(CompilerProject project, ScopeContext scope, ArgumentList arguments, bool methodReferences)
+        {
+            if (arguments == null)
+                return true;
+            bool result = true;
+            for (int i = 0; i < arguments.Count; i++)
+            {
+                ExpressionNode value = arguments[i].Value;
+                if (methodReferences && value != null && value.ValueKind == ValueKind.MethodAddress)
+                    continue;
+                if (!ValueResolver.ResolveWithExpectedType(project, scope, arguments[i].Type, ref value) || !Check(project, scope, value))
+                {
+                    result = false;
+                    continue;
+                }
+                arguments[i].Value = value;
+            }
+            return result;
+        }
+
+        /// <summary>Resolves the generic arguments written after a name (types still standing as forward references) in place.</summary>
+        internal static bool BindGenericArguments(CompilerProject project, ScopeContext scope, Prirara.Compiler.ArrayExpression2 arguments)
+        {
+            if (arguments == null)
+                return true;
+            bool result = true;
+            for (int i = 0; i < arguments.Elements.Count; i++)
+            {
+                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = arguments.Elements[i] as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+                if (reference == null)
+                    continue;
+                TypeReference resolved = project.ResolveTypeReference(scope, reference);
+                if (resolved == null)
+                {
+                    project.ReportError(reference, OpCode.TypeNotFound, reference.Name);
+                    result = false;
+                    continue;
+                }
+                arguments.Elements[i] = resolved;
+            }
+            return result;
+        }
+
+        /// <summary>BindGenericArguments, as the intrinsic functions name it.</summary>
+        internal static bool ResolveGenericArguments(CompilerProject project, ScopeContext scope, Prirara.Compiler.ArrayExpression2 arguments)
+        {
+            return BindGenericArguments(project, scope, arguments);
+        }
+
+        /// <summary>BindArguments over a call's parenthesized argument list, as the intrinsic functions name it.</summary>
+        internal static bool ResolveParameters(CompilerProject project, ScopeContext scope, Prirara.Compiler.LambdaExpression parameters, bool methodReferences)
+        {
+            return parameters == null || BindArguments(project, scope, parameters.Parameters, methodReferences);
+        }
+
+        /// <summary>Makes call the construction of type (a constructor call on it) and binds it.</summary>
+        internal static bool BindConstructor(CompilerProject project, ScopeContext scope, CallNode call, TypeReference type)
+        {
+            call.Kind = CallKind.Constructor;
+            call.OwnerType = type;
+            call.ResolvedType = type;
+            call.InstantiatedType = type;
+            if (type != null && type.IsDelegate)
+                return CheckDelegateCreation(project, scope, call);
+            return CheckCall(project, scope, call);
+        }
+    
+        /// <summary>
+        /// Binds "@x" (the expression parser's name): a method reference stays as it is (its
+        /// address is taken where a delegate or method pointer is expected); any other operand is
+        /// checked, must be assignable (a variable, field, element or dereference), and becomes
+        /// its address, typed as an unmanaged pointer to the operand's type. Null after an error.
+        /// </summary>
+        internal static ExpressionNode ⲗ(CompilerProject project, ScopeContext scope, ExpressionNode operand)
+        {
+            if (operand == null)
+                return null;
+            if (operand.ValueKind == ValueKind.MethodAddress)
+                return operand;
+            if (!Check(project, scope, operand))
+                return null;
+            if (!IsAssignable(operand))
+            {
+                project.ReportError(operand, OpCode.VariableExpected, "");
+                return null;
+            }
+            TypeReference type = project.GetArgumentType(scope.ContextReference, operand);
+            ConstNode address = new ConstNode();
+            address.Position.Assign(operand.Position);
+            address.Operand = operand;
+            address.Type = type == null ? null : type.GetAsUnmanagedPointer();
+            return address;
         }
     }
 }

@@ -1,0 +1,48 @@
+// The codegen files (App/Codegen/*) name the back end's and the model's kinds in their own
+// vocabularies; these aliases point each name at the one enum or class that holds the kind.
+// None of these names is declared anywhere else in the part.
+
+// The stack operations IStackBuilder.EmitOperation takes (Builders.cs calls them Operation).
+global using StackOp = App.Codegen.Operation;
+global using ベ = App.Codegen.Operation;
+global using SimpleOpCode = App.Codegen.Operation;
+global using OpKind = App.Codegen.Operation;
+
+// The primitive a conv instruction converts to (IStackBuilder.EmitConvert).
+global using ConvOpCode = App.Codegen.ConversionTarget;
+global using NumericConversion = App.Codegen.ConversionTarget;
+global using NumericKind = App.Codegen.ConversionTarget;
+global using ConversionKind = App.Codegen.ConversionTarget;
+global using ヵ = App.Codegen.ConversionTarget;
+
+// The type-kind tests and display names (ڄ.Helpers).
+global using TypeCodes = ڄ.Helpers;
+
+// The unary operators are the model's one operator enum (GlobalUsings.cs has UnaryKind, and
+// MemberFilter = TypeFindMethodsMask).
+global using UnaryOperatorKind = ڄ.OperatorKind;
+
+// The model's helper routines (as 010h2's SymbolHelpers/CodeHelpers) and its method list.
+global using SymbolHelper = ڄ.Helpers;
+global using ڇ = ڄ.Helpers;
+global using MemberList = ڄ.MethodList;
+
+// The warnings the code generator adds (ValidatorBase.AddWarning takes Metadata.ElementType).
+global using NodeKind = Metadata.ElementType;
+
+// A local of a method as the code generator reads it from MethodDefinition.Locals (010h: the
+// attribute-spec name is CodeModel.SymbolDefinition).
+global using AttributeSpec = CodeModel.SymbolDefinition;
+
+// How an argument is passed (ArgumentList.Add's mode).
+global using ArgumentMode = ڄ.ParameterMode;
+
+// The type kinds (010a: ᄙ = TypeKind).
+global using ᄙ = ڄ.TypeKind;
+
+// ExpressionPumper's names for the back end's method and field handles.
+global using っ = App.Codegen.IReference;
+global using と = App.Codegen.IMemberReference;
+
+// The type tests and comparisons of ExpressionEmitter (AreSameConstant, GetTypeRelation).
+global using TypeUtils = ڄ.Helpers;

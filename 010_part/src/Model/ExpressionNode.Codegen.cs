@@ -1,0 +1,123 @@
+namespace ڄ
+{
+    // The names the code generator (App/Codegen/*) reads the nodes' types under; each is the
+    // node's own member.
+
+    public partial class CallNode
+    {
+        /// <summary>The type whose method is called, whose instance a method reference is made on (the same as OwnerType).</summary>
+        public TypeReference SelfType { get { return OwnerType; } set { OwnerType = value; } }
+
+        /// <summary>The type that declares the operator or method called (the same as OwnerType).</summary>
+        public TypeReference DeclaringType { get { return OwnerType; } set { OwnerType = value; } }
+
+        /// <summary>The call's type (the same as ResolvedType).</summary>
+        public TypeReference ExprType { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+
+    public partial class TypedNode
+    {
+        /// <summary>The node's type (the same as Type).</summary>
+        public TypeReference ExpressionType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The assigned expression's type (the same as ResolvedType).</summary>
+        public TypeReference ExprType { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+
+    public partial class LiteralNode
+    {
+        /// <summary>What nil stands for: a nil reference or pointer (the same as Kind).</summary>
+        public LiteralKind Type { get { return Kind; } set { Kind = value; } }
+    }
+
+    public partial class ArgumentSlot
+    {
+        /// <summary>The bound parameter's type (the same as Type).</summary>
+        public TypeReference ParameterType { get { return Type; } set { Type = value; } }
+
+        /// <summary>The argument's expression (the same as Expression).</summary>
+        public ExpressionNode Node { get { return Expression; } set { Expression = value; } }
+    }
+
+    public partial class UnaryNode
+    {
+        /// <summary>Applies to a nullable operand's value (the same as IsLifted).</summary>
+        public bool Lifted { get { return IsLifted; } set { IsLifted = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ArrayExpression
+    {
+        /// <summary>The array's type, as the call binder sets it for an open-array argument (the same as Type).</summary>
+        public TypeReference ArrayType { get { return Type; } set { Type = value; } }
+
+        /// <summary>
+        /// Where the code generator keeps the built array or set while it fills it: the index of the
+        /// method's local (boxed int); null until the first emit declares it.
+        /// </summary>
+        public object Storage { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class CompositeValue
+    {
+        /// <summary>The parts of the composite value (the same as Items).</summary>
+        public System.Collections.Generic.List<ArgumentSlot> Parts { get { return Items; } }
+    }
+
+    public partial class ConstantHandle
+    {
+        /// <summary>The local's index (the same as LocalIndex).</summary>
+        public int Index { get { return LocalIndex; } set { LocalIndex = value; } }
+    }
+
+    public partial class ArgumentList
+    {
+        public int ItemCount { get { return Count; } }
+
+        /// <summary>Adds an empty argument (the same as Add()).</summary>
+        public ArgumentSlot AddNew() { return Add(); }
+    }
+
+    public partial class LocalVariableExpression
+    {
+        /// <summary>The type named (the same as Type).</summary>
+        public TypeReference ResolvedType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class UnaryNode
+    {
+        /// <summary>The operation's type (the same as Type).</summary>
+        public TypeReference ResolvedType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class OverloadResolver
+    {
+        // The code generator's names for the static type comparison (Compare).
+        public static bool TypesMatch(TypeReference left, TypeReference right, bool couldBeConstraint)
+        {
+            return Compare(left, right, couldBeConstraint);
+        }
+
+        public static bool IsAssignableTo(TypeReference left, TypeReference right, bool couldBeConstraint)
+        {
+            return Compare(left, right, couldBeConstraint);
+        }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodSymbol
+    {
+        /// <summary>The method's result (the same as Result).</summary>
+        public ParameterSymbol ReturnParameter { get { return Result; } }
+    }
+}

@@ -1,0 +1,122 @@
+namespace ڄ
+{
+    // ExpressionPumper's (App/Codegen) names for members the model holds under its own names;
+    // each forwards to that member (the callers show which: the receiver a field is read from,
+    // the field, the declaring type of a member, a method's virtual flag, ...).
+
+    public abstract partial class MemberDefinition
+    {
+        /// <summary>The type declaring the member (the same as DeclaringType).</summary>
+        public TypeReference ᇞ { get { return DeclaringType; } }
+    }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>Called virtually (the same as IsVirtual).</summary>
+        public bool ሗ { get { return IsVirtual; } }
+    }
+
+    public partial class ParamRefNode
+    {
+        /// <summary>The receiver the field is read from (the same as Instance).</summary>
+        public ExpressionNode jtr { get { return Instance; } set { Instance = value; } }
+
+        /// <summary>The field (the same as Member).</summary>
+        public FieldSymbol jtq { get { return Member; } set { Member = value; } }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        /// <summary>The static field (the same as Field).</summary>
+        public FieldSymbol jja { get { return Field; } set { Field = value; } }
+    }
+
+    public partial class TypedNode
+    {
+        /// <summary>The node's type (the same as Type).</summary>
+        public TypeReference ৼ { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class ArgumentLoad
+    {
+        /// <summary>The parameter's index (the same as Index).</summary>
+        public int ᙹ { get { return Index; } set { Index = value; } }
+    }
+
+    public partial class MethodCallNode
+    {
+        /// <summary>The method named (the same as Method).</summary>
+        public MethodSymbol jil { get { return Method; } set { Method = value; } }
+
+        /// <summary>The type the method is taken from (the same as InstanceType).</summary>
+        public TypeReference jii { get { return InstanceType; } set { InstanceType = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The type the method is declared in (the same as SelfType).</summary>
+        public TypeReference jan { get { return SelfType; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ArgumentsNode
+    {
+        /// <summary>The array indexed (the same as ArrayOperand; the code generator also calls it Target).</summary>
+        public ExpressionNode jiw { get { return ArrayOperand; } set { ArrayOperand = value; } }
+        public ExpressionNode Target { get { return ArrayOperand; } set { ArrayOperand = value; } }
+
+        /// <summary>The number of indexes (the same as Count).</summary>
+        public int ا { get { return Count; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class TypeReference
+    {
+        /// <summary>The type's kind code (the same as TypeCode).</summary>
+        public int ል { get { return TypeCode; } }
+    }
+
+    public sealed partial class Helpers
+    {
+        /// <summary>An integer kind (the same as IsIntegerKind): ExpressionPumper's ordinal-index check.</summary>
+        public static bool ڤ(int kind) { return IsIntegerKind(kind); }
+    }
+}
+
+namespace ڄ
+{
+    public partial class FieldSymbol
+    {
+        /// <summary>A volatile field, read and written with the volatile prefix (the same as IsVolatile).</summary>
+        public bool ᖱ { get { return IsVolatile; } }
+    }
+}
+
+namespace ڄ
+{
+    // The code generator's readable names for Helpers' kind tests and a few node members.
+    public sealed partial class Helpers
+    {
+        public static bool IsNumericTypeCode(int code) { return IsNumericCode(code); }
+        public static bool IsNumeric(int code) { return IsNumericCode(code); }
+        /// <summary>Every integer kind (as 010h joined the first commit's IsIntegerType callers).</summary>
+        public static bool IsIntegerTypeCode(int kind) { return IsIntegerKind(kind); }
+    }
+
+    public partial class ArrayExpression
+    {
+        public int ItemCount { get { return Items.Count; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        public void Release(int index) { ReleaseTemp(index); }
+
+        /// <summary>The type the method is declared in (the same as DeclaringType).</summary>
+        public TypeReference OwnerType { get { return DeclaringType; } }
+    }
+}
