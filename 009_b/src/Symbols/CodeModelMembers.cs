@@ -60,8 +60,12 @@ namespace ڄ
   {
   }
 
-  /// <summary>A property of a type (parsed, or made for a delegate or the instance).</summary>
-  public interface IProperty : IParameterOwner
+  /// <summary>
+  /// A property of a type as the code model holds it (parsed, or made for a delegate or the
+  /// instance): the compiler's property (ڄ.IProperty: ReadMethod is its ReadAccessor,
+  /// ImplementedAccessor its write accessor, ConstAccessor) with what the code model reads on it.
+  /// </summary>
+  public interface IPropertyElement : IProperty, IParameterOwner
   {
     object Tag { get; }
     string Name { get; }

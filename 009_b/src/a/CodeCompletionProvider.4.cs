@@ -157,7 +157,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocSummary(ڄ.IProperty member)
+		public static String GetDocSummary(ڄ.IPropertyElement member)
 		{
 			String result = "";
 
@@ -243,7 +243,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocRemarks(ڄ.IProperty member)
+		public static String GetDocRemarks(ڄ.IPropertyElement member)
 		{
 			String result = "";
 

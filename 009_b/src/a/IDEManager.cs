@@ -244,7 +244,7 @@ namespace a {
       return l_builder.ToString();
     }
 
-    internal String GetPropertyDocId(ڄ.IProperty aProperty) {
+    internal String GetPropertyDocId(ڄ.IPropertyElement aProperty) {
       var l_builder = new StringBuilder();
       l_builder.AppendFormat("P:{0}.{1}", KeywordRegistry.GetNamespaceQualifiedName(aProperty.DeclaringType), aProperty.Name);
       if (aProperty.ParameterCount > 0) {

@@ -28,7 +28,7 @@ namespace XmlDocumentation
       return provider.GetMethodDocId(member);
     }
 
-    public static string GetMemberId(TypeReference declaringType, ڄ.IProperty property, CodeCompletionProvider provider)
+    public static string GetMemberId(TypeReference declaringType, ڄ.IPropertyElement property, CodeCompletionProvider provider)
     {
       return provider.GetPropertyDocId(property);
     }

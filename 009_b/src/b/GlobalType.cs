@@ -14,7 +14,7 @@ namespace b
 
     private List<a.IMethod> md;
     private List<ڄ.IConstant> mc;
-    private List<IProperty> mb;
+    private List<IPropertyElement> mb;
 
     public GlobalType(string aPriraraNamespace, a.CodeCompletionProvider aProvider)
       : base(null, aProvider)
@@ -25,7 +25,7 @@ namespace b
 
       md = new List<a.IMethod>();
       mc = new List<ڄ.IConstant>();
-      mb = new List<IProperty>();
+      mb = new List<IPropertyElement>();
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ namespace b
       mc.Add(aConst);
     }
 
-    public void AddVariable(IProperty prop)
+    public void AddVariable(IPropertyElement prop)
     {
       if (string.IsNullOrEmpty(prop.Name))
         return;
@@ -199,7 +199,7 @@ namespace b
 
       for (int i = mb.Count - 1; i >= 0; i--)
       {
-        IProperty v = mb[i];
+        IPropertyElement v = mb[i];
         if (v.Index == h && v.NormalizedName == aName)
           return v;
       }

@@ -281,7 +281,7 @@ namespace b {
         /// An accessor that is absent does not count against the result. A property with neither
         /// read nor write method is therefore reported as static.
         /// </summary>
-        public static bool IsStaticProperty(IProperty property) {
+        public static bool IsStaticProperty(IPropertyElement property) {
             bool result = true;
             if (property.ReadAccessor != null && !property.ReadAccessor.IsStatic) return false;
             if (property.ConstAccessor != null && !property.ConstAccessor.IsStatic) return false;
@@ -303,7 +303,7 @@ namespace b {
         /// True only if every accessor that is present is virtual. A property with no accessors
         /// counts as virtual.
         /// </summary>
-        public static bool IsVirtualProperty(IProperty property) {
+        public static bool IsVirtualProperty(IPropertyElement property) {
             bool result = true;
             if (property.ReadAccessor != null && !property.ReadAccessor.IsVirtual) return false;
             if (property.ConstAccessor != null && !property.ConstAccessor.IsVirtual) return false;

@@ -177,7 +177,7 @@ namespace b {
                 break;
             case System.Reflection.MemberTypes.Property:
                 this.Kind = Operator.Property;
-                ڄ.IProperty property = (ڄ.IProperty)member.Symbol; text = new System.Text.StringBuilder();
+                ڄ.IPropertyElement property = (ڄ.IPropertyElement)member.Symbol; text = new System.Text.StringBuilder();
                 // Property ids take the form "P:Owner.Name", with a "(T1,T2)" list only for
                 // indexed properties. Their types use GetTypeDisplayName, not the display names
                 // shown to the user.
@@ -270,7 +270,7 @@ namespace b {
                     typeName = Helpers.GetDisplayTypeName(returnType); declaration.AppendFormat(": {0}", typeName); implementation.AppendFormat(": {0}", typeName);
                     entries[0].ResultType = ToIdTypeName(typeName);
                 } declaration.Append("; override;"); entries[0].Verbosity = Configuration.Verbosity.Method; entries[0].Declaration = declaration.ToString(); entries[0].Signature = signature; implementation.Append(";\r\nbegin\r\nend;"); entries[0].Implementation = implementation.ToString(); break;
-            case System.Reflection.MemberTypes.Property: ڄ.IProperty property = (ڄ.IProperty)member.Symbol;
+            case System.Reflection.MemberTypes.Property: ڄ.IPropertyElement property = (ڄ.IPropertyElement)member.Symbol;
                 declaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterImplementation = new System.Text.StringBuilder(); System.Text.StringBuilder setterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder setterImplementation = new System.Text.StringBuilder(); signatureText = new System.Text.StringBuilder();
                 // If no options are set, reads default to a backing field and writes to a setter
                 // method.

@@ -195,7 +195,7 @@ namespace b
                     description = sb.ToString();
                     break;
                 case System.Reflection.MemberTypes.Property:
-                    var pv = (ڄ.IProperty)entity.Symbol;
+                    var pv = (ڄ.IPropertyElement)entity.Symbol;
                     sb = new StringBuilder();
                     var nameinfoSb = new StringBuilder();
                     nameinfoSb.AppendFormat("P:{0}.{1}", OwnerType.Name, entity.Name);
@@ -345,7 +345,7 @@ namespace b
         /// <summary>
         /// Same key format as the method overload but with the "P:" prefix, for indexed properties.
         /// </summary>
-        public static string GetClassName(TypeReference ownerType, ڄ.IProperty pv, OverloadResolver provider)
+        public static string GetClassName(TypeReference ownerType, ڄ.IPropertyElement pv, OverloadResolver provider)
         {
             var sb = new StringBuilder();
             sb.AppendFormat("P:{0}.{1}", ownerType.Name, pv.Name);
@@ -631,7 +631,7 @@ namespace b
                     result[0].Implementation = vName.ToString();
                     break;
                 case System.Reflection.MemberTypes.Property:
-                    var tpv = (ڄ.IProperty)entity.Symbol;
+                    var tpv = (ڄ.IPropertyElement)entity.Symbol;
                     declText = new StringBuilder();
                     var getName = new StringBuilder();
                     var getVName = new StringBuilder();

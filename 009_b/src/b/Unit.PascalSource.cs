@@ -518,7 +518,7 @@ namespace a
     /// The built-in read-only ActualType property. Its type is the provider's system type, and it
     /// is valid only as long as its owner is.
     /// </summary>
-    public class ActualTypeProperty : IOutdatable, ڄ.IProperty
+    public class ActualTypeProperty : IOutdatable, ڄ.IPropertyElement
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -531,6 +531,10 @@ namespace a
         /// Built lazily, and rebuilt if the cached getter reports invalid. PropertyGetter never
         /// reports invalid, so in practice the first getter is kept.
         /// </summary>
+        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
+        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
+
         public ڄ.MethodSymbol ReadAccessor
         {
             get
@@ -843,7 +847,7 @@ namespace a
     /// The built-in static Instance property. Its type, its getter's return type and its declaring
     /// type are all the owner type itself.
     /// </summary>
-    public class InstanceProperty : IOutdatable, ڄ.IProperty
+    public class InstanceProperty : IOutdatable, ڄ.IPropertyElement
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -861,6 +865,10 @@ namespace a
                 return _result;
             }
         }
+
+        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
+        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
 
         public ڄ.MethodSymbol ReadAccessor
         {
@@ -938,7 +946,7 @@ namespace a
     /// A property read from source. Most answers read the parse node live. The upper name and hash
     /// are fixed once in the constructor.
     /// </summary>
-    public class ParsedProperty : IOutdatable, ڄ.IProperty
+    public class ParsedProperty : IOutdatable, ڄ.IPropertyElement
     {
         private string _upperName;
         private int _nameHash;
@@ -963,6 +971,10 @@ namespace a
                 return _result;
             }
         }
+
+        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
+        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
 
         public ڄ.MethodSymbol ReadAccessor
         {
