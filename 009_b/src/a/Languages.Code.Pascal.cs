@@ -649,7 +649,7 @@ namespace a
           handled = CompleteValue149(context, result);
           break;
         case MessageCode.Value151:
-          handled = CompleteValue151(context, result);
+          handled = FinishMemberDeclCollection(context, result);
           break;
         case MessageCode.Value152:
           handled = CompleteValue152(context, result);
@@ -676,7 +676,7 @@ namespace a
           handled = CompleteValue163(context, result);
           break;
         case MessageCode.Value165:
-          handled = CompleteValue165(context, result);
+          handled = CompleteIndexer(context, result);
           break;
         case MessageCode.Value168:
           handled = CompleteValue168(context, result);
