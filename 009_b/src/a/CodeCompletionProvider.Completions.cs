@@ -3,6 +3,10 @@ global using CodeMethod = a.ICodeElement;
 // A lambda's signature (its parameters' names and types, or the parameters plus a result) is an
 // anonymous class made over the names and types (b.AnonymousClass(context, provider, names, types)).
 global using LambdaSignature = b.AnonymousClass;
+// Compiler2's names for two nodes: a method with a body (its require/ensure sections) and a
+// query's join clause.
+global using MethodBodyNode = b.IMethodBody;
+global using JoinClauseNode = b.JoinClause;
 
 namespace a
 {

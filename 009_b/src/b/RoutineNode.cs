@@ -16,10 +16,11 @@ namespace b
 
     /// <summary>
     /// A method with a body (MethodImplementation, MethodDeclaration): a body that ends in an
-    /// "ensure" block stores the block on it.
+    /// "ensure" block stores the block on it; its "require" block comes before the body.
     /// </summary>
     public interface IMethodBody
     {
         EnsureBlock EnsureSection { get; set; }
+        RequireBlock RequireSection { get; }
     }
 }
