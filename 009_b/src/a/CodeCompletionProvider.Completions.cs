@@ -87,6 +87,21 @@ namespace a
       return CompleteAt(context, items);
     }
 
+    /// <summary>
+    /// The type an expression node has in a context, with the type expected there (null for none):
+    /// a constant's or variable's inferred type (ResolveExpressionType).
+    /// </summary>
+    internal ڄ.TypeReference InferType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    {
+      return ResolveExpressionType(context, node, expectedType);
+    }
+
+    /// <summary>The same as InferType (a for-in loop's collection type).</summary>
+    internal ڄ.TypeReference GetExpressionType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    {
+      return ResolveExpressionType(context, node, expectedType);
+    }
+
     /// <summary>The node GetContext climbs to past a node that carries no context of its own: its parent.</summary>
     internal b.SyntaxNode SkipNode(b.SyntaxNode node)
     {
