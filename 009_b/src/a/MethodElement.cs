@@ -108,7 +108,7 @@ namespace a
         {
           if ((conditional.Arguments.Items.Count > 0))
           {
-            b.AttributeArgument symbol = conditional.Arguments.Items[0];
+            b.Argument symbol = conditional.Arguments.Items[0];
             // Each symbol is followed by a bar, e.g. two attributes with DEBUG and TRACE give
             // "DEBUG|TRACE|", trailing bar included.
             symbols.AppendFormat("{0}|", b.KeywordRegistry.Unescape(symbol.Value.GetString(false)));
