@@ -7,6 +7,9 @@ global using LambdaSignature = b.AnonymousClass;
 // query's join clause.
 global using MethodBodyNode = b.IMethodBody;
 global using JoinClauseNode = b.JoinClause;
+// An event's Invoke method is the delegate's Invoke wrapped in the event's owner under the event's
+// name (an instantiated member with its EventName, = OverrideName).
+global using DelegateInvokeMethod = a.InstantiatedMember;
 
 namespace a
 {
@@ -100,6 +103,12 @@ namespace a
     internal ڄ.TypeReference GetExpressionType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
     {
       return ResolveExpressionType(context, node, expectedType);
+    }
+
+    /// <summary>A type as it reads in an owner type: its generic parameters instantiated there (InstantiateGenerics).</summary>
+    internal ڄ.TypeReference MapType(ڄ.TypeReference owner, ڄ.TypeReference type)
+    {
+      return InstantiateGenerics(owner, type);
     }
 
     /// <summary>The node GetContext climbs to past a node that carries no context of its own: its parent.</summary>

@@ -132,6 +132,16 @@ namespace a {
       }
     }
 
+    /// <summary>The event an Invoke method was wrapped for: its name is the member's name (OverrideName).</summary>
+    public string EventName {
+      get {
+        return this.overrideName;
+      }
+      set {
+        this.overrideName = value;
+      }
+    }
+
     /// <summary>
     /// Source-related properties return null when the wrapped member is not a source or code
     /// element.
