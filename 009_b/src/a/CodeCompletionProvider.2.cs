@@ -471,7 +471,7 @@ namespace a
           {
             foreach (TypeReference nested in nestedTypes)
             {
-              if (ڄ.Helpers.Ꮗ(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
+              if (ڄ.Helpers.IsAccessible(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
                 text = nested.Name;
                 if (text.IndexOf('`') >= 0)

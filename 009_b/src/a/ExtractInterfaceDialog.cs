@@ -10,6 +10,7 @@ namespace a {
         b.MethodDeclaration Scope { get; }
         // Every code element is a method (ڄ.MethodSymbol), which answers this.
         int GenericParameterCount { get; }
+        ڄ.GenericParameterSymbol GetGenericParameter(int index);
     }
 
     public interface INodeElement {
