@@ -1,5 +1,15 @@
 // A method of the code model with a body scope (the anonymous methods' too) is a code element.
 global using CodeMethod = a.ICodeElement;
+// A lambda's signature (its parameters' names and types, or the parameters plus a result) is an
+// anonymous class made over the names and types (b.AnonymousClass(context, provider, names, types)).
+global using LambdaSignature = b.AnonymousClass;
+// Compiler2's names for two nodes: a method with a body (its require/ensure sections) and a
+// query's join clause.
+global using MethodBodyNode = b.IMethodBody;
+global using JoinClauseNode = b.JoinClause;
+// An event's Invoke method is the delegate's Invoke wrapped in the event's owner under the event's
+// name (an instantiated member with its EventName, = OverrideName).
+global using DelegateInvokeMethod = a.InstantiatedMember;
 
 namespace a
 {
@@ -69,6 +79,42 @@ namespace a
     internal ڄ.TypeReference ResolveTypeReference(ڄ.MethodSymbol member, ڄ.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
     {
       return ResolveType(member, scope, document, node);
+    }
+
+    /// <summary>
+    /// Completes an expression at the current link (Compiler2's name for CompleteAt): a handler that
+    /// moved Context.Link inward continues the completion there.
+    /// </summary>
+    internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteAt(context, items);
+    }
+
+    /// <summary>
+    /// The type an expression node has in a context, with the type expected there (null for none):
+    /// a constant's or variable's inferred type (ResolveExpressionType).
+    /// </summary>
+    internal ڄ.TypeReference InferType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    {
+      return ResolveExpressionType(context, node, expectedType);
+    }
+
+    /// <summary>The same as InferType (a for-in loop's collection type).</summary>
+    internal ڄ.TypeReference GetExpressionType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    {
+      return ResolveExpressionType(context, node, expectedType);
+    }
+
+    /// <summary>A type as it reads in an owner type: its generic parameters instantiated there (InstantiateGenerics).</summary>
+    internal ڄ.TypeReference MapType(ڄ.TypeReference owner, ڄ.TypeReference type)
+    {
+      return InstantiateGenerics(owner, type);
+    }
+
+    /// <summary>The node GetContext climbs to past a node that carries no context of its own: its parent.</summary>
+    internal b.SyntaxNode SkipNode(b.SyntaxNode node)
+    {
+      return node == null ? null : node.Parent;
     }
   }
 }
