@@ -84,5 +84,80 @@ namespace b
         {
             get { return attributes; }
         }
+
+        /// <summary>
+        /// Reads the directives written after the declaration ("virtual;", "deprecated;", at unit
+        /// level "public;"), each word with its ";", into the tree and into Modifiers, where
+        /// HasModifier finds them (a constant read at unit level takes its visibility from them).
+        /// </summary>
+        protected internal void ParseDirectives(bool unitLevel, DirectiveFlags flags)
+        {
+            while (IsDirective(Reader.PeekKind(), unitLevel, flags))
+            {
+                m_Modifiers.Add(Reader.CurrentToken);
+                AddAndAdvance(new KeywordNode(Reader, Reader.CurrentToken));
+                if (Reader.PeekKind() != Tokens.TokenKind.Semicolon)
+                {
+                    ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
+                    return;
+                }
+                AddAndAdvance(new SemicolonNode(Reader, Reader.CurrentToken));
+            }
+        }
+
+        /// <summary>The last step of a member declaration (constant, indexer, event): its directives.</summary>
+        protected void RegisterMember(bool unitLevel, MemberKind kind)
+        {
+            ParseDirectives(unitLevel, DirectiveFlags.None);
+        }
+
+        /// <summary>The last step of a property declaration: its directives.</summary>
+        protected void FinishDeclaration(bool unitLevel, DeclarationKind kind)
+        {
+            ParseDirectives(unitLevel, DirectiveFlags.None);
+        }
+
+        private static bool IsDirective(Tokens.TokenKind kind, bool unitLevel, DirectiveFlags flags)
+        {
+            switch (kind)
+            {
+                case Tokens.TokenKind.Abstract:
+                case Tokens.TokenKind.Virtual:
+                case Tokens.TokenKind.Override:
+                case Tokens.TokenKind.Final:
+                case Tokens.TokenKind.Reintroduce:
+                case Tokens.TokenKind.Sealed:
+                case Tokens.TokenKind.Deprecated:
+                case Tokens.TokenKind.Platform:
+                case Tokens.TokenKind.Empty:
+                case Tokens.TokenKind.External:
+                case Tokens.TokenKind.Locked:
+                case Tokens.TokenKind.Async:
+                case Tokens.TokenKind.Unsafe:
+                case Tokens.TokenKind.Default:
+                    return true;
+                case Tokens.TokenKind.Public:
+                case Tokens.TokenKind.Assembly:
+                    return unitLevel;
+                case Tokens.TokenKind.Stdcall:
+                case Tokens.TokenKind.Cdecl:
+                case Tokens.TokenKind.Safecall:
+                    return (flags & DirectiveFlags.Calling) != 0;
+                default:
+                    return false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Which directives ParseDirectives reads beyond the common ones: Calling the calling
+    /// conventions. Value2 is the code model's flag whose directives its code does not show.
+    /// </summary>
+    [System.Flags]
+    public enum DirectiveFlags
+    {
+        None = 0,
+        Calling = 1,
+        Value2 = 2
     }
 }
