@@ -6,10 +6,45 @@ namespace a
 
   public partial class CodeCompletionProvider
   {
-    /// <summary>System.Object (set up as FObjectTypeDef).</summary>
-    internal TypeReference ObjectType
+    /// <summary>The XML documentation (DocCache), as the member hints name it.</summary>
+    public static BranoMex.Prirara.CodeModel.XmlDocCache Documentation
     {
-      get { return FObjectTypeDef; }
+      get { return DocCache; }
+    }
+
+    /// <summary>The XML documentation (DocCache), as the member descriptions name it.</summary>
+    public static BranoMex.Prirara.CodeModel.XmlDocCache XmlDocumentation
+    {
+      get { return DocCache; }
+    }
+
+    /// <summary>
+    /// The description of a type's completion entry (b.TyperefMessage): the type's name and, when
+    /// the XML documentation has one, its summary (T: id, as GetMethodDocId makes M: ids). A
+    /// namespace entry (no value) has none.
+    /// </summary>
+    internal string GetMessage(object value)
+    {
+      TypeReference type = value as TypeReference;
+      if (type == null)
+        return string.Empty;
+      string description = GetTypeName(type);
+      string summary = DocCache.GetSummary("T:" + KeywordRegistry.GetNamespaceQualifiedName(type));
+      if (!string.IsNullOrEmpty(summary))
+        description = description + "\r\n" + summary;
+      return description;
+    }
+
+    /// <summary>The value an expression node evaluates to (ResolveExpressionType), as an anonymous class's member reads it.</summary>
+    internal ExpressionNode InferExpressionType(SymbolContext context, ParseNode node)
+    {
+      return ResolveExpressionType(context, node);
+    }
+
+    /// <summary>A value's type (GetArgumentType).</summary>
+    internal TypeReference GetExpressionType(DisplayContext context, ExpressionNode value)
+    {
+      return GetArgumentType(context, value);
     }
 
     /// <summary>System.Type (set up as FTypeTypeDef).</summary>

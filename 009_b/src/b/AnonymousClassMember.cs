@@ -22,7 +22,7 @@ namespace b {
     public AnonymousClassMember(a.CodeCompletionProvider provider, a.SymbolContext context, AnonymousClass ownerType, AnonymousTypeMember memberNode) {
       declaringType = ownerType;
       node = memberNode;
-      ڄ.ExpressionInfo valueInfo = provider.InferExpressionType(context, memberNode.Expression);
+      ڄ.ExpressionNode valueInfo = provider.InferExpressionType(context, memberNode.Expression);
       memberType = provider.GetExpressionType((ڄ.DisplayContext)null, valueInfo);
       if (memberNode.TypeNode != null) {
         memberType = provider.ResolveTypeReference((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, memberNode.TypeNode);
