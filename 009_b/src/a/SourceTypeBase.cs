@@ -51,7 +51,7 @@ namespace a
         }
 
         /// <summary>The same as IsOutdated.</summary>
-        public bool IsInvalid
+        public override bool IsInvalid
         {
             get { return IsOutdated; }
         }

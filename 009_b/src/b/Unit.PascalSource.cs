@@ -401,9 +401,9 @@ namespace a
         /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
         /// report Method.
         /// </summary>
-        public ڄ.MemberKind Kind
+        public override ڄ.MethodKind2 Kind
         {
-            get { return _kind == DelegateMethodKind.Method ? ڄ.MemberKind.Constructor : ڄ.MemberKind.Method; }
+            get { return _kind == DelegateMethodKind.Method ? ڄ.MethodKind2.Constructor : ڄ.MethodKind2.Method; }
         }
 
         public b.AttributeSectionCollection Attributes { get { return null; } }
@@ -705,7 +705,7 @@ namespace a
 
         public override int ParameterCount { get { return 0; } }
 
-        public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
+        public override ڄ.MethodKind2 Kind { get { return ڄ.MethodKind2.Method; } }
 
         /// <summary>
         /// Mirrors the abstract flag passed in, so the ActualType getter (abstract) reports true
@@ -812,7 +812,7 @@ namespace a
 
         public ڄ.TypeReference ValueType { get { return _valueType; } }
 
-        public string Text { get { return ڄ.OverloadResolver.GetTypeName(ValueType, true, true); } }
+        public string Text { get { return ڄ.Helpers.GetDisplayTypeName(ValueType, true, true); } }
 
         public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
 
@@ -1194,7 +1194,7 @@ namespace a
 
         public override ڄ.TypeReference DeclaringType { get { return null; } }
 
-        public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
+        public override ڄ.MethodKind2 Kind { get { return ڄ.MethodKind2.Method; } }
 
         public bool IsAccessibleOutside { get { return false; } }
 

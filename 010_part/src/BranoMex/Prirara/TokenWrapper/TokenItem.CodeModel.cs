@@ -14,6 +14,15 @@ namespace BranoMex.Prirara.TokenWrapper
       get { return Type == TokenType.Keyword; }
     }
 
+    /// <summary>
+    /// Whether the word at the caret can stand for a name being typed although it is no identifier
+    /// (a keyword): the code model's parser then still makes the name node completion attaches to.
+    /// </summary>
+    public bool IsCompletionToken
+    {
+      get { return IsKeyword; }
+    }
+
     /// <summary>Whether the token is a name (an identifier, escaped or not).</summary>
     public bool IsIdentifier
     {

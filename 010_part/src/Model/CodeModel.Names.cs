@@ -5,6 +5,12 @@ namespace ڄ
     {
         /// <summary>The resolver the type belongs to (Resolver), as 009's anonymous class reads its base types from it.</summary>
         public OverloadResolver Owner { get { return Resolver; } }
+
+        /// <summary>
+        /// Whether the type's source has been parsed again since it was made: an imported type's never
+        /// is; a source type of the code model (009's SourceTypeBase) answers for its document.
+        /// </summary>
+        public virtual bool IsInvalid { get { return false; } }
     }
 
     public partial class OverloadResolver
@@ -17,5 +23,14 @@ namespace ڄ
 
         /// <summary>The base of a unit's global type (System.Object).</summary>
         public TypeReference RootContainer { get { return FObjectTypeDef; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ParameterSymbol
+    {
+        /// <summary>The parameter's default value (DefaultValue), as the code model's delegate view counts them.</summary>
+        public ExpressionNode ConstantValue { get { return DefaultValue; } }
     }
 }
