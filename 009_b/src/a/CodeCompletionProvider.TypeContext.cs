@@ -47,6 +47,16 @@ namespace a
       return GetArgumentType(context, value);
     }
 
+    /// <summary>
+    /// A generic method's arguments inferred from a parameter's type met by an argument's type
+    /// (IsCompatibleWith fills in the ones it meets): how a method called in extension style on
+    /// contextType gets its type arguments for display.
+    /// </summary>
+    internal bool InferGenericArguments(TypeReference parameterType, TypeReference argumentType, TypeReference[] arguments)
+    {
+      return IsCompatibleWith(parameterType, argumentType, arguments);
+    }
+
     /// <summary>System.Type (set up as FTypeTypeDef).</summary>
     internal TypeReference SystemType
     {
