@@ -1,3 +1,8 @@
+// The code model's names for the member kinds its descriptions (b.MemberInfo) test: a constant
+// is the compiler's ConstantSymbol; a member with its own documentation comment is a SourceMember.
+global using CodeConstant = ڄ.ConstantSymbol;
+global using DocumentedEntity = a.SourceMember;
+
 namespace a
 {
   using System.Collections.Generic;
@@ -89,6 +94,18 @@ namespace a
     internal TypeReference ResolveType(IReturnReference node)
     {
       return ResolveType(default(Member), default(TypeReference), default(CodeDocument), node);
+    }
+  }
+}
+
+namespace a
+{
+  public static class SourceMemberNames
+  {
+    extension(SourceMember member)
+    {
+      /// <summary>The documentation comment at the declaration (DocText), as the member descriptions read it.</summary>
+      public string DocComment { get { return member.DocText; } }
     }
   }
 }
