@@ -87,4 +87,17 @@ namespace ڄ
     IParameter GetParameter(int index);
     b.SyntaxNode Node { get; }
   }
+
+  /// <summary>The names the global type and the member descriptions read on a property.</summary>
+  public static class PropertyNames
+  {
+    extension(IProperty property)
+    {
+      /// <summary>The upper-case name the lookups compare (UpperName).</summary>
+      public string NormalizedName { get { return property.UpperName; } }
+
+      /// <summary>The declared access (Accessibility).</summary>
+      public AccessLevel Visibility { get { return property.Accessibility; } }
+    }
+  }
 }

@@ -9,6 +9,7 @@ namespace a
   public interface IMethod : ICodeElement
   {
     int Index { get; }
+    string Name { get; }
     string NormalizedName { get; }
     int GenericParameterCount { get; }
     ڄ.ParameterSymbol ReturnParameter { get; }
