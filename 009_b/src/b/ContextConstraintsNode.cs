@@ -552,6 +552,9 @@ namespace b
 			set { element = value; }
 		}
 
+		/// <summary>The element expression (Element), as the query translation names it.</summary>
+		public ParseNode GroupElement { get { return element; } }
+
 		public QualifiedName IntoName {
 			get { return intoName; }
 			set { intoName = value; }

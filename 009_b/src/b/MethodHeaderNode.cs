@@ -356,6 +356,12 @@ namespace b
 			return result.ToString();
 		}
 		
+		/// <summary>
+		/// The name that names the method's class (Name): "TFoo" qualifies "TFoo.Bar", and an unnamed
+		/// constructor ("constructor TFoo") is named by it whole.
+		/// </summary>
+		public TypeNameNode ClassName { get { return Name; } }
+
 		public TypeNameNode Name
 		{
 			get

@@ -394,6 +394,15 @@ namespace b
 		{
 		}
 		
+		/// <summary>The qualifier ("A.B" of "A.B.C"), as the routine scope lookup names it.</summary>
+		public string Prefix { get { return Qualifier; } }
+
+		/// <summary>The qualifier's metadata name (GetQualifierMetadataName): the type a method header names.</summary>
+		public string GetFullName()
+		{
+			return GetQualifierMetadataName();
+		}
+
 		public string Qualifier
 		{
 			get

@@ -722,6 +722,8 @@ namespace b
 		public override bool IsKeywordContainer { get { return true; } }
 
 		public QualifiedName Name { get { return m_name; } }
+		/// <summary>The event's name node (Name): where its accessors take their names from.</summary>
+		public QualifiedName Start { get { return m_name; } }
 
 		public VisibilityNode RaiseVisibility { get { return m_raiseVisibility; } }
 
