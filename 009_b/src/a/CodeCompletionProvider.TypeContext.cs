@@ -2,6 +2,8 @@
 // is the compiler's ConstantSymbol; a member with its own documentation comment is a SourceMember.
 global using CodeConstant = ڄ.ConstantSymbol;
 global using DocumentedEntity = a.SourceMember;
+// An item of a var/using/with statement is a variable declaration.
+global using StatementItem = b.VariableDeclaration;
 
 namespace a
 {

@@ -891,6 +891,36 @@ namespace b
       }
     }
 
+    /// <summary>Whether the statement declares variables (HasVariables): a for loop's.</summary>
+    public bool HasLoopVariables
+    {
+      get { return hasVariables; }
+    }
+
+    /// <summary>A for loop's variables (Variables): the loop variable, then the index one.</summary>
+    public System.Collections.Generic.List<VariableDeclaration> LoopVariables
+    {
+      get { return variables; }
+    }
+
+    /// <summary>A var/using/with statement's declared items (Variables).</summary>
+    public System.Collections.Generic.List<VariableDeclaration> Items
+    {
+      get { return variables; }
+    }
+
+    /// <summary>An assignment's target (LeftExpression).</summary>
+    public ParseNode Left
+    {
+      get { return leftExpression; }
+    }
+
+    /// <summary>An assignment's value (Expression).</summary>
+    public ParseNode Right
+    {
+      get { return expression; }
+    }
+
     public bool IsExpressionList
     {
       get
@@ -1047,6 +1077,25 @@ namespace b
     public ParseNode Expression
     {
       get { return initializer; }
+    }
+
+    /// <summary>The initial value (Initializer), as a var/using/with statement's item is read.</summary>
+    public ParseNode Value
+    {
+      get { return initializer; }
+    }
+
+    /// <summary>A loop variable's name (TypeRef, where the for statement keeps it).</summary>
+    public QualifiedName IndexName
+    {
+      get { return typeRef; }
+    }
+
+    /// <summary>A loop or exception variable's declared type (VariableType); null when none is written.</summary>
+    public IReturnReference DeclaredType
+    {
+      get { return variableType; }
+      set { variableType = value; }
     }
 
     #endregion
