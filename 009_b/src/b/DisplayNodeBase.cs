@@ -55,6 +55,15 @@ namespace b
         /// <summary>The visibility the declaration has: its section's, or its own modifier's.</summary>
         public ScopeKind Visibility { get; set; }
 
+        /// <summary>The declared visibility (Visibility), as the accessors and events read it.</summary>
+        public ScopeKind Scope { get { return Visibility; } }
+
+        /// <summary>The written type as a type reference node (DataType; a field's or property's its TypeNode).</summary>
+        public virtual IReturnReference TypeNode { get { return DataType as IReturnReference; } }
+
+        /// <summary>The written type (TypeNode), as the event and accessor symbols resolve it.</summary>
+        public IReturnReference TypeReference { get { return TypeNode; } }
+
         /// <summary>Whether the declaration is a class (static) member.</summary>
         public bool IsClassMember { get; set; }
 

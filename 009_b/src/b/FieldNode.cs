@@ -30,13 +30,13 @@ namespace b
             get { return m_ReturnType; }
         }
 
-        public ScopeKind Scope
+        public new ScopeKind Scope
         {
             get { return m_Scope; }
         }
 
         /// <summary>The declared type as a type reference node (FieldType); null until parsed.</summary>
-        public IReturnReference TypeNode
+        public override IReturnReference TypeNode
         {
             get { return m_ReturnType as IReturnReference; }
         }

@@ -82,6 +82,11 @@ namespace b
 			get { return units; }
 		}
 
+		/// <summary>The parameters' names (Items), as the completion of a method's type parameters reads them.</summary>
+		public System.Collections.Generic.List<string> Arguments {
+			get { return Items; }
+		}
+
 		/// <summary>The parameters' names in order, as written (a new list on each read).</summary>
 		public System.Collections.Generic.List<string> Items {
 			get {

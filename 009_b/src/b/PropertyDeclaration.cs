@@ -400,6 +400,9 @@ namespace b
             }
         }
 
+        /// <summary>The property's name node (Identifier), as its accessors take their names from it.</summary>
+        public QualifiedName Code { get { return Identifier; } }
+
         public QualifiedName Identifier
         {
             get

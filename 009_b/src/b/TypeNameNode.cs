@@ -403,6 +403,12 @@ namespace b
 			return GetQualifierMetadataName();
 		}
 
+		/// <summary>The name as written (GetString without generic arguments): an unnamed constructor's class.</summary>
+		public string GetName()
+		{
+			return GetString(false);
+		}
+
 		public string Qualifier
 		{
 			get
