@@ -78,6 +78,12 @@ namespace b
             get { return m_Modifiers; }
         }
 
+        /// <summary>Whether the declaration is external (its "external;" directive): it has no body here.</summary>
+        public bool IsExternal
+        {
+            get { return HasModifier(Tokens.TokenKind.External); }
+        }
+
         /// <summary>Whether a modifier token of the kind was written before the declaration.</summary>
         public bool HasModifier(Tokens.TokenKind kind)
         {

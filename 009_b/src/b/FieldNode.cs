@@ -30,6 +30,12 @@ namespace b
             get { return m_ReturnType; }
         }
 
+        /// <summary>The declared visibility (Visibility), as a field member reads it.</summary>
+        public ScopeKind VisibilityToken
+        {
+            get { return Visibility; }
+        }
+
         public new ScopeKind Scope
         {
             get { return m_Scope; }
