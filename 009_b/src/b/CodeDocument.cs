@@ -75,6 +75,42 @@ namespace b
             }
         }
 
+        /// <summary>The unit's namespace as written (Namespace): what a name is qualified with for display.</summary>
+        public string SourceText
+        {
+            get { return Namespace; }
+        }
+
+        /// <summary>The namespaces a name is looked up in from outside the implementation: the interface uses.</summary>
+        public List<string> SearchList
+        {
+            get
+            {
+                List<string> list = new List<string>();
+                foreach (string name in interfaceUses)
+                    list.Add(name);
+                return list;
+            }
+        }
+
+        /// <summary>The namespaces a name is looked up in inside the implementation: all uses (Usings).</summary>
+        public List<string> InternalSearchList
+        {
+            get { return usings; }
+        }
+
+        /// <summary>Whether the document has been parsed once (it has a unit).</summary>
+        public bool IsLoaded
+        {
+            get { return unit != null; }
+        }
+
+        /// <summary>Closes the document: a reparse still queued for it is dropped.</summary>
+        public void Close()
+        {
+            UpdateQueue.Remove(this);
+        }
+
         /// <summary>Interface uses first, then implementation uses, in source order.</summary>
         public List<string> Usings
         {
