@@ -819,6 +819,12 @@ namespace b
                 result = null;
             return result;
         }
+        /// <summary>The code node before this one among its parent's children (PrevSibling), as completion reads what precedes the caret.</summary>
+        public SyntaxNode Previous
+        {
+            get { return PrevSibling(true); }
+        }
+
         /// <summary>
         /// Mirror of NextSibling. In code-only mode, index 0 returns null at once.
         /// </summary>
