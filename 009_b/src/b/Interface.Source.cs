@@ -241,6 +241,8 @@ namespace b {
             fParser=parser;
             fMode=mode;
             DoParse();
+            // The parts moved the reader past the name already; adding the name must not move it again.
+            UseHeadRange=false;
         }
 
         protected override void DoParse() {
