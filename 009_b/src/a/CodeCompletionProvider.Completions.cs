@@ -3,6 +3,10 @@ global using CodeMethod = a.ICodeElement;
 // A lambda's signature (its parameters' names and types, or the parameters plus a result) is an
 // anonymous class made over the names and types (b.AnonymousClass(context, provider, names, types)).
 global using LambdaSignature = b.AnonymousClass;
+// Compiler2's names for two nodes: a method with a body (its require/ensure sections) and a
+// query's join clause.
+global using MethodBodyNode = b.IMethodBody;
+global using JoinClauseNode = b.JoinClause;
 
 namespace a
 {
@@ -81,6 +85,21 @@ namespace a
     internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteAt(context, items);
+    }
+
+    /// <summary>
+    /// The type an expression node has in a context, with the type expected there (null for none):
+    /// a constant's or variable's inferred type (ResolveExpressionType).
+    /// </summary>
+    internal ڄ.TypeReference InferType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    {
+      return ResolveExpressionType(context, node, expectedType);
+    }
+
+    /// <summary>The same as InferType (a for-in loop's collection type).</summary>
+    internal ڄ.TypeReference GetExpressionType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    {
+      return ResolveExpressionType(context, node, expectedType);
     }
 
     /// <summary>The node GetContext climbs to past a node that carries no context of its own: its parent.</summary>
