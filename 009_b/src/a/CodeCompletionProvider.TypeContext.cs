@@ -4,8 +4,6 @@ global using CodeConstant = ڄ.ConstantSymbol;
 global using DocumentedEntity = a.SourceMember;
 // An item of a var/using/with statement is a variable declaration.
 global using StatementItem = b.VariableDeclaration;
-// Compiler2's name for a query's join clause node.
-global using JoinClauseNode = b.JoinClause;
 
 namespace a
 {
