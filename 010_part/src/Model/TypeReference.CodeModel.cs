@@ -42,9 +42,6 @@ namespace ڄ
 
         /// <summary>The same as RemoveAt (the code model's and the expression parser's name).</summary>
         public void RemoveItem(int index) { RemoveAt(index); }
-
-        /// <summary>The same as RemoveAt.</summary>
-        public void ᓬ(int index) { RemoveAt(index); }
     }
 
     public abstract partial class TypeReference
