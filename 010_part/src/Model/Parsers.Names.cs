@@ -167,6 +167,9 @@ namespace ڄ
 
     public partial class AspectDeclaration
     {
+        /// <summary>The attribute's type (Type).</summary>
+        public TypeReference AttributeType { get { return Type; } set { Type = value; } }
+
         /// <summary>The attribute's place in the source (Position).</summary>
         public SourcePosition Location { get { return Position; } }
 
@@ -302,5 +305,9 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>
         public ڄ.TypeReference OuterType { get { return Parent; } set { Parent = value; } }
         public ڄ.ResolutionContext Container { get { return Compiler; } set { Compiler = value; } }
+
+        /// <summary>The forward name's place (Position) and the scope it was named in (Compiler).</summary>
+        public ڄ.SourcePosition Location { get { return Position; } }
+        public ڄ.ResolutionContext Context { get { return Compiler; } set { Compiler = value; } }
     }
 }
