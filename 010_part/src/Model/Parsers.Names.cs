@@ -193,6 +193,9 @@ namespace ڄ
 
         /// <summary>How the argument is passed (Mode).</summary>
         public ParameterMode ᗲ { get { return Mode; } set { Mode = value; } }
+
+        /// <summary>The type the argument is bound to (Type).</summary>
+        public TypeReference ExpectedType { get { return Type; } set { Type = value; } }
     }
 
     public abstract partial class GenericParameterSymbol
