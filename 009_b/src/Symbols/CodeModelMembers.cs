@@ -60,8 +60,12 @@ namespace ڄ
   {
   }
 
-  /// <summary>A property of a type (parsed, or made for a delegate or the instance).</summary>
-  public interface IProperty : IParameterOwner
+  /// <summary>
+  /// A property of a type as the code model holds it (parsed, or made for a delegate or the
+  /// instance): the compiler's property (ڄ.IProperty: ReadMethod is its ReadAccessor,
+  /// ImplementedAccessor its write accessor, ConstAccessor) with what the code model reads on it.
+  /// </summary>
+  public interface IPropertyElement : IProperty, IParameterOwner
   {
     object Tag { get; }
     string Name { get; }
@@ -86,5 +90,18 @@ namespace ڄ
     int ParameterCount { get; }
     IParameter GetParameter(int index);
     b.SyntaxNode Node { get; }
+  }
+
+  /// <summary>The names the global type and the member descriptions read on a property.</summary>
+  public static class PropertyNames
+  {
+    extension(IProperty property)
+    {
+      /// <summary>The upper-case name the lookups compare (UpperName).</summary>
+      public string NormalizedName { get { return property.UpperName; } }
+
+      /// <summary>The declared access (Accessibility).</summary>
+      public AccessLevel Visibility { get { return property.Accessibility; } }
+    }
   }
 }

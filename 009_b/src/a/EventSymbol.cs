@@ -9,7 +9,7 @@ namespace a
     /// Code-completion symbol for an event declared in source; its accessor and invoke members are
     /// built lazily and dropped once the owning type is outdated.
     /// </summary>
-    public class EventSymbol : IOutdatable, IEventSymbol
+    public class EventSymbol : IOutdatable, IEventSymbol, ڄ.TypedSymbol, SourceMember
     {
         private string fKey;
         private int fIndex;
@@ -155,6 +155,17 @@ namespace a
             get { return fProvider.ResolveType(null, fOwner, fOwner.Document as CodeDocument, Declaration.TypeReference); }
         }
 
+        // The event's delegate type and static flag under TypedSymbol's names.
+        TypeReference ڄ.TypedSymbol.Type
+        {
+            get { return ResolvedType; }
+        }
+
+        bool ڄ.TypedSymbol.IsStatic
+        {
+            get { return IsStaticMember; }
+        }
+
         // The event's delegate type under IEventSymbol's name.
         TypeReference IEventSymbol.MemberType
         {
@@ -218,6 +229,12 @@ namespace a
         public AttributeSectionCollection Scope
         {
             get { return fNode.End; }
+        }
+
+        /// <summary>The documentation written before the event's declaration.</summary>
+        public string DocText
+        {
+            get { return ((SyntaxNode)fNode).GetDocumentation(); }
         }
 
         public SyntaxNode SourceNode

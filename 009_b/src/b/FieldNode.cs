@@ -30,13 +30,19 @@ namespace b
             get { return m_ReturnType; }
         }
 
-        public ScopeKind Scope
+        /// <summary>The declared visibility (Visibility), as a field member reads it.</summary>
+        public ScopeKind VisibilityToken
+        {
+            get { return Visibility; }
+        }
+
+        public new ScopeKind Scope
         {
             get { return m_Scope; }
         }
 
         /// <summary>The declared type as a type reference node (FieldType); null until parsed.</summary>
-        public IReturnReference TypeNode
+        public override IReturnReference TypeNode
         {
             get { return m_ReturnType as IReturnReference; }
         }

@@ -394,6 +394,21 @@ namespace b
 		{
 		}
 		
+		/// <summary>The qualifier ("A.B" of "A.B.C"), as the routine scope lookup names it.</summary>
+		public string Prefix { get { return Qualifier; } }
+
+		/// <summary>The qualifier's metadata name (GetQualifierMetadataName): the type a method header names.</summary>
+		public string GetFullName()
+		{
+			return GetQualifierMetadataName();
+		}
+
+		/// <summary>The name as written (GetString without generic arguments): an unnamed constructor's class.</summary>
+		public string GetName()
+		{
+			return GetString(false);
+		}
+
 		public string Qualifier
 		{
 			get

@@ -55,7 +55,7 @@ namespace AspectBinding
             // Types compare structurally, so two separately built instances of the same generic or
             // array type map to one key. Every other kind of element compares by reference.
             if (x.ElementKind == ڄ.MemberKind.Type && y.ElementKind == ڄ.MemberKind.Type)
-                return OverloadResolver.TypesEqual(x as ڄ.TypeReference, y as ڄ.TypeReference, false, null, false);
+                return ڄ.OverloadResolver.TypesEqual(x as ڄ.TypeReference, y as ڄ.TypeReference, false, null, false);
             else
                 return x == y;
         }
@@ -227,13 +227,13 @@ namespace AspectBinding
                 return null;
 
             TypeWrapperBase wrapper;
-            if (!wrappers.TryGetValue(@event, out wrapper))
+            if (!wrappers.TryGetValue((CodeModel.ModelElement)@event, out wrapper))
             {
                 if (@event is Prirara.Compiler.EventDefinition)
                     wrapper = new EventAdapter(this, (Prirara.Compiler.EventDefinition)@event);
                 else
                     wrapper = new EventSymbolAdapter(this, @event);
-                wrappers.Add(@event, wrapper);
+                wrappers.Add((CodeModel.ModelElement)@event, wrapper);
             }
             return (IEvent)wrapper;
         }
@@ -270,13 +270,13 @@ namespace AspectBinding
         internal IProperty WrapProperty(ڄ.IProperty property)
         {
             TypeWrapperBase wrapper;
-            if (!wrappers.TryGetValue(property, out wrapper))
+            if (!wrappers.TryGetValue((CodeModel.ModelElement)property, out wrapper))
             {
                 if (property is Prirara.Compiler.PropertyDefinition)
                     wrapper = new PropertyAdapter(this, (Prirara.Compiler.PropertyDefinition)property);
                 else
                     wrapper = new PropertySymbolAdapter(this, property);
-                wrappers.Add(property, wrapper);
+                wrappers.Add((CodeModel.ModelElement)property, wrapper);
             }
             return (IProperty)wrapper;
         }
@@ -336,7 +336,7 @@ namespace AspectBinding
 
             switch (expression.ValueKind)
             {
-                case ڄ.ValueKind.SizeOf:
+                case ڄ.ValueKind.Return:
                     return new SizeOfValue(WrapType(((Prirara.Compiler.ReturnExpression)expression).Type));
 
                 case ڄ.ValueKind.Binary:
@@ -460,7 +460,7 @@ namespace AspectBinding
                 case ڄ.ValueKind.Range:
                     return new RangeValue(ToCirrusValue(((ڄ.BinaryExpression)expression).Left), ToCirrusValue(((ڄ.BinaryExpression)expression).Right));
 
-                case ڄ.ValueKind.ArrayLiteral:
+                case ڄ.ValueKind.InlineArray:
                     ArrayValue val = new ArrayValue();
                     int count = 0;
                     // The loop runs Count times while count walks upward from 0, so elements are
@@ -484,21 +484,21 @@ namespace AspectBinding
                     return arrayCtorCallValue;
 
                 case ڄ.ValueKind.Constant:
-                    return new DataValue(WrapType(((CodeModel.ConstantValueExpression)expression).Value.Type), ((CodeModel.ConstantValueExpression)expression).Value.Value);
+                    return new DataValue(WrapType(((CodeModel.ConstantInitializer)expression).Value.DeclaredType), ((CodeModel.ConstantInitializer)expression).Value.Value);
 
                 case ڄ.ValueKind.Nil:
                     return new NilValue();
 
-                case ڄ.ValueKind.Default:
+                case ڄ.ValueKind.NullableValue:
                     return new DefaultValue(WrapType(((ڄ.NullableExpr)expression).Type));
 
-                case ڄ.ValueKind.Parameter:
+                case ڄ.ValueKind.Argument:
                     return new ParamValue(((ڄ.ArgumentLoad)expression).ParameterIndex);
 
                 case ڄ.ValueKind.Local:
                     return new LocalValue(((ڄ.ConstantHandle)expression).LocalIndex);
 
-                case ڄ.ValueKind.ByRef:
+                case ڄ.ValueKind.OutArgument:
                     // By-ref wrappers have no counterpart in the value model, so only the inner
                     // expression is converted.
                     return ToCirrusValue(((ڄ.ByRefArgument)expression).Inner);
@@ -509,7 +509,7 @@ namespace AspectBinding
                 case ڄ.ValueKind.TypeOf:
                     return new TypeOfValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
 
-                case ڄ.ValueKind.IIf:
+                case ڄ.ValueKind.Conditional:
                     return new IIfValue(ToCirrusValue(((ڄ.ConditionalExpression)expression).Condition), ToCirrusValue(((ڄ.ConditionalExpression)expression).FirstValue), ToCirrusValue(((ڄ.ConditionalExpression)expression).SecondValue));
 
                 case ڄ.ValueKind.Result:
@@ -536,26 +536,26 @@ namespace AspectBinding
                 case ڄ.ValueKind.FieldOf:
                     return new FieldOfValue(WrapField(((Prirara.Compiler.AssignmentExpression)expression).Value), WrapType(((Prirara.Compiler.AssignmentExpression)expression).Target));
 
-                case ڄ.ValueKind.ConstructorOf:
+                case ڄ.ValueKind.Index:
                     return new ConstructorOfValue(WrapMethod(((Prirara.Compiler.IndexExpression)expression).Target), WrapType(((Prirara.Compiler.IndexExpression)expression).Index));
 
-                case ڄ.ValueKind.StaticField:
+                case ڄ.ValueKind.FieldAccess:
                     return new StaticValue(WrapType(((ڄ.FieldAccessExpression)expression).Type), WrapField(((ڄ.FieldAccessExpression)expression).Field));
 
-                case ڄ.ValueKind.FieldAccess:
+                case ڄ.ValueKind.MemberAccess:
                     return new FieldValue(ToCirrusValue(((ڄ.ParamRefNode)expression).Instance), WrapField(((ڄ.ParamRefNode)expression).Field));
 
-                case ڄ.ValueKind.Length:
+                case ڄ.ValueKind.Cast:
                     return new LengthValue(ToCirrusValue(((Prirara.Compiler.CastExpression)expression).Operand));
 
-                case ڄ.ValueKind.ProcPointer:
+                case ڄ.ValueKind.MethodAddress:
                     // A proc pointer with no instance, or a nil instance, is bound to its type
                     // instead. That gives a static method pointer over the wrapped SelfType.
                     if (((ڄ.MethodCallNode)expression).Self == null || ((ڄ.MethodCallNode)expression).Self.ValueKind == ڄ.ValueKind.Nil)
                         return new ProcPtrValue(new TypeValue(WrapType(((ڄ.MethodCallNode)expression).SelfType)), WrapMethod(((ڄ.MethodCallNode)expression).Method));
                     return new ProcPtrValue(ToCirrusValue(((ڄ.MethodCallNode)expression).Self), WrapMethod(((ڄ.MethodCallNode)expression).Method));
 
-                case ڄ.ValueKind.NotNil:
+                case ڄ.ValueKind.Assignment:
                     return new NotNilValue(ToCirrusValue(((ڄ.AssignmentTarget)expression).Operand));
 
                 case ڄ.ValueKind.Call:
@@ -591,7 +591,7 @@ namespace AspectBinding
                     }
                     return new ProcValue(ToCirrusValue(call.Self), WrapMethod(call.Method), genericParameters, call.IsInherited, parameters);
 
-                case ڄ.ValueKind.Coalesce:
+                case ڄ.ValueKind.CollectionLiteral:
                     ڄ.CompositeValue coalesce = (ڄ.CompositeValue)expression;
                     Value[] coalesceParameters = new Value[coalesce.Arguments.Count];
                     for (int i = 0; i < coalesce.Arguments.Count; i++)
@@ -599,7 +599,7 @@ namespace AspectBinding
 
                     return new CoalesceValue(coalesceParameters);
 
-                case ڄ.ValueKind.Slice:
+                case ڄ.ValueKind.ArrayIndex:
                     ڄ.ArgumentsNode slice = (ڄ.ArgumentsNode)expression;
                     Value[] sliceParameters = new Value[slice.Count];
                     for (int i = 0; i < slice.Count; i++)
@@ -643,13 +643,13 @@ namespace AspectBinding
                         switch (currItem0.Kind)
                         {
                             case CodeModel.NodeKind2.Begin:
-                                CodeModel.BlockNode2 currBeginItem = (CodeModel.BlockNode2)currItem0;
+                                global::BlockNode2 currBeginItem = (global::BlockNode2)currItem0;
                                 for (int i = 0; i < currBeginItem.Locals.Count; i++)
                                     if (currBeginItem.Locals[i].Declaration.Variable.NormalizedName == name1)
                                         return currBeginItem.Locals[i].Declaration;
                                 break;
                             case CodeModel.NodeKind2.Except:
-                                CodeModel.ExceptHandler currExceptItem = (CodeModel.ExceptHandler)currItem0;
+                                global::ExceptItem currExceptItem = (global::ExceptItem)currItem0;
                                 if (currExceptItem.ExceptionVariable != null && currExceptItem.ExceptionVariable.Variable.NormalizedName == name1)
                                     return currExceptItem.ExceptionVariable;
                                 break;
@@ -734,7 +734,7 @@ namespace AspectBinding
                             int num0 = ((BeginStatement)value0.Data).Locals.IndexOf(((BeginLocalValue)value).LocalNo);
                             if (num0 != -1)
                             {
-                                beginItemValue = ((CodeModel.BlockNode2)value0).Locals[num0].Declaration;
+                                beginItemValue = ((global::BlockNode2)value0).Locals[num0].Declaration;
                                 break;
                             }
                         }
@@ -748,7 +748,7 @@ namespace AspectBinding
                     for (CodeModel.ElementBase2 value1 = element; value1 != null; value1 = value1.Parent)
                         if (value1.Data == ((ExceptLocalValue)value).Statement)
                         {
-                            exceptItemValue = ((CodeModel.ExceptHandler)value1).ExceptionVariable;
+                            exceptItemValue = ((global::ExceptItem)value1).ExceptionVariable;
                             break;
                         }
                     if (exceptItemValue == null)
@@ -829,13 +829,13 @@ namespace AspectBinding
                 case ValueKind.ParamVar:
                     // The parameter number must fall inside the context's signature. With no
                     // context at all, any parameter number is rejected.
-                    if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= displayContext.Signature.Count)
+                    if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= ((ڄ.IParameterizedMember)displayContext).ParameterCount)
                         throw new CirrusException(Resources.FormatResource07(((ParamValue)value).ParamNo.ToString()));
                     result = new ڄ.ArgumentLoad(((ParamValue)value).ParamNo);
                     break;
 
                 case ValueKind.Result:
-                    result = new CodeModel.DefaultValueNode();
+                    result = new ڄ.DefaultValueNode();
                     break;
 
                 case ValueKind.Range:
@@ -951,32 +951,32 @@ namespace AspectBinding
                 case ValueKind.IIf:
                     ڄ.ConditionalExpression result1 = new ڄ.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
                     // The conditional is checked in a scope resolved for the current context.
-                    currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.OwnerClass : null, displayContext);
+                    currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.Scope : null, displayContext);
                     ᅂ.CallBinder.Check(Context, currentScope, result1);
                     result = result1;
                     break;
 
                 case ValueKind.Data:
-                    CodeModel.ConstantValueExpression result2;
+                    CodeModel.ConstantInitializer result2;
                     try
                     {
-                        result2 = new CodeModel.ConstantValueExpression();
-                        result2.Value = new CodeModel.ConstantData();
+                        result2 = new CodeModel.ConstantInitializer();
+                        result2.Value = new ڄ.ConstantValue();
                         // A typed constant takes the given type. An untyped one derives its
                         // primitive type from the stored value after the value is assigned, so
                         // these two assignments must stay in this order.
                         if (((DataValue)value).Type != null)
                         {
-                            result2.Value.Type = UnwrapType(((DataValue)value).Type);
+                            result2.Value.DeclaredType = UnwrapType(((DataValue)value).Type);
                             result2.Value.Value = ((DataValue)value).Value;
                         }
                         else
                         {
                             result2.Value.Value = ((DataValue)value).Value;
-                            result2.Value.Type = Context.GetPrimitiveType((byte)result2.Value.PrimitiveKind);
+                            result2.Value.DeclaredType = Context.GetPrimitiveType((byte)result2.Value.Kind);
                         }
                     }
-                    catch (CodeModel.InvalidConstantException)
+                    catch (ڄ.EvaluationException)
                     {
                         EmitError(Resources.ConstantExpected);
                         Context.HasFatalError = true;
@@ -1260,7 +1260,7 @@ namespace AspectBinding
                             if (parentType != null && procResult.Self != null && procResult.Self.ValueKind == ڄ.ValueKind.Self)
                             {
                                 ڄ.MethodList candidates = new ڄ.MethodList();
-                                ڄ.AccessLevel filter = ڄ.AccessLevel.Inherited;
+                                ڄ.TypeFindMethodsMask filter = ڄ.TypeFindMethodsMask.Inherited;
                                 if (parentType.Kind == ڄ.TypeKind.Class)
                                     filter |= ڄ.AccessLevel.NonPublic;
                                 if (procResult.Method.MethodKind == ڄ.MethodKind2.Constructor)
@@ -1307,10 +1307,10 @@ namespace AspectBinding
                     element = BuildBegin(parent, displayContext, (BeginStatement)statement, placeholder);
                     break;
                 case StatementKind.Break:
-                    element = new CodeModel.BreakNode(parent);
+                    element = new global::BreakStatement(parent);
                     break;
                 case StatementKind.Continue:
-                    element = new CodeModel.ContinueNode(parent);
+                    element = new global::ContinueStatement(parent);
                     break;
                 case StatementKind.Exit:
                     element = BuildExit(parent, displayContext, (ExitStatement)statement);
@@ -1477,7 +1477,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildCase(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, CaseStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.ExprNodeF caseItem = new CodeModel.ExprNodeF(parent);
+            global::ExprNodeF caseItem = new global::ExprNodeF(parent);
             caseItem.Data = statement;
             ڄ.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
             if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
@@ -1491,12 +1491,12 @@ namespace AspectBinding
             caseItem.ElseCode = BuildStatement(caseItem, displayContext, statement.Else, placeholder);
             for (int i = 0; i < statement.Items.Count; i++)
             {
-                CodeModel.CaseBranch item = caseItem.Add();
+                global::CaseBranch item = caseItem.Add();
                 CaseItem ci = statement.Items[i];
                 item.Code = BuildStatement(caseItem, displayContext, ci.Body, placeholder);
                 for (int j = 0; j < ci.Values.Count; j++)
                 {
-                    CodeModel.CaseLabel literal = item.Add();
+                    global::CaseClause literal = item.Add();
                     what = BuildValue(displayContext, caseItem, ci.Values[j]);
                     if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
@@ -1572,10 +1572,10 @@ namespace AspectBinding
 
             if (statement.Except != null)
             {
-                tryItem.Symbol = new CodeModel.ExceptBlock(tryItem);
+                tryItem.Symbol = new global::Symbol2(tryItem);
                 for (int i = 0; i < statement.Except.Count; i++)
                 {
-                    CodeModel.ExceptHandler exceptItem = tryItem.Symbol.Add();
+                    global::ExceptItem exceptItem = tryItem.Symbol.Add();
                     ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
                     if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
@@ -1634,7 +1634,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildIf(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, IfStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.ExprNodeC ifItem = new CodeModel.ExprNodeC(parent);
+            global::ExprNodeC ifItem = new global::ExprNodeC(parent);
             ifItem.Data = statement;
             ڄ.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
             if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
@@ -1649,7 +1649,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildRaise(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, RaiseStatement statement)
         {
-            CodeModel.ExprNodeD raiseItem = new CodeModel.ExprNodeD(parent);
+            global::ExprNodeD raiseItem = new global::ExprNodeD(parent);
             raiseItem.Data = statement;
             // A scope is resolved first, in case no earlier step has set one.
             if (currentScope == null) currentScope = GetScope(displayContext);
@@ -1661,7 +1661,7 @@ namespace AspectBinding
                 if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
                 // The raised value is coerced to the signature's result type.
-                if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
+                if (!Context.CoerceExpression(currentScope, displayContext.GetResultType(), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
             }
             raiseItem.Exception = exception;
@@ -1670,7 +1670,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildAssignment(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, AssignmentStatement statement)
         {
-            CodeModel.AssignNode assItem = new CodeModel.AssignNode(parent);
+            global::AssignNode assItem = new global::AssignNode(parent);
             assItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             ڄ.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
@@ -1697,7 +1697,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildExit(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ExitStatement statement)
         {
-            CodeModel.ReferenceTemp exitItem = new CodeModel.ReferenceTemp(parent);
+            global::ReferenceTemp exitItem = new global::ReferenceTemp(parent);
             exitItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             if (statement.ExitValue != null)
@@ -1707,7 +1707,7 @@ namespace AspectBinding
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
-                if (!Context.CoerceExpression(currentScope, displayContext.Signature.Result, ref exception))
+                if (!Context.CoerceExpression(currentScope, displayContext.GetResultType(), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 exitItem.Value = exception;
             }
@@ -1716,7 +1716,7 @@ namespace AspectBinding
 
         private CodeModel.ElementBase2 BuildBegin(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, BeginStatement statement, CodeModel.ElementBase2 placeholder)
         {
-            CodeModel.BlockNode2 beginItem = new CodeModel.BlockNode2(parent);
+            global::BlockNode2 beginItem = new global::BlockNode2(parent);
             beginItem.Data = statement;
             if (statement.Locals != null)
             {
@@ -1724,7 +1724,7 @@ namespace AspectBinding
                 {
                     // Locals are declared before the statements are built, so the statements can
                     // refer to them by name or index.
-                    CodeModel.Symbol beginItemValue = beginItem.Locals.Add();
+                    global::LocalDeclaration beginItemValue = beginItem.Locals.Add();
                     beginItemValue.Name = statement.Locals[i].Name;
                     beginItemValue.DeclaredType = UnwrapType(statement.Locals[i].Type);
                     beginItemValue.Declaration = new ڄ.ExpressionWrapper();
@@ -1764,7 +1764,7 @@ namespace AspectBinding
 
         private ScopeContext GetScope(ڄ.DisplayContext displayContext)
         {
-            currentScope = ScopeContext.Resolve(Context, displayContext.OwnerClass, displayContext);
+            currentScope = ScopeContext.Resolve(Context, displayContext.Scope, displayContext);
             return currentScope;
         }
 
@@ -1834,7 +1834,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportIssue(position, Metadata.ElementType.Warning, message);
+            Context.ReportIssue(position, Metadata.ElementType.EwGenericWarning, message);
         }
 
         public void EmitHint(IPosition location, string message)
@@ -1851,7 +1851,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportNotice(position, Metadata.SignatureFlags.Hint, message);
+            Context.ReportNotice(position, Metadata.SignatureFlags.UserHint, message);
         }
 
         public ITypeDefinition CreateTypeDefinition(String @namespace, String name, TypeDefKind kind)
@@ -1863,10 +1863,12 @@ namespace AspectBinding
             object presentation = null;
             // A new type is attached to the source file of the current position when it is known,
             // and to the first project source file otherwise.
-            if (currentPosition != null && currentPosition.Span.FileKey != null)
+            ڄ.SourcePosition currentSpan = new ڄ.SourcePosition();
+            if (currentPosition != null) currentSpan.Assign(currentPosition);
+            if (currentPosition != null && currentSpan.File != null)
             {
                 Session unit = null;
-                Context.SourceFilesByName.TryGetValue(currentPosition.Span.FileKey, out unit);
+                Context.SourceFilesByName.TryGetValue(currentSpan.File, out unit);
                 presentation = unit;
             }
             if (presentation == null)
@@ -2000,7 +2002,7 @@ namespace AspectBinding
             if (subType == null)
                 throw new ArgumentNullException("subtype");
 
-            ڄ.TypeReference array = new ڄ.ArrayTypeBase(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            ڄ.TypeReference array = new ڄ.ArrayType(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
             RegisterDeferredType(array);
             return WrapType(array) as ISimpleArrayType;
         }

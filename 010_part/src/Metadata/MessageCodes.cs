@@ -389,6 +389,9 @@ public enum OpCode : int {
   CloseBracketExpected = CloseBlockExpected,
   EcCloseBracketExpected = CloseBlockExpected,
   EqualExpected = IsEqualExpected,
+  // MemberResolver3's names: a type name expected, an identifier expected, an obsolete member or method marked as an error
+  TypeReferenceExpected = TypeExpected, ExpectedIdentifier = IdentifierExpected, ObsoleteError = IsObsolete, ObsoleteMethod = IsObsolete,
+  ConstraintRequired = ValueTypeOrReferenceConstraintExpected,
   DotDotExpected = TwoDotsExpected,
   EcUnknownIdentifier = UnknownIdentifier,
   TypeMismatch = GenTypeMismatch,
@@ -486,6 +489,12 @@ public enum OpCode : int {
   SetTooLarge = TooManyElementsInSet,
   OrdinalTypeRequired = OrdinalTypeExpected,
   InvalidSetRange = LowBoundHasToBeGreaterOrEqualToZero,
+  // MemberBuilder's and MetaClassBuilder's names (the ecg family's).
+  EcVariableNotInitializedYet = VariableNotInitializedYet,
+  EcOperatorInvalidSignature = OperatorInvalidSignature,
+  NoMatchingOverload = NoOverloadedWithTheseParameters,
+  EcVariableExpected = VariableExpected,
+  EcIndexPropertiesMustHaveParameters = IndexPropertiesMustHaveParameters,
   // CompilerProject's names for codes above (the call shows which: a future type's missing
   // method "Type|Method", generics unavailable for the async adapter, an uninferred generic
   // argument, a var argument that is no variable, a named attribute argument of the wrong
@@ -560,10 +569,12 @@ public enum ElementType : int {
   ᦋ = EwCaseMismatch,
   ᦢ = EwQueryableDowncastedToSequence,
   Deprecated = EwIsObsolete,
+  // MemberResolver3's names for an obsolete member and an obsolete method
+  Obsolete = EwIsObsolete, ObsoleteMethod = EwIsObsolete,
   // The code generator's warnings (App/Codegen, NodeKind.X): a string compared by reference
   // on the left or the right side, and its name for the always-true/false calculation.
-  RefCompareStringLeftSide = 34,
-  RefCompareStringRightSide = 35,
+  RefCompareStringLeftSide = 37,
+  RefCompareStringRightSide = 38,
   BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
   // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
   // include without path, an include file that cannot be loaded.

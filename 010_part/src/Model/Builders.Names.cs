@@ -134,11 +134,25 @@ namespace CodeModel
 
 namespace ڄ
 {
-    // MethodDefinition.Variables (= Locals) is in Parsers.Names.cs.
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's locals (the same as Locals; Parsers.Names.cs calls them LocalVariables).</summary>
+        public ItemList Variables { get { return Locals; } }
+    }
+
 
     public partial class SourcePosition
     {
         /// <summary>The source file (the same as File).</summary>
         public string FileName { get { return File; } set { File = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class TypeReference
+    {
+        /// <summary>The default (indexed) property's name (the same as GetDefaultPropertyName()).</summary>
+        public string DefaultPropertyName { get { return GetDefaultPropertyName(); } }
     }
 }

@@ -126,3 +126,60 @@ namespace ڄ
         public TypeReference Owner { get { return DeclaringType; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class NullableExpr
+    {
+        /// <summary>The nullable type (the same as Type).</summary>
+        public TypeReference ո { get { return Type; } set { Type = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ConstNode
+    {
+        /// <summary>The operand whose address is taken (the same as Operand).</summary>
+        public ExpressionNode jio { get { return Operand; } set { Operand = value; } }
+    }
+
+    public partial class AddressOfExpression
+    {
+        /// <summary>The pointer dereferenced (the same as Operand).</summary>
+        public ExpressionNode jiq { get { return Operand; } set { Operand = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ExpressionWrapper
+    {
+        /// <summary>The wrapped variable (the same as Target).</summary>
+        public CodeModel.ArgumentItem ո { get { return Target; } set { Target = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>How the value is produced (the same as MethodKind).</summary>
+        public ڄ.MethodKind jis { get { return MethodKind; } set { MethodKind = value; } }
+
+        /// <summary>The variable's type (the same as Type).</summary>
+        public ڄ.TypeReference ৼ { get { return Type; } set { Type = value; } }
+
+        /// <summary>The value's expression (the same as Value).</summary>
+        public ڄ.ExpressionNode ጀ { get { return Value; } set { Value = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public abstract partial class ExpressionRef
+    {
+        /// <summary>The expression this one sits in (the same as Parent).</summary>
+        public ExpressionNode Փ { get { return Parent; } set { Parent = value; } }
+    }
+}

@@ -24,7 +24,6 @@ namespace ڄ
         // (AssignmentExpression), a chained comparison a < b < c (ConditionalExpression2); the
         // printer's parts of a member chain (inherited, new, new class).
         NamedConstant, MethodOf, FieldOf, ChainedComparison, Inherited, New, NewClass,
-        Between = ChainedComparison,
 
         // The kinds the IDE code model (009) gives its evaluated values (it names this enum
         // ItemKind): what a resolved item stands for, Unresolved, Invalid and Error when it is none.
@@ -44,6 +43,10 @@ namespace ڄ
         ጞ = Binary, ᒆ = Call, ᘋ = FieldAccess, ᘂ = MemberAccess, ᘌ = ArrayIndex, ᘍ = In,
         ᘄ = Local, ᘇ = Argument, ᘚ = ParameterReference, ᘟ = Assignment, ᘢ = CollectionLiteral,
         ᘔ = AnonymousField,
+        // MemberResolver3's name for the kind of an AssignmentTarget
+        AssignmentTarget = Assignment, MethodReference = MethodAddress, Name = String,
+        // (an alias stands after the plain members: a member written after it would take its value + 1)
+        Between = ChainedComparison,
     }
 
     public enum CallKind
@@ -60,6 +63,10 @@ namespace ڄ
         PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
         // the code generator's name for a constructor call that creates the object
         NewObject = Constructor, Create = Constructor,
+        // the aspect host's names (CompilerHost): an object creation, a plain call
+        ObjectInitializer = Constructor, Procedure = Normal,
+        // MemberResolver3's: a property read, a method call
+        Property = PropertyGetter,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
         PropertySet = PropertySetter, SetProperty = PropertySetter,
         ExtensionMethod = Extension,
@@ -122,7 +129,7 @@ namespace ڄ
     }
 
     /// <summary>A node that sits inside a parent expression (a call or member access).</summary>
-    public abstract class ExpressionRef : ExpressionNode
+    public abstract partial class ExpressionRef : ExpressionNode
     {
         public ExpressionNode Parent { get; set; }
     }
@@ -250,21 +257,21 @@ namespace ڄ
     }
 
     /// <summary>@x: the pointer type is computed once and kept in Type.</summary>
-    public class ConstNode : TypedNode
+    public partial class ConstNode : TypedNode
     {
         public override ValueKind ValueKind { get { return ValueKind.AddressOf; } }
         public ExpressionNode Operand { get; set; }
     }
 
     /// <summary>x^.</summary>
-    public class AddressOfExpression : ExpressionNode
+    public partial class AddressOfExpression : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Dereference; } }
         public ExpressionNode Operand { get; set; }
     }
 
     /// <summary>A value computed elsewhere and wrapped here; Target holds it with its type.</summary>
-    public class ExpressionWrapper : ExpressionNode
+    public partial class ExpressionWrapper : ExpressionNode
     {
         public ExpressionWrapper()
         {
@@ -404,7 +411,7 @@ namespace ڄ
     }
 
     /// <summary>a..b inside a set constructor.</summary>
-    public class BinaryExpression : ExpressionNode
+    public partial class BinaryExpression : ExpressionNode
     {
         public override ValueKind ValueKind { get { return ValueKind.Range; } }
         public ExpressionNode Left { get; set; }
@@ -442,7 +449,7 @@ namespace ڄ
     }
 
     /// <summary>A null value of a nullable type.</summary>
-    public class NullableExpr : TypedNode
+    public partial class NullableExpr : TypedNode
     {
         public NullableExpr(TypeReference type)
         {
