@@ -46,7 +46,6 @@ namespace ڄ
 
         /// <summary>The method's local variables (Locals).</summary>
         public ItemList LocalVariables { get { return Locals; } }
-        public ItemList Variables { get { return Locals; } }
 
         /// <summary>The method's place in the source (Position).</summary>
         public SourcePosition Span { get { return Position; } }
