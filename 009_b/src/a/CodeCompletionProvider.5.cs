@@ -64,7 +64,7 @@ namespace a
 						}
 						if ((link.Node as b.MethodDeclaration).VarSections != null)
 						{
-							foreach (b.VarSection section in (link.Node as b.MethodDeclaration).VarSections)
+							foreach (b.VariableSection section in (link.Node as b.MethodDeclaration).VarSections)
 							{
 								for (i = 0, last = section.Count - 1; i <= last; i++)
 								{
@@ -124,7 +124,7 @@ namespace a
 						break;
 					case b.MessageCode.ExceptionHandler:
 						if ((link.Node as b.ExceptionHandler).Identifier != null)
-							context.Items.Add(new TypeReferenceSymbol(this, context, new b.LoopVariable { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
+							context.Items.Add(new TypeReferenceSymbol(this, context, new b.VariableDeclaration { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
 						break;
 					case b.MessageCode.Value169:
 						// A limit of Int32.MaxValue means no cursor node was given; loop variables
@@ -135,7 +135,7 @@ namespace a
 						{
 							if ((link.Node as b.Statement).LoopVariables != null)
 							{
-								foreach (b.LoopVariable variable in (link.Node as b.Statement).LoopVariables)
+								foreach (b.VariableDeclaration variable in (link.Node as b.Statement).LoopVariables)
 								{
 									if (variable.IndexName != null && variable.IndexName.GetEndPoint(true) > end) break;
 									if (variable.DeclaredType != null && variable.DeclaredType.GetEndPoint(true) > end) break;
