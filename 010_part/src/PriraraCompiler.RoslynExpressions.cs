@@ -7,6 +7,12 @@ using ڄ;
 using ᅂ;
 using ConstantValue = Prirara.Compiler.ConstantValue;
 using LocalVariableExpression = ڄ.LocalVariableExpression;
+using SymbolUtil = ڄ.Helpers;
+using ISymbolRef = ڄ.SymbolOwner;
+using IConstantSymbol = ڄ.ConstantSymbol;
+using Visibility = ڄ.TypeFindMethodsMask;
+using ConstantExpression = CodeModel.ConstantInitializer; // a named constant's value node (its Value a ڄ.ConstantValue)
+using Constant = ڄ.ConstantValue;
 
 /// <summary>
 /// Binds one name part at a time against the declaring type chain and builds the bound node that
@@ -654,7 +660,7 @@ internal class MemberResolver3
 					lInheritedRef.Target = lSelfCast;
 					lSelfCast.Type = lType;
 					lSelfCast.Operand = new NullExpression();
-					lSelfCast.Conversion = ConversionKind.Cast;
+					lSelfCast.Operator = OperatorKind.Cast;
 				}
 				return true;
 			}
@@ -845,7 +851,7 @@ internal class MemberResolver3
 					if (aScope.CurrentType != null && lStaticOnly) {
 						lType = aScope.CurrentType.IsMetaClassFor;
 						if (lType != null) {
-							if (lType.GenericParameterCount > 0 && lType.SelfType.Kind == TypeKind.Generic)
+							if (lType.GenericParameterCount > 0 && lType.SelfType.Kind == TypeKind.GenericInstance)
 								lType = aScope.Host.InstantiateGeneric(lType, ((GenericInstance)aScope.CurrentType.SelfType).TypeArguments);
 							aTarget = new NullExpression();
 							aTarget.Position.Assign(lName);
@@ -874,7 +880,7 @@ internal class MemberResolver3
 						}
 					}
 				}
-				else if (aScope.CurrentType != null && (aScope.CurrentType.GetNestedClass(Visibility.Self, lName.Format) != null || aScope.CurrentType.GetGenericNestedClass(Visibility.Self, lName.Format) != null)) {
+				else if (aScope.CurrentType != null && (aScope.CurrentType.GetNestedClass(Visibility.SameType, lName.Format) != null || aScope.CurrentType.GetGenericNestedClass(Visibility.SameType, lName.Format) != null)) {
 					ResolveResult lNestedResult = ResolveMember(aProject, true, aScope.CurrentType, ref aTarget, lName, out lNext, lName.Next as LambdaExpression, aScope);
 					if (lNestedResult == ResolveResult.Error)
 						return false;
@@ -1061,7 +1067,7 @@ internal class MemberResolver3
 			CallNode lValueCall = new CallNode();
 			lValueCall.Kind = CallKind.Property;
 			lValueCall.DeclaringType = lType;
-			lValueCall.Method = ((NullableType)lType).GetValueProperty();
+			lValueCall.Method = ((NullableType)lType).GetValueMethod();
 			lValueCall.Target = aTarget;
 			lValueCall.Position.Assign(aTarget.Position);
 			lValueCall.ResultType = ((NullableType)lType).UnderlyingType;
@@ -1275,7 +1281,7 @@ internal class MemberResolver3
 						StringExpression lDefaultProperty = new StringExpression();
 						lDefaultProperty.Position.Assign(aNode.Position);
 						lDefaultProperty.Text = lType.GetDefaultPropertyName();
-						lDefaultProperty.Format = SymbolUtil.UpperCase(lDefaultProperty.Text);
+						lDefaultProperty.Format = SymbolUtil.ToUpperFast(lDefaultProperty.Text);
 						lDefaultProperty.Next = lArguments;
 						switch (ResolveMember(aProject, lStaticOnly, lType, ref aTarget, lDefaultProperty, out lNext, lArguments, aScope)) {
 							case ResolveResult.Found:
@@ -1322,7 +1328,7 @@ internal class MemberResolver3
 						UnaryNode lTypeCast = new UnaryNode();
 						lTypeCast.Position.Assign(aTarget.Position);
 						lTypeCast.Type = ((LocalVariableExpression)aTarget).Type;
-						lTypeCast.Conversion = ConversionKind.Cast;
+						lTypeCast.Operator = OperatorKind.Cast;
 						lTypeCast.Operand = lArguments.Parameters[0].Expression;
 						aTarget = lTypeCast;
 						aNode = lArguments.Next as TypedExpression;

@@ -11,13 +11,16 @@ global using BranoMex.Prirara.VisualStudio.Utilities;
 global using BranoMex.Prirara.VisualStudio.Properties;
 global using SyntaxTree;
 global using Design;
+global using BranoMex.Prirara.Everwood;
 // The type the code model's elements wrap (TypeBaseClass's symbol, a namespace's or container's
 // item, a type reference's declaration) and the editor's MetaType (ParentType, Interfaces,
-// HasVar(access, name), what the resolver's FindType returns) is the compiler's type:
+// HasVar(access, name), what the resolver's FindType returns; the document holder's TypeReference)
+// is the compiler's type:
 global using TypeSymbol = ڄ.TypeReference;
 global using INamespaceOrPseudoNamespace = ڄ.TypeReference;
 global using ITypeDeclaration = ڄ.TypeReference;
 global using MetaType = ڄ.TypeReference;
+global using TypeReference = ڄ.TypeReference;
 // A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
 // GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a
 // b.MessageCode, which the editor code names NodeKind:
@@ -81,3 +84,11 @@ global using AccessibilityKind = ڄ.TypeFindMethodsMask;
 // The input dialog the view filter asks a new class name with (InputBox.Show) is
 // BuildNotifier.GenericInputForm:
 global using InputBox = BuildNotifier.GenericInputForm;
+// The code model's parameter collection reads its method's parameters through the model: a member
+// with parameters (IParametersProvider) is ڄ.IParameterizedMember, a parameter (Parameter, what a
+// parameter element wraps) ڄ.ParameterSymbol:
+global using IParametersProvider = ڄ.IParameterizedMember;
+global using Parameter = ڄ.ParameterSymbol;
+// ProjectInfo's and the code models' names for the editor's name helpers:
+global using NameUtils = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;
+global using Names = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;

@@ -9,6 +9,9 @@ namespace BranoMex.Prirara.Compiler
   using ConstantExpression = CodeModel.ConstantInitializer;
   using Expression = ڄ.ExpressionNode;
   using MemberCollection = ڄ.MethodList;
+  using MemberVisibility = ڄ.TypeFindMethodsMask;
+  using BinaryOperator = ڄ.OperatorKind;
+  using UnaryOperator = ڄ.OperatorKind;
   internal class FutureBridgeBuilder {
 
     private Session session;
