@@ -378,6 +378,11 @@ namespace b {
             }
         }
 
+        /// <summary>The file the unit was read from (its document's).</summary>
+        public string FileName {
+            get { return fUnitOptions != null ? fUnitOptions.FileName : null; }
+        }
+
         public CodeDocument UnitOptions {
             get {
                 return this.fUnitOptions;

@@ -159,6 +159,16 @@ namespace b {
             }
         }
 
+        /// <summary>The access a scope gives (ToVisibility), as a constant answers its Accessibility.</summary>
+        public static AccessLevel ToAccessibility(ScopeKind scope) {
+            return ToVisibility(scope);
+        }
+
+        /// <summary>A string literal's text without its quotes (Helpers.Unquote).</summary>
+        public static string Unquote(string text) {
+            return ڄ.Helpers.Unquote(text);
+        }
+
         /// <summary>
         /// Maps the language scope names onto the Family/Assembly visibility scheme. For example,
         /// "assembly and protected" becomes FamilyAndAssembly. Unknown scopes, including None, fall

@@ -76,6 +76,12 @@ namespace b
             }
         }
 
+        /// <summary>The namespaces the uses clause names (Names).</summary>
+        public StringCollection Namespaces
+        {
+            get { return names; }
+        }
+
         public StringCollection Names
         {
             get

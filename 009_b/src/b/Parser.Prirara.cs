@@ -517,6 +517,18 @@ namespace b
 		/// Same name rule as FindAttribute, but collects every match in section order. Returns null
 		/// rather than an empty array when there is no match.
 		/// </summary>
+		/// <summary>Every attribute of the name (FindAttributes), as the conditional test reads them.</summary>
+		public AttributeNode[] FindAll(string name)
+		{
+			return FindAttributes(name);
+		}
+
+		/// <summary>Every attribute of the name (FindAttributes).</summary>
+		public AttributeNode[] FindAllByName(string name)
+		{
+			return FindAttributes(name);
+		}
+
 		public AttributeNode[] FindAttributes(string name)
 		{
 			name = ڄ.Helpers.ToUpperFast(name);

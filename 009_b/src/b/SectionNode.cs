@@ -44,6 +44,12 @@ namespace b
             }
         }
 
+        /// <summary>The section's uses clause (NameList); null when the section has none.</summary>
+        public NameListNode Uses
+        {
+            get { return nameList; }
+        }
+
         public NameListNode NameList
         {
             get
