@@ -482,7 +482,7 @@ namespace b
 		/// </summary>
 		public AttributeNode FindAttribute(string name)
 		{
-			name = ڄ.Helpers.ToUpperFast(name); string alternateName;
+			name = ڄ.Helpers.ToLowerFast(name); string alternateName;
 			// The number 9 is the length of "attribute". The match against that literal relies on
 			// Normalize producing that spelling. A name that is exactly "attribute" yields an
 			// empty alternate name.
@@ -513,10 +513,6 @@ namespace b
 			return default;
 		}
 
-		/// <summary>
-		/// Same name rule as FindAttribute, but collects every match in section order. Returns null
-		/// rather than an empty array when there is no match.
-		/// </summary>
 		/// <summary>Every attribute of the name (FindAttributes), as the conditional test reads them.</summary>
 		public AttributeNode[] FindAll(string name)
 		{
@@ -529,9 +525,13 @@ namespace b
 			return FindAttributes(name);
 		}
 
+		/// <summary>
+		/// Same name rule as FindAttribute, but collects every match in section order. Returns null
+		/// rather than an empty array when there is no match.
+		/// </summary>
 		public AttributeNode[] FindAttributes(string name)
 		{
-			name = ڄ.Helpers.ToUpperFast(name);
+			name = ڄ.Helpers.ToLowerFast(name);
 			string alternateName;
 			if (name.EndsWith("attribute", System.StringComparison.InvariantCulture)) alternateName = name.Substring(0, name.Length - 9); else alternateName = name + "attribute";
 			string attributeName;
