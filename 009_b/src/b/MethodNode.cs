@@ -28,6 +28,12 @@ namespace b
             Add(header);
         }
 
+        /// <summary>The method's header (Header).</summary>
+        public MethodHeaderNode ᅹ
+        {
+            get { return header; }
+        }
+
         public MethodHeaderNode Header
         {
             get { return header; }

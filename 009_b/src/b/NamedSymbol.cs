@@ -50,6 +50,12 @@ namespace b
             get { return fNameNode == null ? "" : fNameNode.GetString(false); }
         }
 
+        /// <summary>The declared name as written (FullName): the class a generated method is qualified with.</summary>
+        public string ᇸ
+        {
+            get { return FullName; }
+        }
+
         public string SimpleName
         {
             get { return simpleName; }

@@ -61,6 +61,18 @@ namespace b
             get { return GetString(false); }
         }
 
+        /// <summary>The node's text as written (GetString(false)): a type's or parameter's text put into generated code.</summary>
+        public string ᇭ()
+        {
+            return GetString(false);
+        }
+
+        /// <summary>The nearest enclosing node of one of the kinds (FindFirstNodeOfType).</summary>
+        public SyntaxNode ᅲ(params MessageCode[] kinds)
+        {
+            return FindFirstNodeOfType(kinds);
+        }
+
         /// <summary>The node's text (GetString); with includeAll, the comments attached to it too.</summary>
         public string GetText(bool includeAll = false)
         {

@@ -455,6 +455,15 @@ namespace b
 		/// <summary>Whether the declaration has an index parameter list in brackets.</summary>
 		public bool HasParameters { get { return m_isIndexed; } }
 
+		/// <summary>Whether the indexer has parameters (IsIndexed), as the accessor completion reads it.</summary>
+		public bool ᇂ { get { return m_isIndexed; } }
+
+		/// <summary>The parameter count (ParameterCount).</summary>
+		public int 䈟 { get { return m_parameters.Count; } }
+
+		/// <summary>The parameter at the index (GetParameter).</summary>
+		public Parameter 䈫(int index) { return GetParameter(index); }
+
 		/// <summary>The type after the colon.</summary>
 		public IReturnReference ReturnType { get { return DataType as IReturnReference; } }
 
