@@ -414,6 +414,15 @@ namespace b
 			}
 		}
 		
+		/// <summary>The parameter list in parentheses (GenericParams); null when none is written.</summary>
+		public ParameterList Parameters
+		{
+			get
+			{
+				return this.parameters;
+			}
+		}
+
 		public ParameterList GenericParams
 		{
 			get

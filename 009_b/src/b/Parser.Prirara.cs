@@ -891,6 +891,8 @@ namespace b
 		public string GetDescription() => GetDisplayText();
 
 		public MethodHeaderNode Header { get => header; }
+		/// <summary>The method's signature: its header (Header), whose Parameters the local scope lists.</summary>
+		public MethodHeaderNode Signature { get => header; }
 		public DeclarationList Body { get => body; }
 		public EnsureBlock EnsureSection { get => ensureSection; set => ensureSection = value; }
 		public RequireBlock RequireSection { get => requireSection; }
