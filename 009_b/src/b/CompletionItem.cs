@@ -58,6 +58,10 @@ namespace b
 			get { return name; }
 			set { name = value; }
 		}
+		/// <summary>The item's text (Name), as the namespace completion compares items by it.</summary>
+		public string Text {
+			get { return name; }
+		}
 		public string DisplayName {
 			get { return displayName; }
 			set { displayName = value; }
