@@ -444,7 +444,7 @@ namespace a
         {
           b.MethodNode method = builder.aContext.䊷.ᅲ(b.MessageCode.Value154) as b.MethodNode;
           b.MethodHeaderNode header = method == null ? null : method.ᅹ;
-          b.㾍 genericArgs = header == null ? null : header.GenericArgs;
+          b.TypeParameterList genericArgs = header == null ? null : header.GenericArgs;
           if (genericArgs != null)
           {
             for (int i = 0; i < genericArgs.ሄ.Count; ++i)

@@ -64,7 +64,7 @@ namespace a
 						}
 						if ((link.Node as b.MethodDeclaration).VarSections != null)
 						{
-							foreach (b.VarSection section in (link.Node as b.MethodDeclaration).VarSections)
+							foreach (b.VariableSection section in (link.Node as b.MethodDeclaration).VarSections)
 							{
 								for (i = 0, last = section.Count - 1; i <= last; i++)
 								{
