@@ -16,6 +16,14 @@ namespace ڄ
 
         /// <summary>Declared in a unit's interface section.</summary>
         public bool InInterfaceSection { get; set; }
+
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+
+        /// <summary>The type's primitive kind code (TypeCode: 1 Boolean, 13 String, ...).</summary>
+        public int PrimitiveCode { get { return TypeCode; } }
+
+        /// <summary>The type's attribute list (CustomAttributes).</summary>
+        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
     }
 
     public abstract partial class MemberDefinition
@@ -34,6 +42,7 @@ namespace ڄ
 
         /// <summary>The method a nested method is declared in (Parent).</summary>
         public MethodDefinition ParentMethod { get { return Parent; } set { Parent = value; } }
+        public MethodDefinition Outer { get { return Parent; } }
 
         /// <summary>The method's local variables (Locals).</summary>
         public ItemList LocalVariables { get { return Locals; } }
@@ -59,11 +68,6 @@ namespace ڄ
         public SourcePosition EndLocation { get { return endLocation; } }
     }
 
-    public partial class ClassSymbol
-    {
-        /// <summary>The type's attribute list (CustomAttributes).</summary>
-        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
-    }
 
     public partial class CallNode
     {
@@ -72,6 +76,11 @@ namespace ڄ
 
         /// <summary>How the method is called (Kind).</summary>
         public CallKind Call { get { return Kind; } set { Kind = value; } }
+
+        /// <summary>The name called while Method is not resolved (MemberName) and its key.</summary>
+        public string Name { get { return MemberName; } set { MemberName = value; } }
+        public string UpperName { get; set; }
+        public string NameUpper { get { return UpperName; } set { UpperName = value; } }
     }
 
     public partial class AttributeList
@@ -81,12 +90,57 @@ namespace ڄ
 
         /// <summary>The declaration's doc comment (DocComment).</summary>
         public string Text { get { return DocComment; } set { DocComment = value; } }
+
+        /// <summary>Where the doc comment stands (Position); set copies the other place.</summary>
+        public SourcePosition DocCommentLocation { get { return Position; } set { Position.Assign(value); } }
+        public SourcePosition DocumentationLocation { get { return Position; } set { Position.Assign(value); } }
+    }
+
+    public partial class EnumTypeElement
+    {
+        /// <summary>Declared flags (Ԏ, the only writer of IsEnumFlags).</summary>
+        public bool IsFlags { get { return Ԏ; } set { Ԏ = value; } }
+
+        /// <summary>The enum's value__ field, added to its members (CreateField).</summary>
+        public FieldSymbol AddValueField() { return CreateField(); }
     }
 
     public partial class GenericArity
     {
         /// <summary>The number of generic parameters (Value).</summary>
         public int Arity { get { return Value; } }
+    }
+
+    public partial class GenericInstance
+    {
+        /// <summary>The generic type instantiated (GenericType).</summary>
+        public TypeReference GenericDefinition { get { return GenericType; } }
+        public TypeReference TargetType { get { return GenericType; } }
+    }
+
+    public partial class ConditionalExpression
+    {
+        /// <summary>The value when the condition is false (WhenFalse) and when it is true (WhenTrue).</summary>
+        public ExpressionNode FalseValue { get { return WhenFalse; } set { WhenFalse = value; } }
+        public ExpressionNode TrueValue { get { return WhenTrue; } set { WhenTrue = value; } }
+    }
+
+    public partial class ArrayExpression
+    {
+        /// <summary>The type an open array literal is passed as (Type).</summary>
+        public TypeReference DeclaredType { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class TypeOfExpression
+    {
+        /// <summary>The type argument given in unquote&lt;T&gt;(...) (Type).</summary>
+        public TypeReference TypeArgument { get { return Type; } set { Type = value; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The target's type (ResolvedType).</summary>
+        public TypeReference ResultType { get { return ResolvedType; } set { ResolvedType = value; } }
     }
 
     public partial class AssignOpNode
@@ -103,8 +157,6 @@ namespace ڄ
 
     public partial class ClassSymbol
     {
-        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
-
         /// <summary>Declared partial: its parts may stand in several units.</summary>
         public bool IsPartial { get; set; }
 
@@ -148,6 +200,12 @@ namespace CodeModel
     {
         /// <summary>The statement's place in the source (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
+
+        /// <summary>The statement's start (the start of Position).</summary>
+        public ڄ.SourcePosition StartPosition { get { return Position; } set { Position.CopyStartFrom(value); } }
+
+        /// <summary>The comments that precede the statement (the engine's TakeComments).</summary>
+        public System.Collections.Generic.List<string> Comments { get; set; }
     }
 
     public partial class ArgumentItem
@@ -156,8 +214,12 @@ namespace CodeModel
         public string DisplayName { get; set; }
     }
 
-    public sealed partial class SymbolDefinition
+    // A parameter carries attributes as a type or member does (CompilerProject.ValidateAttributes' owner).
+    public sealed partial class SymbolDefinition : ڄ.SymbolOwner
     {
+        /// <summary>The name as declared (SourceName).</summary>
+        public string NameWithCase { get { return SourceName; } }
+
         /// <summary>The declaration's place (Position).</summary>
         public ڄ.SourcePosition Span { get { return Position; } }
 
@@ -174,6 +236,9 @@ namespace CodeModel
 
         /// <summary>The variable is read somewhere (IsReferenced).</summary>
         public bool IsUsed { get { return IsReferenced; } set { IsReferenced = value; } }
+
+        /// <summary>The symbol's key (ResolvedFileName: the resolved upper-case name).</summary>
+        public string NameKey { get { return ResolvedFileName; } }
 
         /// <summary>Marks the variable read (IsReferenced).</summary>
         public void MarkUsed() { IsReferenced = true; }
@@ -211,4 +276,30 @@ public sealed partial class ItemList
 {
     /// <summary>A signature's result type (ResultType).</summary>
     public ڄ.TypeReference ReturnType { get { return ResultType; } set { ResultType = value; } }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    public partial class GenericParam
+    {
+        /// <summary>A new() constraint (SetEmptyPublicCtors).</summary>
+        public void SetHasDefaultConstructor(bool value) { SetEmptyPublicCtors(value); }
+
+        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints).</summary>
+        public void Complete() { ComputeConstraints(); }
+    }
+
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>A set type's bounds as written (StartLocation, EndLocation: the low and high expressions).</summary>
+        public ڄ.ExpressionNode LowExpression { get { return StartLocation; } set { StartLocation = value; } }
+        public ڄ.ExpressionNode HighExpression { get { return EndLocation; } set { EndLocation = value; } }
+    }
+
+    public partial class ForwardTypeSymbol
+    {
+        /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>
+        public ڄ.TypeReference OuterType { get { return Parent; } set { Parent = value; } }
+        public ڄ.ResolutionContext Container { get { return Compiler; } set { Compiler = value; } }
+    }
 }

@@ -32,6 +32,11 @@ namespace ڄ
 
         /// <summary>TypeResolver's name for a plain declared type (the same as Regular).</summary>
         Class = Regular,
+        // the builders' names: a type not resolved yet, a type link
+        Unresolved = Reference, Link = TypeLink,
+        // ExpressionPumper's: an array with bounds (its nested get/set/address methods), a generic
+        // parameter (a receiver of that type is boxed)
+        ᓵ = MultiDimArray, ᓶ = GenericParameter,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -45,19 +50,20 @@ namespace ڄ
         And, Or, Xor, Equal, NotEqual, Less, LessOrEqual, Greater, GreaterOrEqual,
         In, Is, IsNot, As, Implicit, Explicit,
         NotIn, Coalesce,
-        IntegerDivide = IntDivide, Modulus = Modulo,
         LogicalAnd, Not, Minus, Plus, BitwiseNot, Dereference, AddressOf, Increment, Decrement,
         Implies,
 
         // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
         // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
         Assigned, NotAssigned, Cast, Convert, InterfaceCast,
+        // aliases stand after the plain members: a member written after an alias takes the alias's value + 1
+        IntegerDivide = IntDivide, Modulus = Modulo,
         Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,
         ExplicitCast = Explicit, ImplicitCast = Implicit, ImplicitConvert = Implicit,
         // The back end's names (App/Codegen) for the binary operators.
         Addition = Add, Subtraction = Subtract, Multiplication = Multiply, Division = Divide, IntegerDivision = IntDivide,
         LeftShift = ShiftLeft, RightShift = ShiftRight, BooleanAnd = And, BooleanOr = Or, BooleanXor = Xor,
-        Div = Divide,
+        Div = Divide, BitwiseAnd = And, BitwiseOr = Or, BitwiseXor = Xor,
     }
 
     public enum GenericVariance
@@ -148,6 +154,8 @@ namespace ڄ
         FamilyOrAssembly = AssemblyOrProtected,
         AssemblyVisible = Assembly,
         ExternallyVisible = Public,
+        // MemberBuilder's name for no visibility written
+        Unspecified = None,
     }
 
     /// <summary>

@@ -209,17 +209,37 @@ namespace ڄ
                 MarkStart(((CodeModel.ElementBase2)node).Position);
         }
     
+        private readonly System.Collections.Generic.List<string> comments = new System.Collections.Generic.List<string>();
+
+        /// <summary>
+        /// Comments are read as tokens and kept (in source order) until a parser takes them for the
+        /// statement they precede; off by default, so the parsers see no comments.
+        /// </summary>
+        public bool KeepComments { get { return scanner.ReturnComments; } set { scanner.ReturnComments = value; } }
+
+        /// <summary>The comments read since the last call (empty unless KeepComments is on).</summary>
+        public System.Collections.Generic.List<string> TakeComments()
+        {
+            System.Collections.Generic.List<string> taken = new System.Collections.Generic.List<string>(comments);
+            comments.Clear();
+            return taken;
+        }
+
         // The names _/ExpressionParser.cs reads the engine under (scope.ݩ.ӱ.X).
         public TokenKind ڌ { get { return Token; } }
         public TokenKind jnt { get { return KeywordToken; } }
         public string ڡ { get { return Text; } }
-        public string ڞ { get { return Key; } }
+        // An identifier's key (Key); any other token's text as written (a string or number literal).
+        public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
         public void ڍ() { Next(); }
         public void ں() { SavePosition(); }
         public void ڻ() { RestorePosition(); }
         public TokenKind ehx() { return Peek(); }
         public bool ehx(params TokenKind[] kinds) { return Peek(kinds); }
         public void ehw(SourcePosition position) { MarkStart(position); }
+
+        /// <summary>Sets a node's place to the current token (ehu).</summary>
+        public void MarkStart(SourceLocation place) { ehu(place); }
 
         /// <summary>Sets a place (a node's position, or the node itself) to the current token.</summary>
         public void ehu(SourceLocation place)

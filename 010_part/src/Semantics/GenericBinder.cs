@@ -511,5 +511,149 @@ namespace ᅂ
             }
             return result;
         }
+    
+        /// <summary>
+        /// Checks a type used in a member's signature against the variance of the declaring
+        /// interface's or delegate's generic parameters: an "out" (covariant) parameter may stand
+        /// only where a value comes out (a result), an "in" (contravariant) one only where it goes
+        /// in (a by-value parameter); a var parameter is both. Inside a generic instance the place
+        /// keeps, flips or becomes both by the variance of the instance's own parameter.
+        /// </summary>
+        internal static bool CheckVariance(CompilerProject project, ScopeContext scope, MemberDefinition member, TypeReference type, ParameterMode position)
+        {
+            bool input = position != ParameterMode.Result;
+            bool output = position == ParameterMode.Result || position == ParameterMode.Var || position == ParameterMode.Out;
+            return CheckVariance(project, member, type, input, output, 0);
+        }
+
+        private static bool CheckVariance(CompilerProject project, MemberDefinition member, TypeReference type, bool input, bool output, int depth)
+        {
+            type = OverloadResolver.UnwrapLink(type);
+            if (type == null || depth > MaxDepth)
+                return true;
+            GenericParameterSymbol parameter = type as GenericParameterSymbol;
+            if (parameter != null)
+            {
+                if (parameter.OwnerType == null || parameter.OwnerType != member.DeclaringType)
+                    return true;
+                if (parameter.Variance == GenericVariance.Covariant && input)
+                {
+                    project.ReportError(member, OpCode.GenericOutParametersCanOnlyBeUsedOutInputParameters, parameter.NameWithCase);
+                    return false;
+                }
+                if (parameter.Variance == GenericVariance.Contravariant && output)
+                {
+                    project.ReportError(member, OpCode.GenericInParametersCanOnlyBeUsedInInputParameters, parameter.NameWithCase);
+                    return false;
+                }
+                return true;
+            }
+            GenericInstance instance = type as GenericInstance;
+            if (instance != null)
+            {
+                bool result = true;
+                for (int i = 0; i < instance.TypeArguments.Count; i++)
+                {
+                    GenericParameterSymbol own = instance.GenericType == null ? null : instance.GenericType.GetGenericParameter(i);
+                    GenericVariance variance = own == null ? GenericVariance.None : own.Variance;
+                    if (variance == GenericVariance.Covariant)
+                        result &= CheckVariance(project, member, instance.TypeArguments[i], input, output, depth + 1);
+                    else if (variance == GenericVariance.Contravariant)
+                        result &= CheckVariance(project, member, instance.TypeArguments[i], output, input, depth + 1);
+                    else
+                        result &= CheckVariance(project, member, instance.TypeArguments[i], input || output, input || output, depth + 1);
+                }
+                return result;
+            }
+            if (type.IsArray || type.Kind == TypeKind.ByRef || type.Kind == TypeKind.Pointer)
+                return CheckVariance(project, member, type.SubType, input, output, depth + 1);
+            return true;
+        }
+    
+        /// <summary>
+        /// Whether a type named in a member's signature is at least as visible as the member: a
+        /// public member of a public type may only name public types (a generic instance's
+        /// definition and arguments, an array's or pointer's element, each in turn); a member that
+        /// is not public outside its assembly may name anything of the project.
+        /// </summary>
+        internal static bool IsVisibleEnough(TypeReference type, IMemberRef member)
+        {
+            if (member == null || (member.Access != AccessLevel.Public && member.Access != AccessLevel.Protected && member.Access != AccessLevel.AssemblyOrProtected))
+                return true;
+            if (member.DeclaringType != null && !member.DeclaringType.IsPublic)
+                return true;
+            return IsPublicType(type, 0);
+        }
+
+        private static bool IsPublicType(TypeReference type, int depth)
+        {
+            type = OverloadResolver.UnwrapLink(type);
+            if (type == null || depth > MaxDepth || type is GenericParameterSymbol)
+                return true;
+            GenericInstance instance = type as GenericInstance;
+            if (instance != null)
+            {
+                if (!IsPublicType(instance.GenericType, depth + 1))
+                    return false;
+                for (int i = 0; i < instance.TypeArguments.Count; i++)
+                {
+                    if (!IsPublicType(instance.TypeArguments[i], depth + 1))
+                        return false;
+                }
+                return true;
+            }
+            if (type.IsArray || type.Kind == TypeKind.ByRef || type.Kind == TypeKind.Pointer)
+                return IsPublicType(type.SubType, depth + 1);
+            if (type.Session == null)
+                return true;
+            for (TypeReference item = type; item != null; item = item.NestedIn)
+            {
+                if (!item.IsPublic)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>A member stand-in carrying only a declaring type and an access level, for IsVisibleEnough.</summary>
+        internal static IMemberRef CreateVisibilityRef(TypeReference declaringType, AccessLevel access)
+        {
+            VisibilityRef reference = new VisibilityRef(declaringType as ClassSymbol);
+            reference.Access = access;
+            return reference;
+        }
+
+        private sealed class VisibilityRef : IMemberRef
+        {
+            internal VisibilityRef(ClassSymbol owner) : base(owner)
+            {
+            }
+
+            public override MemberKind Kind { get { return MemberKind.Method; } }
+
+            public override TypeReference ReturnType { get { return null; } }
+        }
+    
+        /// <summary>
+        /// Readies the element type of a set ("set of T" where T is a declared enum) before the set
+        /// is laid out: the type is bound (Ⱚ) and, when some of its elements have no value yet,
+        /// its element values are given (BindEnum).
+        /// </summary>
+        internal static void SanitizeSetType(CompilerProject project, ScopeContext scope, ClassSymbol type)
+        {
+            if (!Ⱚ(project, scope, type))
+            {
+                project.HasFatalError = true;
+                return;
+            }
+            foreach (EntryView element in type.Elements)
+            {
+                if (element.Attributes != null || element.Children == null || element.Children.Kind == 0)
+                {
+                    if (!BindEnum(project, type))
+                        project.HasFatalError = true;
+                    return;
+                }
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@ namespace ᅂ
 {
     using ڄ;
     using ConstantNode = CodeModel.ConstantInitializer;
+    using UnaryOperator = ڄ.OperatorKind;
     using System.Collections.Generic;
     using Tokens;
     using CodeModel;
@@ -366,7 +367,7 @@ namespace ᅂ
                                 context.Host.ReportError(context.Source, OpCode.Value140, "");
                             }
                         }
-                        else if (expression.ValueKind == ValueKind.TypeRef)
+                        else if (expression.ValueKind == ValueKind.TypeReference)
                         {
                             context.Host.ReportError(context.Source, OpCode.Value212, "");
                         }
@@ -819,7 +820,7 @@ namespace ᅂ
                             {
                                 ((MethodDefinition)context.Member).Contracts = new ScopeTable();
                             }
-                            ((MethodDefinition)context.Member).Contracts.Postconditions = new ScopeInfo();
+                            ((MethodDefinition)context.Member).Contracts.Postconditions = new ContractList();
                             if (!DeclarationParser.ParseContractList(context, ((MethodDefinition)context.Member).Contracts.Postconditions, true))
                             {
                                 ParseHelpers.SkipUntilToken(context, TokenKind.End);
@@ -1075,7 +1076,7 @@ namespace ᅂ
                 // a semicolon just consumed).
                 if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Ensure && !separatorOptional)
                 {
-                    CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
+                    global::Compiler.CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     // The message is moved to the previous token, so a missing semicolon is
                     // reported at the end of the preceding statement rather than at the following
                     // token.
@@ -1464,7 +1465,7 @@ namespace ᅂ
                 }
                 // A type reference as the value is accepted only for locking and with. failed
                 // stops a second report and later keeps lowering from running.
-                if (value.ValueKind == ValueKind.TypeRef && keyword != TokenKind.Locking && keyword != TokenKind.With)
+                if (value.ValueKind == ValueKind.TypeReference && keyword != TokenKind.Locking && keyword != TokenKind.With)
                 {
                     if (!failed)
                     {
@@ -1476,7 +1477,7 @@ namespace ᅂ
                 context.Source.Tokenizer.SetStart(item.Position);
                 // Type references are not coerced. With no declared type, CoerceExpression
                 // receives a null type.
-                if (value.ValueKind != ValueKind.TypeRef && !context.Host.CoerceExpression(context, declaredType, ref value))
+                if (value.ValueKind != ValueKind.TypeReference && !context.Host.CoerceExpression(context, declaredType, ref value))
                 {
                     failed = true;
                     context.Host.HasErrors = true;
@@ -1851,8 +1852,8 @@ namespace ᅂ
                 eachLoop.Position.CopyStartFrom(start);
                 eachLoop.Body = variable;
                 eachLoop.Comments = context.Source.Tokenizer.TakeComments();
-                CastParser.LabelInfo label;
-                eachLoop.Guard = CastParser.ParseFromClause(context, out label);
+                CastParser.QueryState label;
+                eachLoop.Guard = CastParser.ParseQuery(context, out label);
                 if (eachLoop.Guard == null)
                 {
                     return null;
