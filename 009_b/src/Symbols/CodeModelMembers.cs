@@ -95,7 +95,7 @@ namespace ڄ
   /// <summary>The names the global type and the member descriptions read on a property.</summary>
   public static class PropertyNames
   {
-    extension(IProperty property)
+    extension(IPropertyElement property)
     {
       /// <summary>The upper-case name the lookups compare (UpperName).</summary>
       public string NormalizedName { get { return property.UpperName; } }
