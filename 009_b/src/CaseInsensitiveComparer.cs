@@ -15,10 +15,10 @@ internal class CaseInsensitiveComparer : System.Collections.IComparer, System.Co
     public int Compare(object x, object y) {
         string left = "";
         string right = "";
-        if (x is a.XmlMemberDoc) left = ((a.XmlMemberDoc)x).MemberId;
+        if (x is BranoMex.Prirara.CodeModel.XmlMemberDoc) left = ((BranoMex.Prirara.CodeModel.XmlMemberDoc)x).MemberId;
         else if (x is string) left = (string)x;
         else return -1;
-        if (y is a.XmlMemberDoc) right = ((a.XmlMemberDoc)y).MemberId;
+        if (y is BranoMex.Prirara.CodeModel.XmlMemberDoc) right = ((BranoMex.Prirara.CodeModel.XmlMemberDoc)y).MemberId;
         else if (y is string) right = (string)y;
         else return -1;
         if (left == null || right == null) return -1;

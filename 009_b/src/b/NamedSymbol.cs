@@ -50,6 +50,12 @@ namespace b
             get { return fNameNode == null ? "" : fNameNode.GetString(false); }
         }
 
+        /// <summary>The declared name as written (FullName): what the type is looked up by.</summary>
+        public string TypeName
+        {
+            get { return FullName; }
+        }
+
         /// <summary>The declared name as written (FullName): the class a generated method is qualified with.</summary>
         public string ᇸ
         {

@@ -67,6 +67,12 @@ namespace b
             return GetString(false);
         }
 
+        /// <summary>The nearest enclosing declared symbol (a type declaration): FindFirstNodeOfType(NamedSymbol).</summary>
+        public NamedSymbol GetEnclosingSymbol()
+        {
+            return FindFirstNodeOfType(typeof(NamedSymbol)) as NamedSymbol;
+        }
+
         /// <summary>The nearest enclosing node of one of the kinds (FindFirstNodeOfType).</summary>
         public SyntaxNode ᅲ(params MessageCode[] kinds)
         {
