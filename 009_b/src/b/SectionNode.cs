@@ -58,6 +58,12 @@ namespace b
             }
         }
 
+        /// <summary>The section's keyword node (HeaderNode): what names the section.</summary>
+        public KeywordNode NameNode
+        {
+            get { return headerNode; }
+        }
+
         /// <summary>The node of the section's keyword.</summary>
         public SyntaxNode DeclarationName { get; protected set; }
 
