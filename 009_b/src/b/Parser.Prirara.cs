@@ -513,6 +513,12 @@ namespace b
 			return default;
 		}
 
+		/// <summary>The first attribute of the name (FindAttribute).</summary>
+		public AttributeNode Find(string name)
+		{
+			return FindAttribute(name);
+		}
+
 		/// <summary>Every attribute of the name (FindAttributes), as the conditional test reads them.</summary>
 		public AttributeNode[] FindAll(string name)
 		{
