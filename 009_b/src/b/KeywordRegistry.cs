@@ -169,6 +169,11 @@ namespace b {
             return ڄ.Helpers.Unquote(text);
         }
 
+        /// <summary>A string literal's text (Unquote), as a method's conditional symbols are read.</summary>
+        public static string Unescape(string text) {
+            return Unquote(text);
+        }
+
         /// <summary>
         /// Maps the language scope names onto the Family/Assembly visibility scheme. For example,
         /// "assembly and protected" becomes FamilyAndAssembly. Unknown scopes, including None, fall
