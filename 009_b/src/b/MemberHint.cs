@@ -13,10 +13,10 @@ namespace b {
         /// <summary>
         /// Turns a display type name into the form used in signature keys. "array of " becomes a
         /// "$" prefix, so "array of Integer" gives "$Integer" once it has gone through
-        /// ToSignatureName.
+        /// TextHelper.Normalize (as MemberCodeProvider.NormalizeTypeName does).
         /// </summary>
         private string ToIdTypeName(string typeName) {
-            string result = Helpers.ToSignatureName(typeName);
+            string result = Utilities.TextHelper.Normalize(typeName);
             // The 9 in Substring is the length of "array of ". The check is ordinal, so "Array of"
             // keeps its text.
             if (result.StartsWith("array of ", System.StringComparison.Ordinal)) result = "$" + result.Substring(9);
