@@ -156,3 +156,18 @@ namespace ڄ
         public string DefaultPropertyName { get { return GetDefaultPropertyName(); } }
     }
 }
+
+namespace ڄ
+{
+    public partial class CallNode
+    {
+        /// <summary>The call's result type (the same as ResolvedType), as SetTypeEmitter sets it.</summary>
+        public TypeReference ValueType { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+
+    public partial class MethodCallNode
+    {
+        /// <summary>The type the method is taken from (the same as InstanceType), as FutureBridgeBuilder sets it.</summary>
+        public TypeReference Type { get { return InstanceType; } set { InstanceType = value; } }
+    }
+}
