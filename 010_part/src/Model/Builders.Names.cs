@@ -171,3 +171,12 @@ namespace ڄ
         public TypeReference Type { get { return InstanceType; } set { InstanceType = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ConditionalExpression
+    {
+        /// <summary>The if-expression's type (the same as Type).</summary>
+        public TypeReference ResultType { get { return Type; } set { Type = value; } }
+    }
+}
