@@ -183,3 +183,24 @@ namespace ڄ
         public ExpressionNode Փ { get { return Parent; } set { Parent = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class BlockNode
+    {
+        /// <summary>The block's value (the same as ResultExpression).</summary>
+        public ExpressionNode ᚚ { get { return ResultExpression; } set { ResultExpression = value; } }
+    }
+
+    public partial class ByRefArgument
+    {
+        /// <summary>The argument passed by reference (the same as Inner).</summary>
+        public ExpressionNode jjq { get { return Inner; } set { Inner = value; } }
+    }
+
+    public partial class LiteralNode
+    {
+        /// <summary>What nil stands for (the same as Kind).</summary>
+        public LiteralKind ৼ { get { return Kind; } set { Kind = value; } }
+    }
+}

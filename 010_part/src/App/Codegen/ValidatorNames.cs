@@ -16,4 +16,14 @@ internal static class ValidatorNames {
   public static ErrorMessage ReportError(this ValidatorBase validator, SourceLocation location, OpCode code, string text) {
     return validator.AddDiagnostic(location, code, text);
   }
+
+  /// <summary>ExpressionPumper: a value of source can be assigned to target (CompilerProject's two-argument س).</summary>
+  public static bool س(this ValidatorBase validator, TypeReference target, TypeReference source) {
+    return validator.IsAssignable(target, source, null);
+  }
+
+  /// <summary>ExpressionPumper: the node has a place of its own (its address can be taken in place).</summary>
+  public static bool ᝧ(this ValidatorBase validator, MethodDefinition scope, ExpressionNode expression, bool validate) {
+    return validator.RequiresValidation(scope, expression, validate);
+  }
 }
