@@ -51,7 +51,7 @@ namespace CodeModel
     /// One captured value of a closure scope (ScopeEntry.Entries): the value (Value) that the
     /// scope's generated field holds.
     /// </summary>
-    public class ScopeItem
+    public partial class ScopeItem
     {
         public ScopeItem()
         {

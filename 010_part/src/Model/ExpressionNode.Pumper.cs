@@ -204,3 +204,21 @@ namespace ڄ
         public LiteralKind ৼ { get { return Kind; } set { Kind = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class AnonymousFieldValue
+    {
+        /// <summary>The captured entry read (the same as Field).</summary>
+        public CodeModel.ScopeItem jig { get { return Field; } set { Field = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ScopeItem
+    {
+        /// <summary>The entry's value (the same as Value).</summary>
+        public ڄ.ExpressionNode ඨ { get { return Value; } set { Value = value; } }
+    }
+}

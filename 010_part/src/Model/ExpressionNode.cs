@@ -221,7 +221,7 @@ namespace ڄ
     }
 
     /// <summary>A captured value read through the closure's field for it (Field: the capture entry).</summary>
-    public class AnonymousFieldValue : ExpressionNode
+    public partial class AnonymousFieldValue : ExpressionNode
     {
         public AnonymousFieldValue()
         {
