@@ -222,3 +222,18 @@ namespace CodeModel
         public ڄ.ExpressionNode ඨ { get { return Value; } set { Value = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class MethodCallNode
+    {
+        /// <summary>The method's explicit type arguments (the same as GenericArguments).</summary>
+        public System.Collections.Generic.List<TypeReference> ᗩ { get { return GenericArguments; } set { GenericArguments = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's parameters (the same as Parameters).</summary>
+        public ItemList jsy { get { return Parameters; } }
+    }
+}

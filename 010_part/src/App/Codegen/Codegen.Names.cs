@@ -46,3 +46,6 @@ global using と = App.Codegen.IMemberReference;
 
 // The type tests and comparisons of ExpressionEmitter (AreSameConstant, GetTypeRelation).
 global using TypeUtils = ڄ.Helpers;
+
+// A parameter's passing mode (010c: ᄣ = ParameterMode).
+global using ᄣ = ڄ.ParameterMode;

@@ -129,6 +129,7 @@ namespace App.Codegen
         public IReference ResolveMember(MethodSymbol method) { return this.GetMethodRef(method); }
         public IReference ResolveMember(TypeReference owner, MethodSymbol method) { return this.GetMethodRef(owner, method); }
         public IMemberReference ᕻ(TypeReference owner, MemberDefinition field) { return this.GetFieldRef(owner, field); }
+        public IReference た(IReference method, System.Collections.Generic.IList<TypeReference> arguments) { return this.MakeGenericMethod(method, arguments); }
 
         /// <summary>Writes the output; false when errors were reported.</summary>
         public bool Generate()
