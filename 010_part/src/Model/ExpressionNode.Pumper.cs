@@ -237,3 +237,12 @@ namespace ڄ
         public ItemList jsy { get { return Parameters; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ConstantNode
+    {
+        /// <summary>The parameter's index, -1 for the result (the same as ParameterIndex).</summary>
+        public int ᛃ { get { return ParameterIndex; } }
+    }
+}

@@ -468,7 +468,7 @@ namespace ڄ
     /// <summary>
     /// A use of a parameter of an anonymous method (Owner) inside its body; index -1 is its result.
     /// </summary>
-    public class ConstantNode : ExpressionNode
+    public partial class ConstantNode : ExpressionNode
     {
         public ConstantNode(CodeModel.TypeSymbol owner, int parameterIndex)
         {
