@@ -67,3 +67,33 @@ global using ParsedEventHandler = System.EventHandler<b.CompilationUnitEventArgs
 // body's ۍ.BlockPositions (made from the body node, the visibility and whether the members open a
 // section of their own; Reset, ShiftPositions, ShiftOnEdit/ShiftOnInsert, GetStartPoint/GetEndPoint):
 global using InsertionPoint = ۍ.BlockPositions;
+// More of 009's parse nodes under the editing code's names: a method header (MethodHeader: what a
+// method's declaration and implementation hold as Header) is b.MethodHeaderNode; a var section
+// (LocalVarSectionNode: what a method implementation's VarSections list holds; VarSectionNode: the
+// parent of variable declarations) b.VariableSection; an attribute, a member access and a call's
+// argument list b.AttributeNode, b.MemberAccessNode, b.ArgumentList:
+global using MethodHeader = b.MethodHeaderNode;
+global using LocalVarSectionNode = b.VariableSection;
+global using VarSectionNode = b.VariableSection;
+global using AttributeNode = b.AttributeNode;
+global using MemberAccessNode = b.MemberAccessNode;
+global using ArgumentListNode = b.ArgumentList;
+// A unit's interface or implementation section (MarkerListHolder: what a unit's InterfaceSection
+// and ImplementationSection are cast to; its Uses, TypeSections and member implementations) is
+// 009's b.DeclarationSection:
+global using MarkerListHolder = b.DeclarationSection;
+// A binary expression (BinaryNode: Left, Right; go-to reads both sides of "a.b") is 009's
+// b.BinaryExpression, and a string literal (StringLiteralNode; extract-constant takes it) b.StringNode
+// (009: BufferUtil also reads HasLeft/HasRight and the literal's GetValue()):
+global using BinaryNode = b.BinaryExpression;
+global using StringLiteralNode = b.StringNode;
+// One declaration of a var section (VariableDeclarationNode: its section is its Parent; BufferUtil
+// removes names from it) is 009's b.LocalDeclaration (009: VariableSection.DeclarationCount is its
+// Declarations.Count):
+global using VariableDeclarationNode = b.LocalDeclaration;
+// The node a method tip starts from (MethodTipSession.ShowMethodTip's Node: a parsed file or the
+// resolver's result) is 009's b.SyntaxNode:
+global using Node = b.SyntaxNode;
+// The DTE code model's element classes, which the other code model files name without a using:
+global using DteCodeModel;
+global using BranoMex.Prirara.VisualStudio.CodeModel;

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable
+  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable, SourceMember
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -108,7 +108,7 @@ namespace a
         {
           if ((conditional.Arguments.Items.Count > 0))
           {
-            b.AttributeArgument symbol = conditional.Arguments.Items[0];
+            b.Argument symbol = conditional.Arguments.Items[0];
             // Each symbol is followed by a bar, e.g. two attributes with DEBUG and TRACE give
             // "DEBUG|TRACE|", trailing bar included.
             symbols.AppendFormat("{0}|", b.KeywordRegistry.Unescape(symbol.Value.GetString(false)));
@@ -712,6 +712,12 @@ namespace a
       get { return IsExternal; }
     }
     
+    /// <summary>The documentation written before the method's declaration.</summary>
+    public string DocText
+    {
+      get { return SourceNode == null ? "" : SourceNode.GetDocumentation(); }
+    }
+
     public b.SyntaxNode DeclarationNode
     {
       get

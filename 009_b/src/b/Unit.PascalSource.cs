@@ -401,9 +401,9 @@ namespace a
         /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
         /// report Method.
         /// </summary>
-        public ڄ.MemberKind Kind
+        public override ڄ.MethodKind2 Kind
         {
-            get { return _kind == DelegateMethodKind.Method ? ڄ.MemberKind.Constructor : ڄ.MemberKind.Method; }
+            get { return _kind == DelegateMethodKind.Method ? ڄ.MethodKind2.Constructor : ڄ.MethodKind2.Method; }
         }
 
         public b.AttributeSectionCollection Attributes { get { return null; } }
@@ -518,7 +518,7 @@ namespace a
     /// The built-in read-only ActualType property. Its type is the provider's system type, and it
     /// is valid only as long as its owner is.
     /// </summary>
-    public class ActualTypeProperty : IOutdatable, ڄ.IProperty
+    public class ActualTypeProperty : IOutdatable, ڄ.IPropertyElement
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -531,6 +531,10 @@ namespace a
         /// Built lazily, and rebuilt if the cached getter reports invalid. PropertyGetter never
         /// reports invalid, so in practice the first getter is kept.
         /// </summary>
+        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
+        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
+
         public ڄ.MethodSymbol ReadAccessor
         {
             get
@@ -705,7 +709,7 @@ namespace a
 
         public override int ParameterCount { get { return 0; } }
 
-        public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
+        public override ڄ.MethodKind2 Kind { get { return ڄ.MethodKind2.Method; } }
 
         /// <summary>
         /// Mirrors the abstract flag passed in, so the ActualType getter (abstract) reports true
@@ -812,7 +816,7 @@ namespace a
 
         public ڄ.TypeReference ValueType { get { return _valueType; } }
 
-        public string Text { get { return ڄ.OverloadResolver.GetTypeName(ValueType, true, true); } }
+        public string Text { get { return ڄ.Helpers.GetDisplayTypeName(ValueType, true, true); } }
 
         public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
 
@@ -843,7 +847,7 @@ namespace a
     /// The built-in static Instance property. Its type, its getter's return type and its declaring
     /// type are all the owner type itself.
     /// </summary>
-    public class InstanceProperty : IOutdatable, ڄ.IProperty
+    public class InstanceProperty : IOutdatable, ڄ.IPropertyElement
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -861,6 +865,10 @@ namespace a
                 return _result;
             }
         }
+
+        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
+        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
 
         public ڄ.MethodSymbol ReadAccessor
         {
@@ -938,7 +946,7 @@ namespace a
     /// A property read from source. Most answers read the parse node live. The upper name and hash
     /// are fixed once in the constructor.
     /// </summary>
-    public class ParsedProperty : IOutdatable, ڄ.IProperty
+    public class ParsedProperty : IOutdatable, ڄ.IPropertyElement
     {
         private string _upperName;
         private int _nameHash;
@@ -963,6 +971,10 @@ namespace a
                 return _result;
             }
         }
+
+        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
+        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
 
         public ڄ.MethodSymbol ReadAccessor
         {
@@ -1194,7 +1206,7 @@ namespace a
 
         public override ڄ.TypeReference DeclaringType { get { return null; } }
 
-        public ڄ.MemberKind Kind { get { return ڄ.MemberKind.Method; } }
+        public override ڄ.MethodKind2 Kind { get { return ڄ.MethodKind2.Method; } }
 
         public bool IsAccessibleOutside { get { return false; } }
 

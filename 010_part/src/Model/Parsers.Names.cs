@@ -116,6 +116,9 @@ namespace ڄ
         /// <summary>The generic type instantiated (GenericType).</summary>
         public TypeReference GenericDefinition { get { return GenericType; } }
         public TypeReference TargetType { get { return GenericType; } }
+
+        /// <summary>The type arguments (TypeArguments; a nullable type's one is the wrapped type).</summary>
+        public System.Collections.Generic.List<TypeReference> GenericParameters { get { return TypeArguments; } }
     }
 
     public partial class ConditionalExpression
@@ -166,6 +169,9 @@ namespace ڄ
 
     public partial class AspectDeclaration
     {
+        /// <summary>The attribute's type (Type).</summary>
+        public TypeReference AttributeType { get { return Type; } set { Type = value; } }
+
         /// <summary>The attribute's place in the source (Position).</summary>
         public SourcePosition Location { get { return Position; } }
 
@@ -186,6 +192,9 @@ namespace ڄ
 
         /// <summary>How the argument is passed (Mode).</summary>
         public ParameterMode ᗲ { get { return Mode; } set { Mode = value; } }
+
+        /// <summary>The type the argument is bound to (Type).</summary>
+        public TypeReference ExpectedType { get { return Type; } set { Type = value; } }
     }
 
     public abstract partial class GenericParameterSymbol
@@ -301,5 +310,9 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>
         public ڄ.TypeReference OuterType { get { return Parent; } set { Parent = value; } }
         public ڄ.ResolutionContext Container { get { return Compiler; } set { Compiler = value; } }
+
+        /// <summary>The forward name's place (Position) and the scope it was named in (Compiler).</summary>
+        public ڄ.SourcePosition Location { get { return Position; } }
+        public ڄ.ResolutionContext Context { get { return Compiler; } set { Compiler = value; } }
     }
 }

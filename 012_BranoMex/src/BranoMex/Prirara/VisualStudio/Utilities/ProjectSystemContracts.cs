@@ -23,15 +23,17 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 	}
 
 	/// <summary>
-	/// A file node (SingleFileGenerator.SetNodeInterface).
+	/// A file node (SingleFileGenerator.SetNodeInterface). Refresh brings the node up to date with
+	/// the edited buffer (the code window manager calls it when the buffer has changes).
 	/// </summary>
 	[ComVisible(true)]
 	public interface IPriraraFileNode
 	{
 		IVsHierarchy FileHierarchy { get; }
-		string DesignerSubType { get; set; }
+		BranoMex.Prirara.Project.FileSubType DesignerSubType { get; set; }
 		string DesignableClassName { get; set; }
 		void RunGenerator();
+		void Refresh();
 	}
 
 	/// <summary>
