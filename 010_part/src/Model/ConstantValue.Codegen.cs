@@ -32,13 +32,13 @@ public partial class ConstantValue
 /// </summary>
 public static class ConstantValueNames
 {
-	extension(ConstantValue value)
+	extension(ConstantValue constant)
 	{
 		/// <summary>The kind code of the constant's type (the same as Kind).</summary>
-		public int TypeCode { get { return value.Kind; } }
+		public int TypeCode { get { return constant.Kind; } }
 
 		/// <summary>The constant's type (the same as DeclaredType).</summary>
-		public TypeReference Type { get { return value.DeclaredType; } }
-		public TypeReference ResolvedType { get { return value.DeclaredType; } }
+		public TypeReference Type { get { return constant.DeclaredType; } set { constant.DeclaredType = value; } }
+		public TypeReference ResolvedType { get { return constant.DeclaredType; } set { constant.DeclaredType = value; } }
 	}
 }
