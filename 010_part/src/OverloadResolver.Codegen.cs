@@ -38,15 +38,4 @@ public partial class OverloadResolver
 		return InstantiateInterface(genericType, arguments);
 	}
 
-	/// <summary>The display name of an expression's type, for a message ("void" when it has none).</summary>
-	public string GetExpressionTypeName(DisplayContext scope, ExpressionNode value)
-	{
-		TypeReference type = GetArgumentType(scope, value);
-		return type == null ? BranoMex.Prirara.Compiler.Properties.Resources.COVoid : Helpers.GetDisplayTypeName(type);
-	}
-
-	public string GetDisplayTypeName(DisplayContext scope, ExpressionNode value)
-	{
-		return GetExpressionTypeName(scope, value);
-	}
 }

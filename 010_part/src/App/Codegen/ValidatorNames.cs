@@ -17,6 +17,20 @@ internal static class ValidatorNames {
     return validator.AddDiagnostic(location, code, text);
   }
 
+  /// <summary>The display name of an expression's type (ValidatorBase.DescribeType, as GetExpressionTypeName).</summary>
+  public static string GetDisplayTypeName(this ValidatorBase validator, DisplayContext scope, ExpressionNode expression) {
+    return validator.DescribeType(scope, expression);
+  }
+
+  // MainCode's forms of IsCompatible: no widening, with or without the generic arguments.
+  public static bool IsCompatible(this ValidatorBase validator, TypeReference target, TypeReference source) {
+    return validator.IsCompatible(target, source, null, false);
+  }
+
+  public static bool IsCompatible(this ValidatorBase validator, TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags) {
+    return validator.IsCompatible(target, source, tags, false);
+  }
+
   /// <summary>ExpressionPumper: a value of source can be assigned to target (CompilerProject's two-argument س).</summary>
   public static bool س(this ValidatorBase validator, TypeReference target, TypeReference source) {
     return validator.IsAssignable(target, source, null);
