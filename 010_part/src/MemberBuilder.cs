@@ -10,6 +10,8 @@ using UnaryOperator = ڄ.OperatorKind;
 using Visibility = ڄ.AccessLevel;
 using ConstantNode = CodeModel.ConstantInitializer;
 using MetaClassBuilder = Prirara.Compiler.MetaClassBuilder;
+using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
+using ParameterExpression = Prirara.Compiler.ParameterExpression;
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 
 internal static class MemberBuilder {

@@ -180,3 +180,15 @@ namespace ڄ
         public TypeReference ResultType { get { return Type; } set { Type = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class MethodCallNode
+    {
+        /// <summary>The method's name as written (the same as MethodName).</summary>
+        public string SourceName { get { return MethodName; } }
+
+        /// <summary>The method's name upper-cased, the lookup key (Helpers.ToUpperFast of MethodName).</summary>
+        public string UpperName { get { return MethodName == null ? null : Helpers.ToUpperFast(MethodName); } }
+    }
+}
