@@ -192,3 +192,18 @@ namespace ڄ
         public string UpperName { get { return MethodName == null ? null : Helpers.ToUpperFast(MethodName); } }
     }
 }
+
+namespace Prirara.Compiler
+{
+    using ڄ;
+
+    /// <summary>MemberBuilder's names for a property's access and class (static) flag.</summary>
+    public sealed partial class PropertyDefinition
+    {
+        /// <summary>The property's access (the same as Accessibility).</summary>
+        public AccessLevel Visibility { get { return Accessibility; } set { Accessibility = value; } }
+
+        /// <summary>A class (static) property (the same as IsStatic).</summary>
+        public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
+    }
+}

@@ -24,7 +24,7 @@ namespace Prirara.Compiler
 	/// Syntax node for a property. It owns its parameter list and keeps back-links from its
 	/// ContainingType and ExplicitOwner methods to itself.
 	/// </summary>
-	public sealed class PropertyDefinition : IMemberRef, SourceLocation, ICodeNode, INamedElement, IParameterizedMember, ITypeMember, IProperty, DisplayContext
+	public sealed partial class PropertyDefinition : IMemberRef, SourceLocation, ICodeNode, INamedElement, IParameterizedMember, ITypeMember, IProperty, DisplayContext
 	{
 		internal TypeScope parentType;
 		private IMethodSignature SignatureValue;
