@@ -156,3 +156,54 @@ namespace ڄ
         public string DefaultPropertyName { get { return GetDefaultPropertyName(); } }
     }
 }
+
+namespace ڄ
+{
+    public partial class CallNode
+    {
+        /// <summary>The call's result type (the same as ResolvedType), as SetTypeEmitter sets it.</summary>
+        public TypeReference ValueType { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+
+    public partial class MethodCallNode
+    {
+        /// <summary>The type the method is taken from (the same as InstanceType), as FutureBridgeBuilder sets it.</summary>
+        public TypeReference Type { get { return InstanceType; } set { InstanceType = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ConditionalExpression
+    {
+        /// <summary>The if-expression's type (the same as Type).</summary>
+        public TypeReference ResultType { get { return Type; } set { Type = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodCallNode
+    {
+        /// <summary>The method's name as written (the same as MethodName).</summary>
+        public string SourceName { get { return MethodName; } }
+
+        /// <summary>The method's name upper-cased, the lookup key (Helpers.ToUpperFast of MethodName).</summary>
+        public string UpperName { get { return MethodName == null ? null : Helpers.ToUpperFast(MethodName); } }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    using ڄ;
+
+    /// <summary>MemberBuilder's names for a property's access and class (static) flag.</summary>
+    public sealed partial class PropertyDefinition
+    {
+        /// <summary>The property's access (the same as Accessibility).</summary>
+        public AccessLevel Visibility { get { return Accessibility; } set { Accessibility = value; } }
+
+        /// <summary>A class (static) property (the same as IsStatic).</summary>
+        public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
+    }
+}
