@@ -1,0 +1,37 @@
+// The index brackets after a name ("[i, j]") are b.ArrayBounds nodes, as the designator and
+// member-access parsers make them; the provider names them IndexerArgumentsNode.
+global using IndexerArgumentsNode = b.ArrayBounds;
+
+namespace a
+{
+  using System.Collections.Generic;
+  using b;
+  using ڄ;
+
+  public static class IndexerArgumentsNames
+  {
+    extension(ArrayBounds node)
+    {
+      /// <summary>The index expressions between the brackets, one a dimension, without the brackets and commas.</summary>
+      public IList<SyntaxNode> Items
+      {
+        get
+        {
+          List<SyntaxNode> result = new List<SyntaxNode>();
+          foreach (SyntaxNode child in node.Children)
+            if (!(child is BracketNode) && !(child is CommaNode)) result.Add(child);
+          return result;
+        }
+      }
+    }
+  }
+
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>The value of an argument's expression (ResolveExpressionType: an anonymous method typed from the expected delegate).</summary>
+    internal ExpressionNode GetValueFromNode(SymbolContext context, ParseNode node)
+    {
+      return ResolveExpressionType(context, node);
+    }
+  }
+}
