@@ -1,0 +1,64 @@
+namespace a
+{
+  using System;
+  using System.Collections.Generic;
+  using b;
+  using ڄ;
+
+  // The namespaces the project's own documents declare, beside the ones the assembly loader
+  // knows (IsKnownNamespace, AddNamespaceCompletions), and the documentation text the
+  // completion lists show for a namespace, a member or a type.
+  public partial class CodeCompletionProvider
+  {
+    // Parallel lists, one entry a namespace: its upper-case key (㿬) and its name as written (㿭).
+    private List<string> 㿬 = new List<string>();
+    private List<string> 㿭 = new List<string>();
+
+    /// <summary>
+    /// Rebuilds the source namespace lists from the documents' namespaces; "A.B.C" also enters
+    /// "A" and "A.B", so a namespace is reached one segment at a time.
+    /// </summary>
+    internal void RebuildNamespaceIndex()
+    {
+      㿬.Clear();
+      㿭.Clear();
+      foreach (CodeDocument document in childScopes.Values)
+      {
+        string name = document.Namespace;
+        if (string.IsNullOrEmpty(name))
+          continue;
+        int dot = 0;
+        while (dot >= 0)
+        {
+          dot = name.IndexOf('.', dot + 1);
+          string part = dot < 0 ? name : name.Substring(0, dot);
+          string key = part.ToUpperInvariant();
+          if (!㿬.Contains(key))
+          {
+            㿬.Add(key);
+            㿭.Add(part);
+          }
+        }
+      }
+    }
+
+    /// <summary>The documentation summary of a namespace (its "N:" entry).</summary>
+    internal string 䀒(string namespaceName)
+    {
+      BranoMex.Prirara.CodeModel.XmlMemberDoc entry = docCache["N:" + namespaceName];
+      return entry != null ? entry.Summary : "";
+    }
+
+    /// <summary>The documentation summary of a method (GetDocSummary).</summary>
+    internal string 䀒(MethodSymbol member)
+    {
+      return GetDocSummary(member);
+    }
+
+    /// <summary>The documentation summary of a type, such as a generic parameter (GetDocSummary).</summary>
+    internal string 䀒(TypeReference type)
+    {
+      return GetDocSummary(type);
+    }
+  }
+}
