@@ -58,6 +58,9 @@ namespace ڄ
   /// <summary>A constant value member (an enum value).</summary>
   public interface IConstant : IVariable
   {
+    string RawName { get; }
+    int NameHash { get; }
+    b.CodeDocument Document { get; }
   }
 
   /// <summary>
@@ -90,6 +93,7 @@ namespace ڄ
     int ParameterCount { get; }
     IParameter GetParameter(int index);
     b.SyntaxNode Node { get; }
+    b.CodeDocument Document { get; }
   }
 
   /// <summary>The names the global type and the member descriptions read on a property.</summary>
@@ -102,6 +106,12 @@ namespace ڄ
 
       /// <summary>The declared access (Accessibility).</summary>
       public AccessLevel Visibility { get { return property.Accessibility; } }
+    }
+
+    extension(IConstant constant)
+    {
+      /// <summary>The upper-case name the lookups compare (UpperName).</summary>
+      public string NormalizedName { get { return constant.UpperName; } }
     }
   }
 }

@@ -20,6 +20,12 @@ namespace a {
       }
     }
 
+    /// <summary>The hash of the upper-case name (the same as Index).</summary>
+    public int NameHash { get { return this.hash; } }
+
+    /// <summary>The document the enum is declared in.</summary>
+    public b.CodeDocument Document { get { return this.declaringType.Document; } }
+
     bool ISourceElement.IsExternal() {
       return this.declaringType.External;
     }

@@ -309,6 +309,8 @@ namespace b {
     // The keyword-only query clauses (b.ReverseClause, b.DistinctClause).
     ReverseClause = 370,
     DistinctClause = 371,
+    // "future T" after "new" (b.FutureTypeExpression).
+    FutureTypeExpression = 372,
   }
 
   /// <summary>

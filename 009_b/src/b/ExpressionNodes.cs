@@ -142,6 +142,30 @@ namespace b
         }
     }
 
+    /// <summary>"future T" after "new": the keyword and the future's value type.</summary>
+    public sealed class FutureTypeExpression : ParseNode
+    {
+        private IReturnReference fValueType;
+
+        public FutureTypeExpression(TokenList parser) : base(parser)
+        {
+        }
+
+        protected override void DoParse()
+        {
+            AddAndAdvance(new KeywordNode(Reader, Reader.Current));
+            fValueType = new IReturnReference(Reader);
+            AddChild(fValueType);
+        }
+
+        public IReturnReference ValueType { get { return fValueType; } }
+
+        public override MessageCode NodeType
+        {
+            get { return MessageCode.FutureTypeExpression; }
+        }
+    }
+
     /// <summary>"typeof(T)" and "sizeof(T)": the keyword and the type in parentheses.</summary>
     public abstract class TypeOperatorExpression : ParseNode
     {

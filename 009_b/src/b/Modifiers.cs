@@ -397,7 +397,7 @@ namespace b {
         Add(fMember);
       }
       else if (Parser.CurrentKind() == TokenType.Future) {
-        fMember = new FutureType(Parser);
+        fMember = new FutureTypeExpression(Parser);
         Add(fMember);
       }
       else {

@@ -618,6 +618,7 @@ namespace a
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
+        public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
 
         public int Order { get { return 0; } }
 
@@ -934,6 +935,7 @@ namespace a
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
+        public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
 
         public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
 
@@ -1135,6 +1137,7 @@ namespace a
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ((b.SyntaxNode)(object)_node).GetDocumentation(); } }
+        public b.CodeDocument Document { get { return _document; } }
 
         public int Order { get { return 0; } }
 
