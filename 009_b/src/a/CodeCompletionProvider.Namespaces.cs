@@ -62,3 +62,17 @@ namespace a
     }
   }
 }
+
+namespace a
+{
+  using b;
+
+  public static class DocumentNamespaceNames
+  {
+    extension(CodeDocument document)
+    {
+      /// <summary>The document's namespace in upper case, the key the namespace lists and the typed reference are compared by.</summary>
+      public string 䃣 { get { return ڄ.Helpers.ToUpperFast(document.Namespace); } }
+    }
+  }
+}

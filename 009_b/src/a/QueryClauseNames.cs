@@ -1,0 +1,20 @@
+// Compiler2's completion of a "group" query clause names it GroupClauseNode: it is the parsed
+// b.GroupByClause ("group E by K" or "group by K select E").
+global using GroupClauseNode = b.GroupByClause;
+
+namespace a
+{
+  using b;
+
+  public static class QueryClauseNames
+  {
+    extension(GroupByClause clause)
+    {
+      /// <summary>Whether the clause is the element-first form "group E by K" (IsElementFirst).</summary>
+      public bool IsGroupBy { get { return clause.IsElementFirst; } }
+
+      /// <summary>The grouped element before "by" in the element-first form (Element).</summary>
+      public ParseNode GroupExpression { get { return clause.Element; } }
+    }
+  }
+}
