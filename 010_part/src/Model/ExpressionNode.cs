@@ -228,7 +228,7 @@ namespace ڄ
     }
 
     /// <summary>A captured value read through the closure's field for it (Field: the capture entry).</summary>
-    public class AnonymousFieldValue : ExpressionNode
+    public partial class AnonymousFieldValue : ExpressionNode
     {
         public AnonymousFieldValue()
         {
@@ -475,7 +475,7 @@ namespace ڄ
     /// <summary>
     /// A use of a parameter of an anonymous method (Owner) inside its body; index -1 is its result.
     /// </summary>
-    public class ConstantNode : ExpressionNode
+    public partial class ConstantNode : ExpressionNode
     {
         public ConstantNode(CodeModel.TypeSymbol owner, int parameterIndex)
         {
