@@ -33,5 +33,11 @@ namespace a
     {
       return ResolveExpressionType(context, node);
     }
+
+    /// <summary>The type name typed at a node, which completion narrows the list by (GetQualifiedName, as GetNodeName).</summary>
+    internal string GetTypeName(SymbolContext context, SyntaxNode node)
+    {
+      return GetQualifiedName(context, node);
+    }
   }
 }
