@@ -1,3 +1,7 @@
+// The XML documentation files are read on the code model's work queue (b.Thread: pool threads
+// that run with the code model's UI culture).
+global using WorkQueue = b.Thread;
+
 namespace a
 {
   using System;
@@ -47,6 +51,24 @@ namespace a
     {
       BranoMex.Prirara.CodeModel.XmlMemberDoc entry = docCache["N:" + namespaceName];
       return entry != null ? entry.Summary : "";
+    }
+
+    /// <summary>The namespaces one segment below a prefix, as completion items (AddNamespaceCompletions).</summary>
+    internal void AddNamespaces(string prefix, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      AddNamespaceCompletions(prefix, items);
+    }
+
+    /// <summary>The text a namespace item shows (its documentation summary, 䀒).</summary>
+    internal string GetNamespaceDescription(string namespaceName)
+    {
+      return 䀒(namespaceName);
+    }
+
+    /// <summary>The text a type item shows (its documentation summary, GetDocSummary).</summary>
+    internal string GetTypeDescription(TypeReference type)
+    {
+      return GetDocSummary(type);
     }
 
     /// <summary>The documentation summary of a method (GetDocSummary).</summary>
