@@ -34,6 +34,24 @@ namespace a
       return ResolveExpressionType(context, node);
     }
 
+    /// <summary>IEnumerable`1 (FIEnumerableOfTypeDef): a for-in loop's variable takes its argument.</summary>
+    internal TypeReference GenericEnumerableType
+    {
+      get { return FIEnumerableOfTypeDef; }
+    }
+
+    /// <summary>The instance of a generic type (such as IEnumerable`1) that a type or one of its ancestors implements (FindGenericInstance).</summary>
+    internal TypeReference FindGenericImplementation(TypeReference genericType, TypeReference type)
+    {
+      return FindGenericInstance(genericType, type);
+    }
+
+    /// <summary>A query method's result type as seen from its source type and generic arguments (InstantiateGenerics).</summary>
+    internal TypeReference SubstituteGenericType(TypeReference type, IList<TypeReference> genericArguments, TypeReference resultType)
+    {
+      return InstantiateGenerics(type, genericArguments, resultType);
+    }
+
     /// <summary>The type name typed at a node, which completion narrows the list by (GetQualifiedName, as GetNodeName).</summary>
     internal string GetTypeName(SymbolContext context, SyntaxNode node)
     {
