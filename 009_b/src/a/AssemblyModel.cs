@@ -1,3 +1,7 @@
+// A referenced assembly as the provider records it (its name, null when it could not be loaded,
+// and whether only its exported types were read) is the IDE manager's AssemblyReferenceInfo.
+global using AssemblyEntry = BranoMex.Prirara.CodeModel.AssemblyReferenceInfo;
+
 namespace AssemblyModel
 {
   using System.Collections.Generic;
@@ -57,25 +61,5 @@ namespace AssemblyModel
   public class CodeTypeReference
   {
     public TypeReference RefersTo { get; set; }
-  }
-}
-
-namespace AssemblyModel
-{
-  using System.Reflection;
-
-  /// <summary>
-  /// A referenced assembly as the provider records it: its name (null when it could not be
-  /// loaded) and whether only its exported types were read (IsResolved).
-  /// </summary>
-  public class AssemblyEntry
-  {
-    public AssemblyEntry(AssemblyName assembly)
-    {
-      Assembly = assembly;
-    }
-
-    public AssemblyName Assembly { get; private set; }
-    public bool IsResolved { get; set; }
   }
 }

@@ -23,7 +23,10 @@ namespace a
     private Hashtable typeTable;
 
     // Referenced assemblies, by path.
-    private Dictionary<string, AssemblyEntry> ㇶ = new Dictionary<string, AssemblyEntry>();
+    private BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary ㇶ = new BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary();
+
+    /// <summary>The referenced assemblies (ㇶ), as AssemblyReferences hands them out.</summary>
+    private BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary assemblyReferences { get { return ㇶ; } }
 
     // Recently chosen names per scope, and when expired scopes were last dropped.
     private Dictionary<string, RecentItems> 㿩 = new Dictionary<string, RecentItems>();

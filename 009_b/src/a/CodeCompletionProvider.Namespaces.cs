@@ -98,3 +98,15 @@ namespace a
     }
   }
 }
+
+namespace a
+{
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>Sets the folder of the framework definitions (SetDefinitionFilesPath: the type table is refilled when it changes).</summary>
+    private void SetCurrentPath(string path)
+    {
+      SetDefinitionFilesPath(path);
+    }
+  }
+}
