@@ -7,6 +7,7 @@ namespace a
   using Tokens;
   using ڄ;
   using TokenType = Tokens.TokenKind;
+  using SourcePosition = b.SourcePosition;
 
   public partial class CodeCompletionProvider : OverloadResolver
   {

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using b;
 using CompilerCore;
 using XmlDocumentation;
+using LiteralNode = ڄ.LiteralNode;
 
 namespace a
 {

@@ -22,6 +22,9 @@ namespace a
     private TypeReference 㿳;                              // the CALLINGCONVENTION enum symbol
     private Hashtable typeTable;
 
+    // The project's extension methods, which every document sees (GlobalScope).
+    private SymbolTable globalScope = new SymbolTable();
+
     // Referenced assemblies, by path.
     private BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary ㇶ = new BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary();
 
