@@ -1,3 +1,7 @@
+// The XML documentation files are read on the code model's work queue (b.Thread: pool threads
+// that run with the code model's UI culture).
+global using WorkQueue = b.Thread;
+
 namespace a
 {
   using System;
@@ -49,6 +53,24 @@ namespace a
       return entry != null ? entry.Summary : "";
     }
 
+    /// <summary>The namespaces one segment below a prefix, as completion items (AddNamespaceCompletions).</summary>
+    internal void AddNamespaces(string prefix, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      AddNamespaceCompletions(prefix, items);
+    }
+
+    /// <summary>The text a namespace item shows (its documentation summary, 䀒).</summary>
+    internal string GetNamespaceDescription(string namespaceName)
+    {
+      return 䀒(namespaceName);
+    }
+
+    /// <summary>The text a type item shows (its documentation summary, GetDocSummary).</summary>
+    internal string GetTypeDescription(TypeReference type)
+    {
+      return GetDocSummary(type);
+    }
+
     /// <summary>The documentation summary of a method (GetDocSummary).</summary>
     internal string 䀒(MethodSymbol member)
     {
@@ -59,6 +81,32 @@ namespace a
     internal string 䀒(TypeReference type)
     {
       return GetDocSummary(type);
+    }
+  }
+}
+
+namespace a
+{
+  using b;
+
+  public static class DocumentNamespaceNames
+  {
+    extension(CodeDocument document)
+    {
+      /// <summary>The document's namespace in upper case, the key the namespace lists and the typed reference are compared by.</summary>
+      public string 䃣 { get { return ڄ.Helpers.ToUpperFast(document.Namespace); } }
+    }
+  }
+}
+
+namespace a
+{
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>Sets the folder of the framework definitions (SetDefinitionFilesPath: the type table is refilled when it changes).</summary>
+    private void SetCurrentPath(string path)
+    {
+      SetDefinitionFilesPath(path);
     }
   }
 }

@@ -1,0 +1,44 @@
+namespace a
+{
+  using b;
+  using ڄ;
+
+  public partial class SymbolContext
+  {
+    /// <summary>The cursor's position as the caller gave it (Position).</summary>
+    public b.SourcePosition CursorPosition
+    {
+      get { return Position; }
+    }
+  }
+
+  public static class ProviderJoinNames
+  {
+    extension(BranoMex.Prirara.CodeModel.XmlDocCache cache)
+    {
+      /// <summary>Loads the XML documentation file beside an assembly (PreloadDocs: read once, again when it changed).</summary>
+      public void LoadFile(string path)
+      {
+        cache.PreloadDocs(path);
+      }
+    }
+
+    extension(TypeResolver loader)
+    {
+      /// <summary>Inserts the known namespaces at or below a name into the list (Ր): a uses clause's "name.*".</summary>
+      public bool AddNamespaces(string name, int index, System.Collections.Generic.List<string> list)
+      {
+        return loader.Ր(name, index, list);
+      }
+    }
+
+    extension(TypeReference type)
+    {
+      /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>
+      public GenericParameterSymbol GetTypeParameter(int index)
+      {
+        return type.GetGenericParameter(index);
+      }
+    }
+  }
+}
