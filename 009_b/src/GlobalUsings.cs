@@ -25,3 +25,6 @@ global using SymbolMember = ڄ.MemberEntry;
 global using Visibility = ڄ.AccessLevel;
 // What a class reference (ڄ.ClassReference) was made in: a type or method that owns symbols.
 global using TypeOwner = ڄ.SymbolOwner;
+// A found event or field as a member description reads it (its Type; Visibility in b/MemberInfo.Symbols.cs).
+global using CodeEvent = ڄ.TypedSymbol;
+global using CodeProperty = ڄ.TypedSymbol;

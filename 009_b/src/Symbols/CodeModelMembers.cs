@@ -99,6 +99,12 @@ namespace ڄ
   /// <summary>The names the global type and the member descriptions read on a property.</summary>
   public static class PropertyNames
   {
+    extension(MethodList list)
+    {
+      /// <summary>Adds a code model method (every a.IMethod is a MethodSymbol), as GlobalType's lookups fill a list.</summary>
+      public void Add(a.IMethod method) { list.Add((MethodSymbol)method); }
+    }
+
     extension(IPropertyElement property)
     {
       /// <summary>The upper-case name the lookups compare (UpperName).</summary>
