@@ -182,7 +182,8 @@ namespace b {
     Expression = 252,
     FromClause = 253,
     GenericName = 254,
-    GenericParameters = 255,
+    // A type name's generic parameter list (b.TypeParameterList, Compiler2's GenericParametersNode).
+    GenericParameters = TypeParameterList,
     GenericTypeName = 256,
     Group = 257,
     GroupByClause = 258,

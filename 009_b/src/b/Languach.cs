@@ -1,3 +1,5 @@
+// Compiler2 names a type name's generic parameter list (the TypeParameterList child of a TypeNameNode) GenericParametersNode.
+global using GenericParametersNode = b.TypeParameterList;
 namespace b
 {
 	using System;
@@ -80,6 +82,11 @@ namespace b
 
 		public TypeParameterNodeList Units {
 			get { return units; }
+		}
+
+		/// <summary>The parameter nodes (Units), as Compiler2 counts a type name's generic parameters.</summary>
+		public TypeParameterNodeList Parameters {
+			get { return Units; }
 		}
 
 		/// <summary>The parameters' names (Items), as the completion of a method's type parameters reads them.</summary>
