@@ -1,6 +1,9 @@
 // The XML documentation files are read on the code model's work queue (b.Thread: pool threads
 // that run with the code model's UI culture).
 global using WorkQueue = b.Thread;
+// The culture the code model's work runs under (b.Thread.UICulture), which the provider sets
+// from the thread that makes it.
+global using Localization = b.Thread;
 
 namespace a
 {
@@ -107,6 +110,22 @@ namespace a
     private void SetCurrentPath(string path)
     {
       SetDefinitionFilesPath(path);
+    }
+  }
+}
+
+namespace a
+{
+  public static class LocalizationNames
+  {
+    extension(b.Thread)
+    {
+      /// <summary>The UI culture the queued work runs under (UICulture).</summary>
+      public static System.Globalization.CultureInfo Culture
+      {
+        get { return b.Thread.UICulture; }
+        set { b.Thread.UICulture = value; }
+      }
     }
   }
 }
