@@ -12,6 +12,21 @@ namespace a
     }
   }
 
+  public partial class ChainLink
+  {
+    /// <summary>The node's kind (NodeType), as the walk out of an expression reads it.</summary>
+    public MessageCode Code
+    {
+      get { return NodeType; }
+    }
+
+    /// <summary>The outer node's kind (ParentNodeType).</summary>
+    public MessageCode OuterCode
+    {
+      get { return ParentNodeType; }
+    }
+  }
+
   public static class ProviderJoinNames
   {
     extension(BranoMex.Prirara.CodeModel.XmlDocCache cache)
@@ -21,6 +36,15 @@ namespace a
       {
         cache.PreloadDocs(path);
       }
+    }
+
+    extension(ResolutionContext context)
+    {
+      /// <summary>The resolver the scope resolves with (Resolver: the completion provider).</summary>
+      public OverloadResolver Provider { get { return context.Resolver; } }
+
+      /// <summary>The display context an argument's type is taken in (ContextReference).</summary>
+      public DisplayContext TypeContext { get { return context.ContextReference; } }
     }
 
     extension(TypeResolver loader)
