@@ -118,3 +118,21 @@ namespace a
     }
   }
 }
+
+namespace a
+{
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>The context at a position of a document (GetSymbolContext: the node there, then GetContext).</summary>
+    public SymbolContext GetContext(b.CodeDocument document, b.SourcePosition position, bool ignoreInvalid, bool skipToParent)
+    {
+      return GetSymbolContext(document, position, ignoreInvalid, skipToParent);
+    }
+
+    /// <summary>The context at a node of a document (GetContext), as GetSymbolContext finds it for a position.</summary>
+    public SymbolContext GetSymbolContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, bool skipToParent)
+    {
+      return GetContext(document, node, ignoreInvalid, skipToParent);
+    }
+  }
+}

@@ -47,6 +47,15 @@ namespace a
       public DisplayContext TypeContext { get { return context.ContextReference; } }
     }
 
+    extension(CustomAttributeCollection hints)
+    {
+      /// <summary>The node the parameter hints are for (Node).</summary>
+      public SyntaxNode TargetNode { get { return hints.Node; } set { hints.Node = value; } }
+
+      /// <summary>Where the hinted call starts (Position).</summary>
+      public b.SourcePosition StartPoint { get { return hints.Position; } set { hints.Position = value; } }
+    }
+
     extension(TypeResolver loader)
     {
       /// <summary>Inserts the known namespaces at or below a name into the list (Ր): a uses clause's "name.*".</summary>
