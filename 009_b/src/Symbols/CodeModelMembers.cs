@@ -58,6 +58,12 @@ namespace ڄ
   /// <summary>A constant value member (an enum value).</summary>
   public interface IConstant : IVariable
   {
+    /// <summary>The name as written.</summary>
+    string RawName { get; }
+    /// <summary>The hash of the upper-case name, which the global constants are searched by first.</summary>
+    int NameHash { get; }
+    /// <summary>The document the constant is declared in.</summary>
+    b.CodeDocument Document { get; }
   }
 
   /// <summary>

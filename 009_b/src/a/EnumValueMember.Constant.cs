@@ -1,0 +1,30 @@
+namespace a
+{
+  // What an enum value answers as a constant of its document (ڄ.IConstant).
+  public partial class EnumValueMember
+  {
+    /// <summary>The hash of the upper-case name (the one Index gives).</summary>
+    public int NameHash
+    {
+      get { return hash; }
+    }
+
+    /// <summary>The document of the enum the value belongs to.</summary>
+    public b.CodeDocument Document
+    {
+      get { return declaringType.Document; }
+    }
+  }
+}
+
+namespace ڄ
+{
+  public static class ConstantNames
+  {
+    extension(IConstant constant)
+    {
+      /// <summary>The upper-case name (UpperName), as the global constants are compared.</summary>
+      public string NormalizedName { get { return constant.UpperName; } }
+    }
+  }
+}
