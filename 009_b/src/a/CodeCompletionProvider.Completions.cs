@@ -136,3 +136,27 @@ namespace a
     }
   }
 }
+
+namespace a
+{
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>Collects the locals, parameters and constants declared before the limit (CollectLocalItems).</summary>
+    internal void CollectLocalSymbols(SymbolContext context, ChainLink limit)
+    {
+      CollectLocalItems(context, limit);
+    }
+
+    /// <summary>Whether the node lies inside a loop statement, where break and continue are offered (IsInsideSpecialStatement).</summary>
+    internal bool IsInLoop(b.SyntaxNode node)
+    {
+      return IsInsideSpecialStatement(node);
+    }
+
+    /// <summary>The link of the whole expression around the start link, which the hinted call is read from (FindExpressionRoot).</summary>
+    private void FindCallLink(SymbolContext context, out ChainLink callLink)
+    {
+      FindExpressionRoot(context, out callLink);
+    }
+  }
+}
