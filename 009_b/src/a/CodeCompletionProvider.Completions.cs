@@ -147,6 +147,18 @@ namespace a
       CollectLocalItems(context, limit);
     }
 
+    /// <summary>Inside a constructor call's or attribute's argument list: the "Name := " items for the type's visible properties (AddPropertyAssignments).</summary>
+    internal void AddConstructorCompletions(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      AddPropertyAssignments(context, type, visibility, items);
+    }
+
+    /// <summary>A member's signature as source text, with its name when includeName is set (FormatMemberSignature).</summary>
+    internal string MemberSignatureText(SymbolContext context, ڄ.TypeReference type, ڄ.MethodSymbol member, bool includeName)
+    {
+      return FormatMemberSignature(context, type, member, includeName);
+    }
+
     /// <summary>Whether the node lies inside a loop statement, where break and continue are offered (IsInsideSpecialStatement).</summary>
     internal bool IsInLoop(b.SyntaxNode node)
     {
