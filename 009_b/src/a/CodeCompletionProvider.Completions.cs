@@ -159,6 +159,12 @@ namespace a
       return FormatMemberSignature(context, type, member, includeName);
     }
 
+    /// <summary>Completes at the link a handler moved to (CompleteAt, as FinishExpr): the parent's items join the same list.</summary>
+    internal bool CompleteInContext(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      return CompleteAt(context, items);
+    }
+
     /// <summary>Whether the node lies inside a loop statement, where break and continue are offered (IsInsideSpecialStatement).</summary>
     internal bool IsInLoop(b.SyntaxNode node)
     {
