@@ -74,6 +74,12 @@ namespace a
       return GetDocSummary(type);
     }
 
+    /// <summary>The text a type parameter's item shows (its documentation summary, as 䀒 gives it in hints).</summary>
+    internal string Describe(TypeReference type)
+    {
+      return 䀒(type);
+    }
+
     /// <summary>The documentation summary of a method (GetDocSummary).</summary>
     internal string 䀒(MethodSymbol member)
     {
