@@ -15,7 +15,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// and testing that body's type against the delegate's Invoke return type. Every path that
     /// declares locals also removes them, so the context keeps its locals after the call.
     /// </summary>
-    internal bool IsLambdaCompatible(SymbolContext context, TypeReference delegateType, TypeReference contextType, b.LambdaExpression lambda, IList<TypeReference> typeArguments)
+    internal bool IsLambdaCompatible(SymbolContext context, TypeReference delegateType, TypeReference contextType, LambdaNode lambda, IList<TypeReference> typeArguments)
     {
         // When a target type is set and fits the delegate type, a generic delegate type is
         // replaced by its first type argument before the delegate check.
@@ -238,7 +238,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// after one entry per local. On error or an unknown type, it stores the failure in
     /// parameters.Value and returns null.
     /// </summary>
-    internal ExpressionNode CreateLambdaResult(SymbolContext context, System.Collections.Generic.List<b.QualifiedName> parameters, LocalVariable[] locals, string typeName, ExpressionNode bodyResult)
+    internal ExpressionNode CreateLambdaResult(SymbolContext context, LambdaParameterList parameters, LocalVariable[] locals, string typeName, ExpressionNode bodyResult)
     {
         ExpressionNode result = null;
         if (bodyResult == null || bodyResult.ValueKind == ValueKind.Error)

@@ -1,3 +1,9 @@
+// A query clause's lambda as the provider checks it against a delegate (IsLambdaCompatible):
+// its parameters are the range (LambdaParameterList), a join's result selector takes two.
+global using LambdaNode = BranoMex.Prirara.CodeModel.Queries.LambdaValue;
+global using LambdaParameterList = BranoMex.Prirara.CodeModel.Queries.QueryRange;
+global using LambdaKind = BranoMex.Prirara.CodeModel.Queries.LambdaMode;
+
 namespace BranoMex.Prirara.CodeModel.Queries
 {
   using ڄ;
@@ -23,6 +29,8 @@ namespace BranoMex.Prirara.CodeModel.Queries
   {
     Selector,
     ResultSelector,
+    /// <summary>A lambda of two parameters (a join's result selector: the range and the joined one).</summary>
+    TwoParameters = ResultSelector,
   }
 
   /// <summary>
@@ -32,9 +40,9 @@ namespace BranoMex.Prirara.CodeModel.Queries
   public class LambdaValue : ExpressionNode
   {
     private readonly QueryRange range;
-    private readonly b.SyntaxNode body;
+    private readonly b.ParseNode body;
 
-    public LambdaValue(QueryRange range, b.SyntaxNode body)
+    public LambdaValue(QueryRange range, b.ParseNode body)
     {
       this.range = range;
       this.body = body;
@@ -42,9 +50,18 @@ namespace BranoMex.Prirara.CodeModel.Queries
 
     public override ValueKind ValueKind { get { return ValueKind.Lambda; } }
     public QueryRange Range { get { return range; } }
-    public b.SyntaxNode Body { get { return body; } }
+    public b.ParseNode Body { get { return body; } }
     public LambdaMode Mode { get; set; }
     public string ResultName { get; set; }
     public string TypeName { get; set; }
+
+    /// <summary>The lambda's (first) parameter: the range (Range).</summary>
+    public QueryRange Parameters { get { return range; } }
+
+    /// <summary>Which lambda it is (Mode).</summary>
+    public LambdaMode Kind { get { return Mode; } }
+
+    /// <summary>A result selector's second parameter: the range it joins (ResultName).</summary>
+    public string SecondParameterName { get { return ResultName; } }
   }
 }
