@@ -56,6 +56,18 @@ namespace a
       public b.SourcePosition StartPoint { get { return hints.Position; } set { hints.Position = value; } }
     }
 
+    extension(BranoMex.Prirara.TokenWrapper.TokenItem token)
+    {
+      /// <summary>Where the token starts, as a leaf node gives its start point (StartLine, StartColumn).</summary>
+      public b.SourcePosition GetStartPoint()
+      {
+        b.SourcePosition result = new b.SourcePosition();
+        result.Line = token.StartLine;
+        result.Column = token.StartColumn;
+        return result;
+      }
+    }
+
     extension(TypeResolver loader)
     {
       /// <summary>Inserts the known namespaces at or below a name into the list (Ր): a uses clause's "name.*".</summary>
