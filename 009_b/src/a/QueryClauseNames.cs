@@ -10,6 +10,12 @@ namespace a
 
   public static class QueryClauseNames
   {
+    extension(MethodDeclaration method)
+    {
+      /// <summary>The method's body (Body: the declaration list its begin block is parsed into).</summary>
+      public DeclarationList Declarations { get { return method.Body; } }
+    }
+
     extension(GroupByClause clause)
     {
       /// <summary>Whether the clause is the element-first form "group E by K" (IsElementFirst).</summary>
