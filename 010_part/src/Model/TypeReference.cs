@@ -37,6 +37,8 @@ namespace ڄ
         // ExpressionPumper's: an array with bounds (its nested get/set/address methods), a generic
         // parameter (a receiver of that type is boxed)
         ᓵ = MultiDimArray, ᓶ = GenericParameter,
+        // CompilerProject's: a plain declared type (its lookups then see the assembly's own members)
+        ᓰ = Regular,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>

@@ -2,6 +2,8 @@
 using Compiler;
 using Core;
 using Metadata;
+using BranoMex.Prirara.Compiler;
+using Prirara.Compiler;
 
 namespace ᅂ {
     public partial class CompilerProject : ڄ.ValidatorBase {
