@@ -479,7 +479,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                     var initial = node.Declarations[i].Reference.Value.Value;
                     var original = this.ResolveValue(node.Declarations[i].Reference.Value.Value);
                     for (int j = 0; j < node.Count; j++)
-                        if (node[j].Kind == ElementType.TAssignment && ((AssignNode)node[j]).Target == node.Declarations[i].Reference && ReferenceEquals(((AssignNode)node[j]).Source, initial))
+                        if (node[j].Kind == NodeKind2.Assignment && ((AssignNode)node[j]).Target == node.Declarations[i].Reference && ReferenceEquals(((AssignNode)node[j]).Source, initial))
                         {
                             ((AssignNode)node[j]).Source = original;
                             break;
@@ -496,7 +496,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                 }
                 // Every declaration is added to the derived scope, typed or not, before the
                 // statements are visited, so they can see it.
-                this.scope.Children.Add(new NamedValue(Helpers.ToName(node.Declarations[i].NameToken), node.Declarations[i].Reference));
+                this.scope.Children.Add(new NamedValue(node.Declarations[i].Name, node.Declarations[i].Reference));
             }
         }
         node = (BlockNode2)base.VisitBegin(node);
