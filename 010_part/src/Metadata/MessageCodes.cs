@@ -514,6 +514,12 @@ public enum OpCode : int {
   Value85 = IsObsolete,
   // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
   ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
+  // MemberResolver's and ExpressionVerifier's names (their message keys: ecCannotResolveImplements,
+  // ecPropertyGetter/SetterNotImplemented, ecUnknownType, ecNoInheritedDefaultConstructor,
+  // ecAccessModifierForImplementsNotAllowedHere).
+  ImplementedMemberNotFound = Error61, PropertyReadNotImplemented = Error66, PropertyWriteNotImplemented = Error65,
+  UnknownType = Error175, EcNoInheritedDefaultConstructor = NoInheritedDefaultConstructor,
+  VisibilityNotAllowedOnImplements = AccessModifierForImplementsNotAllowedHere,
 }
 
 /// <summary>
