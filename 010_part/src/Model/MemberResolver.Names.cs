@@ -1,0 +1,31 @@
+namespace ڄ
+{
+    /// <summary>
+    /// The names the member resolvers (BranoMex/Prirara/Compiler/MemberResolver.cs, MemberResolver2)
+    /// read on a class and a method.
+    /// </summary>
+    public partial class ClassSymbol
+    {
+        /// <summary>The interfaces the class itself lists.</summary>
+        public int InterfaceCount { get { return DeclaredInterfaces.Count; } }
+        public TypeReference GetInterface(int index) { return DeclaredInterfaces[index]; }
+
+        /// <summary>The event the class itself declares under that name, static or instance; null when there is none.</summary>
+        public Prirara.Compiler.EventDefinition FindEvent(bool isStatic, string upperName)
+        {
+            for (int i = 0; i < EventCount; i++)
+            {
+                Prirara.Compiler.EventDefinition @event = GetEvent(i);
+                if (@event.IsStatic == isStatic && string.Equals(@event.Name, upperName, System.StringComparison.OrdinalIgnoreCase))
+                    return @event;
+            }
+            return null;
+        }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The same as IsSynthetic: a method the compiler made (an interface-mapping stub).</summary>
+        public bool IsCompilerGenerated { get { return IsSynthetic; } set { IsSynthetic = value; } }
+    }
+}
