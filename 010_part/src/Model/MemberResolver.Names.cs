@@ -28,4 +28,25 @@ namespace ڄ
         /// <summary>The same as IsSynthetic: a method the compiler made (an interface-mapping stub).</summary>
         public bool IsCompilerGenerated { get { return IsSynthetic; } set { IsSynthetic = value; } }
     }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>A property's or event's accessor (a special name with the get_/set_/add_/remove_ prefix), as MemberResolver tests it.</summary>
+        public bool IsAccessor
+        {
+            get
+            {
+                if (!IsSpecialName || Name == null)
+                    return false;
+                string name = Name.ToUpperInvariant();
+                return name.StartsWith("GET_") || name.StartsWith("SET_") || name.StartsWith("ADD_") || name.StartsWith("REMOVE_");
+            }
+        }
+    }
+
+    public partial class ArrayAccessNode
+    {
+        /// <summary>The indices (Dimensions), as ExpressionVerifier names them.</summary>
+        public ArgumentList Indexes { get { return Dimensions; } }
+    }
 }
