@@ -514,12 +514,16 @@ public enum OpCode : int {
   Value85 = IsObsolete,
   // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
   ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
-  // MemberResolver's and ExpressionVerifier's names (their message keys: ecCannotResolveImplements,
-  // ecPropertyGetter/SetterNotImplemented, ecUnknownType, ecNoInheritedDefaultConstructor,
-  // ecAccessModifierForImplementsNotAllowedHere).
+  // MemberResolver's and ExpressionVerifier's names, joined by the message each reports (the key
+  // ErrorMessage formats for the code and the arguments the caller passes).
   ImplementedMemberNotFound = Error61, PropertyReadNotImplemented = Error66, PropertyWriteNotImplemented = Error65,
   UnknownType = Error175, EcNoInheritedDefaultConstructor = NoInheritedDefaultConstructor,
   VisibilityNotAllowedOnImplements = AccessModifierForImplementsNotAllowedHere,
+  EventAddNotImplemented = EventAddMethodNotImplemented, EventRemoveNotImplemented = EventRemoveMethodNotImplemented,
+  CannotOverrideNonVirtual = Error42, CannotOverrideSealed = Error43, ImplementationNotVirtual = Error150,
+  CannotReduceVisibility = CannotOverrideWithLowerVisibility, DuplicateImplementation = DuplicateImplements,
+  StaticMemberCannotImplement = ImplementsPropertyCannotBeStatic, IndexedPropertyCannotImplement = ImplementsPropertyCannotBeIndexer,
+  GenericConstraintMismatch = MethodConstraintMustMatchAncester, GenericConstraintMismatchIn = MethodConstraintMustMatchInterface,
 }
 
 /// <summary>
