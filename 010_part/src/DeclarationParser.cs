@@ -1455,7 +1455,7 @@ internal static class DeclarationParser
             names = names.Substring(names.IndexOf('|') + 1);
             upperNames = upperNames.Substring(upperNames.IndexOf('|') + 1);
             ParseHelpers.CheckDuplicateMember(name, upperName, context, locations[index], false);
-            Symbol symbol = block.Symbols.Add();
+            LocalDeclaration symbol = block.Symbols.Add();
             symbol.Name = name;
             symbol.DeclaredType = type;
             symbol.Span.CopyFrom(locations[index]);

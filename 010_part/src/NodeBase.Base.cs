@@ -129,7 +129,7 @@ public class ExprNodeC : ElementBase2
 /// A begin..end block: its statements in order under a parent element. Info is the span of the
 /// block's closing part, which the parser sets and the checks copy into inserted statements.
 /// </summary>
-public class BlockNode2 : ElementBase2
+public partial class BlockNode2 : ElementBase2
 {
   private readonly List<ElementBase2> items = new List<ElementBase2>();
   private readonly SourcePosition info = new SourcePosition();
@@ -262,7 +262,7 @@ public class ExprNodeD : ElementBase2
 /// <summary>
 /// case Selector of branches else ElseStatement end.
 /// </summary>
-public class ExprNodeF : ElementBase2
+public partial class ExprNodeF : ElementBase2
 {
   private readonly List<CaseBranch> branches = new List<CaseBranch>();
 
@@ -375,7 +375,7 @@ public class ContinueStatement : ElementBase2
 }
 
 /// <summary>yield Value: an iterator's next item.</summary>
-public class YieldStatement : ElementBase2
+public partial class YieldStatement : ElementBase2
 {
   public YieldStatement(ElementBase2 parent) : base(parent)
   {
@@ -393,7 +393,7 @@ public class YieldStatement : ElementBase2
 /// A local a block declares: its name, its declared type and the wrapper expression that reads it
 /// (Declaration, whose Variable is the local itself).
 /// </summary>
-public class LocalDeclaration
+public partial class LocalDeclaration
 {
   public string Name { get; set; }
   public TypeReference DeclaredType { get; set; }

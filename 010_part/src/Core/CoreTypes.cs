@@ -24,6 +24,8 @@ public interface IBuildInfo {
 public enum Visibility2 : int {
   Private = 0,
   Public = 1,
+  // a case statement's mode (ExprNodeF.CaseMode): labels are values (with ranges) or types
+  ByValue = Private, ByType = Public,
 }
 
 internal enum BuildState : int {

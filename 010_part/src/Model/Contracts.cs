@@ -38,11 +38,11 @@ namespace ڄ
     /// A method's contract: its require and ensure clauses (null when it has none) and the old
     /// values its ensure clauses read (each a local assigned on entry: Target := Value).
     /// </summary>
-    public class MethodContracts
+    public partial class MethodContracts
     {
         public ContractList Requires { get; set; }
         public ContractList Ensures { get; set; }
-        public List<AssignNode> OldValues { get; set; }
+        public List<ConstantCacheEntry> OldValues { get; set; }
 
         /// <summary>The same as Requires, as the parser names it.</summary>
         public ContractList Preconditions { get { return Requires; } set { Requires = value; } }

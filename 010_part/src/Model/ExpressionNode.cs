@@ -47,6 +47,8 @@ namespace ڄ
         AssignmentTarget = Assignment, MethodReference = MethodAddress, Name = String,
         // (an alias stands after the plain members: a member written after it would take its value + 1)
         Between = ChainedComparison,
+        // the parsers' names: a block-valued expression (BlockNode), an anonymous method (TypeSymbol)
+        Block = Statement, Closure = AnonymousMethod, AnonymousType = AnonymousMethod,
     }
 
     public enum CallKind

@@ -3,6 +3,10 @@ namespace ᅂ
     using ڄ;
     using ConstantNode = CodeModel.ConstantInitializer;
     using UnaryOperator = ڄ.OperatorKind;
+    // The statement nodes under the names this file gives them (NodeBase.Base.cs).
+    using ArrayCreationNode = global::BreakStatement;
+    using YieldNode = global::YieldStatement;
+    using CatchClauseNode = global::ExceptItem;
     using System.Collections.Generic;
     using Tokens;
     using CodeModel;
@@ -1008,8 +1012,8 @@ namespace ᅂ
                         }
                         break;
                     case TokenKind.Break:
-                        // break is represented by an ArrayCreationNode and continue by a
-                        // ParenthesizedNode. Neither takes an operand.
+                        // break is a BreakStatement (ArrayCreationNode here) and continue a
+                        // ContinueStatement. Neither takes an operand.
                         statement = new ArrayCreationNode(block);
                         context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
@@ -1020,7 +1024,7 @@ namespace ᅂ
                         }
                         break;
                     case TokenKind.Continue:
-                        statement = new ParenthesizedNode(block);
+                        statement = new ContinueStatement(block);
                         context.Source.Tokenizer.SetStart(statement.Position);
                         block.Add(statement);
                         context.Source.Tokenizer.Next();

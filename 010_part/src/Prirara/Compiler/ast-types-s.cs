@@ -101,7 +101,7 @@ namespace Prirara.Compiler
 	/// <summary>
 	/// A label, qualified name and generic variance triple, printed by StatementList.ToString.
 	/// </summary>
-	public class StatementItem
+	public partial class StatementItem
 	{
 		private string LabelValue;
 		private string QualifiedNameValue;

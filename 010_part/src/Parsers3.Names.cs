@@ -1,0 +1,186 @@
+// The names the parsers (DeclarationParser, ExpressionParser2, ParserType) read the statement
+// model under (global namespace); each forwards to the member the other files name.
+
+/// <summary>A block's locals, as DeclarationParser's inline var declarations name them (Locals).</summary>
+public partial class BlockNode2
+{
+  public LocalDeclarationList Symbols
+  {
+    get { return Locals; }
+  }
+}
+
+/// <summary>yield Value, as ExpressionParser2's yield statement names it (Yielded).</summary>
+public partial class YieldStatement
+{
+  public ڄ.ExpressionNode Yielded
+  {
+    get { return Value; }
+    set { Value = value; }
+  }
+}
+
+public partial class ExprNodeF
+{
+  private readonly ڄ.SourcePosition endLocation = new ڄ.SourcePosition();
+
+  /// <summary>Whether the labels are values or types (case x type of ...).</summary>
+  public Core.Visibility2 CaseMode { get; set; }
+
+  /// <summary>Where the case statement's closing end stands.</summary>
+  public ڄ.SourcePosition EndLocation
+  {
+    get { return endLocation; }
+  }
+}
+
+public partial class LocalDeclaration
+{
+  private readonly ڄ.SourcePosition span = new ڄ.SourcePosition();
+
+  /// <summary>Where the local is declared (the parser copies the name's location in).</summary>
+  public ڄ.SourcePosition Span
+  {
+    get { return span; }
+  }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>The local's declared type, as DeclarationParser's var statements name it (Type).</summary>
+        public ڄ.TypeReference DeclaredType { get { return Type; } set { Type = value; } }
+
+        /// <summary>The upper-cased name lookups compare (NormalizedName).</summary>
+        public string UpperName { get { return NormalizedName; } set { NormalizedName = value; } }
+
+        /// <summary>A var ... pinned local, or a with item declared pinned.</summary>
+        public bool IsPinned { get; set; }
+
+        /// <summary>A var local's initial value (Value, as a with item's value).</summary>
+        public ڄ.ExpressionNode Initializer { get { return Value; } set { Value = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class BlockNode
+    {
+        /// <summary>The block expression's value (ResultExpression) and statements (Prelude), as ExpressionParser2 names them.</summary>
+        public ExpressionNode Result { get { return ResultExpression; } set { ResultExpression = value; } }
+        public CodeModel.ElementBase2 Body { get { return Prelude; } set { Prelude = value; } }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    public partial class StatementItem
+    {
+        /// <summary>A generic parameter's upper-cased name, as ParserType compares it (QualifiedName).</summary>
+        public string UpperName { get { return QualifiedName; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class AttributeList
+    {
+        /// <summary>The number of attributes (Count).</summary>
+        public int ItemCount { get { return Count; } }
+
+        /// <summary>Appends other's attributes (a partial class's later declaration adds its own).</summary>
+        public void Merge(AttributeList other)
+        {
+            for (int i = 0; i < other.Count; i++)
+            {
+                Add(other[i]);
+            }
+        }
+    }
+}
+
+public sealed partial class ItemList
+{
+    /// <summary>Appends other's items (DeclarationParser shares a method's locals with its declaration).</summary>
+    public void AddRange(ItemList other)
+    {
+        for (int i = 0; i < other.Count; i++)
+        {
+            items.Add(other[i]);
+        }
+    }
+
+    public void Clear()
+    {
+        items.Clear();
+    }
+}
+
+namespace ڄ
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// An old(x) value of a postcondition: the expression (Value, the parser's jtm) saved at the
+    /// method's entry into a local (Target, ᜥ). The rewriter assigns each one first in the body
+    /// (MethodContracts.OldValues).
+    /// </summary>
+    public class ConstantCacheEntry : AssignNode
+    {
+        public ConstantCacheEntry() : base(null)
+        {
+        }
+
+        public ExpressionNode jtm { get { return Value; } set { Value = value; } }
+        public ExpressionNode ᜥ { get { return Target; } set { Target = value; } }
+    }
+
+    public partial class MethodContracts
+    {
+        /// <summary>The old values (OldValues), as _/ExpressionParser.cs names them.</summary>
+        public List<ConstantCacheEntry> jtj { get { return OldValues; } set { OldValues = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's contract (Contract), its locals (Locals) and place (Position), as _/ExpressionParser.cs names them.</summary>
+        public MethodContracts ᛆ { get { return Contract; } set { Contract = value; } }
+        public ItemList ᛐ { get { return Locals; } }
+        public SourcePosition ด { get { return Position; } }
+    }
+
+    public partial class ExpressionNode
+    {
+        /// <summary>Both nodes name the same variable (AreEqual).</summary>
+        public static bool ᗶ(ExpressionNode left, ExpressionNode right) { return AreEqual(left, right); }
+    }
+}
+
+namespace CodeModel
+{
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>Names the symbol (SetName), as _/ExpressionParser.cs's old-value locals do.</summary>
+        public void gcc(string name, string upperName) { SetName(name, upperName); }
+    }
+}
+
+namespace ڄ
+{
+    /// <summary>
+    /// inherited X: the head of a member chain whose lookup starts at the current type's parent
+    /// (Next is the rest of the chain; the printer shows it as "inherited ").
+    /// </summary>
+    public sealed class ThisReference : Prirara.Compiler.TypedExpression
+    {
+        public override ValueKind ValueKind { get { return ValueKind.Inherited; } }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>An inherited call (IsInherited) written out (IsExplicitCall), as _/ExpressionParser.cs names them.</summary>
+        public bool jjk { get { return IsInherited; } set { IsInherited = value; } }
+        public bool jjj { get { return IsExplicitCall; } set { IsExplicitCall = value; } }
+    }
+}
