@@ -8,6 +8,8 @@ using BranoMex.Prirara.Compiler.Properties;
 using System;
 using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
+using ParameterModifier = ڄ.ParameterMode;
+using Formatter = ڄ.Helpers;
 using Metadata;
 using CodeModel;
 using Core;

@@ -90,7 +90,10 @@ public class StatementBlock : NodeBase
   {
     Empty,
     Fixed,
-    Variable
+    Variable,
+    // the statements the parser builds: with (Empty), using and locking (one resource variable)
+    Using = Fixed,
+    Locking = Variable
   }
 
   public StatementBlock(ElementBase2 parent) : base(parent)

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
+using ParameterKind = ڄ.ParameterMode;
 using Core;
 using Prirara.Compiler;
 using ڄ;

@@ -7,6 +7,7 @@ namespace ᅂ
     using ArrayCreationNode = global::BreakStatement;
     using YieldNode = global::YieldStatement;
     using CatchClauseNode = global::ExceptItem;
+    using AccessMode = global::StatementBlock.AccessMode;
     using System.Collections.Generic;
     using Tokens;
     using CodeModel;
