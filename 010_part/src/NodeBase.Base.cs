@@ -262,7 +262,7 @@ public class ExprNodeD : ElementBase2
 /// <summary>
 /// case Selector of branches else ElseStatement end.
 /// </summary>
-public class ExprNodeF : ElementBase2
+public partial class ExprNodeF : ElementBase2
 {
   private readonly List<CaseBranch> branches = new List<CaseBranch>();
 
@@ -375,7 +375,7 @@ public class ContinueStatement : ElementBase2
 }
 
 /// <summary>yield Value: an iterator's next item.</summary>
-public class YieldStatement : ElementBase2
+public partial class YieldStatement : ElementBase2
 {
   public YieldStatement(ElementBase2 parent) : base(parent)
   {
