@@ -14,6 +14,10 @@ using Visibility = ڄ.AccessLevel;
 // The forward type reference and a generated property as this file names them.
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
+// The lookup relation, the type-name helpers and the static type lookups as this file names them.
+using LookupOptions = ڄ.TypeFindMethodsMask;
+using TypeNames = ڄ.Helpers;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 
 /// <summary>
 /// Synthesizes the compiler generated anonymous types and delegate types.
@@ -50,7 +54,7 @@ internal class TypeSynthesizer
 		ExprNodeC check;
 		CallNode call;
 		MethodDefinition method = CompilerProject.AddMethod( type, "GetHashCode", "GETHASHCODE", MethodKind2.Method, false, Visibility.Public );
-		method.Attributes = MethodFlags.Virtual;
+		method.Flags = MethodFlags.Virtual;
 		method.IsSynthetic = true;
 		method.Signature.Result = project.Int32ValueType;
 		method.Body = new BlockNode2( (ElementBase2)null );
@@ -133,7 +137,7 @@ internal class TypeSynthesizer
 		MethodDefinition method = CompilerProject.AddMethod( type, "ToString", "TOSTRING", MethodKind2.Method, false, Visibility.Public );
 		ScopeContext context = ((Session)type.Owner).RootScope.Derive( type, method );
 		context.Kind = ContextKind.Method;
-		method.Attributes = MethodFlags.Virtual;
+		method.Flags = MethodFlags.Virtual;
 		method.IsSynthetic = true;
 		method.Signature.Result = project.CommonNumericType;
 		method.Locals.Add( new AttributeSpec( "lResult", "lRESULT", project.ActionType ) );
@@ -187,7 +191,7 @@ internal class TypeSynthesizer
 		ReferenceTemp exitStatement;
 		CallNode call;
 		MethodDefinition method = CompilerProject.AddMethod( type, "Equals", "EQUALS", MethodKind2.Method, false, Visibility.Public );
-		method.Attributes = MethodFlags.Virtual;
+		method.Flags = MethodFlags.Virtual;
 		method.IsSynthetic = true;
 		method.Signature.Result = project.CharType;
 		method.Signature.AddParameter( "o", "O", project.UnknownType, ParameterMode.Positional );
@@ -531,7 +535,7 @@ internal class TypeSynthesizer
 			delegateType.Position.Assign( position );
 
 			MethodDefinition method = CompilerProject.AddMethod( delegateType, "Invoke", "INVOKE", MethodKind2.Method, false, Visibility.Public );
-			method.Attributes = MethodFlags.Virtual;
+			method.Flags = MethodFlags.Virtual;
 			method.Body = new BlockNode2( (ElementBase2)null );
 			for ( int i = 0; i < signature.ParameterCount; i++ )
 			{

@@ -77,6 +77,8 @@ namespace ڄ
         Method = Normal,
         // an event's raise accessor called (MemberResolver2: E(...) inside the declaring class with a custom raise)
         EventRaise = Extension + 1,
+        // TypeSynthesizer's: a call the binder looks up by its name, a call whose method is already set
+        ByName = Normal, Resolved = Normal,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>

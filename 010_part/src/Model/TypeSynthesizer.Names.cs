@@ -1,0 +1,15 @@
+namespace ڄ
+{
+    /// <summary>The names TypeSynthesizer sets on the calls and methods it generates.</summary>
+    public partial class CallNode
+    {
+        /// <summary>The type a constructor call creates (the same as InstantiatedType).</summary>
+        public TypeReference CreatedType { get { return InstantiatedType; } set { InstantiatedType = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>A method whose body the runtime supplies (a delegate's BeginInvoke/EndInvoke): no IL is emitted for it.</summary>
+        public bool IsRuntimeManaged { get; set; }
+    }
+}
