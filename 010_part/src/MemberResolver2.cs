@@ -2,6 +2,7 @@ using ڄ;
 using ᅂ;
 using CodeModel;
 using Metadata;
+using Core;
 // This file's TypeSymbol is the model's type (not CodeModel.TypeSymbol).
 using TypeSymbol = ڄ.TypeReference;
 using Tokens;

@@ -111,6 +111,9 @@ namespace ڄ
 
         /// <summary>The back end's names for a plain lookup (LookupFlags.Default, MemberFilter.Public).</summary>
         Public = None, Default = None,
+
+        /// <summary>The resolvers' names (MemberResolver2, ExpressionVerifier): no relation, code of the type itself, a plain lookup.</summary>
+        Unrelated = None, Self = SameType, Instance = None,
     }
 
     /// <summary>

@@ -276,7 +276,9 @@ namespace Tokens
     EOF = EndOfFile,
     Period = Dot,
     // CastParser: a word the scanner reads as an identifier, whose keyword kind is the engine's KeywordToken
-    SoftKeyword = Identifier
+    SoftKeyword = Identifier,
+    // MemberResolver2: the address-of operator @ (a method reference follows)
+    AddressOf = At
   }
 
   /// <summary>
