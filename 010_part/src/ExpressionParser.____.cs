@@ -5,6 +5,8 @@ using ڄ;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 using UnaryOperator = ڄ.OperatorKind;
 using BinaryOperator = ڄ.OperatorKind;
+using CandidateList = ڄ.MethodList;
+using ResolvedReference = Prirara.Compiler.ResolvedReference;
 using ᅂ;
 using Metadata;
 using CodeModel;

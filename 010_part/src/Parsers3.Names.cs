@@ -148,6 +148,16 @@ namespace ڄ
         public MethodContracts ᛆ { get { return Contract; } set { Contract = value; } }
         public ItemList ᛐ { get { return Locals; } }
         public SourcePosition ด { get { return Position; } }
+
+        /// <summary>Declared override (MemberParser sets Flags to Override).</summary>
+        public bool IsOverride { get { return Flags == MethodFlags.Override; } }
+
+        /// <summary>
+        /// The calls of this nested method that the parser bound (ExpressionParser.____: each with
+        /// the calling method as Owner); the project reprocesses them once the bodies are checked
+        /// (CompilerProject.ProcessMemberChanges).
+        /// </summary>
+        public List<Prirara.Compiler.ResolvedReference> References { get; set; }
     }
 
     public partial class ExpressionNode

@@ -8,6 +8,7 @@ namespace ᅂ
     using YieldNode = global::YieldStatement;
     using CatchClauseNode = global::ExceptItem;
     using AccessMode = global::StatementBlock.AccessMode;
+    using ScopeTable = ڄ.MethodContracts;
     using System.Collections.Generic;
     using Tokens;
     using CodeModel;
