@@ -7,6 +7,7 @@ using UnaryOperator = ڄ.OperatorKind;
 using BinaryOperator = ڄ.OperatorKind;
 using CandidateList = ڄ.MethodList;
 using ResolvedReference = Prirara.Compiler.ResolvedReference;
+using ConstantValueNode = CodeModel.ConstantInitializer;
 using ᅂ;
 using Metadata;
 using CodeModel;

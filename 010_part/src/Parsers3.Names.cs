@@ -194,3 +194,18 @@ namespace ڄ
         public bool jjj { get { return IsExplicitCall; } set { IsExplicitCall = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ArgumentList
+    {
+        /// <summary>The call's generic arguments (GenericArguments), as SpecialFunctions names them.</summary>
+        public System.Collections.Generic.List<TypeReference> InnerList { get { return GenericArguments; } }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The index-th method the class declares (GetMethod), as ParserType names it.</summary>
+        public MethodDefinition MethodAt(int index) { return GetMethod(index); }
+    }
+}

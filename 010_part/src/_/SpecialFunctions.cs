@@ -100,7 +100,7 @@ namespace ᅂ
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
           return ڄ.ResolveResult.Failed;
         }
-        if (!ExpressionParser.ParseDelimitedExpressionList(context, false, coalesce.Items))
+        if (!ExpressionParser.ParseDelimitedExpressionList(context, false, coalesce.Arguments))
         {
           return ڄ.ResolveResult.Failed;
         }
