@@ -3,7 +3,7 @@
 /// variable or index). ScopeContext.Children holds them; a null Name makes the value's members
 /// visible unqualified (with).
 /// </summary>
-public class NamedValue
+public partial class NamedValue
 {
     private readonly string name;
     private readonly ڄ.ExpressionNode value;

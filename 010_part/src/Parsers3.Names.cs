@@ -209,3 +209,12 @@ namespace ڄ
         public MethodDefinition MethodAt(int index) { return GetMethod(index); }
     }
 }
+
+/// <summary>The bound name (Name: the upper-cased name), as ParseHelpers' duplicate check reads it.</summary>
+public partial class NamedValue
+{
+  public string Identifier
+  {
+    get { return Name; }
+  }
+}

@@ -8,6 +8,7 @@ namespace ᅂ {
   using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
   using AttributeSpec = CodeModel.SymbolDefinition;
   using TokenKind = Tokens.TokenKind;
+  using AspectMarker = BranoMex.Chrome.AspectMarker;
   using Core;
   using Metadata;
   using CodeModel;
