@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
 using ParameterModifier = ڄ.ParameterMode;
 using Formatter = ڄ.Helpers;
+using FieldDefinition = ڄ.FieldSymbol;
+using INamedItem = ڄ.SymbolOwner;
 using Metadata;
 using CodeModel;
 using Core;

@@ -152,6 +152,9 @@ namespace ڄ
         /// <summary>Declared override (MemberParser sets Flags to Override).</summary>
         public bool IsOverride { get { return Flags == MethodFlags.Override; } }
 
+        /// <summary>The class the iterator is rewritten into (ClosureClass), as DeclarationParser names it.</summary>
+        public ClassSymbol IteratorClass { get { return ClosureClass; } }
+
         /// <summary>
         /// The calls of this nested method that the parser bound (ExpressionParser.____: each with
         /// the calling method as Owner); the project reprocesses them once the bodies are checked
@@ -217,4 +220,16 @@ public partial class NamedValue
   {
     get { return Name; }
   }
+}
+
+namespace ڄ
+{
+    public partial class ConstantValue
+    {
+        /// <summary>Both values are equal (IsEqual; it throws on values that do not compare).</summary>
+        public bool ValueEquals(ConstantValue other) { return IsEqual(other); }
+
+        /// <summary>Written as a literal in the source (ExpressionParser2 marks its conditions' and calls' constant arguments).</summary>
+        public bool IsLiteral { get; set; }
+    }
 }

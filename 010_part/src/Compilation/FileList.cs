@@ -415,7 +415,7 @@ namespace CodeModel {
         public uint Flags { get { return flags; } set { flags = value; } }
         public object Data { get { return data; } set { data = value; } }
         public ElementBase2 Parent { get { return parent; } set { parent = value; } }
-        public SourcePosition Position { get { return position; } }
+        public SourcePosition Position { get { return position; } set { position = value; } }
     }
 }
 namespace Build {
