@@ -233,3 +233,32 @@ namespace ڄ
         public bool IsLiteral { get; set; }
     }
 }
+
+namespace ڄ
+{
+    // _/ExpressionParser.cs's names for a named argument's place, a call's named arguments and
+    // appending an item to an array literal.
+    public partial class NamedArgument
+    {
+        public SourcePosition ด { get { return Position; } }
+    }
+
+    public partial class CallNode
+    {
+        public NamedArgumentList jjh { get { return NamedArguments; } set { NamedArguments = value; } }
+    }
+
+    public partial class ArrayExpression
+    {
+        public void ݯ(ExpressionNode item) { Items.Add(item); }
+    }
+}
+
+public sealed partial class ItemList
+{
+    /// <summary>The number of items (Count), as _/ExpressionParser.cs names it.</summary>
+    public int ሏ
+    {
+        get { return Count; }
+    }
+}

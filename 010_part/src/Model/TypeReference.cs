@@ -37,6 +37,8 @@ namespace ڄ
         // ExpressionPumper's: an array with bounds (its nested get/set/address methods), a generic
         // parameter (a receiver of that type is boxed)
         ᓵ = MultiDimArray, ᓶ = GenericParameter,
+        // _/ExpressionParser.cs's: an instantiated generic type
+        ᓷ = GenericInstance,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
