@@ -39,6 +39,8 @@ namespace ڄ
         ᓵ = MultiDimArray, ᓶ = GenericParameter,
         // CompilerProject's: a plain declared type (its lookups then see the assembly's own members)
         ᓰ = Regular,
+        // _/ExpressionParser.cs's: an instantiated generic type
+        ᓷ = GenericInstance,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
