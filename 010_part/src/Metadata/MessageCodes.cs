@@ -524,6 +524,12 @@ public enum OpCode : int {
   CannotReduceVisibility = CannotOverrideWithLowerVisibility, DuplicateImplementation = DuplicateImplements,
   StaticMemberCannotImplement = ImplementsPropertyCannotBeStatic, IndexedPropertyCannotImplement = ImplementsPropertyCannotBeIndexer,
   GenericConstraintMismatch = MethodConstraintMustMatchAncester, GenericConstraintMismatchIn = MethodConstraintMustMatchInterface,
+  // MemberResolver2's ValueN is the message of original code N (the ErrorN members; elsewhere the
+  // member the message's key names): an event read from outside, no generic overload of that
+  // arity, no constructor for a generic parameter / a type, an interface created, an instance
+  // member called on the type.
+  Value84 = CannotAccessEventField, Value147 = NoOverloadWithTheseGenericParameters,
+  Value166 = Error166, Value167 = Error167, Value190 = Error190, Value211 = Error211,
 }
 
 /// <summary>
