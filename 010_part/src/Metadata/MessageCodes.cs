@@ -598,6 +598,9 @@ public enum ElementType : int {
   DocTagNotApplicable = EwTagNotApplicableHere,
   DocEmptyInclude = EwEmptyIncludeStatement,
   DocFileNotFound = EwCannotLoadIncludeFile,
+  // MemberResolver's warnings: a method or an accessor hiding the parent's, a property overriding one accessor only.
+  MethodHidesInherited = EwMethodHidesParentFunction, AccessorHidesInheritedProperty = EwPropertyHidesParentProperty,
+  PropertyOverridesSingleAccessor = EwPropertyShouldOverrideBothReadAndWrite,
 }
 
 /// <summary>
