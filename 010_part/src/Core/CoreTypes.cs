@@ -97,12 +97,16 @@ public enum DocNodeKind : int {
   Value2 = 2,
   Value3 = 3,
   Value4 = 4,
+  // what DocCommentScanner stands on: the end, a tag, text, a comment, a CDATA section or processing instruction
+  None = Value0, Element = Value1, Text = Value2, Comment = Value3, Other = Value4,
 }
 
 public enum DocNodeType : int {
   Value0 = 0,
   Value1 = 1,
   Value2 = 2,
+  // the form of the tag DocCommentScanner stands on
+  Opening = Value0, Closing = Value1, SelfClosing = Value2,
 }
 
 public interface IValidatable {
