@@ -3,6 +3,10 @@
 using System;
 using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
+using ParameterKind = ڄ.ParameterMode;
+using TypeCompatibility = ڄ.Helpers;
+using LookupScope = ڄ.ResolutionContext;
+using NamedSymbol = ڄ.SymbolOwner;
 using Core;
 using Prirara.Compiler;
 using ڄ;

@@ -514,6 +514,22 @@ public enum OpCode : int {
   Value85 = IsObsolete,
   // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
   ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
+  // MemberResolver's and ExpressionVerifier's names, joined by the message each reports (the key
+  // ErrorMessage formats for the code and the arguments the caller passes).
+  ImplementedMemberNotFound = Error61, PropertyReadNotImplemented = Error66, PropertyWriteNotImplemented = Error65,
+  UnknownType = Error175, EcNoInheritedDefaultConstructor = NoInheritedDefaultConstructor,
+  VisibilityNotAllowedOnImplements = AccessModifierForImplementsNotAllowedHere,
+  EventAddNotImplemented = EventAddMethodNotImplemented, EventRemoveNotImplemented = EventRemoveMethodNotImplemented,
+  CannotOverrideNonVirtual = Error42, CannotOverrideSealed = Error43, ImplementationNotVirtual = Error150,
+  CannotReduceVisibility = CannotOverrideWithLowerVisibility, DuplicateImplementation = DuplicateImplements,
+  StaticMemberCannotImplement = ImplementsPropertyCannotBeStatic, IndexedPropertyCannotImplement = ImplementsPropertyCannotBeIndexer,
+  GenericConstraintMismatch = MethodConstraintMustMatchAncester, GenericConstraintMismatchIn = MethodConstraintMustMatchInterface,
+  // MemberResolver2's ValueN is the message of original code N (the ErrorN members; elsewhere the
+  // member the message's key names): an event read from outside, no generic overload of that
+  // arity, no constructor for a generic parameter / a type, an interface created, an instance
+  // member called on the type.
+  Value84 = CannotAccessEventField, Value147 = NoOverloadWithTheseGenericParameters,
+  Value166 = Error166, Value167 = Error167, Value190 = Error190, Value211 = Error211,
 }
 
 /// <summary>
@@ -582,6 +598,9 @@ public enum ElementType : int {
   DocTagNotApplicable = EwTagNotApplicableHere,
   DocEmptyInclude = EwEmptyIncludeStatement,
   DocFileNotFound = EwCannotLoadIncludeFile,
+  // MemberResolver's warnings: a method or an accessor hiding the parent's, a property overriding one accessor only.
+  MethodHidesInherited = EwMethodHidesParentFunction, AccessorHidesInheritedProperty = EwPropertyHidesParentProperty,
+  PropertyOverridesSingleAccessor = EwPropertyShouldOverrideBothReadAndWrite,
 }
 
 /// <summary>

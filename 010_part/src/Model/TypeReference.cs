@@ -37,6 +37,10 @@ namespace ڄ
         // ExpressionPumper's: an array with bounds (its nested get/set/address methods), a generic
         // parameter (a receiver of that type is boxed)
         ᓵ = MultiDimArray, ᓶ = GenericParameter,
+        // CompilerProject's: a plain declared type (its lookups then see the assembly's own members)
+        ᓰ = Regular,
+        // _/ExpressionParser.cs's: an instantiated generic type
+        ᓷ = GenericInstance,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -109,6 +113,9 @@ namespace ڄ
 
         /// <summary>The back end's names for a plain lookup (LookupFlags.Default, MemberFilter.Public).</summary>
         Public = None, Default = None,
+
+        /// <summary>The resolvers' names (MemberResolver2, ExpressionVerifier): no relation, code of the type itself, a plain lookup.</summary>
+        Unrelated = None, Self = SameType, Instance = None,
     }
 
     /// <summary>
