@@ -576,6 +576,8 @@ public enum ElementType : int {
   RefCompareStringLeftSide = 37,
   RefCompareStringRightSide = 38,
   BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
+  // the parsers' names: a constant condition's warning, a raise statement's warning
+  EchBooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo, RaiseValue = EwRaiseWithoutNew,
   // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
   // include without path, an include file that cannot be loaded.
   DocInvalidReference = EwUnableToResolveXmlDocMember,
@@ -596,6 +598,8 @@ public enum SignatureFlags : int {
   ValueWillNeverBeEvaluated = 5,
   AspectHint = 6,
   ValueAssignedToItself = 7,
+  // ExpressionParser2's name for it
+  SelfAssignment = ValueAssignedToItself,
   // A {$HINT} directive's text.
   UserHint = 8,
   // CompilerProject's notes on a failed overload match: the parameter that did not match, the
