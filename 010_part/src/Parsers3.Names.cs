@@ -262,3 +262,18 @@ public sealed partial class ItemList
         get { return Count; }
     }
 }
+
+namespace ڄ
+{
+    public partial class TypeLinkDefinition
+    {
+        /// <summary>A metaclass link declared in an interface section: it still points at the target type, the metaclass is built later (ParserType).</summary>
+        public bool IsDeferred { get; set; }
+    }
+
+    public partial class ModifiedType
+    {
+        /// <summary>An untyped parameter (no ': type'): Object modified by Void (DeclarationParser).</summary>
+        public bool IsUntyped { get; set; }
+    }
+}
