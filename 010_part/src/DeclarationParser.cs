@@ -12,6 +12,7 @@ using ParameterModifier = ڄ.ParameterMode;
 using Formatter = ڄ.Helpers;
 using FieldDefinition = ڄ.FieldSymbol;
 using INamedItem = ڄ.SymbolOwner;
+using Visibility = ڄ.AccessLevel;
 using Metadata;
 using CodeModel;
 using Core;
@@ -580,7 +581,7 @@ internal static class DeclarationParser
                 method.Unit = context.Unit;
                 method.Span.CopyFrom(span);
                 method.IsStatic = parentMethod.IsStatic;
-                method.Visibility = MemberVisibility.Private;
+                method.Visibility = Visibility.Private;
                 method.MethodKind = MethodKind2.Normal;
                 method.Flags = MethodFlags.None;
                 method.SetName(names[0], names[1]);
@@ -626,7 +627,7 @@ internal static class DeclarationParser
                 // Only routines in the unit's default class can be instance methods; those in the
                 // global class are always static.
                 method.IsStatic = isStatic | ownerClass != context.Unit.DefaultClass;
-                method.Visibility = MemberVisibility.Public;
+                method.Visibility = Visibility.Public;
                 method.MethodKind = MethodKind2.Normal;
                 method.Flags = MethodFlags.None;
                 method.Unit = context.Unit;
@@ -652,7 +653,7 @@ internal static class DeclarationParser
                 }
                 method = ownerClass.CreateMethod();
                 method.IsStatic = true;
-                method.Visibility = MemberVisibility.Public;
+                method.Visibility = Visibility.Public;
                 method.MethodKind = MethodKind2.Normal;
                 method.Flags = MethodFlags.None;
                 method.Unit = context.Unit;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
 using ParameterKind = ڄ.ParameterMode;
+using Visibility = ڄ.AccessLevel;
 using TypeCompatibility = ڄ.Helpers;
 using LookupScope = ڄ.ResolutionContext;
 using NamedSymbol = ڄ.SymbolOwner;
@@ -1822,7 +1823,7 @@ internal static class TypeParser
     internal static ClassSymbol ParseMethodDeclaration(ScopeContext context, string[] names, ClassSymbol declaringType, string[] nestedInName, SourcePosition nestedInPosition)
     {
         ScopeContext outerContext = context;
-        MemberVisibility visibility = MemberVisibility.None;
+        Visibility visibility = Visibility.None;
         bool isExtension = false, isSealed = false, isAbstract = false, isStatic = false, isPartial = false;
         bool more;
         do
@@ -1889,9 +1890,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == MemberVisibility.None)
+                        if (visibility == Visibility.None)
                         {
-                            visibility = MemberVisibility.Private;
+                            visibility = Visibility.Private;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1903,9 +1904,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == MemberVisibility.None)
+                        if (visibility == Visibility.None)
                         {
-                            visibility = MemberVisibility.Public;
+                            visibility = Visibility.Public;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1917,9 +1918,9 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == MemberVisibility.None)
+                        if (visibility == Visibility.None)
                         {
-                            visibility = MemberVisibility.Protected;
+                            visibility = Visibility.Protected;
                             context.Unit.Tokenizer.Next();
                             more = true;
                         }
@@ -1931,7 +1932,7 @@ internal static class TypeParser
                 {
                     if (declaringType == null)
                     {
-                        if (visibility == MemberVisibility.None)
+                        if (visibility == Visibility.None)
                         {
                             context.Unit.Tokenizer.Next();
                             // After "assembly", the words "or protected" or "and protected" select
@@ -1946,7 +1947,7 @@ internal static class TypeParser
                                     return null;
                                 }
                                 context.Unit.Tokenizer.Next();
-                                visibility = MemberVisibility.AssemblyOrProtected;
+                                visibility = Visibility.AssemblyOrProtected;
                             }
                             else
                             {
@@ -1959,11 +1960,11 @@ internal static class TypeParser
                                         return null;
                                     }
                                     context.Unit.Tokenizer.Next();
-                                    visibility = MemberVisibility.AssemblyAndProtected;
+                                    visibility = Visibility.AssemblyAndProtected;
                                 }
                                 else
                                 {
-                                    visibility = MemberVisibility.Assembly;
+                                    visibility = Visibility.Assembly;
                                 }
                             }
                             more = true;
@@ -1973,9 +1974,9 @@ internal static class TypeParser
                 }
             }
         } while (more);
-        if (visibility == MemberVisibility.None)
+        if (visibility == Visibility.None)
         {
-            visibility = MemberVisibility.Public;
+            visibility = Visibility.Public;
         }
         if (context.Unit.Tokenizer.Token != TokenKind.Class)
         {
@@ -2321,7 +2322,7 @@ internal static class TypeParser
         method = delegateType.AddConstructor();
         context.Unit.Tokenizer.FillPosition(method.Position);
         method.Kind = MethodKind2.Constructor;
-        method.Visibility = MemberVisibility.Public;
+        method.Visibility = Visibility.Public;
         method.Body = new BlockNode2((ElementBase2)null);
         SymbolDefinition parameter = method.Signature.AddParameter();
         parameter.Initialize("object", "OBJECT");
@@ -2329,7 +2330,7 @@ internal static class TypeParser
         parameter = method.Signature.AddParameter();
         parameter.Initialize("method", "METHOD");
         parameter.Type = context.Host.IntPtrType;
-        method = CompilerProject.AddMethod(delegateType, "BeginInvoke", "BEGININVOKE", MethodKind2.Normal, false, MemberVisibility.Public);
+        method = CompilerProject.AddMethod(delegateType, "BeginInvoke", "BEGININVOKE", MethodKind2.Normal, false, Visibility.Public);
         method.Body = new BlockNode2((ElementBase2)null);
         // BeginInvoke copies the signature of the first method and then appends the callback and
         // state parameters, so that method must be added first. EndInvoke takes the IAsyncResult
@@ -2339,7 +2340,7 @@ internal static class TypeParser
         CompilerProject.AddParameter(method, "callback", "CALLBACK", TypeResolver.LookupTypeInContext(context, "System.AsyncCallback", "SYSTEM.ASYNCCALLBACK", null), ParameterKind.Positional);
         CompilerProject.AddParameter(method, "object", "OBJECT", context.Host.UnknownType, ParameterKind.Positional);
         method.IsUnsafe = true;
-        method = CompilerProject.AddMethod(delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Normal, false, MemberVisibility.Public);
+        method = CompilerProject.AddMethod(delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Normal, false, Visibility.Public);
         method.Body = new BlockNode2((ElementBase2)null);
         CompilerProject.AddParameter(method, "result", "RESULT", TypeResolver.LookupTypeInContext(context, "System.IAsyncResult", "SYSTEM.IASYNCRESULT", null), ParameterKind.Positional);
         method.Signature.ReturnType = delegateType.MethodAt(0).Signature.ReturnType;
