@@ -277,3 +277,18 @@ namespace ڄ
         public bool IsUntyped { get; set; }
     }
 }
+
+namespace ڄ
+{
+    public partial class MethodSymbol
+    {
+        /// <summary>Constructor, destructor, operator or plain method (MethodKind), as ExpressionParser2 names it.</summary>
+        public MethodKind2 Role { get { return MethodKind; } set { MethodKind = value; } }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>Called with virtual dispatch (Kind is Virtual).</summary>
+        public bool IsVirtual { get { return Kind == CallKind.Virtual; } }
+    }
+}
