@@ -1,0 +1,131 @@
+// The XML documentation files are read on the code model's work queue (b.Thread: pool threads
+// that run with the code model's UI culture).
+global using WorkQueue = b.Thread;
+// The culture the code model's work runs under (b.Thread.UICulture), which the provider sets
+// from the thread that makes it.
+global using Localization = b.Thread;
+
+namespace a
+{
+  using System;
+  using System.Collections.Generic;
+  using b;
+  using ڄ;
+
+  // The namespaces the project's own documents declare, beside the ones the assembly loader
+  // knows (IsKnownNamespace, AddNamespaceCompletions), and the documentation text the
+  // completion lists show for a namespace, a member or a type.
+  public partial class CodeCompletionProvider
+  {
+    // Parallel lists, one entry a namespace: its upper-case key (㿬) and its name as written (㿭).
+    private List<string> 㿬 = new List<string>();
+    private List<string> 㿭 = new List<string>();
+
+    /// <summary>
+    /// Rebuilds the source namespace lists from the documents' namespaces; "A.B.C" also enters
+    /// "A" and "A.B", so a namespace is reached one segment at a time.
+    /// </summary>
+    internal void RebuildNamespaceIndex()
+    {
+      㿬.Clear();
+      㿭.Clear();
+      foreach (CodeDocument document in childScopes.Values)
+      {
+        string name = document.Namespace;
+        if (string.IsNullOrEmpty(name))
+          continue;
+        int dot = 0;
+        while (dot >= 0)
+        {
+          dot = name.IndexOf('.', dot + 1);
+          string part = dot < 0 ? name : name.Substring(0, dot);
+          string key = part.ToUpperInvariant();
+          if (!㿬.Contains(key))
+          {
+            㿬.Add(key);
+            㿭.Add(part);
+          }
+        }
+      }
+    }
+
+    /// <summary>The documentation summary of a namespace (its "N:" entry).</summary>
+    internal string 䀒(string namespaceName)
+    {
+      BranoMex.Prirara.CodeModel.XmlMemberDoc entry = docCache["N:" + namespaceName];
+      return entry != null ? entry.Summary : "";
+    }
+
+    /// <summary>The namespaces one segment below a prefix, as completion items (AddNamespaceCompletions).</summary>
+    internal void AddNamespaces(string prefix, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      AddNamespaceCompletions(prefix, items);
+    }
+
+    /// <summary>The text a namespace item shows (its documentation summary, 䀒).</summary>
+    internal string GetNamespaceDescription(string namespaceName)
+    {
+      return 䀒(namespaceName);
+    }
+
+    /// <summary>The text a type item shows (its documentation summary, GetDocSummary).</summary>
+    internal string GetTypeDescription(TypeReference type)
+    {
+      return GetDocSummary(type);
+    }
+
+    /// <summary>The documentation summary of a method (GetDocSummary).</summary>
+    internal string 䀒(MethodSymbol member)
+    {
+      return GetDocSummary(member);
+    }
+
+    /// <summary>The documentation summary of a type, such as a generic parameter (GetDocSummary).</summary>
+    internal string 䀒(TypeReference type)
+    {
+      return GetDocSummary(type);
+    }
+  }
+}
+
+namespace a
+{
+  using b;
+
+  public static class DocumentNamespaceNames
+  {
+    extension(CodeDocument document)
+    {
+      /// <summary>The document's namespace in upper case, the key the namespace lists and the typed reference are compared by.</summary>
+      public string 䃣 { get { return ڄ.Helpers.ToUpperFast(document.Namespace); } }
+    }
+  }
+}
+
+namespace a
+{
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>Sets the folder of the framework definitions (SetDefinitionFilesPath: the type table is refilled when it changes).</summary>
+    private void SetCurrentPath(string path)
+    {
+      SetDefinitionFilesPath(path);
+    }
+  }
+}
+
+namespace a
+{
+  public static class LocalizationNames
+  {
+    extension(b.Thread)
+    {
+      /// <summary>The UI culture the queued work runs under (UICulture).</summary>
+      public static System.Globalization.CultureInfo Culture
+      {
+        get { return b.Thread.UICulture; }
+        set { b.Thread.UICulture = value; }
+      }
+    }
+  }
+}
