@@ -514,6 +514,22 @@ public enum OpCode : int {
   Value85 = IsObsolete,
   // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
   ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
+  // MemberResolver's and ExpressionVerifier's names, joined by the message each reports (the key
+  // ErrorMessage formats for the code and the arguments the caller passes).
+  ImplementedMemberNotFound = Error61, PropertyReadNotImplemented = Error66, PropertyWriteNotImplemented = Error65,
+  UnknownType = Error175, EcNoInheritedDefaultConstructor = NoInheritedDefaultConstructor,
+  VisibilityNotAllowedOnImplements = AccessModifierForImplementsNotAllowedHere,
+  EventAddNotImplemented = EventAddMethodNotImplemented, EventRemoveNotImplemented = EventRemoveMethodNotImplemented,
+  CannotOverrideNonVirtual = Error42, CannotOverrideSealed = Error43, ImplementationNotVirtual = Error150,
+  CannotReduceVisibility = CannotOverrideWithLowerVisibility, DuplicateImplementation = DuplicateImplements,
+  StaticMemberCannotImplement = ImplementsPropertyCannotBeStatic, IndexedPropertyCannotImplement = ImplementsPropertyCannotBeIndexer,
+  GenericConstraintMismatch = MethodConstraintMustMatchAncester, GenericConstraintMismatchIn = MethodConstraintMustMatchInterface,
+  // MemberResolver2's ValueN is the message of original code N (the ErrorN members; elsewhere the
+  // member the message's key names): an event read from outside, no generic overload of that
+  // arity, no constructor for a generic parameter / a type, an interface created, an instance
+  // member called on the type.
+  Value84 = CannotAccessEventField, Value147 = NoOverloadWithTheseGenericParameters,
+  Value166 = Error166, Value167 = Error167, Value190 = Error190, Value211 = Error211,
 }
 
 /// <summary>
@@ -576,12 +592,17 @@ public enum ElementType : int {
   RefCompareStringLeftSide = 37,
   RefCompareStringRightSide = 38,
   BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
+  // the parsers' names: a constant condition's warning, a raise statement's warning
+  EchBooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo, RaiseValue = EwRaiseWithoutNew,
   // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
   // include without path, an include file that cannot be loaded.
   DocInvalidReference = EwUnableToResolveXmlDocMember,
   DocTagNotApplicable = EwTagNotApplicableHere,
   DocEmptyInclude = EwEmptyIncludeStatement,
   DocFileNotFound = EwCannotLoadIncludeFile,
+  // MemberResolver's warnings: a method or an accessor hiding the parent's, a property overriding one accessor only.
+  MethodHidesInherited = EwMethodHidesParentFunction, AccessorHidesInheritedProperty = EwPropertyHidesParentProperty,
+  PropertyOverridesSingleAccessor = EwPropertyShouldOverrideBothReadAndWrite,
 }
 
 /// <summary>
@@ -596,6 +617,8 @@ public enum SignatureFlags : int {
   ValueWillNeverBeEvaluated = 5,
   AspectHint = 6,
   ValueAssignedToItself = 7,
+  // ExpressionParser2's name for it
+  SelfAssignment = ValueAssignedToItself,
   // A {$HINT} directive's text.
   UserHint = 8,
   // CompilerProject's notes on a failed overload match: the parameter that did not match, the

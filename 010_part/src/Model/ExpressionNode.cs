@@ -47,6 +47,8 @@ namespace ڄ
         AssignmentTarget = Assignment, MethodReference = MethodAddress, Name = String,
         // (an alias stands after the plain members: a member written after it would take its value + 1)
         Between = ChainedComparison,
+        // the parsers' names: a block-valued expression (BlockNode), an anonymous method (TypeSymbol)
+        Block = Statement, Closure = AnonymousMethod, AnonymousType = AnonymousMethod,
     }
 
     public enum CallKind
@@ -75,6 +77,8 @@ namespace ڄ
         Method = Normal,
         // an event's raise accessor called (MemberResolver2: E(...) inside the declaring class with a custom raise)
         EventRaise = Extension + 1,
+        // TypeSynthesizer's: a call the binder looks up by its name, a call whose method is already set
+        ByName = Normal, Resolved = Normal,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
