@@ -21,6 +21,12 @@ namespace ڄ
         /// <summary>A method's result type as seen from the type it is called on (InstantiateGenerics).</summary>
         public TypeReference ResolveMethodResultType(TypeReference type, TypeReference resultType) { return InstantiateGenerics(type, resultType); }
 
+        /// <summary>A generic type with its arguments (InstantiateInterface), as the provider names it for a type written with arguments.</summary>
+        public GenericInstance MakeGenericInstance(TypeReference genericType, IList<TypeReference> arguments) { return InstantiateInterface(genericType, arguments); }
+
+        /// <summary>The same as MakeGenericInstance, once all of a generic type's written arguments are found.</summary>
+        public GenericInstance UseGenericsToConcretize(TypeReference genericType, IList<TypeReference> arguments) { return InstantiateInterface(genericType, arguments); }
+
         /// <summary>The type of an expression's value (GetArgumentType).</summary>
         public TypeReference GetTypeOf(DisplayContext context, ExpressionNode value) { return GetArgumentType(context, value); }
 
