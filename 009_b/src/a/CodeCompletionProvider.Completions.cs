@@ -165,6 +165,12 @@ namespace a
       return CompleteAt(context, items);
     }
 
+    /// <summary>The same as MemberSignatureText (a delegate's signature is its Invoke's, without the name).</summary>
+    internal string FormatSignature(SymbolContext context, ڄ.TypeReference type, ڄ.MethodSymbol member, bool includeName)
+    {
+      return FormatMemberSignature(context, type, member, includeName);
+    }
+
     /// <summary>Whether the node lies inside a loop statement, where break and continue are offered (IsInsideSpecialStatement).</summary>
     internal bool IsInLoop(b.SyntaxNode node)
     {
