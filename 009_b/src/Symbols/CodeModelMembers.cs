@@ -58,8 +58,11 @@ namespace ڄ
   /// <summary>A constant value member (an enum value).</summary>
   public interface IConstant : IVariable
   {
+    /// <summary>The name as written.</summary>
     string RawName { get; }
+    /// <summary>The hash of the upper-case name, which the global constants are searched by first.</summary>
     int NameHash { get; }
+    /// <summary>The document the constant is declared in.</summary>
     b.CodeDocument Document { get; }
   }
 
@@ -114,10 +117,5 @@ namespace ڄ
       public AccessLevel Visibility { get { return property.Accessibility; } }
     }
 
-    extension(IConstant constant)
-    {
-      /// <summary>The upper-case name the lookups compare (UpperName).</summary>
-      public string NormalizedName { get { return constant.UpperName; } }
-    }
   }
 }

@@ -6,7 +6,7 @@ namespace a {
   /// <summary>
   /// An enum value exposed as a static constant whose type is the enum itself.
   /// </summary>
-  public class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant, SourceMember {
+  public partial class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant, SourceMember {
     private int hash;
     private string upperName;
     private SourceTypeBase declaringType;
@@ -19,12 +19,6 @@ namespace a {
         return this.hash;
       }
     }
-
-    /// <summary>The hash of the upper-case name (the same as Index).</summary>
-    public int NameHash { get { return this.hash; } }
-
-    /// <summary>The document the enum is declared in.</summary>
-    public b.CodeDocument Document { get { return this.declaringType.Document; } }
 
     bool ISourceElement.IsExternal() {
       return this.declaringType.External;

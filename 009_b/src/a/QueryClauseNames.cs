@@ -1,6 +1,8 @@
 // Compiler2's completion of a "group" query clause names it GroupClauseNode: it is the parsed
 // b.GroupByClause ("group E by K" or "group by K select E").
 global using GroupClauseNode = b.GroupByClause;
+// A property declaration node (NodeType PropertyDeclaration; its type is FieldNode's Type).
+global using PropertyNode = b.PropertyDeclaration;
 
 namespace a
 {
@@ -8,6 +10,12 @@ namespace a
 
   public static class QueryClauseNames
   {
+    extension(MethodDeclaration method)
+    {
+      /// <summary>The method's body (Body: the declaration list its begin block is parsed into).</summary>
+      public DeclarationList Declarations { get { return method.Body; } }
+    }
+
     extension(GroupByClause clause)
     {
       /// <summary>Whether the clause is the element-first form "group E by K" (IsElementFirst).</summary>

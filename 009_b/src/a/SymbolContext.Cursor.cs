@@ -12,6 +12,21 @@ namespace a
     }
   }
 
+  public partial class ChainLink
+  {
+    /// <summary>The node's kind (NodeType), as the walk out of an expression reads it.</summary>
+    public MessageCode Code
+    {
+      get { return NodeType; }
+    }
+
+    /// <summary>The outer node's kind (ParentNodeType).</summary>
+    public MessageCode OuterCode
+    {
+      get { return ParentNodeType; }
+    }
+  }
+
   public static class ProviderJoinNames
   {
     extension(BranoMex.Prirara.CodeModel.XmlDocCache cache)
@@ -20,6 +35,36 @@ namespace a
       public void LoadFile(string path)
       {
         cache.PreloadDocs(path);
+      }
+    }
+
+    extension(ResolutionContext context)
+    {
+      /// <summary>The resolver the scope resolves with (Resolver: the completion provider).</summary>
+      public OverloadResolver Provider { get { return context.Resolver; } }
+
+      /// <summary>The display context an argument's type is taken in (ContextReference).</summary>
+      public DisplayContext TypeContext { get { return context.ContextReference; } }
+    }
+
+    extension(CustomAttributeCollection hints)
+    {
+      /// <summary>The node the parameter hints are for (Node).</summary>
+      public SyntaxNode TargetNode { get { return hints.Node; } set { hints.Node = value; } }
+
+      /// <summary>Where the hinted call starts (Position).</summary>
+      public b.SourcePosition StartPoint { get { return hints.Position; } set { hints.Position = value; } }
+    }
+
+    extension(BranoMex.Prirara.TokenWrapper.TokenItem token)
+    {
+      /// <summary>Where the token starts, as a leaf node gives its start point (StartLine, StartColumn).</summary>
+      public b.SourcePosition GetStartPoint()
+      {
+        b.SourcePosition result = new b.SourcePosition();
+        result.Line = token.StartLine;
+        result.Column = token.StartColumn;
+        return result;
       }
     }
 
@@ -34,6 +79,9 @@ namespace a
 
     extension(TypeReference type)
     {
+      /// <summary>The document the type is declared in (Document; null for an imported type), as a context's ݩ is its document.</summary>
+      public object ݩ { get { return type.Document; } }
+
       /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>
       public GenericParameterSymbol GetTypeParameter(int index)
       {
