@@ -49,6 +49,11 @@ namespace b
             get { return GetDisplayDescriptionEx(); }
         }
 
+        /// <summary>The declaration's name node (a constant's, indexer's or event's name); null where none is kept.</summary>
+        public SyntaxNode Name { get { return GetNameNode(); } }
+
+        protected virtual SyntaxNode GetNameNode() { return null; }
+
         /// <summary>The type written after the declaration's name (a constant's, event's or indexer's); null when none is.</summary>
         public SyntaxNode DataType { get; protected set; }
 

@@ -137,6 +137,7 @@ namespace b
 
 		// Properties
 		public QualifiedName Name { get { return m_name; } }
+		protected override SyntaxNode GetNameNode() { return m_name; }
 
 		public ParseNode Value { get { return m_expr; } }
 
@@ -433,6 +434,7 @@ namespace b
 		public override bool IsKeywordContainer { get { return true; } }
 
 		public QualifiedName Name { get { return m_name; } }
+		protected override SyntaxNode GetNameNode() { return m_name; }
 
 		public ParseNode ReadExpression { get { return m_readExpr; } }
 
@@ -731,6 +733,7 @@ namespace b
 		public override bool IsKeywordContainer { get { return true; } }
 
 		public QualifiedName Name { get { return m_name; } }
+		protected override SyntaxNode GetNameNode() { return m_name; }
 		/// <summary>The event's name node (Name): where its accessors take their names from.</summary>
 		public QualifiedName Start { get { return m_name; } }
 
