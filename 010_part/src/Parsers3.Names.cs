@@ -262,3 +262,33 @@ public sealed partial class ItemList
         get { return Count; }
     }
 }
+
+namespace ڄ
+{
+    public partial class TypeLinkDefinition
+    {
+        /// <summary>A metaclass link declared in an interface section: it still points at the target type, the metaclass is built later (ParserType).</summary>
+        public bool IsDeferred { get; set; }
+    }
+
+    public partial class ModifiedType
+    {
+        /// <summary>An untyped parameter (no ': type'): Object modified by Void (DeclarationParser).</summary>
+        public bool IsUntyped { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodSymbol
+    {
+        /// <summary>Constructor, destructor, operator or plain method (MethodKind), as ExpressionParser2 names it.</summary>
+        public MethodKind2 Role { get { return MethodKind; } set { MethodKind = value; } }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>Called with virtual dispatch (Kind is Virtual).</summary>
+        public bool IsVirtual { get { return Kind == CallKind.Virtual; } }
+    }
+}
