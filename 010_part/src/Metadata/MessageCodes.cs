@@ -602,7 +602,7 @@ public enum ElementType : int {
   DocFileNotFound = EwCannotLoadIncludeFile,
   // MemberResolver's warnings: a method or an accessor hiding the parent's, a property overriding one accessor only.
   MethodHidesInherited = EwMethodHidesParentFunction, AccessorHidesInheritedProperty = EwPropertyHidesParentProperty,
-  PropertyOverridesSingleAccessor = EwPropertyShouldOverrideBothReadAndWrite,
+  PropertyOverridesSingleAccessor = EwPropertyShouldOverrideBothReadAndWrite, AccessorHidesInheritedEvent = EwEventHidesParentProperty,
 }
 
 /// <summary>

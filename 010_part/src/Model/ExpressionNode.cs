@@ -79,6 +79,8 @@ namespace ڄ
         EventRaise = Extension + 1,
         // TypeSynthesizer's: a call the binder looks up by its name, a call whose method is already set
         ByName = Normal, Resolved = Normal,
+        // MemberResolver's: a call through an interface (a virtual call)
+        Interface = Virtual,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>

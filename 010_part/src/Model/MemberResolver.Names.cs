@@ -49,4 +49,30 @@ namespace ڄ
         /// <summary>The indices (Dimensions), as ExpressionVerifier names them.</summary>
         public ArgumentList Indexes { get { return Dimensions; } }
     }
+
+    public partial class MethodDefinition
+    {
+        public bool HasSpecialName { get { return IsSpecialName; } set { IsSpecialName = value; } }
+    }
+
+    public partial class ArgumentSlot
+    {
+        /// <summary>The argument's passing mode (Mode), as MemberResolver names it.</summary>
+        public ParameterMode Modifier { get { return Mode; } set { Mode = value; } }
+    }
+
+    public partial class ParamRefNode
+    {
+        /// <summary>The field's receiver (Instance), as MemberResolver names it.</summary>
+        public ExpressionNode Self { get { return Instance; } set { Instance = value; } }
+    }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    public partial class GenericParam
+    {
+        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints), as MemberResolver names it.</summary>
+        public void FinishConstraints() { ComputeConstraints(); }
+    }
 }

@@ -14,6 +14,8 @@ namespace ڄ
         Finalizer,
         // the code generator's name for a plain method
         Default = Normal,
+        // MemberResolver's name for an interface member's stub (a plain method calling the implementation)
+        Implementation = Normal,
     }
 
     /// <summary>How a parameter is passed, or how an argument is given at a call.</summary>

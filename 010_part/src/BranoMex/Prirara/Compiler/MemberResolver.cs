@@ -6,6 +6,11 @@ using Metadata;
 using UnaryOperator = ڄ.OperatorKind;
 // This file's TypeSymbol is the model's type (not CodeModel.TypeSymbol).
 using TypeSymbol = ڄ.TypeReference;
+// A method's and an implements clause's visibility is the model's AccessLevel.
+using MemberVisibility = ڄ.AccessLevel;
+// An event accessor a lookup asks for, a parameter's passing mode.
+using EventAccessor = ڄ.EventProcKind;
+using ParameterModifier = ڄ.ParameterMode;
 namespace BranoMex.Prirara.Compiler
 {
   using System.Collections.Generic;
