@@ -12,35 +12,24 @@ public partial class OverloadResolver
 	}
 
 	/// <summary>
-	/// The member's declaring type as type sees it: type itself, or the ancestor or interface of type
-	/// (with type's generic arguments put in) whose definition declares the member; null when type
-	/// does not reach it.
+	/// The member's declaring type as type sees it: for a generic declaring type the instance of
+	/// it that type derives from or implements (FindGenericInstance), otherwise the declaring type
+	/// itself when type reaches it; null when type does not.
 	/// </summary>
 	public TypeReference GetMemberOwnerType(TypeReference type, MemberDefinition member)
 	{
 		TypeReference owner = member == null ? null : member.DeclaringType;
-		if (owner == null)
+		if (owner == null || type == null)
 			return null;
-		return FindOwnerInstance(type, owner, 0);
+		GenericInstance instance = FindGenericInstance(owner, type);
+		if (instance != null)
+			return instance;
+		return type == owner || owner.IsCompatibleWith(type, null) ? owner : null;
 	}
 
-	TypeReference FindOwnerInstance(TypeReference type, TypeReference owner, int depth)
+	/// <summary>The instance of the generic type genericType that type derives from or implements (FindGenericInstance), as TypeResolver names it.</summary>
+	public TypeReference FindAncestorInstance(TypeReference type, TypeReference genericType)
 	{
-		if (type == null || depth > 300)
-			return null;
-		TypeReference definition = type.Kind == TypeKind.GenericInstance ? ((GenericInstance)type).GenericType : type;
-		if (definition == owner)
-			return type;
-		TypeReference found = definition.ParentType == null ? null : FindOwnerInstance(InstantiateGenerics(type, definition.ParentType), owner, depth + 1);
-		if (found != null)
-			return found;
-		TypeReference[] interfaces = definition.Interfaces;
-		for (int i = 0; interfaces != null && i < interfaces.Length; i++)
-		{
-			found = FindOwnerInstance(InstantiateGenerics(type, interfaces[i]), owner, depth + 1);
-			if (found != null)
-				return found;
-		}
-		return null;
+		return FindGenericInstance(genericType, type);
 	}
 }

@@ -5,6 +5,8 @@ using Metadata;
 // This file's MemberVisibility is the lookup relation, its MemberAccess a member's access.
 using MemberVisibility = ڄ.TypeFindMethodsMask;
 using MemberAccess = ڄ.AccessLevel;
+// A property as this file names it.
+using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
 using System;
 using System.Globalization;
 using System.Text;
