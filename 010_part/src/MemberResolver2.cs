@@ -5,6 +5,9 @@ using Metadata;
 using Core;
 // This file's TypeSymbol is the model's type (not CodeModel.TypeSymbol).
 using TypeSymbol = ڄ.TypeReference;
+// A constant's node (the code model's ConstantInitializer) and an event as this file names them.
+using ConstantExpression = CodeModel.ConstantInitializer;
+using EventDefinition = Prirara.Compiler.EventDefinition;
 using Tokens;
 using System;
 using System.Collections.Generic;
