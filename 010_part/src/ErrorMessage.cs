@@ -414,6 +414,10 @@ public class ErrorMessage : CompilerMessage
             case OpCode.SignWithKeyContainerFailed: return Resources.FormatOneArgMessage019(text);
             case OpCode.PublicKeyFromFileFailed: return Resources.FormatOneArgMessage017(text);
             case OpCode.PublicKeyFromContainerFailed: return string.Format(Resources.GenCannotLoadPublicKeyFromKeyName, text);
+            case OpCode.DocMissingOpeningTag: return Resources.FormatOneArgMessage079(text);
+            case OpCode.DocMissingClosingTag: return Resources.FormatOneArgMessage080(text);
+            case OpCode.DocNotDocumented:
+            case OpCode.DocParameterNotDocumented: return Resources.FormatOneArgMessage071(text);
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;

@@ -370,6 +370,13 @@ public enum OpCode : int {
   ᤐ = 460,
   ᣣ = 461,
   ᣟ = 462,
+  // DocCommentResolver's: a closing tag with no opening one, a tag left open, a member or a
+  // parameter without its documentation (messages ecwXmlClosingTagDoesNotMatchOpening,
+  // ecwXmlTagNotClosed, ecwMemberNotDocumented)
+  DocMissingOpeningTag = 463,
+  DocMissingClosingTag = 464,
+  DocNotDocumented = 465,
+  DocParameterNotDocumented = 466,
   // Their names for codes above: the ValueN they name by number, and the same message under another name.
   Value54 = 54,
   Value71 = 71,
