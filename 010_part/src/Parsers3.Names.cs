@@ -210,6 +210,14 @@ namespace ڄ
     {
         /// <summary>The index-th method the class declares (GetMethod), as ParserType names it.</summary>
         public MethodDefinition MethodAt(int index) { return GetMethod(index); }
+
+        /// <summary>A new constructor of the class (CreateMethod, of kind Constructor; a delegate's .ctor).</summary>
+        public MethodDefinition AddConstructor()
+        {
+            MethodDefinition method = CreateMethod();
+            method.MethodKind = MethodKind2.Constructor;
+            return method;
+        }
     }
 }
 
