@@ -183,3 +183,66 @@ namespace ڄ
         public ExpressionNode Փ { get { return Parent; } set { Parent = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class BlockNode
+    {
+        /// <summary>The block's value (the same as ResultExpression).</summary>
+        public ExpressionNode ᚚ { get { return ResultExpression; } set { ResultExpression = value; } }
+    }
+
+    public partial class ByRefArgument
+    {
+        /// <summary>The argument passed by reference (the same as Inner).</summary>
+        public ExpressionNode jjq { get { return Inner; } set { Inner = value; } }
+    }
+
+    public partial class LiteralNode
+    {
+        /// <summary>What nil stands for (the same as Kind).</summary>
+        public LiteralKind ৼ { get { return Kind; } set { Kind = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class AnonymousFieldValue
+    {
+        /// <summary>The captured entry read (the same as Field).</summary>
+        public CodeModel.ScopeItem jig { get { return Field; } set { Field = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ScopeItem
+    {
+        /// <summary>The entry's value (the same as Value).</summary>
+        public ڄ.ExpressionNode ඨ { get { return Value; } set { Value = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodCallNode
+    {
+        /// <summary>The method's explicit type arguments (the same as GenericArguments).</summary>
+        public System.Collections.Generic.List<TypeReference> ᗩ { get { return GenericArguments; } set { GenericArguments = value; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The method's parameters (the same as Parameters).</summary>
+        public ItemList jsy { get { return Parameters; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ConstantNode
+    {
+        /// <summary>The parameter's index, -1 for the result (the same as ParameterIndex).</summary>
+        public int ᛃ { get { return ParameterIndex; } }
+    }
+}

@@ -77,6 +77,8 @@ namespace ڄ
         Method = Normal,
         // an event's raise accessor called (MemberResolver2: E(...) inside the declaring class with a custom raise)
         EventRaise = Extension + 1,
+        // TypeSynthesizer's: a call the binder looks up by its name, a call whose method is already set
+        ByName = Normal, Resolved = Normal,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -230,7 +232,7 @@ namespace ڄ
     }
 
     /// <summary>A captured value read through the closure's field for it (Field: the capture entry).</summary>
-    public class AnonymousFieldValue : ExpressionNode
+    public partial class AnonymousFieldValue : ExpressionNode
     {
         public AnonymousFieldValue()
         {
@@ -477,7 +479,7 @@ namespace ڄ
     /// <summary>
     /// A use of a parameter of an anonymous method (Owner) inside its body; index -1 is its result.
     /// </summary>
-    public class ConstantNode : ExpressionNode
+    public partial class ConstantNode : ExpressionNode
     {
         public ConstantNode(CodeModel.TypeSymbol owner, int parameterIndex)
         {

@@ -1,0 +1,77 @@
+namespace a
+{
+  using b;
+  using ڄ;
+
+  public partial class SymbolContext
+  {
+    /// <summary>The cursor's position as the caller gave it (Position).</summary>
+    public b.SourcePosition CursorPosition
+    {
+      get { return Position; }
+    }
+  }
+
+  public partial class ChainLink
+  {
+    /// <summary>The node's kind (NodeType), as the walk out of an expression reads it.</summary>
+    public MessageCode Code
+    {
+      get { return NodeType; }
+    }
+
+    /// <summary>The outer node's kind (ParentNodeType).</summary>
+    public MessageCode OuterCode
+    {
+      get { return ParentNodeType; }
+    }
+  }
+
+  public static class ProviderJoinNames
+  {
+    extension(BranoMex.Prirara.CodeModel.XmlDocCache cache)
+    {
+      /// <summary>Loads the XML documentation file beside an assembly (PreloadDocs: read once, again when it changed).</summary>
+      public void LoadFile(string path)
+      {
+        cache.PreloadDocs(path);
+      }
+    }
+
+    extension(ResolutionContext context)
+    {
+      /// <summary>The resolver the scope resolves with (Resolver: the completion provider).</summary>
+      public OverloadResolver Provider { get { return context.Resolver; } }
+
+      /// <summary>The display context an argument's type is taken in (ContextReference).</summary>
+      public DisplayContext TypeContext { get { return context.ContextReference; } }
+    }
+
+    extension(CustomAttributeCollection hints)
+    {
+      /// <summary>The node the parameter hints are for (Node).</summary>
+      public SyntaxNode TargetNode { get { return hints.Node; } set { hints.Node = value; } }
+
+      /// <summary>Where the hinted call starts (Position).</summary>
+      public b.SourcePosition StartPoint { get { return hints.Position; } set { hints.Position = value; } }
+    }
+
+    extension(TypeResolver loader)
+    {
+      /// <summary>Inserts the known namespaces at or below a name into the list (Ր): a uses clause's "name.*".</summary>
+      public bool AddNamespaces(string name, int index, System.Collections.Generic.List<string> list)
+      {
+        return loader.Ր(name, index, list);
+      }
+    }
+
+    extension(TypeReference type)
+    {
+      /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>
+      public GenericParameterSymbol GetTypeParameter(int index)
+      {
+        return type.GetGenericParameter(index);
+      }
+    }
+  }
+}
