@@ -211,6 +211,9 @@ namespace ڄ
         /// <summary>The index-th method the class declares (GetMethod), as ParserType names it.</summary>
         public MethodDefinition MethodAt(int index) { return GetMethod(index); }
 
+        /// <summary>The global class's own attributes (Attributes), where "global:" attribute sections go (ParseHelpers).</summary>
+        public AttributeList GlobalAttributes { get { return Attributes; } set { Attributes = value; } }
+
         /// <summary>A new constructor of the class (CreateMethod, of kind Constructor; a delegate's .ctor).</summary>
         public MethodDefinition AddConstructor()
         {
