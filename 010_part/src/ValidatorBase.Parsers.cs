@@ -6,6 +6,11 @@ namespace ڄ;
 // ask of the project under their own names.
 public abstract partial class ValidatorBase
 {
+	/// <summary>The expression can be assigned to from the member's body (RequiresValidation: a writable local, parameter, field, property...).</summary>
+	public bool IsAssignable(MethodDefinition scope, ExpressionNode expression, bool validate) {
+		return this.RequiresValidation(scope, expression, validate);
+	}
+
 	/// <summary>A fatal error was reported (HasFatalError).</summary>
 	public bool HasErrors {
 		get { return this.HasFatalError; }
