@@ -58,6 +58,12 @@ namespace ڄ
   /// <summary>A constant value member (an enum value).</summary>
   public interface IConstant : IVariable
   {
+    /// <summary>The name as written.</summary>
+    string RawName { get; }
+    /// <summary>The hash of the upper-case name, which the global constants are searched by first.</summary>
+    int NameHash { get; }
+    /// <summary>The document the constant is declared in.</summary>
+    b.CodeDocument Document { get; }
   }
 
   /// <summary>
@@ -95,7 +101,7 @@ namespace ڄ
   /// <summary>The names the global type and the member descriptions read on a property.</summary>
   public static class PropertyNames
   {
-    extension(IProperty property)
+    extension(IPropertyElement property)
     {
       /// <summary>The upper-case name the lookups compare (UpperName).</summary>
       public string NormalizedName { get { return property.UpperName; } }

@@ -44,12 +44,24 @@ namespace b
             }
         }
 
+        /// <summary>The section's uses clause (NameList); null when the section has none.</summary>
+        public NameListNode Uses
+        {
+            get { return nameList; }
+        }
+
         public NameListNode NameList
         {
             get
             {
                 return nameList;
             }
+        }
+
+        /// <summary>The section's keyword node (HeaderNode): what names the section.</summary>
+        public KeywordNode NameNode
+        {
+            get { return headerNode; }
         }
 
         /// <summary>The node of the section's keyword.</summary>
