@@ -53,6 +53,9 @@ namespace ڄ
     public partial class MethodDefinition
     {
         public bool HasSpecialName { get { return IsSpecialName; } set { IsSpecialName = value; } }
+
+        /// <summary>The property or event this method is an accessor of (OwnerMember), as MemberResolver names it.</summary>
+        public IMemberRef AccessorOwner { get { return OwnerMember; } set { OwnerMember = value; } }
     }
 
     public partial class ArgumentSlot
@@ -74,5 +77,17 @@ namespace BranoMex.Prirara.Compiler
     {
         /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints), as MemberResolver names it.</summary>
         public void FinishConstraints() { ComputeConstraints(); }
+    }
+}
+
+namespace ڄ
+{
+    public partial class SourcePosition
+    {
+        /// <summary>The key of the position's file among the project's sources (SourceFilesByName: the file name).</summary>
+        public string FileKey { get { return File; } }
+
+        /// <summary>Whether the position was set (a file or a line); a member the compiler made has none.</summary>
+        public bool IsValid { get { return File != null || Line > 0; } }
     }
 }

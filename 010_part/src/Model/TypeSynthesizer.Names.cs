@@ -9,7 +9,17 @@ namespace ڄ
 
     public partial class MethodDefinition
     {
-        /// <summary>A method whose body the runtime supplies (a delegate's BeginInvoke/EndInvoke): no IL is emitted for it.</summary>
-        public bool IsRuntimeManaged { get; set; }
+        /// <summary>A method whose body the runtime supplies (a delegate's BeginInvoke/EndInvoke): Flags RuntimeImplemented, as the parser marks a delegate's Invoke.</summary>
+        public bool IsRuntimeManaged
+        {
+            get { return Flags == MethodFlags.RuntimeImplemented; }
+            set
+            {
+                if (value)
+                    Flags = MethodFlags.RuntimeImplemented;
+                else if (Flags == MethodFlags.RuntimeImplemented)
+                    Flags = MethodFlags.None;
+            }
+        }
     }
 }
