@@ -7,6 +7,9 @@ namespace ڄ
     public partial class ClassSymbol
     {
         /// <summary>The interfaces the class itself lists.</summary>
+        /// <summary>How far the member checks got for the class (MemberResolver.EnsureTypeMembersResolved sets 4 before it recurses).</summary>
+        public int ResolveStage { get; set; }
+
         public int InterfaceCount { get { return DeclaredInterfaces.Count; } }
         public TypeReference GetInterface(int index) { return DeclaredInterfaces[index]; }
 
