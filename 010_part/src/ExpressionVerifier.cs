@@ -5,6 +5,9 @@ using Metadata;
 // This file's operator enum is the model's OperatorKind.
 using UnaryOperator = ڄ.OperatorKind;
 using BinaryOperator = ڄ.OperatorKind;
+// The code model's cast and member-access nodes.
+using CastExpression = Prirara.Compiler.CastExpression;
+using MemberAccessExpression = Prirara.Compiler.MemberAccessExpression;
 using System.Collections.Generic;
 
 /// <summary>
