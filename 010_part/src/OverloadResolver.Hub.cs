@@ -32,4 +32,16 @@ public partial class OverloadResolver
 	{
 		return FindGenericInstance(genericType, type);
 	}
+
+	/// <summary>
+	/// Matches an anonymous method's result type against the delegate's (IsCompatibleWith), so
+	/// the generic arguments still open in typeParameters are inferred from the result too, as
+	/// ReferenceResolver calls it after binding the body; a missing result matches a missing one only.
+	/// </summary>
+	public bool CheckResultType(TypeReference expected, TypeReference actual, IList<TypeReference> typeParameters)
+	{
+		if (expected == null || actual == null)
+			return expected == actual;
+		return IsCompatibleWith(expected, actual, typeParameters);
+	}
 }
