@@ -295,6 +295,31 @@ namespace ڄ
     {
         /// <summary>Constructor, destructor, operator or plain method (MethodKind), as ExpressionParser2 names it.</summary>
         public MethodKind2 Role { get { return MethodKind; } set { MethodKind = value; } }
+
+        /// <summary>
+        /// The symbols of the method's System.Diagnostics.ConditionalAttribute marks, joined by '|'
+        /// (as a type's ConditionalSymbols); "" when it has none. ParseHelpers.TryBindDependencies
+        /// keeps a call only where one of them is defined.
+        /// </summary>
+        public string Conditions
+        {
+            get
+            {
+                string symbols = "";
+                for (int i = 0; i < AttributeCount; i++)
+                {
+                    CustomAttribute attribute = GetScope(i);
+                    TypeReference type = attribute.GetAttributeType();
+                    if (type == null || type.FullName != "System.Diagnostics.ConditionalAttribute" || attribute.ArgumentCount == 0)
+                        continue;
+                    CodeModel.ConstantInitializer constant = attribute.GetArgument(0) as CodeModel.ConstantInitializer;
+                    string symbol = constant == null || constant.Value == null ? null : constant.Value.Value as string;
+                    if (!string.IsNullOrEmpty(symbol))
+                        symbols = symbols + "|" + symbol.ToUpperInvariant();
+                }
+                return symbols;
+            }
+        }
     }
 
     public partial class CallNode
