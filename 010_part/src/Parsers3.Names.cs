@@ -276,6 +276,12 @@ public sealed partial class ItemList
 
 namespace ڄ
 {
+    public abstract partial class TypeReference
+    {
+        /// <summary>A class declared abstract (ClassSymbol's AbstractFlag); ParserType compares a partial class's declarations.</summary>
+        public bool IsAbstract { get { ClassSymbol type = this as ClassSymbol; return type != null && type.AbstractFlag; } }
+    }
+
     public partial class TypeLinkDefinition
     {
         /// <summary>A metaclass link declared in an interface section: it still points at the target type, the metaclass is built later (ParserType).</summary>
