@@ -334,3 +334,12 @@ namespace ڄ
         public bool IsVirtual { get { return Kind == CallKind.Virtual; } }
     }
 }
+
+namespace CodeModel
+{
+    public sealed partial class TypeSymbol
+    {
+        /// <summary>The anonymous method's index-th parameter (MemberList[index]), as CastParser reads it.</summary>
+        public SymbolDefinition GetMember(int index) { return MemberList[index]; }
+    }
+}

@@ -319,7 +319,7 @@ namespace CodeModel {
         }
         public System.Collections.Generic.List<ScopeItem> Entries { get { return entries; } }
     }
-    public sealed class TypeSymbol : ExpressionNode, INamedSymbol, IMemberSymbol, IMemberContainer, IAccessibleMember {
+    public sealed partial class TypeSymbol : ExpressionNode, INamedSymbol, IMemberSymbol, IMemberContainer, IAccessibleMember {
         private TypeSymbol parent;
         private ScopeEntry scopeData;
         private ExpressionNode baseType;

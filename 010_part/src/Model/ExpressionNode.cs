@@ -49,6 +49,8 @@ namespace ڄ
         Between = ChainedComparison,
         // the parsers' names: a block-valued expression (BlockNode), an anonymous method (TypeSymbol)
         Block = Statement, Closure = AnonymousMethod, AnonymousType = AnonymousMethod,
+        // an identifier (the chain's name node, StringExpression)
+        Identifier = String,
     }
 
     public enum CallKind
