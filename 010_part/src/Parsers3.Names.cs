@@ -276,6 +276,12 @@ public sealed partial class ItemList
 
 namespace ڄ
 {
+    public abstract partial class TypeReference
+    {
+        /// <summary>A class declared abstract (ClassSymbol's AbstractFlag); ParserType compares a partial class's declarations.</summary>
+        public bool IsAbstract { get { ClassSymbol type = this as ClassSymbol; return type != null && type.AbstractFlag; } }
+    }
+
     public partial class TypeLinkDefinition
     {
         /// <summary>A metaclass link declared in an interface section: it still points at the target type, the metaclass is built later (ParserType).</summary>
@@ -295,11 +301,45 @@ namespace ڄ
     {
         /// <summary>Constructor, destructor, operator or plain method (MethodKind), as ExpressionParser2 names it.</summary>
         public MethodKind2 Role { get { return MethodKind; } set { MethodKind = value; } }
+
+        /// <summary>
+        /// The symbols of the method's System.Diagnostics.ConditionalAttribute marks, joined by '|'
+        /// (as a type's ConditionalSymbols); "" when it has none. ParseHelpers.TryBindDependencies
+        /// keeps a call only where one of them is defined.
+        /// </summary>
+        public string Conditions
+        {
+            get
+            {
+                string symbols = "";
+                for (int i = 0; i < AttributeCount; i++)
+                {
+                    CustomAttribute attribute = GetScope(i);
+                    TypeReference type = attribute.GetAttributeType();
+                    if (type == null || type.FullName != "System.Diagnostics.ConditionalAttribute" || attribute.ArgumentCount == 0)
+                        continue;
+                    CodeModel.ConstantInitializer constant = attribute.GetArgument(0) as CodeModel.ConstantInitializer;
+                    string symbol = constant == null || constant.Value == null ? null : constant.Value.Value as string;
+                    if (!string.IsNullOrEmpty(symbol))
+                        symbols = symbols + "|" + symbol.ToUpperInvariant();
+                }
+                return symbols;
+            }
+        }
     }
 
     public partial class CallNode
     {
         /// <summary>Called with virtual dispatch (Kind is Virtual).</summary>
         public bool IsVirtual { get { return Kind == CallKind.Virtual; } }
+    }
+}
+
+namespace CodeModel
+{
+    public sealed partial class TypeSymbol
+    {
+        /// <summary>The anonymous method's index-th parameter (MemberList[index]), as CastParser reads it.</summary>
+        public SymbolDefinition GetMember(int index) { return MemberList[index]; }
     }
 }
