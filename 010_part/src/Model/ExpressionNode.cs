@@ -49,6 +49,8 @@ namespace ڄ
         Between = ChainedComparison,
         // the parsers' names: a block-valued expression (BlockNode), an anonymous method (TypeSymbol)
         Block = Statement, Closure = AnonymousMethod, AnonymousType = AnonymousMethod,
+        // an identifier (the chain's name node, StringExpression)
+        Identifier = String,
     }
 
     public enum CallKind
@@ -79,6 +81,8 @@ namespace ڄ
         EventRaise = Extension + 1,
         // TypeSynthesizer's: a call the binder looks up by its name, a call whose method is already set
         ByName = Normal, Resolved = Normal,
+        // MemberResolver's: a call through an interface (a virtual call)
+        Interface = Virtual,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>

@@ -7,6 +7,9 @@ namespace ڄ
     public partial class ClassSymbol
     {
         /// <summary>The interfaces the class itself lists.</summary>
+        /// <summary>How far the member checks got for the class (MemberResolver.EnsureTypeMembersResolved sets 4 before it recurses).</summary>
+        public int ResolveStage { get; set; }
+
         public int InterfaceCount { get { return DeclaredInterfaces.Count; } }
         public TypeReference GetInterface(int index) { return DeclaredInterfaces[index]; }
 
@@ -48,5 +51,46 @@ namespace ڄ
     {
         /// <summary>The indices (Dimensions), as ExpressionVerifier names them.</summary>
         public ArgumentList Indexes { get { return Dimensions; } }
+    }
+
+    public partial class MethodDefinition
+    {
+        public bool HasSpecialName { get { return IsSpecialName; } set { IsSpecialName = value; } }
+
+        /// <summary>The property or event this method is an accessor of (OwnerMember), as MemberResolver names it.</summary>
+        public IMemberRef AccessorOwner { get { return OwnerMember; } set { OwnerMember = value; } }
+    }
+
+    public partial class ArgumentSlot
+    {
+        /// <summary>The argument's passing mode (Mode), as MemberResolver names it.</summary>
+        public ParameterMode Modifier { get { return Mode; } set { Mode = value; } }
+    }
+
+    public partial class ParamRefNode
+    {
+        /// <summary>The field's receiver (Instance), as MemberResolver names it.</summary>
+        public ExpressionNode Self { get { return Instance; } set { Instance = value; } }
+    }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    public partial class GenericParam
+    {
+        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints), as MemberResolver names it.</summary>
+        public void FinishConstraints() { ComputeConstraints(); }
+    }
+}
+
+namespace ڄ
+{
+    public partial class SourcePosition
+    {
+        /// <summary>The key of the position's file among the project's sources (SourceFilesByName: the file name).</summary>
+        public string FileKey { get { return File; } }
+
+        /// <summary>Whether the position was set (a file or a line); a member the compiler made has none.</summary>
+        public bool IsValid { get { return File != null || Line > 0; } }
     }
 }
