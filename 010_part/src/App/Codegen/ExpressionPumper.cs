@@ -1068,5 +1068,100 @@ namespace App.Codegen
 
             return true;
         }
+            /// <summary>
+        /// The step before a store: EmitNode in set_value mode expects what the store consumes
+        /// besides the value already on the stack (a field's receiver, an array and its indices, a
+        /// bounded-array element's or a dereference's address). PrepareNode pushes those, before the
+        /// value is emitted; get modes and stores into locals, parameters and statics need nothing.
+        /// </summary>
+        internal static Boolean PrepareNode(EmitContext context, ExpressionNode node, EmitMode mode)
+        {
+            if (node == null || mode != EmitMode.set_value && mode != EmitMode.set_indirect)
+                return true;
+
+            TypeReference type;
+            switch (node.ValueKind)
+            {
+                case ValueKind.ᘂ:{
+                        var member = (ParamRefNode)node;
+                        type = context.Resolver.GetArgumentType(context.Scope, member.jtr);
+                        // A value-type receiver is addressed, so that the field is stored in place.
+                        return EmitNode(context, member.jtr, type != null && type.IsValueType ? EmitMode.get_or_address : EmitMode.get_value);
+                    }
+
+                case ValueKind.ᗼ:{
+                        var call = (ExpressionWrapper)node;
+                        if (call.ո.jis != MethodKind.ᐒ)
+                            return PrepareNode(context, (ExpressionNode)call.ո.ጀ, mode);
+
+                        // An indirect store (mkrefany) then stores into the inner expression; a
+                        // plain store (stobj) takes the pointer.
+                        if (mode == EmitMode.set_indirect)
+                            return PrepareNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.set_value);
+
+                        return EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.get_value);
+                    }
+
+                case ValueKind.ᘌ:{
+                        var arrayAccess = (ArgumentsNode)node;
+                        type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.jiw);
+                        if (type is BoundedArray)
+                            return EmitNode(context, arrayAccess.jiw, EmitMode.get_or_address) && EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess);
+
+                        if (type == null)
+                        {
+                            context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            return false;
+                        }
+
+                        // The array and its zero-based native-int indices, as EmitNode's get path
+                        // pushes them; set_value then calls the array's setter or stores the element.
+                        int[] bounds = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? ((ArrayType)type).LowBounds : type.LowBounds;
+                        int count = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? bounds.Length : 1;
+                        if (arrayAccess.ا != count)
+                        {
+                            context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, count.ToString());
+                            return false;
+                        }
+
+                        if (!EmitNode(context, arrayAccess.jiw, EmitMode.get_value))
+                            return false;
+
+                        for (int index = 0; index < count; index++)
+                        {
+                            TypeReference indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
+                            if (indexType == null || !ڇ.ڤ(indexType.ል) && indexType.ል != 1 && indexType.ል != 2 && !indexType.IsEnum)
+                            {
+                                context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                return false;
+                            }
+
+                            if (!EmitNode(context, arrayAccess[index], EmitMode.get_value))
+                                return false;
+
+                            if (indexType.ል != 7)
+                                context.Builder.ォ(ヵ.ヶ);
+
+                            if (bounds != null && index < bounds.Length && bounds[index] != 0)
+                            {
+                                context.AdjustStack(1);
+                                ((IStackBuilder)context.Builder).ィ(bounds[index]);
+                                context.AdjustStack(-1);
+                                context.Builder.Ԧ(ベ.Sub);
+                            }
+                        }
+
+                        return true;
+                    }
+            }
+
+            return true;
+        }
+
+        /// <summary>ExpressionPumper's name for PrepareNode.</summary>
+        internal static Boolean ㆺ(EmitContext context, ExpressionNode node, EmitMode mode)
+        {
+            return PrepareNode(context, node, mode);
+        }
     }
 }
