@@ -650,4 +650,21 @@ internal partial class CodeGenerator
       }
       return true;
     }
+
+  /// <summary>Builds the operator nodes the set-membership tests combine.</summary>
+  internal static class NodeFactory
+  {
+    /// <summary>
+    /// left op right. With logical, both sides are already conditions and are joined as they are;
+    /// otherwise the operator is resolved over the operands' types (a user operator or EQUALS on
+    /// types of code -1, a plain binary node else).
+    /// </summary>
+    internal static ExpressionNode CreateBinary(EmitContext context, ExpressionNode left, ExpressionNode right, OperatorKind op, bool logical)
+    {
+      if (logical)
+        return new BinaryNode(left, right, context.Resolver.BooleanType, op);
+      var handled = false;
+      return ResolveBinaryOperator(context, context.Resolver.GetArgumentType(context.Scope, left), context.Resolver.GetArgumentType(context.Scope, right), left, right, op, ref handled);
+    }
+  }
 }
