@@ -7,6 +7,7 @@ namespace App.Codegen
     using ڄ;
     using Prirara.Compiler;
     using OpCode = Metadata.OpCode;
+    using ᅀ = CodeModel.ConstantInitializer;
 
     internal partial class CodeGenerator
     {
@@ -1162,6 +1163,26 @@ namespace App.Codegen
         internal static Boolean ㆺ(EmitContext context, ExpressionNode node, EmitMode mode)
         {
             return PrepareNode(context, node, mode);
+        }
+
+        /// <summary>ILMethods' name for PrepareNode (before an argument or a named member's value is emitted).</summary>
+        internal static Boolean ResolveNode(EmitContext context, ExpressionNode node, EmitMode mode)
+        {
+            return PrepareNode(context, node, mode);
+        }
+
+        /// <summary>
+        /// The steps around a call, as around a member access (ㅼ/ㅿ): a call on a conditional
+        /// receiver (x?.f()) gets its null-test labels before and its join after.
+        /// </summary>
+        internal static Boolean EmitCallPrologue(EmitContext context, CallNode call, bool isAddress)
+        {
+            return ㅼ(context, call, isAddress);
+        }
+
+        internal static Boolean EmitCallEpilogue(EmitContext context, CallNode call, bool isAddress)
+        {
+            return ㅿ(context, call, isAddress);
         }
     }
 }
