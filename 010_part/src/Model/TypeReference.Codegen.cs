@@ -20,6 +20,63 @@ namespace ڄ
     {
         /// <summary>The type the array is emitted as instead (a fixed buffer's struct); null when none.</summary>
         public TypeReference ReplacementType { get; set; }
+
+        private MethodSymbol getter, setter, addresser, constructor;
+
+        /// <summary>
+        /// The array's element accessors, as the runtime gives them to arrays of more than one
+        /// dimension (or of array elements): Get(i1..in) returns the element, Set(i1..in, value)
+        /// stores it, Address(i1..in) returns a reference to it. The code generator calls them for
+        /// such arrays' loads, stores and addresses.
+        /// </summary>
+        public MethodSymbol GetMethod { get { return getter ?? (getter = MakeAccessor("Get", SubType, ParameterMode.Value, false)); } }
+        public MethodSymbol SetMethod { get { return setter ?? (setter = MakeAccessor("Set", null, ParameterMode.Value, true)); } }
+        public MethodSymbol AddressMethod { get { return addresser ?? (addresser = MakeAccessor("Address", SubType, ParameterMode.Var, false)); } }
+
+        /// <summary>ExpressionPumper's names for GetMethod, AddressMethod and SetMethod.</summary>
+        public MethodSymbol jgh { get { return GetMethod; } }
+        public MethodSymbol jgi { get { return AddressMethod; } }
+        public MethodSymbol jgj { get { return SetMethod; } }
+
+        /// <summary>
+        /// The constructor new arrays of this type are made with: one length per dimension, or none
+        /// when the bounds are declared (the lengths are the type's own; MemberBuilder creates such
+        /// fields and locals without an initializer).
+        /// </summary>
+        public MethodSymbol Constructor
+        {
+            get
+            {
+                if (constructor == null)
+                {
+                    constructor = new MethodSymbol();
+                    constructor.Name = ".ctor";
+                    constructor.MethodKind = MethodKind2.Constructor;
+                    constructor.DeclaringType = this;
+                    if (HighBounds == null)
+                        for (int i = 0; i < ArrayDim; i++)
+                            constructor.AddParameter(new ParameterSymbol("length" + i, Resolver == null ? null : Resolver.Int32Type));
+                }
+                return constructor;
+            }
+        }
+
+        private MethodSymbol MakeAccessor(string name, TypeReference result, ParameterMode resultMode, bool takesValue)
+        {
+            MethodSymbol method = new MethodSymbol();
+            method.Name = name;
+            method.DeclaringType = this;
+            for (int i = 0; i < ArrayDim; i++)
+                method.AddParameter(new ParameterSymbol("index" + i, Resolver == null ? null : Resolver.Int32Type));
+            if (takesValue)
+                method.AddParameter(new ParameterSymbol("value", SubType));
+            if (result != null)
+            {
+                method.Result = new ParameterSymbol(null, result);
+                method.Result.Modifier = resultMode;
+            }
+            return method;
+        }
     }
 
     public partial class FutureType

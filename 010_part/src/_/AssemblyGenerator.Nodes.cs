@@ -515,6 +515,11 @@ namespace Ӕ
                 return null;
             }
             TypeSignature returnType = (method.Result == null || method.Result.Type == null) ? PrimitiveType.Void : this.ResolveType(method.Result.Type, true);
+            if (method.Result != null && method.Result.Type != null && method.Result.Modifier == ParameterMode.Var)
+            {
+                // A method that returns a reference (an array's Address).
+                returnType = new ByRefSignature(returnType);
+            }
             TypeSignature[] parameters = new TypeSignature[method.ParameterCount];
             for (int i = 0; i < parameters.Length; i++)
             {
