@@ -181,6 +181,9 @@ namespace ڄ
     {
         /// <summary>The expression this one sits in (the same as Parent).</summary>
         public ExpressionNode Փ { get { return Parent; } set { Parent = value; } }
+
+        /// <summary>MainCode's name for Parent (the conditional-access target, x?.y, it hangs on).</summary>
+        public ExpressionNode Target { get { return Parent; } set { Parent = value; } }
     }
 }
 

@@ -49,6 +49,10 @@ namespace ڄ
         Between = ChainedComparison,
         // the parsers' names: a block-valued expression (BlockNode), an anonymous method (TypeSymbol)
         Block = Statement, Closure = AnonymousMethod, AnonymousType = AnonymousMethod,
+        // the code generator's names (MainCode, ILMethods, ExpressionEmitter, ExpressionPumper)
+        Field = FieldAccess, FieldRef = FieldAccess, LocalRef = Local, ParamRef = ParameterReference,
+        Wrapper = Wrapped, Const = Constant, Literal = Nil, ArrayLiteral = InlineArray, ByRef = OutArgument,
+        ඨ = Constant, ᘃ = Conditional, Փ = Self, ৼ = Type, ᇥ = Result, ᗾ = ChainedComparison,
     }
 
     public enum CallKind
