@@ -39,6 +39,9 @@ namespace ڄ
         ᓵ = MultiDimArray, ᓶ = GenericParameter,
         // CompilerProject's: a plain declared type (its lookups then see the assembly's own members)
         ᓰ = Regular,
+        // the code generator's: an array with declared bounds (ArrayType's LowBounds/HighBounds),
+        // an array of open length (ArrayTypeBase's ElementType)
+        StaticArray = MultiDimArray, DynamicArray = Array,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>

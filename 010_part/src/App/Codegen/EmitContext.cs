@@ -21,6 +21,8 @@ public partial class EmitContext {
 
   /// <summary>A branch has been emitted into the body.</summary>
   public bool HasBranches { get; set; }
+  /// <summary>MainCode's and Emitter's name for HasBranches.</summary>
+  public bool HasPendingBranch { get { return HasBranches; } set { HasBranches = value; } }
 
   /// <summary>Range checks are emitted ({$R+}).</summary>
   public bool CheckRanges { get; set; }

@@ -22,6 +22,15 @@ internal static class ValidatorNames {
     return validator.DescribeType(scope, expression);
   }
 
+  /// <summary>
+  /// Whether a source value converts to target: implicitly, or with isExplicit also by an explicit
+  /// conversion (IsCompatible's widening form). ILMethods inserts a conversion node where only the
+  /// explicit form holds.
+  /// </summary>
+  public static bool CanConvert(this ValidatorBase validator, TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags, bool isExplicit) {
+    return validator.IsCompatible(target, source, tags, isExplicit);
+  }
+
   // MainCode's forms of IsCompatible: no widening, with or without the generic arguments.
   public static bool IsCompatible(this ValidatorBase validator, TypeReference target, TypeReference source) {
     return validator.IsCompatible(target, source, null, false);
