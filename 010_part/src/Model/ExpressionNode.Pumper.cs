@@ -110,6 +110,33 @@ namespace ڄ
     public partial class ArrayExpression
     {
         public int ItemCount { get { return Items.Count; } }
+
+        /// <summary>The length of each dimension, as the code generator counts them while it flattens a literal.</summary>
+        public int[] Dimensions { get; set; }
+
+        /// <summary>ExpressionPumper's names for Dimensions, Storage and Count.</summary>
+        public int[] jiv { get { return Dimensions; } set { Dimensions = value; } }
+        public object ጀ { get { return Storage; } set { Storage = value; } }
+        public int ا { get { return Count; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>ExpressionPumper's name for Source (the wrapped receiver).</summary>
+        public ExpressionNode jid { get { return Source; } set { Source = value; } }
+    }
+
+    public partial class AssignOpNode
+    {
+        /// <summary>ExpressionPumper's names for the address arithmetic's operands (Target, Value).</summary>
+        public ExpressionNode ភ { get { return Target; } set { Target = value; } }
+        public ExpressionNode jih { get { return Value; } set { Value = value; } }
+    }
+
+    public partial class ArrayType
+    {
+        /// <summary>ExpressionPumper's name for Constructor.</summary>
+        public MethodSymbol ᘁ { get { return Constructor; } }
     }
 
     public partial class MethodDefinition

@@ -18,6 +18,12 @@ namespace App.Codegen {
 			return EndConditionalAssignment(context, expression, keepValue);
 		}
 
+		// ExpressionPumper's name for EmitNullCheck (a wrapped receiver x?. just emitted).
+		internal static bool ㅾ(EmitContext context, AssignmentTarget target)
+		{
+			return EmitNullCheck(context, target);
+		}
+
 		internal static bool BeginConditionalAssignment(EmitContext context, ExpressionRef expression, bool isResolved)
 		{
 			AssignmentTarget target = expression.Target as AssignmentTarget;
