@@ -148,6 +148,19 @@ namespace ڄ
         public MethodContracts ᛆ { get { return Contract; } set { Contract = value; } }
         public ItemList ᛐ { get { return Locals; } }
         public SourcePosition ด { get { return Position; } }
+
+        /// <summary>Declared override (MemberParser sets Flags to Override).</summary>
+        public bool IsOverride { get { return Flags == MethodFlags.Override; } }
+
+        /// <summary>The class the iterator is rewritten into (ClosureClass), as DeclarationParser names it.</summary>
+        public ClassSymbol IteratorClass { get { return ClosureClass; } }
+
+        /// <summary>
+        /// The calls of this nested method that the parser bound (ExpressionParser.____: each with
+        /// the calling method as Owner); the project reprocesses them once the bodies are checked
+        /// (CompilerProject.ProcessMemberChanges).
+        /// </summary>
+        public List<Prirara.Compiler.ResolvedReference> References { get; set; }
     }
 
     public partial class ExpressionNode
@@ -182,5 +195,70 @@ namespace ڄ
         /// <summary>An inherited call (IsInherited) written out (IsExplicitCall), as _/ExpressionParser.cs names them.</summary>
         public bool jjk { get { return IsInherited; } set { IsInherited = value; } }
         public bool jjj { get { return IsExplicitCall; } set { IsExplicitCall = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ArgumentList
+    {
+        /// <summary>The call's generic arguments (GenericArguments), as SpecialFunctions names them.</summary>
+        public System.Collections.Generic.List<TypeReference> InnerList { get { return GenericArguments; } }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The index-th method the class declares (GetMethod), as ParserType names it.</summary>
+        public MethodDefinition MethodAt(int index) { return GetMethod(index); }
+    }
+}
+
+/// <summary>The bound name (Name: the upper-cased name), as ParseHelpers' duplicate check reads it.</summary>
+public partial class NamedValue
+{
+  public string Identifier
+  {
+    get { return Name; }
+  }
+}
+
+namespace ڄ
+{
+    public partial class ConstantValue
+    {
+        /// <summary>Both values are equal (IsEqual; it throws on values that do not compare).</summary>
+        public bool ValueEquals(ConstantValue other) { return IsEqual(other); }
+
+        /// <summary>Written as a literal in the source (ExpressionParser2 marks its conditions' and calls' constant arguments).</summary>
+        public bool IsLiteral { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    // _/ExpressionParser.cs's names for a named argument's place, a call's named arguments and
+    // appending an item to an array literal.
+    public partial class NamedArgument
+    {
+        public SourcePosition ด { get { return Position; } }
+    }
+
+    public partial class CallNode
+    {
+        public NamedArgumentList jjh { get { return NamedArguments; } set { NamedArguments = value; } }
+    }
+
+    public partial class ArrayExpression
+    {
+        public void ݯ(ExpressionNode item) { Items.Add(item); }
+    }
+}
+
+public sealed partial class ItemList
+{
+    /// <summary>The number of items (Count), as _/ExpressionParser.cs names it.</summary>
+    public int ሏ
+    {
+        get { return Count; }
     }
 }

@@ -42,6 +42,8 @@ namespace ڄ
         // the code generator's: an array with declared bounds (ArrayType's LowBounds/HighBounds),
         // an array of open length (ArrayTypeBase's ElementType)
         StaticArray = MultiDimArray, DynamicArray = Array,
+        // _/ExpressionParser.cs's: an instantiated generic type
+        ᓷ = GenericInstance,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -114,6 +116,9 @@ namespace ڄ
 
         /// <summary>The back end's names for a plain lookup (LookupFlags.Default, MemberFilter.Public).</summary>
         Public = None, Default = None,
+
+        /// <summary>The resolvers' names (MemberResolver2, ExpressionVerifier): no relation, code of the type itself, a plain lookup.</summary>
+        Unrelated = None, Self = SameType, Instance = None,
     }
 
     /// <summary>
