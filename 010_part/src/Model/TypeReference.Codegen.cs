@@ -14,6 +14,9 @@ namespace ڄ
     {
         /// <summary>An optional modifier (modopt); otherwise it is required (modreq).</summary>
         public bool IsOptional { get; set; }
+
+        /// <summary>ILMethods' name for the modified type (ModActualType): a by-reference parameter of void takes a temp's address.</summary>
+        public TypeReference BaseType { get { return ModActualType; } }
     }
 
     public partial class ArrayType

@@ -108,6 +108,8 @@ public enum ConversionTarget : int {
   NativeInt = IntPtr, ToNativeInt = IntPtr,
   // ExpressionPumper: an array index of another kind than Int32 (kind code 7) made an Int32.
   ヶ = Int32,
+  // ExpressionPumper: a pointer nil literal (0) made a native int.
+  ヾ = IntPtr,
 }
 
 /// <summary>A method whose name and flags the runtime fixes (.ctor, .cctor, Finalize).</summary>
