@@ -120,6 +120,12 @@ namespace ڄ
         public int ا { get { return Count; } }
     }
 
+    public partial class ArrayAccessNode
+    {
+        /// <summary>MainCode's name for the new-array's dimension list (Dimensions).</summary>
+        public ArgumentList Bounds { get { return Dimensions; } }
+    }
+
     public partial class AssignmentTarget
     {
         /// <summary>ExpressionPumper's name for Source (the wrapped receiver).</summary>

@@ -51,7 +51,7 @@ namespace ڄ
         Block = Statement, Closure = AnonymousMethod, AnonymousType = AnonymousMethod,
         // the code generator's names (MainCode, ILMethods, ExpressionEmitter, ExpressionPumper)
         Field = FieldAccess, FieldRef = FieldAccess, LocalRef = Local, ParamRef = ParameterReference,
-        Wrapper = Wrapped, Const = Constant, Literal = Nil, ArrayLiteral = InlineArray, ByRef = OutArgument,
+        Wrapper = Wrapped, Const = AddressOf, Literal = Nil, ArrayLiteral = InlineArray, ByRef = OutArgument,
         ඨ = Constant, ᘃ = Conditional, Փ = Self, ৼ = Type, ᇥ = Result, ᗾ = ChainedComparison,
     }
 
