@@ -27,6 +27,23 @@ public partial class OverloadResolver
 		return Compare(left, right, couldBeConstraint);
 	}
 
+	public static bool IsSameType(TypeReference left, TypeReference right, bool couldBeConstraint, IList<TypeReference> tags, bool allowReversedVariance)
+	{
+		return Compare(left, right, couldBeConstraint, tags, allowReversedVariance);
+	}
+
+	// The emitters' static IsAssignable (a part loaded whole, an 'as' that passes the value
+	// through): the structural comparison, as IsAssignableTo.
+	public static bool IsAssignable(TypeReference left, TypeReference right, bool couldBeConstraint)
+	{
+		return Compare(left, right, couldBeConstraint);
+	}
+
+	public static bool IsAssignable(TypeReference left, TypeReference right, bool couldBeConstraint, IList<TypeReference> tags, bool allowReversedVariance)
+	{
+		return Compare(left, right, couldBeConstraint, tags, allowReversedVariance);
+	}
+
 	public TypeReference ResolveInContext(TypeReference owner, TypeReference type)
 	{
 		return InstantiateGenerics(owner, type);
