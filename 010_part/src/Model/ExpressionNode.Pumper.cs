@@ -84,6 +84,12 @@ namespace ڄ
     {
         /// <summary>An integer kind (the same as IsIntegerKind): ExpressionPumper's ordinal-index check.</summary>
         public static bool ڤ(int kind) { return IsIntegerKind(kind); }
+
+        /// <summary>An ordinal kind: an integer kind, Boolean (1) or Char (2) (the binary emitter's pointer-plus-ordinal test).</summary>
+        public static bool IsOrdinalCode(int kind) { return IsIntegerKind(kind) || kind == 1 || kind == 2; }
+
+        /// <summary>The unsigned integer kinds (IsIntegerKindCode's set): the binary emitter's unsigned instruction variants.</summary>
+        public static bool IsUnsignedCode(int kind) { return IsIntegerKindCode(kind); }
     }
 }
 

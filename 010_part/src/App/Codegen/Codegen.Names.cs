@@ -18,6 +18,9 @@ global using ヵ = App.Codegen.ConversionTarget;
 // The type-kind tests and display names (ڄ.Helpers).
 global using TypeCodes = ڄ.Helpers;
 
+// An operator's symbol for messages (ConstantValue.OperatorSymbol).
+global using OperatorNames = ڄ.ConstantValue;
+
 // The unary operators are the model's one operator enum (GlobalUsings.cs has UnaryKind, and
 // MemberFilter = TypeFindMethodsMask).
 global using UnaryOperatorKind = ڄ.OperatorKind;
