@@ -17,6 +17,7 @@ global using ヵ = App.Codegen.ConversionTarget;
 
 // The type-kind tests and display names (ڄ.Helpers).
 global using TypeCodes = ڄ.Helpers;
+global using TypeFormatter = ڄ.Helpers;
 
 // An operator's symbol for messages (ConstantValue.OperatorSymbol).
 global using OperatorNames = ڄ.ConstantValue;

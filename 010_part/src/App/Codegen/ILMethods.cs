@@ -699,6 +699,8 @@ namespace App.Codegen
     {
         public ExpressionNode Signature;
         public int[] Slots;
+        /// <summary>The element's index in each dimension (CodeGenerator's name for Slots).</summary>
+        public int[] Indices { get { return Slots; } }
 
         public LocalMap() { }
         /// <summary>

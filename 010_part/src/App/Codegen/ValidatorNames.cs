@@ -31,6 +31,11 @@ internal static class ValidatorNames {
     return validator.IsCompatible(target, source, tags, isExplicit);
   }
 
+  /// <summary>ILMethods' name for the display name of an expression's type (DescribeType).</summary>
+  public static string GetDisplayName(this ValidatorBase validator, DisplayContext scope, ExpressionNode expression) {
+    return validator.DescribeType(scope, expression);
+  }
+
   // MainCode's forms of IsCompatible: no widening, with or without the generic arguments.
   public static bool IsCompatible(this ValidatorBase validator, TypeReference target, TypeReference source) {
     return validator.IsCompatible(target, source, null, false);
