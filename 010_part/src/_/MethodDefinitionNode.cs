@@ -570,6 +570,9 @@ namespace Ӕ {
                 case ScopeKind.UnlessNotEqual:
                     mCilWriter.Branch(Meta.ILBranchCode.beq, (Meta.CilLabel)aLabel);
                     break;
+                case ScopeKind.IfLessOrEqualUnsigned:
+                    mCilWriter.Branch(Meta.ILBranchCode.ble_un, (Meta.CilLabel)aLabel);
+                    break;
             }
             // Reset after every branch so a later branch cannot rewind into instructions that
             // belong to this one.

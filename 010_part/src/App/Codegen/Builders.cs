@@ -14,6 +14,8 @@ public enum ScopeKind : int {
   UnlessGreater = 5,
   UnlessEqual = 6,
   UnlessNotEqual = 7,
+  // an unsigned range test (ExpressionEmitter's subrange check: value - low <= high - low)
+  IfLessOrEqualUnsigned = 8,
   // the codegen files' names
   True = IfTrue,
   False = IfFalse,
