@@ -82,6 +82,36 @@ namespace ڄ
         }
     }
 
+    public partial class IntegerSubrangeType
+    {
+        /// <summary>
+        /// The subrange spans its whole ordinal type (e.g. 0..255 of Byte), so a store into it needs
+        /// no range check. Unknown ordinal kinds (and UInt64, whose top does not fit in Low/High)
+        /// answer false: they keep the check.
+        /// </summary>
+        public bool IsFullRange
+        {
+            get
+            {
+                long min, max;
+                switch (ordinalType == null ? -1 : ordinalType.TypeCode)
+                {
+                    case 1: min = 0; max = 1; break;
+                    case 2: min = char.MinValue; max = char.MaxValue; break;
+                    case 3: min = sbyte.MinValue; max = sbyte.MaxValue; break;
+                    case 4: min = byte.MinValue; max = byte.MaxValue; break;
+                    case 5: min = short.MinValue; max = short.MaxValue; break;
+                    case 6: min = ushort.MinValue; max = ushort.MaxValue; break;
+                    case 7: min = int.MinValue; max = int.MaxValue; break;
+                    case 8: min = uint.MinValue; max = uint.MaxValue; break;
+                    case 9: min = long.MinValue; max = long.MaxValue; break;
+                    default: return false;
+                }
+                return Low == min && High == max;
+            }
+        }
+    }
+
     public partial class FutureType
     {
         /// <summary>The type a future is emitted as when it has one; null emits the future instance.</summary>
