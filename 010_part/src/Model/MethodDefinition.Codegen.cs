@@ -47,6 +47,8 @@ namespace ڄ
         public int AllocTemp(TypeReference type) { return AllocateTemp(type); }
         public int Allocate(TypeReference type) { return AllocateTemp(type); }
         public void FreeTemp(int index) { ReleaseTemp(index); }
+        /// <summary>ILMethods' name for the list the temporaries are declared in (Locals).</summary>
+        public ItemList Temps { get { return Locals; } }
 
         public void ᜂ(int index) { ReleaseTemp(index); }
     }

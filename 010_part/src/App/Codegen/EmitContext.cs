@@ -23,6 +23,8 @@ public partial class EmitContext {
   public bool HasBranches { get; set; }
   /// <summary>MainCode's and Emitter's name for HasBranches.</summary>
   public bool HasPendingBranch { get { return HasBranches; } set { HasBranches = value; } }
+  /// <summary>ILMethods' name for HasBranches.</summary>
+  public bool NeedsLabels { get { return HasBranches; } set { HasBranches = value; } }
 
   /// <summary>Range checks are emitted ({$R+}).</summary>
   public bool CheckRanges { get; set; }
