@@ -288,3 +288,27 @@ namespace ڄ
         public int ᛃ { get { return ParameterIndex; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ConstNode
+    {
+        /// <summary>
+        /// The address taken is of a movable location, so it may only be stored into a pinned local:
+        /// ExpressionPumper rejects the node while this is set (jip); MainCode clears it (CanFold)
+        /// when the address is assigned to a pinned local.
+        /// </summary>
+        public bool RequiresPin { get; set; }
+        public bool jip { get { return RequiresPin; } set { RequiresPin = value; } }
+        public bool CanFold { get { return RequiresPin; } set { RequiresPin = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>A pinned local has been assigned (it may be set only once).</summary>
+        public bool IsAssigned { get; set; }
+    }
+}
