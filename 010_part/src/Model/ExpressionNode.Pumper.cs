@@ -312,3 +312,12 @@ namespace CodeModel
         public bool IsAssigned { get; set; }
     }
 }
+
+namespace ڄ
+{
+    public partial class CallNode
+    {
+        /// <summary>MainCode's name for Kind.</summary>
+        public CallKind CallType { get { return Kind; } set { Kind = value; } }
+    }
+}

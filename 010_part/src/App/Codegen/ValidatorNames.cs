@@ -36,6 +36,14 @@ internal static class ValidatorNames {
     return validator.DescribeType(scope, expression);
   }
 
+  /// <summary>
+  /// MainCode's name for ConvertConstantToType: a value stored into a place of type target is fitted
+  /// to it (a constant converted, or null after its range error was reported).
+  /// </summary>
+  public static ExpressionNode ApplyImplicitConversion(this ValidatorBase validator, DisplayContext scope, ExpressionNode value, TypeReference target) {
+    return validator.ConvertConstantToType(scope, value, target);
+  }
+
   // MainCode's forms of IsCompatible: no widening, with or without the generic arguments.
   public static bool IsCompatible(this ValidatorBase validator, TypeReference target, TypeReference source) {
     return validator.IsCompatible(target, source, null, false);
