@@ -210,6 +210,17 @@ namespace ڄ
     {
         /// <summary>The index-th method the class declares (GetMethod), as ParserType names it.</summary>
         public MethodDefinition MethodAt(int index) { return GetMethod(index); }
+
+        /// <summary>The global class's own attributes (Attributes), where "global:" attribute sections go (ParseHelpers).</summary>
+        public AttributeList GlobalAttributes { get { return Attributes; } set { Attributes = value; } }
+
+        /// <summary>A new constructor of the class (CreateMethod, of kind Constructor; a delegate's .ctor).</summary>
+        public MethodDefinition AddConstructor()
+        {
+            MethodDefinition method = CreateMethod();
+            method.MethodKind = MethodKind2.Constructor;
+            return method;
+        }
     }
 }
 
@@ -260,5 +271,35 @@ public sealed partial class ItemList
     public int ሏ
     {
         get { return Count; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class TypeLinkDefinition
+    {
+        /// <summary>A metaclass link declared in an interface section: it still points at the target type, the metaclass is built later (ParserType).</summary>
+        public bool IsDeferred { get; set; }
+    }
+
+    public partial class ModifiedType
+    {
+        /// <summary>An untyped parameter (no ': type'): Object modified by Void (DeclarationParser).</summary>
+        public bool IsUntyped { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodSymbol
+    {
+        /// <summary>Constructor, destructor, operator or plain method (MethodKind), as ExpressionParser2 names it.</summary>
+        public MethodKind2 Role { get { return MethodKind; } set { MethodKind = value; } }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>Called with virtual dispatch (Kind is Virtual).</summary>
+        public bool IsVirtual { get { return Kind == CallKind.Virtual; } }
     }
 }

@@ -118,3 +118,63 @@ namespace a
     }
   }
 }
+
+namespace a
+{
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>The context at a position of a document (GetSymbolContext: the node there, then GetContext).</summary>
+    public SymbolContext GetContext(b.CodeDocument document, b.SourcePosition position, bool ignoreInvalid, bool skipToParent)
+    {
+      return GetSymbolContext(document, position, ignoreInvalid, skipToParent);
+    }
+
+    /// <summary>The context at a node of a document (GetContext), as GetSymbolContext finds it for a position.</summary>
+    public SymbolContext GetSymbolContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, bool skipToParent)
+    {
+      return GetContext(document, node, ignoreInvalid, skipToParent);
+    }
+  }
+}
+
+namespace a
+{
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>Collects the locals, parameters and constants declared before the limit (CollectLocalItems).</summary>
+    internal void CollectLocalSymbols(SymbolContext context, ChainLink limit)
+    {
+      CollectLocalItems(context, limit);
+    }
+
+    /// <summary>Inside a constructor call's or attribute's argument list: the "Name := " items for the type's visible properties (AddPropertyAssignments).</summary>
+    internal void AddConstructorCompletions(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      AddPropertyAssignments(context, type, visibility, items);
+    }
+
+    /// <summary>A member's signature as source text, with its name when includeName is set (FormatMemberSignature).</summary>
+    internal string MemberSignatureText(SymbolContext context, ڄ.TypeReference type, ڄ.MethodSymbol member, bool includeName)
+    {
+      return FormatMemberSignature(context, type, member, includeName);
+    }
+
+    /// <summary>Completes at the link a handler moved to (CompleteAt, as FinishExpr): the parent's items join the same list.</summary>
+    internal bool CompleteInContext(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      return CompleteAt(context, items);
+    }
+
+    /// <summary>Whether the node lies inside a loop statement, where break and continue are offered (IsInsideSpecialStatement).</summary>
+    internal bool IsInLoop(b.SyntaxNode node)
+    {
+      return IsInsideSpecialStatement(node);
+    }
+
+    /// <summary>The link of the whole expression around the start link, which the hinted call is read from (FindExpressionRoot).</summary>
+    private void FindCallLink(SymbolContext context, out ChainLink callLink)
+    {
+      FindExpressionRoot(context, out callLink);
+    }
+  }
+}

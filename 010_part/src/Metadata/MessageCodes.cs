@@ -370,6 +370,13 @@ public enum OpCode : int {
   ᤐ = 460,
   ᣣ = 461,
   ᣟ = 462,
+  // DocCommentResolver's: a closing tag with no opening one, a tag left open, a member or a
+  // parameter without its documentation (messages ecwXmlClosingTagDoesNotMatchOpening,
+  // ecwXmlTagNotClosed, ecwMemberNotDocumented)
+  DocMissingOpeningTag = 463,
+  DocMissingClosingTag = 464,
+  DocNotDocumented = 465,
+  DocParameterNotDocumented = 466,
   // Their names for codes above: the ValueN they name by number, and the same message under another name.
   Value54 = 54,
   Value71 = 71,
@@ -592,6 +599,8 @@ public enum ElementType : int {
   RefCompareStringLeftSide = 37,
   RefCompareStringRightSide = 38,
   BooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo,
+  // the parsers' names: a constant condition's warning, a raise statement's warning
+  EchBooleanCalculationWillAlwaysEvaluateTo = EwCalculationAlwaysEvaluatesTo, RaiseValue = EwRaiseWithoutNew,
   // DocCommentResolver's names: a cref that resolves to nothing, a tag in the wrong place, an
   // include without path, an include file that cannot be loaded.
   DocInvalidReference = EwUnableToResolveXmlDocMember,
@@ -600,7 +609,7 @@ public enum ElementType : int {
   DocFileNotFound = EwCannotLoadIncludeFile,
   // MemberResolver's warnings: a method or an accessor hiding the parent's, a property overriding one accessor only.
   MethodHidesInherited = EwMethodHidesParentFunction, AccessorHidesInheritedProperty = EwPropertyHidesParentProperty,
-  PropertyOverridesSingleAccessor = EwPropertyShouldOverrideBothReadAndWrite,
+  PropertyOverridesSingleAccessor = EwPropertyShouldOverrideBothReadAndWrite, AccessorHidesInheritedEvent = EwEventHidesParentProperty,
 }
 
 /// <summary>
@@ -615,6 +624,8 @@ public enum SignatureFlags : int {
   ValueWillNeverBeEvaluated = 5,
   AspectHint = 6,
   ValueAssignedToItself = 7,
+  // ExpressionParser2's name for it
+  SelfAssignment = ValueAssignedToItself,
   // A {$HINT} directive's text.
   UserHint = 8,
   // CompilerProject's notes on a failed overload match: the parameter that did not match, the
