@@ -321,3 +321,10 @@ namespace ڄ
         public CallKind CallType { get { return Kind; } set { Kind = value; } }
     }
 }
+
+// (global namespace, as ItemList.cs)
+public sealed partial class ItemList
+{
+    /// <summary>ILMethods' name for the number of parameters a signature holds (Count).</summary>
+    public int ParameterCount { get { return Count; } }
+}
