@@ -17,6 +17,11 @@ internal static class ValidatorNames {
     return validator.AddDiagnostic(location, code, text);
   }
 
+  /// <summary>An error at a named argument (its position).</summary>
+  public static ErrorMessage ReportError(this ValidatorBase validator, NamedArgument argument, OpCode code, string text) {
+    return validator.AddDiagnostic(argument.Location, code, text);
+  }
+
   /// <summary>The display name of an expression's type (ValidatorBase.DescribeType, as GetExpressionTypeName).</summary>
   public static string GetDisplayTypeName(this ValidatorBase validator, DisplayContext scope, ExpressionNode expression) {
     return validator.DescribeType(scope, expression);
