@@ -6,6 +6,7 @@ using ParameterModifier = ڄ.ParameterMode;
 
 using System;
 using Sem = App.Semantics;
+using Visibility = ڄ.TypeFindMethodsMask;
 
 internal partial class CodeGenerator
 {
