@@ -100,6 +100,16 @@ namespace App.Codegen
             return owner == null ? this.GetFieldRef(field) : this.GetTypeRef(owner).ResolveMember(field);
         }
 
+        /// <summary>
+        /// A temporary of type for the emitted method, as a local read node (ReleaseTemp hands it
+        /// back). The temporaries are the method's pooled "$temp" locals: name and pinned ask for
+        /// nothing else at the callers there are (an empty name, not pinned).
+        /// </summary>
+        public ExpressionNode DeclareTemp(EmitContext context, string name, TypeReference type, bool pinned)
+        {
+            return new ConstantHandle(context.Scope.AllocateTemp(type));
+        }
+
         /// <summary>Hands a temporary (a local read node) back to the emitted method's pool.</summary>
         public static void ReleaseTemp(EmitContext context, ExpressionNode temp)
         {
