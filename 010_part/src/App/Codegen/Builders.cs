@@ -19,6 +19,8 @@ public enum ScopeKind : int {
   // the codegen files' names
   True = IfTrue,
   False = IfFalse,
+  // ExpressionPumper's: a null operand's jump (brfalse), the jump over the null handler
+  ㄅ = IfFalse, キ = Always,
 }
 
 public enum LinkKind : int {
