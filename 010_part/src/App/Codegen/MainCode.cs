@@ -18,6 +18,12 @@ namespace App.Codegen {
 			return EndConditionalAssignment(context, expression, keepValue);
 		}
 
+		// ExpressionEmitter's name for EmitNumericConversion (false: no built-in conv applies, the caller falls back).
+		internal static bool EmitBuiltinConversion(EmitContext context, TypeReference source, TypeReference target)
+		{
+			return EmitNumericConversion(context, source, target);
+		}
+
 		// ExpressionPumper's name for EmitNullCheck (a wrapped receiver x?. just emitted).
 		internal static bool ㅾ(EmitContext context, AssignmentTarget target)
 		{
