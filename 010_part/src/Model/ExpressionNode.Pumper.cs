@@ -328,3 +328,18 @@ public sealed partial class ItemList
     /// <summary>ILMethods' name for the number of parameters a signature holds (Count).</summary>
     public int ParameterCount { get { return Count; } }
 }
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>
+        /// A chained comparison's bound location (ConditionalExpression2.Location): the expression
+        /// (Member, the item's Value) is evaluated once into Temp, and IsBound tells the references
+        /// inside the comparison's Result to read Temp.
+        /// </summary>
+        public ڄ.ExpressionNode Member { get { return Value; } set { Value = value; } }
+        public bool IsBound { get; set; }
+        public ڄ.ExpressionNode Temp { get; set; }
+    }
+}

@@ -352,7 +352,7 @@ internal partial class CodeGenerator
     context.AdjustStack(-1);
   }
 
-  internal static Boolean EmitAssignment(EmitContext context, ConditionalExpression expression)
+  internal static Boolean EmitAssignment(EmitContext context, Prirara.Compiler.ConditionalExpression2 expression)
     {
       BinaryNode comparison;
       // Without a Result this is a chained comparison, a op1 b op2 c. The middle operand goes into

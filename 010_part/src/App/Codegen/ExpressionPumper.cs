@@ -81,7 +81,7 @@ namespace App.Codegen
                             context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
-                        return EmitAssignment(context, (ConditionalExpression)node);
+                        return EmitAssignment(context, (ConditionalExpression2)node);
                     }
 
                 case ValueKind.ᘑ:{
