@@ -53,6 +53,8 @@ namespace ڄ
         Field = FieldAccess, FieldRef = FieldAccess, LocalRef = Local, ParamRef = ParameterReference,
         Wrapper = Wrapped, Const = AddressOf, Literal = Nil, ArrayLiteral = InlineArray, ByRef = OutArgument,
         ඨ = Constant, ᘃ = Conditional, Փ = Self, ৼ = Type, ᇥ = Result, ᗾ = ChainedComparison,
+        // an identifier (the chain's name node, StringExpression)
+        Identifier = String,
     }
 
     public enum CallKind
