@@ -84,6 +84,12 @@ namespace ڄ
     {
         /// <summary>An integer kind (the same as IsIntegerKind): ExpressionPumper's ordinal-index check.</summary>
         public static bool ڤ(int kind) { return IsIntegerKind(kind); }
+
+        /// <summary>An ordinal kind: an integer kind, Boolean (1) or Char (2) (the binary emitter's pointer-plus-ordinal test).</summary>
+        public static bool IsOrdinalCode(int kind) { return IsIntegerKind(kind) || kind == 1 || kind == 2; }
+
+        /// <summary>The unsigned integer kinds (IsIntegerKindCode's set): the binary emitter's unsigned instruction variants.</summary>
+        public static bool IsUnsignedCode(int kind) { return IsIntegerKindCode(kind); }
     }
 }
 
@@ -110,6 +116,39 @@ namespace ڄ
     public partial class ArrayExpression
     {
         public int ItemCount { get { return Items.Count; } }
+
+        /// <summary>The length of each dimension, as the code generator counts them while it flattens a literal.</summary>
+        public int[] Dimensions { get; set; }
+
+        /// <summary>ExpressionPumper's names for Dimensions, Storage and Count.</summary>
+        public int[] jiv { get { return Dimensions; } set { Dimensions = value; } }
+        public object ጀ { get { return Storage; } set { Storage = value; } }
+        public int ا { get { return Count; } }
+    }
+
+    public partial class ArrayAccessNode
+    {
+        /// <summary>MainCode's name for the new-array's dimension list (Dimensions).</summary>
+        public ArgumentList Bounds { get { return Dimensions; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>ExpressionPumper's name for Source (the wrapped receiver).</summary>
+        public ExpressionNode jid { get { return Source; } set { Source = value; } }
+    }
+
+    public partial class AssignOpNode
+    {
+        /// <summary>ExpressionPumper's names for the address arithmetic's operands (Target, Value).</summary>
+        public ExpressionNode ភ { get { return Target; } set { Target = value; } }
+        public ExpressionNode jih { get { return Value; } set { Value = value; } }
+    }
+
+    public partial class ArrayType
+    {
+        /// <summary>ExpressionPumper's name for Constructor.</summary>
+        public MethodSymbol ᘁ { get { return Constructor; } }
     }
 
     public partial class MethodDefinition
@@ -181,6 +220,9 @@ namespace ڄ
     {
         /// <summary>The expression this one sits in (the same as Parent).</summary>
         public ExpressionNode Փ { get { return Parent; } set { Parent = value; } }
+
+        /// <summary>MainCode's name for Parent (the conditional-access target, x?.y, it hangs on).</summary>
+        public ExpressionNode Target { get { return Parent; } set { Parent = value; } }
     }
 }
 
@@ -244,5 +286,60 @@ namespace ڄ
     {
         /// <summary>The parameter's index, -1 for the result (the same as ParameterIndex).</summary>
         public int ᛃ { get { return ParameterIndex; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ConstNode
+    {
+        /// <summary>
+        /// The address taken is of a movable location, so it may only be stored into a pinned local:
+        /// ExpressionPumper rejects the node while this is set (jip); MainCode clears it (CanFold)
+        /// when the address is assigned to a pinned local.
+        /// </summary>
+        public bool RequiresPin { get; set; }
+        public bool jip { get { return RequiresPin; } set { RequiresPin = value; } }
+        public bool CanFold { get { return RequiresPin; } set { RequiresPin = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>A pinned local has been assigned (it may be set only once).</summary>
+        public bool IsAssigned { get; set; }
+    }
+}
+
+namespace ڄ
+{
+    public partial class CallNode
+    {
+        /// <summary>MainCode's name for Kind.</summary>
+        public CallKind CallType { get { return Kind; } set { Kind = value; } }
+    }
+}
+
+// (global namespace, as ItemList.cs)
+public sealed partial class ItemList
+{
+    /// <summary>ILMethods' name for the number of parameters a signature holds (Count).</summary>
+    public int ParameterCount { get { return Count; } }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>
+        /// A chained comparison's bound location (ConditionalExpression2.Location): the expression
+        /// (Member, the item's Value) is evaluated once into Temp, and IsBound tells the references
+        /// inside the comparison's Result to read Temp.
+        /// </summary>
+        public ڄ.ExpressionNode Member { get { return Value; } set { Value = value; } }
+        public bool IsBound { get; set; }
+        public ڄ.ExpressionNode Temp { get; set; }
     }
 }

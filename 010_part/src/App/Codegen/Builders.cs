@@ -14,9 +14,13 @@ public enum ScopeKind : int {
   UnlessGreater = 5,
   UnlessEqual = 6,
   UnlessNotEqual = 7,
+  // an unsigned range test (ExpressionEmitter's subrange check: value - low <= high - low)
+  IfLessOrEqualUnsigned = 8,
   // the codegen files' names
   True = IfTrue,
   False = IfFalse,
+  // ExpressionPumper's: a null operand's jump (brfalse), the jump over the null handler
+  ㄅ = IfFalse, キ = Always,
 }
 
 public enum LinkKind : int {

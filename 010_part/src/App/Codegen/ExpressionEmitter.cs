@@ -6,6 +6,7 @@ using ParameterModifier = ڄ.ParameterMode;
 
 using System;
 using Sem = App.Semantics;
+using Visibility = ڄ.TypeFindMethodsMask;
 
 internal partial class CodeGenerator
 {
@@ -351,7 +352,7 @@ internal partial class CodeGenerator
     context.AdjustStack(-1);
   }
 
-  internal static Boolean EmitAssignment(EmitContext context, ConditionalExpression expression)
+  internal static Boolean EmitAssignment(EmitContext context, Prirara.Compiler.ConditionalExpression2 expression)
     {
       BinaryNode comparison;
       // Without a Result this is a chained comparison, a op1 b op2 c. The middle operand goes into
@@ -650,4 +651,21 @@ internal partial class CodeGenerator
       }
       return true;
     }
+
+  /// <summary>Builds the operator nodes the set-membership tests combine.</summary>
+  internal static class NodeFactory
+  {
+    /// <summary>
+    /// left op right. With logical, both sides are already conditions and are joined as they are;
+    /// otherwise the operator is resolved over the operands' types (a user operator or EQUALS on
+    /// types of code -1, a plain binary node else).
+    /// </summary>
+    internal static ExpressionNode CreateBinary(EmitContext context, ExpressionNode left, ExpressionNode right, OperatorKind op, bool logical)
+    {
+      if (logical)
+        return new BinaryNode(left, right, context.Resolver.BooleanType, op);
+      var handled = false;
+      return ResolveBinaryOperator(context, context.Resolver.GetArgumentType(context.Scope, left), context.Resolver.GetArgumentType(context.Scope, right), left, right, op, ref handled);
+    }
+  }
 }

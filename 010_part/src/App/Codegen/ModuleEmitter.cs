@@ -27,6 +27,8 @@ namespace App.Codegen
         public string OutputName { get; set; }
         /// <summary>Set by the back end when something it reported stops the output.</summary>
         public bool HasErrors { get; set; }
+        /// <summary>ExpressionPumper's name for HasErrors.</summary>
+        public bool 〤 { get { return HasErrors; } set { HasErrors = value; } }
 
         /// <summary>Selects the back end registered under the name ("DotNet").</summary>
         public void SelectGenerator(string name)
@@ -98,6 +100,16 @@ namespace App.Codegen
         public IMemberReference GetFieldRef(TypeReference owner, MemberDefinition field)
         {
             return owner == null ? this.GetFieldRef(field) : this.GetTypeRef(owner).ResolveMember(field);
+        }
+
+        /// <summary>
+        /// A temporary of type for the emitted method, as a local read node (ReleaseTemp hands it
+        /// back). The temporaries are the method's pooled "$temp" locals: name and pinned ask for
+        /// nothing else at the callers there are (an empty name, not pinned).
+        /// </summary>
+        public ExpressionNode DeclareTemp(EmitContext context, string name, TypeReference type, bool pinned)
+        {
+            return new ConstantHandle(context.Scope.AllocateTemp(type));
         }
 
         /// <summary>Hands a temporary (a local read node) back to the emitted method's pool.</summary>

@@ -17,9 +17,36 @@ internal static class ValidatorNames {
     return validator.AddDiagnostic(location, code, text);
   }
 
+  /// <summary>An error at a named argument (its position).</summary>
+  public static ErrorMessage ReportError(this ValidatorBase validator, NamedArgument argument, OpCode code, string text) {
+    return validator.AddDiagnostic(argument.Location, code, text);
+  }
+
   /// <summary>The display name of an expression's type (ValidatorBase.DescribeType, as GetExpressionTypeName).</summary>
   public static string GetDisplayTypeName(this ValidatorBase validator, DisplayContext scope, ExpressionNode expression) {
     return validator.DescribeType(scope, expression);
+  }
+
+  /// <summary>
+  /// Whether a source value converts to target: implicitly, or with isExplicit also by an explicit
+  /// conversion (IsCompatible's widening form). ILMethods inserts a conversion node where only the
+  /// explicit form holds.
+  /// </summary>
+  public static bool CanConvert(this ValidatorBase validator, TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags, bool isExplicit) {
+    return validator.IsCompatible(target, source, tags, isExplicit);
+  }
+
+  /// <summary>ILMethods' name for the display name of an expression's type (DescribeType).</summary>
+  public static string GetDisplayName(this ValidatorBase validator, DisplayContext scope, ExpressionNode expression) {
+    return validator.DescribeType(scope, expression);
+  }
+
+  /// <summary>
+  /// MainCode's name for ConvertConstantToType: a value stored into a place of type target is fitted
+  /// to it (a constant converted, or null after its range error was reported).
+  /// </summary>
+  public static ExpressionNode ApplyImplicitConversion(this ValidatorBase validator, DisplayContext scope, ExpressionNode value, TypeReference target) {
+    return validator.ConvertConstantToType(scope, value, target);
   }
 
   // MainCode's forms of IsCompatible: no widening, with or without the generic arguments.
