@@ -152,6 +152,9 @@ namespace ڄ
         /// <summary>Declared override (MemberParser sets Flags to Override).</summary>
         public bool IsOverride { get { return Flags == MethodFlags.Override; } }
 
+        /// <summary>The body reads the method's result variable (ExpressionParser.____ marks it where Result is used).</summary>
+        public bool UsesResult { get; set; }
+
         /// <summary>The class the iterator is rewritten into (ClosureClass), as DeclarationParser names it.</summary>
         public ClassSymbol IteratorClass { get { return ClosureClass; } }
 
