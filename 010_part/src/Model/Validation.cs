@@ -102,7 +102,7 @@ namespace ڄ
         }
 
         public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
-        public bool IsExternal { get { return false; } }
+        public bool IsExternal { get { return IsExternalMethod; } set { IsExternalMethod = value; } }
         public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
         public bool IsGenericContext { get { return GenericParameterCount > 0; } }
 
