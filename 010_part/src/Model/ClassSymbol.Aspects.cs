@@ -82,7 +82,7 @@ namespace ڄ
         /// <summary>The member the class itself declares under name (upper-case); null when there is none.</summary>
         public MemberDefinition FindMember(string name, TypeReference context, CodeModel.LookupFlags flags, bool declaredOnly)
         {
-            for (TypeReference type = this; type != null; type = declaredOnly ? null : type.ParentType)
+            for (TypeReference type = this; type != null; type = declaredOnly || (flags & CodeModel.LookupFlags.DeclaredOnly) != 0 ? null : type.ParentType)
             {
                 ClassSymbol owner = type as ClassSymbol;
                 if (owner == null) continue;

@@ -301,5 +301,7 @@ namespace CodeModel
     public enum LookupFlags
     {
         None = 0,
+        // only the members the type itself declares (DeclarationParser: a global routine's name in its owner class)
+        DeclaredOnly = 1,
     }
 }
