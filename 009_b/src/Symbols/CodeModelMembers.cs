@@ -96,11 +96,18 @@ namespace ڄ
     int ParameterCount { get; }
     IParameter GetParameter(int index);
     b.SyntaxNode Node { get; }
+    b.CodeDocument Document { get; }
   }
 
   /// <summary>The names the global type and the member descriptions read on a property.</summary>
   public static class PropertyNames
   {
+    extension(MethodList list)
+    {
+      /// <summary>Adds a code model method (every a.IMethod is a MethodSymbol), as GlobalType's lookups fill a list.</summary>
+      public void Add(a.IMethod method) { list.Add((MethodSymbol)method); }
+    }
+
     extension(IPropertyElement property)
     {
       /// <summary>The upper-case name the lookups compare (UpperName).</summary>
@@ -109,5 +116,6 @@ namespace ڄ
       /// <summary>The declared access (Accessibility).</summary>
       public AccessLevel Visibility { get { return property.Accessibility; } }
     }
+
   }
 }
