@@ -55,6 +55,8 @@ namespace ڄ
         ඨ = Constant, ᘃ = Conditional, Փ = Self, ৼ = Type, ᇥ = Result, ᗾ = ChainedComparison,
         // an identifier (the chain's name node, StringExpression)
         Identifier = String,
+        // the parsers': an await/async expression, a nil-safe member access (x?.y)
+        Await = Future + 1, Async, NilSafeAccess,
     }
 
     public enum CallKind
@@ -87,6 +89,9 @@ namespace ڄ
         ByName = Normal, Resolved = Normal,
         // MemberResolver's: a call through an interface (a virtual call)
         Interface = Virtual,
+        // the parsers': a built-in routine's call (Assert), an array's construction, a call to a
+        // [Conditional] method; a call bound by its name, a method called on an expression
+        Intrinsic = EventRaise + 1, NewArray, Conditional, Named = ByName, Invoke = Normal,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
@@ -315,6 +320,8 @@ namespace ڄ
         Synchronous,
         Deferred,
         Async,
+        // ExpressionParser2's: a value-type argument passed as a copy (ArgumentItem.CopyKind)
+        Copy,
     }
 
 
@@ -372,6 +379,8 @@ namespace ڄ
         None,
         AssemblyAndProtected,
         AssemblyOrProtected,
+        // DeclarationParser's nested-type lookups: any visibility, the default one
+        All, Default,
         // AspectBinding's names for the same values
         Family = Protected,
         FamilyOrAssembly = AssemblyOrProtected,

@@ -22,7 +22,7 @@ namespace ڄ
     }
 
     /// <summary>A member of a type declared in source (a property or an event); Owner is the declaring class.</summary>
-    public abstract class IMemberRef : MemberDefinition, CodeModel.IAccessibleMember, SymbolOwner
+    public abstract partial class IMemberRef : MemberDefinition, CodeModel.IAccessibleMember, SymbolOwner
     {
         MemberKind SymbolOwner.Accessibility { get { return Kind; } }
 

@@ -140,6 +140,8 @@ namespace ڄ
         Attribute,
         AttributeList,
         Implements,
+        // ParserType's name for a method owner
+        Routine = Method,
     }
 
     /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>

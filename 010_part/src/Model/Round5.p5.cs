@@ -1,0 +1,64 @@
+// Names the parsers (DeclarationParser, ExpressionParser2, ExpressionParser.____) call on the core
+// model, forwarding to the members that hold the same thing (round 5, helper p5).
+namespace ڄ
+{
+    public abstract partial class TypeReference
+    {
+        /// <summary>
+        /// A nested type by the visibility names DeclarationParser gives the lookup: All sees every
+        /// nested type (as code of the type itself does), any other a plain lookup.
+        /// </summary>
+        public TypeReference GetNestedClass(MemberVisibility visibility, string name)
+        {
+            return GetNestedClass(visibility == MemberVisibility.All ? TypeFindMethodsMask.SameType : TypeFindMethodsMask.None, name);
+        }
+    }
+
+    public abstract partial class IMemberRef
+    {
+        /// <summary>The member's kind (the same as Kind).</summary>
+        public MemberKind MemberKind { get { return Kind; } }
+    }
+
+    public abstract partial class ExpressionRef
+    {
+        /// <summary>The expression this one hangs on (the same as Parent).</summary>
+        public ExpressionNode Expression { get { return Parent; } set { Parent = value; } }
+    }
+
+    public partial class ArrayType
+    {
+        /// <summary>The element type (the same as ElementType).</summary>
+        public TypeReference ItemType { get { return ElementType; } }
+    }
+
+    public static class SourceLocationPositions
+    {
+        extension(SourceLocation location)
+        {
+            /// <summary>The file position a location stands for (a position itself, or a node's).</summary>
+            public SourcePosition Position
+            {
+                get
+                {
+                    SourcePosition position = location as SourcePosition;
+                    if (position != null) return position;
+                    ExpressionNode node = location as ExpressionNode;
+                    return node == null ? null : node.Position;
+                }
+            }
+
+            /// <summary>The same as Position, as DeclarationParser names it.</summary>
+            public SourcePosition Span { get { return location.Position; } }
+        }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>How the argument's value is passed (the same as MethodKind; Copy for a copied value type).</summary>
+        public ڄ.MethodKind CopyKind { get { return MethodKind; } set { MethodKind = value; } }
+    }
+}
