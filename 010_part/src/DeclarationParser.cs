@@ -1973,3 +1973,16 @@ internal static class DeclarationParser
         return type;
     }
 }
+
+/// <summary>The source text of a parsed expression (DeclarationParser's default precondition message).</summary>
+internal static class ExpressionText
+{
+    internal static string GetExpressionText(ScopeContext context, ڄ.ExpressionNode expression)
+    {
+        string source = context.Unit.Tokenizer.SourceText;
+        ڄ.SourcePosition span = expression.Position;
+        if (source == null || span == null || span.StartOffset < 0 || span.EndOffset > source.Length || span.EndOffset <= span.StartOffset)
+            return "";
+        return source.Substring(span.StartOffset, span.EndOffset - span.StartOffset);
+    }
+}

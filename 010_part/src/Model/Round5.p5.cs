@@ -62,3 +62,28 @@ namespace CodeModel
         public ڄ.MethodKind CopyKind { get { return MethodKind; } set { MethodKind = value; } }
     }
 }
+
+namespace ڄ
+{
+    public abstract partial class ValidatorBase
+    {
+        /// <summary>Whether a value of type source may be used where target is expected (IsCompatibleWith).</summary>
+        public bool IsCompatible(TypeReference target, TypeReference source)
+        {
+            return IsCompatibleWith(target, source);
+        }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>The element type of the array a CallKind.NewArray call creates.</summary>
+        public TypeReference ArrayItemType { get; set; }
+    }
+}
+
+/// <summary>A parameter list owns the attributes of its method's result (ValidateAttributes' member).</summary>
+public sealed partial class ItemList : ڄ.SymbolOwner
+{
+    ڄ.MemberKind ڄ.SymbolOwner.Accessibility { get { return Kind; } }
+    string ڄ.SymbolOwner.NameWithCase { get { return Text; } }
+}

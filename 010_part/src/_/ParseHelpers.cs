@@ -210,7 +210,7 @@ namespace ᅂ {
         }
 
         bool done = false;
-        uint position;
+        int position;
         while (!done) {
           switch (context.Unit.Tokenizer.Token) {
             case TokenKind.DocComment:
