@@ -505,6 +505,7 @@ public class Session : SourceLocation, IBuildInfo
     public AttributeIndex AttributeIndex { get { return sink; } set { sink = value; } }
     public bool SystemNamespacesAdded { get { return isBuilt; } set { isBuilt = value; } }
     public SourcePosition Position { get { return engine.GetCursor(); } }
+    public SourcePosition ด { get { return Position; } }
     public SourcePosition UsesLocation { get; } = new SourcePosition();
     public bool IsInterfaceSection { get; set; }
     public bool SuppressErrors { get; set; }

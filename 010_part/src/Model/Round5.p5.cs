@@ -72,6 +72,27 @@ namespace ڄ
         {
             return IsCompatibleWith(target, source);
         }
+
+        /// <summary>_/ExpressionParser.cs's name for IsCompatibleWith(target, source, tags, allowWidening).</summary>
+        public bool س(TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags, bool allowWidening)
+        {
+            return IsCompatibleWith(target, source, tags, allowWidening);
+        }
+    }
+
+    public partial class OverloadResolver
+    {
+        /// <summary>The generic type instantiated with the arguments (MakeGenericInstance), as _/ExpressionParser.cs names it.</summary>
+        public GenericInstance ᆺ(TypeReference genericType, System.Collections.Generic.IList<TypeReference> arguments)
+        {
+            return MakeGenericInstance(genericType, arguments);
+        }
+    }
+
+    public partial class ArrayExpression
+    {
+        /// <summary>The list's items are pairs (a :: b), as _/ExpressionParser.cs marks them.</summary>
+        public bool ጮ { get; set; }
     }
 
     public partial class CallNode

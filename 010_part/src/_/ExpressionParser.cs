@@ -1339,7 +1339,7 @@ namespace ᅂ
           return null;
         }
 
-        var location = new ڄ.ด();
+        var location = new ڄ.SourcePosition();
         scope.ݩ.ӱ.ehu((ڄ.SourceLocation)location);
         var names = ParseHelpers.ParseQualifiedName(scope,false);
         if (names == null)
