@@ -12,6 +12,17 @@ namespace ڄ
         {
             return GetNestedClass(visibility == MemberVisibility.All ? TypeFindMethodsMask.SameType : TypeFindMethodsMask.None, name);
         }
+
+        /// <summary>An enum's underlying type: the type of its instance field value__ (null for no enum).</summary>
+        public TypeReference EnumBaseType
+        {
+            get
+            {
+                if (!IsEnum) return null;
+                FieldSymbol valueField = GetVar(TypeFindMethodsMask.SameType, "VALUE__");
+                return valueField == null ? null : valueField.FieldType;
+            }
+        }
     }
 
     public abstract partial class IMemberRef
@@ -107,4 +118,17 @@ public sealed partial class ItemList : ڄ.SymbolOwner
 {
     ڄ.MemberKind ڄ.SymbolOwner.Accessibility { get { return Kind; } }
     string ڄ.SymbolOwner.NameWithCase { get { return Text; } }
+}
+
+namespace ڄ
+{
+    /// <summary>
+    /// new X...: the head of a creation chain (Next holds the created type's name parts, Expression
+    /// a target already resolved); the printer shows it as "new ", the resolver
+    /// (PriraraCompiler.RoslynExpressions) resolves the name with static-only rules.
+    /// </summary>
+    public sealed class DelegateReference : Prirara.Compiler.TypedExpression
+    {
+        public override ValueKind ValueKind { get { return ValueKind.New; } }
+    }
 }

@@ -833,7 +833,7 @@ namespace ᅂ
       castNode.Operator = ڄ.OperatorKind.Convert;
       castNode.Operand = value;
       ڄ.MethodList methods = new ڄ.MethodList();
-      disposeCall.TargetType.GetMethods(ڄ.MethodFilter.Instance, "DISPOSE", methods);
+      disposeCall.TargetType.GetMethods(ڄ.TypeFindMethodsMask.Instance, "DISPOSE", methods);
       // The first DISPOSE instance method found is taken. Get(0) assumes at least one exists on
       // NullableBaseType.
       disposeCall.Method = methods.Get(0);
@@ -935,7 +935,7 @@ namespace ᅂ
           return null;
         }
         ڄ.MethodList methods = new ڄ.MethodList();
-        context.Host.UnknownType.GetMethods(ڄ.MethodFilter.Instance, "GETTYPE", methods);
+        context.Host.UnknownType.GetMethods(ڄ.TypeFindMethodsMask.Instance, "GETTYPE", methods);
         int index;
         // The filtering walks from the end so that removals don't shift indices still to be
         // visited. It is meant to leave only the parameterless GETTYPE overloads.
