@@ -248,6 +248,8 @@ namespace ڄ
                 if (typeCode < 0) typeCode = Helpers.GetTypeCode(FullName);
                 return typeCode;
             }
+            // ParserType gives a declared enum its code (203) when it parses it
+            set { typeCode = value; }
         }
 
         /// <summary>The interfaces AddInterface gave the type (what a declared class reports as Interfaces).</summary>
