@@ -15,6 +15,7 @@ namespace ᅂ
     using Core;
     using Prirara.Parsing;
     using Metadata;
+    using FutureBridgeBuilder = BranoMex.Prirara.Compiler.FutureBridgeBuilder;
 
     internal static class ExpressionParser2
     {
