@@ -106,6 +106,12 @@ namespace ڄ
         public bool ጮ { get; set; }
     }
 
+    public partial class BinaryNode
+    {
+        /// <summary>The first operand (the same as Left), where ExpressionParser2 points a statement's error.</summary>
+        public ExpressionNode Operand { get { return Left; } set { Left = value; } }
+    }
+
     public partial class CallNode
     {
         /// <summary>The element type of the array a CallKind.NewArray call creates.</summary>
