@@ -418,6 +418,7 @@ public class ErrorMessage : CompilerMessage
             case OpCode.DocMissingClosingTag: return Resources.FormatOneArgMessage080(text);
             case OpCode.DocNotDocumented:
             case OpCode.DocParameterNotDocumented: return Resources.FormatOneArgMessage071(text);
+            case OpCode.EqualsWithoutGetHashCode: return Resources.EcwOverridingEqualsAndGetHashCodeShouldAlsoImplementOther;
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;

@@ -8,6 +8,9 @@ using BinaryOperator = ڄ.OperatorKind;
 // The code model's cast and member-access nodes.
 using CastExpression = Prirara.Compiler.CastExpression;
 using MemberAccessExpression = Prirara.Compiler.MemberAccessExpression;
+// a lowered block's keyword; the member base of a called method
+using StatementKind = Tokens.TokenKind;
+using MemberSymbol = ڄ.MemberDefinition;
 using System.Collections.Generic;
 
 /// <summary>
@@ -28,22 +31,19 @@ internal static class ExpressionVerifier
         switch (value.ValueKind)
         {
             case ValueKind.Literal:
-            case ValueKind.Nil:
             case ValueKind.Local:
             case ValueKind.Parameter:
             case ValueKind.Constant:
             case ValueKind.TypeOf:
             case ValueKind.SizeOf:
-            case ValueKind.DefaultValue:
             case ValueKind.Result:
-            case ValueKind.MethodReference:
                 // These kinds never touch the instance being built, so they pass without looking
                 // deeper.
                 return true;
 
             case ValueKind.Cast:
                 return CheckValue(project, ((CastExpression)value).Operand, method, true);
-            case ValueKind.Array:
+            case ValueKind.InlineArray:
                 for (int i = 0; i < ((ArrayExpression)value).Count; i++)
                     if (!CheckValue(project, ((ArrayExpression)value)[i], method, true))
                         return false;
@@ -103,13 +103,13 @@ internal static class ExpressionVerifier
                         return false;
                 }
                 return true;
-            case ValueKind.Binary:
+            case ValueKind.Range:
                 if (!CheckValue(project, ((BinaryExpression)value).Left, method, true))
                     return false;
                 if (!CheckValue(project, ((BinaryExpression)value).Right, method, true))
                     return false;
                 return true;
-            case ValueKind.MemberAccess:
+            case ValueKind.In:
                 if (!CheckValue(project, ((MemberAccessExpression)value).Target, method, true))
                     return false;
                 if (!CheckValue(project, ((MemberAccessExpression)value).Member, method, true))

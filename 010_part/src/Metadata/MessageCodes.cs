@@ -377,6 +377,8 @@ public enum OpCode : int {
   DocMissingClosingTag = 464,
   DocNotDocumented = 465,
   DocParameterNotDocumented = 466,
+  // MemberResolver: Equals overridden without GetHashCode or the other way round (ecwOverridingEqualsAndGetHashCodeShouldAlsoImplementOther)
+  EqualsWithoutGetHashCode = 467,
   // Their names for codes above: the ValueN they name by number, and the same message under another name.
   Value54 = 54,
   Value71 = 71,
@@ -537,6 +539,11 @@ public enum OpCode : int {
   // member called on the type.
   Value84 = CannotAccessEventField, Value147 = NoOverloadWithTheseGenericParameters,
   Value166 = Error166, Value167 = Error167, Value190 = Error190, Value211 = Error211,
+  // MemberResolver's names (h5), by the message each reports: a member named by two implements
+  // clauses, a class that does not implement the interface its clause names, a generic arity
+  // mismatch, no inherited method to override (ecCannotOverride).
+  MemberImplementedTwice = InterfaceAlreadyImplemented, InterfaceNotImplemented = Error47,
+  GenericParameterCountMismatch = GenericParameterMismatch, NoMethodToOverride = Error42, NoMatchingMethodToOverride = Error42,
 }
 
 /// <summary>

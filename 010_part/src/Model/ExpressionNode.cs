@@ -55,6 +55,11 @@ namespace ڄ
         ඨ = Constant, ᘃ = Conditional, Փ = Self, ৼ = Type, ᇥ = Result, ᗾ = ChainedComparison,
         // an identifier (the chain's name node, StringExpression)
         Identifier = String,
+        // ExpressionVerifier's case labels, each the kind of the node class its case casts to
+        // (sizeof is Prirara.Compiler.ReturnExpression, as CompilerHost reads it)
+        SizeOf = Return, Composite = CollectionLiteral, ArrayAccess = NewArray, FieldReference = MemberAccess,
+        SelfReference = Self, Ternary = ChainedComparison, Arguments = ArrayIndex, BinaryOperation = Binary,
+        Typed = Assignment, ByReference = OutArgument,
     }
 
     public enum CallKind

@@ -15,6 +15,9 @@ namespace BranoMex.Prirara.Compiler
 {
   using System.Collections.Generic;
   using global::Prirara.Compiler;
+  // An implements clause's operand; the printer that names a value in a message.
+  using ValueNode = ڄ.ExpressionNode;
+  using ValueFormatter = global::Compiler.Printing.Printer;
 
   internal class MemberResolver
   {
