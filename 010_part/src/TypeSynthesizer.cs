@@ -18,6 +18,8 @@ using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
 using LookupOptions = ڄ.TypeFindMethodsMask;
 using TypeNames = ڄ.Helpers;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+// a delegate signature's parameter
+using SignatureParameter = ڄ.ParameterSymbol;
 
 /// <summary>
 /// Synthesizes the compiler generated anonymous types and delegate types.

@@ -69,6 +69,9 @@ namespace ڄ
         /// delegation stubs), so no hiding warning is reported for it.
         /// </summary>
         public bool IsReintroduced { get; set; }
+
+        /// <summary>The type that declares the method (DocCommentResolver's name; the same as DeclaringType).</summary>
+        public TypeReference Namespace { get { return DeclaringType; } }
     }
 
     public static class Round5H5Names
@@ -83,6 +86,69 @@ namespace ڄ
         {
             /// <summary>A value as an error message names it (MemberResolver's ValueFormatter; the same as Format).</summary>
             public static string Describe(ResolutionContext context, ExpressionNode value) { return Compiler.Printing.Printer.Format(context, value); }
+        }
+    }
+
+    public sealed partial class Helpers
+    {
+        /// <summary>Whether a field of the given declared visibility is reachable through relation (MemberResolver2).</summary>
+        public static bool IsAccessible(MemberVisibility visibility, TypeFindMethodsMask relation)
+        {
+            switch (visibility)
+            {
+                case MemberVisibility.Private: return IsAccessible(AccessLevel.Private, relation);
+                case MemberVisibility.Protected: return IsAccessible(AccessLevel.Protected, relation);
+                case MemberVisibility.Assembly: return IsAccessible(AccessLevel.Assembly, relation);
+                case MemberVisibility.AssemblyAndProtected: return IsAccessible(AccessLevel.AssemblyAndProtected, relation);
+                case MemberVisibility.AssemblyOrProtected: return IsAccessible(AccessLevel.AssemblyOrProtected, relation);
+                case MemberVisibility.Public: return IsAccessible(AccessLevel.Public, relation);
+                default: return IsAccessible(AccessLevel.Default, relation);
+            }
+        }
+
+        /// <summary>The documentation id of a property or event a lookup gives (DocCommentResolver's crefs).</summary>
+        public static string GetDocumentationId(IProperty property) { return GetDocumentationId((SymbolOwner)property); }
+        public static string GetDocumentationId(IEvent @event) { return GetDocumentationId((SymbolOwner)@event); }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>A new property / event of the class (the same as CreateProperty / CreateEvent).</summary>
+        public Prirara.Compiler.PropertyDefinition AddProperty() { return CreateProperty(); }
+        public Prirara.Compiler.EventDefinition AddEvent() { return CreateEvent(); }
+    }
+
+    /// <summary>
+    /// The anonymous-type cache entry of a delegate signature (TypeSynthesizer.CreateDelegateType):
+    /// the key made of the parameter modes and types and the result type.
+    /// </summary>
+    public class DelegateKey : TypeCacheEntry
+    {
+        public DelegateKey(string key)
+        {
+            Key = key;
+        }
+    }
+
+    public static class Round5H5StatementNames
+    {
+        extension(ReferenceTemp statement)
+        {
+            /// <summary>The returned value (TypeSynthesizer's name; the same as Value).</summary>
+            public ExpressionNode Result { get { return statement.Value; } set { statement.Value = value; } }
+        }
+    }
+}
+
+namespace Prirara.Compiler
+{
+    public sealed partial class PropertyDefinition
+    {
+        /// <summary>Whether the property has a write accessor (ExplicitOwner); false drops it (a read-only property).</summary>
+        public bool HasSetter
+        {
+            get { return ExplicitOwner != null; }
+            set { if (!value) ExplicitOwner = null; }
         }
     }
 }

@@ -10,6 +10,8 @@ namespace ڄ
         Add,
         Remove,
         Raise,
+        // DocCommentResolver's name (MethodImplementationFlags.None): every accessor
+        None = Unknown,
     }
 
     /// <summary>

@@ -6,6 +6,10 @@ using Metadata;
 using MemberVisibility = ڄ.TypeFindMethodsMask;
 // A documented method is the model's MethodDefinition; the comment reader's node kinds are Core's.
 using Method = ڄ.MethodDefinition;
+// the event accessors a lookup collects
+using MethodImplementationFlags = ڄ.EventProcKind;
+// a documented member's name
+using IBaseClass = ڄ.MemberDefinition;
 using Core;
 using System;
 using System.Collections.Generic;
