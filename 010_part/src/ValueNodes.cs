@@ -73,7 +73,7 @@ public class KindedNode : ElementBaseWithMembers
 /// </summary>
 public class NamedTypedNode : ElementBaseWithMembers
 {
-	private TypeReference m_target;
+	private FieldSymbol m_target;
 	private bool m_flag;
 	private string m_name;
 	private string m_label;
@@ -81,7 +81,7 @@ public class NamedTypedNode : ElementBaseWithMembers
 	public NamedTypedNode()
 	{
 	}
-	public TypeReference Target { get { return m_target; } set { m_target = value; } }
+	public FieldSymbol Target { get { return m_target; } set { m_target = value; } }
 	public AccessLevel Kind { get { return m_kind; } set { m_kind = value; } }
 	public bool Flag { get { return m_flag; } set { m_flag = value; } }
 	public string Name { get { return m_name; } set { m_name = value; } }

@@ -54,9 +54,15 @@ namespace ڄ
         ParameterSymbol GetParameter(int index);
     }
 
-    /// <summary>The signature a property was declared with.</summary>
-    public interface IMethodSignature
+    /// <summary>
+    /// Which accessor an override property added when the inherited property has no match for it
+    /// (MemberResolver: the first such accessor records its side; a second one is an error).
+    /// </summary>
+    public enum IMethodSignature
     {
+        None,
+        Read,
+        Write,
     }
 
     /// <summary>A parameter, or a parameter list, with the type it declares (a list's result type).</summary>
