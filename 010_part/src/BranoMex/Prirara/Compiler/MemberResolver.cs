@@ -18,6 +18,8 @@ namespace BranoMex.Prirara.Compiler
   // An implements clause's operand; the printer that names a value in a message.
   using ValueNode = ڄ.ExpressionNode;
   using ValueFormatter = global::Compiler.Printing.Printer;
+  // the member an interface is delegated to (a method, a property or a field)
+  using IMemberRef = ڄ.MemberDefinition;
 
   internal class MemberResolver
   {
