@@ -1,0 +1,36 @@
+namespace ڄ
+{
+    /// <summary>
+    /// A named symbol as the code model's signature builder reads it (a method or a parameter):
+    /// the name as written and its upper-case form, which keyword lookups key by.
+    /// </summary>
+    public interface ᄓ
+    {
+        string __n0f13580e8ceb19f112cc8606 { get; }
+        string ᇒ { get; }
+    }
+
+    public partial class MethodSymbol : ᄓ
+    {
+        string ᄓ.__n0f13580e8ceb19f112cc8606 { get { return Name; } }
+        string ᄓ.ᇒ { get { return UpperName; } }
+    }
+
+    public partial class ParameterSymbol : ᄓ
+    {
+        string ᄓ.__n0f13580e8ceb19f112cc8606 { get { return Name; } }
+        string ᄓ.ᇒ { get { return UpperName; } }
+    }
+
+    public partial class OverloadResolver
+    {
+        /// <summary>A delegate type's Invoke method; null when the type has none or several.</summary>
+        public static MethodSymbol ᒛ(TypeReference delegateType)
+        {
+            if (delegateType == null) return null;
+            MethodList methods = new MethodList();
+            delegateType.GetMethods(TypeFindMethodsMask.All, "INVOKE", methods);
+            return methods.Count == 1 ? methods.GetItem(0) : null;
+        }
+    }
+}
