@@ -40,5 +40,11 @@ namespace a
       if (string.IsNullOrEmpty(scopeName)) return name;
       return scopeName + "." + name;
     }
+
+    /// <summary>The type a qualified name names in a member's scope, without generic arguments (the same as ResolveType).</summary>
+    public TypeReference FindType(MethodSymbol member, TypeReference scope, b.CodeDocument document, b.QualifiedName name)
+    {
+      return FindType(member, scope, document, name, null);
+    }
   }
 }
