@@ -1,3 +1,6 @@
+// The property an accessor method belongs to, as TypeReference.GetPropertyForMethod gives it.
+global using PropertySymbol = ڄ.IProperty;
+
 namespace a
 {
   using ڄ;
@@ -45,6 +48,17 @@ namespace a
     public TypeReference FindType(MethodSymbol member, TypeReference scope, b.CodeDocument document, b.QualifiedName name)
     {
       return FindType(member, scope, document, name, null);
+    }
+  }
+}
+
+namespace a
+{
+  /// <summary>Raised when the base aspects' equivalences could not be registered (LoadSystemTypes).</summary>
+  public class EBaseAspectLoadFailed : System.Exception
+  {
+    public EBaseAspectLoadFailed(string message) : base(message)
+    {
     }
   }
 }

@@ -20,6 +20,16 @@ namespace ڄ
     {
         string ᄓ.__n0f13580e8ceb19f112cc8606 { get { return Name; } }
         string ᄓ.ᇒ { get { return UpperName; } }
+
+        /// <summary>The constant a parameter's default is (its DefaultValue's value); null without a constant default.</summary>
+        public ConstantValue ሎ
+        {
+            get
+            {
+                CodeModel.ConstantInitializer initializer = DefaultValue as CodeModel.ConstantInitializer;
+                return initializer == null ? null : initializer.Value;
+            }
+        }
     }
 
     public partial class OverloadResolver
