@@ -489,6 +489,28 @@ public enum OpCode : int {
   GenTypeMismatchAssignExplicitExists = 367,
   IncompatibleTypes = 368,
   IncompatibleOperands = 369,
+  // r5: ExpressionResolver2's constant folding (an overflow, another arithmetic fault; the
+  // Ecg MathOverflowError/MathError texts), and checks of the resolvers and rewriters that have
+  // no earlier code: a COM interface with no coclass, a member with no indexer, the cast's
+  // argument count, an unresolved generic type, the address of an inlined method, a result
+  // read outside a method, a nullable where none may stand, a delegate type with no Invoke.
+  GenMathOverflowError = 390,
+  GenMathError = 391,
+  NoCoClass = 392,
+  NotIndexable = 393,
+  InvalidCastArguments = 394,
+  GenericTypeNotFound = 395,
+  InlineNoPointer = 396,
+  MethodOrPropertyAccessResult = 397,
+  NullableNotSupported = 398,
+  MissingInvokeMethod = 399,
+  // r5: the intrinsics' and the expression-tree converter's names for earlier codes.
+  ParameterCountMismatch = InvalidNumberOfParameters, TypeOrExpressionExpected = TypeExpected,
+  UnsupportedExpression = ExpressionTypeNotSupportedBySystemExpression,
+  ExpressionTreeNotSupported = ExpressionTypeNotSupportedBySystemExpression,
+  EcInvalidCast = InvalidCast, ExpectedArguments = OpenRoundExpected, EcUnknownType = UnknownType,
+  ArrayRankMismatch = EcgWrongNumberOfIndices, ExpressionTypeMismatch = GenTypeMismatch,
+  ᤄ = InvalidNumberOfParameters,
   TypeMismatchAssign = GenTypeMismatchAssign,
   GenArrayExpected = ArrayExpected,
   // SetTypeEmitter's names: a set type too large, an ordinal element type needed, a set's low
