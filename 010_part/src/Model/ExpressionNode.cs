@@ -73,6 +73,8 @@ namespace ڄ
         NewObject = Constructor, Create = Constructor,
         // the aspect host's names (CompilerHost): an object creation, a plain call
         ObjectInitializer = Constructor, Procedure = Normal,
+        // LambdaRewriter's: the display class's constructor call
+        Ꮔ = Constructor,
         // MemberResolver3's: a property read, a method call
         Property = PropertyGetter,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,

@@ -16,6 +16,8 @@ namespace ڄ
         Default = Normal,
         // MemberResolver's name for an interface member's stub (a plain method calling the implementation)
         Implementation = Normal,
+        // LambdaRewriter's name for a closure method (a plain method)
+        Ꮥ = Normal,
     }
 
     /// <summary>How a parameter is passed, or how an argument is given at a call.</summary>

@@ -51,5 +51,67 @@ namespace ڄ
     {
         /// <summary>A new method of the class (AddMethod).</summary>
         public MethodDefinition NewMethod() { return AddMethod(); }
+
+        /// <summary>A new field of the class (CreateField).</summary>
+        public FieldSymbol NewField() { return CreateField(); }
+        public FieldSymbol ࢅ() { return CreateField(); }
+
+        /// <summary>The member of that name (FindMember), as LambdaRewriter looks up a free name.</summary>
+        public MemberDefinition ᖄ(string name, TypeReference context, CodeModel.LookupFlags flags, bool declaredOnly) { return FindMember(name, context, flags, declaredOnly); }
+
+        public AccessLevel ᔩ { get { return Visibility; } set { Visibility = value; } }
+        public TypeReference ᔬ { get { return DeclaringType; } set { DeclaringType = value; } }
+        public TypeReference ᕂ { get { return BaseType; } set { BaseType = value; } }
+        public System.Collections.Generic.List<TypeReference> ᔪ { get { return NestedTypes; } }
+        public void acq(string name, string upperName) { SetName(name, upperName); }
+        public BranoMex.Prirara.Compiler.GenericParam ᕷ() { return AddGenericParameter(); }
+    }
+
+    public partial class MethodDefinition
+    {
+        /// <summary>The place of the body's end (EndLocation), where the invariant calls go.</summary>
+        public SourcePosition EndPosition { get { return EndLocation; } }
+        public string ᇒ { get { return UpperName; } }
+        public BranoMex.Prirara.Compiler.GenericParam ᕷ() { return AddGenericParameter(); }
+    }
+
+    public abstract partial class GenericParameterSymbol
+    {
+        public string ᆷ { get { return Name; } }
+        public string iwf { get { return UpperName; } }
+    }
+
+    public partial class FieldSymbol
+    {
+        public void apo(string name, string upperName) { SetName(name, upperName); }
+        public string DisplayName { get { return Name; } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        public string jit { get { return Name; } }
+        public string ᇒ { get { return UpperName; } }
+    }
+
+    public sealed partial class SymbolDefinition
+    {
+        public string jtb { get { return UpperName; } }
+        public string jru { get { return UpperName; } }
+    }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    // LambdaRewriter's names for copying a method's type parameter onto its display class.
+    public partial class GenericParam
+    {
+        public void acq(string name, string upperName) { SetNames(name, upperName); }
+        public void ᖡ(bool value) { SetEmptyPublicCtors(value); }
+        public void ᖠ(bool value) { SetIsReference(value); }
+        public void ᖤ(ڄ.TypeReference constraint) { AddConstraint(constraint); }
+        public void ᒙ() { Complete(); }
     }
 }

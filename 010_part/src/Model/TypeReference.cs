@@ -119,6 +119,8 @@ namespace ڄ
 
         /// <summary>The resolvers' names (MemberResolver2, ExpressionVerifier): no relation, code of the type itself, a plain lookup.</summary>
         Unrelated = None, Self = SameType, Instance = None,
+        // LambdaRewriter's name: every nested class and constructor, whatever its visibility.
+        ᔀ = All,
     }
 
     /// <summary>
@@ -166,6 +168,8 @@ namespace ڄ
         ExternallyVisible = Public,
         // MemberBuilder's name for no visibility written
         Unspecified = None,
+        // LambdaRewriter's names: its display class is private, the class's fields and closure methods public.
+        ፄ = Private, ፉ = Public,
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ڄ;
 using CodeModel;
 using Metadata;
+using Visibility = ڄ.AccessLevel;
 
 namespace ᅂ
 {

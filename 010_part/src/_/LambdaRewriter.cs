@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ڄ;
 using CodeModel;
 using Metadata;
+using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 
 namespace ᅂ
 {
