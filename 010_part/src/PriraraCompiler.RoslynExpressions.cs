@@ -13,6 +13,7 @@ using IConstantSymbol = ڄ.ConstantSymbol;
 using Visibility = ڄ.TypeFindMethodsMask;
 using ConstantExpression = CodeModel.ConstantInitializer; // a named constant's value node (its Value a ڄ.ConstantValue)
 using Constant = ڄ.ConstantValue;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver; // the name-lookup helpers (not the model's ڄ.TypeResolver)
 
 /// <summary>
 /// Binds one name part at a time against the declaring type chain and builds the bound node that

@@ -45,6 +45,9 @@ namespace ڄ
     {
         /// <summary>A generic type instantiated with the given arguments (MakeGenericInstance).</summary>
         public GenericInstance ᆺ(TypeReference genericType, IList<TypeReference> arguments) { return MakeGenericInstance(genericType, arguments); }
+
+        /// <summary>The expression-tree converter's name for the type comparison (Compare).</summary>
+        public static bool AreSameType(TypeReference left, TypeReference right, bool couldBeConstraint) { return Compare(left, right, couldBeConstraint); }
     }
 
     public partial class ClassSymbol
