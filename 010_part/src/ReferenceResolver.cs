@@ -123,7 +123,7 @@ internal class ResolutionState
         }
     }
 }
-internal class ExpressionResolver
+internal partial class ExpressionResolver
 {
 
     private ExpressionResolver()

@@ -290,3 +290,18 @@ namespace ᅂ
         }
     }
 }
+
+namespace ᅂ
+{
+    /// <summary>The intrinsics' (IntrinsicResolver) name for ValueResolver.</summary>
+    internal static class ExpressionBinder
+    {
+        internal static bool ResolveValueRef(CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression) { return ValueResolver.ResolveValueRef(project, scope, ref expression); }
+    }
+}
+
+/// <summary>InvariantRewriter's name for ValueResolver.ResolveValueRef.</summary>
+internal partial class ExpressionResolver
+{
+    internal static bool ResolveValueRef(ᅂ.CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression) { return ᅂ.ValueResolver.ResolveValueRef(project, scope, ref expression); }
+}
