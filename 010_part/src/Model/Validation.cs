@@ -20,6 +20,8 @@ namespace ڄ
         Found = Resolved,
         // ExpressionResolver2's name for an operator the binder did not find (resolved by hand)
         Unresolved = None,
+        // the expression-tree converter's name for an operator the binder bound (result holds the call)
+        Converted = Resolved,
     }
 
     public delegate void MessageHandler(Compiler.CompilerMessage message);
