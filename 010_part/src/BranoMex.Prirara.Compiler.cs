@@ -1,6 +1,6 @@
 using ڄ;
 
-public class AnonymousType : ClassSymbol {
+public partial class AnonymousType : ClassSymbol {
     private TypeCacheEntry entry;
 
     public AnonymousType(object owner, ValidatorBase validator)

@@ -118,3 +118,9 @@ namespace BranoMex.Prirara.Compiler
         public void ᒙ() { Complete(); }
     }
 }
+
+/// <summary>The expression-tree converter's name for the call site a generated anonymous type came from (Origin).</summary>
+public partial class AnonymousType
+{
+    public TypeCacheEntry Definition { get { return Origin; } }
+}
