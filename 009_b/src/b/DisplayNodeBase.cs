@@ -6,7 +6,7 @@ namespace b
     /// A declaration node the editor lists and describes (constant, enum value, indexer, event,
     /// field, property, method): the subclass gives its text, image and descriptions.
     /// </summary>
-    public abstract class DisplayNodeBase : SyntaxNode
+    public abstract partial class DisplayNodeBase : SyntaxNode
     {
         protected AttributeSectionCollection attributes = new AttributeSectionCollection();
         /// <summary>The modifier tokens written before the declaration (class, public, ...).</summary>

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace b
 {
   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-  public sealed class Statement : SyntaxNode
+  public sealed partial class Statement : SyntaxNode
   {
     private System.Collections.Generic.List<SyntaxNode> statements;
     private ParseNode expression;
