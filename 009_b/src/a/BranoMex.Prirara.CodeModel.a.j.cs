@@ -47,13 +47,13 @@ namespace a {
 			// test; both must match, so a hash collision alone never selects an intrinsic.
 			int hash = ڄ.Helpers.GetStringHash(name);
 			ڄ.ExpressionNode[] arguments = null;
-			b.UnitsNode unitsNode;
+			b.GenericArgumentsNode unitsNode;
 			b.ParameterSignature[] parameterList;
 			if (hash == ᅂ.IntrinsicNames.UnquoteHash && name == ᅂ.IntrinsicNames.Unquote) {
 				// For unquote, a units node may follow the name directly, and the argument list
 				// then comes after it rather than next to the name. The argument list is looked up
 				// past the units node only when the caller passed none.
-				unitsNode = node.NextSibling(true) as b.UnitsNode;
+				unitsNode = node.NextSibling(true) as b.GenericArgumentsNode;
 				if (argumentList == null && unitsNode != null) argumentList = unitsNode.NextSibling(true) as b.ArgumentList;
 				// Signatures are only gathered when the caller asks for them for this argument
 				// list; resolution of the result type happens either way.
@@ -172,7 +172,7 @@ namespace a {
 				// Coalesce needs at least two arguments even though its single hint is a params
 				// array.
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 2) return ڄ.LookupOutcome.Error;
-				ڄ.ValueSet candidates = new ڄ.ValueSet();
+				ڄ.CompositeValue candidates = new ڄ.CompositeValue();
 				int count;
 				if (arguments != null) count = arguments.Length; else {
 					count = 0;
@@ -197,7 +197,7 @@ namespace a {
 				result = arguments[0];
 				// A type written as the argument becomes a value of that type; any other argument
 				// is passed on unchanged as the result.
-				if (result is ڄ.TypeExpression) result = new TypedValue(((ڄ.TypeExpression)result).Type);
+				if (result is TypeValue) result = new TypedValue(((TypeValue)result).Type);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}
