@@ -376,6 +376,8 @@ namespace ڄ
         Family = Protected,
         FamilyOrAssembly = AssemblyOrProtected,
         FamilyAndAssembly = AssemblyAndProtected,
+        // the code model's name (009 a/AccessorMethod) for no visibility known
+        Unknown = None,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>
