@@ -428,7 +428,7 @@ namespace a
         last = (GenericParameterCount - 1);
         for (i = 0; (i <= last); i++)
         {
-          GenericParameter parameter = new GenericParameter(this, declaringType.Module, i);
+          GenericParameter parameter = new GenericParameter(this, declaringType.ModuleContext, i);
           // Relies on GenericArgs being non-null whenever GenericParameterCount is above zero.
           string parameterName = node.Header.GenericArgs.Items[i];
           ((ڄ.TypeReference)(parameter)).SetName(parameterName, ((string)(null)));
