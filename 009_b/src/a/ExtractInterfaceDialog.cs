@@ -1,5 +1,5 @@
 namespace a {
-    public interface ICodeElement : INodeElement, IMemberElement {
+    public interface ICodeElement : INodeElement, IMemberElement, ڄ.ICodeNode {
         bool CanRename();
         bool CanDelete();
         bool CanMove();

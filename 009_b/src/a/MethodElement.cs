@@ -777,7 +777,7 @@ namespace a
     bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
     b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
     bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
-    b.SyntaxNode INodeElement.Node { get { return SourceNode; } }
+    b.SyntaxNode INodeElement.Node { get { return SourceNode as b.SyntaxNode; } }
     string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
   }
 }
