@@ -260,7 +260,7 @@ namespace a {
 
     public ڄ.AccessLevel Visibility {
       get {
-        return ((ڄ.TypeReference)this.member).Visibility;
+        return this.member.Visibility;
       }
     }
 
