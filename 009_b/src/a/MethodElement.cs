@@ -428,7 +428,7 @@ namespace a
         last = (GenericParameterCount - 1);
         for (i = 0; (i <= last); i++)
         {
-          GenericParameter parameter = new GenericParameter(this, declaringType.Module, i);
+          GenericParameter parameter = new GenericParameter(this, declaringType.ModuleContext, i);
           // Relies on GenericArgs being non-null whenever GenericParameterCount is above zero.
           string parameterName = node.Header.GenericArgs.Items[i];
           ((ڄ.TypeReference)(parameter)).SetName(parameterName, ((string)(null)));
@@ -777,7 +777,7 @@ namespace a
     bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
     b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
     bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
-    b.SyntaxNode INodeElement.Node { get { return SourceNode; } }
+    b.SyntaxNode INodeElement.Node { get { return SourceNode as b.SyntaxNode; } }
     string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
   }
 }
