@@ -377,6 +377,8 @@ public enum OpCode : int {
   DocMissingClosingTag = 464,
   DocNotDocumented = 465,
   DocParameterNotDocumented = 466,
+  // MemberResolver: Equals overridden without GetHashCode or the other way round (ecwOverridingEqualsAndGetHashCodeShouldAlsoImplementOther)
+  EqualsWithoutGetHashCode = 467,
   // Their names for codes above: the ValueN they name by number, and the same message under another name.
   Value54 = 54,
   Value71 = 71,
@@ -489,6 +491,28 @@ public enum OpCode : int {
   GenTypeMismatchAssignExplicitExists = 367,
   IncompatibleTypes = 368,
   IncompatibleOperands = 369,
+  // r5: ExpressionResolver2's constant folding (an overflow, another arithmetic fault; the
+  // Ecg MathOverflowError/MathError texts), and checks of the resolvers and rewriters that have
+  // no earlier code: a COM interface with no coclass, a member with no indexer, the cast's
+  // argument count, an unresolved generic type, the address of an inlined method, a result
+  // read outside a method, a nullable where none may stand, a delegate type with no Invoke.
+  GenMathOverflowError = 390,
+  GenMathError = 391,
+  NoCoClass = 392,
+  NotIndexable = 393,
+  InvalidCastArguments = 394,
+  GenericTypeNotFound = 395,
+  InlineNoPointer = 396,
+  MethodOrPropertyAccessResult = 397,
+  NullableNotSupported = 398,
+  MissingInvokeMethod = 399,
+  // r5: the intrinsics' and the expression-tree converter's names for earlier codes.
+  ParameterCountMismatch = InvalidNumberOfParameters, TypeOrExpressionExpected = TypeExpected,
+  UnsupportedExpression = ExpressionTypeNotSupportedBySystemExpression,
+  ExpressionTreeNotSupported = ExpressionTypeNotSupportedBySystemExpression,
+  EcInvalidCast = InvalidCast, ExpectedArguments = OpenRoundExpected, EcUnknownType = UnknownType,
+  ArrayRankMismatch = EcgWrongNumberOfIndices, ExpressionTypeMismatch = GenTypeMismatch,
+  ᤄ = InvalidNumberOfParameters,
   TypeMismatchAssign = GenTypeMismatchAssign,
   GenArrayExpected = ArrayExpected,
   // SetTypeEmitter's names: a set type too large, an ordinal element type needed, a set's low
@@ -537,6 +561,11 @@ public enum OpCode : int {
   // member called on the type.
   Value84 = CannotAccessEventField, Value147 = NoOverloadWithTheseGenericParameters,
   Value166 = Error166, Value167 = Error167, Value190 = Error190, Value211 = Error211,
+  // MemberResolver's names (h5), by the message each reports: a member named by two implements
+  // clauses, a class that does not implement the interface its clause names, a generic arity
+  // mismatch, no inherited method to override (ecCannotOverride).
+  MemberImplementedTwice = InterfaceAlreadyImplemented, InterfaceNotImplemented = Error47,
+  GenericParameterCountMismatch = GenericParameterMismatch, NoMethodToOverride = Error42, NoMatchingMethodToOverride = Error42,
 }
 
 /// <summary>

@@ -55,6 +55,11 @@ namespace ڄ
         ඨ = Constant, ᘃ = Conditional, Փ = Self, ৼ = Type, ᇥ = Result, ᗾ = ChainedComparison,
         // an identifier (the chain's name node, StringExpression)
         Identifier = String,
+        // ExpressionVerifier's case labels, each the kind of the node class its case casts to
+        // (sizeof is Prirara.Compiler.ReturnExpression, as CompilerHost reads it)
+        SizeOf = Return, Composite = CollectionLiteral, ArrayAccess = NewArray, FieldReference = MemberAccess,
+        SelfReference = Self, Ternary = ChainedComparison, Arguments = ArrayIndex, BinaryOperation = Binary,
+        Typed = Assignment, ByReference = OutArgument,
         // the parsers': an await/async expression, a nil-safe member access (x?.y)
         Await = Future + 1, Async, NilSafeAccess,
     }
@@ -75,6 +80,8 @@ namespace ڄ
         NewObject = Constructor, Create = Constructor,
         // the aspect host's names (CompilerHost): an object creation, a plain call
         ObjectInitializer = Constructor, Procedure = Normal,
+        // LambdaRewriter's: the display class's constructor call
+        Ꮔ = Constructor,
         // MemberResolver3's: a property read, a method call
         Property = PropertyGetter,
         PropertyGet = PropertyGetter, GetProperty = PropertyGetter,
@@ -385,6 +392,8 @@ namespace ڄ
         Family = Protected,
         FamilyOrAssembly = AssemblyOrProtected,
         FamilyAndAssembly = AssemblyAndProtected,
+        // the code model's name (009 a/AccessorMethod) for no visibility known
+        Unknown = None,
     }
 
     /// <summary>A static field access; Type is the type that holds the field.</summary>

@@ -91,15 +91,6 @@ namespace ڄ
         }
     }
 
-    public partial class OverloadResolver
-    {
-        /// <summary>The generic type instantiated with the arguments (MakeGenericInstance), as _/ExpressionParser.cs names it.</summary>
-        public GenericInstance ᆺ(TypeReference genericType, System.Collections.Generic.IList<TypeReference> arguments)
-        {
-            return MakeGenericInstance(genericType, arguments);
-        }
-    }
-
     public partial class ArrayExpression
     {
         /// <summary>The list's items are pairs (a :: b), as _/ExpressionParser.cs marks them.</summary>
