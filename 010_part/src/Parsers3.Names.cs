@@ -312,22 +312,7 @@ namespace ڄ
         /// </summary>
         public string Conditions
         {
-            get
-            {
-                string symbols = "";
-                for (int i = 0; i < AttributeCount; i++)
-                {
-                    CustomAttribute attribute = GetScope(i);
-                    TypeReference type = attribute.GetAttributeType();
-                    if (type == null || type.FullName != "System.Diagnostics.ConditionalAttribute" || attribute.ArgumentCount == 0)
-                        continue;
-                    CodeModel.ConstantInitializer constant = attribute.GetArgument(0) as CodeModel.ConstantInitializer;
-                    string symbol = constant == null || constant.Value == null ? null : constant.Value.Value as string;
-                    if (!string.IsNullOrEmpty(symbol))
-                        symbols = symbols + "|" + symbol.ToUpperInvariant();
-                }
-                return symbols;
-            }
+            get { return TypeReference.JoinConditionalSymbols(AttributeCount, GetScope); }
         }
     }
 

@@ -9,23 +9,26 @@ namespace ڄ
         /// <summary>The symbols of the type's System.Diagnostics.ConditionalAttribute marks, joined by '|'; "" when it has none.</summary>
         public virtual string ConditionalSymbols
         {
-            get
-            {
-                string symbols = "";
-                for (int i = 0; i < CustomAttributeCount; i++)
-                {
-                    CustomAttribute attribute = GetScope(i);
-                    TypeReference type = attribute.GetAttributeType();
-                    if (type == null || type.FullName != "System.Diagnostics.ConditionalAttribute" || attribute.ArgumentCount == 0)
-                        continue;
-                    CodeModel.ConstantInitializer constant = attribute.GetArgument(0) as CodeModel.ConstantInitializer;
-                    string symbol = constant == null || constant.Value == null ? null : constant.Value.Value as string;
-                    if (!string.IsNullOrEmpty(symbol))
-                        symbols = symbols + "|" + symbol.ToUpperInvariant();
-                }
-                return symbols;
-            }
+            get { return JoinConditionalSymbols(CustomAttributeCount, GetScope); }
         }
         public string ጄ { get { return ConditionalSymbols; } }
+
+        /// <summary>The symbols of the ConditionalAttribute marks among count attributes, upper-case, each after a '|'.</summary>
+        internal static string JoinConditionalSymbols(int count, System.Func<int, CustomAttribute> getAttribute)
+        {
+            string symbols = "";
+            for (int i = 0; i < count; i++)
+            {
+                CustomAttribute attribute = getAttribute(i);
+                TypeReference type = attribute.GetAttributeType();
+                if (type == null || type.FullName != "System.Diagnostics.ConditionalAttribute" || attribute.ArgumentCount == 0)
+                    continue;
+                CodeModel.ConstantInitializer constant = attribute.GetArgument(0) as CodeModel.ConstantInitializer;
+                string symbol = constant == null || constant.Value == null ? null : constant.Value.Value as string;
+                if (!string.IsNullOrEmpty(symbol))
+                    symbols = symbols + "|" + symbol.ToUpperInvariant();
+            }
+            return symbols;
+        }
     }
 }
