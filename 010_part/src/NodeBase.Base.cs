@@ -94,7 +94,7 @@ public class ExceptItem : ElementBase2
 /// <summary>
 /// if Condition then ThenStatement else ElseStatement (either statement may be null).
 /// </summary>
-public class ExprNodeC : ElementBase2
+public partial class ExprNodeC : ElementBase2
 {
   public ExprNodeC(ElementBase2 parent) : base(parent)
   {

@@ -537,6 +537,17 @@ public enum OpCode : int {
   // member called on the type.
   Value84 = CannotAccessEventField, Value147 = NoOverloadWithTheseGenericParameters,
   Value166 = Error166, Value167 = Error167, Value190 = Error190, Value211 = Error211,
+  // MemberBuilder's, FutureBridgeBuilder's names for codes above (b5).
+  EcVolatileFieldTypeMismatch = VolatileFieldTypeMismatch, EcOperatorInvalidName = OperatorInvalidName,
+  EcInvalidPropertyInitialization = InvalidPropertyInitialization, EcInvalidCombinationOfModifiers = InvalidCombinationOfModifiers,
+  EcIntegerTypeExpectedForShiftOperatorOverload = IntegerTypeExpectedForShiftOperatorOverload,
+  EcIndexPropertiesCannotHaveImplicitVariable = IndexPropertiesCannotHaveImplicitVariable,
+  EcImplicitConversionAlreadyExists = ImplicitConversionAlreadyExists,
+  AbstractPropertyCannotHaveImplementation = AbstractPropertyCannotHaveReadWriteMember,
+  AbstractEventCannotHaveImplementation = AbstractEventCannotHaveAddRemoveMember,
+  AsyncParameterMustBeByValue = AsyncMethodCannotHaveVarParams, ParallelSupportMissing = ParallelRequiresPFX,
+  ExitNotAllowed = CannotExitFromParallelLoop, StaticClassMemberMustBeStatic = StaticClassCannotHaveInstanceMembers,
+  InvalidParamsParameterType = ParamsParameterShouldBeArray,
 }
 
 /// <summary>

@@ -303,5 +303,7 @@ namespace CodeModel
         None = 0,
         // only the members the type itself declares (DeclarationParser: a global routine's name in its owner class)
         DeclaredOnly = 1,
+        // the members inherited from the ancestors too (the default; MemberBuilder names it)
+        IncludeInherited = None,
     }
 }
