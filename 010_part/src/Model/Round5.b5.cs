@@ -1,5 +1,8 @@
 // Round 5 (b5): the names the member builders (MemberBuilder, FutureBridgeBuilder, SetTypeEmitter,
 // MetaClassBuilder) read the model under; each forwards to the member named or holds the builders' state.
+
+// MetaClassBuilder's name for the type-name helpers.
+global using TypeNames = ڄ.Helpers;
 namespace Prirara.Compiler
 {
     using ڄ;
@@ -104,4 +107,87 @@ public partial class ExprNodeC
 {
     /// <summary>The statement run when the condition holds (the same as ThenStatement).</summary>
     public CodeModel.ElementBase2 Body { get { return ThenStatement; } set { ThenStatement = value; } }
+}
+
+namespace ڄ
+{
+    public partial class ClassSymbol
+    {
+        /// <summary>The class's own method with that upper-case name; null when it has none.</summary>
+        public MethodDefinition GetMethod(string upperName)
+        {
+            for (int i = 0; i < MethodCount; i++)
+                if (GetMethod(i).UpperName == upperName) return GetMethod(i);
+            return null;
+        }
+    }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    using ڄ;
+
+    /// <summary>SetTypeEmitter's names for a set type's entries and build state.</summary>
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>The set's entries (the type's elements: AddElement, Elements).</summary>
+        public EntryView AddEntry() { return AddElement(); }
+        public int EntryCount { get { return Elements.Count; } }
+        public EntryView GetEntry(int index) { return Elements[index]; }
+
+        /// <summary>The single bound of a set written as set of 0..N (its element count); 0 when not given.</summary>
+        public int Bound { get; set; }
+
+        /// <summary>1 once SetTypeEmitter started on the set (guards re-entry).</summary>
+        public int Completion { get; set; }
+
+        /// <summary>The set's size in 32-bit words (the @Set constant).</summary>
+        public int USize { get; set; }
+
+        /// <summary>The set's entries share its comments; the type is a compiler-made helper.</summary>
+        public bool ReferenceComments { get; set; }
+        public bool IsHelper { get; set; }
+
+        /// <summary>The unit the set type is declared in (the same as Session).</summary>
+        public object Parent { get { return Session; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class TypeReference
+    {
+        /// <summary>The unit the type is declared in (the same as Session), as MetaClassBuilder passes it on.</summary>
+        public object Context { get { return Session; } set { Session = value; } }
+
+        /// <summary>The type's own generic parameter at that index, as the arguments of its closed form (GetGenericParameter).</summary>
+        public TypeReference GetGenericArgument(int index) { return GetGenericParameter(index); }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>Sets the name and its upper-case key (the same as SetName).</summary>
+        public void AssignName(string name, string upperName) { SetName(name, upperName); }
+
+        /// <summary>The type's access (the same as Visibility).</summary>
+        public AccessLevel TypeVisibility { get { return Visibility; } set { Visibility = value; } }
+
+        /// <summary>How far the member checks got for the class (the same as ResolveStage).</summary>
+        public int Stage { get { return ResolveStage; } set { ResolveStage = value; } }
+
+        /// <summary>Set when MetaClassBuilder gave the MetaClass a class constructor.</summary>
+        public bool HasClassConstructor { get; set; }
+    }
+
+    public partial class FieldSymbol
+    {
+        /// <summary>A field the builders make for a property's, a constant's or a MetaClass's storage.</summary>
+        public bool Abstract { get; set; }
+    }
+
+    public partial class MethodSymbol
+    {
+        /// <summary>The result parameter (the same as Result).</summary>
+        public ParameterSymbol ResultInfo { get { return Result; } }
+    }
 }
