@@ -191,3 +191,54 @@ namespace ڄ
         public ParameterSymbol ResultInfo { get { return Result; } }
     }
 }
+
+namespace CodeModel
+{
+    public abstract partial class ElementBase2
+    {
+        /// <summary>The text of the source line a statement the builders made stands for (Session.Document.GetLine).</summary>
+        public string SourceLine { get; set; }
+    }
+}
+
+/// <summary>A source text split into lines.</summary>
+public sealed class SourceDocument
+{
+    private readonly string[] lines;
+
+    public SourceDocument(string text)
+    {
+        lines = text == null ? new string[0] : text.Replace("\r\n", "\n").Split('\n', '\r');
+    }
+
+    /// <summary>The text of the 1-based line; empty when the line is outside the text.</summary>
+    public string GetLine(int line)
+    {
+        return line >= 1 && line <= lines.Length ? lines[line - 1] : "";
+    }
+}
+
+namespace ڄ
+{
+    public partial class TypeReference
+    {
+        /// <summary>The upper-case name lookups compare after the hash (the same as UpperName).</summary>
+        public string Key { get { return UpperName; } }
+
+        /// <summary>The type's kind code (the same as TypeCode), as SetTypeEmitter and FutureBridgeBuilder read it.</summary>
+        public int Code { get { return TypeCode; } }
+        public int OrdinalKind { get { return TypeCode; } }
+    }
+
+    public partial class Helpers
+    {
+        /// <summary>An ordinal kind code (the same as IsOrdinalCode).</summary>
+        public static bool IsOrdinal(int kind) { return IsOrdinalCode(kind); }
+    }
+
+    public partial class ResolutionContext
+    {
+        /// <summary>The member whose body is resolved (the same as CurrentMember).</summary>
+        public DisplayContext Frame { get { return CurrentMember; } }
+    }
+}

@@ -1,0 +1,10 @@
+// Round 5 (b5): MemberBuilder's Session.Document (Session lives in Errors.cs, which comes in with the hub).
+/// <summary>MemberBuilder's name for a unit's source text, read line by line.</summary>
+public static class SessionDocumentNames
+{
+    extension(Session session)
+    {
+        /// <summary>The unit's source text as its engine holds it.</summary>
+        public SourceDocument Document { get { return new SourceDocument(session.engine == null ? null : session.engine.SourceText); } }
+    }
+}
