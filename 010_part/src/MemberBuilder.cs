@@ -13,6 +13,9 @@ using MetaClassBuilder = Prirara.Compiler.MetaClassBuilder;
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
 using ParameterExpression = Prirara.Compiler.ParameterExpression;
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+using EventDefinition = Prirara.Compiler.EventDefinition;
+using ElementBase = Prirara.Compiler.ElementBase;
+using PropertySymbol = ڄ.IProperty;
 
 internal static class MemberBuilder {
 

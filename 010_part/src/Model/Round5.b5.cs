@@ -242,3 +242,33 @@ namespace ڄ
         public DisplayContext Frame { get { return CurrentMember; } }
     }
 }
+
+namespace Prirara.Compiler
+{
+    using ڄ;
+
+    public partial class EventDefinition
+    {
+        /// <summary>The name upper-cased, as lookups key it, and its hash.</summary>
+        public string UpperName { get { return Helpers.ToUpperFast(Name); } }
+        public int NameHash { get { return Helpers.GetStringHash(UpperName); } }
+
+        /// <summary>A class (static) event (the same as IsStatic).</summary>
+        public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
+    }
+
+    /// <summary>The builders' names for a syntax element's place (Span).</summary>
+    public static class ElementBaseNames
+    {
+        extension(ElementBase element)
+        {
+            public SourcePosition Location { get { return element.Span; } }
+            public SourcePosition Position { get { return element.Span; } }
+        }
+
+        extension(ElementBaseWithMembers element)
+        {
+            public SourcePosition Location { get { return element.Span; } }
+        }
+    }
+}
