@@ -64,6 +64,9 @@ namespace ڄ
 
         /// <summary>A class method's MetaClass stub (on the method) and the method it calls (on the stub).</summary>
         public MethodDefinition LinkedMethod { get; set; }
+
+        /// <summary>The method's explicit lock expression (a property's carried over to its accessors); null when none.</summary>
+        public ExpressionNode Documentation { get; set; }
     }
 
     public partial class FieldSymbol
@@ -256,19 +259,19 @@ namespace Prirara.Compiler
         /// <summary>A class (static) event (the same as IsStatic).</summary>
         public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
     }
+}
 
-    /// <summary>The builders' names for a syntax element's place (Span).</summary>
-    public static class ElementBaseNames
+/// <summary>The builders' names for a syntax element's place (Span).</summary>
+public static class ElementBaseNames
+{
+    extension(Prirara.Compiler.ElementBase element)
     {
-        extension(ElementBase element)
-        {
-            public SourcePosition Location { get { return element.Span; } }
-            public SourcePosition Position { get { return element.Span; } }
-        }
+        public ڄ.SourcePosition Location { get { return element.Span; } }
+        public ڄ.SourcePosition Position { get { return element.Span; } }
+    }
 
-        extension(ElementBaseWithMembers element)
-        {
-            public SourcePosition Location { get { return element.Span; } }
-        }
+    extension(Prirara.Compiler.ElementBaseWithMembers element)
+    {
+        public ڄ.SourcePosition Location { get { return element.Span; } }
     }
 }
