@@ -275,3 +275,21 @@ public static class ElementBaseNames
         public ڄ.SourcePosition Location { get { return element.Span; } }
     }
 }
+
+/// <summary>MemberBuilder's name for a reported message's place (Position), which it moves to the member.</summary>
+public static class CompilerMessageNames
+{
+    extension(Compiler.CompilerMessage message)
+    {
+        public ڄ.SourcePosition Location { get { return message.Position; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ArgumentList
+    {
+        /// <summary>The parameter each argument is bound to (the same as ParameterIndices).</summary>
+        public int[] ArgumentMap { get { return ParameterIndices; } set { ParameterIndices = value; } }
+    }
+}
