@@ -293,3 +293,21 @@ namespace ڄ
         public int[] ArgumentMap { get { return ParameterIndices; } set { ParameterIndices = value; } }
     }
 }
+
+/// <summary>SetTypeEmitter's name for a single-value case label (its Low bound).</summary>
+public static class CaseClauseNames
+{
+    extension(CaseClause clause)
+    {
+        public ڄ.ExpressionNode Value { get { return clause.Low; } set { clause.Low = value; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class ConstantValue
+    {
+        /// <summary>The value as an unsigned 32-bit integer (the same as AsUInt32).</summary>
+        public uint UIntValue { get { return AsUInt32; } set { AsUInt32 = value; } }
+    }
+}

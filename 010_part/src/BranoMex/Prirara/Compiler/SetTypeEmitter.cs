@@ -10,6 +10,10 @@ namespace BranoMex.Prirara.Compiler
     using Visibility = ڄ.AccessLevel;
     using BinaryOperator = ڄ.OperatorKind;
     using UnaryOperator = ڄ.OperatorKind;
+    using SymbolDefinition = CodeModel.SymbolDefinition;
+    using MemberScope = ڄ.TypeFindMethodsMask;
+    using ConstantInfo = ڄ.ConstantSymbol;
+    using Annotation = ڄ.SourceLocation;
 
     internal class SetTypeEmitter
     {
