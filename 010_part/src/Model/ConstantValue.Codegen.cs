@@ -3,7 +3,7 @@ namespace ڄ;
 /// <summary>The code generator's names for a constant's kind and value (each the constant's own member).</summary>
 public partial class ConstantValue
 {
-	public bool BoolValue { get { return AsBoolean; } }
+	public bool BoolValue { get { return AsBoolean; } set { AsBoolean = value; } }
 	/// <summary>A Boolean constant that is true.</summary>
 	public bool IsTrue { get { return AsBoolean; } }
 	public bool IsInteger { get { return IsIntegral; } }

@@ -311,3 +311,18 @@ namespace ڄ
         public uint UIntValue { get { return AsUInt32; } set { AsUInt32 = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class ArgumentsNode
+    {
+        /// <summary>The array indexed (the same as ArrayOperand), as SetTypeEmitter sets it.</summary>
+        public ExpressionNode Array { get { return ArrayOperand; } set { ArrayOperand = value; } }
+    }
+
+    public partial class ArrayAccessNode
+    {
+        /// <summary>The array type a new-array node makes (the same as Type).</summary>
+        public TypeReference ResultType { get { return Type; } set { Type = value; } }
+    }
+}
