@@ -569,7 +569,7 @@ public enum OpCode : int {
   AbstractEventCannotHaveImplementation = AbstractEventCannotHaveAddRemoveMember,
   AsyncParameterMustBeByValue = AsyncMethodCannotHaveVarParams, ParallelSupportMissing = ParallelRequiresPFX,
   ExitNotAllowed = CannotExitFromParallelLoop, StaticClassMemberMustBeStatic = StaticClassCannotHaveInstanceMembers,
-  InvalidParamsParameterType = ParamsParameterShouldBeArray,
+  InvalidParamsParameterType = ParamsParameterShouldBeArray, YieldNotAllowed = YieldOnlyWorksInIteratorMethod,
 }
 
 /// <summary>

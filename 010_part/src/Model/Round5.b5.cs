@@ -67,6 +67,12 @@ namespace ڄ
 
         /// <summary>The method's explicit lock expression (a property's carried over to its accessors); null when none.</summary>
         public ExpressionNode Documentation { get; set; }
+
+        /// <summary>The block of the method's field and variable initializers (the same as Initialization).</summary>
+        public global::BlockNode2 InitializationBlock { get { return Initialization; } set { Initialization = value; } }
+
+        /// <summary>Set when the method's generic parameters clash with its class's.</summary>
+        public bool HasInvalidGenerics { get; set; }
     }
 
     public partial class FieldSymbol
@@ -180,6 +186,9 @@ namespace ڄ
 
         /// <summary>Set when MetaClassBuilder gave the MetaClass a class constructor.</summary>
         public bool HasClassConstructor { get; set; }
+
+        /// <summary>A static class (the same as IsStatic).</summary>
+        public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
     }
 
     public partial class FieldSymbol
