@@ -6,5 +6,8 @@ public static class SessionDocumentNames
     {
         /// <summary>The unit's source text as its engine holds it.</summary>
         public SourceDocument Document { get { return new SourceDocument(session.engine == null ? null : session.engine.SourceText); } }
+
+        /// <summary>The unit's engine, as MetaClassBuilder asks it which symbols are defined at an offset (IsDefined).</summary>
+        public ڄ.Engine Conditionals { get { return session.engine; } }
     }
 }

@@ -335,3 +335,12 @@ namespace ڄ
         public TypeReference ResultType { get { return Type; } set { Type = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class SourcePosition
+    {
+        /// <summary>The start offset in the source text (the same as StartOffset).</summary>
+        public int Offset { get { return StartOffset; } set { StartOffset = value; } }
+    }
+}

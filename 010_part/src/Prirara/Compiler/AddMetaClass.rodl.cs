@@ -7,6 +7,7 @@ using ᅂ;
 using Metadata;
 using Visibility = ڄ.AccessLevel;
 using TypeSymbol = ڄ.TypeReference;
+using LookupScope = ڄ.TypeFindMethodsMask;
 partial class MetaClassBuilder
 {
 
