@@ -344,3 +344,18 @@ namespace ڄ
         public int Offset { get { return StartOffset; } set { StartOffset = value; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class CallNode
+    {
+        /// <summary>The called name as written (the same as MethodName).</summary>
+        public string SourceName { get { return MethodName; } set { MethodName = value; } }
+    }
+
+    public partial class ParameterSymbol
+    {
+        /// <summary>The parameter's name as written (the same as Name).</summary>
+        public string SourceName { get { return Name; } }
+    }
+}
