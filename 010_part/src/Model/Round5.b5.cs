@@ -33,9 +33,6 @@ namespace ڄ
 
         /// <summary>Set once MetaClassBuilder has filled the MetaClass's members.</summary>
         public bool IsBuilt { get; set; }
-
-        /// <summary>A new property of the class (the same as CreateProperty).</summary>
-        public Prirara.Compiler.PropertyDefinition AddProperty() { return CreateProperty(); }
     }
 
     public partial class MethodDefinition

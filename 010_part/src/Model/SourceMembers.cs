@@ -22,7 +22,7 @@ namespace ڄ
     }
 
     /// <summary>A member of a type declared in source (a property or an event); Owner is the declaring class.</summary>
-    public abstract class IMemberRef : MemberDefinition, CodeModel.IAccessibleMember, SymbolOwner
+    public abstract partial class IMemberRef : MemberDefinition, CodeModel.IAccessibleMember, SymbolOwner
     {
         MemberKind SymbolOwner.Accessibility { get { return Kind; } }
 
@@ -54,9 +54,15 @@ namespace ڄ
         ParameterSymbol GetParameter(int index);
     }
 
-    /// <summary>The signature a property was declared with.</summary>
-    public interface IMethodSignature
+    /// <summary>
+    /// Which accessor an override property added when the inherited property has no match for it
+    /// (MemberResolver: the first such accessor records its side; a second one is an error).
+    /// </summary>
+    public enum IMethodSignature
     {
+        None,
+        Read,
+        Write,
     }
 
     /// <summary>A parameter, or a parameter list, with the type it declares (a list's result type).</summary>

@@ -142,6 +142,8 @@ namespace ڄ
         Attribute,
         AttributeList,
         Implements,
+        // ParserType's name for a method owner
+        Routine = Method,
     }
 
     /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>
@@ -250,6 +252,8 @@ namespace ڄ
                 if (typeCode < 0) typeCode = Helpers.GetTypeCode(FullName);
                 return typeCode;
             }
+            // ParserType gives a declared enum its code (203) when it parses it
+            set { typeCode = value; }
         }
 
         /// <summary>The interfaces AddInterface gave the type (what a declared class reports as Interfaces).</summary>
