@@ -168,6 +168,9 @@ namespace ڄ
 
         /// <summary>The type's own generic parameter at that index, as the arguments of its closed form (GetGenericParameter).</summary>
         public TypeReference GetGenericArgument(int index) { return GetGenericParameter(index); }
+
+        /// <summary>An enum's underlying type (the same as EnumBaseType).</summary>
+        public TypeReference UnderlyingType { get { return EnumBaseType; } }
     }
 
     public partial class ClassSymbol
