@@ -491,7 +491,7 @@ public enum OpCode : int {
   GenTypeMismatchAssignExplicitExists = 367,
   IncompatibleTypes = 368,
   IncompatibleOperands = 369,
-  // r5: ExpressionResolver2's constant folding (an overflow, another arithmetic fault; the
+  // ExpressionResolver2's constant folding (an overflow, another arithmetic fault; the
   // Ecg MathOverflowError/MathError texts), and checks of the resolvers and rewriters that have
   // no earlier code: a COM interface with no coclass, a member with no indexer, the cast's
   // argument count, an unresolved generic type, the address of an inlined method, a result
@@ -506,7 +506,7 @@ public enum OpCode : int {
   MethodOrPropertyAccessResult = 397,
   NullableNotSupported = 398,
   MissingInvokeMethod = 399,
-  // r5: the intrinsics' and the expression-tree converter's names for earlier codes.
+  // the intrinsics' and the expression-tree converter's names for earlier codes.
   ParameterCountMismatch = InvalidNumberOfParameters, TypeOrExpressionExpected = TypeExpected,
   UnsupportedExpression = ExpressionTypeNotSupportedBySystemExpression,
   ExpressionTreeNotSupported = ExpressionTypeNotSupportedBySystemExpression,
@@ -561,7 +561,7 @@ public enum OpCode : int {
   // member called on the type.
   Value84 = CannotAccessEventField, Value147 = NoOverloadWithTheseGenericParameters,
   Value166 = Error166, Value167 = Error167, Value190 = Error190, Value211 = Error211,
-  // MemberBuilder's, FutureBridgeBuilder's names for codes above (b5).
+  // MemberBuilder's, FutureBridgeBuilder's names for codes above.
   EcVolatileFieldTypeMismatch = VolatileFieldTypeMismatch, EcOperatorInvalidName = OperatorInvalidName,
   EcInvalidPropertyInitialization = InvalidPropertyInitialization, EcInvalidCombinationOfModifiers = InvalidCombinationOfModifiers,
   EcIntegerTypeExpectedForShiftOperatorOverload = IntegerTypeExpectedForShiftOperatorOverload,
@@ -572,7 +572,7 @@ public enum OpCode : int {
   AsyncParameterMustBeByValue = AsyncMethodCannotHaveVarParams, ParallelSupportMissing = ParallelRequiresPFX,
   ExitNotAllowed = CannotExitFromParallelLoop, StaticClassMemberMustBeStatic = StaticClassCannotHaveInstanceMembers,
   InvalidParamsParameterType = ParamsParameterShouldBeArray, YieldNotAllowed = YieldOnlyWorksInIteratorMethod,
-  // MemberResolver's names (h5), by the message each reports: a member named by two implements
+  // MemberResolver's names, by the message each reports: a member named by two implements
   // clauses, a class that does not implement the interface its clause names, a generic arity
   // mismatch, no inherited method to override (ecCannotOverride).
   MemberImplementedTwice = InterfaceAlreadyImplemented, InterfaceNotImplemented = Error47,

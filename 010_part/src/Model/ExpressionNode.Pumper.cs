@@ -109,7 +109,7 @@ namespace ڄ
     {
         public static bool IsNumericTypeCode(int code) { return IsNumericCode(code); }
         public static bool IsNumeric(int code) { return IsNumericCode(code); }
-        /// <summary>Every integer kind (as 010h joined the first commit's IsIntegerType callers).</summary>
+        /// <summary>Every integer kind.</summary>
         public static bool IsIntegerTypeCode(int kind) { return IsIntegerKind(kind); }
     }
 

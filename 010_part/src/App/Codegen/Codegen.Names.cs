@@ -26,7 +26,7 @@ global using OperatorNames = ڄ.ConstantValue;
 // MemberFilter = TypeFindMethodsMask).
 global using UnaryOperatorKind = ڄ.OperatorKind;
 
-// The model's helper routines (as 010h2's SymbolHelpers/CodeHelpers) and its method list.
+// The model's helper routines (as GlobalUsings' SymbolHelpers/CodeHelpers) and its method list.
 global using SymbolHelper = ڄ.Helpers;
 global using ڇ = ڄ.Helpers;
 global using MemberList = ڄ.MethodList;
@@ -34,7 +34,7 @@ global using MemberList = ڄ.MethodList;
 // The warnings the code generator adds (ValidatorBase.AddWarning takes Metadata.ElementType).
 global using NodeKind = Metadata.ElementType;
 
-// A local of a method as the code generator reads it from MethodDefinition.Locals (010h: the
+// A local of a method as the code generator reads it from MethodDefinition.Locals (the
 // attribute-spec name is CodeModel.SymbolDefinition).
 global using AttributeSpec = CodeModel.SymbolDefinition;
 

@@ -1,6 +1,6 @@
 namespace b
 {
-    // Round 5 (d5): names the code model's callers (a/) give to members these nodes hold under
+    // names the code model's callers (a/) give to members these nodes hold under
     // other names.
 
     public sealed partial class Statement

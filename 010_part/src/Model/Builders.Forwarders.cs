@@ -1,4 +1,4 @@
-// Round 5 (b5): the names the member builders (MemberBuilder, FutureBridgeBuilder, SetTypeEmitter,
+// the names the member builders (MemberBuilder, FutureBridgeBuilder, SetTypeEmitter,
 // MetaClassBuilder) read the model under; each forwards to the member named or holds the builders' state.
 
 // MetaClassBuilder's name for the type-name helpers.

@@ -1,4 +1,4 @@
-// Round 5 (h5): the names ExpressionVerifier and the hub's resolvers read, forwarding to the
+// the names ExpressionVerifier and the hub's resolvers read, forwarding to the
 // model's members.
 namespace ڄ
 {
@@ -74,7 +74,7 @@ namespace ڄ
         public TypeReference Namespace { get { return DeclaringType; } }
     }
 
-    public static class Round5H5Names
+    public static class ResolverNames
     {
         extension(Prirara.Compiler.ConstantValue constant)
         {
@@ -130,7 +130,7 @@ namespace ڄ
         }
     }
 
-    public static class Round5H5StatementNames
+    public static class ResolverStatementNames
     {
         extension(ReferenceTemp statement)
         {

@@ -1,5 +1,5 @@
 // Names the parsers (DeclarationParser, ExpressionParser2, ExpressionParser.____) call on the core
-// model, forwarding to the members that hold the same thing (round 5, helper p5).
+// model, forwarding to the members that hold the same thing.
 namespace ڄ
 {
     public abstract partial class TypeReference

@@ -2,7 +2,7 @@ namespace a
 {
   using BranoMex.Prirara.CodeModel;
 
-  // Round 5 (d5): names the completion dispatch (a/Languages.Code.Pascal.cs CompleteAt) calls for
+  // names the completion dispatch (a/Languages.Code.Pascal.cs CompleteAt) calls for
   // handlers the provider holds under other names.
   public partial class CodeCompletionProvider
   {

@@ -1,4 +1,4 @@
-// Round 5 (b5): MemberBuilder's Session.Document (Session lives in Errors.cs, which comes in with the hub).
+// MemberBuilder's Session.Document (Session lives in Errors.cs, which comes in with the hub).
 /// <summary>MemberBuilder's name for a unit's source text, read line by line.</summary>
 public static class SessionDocumentNames
 {
