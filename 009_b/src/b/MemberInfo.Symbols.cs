@@ -19,17 +19,7 @@ namespace b
           if (symbol is a.EventSymbol)
             return KeywordRegistry.ToAccessLevel(((a.EventSymbol)symbol).Source.Scope);
           if (symbol is FieldSymbol)
-          {
-            switch (((FieldSymbol)symbol).Visibility)
-            {
-              case MemberVisibility.Private: return AccessLevel.Private;
-              case MemberVisibility.Protected: return AccessLevel.Protected;
-              case MemberVisibility.Assembly: return AccessLevel.Assembly;
-              case MemberVisibility.AssemblyAndProtected: return AccessLevel.AssemblyAndProtected;
-              case MemberVisibility.AssemblyOrProtected: return AccessLevel.AssemblyOrProtected;
-              case MemberVisibility.Public: return AccessLevel.Public;
-            }
-          }
+            return Helpers.ToAccessLevel(((FieldSymbol)symbol).Visibility);
           return AccessLevel.Default;
         }
       }

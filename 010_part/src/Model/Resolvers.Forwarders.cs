@@ -94,15 +94,21 @@ namespace ڄ
         /// <summary>Whether a field of the given declared visibility is reachable through relation (MemberResolver2).</summary>
         public static bool IsAccessible(MemberVisibility visibility, TypeFindMethodsMask relation)
         {
+            return IsAccessible(ToAccessLevel(visibility), relation);
+        }
+
+        /// <summary>A declared visibility as an access level (Default for one not listed).</summary>
+        public static AccessLevel ToAccessLevel(MemberVisibility visibility)
+        {
             switch (visibility)
             {
-                case MemberVisibility.Private: return IsAccessible(AccessLevel.Private, relation);
-                case MemberVisibility.Protected: return IsAccessible(AccessLevel.Protected, relation);
-                case MemberVisibility.Assembly: return IsAccessible(AccessLevel.Assembly, relation);
-                case MemberVisibility.AssemblyAndProtected: return IsAccessible(AccessLevel.AssemblyAndProtected, relation);
-                case MemberVisibility.AssemblyOrProtected: return IsAccessible(AccessLevel.AssemblyOrProtected, relation);
-                case MemberVisibility.Public: return IsAccessible(AccessLevel.Public, relation);
-                default: return IsAccessible(AccessLevel.Default, relation);
+                case MemberVisibility.Private: return AccessLevel.Private;
+                case MemberVisibility.Protected: return AccessLevel.Protected;
+                case MemberVisibility.Assembly: return AccessLevel.Assembly;
+                case MemberVisibility.AssemblyAndProtected: return AccessLevel.AssemblyAndProtected;
+                case MemberVisibility.AssemblyOrProtected: return AccessLevel.AssemblyOrProtected;
+                case MemberVisibility.Public: return AccessLevel.Public;
+                default: return AccessLevel.Default;
             }
         }
 

@@ -429,7 +429,7 @@ namespace ᅂ
             MethodDefinition method = owner.CreateMethod();
             method.Span.CopyFrom(span);
             method.IsStatic = isStatic;
-            method.Visibility = ToAccessLevel(visibility);
+            method.Visibility = Helpers.ToAccessLevel(visibility);
             method.MethodKind = methodKind;
             method.Flags = MethodFlags.None;
             method.Unit = context.Unit;
@@ -532,7 +532,7 @@ namespace ᅂ
             property.SetName(context.Unit.Tokenizer.TokenText, context.Unit.Tokenizer.TokenUpper);
             property.Position.Assign(span);
             property.IsStatic = isStatic;
-            property.Accessibility = ToAccessLevel(visibility);
+            property.Accessibility = Helpers.ToAccessLevel(visibility);
             if (attributes != null)
             {
                 for (int i = 0; i < attributes.Count; i++)
@@ -856,21 +856,6 @@ namespace ᅂ
                     return false;
                 }
                 context.Unit.Tokenizer.Next();
-            }
-        }
-
-        // A declared visibility as a method's access level.
-        private static AccessLevel ToAccessLevel(MemberVisibility visibility)
-        {
-            switch (visibility)
-            {
-                case MemberVisibility.Private: return AccessLevel.Private;
-                case MemberVisibility.Protected: return AccessLevel.Protected;
-                case MemberVisibility.Assembly: return AccessLevel.Assembly;
-                case MemberVisibility.AssemblyAndProtected: return AccessLevel.AssemblyAndProtected;
-                case MemberVisibility.AssemblyOrProtected: return AccessLevel.AssemblyOrProtected;
-                case MemberVisibility.Public: return AccessLevel.Public;
-                default: return AccessLevel.Default;
             }
         }
     }
