@@ -7,6 +7,7 @@ using ڄ;
 using ᅂ;
 using ConstantValue = Prirara.Compiler.ConstantValue;
 using LocalVariableExpression = ڄ.LocalVariableExpression;
+using GenericTypeReference = ڄ.LocalVariableExpression; // an open generic named by its arity (List<1>) where a value is expected: a type expression
 using SymbolUtil = ڄ.Helpers;
 using ISymbolRef = ڄ.SymbolOwner;
 using IConstantSymbol = ڄ.ConstantSymbol;
@@ -568,7 +569,7 @@ internal class MemberResolver3
 	{
 		// When the expression comes from another source file, the scope is rebuilt for that file
 		// so its uses clauses and namespace apply.
-		if (aNode.Position.File != null && (object)aScope.FileNode != aProject.SourceFilesByName[aNode.Position.FileName]) {
+		if (aNode.Position.File != null && (object)aScope.aFile != aProject.SourceFilesByName[aNode.Position.FileName]) {
 			aScope = ScopeContext.Resolve(aProject.SourceFilesByName[aNode.Position.FileName], aScope, aScope.CurrentType, aScope.Method);
 		}
 		ExpressionNode lResult = null;
@@ -605,7 +606,7 @@ internal class MemberResolver3
 
 		// The leading-name path also runs for prefix nodes (inherited and new), even when a target
 		// exists.
-		if (aTarget == null || aNode.ValueKind == ValueKind.Prefix) {
+		if (aTarget == null || aNode.ValueKind == ValueKind.Inherited || aNode.ValueKind == ValueKind.New) {
 			// Outside a method, only instance bodies, method references and member references
 			// allow instance members.
 			if (aScope.Method == null)
@@ -731,9 +732,9 @@ internal class MemberResolver3
 					lCreateCall.Target = aTarget;
 					// A parameterless new on a user-defined value type that has no parameterless
 					// constructor becomes its default value instead of a call.
-					if (lCreateCall.Arguments.Count == 0 && lCreateCall.DeclaringType.IsValueType && lCreateCall.DeclaringType.Kind != TypeKind.Primitive) {
+					if (lCreateCall.Arguments.Count == 0 && lCreateCall.DeclaringType.IsValueType && SymbolUtil.GetTypeCode(lCreateCall.DeclaringType.FullName) == 0) {
 						MethodList lConstructors = new MethodList();
-						lCreateCall.DeclaringType.GetConstructors(SymbolUtil.GetTypeRelation((IScope)aScope, lCreateCall.DeclaringType, false), lConstructors);
+						lCreateCall.DeclaringType.GetConstructors(SymbolUtil.GetTypeRelation(aScope, lCreateCall.DeclaringType, false), lConstructors);
 						for (Int32 i = lConstructors.Count - 1; i >= 0; i--) {
 							if (lConstructors.GetItem(i).ParameterCount != 0)
 								lConstructors.RemoveAt(i);
@@ -750,7 +751,7 @@ internal class MemberResolver3
 					// When creation was redirected to a CoClass that is not assignable to the
 					// requested interface, the result is cast back to the interface type.
 					if ((object)lRequestedType != lCreatedTypeRef.Type && !aProject.IsAssignableTo(lRequestedType, lCreatedTypeRef.Type, (IList<TypeReference>)null, false)) {
-						aTarget = new UnaryNode((ExpressionNode)lCreateCall, lRequestedType, ConversionKind.Cast);
+						aTarget = new UnaryNode((ExpressionNode)lCreateCall, lRequestedType, OperatorKind.Cast);
 						aTarget.Position.Assign(lCreateCall.Position);
 					}
 					else {
@@ -772,7 +773,7 @@ internal class MemberResolver3
 
 				// Enclosing rule-set and with entries are searched first, innermost outward. Names
 				// are compared by hash and then by the upper-cased form.
-				TypeSymbol lScopeEntry = aScope.RuleSet;
+				CodeModel.TypeSymbol lScopeEntry = aScope.RuleSet;
 				if (lScopeEntry != null) {
 					Int32 lHash = SymbolUtil.GetStringHash(lName.Format);
 					for (; lScopeEntry != null; lScopeEntry = lScopeEntry.Parent) {
@@ -788,7 +789,7 @@ internal class MemberResolver3
 						}
 						// A with entry exposes the members of its anonymous value without
 						// qualification, so the name is tried against that value's fields.
-						if (lScopeEntry.MemberList.Count > 0 && lScopeEntry.GetEntry(0).Kind == ScopeEntryKind.With) {
+						if (lScopeEntry.MemberList.Count > 0 && lScopeEntry.MemberList[0].Modifier == ParameterMode.Transparent) {
 							TypeReference lWithType = lScopeEntry.MemberList[0].Type;
 							if (lWithType is GenericInstance)
 								lWithType = lWithType.GenInstType;
@@ -1145,7 +1146,7 @@ internal class MemberResolver3
 						ParseHelpers.BuildPendingTypeList(aScope);
 					StringExpression lNamePart = aNode as StringExpression;
 					MethodList lExtensions = new MethodList();
-					((Session)aScope.aFile).sink.Find(lNamePart.Format, lExtensions);
+					((Session)aScope.aFile).sink.CollectByName(lNamePart.Format, lExtensions);
 					if (lExtensions.Count > 0) {
 						Boolean lHasGenerics = false;
 						for (Int32 i = lExtensions.Count - 1; i >= 0; i--) {

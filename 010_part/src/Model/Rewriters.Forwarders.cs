@@ -124,3 +124,114 @@ public partial class AnonymousType
 {
     public TypeCacheEntry Definition { get { return Origin; } }
 }
+
+namespace ڄ
+{
+    public partial class MethodDefinition
+    {
+        /// <summary>What self stands for inside the method (an invariant method's implicit self, or its type for a static one).</summary>
+        public ExpressionNode SelfExpression { get; set; }
+    }
+
+    public abstract partial class ValidatorBase
+    {
+        /// <summary>LambdaRewriter's inference step: whether source fits target, filling tags with the type arguments it settles (IsCompatibleWith).</summary>
+        public bool س(TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags)
+        {
+            return IsCompatibleWith(target, source, tags);
+        }
+    }
+}
+
+namespace CodeModel
+{
+    public abstract partial class ElementBase2
+    {
+        /// <summary>The source document a generated statement stands in (InvariantRewriter's checks).</summary>
+        public SourceDocument Document { get; set; }
+    }
+
+    // LambdaRewriter's names for a generated local: not reported when unused (IsIgnored), read (IsReferenced).
+    public sealed partial class SymbolDefinition
+    {
+        public bool ଡ଼ { get { return IsIgnored; } set { IsIgnored = value; } }
+        public bool ᜌ { get { return IsReferenced; } set { IsReferenced = value; } }
+        public void gcd() { MarkUsed(); }
+    }
+}
+
+/// <summary>A method's locals as LambdaRewriter walks them while hoisting captured ones into the display class.</summary>
+public sealed partial class ItemList : System.Collections.Generic.IEnumerable<CodeModel.SymbolDefinition>
+{
+    public int IndexOf(CodeModel.SymbolDefinition item) { return items.IndexOf(item); }
+
+    public void RemoveAt(int index) { RemoveItem(index); }
+
+    public System.Collections.Generic.IEnumerator<CodeModel.SymbolDefinition> GetEnumerator() { return items.GetEnumerator(); }
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
+}
+
+// The expression-tree converter's (PriraraCompiler.RoslynExpressions.cs) names.
+namespace ڄ
+{
+    public partial class ConstantValue
+    {
+        /// <summary>The kind code of the value (Kind); 0 while a declared constant is not yet evaluated.</summary>
+        public int Flags { get { return Kind; } }
+    }
+
+    public partial class ArrayAccessNode
+    {
+        public ArrayAccessNode()
+        {
+        }
+
+        /// <summary>new T[...] over the bracket arguments already parsed (they become the dimensions).</summary>
+        public ArrayAccessNode(ArgumentList dimensions)
+        {
+            this.dimensions = dimensions;
+        }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The type the target has (ResolvedType).</summary>
+        public TypeReference Type { get { return ResolvedType; } set { ResolvedType = value; } }
+    }
+}
+
+namespace CodeModel
+{
+    public sealed partial class SymbolDefinition
+    {
+        /// <summary>The hash of the upper-case name (NameHash), as a scope's members are compared.</summary>
+        public int Hash { get { return NameHash; } }
+
+        /// <summary>The symbol as the name-case check reads its declared name.</summary>
+        public ڄ.SymbolOwner Symbol { get { return this; } }
+    }
+
+    /// <summary>A statement's variable, as the name-case check reads its declared name.</summary>
+    public partial class ArgumentItem : ڄ.SymbolOwner
+    {
+        ڄ.MemberKind ڄ.SymbolOwner.Accessibility { get { return ڄ.MemberKind.None; } }
+        public string NameWithCase { get { return Name; } }
+        public ڄ.SymbolOwner Symbol { get { return this; } }
+    }
+}
+
+public partial class AnonymousType
+{
+    /// <summary>The generated fields that hold the type's members.</summary>
+    public System.Collections.Generic.List<ڄ.FieldSymbol> Fields
+    {
+        get
+        {
+            System.Collections.Generic.List<ڄ.FieldSymbol> fields = new System.Collections.Generic.List<ڄ.FieldSymbol>();
+            for (int i = 0; i < FieldCount; i++)
+                fields.Add(GetField(i));
+            return fields;
+        }
+    }
+}

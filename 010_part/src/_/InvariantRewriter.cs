@@ -26,7 +26,7 @@ namespace ᅂ
     /// </summary>
     internal static Boolean RewriteInvariant(CompilerProject aProject, ClassSymbol aType, MethodDefinition aMethod, ref ContractClause aClause)
     {
-      Session lSession = aType.Owner as Session;
+      Session lSession = aType.Session as Session;
       ScopeContext lScope = lSession.RootScope.Derive(aType, aMethod);
       lScope.Kind = ContextKind.Invariant;
 
@@ -109,7 +109,7 @@ namespace ᅂ
       lRunning.Final = true;
       lRunning.Position.Assign(aType.Position);
       lRunning.SetName(aMethod.Name + "Running", aMethod.UpperName + "RUNNING");
-      lRunning.Visibility = aMethod.Visibility;
+      lRunning.Visibility = Helpers.ToMemberVisibility(aMethod.Visibility);
       lRunning.IsClassMember = aMethod.IsClassMember;
       lRunning.Sig = aProject.GetPrimitiveType(1);
 
@@ -119,7 +119,7 @@ namespace ᅂ
       aMethod.Body = new BlockNode2((ElementBase2)null);
 
       ExprNodeC lCheck = new ExprNodeC(aMethod.Body);
-      lCheck.Document = ((Session)aType.Owner).Documents.GetDocument(aMethod.Position.File);
+      lCheck.Document = ((Session)aType.Session).Documents.GetDocument(aMethod.Position.File);
       lCheck.Position.Assign(aMethod.Position);
       // A class-level flag is read through a static field access, while an instance flag is read
       // through the instance reference.
@@ -140,8 +140,8 @@ namespace ᅂ
       ((BlockNode2)aMethod.Body).Add(lCheck);
 
       AssignNode lAssign = new AssignNode(aMethod.Body);
-      if (aMethod.Owner != null)
-        lAssign.Document = ((Session)aMethod.Owner).Documents.GetDocument(lCheck.Condition.Position.File);
+      if (aMethod.Session != null)
+        lAssign.Document = ((Session)aMethod.Session).Documents.GetDocument(lCheck.Condition.Position.File);
       lAssign.Position.Assign(lCheck.Condition.Position);
       lAssign.Target = lCheck.Condition;
       lAssign.Source = new ConstantInitializer();
@@ -158,8 +158,8 @@ namespace ᅂ
       lTry.First.Position.Assign(lTry.Position);
 
       lAssign = new AssignNode((ElementBase2)lTry);
-      if (aMethod.Owner != null)
-        lAssign.Document = ((Session)aMethod.Owner).Documents.GetDocument(lCheck.Condition.Position.File);
+      if (aMethod.Session != null)
+        lAssign.Document = ((Session)aMethod.Session).Documents.GetDocument(lCheck.Condition.Position.File);
       lAssign.Position.Assign(lCheck.Condition.Position);
       lAssign.Target = lCheck.Condition;
       lAssign.Source = new ConstantInitializer();
@@ -167,7 +167,7 @@ namespace ᅂ
       ((ConstantInitializer)lAssign.Source).Value.AsBoolean = false;
       lTry.Second = lAssign;
 
-      ScopeContext lScope = ((Session)aType.Owner).RootScope.Derive(aType, aMethod);
+      ScopeContext lScope = ((Session)aType.Session).RootScope.Derive(aType, aMethod);
       lScope.Kind = ContextKind.Invariant;
 
       for (int i = 0; i < aClauses.Count; i++)
@@ -178,9 +178,9 @@ namespace ᅂ
         lCall.Arguments.Add().Value = aClauses[i].Condition;
         // Each condition must be boolean (type code 1). The first one that is not aborts the whole
         // build, and clauses before it have already been added.
-        if (aProject.GetArgumentType(lScope.Context, aClauses[i].Condition) == null || aProject.GetArgumentType(lScope.Context, aClauses[i].Condition).TypeCode != 1)
+        if (aProject.GetArgumentType(lScope.CallContext, aClauses[i].Condition) == null || aProject.GetArgumentType(lScope.CallContext, aClauses[i].Condition).TypeCode != 1)
         {
-          aProject.AddDiagnostic(aClauses[i].Condition, ErrorCode.TypeMismatchAssign, aProject.GetValueTypeName(lScope.Context, aClauses[i].Condition) + "|boolean");
+          aProject.AddDiagnostic(aClauses[i].Condition, ErrorCode.TypeMismatchAssign, aProject.GetValueTypeName(lScope.CallContext, aClauses[i].Condition) + "|boolean");
           return false;
         }
         lCall.Arguments.Add().Value = aClauses[i].Message;
@@ -460,9 +460,9 @@ namespace ᅂ
         lCall.Position.Assign(aClauses[i].Condition.Position);
         lCall.Kind = CallKind.Normal;
         lCall.Arguments.Add().Value = aClauses[i].Condition;
-        if (aProject.GetArgumentType(aScope.Context, aClauses[i].Condition) == null || aProject.GetArgumentType(aScope.Context, aClauses[i].Condition).TypeCode != 1)
+        if (aProject.GetArgumentType(aScope.CallContext, aClauses[i].Condition) == null || aProject.GetArgumentType(aScope.CallContext, aClauses[i].Condition).TypeCode != 1)
         {
-          aProject.AddDiagnostic(aClauses[i].Condition, ErrorCode.TypeMismatchAssign, aProject.GetValueTypeName(aScope.Context, aClauses[i].Condition) + "|boolean");
+          aProject.AddDiagnostic(aClauses[i].Condition, ErrorCode.TypeMismatchAssign, aProject.GetValueTypeName(aScope.CallContext, aClauses[i].Condition) + "|boolean");
           return false;
         }
         lCall.Arguments.Add().Value = aClauses[i].Message;

@@ -237,7 +237,7 @@ namespace ᅂ
 			project.AddCompilerGeneratedAttribute(displayClass);
 			displayClass.ᕂ = project.UnknownType;
 			ownerClass.ᔪ.Add((TypeReference)displayClass);
-			displayClass.ᔹ = true;
+			displayClass.IsSealed = true;
 			if (!TypeValidator.ValidateTypeDefinition(project, displayClass) || !TypeValidator.ValidateTypeHierarchy(project, displayClass) || !TypeValidator.ValidateTypeSemantics(project, displayClass))
 			{
 				project.HasFatalError = true;
@@ -286,7 +286,7 @@ namespace ᅂ
 				constructorCall.InstantiatedType = displayClass.SelfType;
 			}
 			constructorCall.Kind = CallKind.Ꮔ;
-			constructorCall.Method = displayClass.ᕼ(0);
+			constructorCall.Method = displayClass.GetMethod(0);
 			constructorCall.OwnerType = constructorCall.InstantiatedType;
 			constructorCall.Position.Assign(method.Position);
 			// Sealed or generic scope lists get an extra member here so the display class has a
@@ -309,11 +309,11 @@ namespace ᅂ
 					return false;
 				}
 				FieldSymbol field = displayClass.ࢅ();
-				field.ፂ = AccessLevel.ፉ;
+				field.Visibility = MemberVisibility.Public;
 				field.Final = true;
 				field.Static = true;
 				field.Sig = fieldType;
-				field.ላ = false;
+				field.IsStatic = false;
 				member.Location = field;
 				// Each captured kind gets a field named after its source where one exists; cases
 				// that continue are done, and the rest fall through to a generated unique "@With_"
@@ -389,7 +389,7 @@ namespace ᅂ
 			{
 				index++;
 			}
-			MethodDefinition closureMethod = CompilerProject.ݞ(displayClass, "<" + context.ᒆ.Name + ">b__" + index.ToString("x"), prefix + index.ToString("x"), MethodKind2.Ꮥ, bindToSelf, AccessLevel.ፉ);
+			MethodDefinition closureMethod = CompilerProject.CreateMethod(displayClass, "<" + context.ᒆ.Name + ">b__" + index.ToString("x"), prefix + index.ToString("x"), MethodKind2.Ꮥ, bindToSelf, AccessLevel.ፉ);
 			closureMethod.Position.Assign(scope.Symbol.Position);
 			TypeReference closureType;
 			if (closureMethod.jan.GenericParameterCount > 0)
@@ -431,7 +431,7 @@ namespace ᅂ
 			{
 				// Parameters of this kind are declared as plain positional parameters on the
 				// closure method; all others keep their kind.
-				if (scope.Symbol.MemberList[i].Modifier == ParameterMode.ፏ)
+				if (scope.Symbol.MemberList[i].Modifier == ParameterMode.Default)
 				{
 					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, ParameterMode.Positional);
 				}
@@ -568,7 +568,7 @@ namespace ᅂ
 		{
 			private ScopeList scopes;
 			private List<SymbolDefinition> originalLocals;
-			private List<SymbolDefinition> currentLocals;
+			private ItemList currentLocals;
 			private List<ExpressionNode> capturedValues = new List<ExpressionNode>();
 			private List<FieldSymbol> capturedFields = new List<FieldSymbol>();
 
