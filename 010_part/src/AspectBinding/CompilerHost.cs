@@ -1262,7 +1262,7 @@ namespace AspectBinding
                                 ڄ.MethodList candidates = new ڄ.MethodList();
                                 ڄ.TypeFindMethodsMask filter = ڄ.TypeFindMethodsMask.Inherited;
                                 if (parentType.Kind == ڄ.TypeKind.Class)
-                                    filter |= ڄ.AccessLevel.NonPublic;
+                                    filter |= ڄ.TypeFindMethodsMask.NonPublic;
                                 if (procResult.Method.MethodKind == ڄ.MethodKind2.Constructor)
                                     parentType.GetConstructors(filter, candidates);
                                 else
@@ -1485,7 +1485,7 @@ namespace AspectBinding
             if (!ᅂ.CallBinder.Check(Context, currentScope, what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
             caseItem.Selector = what;
-            caseItem.Visibility = CodeModel.Visibility2.Both;
+            caseItem.CaseMode = Core.Visibility2.Both;
             // The else branch is built before the branches. Each branch label may be a range,
             // which is split into low and high bounds.
             caseItem.ElseCode = BuildStatement(caseItem, displayContext, statement.Else, placeholder);

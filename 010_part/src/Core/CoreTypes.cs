@@ -26,6 +26,8 @@ public enum Visibility2 : int {
   Public = 1,
   // a case statement's mode (ExprNodeF.CaseMode): labels are values (with ranges) or types
   ByValue = Private, ByType = Public,
+  // an aspect's case statement (CompilerHost.BuildCase): its labels come resolved, values or ranges
+  Both = 2,
 }
 
 internal enum BuildState : int {

@@ -121,6 +121,8 @@ namespace ڄ
         Unrelated = None, Self = SameType, Instance = None,
         // LambdaRewriter's name: every nested class and constructor, whatever its visibility.
         ᔀ = All,
+        // CompilerHost's: the non-public members a descendant in the same assembly also sees (an inherited call's lookup in a class parent)
+        NonPublic = SameAssembly,
     }
 
     /// <summary>

@@ -218,6 +218,7 @@ namespace Scanning
     private bool returnNewLines;
     private bool allowExtensions;
     private bool includeDirectives = true;
+    private bool allowUnicode = true;
 
     public string Source
     {
@@ -254,6 +255,9 @@ namespace Scanning
     /// Whether {$...} and (*$...*) are directives; when cleared they are plain comments.
     /// </summary>
     public bool IncludeDirectives { get { return includeDirectives; } set { includeDirectives = value; } }
+
+    /// <summary>Whether identifiers may hold letters beyond ASCII (on by default).</summary>
+    public bool AllowUnicode { get { return allowUnicode; } set { allowUnicode = value; } }
 
     public TokenKind Token { get { return token; } }
     public TokenKind SpecialToken { get { return specialToken; } }
@@ -412,10 +416,10 @@ namespace Scanning
           Advance();
         return TokenKind.Whitespace;
       }
-      if (char.IsLetter(c) || c == '_' || (c == '&' && (char.IsLetter(PeekChar(1)) || PeekChar(1) == '_')))
+      if ((char.IsLetter(c) && (allowUnicode || c < 128)) || c == '_' || (c == '&' && (char.IsLetter(PeekChar(1)) || PeekChar(1) == '_')))
       {
         Advance();
-        while (char.IsLetterOrDigit(Current) || Current == '_')
+        while ((char.IsLetterOrDigit(Current) && (allowUnicode || Current < 128)) || Current == '_')
           Advance();
         return TokenKind.Identifier;
       }
@@ -566,6 +570,10 @@ namespace Scanning
         case '/': kind = TokenKind.Slash; break;
         case '&': kind = TokenKind.Ampersand; break;
         case '?': kind = TokenKind.Question; break;
+        case '!':
+          if (next == '!') { kind = TokenKind.MethodTypeParameterRef; length = 2; }
+          else kind = TokenKind.TypeParameterRef;
+          break;
         case ':':
           if (next == '=') { kind = TokenKind.Assign; length = 2; }
           else kind = TokenKind.Colon;

@@ -251,6 +251,8 @@ namespace Tokens
     // the parsers' kinds the scanner does not return yet: a placeholder part of a qualified
     // name, an attribute's opening token other than '[', a constructor's name
     Placeholder, AttributeStart, ConstructorName,
+    // !n and !!n: a type's and a method's type parameter by number (CompilerHost's type-name parser)
+    TypeParameterRef, MethodTypeParameterRef,
 
     // the code model's (009) names for the kinds above
     None = Invalid,
