@@ -35,4 +35,27 @@ public abstract class ExpressionHelper
         }
         return call;
     }
+
+    /// <summary>
+    /// Turns an anonymous method cast to a delegate type into the delegate it stands for (the
+    /// rewritten closure, as an anonymous method passed for a delegate parameter becomes);
+    /// false after an error.
+    /// </summary>
+    public static bool ConvertAnonymousMethod(CompilerProject project, ScopeContext scope, TypeReference delegateType, ref ExpressionNode expression)
+    {
+        ExpressionNode converted = ExpressionResolver.ResolveCall(project, scope, delegateType, (TypeSymbol)expression, null, null);
+        if (converted == null)
+            return false;
+        expression = converted;
+        return true;
+    }
+
+    /// <summary>
+    /// Checks the value a binary operation became (the typed node, its folded constant or the
+    /// conditional an and/or turned into), as the other rewritten operations are checked.
+    /// </summary>
+    public static bool FinishBinaryExpression(CompilerProject project, ScopeContext scope, ref ExpressionNode expression)
+    {
+        return CallBinder.Check(project, scope, expression);
+    }
 }

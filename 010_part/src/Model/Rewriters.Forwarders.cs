@@ -235,3 +235,21 @@ public partial class AnonymousType
         }
     }
 }
+
+namespace ڄ
+{
+    public partial class OverloadResolver
+    {
+        /// <summary>The type two operands share (FindCommonSuperType), as ExpressionResolver2 types two constants of a comparison.</summary>
+        public TypeReference GetCommonType(TypeReference left, TypeReference right) { return FindCommonSuperType(left, right); }
+    }
+}
+
+namespace ڄ
+{
+    public partial class OverloadResolver
+    {
+        /// <summary>IntrinsicResolver's name for the static type comparison (Compare), as the other static forms.</summary>
+        public static bool IsSubtypeOf(TypeReference left, TypeReference right, bool couldBeConstraint) { return Compare(left, right, couldBeConstraint); }
+    }
+}

@@ -297,6 +297,54 @@ namespace ᅂ
     internal static class ExpressionBinder
     {
         internal static bool ResolveValueRef(CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression) { return ValueResolver.ResolveValueRef(project, scope, ref expression); }
+
+        /// <summary>
+        /// Resolves a conditional value (iif) in place: the condition, which must be boolean, and
+        /// both branches. A missing false branch is the true branch type's default value (as the
+        /// parsed iif gives it). The value takes the type the branches share (FindCommonSuperType).
+        /// Answers false after a reported error. flags is the caller's resolve mode (none is read).
+        /// </summary>
+        internal static bool ResolveConditional(CompilerProject project, ScopeContext scope, int flags, ref ڄ.ExpressionNode expression)
+        {
+            ڄ.ConditionalExpression conditional = (ڄ.ConditionalExpression)expression;
+            ڄ.ExpressionNode part = conditional.Condition;
+            if (!ValueResolver.ResolveValueRef(project, scope, ref part))
+                return false;
+            conditional.Condition = part;
+            ڄ.TypeReference conditionType = project.GetArgumentType(scope.ContextReference, part);
+            if (conditionType == null || conditionType.TypeCode != 1)
+            {
+                project.ReportError(part, Metadata.OpCode.GenTypeMismatchAssign, project.GetExpressionTypeName(scope.ContextReference, part) + "|Boolean");
+                return false;
+            }
+            part = conditional.WhenTrue;
+            if (!ValueResolver.ResolveValueRef(project, scope, ref part))
+                return false;
+            conditional.WhenTrue = part;
+            ڄ.TypeReference type = project.GetArgumentType(scope.ContextReference, part);
+            if (conditional.WhenFalse == null)
+            {
+                conditional.WhenFalse = new ڄ.NullableExpr(type);
+                conditional.WhenFalse.Position.Assign(conditional.Position);
+            }
+            else
+            {
+                part = conditional.WhenFalse;
+                if (!ValueResolver.ResolveValueRef(project, scope, ref part))
+                    return false;
+                conditional.WhenFalse = part;
+                ڄ.TypeReference falseType = project.GetArgumentType(scope.ContextReference, part);
+                if (!ڄ.OverloadResolver.Compare(type, falseType, false))
+                    type = project.FindCommonSuperType(type, falseType);
+                if (type == null)
+                {
+                    project.ReportError(conditional, Metadata.OpCode.GenTypeMismatchAssign, project.GetExpressionTypeName(scope.ContextReference, conditional.WhenTrue) + "|" + project.GetExpressionTypeName(scope.ContextReference, part));
+                    return false;
+                }
+            }
+            conditional.Type = type;
+            return CallBinder.Check(project, scope, expression);
+        }
     }
 }
 

@@ -34,7 +34,7 @@ namespace ᅂ
             // nodes without a valid source position get no warning.
             if ((((type != null) && type.IsValueType) && !type.IsNullable) && (((type.Kind != ڄ.TypeKind.GenericParameter) || type.HasIsValueTypeConstraint) && expression.Position.IsValid))
             {
-                context.Host.AddWarning(expression, ڄ.NodeKind.BooleanAlwaysEvaluatesTo, "true");
+                context.Host.AddWarning(expression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, "true");
             }
             ڄ.UnaryNode unary = new ڄ.UnaryNode();
             unary.Position.Assign(expression.Position);
@@ -490,7 +490,7 @@ namespace ᅂ
                     {
                         return ڄ.ResolveResult.Failed;
                     }
-                    composite.Items.Add(item, null, ڄ.ParameterMode.Positional);
+                    composite.Arguments.Add(item, null, ڄ.ParameterMode.Positional);
                 }
                 // The combined items are checked as one initializer, which is where their types
                 // must agree.
@@ -525,7 +525,7 @@ namespace ᅂ
                 {
                     expression = new Prirara.Compiler.ParameterExpression();
                     expression.Position.Assign(parameters.Position);
-                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((ڄ.TypeNameExpression) parameters.Parameters[0].Value).ReferencedType;
+                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type;
                     return ڄ.ResolveResult.Handled;
                 }
                 if (ڄ.ValueKind.Self == parameters.Parameters[0].Value.ValueKind)
