@@ -869,27 +869,27 @@ internal static class DeclarationParser
                 {
                     attributeTarget = (MethodDefinition)methodContext.Owner;
                 }
-                if (attributeTarget.Attributes == null)
+                if (attributeTarget.CustomAttributes == null)
                 {
-                    attributeTarget.Attributes = new AttributeList();
+                    attributeTarget.CustomAttributes = new AttributeList();
                 }
                 for (int i = 0; i < attributes.Count; i++)
                 {
-                    attributeTarget.Attributes.Add(attributes[i]);
+                    attributeTarget.CustomAttributes.Add(attributes[i]);
                 }
                 if (attributes.DocComment != null)
                 {
                     // A doc comment may come from only one of the declaration and the
                     // implementation. A second one is reported and then overwrites the first.
-                    if (attributeTarget.Attributes.DocComment != null)
+                    if (attributeTarget.CustomAttributes.DocComment != null)
                     {
                         context.Host.ReportError(context.Unit, OpCode.DuplicateXMLComment, "");
                         context.Host.HasFatalError = true;
                     }
-                    attributeTarget.Attributes.DocComment = attributes.DocComment;
-                    attributeTarget.Attributes.DocCommentLocation = attributes.DocCommentLocation;
+                    attributeTarget.CustomAttributes.DocComment = attributes.DocComment;
+                    attributeTarget.CustomAttributes.DocCommentLocation = attributes.DocCommentLocation;
                 }
-                if (!context.Host.ValidateAttributes(attributeTarget.Attributes, methodContext, AttributeTargets.Method, attributeTarget, false))
+                if (!context.Host.ValidateAttributes(attributeTarget.CustomAttributes, methodContext, AttributeTargets.Method, attributeTarget, false))
                 {
                     context.Host.HasFatalError = true;
                 }

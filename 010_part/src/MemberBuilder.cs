@@ -351,7 +351,7 @@ internal static class MemberBuilder {
             lSelfField = null;
         } else {
             lSelfField = lAsyncClass.AddField();
-            lSelfField.Visibility = Visibility.Public;
+            lSelfField.Visibility = MemberVisibility.Public;
             lSelfField.SetName("@self", "@SELF");
             lSelfField.Final = true;
             lSelfField.Static = true;
@@ -395,7 +395,7 @@ internal static class MemberBuilder {
             ItemRecord lField = lAsyncClass.AddField();
             lField.Final = true;
             lField.Static = true;
-            lField.Visibility = Visibility.Public;
+            lField.Visibility = MemberVisibility.Public;
             lField.SetName(aMethod.Parameters[i].SourceName, aMethod.Parameters[i].ResolvedFileName);
             lField.Location.CopyFrom(aMethod.Parameters[i].Location);
             lField.Sig = aMethod.Parameters[i].Type;
@@ -1134,7 +1134,7 @@ internal static class MemberBuilder {
             lStorage.SetName(String.Concat("@p_", aProperty.SourceName), String.Concat("@P_", aProperty.UpperName));
             lStorage.Static = true;
             lStorage.Final = true;
-            lStorage.Visibility = Visibility.Private;
+            lStorage.Visibility = MemberVisibility.Private;
             lStorage.IsClassMember = aProperty.IsClassMember;
             lStorage.Sig = aProperty.Parameters.ResultType;
             lStorage.Abstract = aProperty.IsAbstract;

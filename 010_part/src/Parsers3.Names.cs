@@ -149,8 +149,6 @@ namespace ڄ
         public ItemList ᛐ { get { return Locals; } }
         public SourcePosition ด { get { return Position; } }
 
-        /// <summary>Declared override (MemberParser sets Flags to Override).</summary>
-        public bool IsOverride { get { return Flags == MethodFlags.Override; } }
 
         /// <summary>The body reads the method's result variable (ExpressionParser.____ marks it where Result is used).</summary>
         public bool UsesResult { get; set; }

@@ -34,9 +34,6 @@ namespace ڄ
 
     public partial class MethodDefinition
     {
-        /// <summary>The method's attribute list (CustomAttributes).</summary>
-        public AttributeList Attributes { get { return CustomAttributes; } set { CustomAttributes = value; } }
-
         /// <summary>The class that declares the method (DeclaringType).</summary>
         public ClassSymbol DeclaringClass { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
 

@@ -436,7 +436,7 @@ namespace ᅂ
             method.SetName(names[0], names[1]);
             method.Parameters.CopyFrom(parameters);
             if (attributes != null)
-                method.Attributes = attributes;
+                method.CustomAttributes = attributes;
             if (typeParameters != null)
             {
                 for (int i = 0; i < typeParameters.UpperNames.Count; i++)
