@@ -16,6 +16,8 @@ using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using EventDefinition = Prirara.Compiler.EventDefinition;
 using ElementBase = Prirara.Compiler.ElementBase;
 using PropertySymbol = ڄ.IProperty;
+using IScopeInfo = ڄ.ResolutionContext;
+using FeatureFlags = BranoMex.Prirara.Compiler.FeatureFlags;
 
 internal static class MemberBuilder {
 
@@ -1344,7 +1346,7 @@ internal static class MemberBuilder {
                                 lOverloadCall.SetName(lPointer.ProcPtr.SourceName, lPointer.ProcPtr.UpperName);
                                 lOverloadCall.TargetType = lPointer.ProcPtr.TargetType;
                                 lOverloadCall.Self = lPointer.ProcPtr.Self;
-                                lOverloadCall.Arguments.ArgumentList = lPointer.ProcPtr.ArgumentList;
+                                lOverloadCall.Arguments.GenericArguments = lPointer.ProcPtr.ArgumentList;
                                 if (!CallBinder.BindCall(aProject, aContext, lOverloadCall))
                                     aProject.HasFatalError = true;
                                 lAssign.Value = lOverloadCall;

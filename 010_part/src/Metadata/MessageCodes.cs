@@ -572,6 +572,12 @@ public enum OpCode : int {
   AsyncParameterMustBeByValue = AsyncMethodCannotHaveVarParams, ParallelSupportMissing = ParallelRequiresPFX,
   ExitNotAllowed = CannotExitFromParallelLoop, StaticClassMemberMustBeStatic = StaticClassCannotHaveInstanceMembers,
   InvalidParamsParameterType = ParamsParameterShouldBeArray, YieldNotAllowed = YieldOnlyWorksInIteratorMethod,
+  // MemberBuilder's: an abstract property with neither accessor (a simple property), a readonly one
+  // with accessors, a type less visible than the member that uses it (ecTypeMustBePublic), a
+  // conversion operator to or from an interface; and three with no message of their own (470-479 are mb6's).
+  AbstractPropertyNeedsAccessors = SimplePropertyCannotBeAbstract, ReadOnlyPropertyNeedsImplicitField = ReadonlyOnShortPropertiesOnly,
+  InconsistentAccessibility = Error114, ConversionWithInterface = Error247,
+  EmptyAccessorRequiresAbstract = 470, AccessorBodyWithoutAccessor = 471, ArrayParameterNotSupported = 472,
   // MemberResolver's names, by the message each reports: a member named by two implements
   // clauses, a class that does not implement the interface its clause names, a generic arity
   // mismatch, no inherited method to override (ecCannotOverride).
@@ -666,6 +672,8 @@ public enum SignatureFlags : int {
   ValueAssignedToItself = 7,
   // ExpressionParser2's name for it
   SelfAssignment = ValueAssignedToItself,
+  // MemberBuilder's name for the hint on a failed "a = b" (perhaps meant as an assignment)
+  AssignmentHint = DidYouMeanAssignmentInsteadOfEqual,
   // A {$HINT} directive's text.
   UserHint = 8,
   // CompilerProject's notes on a failed overload match: the parameter that did not match, the

@@ -35,7 +35,7 @@ public static class ConstantValueNames
 	extension(ConstantValue constant)
 	{
 		/// <summary>The kind code of the constant's type (the same as Kind).</summary>
-		public int TypeCode { get { return constant.Kind; } }
+		public int TypeCode { get { return constant.Kind; } set { constant.Kind = value; } }
 
 		/// <summary>The constant's type (the same as DeclaredType).</summary>
 		public TypeReference Type { get { return constant.DeclaredType; } set { constant.DeclaredType = value; } }
