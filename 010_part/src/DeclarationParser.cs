@@ -761,7 +761,7 @@ internal static class DeclarationParser
                             // Both sides give a default, so they must be equal. A comparison that
                             // throws, for example on incompatible values, is treated as a
                             // mismatch.
-                            if (!method.Parameters[i].Initializer.Value.ValueEquals(parameters[i].Initializer.Value))
+                            if (!method.Parameters[i].Value.ValueEquals(parameters[i].Value))
                             {
                                 context.Host.HasFatalError = true;
                                 if (method.Implementation != null)

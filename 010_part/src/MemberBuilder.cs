@@ -2133,17 +2133,17 @@ internal static class MemberBuilder {
             lParam.Tag = null;
             // A default with type code 2 given for a parameter with type code 13 is turned into a
             // one-character string.
-            if (lParam.Value != null && lParam.Type != null && lParam.Type.TypeCode == 13 && lParam.Initializer.Value.TypeCode == 2) {
-                char lChar = lParam.Initializer.Value.CharValue;
-                lParam.Initializer.Value.Type = aProject.CommonNumericType;
-                lParam.Initializer.Value.StringValue = new string(lChar, 1);
+            if (lParam.Value != null && lParam.Type != null && lParam.Type.TypeCode == 13 && lParam.Value.TypeCode == 2) {
+                char lChar = lParam.Value.CharValue;
+                lParam.Value.Type = aProject.CommonNumericType;
+                lParam.Value.StringValue = new string(lChar, 1);
             }
-            if (lParam.Initializer != null && lParam.Value.Value != null && !aProject.IsAssignable(lParam.Type, lParam.Initializer.Value.Type)) {
+            if (lParam.Initializer != null && lParam.Value.Value != null && !aProject.IsAssignable(lParam.Type, lParam.Value.Type)) {
                 // A nil default is accepted for a reference or nullable parameter. Any other
                 // non-assignable default is an error.
-                if (lParam.Initializer.Value.TypeCode != 0 || lParam.Type == null || lParam.Type.IsValueType) {
+                if (lParam.Value.TypeCode != 0 || lParam.Type == null || lParam.Type.IsValueType) {
                     if (!lParam.Type.IsNullable) {
-                        aProject.AddDiagnostic(aMethod, ErrorCode.GenTypeMismatchAssign, String.Concat(TypeUtils.GetDisplayTypeName(lParam.Initializer.Value.Type), "|", TypeUtils.GetDisplayTypeName(lParam.Type)));
+                        aProject.AddDiagnostic(aMethod, ErrorCode.GenTypeMismatchAssign, String.Concat(TypeUtils.GetDisplayTypeName(lParam.Value.Type), "|", TypeUtils.GetDisplayTypeName(lParam.Type)));
                         aProject.HasFatalError = true;
                     }
                 }

@@ -458,6 +458,70 @@ namespace ᅂ
         }
 
         /// <summary>
+        /// The notifications a property setter with a notify clause sends (MemberBuilder): notifyCall
+        /// raises the class's PropertyChanged event after the value is stored, prefix its
+        /// PropertyChanging event before (null when the class has none); each is called with self
+        /// and new event arguments carrying the notify clause's name (a string or char constant).
+        /// A class without a PropertyChanged event it can raise is an error.
+        /// </summary>
+        internal static bool SplitNotifyExpression(CompilerProject project, ScopeContext scope, ClassSymbol type, ExpressionNode notify, SourceLocation location, out ExpressionNode prefix, out ExpressionNode notifyCall)
+        {
+            CodeModel.ConstantInitializer constant = notify as CodeModel.ConstantInitializer;
+            string name = constant == null || constant.Value == null ? null
+                : constant.Value.TypeCode == 2 ? new string(constant.Value.CharValue, 1) : constant.Value.AsString;
+            prefix = BuildEventRaise(project, type, "PROPERTYCHANGING", name, location);
+            notifyCall = BuildEventRaise(project, type, "PROPERTYCHANGED", name, location);
+            if (notifyCall == null)
+            {
+                project.ReportError(location, OpCode.UnknownIdentifier, "PropertyChanged");
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>A call of the raise method of the event upperName that type declares or inherits from a source class: raise(self, new TArgs(name)).</summary>
+        private static ExpressionNode BuildEventRaise(CompilerProject project, ClassSymbol type, string upperName, string name, SourceLocation location)
+        {
+            for (ClassSymbol owner = type; owner != null; owner = owner.ParentType as ClassSymbol)
+            {
+                for (int i = 0; i < owner.EventCount; i++)
+                {
+                    Prirara.Compiler.EventDefinition @event = owner.GetEvent(i);
+                    MethodDefinition raise = @event.Setter;
+                    if (@event.UpperName != upperName || raise == null || raise.Parameters.Count != 2 || raise.Parameters[1].Type == null)
+                        continue;
+                    TypeReference argumentsType = raise.Parameters[1].Type;
+                    MethodList constructors = new MethodList();
+                    argumentsType.GetConstructors(Helpers.BuildRelationFlags(false, false), constructors);
+                    for (int j = constructors.Count - 1; j >= 0; j--)
+                    {
+                        if (constructors.Get(j).ParameterCount != 1)
+                            constructors.RemoveAt(j);
+                    }
+                    if (constructors.Count == 0)
+                        return null;
+                    CallNode arguments = new CallNode();
+                    arguments.CallKind = CallKind.Constructor;
+                    arguments.Method = constructors.Get(0);
+                    arguments.Type = argumentsType;
+                    arguments.TargetType = argumentsType;
+                    arguments.Location.CopyFrom(location);
+                    arguments.Arguments.Add().Value = new CodeModel.ConstantInitializer(project.CommonNumericType, name);
+                    CallNode call = new CallNode();
+                    call.CallKind = raise.IsVirtual ? CallKind.Virtual : CallKind.Direct;
+                    call.Method = raise;
+                    call.TargetType = type.GenericParameterCount != 0 ? type.SelfType : type;
+                    call.Self = new NullExpression();
+                    call.Location.CopyFrom(location);
+                    call.Arguments.Add().Value = new NullExpression();
+                    call.Arguments.Add().Value = arguments;
+                    return call;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The interface part of an explicit implementation's name: the interface's declaring
         /// name (as written or upper case, as given), with the instance's type arguments in angle
         /// brackets when the implemented interface is a generic instance.
