@@ -62,6 +62,10 @@ namespace ڄ
         Typed = Assignment, ByReference = OutArgument,
         // the parsers': an await/async expression, a nil-safe member access (x?.y)
         Await = Future + 1, Async, NilSafeAccess,
+        // ExpressionPumper's: unquote<T>(...) (TypeOfExpression; rejected outside an expression
+        // tree), an anonymous method (CodeModel.TypeSymbol: its BaseType is emitted); ILMethods':
+        // a receiver with no home of its own (a call's result, stored in a temporary)
+        ᘣ = TypeOf, ᘙ = AnonymousMethod, Computed = Call,
     }
 
     public enum CallKind
@@ -329,6 +333,9 @@ namespace ڄ
         Async,
         // ExpressionParser2's: a value-type argument passed as a copy (ArgumentItem.CopyKind)
         Copy,
+        // ExpressionPumper's name for Copy: such a with/using item is held as a typed reference to
+        // the value (mkrefany when it is set, refanyval when it is read)
+        ᐒ = Copy,
     }
 
 

@@ -44,6 +44,13 @@ namespace ڄ
         StaticArray = MultiDimArray, DynamicArray = Array,
         // _/ExpressionParser.cs's: an instantiated generic type
         ᓷ = GenericInstance,
+
+        /// <summary>
+        /// The type of an untyped nil (ExpressionEmitter's conversion skips the cast of nil to a
+        /// class). The model gives nil no type of its own (LiteralNode.LiteralType is null until
+        /// the nil takes its target's type), so no type reports this kind.
+        /// </summary>
+        Nil = Delegate + 1,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -63,6 +70,8 @@ namespace ڄ
         // The rest of the unary operators (the files also name this enum UnaryOperator): assigned(),
         // the casts and conversions; a cast's user operators are op_Explicit/op_Implicit.
         Assigned, NotAssigned, Cast, Convert, InterfaceCast,
+        // a binary node that assigns (CodeGenerator.EmitBinaryOperation emits only its left side)
+        Assign,
         // aliases stand after the plain members: a member written after an alias takes the alias's value + 1
         IntegerDivide = IntDivide, Modulus = Modulo,
         Negate = Minus, UnaryMinus = Minus, Negative = Minus, IsAssigned = Assigned, TypeCast = Cast,

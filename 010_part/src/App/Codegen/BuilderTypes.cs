@@ -69,6 +69,8 @@ public enum Operation : int {
   Ceq = Equal, CompareEqual = Equal, Cne = NotEqual, Clt = Less, Cgt = Greater, Cle = LessOrEqual, Cge = GreaterOrEqual,
   CltInteger = LessUnsigned, CgtInteger = GreaterUnsigned, CleInteger = LessOrEqualUnsigned, CgeInteger = GreaterOrEqualUnsigned,
   NotNull = IsNotNull, BitwiseNot = Not, Duplicate = Dup,
+  // Emitter's name for Assigned (assigned() of a reference: not nil).
+  CheckNotNull = Assigned,
   // A Char (type code 2) made a String (13): new string(c, 1), the helper constructor call.
   ConvertToString = NewHelperObject, ConvertToPointer = NewHelperObject, Convert = NewHelperObject,
   // ExpressionPumper: the two operands of an address computation combined into one.

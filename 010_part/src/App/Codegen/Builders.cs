@@ -27,6 +27,10 @@ public enum LinkKind : int {
   Value0 = 0,
   Value1 = 1,
   Value2 = 2,
+  // What a target platform may support (CodeGenerator.Supports): an array of enum items stored as
+  // a read-only blob, the same for a static (bounded) array, a value type's constructor called on
+  // its storage in place.
+  EnumBlob = Value0, StaticArrayEnumBlob = Value1, InPlaceValueTypeInit = Value2,
 }
 
 /// <summary>

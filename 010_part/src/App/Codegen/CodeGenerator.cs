@@ -34,7 +34,7 @@ namespace App.Codegen
                 for (i = 0; i < methods.Count; i++)
                 {
                     method = methods.GetItem(i);
-                    if (method.ParameterCount == 1 && OverloadResolver.IsAssignable(method.GetParameter(0).Type, (TypeReference)value.Type.SubType.GetItem(0), false, null, false))
+                    if (method.ParameterCount == 1 && OverloadResolver.IsAssignable(method.GetParameter(0).Type, value.Type.GetGenInstParam(0), false, null, false))
                     {
                         nullableConstructor = context.Module.ResolveMember(value.Type as GenericInstance, method);
                         break;

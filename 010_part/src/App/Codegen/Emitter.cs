@@ -59,9 +59,9 @@ namespace App.Codegen
                     EmitNode(ctx, el.Operand, EmitMode.Address);
                 else
                     EmitNode(ctx, el.Operand, EmitMode.Value);
-                ctx.Builder.EmitHasValue(lValType);
+                EmitLoadHasValue(ctx, lValType);
             }
-            else if (lValType == null || !lValType.IsValueType || lValType.Kind == TypeKind.Enum || lValType.TypeCode == 15 || lValType.TypeCode == 16 || el.Operator != OperatorKind.Assigned)
+            else if (lValType == null || !lValType.IsValueType || lValType.IsEnum || lValType.TypeCode == 15 || lValType.TypeCode == 16 || el.Operator != OperatorKind.Assigned)
             {
                 // Lifted form: the operand is stored in a temp; if it has no value, control
                 // branches to exit, leaving the temp, not yet written by this method, as the
@@ -127,7 +127,7 @@ namespace App.Codegen
                     // null check below has a reference to test.
                     if (lValType != null && lValType.IsValueType)
                     {
-                        if (lValType.Kind != TypeKind.Enum)
+                        if (!lValType.IsEnum)
                             break;
                         ctx.Builder.EmitLoadType(ctx.Module.GetTypeRef(lValType));
                     }
@@ -150,7 +150,7 @@ namespace App.Codegen
                     // compatible emit nothing.
                     if (OverloadResolver.SameType(resultType, lValType, false)
                         || (!resultType.IsValueType && lValType != null && !lValType.IsValueType && resultType.IsCompatibleWith(lValType, null))
-                        || (resultType != null && resultType.Kind == TypeKind.Enum && OverloadResolver.SameType(resultType, lValType, false)))
+                        || (resultType != null && resultType.IsEnum && OverloadResolver.SameType(resultType, lValType, false)))
                         break;
 
                     // Any cast touching an unmanaged pointer emits a numeric conversion only from
@@ -177,7 +177,7 @@ namespace App.Codegen
                         // Reference to enum or Nullable<T>: a castclass to the target followed by
                         // unbox to the value.
                         if (resultType != null
-                            && (resultType.Kind == TypeKind.Enum || (resultType.Kind == TypeKind.GenericInstance && OverloadResolver.SameType(resultType.GenInstType, ctx.Resolver.NullableTypeMarker, false)))
+                            && (resultType.IsEnum || (resultType.Kind == TypeKind.GenericInstance && OverloadResolver.SameType(resultType.GenInstType, ctx.Resolver.NullableTypeMarker, false)))
                             && (lValType == null || !lValType.IsValueType))
                         {
                             ctx.Builder.EmitCastClass(ctx.Module.GetTypeRef(resultType));
@@ -189,7 +189,7 @@ namespace App.Codegen
                         // EmitTypeLoad follows the unbox.
                         if (lValType.TypeCode == 18 || ReferenceEquals(lValType, ctx.Resolver.StringType))
                         {
-                            if (resultType.Kind == TypeKind.Enum)
+                            if (resultType.IsEnum)
                             {
                                 ctx.Builder.EmitUnbox(ctx.Module.GetTypeRef(resultType), true);
                                 break;
@@ -201,7 +201,7 @@ namespace App.Codegen
 
                         // Enum to enum: the source is boxed, converted to the target type, then
                         // unboxed.
-                        if (resultType != null && lValType != null && resultType.Kind == TypeKind.Enum && lValType.Kind == TypeKind.Enum)
+                        if (resultType != null && lValType != null && resultType.IsEnum && lValType.IsEnum)
                         {
                             ctx.Builder.EmitLoadType(ctx.Module.GetTypeRef(lValType));
                             ctx.Builder.EmitConvertTo(ctx.Module.GetTypeRef(resultType));

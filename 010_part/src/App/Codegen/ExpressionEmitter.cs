@@ -255,7 +255,7 @@ internal partial class CodeGenerator
         if (source.IsValueType)
       {
         context.Builder.EmitLoadType(context.Module.GetTypeRef(source));
-        if (target.IsValueType && target.Kind == TypeKind.Interface)
+        if (target.IsValueType && target.IsInterface)
           context.Builder.EmitCastValue(context.Module.GetTypeRef(target), true);
       }
       else

@@ -1049,7 +1049,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘙ:{
-                        return EmitNode(context, ((TypeReference)node).BaseType, mode);
+                        return EmitNode(context, ((CodeModel.TypeSymbol)node).BaseType, mode);
                     }
 
                 case ValueKind.ᘔ:{
@@ -1183,6 +1183,175 @@ namespace App.Codegen
         internal static Boolean EmitCallEpilogue(EmitContext context, CallNode call, bool isAddress)
         {
             return ㅿ(context, call, isAddress);
+        }
+    }
+
+    /// <summary>
+    /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
+    /// before its value): a block's statements in order, an assignment (a call statement when it
+    /// has no target: its value, if any, is dropped), if, while and repeat, exit, raise, break and
+    /// continue. The other statements (case, for, for-in, with, try, goto and labels, yield) are
+    /// reported as an internal error (S + their kind).
+    /// </summary>
+    internal static class ㅐ
+    {
+        internal static Boolean ㅑ(CodeModel.ElementBase2 statement, EmitContext context)
+        {
+            return EmitStatement(context, statement);
+        }
+
+        internal static Boolean EmitStatement(EmitContext context, CodeModel.ElementBase2 statement)
+        {
+            if (statement == null)
+                return true;
+            switch (statement.Kind)
+            {
+                case CodeModel.NodeKind2.Empty:
+                    return true;
+                case CodeModel.NodeKind2.Block:
+                    {
+                        var block = (BlockNode2)statement;
+                        for (var i = 0; i < block.Count; i++)
+                            if (!EmitStatement(context, block[i]))
+                                return false;
+                        return true;
+                    }
+                case CodeModel.NodeKind2.Assignment:
+                    {
+                        var assign = (AssignNode)statement;
+                        if (assign.Value == null)
+                            return true;
+                        if (assign.Target != null)
+                            return CodeGenerator.EmitImplicitConversion(context, assign.Value, assign.Target);
+                        var depth = context.StackDepth;
+                        if (!CodeGenerator.EmitNode(context, assign.Value, EmitMode.get_value))
+                            return false;
+                        for (; context.StackDepth > depth; context.AdjustStack(-1))
+                            context.Builder.Emit(StackOp.Pop);
+                        return true;
+                    }
+                case CodeModel.NodeKind2.If:
+                    {
+                        var node = (ExprNodeC)statement;
+                        var elseLabel = context.Builder.GetCodeGen();
+                        if (!EmitCondition(context, node.Condition, elseLabel) || !EmitStatement(context, node.ThenStatement))
+                            return false;
+                        if (node.ElseStatement == null)
+                        {
+                            context.Builder.SetCodeGen(elseLabel);
+                            return true;
+                        }
+                        var endLabel = context.Builder.GetCodeGen();
+                        context.Builder.EmitBranch(ScopeKind.Always, endLabel);
+                        context.Builder.SetCodeGen(elseLabel);
+                        if (!EmitStatement(context, node.ElseStatement))
+                            return false;
+                        context.Builder.SetCodeGen(endLabel);
+                        return true;
+                    }
+                case CodeModel.NodeKind2.While:
+                    {
+                        var loop = (WrappedOperand)statement;
+                        var top = context.Builder.GetCodeGen();
+                        var end = context.Builder.GetCodeGen();
+                        context.Builder.SetCodeGen(top);
+                        if (!EmitCondition(context, loop.Value, end) || !EmitLoopBody(context, loop.Statement, end, top))
+                            return false;
+                        context.Builder.EmitBranch(ScopeKind.Always, top);
+                        context.Builder.SetCodeGen(end);
+                        return true;
+                    }
+                case CodeModel.NodeKind2.Repeat:
+                    {
+                        // repeat body until condition: the body runs again while the condition is false.
+                        var loop = (StateExpression)statement;
+                        var top = context.Builder.GetCodeGen();
+                        var next = context.Builder.GetCodeGen();
+                        var end = context.Builder.GetCodeGen();
+                        context.Builder.SetCodeGen(top);
+                        if (!EmitLoopBody(context, loop.Statement, end, next))
+                            return false;
+                        context.Builder.SetCodeGen(next);
+                        if (!EmitCondition(context, loop.Value, top))
+                            return false;
+                        context.Builder.SetCodeGen(end);
+                        return true;
+                    }
+                case CodeModel.NodeKind2.Return:
+                    {
+                        var exit = (ReferenceTemp)statement;
+                        if (exit.Value != null && !CodeGenerator.EmitImplicitConversion(context, exit.Value, context.ResultNode))
+                            return false;
+                        if (context.ExitLabel != null)
+                        {
+                            context.HasBranches = true;
+                            context.Builder.EmitBranch(ScopeKind.Always, context.ExitLabel);
+                            return true;
+                        }
+                        if (context.ResultNode != null)
+                        {
+                            if (!CodeGenerator.EmitNode(context, context.ResultNode, EmitMode.get_value))
+                                return false;
+                            context.AdjustStack(-1);
+                        }
+                        context.Builder.Emit(StackOp.Return);
+                        return true;
+                    }
+                case CodeModel.NodeKind2.Raise:
+                    {
+                        var raise = (ExprNodeD)statement;
+                        if (raise.Exception == null)
+                        {
+                            context.Builder.Emit(StackOp.Rethrow);
+                            return true;
+                        }
+                        if (!CodeGenerator.EmitNode(context, raise.Exception, EmitMode.get_value))
+                            return false;
+                        context.Builder.Emit(StackOp.Throw);
+                        context.AdjustStack(-1);
+                        return true;
+                    }
+                case CodeModel.NodeKind2.Break:
+                case CodeModel.NodeKind2.Continue:
+                    {
+                        var target = statement.Kind == CodeModel.NodeKind2.Break ? context.BreakLabel : context.ContinueLabel;
+                        if (target == null)
+                        {
+                            context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
+                            return false;
+                        }
+                        context.HasBranches = true;
+                        context.Builder.EmitBranch(ScopeKind.Always, target);
+                        return true;
+                    }
+                default:
+                    context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
+                    return false;
+            }
+        }
+
+        /// <summary>The condition's value and a jump to falseLabel when it is false.</summary>
+        private static Boolean EmitCondition(EmitContext context, ExpressionNode condition, object falseLabel)
+        {
+            if (!CodeGenerator.EmitNode(context, condition, EmitMode.get_value))
+                return false;
+            context.HasBranches = true;
+            context.Builder.EmitBranch(ScopeKind.IfFalse, falseLabel);
+            context.AdjustStack(-1);
+            return true;
+        }
+
+        /// <summary>A loop's body with break and continue going to the loop's own labels.</summary>
+        private static Boolean EmitLoopBody(EmitContext context, CodeModel.ElementBase2 body, object breakLabel, object continueLabel)
+        {
+            var outerBreak = context.BreakLabel;
+            var outerContinue = context.ContinueLabel;
+            context.BreakLabel = breakLabel;
+            context.ContinueLabel = continueLabel;
+            var result = EmitStatement(context, body);
+            context.BreakLabel = outerBreak;
+            context.ContinueLabel = outerContinue;
+            return result;
         }
     }
 }

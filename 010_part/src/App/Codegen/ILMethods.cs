@@ -287,7 +287,7 @@ namespace App.Codegen
                         return false;
                     }
                     context.AdjustStack(1);
-                    if (!EmitTypeConversion(context, call.Method.GetParameter(index).DefaultValue.ExpressionType, call.Method.GetParameter(index).Type, true))
+                    if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, call.Method.GetParameter(index).DefaultValue), call.Method.GetParameter(index).Type, true))
                     {
                         return false;
                     }
@@ -658,6 +658,37 @@ namespace App.Codegen
                 }
             }
             return true;
+        }
+        /// <summary>
+        /// new T() for a generic parameter T (its constructor constraint): Activator.CreateInstance&lt;T&gt;(),
+        /// the call's result pushed.
+        /// </summary>
+        internal static bool EmitGenericConstruction(EmitContext context, CallNode call, GenericParameterSymbol type)
+        {
+            MethodList methods = new MethodList();
+            TypeReference activator = context.Resolver.FindType("SYSTEM.ACTIVATOR");
+            if (activator != null)
+            {
+                activator.GetMethods(TypeFindMethodsMask.None, "CREATEINSTANCE", methods);
+            }
+            MethodSymbol createInstance = null;
+            for (int i = 0; i < methods.Count; i++)
+            {
+                if (methods.GetItem(i).ParameterCount == 0 && methods.GetItem(i).GenericParameterCount == 1)
+                {
+                    createInstance = methods.GetItem(i);
+                    break;
+                }
+            }
+            if (createInstance == null)
+            {
+                context.Resolver.ReportError(call, Metadata.OpCode.InternalError, "gnew");
+                return false;
+            }
+            IReference method = context.Module.MakeGenericMethod(context.Module.GetMethodRef(createInstance), new TypeReference[] { type });
+            context.Builder.EmitCall(RefKind.Call, method);
+            context.AdjustStack(1);
+            return EmitCallEpilogue(context, call, false);
         }
         internal static void EmitTypeLoad(EmitContext context, TypeReference type)
         {

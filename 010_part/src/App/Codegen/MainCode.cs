@@ -805,5 +805,11 @@ namespace App.Codegen {
 			}
 			return true;
 		}
+
+		/// <summary>ILMethods' name for ConvertForAssignment: the value made the parameter's type.</summary>
+		internal static bool InsertConversion(EmitContext context, ExpressionNode target, ref ExpressionNode value, TypeReference targetType, TypeReference valueType)
+		{
+			return ConvertForAssignment(context, target, ref value, targetType, valueType);
+		}
 	}
 }

@@ -8,7 +8,7 @@ namespace App.Codegen
     /// it the compilation parameters, and after the project has compiled (Finished) the emitter
     /// starts the output; Generate writes it.
     /// </summary>
-    internal class ModuleEmitter : IDisposable
+    internal partial class ModuleEmitter : IDisposable
     {
         public ModuleEmitter(ValidatorBase project, ContextInfo host)
         {

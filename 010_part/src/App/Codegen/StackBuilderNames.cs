@@ -79,3 +79,20 @@ internal static class StackBuilderNames {
   public static void タ(this IStackBuilder builder, IReference method, bool isVirtual) { builder.EmitLoadFunction(method, isVirtual); }
   public static void ザ(this IStackBuilder builder, ITypeScope type) { builder.EmitInitObj(type); }
 }
+
+/// <summary>
+/// ExpressionEmitter's and ExpressionPumper's names for more of IStackBuilder's instructions.
+/// </summary>
+internal static class StackBuilderNames2 {
+  /// <summary>sizeof (ExpressionPumper's ReturnExpression case).</summary>
+  public static void チ(this IStackBuilder builder, ITypeScope type) { builder.EmitSizeOf(type); }
+
+  /// <summary>A bounded array's storage as a pointer to its first element (the fixed buffer's address).</summary>
+  public static void EmitArrayStart(this IStackBuilder builder, ڄ.TypeReference array) { builder.EmitFixedBufferAddress(array); }
+
+  /// <summary>
+  /// The message argument of the range-check error's constructor: nil, so the exception keeps its
+  /// own message (the compiler's message texts are not in this build).
+  /// </summary>
+  public static void EmitPushValue(this IStackBuilder builder) { builder.EmitNull(); }
+}
