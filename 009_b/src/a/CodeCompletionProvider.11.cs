@@ -217,7 +217,7 @@ namespace a
         context.Current = context.Current.Outer;
       }
 
-      context.Items = items;
+      context.CompletionList = items;
       CompleteArguments(context, context.Current.Node as ParseNode);
       return true;
     }
@@ -228,7 +228,7 @@ namespace a
         return false;
       // The indexer adds nothing of its own: when earlier handlers already produced items it
       // returns false, and otherwise completion is cancelled.
-      if (context.Items.Count > 0)
+      if (items.Count > 0)
         return false;
       throw new Parsing.CompletionUnavailableException("");
     }

@@ -513,14 +513,14 @@ namespace a
         switch (node.NodeType)
         {
           case b.MessageCode.Value169:
-            // Four statement kinds count as special. Reaching either of the two boundary node
+            // The four loop statements count. Reaching either of the two boundary node
             // kinds stops the upward search with false.
             switch (((b.Statement) node).ᅮ)
             {
-              case ځ.ڂ.Value50:
-              case ځ.ڂ.Value70:
-              case ځ.ڂ.Value59:
-              case ځ.ڂ.Value93:
+              case Tokens.TokenKind.For:
+              case Tokens.TokenKind.While:
+              case Tokens.TokenKind.Repeat:
+              case Tokens.TokenKind.Loop:
                 return true;
               default:
                 break;

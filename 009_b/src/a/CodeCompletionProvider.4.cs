@@ -99,9 +99,9 @@ namespace a
 				if (type != null)
 				{
 					MethodList eventProcs = new MethodList();
-					// Event procedures are looked up without regard to case (MatchMode.Ignore),
+					// Event procedures of every kind are looked up by name (EventProcKind.None),
 					// and only the first match is used.
-					type.GetEventProcs(AccessLevel.None, ڄ.StringHelper.Clean(eventName), MatchMode.Ignore, eventProcs);
+					type.GetEventProcs(TypeFindMethodsMask.None, ڄ.StringHelper.Clean(eventName), EventProcKind.None, eventProcs);
 
 					if (eventProcs.Count > 0)
 					{

@@ -43,7 +43,7 @@ namespace a
                         return result;
                     }
 
-                    var parameter = context.Locals[i] as Parameter;
+                    var parameter = context.Locals[i] as IParameter;
                     if (parameter != null && ڄ.Helpers.ToUpperFast(parameter.Name) == identifierKey)
                     {
                         if (parameter.Type == null) result = new ErrorValue(Resources.ParameterHasNoType(parameter.Name));

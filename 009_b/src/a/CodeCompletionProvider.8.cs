@@ -331,7 +331,7 @@ namespace a
             ڄ.ExpressionNode result = 䀹(context, node);
             if (((result != null) && (result.ValueKind == ڄ.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
             {
-                ResolveAnonymousMethod(context, context.ExpectedType, null, result as b.LambdaExpression, null);
+                ResolveAnonymousMethod(context, context.ExpectedType, null, result as AnonymousMethodResult, null);
                 if (context.䊻 != null) return context.䊻;
             }
             if (context.䊻 != null)
@@ -565,7 +565,7 @@ namespace a
         /// delegate is not a delegate type, the context is null, or the parameter count differs
         /// from Invoke.
         /// </summary>
-        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, b.LambdaExpression method, IList<ڄ.TypeReference> genericArgs)
+        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, AnonymousMethodResult method, IList<ڄ.TypeReference> genericArgs)
         {
             if (((TargetType != null) && TargetType.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericInstance))
             {

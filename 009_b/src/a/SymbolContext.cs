@@ -22,7 +22,6 @@ namespace a
         private ChainLink fHead;
         private ChainLink fCurrent;
         private ChainLink fTail;
-        private List<CompletionItem> fItems;
         private List<ڄ.MethodSymbol> fSymbols;
         private TypeReference fExpectedType;
         private string fPrefix;
@@ -144,10 +143,9 @@ namespace a
             set { fTail = value; }
         }
 
-        public List<CompletionItem> Items
+        public List<object> Items
         {
-            get { return fItems; }
-            set { fItems = value; }
+            get { return Locals; }
         }
 
         public CompletionMode Kind

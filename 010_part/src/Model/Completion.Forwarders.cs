@@ -53,3 +53,45 @@ namespace ڄ
         public System.Collections.Generic.List<TypeReference> ᗩ { get { return GenericArguments; } set { GenericArguments = value; } }
     }
 }
+
+namespace ڄ
+{
+    /// <summary>
+    /// A member as the code model's hint and lookup code reads it (a method, field, property or
+    /// event): the type that declares it and its own type (a field's type, a method's result).
+    /// </summary>
+    public interface ᄐ
+    {
+        TypeReference DeclaringType { get; }
+        TypeReference __n5c170a7018a7fcda34b16d5b { get; }
+    }
+
+    public abstract partial class MemberDefinition : ᄐ
+    {
+        /// <summary>The member's own type (TypedSymbol.Type: a field's type, a method's result); null for a member without one.</summary>
+        TypeReference ᄐ.__n5c170a7018a7fcda34b16d5b
+        {
+            get
+            {
+                TypedSymbol typed = this as TypedSymbol;
+                return typed == null ? null : typed.Type;
+            }
+        }
+    }
+
+    public partial class OverloadResolver
+    {
+        /// <summary>
+        /// The type a member is seen in from type: the instance of the member's (generic) declaring
+        /// type that type derives from or implements (FindGenericInstance), so the member's
+        /// parameter and result types instantiate on it; else type itself.
+        /// </summary>
+        public TypeReference ᑷ(TypeReference type, ᄐ member)
+        {
+            if (type == null || member == null || member.DeclaringType == null) return type;
+            TypeReference declaring = member.DeclaringType.GenInstType ?? member.DeclaringType;
+            GenericInstance instance = FindGenericInstance(declaring, type);
+            return instance != null ? instance : type;
+        }
+    }
+}

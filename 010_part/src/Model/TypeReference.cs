@@ -144,6 +144,8 @@ namespace ڄ
         Implements,
         // ParserType's name for a method owner
         Routine = Method,
+        // the code model's name for a field (a member that is a variable: its signature shows no name of its own)
+        _variable = Field,
     }
 
     /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>

@@ -1,0 +1,205 @@
+// An outdated source type (its declaration changed since it was built) as the type list skips it.
+global using ᄫ = a.SourceTypeBase;
+// A type named as a value (a class reference) and what it was named in.
+global using TypeReferenceValue = ڄ.ClassReference;
+global using ValueSource = ڄ.SymbolOwner;
+// What the locals of a request are collected as (the context's Locals hold elements of several kinds).
+global using LocalSymbol = System.Object;
+
+namespace a
+{
+  using System.Collections.Generic;
+  using b;
+  using ڄ;
+
+  /// <summary>Whether the type list is built for an attribute (䎡: only the document's own types, no keywords).</summary>
+  internal enum 䎠
+  {
+    None,
+    䎡,
+  }
+
+  /// <summary>
+  /// An anonymous method met while an expression is evaluated: its node (䌦) and, once it has been
+  /// matched against a delegate (ResolveAnonymousMethod), the type its body gives (䌼).
+  /// </summary>
+  public class AnonymousMethodResult : ExpressionNode
+  {
+    public AnonymousMethodResult(AnonymousMethodExpression node)
+    {
+      䌦 = node;
+    }
+
+    public AnonymousMethodExpression 䌦 { get; private set; }
+
+    public TypeReference 䌼 { get; set; }
+
+    public override ValueKind ValueKind
+    {
+      get { return ValueKind.tyAnonymousMethod; }
+    }
+  }
+
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>The string type (FStringTypeDef): what a string or char concatenation gives.</summary>
+    internal TypeReference Ꮲ
+    {
+      get { return FStringTypeDef; }
+    }
+
+    /// <summary>The type a name stands for where member, scope and document are (FindType).</summary>
+    internal TypeReference ᆊ(MethodSymbol member, TypeReference scope, CodeDocument document, string name)
+    {
+      return FindType(member, scope, document, name);
+    }
+
+    /// <summary>
+    /// Opens (open) or closes the scope of a nested body's locals: the node the locals added to
+    /// context.Locals belong to while the body is resolved.
+    /// </summary>
+    internal void SetScope(SymbolContext context, SyntaxNode node, bool open)
+    {
+      if (open)
+      {
+        context.Scopes.Add(node);
+        return;
+      }
+      if (context.Scopes.Count > 0) context.Scopes.RemoveAt(context.Scopes.Count - 1);
+    }
+
+    /// <summary>
+    /// What an expression node evaluates to: an anonymous method gives its value (typed once it is
+    /// matched against a delegate), a binary expression the result of its operator on its two
+    /// operands, an expression wrapping one expression that expression's value; any other node is
+    /// read segment by segment from its first child (ProcessSyntaxNode), each segment applied to
+    /// the value of the ones before, until a segment fails or none is left.
+    /// </summary>
+    internal ExpressionNode 䀹(SymbolContext context, SyntaxNode node)
+    {
+      if (node == null) return null;
+      AnonymousMethodExpression anonymousMethod = node as AnonymousMethodExpression;
+      if (anonymousMethod != null) return new AnonymousMethodResult(anonymousMethod);
+      b.BinaryExpression binary = node as b.BinaryExpression;
+      if (binary != null)
+      {
+        ExpressionNode left = 䀹(context, binary.Left);
+        if (left == null || left.ValueKind == ValueKind.Error) return left;
+        ExpressionNode right = 䀹(context, binary.Right);
+        if (right == null || right.ValueKind == ValueKind.Error) return right;
+        return GetBinaryOperatorResult(context, left, right, binary.OperatorKind);
+      }
+      ParseNode expression = node as ParseNode;
+      if (expression == null) return null;
+      if (expression.NodeType == MessageCode.Value129 && expression.ChildCount == 1 && expression[0] is ParseNode)
+        return 䀹(context, expression[0]);
+      ExpressionNode result = null;
+      SyntaxNode segment = expression.GetFirstChild();
+      while (segment != null)
+      {
+        SyntaxNode before = segment;
+        result = ProcessSyntaxNode(context, expression, result, ref segment);
+        if (result == null || result.ValueKind == ValueKind.Error || segment == before) break;
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// The type an anonymous method's body gives, seen from the delegate it is assigned to: the
+    /// type of the first "exit value" or "Result := value" in it, evaluated where the body is.
+    /// </summary>
+    internal TypeReference ᅷ(SymbolContext context, SyntaxNode body, TypeReference delegateType)
+    {
+      if (body == null) return null;
+      foreach (SyntaxNode child in body.Children)
+      {
+        ParseNode value = null;
+        if (child.Token != null && child.Token.Kind == Tokens.TokenKind.Exit)
+          value = child.NextSibling(true) as ParseNode;
+        else if (child.Token != null && child.Token.Kind == Tokens.TokenKind.Result && child.NextSibling(true) != null
+          && child.NextSibling(true).Token != null && child.NextSibling(true).Token.Kind == Tokens.TokenKind.Assign)
+          value = child.NextSibling(true).NextSibling(true) as ParseNode;
+        if (value != null)
+        {
+          ExpressionNode result = 䀹(context, value);
+          if (result != null && result.ValueKind != ValueKind.Error)
+            return InstantiateGenerics(delegateType, GetArgumentType((DisplayContext)null, result));
+        }
+        TypeReference nested = ᅷ(context, child, delegateType);
+        if (nested != null) return nested;
+      }
+      return null;
+    }
+
+    /// <summary>The same as SetScope.</summary>
+    internal void 䀬(SymbolContext context, SyntaxNode node, bool open)
+    {
+      SetScope(context, node, open);
+    }
+  }
+
+  public static class EvaluationNames
+  {
+    extension(SourceTypeBase type)
+    {
+      /// <summary>Whether the type's declaration changed since it was built (IsOutdated).</summary>
+      public bool 䉝()
+      {
+        return type.IsOutdated;
+      }
+    }
+
+    extension(AnonymousMethodExpression node)
+    {
+      /// <summary>The names the anonymous method's parameters declare, in order.</summary>
+      public List<QualifiedName> ᆗ
+      {
+        get
+        {
+          List<QualifiedName> result = new List<QualifiedName>();
+          if (node.Variables == null) return result;
+          foreach (SyntaxNode parameter in node.Variables.Children)
+          {
+            if (!(parameter is b.Parameter)) continue;
+            foreach (SyntaxNode name in parameter.Children)
+              if (name is QualifiedName) result.Add((QualifiedName)name);
+          }
+          return result;
+        }
+      }
+
+      /// <summary>The anonymous method's body (Body).</summary>
+      public SyntaxNode ᅳ
+      {
+        get { return node.Body; }
+      }
+    }
+
+    extension(ClassReference value)
+    {
+      /// <summary>The type the value names (ReferencedType).</summary>
+      public TypeReference Type
+      {
+        get { return value.ReferencedType; }
+      }
+    }
+
+    extension(BranoMex.Prirara.CodeModel.XmlMemberDoc entry)
+    {
+      /// <summary>The entry's summary with its references made readable (Summary); every caller asks for that form (false).</summary>
+      public string GetSummary(bool raw)
+      {
+        return entry.Summary;
+      }
+    }
+
+    extension(QualifiedName name)
+    {
+      /// <summary>The name as written (GetString(false)).</summary>
+      public string sb
+      {
+        get { return name.GetString(false); }
+      }
+    }
+  }
+}
