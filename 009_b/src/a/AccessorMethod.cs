@@ -75,7 +75,7 @@ namespace a
             }
         }
 
-        public MemberVisibility Accessibility
+        public AccessLevel Accessibility
         {
             get
             {
@@ -87,7 +87,7 @@ namespace a
                     // visibility.
                     IndexerDeclaration indexer = fProperty as IndexerDeclaration;
                     if (indexer == null)
-                        return MemberVisibility.Unknown;
+                        return AccessLevel.None;
 
                     // An accessor-level scope takes precedence; when the getter or setter has
                     // none, the indexer's own scope is used.

@@ -177,7 +177,7 @@ namespace a
             get { return fOwner; }
         }
 
-        public MemberVisibility Accessibility
+        public AccessLevel Accessibility
         {
             get { return KeywordRegistry.ToVisibility(Declaration.Scope); }
         }

@@ -44,7 +44,7 @@ namespace a
     private b.CodeDocument document;
     private b.MethodDeclaration implementation;
     
-    public ڄ.MemberVisibility Visibility
+    public override ڄ.AccessLevel Visibility
     {
       get
       {
@@ -54,7 +54,7 @@ namespace a
         }
         else
         {
-          return ڄ.MemberVisibility.Public;
+          return ڄ.AccessLevel.Public;
         }
       }
     }

@@ -188,6 +188,61 @@ namespace b
                 usings.Add(name);
         }
 
+        /// <summary>
+        /// Makes the source types of a freshly parsed unit (a.SourceClass, one per declared type;
+        /// a type written in parts in this document gets its parts joined) and lists them as the
+        /// document's Items. Each is registered with the host by its full name, unless another
+        /// document already holds that name, and added to pending, where the host links the
+        /// nested ones to their outer type.
+        /// </summary>
+        public void CollectTypes(CompilationUnit unit, List<TypeReference> pending)
+        {
+            items.Clear();
+            if (unit == null)
+                return;
+            List<NamedSymbol> declarations = new List<NamedSymbol>();
+            CollectDeclarations(unit, declarations);
+            foreach (NamedSymbol declaration in declarations)
+            {
+                a.SourceClass type = new a.SourceClass(this, declaration, host);
+                a.SourceClass existing = null;
+                foreach (TypeReference item in items)
+                    if (string.Equals(item.FullName, type.FullName, StringComparison.OrdinalIgnoreCase))
+                        existing = item as a.SourceClass;
+                if (existing != null)
+                {
+                    existing.AddDeclaration(declaration);
+                    continue;
+                }
+                items.Add(type);
+                if (host != null)
+                {
+                    lock (host.GlobalTypes)
+                    {
+                        TypeReference known;
+                        if (!host.GlobalTypes.TryGetValue(type.FullName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
+                            host.GlobalTypes[type.FullName] = type;
+                    }
+                }
+                if (pending != null)
+                    pending.Add(type);
+            }
+        }
+
+        /// <summary>The type declarations below node, in source order (nested ones after their outer one).</summary>
+        private static void CollectDeclarations(SyntaxNode node, List<NamedSymbol> declarations)
+        {
+            foreach (object item in node)
+            {
+                SyntaxNode child = item as SyntaxNode;
+                if (child == null)
+                    continue;
+                if (child is NamedSymbol)
+                    declarations.Add((NamedSymbol)child);
+                CollectDeclarations(child, declarations);
+            }
+        }
+
         /// <summary>Reads the file's text now and schedules the parse after the delay (milliseconds).</summary>
         public void ReadSource(int delay)
         {
