@@ -143,7 +143,7 @@ namespace a
 						}
 						case b.MessageCode.ConstructorDeclaration:
 						{
-							routine = (b.ConstructorDeclaration)node;
+							routine = (b.RoutineNode)node;
 							break;
 						}
 					}
@@ -220,7 +220,7 @@ namespace a
 						{
 							owner = GetOrAddUnit(context.Document.FileName, true);
 						}
-						context.Member = new ImplementationMember(routine as b.RoutineImplementation, owner, context.Document, this);
+						context.Member = new ImplementationMember(routine as b.MethodDeclaration, owner, context.Document, this);
 						if (context.Scope == null)
 						{
 							context.Scope = GetOrAddUnit(context.Document.FileName, true);

@@ -179,7 +179,7 @@ namespace a {
 	            try {
 	                // The context must be parsed before the symbol is resolved.
 	                ParseContext(context);
-	                ڄ.ResolvedSymbol symbol = ResolveSymbol(context, node);
+	                ڄ.ExpressionNode symbol = ResolveSymbol(context, node);
 	                if (symbol == null) return result;
 	                switch (symbol.ValueKind) {
 	                    case ڄ.ValueKind.Type:

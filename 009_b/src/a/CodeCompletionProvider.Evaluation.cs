@@ -5,6 +5,10 @@ global using TypeReferenceValue = ڄ.ClassReference;
 global using ValueSource = ڄ.SymbolOwner;
 // What the locals of a request are collected as (the context's Locals hold elements of several kinds).
 global using LocalSymbol = System.Object;
+// What a node resolved to, as GetSymbolInfo tells it apart: a value that could not be evaluated
+// (an ErrorValue), or any other value (its Info gives its kind).
+global using UnresolvedResult = a.ErrorValue;
+global using SymbolResult = ڄ.ExpressionNode;
 
 namespace a
 {
@@ -172,6 +176,20 @@ namespace a
       public SyntaxNode ᅳ
       {
         get { return node.Body; }
+      }
+    }
+
+    extension(ExpressionNode value)
+    {
+      /// <summary>What the value is, as a symbol lookup reports it (its kind).</summary>
+      public SymbolInfo Info
+      {
+        get
+        {
+          SymbolInfo info = new SymbolInfo();
+          info.Kind = value.ValueKind;
+          return info;
+        }
       }
     }
 

@@ -6,7 +6,7 @@ namespace a
   /// A local that a lambda's parameter declares while the lambda's body is resolved (it stands
   /// in the context's Locals until the check is done): its name, upper-case key and type.
   /// </summary>
-  public class LocalVariable
+  public class LocalVariable : IEntity
   {
     private readonly CodeCompletionProvider provider;
     private readonly SymbolContext context;
@@ -28,6 +28,12 @@ namespace a
     public TypeReference Type { get { return type; } }
     public SymbolContext Context { get { return context; } }
     public CodeCompletionProvider Provider { get { return provider; } }
+
+    /// <summary>A local is seen only inside its member.</summary>
+    public AccessLevel Visibility { get { return AccessLevel.Private; } }
+
+    /// <summary>The list item cached for the local.</summary>
+    public object Tag { get; set; }
   }
 
   /// <summary>

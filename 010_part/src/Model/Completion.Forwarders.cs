@@ -95,3 +95,97 @@ namespace ڄ
         }
     }
 }
+
+namespace ڄ
+{
+    public sealed partial class Helpers
+    {
+        /// <summary>The language's system namespace, upper-cased (PriraraSystemUpper): the key its type aliases are registered under.</summary>
+        public static string __n98487298a64a135521f82915 { get { return PriraraSystemUpper; } }
+
+        /// <summary>A type's name as a constructor's hint caption shows it (OverloadResolver.GetTypeName).</summary>
+        public static string գ(TypeReference type)
+        {
+            return OverloadResolver.GetTypeName(type);
+        }
+    }
+
+    public partial class OverloadResolver
+    {
+        /// <summary>The name of a type as seen from owner (its generic parameters put in from owner: InstantiateGenerics).</summary>
+        public string GetTypeName(TypeReference owner, TypeReference type)
+        {
+            return GetTypeName(owner != null ? InstantiateGenerics(owner, type) : type);
+        }
+    }
+}
+
+namespace ڄ
+{
+    /// <summary>
+    /// A named thing a completion list can show (a member, a local): the access it is declared
+    /// with and the list item cached for it (Tag: one entity is always listed through one item).
+    /// </summary>
+    public interface IEntity
+    {
+        AccessLevel Visibility { get; }
+        object Tag { get; set; }
+    }
+
+    /// <summary>A member of a type as a completion entry reads it: an entity that is static or not.</summary>
+    public interface IMemberEntity : IEntity
+    {
+        bool IsStatic { get; }
+    }
+
+    public abstract partial class MemberDefinition : IMemberEntity
+    {
+        private object completionTag;
+
+        /// <summary>The access the member is declared with: a method's Visibility, a field's as an access level.</summary>
+        AccessLevel IEntity.Visibility
+        {
+            get
+            {
+                MethodSymbol method = this as MethodSymbol;
+                if (method != null) return method.Visibility;
+                FieldSymbol fieldSymbol = this as FieldSymbol;
+                return fieldSymbol != null ? Helpers.ToAccessLevel(fieldSymbol.Visibility) : AccessLevel.Public;
+            }
+        }
+
+        object IEntity.Tag { get { return completionTag; } set { completionTag = value; } }
+    }
+
+    public partial struct MemberEntry
+    {
+        /// <summary>
+        /// An entry for a member found outside the type's own list (an extension method of the
+        /// symbol table): its access, kind and static flag; the name is the member's. inherited
+        /// tells a member the type inherits from one it declares (the entry keeps no flag for it).
+        /// </summary>
+        public MemberEntry(AccessLevel access, MemberEntryKind kind, bool isStatic, bool inherited, IMemberEntity target)
+        {
+            Member = target as MemberDefinition;
+            Name = Member != null ? Member.Name : null;
+            MemberType = kind == MemberEntryKind.Field ? System.Reflection.MemberTypes.Field
+                : kind == MemberEntryKind.Property ? System.Reflection.MemberTypes.Property
+                : kind == MemberEntryKind.Event ? System.Reflection.MemberTypes.Event
+                : kind == MemberEntryKind.Constructor ? System.Reflection.MemberTypes.Constructor
+                : System.Reflection.MemberTypes.Method;
+            Access = access;
+            IsStatic = isStatic;
+            Target = target;
+            Kind = kind;
+        }
+    }
+
+    public partial class OverloadResolver
+    {
+        /// <summary>The type of what a node resolved to (GetArgumentType).</summary>
+        public TypeReference GetSymbolType(DisplayContext context, ExpressionNode value)
+        {
+            return GetArgumentType(context, value);
+        }
+    }
+}
