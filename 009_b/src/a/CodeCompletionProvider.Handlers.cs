@@ -11,5 +11,155 @@ namespace a
     {
       return CompleteMethodModifiers(context, items);
     }
+
+    /// <summary>Node kind Value115, the unit (b.CompilationUnit's kind): the file's first keyword (CompleteFileStart).</summary>
+    internal bool CompleteValue115(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteFileStart(context, items);
+    }
+
+    /// <summary>Node kind Value159, the namespace declaration (b.NamespaceDeclaration) (CompleteNamespace).</summary>
+    internal bool CompleteValue159(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNamespace(context, items);
+    }
+
+    /// <summary>Node kind Value145, the interface section (b.DeclarationSection, which the handler reads) (CompleteInterfaceSection).</summary>
+    internal bool CompleteValue145(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteInterfaceSection(context, items);
+    }
+
+    /// <summary>Node kind Value138, the implementation section (b.DeclarationSectionNode, which the handler reads) (CompleteImplementationSection).</summary>
+    internal bool CompleteValue138(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteImplementationSection(context, items);
+    }
+
+    /// <summary>Node kind Value112, a class, record or interface body (also 144, 166; the handler tests Value112 and IsForward) (CompleteClassBody).</summary>
+    internal bool CompleteValue112(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteClassBody(context, items);
+    }
+
+    /// <summary>Node kind Value113, a field or constant declaration (b.VariableField; also 118 b.ConstDeclaration, 177; the handler tells 113 from 118) (CompleteVariableDeclaration).</summary>
+    internal bool CompleteValue113(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteVariableDeclaration(context, items);
+    }
+
+    /// <summary>Node kind Value176, the uses clause (b.NameListNode) (CompleteUses).</summary>
+    internal bool CompleteValue176(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteUses(context, items);
+    }
+
+    /// <summary>Node kind Value157, the qualified name of an implementation's header (b.TypeNameNode under a MethodHeaderNode, which the handler reads) (FinishClassOfMemberDecl).</summary>
+    internal bool CompleteValue157(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishClassOfMemberDecl(context, items);
+    }
+
+    /// <summary>Node kind Value129, an expression (the handler offers the binary operators after a Value129 operand) (FinishMemberDecl).</summary>
+    internal bool CompleteValue129(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishMemberDecl(context, items);
+    }
+
+    /// <summary>Node kind Value109, an attribute section and an attribute (also 110; the handler reads the AttributeNode) (CompleteAttribute).</summary>
+    internal bool CompleteValue109(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteAttribute(context, items);
+    }
+
+    /// <summary>Node kind Value111, an attribute's argument list (its parent is the AttributeNode the handler reads) (CompleteAttributeArguments).</summary>
+    internal bool CompleteValue111(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteAttributeArguments(context, items);
+    }
+
+    /// <summary>Node kind Value114, a class's var section (b.FieldListNode; also 178): visibility keywords and "end", then the enclosing link (CompleteMemberEnd).</summary>
+    internal bool CompleteValue114(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteMemberEnd(context, items);
+    }
+
+    /// <summary>Node kind Value142, a method body (also 158, b.MethodDeclaration, the b.IMethodBody the handler reads) (FinishDispatchBlockRequire).</summary>
+    internal bool CompleteValue142(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishDispatchBlockRequire(context, items);
+    }
+
+    /// <summary>Node kind Value192, a query expression's first "from ... in" (FinishQueryExpressionFrom).</summary>
+    internal bool CompleteValue192(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionFrom(context, items);
+    }
+
+    /// <summary>Node kind Value193, a join clause (b.JoinClause, as the query evaluator in a/.5 reads Value193) (FinishQueryExpressionJoin).</summary>
+    internal bool CompleteValue193(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionJoin(context, items);
+    }
+
+    /// <summary>Node kind Value194, a further from clause (b.FromClause, a/.5's Value194) (FinishQueryExpressionWhere).</summary>
+    internal bool CompleteValue194(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionWhere(context, items);
+    }
+
+    /// <summary>Node kind Value195, a where clause (b.WhereClause, a/.5's Value195): an expression after the keyword (FinishQueryExpressionSkip).</summary>
+    internal bool CompleteValue195(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionSkip(context, items);
+    }
+
+    /// <summary>Node kind Value196, a with clause (b.LetClause, a/.5's Value196: name := expression) (FinishQueryExpressionWith).</summary>
+    internal bool CompleteValue196(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionWith(context, items);
+    }
+
+    /// <summary>Node kind Value197, an order by clause (b.OrderByClause, a/.5's Value197) (FinishQueryExpressionOrderBy).</summary>
+    internal bool CompleteValue197(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionOrderBy(context, items);
+    }
+
+    /// <summary>Node kind Value198, a select clause (b.SelectClause, a/.5's Value198: select ... into) (FinishQueryExpressionOrderInto).</summary>
+    internal bool CompleteValue198(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionOrderInto(context, items);
+    }
+
+    /// <summary>Node kind Value199, a group by clause (b.GroupByClause, a/.5's Value199) (FinishQueryExpressionSelectBy).</summary>
+    internal bool CompleteValue199(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionSelectBy(context, items);
+    }
+
+    /// <summary>Node kind Value200, a skip clause (b.SkipClause, a/.5's Value200) (FinishQueryExpressionTake).</summary>
+    internal bool CompleteValue200(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionTake(context, items);
+    }
+
+    /// <summary>Node kind Value201, a take clause (b.TakeClause, a/.5's Value201) (FinishQueryExpressionDistinct).</summary>
+    internal bool CompleteValue201(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionDistinct(context, items);
+    }
+
+    /// <summary>Node kind Value202, a reverse clause (b.ReverseClause, a/.5's Value202) (FinishQueryExpressionInEnd).</summary>
+    internal bool CompleteValue202(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionInEnd(context, items);
+    }
+
+    /// <summary>Node kind Value203, a distinct clause (b.DistinctClause, a/.5's Value203) (FinishQueryExpressionReverse).</summary>
+    internal bool CompleteValue203(SymbolContext context, IDEListItemCollection items)
+    {
+      return FinishQueryExpressionReverse(context, items);
+    }
   }
 }

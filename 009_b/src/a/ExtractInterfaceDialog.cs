@@ -8,6 +8,8 @@ namespace a {
         b.NamedSymbol Owner { get; }
         int Index { get; }
         b.MethodDeclaration Scope { get; }
+        // Whether the member is an iterator (the statement completion offers "yield" in one).
+        bool IsIterator();
         // Every code element is a method (ڄ.MethodSymbol), which answers this.
         int GenericParameterCount { get; }
         ڄ.GenericParameterSymbol GetGenericParameter(int index);

@@ -26,6 +26,11 @@ namespace a {
       return this.Kind == ڄ.MethodKind2.Constructor;
     }
 
+    /// <summary>An instantiation yields as the member it instantiates does.</summary>
+    public bool IsIterator() {
+      return this.member is ICodeElement && (this.member as ICodeElement).IsIterator();
+    }
+
     public bool IsSymbolDefined(string name) {
       bool result = default(bool);
       if (this.member is ICodeElement) {

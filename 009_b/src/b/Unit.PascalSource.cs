@@ -303,6 +303,7 @@ namespace a
         public bool IsOverride() { return false; }
 
         public bool IsConstructor() { return _kind == DelegateMethodKind.Method; }
+        public bool IsIterator() { return false; }
 
         public bool HasModifier(string aName) { return false; }
 
@@ -685,6 +686,7 @@ namespace a
         public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
 
         public bool IsConstructor() { return false; }
+        public bool IsIterator() { return false; }
 
         public bool IsVirtual() { return false; }
 
@@ -1155,6 +1157,7 @@ namespace a
         public bool IsOverride() { return false; }
 
         public bool IsConstructor() { return false; }
+        public bool IsIterator() { return false; }
 
         public bool HasModifier(string aName) { return false; }
 
