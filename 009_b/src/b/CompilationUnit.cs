@@ -12,7 +12,7 @@ namespace b {
     /// Root of the syntax tree for one source unit; it parses itself on construction and holds at
     /// most one namespace or unit declaration.
     /// </summary>
-    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed class CompilationUnit : SyntaxNode {
+    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)] public sealed partial class CompilationUnit : SyntaxNode {
         private NamespaceDeclaration fMainNamespace;
         private string fUnitName;
         private CodeDocument fUnitOptions;

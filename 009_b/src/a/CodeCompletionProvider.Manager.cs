@@ -1,0 +1,30 @@
+namespace a
+{
+  using System;
+  using b;
+
+  // The IDE manager's state behind its Enabled, CurrentFolder and HasErrors properties
+  // (a/IDEManager.cs).
+  public partial class CodeCompletionProvider
+  {
+    private bool enabled = true;
+    private string currentFolder;
+
+    /// <summary>Switches the code model on or off (Enabled).</summary>
+    private void SetEnabled(bool value)
+    {
+      enabled = value;
+    }
+
+    /// <summary>Whether a document's last parse stopped at a fatal error.</summary>
+    private bool CheckHasErrors()
+    {
+      if (childScopes == null)
+        return false;
+      foreach (CodeDocument document in childScopes.Values)
+        if (document.Unit != null && document.Unit.HasFatalErrors)
+          return true;
+      return false;
+    }
+  }
+}
