@@ -10,6 +10,26 @@ namespace a
     private bool enabled = true;
     private string currentFolder;
 
+    /// <summary>
+    /// The framework folder that $(Framework) stands for in a reference path: the definition
+    /// files path (CurrentPath), by default the folder of the running mscorlib.
+    /// </summary>
+    private string ᆚ
+    {
+      get { return currentPath; }
+    }
+
+    /// <summary>
+    /// Refills the type table after the definition files path (the framework folder) changed:
+    /// the table is dropped and the referenced assemblies, mscorlib from the new folder among
+    /// them, are loaded again.
+    /// </summary>
+    private void DoFillTableOfTypes()
+    {
+      typeTable.Clear();
+      RebuildAssemblies();
+    }
+
     /// <summary>Switches the code model on or off (Enabled).</summary>
     private void SetEnabled(bool value)
     {

@@ -125,7 +125,7 @@ namespace a {
       get { return fDocument; }
     }
 
-    public b.NamedSymbol Environment {
+    public b.AttributeSectionCollection Environment {
       get => fTypedNode.Environment;
     }
 

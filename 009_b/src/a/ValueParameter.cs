@@ -81,7 +81,7 @@ namespace a {
       }
     }
 
-    public ڄ.TypeReference TypeRef {
+    public ڄ.MethodSymbol TypeRef {
       get {
         return this.member;
       }
