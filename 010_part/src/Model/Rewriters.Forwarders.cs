@@ -127,12 +127,6 @@ public partial class AnonymousType
 
 namespace ڄ
 {
-    public partial class MethodDefinition
-    {
-        /// <summary>What self stands for inside the method (an invariant method's implicit self, or its type for a static one).</summary>
-        public ExpressionNode SelfExpression { get; set; }
-    }
-
     public abstract partial class ValidatorBase
     {
         /// <summary>LambdaRewriter's inference step: whether source fits target, filling tags with the type arguments it settles (IsCompatibleWith).</summary>
@@ -252,26 +246,4 @@ namespace ڄ
         /// <summary>IntrinsicResolver's name for the static type comparison (Compare), as the other static forms.</summary>
         public static bool IsSubtypeOf(TypeReference left, TypeReference right, bool couldBeConstraint) { return Compare(left, right, couldBeConstraint); }
     }
-}
-
-// ValueTrackingVisitor's names (the capture analysis of an anonymous method).
-namespace ڄ
-{
-    public partial class ExpressionWrapper
-    {
-        /// <summary>What the wrapper reads a variable of (its Target: the statement-declared variable), compared to find the scope that declares it.</summary>
-        public CodeModel.ArgumentItem ParentList { get { return Target; } }
-    }
-
-    public partial class MethodDefinition
-    {
-        /// <summary>The statements an inline method's calls take in its place; null for a method that is called (no inline expansion is kept in this build).</summary>
-        public CodeModel.ElementBase2 InlinedStatements { get; set; }
-    }
-}
-
-public sealed partial class ItemList
-{
-    /// <summary>The method an anonymous method's parameter list stands in (its Result is that method's), set where the anonymous method is parsed; null outside a method.</summary>
-    public ڄ.MethodDefinition ParentMethod { get; set; }
 }
