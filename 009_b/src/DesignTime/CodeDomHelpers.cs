@@ -14,6 +14,15 @@ namespace DesignTime
     {
     }
 
+    /// <summary>
+    /// A designer flag kept in a CodeDom object's UserData (such as "Prirara_FromSecondaryFile"):
+    /// false when it is not there, else its value as a boolean (the designer stores 1).
+    /// </summary>
+    internal static bool ToBoolean(object aValue)
+    {
+      return aValue != null && Convert.ToBoolean(aValue, CultureInfo.InvariantCulture);
+    }
+
     internal static string Shorten(string aText)
     {
       if (aText.Length > 30)
