@@ -42,3 +42,29 @@ namespace ᅂ
 		}
 	}
 }
+
+namespace ᅂ
+{
+	/// <summary>LambdaRewriter's name for a display class's constructor.</summary>
+	internal static class DisplayClassMembers
+	{
+		/// <summary>
+		/// The class's constructor at index; a class without one (a display class just made) gets
+		/// its parameterless public constructor first, whose body calls the inherited one, as the
+		/// iterator's closure class gets it (_/_.cs).
+		/// </summary>
+		internal static MethodDefinition ᕼ(this ClassSymbol type, int index)
+		{
+			MethodList constructors = new MethodList();
+			type.GetConstructors(TypeFindMethodsMask.All, constructors);
+			if (index < constructors.Count)
+				return constructors.GetItem(index) as MethodDefinition;
+			CompilerProject project = (CompilerProject)type.Resolver;
+			MethodDefinition constructor = CompilerProject.CreateMethod(type, ".ctor", ".CTOR", MethodKind2.Constructor, false, AccessLevel.Public);
+			constructor.Body = new ScopeBlock2(null);
+			ExpressionVerifier.CheckObjectCreation(project, (BlockNode2)constructor.Body, type, constructor);
+			constructor.ᛒ = true;
+			return constructor;
+		}
+	}
+}

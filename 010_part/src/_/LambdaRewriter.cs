@@ -286,7 +286,7 @@ namespace ᅂ
 				constructorCall.InstantiatedType = displayClass.SelfType;
 			}
 			constructorCall.Kind = CallKind.Ꮔ;
-			constructorCall.Method = displayClass.GetMethod(0);
+			constructorCall.Method = displayClass.ᕼ(0);
 			constructorCall.OwnerType = constructorCall.InstantiatedType;
 			constructorCall.Position.Assign(method.Position);
 			// Sealed or generic scope lists get an extra member here so the display class has a
