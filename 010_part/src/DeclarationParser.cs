@@ -13,6 +13,10 @@ using Formatter = ڄ.Helpers;
 using FieldDefinition = ڄ.FieldSymbol;
 using INamedItem = ڄ.SymbolOwner;
 using Visibility = ڄ.AccessLevel;
+// The element-type wrappers SubstituteTypeParameters rewrites in place, as the model holds them.
+using SetType = BranoMex.Prirara.Compiler.OrdinalTypeElement;
+using PointerType = ڄ.UnmanagedPointer;
+using WrappedType = ڄ.NullableType;
 using Metadata;
 using CodeModel;
 using Core;
@@ -761,7 +765,7 @@ internal static class DeclarationParser
                             // Both sides give a default, so they must be equal. A comparison that
                             // throws, for example on incompatible values, is treated as a
                             // mismatch.
-                            if (!method.Parameters[i].Initializer.Value.ValueEquals(parameters[i].Initializer.Value))
+                            if (!method.Parameters[i].Value.ValueEquals(parameters[i].Value))
                             {
                                 context.Host.HasFatalError = true;
                                 if (method.Implementation != null)

@@ -2285,6 +2285,7 @@ internal static class TypeParser
         delegateType.Ancestors.Add(ancestor);
         context.Unit.Tokenizer.FillPosition(ancestor.Position);
         ancestor.Items.Add(TypeResolver.LookupTypeInContext(context, null, "SYSTEM.MULTICASTDELEGATE", null));
+        delegateType.ParentType = ancestor.Items[0];
         ancestor.Owner = context.CurrentMember as StatementList;
         context = ScopeContext.Resolve(context, delegateType, ancestor.Owner != null ? null : context.CurrentMember);
         context.Unit.Tokenizer.FillPosition(delegateType.Position);

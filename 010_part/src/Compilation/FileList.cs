@@ -141,7 +141,7 @@ namespace CodeModel {
         private SourcePosition position;
         private bool isReferenced;
         private TypeReference parentScope;
-        private ConstantInitializer initializer;
+        private ExpressionNode initializer;
         private object tag;
         private bool isLocked;
         private int nameHash;
@@ -153,15 +153,15 @@ namespace CodeModel {
         }
         public MemberKind Accessibility { get { return MemberKind.None; } }
         public string Prefix { get { return  ""; } }
-        public ConstantInitializer Initializer { get { return initializer; } set { initializer = value; } }
-        public override ExpressionNode DefaultValue { get { return initializer; } set { initializer = (ConstantInitializer)value; } }
+        public ExpressionNode Initializer { get { return initializer; } set { initializer = value; } }
+        public override ExpressionNode DefaultValue { get { return initializer; } set { initializer = value; } }
         public object Tag { get { return tag; } set { tag = value; } }
         public ConstantValue Value {
             get {
                 // With no initializer there is no constant value, so null is returned rather than
                 // an exception being thrown.
                 if (Initializer == null) return null;
-                return Initializer.Value;
+                return Initializer is ConstantInitializer constant ? constant.Value : null;
             }
         }
 

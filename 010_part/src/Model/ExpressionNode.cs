@@ -60,8 +60,11 @@ namespace ڄ
         SizeOf = Return, Composite = CollectionLiteral, ArrayAccess = NewArray, FieldReference = MemberAccess,
         SelfReference = Self, Ternary = ChainedComparison, Arguments = ArrayIndex, BinaryOperation = Binary,
         Typed = Assignment, ByReference = OutArgument,
-        // the parsers': an await/async expression, a nil-safe member access (x?.y)
-        Await = Future + 1, Async, NilSafeAccess,
+        // the expression-tree converter's (EmitNode): a static field read, default(T), a type named
+        // as a value; the parsers' nil-safe access (x?.y, x:y) is its AssignmentTarget
+        StaticField = FieldAccess, Default = NullableValue, TypeExpression = TypeName, NilSafeAccess = Assignment,
+        // the parsers': an await/async expression
+        Await = Future + 1, Async,
     }
 
     public enum CallKind

@@ -129,3 +129,243 @@ namespace ڄ
         public override ValueKind ValueKind { get { return ValueKind.New; } }
     }
 }
+
+namespace ڄ
+{
+    public partial class MethodDefinition
+    {
+        private ClassSymbol context;
+
+        /// <summary>
+        /// The object the body of a declared method goes onto when it is not the declaration
+        /// itself: an iterator's MoveNext in its closure class (IteratorBody), or the metaclass
+        /// method a class method's stub calls (LinkedMethod); null for any other method.
+        /// </summary>
+        public MethodDefinition Implementation { get { return IteratorBody ?? LinkedMethod; } }
+
+        /// <summary>
+        /// The closure class whose Self reaches the instance the method runs for (self in its body
+        /// reads that, and names not found go to its members): the one set, else the declaring
+        /// class when that is a closure (has a Self); null for a method of an ordinary class.
+        /// </summary>
+        public ClassSymbol Context
+        {
+            get
+            {
+                if (context != null) return context;
+                ClassSymbol owner = DeclaringClass;
+                return owner != null && owner.Self != null ? owner : null;
+            }
+            set { context = value; }
+        }
+
+        /// <summary>What marks the method external already: the method itself once IsExternal is set, else null (a second "external" is a duplicate).</summary>
+        public object ExternalInfo { get { return IsExternal ? this : null; } }
+
+        /// <summary>The closure class of an iterator method (ClosureClass), which collects its yield statements; null when the method is no iterator.</summary>
+        public ClassSymbol Iterator { get { return ClosureClass; } }
+    }
+
+    public partial class ClassSymbol
+    {
+        private System.Collections.Generic.List<Prirara.Compiler.ScopeBlock> ancestors;
+        private System.Collections.Generic.List<global::YieldStatement> yieldStatements;
+        private bool declaredDelegate;
+
+        /// <summary>How a closure class reaches the instance it was made for (Self), as the parsers name it.</summary>
+        public ExpressionNode SelfExpression { get { return Self; } }
+
+        /// <summary>Visible from other units: declared in a unit's interface section (InInterfaceSection).</summary>
+        public bool IsLocal { get { return InInterfaceSection; } }
+
+        /// <summary>The ancestor lists written for the class, each with its place and the types it names (ParserType's delegate gets System.MulticastDelegate).</summary>
+        public System.Collections.Generic.List<Prirara.Compiler.ScopeBlock> Ancestors
+        {
+            get
+            {
+                if (ancestors == null) ancestors = new System.Collections.Generic.List<Prirara.Compiler.ScopeBlock>();
+                return ancestors;
+            }
+        }
+
+        /// <summary>A delegate type declared in source (ParserType, TypeSynthesizer set it).</summary>
+        public override bool IsDelegate { get { return declaredDelegate; } set { declaredDelegate = value; } }
+
+        /// <summary>On an iterator's closure class: the yield statements of the iterator's body, in source order.</summary>
+        public System.Collections.Generic.List<global::YieldStatement> YieldStatements
+        {
+            get
+            {
+                if (yieldStatements == null) yieldStatements = new System.Collections.Generic.List<global::YieldStatement>();
+                return yieldStatements;
+            }
+        }
+
+        /// <summary>On a closure class: the method it was made for (an iterator's yields take that method's element type).</summary>
+        public MethodDefinition Owner { get; set; }
+    }
+
+    public partial class FieldSymbol
+    {
+        /// <summary>The field's name is special (SpecialName; an enum's value__ is).</summary>
+        public bool IsSpecialName { get; set; }
+
+        /// <summary>SpecialName as ParserType marks it.</summary>
+        public bool Sealed { get { return IsSpecialName; } set { IsSpecialName = value; } }
+
+        /// <summary>The runtime treats the name as special too (RTSpecialName; an enum's value__), as ParserType marks it.</summary>
+        public bool Virtual { get { return IsRuntimeSpecialName; } set { IsRuntimeSpecialName = value; } }
+        public bool IsRuntimeSpecialName { get; set; }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>A constructor called on self itself, not an inherited one (IsInherited).</summary>
+        public bool IsImplicitSelf { get { return !IsInherited; } }
+    }
+
+    public partial class ExpressionNode
+    {
+        /// <summary>A constant value (a literal or a folded constant).</summary>
+        public bool IsConstantExpression { get { return ValueKind == ValueKind.Constant; } }
+    }
+
+    public partial class ConditionalExpression
+    {
+        /// <summary>The boolean and/or this conditional was rewritten from (OriginalExpression); an expression tree shows that instead.</summary>
+        public ExpressionNode FoldedValue { get { return OriginalExpression; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The type a nil-safe access gives (DeclaredType): the member's type made nullable when it is a value type.</summary>
+        public TypeReference NullableResultType { get { return DeclaredType; } set { DeclaredType = value; } }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        /// <summary>The type of the value read, as the parser gives it for a constant's backing field (the field's type).</summary>
+        public TypeReference DeclaredType { get; set; }
+    }
+
+    public partial class ResolutionContext
+    {
+        /// <summary>The type self has where no method is current: the current type's own (SelfType).</summary>
+        public TypeReference DefaultSelfType { get { return CurrentType == null ? null : CurrentType.SelfType; } }
+    }
+}
+
+namespace CodeModel
+{
+    /// <summary>A local declared by a statement is a symbol messages name (its name as written).</summary>
+    public partial class ArgumentItem : ڄ.SymbolOwner
+    {
+        ڄ.MemberKind ڄ.SymbolOwner.Accessibility { get { return ڄ.MemberKind.None; } }
+        string ڄ.SymbolOwner.NameWithCase { get { return Name; } }
+
+        /// <summary>The item as the symbol it declares, for the messages that name it.</summary>
+        public ڄ.SymbolOwner Symbol { get { return this; } }
+
+        /// <summary>
+        /// The item stands for its value in place rather than for a copy of it (MethodKind is
+        /// not Copy): a with over a record works on the record itself.
+        /// </summary>
+        public bool IsByReference
+        {
+            get { return MethodKind != ڄ.MethodKind.Copy; }
+            set { MethodKind = value ? ڄ.MethodKind.Synchronous : ڄ.MethodKind.Copy; }
+        }
+
+        /// <summary>Names are looked up on the value itself (IsByReference).</summary>
+        public bool IsIndirect { get { return IsByReference; } }
+    }
+}
+
+/// <summary>The element type of a sequence result (an iterator's: the result's first type argument; null for none).</summary>
+public sealed partial class ItemList
+{
+    public ڄ.TypeReference ElementType
+    {
+        get
+        {
+            ڄ.GenericInstance result = ResultType as ڄ.GenericInstance;
+            return result == null || result.TypeArguments.Count == 0 ? null : result.TypeArguments[0];
+        }
+    }
+}
+
+/// <summary>
+/// What the parsers read on the member being compiled (ScopeContext.CurrentMember/Member),
+/// answered by the kinds of member that are one.
+/// </summary>
+public static class DisplayContextParsers
+{
+    extension(ڄ.DisplayContext context)
+    {
+        /// <summary>The member's parameter list: a method's or property's Parameters, a type-parameter list's Declaration, a container's Scope.</summary>
+        public global::ItemList Parameters
+        {
+            get
+            {
+                ڄ.MethodDefinition method = context as ڄ.MethodDefinition;
+                if (method != null) return method.Parameters;
+                Prirara.Compiler.PropertyDefinition property = context as Prirara.Compiler.PropertyDefinition;
+                if (property != null) return property.Parameters;
+                Prirara.Compiler.StatementList list = context as Prirara.Compiler.StatementList;
+                if (list != null) return list.Declaration;
+                global::ClassContainer container = context as global::ClassContainer;
+                return container == null ? null : container.Scope;
+            }
+        }
+
+        /// <summary>The member's signature (its parameter list with the result type).</summary>
+        public global::ItemList Signature { get { return context.Parameters; } }
+
+        /// <summary>A method declared unsafe; no other member is.</summary>
+        public bool IsUnsafe
+        {
+            get
+            {
+                ڄ.MethodDefinition method = context as ڄ.MethodDefinition;
+                return method != null && method.IsUnsafe;
+            }
+        }
+
+        /// <summary>Code of the member may use unsafe constructs (IsUnsafe).</summary>
+        public bool AllowsUnsafe { get { return context.IsUnsafe; } }
+
+        /// <summary>What kind of member it is (a ڄ.SymbolOwner's Accessibility; None for no symbol).</summary>
+        public ڄ.MemberKind Accessibility
+        {
+            get
+            {
+                ڄ.SymbolOwner owner = context as ڄ.SymbolOwner;
+                return owner == null ? ڄ.MemberKind.None : owner.Accessibility;
+            }
+        }
+    }
+}
+
+namespace ڄ
+{
+    // The element types DeclarationParser.SubstituteTypeParameters rewrites in place (its
+    // SetType, PointerType and WrappedType): the element a pointer, a set or a nullable wraps.
+    public abstract partial class ArrayTypeBase
+    {
+        public TypeReference TargetType { get { return ElementType; } set { elementType = value; } }
+    }
+
+    public partial class NullableType
+    {
+        public TypeReference InnerType { get { return UnderlyingType; } set { UnderlyingType = value; } }
+    }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>The set's element type (DeclaredType).</summary>
+        public ڄ.TypeReference TargetType { get { return DeclaredType; } set { DeclaredType = value; } }
+    }
+}

@@ -115,7 +115,7 @@ namespace ڄ
     {
         /// <summary>The generic type instantiated (GenericType).</summary>
         public TypeReference GenericDefinition { get { return GenericType; } }
-        public TypeReference TargetType { get { return GenericType; } }
+        public TypeReference TargetType { get { return GenericType; } set { genericType = value; } }
 
         /// <summary>The type arguments (TypeArguments; a nullable type's one is the wrapped type).</summary>
         public System.Collections.Generic.List<TypeReference> GenericParameters { get { return TypeArguments; } }

@@ -7,7 +7,7 @@ namespace ڄ
     /// </summary>
     public partial class GenericInstance : TypeReference
     {
-        private readonly TypeReference genericType;
+        private TypeReference genericType;
         private readonly List<TypeReference> typeArguments = new List<TypeReference>();
 
         public GenericInstance(object sourceElement, OverloadResolver resolver, TypeReference genericType)
@@ -94,9 +94,9 @@ namespace ڄ
     }
 
     /// <summary>Array, pointer and by-ref types: a wrapper around one element type.</summary>
-    public abstract class ArrayTypeBase : TypeReference
+    public abstract partial class ArrayTypeBase : TypeReference
     {
-        private readonly TypeReference elementType;
+        private TypeReference elementType;
 
         protected ArrayTypeBase(OverloadResolver resolver, TypeReference elementType) : this(null, resolver, elementType)
         {
@@ -174,7 +174,7 @@ namespace ڄ
     /// <summary>A type with a required or optional modifier (ModifierType) on SubType.</summary>
     public partial class ModifiedType : TypeReference
     {
-        private readonly TypeReference actualType;
+        private TypeReference actualType;
 
         public ModifiedType(OverloadResolver resolver, TypeReference actualType) : base(null, resolver)
         {

@@ -16,7 +16,7 @@ namespace ڄ
         public bool IsOptional { get; set; }
 
         /// <summary>ILMethods' name for the modified type (ModActualType): a by-reference parameter of void takes a temp's address.</summary>
-        public TypeReference BaseType { get { return ModActualType; } }
+        public TypeReference BaseType { get { return ModActualType; } set { actualType = value; } }
     }
 
     public partial class ArrayType

@@ -44,6 +44,12 @@ namespace ڄ
         StaticArray = MultiDimArray, DynamicArray = Array,
         // _/ExpressionParser.cs's: an instantiated generic type
         ᓷ = GenericInstance,
+        // ExpressionParser2's: a value type of plain kind (a with item over it is not copied)
+        Simple = Regular,
+        // DeclarationParser's (SubstituteTypeParameters): a set, nullable and sequence type of their
+        // own kind; no type of the model has these (a set is an OrdinalTypeElement, a nullable or
+        // sequence a GenericInstance)
+        Set = Delegate + 1, Nullable, Sequence,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>

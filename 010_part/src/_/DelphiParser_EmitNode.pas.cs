@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ڄ;
 using CodeModel;
 using Metadata;
+using MemberSymbol = ڄ.MemberDefinition;
 
 namespace ᅂ {
     /// <summary>
@@ -21,7 +22,7 @@ namespace ᅂ {
             MethodList methods = new MethodList();
             // The lookup is case-insensitive and must find exactly one INVOKE. An overloaded or
             // absent Invoke cannot supply the parameter and return types, so it is reported.
-            delegateType.GetMethods(LookupFlags.CaseInsensitive, "INVOKE", methods);
+            delegateType.GetMethods(TypeFindMethodsMask.None, "INVOKE", methods);
             if (methods.Count != 1) {
                 project.ReportError(lambda, OpCode.MissingInvokeMethod, Helpers.GetDisplayTypeName(delegateType));
                 return null;
@@ -83,7 +84,7 @@ namespace ᅂ {
             call.Position.CopyFrom(source.Position);
             // Existence is checked by the upper-case name because lookup is case-insensitive. The
             // display name is only used for the message.
-            if (!scope.Host.StringBuilderType.HasStaticMethod(LookupFlags.CaseInsensitive, upperName)) {
+            if (!scope.Host.StringBuilderType.HasStaticMethod(TypeFindMethodsMask.None, upperName)) {
                 scope.Host.AddDiagnostic(source, ErrorCode.MemberNotFound, "Not found: " + methodName);
                 return null;
             }
@@ -482,7 +483,7 @@ namespace ᅂ {
                         if (anonymousSite != null) {
                             // This assumes the anonymous type's members are in the same order as
                             // the constructor arguments.
-                            members.Add(new Prirara.Compiler.CallExpression((MethodSymbol)anonymousSite.Members[i].Property.Getter, callType, (IList<TypeReference>)null));
+                            members.Add(new Prirara.Compiler.CallExpression((MethodSymbol)anonymousSite.Members[i].Property.ContainingType, callType, (IList<TypeReference>)null));
                         }
                     }
                     switch (call.Kind) {
@@ -501,7 +502,6 @@ namespace ᅂ {
                         case CallKind.Instance:
                         case CallKind.PropertyGet:
                         case CallKind.Virtual:
-                        case CallKind.Interface:
                             // A parameterless getter, marked either by PropertyGet or by a
                             // special-name get_ method, becomes a Property node and not a Call.
                             if (call.Arguments.Count <= 0 && (call.Kind == CallKind.PropertyGet || call.Method.IsSpecialName && call.Method.Name.StartsWith("get_"))) {
@@ -744,7 +744,6 @@ namespace ᅂ {
                 return false;
             }
             switch (expression.ValueKind) {
-                case ValueKind.Literal:
                 case ValueKind.Self:
                 case ValueKind.Constant:
                 case ValueKind.LocalVariable:

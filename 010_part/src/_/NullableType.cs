@@ -3,7 +3,7 @@ namespace ڄ
 	/// <summary>
 	/// Generic instance whose single type argument is kept in step with UnderlyingType.
 	/// </summary>
-	public class NullableType : GenericInstance
+	public partial class NullableType : GenericInstance
 	{
 		private TypeReference underlyingType;
 		

@@ -853,6 +853,8 @@ namespace Prirara.Parsing {
             public bool IsTransparent;
             public int TransparentCount;
             public bool IsClosed;
+            // A merged (transparent) range variable, which a for each over the query cannot take.
+            public bool HasIndex { get { return IsTransparent; } }
         }
     }
 }

@@ -749,7 +749,7 @@ namespace ڄ
             return false;
         }
 
-        public virtual Boolean IsDelegate { get { return false; } }
+        public virtual Boolean IsDelegate { get { return false; } set { } }
         public virtual Boolean IsExternal { get { return false; } }
         public virtual Boolean IsInterface { get { return false; } set { } }
         public virtual Boolean IsPublic { get { return true; } set { } }
