@@ -65,6 +65,10 @@ namespace ڄ
         StaticField = FieldAccess, Default = NullableValue, TypeExpression = TypeName, NilSafeAccess = Assignment,
         // the parsers': an await/async expression
         Await = Future + 1, Async,
+        // ExpressionPumper's: unquote<T>(...) (TypeOfExpression; rejected outside an expression
+        // tree), an anonymous method (CodeModel.TypeSymbol: its BaseType is emitted); ILMethods':
+        // a receiver with no home of its own (a call's result, stored in a temporary)
+        ᘣ = TypeOf, ᘙ = AnonymousMethod, Computed = Call,
     }
 
     public enum CallKind
@@ -332,6 +336,9 @@ namespace ڄ
         Async,
         // ExpressionParser2's: a value-type argument passed as a copy (ArgumentItem.CopyKind)
         Copy,
+        // ExpressionPumper's name for Copy: such a with/using item is held as a typed reference to
+        // the value (mkrefany when it is set, refanyval when it is read)
+        ᐒ = Copy,
     }
 
 

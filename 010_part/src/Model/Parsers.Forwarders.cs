@@ -257,15 +257,8 @@ namespace ڄ
 
 namespace CodeModel
 {
-    /// <summary>A local declared by a statement is a symbol messages name (its name as written).</summary>
-    public partial class ArgumentItem : ڄ.SymbolOwner
+    public partial class ArgumentItem
     {
-        ڄ.MemberKind ڄ.SymbolOwner.Accessibility { get { return ڄ.MemberKind.None; } }
-        string ڄ.SymbolOwner.NameWithCase { get { return Name; } }
-
-        /// <summary>The item as the symbol it declares, for the messages that name it.</summary>
-        public ڄ.SymbolOwner Symbol { get { return this; } }
-
         /// <summary>
         /// The item stands for its value in place rather than for a copy of it (MethodKind is
         /// not Copy): a with over a record works on the record itself.
