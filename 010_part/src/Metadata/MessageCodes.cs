@@ -583,6 +583,14 @@ public enum OpCode : int {
   // mismatch, no inherited method to override (ecCannotOverride).
   MemberImplementedTwice = InterfaceAlreadyImplemented, InterfaceNotImplemented = Error47,
   GenericParameterCountMismatch = GenericParameterMismatch, NoMethodToOverride = Error42, NoMatchingMethodToOverride = Error42,
+  // The type builders' names, by the message each reports: a class method named NEW or GET_INSTANCE
+  // (ecInvalidMethodName), a set's base that is neither a bound nor a type, a set type nested in a
+  // generic class, a parallel downto loop, an anonymous type's member whose name cannot be inferred
+  // from its value (ecUnableToInferNameFromValue); and a MetaClass declared as anything but a plain
+  // class, with no message of its own (480-489 are b6's).
+  ReservedClassMethodName = InvalidMethodName, InvalidSetBase = OrdinalTypeExpected,
+  NestedTypeNotAllowed = TypeCannotBeNestedInAGenericClass, UnsupportedParallelLoop = ParallelDoesNotSupportDownto,
+  InvalidMemberName = Error224, InvalidMetaClassDeclaration = 480,
 }
 
 /// <summary>

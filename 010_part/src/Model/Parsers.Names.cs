@@ -290,9 +290,6 @@ namespace BranoMex.Prirara.Compiler
     {
         /// <summary>A new() constraint (SetEmptyPublicCtors).</summary>
         public void SetHasDefaultConstructor(bool value) { SetEmptyPublicCtors(value); }
-
-        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints).</summary>
-        public void Complete() { ComputeConstraints(); }
     }
 
     public partial class OrdinalTypeElement

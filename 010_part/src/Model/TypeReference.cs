@@ -121,6 +121,8 @@ namespace ڄ
         Unrelated = None, Self = SameType, Instance = None,
         // LambdaRewriter's name: every nested class and constructor, whatever its visibility.
         ᔀ = All,
+        // MetaClassBuilder's name for a lookup of the type's own nested types (code of the type itself).
+        DeclaredOnly = SameType,
     }
 
     /// <summary>

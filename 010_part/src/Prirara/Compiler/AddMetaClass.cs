@@ -7,6 +7,7 @@ namespace Prirara.Compiler
 	using Metadata;
 	using Visibility = ڄ.AccessLevel;
 	using TypeSymbol = ڄ.TypeReference;
+	using StringConstant = ڄ.ConstantValue;
 
 	internal static partial class MetaClassBuilder
 	{
@@ -85,7 +86,7 @@ namespace Prirara.Compiler
 					exceptionCall.TargetType = project.Resolver.FindType("SYSTEM.EXCEPTION");
 					exceptionCall.Self = new LocalVariableExpression(method.Position, exceptionCall.TargetType);
 					var message = exceptionCall.Arguments.Add();
-					message.Value = new ConstantExpression
+					message.Value = new CodeModel.ConstantInitializer
 					{
 						Value = new StringConstant(project.CommonNumericType)
 						{
@@ -197,7 +198,7 @@ namespace Prirara.Compiler
 				}
 				for (int i = 0; i < stub.GenericCount; i++)
 				{
-					var methodParameter = method.GetGenericParam(i);
+					var methodParameter = (BranoMex.Prirara.Compiler.GenericParam)method.GetGenericParam(i);
 					var stubParameter = stub.GetGenericParam(i);
 					for (int c = 0; c < stubParameter.ConstraintCount; c++)
 					{
@@ -315,7 +316,7 @@ namespace Prirara.Compiler
 					exceptionCall.TargetType = project.Resolver.FindType("SYSTEM.EXCEPTION");
 					exceptionCall.Self = new LocalVariableExpression(method.Position, exceptionCall.TargetType);
 					var message = exceptionCall.Arguments.Add();
-					message.Value = new ConstantExpression
+					message.Value = new CodeModel.ConstantInitializer
 					{
 						Value = new StringConstant(project.CommonNumericType)
 						{

@@ -8,6 +8,7 @@ using Metadata;
 using Visibility = ڄ.AccessLevel;
 using TypeSymbol = ڄ.TypeReference;
 using LookupScope = ڄ.TypeFindMethodsMask;
+using ArgumentKind = ڄ.ParameterMode;
 partial class MetaClassBuilder
 {
 
@@ -68,8 +69,8 @@ partial class MetaClassBuilder
 						Constructor =constructor};
 						suppression.Position.Assign(classSymbol.Position);
 						metaClass.CustomAttributes.Add(suppression);
-						suppression.Arguments.Add(new ConstantExpression(project.CommonNumericType, "Microsoft.Design"), project.CommonNumericType, ArgumentKind.Positional);
-						suppression.Arguments.Add(new ConstantExpression(project.CommonNumericType, "CA1034:NestedTypesShouldNotBeVisible"), project.CommonNumericType, ArgumentKind.Positional);
+						suppression.Arguments.Add(new CodeModel.ConstantInitializer(project.CommonNumericType, "Microsoft.Design"), project.CommonNumericType, ArgumentKind.Positional);
+						suppression.Arguments.Add(new CodeModel.ConstantInitializer(project.CommonNumericType, "CA1034:NestedTypesShouldNotBeVisible"), project.CommonNumericType, ArgumentKind.Positional);
 					}
 				}
 			}			classSymbol.MetaClassSymbol = metaClass;
@@ -169,7 +170,7 @@ partial class MetaClassBuilder
             instanceField.Sig = metaClass.SelfType;
             instanceField.Abstract = true;
             instanceField.IsStatic = true;
-            instanceField.Visibility = Visibility.Assembly;
+            instanceField.Visibility = MemberVisibility.Assembly;
             instanceField.Position.Assign(metaClass.Position);
             var instanceProperty = metaClass.AddProperty();
             instanceProperty.SetName("Instance", "INSTANCE");

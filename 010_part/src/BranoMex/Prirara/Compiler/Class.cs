@@ -480,7 +480,7 @@ namespace ڄ
         public virtual Boolean HasStaticVar(TypeFindMethodsMask aBindingContext, String aName) { return false; }
         public virtual Boolean HasVar(TypeFindMethodsMask aBindingContext, String aName) { return false; }
 
-        public virtual String Module { get { return ""; } }
+        public virtual String Module { get { return ""; } set { } }
         public virtual String FullModule { get { return ""; } }
 
         #region Properties
@@ -749,7 +749,7 @@ namespace ڄ
             return false;
         }
 
-        public virtual Boolean IsDelegate { get { return false; } }
+        public virtual Boolean IsDelegate { get { return false; } set { } }
         public virtual Boolean IsExternal { get { return false; } }
         public virtual Boolean IsInterface { get { return false; } set { } }
         public virtual Boolean IsPublic { get { return true; } set { } }

@@ -342,7 +342,7 @@ namespace BranoMex.Prirara.Compiler
         field.Static = true;
         field.Final = true;
         field.SetName("fAsyncResult", "fASYNCRESULT");
-        field.Visibility = AccessLevel.Private;
+        field.Visibility = ڄ.MemberVisibility.Private;
         field.Sig = project.Resolver.FindType("SYSTEM.IASYNCRESULT");
         asyncResultField = new ParamRefNode(field, new NullExpression());
       }
@@ -350,14 +350,14 @@ namespace BranoMex.Prirara.Compiler
       field.Static = true;
       field.Final = true;
       field.SetName("fMethod", "FMETHOD");
-      field.Visibility = AccessLevel.Private;
+      field.Visibility = ڄ.MemberVisibility.Private;
       field.Sig = futureType;
       methodField = new ParamRefNode(field, new NullExpression());
       field = genericHelper.AddField();
       field.Static = true;
       field.Final = true;
       field.SetName("fValue", "FVALUE");
-      field.Visibility = AccessLevel.Private;
+      field.Visibility = ڄ.MemberVisibility.Private;
       field.Sig = typeParameter;
       valueField = new ParamRefNode(field, new NullExpression());
     }
@@ -774,7 +774,7 @@ namespace BranoMex.Prirara.Compiler
         field.Static = true;
         field.Final = true;
         field.SetName("fAsyncResult", "fASYNCRESULT");
-        field.Visibility = AccessLevel.Private;
+        field.Visibility = ڄ.MemberVisibility.Private;
         field.Sig = project.Resolver.FindType("SYSTEM.IASYNCRESULT");
         helperAsyncResultField = new ParamRefNode(field, new NullExpression());
       }
@@ -782,7 +782,7 @@ namespace BranoMex.Prirara.Compiler
       field.Static = true;
       field.Final = true;
       field.SetName("fMethod", "FMETHOD");
-      field.Visibility = AccessLevel.Private;
+      field.Visibility = ڄ.MemberVisibility.Private;
       field.Sig = project.ExtensionAttributeType;
       helperMethodField = new ParamRefNode(field, new NullExpression());
     }

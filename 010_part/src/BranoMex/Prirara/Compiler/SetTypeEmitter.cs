@@ -226,7 +226,7 @@ namespace BranoMex.Prirara.Compiler
                         lEntry.SetName(lConsts[j].Name, lConsts[j].UpperName);
                         lEntry.Children.CopyFrom(lConsts[j].Value);
                         lEntry.Sig = aOwner.Int32ValueType;
-                        lEntry.Visibility = Visibility.Public;
+                        lEntry.Visibility = MemberVisibility.Public;
                     }
                 }
                 else
@@ -322,7 +322,7 @@ namespace BranoMex.Prirara.Compiler
                 ItemRecord lField = aSet.AddField();
                 lField.Static = true;
                 lField.Final = true;
-                lField.Visibility = Visibility.Private;
+                lField.Visibility = MemberVisibility.Private;
                 // Field names are the word index in hex, padded to four digits, so word 10 is
                 // named "000A". The largest allowed set needs 16385 words (0x4001), which still
                 // fits four digits.
@@ -336,7 +336,7 @@ namespace BranoMex.Prirara.Compiler
             }
             // @Set records the word count as a constant on the type, and USize mirrors it.
             lEntry = aSet.AddEntry();
-            lEntry.Visibility = Visibility.Private;
+            lEntry.Visibility = MemberVisibility.Private;
             lEntry.Static = true;
             lEntry.Final = true;
             lEntry.SetName("@Set", "@SET");
