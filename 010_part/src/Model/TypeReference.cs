@@ -136,6 +136,8 @@ namespace ڄ
         Unrelated = None, Self = SameType, Instance = None,
         // LambdaRewriter's name: every nested class and constructor, whatever its visibility.
         ᔀ = All,
+        // MetaClassBuilder's name for a lookup of the type's own nested types (code of the type itself).
+        DeclaredOnly = SameType,
         // CompilerHost's: the non-public members a descendant in the same assembly also sees (an inherited call's lookup in a class parent)
         NonPublic = SameAssembly,
     }
