@@ -8,8 +8,6 @@ using BinaryOperator = ڄ.OperatorKind;
 using CandidateList = ڄ.MethodList;
 using ResolvedReference = Prirara.Compiler.ResolvedReference;
 using ConstantValueNode = CodeModel.ConstantInitializer;
-// A method's context here is the closure class whose Self reaches the enclosing instance (MethodDefinition.Context).
-using ContextInfo = ڄ.ClassSymbol;
 using ᅂ;
 using Metadata;
 using CodeModel;

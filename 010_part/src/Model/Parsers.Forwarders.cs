@@ -134,8 +134,6 @@ namespace ڄ
 {
     public partial class MethodDefinition
     {
-        private ClassSymbol context;
-
         /// <summary>
         /// The object the body of a declared method goes onto when it is not the declaration
         /// itself: an iterator's MoveNext in its closure class (IteratorBody), or the metaclass
@@ -143,37 +141,26 @@ namespace ڄ
         /// </summary>
         public MethodDefinition Implementation { get { return IteratorBody ?? LinkedMethod; } }
 
-        /// <summary>
-        /// The closure class whose Self reaches the instance the method runs for (self in its body
-        /// reads that, and names not found go to its members): the one set, else the declaring
-        /// class when that is a closure (has a Self); null for a method of an ordinary class.
-        /// </summary>
-        public ClassSymbol Context
-        {
-            get
-            {
-                if (context != null) return context;
-                ClassSymbol owner = DeclaringClass;
-                return owner != null && owner.Self != null ? owner : null;
-            }
-            set { context = value; }
-        }
-
         /// <summary>What marks the method external already: the method itself once IsExternal is set, else null (a second "external" is a duplicate).</summary>
         public object ExternalInfo { get { return IsExternal ? this : null; } }
 
-        /// <summary>The closure class of an iterator method (ClosureClass), which collects its yield statements; null when the method is no iterator.</summary>
-        public ClassSymbol Iterator { get { return ClosureClass; } }
+        private IteratorInfo iterator;
+
+        /// <summary>What the parser keeps of an iterator method (one with a ClosureClass): its yields; null when the method is no iterator.</summary>
+        public IteratorInfo Iterator
+        {
+            get
+            {
+                if (ClosureClass == null) return null;
+                if (iterator == null) iterator = new IteratorInfo(this);
+                return iterator;
+            }
+        }
     }
 
     public partial class ClassSymbol
     {
         private System.Collections.Generic.List<Prirara.Compiler.ScopeBlock> ancestors;
-        private System.Collections.Generic.List<global::YieldStatement> yieldStatements;
-        private bool declaredDelegate;
-
-        /// <summary>How a closure class reaches the instance it was made for (Self), as the parsers name it.</summary>
-        public ExpressionNode SelfExpression { get { return Self; } }
 
         /// <summary>Visible from other units: declared in a unit's interface section (InInterfaceSection).</summary>
         public bool IsLocal { get { return InInterfaceSection; } }
@@ -188,21 +175,22 @@ namespace ڄ
             }
         }
 
-        /// <summary>A delegate type declared in source (ParserType, TypeSynthesizer set it).</summary>
-        public override bool IsDelegate { get { return declaredDelegate; } set { declaredDelegate = value; } }
+    }
 
-        /// <summary>On an iterator's closure class: the yield statements of the iterator's body, in source order.</summary>
-        public System.Collections.Generic.List<global::YieldStatement> YieldStatements
+    /// <summary>An iterator method as its body's yield statements are parsed: the method (Owner) and its yields in source order.</summary>
+    public sealed class IteratorInfo
+    {
+        private readonly System.Collections.Generic.List<global::YieldStatement> yieldStatements = new System.Collections.Generic.List<global::YieldStatement>();
+
+        public IteratorInfo(MethodDefinition owner)
         {
-            get
-            {
-                if (yieldStatements == null) yieldStatements = new System.Collections.Generic.List<global::YieldStatement>();
-                return yieldStatements;
-            }
+            Owner = owner;
         }
 
-        /// <summary>On a closure class: the method it was made for (an iterator's yields take that method's element type).</summary>
-        public MethodDefinition Owner { get; set; }
+        /// <summary>The iterator method; its Signature's ElementType is what each yield gives.</summary>
+        public MethodDefinition Owner { get; private set; }
+
+        public System.Collections.Generic.List<global::YieldStatement> YieldStatements { get { return yieldStatements; } }
     }
 
     public partial class FieldSymbol

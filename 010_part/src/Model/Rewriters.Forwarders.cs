@@ -127,12 +127,6 @@ public partial class AnonymousType
 
 namespace ڄ
 {
-    public partial class MethodDefinition
-    {
-        /// <summary>What self stands for inside the method (an invariant method's implicit self, or its type for a static one).</summary>
-        public ExpressionNode SelfExpression { get; set; }
-    }
-
     public abstract partial class ValidatorBase
     {
         /// <summary>LambdaRewriter's inference step: whether source fits target, filling tags with the type arguments it settles (IsCompatibleWith).</summary>
