@@ -17,5 +17,8 @@ global using MemberFilter = ڄ.TypeFindMethodsMask;
 global using TypeRelation = ڄ.TypeFindMethodsMask;
 global using UnaryKind = ڄ.OperatorKind;
 global using IParameterSymbol = ڄ.ParameterSymbol;
+// A property's and an event's symbol (MemberResolver: what GetPropertyForMethod/GetEventForMethod answer).
+global using IPropertySymbol = ڄ.IProperty;
+global using IEventSymbol = ڄ.IEvent;
 // A typed constant literal (TypeSynthesizer's ValueLiteral) is CodeModel.ConstantInitializer.
 global using ValueLiteral = CodeModel.ConstantInitializer;

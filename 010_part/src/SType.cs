@@ -8,7 +8,7 @@ using CodeModel;
 /// Only the parent, types and the two name lists hold state. Every other member answers with null,
 /// zero, false or an empty string, and GetSourceItem returns null for any index.
 /// </summary>
-public sealed class ClassContainer : SourceLocation, ICodeNode, INamedElement, DisplayContext {
+public sealed partial class ClassContainer : SourceLocation, ICodeNode, INamedElement, DisplayContext {
     private ClassSymbol fParent;
     private TypeReference[] fTypes;
     /// <summary>
@@ -173,7 +173,6 @@ public sealed class ClassContainer : SourceLocation, ICodeNode, INamedElement, D
     bool DisplayContext.IsStatic { get { return false; } }
     bool DisplayContext.IsExternal { get { return IsPlaceholder; } }
     TypeReference DisplayContext.SelfType { get { return BaseType; } }
-    TypeReference DisplayContext.DeclaringType { get { return BaseType; } }
     ClassSymbol DisplayContext.Scope { get { return Metadata; } }
     bool DisplayContext.IsGenericContext { get { return IsValid; } }
     TypeReference DisplayContext.GetParameterType( int index ) { return FindType(index); }

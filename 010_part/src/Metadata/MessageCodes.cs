@@ -513,6 +513,9 @@ public enum OpCode : int {
   EcInvalidCast = InvalidCast, ExpectedArguments = OpenRoundExpected, EcUnknownType = UnknownType,
   ArrayRankMismatch = EcgWrongNumberOfIndices, ExpressionTypeMismatch = GenTypeMismatch,
   ᤄ = InvalidNumberOfParameters,
+  // MemberResolver2's: a constant's value that does not fit its type; MemberResolver's: a second
+  // override accessor of a property with no inherited match (no method to override).
+  InvalidConstant = ConstantOutOfRange, PropertyAccessorAlreadyOverridden = NoMethodToOverride,
   TypeMismatchAssign = GenTypeMismatchAssign,
   GenArrayExpected = ArrayExpected,
   // SetTypeEmitter's names: a set type too large, an ordinal element type needed, a set's low

@@ -30,7 +30,7 @@ namespace ڄ
         Invalid, AnnotationName, AnnotationValue, Anonymous, AttributeValue,
         CallableSelectorExpression, ClassReference, ConversionExpression, Error, Event, Expression,
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
-        Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
+        Method, MethodGroup, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
 
         // a future's deferred value (ClosureExpression)
@@ -62,6 +62,12 @@ namespace ڄ
         Typed = Assignment, ByReference = OutArgument,
         // the parsers': an await/async expression, a nil-safe member access (x?.y)
         Await = Future + 1, Async, NilSafeAccess,
+        // a namespace name before a member (MemberResolver2 places a call after it at the token;
+        // no node has this kind yet)
+        Namespace,
+        // a type named as a value (LocalVariableExpression's kind; the resolvers, MemberBuilder
+        // and the intrinsics test it under this name)
+        Type = TypeName,
     }
 
     public enum CallKind
@@ -99,6 +105,8 @@ namespace ڄ
         // the parsers': a built-in routine's call (Assert), an array's construction, a call to a
         // [Conditional] method; a call bound by its name, a method called on an expression
         Intrinsic = EventRaise + 1, NewArray, Conditional, Named = ByName, Invoke = Normal,
+        // MemberResolver2's: an instance's metaclass read through its virtual GetMetaClass
+        MetaClassInstance = Virtual,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>

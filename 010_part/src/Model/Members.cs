@@ -54,6 +54,8 @@ namespace ڄ
     /// </summary>
     public interface DisplayContext
     {
+        /// <summary>A method, a property, or a type-parameter list being parsed (Class).</summary>
+        MemberKind Kind { get; }
         bool IsStatic { get; }
         TypeReference SelfType { get; }
 

@@ -9,5 +9,8 @@ public static class SessionDocumentNames
 
         /// <summary>The unit's engine, as MetaClassBuilder asks it which symbols are defined at an offset (IsDefined).</summary>
         public ڄ.Engine Conditionals { get { return session.engine; } }
+
+        /// <summary>The current token's place (Position), as MemberResolver2 places a node at it.</summary>
+        public ڄ.SourcePosition Location { get { return session.Position; } }
     }
 }

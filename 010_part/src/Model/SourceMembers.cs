@@ -72,14 +72,14 @@ namespace ڄ
     }
 
     /// <summary>A property as the model reads it: its read method and the accessor it implements.</summary>
-    public interface IProperty
+    public interface IProperty : ITypeMember
     {
         MethodSymbol ReadMethod { get; }
         MethodSymbol ImplementedAccessor { get; }
     }
 
     /// <summary>An event as the model reads it: its get, add and set methods.</summary>
-    public interface IEvent
+    public interface IEvent : ITypeMember
     {
         MethodSymbol GetMethod { get; }
         MethodSymbol AddMethod { get; }

@@ -144,6 +144,9 @@ namespace ڄ
         Implements,
         // ParserType's name for a method owner
         Routine = Method,
+        // TypeResolver's name for the kind of a method's type-parameter list being parsed
+        // (ClassContainer, whose Kind is None)
+        Class = None,
     }
 
     /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>

@@ -434,7 +434,7 @@ internal class DocCommentResolver {
   private static TypeReference GuessCanonicalPascalType(ScopeContext context, String prefix) {
     prefix = prefix.Trim();
     var plain = CodeHelpers.UnqualifiedNameWithSpecialization(prefix);
-    if (plain.StartsWith("array of ")) {
+    if (plain.StartsWith("ARRAY OF ")) {
       // 9, 12 and 7 are the lengths of the "array of ", "sequence of " and "future " prefixes.
       // They are cut from the untrimmed prefix, not from plain.
       prefix = prefix.Substring(9);
@@ -444,7 +444,7 @@ internal class DocCommentResolver {
       }
       return internalType.GetAsSimpleArray();
     }
-    if (plain.StartsWith("sequence of ") && (context.Host.SequenceType != null)) {
+    if (plain.StartsWith("SEQUENCE OF ") && (context.Host.SequenceType != null)) {
       prefix = prefix.Substring(12);
       var internalType = GuessCanonicalPascalType(context, prefix);
       if (internalType == null) {
@@ -452,7 +452,7 @@ internal class DocCommentResolver {
       }
       return new SequenceType(context.Host, context.Host.SequenceType, internalType);
     }
-    if (plain.StartsWith("future ") && (context.Host.SequenceType != null)) {
+    if (plain.StartsWith("FUTURE ") && (context.Host.SequenceType != null)) {
       prefix = prefix.Substring(7);
       var internalType = GuessCanonicalPascalType(context, prefix);
       if (internalType == null) {

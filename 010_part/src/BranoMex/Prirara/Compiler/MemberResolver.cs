@@ -20,6 +20,8 @@ namespace BranoMex.Prirara.Compiler
   using ValueFormatter = global::Compiler.Printing.Printer;
   // the member an interface is delegated to (a method, a property or a field)
   using IMemberRef = ڄ.MemberDefinition;
+  // a property or an event an interface's accessor belongs to
+  using IMemberSymbol = ڄ.ITypeMember;
 
   internal class MemberResolver
   {

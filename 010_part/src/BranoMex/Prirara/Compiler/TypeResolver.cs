@@ -25,9 +25,9 @@ internal static class TypeResolver {
     if (context.Session.isBuilt) {
       var result = new ForwardTypeSymbol(context.Session, context.Host);
       if (position != null)
-        result.Namespace.AssignAsNamespace(position);
+        result.Position.Assign(position);
       else
-        context.Session.MonitoredAssembly.SetAssemblyAsNamespace(result.Namespace);
+        context.Session.Tokenizer.FillPosition(result.Position);
       result.AssignAsType(name, localizedName);
       result.Compiler = context;
       return result;
@@ -98,7 +98,7 @@ internal static class TypeResolver {
 
     if (context.Session.isBuilt) {
       var forward = new ForwardTypeSymbol(context.Session, context.Host);
-      context.Session.MonitoredAssembly.SetAssemblyAsNamespace(forward.Namespace);
+      context.Session.Tokenizer.FillPosition(forward.Position);
       forward.AssignAsType(name, localizedName);
       forward.Compiler = context;
       return forward;
@@ -330,7 +330,7 @@ internal static class TypeResolver {
     globals.IsCompilerGenerated = true;
     // The class gets a private class constructor with an empty body.
     var initializer = globals.AddMethod();
-    initializer.Location = context.Session;
+    initializer.Session = context.Session;
     initializer.Body = new ScopeBlock2((ElementBase2)null);
     initializer.MethodKind = MethodKind2.ClassConstructor;
     initializer.Access = MemberAccess.Private;

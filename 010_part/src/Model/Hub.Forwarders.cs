@@ -1,0 +1,89 @@
+// The names the hub's resolvers (TypeResolver, MemberResolver, MemberResolver2,
+// DocCommentResolver) read on the model, forwarding to the members that hold them.
+namespace ڄ
+{
+    public partial class MethodDefinition
+    {
+        /// <summary>A method body's scope is a method's (TypeResolver switches on it).</summary>
+        MemberKind DisplayContext.Kind { get { return MemberKind.Method; } }
+    }
+
+    public partial class TypeReference
+    {
+        /// <summary>The kind a constant of this type holds its value as (ConstantValue's: 202 for an array, else TypeCode).</summary>
+        public int ConstantTypeCode { get { return IsArray ? 202 : TypeCode; } }
+    }
+
+    public partial class ModifiedType
+    {
+        /// <summary>The modifier only wraps SubType (a nullable marker): a constant's value is typed by SubType.</summary>
+        public bool IsWrapper { get { return IsNullableModifier; } }
+    }
+
+    public sealed partial class Helpers
+    {
+        /// <summary>A documentation reference's name as the lookups key it: upper-case, as written.</summary>
+        public static string UnqualifiedNameWithSpecialization(string name)
+        {
+            return ToUpperSimple(name);
+        }
+    }
+
+    /// <summary>
+    /// A property or an event of a type as MemberResolver reads one an interface accessor belongs
+    /// to (IPropertySymbol/IEventSymbol): the declaring member's name, type and accessors.
+    /// </summary>
+    public static class TypeMemberSymbols
+    {
+        extension(IProperty property)
+        {
+            public string Name { get { return ((MemberDefinition)property).Name; } }
+            public string UpperName { get { return Helpers.ToUpperFast(((MemberDefinition)property).Name); } }
+
+            /// <summary>The write accessor (ImplementedAccessor).</summary>
+            public MethodSymbol WriteMethod { get { return property.ImplementedAccessor; } }
+
+            /// <summary>The property's type, as a method's Result holds it.</summary>
+            public ParameterSymbol Result { get { return new ParameterSymbol(null, ((IMemberRef)property).ReturnType); } }
+            public int ParameterCount { get { return ((IParameterizedMember)property).ParameterCount; } }
+            public ParameterSymbol GetParameter(int index) { return ((IParameterizedMember)property).GetParameter(index); }
+        }
+
+        extension(IEvent @event)
+        {
+            public string Name { get { return ((MemberDefinition)@event).Name; } }
+            public string UpperName { get { return Helpers.ToUpperFast(((MemberDefinition)@event).Name); } }
+            public TypeReference EventType { get { return ((IMemberRef)@event).ReturnType; } }
+
+            /// <summary>The add accessor (AddMethod) and the remove accessor (SetMethod).</summary>
+            public MethodSymbol Adder { get { return @event.AddMethod; } }
+            public MethodSymbol Remover { get { return @event.SetMethod; } }
+        }
+    }
+}
+
+/// <summary>The metaclass members MetaClassBuilder gives a class, as the resolvers look them up.</summary>
+internal static class MetaClassHelper
+{
+    /// <summary>The class's parameterless GetMetaClass, which answers an instance's metaclass singleton; null when it has none.</summary>
+    public static ڄ.MethodSymbol GetInstanceGetter(ڄ.TypeReference type)
+    {
+        ڄ.MethodList methods = new ڄ.MethodList();
+        type.GetMethods(ڄ.TypeFindMethodsMask.All, "GETMETACLASS", methods);
+        for (int i = 0; i < methods.Count; i++)
+        {
+            if (methods.GetItem(i).ParameterCount == 0) return methods.GetItem(i);
+        }
+        return null;
+    }
+}
+
+public sealed partial class ClassContainer
+{
+    /// <summary>The type parameters' upper-case keys (UpperNames) and names as written (Names).</summary>
+    public System.Collections.Specialized.StringCollection ParameterKeys { get { return UpperNames; } }
+    public System.Collections.Specialized.StringCollection ParameterNames { get { return Names; } }
+
+    /// <summary>The class whose member the parameters belong to (Parent).</summary>
+    public ڄ.TypeReference DeclaringType { get { return Parent; } }
+}
