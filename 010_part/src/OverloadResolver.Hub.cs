@@ -44,4 +44,34 @@ public partial class OverloadResolver
 			return expected == actual;
 		return IsCompatibleWith(expected, actual, typeParameters);
 	}
+
+	/// <summary>A call's result type seen from context with the call's generic arguments put in (InstantiateType), as the parsers name it.</summary>
+	public TypeReference InstantiateResultType(TypeReference context, IList<TypeReference> arguments, TypeReference type)
+	{
+		return InstantiateType(context, arguments, type);
+	}
+
+	/// <summary>An interface type (a generic instance type implements) seen from type (InstantiateType), as ExpressionParser2 names it.</summary>
+	public TypeReference FindImplementedInterface(TypeReference type, IList<TypeReference> arguments, TypeReference interfaceType)
+	{
+		return InstantiateType(type, arguments, interfaceType);
+	}
+
+	/// <summary>The type two constant operands are folded in (FindCommonSuperType).</summary>
+	public TypeReference GetCommonType(TypeReference left, TypeReference right)
+	{
+		return FindCommonSuperType(left, right);
+	}
+
+	/// <summary>
+	/// The type a member is reached on from a receiver type (GetMemberOwnerType); with no receiver,
+	/// or one that does not reach the member, the member's declaring type.
+	/// </summary>
+	public TypeReference ResolveDeclaringType(TypeReference type, SymbolOwner member)
+	{
+		MemberDefinition definition = member as MemberDefinition;
+		if (definition == null)
+			return type;
+		return GetMemberOwnerType(type ?? definition.DeclaringType, definition) ?? definition.DeclaringType;
+	}
 }

@@ -102,9 +102,11 @@ namespace ڄ
         ByName = Normal, Resolved = Normal,
         // MemberResolver's: a call through an interface (a virtual call)
         Interface = Virtual,
-        // the parsers': a built-in routine's call (Assert), an array's construction, a call to a
-        // [Conditional] method; a call bound by its name, a method called on an expression
-        Intrinsic = EventRaise + 1, NewArray, Conditional, Named = ByName, Invoke = Normal,
+        // the parsers': a built-in routine's call (Assert), an array's construction; a call bound
+        // by its name, a method called on an expression
+        Intrinsic = EventRaise + 1, NewArray, Named = ByName, Invoke = Normal,
+        // an assert call (the intrinsic one): ExpressionParser2 keeps it only while asserts are on
+        Conditional = Intrinsic,
         // MemberResolver2's: an instance's metaclass read through its virtual GetMetaClass
         MetaClassInstance = Virtual,
     }

@@ -8,6 +8,24 @@ namespace ڄ
         MemberKind DisplayContext.Kind { get { return MemberKind.Method; } }
     }
 
+    public abstract partial class ValidatorBase
+    {
+        /// <summary>Whether assert calls (CallKind.Conditional) stay in the code (AssertEnabled).</summary>
+        public bool KeepConditionalCalls { get { return AssertEnabled; } }
+
+        /// <summary>A future's value read where a plain value is wanted (BindDelegateInvoke), as ExpressionParser2 names it.</summary>
+        public ExpressionNode ResolveFuture(DisplayContext context, ExpressionNode future, TypeReference futureType)
+        {
+            return BindDelegateInvoke(context, future, futureType);
+        }
+    }
+
+    public partial class ClassSymbol
+    {
+        /// <summary>The unit (a Session) the class is declared in (Session), as the rewriters and TypeSynthesizer read it; a type's Owner is its resolver.</summary>
+        public new object Owner { get { return Session; } }
+    }
+
     public partial class TypeReference
     {
         /// <summary>The kind a constant of this type holds its value as (ConstantValue's: 202 for an array, else TypeCode).</summary>

@@ -5,5 +5,27 @@ namespace ᅂ {
         internal static ڄ.MethodDefinition AddMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool isStatic, ڄ.AccessLevel visibility) {
             return CreateMethod(owner, name, upperName, kind, isStatic, visibility);
         }
+    
+        /// <summary>LambdaRewriter's name for CreateMethod.</summary>
+        internal static ڄ.MethodDefinition ݞ(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool isStatic, ڄ.AccessLevel visibility) {
+            return CreateMethod(owner, name, upperName, kind, isStatic, visibility);
+        }
+
+        /// <summary>The routine assert calls (GetEntryMethod: AssertClassName.AssertMethodName).</summary>
+        internal ڄ.MethodSymbol GetAssertMethod() {
+            return GetEntryMethod();
+        }
+
+        /// <summary>
+        /// coalesce(a, b, ...): each operand resolved in order, then checked as one initializer
+        /// (ValidateInitializerItems), as the aspect side's coalesce does.
+        /// </summary>
+        internal bool ResolveCoalesce(ScopeContext scope, ڄ.CompositeValue coalesce) {
+            for (int i = 0; i < coalesce.Items.Count; i++) {
+                if (!CallBinder.ResolveExpression(this, scope, coalesce.Items[i].Value))
+                    return false;
+            }
+            return ValidateInitializerItems(scope, coalesce);
+        }
     }
 }
