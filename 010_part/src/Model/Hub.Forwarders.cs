@@ -20,12 +20,6 @@ namespace ڄ
         }
     }
 
-    public partial class ClassSymbol
-    {
-        /// <summary>The unit (a Session) the class is declared in (Session), as the rewriters and TypeSynthesizer read it; a type's Owner is its resolver.</summary>
-        public new object Owner { get { return Session; } }
-    }
-
     public partial class TypeReference
     {
         /// <summary>The kind a constant of this type holds its value as (ConstantValue's: 202 for an array, else TypeCode).</summary>
