@@ -29,3 +29,16 @@ namespace ᅂ {
         }
     }
 }
+
+namespace AspectBinding {
+    /// <summary>
+    /// An anonymous method passed where a Cirrus StatementDelegate is wanted (CompilerProject's
+    /// argument check; it already holds no parameters and no result): bound like any anonymous
+    /// method to that delegate type (ExpressionResolver.ResolveCall).
+    /// </summary>
+    internal static class sn {
+        internal static ڄ.ExpressionNode fty(ᅂ.CompilerProject project, ScopeContext scope, CodeModel.TypeSymbol anonymousMethod, bool quoted) {
+            return global::ExpressionResolver.ResolveCall(project, scope, project.StatementDelegateType, anonymousMethod, null, null);
+        }
+    }
+}
