@@ -33,8 +33,11 @@ namespace ڄ
 {
     public partial class FieldSymbol
     {
-        /// <summary>A class (static) field (the same as IsStatic).</summary>
-        public bool Static { get { return IsStatic; } set { IsStatic = value; } }
+        /// <summary>
+        /// A mark the compiler sets on the fields it generates (an iterator's state, the metaclass
+        /// instance, an invariant's flag) beside their IsStatic; not the static flag.
+        /// </summary>
+        public bool Static { get; set; }
         public bool IsClassMember { get { return IsStatic; } set { IsStatic = value; } }
     }
 

@@ -177,7 +177,7 @@ namespace ᅂ
             else
             {
                 selfField = method.ClosureClass.CreateField();
-                selfField.IsStatic = true;
+                selfField.Static = true;
                 selfField.Final = true;
                 selfField.Position.Assign(method.Position);
                 selfField.Type = selfType;
@@ -267,7 +267,7 @@ namespace ᅂ
                 }
                 FieldSymbol parameterField = method.Scope.CreateField();
                 parameterField.Final = true;
-                parameterField.IsStatic = true;
+                parameterField.Static = true;
                 parameterField.Visibility = MemberVisibility.Private;
                 parameterField.SetNames(original.Parameters[i].Name, original.Parameters[i].ResolvedFileName);
                 parameterField.Type = ((OverloadResolver)project).InstantiateGenerics(selfType, null, original.Parameters[i].Type);
@@ -282,7 +282,7 @@ namespace ᅂ
                 statement.Value = new ArgumentLoad(i + (selfField == null ? 0 : 1));
             }
             FieldSymbol currentField = method.ClosureClass.CreateField();
-            currentField.IsStatic = true;
+            currentField.Static = true;
             currentField.Final = true;
             currentField.Position.Assign(method.Position);
             // Without an element type, @Current falls back to UnknownType and only the non-generic
@@ -292,7 +292,7 @@ namespace ᅂ
             FieldSymbol stateField = method.ClosureClass.CreateField();
             stateField.Position.Assign(method.Position);
             stateField.Final = true;
-            stateField.IsStatic = true;
+            stateField.Static = true;
             stateField.Type = project.Int32ValueType;
             stateField.SetNames("@State", "@STATE");
             MethodList foundMethods = new MethodList();
@@ -458,7 +458,7 @@ namespace ᅂ
             }
             string name = Helpers.MakeUniqueName(method.Scope, variable.Name);
             FieldSymbol field = method.ClosureClass.CreateField();
-            field.IsStatic = true;
+            field.Static = true;
             field.Final = true;
             field.SetNames(name, Helpers.ToUpperFast(name));
             field.Type = variable.Type;
