@@ -14,9 +14,8 @@ using Visibility = ڄ.AccessLevel;
 // The forward type reference and a generated property as this file names them.
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
-// The lookup relation, the type-name helpers and the static type lookups as this file names them.
+// The lookup relation and the static type lookups as this file names them (TypeNames is global).
 using LookupOptions = ڄ.TypeFindMethodsMask;
-using TypeNames = ڄ.Helpers;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 // a delegate signature's parameter
 using SignatureParameter = ڄ.ParameterSymbol;
@@ -285,7 +284,7 @@ internal class TypeSynthesizer
 	internal static ExpressionNode CreateAnonymousType( ScopeContext context, CallSite callSite, SourcePosition position )
 	{
 		AnonymousType anonymousType = null;
-		ClassSymbol ownerType = context.CurrentMember.DeclaringType;
+		ClassSymbol ownerType = (ClassSymbol)context.CurrentMember.DeclaringType;
 
 		for ( int i = 0; i < callSite.Clauses.Count; i++ )
 		{

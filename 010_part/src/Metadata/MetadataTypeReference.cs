@@ -208,6 +208,7 @@ namespace Metadata
         /// <summary>The index parameters (a setter's last parameter is the value, not an index).</summary>
         public int ParameterCount { get { return getter != null ? getter.ParameterCount : setter.ParameterCount - 1; } }
         public ParameterSymbol GetParameter(int index) { return (getter ?? setter).GetParameter(index); }
+        ParameterSymbol IParameterizedMember.Result { get { return new ParameterSymbol(null, ReturnType); } }
     }
 
     /// <summary>An event of an imported type: its add, remove and raise methods.</summary>

@@ -99,3 +99,24 @@ public sealed partial class ClassContainer
     /// <summary>The class whose member the parameters belong to (Parent).</summary>
     public ڄ.TypeReference DeclaringType { get { return Parent; } }
 }
+
+namespace Prirara.Compiler
+{
+    public sealed partial class PropertyDefinition
+    {
+        /// <summary>The property's type as a signature's result.</summary>
+        ڄ.ParameterSymbol ڄ.IParameterizedMember.Result { get { return new ڄ.ParameterSymbol(null, ReturnType); } }
+    }
+}
+
+namespace CodeModel
+{
+    /// <summary>An anonymous method is the signature a delegate is made for (TypeSynthesizer.CreateDelegateType): its parameters and result.</summary>
+    public sealed partial class TypeSymbol : ڄ.IParameterizedMember
+    {
+        public int ParameterCount { get { return MemberList.Count; } }
+        public ڄ.ParameterSymbol GetParameter(int index) { return MemberList[index]; }
+        public ڄ.ParameterSymbol Result { get { return new ڄ.ParameterSymbol(null, MemberList.ResultType); } }
+    }
+}
+

@@ -52,6 +52,9 @@ namespace ڄ
     {
         int ParameterCount { get; }
         ParameterSymbol GetParameter(int index);
+
+        /// <summary>The result (its Type: null for none), as a method's Result holds it.</summary>
+        ParameterSymbol Result { get; }
     }
 
     /// <summary>
