@@ -57,21 +57,19 @@ public partial class OverloadResolver
 		return InstantiateType(type, arguments, interfaceType);
 	}
 
-	/// <summary>The type two constant operands are folded in (FindCommonSuperType).</summary>
-	public TypeReference GetCommonType(TypeReference left, TypeReference right)
-	{
-		return FindCommonSuperType(left, right);
-	}
-
 	/// <summary>
 	/// The type a member is reached on from a receiver type (GetMemberOwnerType); with no receiver,
 	/// or one that does not reach the member, the member's declaring type.
 	/// </summary>
 	public TypeReference ResolveDeclaringType(TypeReference type, SymbolOwner member)
 	{
-		MemberDefinition definition = member as MemberDefinition;
-		if (definition == null)
+		return ResolveDeclaringType(type, member as MemberDefinition);
+	}
+
+	public TypeReference ResolveDeclaringType(TypeReference type, MemberDefinition member)
+	{
+		if (member == null)
 			return type;
-		return GetMemberOwnerType(type ?? definition.DeclaringType, definition) ?? definition.DeclaringType;
+		return GetMemberOwnerType(type ?? member.DeclaringType, member) ?? member.DeclaringType;
 	}
 }

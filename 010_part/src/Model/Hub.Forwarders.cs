@@ -111,11 +111,9 @@ namespace Prirara.Compiler
 
 namespace CodeModel
 {
-    /// <summary>An anonymous method is the signature a delegate is made for (TypeSynthesizer.CreateDelegateType): its parameters and result.</summary>
-    public sealed partial class TypeSymbol : ڄ.IParameterizedMember
+    /// <summary>An anonymous method as a delegate's signature: its result (b6's TypeBuilders.Forwarders.cs gives its parameters).</summary>
+    public sealed partial class TypeSymbol
     {
-        public int ParameterCount { get { return MemberList.Count; } }
-        public ڄ.ParameterSymbol GetParameter(int index) { return MemberList[index]; }
         public ڄ.ParameterSymbol Result { get { return new ڄ.ParameterSymbol(null, MemberList.ResultType); } }
     }
 }
