@@ -37,35 +37,25 @@ public abstract class ExpressionHelper
     }
 
     /// <summary>
-    /// An anonymous method cast to type: converted as a value passed where type is wanted
-    /// (CompilerProject.CoerceExpression, which binds it to the delegate's Invoke). False after a
-    /// reported error.
+    /// Turns an anonymous method cast to a delegate type into the delegate it stands for (the
+    /// rewritten closure, as an anonymous method passed for a delegate parameter becomes);
+    /// false after an error.
     /// </summary>
-    public static bool ConvertAnonymousMethod(CompilerProject project, ScopeContext scope, TypeReference type, ref ExpressionNode expression)
+    public static bool ConvertAnonymousMethod(CompilerProject project, ScopeContext scope, TypeReference delegateType, ref ExpressionNode expression)
     {
-        return project.CoerceExpression(scope, type, ref expression);
+        ExpressionNode converted = ExpressionResolver.ResolveCall(project, scope, delegateType, (TypeSymbol)expression, null, null);
+        if (converted == null)
+            return false;
+        expression = converted;
+        return true;
     }
 
     /// <summary>
-    /// A binary expression typed by hand (no operator method bound) gets its result type: a
-    /// comparison, membership or type test is Boolean, as is a comparison folded into a constant;
-    /// the arithmetic operators keep the operand type they were given.
+    /// Checks the value a binary operation became (the typed node, its folded constant or the
+    /// conditional an and/or turned into), as the other rewritten operations are checked.
     /// </summary>
-    public static void FinishBinaryExpression(CompilerProject project, ScopeContext scope, ref ExpressionNode expression)
+    public static bool FinishBinaryExpression(CompilerProject project, ScopeContext scope, ref ExpressionNode expression)
     {
-        BinaryNode binary = expression as BinaryNode;
-        if (binary == null && expression is ConstantInitializer)
-            binary = ((ConstantInitializer)expression).Expression as BinaryNode;
-        if (binary == null || !IsBooleanOperator(binary.Operator))
-            return;
-        if (expression is ConstantInitializer)
-            ((ConstantInitializer)expression).Value.DeclaredType = project.CharType;
-        else
-            binary.Type = project.CharType;
-    }
-
-    private static bool IsBooleanOperator(OperatorKind op)
-    {
-        return (op >= OperatorKind.Equal && op <= OperatorKind.IsNot) || op == OperatorKind.NotIn;
+        return CallBinder.Check(project, scope, expression);
     }
 }

@@ -68,6 +68,10 @@ namespace ڄ
         // a type named as a value (LocalVariableExpression's kind; the resolvers, MemberBuilder
         // and the intrinsics test it under this name)
         Type = TypeName,
+        // ExpressionPumper's: unquote<T>(...) (TypeOfExpression; rejected outside an expression
+        // tree), an anonymous method (CodeModel.TypeSymbol: its BaseType is emitted); ILMethods':
+        // a receiver with no home of its own (a call's result, stored in a temporary)
+        ᘣ = TypeOf, ᘙ = AnonymousMethod, Computed = Call,
     }
 
     public enum CallKind
@@ -339,6 +343,9 @@ namespace ڄ
         Async,
         // ExpressionParser2's: a value-type argument passed as a copy (ArgumentItem.CopyKind)
         Copy,
+        // ExpressionPumper's name for Copy: such a with/using item is held as a typed reference to
+        // the value (mkrefany when it is set, refanyval when it is read)
+        ᐒ = Copy,
     }
 
 
