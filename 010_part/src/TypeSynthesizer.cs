@@ -14,7 +14,7 @@ using Visibility = ڄ.AccessLevel;
 // The forward type reference and a generated property as this file names them.
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
-// The lookup relation, the type-name helpers and the static type lookups as this file names them.
+// The lookup relation and the static type lookups as this file names them (TypeNames is global).
 using LookupOptions = ڄ.TypeFindMethodsMask;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 // a delegate signature's parameter

@@ -163,6 +163,9 @@ namespace ڄ
         Implements,
         // ParserType's name for a method owner
         Routine = Method,
+        // TypeResolver's name for the kind of a method's type-parameter list being parsed
+        // (ClassContainer, whose Kind is None)
+        Class = None,
         // the code model's name for a field (a member that is a variable: its signature shows no name of its own)
         _variable = Field,
     }
