@@ -65,16 +65,16 @@ namespace ڄ
         StaticField = FieldAccess, Default = NullableValue, TypeExpression = TypeName, NilSafeAccess = Assignment,
         // the parsers': an await/async expression
         Await = Future + 1, Async,
+        // a namespace name before a member (MemberResolver2 places a call after it at the token;
+        // no node has this kind yet)
+        Namespace,
+        // a type named as a value (LocalVariableExpression's kind; the resolvers, MemberBuilder
+        // and the intrinsics test it under this name)
+        Type = TypeName,
         // ExpressionPumper's: unquote<T>(...) (TypeOfExpression; rejected outside an expression
         // tree), an anonymous method (CodeModel.TypeSymbol: its BaseType is emitted); ILMethods':
         // a receiver with no home of its own (a call's result, stored in a temporary)
         ᘣ = TypeOf, ᘙ = AnonymousMethod, Computed = Call,
-        // a namespace name before a member (MemberResolver2 places a call after it at the token;
-        // no node has this kind yet; its number follows Async's and NilSafeAccess's)
-        Namespace = Async + 2,
-        // a type named as a value (LocalVariableExpression's kind; the resolvers, MemberBuilder
-        // and the intrinsics test it under this name)
-        Type = TypeName,
     }
 
     public enum CallKind
