@@ -65,7 +65,9 @@ namespace BranoMex.Prirara.PERWAPI
         {
             GenericParameter parameter = new GenericParameter(name, this.Definition);
             this.Definition.GenericParameters.Add(parameter);
-            return new GenericParam(parameter);
+            GenericParam result = new GenericParam(parameter);
+            result.OwnerItem = this;
+            return result;
         }
 
         public void SetClassSize(int size)

@@ -271,7 +271,7 @@ namespace ዡ
     /// <summary>
     /// A generic parameter of a method or class.
     /// </summary>
-    public class GenericParam : TypeSignature
+    public partial class GenericParam : TypeSignature
     {
         internal readonly GenericParameter Parameter;
 

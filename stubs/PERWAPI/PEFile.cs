@@ -425,7 +425,7 @@ namespace BranoMex.Prirara.PERWAPI
     /// <summary>
     /// A class of another assembly (or nested in one).
     /// </summary>
-    public class ValueTypeBuilder : MetaDataItem
+    public partial class ValueTypeBuilder : MetaDataItem
     {
         private readonly IMetadataScope scope;
         private readonly ValueTypeBuilder enclosing;
@@ -441,7 +441,7 @@ namespace BranoMex.Prirara.PERWAPI
 
         public ValueTypeBuilder AddNestedClass(string name)
         {
-            return new ValueTypeBuilder(this.scope, this, "", name);
+            return new NestedClassRef(this.scope, this, name);
         }
 
         public void MakeValueClass()
@@ -496,7 +496,7 @@ namespace BranoMex.Prirara.PERWAPI
                 definition.BaseType = superType.Resolve(this.file.Module);
             }
             this.Definition.NestedTypes.Add(definition);
-            ClassDefBuilder result = new ClassDefBuilder(this.file, definition);
+            ClassDefBuilder result = new TypeSpecification(this.file, definition, this);
             this.nested[name] = result;
             return result;
         }

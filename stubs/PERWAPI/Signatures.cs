@@ -88,7 +88,7 @@ namespace ዡ
     }
 
     /// <summary>A single-dimension, zero-based array (T[]).</summary>
-    public class VectorSignature : TypeSignature
+    public partial class VectorSignature : TypeSignature
     {
         private readonly TypeSignature element;
 
@@ -104,7 +104,7 @@ namespace ዡ
     }
 
     /// <summary>An array with a rank and per-dimension bounds (T[lo..hi, ...]).</summary>
-    public class BoundArraySignature : TypeSignature
+    public partial class BoundArraySignature : TypeSignature
     {
         private readonly TypeSignature element;
         private readonly uint rank;
