@@ -161,7 +161,7 @@ namespace CodeModel {
                 // With no initializer there is no constant value, so null is returned rather than
                 // an exception being thrown.
                 if (Initializer == null) return null;
-                return (Initializer as ConstantInitializer)?.Value;
+                return Initializer is ConstantInitializer constant ? constant.Value : null;
             }
         }
 
