@@ -111,13 +111,6 @@ namespace ڄ
         }
     }
 
-    public partial class ExpressionWrapper
-    {
-        /// <summary>The statement-declared variable the with-value stands for (Target): ValueTrackingVisitor finds the
-        /// scope that declares it by comparing this.</summary>
-        public CodeModel.ArgumentItem ParentList { get { return Target; } }
-    }
-
     public sealed partial class Helpers
     {
         /// <summary>An access level as a field's declared visibility (FieldSymbol.Visibility); the reverse of ToAccessLevel.</summary>
@@ -135,11 +128,4 @@ namespace ڄ
             }
         }
     }
-}
-
-public sealed partial class ItemList
-{
-    /// <summary>The signature's result type (ResultType); null for a procedure, whose body may not name Result
-    /// (ValueTrackingVisitor, an anonymous method's signature).</summary>
-    public ڄ.TypeReference ParentMethod { get { return ResultType; } }
 }
