@@ -30,7 +30,7 @@ namespace ڄ
         Invalid, AnnotationName, AnnotationValue, Anonymous, AttributeValue,
         CallableSelectorExpression, ClassReference, ConversionExpression, Error, Event, Expression,
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
-        Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
+        Method, MethodGroup, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
 
         // a future's deferred value (ClosureExpression)
@@ -66,6 +66,12 @@ namespace ڄ
         // tree), an anonymous method (CodeModel.TypeSymbol: its BaseType is emitted); ILMethods':
         // a receiver with no home of its own (a call's result, stored in a temporary)
         ᘣ = TypeOf, ᘙ = AnonymousMethod, Computed = Call,
+        // a namespace name before a member (MemberResolver2 places a call after it at the token;
+        // no node has this kind yet; its number follows Async's and NilSafeAccess's)
+        Namespace = Async + 2,
+        // a type named as a value (LocalVariableExpression's kind; the resolvers, MemberBuilder
+        // and the intrinsics test it under this name)
+        Type = TypeName,
     }
 
     public enum CallKind
@@ -100,9 +106,13 @@ namespace ڄ
         ByName = Normal, Resolved = Normal,
         // MemberResolver's: a call through an interface (a virtual call)
         Interface = Virtual,
-        // the parsers': a built-in routine's call (Assert), an array's construction, a call to a
-        // [Conditional] method; a call bound by its name, a method called on an expression
-        Intrinsic = EventRaise + 1, NewArray, Conditional, Named = ByName, Invoke = Normal,
+        // the parsers': a built-in routine's call (Assert), an array's construction; a call bound
+        // by its name, a method called on an expression
+        Intrinsic = EventRaise + 1, NewArray, Named = ByName, Invoke = Normal,
+        // an assert call (the intrinsic one): ExpressionParser2 keeps it only while asserts are on
+        Conditional = Intrinsic,
+        // MemberResolver2's: an instance's metaclass read through its virtual GetMetaClass
+        MetaClassInstance = Virtual,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>
