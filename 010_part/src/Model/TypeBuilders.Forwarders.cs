@@ -100,30 +100,6 @@ namespace ڄ
         public CodeModel.ArgumentItem ParentList { get { return Target; } }
     }
 
-    public static class TypeBuilderNames
-    {
-        extension(IParameterizedMember member)
-        {
-            /// <summary>
-            /// The result of a method (Result), or of an anonymous method (a parameter of its
-            /// MemberList's ResultType); null for any other member.
-            /// </summary>
-            public ParameterSymbol Result
-            {
-                get
-                {
-                    MethodSymbol method = member as MethodSymbol;
-                    if (method != null)
-                        return method.Result;
-                    CodeModel.TypeSymbol anonymous = member as CodeModel.TypeSymbol;
-                    if (anonymous != null)
-                        return new ParameterSymbol(null, anonymous.MemberList.ResultType);
-                    return null;
-                }
-            }
-        }
-    }
-
     public abstract partial class MemberDefinition
     {
         /// <summary>Where the member is declared (Position), as SetTypeEmitter copies it onto a set's entries.</summary>
