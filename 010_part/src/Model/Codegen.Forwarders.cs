@@ -1,21 +1,8 @@
 // The names the code generator (App/Codegen/*) reads the model under, each forwarding to the
 // member that holds it.
-global using ᄐ = ڄ.MemberDefinition;
 
 namespace ڄ
 {
-    public partial class OverloadResolver
-    {
-        /// <summary>
-        /// ExpressionPumper's name for FindInstanceOf: the generic instance, among the receiver
-        /// type's bases and interfaces, that declares the member (methodof/fieldof's owner).
-        /// </summary>
-        public GenericInstance ᑷ(TypeReference receiver, MemberDefinition member)
-        {
-            return FindInstanceOf(receiver, member);
-        }
-    }
-
     public abstract partial class ValidatorBase
     {
         /// <summary>MainCode's name for BindDelegateInvoke: a future's value read through its Invoke.</summary>

@@ -342,7 +342,7 @@ namespace App.Codegen
                         っ method;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.Resolver.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee);
+                            owner = context.Resolver.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee) as GenericInstance;
                             method = context.Module.ᕼ(owner, ((CallExpression)node).Callee);
                             // A missing method means the element was removed while something still
                             // refers to it. This is reported with the callee's name.
@@ -377,7 +377,7 @@ namespace App.Codegen
                         と field;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.Resolver.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value);
+                            owner = context.Resolver.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value) as GenericInstance;
                             // The +2 and -2 pair cancel out, the same as in the method case above.
                             context.AdjustStack(2);
                             context.AdjustStack(-2);
