@@ -136,7 +136,7 @@ namespace a
             Describe(context.Scope.GetTypeParameter(i))), false);
 
         MethodHeaderNode header = context.Current.Outer.Node as MethodHeaderNode;
-        GenericArgumentsNode genericArgs = header != null ? header.GenericArgs : null;
+        TypeParameterList genericArgs = header != null ? header.GenericArgs : null;
         if (genericArgs != null)
         {
           for (int i = 0; i < header.GenericArgs.Arguments.Count; i++)

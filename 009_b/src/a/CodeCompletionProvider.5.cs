@@ -24,7 +24,7 @@ namespace a
 			{
 				b.MessageCode kind = link.NodeKind;
 				int i, last, nameIndex, nameLast;
-				b.VariableDeclaration declaration;
+				b.Parameter declaration;
 				b.LocalVarStatement statement;
 				switch (kind)
 				{

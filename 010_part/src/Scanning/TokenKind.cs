@@ -248,6 +248,8 @@ namespace Tokens
     // the code model's (009) kinds whose words its code does not show (its own numbers, ValueN);
     // kinds of their own that the scanner never returns, until a caller shows the word
     Value12, Value21, Value28, Value39, Value40, Value55, Value73, Value74, Value75, Value76, Value80, Value82, Value83, Value85, Value88, Value93, Value100, Value104, Value105, Value106, Value112, Value114, Value115, Value116, Value119, Value124, Value125, Value126, Value132, Value137, Value147, Value150, Value154, Value157, Value169, Value172, Value174, Value178,
+    // directive words the code model's completion asks a declaration for ("iterator;", "notify;", "readonly;") and 'has' of a generic constraint
+    Iterator, Notify, Readonly, Has,
     // the parsers' kinds the scanner does not return yet: a placeholder part of a qualified
     // name, an attribute's opening token other than '[', a constructor's name
     Placeholder, AttributeStart, ConstructorName,

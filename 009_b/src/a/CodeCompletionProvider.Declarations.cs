@@ -1,0 +1,230 @@
+// An assignment statement as the completion after ':=' reads it (a statement with its target, Left).
+global using AssignmentNode = b.Statement;
+
+namespace a
+{
+  using System;
+  using System.IO;
+  using System.Runtime.InteropServices;
+  using System.Text;
+  using b;
+  using ڄ;
+
+  /// <summary>
+  /// The accessor methods of one overridable property, paired by name (the accessor's name
+  /// without its four-character "GET_"/"SET_" prefix), as the property completion offers them
+  /// for "property Name: Type; override;".
+  /// </summary>
+  public class PropertyAccessors
+  {
+    public string Name { get; set; }
+    public MethodSymbol Getter { get; set; }
+    public MethodSymbol Setter { get; set; }
+
+    /// <summary>The accessor the group was started with.</summary>
+    private MethodSymbol First
+    {
+      get { return Getter ?? Setter; }
+    }
+
+    /// <summary>
+    /// Whether an accessor belongs to this property: it is as static as the group's and reads or
+    /// writes the same type (a getter's result, a setter's last parameter).
+    /// </summary>
+    public bool Matches(MethodSymbol member)
+    {
+      MethodSymbol first = First;
+      if (first == null || member == null) return false;
+      if (first.IsStatic != member.IsStatic) return false;
+      return OverloadResolver.Compare(AccessorType(first), AccessorType(member), true);
+    }
+
+    /// <summary>Whether the property is sealed (its accessor is final): it is offered without "override".</summary>
+    public bool IsFinal()
+    {
+      MethodSymbol first = First;
+      return first != null && first.IsSealed;
+    }
+
+    /// <summary>Whether the property has no setter.</summary>
+    public bool IsReadOnly()
+    {
+      return Setter == null;
+    }
+
+    /// <summary>The property's declaration as the completion inserts it: "property Name: Type".</summary>
+    public string Format(CodeCompletionProvider provider, SymbolContext context)
+    {
+      StringBuilder builder = new StringBuilder("property ");
+      builder.Append(Name);
+      TypeReference type = AccessorType(First);
+      if (type != null)
+      {
+        builder.Append(": ");
+        builder.Append(provider.FormatContextTypeName(context, type));
+      }
+      return builder.ToString();
+    }
+
+    /// <summary>The type an accessor reads or writes: a getter's result, else its last parameter's type.</summary>
+    private static TypeReference AccessorType(MethodSymbol accessor)
+    {
+      if (accessor == null) return null;
+      if (accessor.Result != null && accessor.Result.Type != null) return accessor.Result.Type;
+      return accessor.ParameterCount > 0 ? accessor.GetParameter(accessor.ParameterCount - 1).Type : null;
+    }
+  }
+
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>The folder of the framework's assemblies (CurrentPath): what "$(framework)" stands for.</summary>
+    internal string ᆚ
+    {
+      get { return currentPath; }
+    }
+
+    /// <summary>The type a name stands for with no member, scope or document to look in (FindType).</summary>
+    public TypeReference ᆊ(string name)
+    {
+      return FindType(name);
+    }
+
+    /// <summary>The type a name written as an identifier names, in a member's scope (FindType by its upper-case text).</summary>
+    internal TypeReference ResolveType(MethodSymbol member, TypeReference scope, CodeDocument document, Identifier name)
+    {
+      if (name == null) return null;
+      return FindType(member, scope, document, Helpers.ToUpperFast(name.GetString(false)));
+    }
+
+    /// <summary>
+    /// Completes the arguments of the call an expression makes: the expression is evaluated with
+    /// the completion list set (CompletionList), so the lookups it runs add what the call takes
+    /// (a constructor's property assignments).
+    /// </summary>
+    internal void CompleteArguments(SymbolContext context, ParseNode expression)
+    {
+      if (expression == null) return;
+      ResolveContext(context);
+      ResolveExpressionType(context, expression);
+    }
+
+    [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+    private static extern int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength);
+
+    /// <summary>
+    /// A path in its short Windows (8.3) form, for a full path too long to use as it is; where the
+    /// system gives no short form the path is returned as it is.
+    /// </summary>
+    internal static string WindowsShort(string path)
+    {
+      try
+      {
+        StringBuilder buffer = new StringBuilder(path.Length + 1);
+        int length = GetShortPathName(path, buffer, buffer.Capacity);
+        if (length > buffer.Capacity)
+        {
+          buffer = new StringBuilder(length);
+          length = GetShortPathName(path, buffer, buffer.Capacity);
+        }
+        return length > 0 ? buffer.ToString() : path;
+      }
+      catch (DllNotFoundException)
+      {
+        return path;
+      }
+      catch (EntryPointNotFoundException)
+      {
+        return path;
+      }
+    }
+  }
+}
+
+namespace a
+{
+  using b;
+
+  public static class AssignmentNodeNames
+  {
+    extension(ParseNode node)
+    {
+      /// <summary>The node's parts (Children): an expression list's items.</summary>
+      public System.Collections.Generic.IList<SyntaxNode> Items
+      {
+        get { return node.Children; }
+      }
+    }
+
+    extension(b.Parameter parameter)
+    {
+      /// <summary>The names the parameter declaration declares ("a, b: T"), in order.</summary>
+      public System.Collections.Generic.List<QualifiedName> Names
+      {
+        get
+        {
+          System.Collections.Generic.List<QualifiedName> names = new System.Collections.Generic.List<QualifiedName>();
+          foreach (SyntaxNode child in parameter.Children)
+            if (child is QualifiedName) names.Add((QualifiedName)child);
+          return names;
+        }
+      }
+    }
+
+    extension(Statement statement)
+    {
+      /// <summary>What an assignment assigns to (Left).</summary>
+      public ParseNode Target
+      {
+        get { return statement.Left; }
+      }
+    }
+  }
+}
+
+namespace BranoMex.Prirara.CodeModel.Queries
+{
+  using ڄ;
+
+  /// <summary>
+  /// What a query expression evaluates to: a value of its result type, with the range its last
+  /// clause left (a foreach over it names the range's identifier when the query did not).
+  /// </summary>
+  public class QueryValue : a.TypedValue
+  {
+    public QueryValue(TypeReference resultType) : base(resultType)
+    {
+    }
+
+    public QueryRange Range { get; set; }
+
+    /// <summary>The query's result type (Type).</summary>
+    public TypeReference ResultType
+    {
+      get { return Type; }
+    }
+  }
+}
+
+namespace ڄ
+{
+  public static partial class SymbolHelper
+  {
+    /// <summary>
+    /// Whether a member declared with a level is seen at the required one: externally (outside
+    /// its assembly, as a descendant sees it: public and protected members), within the assembly
+    /// (every member but a private one), or else at that level exactly.
+    /// </summary>
+    public static bool IsVisible(AccessLevel level, AccessLevel required)
+    {
+      switch (required)
+      {
+        case AccessLevel.ExternallyVisible:
+          return level == AccessLevel.Public || level == AccessLevel.Protected || level == AccessLevel.AssemblyOrProtected;
+        case AccessLevel.AssemblyVisible:
+          return level != AccessLevel.Private && level != AccessLevel.None;
+        default:
+          return level == required;
+      }
+    }
+  }
+}
