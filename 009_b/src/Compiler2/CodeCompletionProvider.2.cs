@@ -253,7 +253,7 @@ public partial class CodeCompletionProvider : OverloadResolver
     internal bool FinishIfStmtIf(SymbolContext Context, IDEListItemCollection Proposals)
     {
         Context.Link = Context.Link.Inner;
-        if (Context.Link != null && Context.Link.Token == TokenKind.Else) {
+        if (Context.Link != null && Context.Link.Token.Kind == TokenKind.Else) {
             Context.Link = Context.Link.Next;
             return FinishMemberDecl(Context, Proposals);
         }

@@ -56,7 +56,7 @@ namespace a
 					node = node.NextSibling(true);
 					if (((TypedSymbol)field).Type == null)
 					{
-						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
+						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", field.Name)));
 						return LookupOutcome.Failed;
 					}
 					return LookupOutcome.Found;
@@ -174,7 +174,7 @@ namespace a
 					{
 						context.FoundSymbol = members.MemberAt(0);
 						context.FoundSymbolOwner = target;
-						EventSymbol eventSymbol = target.GetEventForMethod(members.MemberAt(0));
+						ڄ.IEvent eventSymbol = target.GetEventForMethod(members.MemberAt(0));
 						if (eventSymbol != null) context.FoundSymbol = eventSymbol;
 					}
 					target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
@@ -446,7 +446,7 @@ namespace a
 				node = node.NextSibling(true);
 				if (((TypedSymbol)field).Type == null)
 				{
-					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", ((NamedSymbol)field).Name)));
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", field.Name)));
 					return LookupOutcome.Failed;
 				}
 				return LookupOutcome.Found;
@@ -457,7 +457,7 @@ namespace a
 				ConstantSymbol constant = target.GetConst(access, name);
 				if (((TypedSymbol)constant).Type == null)
 				{
-					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", ((NamedSymbol)constant).Name)));
+					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MemberHasNoType(string.Concat(OverloadResolver.GetTypeName(target), ".", constant.Name)));
 					return LookupOutcome.Failed;
 				}
 				if (context.HoverTarget.Node == startNode)
@@ -572,7 +572,7 @@ namespace a
 				{
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
-					EventSymbol eventSymbol = target.GetEventForMethod(members.MemberAt(0));
+					ڄ.IEvent eventSymbol = target.GetEventForMethod(members.MemberAt(0));
 					if (eventSymbol != null) context.FoundSymbol = eventSymbol;
 				}
 				// Static event used as a value: typed by the handler parameter of its add

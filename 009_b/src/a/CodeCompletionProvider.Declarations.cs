@@ -1,5 +1,7 @@
 // An assignment statement as the completion after ':=' reads it (a statement with its target, Left).
 global using AssignmentNode = b.Statement;
+// A member a class body can implement (an inherited virtual or abstract method).
+global using MemberSymbol = ڄ.MethodSymbol;
 
 namespace a
 {
@@ -108,6 +110,43 @@ namespace a
       ResolveExpressionType(context, expression);
     }
 
+    /// <summary>The hint a member's item shows: its documentation summary (GetDocSummary).</summary>
+    internal string ToolTipText(MethodSymbol member)
+    {
+      return GetDocSummary(member);
+    }
+
+    /// <summary>Whether the cursor sits inside the parentheses the link's inner node opens.</summary>
+    internal bool IsInBrackets(SymbolContext context)
+    {
+      ChainLink inner = context.Link != null ? context.Link.Inner : null;
+      if (inner == null || inner.Node.Token == null || inner.Node.Token.Kind != Tokens.TokenKind.OpenParen) return false;
+      SyntaxNode closing = inner.Node.NextSibling(true);
+      while (closing != null && (closing.Token == null || closing.Token.Kind != Tokens.TokenKind.CloseParen))
+        closing = closing.NextSibling(true);
+      return closing == null || context.NodeAtOffset == null || !(closing.GetEndPoint(true) < context.NodeAtOffset.GetEndPoint(true));
+    }
+
+    /// <summary>
+    /// Sets the type a new type declaration derives from (NodeCompletionParentType) from the node
+    /// that names it; none when the node names no type.
+    /// </summary>
+    internal void ClearTypeCompletion(SymbolContext context, ParseNode node)
+    {
+      context.NodeCompletionParentType = null;
+      IReturnReference typeNode = (SyntaxNode)node as IReturnReference;
+      if (typeNode != null)
+        context.NodeCompletionParentType = FindType((MethodSymbol)context.Member, context.Scope, context.Document, typeNode);
+    }
+
+    /// <summary>The members of the class the cursor is in, instance and static, as a member list's items.</summary>
+    internal void RequestClassMemberCompletionProposals(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      if (context.Scope == null) return;
+      AddMembers(context, context.Scope, context.Scope, false, items);
+      AddMembers(context, context.Scope, context.Scope, true, items);
+    }
+
     [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
     private static extern int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength);
 
@@ -146,6 +185,30 @@ namespace a
 
   public static class AssignmentNodeNames
   {
+    extension(MethodSymbol member)
+    {
+      /// <summary>Whether a descendant can implement the member: it is virtual or abstract and not sealed.</summary>
+      public bool CanImplement()
+      {
+        return (member.IsVirtual || member.IsAbstract) && !member.IsSealed;
+      }
+    }
+
+    extension(SyntaxNode node)
+    {
+      /// <summary>The expression's operands: its children that are expressions.</summary>
+      public System.Collections.Generic.List<ParseNode> Operands
+      {
+        get
+        {
+          System.Collections.Generic.List<ParseNode> operands = new System.Collections.Generic.List<ParseNode>();
+          foreach (SyntaxNode child in node.Children)
+            if (child is ParseNode) operands.Add((ParseNode)child);
+          return operands;
+        }
+      }
+    }
+
     extension(ParseNode node)
     {
       /// <summary>The node's parts (Children): an expression list's items.</summary>

@@ -4,6 +4,8 @@
 global using ImplementationMember = a.MethodElement;
 global using ᄬ = a.SourceClass;
 global using OverloadCandidate = ڄ.MemberDefinition;
+// The bracketed index arguments of a value (an ArrayBounds node: its Params are its Items).
+global using ValueParams = b.ArrayBounds;
 
 namespace a
 {
@@ -55,6 +57,33 @@ namespace a
       return ResolveExpressionType(context, node);
     }
 
+    /// <summary>
+    /// Looks a member up where an interface or a generic parameter finds its members: on the type,
+    /// then through the interfaces it lists (depth first, each once); a generic parameter also
+    /// through its constraint's base type. The first Found, Failed or Error ends the search.
+    /// </summary>
+    internal LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, b.ArgumentList arguments)
+    {
+      return CheckSearchLists(context, ref result, isStatic, type, name, ref node, arguments, new List<TypeReference>());
+    }
+
+    private LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, b.ArgumentList arguments, List<TypeReference> visited)
+    {
+      if (type == null || visited.Contains(type)) return LookupOutcome.NotFound;
+      visited.Add(type);
+      LookupOutcome outcome = DetectType(context, ref result, isStatic, type, name, ref node, arguments);
+      if (outcome != LookupOutcome.NotFound) return outcome;
+      TypeReference[] interfaces = type.Interfaces;
+      for (int i = 0; interfaces != null && i < interfaces.Length; i++)
+      {
+        outcome = CheckSearchLists(context, ref result, isStatic, interfaces[i], name, ref node, arguments, visited);
+        if (outcome != LookupOutcome.NotFound) return outcome;
+      }
+      if (type is CompilerDirective && type.ParentType != null)
+        return CheckSearchLists(context, ref result, isStatic, type.ParentType, name, ref node, arguments, visited);
+      return LookupOutcome.NotFound;
+    }
+
     /// <summary>A type named in a unit (a namespace): "unit.name", else the name alone.</summary>
     internal TypeReference LookupType(string unitName, string typeName)
     {
@@ -66,9 +95,24 @@ namespace a
     }
   }
 
+  /// <summary>A namespace a name was found to stand for (what hovering a namespace part of a name shows).</summary>
+  public class NamespaceScope
+  {
+    public NamespaceScope(string name)
+    {
+      Name = name;
+    }
+
+    /// <summary>The namespace's upper-case name.</summary>
+    public string Name { get; private set; }
+  }
+
   public partial class SymbolContext
   {
     private List<object> fCandidates;
+
+    /// <summary>The namespace the name at the cursor stands for, when it names one.</summary>
+    public NamespaceScope ResultNamespace { get; set; }
 
     /// <summary>The members the call being resolved was matched among (its overload candidates).</summary>
     public List<object> Candidates
@@ -83,6 +127,15 @@ namespace a
 
   public static class SourceClassProviderNames
   {
+    extension(ArrayBounds node)
+    {
+      /// <summary>The index arguments (Items).</summary>
+      public IList<SyntaxNode> Params
+      {
+        get { return node.Items; }
+      }
+    }
+
     extension(SourceClass type)
     {
       /// <summary>The declarations the type is made of (Declarations: one per part).</summary>
