@@ -776,7 +776,7 @@ namespace a
 		{
 			// The context is a collection of the interface and the type, used when comparing
 			// signatures.
-			ڄ.TypeReference context = new ڄ.SymbolCollection(this, new ڄ.TypeReference[] { interfaceType, type });
+			ڄ.TypeReference context = new ڄ.CompositeType(this, new ڄ.TypeReference[] { interfaceType, type });
 			return IsImplemented(context, type, interfaceType, member, ڄ.TypeFindMethodsMask.All, true);
 		}
 		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)

@@ -432,7 +432,7 @@ namespace a
         {
           foreach (KeyValuePair<string, TypeReference> entry in GlobalTypes)
           {
-            if (entry.Value.Kind == TypeOrigin.Source)
+            if (entry.Value is SourceTypeBase)
               㿲.Add(entry.Value);
           }
         }

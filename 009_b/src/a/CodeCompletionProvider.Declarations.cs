@@ -147,6 +147,56 @@ namespace a
       AddMembers(context, context.Scope, context.Scope, true, items);
     }
 
+    /// <summary>
+    /// The type an attribute argument's value refers to, in a document (and a member's scope):
+    /// a type name names it; any other expression is evaluated there and gives its value's type.
+    /// </summary>
+    internal TypeReference ResolveTypeReference(MethodSymbol member, CodeDocument document, TypeReference scope, ParseNode value)
+    {
+      if (value == null) return null;
+      IReturnReference typeNode = (SyntaxNode)value as IReturnReference;
+      if (typeNode != null) return FindType(member, scope, document, typeNode);
+      SymbolContext context = new SymbolContext();
+      context.Document = document;
+      context.Scope = scope;
+      ExpressionNode result = 䀹(context, value);
+      if (result == null || result.ValueKind == ValueKind.Error) return null;
+      ClassReference named = result as ClassReference;
+      return named != null ? named.ReferencedType : GetArgumentType((DisplayContext)null, result);
+    }
+
+    /// <summary>The resolver an untyped var parameter's type was made by in this context (the provider itself): such a parameter takes any argument.</summary>
+    internal OverloadResolver ContextOwner
+    {
+      get { return this; }
+    }
+
+    /// <summary>A member's type as seen from the type that declares it (InstantiateGenerics).</summary>
+    internal TypeReference ExpandMemberType(TypeReference declaringType, TypeReference type)
+    {
+      return declaringType != null ? InstantiateGenerics(declaringType, type) : type;
+    }
+
+    /// <summary>
+    /// Whether a query selector fits a delegate parameter (an expression tree's delegate when the
+    /// parameter wraps one): the delegate, seen from the owner type, has an Invoke whose parameters
+    /// the selector gives (an implicit selector's own list; a callable selector passes its one
+    /// argument on).
+    /// </summary>
+    internal bool CheckSelectorCompatibility(SymbolContext context, TypeReference delegateType, TypeReference ownerType, ExpressionNode selector, System.Collections.Generic.IList<TypeReference> genericArgs)
+    {
+      if (delegateType == null || selector == null) return false;
+      GenericInstance wrapper = delegateType as GenericInstance;
+      if (!delegateType.IsDelegate && wrapper != null && wrapper.TypeArguments.Count == 1) delegateType = wrapper.TypeArguments[0];
+      if (delegateType == null || !delegateType.IsDelegate) return false;
+      MethodSymbol invoke = OverloadResolver.ᒛ(InstantiateGenerics(ownerType, genericArgs, delegateType));
+      if (invoke == null) return false;
+      CompilerCore.ImplicitSelectorValue implicitSelector = selector as CompilerCore.ImplicitSelectorValue;
+      if (implicitSelector != null)
+        return implicitSelector.Signature == null || implicitSelector.Signature.Parameters.Count == invoke.ParameterCount;
+      return invoke.ParameterCount >= 1;
+    }
+
     [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
     private static extern int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength);
 
@@ -185,6 +235,15 @@ namespace a
 
   public static class AssignmentNodeNames
   {
+    extension(FieldMember fieldMember)
+    {
+      /// <summary>The field's type (ResolvedType).</summary>
+      public TypeReference MemberType
+      {
+        get { return fieldMember.ResolvedType; }
+      }
+    }
+
     extension(MethodSymbol member)
     {
       /// <summary>Whether a descendant can implement the member: it is virtual or abstract and not sealed.</summary>

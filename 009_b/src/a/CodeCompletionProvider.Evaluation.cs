@@ -179,6 +179,45 @@ namespace a
       }
     }
 
+    extension(ConstantValue)
+    {
+      /// <summary>An operator's spelling in messages (ConstantValue.OperatorSymbol of its kind).</summary>
+      public static string __nb3f89edde108fa1399c19cb8(b.BinaryOperator op)
+      {
+        return ConstantValue.OperatorSymbol((OperatorKind)op);
+      }
+    }
+
+    extension(MemberEntry entry)
+    {
+      /// <summary>The entry's kind with its static flag (a static property is Static_Property).</summary>
+      public ᄏ __n5c170a7018a7fcda34b16d5b
+      {
+        get
+        {
+          switch (entry.Kind)
+          {
+            case MemberEntryKind.Field: return entry.IsStatic ? ᄏ.Static_Field : ᄏ.Field;
+            case MemberEntryKind.Property: return entry.IsStatic ? ᄏ.Static_Property : ᄏ.Property;
+            case MemberEntryKind.Event: return entry.IsStatic ? ᄏ.Static_Event : ᄏ.Event;
+            case MemberEntryKind.Constructor: return ᄏ.Constructor;
+            case MemberEntryKind.Method: return entry.IsStatic ? ᄏ.Static_Method : ᄏ.Method;
+            default: return ᄏ.None;
+          }
+        }
+      }
+    }
+
+    extension(b.MemberInfo item)
+    {
+      /// <summary>The text the item inserts (InsertText).</summary>
+      public string ᆶ
+      {
+        get { return item.InsertText; }
+        set { item.InsertText = value; }
+      }
+    }
+
     extension(ExpressionNode value)
     {
       /// <summary>What the value is, as a symbol lookup reports it (its kind).</summary>
@@ -219,5 +258,23 @@ namespace a
         get { return name.GetString(false); }
       }
     }
+  }
+}
+
+namespace ڄ
+{
+  /// <summary>What a member entry is, with static members told apart (MemberEntry's kind and static flag).</summary>
+  public enum ᄏ
+  {
+    None,
+    Method,
+    Static_Method,
+    Constructor,
+    Field,
+    Static_Field,
+    Property,
+    Static_Property,
+    Event,
+    Static_Event,
   }
 }

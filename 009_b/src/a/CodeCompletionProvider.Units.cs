@@ -6,6 +6,12 @@ global using ᄬ = a.SourceClass;
 global using OverloadCandidate = ڄ.MemberDefinition;
 // The bracketed index arguments of a value (an ArrayBounds node: its Params are its Items).
 global using ValueParams = b.ArrayBounds;
+// An interface paired with the type that implements it, as one generic context (a composite
+// type), and an interface member seen from that context.
+global using SymbolCollection = ڄ.CompositeType;
+global using BoundMember = a.InstantiatedMember;
+// The generic arguments written after a type name.
+global using TypeArgumentList = b.GenericArgumentsNode;
 
 namespace a
 {
@@ -125,8 +131,39 @@ namespace a
     }
   }
 
+  /// <summary>
+  /// The type a nested type declaration sits in, as the pending types are linked to it: the
+  /// enclosing declaration's name, and the generic arguments written with it (none: the outer
+  /// type is looked up by its name).
+  /// </summary>
+  public class OuterTypeName
+  {
+    public OuterTypeName(QualifiedName name, GenericArgumentsNode typeArguments)
+    {
+      Name = name;
+      TypeArguments = typeArguments;
+    }
+
+    public QualifiedName Name { get; private set; }
+    public GenericArgumentsNode TypeArguments { get; private set; }
+  }
+
   public static class SourceClassProviderNames
   {
+    extension(NamedSymbol declaration)
+    {
+      /// <summary>The type the declaration is nested in (the enclosing type declaration); null for a top-level type.</summary>
+      public OuterTypeName OuterType
+      {
+        get
+        {
+          NamedSymbol outer = declaration.GetEnclosingSymbol();
+          if (outer == null || outer.NameNode == null) return null;
+          return new OuterTypeName(outer.NameNode, null);
+        }
+      }
+    }
+
     extension(ArrayBounds node)
     {
       /// <summary>The index arguments (Items).</summary>

@@ -682,6 +682,9 @@ namespace BranoMex.Prirara.CodeModel {
           case "returns":
             aDoc.Returns = GetNodeText(aReader);
             break;
+          case "remarks":
+            aDoc.Remarks = GetNodeText(aReader);
+            break;
           case "exception":
             l_attrs = aReader.GetAttributes();
             if (aDoc.Exceptions == null)
@@ -921,5 +924,8 @@ namespace BranoMex.Prirara.CodeModel {
       get { return mException; }
       set { mException = value; }
     }
+
+    /// <summary>The entry's remarks section as written ("" when it has none).</summary>
+    public String Remarks { get; set; } = "";
   }
 }
