@@ -135,6 +135,80 @@ namespace a
       return null;
     }
 
+    /// <summary>
+    /// A request made to evaluate one node outside a completion (a declaration's value): the
+    /// document, scope and member it is read in, with the node as the cursor's link.
+    /// </summary>
+    internal SymbolContext NewEvaluationContext(CodeDocument document, TypeReference scope, MethodSymbol member, SyntaxNode node)
+    {
+      SymbolContext context = new SymbolContext();
+      context.Document = document;
+      context.Scope = scope;
+      context.Member = member as ICodeElement;
+      context.Provider = this;
+      if (node != null) context.FirstLink = new ChainLink(node);
+      return context;
+    }
+
+    /// <summary>What a declaration's value (a constant's, a variable's initializer) evaluates to where it is declared.</summary>
+    internal ExpressionNode ResolveValue(MethodSymbol member, CodeDocument document, TypeReference scope, ParseNode value)
+    {
+      if (value == null) return null;
+      EnterLock();
+      try
+      {
+        return 䀹(NewEvaluationContext(document, scope, member, value), value);
+      }
+      finally
+      {
+        ExitLock();
+      }
+    }
+
+    /// <summary>
+    /// The constant a parameter's default names (a declared constant or enum value), evaluated
+    /// in the context given (its scope and uses) within the document; null when it names none.
+    /// </summary>
+    internal IConstant EvaluateConstant(SymbolContext context, CodeDocument document, TypeReference scope, ParseNode value)
+    {
+      if (value == null) return null;
+      context.Document = document;
+      context.Scope = scope;
+      context.Provider = this;
+      if (context.FirstLink == null) context.FirstLink = new ChainLink(value);
+      EnterLock();
+      try
+      {
+        ExpressionNode result = 䀹(context, value);
+        IConstant constant = result as IConstant;
+        return constant ?? context.ResultContext as IConstant;
+      }
+      finally
+      {
+        ExitLock();
+      }
+    }
+
+    /// <summary>The attribute type a member's attributes are asked for (HasAttributeValue); none until the host sets it.</summary>
+    public TypeReference TargetAttribute { get; set; }
+
+    /// <summary>Resolves attribute sections into the set (AddAssemblyAttributes: each attribute's type and its arguments' types).</summary>
+    internal void ResolveAttributes(CodeDocument document, AttributeSectionCollection sections, AttributeSet attributes)
+    {
+      if (sections == null || attributes == null) return;
+      AddAssemblyAttributes(document, sections, attributes);
+    }
+
+    /// <summary>
+    /// Completion right after an operator token: what an operand can be (the names and types in
+    /// scope), besides the expression's own items.
+    /// </summary>
+    internal bool CompleteAfterOperator(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      items.NonExclusive = true;
+      return CollectCompletions(context, "", items);
+    }
+
     /// <summary>The same as SetScope.</summary>
     internal void 䀬(SymbolContext context, SyntaxNode node, bool open)
     {
@@ -263,6 +337,19 @@ namespace a
 
 namespace ڄ
 {
+  /// <summary>The resolved attributes of a member: each applied attribute's type, node and arguments.</summary>
+  public class AttributeSet : AssemblyModel.CodeAttributeCollection
+  {
+    /// <summary>The first attribute of the type (or one derived from it); null when none.</summary>
+    public AssemblyModel.CodeMemberAttribute Find(TypeReference attributeType)
+    {
+      foreach (AssemblyModel.CodeMemberAttribute attribute in this)
+        if (attribute.AttributeType != null && (attribute.AttributeType == attributeType || attribute.AttributeType.IsCompatibleWith(attributeType, null)))
+          return attribute;
+      return null;
+    }
+  }
+
   /// <summary>What a member entry is, with static members told apart (MemberEntry's kind and static flag).</summary>
   public enum ᄏ
   {

@@ -14,6 +14,8 @@ namespace a
         private List<object> fLocals;
         private List<ڄ.MemberDefinition> fOverloads;
         private List<b.MethodSignature> fSignatures;
+        private ChainLink fHoverTarget;
+        private ChainLink fCaret;
 
         /// <summary>The link being looked at (the same as Current).</summary>
         public ChainLink Link
@@ -87,11 +89,19 @@ namespace a
         /// <summary>The token node at the cursor.</summary>
         public SyntaxNode CurrentToken { get; set; }
 
-        /// <summary>The link a hover asks about: only a lookup starting at its node records what it finds.</summary>
-        public ChainLink HoverTarget { get; set; }
+        /// <summary>The link a hover asks about (the cursor's, Head, unless set): only a lookup starting at its node records what it finds.</summary>
+        public ChainLink HoverTarget
+        {
+            get { return fHoverTarget ?? Head; }
+            set { fHoverTarget = value; }
+        }
 
-        /// <summary>The link the caret is in.</summary>
-        public ChainLink Caret { get; set; }
+        /// <summary>The link the caret is in (the cursor's, Head, unless set).</summary>
+        public ChainLink Caret
+        {
+            get { return fCaret ?? Head; }
+            set { fCaret = value; }
+        }
 
         /// <summary>The link of the name being completed.</summary>
         public ChainLink NameLink { get; set; }
