@@ -79,12 +79,6 @@ namespace a
 
   public partial class CodeCompletionProvider
   {
-    /// <summary>The folder of the framework's assemblies (CurrentPath): what "$(framework)" stands for.</summary>
-    internal string ᆚ
-    {
-      get { return currentPath; }
-    }
-
     /// <summary>The type a name stands for with no member, scope or document to look in (FindType).</summary>
     public TypeReference ᆊ(string name)
     {

@@ -150,21 +150,6 @@ namespace a
       return context;
     }
 
-    /// <summary>What a declaration's value (a constant's, a variable's initializer) evaluates to where it is declared.</summary>
-    internal ExpressionNode ResolveValue(MethodSymbol member, CodeDocument document, TypeReference scope, ParseNode value)
-    {
-      if (value == null) return null;
-      EnterLock();
-      try
-      {
-        return 䀹(NewEvaluationContext(document, scope, member, value), value);
-      }
-      finally
-      {
-        ExitLock();
-      }
-    }
-
     /// <summary>
     /// The constant a parameter's default names (a declared constant or enum value), evaluated
     /// in the context given (its scope and uses) within the document; null when it names none.

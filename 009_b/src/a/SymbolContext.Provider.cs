@@ -44,9 +44,6 @@ namespace a
       get { return Current; }
     }
 
-    /// <summary>Whether a named constant evaluates to its value (not only its type); set by a request that needs values.</summary>
-    public bool EvaluateConstants { get; set; }
-
     /// <summary>A value resolved ahead for the node being evaluated; it wins over what the node evaluates to.</summary>
     public ڄ.ExpressionNode 䊻 { get; set; }
 
