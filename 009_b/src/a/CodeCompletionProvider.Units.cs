@@ -152,6 +152,16 @@ namespace a
   {
     extension(NamedSymbol declaration)
     {
+      /// <summary>The member declarations of a class, record or interface (Scope.Members); null for any other declaration.</summary>
+      public List<SyntaxNode> Members
+      {
+        get
+        {
+          Scope scope = declaration as Scope;
+          return scope != null ? scope.Members : null;
+        }
+      }
+
       /// <summary>The type the declaration is nested in (the enclosing type declaration); null for a top-level type.</summary>
       public OuterTypeName OuterType
       {

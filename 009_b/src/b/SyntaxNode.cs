@@ -79,6 +79,12 @@ namespace b
             return FindFirstNodeOfType(kinds);
         }
 
+        /// <summary>The nearest enclosing type declaration of one of two kinds (FindFirstNodeOfType); null when there is none.</summary>
+        public NamedSymbol ᅲ(MessageCode kind, MessageCode otherKind)
+        {
+            return FindFirstNodeOfType(new MessageCode[] { kind, otherKind }) as NamedSymbol;
+        }
+
         /// <summary>The node's text (GetString); with includeAll, the comments attached to it too.</summary>
         public string GetText(bool includeAll = false)
         {

@@ -5,8 +5,8 @@ namespace b
 
     /// <summary>
     /// A type section: the "type" keyword and the type declarations that follow it, each
-    /// "Name[&lt;T&gt;] = [modifiers] definition". The definition decides the node: an enum, a
-    /// delegate type, or another type's name (an alias). The sections of a unit's interface and
+    /// "Name[&lt;T&gt;] = [modifiers] definition". The definition decides the node: a class, record or
+    /// interface (Scope), an enum, a delegate type, or another type's name (an alias). The sections of a unit's interface and
     /// implementation (SectionNode.UsesClauses) are searched by name for the symbols they declare.
     /// </summary>
     public sealed class TypeSection : SyntaxNode
@@ -68,6 +68,10 @@ namespace b
                 case TokenKind.Function:
                 case TokenKind.Method:
                     return new ParsedDelegateType(Reader, attributes, name, visibility, assignment, modifiers, genericParameters);
+                case TokenKind.Class:
+                case TokenKind.Record:
+                case TokenKind.Interface:
+                    return new Scope(Reader, attributes, name, genericParameters, assignment, visibility, modifiers);
                 case TokenKind.Identifier:
                     return new TypeAliasDeclaration(Reader, name, assignment, modifiers);
                 default:
