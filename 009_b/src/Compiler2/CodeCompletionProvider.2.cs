@@ -227,10 +227,10 @@ public partial class CodeCompletionProvider : OverloadResolver
                     case b.MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods
                         // with a return type, so the two kinds never match each other's members.
-                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType != null) continue;
+                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Result.Type != null) continue;
                         break;
                     case b.MethodKind.Function:
-                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Signature.ReturnType == null) continue;
+                        if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Result.Type == null) continue;
                         break;
                     case b.MethodKind.Method:
                         if (item.Kind != MemberEntryKind.Method) continue;

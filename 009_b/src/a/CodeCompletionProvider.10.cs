@@ -308,7 +308,7 @@ namespace a {
 
         internal bool CompleteTypeDeclaration(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             bool result = default (bool);
-            b.NodeList modifiers = context.Link.Node as b.NodeList;
+            b.SyntaxNode modifiers = context.Link.Node;
             // An empty modifier list aborts completion.
             if (modifiers.Count == 0)
                 throw new Parsing.CompletionUnavailableException("c445d60");

@@ -38,17 +38,17 @@ namespace a
 							}
 						}
 						break;
-					case b.MessageCode.VariableStatement:
-						if ((link.Node as b.VariableStatement).Variables != null)
+					case b.MessageCode.AnonymousMethodExpression:
+						if ((link.Node as b.AnonymousMethodExpression).Variables != null)
 						{
-							for (i = 0, last = (link.Node as b.VariableStatement).Variables.GetCount() - 1; i <= last; i++)
+							for (i = 0, last = (link.Node as b.AnonymousMethodExpression).Variables.GetCount() - 1; i <= last; i++)
 							{
-								declaration = (link.Node as b.VariableStatement).Variables.GetItem(i);
+								declaration = (link.Node as b.AnonymousMethodExpression).Variables.GetItem(i);
 								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
 									context.Items.Add(new ParameterElement(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
 								// DeclaredType is overwritten for every declaration, so after the
 								// loop it holds the type from the last one processed.
-								context.DeclaredType = ResolveType((Member)context.Member, context.Scope, context.Document, (link.Node as b.VariableStatement).TypeSpec);
+								context.DeclaredType = ResolveType((Member)context.Member, context.Scope, context.Document, (link.Node as b.AnonymousMethodExpression).TypeSpec);
 							}
 						}
 						break;
@@ -139,14 +139,14 @@ namespace a
 								{
 									if (variable.IndexName != null && variable.IndexName.GetEndPoint(true) > end) break;
 									if (variable.DeclaredType != null && variable.DeclaredType.GetEndPoint(true) > end) break;
-									if ((link.Node as b.Statement).Kind == LoopKind.ForEach && variable.DeclaredType == null)
+									if ((link.Node as b.Statement).Collection != null && variable.DeclaredType == null)
 									{
 										// With two loop variables, the second is typed as Int32
 										// whenever no type is declared.
 										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = Int32Type });
 										else
 										{
-											TypeReference elementType = GetExpressionType(context, (link.Node as b.Statement).Expression, null);
+											TypeReference elementType = GetExpressionType(context, (link.Node as b.Statement).Collection, null);
 											if (elementType != null)
 											{
 												// The element type comes from the generic enumerable
@@ -164,12 +164,12 @@ namespace a
 								}
 							}
 						}
-						else if ((link.Node as b.Statement).Kind == LoopKind.ForEach && (link.Node as b.Statement).Expression != null)
+						else if ((link.Node as b.Statement).Collection != null)
 						{
 							// Without explicit loop variables, a foreach over a query whose range
 							// is not named exposes that range identifier as a variable of the
 							// query's result type.
-							var query = ResolveExpressionType(context, (link.Node as b.Statement).Expression) as QueryValue;
+							var query = ResolveExpressionType(context, (link.Node as b.Statement).Collection) as QueryValue;
 							if (query != null && !query.Range.IsNamed)
 								context.Items.Add(new TypeReferenceSymbol(this, context, query.Range.Identifier, query.ResultType));
 						}
@@ -355,7 +355,7 @@ namespace a
 			if (methods.Count == 0) return new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.ErrQueryMethodNotFound(displayName));
 			// The first remaining candidate after FindBestMatch is the one whose return type is
 			// used.
-			return new TypeValue(SubstituteGenericType(sourceType, argumentSet.GenericArguments, (methods.GetItem(0) as MethodMember).Signature.ReturnType));
+			return new TypeValue(SubstituteGenericType(sourceType, argumentSet.GenericArguments, (methods.GetItem(0) as MethodMember).Result.Type));
 		}
 	}
 }

@@ -104,6 +104,32 @@ namespace a
       ResolveExpressionType(context, expression);
     }
 
+    /// <summary>
+    /// The walk of CompleteBaseTypes: the methods of current (from the start type's view) that a
+    /// descendant can implement (every one with includeAll or for an interface), as
+    /// "signature;" items, then those of its parent type and, for an interface, of the
+    /// interfaces it extends.
+    /// </summary>
+    public void CompleteBaseTypes(SymbolContext context, TypeReference start, TypeReference current, bool isInterface, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool includeAll)
+    {
+      if (current == null) return;
+      MemberEntry[] entries = null;
+      current.GetMembers(ref entries);
+      TypeFindMethodsMask access = SymbolContext.GetAccessLevel(context.Scope, context.Document, current);
+      for (int i = 0; entries != null && i < entries.Length; i++)
+      {
+        MethodSymbol method = entries[i].Target as MethodSymbol;
+        if (method == null || entries[i].Kind != MemberEntryKind.Method || method.IsConstructor) continue;
+        if (!Helpers.IsAccessible(entries[i].Access, access)) continue;
+        if (!isInterface && !includeAll && !method.CanImplement()) continue;
+        items.Add(new CompletionItem2(Operator.Value72, FormatMemberSignature(context, start, method, true) + ";", ToolTipText(method)), false);
+      }
+      CompleteBaseTypes(context, start, current.ParentType, isInterface, items, includeAll);
+      if (isInterface && current.Interfaces != null)
+        foreach (TypeReference extended in current.Interfaces)
+          CompleteBaseTypes(context, start, extended, isInterface, items, includeAll);
+    }
+
     /// <summary>The hint a member's item shows: its documentation summary (GetDocSummary).</summary>
     internal string ToolTipText(MethodSymbol member)
     {
