@@ -161,5 +161,162 @@ namespace a
     {
       return FinishQueryExpressionReverse(context, items);
     }
+
+    // The node kinds below have an entry in CompleteAt's table, but no node class of the parse
+    // tree reports the kind (the classes that parse those constructs report the named kinds of
+    // MessageCode, whose ValueN numbers are not known), so the entries are not reached. Until a
+    // class is known to report one, its entry declines (CompleteNothing, the table's handler
+    // that offers nothing) and the walk goes on outward, as for a kind without a handler.
+
+    internal bool CompleteValue101(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue105(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue106(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue107(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue119(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue120(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue121(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue124(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue127(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue131(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue132(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue135(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue136(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue139(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue141(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue143(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue146(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue147(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue148(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue149(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue152(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue156(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue160(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue163(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue168(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue170(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue173(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue174(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    internal bool CompleteValue205(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    /// <summary>MessageCode.Special's extra try in CompleteAt: no node reports that kind either, so it declines too.</summary>
+    internal bool CompleteSpecial(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
   }
 }
