@@ -273,10 +273,6 @@ namespace a
       return CompleteNothing(context, items);
     }
 
-    internal bool CompleteValue156(SymbolContext context, IDEListItemCollection items)
-    {
-      return CompleteNothing(context, items);
-    }
 
     internal bool CompleteValue160(SymbolContext context, IDEListItemCollection items)
     {
@@ -309,6 +305,16 @@ namespace a
     }
 
     internal bool CompleteValue205(SymbolContext context, IDEListItemCollection items)
+    {
+      return CompleteNothing(context, items);
+    }
+
+    /// <summary>
+    /// Node kind Value156, a method header (b.MethodHeaderNode): none of the provider's named
+    /// handlers is the header's own (its parts, the name and the type parameters, have theirs),
+    /// so it declines like the entries above.
+    /// </summary>
+    internal bool CompleteValue156(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteNothing(context, items);
     }
