@@ -630,11 +630,11 @@ namespace a
         bool result;
         if ((SourceNode is b.MethodNode))
         {
-          // A LocalMethodNode is never external; any other non-method routine node is treated as
-          // external.
+          // A method implementation (b.MethodDeclaration, also a nested routine) is never external;
+          // any other non-method routine node is treated as external.
           result = ((b.MethodNode)(SourceNode)).IsExternal;
         }
-        else if ((SourceNode is b.LocalMethodNode))
+        else if ((SourceNode is b.MethodDeclaration))
         {
           result = false;
         }

@@ -26,4 +26,13 @@ namespace b
             get { return Attributes; }
         }
     }
+
+    public sealed partial class Parameter
+    {
+        /// <summary>Whether the parameter may be left out of a call: it has a default value (HasInitializer).</summary>
+        public bool IsOptional
+        {
+            get { return HasInitializer; }
+        }
+    }
 }

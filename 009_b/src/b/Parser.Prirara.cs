@@ -245,7 +245,7 @@ namespace b
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-	public sealed class Parameter : SyntaxNode
+	public sealed partial class Parameter : SyntaxNode
 	{
 		private KeywordNode modifier;
 		private IReturnReference typeSpec;

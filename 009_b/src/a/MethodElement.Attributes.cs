@@ -1,0 +1,8 @@
+namespace a
+{
+  public partial class MethodElement
+  {
+    // The method's attributes once resolved (EnsureAttributesResolved); null before.
+    private ڄ.AttributeSet resolvedAttributes;
+  }
+}
