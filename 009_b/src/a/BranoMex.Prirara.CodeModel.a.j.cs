@@ -181,7 +181,7 @@ namespace a {
 				// all of them, for example a common type of an Integer and a nullable Integer
 				// argument.
 				for (int i = 0; i < count; i++) {
-					candidates.Items.Add(arguments[i], (ڄ.TypeReference)null, ڄ.ValueKind.None);
+					candidates.Arguments.Add(arguments[i], (ڄ.TypeReference)null, ڄ.ParameterMode.None);
 				}
 				node = argumentList.NextSibling(true);
 				result = new TypedValue(base.ResolveCommonType((ڄ.DisplayContext)null, candidates));

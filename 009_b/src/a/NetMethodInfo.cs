@@ -92,8 +92,8 @@ namespace a {
       return null;
     }
     private DisplayNodeBase Node {
-      // The wrapped member must derive from DisplayNodeBase for the modifier checks below.
-      get { return (DisplayNodeBase)member; }
+      // The wrapped member's declaration node must be a DisplayNodeBase for the modifier checks below.
+      get { return (DisplayNodeBase)((INodeElement)member).Node; }
     }
     internal Member InnerMember {
       get { return member; }
@@ -180,9 +180,9 @@ namespace a {
     }
     public SyntaxNode DeclarationNode {
       get {
-        // Only a MethodDeclarationNode has a header to point at; other members have no declaration
-        // node.
-        MethodDeclarationNode declaration = member as MethodDeclarationNode;
+        // Only a member declared by a method node has a header to point at; other members have no
+        // declaration node.
+        MethodNode declaration = member is INodeElement ? ((INodeElement)member).Node as MethodNode : null;
         if (declaration == null) return null;
         return declaration.Header.Name;
       }
