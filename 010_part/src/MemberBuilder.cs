@@ -16,6 +16,8 @@ using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using EventDefinition = Prirara.Compiler.EventDefinition;
 using ElementBase = Prirara.Compiler.ElementBase;
 using PropertySymbol = ڄ.IProperty;
+using IScopeInfo = ڄ.ResolutionContext;
+using FeatureFlags = BranoMex.Prirara.Compiler.FeatureFlags;
 
 internal static class MemberBuilder {
 
@@ -351,7 +353,7 @@ internal static class MemberBuilder {
             lSelfField = null;
         } else {
             lSelfField = lAsyncClass.AddField();
-            lSelfField.Visibility = Visibility.Public;
+            lSelfField.Visibility = MemberVisibility.Public;
             lSelfField.SetName("@self", "@SELF");
             lSelfField.Final = true;
             lSelfField.Static = true;
@@ -395,7 +397,7 @@ internal static class MemberBuilder {
             ItemRecord lField = lAsyncClass.AddField();
             lField.Final = true;
             lField.Static = true;
-            lField.Visibility = Visibility.Public;
+            lField.Visibility = MemberVisibility.Public;
             lField.SetName(aMethod.Parameters[i].SourceName, aMethod.Parameters[i].ResolvedFileName);
             lField.Location.CopyFrom(aMethod.Parameters[i].Location);
             lField.Sig = aMethod.Parameters[i].Type;
@@ -1134,7 +1136,7 @@ internal static class MemberBuilder {
             lStorage.SetName(String.Concat("@p_", aProperty.SourceName), String.Concat("@P_", aProperty.UpperName));
             lStorage.Static = true;
             lStorage.Final = true;
-            lStorage.Visibility = Visibility.Private;
+            lStorage.Visibility = MemberVisibility.Private;
             lStorage.IsClassMember = aProperty.IsClassMember;
             lStorage.Sig = aProperty.Parameters.ResultType;
             lStorage.Abstract = aProperty.IsAbstract;
@@ -1344,7 +1346,7 @@ internal static class MemberBuilder {
                                 lOverloadCall.SetName(lPointer.ProcPtr.SourceName, lPointer.ProcPtr.UpperName);
                                 lOverloadCall.TargetType = lPointer.ProcPtr.TargetType;
                                 lOverloadCall.Self = lPointer.ProcPtr.Self;
-                                lOverloadCall.Arguments.ArgumentList = lPointer.ProcPtr.ArgumentList;
+                                lOverloadCall.Arguments.GenericArguments = lPointer.ProcPtr.ArgumentList;
                                 if (!CallBinder.BindCall(aProject, aContext, lOverloadCall))
                                     aProject.HasFatalError = true;
                                 lAssign.Value = lOverloadCall;
@@ -2131,17 +2133,17 @@ internal static class MemberBuilder {
             lParam.Tag = null;
             // A default with type code 2 given for a parameter with type code 13 is turned into a
             // one-character string.
-            if (lParam.Value != null && lParam.Type != null && lParam.Type.TypeCode == 13 && lParam.Initializer.Value.TypeCode == 2) {
-                char lChar = lParam.Initializer.Value.CharValue;
-                lParam.Initializer.Value.Type = aProject.CommonNumericType;
-                lParam.Initializer.Value.StringValue = new string(lChar, 1);
+            if (lParam.Value != null && lParam.Type != null && lParam.Type.TypeCode == 13 && lParam.Value.TypeCode == 2) {
+                char lChar = lParam.Value.CharValue;
+                lParam.Value.Type = aProject.CommonNumericType;
+                lParam.Value.StringValue = new string(lChar, 1);
             }
-            if (lParam.Initializer != null && lParam.Value.Value != null && !aProject.IsAssignable(lParam.Type, lParam.Initializer.Value.Type)) {
+            if (lParam.Initializer != null && lParam.Value.Value != null && !aProject.IsAssignable(lParam.Type, lParam.Value.Type)) {
                 // A nil default is accepted for a reference or nullable parameter. Any other
                 // non-assignable default is an error.
-                if (lParam.Initializer.Value.TypeCode != 0 || lParam.Type == null || lParam.Type.IsValueType) {
+                if (lParam.Value.TypeCode != 0 || lParam.Type == null || lParam.Type.IsValueType) {
                     if (!lParam.Type.IsNullable) {
-                        aProject.AddDiagnostic(aMethod, ErrorCode.GenTypeMismatchAssign, String.Concat(TypeUtils.GetDisplayTypeName(lParam.Initializer.Value.Type), "|", TypeUtils.GetDisplayTypeName(lParam.Type)));
+                        aProject.AddDiagnostic(aMethod, ErrorCode.GenTypeMismatchAssign, String.Concat(TypeUtils.GetDisplayTypeName(lParam.Value.Type), "|", TypeUtils.GetDisplayTypeName(lParam.Type)));
                         aProject.HasFatalError = true;
                     }
                 }
