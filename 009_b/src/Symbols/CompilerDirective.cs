@@ -2,28 +2,14 @@ namespace ڄ
 {
   /// <summary>
   /// A generic parameter of a type or method as the code model sees it (from source or from
-  /// metadata): a type whose owner, position, variance and constraints the subclass gives.
+  /// metadata): the compiler's generic parameter (GenericParameterSymbol), whose owner, position,
+  /// variance and constraints the subclass gives; once its constraints are in, ComputeConstraints
+  /// (EndUpdate) points its lookups at them.
   /// </summary>
-  public abstract class CompilerDirective : TypeReference
+  public abstract class CompilerDirective : GenericParameterSymbol
   {
     protected CompilerDirective(object source, OverloadResolver provider) : base(source, provider)
     {
-    }
-
-    public override TypeKind Kind
-    {
-      get { return TypeKind.GenericParameter; }
-    }
-
-    /// <summary>The parameter's key as the compiler's generic parameter writes it: !n(owner) or !!n.</summary>
-    public override string FullName
-    {
-      get
-      {
-        if (OwnerMethod == null)
-          return "!" + ParameterNo.ToString(System.Globalization.NumberFormatInfo.InvariantInfo) + "(" + Helpers.GetDisplayTypeName(OwnerType) + ")";
-        return "!!" + ParameterNo.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
-      }
     }
 
     /// <summary>As the compiler's generic parameter answers it: the owner type's, else the owner method's.</summary>
@@ -37,13 +23,11 @@ namespace ڄ
       }
     }
 
-    public abstract int ParameterNo { get; }
-    public abstract TypeReference OwnerType { get; }
-    public abstract Member OwnerMethod { get; }
-    public abstract GenericVariance Variance { get; }
-    public abstract int ConstraintCount { get; }
-    public abstract bool EmptyPublicCtors { get; }
-    public abstract TypeReference GetConstraint(int index);
+    /// <summary>Ends adding constraints: the lookups go to them from now on (ComputeConstraints).</summary>
+    public void EndUpdate()
+    {
+      ComputeConstraints();
+    }
 
     /// <summary>Whether the parameter shows in lists; a generic parameter is visible unless hidden.</summary>
     public virtual bool IsVisible

@@ -314,6 +314,9 @@ namespace b {
     DistinctClause = Value203,
     // "future T" after "new" (b.FutureTypeExpression).
     FutureTypeExpression = 372,
+    // A generic method's constraints after its header and one constraint (b.ConstraintClause, b.ConstraintNode).
+    ConstraintClause = 373,
+    Constraint = 374,
   }
 
   /// <summary>

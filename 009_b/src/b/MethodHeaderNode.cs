@@ -12,6 +12,8 @@ namespace b
 		
 		private ForwardNode forward;
 		
+		private ConstraintClause whereClause;
+		
 		private TypeNameNode name;
 		
 		private ParameterList parameters;
@@ -142,6 +144,12 @@ namespace b
 				{
 					this.ReportExpected(Tokens.TokenKind.Semicolon, MessageSeverity.Value1);
 					return;
+				}
+				// A generic method's constraints follow the terminator ("where T is ...;").
+				if (Reader.PeekKind() == Tokens.TokenKind.Where)
+				{
+					whereClause = new ConstraintClause(Reader);
+					this.AddChild(whereClause);
 				}
 				// A forward marker is checked only after the terminator, so it must follow the
 				// semicolon.
@@ -399,6 +407,15 @@ namespace b
 			get
 			{
 				return ((name != null) ? name.GenericArguments : null);
+			}
+		}
+		
+		/// <summary>The constraints written after the header ("where T is ...;"); null when none are.</summary>
+		public ConstraintClause WhereClause
+		{
+			get
+			{
+				return this.whereClause;
 			}
 		}
 		
