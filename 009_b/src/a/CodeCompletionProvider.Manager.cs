@@ -11,15 +11,6 @@ namespace a
     private string currentFolder;
 
     /// <summary>
-    /// The framework folder that $(Framework) stands for in a reference path: the definition
-    /// files path (CurrentPath), by default the folder of the running mscorlib.
-    /// </summary>
-    private string ᆚ
-    {
-      get { return currentPath; }
-    }
-
-    /// <summary>
     /// Refills the type table after the definition files path (the framework folder) changed:
     /// the table is dropped and the referenced assemblies, mscorlib from the new folder among
     /// them, are loaded again.

@@ -29,8 +29,5 @@ namespace a
 
     /// <summary>Whether names are compared with regard to case; the language ignores it unless a caller says so.</summary>
     public bool CaseSensitive { get; set; }
-
-    /// <summary>Whether a constant named in an expression stands for its value (not only its type).</summary>
-    public bool EvaluateConstants { get; set; }
   }
 }
