@@ -161,7 +161,7 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
         }
     }
 
-    public ICodeNode Owner
+    public override ICodeNode Owner
     {
         get
         {

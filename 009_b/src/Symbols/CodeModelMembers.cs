@@ -13,16 +13,6 @@ namespace ڄ
     IParameter GetParameter(int index);
   }
 
-  /// <summary>An attribute applied to a symbol (GetAttributeAt).</summary>
-  public interface IAttributeInfo
-  {
-  }
-
-  /// <summary>The attributes applied to a symbol, made on first use by the element that owns them.</summary>
-  public class AttributeCollection : System.Collections.Generic.List<IAttributeInfo>
-  {
-  }
-
   /// <summary>
   /// What the code model's method elements (a.ICodeElement) tell beyond the compiler's method
   /// (MethodSymbol, which the first commit's code names Member: every element is one).

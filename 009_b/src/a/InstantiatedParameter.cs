@@ -22,7 +22,7 @@ namespace a {
       return result;
     }
 
-    public ڄ.TypeReference Symbol {
+    public ڄ.ICodeNode Symbol {
       get {
         return this.parameter.Owner;
       }
@@ -65,7 +65,7 @@ namespace a {
       }
     }
 
-    public ڄ.AttributeCollection Attributes {
+    public override ڄ.AttributeCollection Attributes {
       get {
         return this.parameter.Attributes;
       }

@@ -69,7 +69,7 @@ namespace a {
       }
     }
 
-    public ڄ.AttributeCollection Attributes {
+    public override ڄ.AttributeCollection Attributes {
       get {
         return null;
       }

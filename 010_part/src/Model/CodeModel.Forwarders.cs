@@ -1,0 +1,25 @@
+namespace ڄ
+{
+    /// <summary>An attribute applied to a symbol, as the code model (009) hands it out (GetAttributeAt).</summary>
+    public interface IAttributeInfo
+    {
+    }
+
+    /// <summary>The attributes applied to a symbol, made on first use by the code model's element that owns them.</summary>
+    public class AttributeCollection : System.Collections.Generic.List<IAttributeInfo>
+    {
+    }
+
+    /// <summary>
+    /// What the code model (009) reads on a parameter beyond the compiler's own: its parameter
+    /// elements answer from their nodes; the compiler's parameters name no owner or attributes.
+    /// </summary>
+    public partial class ParameterSymbol
+    {
+        /// <summary>The member the parameter belongs to, as the code model holds it.</summary>
+        public virtual ICodeNode Owner { get { return null; } }
+
+        /// <summary>The attributes written on the parameter, as the code model holds them.</summary>
+        public virtual AttributeCollection Attributes { get { return null; } }
+    }
+}
