@@ -13,6 +13,10 @@ using Formatter = ڄ.Helpers;
 using FieldDefinition = ڄ.FieldSymbol;
 using INamedItem = ڄ.SymbolOwner;
 using Visibility = ڄ.AccessLevel;
+// The element-type wrappers SubstituteTypeParameters rewrites in place, as the model holds them.
+using SetType = BranoMex.Prirara.Compiler.OrdinalTypeElement;
+using PointerType = ڄ.UnmanagedPointer;
+using WrappedType = ڄ.NullableType;
 using Metadata;
 using CodeModel;
 using Core;
