@@ -1,0 +1,75 @@
+using BranoMex.Prirara.Cirrus;
+using BranoMex.Prirara.Cirrus.Statements;
+using BranoMex.Prirara.Cirrus.Values;
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// What an aspect asks of the compiler through its host (AspectBinding.CompilerHost): a type by
+/// name (IServices.GetType / FindContextType hand the name to ResolveTypeName), and a new method
+/// body from the aspect's statement tree (IMethodDefinition.ReplaceMethodBody, as SetBody calls it).
+/// </summary>
+public class AspectBindingTests
+{
+    private static ClassSymbol Box(ᅂ.CompilerProject project)
+    {
+        Session unit = new Session(project);
+        unit.NamespaceKey = "";
+        ClassSymbol box = new ClassSymbol(unit, project);
+        box.SetNames("Box", "BOX");
+        project.RegisterType(box);
+        return box;
+    }
+
+    // !n is the target class's n-th type parameter, !!n the target method's, a plain name a type of
+    // the project. (A type's Name in the model is its upper-case key.)
+    [Fact]
+    public void TypeParameterReferencesAndProjectTypesResolve()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        ClassSymbol box = Box(project);
+        box.AddGenericParameter().SetNames("TItem", "TITEM");
+        box.AddGenericParameter().SetNames("TKey", "TKEY");
+        MethodDefinition map = box.AddMethod();
+        map.SetNames("Map", "MAP");
+        map.AddGenericParameter().SetNames("TResult", "TRESULT");
+
+        AspectBinding.CompilerHost host = new AspectBinding.CompilerHost(project);
+        IType second = host.ResolveTypeName(box, map, "!2");
+        Assert.Equal(BranoMex.Prirara.Cirrus.TypeKind.GenericParameter, second.Kind);
+        Assert.Equal("TKey", second.Name, ignoreCase: true);
+        Assert.Equal("TResult", host.ResolveTypeName(box, map, "!!1").Name, ignoreCase: true);
+        Assert.Equal("Box", host.ResolveTypeName(box, map, "Box").Name, ignoreCase: true);
+        Assert.Throws<System.IndexOutOfRangeException>(() => host.ResolveTypeName(box, map, "!3"));
+    }
+
+    // begin exit 5 end (5 typed by the type the aspect asked for) given for a function returning
+    // Integer: a block holding an exit of the Int32 constant 5.
+    [Fact]
+    public void AnAspectsStatementTreeBecomesTheMethodBody()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        ClassSymbol box = Box(project);
+        MethodDefinition count = box.AddMethod();
+        count.SetNames("Count", "COUNT");
+        count.MethodKind = MethodKind2.Method;
+        TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
+        count.Parameters.ResultType = int32;
+
+        AspectBinding.CompilerHost host = new AspectBinding.CompilerHost(project);
+        IMethodDefinition target = (IMethodDefinition)host.WrapMethod(count);
+        IType integer = host.GetType(box, count, "System.Int32");
+        target.ReplaceMethodBody(new BeginStatement(new Statement[] { new ExitStatement(new DataValue(integer, 5)) }));
+
+        BlockNode2 body = Assert.IsType<BlockNode2>(count.Body);
+        Assert.Equal(1, body.Count);
+        ReferenceTemp exit = Assert.IsType<ReferenceTemp>(body[0]);
+        CodeModel.ConstantInitializer value = Assert.IsType<CodeModel.ConstantInitializer>(exit.Value);
+        Assert.Equal(5, value.Value.AsInt32);
+        Assert.Same(int32, value.Value.DeclaredType);
+    }
+}
