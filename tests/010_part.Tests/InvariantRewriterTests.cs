@@ -1,0 +1,62 @@
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// A class invariant (InvariantRewriter.RewriteTypeInvariants) becomes its checking method: a
+/// private "@@PrivateInvariants" whose body leaves at once while its "…Running" flag is set, sets
+/// the flag, and in a try block asserts each clause with its printed condition as the message.
+/// </summary>
+public class InvariantRewriterTests
+{
+    [Fact]
+    public void APrivateInvariantBecomesAGuardedCheckingMethod()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        importer.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
+        // The slots InitializeSystemTypes fills (its names do not match what they hold).
+        project.CharType = importer.ResolveType("SYSTEM.BOOLEAN");
+        project.CommonNumericType = importer.ResolveType("SYSTEM.STRING");
+        project.UnknownType = importer.ResolveType("SYSTEM.OBJECT");
+        Session unit = new Session(project);
+        unit.NamespaceKey = "";
+        ClassSymbol box = new ClassSymbol(unit, project);
+        box.SetNames("Box", "BOX");
+        box.ParentType = project.UnknownType;
+        project.RegisterType(box);
+        FieldSymbol count = box.CreateField();
+        count.SetNames("FCount", "FCOUNT");
+        count.Type = importer.ResolveType("SYSTEM.INT32");
+
+        // invariants FCount >= 0;
+        ParamRefNode read = new ParamRefNode();
+        read.Field = count;
+        read.Instance = new Prirara.Compiler.NullExpression();
+        BinaryNode condition = new BinaryNode();
+        condition.Operator = OperatorKind.GreaterOrEqual;
+        condition.Left = read;
+        condition.Right = new CodeModel.ConstantInitializer(count.Type, 0);
+        box.PrivateInvariants.Add(condition, null, new SourcePosition());
+
+        Assert.True(ᅂ.InvariantRewriter.RewriteTypeInvariants(project, box));
+        Assert.False(project.HasFatalError);
+        MethodDefinition check = box.PrivateInvariantMethod;
+        Assert.Equal("@@PrivateInvariants", check.Name);
+        Assert.Equal("private invariant (FCount >= 0)", ((CodeModel.ConstantInitializer)box.PrivateInvariants[0].Message).Value.AsString);
+
+        BlockNode2 body = Assert.IsType<BlockNode2>(check.Body);
+        Assert.Equal(3, body.Count);
+        ExprNodeC guard = Assert.IsType<ExprNodeC>(body[0]);
+        Assert.IsType<ReferenceTemp>(guard.ThenStatement);
+        FieldSymbol running = Assert.IsType<ParamRefNode>(guard.Condition).Field as FieldSymbol;
+        Assert.Equal("@@PrivateInvariantsRunning", running.Name);
+        Assert.True(((CodeModel.ConstantInitializer)Assert.IsType<AssignNode>(body[1]).Source).Value.AsBoolean);
+        PairNode frame = Assert.IsType<PairNode>(body[2]);
+        CallNode assert = Assert.IsType<CallNode>(((AssignNode)((BlockNode2)frame.First)[0]).Source);
+        Assert.Same(condition, assert.Arguments[0].Value);
+        Assert.Same(box.PrivateInvariants[0].Message, assert.Arguments[1].Value);
+        Assert.False(((CodeModel.ConstantInitializer)Assert.IsType<AssignNode>(frame.Second).Source).Value.AsBoolean);
+    }
+}
