@@ -27,8 +27,8 @@ namespace ڄ
 
     public partial class MethodDefinition
     {
-        /// <summary>The closure scopes directly inside the method (the anonymous methods' scope data).</summary>
-        public CodeModel.ScopeList ChildScopes { get; set; }
+        /// <summary>The closure scopes directly inside the method (the anonymous methods' scope data): the list MemberBuilder hands to LambdaRewriter.CreateClosureMethods (AnonymousMethods).</summary>
+        public CodeModel.ScopeList ChildScopes { get { return AnonymousMethods; } set { AnonymousMethods = value; } }
 
         public CodeModel.ScopeList ᙜ { get { return ChildScopes; } set { ChildScopes = value; } }
     }
