@@ -1,0 +1,68 @@
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// The iif intrinsic (IntrinsicResolver.ResolveIntrinsicCall → ExpressionBinder.ResolveConditional):
+/// a conditional value whose type the branches share, a missing false branch being the default
+/// value, and a condition that is not boolean reported.
+/// </summary>
+public class IifTests
+{
+    private readonly ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+    private readonly ᅂ.AssemblyImporter importer;
+    private readonly ScopeContext scope;
+
+    public IifTests()
+    {
+        importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        // The slot InitializeSystemTypes gives System.Boolean (a condition's type).
+        project.CharType = Type("SYSTEM.BOOLEAN");
+        Session unit = new Session(project);
+        unit.NamespaceKey = "";
+        ClassSymbol box = new ClassSymbol(unit, project);
+        box.SetNames("Box", "BOX");
+        project.RegisterType(box);
+        MethodDefinition run = box.AddMethod();
+        run.SetNames("Run", "RUN");
+        scope = ScopeContext.Resolve(project, box, run);
+    }
+
+    private TypeReference Type(string name) { return importer.ResolveType(name); }
+
+    private ExpressionNode Iif(out ResolveResult result, params ExpressionNode[] arguments)
+    {
+        Prirara.Compiler.LambdaExpression parameters = new Prirara.Compiler.LambdaExpression();
+        parameters.Parameters = new ArgumentList();
+        foreach (ExpressionNode argument in arguments)
+            parameters.Parameters.Add(argument, null, ParameterMode.Positional);
+        ExpressionNode expression = null;
+        result = ᅂ.IntrinsicResolver.ResolveIntrinsicCall(project, scope, ref expression, "IIF", null, parameters);
+        return expression;
+    }
+
+    [Fact]
+    public void IifTakesTheTypeItsBranchesShare()
+    {
+        ResolveResult result;
+        CodeModel.ConstantInitializer yes = new CodeModel.ConstantInitializer(Type("SYSTEM.BOOLEAN"), true);
+        ConditionalExpression both = Assert.IsType<ConditionalExpression>(Iif(out result, yes, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 2)));
+        Assert.Equal(ResolveResult.Resolved, result);
+        Assert.Equal("System.Int32", both.Type.FullName);
+
+        ConditionalExpression mixed = (ConditionalExpression)Iif(out result, yes, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.DOUBLE"), (object)2.5));
+        Assert.Equal("System.Double", mixed.Type.FullName);
+
+        ConditionalExpression half = (ConditionalExpression)Iif(out result, yes, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1));
+        Assert.Equal(ResolveResult.Resolved, result);
+        Assert.IsType<NullableExpr>(half.WhenFalse);
+        Assert.False(project.HasErrors);
+
+        Iif(out result, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 2));
+        Assert.Equal(ResolveResult.Failed, result);
+        ErrorMessage reported = Assert.IsType<ErrorMessage>(Assert.Single(project.Messages));
+        Assert.Equal(Metadata.OpCode.TypeMismatchAssign, reported.ErrorCode);
+        Assert.Equal("System.Int32|Boolean", reported.Text);
+    }
+}
