@@ -315,15 +315,8 @@ public static class DisplayContextParsers
         /// <summary>Code of the member may use unsafe constructs (IsUnsafe).</summary>
         public bool AllowsUnsafe { get { return context.IsUnsafe; } }
 
-        /// <summary>What kind of member it is (a ڄ.SymbolOwner's Accessibility; None for no symbol).</summary>
-        public ڄ.MemberKind Accessibility
-        {
-            get
-            {
-                ڄ.SymbolOwner owner = context as ڄ.SymbolOwner;
-                return owner == null ? ڄ.MemberKind.None : owner.Accessibility;
-            }
-        }
+        /// <summary>What kind of member it is (Kind).</summary>
+        public ڄ.MemberKind Accessibility { get { return context.Kind; } }
     }
 }
 
