@@ -30,7 +30,7 @@ namespace ڄ
         Invalid, AnnotationName, AnnotationValue, Anonymous, AttributeValue,
         CallableSelectorExpression, ClassReference, ConversionExpression, Error, Event, Expression,
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
-        Method, MethodGroup, TypeReference, Unresolved, tyAnonymousMethod, tyError,
+        Method, MethodGroup, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
 
         // a future's deferred value (ClosureExpression)
@@ -71,6 +71,9 @@ namespace ڄ
         // a type named as a value (LocalVariableExpression's kind; the resolvers, MemberBuilder
         // and the intrinsics test it under this name)
         Type = TypeName,
+        // the parsers', the aspect host's and the code generator's name for the same kind; 009's
+        // evaluated type value (TypeValue) reports it too
+        TypeReference = TypeName,
         // ExpressionPumper's: unquote<T>(...) (TypeOfExpression; rejected outside an expression
         // tree), an anonymous method (CodeModel.TypeSymbol: its BaseType is emitted); ILMethods':
         // a receiver with no home of its own (a call's result, stored in a temporary)
