@@ -63,8 +63,10 @@ namespace ڄ
         // the expression-tree converter's (EmitNode): a static field read, default(T), a type named
         // as a value; the parsers' nil-safe access (x?.y, x:y) is its AssignmentTarget
         StaticField = FieldAccess, Default = NullableValue, TypeExpression = TypeName, NilSafeAccess = Assignment,
-        // the parsers': an await/async expression
-        Await = Future + 1, Async,
+        // the parsers': an async statement is its ClosureExpression (IsAsync), a future's kind
+        Async = Future,
+        // the parsers': an await expression (no node has it yet: the parser takes no await)
+        Await = Future + 1,
         // a namespace name before a member (MemberResolver2 places a call after it at the token;
         // no node has this kind yet)
         Namespace,
