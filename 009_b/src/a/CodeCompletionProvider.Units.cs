@@ -4,6 +4,14 @@
 global using ImplementationMember = a.MethodElement;
 global using ᄬ = a.SourceClass;
 global using OverloadCandidate = ڄ.MemberDefinition;
+// The bracketed index arguments of a value (an ArrayBounds node: its Params are its Items).
+global using ValueParams = b.ArrayBounds;
+// An interface paired with the type that implements it, as one generic context (a composite
+// type), and an interface member seen from that context.
+global using SymbolCollection = ڄ.CompositeType;
+global using BoundMember = a.InstantiatedMember;
+// The generic arguments written after a type name.
+global using TypeArgumentList = b.GenericArgumentsNode;
 
 namespace a
 {
@@ -55,6 +63,33 @@ namespace a
       return ResolveExpressionType(context, node);
     }
 
+    /// <summary>
+    /// Looks a member up where an interface or a generic parameter finds its members: on the type,
+    /// then through the interfaces it lists (depth first, each once); a generic parameter also
+    /// through its constraint's base type. The first Found, Failed or Error ends the search.
+    /// </summary>
+    internal LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, b.ArgumentList arguments)
+    {
+      return CheckSearchLists(context, ref result, isStatic, type, name, ref node, arguments, new List<TypeReference>());
+    }
+
+    private LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, b.ArgumentList arguments, List<TypeReference> visited)
+    {
+      if (type == null || visited.Contains(type)) return LookupOutcome.NotFound;
+      visited.Add(type);
+      LookupOutcome outcome = DetectType(context, ref result, isStatic, type, name, ref node, arguments);
+      if (outcome != LookupOutcome.NotFound) return outcome;
+      TypeReference[] interfaces = type.Interfaces;
+      for (int i = 0; interfaces != null && i < interfaces.Length; i++)
+      {
+        outcome = CheckSearchLists(context, ref result, isStatic, interfaces[i], name, ref node, arguments, visited);
+        if (outcome != LookupOutcome.NotFound) return outcome;
+      }
+      if (type is CompilerDirective && type.ParentType != null)
+        return CheckSearchLists(context, ref result, isStatic, type.ParentType, name, ref node, arguments, visited);
+      return LookupOutcome.NotFound;
+    }
+
     /// <summary>A type named in a unit (a namespace): "unit.name", else the name alone.</summary>
     internal TypeReference LookupType(string unitName, string typeName)
     {
@@ -66,9 +101,24 @@ namespace a
     }
   }
 
+  /// <summary>A namespace a name was found to stand for (what hovering a namespace part of a name shows).</summary>
+  public class NamespaceScope
+  {
+    public NamespaceScope(string name)
+    {
+      Name = name;
+    }
+
+    /// <summary>The namespace's upper-case name.</summary>
+    public string Name { get; private set; }
+  }
+
   public partial class SymbolContext
   {
     private List<object> fCandidates;
+
+    /// <summary>The namespace the name at the cursor stands for, when it names one.</summary>
+    public NamespaceScope ResultNamespace { get; set; }
 
     /// <summary>The members the call being resolved was matched among (its overload candidates).</summary>
     public List<object> Candidates
@@ -81,8 +131,58 @@ namespace a
     }
   }
 
+  /// <summary>
+  /// The type a nested type declaration sits in, as the pending types are linked to it: the
+  /// enclosing declaration's name, and the generic arguments written with it (none: the outer
+  /// type is looked up by its name).
+  /// </summary>
+  public class OuterTypeName
+  {
+    public OuterTypeName(QualifiedName name, GenericArgumentsNode typeArguments)
+    {
+      Name = name;
+      TypeArguments = typeArguments;
+    }
+
+    public QualifiedName Name { get; private set; }
+    public GenericArgumentsNode TypeArguments { get; private set; }
+  }
+
   public static class SourceClassProviderNames
   {
+    extension(NamedSymbol declaration)
+    {
+      /// <summary>The member declarations of a class, record or interface (Scope.Members); null for any other declaration.</summary>
+      public List<SyntaxNode> Members
+      {
+        get
+        {
+          Scope scope = declaration as Scope;
+          return scope != null ? scope.Members : null;
+        }
+      }
+
+      /// <summary>The type the declaration is nested in (the enclosing type declaration); null for a top-level type.</summary>
+      public OuterTypeName OuterType
+      {
+        get
+        {
+          NamedSymbol outer = declaration.GetEnclosingSymbol();
+          if (outer == null || outer.NameNode == null) return null;
+          return new OuterTypeName(outer.NameNode, null);
+        }
+      }
+    }
+
+    extension(ArrayBounds node)
+    {
+      /// <summary>The index arguments (Items).</summary>
+      public IList<SyntaxNode> Params
+      {
+        get { return node.Items; }
+      }
+    }
+
     extension(SourceClass type)
     {
       /// <summary>The declarations the type is made of (Declarations: one per part).</summary>
