@@ -6,7 +6,7 @@ namespace SyntaxTree
 	/// by reference); Line/Column (LinePos, lnCharIndex), line/column and ݖ/ݓ are the same two
 	/// numbers. Positions compare by line, then column.
 	/// </summary>
-	public struct TextPosition
+	public partial struct TextPosition
 	{
 		public int x;
 		public int y;
