@@ -23,7 +23,7 @@ namespace b {
             // The node registers with the parser before parsing so that messages raised while
             // parsing can be attached to it.
             DoParse();
-            ApplyContinueMask(-1);
+            SetSiblingIndex(-1);
         }
 
         protected override void DoParse() {
