@@ -167,14 +167,14 @@ namespace a
           continue;
         if (child is MethodNode)
           list.Add(new MethodElement((MethodNode)child, this, Document, provider));
-        else if (child is FieldNode && !(child is PropertyDeclaration))
+        else if (child is FieldNode && !(child is b.PropertyDeclaration))
         {
           FieldNode field = (FieldNode)child;
           for (int i = 0; i < field.NameCount; i++)
             list.Add(new FieldMember(field, i, this, provider));
         }
-        else if (child is PropertyDeclaration)
-          list.Add(new ParsedProperty((PropertyDeclaration)child, Document, this, provider));
+        else if (child is b.PropertyDeclaration)
+          list.Add(new ParsedProperty((b.PropertyDeclaration)child, Document, this, provider));
         else if (child is EventDeclaration)
           list.Add(new EventSymbol((EventDeclaration)child, this, provider));
         else if (child is EnumValueNode)

@@ -10,7 +10,7 @@ namespace b
     /// Parsed "property" declaration: name, optional bracketed index parameters, a return type,
     /// optional read and write keywords and a terminating semicolon.
     /// </summary>
-    public sealed class PropertyDeclaration : FieldNode, IAccessorInfo
+    public sealed class PropertyDeclaration : FieldNode, IAccessorInfo, a.PropertyDeclaration
     {
         private bool m_HasRead;
         private bool m_HasWrite;

@@ -148,7 +148,7 @@ namespace b
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public sealed class IndexerDeclaration : DisplayNodeBase, IAccessorInfo
+	public sealed class IndexerDeclaration : DisplayNodeBase, IAccessorInfo, a.PropertyDeclaration
 	{
 		private string m_parametersText;
 		private ParseNode m_readExpr;
@@ -459,6 +459,9 @@ namespace b
 
 		/// <summary>Whether the indexer has parameters (IsIndexed), as the accessor completion reads it.</summary>
 		public bool ᇂ { get { return m_isIndexed; } }
+
+		/// <summary>The property's name as written (what its accessors are named after).</summary>
+		public QualifiedName Code { get { return m_name; } }
 
 		/// <summary>The parameter count (ParameterCount).</summary>
 		public int 䈟 { get { return m_parameters.Count; } }
