@@ -169,6 +169,7 @@ namespace b
         public void SetUnit(CompilationUnit unit)
         {
             this.unit = unit;
+            hasChanged = true;
             usings.Clear();
             interfaceUses = new StringCollection();
             implementationUses = new StringCollection();
@@ -186,6 +187,9 @@ namespace b
                 usings.Add(name);
             foreach (string name in implementationUses)
                 usings.Add(name);
+            EventHandler<CompilationUnitEventArgs> parsed = Parsed;
+            if (parsed != null)
+                parsed(this, new CompilationUnitEventArgs(unit));
         }
 
         /// <summary>
@@ -283,6 +287,99 @@ namespace b
             {
                 if (state == ConstantKind.Updating)
                     state = ConstantKind.Value0;
+            }
+            EventHandler<CompilationUnitEventArgs> finished = CompilationFinished;
+            if (finished != null)
+                finished(this, new CompilationUnitEventArgs(parsed));
+        }
+
+        // The editor's names (012) for the document's state.
+
+        private bool hasChanged;
+
+        /// <summary>Raised when a new parse of the text is set (SetUnit), with the parsed unit.</summary>
+        public event EventHandler<CompilationUnitEventArgs> Parsed;
+
+        /// <summary>Raised when a parse has been taken into the code model (the host registered its types), with the unit.</summary>
+        public event EventHandler<CompilationUnitEventArgs> CompilationFinished;
+
+        /// <summary>The same as Parsed.</summary>
+        public event EventHandler<CompilationUnitEventArgs> ᇄ
+        {
+            add { Parsed += value; }
+            remove { Parsed -= value; }
+        }
+
+        /// <summary>The code model that owns the document (Host).</summary>
+        public a.CodeCompletionProvider __na40d2c8827daada3a854d3f2
+        {
+            get { return host; }
+        }
+
+        /// <summary>The last parse of the text (Unit): the document's compile result.</summary>
+        public CompilationUnit Root
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit ݚ
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit LatestCompileResult
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit ParsedUnit
+        {
+            get { return unit; }
+        }
+
+        /// <summary>Whether the text has been parsed once (IsLoaded).</summary>
+        public bool HasCompileResult
+        {
+            get { return unit != null; }
+        }
+
+        /// <summary>Whether the text has been parsed once (IsLoaded).</summary>
+        public bool Compiled
+        {
+            get { return unit != null; }
+        }
+
+        /// <summary>Whether a parse is running now.</summary>
+        public bool IsUpdating
+        {
+            get { return state == ConstantKind.Updating; }
+        }
+
+        /// <summary>Whether a parse came in since the reader last cleared the flag (the editor refreshes its lists then).</summary>
+        public bool HasChanged
+        {
+            get { return hasChanged; }
+            set { hasChanged = value; }
+        }
+
+        /// <summary>
+        /// The source text. Setting it (an editor's buffer) replaces what was read from the file
+        /// and schedules a parse of it at once.
+        /// </summary>
+        public string Text
+        {
+            get { lock (this) return source ?? ""; }
+            set
+            {
+                lock (this)
+                {
+                    source = value;
+                    state = ConstantKind.Dirty;
+                }
+                UpdateQueue.Enqueue(this, DateTime.Now);
             }
         }
     }

@@ -27,5 +27,20 @@ namespace b
             get { return compilationUnit; }
             set { compilationUnit = value; }
         }
+        /// <summary>The unit (CompilationUnit), as the editor's parse handlers read it.</summary>
+        public CompilationUnit Root
+        {
+            get { return compilationUnit; }
+        }
+        /// <summary>The unit (CompilationUnit), as a finished compile's handlers read it.</summary>
+        public CompilationUnit Result
+        {
+            get { return compilationUnit; }
+        }
+        /// <summary>The unit (CompilationUnit).</summary>
+        public CompilationUnit ݚ
+        {
+            get { return compilationUnit; }
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace b
     using TokenKind = Tokens.TokenKind;
     using TokenCategory = Tokens.TokenCategory;
 
-    public abstract class SyntaxNode : IEnumerable
+    public abstract partial class SyntaxNode : IEnumerable
     {
         private BranoMex.Prirara.TokenWrapper.TokenItem fLocation;
         private SyntaxNode fParent;
