@@ -317,6 +317,19 @@ namespace b {
     // A generic method's constraints after its header and one constraint (b.ConstraintClause, b.ConstraintNode).
     ConstraintClause = 373,
     Constraint = 374,
+    // The Visual Studio integration's (012, NodeKind) names for kinds held here: a method's
+    // declaration in a class (b.MethodNode) and its header, a uses clause (b.NameListNode), an
+    // attribute section, a compiler directive block, a binary expression, a const section, a
+    // var section's declaration (b.LocalDeclaration) and a generic argument list (b.GenericArgumentsNode).
+    MethodDeclaration = Value154,
+    MethodHeader = Value156,
+    UsesClause = Value176,
+    AttributeBlock = Value109,
+    Directive = Value122,
+    Binary = BinaryExpression,
+    Clause = ConstSection,
+    VariableDeclaration = LocalDeclaration,
+    GenericArguments = 㽽,
   }
 
   /// <summary>

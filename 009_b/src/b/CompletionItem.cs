@@ -58,9 +58,12 @@ namespace b
 			get { return name; }
 			set { name = value; }
 		}
-		/// <summary>The item's text (Name), as the namespace completion compares items by it.</summary>
+		/// <summary>
+		/// The item's text: the code it inserts when that was set (ᆮ; a snippet's "signature|body"),
+		/// else its Name, as the namespace completion compares items by it.
+		/// </summary>
 		public string Text {
-			get { return name; }
+			get { return insertText ?? name; }
 		}
 		public string DisplayName {
 			get { return displayName; }

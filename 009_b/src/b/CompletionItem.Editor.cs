@@ -1,0 +1,36 @@
+namespace b
+{
+    // The names the Visual Studio integration (012) reads a completion item by.
+    public abstract partial class CompletionItem
+    {
+        private string insertText;
+
+        /// <summary>The item's name (Name).</summary>
+        public string __nef50596ddbdfa232b3812420
+        {
+            get { return Name; }
+            set { Name = value; }
+        }
+
+        /// <summary>The item's kind (Kind).</summary>
+        public Operator ع
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        /// <summary>The code the item inserts after it is committed (a snippet's or template's "signature|body"); null when it inserts only its name.</summary>
+        public string ᆮ
+        {
+            get { return insertText; }
+            set { insertText = value; }
+        }
+
+        /// <summary>What the item stands for (Data): the member, type or reference it was made from.</summary>
+        public object ᆵ
+        {
+            get { return Data; }
+            set { Data = value; }
+        }
+    }
+}
