@@ -44,5 +44,12 @@ namespace App.Codegen
         /// <summary>Where break and continue jump to inside the innermost loop; null outside a loop.</summary>
         public object BreakLabel { get; set; }
         public object ContinueLabel { get; set; }
+
+        /// <summary>
+        /// How many try blocks and handlers enclose the statement emitted, and enclosed the innermost
+        /// loop's start: a jump out of one is a leave.
+        /// </summary>
+        public int TryDepth { get; set; }
+        public int LoopTryDepth { get; set; }
     }
 }

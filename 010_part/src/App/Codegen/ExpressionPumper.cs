@@ -1189,9 +1189,10 @@ namespace App.Codegen
     /// <summary>
     /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
-    /// has no target: its value, if any, is dropped), if, while and repeat, exit, raise, break and
-    /// continue. The other statements (case, for, for-in, with, try, goto and labels, yield) are
-    /// reported as an internal error (S + their kind).
+    /// has no target: its value, if any, is dropped), if, case, while, repeat and for, try with its
+    /// except and finally parts, exit, raise, break and continue. The other statements (for-in,
+    /// with, goto and labels, yield, an except handler's where filter) are reported as an internal
+    /// error (S + their kind).
     /// </summary>
     internal static class ㅐ
     {
@@ -1249,6 +1250,12 @@ namespace App.Codegen
                         context.Builder.SetCodeGen(endLabel);
                         return true;
                     }
+                case CodeModel.NodeKind2.Case:
+                    return EmitCase(context, (ExprNodeF)statement);
+                case CodeModel.NodeKind2.For:
+                    return EmitFor(context, (ConditionalNode)statement);
+                case CodeModel.NodeKind2.PairNode:
+                    return EmitTry(context, (PairNode)statement);
                 case CodeModel.NodeKind2.While:
                     {
                         var loop = (WrappedOperand)statement;
@@ -1285,8 +1292,13 @@ namespace App.Codegen
                         if (context.ExitLabel != null)
                         {
                             context.HasBranches = true;
-                            context.Builder.EmitBranch(ScopeKind.Always, context.ExitLabel);
+                            context.Builder.EmitBranch(context.TryDepth > 0 ? ScopeKind.Leave : ScopeKind.Always, context.ExitLabel);
                             return true;
+                        }
+                        if (context.TryDepth > 0)
+                        {
+                            context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
+                            return false;
                         }
                         if (context.ResultNode != null)
                         {
@@ -1321,7 +1333,7 @@ namespace App.Codegen
                             return false;
                         }
                         context.HasBranches = true;
-                        context.Builder.EmitBranch(ScopeKind.Always, target);
+                        context.Builder.EmitBranch(context.TryDepth > context.LoopTryDepth ? ScopeKind.Leave : ScopeKind.Always, target);
                         return true;
                     }
                 default:
@@ -1346,11 +1358,182 @@ namespace App.Codegen
         {
             var outerBreak = context.BreakLabel;
             var outerContinue = context.ContinueLabel;
+            var outerDepth = context.LoopTryDepth;
             context.BreakLabel = breakLabel;
             context.ContinueLabel = continueLabel;
+            context.LoopTryDepth = context.TryDepth;
             var result = EmitStatement(context, body);
             context.BreakLabel = outerBreak;
             context.ContinueLabel = outerContinue;
+            context.LoopTryDepth = outerDepth;
+            return result;
+        }
+
+        /// <summary>
+        /// for Right := Condition to (downto, IsSimple) Left [step Result] do Statement: the end
+        /// value is read once into a temporary; the counter is tested before each round and
+        /// stepped (by 1 when no step is given) after it.
+        /// </summary>
+        private static Boolean EmitFor(EmitContext context, ConditionalNode loop)
+        {
+            if (!CodeGenerator.EmitImplicitConversion(context, loop.Condition, loop.Right))
+                return false;
+            var counterType = context.Resolver.GetArgumentType(context.Scope, loop.Right);
+            var last = new ConstantHandle(context.Scope.AllocateTemp(counterType));
+            if (!CodeGenerator.EmitImplicitConversion(context, loop.Left, last))
+                return false;
+            var top = context.Builder.GetCodeGen();
+            var next = context.Builder.GetCodeGen();
+            var end = context.Builder.GetCodeGen();
+            context.Builder.SetCodeGen(top);
+            var test = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, last, loop.IsSimple ? OperatorKind.GreaterOrEqual : OperatorKind.LessOrEqual, false);
+            if (test == null || !EmitCondition(context, test, end) || !EmitLoopBody(context, loop.Statement, end, next))
+                return false;
+            context.Builder.SetCodeGen(next);
+            var step = loop.Result ?? new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1);
+            var stepped = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, step, loop.IsSimple ? OperatorKind.Subtract : OperatorKind.Add, false);
+            if (stepped == null || !CodeGenerator.EmitImplicitConversion(context, stepped, loop.Right))
+                return false;
+            context.Builder.EmitBranch(ScopeKind.Always, top);
+            context.Builder.SetCodeGen(end);
+            context.Scope.ReleaseTemp(last.LocalIndex);
+            return true;
+        }
+
+        /// <summary>
+        /// case Selector of labels: Body ... else ElseStatement end: the selector is read once into
+        /// a temporary and tested against each branch's labels (a value, or a range Low..High) in turn.
+        /// </summary>
+        private static Boolean EmitCase(EmitContext context, ExprNodeF node)
+        {
+            var selector = new ConstantHandle(context.Scope.AllocateTemp(context.Resolver.GetArgumentType(context.Scope, node.Selector)));
+            if (!CodeGenerator.EmitImplicitConversion(context, node.Selector, selector))
+                return false;
+            var end = context.Builder.GetCodeGen();
+            context.HasBranches = true;
+            for (var i = 0; i < node.Count; i++)
+            {
+                var branch = node[i];
+                var body = context.Builder.GetCodeGen();
+                var next = context.Builder.GetCodeGen();
+                for (var j = 0; j < branch.Count; j++)
+                {
+                    var clause = branch[j];
+                    var test = clause.High == null
+                        ? CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.Low, OperatorKind.Equal, false)
+                        : CodeGenerator.NodeFactory.CreateBinary(context,
+                            CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.Low, OperatorKind.GreaterOrEqual, false),
+                            CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.High, OperatorKind.LessOrEqual, false),
+                            OperatorKind.And, true);
+                    if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
+                        return false;
+                    context.Builder.EmitBranch(ScopeKind.IfTrue, body);
+                    context.AdjustStack(-1);
+                }
+                context.Builder.EmitBranch(ScopeKind.Always, next);
+                context.Builder.SetCodeGen(body);
+                if (!EmitStatement(context, branch.Body))
+                    return false;
+                context.Builder.EmitBranch(ScopeKind.Always, end);
+                context.Builder.SetCodeGen(next);
+            }
+            if (!EmitStatement(context, node.ElseStatement))
+                return false;
+            context.Builder.SetCodeGen(end);
+            context.Scope.ReleaseTemp(selector.LocalIndex);
+            return true;
+        }
+
+        /// <summary>
+        /// try Statements except handlers [finally First] end, or try Statements finally Second
+        /// [except handlers] end: the part written second encloses the first.
+        /// </summary>
+        private static Boolean EmitTry(EmitContext context, PairNode node)
+        {
+            if (node.Second != null)
+                return EmitProtected(context, node.Symbol == null ? null : (Func<bool>)(() => EmitFinally(context, node.Statements, node.Second)),
+                    node.Symbol, node.Symbol == null ? node.Statements : null, node.Second);
+            if (node.First != null)
+                return EmitFinally(context, () => EmitProtected(context, null, node.Symbol, node.Statements, null), node.First);
+            return EmitProtected(context, null, node.Symbol, node.Statements, null);
+        }
+
+        private static Boolean EmitFinally(EmitContext context, CodeModel.ElementBase2 body, CodeModel.ElementBase2 final)
+        {
+            return EmitFinally(context, () => EmitStatement(context, body), final);
+        }
+
+        /// <summary>body inside a try block whose finally part is final.</summary>
+        private static Boolean EmitFinally(EmitContext context, Func<bool> body, CodeModel.ElementBase2 final)
+        {
+            var end = context.Builder.GetCodeGen();
+            context.Builder.BeginTry();
+            context.TryDepth++;
+            var result = body();
+            if (result)
+                context.Builder.EmitBranch(ScopeKind.Leave, end);
+            context.TryDepth--;
+            var block = context.Builder.EndTry();
+            if (!result)
+                return false;
+            context.Builder.BeginFinally(block);
+            context.TryDepth++;
+            result = EmitStatement(context, final);
+            context.TryDepth--;
+            context.Builder.EndFinally(block);
+            context.Builder.SetCodeGen(end);
+            return result;
+        }
+
+        /// <summary>
+        /// The protected part (inner, or the statement body) with the except part's handlers, each
+        /// a catch of its exception type (any object when it names none) whose exception is stored
+        /// in its variable or dropped. With only a finally part (Second) the statement is EmitFinally's.
+        /// </summary>
+        private static Boolean EmitProtected(EmitContext context, Func<bool> inner, Symbol2 handlers, CodeModel.ElementBase2 body, CodeModel.ElementBase2 final)
+        {
+            if (handlers == null)
+                return inner != null ? inner() : EmitFinally(context, body, final);
+            var end = context.Builder.GetCodeGen();
+            context.HasBranches = true;
+            context.Builder.BeginTry();
+            context.TryDepth++;
+            var result = inner != null ? inner() : EmitStatement(context, body);
+            if (result)
+                context.Builder.EmitBranch(ScopeKind.Leave, end);
+            context.TryDepth--;
+            var block = context.Builder.EndTry();
+            for (var i = 0; result && i < handlers.Count; i++)
+            {
+                var handler = handlers[i];
+                if (handler.Value != null)
+                {
+                    context.Resolver.ReportError(handler, Metadata.OpCode.GenInternalError, "S" + (int)handler.Kind);
+                    return false;
+                }
+                var type = context.Module.GetTypeRef(handler.ExceptionType ?? context.Resolver.FindType("SYSTEM.OBJECT"));
+                context.Builder.BeginCatch(block, type);
+                context.AdjustStack(1);
+                if (handler.Variable == null)
+                {
+                    context.Builder.Emit(StackOp.Pop);
+                    context.AdjustStack(-1);
+                }
+                else
+                {
+                    if (handler.Variable.Target.Value == null)
+                        handler.Variable.Target.Value = new ConstantHandle(context.Scope.AllocateTemp(handler.ExceptionType ?? handler.Variable.Target.Type));
+                    if (!CodeGenerator.EmitNode(context, handler.Variable, EmitMode.set_value))
+                        return false;
+                }
+                context.TryDepth++;
+                result = EmitStatement(context, handler.Statement);
+                if (result)
+                    context.Builder.EmitBranch(ScopeKind.Leave, end);
+                context.TryDepth--;
+                context.Builder.EndCatch(block, type);
+            }
+            context.Builder.SetCodeGen(end);
             return result;
         }
     }
