@@ -135,6 +135,65 @@ namespace a
       return null;
     }
 
+    /// <summary>
+    /// A request made to evaluate one node outside a completion (a declaration's value): the
+    /// document, scope and member it is read in, with the node as the cursor's link.
+    /// </summary>
+    internal SymbolContext NewEvaluationContext(CodeDocument document, TypeReference scope, MethodSymbol member, SyntaxNode node)
+    {
+      SymbolContext context = new SymbolContext();
+      context.Document = document;
+      context.Scope = scope;
+      context.Member = member as ICodeElement;
+      context.Provider = this;
+      if (node != null) context.FirstLink = new ChainLink(node);
+      return context;
+    }
+
+    /// <summary>
+    /// The constant a parameter's default names (a declared constant or enum value), evaluated
+    /// in the context given (its scope and uses) within the document; null when it names none.
+    /// </summary>
+    internal IConstant EvaluateConstant(SymbolContext context, CodeDocument document, TypeReference scope, ParseNode value)
+    {
+      if (value == null) return null;
+      context.Document = document;
+      context.Scope = scope;
+      context.Provider = this;
+      if (context.FirstLink == null) context.FirstLink = new ChainLink(value);
+      EnterLock();
+      try
+      {
+        ExpressionNode result = 䀹(context, value);
+        IConstant constant = result as IConstant;
+        return constant ?? context.ResultContext as IConstant;
+      }
+      finally
+      {
+        ExitLock();
+      }
+    }
+
+    /// <summary>The attribute type a member's attributes are asked for (HasAttributeValue); none until the host sets it.</summary>
+    public TypeReference TargetAttribute { get; set; }
+
+    /// <summary>Resolves attribute sections into the set (AddAssemblyAttributes: each attribute's type and its arguments' types).</summary>
+    internal void ResolveAttributes(CodeDocument document, AttributeSectionCollection sections, AttributeSet attributes)
+    {
+      if (sections == null || attributes == null) return;
+      AddAssemblyAttributes(document, sections, attributes);
+    }
+
+    /// <summary>
+    /// Completion right after an operator token: what an operand can be (the names and types in
+    /// scope), besides the expression's own items.
+    /// </summary>
+    internal bool CompleteAfterOperator(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      items.NonExclusive = true;
+      return CollectCompletions(context, "", items);
+    }
+
     /// <summary>The same as SetScope.</summary>
     internal void 䀬(SymbolContext context, SyntaxNode node, bool open)
     {
@@ -179,6 +238,45 @@ namespace a
       }
     }
 
+    extension(ConstantValue)
+    {
+      /// <summary>An operator's spelling in messages (ConstantValue.OperatorSymbol of its kind).</summary>
+      public static string __nb3f89edde108fa1399c19cb8(b.BinaryOperator op)
+      {
+        return ConstantValue.OperatorSymbol((OperatorKind)op);
+      }
+    }
+
+    extension(MemberEntry entry)
+    {
+      /// <summary>The entry's kind with its static flag (a static property is Static_Property).</summary>
+      public ᄏ __n5c170a7018a7fcda34b16d5b
+      {
+        get
+        {
+          switch (entry.Kind)
+          {
+            case MemberEntryKind.Field: return entry.IsStatic ? ᄏ.Static_Field : ᄏ.Field;
+            case MemberEntryKind.Property: return entry.IsStatic ? ᄏ.Static_Property : ᄏ.Property;
+            case MemberEntryKind.Event: return entry.IsStatic ? ᄏ.Static_Event : ᄏ.Event;
+            case MemberEntryKind.Constructor: return ᄏ.Constructor;
+            case MemberEntryKind.Method: return entry.IsStatic ? ᄏ.Static_Method : ᄏ.Method;
+            default: return ᄏ.None;
+          }
+        }
+      }
+    }
+
+    extension(b.MemberInfo item)
+    {
+      /// <summary>The text the item inserts (InsertText).</summary>
+      public string ᆶ
+      {
+        get { return item.InsertText; }
+        set { item.InsertText = value; }
+      }
+    }
+
     extension(ExpressionNode value)
     {
       /// <summary>What the value is, as a symbol lookup reports it (its kind).</summary>
@@ -219,5 +317,36 @@ namespace a
         get { return name.GetString(false); }
       }
     }
+  }
+}
+
+namespace ڄ
+{
+  /// <summary>The resolved attributes of a member: each applied attribute's type, node and arguments.</summary>
+  public class AttributeSet : AssemblyModel.CodeAttributeCollection
+  {
+    /// <summary>The first attribute of the type (or one derived from it); null when none.</summary>
+    public AssemblyModel.CodeMemberAttribute Find(TypeReference attributeType)
+    {
+      foreach (AssemblyModel.CodeMemberAttribute attribute in this)
+        if (attribute.AttributeType != null && (attribute.AttributeType == attributeType || attribute.AttributeType.IsCompatibleWith(attributeType, null)))
+          return attribute;
+      return null;
+    }
+  }
+
+  /// <summary>What a member entry is, with static members told apart (MemberEntry's kind and static flag).</summary>
+  public enum ᄏ
+  {
+    None,
+    Method,
+    Static_Method,
+    Constructor,
+    Field,
+    Static_Field,
+    Property,
+    Static_Property,
+    Event,
+    Static_Event,
   }
 }

@@ -30,7 +30,7 @@ namespace ڄ
         Invalid, AnnotationName, AnnotationValue, Anonymous, AttributeValue,
         CallableSelectorExpression, ClassReference, ConversionExpression, Error, Event, Expression,
         ExpressionValue, ExtendedTypeExpression, ImplicitSelectorExpression, InheritedExpression,
-        Method, MethodGroup, Type, TypeReference, Unresolved, tyAnonymousMethod, tyError,
+        Method, MethodGroup, TypeReference, Unresolved, tyAnonymousMethod, tyError,
         tyMetaType, tyNull,
 
         // a future's deferred value (ClosureExpression)
@@ -60,8 +60,17 @@ namespace ڄ
         SizeOf = Return, Composite = CollectionLiteral, ArrayAccess = NewArray, FieldReference = MemberAccess,
         SelfReference = Self, Ternary = ChainedComparison, Arguments = ArrayIndex, BinaryOperation = Binary,
         Typed = Assignment, ByReference = OutArgument,
-        // the parsers': an await/async expression, a nil-safe member access (x?.y)
-        Await = Future + 1, Async, NilSafeAccess,
+        // the expression-tree converter's (EmitNode): a static field read, default(T), a type named
+        // as a value; the parsers' nil-safe access (x?.y, x:y) is its AssignmentTarget
+        StaticField = FieldAccess, Default = NullableValue, TypeExpression = TypeName, NilSafeAccess = Assignment,
+        // the parsers': an await/async expression
+        Await = Future + 1, Async,
+        // a namespace name before a member (MemberResolver2 places a call after it at the token;
+        // no node has this kind yet)
+        Namespace,
+        // a type named as a value (LocalVariableExpression's kind; the resolvers, MemberBuilder
+        // and the intrinsics test it under this name)
+        Type = TypeName,
         // ExpressionPumper's: unquote<T>(...) (TypeOfExpression; rejected outside an expression
         // tree), an anonymous method (CodeModel.TypeSymbol: its BaseType is emitted); ILMethods':
         // a receiver with no home of its own (a call's result, stored in a temporary)
@@ -100,9 +109,13 @@ namespace ڄ
         ByName = Normal, Resolved = Normal,
         // MemberResolver's: a call through an interface (a virtual call)
         Interface = Virtual,
-        // the parsers': a built-in routine's call (Assert), an array's construction, a call to a
-        // [Conditional] method; a call bound by its name, a method called on an expression
-        Intrinsic = EventRaise + 1, NewArray, Conditional, Named = ByName, Invoke = Normal,
+        // the parsers': a built-in routine's call (Assert), an array's construction; a call bound
+        // by its name, a method called on an expression
+        Intrinsic = EventRaise + 1, NewArray, Named = ByName, Invoke = Normal,
+        // an assert call (the intrinsic one): ExpressionParser2 keeps it only while asserts are on
+        Conditional = Intrinsic,
+        // MemberResolver2's: an instance's metaclass read through its virtual GetMetaClass
+        MetaClassInstance = Virtual,
     }
 
     /// <summary>A source position of a node; Assign copies another one.</summary>

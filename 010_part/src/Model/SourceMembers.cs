@@ -52,6 +52,9 @@ namespace ڄ
     {
         int ParameterCount { get; }
         ParameterSymbol GetParameter(int index);
+
+        /// <summary>The result (its Type: null for none), as a method's Result holds it.</summary>
+        ParameterSymbol Result { get; }
     }
 
     /// <summary>
@@ -72,14 +75,14 @@ namespace ڄ
     }
 
     /// <summary>A property as the model reads it: its read method and the accessor it implements.</summary>
-    public interface IProperty
+    public interface IProperty : ITypeMember
     {
         MethodSymbol ReadMethod { get; }
         MethodSymbol ImplementedAccessor { get; }
     }
 
     /// <summary>An event as the model reads it: its get, add and set methods.</summary>
-    public interface IEvent
+    public interface IEvent : ITypeMember
     {
         MethodSymbol GetMethod { get; }
         MethodSymbol AddMethod { get; }

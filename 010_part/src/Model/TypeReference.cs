@@ -51,6 +51,12 @@ namespace ڄ
         /// the nil takes its target's type), so no type reports this kind.
         /// </summary>
         Nil = Delegate + 1,
+        // ExpressionParser2's: a value type of plain kind (a with item over it is not copied)
+        Simple = Regular,
+        // DeclarationParser's (SubstituteTypeParameters): a set, nullable and sequence type of their
+        // own kind; no type of the model has these (a set is an OrdinalTypeElement, a nullable or
+        // sequence a GenericInstance)
+        Set = Nil + 1, Nullable, Sequence,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -130,6 +136,8 @@ namespace ڄ
         Unrelated = None, Self = SameType, Instance = None,
         // LambdaRewriter's name: every nested class and constructor, whatever its visibility.
         ᔀ = All,
+        // MetaClassBuilder's name for a lookup of the type's own nested types (code of the type itself).
+        DeclaredOnly = SameType,
         // CompilerHost's: the non-public members a descendant in the same assembly also sees (an inherited call's lookup in a class parent)
         NonPublic = SameAssembly,
     }
@@ -155,6 +163,9 @@ namespace ڄ
         Implements,
         // ParserType's name for a method owner
         Routine = Method,
+        // TypeResolver's name for the kind of a method's type-parameter list being parsed
+        // (ClassContainer, whose Kind is None)
+        Class = None,
         // the code model's name for a field (a member that is a variable: its signature shows no name of its own)
         _variable = Field,
     }
