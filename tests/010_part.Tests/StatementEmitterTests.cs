@@ -1,0 +1,131 @@
+using System.IO;
+using System.Reflection;
+using App.Codegen;
+using BranoMex.Prirara.PERWAPI;
+using Xunit;
+using ዡ;
+using ڄ;
+using Ӕ;
+using Constant = CodeModel.ConstantInitializer;
+
+/// <summary>Method bodies made of the compiler's model (statements and expressions), emitted by the code generator, written and run.</summary>
+public class StatementEmitterTests
+{
+    private readonly ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+    private readonly TypeReference int32;
+    private readonly TypeReference boolean;
+
+    public StatementEmitterTests()
+    {
+        var importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        int32 = importer.ResolveType("SYSTEM.INT32");
+        boolean = importer.ResolveType("SYSTEM.BOOLEAN");
+    }
+
+    [Fact]
+    public void AWhileLoopCountsUpToTheArgument()
+    {
+        // i := 0; while i < n do i := i + 1; exit i
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 0)));
+        var loop = new WrappedOperand(body) { Value = new BinaryNode(Local(0), new ArgumentLoad(0), boolean, OperatorKind.Less) };
+        loop.Statement = new AssignNode(loop, Local(0), Add(Local(0), 1));
+        body.Add(loop);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        MethodInfo count = Emit(body, 1);
+        Assert.Equal(7, count.Invoke(null, new object[] { 7 }));
+        Assert.Equal(0, count.Invoke(null, new object[] { -3 }));
+    }
+
+    [Fact]
+    public void AForLoopRunsACaseStatementForEachCounterValue()
+    {
+        // r := 0; for i := 1 to n do case i of 1: r := r + 10; 2..3: r := r + 1 else r := r + 100 end; exit r
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(1), new Constant(int32, 0)));
+        var loop = new ConditionalNode(body) { Right = Local(0), Condition = new Constant(int32, 1), Left = new ArgumentLoad(0) };
+        var select = new ExprNodeF(loop) { Selector = Local(0) };
+        CaseBranch one = select.Add();
+        one.Add().Low = new Constant(int32, 1);
+        one.Body = new AssignNode(select, Local(1), Add(Local(1), 10));
+        CaseBranch range = select.Add();
+        CaseClause twoToThree = range.Add();
+        twoToThree.Low = new Constant(int32, 2);
+        twoToThree.High = new Constant(int32, 3);
+        range.Body = new AssignNode(select, Local(1), Add(Local(1), 1));
+        select.ElseStatement = new AssignNode(select, Local(1), Add(Local(1), 100));
+        loop.Statement = select;
+        body.Add(loop);
+        body.Add(new ReferenceTemp(body, Local(1)));
+
+        MethodInfo sum = Emit(body, 2);
+        Assert.Equal(212, sum.Invoke(null, new object[] { 5 }));
+        Assert.Equal(0, sum.Invoke(null, new object[] { 0 }));
+    }
+
+    [Fact]
+    public void ABreakOutOfATryBlockRunsItsFinallyPart()
+    {
+        // r := 0; while r < n do try r := r + 1; break finally r := r * 10 end; exit r
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 0)));
+        var loop = new WrappedOperand(body) { Value = new BinaryNode(Local(0), new ArgumentLoad(0), boolean, OperatorKind.Less) };
+        var tryNode = new PairNode(loop);
+        var protectedPart = new BlockNode2(tryNode);
+        protectedPart.Add(new AssignNode(protectedPart, Local(0), Add(Local(0), 1)));
+        protectedPart.Add(new BreakStatement(protectedPart));
+        tryNode.Statements = protectedPart;
+        tryNode.Second = new AssignNode(tryNode, Local(0), new BinaryNode(Local(0), new Constant(int32, 10), int32, OperatorKind.Multiply));
+        loop.Statement = tryNode;
+        body.Add(loop);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(10, Emit(body, 1).Invoke(null, new object[] { 100 }));
+    }
+
+    private static ConstantHandle Local(int index)
+    {
+        return new ConstantHandle(index);
+    }
+
+    private BinaryNode Add(ExpressionNode left, int value)
+    {
+        return new BinaryNode(left, new Constant(int32, value), int32, OperatorKind.Add);
+    }
+
+    /// <summary>static function F(n: Integer): Integer with the given Integer locals, the last one Result, around body.</summary>
+    private MethodInfo Emit(BlockNode2 body, int locals)
+    {
+        var method = new MethodDefinition();
+        method.IsStatic = true;
+        method.Parameters.AddItem("n", "N", int32, ParameterMode.Positional);
+        for (int i = 0; i < locals; i++)
+            method.Locals.AddItem("l" + i, "L" + i, int32, ParameterMode.Positional);
+        int result = method.Locals.Count;
+        method.Locals.AddItem("Result", "RESULT", int32, ParameterMode.Positional);
+
+        var file = new PEFile("Statements", "Statements.dll");
+        ValueTypeBuilder objectType = file.AddAssemblyRef("mscorlib").AddClass("System", "Object");
+        ClassDefBuilder type = file.AddClass((TypeDefFlags)1, "Statements", "Body", objectType);
+        MethodDef written = type.AddMethod(MethodDefFlags.Public | MethodDefFlags.Static | MethodDefFlags.HideBySig, MethodImplFlags.IL, "F", PrimitiveType.Int32,
+            new[] { new ParameterTypeBuilder(LocalFlags.None, "n", PrimitiveType.Int32) }, false);
+        var builder = new MethodDefinitionNode(new AssemblyGenerator(), written);
+        var context = new EmitContext { Builder = builder, Resolver = project, Module = new ModuleEmitter(project, null), Scope = method, ResultNode = new ConstantHandle(result) };
+        builder.BeginCode(context);
+        Assert.True(ㅐ.EmitStatement(context, body));
+        builder.SetMaxStack(context.MaxStack);
+        // the locals, with the temporaries the emitter declared (all Integer here)
+        var declared = new ParameterTypeBuilder[method.Locals.Count];
+        for (int i = 0; i < declared.Length; i++)
+            declared[i] = new ParameterTypeBuilder(LocalFlags.None, "l" + i, PrimitiveType.Int32);
+        written.AddLocals(declared);
+
+        var image = new MemoryStream();
+        file.SetOutputStream(image);
+        file.WritePEFile(false);
+        return Assembly.Load(image.ToArray()).GetType("Statements.Body").GetMethod("F");
+    }
+}
