@@ -86,6 +86,21 @@ public class StatementEmitterTests
         Assert.Equal(10, Emit(body, 1).Invoke(null, new object[] { 100 }));
     }
 
+    [Fact]
+    public void TheUsesOfAWithItemReadItsValue()
+    {
+        // with v := n + 1 do r := v * v; exit r
+        var body = new BlockNode2(null);
+        var with = new StatementBlock(body);
+        var item = new CodeModel.ArgumentItem { Type = int32, Value = Add(new ArgumentLoad(0), 1) };
+        with.Add(item);
+        with.Statement = new AssignNode(with, Local(0), new BinaryNode(new ExpressionWrapper(item), new ExpressionWrapper(item), int32, OperatorKind.Multiply));
+        body.Add(with);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(16, Emit(body, 1).Invoke(null, new object[] { 3 }));
+    }
+
     private static ConstantHandle Local(int index)
     {
         return new ConstantHandle(index);

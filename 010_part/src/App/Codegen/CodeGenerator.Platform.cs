@@ -51,5 +51,21 @@ namespace App.Codegen
         /// </summary>
         public int TryDepth { get; set; }
         public int LoopTryDepth { get; set; }
+
+        private System.Collections.Generic.Dictionary<object, object> labels;
+
+        /// <summary>The label a goto's target (a label statement) is marked with; made at the first use.</summary>
+        public object GetLabel(object target)
+        {
+            if (labels == null)
+                labels = new System.Collections.Generic.Dictionary<object, object>();
+            object label;
+            if (!labels.TryGetValue(target, out label))
+            {
+                label = Builder.GetCodeGen();
+                labels[target] = label;
+            }
+            return label;
+        }
     }
 }

@@ -1189,10 +1189,10 @@ namespace App.Codegen
     /// <summary>
     /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
-    /// has no target: its value, if any, is dropped), if, case, while, repeat and for, try with its
-    /// except and finally parts, exit, raise, break and continue. The other statements (for-in,
-    /// with, goto and labels, yield, an except handler's where filter) are reported as an internal
-    /// error (S + their kind).
+    /// has no target: its value, if any, is dropped), if, case, while, repeat and for, with, using
+    /// and locking, try with its except and finally parts, exit, raise, break, continue, goto and
+    /// labels. The other statements (for-in, yield, an except handler's where filter) are reported
+    /// as an internal error (S + their kind).
     /// </summary>
     internal static class ㅐ
     {
@@ -1256,6 +1256,15 @@ namespace App.Codegen
                     return EmitFor(context, (ConditionalNode)statement);
                 case CodeModel.NodeKind2.PairNode:
                     return EmitTry(context, (PairNode)statement);
+                case CodeModel.NodeKind2.With:
+                    return EmitWith(context, (StatementBlock)statement);
+                case CodeModel.NodeKind2.LeafContext:
+                    context.Builder.SetCodeGen(context.GetLabel(statement));
+                    return true;
+                case CodeModel.NodeKind2.ScopedContext:
+                    context.HasBranches = true;
+                    context.Builder.EmitBranch(context.TryDepth > 0 ? ScopeKind.Leave : ScopeKind.Always, context.GetLabel(((ScopedContext)statement).Scope));
+                    return true;
                 case CodeModel.NodeKind2.While:
                     {
                         var loop = (WrappedOperand)statement;
@@ -1460,11 +1469,16 @@ namespace App.Codegen
 
         private static Boolean EmitFinally(EmitContext context, CodeModel.ElementBase2 body, CodeModel.ElementBase2 final)
         {
-            return EmitFinally(context, () => EmitStatement(context, body), final);
+            return EmitFinally(context, () => EmitStatement(context, body), () => EmitStatement(context, final));
         }
 
-        /// <summary>body inside a try block whose finally part is final.</summary>
         private static Boolean EmitFinally(EmitContext context, Func<bool> body, CodeModel.ElementBase2 final)
+        {
+            return EmitFinally(context, body, () => EmitStatement(context, final));
+        }
+
+        /// <summary>body inside a try block whose finally part final emits.</summary>
+        private static Boolean EmitFinally(EmitContext context, Func<bool> body, Func<bool> final)
         {
             var end = context.Builder.GetCodeGen();
             context.Builder.BeginTry();
@@ -1478,7 +1492,7 @@ namespace App.Codegen
                 return false;
             context.Builder.BeginFinally(block);
             context.TryDepth++;
-            result = EmitStatement(context, final);
+            result = final();
             context.TryDepth--;
             context.Builder.EndFinally(block);
             context.Builder.SetCodeGen(end);
@@ -1535,6 +1549,120 @@ namespace App.Codegen
             }
             context.Builder.SetCodeGen(end);
             return result;
+        }
+
+        /// <summary>
+        /// with (using, locking) items do Statement: each item's value is read once into a temporary
+        /// the item's uses then read (an item held by reference, ᐒ, keeps a typed reference to its
+        /// value); using disposes each item that is not nil after the statement, locking holds the
+        /// item's monitor during it; both in a finally part.
+        /// </summary>
+        private static Boolean EmitWith(EmitContext context, StatementBlock node)
+        {
+            var values = new ExpressionNode[node.Count];
+            var temps = new int[node.Count];
+            var result = true;
+            for (var i = 0; result && i < node.Count; i++)
+            {
+                var item = node[i];
+                values[i] = item.Value;
+                temps[i] = -1;
+                if (item.Value == null)
+                    continue;
+                if (item.MethodKind == MethodKind.ᐒ)
+                {
+                    temps[i] = context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.TYPEDREFERENCE"));
+                    result = CodeGenerator.EmitNode(context, item.Value, EmitMode.get_or_address);
+                    item.Value = new ConstantHandle(temps[i]);
+                    result = result && CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.set_indirect);
+                }
+                else
+                {
+                    temps[i] = context.Scope.AllocateTemp(item.Type);
+                    var local = new ConstantHandle(temps[i]);
+                    result = CodeGenerator.EmitImplicitConversion(context, item.Value, local);
+                    item.Value = local;
+                }
+            }
+            if (result)
+            {
+                switch (node.Mode)
+                {
+                    case StatementBlock.AccessMode.Using:
+                        result = EmitFinally(context, () => EmitStatement(context, node.Statement), () => EmitDisposals(context, node));
+                        break;
+                    case StatementBlock.AccessMode.Locking:
+                        result = EmitMonitorCall(context, node[0], "ENTER")
+                            && EmitFinally(context, () => EmitStatement(context, node.Statement), () => EmitMonitorCall(context, node[0], "EXIT"));
+                        break;
+                    default:
+                        result = EmitStatement(context, node.Statement);
+                        break;
+                }
+            }
+            for (var i = 0; i < node.Count; i++)
+            {
+                node[i].Value = values[i];
+                context.Scope.ReleaseTemp(temps[i]);
+            }
+            return result;
+        }
+
+        /// <summary>IDisposable.Dispose on each item of a using statement that is not nil, the last item first.</summary>
+        private static Boolean EmitDisposals(EmitContext context, StatementBlock node)
+        {
+            var methods = new MethodList();
+            var disposable = context.Resolver.FindType("SYSTEM.IDISPOSABLE");
+            if (disposable != null)
+                disposable.GetMethods(TypeFindMethodsMask.None, "DISPOSE", methods);
+            if (methods.Count == 0)
+            {
+                context.Resolver.ReportError(node, OpCode.GenInternalError, "S" + (int)node.Kind);
+                return false;
+            }
+            var dispose = context.Module.GetMethodRef(methods.GetItem(0));
+            for (var i = node.Count - 1; i >= 0; i--)
+            {
+                var item = new ExpressionWrapper(node[i]);
+                if (node[i].Type != null && node[i].Type.IsValueType)
+                {
+                    if (!CodeGenerator.EmitNode(context, item, EmitMode.get_or_address))
+                        return false;
+                    context.Builder.EmitConstrainedCall(context.Module.GetTypeRef(node[i].Type), dispose);
+                    context.AdjustStack(-1);
+                    continue;
+                }
+                var skip = context.Builder.GetCodeGen();
+                if (!CodeGenerator.EmitNode(context, item, EmitMode.get_value))
+                    return false;
+                context.HasBranches = true;
+                context.Builder.EmitBranch(ScopeKind.IfFalse, skip);
+                context.AdjustStack(-1);
+                if (!CodeGenerator.EmitNode(context, item, EmitMode.get_value))
+                    return false;
+                context.Builder.EmitCall(RefKind.CallVirtual, dispose);
+                context.AdjustStack(-1);
+                context.Builder.SetCodeGen(skip);
+            }
+            return true;
+        }
+
+        /// <summary>System.Threading.Monitor.Enter or Exit (name) on a locking statement's item.</summary>
+        private static Boolean EmitMonitorCall(EmitContext context, CodeModel.ArgumentItem item, string name)
+        {
+            var methods = new MethodList();
+            var monitor = context.Resolver.FindType("SYSTEM.THREADING.MONITOR");
+            if (monitor != null)
+                monitor.GetMethods(TypeFindMethodsMask.None, name, methods);
+            MethodSymbol method = null;
+            for (var i = 0; i < methods.Count && method == null; i++)
+                if (methods.GetItem(i).ParameterCount == 1)
+                    method = methods.GetItem(i);
+            if (method == null || !CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.get_value))
+                return false;
+            context.Builder.EmitCall(RefKind.Call, context.Module.GetMethodRef(method));
+            context.AdjustStack(-1);
+            return true;
         }
     }
 }
