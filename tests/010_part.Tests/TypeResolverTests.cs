@@ -1,0 +1,47 @@
+using Xunit;
+using ڄ;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
+
+/// <summary>
+/// How a unit's scope finds a type name (BranoMex.Prirara.Compiler.TypeResolver): a project type,
+/// a nested class after a dotted prefix, and a generic method's own type parameter while its
+/// signature is parsed (the ClassContainer the parser puts in the scope).
+/// </summary>
+public class TypeResolverTests
+{
+    private static ClassSymbol Declare(ᅂ.CompilerProject project, Session unit, string name)
+    {
+        ClassSymbol type = new ClassSymbol(unit, project);
+        type.SetNames(name, name.ToUpperInvariant());
+        return type;
+    }
+
+    [Fact]
+    public void NamesResolveToProjectTypesNestedClassesAndMethodTypeParameters()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        Session unit = new Session(project);
+        unit.NamespaceKey = "";
+        ClassSymbol outer = Declare(project, unit, "Outer");
+        ClassSymbol inner = Declare(project, unit, "Inner");
+        inner.DeclaringType = outer;
+        outer.NestedTypes.Add(inner);
+        project.RegisterType(outer);
+
+        ScopeContext scope = ScopeContext.Create(unit);
+        Assert.Same(outer, TypeResolver.LookupTypeByName(scope, "Outer", "OUTER", null));
+        Assert.Same(inner, TypeResolver.LookupTypeByName(scope, "Outer.Inner", "OUTER.INNER", null));
+        Assert.Null(TypeResolver.LookupTypeByName(scope, "Outer.Missing", "OUTER.MISSING", null));
+
+        // method Outer.Map<T, U>(...): while its signature is read, U names the second parameter.
+        ClassContainer typeParameters = new ClassContainer();
+        typeParameters.Names.Add("T"); typeParameters.UpperNames.Add("T");
+        typeParameters.Names.Add("U"); typeParameters.UpperNames.Add("U");
+        typeParameters.Owner = outer;
+        TypeReference u = TypeResolver.LookupTypeByName(scope.Derive(outer, typeParameters), "U", "U", null);
+        Assert.IsType<FieldReference>(u);
+        Assert.Equal(TypeKind.GenericParameter, u.Kind);
+        Assert.Equal("U", u.Name);
+    }
+}
