@@ -3,11 +3,12 @@ using ڄ;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 
 /// <summary>
-/// How a unit's scope finds a type name (BranoMex.Prirara.Compiler.TypeResolver): a project type,
+/// How a unit's scope finds a name (BranoMex.Prirara.Compiler.TypeResolver): a project type,
 /// a nested class after a dotted prefix, and a generic method's own type parameter while its
-/// signature is parsed (the ClassContainer the parser puts in the scope).
+/// signature is parsed (the ClassContainer the parser puts in the scope); and a documentation
+/// comment's crefs rewritten to documentation ids (DocCommentResolver).
 /// </summary>
-public class TypeResolverTests
+public class NameResolutionTests
 {
     private static ClassSymbol Declare(ᅂ.CompilerProject project, Session unit, string name)
     {
@@ -44,4 +45,27 @@ public class TypeResolverTests
         Assert.Equal(TypeKind.GenericParameter, u.Kind);
         Assert.Equal("U", u.Name);
     }
+
+    [Fact]
+    public void DocCommentCrefsBecomeDocumentationIds()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.IsCaseSensitive = true;
+        Session unit = new Session(project);
+        unit.NamespaceKey = "";
+        ClassSymbol outer = Declare(project, unit, "Outer");
+        ClassSymbol inner = Declare(project, unit, "Inner");
+        inner.DeclaringType = outer;
+        outer.NestedTypes.Add(inner);
+        MethodDefinition run = outer.AddMethod();
+        run.SetNames("Run", "RUN");
+        run.IsStatic = true;
+        project.RegisterType(outer);
+
+        string doc = "<summary>See <see cref=\"Outer.Inner\"/> and <see cref=\"Outer.Run\"/>.</summary>";
+        BranoMex.Prirara.Compiler.DocCommentResolver.ResolveDocComment(ScopeContext.Create(unit), ref doc, outer, null);
+        Assert.Equal("<summary>See <see cref=\"T:Outer.Inner\"/> and <see cref=\"M:Outer.Run\"/>.</summary>", doc);
+    }
 }
+
