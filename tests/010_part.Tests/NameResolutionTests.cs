@@ -67,5 +67,41 @@ public class NameResolutionTests
         BranoMex.Prirara.Compiler.DocCommentResolver.ResolveDocComment(ScopeContext.Create(unit), ref doc, outer, null);
         Assert.Equal("<summary>See <see cref=\"T:Outer.Inner\"/> and <see cref=\"M:Outer.Run\"/>.</summary>", doc);
     }
+
+    private static MethodDefinition Method(ClassSymbol owner, string name, MethodFlags virtuality)
+    {
+        MethodDefinition method = owner.AddMethod();
+        method.SetNames(name, name.ToUpperInvariant());
+        method.MethodKind = MethodKind2.Method;
+        method.Visibility = AccessLevel.Public;
+        method.Virtuality = virtuality;
+        return method;
+    }
+
+    [Fact]
+    public void AnOverrideNeedsAVirtualInheritedMethod()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        Session unit = new Session(project);
+        ClassSymbol shape = Declare(project, unit, "Shape");
+        ClassSymbol square = Declare(project, unit, "Square");
+        square.ParentType = shape;
+        Method(shape, "Area", MethodFlags.Virtual);
+        Method(shape, "Name", MethodFlags.None);
+        MethodDefinition area = Method(square, "Area", MethodFlags.Override);
+        MethodDefinition name = Method(square, "Name", MethodFlags.Override);
+        MethodDefinition draw = Method(square, "Draw", MethodFlags.Override);
+
+        Assert.True(BranoMex.Prirara.Compiler.MemberResolver.ValidateMethodImplementation(project, square, area));
+        Assert.False(BranoMex.Prirara.Compiler.MemberResolver.ValidateMethodImplementation(project, square, name));
+        Assert.False(BranoMex.Prirara.Compiler.MemberResolver.ValidateMethodImplementation(project, square, draw));
+        // Both are reported as ecCannotOverride (42), naming the method.
+        System.Collections.Generic.List<string> reported = new System.Collections.Generic.List<string>();
+        foreach (object message in project.Messages)
+            if (message is ErrorMessage && ((ErrorMessage)message).ErrorCode == Metadata.OpCode.CannotOverrideNonVirtual)
+                reported.Add(((ErrorMessage)message).Text);
+        Assert.Equal(new[] { "Name", "Draw" }, reported);
+    }
 }
 

@@ -4,8 +4,37 @@ namespace ڄ
 {
     public partial class MethodDefinition
     {
+        private ParameterSymbol result;
+
         /// <summary>A method body's scope is a method's (TypeResolver switches on it).</summary>
         MemberKind DisplayContext.Kind { get { return MemberKind.Method; } }
+
+        /// <summary>
+        /// The result as the resolvers and binders read it (Result.Type): the declared result type
+        /// the parsers write in Parameters.ResultType; null for a procedure.
+        /// </summary>
+        public override ParameterSymbol Result
+        {
+            get { return result ?? (result = new SignatureResult(Parameters)); }
+            set { Parameters.ResultType = value == null ? null : value.Type; }
+        }
+
+        /// <summary>A signature's result type seen as a parameter.</summary>
+        private sealed class SignatureResult : ParameterSymbol
+        {
+            private readonly ItemList signature;
+
+            public SignatureResult(ItemList signature) : base(null, null)
+            {
+                this.signature = signature;
+            }
+
+            public override TypeReference Type
+            {
+                get { return signature == null ? null : signature.ResultType; }
+                set { if (signature != null) signature.ResultType = value; }
+            }
+        }
     }
 
     public abstract partial class ValidatorBase

@@ -209,7 +209,7 @@ namespace ڄ
         MemberKind SymbolOwner.Accessibility { get { return MemberKind.Method; } }
 
         /// <summary>The result; its Type is null for a procedure.</summary>
-        public virtual ParameterSymbol Result { get; set; }
+        public virtual ParameterSymbol Result { get; set; } = new ParameterSymbol(null, null);
 
         /// <summary>The name without generic or overload decoration.</summary>
         public string BaseName

@@ -12,9 +12,26 @@ namespace ڄ
         public virtual bool IsPrivate { get { return Visibility == AccessLevel.Private; } }
         public virtual bool IsPublic { get { return Visibility == AccessLevel.Public; } }
 
-        /// <summary>Declared virtual: it opens a slot the descendants override.</summary>
-        public virtual bool IsVirtual { get; set; }
-        public virtual bool IsSealed { get; set; }
+        private bool? declaredVirtual, declaredSealed;
+
+        /// <summary>
+        /// Declared virtual: it opens a slot the descendants override. Unless set, a compiler
+        /// method is virtual when its Flags say virtual, abstract or override (a source method's
+        /// directive, an imported method's metadata), as the override checks and the call
+        /// emitters read it.
+        /// </summary>
+        public virtual bool IsVirtual
+        {
+            get { return declaredVirtual ?? (Flags == MethodFlags.Virtual || Flags == MethodFlags.Abstract || Flags == MethodFlags.Override); }
+            set { declaredVirtual = value; }
+        }
+
+        /// <summary>Sealed (final: no descendant may override it); unless set, IsFinal.</summary>
+        public virtual bool IsSealed
+        {
+            get { return declaredSealed ?? IsFinal; }
+            set { declaredSealed = value; }
+        }
 
         /// <summary>A member a descendant may override (virtual, abstract or itself an override).</summary>
         public virtual bool IsReadOnly { get { return IsVirtual || IsAbstract; } }
