@@ -103,5 +103,34 @@ public class NameResolutionTests
                 reported.Add(((ErrorMessage)message).Text);
         Assert.Equal(new[] { "Name", "Draw" }, reported);
     }
+
+    [Fact]
+    public void AClassMustImplementItsInterfacesMethods()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        Session unit = new Session(project);
+        ClassSymbol shape = Declare(project, unit, "IShape");
+        shape.IsInterface = true;
+        MethodDefinition area = Method(shape, "Area", MethodFlags.Abstract);
+        area.IsAbstract = true;
+        ClassSymbol square = Declare(project, unit, "Square");
+        square.AddInterface(shape);
+        MethodDefinition squareArea = Method(square, "area", MethodFlags.None);
+        ClassSymbol circle = Declare(project, unit, "Circle");
+        circle.AddInterface(shape);
+
+        BranoMex.Prirara.Compiler.MemberResolver.CheckAbstractMemberImplementation(project, square, shape, new MethodList());
+        Assert.Empty(project.Messages);
+        // The implementation takes the interface method's spelling and becomes virtual and final.
+        Assert.Equal("Area", squareArea.Name);
+        Assert.True(squareArea.IsVirtual);
+        Assert.True(squareArea.IsSealed);
+
+        BranoMex.Prirara.Compiler.MemberResolver.CheckAbstractMemberImplementation(project, circle, shape, new MethodList());
+        Assert.Single(project.Messages);
+        Assert.Equal(Metadata.OpCode.MethodNotImplemented, ((ErrorMessage)project.Messages[0]).ErrorCode);
+        Assert.True(project.HasFatalError);
+    }
 }
 
