@@ -469,8 +469,8 @@ namespace a
 				// its declared type.
 				if (context.EvaluateConstants)
 				{
-					result = new ConstantValue();
-					(result as ConstantValue).Value = constant.Value;
+					result = new CodeModel.ConstantInitializer();
+					(result as CodeModel.ConstantInitializer).Value = constant.Value;
 				}
 				else result = new TypeValue(((TypedSymbol)constant).Type);
 				node = node.NextSibling(true);

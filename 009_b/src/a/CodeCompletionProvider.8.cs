@@ -243,11 +243,11 @@ namespace a
                         {
                             return new ErrorValue(Resources.ᯢ(right));
                         }
-                        // When the right operand is an error item, the type carried inside it is
-                        // used so completion can continue.
-                        if (right.ValueKind == ڄ.ValueKind.tyError)
+                        // When the right operand names a type (a class reference), that type is the
+                        // result.
+                        if (right.ValueKind == ڄ.ValueKind.ClassReference)
                         {
-                            return new TypedValue((right as ڄ.__n34bedc56cb42c70739a6d09e).ԛ);
+                            return new TypedValue((right as ڄ.ClassReference).ReferencedType);
                         }
                         return new TypedValue(rightType);
 

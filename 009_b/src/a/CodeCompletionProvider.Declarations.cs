@@ -130,6 +130,20 @@ namespace a
           CompleteBaseTypes(context, start, extended, isInterface, items, includeAll);
     }
 
+    /// <summary>
+    /// The documentation of a parameter: the &lt;param&gt; entry of its method's XML
+    /// documentation (the method a parameter element belongs to); "" when there is none.
+    /// </summary>
+    internal string 䀒(ParameterSymbol parameter)
+    {
+      ParameterElement element = parameter as ParameterElement;
+      MethodSymbol method = element != null ? element.Owner as MethodSymbol : null;
+      if (method == null || method.DeclaringType == null || method is SourceMember) return "";
+      BranoMex.Prirara.CodeModel.XmlMemberDoc entry = docCache[global::XmlDocumentation.XmlDocIds.GetMemberId(method.DeclaringType, method, this)];
+      if (entry == null || entry.ParamDocs == null) return "";
+      return entry.ParamDocs[parameter.Name] ?? "";
+    }
+
     /// <summary>The hint a member's item shows: its documentation summary (GetDocSummary).</summary>
     internal string ToolTipText(MethodSymbol member)
     {
@@ -255,6 +269,34 @@ namespace a
 
   public static class AssignmentNodeNames
   {
+    extension(MemberEntry entry)
+    {
+      /// <summary>
+      /// The type a field or property entry holds (a named argument's type): a member's own type,
+      /// a property's its read accessor's result; null when the entry has none.
+      /// </summary>
+      public TypeReference Signature
+      {
+        get
+        {
+          ᄐ member = entry.Target as ᄐ;
+          if (member != null) return member.__n5c170a7018a7fcda34b16d5b;
+          IProperty property = entry.Target as IProperty;
+          if (property != null && property.ReadMethod != null && property.ReadMethod.Result != null) return property.ReadMethod.Result.Type;
+          return null;
+        }
+      }
+    }
+
+    extension(AttributeNode attribute)
+    {
+      /// <summary>The attribute's target and prefix flags (Target; Flag, 128, marks the "aspect:" prefix).</summary>
+      public AttributeTarget Flags
+      {
+        get { return attribute.Target; }
+      }
+    }
+
     extension(FieldMember fieldMember)
     {
       /// <summary>The field's type (ResolvedType).</summary>

@@ -38,7 +38,7 @@ namespace b
     Value3 = 3,
     Value4 = 4,
     Value5 = 5,
-    Flag = 256,
+    Flag = 128,
   }
 
   /// <summary>A modifier written before a declaration.</summary>
