@@ -396,6 +396,15 @@ namespace a
 		{
 			if (value.ValueKind == ڄ.ValueKind.ExtendedTypeExpression)
 				return (value as ExtendedTypeValue).Type;
+			// The provider's own values: one known by its type, a type named as a value.
+			if (value is TypedNode)
+				return (value as TypedNode).Type;
+			if (value is TypeValue)
+				return (value as TypeValue).Type;
+			if (value is ClassReference)
+				return (value as ClassReference).ReferencedType;
+			if (value.ValueKind == ڄ.ValueKind.ConversionExpression)
+				return (value as ConversionValue).TargetType;
 
 			return null;
 		}

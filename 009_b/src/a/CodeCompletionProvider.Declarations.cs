@@ -13,6 +13,18 @@ namespace a
   using ڄ;
 
   /// <summary>
+  /// The platform the project compiles for, as the method modifier completion asks it: Value0
+  /// (the default) is .NET; Value1 and Value2 are the two platforms that have no "locked" or
+  /// "async" methods.
+  /// </summary>
+  public enum TargetPlatform
+  {
+    Value0,
+    Value1,
+    Value2,
+  }
+
+  /// <summary>
   /// The accessor methods of one overridable property, paired by name (the accessor's name
   /// without its four-character "GET_"/"SET_" prefix), as the property completion offers them
   /// for "property Name: Type; override;".
@@ -161,6 +173,18 @@ namespace a
       return closing == null || context.NodeAtOffset == null || !(closing.GetEndPoint(true) < context.NodeAtOffset.GetEndPoint(true));
     }
 
+    /// <summary>The platform the project compiles for (.NET, Value0, unless the host sets another).</summary>
+    public TargetPlatform Platform { get; set; }
+
+    /// <summary>The project file the host opened (what "$(project)" in a reference path is relative to); none until it is set.</summary>
+    public string ProjectFileName { get; set; }
+
+    /// <summary>The same as ProjectFileName.</summary>
+    internal string ᇈ
+    {
+      get { return ProjectFileName; }
+    }
+
     /// <summary>
     /// Sets the type a new type declaration derives from (NodeCompletionParentType) from the node
     /// that names it; none when the node names no type.
@@ -269,6 +293,20 @@ namespace a
 
   public static class AssignmentNodeNames
   {
+    extension(MethodNode method)
+    {
+      /// <summary>The project the method's document belongs to: the provider that holds the document.</summary>
+      public CodeCompletionProvider Project
+      {
+        get
+        {
+          CompilationUnit unit = method.Root;
+          CodeDocument document = unit != null ? unit.UnitOptions : null;
+          return document != null ? document.Host : null;
+        }
+      }
+    }
+
     extension(MemberEntry entry)
     {
       /// <summary>

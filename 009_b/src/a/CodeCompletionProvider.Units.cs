@@ -12,6 +12,8 @@ global using SymbolCollection = ڄ.CompositeType;
 global using BoundMember = a.InstantiatedMember;
 // The generic arguments written after a type name.
 global using TypeArgumentList = b.GenericArgumentsNode;
+// A class declaration as Compiler2's class completion reads it (its first children are its name).
+global using MemberSectionNode = b.Scope;
 
 namespace a
 {
@@ -171,6 +173,19 @@ namespace a
           if (outer == null || outer.NameNode == null) return null;
           return new OuterTypeName(outer.NameNode, null);
         }
+      }
+    }
+
+    extension(GenericArgumentsNode node)
+    {
+      /// <summary>
+      /// A keyword written in place of the type arguments, whose text is then the arity a generic
+      /// type is looked up by; the parser reads type arguments only (GenericArgumentNode units),
+      /// so a list never has one.
+      /// </summary>
+      public SyntaxNode Keyword
+      {
+        get { return null; }
       }
     }
 

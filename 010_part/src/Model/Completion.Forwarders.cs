@@ -189,3 +189,20 @@ namespace ڄ
         }
     }
 }
+
+namespace ڄ
+{
+    public partial class OverloadResolver
+    {
+        /// <summary>
+        /// Whether a converted value fails to fit a parameter type: the type it converts to
+        /// (GetArgumentType) is not compatible with target (generic arguments are inferred into
+        /// genericArgs). True reports the mismatch.
+        /// </summary>
+        public bool CheckConversion(DisplayContext context, ExpressionNode value, TypeReference target, System.Collections.Generic.IList<TypeReference> genericArgs)
+        {
+            TypeReference type = GetArgumentType(context, value);
+            return type == null || target == null || !IsCompatibleWith(target, type, genericArgs);
+        }
+    }
+}
