@@ -5,7 +5,7 @@ namespace ڄ
   /// provider asks it when an inherited member or constructor hides another of the same signature,
   /// and when a type's method implements an interface member.
   /// </summary>
-  public static class SymbolHelper
+  public static partial class SymbolHelper
   {
     public static bool SameSignature(OverloadResolver resolver, TypeReference contextType, MethodSymbol first, MethodSymbol second, bool couldBeConstraint, bool withResult)
     {

@@ -143,6 +143,12 @@ namespace b
             get { return body; }
         }
 
+        /// <summary>The declared name as written (FullName).</summary>
+        public string Name
+        {
+            get { return FullName; }
+        }
+
         /// <summary>The name a method of the type is qualified with in its implementation: the name with its generic parameters.</summary>
         public string ᆌ
         {
