@@ -91,6 +91,12 @@ namespace a
 
   public partial class CodeCompletionProvider
   {
+    /// <summary>The folder of the framework's assemblies (CurrentPath, the definition files path): what "$(framework)" stands for.</summary>
+    internal string ᆚ
+    {
+      get { return currentPath; }
+    }
+
     /// <summary>The type a name stands for with no member, scope or document to look in (FindType).</summary>
     public TypeReference ᆊ(string name)
     {

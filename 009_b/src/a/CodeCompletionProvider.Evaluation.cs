@@ -151,6 +151,26 @@ namespace a
     }
 
     /// <summary>
+    /// What a declaration's value (a constant's initializer) evaluates to where it is declared,
+    /// with the constants it names standing for their values.
+    /// </summary>
+    internal ExpressionNode ResolveValue(ICodeElement member, CodeDocument document, TypeReference scope, ParseNode value)
+    {
+      if (value == null) return null;
+      EnterLock();
+      try
+      {
+        SymbolContext context = NewEvaluationContext(document, scope, member as MethodSymbol, value);
+        context.EvaluateConstants = true;
+        return 䀹(context, value);
+      }
+      finally
+      {
+        ExitLock();
+      }
+    }
+
+    /// <summary>
     /// The constant a parameter's default names (a declared constant or enum value), evaluated
     /// in the context given (its scope and uses) within the document; null when it names none.
     /// </summary>

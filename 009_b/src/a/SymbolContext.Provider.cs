@@ -44,6 +44,9 @@ namespace a
       get { return Current; }
     }
 
+    /// <summary>Whether a named constant evaluates to its value (not only its type): a declaration's value is evaluated so (ResolveValue).</summary>
+    public bool EvaluateConstants { get; set; }
+
     /// <summary>A value resolved ahead for the node being evaluated; it wins over what the node evaluates to.</summary>
     public ڄ.ExpressionNode 䊻 { get; set; }
 
