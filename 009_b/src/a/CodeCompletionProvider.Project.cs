@@ -1,0 +1,63 @@
+namespace a
+{
+  using System.Reflection;
+  using b;
+  using ڄ;
+
+  // The provider as the Visual Studio integration (012) holds a project's code model: its files,
+  // references and framework folder, under the names the project code reads.
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>The project's documents by path (ChildScopes).</summary>
+    public ScopeDictionary Files
+    {
+      get { return ChildScopes; }
+    }
+
+    /// <summary>Adds a source file as a document (AddDocument), reading and parsing it when updateCode is set.</summary>
+    public CodeDocument AddFile(string fileName, bool updateCode)
+    {
+      return AddDocument(fileName, updateCode);
+    }
+
+    /// <summary>
+    /// References an assembly (LoadAssembly): an external one shows only its exported types.
+    /// The assembly's name, or null when it does not load.
+    /// </summary>
+    public AssemblyName AddReference(string fileName, bool external)
+    {
+      return LoadAssembly(fileName, external);
+    }
+
+    /// <summary>Loads the referenced assemblies again, mscorlib from the framework folder (RebuildAssemblies).</summary>
+    public void InitAssemblies()
+    {
+      RebuildAssemblies();
+    }
+
+    /// <summary>The folder of the framework's assemblies (CurrentPath).</summary>
+    public string FrameworkFolder
+    {
+      get { return CurrentPath; }
+      set { CurrentPath = value; }
+    }
+
+    /// <summary>The documentation summary of a property (GetDocSummary); empty for one the code model does not hold.</summary>
+    public static string GetDocumentation(IProperty property)
+    {
+      return property is IPropertyElement ? GetDocSummary((IPropertyElement)property) : "";
+    }
+
+    /// <summary>The documentation summary of an event (GetDocSummary); empty for one the code model does not hold.</summary>
+    public static string GetDocumentation(IEvent member)
+    {
+      return member is IEventSymbol ? GetDocSummary((IEventSymbol)member) : "";
+    }
+
+    /// <summary>The documentation summary of a field: a source field's own text; empty for a compiler's field, which keeps none.</summary>
+    public static string GetDocumentation(FieldSymbol field)
+    {
+      return field is SourceMember ? ((SourceMember)field).DocText : "";
+    }
+  }
+}
