@@ -168,8 +168,10 @@ namespace b
       for (int i = mc.Count - 1; i >= 0; i--)
       {
         ڄ.IConstant cns = mc[i];
+        // A constant is handed out as the compiler's constant it is (as GetConsts hands the list
+        // out); one that is no ConstantSymbol gives null.
         if (cns.NameHash == h && cns.NormalizedName == aName)
-          return cns;
+          return cns as ڄ.ConstantSymbol;
       }
       return null;
     }
@@ -200,8 +202,9 @@ namespace b
       for (int i = mb.Count - 1; i >= 0; i--)
       {
         IPropertyElement v = mb[i];
+        // Likewise a variable is handed out as the compiler's field it is; null otherwise.
         if (v.Index == h && v.NormalizedName == aName)
-          return v;
+          return v as ڄ.FieldSymbol;
       }
       return null;
     }
