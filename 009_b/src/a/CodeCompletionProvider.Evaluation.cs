@@ -150,14 +150,19 @@ namespace a
       return context;
     }
 
-    /// <summary>What a declaration's value (a constant's, a variable's initializer) evaluates to where it is declared.</summary>
-    internal ExpressionNode ResolveValue(MethodSymbol member, CodeDocument document, TypeReference scope, ParseNode value)
+    /// <summary>
+    /// What a declaration's value (a constant's initializer) evaluates to where it is declared,
+    /// with the constants it names standing for their values.
+    /// </summary>
+    internal ExpressionNode ResolveValue(ICodeElement member, CodeDocument document, TypeReference scope, ParseNode value)
     {
       if (value == null) return null;
       EnterLock();
       try
       {
-        return 䀹(NewEvaluationContext(document, scope, member, value), value);
+        SymbolContext context = NewEvaluationContext(document, scope, member as MethodSymbol, value);
+        context.EvaluateConstants = true;
+        return 䀹(context, value);
       }
       finally
       {
