@@ -42,6 +42,18 @@ namespace a
       set { CurrentPath = value; }
     }
 
+    /// <summary>The Mono framework folder (GetMonoFrameworkDirectory), on any platform.</summary>
+    public static string XPlatFrameworkDir()
+    {
+      return GetMonoFrameworkDirectory();
+    }
+
+    /// <summary>The Mono root folder (GetMonoRootDirectory), on any platform.</summary>
+    public static string XPlatMonoDir()
+    {
+      return GetMonoRootDirectory();
+    }
+
     /// <summary>The documentation summary of a property (GetDocSummary); empty for one the code model does not hold.</summary>
     public static string GetDocumentation(IProperty property)
     {

@@ -303,6 +303,19 @@ namespace b
         /// <summary>Raised when a parse has been taken into the code model (the host registered its types), with the unit.</summary>
         public event EventHandler<CompilationUnitEventArgs> CompilationFinished;
 
+        /// <summary>The notice that the document's code model was built (CompilationFinished).</summary>
+        public event EventHandler<CompilationUnitEventArgs> Notify
+        {
+            add { CompilationFinished += value; }
+            remove { CompilationFinished -= value; }
+        }
+
+        /// <summary>The types the document declares (Items).</summary>
+        public List<TypeReference> Types
+        {
+            get { return items; }
+        }
+
         /// <summary>The same as Parsed.</summary>
         public event EventHandler<CompilationUnitEventArgs> ᇄ
         {

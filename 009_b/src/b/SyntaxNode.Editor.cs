@@ -85,6 +85,18 @@ namespace b
         }
 
         /// <summary>Where the node starts, as a line and a column (GetStartPointAsInts).</summary>
+        public void GetStartPosition(out int line, out int column)
+        {
+            GetStartPointAsInts(out line, out column);
+        }
+
+        /// <summary>Where the node ends, as a line and a column (GetEndPointAsInts).</summary>
+        public void GetEndPosition(out int line, out int column, bool codeOnly)
+        {
+            GetEndPointAsInts(out line, out column, codeOnly);
+        }
+
+        /// <summary>Where the node starts, as a line and a column (GetStartPointAsInts).</summary>
         public void StartPoint(out int line, out int column)
         {
             GetStartPointAsInts(out line, out column);
