@@ -365,6 +365,12 @@ namespace b
             get { return unit != null; }
         }
 
+        /// <summary>Whether the text has been parsed once (IsLoaded).</summary>
+        public bool IsInitialized
+        {
+            get { return unit != null; }
+        }
+
         /// <summary>Whether a parse is running now.</summary>
         public bool IsUpdating
         {

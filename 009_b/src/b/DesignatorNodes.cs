@@ -65,6 +65,12 @@ namespace b
         {
         }
 
+        /// <summary>The literal's value: its text without the quotes (Helpers.Unquote).</summary>
+        public string GetValue()
+        {
+            return ڄ.Helpers.Unquote(GetString(false));
+        }
+
         public override MessageCode NodeType
         {
             get { return MessageCode.StringLiteral; }

@@ -150,6 +150,13 @@ namespace b {
             }
         }
 
+        /// <summary>The implementation section (as ImplementationSection).</summary>
+        public DeclarationSectionNode ImplementationBlock {
+            get {
+                return fImplementationSection;
+            }
+        }
+
         public DeclarationSection InterfaceSection {
             get {
                 return fInterfaceSection;

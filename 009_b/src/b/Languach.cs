@@ -297,6 +297,11 @@ namespace b
 			get { return labels; }
 		}
 
+		/// <summary>The arguments in source order (Labels).</summary>
+		public List<Argument> Arguments {
+			get { return labels; }
+		}
+
 		public override MessageCode NodeType {
 			get { return MessageCode.ArgumentList; }
 		}

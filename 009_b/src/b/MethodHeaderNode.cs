@@ -467,6 +467,15 @@ namespace b
 		/// <summary>Whether the method is a class (static) method (as IsClassMember).</summary>
 		public bool IsStatic { get { return IsClassMember; } }
 
+		/// <summary>Whether the method is a class (static) method (IsClassMember).</summary>
+		public bool IsClassMethod
+		{
+			get
+			{
+				return this.isClassMember;
+			}
+		}
+		
 		public bool IsClassMember
 		{
 			get

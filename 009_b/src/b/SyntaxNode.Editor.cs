@@ -123,6 +123,12 @@ namespace b
             get { return Notifications; }
         }
 
+        /// <summary>The source file's path (FileName).</summary>
+        public string Path
+        {
+            get { return FileName; }
+        }
+
         /// <summary>The node at a line and column (FindNodeAt).</summary>
         public SyntaxNode NodeAt(int line, int column)
         {

@@ -39,6 +39,12 @@ namespace b
             get { return fDeclarations; }
         }
 
+        /// <summary>The number of declarations in the section (Declarations.Count).</summary>
+        public int DeclarationCount
+        {
+            get { return Declarations.Count; }
+        }
+
         public override MessageCode NodeType
         {
             get { return MessageCode.VarSection; }
@@ -90,6 +96,12 @@ namespace b
         public List<QualifiedName> Names
         {
             get { return fNames; }
+        }
+
+        /// <summary>The number of names declared (Names.Count).</summary>
+        public int NameCount
+        {
+            get { return fNames.Count; }
         }
 
         public IReturnReference Type
