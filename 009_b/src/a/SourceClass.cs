@@ -80,6 +80,17 @@ namespace a
       get { return Node is ParsedDelegateType; }
     }
 
+    /// <summary>Whether the declaration is an interface (its body says so).</summary>
+    public override bool IsInterface
+    {
+      get
+      {
+        Scope scope = Node as Scope;
+        return scope != null && scope.ᆒ != null && scope.ᆒ.IsInterface;
+      }
+      set { }
+    }
+
     /// <summary>Whether the document has been parsed again since the type was read from it.</summary>
     public override bool IsOutdated
     {
@@ -136,10 +147,75 @@ namespace a
       return null;
     }
 
-    /// <summary>Drops the built members: they are made again from the declarations on the next lookup.</summary>
+    /// <summary>Drops the built members and ancestors: they are made again from the declarations on the next lookup.</summary>
     public void ResetMembers()
     {
       members = null;
+      ancestors = null;
+    }
+
+    private TypeReference parent;
+    private TypeReference[] ancestors;
+    private bool resolvingAncestors;
+
+    /// <summary>
+    /// Resolves the ancestors written after the class keyword ("class(TBase, IFoo)") in the
+    /// type's document: the first one that is no interface is the parent, the others its
+    /// interfaces. A name that does not resolve is left out.
+    /// </summary>
+    private void EnsureAncestors()
+    {
+      if (ancestors != null || resolvingAncestors)
+        return;
+      resolvingAncestors = true;
+      try
+      {
+        List<TypeReference> interfaces = new List<TypeReference>();
+        TypeReference found = null;
+        foreach (NamedSymbol declaration in declarations)
+        {
+          Scope scope = declaration as Scope;
+          if (scope == null || scope.Ancestors == null)
+            continue;
+          foreach (IReturnReference ancestor in scope.Ancestors)
+          {
+            TypeReference type = provider != null ? provider.ResolveType((MethodSymbol)null, null, Document, ancestor) : null;
+            if (type == null || ReferenceEquals(type, this))
+              continue;
+            if (!type.IsInterface && found == null)
+              found = type;
+            else if (type.IsInterface && !interfaces.Contains(type))
+              interfaces.Add(type);
+          }
+        }
+        parent = found;
+        ancestors = interfaces.ToArray();
+      }
+      finally
+      {
+        resolvingAncestors = false;
+      }
+    }
+
+    /// <summary>The class the type derives from, as its declaration names it; null when it names none.</summary>
+    public override TypeReference ParentType
+    {
+      get
+      {
+        EnsureAncestors();
+        return parent;
+      }
+      set { parent = value; }
+    }
+
+    /// <summary>The interfaces the declaration names.</summary>
+    public override TypeReference[] Interfaces
+    {
+      get
+      {
+        EnsureAncestors();
+        return ancestors ?? new TypeReference[0];
+      }
     }
 
     private List<object> Members
