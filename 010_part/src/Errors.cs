@@ -507,7 +507,8 @@ public class Session : SourceLocation, IBuildInfo
     public SourcePosition Position { get { return engine.GetCursor(); } }
     public SourcePosition ด { get { return Position; } }
     public SourcePosition UsesLocation { get; } = new SourcePosition();
-    public bool IsInterfaceSection { get; set; }
+    // The interface (declaration) part of the file is being read (isBuilt: set when its parse starts, cleared before the implementations are).
+    public bool IsInterfaceSection { get { return isBuilt; } set { isBuilt = value; } }
     public bool SuppressErrors { get; set; }
     public bool AllowImplicitTypes { get; set; }
     public bool IsOutlineParse { get; set; }

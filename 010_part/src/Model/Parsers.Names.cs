@@ -8,8 +8,8 @@ namespace ڄ
         /// <summary>The unit (ᅂ's Session) the type is declared in (Session).</summary>
         public object Unit { get { return Session; } set { Session = value; } }
 
-        /// <summary>Declared public (IsPublic).</summary>
-        public bool DeclaredPublic { get { return IsPublic; } set { IsPublic = value; } }
+        /// <summary>Declared with the public modifier (type X = public class ...); a public type must be declared in the interface section.</summary>
+        public bool DeclaredPublic { get; set; }
 
         /// <summary>Declared sealed (IsSealed).</summary>
         public bool SealedFlag { get { return IsSealed; } set { IsSealed = value; } }

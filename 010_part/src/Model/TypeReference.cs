@@ -243,7 +243,6 @@ namespace ڄ
     /// </summary>
     public abstract partial class TypeReference : SymbolOwner
     {
-        private string uniqueName;
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
         private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
@@ -260,10 +259,10 @@ namespace ڄ
         public void SetNames(string displayName, string key)
         {
             SetName(displayName, key);
-            uniqueName = key;
         }
 
-        public virtual string UniqueName { get { return uniqueName; } }
+        /// <summary>The key the resolver registers the type under: its upper-case Name, however it was named (SetName or SetNames).</summary>
+        public virtual string UniqueName { get { return Name; } }
 
         /// <summary>
         /// The type's code for the built-in scalar types (see Helpers.GetTypeCode), found from its full

@@ -644,7 +644,9 @@ namespace ᅂ
             while (true)
             {
                 bool classMember = isStatic;
-                switch (context.Unit.Tokenizer.Token)
+                // Visibility words (private, public, assembly...) are soft keywords: the scanner
+                // gives them as identifiers with their keyword in SoftToken.
+                switch (context.Unit.Tokenizer.SoftToken)
                 {
                     case TokenKind.End:
                         context.Unit.Tokenizer.Next();
@@ -692,7 +694,8 @@ namespace ᅂ
                         return null;
                 }
                 bool parsed;
-                switch (context.Unit.Tokenizer.Token)
+                // finalizer and event are soft keywords too; any other identifier starts fields.
+                switch (context.Unit.Tokenizer.SoftToken)
                 {
                     case TokenKind.Var:
                         context.Unit.Tokenizer.Next();
@@ -717,6 +720,11 @@ namespace ᅂ
                         parsed = ParseEvent(context, classMember, visibility, type, ParseHelpers.TakePendingAttributes(context));
                         break;
                     default:
+                        if (context.Unit.Tokenizer.Token == TokenKind.Identifier)
+                        {
+                            parsed = ParseFields(context, classMember, visibility, type);
+                            break;
+                        }
                         // The token is passed over first, so the skip below always moves on.
                         context.Host.ReportError(context.Unit, OpCode.UnexpectedToken, "");
                         context.Unit.Tokenizer.Next();
