@@ -1527,13 +1527,19 @@ internal static class DeclarationParser
     /// <param name="hasErrors">Set to true when an error was reported.</param>
     /// <param name="parameters">A parameters object to place the parameters in.</param>
     /// <param name="kind">The signature type. 0=no result, 1=result required, 2=result optional.
-    /// Adding 3 marks a property signature.</param>
+    /// Adding 3 marks a property signature; adding 6 a delegate type's, whose ";" (after an
+    /// optional "of object") the type section reads.</param>
     /// <returns>True if parsing of the construct was successful.</returns>
     internal static bool ParseParameterList(ScopeContext context, ref bool hasErrors, ItemList parameters, int kind)
     {
         // Values of kind 3 and above mark a property signature. After taking away 3, a property
         // with kind 3 (0 + 3) requires a result, while a method with kind 3 can only come from an
         // operator mapped to 2 first.
+        bool isDelegate = kind >= 6;
+        if (isDelegate)
+        {
+            kind -= 6;
+        }
         bool isProperty = kind >= 3;
         if (isProperty)
         {
@@ -1733,7 +1739,7 @@ internal static class DeclarationParser
         }
         // Properties may leave out the semicolon here, because a read/write clause can follow.
         // Methods must end the signature with one.
-        if (!isProperty || context.Unit.Tokenizer.Token == TokenKind.Semicolon)
+        if (!isDelegate && (!isProperty || context.Unit.Tokenizer.Token == TokenKind.Semicolon))
         {
             if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
             {

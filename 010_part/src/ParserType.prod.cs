@@ -288,7 +288,7 @@ internal static class TypeParser
                 context.Unit.Tokenizer.Next();
             }
         }
-        else if (context.Unit.Tokenizer.Token == TokenKind.Assembly)
+        else if (context.Unit.Tokenizer.SoftToken == TokenKind.Assembly)
         {
             if (name != "")
             {

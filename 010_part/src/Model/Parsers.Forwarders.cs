@@ -47,15 +47,19 @@ namespace ڄ
     {
         extension(SourceLocation location)
         {
-            /// <summary>The file position a location stands for (a position itself, or a node's).</summary>
+            /// <summary>The file position a location stands for (a position itself, or a node's, type's, member's or ancestor list's).</summary>
             public SourcePosition Position
             {
                 get
                 {
                     SourcePosition position = location as SourcePosition;
                     if (position != null) return position;
-                    ExpressionNode node = location as ExpressionNode;
-                    return node == null ? null : node.Position;
+                    if (location is ExpressionNode) return ((ExpressionNode)location).Position;
+                    if (location is TypeReference) return ((TypeReference)location).Position;
+                    if (location is MemberDefinition) return ((MemberDefinition)location).Position;
+                    if (location is CodeModel.ElementBase2) return ((CodeModel.ElementBase2)location).Position;
+                    if (location is Prirara.Compiler.ScopeBlock) return ((Prirara.Compiler.ScopeBlock)location).Span;
+                    return null;
                 }
             }
 

@@ -90,7 +90,13 @@ namespace Scanning
       { "VAR", TokenKind.Var },
       { "WHILE", TokenKind.While },
       { "WITH", TokenKind.With },
-      { "XOR", TokenKind.Xor }
+      { "XOR", TokenKind.Xor },
+      // The visibility words: the parsers test them as the token itself (a type's "public"
+      // modifier, a class body's sections, the member-boundary skip).
+      { "PRIVATE", TokenKind.Private },
+      { "PROTECTED", TokenKind.Protected },
+      { "PUBLIC", TokenKind.Public },
+      { "PUBLISHED", TokenKind.Published }
     };
 
     private static readonly Dictionary<string, TokenKind> softKeywords = new Dictionary<string, TokenKind>
@@ -142,10 +148,6 @@ namespace Scanning
       { "PARTIAL", TokenKind.Partial },
       { "PINNED", TokenKind.Pinned },
       { "PLATFORM", TokenKind.Platform },
-      { "PRIVATE", TokenKind.Private },
-      { "PROTECTED", TokenKind.Protected },
-      { "PUBLIC", TokenKind.Public },
-      { "PUBLISHED", TokenKind.Published },
       { "QUERYABLE", TokenKind.Queryable },
       { "REFERENCE", TokenKind.Reference },
       { "REQUIRE", TokenKind.Require },

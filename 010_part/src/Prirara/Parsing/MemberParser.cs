@@ -119,7 +119,14 @@ namespace ᅂ
                 }
                 for (int i = 0; i < names.Count; i++)
                 {
-                    ParseHelpers.CheckDuplicateMember(names[i], upperNames[i], context, locations[i], false);
+                    // A name the class already declares is a duplicate (as DeclarationParser checks a
+                    // routine's name); ParseHelpers.CheckDuplicateMember is a method's locals' check.
+                    if (owner.FindMember(upperNames[i], null, CodeModel.LookupFlags.DeclaredOnly, false) != null)
+                    {
+                        context.Host.ReportError(locations[i], OpCode.DuplicateIdentifier, names[i]);
+                        context.Host.HasFatalError = true;
+                        result = false;
+                    }
                     FieldSymbol field = owner.CreateField();
                     field.SetNames(names[i], upperNames[i]);
                     field.Position.Assign(locations[i]);
@@ -353,7 +360,7 @@ namespace ᅂ
             // 1 a result required, 2 a result optional (an operator's too).
             int signatureKind;
             MethodKind2 methodKind = MethodKind2.Normal;
-            switch (context.Unit.Tokenizer.Token)
+            switch (context.Unit.Tokenizer.SoftToken)
             {
                 case TokenKind.Function:
                     signatureKind = 1;
@@ -381,7 +388,7 @@ namespace ᅂ
             }
             SourcePosition span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
-            if (!isDelegate || context.Unit.Tokenizer.Token == TokenKind.Delegate)
+            if (!isDelegate || context.Unit.Tokenizer.SoftToken == TokenKind.Delegate)
                 context.Unit.Tokenizer.Next();
             string[] names = new string[2];
             if (isDelegate)
@@ -421,8 +428,10 @@ namespace ᅂ
             ScopeContext signatureContext = context.Derive(owner, (DisplayContext)typeParameters);
             bool hasErrors = false;
             ItemList parameters = new ItemList(null);
-            // ParseParameterList reads the result type and the ";" that ends the signature.
-            if (!DeclarationParser.ParseParameterList(signatureContext, ref hasErrors, parameters, signatureKind))
+            // ParseParameterList reads the result type and the ";" that ends the signature; a
+            // delegate's ";" is left for the type section (ParseDelegateType reads what may come
+            // before it).
+            if (!DeclarationParser.ParseParameterList(signatureContext, ref hasErrors, parameters, isDelegate ? signatureKind + 6 : signatureKind))
                 return null;
             if (hasErrors)
                 context.Host.HasFatalError = true;
@@ -449,7 +458,8 @@ namespace ᅂ
                 for (int i = 0; i < method.Parameters.Count; i++)
                     method.Parameters[i].Type = DeclarationParser.SubstituteTypeParameters(method, method.Parameters[i].Type);
             }
-            ParseDirectives(context, method);
+            if (!isDelegate)
+                ParseDirectives(context, method);
             return method;
         }
 
@@ -462,7 +472,7 @@ namespace ᅂ
         {
             while (true)
             {
-                switch (context.Unit.Tokenizer.Token)
+                switch (context.Unit.Tokenizer.SoftToken)
                 {
                     case TokenKind.Virtual:
                         method.Flags = MethodFlags.Virtual;
@@ -545,13 +555,13 @@ namespace ᅂ
             if (!DeclarationParser.ParseParameterList(context, ref hasErrors, property.Parameters, 4))
                 return false;
             bool accessors = false;
-            while (context.Unit.Tokenizer.Token == TokenKind.Read || context.Unit.Tokenizer.Token == TokenKind.Write)
+            while (context.Unit.Tokenizer.SoftToken == TokenKind.Read || context.Unit.Tokenizer.SoftToken == TokenKind.Write)
             {
-                bool isWrite = context.Unit.Tokenizer.Token == TokenKind.Write;
+                bool isWrite = context.Unit.Tokenizer.SoftToken == TokenKind.Write;
                 accessors = true;
                 context.Unit.Tokenizer.Next();
                 Prirara.Compiler.ElementBase accessor;
-                if (context.Unit.Tokenizer.Token == TokenKind.Semicolon || context.Unit.Tokenizer.Token == TokenKind.Write)
+                if (context.Unit.Tokenizer.SoftToken == TokenKind.Semicolon || context.Unit.Tokenizer.SoftToken == TokenKind.Write)
                     accessor = new EmptyNode();
                 else
                 {
@@ -580,7 +590,7 @@ namespace ᅂ
             }
             while (true)
             {
-                switch (context.Unit.Tokenizer.Token)
+                switch (context.Unit.Tokenizer.SoftToken)
                 {
                     case TokenKind.Virtual:
                         property.IsVirtual = true;
@@ -794,9 +804,9 @@ namespace ᅂ
             }
             DeclarationNode accessors = null;
             bool raise = false;
-            while (context.Unit.Tokenizer.Token == TokenKind.Add || context.Unit.Tokenizer.Token == TokenKind.Remove || context.Unit.Tokenizer.Token == TokenKind.Raise)
+            while (context.Unit.Tokenizer.SoftToken == TokenKind.Add || context.Unit.Tokenizer.SoftToken == TokenKind.Remove || context.Unit.Tokenizer.SoftToken == TokenKind.Raise)
             {
-                TokenKind clause = context.Unit.Tokenizer.Token;
+                TokenKind clause = context.Unit.Tokenizer.SoftToken;
                 context.Unit.Tokenizer.Next();
                 if (clause == TokenKind.Raise && context.Unit.Tokenizer.Token != TokenKind.Identifier)
                 {
@@ -842,7 +852,7 @@ namespace ᅂ
             context.Unit.Tokenizer.Next();
             while (true)
             {
-                switch (context.Unit.Tokenizer.Token)
+                switch (context.Unit.Tokenizer.SoftToken)
                 {
                     case TokenKind.Virtual:
                         @event.Attributes = MethodFlags.Virtual;
