@@ -182,3 +182,15 @@ namespace ዡ
         }
     }
 }
+
+namespace BranoMex.Prirara.PERWAPI
+{
+    public partial class MethodDef
+    {
+        /// <summary>Makes the method the written executable's entry point.</summary>
+        public void DeclareEntryPoint()
+        {
+            this.file.Module.EntryPoint = this.Definition;
+        }
+    }
+}

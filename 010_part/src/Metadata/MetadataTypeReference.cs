@@ -43,7 +43,7 @@ namespace Metadata
 
         /// <summary>The display name of the assembly that declares the type.</summary>
         public override string FullModule { get { return definition == null ? "" : definition.Module.Assembly.Name.FullName; } }
-        public override string Module { get { return FullModule; } }
+        public override string Module { get { return definition == null ? "" : definition.Module.Assembly.Name.Name; } }
         public override bool IsEnum { get { return definition != null && definition.BaseType != null && IsNamed(definition.BaseType, "System.Enum"); } }
 
         public override bool IsDelegate

@@ -27,9 +27,12 @@ namespace ڄ
         Named,
         Var,
         Out,
-        Default,
-        In,
-        Value,
+        // the by-value mode (Positional) as the other files name it: MemberBuilder (operator and
+        // async-method checks), the code generator's and MemberResolver's "In", ExpressionBuilder's
+        // and the array accessors' "Value"
+        Default = Positional,
+        In = Positional,
+        Value = Positional,
         // a member of a query's anonymous range type (CastParser): an ordinary one, or a
         // transparent identifier that carries the earlier range variables
         Normal,

@@ -186,7 +186,7 @@ namespace Ӕ
 
         public void SetBaseType(ITypeScope type)
         {
-            this.Definition.SetSuperType(AssemblyGenerator.ResolveType(type, true) as MetaDataItem);
+            this.Definition.SetSuperType(AssemblyGenerator.ResolveType(type, false) as MetaDataItem);
         }
 
         public void SetSerializable(bool value)
@@ -364,6 +364,12 @@ namespace Ӕ
         }
 
         public ParameterTypeBuilder Local { get; private set; }
+
+        public void Define(string name, ITypeScope type)
+        {
+            this.Local.Name = name;
+            this.Local.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+        }
     }
 
     /// <summary>A parameter of a method defined here; it is created unnamed and untyped.</summary>
@@ -375,6 +381,12 @@ namespace Ӕ
         }
 
         public Param Parameter { get; private set; }
+
+        public void Define(string name, ITypeScope type)
+        {
+            this.Parameter.Name = name;
+            this.Parameter.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+        }
     }
 
     /// <summary>A generic parameter of a method (owner null) or of a type defined here.</summary>

@@ -254,6 +254,9 @@ namespace Ӕ {
             }
             return Method.GetCode();
         }
+        public void DeclareEntryPoint() {
+            Method.DeclareEntryPoint();
+        }
         public void SetMaxStack(int aMaxStack) {
             Method.SetMaxStack(aMaxStack);
         }

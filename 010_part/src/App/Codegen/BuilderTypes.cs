@@ -145,9 +145,12 @@ public interface IMemberReference {
 }
 
 public interface IParameterBuilder {
+  /// <summary>Names and types the parameter (a var/out parameter's type is its by-reference type).</summary>
+  void Define(string name, ITypeScope type);
 }
 
 public interface ILocalBuilder {
+  void Define(string name, ITypeScope type);
 }
 
 public interface IGenericParamBuilder {

@@ -146,6 +146,8 @@ public interface IMethodBuilder : IReference, IStackBuilder {
   IGenericParamBuilder GetGenericParameter(int index);
   void EmitTypeToken(Core.IBuildInfo info);
   void EmitBranchTarget(IResourceWriter writer);
+  /// <summary>Makes the method the executable's entry point.</summary>
+  void DeclareEntryPoint();
 }
 
 /// <summary>

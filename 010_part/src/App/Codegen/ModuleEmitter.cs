@@ -47,13 +47,13 @@ namespace App.Codegen
             this.Generator.SetCompilationParameter(name, value);
         }
 
-        /// <summary>Hooked to the project's Finished event: starts the output once the project compiled.</summary>
+        /// <summary>
+        /// Hooked to the project's Finished event, which the project raises as it starts validating
+        /// its sources (ValidateProject). The output is not started here: the build sets its name and
+        /// parameters only after Compile, so Generate starts it.
+        /// </summary>
         public void OnCompileFinished(object sender)
         {
-            if (!this.Generator.Begin(this))
-            {
-                this.HasErrors = true;
-            }
         }
 
         /// <summary>The back end's handle of a type; the first request creates it.</summary>
@@ -143,10 +143,18 @@ namespace App.Codegen
         public IMemberReference ᕻ(TypeReference owner, MemberDefinition field) { return this.GetFieldRef(owner, field); }
         public IReference た(IReference method, System.Collections.Generic.IList<TypeReference> arguments) { return this.MakeGenericMethod(method, arguments); }
 
-        /// <summary>Writes the output; false when errors were reported.</summary>
+        /// <summary>
+        /// Starts the output (Begin), hands it the project's source types (EmitTypes) and writes it;
+        /// false when errors were reported.
+        /// </summary>
         public bool Generate()
         {
-            return !this.HasErrors && this.Generator.Generate();
+            if (this.HasErrors || !this.Generator.Begin(this))
+                return false;
+            ᅂ.CompilerProject project = this.Project as ᅂ.CompilerProject;
+            if (project != null && !this.EmitTypes(project.TypesToEmit))
+                this.HasErrors = true;
+            return this.Generator.Generate() && !this.HasErrors;
         }
 
         public void Dispose()
