@@ -20,7 +20,7 @@ public class ModuleEmitterTests
 
         // type Numbers = public class
         //   class method Twice(n: Integer): Integer; begin Result := n + n end;
-        //   class method Quad(n: Integer): Integer; begin Result := Twice(Twice(n)) end;
+        //   class method Quad(n: Integer): Integer; begin Result := Math.Abs(Twice(Twice(n))) end;
         var type = new ClassSymbol(null, project);
         type.SetNames("Sample.Numbers", "SAMPLE.NUMBERS");
         type.ParentType = importer.ResolveType("SYSTEM.OBJECT");
@@ -28,7 +28,12 @@ public class ModuleEmitterTests
         MethodDefinition twice = AddFunction(type, "Twice", int32);
         ((BlockNode2)twice.Body).Add(new AssignNode(twice.Body, new DefaultValueNode(), new BinaryNode(new ArgumentLoad(0), new ArgumentLoad(0), int32, OperatorKind.Add)));
         MethodDefinition quad = AddFunction(type, "Quad", int32);
-        ((BlockNode2)quad.Body).Add(new AssignNode(quad.Body, new DefaultValueNode(), Call(twice, Call(twice, new ArgumentLoad(0)))));
+        var abs = new MethodList();
+        importer.ResolveType("SYSTEM.MATH").GetStaticMethods(TypeFindMethodsMask.All, "ABS", abs);
+        MethodSymbol absInt32 = null;
+        for (int i = 0; i < abs.Count; i++)
+            if (abs.GetItem(i).GetParameter(0).Type == int32) absInt32 = abs.GetItem(i);
+        ((BlockNode2)quad.Body).Add(new AssignNode(quad.Body, new DefaultValueNode(), Call(absInt32, Call(twice, Call(twice, new ArgumentLoad(0))))));
 
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");
@@ -50,7 +55,7 @@ public class ModuleEmitterTests
         System.Type written = Assembly.Load(image.ToArray()).GetType("Sample.Numbers");
         Assert.True(written.IsPublic);
         Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
-        Assert.Equal(-12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
+        Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
     }
 
     private static MethodDefinition AddFunction(ClassSymbol type, string name, TypeReference int32)
@@ -65,12 +70,12 @@ public class ModuleEmitterTests
         return method;
     }
 
-    private static CallNode Call(MethodDefinition method, ExpressionNode argument)
+    private static CallNode Call(MethodSymbol method, ExpressionNode argument)
     {
         var call = new CallNode();
         call.Method = method;
         call.CallKind = CallKind.Direct;
-        call.Type = method.Parameters.ResultType;
+        call.Type = method.Result.Type;
         call.Arguments.Add().Value = argument;
         return call;
     }
