@@ -54,6 +54,7 @@ public class ModuleEmitterTests
 
         System.Type written = Assembly.Load(image.ToArray()).GetType("Sample.Numbers");
         Assert.True(written.IsPublic);
+        Assert.NotNull(System.Activator.CreateInstance(written));
         Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
         Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
     }

@@ -104,8 +104,52 @@ namespace App.Codegen
                 fieldBuilder.SetInitOnly(field.IsInitOnly);
                 field.Payload = fieldBuilder;
             }
+            bool hasConstructor = false;
             for (int i = 0; i < type.MethodCount; i++)
-                this.DefineMethod(builder, type, type.GetMethod(i));
+            {
+                MethodDefinition method = type.GetMethod(i);
+                this.DefineMethod(builder, type, method);
+                if (method.Kind == MethodKind2.Constructor && !method.IsStatic)
+                    hasConstructor = true;
+            }
+            if (!hasConstructor && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed))
+                this.DefineDefaultConstructor(builder, type);
+        }
+
+        /// <summary>
+        /// A class that declares no constructor gets a public one without parameters that calls
+        /// its parent's parameterless constructor; a parent without one leaves the class without.
+        /// </summary>
+        private void DefineDefaultConstructor(ITypeBuilder owner, ClassSymbol type)
+        {
+            if (type.ParentType == null)
+                return;
+            MethodList constructors = new MethodList();
+            type.ParentType.GetConstructors(TypeFindMethodsMask.All, constructors);
+            MethodSymbol inherited = null;
+            for (int i = 0; i < constructors.Count; i++)
+            {
+                if (constructors.Get(i).ParameterCount == 0)
+                    inherited = constructors.Get(i);
+            }
+            if (inherited == null)
+                return;
+            IMethodBuilder builder = owner.DefineMethod(".ctor", false);
+            builder.SetVisibility(MemberVisibility.Public);
+            builder.SetSpecialName(SpecialMethodType.Ctor);
+            builder.AddParams(0);
+            builder.SetReturnType(null);
+            EmitContext context = new EmitContext();
+            context.Builder = builder;
+            context.Resolver = this.Project;
+            context.Module = this;
+            builder.BeginCode(context);
+            builder.EmitLoadArg(0, false);
+            builder.EmitCall(RefKind.Call, this.GetMethodRef(inherited));
+            builder.EmitOperation(Operation.Return);
+            builder.AddLocals(0);
+            builder.CommitLocals();
+            builder.SetMaxStack(1);
         }
 
         private void DefineMethod(ITypeBuilder owner, ClassSymbol type, MethodDefinition method)
