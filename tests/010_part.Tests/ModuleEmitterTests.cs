@@ -25,6 +25,11 @@ public class ModuleEmitterTests
         type.SetNames("Sample.Numbers", "SAMPLE.NUMBERS");
         type.ParentType = importer.ResolveType("SYSTEM.OBJECT");
         type.IsPublic = true;
+        // [Obsolete] on the class
+        var obsoleteConstructors = new MethodList();
+        importer.ResolveType("SYSTEM.OBSOLETEATTRIBUTE").GetConstructors(TypeFindMethodsMask.All, obsoleteConstructors);
+        for (int i = 0; i < obsoleteConstructors.Count; i++)
+            if (obsoleteConstructors.GetItem(i).ParameterCount == 0) type.CustomAttributes.Add().Constructor = obsoleteConstructors.GetItem(i);
         MethodDefinition twice = AddFunction(type, "Twice", int32);
         ((BlockNode2)twice.Body).Add(new AssignNode(twice.Body, new DefaultValueNode(), new BinaryNode(new ArgumentLoad(0), new ArgumentLoad(0), int32, OperatorKind.Add)));
         MethodDefinition quad = AddFunction(type, "Quad", int32);
@@ -42,6 +47,8 @@ public class ModuleEmitterTests
         var mscorlib = new BranoMex.Prirara.Output.DotNet.CompileReference();
         mscorlib.LoadAssemblyName(typeof(object).Assembly.GetName());
         emitter.SetCompilationParameter("References", new[] { mscorlib });
+        emitter.SetCompilationParameter("DebugMDB", false);
+        emitter.SetCompilationParameter("DebugPDB", false);
         emitter.OutputName = Path.Combine(Path.GetTempPath(), "ModuleEmitterTests.dll");
         Assert.True(emitter.Generator.Begin(emitter));
         Assert.True(emitter.EmitTypes(new List<TypeReference> { type }));
@@ -55,6 +62,7 @@ public class ModuleEmitterTests
         System.Type written = Assembly.Load(image.ToArray()).GetType("Sample.Numbers");
         Assert.True(written.IsPublic);
         Assert.NotNull(System.Activator.CreateInstance(written));
+        Assert.True(written.IsDefined(typeof(System.ObsoleteAttribute), false));
         Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
         Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
     }

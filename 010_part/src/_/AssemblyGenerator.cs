@@ -719,6 +719,11 @@ namespace Ӕ
             {
                 target = ((IResolvedNode) target).GetResolution();
             }
+            // A type defined here is written through its class definition.
+            if (target is TypeDefinitionHandle)
+            {
+                target = ((TypeDefinitionHandle) target).Definition;
+            }
             bool hasDebuggable = false;
             ArrayList securityAttributes = new ArrayList();
             if (attributes != null)

@@ -37,6 +37,8 @@ namespace App.Codegen
             }
             if (!this.IsLibrary)
                 this.DeclareEntryPoint();
+            if (!this.EmitAttributes())
+                result = false;
             foreach (ClassSymbol type in this.emittedTypes)
             {
                 if (!((ITypeBuilder)type.Payload).Finish())
@@ -210,6 +212,30 @@ namespace App.Codegen
             builder.CommitLocals();
             builder.SetMaxStack(context.MaxStack);
             return true;
+        }
+
+        /// <summary>The custom attributes of the assembly (the project's Source list) and of each type, field and method written.</summary>
+        private bool EmitAttributes()
+        {
+            bool result = this.Generator.GenerateAttributes(null, this.Generator.GetAssembly(), this.Project.Source);
+            foreach (ClassSymbol type in this.emittedTypes)
+            {
+                if (!this.Generator.GenerateAttributes(type, type.Payload, type.CustomAttributes))
+                    result = false;
+                for (int i = 0; i < type.FieldCount; i++)
+                {
+                    FieldSymbol field = type.GetField(i);
+                    if (field.Payload != null && !this.Generator.GenerateAttributes(field, field.Payload, field.CustomAttributes))
+                        result = false;
+                }
+                for (int i = 0; i < type.MethodCount; i++)
+                {
+                    MethodDefinition method = type.GetMethod(i);
+                    if (method.Payload != null && !this.Generator.GenerateAttributes(method, method.Payload, method.CustomAttributes))
+                        result = false;
+                }
+            }
+            return result;
         }
 
         /// <summary>An executable starts in the static Main of the type MainTypeName names, else in the first source type that has one.</summary>
