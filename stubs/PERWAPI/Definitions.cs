@@ -91,7 +91,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class PropertyDefBuilder
+    public partial class PropertyDefBuilder
     {
         internal readonly PropertyDefinition Definition;
 
@@ -101,7 +101,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class EventDefBuilder
+    public partial class EventDefBuilder
     {
         internal readonly EventDefinition Definition;
 

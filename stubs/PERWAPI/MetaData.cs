@@ -194,3 +194,29 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 }
+
+namespace BranoMex.Prirara.PERWAPI
+{
+    public partial class PropertyDefBuilder
+    {
+        /// <summary>The property's type and its get and set methods (either may be null).</summary>
+        public void SetAccessors(TypeSignature type, MethodDef getter, MethodDef setter)
+        {
+            this.Definition.PropertyType = type.Resolve(this.Definition.DeclaringType.Module);
+            this.Definition.GetMethod = getter == null ? null : getter.Definition;
+            this.Definition.SetMethod = setter == null ? null : setter.Definition;
+        }
+    }
+
+    public partial class EventDefBuilder
+    {
+        /// <summary>The event's delegate type and its add, remove and raise methods (raise may be null).</summary>
+        public void SetAccessors(TypeSignature type, MethodDef adder, MethodDef remover, MethodDef raiser)
+        {
+            this.Definition.EventType = type.Resolve(this.Definition.DeclaringType.Module);
+            this.Definition.AddMethod = adder == null ? null : adder.Definition;
+            this.Definition.RemoveMethod = remover == null ? null : remover.Definition;
+            this.Definition.InvokeMethod = raiser == null ? null : raiser.Definition;
+        }
+    }
+}

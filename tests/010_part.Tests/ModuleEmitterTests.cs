@@ -40,6 +40,16 @@ public class ModuleEmitterTests
             if (abs.GetItem(i).GetParameter(0).Type == int32) absInt32 = abs.GetItem(i);
         ((BlockNode2)quad.Body).Add(new AssignNode(quad.Body, new DefaultValueNode(), Call(absInt32, Call(twice, Call(twice, new ArgumentLoad(0))))));
 
+        //   class property Eight: Integer read Quad(2);   (its read method get_Eight)
+        MethodDefinition getEight = AddFunction(type, "get_Eight", int32);
+        getEight.Parameters.Clear();
+        ((BlockNode2)getEight.Body).Add(new AssignNode(getEight.Body, new DefaultValueNode(), Call(quad, new CodeModel.ConstantInitializer(int32, 2))));
+        Prirara.Compiler.PropertyDefinition eight = type.CreateProperty();
+        eight.SetName("Eight", "EIGHT");
+        eight.IsStatic = true;
+        eight.Parameters.ResultType = int32;
+        eight.ContainingType = getEight;
+
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");
         emitter.Initialize();
@@ -65,6 +75,7 @@ public class ModuleEmitterTests
         Assert.True(written.IsDefined(typeof(System.ObsoleteAttribute), false));
         Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
         Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
+        Assert.Equal(8, written.GetProperty("Eight").GetValue(null));
     }
 
     private static MethodDefinition AddFunction(ClassSymbol type, string name, TypeReference int32)

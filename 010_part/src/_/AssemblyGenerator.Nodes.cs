@@ -343,6 +343,11 @@ namespace Ӕ
         }
 
         public PropertyDefBuilder Property { get; private set; }
+
+        public void Define(ITypeScope type, IReference getter, IReference setter)
+        {
+            this.Property.SetAccessors(AssemblyGenerator.ResolveType(type, true), getter == null ? null : ((MethodDefinitionNode)getter).Method, setter == null ? null : ((MethodDefinitionNode)setter).Method);
+        }
     }
 
     internal class EventNode : IEventBuilder
@@ -353,6 +358,12 @@ namespace Ӕ
         }
 
         public EventDefBuilder Event { get; private set; }
+
+        public void Define(ITypeScope type, IReference adder, IReference remover, IReference raiser)
+        {
+            this.Event.SetAccessors(AssemblyGenerator.ResolveType(type, true), adder == null ? null : ((MethodDefinitionNode)adder).Method,
+                remover == null ? null : ((MethodDefinitionNode)remover).Method, raiser == null ? null : ((MethodDefinitionNode)raiser).Method);
+        }
     }
 
     /// <summary>A local variable slot of a method body; its type is set before the locals are committed.</summary>

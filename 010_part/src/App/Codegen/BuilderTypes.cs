@@ -160,9 +160,13 @@ public interface IEnumMemberBuilder {
 }
 
 public interface IPropertyBuilder {
+  /// <summary>The property's type and its read and write methods (either may be null).</summary>
+  void Define(ITypeScope type, IReference getter, IReference setter);
 }
 
 public interface IEventBuilder {
+  /// <summary>The event's delegate type and its add, remove and raise methods (raise may be null).</summary>
+  void Define(ITypeScope type, IReference adder, IReference remover, IReference raiser);
 }
 
 /// <summary>A custom attribute: its constructor and its encoded arguments.</summary>

@@ -114,8 +114,27 @@ namespace App.Codegen
                 if (method.Kind == MethodKind2.Constructor && !method.IsStatic)
                     hasConstructor = true;
             }
+            for (int i = 0; i < type.PropertyCount; i++)
+            {
+                Prirara.Compiler.PropertyDefinition property = type.GetProperty(i);
+                TypeReference propertyType = property.Parameters.ResultType;
+                if (propertyType != null && (property.ContainingType != null || property.ExplicitOwner != null))
+                    builder.DefineProperty(property.Name).Define(this.GetTypeRef(propertyType), AccessorOf(property.ContainingType), AccessorOf(property.ExplicitOwner));
+            }
+            for (int i = 0; i < type.EventCount; i++)
+            {
+                Prirara.Compiler.EventDefinition @event = type.GetEvent(i);
+                if (@event.EventType != null && @event.Getter != null && @event.Adder != null)
+                    builder.DefineEvent(@event.Name).Define(this.GetTypeRef(@event.EventType), AccessorOf(@event.Getter), AccessorOf(@event.Adder), AccessorOf(@event.Setter));
+            }
             if (!hasConstructor && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed))
                 this.DefineDefaultConstructor(builder, type);
+        }
+
+        /// <summary>An accessor's handle: the method defined here for it (a property's or event's read/add, write/remove, raise method).</summary>
+        private static IReference AccessorOf(MethodDefinition method)
+        {
+            return method == null ? null : method.Payload as IMethodBuilder;
         }
 
         /// <summary>
