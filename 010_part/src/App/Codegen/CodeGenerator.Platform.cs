@@ -44,5 +44,28 @@ namespace App.Codegen
         /// <summary>Where break and continue jump to inside the innermost loop; null outside a loop.</summary>
         public object BreakLabel { get; set; }
         public object ContinueLabel { get; set; }
+
+        /// <summary>
+        /// How many try blocks and handlers enclose the statement emitted, and enclosed the innermost
+        /// loop's start: a jump out of one is a leave.
+        /// </summary>
+        public int TryDepth { get; set; }
+        public int LoopTryDepth { get; set; }
+
+        private System.Collections.Generic.Dictionary<object, object> labels;
+
+        /// <summary>The label a goto's target (a label statement) is marked with; made at the first use.</summary>
+        public object GetLabel(object target)
+        {
+            if (labels == null)
+                labels = new System.Collections.Generic.Dictionary<object, object>();
+            object label;
+            if (!labels.TryGetValue(target, out label))
+            {
+                label = Builder.GetCodeGen();
+                labels[target] = label;
+            }
+            return label;
+        }
     }
 }
