@@ -1,0 +1,91 @@
+namespace b
+{
+    // The names the buffer editor (012's BufferUtil) reads the parse tree by, for what the nodes
+    // hold under other names.
+    public abstract partial class SyntaxNode
+    {
+        /// <summary>The type declaration the node lies in (FindName): the nearest class or type declaration, else the class the outermost method's name qualifies; null when there is none.</summary>
+        public NamedSymbol EnclosingContainer()
+        {
+            return FindName();
+        }
+    }
+
+    /// <summary>What a type declaration declares, as the buffer editor asks before it inserts members (a class block's kind: Value112, Value144, Value166).</summary>
+    public enum ContainerKind
+    {
+        Other,
+        Class,
+        Record,
+        Interface,
+    }
+}
+
+/// <summary>The buffer editor's names for a type declaration's name (012's BufferUtil reads them without importing b).</summary>
+public static class BufferNodeNames
+{
+    extension(b.NamedSymbol declaration)
+    {
+        /// <summary>The declared name without its qualifier (the name node's last identifier).</summary>
+        public string Name
+        {
+            get { return declaration.NameNode == null ? "" : declaration.NameNode.LastIdentifier; }
+        }
+
+        /// <summary>The declared name without its qualifier (Name), as a rename compares it.</summary>
+        public string BaseName
+        {
+            get { return declaration.Name; }
+        }
+
+        /// <summary>Declared with a qualified name ("TOuter.TInner = class").</summary>
+        public bool IsQualified
+        {
+            get { return declaration.NameNode != null && declaration.NameNode.Qualifier != null; }
+        }
+
+        /// <summary>The declared name's node (NameNode), whose Qualifier is the part before the name.</summary>
+        public b.QualifiedName Qualifier
+        {
+            get { return declaration.NameNode; }
+        }
+
+        /// <summary>What the declaration declares, by its node kind (a class, a record, an interface, or another type).</summary>
+        public b.ContainerKind Kind
+        {
+            get
+            {
+                switch (declaration.NodeType)
+                {
+                    case b.MessageCode.Value112: return b.ContainerKind.Class;
+                    case b.MessageCode.Value144: return b.ContainerKind.Record;
+                    case b.MessageCode.Value166: return b.ContainerKind.Interface;
+                    default: return b.ContainerKind.Other;
+                }
+            }
+        }
+    }
+
+    extension(b.QualifiedName name)
+    {
+        /// <summary>The first identifier of a qualified name ("TOuter" of "TOuter.TInner"); null for a name of one identifier.</summary>
+        public b.SyntaxNode Qualifier
+        {
+            get
+            {
+                b.SyntaxNode first = null;
+                int count = 0;
+                for (int i = 0; i < name.ChildCount; i++)
+                {
+                    if (name[i] is b.Identifier)
+                    {
+                        if (count == 0)
+                            first = name[i];
+                        count++;
+                    }
+                }
+                return count > 1 ? first : null;
+            }
+        }
+    }
+}

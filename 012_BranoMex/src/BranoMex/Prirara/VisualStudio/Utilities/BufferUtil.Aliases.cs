@@ -1,0 +1,8 @@
+// The buffer editor's names for the code model's (009) parse-tree declarations: the type
+// declaration a node lies in (ContainerNode: what SyntaxNode.EnclosingContainer, the code model's
+// FindName, answers; a class block, an enum, an alias or a delegate) is b.NamedSymbol; a class,
+// record or interface declaration with a member body, into which members are inserted
+// (MarkerItem), is b.Scope.
+global using ContainerNode = b.NamedSymbol;
+global using MarkerItem = b.Scope;
+global using ContainerKind = b.ContainerKind;
