@@ -6,3 +6,8 @@
 global using ContainerNode = b.NamedSymbol;
 global using MarkerItem = b.Scope;
 global using ContainerKind = b.ContainerKind;
+// A member with a declaring type and a type of its own (MetaTypedMember: field, method, property,
+// event; DeclaringType, MemberType) is ڄ.MemberDefinition; a property (MetaProperty: ReadMethod,
+// WriteMethod) ڄ.IProperty.
+global using MetaTypedMember = ڄ.MemberDefinition;
+global using MetaProperty = ڄ.IProperty;

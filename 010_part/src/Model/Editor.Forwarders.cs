@@ -1,0 +1,23 @@
+namespace ڄ
+{
+    // The names the Visual Studio integration's buffer editor (012's BufferUtil: quick info, member
+    // headers) reads the compiler's members by.
+    public abstract partial class MemberDefinition
+    {
+        /// <summary>The member's own type: a field's type, a method's result type, a property's or an event's type (ReturnType); null for a procedure.</summary>
+        public TypeReference MemberType
+        {
+            get
+            {
+                FieldSymbol fieldSymbol = this as FieldSymbol;
+                if (fieldSymbol != null)
+                    return fieldSymbol.FieldType;
+                MethodSymbol method = this as MethodSymbol;
+                if (method != null)
+                    return method.Result == null ? null : method.Result.Type;
+                IMemberRef member = this as IMemberRef;
+                return member == null ? null : member.ReturnType;
+            }
+        }
+    }
+}
