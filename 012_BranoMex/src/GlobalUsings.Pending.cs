@@ -79,9 +79,9 @@ global using AttributeNode = b.AttributeNode;
 global using MemberAccessNode = b.MemberAccessNode;
 global using ArgumentListNode = b.ArgumentList;
 // A unit's interface or implementation section (MarkerListHolder: what a unit's InterfaceSection
-// and ImplementationSection are cast to; its Uses, TypeSections and member implementations) is
-// 009's b.DeclarationSection:
-global using MarkerListHolder = b.DeclarationSection;
+// (b.DeclarationSection) and ImplementationSection (b.DeclarationSectionNode) are cast to; its Uses,
+// TypeSections and member implementations) is their base, 009's b.SectionNode:
+global using MarkerListHolder = b.SectionNode;
 // A binary expression (BinaryNode: Left, Right; go-to reads both sides of "a.b") is 009's
 // b.BinaryExpression, and a string literal (StringLiteralNode; extract-constant takes it) b.StringNode
 // (009: BufferUtil also reads HasLeft/HasRight and the literal's GetValue()):

@@ -88,4 +88,13 @@ public static class BufferNodeNames
             }
         }
     }
+
+    extension(b.SectionNode section)
+    {
+        /// <summary>The section's type sections (UsesClauses), as the rename walks the interface's classes.</summary>
+        public System.Collections.Generic.List<b.TypeSection> TypeSections
+        {
+            get { return section.UsesClauses; }
+        }
+    }
 }

@@ -11,3 +11,12 @@ global using ContainerKind = b.ContainerKind;
 // WriteMethod) ڄ.IProperty.
 global using MetaTypedMember = ڄ.MemberDefinition;
 global using MetaProperty = ڄ.IProperty;
+// Parse-tree nodes by the code model's class names: a node that is no code (TriviaNode: a comment,
+// a directive block, skipped or list text; IsCodeNode false) is b.TokenGroupNode, a comment
+// (CommentNode) b.CommentNode, an identifier (IdentifierNode) b.Identifier, a one-token node
+// (TokenNode) b.TokenNode, a type section (TypeSection) b.TypeSection.
+global using TriviaNode = b.TokenGroupNode;
+global using CommentNode = b.CommentNode;
+global using IdentifierNode = b.Identifier;
+global using TokenNode = b.TokenNode;
+global using TypeSection = b.TypeSection;
