@@ -97,4 +97,66 @@ public static class BufferNodeNames
             get { return section.UsesClauses; }
         }
     }
+
+    extension(b.TypeNameNode name)
+    {
+        /// <summary>The name as written, with its qualifier and without generic arguments (GetString(false)).</summary>
+        public string FullName
+        {
+            get { return name.GetString(false); }
+        }
+
+        /// <summary>Where the name's last identifier ends (before any generic arguments); the node's end for a name without one.</summary>
+        public b.SourcePosition GetNameEndPoint(bool inclusive)
+        {
+            for (int i = name.ChildCount - 1; i >= 0; i--)
+            {
+                if (name[i] is b.Identifier)
+                    return name[i].GetEndPoint(inclusive);
+            }
+            return name.GetEndPoint(inclusive);
+        }
+    }
+
+    extension(b.CompilationUnit unit)
+    {
+        /// <summary>Adds the method implementations of the class called name (lower case) to result (FindAllInstances).</summary>
+        public void FindMethods(string name, System.Collections.ArrayList result)
+        {
+            unit.FindAllInstances(name, result);
+        }
+
+        /// <summary>The node that starts on the line or spans it (FindNodeLeft); null when there is none.</summary>
+        public b.SyntaxNode FindByLine(int line)
+        {
+            return unit.FindNodeLeft(line);
+        }
+    }
+
+    extension(b.MethodHeaderNode header)
+    {
+        /// <summary>A class (static) method (IsClassMember).</summary>
+        public bool IsClassMethod
+        {
+            get { return header.IsClassMember; }
+        }
+    }
+
+    extension(b.ItemsCollection messages)
+    {
+        /// <summary>The most severe message's severity (GetHighestSeverity).</summary>
+        public b.MessageSeverity HighestSeverity()
+        {
+            return messages.GetHighestSeverity();
+        }
+    }
+
+    extension(Configuration.ParseOptions step)
+    {
+        /// <summary>What the member code inserts (Verbosity: event, field, method or property).</summary>
+        public Configuration.Verbosity Kind
+        {
+            get { return step.Verbosity; }
+        }
+    }
 }

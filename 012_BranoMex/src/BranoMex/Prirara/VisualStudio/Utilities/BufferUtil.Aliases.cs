@@ -20,3 +20,6 @@ global using CommentNode = b.CommentNode;
 global using IdentifierNode = b.Identifier;
 global using TokenNode = b.TokenNode;
 global using TypeSection = b.TypeSection;
+// An operator's declaration in a class (OperatorDeclarationNode: Header) is b.MethodNode, which a
+// class body makes for "operator" as for the other routine keywords (b.Scope).
+global using OperatorDeclarationNode = b.MethodNode;

@@ -12,6 +12,9 @@ using BranoMex.Prirara.CodeModel;
 using SyntaxTree;
 using Metadata;
 using Editing;
+// A declaration with modifiers and a written type (a method's or an operator's declaration in a
+// class: HasModifier, DataType) is the code model's b.DisplayNodeBase (b.MethodNode's base).
+using DeclarationNode = b.DisplayNodeBase;
 
 [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 [ComVisible(false)]
