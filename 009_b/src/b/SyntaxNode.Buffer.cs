@@ -159,4 +159,19 @@ public static class BufferNodeNames
             get { return step.Verbosity; }
         }
     }
+
+    extension(b.BinaryExpression binary)
+    {
+        /// <summary>Whether the left operand was parsed (Left is set).</summary>
+        public bool HasLeft
+        {
+            get { return binary.Left != null; }
+        }
+
+        /// <summary>Whether the right operand was parsed (Right is set).</summary>
+        public bool HasRight
+        {
+            get { return binary.Right != null; }
+        }
+    }
 }

@@ -23,3 +23,15 @@ global using TypeSection = b.TypeSection;
 // An operator's declaration in a class (OperatorDeclarationNode: Header) is b.MethodNode, which a
 // class body makes for "operator" as for the other routine keywords (b.Scope).
 global using OperatorDeclarationNode = b.MethodNode;
+// More nodes by the code model's class names: a class body (TypeBodyNode) b.TypeBodyNode, a keyword
+// (KeywordNode) b.KeywordNode, an expression or statement node (ParseNode) b.ParseNode, a const
+// section (ConstSectionNode) b.Clause.
+global using TypeBodyNode = b.TypeBodyNode;
+global using KeywordNode = b.KeywordNode;
+global using ParseNode = b.ParseNode;
+global using ConstSectionNode = b.Clause;
+// The resolver's context at a node (ResolveContext: what CreateContext gives) is a.SymbolContext;
+// the resolver as it instantiates a member's type for its owner (TypeFormatter.Instantiate) is the
+// provider itself, a.CodeCompletionProvider.
+global using ResolveContext = a.SymbolContext;
+global using TypeFormatter = a.CodeCompletionProvider;

@@ -1,5 +1,5 @@
-// The buffer editor's reading of the code model's (009) member code: the section a generated
-// member goes into, from the visibility the completion entry carries.
+// The buffer editor's readings of the code model (009): the section a generated member goes into,
+// from the visibility the completion entry carries; the resolver's context at a node.
 public static class BufferStepNames
 {
 	extension(Configuration.ParseOptions step)
@@ -20,6 +20,15 @@ public static class BufferStepNames
 					default: return SyntaxTree.AccessLevel.None;
 				}
 			}
+		}
+	}
+
+	extension(a.CodeCompletionProvider provider)
+	{
+		/// <summary>The resolver's context at a node of the document (the provider's GetContext).</summary>
+		public a.SymbolContext CreateContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, bool skipToParent)
+		{
+			return provider.GetContext(document, node, ignoreInvalid, skipToParent);
 		}
 	}
 }
