@@ -140,6 +140,12 @@ public static class BufferNodeNames
         {
             get { return header.IsClassMember; }
         }
+
+        /// <summary>The header as a format with {0} where the name goes (GetHeaderFormat), as a generated implementation's header is written.</summary>
+        public string GetTemplate()
+        {
+            return header.GetHeaderFormat();
+        }
     }
 
     extension(b.ItemsCollection messages)
@@ -172,6 +178,38 @@ public static class BufferNodeNames
         public bool HasRight
         {
             get { return binary.Right != null; }
+        }
+    }
+
+    extension(b.DeclarationList body)
+    {
+        /// <summary>The body's "begin" keyword node (its first child); null when the body does not start with one.</summary>
+        public b.SyntaxNode BeginBlock
+        {
+            get { return body.ChildCount > 0 && body[0] is b.KeywordNode ? body[0] : null; }
+        }
+
+        /// <summary>The body's closing "end" keyword node (its last keyword child); null when it has none.</summary>
+        public b.SyntaxNode EndNode
+        {
+            get
+            {
+                for (int i = body.ChildCount - 1; i > 0; i--)
+                {
+                    if (body[i] is b.KeywordNode)
+                        return body[i];
+                }
+                return null;
+            }
+        }
+    }
+
+    extension(b.LocalDeclaration variable)
+    {
+        /// <summary>The declaration's initial value (Expression); null when none is written.</summary>
+        public b.ParseNode Body
+        {
+            get { return variable.Expression; }
         }
     }
 }

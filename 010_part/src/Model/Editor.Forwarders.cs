@@ -21,3 +21,16 @@ namespace ڄ
         }
     }
 }
+
+/// <summary>The buffer editor's name for a member's result (it reads it without importing ڄ).</summary>
+public static class EditorMemberNames
+{
+    extension(ڄ.IParameterizedMember member)
+    {
+        /// <summary>The member's result (Result; its Type is null for a procedure).</summary>
+        public ڄ.ParameterSymbol ReturnValue
+        {
+            get { return member.Result; }
+        }
+    }
+}
