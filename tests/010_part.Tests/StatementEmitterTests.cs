@@ -122,13 +122,19 @@ public class StatementEmitterTests
         int result = method.Locals.Count;
         method.Locals.AddItem("Result", "RESULT", int32, ParameterMode.Positional);
 
-        var file = new PEFile("Statements", "Statements.dll");
+        // the back end started on a scratch output, as the build starts it (the image is written below)
+        string output = Path.GetTempFileName();
+        var module = new ModuleEmitter(project, null) { OutputName = output, IsLibrary = true };
+        module.SelectGenerator("DotNet");
+        module.SetCompilationParameter("References", new[] { new BranoMex.Prirara.Output.DotNet.CompileReference { Name = "mscorlib" } });
+        Assert.True(module.Generator.Begin(module));
+        var file = (PEFile)module.Generator.GetModule();
         ValueTypeBuilder objectType = file.AddAssemblyRef("mscorlib").AddClass("System", "Object");
         ClassDefBuilder type = file.AddClass((TypeDefFlags)1, "Statements", "Body", objectType);
         MethodDef written = type.AddMethod(MethodDefFlags.Public | MethodDefFlags.Static | MethodDefFlags.HideBySig, MethodImplFlags.IL, "F", PrimitiveType.Int32,
             new[] { new ParameterTypeBuilder(LocalFlags.None, "n", PrimitiveType.Int32) }, false);
-        var builder = new MethodDefinitionNode(new AssemblyGenerator(), written);
-        var context = new EmitContext { Builder = builder, Resolver = project, Module = new ModuleEmitter(project, null), Scope = method, ResultNode = new ConstantHandle(result) };
+        var builder = new MethodDefinitionNode((AssemblyGenerator)module.Generator, written);
+        var context = new EmitContext { Builder = builder, Resolver = project, Module = module, Scope = method, ResultNode = new ConstantHandle(result) };
         builder.BeginCode(context);
         Assert.True(ㅐ.EmitStatement(context, body));
         builder.SetMaxStack(context.MaxStack);
@@ -141,6 +147,8 @@ public class StatementEmitterTests
         var image = new MemoryStream();
         file.SetOutputStream(image);
         file.WritePEFile(false);
+        module.Dispose();
+        File.Delete(output);
         return Assembly.Load(image.ToArray()).GetType("Statements.Body").GetMethod("F");
     }
 }

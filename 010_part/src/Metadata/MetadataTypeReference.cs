@@ -43,7 +43,8 @@ namespace Metadata
 
         /// <summary>The display name of the assembly that declares the type.</summary>
         public override string FullModule { get { return definition == null ? "" : definition.Module.Assembly.Name.FullName; } }
-        public override string Module { get { return FullModule; } }
+        /// <summary>The simple name of that assembly (the back end keys its assembly references by it).</summary>
+        public override string Module { get { return definition == null ? "" : definition.Module.Assembly.Name.Name; } }
         public override bool IsEnum { get { return definition != null && definition.BaseType != null && IsNamed(definition.BaseType, "System.Enum"); } }
 
         public override bool IsDelegate

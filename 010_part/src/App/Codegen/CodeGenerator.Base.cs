@@ -96,7 +96,12 @@ namespace App.Codegen
                     this.GenerateSatellites = (bool)value;
                     break;
                 case "References":
-                    this.References = new List<CompileReference>((IEnumerable<CompileReference>)value);
+                    // The build passes the project's references, then (when none of them is
+                    // mscorlib) the framework's mscorlib under the same name: both are kept.
+                    foreach (CompileReference reference in (IEnumerable<CompileReference>)value)
+                    {
+                        this.References.Add(reference);
+                    }
                     break;
                 case "MainAssemblyName":
                     this.OutputAssemblyName = (string)value ?? "";

@@ -1189,10 +1189,10 @@ namespace App.Codegen
     /// <summary>
     /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
-    /// has no target: its value, if any, is dropped), if, case, while, repeat and for, with, using
-    /// and locking, try with its except and finally parts, exit, raise, break, continue, goto and
-    /// labels. The other statements (for-in, yield, an except handler's where filter) are reported
-    /// as an internal error (S + their kind).
+    /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
+    /// with, using and locking, try with its except and finally parts, exit, raise, break,
+    /// continue, goto and labels. The others (yield, an except handler's where filter) are
+    /// reported as an internal error (S + their kind).
     /// </summary>
     internal static class ㅐ
     {
@@ -1258,6 +1258,8 @@ namespace App.Codegen
                     return EmitTry(context, (PairNode)statement);
                 case CodeModel.NodeKind2.With:
                     return EmitWith(context, (StatementBlock)statement);
+                case CodeModel.NodeKind2.ForIn:
+                    return EmitForEach(context, (NegatedConditional)statement);
                 case CodeModel.NodeKind2.LeafContext:
                     context.Builder.SetCodeGen(context.GetLabel(statement));
                     return true;
@@ -1645,6 +1647,165 @@ namespace App.Codegen
                 context.Builder.SetCodeGen(skip);
             }
             return true;
+        }
+
+        /// <summary>
+        /// for each Right in Guard [index Alternative] do Statement: the source's enumerator
+        /// (GetEnumerator, MoveNext, Current) is kept in a temporary, disposed in a finally part when
+        /// it is disposable; each item is stored in the loop variable (matching, IsNegated: only the
+        /// items of the variable's type, the others skipped); the index counts from 0.
+        /// </summary>
+        private static Boolean EmitForEach(EmitContext context, NegatedConditional loop)
+        {
+            var sourceType = context.Resolver.GetArgumentType(context.Scope, loop.Guard);
+            var getEnumerator = FindInstanceMethod(sourceType, "GETENUMERATOR");
+            var enumeratorType = getEnumerator == null || getEnumerator.Result == null ? null : context.Resolver.InstantiateType(sourceType, getEnumerator.Result.Type);
+            var moveNext = FindInstanceMethod(enumeratorType, "MOVENEXT");
+            var current = FindInstanceMethod(enumeratorType, "GET_CURRENT");
+            var item = loop.Body;
+            if (moveNext == null || current == null || item == null)
+            {
+                context.Resolver.ReportError(loop, OpCode.GenInternalError, "S" + (int)loop.Kind);
+                return false;
+            }
+            var currentType = context.Resolver.InstantiateType(enumeratorType, current.Result.Type);
+            var enumerator = context.Scope.AllocateTemp(enumeratorType);
+            var source = -1;
+            if (sourceType.IsValueType)
+            {
+                source = context.Scope.AllocateTemp(sourceType);
+                if (!CodeGenerator.EmitImplicitConversion(context, loop.Guard, new ConstantHandle(source)))
+                    return false;
+                context.Builder.EmitLoadLocal(source, true);
+                context.AdjustStack(1);
+            }
+            else if (!CodeGenerator.EmitNode(context, loop.Guard, EmitMode.get_value))
+                return false;
+            EmitInstanceCall(context, sourceType, getEnumerator, false);
+            context.Builder.EmitLdcI4(enumerator);
+            context.AdjustStack(-1);
+            var itemValue = item.Value;
+            if (item.Value == null)
+                item.Value = new ConstantHandle(context.Scope.AllocateTemp(item.Type));
+            var index = loop.Alternative == null ? null : loop.Tail;
+            var indexValue = index == null ? null : index.Value;
+            if (index != null && index.Value == null)
+                index.Value = new ConstantHandle(context.Scope.AllocateTemp(index.Type));
+            if (index != null && !CodeGenerator.EmitImplicitConversion(context, new ᅀ(index.Type, 0), index.Value))
+                return false;
+
+            Func<bool> rounds = () =>
+            {
+                var top = context.Builder.GetCodeGen();
+                var next = context.Builder.GetCodeGen();
+                var end = context.Builder.GetCodeGen();
+                context.HasBranches = true;
+                context.Builder.SetCodeGen(top);
+                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                context.AdjustStack(1);
+                EmitInstanceCall(context, enumeratorType, moveNext, true);
+                context.Builder.EmitBranch(ScopeKind.IfFalse, end);
+                context.AdjustStack(-1);
+                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                context.AdjustStack(1);
+                EmitInstanceCall(context, enumeratorType, current, true);
+                if (loop.IsNegated)
+                {
+                    // a matching loop skips the items that are not of the variable's type
+                    var candidate = context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.OBJECT"));
+                    if (currentType.IsValueType)
+                        context.Builder.EmitLoadType(context.Module.GetTypeRef(currentType));
+                    context.Builder.EmitLdcI4(candidate);
+                    context.Builder.EmitLoadLocal(candidate, false);
+                    context.Builder.EmitIsInst(context.Module.GetTypeRef(item.Type));
+                    context.Builder.EmitBranch(ScopeKind.IfFalse, next);
+                    context.Builder.EmitLoadLocal(candidate, false);
+                    if (item.Type.IsValueType)
+                        context.Builder.EmitUnbox(context.Module.GetTypeRef(item.Type), true);
+                    else
+                        context.Builder.EmitCastClass(context.Module.GetTypeRef(item.Type));
+                    context.Scope.ReleaseTemp(candidate);
+                }
+                else if (!CodeGenerator.EmitTypeConversion(context, currentType, item.Type, false))
+                    return false;
+                if (!CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.set_value)
+                    || !EmitLoopBody(context, loop.Statement, end, next))
+                    return false;
+                context.Builder.SetCodeGen(next);
+                if (index != null && !CodeGenerator.EmitImplicitConversion(context, CodeGenerator.NodeFactory.CreateBinary(context, index.Value, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1), OperatorKind.Add, false), index.Value))
+                    return false;
+                context.Builder.EmitBranch(ScopeKind.Always, top);
+                context.Builder.SetCodeGen(end);
+                return true;
+            };
+            var disposable = context.Resolver.FindType("SYSTEM.IDISPOSABLE");
+            var dispose = FindInstanceMethod(disposable, "DISPOSE");
+            bool result;
+            if (dispose != null && disposable.IsCompatibleWith(enumeratorType, null))
+                result = EmitFinally(context, rounds, () =>
+                {
+                    context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                    if (enumeratorType.IsValueType)
+                        context.Builder.EmitConstrainedCall(context.Module.GetTypeRef(enumeratorType), context.Module.GetMethodRef(dispose));
+                    else
+                    {
+                        var skip = context.Builder.GetCodeGen();
+                        context.Builder.EmitBranch(ScopeKind.IfFalse, skip);
+                        context.Builder.EmitLoadLocal(enumerator, false);
+                        context.Builder.EmitCall(RefKind.CallVirtual, context.Module.GetMethodRef(dispose));
+                        context.Builder.SetCodeGen(skip);
+                    }
+                    context.AdjustStack(1);
+                    context.AdjustStack(-1);
+                    return true;
+                });
+            else
+                result = rounds();
+            item.Value = itemValue;
+            if (index != null)
+                index.Value = indexValue;
+            context.Scope.ReleaseTemp(enumerator);
+            context.Scope.ReleaseTemp(source);
+            return result;
+        }
+
+        /// <summary>The instance method called name without parameters of type, its bases or its interfaces.</summary>
+        private static MethodSymbol FindInstanceMethod(TypeReference type, string name)
+        {
+            if (type == null)
+                return null;
+            var methods = new MethodList();
+            type.GetMethods(TypeFindMethodsMask.None, name, methods);
+            for (var i = 0; i < methods.Count; i++)
+                if (!methods.GetItem(i).IsStatic && methods.GetItem(i).ParameterCount == 0)
+                    return methods.GetItem(i);
+            var interfaces = type.Interfaces;
+            for (var i = 0; interfaces != null && i < interfaces.Length; i++)
+            {
+                var found = FindInstanceMethod(interfaces[i], name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A call of method without arguments on the receiver on the stack (its address for a value
+        /// type), the result pushed in its place.
+        /// </summary>
+        private static void EmitInstanceCall(EmitContext context, TypeReference owner, MethodSymbol method, bool virtualCall)
+        {
+            // the method as a member of the instance of its (generic) declaring type the owner is or implements
+            var instance = context.Resolver.ᑷ(owner, method) as GenericInstance;
+            if (instance != null && !OverloadResolver.IsSameType(instance.GenInstType, method.DeclaringType, false))
+                instance = null;
+            var reference = context.Module.GetMethodRef(instance, method);
+            if (owner.IsValueType)
+                context.Builder.EmitCall(RefKind.Call, reference);
+            else
+                context.Builder.EmitCall(method.IsVirtual || method.DeclaringType.IsInterface ? RefKind.CallVirtual : RefKind.Call, reference);
+            if (method.Result == null || method.Result.Type == null)
+                context.AdjustStack(-1);
         }
 
         /// <summary>System.Threading.Monitor.Enter or Exit (name) on a locking statement's item.</summary>
