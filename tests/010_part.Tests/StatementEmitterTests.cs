@@ -101,6 +101,27 @@ public class StatementEmitterTests
         Assert.Equal(16, Emit(body, 1).Invoke(null, new object[] { 3 }));
     }
 
+    [Fact]
+    public void ACallStatementCallsAFrameworkMethod()
+    {
+        // exit Math.Max(n, 3)
+        TypeReference math = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.MATH");
+        var candidates = new MethodList();
+        math.GetMethods(TypeFindMethodsMask.None, "MAX", candidates);
+        MethodSymbol max = null;
+        for (int i = 0; i < candidates.Count; i++)
+            if (candidates.GetItem(i).GetParameter(0).Type == int32) max = candidates.GetItem(i);
+        var call = new CallNode { Method = max, Kind = CallKind.Static, ResolvedType = int32, OwnerType = math };
+        call.Arguments.Add(new ArgumentLoad(0), int32, ParameterMode.Positional);
+        call.Arguments.Add(new Constant(int32, 3), int32, ParameterMode.Positional);
+        var body = new BlockNode2(null);
+        body.Add(new ReferenceTemp(body, call));
+
+        MethodInfo f = Emit(body, 0);
+        Assert.Equal(3, f.Invoke(null, new object[] { 1 }));
+        Assert.Equal(8, f.Invoke(null, new object[] { 8 }));
+    }
+
     private static ConstantHandle Local(int index)
     {
         return new ConstantHandle(index);

@@ -28,14 +28,15 @@ namespace ڄ
         Var,
         Out,
         Default,
-        In,
         Value,
         // a member of a query's anonymous range type (CastParser): an ordinary one, or a
         // transparent identifier that carries the earlier range variables
         Normal,
         Transparent,
-        // a parameter written with no modifier, as the code model (009) names it
-        None = Positional,
+        // a parameter written with no modifier, as the code model (009) names it; an argument
+        // passed by value, as the code generator (ILMethods.EmitCall) names it (the others are
+        // passed by reference)
+        None = Positional, In = Positional,
         // the place of a result (a function's or a property's read type), as the variance check
         // (GenericBinder.CheckVariance) is told it
         Result,
