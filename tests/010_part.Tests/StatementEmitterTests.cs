@@ -122,6 +122,25 @@ public class StatementEmitterTests
         Assert.Equal(8, f.Invoke(null, new object[] { 8 }));
     }
 
+    [Fact]
+    public void AForEachLoopWalksAStringsCharactersWithTheirIndex()
+    {
+        // r := 0; for each c in 'abcd' index i do r := r + i; exit r
+        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        TypeReference character = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.CHAR");
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 0)));
+        var loop = new NegatedConditional(body) { Guard = new Constant(text, "abcd"), Body = new CodeModel.ArgumentItem { Type = character } };
+        loop.Right = new ExpressionWrapper(loop.Body);
+        loop.Tail = new CodeModel.ArgumentItem { Type = int32 };
+        loop.Alternative = new ExpressionWrapper(loop.Tail);
+        loop.Statement = new AssignNode(loop, Local(0), new BinaryNode(Local(0), loop.Alternative, int32, OperatorKind.Add));
+        body.Add(loop);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(6, Emit(body, 1).Invoke(null, new object[] { 0 }));
+    }
+
     private static ConstantHandle Local(int index)
     {
         return new ConstantHandle(index);
@@ -159,10 +178,10 @@ public class StatementEmitterTests
         builder.BeginCode(context);
         Assert.True(ㅐ.EmitStatement(context, body));
         builder.SetMaxStack(context.MaxStack);
-        // the locals, with the temporaries the emitter declared (all Integer here)
+        // the locals, with the temporaries the emitter declared
         var declared = new ParameterTypeBuilder[method.Locals.Count];
         for (int i = 0; i < declared.Length; i++)
-            declared[i] = new ParameterTypeBuilder(LocalFlags.None, "l" + i, PrimitiveType.Int32);
+            declared[i] = new ParameterTypeBuilder(LocalFlags.None, "l" + i, AssemblyGenerator.ResolveType(module.GetTypeRef(method.Locals[i].Type), true));
         written.AddLocals(declared);
 
         var image = new MemoryStream();

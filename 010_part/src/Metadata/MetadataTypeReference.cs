@@ -46,6 +46,9 @@ namespace Metadata
         public override string Module { get { return definition == null ? "" : definition.Module.Assembly.Name.Name; } }
         public override bool IsEnum { get { return definition != null && definition.BaseType != null && IsNamed(definition.BaseType, "System.Enum"); } }
 
+        /// <summary>An enum's code is 203, as a declared enum's (ParserType gives it); the others' come from their name.</summary>
+        public override int TypeCode { get { return IsEnum ? 203 : base.TypeCode; } set { base.TypeCode = value; } }
+
         public override bool IsDelegate
         {
             get { return definition != null && definition.BaseType != null && IsNamed(definition.BaseType, "System.MulticastDelegate"); }

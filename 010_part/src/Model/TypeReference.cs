@@ -249,7 +249,7 @@ namespace ڄ
         private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
         private readonly List<MemberDefinition> members = new List<MemberDefinition>();
         private Dictionary<int, TypeReference> multiDimArrays;
-        private int typeCode = -1;
+        private int typeCode = int.MinValue;
 
         /// <summary>The declaration this type was made from (a parse node or a metadata row).</summary>
         public object SourceElement { get { return RoslynSymbol; } }
@@ -273,7 +273,7 @@ namespace ڄ
         {
             get
             {
-                if (typeCode < 0) typeCode = Helpers.GetTypeCode(FullName);
+                if (typeCode == int.MinValue) typeCode = Helpers.GetTypeCode(FullName);
                 return typeCode;
             }
             // ParserType gives a declared enum its code (203) when it parses it

@@ -212,7 +212,7 @@ namespace Ӕ
                 switch (reference.Symbol.TypeCode)
                 {
                     case 0:
-                        return PrimitiveType.Object;
+                        return PrimitiveType.Void;
 
                     case 1:
                         return PrimitiveType.Boolean;
@@ -254,7 +254,7 @@ namespace Ӕ
                         return PrimitiveType.String;
 
                     case 0x12:
-                        return PrimitiveType.Void;
+                        return PrimitiveType.Object;
 
                     case 15:
                         return PrimitiveType.IntPtr;

@@ -24,7 +24,10 @@ namespace ڄ
 		public const int StringKind = 13;
 		public const int PointerKind = 15;
 		public const int ByRefKind = 16;
-		public const int ValueTypeKind = 18;
+		/// <summary>System.Object: a value boxed to it needs no cast, one unboxed from it is unboxed; an attribute argument of it carries its own type.</summary>
+		public const int ObjectKind = 18;
+		public const int ValueTypeKind = ObjectKind;
+		/// <summary>System.Type: a typeof constant (an attribute argument's type, written as its name).</summary>
 		public const int AnsiStringKind = 201;
 		public const int SerializedBlobKind = 202;
 		public const int ArrayKind = 203;
@@ -36,6 +39,7 @@ namespace ڄ
 			{ "System.Int16", Int16Kind }, { "System.UInt16", UInt16Kind }, { "System.Int32", Int32Kind }, { "System.UInt32", UInt32Kind },
 			{ "System.Int64", Int64Kind }, { "System.UInt64", UInt64Kind }, { "System.Single", Float32Kind }, { "System.Double", Float64Kind },
 			{ "System.String", StringKind }, { "System.Decimal", 14 }, { "System.IntPtr", PointerKind }, { "System.UIntPtr", ByRefKind },
+			{ "System.Void", VoidKind }, { "System.Object", ObjectKind }, { "System.Type", AnsiStringKind },
 		};
 
 		/// <summary>
@@ -45,7 +49,7 @@ namespace ڄ
 		public static int GetTypeCode(string fullName)
 		{
 			int code;
-			return fullName != null && kindsByName.TryGetValue(fullName, out code) ? code : 0;
+			return fullName != null && kindsByName.TryGetValue(fullName, out code) ? code : UnknownKind;
 		}
 
 		/// <summary>The signed integer kinds: SByte, Int16, Int32, Int64 and IntPtr.</summary>
