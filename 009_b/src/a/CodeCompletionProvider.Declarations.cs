@@ -13,6 +13,18 @@ namespace a
   using ڄ;
 
   /// <summary>
+  /// The platform the project compiles for, as the method modifier completion asks it: Value0
+  /// (the default) is .NET; Value1 and Value2 are the two platforms that have no "locked" or
+  /// "async" methods.
+  /// </summary>
+  public enum TargetPlatform
+  {
+    Value0,
+    Value1,
+    Value2,
+  }
+
+  /// <summary>
   /// The accessor methods of one overridable property, paired by name (the accessor's name
   /// without its four-character "GET_"/"SET_" prefix), as the property completion offers them
   /// for "property Name: Type; override;".
@@ -79,6 +91,12 @@ namespace a
 
   public partial class CodeCompletionProvider
   {
+    /// <summary>The folder of the framework's assemblies (CurrentPath, the definition files path): what "$(framework)" stands for.</summary>
+    internal string ᆚ
+    {
+      get { return currentPath; }
+    }
+
     /// <summary>The type a name stands for with no member, scope or document to look in (FindType).</summary>
     public TypeReference ᆊ(string name)
     {
@@ -130,6 +148,20 @@ namespace a
           CompleteBaseTypes(context, start, extended, isInterface, items, includeAll);
     }
 
+    /// <summary>
+    /// The documentation of a parameter: the &lt;param&gt; entry of its method's XML
+    /// documentation (the method a parameter element belongs to); "" when there is none.
+    /// </summary>
+    internal string 䀒(ParameterSymbol parameter)
+    {
+      ParameterElement element = parameter as ParameterElement;
+      MethodSymbol method = element != null ? element.Owner as MethodSymbol : null;
+      if (method == null || method.DeclaringType == null || method is SourceMember) return "";
+      BranoMex.Prirara.CodeModel.XmlMemberDoc entry = docCache[global::XmlDocumentation.XmlDocIds.GetMemberId(method.DeclaringType, method, this)];
+      if (entry == null || entry.ParamDocs == null) return "";
+      return entry.ParamDocs[parameter.Name] ?? "";
+    }
+
     /// <summary>The hint a member's item shows: its documentation summary (GetDocSummary).</summary>
     internal string ToolTipText(MethodSymbol member)
     {
@@ -145,6 +177,18 @@ namespace a
       while (closing != null && (closing.Token == null || closing.Token.Kind != Tokens.TokenKind.CloseParen))
         closing = closing.NextSibling(true);
       return closing == null || context.NodeAtOffset == null || !(closing.GetEndPoint(true) < context.NodeAtOffset.GetEndPoint(true));
+    }
+
+    /// <summary>The platform the project compiles for (.NET, Value0, unless the host sets another).</summary>
+    public TargetPlatform Platform { get; set; }
+
+    /// <summary>The project file the host opened (what "$(project)" in a reference path is relative to); none until it is set.</summary>
+    public string ProjectFileName { get; set; }
+
+    /// <summary>The same as ProjectFileName.</summary>
+    internal string ᇈ
+    {
+      get { return ProjectFileName; }
     }
 
     /// <summary>
@@ -255,6 +299,48 @@ namespace a
 
   public static class AssignmentNodeNames
   {
+    extension(MethodNode method)
+    {
+      /// <summary>The project the method's document belongs to: the provider that holds the document.</summary>
+      public CodeCompletionProvider Project
+      {
+        get
+        {
+          CompilationUnit unit = method.Root;
+          CodeDocument document = unit != null ? unit.UnitOptions : null;
+          return document != null ? document.Host : null;
+        }
+      }
+    }
+
+    extension(MemberEntry entry)
+    {
+      /// <summary>
+      /// The type a field or property entry holds (a named argument's type): a member's own type,
+      /// a property's its read accessor's result; null when the entry has none.
+      /// </summary>
+      public TypeReference Signature
+      {
+        get
+        {
+          ᄐ member = entry.Target as ᄐ;
+          if (member != null) return member.__n5c170a7018a7fcda34b16d5b;
+          IProperty property = entry.Target as IProperty;
+          if (property != null && property.ReadMethod != null && property.ReadMethod.Result != null) return property.ReadMethod.Result.Type;
+          return null;
+        }
+      }
+    }
+
+    extension(AttributeNode attribute)
+    {
+      /// <summary>The attribute's target and prefix flags (Target; Flag, 128, marks the "aspect:" prefix).</summary>
+      public AttributeTarget Flags
+      {
+        get { return attribute.Target; }
+      }
+    }
+
     extension(FieldMember fieldMember)
     {
       /// <summary>The field's type (ResolvedType).</summary>
