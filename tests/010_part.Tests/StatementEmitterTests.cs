@@ -101,6 +101,46 @@ public class StatementEmitterTests
         Assert.Equal(16, Emit(body, 1).Invoke(null, new object[] { 3 }));
     }
 
+    [Fact]
+    public void ACallStatementCallsAFrameworkMethod()
+    {
+        // exit Math.Max(n, 3)
+        TypeReference math = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.MATH");
+        var candidates = new MethodList();
+        math.GetMethods(TypeFindMethodsMask.None, "MAX", candidates);
+        MethodSymbol max = null;
+        for (int i = 0; i < candidates.Count; i++)
+            if (candidates.GetItem(i).GetParameter(0).Type == int32) max = candidates.GetItem(i);
+        var call = new CallNode { Method = max, Kind = CallKind.Static, ResolvedType = int32, OwnerType = math };
+        call.Arguments.Add(new ArgumentLoad(0), int32, ParameterMode.Positional);
+        call.Arguments.Add(new Constant(int32, 3), int32, ParameterMode.Positional);
+        var body = new BlockNode2(null);
+        body.Add(new ReferenceTemp(body, call));
+
+        MethodInfo f = Emit(body, 0);
+        Assert.Equal(3, f.Invoke(null, new object[] { 1 }));
+        Assert.Equal(8, f.Invoke(null, new object[] { 8 }));
+    }
+
+    [Fact]
+    public void AForEachLoopWalksAStringsCharactersWithTheirIndex()
+    {
+        // r := 0; for each c in 'abcd' index i do r := r + i; exit r
+        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        TypeReference character = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.CHAR");
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 0)));
+        var loop = new NegatedConditional(body) { Guard = new Constant(text, "abcd"), Body = new CodeModel.ArgumentItem { Type = character } };
+        loop.Right = new ExpressionWrapper(loop.Body);
+        loop.Tail = new CodeModel.ArgumentItem { Type = int32 };
+        loop.Alternative = new ExpressionWrapper(loop.Tail);
+        loop.Statement = new AssignNode(loop, Local(0), new BinaryNode(Local(0), loop.Alternative, int32, OperatorKind.Add));
+        body.Add(loop);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(6, Emit(body, 1).Invoke(null, new object[] { 0 }));
+    }
+
     private static ConstantHandle Local(int index)
     {
         return new ConstantHandle(index);
@@ -122,25 +162,33 @@ public class StatementEmitterTests
         int result = method.Locals.Count;
         method.Locals.AddItem("Result", "RESULT", int32, ParameterMode.Positional);
 
-        var file = new PEFile("Statements", "Statements.dll");
+        // the back end started on a scratch output, as the build starts it (the image is written below)
+        string output = Path.GetTempFileName();
+        var module = new ModuleEmitter(project, null) { OutputName = output, IsLibrary = true };
+        module.SelectGenerator("DotNet");
+        module.SetCompilationParameter("References", new[] { new BranoMex.Prirara.Output.DotNet.CompileReference { Name = "mscorlib" } });
+        Assert.True(module.Generator.Begin(module));
+        var file = (PEFile)module.Generator.GetModule();
         ValueTypeBuilder objectType = file.AddAssemblyRef("mscorlib").AddClass("System", "Object");
         ClassDefBuilder type = file.AddClass((TypeDefFlags)1, "Statements", "Body", objectType);
         MethodDef written = type.AddMethod(MethodDefFlags.Public | MethodDefFlags.Static | MethodDefFlags.HideBySig, MethodImplFlags.IL, "F", PrimitiveType.Int32,
             new[] { new ParameterTypeBuilder(LocalFlags.None, "n", PrimitiveType.Int32) }, false);
-        var builder = new MethodDefinitionNode(new AssemblyGenerator(), written);
-        var context = new EmitContext { Builder = builder, Resolver = project, Module = new ModuleEmitter(project, null), Scope = method, ResultNode = new ConstantHandle(result) };
+        var builder = new MethodDefinitionNode((AssemblyGenerator)module.Generator, written);
+        var context = new EmitContext { Builder = builder, Resolver = project, Module = module, Scope = method, ResultNode = new ConstantHandle(result) };
         builder.BeginCode(context);
         Assert.True(ㅐ.EmitStatement(context, body));
         builder.SetMaxStack(context.MaxStack);
-        // the locals, with the temporaries the emitter declared (all Integer here)
+        // the locals, with the temporaries the emitter declared
         var declared = new ParameterTypeBuilder[method.Locals.Count];
         for (int i = 0; i < declared.Length; i++)
-            declared[i] = new ParameterTypeBuilder(LocalFlags.None, "l" + i, PrimitiveType.Int32);
+            declared[i] = new ParameterTypeBuilder(LocalFlags.None, "l" + i, AssemblyGenerator.ResolveType(module.GetTypeRef(method.Locals[i].Type), true));
         written.AddLocals(declared);
 
         var image = new MemoryStream();
         file.SetOutputStream(image);
         file.WritePEFile(false);
+        module.Dispose();
+        File.Delete(output);
         return Assembly.Load(image.ToArray()).GetType("Statements.Body").GetMethod("F");
     }
 }
